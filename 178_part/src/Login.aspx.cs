@@ -1,0 +1,129 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using System.Configuration;
+using System.Data.Odbc;
+
+	
+public class Login : System.Web.UI.Page
+{
+
+    string connectionString;
+	protected System.Web.UI.WebControls.TextBox txtUserId;
+	protected System.Web.UI.WebControls.TextBox txtPassword;
+	protected System.Web.UI.WebControls.Button btLogin;
+	protected System.Web.UI.WebControls.Button btClear;
+	protected System.Web.UI.WebControls.Label lblMessage;
+	protected System.Web.UI.HtmlControls.HtmlForm Form1;
+
+	Clogin login = new Clogin();     
+	OdbcCommand cmd = new OdbcCommand();
+    OdbcConnection conn;
+	string updateSql="";
+    Export exp = new Export();
+
+	private void Page_Load(object sender, System.EventArgs e)
+	{
+		connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+		lblMessage.Text="";
+		// Runs on every request, postbacks included, so the identity stays empty until a
+		// successful login sets it again.
+		Session["UserId"] = null;  
+		Session["UserName"] = null; 
+		Response.Buffer = true;
+		// Dates the page in the past so the browser fetches the login page again instead of
+		// showing a cached copy.
+		Response.ExpiresAbsolute = DateTime.Now.AddDays(-1d);
+		Response.Expires = 0;			
+		Response.CacheControl = "no-cache";
+	}
+
+	#region Web Form Designer generated code
+	override protected void OnInit(EventArgs e)
+	{
+		//
+		// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+		//
+		InitializeComponent();
+		base.OnInit(e);
+	}
+		
+	/// <summary>
+	/// Required method for Designer support - do not modify
+	/// the contents of this method with the code editor.
+	/// </summary>
+	private void InitializeComponent(){
+		this.btLogin.Click += new System.EventHandler(this.btLogin_Click);
+		this.Load += new System.EventHandler(this.Page_Load);
+	}
+	#endregion
+
+
+	private void btLogin_Click(object sender, System.EventArgs e)
+	{
+		// Drops any values left from an earlier session before the new login sets its own.
+		Session.Clear();
+        Session["ErrorLocation"] = "Error in Login.aspx.cs :btLogin_Click()";
+		Session["ErrorPosition"] = "Before Update()";
+        string sUser = null, sName = null, sSharedPath = null;
+        bool bLoginStatus = false;
+        try
+        {
+            if (login.CheckStatus(connectionString, txtUserId.Text, txtPassword.Text, ref sUser, ref sName, ref bLoginStatus, ref sSharedPath))
+           {
+                Session["UserId"] = sUser; 
+                Session["UserName"] =sName; 
+			    Session["LoginId"] = sUser; 
+                Session["LoginName"] = sName;
+                // Int32.Parse throws on a null or non-numeric value, and only OdbcException is
+                // caught below.
+                int iMenu = Int32.Parse(sSharedPath);
+
+                if (iMenu == 1)
+                {
+                    // Response.Redirect(string) ends the response, so for menu value 1 the
+                    // LoginStatus update and the Welcome redirect below never run.
+                    Response.Redirect("UserCombo.aspx");
+                }
+
+				// ODBC binds ? placeholders by position, so the parameters must be added Id first,
+				// then Name; their names are ignored.
+				updateSql = "Update UserMaster set LoginStatus='true' where Id=? and Name=?"; 
+				Session["ErrorPosition"] = "After Update()";
+				conn = new OdbcConnection(connectionString);
+				conn.Open();
+                cmd = new OdbcCommand(updateSql, conn);
+                cmd.Parameters.AddWithValue("@Id", sUser ?? "");
+                cmd.Parameters.AddWithValue("@Name", sName ?? "");
+                int i; i = cmd.ExecuteNonQuery();
+ 
+			    conn.Close();
+
+                string sDest = "Welcome.aspx";
+                Response.Redirect(sDest);
+            }
+            else
+            {
+                lblMessage.Text = " Invalid User Name,Password OR User is already logged in";
+            }
+            
+            // Reached only when CheckStatus fails, because both success paths redirect and end the
+            // response first.
+            Session["LoginId"] = sUser;
+            Session["LoginName"] = sName;
+        }
+        catch (OdbcException eX)
+        {
+            exp.WriteToLog(" Login.aspx.cs :btLogin_Click()", eX.ToString());
+        }
+	}
+
+	private void btClear_Click(object sender, EventArgs e)
+	{
+		txtUserId.Text="";
+		txtPassword.Text="";
+		lblMessage.Text="";
+	}
+}

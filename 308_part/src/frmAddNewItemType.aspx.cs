@@ -1,0 +1,133 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using System.Data.Odbc; 
+using System.Configuration; 
+
+public partial class frmAddNewItemType : System.Web.UI.Page
+{
+    protected System.Web.UI.WebControls.Label lblMode;
+    protected System.Web.UI.WebControls.TextBox txtName;
+    protected System.Web.UI.WebControls.RequiredFieldValidator Requiredfieldvalidator1;
+    protected System.Web.UI.WebControls.TextBox txtAlias;
+    protected System.Web.UI.WebControls.RequiredFieldValidator Requiredfieldvalidator15;
+    protected System.Web.UI.WebControls.Label lblErpCode;
+    protected System.Web.UI.WebControls.TextBox txtErpCode;
+    protected System.Web.UI.WebControls.Button btnAdd;
+    protected System.Web.UI.WebControls.Button btnDelete;
+    protected System.Web.UI.WebControls.Button btnCancel;
+
+    string connectionString, Group, Id;
+    char Check;
+    Brands itemType = new Brands();
+    Export exp = new Export();
+    GenClass genObj = new GenClass();
+    AreaTree areaObj = new AreaTree();
+    OdbcDataReader reader;
+    //Page_Load
+
+    private void Page_Load(object sender, System.EventArgs e)
+    {
+        Group = Request.QueryString["Group"];
+        Id = Request.QueryString["ID"];
+        connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+        if (Page.IsPostBack == false && Id != "")
+        {
+            reader = itemType.GetBrandName(connectionString, Group, Id);
+            reader.Read();
+            txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+            txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+        }
+    }
+    //btnAdd_Click
+    private void btnAdd_Click(object sender, System.EventArgs e)
+    {
+        Session["ErrorLocation"] = "Error in AddNewItemType.aspx.cs:In btnAdd_Click()";
+        Session["ErrorPosition"] = "Before GetNextID()";
+        try
+        {
+            connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+            string nextID = genObj.FillZero(genObj.GetNextID(connectionString, "SUBGROUPMASTER", "Id"), 15);
+            if (txtName.Text.Trim() != "" & txtAlias.Text.Trim() != "")
+            {
+                if (Id != "")
+                {
+                    Session["ErrorPosition"] = "Before Edit()";
+
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
+                                                (string)Session["UserId"], "Before Updating Subgroupmaster",
+                                                DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+
+
+                    Boolean flagIsDiffImport = (Boolean)(Session["flagIsDiffImport"]);
+
+                    itemType.Edit(connectionString, Group, Id, txtName.Text, txtAlias.Text, Check, flagIsDiffImport, txtErpCode.Text.Trim());
+
+
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
+                                                (string)Session["UserId"], "Updated Subgroupmaster",
+                                                DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+
+                }
+                else
+                {
+                    Session["ErrorPosition"] = "Before Add()";
+
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
+                                                (string)Session["UserId"], "Before Inserting Into Subgroupmaster",
+                                                DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+
+                    itemType.Add(connectionString, nextID, Group, txtName.Text.Trim(), txtAlias.Text.Trim(), Check, txtErpCode.Text.Trim());
+
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
+                                                (string)Session["UserId"], "Inserted Into Subgroupmaster",
+                                                DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                }
+
+                string sAddPage = "<SCRIPT language=javascript>window.close();</SCRIPT>";
+                Response.Write(sAddPage);
+            }
+        }
+        catch (OdbcException ex)
+        {
+            exp.WriteToLog("AddNewItemType.aspx.cs:btnAdd_Click()", ex.ToString());
+
+        }
+
+    }
+
+
+    private void btnCancel_Click(object sender, System.EventArgs e)
+    {
+        string sAddPage = "<SCRIPT language=javascript>window.close();</SCRIPT>";
+        Response.Write(sAddPage);
+    }
+
+    #region Web Form Designer generated code
+    override protected void OnInit(EventArgs e)
+    {
+        //
+        // CODEGEN: This call is required by the ASP.NET Web Form Designer.
+        //
+        InitializeComponent();
+        base.OnInit(e);
+    }
+
+    /// <summary>
+    /// Required method for Designer support - do not modify
+    /// the contents of this method with the code editor.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        this.btnAdd.Click += new System.EventHandler(this.btnAdd_Click);
+        this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
+        this.Load += new System.EventHandler(this.Page_Load);
+
+    }
+    #endregion
+}

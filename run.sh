@@ -1,0 +1,59 @@
+#!/usr/bin/env bash
+# One command for the program:  ./run.sh build | start | stop | test
+#   build  builds Web.csproj and lays the site out in site/ (bin/, every built page's markup, web/'s files)
+#   start  starts the SQL Server stand-in (stubs/sqlserver), fastcgi-mono-server4 and nginx on 127.0.0.1:$PORT
+#   stop   stops what start started
+#   test   build, start, run tests/ against the site, stop
+set -euo pipefail
+cd "$(dirname "$(readlink -f "$0")")"
+ROOT=$PWD
+PORT=${PORT:-8080}
+FCGI_PORT=${FCGI_PORT:-9000}
+SQL_PORT=${SQLSERVER_PORT:-1433}
+RUN=$ROOT/site/.run
+export MONO_IOMAP=all
+
+build() {
+  dotnet build Web.csproj -c Release -nologo -v q
+  if [ -d stubs/sqlserver ]; then dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"; fi
+}
+
+wait_port() {  # host port seconds
+  for _ in $(seq 1 "$3"); do (echo > "/dev/tcp/$1/$2") 2>/dev/null && return 0; sleep 1; done
+  echo "nothing answers on $1:$2" >&2; return 1
+}
+
+start() {
+  mkdir -p "$RUN"
+  if [ -f site/.sqlserver/sqlserver.dll ]; then
+    export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
+    nohup dotnet site/.sqlserver/sqlserver.dll --port "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
+    wait_port 127.0.0.1 "$SQL_PORT" 60
+  fi
+  nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1 & echo $! > "$RUN/fastcgi.pid"
+  sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
+  nginx -c "$RUN/nginx.conf" -p "$RUN"
+  wait_port 127.0.0.1 "$FCGI_PORT" 60
+  wait_port 127.0.0.1 "$PORT" 30
+  echo "The program is at http://127.0.0.1:$PORT/"
+}
+
+stop() {
+  [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null || true
+  for p in fastcgi sqlserver; do
+    [ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true
+    rm -f "$RUN/$p.pid"
+  done
+}
+
+case "${1:-}" in
+  build) build ;;
+  start) start ;;
+  stop) stop ;;
+  test)
+    build
+    stop; start
+    trap stop EXIT
+    SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo ;;
+  *) echo "usage: $0 build|start|stop|test" >&2; exit 2 ;;
+esac

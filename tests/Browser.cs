@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+// A user's browser for the tests: keeps cookies, follows redirects, sends the Referer a browser sends,
+// and posts a page's form back with its hidden fields (view state) as ASP.NET expects.
+public class Browser : IDisposable
+{
+    public static readonly Uri Site = new Uri(Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080/");
+    readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true });
+    public Uri Url { get; private set; } = Site;
+    public string Html { get; private set; } = "";
+
+    public async Task<string> Open(string path)
+    {
+        var request = new HttpRequestMessage(HttpMethod.Get, new Uri(Url, path));
+        return await Send(request);
+    }
+
+    // Posts the current page's form with its inputs, the given values and the button that was clicked.
+    public async Task<string> Post(string button, params (string Name, string Value)[] values)
+    {
+        var fields = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(Html, "<input[^>]*>", RegexOptions.IgnoreCase))
+        {
+            string type = Attr(m.Value, "type") ?? "text", name = Attr(m.Value, "name");
+            if (name != null && type != "submit" && type != "button" && type != "image" && (type != "checkbox" || m.Value.Contains("checked")))
+                fields[name] = WebUtility.HtmlDecode(Attr(m.Value, "value") ?? "");
+        }
+        foreach (var (name, value) in values) fields[name] = value;
+        var btn = Regex.Match(Html, "<input[^>]*name=\"" + Regex.Escape(button) + "\"[^>]*>");
+        fields[button] = WebUtility.HtmlDecode(Attr(btn.Value, "value") ?? button);
+        var action = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<form[^>]*>", RegexOptions.IgnoreCase).Value, "action") ?? Url.AbsolutePath);
+        var request = new HttpRequestMessage(HttpMethod.Post, new Uri(Url, action)) { Content = new FormUrlEncodedContent(fields) };
+        return await Send(request);
+    }
+
+    async Task<string> Send(HttpRequestMessage request)
+    {
+        request.Headers.Referrer = Url;
+        using var response = await http.SendAsync(request);
+        Url = response.RequestMessage.RequestUri;
+        Html = await response.Content.ReadAsStringAsync();
+        if (response.StatusCode != HttpStatusCode.OK) throw new Exception($"{(int)response.StatusCode} from {Url}:\n{Html}");
+        return Html;
+    }
+
+    static string Attr(string tag, string name)
+    {
+        var m = Regex.Match(tag, "\\s" + name + "\\s*=\\s*\"([^\"]*)\"", RegexOptions.IgnoreCase);
+        return m.Success ? m.Groups[1].Value : null;
+    }
+
+    public void Dispose() => http.Dispose();
+}

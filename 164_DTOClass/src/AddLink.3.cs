@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.Odbc;
 using System.Web;
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class Addlink
 {

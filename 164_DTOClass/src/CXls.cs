@@ -8,7 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.Odbc;
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Runtime.InteropServices;

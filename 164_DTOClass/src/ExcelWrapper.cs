@@ -4,7 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 
 #endregion
 

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Resources;
 using Excel = Microsoft.Office.Interop.Excel;
 using System;
 using System.Data;

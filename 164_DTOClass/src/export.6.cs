@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 using System.Data;
 using System.IO;
 using System.IO.Compression;
@@ -104,7 +104,7 @@ public partial class Export
             HttpContext.Current.Session["ErrorPosition"] = "Before Adding WorkBook";
 
             excelworkBook = excel.Workbooks.Add(System.Reflection.Missing.Value);
-            excelSheet = (Worksheet)excelworkBook.ActiveSheet;
+            excelSheet = (Excel.Worksheet)excelworkBook.ActiveSheet;
 
             HttpContext.Current.Session["ErrorPosition"] = "Before Counting Table Column";
 
@@ -255,9 +255,9 @@ public partial class Export
                     this.FullFilePath = this.FullFilePath + ".html";
                     this.OnlyFileName = this.OnlyFileName + ".html";
                     HttpContext.Current.Session["ErrorPosition"] = "Before Html File Save";
-                    excelworkBook.SaveAs(FullFilePath, XlFileFormat.xlHtml,
+                    excelworkBook.SaveAs(FullFilePath, Excel.XlFileFormat.xlHtml,
                                                 Type.Missing, Type.Missing, Type.Missing, Type.Missing,
-                                                XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing,
+                                                Excel.XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing,
                                                 Type.Missing, Type.Missing, Type.Missing);
                     break;
                 case "2":
@@ -265,18 +265,18 @@ public partial class Export
                     this.FullFilePath = this.FullFilePath + ".xls";
                     this.OnlyFileName = this.OnlyFileName + ".xls";
                     HttpContext.Current.Session["ErrorPosition"] = "Before Excel File Save";
-                    excelworkBook.SaveAs(FullFilePath, XlFileFormat.xlWorkbookNormal,
+                    excelworkBook.SaveAs(FullFilePath, Excel.XlFileFormat.xlWorkbookNormal,
                                                 Type.Missing, Type.Missing, Type.Missing, Type.Missing,
-                                                XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing,
+                                                Excel.XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing,
                                                 Type.Missing, Type.Missing, Type.Missing);
                     break;
                 case "3":
                     this.FullFilePath = this.FullFilePath + ".txt";
                     this.OnlyFileName = this.OnlyFileName + ".txt";
                     HttpContext.Current.Session["ErrorPosition"] = "Before Txt File Save";
-                    excelworkBook.SaveAs(FullFilePath, XlFileFormat.xlTextWindows,
+                    excelworkBook.SaveAs(FullFilePath, Excel.XlFileFormat.xlTextWindows,
                                                 Type.Missing, Type.Missing, Type.Missing, Type.Missing,
-                                                XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing,
+                                                Excel.XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing,
                                                 Type.Missing, Type.Missing, Type.Missing);
                     // Marking the workbook as saved after a text or CSV save stops Excel from
                     // asking about format loss when it closes.
@@ -286,9 +286,9 @@ public partial class Export
                     this.FullFilePath = this.FullFilePath + ".csv";
                     this.OnlyFileName = this.OnlyFileName + ".csv";
                     HttpContext.Current.Session["ErrorPosition"] = "Before CSV File Save";
-                    excelworkBook.SaveAs(FullFilePath, XlFileFormat.xlCSVWindows,
+                    excelworkBook.SaveAs(FullFilePath, Excel.XlFileFormat.xlCSVWindows,
                                                 Type.Missing, Type.Missing, Type.Missing, Type.Missing,
-                                                XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing,
+                                                Excel.XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing,
                                                 Type.Missing, Type.Missing, Type.Missing);
                     excelworkBook.Saved = true;
                     break;

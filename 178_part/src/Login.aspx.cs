@@ -56,6 +56,7 @@ public class Login : System.Web.UI.Page
 	/// </summary>
 	private void InitializeComponent(){
 		this.btLogin.Click += new System.EventHandler(this.btLogin_Click);
+		this.btClear.Click += new System.EventHandler(this.btClear_Click);
 		this.Load += new System.EventHandler(this.Page_Load);
 	}
 	#endregion
@@ -71,7 +72,7 @@ public class Login : System.Web.UI.Page
         bool bLoginStatus = false;
         try
         {
-            if (login.CheckStatus(connectionString, txtUserId.Text, txtPassword.Text, ref sUser, ref sName, ref bLoginStatus, ref sSharedPath))
+            if (login.CheckStatus(connectionString, txtUserId.Text, txtPassword.Text, out sUser, out sName, out bLoginStatus, out sSharedPath))
            {
                 Session["UserId"] = sUser; 
                 Session["UserName"] =sName; 

@@ -507,7 +507,7 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
     #region :CreateXML
     public void createRightsXML()
     {
-        TextBox3.Text = "treeImgs\\" + strLoginId + "RoleAccess.XML";
+        TextBox3.Text = "treeimgs\\" + strLoginId + "RoleAccess.XML";
         if (System.IO.File.Exists(HttpContext.Current.Server.MapPath(TextBox3.Text)) == false)
         {
             //create the file.

@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # One command for the program:  ./run.sh build | start | stop | test
 #   build  builds Web.csproj and lays the site out in site/ (bin/, every built page's markup, web/'s files)
-#   start  starts the SQL Server stand-in (stubs/sqlserver), fastcgi-mono-server4 and nginx on 127.0.0.1:$PORT
+#   start  builds, then starts the SQL Server stand-in (stubs/sqlserver), fastcgi-mono-server4 and nginx on 127.0.0.1:$PORT
 #   stop   stops what start started
 #   test   build, start, run tests/ against the site, stop
 set -euo pipefail
@@ -24,6 +24,7 @@ wait_port() {  # host port seconds
 }
 
 start() {
+  build
   mkdir -p "$RUN"
   if [ -f site/.sqlserver/sqlserver.dll ]; then
     export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
@@ -51,7 +52,6 @@ case "${1:-}" in
   start) start ;;
   stop) stop ;;
   test)
-    build
     stop; start
     trap stop EXIT
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo ;;

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Data.Odbc;
+using System.Globalization;
+using System.Text.RegularExpressions;
+
+namespace CLImport
+{
+    /// <summary>
+    /// Runs a favourite (FAVOURITEREPORT) or recent (RecentReport) report of a user for a period and
+    /// keeps the result for the dashboard screens (DataGrid1 for one table, DataGrid2 for several,
+    /// rptTitle, colGrpTemp), gives the period dates of the period options, and writes the log.
+    /// </summary>
+    public class TestMailImport
+    {
+        public DataTable DataGrid1;
+        public DataSet DataGrid2;
+        public string rptTitle = "";
+        public string colGrpTemp = "";
+        public string pubReportId = "";
+        public string isDivision = "";
+        public string currentMonthFromDate = "", currentMonthToDate = "", currentYearFromDate = "", currentYearToDate = "";
+        public string PreviousFromMonth = "", PreviousToMonth = "", PreviousFromYear = "", PreviousToYear = "";
+        public string CurrentWeekFrom = "", CurrentWeekTo = "", PreviousWeekFrom = "", PreviousWeekTo = "";
+        // Made on first use: Export itself holds a TestMailImport.
+        private Export exp;
+
+        /// <summary>Appends to the same daily log as Export (settings IMPORTPATH + \Log\).</summary>
+        public void WriteToLog(string FunctionName, string message)
+        {
+            if (exp == null)
+            {
+                exp = new Export();
+            }
+            exp.WriteToLog(FunctionName, message);
+        }
+
+        /// <summary>
+        /// Runs favourite report reportId. selection is the period option: 0 current month,
+        /// 1 current year, 2 previous month, 3 previous year, 4 last nDays days, 5 current week,
+        /// 6 previous week, 7 fromDate to toDate up to day nDays of the month, 8 fromDate to toDate
+        /// (7 and 8 keep the saved dates when fromDate or toDate is empty).
+        /// </summary>
+        public void processData(string outputType, string userId, string reportId, int selection, string nDays, string fromDate, string toDate)
+        {
+            runReport("select ReportTitle, Criteria from FAVOURITEREPORT where Id = ?", userId, reportId, selection, nDays, fromDate, toDate);
+        }
+
+        /// <summary>As processData, for the recent report reportId.</summary>
+        public void processDataRecent(string outputType, string userId, string reportId, int selection, string nDays, string fromDate, string toDate)
+        {
+            runReport("select ReportTitle, Criteria from RecentReport where Id = ?", userId, reportId, selection, nDays, fromDate, toDate);
+        }
+
+        /// <summary>
+        /// The saved criteria is the sales analysis selection ("ROW:.. COL:.. WHERE:.. ORDER:.. ..."):
+        /// its WHERE gets the period's dates, is stored in STOREDPROCEDUREWHERECLAUSE and
+        /// prSalesAnalysis runs with the other values, as the sales analysis screen runs it.
+        /// </summary>
+        private void runReport(string query, string userId, string reportId, int selection, string nDays, string fromDate, string toDate)
+        {
+            string connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+            OdbcConnection conn = new OdbcConnection(connectionString);
+            try
+            {
+                conn.Open();
+                DataTable report = new DataTable();
+                OdbcDataAdapter da = new OdbcDataAdapter(query, conn);
+                da.SelectCommand.Parameters.AddWithValue("@Id", reportId);
+                da.Fill(report);
+                rptTitle = report.Rows[0]["ReportTitle"].ToString();
+
+                string[] parts = Regex.Split(report.Rows[0]["Criteria"].ToString(), "(ROW|COL|WHERE|ORDERBY|ORDER|HAVING|DATA|INVTP|TOPCLAUSE|SUBTOTAL|VALUEQTY|SALESMAN|TRANSFER|ACTIVE|ADDDETAILS|INCLUDEVALIDATION|INCLUDEPROMOTION|SALEDATAFOR|DATABASE):");
+                Dictionary<string, string> tag = new Dictionary<string, string>();
+                for (int i = 1; i + 1 < parts.Length; i += 2)
+                {
+                    tag[parts[i]] = parts[i + 1].Trim();
+                }
+                if (!tag.ContainsKey("ROW"))
+                {
+                    WriteToLog("TestMailImport, runReport", "Report " + reportId + " has no sales analysis criteria");
+                    return;
+                }
+                Func<string, string> v = k => tag.ContainsKey(k) ? tag[k] : "";
+
+                string where = v("WHERE");
+                string from = fromDate, to = toDate;
+                switch (selection)
+                {
+                    case 0: getCurrentMonth(); from = currentMonthFromDate; to = currentMonthToDate; break;
+                    case 1: getCurrentYear(); from = currentYearFromDate; to = currentYearToDate; break;
+                    case 2: getPreviousMonth(); from = PreviousFromMonth; to = PreviousToMonth; break;
+                    case 3: getPreviousYear(); from = PreviousFromYear; to = PreviousToYear; break;
+                    case 4:
+                        if (string.IsNullOrEmpty(nDays))
+                        {
+                            nDays = Regex.Match(where, @"\{frndt,\s*-?(\d+)").Groups[1].Value;
+                        }
+                        from = formatDate(DateTime.Today.AddDays(-int.Parse(nDays)));
+                        to = formatDate(DateTime.Today);
+                        break;
+                    case 5: getCurrentWeek(); from = CurrentWeekFrom; to = CurrentWeekTo; break;
+                    case 6: getPreviousWeek(); from = PreviousWeekFrom; to = PreviousWeekTo; break;
+                }
+                if (!string.IsNullOrEmpty(from) && !string.IsNullOrEmpty(to))
+                {
+                    // A date placeholder ({frmn}, {frndt,-7 } ...) or a saved "date" after VoucherDate/ChalanDate.
+                    where = Regex.Replace(where, @"((?:VoucherDate|ChalanDate)\s*>=\s*)(""[^""]*""|\{[^}]*\})", "${1}\"" + from + "\"", RegexOptions.IgnoreCase);
+                    where = Regex.Replace(where, @"((?:VoucherDate|ChalanDate)\s*<=\s*)(""[^""]*""|\{[^}]*\})", "${1}\"" + to + "\"", RegexOptions.IgnoreCase);
+                    if (selection < 7)
+                    {
+                        rptTitle = rptTitle + " For " + from + " To " + to;
+                    }
+                }
+                if (selection == 7 && !string.IsNullOrEmpty(nDays))
+                {
+                    where = Regex.Replace(where, @"(day\(voucherdate\)\s*<=\s*)\d+", "${1}" + int.Parse(nDays), RegexOptions.IgnoreCase);
+                }
+
+                GenClass gen = new GenClass();
+                string whereId = userId + DateTime.Now.ToString("yyyyMMMddhhmmss");
+                gen.InsertTimeStamp(connectionString, whereId, where);
+                string includePromotion = gen.ReturnScaler(connectionString, "select Name from SETTINGS where Id= 'IncludePromotionTrue'");
+
+                OdbcCommand cmd = new OdbcCommand("exec prSalesAnalysis ?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?", conn);
+                cmd.CommandTimeout = 0;
+                tag["WHEREID"] = whereId;
+                tag["USERID"] = userId;
+                foreach (string k in new string[] { "ROW", "COL", "WHEREID", "ORDER", "HAVING", "DATA", "USERID", "INVTP", "TOPCLAUSE", "SUBTOTAL", "ORDERBY", "VALUEQTY", "SALESMAN", "TRANSFER", "ACTIVE" })
+                {
+                    cmd.Parameters.AddWithValue("@" + k, v(k));
+                }
+                cmd.Parameters.AddWithValue("@ADDDETAILS", v("ADDDETAILS") == "True");
+                cmd.Parameters.AddWithValue("@INCLUDEVALIDATION", v("INCLUDEVALIDATION") == "True");
+                cmd.Parameters.AddWithValue("@INCLUDEPROMOTION", includePromotion == "" ? v("INCLUDEPROMOTION") == "True" : bool.Parse(includePromotion.ToLower()));
+                cmd.Parameters.AddWithValue("@SALEDATAFOR", v("SALEDATAFOR"));
+                cmd.Parameters.AddWithValue("@FROMRPT", v("DATABASE") == "1");
+                cmd.Parameters.AddWithValue("@AREAFILTERIDS", "");
+
+                DataSet ds = new DataSet();
+                new OdbcDataAdapter(cmd).Fill(ds);
+                if (ds.Tables.Count > 0)
+                {
+                    gen.RemoveUnwantedCharacterInReports(connectionString, ds);
+                }
+                colGrpTemp = v("COL");
+                if (ds.Tables.Count > 1)
+                {
+                    DataGrid2 = ds;
+                }
+                else if (ds.Tables.Count == 1)
+                {
+                    DataGrid1 = ds.Tables[0];
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteToLog("TestMailImport, runReport (" + reportId + ")", ex.ToString());
+            }
+            finally
+            {
+                if (conn.State == ConnectionState.Open)
+                {
+                    conn.Close();
+                }
+            }
+        }
+
+        public void getCurrentMonth()
+        {
+            DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            currentMonthFromDate = formatDate(first);
+            currentMonthToDate = formatDate(first.AddMonths(1).AddDays(-1));
+        }
+
+        public void getPreviousMonth()
+        {
+            DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
+            PreviousFromMonth = formatDate(first);
+            PreviousToMonth = formatDate(first.AddMonths(1).AddDays(-1));
+        }
+
+        /// <summary>The financial year starts in the month of settings FIRSTMONTH (1-12).</summary>
+        public void getCurrentYear()
+        {
+            DateTime first = yearStart();
+            currentYearFromDate = formatDate(first);
+            currentYearToDate = formatDate(first.AddYears(1).AddDays(-1));
+        }
+
+        public void getPreviousYear()
+        {
+            DateTime first = yearStart().AddYears(-1);
+            PreviousFromYear = formatDate(first);
+            PreviousToYear = formatDate(first.AddYears(1).AddDays(-1));
+        }
+
+        /// <summary>Weeks run Sunday to Saturday.</summary>
+        public void getCurrentWeek()
+        {
+            DateTime first = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
+            CurrentWeekFrom = formatDate(first);
+            CurrentWeekTo = formatDate(first.AddDays(6));
+        }
+
+        public void getPreviousWeek()
+        {
+            DateTime first = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek - 7);
+            PreviousWeekFrom = formatDate(first);
+            PreviousWeekTo = formatDate(first.AddDays(6));
+        }
+
+        private DateTime yearStart()
+        {
+            int firstMonth = int.Parse(new GenClass().ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='FIRSTMONTH'"));
+            DateTime today = DateTime.Today;
+            return new DateTime(today.Month < firstMonth ? today.Year - 1 : today.Year, firstMonth, 1);
+        }
+
+        private static string formatDate(DateTime date)
+        {
+            return date.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -31,7 +31,8 @@ start() {
     nohup dotnet site/.sqlserver/sqlserver.dll --port "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
     wait_port 127.0.0.1 "$SQL_PORT" 60
   fi
-  nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1 & echo $! > "$RUN/fastcgi.pid"
+  # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
+  (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
   nginx -c "$RUN/nginx.conf" -p "$RUN"
   wait_port 127.0.0.1 "$FCGI_PORT" 60

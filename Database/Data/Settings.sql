@@ -1,0 +1,18 @@
+-- Paths are relative to the site folder (site/), where the start command runs the web server; REPORTPATH,
+-- EXCELPATH and SAPLMAILERPATH end with a separator because file names are appended to them;
+-- log files go to IMPORTPATH\Log\.
+INSERT INTO Settings (Id, Name) VALUES ('COMPANYNAME', 'Sales and Distribution')
+INSERT INTO Settings (Id, Name) VALUES ('ROWCOUNT', '20')
+INSERT INTO Settings (Id, Name) VALUES ('NEWPARTY', '000000000000000')
+INSERT INTO Settings (Id, Name) VALUES ('IMPORTPATH', 'Import')
+INSERT INTO Settings (Id, Name) VALUES ('REPORTPATH', 'Reports\')
+INSERT INTO Settings (Id, Name) VALUES ('EXCELPATH', 'Reports\')
+INSERT INTO Settings (Id, Name) VALUES ('DASHBOARDPATH', 'DASHBOARD\')
+INSERT INTO Settings (Id, Name) VALUES ('SAPLMAILERPATH', 'Mailer\')
+INSERT INTO Settings (Id, Name) VALUES ('FIRSTMONTH', '4')
+INSERT INTO Settings (Id, Name) VALUES ('IncludePromotionTrue', 'false')
+INSERT INTO Settings (Id, Name) VALUES ('DefaultTileSize', '100,150')
+INSERT INTO Settings (Id, Name) VALUES ('NoOfMenus', '4')
+INSERT INTO Settings (Id, Name) VALUES ('FileExtension', 'xls')
+INSERT INTO Settings (Id, Name) VALUES ('USEEXCELOBJECT', 'false')
+INSERT INTO Settings (Id, Name) VALUES ('MAXRECENTREPORT', '10')

@@ -1,0 +1,12 @@
+CREATE TABLE ControlMaster (
+    Id numeric(18,3) NOT NULL PRIMARY KEY,
+    Name varchar(200) NULL,
+    Selected bit NULL,
+    Url varchar(500) NULL,
+    MenuId varchar(20) NULL,
+    Tile_Color varchar(50) NULL,
+    Main_Menu_Id int NULL,
+    Alias varchar(200) NULL,
+    MenuDescription varchar(500) NULL,
+    MenuImage varchar(200) NULL
+)

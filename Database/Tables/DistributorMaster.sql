@@ -1,0 +1,18 @@
+CREATE TABLE DistributorMaster (
+    Id varchar(15) NOT NULL PRIMARY KEY,
+    Alias varchar(100) NULL,
+    ContactPerson varchar(100) NULL,
+    UserId varchar(15) NULL,
+    TransferCode varchar(50) NULL,
+    ExportCode varchar(50) NULL,
+    CustomerId varchar(15) NULL,
+    ItemId varchar(15) NULL,
+    UPCFromTextFile varchar(10) NULL,
+    UnitFromVolume varchar(10) NULL,
+    StockNorm varchar(20) NULL,
+    IsValidated bit NULL,
+    ValidatedFromDate datetime NULL,
+    LASTEDITDATE datetime NULL,
+    SignOffDatetime datetime NULL,
+    MDMID varchar(50) NULL
+)

@@ -1,0 +1,8 @@
+CREATE TABLE FavouriteReportUsers (
+    FavouriteId numeric(18,0) NOT NULL,
+    UserId varchar(15) NOT NULL,
+    IsDashBoard bit NULL,
+    GraphType varchar(50) NULL,
+    IsPreProcessed bit NULL,
+    DisplayOrder int NULL
+)

@@ -1,0 +1,4 @@
+CREATE TABLE OrganizationTree (
+    UserId varchar(15) NOT NULL,
+    ParentId varchar(15) NULL
+)

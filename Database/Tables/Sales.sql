@@ -1,0 +1,17 @@
+CREATE TABLE Sales (
+    DistributorId varchar(15) NULL,
+    VoucherNumber varchar(50) NULL,
+    VoucherDate datetime NULL,
+    CustomerId varchar(15) NULL,
+    ItemId varchar(15) NULL,
+    SaleQuantity numeric(18,3) NULL,
+    FreeQuantity numeric(18,3) NULL,
+    ChalanNumber varchar(50) NULL,
+    ChalanDate datetime NULL,
+    CustomerCode varchar(50) NULL,
+    ItemCode varchar(50) NULL,
+    PriceToStockiest numeric(18,4) NULL,
+    ExpiryDate datetime NULL,
+    LastEditDate datetime NULL,
+    Flag varchar(10) NULL
+)

@@ -1,0 +1,19 @@
+CREATE TABLE UserMaster (
+    Id varchar(15) NOT NULL PRIMARY KEY,
+    Name varchar(100) NULL,
+    Address varchar(500) NULL,
+    Pin varchar(20) NULL,
+    Telephone varchar(50) NULL,
+    Fax varchar(50) NULL,
+    Login varchar(50) NULL,
+    Password varchar(50) NULL,
+    Type int NULL,
+    EmailId varchar(200) NULL,
+    BranchId varchar(15) NULL,
+    LoginStatus bit NULL,
+    AreaId varchar(15) NULL,
+    ERPCode varchar(50) NULL,
+    LoginDateTime datetime NULL,
+    IsActive bit NULL,
+    LASTEDITDATE datetime NULL
+)

@@ -28,7 +28,7 @@ start() {
   mkdir -p "$RUN"
   if [ -f site/.sqlserver/sqlserver.dll ]; then
     export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
-    nohup dotnet site/.sqlserver/sqlserver.dll --port "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
+    nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
     wait_port 127.0.0.1 "$SQL_PORT" 60
   fi
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.

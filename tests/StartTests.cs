@@ -1,17 +1,45 @@
 using System.Threading.Tasks;
 using Xunit;
 
+// The start: the login entry, logging in (the user that Database/Data/UserMaster.sql seeds) and the menu.
 public class StartTests
 {
+    static async Task<Browser> AtLoginPage()
+    {
+        var browser = new Browser();
+        Assert.Contains("Login.aspx", await browser.Open("/"));
+        await browser.Open("Login.aspx");
+        return browser;
+    }
+
     [Fact]
     public async Task LoginEntryOpensTheLoginForm()
     {
-        using var browser = new Browser();
-        var entry = await browser.Open("/");
-        Assert.Contains("Login.aspx", entry);
-        var login = await browser.Open("Login.aspx");
-        Assert.Contains("name=\"txtUserId\"", login);
-        Assert.Contains("name=\"txtPassword\"", login);
-        Assert.Contains("name=\"btLogin\"", login);
+        using var browser = await AtLoginPage();
+        Assert.Contains("name=\"txtUserId\"", browser.Html);
+        Assert.Contains("name=\"txtPassword\"", browser.Html);
+        Assert.Contains("name=\"btLogin\"", browser.Html);
+    }
+
+    [Fact]
+    public async Task LoggingInReachesTheMenu()
+    {
+        using var browser = await AtLoginPage();
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        Assert.EndsWith("/Welcome.aspx", browser.Url.AbsolutePath);
+        Assert.Contains("<roleaccess", await browser.Open("treeimgs/000000000000001RoleAccess.XML"));
+        await browser.Open("Welcome.aspx");
+        var menu = await browser.Open("Menu.aspx");
+        Assert.Contains("Welcome", menu);
+        Assert.DoesNotContain("DynamicLogin", browser.Url.AbsolutePath);
+    }
+
+    [Fact]
+    public async Task WrongPasswordIsRefusedWithThePageMessage()
+    {
+        using var browser = await AtLoginPage();
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "wrong"));
+        Assert.EndsWith("/Login.aspx", browser.Url.AbsolutePath);
+        Assert.Contains("Invalid User Name,Password OR User is already logged in", browser.Html);
     }
 }

@@ -1,11 +1,3 @@
 -- The administrator may open every menu entry.
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (2.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (3.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (31.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (32.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (41.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (9.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (91.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (92.000, '000000000000001', 0)

@@ -1,12 +1,5 @@
 -- The menu: 'Main Menu' is the root; its tiles (Main_Menu_Id 1) are screens (Url) or groups whose screens
--- carry the group's Id in Main_Menu_Id. MenuId ending in .00 marks a group. Tile_Color is "r,g,b".
+-- carry the group's Id in Main_Menu_Id. MenuId ending in .00 marks a group. Tile_Color is "r,g,b". Rows come
+-- in with the screens they lead to, as those join the build.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1.000, 'Main Menu', 0, NULL, '00.00', '', 0, 'Main Menu', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2.000, 'Welcome', 0, 'Welcome.aspx', '01.01', '0,120,215', 1, 'Welcome', 'Favourite reports and distributor status', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3.000, 'Masters', 0, NULL, '02.00', '16,124,16', 1, 'Masters', 'Users and areas', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (31.000, 'User Master', 0, 'UserMaster.aspx', '02.01', '16,124,16', 3, 'User Master', '', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (32.000, 'Area Tree', 0, 'AreaTree.aspx', '02.02', '16,124,16', 3, 'Area Tree', '', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4.000, 'Reports', 0, NULL, '04.00', '202,80,16', 1, 'Reports', 'Distributor status', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (41.000, 'Distributor Status', 0, 'DistStatus.aspx', '04.01', '202,80,16', 4, 'Distributor Status', '', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (9.000, 'Settings', 0, NULL, '09.00', '104,33,122', 1, 'Settings', 'Settings and access rights', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (91.000, 'General Settings', 0, 'Settings.aspx', '09.01', '104,33,122', 9, 'General Settings', '', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (92.000, 'Control Access Rights', 0, 'ControlAccessRights.aspx', '09.02', '104,33,122', 9, 'Control Access Rights', '', '')

@@ -53,6 +53,8 @@ case "${1:-}" in
   start) start ;;
   stop) stop ;;
   test)
+    # The tests run on a database of their own, built afresh from Database/.
+    export SQLSERVER_DATA=$RUN/test-data; rm -rf "$SQLSERVER_DATA"
     stop; start
     trap stop EXIT
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo ;;

@@ -27,11 +27,11 @@ public class StartTests
         using var browser = await AtLoginPage();
         await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
         Assert.EndsWith("/Welcome.aspx", browser.Url.AbsolutePath);
-        Assert.Contains("<roleaccess", await browser.Open("treeimgs/000000000000001RoleAccess.XML"));
-        await browser.Open("Welcome.aspx");
+        Assert.Contains("href=\"Menu.aspx\"", browser.Html);
         var menu = await browser.Open("Menu.aspx");
-        Assert.Contains("Welcome", menu);
-        Assert.DoesNotContain("DynamicLogin", browser.Url.AbsolutePath);
+        Assert.EndsWith("/Menu.aspx", browser.Url.AbsolutePath);
+        Assert.Contains("title=\"Welcome\"", menu);
+        Assert.Contains("<roleaccess", await browser.Open("/treeimgs/000000000000001RoleAccess.XML"));
     }
 
     [Fact]

@@ -298,7 +298,7 @@ static class Fn
         F("GETDATE", a => Iso(DateTime.Now)); F("SYSDATETIME", a => Iso(DateTime.Now)); F("GETUTCDATE", a => Iso(DateTime.UtcNow));
         F("DATEADD", a => DateAdd(a[0], a[1], a[2])); F("DATEDIFF", a => DateDiff(a[0], a[1], a[2]));
         F("DATEPART", a => DatePart(a[0], a[1])); F("DATENAME", a => DateName(a[0], a[1]));
-        F("YEAR", a => DatePart("y", a[0])); F("MONTH", a => DatePart("m", a[0])); F("DAY", a => DatePart("d", a[0]));
+        F("YEAR", a => DatePart("yy", a[0])); F("MONTH", a => DatePart("m", a[0])); F("DAY", a => DatePart("d", a[0]));
         F("ISDATE", a => a[0] is string s && ToDate(s) != null ? 1L : 0L);
         F("EOMONTH", a => a[0] == null ? null : Iso(D(a[0]).Date.AddMonths(a.Length > 1 ? (int)L(a[1]) : 0) is var d ? new DateTime(d.Year, d.Month, DateTime.DaysInMonth(d.Year, d.Month)) : default));
         F("DATEFROMPARTS", a => Null(a) ? null : Iso(new DateTime((int)L(a[0]), (int)L(a[1]), (int)L(a[2]))));

@@ -438,7 +438,11 @@ partial class Session
             var name = s.Into.BaseIdentifier.Value; var q = tr.Select(s, cols); bool temp = name.StartsWith("#");
             if (tr.Cols != null)
             {
-                Raw("CREATE " + (temp ? "TEMP " : "") + "TABLE " + Tr.Q(name) + " (" + string.Join(", ", tr.Cols.Select((c, i) => Tr.Q(c.Name == "" ? "Column" + i : c.Name) + " " + (c.Type ?? "") + (c.Kind == 's' ? " COLLATE TSQL" : ""))) + ")");
+                // As SQL Server does, a column taken from a one-table source's identity column stays an identity.
+                var from = (s.QueryExpression as QuerySpecification)?.FromClause?.TableReferences;
+                var src = from?.Count == 1 && from[0] is NamedTableReference nt ? nt.SchemaObject.BaseIdentifier.Value : null;
+                Raw("CREATE " + (temp ? "TEMP " : "") + "TABLE " + Tr.Q(name) + " (" + string.Join(", ", tr.Cols.Select((c, i) => Tr.Q(c.Name == "" ? "Column" + i : c.Name) + " "
+                    + (src != null && c.Type == "INTEGER" && IsIdentity(src, c.Name) ? "INTEGER PRIMARY KEY AUTOINCREMENT" : (c.Type ?? "") + (c.Kind == 's' ? " COLLATE TSQL" : "")))) + ")");
                 Count(NonQuery("INSERT INTO " + Tr.Q(name) + " " + q, tr, f), 0xC3);
             }
             else Count(NonQuery("CREATE " + (temp ? "TEMP " : "") + "TABLE " + Tr.Q(name) + " AS " + q, tr, f), 0xC3);

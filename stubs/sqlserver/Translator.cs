@@ -279,12 +279,10 @@ class Tr
         string l = E(a), r = E(b), lt = Ty(a), rt = Ty(b);
         if (IsDate(lt) && !IsDate(rt)) r = Conv(r, "datetime", null);
         else if (IsDate(rt) && !IsDate(lt)) l = Conv(l, "datetime", null);
-        else if (a is not ColumnReferenceExpression && b is not ColumnReferenceExpression)
-        {
-            if (IsNum(lt) && !IsNum(rt) && rt != null) r = $"_cast({r}, 'float')";
-            else if (IsNum(rt) && !IsNum(lt) && lt != null) l = $"_cast({l}, 'float')";
-            else if (!IsNum(lt) || !IsNum(rt)) l += " COLLATE TSQL";
-        }
+        // Text meets a number (or bit): SQL Server converts the text to the other side's type.
+        else if (IsNum(lt) && !IsNum(rt) && rt != null) r = $"_cast({r}, '{(new Col("", lt).Kind == 'b' ? "bit" : "float")}')";
+        else if (IsNum(rt) && !IsNum(lt) && lt != null) l = $"_cast({l}, '{(new Col("", rt).Kind == 'b' ? "bit" : "float")}')";
+        else if (a is not ColumnReferenceExpression && b is not ColumnReferenceExpression && (!IsNum(lt) || !IsNum(rt))) l += " COLLATE TSQL";
         return (l, r);
     }
     public string B(BooleanExpression b)

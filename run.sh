@@ -57,6 +57,7 @@ case "${1:-}" in
     export SQLSERVER_DATA=$RUN/test-data; rm -rf "$SQLSERVER_DATA"
     stop; start
     trap stop EXIT
-    SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo ;;
+    SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo | tee "$RUN/test.log"
+    sed -nE 's/.*Failed: +([0-9]+), Passed: +([0-9]+), Skipped: +([0-9]+).*/\2 passed, \1 failed, \3 skipped/p' "$RUN/test.log" ;;
   *) echo "usage: $0 build|start|stop|test" >&2; exit 2 ;;
 esac

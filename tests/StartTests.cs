@@ -31,6 +31,8 @@ public class StartTests
         var menu = await browser.Open("Menu.aspx");
         Assert.EndsWith("/Menu.aspx", browser.Url.AbsolutePath);
         Assert.Contains("title=\"Welcome\"", menu);
+        // The tile's click sends the browser on to its screen (CONTROLMASTER.Url).
+        Assert.Contains("Welcome.aspx", await browser.Post("MenuBtn-2.000"));
         Assert.Contains("<roleaccess", await browser.Open("/treeimgs/000000000000001RoleAccess.XML"));
     }
 

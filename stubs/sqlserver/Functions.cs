@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.XPath;
 using Microsoft.Data.Sqlite;
 
 static class Fn
@@ -277,6 +279,20 @@ static class Fn
         return p + q;
     }
 
+    // xml kept as text: parsed as a fragment, queried with XPath
+    static XPathNavigator Nav(string s, object node)   // node: s is one node of nodes(), the context of relative paths
+    {
+        var n = new XPathDocument(XmlReader.Create(new StringReader(s), new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment })).CreateNavigator();
+        if (node is long and not 0) n.MoveToFirstChild();
+        return n;
+    }
+    static T Xml<T>(Func<T> f)
+    {
+        try { return f(); }
+        catch (XmlException e) { throw new SqlErr(9400, "XML parsing: " + e.Message); }
+        catch (XPathException e) { throw new SqlErr(2389, "XQuery: " + e.Message); }
+    }
+
     public static void Register(SqliteConnection c)
     {
         c.CreateCollation("TSQL", (a, b) => string.Compare(a.TrimEnd(' '), b.TrimEnd(' '), StringComparison.OrdinalIgnoreCase));
@@ -362,6 +378,8 @@ static class Fn
         F("ASCII", a => S(a[0]) is string s && s.Length > 0 ? (long)s[0] : null);
         F("DB_NAME", a => "App"); F("USER_NAME", a => "dbo"); F("SUSER_SNAME", a => "sa"); F("SUSER_NAME", a => "sa"); F("HOST_NAME", a => Environment.MachineName);
         F("APP_NAME", a => ""); F("SERVERPROPERTY", a => S(a[0])?.ToLowerInvariant() == "productversion" ? "15.0.2000.5" : "sqlserver");
+        F("_xmlnodes", a => Null(a) ? null : System.Text.Json.JsonSerializer.Serialize(Xml(() => Nav(S(a[0]), a[2]).Select(S(a[1])).Cast<XPathNavigator>().Select(n => n.OuterXml).ToList())));
+        F("_xmlvalue", a => Null(a) ? null : Xml(() => Nav(S(a[0]), a[2]).Evaluate(S(a[1])) switch { XPathNodeIterator it => it.MoveNext() ? it.Current.Value : null, bool b => b ? "true" : "false", var x => S(x) }));
         F("CHECKSUM", a => (long)string.Join("\0", a.Select(S)).GetHashCode()); F("BINARY_CHECKSUM", a => (long)string.Join("\0", a.Select(S)).GetHashCode());
     }
 }

@@ -239,11 +239,20 @@ partial class Session
             case UpdateStatement u:
                 {
                     var tr = new Tr(this, f); var sql = tr.With(u.WithCtesAndXmlNamespaces) + tr.Update(u.UpdateSpecification, out _);
-                    if (u.UpdateSpecification.OutputClause != null) Out(Query(sql, tr, f, tr.Cols)); else Count(NonQuery(sql, tr, f), 0xC5);
+                    if (tr.Before != null)
+                    {
+                        Raw("DROP TABLE IF EXISTS temp._deleted"); NonQuery("CREATE TEMP TABLE _deleted AS " + tr.With(u.WithCtesAndXmlNamespaces) + tr.Before, tr, f);
+                        try { Out(Query(sql, tr, f, tr.Cols)); } finally { Raw("DROP TABLE IF EXISTS temp._deleted"); }
+                    }
+                    else Count(NonQuery(sql, tr, f), 0xC5);
                     break;
                 }
             case DeleteStatement d:
-                { var tr = new Tr(this, f); var sql = tr.With(d.WithCtesAndXmlNamespaces) + tr.Delete(d.DeleteSpecification, out _); Count(NonQuery(sql, tr, f), 0xC4); break; }
+                {
+                    var tr = new Tr(this, f); var sql = tr.With(d.WithCtesAndXmlNamespaces) + tr.Delete(d.DeleteSpecification, out _);
+                    if (d.DeleteSpecification.OutputClause != null) Out(Query(sql, tr, f, tr.Cols)); else Count(NonQuery(sql, tr, f), 0xC4);
+                    break;
+                }
             case MergeStatement m:
                 {
                     long n = 0;
@@ -640,6 +649,15 @@ partial class Session
         finally { capture = savedCap; Depth--; }
         f.TV.Clear(); batchTemps.Add(name);
         return name;
+    }
+    // table function under APPLY, called from SQLite: its rows as a JSON array of objects
+    public string TableJson(string name, object[] args)
+    {
+        var o = Obj(name) ?? throw new SqlErr(208, $"Invalid object name '{name}'.");
+        var fb = (FunctionStatementBody)o.Def; var f = Bind(fb, args); var tr = new Tr(this, f); Result r;
+        if (fb.ReturnType is SelectFunctionReturnType sr) r = Query(tr.Select(sr.SelectStatement, new()), tr, f, tr.Cols);
+        else r = Query("SELECT * FROM temp." + Tr.Q(RunTableFunction(o, args.ToList())), tr, f, null);
+        return System.Text.Json.JsonSerializer.Serialize(r.Rows.Select(row => { var d = new Dictionary<string, object>(); for (int i = 0; i < row.Length; i++) d[r.Cols[i].Name] = Plain(row[i]); return d; }));
     }
     public readonly List<string> batchTemps = new();
     public void EndRequest() { foreach (var t in batchTemps) try { Raw("DROP TABLE IF EXISTS temp." + Tr.Q(t)); } catch { } batchTemps.Clear(); }

@@ -19,6 +19,11 @@ partial class Session
             try { return CallFunction(a[0].ToString(), a.Skip(1).Select(x => x is DBNull ? null : x).ToArray()) ?? DBNull.Value; }
             catch (SqlErr e) { Fn.LastError = e; throw; }
         });
+        Db.CreateFunction<object>("_tvf", a =>
+        {
+            try { return TableJson(a[0].ToString(), a.Skip(1).Select(x => x is DBNull ? null : x).ToArray()); }
+            catch (SqlErr e) { Fn.LastError = e; throw; }
+        });
         Db.CreateFunction<object, object>("_objname", a => a is string s ? Base(s.Replace("tempdb..", "")) : DBNull.Value);
         Raw("PRAGMA busy_timeout = 30000; PRAGMA journal_mode = WAL; PRAGMA synchronous = NORMAL; CREATE TABLE IF NOT EXISTS _objects(name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, text TEXT)");
     }

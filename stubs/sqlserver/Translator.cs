@@ -2,7 +2,7 @@
 using System.Text;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 
-class Src { public string Alias, Table; public List<Col> Cols; }
+class Src { public string Alias, Table; public List<Col> Cols; public bool Json, Xml; }   // Json: an APPLY source read through json_each (Xml: nodes())
 
 class Tr
 {
@@ -13,6 +13,8 @@ class Tr
     readonly Dictionary<string, List<Col>> ctes = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<TSqlFragment, string> types = new();
     public List<Col> Cols;                             // result columns of the last top-level query (null: unknown)
+    public string Before;                              // UPDATE ... OUTPUT: query of the old rows, kept in temp._deleted first
+    string oldRows;                                    // the updated table while deleted.* reads temp._deleted
     public Tr(Session s, Frame f) { S = s; F = f; }
 
     public static string Q(string id) => "\"" + id.Replace("\"", "\"\"") + "\"";
@@ -122,6 +124,7 @@ class Tr
     string FuncTy(FunctionCall f)
     {
         var n = f.FunctionName.Value.ToUpperInvariant();
+        if (f.CallTarget != null && n == "VALUE" && f.Parameters.Count == 2 && f.Parameters[1] is StringLiteral xt) return xt.Value.ToLowerInvariant();
         if (f.CallTarget != null || S.Obj(n) != null)
             return S.Obj(n)?.Def is FunctionStatementBody fb && fb.ReturnType is ScalarFunctionReturnType sr ? TypeText(sr.DataType) : null;
         string A0() => f.Parameters.Count > 0 ? Ty(f.Parameters[0]) : null;
@@ -149,6 +152,19 @@ class Tr
         return null;
     }
 
+    // With APPLY's json_each sources in scope, their columns come out of the JSON value, and bare names get their
+    // source's alias (json_each's own columns key, value, id, ... would clash).
+    bool applying;
+    string LatCol(string q, string col)
+    {
+        if (!applying && !scopes.Any(l => l.Any(s => s.Json))) return null;
+        for (int i = scopes.Count - 1; i >= 0; i--)
+            foreach (var s in scopes[i])
+                if ((q == null || Eq(s.Alias, q)) && s.Cols?.FirstOrDefault(x => Eq(x.Name, col)) is Col k)
+                    return s.Xml ? Q(s.Alias) + ".value" : s.Json ? $"json_extract({Q(s.Alias)}.value, {Lit("$.\"" + k.Name + "\"")})" : q == null ? Q(s.Alias) + "." + Q(col) : null;
+        return null;
+    }
+
     // ---------- expressions
     public string E(ScalarExpression e)
     {
@@ -158,10 +174,11 @@ class Tr
                 {
                     if (c.ColumnType == ColumnType.Wildcard) return "*";
                     var ids = c.MultiPartIdentifier.Identifiers;
-                    if (ids.Count == 1) return Q(ids[0].Value);
+                    if (ids.Count == 1) return LatCol(null, ids[0].Value) ?? Q(ids[0].Value);
                     var q = ids[^2].Value; if (q.StartsWith("@")) q = F.TableVar(q);
+                    if (Eq(q, "deleted") && oldRows != null) return $"(SELECT {Q(ids[^1].Value)} FROM temp._deleted WHERE _rid = {Q(oldRows)}.rowid)";
                     if (Eq(q, "inserted") || Eq(q, "deleted")) return Q(ids[^1].Value);
-                    return Q(q) + "." + Q(ids[^1].Value);
+                    return LatCol(q, ids[^1].Value) ?? Q(q) + "." + Q(ids[^1].Value);
                 }
             case IntegerLiteral i: return i.Value;
             case NumericLiteral n: return n.Value;
@@ -235,7 +252,12 @@ class Tr
     {
         var n = f.FunctionName.Value.ToUpperInvariant(); var ps = f.Parameters;
         string Args(int from = 0) => string.Join(", ", ps.Skip(from).Select(E));
-        if (f.CallTarget is ExpressionCallTarget ect && n == "VALUE") return E(ect.Expression);
+        if (f.CallTarget is ExpressionCallTarget ect && n == "VALUE" && ect.Expression is ScalarSubquery) return E(ect.Expression);
+        if (f.CallTarget != null && n == "VALUE")   // xml.value(xpath, type)
+        {
+            var x = f.CallTarget is ExpressionCallTarget et ? E(et.Expression) : E(new ColumnReferenceExpression { MultiPartIdentifier = ((MultiPartIdentifierCallTarget)f.CallTarget).MultiPartIdentifier });
+            return $"_cast(_xmlvalue({x}, {E(ps[0])}, {XmlNode(f.CallTarget is MultiPartIdentifierCallTarget m ? m.MultiPartIdentifier : null)}), {Lit(FuncTy(f))}, NULL, NULL, 0, {(S.Dmy ? 1 : 0)})";
+        }
         if (f.CallTarget != null || S.Obj(n) != null)
         {
             var o = S.Obj(n) ?? throw new SqlErr(4121, $"Cannot find either column \"dbo\" or the user-defined function or aggregate \"dbo.{f.FunctionName.Value}\", or the name is ambiguous.");
@@ -390,7 +412,8 @@ class Tr
                         {
                             var srcs = scopes[^1].Where(s => st.Qualifier == null || Eq(s.Alias, st.Qualifier.Identifiers[^1].Value)).ToList();
                             if (srcs.Count == 0 || srcs.Any(s => s.Cols == null)) cols.Add(null); else foreach (var s in srcs) cols.AddRange(s.Cols.Select(c => new Col(c.Name, c.Type)));
-                            items.Add(st.Qualifier != null ? E(new ColumnReferenceExpression { MultiPartIdentifier = st.Qualifier }) + ".*" : "*");
+                            if (srcs.Any(s => s.Json) && !cols.Contains(null)) items.Add(string.Join(", ", srcs.SelectMany(s => s.Cols.Select(c => (s.Json ? LatCol(s.Alias, c.Name) : Q(s.Alias) + "." + Q(c.Name)) + " AS " + Q(c.Name)))));
+                            else items.Add(st.Qualifier != null ? E(new ColumnReferenceExpression { MultiPartIdentifier = st.Qualifier }) + ".*" : "*");
                             break;
                         }
                     case SelectScalarExpression se:
@@ -437,7 +460,7 @@ class Tr
                 }
             case UnqualifiedJoin u:
                 if (u.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin) return Tab(u.FirstTableReference) + " CROSS JOIN " + Tab(u.SecondTableReference);
-                throw NS(u);
+                return Tab(u.FirstTableReference) + (u.UnqualifiedJoinType == UnqualifiedJoinType.OuterApply ? " LEFT JOIN " : " JOIN ") + Apply(u.SecondTableReference) + " ON 1=1";
             case JoinParenthesisTableReference p: return "(" + Tab(p.Join) + ")";
             case QueryDerivedTable d:
                 {
@@ -475,6 +498,7 @@ class Tr
                     var table = S.RunTableFunction(o, vals);
                     AddSrc(alias, table, S.TableCols(table)); return Q(table) + " AS " + Q(alias);
                 }
+            case VariableMethodCallTableReference: return Apply(t);
             case PivotedTableReference pv:
                 {
                     scopes.Add(new()); var src = Tab(pv.TableReference); var s0 = scopes[^1].Count == 1 ? scopes[^1][0] : null; scopes.RemoveAt(scopes.Count - 1);
@@ -490,6 +514,42 @@ class Tr
             default: throw NS(t);
         }
     }
+
+    // APPLY's right side as a json_each() over a registered function (SQLite lets table-valued functions read the
+    // tables to their left): x.nodes(path) T(c) -> _xmlnodes (outer XML of each node); dbo.fn(args) -> _tvf (rows as JSON objects).
+    string Apply(TableReference t)
+    {
+        applying = true; try { return Apply1(t); } finally { applying = false; }
+    }
+    string Apply1(TableReference t)
+    {
+        string xml = null, alias, col = null;
+        if (t is VariableMethodCallTableReference vm && Eq(vm.MethodName.Value, "nodes")) { xml = Var(vm.Variable.Name) + ", " + E(vm.Parameters[0]) + ", 0"; alias = vm.Alias.Value; col = vm.Columns[0].Value; }
+        else if (t is SchemaObjectFunctionTableReference f && Eq(f.SchemaObject.BaseIdentifier.Value, "nodes") && f.SchemaObject.Identifiers.Count > 1 && S.Obj("nodes") == null)
+        {
+            var mp = new MultiPartIdentifier(); foreach (var id in f.SchemaObject.Identifiers.Take(f.SchemaObject.Identifiers.Count - 1)) mp.Identifiers.Add(id);
+            xml = E(new ColumnReferenceExpression { MultiPartIdentifier = mp }) + ", " + E(f.Parameters[0]) + ", " + XmlNode(mp); alias = f.Alias.Value; col = f.Columns[0].Value;
+        }
+        else if (t is SchemaObjectFunctionTableReference fn && S.Obj(fn.SchemaObject.BaseIdentifier.Value) is Obj o && o.Def is FunctionStatementBody fb)
+        {
+            alias = fn.Alias?.Value ?? o.Name; List<Col> cols;
+            if (fb.ReturnType is SelectFunctionReturnType sr)
+            {
+                var sub = new Tr(S, F) { Subst = fb.Parameters.ToDictionary(p => p.VariableName.Value, p => "NULL", StringComparer.OrdinalIgnoreCase) };
+                sub.Select(sr.SelectStatement, cols = new());
+            }
+            else cols = ((TableValuedFunctionReturnType)fb.ReturnType).DeclareTableVariableBody.Definition.ColumnDefinitions.Select(c => new Col(c.ColumnIdentifier.Value, c.DataType == null ? null : TypeText(c.DataType))).ToList();
+            if (cols.Contains(null)) throw NS(t);
+            var sql = $"json_each(_tvf({Lit(o.Name)}{string.Concat(fn.Parameters.Select(a => ", " + E(a)))})) AS {Q(alias)}";
+            scopes[^1].Add(new Src { Alias = alias, Cols = cols, Json = true });
+            return sql;
+        }
+        else throw NS(t);
+        scopes[^1].Add(new Src { Alias = alias, Cols = new() { new Col(col, "xml") }, Json = true, Xml = true });
+        return $"json_each(_xmlnodes({xml})) AS {Q(alias)}";
+    }
+    // 1 when the xml is a node from nodes() (T.c), 0 for an xml column or variable
+    string XmlNode(MultiPartIdentifier m) => m?.Identifiers.Count == 2 && scopes.Any(l => l.Any(s => s.Xml && Eq(s.Alias, m.Identifiers[0].Value))) ? "1" : "0";
 
     // MERGE as DELETE (not matched by source), UPDATE (matched) and INSERT (not matched) statements
     public static List<TSqlFragment> Merge(MergeSpecification m)
@@ -561,8 +621,10 @@ class Tr
     {
         scopes.Add(new() { new Src { Alias = "inserted", Table = table, Cols = S.TableCols(table) }, new Src { Alias = "deleted", Table = table, Cols = S.TableCols(table) } });
         var cols = new List<Col>();
-        var items = o.SelectColumns.Select(c => c is SelectScalarExpression se ? Item(se, cols) : c is SelectStarExpression ? "*" : throw NS(c)).ToList();
-        scopes.RemoveAt(scopes.Count - 1); Cols = cols.Count == o.SelectColumns.Count ? cols : null;
+        var items = o.SelectColumns.SelectMany(c => c is SelectStarExpression st ? S.TableCols(table).Select(k => (SelectElement)new SelectScalarExpression { Expression = new ColumnReferenceExpression
+            { MultiPartIdentifier = new MultiPartIdentifier { Identifiers = { st.Qualifier?.Identifiers[^1] ?? new Identifier { Value = "inserted" }, new Identifier { Value = k.Name } } } } }) : new[] { c })
+            .Select(c => c is SelectScalarExpression se ? Item(se, cols) : throw NS(c)).ToList();
+        scopes.RemoveAt(scopes.Count - 1); Cols = cols;
         return " RETURNING " + string.Join(", ", items);
     }
     string Item(SelectScalarExpression se, List<Col> cols)
@@ -604,6 +666,7 @@ class Tr
                 sets.Add((col, Conv(E(x), ct, Ty(x))));
             }
             var where = u.WhereClause?.SearchCondition != null ? " WHERE " + B(u.WhereClause.SearchCondition) : "";
+            if (u.OutputClause != null) { oldRows = table; Before = from == null ? "SELECT rowid AS _rid, * FROM " + Q(table) + where : $"SELECT rowid AS _rid, * FROM {Q(table)} WHERE rowid IN (SELECT {rid} FROM {from}{where})"; }
             var ret = u.OutputClause != null ? Returning(u.OutputClause, table) : "";
             if (from == null) return "UPDATE " + Q(table) + " SET " + string.Join(", ", sets.Select(s => Q(s.col) + " = " + s.val)) + where + ret;
             return $"UPDATE {Q(table)} SET {string.Join(", ", sets.Select((s, i) => Q(s.col) + " = _u._c" + i))} FROM (SELECT {rid} AS _rid{string.Concat(sets.Select((s, i) => ", " + s.val + " AS _c" + i))} FROM {from}{where}) AS _u WHERE {Q(table)}.rowid = _u._rid" + ret;
@@ -619,10 +682,10 @@ class Tr
             if (d.FromClause == null && top == "")
             {
                 table = TableName(d.Target); AddSrc(d.Target is NamedTableReference n ? n.SchemaObject.BaseIdentifier.Value : table, table, S.TableCols(table));
-                return "DELETE FROM " + Q(table) + (d.WhereClause?.SearchCondition != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "");
+                return "DELETE FROM " + Q(table) + (d.WhereClause?.SearchCondition != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "") + (d.OutputClause != null ? Returning(d.OutputClause, table) : "");
             }
             string rid, from = d.FromClause != null ? Target(d.Target, d.FromClause, out table, out rid) : Target(d.Target, new FromClause { TableReferences = { d.Target } }, out table, out rid);
-            return $"DELETE FROM {Q(table)} WHERE rowid IN (SELECT {rid} FROM {from}{(d.WhereClause?.SearchCondition != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "")}{top})";
+            return $"DELETE FROM {Q(table)} WHERE rowid IN (SELECT {rid} FROM {from}{(d.WhereClause?.SearchCondition != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "")}{top})" + (d.OutputClause != null ? Returning(d.OutputClause, table) : "");
         }
         finally { scopes.RemoveAt(scopes.Count - 1); }
     }

@@ -9,7 +9,6 @@ cd "$(dirname "$(readlink -f "$0")")"
 ROOT=$PWD
 PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
-SQL_PORT=${SQLSERVER_PORT:-1433}
 RUN=$ROOT/site/.run
 export MONO_IOMAP=all
 
@@ -28,8 +27,8 @@ start() {
   mkdir -p "$RUN"
   if [ -f site/.sqlserver/sqlserver.dll ]; then
     export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
-    nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
-    wait_port 127.0.0.1 "$SQL_PORT" 60
+    nohup dotnet site/.sqlserver/sqlserver.dll 1433 > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
+    wait_port 127.0.0.1 1433 60  # the port that web.config names
   fi
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"

@@ -14,7 +14,7 @@ export MONO_IOMAP=all
 
 build() {
   dotnet build Web.csproj -c Release -nologo -v q
-  if [ -d stubs/sqlserver ]; then dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"; fi
+  dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"
 }
 
 wait_port() {  # host port seconds
@@ -25,11 +25,9 @@ wait_port() {  # host port seconds
 start() {
   build
   mkdir -p "$RUN"
-  if [ -f site/.sqlserver/sqlserver.dll ]; then
-    export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
-    nohup dotnet site/.sqlserver/sqlserver.dll 1433 > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
-    wait_port 127.0.0.1 1433 60  # the port that web.config names
-  fi
+  export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
+  nohup dotnet site/.sqlserver/sqlserver.dll 1433 > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
+  wait_port 127.0.0.1 1433 60  # the port that web.config names
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
@@ -54,8 +52,8 @@ case "${1:-}" in
   test)
     # The tests run on a database of their own, built afresh from Database/.
     export SQLSERVER_DATA=$RUN/test-data; rm -rf "$SQLSERVER_DATA"
-    stop; start
-    trap stop EXIT
+    stop; trap stop EXIT
+    start
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo | tee "$RUN/test.log"
     sed -nE 's/.*Failed: +([0-9]+), Passed: +([0-9]+), Skipped: +([0-9]+).*/\2 passed, \1 failed, \3 skipped/p' "$RUN/test.log" ;;
   *) echo "usage: $0 build|start|stop|test" >&2; exit 2 ;;

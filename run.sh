@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # One command for the program:  ./run.sh build | start | stop | test
 #   build  builds Web.csproj and lays the site out in site/ (bin/, every built page's markup, web/'s files)
-#   start  builds, then starts the SQL Server stand-in (stubs/sqlserver), fastcgi-mono-server4 and nginx on 127.0.0.1:$PORT
+#   start  builds, then starts the SQL Server stand-in (stubs/sqlserver) on $SQL_PORT, fastcgi-mono-server4 and nginx on 127.0.0.1:$PORT
 #   stop   stops what start started
 #   test   build, start, run tests/ against the site, stop
 set -euo pipefail
@@ -9,6 +9,7 @@ cd "$(dirname "$(readlink -f "$0")")"
 ROOT=$PWD
 PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
+SQL_PORT=${SQL_PORT:-1433}  # the SQL Server stand-in's; web.config names 1433, and site/'s copy is pointed at this one
 RUN=$ROOT/site/.run
 export MONO_IOMAP=all
 
@@ -26,8 +27,9 @@ start() {
   build
   mkdir -p "$RUN"
   export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
-  nohup dotnet site/.sqlserver/sqlserver.dll 1433 > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
-  wait_port 127.0.0.1 1433 60  # the port that web.config names
+  sed -i "s/,1433;/,$SQL_PORT;/; s/Port=1433;/Port=$SQL_PORT;/" site/web.config
+  nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
+  wait_port 127.0.0.1 "$SQL_PORT" 60
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"

@@ -1,0 +1,5 @@
+CREATE TABLE CustomerDivisionSalesman (
+    CustomerId varchar(15) NOT NULL,
+    DivisionId varchar(15) NULL,
+    UserId varchar(15) NULL
+)

@@ -1,0 +1,9 @@
+CREATE TABLE PCustomer (
+    CustomerId varchar(15) NOT NULL PRIMARY KEY,
+    Party varchar(100) NULL,
+    PartyHistory varchar(200) NULL,
+    FirmName varchar(100) NULL,
+    GroupFirmId varchar(15) NULL,
+    CustomerGroup varchar(100) NULL,
+    CustomerGroupId varchar(15) NULL
+)

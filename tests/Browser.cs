@@ -38,6 +38,15 @@ public class Browser : IDisposable
         return await Send(request);
     }
 
+    // Posts a body as a page's script sends it to a web service (JSON, or SOAP with its action), from the current page.
+    public async Task<string> PostBody(string path, string contentType, string body, string soapAction = null)
+    {
+        var request = new HttpRequestMessage(HttpMethod.Post, new Uri(Url, path)) { Content = new StringContent(body) };
+        request.Content.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse(contentType);
+        if (soapAction != null) request.Headers.Add("SOAPAction", "\"" + soapAction + "\"");
+        return await Send(request);
+    }
+
     async Task<string> Send(HttpRequestMessage request)
     {
         request.Headers.Referrer = Url;

@@ -17,18 +17,18 @@ using OfficeOpenXml.Style;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public enum XlFileFormat { xlWorkbookNormal = -4143, xlTextWindows = 20, xlCSVWindows = 23, xlHtml = 44 }
+    public enum XlFileFormat { xlWorkbookNormal = -4143, xlTextWindows = 20, xlCSVWindows = 23, xlHtml = 44, xlOpenXMLWorkbook = 51, xlWorkbookDefault = 51 }
     public enum XlPlatform { xlWindows = 2 }
     public enum XlSaveAsAccessMode { xlNoChange = 1, xlExclusive = 3 }
     public enum XlSaveConflictResolution { xlLocalSessionChanges = 2 }
     public enum XlPattern { xlPatternSolid = 1 }
     public enum XlLineStyle { xlContinuous = 1 }
     public enum XlBorderWeight { xlThin = 2 }
-    public enum XlFormatConditionOperator { xlGreaterEqual = 7 }
+    public enum XlFormatConditionOperator { xlBetween = 1, xlEqual = 3, xlLess = 6, xlGreaterEqual = 7 }
     public enum XlDVType { xlValidateWholeNumber = 1 }
     public enum XlDVAlertStyle { xlValidAlertStop = 1 }
 
-    public class Application
+    public partial class Application
     {
         public Application() { Workbooks = new Workbooks(this); }
         public Workbooks Workbooks { get; }
@@ -44,7 +44,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public class ApplicationClass : Application { }
 
-    public class Workbooks
+    public partial class Workbooks
     {
         readonly Application app;
         readonly List<Workbook> open = new List<Workbook>();
@@ -113,7 +113,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Workbook
+    public partial class Workbook
     {
         internal readonly ExcelPackage Pkg;
         internal string FullName;
@@ -157,7 +157,7 @@ namespace Microsoft.Office.Interop.Excel
             object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null)
         {
             if (Filename is string f) FullName = f;
-            if (FileFormat is XlFileFormat x) Format = x == XlFileFormat.xlWorkbookNormal ? (XlFileFormat?)null : x;
+            if (FileFormat is XlFileFormat x) Format = x == XlFileFormat.xlWorkbookNormal || x == XlFileFormat.xlOpenXMLWorkbook ? (XlFileFormat?)null : x;
             Save();
         }
 
@@ -171,7 +171,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Sheets
+    public partial class Sheets
     {
         readonly Workbook wb;
         internal Sheets(Workbook wb) { this.wb = wb; }
@@ -191,7 +191,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Worksheet
+    public partial class Worksheet
     {
         internal readonly Workbook Wb;
         internal readonly ExcelWorksheet Ws;
@@ -230,7 +230,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Range
+    public partial class Range
     {
         internal readonly Worksheet S;
         internal readonly int R1, C1, R2, C2;
@@ -240,12 +240,14 @@ namespace Microsoft.Office.Interop.Excel
         internal ExcelRange X { get { S.Wb.Saved = false; return S.Ws.Cells[R1, C1, R2, C2]; } }
         bool Single => R1 == R2 && C1 == C2;
 
-        // Cells[row, column] (relative to this range): the cell as a Range; setting it sets its value.
-        public object this[object RowIndex, object ColumnIndex]
+        // Cells[row, column] (relative to this range): the cell as a Range (dynamic, as the embedded interop types give it); setting it sets its value.
+        // Range[cell1, cell2] (Worksheet.Range, cells or addresses): the range they span.
+        public dynamic this[object RowIndex, object ColumnIndex]
         {
-            get { int r = R1 + Convert.ToInt32(RowIndex) - 1, c = C1 + Convert.ToInt32(ColumnIndex) - 1; return new Range(S, r, c, r, c); }
-            set { ((Range)this[RowIndex, ColumnIndex]).Value2 = value; }
+            get { return Cell(RowIndex, ColumnIndex); }
+            set { Cell(RowIndex, ColumnIndex).Value2 = value; }
         }
+        Range Cell(object RowIndex, object ColumnIndex) { if (RowIndex is Range || RowIndex is string) return S.get_Range(RowIndex, ColumnIndex); int r = R1 + Convert.ToInt32(RowIndex) - 1, c = C1 + Convert.ToInt32(ColumnIndex) - 1; return new Range(S, r, c, r, c); }
         // Range["A1", "D1"]
         public Range this[string Cell1, string Cell2 = null] => S.get_Range(Cell1, Cell2);
 
@@ -327,12 +329,12 @@ namespace Microsoft.Office.Interop.Excel
         public object Color { set { r.Color(r.X.Style.Font.Color, value); } }
     }
 
-    public class Interior
+    public partial class Interior
     {
         readonly Range r;
         internal Interior(Range r) { this.r = r; }
         ExcelFill Fill { get { var f = r.X.Style.Fill; if (f.PatternType == ExcelFillStyle.None) f.PatternType = ExcelFillStyle.Solid; return f; } }
-        public object Color { set { r.Color(Fill.BackgroundColor, value); } }
+        public object Color { set { if (Cond != null) Cond.Fill(value); else r.Color(Fill.BackgroundColor, value); } }
         public object ColorIndex { set { Fill.BackgroundColor.Indexed = Convert.ToInt32(value) + 7; } } // Excel's palette index n is indexed colour n + 7
         public object Pattern { set { Fill.PatternType = ExcelFillStyle.Solid; } }
     }

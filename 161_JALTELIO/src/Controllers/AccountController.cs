@@ -8,6 +8,7 @@ using JALTELIO.Helper;
 using JALTELIO.Models;
 using JALTELIO.Repository;
 using WebMatrix.WebData;
+using PasswordPolicyCL;
 
 namespace JALTELIO.Controllers
 {

@@ -1,7 +1,6 @@
 using JALTELIO.Helper;
 using JALTELIO.Models;
 using JALTELIO.Repository;
-using JalteLio.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

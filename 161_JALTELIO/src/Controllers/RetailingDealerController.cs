@@ -14,7 +14,6 @@ using System.Text;
 using System.Data.OleDb;
 using System.Drawing;
 using Excel = Microsoft.Office.Interop.Excel;
-using JALTELIO.Repository.JALTELIORetail;
 using System.Linq;
 
 namespace JALTELIO.Controllers

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Web.Mvc;
 using JALTELIO.Helper;
-using JALTELIO.Models.BAL;
 using JALTELIO.Repository;
 using Microsoft.Office.Interop.Excel;
 using PagedList;

@@ -11,7 +11,6 @@ using System.Data.Entity;
 using JALTELIO.Repository;
 using JALTELIO.Models;
 
-using JALTELIO.App_Code;
 using System.Data.Entity.Infrastructure;
 using WebMatrix.WebData;
 using JALTELIO.Helper;

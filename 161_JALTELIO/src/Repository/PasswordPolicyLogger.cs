@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Web;
+using PasswordPolicyCL;
 
 namespace JALTELIO.Repository
 {

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using JALTELIO.Models;
+using PasswordPolicyCL;
 
 namespace JALTELIO.Repository
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.Web;
+using PasswordPolicyCL;
 
 namespace JALTELIO.Repository
 {

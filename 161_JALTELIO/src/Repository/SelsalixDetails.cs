@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
+using PasswordPolicyCL;
 
 namespace JALTELIO.Repository
 {

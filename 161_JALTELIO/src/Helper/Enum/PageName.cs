@@ -1,0 +1,8 @@
+namespace JALTELIO.Helper.Enum
+{
+    /// <summary>The screens' names as the audit log records them.</summary>
+    public enum PageName
+    {
+        Purchases
+    }
+}

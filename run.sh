@@ -16,6 +16,7 @@ export MONO_IOMAP=all
 build() {
   dotnet build Web.csproj -c Release -nologo -v q
   dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"
+  dotnet build 161_JALTELIO/JALTELIO.csproj -c Release -nologo -v q  # the MVC portal, laid out in site/portal/
 }
 
 wait_port() {  # host port seconds
@@ -28,10 +29,11 @@ start() {
   mkdir -p "$RUN"
   export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
   sed -i "s/,1433;/,$SQL_PORT;/; s/Port=1433;/Port=$SQL_PORT;/" site/web.config
+  sed -i "s/,1433;/,$SQL_PORT;/" site/portal/web.config
   nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
   wait_port 127.0.0.1 "$SQL_PORT" 60
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
-  (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
+  (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
   nginx -c "$RUN/nginx.conf" -p "$RUN"
   wait_port 127.0.0.1 "$FCGI_PORT" 60

@@ -1,0 +1,1 @@
+<%@ Application Inherits="JALTELIO.MvcApplication" Language="C#" %>

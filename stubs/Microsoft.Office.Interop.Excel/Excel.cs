@@ -12,23 +12,40 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using OfficeOpenXml;
+using OfficeOpenXml.ConditionalFormatting.Contracts;
 using OfficeOpenXml.DataValidation;
+using OfficeOpenXml.DataValidation.Contracts;
 using OfficeOpenXml.Style;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public enum XlFileFormat { xlWorkbookNormal = -4143, xlTextWindows = 20, xlCSVWindows = 23, xlHtml = 44 }
+    public enum XlFileFormat { xlWorkbookNormal = -4143, xlTextWindows = 20, xlCSVWindows = 23, xlHtml = 44, xlOpenXMLWorkbook = 51 }
     public enum XlPlatform { xlWindows = 2 }
     public enum XlSaveAsAccessMode { xlNoChange = 1, xlExclusive = 3 }
-    public enum XlSaveConflictResolution { xlLocalSessionChanges = 2 }
+    public enum XlSaveConflictResolution { xlUserResolution = 1, xlLocalSessionChanges = 2 }
     public enum XlPattern { xlPatternSolid = 1 }
     public enum XlLineStyle { xlContinuous = 1 }
     public enum XlBorderWeight { xlThin = 2 }
-    public enum XlFormatConditionOperator { xlGreaterEqual = 7 }
-    public enum XlDVType { xlValidateWholeNumber = 1 }
+    public enum XlFormatConditionOperator { xlBetween = 1, xlGreaterEqual = 7 }
+    public enum XlFormatConditionType { xlCellValue = 1, xlExpression = 2 }
+    public enum XlDVType { xlValidateWholeNumber = 1, xlValidateDecimal = 2, xlValidateList = 3, xlValidateDate = 4 }
     public enum XlDVAlertStyle { xlValidAlertStop = 1 }
+    public enum XlSheetVisibility { xlSheetHidden = 0, xlSheetVisible = -1 }
+    public enum XlHAlign { xlHAlignCenter = -4108 }
+    public enum XlPasteType { xlPasteFormulas = -4123 }
+    public enum XlPasteSpecialOperation { xlPasteSpecialOperationNone = -4142 }
 
-    public class Application
+    // The interop's interfaces behind Application and Workbook, as the program casts to them.
+    public interface _Application { Workbooks Workbooks { get; } void Quit(); }
+    public interface _Workbook
+    {
+        void SaveAs(object Filename = null, object FileFormat = null, object Password = null, object WriteResPassword = null,
+            object ReadOnlyRecommended = null, object CreateBackup = null, XlSaveAsAccessMode AccessMode = XlSaveAsAccessMode.xlNoChange,
+            object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null);
+        void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null);
+    }
+
+    public class Application : _Application
     {
         public Application() { Workbooks = new Workbooks(this); }
         public Workbooks Workbooks { get; }
@@ -40,6 +57,24 @@ namespace Microsoft.Office.Interop.Excel
         public bool Visible { get; set; }
         public bool UserControl { get; set; }
         public void Quit() { Workbooks.Close(); }
+        public Window ActiveWindow => new Window(Workbooks.Active);
+    }
+
+    // The active workbook's window: SplitColumn, then FreezePanes freezes the columns left of it on the active sheet.
+    public class Window
+    {
+        readonly Workbook wb;
+        internal Window(Workbook wb) { this.wb = wb; }
+        public int SplitColumn { set { wb.SplitColumn = value; } }
+        public bool FreezePanes
+        {
+            set
+            {
+                var v = wb.ActiveSheet.Ws.View;
+                if (value) v.FreezePanes(1, wb.SplitColumn + 1); else v.UnFreezePanes();
+                wb.Saved = false;
+            }
+        }
     }
 
     public class ApplicationClass : Application { }
@@ -49,6 +84,7 @@ namespace Microsoft.Office.Interop.Excel
         readonly Application app;
         readonly List<Workbook> open = new List<Workbook>();
         internal Workbooks(Application app) { this.app = app; }
+        internal Workbook Active => open[open.Count - 1];
 
         public Workbook Add(object Template = null)
         {
@@ -113,11 +149,12 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Workbook
+    public class Workbook : _Workbook
     {
         internal readonly ExcelPackage Pkg;
         internal string FullName;
         internal XlFileFormat? Format; // null: .xlsx through EPPlus
+        internal int SplitColumn;
         internal Workbook(ExcelPackage pkg, string path, XlFileFormat? format) { Pkg = pkg; FullName = path; Format = format; }
 
         public bool Saved { get; set; }
@@ -157,7 +194,7 @@ namespace Microsoft.Office.Interop.Excel
             object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null)
         {
             if (Filename is string f) FullName = f;
-            if (FileFormat is XlFileFormat x) Format = x == XlFileFormat.xlWorkbookNormal ? (XlFileFormat?)null : x;
+            if (FileFormat is XlFileFormat x) Format = x == XlFileFormat.xlWorkbookNormal || x == XlFileFormat.xlOpenXMLWorkbook ? (XlFileFormat?)null : x;
             Save();
         }
 
@@ -176,6 +213,8 @@ namespace Microsoft.Office.Interop.Excel
         readonly Workbook wb;
         internal Sheets(Workbook wb) { this.wb = wb; }
         public int Count => wb.Pkg.Workbook.Worksheets.Count;
+        [System.Runtime.CompilerServices.IndexerName("Sheet")] // get_Item is the method above
+        public Worksheet this[object Index] => get_Item(Index);
         public Worksheet get_Item(object Index) => new Worksheet(wb, Index is string n ? wb.Pkg.Workbook.Worksheets[n] : wb.Pkg.Workbook.Worksheets.ElementAt(Convert.ToInt32(Index) - 1));
 
         public Worksheet Add(object Before = null, object After = null, object Count = null, object Type = null)
@@ -199,7 +238,20 @@ namespace Microsoft.Office.Interop.Excel
 
         public string Name { get { return Ws.Name; } set { Ws.Name = value; Wb.Saved = false; } }
         public Range Cells => new Range(this, 1, 1, ExcelPackage.MaxRows, ExcelPackage.MaxColumns);
-        public Range Range => Cells;
+        public Range Rows => new Range(this, 1, 1, ExcelPackage.MaxRows, ExcelPackage.MaxColumns, 'r');
+        public Range Columns => new Range(this, 1, 1, ExcelPackage.MaxRows, ExcelPackage.MaxColumns, 'c');
+        // Range[Cell1, Cell2]: the same as get_Range.
+        public RangeOf Range => new RangeOf(this);
+        public Hyperlinks Hyperlinks => new Hyperlinks(this);
+        public bool EnableCalculation { get; set; } = true; // the sheet's formulas are worked out when the file is opened
+        public XlSheetVisibility Visible { set { Ws.Hidden = value == XlSheetVisibility.xlSheetVisible ? eWorkSheetHidden.Visible : eWorkSheetHidden.Hidden; Wb.Saved = false; } }
+
+        public void Activate()
+        {
+            var all = Wb.Pkg.Workbook.Worksheets.ToList();
+            foreach (var w in all) w.View.TabSelected = w == Ws;
+            Wb.Pkg.Workbook.View.ActiveTab = all.IndexOf(Ws);
+        }
         public Range UsedRange => Ws.Dimension == null ? new Range(this, 1, 1, 1, 1)
             : new Range(this, Ws.Dimension.Start.Row, Ws.Dimension.Start.Column, Ws.Dimension.End.Row, Ws.Dimension.End.Column);
 
@@ -230,6 +282,32 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
+    public class RangeOf
+    {
+        readonly Worksheet s;
+        internal RangeOf(Worksheet s) { this.s = s; }
+        public Range this[object Cell1, object Cell2 = null] => s.get_Range(Cell1, Cell2);
+    }
+
+    public class Hyperlinks
+    {
+        readonly Worksheet s;
+        internal Hyperlinks(Worksheet s) { this.s = s; }
+        // Address "#Sheet!A1" links inside the workbook, anything else is a URL; the cell shows TextToDisplay.
+        public object Add(object Anchor, string Address, object SubAddress = null, object ScreenTip = null, object TextToDisplay = null)
+        {
+            var r = (Range)Anchor;
+            string text = TextToDisplay as string ?? Address;
+            var link = Address.StartsWith("#") ? new ExcelHyperLink(Address.Substring(1), text) : new ExcelHyperLink(Address);
+            if (ScreenTip is string tip) link.ToolTip = tip;
+            var cell = s.Ws.Cells[r.R1, r.C1];
+            cell.Hyperlink = link;
+            cell.Value = text;
+            s.Wb.Saved = false;
+            return link;
+        }
+    }
+
     public class Range
     {
         internal readonly Worksheet S;
@@ -243,7 +321,11 @@ namespace Microsoft.Office.Interop.Excel
         // Cells[row, column] (relative to this range): the cell as a Range; setting it sets its value.
         public object this[object RowIndex, object ColumnIndex]
         {
-            get { int r = R1 + Convert.ToInt32(RowIndex) - 1, c = C1 + Convert.ToInt32(ColumnIndex) - 1; return new Range(S, r, c, r, c); }
+            get
+            {
+                int r = R1 + Convert.ToInt32(RowIndex) - 1, c = C1 - 1 + (ColumnIndex is string l ? new ExcelAddressBase(l + "1").Start.Column : Convert.ToInt32(ColumnIndex));
+                return new Range(S, r, c, r, c);
+            }
             set { ((Range)this[RowIndex, ColumnIndex]).Value2 = value; }
         }
         // Range["A1", "D1"]
@@ -287,6 +369,40 @@ namespace Microsoft.Office.Interop.Excel
         public Interior Interior => new Interior(this);
         public Borders Borders => new Borders(this);
         public Validation Validation => new Validation(this);
+        public FormatConditions FormatConditions => new FormatConditions(this);
+        public object Formula { set { X.Formula = ((string)value).TrimStart('='); } }
+        public object WrapText { set { X.Style.WrapText = Convert.ToBoolean(value); } }
+        public object HorizontalAlignment { set { X.Style.HorizontalAlignment = (XlHAlign)value == XlHAlign.xlHAlignCenter ? ExcelHorizontalAlignment.Center : ExcelHorizontalAlignment.General; } }
+
+        public object ColumnWidth
+        {
+            set
+            {
+                double w = Convert.ToDouble(value);
+                for (int c = C1; c <= C2; c++) { S.Ws.Column(c).Width = w; S.Ws.Column(c).Hidden = w == 0; }
+                S.Wb.Saved = false;
+            }
+        }
+
+        public object RowHeight
+        {
+            set
+            {
+                double h = Convert.ToDouble(value);
+                for (int r = R1; r <= R2; r++) { S.Ws.Row(r).Height = h; S.Ws.Row(r).Hidden = h == 0; }
+                S.Wb.Saved = false;
+            }
+        }
+
+        // Copy keeps the first cell's formula (in R1C1 form); PasteSpecial(xlPasteFormulas) fills it into every cell,
+        // its relative references moving with each cell as Excel's do.
+        [ThreadStatic] static string clipboard;
+        public object Copy(object Destination = null) { clipboard = S.Ws.Cells[R1, C1].FormulaR1C1; return true; }
+        public object PasteSpecial(XlPasteType Paste, XlPasteSpecialOperation Operation, object SkipBlanks = null, object Transpose = null)
+        {
+            if (!string.IsNullOrEmpty(clipboard)) X.FormulaR1C1 = clipboard;
+            return true;
+        }
         public object NumberFormat { set { X.Style.Numberformat.Format = (string)value; } }
         public object Locked { set { X.Style.Locked = Convert.ToBoolean(value); } }
         public object MergeCells { set { X.Merge = Convert.ToBoolean(value); } }
@@ -330,9 +446,19 @@ namespace Microsoft.Office.Interop.Excel
     public class Interior
     {
         readonly Range r;
+        readonly IExcelConditionalFormattingRule rule; // a format condition's fill instead of the cells'
         internal Interior(Range r) { this.r = r; }
+        internal Interior(IExcelConditionalFormattingRule rule) { this.rule = rule; }
         ExcelFill Fill { get { var f = r.X.Style.Fill; if (f.PatternType == ExcelFillStyle.None) f.PatternType = ExcelFillStyle.Solid; return f; } }
-        public object Color { set { r.Color(Fill.BackgroundColor, value); } }
+        public object Color
+        {
+            set
+            {
+                if (rule == null) { r.Color(Fill.BackgroundColor, value); return; }
+                rule.Style.Fill.PatternType = ExcelFillStyle.Solid;
+                rule.Style.Fill.BackgroundColor.Color = System.Drawing.ColorTranslator.FromOle(Convert.ToInt32(value));
+            }
+        }
         public object ColorIndex { set { Fill.BackgroundColor.Indexed = Convert.ToInt32(value) + 7; } } // Excel's palette index n is indexed colour n + 7
         public object Pattern { set { Fill.PatternType = ExcelFillStyle.Solid; } }
     }
@@ -342,6 +468,15 @@ namespace Microsoft.Office.Interop.Excel
         readonly Range r;
         internal Borders(Range r) { this.r = r; }
         public object LineStyle { set { Set(ExcelBorderStyle.Thin); } }
+        public object Color
+        {
+            set
+            {
+                var b = r.X.Style.Border;
+                if (b.Top.Style == ExcelBorderStyle.None) Set(ExcelBorderStyle.Thin);
+                foreach (var side in new[] { b.Top, b.Bottom, b.Left, b.Right }) r.Color(side.Color, value);
+            }
+        }
         public object Weight { set { Set((XlBorderWeight)value == XlBorderWeight.xlThin ? ExcelBorderStyle.Thin : ExcelBorderStyle.Medium); } }
         void Set(ExcelBorderStyle s)
         {
@@ -350,18 +485,87 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
+    public class FormatConditions
+    {
+        readonly Range r;
+        internal FormatConditions(Range r) { this.r = r; }
+        // The kinds the program adds: a formula that is true (xlExpression), a value >= Formula1 (xlCellValue, xlGreaterEqual).
+        public FormatCondition Add(XlFormatConditionType Type, object Operator = null, object Formula1 = null, object Formula2 = null)
+        {
+            var all = r.S.Ws.ConditionalFormatting;
+            var at = new ExcelAddress(r.X.Address);
+            IExcelConditionalFormattingWithFormula rule;
+            if (Type == XlFormatConditionType.xlExpression) rule = all.AddExpression(at);
+            else if (Operator is XlFormatConditionOperator o && o == XlFormatConditionOperator.xlGreaterEqual) rule = all.AddGreaterThanOrEqual(at);
+            else throw new NotSupportedException("format condition " + Type + " " + Operator);
+            rule.Formula = Convert.ToString(Formula1).TrimStart('=');
+            return new FormatCondition((IExcelConditionalFormattingRule)rule);
+        }
+    }
+
+    public class FormatCondition
+    {
+        readonly IExcelConditionalFormattingRule rule;
+        internal FormatCondition(IExcelConditionalFormattingRule rule) { this.rule = rule; }
+        public Interior Interior => new Interior(rule);
+    }
+
     public class Validation
     {
         readonly Range r;
         internal Validation(Range r) { this.r = r; }
-        // The one kind the program adds: whole numbers (>= Formula1), stop on a wrong entry.
+        string At => r.X.Address;
+        IEnumerable<IExcelDataValidation> Mine => r.S.Ws.DataValidations.FindAll(v => v.Address.Address == At);
+
+        // Whole numbers, decimals and dates (between Formula1 and Formula2, or >= Formula1) and lists ("a,b,c", or
+        // "=Sheet!$A$1:$A$9"); a wrong entry is stopped.
         public void Add(XlDVType Type, object AlertStyle = null, object Operator = null, object Formula1 = null, object Formula2 = null)
         {
-            var v = r.S.Ws.DataValidations.AddIntegerValidation(r.X.Address);
-            v.Operator = ExcelDataValidationOperator.greaterThanOrEqual;
-            v.Formula.Value = Convert.ToInt32(Formula1);
+            var all = r.S.Ws.DataValidations;
+            bool between = Operator is XlFormatConditionOperator o && o == XlFormatConditionOperator.xlBetween;
+            var op = between ? ExcelDataValidationOperator.between : ExcelDataValidationOperator.greaterThanOrEqual;
+            IExcelDataValidation v;
+            if (Type == XlDVType.xlValidateList)
+            {
+                var l = all.AddListValidation(At);
+                string f = Convert.ToString(Formula1);
+                if (f.StartsWith("=")) l.Formula.ExcelFormula = f.Substring(1);
+                else foreach (string x in f.Split(',')) l.Formula.Values.Add(x);
+                v = l;
+            }
+            else if (Type == XlDVType.xlValidateDate)
+            {
+                var d = all.AddDateTimeValidation(At);
+                d.Operator = op;
+                d.Formula.Value = Convert.ToDateTime(Formula1);
+                if (between) d.Formula2.Value = Convert.ToDateTime(Formula2);
+                v = d;
+            }
+            else if (Type == XlDVType.xlValidateDecimal)
+            {
+                var d = all.AddDecimalValidation(At);
+                d.Operator = op;
+                d.Formula.Value = Convert.ToDouble(Formula1);
+                if (between) d.Formula2.Value = Convert.ToDouble(Formula2);
+                v = d;
+            }
+            else
+            {
+                var n = all.AddIntegerValidation(At);
+                n.Operator = op;
+                n.Formula.Value = Convert.ToInt32(Formula1);
+                if (between) n.Formula2.Value = Convert.ToInt32(Formula2);
+                v = n;
+            }
             v.ErrorStyle = ExcelDataValidationWarningStyle.stop;
             v.ShowErrorMessage = true;
         }
+
+        public void Delete() { r.S.Ws.DataValidations.RemoveAll(v => v.Address.Address == At); }
+        public bool IgnoreBlank { set { foreach (var v in Mine) v.AllowBlank = value; } }
+        public bool ShowError { set { foreach (var v in Mine) v.ShowErrorMessage = value; } }
+        public string ErrorTitle { set { foreach (var v in Mine) v.ErrorTitle = value; } }
+        public string ErrorMessage { set { foreach (var v in Mine) v.Error = value; } }
+        public bool InCellDropdown { set { } } // EPPlus's lists always show the drop-down, Excel's default
     }
 }

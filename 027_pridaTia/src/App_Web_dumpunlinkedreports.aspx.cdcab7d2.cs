@@ -14,7 +14,7 @@ namespace pridaTia {
     using System.Data.Odbc;
     using System.IO;
     using System.Text;
-    using Excel;
+    using Excel = Microsoft.Office.Interop.Excel;
     using System.Globalization;
     
     

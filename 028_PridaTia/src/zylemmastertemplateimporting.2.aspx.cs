@@ -16,7 +16,7 @@ using CLSpecificationModule;
 using CLImport;
 using System.Web.UI.WebControls;
 using OfficeOpenXml;
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 using EBizClasses;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;

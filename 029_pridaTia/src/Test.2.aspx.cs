@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 
 using System.Diagnostics;
+using Excel = Microsoft.Office.Interop.Excel;
 
 
 namespace pridaTia

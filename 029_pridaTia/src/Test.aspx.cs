@@ -18,6 +18,7 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace pridaTia {
 public class Test : System.Web.UI.Page {

@@ -11,7 +11,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 
 
 public partial class SelsalixTemplate : System.Web.UI.Page

@@ -14,6 +14,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml;
 using System.IO;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class CustomerLink : System.Web.UI.Page
 {

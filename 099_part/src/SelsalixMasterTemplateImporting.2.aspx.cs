@@ -11,7 +11,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Drawing;
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page
 {

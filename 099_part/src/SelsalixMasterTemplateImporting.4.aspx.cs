@@ -11,7 +11,7 @@ using CLMaster;
 using PassWordPolicyCL;
 using CLTransaction;
 using System.Data.SqlClient;
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 using GrdNav;
 
 public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page

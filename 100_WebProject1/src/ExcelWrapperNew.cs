@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
+using Excel = Microsoft.Office.Interop.Excel;
 
 	public class ExcelWrapperNew : IDisposable
 	{

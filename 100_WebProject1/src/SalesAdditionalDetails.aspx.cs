@@ -12,6 +12,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Reflection;
 using System.Linq;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class SalesAdditionalDetails : System.Web.UI.Page
 {

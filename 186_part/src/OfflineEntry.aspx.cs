@@ -1,7 +1,7 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Excel;
+using Microsoft.Office.Interop.Excel;
 
 using System.Data;
 using System.Data.OleDb;

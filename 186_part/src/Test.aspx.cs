@@ -19,6 +19,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {

@@ -13,7 +13,8 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System.IO;
 using iTextSharp.text.html.simpleparser;
-using Excel;
+using Excel = Microsoft.Office.Interop.Excel;
+using Microsoft.Office.Interop.Excel;
 
 
 public partial class DistStatus : System.Web.UI.Page

@@ -10,6 +10,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.Odbc;
 using System.Data.OleDb;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class TSMUniverseTarget : System.Web.UI.Page
 {

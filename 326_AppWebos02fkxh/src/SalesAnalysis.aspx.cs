@@ -12,6 +12,7 @@ using System.IO;
 using System.Data.OleDb;
 using System.Collections.Generic;
 using System.Data.Odbc;
+using Excel = Microsoft.Office.Interop.Excel;
 
 
 public partial class ReportCriterias : System.Web.UI.Page

@@ -13,7 +13,7 @@ namespace Microsoft.Office.Interop.Excel
 {
     public enum XlHAlign { xlHAlignCenter = -4108, xlHAlignLeft = -4131, xlHAlignRight = -4152, xlHAlignGeneral = 1 }
     public enum XlVAlign { xlVAlignBottom = -4107, xlVAlignCenter = -4108, xlVAlignTop = -4160 }
-    public enum XlFormatConditionType { xlCellValue = 1 }
+    public enum XlFormatConditionType { xlCellValue = 1, xlExpression = 2 }
     public enum XlSheetVisibility { xlSheetVisible = -1, xlSheetHidden = 0 }
     public enum XlPivotTableSourceType { xlDatabase = 1 }
     public enum XlPivotFieldOrientation { xlHidden = 0, xlRowField = 1, xlColumnField = 2, xlPageField = 3, xlDataField = 4 }
@@ -29,7 +29,7 @@ namespace Microsoft.Office.Interop.Excel
             object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null);
         void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null);
     }
-    public interface _Worksheet { string Name { get; set; } Range Cells { get; } Range Range { get; } Application Application { get; } }
+    public interface _Worksheet { string Name { get; set; } Range Cells { get; } RangeOf Range { get; } Application Application { get; } }
 
     // Application.Application (a class can't hold a member of its own name, so a base class does).
     public abstract class ApplicationBase { public Application Application => (Application)this; }
@@ -95,10 +95,19 @@ namespace Microsoft.Office.Interop.Excel
     {
         readonly Worksheet sheet;
         internal Window(Worksheet sheet) { this.sheet = sheet; }
-        public int SplitRow { get; set; }
-        public int SplitColumn { get; set; }
-        // Freezes the rows above SplitRow (and the columns left of SplitColumn) of the active sheet.
-        public bool FreezePanes { set { if (value && sheet != null) { sheet.Ws.View.FreezePanes(SplitRow + 1, SplitColumn + 1); sheet.Wb.Saved = false; } } }
+        // The split is kept on the workbook, as each ActiveWindow is a new Window.
+        public int SplitRow { get { return sheet.Wb.SplitRow; } set { sheet.Wb.SplitRow = value; } }
+        public int SplitColumn { get { return sheet.Wb.SplitColumn; } set { sheet.Wb.SplitColumn = value; } }
+        // Freezes the rows above SplitRow and the columns left of SplitColumn of the active sheet (false unfreezes them).
+        public bool FreezePanes
+        {
+            set
+            {
+                if (sheet == null) return;
+                if (value) sheet.Ws.View.FreezePanes(SplitRow + 1, SplitColumn + 1); else sheet.Ws.View.UnFreezePanes();
+                sheet.Wb.Saved = false;
+            }
+        }
     }
 
     public class ErrorCheckingOptions
@@ -112,7 +121,8 @@ namespace Microsoft.Office.Interop.Excel
     {
         readonly Range r;
         internal FormatConditions(Range r) { this.r = r; }
-        // A cell-value rule (equal, less, greater or equal, between) whose Interior and Font colours style the matching cells.
+        // A formula that is true (xlExpression) or a cell-value rule (equal, less, greater or equal, between), whose Interior
+        // and Font colours style the matching cells.
         public dynamic Add(XlFormatConditionType Type, object Operator = null, object Formula1 = null, object Formula2 = null,
             object String = null, object TextOperator = null, object DateOperator = null, object ScopeType = null)
         {
@@ -120,6 +130,7 @@ namespace Microsoft.Office.Interop.Excel
             var a = new ExcelAddress(r.X.Address);
             string f1 = Convert.ToString(Formula1).TrimStart('='), f2 = Convert.ToString(Formula2).TrimStart('=');
             IExcelConditionalFormattingRule rule;
+            if (Type == XlFormatConditionType.xlExpression) { var ex = cf.AddExpression(a); ex.Formula = f1; return new FormatCondition(ex); }
             switch ((XlFormatConditionOperator)Convert.ToInt32(Operator))
             {
                 case XlFormatConditionOperator.xlEqual: var eq = cf.AddEqual(a); eq.Formula = f1; rule = eq; break;

@@ -1,6 +1,7 @@
 -- The menu: 'Main Menu' is the root; its tiles (Main_Menu_Id 1) are screens (Url) or groups whose screens
--- carry the group's Id in Main_Menu_Id. MenuId ending in .00 marks a group. Tile_Color is "r,g,b". Rows come
--- in with the screens they lead to, as those join the build.
+-- carry the group's Id in Main_Menu_Id. A group has Url NULL and MenuId 'GG.00'; a screen in group GG has MenuId
+-- 'GG.<sortable>.00' (GenClass.getPageHeading finds a page's title by Url and MenuId like '%.00'); a tile shows
+-- only with a Tile_Color ("r,g,b"). Rows come in with the screens they lead to, as those join the build.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1.000, 'Main Menu', 0, NULL, '00.00', '', 0, 'Main Menu', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2.000, 'Welcome', 0, 'Welcome.aspx', '01.01', '0,120,215', 1, 'Welcome', 'Favourite reports and distributor status', '')
 -- The groups (Url NULL): Menu shows each as a tile (MenuBtn-<Id>) that opens SubMenu.aspx?MenuId=<Id>&Menu=<Alias>,

@@ -42,6 +42,10 @@ namespace AjaxControlToolkit
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            // A hidden active tab hands on to the first tab shown.
+            if (ActiveTab == null || !ActiveTab.Visible)
+                for (int i = 0; i < Tabs.Count; i++)
+                    if (Tabs[i].Visible) { ActiveTabIndex = i; break; }
             Scripts.Register(this, null);
         }
 

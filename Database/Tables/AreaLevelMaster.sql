@@ -1,0 +1,6 @@
+CREATE TABLE AreaLevelMaster (
+    AreaId varchar(15) NOT NULL PRIMARY KEY,
+    Area varchar(100) NULL,
+    RegionId varchar(15) NULL,
+    Region varchar(100) NULL
+)

@@ -1,0 +1,4 @@
+CREATE TABLE Country (
+    Id int NOT NULL PRIMARY KEY,
+    Name varchar(100) NULL
+)

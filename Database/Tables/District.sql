@@ -1,0 +1,5 @@
+CREATE TABLE District (
+    Id int NOT NULL PRIMARY KEY,
+    Name varchar(100) NULL,
+    StateId int NULL
+)

@@ -1,0 +1,9 @@
+CREATE TABLE PDistributor (
+    DistributorId varchar(15) NOT NULL PRIMARY KEY,
+    Distributor varchar(200) NULL,
+    ERPCode varchar(50) NULL,
+    UserId varchar(15) NULL,
+    AreaId varchar(15) NULL,
+    BranchId varchar(15) NULL,
+    IsActive bit NULL
+)

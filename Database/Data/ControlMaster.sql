@@ -7,3 +7,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- out); Url is the portal's controller/action.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (500.000, 'Portal', 1, NULL, '50.00', '', 0, 'Portal', 'The MVC portal', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (501.000, 'Home', 1, 'Home/Index', '50.01', '', 500, 'Home', 'The portal''s home', '')
+-- The portal's dealer reports (161_JALTELIO: Dealer, HeatMap, DealerHeatMap, DSRVsDealer); type is the report's menu
+-- type, which its filters read. 'Dealer Info' is a name the portal's menu keeps for its own dealer picker.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (510.000, 'Dealer Information', 1, 'Dealer/Index?type=Dealer', '50.10', '', 500, 'Dealer Information', 'Dealers by franchise and region, with their sales', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (511.000, 'Heat Map', 1, 'HeatMap/Index?type=HeatMap', '50.11', '', 500, 'Heat Map', 'Dealerwise data status by day or month', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (512.000, 'Dealer Heat Map', 1, 'DealerHeatMap/DealerHeatMap?type=DealerHeatMap', '50.12', '', 500, 'Dealer Heat Map', 'Dealerwise data status of the last twelve months', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (513.000, 'DSR Vs Dealer Purchases', 1, 'DSRVsDealer/Index?type=DSRVsDealer', '50.13', '', 500, 'DSR Vs Dealer Purchases', 'Dealers'' sales against their purchases', '')

@@ -1,0 +1,8 @@
+-- The calendar the portal's month and year lists read: the first day of every month from 2015 to 2035.
+DECLARE @d datetime
+SET @d = '20150101'
+WHILE @d < '20360101'
+BEGIN
+    INSERT INTO PDate (Date, Month, FullMonthName, Year) VALUES (@d, MONTH(@d), DATENAME(month, @d), YEAR(@d))
+    SET @d = DATEADD(month, 1, @d)
+END

@@ -1,0 +1,6 @@
+CREATE TABLE PDate (
+    Date datetime NOT NULL PRIMARY KEY,
+    Month int NULL,
+    FullMonthName varchar(20) NULL,
+    Year int NULL
+)

@@ -16,3 +16,6 @@ INSERT INTO Settings (Id, Name) VALUES ('NoOfMenus', '4')
 INSERT INTO Settings (Id, Name) VALUES ('FileExtension', 'xls')
 INSERT INTO Settings (Id, Name) VALUES ('USEEXCELOBJECT', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('MAXRECENTREPORT', '10')
+-- The portal's purchase and sales index bands, "limit:name:#colour" separated by '|': an index (avg purchase /
+-- avg sales) falls in the first band whose limit is not below it.
+INSERT INTO Settings (Id, Name) VALUES ('TransactionBankDashboardRange', '0.8:Low:#FF0000|1.2:Normal:#00B050|999999:High:#FFC000')

@@ -12,6 +12,7 @@ namespace JALTELIO.Repository
     {
         private string constr = ConfigurationManager.ConnectionStrings["ConString"].ToString();
 
+        /// <summary>The controller hands the five filter levels over in order: franchise, region, dealer, product category, sub category.</summary>
         public List<Dictionary<string, object>> GetPurchasesDetails(string fromDate, string toDate, string dealerNo, string majorCategory, string invoiceNo, string minorCategory, string hierarchy)
         {
             DataTable dt = new DataTable();
@@ -23,11 +24,11 @@ namespace JALTELIO.Repository
                 cmd.Parameters.AddWithValue("@UserId", SessionManager.ID);
                 cmd.Parameters.AddWithValue("@FromDate", (object)fromDate ?? DBNull.Value);
                 cmd.Parameters.AddWithValue("@ToDate", (object)toDate ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("@DistributorId", (object)dealerNo ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("@MajorId", (object)majorCategory ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("@InvoiceNo", (object)invoiceNo ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("@MinorId", (object)minorCategory ?? DBNull.Value);
-                cmd.Parameters.AddWithValue("@Hierarchy", (object)hierarchy ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("@DivisionId", (object)dealerNo ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("@RegionId", (object)majorCategory ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("@DistributorId", (object)invoiceNo ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("@MajorId", (object)minorCategory ?? DBNull.Value);
+                cmd.Parameters.AddWithValue("@MinorId", (object)hierarchy ?? DBNull.Value);
                 new SqlDataAdapter(cmd).Fill(dt);
             }
             return DataClass.ReadDT(dt);

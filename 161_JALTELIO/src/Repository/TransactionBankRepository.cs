@@ -43,10 +43,10 @@ namespace JALTELIO.Repository
             return dt;
         }
 
-        /// <summary>The colour bands of the reports: the TBANKCOLOURCODES setting, entries "range:name:#colour" split by '|'.</summary>
+        /// <summary>The colour bands of the reports: the TransactionBankDashboardRange setting, entries "limit:name:#colour" split by '|'.</summary>
         public string GetTBankColourcodes()
         {
-            return new DMLRepository().executeScalar("select Name from Settings where Id = 'TBANKCOLOURCODES'");
+            return new DMLRepository().executeScalar("select Name from Settings where Id = 'TransactionBankDashboardRange'");
         }
 
         public List<Dictionary<string, object>> GetTransactionBankRetailing(string fromDate, string toDate, string franchiseIds, string regionIds, string dealerIds, string majorIds, string minorIds, string customerCode, bool isTransfer)
@@ -56,18 +56,19 @@ namespace JALTELIO.Repository
                 ("@CustomerCode", customerCode), ("@IncludeTransfer", isTransfer), ("@customersegmentid", "")));
         }
 
-        public static List<Dictionary<string, object>> GetTransactionBankSns(string fromDate, string toDate, string franchiseIds, string regionIds, string dealerIds, string customerCode, string majorIds, string minorIds)
+        public static List<Dictionary<string, object>> GetTransactionBankSns(string fromDate, string toDate, string franchiseIds, string regionIds, string dealerIds, string uomId, string majorIds, string minorIds)
         {
-            return DataClass.ReadDT(fill("prJALTELIOTransactionBankSns", ("@UserId", SessionManager.ID), ("@FromDate", fromDate), ("@ToDate", toDate),
-                ("@DivisionId", franchiseIds), ("@RegionId", regionIds), ("@DistributorId", dealerIds), ("@CustomerCode", customerCode),
+            return DataClass.ReadDT(fill("prJALTELIOTransactionBankSnS", ("@UserId", SessionManager.ID), ("@FromDate", fromDate), ("@ToDate", toDate),
+                ("@DivisionId", franchiseIds), ("@RegionId", regionIds), ("@DistributorId", dealerIds), ("@UOMId", uomId),
                 ("@MajorId", majorIds), ("@MinorId", minorIds)));
         }
 
+        /// <summary>The controller hands the five filter levels over in order: franchise, region, dealer, product category, sub category.</summary>
         public List<Dictionary<string, object>> GetTransactionBankPurchaseAndSales(string fromDate, string toDate, string regionIds, string superStockistName, string dealerCode, string itemIds, string superStockist, string itemId, string uom, string colourValue)
         {
             return DataClass.ReadDT(fill("prJALTELIOTransactionBankPurchaseAndSales", ("@UserId", SessionManager.ID), ("@FromDate", fromDate), ("@ToDate", toDate),
-                ("@RegionId", regionIds), ("@SuperStockistName", superStockistName), ("@DealerCode", dealerCode), ("@ItemIds", itemIds),
-                ("@SuperStockist", superStockist), ("@ItemId", itemId), ("@UOM", uom), ("@ColourValue", colourValue)));
+                ("@DivisionId", regionIds), ("@RegionId", superStockistName), ("@DistributorId", dealerCode), ("@MajorId", itemIds),
+                ("@MinorId", superStockist), ("@ItemId", itemId), ("@UOMId", uom), ("@ColourValue", colourValue)));
         }
 
         /// <summary>The invoices that match the filter (prInvoiceInquery with the given mode).</summary>

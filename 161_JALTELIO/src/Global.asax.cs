@@ -1,4 +1,5 @@
 using System.Web;
+using System.Web.Http;
 using System.Web.Mvc;
 using System.Web.Routing;
 
@@ -6,7 +7,7 @@ namespace JALTELIO
 {
     /// <summary>
     /// The portal's start: the error filter, the Razor view engine, and the routes
-    /// ({controller}/{action}/{id}, opening on the log in).
+    /// ({controller}/{action}/{id}, opening on the log in; api/{controller} for the Web API).
     /// </summary>
     public class MvcApplication : HttpApplication
     {
@@ -18,6 +19,7 @@ namespace JALTELIO
             ViewEngines.Engines.Add(new RazorViewEngine());
 
             RouteTable.Routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+            RouteTable.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{id}", new { id = RouteParameter.Optional });
             RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}",
                 new { controller = "Account", action = "Login", id = UrlParameter.Optional });
         }

@@ -16,3 +16,5 @@ INSERT INTO Settings (Id, Name) VALUES ('NoOfMenus', '4')
 INSERT INTO Settings (Id, Name) VALUES ('FileExtension', 'xls')
 INSERT INTO Settings (Id, Name) VALUES ('USEEXCELOBJECT', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('MAXRECENTREPORT', '10')
+-- The password policy (PAASSWORDPOLICY and the pr_ procedures) is off until this is true.
+INSERT INTO Settings (Id, Name) VALUES ('ApplyPasswordPolicy', 'false')

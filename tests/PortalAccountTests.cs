@@ -1,0 +1,123 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// The portal's password policy (161_JALTELIO's Account and api/PasswordPolicy): no page makes its users, so the
+// tests write theirs to the database stand-in, and turn the policy on (settings' ApplyPasswordPolicy) while they
+// log in under it.
+public class PortalAccountTests
+{
+    static object Sql(string sql, params (string Name, object Value)[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        return cmd.ExecuteScalar();
+    }
+
+    static string Md5(string text) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+
+    // A user under the policy with the password (temporary or not), and the answer to question 1 when given.
+    static (string Id, string Login) MakeUser(string password, bool temporary, string answer)
+    {
+        var id = Guid.NewGuid().ToString("N").Substring(0, 15).ToUpperInvariant();
+        var login = "u" + id.Substring(0, 10).ToLowerInvariant();
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, AreaId, IsActive) VALUES (@Id, 'Policy User', @Login, '', 1, '', '', 1)",
+            ("@Id", id), ("@Login", login));
+        Sql("INSERT INTO PAASSWORDPOLICY (USERID, LOGINID, CURRENTPASSWORD, ISTEMPPASSWORD, FALSELOGINCOUNT, ISLOCKED) VALUES (@Id, @Login, @Md5, @Temp, 0, 0)",
+            ("@Id", id), ("@Login", login), ("@Md5", Md5(password)), ("@Temp", temporary));
+        if (answer != null)
+            Sql("INSERT INTO PPasswordSecurityAnswer (USERID, QUESTIONID, ANSWER, ATTEMPTS) VALUES (@Id, 1, @Answer, 0)", ("@Id", id), ("@Answer", answer));
+        return (id, login);
+    }
+
+    static void PolicyOn(bool on) => Sql("UPDATE Settings SET Name = @On WHERE Id = 'ApplyPasswordPolicy'", ("@On", on ? "true" : "false"));
+
+    static async Task<Browser> LogIn(string login, string password)
+    {
+        var browser = new Browser();
+        await browser.Open("/portal/");
+        await browser.Post("btnLogin", ("UserName", login), ("Password", password));
+        return browser;
+    }
+
+    [Fact]
+    public async Task ATemporaryPasswordIsChangedToOneThatFollowsThePolicyThenTheSecurityQuestionIsSet()
+    {
+        var user = MakeUser("temp", true, null);
+        PolicyOn(true);
+        try
+        {
+            using var browser = await LogIn(user.Login, "temp");
+            Assert.EndsWith("/portal/Account/ChangePassword", browser.Url.AbsolutePath);
+            Assert.Contains("Your password has expired.", browser.Html);
+            await browser.Post("btnChange", ("CurrentPassword", "temp"), ("NewPassword", "abcdefgh1"), ("ConfirmPassword", "abcdefgh1"));
+            Assert.Contains("New password does not follows password policy.", browser.Html);
+            await browser.Post("btnChange", ("CurrentPassword", "temp"), ("NewPassword", "Abcdef1!"), ("ConfirmPassword", "Abcdef1!"));
+            Assert.EndsWith("/portal/Account/SecurityAnswer", browser.Url.AbsolutePath);
+            Assert.Contains("Password changed successfully.", browser.Html);
+            await browser.Post("btnSave", ("QuestionId", "2"), ("Answer", "Pune"));
+            Assert.Contains("Security answer saved successfully.", browser.Html);
+
+            using var again = await LogIn(user.Login, "Abcdef1!");
+            Assert.EndsWith("/portal/Home/Index", again.Url.AbsolutePath);
+            await again.Open("/portal/Account/EditSecurityAnswer");
+            Assert.Contains("In which city were you born?", again.Html);
+            await again.Post("btnSave", ("Answer", "Nagpur"));
+            Assert.Contains("Security answer updated successfully.", again.Html);
+            Assert.Equal("Nagpur", Sql("SELECT ANSWER FROM PPasswordSecurityAnswer WHERE USERID = @Id", ("@Id", user.Id)));
+        }
+        finally { PolicyOn(false); }
+    }
+
+    [Fact]
+    public async Task ARightSecurityAnswerSetsATemporaryPassword()
+    {
+        var user = MakeUser("Old1!pass", false, "Blue Hills");
+        using var browser = new Browser();
+        await browser.Open("/portal/Account/ForgotPassword");
+        Assert.Contains("User Name is required", browser.Html);
+
+        await browser.Open("/portal/Account/ForgotPassword?userName=" + user.Login);
+        Assert.Contains("What is the name of your first school?", browser.Html);
+        await browser.Post("btnSubmit", ("SecurityAnswer", "Green Hills"));
+        Assert.Contains("Security answer is wrong.", browser.Html);
+
+        await browser.Open("/portal/Account/ForgotPassword?userName=" + user.Login);
+        await browser.Post("btnSubmit", ("SecurityAnswer", "blue hills"));
+        Assert.Contains("A temporary password has been sent to your mail address.", browser.Html);
+        Assert.Equal(true, Sql("SELECT ISTEMPPASSWORD FROM PAASSWORDPOLICY WHERE USERID = @Id", ("@Id", user.Id)));
+        Assert.NotEqual(Md5("Old1!pass"), Sql("SELECT CURRENTPASSWORD FROM PAASSWORDPOLICY WHERE USERID = @Id", ("@Id", user.Id)));
+    }
+
+    static string Policy(int minLength) =>
+        $"<PasswordPolicy><Policy><MinLength>{minLength}</MinLength><MaxLength>20</MaxLength><NumsLength>1</NumsLength><Lowercaselength>1</Lowercaselength>"
+        + "<UpperLength>1</UpperLength><SpecialLength>1</SpecialLength><SpecialChars>!@#$%&amp;?</SpecialChars></Policy></PasswordPolicy>";
+
+    [Fact]
+    public async Task APolicyPostedToTheApiIsTheOneNewPasswordsFollow()
+    {
+        var user = MakeUser("temp", true, null);
+        using var browser = new Browser();
+        PolicyOn(true);
+        try
+        {
+            await browser.PostBody("/portal/api/PasswordPolicy", "application/xml", Policy(10));
+            Assert.Contains("Success", browser.Html);
+            using var login = await LogIn(user.Login, "temp");
+            Assert.Contains("<th>MinLength</th><td>10</td>", login.Html);
+            await login.Post("btnChange", ("CurrentPassword", "temp"), ("NewPassword", "Abcdef1!"), ("ConfirmPassword", "Abcdef1!"));
+            Assert.Contains("New password does not follows password policy.", login.Html);
+        }
+        finally
+        {
+            await browser.PostBody("/portal/api/PasswordPolicy", "application/xml", Policy(8));
+            PolicyOn(false);
+        }
+    }
+}

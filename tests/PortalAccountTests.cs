@@ -121,3 +121,79 @@ public class PortalAccountTests
         }
     }
 }
+
+// The portal's usage log and upload status reports (161_JALTELIO), on users, dealers and sales the tests write to
+// the database stand-in.
+public class PortalUsageAndUploadTests
+{
+    const string Admin = "000000000000001";
+
+    static object Sql(string sql, params (string Name, object Value)[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        return cmd.ExecuteScalar();
+    }
+
+    static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 15).ToUpperInvariant();
+
+    static async Task<Browser> LogIn(string login, string password)
+    {
+        var browser = new Browser();
+        await browser.Open("/portal/");
+        await browser.Post("btnLogin", ("UserName", login), ("Password", password));
+        return browser;
+    }
+
+    static string Row(string html, string text) =>
+        System.Text.RegularExpressions.Regex.Match(html, "<tr[^>]*>(?:(?!</tr>).)*" + System.Text.RegularExpressions.Regex.Escape(text) + ".*?</tr>").Value;
+
+    [Fact]
+    public async Task TheUsageLogListsAUsersLogIn()
+    {
+        var id = NewId();
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, AreaId, IsActive) VALUES (@Id, @Name, @Login, 'pw', 1, '', '', 1)",
+            ("@Id", id), ("@Name", "Usage " + id), ("@Login", "l" + id.ToLowerInvariant()));
+        Sql("INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (501, @Id, 0)", ("@Id", id));
+        using (var user = await LogIn("l" + id.ToLowerInvariant(), "pw"))
+            Assert.EndsWith("/portal/Home/Index", user.Url.AbsolutePath);
+
+        using var admin = await LogIn("admin", "admin");
+        await admin.Open("/portal/Menu/Menus");
+        await admin.Open("/portal/SSPUsageLog/Index");
+        var today = DateTime.Today.ToString("yyyy-MM-dd");
+        await admin.Post("go", ("UserId", id), ("ActionValue", "Logout"), ("fromDate", today), ("toDate", today));
+        Assert.Contains("No records found!", admin.Html);
+        await admin.Open("/portal/SSPUsageLog/Index");
+        await admin.Post("go", ("UserId", id), ("ActionValue", "Login"), ("fromDate", today), ("toDate", today));
+        Assert.Contains("<td>Logged in</td>", Row(admin.Html, "Usage " + id));
+    }
+
+    [Fact]
+    public async Task UploadStatusGivesTheDaysSinceADealersLastUploadAndItsInvoices()
+    {
+        var dealer = NewId();
+        var franchise = NewId();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, 'DIVISION', @Name)", ("@Id", franchise), ("@Name", "Franchise " + franchise));
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive) VALUES (@Id, @Name, 'E1', 1)", ("@Id", dealer), ("@Name", "Dealer " + dealer));
+        Sql("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@Id, @Division, @User)", ("@Id", dealer), ("@Division", franchise), ("@User", Admin));
+        foreach (var invoice in new[] { "V1", "V2", "V2" })
+            Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, LastEditDate) VALUES (@Id, @Invoice, @Date, @Upload)",
+                ("@Id", dealer), ("@Invoice", invoice), ("@Date", DateTime.Today.AddDays(-4)), ("@Upload", DateTime.Today.AddDays(-3)));
+
+        using var admin = await LogIn("admin", "admin");
+        foreach (var screen in new[] { "UploadStatus", "UploadStatusOld" })
+        {
+            await admin.Open($"/portal/{screen}/Index");
+            await admin.Post("cmd", ("fromDate", DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd")), ("toDate", DateTime.Today.ToString("yyyy-MM-dd")));
+            Assert.Matches(@"<td>3</td>\s*<td>2</td>", Row(admin.Html, "Dealer " + dealer));
+            await admin.Open($"/portal/{screen}/Index?cmd=NoOfDays&noOfDays=4");
+            Assert.DoesNotContain("Dealer " + dealer, admin.Html);
+            await admin.Open($"/portal/{screen}/Index?cmd=NoOfDays&noOfDays=3");
+            Assert.Contains("Dealer " + dealer, admin.Html);
+        }
+    }
+}

@@ -18,3 +18,6 @@ INSERT INTO Settings (Id, Name) VALUES ('USEEXCELOBJECT', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('MAXRECENTREPORT', '10')
 -- The password policy (PAASSWORDPOLICY and the pr_ procedures) is off until this is true.
 INSERT INTO Settings (Id, Name) VALUES ('ApplyPasswordPolicy', 'false')
+-- The upload status reports' bands: days since the last upload up to each range, in each colour (one more colour for the rest).
+INSERT INTO Settings (Id, Name) VALUES ('UploadDashboardRange', '7,15')
+INSERT INTO Settings (Id, Name) VALUES ('UploadDashboardRangeColor', '#C6EFCE,#FFEB9C,#FFC7CE')

@@ -12,7 +12,7 @@ namespace JALTELIO.Repository
     {
         private string constr = ConfigurationManager.ConnectionStrings["ConString"].ToString();
 
-        public List<Dictionary<string, object>> GetUploadStatus(string fromDate, string toDate, string dealerIds, string regionIds, string franchiseIds)
+        public List<Dictionary<string, object>> GetUploadStatus(string fromDate, string toDate, string franchiseIds, string regionIds, string dealerIds)
         {
             DataTable dt = new DataTable();
             using (SqlConnection con = new SqlConnection(constr))

@@ -196,4 +196,25 @@ public class PortalUsageAndUploadTests
             Assert.Contains("Dealer " + dealer, admin.Html);
         }
     }
+    [Fact]
+    public async Task InvoiceEnquiryListsAnInvoiceWithItsQuantityAndValue()
+    {
+        var dealer = NewId();
+        var item = NewId();
+        var invoice = "INV" + dealer.Substring(0, 8);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive) VALUES (@Id, @Name, 'E2', 1)", ("@Id", dealer), ("@Name", "Dealer " + dealer));
+        Sql("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@Id, 'D1', @User)", ("@Id", dealer), ("@User", Admin));
+        Sql("INSERT INTO PItem (ItemId, Item, ItemAlias, DivisionId) VALUES (@Id, 'Soap', @Alias, 'D1')", ("@Id", item), ("@Alias", "P" + item));
+        Sql("INSERT INTO CustomerLink (DistributorId, Code, Name) VALUES (@Id, 'C1', 'Corner Shop')", ("@Id", dealer));
+        foreach (var (quantity, rate) in new[] { (2, 10), (3, 5) })
+            Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, ItemId, SaleQuantity, PriceToStockiest) VALUES (@Id, @Invoice, @Date, 'C1', @Item, @Quantity, @Rate)",
+                ("@Id", dealer), ("@Invoice", invoice), ("@Date", DateTime.Today.AddDays(-2)), ("@Item", item), ("@Quantity", quantity), ("@Rate", rate));
+
+        using var admin = await LogIn("admin", "admin");
+        await admin.Open("/portal/InvoiceEnquiry/Index");
+        await admin.Post("go", ("invoiceNo", invoice), ("fromDate", DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd")));
+        var row = Row(admin.Html, invoice);
+        Assert.Contains("Corner Shop", row);
+        Assert.Matches(@"<td>2</td>\s*<td>5(\.0+)?</td>\s*<td>35(\.0+)?</td>", row);
+    }
 }

@@ -5,5 +5,7 @@ CREATE TABLE PCustomer (
     FirmName varchar(100) NULL,
     GroupFirmId varchar(15) NULL,
     CustomerGroup varchar(100) NULL,
-    CustomerGroupId varchar(15) NULL
+    CustomerGroupId varchar(15) NULL,
+    ERPCode varchar(50) NULL,
+    CustomerSegmentId varchar(15) NULL
 )

@@ -19,3 +19,8 @@ INSERT INTO Settings (Id, Name) VALUES ('MAXRECENTREPORT', '10')
 -- The portal's purchase and sales index bands, "limit:name:#colour" separated by '|': an index (avg purchase /
 -- avg sales) falls in the first band whose limit is not below it.
 INSERT INTO Settings (Id, Name) VALUES ('TransactionBankDashboardRange', '0.8:Low:#FF0000|1.2:Normal:#00B050|999999:High:#FFC000')
+-- The password policy (PAASSWORDPOLICY and the pr_ procedures) is off until this is true.
+INSERT INTO Settings (Id, Name) VALUES ('ApplyPasswordPolicy', 'false')
+-- The upload status reports' bands: days since the last upload up to each range, in each colour (one more colour for the rest).
+INSERT INTO Settings (Id, Name) VALUES ('UploadDashboardRange', '7,15')
+INSERT INTO Settings (Id, Name) VALUES ('UploadDashboardRangeColor', '#C6EFCE,#FFEB9C,#FFC7CE')

@@ -128,7 +128,7 @@ namespace pridaTia
 
                     //  Check whether the QueryString is empty or not.
                     //
-                    if (Request.QueryString["id"] != "")
+                    if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                     {
                         foreach (ListItem myli in lbNodes.Items)
                         {
@@ -185,7 +185,7 @@ namespace pridaTia
                                     // The same id test chooses between edit mode, which lists only
                                     // the route given by the id, and add mode, which lists every
                                     // route.
-                                    if (Request.QueryString["id"] != "")
+                                    if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                                     {
                                         RouteOutletID = Request.QueryString["id"];
                                         Session["ErrorPosition"] = "Before SELECT Query";

@@ -5,5 +5,8 @@ CREATE TABLE PCustomer (
     FirmName varchar(100) NULL,
     GroupFirmId varchar(15) NULL,
     CustomerGroup varchar(100) NULL,
-    CustomerGroupId varchar(15) NULL
+    CustomerGroupId varchar(15) NULL,
+    Area varchar(100) NULL,
+    LICENCETYPE varchar(50) NULL,
+    LICENCENO varchar(50) NULL
 )

@@ -17,3 +17,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- out); Url is the portal's controller/action.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (500.000, 'Portal', 1, NULL, '50.00', '', 0, 'Portal', 'The MVC portal', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (501.000, 'Home', 1, 'Home/Index', '50.01', '', 500, 'Home', 'The portal''s home', '')
+-- Part 001: Route Outlet Details (Masters). Its rights ('RouteOutlet - Add' …, MenuId not '%.00', no tile) go
+-- into the user's treeimgs/<user>RoleAccess.XML, which enables the page's buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1010.000, 'Route Outlet Details', 0, 'RouteOutletDetails.aspx', '10.0010.00', '0,153,188', 10, 'Route Outlet', 'Outlets on each route', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1011.000, 'RouteOutlet - Add', 0, NULL, '10.0010.01', '', NULL, 'RouteOutlet - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1012.000, 'RouteOutlet - Update', 0, NULL, '10.0010.02', '', NULL, 'RouteOutlet - Update', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1013.000, 'RouteOutlet - Delete', 0, NULL, '10.0010.03', '', NULL, 'RouteOutlet - Delete', '', '')

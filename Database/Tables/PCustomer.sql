@@ -7,5 +7,8 @@ CREATE TABLE PCustomer (
     CustomerGroup varchar(100) NULL,
     CustomerGroupId varchar(15) NULL,
     ERPCode varchar(50) NULL,
-    CustomerSegmentId varchar(15) NULL
+    CustomerSegmentId varchar(15) NULL,
+    Area varchar(100) NULL,
+    LICENCETYPE varchar(50) NULL,
+    LICENCENO varchar(50) NULL
 )

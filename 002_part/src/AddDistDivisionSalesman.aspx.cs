@@ -35,7 +35,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
         Session["ErrorLocation"] = "Error in AddDistDivisionSalesman.aspx.cs:Page_Load method";
         string[] response = Request.Form.GetValues("txtVal");
         connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
-        Option = Session["Option"].ToString();
+        Option = Convert.ToString(Session["Option"]);
         strLoginId = (string)Session["LoginId"];
         strAreaId = (string)Session["UserAreaID"];
 
@@ -84,7 +84,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                 this.ddlDistributor.Items.Insert(0, "Select " + lblDistributor.Text.Substring(0,lblDistributor.Text.Length-2));
 
                 Session["ErrorPosition"] = "Before Select Query for DIVISION";
-                if (Session["ItemClassificationCriteria"].ToString() != "")
+                if (Convert.ToString(Session["ItemClassificationCriteria"]) != "")
                 {
                     strSelDivision = " and " + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'");
                 }
@@ -261,7 +261,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
         string Division = "";
         lblInsertMessage.Text = "";
         lblErrorMsg.Text = "";
-        Option = Session["Option"].ToString();
+        Option = Convert.ToString(Session["Option"]);
         string userID = "";
         Session["ErrorLocation"] = "Error in AddDistDivisionSalesman.aspx.cs:In btAdd_Click()";
         try

@@ -5,5 +5,6 @@ CREATE TABLE PDistributor (
     UserId varchar(15) NULL,
     AreaId varchar(15) NULL,
     BranchId varchar(15) NULL,
-    IsActive bit NULL
+    IsActive bit NULL,
+    Area varchar(100) NULL
 )

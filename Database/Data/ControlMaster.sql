@@ -17,3 +17,4 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- out); Url is the portal's controller/action.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (500.000, 'Portal', 1, NULL, '50.00', '', 0, 'Portal', 'The MVC portal', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (501.000, 'Home', 1, 'Home/Index', '50.01', '', 500, 'Home', 'The portal''s home', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1030.000, 'Area Tree', 0, 'admn_areatree.aspx', '10.0030.00', '0,153,188', 10, 'Area Tree', 'Areas with their parents and levels', '')

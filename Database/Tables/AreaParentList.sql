@@ -1,0 +1,6 @@
+CREATE TABLE AreaParentList (
+    AreaId varchar(15) NOT NULL,
+    Area varchar(200) NULL,
+    AreaAlias varchar(200) NULL,
+    AreaParentId varchar(4000) NULL
+)

@@ -1,0 +1,4 @@
+CREATE TABLE UserAreaMapping (
+    UserId varchar(15) NOT NULL,
+    UserAreaId varchar(15) NOT NULL
+)

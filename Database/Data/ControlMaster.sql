@@ -17,3 +17,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- out); Url is the portal's controller/action.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (500.000, 'Portal', 1, NULL, '50.00', '', 0, 'Portal', 'The MVC portal', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (501.000, 'Home', 1, 'Home/Index', '50.01', '', 500, 'Home', 'The portal''s home', '')
+-- Part 004: AddNew adds a row of SUBGROUPMASTER to the group its Url names (a popup of the group's master
+-- screens); 'Brand - Add/Edit/Delete' are the rights that enable its buttons (Welcome writes them to RoleAccess.XML).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1040.000, 'Add Brand', 0, 'AddNew.aspx?Group=BRAND&ID=', '10.0040.00', '0,153,188', 10, 'Add Brand', 'Add a brand', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1041.000, 'Brand - Add', 0, NULL, '10.0040.01', '', NULL, 'Brand - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1042.000, 'Brand - Edit', 0, NULL, '10.0040.02', '', NULL, 'Brand - Edit', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1043.000, 'Brand - Delete', 0, NULL, '10.0040.03', '', NULL, 'Brand - Delete', '', '')

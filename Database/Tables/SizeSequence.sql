@@ -1,0 +1,4 @@
+CREATE TABLE SizeSequence (
+    SubGroupId varchar(15) NULL,
+    Sequence int NULL
+)

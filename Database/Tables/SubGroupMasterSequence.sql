@@ -1,0 +1,4 @@
+CREATE TABLE SubGroupMasterSequence (
+    SubGroupId varchar(15) NULL,
+    DisplayOrder int NULL
+)

@@ -28,8 +28,9 @@ public class Part001Tests
     [Fact]
     public async Task AddPutsTheCheckedOutletOnTheRoute()
     {
-        var tag = Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
-        string salesman = "001" + tag, customer = "C01" + tag;
+        // Ids as the program makes them (digits, a number that fits an int: pages compute max(Id) + 1).
+        var tag = Random.Shared.Next(10000000, 99999999).ToString();
+        string salesman = "0001" + tag, customer = "0003" + tag;
         int route;
         using (var conn = Db())
         {

@@ -28,7 +28,8 @@ public class Part002Tests
     // An area of the admin's with a distributor in it, a salesman under the admin, and an item of a division.
     static (string Distributor, string Salesman, string Division) MakeData()
     {
-        var id = "002" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+        // Ids as the program makes them (15 digits, a number that fits an int: pages compute max(Id) + 1).
+        var id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
         using var conn = Db();
         Run(conn, "INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@Id, @Id)", ("@Id", id));
         Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@User, @Id)", ("@User", Admin), ("@Id", id));

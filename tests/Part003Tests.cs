@@ -10,7 +10,8 @@ public class Part003Tests
 {
     const string Admin = "000000000000001";
 
-    static string NewId(int length) => Guid.NewGuid().ToString("N").Substring(0, length).ToUpperInvariant();
+    // Ids as the program makes them (digits, a number that fits an int: pages compute max(Id) + 1).
+    static string NewId(int length) => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(length, '0');
 
     static void Exec(SqlConnection conn, string sql, params object[] values)
     {

@@ -25,8 +25,8 @@ public class PortalAccountTests
     // A user under the policy with the password (temporary or not), and the answer to question 1 when given.
     static (string Id, string Login) MakeUser(string password, bool temporary, string answer)
     {
-        var id = Guid.NewGuid().ToString("N").Substring(0, 15).ToUpperInvariant();
-        var login = "u" + id.Substring(0, 10).ToLowerInvariant();
+        var id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');  // as the program's ids
+        var login = "u" + id.Substring(5);
         Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, AreaId, IsActive) VALUES (@Id, 'Policy User', @Login, '', 1, '', '', 1)",
             ("@Id", id), ("@Login", login));
         Sql("INSERT INTO PAASSWORDPOLICY (USERID, LOGINID, CURRENTPASSWORD, ISTEMPPASSWORD, FALSELOGINCOUNT, ISLOCKED) VALUES (@Id, @Login, @Md5, @Temp, 0, 0)",
@@ -138,7 +138,8 @@ public class PortalUsageAndUploadTests
         return cmd.ExecuteScalar();
     }
 
-    static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 15).ToUpperInvariant();
+    // Ids as the program makes them (15 digits, a number that fits an int: pages compute max(Id) + 1).
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     static async Task<Browser> LogIn(string login, string password)
     {

@@ -12,7 +12,8 @@ public class PortalPurchasesTests
 {
     const string Admin = "000000000000001";
 
-    static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 15).ToUpperInvariant();
+    // Ids as the program makes them (15 digits, a number that fits an int: pages compute max(Id) + 1).
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     static void Sql(string sql, params (string Name, object Value)[] values)
     {

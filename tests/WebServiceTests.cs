@@ -21,7 +21,8 @@ public class WebServiceTests
         return browser;
     }
 
-    static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 15).ToUpperInvariant();
+    // Ids as the program makes them (15 digits, a number that fits an int: pages compute max(Id) + 1).
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     // A customer named party (history name history); allocated to the user when userId is given.
     static string MakeCustomer(string party, string history, string userId)

@@ -99,6 +99,11 @@ public class Login : System.Web.UI.Page
                 cmd.Parameters.AddWithValue("@Id", sUser ?? "");
                 cmd.Parameters.AddWithValue("@Name", sName ?? "");
                 int i; i = cmd.ExecuteNonQuery();
+                // The session values that the master screens' saves and the audit log read: the
+                // differential import setting (as the import pages read it) and the user's address.
+                object diffImport = new OdbcCommand("select name from settings where id='IsDifferentialImport'", conn).ExecuteScalar();
+                Session["flagIsDiffImport"] = diffImport != null && diffImport != DBNull.Value && bool.Parse(diffImport.ToString());
+                Session["IPAddress"] = Request.UserHostAddress;
  
 			    conn.Close();
 

@@ -24,3 +24,4 @@ INSERT INTO Settings (Id, Name) VALUES ('ApplyPasswordPolicy', 'false')
 -- The upload status reports' bands: days since the last upload up to each range, in each colour (one more colour for the rest).
 INSERT INTO Settings (Id, Name) VALUES ('UploadDashboardRange', '7,15')
 INSERT INTO Settings (Id, Name) VALUES ('UploadDashboardRangeColor', '#C6EFCE,#FFEB9C,#FFC7CE')
+INSERT INTO Settings (Id, Name) VALUES ('IsDifferentialImport', 'false')

@@ -30,6 +30,7 @@ start() {
   export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
   sed -i "s/,1433;/,$SQL_PORT;/; s/Port=1433;/Port=$SQL_PORT;/" site/web.config
   sed -i "s/,1433;/,$SQL_PORT;/" site/portal/web.config
+  sed -i "s/Port=1433;/Port=$SQL_PORT;/" site/portal/web.config
   nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
   wait_port 127.0.0.1 "$SQL_PORT" 60
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.

@@ -5,5 +5,6 @@ CREATE TABLE PCustomer (
     FirmName varchar(100) NULL,
     GroupFirmId varchar(15) NULL,
     CustomerGroup varchar(100) NULL,
-    CustomerGroupId varchar(15) NULL
+    CustomerGroupId varchar(15) NULL,
+    CustomerSegmentId varchar(15) NULL
 )

@@ -10,5 +10,6 @@ CREATE TABLE PItem (
     Major varchar(100) NULL,
     MinorId varchar(15) NULL,
     Minor varchar(100) NULL,
-    IsActive bit NULL
+    IsActive bit NULL,
+    ClassificationId varchar(15) NULL
 )

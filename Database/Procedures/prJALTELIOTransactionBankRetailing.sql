@@ -1,0 +1,71 @@
+-- Dealer wise retailing: the dealers' sales (Sales) to their customers between two dates, one row a dealer (quantity,
+-- invoices, invoice value = quantity x price), then the grand total row marked 'ZZZZZ:GRANDTOTAL'; a second result
+-- splits each dealer by JALTELIO account (the linked customer, 'AAAA' when unmapped). The dealers are those allocated
+-- to the user or the users below it, narrowed by franchise (division), region and dealer ids (comma-separated, quoted
+-- or not; empty = all); products by major and minor ids; customers by account code and segment. Sales to another
+-- dealer (the customer code is a dealer's TransferCode) count only with @IncludeTransfer 1.
+-- @SaleDistDiv (the user's dealer/division pairs, which the portal never fills) is not used.
+CREATE PROCEDURE prJALTELIOTransactionBankRetailing
+    @UserId varchar(15),
+    @FromDate varchar(30) = NULL,
+    @ToDate varchar(30) = NULL,
+    @DivisionId varchar(max) = NULL,
+    @RegionId varchar(max) = NULL,
+    @DistributorId varchar(max) = NULL,
+    @SaleDistDiv varchar(max) = NULL,
+    @MajorId varchar(max) = NULL,
+    @MinorId varchar(max) = NULL,
+    @CustomerCode varchar(50) = NULL,
+    @IncludeTransfer bit = 0,
+    @customersegmentid varchar(15) = NULL
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET @DivisionId = REPLACE(REPLACE(ISNULL(@DivisionId, ''), '''', ''), ' ', '')
+    SET @RegionId = REPLACE(REPLACE(ISNULL(@RegionId, ''), '''', ''), ' ', '')
+    SET @DistributorId = REPLACE(REPLACE(ISNULL(@DistributorId, ''), '''', ''), ' ', '')
+    SET @MajorId = REPLACE(REPLACE(ISNULL(@MajorId, ''), '''', ''), ' ', '')
+    SET @MinorId = REPLACE(REPLACE(ISNULL(@MinorId, ''), '''', ''), ' ', '')
+    IF ISNULL(@customersegmentid, '') = '0' SET @customersegmentid = ''
+
+    SELECT DISTINCT d.DistributorId, p.ERPCode, p.Distributor
+    INTO #Dealers
+    FROM DistributorDivisionSalesman d
+    INNER JOIN PDistributor p ON p.DistributorId = d.DistributorId
+    LEFT JOIN AreaLevelMaster a ON a.AreaId = p.AreaId
+    WHERE d.UserId IN (SELECT UserCode FROM fnGetUserChildren(@UserId))
+      AND (@DivisionId = '' OR ',' + @DivisionId + ',' LIKE '%,' + d.DivisionId + ',%')
+      AND (@RegionId = '' OR ',' + @RegionId + ',' LIKE '%,' + a.RegionId + ',%')
+      AND (@DistributorId = '' OR ',' + @DistributorId + ',' LIKE '%,' + d.DistributorId + ',%')
+
+    SELECT x.ERPCode AS DealerCode, x.Distributor AS Dealer, ISNULL(c.CustomerId, 'AAAA') AS AccountCode, c.Party AS Account,
+           s.VoucherNumber, ISNULL(s.SaleQuantity, 0) AS Quantity, ISNULL(s.SaleQuantity, 0) * ISNULL(s.PriceToStockiest, 0) AS Value
+    INTO #Rows
+    FROM Sales s
+    INNER JOIN #Dealers x ON x.DistributorId = s.DistributorId
+    LEFT JOIN PCustomer c ON c.CustomerId = s.CustomerId
+    LEFT JOIN PItem i ON i.ItemId = s.ItemId
+    WHERE (ISNULL(@FromDate, '') = '' OR s.VoucherDate >= CAST(@FromDate AS datetime))
+      AND (ISNULL(@ToDate, '') = '' OR s.VoucherDate < DATEADD(day, 1, CAST(@ToDate AS datetime)))
+      AND (@MajorId = '' OR ',' + @MajorId + ',' LIKE '%,' + i.MajorId + ',%')
+      AND (@MinorId = '' OR ',' + @MinorId + ',' LIKE '%,' + i.MinorId + ',%')
+      AND (ISNULL(@CustomerCode, '') = '' OR s.CustomerId = @CustomerCode)
+      AND (ISNULL(@customersegmentid, '') = '' OR c.CustomerSegmentId = @customersegmentid)
+      AND (@IncludeTransfer = 1 OR NOT EXISTS (SELECT 1 FROM DistributorMaster t WHERE t.TransferCode = s.CustomerCode))
+
+    SELECT DealerCode AS [Dealer Code], Dealer AS [Dealer Name], COUNT(DISTINCT VoucherNumber) AS [Invoices],
+           SUM(Quantity) AS [Quantity], SUM(Value) AS [Invoice Value]
+    FROM #Rows GROUP BY DealerCode, Dealer
+    UNION ALL
+    SELECT 'ZZZZZ:GRANDTOTAL', '', COUNT(DISTINCT DealerCode + ':' + VoucherNumber), ISNULL(SUM(Quantity), 0), ISNULL(SUM(Value), 0)
+    FROM #Rows HAVING COUNT(*) > 0
+    ORDER BY [Dealer Code]
+
+    SELECT DealerCode AS [Dealer Code], Dealer AS [Dealer Name], AccountCode AS [JALTELIO Account Code], Account AS [JALTELIO Account Name],
+           SUM(Quantity) AS [Quantity], SUM(Value) AS [Invoice Value]
+    FROM #Rows GROUP BY DealerCode, Dealer, AccountCode, Account
+    ORDER BY DealerCode, AccountCode
+
+    DROP TABLE #Rows
+    DROP TABLE #Dealers
+END

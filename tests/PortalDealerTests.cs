@@ -76,7 +76,7 @@ public class PortalDealerTests
     }
 
     [Fact]
-    public async Task HeatMapCountsEachDaysInvoicesOfTheValidatedDealers()
+    public async Task HeatMapFlagsTheDaysWithSalesOfTheValidatedDealers()
     {
         var name = "Heat" + NewId().Substring(0, 6);
         var (franchise, _, _, _) = MakeDealers(name);
@@ -84,8 +84,9 @@ public class PortalDealerTests
         await browser.Open("/portal/HeatMap/Index?type=HeatMap");
         await browser.Post("cmd", ("franchise", franchise), ("radioGroup", "1"), ("fullMonth", "March"), ("year", "2024"), ("validatedDealers", "on"));
         var html = browser.Html.Replace("\n", " ");
-        Assert.Contains("<th>31</th>", html);
-        Assert.Matches($"<td>{name} Alpha</td>\\s*<td>[^<]*</td>\\s*<td>{name} North</td>(\\s*<td>0</td>){{4}}\\s*<td>1</td>(\\s*<td>0</td>){{26}}\\s*</tr>", html);
+        Assert.Contains("<th>Mar 2024_31</th>", html);
+        // a day's flag, then the days from the last invoice to the month's end and from the last upload to today
+        Assert.Matches($"<td>[^<]*</td>\\s*<td>{name} Alpha</td>\\s*<td>{name} North</td>(\\s*<td>0</td>){{4}}\\s*<td>1</td>(\\s*<td>0</td>){{26}}\\s*<td>26</td>\\s*<td>0</td>\\s*</tr>", html);
         Assert.DoesNotContain($"{name} Beta", html);
     }
 
@@ -102,13 +103,13 @@ public class PortalDealerTests
     public async Task DealerHeatMapShowsTheTwelveMonthsUpToTheMonthPicked()
     {
         var name = "DHeat" + NewId().Substring(0, 6);
-        MakeDealers(name);
+        var (franchise, _, _, _) = MakeDealers(name);
         using var browser = await LoggedIn();
         await browser.Open("/portal/DealerHeatMap/DealerHeatMap?type=DealerHeatMap");
-        await browser.Post("cmd", ("radioGroup", "2"), ("fromDate", "01-Apr-2023"), ("toDate", "31-Mar-2024"));
+        await browser.Post("cmd", ("franchise", franchise), ("radioGroup", "2"), ("fromDate", "01-Apr-2023"), ("toDate", "31-Mar-2024"));
         var html = browser.Html.Replace("\n", " ");
-        Assert.Contains("<th>Apr-2023</th>", html);
-        Assert.Matches($"<td>{name} Alpha</td>\\s*<td>[^<]*</td>\\s*<td>{name} North</td>(\\s*<td>0</td>){{11}}\\s*<td>1</td>\\s*</tr>", html);
+        Assert.Contains("<th>Month_Apr 2023</th>", html);
+        Assert.Matches($"<td>[^<]*</td>\\s*<td>{name} Alpha</td>\\s*<td>{name} North</td>(\\s*<td>0</td>){{11}}\\s*<td>1</td>\\s*<td>26</td>\\s*<td>0</td>\\s*</tr>", html);
     }
 
     [Fact]

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// The portal's dealer reports (Dealer Info, the heat maps) and their filters (franchise → region → dealer).
+// The portal's dealer reports (Dealer Info, the heat maps, DSR vs dealer purchases) and their filters (franchise → region → dealer).
 // No page makes dealers or their allocations, so each test writes its own to the database stand-in.
 public class PortalDealerTests
 {
@@ -110,6 +110,22 @@ public class PortalDealerTests
         var html = browser.Html.Replace("\n", " ");
         Assert.Contains("<th>Month_Apr 2023</th>", html);
         Assert.Matches($"<td>[^<]*</td>\\s*<td>{name} Alpha</td>\\s*<td>{name} North</td>(\\s*<td>0</td>){{11}}\\s*<td>1</td>\\s*<td>26</td>\\s*<td>0</td>\\s*</tr>", html);
+    }
+
+    [Fact]
+    public async Task DSRVsDealerSetsTheDealersSalesAgainstItsPurchases()
+    {
+        var name = "Dsr" + NewId().Substring(0, 6);
+        var (franchise, _, dealer, _) = MakeDealers(name);
+        var item = NewId();
+        Sql("INSERT INTO PItem (ItemId, Item, DivisionId, Major, IsActive) VALUES (@p0, @p0, @p1, @p2, 1)", item, franchise, name + " Tins");
+        Sql("INSERT INTO Purchases (DistributorId, VoucherNumber, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, @p1, '20240304', @p2, 20)", dealer, NewId(), item);
+        Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, @p1, '20240310', @p2, 8)", dealer, NewId(), item);
+        using var browser = await LoggedIn();
+        await browser.Open("/portal/DSRVsDealer/Index?type=DSRVsDealer");
+        await browser.Post("cmd", ("franchise", franchise), ("fromDate", "01-Mar-2024"), ("ToDate", "31-Mar-2024"));
+        // DSR 8 against 20 purchased (the dealer's sale without a product falls in no category)
+        Assert.Matches($"<td>{name} Alpha</td>\\s*<td>[^<]*</td>\\s*<td>{name} North</td>\\s*<td>{name} Tins</td>\\s*<td>8(\\.0+)?</td>\\s*<td>20(\\.0+)?</td>\\s*<td>-12(\\.0+)?</td>", browser.Html);
     }
 
     [Fact]

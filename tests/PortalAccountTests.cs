@@ -152,6 +152,15 @@ public class PortalUsageAndUploadTests
     static string Row(string html, string text) =>
         System.Text.RegularExpressions.Regex.Match(html, "<tr[^>]*>(?:(?!</tr>).)*" + System.Text.RegularExpressions.Regex.Escape(text) + ".*?</tr>").Value;
 
+    // The report's page and the pages after it (its Next links): other tests' dealers share the admin's list.
+    static async Task<string> AllPages(Browser browser)
+    {
+        string html = browser.Html, all = html;
+        for (System.Text.RegularExpressions.Match next; (next = System.Text.RegularExpressions.Regex.Match(html, "<a href=\"([^\"]*)\">Next</a>")).Success; all += html)
+            html = await browser.Open(System.Net.WebUtility.HtmlDecode(next.Groups[1].Value));
+        return all;
+    }
+
     [Fact]
     public async Task TheUsageLogListsAUsersLogIn()
     {
@@ -190,7 +199,7 @@ public class PortalUsageAndUploadTests
         {
             await admin.Open($"/portal/{screen}/Index");
             await admin.Post("cmd", ("fromDate", DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd")), ("toDate", DateTime.Today.ToString("yyyy-MM-dd")));
-            Assert.Matches(@"<td>3</td>\s*<td>2</td>", Row(admin.Html, "Dealer " + dealer));
+            Assert.Matches(@"<td>3</td>\s*<td>2</td>", Row(await AllPages(admin), "Dealer " + dealer));
             await admin.Open($"/portal/{screen}/Index?cmd=NoOfDays&noOfDays=4");
             Assert.DoesNotContain("Dealer " + dealer, admin.Html);
             await admin.Open($"/portal/{screen}/Index?cmd=NoOfDays&noOfDays=3");

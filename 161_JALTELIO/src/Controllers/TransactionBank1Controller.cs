@@ -503,13 +503,13 @@ namespace JALTELIO.Controllers
 
                                             // A row is taken as the grand-total row when any of
                                             // its values equals "ZZZZZ:GRANDTOTAL"; the
-                                            // InvoiceValue from that row is kept. If several such
+                                            // Invoice Value from that row is kept. If several such
                                             // rows exist, the last one wins; if none exists, an
                                             // empty string is stored.
                                             var getGrandTotal = item.Where(m => m.Value.Equals("ZZZZZ:GRANDTOTAL"));
                                             foreach (KeyValuePair<string, object> row in getGrandTotal)
                                             {
-                                                var getInvoiceValue = item.Where(m => m.Key.Equals("InvoiceValue"));
+                                                var getInvoiceValue = item.Where(m => m.Key.Equals("Invoice Value"));
                                                 foreach (KeyValuePair<string, object> iRow in getInvoiceValue)
                                                 {
                                                     invoiceValue = iRow.Value.ToString();

@@ -122,6 +122,7 @@ static class Fn
                         return (double)Math.Round((decimal)d, scale, MidpointRounding.AwayFromZero);
                     }
                 case "float": case "real":
+                    if (v is string e && e.Trim().Length == 0) return 0.0;  // SQL Server: '' converts to 0 (not so to decimal)
                     if (!Num(v, out var f)) throw new SqlErr(8114, $"Error converting data type {TypeName(v)} to float.");
                     return f;
                 case "datetime": case "smalldatetime": case "datetime2": case "date": case "datetimeoffset":

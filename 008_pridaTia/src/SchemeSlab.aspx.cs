@@ -197,7 +197,7 @@ namespace pridaTia
                     con.Open();
 
                     cateCrit = "";
-                    if (Session["ItemClassificationCriteria"].ToString() != "")
+                    if (Convert.ToString(Session["ItemClassificationCriteria"]) != "")
                     {
                         // The session criterion is pasted into the item query as a WHERE clause,
                         // with double quotes turned into single quotes for SQL string literals.

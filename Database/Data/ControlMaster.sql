@@ -17,3 +17,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- out); Url is the portal's controller/action.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (500.000, 'Portal', 1, NULL, '50.00', '', 0, 'Portal', 'The MVC portal', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (501.000, 'Home', 1, 'Home/Index', '50.01', '', 500, 'Home', 'The portal''s home', '')
+-- Part 008: Scheme Slab (Transactions), a scheme's quantity slab; it takes the scheme from its address (?schemeId=…&disType=…&id=).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1080.000, 'Scheme Slab', 0, 'SchemeSlab.aspx', '45.0080.00', '0,171,169', 45, 'Scheme Slab', 'A quantity slab of a scheme', '')

@@ -1,0 +1,4 @@
+CREATE TABLE UOMMaster (
+    Id int NOT NULL PRIMARY KEY,
+    UOMDescription varchar(100) NULL
+)

@@ -3,5 +3,8 @@ CREATE TABLE AssetMaster (
     AssetType varchar(15) NULL,
     AssetManufacturer varchar(15) NULL,
     AssetOwnership varchar(15) NULL,
-    AssetStatus varchar(15) NULL
+    AssetStatus varchar(15) NULL,
+    UserId varchar(15) NULL,
+    Imei varchar(50) NULL,
+    IsActive bit NULL
 )

@@ -1,0 +1,4 @@
+public partial class OrgTree
+{
+    protected global::System.Web.UI.WebControls.TreeView tvCategories;
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 005's screens, each opened from the menu (Database/Data/ControlMaster.sql, 1050-1059). Where no page in
+// the build makes what a screen reads, the test writes it to the database stand-in.
+public class Part005Tests
+{
+    const string Admin = "000000000000001";
+
+    static SqlConnection Db()
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        return conn;
+    }
+
+    static object Run(string sql, params (string Name, object Value)[] values)
+    {
+        using var conn = Db();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        return cmd.ExecuteScalar();
+    }
+
+    static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+
+    // Logs in as admin and opens a screen from its group's tile on the menu.
+    static async Task<Browser> Screen(string group, string id, string url)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
+        await browser.Open(url);
+        return browser;
+    }
+
+    [Fact]
+    public async Task AreaLevelDetailsAddsTheLevel()
+    {
+        var name = "005L" + Tag();
+        var seq = new Random().Next(100000, 900000).ToString();
+        using var browser = await Screen("10.000", "1050.000", "AreaLevelDetails.aspx?dispFlag=AddLevel");
+        var page = await browser.Post("btnAddNew", ("txtLevelName", name), ("txtSeqNo", seq));
+        Assert.Contains("AreaLevelListing.aspx?Reload=100", page);
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM AreaLevelSequence WHERE LevelName = @Name", ("@Name", name))));
+    }
+
+    [Fact]
+    public async Task AreaLevelDetailsRefusesALevelNameAlreadyThere()
+    {
+        var name = "005L" + Tag();
+        using var browser = await Screen("10.000", "1050.000", "AreaLevelDetails.aspx?dispFlag=AddLevel");
+        await browser.Post("btnAddNew", ("txtLevelName", name), ("txtSeqNo", "990001"));
+        await browser.Open("AreaLevelDetails.aspx?dispFlag=AddLevel");
+        var page = await browser.Post("btnAddNew", ("txtLevelName", name), ("txtSeqNo", "990002"));
+        Assert.Contains("Entered LevelName or SeqNo already exists in the list", page);
+    }
+
+    [Fact]
+    public async Task ItemSequenceDetailsSendsTheNewOrderToTheList()
+    {
+        using var browser = await Screen("10.000", "1051.000", "ItemSequenceDetails.aspx?DispOrder=1&itemId=");
+        Assert.Contains("value=\"1\"", browser.Html);
+        var page = await browser.Post("btnUpdate", ("txtName", "7"));
+        Assert.Contains("ItemSequence.aspx?Reload=100&oldDispOrder=1&newDispOrder=7", page);
+    }
+
+    [Fact]
+    public async Task OrgTreeShowsTheUsersBelowAndRefusesATypeSixUser()
+    {
+        var tag = Tag();
+        string child = "005A" + tag, grandChild = "005B" + tag;
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", child), ("@Name", "005 Child " + tag));
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 6, 1)", ("@Id", grandChild), ("@Name", "005 Grandchild " + tag));
+        Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Parent)", ("@Id", child), ("@Parent", Admin));
+        Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Parent)", ("@Id", grandChild), ("@Parent", child));
+        using var browser = await Screen("60.000", "1052.000", "OrgTree.aspx");
+        Assert.Contains("005 Child " + tag, browser.Html);
+        Assert.Contains("005 Grandchild " + tag, browser.Html);
+        // Checking the type 6 user's box: the page asks the browser to say so.
+        var box = System.Text.RegularExpressions.Regex.Match(browser.Html,
+            "name=\"(tvCategories_cs_[^\"]+)\"[^>]*>(?:(?!_cs_).)*?005 Grandchild " + tag).Groups[1].Value;
+        Assert.NotEqual("", box);
+        var page = await browser.Post("__EVENTARGUMENT", (box, "on"));
+        Assert.Contains("checkType6User();", page);
+    }
+
+    [Fact]
+    public async Task SecurityQuestionsSavesTheNewAnswer()
+    {
+        Run("DELETE FROM PPasswordSecurityAnswer WHERE USERID = @Id; INSERT INTO PPasswordSecurityAnswer (USERID, QUESTIONID, ANSWER, ATTEMPTS) VALUES (@Id, (SELECT MIN(Id) FROM pPasswordSecurityQuestion), 'old', 0)", ("@Id", Admin));
+        using var browser = await Screen("60.000", "1053.000", "SecurityQuestions.aspx?Id=true");
+        Assert.Contains("selected=\"selected\"", browser.Html);
+        var answer = "005 answer " + Tag();
+        var page = await browser.Post("btnTabPan_ForgotPassSubmit", ("Txtanswer", answer));
+        Assert.Contains("Security answer updated successfully.", page);
+        Assert.Equal(answer, Run("SELECT ANSWER FROM PPasswordSecurityAnswer WHERE USERID = @Id", ("@Id", Admin)));
+    }
+}

@@ -102,4 +102,18 @@ public class Part005Tests
         Assert.Contains("Security answer updated successfully.", page);
         Assert.Equal(answer, Run("SELECT ANSWER FROM PPasswordSecurityAnswer WHERE USERID = @Id", ("@Id", Admin)));
     }
+
+    [Fact]
+    public async Task HolidayMasterFindsTheHolidayByItsRemarks()
+    {
+        var remarks = "005 Holiday " + Tag();
+        Run("INSERT INTO HolidayMaster VALUES ('2026-08-15', @Remarks)", ("@Remarks", remarks));
+        using var browser = await Screen("10.000", "1054.000", "HolidayMaster.aspx");
+        var page = await browser.Post("btSearch", ("txtRemarks", remarks));
+        Assert.Contains("<td>" + remarks + "</td>", page);
+        Assert.Contains("name=\"Export\"", page);
+        page = await browser.Post("btSearch", ("txtRemarks", "005 none " + Tag()));
+        Assert.DoesNotContain(remarks, page);
+        Assert.DoesNotContain("name=\"Export\"", page);
+    }
 }

@@ -116,4 +116,19 @@ public class Part005Tests
         Assert.DoesNotContain(remarks, page);
         Assert.DoesNotContain("name=\"Export\"", page);
     }
+
+    [Fact]
+    public async Task ClientMasterFindsTheClientAndOpensItsDetails()
+    {
+        var name = "005 Client " + Tag();
+        var id = new Random().Next(500000, 900000);
+        Run("INSERT INTO ClientMaster (ClientId, Client, ClientAlias, InsertedDate) VALUES (@Id, @Name, @Name, '2026-01-31')", ("@Id", id), ("@Name", name));
+        using var browser = await Screen("10.000", "1055.000", "ClientMaster.aspx");
+        var page = await browser.Post("btnGo", ("txtName", name));
+        Assert.Contains(">" + name + "</a>", page);
+        Assert.Contains("2026", page);
+        var link = System.Text.RegularExpressions.Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + name).Groups[1].Value;
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
+        Assert.Contains("ClientDetails.aspx?id=" + id, page);
+    }
 }

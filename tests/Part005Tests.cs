@@ -131,4 +131,23 @@ public class Part005Tests
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
         Assert.Contains("ClientDetails.aspx?id=" + id, page);
     }
+
+    [Fact]
+    public async Task QueryExecuterShowsTheRowsOfTheQuery()
+    {
+        var name = "005 User " + Tag();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", "005Q" + Tag()), ("@Name", name));
+        using var browser = await Screen("60.000", "1056.000", "QueryExecuter.aspx");
+        var page = await browser.Post("btnExecute", ("txtQuery", "SELECT Name, Type FROM UserMaster WHERE Name = '" + name + "'"));
+        Assert.Contains("<td>" + name + "</td>", page);
+    }
+
+    [Fact]
+    public async Task QueryExecuterRefusesAChange()
+    {
+        using var browser = await Screen("60.000", "1056.000", "QueryExecuter.aspx");
+        var page = await browser.Post("btnExecute", ("txtQuery", "DELETE FROM UserMaster"));
+        Assert.Contains("You Do not have access to this Query", page);
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM UserMaster WHERE Id = @Id", ("@Id", Admin))));
+    }
 }

@@ -174,10 +174,9 @@ public class EditBranchDivisionItem : System.Web.UI.Page
 			query = ("UPDATE PITEM SET DIVISIONID='" + SqlText(ds.Tables[0].Rows[0][0].ToString()) + "',DIVISION='" + SqlText(ds.Tables[0].Rows[0][1].ToString()) + "', DIVISIONALIAS='" + SqlText(ds.Tables[0].Rows[0][2].ToString()) + "' where ITEMID='" + SqlText(ItemId) + "'");
 			Branchdivitem.Update(connectionString, query);
 
-			// Calling ToString on the session value throws NullReferenceException when
-			// flagIsDiffImport has never been set. DISTRIBUTORITEM is touched only when the flag
-			// is the string "true".
-			if (Session["flagIsDiffImport"].ToString() == "true")
+			// An unset flagIsDiffImport reads as empty. DISTRIBUTORITEM is touched only when the
+			// flag is the string "true".
+			if (Convert.ToString(Session["flagIsDiffImport"]) == "true")
 			{
 				query = ("UPDATE DISTRIBUTORITEM SET DIVISIONID='" + SqlText(ds.Tables[0].Rows[0][0].ToString()) + "',DIVISION='" + SqlText(ds.Tables[0].Rows[0][1].ToString()) + "', DIVISIONALIAS='" + SqlText(ds.Tables[0].Rows[0][2].ToString()) + "' where ITEMID='" + SqlText(ItemId) + "'");
 				Branchdivitem.Update(connectionString, query);
@@ -185,7 +184,7 @@ public class EditBranchDivisionItem : System.Web.UI.Page
 
 			query = ("UPDATE PITEMCOMPETITION SET DIVISIONID='" + SqlText(ds.Tables[0].Rows[0][0].ToString()) + "',DIVISION='" + SqlText(ds.Tables[0].Rows[0][1].ToString()) + "', DIVISIONALIAS='" + SqlText(ds.Tables[0].Rows[0][2].ToString()) + "' where ITEMID='" + SqlText(ItemId) + "'");
 			Branchdivitem.Update(connectionString, query);
-			if (Session["flagIsDiffImport"].ToString() == "true")
+			if (Convert.ToString(Session["flagIsDiffImport"]) == "true")
 			{
 				query = ("UPDATE DISTRIBUTORITEM SET DIVISIONID='" + SqlText(ds.Tables[0].Rows[0][0].ToString()) + "',DIVISION='" + SqlText(ds.Tables[0].Rows[0][1].ToString()) + "', DIVISIONALIAS='" + SqlText(ds.Tables[0].Rows[0][2].ToString()) + "' where ITEMID='" + SqlText(ItemId) + "'");
 				Branchdivitem.Update(connectionString, query);
@@ -294,7 +293,7 @@ public class EditBranchDivisionItem : System.Web.UI.Page
 
 						auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
 
-						if (Session["flagIsDiffImport"].ToString() == "true")
+						if (Convert.ToString(Session["flagIsDiffImport"]) == "true")
 						{
 							query = ("UPDATE DISTRIBUTORITEM SET DIVISIONID='" + SqlText(ds.Tables[0].Rows[0][0].ToString()) + "',DIVISION='" + SqlText(ds.Tables[0].Rows[0][1].ToString()) + "', DIVISIONALIAS='" + SqlText(ds.Tables[0].Rows[0][2].ToString()) + "' where ITEMID='" + SqlText(ItemId) + "'");
 							Branchdivitem.Update(connectionString, query);
@@ -303,7 +302,7 @@ public class EditBranchDivisionItem : System.Web.UI.Page
 
 						query = ("UPDATE PITEMCOMPETITION SET DIVISIONID='" + SqlText(ds.Tables[0].Rows[0][0].ToString()) + "',DIVISION='" + SqlText(ds.Tables[0].Rows[0][1].ToString()) + "', DIVISIONALIAS='" + SqlText(ds.Tables[0].Rows[0][2].ToString()) + "' where ITEMID='" + SqlText(ItemId) + "'");
 						Branchdivitem.Update(connectionString, query);
-						if (Session["flagIsDiffImport"].ToString() == "true")
+						if (Convert.ToString(Session["flagIsDiffImport"]) == "true")
 						{
 							query = ("UPDATE DISTRIBUTORITEM SET DIVISIONID='" + SqlText(ds.Tables[0].Rows[0][0].ToString()) + "',DIVISION='" + SqlText(ds.Tables[0].Rows[0][1].ToString()) + "', DIVISIONALIAS='" + SqlText(ds.Tables[0].Rows[0][2].ToString()) + "' where ITEMID='" + SqlText(ItemId) + "'");
 							Branchdivitem.Update(connectionString, query);

@@ -6,6 +6,7 @@ CREATE TABLE PItem (
     ItemSize varchar(50) NULL,
     DivisionId varchar(15) NULL,
     Division varchar(100) NULL,
+    DivisionAlias varchar(100) NULL,
     MajorId varchar(15) NULL,
     Major varchar(100) NULL,
     MinorId varchar(15) NULL,

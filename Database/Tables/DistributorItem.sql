@@ -1,0 +1,6 @@
+CREATE TABLE DistributorItem (
+    ItemId varchar(15) NOT NULL,
+    DivisionId varchar(15) NULL,
+    Division varchar(100) NULL,
+    DivisionAlias varchar(100) NULL
+)

@@ -358,10 +358,10 @@ partial class Session
             case BeginTransactionStatement: Begin(); break;
             case CommitTransactionStatement: Commit(); break;
             case RollbackTransactionStatement r:
-                if (r.Name != null && TranCount > 0 && savepoints.Contains(r.Name.Value?.ToString() ?? "")) Raw("ROLLBACK TO " + Tr.Q(Tr.Text(r.Name)));
+                if (r.Name != null && TranCount > 0 && savepoints.TryGetValue(Tr.Text(r.Name), out var at)) Undo(at);
                 else Rollback();
                 break;
-            case SaveTransactionStatement s: { var n = Tr.Text(s.Name); savepoints.Add(n); Raw("SAVEPOINT " + Tr.Q(n)); break; }
+            case SaveTransactionStatement s: Save(Tr.Text(s.Name)); break;
             case PrintStatement p: { var v = Fn.Cast(Eval(p.Expression, f), "nvarchar(max)"); if (T != null) T.Message(false, 0, 0, v?.ToString() ?? ""); break; }
             case RaiseErrorStatement re:
                 {
@@ -416,10 +416,61 @@ partial class Session
     object Scalar(string sql) { using var c = Db.CreateCommand(); c.CommandText = sql; return c.ExecuteScalar(); }
     void NonQueryRaw(string sql, string n) { using var c = Db.CreateCommand(); c.CommandText = sql; c.Parameters.AddWithValue("@n", n); c.ExecuteNonQuery(); }
 
-    readonly HashSet<string> savepoints = new();
-    public void Begin() { if (TranCount++ == 0) Raw("BEGIN IMMEDIATE"); }
-    public void Commit() { if (TranCount == 0) throw new SqlErr(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION."); if (--TranCount == 0) { Raw("COMMIT"); savepoints.Clear(); } }
-    public void Rollback() { if (TranCount == 0) throw new SqlErr(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION."); TranCount = 0; savepoints.Clear(); Raw("ROLLBACK"); }
+    // A transaction is kept by the session itself, not by SQLite: every statement is committed as it runs (so other
+    // connections neither wait for an open transaction nor for one another beyond a statement), and while it is open
+    // the session's own TEMP triggers log the rows it changes, which ROLLBACK puts back. Other sessions read those
+    // rows uncommitted; DDL is not undone.
+    readonly Dictionary<string, int> savepoints = new(StringComparer.OrdinalIgnoreCase);
+    readonly List<(string table, char op, long rid, object[] vals)> undo = new();
+    readonly Dictionary<string, List<string>> logged = new(StringComparer.OrdinalIgnoreCase);
+    bool undoing;
+    void Log(object[] a)
+    {
+        if (TranCount > 0 && !undoing) undo.Add((a[0].ToString(), a[1].ToString()[0], Convert.ToInt64(a[2]), a.Skip(3).ToArray()));
+    }
+    // on: the triggers for every table there is now; off: drops them
+    void LogTables(bool on)
+    {
+        var sql = new System.Text.StringBuilder();
+        foreach (var t in logged.Keys) foreach (var k in "iud") sql.Append($"DROP TRIGGER IF EXISTS temp.{Tr.Q($"_undo_{k}_{t}")};");
+        logged.Clear();
+        if (on)
+        {
+            using var c = Db.CreateCommand();
+            c.CommandText = "SELECT m.name, p.name FROM main.sqlite_master m JOIN pragma_table_info(m.name, 'main') p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%' AND m.name <> '_objects' ORDER BY m.name, p.cid";
+            using (var r = c.ExecuteReader()) while (r.Read()) (logged.TryGetValue(r.GetString(0), out var l) ? l : logged[r.GetString(0)] = new()).Add(r.GetString(1));
+            foreach (var (t, cols) in logged)
+            {
+                string q = Tr.Q(t), tn = "'" + t.Replace("'", "''") + "'", old = string.Concat(cols.Select(x => ", OLD." + Tr.Q(x)));
+                sql.Append($"CREATE TEMP TRIGGER {Tr.Q("_undo_i_" + t)} AFTER INSERT ON main.{q} BEGIN SELECT _log({tn}, 'i', NEW.rowid); END;");
+                if (cols.Count > 120) continue;
+                sql.Append($"CREATE TEMP TRIGGER {Tr.Q("_undo_u_" + t)} BEFORE UPDATE ON main.{q} BEGIN SELECT _log({tn}, 'u', OLD.rowid{old}); END;");
+                sql.Append($"CREATE TEMP TRIGGER {Tr.Q("_undo_d_" + t)} BEFORE DELETE ON main.{q} BEGIN SELECT _log({tn}, 'd', OLD.rowid{old}); END;");
+            }
+        }
+        if (sql.Length > 0) Raw(sql.ToString());
+    }
+    void Undo(int to)
+    {
+        undoing = true;
+        try
+        {
+            for (int i = undo.Count - 1; i >= to; i--)
+            {
+                var (t, op, rid, vals) = undo[i]; var cols = logged[t];
+                using var c = Db.CreateCommand(); c.Parameters.AddWithValue("@r", rid);
+                c.CommandText = op == 'i' ? $"DELETE FROM main.{Tr.Q(t)} WHERE rowid = @r"
+                    : $"INSERT OR REPLACE INTO main.{Tr.Q(t)} (rowid{string.Concat(cols.Select(x => ", " + Tr.Q(x)))}) VALUES (@r{string.Concat(cols.Select((_, k) => ", @p" + k))})";
+                for (int k = 0; op != 'i' && k < cols.Count; k++) c.Parameters.AddWithValue("@p" + k, vals[k]);
+                try { c.ExecuteNonQuery(); } catch (SqliteException e) { Console.Error.WriteLine("  rollback: " + e.Message); }
+            }
+        }
+        finally { undo.RemoveRange(to, undo.Count - to); undoing = false; }
+    }
+    public void Begin() { if (TranCount++ == 0) { undo.Clear(); LogTables(true); } }
+    public void Commit() { if (TranCount == 0) throw new SqlErr(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION."); if (--TranCount == 0) { undo.Clear(); savepoints.Clear(); LogTables(false); } }
+    public void Rollback() { if (TranCount == 0) throw new SqlErr(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION."); TranCount = 0; savepoints.Clear(); Undo(0); LogTables(false); }
+    void Save(string name) { if (TranCount > 0) savepoints[name] = undo.Count; }
 
     void Define(string name, string type, TSqlFragment def)
     {

@@ -24,6 +24,7 @@ partial class Session
             try { return TableJson(a[0].ToString(), a.Skip(1).Select(x => x is DBNull ? null : x).ToArray()); }
             catch (SqlErr e) { Fn.LastError = e; throw; }
         });
+        Db.CreateFunction<object>("_log", a => { Log(a); return DBNull.Value; });
         Db.CreateFunction<object, object>("_objname", a => a is string s ? Base(s.Replace("tempdb..", "")) : DBNull.Value);
         Raw("PRAGMA busy_timeout = 30000; PRAGMA journal_mode = WAL; PRAGMA synchronous = NORMAL; CREATE TABLE IF NOT EXISTS _objects(name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, text TEXT)");
     }
@@ -92,7 +93,7 @@ partial class Session
                         if (again) { Begin(); T.EnvBytes(8, id, Array.Empty<byte>()); }
                         break;
                     }
-                case 9: Raw("SAVEPOINT tm"); break;
+                case 9: Save(Tds.Ucs2(b, p + 3, b[p + 2])); break;
             }
         }
         catch (Exception e) { Error(e); }
@@ -200,4 +201,4 @@ static class Program
     }
 }
 
-partial class Session : IDisposable { public void Dispose() { if (TranCount > 0) try { Raw("ROLLBACK"); } catch { } Db.Dispose(); } }
+partial class Session : IDisposable { public void Dispose() { if (TranCount > 0) try { Rollback(); } catch { } Db.Dispose(); } }

@@ -51,7 +51,7 @@ public partial class PriceListDetails : System.Web.UI.Page
             }
 
             remarkField = txtRemarks.Text;
-            aceCname.ContextKey = Session["ItemClassificationCriteria"].ToString();
+            aceCname.ContextKey = Convert.ToString(Session["ItemClassificationCriteria"]);
 
             query = "select name from settings where id='PriceListRate'";
 

@@ -948,7 +948,7 @@ public partial class PriceListDetails : System.Web.UI.Page
         }
         string[] arrFile = filenames.Split(',');
 
-        if ((fileUpload.HasFiles) ||(filenames != ""))
+        if ((fileUpload.HasFile) ||(filenames != ""))
         {
 
             for (int i = 0; i < arrFile.Length; i++)

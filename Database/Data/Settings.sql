@@ -25,3 +25,7 @@ INSERT INTO Settings (Id, Name) VALUES ('ApplyPasswordPolicy', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('UploadDashboardRange', '7,15')
 INSERT INTO Settings (Id, Name) VALUES ('UploadDashboardRangeColor', '#C6EFCE,#FFEB9C,#FFC7CE')
 INSERT INTO Settings (Id, Name) VALUES ('IsDifferentialImport', 'false')
+-- The rates a price list holds besides its rate per unit, comma separated: each is a column of PriceListDetails.
+INSERT INTO Settings (Id, Name) VALUES ('PriceListRate', 'MRP')
+-- The three classifications (GroupApplicability's GroupId) that prCreatePostedTransaction sums sales under.
+INSERT INTO Settings (Id, Name) VALUES ('GraphParameters', 'DIVISION,MAJOR,CUSTOMERGROUP')

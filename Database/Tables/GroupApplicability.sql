@@ -1,0 +1,4 @@
+CREATE TABLE GroupApplicability (
+    Applicable varchar(50) NOT NULL,
+    GroupId varchar(50) NOT NULL
+)

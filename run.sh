@@ -15,6 +15,7 @@ export MONO_IOMAP=all
 
 build() {
   dotnet build Web.csproj -c Release -nologo -v q
+  cc -shared -fPIC -O2 -o site/bin/libkernel32.so stubs/kernel32/kernel32.c  # Windows' INI reading call, for the IniFile classes
   dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"
   dotnet build 161_JALTELIO/JALTELIO.csproj -c Release -nologo -v q  # the MVC portal, laid out in site/portal/
 }
@@ -33,6 +34,7 @@ start() {
   sed -i "s/Port=1433;/Port=$SQL_PORT;/" site/portal/web.config
   nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
   wait_port 127.0.0.1 "$SQL_PORT" 60
+  export LD_LIBRARY_PATH="$ROOT/site/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"  # Mono finds libkernel32.so there (bin/ is shadow-copied)
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"

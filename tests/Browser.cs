@@ -38,6 +38,29 @@ public class Browser : IDisposable
         return await Send(request);
     }
 
+    // Posts the current page's form as multipart/form-data (a form with file inputs): its inputs, the
+    // button that was clicked, and the files chosen (input name, file name, content).
+    public async Task<string> PostFiles(string button, params (string Name, string FileName, byte[] Content)[] files)
+    {
+        var form = new MultipartFormDataContent();
+        void Add(HttpContent part, string name, string fileName = null)  // quoted, as ASP.NET's parser reads them
+        {
+            part.Headers.ContentDisposition = new System.Net.Http.Headers.ContentDispositionHeaderValue("form-data") { Name = "\"" + name + "\"", FileName = fileName == null ? null : "\"" + fileName + "\"" };
+            form.Add(part);
+        }
+        foreach (Match m in Regex.Matches(Html, "<input[^>]*>", RegexOptions.IgnoreCase))
+        {
+            string type = Attr(m.Value, "type") ?? "text", name = Attr(m.Value, "name");
+            if (name != null && type != "submit" && type != "button" && type != "image" && type != "file" && (type != "checkbox" || m.Value.Contains("checked")))
+                Add(new StringContent(WebUtility.HtmlDecode(Attr(m.Value, "value") ?? "")), name);
+        }
+        var btn = Regex.Match(Html, "<input[^>]*name=\"" + Regex.Escape(button) + "\"[^>]*>");
+        Add(new StringContent(WebUtility.HtmlDecode(Attr(btn.Value, "value") ?? button)), button);
+        foreach (var (name, fileName, content) in files) Add(new ByteArrayContent(content), name, fileName);
+        var action = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<form[^>]*>", RegexOptions.IgnoreCase).Value, "action") ?? Url.AbsolutePath);
+        return await Send(new HttpRequestMessage(HttpMethod.Post, new Uri(Url, action)) { Content = form });
+    }
+
     // Posts a body as a page's script sends it to a web service (JSON, or SOAP with its action), from the current page.
     public async Task<string> PostBody(string path, string contentType, string body, string soapAction = null)
     {

@@ -63,3 +63,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1054.000, 'Holiday Master', 0, 'HolidayMaster.aspx', '10.0054.00', '0,153,188', 10, 'Holiday Master', 'Find holidays by their remarks', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1055.000, 'Client Master', 0, 'ClientMaster.aspx', '10.0055.00', '0,153,188', 10, 'Client Master', 'Find clients by name', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1056.000, 'Query Executer', 0, 'QueryExecuter.aspx', '60.0056.00', '122,122,122', 60, 'Query Executer', 'Run a query on the database', '')
+-- Part 012's screen (1120-1129).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1120.000, 'Upload Files', 0, 'UploadFiles.aspx', '30.0120.00', '96,60,186', 30, 'Upload Files', 'Put files in the import folder', '')

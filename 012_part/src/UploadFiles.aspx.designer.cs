@@ -1,0 +1,5 @@
+public partial class UploadFiles
+{
+    protected System.Web.UI.WebControls.Label lblMsg;
+    protected System.Web.UI.WebControls.Label lblError;
+}

@@ -1322,7 +1322,8 @@ public class RetailMasterListingReport : System.Web.UI.Page
     }
     protected void txtToDt_TextChanged(object sender, EventArgs e)
     {
-        PageAsyncTask vstrAsyncTask = new PageAsyncTask(LoadCreationDatesAsync);
+        // Mono's PageAsyncTask has only the begin/end form: the task stands for the IAsyncResult.
+        PageAsyncTask vstrAsyncTask = new PageAsyncTask((s, a, cb, st) => LoadCreationDatesAsync(), ar => ((Task)ar).Wait(), null, null);
         RegisterAsyncTask(vstrAsyncTask);
     }
 

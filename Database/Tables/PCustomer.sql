@@ -10,5 +10,21 @@ CREATE TABLE PCustomer (
     CustomerSegmentId varchar(15) NULL,
     Area varchar(100) NULL,
     LICENCETYPE varchar(50) NULL,
-    LICENCENO varchar(50) NULL
+    LICENCENO varchar(50) NULL,
+    LicenceTypeId varchar(15) NULL,
+    AreaId varchar(15) NULL,
+    Branch varchar(100) NULL,
+    BranchId varchar(15) NULL,
+    CustomerClass varchar(100) NULL,
+    CustomerClassId varchar(15) NULL,
+    CustomerClass2 varchar(100) NULL,
+    CustomerClass2Id varchar(15) NULL,
+    CustomerSegment varchar(100) NULL,
+    CustomerSubSegment varchar(100) NULL,
+    CustomerSubSegmentId varchar(15) NULL,
+    OctroiZone varchar(100) NULL,
+    OctroiZoneId varchar(15) NULL,
+    DefaultDistributorId varchar(15) NULL,
+    CreationDate datetime NULL,
+    IsActive bit NULL
 )

@@ -1,0 +1,9 @@
+-- The names of the customer groups, shown for their ids in filters and report headings.
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Branch', 'BRANCH', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Group', 'CUSTOMERGROUP', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Licence Type', 'LICENCETYPE', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Class', 'CUSTOMERCLASS', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Class 2', 'CUSTOMERCLASS2', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Segment', 'CUSTOMERSEGMENT', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Sub Segment', 'CUSTOMERSUBSEGMENT', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Octroi Zone', 'OCTROIZONE', 1, 1)

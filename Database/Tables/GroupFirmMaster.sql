@@ -1,0 +1,4 @@
+CREATE TABLE GroupFirmMaster (
+    Id varchar(15) NOT NULL PRIMARY KEY,
+    Name varchar(200) NULL
+)

@@ -25,7 +25,8 @@ public class Part005Tests
         return cmd.ExecuteScalar();
     }
 
-    static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+    // Ids as the program makes them (digits, a number that fits an int: pages compute max(Id) + 1).
+    static string Tag() => Random.Shared.Next(1000000, int.MaxValue).ToString();
 
     // Logs in as admin and opens a screen from its group's tile on the menu.
     static async Task<Browser> Screen(string group, string id, string url)
@@ -136,7 +137,7 @@ public class Part005Tests
     public async Task QueryExecuterShowsTheRowsOfTheQuery()
     {
         var name = "005 User " + Tag();
-        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", "005Q" + Tag()), ("@Name", name));
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", Tag().PadLeft(15, '0')), ("@Name", name));
         using var browser = await Screen("60.000", "1056.000", "QueryExecuter.aspx");
         var page = await browser.Post("btnExecute", ("txtQuery", "SELECT Name, Type FROM UserMaster WHERE Name = '" + name + "'"));
         Assert.Contains("<td>" + name + "</td>", page);

@@ -39,7 +39,7 @@ public class Part006Tests
     [Fact]
     public async Task SearchListsTheDistributorsItemsWithTheirPromotionDates()
     {
-        var id = "006" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+        var id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');  // as the program's ids
         using (var conn = Db())
         {
             Run(conn, "INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@Id, @Id)", ("@Id", id));
@@ -77,7 +77,7 @@ public class Part006Tests
     [Fact]
     public async Task ReturnTakesTheDeviceBackFromItsUser()
     {
-        var id = "006" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant();
+        var id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');  // as the program's ids
         using (var conn = Db())
             Run(conn, "INSERT INTO AssetMaster (Id, UserId, Imei, IsActive) VALUES (@Id, @Id, @Imei, 1)", ("@Id", id), ("@Imei", "IMEI" + id));
 

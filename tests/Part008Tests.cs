@@ -50,9 +50,9 @@ public class Part008Tests
     [Fact]
     public async Task SaveAddsTheNextSlabWithTheFreeItem()
     {
-        var tag = Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+        var tag = Random.Shared.Next(1000000, int.MaxValue).ToString();
         var scheme = MakeScheme(tag);
-        var item = "I08" + tag;
+        var item = tag.PadLeft(15, '0');  // as the program's ids
         using (var conn = Db())
             Run(conn, "INSERT INTO PItem (ItemId, Item) VALUES (@Id, @Name)", ("@Id", item), ("@Name", "008 Item " + tag));
         using var browser = await FromTheMenu();
@@ -72,7 +72,7 @@ public class Part008Tests
     [Fact]
     public async Task FreeQuantityWithoutAFreeItemIsRefused()
     {
-        var scheme = MakeScheme(Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant());
+        var scheme = MakeScheme(Random.Shared.Next(1000000, int.MaxValue).ToString());
         using var browser = await FromTheMenu();
         await browser.Open($"SchemeSlab.aspx?schemeId={scheme}&disType=P&id=");
         var page = await browser.Post("btnAdd", ("txtLiftQty", "40"), ("txtDiscount", "1"), ("txtFreeQty", "2"));

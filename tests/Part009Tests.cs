@@ -27,8 +27,10 @@ public class Part009Tests
     // A branch, two divisions and an item linked to the branch under the first division.
     static (string Branch, string Division, string Other, string Item) MakeData()
     {
-        var tag = "009" + Guid.NewGuid().ToString("N").Substring(0, 11).ToUpperInvariant();
-        string branch = tag + "B", division = tag + "D", other = tag + "E", item = tag + "I";
+        // Ids as the program makes them (digits, a number that fits an int: pages compute max(Id) + 1).
+        string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        var tag = NewId();
+        string branch = tag, division = NewId(), other = NewId(), item = NewId();
         using var conn = Db();
         Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'BRANCH', @Name, @Id)", ("@Id", branch), ("@Name", "Branch " + tag));
         Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'DIVISION', @Name, 'DA')", ("@Id", division), ("@Name", "Div A " + tag));

@@ -10,7 +10,8 @@ public class PortalRetailingTests
 {
     const string Admin = "000000000000001";
 
-    static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 15).ToUpperInvariant();
+    // Ids as the program makes them (digits, a number that fits an int: pages compute max(Id) + 1).
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     static void Sql(string sql, params object[] values)
     {

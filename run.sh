@@ -10,12 +10,14 @@ ROOT=$PWD
 PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
 SQL_PORT=${SQL_PORT:-1433}  # the SQL Server stand-in's; web.config names 1433, and site/'s copy is pointed at this one
+PROCLAIMZ_PORT=${PROCLAIMZ_PORT:-8095}  # the claims service stand-in's (stubs/proclaimz); web.config names 8095
 RUN=$ROOT/site/.run
 export MONO_IOMAP=all
 
 build() {
   dotnet build Web.csproj -c Release -nologo -v q
   dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"
+  dotnet build stubs/proclaimz -c Release -nologo -v q -o "$ROOT/site/.proclaimz"
   dotnet build 161_JALTELIO/JALTELIO.csproj -c Release -nologo -v q  # the MVC portal, laid out in site/portal/
 }
 
@@ -33,6 +35,10 @@ start() {
   sed -i "s/Port=1433;/Port=$SQL_PORT;/" site/portal/web.config
   nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
   wait_port 127.0.0.1 "$SQL_PORT" 60
+  sed -i "s#127.0.0.1:8095/#127.0.0.1:$PROCLAIMZ_PORT/#" site/web.config
+  export PROCLAIMZ_DATA=${PROCLAIMZ_DATA:-$RUN/proclaimz}
+  nohup dotnet site/.proclaimz/proclaimz.dll "$PROCLAIMZ_PORT" > "$RUN/proclaimz.log" 2>&1 & echo $! > "$RUN/proclaimz.pid"
+  wait_port 127.0.0.1 "$PROCLAIMZ_PORT" 30
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
@@ -44,7 +50,7 @@ start() {
 
 stop() {
   [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null || true
-  for p in fastcgi sqlserver; do
+  for p in fastcgi sqlserver proclaimz; do
     [ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true
     rm -f "$RUN/$p.pid"
   done
@@ -57,6 +63,7 @@ case "${1:-}" in
   test)
     # The tests run on a database of their own, built afresh from Database/.
     export SQLSERVER_DATA=$RUN/test-data; rm -rf "$SQLSERVER_DATA"
+    export PROCLAIMZ_DATA=$RUN/test-proclaimz; rm -rf "$PROCLAIMZ_DATA"
     stop; trap stop EXIT
     start
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo | tee "$RUN/test.log"

@@ -150,4 +150,47 @@ public class Part005Tests
         Assert.Contains("You Do not have access to this Query", page);
         Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM UserMaster WHERE Id = @Id", ("@Id", Admin))));
     }
+
+    // The claims service stand-in (stubs/proclaimz) holds one JSON file a scheme in its data folder.
+    static int ClaimsScheme(string tag)
+    {
+        var id = Random.Shared.Next(1000000, int.MaxValue);
+        var folder = Environment.GetEnvironmentVariable("PROCLAIMZ_DATA");
+        System.IO.Directory.CreateDirectory(folder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, id + ".json"), $$"""
+            { "SchemeId": {{id}}, "SchemeName": "005 Scheme {{tag}}",
+              "Beneficiaries": [ { "BeneficiaryId": "P{{tag}}", "BeneficiaryName": "005 Parent {{tag}}", "ParentId": "" },
+                                 { "BeneficiaryId": "C{{tag}}", "BeneficiaryName": "005 Child {{tag}}", "ParentId": "P{{tag}}" } ],
+              "Targets": [ { "BeneficiaryId": "P{{tag}}", "Date": "2026-01-10", "Target": 100, "Achievement": 50 },
+                           { "BeneficiaryId": "C{{tag}}", "Date": "2026-01-20", "Target": 40, "Achievement": 30 },
+                           { "BeneficiaryId": "C{{tag}}", "Date": "2026-03-05", "Target": 60, "Achievement": 60 } ] }
+            """);
+        return id;
+    }
+
+    [Fact]
+    public async Task TargetOnAIDReportShowsEachBeneficiarysAchievement()
+    {
+        var tag = Tag();
+        var id = ClaimsScheme(tag).ToString();
+        using var browser = await Screen("35.000", "1057.000", "TargetOnAIDReport.aspx");
+        Assert.Contains(">005 Scheme " + tag + "<", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlScheme"), ("ddlScheme", id));
+        Assert.Contains(">005 Parent " + tag + "<", page);
+        page = await browser.Post("btnGo", ("ddlScheme", id), ("ddlBeneficiary", "P" + tag),
+            ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"), ("chkIncludeChild", "on"));
+        Assert.Matches("005 Parent " + tag + "</td>\\s*<td>100(\\.00)?</td>\\s*<td>50(\\.00)?</td>\\s*<td>50(\\.00)?</td>", page);
+        Assert.Matches("005 Child " + tag + "</td>\\s*<td>40(\\.00)?</td>\\s*<td>30(\\.00)?</td>\\s*<td>75(\\.00)?</td>", page);
+    }
+
+    [Fact]
+    public async Task TargetOnAIDReportSaysSoWhenNoTargetFallsInTheDates()
+    {
+        var tag = Tag();
+        var id = ClaimsScheme(tag).ToString();
+        using var browser = await Screen("35.000", "1057.000", "TargetOnAIDReport.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlScheme"), ("ddlScheme", id));
+        var page = await browser.Post("btnGo", ("ddlScheme", id), ("ddlBeneficiary", "P" + tag), ("txtFromDate", "01-Jun-2026"), ("txtToDate", "30-Jun-2026"));
+        Assert.Contains("Data not found", page);
+    }
 }

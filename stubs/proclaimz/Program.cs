@@ -1,0 +1,136 @@
+// Stand-in for the claims service (ProClaimz), an outside server that the pages reach through
+// 164_DTOClass's ProClaimzAPI at the ProClaimzApiUrl setting. It answers the routes the built pages
+// call, from the schemes it holds: one JSON file a scheme in its data folder (PROCLAIMZ_DATA),
+//   { "SchemeId": 1, "SchemeName": "…",
+//     "Beneficiaries": [ { "BeneficiaryId": "…", "BeneficiaryName": "…", "ParentId": "…" } ],
+//     "Targets": [ { "BeneficiaryId": "…", "Date": "2026-01-31", "Target": 100, "Achievement": 80 } ] }
+// Usage: dotnet proclaimz.dll [port]   (PROCLAIMZ_PORT, 8095; PROCLAIMZ_DATA, ./proclaimz-data)
+using System.Globalization;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PROCLAIMZ_PORT") ?? "8095";
+var data = Environment.GetEnvironmentVariable("PROCLAIMZ_DATA") ?? Path.GetFullPath("proclaimz-data");
+Directory.CreateDirectory(data);
+var listener = new HttpListener();
+listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+listener.Start();
+Console.WriteLine($"claims service stand-in on 127.0.0.1:{port}, data in {data}");
+while (true)
+{
+    var context = await listener.GetContextAsync();
+    _ = Task.Run(() => Answer(context));
+}
+
+void Answer(HttpListenerContext context)
+{
+    int status = 200;
+    JsonNode body;
+    try
+    {
+        var path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+        var route = string.Join("/", path.Skip(Math.Max(0, path.Length - 2))).ToLowerInvariant();
+        var last = path[^1];
+        if (route == "claimreport/getcontrolfortargetonaidreport")
+            body = Controls();
+        else if (path.Length >= 3 && path[^3].Equals("ClaimReport", StringComparison.OrdinalIgnoreCase)
+                 && path[^2].Equals("GetBeneficiaryForScheme", StringComparison.OrdinalIgnoreCase))
+            body = Beneficiaries(last);
+        else if (route == "claimreport/targetonaidreport" && context.Request.HttpMethod == "POST")
+        {
+            using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
+            body = TargetOnAID(JsonNode.Parse(reader.ReadToEnd()).AsObject());
+            if (body.AsArray().Count == 0) status = 404;
+        }
+        else { status = 404; body = new JsonObject { ["Message"] = "No route " + context.Request.Url.AbsolutePath }; }
+    }
+    catch (FormatException ex) { status = 400; body = new JsonObject { ["Message"] = ex.Message }; }
+    catch (Exception ex) { status = 500; body = new JsonObject { ["Message"] = ex.Message }; }
+    var bytes = Encoding.UTF8.GetBytes(body.ToJsonString());
+    context.Response.StatusCode = status;
+    context.Response.ContentType = "application/json; charset=utf-8";
+    context.Response.OutputStream.Write(bytes);
+    context.Response.Close();
+}
+
+IEnumerable<JsonObject> Schemes() =>
+    Directory.GetFiles(data, "*.json").Select(f => JsonNode.Parse(File.ReadAllText(f)).AsObject());
+
+static string Text(JsonNode node) => node?.ToString() ?? "";
+
+// The report's filters, as a form of the claims service describes them; the scheme list is what it holds.
+JsonArray Controls()
+{
+    var schemes = new JsonArray(Schemes().OrderBy(s => Text(s["SchemeName"]))
+        .Select(s => (JsonNode)new JsonObject { ["SchemeId"] = s["SchemeId"].DeepClone(), ["SchemeName"] = Text(s["SchemeName"]) }).ToArray());
+    JsonObject Control(string label, string type, string value, string display, JsonArray values) => new JsonObject
+    {
+        ["TableName"] = "TargetOnAIDReport", ["LabelName"] = label, ["DataType"] = type, ["DefaultValues"] = values,
+        ["DisplayExpr"] = display, ["ValueExpr"] = value, ["DataValues"] = "", ["Validations"] = new JsonArray()
+    };
+    return new JsonArray(
+        Control("Scheme", "dropdown", "SchemeId", "SchemeName", schemes),
+        Control("Beneficiary", "dropdown", "BeneficiaryId", "BeneficiaryName", new JsonArray()),
+        Control("From Date", "date", "FromDate", "", new JsonArray()),
+        Control("To Date", "date", "ToDate", "", new JsonArray()),
+        Control("Include Child", "checkbox", "IsChild", "", new JsonArray()));
+}
+
+JsonArray Beneficiaries(string schemeId)
+{
+    var scheme = Schemes().FirstOrDefault(s => Text(s["SchemeId"]) == schemeId);
+    if (scheme == null) return new JsonArray();
+    return new JsonArray(scheme["Beneficiaries"].AsArray().OrderBy(b => Text(b["BeneficiaryName"]))
+        .Select(b => (JsonNode)new JsonObject { ["BeneficiaryId"] = Text(b["BeneficiaryId"]), ["BeneficiaryName"] = Text(b["BeneficiaryName"]) }).ToArray());
+}
+
+// Two decimals always (50.00), so that every row of a column reads as the same type.
+static decimal Amount(double value) => decimal.Parse(value.ToString("0.00", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+
+static DateTime? Day(JsonNode node)
+{
+    var text = Text(node).Trim();
+    if (text == "") return null;
+    if (DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var day)) return day.Date;
+    throw new FormatException("Not a date: " + text);
+}
+
+// Each beneficiary's target and achievement over the dates, for the schemes asked for (by id or name; none:
+// all) and the beneficiaries asked for (none: all), with those below them when IsChild is set.
+JsonArray TargetOnAID(JsonObject ask)
+{
+    var schemesAsked = ask["SchemeId"]?.AsArray().Select(Text).ToList() ?? new List<string>();
+    var asked = ask["BeneficiaryId"]?.AsArray().Select(Text).ToList() ?? new List<string>();
+    DateTime? from = Day(ask["FromDate"]), to = Day(ask["ToDate"]);
+    bool withChildren = ask["IsChild"]?.GetValue<bool>() ?? false;
+    var rows = new JsonArray();
+    foreach (var scheme in Schemes().Where(s => schemesAsked.Count == 0 || schemesAsked.Contains(Text(s["SchemeId"]))
+                                              || schemesAsked.Contains(Text(s["SchemeName"]), StringComparer.OrdinalIgnoreCase))
+                                    .OrderBy(s => Text(s["SchemeName"])))
+    {
+        var people = scheme["Beneficiaries"].AsArray().Select(b => b.AsObject()).ToList();
+        var chosen = new HashSet<string>(asked.Count == 0 ? people.Select(b => Text(b["BeneficiaryId"])) : asked);
+        for (bool grew = withChildren; grew;)
+        {
+            var below = people.Where(b => chosen.Contains(Text(b["ParentId"])) && !chosen.Contains(Text(b["BeneficiaryId"]))).ToList();
+            foreach (var b in below) chosen.Add(Text(b["BeneficiaryId"]));
+            grew = below.Count > 0;
+        }
+        var targets = scheme["Targets"].AsArray().Where(t => { var d = Day(t["Date"]); return (from == null || d >= from) && (to == null || d <= to); }).ToList();
+        foreach (var b in people.Where(b => chosen.Contains(Text(b["BeneficiaryId"]))).OrderBy(b => Text(b["BeneficiaryName"])))
+        {
+            var own = targets.Where(t => Text(t["BeneficiaryId"]) == Text(b["BeneficiaryId"])).ToList();
+            if (own.Count == 0) continue;
+            double target = own.Sum(t => t["Target"].GetValue<double>()), achieved = own.Sum(t => t["Achievement"].GetValue<double>());
+            rows.Add(new JsonObject
+            {
+                ["Scheme"] = Text(scheme["SchemeName"]), ["Beneficiary"] = Text(b["BeneficiaryName"]),
+                ["Target"] = Amount(target), ["Achievement"] = Amount(achieved),
+                ["Achievement %"] = Amount(target == 0 ? 0 : achieved * 100 / target)
+            });
+        }
+    }
+    return rows;
+}

@@ -193,4 +193,33 @@ public class Part005Tests
         var page = await browser.Post("btnGo", ("ddlScheme", id), ("ddlBeneficiary", "P" + tag), ("txtFromDate", "01-Jun-2026"), ("txtToDate", "30-Jun-2026"));
         Assert.Contains("Data not found", page);
     }
+
+    static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    [Fact]
+    public async Task NonReplenishmentReportListsTheOutletsNotBilledInThePeriod()
+    {
+        var tag = Tag();
+        string executive = Id15(), lapsed = Id15(), billed = Id15(), never = Id15();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1); INSERT INTO PUSER (UserId, Name, IsActive) VALUES (@Id, @Name, 1);" +
+            " INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Admin)", ("@Id", executive), ("@Name", "005 Executive " + tag), ("@Admin", Admin));
+        foreach (var (outlet, name) in new[] { (lapsed, "005 Lapsed " + tag), (billed, "005 Billed " + tag), (never, "005 Never " + tag) })
+            Run("INSERT INTO PCustomer (CustomerId, Party, Area) VALUES (@Id, @Name, 'Pune'); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@Id, '1', @User)",
+                ("@Id", outlet), ("@Name", name), ("@User", executive));
+        Run("INSERT INTO Sales (CustomerId, VoucherDate, SaleQuantity) VALUES (@Lapsed, '2025-12-05', 3), (@Billed, '2025-11-02', 1), (@Billed, '2026-01-12', 2)", ("@Lapsed", lapsed), ("@Billed", billed));
+        using var browser = await Screen("35.000", "1058.000", "NonReplenishmentReport.aspx");
+        Assert.Contains(">005 Executive " + tag + "<", browser.Html);
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"), ("ddlExecutive", executive), ("rbnOutlet", "Previous"));
+        Assert.Matches("<td>" + lapsed + "</td><td>005 Lapsed " + tag + "</td><td>Pune</td><td>05 Dec 2025</td><td>57</td>", page);
+        Assert.DoesNotContain("005 Billed " + tag, page);
+        Assert.DoesNotContain("005 Never " + tag, page);
+    }
+
+    [Fact]
+    public async Task NonReplenishmentReportAsksForTheDates()
+    {
+        using var browser = await Screen("35.000", "1058.000", "NonReplenishmentReport.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", ""));
+        Assert.Contains("Please select date", page);
+    }
 }

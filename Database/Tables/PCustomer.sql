@@ -9,6 +9,7 @@ CREATE TABLE PCustomer (
     ERPCode varchar(50) NULL,
     CustomerSegmentId varchar(15) NULL,
     Area varchar(100) NULL,
+    AreaId varchar(15) NULL,
     LICENCETYPE varchar(50) NULL,
     LICENCENO varchar(50) NULL
 )

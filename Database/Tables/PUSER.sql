@@ -1,0 +1,6 @@
+-- The users (executives) as the reports list them.
+CREATE TABLE PUSER (
+    UserId varchar(15) NOT NULL PRIMARY KEY,
+    Name varchar(100) NULL,
+    IsActive bit NULL
+)

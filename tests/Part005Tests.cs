@@ -222,4 +222,41 @@ public class Part005Tests
         var page = await browser.Post("btnGo", ("txtFromDate", ""));
         Assert.Contains("Please select date", page);
     }
+
+    [Fact]
+    public async Task SelrarenNewPartyListsTheSalesmansUnlinkedNewOutlets()
+    {
+        var tag = Tag();
+        var salesman = Id15();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Admin)",
+            ("@Id", salesman), ("@Name", "005 Salesman " + tag), ("@Admin", Admin));
+        var route = Convert.ToInt32(Run("INSERT INTO RouteMaster (Name) VALUES (@Name); SELECT Id FROM RouteMaster WHERE Name = @Name", ("@Name", "005 Route " + tag)));
+        Run("INSERT INTO SelrarenNewParty (partyid, outletName, ownersName, userid, addedon, targetId, bitId, image) VALUES" +
+            " (@Tag, @New, 'Owner', @User, '2026-01-05', '', @Route, 'jpg'), (@Tag, @Linked, 'Owner', @User, '2026-01-06', '000000000000009', @Route, '')",
+            ("@Tag", tag), ("@New", "005 New " + tag), ("@Linked", "005 Linked " + tag), ("@User", long.Parse(salesman)), ("@Route", route));
+        using var browser = await Screen("20.000", "1059.000", "SelrarenNewParty.aspx");
+        Assert.Contains(">005 Salesman " + tag + "<", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlUserName"), ("ddlUserName", salesman));
+        Assert.Contains(">005 Route " + tag + "<", page);
+        page = await browser.Post("btnGo", ("ddlUserName", salesman), ("ddlRoute", route.ToString()), ("rbnType", "Not Linked"));
+        Assert.Contains("<td>005 New " + tag + "</td>", page);
+        Assert.Contains("lnkNewPartyImg_", page);
+        Assert.DoesNotContain("005 Linked " + tag, page);
+    }
+
+    [Fact]
+    public async Task SelrarenNewPartySaysSoWhenTheSalesmanHasNoLinkedOutlet()
+    {
+        var tag = Tag();
+        var salesman = Id15();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Admin)",
+            ("@Id", salesman), ("@Name", "005 Salesman " + tag), ("@Admin", Admin));
+        var route = Convert.ToInt32(Run("INSERT INTO RouteMaster (Name) VALUES (@Name); SELECT Id FROM RouteMaster WHERE Name = @Name", ("@Name", "005 Route " + tag)));
+        Run("INSERT INTO SelrarenNewParty (partyid, outletName, userid, targetId, bitId) VALUES (@Tag, @New, @User, '', @Route)",
+            ("@Tag", tag), ("@New", "005 New " + tag), ("@User", long.Parse(salesman)), ("@Route", route));
+        using var browser = await Screen("20.000", "1059.000", "SelrarenNewParty.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlUserName"), ("ddlUserName", salesman));
+        var page = await browser.Post("btnGo", ("ddlUserName", salesman), ("ddlRoute", route.ToString()), ("rbnType", "Linked"));
+        Assert.Contains("Data not found!", page);
+    }
 }

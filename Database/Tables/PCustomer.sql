@@ -10,6 +10,8 @@ CREATE TABLE PCustomer (
     CustomerSegmentId varchar(15) NULL,
     Area varchar(100) NULL,
     AreaId varchar(15) NULL,
+    RouteId varchar(15) NULL,
+    RouteName varchar(100) NULL,
     LICENCETYPE varchar(50) NULL,
     LICENCENO varchar(50) NULL
 )

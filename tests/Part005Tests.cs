@@ -259,4 +259,34 @@ public class Part005Tests
         var page = await browser.Post("btnGo", ("ddlUserName", salesman), ("ddlRoute", route.ToString()), ("rbnType", "Linked"));
         Assert.Contains("Data not found!", page);
     }
+
+    [Fact]
+    public async Task CustomerLinkAutoSuggestsThePastLinkOfTheSameLicence()
+    {
+        var tag = Tag();
+        string oldDist = Id15(), newDist = Id15(), target = Id15();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@Old, '005 Old'), (@New, @NewName);" +
+            " INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@New, '1', @Admin);" +
+            " INSERT INTO PCustomer (CustomerId, Party) VALUES (@Target, @Party);" +
+            " INSERT INTO CustomerLog (DistributorId, Code, Name, LicenceNumber, TargetId, FromDate, ToDate) VALUES (@Old, 'C1', @Shop, @Licence, @Target, '2025-01-01', '2026-01-15');" +
+            " INSERT INTO CustomerLink (DistributorId, Code, Name, LicenceNo, TargetId) VALUES (@New, 'N1', @Shop, @Licence, '')",
+            ("@Old", oldDist), ("@New", newDist), ("@NewName", "005 New Dist " + tag), ("@Admin", Admin), ("@Target", target),
+            ("@Party", "005 Party " + tag), ("@Shop", "005 Shop " + tag), ("@Licence", "L" + tag));
+        using var browser = await Screen("20.000", "9050.000", "CustomerLinkAuto.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"));
+        Assert.Contains("GetCustomerLogDetails(&quot;" + oldDist + "&quot;,&quot;C1&quot;)", page.Replace("\"", "&quot;"));
+        Assert.Contains(">005 Party " + tag + "<", page);
+        var details = await browser.PostBody("CustomerLinkAuto.aspx/CustomerLogDetails", "application/json; charset=utf-8",
+            "{\"distId\":\"" + oldDist + "\",\"custCode\":\"C1\"}");
+        Assert.Contains("005 New Dist " + tag, details);
+        Assert.Contains("matchpercentage", details);
+    }
+
+    [Fact]
+    public async Task CustomerLinkAutoAsksForTheFromDate()
+    {
+        using var browser = await Screen("20.000", "9050.000", "CustomerLinkAuto.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", ""));
+        Assert.Contains("From date is required", page);
+    }
 }

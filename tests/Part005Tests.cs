@@ -289,4 +289,38 @@ public class Part005Tests
         var page = await browser.Post("btnGo", ("txtFromDate", ""));
         Assert.Contains("From date is required", page);
     }
+
+    static string Box(string html, string grid, string box, string text) => System.Text.RegularExpressions.Regex.Match(html,
+        "name=\"(" + grid + "\\$[^\"]+\\$" + box + ")\"(?:(?!<tr).)*?>" + text + "<", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+
+    [Fact]
+    public async Task DefaultDistributorMakesTheDistributorTheCustomersDefaultForTheItem()
+    {
+        var tag = Tag();
+        string top = Id15(), area = Id15(), dist = Id15(), customer = Id15(), item = Id15(), division = Id15();
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@Admin, @Top); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@Area, 'Pune', @Top + ',' + @Area);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, Area) VALUES (@Dist, @DistName, @Area, 'Pune');" +
+            " INSERT INTO PCustomer (CustomerId, Party) VALUES (@Customer, @Party); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@Customer, @Division, @Admin);" +
+            " INSERT INTO PItem (ItemId, Item, DivisionId) VALUES (@Item, @ItemName, @Division)",
+            ("@Admin", Admin), ("@Top", top), ("@Area", area), ("@Dist", dist), ("@DistName", "005 Dist " + tag), ("@Customer", customer),
+            ("@Party", "005 Cust " + tag), ("@Division", division), ("@Item", item), ("@ItemName", "005 Item " + tag));
+        using var browser = await Screen("20.000", "9051.000", "DefaultDistributor.aspx");
+        Assert.Contains(">005 Dist " + tag + ", Pune<", browser.Html);
+        await browser.Post("btnCustomerGo", ("ddlDistributor", dist));
+        var page = await browser.Post("btnItemGo", ("ddlDistributor", dist));
+        string customerBox = Box(page, "grdCustomer", "chkBoxCustomer", "005 Cust " + tag), itemBox = Box(page, "grdItem", "chkBoxItem", "005 Item " + tag);
+        Assert.NotEqual("", customerBox);
+        Assert.NotEqual("", itemBox);
+        page = await browser.Post("btnSave", ("ddlDistributor", dist), ("txtFromDt", "01-Feb-2026"), (customerBox, "on"), (itemBox, "on"));
+        Assert.Contains("1 default distributor rows saved successfully!", page);
+        Assert.Equal(dist, Run("SELECT DistributorId FROM DefaultDistributor WHERE CustomerId = @C AND ItemId = @I AND ToDate IS NULL", ("@C", customer), ("@I", item)));
+    }
+
+    [Fact]
+    public async Task DefaultDistributorAsksForTheDistributor()
+    {
+        using var browser = await Screen("20.000", "9051.000", "DefaultDistributor.aspx");
+        var page = await browser.Post("btnSave", ("txtFromDt", "01-Feb-2026"));
+        Assert.Contains("Please select Distributor", page);
+    }
 }

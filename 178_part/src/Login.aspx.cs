@@ -104,6 +104,13 @@ public class Login : System.Web.UI.Page
                 object diffImport = new OdbcCommand("select name from settings where id='IsDifferentialImport'", conn).ExecuteScalar();
                 Session["flagIsDiffImport"] = diffImport != null && diffImport != DBNull.Value && bool.Parse(diffImport.ToString());
                 Session["IPAddress"] = Request.UserHostAddress;
+                // The values the screens read that UserCombo (the user's area), the division choice
+                // ("": all divisions) and the master page (the item classification criterion) set.
+                OdbcCommand areaCmd = new OdbcCommand("select AreaId from UserMaster where id=?", conn);
+                areaCmd.Parameters.AddWithValue("@id", sUser ?? "");
+                Session["UserAreaID"] = Convert.ToString(areaCmd.ExecuteScalar());
+                Session["SelDevision"] = "";
+                Session["ItemClassificationCriteria"] = "";
  
 			    conn.Close();
 

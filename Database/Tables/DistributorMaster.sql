@@ -14,5 +14,9 @@ CREATE TABLE DistributorMaster (
     ValidatedFromDate datetime NULL,
     LASTEDITDATE datetime NULL,
     SignOffDatetime datetime NULL,
-    MDMID varchar(50) NULL
+    MDMID varchar(50) NULL,
+    -- The distributor's unknown customer and item (CustomerId, ItemId: DistributorClass saves them there) under
+    -- the names the screens read; '' where a distributor has none, so that NOT IN lists stay true.
+    UnkCustomerId AS ISNULL(CustomerId, ''),
+    UnkItemId AS ISNULL(ItemId, '')
 )

@@ -151,4 +151,177 @@ public class Part005Tests
         Assert.Contains("You Do not have access to this Query", page);
         Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM UserMaster WHERE Id = @Id", ("@Id", Admin))));
     }
+
+    // The claims service stand-in (stubs/proclaimz) holds one JSON file a scheme in its data folder.
+    static int ClaimsScheme(string tag)
+    {
+        var id = Random.Shared.Next(1000000, int.MaxValue);
+        var folder = Environment.GetEnvironmentVariable("PROCLAIMZ_DATA");
+        System.IO.Directory.CreateDirectory(folder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, id + ".json"), $$"""
+            { "SchemeId": {{id}}, "SchemeName": "005 Scheme {{tag}}",
+              "Beneficiaries": [ { "BeneficiaryId": "P{{tag}}", "BeneficiaryName": "005 Parent {{tag}}", "ParentId": "" },
+                                 { "BeneficiaryId": "C{{tag}}", "BeneficiaryName": "005 Child {{tag}}", "ParentId": "P{{tag}}" } ],
+              "Targets": [ { "BeneficiaryId": "P{{tag}}", "Date": "2026-01-10", "Target": 100, "Achievement": 50 },
+                           { "BeneficiaryId": "C{{tag}}", "Date": "2026-01-20", "Target": 40, "Achievement": 30 },
+                           { "BeneficiaryId": "C{{tag}}", "Date": "2026-03-05", "Target": 60, "Achievement": 60 } ] }
+            """);
+        return id;
+    }
+
+    [Fact]
+    public async Task TargetOnAIDReportShowsEachBeneficiarysAchievement()
+    {
+        var tag = Tag();
+        var id = ClaimsScheme(tag).ToString();
+        using var browser = await Screen("35.000", "1057.000", "TargetOnAIDReport.aspx");
+        Assert.Contains(">005 Scheme " + tag + "<", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlScheme"), ("ddlScheme", id));
+        Assert.Contains(">005 Parent " + tag + "<", page);
+        page = await browser.Post("btnGo", ("ddlScheme", id), ("ddlBeneficiary", "P" + tag),
+            ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"), ("chkIncludeChild", "on"));
+        Assert.Matches("005 Parent " + tag + "</td>\\s*<td>100(\\.00)?</td>\\s*<td>50(\\.00)?</td>\\s*<td>50(\\.00)?</td>", page);
+        Assert.Matches("005 Child " + tag + "</td>\\s*<td>40(\\.00)?</td>\\s*<td>30(\\.00)?</td>\\s*<td>75(\\.00)?</td>", page);
+    }
+
+    [Fact]
+    public async Task TargetOnAIDReportSaysSoWhenNoTargetFallsInTheDates()
+    {
+        var tag = Tag();
+        var id = ClaimsScheme(tag).ToString();
+        using var browser = await Screen("35.000", "1057.000", "TargetOnAIDReport.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlScheme"), ("ddlScheme", id));
+        var page = await browser.Post("btnGo", ("ddlScheme", id), ("ddlBeneficiary", "P" + tag), ("txtFromDate", "01-Jun-2026"), ("txtToDate", "30-Jun-2026"));
+        Assert.Contains("Data not found", page);
+    }
+
+    static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    [Fact]
+    public async Task NonReplenishmentReportListsTheOutletsNotBilledInThePeriod()
+    {
+        var tag = Tag();
+        string executive = Id15(), lapsed = Id15(), billed = Id15(), never = Id15();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1); INSERT INTO PUSER (UserId, Name, IsActive) VALUES (@Id, @Name, 1);" +
+            " INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Admin)", ("@Id", executive), ("@Name", "005 Executive " + tag), ("@Admin", Admin));
+        foreach (var (outlet, name) in new[] { (lapsed, "005 Lapsed " + tag), (billed, "005 Billed " + tag), (never, "005 Never " + tag) })
+            Run("INSERT INTO PCustomer (CustomerId, Party, Area) VALUES (@Id, @Name, 'Pune'); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@Id, '1', @User)",
+                ("@Id", outlet), ("@Name", name), ("@User", executive));
+        Run("INSERT INTO Sales (CustomerId, VoucherDate, SaleQuantity) VALUES (@Lapsed, '2025-12-05', 3), (@Billed, '2025-11-02', 1), (@Billed, '2026-01-12', 2)", ("@Lapsed", lapsed), ("@Billed", billed));
+        using var browser = await Screen("35.000", "1058.000", "NonReplenishmentReport.aspx");
+        Assert.Contains(">005 Executive " + tag + "<", browser.Html);
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"), ("ddlExecutive", executive), ("rbnOutlet", "Previous"));
+        Assert.Matches("<td>" + lapsed + "</td><td>005 Lapsed " + tag + "</td><td>Pune</td><td>05 Dec 2025</td><td>57</td>", page);
+        Assert.DoesNotContain("005 Billed " + tag, page);
+        Assert.DoesNotContain("005 Never " + tag, page);
+    }
+
+    [Fact]
+    public async Task NonReplenishmentReportAsksForTheDates()
+    {
+        using var browser = await Screen("35.000", "1058.000", "NonReplenishmentReport.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", ""));
+        Assert.Contains("Please select date", page);
+    }
+
+    [Fact]
+    public async Task SelrarenNewPartyListsTheSalesmansUnlinkedNewOutlets()
+    {
+        var tag = Tag();
+        var salesman = Id15();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Admin)",
+            ("@Id", salesman), ("@Name", "005 Salesman " + tag), ("@Admin", Admin));
+        var route = Convert.ToInt32(Run("INSERT INTO RouteMaster (Name) VALUES (@Name); SELECT Id FROM RouteMaster WHERE Name = @Name", ("@Name", "005 Route " + tag)));
+        Run("INSERT INTO SelrarenNewParty (partyid, outletName, ownersName, userid, addedon, targetId, bitId, image) VALUES" +
+            " (@Tag, @New, 'Owner', @User, '2026-01-05', '', @Route, 'jpg'), (@Tag, @Linked, 'Owner', @User, '2026-01-06', '000000000000009', @Route, '')",
+            ("@Tag", tag), ("@New", "005 New " + tag), ("@Linked", "005 Linked " + tag), ("@User", long.Parse(salesman)), ("@Route", route));
+        using var browser = await Screen("20.000", "1059.000", "SelrarenNewParty.aspx");
+        Assert.Contains(">005 Salesman " + tag + "<", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlUserName"), ("ddlUserName", salesman));
+        Assert.Contains(">005 Route " + tag + "<", page);
+        page = await browser.Post("btnGo", ("ddlUserName", salesman), ("ddlRoute", route.ToString()), ("rbnType", "Not Linked"));
+        Assert.Contains("<td>005 New " + tag + "</td>", page);
+        Assert.Contains("lnkNewPartyImg_", page);
+        Assert.DoesNotContain("005 Linked " + tag, page);
+    }
+
+    [Fact]
+    public async Task SelrarenNewPartySaysSoWhenTheSalesmanHasNoLinkedOutlet()
+    {
+        var tag = Tag();
+        var salesman = Id15();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Admin)",
+            ("@Id", salesman), ("@Name", "005 Salesman " + tag), ("@Admin", Admin));
+        var route = Convert.ToInt32(Run("INSERT INTO RouteMaster (Name) VALUES (@Name); SELECT Id FROM RouteMaster WHERE Name = @Name", ("@Name", "005 Route " + tag)));
+        Run("INSERT INTO SelrarenNewParty (partyid, outletName, userid, targetId, bitId) VALUES (@Tag, @New, @User, '', @Route)",
+            ("@Tag", tag), ("@New", "005 New " + tag), ("@User", long.Parse(salesman)), ("@Route", route));
+        using var browser = await Screen("20.000", "1059.000", "SelrarenNewParty.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlUserName"), ("ddlUserName", salesman));
+        var page = await browser.Post("btnGo", ("ddlUserName", salesman), ("ddlRoute", route.ToString()), ("rbnType", "Linked"));
+        Assert.Contains("Data not found!", page);
+    }
+
+    [Fact]
+    public async Task CustomerLinkAutoSuggestsThePastLinkOfTheSameLicence()
+    {
+        var tag = Tag();
+        string oldDist = Id15(), newDist = Id15(), target = Id15();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@Old, '005 Old'), (@New, @NewName);" +
+            " INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@New, '1', @Admin);" +
+            " INSERT INTO PCustomer (CustomerId, Party) VALUES (@Target, @Party);" +
+            " INSERT INTO CustomerLog (DistributorId, Code, Name, LicenceNumber, TargetId, FromDate, ToDate) VALUES (@Old, 'C1', @Shop, @Licence, @Target, '2025-01-01', '2026-01-15');" +
+            " INSERT INTO CustomerLink (DistributorId, Code, Name, LicenceNo, TargetId) VALUES (@New, 'N1', @Shop, @Licence, '')",
+            ("@Old", oldDist), ("@New", newDist), ("@NewName", "005 New Dist " + tag), ("@Admin", Admin), ("@Target", target),
+            ("@Party", "005 Party " + tag), ("@Shop", "005 Shop " + tag), ("@Licence", "L" + tag));
+        using var browser = await Screen("20.000", "9050.000", "CustomerLinkAuto.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"));
+        Assert.Contains("GetCustomerLogDetails(&quot;" + oldDist + "&quot;,&quot;C1&quot;)", page.Replace("\"", "&quot;"));
+        Assert.Contains(">005 Party " + tag + "<", page);
+        var details = await browser.PostBody("CustomerLinkAuto.aspx/CustomerLogDetails", "application/json; charset=utf-8",
+            "{\"distId\":\"" + oldDist + "\",\"custCode\":\"C1\"}");
+        Assert.Contains("005 New Dist " + tag, details);
+        Assert.Contains("matchpercentage", details);
+    }
+
+    [Fact]
+    public async Task CustomerLinkAutoAsksForTheFromDate()
+    {
+        using var browser = await Screen("20.000", "9050.000", "CustomerLinkAuto.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", ""));
+        Assert.Contains("From date is required", page);
+    }
+
+    static string Box(string html, string grid, string box, string text) => System.Text.RegularExpressions.Regex.Match(html,
+        "name=\"(" + grid + "\\$[^\"]+\\$" + box + ")\"(?:(?!<tr).)*?>" + text + "<", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+
+    [Fact]
+    public async Task DefaultDistributorMakesTheDistributorTheCustomersDefaultForTheItem()
+    {
+        var tag = Tag();
+        string top = Id15(), area = Id15(), dist = Id15(), customer = Id15(), item = Id15(), division = Id15();
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@Admin, @Top); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@Area, 'Pune', @Top + ',' + @Area);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, Area) VALUES (@Dist, @DistName, @Area, 'Pune');" +
+            " INSERT INTO PCustomer (CustomerId, Party) VALUES (@Customer, @Party); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@Customer, @Division, @Admin);" +
+            " INSERT INTO PItem (ItemId, Item, DivisionId) VALUES (@Item, @ItemName, @Division)",
+            ("@Admin", Admin), ("@Top", top), ("@Area", area), ("@Dist", dist), ("@DistName", "005 Dist " + tag), ("@Customer", customer),
+            ("@Party", "005 Cust " + tag), ("@Division", division), ("@Item", item), ("@ItemName", "005 Item " + tag));
+        using var browser = await Screen("20.000", "9051.000", "DefaultDistributor.aspx");
+        Assert.Contains(">005 Dist " + tag + ", Pune<", browser.Html);
+        await browser.Post("btnCustomerGo", ("ddlDistributor", dist));
+        var page = await browser.Post("btnItemGo", ("ddlDistributor", dist));
+        string customerBox = Box(page, "grdCustomer", "chkBoxCustomer", "005 Cust " + tag), itemBox = Box(page, "grdItem", "chkBoxItem", "005 Item " + tag);
+        Assert.NotEqual("", customerBox);
+        Assert.NotEqual("", itemBox);
+        page = await browser.Post("btnSave", ("ddlDistributor", dist), ("txtFromDt", "01-Feb-2026"), (customerBox, "on"), (itemBox, "on"));
+        Assert.Contains("1 default distributor rows saved successfully!", page);
+        Assert.Equal(dist, Run("SELECT DistributorId FROM DefaultDistributor WHERE CustomerId = @C AND ItemId = @I AND ToDate IS NULL", ("@C", customer), ("@I", item)));
+    }
+
+    [Fact]
+    public async Task DefaultDistributorAsksForTheDistributor()
+    {
+        using var browser = await Screen("20.000", "9051.000", "DefaultDistributor.aspx");
+        var page = await browser.Post("btnSave", ("txtFromDt", "01-Feb-2026"));
+        Assert.Contains("Please select Distributor", page);
+    }
 }

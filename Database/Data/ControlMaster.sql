@@ -70,3 +70,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1131.000, 'Update Graph Setting', 0, 'UpdateGraphSetting.aspx', '60.0131.00', '122,122,122', 60, 'Graph Setting', 'Choose the three classifications sales are posted under', '')
 -- Part 012's screen (1120-1129).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1120.000, 'Upload Files', 0, 'UploadFiles.aspx', '30.0120.00', '96,60,186', 30, 'Upload Files', 'Put files in the import folder', '')
+-- Part 017: Asset Vendor (Masters), the popup that adds, edits and deletes an ASSETVENDORMASTER row (?ID=, empty
+-- for a new vendor); 'AssetVendorMaster - Add/Edit/Delete' are the rights that enable its buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1170.000, 'Asset Vendor', 0, 'AssetVendorInfo.aspx?ID=', '10.0170.00', '0,153,188', 10, 'Asset Vendor', 'Add, edit or delete an asset vendor', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1171.000, 'AssetVendorMaster - Add', 0, NULL, '10.0170.01', '', NULL, 'AssetVendorMaster - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1172.000, 'AssetVendorMaster - Edit', 0, NULL, '10.0170.02', '', NULL, 'AssetVendorMaster - Edit', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1173.000, 'AssetVendorMaster - Delete', 0, NULL, '10.0170.03', '', NULL, 'AssetVendorMaster - Delete', '', '')

@@ -27,8 +27,9 @@ public class Part009Tests
     // A branch, two divisions and an item linked to the branch under the first division.
     static (string Branch, string Division, string Other, string Item) MakeData()
     {
-        var tag = "009" + Guid.NewGuid().ToString("N").Substring(0, 11).ToUpperInvariant();
-        string branch = tag + "B", division = tag + "D", other = tag + "E", item = tag + "I";
+        // Digits only, a number that fits an int: pages compute max(Id) + 1 of SubGroupMaster with Convert.ToInt32.
+        var tag = "000001" + Random.Shared.Next(10000000, 99999999);
+        string branch = tag + "1", division = tag + "2", other = tag + "3", item = tag + "4";
         using var conn = Db();
         Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'BRANCH', @Name, @Id)", ("@Id", branch), ("@Name", "Branch " + tag));
         Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'DIVISION', @Name, 'DA')", ("@Id", division), ("@Name", "Div A " + tag));

@@ -116,6 +116,7 @@ public partial class RouteDetails : System.Web.UI.Page
                             exp.WriteToLog("RouteDetails.aspx.cs :Page_Load while binding data to controls ", ex.Message);
                         }
                     }
+                    rea.Close();
 
                     DataSet data = objGen.FillDictionary(strConn, "select  RouteID,RouteAreaID,InsertDate from RouteAreaMapping where RouteId = '" + (Request.QueryString["id"] ?? "").Replace("'", "''") + "'");
                         if (data.Tables.Count > 0)

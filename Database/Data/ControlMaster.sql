@@ -70,3 +70,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1131.000, 'Update Graph Setting', 0, 'UpdateGraphSetting.aspx', '60.0131.00', '122,122,122', 60, 'Graph Setting', 'Choose the three classifications sales are posted under', '')
 -- Part 012's screen (1120-1129).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1120.000, 'Upload Files', 0, 'UploadFiles.aspx', '30.0120.00', '96,60,186', 30, 'Upload Files', 'Put files in the import folder', '')
+-- Part 018: Route Details (Masters), a route and the areas it runs through; ?id= empty makes a new one. Its rights
+-- ('Route - Add' …) go into the user's RoleAccess.XML, which enables its buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1180.000, 'Route Details', 0, 'RouteDetails.aspx?id=', '10.0180.00', '0,153,188', 10, 'Route', 'A route and the areas it runs through', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1181.000, 'Route - Add', 0, NULL, '10.0180.01', '', NULL, 'Route - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1182.000, 'Route - Update', 0, NULL, '10.0180.02', '', NULL, 'Route - Update', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1183.000, 'Route - Delete', 0, NULL, '10.0180.03', '', NULL, 'Route - Delete', '', '')

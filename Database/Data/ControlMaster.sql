@@ -82,3 +82,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1171.000, 'AssetVendorMaster - Add', 0, NULL, '10.0170.01', '', NULL, 'AssetVendorMaster - Add', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1172.000, 'AssetVendorMaster - Edit', 0, NULL, '10.0170.02', '', NULL, 'AssetVendorMaster - Edit', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1173.000, 'AssetVendorMaster - Delete', 0, NULL, '10.0170.03', '', NULL, 'AssetVendorMaster - Delete', '', '')
+-- Part 018: Route Details (Masters), a route and the areas it runs through; ?id= empty makes a new one. Its rights
+-- ('Route - Add' …) go into the user's RoleAccess.XML, which enables its buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1180.000, 'Route Details', 0, 'RouteDetails.aspx?id=', '10.0180.00', '0,153,188', 10, 'Route', 'A route and the areas it runs through', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1181.000, 'Route - Add', 0, NULL, '10.0180.01', '', NULL, 'Route - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1182.000, 'Route - Update', 0, NULL, '10.0180.02', '', NULL, 'Route - Update', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1183.000, 'Route - Delete', 0, NULL, '10.0180.03', '', NULL, 'Route - Delete', '', '')

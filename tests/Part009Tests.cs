@@ -61,7 +61,7 @@ public class Part009Tests
         var (branch, division, other, item) = MakeData();
         using var browser = await OpenPage(branch, division, item);
         Assert.Contains("Branch " + branch.Substring(0, 14), browser.Html);
-        Assert.Contains("Item " + item.Substring(0, 14), browser.Html);
+        Assert.Contains("Item " + branch, browser.Html);  // MakeData names the item after the branch id
         Assert.Contains($"selected=\"selected\" value=\"{division}\"", browser.Html);
 
         // The item already has a link at this branch: the page asks before overwriting it, and the

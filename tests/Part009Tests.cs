@@ -72,7 +72,7 @@ public class Part009Tests
         using var conn = Db();
         Assert.Equal(other, Run(conn, "SELECT DivisionId FROM BranchDivisionItem WHERE BranchId = @B AND ItemId = @I", ("@B", branch), ("@I", item)));
         Assert.Equal(1, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM BranchDivisionItem WHERE BranchId = @B AND ItemId = @I", ("@B", branch), ("@I", item))));
-        Assert.Equal($"{other}|Div B {other.Substring(0, 14)}|DB", Run(conn, "SELECT DivisionId + '|' + Division + '|' + DivisionAlias FROM PItem WHERE ItemId = @I", ("@I", item)));
+        Assert.Equal($"{other}|Div B {branch}|DB", Run(conn, "SELECT DivisionId + '|' + Division + '|' + DivisionAlias FROM PItem WHERE ItemId = @I", ("@I", item)));
     }
 
     [Fact]

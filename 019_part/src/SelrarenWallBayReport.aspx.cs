@@ -89,9 +89,9 @@ public partial class SelrarenWallBayReport : System.Web.UI.Page
             string strPrevYear = string.Empty;
             System.Data.DataTable dtImport = new System.Data.DataTable();
 
-            userid = Request.QueryString["userid"].ToString();
-            strAssetId = Request.QueryString["assetid"].ToString();
-            strcustomerId = Request.QueryString["outletid"].ToString();
+            userid = Request.QueryString["userid"] ?? "";
+            strAssetId = Request.QueryString["assetid"] ?? "";
+            strcustomerId = Request.QueryString["outletid"] ?? "";
             for (int i = strcustomerId.Length; i < 15; i++)
             {
                 strcustomerId = "0" + strcustomerId;

@@ -71,3 +71,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 012's screen (1120-1129).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1120.000, 'Upload Files', 0, 'UploadFiles.aspx', '30.0120.00', '96,60,186', 30, 'Upload Files', 'Put files in the import folder', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1110.000, 'Retail Master Listing', 0, 'RetailMasterListingReport.aspx', '35.0110.00', '227,162,26', 35, 'Retail Master Listing', 'The retailers, filtered by their groups and creation dates', '')
+-- Part 019's screen (1190-1199).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1190.000, 'Wall Bay Report', 0, 'SelrarenWallBayReport.aspx', '35.0190.00', '227,162,26', 35, 'Wall Bay Report', 'An outlet''s wall bay and its sales month by month', '')

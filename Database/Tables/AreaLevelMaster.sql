@@ -2,5 +2,7 @@ CREATE TABLE AreaLevelMaster (
     AreaId varchar(15) NOT NULL PRIMARY KEY,
     Area varchar(100) NULL,
     RegionId varchar(15) NULL,
-    Region varchar(100) NULL
+    Region varchar(100) NULL,
+    City varchar(100) NULL,
+    State varchar(100) NULL
 )

@@ -6,5 +6,6 @@ CREATE TABLE AssetMaster (
     AssetStatus varchar(15) NULL,
     UserId varchar(15) NULL,
     Imei varchar(50) NULL,
-    IsActive bit NULL
+    IsActive bit NULL,
+    AssetNo varchar(50) NULL
 )

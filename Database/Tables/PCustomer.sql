@@ -26,5 +26,6 @@ CREATE TABLE PCustomer (
     OctroiZoneId varchar(15) NULL,
     DefaultDistributorId varchar(15) NULL,
     CreationDate datetime NULL,
-    IsActive bit NULL
+    IsActive bit NULL,
+    UserId varchar(15) NULL
 )

@@ -104,6 +104,8 @@ public class Login : System.Web.UI.Page
                 object diffImport = new OdbcCommand("select name from settings where id='IsDifferentialImport'", conn).ExecuteScalar();
                 Session["flagIsDiffImport"] = diffImport != null && diffImport != DBNull.Value && bool.Parse(diffImport.ToString());
                 Session["IPAddress"] = Request.UserHostAddress;
+                // Whether the export pages write their sheets through the Excel object (the setting, as they read it).
+                Session["IsExcel"] = Convert.ToString(new OdbcCommand("select name from settings where id='USEEXCELOBJECT'", conn).ExecuteScalar());
                 // The values the screens read that UserCombo (the user's area), the division choice
                 // ("": all divisions) and the master page (the item classification criterion) set.
                 OdbcCommand areaCmd = new OdbcCommand("select AreaId from UserMaster where id=?", conn);

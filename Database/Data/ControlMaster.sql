@@ -88,3 +88,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1181.000, 'Route - Add', 0, NULL, '10.0180.01', '', NULL, 'Route - Add', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1182.000, 'Route - Update', 0, NULL, '10.0180.02', '', NULL, 'Route - Update', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1183.000, 'Route - Delete', 0, NULL, '10.0180.03', '', NULL, 'Route - Delete', '', '')
+-- Part 021's screen (1210-1219).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1210.000, 'Batch Wise Stock and Sales Report', 0, 'batchwisestockandsalesreport.aspx', '35.0210.00', '227,162,26', 35, 'Batch Wise Stock and Sales', 'Opening, purchases, sales and closing stock of each batch', '')

@@ -327,6 +327,8 @@ namespace Microsoft.Office.Interop.Excel
                     for (int r = 0; r < Math.Min(R2 - R1 + 1, a.GetLength(0)); r++)
                         for (int c = 0; c < Math.Min(C2 - C1 + 1, a.GetLength(1)); c++) S.Ws.Cells[R1 + r, C1 + c].Value = a.GetValue(lr + r, lc + c);
                 }
+                else if (a != null)  // a 1-D array is one row, as Excel takes it: each row of the range gets it
+                    for (int r = R1; r <= R2; r++) for (int c = 0; c < Math.Min(C2 - C1 + 1, a.Length); c++) S.Ws.Cells[r, C1 + c].Value = a.GetValue(a.GetLowerBound(0) + c);
                 else for (int r = R1; r <= R2; r++) for (int c = C1; c <= C2; c++) S.Ws.Cells[r, c].Value = value;
             }
         }

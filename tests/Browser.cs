@@ -20,6 +20,16 @@ public class Browser : IDisposable
         return await Send(request);
     }
 
+    // A file the page links to (an export), as bytes, with the Referer of the current page.
+    public async Task<byte[]> Download(string path)
+    {
+        var request = new HttpRequestMessage(HttpMethod.Get, new Uri(Url, path));
+        request.Headers.Referrer = Url;
+        using var response = await http.SendAsync(request);
+        response.EnsureSuccessStatusCode();
+        return await response.Content.ReadAsByteArrayAsync();
+    }
+
     // Posts the current page's form with its inputs, the given values and the button that was clicked.
     public async Task<string> Post(string button, params (string Name, string Value)[] values)
     {

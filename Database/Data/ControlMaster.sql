@@ -90,3 +90,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1183.000, 'Route - Delete', 0, NULL, '10.0180.03', '', NULL, 'Route - Delete', '', '')
 -- Part 019's screen (1190-1199).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1190.000, 'Wall Bay Report', 0, 'SelrarenWallBayReport.aspx', '35.0190.00', '227,162,26', 35, 'Wall Bay Report', 'An outlet''s wall bay and its sales month by month', '')
+-- Part 021's screen (1210-1219).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1210.000, 'Batch Wise Stock and Sales Report', 0, 'batchwisestockandsalesreport.aspx', '35.0210.00', '227,162,26', 35, 'Batch Wise Stock and Sales', 'Opening, purchases, sales and closing stock of each batch', '')

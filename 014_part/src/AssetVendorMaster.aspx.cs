@@ -192,9 +192,8 @@ public partial class AssetVendorMaster : System.Web.UI.Page
 
             dgVendor.DataSource = dSet.Tables["AssetVendorMaster"];
             dgVendor.DataBind();
-            // The result is not used here; the export reads the criteria back from
-            // Session["VendorCriteria"].
-            string strCriteria = genClass.GetFilterString(strName, strAlias,"VendorCriteria");
+            // The export reads the criteria back from Session["VendorCriteria"].
+            genClass.GetFilterString(strName, strAlias,"VendorCriteria");
             Session["ErrorPosition"] = "After the function dgVendor.DataBind()";
             if (dgVendor.Items.Count != 0)
             {

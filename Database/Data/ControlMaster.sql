@@ -66,3 +66,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 009: Edit Branch Division Item (Linking), the popup that moves an item's branch link to another division; it
 -- opens on the BranchId, DivisionId and ItemId of the link in its address (empty from the menu).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1090.000, 'Edit Branch Division Item', 0, 'EditBranchDivisionItem.aspx?BranchId=&DivisionId=&ItemId=', '20.0090.00', '0,138,0', 20, 'Branch Division Item', 'Move an item''s branch link to another division', '')
+-- Part 014: Asset Vendor Master (Masters), the vendors of assets found by name and alias.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1140.000, 'Asset Vendor Master', 0, 'AssetVendorMaster.aspx', '10.0140.00', '0,153,188', 10, 'Asset Vendor', 'Find asset vendors by name and alias', '')

@@ -1,0 +1,59 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 014's screens, each opened from the menu (Database/Data/ControlMaster.sql, 1140-1149). No page in the build
+// makes what these screens read, so the tests write it to the database stand-in.
+public class Part014Tests
+{
+    const string Admin = "000000000000001";
+
+    static SqlConnection Db()
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        return conn;
+    }
+
+    static object Run(string sql, params (string Name, object Value)[] values)
+    {
+        using var conn = Db();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        return cmd.ExecuteScalar();
+    }
+
+    static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    // Logs in as admin and opens a screen from its group's tile on the menu.
+    static async Task<Browser> Screen(string group, string id, string url)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
+        await browser.Open(url);
+        return browser;
+    }
+
+    [Fact]
+    public async Task AssetVendorMasterFindsTheVendorsByNameAndAlias()
+    {
+        var tag = "014V" + Tag();
+        Run("INSERT INTO AssetVendorMaster (Id, VendorName, VendorAlias) VALUES (@Id, @Name, 'ALPHA')", ("@Id", NewId()), ("@Name", tag + " One"));
+        Run("INSERT INTO AssetVendorMaster (Id, VendorName, VendorAlias) VALUES (@Id, @Name, 'BETA')", ("@Id", NewId()), ("@Name", tag + " Two"));
+        using var browser = await Screen("10.000", "1140.000", "AssetVendorMaster.aspx");
+        var page = await browser.Post("btSearch", ("txtVendorName", tag));
+        Assert.Contains(tag + " One", page);
+        Assert.Contains(tag + " Two", page);
+        page = await browser.Post("btSearch", ("txtVendorName", tag), ("txtVendorAlias", "BE"));
+        Assert.DoesNotContain(tag + " One", page);
+        Assert.Contains(tag + " Two", page);
+    }
+}

@@ -56,4 +56,34 @@ public class Part014Tests
         Assert.DoesNotContain(tag + " One", page);
         Assert.Contains(tag + " Two", page);
     }
+
+    [Fact]
+    public async Task ProgressBar2ShowsItsPanel()
+    {
+        using var browser = await Screen("60.000", "1141.000", "ProgressBar2.aspx");
+        Assert.Contains("id=\"Form1\"", browser.Html);
+        Assert.Contains("Please wait...", browser.Html);
+    }
+
+    [Fact]
+    public async Task FrmUserDeleteLinksHandsTheSalesmansCustomersOnAndDeletesHim()
+    {
+        var tag = Tag();
+        string parent = NewId(), user = NewId(), other = NewId(), customer = NewId(), division = NewId();
+        foreach (var (id, name) in new[] { (parent, "Parent"), (user, "Leaving"), (other, "Other") })
+            Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", id), ("@Name", $"014 {name} {tag}"));
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 3, 1)", ("@Id", customer), ("@Name", "014 Customer " + tag));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'DIVISION', @Name, 'D')", ("@Id", division), ("@Name", "014 Division " + tag));
+        Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@U, @P)", ("@U", user), ("@P", parent));
+        Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@U, @P)", ("@U", other), ("@P", parent));
+        Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@C, @D, @U)", ("@C", customer), ("@D", division), ("@U", user));
+        using var browser = await Screen("60.000", "1142.000", "frmUserDeleteLinks.aspx?userId=");
+        var page = await browser.Open("frmUserDeleteLinks.aspx?userId=" + user);
+        Assert.Equal(0, Convert.ToInt32(Run("SELECT COUNT(*) FROM UserMaster WHERE Id = @Id", ("@Id", user))));
+        Assert.Equal(parent, Run("SELECT UserId FROM CustomerDivisionSalesman WHERE CustomerId = @C", ("@C", customer)));
+        Assert.Contains("014 Division " + tag, page);
+        var select = System.Text.RegularExpressions.Regex.Match(page, "<select name=\"([^\"]*ddlNewUser)\"").Groups[1].Value;
+        await browser.Post("btnUpdate", (select, other));
+        Assert.Equal(other, Run("SELECT UserId FROM CustomerDivisionSalesman WHERE CustomerId = @C", ("@C", customer)));
+    }
 }

@@ -457,7 +457,7 @@ public class OrganizationTree
             cmd = new OdbcCommand(query, conn);
             cmd.Parameters.AddWithValue("@UserId", childId.Trim());
             reader = cmd.ExecuteReader();
-            reader.Read();
+            if (reader.Read())
             parentId = reader.GetValue(reader.GetOrdinal("parentId")).ToString();
             HttpContext.Current.Session["ErrorPosition"] = "After ExecuteReader";
         }

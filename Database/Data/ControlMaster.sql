@@ -68,3 +68,8 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1090.000, 'Edit Branch Division Item', 0, 'EditBranchDivisionItem.aspx?BranchId=&DivisionId=&ItemId=', '20.0090.00', '0,138,0', 20, 'Branch Division Item', 'Move an item''s branch link to another division', '')
 -- Part 014: Asset Vendor Master (Masters), the vendors of assets found by name and alias.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1140.000, 'Asset Vendor Master', 0, 'AssetVendorMaster.aspx', '10.0140.00', '0,153,188', 10, 'Asset Vendor', 'Find asset vendors by name and alias', '')
+-- Part 014: Progress Bar (Administration), the progress panel page; it has no server-side behaviour of its own.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1141.000, 'Progress Bar', 0, 'ProgressBar2.aspx', '60.0141.00', '122,122,122', 60, 'Progress Bar', 'The progress panel', '')
+-- Part 014: Delete User Links (Administration): deletes the salesman in its address (userId) with his links,
+-- hands his customers' divisions to his parent, and lets them be given to another salesman under that parent.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1142.000, 'Delete User Links', 0, 'frmUserDeleteLinks.aspx?userId=', '60.0142.00', '122,122,122', 60, 'Delete User Links', 'Delete a salesman and hand his customers on', '')

@@ -86,4 +86,31 @@ public class Part014Tests
         await browser.Post("btnUpdate", (select, other));
         Assert.Equal(other, Run("SELECT UserId FROM CustomerDivisionSalesman WHERE CustomerId = @C", ("@C", customer)));
     }
+
+    [Fact]
+    public async Task DSRvsPurchasesReportSetsEachDealersSalesAgainstItsPurchases()
+    {
+        var tag = "014D" + Tag();
+        string franchise = NewId(), area = NewId(), region = NewId(), dealer = NewId(), item = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, 'DIVISION', @Name)", ("@Id", franchise), ("@Name", tag + " Paints"));
+        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@A, @AN, @R, @RN)", ("@A", area), ("@AN", tag + " Area"), ("@R", region), ("@RN", tag + " North"));
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@Id, @Name, 'E014', @A, 1)", ("@Id", dealer), ("@Name", tag + " Dealer"), ("@A", area));
+        Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@D, @F, @U)", ("@D", dealer), ("@F", franchise), ("@U", Admin));
+        Run("INSERT INTO PItem (ItemId, Item, DivisionId, Major, IsActive) VALUES (@Id, @Id, @F, @M, 1)", ("@Id", item), ("@F", franchise), ("@M", tag + " Tins"));
+        Run("INSERT INTO Purchases (DistributorId, VoucherNumber, VoucherDate, ItemId, PurchaseQuantity) VALUES (@D, @V, '20240304', @I, 20)", ("@D", dealer), ("@V", NewId()), ("@I", item));
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@D, @V, '20240310', @I, 8)", ("@D", dealer), ("@V", NewId()), ("@I", item));
+        using var browser = await Screen("35.000", "1143.000", "DSRvsPurchasesReport.aspx");
+        Assert.Contains($"<option value=\"{region}\">{tag} North</option>", browser.Html);
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"), ("ddlRegion", region), ("ddlFranchise", franchise));
+        var row = System.Text.RegularExpressions.Regex.Match(page, "<tr>(?:(?!</tr>).)*" + tag + " Dealer(?:(?!</tr>).)*</tr>", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
+        Assert.Contains(tag + " Tins", row);
+        Assert.Matches("<td>8(\\.0+)?</td><td>20(\\.0+)?</td><td>-12(\\.0+)?</td>", row);
+    }
+
+    [Fact]
+    public async Task DSRvsPurchasesReportAsksForBothDates()
+    {
+        using var browser = await Screen("35.000", "1143.000", "DSRvsPurchasesReport.aspx");
+        Assert.Contains("Please select from date and to date..", await browser.Post("btnGo", ("txtFromDate", "01-Mar-2024")));
+    }
 }

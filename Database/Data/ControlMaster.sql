@@ -73,3 +73,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 014: Delete User Links (Administration): deletes the salesman in its address (userId) with his links,
 -- hands his customers' divisions to his parent, and lets them be given to another salesman under that parent.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1142.000, 'Delete User Links', 0, 'frmUserDeleteLinks.aspx?userId=', '60.0142.00', '122,122,122', 60, 'Delete User Links', 'Delete a salesman and hand his customers on', '')
+-- Part 014: DSR vs Purchases Report (Reports): each dealer's sales report quantity against its purchases.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1143.000, 'DSR vs Purchases Report', 0, 'DSRvsPurchasesReport.aspx', '35.0143.00', '255,140,0', 35, 'DSR vs Purchases', 'Dealers'' sales reports against their purchases', '')

@@ -113,4 +113,35 @@ public class Part014Tests
         using var browser = await Screen("35.000", "1143.000", "DSRvsPurchasesReport.aspx");
         Assert.Contains("Please select from date and to date..", await browser.Post("btnGo", ("txtFromDate", "01-Mar-2024")));
     }
+
+    // Two divisions of the test's own, the second moved above the first; the order is saved and written into the
+    // item of the second division as its label ({sequence}name).
+    [Fact]
+    public async Task ClientwiseClassificationSequenceSavesTheOrderAndLabelsTheItems()
+    {
+        var tag = "014C" + Tag();
+        string first = NewId(), second = NewId(), item = NewId();
+        Run("IF NOT EXISTS (SELECT 1 FROM GroupApplicability WHERE GroupID = 'DIVISION' AND Applicable = 'ITEM') INSERT INTO GroupApplicability (GroupID, Applicable) VALUES ('DIVISION', 'ITEM')");
+        Run("INSERT INTO ItemMaster (Id) VALUES (@Id)", ("@Id", item));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, 'DIVISION', @Name)", ("@Id", first), ("@Name", tag + " A"));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, 'DIVISION', @Name)", ("@Id", second), ("@Name", tag + " B"));
+        Run("INSERT INTO PItem (ItemId, Item, DivisionId, IsActive) VALUES (@Id, @Id, @D, 1)", ("@Id", item), ("@D", second));
+        using var browser = await Screen("10.000", "1144.000", "ClientwiseClassificationSequence.aspx");
+        Assert.Contains("<option value=\"DIVISION\">DIVISION</option>", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlApplicableFor"), ("ddlApplicableFor", "PITEM")));
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlClassification"), ("ddlClassification", "DIVISION"));
+        Assert.True(page.IndexOf(tag + " A") < page.IndexOf(tag + " B"));  // by name until an order is saved
+        page = await browser.Post("btnRowsUP", ("lstClassification", second));
+        Assert.True(page.IndexOf(tag + " B") < page.IndexOf(tag + " A"));
+        Assert.Contains("Records updated successFully", await browser.Post("btnUpdate"));
+        int Sequence(string id) => Convert.ToInt32(Run("SELECT Sequence FROM ClassificationSequence WHERE Classification = 'DIVISION' AND ClassificationID = @Id AND ClientID IS NULL", ("@Id", id)));
+        Assert.Equal(Sequence(first) - 1, Sequence(second));
+        Assert.Matches("^\\{[0-9]+\\}" + tag + " B$", (string)Run("SELECT DivisionSequence FROM PItem WHERE ItemId = @Id", ("@Id", item)));
+    }
+
+    [Fact]
+    public async Task ClientwiseClassificationSequenceAsksForAClassification()
+    {
+        using var browser = await Screen("10.000", "1144.000", "ClientwiseClassificationSequence.aspx");
+        Assert.Contains("Please select Classification", await browser.Post("btnUpdate"));
+    }
 }

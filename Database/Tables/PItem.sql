@@ -12,5 +12,7 @@ CREATE TABLE PItem (
     MinorId varchar(15) NULL,
     Minor varchar(100) NULL,
     IsActive bit NULL,
-    ClassificationId varchar(15) NULL
+    ClassificationId varchar(15) NULL,
+    DivisionSequence varchar(100) NULL,
+    DivisionAliasSequence varchar(100) NULL
 )

@@ -1,0 +1,3 @@
+CREATE TABLE CustomerMaster (
+    Id varchar(15) NOT NULL PRIMARY KEY
+)

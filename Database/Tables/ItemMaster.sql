@@ -1,0 +1,3 @@
+CREATE TABLE ItemMaster (
+    Id varchar(15) NOT NULL PRIMARY KEY
+)

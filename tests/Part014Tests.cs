@@ -121,6 +121,8 @@ public class Part014Tests
     {
         var tag = "014C" + Tag();
         string first = NewId(), second = NewId(), item = NewId();
+        // A saved order lists only the values saved in it: start from none, so the new divisions are listed.
+        Run("DELETE FROM ClassificationSequence WHERE Classification = 'DIVISION' AND ClientID IS NULL");
         Run("IF NOT EXISTS (SELECT 1 FROM GroupApplicability WHERE GroupID = 'DIVISION' AND Applicable = 'ITEM') INSERT INTO GroupApplicability (GroupID, Applicable) VALUES ('DIVISION', 'ITEM')");
         Run("INSERT INTO ItemMaster (Id) VALUES (@Id)", ("@Id", item));
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, 'DIVISION', @Name)", ("@Id", first), ("@Name", tag + " A"));

@@ -260,7 +260,7 @@ public partial class SelsalixMiniSalesmanWorkingScoreCards : System.Web.UI.Page
             {
                 strQuery = "select distinct customerclassid, customerclass from pcustomer inner join (select distinct customerid as CustId from fnGetCustomersOnly('" + EscapeSql(strUserId) + "')) as Customers on PCustomer.CustomerId = Customers.CustId order by customerclass";
             }
-            DataSet dsCustomerClass = genClass.SearchRecord(connectionString, strQuery);
+            OdbcDataReader dsCustomerClass = genClass.SearchRecord(connectionString, strQuery);
 
             ddlCustomerClass.DataSource = dsCustomerClass;
             ddlCustomerClass.DataTextField = "customerclass";

@@ -1,8 +1,15 @@
--- The calendar the portal's month and year lists read: the first day of every month from 2015 to 2035.
-DECLARE @d datetime
+-- The calendar: every day from 2015 to 2035, with its month (the portal's month and year lists read these) and its
+-- place in the financial year, which starts in the month that the FIRSTMONTH setting names (4): the year
+-- ('2024-2025'), the month's order in it, its quarter (Q1-Q4) and half (Sem1, Sem2).
+DECLARE @d datetime, @FirstMonth int, @m int
 SET @d = '20150101'
+SET @FirstMonth = 4
 WHILE @d < '20360101'
 BEGIN
-    INSERT INTO PDate (Date, Month, FullMonthName, Year) VALUES (@d, MONTH(@d), DATENAME(month, @d), YEAR(@d))
-    SET @d = DATEADD(month, 1, @d)
+    SET @m = (MONTH(@d) - @FirstMonth + 12) % 12
+    INSERT INTO PDate (Date, Month, FullMonthName, Year, MonthName, MonthNameOrder, FYear, Quarter, Semister)
+    VALUES (@d, MONTH(@d), DATENAME(month, @d), YEAR(@d), LEFT(DATENAME(month, @d), 3), @m + 1,
+            CAST(YEAR(DATEADD(month, -@m, @d)) AS varchar(4)) + '-' + CAST(YEAR(DATEADD(month, -@m, @d)) + 1 AS varchar(4)),
+            'Q' + CAST(@m / 3 + 1 AS varchar(1)), 'Sem' + CAST(@m / 6 + 1 AS varchar(1)))
+    SET @d = DATEADD(day, 1, @d)
 END

@@ -10,5 +10,8 @@ CREATE TABLE PCustomer (
     CustomerSegmentId varchar(15) NULL,
     Area varchar(100) NULL,
     LICENCETYPE varchar(50) NULL,
-    LICENCENO varchar(50) NULL
+    LICENCENO varchar(50) NULL,
+    AreaId varchar(15) NULL,
+    CustomerClassId varchar(15) NULL,
+    CustomerClass varchar(100) NULL
 )

@@ -2,5 +2,10 @@ CREATE TABLE PDate (
     Date datetime NOT NULL PRIMARY KEY,
     Month int NULL,
     FullMonthName varchar(20) NULL,
-    Year int NULL
+    Year int NULL,
+    MonthName varchar(3) NULL,
+    MonthNameOrder int NULL,
+    FYear varchar(9) NULL,
+    Quarter varchar(2) NULL,
+    Semister varchar(4) NULL
 )

@@ -92,3 +92,16 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1190.000, 'Wall Bay Report', 0, 'SelrarenWallBayReport.aspx', '35.0190.00', '227,162,26', 35, 'Wall Bay Report', 'An outlet''s wall bay and its sales month by month', '')
 -- Part 021's screen (1210-1219).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1210.000, 'Batch Wise Stock and Sales Report', 0, 'batchwisestockandsalesreport.aspx', '35.0210.00', '227,162,26', 35, 'Batch Wise Stock and Sales', 'Opening, purchases, sales and closing stock of each batch', '')
+-- Part 014: Asset Vendor Master (Masters), the vendors of assets found by name and alias.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1140.000, 'Asset Vendor Master', 0, 'AssetVendorMaster.aspx', '10.0140.00', '0,153,188', 10, 'Asset Vendor', 'Find asset vendors by name and alias', '')
+-- Part 014: Progress Bar (Administration), the progress panel page; it has no server-side behaviour of its own.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1141.000, 'Progress Bar', 0, 'ProgressBar2.aspx', '60.0141.00', '122,122,122', 60, 'Progress Bar', 'The progress panel', '')
+-- Part 014: Delete User Links (Administration): deletes the salesman in its address (userId) with his links,
+-- hands his customers' divisions to his parent, and lets them be given to another salesman under that parent.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1142.000, 'Delete User Links', 0, 'frmUserDeleteLinks.aspx?userId=', '60.0142.00', '122,122,122', 60, 'Delete User Links', 'Delete a salesman and hand his customers on', '')
+-- Part 014: DSR vs Purchases Report (Reports): each dealer's sales report quantity against its purchases.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1143.000, 'DSR vs Purchases Report', 0, 'DSRvsPurchasesReport.aspx', '35.0143.00', '255,140,0', 35, 'DSR vs Purchases', 'Dealers'' sales reports against their purchases', '')
+-- Part 014: Classification Sequence (Masters): the order of a classification's values, written into the tables it applies to.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1144.000, 'Classification Sequence', 0, 'ClientwiseClassificationSequence.aspx', '10.0144.00', '0,153,188', 10, 'Classification Sequence', 'Order the values of a classification', '')
+-- Part 014: Executive Working Score Card (Reports): a salesman's days, beats and coverage in a period.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1145.000, 'Executive Working Score Card', 0, 'SelsalixMiniSalesmanWorkingScoreCards.aspx', '35.0145.00', '255,140,0', 35, 'Working Score Card', 'A salesman''s working days, beats and coverage', '')

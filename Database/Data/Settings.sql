@@ -29,3 +29,4 @@ INSERT INTO Settings (Id, Name) VALUES ('IsDifferentialImport', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('PriceListRate', 'MRP')
 -- The three classifications (GroupApplicability's GroupId) that prCreatePostedTransaction sums sales under.
 INSERT INTO Settings (Id, Name) VALUES ('GraphParameters', 'DIVISION,MAJOR,CUSTOMERGROUP')
+INSERT INTO Settings (Id, Name) VALUES ('PortalRegionSequence', '2')

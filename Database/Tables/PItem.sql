@@ -14,5 +14,7 @@ CREATE TABLE PItem (
     IsActive bit NULL,
     ClassificationId varchar(15) NULL,
     BrandId varchar(15) NULL,
-    Brand varchar(100) NULL
+    Brand varchar(100) NULL,
+    DivisionSequence varchar(100) NULL,
+    DivisionAliasSequence varchar(100) NULL
 )

@@ -12,5 +12,10 @@ CREATE TABLE PItem (
     MinorId varchar(15) NULL,
     Minor varchar(100) NULL,
     IsActive bit NULL,
-    ClassificationId varchar(15) NULL
+    ClassificationId varchar(15) NULL,
+    ItemSizeId varchar(15) NULL,
+    ItemSizeAlias varchar(100) NULL,
+    SizeSequence int NULL,
+    ItemSizeSequence varchar(150) NULL,
+    ItemSizeAliasSequence varchar(150) NULL
 )

@@ -1,0 +1,4 @@
+CREATE TABLE ItemMaster (
+    Id varchar(15) NOT NULL PRIMARY KEY,
+    Name varchar(200) NULL
+)

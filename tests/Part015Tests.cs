@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 015: Size Sequence and Customer Class Sequence (Masters), Dashboard Graph Tab Details (Dashboards),
+// Executive Excel Template (Imports), Manual Sales Entry (Transactions), New Party Linking and Company
+// Purchases Item Link (Linking). No page in the build makes sizes, classes, users, new parties or purchases,
+// so the tests write their own to the database stand-in.
+public class Part015Tests
+{
+    const string Admin = "000000000000001";
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static SqlConnection Db()
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        return conn;
+    }
+
+    static void Run(string sql, params (string, object)[] values)
+    {
+        using var conn = Db();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        cmd.ExecuteNonQuery();
+    }
+
+    static object[] Row(string sql, params (string, object)[] values)
+    {
+        using var conn = Db();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        using var reader = cmd.ExecuteReader();
+        if (!reader.Read()) return null;
+        var row = new object[reader.FieldCount];
+        reader.GetValues(row);
+        return row;
+    }
+
+    static async Task<Browser> OpenFromMenu(string group, string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        var url = Regex.Match(await browser.Post("Btn-" + tile), @"go\('([^']*)'\)").Groups[1].Value;
+        Assert.Equal(page, url);
+        await browser.Open(url);
+        return browser;
+    }
+
+    static string[] Options(string html, string select) =>
+        Regex.Matches(Regex.Match(html, "<select[^>]*name=\"" + select + "\".*?</select>", RegexOptions.Singleline).Value, "value=\"([^\"]*)\"")
+            .Select(m => m.Groups[1].Value).ToArray();
+
+    [Fact]
+    public async Task SizeMovedUpIsSavedAndWrittenIntoTheItem()
+    {
+        string small = NewId(), large = NewId(), item = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@A, 'ITEMSIZE', '015 Small'), (@B, 'ITEMSIZE', '015 Large')", ("@A", small), ("@B", large));
+        Run("INSERT INTO SizeSequence (SubGroupId, Sequence) VALUES (@A, 1000), (@B, 1001)", ("@A", small), ("@B", large));
+        Run("INSERT INTO ItemMaster (Id, Name) VALUES (@I, '015 Soap')", ("@I", item));
+        Run("INSERT INTO PItem (ItemId, Item, ItemSize, ItemSizeAlias, ItemSizeId) VALUES (@I, '015 Soap', 'Large', 'L', @B)", ("@I", item), ("@B", large));
+
+        using var browser = await OpenFromMenu("10.000", "1150.000", "Sequence.aspx");
+        var sizes = Options(browser.Html, "lstSize").ToList();
+        Assert.Equal(sizes.IndexOf(small) + 1, sizes.IndexOf(large));
+
+        await browser.Post("Button1", ("lstSize", large));
+        Assert.Contains("self.close()", await browser.Post("btnSave"));
+
+        int position = sizes.IndexOf(small) + 1;
+        Assert.Equal(position, Convert.ToInt32(Row("SELECT Sequence FROM SizeSequence WHERE SubGroupId = @B", ("@B", large))[0]));
+        Assert.Equal(position + 1, Convert.ToInt32(Row("SELECT Sequence FROM SizeSequence WHERE SubGroupId = @A", ("@A", small))[0]));
+        int digits = Convert.ToInt32(Row("SELECT MAX(CAST(Id AS int)) FROM ItemMaster")[0]).ToString().Length;
+        string code = string.Concat(Enumerable.Repeat("00000" + position, 3));
+        code = "{" + code.Substring(code.Length - digits) + "}";
+        var saved = Row("SELECT SizeSequence, ItemSizeSequence, ItemSizeAliasSequence FROM PItem WHERE ItemId = @I", ("@I", item));
+        Assert.Equal(position, Convert.ToInt32(saved[0]));
+        Assert.Equal(code + "Large", saved[1]);
+        Assert.Equal(code + "L", saved[2]);
+    }
+}

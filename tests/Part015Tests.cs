@@ -87,4 +87,35 @@ public class Part015Tests
         Assert.Equal(code + "Large", saved[1]);
         Assert.Equal(code + "L", saved[2]);
     }
+
+    [Fact]
+    public async Task CustomerClassMovedUpIsSavedAndWrittenIntoTheCustomer()
+    {
+        string retail = NewId(), wholesale = NewId(), customer = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@A, 'CUSTOMERCLASS', '015Retail'), (@B, 'CUSTOMERCLASS', '015Wholesale')", ("@A", retail), ("@B", wholesale));
+        Run("INSERT INTO SubGroupMasterSequence (SubGroupId, DisplayOrder) VALUES (@A, 1000), (@B, 1001)", ("@A", retail), ("@B", wholesale));
+        Run("INSERT INTO PCustomer (CustomerId, Party, CustomerClassId, CustomerClass, CustomerClassAlias) VALUES (@C, '015 Party', @B, '015Wholesale', 'WS')", ("@C", customer), ("@B", wholesale));
+
+        using var browser = await OpenFromMenu("10.000", "1151.000", "CustomerClassSequence.aspx");
+        Assert.Contains("015Wholesale (1001)", browser.Html);
+        Assert.Contains(" List:", browser.Html);
+
+        await browser.Post("btnRowsUP", ("lbItemSequence", wholesale));
+        await browser.Post("btAdd");
+        int order = Convert.ToInt32(Row("SELECT DisplayOrder FROM SubGroupMasterSequence WHERE SubGroupId = @B", ("@B", wholesale))[0]);
+        Assert.Equal(order + 1, Convert.ToInt32(Row("SELECT DisplayOrder FROM SubGroupMasterSequence WHERE SubGroupId = @A", ("@A", retail))[0]));
+        Assert.Contains($"015Wholesale ({order})", browser.Html);
+        string code = "{" + order.ToString().PadLeft(2, '0') + "}";
+        var saved = Row("SELECT CustomerClassSequence, CustomerClassAliasSequence FROM PCustomer WHERE CustomerId = @C", ("@C", customer));
+        Assert.Equal(code + "015Wholesale", saved[0]);
+        Assert.Equal(code + "WS", saved[1]);
+    }
+
+    [Fact]
+    public async Task CustomerClassMovedPastTheEndIsRefused()
+    {
+        using var browser = await OpenFromMenu("10.000", "1151.000", "CustomerClassSequence.aspx");
+        await browser.Open("CustomerClassSequence.aspx?oldDispOrder=1&newDispOrder=100000&Id=1");
+        Assert.Contains("Display order should not greater than the number of Customer Class Sequences", browser.Html);
+    }
 }

@@ -70,3 +70,4 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- executives' template (Imports), a manual sales entry (Transactions), the scheme distributor report (Reports),
 -- linking a new party and the company purchases' item links (Linking). The pop-ups open empty from the menu.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1150.000, 'Size Sequence', 0, 'Sequence.aspx', '10.0150.00', '0,153,188', 10, 'Size Sequence', 'Order the item sizes', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1151.000, 'Customer Class Sequence', 0, 'CustomerClassSequence.aspx', '10.0151.00', '0,153,188', 10, 'Customer Class Sequence', 'Order the customer classes', '')

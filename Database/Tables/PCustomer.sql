@@ -10,5 +10,11 @@ CREATE TABLE PCustomer (
     CustomerSegmentId varchar(15) NULL,
     Area varchar(100) NULL,
     LICENCETYPE varchar(50) NULL,
-    LICENCENO varchar(50) NULL
+    LICENCENO varchar(50) NULL,
+    Branch varchar(100) NULL,
+    CustomerClassId varchar(15) NULL,
+    CustomerClass varchar(100) NULL,
+    CustomerClassAlias varchar(100) NULL,
+    CustomerClassSequence varchar(150) NULL,
+    CustomerClassAliasSequence varchar(150) NULL
 )

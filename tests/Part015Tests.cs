@@ -118,4 +118,29 @@ public class Part015Tests
         await browser.Open("CustomerClassSequence.aspx?oldDispOrder=1&newDispOrder=100000&Id=1");
         Assert.Contains("Display order should not greater than the number of Customer Class Sequences", browser.Html);
     }
+
+    [Fact]
+    public async Task DashboardTabIsAddedAndOpensForUpdate()
+    {
+        var name = "015 Tab " + NewId();
+        using var browser = await OpenFromMenu("40.000", "1152.000", "DashboardGraphTabDetails.aspx");
+        var next = Convert.ToInt32(Row("SELECT ISNULL(MAX(TabSequence), 0) + 1 FROM DashboardGraphTabs")[0]);
+        Assert.Contains("getElementById('btnGo').click()", await browser.Post("btnAdd", ("txttabName", name), ("chkIsUOMApplicable", "on")));
+
+        var tab = Row("SELECT Id, TabSequence, IsUOMApplicable, URL, IsDisplay FROM DashboardGraphTabs WHERE TabName = @N", ("@N", name));
+        Assert.Equal(next, Convert.ToInt32(tab[1]));
+        Assert.True(Convert.ToBoolean(tab[2]));
+        Assert.Equal(DBNull.Value, tab[3]);
+        await browser.Open("DashboardGraphTabDetails.aspx?Id=" + tab[0]);
+        Assert.Contains($"value=\"{name}\"", browser.Html);
+        Assert.Contains("btnDelete", browser.Html);
+        Assert.Contains("Update", browser.Html);
+    }
+
+    [Fact]
+    public async Task DashboardTabWithoutNameIsRefused()
+    {
+        using var browser = await OpenFromMenu("40.000", "1152.000", "DashboardGraphTabDetails.aspx");
+        Assert.Contains("please enter tab name..", await browser.Post("btnAdd", ("txttabName", "")));
+    }
 }

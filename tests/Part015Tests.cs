@@ -143,4 +143,17 @@ public class Part015Tests
         using var browser = await OpenFromMenu("40.000", "1152.000", "DashboardGraphTabDetails.aspx");
         Assert.Contains("please enter tab name..", await browser.Post("btnAdd", ("txttabName", "")));
     }
+
+    [Fact]
+    public async Task ExecutiveTemplateListsTheUsersSalesmen()
+    {
+        string salesman = NewId(), other = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Type) VALUES (@S, '015 Salesman', 2), (@O, '015 Elsewhere', 2)", ("@S", salesman), ("@O", other));
+        Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@S, @A)", ("@S", salesman), ("@A", Admin));
+        using var browser = await OpenFromMenu("30.000", "1153.000", "ExcutiveExcelTemplate.aspx");
+        var salesmen = Options(browser.Html, "ddlExecutive");
+        Assert.Contains(salesman, salesmen);
+        Assert.DoesNotContain(other, salesmen);
+        Assert.Contains("Select Salesman", browser.Html);
+    }
 }

@@ -156,4 +156,49 @@ public class Part015Tests
         Assert.DoesNotContain(other, salesmen);
         Assert.Contains("Select Salesman", browser.Html);
     }
+
+    static async Task<(Browser, string, string, string)> ManualSalesPage()
+    {
+        string distributor = NewId(), customer = NewId(), item = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Type) VALUES (@D, '015 Distributor', 3), (@C, '015 Customer', 4)", ("@D", distributor), ("@C", customer));
+        Run("INSERT INTO CustomerMaster (Id, UserId) VALUES (@C, @C)", ("@C", customer));
+        Run("INSERT INTO ItemMaster (Id, Name) VALUES (@I, '015 Item')", ("@I", item));
+        var browser = await OpenFromMenu("45.000", "1154.000", "ManualSalesEntry.aspx");
+        Assert.Contains(distributor, Options(browser.Html, "ddlDistributor"));
+        // The list page that opens it for a new entry passes an empty id and its dates.
+        await browser.Open("ManualSalesEntry.aspx?Id=&FromDate=2024-01-01&ToDate=2024-12-31");
+        return (browser, distributor, customer, item);
+    }
+
+    [Fact]
+    public async Task ManualSaleIsSaved()
+    {
+        var (browser, distributor, customer, item) = await ManualSalesPage();
+        using var _ = browser;
+        var voucher = "V" + NewId();
+        var result = await browser.Post("btnUpdate", ("ddlDistributor", distributor), ("ddlCustomer", customer), ("ddlItem", item),
+            ("txtVoucherNo", voucher), ("txtVoucherDate", "2024-03-05"), ("txtSaleQty", "10"), ("txtFreeQty", "2"), ("txtChalanNo", "CH1"),
+            ("txtChalanDate", "2024-03-04"), ("txtPrToStock", "12.5"), ("txtExpiryDate", "2025-01-31"), ("txtCustomer", "C015"), ("txtItemCode", "I015"));
+        Assert.Contains("getElementById('btnSelectedRecord').click()", result);
+        var sale = Row("SELECT DistributorId, CustomerId, ItemId, SaleQuantity, FreeQuantity, VoucherDate, PriceToStockiest FROM ManualSalesEntry WHERE VoucherNumber = @V", ("@V", voucher));
+        Assert.Equal(distributor, sale[0]);
+        Assert.Equal(customer, sale[1]);
+        Assert.Equal(item, sale[2]);
+        Assert.Equal(10, Convert.ToInt32(sale[3]));
+        Assert.Equal(2, Convert.ToInt32(sale[4]));
+        Assert.Equal(new DateTime(2024, 3, 5), Convert.ToDateTime(sale[5]));
+        Assert.Equal(12.5m, Convert.ToDecimal(sale[6]));
+    }
+
+    [Fact]
+    public async Task ManualSaleWithMoreFreeThanSoldIsRefused()
+    {
+        var (browser, distributor, customer, item) = await ManualSalesPage();
+        using var _ = browser;
+        var voucher = "V" + NewId();
+        var result = await browser.Post("btnUpdate", ("ddlDistributor", distributor), ("ddlCustomer", customer), ("ddlItem", item),
+            ("txtVoucherNo", voucher), ("txtVoucherDate", "2024-03-05"), ("txtSaleQty", "10"), ("txtFreeQty", "20"));
+        Assert.Contains("Free Quantity cannot be greater than Sales Quantity", result);
+        Assert.Null(Row("SELECT Id FROM ManualSalesEntry WHERE VoucherNumber = @V", ("@V", voucher)));
+    }
 }

@@ -1,0 +1,19 @@
+-- Sales keyed in by hand for a distributor (ManualSalesEntry: the values in this order, then the time of entry).
+CREATE TABLE ManualSalesEntry (
+    Id int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    DistributorId varchar(15) NULL,
+    VoucherNumber varchar(50) NULL,
+    VoucherDate datetime NULL,
+    CustomerId varchar(15) NULL,
+    ItemId varchar(15) NULL,
+    SaleQuantity int NULL,
+    FreeQuantity int NULL,
+    ChalanNumber varchar(50) NULL,
+    ChalanDate datetime NULL,
+    CustomerCode varchar(50) NULL,
+    ItemCode varchar(50) NULL,
+    PriceToStockiest decimal(18, 2) NULL,
+    ExpiryDate datetime NULL,
+    LastEditDate datetime NULL,
+    InsertedDate datetime NULL
+)

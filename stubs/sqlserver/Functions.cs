@@ -331,6 +331,8 @@ static class Fn
         F("replace", a => Null(a) ? null : S(a[1]).Length == 0 ? S(a[0]) : S(a[0]).Replace(S(a[1]), S(a[2]), StringComparison.OrdinalIgnoreCase));
         F("upper", a => S(a[0])?.ToUpperInvariant()); F("lower", a => S(a[0])?.ToLowerInvariant());
         F("REPLICATE", a => Null(a) ? null : string.Concat(Enumerable.Repeat(S(a[0]), Math.Max(0, (int)L(a[1])))));
+        F("SOUNDEX", a => S(a[0]) is string s ? Soundex(s) : null);
+        F("SOUNDEX", a => S(a[0]) is string s ? Soundex(s) : null);
         F("SPACE", a => Null(a) ? null : new string(' ', Math.Max(0, (int)L(a[0]))));
         F("REVERSE", a => S(a[0]) is string s ? new string(s.Reverse().ToArray()) : null);
         F("RIGHT", a => Null(a) ? null : S(a[0]) is var s && L(a[1]) < s.Length ? s[^(int)Math.Max(0, L(a[1]))..] : S(a[0]));
@@ -382,5 +384,25 @@ static class Fn
         F("_xmlnodes", a => Null(a) ? null : System.Text.Json.JsonSerializer.Serialize(Xml(() => Nav(S(a[0]), a[2]).Select(S(a[1])).Cast<XPathNavigator>().Select(n => n.OuterXml).ToList())));
         F("_xmlvalue", a => Null(a) ? null : Xml(() => Nav(S(a[0]), a[2]).Evaluate(S(a[1])) switch { XPathNodeIterator it => it.MoveNext() ? it.Current.Value : null, bool b => b ? "true" : "false", var x => S(x) }));
         F("CHECKSUM", a => (long)string.Join("\0", a.Select(S)).GetHashCode()); F("BINARY_CHECKSUM", a => (long)string.Join("\0", a.Select(S)).GetHashCode());
+    }
+
+    // American Soundex, as SQL Server's SOUNDEX: the first letter, then the codes of the consonants that follow (a
+    // vowel or anything but a letter separates two of one code; H and W do not), padded with zeros to four characters.
+    static string Soundex(string s)
+    {
+        const string codes = "01230120022455012623010202"; var t = s.TrimStart();
+        if (t.Length == 0 || !char.IsLetter(t[0])) return "";
+        var r = new System.Text.StringBuilder().Append(char.ToUpperInvariant(t[0]));
+        char last = Code(t[0]);
+        for (int i = 1; i < t.Length && r.Length < 4; i++)
+        {
+            char c = char.ToUpperInvariant(t[i]);
+            if (c == 'H' || c == 'W') continue;
+            char k = Code(c);
+            if (k != '0' && k != last) r.Append(k);
+            last = k;
+        }
+        return r.ToString().PadRight(4, '0');
+        char Code(char c) => char.ToUpperInvariant(c) is var u && u >= 'A' && u <= 'Z' ? codes[u - 'A'] : '0';
     }
 }

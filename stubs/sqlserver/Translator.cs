@@ -138,7 +138,7 @@ class Tr
             "POWER" or "SQRT" or "LOG" or "LOG10" or "EXP" or "RAND" or "PI" or "SQUARE" => "float",
             "SCOPE_IDENTITY" or "IDENT_CURRENT" => "numeric(38,0)",
             "SUBSTRING" or "REPLACE" or "LTRIM" or "RTRIM" or "TRIM" or "UPPER" or "LOWER" or "REPLICATE" or "STUFF" or "CONCAT" or "CONCAT_WS" or "FORMAT" or "STR" or "DATENAME"
-                or "SPACE" or "REVERSE" or "QUOTENAME" or "CHAR" or "NCHAR" or "NEWID" or "STRING_AGG" or "DB_NAME" or "USER_NAME" or "SUSER_SNAME" or "ERROR_MESSAGE" => "nvarchar",
+                or "SPACE" or "REVERSE" or "QUOTENAME" or "CHAR" or "NCHAR" or "NEWID" or "STRING_AGG" or "DB_NAME" or "USER_NAME" or "SUSER_SNAME" or "ERROR_MESSAGE" or "SOUNDEX" => "nvarchar",
             _ => null
         };
     }

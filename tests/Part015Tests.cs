@@ -201,4 +201,38 @@ public class Part015Tests
         Assert.Contains("Free Quantity cannot be greater than Sales Quantity", result);
         Assert.Null(Row("SELECT Id FROM ManualSalesEntry WHERE VoucherNumber = @V", ("@V", voucher)));
     }
+
+    static async Task<(Browser, string, string)> NewPartyPage()
+    {
+        string party = "P" + NewId(), customer = NewId(), salesman = NewId();
+        Run("INSERT INTO SelrarenNewParty (partyid, outletName, contactNumber, ownersName, outletAddress, userid) VALUES (@P, 'Sharma Stores', '98765', 'R Sharma', 'Main Road', @U)",
+            ("@P", party), ("@U", long.Parse(salesman)));
+        Run("INSERT INTO PCustomer (CustomerId, Party, Area, Branch, LICENCETYPE, LICENCENO) VALUES (@C, 'Sharma Store', 'North', 'Pune', 'Retail', 'L1')", ("@C", customer));
+        Run("INSERT INTO CustomerDivisionSalesman (CustomerId, UserId) VALUES (@C, @U)", ("@C", customer), ("@U", salesman));
+        var browser = await OpenFromMenu("20.000", "1156.000", "SelrarenNewPartyLinking.aspx?partyid=&RouteId=");
+        // The new parties' list opens it on the party, with the outlet's name to look for.
+        await browser.Open($"SelrarenNewPartyLinking.aspx?partyid={party}&RouteId=&outletName=Sharma%20Stores");
+        Assert.Contains("R Sharma", browser.Html);
+        Assert.Contains($"value=\"{customer}\"", browser.Html);
+        return (browser, party, customer);
+    }
+
+    [Fact]
+    public async Task NewPartyIsLinkedToTheCustomerChosen()
+    {
+        var (browser, party, customer) = await NewPartyPage();
+        using var _ = browser;
+        var result = await browser.Post("btnAdd", ("txtSearch", ""), ("rblOutletName", customer));
+        Assert.Contains("getElementById('btnGo').click()", result);
+        Assert.Equal(customer, Row("SELECT targetId FROM SelrarenNewParty WHERE partyid = @P", ("@P", party))[0]);
+    }
+
+    [Fact]
+    public async Task NewPartyWithTwoChoicesIsRefused()
+    {
+        var (browser, party, customer) = await NewPartyPage();
+        using var _ = browser;
+        Assert.Contains("Please select only single party!", await browser.Post("btnAdd", ("txtSearch", "Sharma"), ("rblOutletName", customer)));
+        Assert.Equal(DBNull.Value, Row("SELECT targetId FROM SelrarenNewParty WHERE partyid = @P", ("@P", party))[0]);
+    }
 }

@@ -235,4 +235,42 @@ public class Part015Tests
         Assert.Contains("Please select only single party!", await browser.Post("btnAdd", ("txtSearch", "Sharma"), ("rblOutletName", customer)));
         Assert.Equal(DBNull.Value, Row("SELECT targetId FROM SelrarenNewParty WHERE partyid = @P", ("@P", party))[0]);
     }
+
+    static async Task<(Browser, string, string)> PurchasesItemLinkPage()
+    {
+        string area = NewId(), branch = NewId(), user = NewId(), distributor = NewId(), erp = "E" + NewId(), supplier = "S" + NewId();
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@A, @A)", ("@A", area));
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@U, @A)", ("@U", Admin), ("@A", area));
+        Run("INSERT INTO UserMaster (Id, Name, Type, AreaId, BranchId) VALUES (@U, '015 Branch User', 3, @A, @B)", ("@U", user), ("@A", area), ("@B", branch));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@B, 'BRANCH', '015 Branch')", ("@B", branch));
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, BranchId) VALUES (@D, '015 Stockist', @E, @B)", ("@D", distributor), ("@E", erp), ("@B", branch));
+        Run("INSERT INTO SupplierLink (Code, DistributorId) VALUES (@S, @D)", ("@S", supplier), ("@D", distributor));
+        Run("INSERT INTO UnlinkedCompanyPurchases (ItemCode, ItemName, ERPCode, SupplierCode) VALUES (@I, '015 Soap', @E, @S)", ("@I", erp + "I"), ("@E", erp), ("@S", supplier));
+        Run("INSERT INTO CompanyItemLink (Code, Name) VALUES (@I, '015 Soap')", ("@I", erp + "I"));
+
+        var browser = await OpenFromMenu("20.000", "1157.000", "CompanyPurchasesItemLink.aspx");
+        Assert.Contains(branch, Options(browser.Html, "ddlBranch"));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlBranch"), ("ddlBranch", branch), ("rbnType", "New"));
+        Assert.Contains(distributor + "_" + erp, Options(browser.Html, "ddlDistributor"));
+        return (browser, distributor + "_" + erp, erp + "I");
+    }
+
+    [Fact]
+    public async Task UnlinkedPurchaseItemIsFoundForItsDistributor()
+    {
+        var (browser, distributor, code) = await PurchasesItemLinkPage();
+        using var _ = browser;
+        var result = await browser.Post("btSearch", ("rbnType", "New"), ("ddlDistributor", distributor), ("txtCode", code));
+        var row = Regex.Match(result, "<tr>(?:(?!</tr>).)*" + code + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+        Assert.Contains("015 Soap", row);
+        Assert.Contains("015 Stockist", row);
+    }
+
+    [Fact]
+    public async Task PurchaseItemCodeNotThereIsReported()
+    {
+        var (browser, distributor, code) = await PurchasesItemLinkPage();
+        using var _ = browser;
+        Assert.Contains("No Data Found.", await browser.Post("btSearch", ("rbnType", "New"), ("ddlDistributor", distributor), ("txtCode", code + "X")));
+    }
 }

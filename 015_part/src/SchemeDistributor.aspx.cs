@@ -12,6 +12,7 @@ using System.Data.Odbc;
 using System.Configuration;
 using System.IO;
 using CETIRulesEngine;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class SchemeDistributor : System.Web.UI.Page
 {

@@ -67,7 +67,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- opens on the BranchId, DivisionId and ItemId of the link in its address (empty from the menu).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1090.000, 'Edit Branch Division Item', 0, 'EditBranchDivisionItem.aspx?BranchId=&DivisionId=&ItemId=', '20.0090.00', '0,138,0', 20, 'Branch Division Item', 'Move an item''s branch link to another division', '')
 -- Part 015: the size and customer class orders (Masters), the dashboard's tab details (Dashboards), the
--- executives' template (Imports), a manual sales entry (Transactions), the scheme distributor report (Reports),
+-- executives' template (Imports), a manual sales entry (Transactions),
 -- linking a new party and the company purchases' item links (Linking). The pop-ups open empty from the menu.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1150.000, 'Size Sequence', 0, 'Sequence.aspx', '10.0150.00', '0,153,188', 10, 'Size Sequence', 'Order the item sizes', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1151.000, 'Customer Class Sequence', 0, 'CustomerClassSequence.aspx', '10.0151.00', '0,153,188', 10, 'Customer Class Sequence', 'Order the customer classes', '')

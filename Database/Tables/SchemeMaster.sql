@@ -1,5 +1,8 @@
 CREATE TABLE SchemeMaster (
     Id int NOT NULL PRIMARY KEY,
     LiftingUOM int NULL,
-    FreeQuantityUOM int NULL
+    FreeQuantityUOM int NULL,
+    Name varchar(200) NULL,
+    SchemeArea varchar(1000) NULL,
+    ParentScheme varchar(15) NULL
 )

@@ -1,3 +1,4 @@
 CREATE TABLE CustomerMaster (
-    Id varchar(15) NOT NULL PRIMARY KEY
+    Id varchar(15) NOT NULL PRIMARY KEY,
+    UserId varchar(15) NULL
 )

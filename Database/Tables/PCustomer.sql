@@ -29,5 +29,8 @@ CREATE TABLE PCustomer (
     DefaultDistributorId varchar(15) NULL,
     CreationDate datetime NULL,
     IsActive bit NULL,
-    UserId varchar(15) NULL
+    UserId varchar(15) NULL,
+    CustomerClassAlias varchar(100) NULL,
+    CustomerClassSequence varchar(150) NULL,
+    CustomerClassAliasSequence varchar(150) NULL
 )

@@ -16,5 +16,10 @@ CREATE TABLE PItem (
     BrandId varchar(15) NULL,
     Brand varchar(100) NULL,
     DivisionSequence varchar(100) NULL,
-    DivisionAliasSequence varchar(100) NULL
+    DivisionAliasSequence varchar(100) NULL,
+    ItemSizeId varchar(15) NULL,
+    ItemSizeAlias varchar(100) NULL,
+    SizeSequence int NULL,
+    ItemSizeSequence varchar(150) NULL,
+    ItemSizeAliasSequence varchar(150) NULL
 )

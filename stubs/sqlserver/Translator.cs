@@ -319,8 +319,11 @@ class Tr
             case LikePredicate l: return E(l.FirstExpression) + (l.NotDefined ? " NOT LIKE " : " LIKE ") + E(l.SecondExpression) + (l.EscapeExpression != null ? " ESCAPE " + E(l.EscapeExpression) : "");
             case InPredicate i:
                 {
-                    var x = E(i.Expression); if (i.Expression is not ColumnReferenceExpression && !IsNum(Ty(i.Expression))) x += " COLLATE TSQL";
-                    return x + (i.NotDefined ? " NOT IN (" : " IN (") + (i.Subquery != null ? Query(i.Subquery.QueryExpression, new()) : string.Join(", ", i.Values.Select(E))) + ")";
+                    var x = E(i.Expression); var cols = new List<Col>(); var sub = i.Subquery != null ? Query(i.Subquery.QueryExpression, cols) : null; var xt = Ty(i.Expression);
+                    // Text against a subquery of numbers: SQL Server converts the text, as in a comparison.
+                    if (xt != null && !IsNum(xt) && cols.Count > 0 && IsNum(cols[0]?.Type)) x = $"_cast({x}, 'float')";
+                    else if (i.Expression is not ColumnReferenceExpression && !IsNum(xt)) x += " COLLATE TSQL";
+                    return x + (i.NotDefined ? " NOT IN (" : " IN (") + (sub ?? string.Join(", ", i.Values.Select(E))) + ")";
                 }
             case ExistsPredicate ex: return "EXISTS (" + Query(ex.Subquery.QueryExpression, new()) + ")";
             case BooleanTernaryExpression t:

@@ -35,9 +35,9 @@ public partial class AssetTypecClassificationInfo : System.Web.UI.Page
         ValueId = Request.QueryString["ValueId"];
         connectionString = ConfigurationSettings.AppSettings["ConnectionString"].ToString();
         lblErrorMsg.Text = "";
+        strLoginId = (string)Session["LoginId"];
         if (!IsPostBack)
         {
-            strLoginId = (string)Session["LoginId"];
             ddlAssetType.Focus();
             BindComboData(Id, ValueId);
 
@@ -61,8 +61,6 @@ public partial class AssetTypecClassificationInfo : System.Web.UI.Page
             dgBrand.DataSource = tblClasific;
             dgBrand.DataBind();
         }
-        // strLoginId is only set from the session on the first request; on postbacks it is still
-        // null here, so the file name becomes "RoleAccess.XML" with no login prefix.
         XmlTextReader reader = new XmlTextReader(Context.Server.MapPath("treeimgs\\" + strLoginId + "RoleAccess.XML"));
         reader.WhitespaceHandling = WhitespaceHandling.None;
         reader.XmlResolver = null;

@@ -1,0 +1,21 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="AssetTypecClassificationInfo" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <title>Asset Type Classification</title>
+</head>
+<body>
+    <form id="Form1" runat="server">
+        <asp:Label ID="lblErrorMsg" runat="server" />
+        <asp:Label ID="lblAssetType" runat="server" Text="Asset Type :" />
+        <asp:DropDownList ID="ddlAssetType" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlAssetType_SelectedIndexChanged" />
+        <asp:DropDownList ID="ddlClassification" runat="server" />
+        <asp:Button ID="btnAddNew" runat="server" Text="Add New" OnClick="btnAddNew_Click" />
+        <asp:DataGrid ID="dgBrand" runat="server" OnDeleteCommand="dgBrand_DeleteCommand" />
+        <asp:Button ID="btAdd" runat="server" Text="Save" Enabled="false" OnClick="btAdd_Click" />
+        <asp:Button ID="btDelete" runat="server" Text="Delete" Enabled="false" />
+        <asp:Button ID="btCancel" runat="server" Text="Close" OnClick="btCancel_Click" />
+        <asp:ListBox ID="lbNodes" runat="server" Visible="false" />
+    </form>
+</body>
+</html>

@@ -1,0 +1,6 @@
+CREATE TABLE AssetTypeClassificationMapping (
+    AssetTypeId varchar(15) NOT NULL,
+    AssetClassificationId varchar(15) NOT NULL,
+    LabelName varchar(200) NULL,
+    DataType varchar(50) NULL
+)

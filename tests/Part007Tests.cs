@@ -27,8 +27,8 @@ public class Part007Tests
 
     static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
 
-    // A numeric id, as the page compares them as numbers: 15 digits, within int.
-    static string NumericId() => (700000000 + new Random().Next(99999999)).ToString().PadLeft(15, '0');
+    // Ids as the program makes them (15 digits, a number that fits an int: pages compute max(Id) + 1).
+    static string NumericId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     static async Task<Browser> OpenFromMenu(string group, string tile, string url)
     {
@@ -75,5 +75,28 @@ public class Part007Tests
         var type = Regex.Match(browser.Html, "<option value=\"(\\d+)\">").Groups[1].Value;
         var page = await browser.Post("btnAddNew", ("ddlAssetType", type), ("ddlClassification", "Select Asset Type"));
         Assert.Contains("Asset Classification not selected!!", page);
+    }
+
+    [Fact]
+    public async Task DSRLaunchReportShowsTheChosenTSMsOutletsAndSizes()
+    {
+        string tag = Tag(), tsm = NumericId(), brand = NumericId(), size = NumericId(), launch = NumericId();
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1)", tsm, "007 TSM " + tag);
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", tsm, Admin);
+            Run(conn, "INSERT INTO PItem (ItemId, Item, BrandId, Brand, ItemSizeId, ItemSize) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", NumericId(), "007 Item " + tag, brand, "007 Brand " + tag, size, "007 750ML " + tag);
+            Run(conn, "INSERT INTO DSRLaunch (Id, Date, UserId, BrandId, OutletPlan, OutletActual) VALUES (@p0, '2026-03-10', @p1, @p2, 40, 30)", launch, tsm, brand);
+            Run(conn, "INSERT INTO DSRLaunchDetail (DSRLaunchId, ItemSizeId, PlannedQty, ActualQty) VALUES (@p0, @p1, 20, 15)", launch, size);
+        }
+        using var browser = await OpenFromMenu("35.000", "1071.000", "DSRLaunchReport.aspx");
+        Assert.Contains($"<option value=\"{brand}\">007 Brand {tag}</option>", browser.Html);
+        var name = Regex.Match(browser.Html, "name=\"(chkTSM[^\"]*)\" value=\"" + tsm + "\"").Groups[1].Value;
+
+        var page = await browser.Post("btnGo", ("txtFromDt", "01-Mar-2026"), ("txtToDt", "31-Mar-2026"), ("ddlBrand", brand), (name, "on"));
+        Assert.Contains($"User :007 TSM {tag}", page);
+        // 30 of 40 outlets (75 %), and 15 of 20 of the size (75 %).
+        Assert.Matches($"rowspan=2>40</td><td[^>]*>30</td><td[^>]*>75(\\.00)?</td><td align=left>007 750ML {tag}</td><td align=right>20(\\.00)?&nbsp; </td>", page);
+        Assert.Contains("window.open('DSRLAUNCHREPORT.xls'", await browser.Post("Export"));
     }
 }

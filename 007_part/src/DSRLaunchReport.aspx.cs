@@ -300,7 +300,7 @@ public class DSRLaunchReport : System.Web.UI.Page
         sw.WriteLine(strTemp);
         sw.Close();
 
-        bool IsExcel = Convert.ToBoolean(Session["IsExcel"].ToString());
+        bool IsExcel = Convert.ToBoolean(Session["IsExcel"]);
         if (IsExcel)
         {
             dmGen.SaveAsExcel(newLocation);

@@ -99,4 +99,32 @@ public class Part007Tests
         Assert.Matches($"rowspan=2>40</td><td[^>]*>30</td><td[^>]*>75(\\.00)?</td><td align=left>007 750ML {tag}</td><td align=right>20(\\.00)?&nbsp; </td>", page);
         Assert.Contains("window.open('DSRLAUNCHREPORT.xls'", await browser.Post("Export"));
     }
+
+    [Fact]
+    public async Task OctroiReimbSummaryReimbursesTheZonesRateOnTheSales()
+    {
+        string tag = Tag(), area = NumericId(), dist = NumericId(), cust = NumericId(), item = NumericId(), brand = NumericId(), zone = NumericId();
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0)", area, "007 Area " + tag);
+            Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+            Run(conn, "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dist, "007 Dist " + tag, area);
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, AreaId, OctroiZoneId, OctroiZone) VALUES (@p0, @p1, @p2, @p3, @p4)", cust, "007 Shop " + tag, area, zone, "007 Zone " + tag);
+            Run(conn, "INSERT INTO CustomerDivisionSalesman (CustomerId, UserId) VALUES (@p0, @p1)", cust, Admin);
+            Run(conn, "INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p0, @p1, @p2, @p3)", item, "007 Item " + tag, brand, "007 Brand " + tag);
+            Run(conn, "INSERT INTO OctroiZoneRate (OctroiZoneId, Rate) VALUES (@p0, 4)", zone);
+            Run(conn, "INSERT INTO Sales (DistributorId, CustomerId, ItemId, VoucherDate, SaleQuantity, PriceToStockiest) VALUES (@p0, @p1, @p2, '2026-03-10', 10, 50)", dist, cust, item);
+            Run(conn, "INSERT INTO Sales (DistributorId, CustomerId, ItemId, VoucherDate, SaleQuantity, PriceToStockiest) VALUES (@p0, @p1, @p2, '2026-04-10', 99, 50)", dist, cust, item);
+        }
+        using var browser = await OpenFromMenu("35.000", "1072.000", "OctroiReimbSummary.aspx");
+        Assert.Contains($"<option value=\"{dist}\">007 Dist {tag}</option>", browser.Html);
+        Assert.Contains($"<option value=\"{zone}\">007 Zone {tag}</option>", browser.Html);
+
+        var page = await browser.Post("btnGenerate", ("cmbDistributor", dist), ("cmbBrand", brand), ("cmbOZ", zone), ("txtFromDate", "01-Mar-2026"), ("txtToDate", "31-Mar-2026"));
+        // March's 10 at 50 is 500, and 4 % of it is reimbursed; April's sale is out of the dates.
+        var row = Regex.Match(page, "<tr[^>]*>(?:(?!</tr>).)*007 Dist " + tag + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+        var cells = Regex.Matches(row, "<td[^>]*>\\s*([^<]*?)\\s*</td>");
+        Assert.Equal(new[] { "007 Dist " + tag, "007 Zone " + tag, "10", "500", "4", "20" }, System.Linq.Enumerable.Select(cells, c => Regex.Replace(c.Groups[1].Value, "\\.0+$", "")));
+        Assert.Contains("name=\"btnExcel\"", page);
+    }
 }

@@ -77,7 +77,7 @@ public class OctroiReimbSummary : System.Web.UI.Page
                 cmbDistributor.Items.Insert(0, "Select " + lblDistributor.Text.Substring(0, lblDistributor.Text.Length - 2));
 
                 string strSql = string.Empty;
-                if (Session["ItemClassificationCriteria"].ToString() == "")
+                if (Convert.ToString(Session["ItemClassificationCriteria"]) == "")
                     strSql = "SELECT DISTINCT BRANDID, BRAND FROM PITEM order by BRAND";
                 else
                     strSql = "SELECT DISTINCT BRANDID, BRAND FROM PITEM WHERE " + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'") + " order by BRAND";
@@ -140,7 +140,7 @@ public class OctroiReimbSummary : System.Web.UI.Page
             else
                 strOZ = cmbOZ.SelectedValue.ToString();
 
-            if (Session["SelDevision"].ToString() == "")
+            if (Convert.ToString(Session["SelDevision"]) == "")
                 strSelDevision = string.Empty;
             else
                 strSelDevision = Session["SelDevision"].ToString();

@@ -47,3 +47,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1075.000, 'AssetTypeClassificationMapping - Edit', 0, NULL, '10.0070.02', '', NULL, 'AssetTypeClassificationMapping - Edit', '', '')
 -- Part 007: DSR Launch Report (Reports).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1071.000, 'DSR Launch Report', 0, 'DSRLaunchReport.aspx', '35.0071.00', '227,162,26', 35, 'DSR Launch', 'Outlets and volumes planned and reached at a brand''s launch, by TSM', '')
+-- Part 007: Octroi Reimbursement Summary (Reports).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1072.000, 'Octroi Reimbursement Summary', 0, 'OctroiReimbSummary.aspx', '35.0072.00', '227,162,26', 35, 'Octroi Reimbursement', 'Octroi reimbursed on sales, by distributor and octroi zone', '')

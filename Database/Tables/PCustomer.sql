@@ -8,6 +8,9 @@ CREATE TABLE PCustomer (
     CustomerGroupId varchar(15) NULL,
     ERPCode varchar(50) NULL,
     CustomerSegmentId varchar(15) NULL,
+    AreaId varchar(15) NULL,
+    OctroiZoneId varchar(15) NULL,
+    OctroiZone varchar(100) NULL,
     Area varchar(100) NULL,
     LICENCETYPE varchar(50) NULL,
     LICENCENO varchar(50) NULL

@@ -1,0 +1,34 @@
+-- Octroi reimbursement summary (OctroiReimbSummary): the sales between two dates ('dd-MMM-yyyy') to the
+-- user's customers (fnGetCustomersOnly), by distributor and the customer's octroi zone, with the zone's rate
+-- (OctroiZoneRate, per cent) and the octroi reimbursed on their value. Each filter left empty takes all: the
+-- distributor, the area (the customer's area under it), the brand, the octroi zone, the division.
+-- Two plain columns, then pairs named Group_Name that the export heads with Group over Name.
+CREATE PROCEDURE prOctroiReimbSummary
+    @LoginId varchar(15),
+    @Distributor varchar(15),
+    @Area varchar(15),
+    @Brand varchar(15),
+    @OctroiZone varchar(15),
+    @FromDate varchar(20),
+    @ToDate varchar(20),
+    @SelDevision varchar(15)
+AS
+BEGIN
+    SELECT d.Distributor, c.OctroiZone,
+           SUM(s.SaleQuantity) AS Sales_Quantity, SUM(s.SaleQuantity * s.PriceToStockiest) AS Sales_Value,
+           ISNULL(r.Rate, 0) AS Octroi_Rate, SUM(s.SaleQuantity * s.PriceToStockiest) * ISNULL(r.Rate, 0) / 100 AS Octroi_Reimbursement
+    FROM Sales s
+    INNER JOIN PDistributor d ON d.DistributorId = s.DistributorId
+    INNER JOIN PCustomer c ON c.CustomerId = s.CustomerId
+    INNER JOIN PItem i ON i.ItemId = s.ItemId
+    LEFT JOIN OctroiZoneRate r ON r.OctroiZoneId = c.OctroiZoneId
+    WHERE s.CustomerId IN (SELECT CustomerId FROM fnGetCustomersOnly(@LoginId))
+      AND s.VoucherDate BETWEEN CONVERT(datetime, @FromDate) AND CONVERT(datetime, @ToDate)
+      AND (@Distributor = '' OR s.DistributorId = @Distributor)
+      AND (@Area = '' OR c.AreaId IN (SELECT AreaId FROM AreaParentList WHERE AreaParentId LIKE '%' + @Area + '%'))
+      AND (@Brand = '' OR i.BrandId = @Brand)
+      AND (@OctroiZone = '' OR c.OctroiZoneId = @OctroiZone)
+      AND (@SelDevision = '' OR i.DivisionId = @SelDevision)
+    GROUP BY d.Distributor, c.OctroiZone, r.Rate
+    ORDER BY d.Distributor, c.OctroiZone
+END

@@ -224,6 +224,10 @@ partial class Session
 
     Flow Exec(TSqlStatement st, Frame f)
     {
+        if (lazyBegin && st is not (SelectStatement { Into: null } or DeclareVariableStatement or SetVariableStatement or IfStatement or WhileStatement or BeginEndBlockStatement
+            or BreakStatement or ContinueStatement or ReturnStatement or TryCatchStatement or PrintStatement or ExecuteStatement or BeginTransactionStatement or CommitTransactionStatement
+            or RollbackTransactionStatement or PredicateSetStatement or SetCommandStatement or DeclareCursorStatement or OpenCursorStatement or FetchCursorStatement or CloseCursorStatement
+            or DeallocateCursorStatement or LabelStatement)) Lock();
         switch (st)
         {
             case SelectStatement s: Select(s, f); break;
@@ -417,9 +421,13 @@ partial class Session
     void NonQueryRaw(string sql, string n) { using var c = Db.CreateCommand(); c.CommandText = sql; c.Parameters.AddWithValue("@n", n); c.ExecuteNonQuery(); }
 
     readonly HashSet<string> savepoints = new();
-    public void Begin() { if (TranCount++ == 0) Raw("BEGIN IMMEDIATE"); }
-    public void Commit() { if (TranCount == 0) throw new SqlErr(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION."); if (--TranCount == 0) { Raw("COMMIT"); savepoints.Clear(); } }
-    public void Rollback() { if (TranCount == 0) throw new SqlErr(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION."); TranCount = 0; savepoints.Clear(); Raw("ROLLBACK"); }
+    // A transaction takes the write lock at its first write, not at its start: SQL Server locks statement by statement, so
+    // a transaction that has only read yet holds up no other connection's writes.
+    bool lazyBegin;
+    public void Begin() { if (TranCount++ == 0) lazyBegin = true; }
+    public void Lock() { if (lazyBegin) { lazyBegin = false; Raw("BEGIN IMMEDIATE"); } }
+    public void Commit() { if (TranCount == 0) throw new SqlErr(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION."); if (--TranCount == 0) { if (!lazyBegin) Raw("COMMIT"); lazyBegin = false; savepoints.Clear(); } }
+    public void Rollback() { if (TranCount == 0) throw new SqlErr(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION."); TranCount = 0; savepoints.Clear(); if (!lazyBegin) Raw("ROLLBACK"); lazyBegin = false; }
 
     void Define(string name, string type, TSqlFragment def)
     {

@@ -92,7 +92,7 @@ partial class Session
                         if (again) { Begin(); T.EnvBytes(8, id, Array.Empty<byte>()); }
                         break;
                     }
-                case 9: Raw("SAVEPOINT tm"); break;
+                case 9: Lock(); Raw("SAVEPOINT tm"); break;
             }
         }
         catch (Exception e) { Error(e); }

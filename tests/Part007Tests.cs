@@ -127,4 +127,49 @@ public class Part007Tests
         Assert.Equal(new[] { "007 Dist " + tag, "007 Zone " + tag, "10", "500", "4", "20" }, System.Linq.Enumerable.Select(cells, c => Regex.Replace(c.Groups[1].Value, "\\.0+$", "")));
         Assert.Contains("name=\"btnExcel\"", page);
     }
+
+    // A root area of the admin's on a level of its own, and the level that follows it.
+    static (string Root, string NextLevel) MakeRootArea(string tag)
+    {
+        string root = NumericId(), level = NumericId().Substring(5), next = NumericId().Substring(5);
+        int seq = Random.Shared.Next(100000, 900000);
+        using var conn = Db();
+        Run(conn, "INSERT INTO AreaLevelSequence (LevelId, LevelName, SeqNo) VALUES (@p0, @p1, @p2)", level, "007 State " + tag, seq);
+        Run(conn, "INSERT INTO AreaLevelSequence (LevelId, LevelName, SeqNo) VALUES (@p0, @p1, @p2)", next, "007 City " + tag, seq + 1);
+        Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'AREA', @p1, @p1, @p1)", root, "007 Root " + tag);
+        Run(conn, "INSERT INTO AreaTree (AreaId, ParentId, LevelId, DisplayOrder) VALUES (@p0, '', @p1, 1)", root, level);
+        Run(conn, "INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", root, "007 Root " + tag, root + ",");
+        Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, root);
+        return (root, next);
+    }
+
+    [Fact]
+    public async Task AddAreaPutsTheNewAreaUnderItsParentOnTheNextLevel()
+    {
+        var tag = Tag();
+        var (root, next) = MakeRootArea(tag);
+        using var browser = await OpenFromMenu("10.000", "1073.000", "AddNewArea.aspx?Group=AREA&ID=");
+        Assert.Contains($"<option value=\"{root}\">007 Root {tag}</option>", browser.Html);
+
+        // Choosing the parent shows the level that follows the parent's.
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlParent"), ("ddlParent", root));
+        Assert.Contains($"007 City {tag}</span>", page);
+
+        page = await browser.Post("btnAdd", ("txtName", "007 Town " + tag), ("txtAlias", "007T" + tag), ("txtErpCode", "E007" + tag), ("ddlParent", root));
+        Assert.Contains("self.window.close()", page);
+        using var conn = Db();
+        var id = (string)Run(conn, "SELECT Id FROM SubGroupMaster WHERE GroupId = 'AREA' AND Alias = @p0 AND Name = @p1 AND ERPCode = @p2", "007T" + tag, "007 Town " + tag, "E007" + tag);
+        Assert.Equal(next, Run(conn, "SELECT LevelId FROM AreaTree WHERE AreaId = @p0 AND ParentId = @p1", id, root));
+        var parents = (string)Run(conn, "SELECT AreaParentId FROM AreaParentList WHERE AreaId = @p0", id);
+        Assert.Contains(root + ",", parents);
+        Assert.Contains(id + ",", parents);
+    }
+
+    [Fact]
+    public async Task AddAreaWantsAParent()
+    {
+        using var browser = await OpenFromMenu("10.000", "1073.000", "AddNewArea.aspx?Group=AREA&ID=");
+        var page = await browser.Post("btnAdd", ("txtName", "007 Nowhere"), ("txtAlias", "007N" + Tag()), ("txtErpCode", "E007" + Tag()), ("ddlParent", "Select Parent"));
+        Assert.Contains("Please select the Parent", page);
+    }
 }

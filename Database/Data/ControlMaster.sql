@@ -49,3 +49,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1071.000, 'DSR Launch Report', 0, 'DSRLaunchReport.aspx', '35.0071.00', '227,162,26', 35, 'DSR Launch', 'Outlets and volumes planned and reached at a brand''s launch, by TSM', '')
 -- Part 007: Octroi Reimbursement Summary (Reports).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1072.000, 'Octroi Reimbursement Summary', 0, 'OctroiReimbSummary.aspx', '35.0072.00', '227,162,26', 35, 'Octroi Reimbursement', 'Octroi reimbursed on sales, by distributor and octroi zone', '')
+-- Part 007: Add Area (Masters), the page the masters open to add an area (AddNewArea.aspx?Group=AREA&ID=); its
+-- rights ('Area - Add' / '- Update' / '- Delete', no tile) enable its buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1073.000, 'Add Area', 0, 'AddNewArea.aspx?Group=AREA&ID=', '10.0073.00', '0,153,188', 10, 'Add Area', 'A new area under its parent, on the next level', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1076.000, 'Area - Add', 0, NULL, '10.0073.01', '', NULL, 'Area - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1077.000, 'Area - Update', 0, NULL, '10.0073.02', '', NULL, 'Area - Update', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1078.000, 'Area - Delete', 0, NULL, '10.0073.03', '', NULL, 'Area - Delete', '', '')

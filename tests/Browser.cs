@@ -63,5 +63,26 @@ public class Browser : IDisposable
         return m.Success ? m.Groups[1].Value : null;
     }
 
+    // Posts the current page's form as Post does, for a file that the page sends back: its bytes.
+    public async Task<byte[]> PostForFile(string button, params (string Name, string Value)[] values)
+    {
+        var fields = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(Html, "<input[^>]*>", RegexOptions.IgnoreCase))
+        {
+            string type = Attr(m.Value, "type") ?? "text", name = Attr(m.Value, "name");
+            if (name != null && type != "submit" && type != "button" && type != "image" && type != "file" && (type != "checkbox" || m.Value.Contains("checked")))
+                fields[name] = WebUtility.HtmlDecode(Attr(m.Value, "value") ?? "");
+        }
+        foreach (var (name, value) in values) fields[name] = value;
+        fields[button] = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<input[^>]*name=\"" + Regex.Escape(button) + "\"[^>]*>").Value, "value") ?? button);
+        var action = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<form[^>]*>", RegexOptions.IgnoreCase).Value, "action") ?? Url.AbsolutePath);
+        var request = new HttpRequestMessage(HttpMethod.Post, new Uri(Url, action)) { Content = new FormUrlEncodedContent(fields) };
+        request.Headers.Referrer = Url;
+        using var response = await http.SendAsync(request);
+        var bytes = await response.Content.ReadAsByteArrayAsync();
+        if (response.StatusCode != HttpStatusCode.OK) throw new Exception($"{(int)response.StatusCode} from {Url}:\n{System.Text.Encoding.UTF8.GetString(bytes)}");
+        return bytes;
+    }
+
     public void Dispose() => http.Dispose();
 }

@@ -172,4 +172,27 @@ public class Part007Tests
         var page = await browser.Post("btnAdd", ("txtName", "007 Nowhere"), ("txtAlias", "007N" + Tag()), ("txtErpCode", "E007" + Tag()), ("ddlParent", "Select Parent"));
         Assert.Contains("Please select the Parent", page);
     }
+
+    [Fact]
+    public async Task CustomerLinkExcelSendsTheDistributorsLinksInASheet()
+    {
+        string tag = Tag(), area = NumericId(), dist = NumericId(), cust = NumericId();
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0)", area, "007 Area " + tag);
+            Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+            Run(conn, "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dist, "007 Dist " + tag, area);
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, Area, LICENCETYPE, LICENCENO) VALUES (@p0, @p1, 'North', 'FL', '77')", cust, "007 Shop " + tag);
+            Run(conn, "INSERT INTO CustomerLink (DistributorId, Code, Name, LicenceType, LicenceNo, TargetId) VALUES (@p0, @p1, @p2, 'FL', '77', @p3)", dist, "C" + tag, "007 Their Shop " + tag, cust);
+        }
+        using var browser = await OpenFromMenu("20.000", "1079.000", "CustomerLinkExcel.aspx");
+        Assert.Contains($"<option value=\"{dist}\">007 Dist {tag}</option>", browser.Html);
+
+        var file = await browser.PostForFile("btnCreateExcel", ("ddlDistributor", dist));
+        using var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(file));
+        var strings = new System.IO.StreamReader(zip.GetEntry("xl/sharedStrings.xml").Open()).ReadToEnd();
+        // The link's row (distributor, code, their name, the linked party) and the parties to link to.
+        foreach (var text in new[] { "007 Dist " + tag, "C" + tag, "007 Their Shop " + tag, "007 Shop " + tag, $"007 Shop {tag}_North_77_FL" })
+            Assert.Contains(">" + text + "<", strings);
+    }
 }

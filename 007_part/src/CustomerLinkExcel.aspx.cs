@@ -41,7 +41,7 @@ public partial class CustomerLinkExcel : System.Web.UI.Page
             //..............For Screen Language Change....End.........
 
 
-            Query = "select DistributorId, Distributor from Pdistributor where AREAID in(SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + SqlEscape((string)Session["LoginId"]) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%')) order by Distributor";
+            Query = "select DistributorId, Distributor from Pdistributor where AREAID in(SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + SqlEscape((string)Session["LoginId"]) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%') order by Distributor";
             ddlDistributor.DataSource = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", Query);
             ddlDistributor.DataTextField = "Distributor"; // here use column name which u want to show in your list.
             ddlDistributor.DataValueField = "DistributorId";

@@ -583,7 +583,7 @@ partial class Session
         var args = pr.Parameters.Select(p => new Param
         {
             Name = p.Variable?.Name, Output = p.IsOutput,
-            Value = p.ParameterValue is ColumnReferenceExpression c ? c.MultiPartIdentifier.Identifiers[^1].Value : p.ParameterValue is DefaultLiteral ? DBNull.Value : Eval(p.ParameterValue, f)
+            Value = p.ParameterValue is ColumnReferenceExpression c ? c.MultiPartIdentifier.Identifiers[^1].Value : p.ParameterValue is IdentifierLiteral il ? il.Value : p.ParameterValue is DefaultLiteral ? DBNull.Value : Eval(p.ParameterValue, f)
         }).ToList();
         var status = Call(name, args, out var outs);
         for (int i = 0; i < pr.Parameters.Count; i++)

@@ -90,3 +90,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1183.000, 'Route - Delete', 0, NULL, '10.0180.03', '', NULL, 'Route - Delete', '', '')
 -- Part 019's screen (1190-1199).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1190.000, 'Wall Bay Report', 0, 'SelrarenWallBayReport.aspx', '35.0190.00', '227,162,26', 35, 'Wall Bay Report', 'An outlet''s wall bay and its sales month by month', '')
+-- Part 025's screen (1250-1259).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1250.000, 'MJP Import CSV', 0, 'MJPImportCSV.aspx', '30.0250.00', '36,159,219', 30, 'MJP Import', 'Executives'' monthly journey plans from a CSV file', '')

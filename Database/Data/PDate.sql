@@ -13,3 +13,5 @@ BEGIN
             'Q' + CAST(@m / 3 + 1 AS varchar(1)), 'Sem' + CAST(@m / 6 + 1 AS varchar(1)))
     SET @d = DATEADD(day, 1, @d)
 END
+-- MonthYear: '{07}Oct-2024', the month's order in the financial year (April first), its name and year.
+UPDATE PDate SET MonthYear = '{' + RIGHT('0' + CAST((MONTH(Date) + 8) % 12 + 1 AS varchar(2)), 2) + '}' + LEFT(DATENAME(month, Date), 3) + '-' + CAST(YEAR(Date) AS varchar(4))

@@ -7,5 +7,6 @@ CREATE TABLE PDate (
     MonthNameOrder int NULL,
     FYear varchar(9) NULL,
     Quarter varchar(2) NULL,
-    Semister varchar(4) NULL
+    Semister varchar(4) NULL,
+    MonthYear varchar(20) NULL
 )

@@ -134,3 +134,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1079.000, 'Customer Link Excel', 0, 'CustomerLinkExcel.aspx', '20.0079.00', '0,138,0', 20, 'Customer Link Excel', 'A distributor''s customer links in an Excel sheet, to link and import back', '')
 -- Part 025's screen (1250-1259).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1250.000, 'MJP Import CSV', 0, 'MJPImportCSV.aspx', '30.0250.00', '36,159,219', 30, 'MJP Import', 'Executives'' monthly journey plans from a CSV file', '')
+-- Part 027's screen (1270-1279): Unlinked Dump Reports (Reports), the unlinked sales or purchases between two dates.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1270.000, 'Unlinked Dump Reports', 0, 'DumpUnlinkedReports.aspx', '35.0270.00', '227,162,26', 35, 'Unlinked Dump', 'Unlinked sales or purchases of the distributors between two dates', '')

@@ -111,7 +111,7 @@ static class Fn
                     }
                 case "bit":
                     {
-                        if (v is string s) { s = s.Trim(); if (s.Equals("true", StringComparison.OrdinalIgnoreCase)) return 1L; if (s.Equals("false", StringComparison.OrdinalIgnoreCase)) return 0L; }
+                        if (v is string s) { s = s.Trim(); if (s.Length == 0) return 0L; if (s.Equals("true", StringComparison.OrdinalIgnoreCase)) return 1L; if (s.Equals("false", StringComparison.OrdinalIgnoreCase)) return 0L; }
                         if (!Num(v, out var d)) throw Conv(v, bt);
                         return d != 0 ? 1L : 0L;
                     }

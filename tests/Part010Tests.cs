@@ -27,11 +27,11 @@ public class Part010Tests
     }
 
     // Logs in, opens the group's tile on the menu and the screen's tile, and opens the page that it leads to.
-    static async Task<Browser> OpenFromMenu(string group, string screen, string page)
+    static async Task<Browser> OpenFromMenu(string group, string screen, string page, string login = "admin", string password = "admin")
     {
         var browser = new Browser();
         await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", password));
         await browser.Open("Menu.aspx");
         await browser.Post("MenuBtn-" + group);
         Assert.Contains("go('" + page + "')", await browser.Post("Btn-" + screen));
@@ -59,5 +59,41 @@ public class Part010Tests
         Assert.DoesNotContain("window.close()", result);
         using var conn = Db();
         Assert.Equal(0, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM SubGroupMaster WHERE Name = @p0", "010 Class " + tag)));
+    }
+
+    // A user of the test's own, placed on an area, with the rights to the given screens.
+    static string MakeUser(SqlConnection conn, string tag, string areaId, params string[] screens)
+    {
+        string id = "U" + tag + "0000";
+        Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0, @p3)", id, "010 User " + tag, "u" + tag, areaId);
+        foreach (var screen in screens)
+            Run(conn, "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@p0, @p1, 0)", decimal.Parse(screen), id);
+        return id;
+    }
+
+    static void MakeArea(SqlConnection conn, string id, string name, string parentId, string levelId)
+    {
+        Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'AREA', @p1, @p1, '')", id, name);
+        Run(conn, "INSERT INTO AreaTree (AreaId, ParentId, LevelId, DisplayOrder) VALUES (@p0, @p1, @p2, 0)", id, parentId, levelId);
+    }
+
+    [Fact]
+    public async Task SelectAreaShowsTheUsersAreaAndItsChildrenAndKeepsTheCheckedOne()
+    {
+        string tag = Tag(), zone = "Z" + tag + "0000", north = "N" + tag + "0000";
+        using (var conn = Db())
+        {
+            MakeArea(conn, zone, "010 Zone " + tag, "", "1");
+            MakeArea(conn, north, "010 North " + tag, zone, "2");
+            MakeUser(conn, tag, zone, "10.000", "1101.000");
+        }
+        using var browser = await OpenFromMenu("10.000", "1101.000", "WebForm1.aspx", "u" + tag, "pw");
+        Assert.Contains("010 Zone " + tag, browser.Html);
+        Assert.DoesNotContain("010 North " + tag, browser.Html);
+        // The area's expand link (Mono's TreeView names the node by its index path) lists the areas under it.
+        var expanded = await browser.Post("none", ("__EVENTTARGET", "tvCategories"), ("__EVENTARGUMENT", "ec|0"));
+        Assert.Contains("010 North " + tag, expanded);
+        // Checking the child area keeps it for the opener and runs the page's toCheck().
+        Assert.Contains("toCheck();", await browser.Post("none", ("tvCategories_cs_0_0", "on")));
     }
 }

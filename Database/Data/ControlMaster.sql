@@ -42,3 +42,4 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1030.000, 'Area Tree', 0, 'admn_areatree.aspx', '10.0030.00', '0,153,188', 10, 'Area Tree', 'Areas with their parents and levels', '')
 -- Part 010: its screens, under their groups.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1100.000, 'Item Class', 0, 'AddNewItemClass.aspx?Group=ITEMCLASS&ID=', '10.0100.00', '0,153,188', 10, 'Item Class', 'Add an item class', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1101.000, 'Select Area', 0, 'WebForm1.aspx', '10.0101.00', '0,153,188', 10, 'Select Area', 'The user''s area and the areas under it', '')

@@ -1,0 +1,19 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="WebForm1" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <title>Area Tree</title>
+    <script type="text/javascript">
+        // A checked box posts the page back, where the checked area is kept for the window that opened this one.
+        function CheckboxClicked(e) { var t = e.target || e.srcElement; if (t.type == 'checkbox') t.form.submit(); }
+        function toCheck() { if (window.opener) window.close(); }
+    </script>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:TreeView ID="tvCategories" runat="server" ShowCheckBoxes="All" PopulateNodesFromClient="false"
+            OnTreeNodePopulate="tvCategories_TreeNodePopulate" OnTreeNodeCheckChanged="tvCategories_CheckChanged"
+            OnSelectedNodeChanged="tvCategories_SelectedNodeChanged" />
+    </form>
+</body>
+</html>

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
@@ -95,5 +96,24 @@ public class Part010Tests
         Assert.Contains("010 North " + tag, expanded);
         // Checking the child area keeps it for the opener and runs the page's toCheck().
         Assert.Contains("toCheck();", await browser.Post("none", ("tvCategories_cs_0_0", "on")));
+    }
+
+    [Fact]
+    public async Task AssetActivityProviderGivesTheCheckedSalesmanAccess()
+    {
+        string tag = Tag(), name = "010 Salesman " + tag, salesman;
+        using (var conn = Db())
+        {
+            salesman = MakeUser(conn, tag, "");
+            Run(conn, "UPDATE UserMaster SET Name = @p0 WHERE Id = @p1", name, salesman);
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", salesman, Admin);
+        }
+        using var browser = await OpenFromMenu("60.000", "1102.000", "AssetActivityProvider.aspx");
+        var box = Regex.Match(browser.Html, "name=\"(chkUser\\$\\d+)\" value=\"" + salesman + "\" /><label[^>]*>" + name + "<").Groups[1].Value;
+        Assert.NotEmpty(box);
+        var result = await browser.Post("btnAssign", (box, salesman));
+        Assert.Matches("name=\"chkUserAllocated\\$\\d+\" checked=\"checked\" value=\"" + salesman + "\" />", result);
+        using var db = Db();
+        Assert.Equal(1, Convert.ToInt32(Run(db, "SELECT COUNT(*) FROM AssetActivityDetails d, ActivityMaster a WHERE a.Id = d.ActivityId AND a.Name = 'Accessprovided' AND d.UserId = @p0 AND d.LastEditedBYId = @p1", salesman, Admin)));
     }
 }

@@ -43,3 +43,4 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 010: its screens, under their groups.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1100.000, 'Item Class', 0, 'AddNewItemClass.aspx?Group=ITEMCLASS&ID=', '10.0100.00', '0,153,188', 10, 'Item Class', 'Add an item class', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1101.000, 'Select Area', 0, 'WebForm1.aspx', '10.0101.00', '0,153,188', 10, 'Select Area', 'The user''s area and the areas under it', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1102.000, 'Asset Activity Provider', 0, 'AssetActivityProvider.aspx', '60.0102.00', '122,122,122', 60, 'Asset Access', 'Give salesmen access and take it away', '')

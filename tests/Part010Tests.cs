@@ -116,4 +116,44 @@ public class Part010Tests
         using var db = Db();
         Assert.Equal(1, Convert.ToInt32(Run(db, "SELECT COUNT(*) FROM AssetActivityDetails d, ActivityMaster a WHERE a.Id = d.ActivityId AND a.Name = 'Accessprovided' AND d.UserId = @p0 AND d.LastEditedBYId = @p1", salesman, Admin)));
     }
+
+    // A distributor in an area under an area that the admin is mapped to, with a sale and an imported file.
+    static string MakeDistributor(SqlConnection conn, string tag)
+    {
+        string root = "R" + tag + "0000", area = "A" + tag + "0000", user = "D" + tag + "0000", distributor = "X" + tag + "0000";
+        Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, root);
+        Run(conn, "INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, "010 Area " + tag, root + "," + area + ",");
+        Run(conn, "INSERT INTO UserMaster (Id, Name, Type, IsActive, AreaId, ERPCode) VALUES (@p0, @p1, 3, 1, @p2, @p3)", user, "010 Dist " + tag, area, "E" + tag);
+        Run(conn, "INSERT INTO DistributorMaster (Id, Alias, UserId) VALUES (@p0, @p1, @p2)", distributor, "010 Dist " + tag, user);
+        Run(conn, "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, UserId, AreaId, IsActive) VALUES (@p0, @p1, @p2, @p3, @p4, 1)", distributor, "010 Dist " + tag, "E" + tag, user, area);
+        return distributor;
+    }
+
+    [Fact]
+    public async Task UploadHistoryShowsTheDistributorsLatestDates()
+    {
+        string tag = Tag(), distributor;
+        using (var conn = Db())
+        {
+            distributor = MakeDistributor(conn, tag);
+            Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, LastEditDate) VALUES (@p0, 'V1', '2024-03-05', '2024-03-07')", distributor);
+            Run(conn, "INSERT INTO FileWiseHashCode (DistributorId, LastImportDate) VALUES (@p0, '2024-03-01'), (@p0, '2024-03-09')", distributor);
+        }
+        using var browser = await OpenFromMenu("35.000", "1103.000", "DistributorUploadHistory.aspx");
+        Assert.Contains($"<option value=\"{distributor}\">010 Dist {tag}</option>", browser.Html);
+        var chosen = await browser.Post("none", ("__EVENTTARGET", "ddlDistributor"), ("ddlDistributor", distributor));
+        Assert.Contains($"value=\"E{tag}\"", chosen);  // its ERP code
+        var result = await browser.Post("btnGenerate", ("ddlDistributor", distributor));
+        Assert.Contains("<span id=\"lblLastInvoiceDate\">03/05/2024", result);  // its latest sale's date
+        Assert.Contains("<span id=\"lblLastImportDate\">03/07/2024", result);  // when that sale came in
+        Assert.Contains("<span id=\"lblLastUploadDate\">09-Mar-2024</span>", result);  // its latest file
+    }
+
+    [Fact]
+    public async Task UploadHistoryRefusesAnUnknownErpCode()
+    {
+        using var browser = await OpenFromMenu("35.000", "1103.000", "DistributorUploadHistory.aspx");
+        var result = await browser.Post("none", ("__EVENTTARGET", "txtDistERPCode"), ("txtDistERPCode", "010-NO-" + Tag()));
+        Assert.Contains("Invalid ERP Code", result);
+    }
 }

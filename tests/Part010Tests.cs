@@ -156,4 +156,31 @@ public class Part010Tests
         var result = await browser.Post("none", ("__EVENTTARGET", "txtDistERPCode"), ("txtDistERPCode", "010-NO-" + Tag()));
         Assert.Contains("Invalid ERP Code", result);
     }
+
+    // The site's folder (site/ beside tests/), where the password policy's settings file lives.
+    static string SiteFolder()
+    {
+        var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
+        while (!System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        return System.IO.Path.Combine(dir.FullName, "site");
+    }
+
+    [Fact]
+    public async Task PasswordPolicyTellsTheRulesOfThePolicyFile()
+    {
+        // The policy's settings file, as the password settings screen writes it.
+        var file = System.IO.Path.Combine(SiteFolder(), "PasswordPolicy.XML");
+        System.IO.File.WriteAllText(file, "<PasswordPolicy><Policy><minLength>8</minLength><maxLength>14</maxLength><numsLength>2</numsLength>"
+            + "<upperLength>1</upperLength><LowerCaseLength>0</LowerCaseLength><specialChars>@#</specialChars><specialCharLength>1</specialCharLength></Policy></PasswordPolicy>");
+        try
+        {
+            using var browser = await OpenFromMenu("60.000", "1104.000", "PasswordPolicyToUser.aspx");
+            Assert.Contains("Provide password with minimum 8 and max 14 characters", browser.Html);
+            Assert.Contains("Password must contains  2 numeric character", browser.Html);
+            Assert.Contains("Password must contains 1 upper case character", browser.Html);
+            Assert.DoesNotContain("Lower case character", browser.Html);  // no rule where the file gives 0
+            Assert.Contains("Special charactors allowed  that are: @#", browser.Html);
+        }
+        finally { System.IO.File.Delete(file); }
+    }
 }

@@ -183,4 +183,40 @@ public class Part010Tests
         }
         finally { System.IO.File.Delete(file); }
     }
+
+    [Fact]
+    public async Task OutletAreaLinkingMovesTheNewOutletToTheChosenArea()
+    {
+        string tag = Tag(), region = "G" + tag + "0000", east = "E" + tag + "0000", west = "W" + tag + "0000";
+        string distributor = "X" + tag + "0000", outletUser = "O" + tag + "0000", outlet = "C" + tag + "0000";
+        using (var conn = Db())
+        {
+            MakeArea(conn, region, "010 Region " + tag, "", "6");
+            foreach (var (id, name) in new[] { (east, "010 East " + tag), (west, "010 West " + tag) })
+            {
+                Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'AREA', @p1, @p1, @p2)", id, name, "T" + id.Substring(0, 11));
+                Run(conn, "INSERT INTO AreaTree (AreaId, ParentId, LevelId, DisplayOrder) VALUES (@p0, @p1, '0000000007', 0)", id, region);
+                Run(conn, "INSERT INTO AreaLevelMaster (AreaId, Area) VALUES (@p0, @p1)", id, name);
+            }
+            Run(conn, "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", distributor, "010 Dist " + tag, region);
+            // A new outlet from the app: inactive, still on the country's name, in the east for now.
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Address, Type, IsActive, AreaId) VALUES (@p0, @p1, '12 Mill Road', 4, 0, @p2)", outletUser, "010 Outlet " + tag, east);
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, Area, AreaId, UserId, DefaultDistributorId, IsActive, Transfer) VALUES (@p0, @p1, 'INDIA', @p2, @p3, @p4, 0, 0)", outlet, "010 Outlet " + tag, east, outletUser, distributor);
+            Run(conn, "INSERT INTO CustomerDetails (CustomerId, GroupId, SubGroupId) VALUES (@p0, 'AREA', @p1)", outlet, east);
+            Run(conn, "INSERT INTO Outlets (CustomerId, TorrarixAreaID) VALUES (@p0, '')", outlet);
+        }
+        using var browser = await OpenFromMenu("20.000", "1105.000", "TorrarixOutletAreaLinkingMobile.aspx");
+        var found = await browser.Post("btSearch");
+        var edit = Regex.Match(found, "010 Outlet " + tag + "(?:(?!</tr>).)*Edit\\$(\\d+)", RegexOptions.Singleline).Groups[1].Value;
+        var editing = await browser.Post("none", ("__EVENTTARGET", "gdv"), ("__EVENTARGUMENT", "Edit$" + edit));
+        Assert.Contains($"<option value=\"{west}\">010 West {tag}</option>", editing);  // the areas of its distributor's region
+        var area = Regex.Match(editing, "<select name=\"([^\"]*cmbArea)\"").Groups[1].Value;
+        var saved = await browser.Post("none", ("__EVENTTARGET", "gdv"), ("__EVENTARGUMENT", "Update$" + edit), (area, west));
+        Assert.Contains("Record saved successfully.", saved);
+        using var db = Db();
+        Assert.Equal("010 West " + tag, Run(db, "SELECT Area FROM PCustomer WHERE CustomerId = @p0 AND AreaId = @p1 AND IsActive = 1", outlet, west));
+        Assert.Equal(west, Run(db, "SELECT AreaId FROM UserMaster WHERE Id = @p0 AND IsActive = 1", outletUser));
+        Assert.Equal(west, Run(db, "SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", outlet));
+        Assert.Equal("T" + west.Substring(0, 11), Run(db, "SELECT TorrarixAreaID FROM Outlets WHERE CustomerId = @p0", outlet));
+    }
 }

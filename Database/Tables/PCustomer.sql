@@ -10,5 +10,10 @@ CREATE TABLE PCustomer (
     CustomerSegmentId varchar(15) NULL,
     Area varchar(100) NULL,
     LICENCETYPE varchar(50) NULL,
-    LICENCENO varchar(50) NULL
+    LICENCENO varchar(50) NULL,
+    AreaId varchar(15) NULL,
+    UserId varchar(15) NULL,
+    DefaultDistributorId varchar(15) NULL,
+    IsActive bit NULL,
+    Transfer bit NULL
 )

@@ -219,4 +219,28 @@ public class Part010Tests
         Assert.Equal(west, Run(db, "SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", outlet));
         Assert.Equal("T" + west.Substring(0, 11), Run(db, "SELECT TorrarixAreaID FROM Outlets WHERE CustomerId = @p0", outlet));
     }
+
+    [Fact]
+    public async Task TableViewListsTheRowsThatMatchItsFilters()
+    {
+        string tag = Tag(), distributor, other = "Y" + tag + "0000";
+        using (var conn = Db())
+        {
+            // The Sales table offered with a distributor dropdown and a voucher number box.
+            Run(conn, "IF NOT EXISTS (SELECT * FROM ZylemTableView WHERE TableName = 'Sales') INSERT INTO ZylemTableView (TableName, DisplayColumnName, ColumnName, ExecStatement, DataType, IsMandatory) VALUES "
+                + "('Sales', 'Distributor', 'DistributorId', 'select DistributorId as Id, Distributor as Name from PDistributor order by Distributor', 'dropdown', 0), "
+                + "('Sales', 'Voucher', 'VoucherNumber', '', 'textbox', 0)");
+            distributor = MakeDistributor(conn, tag);
+            Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate) VALUES (@p0, @p2, '2024-03-05'), (@p0, @p3, '2024-02-01'), (@p1, @p4, '2024-03-05')",
+                distributor, other, "V1-" + tag, "V2-" + tag, "V3-" + tag);
+        }
+        using var browser = await OpenFromMenu("35.000", "1106.000", "SelsalixTableView.aspx");
+        var chosen = await browser.Post("none", ("__EVENTTARGET", "ddlTable"), ("ddlTable", "Sales"));
+        Assert.Contains("<option value=\"VoucherNumber\">VoucherNumber</option>", chosen);  // the table's columns
+        Assert.Contains($"<option value=\"{distributor}\">010 Dist {tag}</option>", chosen);  // its distributor filter
+        var result = await browser.Post("btnGenerate", ("ddlTable", "Sales"), ("lstColumns", "VoucherNumber"), ("txtDistributorId", distributor), ("txtFromDate", "2024-03-01"));
+        Assert.Contains("V1-" + tag, result);
+        Assert.DoesNotContain("V2-" + tag, result);  // before the from date
+        Assert.DoesNotContain("V3-" + tag, result);  // another distributor's
+    }
 }

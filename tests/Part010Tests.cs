@@ -243,4 +243,30 @@ public class Part010Tests
         Assert.DoesNotContain("V2-" + tag, result);  // before the from date
         Assert.DoesNotContain("V3-" + tag, result);  // another distributor's
     }
+
+    [Fact]
+    public async Task AbcForDealersClassesTheDistributorsBySales()
+    {
+        string tag = Tag(), division = "V" + tag + "0000", item = "I" + tag + "0000";
+        var dealers = new string[3];
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO PItem (ItemId, Item, DivisionId, Division) VALUES (@p0, @p1, @p2, @p3)", item, "010 Item " + tag, division, "010 Division " + tag);
+            var values = new[] { 700, 200, 100 };
+            for (int i = 0; i < 3; i++)
+            {
+                dealers[i] = MakeDistributor(conn, tag.Substring(0, 9) + i);
+                Run(conn, "INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p0, @p1, 1)", dealers[i], division);
+                Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p0, 'V1', '2024-03-05', @p1, @p2, 10)", dealers[i], item, values[i] / 10);
+            }
+        }
+        using var browser = await OpenFromMenu("35.000", "1107.000", "JNJABCDealers.aspx");
+        Assert.Contains($"<option value=\"{division}\">010 Division {tag}</option>", browser.Html);
+        await browser.Post("none", ("__EVENTTARGET", "cmbOption"), ("cmbOption", "Date Range"), ("ddlDistributor", "Select Distributor"), ("ddlDivision", "Select Division"));
+        var result = await browser.Post("btnGo", ("cmbOption", "Date Range"), ("ddlDistributor", "Select Distributor"), ("ddlDivision", division),
+            ("lblFromDt", "01-Mar-2024"), ("lblToDt", "31-Mar-2024"), ("Option", "rbSales"));
+        string[] classes = { "A", "B", "C" };  // 70% of the total, the next 20%, the last 10%
+        for (int i = 0; i < 3; i++)
+            Assert.Matches("010 Dist " + tag.Substring(0, 9) + i + "(?:(?!</tr>).)*>\\s*" + classes[i] + "\\s*<", result);
+    }
 }

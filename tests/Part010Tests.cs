@@ -269,4 +269,24 @@ public class Part010Tests
         for (int i = 0; i < 3; i++)
             Assert.Matches("010 Dist " + tag.Substring(0, 9) + i + "(?:(?!</tr>).)*>\\s*" + classes[i] + "\\s*<", result);
     }
+
+    [Fact]
+    public async Task SupplierLinkListsTheDistributorsNewCodesThatHavePurchases()
+    {
+        string tag = Tag(), distributor;
+        using (var conn = Db())
+        {
+            distributor = MakeDistributor(conn, tag);
+            Run(conn, "INSERT INTO SupplierLink (Code, DistributorId, Name, LicenceType, LicenceNo, TargetId) VALUES "
+                + "(@p1, @p0, @p4, 'DL', 'L-1', NULL), (@p2, @p0, @p5, 'DL', 'L-2', ''), (@p3, @p0, @p6, 'DL', 'L-3', 'S00000000000001')",
+                distributor, "N1" + tag, "N2" + tag, "L1" + tag, "010 New One " + tag, "010 New Two " + tag, "010 Linked " + tag);
+            Run(conn, "INSERT INTO Purchases (DistributorId, VoucherNumber, VoucherDate, SupplierCode) VALUES (@p0, 'P1', '2024-03-05', @p1)", distributor, "N1" + tag);
+        }
+        using var browser = await OpenFromMenu("20.000", "1108.000", "SupplierLink.aspx");
+        Assert.Contains($"value=\"{distributor}\"", browser.Html);
+        var result = await browser.Post("btSearch", ("cmbDistributor", distributor), ("cmbSupplier", "Select Supplier"), ("rbnType", "New"), ("chkHasSales", "on"));
+        Assert.Contains("010 New One " + tag, result);
+        Assert.DoesNotContain("010 New Two " + tag, result);  // no purchases under its code
+        Assert.DoesNotContain("010 Linked " + tag, result);  // already linked
+    }
 }

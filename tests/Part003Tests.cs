@@ -10,7 +10,7 @@ public class Part003Tests
 {
     const string Admin = "000000000000001";
 
-    static string NewId(int length) => Guid.NewGuid().ToString("N").Substring(0, length).ToUpperInvariant();
+    static string NewId(int length) => Random.Shared.Next(100_000_000, 1_000_000_000).ToString().PadLeft(15, '0').Substring(15 - length);  // digits, as the program's ids (GenClass.GetNextID reads SUBGROUPMASTER's largest as a number)
 
     static void Exec(SqlConnection conn, string sql, params object[] values)
     {

@@ -12,6 +12,9 @@ public class Part010Tests
 
     static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
 
+    // A SUBGROUPMASTER id as the program makes them (GenClass.GetNextID reads the largest as a number): zero-filled digits.
+    static string NumId() => Random.Shared.Next(100_000_000, 1_000_000_000).ToString().PadLeft(15, '0');
+
     static SqlConnection Db()
     {
         var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
@@ -81,7 +84,7 @@ public class Part010Tests
     [Fact]
     public async Task SelectAreaShowsTheUsersAreaAndItsChildrenAndKeepsTheCheckedOne()
     {
-        string tag = Tag(), zone = "Z" + tag + "0000", north = "N" + tag + "0000";
+        string tag = Tag(), zone = NumId(), north = NumId();
         using (var conn = Db())
         {
             MakeArea(conn, zone, "010 Zone " + tag, "", "1");
@@ -187,14 +190,14 @@ public class Part010Tests
     [Fact]
     public async Task OutletAreaLinkingMovesTheNewOutletToTheChosenArea()
     {
-        string tag = Tag(), region = "G" + tag + "0000", east = "E" + tag + "0000", west = "W" + tag + "0000";
+        string tag = Tag(), region = NumId(), east = NumId(), west = NumId();
         string distributor = "X" + tag + "0000", outletUser = "O" + tag + "0000", outlet = "C" + tag + "0000";
         using (var conn = Db())
         {
             MakeArea(conn, region, "010 Region " + tag, "", "6");
             foreach (var (id, name) in new[] { (east, "010 East " + tag), (west, "010 West " + tag) })
             {
-                Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'AREA', @p1, @p1, @p2)", id, name, "T" + id.Substring(0, 11));
+                Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'AREA', @p1, @p1, @p2)", id, name, "T" + id.Substring(4));
                 Run(conn, "INSERT INTO AreaTree (AreaId, ParentId, LevelId, DisplayOrder) VALUES (@p0, @p1, '0000000007', 0)", id, region);
                 Run(conn, "INSERT INTO AreaLevelMaster (AreaId, Area) VALUES (@p0, @p1)", id, name);
             }
@@ -217,7 +220,7 @@ public class Part010Tests
         Assert.Equal("010 West " + tag, Run(db, "SELECT Area FROM PCustomer WHERE CustomerId = @p0 AND AreaId = @p1 AND IsActive = 1", outlet, west));
         Assert.Equal(west, Run(db, "SELECT AreaId FROM UserMaster WHERE Id = @p0 AND IsActive = 1", outletUser));
         Assert.Equal(west, Run(db, "SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", outlet));
-        Assert.Equal("T" + west.Substring(0, 11), Run(db, "SELECT TorrarixAreaID FROM Outlets WHERE CustomerId = @p0", outlet));
+        Assert.Equal("T" + west.Substring(4), Run(db, "SELECT TorrarixAreaID FROM Outlets WHERE CustomerId = @p0", outlet));
     }
 
     [Fact]

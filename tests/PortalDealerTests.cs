@@ -9,7 +9,7 @@ public class PortalDealerTests
 {
     const string Admin = "000000000000001";
 
-    static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 15).ToUpperInvariant();
+    static string NewId() => Random.Shared.Next(100_000_000, 1_000_000_000).ToString().PadLeft(15, '0');  // digits, as the program's ids (GenClass.GetNextID reads SUBGROUPMASTER's largest as a number)
 
     static void Sql(string text, params object[] values)
     {

@@ -1,5 +1,5 @@
--- The kinds of activity that AssetActivityDetails records (giving a user access, taking it away …).
+-- The kinds of activity on an asset (a device) that AssetActivityDetails records, found by Name.
 CREATE TABLE ActivityMaster (
     Id int NOT NULL PRIMARY KEY,
-    Name varchar(100) NULL
+    Name varchar(50) NULL
 )

@@ -32,5 +32,6 @@ CREATE TABLE PCustomer (
     UserId varchar(15) NULL,
     CustomerClassAlias varchar(100) NULL,
     CustomerClassSequence varchar(150) NULL,
-    CustomerClassAliasSequence varchar(150) NULL
+    CustomerClassAliasSequence varchar(150) NULL,
+    Transfer bit NULL
 )

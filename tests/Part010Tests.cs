@@ -1,0 +1,295 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 010: its screens, each opened from its menu tile. Where no page in the build makes the rows a screen
+// reads, the test writes them to the database stand-in.
+public class Part010Tests
+{
+    const string Admin = "000000000000001";
+
+    static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+
+    // A SUBGROUPMASTER id as the program makes them (GenClass.GetNextID reads the largest as a number): zero-filled digits.
+    static string NumId() => Random.Shared.Next(100_000_000, 1_000_000_000).ToString().PadLeft(15, '0');
+
+    static SqlConnection Db()
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        return conn;
+    }
+
+    static object Run(SqlConnection conn, string sql, params object[] values)
+    {
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
+
+    // Logs in, opens the group's tile on the menu and the screen's tile, and opens the page that it leads to.
+    static async Task<Browser> OpenFromMenu(string group, string screen, string page, string login = "admin", string password = "admin")
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", password));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + page + "')", await browser.Post("Btn-" + screen));
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task ItemClassAddsTheClassAndClosesItsWindow()
+    {
+        string tag = Tag();
+        using var browser = await OpenFromMenu("10.000", "1100.000", "AddNewItemClass.aspx?Group=ITEMCLASS&ID=");
+        var result = await browser.Post("btnAdd", ("txtName", "010 Class " + tag), ("txtAlias", "010 " + tag), ("txtErpCode", "E" + tag));
+        Assert.Contains("window.close()", result);
+        using var conn = Db();
+        Assert.Equal("010 " + tag, Run(conn, "SELECT Alias FROM SubGroupMaster WHERE GroupId = 'ITEMCLASS' AND Name = @p0 AND ERPCode = @p1", "010 Class " + tag, "E" + tag));
+    }
+
+    [Fact]
+    public async Task ItemClassWithoutAnAliasAddsNothing()
+    {
+        string tag = Tag();
+        using var browser = await OpenFromMenu("10.000", "1100.000", "AddNewItemClass.aspx?Group=ITEMCLASS&ID=");
+        var result = await browser.Post("btnAdd", ("txtName", "010 Class " + tag), ("txtAlias", ""));
+        Assert.DoesNotContain("window.close()", result);
+        using var conn = Db();
+        Assert.Equal(0, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM SubGroupMaster WHERE Name = @p0", "010 Class " + tag)));
+    }
+
+    // A user of the test's own, placed on an area, with the rights to the given screens.
+    static string MakeUser(SqlConnection conn, string tag, string areaId, params string[] screens)
+    {
+        string id = "U" + tag + "0000";
+        Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0, @p3)", id, "010 User " + tag, "u" + tag, areaId);
+        foreach (var screen in screens)
+            Run(conn, "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@p0, @p1, 0)", decimal.Parse(screen), id);
+        return id;
+    }
+
+    static void MakeArea(SqlConnection conn, string id, string name, string parentId, string levelId)
+    {
+        Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'AREA', @p1, @p1, '')", id, name);
+        Run(conn, "INSERT INTO AreaTree (AreaId, ParentId, LevelId, DisplayOrder) VALUES (@p0, @p1, @p2, 0)", id, parentId, levelId);
+    }
+
+    [Fact]
+    public async Task SelectAreaShowsTheUsersAreaAndItsChildrenAndKeepsTheCheckedOne()
+    {
+        string tag = Tag(), zone = NumId(), north = NumId();
+        using (var conn = Db())
+        {
+            MakeArea(conn, zone, "010 Zone " + tag, "", "1");
+            MakeArea(conn, north, "010 North " + tag, zone, "2");
+            MakeUser(conn, tag, zone, "10.000", "1101.000");
+        }
+        using var browser = await OpenFromMenu("10.000", "1101.000", "WebForm1.aspx", "u" + tag, "pw");
+        Assert.Contains("010 Zone " + tag, browser.Html);
+        Assert.DoesNotContain("010 North " + tag, browser.Html);
+        // The area's expand link (Mono's TreeView names the node by its index path) lists the areas under it.
+        var expanded = await browser.Post("none", ("__EVENTTARGET", "tvCategories"), ("__EVENTARGUMENT", "ec|0"));
+        Assert.Contains("010 North " + tag, expanded);
+        // Checking the child area keeps it for the opener and runs the page's toCheck().
+        Assert.Contains("toCheck();", await browser.Post("none", ("tvCategories_cs_0_0", "on")));
+    }
+
+    [Fact]
+    public async Task AssetActivityProviderGivesTheCheckedSalesmanAccess()
+    {
+        string tag = Tag(), name = "010 Salesman " + tag, salesman;
+        using (var conn = Db())
+        {
+            salesman = MakeUser(conn, tag, "");
+            Run(conn, "UPDATE UserMaster SET Name = @p0 WHERE Id = @p1", name, salesman);
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", salesman, Admin);
+        }
+        using var browser = await OpenFromMenu("60.000", "1102.000", "AssetActivityProvider.aspx");
+        var box = Regex.Match(browser.Html, "name=\"(chkUser\\$\\d+)\" value=\"" + salesman + "\" /><label[^>]*>" + name + "<").Groups[1].Value;
+        Assert.NotEmpty(box);
+        var result = await browser.Post("btnAssign", (box, salesman));
+        Assert.Matches("name=\"chkUserAllocated\\$\\d+\" checked=\"checked\" value=\"" + salesman + "\" />", result);
+        using var db = Db();
+        Assert.Equal(1, Convert.ToInt32(Run(db, "SELECT COUNT(*) FROM AssetActivityDetails d, ActivityMaster a WHERE a.Id = d.ActivityId AND a.Name = 'Accessprovided' AND d.UserId = @p0 AND d.LastEditedBYId = @p1", salesman, Admin)));
+    }
+
+    // A distributor in an area under an area that the admin is mapped to, with a sale and an imported file.
+    static string MakeDistributor(SqlConnection conn, string tag)
+    {
+        string root = "R" + tag + "0000", area = "A" + tag + "0000", user = "D" + tag + "0000", distributor = "X" + tag + "0000";
+        Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, root);
+        Run(conn, "INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, "010 Area " + tag, root + "," + area + ",");
+        Run(conn, "INSERT INTO UserMaster (Id, Name, Type, IsActive, AreaId, ERPCode) VALUES (@p0, @p1, 3, 1, @p2, @p3)", user, "010 Dist " + tag, area, "E" + tag);
+        Run(conn, "INSERT INTO DistributorMaster (Id, Alias, UserId) VALUES (@p0, @p1, @p2)", distributor, "010 Dist " + tag, user);
+        Run(conn, "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, UserId, AreaId, IsActive) VALUES (@p0, @p1, @p2, @p3, @p4, 1)", distributor, "010 Dist " + tag, "E" + tag, user, area);
+        return distributor;
+    }
+
+    [Fact]
+    public async Task UploadHistoryShowsTheDistributorsLatestDates()
+    {
+        string tag = Tag(), distributor;
+        using (var conn = Db())
+        {
+            distributor = MakeDistributor(conn, tag);
+            Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, LastEditDate) VALUES (@p0, 'V1', '2024-03-05', '2024-03-07')", distributor);
+            Run(conn, "INSERT INTO FileWiseHashCode (DistributorId, LastImportDate) VALUES (@p0, '2024-03-01'), (@p0, '2024-03-09')", distributor);
+        }
+        using var browser = await OpenFromMenu("35.000", "1103.000", "DistributorUploadHistory.aspx");
+        Assert.Contains($"<option value=\"{distributor}\">010 Dist {tag}</option>", browser.Html);
+        var chosen = await browser.Post("none", ("__EVENTTARGET", "ddlDistributor"), ("ddlDistributor", distributor));
+        Assert.Contains($"value=\"E{tag}\"", chosen);  // its ERP code
+        var result = await browser.Post("btnGenerate", ("ddlDistributor", distributor));
+        Assert.Contains("<span id=\"lblLastInvoiceDate\">03/05/2024", result);  // its latest sale's date
+        Assert.Contains("<span id=\"lblLastImportDate\">03/07/2024", result);  // when that sale came in
+        Assert.Contains("<span id=\"lblLastUploadDate\">09-Mar-2024</span>", result);  // its latest file
+    }
+
+    [Fact]
+    public async Task UploadHistoryRefusesAnUnknownErpCode()
+    {
+        using var browser = await OpenFromMenu("35.000", "1103.000", "DistributorUploadHistory.aspx");
+        var result = await browser.Post("none", ("__EVENTTARGET", "txtDistERPCode"), ("txtDistERPCode", "010-NO-" + Tag()));
+        Assert.Contains("Invalid ERP Code", result);
+    }
+
+    // The site's folder (site/ beside tests/), where the password policy's settings file lives.
+    static string SiteFolder()
+    {
+        var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
+        while (!System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        return System.IO.Path.Combine(dir.FullName, "site");
+    }
+
+    [Fact]
+    public async Task PasswordPolicyTellsTheRulesOfThePolicyFile()
+    {
+        // The policy's settings file, as the password settings screen writes it.
+        var file = System.IO.Path.Combine(SiteFolder(), "PasswordPolicy.XML");
+        System.IO.File.WriteAllText(file, "<PasswordPolicy><Policy><minLength>8</minLength><maxLength>14</maxLength><numsLength>2</numsLength>"
+            + "<upperLength>1</upperLength><LowerCaseLength>0</LowerCaseLength><specialChars>@#</specialChars><specialCharLength>1</specialCharLength></Policy></PasswordPolicy>");
+        try
+        {
+            using var browser = await OpenFromMenu("60.000", "1104.000", "PasswordPolicyToUser.aspx");
+            Assert.Contains("Provide password with minimum 8 and max 14 characters", browser.Html);
+            Assert.Contains("Password must contains  2 numeric character", browser.Html);
+            Assert.Contains("Password must contains 1 upper case character", browser.Html);
+            Assert.DoesNotContain("Lower case character", browser.Html);  // no rule where the file gives 0
+            Assert.Contains("Special charactors allowed  that are: @#", browser.Html);
+        }
+        finally { System.IO.File.Delete(file); }
+    }
+
+    [Fact]
+    public async Task OutletAreaLinkingMovesTheNewOutletToTheChosenArea()
+    {
+        string tag = Tag(), region = NumId(), east = NumId(), west = NumId();
+        string distributor = "X" + tag + "0000", outletUser = "O" + tag + "0000", outlet = "C" + tag + "0000";
+        using (var conn = Db())
+        {
+            MakeArea(conn, region, "010 Region " + tag, "", "6");
+            foreach (var (id, name) in new[] { (east, "010 East " + tag), (west, "010 West " + tag) })
+            {
+                Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'AREA', @p1, @p1, @p2)", id, name, "T" + id.Substring(4));
+                Run(conn, "INSERT INTO AreaTree (AreaId, ParentId, LevelId, DisplayOrder) VALUES (@p0, @p1, '0000000007', 0)", id, region);
+                Run(conn, "INSERT INTO AreaLevelMaster (AreaId, Area) VALUES (@p0, @p1)", id, name);
+            }
+            Run(conn, "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", distributor, "010 Dist " + tag, region);
+            // A new outlet from the app: inactive, still on the country's name, in the east for now.
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Address, Type, IsActive, AreaId) VALUES (@p0, @p1, '12 Mill Road', 4, 0, @p2)", outletUser, "010 Outlet " + tag, east);
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, Area, AreaId, UserId, DefaultDistributorId, IsActive, Transfer) VALUES (@p0, @p1, 'INDIA', @p2, @p3, @p4, 0, 0)", outlet, "010 Outlet " + tag, east, outletUser, distributor);
+            Run(conn, "INSERT INTO CustomerDetails (CustomerId, GroupId, SubGroupId) VALUES (@p0, 'AREA', @p1)", outlet, east);
+            Run(conn, "INSERT INTO Outlets (CustomerId, TorrarixAreaID) VALUES (@p0, '')", outlet);
+        }
+        using var browser = await OpenFromMenu("20.000", "1105.000", "TorrarixOutletAreaLinkingMobile.aspx");
+        var found = await browser.Post("btSearch");
+        var edit = Regex.Match(found, "010 Outlet " + tag + "(?:(?!</tr>).)*Edit\\$(\\d+)", RegexOptions.Singleline).Groups[1].Value;
+        var editing = await browser.Post("none", ("__EVENTTARGET", "gdv"), ("__EVENTARGUMENT", "Edit$" + edit));
+        Assert.Contains($"<option value=\"{west}\">010 West {tag}</option>", editing);  // the areas of its distributor's region
+        var area = Regex.Match(editing, "<select name=\"([^\"]*cmbArea)\"").Groups[1].Value;
+        var saved = await browser.Post("none", ("__EVENTTARGET", "gdv"), ("__EVENTARGUMENT", "Update$" + edit), (area, west));
+        Assert.Contains("Record saved successfully.", saved);
+        using var db = Db();
+        Assert.Equal("010 West " + tag, Run(db, "SELECT Area FROM PCustomer WHERE CustomerId = @p0 AND AreaId = @p1 AND IsActive = 1", outlet, west));
+        Assert.Equal(west, Run(db, "SELECT AreaId FROM UserMaster WHERE Id = @p0 AND IsActive = 1", outletUser));
+        Assert.Equal(west, Run(db, "SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", outlet));
+        Assert.Equal("T" + west.Substring(4), Run(db, "SELECT TorrarixAreaID FROM Outlets WHERE CustomerId = @p0", outlet));
+    }
+
+    [Fact]
+    public async Task TableViewListsTheRowsThatMatchItsFilters()
+    {
+        string tag = Tag(), distributor, other = "Y" + tag + "0000";
+        using (var conn = Db())
+        {
+            // The Sales table offered with a distributor dropdown and a voucher number box.
+            Run(conn, "IF NOT EXISTS (SELECT * FROM ZylemTableView WHERE TableName = 'Sales') INSERT INTO ZylemTableView (TableName, DisplayColumnName, ColumnName, ExecStatement, DataType, IsMandatory) VALUES "
+                + "('Sales', 'Distributor', 'DistributorId', 'select DistributorId as Id, Distributor as Name from PDistributor order by Distributor', 'dropdown', 0), "
+                + "('Sales', 'Voucher', 'VoucherNumber', '', 'textbox', 0)");
+            distributor = MakeDistributor(conn, tag);
+            Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate) VALUES (@p0, @p2, '2024-03-05'), (@p0, @p3, '2024-02-01'), (@p1, @p4, '2024-03-05')",
+                distributor, other, "V1-" + tag, "V2-" + tag, "V3-" + tag);
+        }
+        using var browser = await OpenFromMenu("35.000", "1106.000", "SelsalixTableView.aspx");
+        var chosen = await browser.Post("none", ("__EVENTTARGET", "ddlTable"), ("ddlTable", "Sales"));
+        Assert.Contains("<option value=\"VoucherNumber\">VoucherNumber</option>", chosen);  // the table's columns
+        Assert.Contains($"<option value=\"{distributor}\">010 Dist {tag}</option>", chosen);  // its distributor filter
+        var result = await browser.Post("btnGenerate", ("ddlTable", "Sales"), ("lstColumns", "VoucherNumber"), ("txtDistributorId", distributor), ("txtFromDate", "2024-03-01"));
+        Assert.Contains("V1-" + tag, result);
+        Assert.DoesNotContain("V2-" + tag, result);  // before the from date
+        Assert.DoesNotContain("V3-" + tag, result);  // another distributor's
+    }
+
+    [Fact]
+    public async Task AbcForDealersClassesTheDistributorsBySales()
+    {
+        string tag = Tag(), division = "V" + tag + "0000", item = "I" + tag + "0000";
+        var dealers = new string[3];
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO PItem (ItemId, Item, DivisionId, Division) VALUES (@p0, @p1, @p2, @p3)", item, "010 Item " + tag, division, "010 Division " + tag);
+            var values = new[] { 700, 200, 100 };
+            for (int i = 0; i < 3; i++)
+            {
+                dealers[i] = MakeDistributor(conn, tag.Substring(0, 9) + i);
+                Run(conn, "INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p0, @p1, 1)", dealers[i], division);
+                Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p0, 'V1', '2024-03-05', @p1, @p2, 10)", dealers[i], item, values[i] / 10);
+            }
+        }
+        using var browser = await OpenFromMenu("35.000", "1107.000", "JNJABCDealers.aspx");
+        Assert.Contains($"<option value=\"{division}\">010 Division {tag}</option>", browser.Html);
+        await browser.Post("none", ("__EVENTTARGET", "cmbOption"), ("cmbOption", "Date Range"), ("ddlDistributor", "Select Distributor"), ("ddlDivision", "Select Division"));
+        var result = await browser.Post("btnGo", ("cmbOption", "Date Range"), ("ddlDistributor", "Select Distributor"), ("ddlDivision", division),
+            ("lblFromDt", "01-Mar-2024"), ("lblToDt", "31-Mar-2024"), ("Option", "rbSales"));
+        string[] classes = { "A", "B", "C" };  // 70% of the total, the next 20%, the last 10%
+        for (int i = 0; i < 3; i++)
+            Assert.Matches("010 Dist " + tag.Substring(0, 9) + i + "(?:(?!</tr>).)*>\\s*" + classes[i] + "\\s*<", result);
+    }
+
+    [Fact]
+    public async Task SupplierLinkListsTheDistributorsNewCodesThatHavePurchases()
+    {
+        string tag = Tag(), distributor;
+        using (var conn = Db())
+        {
+            distributor = MakeDistributor(conn, tag);
+            Run(conn, "INSERT INTO SupplierLink (Code, DistributorId, Name, LicenceType, LicenceNo, TargetId) VALUES "
+                + "(@p1, @p0, @p4, 'DL', 'L-1', NULL), (@p2, @p0, @p5, 'DL', 'L-2', ''), (@p3, @p0, @p6, 'DL', 'L-3', 'S00000000000001')",
+                distributor, "N1" + tag, "N2" + tag, "L1" + tag, "010 New One " + tag, "010 New Two " + tag, "010 Linked " + tag);
+            Run(conn, "INSERT INTO Purchases (DistributorId, VoucherNumber, VoucherDate, SupplierCode) VALUES (@p0, 'P1', '2024-03-05', @p1)", distributor, "N1" + tag);
+        }
+        using var browser = await OpenFromMenu("20.000", "1108.000", "SupplierLink.aspx");
+        Assert.Contains($"value=\"{distributor}\"", browser.Html);
+        var result = await browser.Post("btSearch", ("cmbDistributor", distributor), ("cmbSupplier", "Select Supplier"), ("rbnType", "New"), ("chkHasSales", "on"));
+        Assert.Contains("010 New One " + tag, result);
+        Assert.DoesNotContain("010 New Two " + tag, result);  // no purchases under its code
+        Assert.DoesNotContain("010 Linked " + tag, result);  // already linked
+    }
+}

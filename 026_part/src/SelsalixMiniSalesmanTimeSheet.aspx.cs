@@ -11,6 +11,7 @@ using System.Data.SqlClient;
 using System.Text;
 using System.IO;
 using System.Globalization;
+using Excel = Microsoft.Office.Interop.Excel;
 
 
 public partial class SelsalixMiniSalesmanTimeSheet : System.Web.UI.Page

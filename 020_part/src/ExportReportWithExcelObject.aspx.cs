@@ -16,6 +16,7 @@ using System.IO;
 using System.Drawing;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class ExportReportWithExcelObject : System.Web.UI.Page
 {

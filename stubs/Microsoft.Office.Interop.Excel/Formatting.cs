@@ -66,6 +66,10 @@ namespace Microsoft.Office.Interop.Excel
             set { Ws.Hidden = value == XlSheetVisibility.xlSheetVisible ? eWorkSheetHidden.Visible : eWorkSheetHidden.Hidden; Wb.Saved = false; }
         }
         public PivotTables PivotTables(object Index = null) => new PivotTables(this);
+        // Worksheet.SaveAs: saves the sheet's workbook under the name (a format given as XlFileFormat, else .xlsx).
+        public void SaveAs(object Filename, object FileFormat = null, object Password = null, object WriteResPassword = null,
+            object ReadOnlyRecommended = null, object CreateBackup = null, object AddToMru = null, object TextCodepage = null,
+            object TextVisualLayout = null, object Local = null) { Wb.SaveAs(Filename, FileFormat); }
     }
 
     public partial class Range

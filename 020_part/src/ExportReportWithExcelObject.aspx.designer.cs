@@ -1,0 +1,4 @@
+public partial class ExportReportWithExcelObject
+{
+    protected global::System.Web.UI.WebControls.Button Button1;
+}

@@ -15,7 +15,6 @@ CREATE TABLE PCustomer (
     LICENCETYPE varchar(50) NULL,
     LICENCENO varchar(50) NULL,
     LicenceTypeId varchar(15) NULL,
-    AreaId varchar(15) NULL,
     Branch varchar(100) NULL,
     BranchId varchar(15) NULL,
     CustomerClass varchar(100) NULL,

@@ -7,3 +7,7 @@ INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteri
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Segment', 'CUSTOMERSEGMENT', 1, 1)
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Sub Segment', 'CUSTOMERSUBSEGMENT', 1, 1)
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Octroi Zone', 'OCTROIZONE', 1, 1)
+-- The item groups (GroupApplicability 'ITEM'): each is a pair of columns <ControlId>Id and <ControlId> of PItem.
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Division', 'DIVISION', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Major', 'MAJOR', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Minor', 'MINOR', 1, 1)

@@ -12,5 +12,7 @@ CREATE TABLE PItem (
     MinorId varchar(15) NULL,
     Minor varchar(100) NULL,
     IsActive bit NULL,
-    ClassificationId varchar(15) NULL
+    ClassificationId varchar(15) NULL,
+    BrandId varchar(15) NULL,
+    Brand varchar(100) NULL
 )

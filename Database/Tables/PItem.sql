@@ -2,6 +2,8 @@ CREATE TABLE PItem (
     ItemId varchar(15) NOT NULL PRIMARY KEY,
     Item varchar(200) NULL,
     ItemAlias varchar(100) NULL,
+    BrandId varchar(15) NULL,
+    Brand varchar(100) NULL,
     ERPCode varchar(50) NULL,
     ItemSize varchar(50) NULL,
     DivisionId varchar(15) NULL,
@@ -12,7 +14,5 @@ CREATE TABLE PItem (
     MinorId varchar(15) NULL,
     Minor varchar(100) NULL,
     IsActive bit NULL,
-    ClassificationId varchar(15) NULL,
-    BrandId varchar(15) NULL,
-    Brand varchar(100) NULL
+    ClassificationId varchar(15) NULL
 )

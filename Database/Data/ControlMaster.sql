@@ -132,3 +132,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1078.000, 'Area - Delete', 0, NULL, '10.0073.03', '', NULL, 'Area - Delete', '', '')
 -- Part 007: Customer Link Excel (Linking): a distributor's (or salesman's) customer links as a sheet to fill in.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1079.000, 'Customer Link Excel', 0, 'CustomerLinkExcel.aspx', '20.0079.00', '0,138,0', 20, 'Customer Link Excel', 'A distributor''s customer links in an Excel sheet, to link and import back', '')
+-- Part 022's screen (1220-1229).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1220.000, 'Target Vs Achievement Salesman Wise', 0, 'TargetVsAchivementSalesmanWise.aspx', '35.0220.00', '227,162,26', 35, 'Target Vs Achievement Salesman', 'A salesman''s target and achievement brand by brand: the month, cumulative and the year''s projection', '')

@@ -7,8 +7,8 @@ using Xunit;
 
 // Part 015: Size Sequence and Customer Class Sequence (Masters), Dashboard Graph Tab Details (Dashboards),
 // Executive Excel Template (Imports), Manual Sales Entry (Transactions), New Party Linking and Company
-// Purchases Item Link (Linking). No page in the build makes sizes, classes, users, new parties or purchases,
-// so the tests write their own to the database stand-in.
+// Purchases Item Link (Linking), Scheme Distributor (Reports). No page in the build makes sizes, classes, users,
+// new parties, purchases, schemes or sales, so the tests write their own to the database stand-in.
 public class Part015Tests
 {
     const string Admin = "000000000000001";
@@ -272,5 +272,49 @@ public class Part015Tests
         var (browser, distributor, code) = await PurchasesItemLinkPage();
         using var _ = browser;
         Assert.Contains("No Data Found.", await browser.Post("btSearch", ("rbnType", "New"), ("ddlDistributor", distributor), ("txtCode", code + "X")));
+    }
+
+    // A scheme (January to March 2024) in an area of its own; returns the area's id and the scheme's.
+    static (string, int) MakeScheme()
+    {
+        string area = NewId();
+        int scheme = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@A, 'AREA', '015 Scheme Area')", ("@A", area));
+        Run("INSERT INTO SchemeMaster (Id, Name, SchemeArea, FromDate, ToDate) VALUES (@S, @N, @A, '2024-01-01', '2024-03-31')", ("@S", scheme), ("@N", "015 Scheme " + scheme), ("@A", area));
+        return (area, scheme);
+    }
+
+    [Fact]
+    public async Task SchemeDistributorShowsTheSchemeSalesByDistributorAndPack()
+    {
+        var (area, scheme) = MakeScheme();
+        string dist = NewId(), small = NewId(), large = NewId();
+        Run("INSERT INTO SchemeSlabs (SchemeId, Slab, LiftingQuantity, FreeItemQuantity, SlabName) VALUES (@S, 1, 10, 1, '015 Ten plus one')", ("@S", scheme));
+        Run("INSERT INTO SchemeDetails (SchemeId, ControlId, ControlValue) VALUES (@S, 'ITEM', @V)", ("@S", scheme), ("@V", $"'{small}','{large}'"));
+        Run("INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@A, '015 Soap', '500ml'), (@B, '015 Soap L', '1L')", ("@A", small), ("@B", large));
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@D, @N)", ("@D", dist), ("@N", "015 Dist " + dist));
+        Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@D, '1', @U)", ("@D", dist), ("@U", Admin));
+        Run(@"INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES
+            (@D, '2024-01-15', @A, 10, 1), (@D, '2024-02-15', @B, 20, 4), (@D, '2024-05-10', @A, 30, 3)", ("@D", dist), ("@A", small), ("@B", large));
+
+        using var browser = await OpenFromMenu("35.000", "1155.000", "SchemeDistributor.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlSchemeArea"), ("ddlSchemeArea", area));
+        Assert.Contains(scheme.ToString(), Options(browser.Html, "ddlSchemeDist"));
+        var result = await browser.Post("btnSchemeDist", ("ddlSchemeArea", area), ("ddlSchemeDist", scheme.ToString()));
+        Assert.Contains("SCHEME DETAILS", result);
+        Assert.Contains("015 Ten plus one", result);
+        Assert.Matches("colspan = 4 [^>]*> 015 Dist " + dist + "</td>", result);
+        var total = Regex.Match(result, "<tr[^>]*>(?:(?!</tr>).)*>GRANDTOTAL<(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+        // 1L: 20 sold, 4 free (20%); 500ml: 10 sold in the scheme's months (May's 30 are after it), 1 free (10%).
+        Assert.Equal(new[] { "", "GRANDTOTAL", "20.000", "20.00", "10.000", "10.00", "16.67" },
+            Regex.Matches(total, ">([^<]*)</td>").Select(m => m.Groups[1].Value).ToArray());
+    }
+
+    [Fact]
+    public async Task SchemeDistributorWithNoSchemeChosenIsRefused()
+    {
+        MakeScheme();
+        using var browser = await OpenFromMenu("35.000", "1155.000", "SchemeDistributor.aspx");
+        Assert.Contains("Please Select valid Scheme.", await browser.Post("btnSchemeDist"));
     }
 }

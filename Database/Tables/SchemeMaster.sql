@@ -4,5 +4,7 @@ CREATE TABLE SchemeMaster (
     FreeQuantityUOM int NULL,
     Name varchar(200) NULL,
     SchemeArea varchar(1000) NULL,
-    ParentScheme varchar(15) NULL
+    ParentScheme varchar(15) NULL,
+    FromDate datetime NULL,
+    ToDate datetime NULL
 )

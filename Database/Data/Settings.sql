@@ -30,3 +30,5 @@ INSERT INTO Settings (Id, Name) VALUES ('PriceListRate', 'MRP')
 -- The three classifications (GroupApplicability's GroupId) that prCreatePostedTransaction sums sales under.
 INSERT INTO Settings (Id, Name) VALUES ('GraphParameters', 'DIVISION,MAJOR,CUSTOMERGROUP')
 INSERT INTO Settings (Id, Name) VALUES ('PortalRegionSequence', '2')
+-- '1' while the IFI bulk import runs its importing flow: no other import starts until it is back to '0'.
+INSERT INTO Settings (Id, Name) VALUES ('BlockImportingProcess', '0')

@@ -1,7 +1,8 @@
--- A distributor's own item code and name (Code, Name) as linked to the company's items.
+-- A distributor's own item code and name (Code, Name) as linked to the company's items (TargetId: PItem's ItemId).
 CREATE TABLE ItemLink (
     ID int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     DistributorId varchar(15) NULL,
     Code varchar(50) NULL,
-    Name varchar(200) NULL
+    Name varchar(200) NULL,
+    TargetId varchar(15) NULL
 )

@@ -262,9 +262,8 @@ namespace pridaTia
                     panelHeading2.Visible = chkShowGridView1.Checked;
 
                     lblDataNotFound.Visible = false;
-                    // isDistSelected ends up reflecting the second list, because it is set after
-                    // the first. UpdateImportingStatusLabel enables the button only when it is not
-                    // "0".
+                    // UpdateImportingStatusLabel enables the button only when isDistSelected is
+                    // not "0". An empty second list leaves it as the first list set it.
                     isDistSelected.Value = "1";
                 }
                 else
@@ -274,7 +273,6 @@ namespace pridaTia
                     gridPanel1.Visible = false;
                     panelHeading2.Visible = true;
                     lblDataNotFound.Text = "Data not found";
-                    isDistSelected.Value = "0";
                     btnStartImporting.Enabled = false;
                     lblDataNotFound.ForeColor = Color.Red;
 

@@ -42,7 +42,8 @@ partial class Session
     public bool Errored;
     int fetchStatus = -1;
 
-    public Obj Obj(string name) => Objects.TryGetValue(name, out var o) ? o : null;
+    // Names compare as SQL Server compares them, without trailing spaces (an RPC to "proc " finds proc).
+    public Obj Obj(string name) => Objects.TryGetValue(name.TrimEnd(), out var o) ? o : null;
     public static string Base(string name) => Regex.Replace(name, @"^.*[.]", "").Trim('[', ']', '"');
 
     // ---------- schema

@@ -58,7 +58,7 @@ partial class Session
     }
     void ResetConnection()
     {
-        using var c = Db.CreateCommand(); c.CommandText = "SELECT name FROM temp.sqlite_master WHERE type = 'table'";
+        using var c = Db.CreateCommand(); c.CommandText = "SELECT name FROM temp.sqlite_master WHERE type = 'table' AND name <> 'sqlite_sequence'";  // SQLite's own (an identity column of a temp table makes it)
         var names = new List<string>(); using (var r = c.ExecuteReader()) while (r.Read()) names.Add(r.GetString(0));
         foreach (var n in names) Raw("DROP TABLE temp." + Tr.Q(n));
         if (TranCount > 0) try { Rollback(); } catch { }

@@ -292,4 +292,25 @@ public class Part010Tests
         Assert.DoesNotContain("010 New Two " + tag, result);  // no purchases under its code
         Assert.DoesNotContain("010 Linked " + tag, result);  // already linked
     }
+
+    [Fact]
+    public async Task ImportLinkingLinksNewCodesAndPostsTheLinkedSales()
+    {
+        string tag = Tag(), distributor = "X" + tag + "0000", customer = NumId(), item = NumId();
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO UnlinkedSales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, ItemCode, SaleQuantity, FreeQuantity) VALUES "
+                + "(@p0, 'V1', '2024-03-05', 'NC', 'NI', 4, 0), (@p0, 'V2', '2024-03-06', 'LC', 'LI', 6, 1), (@p0, 'V3', '2024-03-09', 'LC', 'LI', 2, 0)", distributor);
+            Run(conn, "INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'LC', @p1, @p2)", distributor, "010 Shop " + tag, customer);
+            Run(conn, "INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'LI', 'Item', @p1)", distributor, item);
+        }
+        using var browser = await OpenFromMenu("30.000", "1109.000", "ImportLinking.aspx");
+        Assert.Contains("Import Linking Completed", await browser.Post("btnPostLink"));
+        using var db = Db();
+        Assert.Equal("", Run(db, "SELECT TargetId FROM CustomerLink WHERE DistributorId = @p0 AND Code = 'NC'", distributor));  // new, to be linked
+        Assert.Equal("", Run(db, "SELECT TargetId FROM ItemLink WHERE DistributorId = @p0 AND Code = 'NI'", distributor));
+        Assert.Equal(1, Convert.ToInt32(Run(db, "SELECT COUNT(*) FROM UnlinkedSales WHERE DistributorId = @p0", distributor)));
+        Assert.Equal(8m, Convert.ToDecimal(Run(db, "SELECT SUM(SaleQuantity) FROM Sales WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2", distributor, customer, item)));
+        Assert.Equal("2024-03-06|2024-03-09", Run(db, "SELECT CONVERT(varchar(10), FromDate, 120) + '|' + CONVERT(varchar(10), ToDate, 120) FROM CustomerLog WHERE DistributorId = @p0 AND Code = 'LC' AND TargetId = @p1", distributor, customer));
+    }
 }

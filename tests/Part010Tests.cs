@@ -313,4 +313,31 @@ public class Part010Tests
         Assert.Equal(8m, Convert.ToDecimal(Run(db, "SELECT SUM(SaleQuantity) FROM Sales WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2", distributor, customer, item)));
         Assert.Equal("2024-03-06|2024-03-09", Run(db, "SELECT CONVERT(varchar(10), FromDate, 120) + '|' + CONVERT(varchar(10), ToDate, 120) FROM CustomerLog WHERE DistributorId = @p0 AND Code = 'LC' AND TargetId = @p1", distributor, customer));
     }
+
+    [Fact]
+    public async Task CustomerHistoryShowsTheCustomersSalesItemByItemThisMonth()
+    {
+        string tag = Tag(), customer = NumId(), one = NumId(), two = NumId();
+        string month = DateTime.Today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, PartyHistory, IsActive) VALUES (@p0, @p1, @p1, 1)", customer, "010 Party " + tag);
+            Run(conn, "INSERT INTO PItem (ItemId, Item, Brand, ItemTypeAlias, IsActive) VALUES (@p0, @p2, @p4, 'BEER', 1), (@p1, @p3, @p4, 'BEER', 1)", one, two, "010 Item One " + tag, "010 Item Two " + tag, "010 Brand " + tag);
+            Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES ('X010', 'H1', @p3, @p0, @p1, 5), ('X010', 'H2', @p3, @p0, @p1, 2), ('X010', 'H3', @p3, @p0, @p2, 4)",
+                customer, one, two, DateTime.Today);
+        }
+        using var browser = await OpenFromMenu("35.000", "9100.000", "CustomerHistory.aspx?CustID=");
+        var result = await browser.Post("btnDisplay", ("txt_customer", "010 Party " + tag), ("hdfCustomerid", "P" + customer), ("rbnType", "1"), ("rbnOrderBy", "0"));
+        Assert.Contains("<th scope=\"col\">" + month + "</th>", result);
+        Assert.Matches("010 Item One " + tag + "</td>(<td[^>]*>[^<]*</td>){11}<td[^>]*>7.000</td><td[^>]*>7.000</td>", result);  // this month's, then the total
+        Assert.Matches("<img ID='imgTab'[^>]*></td></tr></table></td><td>010 Brand " + tag + "</td><td>&nbsp;</td>(<td[^>]*>[^<]*</td>){11}<td[^>]*>11.000</td>", result);  // the brand's row, with its totals
+    }
+
+    [Fact]
+    public async Task CustomerHistoryWithoutACustomerShowsNothing()
+    {
+        using var browser = await OpenFromMenu("35.000", "9100.000", "CustomerHistory.aspx?CustID=");
+        var result = await browser.Post("btnDisplay", ("txt_customer", ""), ("hdfCustomerid", ""), ("rbnType", "1"), ("rbnOrderBy", "0"));
+        Assert.DoesNotContain("grdCustAndTotal", result);
+    }
 }

@@ -7,3 +7,6 @@ INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteri
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Segment', 'CUSTOMERSEGMENT', 1, 1)
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Sub Segment', 'CUSTOMERSUBSEGMENT', 1, 1)
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Octroi Zone', 'OCTROIZONE', 1, 1)
+-- The groups a price list links to besides the customer groups (PriceListLinkingDetails).
+INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Distributor', 'DISTRIBUTOR')
+INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Area', 'AREA')

@@ -87,7 +87,7 @@ public class Part024Tests
 
     // A salesman under admin with two outlets, one of them billed this month for two brands (twice for the first): the
     // current month of the current financial year (the page's defaults) shows each brand's outlets and bills, and one of
-    // the two outlets billed.
+    // the two outlets billed; the export writes the same into its sheet.
     [Fact]
     public async Task ScoreCardShowsEachBrandsOutletsAndTheSalesmansCoverage()
     {
@@ -115,6 +115,12 @@ public class Part024Tests
         Assert.Matches($"<td>{tag} B</td><td>1</td><td>1</td><td>5(\\.0+)?</td><td>50(\\.0+)?</td>", card);
         Assert.Matches("Total Weightage % = 50(\\.0+)?<", page);
         Assert.Contains("Universe = 2<", page);
+
+        page = await browser.Post("btnExport", ("ddlSalesman", salesman));
+        var sheet = System.Text.Encoding.UTF8.GetString(await browser.Download(Regex.Match(page, @"window\.open\('(ManualExcelsheet/[^']*)'").Groups[1].Value));
+        Assert.Contains("Executive WOD Score Card", sheet);
+        Assert.Contains($"<td align=left>{tag} B</td>", sheet);
+        Assert.Matches("Total Weightage % = 50(\\.0+)?", sheet);
     }
 
     [Fact]

@@ -11,3 +11,6 @@ INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteri
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Division', 'DIVISION', 1, 1)
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Major', 'MAJOR', 1, 1)
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Minor', 'MINOR', 1, 1)
+-- The groups a price list links to besides the customer groups (PriceListLinkingDetails).
+INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Distributor', 'DISTRIBUTOR')
+INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Area', 'AREA')

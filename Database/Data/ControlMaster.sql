@@ -162,3 +162,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1203.000, 'Export Report With Excel Object', 0, 'ExportReportWithExcelObject.aspx', '35.0203.00', '227,162,26', 35, 'Export With Excel', 'The sales analysis saved as an Excel workbook', '')
 -- Part 022's screen (1220-1229).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1220.000, 'Target Vs Achievement Salesman Wise', 0, 'TargetVsAchivementSalesmanWise.aspx', '35.0220.00', '227,162,26', 35, 'Target Vs Achievement Salesman', 'A salesman''s target and achievement brand by brand: the month, cumulative and the year''s projection', '')
+-- Part 030's screen (1300-1309).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1300.000, 'Depletion Report', 0, 'DepletionReport.aspx', '35.0300.00', '227,162,26', 35, 'Depletion', 'What the distributors sold to their outlets between two dates', '')

@@ -21,5 +21,7 @@ CREATE TABLE PItem (
     ItemSizeAlias varchar(100) NULL,
     SizeSequence int NULL,
     ItemSizeSequence varchar(150) NULL,
-    ItemSizeAliasSequence varchar(150) NULL
+    ItemSizeAliasSequence varchar(150) NULL,
+    FlavourId varchar(15) NULL,
+    Flavour varchar(100) NULL
 )

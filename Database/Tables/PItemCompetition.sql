@@ -2,5 +2,10 @@ CREATE TABLE PItemCompetition (
     ItemId varchar(15) NOT NULL,
     DivisionId varchar(15) NULL,
     Division varchar(100) NULL,
-    DivisionAlias varchar(100) NULL
+    DivisionAlias varchar(100) NULL,
+    Item varchar(200) NULL,
+    BrandId varchar(15) NULL,
+    Brand varchar(100) NULL,
+    FlavourId varchar(15) NULL,
+    Flavour varchar(100) NULL
 )

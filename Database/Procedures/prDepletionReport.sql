@@ -47,7 +47,7 @@ BEGIN
       AND (@DivisionIds IS NULL OR ',' + @DivisionIds + ',' LIKE '%,' + CAST(CAST(i.DivisionId AS int) AS varchar(12)) + ',%')
       AND (@BrandIds IS NULL OR ',' + @BrandIds + ',' LIKE '%,' + CAST(CAST(i.BrandId AS int) AS varchar(12)) + ',%')
       AND (@CustomerSegmentIds IS NULL OR ',' + @CustomerSegmentIds + ',' LIKE '%,' + CAST(CAST(c.CustomerSegmentId AS int) AS varchar(12)) + ',%')
-      AND (@DistributorIds IS NULL OR ',' + @DistributorIds + ',' LIKE '%,' + CAST(CAST(s.DistributorId AS int) AS varchar(12)) + ',%')
+      AND (@DistributorIds IS NULL OR ',' + @DistributorIds + ',' LIKE '%,' + CAST(CAST(d.DistributorId AS int) AS varchar(12)) + ',%')
 
     IF @IncludeInvoiceDetails IN ('1', 'True')
         SELECT Distributor, VoucherNumber AS [Invoice No], CONVERT(varchar(11), VoucherDate, 106) AS [Invoice Date],

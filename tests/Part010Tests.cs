@@ -123,7 +123,7 @@ public class Part010Tests
     // A distributor in an area under an area that the admin is mapped to, with a sale and an imported file.
     static string MakeDistributor(SqlConnection conn, string tag)
     {
-        string root = "R" + tag + "0000", area = "A" + tag + "0000", user = "D" + tag + "0000", distributor = "X" + tag + "0000";
+        string root = "R" + tag + "0000", area = "A" + tag + "0000", user = "D" + tag + "0000", distributor = NumId();
         Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, root);
         Run(conn, "INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, "010 Area " + tag, root + "," + area + ",");
         Run(conn, "INSERT INTO UserMaster (Id, Name, Type, IsActive, AreaId, ERPCode) VALUES (@p0, @p1, 3, 1, @p2, @p3)", user, "010 Dist " + tag, area, "E" + tag);
@@ -191,7 +191,7 @@ public class Part010Tests
     public async Task OutletAreaLinkingMovesTheNewOutletToTheChosenArea()
     {
         string tag = Tag(), region = NumId(), east = NumId(), west = NumId();
-        string distributor = "X" + tag + "0000", outletUser = "O" + tag + "0000", outlet = "C" + tag + "0000";
+        string distributor = NumId(), outletUser = "O" + tag + "0000", outlet = "C" + tag + "0000";
         using (var conn = Db())
         {
             MakeArea(conn, region, "010 Region " + tag, "", "6");
@@ -250,7 +250,7 @@ public class Part010Tests
     [Fact]
     public async Task AbcForDealersClassesTheDistributorsBySales()
     {
-        string tag = Tag(), division = "V" + tag + "0000", item = "I" + tag + "0000";
+        string tag = Tag(), division = NumId(), item = "I" + tag + "0000";
         var dealers = new string[3];
         using (var conn = Db())
         {

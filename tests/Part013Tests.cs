@@ -83,11 +83,11 @@ public class Part013Tests
     [Fact]
     public async Task UpdateSavesTheThreeKeysAndPostsTheSalesUnderThem()
     {
-        var id = NewId();
+        string id = NewId(), segment = NewId();
         using (var conn = Db())
         {
             Run(conn, "INSERT INTO PItem (ItemId, Item, DivisionId, MajorId) VALUES (@Id, @Id, 'D' + @Id, 'M' + @Id)", ("@Id", id));
-            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, CustomerSegmentId) VALUES (@Id, @Id, 'S' + @Id)", ("@Id", id));
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, CustomerSegmentId) VALUES (@Id, @Id, @Segment)", ("@Id", id), ("@Segment", segment));
             Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, FreeQuantity) VALUES (@Id, '1', @Day, @Id, @Id, 4, 1)", ("@Id", id), ("@Day", DateTime.Today.AddDays(-1)));
             Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, FreeQuantity) VALUES (@Id, '2', @Day, @Id, @Id, 6, 0)", ("@Id", id), ("@Day", DateTime.Today.AddDays(-1)));
         }
@@ -100,7 +100,7 @@ public class Part013Tests
 
         using var check = Db();
         Assert.Equal("MAJOR,DIVISION,CUSTOMERSEGMENT", Run(check, "SELECT Name FROM Settings WHERE Id = 'GraphParameters'"));
-        Assert.Equal(10m, Convert.ToDecimal(Run(check, "SELECT SaleQuantity FROM PostedTransaction WHERE DistributorId = @Id AND Key1 = 'M' + @Id AND Key2 = 'D' + @Id AND Key3 = 'S' + @Id", ("@Id", id))));
+        Assert.Equal(10m, Convert.ToDecimal(Run(check, "SELECT SaleQuantity FROM PostedTransaction WHERE DistributorId = @Id AND Key1 = 'M' + @Id AND Key2 = 'D' + @Id AND Key3 = @Segment", ("@Id", id), ("@Segment", segment))));
     }
 
     [Fact]

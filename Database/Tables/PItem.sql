@@ -23,5 +23,7 @@ CREATE TABLE PItem (
     ItemSizeSequence varchar(150) NULL,
     ItemSizeAliasSequence varchar(150) NULL,
     ItemType varchar(100) NULL,
-    ItemTypeAlias varchar(100) NULL
+    ItemTypeAlias varchar(100) NULL,
+    FlavourId varchar(15) NULL,
+    Flavour varchar(100) NULL
 )

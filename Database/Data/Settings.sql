@@ -32,3 +32,7 @@ INSERT INTO Settings (Id, Name) VALUES ('GraphParameters', 'DIVISION,MAJOR,CUSTO
 INSERT INTO Settings (Id, Name) VALUES ('PortalRegionSequence', '2')
 -- '1' while the IFI bulk import runs its importing flow: no other import starts until it is back to '0'.
 INSERT INTO Settings (Id, Name) VALUES ('BlockImportingProcess', '0')
+-- Forecast.aspx: quantities are entered brand by brand ('0') or item by item ('1'); GETALLITEMINFORECAST '0' limits the
+-- forecast plan type (2) to the items linked to the distributor.
+INSERT INTO Settings (Id, Name) VALUES ('FORECASTTYPE', '1')
+INSERT INTO Settings (Id, Name) VALUES ('GETALLITEMINFORECAST', '1')

@@ -6,5 +6,8 @@ CREATE TABLE PDistributor (
     AreaId varchar(15) NULL,
     BranchId varchar(15) NULL,
     IsActive bit NULL,
-    Area varchar(100) NULL
+    Area varchar(100) NULL,
+    -- The distributor's item for its unknown (unlinked) items; '' when it has none: the item lists leave these
+    -- out with NOT IN (select UnkItemId from PDistributor), which a NULL would make empty.
+    UnkItemId varchar(15) NULL DEFAULT ''
 )

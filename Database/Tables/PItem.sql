@@ -21,5 +21,6 @@ CREATE TABLE PItem (
     ItemSizeAlias varchar(100) NULL,
     SizeSequence int NULL,
     ItemSizeSequence varchar(150) NULL,
-    ItemSizeAliasSequence varchar(150) NULL
+    ItemSizeAliasSequence varchar(150) NULL,
+    BrandSequence int NULL
 )

@@ -25,5 +25,6 @@ CREATE TABLE PItem (
     ItemType varchar(100) NULL,
     ItemTypeAlias varchar(100) NULL,
     FlavourId varchar(15) NULL,
-    Flavour varchar(100) NULL
+    Flavour varchar(100) NULL,
+    BrandSequence int NULL
 )

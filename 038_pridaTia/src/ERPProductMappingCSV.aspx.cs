@@ -9,7 +9,6 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using pridaTia.areaTree;
 
 namespace pridaTia
 {
@@ -27,7 +26,7 @@ namespace pridaTia
         protected HtmlForm Form1;
 
         Export exp = new Export();
-        areaTree.AreaTree areaObj = new areaTree.AreaTree();
+        AreaTree areaObj = new AreaTree();
         string erpProductCode = string.Empty;
         string productId = string.Empty;
         string erpStateCode = string.Empty;

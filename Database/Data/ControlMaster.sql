@@ -173,3 +173,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1300.000, 'Depletion Report', 0, 'DepletionReport.aspx', '35.0300.00', '227,162,26', 35, 'Depletion', 'What the distributors sold to their outlets between two dates', '')
 -- Part 034's screen (1340-1349): Forecast (Transactions), a distributor's planned quantities item by item for a month.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1340.000, 'Forecast', 0, 'Forecast.aspx', '45.0340.00', '0,171,169', 45, 'Forecast', 'A distributor''s planned quantities for a month', '')
+-- Part 038's screen (1380-1389).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1380.000, 'ERP Product Mapping CSV', 0, 'ERPProductMappingCSV.aspx', '30.0380.00', '0,102,153', 30, 'ERP Product Mapping', 'Each product''s ERP code for a state, from a CSV file', '')

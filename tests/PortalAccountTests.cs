@@ -90,7 +90,7 @@ public class PortalAccountTests
 
         await browser.Open("/portal/Account/ForgotPassword?userName=" + user.Login);
         await browser.Post("btnSubmit", ("SecurityAnswer", "blue hills"));
-        Assert.Contains("A temporary password has been sent to your mail address.", browser.Html);
+        Assert.Contains("Please check email for new password.", browser.Html);
         Assert.Equal(true, Sql("SELECT ISTEMPPASSWORD FROM PAASSWORDPOLICY WHERE USERID = @Id", ("@Id", user.Id)));
         Assert.NotEqual(Md5("Old1!pass"), Sql("SELECT CURRENTPASSWORD FROM PAASSWORDPOLICY WHERE USERID = @Id", ("@Id", user.Id)));
     }

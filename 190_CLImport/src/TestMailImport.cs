@@ -212,6 +212,18 @@ namespace CLImport
             PreviousWeekTo = formatDate(first.AddDays(6));
         }
 
+        /// <summary>Mails a user (name, login) the password given to them; true when the mail was sent.</summary>
+        public bool sendMailAboutPassword(string emailId, string password, string userName, string loginId)
+        {
+            PasswordPolicyCL.MailDetails mail = new PasswordPolicyCL.MailDetails();
+            mail.ToEmailID = emailId;
+            mail.Subject = "Password";
+            mail.MessageBody = "Dear " + userName + ",<br/>Your login is " + loginId + " and your password is " + password + ".";
+            bool sent = new PasswordPolicyCL.SelsalixDetails().SendMail(mail);
+            WriteToLog("TestMailImport, sendMailAboutPassword", loginId + (sent ? ": sent" : ": not sent"));
+            return sent;
+        }
+
         private DateTime yearStart()
         {
             int firstMonth = int.Parse(new GenClass().ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='FIRSTMONTH'"));

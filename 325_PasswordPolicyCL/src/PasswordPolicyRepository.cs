@@ -35,6 +35,60 @@ namespace PasswordPolicyCL
                 new SqlParameter("@answer", SqlDbType.NVarChar) { Value = model.Answer });
         }
 
+        /// <summary>
+        /// A right answer to the user's security question sets a temporary password (one that follows the policy,
+        /// of the AutoPasswordLength_&lt;8_CHAR setting's length); EmailID and MailMsg are the mail that tells it.
+        /// </summary>
+        public void ForgotPassword(ForgotPasswordModel model, bool isJaltelioPortal, ref string Msg, ref string PageName, ref string EmailID, ref string MailMsg)
+        {
+            string plainPassword = PasswordPolicyHelper.GeneratePassword(Convert.ToInt32(Scalar("SELECT ISNULL(VALUE,'0') FROM PPASSWORDPOLICYSETTINGS WHERE KEYNAME='AutoPasswordLength_<8_CHAR'")));
+            SqlParameter email = new SqlParameter("@EmailID", SqlDbType.NVarChar, 200) { Direction = ParameterDirection.Output };
+            SqlParameter mail = new SqlParameter("@MailMsg", SqlDbType.NVarChar, 2000) { Direction = ParameterDirection.Output };
+            Execute("pr_ForgotPassword", ref Msg, ref PageName,
+                new SqlParameter("@userId", SqlDbType.NVarChar) { Value = model.UserName ?? string.Empty },
+                new SqlParameter("@QuestionID", SqlDbType.NVarChar) { Value = model.QuestionId.ToString() },
+                new SqlParameter("@SecurityAnswer", SqlDbType.NVarChar) { Value = model.SecurityAnswer ?? string.Empty },
+                new SqlParameter("@IpAddress", SqlDbType.NVarChar) { Value = (object)model.IpAddress ?? DBNull.Value },
+                new SqlParameter("@newPassword", SqlDbType.NVarChar) { Value = plainPassword },
+                new SqlParameter("@MD5NewPassword", SqlDbType.NVarChar) { Value = PasswordPolicyHelper.MD5Hash(plainPassword) },
+                email, mail);
+            EmailID = Convert.ToString(email.Value);
+            MailMsg = Convert.ToString(mail.Value);
+        }
+
+        /// <summary>Puts a user (UserID, the login UserName) under the policy with Password as a temporary one; MailMsg tells it.</summary>
+        public void AddNewUserInPasswordPolicy(string UserID, bool isJaltelioPortal, string UserName, string FullName, string Password, ref string Msg, ref string MailMsg)
+        {
+            SqlParameter msg = new SqlParameter("@Msg", SqlDbType.NVarChar, 200) { Direction = ParameterDirection.Output };
+            SqlParameter mail = new SqlParameter("@MailMsg", SqlDbType.NVarChar, 2000) { Direction = ParameterDirection.Output };
+            using (SqlConnection conn = new SqlConnection(constr))
+            using (SqlCommand cmd = new SqlCommand("pr_AddNewUser", conn))
+            {
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.Add(new SqlParameter("@UserID", SqlDbType.NVarChar) { Value = UserID });
+                cmd.Parameters.Add(new SqlParameter("@UserName", SqlDbType.NVarChar) { Value = UserName });
+                cmd.Parameters.Add(new SqlParameter("@FullName", SqlDbType.NVarChar) { Value = FullName });
+                cmd.Parameters.Add(new SqlParameter("@Password", SqlDbType.NVarChar) { Value = Password });
+                cmd.Parameters.Add(new SqlParameter("@MD5Password", SqlDbType.NVarChar) { Value = PasswordPolicyHelper.MD5Hash(Password) });
+                cmd.Parameters.Add(msg);
+                cmd.Parameters.Add(mail);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            Msg = Convert.ToString(msg.Value);
+            MailMsg = Convert.ToString(mail.Value);
+        }
+
+        private static object Scalar(string query)
+        {
+            using (SqlConnection conn = new SqlConnection(constr))
+            using (SqlCommand cmd = new SqlCommand(query, conn))
+            {
+                conn.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+
         private static void Execute(string procedure, ref string Msg, ref string PageName, params SqlParameter[] parameters)
         {
             SqlParameter msg = new SqlParameter("@Msg", SqlDbType.NVarChar, 200) { Direction = ParameterDirection.Output };

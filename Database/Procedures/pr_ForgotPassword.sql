@@ -42,5 +42,5 @@ BEGIN
     SELECT @EmailID = EmailId, @MailMsg = 'Dear ' + ISNULL(Name, Login) + ', your temporary password is ' + @newPassword
         + '. Please change it when you log in.'
     FROM USERMASTER WHERE Id = @Id
-    SET @Msg = 'A temporary password has been sent to your mail address.'
+    SET @Msg = 'Please check email for new password.'
 END

@@ -11,6 +11,7 @@
         <asp:Button ID="btLogin" runat="server" Text="Login" />
         <asp:Button ID="btClear" runat="server" Text="Clear" />
         <asp:Label ID="lblMessage" runat="server" />
+        <asp:LinkButton ID="lnkForgotPassword" runat="server" Text="Forgot Password" />
     </form>
 </body>
 </html>

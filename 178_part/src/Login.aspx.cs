@@ -16,6 +16,7 @@ public class Login : System.Web.UI.Page
 	protected System.Web.UI.WebControls.Button btLogin;
 	protected System.Web.UI.WebControls.Button btClear;
 	protected System.Web.UI.WebControls.Label lblMessage;
+	protected System.Web.UI.WebControls.LinkButton lnkForgotPassword;
 	protected System.Web.UI.HtmlControls.HtmlForm Form1;
 
 	Clogin login = new Clogin();     
@@ -57,6 +58,7 @@ public class Login : System.Web.UI.Page
 	private void InitializeComponent(){
 		this.btLogin.Click += new System.EventHandler(this.btLogin_Click);
 		this.btClear.Click += new System.EventHandler(this.btClear_Click);
+		this.lnkForgotPassword.Click += new System.EventHandler(this.lnkForgotPassword_Click);
 		this.Load += new System.EventHandler(this.Page_Load);
 	}
 	#endregion
@@ -140,5 +142,14 @@ public class Login : System.Web.UI.Page
 		txtUserId.Text="";
 		txtPassword.Text="";
 		lblMessage.Text="";
+	}
+
+	// ForgotPassword.aspx resets the password of the login typed here (TempUserID), for a visitor who is not
+	// logged in (LoginId empty, as after a failed log in, so that its access check runs).
+	private void lnkForgotPassword_Click(object sender, EventArgs e)
+	{
+		Session["LoginId"] = "";
+		Session["TempUserID"] = txtUserId.Text;
+		Response.Redirect("ForgotPassword.aspx");
 	}
 }

@@ -2,5 +2,10 @@
 CREATE TABLE CompanyPurchases (
     ItemCode varchar(50) NULL,
     ItemId varchar(15) NULL,
-    DistributorId varchar(15) NULL
+    DistributorId varchar(15) NULL,
+    VoucherNumber varchar(50) NULL,
+    VoucherDate datetime NULL,
+    PurchaseQuantity numeric(18,3) NULL,
+    FreeQuantity numeric(18,3) NULL,
+    PriceToStockiest numeric(18,4) NULL
 )

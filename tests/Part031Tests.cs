@@ -1,0 +1,72 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 031: Factory Dispatch Entry, Report Achievement, Scheme Report Distributor Invoice Wise and Sales Analysis
+// (Reports). No page in the build makes the company's invoices, distributors, items, targets, schemes or sales, so
+// the tests write theirs to the database stand-in.
+public class Part031Tests
+{
+    const string Admin = "000000000000001";
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static void Sql(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        cmd.ExecuteNonQuery();
+    }
+
+    // Logged in, the Reports tile, then the screen's tile, which sends the browser to the page.
+    static async Task<Browser> FromTheMenu(string screen, string url)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-35.000");
+        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + screen));
+        await browser.Open(url);
+        return browser;
+    }
+
+    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
+
+    [Fact]
+    public async Task FactoryDispatchEntryListsTheCompanysInvoices()
+    {
+        string dist = NewId(), item = NewId(), invoice = "P031-" + dist.Substring(7);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", dist, "031 Dist " + dist.Substring(7));
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p0, @p1, 1)", item, "031 Soap " + item.Substring(7));
+        Sql("INSERT INTO CompanyPurchases (DistributorId, VoucherNumber, VoucherDate, ItemId, ItemCode, PurchaseQuantity, FreeQuantity, PriceToStockiest) VALUES (@p0, @p1, '2024-06-05', @p2, 'C1', 12, 2, 2.5)", dist, invoice, item);
+
+        using var browser = await FromTheMenu("1310.000", "FactoryDispatchEntry.aspx");
+        var page = await browser.Post("btnDisplay");
+        Assert.Matches(Cells("031 Dist " + dist.Substring(7), invoice, "05 Jun 2024", "031 Soap " + item.Substring(7), "12.000", "2.000", "2.5000", "30.00"), page);
+    }
+
+    [Fact]
+    public async Task ReportAchievementShowsThePlanAgainstThePurchasesOfTheMonth()
+    {
+        string dist = NewId(), item = NewId(), brand = NewId(), tag = dist.Substring(7);
+        var today = DateTime.Today;
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", dist, "031 Dist " + tag);
+        Sql("INSERT INTO PItem (ItemId, Item, BrandId, Brand, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", item, "031 Soap " + tag, brand, "031 Brand " + tag);
+        Sql("INSERT INTO DistributorPrimaryTarget (DistributorId, BrandId, Year, Month, Quantity) VALUES (@p0, @p1, @p2, @p3, 120)", dist, brand, today.Year, today.Month);
+        // Bought this month 60 + 30, and 40 in the same month a year before.
+        foreach (var (date, qty) in new[] { (today, 60), (today, 30), (today.AddYears(-1), 40) })
+            Sql("INSERT INTO CompanyPurchases (DistributorId, VoucherNumber, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, 'P031', @p1, @p2, @p3)", dist, date, item, qty);
+
+        using var browser = await FromTheMenu("1311.000", "ReportAchievement.aspx");
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "PerAchievement"));
+        Assert.Matches(Cells("031 Dist " + tag, "031 Brand " + tag, "75.00", "75.00"), page);
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "LastYear"));
+        Assert.Matches(Cells("031 Dist " + tag, "031 Brand " + tag, "40.00", "40.00"), page);
+    }
+}

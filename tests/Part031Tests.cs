@@ -69,4 +69,51 @@ public class Part031Tests
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "LastYear"));
         Assert.Matches(Cells("031 Dist " + tag, "031 Brand " + tag, "40.00", "40.00"), page);
     }
+
+    // An invoice-based scheme of the current financial year (from April) on an item of its own: slab 1 from 10 (1 free,
+    // 2 per cent), slab 2 from 50 (6 free, 100 off); three invoices of a distributor of the administrator's.
+    static (string Scheme, string Tag) MakeInvoiceScheme()
+    {
+        string dist = NewId(), item = NewId(), other = NewId(), customer = NewId(), tag = dist.Substring(7);
+        var scheme = Random.Shared.Next(1000000, int.MaxValue);
+        var today = DateTime.Today;
+        var start = new DateTime(today.Month < 4 ? today.Year - 1 : today.Year, 4, 1);
+        Sql("INSERT INTO SchemeMaster (Id, Name, SchemeArea, FromDate, ToDate, IsInvoiceBasedScheme) VALUES (@p0, @p1, '', @p2, @p3, 1)", scheme, "031 Scheme " + tag, start, start.AddMonths(2));
+        Sql("INSERT INTO SchemeDetails (SchemeId, ControlId, ControlValue) VALUES (@p0, 'ITEM', @p1)", scheme, "'" + item + "'");
+        Sql("INSERT INTO SchemeSlabs (SchemeId, Slab, LiftingQuantity, FreeItemQuantity, DiscountType, DiscountRate) VALUES (@p0, 1, 10, 1, 'P', 2)", scheme);
+        Sql("INSERT INTO SchemeSlabs (SchemeId, Slab, LiftingQuantity, FreeItemQuantity, DiscountType, DiscountRate) VALUES (@p0, 2, 50, 6, 'A', 100)", scheme);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", dist, "031 Dist " + tag);
+        Sql("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, 'P031', @p1)", dist, Admin);
+        Sql("INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1)", customer, "031 Shop " + tag);
+        // A: 8 + 4 of the item (and 100 of another), 1 free; B: 60, 5 free; C: 5. All at 10.
+        foreach (var (voucher, day, itemId, qty, free) in new[] { ("A", 5, item, 8, 1), ("A", 5, item, 4, 0), ("A", 5, other, 100, 0), ("B", 6, item, 60, 5), ("C", 7, item, 5, 0) })
+            Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, FreeQuantity, PriceToStockiest) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, 10)",
+                dist, "P031" + voucher, start.AddDays(day), customer, itemId, qty, free);
+        return (scheme.ToString(), tag);
+    }
+
+    [Fact]
+    public async Task SchemeReportDistributorInvoiceWiseGivesEachInvoiceItsSlab()
+    {
+        var (scheme, tag) = MakeInvoiceScheme();
+        using var browser = await FromTheMenu("1312.000", "SchemeReportDistributorInvoiceWise.aspx");
+        Assert.Contains($"<option value=\"{scheme}\">031 Scheme {tag}</option>", browser.Html);
+
+        var page = await browser.Post("btnGenerate", ("ddlScheme", scheme));
+        Assert.Matches(Cells("1", "031 Dist " + tag, "P031A") + ".*" + Cells("031 Shop " + tag, "12.00", "1.00", "120.00", "1", "1.00", "2.40", "0.00"), page);
+        Assert.Matches(Cells("P031B") + ".*" + Cells("60.00", "5.00", "600.00", "2", "6.00", "100.00", "-1.00"), page);
+        Assert.Matches(Cells("P031C") + ".*" + Cells("5.00", "0.00", "50.00", "", "0.00", "0.00", "0.00"), page);
+        Assert.Matches(Cells("GRANDTOTAL", "", "", "", "77.00", "6.00", "770.00", "", "7.00", "102.40", "-1.00"), page);
+
+        await browser.Post("btnBack");
+        page = await browser.Post("btnGenerateReport", ("ddlScheme", scheme));
+        Assert.Matches("(?i)" + Cells("031 Dist " + tag, "3", "2", "77.00", "6.00", "7.00", "102.40"), page);
+    }
+
+    [Fact]
+    public async Task SchemeReportDistributorInvoiceWiseAsksForAScheme()
+    {
+        using var browser = await FromTheMenu("1312.000", "SchemeReportDistributorInvoiceWise.aspx");
+        Assert.Contains("Please Select Scheme Name.", await browser.Post("btnGenerate"));
+    }
 }

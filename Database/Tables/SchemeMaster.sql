@@ -6,5 +6,6 @@ CREATE TABLE SchemeMaster (
     SchemeArea varchar(1000) NULL,
     ParentScheme varchar(15) NULL,
     FromDate datetime NULL,
-    ToDate datetime NULL
+    ToDate datetime NULL,
+    IsInvoiceBasedScheme bit NULL
 )

@@ -1,4 +1,5 @@
 CREATE TABLE UOMMaster (
     Id int NOT NULL PRIMARY KEY,
-    UOMDescription varchar(100) NULL
+    UOMDescription varchar(100) NULL,
+    IsQuantity bit NULL
 )

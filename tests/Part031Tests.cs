@@ -116,4 +116,23 @@ public class Part031Tests
         using var browser = await FromTheMenu("1312.000", "SchemeReportDistributorInvoiceWise.aspx");
         Assert.Contains("Please Select Scheme Name.", await browser.Post("btnGenerate"));
     }
+
+    [Fact]
+    public async Task SalesAnalysisSumsTheItemsSalesMonthByMonthForTheDatesChosen()
+    {
+        string dist = NewId(), item = NewId(), tag = dist.Substring(7);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", dist, "031 Dist " + tag);
+        Sql("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, 'P031', @p1)", dist, Admin);
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p0, @p1, 1)", item, "031 Soap " + tag);
+        // 2031: January 10, February 5 + 15, March 40, April 99 (after the dates chosen).
+        foreach (var (date, qty) in new[] { ("2031-01-10", 10), ("2031-02-03", 5), ("2031-02-20", 15), ("2031-03-31", 40), ("2031-04-01", 99) })
+            Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'P031', @p1, @p2, @p3)", dist, DateTime.Parse(date), item, qty);
+
+        using var browser = await FromTheMenu("1313.000", "SalesAnalysis_NewDesign.aspx?MenuId=3100&Menu=Sales+Analysis");
+        Assert.Contains("name=\"Btn-3101\"", browser.Html);
+        Assert.Contains("Item Wise Monthly Sales", await browser.Post("Btn-3101"));
+        var page = await browser.Post("btnGenerate", ("txtFromDay", "1"), ("txtFromMonth", "1"), ("txtFromYear", "2031"), ("txtToDay", "31"), ("txtToMonth", "3"), ("txtToYear", "2031"));
+        Assert.Matches("<td>Item</td><td>Jan-2031</td><td>Feb-2031</td><td>Mar-2031</td><td>TOTAL</td>", page);
+        Assert.Matches(Cells("031 Soap " + tag, "10.000", "20.000", "40.000", "70.000"), page);
+    }
 }

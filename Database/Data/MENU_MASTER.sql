@@ -1,0 +1,4 @@
+-- The sales analysis screen's tiles (menu 3100). FORM_URL's third value is the key of the stored date condition,
+-- which the screen's Generate replaces; its seventh is the user, which the screen sets to the one logged in.
+INSERT INTO MENU_MASTER (MENU_ID, MAIN_MENU_ID, FORM_NAME, FORM_IMAGE, MENU_TEXT, FORM_URL, FORM_COLOR, TILE_SIZE, ISACTIVE) VALUES ('3101', '3100', 'ItemMonthSales', 'ItemMonthSales', 'Item Wise Monthly Sales', 'exec prSalesAnalysis ''ITEM'', ''MONTH'', ''SALESANALYSIS'', ''0'', ''>0'', ''SALE'', ''000000000000001'', 0', '227,162,26', '100,150', 1)
+INSERT INTO MENU_MASTER (MENU_ID, MAIN_MENU_ID, FORM_NAME, FORM_IMAGE, MENU_TEXT, FORM_URL, FORM_COLOR, TILE_SIZE, ISACTIVE) VALUES ('3102', '3100', 'DistributorMonthSales', 'DistributorMonthSales', 'Distributor Wise Monthly Sales', 'exec prSalesAnalysis ''DISTRIBUTOR'', ''MONTH'', ''SALESANALYSIS'', ''0'', ''>0'', ''SALE'', ''000000000000001'', 0', '0,153,188', '100,150', 1)

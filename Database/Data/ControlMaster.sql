@@ -171,3 +171,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1241.000, 'Executive WOD Score Card', 0, 'SelsalixMiniSalesmanScoreCards.aspx', '35.0241.00', '255,140,0', 35, 'WOD Score Card', 'A salesman''s outlets billed for each brand in a period', '')
 -- Part 030's screen (1300-1309).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1300.000, 'Depletion Report', 0, 'DepletionReport.aspx', '35.0300.00', '227,162,26', 35, 'Depletion', 'What the distributors sold to their outlets between two dates', '')
+-- Part 037's screen (1370-1379).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1370.000, 'Potential Claim Report', 0, 'PotentialClaimReport.aspx', '35.0370.00', '227,162,26', 35, 'Potential Claim', 'What the distributors can claim for the schemes ending in a month, before they are validated', '')

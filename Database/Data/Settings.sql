@@ -32,3 +32,5 @@ INSERT INTO Settings (Id, Name) VALUES ('GraphParameters', 'DIVISION,MAJOR,CUSTO
 INSERT INTO Settings (Id, Name) VALUES ('PortalRegionSequence', '2')
 -- '1' while the IFI bulk import runs its importing flow: no other import starts until it is back to '0'.
 INSERT INTO Settings (Id, Name) VALUES ('BlockImportingProcess', '0')
+-- The area level (AreaLevelSequence's SeqNo) that stands for the distributors' state: the region.
+INSERT INTO Settings (Id, Name) VALUES ('pdistributorstate', '2')

@@ -6,5 +6,7 @@ CREATE TABLE SchemeMaster (
     SchemeArea varchar(1000) NULL,
     ParentScheme varchar(15) NULL,
     FromDate datetime NULL,
-    ToDate datetime NULL
+    ToDate datetime NULL,
+    ValidatedOn datetime NULL,
+    GroupScheme bit NULL
 )

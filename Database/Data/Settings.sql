@@ -36,3 +36,5 @@ INSERT INTO Settings (Id, Name) VALUES ('BlockImportingProcess', '0')
 -- forecast plan type (2) to the items linked to the distributor.
 INSERT INTO Settings (Id, Name) VALUES ('FORECASTTYPE', '1')
 INSERT INTO Settings (Id, Name) VALUES ('GETALLITEMINFORECAST', '1')
+-- The area level (AreaLevelSequence's SeqNo) that stands for the distributors' state: the region.
+INSERT INTO Settings (Id, Name) VALUES ('pdistributorstate', '2')

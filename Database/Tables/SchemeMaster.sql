@@ -7,5 +7,7 @@ CREATE TABLE SchemeMaster (
     ParentScheme varchar(15) NULL,
     FromDate datetime NULL,
     ToDate datetime NULL,
-    IsInvoiceBasedScheme bit NULL
+    IsInvoiceBasedScheme bit NULL,
+    ValidatedOn datetime NULL,
+    GroupScheme bit NULL
 )

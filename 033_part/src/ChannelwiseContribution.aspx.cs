@@ -13,7 +13,7 @@ using System.Web.UI.HtmlControls;
 using System.IO;
 using System.Text;
 
-public partial class _Default : System.Web.UI.Page 
+public partial class ChannelwiseContribution : System.Web.UI.Page 
 {
     DataSet oDS = new DataSet();
     Export exp = new Export();

@@ -1,0 +1,9 @@
+public partial class ChannelwiseContribution
+{
+    protected System.Web.UI.WebControls.TextBox txtDt;
+    protected System.Web.UI.WebControls.DropDownList ddlRows;
+    protected System.Web.UI.WebControls.Button btnGenerate;
+    protected System.Web.UI.WebControls.Button btnExcel;
+    protected System.Web.UI.WebControls.Label lblRecentCriteria;
+    protected System.Web.UI.WebControls.Label lblSecSalesReport;
+}

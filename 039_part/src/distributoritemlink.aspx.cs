@@ -196,7 +196,7 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
         if (cmbDistributor.SelectedIndex != 0)
             SQLString = SQLString + " and distributoritemlink.distributorid='" + cmbDistributor.SelectedValue.Replace("'", "''") + "'";
         else
-            SQLString = SQLString + " and DistributorMaster.id in (select distributorid from PDistributor,AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + ((string)Session["LoginId"] ?? "").Replace("'", "''") + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%' and PDistributor.AREAID = AreaParentList.Areaid)";
+            SQLString = SQLString + " and PDistributor.DistributorId in (select distributorid from PDistributor,AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + ((string)Session["LoginId"] ?? "").Replace("'", "''") + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%' and PDistributor.AREAID = AreaParentList.Areaid)";
         if (cmbDistillery.SelectedIndex != 0)
             SQLString = SQLString + " and distilleryid='" + cmbDistillery.SelectedValue.Replace("'", "''") + "'";
         if (cmbItem.SelectedIndex != 0)

@@ -175,3 +175,10 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1340.000, 'Forecast', 0, 'Forecast.aspx', '45.0340.00', '0,171,169', 45, 'Forecast', 'A distributor''s planned quantities for a month', '')
 -- Part 038's screen (1380-1389).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1380.000, 'ERP Product Mapping CSV', 0, 'ERPProductMappingCSV.aspx', '30.0380.00', '0,102,153', 30, 'ERP Product Mapping', 'Each product''s ERP code for a state, from a CSV file', '')
+-- Part 041's screens (1410-1419). Distributor Sales Settings is the popup that Distributor Sales Settings Master (170,
+-- not yet in the build) opens (?id=<distributor>, empty for a new one); the menu reaches it meanwhile. 'Distributors -
+-- Add/Edit' are the rights that enable its button (Welcome writes them to RoleAccess.XML).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1410.000, 'Distributor Item Link Report', 0, 'DistributorItemLinkReport.aspx', '35.0410.00', '227,162,26', 35, 'Item Link Report', 'The distributors'' item codes and the company items they are linked to', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1411.000, 'Distributor Sales Settings', 0, 'DistributorSalesSettingsDetails.aspx?id=', '10.0411.00', '0,153,188', 10, 'Sales Settings', 'How a distributor''s sales are entered: module, file type, period, quantities', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1412.000, 'Distributors - Add', 0, NULL, '10.0411.01', '', NULL, 'Distributors - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1413.000, 'Distributors - Edit', 0, NULL, '10.0411.02', '', NULL, 'Distributors - Edit', '', '')

@@ -108,6 +108,8 @@ public class Login : System.Web.UI.Page
                 Session["IPAddress"] = Request.UserHostAddress;
                 // Whether the export pages write their sheets through the Excel object (the setting, as they read it).
                 Session["IsExcel"] = Convert.ToString(new OdbcCommand("select name from settings where id='USEEXCELOBJECT'", conn).ExecuteScalar());
+                // The extension that the export pages give their files (the setting that other pages read themselves).
+                Session["ExcelFileExtension"] = Convert.ToString(new OdbcCommand("select name from settings where id='FileExtension'", conn).ExecuteScalar());
                 // The values the screens read that UserCombo (the user's area), the division choice
                 // ("": all divisions) and the master page (the item classification criterion) set.
                 OdbcCommand areaCmd = new OdbcCommand("select AreaId from UserMaster where id=?", conn);

@@ -530,6 +530,7 @@ namespace PridaTia
                                             // because the lookup reads the first matching detail
                                             // row and the cell under the column named in
                                             // columnDict.
+                                            string strValue = string.Empty;
                                             for (int k = 0; k < dt.Rows.Count; k++)
                                             {
                                                 strSourceColumnValue = dt.Rows[k]["SourceColumnValue"].ToString();
@@ -541,7 +542,7 @@ namespace PridaTia
                                                 DataRow[] dr1 = dsDetails.Tables[0].Select("TemplateMasterId='" + templateId + "' and GroupId='" + strSourceColumnValue + "'");
                                                 string strRefColumn = dr1[0]["ReferenceColumn"].ToString();
 
-                                                string strValue = (string)dtData.Rows[i][srcValue];
+                                                strValue = (string)dtData.Rows[i][srcValue];
                                                 if (strRefColumn.ToUpper() == "NAME" || strRefColumn.ToUpper() == "ALIAS")
                                                 {
                                                     #region Source Value

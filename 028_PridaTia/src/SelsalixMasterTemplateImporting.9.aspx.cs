@@ -19,6 +19,7 @@ namespace PridaTia
 {
     public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page
     {
+        OdbcCommand odbcCommand = new OdbcCommand();
         public bool UpdateData(DataTable DtData, string TemplateId, string strColumnNameId)
         {
             bool blnTransaction = true;

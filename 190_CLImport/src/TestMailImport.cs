@@ -4,7 +4,9 @@ using System.Configuration;
 using System.Data;
 using System.Data.Odbc;
 using System.Globalization;
+using System.IO;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 
 namespace CLImport
 {
@@ -210,6 +212,38 @@ namespace CLImport
             DateTime first = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek - 7);
             PreviousWeekFrom = formatDate(first);
             PreviousWeekTo = formatDate(first.AddDays(6));
+        }
+
+        /// <summary>
+        /// Queues the mail that gives a user their login and password: a Mail entry appended to PendingMail.xml in
+        /// the mailer's folder (setting SAPLMAILERPATH), the queue that the mailer sends and PendingEmailxml lists.
+        /// False when there is no address or the queue can't be written.
+        /// </summary>
+        public bool sendMailAboutPassword(string emailId, string password, string name, string login)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(emailId))
+                {
+                    return false;
+                }
+                string path = new GenClass().ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='SAPLMAILERPATH'") + "PendingMail.xml";
+                XDocument queue = File.Exists(path) ? XDocument.Load(path) : new XDocument(new XElement("PendingMail"));
+                queue.Root.Add(new XElement("Mail",
+                    new XElement("ID", DateTime.Now.ToString("yyyyMMddHHmmssfff")),
+                    new XElement("ScheduledDateTime", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")),
+                    new XElement("MailTo", emailId),
+                    new XElement("MailBodyFormat", "Html"),
+                    new XElement("MailSubjet", "Login details"),
+                    new XElement("MailBody", "Dear " + name + ",<br/>Your login is " + login + " and your password is " + password + ".")));
+                queue.Save(path);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                WriteToLog("TestMailImport.sendMailAboutPassword", ex.ToString());
+                return false;
+            }
         }
 
         private DateTime yearStart()

@@ -35,6 +35,32 @@ namespace PasswordPolicyCL
                 new SqlParameter("@answer", SqlDbType.NVarChar) { Value = model.Answer });
         }
 
+        /// <summary>
+        /// Adds a user that was just made in USERMASTER to the password policy (pr_AddNewUser, with the password and
+        /// its MD5 hash): Msg is the procedure's message, MailMsg the registration mail's text for the user.
+        /// </summary>
+        public void AddNewUserInPasswordPolicy(string UserID, bool isJaltelioPortal, string UserName, string FullName, string Password, ref string Msg, ref string MailMsg)
+        {
+            SqlParameter msg = new SqlParameter("@Msg", SqlDbType.NVarChar, 200) { Direction = ParameterDirection.Output };
+            SqlParameter mail = new SqlParameter("@MailMsg", SqlDbType.NVarChar, 2000) { Direction = ParameterDirection.Output };
+            using (SqlConnection conn = new SqlConnection(constr))
+            using (SqlCommand cmd = new SqlCommand("pr_AddNewUser", conn))
+            {
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.Add(new SqlParameter("@UserID", SqlDbType.NVarChar) { Value = UserID });
+                cmd.Parameters.Add(new SqlParameter("@UserName", SqlDbType.NVarChar) { Value = UserName });
+                cmd.Parameters.Add(new SqlParameter("@FullName", SqlDbType.NVarChar) { Value = FullName });
+                cmd.Parameters.Add(new SqlParameter("@Password", SqlDbType.NVarChar) { Value = Password });
+                cmd.Parameters.Add(new SqlParameter("@MD5Password", SqlDbType.NVarChar) { Value = PasswordPolicyHelper.MD5Hash(Password) });
+                cmd.Parameters.Add(msg);
+                cmd.Parameters.Add(mail);
+                conn.Open();
+                cmd.ExecuteNonQuery();
+            }
+            Msg = Convert.ToString(msg.Value);
+            MailMsg = Convert.ToString(mail.Value);
+        }
+
         private static void Execute(string procedure, ref string Msg, ref string PageName, params SqlParameter[] parameters)
         {
             SqlParameter msg = new SqlParameter("@Msg", SqlDbType.NVarChar, 200) { Direction = ParameterDirection.Output };

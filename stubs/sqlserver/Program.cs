@@ -26,6 +26,11 @@ partial class Session
         });
         Db.CreateFunction<object>("_log", a => { Log(a); return DBNull.Value; });
         Db.CreateFunction<object, object>("_objname", a => a is string s ? Base(s.Replace("tempdb..", "")) : DBNull.Value);
+        Db.CreateFunction<object, object>("_objectname", id =>  // OBJECT_NAME: the table, view or object whose object_id (sys.objects) is id
+        {
+            using var c = Db.CreateCommand(); c.CommandText = "SELECT name FROM sqlite_master WHERE rowid = $i UNION ALL SELECT name FROM _objects WHERE 1000000 + rowid = $i";
+            c.Parameters.AddWithValue("$i", id ?? DBNull.Value); return c.ExecuteScalar() ?? DBNull.Value;
+        });
         Raw("PRAGMA busy_timeout = 30000; PRAGMA journal_mode = WAL; PRAGMA synchronous = NORMAL; CREATE TABLE IF NOT EXISTS _objects(name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, text TEXT)");
     }
 

@@ -69,6 +69,7 @@ class Tr
                 "views" => $"SELECT name, object_id, type, schema_id FROM ({objs}) WHERE type = 'V'",
                 "procedures" => $"SELECT name, object_id, type, schema_id FROM ({objs}) WHERE type = 'P'",
                 "columns" or "syscolumns" or "all_columns" => "SELECT m.rowid AS object_id, m.rowid AS id, p.name COLLATE TSQL AS name, p.cid + 1 AS column_id FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table','view')",
+                "identity_columns" => "SELECT m.rowid AS object_id, p.name COLLATE TSQL AS name FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk = 1 AND p.type = 'INTEGER'",
                 "schemas" => "SELECT 'dbo' AS name, 1 AS schema_id",
                 _ => throw new SqlErr(208, $"Invalid object name 'sys.{b}'.")
             };
@@ -280,6 +281,7 @@ class Tr
             case "ERROR_MESSAGE": case "ERROR_NUMBER": case "ERROR_SEVERITY": case "ERROR_STATE": case "ERROR_LINE": case "ERROR_PROCEDURE": return Var("@@" + n);
             case "OBJECT_ID": return "(SELECT object_id FROM " + Named(new SchemaObjectName { Identifiers = { new Identifier { Value = "sys" }, new Identifier { Value = "objects" } } }).sql
                 + " WHERE name = _objname(" + E(ps[0]) + ") COLLATE TSQL LIMIT 1)";
+            case "OBJECT_NAME": return "_objectname(" + E(ps[0]) + ")";
             case "STRING_AGG":
                 return "group_concat(" + E(ps[0]) + ", " + E(ps[1]) + (f.WithinGroupClause?.OrderByClause != null ? " " + OrderBy(f.WithinGroupClause.OrderByClause) : "") + ")";
             case "NEWSEQUENTIALID": return "NEWID()";

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 028: Master Template Importing (Imports) gives the CSV template of a master and imports masters from it,
+// each row checked against the template's column checks first. No page in the build makes templates, so the test
+// writes one to the database stand-in: holidays (HolidayMaster), its date and its remarks, the remarks compulsory.
+public class Part028Tests
+{
+    static SqlConnection Db()
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        return conn;
+    }
+
+    static object Run(SqlConnection conn, string sql, params (string Name, object Value)[] values)
+    {
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        return cmd.ExecuteScalar();
+    }
+
+    // One template for the class: the page lists every visible insert template as a radio button, and a form
+    // posted with several would choose none.
+    static readonly Lazy<string> Template = new(() =>
+    {
+        using var conn = Db();
+        var id = Convert.ToString(Run(conn, "INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES ('028 Holidays', 'Master', 1, 0); SELECT SCOPE_IDENTITY()"));
+        Run(conn, "INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, ReferenceTable, ReferenceColumn, GroupId, CriteriaClause, Sequence, BaseTable, BaseTableColumn, DefaultValue, Visible, IsPrimary) " +
+            "VALUES (@T, 'HolidayDate', '', '', '', '', 1, 'HolidayMaster', 'Date', '', 1, 0)", ("@T", id));
+        var remarks = Convert.ToString(Run(conn, "INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, ReferenceTable, ReferenceColumn, GroupId, CriteriaClause, Sequence, BaseTable, BaseTableColumn, DefaultValue, Visible, IsPrimary) " +
+            "VALUES (@T, 'Remarks', '', '', '', '', 2, 'HolidayMaster', 'Remarks', '', 1, 0); SELECT SCOPE_IDENTITY()", ("@T", id)));
+        Run(conn, "INSERT INTO SelsalixTemplateDetailsValidation (TemplateDetailsId, IsCompulsory) VALUES (@D, 1)", ("@D", remarks));
+        return id;
+    });
+
+    static async Task<Browser> FromTheMenu()
+    {
+        _ = Template.Value;
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-30.000");
+        Assert.Contains("go('SelsalixMasterTemplateImporting.aspx')", await browser.Post("Btn-1280.000"));
+        Assert.Contains("028 Holidays", await browser.Open("SelsalixMasterTemplateImporting.aspx"));
+        return browser;
+    }
+
+    static byte[] Csv(params string[] lines) => Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");
+
+    [Fact]
+    public async Task HolidaysAreImportedFromTheirTemplate()
+    {
+        using var browser = await FromTheMenu();
+
+        // The insert template of the master, made on the server and sent as a zip by the hidden button.
+        var box = Regex.Match(browser.Html, "name=\"(chkTemplates\\$\\d+)\" value=\"([^\"]*)\"[^>]*>\\s*<label for=\"[^\"]*\">028 Holidays<");
+        Assert.Contains("Insert template downloded succesfully.", await browser.Post("btnInsertDownload", (box.Groups[1].Value, box.Groups[2].Value)));
+        using var zip = new ZipArchive(new MemoryStream(await browser.PostForFile("btnHidden")));
+        var header = new StreamReader(zip.Entries.Single(e => e.Name != "").Open()).ReadLine();
+        Assert.Equal("HolidayDate,Remarks", header);
+
+        // The filled template is checked, then imported.
+        var page = await browser.PostFiles("btnValidate", ("fupImportCSV", "028holidays.csv",
+            Csv(header, "2031-01-15,028 Founders Day", "2031-03-02,028 Harvest Day")));
+        Assert.Contains("File is valid.", page);
+        Assert.Contains("File Imported Succesfully.", await browser.Post("btnImportInsertCSV"));
+
+        using var conn = Db();
+        using var cmd = new SqlCommand("SELECT Date, Remarks FROM HolidayMaster WHERE Remarks LIKE '028 %' ORDER BY Date", conn);
+        using var reader = cmd.ExecuteReader();
+        Assert.True(reader.Read());
+        Assert.Equal((new DateTime(2031, 1, 15), "028 Founders Day"), (reader.GetDateTime(0), reader.GetString(1)));
+        Assert.True(reader.Read());
+        Assert.Equal((new DateTime(2031, 3, 2), "028 Harvest Day"), (reader.GetDateTime(0), reader.GetString(1)));
+    }
+
+    [Fact]
+    public async Task BlankCompulsoryColumnIsReported()
+    {
+        using var browser = await FromTheMenu();
+        var page = await browser.PostFiles("btnValidate", ("fupImportCSV", "028blank.csv", Csv("HolidayDate,Remarks", "2031-05-05,")));
+        Assert.Contains("File is Not valid,The Details error are listed below.", page);
+        Assert.Contains("Blank Value", page);
+        using var conn = Db();
+        Assert.Equal(0, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM HolidayMaster WHERE Date = '2031-05-05'")));
+    }
+}

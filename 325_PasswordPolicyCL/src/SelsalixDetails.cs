@@ -5,29 +5,34 @@ using System.Data.SqlClient;
 namespace PasswordPolicyCL
 {
     /// <summary>
-    /// Mails of the password policy (forgot password, registration) through the SMTP server of the program's
-    /// settings (database of the CurrentDBConnStrNameKey setting), when its MAILREPORTS setting is TRUE.
+    /// The library's settings reader and mailer (the portal holds the same class as JALTELIO.Repository.SelsalixDetails):
+    /// SendMail sends one mail through the SMTP server of the settings when MAILREPORTS is TRUE.
     /// </summary>
     public class SelsalixDetails : SelsalixConnectionString
     {
         public string getSettings(string id)
         {
+            string results = string.Empty;
             using (SqlConnection conn = new SqlConnection(constr))
-            using (SqlCommand cmd = new SqlCommand("select Name from dbo.Settings where id=@id", conn))
             {
-                cmd.Parameters.Add(new SqlParameter("@id", SqlDbType.NVarChar)).Value = id ?? string.Empty;
-                conn.Open();
-                object value = cmd.ExecuteScalar();
-                return value == null ? string.Empty : value.ToString();
+                using (SqlCommand cmd = new SqlCommand("select Name from dbo.Settings where id=@id", conn))
+                {
+                    cmd.Parameters.Add(new SqlParameter("@id", SqlDbType.NVarChar)).Value = id ?? string.Empty;
+                    conn.Open();
+                    object value = cmd.ExecuteScalar();
+                    if (value != null) { results = value.ToString(); }
+                }
             }
+            return results;
         }
 
-        /// <summary>True when the mail was handed to the SMTP server.</summary>
+        /// <summary>False when mailing is off in the settings or the mail could not be sent.</summary>
         public bool SendMail(MailDetails mailDetails)
         {
             try
             {
-                if (!getSettings("MAILREPORTS").ToUpper().Equals("TRUE"))
+                string canSendMail = getSettings("MAILREPORTS");
+                if (string.IsNullOrEmpty(canSendMail) || !canSendMail.ToUpper().Equals("TRUE"))
                 {
                     return false;
                 }
@@ -38,6 +43,7 @@ namespace PasswordPolicyCL
                 smail.Body = mailDetails.MessageBody;
                 smail.BodyEncoding = System.Text.Encoding.ASCII;
                 smail.BodyFormat = System.Web.Mail.MailFormat.Html;
+                smail.Priority = System.Web.Mail.MailPriority.Normal;
                 string SMTPUserName = getSettings("SMTPUSERNAME");
                 string SMTPPassword = getSettings("SMTPPASSWORD");
                 if (SMTPUserName != "" && SMTPPassword != "")
@@ -63,6 +69,7 @@ namespace PasswordPolicyCL
         public string ToEmailID { get; set; }
         public string Subject { get; set; }
         public string MessageBody { get; set; }
+        /// <summary>Change Password, Forgot Password or Registration.</summary>
         public string mailType { get; set; }
     }
 }

@@ -4,7 +4,7 @@
 CREATE PROCEDURE pr_AddNewUser
     @UserID nvarchar(15),
     @UserName nvarchar(50),
-    @FullName nvarchar(100),
+    @FullName nvarchar(200),
     @Password nvarchar(50),
     @MD5Password nvarchar(50),
     @Msg nvarchar(200) OUTPUT,

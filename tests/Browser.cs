@@ -117,5 +117,14 @@ public class Browser : IDisposable
         return bytes;
     }
 
+    // The text of the .xlsx workbook that an export wrote (its shared strings and first sheet), as the exports
+    // hand their HTML tables on to a workbook when the FileExtension setting names one.
+    public static string SheetText(byte[] file)
+    {
+        using var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(file));
+        string Read(string name) { var e = zip.GetEntry(name); return e == null ? "" : new System.IO.StreamReader(e.Open()).ReadToEnd(); }
+        return Read("xl/sharedStrings.xml") + Read("xl/worksheets/sheet1.xml");
+    }
+
     public void Dispose() => http.Dispose();
 }

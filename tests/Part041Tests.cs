@@ -72,7 +72,7 @@ public class Part041Tests
 
         page = await browser.Post("btnExcel");
         var file = Regex.Match(page, @"window\.open\('([^']+)','DistributorItemLinkReport'").Groups[1].Value;
-        var sheet = Encoding.UTF8.GetString(await browser.Download(file));
+        var sheet = Browser.SheetText(await browser.Download(file));
         Assert.Contains(tag + " Bath Soap", sheet);
         Assert.DoesNotContain(tag + " Other Soap", sheet);
     }

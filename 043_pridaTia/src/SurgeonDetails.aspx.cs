@@ -314,15 +314,15 @@ namespace pridaTia
 
                                     if (dr["AreaId"] != DBNull.Value)
                                     {
+                                        txtAreaID.Text = dr["AreaId"].ToString();
+                                        dr.Close();
                                         cm = new OdbcCommand("SELECT NAME FROM SUBGROUPMASTER WHERE ID=?", con);
-                                        cm.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = dr["AreaId"].ToString();
+                                        cm.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = txtAreaID.Text;
                                         object txtAreaNameObj = cm.ExecuteScalar();
                                         if (txtAreaNameObj != null && txtAreaNameObj != DBNull.Value)
                                         {
                                             txtAreaName.Text = txtAreaNameObj.ToString();
                                         }
-
-                                        txtAreaID.Text = dr["AreaId"].ToString();
 
                                     }
 

@@ -64,7 +64,7 @@ namespace pridaTia
                 exp.WriteToLog("ShelfHireReport.aspx.cs :Page Load ", ex.ToString());
             }
             DateTime dt = DateTime.Today;
-            ClassFile.Report objfile = new ClassFile.Report();
+            Report objfile = new Report();
           
             try
             {

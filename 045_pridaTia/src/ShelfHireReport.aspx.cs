@@ -137,7 +137,7 @@ namespace pridaTia
                         else
                         {
                             strQuery = "select distinct " + distric + "ID as ID," + distric + " as Name " +
-                                       "from AreaLevelMaster where " + distric + " <> '' and " + regionToGet + " in (";
+                                       "from AreaLevelMaster where " + distric + " <> '' and " + regionToGet + "ID in (";
                             foreach (ListItem li in lstRegion.Items)
                             {
                                 if (li.Selected)

@@ -38,3 +38,5 @@ INSERT INTO Settings (Id, Name) VALUES ('FORECASTTYPE', '1')
 INSERT INTO Settings (Id, Name) VALUES ('GETALLITEMINFORECAST', '1')
 -- The area level (AreaLevelSequence's SeqNo) that stands for the distributors' state: the region.
 INSERT INTO Settings (Id, Name) VALUES ('pdistributorstate', '2')
+-- Targets (DistributorTarget.aspx) are set brand by brand ('0') or item by item (any other value).
+INSERT INTO Settings (Id, Name) VALUES ('TARGETTYPE', '0')

@@ -1,0 +1,4 @@
+public partial class ErrorMessage
+{
+    protected global::System.Web.UI.WebControls.Label lblErrorDetails;
+}

@@ -42,3 +42,5 @@ INSERT INTO Settings (Id, Name) VALUES ('pdistributorstate', '2')
 -- StateId) names: the region, and below it the area, both of which AreaLevelMaster holds.
 INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceRegion', '2')
 INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceState', '4')
+-- Targets (DistributorTarget.aspx) are set brand by brand ('0') or item by item (any other value).
+INSERT INTO Settings (Id, Name) VALUES ('TARGETTYPE', '0')

@@ -340,4 +340,33 @@ public class Part010Tests
         var result = await browser.Post("btnDisplay", ("txt_customer", ""), ("hdfCustomerid", ""), ("rbnType", "1"), ("rbnOrderBy", "0"));
         Assert.DoesNotContain("grdCustAndTotal", result);
     }
+
+    [Fact]
+    public async Task DistributorTargetVsAchievementSetsTheSalesAgainstTheTarget()
+    {
+        string tag = Tag(), distributor, target;
+        using (var conn = Db())
+        {
+            distributor = MakeDistributor(conn, tag);
+            Run(conn, "INSERT INTO TargetMaster (Name, DistributionLevel, TargetOf, Classification, ItemFilterApplicable, DatePeriodType, OutputColumns, InsertDate, LastEditDate) "
+                + "VALUES (@p0, 1, 1, 'Total', 0, 0, 'DISTRIBUTOR,', GETDATE(), GETDATE())", "010 Target " + tag);
+            target = Convert.ToString(Run(conn, "SELECT Id FROM TargetMaster WHERE Name = @p0", "010 Target " + tag));
+            Run(conn, "INSERT INTO TargetDetails VALUES (@p0, @p1, '2024-03-01', '2024-03-31', 100)", int.Parse(target), distributor);
+            Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, SaleQuantity, ChalanNumber, ChalanDate) VALUES "
+                + "(@p0, 'V1', '2024-03-05', 50, 'CH1', '2024-03-05'), (@p0, 'V2', '2024-03-20', 30, 'CH2', '2024-03-20'), (@p0, 'V0', '2023-03-10', 40, 'CH0', '2023-03-10')", distributor);
+        }
+        using var browser = await OpenFromMenu("35.000", "9101.000", "DistributorWiseTargetVsAchievement.aspx");
+        Assert.Contains($"<option value=\"{target}\">010 Target {tag}</option>", browser.Html);
+        var result = await browser.Post("btnGenerate", ("chkTargetName", target), ("rdoRowCol", "0"));
+        Assert.Contains("<td colspan='5'> 010 Target " + tag + " </td>", result);  // the target's five columns
+        // Its code, name, area, latest chalan, then target, achieved, variance, last year's and growth.
+        Assert.Matches($">E{tag}</td><td[^>]*>010 Dist {tag}</td><td[^>]*></td><td[^>]*>CH2</td><td[^>]*>100.00</td><td[^>]*>80.00</td><td[^>]*>-20.00</td><td[^>]*>40.00</td><td[^>]*>100.00</td>", result);
+    }
+
+    [Fact]
+    public async Task DistributorTargetVsAchievementWithoutATargetAsksForOne()
+    {
+        using var browser = await OpenFromMenu("35.000", "9101.000", "DistributorWiseTargetVsAchievement.aspx");
+        Assert.Contains("Please select Target.", await browser.Post("btnGenerate", ("rdoRowCol", "0")));
+    }
 }

@@ -11,3 +11,4 @@ INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteri
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Division', 'DIVISION', 1, 1)
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Major', 'MAJOR', 1, 1)
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Minor', 'MINOR', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Distributor', 'DISTRIBUTOR', 1, 0)

@@ -2,5 +2,6 @@
 CREATE TABLE PUSER (
     UserId varchar(15) NOT NULL PRIMARY KEY,
     Name varchar(100) NULL,
-    IsActive bit NULL
+    IsActive bit NULL,
+    AreaId varchar(15) NULL
 )

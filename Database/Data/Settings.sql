@@ -32,3 +32,5 @@ INSERT INTO Settings (Id, Name) VALUES ('GraphParameters', 'DIVISION,MAJOR,CUSTO
 INSERT INTO Settings (Id, Name) VALUES ('PortalRegionSequence', '2')
 -- '1' while the IFI bulk import runs its importing flow: no other import starts until it is back to '0'.
 INSERT INTO Settings (Id, Name) VALUES ('BlockImportingProcess', '0')
+-- The outlet survey reports, by evaluation (EvaluationMasterID 1, 2 …), as the outlet survey report lists them.
+INSERT INTO Settings (Id, Name) VALUES ('OutletSurveyReports', 'Outlet Survey 1,Outlet Survey 2')

@@ -1,0 +1,6 @@
+-- The questions of an evaluation (survey), with their headings.
+CREATE TABLE EvaluationQuestionMaster (
+    Id int NOT NULL PRIMARY KEY,
+    QuestionHeading varchar(500) NULL,
+    EvaluationMasterID int NULL
+)

@@ -76,7 +76,7 @@ public class Part005Tests
     public async Task OrgTreeShowsTheUsersBelowAndRefusesATypeSixUser()
     {
         var tag = Tag();
-        string child = "005A" + tag, grandChild = "005B" + tag;
+        string child = Tag().PadLeft(15, '0'), grandChild = Tag().PadLeft(15, '0');
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", child), ("@Name", "005 Child " + tag));
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 6, 1)", ("@Id", grandChild), ("@Name", "005 Grandchild " + tag));
         Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Parent)", ("@Id", child), ("@Parent", Admin));

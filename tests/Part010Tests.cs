@@ -68,7 +68,7 @@ public class Part010Tests
     // A user of the test's own, placed on an area, with the rights to the given screens.
     static string MakeUser(SqlConnection conn, string tag, string areaId, params string[] screens)
     {
-        string id = "U" + tag + "0000";
+        string id = NumId();
         Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0, @p3)", id, "010 User " + tag, "u" + tag, areaId);
         foreach (var screen in screens)
             Run(conn, "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@p0, @p1, 0)", decimal.Parse(screen), id);
@@ -123,7 +123,7 @@ public class Part010Tests
     // A distributor in an area under an area that the admin is mapped to, with a sale and an imported file.
     static string MakeDistributor(SqlConnection conn, string tag)
     {
-        string root = "R" + tag + "0000", area = "A" + tag + "0000", user = "D" + tag + "0000", distributor = "X" + tag + "0000";
+        string root = "R" + tag + "0000", area = "A" + tag + "0000", user = NumId(), distributor = "X" + tag + "0000";
         Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, root);
         Run(conn, "INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, "010 Area " + tag, root + "," + area + ",");
         Run(conn, "INSERT INTO UserMaster (Id, Name, Type, IsActive, AreaId, ERPCode) VALUES (@p0, @p1, 3, 1, @p2, @p3)", user, "010 Dist " + tag, area, "E" + tag);
@@ -191,7 +191,7 @@ public class Part010Tests
     public async Task OutletAreaLinkingMovesTheNewOutletToTheChosenArea()
     {
         string tag = Tag(), region = NumId(), east = NumId(), west = NumId();
-        string distributor = "X" + tag + "0000", outletUser = "O" + tag + "0000", outlet = "C" + tag + "0000";
+        string distributor = "X" + tag + "0000", outletUser = NumId(), outlet = "C" + tag + "0000";
         using (var conn = Db())
         {
             MakeArea(conn, region, "010 Region " + tag, "", "6");

@@ -41,7 +41,7 @@ public class Part011Tests
     public async Task ListsTheSalesmansActiveRetailersOfTheGroupCreatedInTheDates()
     {
         // Ids as the program makes them (digits, a number that fits an int).
-        var tag = Random.Shared.Next(10000000, 99999999).ToString();
+        var tag = Random.Shared.Next(1000000, 9999999).ToString();
         string salesman = "0111" + tag, group = "0112" + tag;
         using (var conn = Db())
         {

@@ -380,33 +380,23 @@ public class Part010Tests
             Run(conn, "INSERT INTO OutletSurveyAreaLevel (StateName, DistrictName, CityName) VALUES (@p0, @p1, @p2), (@p0, @p3, @p4)",
                 "010 State " + tag, "010 District " + tag, "010 City " + tag, "010 Other District " + tag, "010 Other City " + tag);
             Run(conn, "INSERT INTO EvaluationQuestionMaster (Id, QuestionHeading, EvaluationMasterID) VALUES (@p0, @p1, 1), (@p2, 'City', 1)", outlet, "010 Outlet Name " + tag, city);
+            foreach (var (survey, shop, town) in new[] { (here, "010 Shop Here " + tag, "010 City " + tag), (there, "010 Shop There " + tag, "010 Other City " + tag) })
+            {
+                Run(conn, "INSERT INTO EvaluationQuestionAnswersMaster (ID, EvaluatorID, UserId, CreatedDate, ModifiedDate, EvaluationComplete, EvaluationMasterID) VALUES (@p0, 1, @p1, '2024-03-05', '2024-03-05', 1, 1)", survey, Admin);
+                Run(conn, "INSERT INTO EvaluationQuestionAnswersDetails (EvaluationQuestionAnswersMasterID, QuestionID, Answers, EvaluationMasterID) VALUES (@p0, @p1, @p2, 1), (@p0, @p3, @p4, 1)",
+                    survey, outlet.ToString(), shop, city.ToString(), town);
+            }
         }
-        // The page opens before the surveys are made and they go after the test: its surveyor list casts every
-        // user's id to a number, and other tests make users whose ids are not numbers.
         using var browser = await OpenFromMenu("35.000", "9104.000", "Outletsurveyreport.aspx");
-        try
-        {
-            using (var conn = Db())
-                foreach (var (survey, shop, town) in new[] { (here, "010 Shop Here " + tag, "010 City " + tag), (there, "010 Shop There " + tag, "010 Other City " + tag) })
-                {
-                    Run(conn, "INSERT INTO EvaluationQuestionAnswersMaster (ID, EvaluatorID, UserId, CreatedDate, ModifiedDate, EvaluationComplete, EvaluationMasterID) VALUES (@p0, 1, @p1, '2024-03-05', '2024-03-05', 1, 1)", survey, Admin);
-                    Run(conn, "INSERT INTO EvaluationQuestionAnswersDetails (EvaluationQuestionAnswersMasterID, QuestionID, Answers, EvaluationMasterID) VALUES (@p0, @p1, @p2, 1), (@p0, @p3, @p4, 1)",
-                        survey, outlet.ToString(), shop, city.ToString(), town);
-                }
-            Assert.Contains("<option value=\"1\">Outlet Survey 1</option>", browser.Html);
-            var chosen = await browser.Post("none", ("__EVENTTARGET", "ddlState"), ("ddlState", "010 State " + tag), ("ddlReport", "1"));
-            Assert.Contains("010 Other District " + tag, chosen);  // the state's districts
-            var result = await browser.Post("btnGo", ("ddlState", "010 State " + tag), ("lstDistrict", "010 District " + tag), ("ddlReport", "1"),
-                ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"));
-            Assert.Contains("010 Outlet Name " + tag, result);  // the question's heading
-            Assert.Matches("05-Mar-2024</td>.*Administrator</td>.*010 District " + tag + "</td>.*010 Shop Here " + tag + "</td>", result);
-            Assert.DoesNotContain("010 Shop There " + tag, result);  // the other district's
-        }
-        finally
-        {
-            using var conn = Db();
-            Run(conn, "DELETE FROM EvaluationQuestionAnswersDetails WHERE EvaluationQuestionAnswersMasterID IN (@p0, @p1); DELETE FROM EvaluationQuestionAnswersMaster WHERE ID IN (@p0, @p1)", here, there);
-        }
+        Assert.Contains("<option value=\"1\">Outlet Survey 1</option>", browser.Html);
+        Assert.Contains($"<option value=\"{Admin}\">Administrator</option>", browser.Html);  // a surveyor
+        var chosen = await browser.Post("none", ("__EVENTTARGET", "ddlState"), ("ddlState", "010 State " + tag), ("ddlReport", "1"));
+        Assert.Contains("010 Other District " + tag, chosen);  // the state's districts
+        var result = await browser.Post("btnGo", ("ddlState", "010 State " + tag), ("lstDistrict", "010 District " + tag), ("lstUser", Admin), ("ddlReport", "1"),
+            ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"));
+        Assert.Contains("010 Outlet Name " + tag, result);  // the question's heading
+        Assert.Matches("05-Mar-2024</td>.*Administrator</td>.*010 District " + tag + "</td>.*010 Shop Here " + tag + "</td>", result);
+        Assert.DoesNotContain("010 Shop There " + tag, result);  // the other district's
     }
 
     [Fact]

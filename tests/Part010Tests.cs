@@ -340,4 +340,70 @@ public class Part010Tests
         var result = await browser.Post("btnDisplay", ("txt_customer", ""), ("hdfCustomerid", ""), ("rbnType", "1"), ("rbnOrderBy", "0"));
         Assert.DoesNotContain("grdCustAndTotal", result);
     }
+
+    [Fact]
+    public async Task DistributorTargetVsAchievementSetsTheSalesAgainstTheTarget()
+    {
+        string tag = Tag(), distributor, target;
+        using (var conn = Db())
+        {
+            distributor = MakeDistributor(conn, tag);
+            Run(conn, "INSERT INTO TargetMaster (Name, DistributionLevel, TargetOf, Classification, ItemFilterApplicable, DatePeriodType, OutputColumns, InsertDate, LastEditDate) "
+                + "VALUES (@p0, 1, 1, 'Total', 0, 0, 'DISTRIBUTOR,', GETDATE(), GETDATE())", "010 Target " + tag);
+            target = Convert.ToString(Run(conn, "SELECT Id FROM TargetMaster WHERE Name = @p0", "010 Target " + tag));
+            Run(conn, "INSERT INTO TargetDetails VALUES (@p0, @p1, '2024-03-01', '2024-03-31', 100)", int.Parse(target), distributor);
+            Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, SaleQuantity, ChalanNumber, ChalanDate) VALUES "
+                + "(@p0, 'V1', '2024-03-05', 50, 'CH1', '2024-03-05'), (@p0, 'V2', '2024-03-20', 30, 'CH2', '2024-03-20'), (@p0, 'V0', '2023-03-10', 40, 'CH0', '2023-03-10')", distributor);
+        }
+        using var browser = await OpenFromMenu("35.000", "9101.000", "DistributorWiseTargetVsAchievement.aspx");
+        Assert.Contains($"<option value=\"{target}\">010 Target {tag}</option>", browser.Html);
+        var result = await browser.Post("btnGenerate", ("chkTargetName", target), ("rdoRowCol", "0"));
+        Assert.Contains("<td colspan='5'> 010 Target " + tag + " </td>", result);  // the target's five columns
+        // Its code, name, area, latest chalan, then target, achieved, variance, last year's and growth.
+        Assert.Matches($">E{tag}</td><td[^>]*>010 Dist {tag}</td><td[^>]*></td><td[^>]*>CH2</td><td[^>]*>100.00</td><td[^>]*>80.00</td><td[^>]*>-20.00</td><td[^>]*>40.00</td><td[^>]*>100.00</td>", result);
+    }
+
+    [Fact]
+    public async Task DistributorTargetVsAchievementWithoutATargetAsksForOne()
+    {
+        using var browser = await OpenFromMenu("35.000", "9101.000", "DistributorWiseTargetVsAchievement.aspx");
+        Assert.Contains("Please select Target.", await browser.Post("btnGenerate", ("rdoRowCol", "0")));
+    }
+
+    [Fact]
+    public async Task OutletSurveyReportListsTheSurveysOfTheChosenDistrict()
+    {
+        string tag = Tag();
+        int outlet = Random.Shared.Next(1000000, int.MaxValue), city = outlet - 1, here = outlet - 2, there = outlet - 3;
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO OutletSurveyAreaLevel (StateName, DistrictName, CityName) VALUES (@p0, @p1, @p2), (@p0, @p3, @p4)",
+                "010 State " + tag, "010 District " + tag, "010 City " + tag, "010 Other District " + tag, "010 Other City " + tag);
+            Run(conn, "INSERT INTO EvaluationQuestionMaster (Id, QuestionHeading, EvaluationMasterID) VALUES (@p0, @p1, 1), (@p2, 'City', 1)", outlet, "010 Outlet Name " + tag, city);
+            foreach (var (survey, shop, town) in new[] { (here, "010 Shop Here " + tag, "010 City " + tag), (there, "010 Shop There " + tag, "010 Other City " + tag) })
+            {
+                Run(conn, "INSERT INTO EvaluationQuestionAnswersMaster (ID, EvaluatorID, UserId, CreatedDate, ModifiedDate, EvaluationComplete, EvaluationMasterID) VALUES (@p0, 1, @p1, '2024-03-05', '2024-03-05', 1, 1)", survey, Admin);
+                Run(conn, "INSERT INTO EvaluationQuestionAnswersDetails (EvaluationQuestionAnswersMasterID, QuestionID, Answers, EvaluationMasterID) VALUES (@p0, @p1, @p2, 1), (@p0, @p3, @p4, 1)",
+                    survey, outlet.ToString(), shop, city.ToString(), town);
+            }
+        }
+        using var browser = await OpenFromMenu("35.000", "9104.000", "Outletsurveyreport.aspx");
+        Assert.Contains("<option value=\"1\">Outlet Survey 1</option>", browser.Html);
+        Assert.Contains($"<option value=\"{Admin}\">Administrator</option>", browser.Html);  // a surveyor
+        var chosen = await browser.Post("none", ("__EVENTTARGET", "ddlState"), ("ddlState", "010 State " + tag), ("ddlReport", "1"));
+        Assert.Contains("010 Other District " + tag, chosen);  // the state's districts
+        var result = await browser.Post("btnGo", ("ddlState", "010 State " + tag), ("lstDistrict", "010 District " + tag), ("lstUser", Admin), ("ddlReport", "1"),
+            ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"));
+        Assert.Contains("010 Outlet Name " + tag, result);  // the question's heading
+        Assert.Matches("05-Mar-2024</td>.*Administrator</td>.*010 District " + tag + "</td>.*010 Shop Here " + tag + "</td>", result);
+        Assert.DoesNotContain("010 Shop There " + tag, result);  // the other district's
+    }
+
+    [Fact]
+    public async Task OutletSurveyReportWithNoSurveysInTheDatesSaysSo()
+    {
+        using var browser = await OpenFromMenu("35.000", "9104.000", "Outletsurveyreport.aspx");
+        var result = await browser.Post("btnGo", ("ddlReport", "1"), ("txtFromDate", "01-Jan-1990"), ("txtToDate", "31-Jan-1990"));
+        Assert.Contains("No data found", result);
+    }
 }

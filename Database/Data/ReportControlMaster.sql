@@ -14,3 +14,4 @@ INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteri
 -- The groups a price list links to besides the customer groups (PriceListLinkingDetails).
 INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Distributor', 'DISTRIBUTOR')
 INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Area', 'AREA')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Distributor', 'DISTRIBUTOR', 1, 0)

@@ -44,3 +44,5 @@ INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceRegion', '2')
 INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceState', '4')
 -- Targets (DistributorTarget.aspx) are set brand by brand ('0') or item by item (any other value).
 INSERT INTO Settings (Id, Name) VALUES ('TARGETTYPE', '0')
+-- The outlet survey reports, by evaluation (EvaluationMasterID 1, 2 …), as the outlet survey report lists them.
+INSERT INTO Settings (Id, Name) VALUES ('OutletSurveyReports', 'Outlet Survey 1,Outlet Survey 2')

@@ -1,5 +1,6 @@
 -- Distributors' sales lines as the file inspection (IFI) tool reads them from their files, waiting for the importing
--- flow (Status 1) or imported by it (Status 4: ImportedBy, ImportedOn).
+-- flow (Status 1) or imported by it (Status 4: ImportedBy, ImportedOn). The lines of one file the tool read share its
+-- LogId, with when it read them (LogDate).
 CREATE TABLE IMP00_Sales (
     Id int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     DistributorId varchar(15) NULL,
@@ -11,5 +12,7 @@ CREATE TABLE IMP00_Sales (
     FreeQuantity numeric(18,3) NULL,
     Status int NULL,
     ImportedBy varchar(15) NULL,
-    ImportedOn datetime NULL
+    ImportedOn datetime NULL,
+    LogId varchar(50) NULL,
+    LogDate datetime NULL
 )

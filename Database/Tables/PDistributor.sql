@@ -9,5 +9,10 @@ CREATE TABLE PDistributor (
     Area varchar(100) NULL,
     -- The distributor's item for its unknown (unlinked) items; '' when it has none: the item lists leave these
     -- out with NOT IN (select UnkItemId from PDistributor), which a NULL would make empty.
-    UnkItemId varchar(15) NULL DEFAULT ''
+    UnkItemId varchar(15) NULL DEFAULT '',
+    Branch varchar(100) NULL,
+    DistributorTypeId varchar(15) NULL,
+    DistributorType varchar(100) NULL,
+    DistributorGroupId varchar(15) NULL,
+    DistributorGroup varchar(100) NULL
 )

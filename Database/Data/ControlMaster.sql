@@ -205,3 +205,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1434.000, 'Surgeon - AddArea', 0, NULL, '10.0430.04', '', NULL, 'Surgeon - AddArea', '', '')
 -- Part 045's screen (1450-1459): Shelf Hire Report (Reports), the outlets' shelf hires of the sales reps of the regions chosen.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1450.000, 'Shelf Hire Report', 0, 'ShelfHireReport.aspx', '35.0450.00', '227,162,26', 35, 'Shelf Hire', 'The shelves hired from outlets between two dates, by region, state and sales rep', '')
+-- Part 042's screens (1420-1429).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1420.000, 'Distributor Division Lag Days', 0, 'DistributorDivisionLagDaysCSV.aspx', '30.0420.00', '102,153,51', 30, 'Lag Days CSV', 'Mail lag days of each distributor and division, from a CSV file', '')

@@ -1,0 +1,64 @@
+using System;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 042: Distributor Division Lag Days (Imports, 1420), … No page in the build makes divisions'
+// distributors here, so the tests write their own to the database stand-in.
+public class Part042Tests
+{
+    static SqlConnection Connect()
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        return conn;
+    }
+
+    static object Run(string sql, params object[] values)
+    {
+        using var conn = Connect();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static async Task<Browser> OpenFromMenu(string group, string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task LagDaysCsvSetsKnownPairsAndListsUnknownOnes()
+    {
+        string division = NewId(), distributor = NewId(), unknown = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'Division', @p1, @p1, '')", division, "P042 Div " + division);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1)", distributor, "P042 Dist " + distributor);
+        using var browser = await OpenFromMenu("30.000", "1420.000", "DistributorDivisionLagDaysCSV.aspx");
+        string csv(string days) => $"Division,Distributor,LagDays\n{division.TrimStart('0')},{distributor.TrimStart('0')},{days}\n{division.TrimStart('0')},{unknown.TrimStart('0')},4\n";
+        var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "p042lag.csv", Encoding.ASCII.GetBytes(csv("3"))));
+        Assert.Contains("File Upload Successfully", page);
+        Assert.Matches($"<td>{division.TrimStart('0')}</td><td>{unknown.TrimStart('0')}</td><td>4</td><td>Distributor Id</td>", page);
+        Assert.Equal("3", Run("SELECT LagDays FROM DistributorDivisionMailLagDays WHERE DivisionId = @p0 AND DistributorId = @p1", division, distributor));
+        // The same pair again: its lag days are updated, not added twice.
+        await browser.PostFiles("btnImportExcel", ("FileUpload1", "p042lag.csv", Encoding.ASCII.GetBytes(csv("7"))));
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM DistributorDivisionMailLagDays WHERE DivisionId = @p0 AND DistributorId = @p1 AND LagDays = '7'", division, distributor)));
+    }
+
+    [Fact]
+    public async Task LagDaysCsvWithoutAFileSaysSo()
+    {
+        using var browser = await OpenFromMenu("30.000", "1420.000", "DistributorDivisionLagDaysCSV.aspx");
+        Assert.Contains("Error While Imporing Excel Sheet.", await browser.PostFiles("btnImportExcel"));
+    }
+}

@@ -61,4 +61,41 @@ public class Part042Tests
         using var browser = await OpenFromMenu("30.000", "1420.000", "DistributorDivisionLagDaysCSV.aspx");
         Assert.Contains("Error While Imporing Excel Sheet.", await browser.PostFiles("btnImportExcel"));
     }
+
+    // The claims service stand-in (stubs/proclaimz) holds one JSON file a scheme in its data folder.
+    static (string Id, string Name) ClaimsScheme(string tag)
+    {
+        var id = Random.Shared.Next(1000000, int.MaxValue);
+        var folder = Environment.GetEnvironmentVariable("PROCLAIMZ_DATA");
+        System.IO.Directory.CreateDirectory(folder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, id + ".json"), $$"""
+            { "SchemeId": {{id}}, "SchemeName": "042 Scheme {{tag}}",
+              "Beneficiaries": [ { "BeneficiaryId": "N{{tag}}", "BeneficiaryName": "042 North {{tag}}", "ParentId": "" },
+                                 { "BeneficiaryId": "S{{tag}}", "BeneficiaryName": "042 South {{tag}}", "ParentId": "" } ],
+              "Targets": [ { "BeneficiaryId": "N{{tag}}", "Date": "2026-01-10", "Target": 100, "Achievement": 50 },
+                           { "BeneficiaryId": "S{{tag}}", "Date": "2026-01-20", "Target": 40, "Achievement": 30 },
+                           { "BeneficiaryId": "S{{tag}}", "Date": "2026-03-05", "Target": 60, "Achievement": 0 } ] }
+            """);
+        return (id.ToString(), "042 Scheme " + tag);
+    }
+
+    [Fact]
+    public async Task ChampionshipRanksTheSchemesAreasByAchievement()
+    {
+        var tag = NewId().Substring(8);
+        var (id, scheme) = ClaimsScheme(tag);
+        using var browser = await OpenFromMenu("35.000", "1421.000", "ChampionshipReport.aspx");
+        Assert.Contains(">" + scheme + "<", browser.Html);
+        var page = await browser.Post("btnGo", ("ddlScheme", id), ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"));
+        Assert.Matches("<td>1</td><td>" + scheme + "</td><td>042 South " + tag + "</td><td>40(\\.00)?</td><td>30(\\.00)?</td><td>75(\\.00)?</td>", page);
+        Assert.Matches("<td>2</td><td>" + scheme + "</td><td>042 North " + tag + "</td><td>100(\\.00)?</td><td>50(\\.00)?</td><td>50(\\.00)?</td>", page);
+    }
+
+    [Fact]
+    public async Task ChampionshipWithoutASchemeFindsNoData()
+    {
+        ClaimsScheme(NewId().Substring(8));
+        using var browser = await OpenFromMenu("35.000", "1421.000", "ChampionshipReport.aspx");
+        Assert.Contains("Data not found", await browser.Post("btnGo", ("ddlScheme", "Select Scheme"), ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026")));
+    }
 }

@@ -35,6 +35,8 @@ void Answer(HttpListenerContext context)
         var last = path[^1];
         if (route == "claimreport/getcontrolfortargetonaidreport")
             body = Controls();
+        else if (route == "claimreport/getcontrolforchampionshipreport")
+            body = ChampionshipControls();
         else if (path.Length >= 3 && path[^3].Equals("ClaimReport", StringComparison.OrdinalIgnoreCase)
                  && path[^2].Equals("GetBeneficiaryForScheme", StringComparison.OrdinalIgnoreCase))
             body = Beneficiaries(last);
@@ -42,6 +44,12 @@ void Answer(HttpListenerContext context)
         {
             using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
             body = TargetOnAID(JsonNode.Parse(reader.ReadToEnd()).AsObject());
+            if (body.AsArray().Count == 0) status = 404;
+        }
+        else if (route == "claimreport/areawisechampionshipreport" && context.Request.HttpMethod == "POST")
+        {
+            using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
+            body = Championship(JsonNode.Parse(reader.ReadToEnd()).AsObject());
             if (body.AsArray().Count == 0) status = 404;
         }
         else { status = 404; body = new JsonObject { ["Message"] = "No route " + context.Request.Url.AbsolutePath }; }
@@ -133,4 +141,25 @@ JsonArray TargetOnAID(JsonObject ask)
         }
     }
     return rows;
+}
+
+// The championship report's filter: the schemes, as Name and SchemeId.
+JsonArray ChampionshipControls() => new JsonArray(new JsonObject
+{
+    ["TableName"] = "ChampionshipReport", ["LabelName"] = "Scheme", ["DataType"] = "dropdown", ["DisplayExpr"] = "Name", ["ValueExpr"] = "SchemeId",
+    ["DataValues"] = "", ["Validations"] = new JsonArray(),
+    ["DefaultValues"] = new JsonArray(Schemes().OrderBy(s => Text(s["SchemeName"]))
+        .Select(s => (JsonNode)new JsonObject { ["SchemeId"] = s["SchemeId"].DeepClone(), ["Name"] = Text(s["SchemeName"]) }).ToArray())
+});
+
+// The championship: each beneficiary (area) of the schemes asked for, ranked by its achievement % over the dates.
+JsonArray Championship(JsonObject ask)
+{
+    var rows = TargetOnAID(new JsonObject { ["SchemeId"] = ask["SchemeId"]?.DeepClone(), ["FromDate"] = ask["FromDate"]?.DeepClone(), ["ToDate"] = ask["ToDate"]?.DeepClone() })
+        .Select(r => r.AsObject()).OrderByDescending(r => r["Achievement %"].GetValue<decimal>()).ToList();
+    var ranked = new JsonArray();
+    for (int i = 0; i < rows.Count; i++)
+        ranked.Add(new JsonObject { ["Rank"] = i + 1, ["Scheme"] = Text(rows[i]["Scheme"]), ["Area"] = Text(rows[i]["Beneficiary"]),
+            ["Target"] = rows[i]["Target"].DeepClone(), ["Achievement"] = rows[i]["Achievement"].DeepClone(), ["Achievement %"] = rows[i]["Achievement %"].DeepClone() });
+    return ranked;
 }

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 042: Distributor Division Lag Days (Imports, 1420), … No page in the build makes divisions'
+// Part 042: Distributor Division Lag Days (Imports, 1420) and Championship Report (Reports, 1421). No page in the build makes divisions
 // distributors here, so the tests write their own to the database stand-in.
 public class Part042Tests
 {

@@ -5,7 +5,7 @@ using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 042: Distributor Division Lag Days (Imports, 1420) and Championship Report (Reports, 1421). No page in the build makes divisions
-// distributors here, so the tests write their own to the database stand-in.
+// or distributors, and the claims stand-in's schemes are its data files: the tests write their own.
 public class Part042Tests
 {
     static SqlConnection Connect()

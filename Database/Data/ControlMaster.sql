@@ -205,3 +205,10 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1434.000, 'Surgeon - AddArea', 0, NULL, '10.0430.04', '', NULL, 'Surgeon - AddArea', '', '')
 -- Part 045's screen (1450-1459): Shelf Hire Report (Reports), the outlets' shelf hires of the sales reps of the regions chosen.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1450.000, 'Shelf Hire Report', 0, 'ShelfHireReport.aspx', '35.0450.00', '227,162,26', 35, 'Shelf Hire', 'The shelves hired from outlets between two dates, by region, state and sales rep', '')
+-- Part 048: Shelf Allocation Details (Masters), the popup that adds, edits and deletes a SHELFHIRE row (?id=N edits
+-- or deletes hire N; without it, a new hire); 'Customer - Add/Update/Delete' go into the user's RoleAccess.XML,
+-- which enables its buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1480.000, 'Shelf Allocation Details', 0, 'ShelfAllocationDetails.aspx', '10.0480.00', '0,153,188', 10, 'Shelf Allocation', 'Add, edit or delete a shelf hired from an outlet: its dates, amount and settlement', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1481.000, 'Customer - Add', 0, NULL, '10.0480.01', '', NULL, 'Customer - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1482.000, 'Customer - Update', 0, NULL, '10.0480.02', '', NULL, 'Customer - Update', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1483.000, 'Customer - Delete', 0, NULL, '10.0480.03', '', NULL, 'Customer - Delete', '', '')

@@ -215,3 +215,10 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 042's screens (1420-1429).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1420.000, 'Distributor Division Lag Days', 0, 'DistributorDivisionLagDaysCSV.aspx', '30.0420.00', '102,153,51', 30, 'Lag Days CSV', 'Mail lag days of each distributor and division, from a CSV file', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1421.000, 'Championship Report', 0, 'ChampionshipReport.aspx', '35.0421.00', '227,162,26', 35, 'Championship', 'Areas of a claims scheme ranked by their achievement between two dates', '')
+-- Part 048: Shelf Allocation Details (Masters), the popup that adds, edits and deletes a SHELFHIRE row (?id=N edits
+-- or deletes hire N; without it, a new hire); 'Customer - Add/Update/Delete' go into the user's RoleAccess.XML,
+-- which enables its buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1480.000, 'Shelf Allocation Details', 0, 'ShelfAllocationDetails.aspx', '10.0480.00', '0,153,188', 10, 'Shelf Allocation', 'Add, edit or delete a shelf hired from an outlet: its dates, amount and settlement', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1481.000, 'Customer - Add', 0, NULL, '10.0480.01', '', NULL, 'Customer - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1482.000, 'Customer - Update', 0, NULL, '10.0480.02', '', NULL, 'Customer - Update', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1483.000, 'Customer - Delete', 0, NULL, '10.0480.03', '', NULL, 'Customer - Delete', '', '')

@@ -9,5 +9,6 @@ CREATE TABLE SchemeMaster (
     ToDate datetime NULL,
     IsInvoiceBasedScheme bit NULL,
     ValidatedOn datetime NULL,
+    ValidatedByUser varchar(15) NULL,
     GroupScheme bit NULL
 )

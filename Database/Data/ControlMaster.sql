@@ -222,3 +222,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1481.000, 'Customer - Add', 0, NULL, '10.0480.01', '', NULL, 'Customer - Add', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1482.000, 'Customer - Update', 0, NULL, '10.0480.02', '', NULL, 'Customer - Update', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1483.000, 'Customer - Delete', 0, NULL, '10.0480.03', '', NULL, 'Customer - Delete', '', '')
+-- Part 054's screen (1540-1549).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1540.000, 'Validate Scheme', 0, 'validatescheme.aspx', '45.0540.00', '0,171,169', 45, 'Validate Scheme', 'Mark the schemes of an SPR ending in a month as validated', '')

@@ -1,18 +1,18 @@
--- The menu: 'Main Menu' is the root; its tiles (Main_Menu_Id 1) are screens (Url) or groups whose screens
--- carry the group's Id in Main_Menu_Id. A group has Url NULL and MenuId 'GG.00'; a screen in group GG has MenuId
+-- The menu: 'Main Menu' is the root (Url 'AdvancedOptions.aspx', where AddNewTile looks for it); its tiles (Main_Menu_Id 1) are screens (Url) or groups whose screens
+-- carry the group's Id in Main_Menu_Id. A group has Url '' and MenuId 'GG.00'; a screen in group GG has MenuId
 -- 'GG.<sortable>.00' (GenClass.getPageHeading finds a page's title by Url and MenuId like '%.00'); a tile shows
 -- only with a Tile_Color ("r,g,b"). Rows come in with the screens they lead to, as those join the build.
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1.000, 'Main Menu', 0, NULL, '00.00', '', 0, 'Main Menu', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1.000, 'Main Menu', 0, 'AdvancedOptions.aspx', '00.00', '', 0, 'Main Menu', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2.000, 'Welcome', 0, 'Welcome.aspx', '01.01', '0,120,215', 1, 'Welcome', 'Favourite reports and distributor status', '')
--- The groups (Url NULL): Menu shows each as a tile (MenuBtn-<Id>) that opens SubMenu.aspx?MenuId=<Id>&Menu=<Alias>,
+-- The groups (Url ''): Menu shows each as a tile (MenuBtn-<Id>) that opens SubMenu.aspx?MenuId=<Id>&Menu=<Alias>,
 -- which lists the rows whose Main_Menu_Id is the group's Id and that have a Tile_Color.
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (10.000, 'Masters', 0, NULL, '10.00', '0,153,188', 1, 'Masters', 'Customers, items, distributors and other masters', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (20.000, 'Linking', 0, NULL, '20.00', '0,138,0', 1, 'Linking', 'Links between distributors, customers and items', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (30.000, 'Imports', 0, NULL, '30.00', '96,60,186', 1, 'Imports', 'Distributors'' Excel and CSV files', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (35.000, 'Reports', 0, NULL, '35.00', '227,162,26', 1, 'Reports', 'Sales and distribution reports', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (40.000, 'Dashboards', 0, NULL, '40.00', '218,83,44', 1, 'Dashboards', 'Charts and summaries', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (45.000, 'Transactions', 0, NULL, '45.00', '0,171,169', 1, 'Transactions', 'Orders, schemes and targets', '')
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (60.000, 'Administration', 0, NULL, '60.00', '122,122,122', 1, 'Administration', 'Users, access rights and settings', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (10.000, 'Masters', 0, '', '10.00', '0,153,188', 1, 'Masters', 'Customers, items, distributors and other masters', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (20.000, 'Linking', 0, '', '20.00', '0,138,0', 1, 'Linking', 'Links between distributors, customers and items', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (30.000, 'Imports', 0, '', '30.00', '96,60,186', 1, 'Imports', 'Distributors'' Excel and CSV files', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (35.000, 'Reports', 0, '', '35.00', '227,162,26', 1, 'Reports', 'Sales and distribution reports', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (40.000, 'Dashboards', 0, '', '40.00', '218,83,44', 1, 'Dashboards', 'Charts and summaries', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (45.000, 'Transactions', 0, '', '45.00', '0,171,169', 1, 'Transactions', 'Orders, schemes and targets', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (60.000, 'Administration', 0, '', '60.00', '122,122,122', 1, 'Administration', 'Users, access rights and settings', '')
 -- The MVC portal's (161_JALTELIO, under /portal) entries: Selected 1 marks them (the Web Forms menu leaves them
 -- out); Url is the portal's controller/action.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (500.000, 'Portal', 1, NULL, '50.00', '', 0, 'Portal', 'The MVC portal', '')
@@ -212,3 +212,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (9103.000, 'Target - ExportToText', 0, NULL, '35.9101.02', '', NULL, 'Target - ExportToText', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (9104.000, 'Outlet Survey Report', 0, 'Outletsurveyreport.aspx', '35.9104.00', '227,162,26', 35, 'Outlet Survey', 'The outlet surveys made, with their answers', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1440.000, 'Distributor Data Importing Status', 0, 'DistributorDataImportingStatus.aspx', '35.0440.00', '227,162,26', 35, 'Importing Status', 'The distributors'' files read for importing, and their history', '')
+-- Part 052: Add New Tile (Administration): adds a menu entry under a tile (a group) with its access rights;
+-- opened with an empty Id (add mode), as the page reads Id from its address.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1520.000, 'Add New Tile', 0, 'addnewtile.aspx?Id=', '60.0520.00', '122,122,122', 60, 'Add New Tile', 'Add a menu entry under a tile', '')

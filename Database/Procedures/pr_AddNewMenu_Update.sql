@@ -34,7 +34,7 @@ BEGIN
     BEGIN
         UPDATE CONTROLMASTER SET Name = @Pagename, Alias = @PageAlias, MenuDescription = @menuDesc, MenuImage = @menuImage,
             Tile_Color = @TileColor, Url = @Url,
-            MenuId = CASE WHEN Main_Menu_Id = @ParentId THEN MenuId ELSE @Prefix + '.' + RIGHT('0000' + CAST(CAST(Id AS int) AS varchar(10)), 4) + '.00' END,
+            MenuId = CASE WHEN Main_Menu_Id = @ParentId THEN MenuId ELSE @Prefix + '.' + RIGHT('0000' + CAST(CAST(Id AS int) AS varchar(10)), CASE WHEN Id > 9999 THEN LEN(CAST(CAST(Id AS int) AS varchar(10))) ELSE 4 END) + '.00' END,
             Main_Menu_Id = @ParentId
         WHERE Id = @Id
         UPDATE CONTROLACCESSRIGHTS SET IsFavoriteMenu = @isfavMenu WHERE ControlId = @Id

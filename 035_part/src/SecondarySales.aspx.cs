@@ -14,7 +14,7 @@ using System.Configuration;
 using System.IO;
 using AjaxControlToolkit;
 
-public partial class _Default : System.Web.UI.Page
+public partial class SecondarySales : System.Web.UI.Page
 { 
     DataSet oDS = new DataSet();
     Export exp = new Export();

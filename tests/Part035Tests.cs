@@ -38,6 +38,10 @@ public class Part035Tests
     static string Cells(params string[] values) =>
         string.Join("", Array.ConvertAll(values, v => "<td[^>]*>\\s*(<font[^>]*>)?" + Regex.Escape(v) + "(</font>)?\\s*</td>"));
 
+    // The value of the page's input of that name.
+    static string Value(string page, string name) =>
+        Regex.Match(Regex.Match(page, "<input[^>]*name=\"" + Regex.Escape(name) + "\"[^>]*>").Value, "value=\"([^\"]*)\"").Groups[1].Value;
+
     [Fact]
     public async Task CustomerOnGoogleMapListsTheCustomersPlaces()
     {
@@ -80,5 +84,63 @@ public class Part035Tests
         var page = await browser.Post("btnGenerate", ("txtDt", "31-Feb-2034"));
         Assert.DoesNotContain("SecondarySales as on", page);
         Assert.Contains("disabled=\"disabled\"", Regex.Match(page, "<input[^>]*name=\"btnExcel\"[^>]*>").Value);
+    }
+    // An order of one item (3 cases of 12 and 5 bottles at 100) is dispatched in part at another rate, with its invoice.
+    [Fact]
+    public async Task DispatchOrderProductsSavesTheDispatchAndTheInvoice()
+    {
+        string customer = NewId(), item = NewId(), tag = "035D" + customer.Substring(9);
+        int order = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1)", customer, tag + " Shop");
+        Run("INSERT INTO PItem (ItemId, Item, BPC, IsActive) VALUES (@p0, @p1, 12, 1)", item, tag + " Item");
+        Run("INSERT INTO SelrarenOrderMaster (Id, EntityId, CurrentDateTime) VALUES (@p0, @p1, '2034-04-02')", order, int.Parse(customer));
+        Run("INSERT INTO SelrarenOrderDetails (OrderId, ItemId, LargeUnit, SmallUnit, Rate) VALUES (@p0, @p1, 3, 5, 100)", order, item);
+
+        using var browser = await Screen("45.000", "1352.000", "DispatchOrderProducts.aspx");
+        Assert.Contains("name=\"btnSave\"", browser.Html); // opened with no order: the form, no lines
+        Assert.DoesNotContain("DispatchQuantity", browser.Html);
+        var page = await browser.Open("DispatchOrderProducts.aspx?OrderNo=" + order);
+        Assert.Contains("02-Apr-2034", page);
+        Assert.Contains(tag + " Shop", page);
+        Assert.Contains(tag + " Item", page);
+        Assert.Matches(Cells("41", "100.00"), page);
+        Assert.Equal("41", Value(page, "gvProductDetails$ctl02$DispatchQuantity"));
+
+        await browser.Post("btnSave", ("txtInvoiceNo", tag + "/INV"), ("txtInvoiceDate", "05-Apr-2034"),
+            ("gvProductDetails$ctl02$DispatchQuantity", "30"), ("gvProductDetails$ctl02$DispatchRate", "95"));
+        page = await browser.Open("DispatchOrderProducts.aspx?OrderNo=" + order);
+        Assert.Equal(tag + "/INV", Value(page, "txtInvoiceNo"));
+        Assert.Equal("05-Apr-2034", Value(page, "txtInvoiceDate"));
+        Assert.Equal("30", Value(page, "gvProductDetails$ctl02$DispatchQuantity"));
+        Assert.Equal("95.00", Value(page, "gvProductDetails$ctl02$DispatchRate"));
+    }
+
+    // Two orders of a distributor in admin's area: one placed in full, one still pending; the pending one is found and deleted.
+    [Fact]
+    public async Task OrderMasterFindsPendingOrdersAndDeletesThem()
+    {
+        string top = NewId(), area = NewId(), dealer = NewId(), item = NewId(), o1 = NewId(), o2 = NewId(), p1 = NewId();
+        var tag = "035O" + dealer.Substring(9);
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, top);
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p2)", area, tag + " Area", top + "," + area);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dealer, tag + " Dealer", area);
+        foreach (var o in new[] { o1, o2 })
+        {
+            Run("INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate, DispatchDate, Remarks, Contact) VALUES (@p0, @p1, '2034-05-03', '2034-05-10', @p2, @p3)", o, dealer, tag + " " + o, tag + " Contact");
+            Run("INSERT INTO OrderReceivedDetails (OrderId, ItemId, Cases, Date) VALUES (@p0, @p1, 10, '2034-05-03')", o, item);
+        }
+        Run("INSERT INTO OrderPlacedMaster (Id, OrderRecvId, DistilleryId, Date, Remarks) VALUES (@p0, @p1, '1', '2034-05-04', '')", p1, o1);
+        Run("INSERT INTO OrderPlacedDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 10)", p1, item);
+
+        using var browser = await Screen("45.000", "1353.000", "OrderMaster.aspx");
+        Assert.Contains("<option value=\"" + dealer + "\">" + tag + " Dealer</option>", browser.Html);
+        var page = await browser.Post("btnSearch", ("ddlDistributor", dealer), ("txtIndentDate", "03-May-2034"), ("ddlOption", "1"));
+        Assert.Matches(Cells(tag + " Dealer", "03 May 2034", "10 May 2034", tag + " " + o2, tag + " Contact", "0"), page);
+        Assert.DoesNotContain(tag + " " + o1, page);
+
+        await browser.Post("btnDelete", ("ddlDistributor", dealer), ("txtIndentDate", "03-May-2034"), ("ddlOption", "1"), ("dgOrder$ctl02$ChkOrder", "on"));
+        page = await browser.Post("btnSearch", ("ddlDistributor", dealer), ("txtIndentDate", "03-May-2034"), ("ddlOption", "0"));
+        Assert.Matches(Cells(tag + " Dealer", "03 May 2034", "10 May 2034", tag + " " + o1, tag + " Contact", "1"), page);
+        Assert.DoesNotContain(tag + " " + o2, page);
     }
 }

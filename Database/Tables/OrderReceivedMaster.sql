@@ -1,0 +1,9 @@
+-- Orders received from distributors: the indent (order) date, the date wanted for dispatch, remarks and the contact.
+CREATE TABLE OrderReceivedMaster (
+    Id varchar(15) NOT NULL PRIMARY KEY,
+    DistributorId varchar(15) NULL,
+    IndentDate datetime NULL,
+    DispatchDate datetime NULL,
+    Remarks varchar(500) NULL,
+    Contact varchar(100) NULL
+)

@@ -1,0 +1,10 @@
+-- The orders that salesmen take from customers (EntityId: the customer's id as a number), with the invoice that
+-- answers each.
+CREATE TABLE SelrarenOrderMaster (
+    Id int NOT NULL PRIMARY KEY,
+    EntityId int NULL,
+    CurrentDateTime datetime NULL,
+    InvoiceNumber varchar(50) NULL,
+    InvoiceDate datetime NULL,
+    EditedDate datetime NULL
+)

@@ -143,4 +143,30 @@ public class Part035Tests
         Assert.Matches(Cells(tag + " Dealer", "03 May 2034", "10 May 2034", tag + " " + o1, tag + " Contact", "1"), page);
         Assert.DoesNotContain(tag + " " + o2, page);
     }
+    // Admin's invoices in the claims service: two yet to be uploaded in March 2034 and one uploaded; an invoice of
+    // April and a claim are not listed.
+    [Fact]
+    public async Task PODMasterListsTheInvoicesYetToBeUploaded()
+    {
+        var tag = "035P" + NewId().Substring(9);
+        var folder = System.IO.Path.Combine(Environment.GetEnvironmentVariable("PROCLAIMZ_DATA"), "pod");
+        System.IO.Directory.CreateDirectory(folder);
+        foreach (var (n, type, uploaded, date) in new[] { (1, 1, 1, "2034-03-20"), (2, 1, 1, "2034-03-02"), (3, 1, 2, "2034-03-05"), (4, 1, 1, "2034-04-01"), (5, 2, 1, "2034-03-06") })
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, $"{tag}-{n}.json"),
+                $"{{\"UniqueKey\":\"{tag}K{n}\",\"Type\":{type},\"DistributorId\":\"{Admin}\",\"UploadedType\":{uploaded},\"VoucherNumber\":\"{tag}/{n}\",\"VoucherDate\":\"{date}\",\"ClaimFromDate\":\"{date}\",\"Distributor\":\"{tag} Claim\",\"Customerid\":\"{n}\",\"CustomerName\":\"{tag} Shop {n}\"}}");
+
+        using var browser = await Screen("45.000", "1354.000", "PODMaster.aspx");
+        var page = await browser.Post("btnGo", ("POD", "rbtnInvoice"), ("Upload", "rbtnYetToBeUploaded"), ("txtFromDate", "01-Mar-2034"), ("txtToDate", "31-Mar-2034"));
+        Assert.Matches("<td>1</td><td><b><a [^>]*PODDetails.aspx\\?key=" + tag + "K2[^>]*> " + tag + "/2</a></b></td><td>02-03-2034</td><td>" + tag + " Shop 2</td>", page);
+        Assert.Matches("<td>2</td><td><b><a [^>]*> " + tag + "/1</a></b></td><td>20-03-2034</td><td>" + tag + " Shop 1</td>", page);
+        foreach (var n in new[] { 3, 4, 5 }) Assert.DoesNotContain(tag + " Shop " + n, page);
+    }
+
+    [Fact]
+    public async Task PODMasterRefusesAFromDateAfterTheToDate()
+    {
+        using var browser = await Screen("45.000", "1354.000", "PODMaster.aspx");
+        var page = await browser.Post("btnGo", ("POD", "rbtnInvoice"), ("Upload", "rbtnYetToBeUploaded"), ("txtFromDate", "31-Mar-2034"), ("txtToDate", "01-Mar-2034"));
+        Assert.Contains("From Date should be less then To Date", page);
+    }
 }

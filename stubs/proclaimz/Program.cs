@@ -4,6 +4,10 @@
 //   { "SchemeId": 1, "SchemeName": "…",
 //     "Beneficiaries": [ { "BeneficiaryId": "…", "BeneficiaryName": "…", "ParentId": "…" } ],
 //     "Targets": [ { "BeneficiaryId": "…", "Date": "2026-01-31", "Target": 100, "Achievement": 80 } ] }
+// and the proofs of delivery it holds, one JSON file each in the data folder's pod/ (POD/GetPODData):
+//   { "UniqueKey": "…", "Type": 1 (invoice) or 2 (claim), "DistributorId": "…", "UploadedType": 1 (yet to be uploaded),
+//     2 (uploaded) or 3 (already uploaded), "VoucherNumber": "…", "VoucherDate": "…" (an invoice's), "Distributor": "…",
+//     "ClaimFromDate": "…" (a claim's), "Customerid": "…", "CustomerName": "…" }
 // Usage: dotnet proclaimz.dll [port]   (PROCLAIMZ_PORT, 8095; PROCLAIMZ_DATA, ./proclaimz-data)
 using System.Globalization;
 using System.Net;
@@ -43,6 +47,11 @@ void Answer(HttpListenerContext context)
             using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
             body = TargetOnAID(JsonNode.Parse(reader.ReadToEnd()).AsObject());
             if (body.AsArray().Count == 0) status = 404;
+        }
+        else if (route == "pod/getpoddata" && context.Request.HttpMethod == "POST")
+        {
+            using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
+            body = PODs(JsonNode.Parse(reader.ReadToEnd()).AsObject());
         }
         else { status = 404; body = new JsonObject { ["Message"] = "No route " + context.Request.Url.AbsolutePath }; }
     }
@@ -133,4 +142,23 @@ JsonArray TargetOnAID(JsonObject ask)
         }
     }
     return rows;
+}
+
+// The proofs of delivery of the distributor, of the type and upload state asked for, dated (an invoice by its date, a
+// claim by its from date) within the dates asked for.
+JsonArray PODs(JsonObject ask)
+{
+    var folder = Path.Combine(data, "pod");
+    DateTime? from = Day(ask["FromDate"]), to = Day(ask["ToDate"]);
+    var rows = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.json").Select(f => JsonNode.Parse(File.ReadAllText(f)).AsObject()) : Enumerable.Empty<JsonObject>();
+    return new JsonArray(rows.Where(p => Text(p["Type"]) == Text(ask["Type"]) && Text(p["DistributorId"]) == Text(ask["DistributorId"])
+                                         && Text(p["UploadedType"]) == Text(ask["UploadedType"]))
+        .Select(p => (p, day: Day(Text(p["Type"]) == "1" ? p["VoucherDate"] : p["ClaimFromDate"])))
+        .Where(x => (from == null || x.day >= from) && (to == null || x.day <= to)).OrderBy(x => x.day)
+        .Select(x => (JsonNode)new JsonObject
+        {
+            ["UniqueKey"] = Text(x.p["UniqueKey"]), ["Customerid"] = Text(x.p["Customerid"]), ["CustomerName"] = Text(x.p["CustomerName"]),
+            ["VoucherNumber"] = Text(x.p["VoucherNumber"]), ["VoucherDate"] = Text(x.p["VoucherDate"]),
+            ["Distributor"] = Text(x.p["Distributor"]), ["ClaimFromDate"] = Text(x.p["ClaimFromDate"])
+        }).ToArray());
 }

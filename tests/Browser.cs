@@ -117,5 +117,12 @@ public class Browser : IDisposable
         return bytes;
     }
 
+    // As PostFiles, but sending of each group of radio buttons only the checked one, as a browser does.
+    public async Task<string> PostFilesCheckedRadios(string button, params (string Name, string FileName, byte[] Content)[] files)
+    {
+        Html = Regex.Replace(Html, "<input[^>]*type=\"radio\"[^>]*>", m => m.Value.Contains("checked") ? m.Value : "", RegexOptions.IgnoreCase);
+        return await PostFiles(button, files);
+    }
+
     public void Dispose() => http.Dispose();
 }

@@ -21,6 +21,16 @@ public class Part035Tests
         cmd.ExecuteNonQuery();
     }
 
+    static object Scalar(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
+
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     static async Task<Browser> Screen(string group, string id, string url)
@@ -168,5 +178,33 @@ public class Part035Tests
         using var browser = await Screen("45.000", "1354.000", "PODMaster.aspx");
         var page = await browser.Post("btnGo", ("POD", "rbtnInvoice"), ("Upload", "rbtnYetToBeUploaded"), ("txtFromDate", "31-Mar-2034"), ("txtToDate", "01-Mar-2034"));
         Assert.Contains("From Date should be less then To Date", page);
+    }
+    // The template is downloaded; a file of two distributors' divisions and salesmen is validated, then saved.
+    [Fact]
+    public async Task DistributorDivisionSalesmanCSVValidatesAndSavesAFile()
+    {
+        string d1 = NewId(), d2 = NewId(), division = NewId();
+        using var browser = await Screen("30.000", "1355.000", "DistributorDivisionSalesmanCSV.aspx");
+        var file = Regex.Match(await browser.Post("btnDownloadCSV"), "window.open\\('([^']*_DistributorDivisionSalesmanCSV_[^']*)'").Groups[1].Value;
+        Assert.Equal("DistributorId,DivisionId,UserId,AutoMailDumper,AutoNewPartyMailer", Encoding.UTF8.GetString(await browser.Download(file)).Trim());
+
+        var csv = $"DistributorId,DivisionId,UserId,AutoMailDumper,AutoNewPartyMailer\r\n{int.Parse(d1)},{division},{Admin},1,0\r\n{d2},{division},{Admin},0,1\r\n";
+        Assert.Contains("CSV File is valid file.", await browser.PostFilesCheckedRadios("btnValidateCSV", ("fupImportCSV", "035dds" + d1 + ".csv", Encoding.ASCII.GetBytes(csv))));
+        Assert.Contains("Data saved successfully", await browser.Post("btnInsertCSV"));
+        Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionSalesman WHERE DistributorId = @p0 AND DivisionId = @p1 AND UserId = @p2 AND AutoDumpMailer = 1 AND AutoNewPartyMailer = 0", d1, division, Admin)));
+        Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionSalesman WHERE DistributorId = @p0 AND AutoDumpMailer = 0 AND AutoNewPartyMailer = 1", d2)));
+    }
+
+    [Fact]
+    public async Task DistributorDivisionSalesmanCSVRefusesARowWithoutASalesman()
+    {
+        var d1 = NewId();
+        using var browser = await Screen("30.000", "1355.000", "DistributorDivisionSalesmanCSV.aspx");
+        var csv = $"DistributorId,DivisionId,UserId,AutoMailDumper,AutoNewPartyMailer\r\n{d1},{NewId()},,1,0\r\n";
+        var page = await browser.PostFilesCheckedRadios("btnValidateCSV", ("fupImportCSV", "035ddsbad" + d1 + ".csv", Encoding.ASCII.GetBytes(csv)));
+        Assert.Contains("Invalid CSV file", page);
+        Assert.Matches(Cells("Insert", "1", "UserId", "Blank user Id"), page);
+        Assert.Contains("disabled=\"disabled\"", Regex.Match(page, "<input[^>]*name=\"btnInsertCSV\"[^>]*>").Value);
+        Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionSalesman WHERE DistributorId = @p0", d1)));
     }
 }

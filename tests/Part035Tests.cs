@@ -207,4 +207,32 @@ public class Part035Tests
         Assert.Contains("disabled=\"disabled\"", Regex.Match(page, "<input[^>]*name=\"btnInsertCSV\"[^>]*>").Value);
         Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionSalesman WHERE DistributorId = @p0", d1)));
     }
+    // Two targets of one name, one a secondary target of April-June 2034, one primary of 2033; the secondary one is
+    // found by name and period, and exported.
+    [Fact]
+    public async Task TargetMasterFindsTargetsAndExportsThem()
+    {
+        string t1 = NewId(), t2 = NewId(), tag = "035T" + t1.Substring(9);
+        Run("INSERT INTO TargetMaster (Id, Name, DistributionLevel, Classification, TargetOf) VALUES (@p0, @p1, '2', 'BRAND', '1')", t1, tag + " Summer");
+        Run("INSERT INTO TargetMaster (Id, Name, DistributionLevel, Classification, TargetOf) VALUES (@p0, @p1, '1', '', '1')", t2, tag + " Year");
+        Run("INSERT INTO TargetDetails (TargetMasterId, FromDate, ToDate) VALUES (@p0, '2034-04-01', '2034-04-30'), (@p0, '2034-05-01', '2034-06-30')", t1);
+        Run("INSERT INTO TargetDetails (TargetMasterId, FromDate, ToDate) VALUES (@p0, '2033-04-01', '2034-03-31')", t2);
+
+        using var browser = await Screen("10.000", "1356.000", "TargetMaster.aspx");
+        var page = await browser.Post("btnGo", ("txtTargetName", tag), ("txtFromDt", "01-Apr-2034"));
+        Assert.Matches(">" + tag + " Summer</a></td>" + Cells("Secondary", "BRAND", "01/04/2034", "30/06/2034"), page);
+        Assert.DoesNotContain(tag + " Year", page);
+
+        var file = Regex.Match(await browser.Post("Export", ("txtTargetName", tag), ("txtFromDt", "01-Apr-2034")), "window.open\\('([^']*_TargetMaster_[^']*)'").Groups[1].Value;
+        var sheet = Encoding.UTF8.GetString(await browser.Download(file));
+        Assert.Contains(tag + " Summer", sheet);
+        Assert.Contains("30/06/2034", sheet);
+    }
+
+    [Fact]
+    public async Task TargetMasterRefusesAMalformedDate()
+    {
+        using var browser = await Screen("10.000", "1356.000", "TargetMaster.aspx");
+        Assert.Contains("Invalid Date, Enter date in 'dd-MMM-yyyy' format", await browser.Post("btnGo", ("txtFromDt", "31-Feb-2034")));
+    }
 }

@@ -235,4 +235,46 @@ public class Part035Tests
         using var browser = await Screen("10.000", "1356.000", "TargetMaster.aspx");
         Assert.Contains("Invalid Date, Enter date in 'dd-MMM-yyyy' format", await browser.Post("btnGo", ("txtFromDt", "31-Feb-2034")));
     }
+    // A distributor of admin's area, in a region, sells two brands this month and two months ago; a sale of a year
+    // before is outside the twelve months.
+    [Fact]
+    public async Task VolumePerformanceShowsEachBrandsMonthsAndExportsThem()
+    {
+        string top = NewId(), area = NewId(), region = NewId(), dealer = NewId(), i1 = NewId(), i2 = NewId();
+        var tag = "035V" + dealer.Substring(9);
+        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@p0, @p1, @p2, @p3)", area, tag + " Area", region, tag + " Region");
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, top);
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p2)", area, tag + " Area", top + "," + area);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, RegionId, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", dealer, tag + " Dealer", area, region);
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, IsActive) VALUES (@p0, @p1, @p0, @p2, 1), (@p3, @p4, @p3, @p5, 1)", i1, tag + " I1", tag + " A", i2, tag + " I2", tag + " B");
+        var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+        foreach (var (item, date, qty) in new[] { (i1, month, 11), (i1, month.AddMonths(-2), 7), (i2, month, 5), (i2, month.AddMonths(-2), 3), (i1, month.AddMonths(-12), 100) })
+            Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'P035', @p1, @p2, @p3)", dealer, date, item, qty);
+
+        using var browser = await Screen("35.000", "1357.000", "VolumePerformance.aspx");
+        Assert.Contains("Region : ", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlState"), ("ddlState", region));
+        Assert.Contains("<option value=\"" + dealer + "\">" + tag + " Dealer</option>", page);
+        page = await browser.Post("btnGo", ("ddlState", region), ("lstDistributor", dealer));
+        string Col(DateTime m) => m.ToString("MMM", System.Globalization.CultureInfo.InvariantCulture);
+        Assert.Contains("<td> " + Col(month.AddMonths(-11)) + "</td>", page);
+        // The page merges a distributor's cells that hold the same value from row to row (its name, the empty months).
+        const string Zero = "<td align=left rowspan= \"2\" >0.00</td>";
+        Assert.Matches("<td align=left>" + tag + " Region</td><td align=left rowspan= \"2\" >" + tag + " Dealer</td><td align=left>" + tag + " A</td>(" + Zero + "){9}<td align=left>7.00</td>" + Zero + "<td align=left>11.00</td></tr>", page);
+        Assert.Contains("<tr class='TableCell'><td align=left>" + tag + " Region</td><td align=left>" + tag + " B</td><td align=left>3.00</td><td align=left>5.00</td></tr>", page);
+
+        var file = Regex.Match(await browser.Post("ImageButton1", ("ddlState", region), ("lstDistributor", dealer), ("ImageButton1.x", "3"), ("ImageButton1.y", "4")),
+            "window.open\\('([^']*_VolumePerformanceReport_[^']*)'").Groups[1].Value;
+        var sheet = Encoding.UTF8.GetString(await browser.Download(file));
+        Assert.Contains("Volume Performance Report", sheet);
+        Assert.Contains("Distributor : " + tag + " Dealer", sheet);
+        Assert.Contains("<td align=left>" + tag + " B</td><td align=left>3.00</td><td align=left>5.00</td>", sheet);
+    }
+
+    [Fact]
+    public async Task VolumePerformanceAsksForADistributor()
+    {
+        using var browser = await Screen("35.000", "1357.000", "VolumePerformance.aspx");
+        Assert.Contains("Please select Distributor", await browser.Post("btnGo"));
+    }
 }

@@ -9,5 +9,7 @@ CREATE TABLE PDistributor (
     Area varchar(100) NULL,
     -- The distributor's item for its unknown (unlinked) items; '' when it has none: the item lists leave these
     -- out with NOT IN (select UnkItemId from PDistributor), which a NULL would make empty.
-    UnkItemId varchar(15) NULL DEFAULT ''
+    UnkItemId varchar(15) NULL DEFAULT '',
+    -- The distributor's place at the state level (the 'pdistributorstate' setting's level: Region), as AreaLevelMaster's.
+    RegionId varchar(15) NULL
 )

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
@@ -276,5 +277,43 @@ public class Part035Tests
     {
         using var browser = await Screen("35.000", "1357.000", "VolumePerformance.aspx");
         Assert.Contains("Please select Distributor", await browser.Post("btnGo"));
+    }
+    // Admin's distributors in two regions sell a brand last month (300 and 100 in value); the dashboard's page method
+    // answers each region's sales and share.
+    [Fact]
+    public async Task DashboardNewUIGraphAnswersEachRegionsShareOfTheBrand()
+    {
+        string brand = NewId(), item = NewId(), tag = "035G" + brand.Substring(9);
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", item, tag + " Item", brand, tag + " Brand");
+        var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 10).AddMonths(-1);
+        foreach (var (region, qty) in new[] { (" North", 30), (" South", 10) })
+        {
+            string area = NewId(), dealer = NewId();
+            Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region, State) VALUES (@p0, @p1, @p2, @p3, @p4)", area, tag + " Area", NewId(), tag + region, tag + " State");
+            Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dealer, tag + " Dealer", area);
+            Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p1, @p2)", dealer, NewId(), Admin);
+            Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p0, 'P035', @p1, @p2, @p3, 10)", dealer, day, item, qty);
+        }
+        var month = day.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture).ToUpperInvariant();
+
+        using var browser = await Screen("40.000", "1358.000", "DashboardNewUIGraph.aspx");
+        Assert.Contains("<option value=\"" + month + "\">" + month + "</option>", browser.Html);
+        Assert.Contains("<option value=\"" + brand + "\">" + tag + " Brand</option>", browser.Html);
+        var json = await browser.PostBody("DashboardNewUIGraph.aspx/JsonforFourReagion", "application/json; charset=utf-8", "{\"pmonth\":\"" + month + "\",\"BrandList\":\"," + brand + "\"}");
+        var regions = JsonDocument.Parse(JsonDocument.Parse(json).RootElement.GetProperty("d").GetString()).RootElement;
+        Assert.Equal(2, regions.GetArrayLength());
+        Assert.Equal(tag + " North", regions[0].GetProperty("Region_Data").GetString());
+        Assert.Equal(300.0, regions[0].GetProperty("sales").GetDouble());
+        Assert.Equal("75.00", regions[0].GetProperty("AcutualPercentage").GetString());
+        Assert.Equal(tag + " South", regions[1].GetProperty("Region_Data").GetString());
+        Assert.Equal("25.00", regions[1].GetProperty("AcutualPercentage").GetString());
+    }
+
+    [Fact]
+    public async Task DashboardNewUIGraphAnswersZeroWithoutABrand()
+    {
+        using var browser = await Screen("40.000", "1358.000", "DashboardNewUIGraph.aspx");
+        var json = await browser.PostBody("DashboardNewUIGraph.aspx/JsonforFourReagion", "application/json; charset=utf-8", "{\"pmonth\":\"Select Month\",\"BrandList\":\"\"}");
+        Assert.Equal("0", JsonDocument.Parse(json).RootElement.GetProperty("d").GetString());
     }
 }

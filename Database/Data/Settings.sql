@@ -38,3 +38,5 @@ INSERT INTO Settings (Id, Name) VALUES ('FORECASTTYPE', '1')
 INSERT INTO Settings (Id, Name) VALUES ('GETALLITEMINFORECAST', '1')
 -- The area level (AreaLevelSequence's SeqNo) that stands for the distributors' state: the region.
 INSERT INTO Settings (Id, Name) VALUES ('pdistributorstate', '2')
+-- The dashboard graphs (DashboardChartService) show this many regions, the rest as 'Others'.
+INSERT INTO Settings (Id, Name) VALUES ('GraphTopNRecords', '10')

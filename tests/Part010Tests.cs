@@ -191,7 +191,7 @@ public class Part010Tests
     public async Task OutletAreaLinkingMovesTheNewOutletToTheChosenArea()
     {
         string tag = Tag(), region = NumId(), east = NumId(), west = NumId();
-        string distributor = NumId(), outletUser = NumId(), outlet = "C" + tag + "0000";
+        string distributor = NumId(), outletUser = NumId(), outlet = NumId();
         using (var conn = Db())
         {
             MakeArea(conn, region, "010 Region " + tag, "", "6");

@@ -46,3 +46,5 @@ INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceState', '4')
 INSERT INTO Settings (Id, Name) VALUES ('TARGETTYPE', '0')
 -- The outlet survey reports, by evaluation (EvaluationMasterID 1, 2 …), as the outlet survey report lists them.
 INSERT INTO Settings (Id, Name) VALUES ('OutletSurveyReports', 'Outlet Survey 1,Outlet Survey 2')
+-- The dashboard graphs (DashboardChartService) show this many regions, the rest as 'Others'.
+INSERT INTO Settings (Id, Name) VALUES ('GraphTopNRecords', '10')

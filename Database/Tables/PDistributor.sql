@@ -14,5 +14,7 @@ CREATE TABLE PDistributor (
     DistributorTypeId varchar(15) NULL,
     DistributorType varchar(100) NULL,
     DistributorGroupId varchar(15) NULL,
-    DistributorGroup varchar(100) NULL
+    DistributorGroup varchar(100) NULL,
+    -- The distributor's place at the state level (the 'pdistributorstate' setting's level: Region), as AreaLevelMaster's.
+    RegionId varchar(15) NULL
 )

@@ -124,6 +124,8 @@ public class Browser : IDisposable
         using var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(file));
         string Read(string name) { var e = zip.GetEntry(name); return e == null ? "" : new System.IO.StreamReader(e.Open()).ReadToEnd(); }
         return Read("xl/sharedStrings.xml") + Read("xl/worksheets/sheet1.xml");
+    }
+
     // As PostFiles, but sending of each group of radio buttons only the checked one, as a browser does.
     public async Task<string> PostFilesCheckedRadios(string button, params (string Name, string FileName, byte[] Content)[] files)
     {

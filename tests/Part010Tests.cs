@@ -406,4 +406,38 @@ public class Part010Tests
         var result = await browser.Post("btnGo", ("ddlReport", "1"), ("txtFromDate", "01-Jan-1990"), ("txtToDate", "31-Jan-1990"));
         Assert.Contains("No data found", result);
     }
+
+    [Fact]
+    public async Task FieldAssistSaleOrderReportListsTheOrdersOfTheUsersBelow()
+    {
+        string tag = Tag(), distributor, salesman, other, outlet = NumId(), item = NumId();
+        using (var conn = Db())
+        {
+            distributor = MakeDistributor(conn, tag);
+            salesman = MakeUser(conn, tag, "");
+            other = MakeUser(conn, tag + "X", "");  // under nobody
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", salesman, Admin);
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1)", outlet, "010 Outlet " + tag);
+            Run(conn, "INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p0, @p1, 1)", item, "010 Item " + tag);
+            // As the field app writes them: order lines with the salesman, distributor, outlet and item.
+            Run(conn, "INSERT INTO FieldAssistSaleOrders (OrderNumber, OrderDate, UserId, DistributorId, CustomerId, ItemId, Quantity, Rate) VALUES "
+                + "(@p0, '2024-03-05', @p2, @p4, @p5, @p6, 5, 10), (@p1, '2024-03-20', @p2, @p4, @p5, @p6, 3, 10), (@p0 + 'X', '2024-03-06', @p3, @p4, @p5, @p6, 9, 10)",
+                "O1" + tag, "O2" + tag, salesman, other, distributor, outlet, item);
+        }
+        using var browser = await OpenFromMenu("35.000", "9105.000", "FieldAssistSaleOrderReport.aspx");
+        Assert.Contains($"<option value=\"{distributor}\">010 Dist {tag}</option>", browser.Html);
+        var result = await browser.Post("btnGo", ("cmbDistributor", distributor), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"));
+        Assert.Matches($"<td>O1{tag}</td><td>05-Mar-2024</td><td>010 User {tag}</td><td>010 Dist {tag}</td><td>010 Outlet {tag}</td><td>010 Item {tag}</td><td>5.000</td><td>10.00</td><td>50.0+</td>", result);
+        Assert.Contains($"<td>O2{tag}</td>", result);
+        Assert.DoesNotContain($"O1{tag}X", result);  // not the user's, nor under it
+        var monthly = await browser.Post("btnGo", ("cmbDistributor", distributor), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"), ("MonthWiseReportId", "on"));
+        Assert.Matches($"<td>Mar-2024</td><td>010 User {tag}</td><td>010 Dist {tag}</td><td>2</td><td>8.000</td><td>80.0+</td>", monthly);
+    }
+
+    [Fact]
+    public async Task FieldAssistSaleOrderReportWithNoOrdersInTheDatesSaysSo()
+    {
+        using var browser = await OpenFromMenu("35.000", "9105.000", "FieldAssistSaleOrderReport.aspx");
+        Assert.Contains("No Record found", await browser.Post("btnGo", ("txtFromDate", "01-Jan-1990"), ("txtToDate", "31-Jan-1990")));
+    }
 }

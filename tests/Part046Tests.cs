@@ -1,0 +1,65 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 046: Graph Test (Dashboards, 1460), TSM Sign Off (Administration, 1461; the login id is the user's Id). No page in the build makes
+// modules (SubGroupMaster rows of the MODULE group), so the test writes its own to the database stand-in.
+public class Part046Tests
+{
+    static void Run(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        cmd.ExecuteNonQuery();
+    }
+
+    static object Scalar(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static async Task<Browser> OpenScreen(string group, string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task GraphTestOpens()
+    {
+        using var browser = await OpenScreen("40.000", "1460.000", "GraphTest.aspx");
+        Assert.Contains("id=\"form1\"", browser.Html);
+    }
+
+    [Fact]
+    public async Task TsmSignOffKeepsTheModulesTickedYes()
+    {
+        string signed = NewId(), other = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'MODULE', @p1, @p1)", signed, "P046 Orders " + signed);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'MODULE', @p1, @p1)", other, "P046 Stock " + other);
+        using var browser = await OpenScreen("60.000", "1461.000", "TSMSignOff.aspx");
+        Assert.Contains("P046 Orders " + signed, browser.Html);
+        // The radio pair of our first module follows its name; every other pair posts No.
+        var group = System.Text.RegularExpressions.Regex.Match(browser.Html, "P046 Orders " + signed + "</span>.*?name=\"([^\"]+)\"", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+        await browser.Post("btnUpdate", (group, "rdBtnYes"));
+        Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TSMSignOff WHERE TSMId = '000000000000001' AND ModuleId = @p0", signed)));
+        Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TSMSignOff WHERE TSMId = '000000000000001' AND ModuleId = @p0", other)));
+    }
+}

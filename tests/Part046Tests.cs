@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 046: Graph Test (Dashboards, 1460), TSM Sign Off (Administration, 1461; the login id is the user's Id). No page in the build makes
-// modules (SubGroupMaster rows of the MODULE group), so the test writes its own to the database stand-in.
+// Part 046: Graph Test (Dashboards, 1460), TSM Sign Off (Administration, 1461; the login id is the user's Id), Premises
+// Selection (Administration, 1462). No page in the build makes modules or licence types (SubGroupMaster rows), so the test writes its own to the database stand-in.
 public class Part046Tests
 {
     static void Run(string sql, params object[] values)
@@ -61,5 +61,23 @@ public class Part046Tests
         await browser.Post("btnUpdate", (group, "rdBtnYes"));
         Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TSMSignOff WHERE TSMId = '000000000000001' AND ModuleId = @p0", signed)));
         Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TSMSignOff WHERE TSMId = '000000000000001' AND ModuleId = @p0", other)));
+    }
+
+    // The name of the check box whose label starts with the text.
+    static string BoxOf(string html, string label) =>
+        System.Text.RegularExpressions.Regex.Match(html, "name=\"([^\"]+)\"[^>]*/><label[^>]*>" + System.Text.RegularExpressions.Regex.Escape(label)).Groups[1].Value;
+
+    [Fact]
+    public async Task PremisesSelectionKeepsTheTickedLicenceTypes()
+    {
+        string on = NewId(), off = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'LICENCETYPE', @p1, @p1)", on, "P046 Bar " + on);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'LICENCETYPE', @p1, @p1)", off, "P046 Club " + off);
+        using var browser = await OpenScreen("60.000", "1462.000", "PremisesSelection.aspx");
+        await browser.Post("btSave", (BoxOf(browser.Html, "P046 Bar " + on), "on"));
+        Assert.Equal("'" + on + "'", Scalar("SELECT Name FROM Settings WHERE Id = 'OFFLICENCE'"));
+        var page = await browser.Open("PremisesSelection.aspx");
+        Assert.Matches("checked=\"checked\" /><label[^>]*>P046 Bar " + on, page);
+        Assert.DoesNotMatch("checked=\"checked\" /><label[^>]*>P046 Club " + off, page);
     }
 }

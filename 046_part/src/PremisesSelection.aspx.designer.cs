@@ -1,0 +1,4 @@
+public partial class PremisesSelection
+{
+    protected System.Web.UI.WebControls.DataGrid grdControl;
+}

@@ -17,7 +17,7 @@ using System.Web.Security;
 using ucCurrentCriteria;
 using CLImport;
 
-public partial class _Default : System.Web.UI.Page 
+public partial class STKAndSale : System.Web.UI.Page 
 {
 
     private OdbcConnection conn;

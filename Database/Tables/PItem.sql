@@ -26,5 +26,7 @@ CREATE TABLE PItem (
     ItemTypeAlias varchar(100) NULL,
     FlavourId varchar(15) NULL,
     Flavour varchar(100) NULL,
-    BrandSequence int NULL
+    BrandSequence int NULL,
+    BrandAlias varchar(100) NULL,
+    BrandAliasSequence varchar(150) NULL
 )

@@ -27,5 +27,7 @@ CREATE TABLE PItem (
     FlavourId varchar(15) NULL,
     Flavour varchar(100) NULL,
     BrandSequence int NULL,
-    BPC int NULL
+    BPC int NULL,
+    BrandAlias varchar(100) NULL,
+    BrandAliasSequence varchar(150) NULL
 )

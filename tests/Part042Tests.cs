@@ -98,4 +98,20 @@ public class Part042Tests
         using var browser = await OpenFromMenu("35.000", "1421.000", "ChampionshipReport.aspx");
         Assert.Contains("Data not found", await browser.Post("btnGo", ("ddlScheme", "Select Scheme"), ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026")));
     }
+
+    [Fact]
+    public async Task ReOrderStatusOrdersWhatTheStockNormLacks()
+    {
+        // An area of the admin's with a distributor; 100 bought 40 days ago, 90 sold 5 days ago: stock 10, 3 a day sold,
+        // 15 days' norm 45, so 35 to re-order.
+        string id = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p0, 1); INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p2);" +
+            "INSERT INTO Purchases (DistributorId, ItemId, VoucherDate, PurchaseQuantity) VALUES (@p0, @p0, DATEADD(day, -40, GETDATE()), 100);" +
+            "INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p0, DATEADD(day, -5, GETDATE()), 90)", id, "P042 Dist " + id, "P042 Item " + id);
+        using var browser = await OpenFromMenu("35.000", "1422.000", "DistributorReOrderReport.aspx");
+        Assert.Contains(">P042 Dist " + id + "<", browser.Html);
+        var page = await browser.Post("btnGenerate", ("lstDistributor", id), ("txtStockNorm", "15"));
+        Assert.Matches("<td>P042 Dist " + id + "</td><td>P042 Item " + id + "</td><td>10(\\.00)?</td><td>3(\\.00)?</td><td>45(\\.00)?</td><td>35(\\.00)?</td>", page);
+    }
 }

@@ -9,7 +9,6 @@ using System.Data.Odbc;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Runtime.InteropServices;
 using Smile.net;
-using MskLib;
 using PasswordPolicyCL;
 
 public class DistributorReOrderReport : System.Web.UI.Page

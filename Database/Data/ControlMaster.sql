@@ -215,6 +215,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 042's screens (1420-1429).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1420.000, 'Distributor Division Lag Days', 0, 'DistributorDivisionLagDaysCSV.aspx', '30.0420.00', '102,153,51', 30, 'Lag Days CSV', 'Mail lag days of each distributor and division, from a CSV file', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1421.000, 'Championship Report', 0, 'ChampionshipReport.aspx', '35.0421.00', '227,162,26', 35, 'Championship', 'Areas of a claims scheme ranked by their achievement between two dates', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1422.000, 'Stock Re-Order Status', 0, 'DistributorReOrderReport.aspx', '35.0422.00', '0,153,188', 35, 'Re-Order Status', 'Stock of each distributor item against its stock norm, and the quantity to re-order', '')
 -- Part 048: Shelf Allocation Details (Masters), the popup that adds, edits and deletes a SHELFHIRE row (?id=N edits
 -- or deletes hire N; without it, a new hire); 'Customer - Add/Update/Delete' go into the user's RoleAccess.XML,
 -- which enables its buttons.

@@ -46,3 +46,10 @@ INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceState', '4')
 INSERT INTO Settings (Id, Name) VALUES ('TARGETTYPE', '0')
 -- The outlet survey reports, by evaluation (EvaluationMasterID 1, 2 …), as the outlet survey report lists them.
 INSERT INTO Settings (Id, Name) VALUES ('OutletSurveyReports', 'Outlet Survey 1,Outlet Survey 2')
+-- Stock norms: R = the days the report is given (StockNormDefaultDays by default); the quantity unit shown by default.
+INSERT INTO Settings (Id, Name) VALUES ('StockNormFrom', 'R')
+INSERT INTO Settings (Id, Name) VALUES ('StockNormDefaultDays', '15')
+INSERT INTO Settings (Id, Name) VALUES ('UOMColumns', '')
+INSERT INTO Settings (Id, Name) VALUES ('DefaultUOM', '1')
+-- The dates a report may date sales by, in order (0 invoice date, 1 challan date).
+INSERT INTO Settings (Id, Name) VALUES ('ConsiderReportDate', 'Invoice Date,Challan Date')

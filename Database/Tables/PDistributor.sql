@@ -14,5 +14,7 @@ CREATE TABLE PDistributor (
     DistributorTypeId varchar(15) NULL,
     DistributorType varchar(100) NULL,
     DistributorGroupId varchar(15) NULL,
-    DistributorGroup varchar(100) NULL
+    DistributorGroup varchar(100) NULL,
+    -- The district the distributor serves (the depletion report's columns).
+    District varchar(100) NULL
 )

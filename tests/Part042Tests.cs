@@ -133,4 +133,26 @@ public class Part042Tests
         Assert.Contains(">P042 Brand " + id + "</td>", page);
         Assert.Contains(">P042 Div " + id + "</td>", page);
     }
+
+    [Fact]
+    public async Task DailySalesUpdateCountsEachDistributorsDaysAndInvoices()
+    {
+        // A distributor of the admin's area with two invoices on two days of this month (12 and 5 sold).
+        string id = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p0, 1);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'A', @p2, @p0, 12), (@p0, 'B', @p3, @p0, 5)",
+            id, "P042 Dist " + id, new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), DateTime.Today);
+        using var browser = await OpenFromMenu("35.000", "1424.000", "DailySalesUpdateReport.aspx");
+        var page = await browser.Post("btnGo");
+        var days = DateTime.Today.Day == 1 ? 1 : 2;
+        Assert.Matches("P042 Dist " + id + "</td><td style='padding:5px' align=left>" + days + "</td><td style='padding:5px' align=left>2</td><td style='padding:5px' align=left>17(\\.00)?</td>", page);
+    }
+
+    [Fact]
+    public async Task DailySalesUpdateOverTwoMonthsSaysSo()
+    {
+        using var browser = await OpenFromMenu("35.000", "1424.000", "DailySalesUpdateReport.aspx");
+        Assert.Contains("Date periods should be of same month", await browser.Post("btnGo", ("txtFromDate", "01-Jan-2026"), ("txtToDate", "01-Feb-2026")));
+    }
 }

@@ -98,4 +98,61 @@ public class Part042Tests
         using var browser = await OpenFromMenu("35.000", "1421.000", "ChampionshipReport.aspx");
         Assert.Contains("Data not found", await browser.Post("btnGo", ("ddlScheme", "Select Scheme"), ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026")));
     }
+
+    [Fact]
+    public async Task ReOrderStatusOrdersWhatTheStockNormLacks()
+    {
+        // An area of the admin's with a distributor; 100 bought 40 days ago, 90 sold 5 days ago: stock 10, 3 a day sold,
+        // 15 days' norm 45, so 35 to re-order.
+        string id = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p0, 1); INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p2);" +
+            "INSERT INTO Purchases (DistributorId, ItemId, VoucherDate, PurchaseQuantity) VALUES (@p0, @p0, DATEADD(day, -40, GETDATE()), 100);" +
+            "INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p0, DATEADD(day, -5, GETDATE()), 90)", id, "P042 Dist " + id, "P042 Item " + id);
+        using var browser = await OpenFromMenu("35.000", "1422.000", "DistributorReOrderReport.aspx");
+        Assert.Contains(">P042 Dist " + id + "<", browser.Html);
+        var page = await browser.Post("btnGenerate", ("lstDistributor", id), ("txtStockNorm", "15"));
+        Assert.Matches("<td>P042 Dist " + id + "</td><td>P042 Item " + id + "</td><td>10(\\.00)?</td><td>3(\\.00)?</td><td>45(\\.00)?</td><td>35(\\.00)?</td>", page);
+    }
+
+    [Fact]
+    public async Task DepletionForecastShowsTheMonthsSalesByDistrict()
+    {
+        // A distributor of the admin's area in a district with a forecast this month, and 12 of an item sold today.
+        string id = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive, District) VALUES (@p0, @p0, @p0, 1, @p1);" +
+            "INSERT INTO PItem (ItemId, Item, Brand, Division) VALUES (@p0, @p2, @p3, @p4);" +
+            "INSERT INTO Forecast (PlanType, TargetId, ItemId, Month, Year, Qty) VALUES (2, @p0, @p0, MONTH(GETDATE()), YEAR(GETDATE()), 20);" +
+            "INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p0, GETDATE(), 12)",
+            id, "P042D" + id, "P042 Item " + id, "P042 Brand " + id, "P042 Div " + id);
+        using var browser = await OpenFromMenu("35.000", "1423.000", "DepletionForecastReport.aspx");
+        var page = await browser.Post("btnGo");
+        Assert.Contains("P042D" + id + "<FONT color=\"Red\" >*</FONT>", page);
+        Assert.Matches("P042 Item " + id + "</td>(<td align=right \\\">0(\\.00)?</td>)*<td align=right \\\">12(\\.00)?</td>", page);
+        Assert.Contains(">P042 Brand " + id + "</td>", page);
+        Assert.Contains(">P042 Div " + id + "</td>", page);
+    }
+
+    [Fact]
+    public async Task DailySalesUpdateCountsEachDistributorsDaysAndInvoices()
+    {
+        // A distributor of the admin's area with two invoices on two days of this month (12 and 5 sold).
+        string id = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p0, 1);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'A', @p2, @p0, 12), (@p0, 'B', @p3, @p0, 5)",
+            id, "P042 Dist " + id, new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), DateTime.Today);
+        using var browser = await OpenFromMenu("35.000", "1424.000", "DailySalesUpdateReport.aspx");
+        var page = await browser.Post("btnGo");
+        var days = DateTime.Today.Day == 1 ? 1 : 2;
+        Assert.Matches("P042 Dist " + id + "</td><td style='padding:5px' align=left>" + days + "</td><td style='padding:5px' align=left>2</td><td style='padding:5px' align=left>17(\\.00)?</td>", page);
+    }
+
+    [Fact]
+    public async Task DailySalesUpdateOverTwoMonthsSaysSo()
+    {
+        using var browser = await OpenFromMenu("35.000", "1424.000", "DailySalesUpdateReport.aspx");
+        Assert.Contains("Date periods should be of same month", await browser.Post("btnGo", ("txtFromDate", "01-Jan-2026"), ("txtToDate", "01-Feb-2026")));
+    }
 }

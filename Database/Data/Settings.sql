@@ -48,3 +48,10 @@ INSERT INTO Settings (Id, Name) VALUES ('TARGETTYPE', '0')
 INSERT INTO Settings (Id, Name) VALUES ('OutletSurveyReports', 'Outlet Survey 1,Outlet Survey 2')
 -- The dashboard graphs (DashboardChartService) show this many regions, the rest as 'Others'.
 INSERT INTO Settings (Id, Name) VALUES ('GraphTopNRecords', '10')
+-- Stock norms: R = the days the report is given (StockNormDefaultDays by default); the quantity unit shown by default.
+INSERT INTO Settings (Id, Name) VALUES ('StockNormFrom', 'R')
+INSERT INTO Settings (Id, Name) VALUES ('StockNormDefaultDays', '15')
+INSERT INTO Settings (Id, Name) VALUES ('UOMColumns', '')
+INSERT INTO Settings (Id, Name) VALUES ('DefaultUOM', '1')
+-- The dates a report may date sales by, in order (0 invoice date, 1 challan date).
+INSERT INTO Settings (Id, Name) VALUES ('ConsiderReportDate', 'Invoice Date,Challan Date')

@@ -16,5 +16,6 @@ CREATE TABLE PDistributor (
     DistributorGroupId varchar(15) NULL,
     DistributorGroup varchar(100) NULL,
     -- The distributor's place at the state level (the 'pdistributorstate' setting's level: Region), as AreaLevelMaster's.
-    RegionId varchar(15) NULL
+    RegionId varchar(15) NULL,
+    District varchar(100) NULL
 )

@@ -104,7 +104,7 @@ public class QueryExecuterUserLogin : System.Web.UI.Page
 
         // LoginId, LoginName, isAdmin and LoginLevel are filled through ref and are read only when
         // CheckStatus returns true.
-        if (login.CheckStatus(connectionString,txtUserName.Text, txtPassword.Text, ref LoginId, ref LoginName, ref isAdmin, ref LoginLevel))
+        if (login.CheckStatus(connectionString,txtUserName.Text, txtPassword.Text, out LoginId, out LoginName, out isAdmin, out LoginLevel))
         {
             // Both the UserId/UserName and LoginId/LoginName key pairs get the same two values.
             Session["UserId"] = LoginId;

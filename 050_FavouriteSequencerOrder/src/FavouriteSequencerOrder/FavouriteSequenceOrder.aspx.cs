@@ -13,13 +13,13 @@ namespace FavouriteSequencerOrder
 	public partial class FavouriteSequenceOrder : System.Web.UI.Page
         {
                 GenClass getItems = new GenClass();
-                ReportClass.Report Move = new ReportClass.Report();
+                Report Move = new Report();
                 string buttonClick = "";
-                ExcelExport.Export exp = new ExcelExport.Export();
+                Export exp = new Export();
                 string valuesBeforeOperation="";
                 string valuesAfterOperation="";
                 string strTORVOLORMailerPath="";
-                AreaClass.AreaTree areaObj=new AreaClass.AreaTree();
+                AreaTree areaObj=new AreaTree();
                 public  FavouriteSequenceOrder()
 		{
 	

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 050: Favourite Sequence (Administration), the order of the user's favourite reports: the page lists
+// the favourites of the mailer folder's FavouriteReport.xml with their display order, and saving writes
+// the list's order into FavouriteReportUsers. No built page makes favourites, so the test writes the two
+// files as the favourite reports' screen keeps them, and the user's rows to the database stand-in.
+public class Part050Tests
+{
+    const string Admin = "000000000000001";
+
+    static string NewNumber() => Random.Shared.Next(1000000, int.MaxValue).ToString();
+
+    static object Sql(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
+
+    // The site's folder (site/ beside tests/), whose Mailer folder is the SAPLMAILERPATH setting's.
+    static string SiteFolder()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        return Path.Combine(dir.FullName, "site");
+    }
+
+    static async Task<Browser> OpenFromMenu(string group, string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + page + "')", await browser.Post("Btn-" + tile));
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task FavouriteSequenceSavesTheOrderOfTheList()
+    {
+        string first = NewNumber(), second = NewNumber();
+        var mailer = Path.Combine(SiteFolder(), "Mailer");
+        Directory.CreateDirectory(mailer);
+        File.WriteAllText(Path.Combine(mailer, "FavouriteReport.xml"),
+            $"<DocumentElement><FAVOURITEREPORT><Id>{first}</Id><ReportTitle>P050 Sales</ReportTitle></FAVOURITEREPORT>" +
+            $"<FAVOURITEREPORT><Id>{second}</Id><ReportTitle>P050 Stock</ReportTitle></FAVOURITEREPORT></DocumentElement>");
+        File.WriteAllText(Path.Combine(mailer, "FavouriteReportUsers.xml"),
+            $"<DocumentElement><FAVOURITEREPORTUSERS><FavouriteId>{first}</FavouriteId><UserId>{Admin}</UserId><DisplayOrder>1</DisplayOrder></FAVOURITEREPORTUSERS>" +
+            $"<FAVOURITEREPORTUSERS><FavouriteId>{second}</FavouriteId><UserId>{Admin}</UserId><DisplayOrder>2</DisplayOrder></FAVOURITEREPORTUSERS></DocumentElement>");
+        Sql("INSERT INTO FavouriteReportUsers (FavouriteId, UserId, DisplayOrder) VALUES (@p0, @p2, 1), (@p1, @p2, 2)", first, second, Admin);
+
+        using var browser = await OpenFromMenu("60.000", "1500.000", "FavouriteSequenceOrder.aspx");
+        Assert.Matches($"<option selected=\"selected\" value=\"{first}\">P050 Sales \\(1\\)</option>\\s*<option value=\"{second}\">P050 Stock \\(2\\)</option>", browser.Html);
+
+        // The second favourite moves up, and Save writes the list's order.
+        var page = await browser.Post("btnRowsUP", ("lbFavouriteSequence", second));
+        Assert.Matches($"<option selected=\"selected\" value=\"{second}\">P050 Stock \\(2\\)</option>\\s*<option value=\"{first}\">P050 Sales \\(1\\)</option>", page);
+        await browser.Post("btAdd", ("lbFavouriteSequence", second));
+        Assert.Equal(1, Convert.ToInt32(Sql("SELECT DisplayOrder FROM FavouriteReportUsers WHERE FavouriteId = @p0 AND UserId = @p1", second, Admin)));
+        Assert.Equal(2, Convert.ToInt32(Sql("SELECT DisplayOrder FROM FavouriteReportUsers WHERE FavouriteId = @p0 AND UserId = @p1", first, Admin)));
+    }
+}

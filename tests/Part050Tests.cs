@@ -68,4 +68,52 @@ public class Part050Tests
         Assert.Equal(1, Convert.ToInt32(Sql("SELECT DisplayOrder FROM FavouriteReportUsers WHERE FavouriteId = @p0 AND UserId = @p1", second, Admin)));
         Assert.Equal(2, Convert.ToInt32(Sql("SELECT DisplayOrder FROM FavouriteReportUsers WHERE FavouriteId = @p0 AND UserId = @p1", first, Admin)));
     }
+
+    [Fact]
+    public async Task TriggerTrialTellsWhichButtonWasClicked()
+    {
+        using var browser = await OpenFromMenu("60.000", "1501.000", "Trial.aspx");
+        Assert.Matches("<span id=\"uiTime\">\\d", browser.Html);
+        Assert.Contains("<span id=\"uiTime\">Postback click @ ", await browser.Post("uiPostback"));
+        Assert.Contains("<span id=\"uiTime\">Internal @ ", await browser.Post("uiInternalButton"));
+    }
+
+    // Scheme Upload Date: a region of the admin's, one area under it, and an uploaded scheme of this month there.
+    static (string Region, string Spr, int Scheme) MakeScheme()
+    {
+        string region = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), area = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        int scheme = Random.Shared.Next(1000000, int.MaxValue);
+        var spr = "P050 SPR " + scheme;
+        Sql("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@p0, @p1, @p2, @p3)", area, spr + " Area", region, spr + " Region");
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, spr + " Area", region + "," + area);
+        Sql("INSERT INTO SchemeMaster (Id, Name, SchemeArea, FromDate, ToDate, UploadFlag, GroupScheme) VALUES (@p0, @p1, @p2, @p3, @p3, 1, 0)",
+            scheme, spr + ";Slab 1", area + ",", new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1));
+        return (region, spr, scheme);
+    }
+
+    [Fact]
+    public async Task SchemeUploadDateSavesTheDateASchemeWasUploaded()
+    {
+        var (region, spr, scheme) = MakeScheme();
+        using var browser = await OpenFromMenu("45.000", "1502.000", "SchemeUploadDate.aspx");
+        Assert.Contains($"<option value=\"{region}\">{spr} Region</option>", browser.Html);
+
+        var page = await browser.Post("btnGetSPR", ("ddlState", region));
+        Assert.Contains($"<option value=\"{spr}\">{spr}</option>", page);
+        page = await browser.Post("btnGo", ("ddlState", region), ("ddlSPR", spr));
+        Assert.Contains($">{spr};Slab 1</span>", page);
+        var box = System.Text.RegularExpressions.Regex.Match(page, "name=\"([^\"]*txtValidatedOn)\"").Groups[1].Value;
+        page = await browser.Post("btnUpdate", ("ddlState", region), ("ddlSPR", spr), (box, "05-Mar-2024"));
+        Assert.Matches("txtValidatedOn\"[^>]*disabled", page);  // a saved date can't be entered again
+        Assert.Equal(new DateTime(2024, 3, 5), Convert.ToDateTime(Sql("SELECT UploadedOn FROM SchemeMaster WHERE Id = @p0", scheme)));
+        Assert.Equal(Admin, Sql("SELECT UploadedByUser FROM SchemeMaster WHERE Id = @p0", scheme));
+    }
+
+    [Fact]
+    public async Task SchemeUploadDateAsksForTheSpr()
+    {
+        using var browser = await OpenFromMenu("45.000", "1502.000", "SchemeUploadDate.aspx");
+        Assert.Contains("Please select State.", await browser.Post("btnGetSPR"));
+        Assert.Contains("Please select SPR.", await browser.Post("btnGo"));
+    }
 }

@@ -9,5 +9,8 @@ CREATE TABLE SchemeMaster (
     ToDate datetime NULL,
     IsInvoiceBasedScheme bit NULL,
     ValidatedOn datetime NULL,
-    GroupScheme bit NULL
+    GroupScheme bit NULL,
+    UploadFlag bit NULL,
+    UploadedOn datetime NULL,
+    UploadedByUser varchar(15) NULL
 )

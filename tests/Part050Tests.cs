@@ -116,4 +116,38 @@ public class Part050Tests
         Assert.Contains("Please select State.", await browser.Post("btnGetSPR"));
         Assert.Contains("Please select SPR.", await browser.Post("btnGo"));
     }
+
+    [Fact]
+    public async Task QueryExecuterLoginLetsOnlyTypeZeroUsersOn()
+    {
+        // A user of type 1 signs in and is turned away; the administrator (type 0) is sent on to the query settings.
+        var login = "p050q" + Random.Shared.Next(100000, 999999);
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, LoginStatus, IsActive) VALUES (@p0, @p1, @p1, 'pw', 1, 0, 1)",
+            Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), login);
+        using var browser = await OpenFromMenu("60.000", "1503.000", "QueryExecuterUserLogin.aspx");
+        Assert.Contains("Invalid User Name Or Password", await browser.Post("btnLoginTop", ("txtUserName", login), ("txtPassword", "wrong")));
+        Assert.Contains("You Do not have access to this page.", await browser.Post("btnLoginTop", ("txtUserName", login), ("txtPassword", "pw")));
+        // QueryExecuterForSettings.aspx comes with part 321; until then the redirect ends on a missing page.
+        var error = await Assert.ThrowsAnyAsync<Exception>(() => browser.Post("btnLoginTop", ("txtUserName", "admin"), ("txtPassword", "admin")));
+        Assert.EndsWith("/QueryExecuterForSettings.aspx", browser.Url.AbsolutePath);
+    }
+
+    [Fact]
+    public async Task QueryExecuterLoginAsksForBoth()
+    {
+        using var browser = await OpenFromMenu("60.000", "1503.000", "QueryExecuterUserLogin.aspx");
+        Assert.Contains("Please Enter User Name and Password", await browser.Post("btnLoginTop", ("txtUserName", "admin")));
+    }
+
+    [Fact]
+    public async Task AreaSequenceDetailsHandsTheNewOrderBackToTheList()
+    {
+        // The popup that 169's AreaSequence opens for an area (that list is not in the build yet): opened as it opens it.
+        using var browser = await OpenFromMenu("60.000", "1500.000", "FavouriteSequenceOrder.aspx");
+        var page = await browser.Open("AreaSequenceDetails.aspx?DispOrder=3&areaId=P050%20A");
+        Assert.Contains("value=\"3\"", page);
+        page = await browser.Post("btnUpdate", ("txtName", "1"));
+        Assert.Contains("window.opener.location = 'AreaSequence.aspx?Reload=100&oldDispOrder=3&newDispOrder=1&areaId=P050+A'", page);
+        Assert.Contains("self.close()", page);
+    }
 }

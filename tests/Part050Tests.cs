@@ -150,4 +150,37 @@ public class Part050Tests
         Assert.Contains("window.opener.location = 'AreaSequence.aspx?Reload=100&oldDispOrder=3&newDispOrder=1&areaId=P050+A'", page);
         Assert.Contains("self.close()", page);
     }
+
+    [Fact]
+    public async Task GenerateOrderPlacedPlacesPartOfAReceivedOrder()
+    {
+        // A distributor in an area of the admin's, its item linked to a distillery, and an order of 100 received from it.
+        string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        string area = NewId(), dist = NewId(), distUser = NewId(), distillery = NewId(), distilleryUser = NewId(), item = NewId(), order = NewId();
+        var tag = "P050 " + order.Substring(8);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p0)", area, tag + " Area");
+        Sql("INSERT INTO UserMaster (Id, Name, IsActive) VALUES (@p0, @p1, 1), (@p2, @p3, 1)", distUser, tag + " Dist", distilleryUser, tag + " Distillery");
+        Sql("INSERT INTO DistributorMaster (Id, UserId) VALUES (@p0, @p1)", dist, distUser);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dist, tag + " Dist", area);
+        Sql("INSERT INTO DistilleryMaster (Id, UserId) VALUES (@p0, @p1)", distillery, distilleryUser);
+        Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Item");
+        Sql("INSERT INTO DistributorItemLink (DistributorId, ItemId, DistilleryId) VALUES (@p0, @p1, @p2)", dist, item, distillery);
+        Sql("INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate) VALUES (@p0, @p1, @p2)", order, dist, DateTime.Today);
+        Sql("INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 100)", order, item);
+
+        using var browser = await OpenFromMenu("45.000", "1504.000", "GenerateOrderPlaced.aspx");
+        Assert.Contains($"<option value=\"{distillery}\">{tag} Distillery</option>", browser.Html);
+        Assert.Contains($"<option value=\"{dist}\">{tag} Dist</option>", browser.Html);
+        string Row(string html) => System.Text.RegularExpressions.Regex.Match(html, "<tr>(?:(?!</tr>).)*" + tag + " Item(?:(?!</tr>).)*</tr>", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
+        string Name(string row, string id) => System.Text.RegularExpressions.Regex.Match(row, "name=\"([^\"]*" + id + ")\"").Groups[1].Value;
+        var row = Row(browser.Html);
+        Assert.Contains("value=\"100\"", row);  // the whole order is still to be placed
+
+        await browser.Post("btnAdd", (Name(row, "ChkOrder"), "on"), (Name(row, "txtRecvQty"), "30"), (Name(row, "Distillery"), distillery),
+            (Name(row, "txtPlDate"), "2024-03-05"), (Name(row, "txtRemarks"), tag));
+        Assert.Equal(distillery, Sql("SELECT DistilleryId FROM OrderPlacedMaster WHERE OrderId = @p0 AND Remarks = @p1", order, tag));
+        Assert.Equal(30, Convert.ToDouble(Sql("SELECT Qty FROM OrderPlacedDetails d, OrderPlacedMaster m WHERE d.PlacedId = m.Id AND m.OrderId = @p0 AND d.ItemId = @p1", order, item)));
+        Assert.Contains("value=\"70\"", Row(await browser.Open("GenerateOrderPlaced.aspx")));
+    }
 }

@@ -10,5 +10,8 @@ CREATE TABLE SchemeMaster (
     IsInvoiceBasedScheme bit NULL,
     ValidatedOn datetime NULL,
     ValidatedByUser varchar(15) NULL,
-    GroupScheme bit NULL
+    GroupScheme bit NULL,
+    UploadFlag bit NULL,
+    UploadedOn datetime NULL,
+    UploadedByUser varchar(15) NULL
 )

@@ -316,4 +316,61 @@ public class Part035Tests
         var json = await browser.PostBody("DashboardNewUIGraph.aspx/JsonforFourReagion", "application/json; charset=utf-8", "{\"pmonth\":\"Select Month\",\"BrandList\":\"\"}");
         Assert.Equal("0", JsonDocument.Parse(json).RootElement.GetProperty("d").GetString());
     }
+
+    // A brand with items (PItem, ItemMaster, ItemDetails); BrandLaunching opened, the brand chosen (all its items
+    // ticked), the Party group added to the rows (PARTY, PARTYCODE) and PARTY to the order by.
+    static async Task<Browser> BrandLaunchingReady(string brand, string tag, params string[] items)
+    {
+        for (int i = 0; i < items.Length; i++)
+        {
+            Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p0, @p1, @p2, @p3)", items[i], tag + " " + (char)('A' + i), brand, tag + " Brand");
+            Run("INSERT INTO ItemMaster (Id, Name, DisplayOrder) VALUES (@p0, @p1, @p2)", items[i], tag + " " + (char)('A' + i), i + 1);
+            Run("INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'Brand', @p1)", items[i], brand);
+        }
+        var browser = await Screen("35.000", "9350.000", "BrandLaunching.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlBrand"), ("ddlBrand", brand));
+        await browser.Post("btnAddRows", ("ddlBrand", brand), ("lstGroup", "PARTY,PARTYCODE"));
+        await browser.Post("btnOrderBy", ("ddlBrand", brand), ("lstRows", "PARTY"));
+        return browser;
+    }
+
+    // January 2041 is the launch period, then two months. Alpha buys A twice (the second bill is a repeat) and B in
+    // January, A in February and B in March; Zulu buys B in January; Yankee only in February, so it is no launch outlet.
+    [Fact]
+    public async Task BrandLaunchingTracksLaunchOutletsFirstAndRepeatPurchases()
+    {
+        var tag = "035B" + NewId().Substring(9);
+        string brand = NewId(), a = NewId(), b = NewId(), dealer = NewId();
+        Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p1, @p2)", dealer, NewId(), Admin);
+        var parties = new System.Collections.Generic.Dictionary<string, string>();
+        foreach (var name in new[] { "Alpha", "Yankee", "Zulu" })
+        {
+            parties[name] = NewId();
+            Run("INSERT INTO PCustomer (CustomerId, Party, ERPCode) VALUES (@p0, @p1, @p2)", parties[name], tag + " " + name, "C" + name);
+        }
+        foreach (var (party, item, date, qty) in new[] { ("Alpha", a, "2041-01-05", 10), ("Alpha", a, "2041-01-20", 5), ("Alpha", b, "2041-01-10", 4),
+                     ("Alpha", a, "2041-02-03", 7), ("Alpha", b, "2041-03-15", 3), ("Zulu", b, "2041-01-25", 6), ("Yankee", a, "2041-02-10", 9) })
+            Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p0, 'P035', @p1, @p2, @p3, @p4)",
+                dealer, DateTime.Parse(date), parties[party], item, qty);
+
+        using var browser = await BrandLaunchingReady(brand, tag, a, b);
+        var page = await browser.Post("btnGenerate", ("ddlBrand", brand), ("lblFromDt", "01-Jan-2041"), ("lblToDt", "31-Jan-2041"), ("txtNoOfMonths", "2"));
+        Assert.Contains("<b>REPEAT JAN</b>", page);
+        Assert.Contains("<b>REPEAT FEB 2041</b>", page);
+        Assert.Contains("<b>REPEAT MAR 2041</b>", page);
+        Assert.Matches(Cells(tag + " Alpha", "CAlpha", "15.00", "4.00", "19.00", "5.00", "0.00", "5.00", "7.00", "0.00", "7.00", "0.00", "3.00", "3.00"), page);
+        Assert.Matches(Cells(tag + " Zulu", "CZulu", "0.00", "6.00", "6.00", "0.00", "0.00", "0.00", "0.00", "0.00", "0.00", "0.00", "0.00", "0.00"), page);
+        Assert.DoesNotContain(tag + " Yankee", page);
+        Assert.True(page.IndexOf(tag + " Alpha") < page.IndexOf(tag + " Zulu"));
+    }
+
+    [Fact]
+    public async Task BrandLaunchingAsksForTheDates()
+    {
+        var tag = "035B" + NewId().Substring(9);
+        string brand = NewId();
+        using var browser = await BrandLaunchingReady(brand, tag, NewId());
+        var page = await browser.Post("btnGenerate", ("ddlBrand", brand), ("txtNoOfMonths", "2"));
+        Assert.Contains("Select Date", page);
+    }
 }

@@ -175,12 +175,12 @@ public class Part050Tests
         string Row(string html) => System.Text.RegularExpressions.Regex.Match(html, "<tr>(?:(?!</tr>).)*" + tag + " Item(?:(?!</tr>).)*</tr>", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
         string Name(string row, string id) => System.Text.RegularExpressions.Regex.Match(row, "name=\"([^\"]*" + id + ")\"").Groups[1].Value;
         var row = Row(browser.Html);
-        Assert.Contains("value=\"100\"", row);  // the whole order is still to be placed
+        Assert.Matches("value=\"100(\\.0+)?\"", row);  // the whole order is still to be placed
 
         await browser.Post("btnAdd", (Name(row, "ChkOrder"), "on"), (Name(row, "txtRecvQty"), "30"), (Name(row, "Distillery"), distillery),
             (Name(row, "txtPlDate"), "2024-03-05"), (Name(row, "txtRemarks"), tag));
         Assert.Equal(distillery, Sql("SELECT DistilleryId FROM OrderPlacedMaster WHERE OrderRecvId = @p0 AND Remarks = @p1", order, tag));
         Assert.Equal(30, Convert.ToDouble(Sql("SELECT Qty FROM OrderPlacedDetails d, OrderPlacedMaster m WHERE d.OrderId = m.Id AND m.OrderRecvId = @p0 AND d.ItemId = @p1", order, item)));
-        Assert.Contains("value=\"70\"", Row(await browser.Open("GenerateOrderPlaced.aspx")));
+        Assert.Matches("value=\"70(\\.0+)?\"", Row(await browser.Open("GenerateOrderPlaced.aspx")));
     }
 }

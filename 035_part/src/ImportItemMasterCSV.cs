@@ -817,7 +817,7 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
         string strLogMessage = "";
 
         string import_path = genObj.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='IMPORTPATH'");
-        import_path = import_path + "\\Log\\";
+        import_path = import_path + "Log\\";
 
         string strPath = import_path + strFileName;
         string strFirstLine = "";

@@ -42,7 +42,7 @@ public class Part042Tests
     public async Task LagDaysCsvSetsKnownPairsAndListsUnknownOnes()
     {
         string division = NewId(), distributor = NewId(), unknown = NewId();
-        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'Division', @p1, @p1, '')", division, "P042 Div " + division);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'DIVISION', @p1, @p1, '')", division, "P042 Div " + division);
         Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1)", distributor, "P042 Dist " + distributor);
         using var browser = await OpenFromMenu("30.000", "1420.000", "DistributorDivisionLagDaysCSV.aspx");
         string csv(string days) => $"Division,Distributor,LagDays\n{division.TrimStart('0')},{distributor.TrimStart('0')},{days}\n{division.TrimStart('0')},{unknown.TrimStart('0')},4\n";

@@ -101,15 +101,22 @@ public class Login : System.Web.UI.Page
                 cmd.Parameters.AddWithValue("@Id", sUser ?? "");
                 cmd.Parameters.AddWithValue("@Name", sName ?? "");
                 int i; i = cmd.ExecuteNonQuery();
+                // A setting's value, as the pages read it ("" when there is no row).
+                string Setting(string id)
+                {
+                    OdbcCommand settingCmd = new OdbcCommand("select name from settings where id=?", conn);
+                    settingCmd.Parameters.AddWithValue("@id", id);
+                    return Convert.ToString(settingCmd.ExecuteScalar());
+                }
                 // The session values that the master screens' saves and the audit log read: the
                 // differential import setting (as the import pages read it) and the user's address.
-                object diffImport = new OdbcCommand("select name from settings where id='IsDifferentialImport'", conn).ExecuteScalar();
-                Session["flagIsDiffImport"] = diffImport != null && diffImport != DBNull.Value && bool.Parse(diffImport.ToString());
+                string diffImport = Setting("IsDifferentialImport");
+                Session["flagIsDiffImport"] = diffImport != "" && bool.Parse(diffImport);
                 Session["IPAddress"] = Request.UserHostAddress;
-                // Whether the export pages write their sheets through the Excel object (the setting, as they read it).
-                Session["IsExcel"] = Convert.ToString(new OdbcCommand("select name from settings where id='USEEXCELOBJECT'", conn).ExecuteScalar());
-                // The extension that the export pages give their files (the setting that other pages read themselves).
-                Session["ExcelFileExtension"] = Convert.ToString(new OdbcCommand("select name from settings where id='FileExtension'", conn).ExecuteScalar());
+                // Whether the export pages write their sheets through the Excel object, and the extension
+                // they give their files (the settings that other pages read themselves).
+                Session["IsExcel"] = Setting("USEEXCELOBJECT");
+                Session["ExcelFileExtension"] = Setting("FileExtension");
                 // The values the screens read that UserCombo (the user's area), the division choice
                 // ("": all divisions) and the master page (the item classification criterion) set.
                 OdbcCommand areaCmd = new OdbcCommand("select AreaId from UserMaster where id=?", conn);

@@ -31,9 +31,7 @@ start() {
   build
   mkdir -p "$RUN"
   export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
-  sed -i "s/,1433;/,$SQL_PORT;/; s/Port=1433;/Port=$SQL_PORT;/" site/web.config
-  sed -i "s/,1433;/,$SQL_PORT;/" site/portal/web.config
-  sed -i "s/Port=1433;/Port=$SQL_PORT;/" site/portal/web.config
+  sed -i "s/,1433;/,$SQL_PORT;/; s/Port=1433;/Port=$SQL_PORT;/" site/web.config site/portal/web.config
   nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
   wait_port 127.0.0.1 "$SQL_PORT" 60
   export LD_LIBRARY_PATH="$ROOT/site/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"  # Mono finds libkernel32.so there (bin/ is shadow-copied)

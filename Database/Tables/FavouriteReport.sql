@@ -1,5 +1,5 @@
 CREATE TABLE FavouriteReport (
-    Id numeric(18,0) NOT NULL PRIMARY KEY,
+    Id varchar(15) NOT NULL PRIMARY KEY,
     ControlId numeric(18,3) NULL,
     UserId varchar(15) NULL,
     ReportTitle varchar(500) NULL,

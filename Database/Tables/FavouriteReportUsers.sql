@@ -1,5 +1,5 @@
 CREATE TABLE FavouriteReportUsers (
-    FavouriteId numeric(18,0) NOT NULL,
+    FavouriteId varchar(15) NOT NULL,
     UserId varchar(15) NOT NULL,
     IsDashBoard bit NULL,
     GraphType varchar(50) NULL,

@@ -38,6 +38,8 @@ public class Part061Tests
             Assert.Contains("<td>061 Case " + tag + "</td>", page);
             Assert.DoesNotContain("061 Pack " + tag, page);
             var text = await browser.Post("Text");
+            Assert.DoesNotContain("<form", text);
+            Assert.Contains("UOMMaster", text);
             Assert.Contains("061 Case " + tag, text);
             Assert.DoesNotContain("061 Pack " + tag, text);
         }

@@ -11,6 +11,7 @@ PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
 SQL_PORT=${SQL_PORT:-1433}  # the SQL Server stand-in's; web.config names 1433, and site/'s copy is pointed at this one
 PROCLAIMZ_PORT=${PROCLAIMZ_PORT:-8095}  # the claims service stand-in's (stubs/proclaimz); web.config names 8095
+export SMILESERVICE_PORT=${SMILESERVICE_PORT:-$((PROCLAIMZ_PORT + 1000))}  # the service-request desk stand-in's (stubs/smileservice); SETTINGS' SmileServiceApiURL names 9095
 RUN=$ROOT/site/.run
 export MONO_IOMAP=all
 
@@ -19,6 +20,7 @@ build() {
   cc -shared -fPIC -O2 -o site/bin/libkernel32.so stubs/kernel32/kernel32.c  # Windows' INI reading call, for the IniFile classes
   dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"
   dotnet build stubs/proclaimz -c Release -nologo -v q -o "$ROOT/site/.proclaimz"
+  dotnet build stubs/smileservice -c Release -nologo -v q -o "$ROOT/site/.smileservice"
   dotnet build 161_JALTELIO/JALTELIO.csproj -c Release -nologo -v q  # the MVC portal, laid out in site/portal/
 }
 
@@ -39,6 +41,9 @@ start() {
   export PROCLAIMZ_DATA=${PROCLAIMZ_DATA:-$RUN/proclaimz}
   nohup dotnet site/.proclaimz/proclaimz.dll "$PROCLAIMZ_PORT" > "$RUN/proclaimz.log" 2>&1 & echo $! > "$RUN/proclaimz.pid"
   wait_port 127.0.0.1 "$PROCLAIMZ_PORT" 30
+  export SMILESERVICE_DATA=${SMILESERVICE_DATA:-$RUN/smileservice}
+  nohup dotnet site/.smileservice/smileservice.dll "$SMILESERVICE_PORT" > "$RUN/smileservice.log" 2>&1 & echo $! > "$RUN/smileservice.pid"
+  wait_port 127.0.0.1 "$SMILESERVICE_PORT" 30
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
@@ -50,7 +55,7 @@ start() {
 
 stop() {
   [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null || true
-  for p in fastcgi sqlserver proclaimz; do
+  for p in fastcgi sqlserver proclaimz smileservice; do
     [ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true
     rm -f "$RUN/$p.pid"
   done
@@ -64,6 +69,7 @@ case "${1:-}" in
     # The tests run on a database of their own, built afresh from Database/.
     export SQLSERVER_DATA=$RUN/test-data; rm -rf "$SQLSERVER_DATA"
     export PROCLAIMZ_DATA=$RUN/test-proclaimz; rm -rf "$PROCLAIMZ_DATA"
+    export SMILESERVICE_DATA=$RUN/test-smileservice; rm -rf "$SMILESERVICE_DATA"
     stop; trap stop EXIT
     start
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo | tee "$RUN/test.log"

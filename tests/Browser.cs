@@ -133,5 +133,13 @@ public class Browser : IDisposable
         return await PostFiles(button, files);
     }
 
+    // As PostFiles, with the given values typed into the form's fields (text boxes, text areas, hidden fields).
+    public async Task<string> PostFilesWithValues(string button, (string Name, string Value)[] values, params (string Name, string FileName, byte[] Content)[] files)
+    {
+        foreach (var (name, value) in values)
+            Html = Regex.Replace(Html, "<input[^>]*name=\"" + Regex.Escape(name) + "\"[^>]*>", "") + $"<input type=\"text\" name=\"{name}\" value=\"{WebUtility.HtmlEncode(value)}\">";
+        return await PostFiles(button, files);
+    }
+
     public void Dispose() => http.Dispose();
 }

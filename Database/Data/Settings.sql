@@ -55,3 +55,6 @@ INSERT INTO Settings (Id, Name) VALUES ('UOMColumns', '')
 INSERT INTO Settings (Id, Name) VALUES ('DefaultUOM', '1')
 -- The dates a report may date sales by, in order (0 invoice date, 1 challan date).
 INSERT INTO Settings (Id, Name) VALUES ('ConsiderReportDate', 'Invoice Date,Challan Date')
+-- ServiceRequest: the client's name as the service-request desk knows it, and the desk's address (stubs/smileservice, SMILESERVICE_PORT).
+INSERT INTO Settings (Id, Name) VALUES ('COMPANYALIAS', 'SND')
+INSERT INTO Settings (Id, Name) VALUES ('SmileServiceApiURL', 'http://127.0.0.1:9095')

@@ -11,6 +11,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.Security;
 using System.Xml;
 using System.Runtime.InteropServices;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace Reports.Customerlink
 {

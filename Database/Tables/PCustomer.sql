@@ -33,5 +33,10 @@ CREATE TABLE PCustomer (
     CustomerClassAlias varchar(100) NULL,
     CustomerClassSequence varchar(150) NULL,
     CustomerClassAliasSequence varchar(150) NULL,
-    Transfer bit NULL
+    Transfer bit NULL,
+    -- The outlet's type (SUBGROUPMASTER OUTLETTYPE's id without its zeros), whether it is ON or OFF trade, and whether
+    -- it is contracted: the Productivity Dashboard's filters.
+    OutletType int NULL,
+    OnOff varchar(3) NULL,
+    Contracted bit NULL
 )

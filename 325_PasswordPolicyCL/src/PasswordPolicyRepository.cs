@@ -79,6 +79,29 @@ namespace PasswordPolicyCL
             MailMsg = Convert.ToString(mail.Value);
         }
 
+        /// <summary>The policy's settings (KeyName, Value), as the password policy settings page lists and edits them.</summary>
+        public DataTable getPasswordPolicySettingFromDB()
+        {
+            DataTable dt = new DataTable();
+            using (SqlConnection conn = new SqlConnection(constr))
+            using (SqlDataAdapter sda = new SqlDataAdapter("SELECT KeyName, Value FROM PPASSWORDPOLICYSETTINGS ORDER BY KeyName", conn))
+            {
+                sda.Fill(dt);
+            }
+            return dt;
+        }
+
+        /// <summary>Runs a statement on the policy's database: the rows it changed.</summary>
+        public int executeNonQuery(string query)
+        {
+            using (SqlConnection conn = new SqlConnection(constr))
+            using (SqlCommand cmd = new SqlCommand(query, conn))
+            {
+                conn.Open();
+                return cmd.ExecuteNonQuery();
+            }
+        }
+
         private static object Scalar(string query)
         {
             using (SqlConnection conn = new SqlConnection(constr))

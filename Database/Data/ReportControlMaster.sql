@@ -18,3 +18,6 @@ INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteri
 -- The customer's name and code, as rows of the new brand tracking (BrandLaunching: Party adds both).
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, Parameter) VALUES ('Party', 'PARTY', 1, 'PARTY,PARTYCODE')
 INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Party Code', 'PARTYCODE')
+-- The sales analysis screen's rows and columns (Parameter: the controls that prSalesAnalysis groups by); Item is a criterion too.
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Item', 'ITEM', 1, 1, 'ITEM')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Month', 'MONTH', 1, 0, 'MONTH')

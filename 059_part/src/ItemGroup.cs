@@ -213,7 +213,7 @@ public class ItemGroup : System.Web.UI.Page, System.Web.SessionState.IRequiresSe
             dsItemGroup = brands.Search(connectionString, brandname, branddesc, recGroup);
             dgItemGroup.DataSource = dsItemGroup.Tables["subgroupmaster"];
             dgItemGroup.DataBind();
-            filterString = objGen.GetFilterString(brandname, branddesc, "ItemGroupCriteria");
+            objGen.GetFilterString(brandname, branddesc, "ItemGroupCriteria");
             Session["ErrorPosition"] = "After binding datagrid dgItemGroup";
             if (dgItemGroup.Items.Count != 0)
             {

@@ -232,9 +232,9 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
 
                     if (dsUOMMaster.Tables[0].Rows.Count > 0)
                     {
-                        // The number of unit conversion columns checked depends on the UOMMaster
-                        // row count. When UOMMaster has rows, no BottlePerCase column is expected.
-                        for (int i = 2; i < dsUOMMaster.Tables[0].Rows.Count; i++)
+                        // One conversion column a unit after the first, as CreateHeaderRow heads them.
+                        // When UOMMaster has rows, no BottlePerCase column is expected.
+                        for (int i = 1; i < dsUOMMaster.Tables[0].Rows.Count; i++)
                         {
                             ValidateSubgroup("Insert", dtData.Columns[k].ColumnName, "", "", dtData.Rows[rowCount][k].ToString().Trim(), true, true, (rowCount + 1)); k++; //uommaster
                         }
@@ -817,7 +817,7 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
         string strLogMessage = "";
 
         string import_path = genObj.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='IMPORTPATH'");
-        import_path = import_path + "Log\\";
+        import_path = import_path + "\\Log\\";
 
         string strPath = import_path + strFileName;
         string strFirstLine = "";

@@ -55,3 +55,5 @@ INSERT INTO Settings (Id, Name) VALUES ('UOMColumns', '')
 INSERT INTO Settings (Id, Name) VALUES ('DefaultUOM', '1')
 -- The dates a report may date sales by, in order (0 invoice date, 1 challan date).
 INSERT INTO Settings (Id, Name) VALUES ('ConsiderReportDate', 'Invoice Date,Challan Date')
+-- The unit quantities are shown in by default (a UOMMaster description).
+INSERT INTO Settings (Id, Name) VALUES ('OUTPUTIN', 'Units')

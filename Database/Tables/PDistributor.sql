@@ -17,5 +17,7 @@ CREATE TABLE PDistributor (
     DistributorGroup varchar(100) NULL,
     -- The distributor's place at the state level (the 'pdistributorstate' setting's level: Region), as AreaLevelMaster's.
     RegionId varchar(15) NULL,
-    District varchar(100) NULL
+    District varchar(100) NULL,
+    -- The distributor's default stock norm (DistributorReOrderLevel.aspx proposes it).
+    StockNorm numeric(18,2) NULL
 )

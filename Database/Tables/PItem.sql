@@ -29,5 +29,7 @@ CREATE TABLE PItem (
     BrandSequence int NULL,
     BPC int NULL,
     BrandAlias varchar(100) NULL,
-    BrandAliasSequence varchar(150) NULL
+    BrandAliasSequence varchar(150) NULL,
+    -- The item's default stock norm (DistributorReOrderLevel.aspx proposes it).
+    StockNorm numeric(18,2) NULL
 )

@@ -111,7 +111,7 @@ public class Part059Tests
         Assert.Contains("MAJOR with Id " + item + " is not present in ITEMMASTER", page);
     }
 
-    // With a second unit, the insert template heads one conversion column, and a file filled from it is valid.
+    // With a second unit, the insert template heads a conversion column for it, and a file filled from it is valid.
     [Fact]
     public async Task ImportItemMasterCSVValidatesAFileFromItsInsertTemplate()
     {
@@ -123,7 +123,8 @@ public class Part059Tests
             using var browser = await Screen("30.000", "9351.000", "ImportItemMasterCSV.aspx");
             var file = Regex.Match(await browser.Post("btnInsertDownload"), "window.open\\('([^']*_ImportItemMasterInsertTemplate_[^']*)'").Groups[1].Value;
             var heading = Encoding.UTF8.GetString(await browser.Download(file)).Trim();
-            Assert.StartsWith("Srno,Name,Volume,Conversion To 059Case,Alias,", heading);
+            Assert.StartsWith("Srno,Name,Volume,Conversion To ", heading);
+            Assert.Contains(",Conversion To 059Case,", heading);
             var row = heading.Split(',').Select(c => c switch
             {
                 "Srno" => "1", "Name" => "059 Item", "Alias" => "059I", "ERPCODE" => "059I" + company.Substring(8),

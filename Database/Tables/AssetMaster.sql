@@ -7,5 +7,6 @@ CREATE TABLE AssetMaster (
     UserId varchar(15) NULL,
     Imei varchar(50) NULL,
     IsActive bit NULL,
-    AssetNo varchar(50) NULL
+    AssetNo varchar(50) NULL,
+    AssetName varchar(200) NULL
 )

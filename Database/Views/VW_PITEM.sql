@@ -1,2 +1,2 @@
 CREATE VIEW VW_PITEM AS
-SELECT ItemId, Item FROM PItem
+SELECT ItemId, Item, ItemAlias, BrandId, Brand, DivisionId, Division, CompanyId, ItemTypeId FROM PItem

@@ -31,5 +31,7 @@ CREATE TABLE PItem (
     BrandAlias varchar(100) NULL,
     BrandAliasSequence varchar(150) NULL,
     -- The item's default stock norm (DistributorReOrderLevel.aspx proposes it).
-    StockNorm numeric(18,2) NULL
+    StockNorm numeric(18,2) NULL,
+    CompanyId varchar(15) NULL,
+    ItemTypeId varchar(15) NULL
 )

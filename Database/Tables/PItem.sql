@@ -29,5 +29,7 @@ CREATE TABLE PItem (
     BrandSequence int NULL,
     BPC int NULL,
     BrandAlias varchar(100) NULL,
-    BrandAliasSequence varchar(150) NULL
+    BrandAliasSequence varchar(150) NULL,
+    ItemGroupId varchar(15) NULL,
+    ItemGroup varchar(100) NULL
 )

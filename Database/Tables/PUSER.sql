@@ -3,5 +3,8 @@ CREATE TABLE PUSER (
     UserId varchar(15) NOT NULL PRIMARY KEY,
     Name varchar(100) NULL,
     IsActive bit NULL,
-    AreaId varchar(15) NULL
+    AreaId varchar(15) NULL,
+    Type int NULL,
+    BranchId varchar(15) NULL,
+    Branch varchar(100) NULL
 )

@@ -1,10 +1,11 @@
 -- The orders that salesmen take from customers (EntityId: the customer's id as a number), with the invoice that
--- answers each.
+-- answers each; UserId: the salesman who took it.
 CREATE TABLE SelrarenOrderMaster (
     Id int NOT NULL PRIMARY KEY,
     EntityId int NULL,
     CurrentDateTime datetime NULL,
     InvoiceNumber varchar(50) NULL,
     InvoiceDate datetime NULL,
-    EditedDate datetime NULL
+    EditedDate datetime NULL,
+    UserId varchar(15) NULL
 )

@@ -2,5 +2,6 @@
 CREATE TABLE Tracker (
     ID int NOT NULL PRIMARY KEY,
     ClientID int NULL,
-    TableName varchar(100) NULL
+    TableName varchar(100) NULL,
+    TrackerName varchar(100) NULL
 )

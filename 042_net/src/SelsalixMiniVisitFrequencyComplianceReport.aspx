@@ -1,0 +1,27 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="SelsalixMiniVisitFrequencyComplianceReport" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <title>Visit Frequency Compliance Report</title>
+</head>
+<body>
+    <form id="frmVisitFrequencyReport" runat="server">
+        <asp:HiddenField ID="VisitFrequencyReportId" runat="server" />
+        <asp:ListBox ID="lstCustomerSegment" runat="server" SelectionMode="Multiple" />
+        <asp:ListBox ID="lstUser" runat="server" SelectionMode="Multiple" />
+        <asp:CheckBox ID="chkIncludeAll" runat="server" Text="Include all" AutoPostBack="true" OnCheckedChanged="chkIncludeAll_CheckedChanged" />
+        <asp:TextBox ID="txtAreaName" runat="server" />
+        <asp:TextBox ID="txtAreaID" runat="server" />
+        <asp:TextBox ID="txtFromDate" runat="server" />
+        <asp:CalendarExtender ID="txtFromDate_CalendarExtender" runat="server" TargetControlID="txtFromDate" Format="MMM-yyyy" />
+        <asp:Button ID="btnGo" runat="server" Text="Go" OnClick="btnGo_Click" />
+        <asp:Button ID="btnClear" runat="server" Text="Clear" OnClick="btnClear_Click" />
+        <asp:ImageButton ID="btnExport" runat="server" AlternateText="Excel" OnClick="btnExport_Click" />
+        <asp:Button ID="btnExportCSV" runat="server" Text="CSV" OnClick="btnExportCSV_Click" />
+        <asp:Button ID="btnExportTxt" runat="server" Text="Text" OnClick="btnExportTxt_Click" />
+        <asp:LinkButton ID="lnkBtnFavoutrite" runat="server" Text="Add to Favourite" OnClick="lnkBtnFavoutrite_Click" />
+        <asp:Label ID="lblErrorMsg" runat="server" />
+        <asp:Label ID="lblReport" runat="server" />
+    </form>
+</body>
+</html>

@@ -1,0 +1,30 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="TrackingDetails" %>
+<%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <title>Tracking Details</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:DropDownList ID="ddlTrackerId" runat="server" />
+        <asp:DropDownList ID="ddlFilter" runat="server">
+            <asp:ListItem Value="" Text="Select Value" />
+            <asp:ListItem Value="Today" Text="Today" />
+            <asp:ListItem Value="Yesterday" Text="Yesterday" />
+        </asp:DropDownList>
+        <table id="tblDynamic" runat="server"></table>
+        <asp:Button ID="btnGo" runat="server" Text="Go" OnClick="btnGo_Click" />
+        <asp:Button ID="btnReset" runat="server" Text="Reset" OnClick="btnReset_Click" />
+        <asp:Button ID="btnAdd" runat="server" Text="Add" Enabled="false" OnClick="btnAdd_Click" />
+        <asp:Button ID="Export" runat="server" Text="Export" />
+        <asp:Button ID="DefaultExport" runat="server" Text="Default Report" Visible="false" OnClick="DefaultExport_Click" />
+        <asp:Label ID="lblMsg" runat="server" />
+        <asp:Label ID="lblNote" runat="server" />
+        <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="grdTracker" OnCommand="DataGridNavigator1_Command" />
+        <asp:DataGrid ID="grdTracker" runat="server" AutoGenerateColumns="false" PagerStyle-Visible="false" OnItemDataBound="grdTracker_ItemDataBound" />
+        <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="grdTracker" OnCommand="DataGridNavigator2_Command" />
+        <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" DataGridName="grdTracker" OnCommand="DataGridNavigator3_Command" />
+    </form>
+</body>
+</html>

@@ -22,7 +22,12 @@
         <asp:Label ID="lblMsg" runat="server" />
         <asp:Label ID="lblNote" runat="server" />
         <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="grdTracker" OnCommand="DataGridNavigator1_Command" />
-        <asp:DataGrid ID="grdTracker" runat="server" AutoGenerateColumns="false" PagerStyle-Visible="false" OnItemDataBound="grdTracker_ItemDataBound" />
+        <asp:DataGrid ID="grdTracker" runat="server" AutoGenerateColumns="false" PagerStyle-Visible="false" OnItemDataBound="grdTracker_ItemDataBound">
+            <Columns>
+                <asp:TemplateColumn><ItemTemplate><asp:LinkButton ID="lnkEdit" runat="server" Text="Edit" CommandArgument='<%# Eval("ID") %>' OnCommand="Edit_Command" /></ItemTemplate></asp:TemplateColumn>
+                <asp:TemplateColumn><ItemTemplate><asp:LinkButton ID="lnkdelete" runat="server" Text="Delete" CommandArgument='<%# Eval("ID") %>' OnCommand="Delete_Command" /></ItemTemplate></asp:TemplateColumn>
+            </Columns>
+        </asp:DataGrid>
         <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="grdTracker" OnCommand="DataGridNavigator2_Command" />
         <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" DataGridName="grdTracker" OnCommand="DataGridNavigator3_Command" />
     </form>

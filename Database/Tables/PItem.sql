@@ -33,5 +33,7 @@ CREATE TABLE PItem (
     -- The item's default stock norm (DistributorReOrderLevel.aspx proposes it).
     StockNorm numeric(18,2) NULL,
     CompanyId varchar(15) NULL,
-    ItemTypeId varchar(15) NULL
+    ItemTypeId varchar(15) NULL,
+    ItemGroupId varchar(15) NULL,
+    ItemGroup varchar(100) NULL
 )

@@ -23,13 +23,12 @@ public class Part008Tests
         return cmd.ExecuteScalar();
     }
 
-    // A scheme lifted in boxes (a unit the test makes) with one slab at 10 boxes; returns the scheme's id.
+    // A scheme lifted in the shipped unit with one slab at 10 units; returns the scheme's id.
     static int MakeScheme(string tag)
     {
         var scheme = 8000000 + new Random().Next(1000000);
         using var conn = Db();
-        var uom = scheme;
-        Run(conn, "INSERT INTO UOMMaster (Id, UOMDescription) VALUES (@Id, @Name)", ("@Id", uom), ("@Name", "Box" + tag));
+        var uom = 1;  // the shipped unit 'Units': a unit of its own would change the item import's template (Part059Tests)
         Run(conn, "INSERT INTO SchemeMaster (Id, LiftingUOM, FreeQuantityUOM) VALUES (@Id, @Uom, @Uom)", ("@Id", scheme), ("@Uom", uom));
         Run(conn, "INSERT INTO SchemeSlabs (SchemeId, Slab, LiftingQuantity, FreeItemId, FreeItemQuantity, DiscountType, DiscountRate) VALUES (@Id, 1, 10, '0', 0, 'P', 2)", ("@Id", scheme));
         return scheme;
@@ -57,7 +56,7 @@ public class Part008Tests
             Run(conn, "INSERT INTO PItem (ItemId, Item) VALUES (@Id, @Name)", ("@Id", item), ("@Name", "008 Item " + tag));
         using var browser = await FromTheMenu();
         var page = await browser.Open($"SchemeSlab.aspx?schemeId={scheme}&disType=P&id=");
-        Assert.Contains($"Lifting Quantity(Box{tag}) :", page);
+        Assert.Contains("Lifting Quantity(Units) :", page);
         Assert.Contains($"<option value=\"{item}\">008 Item {tag}</option>", page);
         Assert.Contains("<span id=\"lblNewslabid\">2</span>", page);
 

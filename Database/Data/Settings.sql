@@ -61,4 +61,3 @@ INSERT INTO Settings (Id, Name) VALUES ('SmileServiceApiURL', 'http://127.0.0.1:
 -- The units the sales analysis may show its output in (comma separated; none: the items' own quantities).
 INSERT INTO Settings (Id, Name) VALUES ('OUTPUTIN', '')
 -- The unit quantities are shown in by default (a UOMMaster description).
-INSERT INTO Settings (Id, Name) VALUES ('OUTPUTIN', 'Units')

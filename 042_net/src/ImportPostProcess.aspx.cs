@@ -85,7 +85,7 @@ public partial class ImportPostProcess : System.Web.UI.Page
             c.processDataUsingPostTable("Excel", "", "", "", "", "");
             exp.WriteToLog("Completed processDataUsingPostTable ", DateTime.Now.ToString());
                         
-            DashBoard dash = new DashBoard("DashBoardThumbNail");
+            CLImport.DashBoard dash = new CLImport.DashBoard("DashBoardThumbNail");
 
             // dtFav and dtFavUSers are filled only by createPostFavouriteXML, which this handler
             // does not call, so they are null here unless that method ran earlier on this same

@@ -246,6 +246,155 @@ namespace CLImport
             }
         }
 
+        /// <summary>
+        /// Runs the favourite reports queued in the post table (PostFavouriteReportMaster, which prPostFavouriteReport
+        /// fills): each row not yet executed runs its script, its result is written as an outputType sheet to settings
+        /// REPORTPATH + the row's Outputfilename, and the row is marked executed with the time. The post process
+        /// passes "Excel" and the other values empty.
+        /// </summary>
+        public void processDataUsingPostTable(string outputType, string userId, string reportId, string nDays, string fromDate, string toDate)
+        {
+            string connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+            GenClass gen = new GenClass();
+            string reportPath = gen.ReturnScaler(connectionString, "select name from settings where id='REPORTPATH'");
+            DataTable pending = new DataTable();
+            new OdbcDataAdapter("select Id, script, Outputfilename from PostFavouriteReportMaster where isnull(Executed, 0) = 0 order by cdate, Id", connectionString).Fill(pending);
+            foreach (DataRow row in pending.Rows)
+            {
+                try
+                {
+                    DataSet ds = new DataSet();
+                    OdbcDataAdapter da = new OdbcDataAdapter(row["script"].ToString(), connectionString);
+                    da.SelectCommand.CommandTimeout = 0;
+                    da.Fill(ds);
+                    string fileName = row["Outputfilename"].ToString();
+                    Export export = new Export();
+                    File.WriteAllText(reportPath + fileName, export.Export_Master_Excel(ConfigurationSettings.AppSettings["CompName"], Path.GetFileNameWithoutExtension(fileName), "", "", "", ds, true, true));
+                    OdbcConnection conn = new OdbcConnection(connectionString);
+                    conn.Open();
+                    OdbcCommand cmd = new OdbcCommand("update PostFavouriteReportMaster set Executed = 1, ExecutedOn = getdate() where Id = ?", conn);
+                    cmd.Parameters.AddWithValue("@Id", row["Id"].ToString());
+                    cmd.ExecuteNonQuery();
+                    conn.Close();
+                }
+                catch (Exception ex)
+                {
+                    WriteToLog("TestMailImport, processDataUsingPostTable (" + row["Id"] + ")", ex.ToString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fills DASHBOARD with the favourite reports that users keep on their dashboard (FavouriteReportUsers with
+        /// IsDashboard set): each runs for its saved period and goes in under the user's report number (the one it
+        /// had, else the next): SerialNo 0 the graph type, 1 the title, then a row a result line (its first column as
+        /// Data, its last as Value); Remark holds the favourite's Id, which the welcome screen joins on.
+        /// dtFav and dtFavUsers are the favourites as the mailer's files hold them; when not given, the tables are read.
+        /// </summary>
+        public void InsertDashBoard(DataTable dtFav, DataTable dtFavUsers)
+        {
+            string connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+            if (dtFavUsers == null)
+            {
+                dtFavUsers = new DataTable();
+                new OdbcDataAdapter("select FavouriteId, UserId, IsDashBoard as IsDashboard, GraphType from FavouriteReportUsers", connectionString).Fill(dtFavUsers);
+            }
+            OdbcConnection conn = new OdbcConnection(connectionString);
+            try
+            {
+                conn.Open();
+                foreach (DataRow fav in dtFavUsers.Rows)
+                {
+                    string isDashboard = fav["IsDashboard"].ToString();
+                    if (!isDashboard.Equals("true", StringComparison.OrdinalIgnoreCase) && isDashboard != "1")
+                    {
+                        continue;
+                    }
+                    string favId = fav["FavouriteId"].ToString(), user = fav["UserId"].ToString();
+                    DataGrid1 = null;
+                    DataGrid2 = null;
+                    processData("Excel", user, favId, 8, "", "", "");
+                    DataTable result = DataGrid1 ?? (DataGrid2 != null ? DataGrid2.Tables[0] : null);
+                    if (result == null)
+                    {
+                        continue;
+                    }
+                    OdbcCommand cmd = new OdbcCommand("select isnull(max(ReportId), (select isnull(max(cast(ReportId as int)), 0) + 1 from DASHBOARD where UserId = ?)) from DASHBOARD where UserId = ? and Remark = ?", conn);
+                    cmd.Parameters.AddWithValue("@U1", user);
+                    cmd.Parameters.AddWithValue("@U2", user);
+                    cmd.Parameters.AddWithValue("@Remark", favId);
+                    string reportNo = cmd.ExecuteScalar().ToString();
+                    cmd = new OdbcCommand("delete from DASHBOARD where UserId = ? and Remark = ?", conn);
+                    cmd.Parameters.AddWithValue("@U", user);
+                    cmd.Parameters.AddWithValue("@Remark", favId);
+                    cmd.ExecuteNonQuery();
+                    List<object[]> items = new List<object[]>();
+                    items.Add(new object[] { fav["GraphType"].ToString(), 0m });
+                    items.Add(new object[] { rptTitle, 0m });
+                    foreach (DataRow line in result.Rows)
+                    {
+                        decimal value;
+                        decimal.TryParse(line[result.Columns.Count - 1].ToString(), out value);
+                        items.Add(new object[] { line[0].ToString(), value });
+                    }
+                    for (int serialNo = 0; serialNo < items.Count; serialNo++)
+                    {
+                        cmd = new OdbcCommand("insert into DASHBOARD (UserId, FavouriteId, ReportId, SerialNo, Data, Value, Remark) values (?, ?, ?, ?, ?, ?, ?)", conn);
+                        cmd.Parameters.AddWithValue("@UserId", user);
+                        cmd.Parameters.AddWithValue("@FavouriteId", favId);
+                        cmd.Parameters.AddWithValue("@ReportId", reportNo);
+                        cmd.Parameters.AddWithValue("@SerialNo", serialNo);
+                        cmd.Parameters.AddWithValue("@Data", items[serialNo][0]);
+                        cmd.Parameters.AddWithValue("@Value", items[serialNo][1]);
+                        cmd.Parameters.AddWithValue("@Remark", favId);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+            finally
+            {
+                conn.Close();
+            }
+        }
+
+        /// <summary>
+        /// The criteria engine's area tree of each user, treeImgs\USERArea.XML: the areas of the customers of the users
+        /// under them, as the favourite screens read it (an Area root, an Area1 element an area).
+        /// </summary>
+        public void createAreaXML()
+        {
+            createTreeXML("Area.XML", "Area", "Area1", "AREA");
+        }
+
+        /// <summary>As createAreaXML, the customer classes: treeImgs\USERCustClass.XML (CustomerClass, Customer1).</summary>
+        public void createCustClassXML()
+        {
+            createTreeXML("CustClass.XML", "CustomerClass", "Customer1", "CUSTOMERCLASS");
+        }
+
+        private void createTreeXML(string fileName, string root, string element, string groupId)
+        {
+            string connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+            DataTable users = new DataTable();
+            new OdbcDataAdapter("select Id from UserMaster", connectionString).Fill(users);
+            foreach (DataRow user in users.Rows)
+            {
+                OdbcDataAdapter da = new OdbcDataAdapter("select Id, Name from SubGroupMaster where GroupId = ? and Id in (select SubGroupId from CustomerDetails where GroupId = ? and CustomerId in " +
+                    "(select CustomerId from CustomerDivisionSalesman where UserId in (select UserCode from fnGetUserChildren(?)))) order by Name", connectionString);
+                da.SelectCommand.Parameters.AddWithValue("@G1", groupId);
+                da.SelectCommand.Parameters.AddWithValue("@G2", groupId);
+                da.SelectCommand.Parameters.AddWithValue("@User", user["Id"].ToString());
+                DataTable nodes = new DataTable();
+                da.Fill(nodes);
+                XElement tree = new XElement(root, new XAttribute("value", "0"));
+                foreach (DataRow node in nodes.Rows)
+                {
+                    tree.Add(new XElement(element, new XAttribute("name", node["Name"].ToString()), new XAttribute("value", node["Id"].ToString()), new XAttribute("parentid", "0"), node["Name"].ToString()));
+                }
+                new XDocument(tree).Save(System.Web.HttpContext.Current.Server.MapPath("treeImgs\\" + user["Id"] + fileName));
+            }
+        }
+
         private DateTime yearStart()
         {
             int firstMonth = int.Parse(new GenClass().ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='FIRSTMONTH'"));

@@ -58,3 +58,7 @@ INSERT INTO Settings (Id, Name) VALUES ('ConsiderReportDate', 'Invoice Date,Chal
 -- ServiceRequest: the client's name as the service-request desk knows it, and the desk's address (stubs/smileservice, SMILESERVICE_PORT).
 INSERT INTO Settings (Id, Name) VALUES ('COMPANYALIAS', 'SND')
 INSERT INTO Settings (Id, Name) VALUES ('SmileServiceApiURL', 'http://127.0.0.1:9095')
+-- The import post process (ImportPostProcess): whether reports go out by mail, and whether it makes the criteria
+-- engine's area and customer class trees (treeImgs\USERArea.XML, USERCustClass.XML); both 'true' or 'false'.
+INSERT INTO Settings (Id, Name) VALUES ('MAILREPORTS', 'false')
+INSERT INTO Settings (Id, Name) VALUES ('CRITERIAENGINE', 'false')

@@ -1,0 +1,27 @@
+using System;
+using System.Configuration;
+using System.IO;
+
+namespace CLImport
+{
+    /// <summary>
+    /// Written from its callers: the favourite reports' log that ImportPostProcess writes while it makes the
+    /// mailer's post-favourite files. Its other members come with the parts that call them.
+    /// </summary>
+    public class FileAddToDB
+    {
+        /// <summary>Appends an entry to FavouriteLog_yyyyMMdd.txt in the import log folder (settings IMPORTPATH + \Log\); never throws.</summary>
+        public void WriteToFavLogFile(string FunctionName, string message)
+        {
+            try
+            {
+                string path = new GenClass().ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='IMPORTPATH'") + "\\Log\\";
+                Directory.CreateDirectory(path);
+                File.AppendAllText(path + "FavouriteLog_" + DateTime.Now.ToString("yyyyMMdd") + ".txt", Environment.NewLine + DateTime.Now + " ### " + FunctionName + " ### " + message + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

@@ -72,6 +72,7 @@ public partial class ImportPostProcess : System.Web.UI.Page
             // MAILREPORTS and CRITERIAENGINE must hold "true" or "false", or bool.Parse throws.
             // isMailReport is read here but not used later in this handler.
             isMailReport = bool.Parse(SendMail);
+            dr.Close();
             OdbcCommand cmdCriEngine = new OdbcCommand("select name from settings where id='CRITERIAENGINE'", con);
             CriteEngine = bool.Parse(cmdCriEngine.ExecuteScalar().ToString());
             if (!Directory.Exists(rptPath))

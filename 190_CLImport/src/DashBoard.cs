@@ -33,7 +33,6 @@ namespace CLImport
         {
             string connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
             string path = new GenClass().ReturnScaler(connectionString, "select Name from settings where id='DASHBOARDPATH'");
-            Directory.CreateDirectory(path);
             OdbcDataAdapter da = new OdbcDataAdapter("select UserId, ReportId, SerialNo, Data, Value from DASHBOARD where (? = '' or UserId = ?) and (? = '' or ReportId = ?) order by UserId, ReportId, SerialNo", connectionString);
             da.SelectCommand.Parameters.AddWithValue("@U1", userId);
             da.SelectCommand.Parameters.AddWithValue("@U2", userId);

@@ -16,7 +16,6 @@ namespace CLImport
             try
             {
                 string path = new GenClass().ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='IMPORTPATH'") + "\\Log\\";
-                Directory.CreateDirectory(path);
                 File.AppendAllText(path + "FavouriteLog_" + DateTime.Now.ToString("yyyyMMdd") + ".txt", Environment.NewLine + DateTime.Now + " ### " + FunctionName + " ### " + message + Environment.NewLine);
             }
             catch (Exception)

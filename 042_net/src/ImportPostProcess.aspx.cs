@@ -72,6 +72,7 @@ public partial class ImportPostProcess : System.Web.UI.Page
             // MAILREPORTS and CRITERIAENGINE must hold "true" or "false", or bool.Parse throws.
             // isMailReport is read here but not used later in this handler.
             isMailReport = bool.Parse(SendMail);
+            dr.Close();
             OdbcCommand cmdCriEngine = new OdbcCommand("select name from settings where id='CRITERIAENGINE'", con);
             CriteEngine = bool.Parse(cmdCriEngine.ExecuteScalar().ToString());
             if (!Directory.Exists(rptPath))
@@ -85,7 +86,7 @@ public partial class ImportPostProcess : System.Web.UI.Page
             c.processDataUsingPostTable("Excel", "", "", "", "", "");
             exp.WriteToLog("Completed processDataUsingPostTable ", DateTime.Now.ToString());
                         
-            DashBoard dash = new DashBoard("DashBoardThumbNail");
+            CLImport.DashBoard dash = new CLImport.DashBoard("DashBoardThumbNail");
 
             // dtFav and dtFavUSers are filled only by createPostFavouriteXML, which this handler
             // does not call, so they are null here unless that method ran earlier on this same

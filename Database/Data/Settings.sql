@@ -61,3 +61,7 @@ INSERT INTO Settings (Id, Name) VALUES ('SmileServiceApiURL', 'http://127.0.0.1:
 -- The units the sales analysis may show its output in (comma separated; none: the items' own quantities).
 INSERT INTO Settings (Id, Name) VALUES ('OUTPUTIN', '')
 -- The unit quantities are shown in by default (a UOMMaster description).
+-- The import post process (ImportPostProcess): whether reports go out by mail, and whether it makes the criteria
+-- engine's area and customer class trees (treeImgs\USERArea.XML, USERCustClass.XML); both 'true' or 'false'.
+INSERT INTO Settings (Id, Name) VALUES ('MAILREPORTS', 'false')
+INSERT INTO Settings (Id, Name) VALUES ('CRITERIAENGINE', 'false')

@@ -58,3 +58,4 @@ INSERT INTO Settings (Id, Name) VALUES ('ConsiderReportDate', 'Invoice Date,Chal
 -- ServiceRequest: the client's name as the service-request desk knows it, and the desk's address (stubs/smileservice, SMILESERVICE_PORT).
 INSERT INTO Settings (Id, Name) VALUES ('COMPANYALIAS', 'SND')
 INSERT INTO Settings (Id, Name) VALUES ('SmileServiceApiURL', 'http://127.0.0.1:9095')
+INSERT INTO Settings (Id, Name) VALUES ('LinkingInProcess', '0')

@@ -4,5 +4,11 @@ CREATE TABLE ItemLink (
     DistributorId varchar(15) NULL,
     Code varchar(50) NULL,
     Name varchar(200) NULL,
-    TargetId varchar(15) NULL
+    TargetId varchar(15) NULL,
+    BottlePerCase varchar(20) NULL,
+    InsertDate datetime NULL DEFAULT getdate(),
+    OpeningStock int NULL DEFAULT 0,
+    QuantityInCase bit NULL,
+    UnitFromVolume bit NULL,
+    DealerEndConversion float NULL
 )

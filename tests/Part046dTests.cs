@@ -4,7 +4,8 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 046, second half: Item Link Update Through CSV (NewPartyUpdateTargetId, Imports, 9465).
+// Part 046, second half: Item Link Update Through CSV (NewPartyUpdateTargetId, Imports, 9465); User Details (Administration,
+// 9466, in add mode: UserDetails.aspx?id=; 9467/9468 are its User - Edit/Delete rights, which enable its buttons).
 public class Part046dTests
 {
     static object Scalar(string sql, params object[] values)
@@ -47,5 +48,18 @@ public class Part046dTests
         Assert.Equal(newItem, Scalar("SELECT TargetId FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", dist, code));
         Assert.Equal(true, Scalar("SELECT QuantityInCase FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", dist, code));
         Assert.Equal(newItem, Scalar("SELECT ItemId FROM Sales WHERE DistributorId = @p0", dist));
+    }
+
+    [Fact]
+    public async Task UserDetailsAddsTheUserInItsArea()
+    {
+        string area = NewId(), login = "p46d" + area[^7..];
+        Scalar("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1)", area, "P046d Area " + area);
+        using var browser = await OpenScreen("60.000", "9466.000", "UserDetails.aspx?id=");
+        Assert.Contains(">Salesman</option>", browser.Html);
+        Assert.Contains("should not be empty", await browser.Post("btnUpdate", ("txtName", "P046d User"), ("txtLogin", login), ("ddlUserType", "1")));
+        await browser.Post("btnUpdate", ("txtName", "P046d User"), ("txtLogin", login), ("ddlUserType", "1"), ("txtAreaID", area), ("txtAreaName", "P046d Area " + area));
+        var id = (string)Scalar("SELECT Id FROM UserMaster WHERE Login = @p0 AND Name = 'P046d User' AND AreaId = @p1 AND Type = 1", login, area);
+        Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", id, area)));
     }
 }

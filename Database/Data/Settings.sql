@@ -59,3 +59,4 @@ INSERT INTO Settings (Id, Name) VALUES ('ConsiderReportDate', 'Invoice Date,Chal
 INSERT INTO Settings (Id, Name) VALUES ('COMPANYALIAS', 'SND')
 INSERT INTO Settings (Id, Name) VALUES ('SmileServiceApiURL', 'http://127.0.0.1:9095')
 INSERT INTO Settings (Id, Name) VALUES ('LinkingInProcess', '0')
+INSERT INTO Settings (Id, Name) VALUES ('IsMultiClient', 'false')

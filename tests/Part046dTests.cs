@@ -5,7 +5,7 @@ using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 046, second half: Item Link Update Through CSV (NewPartyUpdateTargetId, Imports, 9465); User Details (Administration,
-// 9466, in add mode: UserDetails.aspx?id=; 9467/9468 are its User - Edit/Delete rights, which enable its buttons).
+// 9466, in add mode: UserDetails.aspx?id=; 9467/9468 are its User - Edit/Delete rights, which enable its buttons); Sales Analysis (ReportCriterias_Trans, Reports, 9469).
 public class Part046dTests
 {
     static object Scalar(string sql, params object[] values)
@@ -61,5 +61,15 @@ public class Part046dTests
         await browser.Post("btnUpdate", ("txtName", "P046d User"), ("txtLogin", login), ("ddlUserType", "1"), ("txtAreaID", area), ("txtAreaName", "P046d Area " + area));
         var id = (string)Scalar("SELECT Id FROM UserMaster WHERE Login = @p0 AND Name = 'P046d User' AND AreaId = @p1 AND Type = 1", login, area);
         Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", id, area)));
+    }
+
+    [Fact]
+    public async Task SalesAnalysisOpensWithItsControlsAndRefusesNoDates()
+    {
+        using var browser = await OpenScreen("35.000", "9469.000", "ReportCriterias_Trans.aspx");
+        Assert.Contains(">DISTRIBUTOR</option>", browser.Html);
+        Assert.Contains(">Select Filter</option>", browser.Html);
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "cmbOption"), ("cmbOption", "Last N Days"));
+        Assert.Contains("Invalid Date, Enter date in 'dd-MMM-yyyy' format", await browser.Post("btnGenrate", ("txtNDays", "")));
     }
 }

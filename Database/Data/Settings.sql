@@ -65,3 +65,6 @@ INSERT INTO Settings (Id, Name) VALUES ('OUTPUTIN', '')
 -- engine's area and customer class trees (treeImgs\USERArea.XML, USERCustClass.XML); both 'true' or 'false'.
 INSERT INTO Settings (Id, Name) VALUES ('MAILREPORTS', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('CRITERIAENGINE', 'false')
+INSERT INTO Settings (Id, Name) VALUES ('LinkingInProcess', '0')
+INSERT INTO Settings (Id, Name) VALUES ('IsMultiClient', 'false')
+INSERT INTO Settings (Id, Name) VALUES ('OUTPUTIN', '')

@@ -1,0 +1,75 @@
+using System;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 046, second half: Item Link Update Through CSV (NewPartyUpdateTargetId, Imports, 9465); User Details (Administration,
+// 9466, in add mode: UserDetails.aspx?id=; 9467/9468 are its User - Edit/Delete rights, which enable its buttons); Sales Analysis (ReportCriterias_Trans, Reports, 9469).
+public class Part046dTests
+{
+    static object Scalar(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static async Task<Browser> OpenScreen(string group, string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task ItemLinkCsvRepointsTheLinkAndItsSales()
+    {
+        string dist = NewId(), oldItem = NewId(), newItem = NewId(), code = "P46D" + dist[^6..];
+        Scalar("INSERT INTO PItem (ItemId, Item) VALUES (@p0, 'P046d Old'); INSERT INTO PItem (ItemId, Item) VALUES (@p1, 'P046d New');" +
+            " INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, OpeningStock, InsertDate) VALUES (@p2, @p3, 'Soap', @p0, 0, '2020-01-01');" +
+            " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, ItemCode, SaleQuantity) VALUES (@p2, 'V1', '2021-05-01', @p0, @p3, 5)", oldItem, newItem, dist, code);
+        using var browser = await OpenScreen("30.000", "9465.000", "NewPartyUpdateTargetId.aspx");
+        Assert.Contains("Please select File for Upload", await browser.PostFiles("btnImportExcel", ("FileUpload1", "", Array.Empty<byte>())));
+        var csv = $"DistributorId,Code,TargetId,QuantityInCase,UnitFromVolume,DealerEndConversion\n{dist},{code},{newItem},True,False,2\n{dist},{code}X,{NewId()},False,False,\n";
+        var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "p046d.csv", Encoding.ASCII.GetBytes(csv)));
+        Assert.Contains("Below entries Has incorrect Data.", page);
+        Assert.Contains("TargetId not exists in Selsalix Master", page);
+        Assert.Equal(newItem, Scalar("SELECT TargetId FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", dist, code));
+        Assert.Equal(true, Scalar("SELECT QuantityInCase FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", dist, code));
+        Assert.Equal(newItem, Scalar("SELECT ItemId FROM Sales WHERE DistributorId = @p0", dist));
+    }
+
+    [Fact]
+    public async Task UserDetailsAddsTheUserInItsArea()
+    {
+        string area = NewId(), login = "p46d" + area[^7..];
+        Scalar("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1)", area, "P046d Area " + area);
+        using var browser = await OpenScreen("60.000", "9466.000", "UserDetails.aspx?id=");
+        Assert.Contains(">Salesman</option>", browser.Html);
+        Assert.Contains("should not be empty", await browser.Post("btnUpdate", ("txtName", "P046d User"), ("txtLogin", login), ("ddlUserType", "1")));
+        await browser.Post("btnUpdate", ("txtName", "P046d User"), ("txtLogin", login), ("ddlUserType", "1"), ("txtAreaID", area), ("txtAreaName", "P046d Area " + area));
+        var id = (string)Scalar("SELECT Id FROM UserMaster WHERE Login = @p0 AND Name = 'P046d User' AND AreaId = @p1 AND Type = 1", login, area);
+        Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", id, area)));
+    }
+
+    [Fact]
+    public async Task SalesAnalysisOpensWithItsControlsAndRefusesNoDates()
+    {
+        using var browser = await OpenScreen("35.000", "9469.000", "ReportCriterias_Trans.aspx");
+        Assert.Contains(">DISTRIBUTOR</option>", browser.Html);
+        Assert.Contains(">Select Filter</option>", browser.Html);
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "cmbOption"), ("cmbOption", "Last N Days"));
+        Assert.Contains("Invalid Date, Enter date in 'dd-MMM-yyyy' format", await browser.Post("btnGenrate", ("txtNDays", "")));
+    }
+}

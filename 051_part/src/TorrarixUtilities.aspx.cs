@@ -30,6 +30,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
     string dloadPath = string.Empty;
     Torrarix genClass = new Torrarix();
     GenClass generalClass = new GenClass();
+    string apiUrl = ConfigurationManager.AppSettings["TorrarixApiUrl"];
 
     protected void Page_Load(object sender, System.EventArgs e)
     {
@@ -221,7 +222,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
                     string FilePath = uploadPath + "\\AddArea.xml";
 
                     HttpWebRequest request;
-                    request = (HttpWebRequest)WebRequest.Create("http://tenant.example/areas/addarea/xml?calltype=api&username=API_USERNAME&password=API_PASSWORD");
+                    request = (HttpWebRequest)WebRequest.Create(apiUrl + "areas/addarea/xml?calltype=api&username=API_USERNAME&password=API_PASSWORD");
                     byte[] bytes;
                     bytes = System.Text.Encoding.ASCII.GetBytes(GetData(FilePath));
                     request.Method = "POST";
@@ -255,7 +256,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
                     // customer sits in that area, so UploadOutlet can later send it as area_id.
                     SqlCommand sqlCMD = new SqlCommand(" " +
                         "UPDATE SUBGROUPMASTER SET ERPCODE = @AreaID WHERE ID = @ErpID; " +
-                        "UPDATE OUTLETS SET BIZOMAREAID = @AreaID FROM PCUSTOMER, OUTLETS WHERE PCUSTOMER.CUSTOMERID = OUTLETS.CUSTOMERID " +
+                        "UPDATE OUTLETS SET TorrarixAreaID = @AreaID FROM PCUSTOMER, OUTLETS WHERE PCUSTOMER.CUSTOMERID = OUTLETS.CUSTOMERID " +
                         "AND PCUSTOMER.AREAID = @ErpID " +
                         "", sqlConn);
                     sqlCMD.Parameters.AddWithValue("@AreaID", AreaID);
@@ -399,7 +400,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
                 string FilePath = uploadPath + "\\AddOutlet.xml";
 
                 HttpWebRequest request;
-                request = (HttpWebRequest)WebRequest.Create("http://tenant.example/outlets/addNewOutlet/xml?calltype=api&username=API_USERNAME&password=API_PASSWORD");
+                request = (HttpWebRequest)WebRequest.Create(apiUrl + "outlets/addNewOutlet/xml?calltype=api&username=API_USERNAME&password=API_PASSWORD");
                 byte[] bytes;
 
                 bytes = System.Text.Encoding.ASCII.GetBytes(GetData(FilePath));
@@ -486,7 +487,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
         {
             XmlDocument xmlDoc = new XmlDocument();  //xmlDoc is the new xml document.
             xmlDoc.XmlResolver = null;
-            xmlDoc.Load("http://tenant.example/orders/listordersapi/" + currentDate.ToString("yyyy-MM-dd") + "/" + nextDate.ToString("yyyy-MM-dd") + "/100/" + Page + "?calltype=api&username=API_USERNAME&password=API_PASSWORD");        //Load the file into the XmlDocument.
+            xmlDoc.Load(apiUrl + "orders/listordersapi/" + currentDate.ToString("yyyy-MM-dd") + "/" + nextDate.ToString("yyyy-MM-dd") + "/100/" + Page + "?calltype=api&username=API_USERNAME&password=API_PASSWORD");        //Load the file into the XmlDocument.
             DataSet ds1 = new DataSet();
             // Create Reader
 
@@ -535,9 +536,9 @@ public partial class TorrarixUtilities : System.Web.UI.Page
                     sqlCMD.Connection = sqlConn;
                     sqlCMD.Transaction = sqlTransaction;
                     // The INSERT lists no column names, so the order of values here must match the
-                    // column order of BIZOMORDERMASTER exactly; each literal '' fills a column the
+                    // column order of TorrarixOrderMaster exactly; each literal '' fills a column the
                     // feed does not supply.
-                    string CommandText = " INSERT INTO BIZOMORDERMASTER VALUES(";
+                    string CommandText = " INSERT INTO TorrarixOrderMaster VALUES(";
                     CommandText = CommandText + "@id, ";
                     sqlCMD.Parameters.AddWithValue("@id", node.SelectSingleNode("id").InnerText);
                     CommandText = CommandText + "@outlet_id, '', ";
@@ -587,7 +588,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
                     // The master id is fetched before the insert runs, and each detail row below
                     // is tied to the master through this value rather than through the inserted
                     // row.
-                    int masterID = generalClass.GetNextID(ConfigurationSettings.AppSettings["ConnectionString"], "BIZOMORDERMASTER", "ID");
+                    int masterID = generalClass.GetNextID(ConfigurationSettings.AppSettings["ConnectionString"], "TorrarixOrderMaster", "ID");
 
                     sqlCMD.ExecuteNonQuery();
                     XmlNodeList xnl1 = node.SelectNodes("order_detail");
@@ -604,7 +605,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
                         // leaves CommandText empty and only the master is written.
                         if (jchild)
                         {
-                            CommandText = CommandText + " INSERT INTO BIZOMORDERDETAILS VALUES(" + masterID + ", ";
+                            CommandText = CommandText + " INSERT INTO TorrarixOrderDetails VALUES(" + masterID + ", ";
                             CommandText = CommandText + "@d_order_id" + detailIndex + ", ";
                             sqlCMD.Parameters.AddWithValue("@d_order_id" + detailIndex, node1.SelectSingleNode("order_id").InnerText.Trim());
                             CommandText = CommandText + "@d_skunit_id" + detailIndex + ", '', '', ";
@@ -894,7 +895,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
                 string FilePath = uploadPath + "\\OrderFulfilment.xml";
 
                 HttpWebRequest request;
-                request = (HttpWebRequest)WebRequest.Create("http://tenant.example/payments/addmultiplesales?calltype=api&username=API_USERNAME&password=API_PASSWORD");
+                request = (HttpWebRequest)WebRequest.Create(apiUrl + "payments/addmultiplesales?calltype=api&username=API_USERNAME&password=API_PASSWORD");
                 byte[] bytes;
 
                 bytes = System.Text.Encoding.ASCII.GetBytes(GetData(FilePath));
@@ -933,7 +934,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
 
 
                         SqlCommand sqlCMDInvoiceUpdate = new SqlCommand(" " +
-                            " UPDATE BIZOMSALESMASTER SET ISUPLOADED = 1, INVOICEID = @InvoiceID WHERE ID = @SalesID" +
+                            " UPDATE TorrarixSalesMaster SET ISUPLOADED = 1, INVOICEID = @InvoiceID WHERE ID = @SalesID" +
                             "", sqlConn1);
                         // The payment id returned by the service is stored as the invoice id,
                         // which also removes the sale from the selection above.

@@ -102,6 +102,25 @@ namespace CLImport
                 + " GROUP BY s.DistributorId, s.CustomerCode, s.CustomerId", DateTime.Now);
         }
 
+        // The distributors' files of one type (Selection: a file-name pattern such as "IN*" or "AD*") are read in by
+        // AltaTec's import, the same import under the client's name; ImportADFile takes the master files (AD, PR) the same way.
+        public void ImportINFile(string connectionstring, string Selection, string user)
+        {
+            new AltaTec.AltaTecClass(DateTime.Today).ImportINFile(connectionstring, Selection.TrimEnd('*'), user);
+        }
+
+        public void ImportADFile(string connectionstring, string Selection, string user)
+        {
+            ImportINFile(connectionstring, Selection, user);
+        }
+
+        // "Linking All Transactions": the linked documents of every type (IN, DN, OT) are posted.
+        public void TorrarixUpdateSales(string connectionstring, string Selection, string user)
+        {
+            foreach (string type in new[] { "IN", "DN", "OT" })
+                LinkCustomer(connectionstring, type, user);
+        }
+
         DataTable Fill(string query)
         {
             DataTable dt = new DataTable();

@@ -58,6 +58,9 @@ INSERT INTO Settings (Id, Name) VALUES ('ConsiderReportDate', 'Invoice Date,Chal
 -- ServiceRequest: the client's name as the service-request desk knows it, and the desk's address (stubs/smileservice, SMILESERVICE_PORT).
 INSERT INTO Settings (Id, Name) VALUES ('COMPANYALIAS', 'SND')
 INSERT INTO Settings (Id, Name) VALUES ('SmileServiceApiURL', 'http://127.0.0.1:9095')
+-- The folders where TorrarixUtilities writes what it posts to the order service and what it downloads from it.
+INSERT INTO Settings (Id, Name) VALUES ('UPLOADPATH', 'Upload')
+INSERT INTO Settings (Id, Name) VALUES ('DOWNLOADPATH', 'Download')
 -- The units the sales analysis may show its output in (comma separated; none: the items' own quantities).
 INSERT INTO Settings (Id, Name) VALUES ('OUTPUTIN', '')
 -- The unit quantities are shown in by default (a UOMMaster description).

@@ -156,6 +156,8 @@ public partial class PrimaryTarget : System.Web.UI.Page
         this.DataGridNavigator1.Command += new CommandEventHandler(this.DataGridNavigator1_Command);
         this.DataGridNavigator3.Command += new CommandEventHandler(this.DataGridNavigator3_Command);
         this.btnSelectedRecord.Click += new System.EventHandler(this.btnSelectedRecord_Click);
+        this.cmbDistributor.SelectedIndexChanged += new System.EventHandler(this.cmbDistributor_SelectedIndexChanged);
+        this.cmbYear.SelectedIndexChanged += new System.EventHandler(this.cmbYear_SelectedIndexChanged);
         this.Load += new System.EventHandler(this.Page_Load);
     }
     #endregion

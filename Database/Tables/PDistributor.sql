@@ -17,5 +17,9 @@ CREATE TABLE PDistributor (
     DistributorGroup varchar(100) NULL,
     -- The distributor's place at the state level (the 'pdistributorstate' setting's level: Region), as AreaLevelMaster's.
     RegionId varchar(15) NULL,
-    District varchar(100) NULL
+    District varchar(100) NULL,
+    -- The distributor's state and region by name (the stock and sales report lists a state's distributors region by region).
+    StateId varchar(15) NULL,
+    State varchar(100) NULL,
+    Region varchar(100) NULL
 )

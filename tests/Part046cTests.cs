@@ -113,4 +113,46 @@ public class Part046cTests
         Assert.Contains($"<option selected=\"selected\" value=\"{user}\">{tag} Outlet</option>", page);
         Assert.Matches(">" + tag + " Brand</a>\\s*</td>" + Cells("150", "120", "30"), Regex.Replace(page, @"\.000<", "<"));
     }
+
+    // The financial year (from April, the FIRSTMONTH setting) that today falls in, as the target screens label it.
+    static string FinancialYear(DateTime d) { int y = d.Month < 4 ? d.Year - 1 : d.Year; return y + "-" + (y + 1); }
+
+    [Fact]
+    public async Task PrimaryTargetShowsTheDistributorsBrandTargetsMonthByMonth()
+    {
+        string dist = NewId(), brand = NewId(), tag = "P046c " + dist.Substring(8), year = FinancialYear(DateTime.Today);
+        Run("INSERT INTO DistributorMaster (Id, ContactPerson) VALUES (@p0, @p1)", dist, tag + " Dist");
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1)", brand, tag + " Brand");
+        foreach (var (month, qty) in new[] { (4, 120), (5, 30) })
+            Run("INSERT INTO DistributorPrimaryTarget (DistributorId, BrandId, Year, Month, Quantity) VALUES (@p0, @p1, @p2, @p3, @p4)", dist, brand, year, month, qty);
+        using var browser = await OpenScreen("45.000", "1466.000", "PrimaryTarget.aspx");
+        Assert.Contains($"value=\"{dist}\">{tag} Dist</option>", browser.Html);
+        var page = await browser.Post("btGetTarget", ("cmbDistributor", dist), ("cmbYear", year));
+        Assert.Matches(@">Target</a>\s*</td>" + Cells(tag + " Brand", "120", "30") + ".*" + Cells("150"), Regex.Replace(page, @"\.000<", "<"));
+    }
+
+    [Fact]
+    public async Task StkAndSaleShowsTheStockPositionOfTheStatesDistributors()
+    {
+        string dist = NewId(), state = NewId(), item = NewId(), tag = "P046c " + dist.Substring(8);
+        var today = DateTime.Today;
+        var before = today.AddDays(-today.Day - 4);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, IsActive, StateId, State, Region) VALUES (@p0, @p1, 1, @p2, @p3, @p4)", dist, tag + " Dist", state, tag + " State", tag + " Region");
+        Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '000000000000001', @p1)", dist, Admin);
+        Run("INSERT INTO DistributorMaster (Id, ContactPerson, StockNorm) VALUES (@p0, @p1, '10')", dist, tag + " Dist");
+        Run("INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p1)", item, tag + " Item");
+        Run("INSERT INTO DistributorPrimaryTarget (DistributorId, BrandId, Year, Month, Quantity) VALUES (@p0, @p1, @p2, @p3, 200)", dist, item, FinancialYear(today), today.Month);
+        foreach (var (date, bought, sold) in new[] { (before, 100, 30), (today, 50, 20) })
+        {
+            Run("INSERT INTO CompanyPurchases (DistributorId, ItemId, VoucherDate, PurchaseQuantity) VALUES (@p0, @p1, @p2, @p3)", dist, item, date, bought);
+            Run("INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p1, @p2, @p3)", dist, item, date, sold);
+        }
+        using var browser = await OpenScreen("35.000", "1467.000", "STKAndSale.aspx");
+        Assert.Contains($"<option value=\"{state}\">{tag} State</option>", browser.Html);
+        Assert.Contains("Date should not be blank", await browser.Post("btnGenerate", ("ddlState", state)));
+        var page = await browser.Post("btnGenerate", ("ddlState", state), ("txtDt", today.ToString("MM/dd/yyyy")));
+        // Plan 200, bought 50 and sold 20 this month on an opening stock of 70: closing 100, the norm 10 days, 25% achieved.
+        Assert.Matches(Cells(tag + " Dist", "200.00", "50.00", "0.00", "20.00", "70.00", "100.00", "10"), page);
+        Assert.Matches(Cells("25.00", "0.00"), page);
+    }
 }

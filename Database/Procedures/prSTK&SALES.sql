@@ -1,5 +1,5 @@
 -- Distributors' stock position on @Date (the stock and sales report): for each distributor of @State among the user's,
--- region by region, the month's primary plan (DistributorPrimaryTarget) and purchases from the company (CompanyPurchases),
+-- region by region, the month's primary plan (DistributorPrimaryTarget of the financial year) and purchases from the company (CompanyPurchases),
 -- its secondary plan (DistributorTarget of the financial year) and sales (Sales) from the month's first day to @Date,
 -- the stock at the month's start and on @Date (purchases less sales), the stock norm in days (DistributorMaster), the
 -- days of sales the stock covers, the achievement in per cent, the average daily sale and the stock the norm asks for.
@@ -21,7 +21,7 @@ BEGIN
     SET @FY = CONVERT(varchar(4), @FYStart) + '-' + CONVERT(varchar(4), @FYStart + 1)
 
     SELECT d.DistributorId, ISNULL(d.Region, '') AS Region, d.Distributor,
-        ISNULL((SELECT SUM(t.Quantity) FROM DistributorPrimaryTarget t WHERE t.DistributorId = d.DistributorId AND t.Year = YEAR(@To) AND t.Month = MONTH(@To)), 0) AS PPlan,
+        ISNULL((SELECT SUM(t.Quantity) FROM DistributorPrimaryTarget t WHERE t.DistributorId = d.DistributorId AND t.Year = @FY AND t.Month = MONTH(@To)), 0) AS PPlan,
         ISNULL((SELECT SUM(c.PurchaseQuantity) FROM CompanyPurchases c INNER JOIN PItem i ON i.ItemId = c.ItemId WHERE c.DistributorId = d.DistributorId AND (@Division = '' OR i.DivisionId = @Division) AND c.VoucherDate >= @From AND c.VoucherDate < DATEADD(day, 1, @To)), 0) AS PAch,
         ISNULL((SELECT SUM(t.Quantity) FROM DistributorTarget t WHERE t.DistributorId = d.DistributorId AND t.Year = @FY AND t.Month = MONTH(@To)), 0) AS SPlan,
         ISNULL((SELECT SUM(s.SaleQuantity) FROM Sales s INNER JOIN PItem i ON i.ItemId = s.ItemId WHERE s.DistributorId = d.DistributorId AND (@Division = '' OR i.DivisionId = @Division) AND s.VoucherDate >= @From AND s.VoucherDate < DATEADD(day, 1, @To)), 0) AS SAch,

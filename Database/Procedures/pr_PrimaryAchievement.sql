@@ -17,7 +17,7 @@ BEGIN
         0.0 AS MonthAch, 0.0 AS CumAch, 0.0 AS MonthLY, 0.0 AS CumLY
     INTO #Ach
     FROM DistributorPrimaryTarget t
-    WHERE t.Year = @y AND t.Month <= @m
+    WHERE t.Year = @Year AND t.Month <= @m
     GROUP BY t.DistributorId, t.BrandId
 
     SELECT c.DistributorId, i.BrandId, YEAR(c.VoucherDate) AS Y, MONTH(c.VoucherDate) AS M, ISNULL(c.PurchaseQuantity, 0) AS Qty

@@ -1,8 +1,10 @@
--- A distributor's primary (purchase from the company) target of a brand for a month (1-12) of a calendar year.
+-- A distributor's primary (purchase from the company) target of a brand for a month (1-12) of a year: the financial
+-- year's label ('2024-2025') as the primary target screens write it; the primary achievement report asks for a calendar
+-- year's ('2025').
 CREATE TABLE DistributorPrimaryTarget (
     DistributorId varchar(15) NOT NULL,
     BrandId varchar(15) NOT NULL,
-    Year int NOT NULL,
+    Year varchar(9) NOT NULL,
     Month int NOT NULL,
     Quantity numeric(18,3) NULL
 )

@@ -19,5 +19,8 @@ CREATE TABLE PDistributor (
     RegionId varchar(15) NULL,
     District varchar(100) NULL,
     -- The distributor's default stock norm (DistributorReOrderLevel.aspx proposes it).
-    StockNorm numeric(18,2) NULL
+    StockNorm numeric(18,2) NULL,
+    StateId varchar(15) NULL,
+    State varchar(100) NULL,
+    Region varchar(100) NULL
 )

@@ -306,3 +306,8 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1530.003, 'Product - Delete', 0, NULL, '10.0530.03', '', NULL, 'Product - Delete', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1533.001, 'Company Master - ExportToExcel', 0, NULL, '10.0533.01', '', NULL, 'Company Master - ExportToExcel', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1533.002, 'Company Master - ExportToText', 0, NULL, '10.0533.02', '', NULL, 'Company Master - ExportToText', '', '')
+-- Part 066: AddReportingCutOffDate, the popup of ReportingCutOffDateMaster (no tile); 'Group Firm Master - Add/Edit/Delete'
+-- enable its buttons (Welcome writes them to RoleAccess.XML).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1660.001, 'Group Firm Master - Add', 0, NULL, '10.0660.01', '', NULL, 'Group Firm Master - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1660.002, 'Group Firm Master - Edit', 0, NULL, '10.0660.02', '', NULL, 'Group Firm Master - Edit', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1660.003, 'Group Firm Master - Delete', 0, NULL, '10.0660.03', '', NULL, 'Group Firm Master - Delete', '', '')

@@ -1,0 +1,9 @@
+-- Each distributor's reporting cut-off date (AddReportingCutOffDate.aspx sets it; ReportingCutOffDateMaster lists them).
+-- A positional INSERT gives DistributorId, CutOffDate, UserId, InsertedDate; Id is the identity the history keeps.
+CREATE TABLE ReportingCutOffDate (
+    DistributorId varchar(15) NOT NULL,
+    CutOffDate datetime NULL,
+    UserId varchar(15) NULL,
+    InsertedDate datetime NULL,
+    Id int IDENTITY(1,1) NOT NULL
+)

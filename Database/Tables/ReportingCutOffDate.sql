@@ -2,5 +2,7 @@
 CREATE TABLE ReportingCutOffDate (
     DistributorId varchar(15) NOT NULL,
     CutOffDate datetime NULL,
-    InsertedDate datetime NULL
+    InsertedDate datetime NULL,
+    UserId varchar(15) NULL,
+    Id int IDENTITY(1,1) NOT NULL
 )

@@ -2,5 +2,7 @@ CREATE TABLE UOMMaster (
     Id int NOT NULL PRIMARY KEY,
     UOMDescription varchar(100) NULL,
     IsQuantity bit NULL,
-    Formula varchar(100) NULL
+    Formula varchar(100) NULL,
+    -- The unit's size in the items' own units: '1' the base unit, 'PITEM.BPC' the item's BPC, '0' no quantity.
+    ConvToBase varchar(50) NULL
 )

@@ -44,7 +44,9 @@ public class Part064Tests
     public async Task OpeningStockEntrySavesTheCountLessTheExpectedStockAtThePriceListsRate()
     {
         string tag = Tag(), area = tag.PadLeft(15, '0'), dist = Tag().PadLeft(15, '0'), item = Tag().PadLeft(15, '0');
-        string div = Tag().PadLeft(15, '0'), uom = Tag(), list = Tag(), name = "064 Dist " + tag;
+        string div = Tag().PadLeft(15, '0'), uom = Tag(), name = "064 Dist " + tag;
+        // The page binds the price list's id as a smallint.
+        string list = Run("SELECT ISNULL(MAX(ID), 0) + 1 FROM PriceListMaster WHERE ID < 30000").ToString();
         Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@A, @A);" +
             " INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@U, @A);" +
             " INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@D, @N, @A);" +

@@ -60,29 +60,37 @@ public class Part064Tests
             " INSERT INTO AreaPriceList (GroupId, SubGroupId, PriceListID, FromDate, ToDate) VALUES ('DISTRIBUTOR', @D, @L, '2024-01-01', '1900-01-01')",
             ("@A", area), ("@U", Admin), ("@D", dist), ("@N", name), ("@I", item), ("@V", div), ("@VN", "064 Division " + tag),
             ("@M", uom), ("@MN", "064 Case " + tag), ("@L", list));
-        using var browser = await Screen();
-        Assert.Contains(">" + name + "</option>", browser.Html);
-        Assert.Contains(">Challan Date</option>", browser.Html);
-        (string, string)[] form = { ("ddlDistributor", dist), ("ddlDivision", div), ("ddlUOM", uom), ("ddlInvTP", "0"), ("txtOpeningDate", "05/Mar/2024") };
-        // As on 5 March: 30 bought less 6 sold (the sale of the 20th comes later) = 24 units, 2 whole cases of 12.
-        var page = await browser.Post("btnOk", form);
-        Assert.Matches("<td>064 Item</td>.*?<td>12</td>.*?<td>2 \\(24(\\.0+)?\\)</td>", Regex.Replace(page, "\\s+<", "<"));
-        var cases = Regex.Match(page, "name=\"([^\"]*txtCases)\"").Groups[1].Value;
-        // 3 cases counted = 36 units: 12 more than expected, at 5.50 = 66.
-        page = await browser.Post("btnUpdate", form[0], form[1], form[2], form[3], form[4], (cases, "3"));
-        Assert.Contains("Updated Successfully", page);
-        using (var conn = Connect())
-        using (var cmd = new SqlCommand("SELECT Stock, Rate, Value, PriceListId FROM OpeningStock WHERE DistributorId = @D AND ItemId = @I", conn))
+        try
         {
-            cmd.Parameters.AddWithValue("@D", dist);
-            cmd.Parameters.AddWithValue("@I", item);
-            using var row = cmd.ExecuteReader();
-            Assert.True(row.Read());
-            Assert.Equal((12m, 5.5m, 66m, list), (Convert.ToDecimal(row[0]), Convert.ToDecimal(row[1]), Convert.ToDecimal(row[2]), row[3].ToString()));
+            using var browser = await Screen();
+            Assert.Contains(">" + name + "</option>", browser.Html);
+            Assert.Contains(">Challan Date</option>", browser.Html);
+            (string, string)[] form = { ("ddlDistributor", dist), ("ddlDivision", div), ("ddlUOM", uom), ("ddlInvTP", "0"), ("txtOpeningDate", "05/Mar/2024") };
+            // As on 5 March: 30 bought less 6 sold (the sale of the 20th comes later) = 24 units, 2 whole cases of 12.
+            var page = await browser.Post("btnOk", form);
+            Assert.Matches("<td>064 Item</td>.*?<td>12</td>.*?<td>2 \\(24(\\.0+)?\\)</td>", Regex.Replace(page, "\\s+<", "<"));
+            var cases = Regex.Match(page, "name=\"([^\"]*txtCases)\"").Groups[1].Value;
+            // 3 cases counted = 36 units: 12 more than expected, at 5.50 = 66.
+            page = await browser.Post("btnUpdate", form[0], form[1], form[2], form[3], form[4], (cases, "3"));
+            Assert.Contains("Updated Successfully", page);
+            using (var conn = Connect())
+            using (var cmd = new SqlCommand("SELECT Stock, Rate, Value, PriceListId FROM OpeningStock WHERE DistributorId = @D AND ItemId = @I", conn))
+            {
+                cmd.Parameters.AddWithValue("@D", dist);
+                cmd.Parameters.AddWithValue("@I", item);
+                using var row = cmd.ExecuteReader();
+                Assert.True(row.Read());
+                Assert.Equal((12m, 5.5m, 66m, list), (Convert.ToDecimal(row[0]), Convert.ToDecimal(row[1]), Convert.ToDecimal(row[2]), row[3].ToString()));
+            }
+            // The stock now reads as counted.
+            page = await browser.Post("btnOk", form);
+            Assert.Matches("<td>3 \\(36(\\.0+)?\\)</td>", Regex.Replace(page, "\\s+<", "<"));
         }
-        // The stock now reads as counted.
-        page = await browser.Post("btnOk", form);
-        Assert.Matches("<td>3 \\(36(\\.0+)?\\)</td>", Regex.Replace(page, "\\s+<", "<"));
+        finally
+        {
+            // Other screens list every unit (ImportItemMasterCSV heads a column for each).
+            Run("DELETE FROM UOMMaster WHERE Id = @M", ("@M", uom));
+        }
     }
 
     [Fact]

@@ -37,6 +37,11 @@ public class Part066Tests
         var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-10.000");
+        await browser.Post("Btn-1650.000");
+        // The master's Add link, or its row's Change link, opens the popup.
+        Assert.Contains("AddReportingCutOffDate.aspx?DistributorId=" + distributorId + "'", await browser.Open("reportingcutoffdatemaster.aspx"));
         await browser.Open("AddReportingCutOffDate.aspx?DistributorId=" + distributorId);
         return browser;
     }

@@ -13,7 +13,8 @@
         <asp:TextBox ID="txtName" runat="server" />
         <asp:Button ID="btnSearch" runat="server" Text="Search" OnClick="btnSearch_Click" />
         <asp:Button ID="btnReset" runat="server" Text="Reset" OnClick="btnReset_Click" />
-        <asp:Button ID="btnSelectedRecord" runat="server" Text="Refresh" Visible="false" OnClick="btnSelectedRecord_Click" />
+        <asp:Button ID="btnSelectedRecord" runat="server" Text="Refresh" style="display:none" OnClick="btnSelectedRecord_Click" />
+        <a href="#" onclick="window.open('AddReportingCutOffDate.aspx?DistributorId=', 'CutOff'); return false;">Add</a>
         <asp:Button ID="Export" runat="server" Text="Export To Excel" Enabled="false" OnClick="Export_Click" />
         <asp:Button ID="Text" runat="server" Text="Export To Text" Enabled="false" OnClick="Text_Click" />
         <asp:ListBox ID="lbNodes" runat="server" Visible="false" />
@@ -24,6 +25,7 @@
                     <asp:BoundColumn DataField="Distributor" HeaderText="Distributor" />
                     <asp:BoundColumn DataField="CutOffDate" HeaderText="Cut Off Date" />
                     <asp:BoundColumn DataField="InsertedDate" HeaderText="Inserted Date" />
+                    <asp:HyperLinkColumn Text="Change" DataNavigateUrlField="DistributorId" DataNavigateUrlFormatString="javascript:void(window.open('AddReportingCutOffDate.aspx?DistributorId={0}', 'CutOff'))" />
                 </Columns>
             </asp:DataGrid>
             <nav:DataGridNavigator ID="dgCenterNav" runat="server" DataGridName="dgReportingCutOffDate" OnCommand="dgCenterNav_Command" />

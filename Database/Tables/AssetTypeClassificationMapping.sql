@@ -2,5 +2,7 @@ CREATE TABLE AssetTypeClassificationMapping (
     AssetTypeId varchar(15) NOT NULL,
     AssetClassificationId varchar(15) NOT NULL,
     LabelName varchar(200) NULL,
-    DataType varchar(50) NULL
+    DataType varchar(50) NULL,
+    Value varchar(1000) NULL,
+    Sequence int NULL
 )

@@ -276,6 +276,7 @@ namespace pridaTia
 
                             string[] LBValues = (strDataValues).Split('|');
                             ListBox lbox = new ListBox();
+                            lbox.ID = "lbox" + i; // Mono renders no name (so posts no choice) for a list box without an ID
                             DataTable dt = new DataTable();
                             dt.Columns.Add("Id", typeof(string));
                             dt.Columns.Add("Name", typeof(string));

@@ -40,8 +40,11 @@ public class Part066Tests
         await browser.Open("Menu.aspx");
         await browser.Post("MenuBtn-10.000");
         await browser.Post("Btn-1650.000");
-        // The master's Add link, or its row's Change link, opens the popup.
-        Assert.Contains("AddReportingCutOffDate.aspx?DistributorId=" + distributorId + "'", await browser.Open("reportingcutoffdatemaster.aspx"));
+        // The master's Add link, or the Change link of the row its search finds, opens the popup.
+        var master = await browser.Open("reportingcutoffdatemaster.aspx");
+        if (distributorId != "")
+            master = await browser.Post("btnSearch", ("txtName", "066 Dist " + distributorId));
+        Assert.Contains("AddReportingCutOffDate.aspx?DistributorId=" + distributorId + (distributorId == "" ? "'" : ""), master);
         await browser.Open("AddReportingCutOffDate.aspx?DistributorId=" + distributorId);
         return browser;
     }

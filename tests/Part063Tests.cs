@@ -1,0 +1,93 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 063: its pages, opened from the menu (Database/Data/ControlMaster.sql, 1630-1639) on sales the tests
+// write to the database stand-in (no built page makes sales).
+public class Part063Tests
+{
+    static object Run(string sql, params (string Name, object Value)[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        return cmd.ExecuteScalar();
+    }
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    // A distributor with two sales: invoice A (item 1, 2 units at 10, customer C1) and B (item 2, 3 at 5, C2).
+    static string MakeSales(string tag, string dateA, string dateB, string itemA = "", string itemB = "")
+    {
+        var dist = NewId();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@D, @N)", ("@D", dist), ("@N", "063 Dealer " + tag));
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, ItemId, ItemCode, SaleQuantity, PriceToStockiest) VALUES " +
+            "(@D, @VA, @DA, 'C1', @IA, 'I1', 2, 10), (@D, @VB, @DB, 'C2', @IB, 'I2', 3, 5)",
+            ("@D", dist), ("@VA", "INVA" + tag), ("@DA", dateA), ("@VB", "INVB" + tag), ("@DB", dateB), ("@IA", itemA), ("@IB", itemB));
+        return dist;
+    }
+
+    static async Task<Browser> OpenFromMenu(string group, string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + page + "')", await browser.Post("Btn-" + tile));
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task TertiarySalesReportCountsTheMonthsSalesRowsUnderItsMasterPage()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        var dist = MakeSales(tag, "2017-02-03", "2017-02-20");
+        using var browser = await OpenFromMenu("35.000", "1630.000", "TertiarySalesReport.aspx");
+        Assert.Contains("Admin", browser.Html);  // the master page's user name
+        Assert.Contains("<option value=\"2017\">2017</option>", browser.Html);
+        var page = await browser.Post("ctl00$ContentPlaceHolder1$btnGo", ("ctl00$ContentPlaceHolder1$ddlMonth", "February"), ("ctl00$ContentPlaceHolder1$ddlYear", "2017"));
+        // the report's title spans one column a row: the two sales are two rows (customer and item differ)
+        Assert.Matches("colspan=2 [^>]*>Tertiary Sales Report", page);
+    }
+
+    [Fact]
+    public async Task TransactionTableFindsTheDealersInvoicesInTheDates()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        var dist = MakeSales(tag, "2018-03-05", "2018-04-05");
+        using var browser = await OpenFromMenu("45.000", "1631.000", "TransactionTable.aspx");
+        var page = await browser.Post("btnSearch", ("txtDealerName", "063 Dealer " + tag), ("hdfDistributorid", dist), ("txtFromDate", "2018-03-01"), ("txtToDate", "2018-03-31"));
+        Assert.Contains("INVA" + tag, page);
+        Assert.Contains("05-Mar-2018", page);
+        Assert.DoesNotContain("INVB" + tag, page);
+        page = await browser.Post("btnSearch", ("txtDealerName", ""), ("hdfDistributorid", ""));
+        Assert.Contains("Please select dealer..!", page);
+    }
+
+    [Fact]
+    public async Task SampleDataDepletionSumsTheBrandsSalesOfTheMonth()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        string itemA = NewId(), itemB = NewId(), brand = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'BRAND', @N, @A)", ("@Id", brand), ("@N", "063 Brand " + tag), ("@A", "B063" + tag));
+        Run("INSERT INTO PItem (ItemId, Item, BrandAlias) VALUES (@A, 'I1', @B), (@C, 'I2', 'other')", ("@A", itemA), ("@B", "B063" + tag), ("@C", itemB));
+        MakeSales(tag, "2008-03-05", "2008-03-06", itemA, itemB);
+        try
+        {
+            using var browser = await OpenFromMenu("35.000", "1632.000", "SampleDataDepletion.aspx");
+            Assert.Contains("063 Brand " + tag, browser.Html);
+            var page = await browser.Post("btnDisplay", ("ddlBrand", "B063" + tag), ("ddlbToDateMonth", "Mar"), ("ddlbToDateYear", "2008"));
+            Assert.Contains("FOR THE MONTH OF Mar-2008", page);
+            Assert.Matches("<td>063 Dealer " + tag + "</td><td[^>]*>2[.0]*</td><td[^>]*>20[.0]*</td>", page);
+        }
+        finally
+        {
+            Run("DELETE FROM SubGroupMaster WHERE Id = @Id", ("@Id", brand));
+        }
+    }
+}

@@ -1,4 +1,6 @@
 using System;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
@@ -89,5 +91,25 @@ public class Part063Tests
         {
             Run("DELETE FROM SubGroupMaster WHERE Id = @Id", ("@Id", brand));
         }
+    }
+
+    [Fact]
+    public async Task SupplierLinkCSVRelinksTheSupplierAndPostsItToThePurchases()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        string dist = NewId(), oldSupplier = NewId(), newSupplier = NewId();
+        Run("INSERT INTO PSupplier (SupplierId, Supplier) VALUES (@O, 'old'), (@N, @Name)", ("@O", oldSupplier), ("@N", newSupplier), ("@Name", "063 Supplier " + tag));
+        var id = Run("INSERT INTO SupplierLink (Code, DistributorId, Name, TargetId) VALUES (@C, @D, 'S', @O); SELECT MAX(Id) FROM SupplierLink WHERE Code = @C",
+            ("@C", "S" + tag), ("@D", dist), ("@O", oldSupplier)).ToString();
+        Run("INSERT INTO Purchases (DistributorId, VoucherNumber, SupplierCode, SupplierId) VALUES (@D, @V, @C, @O)", ("@D", dist), ("@V", "P" + tag), ("@C", "S" + tag), ("@O", oldSupplier));
+        using var browser = await OpenFromMenu("30.000", "1633.000", "SupplierLinkCSV.aspx");
+        string Name(string id) => Regex.Match(browser.Html, "name=\"([^\"]*" + id + ")\"").Groups[1].Value;
+        var csv = $"Distributorid,Code,Targetid,UniqueId,TableName\n{dist},S{tag},{newSupplier},{id},SupplierLink\n{dist},S{tag},999999999999999,{id},SupplierLink\n";
+        var page = await browser.PostFiles(Name("btnImportExcel"), (Name("FileUpload1"), "link.csv", Encoding.ASCII.GetBytes(csv)));
+        Assert.Contains("File Upload Successfully. Below entries Has incorrect Data.", page);
+        Assert.Contains("TargetId not exists in Selsalix Master", page);
+        Assert.Equal(newSupplier, Run("SELECT TargetId FROM SupplierLink WHERE Id = @Id", ("@Id", id)));
+        Assert.Equal(newSupplier, Run("SELECT SupplierId FROM Purchases WHERE VoucherNumber = @V", ("@V", "P" + tag)));
+        Assert.Contains("Please select File for Upload", await browser.PostFiles(Name("btnImportExcel"), (Name("FileUpload1"), "", new byte[0])));
     }
 }

@@ -5,5 +5,9 @@ CREATE TABLE SupplierLink (
     Name varchar(200) NULL,
     LicenceType varchar(50) NULL,
     LicenceNo varchar(50) NULL,
-    TargetId varchar(15) NULL  -- the company's supplier it is linked to (empty while new)
+    TargetId varchar(15) NULL,  -- the company's supplier it is linked to (empty while new)
+    Id int IDENTITY(1,1),  -- the row's number (SupplierLinkCSV's UniqueId)
+    IsLinkUpdated bit NULL,  -- set when the link is changed, until prPostLinkSupplier posts it
+    UserId varchar(15) NULL,
+    LastEditDate datetime NULL
 )

@@ -137,4 +137,19 @@ public class Part063Tests
             Run("DELETE FROM SubGroupMaster WHERE Id = @Div; DELETE FROM UserAreaMapping WHERE UserAreaId = @Top", ("@Div", division), ("@Top", top));
         }
     }
+
+    [Fact]
+    public async Task SelsalixTemplatePostExecStatAddsTheTemplatesNextExecutable()
+    {
+        var template = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO SelsalixTemplatePostProcess (TemplateMasterId, Sequence, PostProcessExecutable) VALUES (@T, 1, 'prFirst063')", ("@T", template));
+        using var browser = await OpenFromMenu("60.000", "1635.000", "SelsalixTemplatePostExecStat.aspx");
+        Assert.Contains("Add: New", browser.Html);
+        var page = await browser.Open("SelsalixTemplatePostExecStat.aspx?id=" + template);
+        Assert.Contains("<td>prFirst063</td>", page);
+        Assert.Contains("value=\"2\"", page);  // the next sequence
+        page = await browser.Post("btnAddGrid", ("txtPostprocExec", "prSecond063"));
+        Assert.Contains("<td>prSecond063</td><td>2</td>", page);
+        Assert.Equal(2, Convert.ToInt32(Run("SELECT Sequence FROM SelsalixTemplatePostProcess WHERE TemplateMasterId = @T AND PostProcessExecutable = 'prSecond063'", ("@T", template))));
+    }
 }

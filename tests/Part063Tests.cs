@@ -1,0 +1,155 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 063: its pages, opened from the menu (Database/Data/ControlMaster.sql, 1630-1639) on sales the tests
+// write to the database stand-in (no built page makes sales).
+public class Part063Tests
+{
+    static object Run(string sql, params (string Name, object Value)[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        return cmd.ExecuteScalar();
+    }
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    // A distributor with two sales: invoice A (item 1, 2 units at 10, customer C1) and B (item 2, 3 at 5, C2).
+    static string MakeSales(string tag, string dateA, string dateB, string itemA = "", string itemB = "")
+    {
+        var dist = NewId();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@D, @N)", ("@D", dist), ("@N", "063 Dealer " + tag));
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, ItemId, ItemCode, SaleQuantity, PriceToStockiest) VALUES " +
+            "(@D, @VA, @DA, 'C1', @IA, 'I1', 2, 10), (@D, @VB, @DB, 'C2', @IB, 'I2', 3, 5)",
+            ("@D", dist), ("@VA", "INVA" + tag), ("@DA", dateA), ("@VB", "INVB" + tag), ("@DB", dateB), ("@IA", itemA), ("@IB", itemB));
+        return dist;
+    }
+
+    static async Task<Browser> OpenFromMenu(string group, string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + page + "')", await browser.Post("Btn-" + tile));
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task TertiarySalesReportCountsTheMonthsSalesRowsUnderItsMasterPage()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        var dist = MakeSales(tag, "2017-02-03", "2017-02-20");
+        using var browser = await OpenFromMenu("35.000", "1630.000", "TertiarySalesReport.aspx");
+        Assert.Contains("Admin", browser.Html);  // the master page's user name
+        Assert.Contains("<option value=\"2017\">2017</option>", browser.Html);
+        var page = await browser.Post("ctl00$ContentPlaceHolder1$btnGo", ("ctl00$ContentPlaceHolder1$ddlMonth", "February"), ("ctl00$ContentPlaceHolder1$ddlYear", "2017"));
+        // the report's title spans one column a row: the two sales are two rows (customer and item differ)
+        Assert.Matches("colspan=2 [^>]*>Tertiary Sales Report", page);
+    }
+
+    [Fact]
+    public async Task TransactionTableFindsTheDealersInvoicesInTheDates()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        var dist = MakeSales(tag, "2018-03-05", "2018-04-05");
+        using var browser = await OpenFromMenu("45.000", "1631.000", "TransactionTable.aspx");
+        var page = await browser.Post("btnSearch", ("txtDealerName", "063 Dealer " + tag), ("hdfDistributorid", dist), ("txtFromDate", "2018-03-01"), ("txtToDate", "2018-03-31"));
+        Assert.Contains("INVA" + tag, page);
+        Assert.Contains("05-Mar-2018", page);
+        Assert.DoesNotContain("INVB" + tag, page);
+        page = await browser.Post("btnSearch", ("txtDealerName", ""), ("hdfDistributorid", ""));
+        Assert.Contains("Please select dealer..!", page);
+    }
+
+    [Fact]
+    public async Task SampleDataDepletionSumsTheBrandsSalesOfTheMonth()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        string itemA = NewId(), itemB = NewId(), brand = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'BRAND', @N, @A)", ("@Id", brand), ("@N", "063 Brand " + tag), ("@A", "B063" + tag));
+        Run("INSERT INTO PItem (ItemId, Item, BrandAlias) VALUES (@A, 'I1', @B), (@C, 'I2', 'other')", ("@A", itemA), ("@B", "B063" + tag), ("@C", itemB));
+        MakeSales(tag, "2008-03-05", "2008-03-06", itemA, itemB);
+        try
+        {
+            using var browser = await OpenFromMenu("35.000", "1632.000", "SampleDataDepletion.aspx");
+            Assert.Contains("063 Brand " + tag, browser.Html);
+            var page = await browser.Post("btnDisplay", ("ddlBrand", "B063" + tag), ("ddlbToDateMonth", "Mar"), ("ddlbToDateYear", "2008"));
+            Assert.Contains("FOR THE MONTH OF Mar-2008", page);
+            Assert.Matches("<td>063 Dealer " + tag + "</td><td[^>]*>2[.0]*</td><td[^>]*>20[.0]*</td>", page);
+        }
+        finally
+        {
+            Run("DELETE FROM SubGroupMaster WHERE Id = @Id", ("@Id", brand));
+        }
+    }
+
+    [Fact]
+    public async Task SupplierLinkCSVRelinksTheSupplierAndPostsItToThePurchases()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        string dist = NewId(), oldSupplier = NewId(), newSupplier = NewId();
+        Run("INSERT INTO PSupplier (SupplierId, Supplier) VALUES (@O, 'old'), (@N, @Name)", ("@O", oldSupplier), ("@N", newSupplier), ("@Name", "063 Supplier " + tag));
+        var id = Run("INSERT INTO SupplierLink (Code, DistributorId, Name, TargetId) VALUES (@C, @D, 'S', @O); SELECT MAX(Id) FROM SupplierLink WHERE Code = @C",
+            ("@C", "S" + tag), ("@D", dist), ("@O", oldSupplier)).ToString();
+        Run("INSERT INTO Purchases (DistributorId, VoucherNumber, SupplierCode, SupplierId) VALUES (@D, @V, @C, @O)", ("@D", dist), ("@V", "P" + tag), ("@C", "S" + tag), ("@O", oldSupplier));
+        using var browser = await OpenFromMenu("30.000", "1633.000", "SupplierLinkCSV.aspx");
+        string Name(string id) => Regex.Match(browser.Html, "name=\"([^\"]*" + id + ")\"").Groups[1].Value;
+        var csv = $"Distributorid,Code,Targetid,UniqueId,TableName\n{dist},S{tag},{newSupplier},{id},SupplierLink\n{dist},S{tag},999999999999999,{id},SupplierLink\n";
+        var page = await browser.PostFiles(Name("btnImportExcel"), (Name("FileUpload1"), "link.csv", Encoding.ASCII.GetBytes(csv)));
+        Assert.Contains("File Upload Successfully. Below entries Has incorrect Data.", page);
+        Assert.Contains("TargetId not exists in Selsalix Master", page);
+        Assert.Equal(newSupplier, Run("SELECT TargetId FROM SupplierLink WHERE Id = @Id", ("@Id", id)));
+        Assert.Equal(newSupplier, Run("SELECT SupplierId FROM Purchases WHERE VoucherNumber = @V", ("@V", "P" + tag)));
+        Assert.Contains("Please select File for Upload", await browser.PostFiles(Name("btnImportExcel"), (Name("FileUpload1"), "", new byte[0])));
+    }
+
+    [Fact]
+    public async Task DistributorDivisionVerificationShowsTheDistributorsVerifiedDivision()
+    {
+        var tag = Random.Shared.Next(100000, 1000000).ToString();
+        string top = NewId(), area = NewId(), dist = NewId(), division = NewId(), item = NewId();
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @Top); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@Area, 'A', @Top + ',' + @Area);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@Dist, @Name, @Area, 1);" +
+            " INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Div, 'DIVISION', @DivName, @DivName);" +
+            " INSERT INTO PItem (ItemId, Item, DivisionId, Division, IsActive) VALUES (@Item, 'I', @Div, @DivName, 1);" +
+            " INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated, ValidatedFromDate) VALUES (@Dist, @Div, 1, '2019-06-01')",
+            ("@Top", top), ("@Area", area), ("@Dist", dist), ("@Name", "063 Dist " + tag), ("@Div", division), ("@DivName", "063 Division " + tag), ("@Item", item));
+        try
+        {
+            using var browser = await OpenFromMenu("20.000", "1634.000", "DistributorDivisionVerification.aspx");
+            Assert.Contains("063 Dist " + tag, browser.Html);
+            var page = await browser.Post("btnGo", ("ddlDistributor", dist), ("ddlDivision", division));
+            Assert.Contains("<td>063 Division " + tag + "</td>", page);
+            Assert.Contains("01-Jun-2019", page);
+        }
+        finally
+        {
+            Run("DELETE FROM SubGroupMaster WHERE Id = @Div; DELETE FROM UserAreaMapping WHERE UserAreaId = @Top", ("@Div", division), ("@Top", top));
+        }
+    }
+
+    [Fact]
+    public async Task SelsalixTemplatePostExecStatAddsTheTemplatesNextExecutable()
+    {
+        var template = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO SelsalixTemplatePostProcess (TemplateMasterId, Sequence, PostProcessExecutable) VALUES (@T, 1, 'prFirst063')", ("@T", template));
+        using var browser = await OpenFromMenu("60.000", "1635.000", "SelsalixTemplatePostExecStat.aspx");
+        Assert.Contains("Add: New", browser.Html);
+        var page = await browser.Open("SelsalixTemplatePostExecStat.aspx?id=" + template);
+        Assert.Contains("<td>prFirst063</td>", page);
+        Assert.Contains("value=\"2\"", page);  // the next sequence
+        page = await browser.Post("btnAddGrid", ("txtPostprocExec", "prSecond063"));
+        Assert.Contains("<td>prSecond063</td><td>2</td>", page);
+        Assert.Equal(2, Convert.ToInt32(Run("SELECT Sequence FROM SelsalixTemplatePostProcess WHERE TemplateMasterId = @T AND PostProcessExecutable = 'prSecond063'", ("@T", template))));
+    }
+}

@@ -355,7 +355,7 @@ namespace pridaTia
                     // included.
                     strDistributorID = "\"" + strDistributorID + "\"";
 
-                    using (cmd = new OdbcCommand("prMarketVolumePerformance", conn))
+                    using (cmd = new OdbcCommand("{call prMarketVolumePerformance(?, ?)}", conn))
                     {
                         cmd.CommandType = CommandType.StoredProcedure;
                         cmd.Parameters.Add(new OdbcParameter("@LoginId", OdbcType.VarChar)).Value = strLoginId;

@@ -1,11 +1,13 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="VolumePerformance" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.VolumePerformance" %>
+<%@ Register Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" TagPrefix="uc" TagName="RedirectToLogin" %>
 <!DOCTYPE html>
 <html>
 <head>
     <title>Volume Performance</title>
 </head>
 <body>
-    <form id="Form1" runat="server">
+    <form id="frmVolumePerformance" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:Label ID="lblState" runat="server" />
         <asp:DropDownList ID="ddlState" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlState_SelectedIndexChanged" />
         <asp:Label ID="lblDistributor" runat="server" Text="Distributor : " />

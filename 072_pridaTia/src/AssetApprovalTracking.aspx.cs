@@ -1653,7 +1653,7 @@ namespace pridaTia
         public string GetNextAproverId(string strSerialNo, string strCustomerId)
         {
             strApproverId = string.Empty;
-            strNextSerialNo = string.Empty;
+            string strNextSerialNo = string.Empty;
             NextProcessFlowDetailsID = string.Empty;
             strApprovalWhereClause = string.Empty;
 

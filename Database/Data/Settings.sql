@@ -70,3 +70,5 @@ INSERT INTO Settings (Id, Name) VALUES ('MAILREPORTS', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('CRITERIAENGINE', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('LinkingInProcess', '0')
 INSERT INTO Settings (Id, Name) VALUES ('IsMultiClient', 'false')
+-- Asset Approval Tracking's attachments (the file name is appended).
+INSERT INTO Settings (Id, Name) VALUES ('AssetApprovalFilePath', 'AssetApproval/')

@@ -68,7 +68,7 @@ public class Part072Tests
             ("txtSubject", "072 Cooler " + tag), ("txtProposerRemark", "A cooler for the counter"));
         var page = await browser.Post("btnPendingAction");
         Assert.Contains(party + " (" + city + ")", page);
-        Assert.Contains("&quot;072 Cooler " + tag + "&quot;", page);
+        Assert.Contains("\"072 Cooler " + tag + "\"", page);
         // The first approval records step 2 and hands it on to step 3's approver; the second, the last step, approves it.
         page = await Approve(browser, page, party, "Fine by region");
         page = await Approve(browser, page, party, "Fine by head office");

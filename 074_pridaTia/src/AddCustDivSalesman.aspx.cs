@@ -111,7 +111,7 @@ namespace pridaTia
 			//Fetch connectionstring from web.config 
 			connectionString = ConfigurationManager.AppSettings["ConnectionString"];
 			//initialize variable
-			Option = Session["Option"].ToString();
+			Option = Convert.ToString(Session["Option"]);
 			strLoginId = (string)Session["LoginId"];
 			String strAreaId = (string)Session["UserAreaID"];
 			exp.WriteToLog("strAreaId", strAreaId);
@@ -314,7 +314,7 @@ namespace pridaTia
 			int i = 0;
 			lblInsertMessage.Text = "";
 			lblErrorMsg.Text = "";
-			Option = Session["Option"].ToString();
+			Option = Convert.ToString(Session["Option"]);
 			Session["ErrorLocation"] = "Error in AddCustDivSalesman.aspx.cs:In GetItems()";
 			Session["ErrorPosition"] = "Before Select Query";
 			try

@@ -3,5 +3,6 @@ CREATE TABLE CustomerDivisionSalesman (
     DivisionId varchar(15) NULL,
     UserId varchar(15) NULL,
     Salesman varchar(100) NULL,
-    ParentIdList varchar(1000) NULL
+    ParentIdList varchar(1000) NULL,
+    FromDate datetime NULL
 )

@@ -73,8 +73,8 @@ public class Part075Tests
 
         (string, string)[] form = { ("ddlUserList", salesman), ("txtAreaID", root), ("txtAreaName", tag + " Zone"), ("ddlMonth", "6"), ("ddlYear", "2024-2025") };
         page = await browser.Post("btnDisplay", form);
-        // By state: north 100 planned, 80 achieved (80%); south 50, 60 (120%); in all 150 and 140 (93.33%).
-        Assert.Matches(Cells("P075 " + salesman.Substring(8) + " North", "100.00", "80.00", "-20.00", "80.00"), page);
+        // By state: north 100 planned, 90 achieved (Soap 80, Oil 10: 90%); south 50, 60 (120%); in all 150 and 150.
+        Assert.Matches(Cells("P075 " + salesman.Substring(8) + " North", "100.00", "90.00", "-10.00", "90.00"), page);
         Assert.Matches(Cells("P075 " + salesman.Substring(8) + " South", "50.00", "60.00", "10.00", "120.00"), page);
         Assert.Matches(Cells("Total", "150.00", "150.00", "0.00", "100.00"), page);
         // By brand: Oil unplanned 10; Soap 150 against 140. By sale type: planned 140, unplanned 10.

@@ -64,7 +64,7 @@ BEGIN
           SELECT 1, 'TOTAL', SUM(PlanQty), SUM(AchQty) FROM #PlanRows HAVING COUNT(*) > 0) r
     ORDER BY Seq, Name
 
-    SELECT SaleType AS [SALE TYPE], CAST(AchQty AS numeric(18, 2)) AS ACHIEVEMENT
+    SELECT SaleType AS [SALE TYPE], CAST(SUM(AchQty) AS numeric(18, 2)) AS ACHIEVEMENT
     FROM (SELECT CASE WHEN EXISTS (SELECT 1 FROM #PlanRows t WHERE t.CustomerId = p.CustomerId AND t.BrandId = p.BrandId AND t.PlanQty <> 0)
                       THEN 'PLANNED' ELSE 'UNPLANNED' END AS SaleType, p.AchQty
           FROM #PlanRows p WHERE p.AchQty <> 0) s

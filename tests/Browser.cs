@@ -141,5 +141,12 @@ public class Browser : IDisposable
         return await PostFiles(button, files);
     }
 
+    // As PostFiles with no file, choosing several options of a multiple-selection list (a field each, as a browser sends them).
+    public async Task<string> PostSelected(string button, string list, params string[] options)
+    {
+        foreach (var option in options) Html += $"<input type=\"hidden\" name=\"{list}\" value=\"{WebUtility.HtmlEncode(option)}\">";
+        return await PostFiles(button);
+    }
+
     public void Dispose() => http.Dispose();
 }

@@ -299,7 +299,7 @@ using CLImport;
 		#region Events
 		/// <summary>
 		/// Fills the item list from the DASHBOARD rows for this user and report, in SERIALNO order.
-		/// Column 2 is the item number: rows 0 and 1 also store the graph type and report title in
+		/// Column 3 (SERIALNO) is the item number: rows 0 and 1 also store the graph type and report title in
 		/// the session, which the chart handlers later read.
 		/// </summary>
 		private void ExcelToCmb()
@@ -320,15 +320,15 @@ using CLImport;
 				ListItem li;
 				foreach(DataRow dr in dt.Rows)
 				{
-					if(int.Parse(dr[2].ToString())==0)
+					if(int.Parse(dr[3].ToString())==0)
 					
-						Session["graphType"]=dr[5].ToString();
-					if(int.Parse(dr[2].ToString())==1)
-						Session["reportTitle"]=dr[5].ToString();
+						Session["graphType"]=dr[6].ToString();
+					if(int.Parse(dr[3].ToString())==1)
+						Session["reportTitle"]=dr[6].ToString();
 
 					li=new ListItem();
-					li.Text=dr[3].ToString();;
-					li.Value=dr[2].ToString();
+					li.Text=dr[4].ToString();;
+					li.Value=dr[3].ToString();
 					lstItems.Items.Add(li);
 				}
 				// Drops the first row's entry from the list, so the item with the lowest SERIALNO

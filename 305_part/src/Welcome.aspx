@@ -51,6 +51,7 @@
         <asp:Image ID="imgDashBoard" runat="server" Visible="false" />
         <asp:DataGrid ID="dgReportGrid" runat="server" />
         <div id="thumbNail" runat="server"></div>
+        <script type="text/javascript">function CallChartFunction(id) { window.open('ShowChart.aspx?Id=' + id); }</script>
     </form>
 </body>
 </html>

@@ -62,7 +62,7 @@ namespace pridaTia
                     // Passing false together with CompleteRequest ends the request without the
                     // thread abort that Response.Redirect(url) would raise inside this try block.
                     Response.Redirect("Menu.aspx", false);
-                    ApplicationInstance.CompleteRequest();
+                    Context.ApplicationInstance.CompleteRequest();
                 }
                 conUrl.Close();
                 exp.WriteToLog("TemplateImporting.aspx.cs :Page Load ", "");

@@ -1,0 +1,4 @@
+CREATE TABLE TemplateUploading (
+    TemplateMasterId int NOT NULL,
+    UploadDate datetime NOT NULL
+)

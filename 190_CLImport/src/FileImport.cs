@@ -114,6 +114,22 @@ namespace CLImport
             ImportINFile(connectionstring, Selection, user);
         }
 
+        // The date formats the callers set: the server's (Settings' DateFormat) and the distributor's (DistributorFileTypeSettings').
+        public string strServerdateFormat = "";
+        public string strDistDateFormat = "";
+
+        // One distributor's files (COMPANYALIAS_<ERPCode>_<type>.*) are imported line by line by AltaTec's import;
+        // the rows that failed come back (FileName, Error). The bulk-insert variant imports as of the date given.
+        public DataTable ImportADFile_NewBulkInsert(string connectionstring, string DistributorId, string ERPCode, DateTime dtTodayDate)
+        {
+            return new AltaTec.AltaTecClass(dtTodayDate).ImportADFile_New(connectionstring, DistributorId, ERPCode, dtTodayDate);
+        }
+
+        public DataTable ImportADFile_New_OldImport(string connectionstring, string DistributorId, string ERPCode)
+        {
+            return ImportADFile_NewBulkInsert(connectionstring, DistributorId, ERPCode, DateTime.Today);
+        }
+
         // "Linking All Transactions": the linked documents of every type (IN, DN, OT) are posted.
         public void TorrarixUpdateSales(string connectionstring, string Selection, string user)
         {

@@ -70,3 +70,8 @@ INSERT INTO Settings (Id, Name) VALUES ('MAILREPORTS', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('CRITERIAENGINE', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('LinkingInProcess', '0')
 INSERT INTO Settings (Id, Name) VALUES ('IsMultiClient', 'false')
+-- AltaTec's import (ImportOneDsitributor): the folder of the distributors' inspected files (COMPANYALIAS_<ERPCode>_<type>.*)
+-- and the one their imported files are moved to. The code appends '\' and file names: Mono reads such a relative path
+-- only when it starts with './'.
+INSERT INTO Settings (Id, Name) VALUES ('InspectedFilePath', './Inspected')
+INSERT INTO Settings (Id, Name) VALUES ('OLDBackUpTxtPath', './OldBackup')

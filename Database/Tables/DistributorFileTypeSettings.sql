@@ -2,5 +2,8 @@
 CREATE TABLE DistributorFileTypeSettings (
     DistributorId varchar(15) NOT NULL,
     IsDifferentialImport bit NULL,
-    DiffCutOffDate datetime NULL
+    DiffCutOffDate datetime NULL,
+    -- Its files' type (FileTypeMaster's Id: CSV, Text …) and the date format of their dates (a .NET format, dd/MM/yyyy).
+    FileType int NULL,
+    DateFormat varchar(20) NULL
 )

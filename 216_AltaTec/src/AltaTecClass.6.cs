@@ -398,7 +398,7 @@ namespace AltaTec
                     // Reads the file type (CSV or fixed width) and the date format for this
                     // distributor. This is run again for every file even though the distributor
                     // does not change inside the loop.
-                    OdbcDataAdapter oDA = new OdbcDataAdapter("SELECT B.NAME,A.DateFormat FROM DistributorFileTypeSettings A, FileTypeMaster B WHERE A.FileType = B.ID AND DISTRIBUTORID=?", objConnection);
+                    OdbcDataAdapter oDA = new OdbcDataAdapter("SELECT B.NAME,A.DateFormat FROM DistributorFileTypeSettings A, FileTypeMaster B WHERE A.FileType = B.ID AND A.DISTRIBUTORID=?", objConnection);
                     oDA.SelectCommand.Parameters.AddWithValue("?", Load);
                     oDA.Fill(dsFileType);
 

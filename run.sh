@@ -34,6 +34,10 @@ wait_port() {  # host port seconds
 start() {
   build
   mkdir -p "$RUN"
+  # Pages make folders from paths that end in '\' (REPORTPATH 'Reports\', IMPORTPATH + '\Log\'): on Linux the name keeps
+  # the backslash (the files inside are mapped to Reports/ and Import/Log/), and fastcgi-mono-server4 crashes on its
+  # first request while such a folder stands in site/.
+  find site -maxdepth 1 -type d -name '*\\*' -exec rm -rf {} +
   export ODBCSYSINI; ODBCSYSINI=$(bash stubs/sqlserver/odbc-setup.sh "$RUN")
   sed -i "s/,1433;/,$SQL_PORT;/; s/Port=1433;/Port=$SQL_PORT;/" site/web.config site/portal/web.config
   nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"

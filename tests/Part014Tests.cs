@@ -155,42 +155,4 @@ public class Part014Tests
         using var browser = await Screen("10.000", "1144.000", "ClientwiseClassificationSequence.aspx");
         Assert.Contains("Please select Classification", await browser.Post("btnUpdate"));
     }
-
-    // A salesman under admin with two customers in one area, one of them billed twice this month: the current month
-    // of the current financial year (the page's defaults) shows two working days and one of two outlets billed.
-    [Fact]
-    public async Task SelsalixMiniSalesmanWorkingScoreCardsShowsTheSalesmansDaysBeatsAndCoverage()
-    {
-        Levels();
-        var tag = "014W" + Tag();
-        string salesman = NewId(), area = NewId(), billed = NewId(), idle = NewId(), division = NewId();
-        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", salesman), ("@Name", tag + " Salesman"));
-        Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@U, @P)", ("@U", salesman), ("@P", Admin));
-        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@A, @AN, @R, @RN)", ("@A", area), ("@AN", tag + " Beat"), ("@R", NewId()), ("@RN", tag + " Region"));
-        foreach (var customer in new[] { billed, idle })
-        {
-            Run("INSERT INTO PCustomer (CustomerId, Party, AreaId) VALUES (@C, @Name, @A)", ("@C", customer), ("@Name", tag + " Outlet"), ("@A", area));
-            Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@C, @D, @U)", ("@C", customer), ("@D", division), ("@U", salesman));
-        }
-        var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
-        foreach (var day in new[] { month, month.AddDays(1) })
-            Run("INSERT INTO Sales (CustomerId, VoucherNumber, VoucherDate, SaleQuantity) VALUES (@C, @V, @D, 5)", ("@C", billed), ("@V", NewId()), ("@D", day));
-        using var browser = await Screen("35.000", "1145.000", "SelsalixMiniSalesmanWorkingScoreCards.aspx");
-        Assert.Contains($"<option value=\"{salesman}\">{tag} Salesman</option>", browser.Html);
-        var page = await browser.Post("btnGo", ("ddlSalesman", salesman));
-        string Part(string id) => System.Text.RegularExpressions.Regex.Match(page, "<div id=\"" + id + "\">(.*?)</div>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
-        Assert.Contains($"<td>{month:yyyy-MM-dd}</td>", Part("attendance"));
-        Assert.Contains($"<td>{month.AddDays(1):yyyy-MM-dd}</td>", Part("attendance"));
-        Assert.Contains($"<td>{tag} Beat</td><td>2</td><td>1</td><td>2</td>", Part("beatDetails"));
-        Assert.Contains("<td>Working Days</td><td>2</td>", Part("scoreCard"));
-        Assert.Matches("<td>Outlets Billed</td><td>1</td><td>2</td><td>50(\\.0+)?</td>", Part("scoreCard"));
-    }
-
-    [Fact]
-    public async Task SelsalixMiniSalesmanWorkingScoreCardsAsksForASalesman()
-    {
-        Levels();
-        using var browser = await Screen("35.000", "1145.000", "SelsalixMiniSalesmanWorkingScoreCards.aspx");
-        Assert.Contains("id=\"lblErrorMsg\">Select Salesman", await browser.Post("btnGo"));
-    }
 }

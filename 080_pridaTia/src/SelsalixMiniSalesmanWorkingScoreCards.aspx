@@ -1,0 +1,28 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.SelsalixMiniSalesmanWorkingScoreCards" %>
+<%@ Register TagPrefix="uc" TagName="RedirectToLogin" Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <title>Executive Working Score Card</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
+        <asp:DropDownList ID="ddlState" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlState_SelectedIndexChanged" />
+        <asp:DropDownList ID="ddlCity" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlCity_SelectedIndexChanged" />
+        <asp:DropDownList ID="ddlSalesman" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlSalesman_SelectedIndexChanged" />
+        <asp:DropDownList ID="ddlCustomerClass" runat="server" />
+        <asp:DropDownList ID="ddlFyear" runat="server" />
+        <asp:DropDownList ID="ddlPeriod" runat="server" />
+        <asp:Button ID="btnGo" runat="server" Text="Go" OnClick="btnGo_Click" />
+        <asp:ImageButton ID="btnExport" runat="server" AlternateText="Export" OnClick="btnExport_Click" />
+        <asp:Button ID="btnClear" runat="server" Text="Clear" OnClick="btnClear_Click" />
+        <asp:Label ID="lblErrorMsg" runat="server" Visible="false" />
+        <asp:Label ID="lblTotalUniverse" runat="server" />
+        <asp:Label ID="lblTotalWeightage" runat="server" />
+        <div id="attendance"><asp:Label ID="lblAttendance" runat="server" /></div>
+        <div id="beatDetails"><asp:Label ID="lblBeatDetails" runat="server" /></div>
+        <div id="scoreCard"><asp:Label ID="lblReport" runat="server" /></div>
+    </form>
+</body>
+</html>

@@ -1,0 +1,86 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 080's SelsalixMiniSalesmanWorkingScoreCards (pridaTia), opened from the menu (Reports, row 1145, which came
+// with 014's copy of the page). No page in the build makes the salesmen, customers and bills it reads, so the tests
+// write them to the database stand-in.
+public class Part080Tests
+{
+    const string Admin = "000000000000001";
+
+    static object Run(string sql, params (string Name, object Value)[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
+        return cmd.ExecuteScalar();
+    }
+
+    static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    // The region and area levels (Database/Data/AreaLevelSequence.sql) back at SeqNo 2 and 4, where the page looks
+    // them up: other tests add levels and move them (AreaLevelDetails).
+    static void Levels()
+    {
+        Run("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo IN (2, 4) AND LevelId NOT IN ('0000000002', '0000000004')");
+        Run("UPDATE AreaLevelSequence SET SeqNo = CAST(LevelId AS int) WHERE LevelId IN ('0000000002', '0000000004')");
+    }
+
+    // Logs in as admin and opens the screen from the Reports tile on the menu.
+    static async Task<Browser> Screen()
+    {
+        const string url = "SelsalixMiniSalesmanWorkingScoreCards.aspx";
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-35.000");
+        Assert.Contains("go('" + url + "')", await browser.Post("Btn-1145.000"));
+        await browser.Open(url);
+        return browser;
+    }
+
+    // A salesman under admin with two customers in one area, one of them billed twice this month: the current month
+    // of the current financial year (the page's defaults) shows two working days and one of two outlets billed.
+    [Fact]
+    public async Task SelsalixMiniSalesmanWorkingScoreCardsShowsTheSalesmansDaysBeatsAndCoverage()
+    {
+        Levels();
+        var tag = "080W" + Tag();
+        string salesman = NewId(), area = NewId(), billed = NewId(), idle = NewId(), division = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", salesman), ("@Name", tag + " Salesman"));
+        Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@U, @P)", ("@U", salesman), ("@P", Admin));
+        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@A, @AN, @R, @RN)", ("@A", area), ("@AN", tag + " Beat"), ("@R", NewId()), ("@RN", tag + " Region"));
+        foreach (var customer in new[] { billed, idle })
+        {
+            Run("INSERT INTO PCustomer (CustomerId, Party, AreaId) VALUES (@C, @Name, @A)", ("@C", customer), ("@Name", tag + " Outlet"), ("@A", area));
+            Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@C, @D, @U)", ("@C", customer), ("@D", division), ("@U", salesman));
+        }
+        var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+        foreach (var day in new[] { month, month.AddDays(1) })
+            Run("INSERT INTO Sales (CustomerId, VoucherNumber, VoucherDate, SaleQuantity) VALUES (@C, @V, @D, 5)", ("@C", billed), ("@V", NewId()), ("@D", day));
+        using var browser = await Screen();
+        Assert.Contains($"<option value=\"{salesman}\">{tag} Salesman</option>", browser.Html);
+        var page = await browser.Post("btnGo", ("ddlSalesman", salesman));
+        string Part(string id) => System.Text.RegularExpressions.Regex.Match(page, "<div id=\"" + id + "\">(.*?)</div>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+        Assert.Contains($"<td>{month:yyyy-MM-dd}</td>", Part("attendance"));
+        Assert.Contains($"<td>{month.AddDays(1):yyyy-MM-dd}</td>", Part("attendance"));
+        Assert.Contains($"<td>{tag} Beat</td><td>2</td><td>1</td><td>2</td>", Part("beatDetails"));
+        Assert.Contains("<td>Working Days</td><td>2</td>", Part("scoreCard"));
+        Assert.Matches("<td>Outlets Billed</td><td>1</td><td>2</td><td>50(\\.0+)?</td>", Part("scoreCard"));
+    }
+
+    [Fact]
+    public async Task SelsalixMiniSalesmanWorkingScoreCardsAsksForASalesman()
+    {
+        Levels();
+        using var browser = await Screen();
+        Assert.Contains("id=\"lblErrorMsg\">Select Salesman", await browser.Post("btnGo"));
+    }
+}

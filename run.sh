@@ -13,6 +13,7 @@ SQL_PORT=${SQL_PORT:-1433}  # the SQL Server stand-in's; web.config names 1433, 
 PROCLAIMZ_PORT=${PROCLAIMZ_PORT:-8095}  # the claims service stand-in's (stubs/proclaimz); web.config names 8095
 export SMILESERVICE_PORT=${SMILESERVICE_PORT:-$((PROCLAIMZ_PORT + 1000))}  # the service-request desk stand-in's (stubs/smileservice); SETTINGS' SmileServiceApiURL names 9095
 export ORDERSERVICE_PORT=${ORDERSERVICE_PORT:-$((PROCLAIMZ_PORT + 2000))}  # the order service stand-in's (stubs/orderservice); web.config's TorrarixApiUrl names 10095
+export ASSETSERVICE_PORT=${ASSETSERVICE_PORT:-$((PROCLAIMZ_PORT + 3000))}  # the asset service stand-in's (stubs/assetservice); web.config's SelsalixApiUrl names 11095
 RUN=$ROOT/site/.run
 export MONO_IOMAP=all
 
@@ -23,6 +24,7 @@ build() {
   dotnet build stubs/proclaimz -c Release -nologo -v q -o "$ROOT/site/.proclaimz"
   dotnet build stubs/smileservice -c Release -nologo -v q -o "$ROOT/site/.smileservice"
   dotnet build stubs/orderservice -c Release -nologo -v q -o "$ROOT/site/.orderservice"
+  dotnet build stubs/assetservice -c Release -nologo -v q -o "$ROOT/site/.assetservice"
   dotnet build 161_JALTELIO/JALTELIO.csproj -c Release -nologo -v q  # the MVC portal, laid out in site/portal/
 }
 
@@ -50,6 +52,10 @@ start() {
   export ORDERSERVICE_DATA=${ORDERSERVICE_DATA:-$RUN/orderservice}
   nohup dotnet site/.orderservice/orderservice.dll "$ORDERSERVICE_PORT" > "$RUN/orderservice.log" 2>&1 & echo $! > "$RUN/orderservice.pid"
   wait_port 127.0.0.1 "$ORDERSERVICE_PORT" 30
+  sed -i "s#127.0.0.1:11095/#127.0.0.1:$ASSETSERVICE_PORT/#" site/web.config
+  export ASSETSERVICE_DATA=${ASSETSERVICE_DATA:-$RUN/assetservice}
+  nohup dotnet site/.assetservice/assetservice.dll "$ASSETSERVICE_PORT" > "$RUN/assetservice.log" 2>&1 & echo $! > "$RUN/assetservice.pid"
+  wait_port 127.0.0.1 "$ASSETSERVICE_PORT" 30
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
@@ -61,7 +67,7 @@ start() {
 
 stop() {
   [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null || true
-  for p in fastcgi sqlserver proclaimz smileservice orderservice; do
+  for p in fastcgi sqlserver proclaimz smileservice orderservice assetservice; do
     [ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true
     rm -f "$RUN/$p.pid"
   done
@@ -77,6 +83,7 @@ case "${1:-}" in
     export PROCLAIMZ_DATA=$RUN/test-proclaimz; rm -rf "$PROCLAIMZ_DATA"
     export SMILESERVICE_DATA=$RUN/test-smileservice; rm -rf "$SMILESERVICE_DATA"
     export ORDERSERVICE_DATA=$RUN/test-orderservice; rm -rf "$ORDERSERVICE_DATA"
+    export ASSETSERVICE_DATA=$RUN/test-assetservice; rm -rf "$ASSETSERVICE_DATA"
     stop; trap stop EXIT
     start
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo | tee "$RUN/test.log"

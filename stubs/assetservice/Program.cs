@@ -1,0 +1,108 @@
+// Stand-in for the asset service, an outside server that 063's Asset360 reaches at the SelsalixApiUrl setting. It holds
+// one JSON file an asset in its data folder (ASSETSERVICE_DATA), assets/<AssetId>.json, put there by the asset register:
+//   {"Type":…, "Number":…, <the asset's other details, in order>,
+//    "Allocations":[{"Customer":…, "CustomerId":…, "ContractId":…, "From":"yyyy-MM-dd", "To":"yyyy-MM-dd" or absent, "Attachment":true|false}],
+//    "Sales":[{"Date":"yyyy-MM-dd", "Amount":n}]}   (the sales of the outlets the asset stands in)
+// and answers, as JSON arrays of flat rows:
+//   GET getAssetDetails?AssetId=     the asset's details, with the outlet it stands in now (the allocation with the
+//                                    latest start) as "Allocated To" and "Allocated Date"
+//   GET getAssetAllocationHistory?Id=  its allocations in order of start: Sr No, Allocated To, Allocated Date,
+//                                    Terminated Date, Attachment, CustomerId, ContractId
+//   GET getSales?AssetId=            its sales summed by month: one row a year and month, name (the year), x (Jan…), y
+// 404 for an asset it does not hold.
+// Usage: dotnet assetservice.dll [port]   (ASSETSERVICE_PORT, 11095; ASSETSERVICE_DATA, ./assetservice-data)
+using System.Globalization;
+using System.Net;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("ASSETSERVICE_PORT") ?? "11095";
+var data = Environment.GetEnvironmentVariable("ASSETSERVICE_DATA") ?? Path.GetFullPath("assetservice-data");
+var json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+var listener = new HttpListener();
+listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+listener.Start();
+Console.WriteLine($"asset service stand-in on 127.0.0.1:{port}, data in {data}");
+while (true)
+{
+    var context = await listener.GetContextAsync();
+    _ = Task.Run(() => Answer(context));
+}
+
+void Answer(HttpListenerContext context)
+{
+    int status = 200;
+    string body;
+    try
+    {
+        var route = context.Request.Url.AbsolutePath.Trim('/').Split('/').Last().ToLowerInvariant();
+        var query = context.Request.QueryString;
+        var asset = Asset(route == "getassetallocationhistory" ? query["Id"] : query["AssetId"]);
+        if (asset == null) { status = 404; body = "[]"; }
+        else if (route == "getassetdetails") body = Details(asset);
+        else if (route == "getassetallocationhistory") body = History(asset);
+        else if (route == "getsales") body = Sales(asset);
+        else { status = 404; body = "[]"; }
+    }
+    catch (Exception ex) { status = 500; body = JsonSerializer.Serialize(new { error = ex.Message }); }
+    var bytes = Encoding.UTF8.GetBytes(body);
+    context.Response.StatusCode = status;
+    context.Response.ContentType = "application/json; charset=utf-8";
+    context.Response.OutputStream.Write(bytes);
+    context.Response.Close();
+}
+
+JsonObject Asset(string id)
+{
+    var file = Path.Combine(data, "assets", Path.GetFileName(id ?? "") + ".json");
+    if (string.IsNullOrEmpty(id) || !File.Exists(file)) return null;
+    var asset = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+    asset["Id"] = id;
+    return asset;
+}
+
+IEnumerable<JsonObject> Allocations(JsonObject asset) =>
+    (asset["Allocations"]?.AsArray() ?? []).Select(a => a.AsObject()).OrderBy(a => (string)a["From"], StringComparer.Ordinal);
+
+string Text(JsonNode node) => node == null ? "" : node.GetValueKind() == JsonValueKind.String ? (string)node : node.ToJsonString();
+
+string Details(JsonObject asset)
+{
+    var row = new JsonObject { ["Id"] = Text(asset["Id"]) };
+    foreach (var (key, value) in asset)
+        if (key != "Id" && key != "Allocations" && key != "Sales") row[key] = Text(value);
+    var now = Allocations(asset).LastOrDefault();
+    row["Allocated To"] = now == null ? "" : Text(now["Customer"]);
+    row["Allocated Date"] = now == null ? "" : Text(now["From"]);
+    return new JsonArray(row).ToJsonString(json);
+}
+
+string History(JsonObject asset)
+{
+    var rows = new JsonArray();
+    foreach (var a in Allocations(asset))
+        rows.Add(new JsonObject
+        {
+            ["Sr No"] = (rows.Count + 1).ToString(), ["Allocated To"] = Text(a["Customer"]), ["Allocated Date"] = Text(a["From"]),
+            ["Terminated Date"] = Text(a["To"]), ["Attachment"] = Text(a["Attachment"]).ToLowerInvariant() == "true" ? "true" : "false",
+            ["CustomerId"] = Text(a["CustomerId"]), ["ContractId"] = Text(a["ContractId"])
+        });
+    return rows.ToJsonString(json);
+}
+
+string Sales(JsonObject asset)
+{
+    var months = (asset["Sales"]?.AsArray() ?? [])
+        .Select(s => (Date: DateTime.ParseExact(Text(s["Date"]), "yyyy-MM-dd", CultureInfo.InvariantCulture), Amount: decimal.Parse(Text(s["Amount"]), CultureInfo.InvariantCulture)))
+        .GroupBy(s => (s.Date.Year, s.Date.Month)).OrderBy(g => g.Key);
+    var rows = new JsonArray();
+    foreach (var m in months)
+        rows.Add(new JsonObject
+        {
+            ["name"] = m.Key.Year.ToString(), ["x"] = CultureInfo.InvariantCulture.DateTimeFormat.GetAbbreviatedMonthName(m.Key.Month),
+            ["y"] = m.Sum(s => s.Amount)
+        });
+    return rows.ToJsonString(json);
+}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
@@ -57,6 +58,8 @@ public class Part063bTests
             Assert.Contains("Access rights saved successfully.", page);
             Assert.Equal(3, Convert.ToInt32(Run("SELECT COUNT(*) FROM ControlAccessRights WHERE UserId = @U AND ControlId IN (1630, 35, 1)", ("@U", user))));
             Assert.Equal(3, Convert.ToInt32(Run("SELECT COUNT(*) FROM ControlAccessRights WHERE UserId = @U", ("@U", user))));
+            page = await browser.Post("btnGo", ("cmbAccessFor", "All"), ("ddlUser", user));  // the screens the user may open: the report and the main menu
+            Assert.Equal(2, Regex.Matches(page, "<input[^>]*chkbox\"[^>]*>").Count(m => m.Value.Contains("checked")));
         }
         finally
         {

@@ -368,7 +368,7 @@ public class MenuAccessRights : System.Web.UI.Page, IRequiresSessionState
                     oDS.Tables["CONTROLMASTER"].Rows[i]["IsFavoriteMenu"] = 0;
                     oDS.Tables["CONTROLMASTER"].Rows[i]["Selected"] = 0;
                 }
-                for (int j = 0; j < oDS.Tables["CONTROLACCESSRIGHTS"].Rows.Count - 1; j++)
+                for (int j = 0; j < oDS.Tables["CONTROLACCESSRIGHTS"].Rows.Count; j++)
                 {
                     for (int i = 0; i <= oDS.Tables["CONTROLMASTER"].Rows.Count - 1; i++)
                     {

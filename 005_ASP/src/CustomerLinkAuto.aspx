@@ -39,7 +39,7 @@
         <asp:Label ID="lblTable" runat="server" />
         <asp:Label ID="Label1" runat="server" />
         <div id="divCustLogDetails"></div>
-        <asp:Button ID="btnVerify" runat="server" Text="Verify" />
+        <asp:Button ID="btnVerify" runat="server" Text="Verify" OnClientClick="window.open('CustomerLinkAndLogMappingAuto.aspx'); return false;" />
     </form>
 </body>
 </html>

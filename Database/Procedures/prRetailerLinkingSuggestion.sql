@@ -18,9 +18,9 @@ BEGIN
            c.Party AS [Selsalix_Party Name], g.Name AS [Customer Log_Party Name], g.Address AS [Customer Log_Address],
            g.LicenceType AS [Customer Log_Licence Type], g.LicenceNumber AS [Customer Log_Licence No],
            CONVERT(varchar(11), g.FromDate, 106) AS [Customer Log_From Date], CONVERT(varchar(11), g.ToDate, 106) AS [Customer Log_To Date],
-           g.TargetId AS [Customer Log_TargetId], d.Distributor AS [Link_Distributor], l.DistributorId AS [Link_DistributorID],
-           l.Code AS [Link_CustomerCode], l.Name AS [Link_Party Name], l.Address AS [Link_Address], '' AS [Link_Insert Date],
-           l.Id AS [Link_SrNo],
+           g.TargetId AS [Customer Log_TargetId], d.Distributor AS [Customer Link_Distributor], l.DistributorId AS [Customer Link_DistributorID],
+           l.Code AS [Customer Link_CustomerCode], l.Name AS [Customer Link_Party Name], l.Address AS [Customer Link_Address], '' AS [Customer Link_Insert Date],
+           l.Id AS [Customer Link_SrNo],
            CASE WHEN ISNULL(l.LicenceNo, '') <> '' AND l.LicenceNo = g.LicenceNumber
                 THEN CASE WHEN l.Name = g.Name THEN 100 ELSE 70 END ELSE 50 END AS [Match %]
     INTO #Suggestions

@@ -297,6 +297,7 @@ partial class Session
                     Raw("CREATE VIEW " + Tr.Q(name) + (v.Columns.Count > 0 ? "(" + string.Join(", ", v.Columns.Select(x => Tr.Q(x.Value))) + ")" : "") + " AS " + sql);
                     break;
                 }
+            case CreateTypeTableStatement t: Define(t.Name.BaseIdentifier.Value, "TT", t); break;
             case ProcedureStatementBody p when p is CreateProcedureStatement or AlterProcedureStatement or CreateOrAlterProcedureStatement:
                 Define(p.ProcedureReference.Name.BaseIdentifier.Value, "P", p); break;
             case FunctionStatementBody fn:
@@ -626,6 +627,18 @@ partial class Session
             var pp = p.Parameters[i]; var pn = pp.VariableName.Value; var type = Tr.TypeText(pp.DataType);
             int k = args.FindIndex(a => a.Name != null && a.Name.Equals(pn, StringComparison.OrdinalIgnoreCase));
             if (k < 0 && i < args.Count && args[i].Name == null) k = i;
+            if (k >= 0 && args[k].Value is Tvp tvp && pp.DataType is UserDataTypeReference ut && Obj(ut.Name.BaseIdentifier.Value)?.Def is CreateTypeTableStatement tt)
+            {   // a table-valued parameter: a table variable of the type's columns, filled with the rows sent
+                var tv = f.NewTableVar(pn); Raw(new Tr(this, f).CreateTable(tv, tt.Definition, true));
+                foreach (var row in tvp.Rows)
+                {
+                    using var c = Db.CreateCommand(); var names = tt.Definition.ColumnDefinitions.Take(row.Length).Select(cd => Tr.Q(cd.ColumnIdentifier.Value)).ToList();
+                    c.CommandText = "INSERT INTO " + Tr.Q(tv) + " (" + string.Join(", ", names) + ") VALUES (" + string.Join(", ", names.Select((_, j) => "@v" + j)) + ")";
+                    for (int j = 0; j < names.Count; j++) c.Parameters.AddWithValue("@v" + j, row[j] ?? DBNull.Value);
+                    c.ExecuteNonQuery();
+                }
+                continue;
+            }
             object v;
             if (k >= 0 && args[k].Value is not DBNull) v = args[k].Value;
             else if (pp.Value != null) v = Eval(pp.Value, f);

@@ -24,6 +24,7 @@ class Col
 }
 
 class Param { public string Name, Type; public object Value; public bool Output; }
+class Tvp { public List<object[]> Rows = new(); } // a table-valued parameter's rows, its columns in the type's order
 
 class Tds
 {
@@ -246,6 +247,30 @@ class Tds
                     len = BitConverter.ToInt32(b, p); p += 4; if (len == -1) return null;
                     var data = b[p..(p + len)]; p += len;
                     return t == 0x22 ? data : t == 0x63 ? Encoding.Unicode.GetString(data) : Encoding.Latin1.GetString(data);
+                }
+            case 0xF3:
+                {   // table-valued parameter: the type's three names, the columns' TYPE_INFO, optional tokens, then the rows
+                    for (int i = 0; i < 3; i++) p += 1 + b[p] * 2;
+                    int n = BitConverter.ToUInt16(b, p); p += 2; var infos = new List<byte[]>(); type = "table";
+                    for (int i = 0; i < (n == 0xFFFF ? 0 : n); i++)
+                    {
+                        p += 6; int tt = b[p], il = tt switch { 0x26 or 0x68 or 0x6D or 0x6F or 0x6E or 0x24 or 0x29 or 0x2A or 0x2B => 2, 0x6A or 0x6C => 4,
+                            0xE7 or 0xA7 or 0xAF or 0xEF => 8, 0xA5 or 0xAD => 3, 0x63 or 0x23 => 10, 0x22 => 5, 0xF1 => 2, _ => 1 };
+                        infos.Add(b[p..(p + il)]); p += il; p += 1 + b[p] * 2;
+                    }
+                    while (b[p] != 0) p += 3 + BitConverter.ToUInt16(b, p + 1) * (b[p] == 0x10 ? 3 : 2);
+                    p++; var tvp = new Tvp();
+                    while (b[p++] == 0x01)
+                    {
+                        var row = new object[infos.Count];
+                        for (int i = 0; i < infos.Count; i++)
+                        {
+                            var tmp = infos[i].Concat(b[p..]).ToArray(); int q = 0;
+                            row[i] = ReadValue(tmp, ref q, out _); p += q - infos[i].Length;
+                        }
+                        tvp.Rows.Add(row);
+                    }
+                    return tvp;
                 }
             default: throw new SqlErr(8009, $"The incoming RPC protocol stream has an unsupported data type 0x{t:X2}.");
         }

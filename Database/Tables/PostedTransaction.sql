@@ -7,5 +7,7 @@ CREATE TABLE PostedTransaction (
     Key2 varchar(15) NULL,
     Key3 varchar(15) NULL,
     SaleQuantity numeric(18,3) NULL,
-    FreeQuantity numeric(18,3) NULL
+    FreeQuantity numeric(18,3) NULL,
+    -- The year of the sales' day (078's SchemeImpactReport lists the years).
+    InvoiceYear AS YEAR(VoucherDate)
 )

@@ -56,6 +56,12 @@ void Answer(HttpListenerContext context)
             body = Championship(JsonNode.Parse(reader.ReadToEnd()).AsObject());
             if (body.AsArray().Count == 0) status = 404;
         }
+        else if (route == "schemereport/schemeimpactanalysisreport" && context.Request.HttpMethod == "POST")
+        {
+            using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
+            body = SchemeImpact(JsonNode.Parse(reader.ReadToEnd()).AsObject());
+            if (body.AsArray().Count == 0) status = 404;
+        }
         else if (route == "pod/getpoddata" && context.Request.HttpMethod == "POST")
         {
             using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
@@ -190,4 +196,18 @@ JsonArray PODs(JsonObject ask)
             ["VoucherNumber"] = Text(x.p["VoucherNumber"]), ["VoucherDate"] = Text(x.p["VoucherDate"]),
             ["Distributor"] = Text(x.p["Distributor"]), ["ClaimFromDate"] = Text(x.p["ClaimFromDate"])
         }).ToArray());
+}
+
+// The scheme impact over the months asked for (FromMonthYear to ToMonthYear, "01-Apr-2026" to "30-Jun-2026"): each
+// scheme's beneficiaries with a target in those months, their target and achievement, and the achievement %.
+JsonArray SchemeImpact(JsonObject ask)
+{
+    var rows = TargetOnAID(new JsonObject { ["FromDate"] = ask["FromMonthYear"]?.DeepClone(), ["ToDate"] = ask["ToMonthYear"]?.DeepClone() })
+        .Select(r => r.AsObject()).GroupBy(r => Text(r["Scheme"]));
+    return new JsonArray(rows.Select(g =>
+    {
+        double target = g.Sum(r => (double)r["Target"].GetValue<decimal>()), achieved = g.Sum(r => (double)r["Achievement"].GetValue<decimal>());
+        return (JsonNode)new JsonObject { ["Scheme"] = g.Key, ["Beneficiaries"] = g.Count(), ["Target"] = Amount(target),
+            ["Achievement"] = Amount(achieved), ["Achievement %"] = Amount(target == 0 ? 0 : achieved * 100 / target) };
+    }).ToArray());
 }

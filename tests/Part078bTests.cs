@@ -1,0 +1,184 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 078, second half: Packwise Availability (1785), Scheme Impact (1786), Compliance (1787), Shipment Summary (1788)
+// and Trend Analysis (1789), all under Reports. Sales, salesmen's orders and schemes are written by the tests.
+public class Part078bTests
+{
+    static object Run(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static async Task<Browser> OpenFromMenu(string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-35.000");
+        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
+        await browser.Open(page);
+        return browser;
+    }
+
+    // A salesman under the admin with outlets allocated to him (of the given area and class); returns their ids.
+    static (string Salesman, string[] Outlets) SalesmanWithOutlets(string tag, int count, string area = "", string classId = "")
+    {
+        string salesman = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO PUSER (UserId, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1);" +
+            "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001')", salesman, "078b Salesman " + tag);
+        var outlets = new string[count];
+        for (int i = 0; i < count; i++)
+        {
+            outlets[i] = NewId();
+            Run("INSERT INTO PCustomer (CustomerId, Party, Area, CustomerClassId, CustomerClass) VALUES (@p0, @p1, @p2, @p3, @p4);" +
+                "INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, @p5, @p6)",
+                outlets[i], "078b Outlet " + tag + i, area, classId, "078b Class " + tag, "D" + tag, salesman);
+        }
+        return (salesman, outlets);
+    }
+
+    static void Sale(string distributor, string voucher, string date, string customer, string item, decimal quantity) =>
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, FreeQuantity) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, 1)",
+            distributor, voucher, DateTime.Parse(date), customer, item, quantity);
+
+    [Fact]
+    public async Task PackwiseAvailabilityShowsTheShareOfOutletsBuyingEachPack()
+    {
+        var tag = NewId().Substring(8);
+        var (salesman, outlets) = SalesmanWithOutlets(tag, 2, classId: "K" + tag);
+        string small = NewId(), large = NewId();
+        Run("INSERT INTO PItem (ItemId, Item, ItemSize, BrandId, Brand, DivisionId) VALUES (@p0, @p1, @p2, @p4, @p5, @p6), (@p7, @p8, @p3, @p4, @p5, @p6)",
+            small, "078b Small " + tag, "078b 500ML " + tag, "078b 1L " + tag, "B" + tag, "078b Brand " + tag, "D" + tag, large, "078b Large " + tag);
+        Sale("X" + tag, "V1", "2026-01-05", outlets[0], small, 5);
+        Sale("X" + tag, "V1", "2026-01-05", outlets[0], large, 2);
+        Sale("X" + tag, "V2", "2026-01-09", outlets[1], small, 3);
+        Sale("X" + tag, "V3", "2026-02-09", outlets[1], large, 3);
+        using var browser = await OpenFromMenu("1785.000", "PackwiseAvailabilityReport.aspx");
+        Assert.Contains(">078B SALESMAN " + tag + "<", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlUser"), ("ddlUser", salesman));
+        Assert.Contains(">078b Brand " + tag + "<", page);
+        page = await browser.Post("btnGenerate", ("ddlUser", salesman), ("ddlBrand", "B" + tag), ("txtFromDt", "01-Jan-2026"), ("txtToDt", "31-Jan-2026"));
+        // Both outlets bought the 500ML pack in January, one the 1L (the other's 1L came in February).
+        Assert.Matches("078b 1L " + tag + "\\s*</td>(<td[^>]*>\\s*2\\s*</td>)(<td[^>]*>\\s*1\\s*</td>)<td[^>]*>\\s*50\\.00\\s*</td>", page);
+        Assert.Matches("078b 500ML " + tag + "\\s*</td>(<td[^>]*>\\s*2\\s*</td>)(<td[^>]*>\\s*2\\s*</td>)<td[^>]*>\\s*100\\.00\\s*</td>", page);
+    }
+
+    [Fact]
+    public async Task PackwiseAvailabilityWithoutASalesmanAsksForOne()
+    {
+        using var browser = await OpenFromMenu("1785.000", "PackwiseAvailabilityReport.aspx");
+        Assert.Contains("Please select valid Salesman.", await browser.Post("btnGenerate"));
+    }
+
+    // The claims service stand-in (stubs/proclaimz) holds one JSON file a scheme in its data folder.
+    static void ClaimsScheme(string tag)
+    {
+        var id = Random.Shared.Next(1000000, int.MaxValue);
+        var folder = Environment.GetEnvironmentVariable("PROCLAIMZ_DATA");
+        System.IO.Directory.CreateDirectory(folder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, id + ".json"), $$"""
+            { "SchemeId": {{id}}, "SchemeName": "078b Scheme {{tag}}",
+              "Beneficiaries": [ { "BeneficiaryId": "P{{tag}}", "BeneficiaryName": "078b Parent {{tag}}", "ParentId": "" },
+                                 { "BeneficiaryId": "C{{tag}}", "BeneficiaryName": "078b Child {{tag}}", "ParentId": "P{{tag}}" } ],
+              "Targets": [ { "BeneficiaryId": "P{{tag}}", "Date": "2026-05-10", "Target": 100, "Achievement": 50 },
+                           { "BeneficiaryId": "C{{tag}}", "Date": "2026-06-30", "Target": 100, "Achievement": 100 },
+                           { "BeneficiaryId": "C{{tag}}", "Date": "2026-07-01", "Target": 60, "Achievement": 60 } ] }
+            """);
+    }
+
+    [Fact]
+    public async Task SchemeImpactSumsEachSchemesTargetsOverTheMonths()
+    {
+        var tag = NewId().Substring(8);
+        ClaimsScheme(tag);
+        Run("INSERT INTO PostedTransaction (DistributorId, VoucherDate, SaleQuantity) VALUES (@p0, '2026-05-01', 1)", "X" + tag);
+        using var browser = await OpenFromMenu("1786.000", "SchemeImpactReport.aspx");
+        Assert.Contains(">May<", browser.Html);
+        var page = await browser.Post("btnGo", ("ddlFromMonth", "5"), ("ddlFromYear", "2026"), ("ddlToMonth", "6"), ("ddlToYear", "2026"));
+        Assert.Matches("078b Scheme " + tag + "</td><td>2</td><td>200(\\.00)?</td><td>150(\\.00)?</td><td>75(\\.00)?</td>", page);
+        // No scheme has a target in August 2026.
+        page = await browser.Post("btnGo", ("ddlFromMonth", "8"), ("ddlFromYear", "2026"), ("ddlToMonth", "8"), ("ddlToYear", "2026"));
+        Assert.Contains("Data not found", page);
+    }
+
+    static void Order(string salesman, string customer, string when, string item)
+    {
+        var id = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO SelrarenOrderMaster (Id, EntityId, CurrentDateTime, UserId) VALUES (@p0, @p1, @p2, @p3)", id, int.Parse(customer), DateTime.Parse(when), salesman);
+        if (item != null) Run("INSERT INTO SelrarenOrderDetails (OrderId, ItemId, LargeUnit, SmallUnit, Rate) VALUES (@p0, @p1, 0, 4, 25)", id, item);
+    }
+
+    [Fact]
+    public async Task ComplianceReportShowsEachSalesmansDay()
+    {
+        var tag = NewId().Substring(8);
+        var (salesman, outlets) = SalesmanWithOutlets(tag, 2);
+        string item = NewId();
+        Run("INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p1)", item, "078b Item " + tag);
+        var plan = Run("INSERT INTO MJPMaster (ExecutiveID, MonthYear, IsActive) VALUES (@p0, '2026-02-01', 1); SELECT MAX(ID) FROM MJPMaster WHERE ExecutiveID = @p0", salesman);
+        Run("INSERT INTO MJPMasterDetails (MJPMasterID, PlannedDate, EntityType, EntityTypeID) VALUES (@p0, '2026-02-10', '2', @p1)", plan, outlets[0]);
+        // The planned outlet orders 4 units at 25 at 09:00; the other outlet is called at 15:30 without an order line.
+        Order(salesman, outlets[0], "2026-02-10 09:00", item);
+        Order(salesman, outlets[1], "2026-02-10 15:30", null);
+        using var browser = await OpenFromMenu("1787.000", "SelsalixMiniComplianceReport.aspx");
+        Assert.Contains(">078b Salesman " + tag + "<", browser.Html);
+        var page = await browser.Post("btnGo", ("ddlExecutive", salesman), ("txtFromDate", "01-Feb-2026"), ("txtToDate", "28-Feb-2026"));
+        Assert.Matches("<td[^>]*>10 Feb 2026</td><td[^>]*>078b Salesman " + tag + "</td><td[^>]*>[^<]*</td>" +
+            "<td[^>]*>1</td><td[^>]*>1</td><td[^>]*>1</td><td[^>]*>2</td><td[^>]*>1</td><td[^>]*>1</td><td[^>]*>4</td><td[^>]*>100.00</td><td[^>]*>100.00</td>" +
+            "<td[^>]*>09:00:00</td><td[^>]*>15:30:00</td><td[^>]*color:Red[^>]*>06:30:00</td>", page);
+    }
+
+    [Fact]
+    public async Task ComplianceReportWithoutOrdersSaysSo()
+    {
+        var tag = NewId().Substring(8);
+        var (salesman, _) = SalesmanWithOutlets(tag, 1);
+        using var browser = await OpenFromMenu("1787.000", "SelsalixMiniComplianceReport.aspx");
+        Assert.Contains("Record not found..", await browser.Post("btnGo", ("ddlExecutive", salesman)));
+    }
+
+    [Fact]
+    public async Task ShipmentSummaryTotalsABrandAliasByDistributorAndItem()
+    {
+        var tag = NewId().Substring(8);
+        string item = NewId(), distributor = NewId();
+        Run("INSERT INTO PItem (ItemId, Item, Brand, BrandAlias) VALUES (@p0, @p1, @p2, @p3); INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p4, @p5)",
+            item, "078b Item " + tag, "078b Brand " + tag, "078b Alias " + tag, distributor, "078b Distributor " + tag);
+        Sale(distributor, "S1" + tag, "2026-01-05", "C" + tag, item, 10);
+        Sale(distributor, "S1" + tag, "2026-01-05", "D" + tag, item, 5);
+        Sale(distributor, "S2" + tag, "2026-01-07", "C" + tag, item, 7);
+        using var browser = await OpenFromMenu("1788.000", "ShipmentSummary.aspx");
+        Assert.Contains(">078b Brand " + tag + "<", browser.Html);
+        var page = await browser.Post("btnDisplay", ("DropDownList1", "078b Alias " + tag));
+        Assert.Matches("<td[^>]*>078b Distributor " + tag + "</td><td[^>]*>078b Item " + tag + "</td><td[^>]*>2</td><td[^>]*>22(\\.000)?</td><td[^>]*>3(\\.000)?</td>", page);
+    }
+
+    [Fact]
+    public async Task TrendAnalysisComparesThisYearWithLast()
+    {
+        var tag = NewId().Substring(8);
+        var (_, outlets) = SalesmanWithOutlets(tag, 1, area: "078b Area " + tag);
+        string item = NewId();
+        Run("INSERT INTO PItem (ItemId, Item, Brand) VALUES (@p0, @p1, @p2)", item, "078b Item " + tag, "078b Brand " + tag);
+        // To 15 Feb 2026, the financial year starting in April (FIRSTMONTH 4).
+        Sale("X" + tag, "T1", "2026-02-10", outlets[0], item, 30);
+        Sale("X" + tag, "T2", "2025-02-05", outlets[0], item, 20);
+        Sale("X" + tag, "T3", "2025-06-01", outlets[0], item, 10);
+        Sale("X" + tag, "T4", "2024-05-01", outlets[0], item, 10);
+        using var browser = await OpenFromMenu("1789.000", "TrendAnalysis.aspx");
+        var page = await browser.Post("btnGenerate", ("txtToDate", "15-Feb-2026"));
+        Assert.Matches("078b Area " + tag + "</td><td align=left>078b Brand " + tag + "</td><td>30(\\.000)?</td><td>20(\\.000)?</td><td>10(\\.000)?</td><td>50\\.00</td>" +
+            "<td>40(\\.000)?</td><td>30(\\.000)?</td><td>10(\\.000)?</td><td>33\\.33</td>", page);
+    }
+}

@@ -32,11 +32,11 @@ public class Part078bTests
     }
 
     // A salesman under the admin with outlets allocated to him (of the given area and class); returns their ids.
-    static (string Salesman, string[] Outlets) SalesmanWithOutlets(string tag, int count, string area = "", string classId = "")
+    static (string Salesman, string[] Outlets) SalesmanWithOutlets(string tag, int count, string area = "", string classId = "", string parent = "000000000000001")
     {
         string salesman = NewId();
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO PUSER (UserId, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1);" +
-            "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001')", salesman, "078b Salesman " + tag);
+            "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2)", salesman, "078b Salesman " + tag, parent);
         var outlets = new string[count];
         for (int i = 0; i < count; i++)
         {
@@ -103,6 +103,7 @@ public class Part078bTests
         var tag = NewId().Substring(8);
         ClaimsScheme(tag);
         Run("INSERT INTO PostedTransaction (DistributorId, VoucherDate, SaleQuantity) VALUES (@p0, '2026-05-01', 1)", "X" + tag);
+        Run("UPDATE PostedTransaction SET InvoiceYear = 2026 WHERE DistributorId = @p0", "X" + tag);
         using var browser = await OpenFromMenu("1786.000", "SchemeImpactReport.aspx");
         Assert.Contains(">May<", browser.Html);
         var page = await browser.Post("btnGo", ("ddlFromMonth", "5"), ("ddlFromYear", "2026"), ("ddlToMonth", "6"), ("ddlToYear", "2026"));
@@ -119,11 +120,25 @@ public class Part078bTests
         if (item != null) Run("INSERT INTO SelrarenOrderDetails (OrderId, ItemId, LargeUnit, SmallUnit, Rate) VALUES (@p0, @p1, 0, 4, 25)", id, item);
     }
 
+    // The report needs its user to have an area (the admin has none), and takes a user's login from the address as
+    // the salesmen's app opens it: a manager with an area, under the admin; returns his id and the report's address.
+    static async Task<(string Manager, Browser Browser)> ComplianceAsManager(string tag)
+    {
+        var manager = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive, Login, Password, AreaId) VALUES (@p0, @p1, 1, 1, @p2, 'pw', 'A1');" +
+            "INSERT INTO PUSER (UserId, Name, Type, IsActive) VALUES (@p0, @p1, 1, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001')",
+            manager, "078b Manager " + tag, "m078b" + tag);
+        var browser = await OpenFromMenu("1787.000", "SelsalixMiniComplianceReport.aspx");
+        await browser.Open("SelsalixMiniComplianceReport.aspx?userid=m078b" + tag + "&password=pw");
+        return (manager, browser);
+    }
+
     [Fact]
     public async Task ComplianceReportShowsEachSalesmansDay()
     {
         var tag = NewId().Substring(8);
-        var (salesman, outlets) = SalesmanWithOutlets(tag, 2);
+        var (manager, browser) = await ComplianceAsManager(tag);
+        var (salesman, outlets) = SalesmanWithOutlets(tag, 2, parent: manager);
         string item = NewId();
         Run("INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p1)", item, "078b Item " + tag);
         var plan = Run("INSERT INTO MJPMaster (ExecutiveID, MonthYear, IsActive) VALUES (@p0, '2026-02-01', 1); SELECT MAX(ID) FROM MJPMaster WHERE ExecutiveID = @p0", salesman);
@@ -131,21 +146,24 @@ public class Part078bTests
         // The planned outlet orders 4 units at 25 at 09:00; the other outlet is called at 15:30 without an order line.
         Order(salesman, outlets[0], "2026-02-10 09:00", item);
         Order(salesman, outlets[1], "2026-02-10 15:30", null);
-        using var browser = await OpenFromMenu("1787.000", "SelsalixMiniComplianceReport.aspx");
+        await browser.Open("SelsalixMiniComplianceReport.aspx?userid=m078b" + tag + "&password=pw");
         Assert.Contains(">078b Salesman " + tag + "<", browser.Html);
         var page = await browser.Post("btnGo", ("ddlExecutive", salesman), ("txtFromDate", "01-Feb-2026"), ("txtToDate", "28-Feb-2026"));
         Assert.Matches("<td[^>]*>10 Feb 2026</td><td[^>]*>078b Salesman " + tag + "</td><td[^>]*>[^<]*</td>" +
             "<td[^>]*>1</td><td[^>]*>1</td><td[^>]*>1</td><td[^>]*>2</td><td[^>]*>1</td><td[^>]*>1</td><td[^>]*>4</td><td[^>]*>100.00</td><td[^>]*>100.00</td>" +
             "<td[^>]*>09:00:00</td><td[^>]*>15:30:00</td><td[^>]*color:Red[^>]*>06:30:00</td>", page);
+        browser.Dispose();
     }
 
     [Fact]
     public async Task ComplianceReportWithoutOrdersSaysSo()
     {
         var tag = NewId().Substring(8);
-        var (salesman, _) = SalesmanWithOutlets(tag, 1);
-        using var browser = await OpenFromMenu("1787.000", "SelsalixMiniComplianceReport.aspx");
+        var (manager, browser) = await ComplianceAsManager(tag);
+        var (salesman, _) = SalesmanWithOutlets(tag, 1, parent: manager);
+        await browser.Open("SelsalixMiniComplianceReport.aspx?userid=m078b" + tag + "&password=pw");
         Assert.Contains("Record not found..", await browser.Post("btnGo", ("ddlExecutive", salesman)));
+        browser.Dispose();
     }
 
     [Fact]

@@ -22,8 +22,8 @@ BEGIN
         SET @i = @i + 1
     END
     DELETE FROM PostedTransaction WHERE (@DistributorId = '' OR DistributorId = @DistributorId) AND VoucherDate <= @Date
-    SET @Sql = 'INSERT INTO PostedTransaction (DistributorId, VoucherDate, Key1, Key2, Key3, SaleQuantity, FreeQuantity)'
-        + ' SELECT DistributorId, VoucherDate, Key1, Key2, Key3, SUM(SaleQuantity), SUM(FreeQuantity) FROM ('
+    SET @Sql = 'INSERT INTO PostedTransaction (DistributorId, VoucherDate, Key1, Key2, Key3, SaleQuantity, FreeQuantity, InvoiceYear)'
+        + ' SELECT DistributorId, VoucherDate, Key1, Key2, Key3, SUM(SaleQuantity), SUM(FreeQuantity), YEAR(VoucherDate) FROM ('
         + 'SELECT s.DistributorId, s.VoucherDate, ' + @Cols + 's.SaleQuantity, s.FreeQuantity FROM Sales s'
         + ' LEFT JOIN PItem i ON i.ItemId = s.ItemId LEFT JOIN PCustomer c ON c.CustomerId = s.CustomerId'
         + ' WHERE s.VoucherDate <= @Date AND (@DistributorId = '''' OR s.DistributorId = @DistributorId)) t'

@@ -9,5 +9,5 @@ CREATE TABLE PostedTransaction (
     SaleQuantity numeric(18,3) NULL,
     FreeQuantity numeric(18,3) NULL,
     -- The year of the sales' day (078's SchemeImpactReport lists the years).
-    InvoiceYear AS YEAR(VoucherDate)
+    InvoiceYear int NULL
 )

@@ -18,7 +18,7 @@ using System.Globalization;
 /// Popup page for one retailer link record, chosen by the UniqueID and TableName query values
 /// (CUSTOMERLINK or CUSTOMERLOG). It relinks the record to a master customer or unlinks it.
 /// </summary>
-public class NewLink : System.Web.UI.Page
+public partial class NewLink : System.Web.UI.Page
 {
     protected UserControl_RedirectToLogin ucId;
     protected Label errLbl;
@@ -344,6 +344,7 @@ public class NewLink : System.Web.UI.Page
                     IsLinkUpdated = dataReader["IsLinkUpdated"].ToString();
                     UserId = dataReader["UserId"].ToString();
                     LastEditDate = dataReader["LastEditDate"].ToString();
+                    dataReader.Close();
 
                     // Only fields that already hold a value get a row. A field that starts empty
                     // is never compared, so a value added to it does not appear in the field-level

@@ -18,7 +18,7 @@ CREATE PROCEDURE prCustomerLink
 AS
 BEGIN
     SELECT l.Id, l.Code, d.Distributor, l.Name, ISNULL(c.Party, '') AS Party, ISNULL(l.LicenceType, '') AS LicenceType,
-           ISNULL(l.LicenceNo, '') AS LicenceNo
+           ISNULL(l.LicenceNo, '') AS LicenceNo, ISNULL(l.TargetId, '') AS TargetId
     FROM CustomerLink l
     INNER JOIN PDistributor d ON d.DistributorId = l.DistributorId
     LEFT JOIN PCustomer c ON c.CustomerId = l.TargetId

@@ -8,5 +8,16 @@ CREATE TABLE CustomerLink (
     TargetId varchar(15) NULL,
     PinCode varchar(20) NULL,
     Address varchar(500) NULL,
-    IsLinkUpdated bit NULL
+    IsLinkUpdated bit NULL,
+    -- 079's NewLink: when the link was made or last changed, by whom, the target before the change, and the
+    -- matcher's pick (targetId_ai) and its suggestions (Top_Suggestions: 'customerid|confidence,...').
+    InsertDate datetime NULL,
+    FromDate datetime NULL,
+    ToDate datetime NULL,
+    HasSales bit NULL,
+    UserId varchar(15) NULL,
+    LastEditDate datetime NULL,
+    OldTargetId varchar(15) NULL,
+    targetId_ai varchar(15) NULL,
+    Top_Suggestions varchar(max) NULL
 )

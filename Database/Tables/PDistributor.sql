@@ -22,5 +22,7 @@ CREATE TABLE PDistributor (
     StockNorm numeric(18,2) NULL,
     StateId varchar(15) NULL,
     State varchar(100) NULL,
-    Region varchar(100) NULL
+    Region varchar(100) NULL,
+    -- The distributor's unknown customer, that an unlinked customer of its is linked to (079's NewLink Delete).
+    UnkCustomerId varchar(15) NULL
 )

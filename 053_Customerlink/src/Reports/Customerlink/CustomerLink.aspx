@@ -37,11 +37,11 @@
             <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="dgCustomerLink" />
             <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="dgCustomerLink" />
             <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" DataGridName="dgCustomerLink" />
-            <asp:DataGrid ID="dgCustomerLink" runat="server" AutoGenerateColumns="false">
+            <asp:DataGrid ID="dgCustomerLink" runat="server" AutoGenerateColumns="false" DataKeyField="Id">
                 <Columns>
                     <asp:TemplateColumn HeaderText="Code">
                         <ItemTemplate>
-                            <asp:LinkButton ID="Linkbutton1" runat="server" CommandName="Edit" CommandArgument='<%# Eval("Id") %>' Text='<%# Eval("Code") %>' />
+                            <asp:LinkButton ID="Linkbutton1" runat="server" CommandName="Edit" CommandArgument='<%# Eval("TargetId") %>' Text='<%# Eval("Code") %>' />
                         </ItemTemplate>
                     </asp:TemplateColumn>
                     <asp:BoundColumn DataField="Distributor" HeaderText="Distributor" />

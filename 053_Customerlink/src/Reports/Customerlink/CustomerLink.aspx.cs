@@ -520,7 +520,7 @@ namespace Reports.Customerlink
                 string lNo = e.Item.Cells[5].Text;
                 // Each value is URL-encoded so names containing & or spaces keep their query
                 // string fields intact.
-                String url = "NewLink.aspx?DistributorId=" + HttpUtility.UrlEncode(disId) + "&CustomerCode=" + HttpUtility.UrlEncode(custCode) + "&CustomerName=" + HttpUtility.UrlEncode(custName) + "&LicenceType=" + HttpUtility.UrlEncode(lType) + "&LicenceNo=" + HttpUtility.UrlEncode(lNo) + "&CustomerId=" + HttpUtility.UrlEncode(custId) + "&Area=" + HttpUtility.UrlEncode(area);
+                String url = "NewLink.aspx?DistributorId=" + HttpUtility.UrlEncode(disId) + "&CustomerCode=" + HttpUtility.UrlEncode(custCode) + "&CustomerName=" + HttpUtility.UrlEncode(custName) + "&LicenceType=" + HttpUtility.UrlEncode(lType) + "&LicenceNo=" + HttpUtility.UrlEncode(lNo) + "&CustomerId=" + HttpUtility.UrlEncode(custId) + "&Area=" + HttpUtility.UrlEncode(area) + "&UniqueID=" + dgCustomerLink.DataKeys[e.Item.ItemIndex] + "&TableName=CUSTOMERLINK&FilterControlId=" + HttpUtility.UrlEncode(ddlState.SelectedValue);
                 // The URL is JavaScript-encoded because it sits inside a single-quoted script
                 // string.
                 String strscript = "<Script language=javascript>mywin=window.open('','insert','status=no,scrollbars=1,width=830,height=400,location=center,top=125');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(url) + "';mywin.focus();</script>";

@@ -8,5 +8,20 @@ CREATE TABLE AssetMaster (
     Imei varchar(50) NULL,
     IsActive bit NULL,
     AssetNo varchar(50) NULL,
-    AssetName varchar(200) NULL
+    AssetName varchar(200) NULL,
+    AssetAlias varchar(100) NULL,
+    AssetModelNo varchar(50) NULL,
+    AssetSerialNo varchar(50) NULL,
+    AssetBarCodeNo varchar(50) NULL,
+    AssetImage varchar(200) NULL,
+    CreationDate datetime NULL,
+    CreatedByID varchar(15) NULL,
+    UpdatedDate datetime NULL,
+    UpdatedByID varchar(15) NULL,
+    AssetLifeSpan varchar(10) NULL,
+    DepreciationType varchar(15) NULL,
+    DepreciationValue varchar(20) NULL,
+    QRCodeData varchar(500) NULL,
+    QRCodeGeneratedDate datetime NULL,
+    QRCodeGeneratedById varchar(15) NULL
 )

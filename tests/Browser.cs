@@ -148,5 +148,8 @@ public class Browser : IDisposable
         return await PostFiles(button);
     }
 
+    // Back to a page seen before (an opener, after its popup): its address and markup become the current page's.
+    public void Back(Uri url, string html) { Url = url; Html = html; }
+
     public void Dispose() => http.Dispose();
 }

@@ -1,0 +1,108 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 087: Asset Details (Masters, in add mode; the asset type's classifications are filled in 069's AssetConfiguration
+// popup), Sales Additional Details Update (Transactions, the popup of 113's SalesAdditionalDetailsUpdate, which is not
+// in yet) and Selraren Order Booked (Reports). No built page makes asset lookups, vouchers or salesmen's orders, so the
+// tests write theirs to the database stand-in.
+public class Part087Tests
+{
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static object Run(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
+
+    static async Task<Browser> FromTheMenu(string group, string screen, string url)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + screen));
+        await browser.Open(url);
+        return browser;
+    }
+
+    [Fact]
+    public async Task AssetDetailsAddsTheAssetWithItsPurchaseAndClassification()
+    {
+        string tag = NewId().Substring(7), type = NewId(), maker = NewId(), owner = NewId(), status = NewId(), vendor = NewId(), capacity = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AssetType', @p4), (@p1, 'AssetManufacturer', @p5), (@p2, 'AssetOwnerShip', @p5), (@p3, 'AssetStatus', @p5);" +
+            "INSERT INTO AssetTypeClassificationMapping (AssetTypeId, AssetClassificationId, LabelName, DataType, Value, Sequence) VALUES (@p0, @p6, '087 Capacity', 'int', '', 1);" +
+            "INSERT INTO AssetVendorMaster (Id, VendorName) VALUES (@p7, @p5)", type, maker, owner, status, "087 Cooler " + tag, "087 " + tag, capacity, vendor);
+        using var browser = await FromTheMenu("10.000", "1870.000", "AssetDetails.aspx?id=");
+        Assert.Contains($"<option value=\"{vendor}\">087 {tag}</option>", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlAssetType"), ("ddlAssetType", type));
+        Assert.Contains($"AssetConfiguration.aspx?AssetTypeId={type}&AssetId=", page);
+        var (url, details) = (browser.Url, page);
+        await browser.Open($"AssetConfiguration.aspx?AssetTypeId={type}&AssetId=");
+        Assert.Contains("window.opener.document.getElementById('ConfirmButton').click();", await browser.Post("ConfirmButton", ("txt0", "250")));
+
+        browser.Back(url, details);
+        page = await browser.Post("btnAdd", ("txtAssetName", "087 Cooler " + tag), ("txtAssetNo", "087A" + tag), ("txtAssetAlias", "087C"),
+            ("txtAssetSerialNo", "087S" + tag), ("txtInvoiceNo", "087I" + tag), ("txtPurchasedValue", "1500"), ("txtPurchasedDate", "05-Jan-2026"),
+            ("txtAssetLifeSpan", "5"), ("ddlAssetType", type), ("ddlAssetManufacturer", maker), ("ddlAssetOwnerShip", owner),
+            ("ddlAssetStatus", status), ("ddlVendor", vendor), ("ddlDepreciationType", "000000000000001"));
+        Assert.Contains("window.close();", page);
+        string asset = Run("SELECT Id FROM AssetMaster WHERE AssetNo = @p0 AND AssetName = @p1 AND AssetType = @p2", "087A" + tag, "087 Cooler " + tag, type).ToString();
+        Assert.Equal(1500m, Run("SELECT PurchasedValue FROM AssetTransaction WHERE AssetID = @p0 AND VendorID = @p1 AND InvoiceNo = @p2", asset, vendor, "087I" + tag));
+        Assert.Equal("250", Run("SELECT ClassificationValue FROM AssetDetails WHERE AssetID = @p0 AND ClassificationID = @p1", asset, capacity));
+    }
+
+    [Fact]
+    public async Task AssetDetailsWithoutAnAssetTypeIsRefused()
+    {
+        using var browser = await FromTheMenu("10.000", "1870.000", "AssetDetails.aspx?id=");
+        var page = await browser.Post("btnAdd", ("txtAssetName", "087 No Type"), ("txtAssetAlias", "087N"));
+        Assert.Contains("Select Asset type", page);
+    }
+
+    [Fact]
+    public async Task SalesAdditionalDetailsUpdateShowsTheVoucherAndAsksForASalesRepresentative()
+    {
+        string distributor = NewId(), item = NewId(), voucher = "087V" + NewId().Substring(8);
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, ItemCode, SaleQuantity) VALUES (@p0, @p1, '2026-01-05', @p2, '087IC', 7);" +
+            "INSERT INTO ItemLink (DistributorId, TargetId, Code, Name) VALUES (@p0, @p2, '087IC', '087 Item')", distributor, voucher, item);
+        using var browser = await FromTheMenu("45.000", "1871.000", "SalesAdditionalDetailsUpdatePopup.aspx");
+        var page = await browser.Open($"SalesAdditionalDetailsUpdatePopup.aspx?ID={voucher}&DistributorId={distributor}&CustomerId=&SurgeonId=&Remark=087");
+        Assert.Matches("05/Jan/2026</td><td>087IC</td><td>087 Item</td><td>7", page);
+        page = await browser.Post("btnUpdate", ("txtRemark", "087 remark"), ("ddlSalesRepName", "Select Sales Representative"));
+        Assert.Contains("Select Record.", page);
+    }
+
+    [Fact]
+    public async Task SelrarenOrderBookedTotalsTheCustomersItems()
+    {
+        string salesman = NewId(), customer = NewId(), item = NewId(), tag = NewId().Substring(8);
+        int order = Random.Shared.Next(100000000, int.MaxValue);
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1);" +
+            "INSERT INTO PCustomer (CustomerId, Party) VALUES (@p2, @p3);" +
+            "INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p4, @p5, 12);" +
+            "INSERT INTO SelrarenOrderMaster (Id, EntityId, CurrentDateTime, UserId) VALUES (@p6, @p7, '2026-01-05 10:00', @p0);" +
+            "INSERT INTO SelrarenOrderDetails (OrderId, ItemId, LargeUnit, SmallUnit, Rate) VALUES (@p6, @p4, 2, 3, 10)",
+            salesman, "087 Salesman " + tag, customer, "087 Party " + tag, item, "087 Item " + tag, order, int.Parse(customer));
+        using var browser = await FromTheMenu("35.000", "1872.000", "SelrarenOrderBooked.aspx");
+        var page = await browser.Post("Button1", ("ddlCollectionType", "Item Wise"), ("txtFrmDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"),
+            ("txtCustomerCode", "087 Party " + tag), ("hdfCustomerid", customer));
+        // 2 cases of 12 and 3 units: 27 units at 10.
+        Assert.Matches($"<td>087 Item {tag}</td><td>27</td><td>270(\\.00)?</td>", page);
+    }
+
+    [Fact]
+    public async Task SelrarenOrderBookedWithoutACollectionTypeIsRefused()
+    {
+        using var browser = await FromTheMenu("35.000", "1872.000", "SelrarenOrderBooked.aspx");
+        var page = await browser.Post("Button1");
+        Assert.Contains("Please Select Collection Type For Report", page);
+    }
+}

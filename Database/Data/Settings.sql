@@ -77,3 +77,5 @@ INSERT INTO Settings (Id, Name) VALUES ('AssetApprovalFilePath', 'AssetApproval/
 -- only when it starts with './'.
 INSERT INTO Settings (Id, Name) VALUES ('InspectedFilePath', './Inspected')
 INSERT INTO Settings (Id, Name) VALUES ('OLDBackUpTxtPath', './OldBackup')
+-- The area level (AreaLevelSequence's SeqNo) whose areas SelrarenOrderBooked offers as its cities: the area.
+INSERT INTO Settings (Id, Name) VALUES ('CitySequence', '4')

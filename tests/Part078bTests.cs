@@ -43,7 +43,7 @@ public class Part078bTests
             outlets[i] = NewId();
             Run("INSERT INTO PCustomer (CustomerId, Party, Area, CustomerClassId, CustomerClass) VALUES (@p0, @p1, @p2, @p3, @p4);" +
                 "INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, @p5, @p6)",
-                outlets[i], "078b Outlet " + tag + i, area, classId, "078b Class " + tag, "D" + tag, salesman);
+                outlets[i], "078b Outlet " + tag + i, area, classId, "078b Class " + tag, "8" + tag, salesman);
         }
         return (salesman, outlets);
     }
@@ -56,19 +56,19 @@ public class Part078bTests
     public async Task PackwiseAvailabilityShowsTheShareOfOutletsBuyingEachPack()
     {
         var tag = NewId().Substring(8);
-        var (salesman, outlets) = SalesmanWithOutlets(tag, 2, classId: "K" + tag);
+        var (salesman, outlets) = SalesmanWithOutlets(tag, 2, classId: "9" + tag);
         string small = NewId(), large = NewId();
         Run("INSERT INTO PItem (ItemId, Item, ItemSize, BrandId, Brand, DivisionId) VALUES (@p0, @p1, @p2, @p4, @p5, @p6), (@p7, @p8, @p3, @p4, @p5, @p6)",
-            small, "078b Small " + tag, "078b 500ML " + tag, "078b 1L " + tag, "B" + tag, "078b Brand " + tag, "D" + tag, large, "078b Large " + tag);
-        Sale("X" + tag, "V1", "2026-01-05", outlets[0], small, 5);
-        Sale("X" + tag, "V1", "2026-01-05", outlets[0], large, 2);
-        Sale("X" + tag, "V2", "2026-01-09", outlets[1], small, 3);
-        Sale("X" + tag, "V3", "2026-02-09", outlets[1], large, 3);
+            small, "078b Small " + tag, "078b 500ML " + tag, "078b 1L " + tag, "7" + tag, "078b Brand " + tag, "8" + tag, large, "078b Large " + tag);
+        Sale("6" + tag, "V1", "2026-01-05", outlets[0], small, 5);
+        Sale("6" + tag, "V1", "2026-01-05", outlets[0], large, 2);
+        Sale("6" + tag, "V2", "2026-01-09", outlets[1], small, 3);
+        Sale("6" + tag, "V3", "2026-02-09", outlets[1], large, 3);
         using var browser = await OpenFromMenu("1785.000", "PackwiseAvailabilityReport.aspx");
         Assert.Contains(">078B SALESMAN " + tag + "<", browser.Html);
         var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlUser"), ("ddlUser", salesman));
         Assert.Contains(">078b Brand " + tag + "<", page);
-        page = await browser.Post("btnGenerate", ("ddlUser", salesman), ("ddlBrand", "B" + tag), ("txtFromDt", "01-Jan-2026"), ("txtToDt", "31-Jan-2026"));
+        page = await browser.Post("btnGenerate", ("ddlUser", salesman), ("ddlBrand", "7" + tag), ("txtFromDt", "01-Jan-2026"), ("txtToDt", "31-Jan-2026"));
         // Both outlets bought the 500ML pack in January, one the 1L (the other's 1L came in February).
         Assert.Matches("078b 1L " + tag + "\\s*</td>(<td[^>]*>\\s*2\\s*</td>)(<td[^>]*>\\s*1\\s*</td>)<td[^>]*>\\s*50\\.00\\s*</td>", page);
         Assert.Matches("078b 500ML " + tag + "\\s*</td>(<td[^>]*>\\s*2\\s*</td>)(<td[^>]*>\\s*2\\s*</td>)<td[^>]*>\\s*100\\.00\\s*</td>", page);
@@ -102,8 +102,8 @@ public class Part078bTests
     {
         var tag = NewId().Substring(8);
         ClaimsScheme(tag);
-        Run("INSERT INTO PostedTransaction (DistributorId, VoucherDate, SaleQuantity) VALUES (@p0, '2026-05-01', 1)", "X" + tag);
-        Run("UPDATE PostedTransaction SET InvoiceYear = 2026 WHERE DistributorId = @p0", "X" + tag);
+        Run("INSERT INTO PostedTransaction (DistributorId, VoucherDate, SaleQuantity) VALUES (@p0, '2026-05-01', 1)", "6" + tag);
+        Run("UPDATE PostedTransaction SET InvoiceYear = 2026 WHERE DistributorId = @p0", "6" + tag);
         using var browser = await OpenFromMenu("1786.000", "SchemeImpactReport.aspx");
         Assert.Contains(">May<", browser.Html);
         var page = await browser.Post("btnGo", ("ddlFromMonth", "5"), ("ddlFromYear", "2026"), ("ddlToMonth", "6"), ("ddlToYear", "2026"));
@@ -173,9 +173,9 @@ public class Part078bTests
         string item = NewId(), distributor = NewId();
         Run("INSERT INTO PItem (ItemId, Item, Brand, BrandAlias) VALUES (@p0, @p1, @p2, @p3); INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p4, @p5)",
             item, "078b Item " + tag, "078b Brand " + tag, "078b Alias " + tag, distributor, "078b Distributor " + tag);
-        Sale(distributor, "S1" + tag, "2026-01-05", "C" + tag, item, 10);
-        Sale(distributor, "S1" + tag, "2026-01-05", "D" + tag, item, 5);
-        Sale(distributor, "S2" + tag, "2026-01-07", "C" + tag, item, 7);
+        Sale(distributor, "S1" + tag, "2026-01-05", "5" + tag, item, 10);
+        Sale(distributor, "S1" + tag, "2026-01-05", "8" + tag, item, 5);
+        Sale(distributor, "S2" + tag, "2026-01-07", "5" + tag, item, 7);
         using var browser = await OpenFromMenu("1788.000", "ShipmentSummary.aspx");
         Assert.Contains(">078b Brand " + tag + "<", browser.Html);
         var page = await browser.Post("btnDisplay", ("DropDownList1", "078b Alias " + tag));
@@ -190,10 +190,10 @@ public class Part078bTests
         string item = NewId();
         Run("INSERT INTO PItem (ItemId, Item, Brand) VALUES (@p0, @p1, @p2)", item, "078b Item " + tag, "078b Brand " + tag);
         // To 15 Feb 2026, the financial year starting in April (FIRSTMONTH 4).
-        Sale("X" + tag, "T1", "2026-02-10", outlets[0], item, 30);
-        Sale("X" + tag, "T2", "2025-02-05", outlets[0], item, 20);
-        Sale("X" + tag, "T3", "2025-06-01", outlets[0], item, 10);
-        Sale("X" + tag, "T4", "2024-05-01", outlets[0], item, 10);
+        Sale("6" + tag, "T1", "2026-02-10", outlets[0], item, 30);
+        Sale("6" + tag, "T2", "2025-02-05", outlets[0], item, 20);
+        Sale("6" + tag, "T3", "2025-06-01", outlets[0], item, 10);
+        Sale("6" + tag, "T4", "2024-05-01", outlets[0], item, 10);
         using var browser = await OpenFromMenu("1789.000", "TrendAnalysis.aspx");
         var page = await browser.Post("btnGenerate", ("txtToDate", "15-Feb-2026"));
         Assert.Matches("078b Area " + tag + "</td><td align=left>078b Brand " + tag + "</td><td>30(\\.000)?</td><td>20(\\.000)?</td><td>10(\\.000)?</td><td>50\\.00</td>" +

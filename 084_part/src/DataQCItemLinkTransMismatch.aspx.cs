@@ -42,7 +42,7 @@ public partial class DataQCItemLinkTransMismatch : System.Web.UI.Page
             {
                 btnExcel.Enabled = false;
                 lblDistributor.Text = (string)(genObj.getLabelName("DISTRIBUTOR"));
-                    ds = link.FillDistributor(connectionString, "DistributorMaster",AreaId, "distributordetails", "distributorid","");
+                    ds = link.FillDistributor(connectionString, "DistributorMaster",AreaId, "distributordetails", "distributorid",UserId);
                     cmbDistributor.DataSource = ds.Tables["DistributorMaster"];
                     cmbDistributor.DataTextField = "ContactPerson";
                     cmbDistributor.DataValueField = "Id";

@@ -77,3 +77,5 @@ INSERT INTO Settings (Id, Name) VALUES ('AssetApprovalFilePath', 'AssetApproval/
 -- only when it starts with './'.
 INSERT INTO Settings (Id, Name) VALUES ('InspectedFilePath', './Inspected')
 INSERT INTO Settings (Id, Name) VALUES ('OLDBackUpTxtPath', './OldBackup')
+-- ReportControlDetails: whether the salesmen's order app is in use (FALSE locks its flag off).
+INSERT INTO Settings (Id, Name) VALUES ('SelrarenApp', 'TRUE')

@@ -79,3 +79,5 @@ INSERT INTO Settings (Id, Name) VALUES ('InspectedFilePath', './Inspected')
 INSERT INTO Settings (Id, Name) VALUES ('OLDBackUpTxtPath', './OldBackup')
 -- The area level (AreaLevelSequence's SeqNo) whose areas SelrarenOrderBooked offers as its cities: the area.
 INSERT INTO Settings (Id, Name) VALUES ('CitySequence', '4')
+-- ReportControlDetails: whether the salesmen's order app is in use (FALSE locks its flag off).
+INSERT INTO Settings (Id, Name) VALUES ('SelrarenApp', 'TRUE')

@@ -285,7 +285,7 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
                                 ApprovedBy.Text = "Rejected By-";
                                 ApprovedDate.Text = "Rejected Date-";
                             }
-                            txtRemark.Text = PoMasterClass.remark;
+                            txtRemark.Text = PoMasterClass.Remark;
                         }
                         else
                         {

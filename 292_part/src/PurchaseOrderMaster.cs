@@ -18,6 +18,8 @@ public class PurchaseOrderMaster
     public string NextApprovarId { get; set; }
     public bool IsLocked { get; set; }
     public string Remark { get; set; }
+    public string BillingTo { get; set; }
+    public string ShippingTo { get; set; }
     public List<PurchaseOrderDetail> PurchaseOrderDetails { get; set; }
 }
 public class PurchaseOrderMasterApproval

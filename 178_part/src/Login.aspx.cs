@@ -83,6 +83,7 @@ public class Login : System.Web.UI.Page
                 // Int32.Parse throws on a null or non-numeric value, and only OdbcException is
                 // caught below.
                 int iMenu = Int32.Parse(sSharedPath);
+                Session["LoginType"] = iMenu;  // the user's type, which the screens read (as the other log-in pages set it)
 
                 if (iMenu == 1)
                 {

@@ -8,7 +8,6 @@ using System.Text;
 using System.Net.Mail;
 using System.Net.Configuration;
 using System.Security.Cryptography;
-using Application;
 using System.Web.UI.WebControls.WebParts;
 
 

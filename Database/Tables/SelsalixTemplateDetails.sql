@@ -15,5 +15,9 @@ CREATE TABLE SelsalixTemplateDetails (
     BaseTableColumn varchar(100) NULL,
     DefaultValue varchar(200) NULL,
     Visible bit NULL,
-    IsPrimary bit NULL
+    IsPrimary bit NULL,
+    DisplayName varchar(100) NULL,
+    TabName varchar(100) NULL,
+    IsColumnEditable bit NULL,
+    DataValues varchar(1000) NULL
 )

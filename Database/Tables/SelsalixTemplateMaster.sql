@@ -5,5 +5,6 @@ CREATE TABLE SelsalixTemplateMaster (
     TemplateName varchar(100) NULL,
     TemplateType varchar(50) NULL,
     Visible bit NULL,
-    IsUpdate bit NULL
+    IsUpdate bit NULL,
+    PostedTablename varchar(100) NULL
 )

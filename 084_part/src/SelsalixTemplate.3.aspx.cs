@@ -14,7 +14,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
     private static DataSet ExecuteParameterizedQuery(string query, params SqlParameter[] parameters)
     {
         DataSet result = new DataSet();
-        using (SqlConnection connection = new SqlConnection(ConfigurationSettings.AppSettings["ConnectionString"]))
+        using (SqlConnection connection = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]))
         using (SqlCommand command = new SqlCommand(query, connection))
         using (SqlDataAdapter adapter = new SqlDataAdapter(command))
         {

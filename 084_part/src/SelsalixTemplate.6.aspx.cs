@@ -76,7 +76,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         // The table name is concatenated while every value is passed as a parameter; the name
         // comes only from the "SelsalixAuditLog_" prefix plus the yyyyMM suffix.
         string sql = "insert into " + tableName + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values(@UserId,@MasterId,getdate(),@ControlName,@ChangeDescription,@OperationType,@BeforeValue,@AfterValue,@IpAddress,@SessionId)";
-        using (SqlConnection con = new SqlConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]))
+        using (SqlConnection con = new SqlConnection(System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"]))
         using (SqlCommand cmd = new SqlCommand(sql, con))
         {
             // Convert.ToString turns a missing session value into an empty string rather than

@@ -24,7 +24,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
         {
             exp.WriteToLog("IsAuthorizedUser", "Start IsAuthorizedUser code");
 
-            string strConString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"].ToString();
+            string strConString = System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"].ToString();
             string strSQL = string.Empty;
             DataSet ds = new DataSet();
 

@@ -24,10 +24,12 @@ public class Part084aTests
         return cmd.ExecuteScalar();
     }
 
+    // IsUpdate is left unset: Master Template Importing (028) lists the insert templates (IsUpdate 0) as one choice,
+    // and a form posted there with a second one would choose none.
     static readonly Lazy<string> Template = new(() =>
     {
         using var conn = Db();
-        var id = Convert.ToString(Run(conn, "INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate, PostedTablename) VALUES ('084 Holiday Entry', 'Master', 1, 0, 'HolidayMaster'); SELECT SCOPE_IDENTITY()"));
+        var id = Convert.ToString(Run(conn, "INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate, PostedTablename) VALUES ('084 Holiday Entry', 'Form', 1, NULL, 'HolidayMaster'); SELECT SCOPE_IDENTITY()"));
         Run(conn, "INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, ReferenceTable, ReferenceColumn, GroupId, CriteriaClause, Sequence, BaseTable, BaseTableColumn, DefaultValue, Visible, IsPrimary, DisplayName, TabName, IsColumnEditable, DataValues) " +
             "VALUES (@T, 'HolidayDate', '', '', '', '', 1, 'HolidayMaster', 'Date', '', 1, 0, 'Holiday Date', 'Holiday', 1, '')", ("@T", id));
         var remarks = Convert.ToString(Run(conn, "INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, ReferenceTable, ReferenceColumn, GroupId, CriteriaClause, Sequence, BaseTable, BaseTableColumn, DefaultValue, Visible, IsPrimary, DisplayName, TabName, IsColumnEditable, DataValues) " +

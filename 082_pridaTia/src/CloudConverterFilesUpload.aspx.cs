@@ -288,7 +288,7 @@ namespace pridaTia
                 string[] files1 = Directory.GetFiles(folderPath);
                 if (files1.Length > 0)
                 {
-                    using (ZipFile zip = new ZipFile())
+                    using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
                     {
                         for (int i = 0; i < files1.Length; i++)
                         {

@@ -77,3 +77,5 @@ INSERT INTO Settings (Id, Name) VALUES ('AssetApprovalFilePath', 'AssetApproval/
 -- only when it starts with './'.
 INSERT INTO Settings (Id, Name) VALUES ('InspectedFilePath', './Inspected')
 INSERT INTO Settings (Id, Name) VALUES ('OLDBackUpTxtPath', './OldBackup')
+-- CloudConverterFilesUpload: the cloud converter's address (stubs/cloudconverter, CLOUDCONVERTER_PORT).
+INSERT INTO Settings (Id, Name) VALUES ('CloudConverterEndPoint', 'http://127.0.0.1:12095')

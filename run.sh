@@ -14,6 +14,7 @@ PROCLAIMZ_PORT=${PROCLAIMZ_PORT:-8095}  # the claims service stand-in's (stubs/p
 export SMILESERVICE_PORT=${SMILESERVICE_PORT:-$((PROCLAIMZ_PORT + 1000))}  # the service-request desk stand-in's (stubs/smileservice); SETTINGS' SmileServiceApiURL names 9095
 export ORDERSERVICE_PORT=${ORDERSERVICE_PORT:-$((PROCLAIMZ_PORT + 2000))}  # the order service stand-in's (stubs/orderservice); web.config's TorrarixApiUrl names 10095
 export ASSETSERVICE_PORT=${ASSETSERVICE_PORT:-$((PROCLAIMZ_PORT + 3000))}  # the asset service stand-in's (stubs/assetservice); web.config's SelsalixApiUrl names 11095
+export CLOUDCONVERTER_PORT=${CLOUDCONVERTER_PORT:-$((PROCLAIMZ_PORT + 4000))}  # the cloud converter stand-in's (stubs/cloudconverter); SETTINGS' CloudConverterEndPoint names 12095
 RUN=$ROOT/site/.run
 export MONO_IOMAP=all
 
@@ -25,6 +26,7 @@ build() {
   dotnet build stubs/smileservice -c Release -nologo -v q -o "$ROOT/site/.smileservice"
   dotnet build stubs/orderservice -c Release -nologo -v q -o "$ROOT/site/.orderservice"
   dotnet build stubs/assetservice -c Release -nologo -v q -o "$ROOT/site/.assetservice"
+  dotnet build stubs/cloudconverter -c Release -nologo -v q -o "$ROOT/site/.cloudconverter"
   dotnet build 161_JALTELIO/JALTELIO.csproj -c Release -nologo -v q  # the MVC portal, laid out in site/portal/
 }
 
@@ -60,6 +62,9 @@ start() {
   export ASSETSERVICE_DATA=${ASSETSERVICE_DATA:-$RUN/assetservice}
   nohup dotnet site/.assetservice/assetservice.dll "$ASSETSERVICE_PORT" > "$RUN/assetservice.log" 2>&1 & echo $! > "$RUN/assetservice.pid"
   wait_port 127.0.0.1 "$ASSETSERVICE_PORT" 30
+  export CLOUDCONVERTER_DATA=${CLOUDCONVERTER_DATA:-$RUN/cloudconverter}
+  nohup dotnet site/.cloudconverter/cloudconverter.dll "$CLOUDCONVERTER_PORT" > "$RUN/cloudconverter.log" 2>&1 & echo $! > "$RUN/cloudconverter.pid"
+  wait_port 127.0.0.1 "$CLOUDCONVERTER_PORT" 30
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
@@ -71,7 +76,7 @@ start() {
 
 stop() {
   [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null || true
-  for p in fastcgi sqlserver proclaimz smileservice orderservice assetservice; do
+  for p in fastcgi sqlserver proclaimz smileservice orderservice assetservice cloudconverter; do
     [ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true
     rm -f "$RUN/$p.pid"
   done
@@ -88,6 +93,7 @@ case "${1:-}" in
     export SMILESERVICE_DATA=$RUN/test-smileservice; rm -rf "$SMILESERVICE_DATA"
     export ORDERSERVICE_DATA=$RUN/test-orderservice; rm -rf "$ORDERSERVICE_DATA"
     export ASSETSERVICE_DATA=$RUN/test-assetservice; rm -rf "$ASSETSERVICE_DATA"
+    export CLOUDCONVERTER_DATA=$RUN/test-cloudconverter; rm -rf "$CLOUDCONVERTER_DATA"
     stop; trap stop EXIT
     start
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo | tee "$RUN/test.log"

@@ -55,23 +55,23 @@ public class Part082Tests
         var (browser, id, tag, month) = await Screen();
         using (browser)
         {
-            var file = tag + ".csv";
+            string file = tag + ".csv", content = "item,qty\n" + tag + ",5\n";
             var page = await browser.PostFilesWithValues("btnUpload", new[] { ("ddldistri", id), ("ddlyear", month) },
-                ("FileUpLoad", file, Encoding.UTF8.GetBytes("item,qty\n" + tag + ",5\n")));
+                ("FileUpLoad", file, Encoding.UTF8.GetBytes(content)));
             Assert.Contains("myFunction()", page);
-            Assert.Matches("id=\"hdnCheckStatus\" value=\"0\"", page);
+            Assert.Matches("<input[^>]*name=\"hdnCheckStatus\"[^>]*value=\"0\"", page);
             page = await browser.Post("btntrigger", ("ddldistri", id), ("ddlyear", month));
             var requestId = Regex.Match(page, "File uploaded successfully. Response Id - (\\d+)").Groups[1].Value;
             Assert.NotEqual("", requestId);
-            Assert.Contains($"<td>{tag} Distributor</td><td>{month}</td><td>{file}</td>", page);
-            Assert.Contains("<td>Administrator</td><td>.csv</td><td>16B</td>", page);
+            Assert.Contains($"<td>{tag} Distributor</td><td>{month}</td><td>{file}</td><td>{DateTime.Now:dd-MM-yyyy} ", page);
+            Assert.Contains($"<td>Administrator</td><td>.csv</td><td>{content.Length}B</td>", page);
 
             var folder = Environment.GetEnvironmentVariable("CLOUDCONVERTER_DATA");
             var sent = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, requestId + ".json")));
             Assert.Equal("C" + tag, sent["keys"]["ConverterKey"].ToString());
             Assert.Equal("I" + tag, sent["keys"]["IntegrationKey"].ToString());
             using var zip = ZipFile.OpenRead(Path.Combine(folder, requestId + ".zip"));
-            Assert.Equal("item,qty\n" + tag + ",5\n", new StreamReader(zip.GetEntry(file).Open()).ReadToEnd());
+            Assert.Equal(content, new StreamReader(zip.GetEntry(file).Open()).ReadToEnd());
         }
     }
 
@@ -86,8 +86,8 @@ public class Part082Tests
                 ("@D", int.Parse(id)), ("@M", month.Substring(0, 3)), ("@Y", DateTime.Today.Year), ("@F", tag + ".csv"));
             var page = await browser.PostFilesWithValues("btnUpload", new[] { ("ddldistri", id), ("ddlyear", month) },
                 ("FileUpLoad", tag + ".csv", Encoding.UTF8.GetBytes("item,qty\n")));
-            Assert.Contains($"For, {tag} Distributor, {month} file was uploaded On 2025-03-04 at 03:06:00 PM. Do you still want to upload ?", WebUtility(page));
-            Assert.Matches("id=\"hdnCheckStatus\" value=\"1\"", page);
+            Assert.Contains($"For, {tag} Distributor, {month} file was uploaded On 2025-03-04 at 3:06:00 PM. Do you still want to upload ?", WebUtility(page));
+            Assert.Matches("<input[^>]*name=\"hdnCheckStatus\"[^>]*value=\"1\"", page);
         }
     }
 

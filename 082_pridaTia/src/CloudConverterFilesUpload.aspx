@@ -1,5 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.CloudConverterFilesUpload" %>
 <%@ Register Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" TagPrefix="uc" TagName="RedirectToLogin" %>
+<%@ Register Assembly="MultipleFileUpload" Namespace="MultipleFileUpload" TagPrefix="m" %>
 <!DOCTYPE html>
 <html>
 <head runat="server">
@@ -23,7 +24,7 @@
             <label id="lblddldistri" runat="server"></label>
             <asp:DropDownList ID="ddldistri" runat="server" />
             <asp:DropDownList ID="ddlyear" runat="server" />
-            <asp:FileUpload ID="FileUpLoad" runat="server" AllowMultiple="true" />
+            <m:FileUpload ID="FileUpLoad" runat="server" AllowMultiple="true" />
             <asp:Button ID="btnUpload" runat="server" Text="Upload" OnClick="btnUpload_Click" />
             <asp:Button ID="btntrigger" runat="server" Text="Send" OnClick="btntrigger_Click" />
             <asp:Button ID="btndelete" runat="server" Text="Cancel" OnClick="btndelete_Click" />

@@ -29,7 +29,7 @@ namespace pridaTia
         bool IsOktaLogin = Convert.ToBoolean(ConfigurationManager.AppSettings["IsOktaLogin"]);
         private OdbcDataAdapter GloballyDa = new OdbcDataAdapter();
         string SourceFile = string.Empty;
-        string backslash = "\\"; bool Flag; string FileName; string FileSize; string FileExtension; string FullPath;
+        string backslash = Path.DirectorySeparatorChar.ToString(); bool Flag; string FileName; string FileSize; string FileExtension; string FullPath;
         string CloudConEndPoint;
         DataTable dtGetdatadis = new System.Data.DataTable(); DataTable dtapitabledata = new System.Data.DataTable();
         string datetime; string zipFileName;

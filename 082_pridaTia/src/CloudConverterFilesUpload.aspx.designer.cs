@@ -10,7 +10,7 @@ namespace pridaTia
 
         protected global::System.Web.UI.WebControls.DropDownList ddlyear;
 
-        protected global::System.Web.UI.WebControls.FileUpload FileUpLoad;
+        protected global::MultipleFileUpload.FileUpload FileUpLoad;
 
         protected global::System.Web.UI.WebControls.Button btnUpload;
 

@@ -15,6 +15,7 @@ export SMILESERVICE_PORT=${SMILESERVICE_PORT:-$((PROCLAIMZ_PORT + 1000))}  # the
 export ORDERSERVICE_PORT=${ORDERSERVICE_PORT:-$((PROCLAIMZ_PORT + 2000))}  # the order service stand-in's (stubs/orderservice); web.config's TorrarixApiUrl names 10095
 export ASSETSERVICE_PORT=${ASSETSERVICE_PORT:-$((PROCLAIMZ_PORT + 3000))}  # the asset service stand-in's (stubs/assetservice); web.config's SelsalixApiUrl names 11095
 export POPORTAL_PORT=${POPORTAL_PORT:-$((PROCLAIMZ_PORT + 4000))}  # the purchase-order portal stand-in's (stubs/poportal); web.config's POPortalApiUrl names 12095
+export CLOUDCONVERTER_PORT=${CLOUDCONVERTER_PORT:-$((PROCLAIMZ_PORT + 5000))}  # the cloud converter stand-in's (stubs/cloudconverter); SETTINGS' CloudConverterEndPoint names 13095
 RUN=$ROOT/site/.run
 export MONO_IOMAP=all
 
@@ -27,6 +28,7 @@ build() {
   dotnet build stubs/orderservice -c Release -nologo -v q -o "$ROOT/site/.orderservice"
   dotnet build stubs/assetservice -c Release -nologo -v q -o "$ROOT/site/.assetservice"
   dotnet build stubs/poportal -c Release -nologo -v q -o "$ROOT/site/.poportal"
+  dotnet build stubs/cloudconverter -c Release -nologo -v q -o "$ROOT/site/.cloudconverter"
   dotnet build 161_JALTELIO/JALTELIO.csproj -c Release -nologo -v q  # the MVC portal, laid out in site/portal/
 }
 
@@ -66,6 +68,9 @@ start() {
   export POPORTAL_DATA=${POPORTAL_DATA:-$RUN/poportal}
   nohup dotnet site/.poportal/poportal.dll "$POPORTAL_PORT" > "$RUN/poportal.log" 2>&1 & echo $! > "$RUN/poportal.pid"
   wait_port 127.0.0.1 "$POPORTAL_PORT" 30
+  export CLOUDCONVERTER_DATA=${CLOUDCONVERTER_DATA:-$RUN/cloudconverter}
+  nohup dotnet site/.cloudconverter/cloudconverter.dll "$CLOUDCONVERTER_PORT" > "$RUN/cloudconverter.log" 2>&1 & echo $! > "$RUN/cloudconverter.pid"
+  wait_port 127.0.0.1 "$CLOUDCONVERTER_PORT" 30
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
@@ -77,7 +82,7 @@ start() {
 
 stop() {
   [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null || true
-  for p in fastcgi sqlserver proclaimz smileservice orderservice assetservice poportal; do
+  for p in fastcgi sqlserver proclaimz smileservice orderservice assetservice poportal cloudconverter; do
     [ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true
     rm -f "$RUN/$p.pid"
   done
@@ -95,6 +100,7 @@ case "${1:-}" in
     export ORDERSERVICE_DATA=$RUN/test-orderservice; rm -rf "$ORDERSERVICE_DATA"
     export ASSETSERVICE_DATA=$RUN/test-assetservice; rm -rf "$ASSETSERVICE_DATA"
     export POPORTAL_DATA=$RUN/test-poportal; rm -rf "$POPORTAL_DATA"
+    export CLOUDCONVERTER_DATA=$RUN/test-cloudconverter; rm -rf "$CLOUDCONVERTER_DATA"
     stop; trap stop EXIT
     start
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo | tee "$RUN/test.log"

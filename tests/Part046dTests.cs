@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
@@ -62,6 +63,35 @@ public class Part046dTests
         var id = (string)Scalar("SELECT Id FROM UserMaster WHERE Login = @p0 AND Name = 'P046d User' AND AreaId = @p1 AND Type = 1", login, area);
         Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", id, area)));
     }
+
+    // Generate: the items' sales this month of one distributor, by item and month, in 029's viewer (Test.aspx?ID=).
+    [Fact]
+    public async Task SalesAnalysisGeneratesItsReportInTheViewer()
+    {
+        string dist = NewId(), soap = NewId(), salt = NewId(), other = NewId(), tag = dist[^6..];
+        Scalar("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1); INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p2, @p3, 1);" +
+            " INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, 'P046', '000000000000001');" +
+            " INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p2, 'P046', '000000000000001')", dist, "P046d Dist " + tag, other, "P046d Other " + tag);
+        Scalar("INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p0, @p1, 1); INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p2, @p3, 1)", soap, "P046d Soap " + tag, salt, "P046d Salt " + tag);
+        var today = DateTime.Today;
+        // This month: 10 + 5 soap and 7 salt at the chosen distributor, 20 soap at the other; 40 soap a year before.
+        foreach (var (d, date, item, qty) in new[] { (dist, today, soap, 10), (dist, today, soap, 5), (dist, today, salt, 7), (other, today, soap, 20), (dist, today.AddYears(-1), soap, 40) })
+            Scalar("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@p0, 'P046d', @p1, @p2, @p3, 0)", d, date, item, qty);
+
+        using var browser = await OpenScreen("35.000", "9469.000", "ReportCriterias_Trans.aspx");
+        await browser.Post("btnAddRows", ("lstGroup", "ITEM"));
+        await browser.Post("btnAddCol", ("lstGroup", "MONTH"));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlCriteria"), ("ddlCriteria", "DISTRIBUTOR"));
+        await browser.Post("btnAddCriteria", ("ddlCriteria", "DISTRIBUTOR"), ("ddlValue", dist));
+        var id = Regex.Match(await browser.Post("btnGenrate", ("ddlCriteria", "DISTRIBUTOR")), @"Test\.aspx\?ID=([0-9A-Za-z]+)").Groups[1].Value;
+        Assert.NotEqual("", id);
+        var page = await browser.Open("Test.aspx?ID=" + id);
+        Assert.Contains(today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture), page);
+        Assert.Matches(Cells("P046d Salt " + tag, "7.000", "7.000") + "[\\s\\S]*" + Cells("P046d Soap " + tag, "15.000", "15.000"), page);
+        Assert.Matches(Cells("GRANDTOTAL", "22.000", "22.000"), page);
+    }
+
+    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
 
     [Fact]
     public async Task SalesAnalysisOpensWithItsControlsAndRefusesNoDates()

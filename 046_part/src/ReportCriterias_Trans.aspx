@@ -4,6 +4,7 @@
 <head><title>Sales Analysis</title></head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <asp:MultiView ID="mvSales" runat="server" ActiveViewIndex="0" OnActiveViewChanged="mvSales_ActiveViewChanged">
             <asp:View ID="vwCriteria" runat="server">
                 <asp:Label ID="lblDateMessage" runat="server" />
@@ -65,6 +66,10 @@
             </asp:View>
             <asp:View ID="vwReport" runat="server">
                 <asp:Button ID="btnBack" runat="server" Text="Back" OnClick="btnBack_Click" />
+                <iframe id="ifurl" name="ifurl" src="about:blank"></iframe>
+                <script type="text/javascript">
+                    function seturl() { document.getElementById('ifurl').src = 'Test.aspx?ID=<%= Session["frurl"] %>'; }
+                </script>
             </asp:View>
         </asp:MultiView>
     </form>

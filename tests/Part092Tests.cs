@@ -1,0 +1,57 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+// Part 092: TsmTransactionScreen (Database/Data/ControlMaster.sql, 1920), the outlets of a salesman under the logged-in user.
+// No built page maps salesmen and outlets, so the test writes its own to the database stand-in.
+public class Part092Tests
+{
+    static SqlConnection Db()
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        return conn;
+    }
+
+    static void Run(SqlConnection conn, string sql, params object[] values)
+    {
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        cmd.ExecuteNonQuery();
+    }
+
+    static string NumId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static async Task<Browser> Open(string tile, string page)
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-45.000");
+        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task TsmTransactionScreenListsTheSalesmansOutletsWithTheirAreaAndLicence()
+    {
+        string tag = Guid.NewGuid().ToString("N").Substring(0, 8), salesman = NumId(), outlet = NumId(), other = NumId();
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0)", salesman, "092 Salesman " + tag, "u092" + tag);
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001')", salesman);
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, Area, LICENCETYPE, LICENCENO) VALUES (@p0, @p1, 'North', 'FL', '12')", outlet, "092Star" + tag);
+            Run(conn, "INSERT INTO PCustomer (CustomerId, Party, Area, LICENCETYPE, LICENCENO) VALUES (@p0, @p1, 'South', 'CL', '7')", other, "092Moon" + tag);
+            Run(conn, "INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, '1', @p1)", outlet, salesman);
+        }
+        using var browser = await Open("1920.000", "TsmTransactionScreen.aspx");
+        Assert.Contains($"value=\"{salesman}\"", browser.Html);
+        var page = await browser.Post("btnGo", ("ddlExecutive", salesman));
+        Assert.Contains($"092Star{tag}_North_FL_12", page);
+        Assert.DoesNotContain("092Moon" + tag, page);
+    }
+}

@@ -3,7 +3,8 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 092: TsmTransactionScreen (Database/Data/ControlMaster.sql, 1920), the outlets of a salesman under the logged-in user.
+// Part 092: TsmTransactionScreen (Database/Data/ControlMaster.sql, 1920), the outlets of a salesman under the logged-in user;
+// MDMItemLink (1921), a master-data item linked to the local item of its name.
 // No built page maps salesmen and outlets, so the test writes its own to the database stand-in.
 public class Part092Tests
 {
@@ -24,13 +25,13 @@ public class Part092Tests
 
     static string NumId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static async Task<Browser> Open(string tile, string page)
+    static async Task<Browser> Open(string group, string tile, string page)
     {
         var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
         await browser.Open("Menu.aspx");
-        await browser.Post("MenuBtn-45.000");
+        await browser.Post("MenuBtn-" + group);
         Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
         await browser.Open(page);
         return browser;
@@ -48,10 +49,31 @@ public class Part092Tests
             Run(conn, "INSERT INTO PCustomer (CustomerId, Party, Area, LICENCETYPE, LICENCENO) VALUES (@p0, @p1, 'South', 'CL', '7')", other, "092Moon" + tag);
             Run(conn, "INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, '1', @p1)", outlet, salesman);
         }
-        using var browser = await Open("1920.000", "TsmTransactionScreen.aspx");
+        using var browser = await Open("45.000", "1920.000", "TsmTransactionScreen.aspx");
         Assert.Contains($"value=\"{salesman}\"", browser.Html);
         var page = await browser.Post("btnGo", ("ddlExecutive", salesman));
         Assert.Contains($"092Star{tag}_North_FL_12", page);
         Assert.DoesNotContain("092Moon" + tag, page);
+    }
+
+    [Fact]
+    public async Task MDMItemLinkLinksTheMasterItemToTheLocalItemOfItsName()
+    {
+        string tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), mdm = "M" + tag, item = NumId(), name = "092Gin" + tag;
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO MDMItem (ID, NAME, Volume__c) VALUES (@p0, @p1, '750')", mdm, name);
+            Run(conn, "INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p1)", item, name);
+        }
+        using var browser = await Open("20.000", "1921.000", "MDMItemLink.aspx");
+        var page = await browser.Open("MDMItemLink.aspx?MDMID=" + mdm);
+        Assert.Contains($"value=\"{name}\"", page);
+        Assert.Contains(">750<", page);
+        Assert.Contains($"value=\"{item}\"", page);
+        Assert.Contains("btnSelectedRecord", await browser.Post("btUpdate"));
+        using var check = Db();
+        using var cmd = new SqlCommand("SELECT ItemId FROM SelsalixItemMDMIntegration WHERE MDMID = @p0", check);
+        cmd.Parameters.AddWithValue("@p0", mdm);
+        Assert.Equal(item, Convert.ToString(cmd.ExecuteScalar()));
     }
 }

@@ -181,6 +181,7 @@ namespace Microsoft.Office.Interop.Excel
         readonly Workbook wb;
         internal Sheets(Workbook wb) { this.wb = wb; }
         public int Count => wb.Pkg.Workbook.Worksheets.Count;
+        public Sheets Item => this;  // Item[n]: the indexed property as C# writes it
         public Worksheet get_Item(object Index) => new Worksheet(wb, Index is string n ? wb.Pkg.Workbook.Worksheets[n] : wb.Pkg.Workbook.Worksheets.ElementAt(Convert.ToInt32(Index) - 1));
 
         public Worksheet Add(object Before = null, object After = null, object Count = null, object Type = null)

@@ -17,19 +17,21 @@ export ASSETSERVICE_PORT=${ASSETSERVICE_PORT:-$((PROCLAIMZ_PORT + 3000))}  # the
 export POPORTAL_PORT=${POPORTAL_PORT:-$((PROCLAIMZ_PORT + 4000))}  # the purchase-order portal stand-in's (stubs/poportal); web.config's POPortalApiUrl names 12095
 export CLOUDCONVERTER_PORT=${CLOUDCONVERTER_PORT:-$((PROCLAIMZ_PORT + 5000))}  # the cloud converter stand-in's (stubs/cloudconverter); SETTINGS' CloudConverterEndPoint names 13095
 RUN=$ROOT/site/.run
+STANDINS="proclaimz smileservice orderservice assetservice poportal cloudconverter"  # the outside servers' stand-ins, each in stubs/NAME, its data in NAME_DATA
 export MONO_IOMAP=all
 
 build() {
   dotnet build Web.csproj -c Release -nologo -v q
   cc -shared -fPIC -O2 -o site/bin/libkernel32.so stubs/kernel32/kernel32.c  # Windows' INI reading call, for the IniFile classes
   dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"
-  dotnet build stubs/proclaimz -c Release -nologo -v q -o "$ROOT/site/.proclaimz"
-  dotnet build stubs/smileservice -c Release -nologo -v q -o "$ROOT/site/.smileservice"
-  dotnet build stubs/orderservice -c Release -nologo -v q -o "$ROOT/site/.orderservice"
-  dotnet build stubs/assetservice -c Release -nologo -v q -o "$ROOT/site/.assetservice"
-  dotnet build stubs/poportal -c Release -nologo -v q -o "$ROOT/site/.poportal"
-  dotnet build stubs/cloudconverter -c Release -nologo -v q -o "$ROOT/site/.cloudconverter"
+  for n in $STANDINS; do dotnet build "stubs/$n" -c Release -nologo -v q -o "$ROOT/site/.$n"; done
   dotnet build 161_JALTELIO/JALTELIO.csproj -c Release -nologo -v q  # the MVC portal, laid out in site/portal/
+}
+
+serve() {  # name port: starts stubs/NAME's stand-in on the port, its data in NAME_DATA (site/.run/NAME unless set)
+  local data="${1^^}_DATA"; export "$data=${!data:-$RUN/$1}"
+  nohup dotnet "site/.$1/$1.dll" "$2" > "$RUN/$1.log" 2>&1 & echo $! > "$RUN/$1.pid"
+  wait_port 127.0.0.1 "$2" 30
 }
 
 wait_port() {  # host port seconds
@@ -50,27 +52,15 @@ start() {
   wait_port 127.0.0.1 "$SQL_PORT" 60
   export LD_LIBRARY_PATH="$ROOT/site/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"  # Mono finds libkernel32.so there (bin/ is shadow-copied)
   sed -i "s#127.0.0.1:8095/#127.0.0.1:$PROCLAIMZ_PORT/#" site/web.config
-  export PROCLAIMZ_DATA=${PROCLAIMZ_DATA:-$RUN/proclaimz}
-  nohup dotnet site/.proclaimz/proclaimz.dll "$PROCLAIMZ_PORT" > "$RUN/proclaimz.log" 2>&1 & echo $! > "$RUN/proclaimz.pid"
-  wait_port 127.0.0.1 "$PROCLAIMZ_PORT" 30
-  export SMILESERVICE_DATA=${SMILESERVICE_DATA:-$RUN/smileservice}
-  nohup dotnet site/.smileservice/smileservice.dll "$SMILESERVICE_PORT" > "$RUN/smileservice.log" 2>&1 & echo $! > "$RUN/smileservice.pid"
-  wait_port 127.0.0.1 "$SMILESERVICE_PORT" 30
+  serve proclaimz "$PROCLAIMZ_PORT"
+  serve smileservice "$SMILESERVICE_PORT"
   sed -i "s#127.0.0.1:10095/#127.0.0.1:$ORDERSERVICE_PORT/#" site/web.config
-  export ORDERSERVICE_DATA=${ORDERSERVICE_DATA:-$RUN/orderservice}
-  nohup dotnet site/.orderservice/orderservice.dll "$ORDERSERVICE_PORT" > "$RUN/orderservice.log" 2>&1 & echo $! > "$RUN/orderservice.pid"
-  wait_port 127.0.0.1 "$ORDERSERVICE_PORT" 30
+  serve orderservice "$ORDERSERVICE_PORT"
   sed -i "s#127.0.0.1:11095/#127.0.0.1:$ASSETSERVICE_PORT/#" site/web.config
-  export ASSETSERVICE_DATA=${ASSETSERVICE_DATA:-$RUN/assetservice}
-  nohup dotnet site/.assetservice/assetservice.dll "$ASSETSERVICE_PORT" > "$RUN/assetservice.log" 2>&1 & echo $! > "$RUN/assetservice.pid"
-  wait_port 127.0.0.1 "$ASSETSERVICE_PORT" 30
+  serve assetservice "$ASSETSERVICE_PORT"
   sed -i "s#127.0.0.1:12095/#127.0.0.1:$POPORTAL_PORT/#" site/web.config
-  export POPORTAL_DATA=${POPORTAL_DATA:-$RUN/poportal}
-  nohup dotnet site/.poportal/poportal.dll "$POPORTAL_PORT" > "$RUN/poportal.log" 2>&1 & echo $! > "$RUN/poportal.pid"
-  wait_port 127.0.0.1 "$POPORTAL_PORT" 30
-  export CLOUDCONVERTER_DATA=${CLOUDCONVERTER_DATA:-$RUN/cloudconverter}
-  nohup dotnet site/.cloudconverter/cloudconverter.dll "$CLOUDCONVERTER_PORT" > "$RUN/cloudconverter.log" 2>&1 & echo $! > "$RUN/cloudconverter.pid"
-  wait_port 127.0.0.1 "$CLOUDCONVERTER_PORT" 30
+  serve poportal "$POPORTAL_PORT"
+  serve cloudconverter "$CLOUDCONVERTER_PORT"
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
@@ -82,7 +72,7 @@ start() {
 
 stop() {
   [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null || true
-  for p in fastcgi sqlserver proclaimz smileservice orderservice assetservice poportal cloudconverter; do
+  for p in fastcgi sqlserver $STANDINS; do
     [ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true
     rm -f "$RUN/$p.pid"
   done
@@ -95,12 +85,7 @@ case "${1:-}" in
   test)
     # The tests run on a database of their own, built afresh from Database/.
     export SQLSERVER_DATA=$RUN/test-data; rm -rf "$SQLSERVER_DATA"
-    export PROCLAIMZ_DATA=$RUN/test-proclaimz; rm -rf "$PROCLAIMZ_DATA"
-    export SMILESERVICE_DATA=$RUN/test-smileservice; rm -rf "$SMILESERVICE_DATA"
-    export ORDERSERVICE_DATA=$RUN/test-orderservice; rm -rf "$ORDERSERVICE_DATA"
-    export ASSETSERVICE_DATA=$RUN/test-assetservice; rm -rf "$ASSETSERVICE_DATA"
-    export POPORTAL_DATA=$RUN/test-poportal; rm -rf "$POPORTAL_DATA"
-    export CLOUDCONVERTER_DATA=$RUN/test-cloudconverter; rm -rf "$CLOUDCONVERTER_DATA"
+    for n in $STANDINS; do export "${n^^}_DATA=$RUN/test-$n"; rm -rf "$RUN/test-$n"; done
     stop; trap stop EXIT
     start
     SITE_URL="http://127.0.0.1:$PORT/" dotnet test tests -nologo | tee "$RUN/test.log"

@@ -12,7 +12,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Xml;
 
-	public class frmCustomerClass : System.Web.UI.Page
+	public class CustomerClass2 : System.Web.UI.Page
 {
 	#region					*** Controls ***
 

@@ -16,8 +16,9 @@ export ORDERSERVICE_PORT=${ORDERSERVICE_PORT:-$((PROCLAIMZ_PORT + 2000))}  # the
 export ASSETSERVICE_PORT=${ASSETSERVICE_PORT:-$((PROCLAIMZ_PORT + 3000))}  # the asset service stand-in's (stubs/assetservice); web.config's SelsalixApiUrl names 11095
 export POPORTAL_PORT=${POPORTAL_PORT:-$((PROCLAIMZ_PORT + 4000))}  # the purchase-order portal stand-in's (stubs/poportal); web.config's POPortalApiUrl names 12095
 export CLOUDCONVERTER_PORT=${CLOUDCONVERTER_PORT:-$((PROCLAIMZ_PORT + 5000))}  # the cloud converter stand-in's (stubs/cloudconverter); SETTINGS' CloudConverterEndPoint names 13095
+export USERDATASERVICE_PORT=${USERDATASERVICE_PORT:-$((PROCLAIMZ_PORT + 6000))}  # the mobile app's user service stand-in's (stubs/userdataservice); web.config's SelrarenPlusApiUrl and SelrarenPlusOnGoApiUrl name 14095
 RUN=$ROOT/site/.run
-STANDINS="proclaimz smileservice orderservice assetservice poportal cloudconverter"  # the outside servers' stand-ins, each in stubs/NAME, its data in NAME_DATA
+STANDINS="proclaimz smileservice orderservice assetservice poportal cloudconverter userdataservice"  # the outside servers' stand-ins, each in stubs/NAME, its data in NAME_DATA
 export MONO_IOMAP=all
 
 build() {
@@ -61,6 +62,8 @@ start() {
   sed -i "s#127.0.0.1:12095/#127.0.0.1:$POPORTAL_PORT/#" site/web.config
   serve poportal "$POPORTAL_PORT"
   serve cloudconverter "$CLOUDCONVERTER_PORT"
+  sed -i "s#127.0.0.1:14095/#127.0.0.1:$USERDATASERVICE_PORT/#" site/web.config
+  serve userdataservice "$USERDATASERVICE_PORT"
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"

@@ -1,10 +1,14 @@
 using System;
+using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 092: TsmTransactionScreen (Database/Data/ControlMaster.sql, 1920), the outlets of a salesman under the logged-in user;
-// MDMItemLink (1921), a master-data item linked to the local item of its name.
+// MDMItemLink (1921), a master-data item linked to the local item of its name; SelsalixMiniPlusUserActivationMaster
+// (1922), a user below the admin activated here and in the mobile app's user service (stubs/userdataservice, which keeps
+// what it is sent in USERDATASERVICE_DATA).
 // No built page maps salesmen and outlets, so the test writes its own to the database stand-in.
 public class Part092Tests
 {
@@ -75,5 +79,44 @@ public class Part092Tests
         using var cmd = new SqlCommand("SELECT ItemId FROM SelsalixItemMDMIntegration WHERE MDMID = @p0", check);
         cmd.Parameters.AddWithValue("@p0", mdm);
         Assert.Equal(item, Convert.ToString(cmd.ExecuteScalar()));
+    }
+
+    [Fact]
+    public async Task UserActivationActivatesAnInactiveLeadHereAndInTheAppsUserServices()
+    {
+        string tag = Guid.NewGuid().ToString("N").Substring(0, 8), lead = NumId(), salesman = NumId();
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p2, 'pw', 2, 0, 0)", lead, "092 Lead " + tag, "l092" + tag);
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0)", salesman, "092 Rep " + tag, "r092" + tag);
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001')", lead);
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", salesman, lead);
+        }
+        using var browser = await Open("60.000", "1922.000", "SelsalixMiniPlusUserActivationMaster.aspx");
+        Assert.Contains($"value=\"{salesman}\"", browser.Html);
+        var page = await browser.Post("btnGo", ("ddlUserSelectionType", "3"));
+        Assert.DoesNotContain(">092 Rep " + tag + "</label>", page);
+        var box = Regex.Match(page, "name=\"([^\"]+\\$chkbox)\"[^>]*>\\s*<label[^>]*>092 Lead " + tag + "<").Groups[1].Value;
+        Assert.Contains("Data updated successfully", await browser.Post("btnUpdate", (box, "on")));
+        using (var check = Db())
+        using (var cmd = new SqlCommand("SELECT IsActive FROM UserMaster WHERE Id = @p0", check))
+        {
+            cmd.Parameters.AddWithValue("@p0", lead);
+            Assert.True(Convert.ToBoolean(cmd.ExecuteScalar()));
+        }
+        foreach (var app in new[] { "ZMPUserData", "ZMPUserDataOnGo" })
+        {
+            var kept = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("USERDATASERVICE_DATA"), app, "SND", lead + ".json"));
+            Assert.Contains("\"IsActive\":true", kept);
+            Assert.Contains("\"UserParentId\":1", kept);
+        }
+    }
+
+    [Fact]
+    public async Task UserActivationRefusesAnUpdateWithNoUserChanged()
+    {
+        using var browser = await Open("60.000", "1922.000", "SelsalixMiniPlusUserActivationMaster.aspx");
+        await browser.Post("btnGo", ("ddlUserSelectionType", "3"));  // the inactive users: none ticked, none changed
+        Assert.Contains("Error occurred while updating data", await browser.Post("btnUpdate"));
     }
 }

@@ -1,5 +1,7 @@
 CREATE TABLE ItemMaster (
     Id varchar(15) NOT NULL PRIMARY KEY,
-    Name varchar(200) NULL,
-    DisplayOrder int NULL
+    -- ItemSequence lists every item as 'Name (DisplayOrder)', 0 for an item not yet placed.
+    Name varchar(200) NULL DEFAULT '',
+    DisplayOrder int NULL DEFAULT 0,
+    Alias varchar(200) NULL
 )

@@ -35,5 +35,8 @@ CREATE TABLE PItem (
     CompanyId varchar(15) NULL,
     ItemTypeId varchar(15) NULL,
     ItemGroupId varchar(15) NULL,
-    ItemGroup varchar(100) NULL
+    ItemGroup varchar(100) NULL,
+    -- '{' + the item's zero-padded display order + '}' + its name (alias): ItemSequence writes them.
+    ItemSequence varchar(250) NULL,
+    ItemAliasSequence varchar(250) NULL
 )

@@ -61,6 +61,7 @@ start() {
   sed -i "s#127.0.0.1:12095/#127.0.0.1:$POPORTAL_PORT/#" site/web.config
   serve poportal "$POPORTAL_PORT"
   serve cloudconverter "$CLOUDCONVERTER_PORT"
+  sed -i "s#127.0.0.1:8080/portal/#127.0.0.1:$PORT/portal/#" site/web.config  # the portal's api, which web.config names on 8080
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"

@@ -15,3 +15,5 @@ BEGIN
 END
 -- MonthYear: '{07}Oct-2024', the month's order in the financial year (April first), its name and year.
 UPDATE PDate SET MonthYear = '{' + RIGHT('0' + CAST((MONTH(Date) + 8) % 12 + 1 AS varchar(2)), 2) + '}' + LEFT(DATENAME(month, Date), 3) + '-' + CAST(YEAR(Date) AS varchar(4))
+-- Day, WeekDay, Week: the day of the month, the weekday's name, the week of the year.
+UPDATE PDate SET Day = DAY(Date), WeekDay = DATENAME(weekday, Date), Week = DATEPART(week, Date)

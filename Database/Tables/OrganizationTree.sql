@@ -1,4 +1,7 @@
 CREATE TABLE OrganizationTree (
     UserId varchar(15) NOT NULL,
-    ParentId varchar(15) NULL
+    ParentId varchar(15) NULL,
+    -- the division (OrganizationLevel's Id) and the user's level in its tree (editChildParentOrgn lists a level's parents)
+    OrgId int NULL,
+    DisplayOrder int NULL
 )

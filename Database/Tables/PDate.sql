@@ -8,5 +8,9 @@ CREATE TABLE PDate (
     FYear varchar(9) NULL,
     Quarter varchar(2) NULL,
     Semister varchar(4) NULL,
-    MonthYear varchar(20) NULL
+    MonthYear varchar(20) NULL,
+    -- the day of the month, its weekday's name and the week of the year (TsmRouteLink's days of this week)
+    Day int NULL,
+    WeekDay varchar(10) NULL,
+    Week int NULL
 )

@@ -395,6 +395,49 @@ namespace CLImport
             }
         }
 
+        /// <summary>
+        /// Writes the executive wise daily achievement (ds's first table: a row an executive and day, with Executive, Date
+        /// and Achievement, as prExecutiveWiseDailyAchievementReport gives) turned into a row an executive, a column a day
+        /// (dd-MMM) and a Total, as an Excel sheet to settings REPORTPATH + FileName.
+        /// </summary>
+        public void ExportPivoteExcelExecutiveWiseDailyAchievement(string CName, string FileName, string ReportTitle, string Control, string Criteria, DataSet ds, bool isColumnHeader, bool isSrno)
+        {
+            string connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+            string reportPath = new GenClass().ReturnScaler(connectionString, "select name from settings where id='REPORTPATH'");
+            DataTable pivot = new DataTable();
+            pivot.Columns.Add("Executive");
+            Dictionary<string, DataRow> rows = new Dictionary<string, DataRow>();
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                string day = Convert.ToDateTime(row["Date"]).ToString("dd-MMM", CultureInfo.InvariantCulture);
+                if (!pivot.Columns.Contains(day))
+                {
+                    pivot.Columns.Add(day, typeof(decimal));
+                }
+                string executive = row["Executive"].ToString();
+                if (!rows.ContainsKey(executive))
+                {
+                    rows[executive] = pivot.NewRow();
+                    rows[executive]["Executive"] = executive;
+                    pivot.Rows.Add(rows[executive]);
+                }
+                rows[executive][day] = Convert.ToDecimal(row["Achievement"]);
+            }
+            pivot.Columns.Add("Total", typeof(decimal));
+            foreach (DataRow row in pivot.Rows)
+            {
+                decimal total = 0;
+                for (int c = 1; c < pivot.Columns.Count - 1; c++)
+                {
+                    total += row[c] == DBNull.Value ? 0 : (decimal)row[c];
+                }
+                row["Total"] = total;
+            }
+            DataSet output = new DataSet();
+            output.Tables.Add(pivot);
+            File.WriteAllText(reportPath + FileName, new Export().Export_Master_Excel(CName, ReportTitle, Control, "", Criteria, output, isColumnHeader, isSrno));
+        }
+
         private DateTime yearStart()
         {
             int firstMonth = int.Parse(new GenClass().ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='FIRSTMONTH'"));

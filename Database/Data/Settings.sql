@@ -83,3 +83,5 @@ INSERT INTO Settings (Id, Name) VALUES ('CitySequence', '4')
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenApp', 'TRUE')
 -- CloudConverterFilesUpload: the cloud converter's address (stubs/cloudconverter, CLOUDCONVERTER_PORT).
 INSERT INTO Settings (Id, Name) VALUES ('CloudConverterEndPoint', 'http://127.0.0.1:13095')
+-- MonthlyJourneyPlan: 0 lets the rest of the current month be planned (the days after today); otherwise only later months.
+INSERT INTO Settings (Id, Name) VALUES ('MJPCutoff', '0')

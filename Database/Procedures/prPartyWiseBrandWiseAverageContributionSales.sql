@@ -2,7 +2,8 @@
 -- under the login's area (UserMaster's AreaId, as the screen's list of distributors; @DistributorId '': all of them),
 -- between @FromDate and @ToDate (empty: all dates), for the brands in @Brand (their ids quoted and separated by
 -- commas; empty: every brand). @Type 1: CONTRIBUTION %, the party's share of the brand's sales; otherwise the party's
--- sales a month of the dates. @Top: the parties with the most sales (0: all).
+-- sales a month of the dates, then a GRANDTOTAL and an AVAILABILITY row (see below). @Top: the parties with the most
+-- sales (0: all).
 CREATE PROCEDURE [prPartyWiseBrandWiseAverage/ContributionSales]
     @LoginId varchar(15),
     @DistributorId varchar(15),
@@ -34,9 +35,20 @@ BEGIN
     SELECT c.Party AS PARTY, b.Brand AS BRAND, CAST(b.Qty AS numeric(18, 2)) AS SALES,
            CAST(CASE WHEN @Type = 1
                      THEN ROUND(100.0 * b.Qty / NULLIF((SELECT SUM(x.Qty) FROM #PartyBrand x WHERE x.BrandId = b.BrandId), 0), 2)
-                     ELSE ROUND(b.Qty / b.Months, 2) END AS numeric(18, 2)) AS [CONTRIBUTION %]
+                     ELSE ROUND(b.Qty / b.Months, 2) END AS numeric(18, 2)) AS [CONTRIBUTION %],
+           0 AS Seq, p.Qty AS PartyQty
+    INTO #Out
     FROM #PartyBrand b
     INNER JOIN #Parties p ON p.CustomerId = b.CustomerId
     INNER JOIN PCustomer c ON c.CustomerId = b.CustomerId
-    ORDER BY p.Qty DESC, c.Party, b.Brand
+    -- The averages (@Type not 1) end with two rows that 090's PartyWiseBrandWiseReport names GRANDTOTAL (the sales
+    -- and averages summed) and AVAILABILITY (the parties that bought, and the party-brand pairs).
+    IF @Type <> 1 AND EXISTS (SELECT 1 FROM #Out)
+    BEGIN
+        INSERT INTO #Out (PARTY, BRAND, SALES, [CONTRIBUTION %], Seq, PartyQty)
+        SELECT NULL, NULL, SUM(SALES), SUM([CONTRIBUTION %]), 1, 0 FROM #Out
+        INSERT INTO #Out (PARTY, BRAND, SALES, [CONTRIBUTION %], Seq, PartyQty)
+        SELECT NULL, NULL, COUNT(DISTINCT PARTY), COUNT(*), 2, 0 FROM #Out WHERE Seq = 0
+    END
+    SELECT PARTY, BRAND, SALES, [CONTRIBUTION %] FROM #Out ORDER BY Seq, PartyQty DESC, PARTY, BRAND
 END

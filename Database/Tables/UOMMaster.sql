@@ -4,5 +4,7 @@ CREATE TABLE UOMMaster (
     IsQuantity bit NULL,
     Formula varchar(100) NULL,
     -- The unit's size in the items' own units: '1' the base unit, 'PITEM.BPC' the item's BPC, '0' no quantity.
-    ConvToBase varchar(50) NULL
+    ConvToBase varchar(50) NULL,
+    -- The unit's key, that the dashboards pass to their procedures.
+    UOMKey varchar(50) NULL
 )

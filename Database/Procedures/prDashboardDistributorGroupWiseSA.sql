@@ -3,7 +3,7 @@
 -- for user type 3, those of DISTRIBUTORDIVISIONSALESMAN for 7 and 8) in the financial year that starts in @Year
 -- (PDate.FYear '<@Year>-...'), counted in the unit whose UOMKey is @UOMKey (UOMMaster.ConvToBase 'PITEM.BPC': the
 -- item's BPC; otherwise, or no unit, the items' own units). First result: a row a group (PDistributor.DistributorGroup,
--- the Dealer), its distributors and sales; second: a row a distributor of those groups, under its Dealer.
+-- the Dealer; distributors of no group are left out), its distributors and sales; second: a row a distributor of those groups, under its Dealer.
 CREATE PROCEDURE prDashboardDistributorGroupWiseSA
     @UserId varchar(15),
     @DistributorIds varchar(4000),
@@ -20,7 +20,8 @@ BEGIN
     SELECT DISTINCT d.DistributorId, d.Distributor, ISNULL(d.DistributorGroup, '') AS Dealer
     INTO #Dist
     FROM PDistributor d INNER JOIN DistributorDivisionVerification v ON v.DistributorId = d.DistributorId
-    WHERE (@List = ',,' OR CHARINDEX(',' + CAST(CAST(d.DistributorId AS int) AS varchar(15)) + ',', @List) > 0)
+    WHERE ISNULL(d.DistributorGroup, '') <> ''
+      AND (@List = ',,' OR CHARINDEX(',' + CAST(CAST(d.DistributorId AS int) AS varchar(15)) + ',', @List) > 0)
       AND (@UserType <> '3' OR d.UserId = @UserId)
       AND (@UserType NOT IN ('7', '8') OR d.DistributorId IN (SELECT DistributorId FROM DISTRIBUTORDIVISIONSALESMAN WHERE UserId = @UserId))
 
@@ -33,7 +34,7 @@ BEGIN
     LEFT JOIN PItem i ON i.ItemId = s.ItemId
     GROUP BY x.Dealer, x.DistributorId, x.Distributor
 
-    SELECT ROW_NUMBER() OVER (ORDER BY Dealer) AS [Sr No], Dealer, COUNT(*) AS Distributors, SUM(Sales) AS Sales
+    SELECT Dealer, COUNT(*) AS Distributors, SUM(Sales) AS Sales
     FROM #Rows GROUP BY Dealer ORDER BY Dealer
 
     SELECT Dealer, Distributor, Sales FROM #Rows ORDER BY Dealer, Distributor

@@ -112,7 +112,8 @@ public partial class ExecutiveWiseDailyAchievementReport : System.Web.UI.Page
                 response.Clear();
                 response.ContentType = "application/xls";
                 response.AddHeader("Content-Disposition", "attachment; filename=" + strFilePath + ";");
-                response.TransmitFile(strFullPath);
+                // WriteFile, not TransmitFile: under Mono TransmitFile reads the length of the Windows-style path (REPORTPATH 'Reports\\') without mapping it.
+                response.WriteFile(strFullPath);
                 response.Flush();
                 Response.End();
 

@@ -3,7 +3,8 @@
 -- for user type 3, those of DISTRIBUTORDIVISIONSALESMAN for 7 and 8) in the financial year that starts in @Year
 -- (PDate.FYear '<@Year>-...'), counted in the unit whose UOMKey is @UOMKey (UOMMaster.ConvToBase 'PITEM.BPC': the
 -- item's BPC; otherwise, or no unit, the items' own units). First result: a row a group (PDistributor.DistributorGroup,
--- the Dealer; distributors of no group are left out), its distributors and sales; second: a row a distributor of those groups, under its Dealer.
+-- the Dealer; distributors of no group are left out), its distributors and sales; second: a row a distributor of
+-- those groups, under its Dealer.
 CREATE PROCEDURE prDashboardDistributorGroupWiseSA
     @UserId varchar(15),
     @DistributorIds varchar(4000),

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 099 (second share): Area User Relevance Details (Masters, 1992).
+// Part 099 (second share): Area User Relevance Details (Masters, 1992), Order Dispatched (Transactions, 1993).
 public class Part099bTests
 {
     static object Run(string sql, params (string Name, object Value)[] values)
@@ -53,5 +53,31 @@ public class Part099bTests
         using var _ = browser;
         page = await browser.Post("btnInsert", ("txtuser", "Rep099none"));
         Assert.Contains("please provide all information..", page);
+    }
+
+    [Fact]
+    public async Task DispatchesAreFoundByDistilleryDistributorAndRemarks()
+    {
+        string distillery = NewId(), distributor = NewId(), area = NewId(), dispatch = NewId(), tag = dispatch.TrimStart('0');
+        string admin = "000000000000001", distilleryUser = NewId(), distributorUser = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, IsActive) VALUES (@Id, @Name, 1)", ("@Id", distilleryUser), ("@Name", "Distillery099 " + tag));
+        Run("INSERT INTO UserMaster (Id, Name, IsActive) VALUES (@Id, @Name, 1)", ("@Id", distributorUser), ("@Name", "Distributor099 " + tag));
+        Run("INSERT INTO DistilleryMaster (Id, UserId) VALUES (@Id, @User)", ("@Id", distillery), ("@User", distilleryUser));
+        Run("INSERT INTO DistributorMaster (Id, UserId) VALUES (@Id, @User)", ("@Id", distributor), ("@User", distributorUser));
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@Id, @Id)", ("@Id", area));
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@User, @Id)", ("@User", admin), ("@Id", area));
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, UserId) VALUES (@Id, @Name, @Area, @User)",
+            ("@Id", distributor), ("@Name", "Distributor099 " + tag), ("@Area", area), ("@User", distributorUser));
+        foreach (var (id, remarks) in new[] { (dispatch, "Rem099" + tag), (NewId(), "Other099" + tag) })
+            Run("INSERT INTO DispatchMaster (Id, DistilleryId, DistributorId, Date, Remarks) VALUES (@Id, @Distillery, @Distributor, GETDATE(), @Remarks)",
+                ("@Id", id), ("@Distillery", distillery), ("@Distributor", distributor), ("@Remarks", remarks));
+        var (browser, page) = await OpenFromMenu("45.000", "1993.000", "OrderDispatched.aspx");
+        using var _ = browser;
+        Assert.Contains($"<option value=\"{distillery}\">Distillery099 {tag}</option>", page);
+        Assert.Contains($"<option value=\"{distributor}\">Distributor099 {tag}</option>", page);
+        page = await browser.Post("btnSearch", ("ddlDistillery", distillery), ("ddlDistributor", distributor), ("txtRemarks", "Rem099"));
+        Assert.Contains($"<td>Distillery099 {tag}</td><td>Distributor099 {tag}</td>", page);
+        Assert.Contains($"Rem099{tag}", page);
+        Assert.DoesNotContain($"Other099{tag}", page);
     }
 }

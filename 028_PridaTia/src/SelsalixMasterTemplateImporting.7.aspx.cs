@@ -605,12 +605,12 @@ namespace PridaTia
                         CreateCSVHeader(csvHeader, filePath);
                     }
                 }
-                lblCreateInsertMessage.Text = "Update template downloded succesfully.";
+                lblCreateUpdateMessage.Text = "Update template downloded succesfully.";
             }
             catch (Exception ex)
             {
                 exp.WriteToLog("SelsalixMasterTemplateImporting.aspx.cs :btnUpdateDownloadTemplate_Click()", ex.ToString());
-                errCreateInsertLbl.Text = "Error while creating Master Update template";
+                errCreateUpdateLbl.Text = "Error while creating Master Update template";
             }
             finally
             {

@@ -123,7 +123,7 @@ namespace PridaTia
                 {
                     strColumnNameId = strColumnNameId.Substring(0, strColumnNameId.Length - 1);
                 }
-                odbcCommand = new OdbcCommand();
+                odbcCommand = cm = new OdbcCommand();
                 odbcCommand.Parameters.Add(new OdbcParameter("TemplateMasterId", OdbcType.Int)).Value = TemplateId;
                 query = new StringBuilder();
                 queryParam = new StringBuilder();

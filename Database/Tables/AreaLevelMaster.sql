@@ -4,5 +4,6 @@ CREATE TABLE AreaLevelMaster (
     RegionId varchar(15) NULL,
     Region varchar(100) NULL,
     City varchar(100) NULL,
-    State varchar(100) NULL
+    State varchar(100) NULL,
+    StateId varchar(15) NULL
 )

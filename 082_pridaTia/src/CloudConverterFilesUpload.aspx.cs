@@ -29,7 +29,7 @@ namespace pridaTia
         bool IsOktaLogin = Convert.ToBoolean(ConfigurationManager.AppSettings["IsOktaLogin"]);
         private OdbcDataAdapter GloballyDa = new OdbcDataAdapter();
         string SourceFile = string.Empty;
-        string backslash = "\\"; bool Flag; string FileName; string FileSize; string FileExtension; string FullPath;
+        string backslash = Path.DirectorySeparatorChar.ToString(); bool Flag; string FileName; string FileSize; string FileExtension; string FullPath;
         string CloudConEndPoint;
         DataTable dtGetdatadis = new System.Data.DataTable(); DataTable dtapitabledata = new System.Data.DataTable();
         string datetime; string zipFileName;
@@ -288,7 +288,7 @@ namespace pridaTia
                 string[] files1 = Directory.GetFiles(folderPath);
                 if (files1.Length > 0)
                 {
-                    using (ZipFile zip = new ZipFile())
+                    using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
                     {
                         for (int i = 0; i < files1.Length; i++)
                         {

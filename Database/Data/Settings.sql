@@ -81,3 +81,5 @@ INSERT INTO Settings (Id, Name) VALUES ('OLDBackUpTxtPath', './OldBackup')
 INSERT INTO Settings (Id, Name) VALUES ('CitySequence', '4')
 -- ReportControlDetails: whether the salesmen's order app is in use (FALSE locks its flag off).
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenApp', 'TRUE')
+-- CloudConverterFilesUpload: the cloud converter's address (stubs/cloudconverter, CLOUDCONVERTER_PORT).
+INSERT INTO Settings (Id, Name) VALUES ('CloudConverterEndPoint', 'http://127.0.0.1:13095')

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
@@ -43,16 +44,34 @@ public class Part096Tests
         Assert.Contains("096 State " + state, await browser.Open("WallBayReport.aspx"));
         var page = await browser.Post("btSearch", ("ddlState", state));
         Assert.Contains(outlet, page);
-        Assert.Contains("12.5", page);
+        Assert.Contains("colspan = 4> Sales</td>  <td rowspan = 2>Total</td>", page);
+        Assert.Contains(">12.500</td></tr></table>", page);
     }
 
     [Fact]
-    public async Task DealerFranchiseValueSummaryOpensWithItsDates()
+    public async Task DealerFranchiseValueSummaryShowsADealersValueAndLastInvoiceInEachFranchise()
     {
+        string dealer = NewId(), area = NewId(), itemA = NewId(), itemB = NewId(), divA = NewId(), divB = NewId();
+        DateTime today = DateTime.Today, first = new DateTime(today.Year, today.Month, 1);
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@Ar, '096 Area', @Ar);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@D, @DN, @D, @Ar, 1);" +
+            "INSERT INTO PItem (ItemId, Item, DivisionId, Division) VALUES (@IA, '096 Item A', @VA, @VAN), (@IB, '096 Item B', @VB, @VBN);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, PriceToStockiest) VALUES " +
+            "(@D, '096-1', @T, '1', @IA, 10, 12.5), (@D, '096-2', @F, '1', @IA, 5, 10), (@D, '096-3', @F, '1', @IB, 4, 25)",
+            ("@Ar", area), ("@D", dealer), ("@DN", "096 Dealer " + dealer), ("@IA", itemA), ("@IB", itemB), ("@VA", divA), ("@VB", divB),
+            ("@VAN", "096 Franchise A " + divA), ("@VBN", "096 Franchise B " + divB), ("@T", today), ("@F", first));
+
         using var browser = await LogIn();
         Assert.Contains("go('DealerFranchiseValueSummary.aspx')", await browser.Post("Btn-1960.000"));
         var page = await browser.Open("DealerFranchiseValueSummary.aspx");
-        Assert.Contains(new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).ToString("dd-MMM-yyyy"), page);
-        Assert.Contains("ddlDivision", page);
+        Assert.Contains(first.ToString("dd-MMM-yyyy"), page);
+        Assert.Contains("096 Franchise A " + divA, page);
+        Assert.Contains("096 Dealer " + dealer, page);
+        page = await browser.Post("btnGo", ("ddlDistributor", dealer));
+        Assert.Single(Regex.Matches(page, "colspan=2[^>]*>096 Franchise A " + divA + "<"));
+        Assert.Contains(">175.00<", page);
+        Assert.Contains(">" + today.ToString("dd-MMM-yyyy") + "<", page);
+        Assert.Contains(">100.00<", page);
+        Assert.Contains("Record not found", await browser.Post("btnGo", ("ddlDistributor", dealer), ("txtFromDate", "01-Jan-2001"), ("txtToDate", "31-Jan-2001")));
     }
 }

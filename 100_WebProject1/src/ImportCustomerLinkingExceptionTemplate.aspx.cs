@@ -1,7 +1,7 @@
 using CLImport;
 using System;
 using System.Data;
-using System.Data.OleDb;
+using OleDbExcel; // the OLE DB Excel providers' stand-in (stubs/OleDbExcel): Mono's System.Data.OleDb is not implemented
 using System.Web.UI;
 using System.IO;
 using System.Collections.Generic;

@@ -19,5 +19,8 @@ CREATE TABLE CustomerLink (
     LastEditDate datetime NULL,
     OldTargetId varchar(15) NULL,
     targetId_ai varchar(15) NULL,
-    Top_Suggestions varchar(max) NULL
+    Top_Suggestions varchar(max) NULL,
+    -- The customer's GST and PAN numbers as the distributor's file gives them (100's customer linking exception template).
+    GSTNumber varchar(20) NULL,
+    PAN varchar(10) NULL
 )

@@ -38,5 +38,8 @@ CREATE TABLE PCustomer (
     -- it is contracted: the Productivity Dashboard's filters.
     OutletType int NULL,
     OnOff varchar(3) NULL,
-    Contracted bit NULL
+    Contracted bit NULL,
+    -- The customer's GST and PAN numbers (100's customer linking exception import finds a proposed customer by them).
+    GSTNumber varchar(20) NULL,
+    PAN varchar(10) NULL
 )

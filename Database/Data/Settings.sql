@@ -83,3 +83,10 @@ INSERT INTO Settings (Id, Name) VALUES ('CitySequence', '4')
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenApp', 'TRUE')
 -- CloudConverterFilesUpload: the cloud converter's address (stubs/cloudconverter, CLOUDCONVERTER_PORT).
 INSERT INTO Settings (Id, Name) VALUES ('CloudConverterEndPoint', 'http://127.0.0.1:13095')
+-- 100's SalesAdditionalDetails: the customer and item classifications that make a customer a hospital and an item one
+-- sold to hospitals (a PCustomer/PItem column prefix, e.g. CustomerClass, and the list of its ids); '' for none: then
+-- every customer and item counts.
+INSERT INTO Settings (Id, Name) VALUES ('HOSPITALCUSTOMERGROUPID', '')
+INSERT INTO Settings (Id, Name) VALUES ('HOSPITALCUSTOMERSUBGROUPID', '')
+INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMGROUPID', '')
+INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMSUBGROUPID', '')

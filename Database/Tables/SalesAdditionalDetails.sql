@@ -5,5 +5,7 @@ CREATE TABLE SalesAdditionalDetails (
     HospitalId varchar(15) NULL,
     SurgeonId varchar(15) NULL,
     SalesRepId varchar(15) NULL,
-    Remark varchar(500) NULL
+    Remark varchar(500) NULL,
+    -- The date of the surgery the voucher's items were sold for (100's SalesAdditionalDetails).
+    DateOfSurgery datetime NULL
 )

@@ -6,6 +6,8 @@ CREATE TABLE SalesAdditionalDetailsLog (
     SurgeonId varchar(15) NULL,
     SalesRepId varchar(15) NULL,
     Remark varchar(500) NULL,
+    -- SalesAdditionalDetails' columns come first, in its order (the log is written as select *, user, date).
+    DateOfSurgery datetime NULL,
     LogUserId varchar(15) NULL,
     LogDate datetime NULL
 )

@@ -330,6 +330,7 @@ namespace Microsoft.Office.Interop.Excel
                 }
                 else if (a != null)  // a 1-D array is one row, as Excel takes it: each row of the range gets it
                     for (int r = R1; r <= R2; r++) for (int c = 0; c < Math.Min(C2 - C1 + 1, a.Length); c++) S.Ws.Cells[r, C1 + c].Value = a.GetValue(a.GetLowerBound(0) + c);
+                else if (value is string f && f.StartsWith("=")) X.Formula = f.Substring(1);  // text starting with = is a formula, as Excel takes it
                 else for (int r = R1; r <= R2; r++) for (int c = C1; c <= C2; c++) S.Ws.Cells[r, c].Value = value;
             }
         }
@@ -380,7 +381,7 @@ namespace Microsoft.Office.Interop.Excel
             set
             {
                 S.Wb.Saved = false;
-                if (R1 == 1 && R2 == ExcelPackage.MaxRows) for (int c = C1; c <= C2; c++) S.Ws.Column(c).Hidden = Convert.ToBoolean(value);
+                if (kind == 'c' || (R1 == 1 && R2 == ExcelPackage.MaxRows)) for (int c = C1; c <= C2; c++) S.Ws.Column(c).Hidden = Convert.ToBoolean(value);  // Columns.Hidden hides the columns
                 else for (int r = R1; r <= R2; r++) S.Ws.Row(r).Hidden = Convert.ToBoolean(value);
             }
         }

@@ -85,3 +85,10 @@ INSERT INTO Settings (Id, Name) VALUES ('SelrarenApp', 'TRUE')
 INSERT INTO Settings (Id, Name) VALUES ('CloudConverterEndPoint', 'http://127.0.0.1:13095')
 -- MonthlyJourneyPlan: 0 lets the rest of the current month be planned (the days after today); otherwise only later months.
 INSERT INTO Settings (Id, Name) VALUES ('MJPCutoff', '0')
+-- 100's SalesAdditionalDetails: the customer and item classifications that make a customer a hospital and an item one
+-- sold to hospitals (a PCustomer/PItem column prefix, e.g. CustomerClass, and the list of its ids); '' for none: then
+-- every customer and item counts.
+INSERT INTO Settings (Id, Name) VALUES ('HOSPITALCUSTOMERGROUPID', '')
+INSERT INTO Settings (Id, Name) VALUES ('HOSPITALCUSTOMERSUBGROUPID', '')
+INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMGROUPID', '')
+INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMSUBGROUPID', '')

@@ -2,7 +2,8 @@
 -- (@DistributorId '0': all of them): an item whose link at another distributor ended (ItemLog, ToDate between the
 -- dates) and that has the same code, or the same name when @ItemLinkName is 'True', is suggested with that log's
 -- company item (TargetId) and conversion settings. @Transaction 'True': only items the distributor has sold. Match %:
--- code and name 100, code 70, name 50. @AutoLink is the Auto Link button's call (its popup reads the same results).
+-- code and name 100, code 70, name 50. @AutoLink is the Auto Link button's call: its popup (ItemLinkAndLogMappingAuto)
+-- reads the first result with the log's own settings, the ItemLink row's Id and its table (TableName) added.
 -- First result: one row a suggestion; second: one row an item log that has suggestions, numbered (SrNo) as the first
 -- result's rows that the page keeps one a log.
 CREATE PROCEDURE prItemLinkingSuggestion
@@ -27,7 +28,10 @@ BEGIN
            CASE WHEN l.Code = g.Code THEN CASE WHEN l.Name = g.Name THEN 100 ELSE 70 END ELSE 50 END AS [Match %],
            CASE WHEN g.QuantityInCase = 1 THEN 'TRUE' ELSE 'FALSE' END AS [Item Link_QuantityInCase],
            CASE WHEN g.UnitFromVolume = 1 THEN 'TRUE' ELSE 'FALSE' END AS [Item Link_UnitFromVolume],
-           ISNULL(g.DealerEndConversion, 0) AS [Item Link_DealerEndConversion]
+           ISNULL(g.DealerEndConversion, 0) AS [Item Link_DealerEndConversion],
+           CASE WHEN g.QuantityInCase = 1 THEN 'TRUE' ELSE 'FALSE' END AS [Item Log_QuantityInCase],
+           CASE WHEN g.UnitFromVolume = 1 THEN 'TRUE' ELSE 'FALSE' END AS [Item Log_UnitFromVolume],
+           ISNULL(g.DealerEndConversion, 0) AS [Item Log_DealerEndConversion], l.ID AS [Item Link_Itemid], 'ItemLink' AS TableName
     INTO #Suggestions
     FROM ItemLink l
     INNER JOIN ItemLog g ON g.DistributorId <> l.DistributorId
@@ -40,7 +44,14 @@ BEGIN
       AND g.ToDate >= @From AND g.ToDate < @To
       AND (@Transaction <> 'True' OR EXISTS (SELECT 1 FROM Sales s WHERE s.DistributorId = l.DistributorId AND s.ItemCode = l.Code))
 
-    SELECT * FROM #Suggestions ORDER BY [Item Log_DistributorID], [Item Log_ItemCode], [Match %] DESC
+    IF @AutoLink = 'True'
+        SELECT * FROM #Suggestions ORDER BY [Item Log_DistributorID], [Item Log_ItemCode], [Match %] DESC
+    ELSE
+        SELECT [Item Log_DistributorID], [Item Log_ItemCode], [Selsalix_Item Name], [Item Log_Item Name], [Item Log_FromDate],
+               [Item Log_ToDate], [Item Log_TargetId], [Item Link_Distributor], [Item Link_DistributorID], [Item Link_ItemCode],
+               [Item Link_ItemName], [Item Link_InsertDate], [Item Link_SrNo], [Match %], [Item Link_QuantityInCase],
+               [Item Link_UnitFromVolume], [Item Link_DealerEndConversion]
+        FROM #Suggestions ORDER BY [Item Log_DistributorID], [Item Log_ItemCode], [Match %] DESC
 
     SELECT g.[Item Log_ItemCode] AS [Item Log_Code], g.[Item Log_Item Name], '' AS [Item Link_InsertDate],
            ISNULL(d.Distributor, '') AS [Item Log_Distributor], g.[Item Log_DistributorID], g.[Item Log_ItemCode],

@@ -38,5 +38,7 @@ CREATE TABLE PItem (
     ItemGroup varchar(100) NULL,
     -- '{' + the item's zero-padded display order + '}' + its name (alias): ItemSequence writes them.
     ItemSequence varchar(250) NULL,
-    ItemAliasSequence varchar(250) NULL
+    ItemAliasSequence varchar(250) NULL,
+    -- The weight of one unit (packet) in kilograms: DepotStockReport's QTY (KGS.).
+    UnitWeight numeric(18,3) NULL
 )

@@ -14,5 +14,8 @@ CREATE TABLE Purchases (
     ExpiryDate datetime NULL,
     LastEditDate datetime NULL,
     Rate numeric(18,4) NULL,
-    Value numeric(18,4) NULL
+    Value numeric(18,4) NULL,
+    -- The received batch's number and manufacturing date (DepotStockReport; the batch is known by ExpiryDate).
+    BatchNo varchar(50) NULL,
+    MfgDate datetime NULL
 )

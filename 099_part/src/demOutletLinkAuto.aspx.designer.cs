@@ -1,0 +1,5 @@
+public partial class ItemLinkAndLogMappingAuto
+{
+    protected global::System.Web.UI.WebControls.Label lblErrorMsg;
+    protected global::System.Web.UI.WebControls.Label lblTable;
+}

@@ -209,7 +209,9 @@ class Tr
                             if (IsDate(lt)) return $"(julianday({l}) - julianday({r}))";
                             return "(" + l + " - " + r + ")";
                         case BinaryExpressionType.Multiply: return "(" + l + " * " + r + ")";
-                        case BinaryExpressionType.Divide: return b.SecondExpression is IntegerLiteral or NumericLiteral && r.Trim('0', '.') != "" ? "(" + l + " / " + r + ")" : $"_div({l}, {r})";
+                        case BinaryExpressionType.Divide:   // decimal or float operands divide exactly, though SQLite keeps a whole decimal as an integer
+                            if (Ty(b) is string dt && new Col("", dt).Kind is 'f' or 'd') return $"_div({l}, {r}, 1)";
+                            return b.SecondExpression is IntegerLiteral or NumericLiteral && r.Trim('0', '.') != "" ? "(" + l + " / " + r + ")" : $"_div({l}, {r})";
                         case BinaryExpressionType.Modulo: return "(" + l + " % " + r + ")";
                         case BinaryExpressionType.BitwiseAnd: return "(" + l + " & " + r + ")";
                         case BinaryExpressionType.BitwiseOr: return "(" + l + " | " + r + ")";

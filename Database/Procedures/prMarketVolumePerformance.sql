@@ -1,14 +1,22 @@
 -- Volume performance of the distributors asked for (@DistributorIds: their ids, each in single quotes, comma-separated):
 -- each distributor's sales (Sales.SaleQuantity) of each brand in each of the last twelve months, this one included.
 -- Columns: REGION, DISTRIBUTOR, BRAND, then one a month named <year>_<month> (the page groups the months by year).
+-- MarketPerformanceReports (103) passes @WhereClause (its region filter on PDistributor), @ToDate and @Consolidated
+-- too: then the twelve months end with @ToDate's, sales after that day are left out, no distributor chosen means all
+-- the region's, and the table comes after the list of tables (their titles) and the last invoice date.
 CREATE PROCEDURE prMarketVolumePerformance
     @UserId varchar(15),
-    @DistributorIds nvarchar(max)
+    @DistributorIds nvarchar(max),
+    @WhereClause varchar(max) = NULL,
+    @ToDate varchar(20) = NULL,
+    @Consolidated int = 0
 AS
 BEGIN
     SET NOCOUNT ON
-    DECLARE @ThisMonth datetime, @Month datetime, @i int, @Columns nvarchar(max) = ''
-    SET @ThisMonth = DATEADD(day, 1 - DAY(GETDATE()), CAST(CONVERT(varchar(10), GETDATE(), 120) AS datetime))
+    DECLARE @ThisMonth datetime, @Month datetime, @i int, @Columns nvarchar(max) = '', @Date datetime, @Upto datetime = '9999-12-31'
+    SET @Date = CASE WHEN ISNULL(@ToDate, '') = '' THEN GETDATE() ELSE CONVERT(datetime, @ToDate) END
+    IF @ToDate IS NOT NULL SET @Upto = DATEADD(day, 1, CAST(CONVERT(varchar(10), @Date, 120) AS datetime))
+    SET @ThisMonth = DATEADD(day, 1 - DAY(@Date), CAST(CONVERT(varchar(10), @Date, 120) AS datetime))
     SET @i = 11
     WHILE @i >= 0
     BEGIN
@@ -21,12 +29,23 @@ BEGIN
 
     DECLARE @Sql nvarchar(max) = 'SELECT ISNULL(MAX(r.Region), '''') AS REGION, d.Distributor AS DISTRIBUTOR, i.Brand AS BRAND' + @Columns + '
         FROM PDistributor d
-        INNER JOIN Sales s ON s.DistributorId = d.DistributorId AND s.VoucherDate >= @From
+        INNER JOIN PDistributor ON PDistributor.DistributorId = d.DistributorId
+        INNER JOIN Sales s ON s.DistributorId = d.DistributorId AND s.VoucherDate >= @From AND s.VoucherDate < @Upto
         INNER JOIN PItem i ON i.ItemId = s.ItemId
         LEFT JOIN (SELECT DISTINCT RegionId, Region FROM AreaLevelMaster) r ON r.RegionId = d.RegionId
-        WHERE CHARINDEX('''''''' + d.DistributorId + '''''''', @DistributorIds) > 0
+        WHERE (@DistributorIds = '''' OR CHARINDEX('''''''' + d.DistributorId + '''''''', @DistributorIds) > 0) ' + ISNULL(@WhereClause, '') + '
         GROUP BY d.DistributorId, d.Distributor, i.Brand
         ORDER BY d.Distributor, i.Brand'
     SET @Month = DATEADD(month, -11, @ThisMonth)
-    EXEC sp_executesql @Sql, N'@From datetime, @DistributorIds nvarchar(max)', @Month, @DistributorIds
+    IF @ToDate IS NOT NULL
+    BEGIN
+        SELECT 'Max Invoice Date' AS TableName
+        UNION ALL SELECT 'Volume Performance'
+        DECLARE @Last nvarchar(max) = 'SELECT REPLACE(CONVERT(varchar(11), MAX(s.VoucherDate), 106), '' '', ''-'') AS MaxInvoiceDate
+            FROM Sales s INNER JOIN PDistributor ON PDistributor.DistributorId = s.DistributorId
+            WHERE s.VoucherDate >= @From AND s.VoucherDate < @Upto
+              AND (@DistributorIds = '''' OR CHARINDEX('''''''' + s.DistributorId + '''''''', @DistributorIds) > 0) ' + ISNULL(@WhereClause, '')
+        EXEC sp_executesql @Last, N'@From datetime, @Upto datetime, @DistributorIds nvarchar(max)', @Month, @Upto, @DistributorIds
+    END
+    EXEC sp_executesql @Sql, N'@From datetime, @Upto datetime, @DistributorIds nvarchar(max)', @Month, @Upto, @DistributorIds
 END

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 067's Price List Master, opened from the menu (Database/Data/ControlMaster.sql, 1670). The price list it
+// Part 067's Price List Master (the page built is 111_pridaTia's pridaTia.PriceListMaster, the fuller copy), opened from the menu (Database/Data/ControlMaster.sql, 1670). The price list it
 // finds is made through 013's Price List page (PriceListDetails.aspx); no page in the build makes items, so the
 // test writes its item to the database stand-in.
 public class Part067Tests

@@ -4,6 +4,7 @@
 <html>
 <head>
     <title>Tracking Details</title>
+    <script type="text/javascript">function ShowComments(url) { window.open(url, '', 'status=no,scrollbars=1,width=600,height=400'); }</script>
 </head>
 <body>
     <form id="form1" runat="server">

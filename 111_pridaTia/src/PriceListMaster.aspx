@@ -1,12 +1,14 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="PriceListMaster" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.PriceListMaster" %>
 <%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
+<%@ Register TagPrefix="uc" TagName="RedirectToLogin" Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" %>
 <!DOCTYPE html>
 <html>
-<head>
+<head id="Head1" runat="server">
     <title>Price List Master</title>
 </head>
 <body>
     <form id="form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:Label ID="lblName" runat="server" Text="Name" AssociatedControlID="txtName" />
         <asp:TextBox ID="txtName" runat="server" />
         <asp:Button ID="btSearch" runat="server" Text="Search" OnClick="btSearch_Click" />

@@ -413,3 +413,8 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- and batches for each sales voucher; Shipment Daily Dispatch (Reports): the month's dispatches by area, till a day.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2001.000, 'Sales Additional Details', 0, 'SalesAdditionalDetails.aspx', '45.1001.00', '0,153,188', 45, 'Sales Additional Details', 'Hospital, surgeon, surgery date and batches of each sales voucher', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2002.000, 'Shipment Daily Dispatch', 0, 'tempDailyDispatch.aspx', '35.1002.00', '0,153,188', 35, 'Daily Dispatch', 'The month''s dispatches by area till a day', '')
+-- Part 108: Selsalix Audit Log (Administration): who changed what on which page, from the audit log's month tables.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2080.000, 'Selsalix Audit Log', 0, 'SelsalixAuditLog.aspx', '60.1080.00', '122,122,122', 60, 'Audit Log', 'Who changed what on which page, and when', '')
+-- Part 110: Add Generation Rate (Transactions): the generation rate of each chosen item of a scheme; the popup of the
+-- scheme details screens (188/268/315/324, not in yet), which choose the items.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2100.000, 'Add Generation Rate', 0, 'AddGenerationRate.aspx', '45.1100.00', '0,171,169', 45, 'Generation Rate', 'The generation rate of each item chosen for a scheme', '')

@@ -230,6 +230,7 @@ namespace pridaTia
                                 dtMasterInfo.Rows.Add(new object[] { "PSupplier", "IsActive", "", "chkActive", "0", "" });
                             }
                         }
+                        dr.Close();
                         lblMode.Text = "Update : " + txtName.Text;
                         ddlBranch.SelectedValue = smGen.AssignToDropDown(strConn, "SUPPLIERDETAILS where groupID='BRANCH' and SupplierId='" + (Request.QueryString["id"] ?? "").Replace("'", "''") + "'");
                         dtMasterInfo.Rows.Add(new object[] { "SUPPLIERDETAILS", "SubGroupId", "BRANCH", "ddlBranch", ddlBranch.SelectedValue, "" });

@@ -15,5 +15,7 @@ CREATE TABLE UserMaster (
     ERPCode varchar(50) NULL,
     LoginDateTime datetime NULL,
     IsActive bit NULL,
-    LASTEDITDATE datetime NULL
+    LASTEDITDATE datetime NULL,
+    -- SupplierDetails (104): the supplier's GST number.
+    GSTNumber varchar(50) NULL
 )

@@ -30,13 +30,13 @@ public class Part001Tests
     {
         // Ids as the program makes them (digits, a number that fits an int: pages compute max(Id) + 1).
         var tag = Random.Shared.Next(10000000, 99999999).ToString();
-        string salesman = "0001" + tag, customer = "0003" + tag;
+        string salesman = ("0001" + tag).PadLeft(15, '0'), customer = "0003" + tag;
         int route;
         using (var conn = Db())
         {
             route = Convert.ToInt32(Run(conn, "INSERT INTO RouteMaster (Name) VALUES (@Name); SELECT SCOPE_IDENTITY()", ("@Name", "001 Route " + tag)));
             // Two salesmen under the admin: the list opens on the first by name, and only a change lists outlets.
-            foreach (var (id, name) in new[] { ("002" + tag, "001 Salesman A " + tag), (salesman, "001 Salesman B " + tag) })
+            foreach (var (id, name) in new[] { (("002" + tag).PadLeft(15, '0'), "001 Salesman A " + tag), (salesman, "001 Salesman B " + tag) })
             {
                 Run(conn, "INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", id), ("@Name", name));
                 Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, @Parent)", ("@Id", id), ("@Parent", Admin));

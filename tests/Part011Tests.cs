@@ -42,7 +42,7 @@ public class Part011Tests
     {
         // Ids as the program makes them (digits, a number that fits an int).
         var tag = Random.Shared.Next(1000000, 9999999).ToString();
-        string salesman = "0111" + tag, group = "0112" + tag;
+        string salesman = ("0111" + tag).PadLeft(15, '0'), group = "0112" + tag;
         using (var conn = Db())
         {
             Run(conn, "INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", salesman), ("@Name", "011 Salesman " + tag));

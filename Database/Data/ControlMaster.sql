@@ -429,3 +429,14 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 110: Add Generation Rate (Transactions): the generation rate of each chosen item of a scheme; the popup of the
 -- scheme details screens (188/268/315/324, not in yet), which choose the items.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2100.000, 'Add Generation Rate', 0, 'AddGenerationRate.aspx', '45.1100.00', '0,171,169', 45, 'Generation Rate', 'The generation rate of each item chosen for a scheme', '')
+-- Part 104: Supplier Details (Masters), the popup that 170's Supplier Master (not in yet) opens to add (?id=), edit or delete
+-- (?id=<supplier>) a supplier; 'Supplier - ...' are the rights that enable its buttons (Welcome writes them to RoleAccess.XML).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2040.000, 'Supplier Details', 0, 'SupplierDetails.aspx?id=', '10.1040.00', '0,153,188', 10, 'Supplier', 'Add, edit or delete a supplier, its branch, groups and area', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2041.000, 'Supplier - Add', 0, NULL, '10.1040.01', '', NULL, 'Supplier - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2042.000, 'Supplier - Update', 0, NULL, '10.1040.02', '', NULL, 'Supplier - Update', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2043.000, 'Supplier - Delete', 0, NULL, '10.1040.03', '', NULL, 'Supplier - Delete', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2044.000, 'Supplier - AddBranch', 0, NULL, '10.1040.04', '', NULL, 'Supplier - AddBranch', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2045.000, 'Supplier - AddGroup', 0, NULL, '10.1040.05', '', NULL, 'Supplier - AddGroup', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2046.000, 'Supplier - AddType', 0, NULL, '10.1040.06', '', NULL, 'Supplier - AddType', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2047.000, 'Supplier - AddClass', 0, NULL, '10.1040.07', '', NULL, 'Supplier - AddClass', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2048.000, 'Supplier - AddArea', 0, NULL, '10.1040.08', '', NULL, 'Supplier - AddArea', '', '')

@@ -24,15 +24,10 @@
         <asp:Label ID="lblFinalMessage" runat="server" />
         <asp:Wizard ID="Wizard1" runat="server" DisplaySideBar="false" OnNextButtonClick="Wizard1_NextButtonClick" OnPreviousButtonClick="Wizard1_PreviousButtonClick" OnFinishButtonClick="Wizard1_FinishButtonClick">
             <WizardSteps>
-                <asp:WizardStep ID="stepStart" runat="server" Title="Start">
-                    <table>
-                        <tr id="trNewEvaluation" runat="server"><td><asp:Button ID="btnAddNew" runat="server" Text="New Evaluation" CausesValidation="false" OnClick="btnAddNew_Click" /></td></tr>
-                        <tr id="trEditEvaluation" runat="server"><td><asp:Button ID="btnEdit" runat="server" Text="Edit Evaluation" CausesValidation="false" OnClick="btnEdit_Click" /></td></tr>
-                        <tr id="trEdit" runat="server" visible="false"><td><asp:DropDownList ID="ddlExecutive" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlExecutive_SelectedIndexChanged" /></td></tr>
-                        <tr id="trEditDate" runat="server" visible="false"><td><asp:DropDownList ID="ddlEvaluationDate" runat="server" /></td></tr>
-                        <tr id="trEditButton" runat="server" visible="false"><td><asp:Button ID="btnEditEvaluation" runat="server" Text="Edit" CausesValidation="false" OnClick="btnEditEvaluation_Click" /></td></tr>
-                    </table>
-                </asp:WizardStep>
+                <%-- Every control of this step has its own ID and no text stands between them: Mono's Wizard builds its
+                     table again when the code adds its steps, numbering its unnamed controls afresh, which would repeat
+                     the numbers this step's unnamed controls already hold. --%>
+                <asp:WizardStep ID="stepStart" runat="server" Title="Start"><table id="tblStart" runat="server"><tr id="trNewEvaluation" runat="server"><td id="tdNewEvaluation" runat="server"><asp:Button ID="btnAddNew" runat="server" Text="New Evaluation" CausesValidation="false" OnClick="btnAddNew_Click" /></td></tr><tr id="trEditEvaluation" runat="server"><td id="tdEditEvaluation" runat="server"><asp:Button ID="btnEdit" runat="server" Text="Edit Evaluation" CausesValidation="false" OnClick="btnEdit_Click" /></td></tr><tr id="trEdit" runat="server" visible="false"><td id="tdEdit" runat="server"><asp:DropDownList ID="ddlExecutive" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlExecutive_SelectedIndexChanged" /></td></tr><tr id="trEditDate" runat="server" visible="false"><td id="tdEditDate" runat="server"><asp:DropDownList ID="ddlEvaluationDate" runat="server" /></td></tr><tr id="trEditButton" runat="server" visible="false"><td id="tdEditButton" runat="server"><asp:Button ID="btnEditEvaluation" runat="server" Text="Edit" CausesValidation="false" OnClick="btnEditEvaluation_Click" /></td></tr></table></asp:WizardStep>
             </WizardSteps>
             <StartNavigationTemplate>
                 <asp:Button ID="StepNextButton" runat="server" CommandName="MoveNext" Text="Next" />

@@ -83,3 +83,5 @@ INSERT INTO Settings (Id, Name) VALUES ('CitySequence', '4')
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenApp', 'TRUE')
 -- CloudConverterFilesUpload: the cloud converter's address (stubs/cloudconverter, CLOUDCONVERTER_PORT).
 INSERT INTO Settings (Id, Name) VALUES ('CloudConverterEndPoint', 'http://127.0.0.1:13095')
+-- EvaluationDetails: a star rating at or below this asks for a comment (the page's own default is 2).
+INSERT INTO Settings (Id, Name) VALUES ('EvaluationMinRatingValue', '2')

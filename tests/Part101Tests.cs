@@ -33,12 +33,11 @@ public class Part101Tests
         return browser;
     }
 
-    // Two salesmen under the administrator, a customer of the first in two divisions; the second takes the chosen
-    // customer's division rows.
-    [Fact]
-    public async Task TheChosenCustomerGetsTheNewSalesman()
+    // Two salesmen under the administrator, two customers of the first in two divisions each; the screen opened from the
+    // menu lists the second salesman to choose and the customers; one customer is ticked and taken as the selection.
+    static async Task<(Browser Browser, string OldMan, string NewMan, string Customer, string Other)> Choose(string tag)
     {
-        string tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), oldMan = Id(), newMan = Id(), customer = Id(), other = Id();
+        string oldMan = Id(), newMan = Id(), customer = Id(), other = Id();
         foreach (var (id, name) in new[] { (oldMan, "101 Old " + tag), (newMan, "101 New " + tag) })
         {
             Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 1, 1)", ("@Id", id), ("@Name", name));
@@ -51,18 +50,36 @@ public class Part101Tests
                 Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId, Salesman) VALUES (@Id, @Division, @User, @Name)", ("@Id", id), ("@Division", division), ("@User", oldMan), ("@Name", "101 Old " + tag));
         }
 
-        using var browser = await Menu("MenuBtn-20.000", "Btn-2010.000", "AreaNewSalesman.aspx");
+        var browser = await Menu("MenuBtn-20.000", "Btn-2010.000", "AreaNewSalesman.aspx");
         var page = await browser.Open("AreaNewSalesman.aspx");
         Assert.Contains($"<option value=\"{newMan}\">101 New {tag}</option>", page);
+        Assert.Contains($">101 Area {tag}</label>", page);
         var box = Regex.Match(page, "type=\"checkbox\" name=\"(grdCustomer[^\"]+)\" /><label [^>]*>101 Shop " + tag);
         Assert.True(box.Success, "the customer's row");
         page = await browser.Post("btnGetSelected", (box.Groups[1].Value, "on"));
         Assert.Contains($"value=\"101 Shop {tag},\"", page);
-        await browser.Post("btnUpdate", ("ddlNewSalesman", newMan));
+        return (browser, oldMan, newMan, customer, other);
+    }
+
+    [Fact]
+    public async Task TheChosenCustomerGetsTheNewSalesman()
+    {
+        string tag = Random.Shared.Next(1000000, int.MaxValue).ToString();
+        var (browser, oldMan, newMan, customer, other) = await Choose(tag);
+        using (browser) await browser.Post("btnUpdate", ("ddlNewSalesman", newMan));
 
         Assert.Equal(2, Run("SELECT COUNT(*) FROM CustomerDivisionSalesman WHERE CustomerId = @C AND UserId = @U AND Salesman = @N", ("@C", customer), ("@U", newMan), ("@N", "101 New " + tag)));
         Assert.Equal(2, Run("SELECT COUNT(*) FROM CustomerDivisionSalesman WHERE CustomerId = @C AND UserId = @U", ("@C", other), ("@U", oldMan)));
         Assert.Equal(2, Run("SELECT COUNT(*) FROM CustomerDivisionSalesman_Log WHERE CustomerId = @C AND UserId = @U", ("@C", customer), ("@U", oldMan)));
+    }
+
+    // Update with no new salesman chosen (the list's --Select--) changes nothing.
+    [Fact]
+    public async Task UpdateWithoutANewSalesmanChangesNothing()
+    {
+        var (browser, oldMan, _, customer, _) = await Choose(Random.Shared.Next(1000000, int.MaxValue).ToString());
+        using (browser) await browser.Post("btnUpdate", ("ddlNewSalesman", "--Select--"));
+        Assert.Equal(2, Run("SELECT COUNT(*) FROM CustomerDivisionSalesman WHERE CustomerId = @C AND UserId = @U", ("@C", customer), ("@U", oldMan)));
     }
 
     // An evaluation of two steps: the executive and a rating, then a rating and a remark. Each Next saves its step; Finish

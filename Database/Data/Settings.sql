@@ -92,3 +92,5 @@ INSERT INTO Settings (Id, Name) VALUES ('HOSPITALCUSTOMERGROUPID', '')
 INSERT INTO Settings (Id, Name) VALUES ('HOSPITALCUSTOMERSUBGROUPID', '')
 INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMGROUPID', '')
 INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMSUBGROUPID', '')
+-- EvaluationDetails: a star rating at or below this asks for a comment (the page's own default is 2).
+INSERT INTO Settings (Id, Name) VALUES ('EvaluationMinRatingValue', '2')

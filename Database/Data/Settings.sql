@@ -85,3 +85,5 @@ INSERT INTO Settings (Id, Name) VALUES ('SelrarenApp', 'TRUE')
 INSERT INTO Settings (Id, Name) VALUES ('CloudConverterEndPoint', 'http://127.0.0.1:13095')
 -- MonthlyJourneyPlan: 0 lets the rest of the current month be planned (the days after today); otherwise only later months.
 INSERT INTO Settings (Id, Name) VALUES ('MJPCutoff', '0')
+-- FolderExplorer: the file extensions that an upload may have (as its refusal names them).
+INSERT INTO Settings (Id, Name) VALUES ('AllowedFileExtensions', '.jpg,.jpeg,.csv,.png,.txt,.pdf,.xls,.xlsx')

@@ -63,7 +63,7 @@ public class Part106Tests
         string right = "<td style=\"text-align:right\">", red = "<td style=\"background-color: White; font-weight: bold; color: Red;";
         Assert.Contains($"<td>R106{tag}</td><td>BU106{tag}</td><td>E106{tag}0</td><td>Dist106{tag}0</td><td>Administrator</td>", page);
         Assert.Contains($"{right}1000</td><td>Current Quarter</td><td>Yes</td><td>Yes</td><td>CN106{tag}</td>{right}600</td>{right}150</td>{right}250</td></tr>", page);
-        Assert.Contains($"{red}\">E106{tag}1</td>{red}\">Dist106{tag}1</td>", page);
+        Assert.Contains($"<td>E106{tag}1</td>{red}\">Dist106{tag}1</td>", page);  // the marked ECC code is shown plain
         Assert.Contains($"{red}text-align:right;\">500</td>{red}\">Current Quarter</td>{red}\">No</td>{red}\">No</td>", page);
         Assert.Contains($"<tr  class=\"TableCellGrandTotal\"><td></td><td>Total</td>", page);
         Assert.Contains($"{right}1500</td><td></td><td></td><td></td><td></td>{right}600</td>{right}150</td>{right}750</td></tr></table>", page);

@@ -94,3 +94,5 @@ INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMGROUPID', '')
 INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMSUBGROUPID', '')
 -- EvaluationDetails: a star rating at or below this asks for a comment (the page's own default is 2).
 INSERT INTO Settings (Id, Name) VALUES ('EvaluationMinRatingValue', '2')
+-- FolderExplorer: the file extensions that an upload may have (as its refusal names them).
+INSERT INTO Settings (Id, Name) VALUES ('AllowedFileExtensions', '.jpg,.jpeg,.csv,.png,.txt,.pdf,.xls,.xlsx')

@@ -21,17 +21,9 @@ using System.Text.Json.Nodes;
 var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("ASSETSERVICE_PORT") ?? "11095";
 var data = Environment.GetEnvironmentVariable("ASSETSERVICE_DATA") ?? Path.GetFullPath("assetservice-data");
 var json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-var listener = new HttpListener();
-listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-listener.Start();
-Console.WriteLine($"asset service stand-in on 127.0.0.1:{port}, data in {data}");
-while (true)
-{
-    var context = await listener.GetContextAsync();
-    _ = Task.Run(() => Answer(context));
-}
+await StandInServer.Serve(port, "asset service", data, Answer);
 
-void Answer(HttpListenerContext context)
+Reply Answer(HttpListenerContext context)
 {
     int status = 200;
     string body;
@@ -47,11 +39,7 @@ void Answer(HttpListenerContext context)
         else { status = 404; body = "[]"; }
     }
     catch (Exception ex) { status = 500; body = JsonSerializer.Serialize(new { error = ex.Message }); }
-    var bytes = Encoding.UTF8.GetBytes(body);
-    context.Response.StatusCode = status;
-    context.Response.ContentType = "application/json; charset=utf-8";
-    context.Response.OutputStream.Write(bytes);
-    context.Response.Close();
+    return new Reply(status, body);
 }
 
 JsonObject Asset(string id)

@@ -14,17 +14,9 @@ using System.Text.Json;
 var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("CLOUDCONVERTER_PORT") ?? "13095";
 var data = Environment.GetEnvironmentVariable("CLOUDCONVERTER_DATA") ?? Path.GetFullPath("cloudconverter-data");
 var numbering = new object();
-var listener = new HttpListener();
-listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-listener.Start();
-Console.WriteLine($"cloud converter stand-in on 127.0.0.1:{port}, data in {data}");
-while (true)
-{
-    var context = await listener.GetContextAsync();
-    _ = Task.Run(() => Answer(context));
-}
+await StandInServer.Serve(port, "cloud converter", data, Answer);
 
-void Answer(HttpListenerContext context)
+Reply Answer(HttpListenerContext context)
 {
     int status = 200, code;
     string reason;
@@ -35,11 +27,7 @@ void Answer(HttpListenerContext context)
         else (code, reason) = Upload(Parts(context.Request));
     }
     catch (Exception ex) { code = 500; reason = ex.Message; }
-    var bytes = JsonSerializer.SerializeToUtf8Bytes(new { statusCode = code, reasonPhrase = reason });
-    context.Response.StatusCode = status;
-    context.Response.ContentType = "application/json; charset=utf-8";
-    context.Response.OutputStream.Write(bytes);
-    context.Response.Close();
+    return new Reply(status, JsonSerializer.Serialize(new { statusCode = code, reasonPhrase = reason }));
 }
 
 (int, string) Upload(Dictionary<string, (string FileName, byte[] Content)> parts)

@@ -14,17 +14,9 @@ using System.Xml.Linq;
 var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("ORDERSERVICE_PORT") ?? "10095";
 var data = Environment.GetEnvironmentVariable("ORDERSERVICE_DATA") ?? Path.GetFullPath("orderservice-data");
 var numbering = new object();
-var listener = new HttpListener();
-listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-listener.Start();
-Console.WriteLine($"order service stand-in on 127.0.0.1:{port}, data in {data}");
-while (true)
-{
-    var context = await listener.GetContextAsync();
-    _ = Task.Run(() => Answer(context));
-}
+await StandInServer.Serve(port, "order service", data, Answer);
 
-void Answer(HttpListenerContext context)
+Reply Answer(HttpListenerContext context)
 {
     int status = 200;
     string body;
@@ -40,11 +32,7 @@ void Answer(HttpListenerContext context)
         else { status = 404; body = "<error>No route " + context.Request.Url.AbsolutePath + "</error>"; }
     }
     catch (Exception ex) { status = 500; body = new XElement("error", ex.Message).ToString(); }
-    var bytes = Encoding.UTF8.GetBytes(body);
-    context.Response.StatusCode = status;
-    context.Response.ContentType = "application/xml; charset=utf-8";
-    context.Response.OutputStream.Write(bytes);
-    context.Response.Close();
+    return new Reply(status, body, "application/xml; charset=utf-8");
 }
 
 // The entry must be XML; it is kept as the next number of its kind, which is its id.

@@ -18,17 +18,9 @@ using System.Text.Json.Nodes;
 var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PROCLAIMZ_PORT") ?? "8095";
 var data = Environment.GetEnvironmentVariable("PROCLAIMZ_DATA") ?? Path.GetFullPath("proclaimz-data");
 Directory.CreateDirectory(data);
-var listener = new HttpListener();
-listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-listener.Start();
-Console.WriteLine($"claims service stand-in on 127.0.0.1:{port}, data in {data}");
-while (true)
-{
-    var context = await listener.GetContextAsync();
-    _ = Task.Run(() => Answer(context));
-}
+await StandInServer.Serve(port, "claims service", data, Answer);
 
-void Answer(HttpListenerContext context)
+Reply Answer(HttpListenerContext context)
 {
     int status = 200;
     JsonNode body;
@@ -71,11 +63,7 @@ void Answer(HttpListenerContext context)
     }
     catch (FormatException ex) { status = 400; body = new JsonObject { ["Message"] = ex.Message }; }
     catch (Exception ex) { status = 500; body = new JsonObject { ["Message"] = ex.Message }; }
-    var bytes = Encoding.UTF8.GetBytes(body.ToJsonString());
-    context.Response.StatusCode = status;
-    context.Response.ContentType = "application/json; charset=utf-8";
-    context.Response.OutputStream.Write(bytes);
-    context.Response.Close();
+    return new Reply(status, body.ToJsonString());
 }
 
 IEnumerable<JsonObject> Schemes() =>

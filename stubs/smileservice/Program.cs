@@ -15,17 +15,9 @@ var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("SMILE
 var data = Environment.GetEnvironmentVariable("SMILESERVICE_DATA") ?? Path.GetFullPath("smileservice-data");
 Directory.CreateDirectory(data);
 var numbering = new object();
-var listener = new HttpListener();
-listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-listener.Start();
-Console.WriteLine($"service-request desk stand-in on 127.0.0.1:{port}, data in {data}");
-while (true)
-{
-    var context = await listener.GetContextAsync();
-    _ = Task.Run(() => Answer(context));
-}
+await StandInServer.Serve(port, "service-request desk", data, Answer);
 
-void Answer(HttpListenerContext context)
+Reply Answer(HttpListenerContext context)
 {
     int status = 200;
     string body;
@@ -40,11 +32,7 @@ void Answer(HttpListenerContext context)
         else { status = 404; body = "\"No route " + context.Request.Url.AbsolutePath + "\""; }
     }
     catch (Exception ex) { status = 500; body = JsonSerializer.Serialize(ex.Message); }
-    var bytes = Encoding.UTF8.GetBytes(body);
-    context.Response.StatusCode = status;
-    context.Response.ContentType = "application/json; charset=utf-8";
-    context.Response.OutputStream.Write(bytes);
-    context.Response.Close();
+    return new Reply(status, body);
 }
 
 string Take(JsonObject request)

@@ -17,17 +17,9 @@ var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("USERD
 var data = Environment.GetEnvironmentVariable("USERDATASERVICE_DATA") ?? Path.GetFullPath("userdataservice-data");
 Directory.CreateDirectory(data);
 var gate = new object();
-var listener = new HttpListener();
-listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-listener.Start();
-Console.WriteLine($"mobile app user service stand-in on 127.0.0.1:{port}, data in {data}");
-while (true)
-{
-    var context = await listener.GetContextAsync();
-    _ = Task.Run(() => Answer(context));
-}
+await StandInServer.Serve(port, "mobile app user service", data, Answer);
 
-void Answer(HttpListenerContext context)
+Reply Answer(HttpListenerContext context)
 {
     int status = 200;
     string body;
@@ -40,11 +32,7 @@ void Answer(HttpListenerContext context)
         else { status = 404; body = "{\"Message\":\"No route " + context.Request.Url.AbsolutePath + "\"}"; }
     }
     catch (Exception ex) { status = 500; body = JsonSerializer.Serialize(new { Message = ex.Message }); }
-    var bytes = Encoding.UTF8.GetBytes(body);
-    context.Response.StatusCode = status;
-    context.Response.ContentType = status == 200 && !body.StartsWith("{") ? "text/plain; charset=utf-8" : "application/json; charset=utf-8";
-    context.Response.OutputStream.Write(bytes);
-    context.Response.Close();
+    return new Reply(status, body, status == 200 && !body.StartsWith("{") ? "text/plain; charset=utf-8" : "application/json; charset=utf-8");
 }
 
 string Keep(string app, JsonObject request)

@@ -29,14 +29,6 @@ public class Part014Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    // The region and area levels (Database/Data/AreaLevelSequence.sql) back at SeqNo 2 and 4, where the reports look
-    // them up: other tests add levels and move them (AreaLevelDetails).
-    static void Levels()
-    {
-        Run("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo IN (2, 4) AND LevelId NOT IN ('0000000002', '0000000004')");
-        Run("UPDATE AreaLevelSequence SET SeqNo = CAST(LevelId AS int) WHERE LevelId IN ('0000000002', '0000000004')");
-    }
-
     // Logs in as admin and opens a screen from its group's tile on the menu.
     static async Task<Browser> Screen(string group, string id, string url)
     {
@@ -98,7 +90,7 @@ public class Part014Tests
     [Fact]
     public async Task DSRvsPurchasesReportSetsEachDealersSalesAgainstItsPurchases()
     {
-        Levels();
+        AreaLevels.Restore();
         var tag = "014D" + Tag();
         string franchise = NewId(), area = NewId(), region = NewId(), dealer = NewId(), item = NewId();
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, 'DIVISION', @Name)", ("@Id", franchise), ("@Name", tag + " Paints"));

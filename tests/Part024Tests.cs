@@ -78,20 +78,13 @@ public class Part024Tests
         Assert.Contains("Please select Price List.", await browser.Post("btnSave", ("ddlGroup", "DISTRIBUTOR")));
     }
 
-    // The region and area levels back at SeqNo 2 and 4, where the page looks them up (other tests add and move levels).
-    static void Levels()
-    {
-        Run("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo IN (2, 4) AND LevelId NOT IN ('0000000002', '0000000004')");
-        Run("UPDATE AreaLevelSequence SET SeqNo = CAST(LevelId AS int) WHERE LevelId IN ('0000000002', '0000000004')");
-    }
-
     // A salesman under admin with two outlets, one of them billed this month for two brands (twice for the first): the
     // current month of the current financial year (the page's defaults) shows each brand's outlets and bills, and one of
     // the two outlets billed; the export writes the same into its sheet.
     [Fact]
     public async Task ScoreCardShowsEachBrandsOutletsAndTheSalesmansCoverage()
     {
-        Levels();
+        AreaLevels.Restore();
         var tag = "024W" + NewId();
         string salesman = NewId(), area = NewId(), billed = NewId(), idle = NewId(), first = NewId(), second = NewId();
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", salesman), ("@Name", tag + " Salesman"));
@@ -126,7 +119,7 @@ public class Part024Tests
     [Fact]
     public async Task ScoreCardAsksForASalesman()
     {
-        Levels();
+        AreaLevels.Restore();
         using var browser = await Screen(await LoggedIn(), "35.000", "1241.000", "SelsalixMiniSalesmanScoreCards.aspx");
         Assert.Contains("id=\"lblErrorMsg\">Select Salesman", await browser.Post("btnGo"));
     }

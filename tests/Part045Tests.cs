@@ -22,9 +22,7 @@ public class Part045Tests
 
     static async Task<Browser> OpenReport()
     {
-        // The region and area levels back at SeqNo 2 and 4, where the settings name them: other tests add and move levels.
-        Run("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo IN (2, 4) AND LevelId NOT IN ('0000000002', '0000000004')");
-        Run("UPDATE AreaLevelSequence SET SeqNo = CAST(LevelId AS int) WHERE LevelId IN ('0000000002', '0000000004')");
+        AreaLevels.Restore();
         var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));

@@ -25,9 +25,7 @@ public class Part054Tests
 
     static async Task<Browser> OpenPage()
     {
-        // The region level back at SeqNo 2, where the pdistributorstate setting names it: other tests add and move levels.
-        Sql("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo = 2 AND LevelId <> '0000000002'");
-        Sql("UPDATE AreaLevelSequence SET SeqNo = 2 WHERE LevelId = '0000000002'");
+        AreaLevels.Restore();
         var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));

@@ -24,14 +24,6 @@ public class Part080Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    // The region and area levels (Database/Data/AreaLevelSequence.sql) back at SeqNo 2 and 4, where the page looks
-    // them up: other tests add levels and move them (AreaLevelDetails).
-    static void Levels()
-    {
-        Run("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo IN (2, 4) AND LevelId NOT IN ('0000000002', '0000000004')");
-        Run("UPDATE AreaLevelSequence SET SeqNo = CAST(LevelId AS int) WHERE LevelId IN ('0000000002', '0000000004')");
-    }
-
     // Logs in as admin and opens the screen from the Reports tile on the menu.
     static async Task<Browser> Screen()
     {
@@ -51,7 +43,7 @@ public class Part080Tests
     [Fact]
     public async Task SelsalixMiniSalesmanWorkingScoreCardsShowsTheSalesmansDaysBeatsAndCoverage()
     {
-        Levels();
+        AreaLevels.Restore();
         var tag = "080W" + Tag();
         string salesman = NewId(), area = NewId(), billed = NewId(), idle = NewId(), division = NewId();
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", salesman), ("@Name", tag + " Salesman"));
@@ -79,7 +71,7 @@ public class Part080Tests
     [Fact]
     public async Task SelsalixMiniSalesmanWorkingScoreCardsAsksForASalesman()
     {
-        Levels();
+        AreaLevels.Restore();
         using var browser = await Screen();
         Assert.Contains("id=\"lblErrorMsg\">Select Salesman", await browser.Post("btnGo"));
     }

@@ -23,9 +23,7 @@ public class Part087Tests
 
     static async Task<Browser> FromTheMenu(string group, string screen, string url)
     {
-        // The city level back at SeqNo 4, where the CitySequence setting names it: other tests add and move levels.
-        Run("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo = 4 AND LevelId <> '0000000004'");
-        Run("UPDATE AreaLevelSequence SET SeqNo = 4 WHERE LevelId = '0000000004'");
+        AreaLevels.Restore();
         var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));

@@ -30,18 +30,10 @@ public class Part099bTests
         return (browser, await browser.Open(url));
     }
 
-    // The page finds the region and state columns by the levels at SeqNo 2 and 4 (Database/Data/AreaLevelSequence.sql);
-    // other tests add levels there (Part003, Part007), so the shipped ones are put back first.
-    static void Levels()
-    {
-        Run("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo IN (2, 4) AND LevelId NOT IN ('0000000002', '0000000004')");
-        Run("UPDATE AreaLevelSequence SET SeqNo = CAST(LevelId AS int) WHERE LevelId IN ('0000000002', '0000000004')");
-    }
-
     [Fact]
     public async Task ASalesRepIsMadeRelevantToARegionAndState()
     {
-        Levels();
+        AreaLevels.Restore();
         string regionId = NewId(), areaId = NewId(), tag = regionId.TrimStart('0');
         Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@Area, @AreaName, @Region, @RegionName)",
             ("@Area", areaId), ("@AreaName", "A099" + tag), ("@Region", regionId), ("@RegionName", "R099" + tag));
@@ -59,7 +51,7 @@ public class Part099bTests
     [Fact]
     public async Task ARelevanceWithoutARegionIsRefused()
     {
-        Levels();
+        AreaLevels.Restore();
         var (browser, page) = await OpenFromMenu("10.000", "1992.000", "AreaUserRelevanceDetails.aspx");
         using var _ = browser;
         page = await browser.Post("btnInsert", ("txtuser", "Rep099none"));

@@ -58,7 +58,7 @@ public class Part100aTests
     }
 
     // A one-sheet workbook named Exception: each row's cells as text.
-    static byte[] Workbook(params string[][] rows)
+    internal static byte[] Workbook(params string[][] rows)
     {
         var stream = new MemoryStream();
         using (var zip = new ZipArchive(stream, ZipArchiveMode.Create))

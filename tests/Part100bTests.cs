@@ -95,6 +95,39 @@ public class Part100bTests
         Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SalesAdditionalDetails WHERE VoucherNumber = @p0", v.Voucher)));
     }
 
+    // The sheet of the page's export, filled in for the voucher: A the distributor, C the voucher, I, L and O the chosen
+    // hospital's, surgeon's and representative's ids, Q the surgery date, R the remark, S1 the key of the user it was made
+    // for; each item row T the item, W its batch number, X and Y its voucher and distributor.
+    static byte[] Sheet(string keyUser, (string Login, string Dist, string Voucher, string Hospital, string Surgeon, string Rep, string Tag) v)
+    {
+        var key = Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes("SalesAdditionalDetils_" + keyUser)));
+        return Part100aTests.Workbook(
+            new[] { "DistributorID", "ERP Code", "Voucher Number", "Voucher Date", "Party Code", "Party Name", "Code | Name", "Hospital Name", "HospitalID", "Code | Name", "Surgeon Name", "SurgeonID",
+                "Code | Name", "Sales Representative", "SalesRepID", "Batch No", "Surgery Date", "Remark", key, "Item Code", "Item Name", "Sale Quantity", "Batch No", "Voucher No", "Distributorid" },
+            new[] { v.Dist, "", v.Voucher, "05/Mar/2024", "C" + v.Tag, v.Tag + " Party", "H" + v.Tag, v.Tag + " Hospital", v.Hospital, "S" + v.Tag, v.Tag + " Surgeon", v.Surgeon,
+                v.Tag + " Rep", v.Tag + " Rep", v.Rep, "", "15-Mar-2024", v.Tag + " hip", "", "I" + v.Tag, v.Tag + " Implant", "4", "X" + v.Tag, v.Voucher, v.Dist });
+    }
+
+    [Fact]
+    public async Task SalesAdditionalDetailsImportSavesTheFilledSheet()
+    {
+        var v = MakeVoucher();
+        string user = Convert.ToString(Sql("SELECT Id FROM UserMaster WHERE Login = @p0", v.Login));
+        using var browser = await FromTheMenu(v.Login, "pw", "45.000", "2001.000", "SalesAdditionalDetails.aspx");
+        Uri url = browser.Url; string html = browser.Html;
+        // A sheet made for another user is refused.
+        Assert.Contains("File is not valid .", await browser.PostFiles("btnImportExcel", ("FileUpload1", "p100b" + v.Voucher + "o.xlsx", Sheet(Admin, v))));
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SalesAdditionalDetails WHERE VoucherNumber = @p0", v.Voucher)));
+
+        browser.Back(url, html);
+        var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "p100b" + v.Voucher + ".xlsx", Sheet(user, v)));
+        Assert.Contains("Excel Sheet Imported Succesfully.", page);
+        Assert.DoesNotContain(v.Voucher, page);
+        Assert.Equal(v.Tag + " hip", Sql("SELECT Remark FROM SalesAdditionalDetails WHERE DistributorId = @p0 AND VoucherNumber = @p1 AND HospitalId = @p2 AND SurgeonId = @p3 AND SalesRepId = @p4 AND DateOfSurgery = '2024-03-15'",
+            v.Dist, v.Voucher, v.Hospital, v.Surgeon, v.Rep));
+        Assert.Equal("X" + v.Tag, Sql("SELECT BatchNumber FROM SalesAdditionalBatchDetails WHERE DistributorId = @p0 AND VoucherNumber = @p1 AND ItemCode = @p2", v.Dist, v.Voucher, "I" + v.Tag));
+    }
+
     [Fact]
     public async Task ShipmentDailyDispatchSumsTheDayAndTheMonthByArea()
     {

@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.Odbc;
 using System.Configuration;
-using System.Data.OleDb;
+using OleDbExcel; // the OLE DB Excel providers' stand-in (stubs/OleDbExcel): Mono's System.Data.OleDb is not implemented
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Text;

@@ -156,6 +156,24 @@ public class Part090aTests
         Assert.Contains(">" + day.Day + "</a><br />Distributor :1<br />", page);
     }
 
+    // The plan's search box asks Customer_history's GetDistAndCustName with the chosen executive as its context key: it
+    // offers that executive's distributors and retailers whose name holds the text, written as the plan lists its entries.
+    [Fact]
+    public async Task MonthlyJourneyPlanOffersTheExecutivesDistributorsAndRetailers()
+    {
+        string tag = Tag(), executive = Executive("090 Searcher " + tag), dist = Distributor("J" + tag + " Dist", null, executive), shop = Id15();
+        Distributor("J" + tag + " Other Dist");  // the admin's, not the executive's
+        Sql("INSERT INTO PCustomer (CustomerId, Party, ERPCode, Area, IsActive) VALUES (@p0, @p1, @p2, 'North', 1); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, '1', @p3)",
+            shop, "J" + tag + " Shop", "R" + tag, executive);
+        var (browser, _) = await PlanDay(executive);
+        using var b = browser;
+        Assert.Contains("Customer_history.asmx/GetDistAndCustName\",key:\"" + executive + "\"", browser.Html);
+        var json = await browser.PostBody("Customer_history.asmx/GetDistAndCustName", "application/json; charset=utf-8", $"{{\"prefixText\":\"J{tag}\",\"count\":10,\"contextKey\":\"{executive}\"}}");
+        Assert.Contains($"\\\"First\\\":\\\"Dist:J{tag} Dist - ({dist}) [{dist.TrimStart('0')}]\\\",\\\"Second\\\":\\\"{dist}\\\"", json);
+        Assert.Contains($"\\\"First\\\":\\\"Ret:J{tag} Shop - North(R{tag}) [{shop.TrimStart('0')}]\\\"", json);
+        Assert.DoesNotContain("Other Dist", json);
+    }
+
     [Fact]
     public async Task MonthlyJourneyPlanAsksForSomeoneToVisit()
     {

@@ -623,6 +623,47 @@ public class Customer_history : System.Web.Services.WebService
         return string.Format("{{\"First\":\"" + value.Replace("\"", "\\\"") + "\",\"Second\":\"" + id + "\"}}");
     } 
 
+    // MonthlyJourneyPlan's distributor/retailer search (090, 094, 113, 264): the active distributors and retailers of the
+    // executive that contextKey names (the chosen one, or the user) whose name holds the text typed, written as the page
+    // writes a plan's entries ("Dist:Name - Area(ERPCode) [Id]", "Ret:..."), whose type and bracketed id Save reads.
+    [WebMethod(EnableSession = true)]
+    public string[] GetDistAndCustName(string prefixText, string contextKey)
+    {
+        string strCon = ConfigurationSettings.AppSettings["SqlConnectionString"];
+        List<string> items = new List<string>();
+        SqlConnection sqlConn = new SqlConnection(strCon.Trim());
+        try
+        {
+            sqlConn.Open();
+            string strSql = "SELECT 'Dist:' + Distributor + ' - ' + ISNULL(Area, '') + '(' + ISNULL(ERPCode, '') + ') [' + replace(ltrim(replace(DistributorId, '0', ' ')), ' ', '0') + ']' as Name, DistributorId as Id FROM PDistributor "
+                + "where IsActive = 1 and DistributorId in (select DistributorId from fnGetDistributorsOfUser(@ContextKey)) and Distributor like @prefixText union "
+                + "SELECT 'Ret:' + Party + ' - ' + ISNULL(Area, '') + '(' + ISNULL(ERPCode, '') + ') [' + replace(ltrim(replace(CustomerId, '0', ' ')), ' ', '0') + ']', CustomerId FROM PCustomer "
+                + "where IsActive = 1 and CustomerId in (select CustomerId from fnGetCustomersOfUser(@ContextKey)) and Party like @prefixText ORDER BY Name";
+            SqlCommand sqlCmd = new SqlCommand(strSql, sqlConn);
+            sqlCmd.Parameters.Add("@prefixText", SqlDbType.VarChar, 50).Value = "%" + prefixText.Trim() + "%";
+            sqlCmd.Parameters.Add("@ContextKey", SqlDbType.VarChar).Value = contextKey ?? string.Empty;
+            SqlDataReader dataReader = sqlCmd.ExecuteReader();
+            while (dataReader.Read())
+            {
+                items.Add(AutoCompleteItem(Convert.ToString(dataReader["Name"]), Convert.ToString(dataReader["Id"])));
+            }
+            if (items.Count == 0)
+            {
+                items.Add(AutoCompleteItem("---no data found---", "0"));
+            }
+        }
+        catch (Exception ex)
+        {
+            exp.WriteToLog("Customer_history.cs :GetDistAndCustName Operation ", ex.ToString());
+        }
+        finally
+        {
+            if (sqlConn.State == System.Data.ConnectionState.Open)
+                sqlConn.Close();
+        }
+        return items.ToArray();
+    }
+
     [WebMethod(EnableSession = true)]
     public string[] GetDistributorName(string prefixText)
     {

@@ -96,3 +96,5 @@ INSERT INTO Settings (Id, Name) VALUES ('HOSPITALITEMSUBGROUPID', '')
 INSERT INTO Settings (Id, Name) VALUES ('EvaluationMinRatingValue', '2')
 -- FolderExplorer: the file extensions that an upload may have (as its refusal names them).
 INSERT INTO Settings (Id, Name) VALUES ('AllowedFileExtensions', '.jpg,.jpeg,.csv,.png,.txt,.pdf,.xls,.xlsx')
+-- DistributorwiseQualityCheckReport: the colour of the cells its quality checks flag.
+INSERT INTO Settings (Id, Name) VALUES ('DistQualityCheckReport', '#FFC7CE')

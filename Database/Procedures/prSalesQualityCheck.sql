@@ -1,0 +1,64 @@
+-- Sales quality check (DistributorwiseQualityCheckReport.aspx): what each distributor sold (Sales, free quantities
+-- left out) last month against its monthly average over the three months before, counted in unit @UOMId
+-- (UOMMaster.ConvToBase 'PITEM.BPC': the item's BPC; otherwise the items' own units). @ReportId 1: a row a distributor
+-- (average wise); 2: a row a distributor and item (SKU wise); 3: a row a distributor and customer (PCustomer's Party,
+-- else the distributor's own CustomerCode). Filters are comma-separated ids, '' for all:
+-- @DistributorId (@ExceptionDist 1: all but these), @BranchId, @ExecutiveId (DistributorDivisionSalesman), @DivisionId,
+-- @BrandId. LAST MONTH ends in '_1' (the page colours the cell) where it differs from the average by more than
+-- @Threshold percent, else in '_0'; it is empty (coloured too) where nothing was sold last month.
+CREATE PROCEDURE prSalesQualityCheck
+    @LoginId varchar(15),
+    @DistributorId varchar(8000),
+    @ExceptionDist int,
+    @BranchId varchar(8000),
+    @ExecutiveId varchar(8000),
+    @UOMId int,
+    @DivisionId varchar(8000),
+    @BrandId varchar(8000),
+    @Threshold int,
+    @ReportId int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @Conv varchar(50) = '1', @To datetime, @Last datetime, @From datetime
+    SELECT @Conv = ISNULL(ConvToBase, '1') FROM UOMMaster WHERE Id = @UOMId
+    SET @To = DATEADD(MONTH, DATEDIFF(MONTH, 0, GETDATE()), 0)
+    SET @Last = DATEADD(MONTH, -1, @To)
+    SET @From = DATEADD(MONTH, -4, @To)
+
+    SELECT DistributorId, Distributor, Branch INTO #Dist FROM PDistributor
+    WHERE (@DistributorId = '' OR CASE WHEN CHARINDEX(',' + CAST(CAST(DistributorId AS int) AS varchar(15)) + ',', ',' + @DistributorId + ',') > 0 THEN 1 ELSE 0 END <> @ExceptionDist)
+      AND (@BranchId = '' OR CHARINDEX(',' + CAST(CAST(BranchId AS int) AS varchar(15)) + ',', ',' + @BranchId + ',') > 0)
+      AND (@ExecutiveId = '' OR DistributorId IN (SELECT DistributorId FROM DistributorDivisionSalesman
+                                                  WHERE CHARINDEX(',' + CAST(CAST(UserId AS int) AS varchar(15)) + ',', ',' + @ExecutiveId + ',') > 0))
+    SELECT ItemId, Item, CASE WHEN UPPER(@Conv) = 'PITEM.BPC' AND BPC > 0 THEN BPC ELSE 1 END AS Units INTO #Item FROM PItem
+    WHERE (@DivisionId = '' OR CHARINDEX(',' + CAST(CAST(DivisionId AS int) AS varchar(15)) + ',', ',' + @DivisionId + ',') > 0)
+      AND (@BrandId = '' OR CHARINDEX(',' + CAST(CAST(BrandId AS int) AS varchar(15)) + ',', ',' + @BrandId + ',') > 0)
+
+    SELECT d.Branch, d.Distributor, CASE @ReportId WHEN 2 THEN i.Item WHEN 3 THEN ISNULL(c.Party, s.CustomerCode) ELSE '' END AS Item,
+           SUM(CASE WHEN s.VoucherDate < @Last THEN s.SaleQuantity / i.Units ELSE 0 END) / 3 AS Average,
+           SUM(CASE WHEN s.VoucherDate >= @Last THEN s.SaleQuantity / i.Units END) AS LastMonth
+    INTO #Qc
+    FROM Sales s
+    INNER JOIN #Dist d ON d.DistributorId = s.DistributorId
+    INNER JOIN #Item i ON i.ItemId = s.ItemId
+    LEFT JOIN PCustomer c ON c.CustomerId = s.CustomerId
+    WHERE s.VoucherDate >= @From AND s.VoucherDate < @To
+    GROUP BY d.DistributorId, d.Branch, d.Distributor, CASE @ReportId WHEN 2 THEN i.Item WHEN 3 THEN ISNULL(c.Party, s.CustomerCode) ELSE '' END
+
+    SELECT ROW_NUMBER() OVER (ORDER BY Distributor, Item) AS SRNO, Branch, Distributor, Item,
+           CAST(CAST(Average AS numeric(18, 2)) AS varchar(30)) AS Average,
+           CAST(CAST(LastMonth AS numeric(18, 2)) AS varchar(30))
+               + CASE WHEN Average = 0 OR ABS(LastMonth - Average) * 100 > @Threshold * Average THEN '_1' ELSE '_0' END AS LastMonth
+    INTO #Out FROM #Qc
+    IF @ReportId = 2
+        SELECT SRNO, Branch AS BRANCH, Distributor AS DISTRIBUTOR, Item AS ITEM, Average AS [3 MONTHS AVERAGE], LastMonth AS [LAST MONTH] FROM #Out ORDER BY SRNO
+    ELSE IF @ReportId = 3
+        SELECT SRNO, Branch AS BRANCH, Distributor AS DISTRIBUTOR, Item AS CUSTOMER, Average AS [3 MONTHS AVERAGE], LastMonth AS [LAST MONTH] FROM #Out ORDER BY SRNO
+    ELSE
+        SELECT SRNO, Branch AS BRANCH, Distributor AS DISTRIBUTOR, Average AS [3 MONTHS AVERAGE], LastMonth AS [LAST MONTH] FROM #Out ORDER BY SRNO
+    DROP TABLE #Out
+    DROP TABLE #Qc
+    DROP TABLE #Item
+    DROP TABLE #Dist
+END

@@ -1,7 +1,7 @@
 -- Coverage performance (MarketPerformanceReports, 103): for each distributor asked for (@DistributorIds: ids quoted,
 -- comma separated; none means all that @WhereClause, the page's region filter on PDistributor, lets through) its
 -- active outlets (PCustomer.DefaultDistributorId) and how many of them it billed in @ToDate's month and year up to
--- that day, with the share billed. Answers the list of tables (their titles), the last invoice date, and the table.
+-- that day, with the share billed. Answers the list of tables (their titles; not when @Consolidated, as prConsolidatedReport asks), the last invoice date, and the table.
 CREATE PROCEDURE prMarketCoveragePerformance
     @LoginId varchar(15),
     @DistributorIds varchar(max),
@@ -28,6 +28,7 @@ BEGIN
     WHERE s.VoucherDate >= @YearFrom AND s.VoucherDate < DATEADD(day, 1, @Date)
     GROUP BY s.DistributorId, s.CustomerId
 
+    IF @Consolidated = 0
     SELECT 'Max Invoice Date' AS TableName
     UNION ALL SELECT 'Coverage Performance'
 

@@ -1,7 +1,7 @@
 -- Market share performance (MarketSharePerformance): each chosen distributor's sales (@Distributor: ids quoted,
 -- comma separated) of each item, and its share of that item's sales among the chosen distributors.
 -- MarketPerformanceReports (103) passes @WhereClause (its region filter on PDistributor), @ToDate and @Consolidated
--- too: then the answer is its list of tables (their titles), the last invoice date up to @ToDate, and each
+-- too: then the answer is its list of tables (their titles; not when @Consolidated, as prConsolidatedReport asks), the last invoice date up to @ToDate, and each
 -- distributor's sales value of each brand in @ToDate's month and year up to that day (all the region's distributors
 -- when none is chosen), with its share of the brand's sales among them.
 CREATE PROCEDURE prMarketSharePerformance
@@ -31,6 +31,7 @@ BEGIN
             GROUP BY s.DistributorId, i.BrandId'
         EXEC sp_executesql @Sql, N'@MonthFrom datetime, @YearFrom datetime, @Date datetime, @Distributor varchar(max)', @MonthFrom, @YearFrom, @Date, @Distributor
 
+        IF @Consolidated = 0
         SELECT 'Max Invoice Date' AS TableName
         UNION ALL SELECT 'Market Share Performance'
 

@@ -3,7 +3,7 @@
 -- Columns: REGION, DISTRIBUTOR, BRAND, then one a month named <year>_<month> (the page groups the months by year).
 -- MarketPerformanceReports (103) passes @WhereClause (its region filter on PDistributor), @ToDate and @Consolidated
 -- too: then the twelve months end with @ToDate's, sales after that day are left out, no distributor chosen means all
--- the region's, and the table comes after the list of tables (their titles) and the last invoice date.
+-- the region's, and the table comes after the list of tables (their titles; not when @Consolidated, as prConsolidatedReport asks) and the last invoice date.
 CREATE PROCEDURE prMarketVolumePerformance
     @UserId varchar(15),
     @DistributorIds nvarchar(max),
@@ -39,6 +39,7 @@ BEGIN
     SET @Month = DATEADD(month, -11, @ThisMonth)
     IF @ToDate IS NOT NULL
     BEGIN
+        IF @Consolidated = 0
         SELECT 'Max Invoice Date' AS TableName
         UNION ALL SELECT 'Volume Performance'
         DECLARE @Last nvarchar(max) = 'SELECT REPLACE(CONVERT(varchar(11), MAX(s.VoucherDate), 106), '' '', ''-'') AS MaxInvoiceDate

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -60,6 +62,35 @@ public class Part042cTests
         var sheet = Browser.SheetText(await browser.PostForFile("btnCreateBrandExcel", ("ddlExecutive", exec), ("ddlFinacialYear", "2024"), ("ddlMonthName", "3")));
         Assert.Contains(tag + " Cola", sheet);
         Assert.Contains(brand, sheet);
+    }
+
+    // A workbook of one sheet of that name (Part100aTests' workbook, its sheet renamed).
+    static byte[] Sheet(string name, params string[][] rows)
+    {
+        var stream = new MemoryStream();
+        stream.Write(Part100aTests.Workbook(rows));
+        using (var zip = new ZipArchive(stream, ZipArchiveMode.Update, true))
+        {
+            var entry = zip.GetEntry("xl/workbook.xml");
+            string xml;
+            using (var r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
+            entry.Delete();
+            using var w = new StreamWriter(zip.CreateEntry("xl/workbook.xml").Open());
+            w.Write(xml.Replace("name=\"Exception\"", $"name=\"{name}\""));
+        }
+        return stream.ToArray();
+    }
+
+    // The brand sheet filled in, in its template's layout: the executive's four weeks of each brand for the month.
+    [Fact]
+    public async Task WeeklyPlanExcelImportsTheBrandsWeeks()
+    {
+        string exec = NewId(), brand = NewId(), tag = "P042c " + exec.Substring(9);
+        using var browser = await OpenFromMenu("30.000", "1428.000", "WeeklyPlanExcel.aspx");
+        var sheet = Sheet("WeeklyPlan", new[] { "" }, new[] { exec, "Executive", tag + " Exec" }, new[] { "3", "MonthYear", "Mar-2024" }, new[] { "" },
+            new[] { "BRANDId", "BRAND", "WEEK 1", "WEEK 2", "WEEK 3", "WEEK 4" }, new[] { brand, tag + " Cola", "10", "20", "30", "40" });
+        Assert.Contains("File imported successfully.", await browser.PostFiles("btnImportExcel", ("FileUpload1", "Brand_WeeklyPlanExcel_" + exec + ".xls", sheet)));
+        Assert.Equal("10,20,30,40", Run("SELECT CAST(Week1 AS varchar) + ',' + CAST(Week2 AS varchar) + ',' + CAST(Week3 AS varchar) + ',' + CAST(Week4 AS varchar) FROM BrandMonthWeekProjection WHERE UserId = @p0 AND BrandId = @p1 AND Year = 2024 AND Month = 3", exec, brand));
     }
 
     [Fact]

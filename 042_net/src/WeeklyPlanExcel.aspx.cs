@@ -28,7 +28,7 @@ using CrystalDecisions.Windows;
 using CrystalDecisions.CrystalReports;
 using CrystalDecisions.Shared;
 using CrystalDecisions.Reporting;
-using System.Data.OleDb;
+using OleDbExcel;
 
 public partial class WeeklyPlanExcel : System.Web.UI.Page
 {

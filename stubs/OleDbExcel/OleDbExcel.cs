@@ -1,8 +1,9 @@
 // Stand-in for reading a workbook through the OLE DB providers for Excel (Microsoft.Jet.OLEDB.4.0 and
 // Microsoft.ACE.OLEDB.12.0, Windows drivers that can't be had here; Mono's System.Data.OleDb throws
 // NotImplementedException, and its finalizer then ends the process). The members a page calls: the connection lists the
-// workbook's sheets as tables ("Name$"), and the adapter fills a DataSet with `SELECT * FROM [Name$]`, the first row
-// as the column names (HDR=YES) and every value as text (IMEX=1). The cells are read with EPPlus (.xlsx content, which
+// workbook's sheets as tables ("Name$"), and the adapter fills a DataSet with `SELECT * FROM [Name$]` (or a command's
+// reader reads it, also `[Name$A:F]`, a range of whole columns), the first row as the column names (HDR=YES, or F1, F2 …
+// with HDR=NO) and every value as text (IMEX=1). The cells are read with EPPlus (.xlsx content, which
 // the Excel stand-in writes also into files named .xls).
 using System;
 using System.Data;
@@ -69,30 +70,76 @@ namespace OleDbExcel
         // Fills the DataSet's table "Table" (made when it has none) with the sheet's rows; returns the rows added.
         public int Fill(DataSet dataSet)
         {
-            string name = Regex.Match(query, @"FROM\s*\[([^\]]*)\]", RegexOptions.IgnoreCase).Groups[1].Value.Trim('\'').TrimEnd('$');
             var table = dataSet.Tables.Contains("Table") ? dataSet.Tables["Table"] : dataSet.Tables.Add("Table");
             var conn = new OleDbConnection(connectionString);
             conn.Open();
+            return Load(table, query, conn);
+        }
+
+        // The rows of `SELECT * FROM [Name$]`, or of a range of whole columns (`[Name$A:F]`, those columns only).
+        internal static int Load(DataTable table, string query, OleDbConnection conn)
+        {
+            var from = Regex.Match(query, @"FROM\s*\[([^\]$]*)\$'?(?:([A-Z]+)\d*:([A-Z]+)\d*)?\]", RegexOptions.IgnoreCase);
+            string name = from.Groups[1].Value.Trim('\'');
             using (var pkg = conn.Workbook())
             {
                 var sheet = pkg.Workbook.Worksheets[name] ?? throw new InvalidOperationException("The Microsoft Jet database engine could not find the object '" + name + "$'.");
                 if (sheet.Dimension == null) return 0;
                 int first = conn.Header ? 2 : 1, rows = 0;
-                for (int c = 1; c <= sheet.Dimension.End.Column; c++)
+                int left = from.Groups[2].Success ? new ExcelCellAddress(from.Groups[2].Value + "1").Column : 1;
+                int right = from.Groups[3].Success ? new ExcelCellAddress(from.Groups[3].Value + "1").Column : sheet.Dimension.End.Column;
+                for (int c = left; c <= right; c++)
                 {
                     string column = conn.Header ? Convert.ToString(sheet.Cells[1, c].Value) : "";
-                    if (column == "" || table.Columns.Contains(column) && table.Columns.IndexOf(column) != c - 1) column = "F" + c;
+                    if (column == "" || table.Columns.Contains(column) && table.Columns.IndexOf(column) != c - left) column = "F" + (c - left + 1);
                     if (!table.Columns.Contains(column)) table.Columns.Add(column, typeof(string));
                 }
                 for (int r = first; r <= sheet.Dimension.End.Row; r++, rows++)
                 {
                     var row = table.NewRow();
-                    for (int c = 1; c <= sheet.Dimension.End.Column; c++)
-                        row[c - 1] = sheet.Cells[r, c].Value == null ? (object)DBNull.Value : Convert.ToString(sheet.Cells[r, c].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    for (int c = left; c <= right; c++)
+                        row[c - left] = sheet.Cells[r, c].Value == null ? (object)DBNull.Value : Convert.ToString(sheet.Cells[r, c].Value, System.Globalization.CultureInfo.InvariantCulture);
                     table.Rows.Add(row);
                 }
                 return rows;
             }
         }
+    }
+
+    public class OleDbCommand
+    {
+        readonly string text;
+        readonly OleDbConnection connection;
+
+        public OleDbCommand(string cmdText, OleDbConnection connection)
+        {
+            text = cmdText;
+            this.connection = connection;
+        }
+
+        // The sheet's rows read at once, through the connection (which must be open).
+        public OleDbDataReader ExecuteReader()
+        {
+            if (connection.State != ConnectionState.Open) throw new InvalidOperationException("ExecuteReader requires an open and available Connection.");
+            var table = new DataTable();
+            OleDbDataAdapter.Load(table, text, connection);
+            return new OleDbDataReader(table);
+        }
+    }
+
+    public class OleDbDataReader
+    {
+        readonly DataTable table;
+        int row = -1;
+
+        internal OleDbDataReader(DataTable table) => this.table = table;
+
+        public bool HasRows => table.Rows.Count > 0;
+
+        public int FieldCount => table.Columns.Count;
+
+        public bool Read() => ++row < table.Rows.Count;
+
+        public object GetValue(int ordinal) => table.Rows[row][ordinal];
     }
 }

@@ -1,6 +1,3 @@
-using System;
-using Microsoft.Data.SqlClient;
-
 // The shipped region and area levels (Database/Data/AreaLevelSequence.sql) put back at SeqNo 2 and 4, where the
 // settings and pages look them up: some tests add levels at those numbers (Part003, Part007) and others move them
 // (AreaLevelDetails). Tests whose pages read a level by its SeqNo call this first.
@@ -8,12 +5,7 @@ static class AreaLevels
 {
     public static void Restore()
     {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        foreach (var sql in new[] {
-            "UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo IN (2, 4) AND LevelId NOT IN ('0000000002', '0000000004')",
-            "UPDATE AreaLevelSequence SET SeqNo = CAST(LevelId AS int) WHERE LevelId IN ('0000000002', '0000000004')" })
-            new SqlCommand(sql, conn).ExecuteNonQuery();
+        Db.Named("UPDATE AreaLevelSequence SET SeqNo = SeqNo + 1000000 WHERE SeqNo IN (2, 4) AND LevelId NOT IN ('0000000002', '0000000004')", []);
+        Db.Named("UPDATE AreaLevelSequence SET SeqNo = CAST(LevelId AS int) WHERE LevelId IN ('0000000002', '0000000004')", []);
     }
 }

@@ -7,15 +7,7 @@ using Xunit;
 // under the password policy with a security answer; no page of the site makes those, so the test writes them.
 public class Part036Tests
 {
-    static object Sql(string sql, params (string Name, object Value)[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
-        return cmd.ExecuteScalar();
-    }
+    static object Sql(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
     // A user whose answer to question 1 is Blue Hills, on the page that asks it.
     static async Task<(Browser Browser, string Id)> AtForgotPassword()

@@ -7,15 +7,7 @@ using Xunit;
 // all under Reports. No page in the build takes salesmen's orders, journey plans or trackers: the tests write them.
 public class Part042dTests
 {
-    static object Run(string sql, params object[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-        return cmd.ExecuteScalar();
-    }
+    static object Run(string sql, params object[] values) => Db.Positional(sql, values);
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 

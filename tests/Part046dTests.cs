@@ -9,15 +9,7 @@ using Xunit;
 // 9466, in add mode: UserDetails.aspx?id=; 9467/9468 are its User - Edit/Delete rights, which enable its buttons); Sales Analysis (ReportCriterias_Trans, Reports, 9469).
 public class Part046dTests
 {
-    static object Scalar(string sql, params object[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-        return cmd.ExecuteScalar();
-    }
+    static object Scalar(string sql, params object[] values) => Db.Positional(sql, values);
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 

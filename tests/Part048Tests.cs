@@ -9,15 +9,7 @@ using Xunit;
 // finds its row in the database stand-in.
 public class Part048Tests
 {
-    static object Run(string sql, params object[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-        return cmd.ExecuteScalar();
-    }
+    static object Run(string sql, params object[] values) => Db.Positional(sql, values);
 
     static async Task<Browser> FromTheMenu()
     {

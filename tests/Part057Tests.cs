@@ -10,15 +10,7 @@ using Xunit;
 // the settings and the dates back as they were.
 public class Part057Tests
 {
-    static object Sql(string sql, params (string Name, object Value)[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
-        return cmd.ExecuteScalar();
-    }
+    static object Sql(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
     // Logs in as admin and opens the page from the menu: Administration, then its tile.
     static async Task<Browser> AtSettings()

@@ -8,15 +8,7 @@ using Xunit;
 // the units in Id order (035's item import names its columns after Rows[1]).
 public class Part061Tests
 {
-    static object Run(string sql, params (string Name, object Value)[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
-        return cmd.ExecuteScalar();
-    }
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
     [Fact]
     public async Task UOMMasterFindsTheUnitByItsDescriptionAndExportsIt()

@@ -20,15 +20,7 @@ public class Part074Tests
         cmd.ExecuteNonQuery();
     }
 
-    static object Scalar(string sql, params object[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-        return cmd.ExecuteScalar();
-    }
+    static object Scalar(string sql, params object[] values) => Db.Positional(sql, values);
 
     // A customer in an area of the admin's, a division (an item of it), and two salesmen under the admin (A sorts first).
     static (string Customer, string Division, string SalesmanA, string SalesmanB) MakeData()

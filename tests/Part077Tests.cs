@@ -11,15 +11,7 @@ using Xunit;
 // reached from the start, and the distributors' tracker (Tracker_10) from a tracker setup screen not in yet: the test writes them.
 public class Part077Tests
 {
-    static object Run(string sql, params (string Name, object Value)[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
-        return cmd.ExecuteScalar();
-    }
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
     // A distributor with one claim of 1000 answered by the distributor and the claim coordinator; the page opened on it.
     static async Task<(Browser Browser, string Erp, int MasterId)> OpenNoc()

@@ -13,15 +13,7 @@ public class Part078aTests
 {
     const string Admin = "000000000000001";
 
-    static object Run(string sql, params (string Name, object Value)[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
-        return cmd.ExecuteScalar();
-    }
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
     static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 

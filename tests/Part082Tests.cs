@@ -14,15 +14,7 @@ using Xunit;
 // the build makes distributors or their keys, so the tests write them.
 public class Part082Tests
 {
-    static object Run(string sql, params (string Name, object Value)[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
-        return cmd.ExecuteScalar();
-    }
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
     // A distributor with its keys at the converter; logs in as admin and opens the screen from the Imports tile.
     static async Task<(Browser, string Distributor, string Tag, string Month)> Screen()

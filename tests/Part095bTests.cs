@@ -9,15 +9,7 @@ using Xunit;
 // each opened from the Masters menu. The divisions, items and areas they read are written to the database stand-in.
 public class Part095bTests
 {
-    static object Run(string sql, params (string Name, object Value)[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
-        return cmd.ExecuteScalar();
-    }
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
     static string Tag() => Random.Shared.Next(1000000, int.MaxValue).ToString();
     static string Id15() => Tag().PadLeft(15, '0');

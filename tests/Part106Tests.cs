@@ -9,15 +9,7 @@ using Xunit;
 // are written as Part077Tests and Part098Tests do.
 public class Part106Tests
 {
-    static object Run(string sql, params (string Name, object Value)[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value);
-        return cmd.ExecuteScalar();
-    }
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
     // This quarter's end month, as the page's period list holds it, and the NOC_Qtr the NOCs carry.
     static readonly string Month = new[] { "MAR", "JUN", "SEP", "DEC" }[(DateTime.Now.Month - 1) / 3];

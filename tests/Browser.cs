@@ -151,5 +151,15 @@ public class Browser : IDisposable
     // Back to a page seen before (an opener, after its popup): its address and markup become the current page's.
     public void Back(Uri url, string html) { Url = url; Html = html; }
 
+    // A new browser logged in as the shipped admin user, on the menu: where most tests start.
+    public static async Task<Browser> AdminOnMenu()
+    {
+        var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
+        await browser.Open("Menu.aspx");
+        return browser;
+    }
+
     public void Dispose() => http.Dispose();
 }

@@ -11,10 +11,7 @@ public class Part004Tests
     // Logs in and opens AddNew from the menu: Masters, then the Add Brand tile, whose click answers go('…').
     static async Task<Browser> AtAddBrand()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         var url = Regex.Match(await browser.Post("Btn-1040.000"), @"go\('([^']*)'\)").Groups[1].Value;
         Assert.Equal("AddNew.aspx?Group=BRAND&ID=", url);

@@ -27,10 +27,7 @@ public class Part006Tests
 
     static async Task<(Browser Browser, string Url)> OpenFromMenu(string group, string tile)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         var url = Regex.Match(await browser.Post("Btn-" + tile), @"go\('([^']*)'\)").Groups[1].Value;
         return (browser, url);

@@ -36,10 +36,7 @@ public class Part008Tests
 
     static async Task<Browser> FromTheMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-45.000");
         Assert.Contains("go('SchemeSlab.aspx')", await browser.Post("Btn-1080.000"));
         Assert.Contains("name=\"txtLiftQty\"", await browser.Open("SchemeSlab.aspx"));

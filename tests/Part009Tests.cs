@@ -43,10 +43,7 @@ public class Part009Tests
     // Logs in, opens the page from the menu (Linking, then its tile), then on the link as its opener does.
     static async Task<Browser> OpenPage(string branch, string division, string item)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-20.000");
         var url = Regex.Match(await browser.Post("Btn-1090.000"), @"go\('([^']*)'\)").Groups[1].Value;
         Assert.Equal("EditBranchDivisionItem.aspx?BranchId=&DivisionId=&ItemId=", url);

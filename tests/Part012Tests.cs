@@ -9,10 +9,7 @@ public class Part012Tests
 {
     static async Task<Browser> OpenFromMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         var url = Regex.Match(await browser.Post("Btn-1120.000"), @"go\('([^']*)'\)").Groups[1].Value;
         Assert.Equal("UploadFiles.aspx", url);

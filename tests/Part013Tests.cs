@@ -28,10 +28,7 @@ public class Part013Tests
 
     static async Task<Browser> FromTheMenu(string group, string tile, string url)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         Assert.Equal(url, Regex.Match(await browser.Post("Btn-" + tile), @"go\('([^']*)'\)").Groups[1].Value);
         await browser.Open(url);

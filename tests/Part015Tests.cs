@@ -45,10 +45,7 @@ public class Part015Tests
 
     static async Task<Browser> OpenFromMenu(string group, string tile, string page)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         var url = Regex.Match(await browser.Post("Btn-" + tile), @"go\('([^']*)'\)").Groups[1].Value;
         Assert.Equal(page, url);

@@ -11,10 +11,7 @@ public class Part017Tests
     // Logs in and opens the page from the menu: Masters, then the Asset Vendor tile, whose click answers go('…').
     static async Task<Browser> AtAssetVendor()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         var url = Regex.Match(await browser.Post("Btn-1170.000"), @"go\('([^']*)'\)").Groups[1].Value;
         Assert.Equal("AssetVendorInfo.aspx?ID=", url);

@@ -27,10 +27,7 @@ public class Part018Tests
 
     static async Task<Browser> FromTheMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         Assert.Contains("go('RouteDetails.aspx?id=')", await browser.Post("Btn-1180.000"));
         await browser.Open("RouteDetails.aspx?id=");

@@ -31,10 +31,7 @@ public class Part020Tests
     // Logged in, the group's tile, then the screen's tile, which sends the browser to the page.
     static async Task<Browser> FromTheMenu(string group, string screen, string url)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         Assert.Contains($"go('{url}')", await browser.Post("Btn-" + screen));
         await browser.Open(url);

@@ -25,10 +25,7 @@ public class Part022Tests
 
     static async Task<Browser> OpenReport()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('TargetVsAchivementSalesmanWise.aspx')", await browser.Post("Btn-1220.000"));
         await browser.Open("TargetVsAchivementSalesmanWise.aspx");

@@ -38,10 +38,7 @@ public class Part023Tests
 
     static async Task<Browser> OpenImport()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('IFIBulkImport.aspx')", await browser.Post("Btn-1230.000"));
         await browser.Open("IFIBulkImport.aspx");

@@ -30,10 +30,7 @@ public class Part025Tests
 
     static async Task<Browser> FromTheMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('MJPImportCSV.aspx')", await browser.Post("Btn-1250.000"));
         await browser.Open("MJPImportCSV.aspx");

@@ -26,10 +26,7 @@ public class Part031Tests
     // Logged in, the Reports tile, then the screen's tile, which sends the browser to the page.
     static async Task<Browser> FromTheMenu(string screen, string url)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains($"go('{url}')", await browser.Post("Btn-" + screen));
         await browser.Open(url);

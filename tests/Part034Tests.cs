@@ -17,10 +17,7 @@ public class Part034Tests
 
     static async Task<Browser> OpenForecast()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-45.000");
         Assert.Contains("go('Forecast.aspx')", await browser.Post("Btn-1340.000"));
         await browser.Open("Forecast.aspx");

@@ -25,10 +25,7 @@ public class Part043Tests
 
     static async Task<Browser> FromTheMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         Assert.Contains("go('SurgeonDetails.aspx?id=')", await browser.Post("Btn-1430.000"));
         await browser.Open("SurgeonDetails.aspx?id=");

@@ -20,10 +20,7 @@ public class Part044Tests
 
     static async Task<Browser> OpenFromMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('DistributorDataImportingStatus.aspx')", await browser.Post("Btn-1440.000"));
         await browser.Open("DistributorDataImportingStatus.aspx");

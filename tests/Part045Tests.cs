@@ -23,10 +23,7 @@ public class Part045Tests
     static async Task<Browser> OpenReport()
     {
         AreaLevels.Restore();
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('ShelfHireReport.aspx')", await browser.Post("Btn-1450.000"));
         await browser.Open("ShelfHireReport.aspx");

@@ -29,10 +29,7 @@ public class Part046cTests
 
     static async Task<Browser> OpenScreen(string group, string tile, string page)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
         await browser.Open(page);

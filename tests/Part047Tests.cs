@@ -31,10 +31,7 @@ public class Part047Tests
 
     static async Task<Browser> FromTheMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('WeeklyPlanCSV.aspx')", await browser.Post("Btn-1470.000"));
         await browser.Open("WeeklyPlanCSV.aspx");

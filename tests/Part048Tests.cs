@@ -13,10 +13,7 @@ public class Part048Tests
 
     static async Task<Browser> FromTheMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         Assert.Contains("go('ShelfAllocationDetails.aspx')", await browser.Post("Btn-1480.000"));
         await browser.Open("ShelfAllocationDetails.aspx");

@@ -33,10 +33,7 @@ public class Part052Tests
 
     static async Task<Browser> OpenPage()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-60.000");
         Assert.Contains("go('addnewtile.aspx?Id=')", await browser.Post("Btn-1520.000"));
         await browser.Open("addnewtile.aspx?Id=");

@@ -18,10 +18,7 @@ public class Part054Tests
     static async Task<Browser> OpenPage()
     {
         AreaLevels.Restore();
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-45.000");
         Assert.Contains("go('validatescheme.aspx')", await browser.Post("Btn-1540.000"));
         await browser.Open("validatescheme.aspx");

@@ -15,10 +15,7 @@ public class Part057Tests
     // Logs in as admin and opens the page from the menu: Administration, then its tile.
     static async Task<Browser> AtSettings()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-60.000");
         Assert.Contains("go('passwordpolicysettings.aspx')", await browser.Post("Btn-1570.000"));
         await browser.Open("passwordpolicysettings.aspx");

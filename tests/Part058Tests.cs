@@ -25,10 +25,7 @@ public class Part058Tests
     {
         Sql("UPDATE Settings SET Name = @p0 WHERE Id = 'SmileServiceApiURL'",
             "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("SMILESERVICE_PORT") ?? "9095"));
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-60.000");
         Assert.Contains("go('ServiceRequest.aspx')", await browser.Post("Btn-1580.000"));
         await browser.Open("ServiceRequest.aspx");

@@ -26,10 +26,7 @@ public class Part062Tests
     // Logs in as admin and opens a screen from its group's tile on the menu.
     static async Task<Browser> Screen(string group, string id, string url)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
         await browser.Open(url);

@@ -30,10 +30,7 @@ public class Part064Tests
 
     static async Task<Browser> Screen()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-45.000");
         Assert.Contains("go('OpeningStockEntry.aspx')", await browser.Post("Btn-1640.000"));
         await browser.Open("OpeningStockEntry.aspx");

@@ -26,10 +26,7 @@ public class Part066Tests
 
     static async Task<Browser> Open(string distributorId)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         await browser.Post("Btn-1650.000");
         // The master's Add link, or the Change link of the row its search finds, opens the popup.

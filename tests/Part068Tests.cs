@@ -34,10 +34,7 @@ public class Part068Tests
         Directory.CreateDirectory(Path.Combine(SiteFolder(), "OldBackup"));
         string file = Path.Combine(inspected, "SND_" + erp + "_SALE.txt");
         File.WriteAllLines(file, lines);
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('ImportOneDsitributor.aspx?Id=2')", await browser.Post("Btn-1680.000"));
         Assert.Contains(name, await browser.Open("ImportOneDsitributor.aspx?Id=2"));

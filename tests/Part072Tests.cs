@@ -23,10 +23,7 @@ public class Part072Tests
 
     static async Task<Browser> OpenPage()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-45.000");
         Assert.Contains("go('AssetApprovalTracking.aspx')", await browser.Post("Btn-1720.000"));
         Assert.Contains("name=\"txtCustomerID\"", await browser.Open("AssetApprovalTracking.aspx"));

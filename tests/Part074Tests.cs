@@ -38,10 +38,7 @@ public class Part074Tests
 
     static async Task<Browser> OpenPage()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-20.000");
         var url = Regex.Match(await browser.Post("Btn-1740.000"), @"go\('([^']*)'\)").Groups[1].Value;
         Assert.StartsWith("AddCustDivSalesman.aspx?", url);

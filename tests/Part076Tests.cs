@@ -40,10 +40,7 @@ public class Part076Tests
 
     static async Task<Browser> OpenFromMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('templateimporting.aspx')", await browser.Post("Btn-1760.000"));
         await browser.Open("templateimporting.aspx");

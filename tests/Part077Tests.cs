@@ -31,10 +31,7 @@ public class Part077Tests
             "VALUES (@Id, @Erp, 'BU077', 'I have pending claims', 'January', @Year, 'SRA', 'Party 077', 1000, 'scheme', 'Previous Quarter', 'Bad NOC', 1000)",
             ("@Id", id), ("@Erp", erp), ("@Year", now.Year.ToString()));
 
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-45.000");
         Assert.Contains("go('NonObjectionCertificateOfDistributor.aspx')", await browser.Post("Btn-1770.000"));
         Assert.Contains($"<option value=\"{erp}\">{name}</option>", await browser.Open("NonObjectionCertificateOfDistributor.aspx"));

@@ -13,10 +13,7 @@ public class Part078bTests
 
     static async Task<Browser> OpenFromMenu(string tile, string page)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
         await browser.Open(page);

@@ -20,10 +20,7 @@ public class Part080Tests
     static async Task<Browser> Screen()
     {
         const string url = "SelsalixMiniSalesmanWorkingScoreCards.aspx";
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('" + url + "')", await browser.Post("Btn-1145.000"));
         await browser.Open(url);

@@ -26,10 +26,7 @@ public class Part082Tests
         Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@Id, @Name)", ("@Id", id), ("@Name", tag + " Distributor"));
         Run("INSERT INTO CloudConverterAPIInfo (DistributorId, ConverterKey, KeyCode, IntegrationKey) VALUES (@Id, @C, @K, @I)",
             ("@Id", id), ("@C", "C" + tag), ("@K", "K" + tag), ("@I", "I" + tag));
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('CloudConverterFilesUpload.aspx')", await browser.Post("Btn-1820.000"));
         await browser.Open("CloudConverterFilesUpload.aspx");

@@ -25,10 +25,7 @@ public class Part083Tests
 
     static async Task<Browser> OpenPage()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-45.000");
         Assert.Contains("go('WeeklyPlanning.aspx')", await browser.Post("Btn-1830.000"));
         await browser.Open("WeeklyPlanning.aspx");

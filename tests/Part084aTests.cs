@@ -42,10 +42,7 @@ public class Part084aTests
     static async Task<Browser> TheForm()
     {
         var id = Template.Value;
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('SelsalixTemplate.aspx')", await browser.Post("Btn-1840.000"));
         Assert.Contains("084 Holiday Entry", await browser.Open("SelsalixTemplate.aspx"));

@@ -16,10 +16,7 @@ public class Part087Tests
     static async Task<Browser> FromTheMenu(string group, string screen, string url)
     {
         AreaLevels.Restore();
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         Assert.Contains($"go('{url}')", await browser.Post("Btn-" + screen));
         await browser.Open(url);

@@ -17,10 +17,7 @@ public class Part088Tests
 
     static async Task<Browser> Screen()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         Assert.Contains("go('ReportControlDetails.aspx')", await browser.Post("Btn-1880.000"));
         await browser.Open("ReportControlDetails.aspx");

@@ -20,10 +20,7 @@ public class Part090bTests
     // Log in, Menu, the group's tile, the screen's tile, and the screen it leads to.
     static async Task<Browser> Open(string group, string tile, string page)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
         await browser.Open(page);

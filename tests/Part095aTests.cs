@@ -25,10 +25,7 @@ public class Part095aTests
     // Logs in as admin and opens a screen from the Masters tile on the menu.
     static async Task<Browser> Screen(string id, string url)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
         await browser.Open(url);

@@ -13,10 +13,7 @@ public class Part095cTests
 
     static async Task<Browser> Open()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('DistributorwiseQualityCheckReport.aspx')", await browser.Post("Btn-1958.000"));
         Assert.Contains("<option value=\"1\">Units</option>", await browser.Open("DistributorwiseQualityCheckReport.aspx"));

@@ -21,10 +21,7 @@ public class Part096Tests
 
     static async Task<Browser> LogIn()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         return browser;
     }

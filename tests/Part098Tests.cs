@@ -27,10 +27,7 @@ public class Part098Tests
                 ("@Approved", i == 0 ? 600 : 0), ("@Deduction", i == 0 ? 150 : 0), ("@Pending", i == 0 ? 250 : 500));
         }
 
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('NOCSummaryReport.aspx')", await browser.Post("Btn-1980.000"));
         var page = await browser.Open("NOCSummaryReport.aspx");

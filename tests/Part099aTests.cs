@@ -56,10 +56,7 @@ public class Part099aTests
     static async Task<Browser> FromTheMenu()
     {
         _ = Template.Value;
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('SelsalixMasterTemplateImporting.aspx')", await browser.Post("Btn-1280.000"));
         Assert.Contains("099 Holiday Remarks", await browser.Open("SelsalixMasterTemplateImporting.aspx"));

@@ -16,10 +16,7 @@ public class Part099cTests
 
     static async Task<(Browser, string)> OpenFromMenu(string group, string tile, string url)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-" + group);
         Assert.Contains($"go('{url}')", await browser.Post("Btn-" + tile));
         return (browser, await browser.Open(url));

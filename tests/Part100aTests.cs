@@ -28,10 +28,7 @@ public class Part100aTests
 
     static async Task<Browser> Screen()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-30.000");
         Assert.Contains("go('ImportCustomerLinkingExceptionTemplate.aspx')", await browser.Post("Btn-2000.000"));
         await browser.Open("ImportCustomerLinkingExceptionTemplate.aspx");

@@ -16,10 +16,7 @@ public class Part101Tests
 
     static async Task<Browser> Menu(string group, string tile, string url)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post(group);
         Assert.Contains($"go('{url}')", await browser.Post(tile));
         return browser;

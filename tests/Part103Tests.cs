@@ -28,10 +28,7 @@ public class Part103Tests
 
     static async Task<Browser> Report(string button, string kind)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('MarketPerformanceReports.aspx')", await browser.Post("Btn-2030.000"));
         Assert.Contains("Select Region", await browser.Open("MarketPerformanceReports.aspx"));

@@ -14,10 +14,7 @@ public class Part104Tests
 
     static async Task<Browser> FromTheMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         Assert.Contains("go('SupplierDetails.aspx?id=')", await browser.Post("Btn-2040.000"));
         await browser.Open("SupplierDetails.aspx?id=");

@@ -15,10 +15,7 @@ public class Part105Tests
 
     static async Task<Browser> OpenFromMenu(string tile, string url)
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         Assert.Contains($"go('{url}')", await browser.Post("Btn-" + tile));
         await browser.Open(url);

@@ -33,10 +33,7 @@ public class Part106Tests
                 ("@Approved", i == 0 ? 600 : 0), ("@Deduction", i == 0 ? 150 : 0), ("@Pending", i == 0 ? 250 : 500));
         }
 
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('NOCDetailsReport.aspx')", await browser.Post("Btn-2060.000"));
         var page = await browser.Open("NOCDetailsReport.aspx");

@@ -12,10 +12,7 @@ public class Part107Tests
 
     static async Task<Browser> TrackingDetails()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('TrackingDetails.aspx')", await browser.Post("Btn-9422.000"));
         await browser.Open("TrackingDetails.aspx");

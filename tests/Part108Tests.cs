@@ -14,10 +14,7 @@ public class Part108Tests
 
     static async Task<Browser> Open()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-60.000");
         Assert.Contains("go('SelsalixAuditLog.aspx')", await browser.Post("Btn-2080.000"));
         await browser.Open("SelsalixAuditLog.aspx");

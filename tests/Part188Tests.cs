@@ -24,10 +24,7 @@ public class Part188Tests
 
     static async Task<Browser> FromTheMenu()
     {
-        var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        await browser.Open("Menu.aspx");
+        var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('SalesAnalysisMetro.aspx')", await browser.Post("Btn-2880.000"));
         await browser.Open("SalesAnalysisMetro.aspx");

@@ -26,14 +26,8 @@ BEGIN
     SET @Last = DATEADD(MONTH, -1, @To)
     SET @From = DATEADD(MONTH, -4, @To)
 
-    SELECT DistributorId, Distributor, Branch INTO #Dist FROM PDistributor
-    WHERE (@DistributorId = '' OR CASE WHEN CHARINDEX(',' + CAST(CAST(DistributorId AS int) AS varchar(15)) + ',', ',' + @DistributorId + ',') > 0 THEN 1 ELSE 0 END <> @ExceptionDist)
-      AND (@BranchId = '' OR CHARINDEX(',' + CAST(CAST(BranchId AS int) AS varchar(15)) + ',', ',' + @BranchId + ',') > 0)
-      AND (@ExecutiveId = '' OR DistributorId IN (SELECT DistributorId FROM DistributorDivisionSalesman
-                                                  WHERE CHARINDEX(',' + CAST(CAST(UserId AS int) AS varchar(15)) + ',', ',' + @ExecutiveId + ',') > 0))
-    SELECT ItemId, Item, CASE WHEN UPPER(@Conv) = 'PITEM.BPC' AND BPC > 0 THEN BPC ELSE 1 END AS Units INTO #Item FROM PItem
-    WHERE (@DivisionId = '' OR CHARINDEX(',' + CAST(CAST(DivisionId AS int) AS varchar(15)) + ',', ',' + @DivisionId + ',') > 0)
-      AND (@BrandId = '' OR CHARINDEX(',' + CAST(CAST(BrandId AS int) AS varchar(15)) + ',', ',' + @BrandId + ',') > 0)
+    SELECT * INTO #Dist FROM fnQualityCheckDistributors(@DistributorId, @ExceptionDist, @BranchId, @ExecutiveId)
+    SELECT * INTO #Item FROM fnQualityCheckItems(@Conv, @DivisionId, @BrandId)
 
     SELECT d.Branch, d.Distributor, CASE @ReportId WHEN 2 THEN i.Item WHEN 3 THEN ISNULL(c.Party, s.CustomerCode) ELSE '' END AS Item,
            SUM(CASE WHEN s.VoucherDate < @Last THEN s.SaleQuantity / i.Units ELSE 0 END) / 3 AS Average,

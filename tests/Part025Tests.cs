@@ -39,6 +39,17 @@ public class Part025Tests
 
     static byte[] Csv(params string[] lines) => Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");
 
+    // The page's own template for the plan type and month chosen (the page keeps the month for the upload), through
+    // the link the page gives: its header line.
+    static async Task<string> Template(Browser browser, string planType, DateTime month)
+    {
+        var page = await browser.Post("btnDownload", ("PlanType", planType),
+            ("ddlMonth", month.ToString("MMM", System.Globalization.CultureInfo.InvariantCulture)), ("ddlYear", month.Year.ToString()));
+        Assert.Contains("CSV Template has been downloaded successfully.", page);
+        var link = Regex.Match(page, "href=\"(ManualExcelsheet/[^\"]*\\.csv)\"").Groups[1].Value;
+        return Encoding.ASCII.GetString(await browser.Download(link)).TrimEnd();
+    }
+
     [Fact]
     public async Task WeekdayPlanIsSavedForEveryThatWeekdayOfTheMonth()
     {
@@ -51,19 +62,13 @@ public class Part025Tests
         }
         using var browser = await FromTheMenu();
         var month = DateTime.Today.AddMonths(2);  // the last month the lists offer: all its days are ahead
-        string mmm = month.ToString("MMM", System.Globalization.CultureInfo.InvariantCulture);
 
-        // The template for a weekday plan, with the month chosen (the page keeps it for the upload).
-        var page = await browser.Post("btnDownload", ("PlanType", "radioButtonWeekDayWise"), ("ddlMonth", mmm), ("ddlYear", month.Year.ToString()));
-        Assert.Contains("CSV Template has been downloaded successfully.", page);
-        var template = Regex.Match(page, "href=\"(ManualExcelsheet/[^\"]*\\.csv)\"").Groups[1].Value;
-
-        // The plan as a spreadsheet saves the template back: the retailer on Mondays, the distributor on Thursdays.
-        page = await browser.PostFiles("btnValidateImport", ("fupImportCSV", "025plan.csv",
-            Csv("Executive Id,WeekDay,EntityType,EntityTypeId", $"{executive},Mon,R,{retailer}", $"{executive},Thu,D,{distributor}")));
+        // The weekday plan's template as downloaded, filled in: the retailer on Mondays, the distributor on Thursdays.
+        var template = await Template(browser, "radioButtonWeekDayWise", month);
+        var page = await browser.PostFiles("btnValidateImport", ("fupImportCSV", "025plan.csv",
+            Csv(template, $"{executive},Mon,R,{retailer}", $"{executive},Thu,D,{distributor}")));
         Assert.Contains("CSV File data Saved Sucessfully", page);
         Assert.Equal(2, Regex.Matches(page, "&#10004;</span></td><td style='text-align: left;'>Valid<").Count);
-        Assert.Equal("\"Executive Id\",WeekDay,EntityType,EntityTypeId", (await browser.Open(template)).TrimEnd());  // the server's line ending
 
         var days = Enumerable.Range(1, DateTime.DaysInMonth(month.Year, month.Month)).Select(d => new DateTime(month.Year, month.Month, d));
         using (var conn = Db())
@@ -91,10 +96,13 @@ public class Part025Tests
         using var browser = await FromTheMenu();
         Assert.Contains("Please Select the File to Validate And Import", await browser.PostFiles("btnValidateImport", ("fupImportCSV", "", Array.Empty<byte>())));
 
-        var day = DateTime.Today.AddMonths(2).ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
+        var month = DateTime.Today.AddMonths(2);
+        var template = await Template(browser, "radioButtonDateWise", month);
         var page = await browser.PostFiles("btnValidateImport", ("fupImportCSV", "025plan.csv",
-            Csv("Executive Id,Date (dd-MMM-yyyy),EntityType,EntityTypeId", $"{executive},{day},R,{retailer}")));
+            Csv(template, $"{executive},{month.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture)},R,{retailer}")));
         Assert.Contains("&#10008;</span></td><td style='text-align: left;'>Invalid Executive Id<", page);
+        Assert.Contains("CSV file Data is invalid", page);
+        Assert.DoesNotContain("Saved Sucessfully", page);
         using (var conn = Db())
             Assert.Equal(0, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM MJPMaster WHERE ExecutiveID = @Id", ("@Id", executive))));
     }

@@ -165,9 +165,7 @@ public partial class MJPImportCSV : System.Web.UI.Page
             //Write CSV Header
             if (CsvHeader.Length > 0)
             {
-                // Only the Executive Id name is quoted. The reader splits on bare commas and keeps
-                // quotes, so a header saved back unchanged yields a column named with quotes,
-                // which does not match the "Executive Id" lookups.
+                // Only the Executive Id name is quoted; the reader drops the quotes of header names.
                 if (CsvHeader.Contains("Executive Id"))
                 {
                     // Enclose the Executive Id column name in quotes
@@ -218,7 +216,7 @@ public partial class MJPImportCSV : System.Web.UI.Page
                         {
                             foreach (var item in items)
                             {
-                                dataTable.Columns.Add(item);
+                                dataTable.Columns.Add(item.Trim('"'));
                                 num++;
                             }
                         }
@@ -292,12 +290,10 @@ public partial class MJPImportCSV : System.Web.UI.Page
                     // Store the CSV DataTable in the Session object
                     Session["CSVdt"] = csvData;
 
-                    // Validation and saving both happen inside DisplayList. The success message
-                    // below is set even when DisplayList reports the data as invalid, and it
-                    // replaces that message.
-                    DisplayList(csvData);
-
+                    // Validation and saving both happen inside DisplayList, which replaces the
+                    // success message when it reports the data as invalid.
                     lblErrorMsg.Text = "CSV File data Saved Sucessfully";
+                    DisplayList(csvData);
                 }
                 else
                 {

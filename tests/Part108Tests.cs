@@ -51,6 +51,27 @@ public class Part108Tests
     }
 
     [Fact]
+    public async Task EachExportFormatOpensTheFileItWrote()
+    {
+        string tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), user = tag.PadLeft(15, '0');
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2)",
+            user, "108 User " + tag, Admin);
+        Sql("EXEC prCreateMonthWiseTables 'SelsalixAuditLog'");
+        Sql("INSERT INTO " + (string)Sql("SELECT 'SelsalixAuditLog_' + CONVERT(varchar(6), GETDATE(), 112)") + " (UserId, MasterId, ChangeDateTime, ControlName," +
+            " ChangeDescription, OperationType, BeforeValue, AfterValue, IpAddress, SessionId) VALUES (@p0, @p1, GETDATE(), 'NewLink.aspx', '', 'Update', 'Old', @p2, '10.1.0.8', 's108')",
+            user, "E108:" + tag, "Exported108-" + tag);
+
+        using var browser = await Open();
+        string today = DateTime.Now.ToString("dd-MMM-yyyy");
+        await browser.Post("btSearch", ("ddlSalesman", user), ("ddlActivity", ""), ("txtFromDate", today), ("txtToDate", today));
+        foreach (var format in new[] { "HTML", "Excel", "CSV", "Text" })
+        {
+            var link = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExcel", ("cmbFormat", format)), "window.open\\('([^']*)'").Groups[1].Value;
+            Assert.Contains("Exported108-" + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(link)));
+        }
+    }
+
+    [Fact]
     public async Task DatesMoreThanThirtyDaysApartAreRefused()
     {
         using var browser = await Open();

@@ -495,7 +495,6 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
                 {
                     genObj.SaveAsExcel(filePath);
                 }
-                strFileName = "ManualExcelsheet/" + strFileName;
             }
             else if (cmbFormat.SelectedIndex == 2)
             {
@@ -615,9 +614,7 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
                 #endregion Export Into Txt
             }
             {
-                // strFileName here already holds the "ManualExcelsheet/" prefix only for formats 0
-                // and 1. For CSV and TXT it is the bare file name, opened relative to this page.
-                strFileName = "<script language=JavaScript>window.open('" + strFileName + "','SelsalixAuditLog','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+                strFileName = "<script language=JavaScript>window.open('ManualExcelsheet/" + strFileName + "','SelsalixAuditLog','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
                 if (!ClientScript.IsStartupScriptRegistered("clientScript"))
                 {
                     ClientScript.RegisterStartupScript(GetType(), "clientScript", strFileName);

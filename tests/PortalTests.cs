@@ -26,7 +26,10 @@ public class PortalTests
     [Fact]
     public async Task WrongPasswordIsRefused()
     {
-        using var browser = await AtPortalLogin();
+        using var browser = new Browser();  // posted to the action's own route, Account/LogIn, as to the form's
+        await browser.PostBody("/portal/Account/LogIn", "application/x-www-form-urlencoded", "UserName=admin&Password=wrong");
+        Assert.Contains("Please check your credentials.", browser.Html);
+        await browser.Open("/portal/");
         await browser.Post("btnLogin", ("UserName", "admin"), ("Password", "wrong"));
         Assert.Contains("Please check your credentials.", browser.Html);
         Assert.Contains("name=\"UserName\"", browser.Html);

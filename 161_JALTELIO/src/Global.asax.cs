@@ -21,7 +21,7 @@ namespace JALTELIO
             RouteTable.Routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
             RouteTable.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{id}", new { id = RouteParameter.Optional });
             RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}",
-                new { controller = "Account", action = "Login", id = UrlParameter.Optional });
+                new { controller = "Account", action = "LogIn", id = UrlParameter.Optional });
         }
     }
 }

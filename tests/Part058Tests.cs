@@ -3,28 +3,15 @@ using System.IO;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
-using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 058: Service Request (Administration) sends a request, with the user's name added and an attachment, to
 // the service-request desk at the SmileServiceApiURL setting (stubs/smileservice, which keeps what it is sent
-// in SMILESERVICE_DATA); the setting is pointed at the port this run gives the desk.
+// in SMILESERVICE_DATA); ./run.sh start points the setting at the port it gives the desk.
 public class Part058Tests
 {
-    static void Sql(string sql, params object[] values)
-    {
-        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
-        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
-        conn.Open();
-        using var cmd = new SqlCommand(sql, conn);
-        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-        cmd.ExecuteNonQuery();
-    }
-
     static async Task<Browser> OpenServiceRequest()
     {
-        Sql("UPDATE Settings SET Name = @p0 WHERE Id = 'SmileServiceApiURL'",
-            "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("SMILESERVICE_PORT") ?? "9095"));
         var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-60.000");
         Assert.Contains("go('ServiceRequest.aspx')", await browser.Post("Btn-1580.000"));

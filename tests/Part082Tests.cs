@@ -10,8 +10,8 @@ using Xunit;
 
 // Part 082's CloudConverterFilesUpload (Imports, row 1820): a distributor's files for a month, zipped and sent with the
 // distributor's keys to the cloud converter at the CloudConverterEndPoint setting (stubs/cloudconverter, which keeps
-// what it is sent in CLOUDCONVERTER_DATA); the setting is pointed at the port this run gives the converter. No page in
-// the build makes distributors or their keys, so the tests write them.
+// what it is sent in CLOUDCONVERTER_DATA); ./run.sh start points the setting at the port it gives the converter. No page
+// in the build makes distributors or their keys, so the tests write them.
 public class Part082Tests
 {
     static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
@@ -19,8 +19,6 @@ public class Part082Tests
     // A distributor with its keys at the converter; logs in as admin and opens the screen from the Imports tile.
     static async Task<(Browser, string Distributor, string Tag, string Month)> Screen()
     {
-        Run("UPDATE Settings SET Name = @N WHERE Id = 'CloudConverterEndPoint'",
-            ("@N", "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("CLOUDCONVERTER_PORT") ?? "13095")));
         var number = Random.Shared.Next(1000000, int.MaxValue);
         string id = number.ToString().PadLeft(15, '0'), tag = "P082" + number;
         Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@Id, @Name)", ("@Id", id), ("@Name", tag + " Distributor"));

@@ -627,10 +627,10 @@ partial class Session
             var pp = p.Parameters[i]; var pn = pp.VariableName.Value; var type = Tr.TypeText(pp.DataType);
             int k = args.FindIndex(a => a.Name != null && a.Name.Equals(pn, StringComparison.OrdinalIgnoreCase));
             if (k < 0 && i < args.Count && args[i].Name == null) k = i;
-            if (k >= 0 && args[k].Value is Tvp tvp && pp.DataType is UserDataTypeReference ut && Obj(ut.Name.BaseIdentifier.Value)?.Def is CreateTypeTableStatement tt)
-            {   // a table-valued parameter: a table variable of the type's columns, filled with the rows sent
+            if ((k < 0 || args[k].Value is Tvp) && pp.DataType is UserDataTypeReference ut && Obj(ut.Name.BaseIdentifier.Value)?.Def is CreateTypeTableStatement tt)
+            {   // a table-valued parameter: a table variable of the type's columns, filled with the rows sent (none when it is not passed, as in SQL Server)
                 var tv = f.NewTableVar(pn); Raw(new Tr(this, f).CreateTable(tv, tt.Definition, true));
-                foreach (var row in tvp.Rows)
+                foreach (var row in k < 0 ? new List<object[]>() : ((Tvp)args[k].Value).Rows)
                 {
                     using var c = Db.CreateCommand(); var names = tt.Definition.ColumnDefinitions.Take(row.Length).Select(cd => Tr.Q(cd.ColumnIdentifier.Value)).ToList();
                     c.CommandText = "INSERT INTO " + Tr.Q(tv) + " (" + string.Join(", ", names) + ") VALUES (" + string.Join(", ", names.Select((_, j) => "@v" + j)) + ")";

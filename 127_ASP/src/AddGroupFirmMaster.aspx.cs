@@ -207,7 +207,7 @@ public class AddGroupFirmMaster : System.Web.UI.Page
                     cmd2.Parameters.AddWithValue("@Id", Id);
                     cmd2.ExecuteNonQuery();
 
-                    if (Session["IsDiffImport"].ToString() == "true")
+                    if (Session["flagIsDiffImport"].ToString() == "true")
                     {
 
 

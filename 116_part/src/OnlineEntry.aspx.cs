@@ -1101,8 +1101,9 @@ public partial class OnlineEntry : System.Web.UI.Page
         cmd.Parameters.AddWithValue("@DistId", ddlDist.SelectedValue ?? "");
         cmd.Parameters.AddWithValue("@ItemId", Product ?? "");
         cmd.Parameters.AddWithValue("@CustId", CustomerID ?? "");
-        gdv.DataSource = GetData(cmd);
-        gdv.DataBind();
+        DataTable dataSource = GetData(cmd);
+        if (dataSource.Rows.Count == 0) FixGridHeader(dataSource);
+        else { gdv.DataSource = dataSource; gdv.DataBind(); }
         Query = "";
         Query = "select count(" + Field + ") from " + TableName + " where ModuleType = 1 and " + Field + " = '" + ddlDist.SelectedValue + "' and BRAND = 'true'";
         using (SqlConnection SQLConnection = new SqlConnection(strSQLConn))

@@ -5,5 +5,19 @@ CREATE TABLE DistributorFileTypeSettings (
     DiffCutOffDate datetime NULL,
     -- Its files' type (FileTypeMaster's Id: CSV, Text …) and the date format of their dates (a .NET format, dd/MM/yyyy).
     FileType int NULL,
-    DateFormat varchar(20) NULL
+    DateFormat varchar(20) NULL,
+    -- Its sales entry (116's OnlineEntry lists the distributors of ModuleType 1): Period 7 is entered by month, any
+    -- other by day; QtyType 11 or 12 with SaleQuantity; and which columns are entered (PARTY … PRICE, 'true'/'false').
+    ModuleType int NULL,
+    Period int NULL,
+    QtyType int NULL,
+    SaleQuantity bit NULL,
+    FreeQuantity bit NULL,
+    Voucher bit NULL,
+    Party bit NULL,
+    Item bit NULL,
+    Brand bit NULL,
+    Chalan bit NULL,
+    ChalanDate bit NULL,
+    Price bit NULL
 )

@@ -15,5 +15,10 @@ CREATE TABLE ManualSalesEntry (
     PriceToStockiest decimal(18, 2) NULL,
     ExpiryDate datetime NULL,
     LastEditDate datetime NULL,
-    InsertedDate datetime NULL
+    InsertedDate datetime NULL,
+    -- 116's OnlineEntry keeps an entry that is changed or deleted as deleted (IsDelete, DeleteDate), with the changed
+    -- one as a new entry, and TransUpdateFlag 0 until prNEWCHANGE_ManualSalesUpdates posts the changes.
+    IsDelete bit NULL,
+    DeleteDate datetime NULL,
+    TransUpdateFlag bit NULL
 )

@@ -24,5 +24,7 @@ CREATE TABLE PDistributor (
     State varchar(100) NULL,
     Region varchar(100) NULL,
     -- The distributor's unknown customer, that an unlinked customer of its is linked to (079's NewLink Delete).
-    UnkCustomerId varchar(15) NULL
+    UnkCustomerId varchar(15) NULL,
+    -- The date of the distributor's latest invoice (116's OnlineEntry moves it on).
+    LastInvoiceDate datetime NULL
 )

@@ -13,5 +13,8 @@ CREATE TABLE Sales (
     PriceToStockiest numeric(18,4) NULL,
     ExpiryDate datetime NULL,
     LastEditDate datetime NULL,
-    Flag varchar(10) NULL
+    Flag varchar(10) NULL,
+    -- 116's OnlineEntry: 1 for a sale keyed in with its cases and units, and the customer's MDM id.
+    txtBPC int NULL,
+    MDMID varchar(50) NULL
 )

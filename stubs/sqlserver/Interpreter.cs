@@ -463,7 +463,7 @@ partial class Session
                 using var c = Db.CreateCommand(); c.Parameters.AddWithValue("@r", rid);
                 c.CommandText = op == 'i' ? $"DELETE FROM main.{Tr.Q(t)} WHERE rowid = @r"
                     : $"INSERT OR REPLACE INTO main.{Tr.Q(t)} (rowid{string.Concat(cols.Select(x => ", " + Tr.Q(x)))}) VALUES (@r{string.Concat(cols.Select((_, k) => ", @p" + k))})";
-                for (int k = 0; op != 'i' && k < cols.Count; k++) c.Parameters.AddWithValue("@p" + k, vals[k]);
+                for (int k = 0; op != 'i' && k < cols.Count; k++) c.Parameters.AddWithValue("@p" + k, vals[k] ?? DBNull.Value);
                 try { c.ExecuteNonQuery(); } catch (SqliteException e) { Console.Error.WriteLine("  rollback: " + e.Message); }
             }
         }

@@ -126,6 +126,19 @@ public class Browser : IDisposable
         return Read("xl/sharedStrings.xml") + Read("xl/worksheets/sheet1.xml");
     }
 
+    // Posts the current page's form as Post does, and opens the file that the page's popup script (window.open) then
+    // links to, as a browser does: its bytes.
+    public async Task<byte[]> PostForPopupFile(string button, params (string Name, string Value)[] values)
+    {
+        var link = Regex.Match(await Post(button, values), @"window\.open\('([^']+)'\s*,");
+        if (!link.Success) throw new Exception($"no window.open in the page {Url}:\n{Html}");
+        return await Download(link.Groups[1].Value);
+    }
+
+    // The text of an exported file: its workbook's (an .xlsx, see SheetText), or the file's own (HTML, CSV, text).
+    public static string FileText(byte[] file) =>
+        file.Length > 1 && file[0] == 'P' && file[1] == 'K' ? SheetText(file) : System.Text.Encoding.UTF8.GetString(file);
+
     // As PostFiles, but sending of each group of radio buttons only the checked one, as a browser does.
     public async Task<string> PostFilesCheckedRadios(string button, params (string Name, string FileName, byte[] Content)[] files)
     {

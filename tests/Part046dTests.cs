@@ -31,10 +31,12 @@ public class Part046dTests
             " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, ItemCode, SaleQuantity) VALUES (@p2, 'V1', '2021-05-01', @p0, @p3, 5)", oldItem, newItem, dist, code);
         using var browser = await OpenScreen("30.000", "9465.000", "NewPartyUpdateTargetId.aspx");
         Assert.Contains("Please select File for Upload", await browser.PostFiles("btnImportExcel", ("FileUpload1", "", Array.Empty<byte>())));
-        var csv = $"DistributorId,Code,TargetId,QuantityInCase,UnitFromVolume,DealerEndConversion\n{dist},{code},{newItem},True,False,2\n{dist},{code}X,{NewId()},False,False,\n";
+        // The page's own template, as it hands it out, filled in: a good row and one whose item is unknown.
+        var csv = Encoding.UTF8.GetString(await browser.PostForPopupFile("btnDownload")) + $"{dist},{code},{newItem},True,False,2\n{dist},{code}X,{NewId()},False,False,\n";
         var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "p046d.csv", Encoding.ASCII.GetBytes(csv)));
         Assert.Contains("Below entries Has incorrect Data.", page);
         Assert.Contains("TargetId not exists in Selsalix Master", page);
+        Assert.Contains(code + "X", Browser.FileText(await browser.PostForPopupFile("btnExportExcel")));
         Assert.Equal(newItem, Scalar("SELECT TargetId FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", dist, code));
         Assert.Equal(true, Scalar("SELECT QuantityInCase FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", dist, code));
         Assert.Equal(newItem, Scalar("SELECT ItemId FROM Sales WHERE DistributorId = @p0", dist));

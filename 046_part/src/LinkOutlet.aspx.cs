@@ -179,7 +179,7 @@ public partial class NewPartyUpdateTargetId : System.Web.UI.Page
     }
 
     /// <summary>
-    /// Writes a header-only CSV template for customer links and opens it in a popup. Both labels
+    /// Writes a header-only CSV template for the item link import and opens it in a popup. Both labels
     /// are cleared first so a message from an earlier postback does not remain.
     /// </summary>
     protected void btnDownload_Click(object sender, EventArgs e)
@@ -202,8 +202,8 @@ public partial class NewPartyUpdateTargetId : System.Web.UI.Page
             // Append false overwrites any file with the same name.
             System.IO.StreamWriter sw = new System.IO.StreamWriter(Path, false);
 
-            // This single header row sets the column order the template offers.
-            content = "partyid,outletName,CustomerID,UserID,DivisionID";
+            // This single header row sets the column order the template offers: the import's, read by position.
+            content = "DistributorId,Code,TargetId,QuantityInCase,UnitFromVolume,DealerEndConversion";
             if (content.Length > 0)
             {
                 sw.Write(content);

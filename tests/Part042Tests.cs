@@ -86,6 +86,7 @@ public class Part042Tests
         var page = await browser.Post("btnGo", ("ddlScheme", id), ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"));
         Assert.Matches("<td>1</td><td>" + scheme + "</td><td>042 South " + tag + "</td><td>40(\\.00)?</td><td>30(\\.00)?</td><td>75(\\.00)?</td>", page);
         Assert.Matches("<td>2</td><td>" + scheme + "</td><td>042 North " + tag + "</td><td>100(\\.00)?</td><td>50(\\.00)?</td><td>50(\\.00)?</td>", page);
+        Assert.Contains("<td>042 North " + tag + "</td>", Browser.FileText(await browser.PostForPopupFile("btnExport")));
     }
 
     [Fact]
@@ -110,6 +111,7 @@ public class Part042Tests
         Assert.Contains(">P042 Dist " + id + "<", browser.Html);
         var page = await browser.Post("btnGenerate", ("lstDistributor", id), ("txtStockNorm", "15"));
         Assert.Matches("<td>P042 Dist " + id + "</td><td>P042 Item " + id + "</td><td>10(\\.00)?</td><td>3(\\.00)?</td><td>45(\\.00)?</td><td>35(\\.00)?</td>", page);
+        Assert.Contains("P042 Item " + id, Browser.FileText(await browser.PostForPopupFile("btnExportExcel")));
     }
 
     [Fact]
@@ -129,6 +131,7 @@ public class Part042Tests
         Assert.Matches("P042 Item " + id + "</td>(<td align=right \\\">0(\\.00)?</td>)*<td align=right \\\">12(\\.00)?</td>", page);
         Assert.Contains(">P042 Brand " + id + "</td>", page);
         Assert.Contains(">P042 Div " + id + "</td>", page);
+        Assert.Contains("P042 Item " + id, Browser.FileText(await browser.PostForPopupFile("btnExcel")));
     }
 
     [Fact]
@@ -144,6 +147,7 @@ public class Part042Tests
         var page = await browser.Post("btnGo");
         var days = DateTime.Today.Day == 1 ? 1 : 2;
         Assert.Matches("P042 Dist " + id + "</td><td style='padding:5px' align=left>" + days + "</td><td style='padding:5px' align=left>2</td><td style='padding:5px' align=left>17(\\.00)?</td>", page);
+        Assert.Contains("P042 Dist " + id, Browser.FileText(await browser.PostForPopupFile("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"))));
     }
 
     [Fact]

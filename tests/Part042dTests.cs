@@ -53,6 +53,7 @@ public class Part042dTests
         await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlReport"), ("ddlReport", "1"));
         var page = await browser.Post("btnGo", ("ddlReport", "1"), ("ddlExecutive", salesman), ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"));
         Assert.Matches("<td[^>]*>15 Jan 2026</td><td[^>]*>042d Salesman " + tag + "</td><td[^>]*>042d Outlet " + tag + "</td><td[^>]*>2</td><td[^>]*>160(\\.00)?</td>", page);
+        Assert.Contains("042d Outlet " + tag, Browser.FileText(await browser.PostForPopupFile("btnExcel")));
     }
 
     [Fact]
@@ -78,6 +79,9 @@ public class Part042dTests
         Assert.Contains(">042d Segment " + tag + "<", browser.Html);
         var page = await browser.Post("btnGo", ("txtFromDate", "Jan-2026"), ("lstUser", salesman), ("lstCustomerSegment", customer));
         Assert.Contains("<td>042d Salesman " + tag + "</td><td>042d Outlet " + tag + "</td><td>042d Segment " + tag + "</td><td>4</td><td>3</td><td>75.00</td>", page);
+        Assert.Contains("<td>042d Outlet " + tag + "</td>", Browser.FileText(await browser.PostForPopupFile("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"))));
+        Assert.Contains("042d Outlet " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExportCSV")));
+        Assert.Contains("042d Outlet " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExportTxt")));
     }
 
     [Fact]
@@ -93,9 +97,9 @@ public class Part042dTests
         var id = Random.Shared.Next(1000000, 100000000);
         var tag = id.ToString();
         Run("INSERT INTO Tracker (ID, TrackerName) VALUES (@p0, @p1);" +
-            "INSERT INTO TrackerColumns (TrackerID, ColumnName, DataType, IsSearch, Sequence) VALUES (@p0, 'Name', 'varchar(100)', 1, 1), (@p0, 'City', 'varchar(100)', 0, 2)", id, "042d Tracker " + tag);
-        Run($"CREATE TABLE Tracker_{id} (ID int, Name varchar(100), City varchar(100), LastEditDate datetime, IsDelete bit);" +
-            $"INSERT INTO Tracker_{id} (ID, Name, City, LastEditDate) VALUES (1, 'Alpha {tag}', 'Pune', GETDATE()), (2, 'Beta {tag}', 'Goa', GETDATE())");
+            "INSERT INTO TrackerColumns (TrackerID, ColumnName, DataType, IsSearch, Sequence, DefaultReport) VALUES (@p0, 'Name', 'varchar(100)', 1, 1, 1), (@p0, 'City', 'varchar(100)', 0, 2, 0)", id, "042d Tracker " + tag);
+        Run($"CREATE TABLE Tracker_{id} (ID int, Name varchar(100), City varchar(100), LastComment varchar(100), LastEditDate datetime, IsDelete bit);" +
+            $"INSERT INTO Tracker_{id} (ID, Name, City, LastComment, LastEditDate) VALUES (1, 'Alpha {tag}', 'Pune', 'Met', GETDATE()), (2, 'Beta {tag}', 'Goa', '', GETDATE())");
         using var browser = await OpenFromMenu("9422.000", "TrackingDetails.aspx");
         Assert.Contains(">042d Tracker " + tag + "<", browser.Html);
         var page = await browser.Post("btnGo", ("ddlTrackerId", tag));
@@ -105,6 +109,10 @@ public class Part042dTests
         page = await browser.Post("btnGo", ("txtName", "lpha"));
         Assert.Contains("<td>Alpha " + tag + "</td><td>Pune</td>", page);
         Assert.DoesNotContain("Beta " + tag, page);
+        Assert.Contains("Alpha " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
+        var report = Browser.FileText(await browser.PostForPopupFile("DefaultExport"));  // the default report's columns only
+        Assert.Contains("Alpha " + tag, report);
+        Assert.DoesNotContain("Pune", report);
     }
 
     [Fact]

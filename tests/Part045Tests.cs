@@ -56,6 +56,7 @@ public class Part045Tests
         Assert.Matches($"<td>{tag} Ravi</td><td>{tag} Corner Store</td>.*<td>05 Mar 2024</td><td>05 Jun 2024</td><td>1500\\.50?</td><td>Cheque</td>", page);
         Assert.DoesNotContain(tag + " Old Store", page);
         Assert.DoesNotContain(tag + " Far Store", page);
+        Assert.Contains(tag + " Corner Store", Browser.FileText(await browser.PostForPopupFile("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"))));
     }
 
     [Fact]

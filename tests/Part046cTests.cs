@@ -143,5 +143,6 @@ public class Part046cTests
         // Plan 200, bought 50 and sold 20 this month on an opening stock of 70: closing 100, the norm 10 days, 25% achieved.
         Assert.Matches(Cells(tag + " Dist", "200.00", "50.00", "0.00", "20.00", "70.00", "100.00", "10"), page);
         Assert.Matches(Cells("25.00", "0.00"), page);
+        Assert.Matches(Cells(tag + " Dist", "200.00"), System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExcel")));
     }
 }

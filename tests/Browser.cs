@@ -130,7 +130,7 @@ public class Browser : IDisposable
     // links to, as a browser does: its bytes.
     public async Task<byte[]> PostForPopupFile(string button, params (string Name, string Value)[] values)
     {
-        var link = Regex.Match(await Post(button, values), @"window\.open\('([^']+)'\s*,");
+        var link = Regex.Match(await Post(button, values), @"window\.open\('([^']+)'\s*[,)]");
         if (!link.Success) throw new Exception($"no window.open in the page {Url}:\n{Html}");
         return await Download(link.Groups[1].Value);
     }

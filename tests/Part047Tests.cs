@@ -50,7 +50,10 @@ public class Part047Tests
         var p = MakePlan();
         using var browser = await FromTheMenu();
         Assert.Contains($"<option value=\"{p.Exec}\">{p.Name}</option>", browser.Html);
-        Assert.Contains("File imported successfully.", await Import(browser, "Brand_WeeklyPlanExcel_" + p.Exec + ".csv", BrandCsv(p, "10,20,30,40")));
+        // The brand CSV as the page hands it out, its weeks filled in.
+        var template = Encoding.UTF8.GetString(await browser.PostForFile("btnCreateBrandExcel", ("ddlExecutive", p.Exec), ("ddlFinacialYear", "2024"), ("ddlMonthName", "3")));
+        Assert.Contains($"{p.Brand},{p.BrandName},,,,", template);
+        Assert.Contains("File imported successfully.", await Import(browser, "Brand_WeeklyPlanExcel_" + p.Exec + ".csv", template.Replace($"{p.Brand},{p.BrandName},,,,", $"{p.Brand},{p.BrandName},10,20,30,40")));
 
         var csv = Encoding.UTF8.GetString(await browser.PostForFile("btnCreateBrandExcel", ("ddlExecutive", p.Exec), ("ddlFinacialYear", "2024"), ("ddlMonthName", "3")));
         Assert.Contains($"{p.Exec},Executive,{p.Name}", csv);

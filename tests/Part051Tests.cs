@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
@@ -33,6 +34,8 @@ public class Part051Tests
         Assert.Contains("P051 Dist " + id, browser.Html);
         var page = await browser.Post("btnDisplay", ("ddlDistributor", id), ("txtDate", DateTime.Today.ToString("dd-MMM-yyyy")));
         Assert.Matches("P051 Item " + id + "</td><td>7(\\.00)?</td>", page);
+        Assert.Matches("P051 Item " + id + "</td><td>7(\\.00)?</td>", Encoding.UTF8.GetString(await browser.PostForFile("btnExcel")));
+        Assert.Contains("P051 Item " + id, Encoding.UTF8.GetString(await browser.PostForFile("btnText")));
     }
 
     [Fact]
@@ -48,6 +51,8 @@ public class Part051Tests
         var page = await browser.Post("btnDisplay", ("txtNoOfDays", "30"));
         Assert.Matches("STATE : P051 State " + id + "</td><td>20(\\.00)?</td><td>8(\\.00)?</td><td>12(\\.00)?</td>", page);
         Assert.Matches("- P051 Dist " + id + "</td><td>20(\\.00)?</td><td>8(\\.00)?</td><td>12(\\.00)?</td>", page);
+        Assert.Contains("- P051 Dist " + id, Encoding.UTF8.GetString(await browser.PostForFile("btnExcel")));
+        Assert.Contains("- P051 Dist " + id, Encoding.UTF8.GetString(await browser.PostForFile("btnText")));
     }
 
     [Fact]

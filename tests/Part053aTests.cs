@@ -116,6 +116,7 @@ public class Part053aTests
         var page = await browser.Post("btnGo", ("txtName", tag));
         Assert.Matches($"<td>{own}</td><td>{tag} Own</td><td>OWN</td><td>False</td>", page);
         Assert.Matches($"<td>{rival}</td><td>{tag} Rival</td><td>RIVAL</td><td>True</td>", page);
+        Assert.Contains(tag + " Rival", Browser.FileText(await browser.PostForPopupFile("Export", ("txtName", tag))));
         var text = Encoding.UTF8.GetString(await browser.PostForFile("Text", ("txtName", tag)));
         Assert.Contains("Company Master", text);
         Assert.Contains(tag + " Rival", text);
@@ -137,6 +138,7 @@ public class Part053aTests
         Assert.Contains($"<option value=\"{division}\">{tag} Division</option>", browser.Html);
         var page = await browser.Post("btnGo", ("ddlDistributor", dist));
         Assert.Matches($"<td>{tag} Dealer</td><td>D1</td><td>{tag} Division</td><td>{tag} SKU</td><td>{tag} Soap</td><td>DLR-7</td><td>{tag} Dealer Soap</td>", page);
+        Assert.Contains($"{tag} Dealer Soap", Encoding.UTF8.GetString(await browser.PostForFile("btnExcel", ("ddlDistributor", dist))));
         page = await browser.Post("btnGo", ("ddlDistributor", other));
         Assert.Contains("Record not found", page);
     }

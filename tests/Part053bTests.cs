@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
@@ -44,6 +45,8 @@ public class Part053bTests
         var page = await browser.Post("btnSearch", ("txtName", tag), ("txtAlias", ""));
         Assert.Contains(">" + tag + " Can</a>", page);
         Assert.DoesNotContain(tag + " Bar", page);
+        Assert.Contains(tag + " Can", Browser.FileText(await browser.PostForPopupFile("Export")));
+        Assert.Contains(tag + " Can", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
     }
 
     [Fact]
@@ -54,6 +57,8 @@ public class Part053bTests
         using var browser = await Screen("10.000", "1538.000", "LicenceType.aspx");
         var page = await browser.Post("btSearch", ("txtLicenceType", ""), ("txtAlias", tag + "B"));
         Assert.Contains(">" + tag + " Bar</a>", page);
+        Assert.Contains(tag + " Bar", Browser.FileText(await browser.PostForPopupFile("Export")));
+        Assert.Contains(tag + " Bar", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag).Groups[1].Value;
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
         Assert.Contains("AddNew.aspx?Group=LICENCETYPE&ID=" + id, page);
@@ -73,6 +78,7 @@ public class Part053bTests
         Assert.Contains("GetItemLogDetails(&quot;" + oldDist + "&quot;,&quot;I" + tag + "&quot;)", page.Replace("\"", "&quot;"));
         Assert.Contains("Item Name : 053 Soap " + tag, page);
         Assert.Contains("Item ID : " + item, page);
+        Assert.Contains("053 Soap " + tag, Browser.FileText(await browser.PostForPopupFile("ImageButton1", ("ImageButton1.x", "1"), ("ImageButton1.y", "1"))));
         var details = await browser.PostBody("ItemLinkAuto.aspx/ItemLogDetails", "application/json; charset=utf-8",
             "{\"distId\":\"" + oldDist + "\",\"custCode\":\"I" + tag + "\"}");
         Assert.Contains("053 New Dist " + tag, details);
@@ -101,6 +107,9 @@ public class Part053bTests
         Assert.Contains("053 New Shop " + tag, page);
         Assert.Contains("L" + tag, page);
         Assert.DoesNotContain("053 Linked Shop " + tag, page);
+        Assert.Contains("053 New Shop " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
+        Assert.Contains("053 New Shop " + tag, Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+        Assert.Contains("053 New Shop " + tag, Encoding.UTF8.GetString(await browser.PostForFile("BtnExportToCsv")));
     }
 
     [Fact]
@@ -117,6 +126,7 @@ public class Part053bTests
         var page = await browser.Post("btnGo", ("chkAllBrand", "on"), ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"), ("txtTopNo", ""));
         Assert.Matches("053 Big " + tag + "</td><td>053 Brand " + tag + "</td><td>30.00</td><td>75.00</td>", page);
         Assert.Matches("053 Small " + tag + "</td><td>053 Brand " + tag + "</td><td>10.00</td><td>25.00</td>", page);
+        Assert.Contains("053 Small " + tag, Browser.FileText(await browser.PostForPopupFile("btnExcel")));
     }
 
     [Fact]
@@ -131,6 +141,7 @@ public class Part053bTests
         using var browser = await Screen("35.000", "9532.000", "ProductWiseTargetVsAchievement.aspx");
         var page = await browser.Post("btnGenerate", ("lblFromDt", "01-Jan-2026"), ("lblToDt", "31-Jan-2026"));
         Assert.Matches("<td align=left>053 Product " + tag + "</td><td align=left>P" + tag + "</td><td align=right>100.00</td><td align=right>40.00</td><td align=right>-60.00</td><td align=right>40.00</td><td align=right>25.00</td>", page);
+        Assert.Contains("053 Product " + tag, Browser.FileText(await browser.PostForPopupFile("btnExportExcel")));
     }
 
     [Fact]
@@ -149,5 +160,6 @@ public class Part053bTests
         using var browser = await Screen("40.000", "9533.000", "ProductivityDashboard.aspx");
         var page = await browser.Post("btnSchemeDist");
         Assert.Matches("053 Productive Dist " + tag + "</td>.*?>2</td>.*?>" + (both ? "2" : "1") + "</td>.*?>" + (both ? "100.00" : "50.00") + "</td>.*?>" + (both ? "10.00" : "6.00") + "</td>.*?>10.00</td>", page);
+        Assert.Contains("053 Productive Dist " + tag, Browser.FileText(await browser.PostForPopupFile("ExportToExcel")));
     }
 }

@@ -75,6 +75,8 @@ public class Part059Tests
         var page = await browser.Post("btSearch", ("txtBrandName", "059 Group " + id.Substring(8)));
         Assert.Contains(id, page);
         Assert.Contains("059 Group " + id.Substring(8), page);
+        Assert.Contains("059 Group " + id.Substring(8), Browser.FileText(await browser.PostForPopupFile("Export")));
+        Assert.Contains("059 Group " + id.Substring(8), Encoding.UTF8.GetString(await browser.PostForFile("Text")));
     }
 
     // The update import: each row of the update template sets an item's subgroup of a group; PItem is posted again.

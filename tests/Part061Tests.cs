@@ -29,6 +29,7 @@ public class Part061Tests
             var page = await browser.Post("btSearch", ("txtUOMName", "Case " + tag));
             Assert.Contains("<td>061 Case " + tag + "</td>", page);
             Assert.DoesNotContain("061 Pack " + tag, page);
+            Assert.Contains("061 Case " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
             var text = await browser.Post("Text");
             Assert.DoesNotContain("<form", text);
             Assert.Contains("UOMMaster", text);

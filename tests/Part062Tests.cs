@@ -81,6 +81,8 @@ public class Part062Tests
         using var browser = await Screen("10.000", "1622.000", "frmSupplierClass.aspx");
         var page = await browser.Post("btnSearch", ("txtName", ""), ("txtAlias", alias));
         Assert.Contains(">Class " + alias + "</a>", page);
+        Assert.Contains("Class " + alias, Browser.FileText(await browser.PostForPopupFile("Export")));
+        Assert.Contains("Class " + alias, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>Class " + alias).Groups[1].Value;
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
         Assert.Contains("AddNew.aspx?Group=SUPPLIERCLASS&ID=" + id, page);

@@ -44,6 +44,9 @@ public class Part063Tests
         var page = await browser.Post("ctl00$ContentPlaceHolder1$btnGo", ("ctl00$ContentPlaceHolder1$ddlMonth", "February"), ("ctl00$ContentPlaceHolder1$ddlYear", "2017"));
         // the report's title spans one column a row: the two sales are two rows (customer and item differ)
         Assert.Matches("colspan=2 [^>]*>Tertiary Sales Report", page);
+        // The master's Unknown Party link: the parties that sold while linked to the new party (the NEWPARTY setting).
+        Run("INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@D, 'C1', @N, '000000000000000')", ("@D", dist), ("@N", "063 Unknown " + tag));
+        Assert.Contains("063 Unknown " + tag, Browser.FileText(await browser.PostForPopupFile("__EVENTARGUMENT", ("__EVENTTARGET", "ctl00$lnkBtnUnknownParty"))));
     }
 
     [Fact]
@@ -75,6 +78,7 @@ public class Part063Tests
             var page = await browser.Post("btnDisplay", ("ddlBrand", "B063" + tag), ("ddlbToDateMonth", "Mar"), ("ddlbToDateYear", "2008"));
             Assert.Contains("FOR THE MONTH OF Mar-2008", page);
             Assert.Matches("<td>063 Dealer " + tag + "</td><td[^>]*>2[.0]*</td><td[^>]*>20[.0]*</td>", page);
+            Assert.Contains("063 Dealer " + tag, Browser.FileText(await browser.PostForPopupFile("Button2")));
         }
         finally
         {
@@ -93,10 +97,12 @@ public class Part063Tests
         Run("INSERT INTO Purchases (DistributorId, VoucherNumber, SupplierCode, SupplierId) VALUES (@D, @V, @C, @O)", ("@D", dist), ("@V", "P" + tag), ("@C", "S" + tag), ("@O", oldSupplier));
         using var browser = await OpenFromMenu("30.000", "1633.000", "SupplierLinkCSV.aspx");
         string Name(string id) => Regex.Match(browser.Html, "name=\"([^\"]*" + id + ")\"").Groups[1].Value;
-        var csv = $"Distributorid,Code,Targetid,UniqueId,TableName\n{dist},S{tag},{newSupplier},{id},SupplierLink\n{dist},S{tag},999999999999999,{id},SupplierLink\n";
+        // The page's own template, as it hands it out, filled in: a good row and one whose supplier is unknown.
+        var csv = Encoding.UTF8.GetString(await browser.PostForPopupFile(Name("btnInsertDownload"))) + $"{dist},S{tag},{newSupplier},{id},SupplierLink\n{dist},S{tag},999999999999999,{id},SupplierLink\n";
         var page = await browser.PostFiles(Name("btnImportExcel"), (Name("FileUpload1"), "link.csv", Encoding.ASCII.GetBytes(csv)));
         Assert.Contains("File Upload Successfully. Below entries Has incorrect Data.", page);
         Assert.Contains("TargetId not exists in Selsalix Master", page);
+        Assert.Contains("999999999999999", Browser.FileText(await browser.PostForPopupFile(Name("btnExportExcel"))));
         Assert.Equal(newSupplier, Run("SELECT TargetId FROM SupplierLink WHERE Id = @Id", ("@Id", id)));
         Assert.Equal(newSupplier, Run("SELECT SupplierId FROM Purchases WHERE VoucherNumber = @V", ("@V", "P" + tag)));
         Assert.Contains("Please select File for Upload", await browser.PostFiles(Name("btnImportExcel"), (Name("FileUpload1"), "", new byte[0])));
@@ -120,6 +126,8 @@ public class Part063Tests
             var page = await browser.Post("btnGo", ("ddlDistributor", dist), ("ddlDivision", division));
             Assert.Contains("<td>063 Division " + tag + "</td>", page);
             Assert.Contains("01-Jun-2019", page);
+            Assert.Contains("063 Division " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
+            Assert.Contains("063 Division " + tag, Encoding.UTF8.GetString(await browser.PostForFile("Text")));
         }
         finally
         {

@@ -127,12 +127,12 @@ public class Browser : IDisposable
     }
 
     // Posts the current page's form as Post does, and opens the file that the page's popup script (window.open) then
-    // links to, as a browser does: its bytes.
+    // links to, as a browser does: its bytes. The page registers that script last, after any of its markup's own.
     public async Task<byte[]> PostForPopupFile(string button, params (string Name, string Value)[] values)
     {
-        var link = Regex.Match(await Post(button, values), @"window\.open\('([^']+)'\s*[,)]");
-        if (!link.Success) throw new Exception($"no window.open in the page {Url}:\n{Html}");
-        return await Download(link.Groups[1].Value);
+        var links = Regex.Matches(await Post(button, values), @"window\.open\('([^']+)'\s*[,)]");
+        if (links.Count == 0) throw new Exception($"no window.open in the page {Url}:\n{Html}");
+        return await Download(links[links.Count - 1].Groups[1].Value);
     }
 
     // The text of an exported file: its workbook's (an .xlsx, see SheetText), or the file's own (HTML, CSV, text).

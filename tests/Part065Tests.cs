@@ -46,7 +46,8 @@ public class Part065Tests
         Assert.Matches("<td>065 Other " + name + "</td>\\s*<td>20-Apr-2024</td>", page);
         page = await browser.Post("btnSearch", ("txtName", "065 Other " + name));
         Assert.DoesNotContain("<td>" + name + "</td>", page);
-        // The export to text (the admin holds its right) writes the rows found.
+        // The exports (the admin holds their rights) write the rows found: to the sheet the page opens, and to text.
+        Assert.Contains("065 Other " + name, Browser.FileText(await browser.PostForPopupFile("Export")));
         Assert.Contains("065 Other " + name, Encoding.UTF8.GetString(await browser.PostForFile("Text")));
     }
 }

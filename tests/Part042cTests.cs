@@ -37,15 +37,23 @@ public class Part042cTests
         Assert.Contains(name, Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
-    [Fact]
-    public async Task WeeklyPlanExcelWritesTheExecutivesBrands()
+    // An executive under admin with a customer in a division, and a brand (one item) of that division.
+    static (string Exec, string Brand, string Tag, string Customer) ExecutiveWithBrand()
     {
         string exec = NewId(), customer = NewId(), division = NewId(), brand = NewId(), tag = "P042c " + exec.Substring(9);
         Run("INSERT INTO UserMaster (Id, Name, Login, Type, IsActive) VALUES (@p0, @p1, @p0, 2, 1)", exec, tag + " Exec");
         Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001')", exec);
         Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, @p1, @p2)", customer, division, exec);
+        Run("INSERT INTO PCustomer (CustomerId, Party, Area, LICENCETYPE, LICENCENO) VALUES (@p0, @p1, 'Hill', 'FL', '77')", customer, tag + " Store");
         Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, BrandAlias, BrandSequence, BrandAliasSequence, DivisionId) VALUES (@p0, @p1, @p2, @p3, @p4, 1, '1', @p5)",
             NewId(), tag + " Cola 1L", brand, tag + " Cola", tag + " CL", division);
+        return (exec, brand, tag, customer);
+    }
+
+    [Fact]
+    public async Task WeeklyPlanExcelWritesTheExecutivesBrands()
+    {
+        var (exec, brand, tag, _) = ExecutiveWithBrand();
         using var browser = await OpenFromMenu("30.000", "1428.000", "WeeklyPlanExcel.aspx");
         Assert.Contains($"value=\"{exec}\">{tag} Exec</option>", browser.Html);
         var sheet = Browser.SheetText(await browser.PostForFile("btnCreateBrandExcel", ("ddlExecutive", exec), ("ddlFinacialYear", "2024"), ("ddlMonthName", "3")));
@@ -53,33 +61,46 @@ public class Part042cTests
         Assert.Contains(brand, sheet);
     }
 
-    // A workbook of one sheet of that name (Part100aTests' workbook, its sheet renamed).
-    static byte[] Sheet(string name, params string[][] rows)
+    // A workbook's first sheet with numbers typed into cells of one of its rows, as a user fills in a template.
+    static byte[] FillIn(byte[] book, int row, params (string Cell, int Value)[] cells)
     {
         var stream = new MemoryStream();
-        stream.Write(Part100aTests.Workbook(rows));
+        stream.Write(book);
         using (var zip = new ZipArchive(stream, ZipArchiveMode.Update, true))
         {
-            var entry = zip.GetEntry("xl/workbook.xml");
+            var entry = zip.GetEntry("xl/worksheets/sheet1.xml");
             string xml;
             using (var r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
             entry.Delete();
-            using var w = new StreamWriter(zip.CreateEntry("xl/workbook.xml").Open());
-            w.Write(xml.Replace("name=\"Exception\"", $"name=\"{name}\""));
+            var typed = string.Concat(Array.ConvertAll(cells, c => $"<c r=\"{c.Cell}\"><v>{c.Value}</v></c>"));
+            using var w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open());
+            w.Write(Regex.Replace(xml, $"(<row r=\"{row}\"[^>]*>.*?)</row>", m => m.Groups[1].Value + typed + "</row>"));
         }
         return stream.ToArray();
     }
 
-    // The brand sheet filled in, in its template's layout: the executive's four weeks of each brand for the month.
+    // The brand sheet as the page hands it out, its first brand's four weeks (row 6) filled in.
     [Fact]
     public async Task WeeklyPlanExcelImportsTheBrandsWeeks()
     {
-        string exec = NewId(), brand = NewId(), tag = "P042c " + exec.Substring(9);
+        var (exec, brand, tag, _) = ExecutiveWithBrand();
         using var browser = await OpenFromMenu("30.000", "1428.000", "WeeklyPlanExcel.aspx");
-        var sheet = Sheet("WeeklyPlan", new[] { "" }, new[] { exec, "Executive", tag + " Exec" }, new[] { "3", "MonthYear", "Mar-2024" }, new[] { "" },
-            new[] { "BRANDId", "BRAND", "WEEK 1", "WEEK 2", "WEEK 3", "WEEK 4" }, new[] { brand, tag + " Cola", "10", "20", "30", "40" });
-        Assert.Contains("File imported successfully.", await browser.PostFiles("btnImportExcel", ("FileUpload1", "Brand_WeeklyPlanExcel_" + exec + ".xls", sheet)));
+        var template = await browser.PostForFile("btnCreateBrandExcel", ("ddlExecutive", exec), ("ddlFinacialYear", "2024"), ("ddlMonthName", "3"));
+        var sheet = FillIn(template, 6, ("C6", 10), ("D6", 20), ("E6", 30), ("F6", 40));
+        Assert.Contains("File imported successfully.", await browser.PostFiles("btnImportExcel", ("FileUpload1", "Brand_WeeklyPlanExcel_" + tag + " Exec_Mar_2024.xls", sheet)));
         Assert.Equal("10,20,30,40", Run("SELECT CAST(Week1 AS varchar) + ',' + CAST(Week2 AS varchar) + ',' + CAST(Week3 AS varchar) + ',' + CAST(Week4 AS varchar) FROM BrandMonthWeekProjection WHERE UserId = @p0 AND BrandId = @p1 AND Year = 2024 AND Month = 3", exec, brand));
+    }
+
+    // The party sheet as the page hands it out (a brand a column from C, its customers from row 7), the customer's target filled in.
+    [Fact]
+    public async Task WeeklyPlanExcelImportsThePartysTargets()
+    {
+        var (exec, brand, tag, customer) = ExecutiveWithBrand();
+        using var browser = await OpenFromMenu("30.000", "1428.000", "WeeklyPlanExcel.aspx");
+        var template = await browser.PostForFile("btnCreatePartyExcel", ("ddlExecutive", exec), ("ddlFinacialYear", "2024"), ("ddlMonthName", "3"));
+        Assert.Contains(tag + " Store,Hill,FL", Browser.SheetText(template));
+        Assert.Contains("File imported successfully.", await browser.PostFiles("btnImportExcel", ("FileUpload1", "Party_WeeklyPlanExcel_" + tag + " Exec_Mar_2024.xls", FillIn(template, 7, ("C7", 25)))));
+        Assert.Equal(1, Run("SELECT COUNT(*) FROM CustomerTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND Year = '2024' AND Month = 3 AND Quantity = 25 AND TargetType = 3", customer, brand));
     }
 
     [Fact]

@@ -56,6 +56,7 @@ public class Part078aTests
         var page = await browser.Post("btnGo", ("ddlMonth", month.Month.ToString()), ("ddlYear", month.Year.ToString()));
         Assert.Matches("078 Cognos " + tag + "<.*?078 Cognos Item " + tag + "<.*?>7\\.0*<.*?>21\\.0*<", page);
         Assert.DoesNotContain("078 Cognos Other " + tag, page);
+        Assert.Contains("078 Cognos Item " + tag, Browser.FileText(await browser.PostForPopupFile("ExportToExcel")));
     }
 
     // Posts the form with several values of one list box (Browser.Post keeps one value a name).
@@ -81,6 +82,7 @@ public class Part078aTests
         page = await PostList(browser, "btnGo", "lstDistributor", new[] { d1, d2 });
         Assert.Matches("078 Share A " + tag + "<.*?>75\\.00<", page);
         Assert.Matches("078 Share B " + tag + "<.*?>25\\.00<", page);
+        Assert.Contains("078 Share B " + tag, Browser.FileText(await browser.PostForPopupFile("ImageButton1", ("ImageButton1.x", "1"), ("ImageButton1.y", "1"))));
     }
 
     [Fact]

@@ -61,6 +61,7 @@ public class Part078bTests
         // Both outlets bought the 500ML pack in January, one the 1L (the other's 1L came in February).
         Assert.Matches("078b 1L " + tag + "\\s*</td>(<td[^>]*>\\s*2\\s*</td>)(<td[^>]*>\\s*1\\s*</td>)<td[^>]*>\\s*50\\.00\\s*</td>", page);
         Assert.Matches("078b 500ML " + tag + "\\s*</td>(<td[^>]*>\\s*2\\s*</td>)(<td[^>]*>\\s*2\\s*</td>)<td[^>]*>\\s*100\\.00\\s*</td>", page);
+        Assert.Contains("078b 500ML " + tag, Browser.FileText(await browser.PostForPopupFile("btnExportToExcel")));
     }
 
     [Fact]
@@ -97,6 +98,7 @@ public class Part078bTests
         Assert.Contains(">May<", browser.Html);
         var page = await browser.Post("btnGo", ("ddlFromMonth", "5"), ("ddlFromYear", "2026"), ("ddlToMonth", "6"), ("ddlToYear", "2026"));
         Assert.Matches("078b Scheme " + tag + "</td><td>2</td><td>200(\\.00)?</td><td>150(\\.00)?</td><td>75(\\.00)?</td>", page);
+        Assert.Contains("078b Scheme " + tag, Browser.FileText(await browser.PostForPopupFile("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"))));
         // No scheme has a target in August 2026.
         page = await browser.Post("btnGo", ("ddlFromMonth", "8"), ("ddlFromYear", "2026"), ("ddlToMonth", "8"), ("ddlToYear", "2026"));
         Assert.Contains("Data not found", page);
@@ -141,6 +143,7 @@ public class Part078bTests
         Assert.Matches("<td[^>]*>10 Feb 2026</td><td[^>]*>078b Salesman " + tag + "</td><td[^>]*>[^<]*</td>" +
             "<td[^>]*>1</td><td[^>]*>1</td><td[^>]*>1</td><td[^>]*>2</td><td[^>]*>1</td><td[^>]*>1</td><td[^>]*>4</td><td[^>]*>100.00</td><td[^>]*>100.00</td>" +
             "<td[^>]*>09:00:00</td><td[^>]*>15:30:00</td><td[^>]*color:Red[^>]*>06:30:00</td>", page);
+        Assert.Contains("078b Salesman " + tag, Browser.FileText(await browser.PostForPopupFile("btnExcel")));
         browser.Dispose();
     }
 
@@ -169,6 +172,8 @@ public class Part078bTests
         Assert.Contains(">078b Brand " + tag + "<", browser.Html);
         var page = await browser.Post("btnDisplay", ("DropDownList1", "078b Alias " + tag));
         Assert.Matches("<td[^>]*>078b Distributor " + tag + "</td><td[^>]*>078b Item " + tag + "</td><td[^>]*>2</td><td[^>]*>22(\\.000)?</td><td[^>]*>3(\\.000)?</td>", page);
+        Assert.Contains("078b Item " + tag, Browser.FileText(await browser.PostForPopupFile("btnExcel")));
+        Assert.Contains("078b Item " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnText")));
     }
 
     [Fact]
@@ -187,5 +192,6 @@ public class Part078bTests
         var page = await browser.Post("btnGenerate", ("txtToDate", "15-Feb-2026"));
         Assert.Matches("078b Area " + tag + "</td><td align=left>078b Brand " + tag + "</td><td>30(\\.000)?</td><td>20(\\.000)?</td><td>10(\\.000)?</td><td>50\\.00</td>" +
             "<td>40(\\.000)?</td><td>30(\\.000)?</td><td>10(\\.000)?</td><td>33\\.33</td>", page);
+        Assert.Contains("078b Brand " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExcel")));
     }
 }

@@ -55,6 +55,7 @@ public class Part080Tests
         Assert.Contains($"<td>{tag} Beat</td><td>2</td><td>1</td><td>2</td>", Part("beatDetails"));
         Assert.Contains("<td>Working Days</td><td>2</td>", Part("scoreCard"));
         Assert.Matches("<td>Outlets Billed</td><td>1</td><td>2</td><td>50(\\.0+)?</td>", Part("scoreCard"));
+        Assert.Contains(tag + " Beat", Browser.FileText(await browser.PostForPopupFile("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"))));
     }
 
     [Fact]

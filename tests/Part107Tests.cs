@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 107: Comments, the popup that 042's Tracking Details (Reports, 9422) opens from each row's ID: the comments on
+// Part 107: Comments, the popup that 115's Tracking Details (Reports, 9422; the fuller copy of 042's) opens from each row's ID: the comments on
 // that row, newest first. No page in the build sets up trackers or takes comments (TrackingPopup is not in yet), so the
 // test writes the tracker, its table and its comments table as the tracker setup would.
 public class Part107Tests

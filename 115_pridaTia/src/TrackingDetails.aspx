@@ -1,13 +1,19 @@
-<%@ Page Language="C#" AutoEventWireup="false" Inherits="TrackingDetails" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="pridaTia.TrackingDetails" %>
 <%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
+<%@ Register TagPrefix="uc" TagName="RedirectToLogin" Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" %>
 <!DOCTYPE html>
 <html>
-<head>
+<head id="Head1" runat="server">
     <title>Tracking Details</title>
-    <script type="text/javascript">function ShowComments(url) { window.open(url, '', 'status=no,scrollbars=1,width=600,height=400'); }</script>
+    <script type="text/javascript">
+        function ShowComments(url) { window.open(url, '', 'status=no,scrollbars=1,width=600,height=400'); }
+        function EnterComments(url) { window.open(url, '', 'status=no,scrollbars=1,width=600,height=400'); }
+        function EditTracker(url) { window.open(url, '', 'status=no,scrollbars=1,width=800,height=600'); }
+    </script>
 </head>
 <body>
-    <form id="form1" runat="server">
+    <form id="Form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:DropDownList ID="ddlTrackerId" runat="server" />
         <asp:DropDownList ID="ddlFilter" runat="server">
             <asp:ListItem Value="" Text="Select Value" />

@@ -4,7 +4,7 @@ using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 042, second half: Order Booked Report (9420), Visit Frequency Compliance Report (9421), Tracking Details (9422),
-// all under Reports. No page in the build takes salesmen's orders, journey plans or trackers: the tests write them.
+// all under Reports (the last two pages built are 128_pridaTia's and 115_pridaTia's, the fuller copies). No page in the build takes salesmen's orders, journey plans or trackers: the tests write them.
 public class Part042dTests
 {
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);

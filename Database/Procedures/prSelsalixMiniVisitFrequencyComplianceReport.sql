@@ -1,11 +1,11 @@
--- Visit frequency compliance of a month: for each executive (under @LoginId, or those in @UserId) and each outlet in
+-- Visit frequency compliance of a month: for each executive (under @LoginUserId, or those in @UserId) and each outlet in
 -- his journey plan of the month (MJPMasterDetails, EntityType 2), the visits planned, the days he booked an order
--- there (SelrarenOrderMaster) and the share of planned visits made. @CustomerSegment and @UserId are lists of
--- quoted ids ('a','b'); @AreaCode is the page's condition on AreaParentList ("AreaParentId like ('%id%') or ...").
--- An empty one takes all.
+-- there (SelrarenOrderMaster) and the share of planned visits made. @CustomerSegmentId, @CustomerSubSegmentId and
+-- @UserId are lists of quoted ids ('a','b'); @AreaCode is the page's condition on AreaParentList
+-- ("AreaParentId like ('%id%') or ..."). An empty one takes all.
 CREATE PROCEDURE prSelsalixMiniVisitFrequencyComplianceReport
-    @LoginId varchar(15), @CustomerSegment varchar(4000), @UserId varchar(4000), @MonthNo varchar(2),
-    @Year varchar(4), @AreaCode varchar(4000)
+    @LoginUserId varchar(15), @CustomerSegmentId varchar(4000), @UserId varchar(4000), @MonthNo varchar(2),
+    @Year varchar(4), @AreaCode varchar(4000), @CustomerSubSegmentId varchar(4000)
 AS
 BEGIN
     SET NOCOUNT ON
@@ -24,9 +24,10 @@ BEGIN
           GROUP BY m.ExecutiveID, d.EntityTypeID) p
     INNER JOIN UserMaster u ON u.Id = p.ExecutiveID
     INNER JOIN PCustomer c ON c.CustomerId = p.EntityTypeID
-    WHERE (@UserId = '' AND p.ExecutiveID IN (SELECT UserCode FROM fnGetUserChildren(@LoginId))
+    WHERE (@UserId = '' AND p.ExecutiveID IN (SELECT UserCode FROM fnGetUserChildren(@LoginUserId))
            OR @UserId <> '' AND CHARINDEX('''' + p.ExecutiveID + '''', @UserId) > 0)
-      AND (@CustomerSegment = '' OR CHARINDEX('''' + c.CustomerSegmentId + '''', @CustomerSegment) > 0)
+      AND (@CustomerSegmentId = '' OR CHARINDEX('''' + c.CustomerSegmentId + '''', @CustomerSegmentId) > 0)
+      AND (@CustomerSubSegmentId = '' OR CHARINDEX('''' + c.CustomerSubSegmentId + '''', @CustomerSubSegmentId) > 0)
       AND (@AreaCode = '' OR c.AreaId IN (SELECT AreaId FROM #Areas))
 
     SELECT Executive, Outlet, [Customer Segment], [Planned Visits], [Actual Visits],

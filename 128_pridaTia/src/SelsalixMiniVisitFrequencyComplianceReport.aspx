@@ -1,15 +1,22 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="SelsalixMiniVisitFrequencyComplianceReport" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.SelsalixMiniVisitFrequencyComplianceReport" %>
+<%@ Register TagPrefix="uc" TagName="RedirectToLogin" Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" %>
 <!DOCTYPE html>
 <html>
 <head>
     <title>Visit Frequency Compliance Report</title>
+    <script type="text/javascript">
+        function getAreaTree() { window.open('ViewAreaTreeImage.aspx?parentName=SelsalixMiniVisitFrequencyComplianceReport&Id=&AreaId=' + encodeURIComponent(document.getElementById('txtAreaID').value), 'ViewAreaTreeImage', 'status=no,width=490,height=610,left=230,top=80'); }
+    </script>
 </head>
 <body>
     <form id="frmVisitFrequencyReport" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:HiddenField ID="VisitFrequencyReportId" runat="server" />
         <asp:ListBox ID="lstCustomerSegment" runat="server" SelectionMode="Multiple" />
+        <asp:ListBox ID="lstCustomerSubSegment" runat="server" SelectionMode="Multiple" />
         <asp:ListBox ID="lstUser" runat="server" SelectionMode="Multiple" />
         <asp:CheckBox ID="chkIncludeAll" runat="server" Text="Include all" AutoPostBack="true" OnCheckedChanged="chkIncludeAll_CheckedChanged" />
+        <asp:LinkButton ID="MyLnkButton" runat="server" Text="Area" OnClick="MyLnkButton_Click" />
         <asp:TextBox ID="txtAreaName" runat="server" />
         <asp:TextBox ID="txtAreaID" runat="server" />
         <asp:TextBox ID="txtFromDate" runat="server" />
@@ -19,7 +26,7 @@
         <asp:ImageButton ID="btnExport" runat="server" AlternateText="Excel" OnClick="btnExport_Click" />
         <asp:Button ID="btnExportCSV" runat="server" Text="CSV" OnClick="btnExportCSV_Click" />
         <asp:Button ID="btnExportTxt" runat="server" Text="Text" OnClick="btnExportTxt_Click" />
-        <asp:LinkButton ID="lnkBtnFavoutrite" runat="server" Text="Add to Favourite" OnClick="lnkBtnFavoutrite_Click" />
+        <asp:Button ID="lnkBtnFavoutrite" runat="server" Text="Add to Favourite" OnClick="lnkBtnFavoutrite_Click" />
         <asp:Label ID="lblErrorMsg" runat="server" />
         <asp:Label ID="lblReport" runat="server" />
     </form>

@@ -71,6 +71,31 @@ public class Part100aTests
         return stream.ToArray();
     }
 
+    // The workbook with cells of a sheet typed in, as the user fills the template; a cell that holds a formula keeps it,
+    // with the value given as its result, as Excel saves it.
+    internal static byte[] Fill(byte[] xlsx, string sheet, params (string Cell, string Text)[] cells)
+    {
+        var stream = new MemoryStream();
+        stream.Write(xlsx);
+        using (var zip = new ZipArchive(stream, ZipArchiveMode.Update))
+        {
+            var entry = zip.GetEntry("xl/worksheets/" + sheet);
+            string xml;
+            using (var r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
+            foreach (var (cell, text) in cells)
+                xml = Regex.Replace(xml, $"<c r=\"{cell}\"([^>]*?)(?:/>|>(.*?)</c>)", m =>
+                {
+                    string style = Regex.Replace(m.Groups[1].Value, " t=\"\\w+\"", ""), formula = Regex.Match(m.Groups[2].Value, "<f>.*?</f>").Value;
+                    return formula == "" ? $"<c r=\"{cell}\"{style} t=\"inlineStr\"><is><t>{WebUtility.HtmlEncode(text)}</t></is></c>"
+                        : $"<c r=\"{cell}\"{style} t=\"str\">{formula}<v>{WebUtility.HtmlEncode(text)}</v></c>";
+                });
+            entry.Delete();
+            using var w = new StreamWriter(zip.CreateEntry("xl/worksheets/" + sheet).Open());
+            w.Write(xml);
+        }
+        return stream.ToArray();
+    }
+
     static string Column(int c) => c < 26 ? ((char)('A' + c)).ToString() : Column(c / 26 - 1) + (char)('A' + c % 26);
 
     // A new customer of a distributor (linked to its unknown customer) is listed in the template; the filled sheet
@@ -107,10 +132,10 @@ public class Part100aTests
         var row = Enumerable.Range(0, 31).Select(c => cells.GetValueOrDefault(Column(c) + "2", "")).ToArray();
         Assert.Equal(shop, row[Array.IndexOf(headings, "Distributor Customer Name")]);
         Assert.Equal(unknown.TrimStart('0'), row[Array.IndexOf(headings, "Existing Selsalix ID")]);
-        row[Array.IndexOf(headings, "Proposed Selsalix ID")] = target.TrimStart('0');
+        var filled = Fill(template, "sheet2.xml", (Column(Array.IndexOf(headings, "Proposed Selsalix ID")) + "2", target.TrimStart('0')));
 
         await browser.Post("btnInsertTemplate");
-        Assert.Contains("File is valid.", await browser.PostFiles("btnValidate", ("fupImportCSV", "p100a" + dist + ".xlsx", Workbook(headings, row))));
+        Assert.Contains("File is valid.", await browser.PostFiles("btnValidate", ("fupImportCSV", "p100a" + dist + ".xlsx", filled)));
         var linking = Entry(await browser.PostForFile("btnImportInsertCSV"), "_ImportCustomerLinkingTemplate_").Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         Assert.Equal("Distributorid,Code,Targetid,GroupId,SubGroupId,UniqueId,TableName", linking[0]);
         Assert.Equal($"{dist.TrimStart('0')},{code},{target},,,{keyId},CUSTOMERLINK", linking[1]);

@@ -1073,7 +1073,8 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
             exp.WriteToLog("After ReadExcelToTable called", "Info");
             if (dsData.Tables.Count > 0)
             {
-                DataTable dtClone = dsData.Tables[0].Clone();
+                // The Exception sheet: the template's last (its hidden Data sheet comes first).
+                DataTable dtClone = dsData.Tables[dsData.Tables.Count - 1].Clone();
                 for (int i = 0; i < dtClone.Columns.Count; i++)
                 {
 
@@ -1082,7 +1083,7 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
                         dtClone.Columns[i].DataType = typeof(string);
                     }
                 }
-                foreach (DataRow drNew in dsData.Tables[0].Rows)
+                foreach (DataRow drNew in dsData.Tables[dsData.Tables.Count - 1].Rows)
                 {
                     dtClone.ImportRow(drNew);
                 }

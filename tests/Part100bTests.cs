@@ -133,5 +133,9 @@ public class Part100bTests
         var page = await browser.Post("btnDisplay", ("txtDate", "20-Feb-2019"));
         Assert.Matches("FOR THE MONTH OF \\w+-2019 Till 20-\\w+-2019", page);
         Assert.Matches(tag + " Area</td><td[^>]*>5(\\.0+)?</td><td[^>]*>50\\.00</td><td[^>]*>12(\\.0+)?</td><td[^>]*>120\\.00</td>", page);
+
+        // Excel and Text send the report: the area's row in each.
+        Assert.Matches(tag + " Area</td><td[^>]*>5(\\.0+)?</td>", System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Button2", ("txtDate", "20-Feb-2019"))));
+        Assert.Matches("(^|\n)" + tag + " Area,5(\\.0+)?,50\\.00,12(\\.0+)?,120\\.00\n", System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnText", ("txtDate", "20-Feb-2019"))));
     }
 }

@@ -147,13 +147,8 @@ public partial class TempDailyDispatch : System.Web.UI.Page
 
         DataTable dt = GetMyAttendance("SP_SDDAreaWise'" + tillDate.ToString("yyyy/MM/dd") + "','" + fromDate.ToString("yyyy/MM/dd") + "'");
         int colno = dt.Columns.Count;
-        int first = 0;
         foreach (DataRow row in dt.Rows)
         {
-            // The first row contributes only a line break.
-            if (first == 0)
-                first = 1;
-            else
             {
                 for (int i = 1; i < colno; i++)
                 {

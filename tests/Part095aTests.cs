@@ -60,6 +60,11 @@ public class Part095aTests
             page = await browser.Post("btnGo", ("ddlBranch", "Select Branch"), ("ddlDistributorGroup", "Select Group"), ("txtName", tag), ("txtAlias", ""));
             Assert.Contains(">095 Shut " + tag + " (CLOSED)</a>", page);
             Assert.Contains(">095 Dist " + tag + "</a>", page);
+            // Excel opens the sheet the page wrote, through its link; Text sends the list (the user's rights enable both).
+            Assert.DoesNotContain("disabled=\"disabled\"", Regex.Match(page, "<input[^>]*name=\"Export\"[^>]*>").Value);
+            var file = Regex.Match(await browser.Post("Export"), "window.open\\('([^']*_DistributorMaster_[^']*)'").Groups[1].Value;
+            Assert.Contains("095 Shut " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+            Assert.Contains("095 Shut " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
             // A distributor's link opens its details.
             var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>095 Dist " + tag).Groups[1].Value;
             Assert.Contains("DistributorDetails.aspx?id=" + open, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
@@ -80,6 +85,10 @@ public class Part095aTests
         var page = await browser.Post("btnSearch", ("txtName", ""), ("txtAlias", alias));
         Assert.Contains(">Class " + alias + "</a>", page);
         Assert.DoesNotContain("First level", page);
+        Assert.DoesNotContain("disabled=\"disabled\"", Regex.Match(page, "<input[^>]*name=\"Export\"[^>]*>").Value);
+        var file = Regex.Match(await browser.Post("Export"), "window.open\\('([^']*_CustomerClass2Master_[^']*)'").Groups[1].Value;
+        Assert.Contains("Class " + alias, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Contains("Class " + alias, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>Class " + alias).Groups[1].Value;
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
         Assert.Contains("AddNew.aspx?Group=CUSTOMERCLASS2&ID=" + id, page);

@@ -34,6 +34,10 @@ public class Part095bTests
         Assert.Contains($">095 Division {tag}</a>", page);
         Assert.Contains($"<td>D{tag}</td>", page);
         Assert.DoesNotContain("095 Other " + tag, page);
+        Assert.DoesNotContain("disabled=\"disabled\"", Regex.Match(page, "<input[^>]*name=\"Export\"[^>]*>").Value);
+        var file = Regex.Match(await browser.Post("Export"), "window.open\\('([^']*_DivisionMaster_[^']*)'").Groups[1].Value;
+        Assert.Contains("095 Division " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Contains("095 Division " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
     }
 
     // Two new items not yet placed (DisplayOrder 0), listed one after the other by name.

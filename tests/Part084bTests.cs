@@ -55,5 +55,11 @@ public class Part084bTests
         Assert.Matches(Cells(tag + " Dist", "C2", "Hair Oil", tag + " Soap", tag + " Oil", "2", "7.000"), page);
         Assert.Matches(Cells(tag + " Dist", "C3", "Cream", tag + " Soap", "&nbsp;", "1", "2.000"), page);
         Assert.DoesNotContain("<td>C1</td>", page);
+
+        // Excel opens the sheet that the page wrote, through its link.
+        var file = Regex.Match(await browser.Post("btnExcel"), "window.open\\('([^']*_DataQCItemLinkTransMismatch_[^']*)'").Groups[1].Value;
+        var sheet = System.Text.Encoding.UTF8.GetString(await browser.Download(file));
+        Assert.Contains(tag + " Oil", sheet);
+        Assert.Contains("Cream", sheet);
     }
 }

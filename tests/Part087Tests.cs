@@ -86,6 +86,9 @@ public class Part087Tests
             ("txtCustomerCode", "087 Party " + tag), ("hdfCustomerid", customer));
         // 2 cases of 12 and 3 units: 27 units at 10.
         Assert.Matches($"<td>087 Item {tag}</td><td>27</td><td>270(\\.00)?</td>", page);
+
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("Export"), "window.open\\('([^']*_SelrarenOrderBooked_[^']*)'").Groups[1].Value;
+        Assert.Contains("087 Item " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

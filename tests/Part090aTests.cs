@@ -187,5 +187,8 @@ public class Part090aTests
         Assert.Contains("090 Small " + tag + "</td><td>090 Brand " + tag + "</td><td>10.00</td><td>10.00</td>", page);
         Assert.Matches("GRANDTOTAL</td><td>&nbsp;</td><td>70.00</td><td>40.00</td>", page);
         Assert.Matches("AVAILABILITY</td><td>&nbsp;</td><td>2(\\.00)?</td><td>2(\\.00)?</td>", page);
+
+        var file = Regex.Match(await browser.Post("btnExcel"), "window.open\\('([^']*_PartyBrandWiseAverageReport_[^']*)'").Groups[1].Value;
+        Assert.Contains("090 Big " + tag, Encoding.UTF8.GetString(await browser.Download(file)));
     }
 }

@@ -43,6 +43,10 @@ public class Part095cTests
         Assert.Contains("No. Of Records: 2", page);
         Assert.Contains($"<td>1</td><td>{branch.PadLeft(15, '0')}</td><td>095c A{branch}</td><td>100.00</td><td style=\"background-color:#FFC7CE;\">150.00</td>", page);
         Assert.Contains($"<td>2</td><td>{branch.PadLeft(15, '0')}</td><td>095c B{branch}</td><td>100.00</td><td>110.00</td>", page);
+
+        page = await browser.Post("__EVENTARGUMENT", ("btnExport.x", "1"), ("btnExport.y", "1"));
+        var file = System.Text.RegularExpressions.Regex.Match(page, "window.open\\('([^']*_AverageWisePurchaseReport_[^']*)'").Groups[1].Value;
+        Assert.Contains("095c A" + branch, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

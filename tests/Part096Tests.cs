@@ -43,6 +43,9 @@ public class Part096Tests
         Assert.Contains(outlet, page);
         Assert.Contains("colspan = 4> Sales</td>  <td rowspan = 2>Total</td>", page);
         Assert.Contains(">12.500</td></tr></table>", page);
+
+        var file = Regex.Match(await browser.Post("__EVENTARGUMENT", ("btExcel.x", "1"), ("btExcel.y", "1")), "window.open\\('([^']*_WallBayReport_[^']*)'").Groups[1].Value;
+        Assert.Contains(outlet, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]
@@ -69,6 +72,8 @@ public class Part096Tests
         Assert.Contains(">175.00<", page);
         Assert.Contains(">" + today.ToString("dd-MMM-yyyy") + "<", page);
         Assert.Contains(">100.00<", page);
+        var file = Regex.Match(await browser.Post("btnExcel", ("ddlDistributor", dealer)), "window.open\\('(DealerFranchiseValueSummary[^']*)'").Groups[1].Value;
+        Assert.Contains("096 Franchise A " + divA, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
         Assert.Contains("Record not found", await browser.Post("btnGo", ("ddlDistributor", dealer), ("txtFromDate", "01-Jan-2001"), ("txtToDate", "31-Jan-2001")));
     }
 }

@@ -45,6 +45,9 @@ public class Part098Tests
         string right = "<td style=\"text-align:right\">";
         Assert.Contains($"<td>R098{tag}</td><td>BU098{tag}</td>{right}2</td>{right}1</td><td style=\"background-color: Red; font-weight: bold; color: White;text-align:right\">1</td>" +
             $"{right}1</td>{right}1</td>{right}1500</td>{right}600</td>{right}150</td>{right}750</td>", page);
+
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExport"), "window.open\\('([^']*_NOCSummary_[^']*)'").Groups[1].Value;
+        Assert.Contains("BU098" + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

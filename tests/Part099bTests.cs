@@ -91,5 +91,8 @@ public class Part099bTests
         // Stock 100 - 60 = 40; 60 sold in 30 days is 2 a day: 20 days of stock; 30 days' norm is 60, so 20 to re-order.
         var row = System.Text.RegularExpressions.Regex.Replace(page.Substring(page.IndexOf("Item099 " + tag)), "<[^>]*>", "|");
         Assert.Matches(@"^Item099 \d+\|+40(\.00)?\|+2(\.00)?\|+20(\.0)?\|+60(\.00)?\|+20(\.00)?\|", row);
+
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExportExcel"), "window.open\\('([^']*_Inventory_Position_[^']*)'").Groups[1].Value;
+        Assert.Contains("Item099 " + tag, Browser.SheetText(await browser.Download(file)));
     }
 }

@@ -50,6 +50,9 @@ public class Part099cTests
         Assert.Contains("DEPOT STOCK AS ON : 31-Mar-2025 For Depot099 " + tag, page);
         Assert.Matches(@"^C\d+\|+Tea099 \d+\|+88(\.0+)?\|+44(\.0+)?\|+10 Jan 2025\|+10 Jan 2026\|+B\d+\|", Row(page, "C" + tag));
         Assert.Matches(@"^TOTAL\|+\|+88(\.0+)?\|+44(\.0+)?\|", Row(page, "TOTAL"));
+
+        var file = Regex.Match(await browser.Post("btnExportExcel"), "window.open\\('([^']*DepotStockReport[^']*)'").Groups[1].Value;
+        Assert.Contains("Tea099 " + tag, Browser.SheetText(await browser.Download(file)));
     }
 
     [Fact]
@@ -77,6 +80,9 @@ public class Part099cTests
         // Salt: 105 against 100 is 5 %, under the 10 % asked for.
         Assert.Matches(@"^Cost099 \d+\|+RA\d+\|+Rice099 \d+\|+40(\.0+)?\|+5(\.0+)?\|+480(\.0+)?\|+9(\.0+)?\|+405(\.0+)?\|+75(\.0+)?\|+18\.52\|", Row(page, "Cost099 " + tag));
         Assert.DoesNotContain("Salt099 " + tag, page);
+
+        var file = Regex.Match(await browser.Post("btnExcel"), "window.open\\('([^']*_SalesCostAnalysis_[^']*)'").Groups[1].Value;
+        Assert.Contains("Rice099 " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]
@@ -98,6 +104,10 @@ public class Part099cTests
         var answer = await browser.PostBody("ItemLinkAndLogMappingAuto.aspx/UpdateItemCsv", "application/json; charset=utf-8", "{\"ItemLink\":\"\"}");
         Assert.Contains("Success", answer);
         Assert.Equal(item + "|True|2.5", Run("SELECT TargetId + '|' + CASE WHEN QuantityInCase = 1 THEN 'True' ELSE 'False' END + '|' + CONVERT(varchar(10), DealerEndConversion) FROM ItemLink WHERE ID = @p0", int.Parse(link)));
+
+        // Export: the page's script opens, beside the page, the file that the web method names.
+        var file = Regex.Match(await browser.PostBody(new Uri(Browser.Site, "ItemLinkAndLogMappingAuto.aspx/CreateItemCsv").AbsoluteUri, "application/json; charset=utf-8", "{\"ItemLink\":\"\"}"), "\"d\":\"([^\"]+)\"").Groups[1].Value;
+        Assert.Contains("Soap099 " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(new Uri(Browser.Site, file).AbsoluteUri)));
     }
 
     [Fact]

@@ -134,6 +134,9 @@ public class Part100cTests
         var page = await browser.Post("btSearch", ("ddlLoginUser", user), ("txtFromDate", day), ("txtToDate", day));
         Assert.Contains("<td>1</td><td>" + login + "</td><td>today" + tag + "</td><td>" + day + " 2:05:00 PM</td><td>10.0.0.5</td>", page);
         Assert.DoesNotContain("before" + tag, page);
+
+        var file = Regex.Match(await browser.Post("btnExcel", ("cmbFormat", "CSV")), "window.open\\('([^']*_UnAuthorizedLoginAttemptReport_[^']*)'").Groups[1].Value;
+        Assert.Contains("\"" + login + "\",\"today" + tag + "\"", System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

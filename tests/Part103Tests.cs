@@ -63,6 +63,8 @@ public class Part103Tests
             Td + "300.00</td>" + Td + "75.00</td>" + Td + "500.00</td>" + Td + "83.33</td></tr>", page);
         Assert.Contains("<tr class='TableCell'>" + Td + tag + " D2</td>" + Td + "100.00</td>" + Td + "25.00</td>" + Td + "100.00</td>" + Td + "16.67</td></tr>", page);
         Assert.DoesNotContain(tag + " D3", page);
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("__EVENTARGUMENT", ("ImageButton1.x", "1"), ("ImageButton1.y", "1")), "window.open\\('([^']*_MarketSharePerformanceReport_[^']*)'").Groups[1].Value;
+        Assert.Contains(tag + " D1", System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     // A region with its area, the admin's, and its distributors (tag + " D1", " D2"...).

@@ -56,6 +56,9 @@ public class Part106Tests
         Assert.Contains($"{red}text-align:right;\">500</td>{red}\">Current Quarter</td>{red}\">No</td>{red}\">No</td>", page);
         Assert.Contains($"<tr  class=\"TableCellGrandTotal\"><td></td><td>Total</td>", page);
         Assert.Contains($"{right}1500</td><td></td><td></td><td></td><td></td>{right}600</td>{right}150</td>{right}750</td></tr></table>", page);
+
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExport"), "window.open\\('([^']*_NOCDetails_[^']*)'").Groups[1].Value;
+        Assert.Contains("CN106" + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

@@ -43,6 +43,8 @@ public class Part108Tests
         Assert.Contains("Old108-" + tag, page);
         Assert.Contains("New108-" + tag, page);
         Assert.DoesNotContain("X108:" + tag, page);
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExcel", ("cmbFormat", "HTML")), "window.open\\('([^']*_SelsalixAuditLogReport_[^']*)'").Groups[1].Value;
+        Assert.Contains("New108-" + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
 
         page = await browser.Post("btNewSearch", ("ddlSalesman", user), ("ddlActivity", ""), ("txtFromDate", today), ("txtToDate", today));
         Assert.Contains("NewLink.aspx", page);

@@ -55,6 +55,10 @@ public class Part109Tests
             var box = Regex.Match(page, $"name=\"([^\"]*chkboxFileName)\"[^>]*/?>\\s*<label[^>]*>p109_{tag}_note.txt</label>").Groups[1].Value;
             page = await browser.Post("__EVENTARGUMENT", new[] { (box, "on") }.Concat(Click("ImgBtnView")).ToArray());
             Assert.Contains("Folder explorer note " + tag + "</textarea>", page);
+
+            // Download sends the ticked file in a zip.
+            using var zip = new System.IO.Compression.ZipArchive(new MemoryStream(await browser.PostForFile("__EVENTARGUMENT", new[] { (box, "on") }.Concat(Click("ImgBtnDownload")).ToArray())));
+            Assert.Equal("Folder explorer note " + tag, new StreamReader(zip.GetEntry($"Files/p109_{tag}_note.txt").Open()).ReadToEnd());
         }
         finally { Directory.Delete(folder, true); }
     }

@@ -120,9 +120,11 @@ public class Part100aTests
         // The image button's click, with its coordinates.
         var templates = await browser.PostForFile("__EVENTARGUMENT", ("btnExport.x", "1"), ("btnExport.y", "1"));
         byte[] template;
+        string name;
         using (var archive = new ZipArchive(new MemoryStream(templates)))
         {
             var entry = archive.Entries.Single(e => e.Name.Contains("_CustomerExceptionExcelTemplate_"));
+            name = entry.Name;
             using var copy = new MemoryStream();
             entry.Open().CopyTo(copy);
             template = copy.ToArray();
@@ -135,7 +137,7 @@ public class Part100aTests
         var filled = Fill(template, "sheet2.xml", (Column(Array.IndexOf(headings, "Proposed Selsalix ID")) + "2", target.TrimStart('0')));
 
         await browser.Post("btnInsertTemplate");
-        Assert.Contains("File is valid.", await browser.PostFiles("btnValidate", ("fupImportCSV", "p100a" + dist + ".xlsx", filled)));
+        Assert.Contains("File is valid.", await browser.PostFiles("btnValidate", ("fupImportCSV", name, filled)));
         var linking = Entry(await browser.PostForFile("btnImportInsertCSV"), "_ImportCustomerLinkingTemplate_").Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         Assert.Equal("Distributorid,Code,Targetid,GroupId,SubGroupId,UniqueId,TableName", linking[0]);
         Assert.Equal($"{dist.TrimStart('0')},{code},{target},,,{keyId},CUSTOMERLINK", linking[1]);

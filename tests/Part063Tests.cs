@@ -79,6 +79,7 @@ public class Part063Tests
             Assert.Contains("FOR THE MONTH OF Mar-2008", page);
             Assert.Matches("<td>063 Dealer " + tag + "</td><td[^>]*>2[.0]*</td><td[^>]*>20[.0]*</td>", page);
             Assert.Contains("063 Dealer " + tag, Browser.FileText(await browser.PostForPopupFile("Button2")));
+            Assert.Contains("063 Dealer " + tag, Browser.FileText(await browser.PostForFile("btnExportText", ("ddlBrand", "B063" + tag), ("ddlbToDateMonth", "Mar"), ("ddlbToDateYear", "2008"))));
         }
         finally
         {

@@ -264,11 +264,6 @@ public partial class SampleDataDepletion : System.Web.UI.Page
 
             foreach (DataRow dr in DataGrid1.Rows)
             { 
-                if (row1stDataIndex == 0)
-                {
-                    row1stDataIndex = 1;
-                }
-                else
                 {
                     #region
                     for (int i = 0; i < iColCount; i++)

@@ -35,6 +35,8 @@ public partial class OutletType : System.Web.UI.Page
         this.dgLeftNav.Command += new System.Web.UI.WebControls.CommandEventHandler(this.dgLeftNav_Command);
         this.dgCenterNav.Command += new System.Web.UI.WebControls.CommandEventHandler(this.dgCenterNav_Command);
         this.dgRightNav.Command += new System.Web.UI.WebControls.CommandEventHandler(this.dgRightNav_Command);
+        this.Export.Click += new System.EventHandler(this.Export_Click);
+        this.Text.Click += new System.EventHandler(this.Text_Click);
     }
 
     protected void Page_Load(object sender, System.EventArgs e)

@@ -8,6 +8,9 @@
 //   { "UniqueKey": "…", "Type": 1 (invoice) or 2 (claim), "DistributorId": "…", "UploadedType": 1 (yet to be uploaded),
 //     2 (uploaded) or 3 (already uploaded), "VoucherNumber": "…", "VoucherDate": "…" (an invoice's), "Distributor": "…",
 //     "ClaimFromDate": "…" (a claim's), "Customerid": "…", "CustomerName": "…" }
+// and its single sign-on users, one JSON file each in the data folder's users/ ({ "LoginEmailId": "…", "Password": "…" }):
+// menu/CheckLoginExistsInProclaimz answers the user (an empty body when there is none), Login/UserLogin a token for the
+// mail and password (empty when they do not match), and its site (Reports?ProclaimToken=) whose reports the token opens.
 // Usage: dotnet proclaimz.dll [port]   (PROCLAIMZ_PORT, 8095; PROCLAIMZ_DATA, ./proclaimz-data)
 using System.Globalization;
 using System.Net;
@@ -18,6 +21,7 @@ using System.Text.Json.Nodes;
 var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PROCLAIMZ_PORT") ?? "8095";
 var data = Environment.GetEnvironmentVariable("PROCLAIMZ_DATA") ?? Path.GetFullPath("proclaimz-data");
 Directory.CreateDirectory(data);
+var tokens = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
 await StandInServer.Serve(port, "claims service", data, Answer);
 
 Reply Answer(HttpListenerContext context)
@@ -54,6 +58,13 @@ Reply Answer(HttpListenerContext context)
             body = SchemeImpact(JsonNode.Parse(reader.ReadToEnd()).AsObject());
             if (body.AsArray().Count == 0) status = 404;
         }
+        else if ((route == "menu/checkloginexistsinproclaimz" || route == "login/userlogin") && context.Request.HttpMethod == "POST")
+        {
+            using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
+            return SignOn(route, JsonNode.Parse(reader.ReadToEnd()).AsObject());
+        }
+        else if (route == "reports")
+            return Reports(context.Request.QueryString["ProclaimToken"] ?? "");
         else if (route == "pod/getpoddata" && context.Request.HttpMethod == "POST")
         {
             using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
@@ -199,3 +210,23 @@ JsonArray SchemeImpact(JsonObject ask)
             ["Achievement"] = Amount(achieved), ["Achievement %"] = Amount(target == 0 ? 0 : achieved * 100 / target) };
     }).ToArray());
 }
+
+// The single sign-on user of the mail asked for; the log in gives a token (kept while the stand-in runs) when the
+// password matches. Either answers an empty body when there is no such user, as the service does.
+Reply SignOn(string route, JsonObject ask)
+{
+    var file = Path.Combine(data, "users", Text(ask["LoginEmailId"]).Trim().ToLowerInvariant() + ".json");
+    var user = Text(ask["LoginEmailId"]).Trim() != "" && File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)).AsObject() : null;
+    if (user == null) return new Reply(200, "", "text/plain; charset=utf-8");
+    if (route == "menu/checkloginexistsinproclaimz")
+        return new Reply(200, new JsonObject { ["LoginEmailId"] = Text(user["LoginEmailId"]) }.ToJsonString());
+    if (Text(user["Password"]) != Text(ask["Password"])) return new Reply(200, "", "text/plain; charset=utf-8");
+    var token = Guid.NewGuid().ToString("N");
+    tokens[token] = Text(user["LoginEmailId"]);
+    return new Reply(200, token, "text/plain; charset=utf-8");
+}
+
+// The service's site, opened with a token: the reports of the user it was given to.
+Reply Reports(string token) => tokens.TryGetValue(token, out var mail)
+    ? new Reply(200, $"<html><body><h1>ProClaimz reports</h1><p>Signed in as {WebUtility.HtmlEncode(mail)}</p></body></html>", "text/html; charset=utf-8")
+    : new Reply(401, "<html><body><p>Not signed in</p></body></html>", "text/html; charset=utf-8");

@@ -168,8 +168,8 @@ public class Part050Tests
 
         await browser.Post("btnAdd", (Name(row, "ChkOrder"), "on"), (Name(row, "txtRecvQty"), "30"), (Name(row, "Distillery"), distillery),
             (Name(row, "txtPlDate"), "2024-03-05"), (Name(row, "txtRemarks"), tag));
-        Assert.Equal(distillery, Sql("SELECT DistilleryId FROM OrderPlacedMaster WHERE OrderRecvId = @p0 AND Remarks = @p1", order, tag));
-        Assert.Equal(30, Convert.ToDouble(Sql("SELECT Qty FROM OrderPlacedDetails d, OrderPlacedMaster m WHERE d.OrderId = m.Id AND m.OrderRecvId = @p0 AND d.ItemId = @p1", order, item)));
+        Assert.Equal(distillery, Sql("SELECT DistilleryId FROM OrderPlacedMaster WHERE OrderReceivedId = @p0 AND Remarks = @p1", order, tag));
+        Assert.Equal(30, Convert.ToDouble(Sql("SELECT Qty FROM OrderPlacedDetails d, OrderPlacedMaster m WHERE d.OrderId = m.Id AND m.OrderReceivedId = @p0 AND d.ItemId = @p1", order, item)));
         Assert.Matches("value=\"70(\\.0+)?\"", Row(await browser.Open("GenerateOrderPlaced.aspx")));
     }
 }

@@ -2,6 +2,6 @@
 CREATE VIEW OrderPlacement AS
 SELECT d.OrderId AS rid, d.ItemId AS itemid, i.Name AS itemname, d.Cases AS recv,
        ISNULL((SELECT SUM(pd.Qty) FROM OrderPlacedMaster pm INNER JOIN OrderPlacedDetails pd ON pd.OrderId = pm.Id
-               WHERE pm.OrderRecvId = d.OrderId AND pd.ItemId = d.ItemId), 0) AS placed
+               WHERE pm.OrderReceivedId = d.OrderId AND pd.ItemId = d.ItemId), 0) AS placed
 FROM OrderReceivedDetails d
 LEFT JOIN ItemMaster i ON i.Id = d.ItemId

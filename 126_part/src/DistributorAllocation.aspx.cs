@@ -351,6 +351,7 @@ public class DistributorAllocation : System.Web.UI.Page
                     }
 
                 }
+                oDr1.Close();
                 // Only a rule chosen from the condition list can be updated. The row is found by
                 // distributor and serial number, and both lists are cleared afterwards.
                 if (isUpdate == "Update" && ddlDistributor.SelectedIndex > 0 && ddlCondition.SelectedIndex > 0)

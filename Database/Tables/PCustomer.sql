@@ -41,5 +41,8 @@ CREATE TABLE PCustomer (
     Contracted bit NULL,
     -- The customer's GST and PAN numbers (100's customer linking exception import finds a proposed customer by them).
     GSTNumber varchar(20) NULL,
-    PAN varchar(10) NULL
+    PAN varchar(10) NULL,
+    -- 126's DuplicateCustomerMapping marks a duplicate customer inactive: its fax names the code that replaces it.
+    Fax varchar(50) NULL,
+    LASTEDITDATE datetime NULL
 )

@@ -24,5 +24,7 @@ CREATE TABLE PDistributor (
     State varchar(100) NULL,
     Region varchar(100) NULL,
     -- The distributor's unknown customer, that an unlinked customer of its is linked to (079's NewLink Delete).
-    UnkCustomerId varchar(15) NULL
+    UnkCustomerId varchar(15) NULL,
+    -- The distributor's short name (126's DistributorAllocation lists the distributors by it).
+    DistributorAlias varchar(200) NULL
 )

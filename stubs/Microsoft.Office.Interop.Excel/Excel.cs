@@ -27,7 +27,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlBorderWeight { xlThin = 2 }
     public enum XlFormatConditionOperator { xlBetween = 1, xlEqual = 3, xlLess = 6, xlGreaterEqual = 7 }
     public enum XlDVType { xlValidateWholeNumber = 1, xlValidateDecimal = 2, xlValidateList = 3, xlValidateDate = 4 }
-    public enum XlDVAlertStyle { xlValidAlertStop = 1 }
+    public enum XlDVAlertStyle { xlValidAlertStop = 1, xlValidAlertInformation = 3 }
     public enum XlPasteType { xlPasteFormulas = -4123 }
     public enum XlPasteSpecialOperation { xlPasteSpecialOperationNone = -4142 }
 

@@ -30,7 +30,7 @@ namespace Microsoft.Office.Interop.Excel
             object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null);
         void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null);
     }
-    public interface _Worksheet { string Name { get; set; } Range Cells { get; } RangeOf Range { get; } Range get_Range(object Cell1, object Cell2 = null); Application Application { get; } }
+    public interface _Worksheet { string Name { get; set; } Range Cells { get; } RangeOf Range { get; } Range get_Range(object Cell1, object Cell2 = null); Application Application { get; } bool EnableCalculation { get; set; } }
 
     // Application.Application (a class can't hold a member of its own name, so a base class does).
     public abstract class ApplicationBase { public Application Application => (Application)this; }
@@ -43,6 +43,8 @@ namespace Microsoft.Office.Interop.Excel
         public Sheets Sheets => Worksheets;
         public Window ActiveWindow => new Window(ActiveSheet);
         public ErrorCheckingOptions ErrorCheckingOptions { get; } = new ErrorCheckingOptions();
+        // Excel's menus and toolbars: there is no window here, so switching them off has no effect.
+        public Microsoft.Office.Core.CommandBars CommandBars { get; } = new Microsoft.Office.Core.CommandBars();
     }
 
     public partial class Workbooks { internal Workbook Last => open.LastOrDefault(); }
@@ -50,6 +52,7 @@ namespace Microsoft.Office.Interop.Excel
     public partial class Workbook : _Workbook
     {
         public PivotCaches PivotCaches() => new PivotCaches();
+        public Application Application => new Application();
     }
 
     public partial class Sheets

@@ -1,0 +1,165 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 126: Distributor Allocation (Linking, 3260), Duplicate Customer Mapping (Imports, 3261), New Dispatch
+// (Transactions, 3262), and the post-process sequence popup (StatementeSequence) that 063's Template Post Process
+// Executables opens.
+public class Part126Tests
+{
+    const string Admin = "000000000000001";
+
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static async Task<(Browser, string)> OpenFromMenu(string group, string tile, string url)
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + tile));
+        return (browser, await browser.Open(url));
+    }
+
+    // A distributor in an area of the admin's.
+    static string Distributor(string name)
+    {
+        string id = NewId(), area = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@Id, @Id)", ("@Id", area));
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@User, @Id)", ("@User", Admin), ("@Id", area));
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, DistributorAlias, AreaId) VALUES (@Id, @Name, @Name, @Area)", ("@Id", id), ("@Name", name), ("@Area", area));
+        return id;
+    }
+
+    // The name of the check box whose label is the text.
+    static string BoxOf(string html, string label) =>
+        Regex.Match(html, "name=\"([^\"]+)\"[^>]*/><label[^>]*>" + Regex.Escape(label) + "<").Groups[1].Value;
+
+    [Fact]
+    public async Task DistributorAllocationKeepsTheTickedZoneAndBrandAsTheDistributorsRule()
+    {
+        string tag = NewId().TrimStart('0'), dist = Distributor("Dist126 " + tag), zone = NewId(), brand = NewId();
+        string area = Convert.ToString(Run("SELECT AreaId FROM PDistributor WHERE DistributorId = @Id", ("@Id", dist)));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'OCTROIZONE', @Name, @Name)", ("@Id", zone), ("@Name", "Zone126 " + tag));
+        Run("INSERT INTO PCustomer (CustomerId, AreaId, OctroiZoneId, OctroiZone) VALUES (@Id, @Area, @Zone, @Name)", ("@Id", NewId()), ("@Area", area), ("@Zone", zone), ("@Name", "Zone126 " + tag));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'BRAND', @Name, @Name)", ("@Id", brand), ("@Name", "Brand126 " + tag));
+        var (browser, page) = await OpenFromMenu("20.000", "3260.000", "DistributorAllocation.aspx");
+        using var _ = browser;
+        Assert.Contains($"<option value=\"{dist}\">Dist126 {tag}</option>", page);
+        await browser.Post("btnAdd");
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlDistributor"), ("ddlDistributor", dist));
+        // No licence option: a browser sends none of the three radio buttons.
+        await browser.Post("btSave", ("ddlDistributor", dist), ("Licence", ""), (BoxOf(page, "Zone126 " + tag), "on"), (BoxOf(page, "Brand126 " + tag), "on"));
+        Assert.Equal($" DISTID='{dist}' AND CUSTID IN (SELECT ID FROM VW_CUSTOMERMASTER WHERE OCTROIZONEID IN('{zone}'))  AND ITEMID IN(SELECT ITEMID FROM ITEMDETAILS WHERE SUBGROUPID IN ('{brand}'))",
+            Run("SELECT WhereClause FROM DistributorAllocation WHERE DistributorId = @Id AND SerialNo = 1", ("@Id", dist)));
+    }
+
+    [Fact]
+    public async Task DistributorAllocationRefusesARuleWithNothingTicked()
+    {
+        string tag = NewId().TrimStart('0'), dist = Distributor("Dist126 " + tag);
+        var (browser, page) = await OpenFromMenu("20.000", "3260.000", "DistributorAllocation.aspx");
+        using var _ = browser;
+        await browser.Post("btnAdd");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlDistributor"), ("ddlDistributor", dist));
+        page = await browser.Post("btSave", ("ddlDistributor", dist), ("Licence", ""));
+        Assert.Contains("Give Valid Input", page);
+        Assert.Equal(0, Run("SELECT COUNT(*) FROM DistributorAllocation WHERE DistributorId = @Id", ("@Id", dist)));
+    }
+
+    // A customer with its user: its id.
+    static string Customer(string name)
+    {
+        string id = NewId(), user = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, IsActive) VALUES (@Id, @Name, 1)", ("@Id", user), ("@Name", name));
+        Run("INSERT INTO CustomerMaster (Id, UserId) VALUES (@Id, @User)", ("@Id", id), ("@User", user));
+        Run("INSERT INTO PCustomer (CustomerId, Party, UserId, IsActive) VALUES (@Id, @Name, @User, 1)", ("@Id", id), ("@Name", name), ("@User", user));
+        return id;
+    }
+
+    [Fact]
+    public async Task DuplicateCustomerMappingMovesTheDuplicatesLinksToTheCustomerThatReplacesIt()
+    {
+        string tag = NewId().TrimStart('0'), duplicate = Customer("Dup126 " + tag), kept = Customer("Kept126 " + tag);
+        Run("INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES ('1', @Code, 'x', @Target)", ("@Code", "C126" + tag), ("@Target", duplicate));
+        var (browser, page) = await OpenFromMenu("30.000", "3261.000", "DuplicateCustomerMapping.aspx");
+        using var _ = browser;
+        // The codes as a user types them: the page pads them with zeros to 15 characters.
+        var csv = Encoding.ASCII.GetBytes($"DuplicateCode,NewCode\r\n{duplicate.TrimStart('0')},{kept.TrimStart('0')}\r\n");
+        page = await browser.PostFiles("btnUpload", ("fileUpload", "duplicates.csv", csv));
+        Assert.Contains("Upload and Updated Successfully", page);
+        Assert.Equal(kept, Run("SELECT TargetId FROM CustomerLink WHERE Code = @Code", ("@Code", "C126" + tag)));
+        Assert.Equal("Duplicate Code -" + kept, Run("SELECT Fax FROM PCustomer WHERE CustomerId = @Id AND IsActive = 0", ("@Id", duplicate)));
+        Assert.Equal("Duplicate Code -" + kept, Run("SELECT u.Fax FROM UserMaster u, CustomerMaster c WHERE u.Id = c.UserId AND c.Id = @Id AND u.IsActive = 0", ("@Id", duplicate)));
+    }
+
+    [Fact]
+    public async Task DuplicateCustomerMappingRefusesAFileThatIsNoCsv()
+    {
+        var (browser, page) = await OpenFromMenu("30.000", "3261.000", "DuplicateCustomerMapping.aspx");
+        using var _ = browser;
+        page = await browser.PostFiles("btnUpload", ("fileUpload", "duplicates.txt", Encoding.ASCII.GetBytes("a,b\r\n1,2\r\n")));
+        Assert.Contains("Choose only .csv file", page);
+    }
+
+    [Fact]
+    public async Task NewDispatchListsADistillerysOrdersWithCasesLeftToDispatch()
+    {
+        string tag = NewId().TrimStart('0'), dist = Distributor("Dist126 " + tag), item = NewId();
+        Run("INSERT INTO ItemMaster (Id, Name) VALUES (@Id, @Name)", ("@Id", item), ("@Name", "Item126 " + tag));
+        string Distillery(string name)
+        {
+            string id = NewId(), user = NewId();
+            Run("INSERT INTO UserMaster (Id, Name, IsActive) VALUES (@Id, @Name, 1)", ("@Id", user), ("@Name", name));
+            Run("INSERT INTO DistilleryMaster (Id, UserId) VALUES (@Id, @User)", ("@Id", id), ("@User", user));
+            return id;
+        }
+        // An order placed on a distillery for 10 cases of which `dispatched` are dispatched.
+        string Placed(string distillery, string remarks, int dispatched)
+        {
+            string received = NewId(), placed = NewId(), dispatch = NewId();
+            Run("INSERT INTO OrderReceivedMaster (Id, DistributorId) VALUES (@Id, @Dist)", ("@Id", received), ("@Dist", dist));
+            Run("INSERT INTO OrderPlacedMaster (Id, OrderReceivedId, DistilleryId, Date, Remarks) VALUES (@Id, @Recv, @Distillery, GETDATE(), @Remarks)",
+                ("@Id", placed), ("@Recv", received), ("@Distillery", distillery), ("@Remarks", remarks));
+            Run("INSERT INTO OrderPlacedDetails (OrderId, ItemId, Qty) VALUES (@Id, @Item, 10)", ("@Id", placed), ("@Item", item));
+            Run("INSERT INTO DispatchMaster (Id, OrderPlacedId, DistilleryId, DistributorId, Date) VALUES (@Id, @Placed, @Distillery, @Dist, GETDATE())",
+                ("@Id", dispatch), ("@Placed", placed), ("@Distillery", distillery), ("@Dist", dist));
+            Run("INSERT INTO DispatchDetails (OrderId, ItemId, Qty) VALUES (@Id, @Item, @Qty)", ("@Id", dispatch), ("@Item", item), ("@Qty", dispatched));
+            return placed;
+        }
+        string ours = Distillery("Distillery126 " + tag), other = Distillery("Other126 " + tag);
+        string open = Placed(ours, "Open126" + tag, 4), done = Placed(ours, "Done126" + tag, 10), elsewhere = Placed(other, "Else126" + tag, 0);
+        var (browser, page) = await OpenFromMenu("45.000", "3262.000", "NewDispatch.aspx");
+        using var _ = browser;
+        Assert.Contains($"<option value=\"{ours}\">Distillery126 {tag}</option>", page);
+        page = await browser.Post("btnSearch", ("ddlDistillery", ours));
+        // A row's click opens the order's dispatch (NewDispatchDetail) in the Detail frame.
+        Assert.Contains($"<td>{open}</td><td class=\"Cursor\" onmouseup=\"javascript:window.parent.frames[&#39;Detail&#39;].location=&#39;NewDispatchDetail.aspx?ORDERID={open}&amp;DISTRIBUTORID={dist}&amp;DISTILLERYID={ours}&#39;;\">Distillery126 {tag}</td>", page);
+        Assert.Contains($"Open126{tag}", page);
+        Assert.DoesNotContain($"Done126{tag}", page);
+        Assert.DoesNotContain($"Else126{tag}", page);
+    }
+
+    [Fact]
+    public async Task StatementeSequenceKeepsTheTemplatesExecutablesInTheirNewOrder()
+    {
+        var template = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO SelsalixTemplatePostProcess (TemplateMasterId, Sequence, PostProcessExecutable) VALUES (@T, 1, 'prFirst126'), (@T, 2, 'prSecond126')", ("@T", template));
+        var (browser, page) = await OpenFromMenu("60.000", "1635.000", "SelsalixTemplatePostExecStat.aspx");
+        using var _ = browser;
+        await browser.Open("SelsalixTemplatePostExecStat.aspx?id=" + template);
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "dgTemplateMasters"), ("__EVENTARGUMENT", "Edit$0"));
+        page = await browser.Post("btnChangeSequence");
+        var popup = Regex.Match(page, "mywin.location.href='([^']+)'").Groups[1].Value.Replace("\\u0026", "&").Replace("\\u003d", "=");
+        Assert.Equal("StatementeSequence.aspx?ID=" + template, popup);
+        page = await browser.Open(popup);
+        Assert.Contains("<option selected=\"selected\" value=\"1\">prFirst126</option>", page);
+        await browser.Post("btnRowDown", ("lblGraphSequence", "1"));
+        page = await browser.Post("btnFinish");
+        Assert.Contains("window.close();", page);
+        Assert.Equal(1, Run("SELECT Sequence FROM SelsalixTemplatePostProcess WHERE TemplateMasterId = @T AND PostProcessExecutable = 'prSecond126'", ("@T", template)));
+        Assert.Equal(2, Run("SELECT Sequence FROM SelsalixTemplatePostProcess WHERE TemplateMasterId = @T AND PostProcessExecutable = 'prFirst126'", ("@T", template)));
+    }
+}

@@ -59,6 +59,22 @@ public class Part076Tests
     public async Task TemplateImportingZipsTheRowsChangedSinceTheChosenDownload()
     {
         var tag = Random.Shared.Next(100000, 1000000).ToString();
+        // Templates 1 and 2 are the page's group templates; the shipped details of template 1 (126's unknown-party list,
+        // Database/Data/TemplateDetails.sql) are set aside while the test uses them, and put back after.
+        Run("UPDATE TemplateDetails SET TemplateMasterId = -TemplateMasterId WHERE TemplateMasterId IN (1, 2)");
+        try
+        {
+            await ZipsTheRowsChangedSinceTheChosenDownload(tag);
+        }
+        finally
+        {
+            Run("DELETE FROM TemplateMaster WHERE Id IN (1, 2); DELETE FROM TemplateDetails WHERE TemplateMasterId IN (1, 2); DELETE FROM TemplateUploading WHERE TemplateMasterId IN (1, 2)");
+            Run("UPDATE TemplateDetails SET TemplateMasterId = -TemplateMasterId WHERE TemplateMasterId IN (-1, -2)");
+        }
+    }
+
+    async Task ZipsTheRowsChangedSinceTheChosenDownload(string tag)
+    {
         string g1 = MakeTemplate(1, tag), g2 = MakeTemplate(2, tag);
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, LASTEDITDATE) VALUES (@A, @G, @N, 'A, new', '2021-05-01')", ("@A", NewId()), ("@G", g1), ("@N", "New " + g1));
         using var browser = await OpenFromMenu();

@@ -42,7 +42,7 @@ public class Part100aTests
     }
 
     // A sheet's cells (A1 → text) of an .xlsx workbook.
-    static Dictionary<string, string> Cells(byte[] xlsx, string sheet)
+    internal static Dictionary<string, string> Cells(byte[] xlsx, string sheet)
     {
         using var archive = new ZipArchive(new MemoryStream(xlsx));
         string Read(string name) => new StreamReader(archive.GetEntry(name).Open()).ReadToEnd();
@@ -55,7 +55,10 @@ public class Part100aTests
     }
 
     // A one-sheet workbook named Exception: each row's cells as text.
-    internal static byte[] Workbook(params string[][] rows)
+    internal static byte[] Workbook(params string[][] rows) => Workbook("Exception", rows);
+
+    // A one-sheet workbook with the sheet's name: each row's cells as text.
+    internal static byte[] Workbook(string sheet, params string[][] rows)
     {
         var stream = new MemoryStream();
         using (var zip = new ZipArchive(stream, ZipArchiveMode.Create))
@@ -63,7 +66,7 @@ public class Part100aTests
             void Add(string name, string xml) { using var w = new StreamWriter(zip.CreateEntry(name).Open()); w.Write(xml); }
             Add("[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/><Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>");
             Add("_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
-            Add("xl/workbook.xml", "<workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"Exception\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
+            Add("xl/workbook.xml", "<workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"" + sheet + "\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
             Add("xl/_rels/workbook.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
             Add("xl/worksheets/sheet1.xml", "<worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetData>" + string.Concat(rows.Select((row, r) => $"<row r=\"{r + 1}\">" +
                 string.Concat(row.Select((text, c) => text == "" ? "" : $"<c r=\"{Column(c)}{r + 1}\" t=\"inlineStr\"><is><t>{WebUtility.HtmlEncode(text)}</t></is></c>")) + "</row>")) + "</sheetData></worksheet>");

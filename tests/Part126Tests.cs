@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -161,5 +163,68 @@ public class Part126Tests
         Assert.Contains("window.close();", page);
         Assert.Equal(1, Run("SELECT Sequence FROM SelsalixTemplatePostProcess WHERE TemplateMasterId = @T AND PostProcessExecutable = 'prSecond126'", ("@T", template)));
         Assert.Equal(2, Run("SELECT Sequence FROM SelsalixTemplatePostProcess WHERE TemplateMasterId = @T AND PostProcessExecutable = 'prFirst126'", ("@T", template)));
+    }
+
+    static string Column(int c) => c < 26 ? ((char)('A' + c)).ToString() : Column(c / 26 - 1) + (char)('A' + c % 26);
+
+    // The Unknown Party List screen with a classification and a distributor chosen.
+    static async Task<Browser> UnknownParties(string dist)
+    {
+        var (browser, page) = await OpenFromMenu("30.000", "3263.000", "UnknownPartyListExcel.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlClassification"), ("ddlClassification", "1"));
+        Assert.Contains($"value=\"{dist}\">Dist126 ", browser.Html);
+        return browser;
+    }
+
+    // A distributor's unknown party is exported to the workbook; the user names it and chooses its octroi zone in the
+    // drop-down (whose id the hidden InfraId column finds), and the import makes it a customer and links the party to it.
+    [Fact]
+    public async Task UnknownPartyListExcelMakesTheNamedPartyACustomer()
+    {
+        string tag = NewId().TrimStart('0'), dist = Distributor("Dist126 " + tag), unknown = Customer("Unknown126 " + tag), zone = NewId(), code = "U126" + tag;
+        Run("UPDATE PDistributor SET UnkCustomerId = @Unknown WHERE DistributorId = @Id", ("@Unknown", unknown), ("@Id", dist));
+        Run("INSERT INTO CustomerLink (DistributorId, Code, Name, Address, TargetId) VALUES (@Id, @Code, @Name, 'Market Road', @Unknown)",
+            ("@Id", dist), ("@Code", code), ("@Name", "Shop126 " + tag), ("@Unknown", unknown));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'OCTROIZONE', @Name, @Name)", ("@Id", zone), ("@Name", "Zone126 " + tag));
+        string item = NewId();
+        Run("INSERT INTO PItem (ItemId, Item, DivisionId, Division) VALUES (@Id, @Id, @Id, @Name)", ("@Id", item), ("@Name", "Div126 " + tag));
+        Run("INSERT INTO Sales (DistributorId, CustomerCode, ItemId, SaleQuantity) VALUES (@Id, @Code, @Item, 3), (@Id, @Code, @Item, 4)", ("@Id", dist), ("@Code", code), ("@Item", item));
+        using var browser = await UnknownParties(dist);
+        var page = await browser.Post("btnExportExcel", ("ddlClassification", "1"), ("ddlDistributor", dist), ("ddlBranch", ""));
+        Assert.Contains("Data exported successfully", page);
+        var template = await browser.Download(Regex.Match(page, "window.open\\('([^']+)'").Groups[1].Value);
+        var data = Part100aTests.Cells(template, "sheet1.xml");
+        var sheet = Part100aTests.Cells(template, "sheet2.xml");
+        var headings = Enumerable.Range(0, 60).Select(c => sheet.GetValueOrDefault(Column(c) + "1", "")).ToArray();
+        var row = Enumerable.Range(0, 60).Select(c => sheet.GetValueOrDefault(Column(c) + "2", "")).ToArray();
+        Assert.Equal("Shop126 " + tag, row[Array.IndexOf(headings, "PartyName")]);
+        Assert.Equal(code, row[Array.IndexOf(headings, "CustomerCode")]);
+        Assert.Equal(7, Convert.ToDouble(row[Array.IndexOf(headings, "Div126 " + tag)]));  // the party's sales of the division
+        // The zone is one of the drop-down's choices (names in column D of the Data sheet, their ids in C); the hidden
+        // InfraId column is the id that Excel's lookup finds for the chosen name.
+        var choice = data.First(c => c.Value == "Zone126 " + tag).Key;
+        Assert.Equal(zone, data["C" + choice.Substring(1)]);
+        row[Array.IndexOf(headings, "CustomerName")] = "New126 " + tag;
+        row[Array.IndexOf(headings, "Infra")] = "Zone126 " + tag;
+        row[Array.IndexOf(headings, "InfraId")] = zone;
+
+        page = await browser.PostFiles("btnvalidateExcel", ("FileUpload", "parties126.xlsx", Part100aTests.Workbook("UnknownPartyList", headings, row)));
+        Assert.Contains("One record is valid for importing out of 1 records", page);
+        page = await browser.Post("btnImport", ("ddlClassification", "1"), ("ddlDistributor", dist), ("ddlBranch", ""));
+        Assert.Contains("Data imported successfully", page);
+        var customer = Convert.ToString(Run("SELECT TargetId FROM CustomerLink WHERE DistributorId = @Id AND Code = @Code", ("@Id", dist), ("@Code", code)));
+        Assert.NotEqual(unknown, customer);
+        Assert.Equal("New126 " + tag, Run("SELECT Party FROM PCustomer WHERE CustomerId = @Id AND OctroiZoneId = @Zone AND OctroiZoneAlias = @Name", ("@Id", customer), ("@Zone", zone), ("@Name", "Zone126 " + tag)));
+        Assert.Equal("New126 " + tag, Run("SELECT u.Name FROM UserMaster u, CustomerMaster c WHERE u.Id = c.UserId AND c.Id = @Id AND c.DefaultDistributorId = @Dist", ("@Id", customer), ("@Dist", dist)));
+        Assert.Equal(zone, Run("SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @Id AND GroupId = 'OCTROIZONE'", ("@Id", customer)));
+    }
+
+    [Fact]
+    public async Task UnknownPartyListExcelFindsNothingToExportForADistributorWithoutUnknownParties()
+    {
+        string tag = NewId().TrimStart('0'), dist = Distributor("Dist126 " + tag);
+        using var browser = await UnknownParties(dist);
+        var page = await browser.Post("btnExportExcel", ("ddlClassification", "1"), ("ddlDistributor", dist), ("ddlBranch", ""));
+        Assert.Contains("Data not found", page);
     }
 }

@@ -14,7 +14,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Drawing;
 using Excel = Microsoft.Office.Interop.Excel;
-using System.Data.OleDb;
+using OleDbExcel; // the OLE DB Excel providers' stand-in (stubs/OleDbExcel): Mono's System.Data.OleDb is not implemented
 public partial class UnknownPartyListExcel : System.Web.UI.Page
 {
     GenClass dmGen = new GenClass();

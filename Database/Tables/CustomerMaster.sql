@@ -1,4 +1,11 @@
 CREATE TABLE CustomerMaster (
     Id varchar(15) NOT NULL PRIMARY KEY,
-    UserId varchar(15) NULL
+    UserId varchar(15) NULL,
+    -- 126's UnknownPartyListExcel makes a customer of an unknown party: its licence, transfer and consignment flags,
+    -- the distributor it came from and when it was made.
+    LICENCENO varchar(50) NULL,
+    Transfer bit NULL,
+    OnConsignmentSale bit NULL,
+    DefaultDistributorId varchar(15) NULL,
+    CreationDate datetime NULL
 )

@@ -44,5 +44,9 @@ CREATE TABLE PCustomer (
     PAN varchar(10) NULL,
     -- 126's DuplicateCustomerMapping marks a duplicate customer inactive: its fax names the code that replaces it.
     Fax varchar(50) NULL,
-    LASTEDITDATE datetime NULL
+    LASTEDITDATE datetime NULL,
+    -- 126's UnknownPartyListExcel: the consignment flag, the licence type's alias and the octroi zone's alias.
+    OnConsignmentSale bit NULL,
+    LICENCETYPEALIAS varchar(50) NULL,
+    OctroiZoneAlias varchar(100) NULL
 )

@@ -340,7 +340,8 @@ namespace Microsoft.Office.Interop.Excel
         public Interior Interior => new Interior(this);
         public Borders Borders => new Borders(this);
         public Validation Validation => new Validation(this);
-        public object Formula { set { X.Formula = ((string)value).TrimStart('='); } }
+        // Text starting with = is a formula; other text is the cell's value, as Excel takes it.
+        public object Formula { set { if (((string)value).StartsWith("=")) X.Formula = ((string)value).Substring(1); else Value2 = value; } }
         public object WrapText { set { X.Style.WrapText = Convert.ToBoolean(value); } }
 
         public object ColumnWidth

@@ -7,8 +7,8 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 126: Distributor Allocation (Linking, 3260), Duplicate Customer Mapping (Imports, 3261), New Dispatch
-// (Transactions, 3262), and the post-process sequence popup (StatementeSequence) that 063's Template Post Process
-// Executables opens.
+// (Transactions, 3262), Unknown Party List (Imports, 3263), and the post-process sequence popup (StatementeSequence)
+// that 063's Template Post Process Executables opens.
 public class Part126Tests
 {
     const string Admin = "000000000000001";

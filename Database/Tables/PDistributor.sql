@@ -26,5 +26,7 @@ CREATE TABLE PDistributor (
     -- The distributor's unknown customer, that an unlinked customer of its is linked to (079's NewLink Delete).
     UnkCustomerId varchar(15) NULL,
     -- The date of the distributor's latest invoice (116's OnlineEntry moves it on).
-    LastInvoiceDate datetime NULL
+    LastInvoiceDate datetime NULL,
+    -- The distributor's short name (126's DistributorAllocation lists the distributors by it).
+    DistributorAlias varchar(200) NULL
 )

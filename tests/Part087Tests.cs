@@ -4,8 +4,8 @@ using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 087: Asset Details (Masters, in add mode; the asset type's classifications are filled in 069's AssetConfiguration
-// popup), Sales Additional Details Update (Transactions, the popup of 113's SalesAdditionalDetailsUpdate, which is not
-// in yet) and Selraren Order Booked (Reports). No built page makes asset lookups, vouchers or salesmen's orders, so the
+// popup), Sales Additional Details Update (the popup that 113's SalesAdditionalDetailsUpdate, Transactions, opens from
+// each voucher) and Selraren Order Booked (Reports). No built page makes asset lookups, vouchers or salesmen's orders, so the
 // tests write theirs to the database stand-in.
 public class Part087Tests
 {
@@ -63,7 +63,7 @@ public class Part087Tests
         string distributor = NewId(), item = NewId(), voucher = "087V" + NewId().Substring(8);
         Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, ItemCode, SaleQuantity) VALUES (@p0, @p1, '2026-01-05', @p2, '087IC', 7);" +
             "INSERT INTO ItemLink (DistributorId, TargetId, Code, Name) VALUES (@p0, @p2, '087IC', '087 Item')", distributor, voucher, item);
-        using var browser = await FromTheMenu("45.000", "1871.000", "SalesAdditionalDetailsUpdatePopup.aspx");
+        using var browser = await FromTheMenu("45.000", "1871.000", "SalesAdditionalDetailsUpdate.aspx");
         var page = await browser.Open($"SalesAdditionalDetailsUpdatePopup.aspx?ID={voucher}&DistributorId={distributor}&CustomerId=&SurgeonId=&Remark=087");
         Assert.Matches("05/Jan/2026</td><td>087IC</td><td>087 Item</td><td>7", page);
         page = await browser.Post("btnUpdate", ("txtRemark", "087 remark"), ("ddlSalesRepName", "Select Sales Representative"));

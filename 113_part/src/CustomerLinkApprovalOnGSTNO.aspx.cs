@@ -113,10 +113,9 @@ public partial class CustomerLinkApprovalOnGSTNO : System.Web.UI.Page
             {
                 if (LinkFilter == string.Empty || LinkFilter == "STATE")
                 {
-                    // In STATE mode the filter column is the level name itself, while
-                    // FillDistributor filters on the level name plus "ID"; both compare against
-                    // the ID value chosen in ddlState.
-                    strQuery = strQuery + " and pdistributor." + state + " = '" + ddlState.SelectedValue.Replace("'", "''") + "' ";
+                    // In STATE mode the filter column is the level name plus "ID", as in
+                    // FillDistributor: it compares against the ID value chosen in ddlState.
+                    strQuery = strQuery + " and pdistributor." + state + "ID = '" + ddlState.SelectedValue.Replace("'", "''") + "' ";
                 }
                 else
                 {

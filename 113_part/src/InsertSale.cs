@@ -32,7 +32,7 @@ public partial class InsertSale : System.Web.UI.Page
             Id = SqlName(DB) + ".BrandId";
             try
             {
-                query = "select " + Month + "," + Quantity + " from " + SqlName(DB) + " where " + SqlName(DB) + ".BrandId='" + SqlQuote(BrandId) + "' and " + SqlName(DB) + "." + SqlName(Field) + "='" + SqlQuote(VendorId) + "' and Year(Date)='" + SqlQuote(Year) + "'";
+                query = "select " + Month + "," + Quantity + " from " + SqlName(DB) + " where " + SqlName(DB) + ".BrandId='" + SqlQuote(BrandId) + "' and " + SqlName(DB) + "." + SqlName(Field) + "='" + SqlQuote(VendorId) + "' and Year='" + SqlQuote(Year) + "'";
                 rdr = target.GetTarget(connectionString, query);
                 Session["ErrorPosition"] = "After getting data in OdbcDataReader";
                 while (rdr.Read())

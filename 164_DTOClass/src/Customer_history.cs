@@ -664,6 +664,82 @@ public class Customer_history : System.Web.Services.WebService
         return items.ToArray();
     }
 
+    // MonthlyJourneyPlan's route search (113, 094, 264; its Route option): the routes of the active retailers of the
+    // executive that contextKey names whose route name holds the text, the route's id as the value, which Add reads to
+    // list that route's retailers.
+    [WebMethod(EnableSession = true)]
+    public string[] GetRouteName(string prefixText, string contextKey)
+    {
+        string strCon = ConfigurationSettings.AppSettings["SqlConnectionString"];
+        List<string> items = new List<string>();
+        SqlConnection sqlConn = new SqlConnection(strCon.Trim());
+        try
+        {
+            sqlConn.Open();
+            string strSql = "SELECT DISTINCT RouteName as Name, RouteId as Id FROM PCustomer where IsActive = 1 and RouteId <> '' "
+                + "and CustomerId in (select CustomerId from fnGetCustomersOfUser(@ContextKey)) and RouteName like @prefixText ORDER BY RouteName";
+            SqlCommand sqlCmd = new SqlCommand(strSql, sqlConn);
+            sqlCmd.Parameters.Add("@prefixText", SqlDbType.VarChar, 50).Value = "%" + prefixText.Trim() + "%";
+            sqlCmd.Parameters.Add("@ContextKey", SqlDbType.VarChar).Value = contextKey ?? string.Empty;
+            SqlDataReader dataReader = sqlCmd.ExecuteReader();
+            while (dataReader.Read())
+            {
+                items.Add(AutoCompleteItem(Convert.ToString(dataReader["Name"]), Convert.ToString(dataReader["Id"])));
+            }
+            if (items.Count == 0)
+            {
+                items.Add(AutoCompleteItem("---no data found---", "0"));
+            }
+        }
+        catch (Exception ex)
+        {
+            exp.WriteToLog("Customer_history.cs :GetRouteName Operation ", ex.ToString());
+        }
+        finally
+        {
+            if (sqlConn.State == System.Data.ConnectionState.Open)
+                sqlConn.Close();
+        }
+        return items.ToArray();
+    }
+
+    // JALTELIOPortalAuditLogDetails' user search (113): the users below the login (Session UserId) whose login or name
+    // begins with the text (prJALTELIOGetUserFilters, the portal's user search), the user's id as the value.
+    [WebMethod(EnableSession = true)]
+    public string[] GetUserName(string prefixText, string contextKey)
+    {
+        string strCon = ConfigurationSettings.AppSettings["SqlConnectionString"];
+        List<string> items = new List<string>();
+        SqlConnection sqlConn = new SqlConnection(strCon.Trim());
+        try
+        {
+            sqlConn.Open();
+            SqlCommand sqlCmd = new SqlCommand("prJALTELIOGetUserFilters", sqlConn);
+            sqlCmd.CommandType = CommandType.StoredProcedure;
+            sqlCmd.Parameters.Add("@Prefix", SqlDbType.VarChar, 100).Value = prefixText.Trim();
+            sqlCmd.Parameters.Add("@UserId", SqlDbType.VarChar).Value = (string)Session["UserId"] ?? string.Empty;
+            SqlDataReader dataReader = sqlCmd.ExecuteReader();
+            while (dataReader.Read())
+            {
+                items.Add(AutoCompleteItem(Convert.ToString(dataReader["Name"]), Convert.ToString(dataReader["Id"])));
+            }
+            if (items.Count == 0)
+            {
+                items.Add(AutoCompleteItem("---no data found---", "0"));
+            }
+        }
+        catch (Exception ex)
+        {
+            exp.WriteToLog("Customer_history.cs :GetUserName Operation ", ex.ToString());
+        }
+        finally
+        {
+            if (sqlConn.State == System.Data.ConnectionState.Open)
+                sqlConn.Close();
+        }
+        return items.ToArray();
+    }
+
     [WebMethod(EnableSession = true)]
     public string[] GetDistributorName(string prefixText)
     {

@@ -196,7 +196,7 @@ using System.Web.SessionState;
                 selCommand += "isnull(distributorprimaryTarget.SaleQuantity,0),distributorPrimaryTarget.Year,distributorPrimaryTarget.month " ;
                 selCommand += "from subgroupmaster,distributorPrimarytarget where ";
                 selCommand +="subgroupmaster.GroupId='BRAND' and distributorprimarytarget.brandid=subgroupmaster.id  and  distributorId='" + safeDistId;
-                selCommand +="' and year(distributorprimarytarget.date)='" + safeYear + "'";
+                selCommand +="' and distributorprimarytarget.Year='" + safeYear + "'";
                 selCommand +=" union select Name,Id,'' as DistId,0 as Quantity ,'' as Year,0 as Month from subgroupmaster where groupid='Brand' and id Not in ";
                 selCommand +="(select BrandId from distributorprimaryTarget where distributorId='" + safeDistId + "' and Year='" + safeYear + "') group by subgroupmaster.id,subgroupmaster.Name";
 
@@ -329,7 +329,7 @@ using System.Web.SessionState;
                 selCommand += "isnull(distributorprimaryTarget.SaleQuantity,0),distributorPrimaryTarget.Year,distributorPrimaryTarget.month " ;
                 selCommand += "from subgroupmaster,distributorPrimarytarget where ";
                 selCommand +="subgroupmaster.GroupId='BRAND' and distributorprimarytarget.brandid=subgroupmaster.id  and  distributorId='" + safeDistId;
-                selCommand +="' and year(distributorprimarytarget.date)='" + safeYear + "'";
+                selCommand +="' and distributorprimarytarget.Year='" + safeYear + "'";
 
                 selCommand +=" union select Name,Id,'' as DistId,0 as Quantity ,'' as Year,0 as Month from subgroupmaster where groupid='Brand' and id Not in ";
                 selCommand +="(select BrandId from distributorprimaryTarget where distributorId='" + safeDistId + "' and Year='" + safeYear + "') group by subgroupmaster.id,subgroupmaster.Name";

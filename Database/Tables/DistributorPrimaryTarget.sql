@@ -6,5 +6,9 @@ CREATE TABLE DistributorPrimaryTarget (
     BrandId varchar(15) NOT NULL,
     Year varchar(9) NOT NULL,
     Month int NOT NULL,
-    Quantity numeric(18,3) NULL
+    Quantity numeric(18,3) NULL,
+    -- The primary sale of the month that 113's InsertSale (opened from 188's PrimarySale) enters, and the month's date it
+    -- gives it (the TARGETDAY setting's day, or the month's last).
+    SaleQuantity numeric(18,3) NULL,
+    Date datetime NULL
 )

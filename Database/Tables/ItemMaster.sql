@@ -3,5 +3,7 @@ CREATE TABLE ItemMaster (
     -- ItemSequence lists every item as 'Name (DisplayOrder)', 0 for an item not yet placed.
     Name varchar(200) NULL DEFAULT '',
     DisplayOrder int NULL DEFAULT 0,
-    Alias varchar(200) NULL
+    Alias varchar(200) NULL,
+    -- Whether the TSMs' outlet survey asks about the item ('1'; 113's Dashboard Summary lists its sizes).
+    TSMRelevance bit NULL
 )

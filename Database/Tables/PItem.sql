@@ -40,5 +40,7 @@ CREATE TABLE PItem (
     ItemSequence varchar(250) NULL,
     ItemAliasSequence varchar(250) NULL,
     -- The weight of one unit (packet) in kilograms: DepotStockReport's QTY (KGS.).
-    UnitWeight numeric(18,3) NULL
+    UnitWeight numeric(18,3) NULL,
+    -- Whether the TSMs' outlet survey asks about the item ('1'; 113's Dashboard Summary lists its brands).
+    TSMRelevance bit NULL
 )

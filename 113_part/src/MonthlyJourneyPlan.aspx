@@ -7,6 +7,8 @@
         function openModal() { document.getElementById('myModal').style.display = 'block'; }
         function closeModal() { document.getElementById('myModal').style.display = 'none'; }
         function openModal1() { document.getElementById('myModal1').style.display = 'block'; }
+        // The route search reads the chosen route's id (addButton_Click lists that route's retailers).
+        function searchItemSelected(sender, e) { document.getElementById('hdfid').value = e.get_value(); }
     </script>
 </head>
 <body>
@@ -23,13 +25,21 @@
         <asp:Calendar ID="Calendar1" runat="server" OnSelectionChanged="Calendar1_SelectionChanged" OnDayRender="Calendar1_DayRender" />
         <div id="myModal" style="display:none">
             <asp:Label ID="myModalLabel" runat="server" />
-            <asp:TextBox ID="txtSearch" runat="server" />
-            <asp:AutoCompleteExtender ID="aceCname" runat="server" TargetControlID="txtSearch" ServicePath="Customer_history.asmx" ServiceMethod="GetDistAndCustName" UseContextKey="true" MinimumPrefixLength="3" />
-            <asp:TextBoxWatermarkExtender ID="TextBoxWatermarkExtender1" runat="server" TargetControlID="txtSearch" WatermarkText="Distributor / Retailer" />
-            <asp:HiddenField ID="hdfid" runat="server" />
-            <asp:Button ID="btnAdd" runat="server" Text="Add" OnClick="addButton_Click" />
-            <asp:ListBox ID="lstDist" runat="server" SelectionMode="Multiple" />
-            <asp:Button ID="btnRemove" runat="server" Text="Remove" OnClick="removeButton_Click" />
+            <asp:UpdatePanel ID="UplSearch" runat="server">
+                <ContentTemplate>
+                    <asp:RadioButtonList ID="rblResult" runat="server" RepeatDirection="Horizontal" AutoPostBack="true" OnSelectedIndexChanged="RadioButtonChanged">
+                        <asp:ListItem Value="0" Text="Distributor / Retailer" Selected="True" />
+                        <asp:ListItem Value="1" Text="Route" />
+                    </asp:RadioButtonList>
+                    <asp:TextBox ID="txtSearch" runat="server" />
+                    <asp:AutoCompleteExtender ID="aceCname" runat="server" TargetControlID="txtSearch" ServicePath="Customer_history.asmx" ServiceMethod="GetDistAndCustName" UseContextKey="true" MinimumPrefixLength="3" OnClientItemSelected="searchItemSelected" />
+                    <asp:TextBoxWatermarkExtender ID="TextBoxWatermarkExtender1" runat="server" TargetControlID="txtSearch" WatermarkText="Distributor / Retailer" />
+                    <asp:HiddenField ID="hdfid" runat="server" />
+                    <asp:Button ID="btnAdd" runat="server" Text="Add" OnClick="addButton_Click" />
+                    <asp:ListBox ID="lstDist" runat="server" SelectionMode="Multiple" />
+                    <asp:Button ID="btnRemove" runat="server" Text="Remove" OnClick="removeButton_Click" />
+                </ContentTemplate>
+            </asp:UpdatePanel>
             <asp:UpdatePanel ID="UplRowCol" runat="server">
                 <ContentTemplate>
                     <asp:ListBox ID="lstOtherFields" runat="server" SelectionMode="Multiple" />

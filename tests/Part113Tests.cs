@@ -6,7 +6,7 @@ using Xunit;
 // Part 113: Customer Link Approval On GST No (Linking, 3130), Dashboard Summary (Dashboards, 3131), JALTELIO Portal
 // Audit Log Details (Administration, 3132), Scheme Report (Reports, 3133), Sales Additional Details Update
 // (Transactions, 1871; its rows open 087's popup), 188's Primary Sale (Transactions, 3134) and its InsertSale popup,
-// and the Monthly Journey Plan's route search (Transactions, 1903).
+// and the Monthly Journey Plan's route search (Transactions, 1903). Part 114: Manual Stock Sales Excel (Imports, 3135).
 // No built page writes the surveys, sales, schemes or portal log these read, so the tests write them.
 public class Part113Tests
 {
@@ -300,5 +300,30 @@ public class Part113Tests
         await browser.Post("btnSave", ("rblResult", "1"));
         Assert.Equal(2, Sql("SELECT COUNT(*) FROM MJPMasterDetails d INNER JOIN MJPMaster m ON m.ID = d.MJPMasterID WHERE m.ExecutiveID = @p0 AND d.PlannedDate = @p1 AND d.EntityType = '2' AND d.EntityTypeID IN (@p2, @p3)",
             executive, day, bar.TrimStart('0'), pub.TrimStart('0')));
+    }
+
+    [Fact]
+    public async Task ManualStockSalesExcelGivesTheDistributorsSheetOfTheMonth()
+    {
+        string tag = Tag(), dist = Distributor("113 Stockist " + tag), item = Id15();
+        Sql("INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, InsertDate) VALUES (@p0, 'T1', @p1, @p2, '2026-03-02');" +
+            " INSERT INTO ManualStockAndSales (DistributorId, ItemId, OpeningStock) VALUES (@p0, @p2, 7);" +
+            " INSERT INTO Purchases (DistributorId, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, '2026-03-04', @p2, 30), (@p0, '2026-03-20', @p2, 6)",
+            dist, "114 Tea " + tag, item);
+        using var browser = await Screen("30.000", "3135.000", "ManualStockSalesExcel.aspx");
+        Assert.Contains($"<option value=\"{dist}\">113 Stockist {tag}</option>", browser.Html);
+        var sheet = Browser.SheetText(await browser.PostForFile("btnCreateExcel", ("ddlStockSales", dist), ("txtFromDate", "01-Mar-2026"), ("txtToDate", "31-Mar-2026")));
+        foreach (var text in new[] { "113 Stockist " + tag, "Opening Stock", "Purchases", "Sales", "114 Tea " + tag })
+            Assert.Contains(text, sheet);
+        // The item's row (its cells' texts in order): its name, opening stock and the month's purchases (30 + 6).
+        Assert.Matches($"<t>114 Tea {tag}</t></si><si><t>7</t></si><si><t>36(\\.0+)?</t>", sheet);
+    }
+
+    [Fact]
+    public async Task ManualStockSalesExcelAsksForADistributor()
+    {
+        using var browser = await Screen("30.000", "3135.000", "ManualStockSalesExcel.aspx");
+        var page = await browser.Post("btnCreateExcel", ("ddlStockSales", "--Select--"));
+        Assert.Contains("Select Distributor", page);
     }
 }

@@ -12,6 +12,7 @@ using System.IO;
 using System.Web.SessionState;
 using System.Diagnostics;
 using System.Reflection;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class ManualStockSalesExcel : System.Web.UI.Page
 {
@@ -265,6 +266,7 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                             strCmd += rdr["Source"].ToString() + ".InsertDate between ? AND ? order by ";
                             strCmd += rdr["Source"].ToString() + ".Name";
                         }
+                        rdr.Close();
 
                         
                         // Item rows start at row 4, below the heading row 3.
@@ -291,6 +293,7 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                             count++;
                             j++;
                         }
+                        rdr.Close();
                         
                         for (i = 0; i < finalCount; i++)
                         {
@@ -338,6 +341,7 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                                 rng.Validation.ErrorTitle = "Numeric Validation";
                                 rng.Validation.ErrorMessage = "Enter Numeric Values";
                                 rng.Validation.ShowError = true;
+                                rdr.Close();
                                 j++;
                                 loop++;
                             }
@@ -377,6 +381,7 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                                     rng.Value2 = rdr["sum"].ToString();
                                     j++;
                                 }
+                                rdr.Close();
                                 loop++;
                             }
                         }
@@ -870,6 +875,7 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                                 rng.Value2 = rdr["BottlePerCase"].ToString();
                                 j++;
                             }
+                            rdr.Close();
                             loop = loop + 1;
                         }
                         j = 4;

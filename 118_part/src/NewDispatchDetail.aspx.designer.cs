@@ -1,0 +1,12 @@
+public partial class NewDispatchDetail
+{
+    protected global::System.Web.UI.HtmlControls.HtmlForm Form1;
+    protected global::System.Web.UI.WebControls.TextBox txtDate;
+    protected global::System.Web.UI.WebControls.TextBox txtRemark;
+    protected global::System.Web.UI.WebControls.DropDownList ddlItem;
+    protected global::System.Web.UI.WebControls.TextBox txtCases;
+    protected global::System.Web.UI.WebControls.Button btnAdd;
+    protected global::System.Web.UI.WebControls.GridView gvDetail;
+    protected global::System.Web.UI.WebControls.Button btnSave;
+    protected global::System.Web.UI.WebControls.Label lblMessage;
+}

@@ -77,20 +77,22 @@ public class Part118Tests
     }
 
     [Fact]
-    public async Task AnItemLeftBlankIsNotDispatched()
+    public async Task AnItemAddedToTheDispatchIsSavedWithTheOrdersCases()
     {
-        string tag = NewId().TrimStart('0'), first = Item("First118 " + tag), second = Item("Second118 " + tag);
-        var (distillery, _, placed) = Order(tag, first, second);
+        string tag = NewId().TrimStart('0'), item = Item("Item118 " + tag), added = NewId();
+        Run("INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@Id, @Name, '750ML')", ("@Id", added), ("@Name", "Added118 " + tag));
+        var (distillery, _, placed) = Order(tag, item);
         var (browser, page) = await OpenDispatch(distillery, placed);
         using var b = browser;
-        // Each item's dispatch box, by the item's name in its row.
-        string BoxOf(string name) => Regex.Match(page, $"<td>{name}</td><td>[^<]*</td><td><input type=\"text\" name=\"([^\"]+)\"").Groups[1].Value;
-        string firstBox = BoxOf("First118 " + tag), secondBox = BoxOf("Second118 " + tag);
-        Assert.NotEqual(firstBox, secondBox);
-        page = await browser.Post("btnSave", ("txtRemark", "Blank118" + tag), (firstBox, " "), (secondBox, "3"));
+        Assert.Contains($"<option value=\"{added}\">Added118 {tag}-750ML</option>", page);
+        // The cases typed for the order's item stay in its box when an item is added.
+        page = await browser.Post("btnAdd", ("gvDetail$ctl02$txtPlacedCase", "2"), ("ddlItem", added), ("txtCases", "3"));
+        Assert.Matches($"<td>Item118 {tag}</td><td>6.00</td><td><input [^>]*value=\"2\"", page);
+        Assert.Matches($"<td>Added118 {tag}-750ML</td><td>0</td><td><input [^>]*value=\"3\"", page);
+        page = await browser.Post("btnSave", ("txtRemark", "Add118" + tag));
         Assert.Contains("Saved Successfully", page);
-        var dispatch = (string)Run("SELECT Id FROM DispatchMaster WHERE Remarks = @R", ("@R", "Blank118" + tag));
-        Assert.Equal(1, Run("SELECT COUNT(*) FROM DispatchDetails WHERE OrderId = @Id", ("@Id", dispatch)));
-        Assert.Equal(3m, Convert.ToDecimal(Run("SELECT Qty FROM DispatchDetails WHERE OrderId = @Id AND ItemId = @Item", ("@Id", dispatch), ("@Item", second))));
+        var dispatch = (string)Run("SELECT Id FROM DispatchMaster WHERE Remarks = @R", ("@R", "Add118" + tag));
+        Assert.Equal(2m, Convert.ToDecimal(Run("SELECT Qty FROM DispatchDetails WHERE OrderId = @Id AND ItemId = @Item", ("@Id", dispatch), ("@Item", item))));
+        Assert.Equal(3m, Convert.ToDecimal(Run("SELECT Qty FROM DispatchDetails WHERE OrderId = @Id AND ItemId = @Item", ("@Id", dispatch), ("@Item", added))));
     }
 }

@@ -3,7 +3,8 @@
 -- and @ToDate, and the closing stock, in the items' own units; then the grand total row (Dealer
 -- 'ZZZZZ:GRANDTOTAL'). Id lists come comma-separated (quoted or not): franchises (@DivisionId, the items'
 -- divisions), regions, dealers, product categories and sub categories; an empty list leaves its level open.
--- @UOMId: callers send '' or '0' (the item's unit).
+-- @UOMId: callers send '' or '0' (the item's unit). @SaleDistDiv (the user's dealer/division pairs, which LSReports
+-- sends, as to the portal's other reports) is not read.
 CREATE PROCEDURE prJALTELIOTransactionBankSnS
     @UserId varchar(15),
     @FromDate datetime = NULL,
@@ -13,7 +14,8 @@ CREATE PROCEDURE prJALTELIOTransactionBankSnS
     @DistributorId varchar(max) = NULL,
     @MajorId varchar(max) = NULL,
     @MinorId varchar(max) = NULL,
-    @UOMId varchar(15) = NULL
+    @UOMId varchar(15) = NULL,
+    @SaleDistDiv varchar(max) = NULL
 AS
 BEGIN
     SET NOCOUNT ON

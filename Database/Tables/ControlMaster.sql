@@ -8,5 +8,8 @@ CREATE TABLE ControlMaster (
     Main_Menu_Id int NULL,
     Alias varchar(200) NULL,
     MenuDescription varchar(500) NULL,
-    MenuImage varchar(200) NULL
+    MenuImage varchar(200) NULL,
+    -- 1: SubMenu opens page4.aspx in the screen's place while an import runs (settings IMPORTINGPROCESS '1');
+    -- empty counts as 1.
+    IsBlockAccessForImporting bit NULL
 )

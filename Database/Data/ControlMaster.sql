@@ -473,3 +473,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3172.000, 'OutletType - ExportToText', 0, NULL, '10.3170.02', '', NULL, 'OutletType - ExportToText', '', '')
 -- ProClaimz Reports (Reports, 3173): 189's Proclaimz_Reports, built with part 117 (117's copy of it stays out).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3173.000, 'ProClaimz Reports', 0, 'Proclaimz_Reports.aspx', '35.3173.00', '227,162,26', 35, 'ProClaimz Reports', 'Sign in to the claims service and open its reports', '')
+-- Route Map View (Reports, 3300): 130's pridaTia.RouteMapView, a salesman's calls of a day on the map.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3300.000, 'Route Map View', 0, 'RouteMapView.aspx', '35.3300.00', '227,162,26', 35, 'Route Map View', 'A salesman''s calls of a day on the map', '')

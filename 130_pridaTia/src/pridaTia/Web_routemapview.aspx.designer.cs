@@ -28,7 +28,7 @@ namespace pridaTia {
         /// Auto-generated field.
         /// To modify move field declaration from designer file to code-behind file.
         /// </remarks>
-        protected global::pridaTia.UserControl_RedirectToLogin ucId;
+        protected global::UserControl_RedirectToLogin ucId;
         
         /// <summary>
         /// Scriptmanager2 control.

@@ -495,3 +495,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3240.000, 'LS Reports', 0, 'lsreports.aspx', '35.3240.00', '227,162,26', 35, 'LS Reports', 'Retailing, stock and sales, heat map and DSR vs dealer purchase reports', '')
 -- Omron Stock Sales Dashboard (Dashboards, 3241): part 125.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3241.000, 'Omron Stock Sales Dashboard', 0, 'OmronStockSalesDashboard.aspx', '40.3241.00', '218,83,44', 40, 'Omron Stock Sales', 'A city''s distributors'' stock and sales of a month, by value and by item', '')
+-- Route Map View (Reports, 3300): 130's pridaTia.RouteMapView, a salesman's calls of a day on the map.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3300.000, 'Route Map View', 0, 'RouteMapView.aspx', '35.3300.00', '227,162,26', 35, 'Route Map View', 'A salesman''s calls of a day on the map', '')

@@ -21,7 +21,7 @@
                 <asp:BoundColumn DataField="ID" Visible="false" />
                 <asp:BoundColumn DataField="distributorid" Visible="false" />
                 <asp:BoundColumn DataField="distributor" />
-                <asp:BoundColumn DataField="code" />
+                <asp:TemplateColumn><ItemTemplate><a href="#" onclick="window.open('<%# "ProductPromotionDetails.aspx?ID=" + HttpUtility.UrlEncode(Eval("code").ToString()) + "&Distributor=" + HttpUtility.UrlEncode(Eval("distributor").ToString()) %>','ProductPromotionDetails','width=900,height=600,scrollbars=yes');return false;"><%# Eval("code") %></a></ItemTemplate></asp:TemplateColumn>
                 <asp:BoundColumn DataField="name" />
                 <asp:BoundColumn DataField="fromdate" HeaderText="From Date" />
                 <asp:BoundColumn DataField="ToDate" HeaderText="To Date" />

@@ -307,14 +307,13 @@ public partial class ProductPromotionDetails : System.Web.UI.Page
                 dtPromotionDetails = (DataTable)Session["dtPromotionDetails"];
                 query = "select MAX(ID) from PromotionMaster";
                 // The same value is used as the new master ID and as PromotionId on every detail
-                // row. The parameters below are typed TinyInt, so the ID has to fit that type's
-                // range.
+                // row.
                 MaxId = genObj.GetIntID(ConfigurationSettings.AppSettings["ConnectionString"], query, false);
                 DBConnection.Open();
                 DBCommand.Connection = DBConnection;
                 AccTrans = DBConnection.BeginTransaction();
                 query = "Insert into PromotionMaster(ID,DistributorId,DistProductCode,FromDate,ToDate,IsDistributorPromotion) values(?,?,?,?,?,?)";
-                DBCommand.Parameters.Add(new OdbcParameter("ID", OdbcType.TinyInt)).Value = MaxId;
+                DBCommand.Parameters.Add(new OdbcParameter("ID", OdbcType.Int)).Value = MaxId;
                 DBCommand.Parameters.Add(new OdbcParameter("DistributorId", OdbcType.VarChar)).Value = distributorId;
                 DBCommand.Parameters.Add(new OdbcParameter("DistProductCode", OdbcType.VarChar)).Value = code;
                 // The date text is handed to the ODBC driver to convert as a DateTime parameter.
@@ -335,7 +334,7 @@ public partial class ProductPromotionDetails : System.Web.UI.Page
                     DBCommand.Connection = DBConnection;
                     AccTrans = DBConnection.BeginTransaction();
                     query = "Insert into promotiondetails(PromotionId,TargetID,Ratio,ReverseFromSale,AddtoSales,ReverseFromPurchase,AddtoPurchase,ReverseFromAdjustment,AddtoAdjustment) values(?,?,?,?,?,?,?,?,?)";
-                    DBCommand.Parameters.Add(new OdbcParameter("PromotionId", OdbcType.TinyInt)).Value = MaxId;
+                    DBCommand.Parameters.Add(new OdbcParameter("PromotionId", OdbcType.Int)).Value = MaxId;
                     DBCommand.Parameters.Add(new OdbcParameter("TargetID", OdbcType.VarChar)).Value = dtPromotionDetails.Rows[i]["TargetID"].ToString();
                     // Values are passed as strings, such as "True" and "2.5". The driver converts
                     // them to Bit and Decimal.
@@ -386,7 +385,7 @@ public partial class ProductPromotionDetails : System.Web.UI.Page
                 query = "update PromotionMaster set FromDate = ?,ToDate =? where ID = ?";
                 DBCommand.Parameters.Add(new OdbcParameter("FromDate", OdbcType.DateTime)).Value = txtFromDt.Text;
                 DBCommand.Parameters.Add(new OdbcParameter("ToDate", OdbcType.DateTime)).Value = txtToDt.Text;
-                DBCommand.Parameters.Add(new OdbcParameter("ID", OdbcType.TinyInt)).Value = MaxId;
+                DBCommand.Parameters.Add(new OdbcParameter("ID", OdbcType.Int)).Value = MaxId;
                 DBCommand.Transaction = AccTrans;
                 DBCommand.CommandText = query;
                 DBCommand.CommandTimeout = 0;
@@ -404,7 +403,7 @@ public partial class ProductPromotionDetails : System.Web.UI.Page
                 // the current grid rows are inserted. Rows removed in the grid are therefore
                 // removed from the database.
                 query = "delete promotiondetails where PromotionId = ?";
-                DBCommand.Parameters.Add(new OdbcParameter("PromotionId", OdbcType.TinyInt)).Value = MaxId;
+                DBCommand.Parameters.Add(new OdbcParameter("PromotionId", OdbcType.Int)).Value = MaxId;
                 DBCommand.Transaction = AccTrans;
                 DBCommand.CommandText = query;
                 DBCommand.CommandTimeout = 0;
@@ -418,7 +417,7 @@ public partial class ProductPromotionDetails : System.Web.UI.Page
                     DBCommand.Connection = DBConnection;
                     AccTrans = DBConnection.BeginTransaction();
                     query = "Insert into promotiondetails(PromotionId,TargetID,Ratio,ReverseFromSale,AddtoSales,ReverseFromPurchase,AddtoPurchase,ReverseFromAdjustment,AddtoAdjustment) values(?,?,?,?,?,?,?,?,?)";
-                    DBCommand.Parameters.Add(new OdbcParameter("PromotionId", OdbcType.TinyInt)).Value = MaxId;
+                    DBCommand.Parameters.Add(new OdbcParameter("PromotionId", OdbcType.Int)).Value = MaxId;
                     DBCommand.Parameters.Add(new OdbcParameter("TargetID", OdbcType.VarChar)).Value = dtPromotionDetails.Rows[i]["TargetID"].ToString();
                     DBCommand.Parameters.Add(new OdbcParameter("Ratio", OdbcType.Decimal)).Value = dtPromotionDetails.Rows[i]["Ratio"].ToString();
                     DBCommand.Parameters.Add(new OdbcParameter("ReverseFromSale", OdbcType.Bit)).Value = dtPromotionDetails.Rows[i]["ReverseFromSale"].ToString();

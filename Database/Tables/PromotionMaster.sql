@@ -5,5 +5,7 @@ CREATE TABLE PromotionMaster (
     DistributorId varchar(15) NULL,
     DistProductCode varchar(50) NULL,
     FromDate datetime NULL,
-    ToDate datetime NULL
+    ToDate datetime NULL,
+    -- ProductPromotionDetails: 0 for the promotions it saves.
+    IsDistributorPromotion bit NULL
 )

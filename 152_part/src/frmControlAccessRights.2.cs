@@ -384,7 +384,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
             grdTemplateMasterMenu.DataBind();
             List<Int32> lst = new List<Int32>();
             string strSelectCmd1 = "";
-            strSelectCmd1 = "Select ZylemtemplateMasterId From SelsalixTemplateMasterAccessRights Where UserId=? AND InsertedBy= ?";
+            strSelectCmd1 = "Select SelsalixTemplateMasterId From SelsalixTemplateMasterAccessRights Where UserId=? AND InsertedBy= ?";
             accessCmd = new System.Data.Odbc.OdbcCommand(strSelectCmd1, conn);
             accessCmd.Parameters.AddWithValue("?", cmbUser.SelectedValue.ToString().Trim());
             accessCmd.Parameters.AddWithValue("?", strLoginId ?? string.Empty);
@@ -392,7 +392,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
             int ZylemtemplateMasterId;
             while (accessDataReader.Read())
             {
-                ZylemtemplateMasterId = accessDataReader.GetInt32(accessDataReader.GetOrdinal("ZylemtemplateMasterId"));
+                ZylemtemplateMasterId = accessDataReader.GetInt32(accessDataReader.GetOrdinal("SelsalixTemplateMasterId"));
                 lst.Add(ZylemtemplateMasterId);
             }
 

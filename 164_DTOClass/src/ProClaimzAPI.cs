@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Collections.Generic;
 
 /// <summary>
 /// Client of the claims service whose base address the ProClaimzApiUrl setting gives: the pages
@@ -50,5 +51,23 @@ public class ProClaimzAPI
         {
             return reader.ReadToEnd();
         }
+    }
+
+    /// <summary>
+    /// A form of the claims service, as menu/GetMenuAccessRightDetails answers it: its controls (152's
+    /// ControlAccessRights reads the one whose ValueExpr is MenuId).
+    /// </summary>
+    public class ControlDetails
+    {
+        public List<ProclaimzDTO> Controls { get; set; }
+    }
+
+    /// <summary>
+    /// One control of such a form: the field it gives (ValueExpr) and its values (DefaultValues).
+    /// </summary>
+    public class ProclaimzDTO
+    {
+        public string ValueExpr { get; set; }
+        public Newtonsoft.Json.Linq.JArray DefaultValues { get; set; }
     }
 }

@@ -8,6 +8,9 @@
 //   { "UniqueKey": "…", "Type": 1 (invoice) or 2 (claim), "DistributorId": "…", "UploadedType": 1 (yet to be uploaded),
 //     2 (uploaded) or 3 (already uploaded), "VoucherNumber": "…", "VoucherDate": "…" (an invoice's), "Distributor": "…",
 //     "ClaimFromDate": "…" (a claim's), "Customerid": "…", "CustomerName": "…" }
+// Its own menus and roles, for the single-sign-on users that ControlAccessRights gives them to: menu/menus.json
+// ([ { "MenuId": 1, "MenuName": "…" } ]) and menu/roles.json ([ { "Id": 1, "Role Name": "…" } ]) in the data folder;
+// each single-sign-on user it keeps as sso/<its id>.json (the program's user id, ClientUserId, its RoleId and MenuIds).
 // Usage: dotnet proclaimz.dll [port]   (PROCLAIMZ_PORT, 8095; PROCLAIMZ_DATA, ./proclaimz-data)
 using System.Globalization;
 using System.Net;
@@ -58,6 +61,19 @@ Reply Answer(HttpListenerContext context)
         {
             using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
             body = PODs(JsonNode.Parse(reader.ReadToEnd()).AsObject());
+        }
+        else if (route == "menu/getsinglesignonuserdetails")
+            body = SingleSignOnUser(context.Request.QueryString["clientUserId"]);
+        else if (path.Length >= 3 && path[^3].Equals("menu", StringComparison.OrdinalIgnoreCase)
+                 && path[^2].Equals("GetMenuAccessRightDetails", StringComparison.OrdinalIgnoreCase))
+            body = MenuAccessRights(last);
+        else if (route == "role/searchrole" && context.Request.HttpMethod == "POST")
+            body = new JsonObject { ["Table"] = new JsonArray(), ["Table1"] = Load("roles.json") };
+        else if ((route == "menu/createsinglesignonuser" || route == "menu/addmenu" || route == "menu/updatemenu") && context.Request.HttpMethod == "POST")
+        {
+            using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
+            var ask = JsonNode.Parse(reader.ReadToEnd()).AsObject();
+            body = route == "menu/createsinglesignonuser" ? CreateSingleSignOnUser(ask) : GiveMenus(ask);
         }
         else { status = 404; body = new JsonObject { ["Message"] = "No route " + context.Request.Url.AbsolutePath }; }
     }
@@ -198,4 +214,55 @@ JsonArray SchemeImpact(JsonObject ask)
         return (JsonNode)new JsonObject { ["Scheme"] = g.Key, ["Beneficiaries"] = g.Count(), ["Target"] = Amount(target),
             ["Achievement"] = Amount(achieved), ["Achievement %"] = Amount(target == 0 ? 0 : achieved * 100 / target) };
     }).ToArray());
+}
+
+JsonArray Load(string name) =>
+    File.Exists(Path.Combine(data, "menu", name)) ? JsonNode.Parse(File.ReadAllText(Path.Combine(data, "menu", name))).AsArray() : new JsonArray();
+
+string SsoFolder() => Directory.CreateDirectory(Path.Combine(data, "sso")).FullName;
+
+IEnumerable<JsonObject> SsoUsers() => Directory.GetFiles(SsoFolder(), "*.json").Select(f => JsonNode.Parse(File.ReadAllText(f)).AsObject());
+
+static long Number(JsonNode node) => long.TryParse(Text(node), out var n) ? n : 0;
+
+// The single-sign-on user made for the program's user (UserId 0 and RoleId 0 when there is none).
+JsonObject SingleSignOnUser(string clientUserId)
+{
+    var user = SsoUsers().FirstOrDefault(u => Number(u["ClientUserId"]) == Number(clientUserId));
+    return new JsonObject { ["UserId"] = user == null ? 0 : Number(user["UserId"]), ["RoleId"] = user == null ? 0 : Number(user["RoleId"]) };
+}
+
+// Its menus, as a form whose MenuId control offers them, each marked IsSelected when the user has it.
+JsonObject MenuAccessRights(string userId)
+{
+    var file = Path.Combine(SsoFolder(), Number(userId) + ".json");
+    var given = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file))["MenuIds"].AsArray().Select(Number).ToList() : new List<long>();
+    var menus = new JsonArray(Load("menus.json").Select(m => (JsonNode)new JsonObject
+        { ["MenuId"] = Number(m["MenuId"]), ["MenuName"] = Text(m["MenuName"]), ["IsSelected"] = given.Contains(Number(m["MenuId"])) }).ToArray());
+    return new JsonObject { ["Controls"] = new JsonArray(new JsonObject
+    {
+        ["TableName"] = "Menu", ["LabelName"] = "Menu", ["DataType"] = "checkbox", ["DefaultValues"] = menus,
+        ["DisplayExpr"] = "MenuName", ["ValueExpr"] = "MenuId", ["DataValues"] = "", ["Validations"] = new JsonArray()
+    }) };
+}
+
+// Makes the program's user (its UserMaster row, UserId the program's id) a single-sign-on user with the role given.
+JsonObject CreateSingleSignOnUser(JsonObject ask)
+{
+    long id = SsoUsers().Select(u => Number(u["UserId"])).DefaultIfEmpty(0).Max() + 1;
+    var user = new JsonObject { ["UserId"] = id, ["ClientUserId"] = Number(ask["UserId"]), ["UserName"] = Text(ask["UserName"]),
+        ["RoleId"] = Number(ask["RoleId"]), ["MenuIds"] = new JsonArray() };
+    File.WriteAllText(Path.Combine(SsoFolder(), id + ".json"), user.ToJsonString());
+    return new JsonObject { ["UserId"] = id, ["RoleId"] = user["RoleId"].DeepClone() };
+}
+
+// Gives the single-sign-on user the menus named ("1,3"), in place of those it had.
+JsonObject GiveMenus(JsonObject ask)
+{
+    var file = Path.Combine(SsoFolder(), Number(ask["UserId"]) + ".json");
+    if (!File.Exists(file)) throw new FormatException("No user " + Text(ask["UserId"]));
+    var user = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+    user["MenuIds"] = new JsonArray(Text(ask["MenuId"]).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(m => (JsonNode)long.Parse(m.Trim())).ToArray());
+    File.WriteAllText(file, user.ToJsonString());
+    return new JsonObject { ["UserId"] = user["UserId"].DeepClone(), ["MenuId"] = Text(ask["MenuId"]) };
 }

@@ -174,9 +174,7 @@ namespace pridaTia
 
                     StringWriter stringWrite = new StringWriter();
                     HtmlTextWriter htmlWrite = new HtmlTextWriter(stringWrite);
-                    // Session["dsLog"] holds whatever the last import stored. After a full import
-                    // that is the batch table sent to the stored procedure, not the failed rows
-                    // shown in the grid.
+                    // Session["dsLog"] holds the failed rows of the last import, as shown in the grid.
                     dataToSend = exp.Export_Master_Excel(ConfigurationManager.AppSettings["CompName"], "Log", "", "", "", (DataSet)Session["dsLog"], true, true);
 
                     StreamWriter objStreamWriter1 = File.AppendText(physicalFileName);
@@ -427,7 +425,6 @@ namespace pridaTia
                         dr["ToDate"] = null;
                         dr["Remark"] = null;
                         dtItemLink = excel_datatable_Batch;
-                    }
                     //Inserting data into Selsalix tables
                     objSQLCmd.CommandType = CommandType.StoredProcedure;
                     if (!string.IsNullOrEmpty(islinkBulkUpdate) && bool.TryParse(islinkBulkUpdate, out isItemlinkBulkUpdate) && isItemlinkBulkUpdate == true)
@@ -472,20 +469,19 @@ namespace pridaTia
 
                     try
                     {
-                        // A failure in the procedure is shown in errLbl, but the code goes on: the
-                        // session data is replaced, prPostLinkSupplier runs, and the message still
-                        // reports success.
+                        // A failure in the procedure is shown in errLbl, but the code goes on:
+                        // prPostLinkSupplier runs, and the message still reports success.
                         dsAdp.Fill(dscompany);
                     }
                     catch (Exception ex)
                     {
                         errLbl.Text = ex.Message;
                     }
+                    } // the batch goes to the procedures only when SupplierLink_BulkUpdate is set
                     DataSet dsData = new DataSet();
                     // dtItemLink cannot belong to two DataSets. This works because in both paths
                     // it is either a fresh copy or the CSV table, and neither is in another set.
                     dsData.Tables.Add(dtItemLink);
-                    Session["dsLog"] = dsData;
 
                     Query = "EXEC prPostLinkSupplier ";
                     bool IsSQLExecuted = genObj.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], Query);

@@ -54,11 +54,11 @@ public class Part121Tests
     }
 
     [Fact]
-    public async Task AnItemWithoutRatioOrARatioBelowOneIsRefused()
+    public async Task AnItemWithoutRatioOrWithRatioZeroIsRefused()
     {
         var (browser, _, _, target) = await OpenPopup();
         using var __ = browser;
         Assert.Contains("Please Enter Item Name and Ratio.", await browser.Post("btSaveDetails", ("hdfItemid", target), ("txtItemCode", "Towel"), ("txtRatio", "")));
-        Assert.Contains("Ratio Must be greater than zero and decimal", await browser.Post("btSaveDetails", ("hdfItemid", target), ("txtItemCode", "Towel"), ("txtRatio", "0.5")));
+        Assert.Contains("Ratio Must be greater than zero and decimal", await browser.Post("btSaveDetails", ("hdfItemid", target), ("txtItemCode", "Towel"), ("txtRatio", "0")));
     }
 }

@@ -462,6 +462,7 @@ class Tr
             case QualifiedJoin j:
                 {
                     var a = Tab(j.FirstTableReference); var b = Tab(j.SecondTableReference);
+                    if (j.SecondTableReference is JoinTableReference) b = "(" + b + ")";  // a JOIN b JOIN c ON … ON …: SQLite takes the inner join in parentheses
                     var kind = j.QualifiedJoinType switch { QualifiedJoinType.Inner => " JOIN ", QualifiedJoinType.LeftOuter => " LEFT JOIN ", QualifiedJoinType.RightOuter => " RIGHT JOIN ", _ => " FULL JOIN " };
                     return a + kind + b + " ON " + B(j.SearchCondition);
                 }

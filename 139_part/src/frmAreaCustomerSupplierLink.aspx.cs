@@ -175,7 +175,7 @@ public class frmAreaCustomerSupplierLink : System.Web.UI.Page, IRequiresSessionS
             }
 
             // The redirect runs only after all three grids have been processed.
-            Response.Redirect("AreaTree.aspx");
+            Response.Redirect("admn_areatree.aspx");
         }
         catch (OdbcException err)
         {

@@ -813,7 +813,7 @@ public class AreaTree
         query = "";
         // This moves the supplier to another area within the same group. A wrong id changes no
         // rows and raises no error.
-        query = "UPDATE SUPPLIERDETAILS SET subgroupId = ? WHERE groupId = ? AND SupplierId = ?";
+        query = "UPDATE SUPPLIERDETAILS SET subgroupId = ? WHERE groupId = ? AND DistributorId = ?";
         string trimmedSubgroupId = subgroupId.Trim();
         string trimmedSupplierId = supplierId.Trim();
         try
@@ -855,9 +855,7 @@ public class AreaTree
         try
         {
             query = "";
-            // Distributor rows are matched on the SupplierId column of DISTRIBUTORDETAILS, so the
-            // distributor id is bound to that column.
-            query = "UPDATE DISTRIBUTORDETAILS SET subgroupId = ? WHERE groupId = ? AND SupplierId = ?";
+            query = "UPDATE DISTRIBUTORDETAILS SET subgroupId = ? WHERE groupId = ? AND DistributorId = ?";
             string trimmedSubgroupId = subgroupId.Trim();
             string trimmedDistributorId = distributorId.Trim();
             HttpContext.Current.Session["ErrorLocation"] = "AreaTree Class, UpdateDistributorDetails Function";

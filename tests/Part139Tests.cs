@@ -34,6 +34,9 @@ public class Part139Tests
         Assert.Matches($"P139 B {tag}</td><td[^>]*>30.00</td><td[^>]*>{perDay}</td><td[^>]*>{projection}</td>", page);
         var csv = Browser.FileText(await browser.PostForFile("Button1"));
         Assert.Contains($"P139 B {tag},30.00,{perDay},{projection}\n", csv);
+        var sheet = Browser.FileText(await browser.PostForPopupFile("Button2"));
+        Assert.Contains($"P139 B {tag}", sheet);
+        Assert.Contains(projection.TrimEnd('0').TrimEnd('.'), sheet);
     }
 
     // An area with no area under it, and a customer, a supplier and a distributor in it (each with its user's name).

@@ -23,7 +23,7 @@ public class Part139Tests
             "INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@p4, 'P139 Nine', '9 LTR'), (@p5, 'P139 One', '1 LTR');" +
             "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES " +
             "(@p0, 'V1', @p6, @p4, 5), (@p2, 'V2', @p6, @p4, 30), (@p2, 'V3', @p6, @p5, 100), (@p2, 'V4', @p7, @p4, 40)",
-            first, "P139 A " + tag, second, "P139 B " + tag, nine, one, today, today.AddMonths(-1));
+            first, "!P139 A " + tag, second, "P139 B " + tag, nine, one, today, today.AddMonths(-1));
         using var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('9LTRSummary.aspx')", await browser.Post("Btn-3440.000"));
@@ -34,6 +34,7 @@ public class Part139Tests
         Assert.Matches($"P139 B {tag}</td><td[^>]*>30.00</td><td[^>]*>{perDay}</td><td[^>]*>{projection}</td>", page);
         var csv = Browser.FileText(await browser.PostForFile("Button1"));
         Assert.Contains($"P139 B {tag},30.00,{perDay},{projection}\n", csv);
+        Assert.Contains($"!P139 A {tag},5.00,", csv);  // the report's first row (its name sorts first)
         var sheet = Browser.FileText(await browser.PostForPopupFile("Button2"));
         Assert.Contains($"P139 B {tag}", sheet);
         Assert.Contains(projection.TrimEnd('0').TrimEnd('.'), sheet);

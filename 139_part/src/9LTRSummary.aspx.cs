@@ -289,13 +289,6 @@ public class _9LTRSummary : System.Web.UI.Page, System.Web.SessionState.IRequire
             //Prepare strBdlTxt   
             foreach (DataRow dRow in dtbl.Rows)
             {
-                // The first data row is skipped and never written.
-                if (flag == 0)
-                {
-                    Session["ErrorPosition"] = "if condition when flag is 0";
-                    flag = 1;
-                }
-                else
                 {
                     // Column 0 is never exported. Each line therefore holds columns 1 to iCnt-1.
                     for (int i = 1; i < iCnt; i++)

@@ -7,5 +7,8 @@ CREATE TABLE CompanyPurchases (
     VoucherDate datetime NULL,
     PurchaseQuantity numeric(18,3) NULL,
     FreeQuantity numeric(18,3) NULL,
-    PriceToStockiest numeric(18,4) NULL
+    PriceToStockiest numeric(18,4) NULL,
+    SupplierId varchar(15) NULL,  -- the company supplier the line was bought from (149's DSRReport)
+    SupplierCode varchar(50) NULL,
+    InsertedDate datetime NULL
 )

@@ -3,5 +3,11 @@ CREATE TABLE UnlinkedCompanyPurchases (
     ItemCode varchar(50) NULL,
     ItemName varchar(200) NULL,
     ERPCode varchar(50) NULL,
-    SupplierCode varchar(50) NULL
+    SupplierCode varchar(50) NULL,
+    VoucherNumber varchar(50) NULL,  -- the purchase voucher's lines (149's DSRReport lists them)
+    VoucherDate datetime NULL,
+    PurchaseQuantity numeric(18,3) NULL,
+    FreeQuantity numeric(18,3) NULL,
+    BottlePerCase int NULL,
+    LastEditDate datetime NULL
 )

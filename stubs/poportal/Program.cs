@@ -9,6 +9,12 @@
 //        gets the order number PO<Id> and its details ids) or over the order of its Id; answered {"Id":…,"OrderNumber":…}
 //   GET  Distributor/FetchPOData?OrderNumber=&SubgroupId=   the order: {"master":{…},"left":[…],"right":[…]}, the
 //        price list rows with the order's quantity, value and detail id
+//   GET  Distributor/PurchaseOrderReport?UserId=&DistributorId=&ItemId=&OrderStatus=&FromDate=&ToDate=   the lines of the
+//        orders held, one row an ordered item, as 149's PurchaseOrderReport shows them (SrNo, OrderNo, OrderDate,
+//        DistributorCode, DistributorName, ModelNo, MOQ, Qty, Rate, Amount, OrderStatus, StatusDetails): of the
+//        distributors and items listed (comma-separated; none: all), of the status (1 approved, 2 pending; 0: all),
+//        ordered from FromDate to ToDate (either may be empty); the distributor's code and name come from
+//        distributors/<DistributorId>.json ({"Code":…, "Name":…}), the model and MOQ from its price list
 // 404 for a distributor or order it does not hold.
 // Usage: dotnet poportal.dll [port]   (POPORTAL_PORT, 12095; POPORTAL_DATA, ./poportal-data)
 using System.Net;
@@ -34,6 +40,7 @@ Reply Answer(HttpListenerContext context)
             "fetchpocategorydata" => Columns(PriceList(query["SubgroupId"]), null),
             "savepo" => Save(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject()),
             "fetchpodata" => Order(query["OrderNumber"]),
+            "purchaseorderreport" => Report(query),
             _ => null
         };
         if (body == null) { status = 404; body = "[]"; }
@@ -109,4 +116,41 @@ string Order(string orderNumber)
     var order = Directory.GetFiles(folder, "*.json").Select(f => JsonNode.Parse(File.ReadAllText(f)).AsObject())
         .FirstOrDefault(o => Text(o["OrderNumber"]) == orderNumber);
     return order == null ? null : Columns(PriceList(Text(order["DistributorId"])), order);
+}
+
+string Report(System.Collections.Specialized.NameValueCollection query)
+{
+    string[] List(string name) => (query[name] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
+    DateTime? Date(string name) => DateTime.TryParse(query[name], System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var d) ? d : null;
+    string[] distributors = List("DistributorId"), items = List("ItemId");
+    string status = string.IsNullOrEmpty(query["OrderStatus"]) ? "0" : query["OrderStatus"];
+    DateTime? from = Date("FromDate"), to = Date("ToDate");
+    var folder = Path.Combine(data, "orders");
+    var rows = new JsonArray();
+    var orders = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.json").OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f))) : Enumerable.Empty<string>();
+    foreach (var order in orders.Select(f => JsonNode.Parse(File.ReadAllText(f)).AsObject()))
+    {
+        string dist = Text(order["DistributorId"]), approved = Text(order["IsApproved"]) == "1" ? "1" : "2";
+        var date = DateTime.ParseExact(Text(order["OrderDate"]), "dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture);  // as PurchaseOrderEntry sends it
+        if ((distributors.Length > 0 && !distributors.Contains(dist)) || (status != "0" && status != approved)
+            || (from != null && date < from) || (to != null && date > to)) continue;
+        var file = Path.Combine(data, "distributors", Path.GetFileName(dist) + ".json");
+        var who = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : null;
+        var prices = (PriceList(dist) ?? []).ToDictionary(i => Text(i["ModelId"]), i => i);
+        foreach (var d in order["PurchaseOrderDetails"]?.AsArray() ?? [])
+        {
+            string item = Text(d["ItemId"]);
+            if (items.Length > 0 && !items.Contains(item)) continue;
+            prices.TryGetValue(item, out var price);
+            rows.Add(new JsonObject
+            {
+                ["SrNo"] = rows.Count + 1, ["OrderNo"] = Text(order["OrderNumber"]), ["OrderDate"] = date.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture),
+                ["DistributorCode"] = Text(who?["Code"]), ["DistributorName"] = Text(who?["Name"]),
+                ["ModelNo"] = Text(price?["Model"]), ["MOQ"] = Text(price?["MOQ"]), ["Qty"] = Text(d["OrderQuantity"]),
+                ["Rate"] = Text(price?["CP"]), ["Amount"] = Text(d["OrderValue"]),
+                ["OrderStatus"] = approved == "1" ? "Approved" : "Pending", ["StatusDetails"] = Text(order["NextApprovarId"])
+            });
+        }
+    }
+    return rows.ToJsonString();
 }

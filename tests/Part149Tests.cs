@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 149: DSR Report (Reports), the distributors' company purchases shown and exported as CSV; Purchase Order Report
+// (Reports), the orders that the purchase-order portal stand-in (stubs/poportal) holds, shown and downloaded; Selsalix
+// Template Details (Administration), a master template's definition in its add mode. No page in the build makes
+// company purchases or portal orders, so the tests write their own to the database and to the portal stand-in.
+public class Part149Tests
+{
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static async Task<Browser> Screen(string group, string id, string url)
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
+        await browser.Open(url);
+        return browser;
+    }
+
+    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
+
+    [Fact]
+    public async Task DsrReportListsTheLinkedPurchasesOfTheDistributorDivisionAndDatesAndExportsThem()
+    {
+        string tag = "P149 " + NewId().Substring(9), dist = NewId(), area = NewId(), item = NewId(), other = NewId(), div = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@A, @A, @A);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@D, @N, @E, @A, 1);" +
+            "INSERT INTO PItem (ItemId, Item, DivisionId, Division, BPC, IsActive) VALUES (@I, @T + ' Soap', @V, @T + ' Div', 24, 1);" +
+            "INSERT INTO PItem (ItemId, Item, DivisionId, Division, BPC, IsActive) VALUES (@O, @T + ' Oil', @O, @T + ' Other Div', 12, 1);" +
+            "INSERT INTO CompanyPurchases (ItemCode, ItemId, DistributorId, VoucherNumber, VoucherDate, PurchaseQuantity, FreeQuantity, SupplierId, SupplierCode, InsertedDate) VALUES" +
+            " ('S1', @I, @D, @T + '-V1', '2026-03-05', 40, 2, 'SUP1', 'SC1', '2026-03-06'), ('S1', @I, @D, @T + '-V2', '2026-05-01', 7, 0, 'SUP1', 'SC1', '2026-05-02')," +
+            " ('O1', @O, @D, @T + '-V3', '2026-03-07', 9, 0, 'SUP1', 'SC1', '2026-03-08')",
+            ("@A", area), ("@D", dist), ("@N", tag + " Dist"), ("@E", "E" + dist.Substring(9)), ("@I", item), ("@O", other), ("@V", div), ("@T", tag));
+
+        using var browser = await Screen("35.000", "3490.000", "DSRReport.aspx");
+        Assert.Contains($"<option value=\"{dist}\">{tag} Dist</option>", browser.Html);
+        Assert.Contains($"<option value=\"{div}\">{tag} Div</option>", browser.Html);
+        var page = await browser.Post("btnSearch", ("rbnType", "0"), ("ddlDistributor", dist), ("ddlDivision", div), ("txtFromDate", "2026-03-01"), ("txtToDate", "2026-03-31"));
+        Assert.Matches(Cells(dist, tag + " Dist", "E" + dist.Substring(9), tag + "-V1", "05-Mar-2026", "SUP1", "SC1", item, "S1"), page);
+        Assert.DoesNotContain(tag + "-V2", page);  // after the dates
+        Assert.DoesNotContain(tag + "-V3", page);  // another division
+
+        var csv = Browser.FileText(await browser.PostForFile("btnExport", ("rbnType", "0"), ("cmbFormat", "CSV")));
+        Assert.Contains("Linked DSR Report", csv);
+        Assert.Contains(tag + "-V1", csv);
+        Assert.DoesNotContain(tag + "-V3", csv);
+    }
+
+    static (string Dist, string Item) PortalDistributor(string tag)
+    {
+        string user = NewId(), dist = NewId(), area = NewId(), item = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive) VALUES (@U, @N, @U, 'x', 3, 1);" +
+            "INSERT INTO DistributorMaster (Id, UserId) VALUES (@D, @U); INSERT INTO DistributorDetails (DistributorId, GroupId, SubGroupId) VALUES (@D, 'AREA', @A);" +
+            "INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@A, @A, @A); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @A);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, UserId, IsActive) VALUES (@D, @N, @D, @U, 1);" +
+            "INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@I, @N + ' Soap', 1)",
+            ("@U", user), ("@N", tag + " Dist"), ("@D", dist), ("@A", area), ("@I", item));
+        return (dist, item);
+    }
+
+    [Fact]
+    public async Task PurchaseOrderReportShowsThePortalsOrderLinesOfTheDistributorAndDatesAndDownloadsThem()
+    {
+        string tag = "P149 " + NewId().Substring(9);
+        var (dist, item) = PortalDistributor(tag);
+        string data = Environment.GetEnvironmentVariable("POPORTAL_DATA"), number = "PO149-" + dist.Substring(9);
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(data, "pricelists")).FullName, dist + ".json"),
+            $"[{{\"ModelId\":\"{item}\",\"Model\":\"{tag} Soap\",\"CP\":\"12.40\",\"MOQ\":\"6\"}}]");
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(data, "distributors")).FullName, dist + ".json"),
+            $"{{\"Code\":\"C{dist.Substring(9)}\",\"Name\":\"{tag} Dist\"}}");
+        var orders = Directory.CreateDirectory(Path.Combine(data, "orders")).FullName;
+        foreach (var (no, date, qty) in new[] { (number, "10/Mar/2026", 5), (number + "L", "10/Jun/2026", 3) })
+            File.WriteAllText(Path.Combine(orders, Random.Shared.Next(100000000, int.MaxValue) + ".json"),
+                $"{{\"Id\":1,\"DistributorId\":\"{dist}\",\"OrderDate\":\"{date}\",\"OrderNumber\":\"{no}\",\"IsApproved\":1,\"NextApprovarId\":\"\"," +
+                $"\"PurchaseOrderDetails\":[{{\"Id\":1,\"PurchaseOrderMasterId\":1,\"ItemId\":\"{item}\",\"OrderQuantity\":\"{qty}\",\"OrderValue\":\"{qty * 12.40m:0.00}\"}}]}}");
+
+        using var browser = await Screen("35.000", "3491.000", "PurchaseOrderReport.aspx");
+        Assert.Contains($"<option value=\"{dist}\">{tag} Dist</option>", browser.Html);
+        var page = await browser.Post("btnGo", ("cboDistributor", dist), ("cboFromDate", "2026-03-01"), ("cboToDate", "2026-03-31"));
+        Assert.Matches(Cells(number, "10-Mar-2026", "C" + dist.Substring(9), tag + " Dist", tag + " Soap", "6", "5", "12.40", "62.00", "Approved"), page);
+        Assert.DoesNotContain(number + "L", page);  // ordered after the To date
+
+        var sheet = Browser.FileText(await browser.PostForPopupFile("btnDownloadReport"));
+        Assert.Contains("Purchase Order Report", sheet);
+        Assert.Contains("Order No", sheet);
+        Assert.Contains(number, sheet);
+        Assert.DoesNotContain(number + "L", sheet);
+    }
+
+    [Fact]
+    public async Task PurchaseOrderReportRefusesAFromDateAfterTheToDate()
+    {
+        using var browser = await Screen("35.000", "3491.000", "PurchaseOrderReport.aspx");
+        var page = await browser.Post("btnGo", ("cboFromDate", "2026-03-31"), ("cboToDate", "2026-03-01"));
+        Assert.Contains("From Date must be less than toDate.", page);
+        Assert.DoesNotContain("id=\"btnDownloadReport\"", page);
+    }
+}

@@ -101,4 +101,24 @@ public class Part149Tests
         Assert.Contains("From Date must be less than toDate.", page);
         Assert.DoesNotContain("id=\"btnDownloadReport\"", page);
     }
+
+    [Fact]
+    public async Task TemplateDetailsOpensATemplateInItsUpdateMode()
+    {
+        var name = "149 Holidays " + NewId().Substring(9);
+        var id = Convert.ToString(Run("INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES (@N, 'Master', 1, 0); SELECT SCOPE_IDENTITY()", ("@N", name)));
+        using var browser = await Screen("60.000", "3492.000", "SelsalixTemplateDetails.aspx");
+        Assert.Contains("Add: New", browser.Html);
+        var page = await browser.Open("SelsalixTemplateDetails.aspx?id=" + id);
+        Assert.Contains("Update: " + name, page);
+        Assert.Matches("name=\"hdfTemplateMasterId\"[^>]*value=\"" + id + "\"", page);
+    }
+
+    [Fact]
+    public async Task TemplateDetailsAsksForTheTemplateName()
+    {
+        using var browser = await Screen("60.000", "3492.000", "SelsalixTemplateDetails.aspx");
+        var page = await browser.Post("btnAdd", ("txtTemplateName", "  "));
+        Assert.Contains("alert('Please enter Template Name');", page);
+    }
 }

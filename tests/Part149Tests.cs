@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 149: DSR Report (Reports), the distributors' company purchases shown and exported as CSV; Purchase Order Report
+// Part 149: DSR Report (Reports), the distributors' linked company purchases shown and exported as CSV, and the unlinked ones; Purchase Order Report
 // (Reports), the orders that the purchase-order portal stand-in (stubs/poportal) holds, shown and downloaded; Selsalix
 // Template Details (Administration), a master template's definition in its add mode. No page in the build makes
 // company purchases or portal orders, so the tests write their own to the database and to the portal stand-in.
@@ -50,6 +50,13 @@ public class Part149Tests
         Assert.Contains("Linked DSR Report", csv);
         Assert.Contains(tag + "-V1", csv);
         Assert.DoesNotContain(tag + "-V3", csv);
+
+        // Unlinked: the lines whose item code is an item's alias, of a supplier code linked for the distributor.
+        Run("UPDATE PItem SET ItemAlias = @T + '-U' WHERE ItemId = @I; INSERT INTO SupplierLink (Code, DistributorId, TargetId) VALUES ('SC9', @D, 'SUP9');" +
+            "INSERT INTO UnlinkedCompanyPurchases (ItemCode, ERPCode, SupplierCode, VoucherNumber, VoucherDate, PurchaseQuantity, FreeQuantity, BottlePerCase) VALUES (@T + '-U', @E, 'SC9', @T + '-V4', '2026-03-09', 3, 1, 6)",
+            ("@T", tag), ("@I", item), ("@D", dist), ("@E", "E" + dist.Substring(9)));
+        page = await browser.Post("btnSearch", ("rbnType", "1"), ("ddlDistributor", dist), ("txtFromDate", "2026-03-01"), ("txtToDate", "2026-03-31"));
+        Assert.Matches(Cells(dist, tag + " Dist", "E" + dist.Substring(9), tag + "-V4", "09-Mar-2026", "SUP9", "SC9", item, tag + "-U"), page);
     }
 
     static (string Dist, string Item) PortalDistributor(string tag)

@@ -112,8 +112,8 @@ public class Part149Tests
     [Fact]
     public async Task TemplateDetailsOpensATemplateInItsUpdateMode()
     {
-        var name = "149 Holidays " + NewId().Substring(9);
-        var id = Convert.ToString(Run("INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES (@N, 'Master', 1, 0); SELECT SCOPE_IDENTITY()", ("@N", name)));
+        var name = "149 Holidays " + NewId().Substring(9);  // hidden: 028's import lists every visible insert template
+        var id = Convert.ToString(Run("INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES (@N, 'Master', 0, 0); SELECT SCOPE_IDENTITY()", ("@N", name)));
         using var browser = await Screen("60.000", "3492.000", "SelsalixTemplateDetails.aspx");
         Assert.Contains("Add: New", browser.Html);
         var page = await browser.Open("SelsalixTemplateDetails.aspx?id=" + id);

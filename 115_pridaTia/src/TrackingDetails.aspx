@@ -13,6 +13,7 @@
 </head>
 <body>
     <form id="Form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:DropDownList ID="ddlTrackerId" runat="server" />
         <asp:DropDownList ID="ddlFilter" runat="server">

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using FileUpload = MultipleFileUpload.FileUpload; // Mono's FileUpload lacks AllowMultiple, HasFiles and PostedFiles (stubs/MultipleFileUpload)
 
 public partial class EditTracker : System.Web.UI.Page
 {

@@ -98,3 +98,5 @@ INSERT INTO Settings (Id, Name) VALUES ('EvaluationMinRatingValue', '2')
 INSERT INTO Settings (Id, Name) VALUES ('AllowedFileExtensions', '.jpg,.jpeg,.csv,.png,.txt,.pdf,.xls,.xlsx')
 -- DistributorwiseQualityCheckReport: the colour of the cells its quality checks flag.
 INSERT INTO Settings (Id, Name) VALUES ('DistQualityCheckReport', '#FFC7CE')
+-- EditTracker: the folder (under site/) that keeps a tracker row's attachments, each as <tracker>_<row>_<file name>.
+INSERT INTO Settings (Id, Name) VALUES ('TrackerFilePath', 'TrackerFiles')

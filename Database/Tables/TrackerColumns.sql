@@ -8,5 +8,7 @@ CREATE TABLE TrackerColumns (
     IsSearch bit NULL,
     IsHyperLink bit NULL,
     Sequence int NULL,
-    DefaultReport bit NULL
+    DefaultReport bit NULL,
+    ShowOnCommentPopup bit NULL,
+    EditSequence int NULL
 )

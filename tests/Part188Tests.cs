@@ -64,6 +64,10 @@ public class Part188Tests
         Assert.Matches(Cells("GRANDTOTAL", "15.000", "15.000"), page);
         Assert.DoesNotContain("188 Salt " + tag, page);
 
+        // Export Data writes the report beside the page and opens it.
+        var file = Regex.Match(await browser.Post("btnDSExport"), @"window\.open\('(Sales_Analysis\.xls)'").Groups[1].Value;
+        Assert.Matches(Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+
         var text = await browser.Post("btnText");
         Assert.Contains("188 Soap " + tag, text);
         Assert.DoesNotContain("<form", text);

@@ -123,6 +123,7 @@ public class Test : System.Web.UI.Page {
         }
         String sessiondt = Session.SessionID;
         Id = Request.QueryString["ID"].ToString();
+        ControlId = (string)Session["ControlId" + Id];
         if (Session["strDynHideCol"] != null) {
             strDynHideCols = (string)Session["strDynHideCol"];
         }
@@ -154,7 +155,6 @@ public class Test : System.Web.UI.Page {
             lblWC.Text = (string)Session["rptWC"];
             lblRptCriteria.Text = (string)Session["Criteria"];
             lblControl.Text = (string)Session["ControlHead"];
-            ControlId = (string)Session["ControlId" + Id];
 
             fvClause = "ROW:" + Session["fvrowGrp" + Id].ToString() + " COL:" + Session["fvcolGrp"+Id].ToString()
                 + " WHERE:" + Session["fvWhere"+Id].ToString() + " ORDER:" + Session["fvOrderby"+Id].ToString() + " HAVING:"

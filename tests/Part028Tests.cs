@@ -88,6 +88,10 @@ public class Part028Tests
         var page = await browser.PostFiles("btnValidate", ("fupImportCSV", "028blank.csv", Csv("HolidayDate,Remarks", "2031-05-05,")));
         Assert.Contains("File is Not valid,The Details error are listed below.", page);
         Assert.Contains("Blank Value", page);
+        // The refused rows are offered for download in the insert section, as a zip of one CSV file.
+        Assert.Contains("name=\"btnDownloadIncorrectData\"", page);
+        using (var zip = new ZipArchive(new MemoryStream(await browser.PostForFile("btnDownloadIncorrectData", ("rblTemplates", Template.Value)))))
+            Assert.Contains("2031-05-05", new StreamReader(zip.Entries.Single(e => e.Name != "").Open()).ReadToEnd());
         using var conn = Db();
         Assert.Equal(0, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM HolidayMaster WHERE Date = '2031-05-05'")));
     }

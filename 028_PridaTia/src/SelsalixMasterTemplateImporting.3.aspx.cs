@@ -285,7 +285,7 @@ namespace PridaTia
             else
             {
                 btnImportInsertCSV.Enabled = false;
-                btnDownloadIncorrectUpdateData.Visible = true;
+                btnDownloadIncorrectData.Visible = true;
                 errInsertLbl.Text = "File is Not valid,The Details error are listed below.";
                 lblInsertMessage.Text = "";
                 Session["isValidFile"] = false;

@@ -77,7 +77,7 @@ public class Part059Tests
         Assert.Contains("059 Group " + id.Substring(8), page);
     }
 
-    // The update import: each row of the update template sets an item's subgroup of a group; PItem is posted again.
+    // The update import: each row of the update template sets an item's subgroup of a group and its display order; PItem is posted again.
     [Fact]
     public async Task ImportItemMasterCSVUpdatesAnItemsGroupFromTheTemplate()
     {
@@ -89,11 +89,12 @@ public class Part059Tests
         var file = Regex.Match(await browser.Post("btnUpdateTemplate"), "window.open\\('([^']*_ImportItemMasterUpdateTemplate_[^']*)'").Groups[1].Value;
         var heading = Encoding.UTF8.GetString(await browser.Download(file)).Trim();
         Assert.Equal("itemid,groupid,targetid,branchid,displayOrder", heading);
-        var csv = heading + "\r\n" + item.TrimStart('0') + ",MAJOR," + newMajor.TrimStart('0') + ",,\r\n";
+        var csv = heading + "\r\n" + item.TrimStart('0') + ",MAJOR," + newMajor.TrimStart('0') + ",,2\r\n";
         var page = await browser.PostFiles("btnImportUpdateCSV", ("FileUpload1", "059update" + item + ".csv", Encoding.ASCII.GetBytes(csv)));
         Assert.Contains("Updated Successfully", page);
         Assert.Equal(newMajor, Run("SELECT SubGroupId FROM ItemDetails WHERE ItemId = @p0 AND GroupId = 'MAJOR'", item));
         Assert.Equal("059 New Major", Run("SELECT Major FROM PItem WHERE ItemId = @p0", item));
+        Assert.Equal(2, Convert.ToInt32(Run("SELECT DisplayOrder FROM ItemMaster WHERE Id = @p0", item)));  // its displayOrder column
     }
 
     // An item the master does not hold: the file is refused and the row listed.

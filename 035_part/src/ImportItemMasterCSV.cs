@@ -932,9 +932,9 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
                             isValid = ValidateItemDetailsEntry(dt.Rows[i][0].ToString(), dt.Rows[i][1].ToString().ToUpper(), "BRANCHDIVISIONITEM", dt.Rows[i][2].ToString(), dt.Rows[i][3].ToString(), conn, trans);
                         }
 
-                        if (!string.IsNullOrEmpty(dt.Rows[i][3].ToString()))
+                        if (!string.IsNullOrEmpty(dt.Rows[i][4].ToString()))
                         {
-                            isValid = UpdateDiplayorder(dt.Rows[i][0].ToString(), dt.Rows[i][3].ToString(), conn, trans);
+                            isValid = UpdateDiplayorder(dt.Rows[i][0].ToString(), dt.Rows[i][4].ToString(), conn, trans);
                         }
                     }
                 }

@@ -245,6 +245,10 @@ public class Part010Tests
         Assert.Contains("V1-" + tag, result);
         Assert.DoesNotContain("V2-" + tag, result);  // before the from date
         Assert.DoesNotContain("V3-" + tag, result);  // another distributor's
+        // Excel writes the rows to a file and links to it.
+        var file = Regex.Match(await browser.Post("btnExcel", ("ddlTable", "Sales"), ("lstColumns", "VoucherNumber"), ("txtDistributorId", distributor), ("txtFromDate", "2024-03-01")),
+            "href=\"(ManualExcelsheet/[^\"]*)\"").Groups[1].Value;
+        Assert.Contains("<td align=left>V1-" + tag + "</td>", System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

@@ -98,3 +98,5 @@ INSERT INTO Settings (Id, Name) VALUES ('EvaluationMinRatingValue', '2')
 INSERT INTO Settings (Id, Name) VALUES ('AllowedFileExtensions', '.jpg,.jpeg,.csv,.png,.txt,.pdf,.xls,.xlsx')
 -- DistributorwiseQualityCheckReport: the colour of the cells its quality checks flag.
 INSERT INTO Settings (Id, Name) VALUES ('DistQualityCheckReport', '#FFC7CE')
+-- SelsalixTableView: the rows its Excel export puts in each chunk (an .xls sheet holds 65,536 rows).
+INSERT INTO Settings (Id, Name) VALUES ('MaxRecordCountPerSheetOfExcel', '65000')

@@ -11,6 +11,7 @@ class Tr
     public Dictionary<string, string> Subst;          // inline function parameters -> SQL
     readonly List<List<Src>> scopes = new();
     readonly Dictionary<string, List<Col>> ctes = new(StringComparer.OrdinalIgnoreCase);
+    readonly Dictionary<string, QueryExpression> cteQueries = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<TSqlFragment, string> types = new();
     public List<Col> Cols;                             // result columns of the last top-level query (null: unknown)
     public string Before;                              // UPDATE ... OUTPUT: query of the old rows, kept in temp._deleted first
@@ -361,6 +362,7 @@ class Tr
         foreach (var c in w.CommonTableExpressions)
         {
             var name = c.ExpressionName.Value; var cols = new List<Col>();
+            cteQueries[name] = c.QueryExpression;
             if (c.Columns.Count > 0) ctes[name] = c.Columns.Select(x => new Col(x.Value, null)).ToList();   // recursive references
             var sql = Query(c.QueryExpression, cols);
             if (c.Columns.Count > 0) for (int i = 0; i < cols.Count && i < c.Columns.Count; i++) cols[i].Name = c.Columns[i].Value;
@@ -661,6 +663,8 @@ class Tr
         try
         {
             string from = null, rid = null;
+            if (u.FromClause == null && u.Target is NamedTableReference cteRef && cteQueries.TryGetValue(cteRef.SchemaObject.BaseIdentifier.Value, out var cq)
+                && cq is QuerySpecification { FromClause.TableReferences: [NamedTableReference bt] } qs) return UpdateCte(u, cteRef.SchemaObject.BaseIdentifier.Value, qs, bt, out table);
             if (u.FromClause != null) from = Target(u.Target, u.FromClause, out table, out rid);
             else { table = TableName(u.Target); AddSrc(u.Target is NamedTableReference n ? n.SchemaObject.BaseIdentifier.Value : table, table, S.TableCols(table)); }
             var info = S.TableCols(table) ?? throw new SqlErr(208, $"Invalid object name '{table}'.");
@@ -683,6 +687,34 @@ class Tr
             return $"UPDATE {Q(table)} SET {string.Join(", ", sets.Select((s, i) => Q(s.col) + " = _u._c" + i))} FROM (SELECT {rid} AS _rid{string.Concat(sets.Select((s, i) => ", " + s.val + " AS _c" + i))} FROM {from}{where}) AS _u WHERE {Q(table)}.rowid = _u._rid" + ret;
         }
         finally { scopes.RemoveAt(scopes.Count - 1); }
+    }
+    // UPDATE through a CTE over one table (WITH c AS (SELECT ... FROM T) UPDATE c SET x = ...): T's rows, found by their rowid
+    // through the CTE's query; a CTE column set is the table's column it selects.
+    string UpdateCte(UpdateSpecification u, string name, QuerySpecification qs, NamedTableReference bt, out string table)
+    {
+        table = TableName(bt);
+        var info = S.TableCols(table) ?? throw new SqlErr(208, $"Invalid object name '{table}'.");
+        var rowid = new SelectScalarExpression
+        {
+            Expression = new ColumnReferenceExpression { MultiPartIdentifier = new MultiPartIdentifier { Identifiers = { new Identifier { Value = bt.Alias?.Value ?? bt.SchemaObject.BaseIdentifier.Value }, new Identifier { Value = "rowid" } } } },
+            ColumnName = new IdentifierOrValueExpression { Identifier = new Identifier { Value = "_rid" } }
+        };
+        var cols = new List<Col>(); string inner;
+        qs.SelectElements.Add(rowid);
+        try { inner = Query(qs, cols); } finally { qs.SelectElements.Remove(rowid); }
+        AddSrc(name, null, cols);
+        var sets = new List<(string col, string val)>();
+        foreach (var sc in u.SetClauses)
+        {
+            if (sc is not AssignmentSetClause { AssignmentKind: AssignmentKind.Equals } a || a.Column == null) throw NS(sc);
+            var col = a.Column.MultiPartIdentifier.Identifiers[^1].Value;
+            var el = qs.SelectElements.OfType<SelectScalarExpression>().FirstOrDefault(x => Eq(x.ColumnName?.Value ?? (x.Expression as ColumnReferenceExpression)?.MultiPartIdentifier.Identifiers[^1].Value, col));
+            if (el?.Expression is not ColumnReferenceExpression bc) throw NS(sc);
+            var baseCol = bc.MultiPartIdentifier.Identifiers[^1].Value;
+            sets.Add((baseCol, Conv(E(a.NewValue), info.FirstOrDefault(c => Eq(c.Name, baseCol))?.Type, Ty(a.NewValue))));
+        }
+        var where = u.WhereClause?.SearchCondition != null ? " WHERE " + B(u.WhereClause.SearchCondition) : "";
+        return $"UPDATE {Q(table)} SET {string.Join(", ", sets.Select((s, i) => Q(s.col) + " = _u._c" + i))} FROM (SELECT _rid{string.Concat(sets.Select((s, i) => ", " + s.val + " AS _c" + i))} FROM ({inner}) AS {Q(name)}{where}) AS _u WHERE {Q(table)}.rowid = _u._rid";
     }
     public string Delete(DeleteSpecification d, out string table)
     {

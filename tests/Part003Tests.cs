@@ -68,5 +68,9 @@ public class Part003Tests
             Assert.Contains(prefix + " Country", row.Value);
         }
         Assert.Contains("name=\"Export\"", result);  // the exports are offered once there are results
+        // Export opens the list as a file beside the page; Text sends it.
+        var file = Regex.Match(await browser.Post("Export"), @"window\.open\('([^']*_AreaMaster_[^']*\.xls)'").Groups[1].Value;
+        Assert.Matches(prefix + " North(?:(?!</tr>).)*" + prefix + " Region", System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Contains(prefix + " South", System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
     }
 }

@@ -110,6 +110,10 @@ public class Part005Tests
         var page = await browser.Post("btSearch", ("txtRemarks", remarks));
         Assert.Contains("<td>" + remarks + "</td>", page);
         Assert.Contains("name=\"Export\"", page);
+        // Export opens the result as a file beside the page; Text sends it.
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("Export"), @"window\.open\('([^']*_HolidayMaster_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains(remarks, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Contains(remarks, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
         page = await browser.Post("btSearch", ("txtRemarks", "005 none " + Tag()));
         Assert.DoesNotContain(remarks, page);
         Assert.DoesNotContain("name=\"Export\"", page);
@@ -138,6 +142,11 @@ public class Part005Tests
         using var browser = await Screen("60.000", "1056.000", "QueryExecuter.aspx");
         var page = await browser.Post("btnExecute", ("txtQuery", "SELECT Name, Type FROM UserMaster WHERE Name = '" + name + "'"));
         Assert.Contains("<td>" + name + "</td>", page);
+        // Export sends the rows in the chosen format; Execute To Excel runs the query into a file beside the page.
+        Assert.Equal(name + ",2", System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExcel", ("cmbFormat", "CSV"))).Trim());
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExportExcel", ("txtQuery", "SELECT Name, Type FROM UserMaster WHERE Name = '" + name + "'")),
+            @"window\.open\('(Report[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains(">" + name + "<", Browser.SheetText(await browser.Download(file)));
     }
 
     [Fact]
@@ -179,6 +188,9 @@ public class Part005Tests
             ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"), ("chkIncludeChild", "on"));
         Assert.Matches("005 Parent " + tag + "</td>\\s*<td>100(\\.00)?</td>\\s*<td>50(\\.00)?</td>\\s*<td>50(\\.00)?</td>", page);
         Assert.Matches("005 Child " + tag + "</td>\\s*<td>40(\\.00)?</td>\\s*<td>30(\\.00)?</td>\\s*<td>75(\\.00)?</td>", page);
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1")),
+            @"window\.open\('([^']*_TargetOnAIDReport_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("005 Child " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]
@@ -211,6 +223,9 @@ public class Part005Tests
         Assert.Matches("<td>" + lapsed + "</td><td>005 Lapsed " + tag + "</td><td>Pune</td><td>05 Dec 2025</td><td>57</td>", page);
         Assert.DoesNotContain("005 Billed " + tag, page);
         Assert.DoesNotContain("005 Never " + tag, page);
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1")),
+            @"window\.open\('([^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("005 Lapsed " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]
@@ -240,6 +255,8 @@ public class Part005Tests
         Assert.Contains("<td>005 New " + tag + "</td>", page);
         Assert.Contains("lnkNewPartyImg_", page);
         Assert.DoesNotContain("005 Linked " + tag, page);
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnDownload"), @"window\.open\('([^']*_Link_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains(">005 New " + tag + "<", Browser.SheetText(await browser.Download(file)));
     }
 
     [Fact]
@@ -274,6 +291,9 @@ public class Part005Tests
         var page = await browser.Post("btnGo", ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"));
         Assert.Contains("GetCustomerLogDetails(&quot;" + oldDist + "&quot;,&quot;C1&quot;)", page.Replace("\"", "&quot;"));
         Assert.Contains(">005 Party " + tag + "<", page);
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("ImageButton1", ("ImageButton1.x", "1"), ("ImageButton1.y", "1")),
+            @"window\.open\('([^']*_AutoCustomerLink_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("005 Party " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
         var details = await browser.PostBody("CustomerLinkAuto.aspx/CustomerLogDetails", "application/json; charset=utf-8",
             "{\"distId\":\"" + oldDist + "\",\"custCode\":\"C1\"}");
         Assert.Contains("005 New Dist " + tag, details);

@@ -95,6 +95,7 @@ public class Part007Tests
         // 30 of 40 outlets (75 %), and 15 of 20 of the size (75 %).
         Assert.Matches($"rowspan=2>40</td><td[^>]*>30</td><td[^>]*>75(\\.00)?</td><td align=left>007 750ML {tag}</td><td align=right>20(\\.00)?&nbsp; </td>", page);
         Assert.Contains("window.open('DSRLAUNCHREPORT.xls'", await browser.Post("Export"));
+        Assert.Contains("007 750ML " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download("DSRLAUNCHREPORT.xls")));
     }
 
     [Fact]
@@ -123,6 +124,9 @@ public class Part007Tests
         var cells = Regex.Matches(row, "<td[^>]*>\\s*([^<]*?)\\s*</td>");
         Assert.Equal(new[] { "007 Dist " + tag, "007 Zone " + tag, "10", "500", "4", "20" }, System.Linq.Enumerable.Select(cells, c => Regex.Replace(c.Groups[1].Value, "\\.0+$", "")));
         Assert.Contains("name=\"btnExcel\"", page);
+        var file = Regex.Match(await browser.Post("btnExcel", ("cmbDistributor", dist), ("cmbBrand", brand), ("cmbOZ", zone), ("txtFromDate", "01-Mar-2026"), ("txtToDate", "31-Mar-2026")),
+            @"window\.open\('([^']*_OctroiReimbSummary_[^']*)'").Groups[1].Value;
+        Assert.Contains(">007 Zone " + tag + "<", Browser.SheetText(await browser.Download(file)));
     }
 
     // A root area of the admin's on a level of its own, and the level that follows it.

@@ -275,6 +275,9 @@ public class Part010Tests
         string[] classes = { "A", "B", "C" };  // 70% of the total, the next 20%, the last 10%
         for (int i = 0; i < 3; i++)
             Assert.Matches("010 Dist " + tag.Substring(0, 9) + i + "(?:(?!</tr>).)*>\\s*" + classes[i] + "\\s*<", result);
+        var file = Regex.Match(await browser.Post("btnExportExcel", ("cmbOption", "Date Range"), ("ddlDistributor", "Select Distributor"), ("ddlDivision", division),
+            ("lblFromDt", "01-Mar-2024"), ("lblToDt", "31-Mar-2024"), ("Option", "rbSales")), @"window\.open\('([^']*_ABC_for_dealers_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains(">010 Dist " + tag.Substring(0, 9) + "0<", Browser.SheetText(await browser.Download(file)));
     }
 
     [Fact]
@@ -295,6 +298,9 @@ public class Part010Tests
         Assert.Contains("010 New One " + tag, result);
         Assert.DoesNotContain("010 New Two " + tag, result);  // no purchases under its code
         Assert.DoesNotContain("010 Linked " + tag, result);  // already linked
+        var file = Regex.Match(await browser.Post("Export", ("cmbDistributor", distributor), ("cmbSupplier", "Select Supplier"), ("rbnType", "New"), ("chkHasSales", "on")),
+            @"window\.open\('([^']*_SupplierLink_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("010 New One " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]
@@ -335,6 +341,10 @@ public class Part010Tests
         Assert.Contains("<th scope=\"col\">" + month + "</th>", result);
         Assert.Matches("010 Item One " + tag + "</td>(<td[^>]*>[^<]*</td>){11}<td[^>]*>7.000</td><td[^>]*>7.000</td>", result);  // this month's, then the total
         Assert.Matches("<img ID='imgTab'[^>]*></td></tr></table></td><td>010 Brand " + tag + "</td><td>&nbsp;</td>(<td[^>]*>[^<]*</td>){11}<td[^>]*>11.000</td>", result);  // the brand's row, with its totals
+        // Excel opens the history as a file beside the page; Text sends it.
+        var file = Regex.Match(await browser.Post("btnExcel", ("rbnType", "1"), ("rbnOrderBy", "0")), @"window\.open\('([^']*_CustomerHistory_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("010 Item One " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Contains("010 Item Two " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnText", ("rbnType", "1"), ("rbnOrderBy", "0"))));
     }
 
     [Fact]
@@ -365,6 +375,10 @@ public class Part010Tests
         Assert.Contains("<td colspan='5'> 010 Target " + tag + " </td>", result);  // the target's five columns
         // Its code, name, area, latest chalan, then target, achieved, variance, last year's and growth.
         Assert.Matches($">E{tag}</td><td[^>]*>010 Dist {tag}</td><td[^>]*></td><td[^>]*>CH2</td><td[^>]*>100.00</td><td[^>]*>80.00</td><td[^>]*>-20.00</td><td[^>]*>40.00</td><td[^>]*>100.00</td>", result);
+        // Export opens the report as a file beside the page; Text sends it.
+        var file = Regex.Match(await browser.Post("Export", ("chkTargetName", target), ("rdoRowCol", "0")), @"window\.open\('([^']*_DistributorWiseTargetVsAchievement_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("010 Dist " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Contains("010 Dist " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text", ("chkTargetName", target), ("rdoRowCol", "0"))));
     }
 
     [Fact]
@@ -401,6 +415,9 @@ public class Part010Tests
         Assert.Contains("010 Outlet Name " + tag, result);  // the question's heading
         Assert.Matches("05-Mar-2024</td>.*Administrator</td>.*010 District " + tag + "</td>.*010 Shop Here " + tag + "</td>", result);
         Assert.DoesNotContain("010 Shop There " + tag, result);  // the other district's
+        var file = Regex.Match(await browser.Post("ImageButton1", ("ImageButton1.x", "1"), ("ImageButton1.y", "1"), ("ddlState", "010 State " + tag), ("lstDistrict", "010 District " + tag),
+            ("lstUser", Admin), ("ddlReport", "1"), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024")), @"window\.open\('([^']*_OutletSurveyReport_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("010 Shop Here " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]
@@ -436,6 +453,9 @@ public class Part010Tests
         Assert.DoesNotContain($"O1{tag}X", result);  // not the user's, nor under it
         var monthly = await browser.Post("btnGo", ("cmbDistributor", distributor), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"), ("MonthWiseReportId", "on"));
         Assert.Matches($"<td>Mar-2024</td><td>010 User {tag}</td><td>010 Dist {tag}</td><td>2</td><td>8.000</td><td>80.0+</td>", monthly);
+        var file = Regex.Match(await browser.Post("btnExport", ("cmbDistributor", distributor), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"), ("MonthWiseReportId", "on")),
+            @"window\.open\('([^']*_FieldAssistSaleOrders_[^']*\.xls)'").Groups[1].Value;
+        Assert.Matches($"<td>Mar-2024</td><td>010 User {tag}</td><td>010 Dist {tag}</td><td>2</td>", System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

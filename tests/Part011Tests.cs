@@ -74,6 +74,7 @@ public class Part011Tests
         // The creation dates between the two dates, loaded once the To date changed.
         Assert.Contains("<option value=\"\">Select Create Date</option>", page);
 
+        Assert.Contains($"011 Shop1 {tag}", System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnText", ("ddUser", salesman), ("ddlStatus", "1"))));  // Text sends the list
         page = await browser.Post("btnExcel", ("ddUser", salesman), ("ddlStatus", "1"));
         var file = Regex.Match(page, @"window\.open\('(ManualExcelsheet/[^']*)'").Groups[1].Value;
         Assert.NotEqual("", file);

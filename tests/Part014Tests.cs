@@ -103,6 +103,9 @@ public class Part014Tests
         var row = System.Text.RegularExpressions.Regex.Match(page, "<tr>(?:(?!</tr>).)*" + tag + " Dealer(?:(?!</tr>).)*</tr>", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
         Assert.Contains(tag + " Tins", row);
         Assert.Matches("<td>8(\\.0+)?</td><td>20(\\.0+)?</td><td>-12(\\.0+)?</td>", row);
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExcel", ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"), ("ddlRegion", region), ("ddlFranchise", franchise)),
+            @"window\.open\('([^']*_DSRVsDealerPurchaseReport_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains(tag + " Dealer", System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

@@ -261,6 +261,7 @@ public class Part015Tests
         var row = Regex.Match(result, "<tr>(?:(?!</tr>).)*" + code + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
         Assert.Contains("015 Soap", row);
         Assert.Contains("015 Stockist", row);
+        Assert.Contains(code, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExcel", ("rbnType", "New"), ("ddlDistributor", distributor), ("txtCode", code))));  // Excel sends the list
     }
 
     [Fact]
@@ -305,6 +306,8 @@ public class Part015Tests
         // 1L: 20 sold, 4 free (20%); 500ml: 10 sold in the scheme's months (May's 30 are after it), 1 free (10%).
         Assert.Equal(new[] { "", "GRANDTOTAL", "20.000", "20.00", "10.000", "10.00", "16.67" },
             Regex.Matches(total, ">([^<]*)</td>").Select(m => m.Groups[1].Value).ToArray());
+        var file = Regex.Match(await browser.Post("ExportToExcel", ("ddlSchemeArea", area), ("ddlSchemeDist", scheme.ToString())), @"window\.open\('([^']*_SchemeDistributor_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("015 Dist " + dist, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

@@ -69,6 +69,7 @@ public class Part020Tests
         Assert.Contains(name, page);
         Assert.Contains("020 Major " + major, page);
         Assert.Contains(name + " Area", page);
+        Assert.Contains("020 Major " + major, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Export", ("ddlUsers", user), ("ddlClassificationValue", major))));  // Export sends the list
     }
 
     [Fact]
@@ -102,6 +103,8 @@ public class Part020Tests
         Assert.Contains(month, page);
         // Two of three outlets: this month 2, the year so far 2, 66.67 %.
         Assert.Matches($"<td align=left>{brandName}</td>(<td align=right>[0-9]+</td>)*<td align=right>2</td><td align=right>2</td><td align=right>66.67</td>", page);
+        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnExportExcel", ("ddlUser", user), ("ddlBrand", brand)), @"window\.open\('([^']*_YTDAvailability_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains(">" + brandName + "<", Browser.SheetText(await browser.Download(file)));
     }
 
     [Fact]

@@ -110,6 +110,9 @@ public class Part026Tests
         Assert.Matches("^<td align=left>[^<]* One</td><td >80(\\.0+)?</td><td align=left>A</td><td >5(\\.0+)?</td><td align=left>C</td><td[^>]*>-Change</td>", Row("One"));
         Assert.Matches("<td align=left>B</td><td >15(\\.0+)?</td><td align=left>B</td><td[^>]*>Same</td>", Row("Two"));
         Assert.Matches("<td align=left>C</td><td >80(\\.0+)?</td><td align=left>A</td><td[^>]*>\\+Change</td>", Row("Three"));
+        var file = Regex.Match(await browser.Post("btnExportExcel", ("ddlDistributor", "Select Distributor"), ("ddlDivision", division), ("txtFromDate", "15-Mar-2024")),
+            @"window\.open\('([^']*_Month_on_month_comp_ABC_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains(">" + tag + " Three<", Browser.SheetText(await browser.Download(file)));
     }
 
     // A salesman under admin with two outlets: one billed twice on a day (09:30 and 11:00), one once the next day.
@@ -133,6 +136,9 @@ public class Part026Tests
         Assert.Contains($"<td>04 Mar 2024</td><td>Monday</td><td>{tag} First</td><td>{tag} Beat</td><td>09:30</td><td>11:00</td><td>90</td><td>2</td>", page);
         Assert.Contains($"<td>05 Mar 2024</td><td>Tuesday</td><td>{tag} Second</td><td>{tag} Beat</td><td>10:15</td><td>10:15</td><td>0</td><td>1</td>", page);
         Assert.Contains("myFunction('Billed')", page);
+        var file = Regex.Match(await browser.Post("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"), ("ddlSalesman", salesman), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024")),
+            @"window\.open\('(ManualExcelsheet/[^']*_ExecutiveTimeSheet_[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains($"<td align=left>{tag} Second</td>", Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

@@ -46,6 +46,10 @@ public class Part031Tests
         using var browser = await FromTheMenu("1310.000", "FactoryDispatchEntry.aspx");
         var page = await browser.Post("btnDisplay");
         Assert.Matches(Cells("031 Dist " + dist.Substring(7), invoice, "05 Jun 2024", "031 Soap " + item.Substring(7), "12.000", "2.000", "2.5000", "30.00"), page);
+        // Excel opens the list as a file beside the page; Text sends it.
+        var file = Regex.Match(await browser.Post("btnExcel"), @"window\.open\('([^']*_FactoryDispatchEntry_[^']*)'").Groups[1].Value;
+        Assert.Contains(">" + invoice + "<", Browser.SheetText(await browser.Download(file)));
+        Assert.Contains(invoice, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnText")));
     }
 
     [Fact]
@@ -65,6 +69,9 @@ public class Part031Tests
         Assert.Matches(Cells("031 Dist " + tag, "031 Brand " + tag, "75.00", "75.00"), page);
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "LastYear"));
         Assert.Matches(Cells("031 Dist " + tag, "031 Brand " + tag, "40.00", "40.00"), page);
+        var file = Regex.Match(await browser.Post("btnExcel"), @"window\.open\('([^']*_SALESANALYSIS_[^']*)'").Groups[1].Value;
+        Assert.Contains(">031 Brand " + tag + "<", Browser.SheetText(await browser.Download(file)));
+        Assert.Contains("031 Brand " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnText")));
     }
 
     // An invoice-based scheme of the current financial year (from April) on an item of its own: slab 1 from 10 (1 free,
@@ -105,6 +112,8 @@ public class Part031Tests
         await browser.Post("btnBack");
         page = await browser.Post("btnGenerateReport", ("ddlScheme", scheme));
         Assert.Matches("(?i)" + Cells("031 Dist " + tag, "3", "2", "77.00", "6.00", "7.00", "102.40"), page);
+        var file = Regex.Match(await browser.Post("exportToExcel", ("ddlScheme", scheme)), @"window\.open\('([^']*_DistribuorInvoiceWiseSchemeReport_[^']*)'").Groups[1].Value;
+        Assert.Contains(">031 Dist " + tag + "<", Browser.SheetText(await browser.Download(file)));
     }
 
     [Fact]
@@ -131,5 +140,8 @@ public class Part031Tests
         var page = await browser.Post("btnGenerate", ("txtFromDay", "1"), ("txtFromMonth", "1"), ("txtFromYear", "2031"), ("txtToDay", "31"), ("txtToMonth", "3"), ("txtToYear", "2031"));
         Assert.Matches("<td>Item</td><td>Jan-2031</td><td>Feb-2031</td><td>Mar-2031</td><td>TOTAL</td>", page);
         Assert.Matches(Cells("031 Soap " + tag, "10.000", "20.000", "40.000", "70.000"), page);
+        var file = Regex.Match(await browser.Post("btnExcel", ("txtFromDay", "1"), ("txtFromMonth", "1"), ("txtFromYear", "2031"), ("txtToDay", "31"), ("txtToMonth", "3"), ("txtToYear", "2031")),
+            @"window\.open\('([^']*_Item Wise Monthly Sales_[^']*)'").Groups[1].Value;
+        Assert.Contains(">031 Soap " + tag + "<", Browser.SheetText(await browser.Download(file)));
     }
 }

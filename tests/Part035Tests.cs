@@ -351,6 +351,9 @@ public class Part035Tests
         Assert.Matches(Cells(tag + " Zulu", "CZulu", "0.00", "6.00", "6.00", "0.00", "0.00", "0.00", "0.00", "0.00", "0.00", "0.00", "0.00", "0.00"), page);
         Assert.DoesNotContain(tag + " Yankee", page);
         Assert.True(page.IndexOf(tag + " Alpha") < page.IndexOf(tag + " Zulu"));
+        var file = Regex.Match(await browser.Post("btnExportExcel", ("ddlBrand", brand), ("lblFromDt", "01-Jan-2041"), ("lblToDt", "31-Jan-2041"), ("txtNoOfMonths", "2")),
+            "window.open\\('([^']*_NewBrandLaunching_[^']*)'").Groups[1].Value;
+        Assert.Matches(Cells(tag + " Alpha", "CAlpha", "15.00", "4.00", "19.00"), Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

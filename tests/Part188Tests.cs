@@ -64,8 +64,10 @@ public class Part188Tests
         Assert.Matches(Cells("GRANDTOTAL", "15.000", "15.000"), page);
         Assert.DoesNotContain("188 Salt " + tag, page);
 
-        // Export Data writes the report beside the page and opens it.
-        var file = Regex.Match(await browser.Post("btnDSExport"), @"window\.open\('(Sales_Analysis\.xls)'").Groups[1].Value;
+        // Export (as Excel) and Export Data write the report beside the page and open it.
+        var file = Regex.Match(await browser.Post("btnExcel", ("cmbFormat", "Excel")), @"window\.open\('([^']*_SalesAnalysis_[^']*\.xls)'").Groups[1].Value;
+        Assert.Matches(Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        file = Regex.Match(await browser.Post("btnDSExport"), @"window\.open\('(Sales_Analysis\.xls)'").Groups[1].Value;
         Assert.Matches(Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
 
         var text = await browser.Post("btnText");

@@ -185,6 +185,22 @@ public class Part035Tests
         Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionSalesman WHERE DistributorId = @p0 AND AutoDumpMailer = 0 AND AutoNewPartyMailer = 1", d2)));
     }
 
+    // The verification template (its own radio button) is downloaded, filled in and saved as the distributor's validated division.
+    [Fact]
+    public async Task DistributorDivisionVerificationCSVSavesAFileFromItsTemplate()
+    {
+        string d1 = NewId(), division = NewId();
+        using var browser = await Screen("30.000", "1355.000", "DistributorDivisionSalesmanCSV.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rbDisDivVerification"), ("Template", "rbDisDivVerification"));
+        var file = Regex.Match(await browser.PostFilesCheckedRadios("btnDownloadCSV"), "window.open\\('([^']*_DistributorDivisionVerificationCSV_[^']*)'").Groups[1].Value;
+        var template = Encoding.UTF8.GetString(await browser.Download(file));
+        Assert.Equal("DistributorId,DivisionId,IsValidated,ValidatedFromDate", template.Trim());
+        var csv = template + $"{int.Parse(d1)},{division},1,2034-04-01\r\n";
+        Assert.Contains("CSV File is valid file.", await browser.PostFilesCheckedRadios("btnValidateCSV", ("fupImportCSV", file, Encoding.ASCII.GetBytes(csv))));
+        Assert.Contains("Data saved successfully", await browser.Post("btnInsertCSV", ("Template", "rbDisDivVerification")));
+        Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionVerification WHERE DistributorId = @p0 AND DivisionId = @p1 AND IsValidated = 1", d1, division)));
+    }
+
     [Fact]
     public async Task DistributorDivisionSalesmanCSVRefusesARowWithoutASalesman()
     {

@@ -100,3 +100,5 @@ INSERT INTO Settings (Id, Name) VALUES ('AllowedFileExtensions', '.jpg,.jpeg,.cs
 INSERT INTO Settings (Id, Name) VALUES ('DistQualityCheckReport', '#FFC7CE')
 -- EditTracker: the folder (under site/) that keeps a tracker row's attachments, each as <tracker>_<row>_<file name>.
 INSERT INTO Settings (Id, Name) VALUES ('TrackerFilePath', 'TrackerFiles')
+-- SelsalixTableView: the rows its Excel export puts in each chunk (an .xls sheet holds 65,536 rows).
+INSERT INTO Settings (Id, Name) VALUES ('MaxRecordCountPerSheetOfExcel', '65000')

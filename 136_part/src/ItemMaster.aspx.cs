@@ -26,7 +26,7 @@ using System.Xml.Xsl;
 
 #endregion
 
-public class WebForm1 : System.Web.UI.Page
+public class ItemMaster : System.Web.UI.Page
 {
  
     #region Global objects of the classes
@@ -1444,4 +1444,4 @@ public class WebForm1 : System.Web.UI.Page
 
     #endregion
 
-}//End of class WebForm1 : System.Web.UI.Page
+}//End of class ItemMaster : System.Web.UI.Page

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 136's screens, each opened from the menu: Unknown Party List (Reports, 3360; page BoxSaleSummary.aspx, class
-// UnknownPartyList). The distributors, their parties and sales are written to the database stand-in by the tests.
+// UnknownPartyList) and Performance Evaluation Report (Reports, 3361). The distributors, evaluations, their parties and sales are written to the database stand-in by the tests.
 public class Part136Tests
 {
     const string Admin = "000000000000001";
@@ -45,5 +45,30 @@ public class Part136Tests
         Assert.DoesNotContain(tag + " Linked", page);
         var file = Regex.Match(await browser.Post("btnExportExcel", ("ddlDistributor", dist)), "window.open\\('([^']*_UnknownPartyList_[^']*)'").Groups[1].Value;
         Assert.Contains(tag + " Unknown", Browser.FileText(await browser.Download(file)));
+    }
+
+    [Fact]
+    public async Task PerformanceEvaluationReportListsTheEvaluationsOfThePeriodAndExportsThemAsCsv()
+    {
+        string tag = "136E" + Random.Shared.Next(1000000, 9999999), exec = Id15();
+        int eval = Random.Shared.Next(100000, int.MaxValue), filled = Random.Shared.Next(100000, int.MaxValue);
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, 'pw', 0, 1, 0);" +
+            " INSERT INTO EvaluationMaster (Id, Name) VALUES (@p2, @p3);" +
+            " INSERT INTO EvaluationQuestionAnswersMaster (ID, EvaluatorID, UserId, CreatedDate, EvaluationComplete, EvaluationMasterID) VALUES (@p4, 1, @p0, '2026-03-10 11:00', 1, @p2);" +
+            " INSERT INTO EvaluationQuestionAnswersDetails (EvaluationQuestionAnswersMasterID, QuestionID, Answers, EvaluationMasterID) VALUES (@p4, '1', 'Good', @p2), (@p4, '2', 'Yes', @p2), (@p4, '3', '', @p2)",
+            exec, tag + " Exec", eval, tag + " Visit", filled);
+        using var browser = await Screen("35.000", "3361.000", "EvaluationReport.aspx");
+        var page = await browser.Post("btSearch", ("txtFromDate", "09-Mar-2026"), ("txtToDate", "10-Mar-2026"));
+        Assert.Matches(tag + " Visit</td>\\s*<td>[^<]*</td>\\s*<td>" + tag + " Exec</td>\\s*<td>10 Mar 2026</td>\\s*<td>Complete</td>\\s*<td>2</td>", page);
+        var csv = Browser.FileText(await browser.PostForPopupFile("btnExcel", ("cmbFormat", "CSV")));
+        Assert.Contains("\"" + tag + " Visit\",", csv);
+        Assert.DoesNotContain(tag, await browser.Post("btSearch", ("txtFromDate", "11-Mar-2026"), ("txtToDate", "12-Mar-2026")));
+    }
+
+    [Fact]
+    public async Task PerformanceEvaluationReportRefusesAFromDateAfterTheToDate()
+    {
+        using var browser = await Screen("35.000", "3361.000", "EvaluationReport.aspx");
+        Assert.Contains("From Date Must be less than To Date.", await browser.Post("btSearch", ("txtFromDate", "12-Mar-2026"), ("txtToDate", "10-Mar-2026")));
     }
 }

@@ -475,3 +475,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3173.000, 'ProClaimz Reports', 0, 'Proclaimz_Reports.aspx', '35.3173.00', '227,162,26', 35, 'ProClaimz Reports', 'Sign in to the claims service and open its reports', '')
 -- Part 136: Unknown Party List (Reports, 3360; page BoxSaleSummary.aspx).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3360.000, 'Unknown Party List', 0, 'BoxSaleSummary.aspx', '35.3360.00', '227,162,26', 35, 'Unknown Party List', 'A distributor''s parties not yet linked to a customer, with their sales', '')
+-- Part 136: Performance Evaluation Report (Reports, 3361).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3361.000, 'Performance Evaluation Report', 0, 'EvaluationReport.aspx', '35.3361.00', '227,162,26', 35, 'Performance Evaluation Report', 'The evaluations of executives filled in over a period', '')

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 136's screens, each opened from the menu: Unknown Party List (Reports, 3360; page BoxSaleSummary.aspx, class
-// UnknownPartyList) and Performance Evaluation Report (Reports, 3361). The distributors, evaluations, their parties and sales are written to the database stand-in by the tests.
+// UnknownPartyList) Performance Evaluation Report (Reports, 3361) and Log File Viewer (Administration, 3362). The distributors, evaluations, their parties and sales are written to the database stand-in by the tests.
 public class Part136Tests
 {
     const string Admin = "000000000000001";
@@ -70,5 +70,28 @@ public class Part136Tests
     {
         using var browser = await Screen("35.000", "3361.000", "EvaluationReport.aspx");
         Assert.Contains("From Date Must be less than To Date.", await browser.Post("btSearch", ("txtFromDate", "12-Mar-2026"), ("txtToDate", "10-Mar-2026")));
+    }
+
+    [Fact]
+    public async Task LogFileViewerFindsTheQueryThatQueryExecuterLoggedAndExportsIt()
+    {
+        string tag = "136L" + Random.Shared.Next(1000000, 9999999);
+        using var browser = await Screen("60.000", "1056.000", "QueryExecuter.aspx");
+        await browser.Post("btnExecute", ("txtQuery", "SELECT '" + tag + "' AS Tag"));
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-60.000");
+        Assert.Contains("go('LogFileViewer.aspx')", await browser.Post("Btn-3362.000"));
+        await browser.Open("LogFileViewer.aspx");
+        var page = await browser.Post("btnGenerate", ("ddlLogFileName", "3"), ("txtSearch", tag));
+        Assert.Matches("<td>Administrator</td><td>[^<]*</td><td>Query</td><td>SELECT &#39;" + tag + "&#39; AS Tag</td>", page);
+        var file = Regex.Match(await browser.Post("btnExportExcel", ("ddlLogFileName", "3"), ("txtSearch", tag)), "window.open\\('([^']*_LogFile_[^']*)'").Groups[1].Value;
+        Assert.Contains(tag, Browser.FileText(await browser.Download(file)));
+    }
+
+    [Fact]
+    public async Task LogFileViewerAsksForTheLogFile()
+    {
+        using var browser = await Screen("60.000", "3362.000", "LogFileViewer.aspx");
+        Assert.Contains("Please select Log File Name.", await browser.Post("btnGenerate", ("ddlLogFileName", "0")));
     }
 }

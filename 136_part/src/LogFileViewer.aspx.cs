@@ -117,11 +117,11 @@ public partial class LogFileViewer : System.Web.UI.Page
                         logFilePath = cmd.ExecuteScalar().ToString();
                         if (ddlLogFileName.SelectedValue == "4")
                         {
-                            logFilePath = logFilePath + "\\Log\\";
+                            logFilePath = Path.Combine(logFilePath, "Log");
                         }
                         else if (ddlLogFileName.SelectedValue == "3")
                         {
-                            logFilePath = logFilePath + "\\QueryExecuterLog\\";
+                            logFilePath = Path.Combine(logFilePath, "QueryExecuterLog");
                         }
                         else
                         {
@@ -165,6 +165,8 @@ public partial class LogFileViewer : System.Web.UI.Page
 
 
 
+                                    // the rows found keep the log's columns (dt1 starts with LogDetails alone)
+                                    if (dt1.Rows.Count == 0) dt1 = existingDs.Tables[0].Clone();
                                     foreach (DataRowView drv in dvLog)
                                     {
                                         dt1.ImportRow(drv.Row);

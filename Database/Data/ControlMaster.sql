@@ -477,3 +477,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3360.000, 'Unknown Party List', 0, 'BoxSaleSummary.aspx', '35.3360.00', '227,162,26', 35, 'Unknown Party List', 'A distributor''s parties not yet linked to a customer, with their sales', '')
 -- Part 136: Performance Evaluation Report (Reports, 3361).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3361.000, 'Performance Evaluation Report', 0, 'EvaluationReport.aspx', '35.3361.00', '227,162,26', 35, 'Performance Evaluation Report', 'The evaluations of executives filled in over a period', '')
+-- Part 136: Log File Viewer (Administration, 3362).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3362.000, 'Log File Viewer', 0, 'LogFileViewer.aspx', '60.3362.00', '122,122,122', 60, 'Log File Viewer', 'Search the program''s logs of a period', '')

@@ -1,10 +1,12 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using System.IO;
 using Xunit;
 
 // Part 136's screens, each opened from the menu: Unknown Party List (Reports, 3360; page BoxSaleSummary.aspx, class
-// UnknownPartyList) Performance Evaluation Report (Reports, 3361) and Log File Viewer (Administration, 3362). The distributors, evaluations, their parties and sales are written to the database stand-in by the tests.
+// UnknownPartyList) Performance Evaluation Report (Reports, 3361) and Log File Viewer (Administration, 3362)
+// and Favourite Report Mail Sent Log (Administration, 3363). The distributors, evaluations, their parties and sales are written to the database stand-in by the tests.
 public class Part136Tests
 {
     const string Admin = "000000000000001";
@@ -93,5 +95,31 @@ public class Part136Tests
     {
         using var browser = await Screen("60.000", "3362.000", "LogFileViewer.aspx");
         Assert.Contains("Please select Log File Name.", await browser.Post("btnGenerate", ("ddlLogFileName", "0")));
+    }
+
+    // The folder that Favourite Report Mail Sent Log reads (C:\Users\user\Desktop\TELNOTIA_FavtIssue, a path it names):
+    // under Mono (MONO_IOMAP) the site's C:/Users/user/Desktop/TELNOTIA_FavtIssue.
+    static string MailSentFolder()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        return Path.Combine(dir.FullName, "site", "C:", "Users", "user", "Desktop", "TELNOTIA_FavtIssue");
+    }
+
+    [Fact]
+    public async Task FavouriteReportMailSentLogWritesTheMailSentLogAsCsv()
+    {
+        string tag = "136M" + Random.Shared.Next(1000000, 9999999), folder = MailSentFolder();
+        Directory.CreateDirectory(folder);
+        try
+        {
+            File.WriteAllText(Path.Combine(folder, "MailSent.xml"), "<MailSent><Mail><UserId>admin</UserId><Report>" + tag + " Sales</Report><SentOn>2026-03-10</SentOn></Mail>" +
+                "<Mail><UserId>admin</UserId><Report>" + tag + " Stock</Report><SentOn>2026-03-11</SentOn></Mail></MailSent>");
+            using var browser = await Screen("60.000", "3363.000", "FavouriteReportMailSentLog.aspx");
+            await browser.Post("btnReadXML");
+            var csv = File.ReadAllLines(Path.Combine(folder, "MailSentCSV.csv"));
+            Assert.Equal(new[] { "UserId,Report,SentOn", "admin," + tag + " Sales,2026-03-10", "admin," + tag + " Stock,2026-03-11" }, csv);
+        }
+        finally { Directory.Delete(Path.Combine(MailSentFolder(), "..", "..", "..", ".."), true); }
     }
 }

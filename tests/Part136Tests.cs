@@ -6,7 +6,7 @@ using Xunit;
 
 // Part 136's screens, each opened from the menu: Unknown Party List (Reports, 3360; page BoxSaleSummary.aspx, class
 // UnknownPartyList) Performance Evaluation Report (Reports, 3361) and Log File Viewer (Administration, 3362)
-// and Favourite Report Mail Sent Log (Administration, 3363). The distributors, evaluations, their parties and sales are written to the database stand-in by the tests.
+// Favourite Report Mail Sent Log (Administration, 3363) and Item Master (Masters, 3364). The distributors, items, evaluations, their parties and sales are written to the database stand-in by the tests.
 public class Part136Tests
 {
     const string Admin = "000000000000001";
@@ -121,5 +121,29 @@ public class Part136Tests
             Assert.Equal(new[] { "UserId,Report,SentOn", "admin," + tag + " Sales,2026-03-10", "admin," + tag + " Stock,2026-03-11" }, csv);
         }
         finally { Directory.Delete(Path.Combine(MailSentFolder(), "..", "..", "..", ".."), true); }
+    }
+
+    [Fact]
+    public async Task ItemMasterFindsTheItemsOfTheBrandAndExportsThem()
+    {
+        string tag = "136I" + Random.Shared.Next(1000000, 9999999), brand = Id15(), division = Id15();
+        Sql("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, @p1, @p2);" +
+            " INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId) VALUES (@p3, @p4, @p5, @p6, @p1);" +
+            " INSERT INTO PItemMaster (ItemId, Item, ItemAlias, IsActive, Volume, BPC, DivisionId, BrandId) VALUES (@p3, @p4, @p7, 1, 750, 12, @p1, @p5), (@p8, @p9, @p10, 0, 375, 24, @p1, @p5);" +
+            " INSERT INTO PItemMasterCompetition (ItemId, Item, ItemAlias, IsActive, Volume, BPC, DivisionId, BrandId) VALUES (@p11, @p12, @p13, 1, 500, 6, @p1, @p5)",
+            Id15(), division, Admin, Id15(), tag + " Rum", brand, tag + " Brand", tag + "R", Id15(), tag + " Gin", tag + "G", Id15(), tag + " Rival", tag + "V");
+        using var browser = await Screen("10.000", "3364.000", "ItemMaster.aspx");
+        Assert.Contains(">" + tag + " Brand</option>", browser.Html);
+        var page = await browser.Post("btnGo", ("ddlBrand", brand));
+        Assert.Contains(">" + tag + " Rum</td><td>750", page);
+        Assert.Contains(">" + tag + " Gin (CLOSED)</td>", page);
+        Assert.Contains(">" + tag + " Rival</td>", page);
+        var file = Regex.Match(await browser.Post("Export", ("ddlBrand", brand)), "window.open\\('([^']*_ItemMaster_[^']*)'").Groups[1].Value;
+        Assert.Contains(tag + " Rum", Browser.FileText(await browser.Download(file)));
+        var text = Browser.FileText(await browser.PostForFile("Text", ("ddlBrand", brand)));
+        Assert.Contains(tag + " Rival", text);
+        page = await browser.Post("btnGo", ("ddlBrand", brand), ("chkOwnItem", "on"));
+        Assert.Contains(tag + " Rum", page);
+        Assert.DoesNotContain(tag + " Rival", page);
     }
 }

@@ -40,5 +40,8 @@ CREATE TABLE PItem (
     ItemSequence varchar(250) NULL,
     ItemAliasSequence varchar(250) NULL,
     -- The weight of one unit (packet) in kilograms: DepotStockReport's QTY (KGS.).
-    UnitWeight numeric(18,3) NULL
+    UnitWeight numeric(18,3) NULL,
+    -- The item's class (136's Item Master filters by it).
+    ItemClassId varchar(15) NULL,
+    ItemClass varchar(100) NULL
 )

@@ -1,2 +1,4 @@
 CREATE VIEW VW_PITEM AS
-SELECT ItemId, Item, ItemAlias, BrandId, Brand, DivisionId, Division, CompanyId, ItemTypeId FROM PItem
+SELECT ItemId, Item, ItemAlias, BrandId, Brand, DivisionId, Division, CompanyId, ItemTypeId,
+    -- 136's Item Master fills its flavour, size, type, class and group lists from these.
+    FlavourId, Flavour, ItemSizeId, ItemSize, ItemType, ItemClassId, ItemClass, ItemGroupId, ItemGroup FROM PItem

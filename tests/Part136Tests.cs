@@ -6,7 +6,8 @@ using Xunit;
 
 // Part 136's screens, each opened from the menu: Unknown Party List (Reports, 3360; page BoxSaleSummary.aspx, class
 // UnknownPartyList) Performance Evaluation Report (Reports, 3361) and Log File Viewer (Administration, 3362)
-// Favourite Report Mail Sent Log (Administration, 3363) and Item Master (Masters, 3364). The distributors, items, evaluations, their parties and sales are written to the database stand-in by the tests.
+// Favourite Report Mail Sent Log (Administration, 3363), Item Master (Masters, 3364) and Link Customer Brand (Linking, 3367).
+// The distributors, customers, items, evaluations, their parties and sales are written to the database stand-in by the tests.
 public class Part136Tests
 {
     const string Admin = "000000000000001";
@@ -145,5 +146,31 @@ public class Part136Tests
         page = await browser.Post("btnGo", ("ddlBrand", brand), ("chkOwnItem", "on"));
         Assert.Contains(tag + " Rum", page);
         Assert.DoesNotContain(tag + " Rival", page);
+    }
+
+    // The name of the check box in a grid row whose label is the text given.
+    static string CheckBoxOf(string html, string label) =>
+        Regex.Match(html, "name=\"([^\"]+)\"[^>]*/><label for=\"[^\"]*\">" + Regex.Escape(label) + "<").Groups[1].Value;
+
+    [Fact]
+    public async Task LinkCustomerBrandLinksTheChosenCustomerToTheChosenBrandOnce()
+    {
+        string tag = "136B" + Random.Shared.Next(1000000, 9999999), customer = Id15(), brand = Id15(), area = Id15();
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p1, 'Area', @p1);" +
+            " INSERT INTO PCustomer (CustomerId, Party, AreaId, IsActive) VALUES (@p2, @p3, @p1, 1); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p2, '1', @p0);" +
+            " INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p4, @p5, @p6, @p7)", Admin, area, customer, tag + " Party", Id15(), tag + " Item", brand, tag + " Brand");
+        using var browser = await Screen("20.000", "3367.000", "LinkCustomerBrand.aspx");
+        var page = await browser.Post("btnGetSelected", (CheckBoxOf(browser.Html, tag + " Party"), "on"), (CheckBoxOf(browser.Html, tag + " Brand"), "on"));
+        Assert.Contains("value=\"" + tag + " Party,\"", page);
+        await browser.Post("btnUpdate");
+        await browser.Post("btnUpdate");
+        Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM CUSTOMERBRANDLINK WHERE CustomerId = @p0 AND BrandId = @p1", customer, brand)));
+    }
+
+    [Fact]
+    public async Task LinkCustomerBrandAsksForACustomerAndABrand()
+    {
+        using var browser = await Screen("20.000", "3367.000", "LinkCustomerBrand.aspx");
+        Assert.Contains("Select Customer And Brand", await browser.Post("btnUpdate"));
     }
 }

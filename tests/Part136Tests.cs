@@ -168,6 +168,20 @@ public class Part136Tests
     }
 
     [Fact]
+    public async Task LinkCustomerBrandNarrowsTheDistributorsCustomersToTheTickedArea()
+    {
+        string tag = "136A" + Random.Shared.Next(1000000, 9999999), dist = Distributor(tag + " Dist"), north = Id15(), south = Id15();
+        Sql("INSERT INTO PCustomer (CustomerId, Party, AreaId, Area, IsActive) VALUES (@p0, @p1, @p2, @p3, 1), (@p4, @p5, @p6, @p7, 1);" +
+            " INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@p8, 'N1', 'N', @p0), (@p8, 'S1', 'S', @p4)",
+            Id15(), tag + " North Party", north, tag + " North", Id15(), tag + " South Party", south, tag + " South", dist);
+        using var browser = await Screen("20.000", "3367.000", "LinkCustomerBrand.aspx");
+        var box = CheckBoxOf(browser.Html, tag + " North");
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", box), (box, "on"), ("ddlDistributor", dist));
+        Assert.Contains(">" + tag + " North Party<", page);
+        Assert.DoesNotContain(tag + " South Party", page);
+    }
+
+    [Fact]
     public async Task LinkCustomerBrandAsksForACustomerAndABrand()
     {
         using var browser = await Screen("20.000", "3367.000", "LinkCustomerBrand.aspx");

@@ -92,6 +92,24 @@ public class Part136Tests
     }
 
     [Fact]
+    public async Task LogFileViewerShowsTheLogsOfEveryDayOfThePeriod()
+    {
+        string tag = "136D" + Random.Shared.Next(1000000, 9999999), yesterday = DateTime.Today.AddDays(-1).ToString("yyyyMMdd");
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        var log = Path.Combine(dir.FullName, "site", "Import", "QueryExecuterLog", "QueryExecuterLog_" + yesterday + ".csv");
+        Directory.CreateDirectory(Path.GetDirectoryName(log));
+        if (!File.Exists(log)) File.WriteAllText(log, "DateTimeStamp,UserName,IPAddress,Type,Message\r\n");
+        File.AppendAllText(log, "\"" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + " 10:00:00\",\"Administrator\",\"127.0.0.1\",\"Query\",\"SELECT '" + tag + "Y'\"\r\n");
+        using var browser = await Screen("60.000", "1056.000", "QueryExecuter.aspx");
+        await browser.Post("btnExecute", ("txtQuery", "SELECT '" + tag + "T' AS Tag"));
+        await browser.Open("LogFileViewer.aspx");
+        var page = await browser.Post("btnGenerate", ("ddlLogFileName", "3"), ("txtFromDate", DateTime.Today.AddDays(-1).ToString("dd-MMM-yyyy")));
+        Assert.Contains(tag + "Y", page);
+        Assert.Contains(tag + "T", page);
+    }
+
+    [Fact]
     public async Task LogFileViewerAsksForTheLogFile()
     {
         using var browser = await Screen("60.000", "3362.000", "LogFileViewer.aspx");

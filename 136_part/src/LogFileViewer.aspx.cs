@@ -177,7 +177,8 @@ public partial class LogFileViewer : System.Web.UI.Page
                                 else
                                 {
 
-                                    dt1 = existingDs.Tables[0].Copy();
+                                    // each day's rows are added to those of the days before
+                                    if (dt1.Rows.Count == 0) dt1 = existingDs.Tables[0].Copy(); else dt1.Merge(existingDs.Tables[0]);
 
                                 }
                             }

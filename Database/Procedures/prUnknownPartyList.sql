@@ -2,11 +2,23 @@
 -- distributor is given: its links whose target is its unknown customer, with each division's sales of the party (one
 -- column a division of PItem, as template 1's DivisionWiseSales counts them), and the two columns the user fills in for
 -- the new customer (CustomerName, Infra). 126's UnknownPartyListExcel exports them.
+-- 136's Unknown Party List (BoxSaleSummary.aspx) passes the distributor alone: its parties (CustomerLink rows) not yet
+-- linked to a company customer (no TargetId), with their bills and the quantity the distributor sold them.
 CREATE PROCEDURE prUnknownPartyList
     @DistributorId varchar(15),
-    @BranchId varchar(15)
+    @BranchId varchar(15) = NULL
 AS
 BEGIN
+    IF @BranchId IS NULL
+    BEGIN
+        SELECT l.Code AS [Party Code], l.Name AS [Party Name], l.Address, l.LicenceType AS [Licence Type], l.LicenceNo AS [Licence No],
+            (SELECT COUNT(DISTINCT s.VoucherNumber) FROM Sales s WHERE s.DistributorId = l.DistributorId AND s.CustomerCode = l.Code) AS Bills,
+            (SELECT ISNULL(SUM(s.SaleQuantity), 0) FROM Sales s WHERE s.DistributorId = l.DistributorId AND s.CustomerCode = l.Code) AS [Sale Quantity]
+        FROM CustomerLink l
+        WHERE l.DistributorId = @DistributorId AND ISNULL(l.TargetId, '') = ''
+        ORDER BY l.Name
+        RETURN
+    END
     SET NOCOUNT ON
     DECLARE @Division varchar(100), @Columns nvarchar(max), @Sql nvarchar(max)
     SET @Columns = ''

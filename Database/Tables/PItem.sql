@@ -42,5 +42,8 @@ CREATE TABLE PItem (
     -- The weight of one unit (packet) in kilograms: DepotStockReport's QTY (KGS.).
     UnitWeight numeric(18,3) NULL,
     -- Whether the TSMs' outlet survey asks about the item ('1'; 113's Dashboard Summary lists its brands).
-    TSMRelevance bit NULL
+    TSMRelevance bit NULL,
+    -- The item's class (136's Item Master filters by it).
+    ItemClassId varchar(15) NULL,
+    ItemClass varchar(100) NULL
 )

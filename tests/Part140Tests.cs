@@ -31,7 +31,7 @@ public class Part140Tests
     [Fact]
     public async Task PriceListIsImportedFromItsTemplate()
     {
-        var item = "140" + DateTime.Now.ToString("HHmmssfff");
+        var item = Random.Shared.Next(1000000, int.MaxValue).ToString();  // within int: 015's Sequence casts ItemMaster ids to int
         Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, '140 Item')", item.PadLeft(15, '0'));
         var name = "140 List " + item;
         var (browser, header) = await TemplateFromTheMenu();

@@ -25,7 +25,7 @@ public partial class CompanyPurchaseVerification : System.Web.UI.Page
         {
             lblDistributor.Text = genObj.getLabelName("DISTRIBUTOR");
 
-            Query = "select Pdistributor.DistributorId, Distributor from Pdistributor, DistributorSalesEntrySettings where Pdistributor.DistributorID = DistributorSalesEntrySettings.DistributorID and PDistributor.AREAID in(SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + (string)Session["LoginId"] + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%')) order by Distributor";
+            Query = "select Pdistributor.DistributorId, Distributor from Pdistributor, DistributorSalesEntrySettings where Pdistributor.DistributorID = DistributorSalesEntrySettings.DistributorID and PDistributor.AREAID in(SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + (string)Session["LoginId"] + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%') order by Distributor";
             ddlDistributor.DataSource = genObj.FillCombo(connString, "", Query);
             ddlDistributor.DataTextField = "Distributor";
             ddlDistributor.DataValueField = "DistributorId";

@@ -7,5 +7,7 @@ CREATE TABLE CompanyPurchases (
     VoucherDate datetime NULL,
     PurchaseQuantity numeric(18,3) NULL,
     FreeQuantity numeric(18,3) NULL,
-    PriceToStockiest numeric(18,4) NULL
+    PriceToStockiest numeric(18,4) NULL,
+    -- Whether the line was verified (1) on the Company Purchase Verification screen.
+    Status bit NULL
 )

@@ -1,0 +1,1 @@
+INSERT INTO PostedTableScript (TableName, Script) VALUES ('PDATE', 'prCreatePDate @FromDate,@ToDate')

@@ -1,4 +1,5 @@
-<%@ Page Language="C#" AutoEventWireup="false" Inherits="CompanyPurchasesItemLink" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="pridaTia.CompanyPurchasesItemLink" %>
+<%@ Register Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" TagPrefix="uc" TagName="RedirectToLogin" %>
 <%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
 <!DOCTYPE html>
 <html>
@@ -7,6 +8,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:RadioButtonList ID="rbnType" runat="server" AutoPostBack="true" OnSelectedIndexChanged="rbnType_SelectedIndexChanged">
             <asp:ListItem Value="New" Selected="True">New</asp:ListItem>
             <asp:ListItem Value="Linked">Linked</asp:ListItem>

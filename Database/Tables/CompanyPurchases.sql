@@ -10,5 +10,7 @@ CREATE TABLE CompanyPurchases (
     PriceToStockiest numeric(18,4) NULL,
     SupplierId varchar(15) NULL,  -- the company supplier the line was bought from (149's DSRReport)
     SupplierCode varchar(50) NULL,
-    InsertedDate datetime NULL
+    InsertedDate datetime NULL,
+    -- Whether the line was verified (1) on the Company Purchase Verification screen.
+    Status bit NULL
 )

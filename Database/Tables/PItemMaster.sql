@@ -1,5 +1,5 @@
 -- The company's items with the ids of their groups (brand, flavour, size, type, class, group) and division: 136's Item
--- Master lists them (ItemDetails writes them).
+-- Master lists them (ItemDetails writes them). 133's Company Purchases Item Link reads a linked code's master item here.
 CREATE TABLE PItemMaster (
     ItemId varchar(15) NOT NULL PRIMARY KEY,
     Item varchar(200) NULL,

@@ -1,13 +1,14 @@
 using System;
 using System.Data.Odbc;
 
-// Update_ItemLink: the link imports call it on the page and no part holds it; written from its callers. It
+// Update_ItemLink: the link imports (046's NewPartyUpdateTargetId, 151's ItemLinkCSV) call it on the page, through
+// `using static ItemLinks;`, and no part holds it; written from its callers. It
 // re-points the link row UniqueItemID of TableName to the new item with its case/volume flags and conversion,
 // moves that distributor code's sales from the link's date on to the new item and prices them again
 // (prUpdateTransactionTableForPriceList). Answers "" when done, else the error, and then changes nothing.
-public partial class NewPartyUpdateTargetId
+public static class ItemLinks
 {
-    private string Update_ItemLink(string connectionString, string distId, string itemCode, string itemName, string itemBPC, string targetId, string tableName, string fromDate, string toDate, int openingStock, int uniqueItemId, string oldItemId, bool quantityInCase, bool unitFromVolume, double dealerEndConversion)
+    public static string Update_ItemLink(string connectionString, string distId, string itemCode, string itemName, string itemBPC, string targetId, string tableName, string fromDate, string toDate, int openingStock, int uniqueItemId, string oldItemId, bool quantityInCase, bool unitFromVolume, double dealerEndConversion)
     {
         using (OdbcConnection connection = new OdbcConnection(connectionString))
         {

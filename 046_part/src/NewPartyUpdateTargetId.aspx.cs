@@ -4,6 +4,7 @@ using System.Configuration;
 using System.Data;
 using System.Data.Odbc;
 using System.IO;
+using static ItemLinks;
 
 public partial class NewPartyUpdateTargetId : System.Web.UI.Page
 {

@@ -15,6 +15,7 @@ using System.Data.OleDb;
 using System.Xml;
 using System.Data.Odbc;
 using BeltaVex.DButility;
+using static ItemLinks;
 
 
 public partial class ItemLinkCSV : System.Web.UI.Page

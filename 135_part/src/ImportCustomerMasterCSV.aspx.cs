@@ -957,7 +957,7 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
         string strDetail = "";
         string strCaption = "";
         string strFilePath = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='IMPORTPATH'");
-        strFilePath += "Log\\";
+        strFilePath += "\\Log\\";
 
         string strFullPath = strFilePath + strFileName;
         if (!File.Exists(strFullPath))

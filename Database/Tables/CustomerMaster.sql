@@ -9,5 +9,13 @@ CREATE TABLE CustomerMaster (
     Transfer bit NULL,
     OnConsignmentSale bit NULL,
     DefaultDistributorId varchar(15) NULL,
-    CreationDate datetime NULL
+    CreationDate datetime NULL,
+    -- 135's ImportCustomerMasterCSV: the contact, export code, visits a month, when last changed, the MDM id and
+    -- whether the customer is closed.
+    ContactPerson varchar(100) NULL,
+    ExportCode varchar(50) NULL,
+    VisitFrequency decimal(18,2) NULL,
+    LASTEDITDATE datetime NULL,
+    MDMID varchar(50) NULL,
+    IsClosed bit NULL
 )

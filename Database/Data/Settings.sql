@@ -98,3 +98,6 @@ INSERT INTO Settings (Id, Name) VALUES ('EvaluationMinRatingValue', '2')
 INSERT INTO Settings (Id, Name) VALUES ('AllowedFileExtensions', '.jpg,.jpeg,.csv,.png,.txt,.pdf,.xls,.xlsx')
 -- DistributorwiseQualityCheckReport: the colour of the cells its quality checks flag.
 INSERT INTO Settings (Id, Name) VALUES ('DistQualityCheckReport', '#FFC7CE')
+-- 154's ImageGallary: the folders (under site/) of the pictures taken with orders and of new outlets.
+INSERT INTO Settings (Id, Name) VALUES ('ImageUploadPathForOrder', 'SelrarenOrderImages')
+INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenNewPartyImages')

@@ -48,5 +48,8 @@ CREATE TABLE PCustomer (
     -- 126's UnknownPartyListExcel: the consignment flag, the licence type's alias and the octroi zone's alias.
     OnConsignmentSale bit NULL,
     LICENCETYPEALIAS varchar(50) NULL,
-    OctroiZoneAlias varchar(100) NULL
+    OctroiZoneAlias varchar(100) NULL,
+    -- 154's ImageGallary: an order's customer, its contact person and address beside the order's pictures.
+    ContactPerson varchar(100) NULL,
+    Address varchar(500) NULL
 )

@@ -11,5 +11,8 @@ CREATE TABLE SelrarenNewParty (
     addedon datetime NULL,
     targetId varchar(15) NULL,
     bitId int NULL,
-    image varchar(max) NULL
+    image varchar(max) NULL,
+    -- 154's ImageGallary: where the outlet was recorded (its picture is image).
+    latitude varchar(50) NULL,
+    Longitude varchar(50) NULL
 )

@@ -7,5 +7,8 @@ CREATE TABLE SelrarenOrderMaster (
     InvoiceNumber varchar(50) NULL,
     InvoiceDate datetime NULL,
     EditedDate datetime NULL,
-    UserId varchar(15) NULL
+    UserId varchar(15) NULL,
+    -- 154's ImageGallary: where the order was taken.
+    latitude varchar(50) NULL,
+    Longitude varchar(50) NULL
 )

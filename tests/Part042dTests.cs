@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 042, second half: Order Booked Report (9420), Visit Frequency Compliance Report (9421), Tracking Details (9422),
+// Part 042, second half: Visit Frequency Compliance Report (9421), Tracking Details (9422) (its Order Booked Report, 9420, is 153_pridaTia's: Part153Tests),
 // all under Reports (the last two pages built are 128_pridaTia's and 115_pridaTia's, the fuller copies). No page in the build takes salesmen's orders, journey plans or trackers: the tests write them.
 public class Part042dTests
 {
@@ -37,30 +37,6 @@ public class Part042dTests
         Run("INSERT INTO SelrarenOrderMaster (Id, EntityId, CurrentDateTime, UserId) VALUES (@p0, @p1, @p2, @p3)", id, int.Parse(customer), DateTime.Parse(when), salesman);
         foreach (var l in lines)
             Run("INSERT INTO SelrarenOrderDetails (OrderId, ItemId, LargeUnit, SmallUnit, Rate) VALUES (@p0, @p1, @p2, @p3, @p4)", id, l.Item, l.Large, l.Small, l.Rate);
-    }
-
-    [Fact]
-    public async Task OrderBookedReportListsEachOrderWithItsLinesAndValue()
-    {
-        var tag = NewId().Substring(8);
-        var (salesman, customer) = SalesmanAndOutlet(tag);
-        string cases = NewId(), units = NewId();
-        Run("INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p0, @p1, 12), (@p2, @p3, NULL)", cases, "042d Case " + tag, units, "042d Unit " + tag);
-        // 1 case of 12 and 3 units at 10, and 2 units at 5: 2 lines worth 160.
-        Order(salesman, customer, "2026-01-15 10:30", (cases, 1, 3, 10), (units, 2, 0, 5));
-        using var browser = await OpenFromMenu("9420.000", "SelsalixMiniOrderBookedReport.aspx");
-        Assert.Contains(">042d Salesman " + tag + "<", browser.Html);
-        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlReport"), ("ddlReport", "1"));
-        var page = await browser.Post("btnGo", ("ddlReport", "1"), ("ddlExecutive", salesman), ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"));
-        Assert.Matches("<td[^>]*>15 Jan 2026</td><td[^>]*>042d Salesman " + tag + "</td><td[^>]*>042d Outlet " + tag + "</td><td[^>]*>2</td><td[^>]*>160(\\.00)?</td>", page);
-        Assert.Contains("042d Outlet " + tag, Browser.FileText(await browser.PostForPopupFile("btnExcel")));
-    }
-
-    [Fact]
-    public async Task OrderBookedReportWithoutAReportAsksForOne()
-    {
-        using var browser = await OpenFromMenu("9420.000", "SelsalixMiniOrderBookedReport.aspx");
-        Assert.Contains("Please Select Report to view..", await browser.Post("btnGo"));
     }
 
     [Fact]

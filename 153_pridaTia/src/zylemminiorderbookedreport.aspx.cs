@@ -245,7 +245,7 @@ namespace pridaTia
                 da.SelectCommand = cmd;
                 da.Fill(ds);
 
-                ddlBranch.DataSource = ds;
+                ddlBranch.DataSource = ds.Tables[1];
                 ddlBranch.DataTextField = "Name";
                 ddlBranch.DataValueField = "id";
                 ddlBranch.DataBind();

@@ -1,14 +1,14 @@
 -- The orders that salesmen booked (SelrarenOrderMaster/Details) from @FromDate to @ToDate, by the salesmen under
--- @LoginId, as the report that @ReportId names on SelsalixMiniOrderBookedReport: 1 each order (productive calls),
--- 2 each item (@Quantity 'Cases' gives cases of PItem.BPC, else units), 3 each party, 4 each salesman's first and
+-- @LoginUserID, as the report that @ReportId names on the Order Booked Report (153's zylemminiorderbookedreport, which passes the parameters by these names): 1 each order (productive calls),
+-- 2 each item (@UOM 'Cases' gives cases of PItem.BPC, else units), 3 each party, 4 each salesman's first and
 -- last order of a day, 5 each area, 7 each distributor (the party's default distributor) and party, 8 each
 -- salesman's totals (DSR summary), 9 the days each salesman booked orders (attendance), 10 each order line (DSR).
 -- An empty filter takes all. Value: quantity in units times the rate. @ItemId, @CustomerId, @ItemClassId are not read.
 CREATE PROCEDURE pr_SelrarenOrderBookedReport
-    @LoginId varchar(15), @SalesmanId varchar(15), @ItemId varchar(15), @CustomerId varchar(15), @RouteId varchar(15),
+    @LoginUserID varchar(15), @SalesmanId varchar(15), @ItemId varchar(15), @CustomerId varchar(15), @RouteId varchar(15),
     @DivisionId varchar(15), @BrandId varchar(15), @ItemClassId varchar(15), @ItemGroupId varchar(15),
     @FromDate datetime, @ToDate datetime, @DistributorId varchar(15), @BranchId varchar(15), @ReportId int,
-    @Quantity varchar(10)
+    @UOM varchar(10)
 AS
 BEGIN
     SET NOCOUNT ON
@@ -23,7 +23,7 @@ BEGIN
     INNER JOIN PCustomer c ON CAST(c.CustomerId AS int) = om.EntityId
     INNER JOIN UserMaster u ON u.Id = om.UserId
     LEFT JOIN PDistributor dist ON dist.DistributorId = c.DefaultDistributorId
-    WHERE om.UserId IN (SELECT UserCode FROM fnGetUserChildren(@LoginId))
+    WHERE om.UserId IN (SELECT UserCode FROM fnGetUserChildren(@LoginUserID))
       AND om.CurrentDateTime >= @FromDate AND om.CurrentDateTime < DATEADD(day, 1, @ToDate)
       AND (@SalesmanId = '' OR om.UserId = @SalesmanId) AND (@BranchId = '' OR u.BranchId = @BranchId)
       AND (@RouteId = '' OR c.RouteId = @RouteId) AND (@DistributorId = '' OR c.DefaultDistributorId = @DistributorId)
@@ -35,7 +35,7 @@ BEGIN
                COUNT(*) AS Lines, SUM(Units * Rate) AS [Value]
         FROM #Orders GROUP BY OrderId, Salesman, Party ORDER BY MIN(OrderTime)
     ELSE IF @ReportId = 2
-        SELECT Item, CASE WHEN @Quantity = 'Cases' THEN SUM(CAST(Units AS numeric(18, 2)) / BPC) ELSE SUM(Units) END AS Quantity,
+        SELECT Item, CASE WHEN @UOM = 'Cases' THEN SUM(CAST(Units AS numeric(18, 2)) / BPC) ELSE SUM(Units) END AS Quantity,
                SUM(Units * Rate) AS [Value]
         FROM #Orders GROUP BY Item ORDER BY Item
     ELSE IF @ReportId = 3

@@ -102,3 +102,6 @@ INSERT INTO Settings (Id, Name) VALUES ('DistQualityCheckReport', '#FFC7CE')
 INSERT INTO Settings (Id, Name) VALUES ('TrackerFilePath', 'TrackerFiles')
 -- SelsalixTableView: the rows its Excel export puts in each chunk (an .xls sheet holds 65,536 rows).
 INSERT INTO Settings (Id, Name) VALUES ('MaxRecordCountPerSheetOfExcel', '65000')
+-- 154's ImageGallary: the folders (under site/) of the pictures taken with orders and of new outlets.
+INSERT INTO Settings (Id, Name) VALUES ('ImageUploadPathForOrder', 'SelrarenOrderImages')
+INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenNewPartyImages')

@@ -1,0 +1,78 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 156: Distributor Additional Information (Masters 3560: DistributorDetails' popup, opened with ?nID=, the
+// distributor's client, warehouse and login, updated in place) and Salesman Target (Transactions 3561: a salesman's
+// targets of a financial year, brand by brand, month by month from the first month of the financial year, with totals).
+// No page in the build makes these rows, so the tests write their own to the database stand-in.
+public class Part156Tests
+{
+    const string Admin = "000000000000001";
+
+    static object Run(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
+
+    static async Task<Browser> OnTile(string group, string tile, string url)
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + tile));
+        return browser;
+    }
+
+    [Fact]
+    public async Task AdditionalInformationShowsTheDistributorsLoginAndUpdatesIt()
+    {
+        string dist = NewId();
+        Run("INSERT INTO DistributorAdditionalInformation VALUES (@p0, 'C156', 'W156', '', 'U156', 'P156')", dist);
+        using var browser = await OnTile("10.000", "3560.000", "DistributorAdditionalInformation.aspx?nID=");
+        var page = await browser.Open("DistributorAdditionalInformation.aspx?nID=" + dist);
+        Assert.Contains("value=\"C156\" name=\"txtClientId\"", page);
+        Assert.Contains("value=\"U156\" name=\"txtLoginId\"", page);
+        Assert.Contains("self.window.close()", await browser.Post("btnUpdate", ("txtClientId", "C156b"), ("txtPass", "P156b")));
+        Assert.Equal("C156b|W156|U156|P156b", Run("SELECT ClientID + '|' + WarehouseID + '|' + UserID + '|' + Password FROM DistributorAdditionalInformation WHERE DistributorId = @p0", dist));
+    }
+
+    [Fact]
+    public async Task AdditionalInformationWithoutADistributorUpdatesNothing()
+    {
+        string client = "C" + NewId().Substring(8);
+        Run("INSERT INTO DistributorAdditionalInformation VALUES ('', @p0, 'W156', '', 'U156', 'P156')", client);
+        using var browser = await OnTile("10.000", "3560.000", "DistributorAdditionalInformation.aspx?nID=");
+        await browser.Open("DistributorAdditionalInformation.aspx?nID=");
+        Assert.Contains("self.window.close()", await browser.Post("btnUpdate", ("txtClientId", "C156x")));
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM DistributorAdditionalInformation WHERE ClientID = @p0", client)));
+    }
+
+    [Fact]
+    public async Task SalesmanTargetShowsTheBrandsTargetsMonthByMonthWithTheirTotals()
+    {
+        string salesman = NewId(), customer = NewId(), division = NewId(), item = NewId(), other = NewId(), tag = "0156 " + salesman.Substring(9);
+        var today = DateTime.Today;
+        int start = today.Month < 4 ? today.Year - 1 : today.Year;
+        string year = start + "-" + (start + 1);
+        Run("INSERT INTO UserMaster (Id, Name) VALUES (@p0, @p1)", salesman, tag + " Salesman");
+        Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId, Salesman, ParentIdList) VALUES (@p0, @p1, @p2, @p3, @p4)", customer, division, salesman, tag + " Salesman", Admin + "," + salesman);
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId) VALUES (@p0, @p1, @p2, @p3, @p4), (@p5, @p6, @p5, @p6, @p4)", item, tag + " Item", item, tag + " Brand", division, other, tag + " Other");
+        // SNOP (2): April 120, May 30; AOP (3): April 500, not shown under SNOP.
+        foreach (var (month, qty, type) in new[] { (4, 120, 2), (5, 30, 2), (4, 500, 3) })
+            Run("INSERT INTO SalesmanTarget (UserId, ItemId, Year, Month, Quantity, TargetType) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", salesman, item, year, month, qty, type);
+
+        using var browser = await OnTile("45.000", "3561.000", "SalesmanTarget.aspx");
+        var page = await browser.Open("SalesmanTarget.aspx");
+        Assert.Contains($"value=\"{salesman}\">{tag} Salesman</option>", page);
+        Assert.Contains($"<option selected=\"selected\" value=\"{year}\">{year}</option>", page);
+
+        page = await browser.Post("btGetTarget", ("ddlSalesMan", salesman), ("ddlYear", year), ("ddlType", "2"));
+        Assert.Contains("<td>Apr</td><td>May</td>", page);
+        Assert.Matches(@">Target</a>\s*</td>" + Cells(tag + " Brand", "120", "30", "&nbsp;") + ".*" + Cells("150"), page);
+        // A brand with no target yet is listed to be given one, with nothing in its months.
+        Assert.Matches(@">Target</a>\s*</td>" + Cells(tag + " Other", "&nbsp;"), page);
+        Assert.Matches(Cells("Total Target", "120", "30", "0"), page);
+    }
+}

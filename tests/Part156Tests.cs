@@ -75,4 +75,29 @@ public class Part156Tests
         Assert.Matches(@">Target</a>\s*</td>" + Cells(tag + " Other", "&nbsp;"), page);
         Assert.Matches(Cells("Total Target", "120", "30", "0"), page);
     }
+    [Fact]
+    public async Task SalesDumpComparisonSetsThisYearsSalesBesideLastYearsAndExportsThem()
+    {
+        string area = NewId(), dist = NewId(), item = NewId(), tag = "0156 " + area.Substring(9);
+        var today = DateTime.Today;
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, tag + " Area", area + ",");
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, Area, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", dist, tag + " Dist", area, tag + " Area");
+        Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p1, @p2)", dist, item, Admin);
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId) VALUES (@p0, @p1, @p0, @p1, @p0)", item, tag + " Brand");
+        // This year: two bills of two outlets (10 and 5 at 2); last year: 7 by this day, 3 after it.
+        foreach (var (bill, date, outlet, qty) in new[] { ("V1", today, "C1", 10), ("V2", today, "C2", 5), ("L1", today.AddYears(-1), "C1", 7), ("L2", today.AddYears(-1).AddDays(1), "C1", 3) })
+            Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, 2)", dist, bill, date, outlet, item, qty);
+
+        using var browser = await OnTile("35.000", "3562.000", "SalesDumpComparison.aspx");
+        var page = await browser.Open("SalesDumpComparison.aspx");
+        Assert.Contains($"value=\"{dist}\">{tag} Dist, {tag} Area</option>", page);
+        page = await browser.Post("btSearch", ("ddlDistributor", dist), ("ddlBrand", item), ("txtAreaID", area), ("txtAreaName", tag + " Area"));
+        Assert.Matches(Cells(dist, tag + " Dist", tag + " Area", today.ToString("yyyy-MM-dd"), "15.000", "30.000", "2", "2", "1", "1", "7.000", "14.000", "1", "1", "1", "1", "10.000", "20.000"), page);
+        var file = Browser.FileText(await browser.PostForPopupFile("btnExcel"));
+        Assert.Contains("Sales Dump Comparison", file);
+        Assert.Contains(tag + " Dist", file);
+        int start = today.Month < 4 ? today.Year - 1 : today.Year;
+        Assert.Matches($"FY {start + 1}.*FY {start}", file);
+    }
 }

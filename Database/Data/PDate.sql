@@ -17,3 +17,5 @@ END
 UPDATE PDate SET MonthYear = '{' + RIGHT('0' + CAST((MONTH(Date) + 8) % 12 + 1 AS varchar(2)), 2) + '}' + LEFT(DATENAME(month, Date), 3) + '-' + CAST(YEAR(Date) AS varchar(4))
 -- Day, WeekDay, Week: the day of the month, the weekday's name, the week of the year.
 UPDATE PDate SET Day = DAY(Date), WeekDay = DATENAME(weekday, Date), Week = DATEPART(week, Date)
+-- MonthOrder: the month's place in the calendar year.
+UPDATE PDate SET MonthOrder = MONTH(Date)

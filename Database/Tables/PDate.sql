@@ -12,5 +12,7 @@ CREATE TABLE PDate (
     -- the day of the month, its weekday's name and the week of the year (TsmRouteLink's days of this week)
     Day int NULL,
     WeekDay varchar(10) NULL,
-    Week int NULL
+    Week int NULL,
+    -- the month's place in the calendar year, 1-12 (the dashboards' month lists are ordered by it)
+    MonthOrder int NULL
 )

@@ -27,7 +27,7 @@ public class Part155Tests
         string user = NewId(), dist = NewId(), brand = NewId(), item = NewId(), other = NewId(), tag = "P155" + dist.Substring(9);
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 3, 1); INSERT INTO DistributorMaster (Id, UserId) VALUES (@p2, @p0)", user, tag + " Dist", dist);
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'brand', @p1, @p1)", brand, tag + " Brand");
-        Run("INSERT INTO PItem (ItemId, Item, BrandId, IsActive) VALUES (@p0, @p1, @p2, 1), (@p3, @p4, 'NONE', 1)", item, tag + " Item", brand, other, tag + " Other");
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, IsActive) VALUES (@p0, @p1, @p2, 1), (@p3, @p4, NULL, 1)", item, tag + " Item", brand, other, tag + " Other");
         Run("INSERT INTO OpeningStock (DistributorId, ItemId, Date, Stock) VALUES (@p0, @p1, '2024-03-01', 5)", dist, item);
         Run("INSERT INTO Purchases (DistributorId, ItemId, VoucherDate, PurchaseQuantity, FreeQuantity) VALUES (@p0, @p1, '2024-03-10', 20, 0)", dist, item);
         Run("INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity, FreeQuantity) VALUES (@p0, @p1, '2024-03-10', 3, 0), (@p0, @p1, '2024-03-11', 4, 0), (@p0, @p2, '2024-03-11', 9, 0)", dist, item, other);

@@ -17,6 +17,7 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using Excel = Microsoft.Office.Interop.Excel;
 #endregion "Using"
 
 namespace pridaTia

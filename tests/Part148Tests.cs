@@ -37,10 +37,13 @@ public class Part148Tests
         // The 30th falls after the To Date: two beats, one covered (his area chosen from the area tree).
         var page = await browser.Post("btnGo", ("txtFromDate", "01-May-2031"), ("txtToDate", "20-May-2031"), ("lstUser", salesman), ("txtAreaName", "148 Area"), ("txtAreaID", area));
         Assert.Contains($"<td>148 Salesman {tag}</td><td>2</td><td>1</td><td><b><a href= \"javascript: myFunction('UncoveredRouteDetails.aspx?ID={salesman}')\" > 1</a></b></td><td>50.00</td>", page);
+        var report = browser.Url;
         var csv = await browser.Post("btnExportCSV");
         Assert.Contains("Beat Compliance Report", csv);
         Assert.Contains($"148 Salesman {tag}", csv);
         Assert.DoesNotContain(salesman, csv);
+        browser.Back(report, page);
+        Assert.Contains($"148 Salesman {tag}", await browser.Post("btnExportCSV"));  // a second export leaves the report whole
     }
 
     [Fact]

@@ -555,7 +555,7 @@ namespace pridaTia
                     Response.ContentType = "application/vnd.csv";
 
                     string attachment = "";
-                    DataTable dtTemp = dataSet.Tables[0];
+                    DataTable dtTemp = dataSet.Tables[0].Copy();
                     dtTemp.Columns.RemoveAt(0);
                     dtTemp.AcceptChanges();
                     attachment = export.Export_to_CSV(strCompanyName, "Beat Compliance Report", "", "", ""
@@ -600,11 +600,12 @@ namespace pridaTia
                     Response.ContentType = "application/vnd.text";
 
                     string attachment = "";
-                    DataTable dtTemp = dataSet.Tables[0];
+                    DataSet dsText = dataSet.Copy();
+                    DataTable dtTemp = dsText.Tables[0];
                     dtTemp.Columns.RemoveAt(0);
                     dtTemp.AcceptChanges();
                     attachment = export.Export_To_Text(strCompanyName, "Beat Compliance Report", "", "", 
-                        strCriteria, dataSet, true, true);
+                        strCriteria, dsText, true, true);
 
                     Response.Write(attachment);
                     Response.End();

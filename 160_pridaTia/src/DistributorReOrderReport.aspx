@@ -1,5 +1,6 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="DistributorReOrderReport" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.DistributorReOrderReport" %>
 <%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
+<%@ Register TagPrefix="uc" TagName="RedirectToLogin" Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" %>
 <!DOCTYPE html>
 <html>
 <head id="Head1" runat="server">
@@ -7,6 +8,7 @@
 </head>
 <body>
     <form id="Form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <asp:TextBox ID="txtAreaName" runat="server" />
         <asp:LinkButton ID="MyLnkButton" runat="server" Text="Area" OnClick="MyLnkButton_Click" />

@@ -1,0 +1,24 @@
+using System;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 160: pridaTia.DistributorReOrderReport, the fuller copy of 042's Stock Re-Order Status (Reports, 1422); its report is
+// tested in Part042Tests. Here: the area box's Get lists the distributors under the areas typed in.
+public class Part160Tests
+{
+    [Fact]
+    public async Task GetListsTheDistributorsOfTheAreasTyped()
+    {
+        string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), other = "9" + id.Substring(1);
+        Db.Positional("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0), (@p1, @p1);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p2, @p0, 1), (@p1, @p3, @p1, 1)",
+            new object[] { id, other, "P160 Dist " + id, "P160 Other " + id });
+        using var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-35.000");
+        Assert.Contains("go('DistributorReOrderReport.aspx')", await browser.Post("Btn-1422.000"));
+        await browser.Open("DistributorReOrderReport.aspx");
+        var page = await browser.Post("btnGetDistributor", ("txtAreaID", id));
+        Assert.Contains(">P160 Dist " + id + "<", page);
+        Assert.DoesNotContain("P160 Other " + id, page);
+    }
+}

@@ -11,5 +11,8 @@ CREATE TABLE EvaluationQuestionMapping (
     DataValue varchar(4000) NULL,
     IsComments bit NULL,
     Required bit NULL,
-    IsAttachment bit NULL
+    IsAttachment bit NULL,
+    -- OutletProfileSurvey: a Textbox's type, e.g. numeric(10,2) (digits, decimals), and the question whose group it belongs to
+    DataType varchar(50) NULL,
+    GroupQuestionId int NULL
 )

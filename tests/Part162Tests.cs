@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 162: Outlet Profile Survey, the page that the mobile app opens with its user's login and password (MD5), an outlet and
-// an order in the address: the survey's questions (evaluation 1; settings OutletProfileSurveyOutletOrderQuestionId names the
+// an order in the address: the survey's questions (evaluation 1; the setting OutletProfileSurveyOutletOrderQuestionId, which the test makes, names the
 // two questions that keep the outlet and the order), answered and saved.
 public class Part162Tests
 {
@@ -26,14 +26,20 @@ public class Part162Tests
             "INSERT INTO EvaluationQuestionMaster (Id, QuestionHeading, EvaluationMasterID) VALUES (@p5, @p6, 1);" +
             "INSERT INTO EvaluationQuestionMapping (EvaluationMasterID, QuestionId, ParentId, Sequence, ControlType, IsComments, Required) VALUES (1, @p5, 1, 3, 'Textbox', 0, 0)",
             user, "p162u" + n, md5, outlet, "P162 Outlet " + n, n, "P162 Shelves " + n);
-        using var browser = new Browser();
-        var page = await browser.Open($"OutletProfileSurvey.aspx?userid=p162u{n}&password=pw{n}&OutletId={outlet}&OrderId={order}");
-        Assert.Contains("Survey for the Outlet : P162 Outlet " + n, page);
-        Assert.Contains("P162 Shelves " + n, page);
-        Assert.Contains("has been completed Succesfully.", await browser.Post("btnSave", ("txt_" + n, "four")));
-        string master = Run("SELECT EvaluationQuestionAnswersMasterID FROM EvaluationQuestionAnswersDetails WHERE QuestionID = @p0 AND Answers = 'four'", n.ToString()).ToString();
-        Assert.Equal(outlet, Run("SELECT Answers FROM EvaluationQuestionAnswersDetails WHERE EvaluationQuestionAnswersMasterID = @p0 AND QuestionID = '1'", master));
-        Assert.Equal(order, Run("SELECT Answers FROM EvaluationQuestionAnswersDetails WHERE EvaluationQuestionAnswersMasterID = @p0 AND QuestionID = '2'", master));
+        // Which questions keep the outlet and the order is each site's own setting (Evaluation Details reads it too: removed after).
+        Run("DELETE FROM Settings WHERE Id = 'OutletProfileSurveyOutletOrderQuestionId'; INSERT INTO Settings (Id, Name) VALUES ('OutletProfileSurveyOutletOrderQuestionId', '1,2')");
+        try
+        {
+            using var browser = new Browser();
+            var page = await browser.Open($"OutletProfileSurvey.aspx?userid=p162u{n}&password=pw{n}&OutletId={outlet}&OrderId={order}");
+            Assert.Contains("Survey for the Outlet : P162 Outlet " + n, page);
+            Assert.Contains("P162 Shelves " + n, page);
+            Assert.Contains("has been completed Succesfully.", await browser.Post("btnSave", ("txt_" + n, "four")));
+            string master = Run("SELECT EvaluationQuestionAnswersMasterID FROM EvaluationQuestionAnswersDetails WHERE QuestionID = @p0 AND Answers = 'four'", n.ToString()).ToString();
+            Assert.Equal(outlet, Run("SELECT Answers FROM EvaluationQuestionAnswersDetails WHERE EvaluationQuestionAnswersMasterID = @p0 AND QuestionID = '1'", master));
+            Assert.Equal(order, Run("SELECT Answers FROM EvaluationQuestionAnswersDetails WHERE EvaluationQuestionAnswersMasterID = @p0 AND QuestionID = '2'", master));
+        }
+        finally { Run("DELETE FROM Settings WHERE Id = 'OutletProfileSurveyOutletOrderQuestionId'"); }
     }
 
     [Fact]

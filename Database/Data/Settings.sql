@@ -102,4 +102,3 @@ INSERT INTO Settings (Id, Name) VALUES ('DistQualityCheckReport', '#FFC7CE')
 INSERT INTO Settings (Id, Name) VALUES ('TrackerFilePath', 'TrackerFiles')
 -- SelsalixTableView: the rows its Excel export puts in each chunk (an .xls sheet holds 65,536 rows).
 INSERT INTO Settings (Id, Name) VALUES ('MaxRecordCountPerSheetOfExcel', '65000')
-INSERT INTO Settings (Id, Name) VALUES ('OutletProfileSurveyOutletOrderQuestionId', '1,2')

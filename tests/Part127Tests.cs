@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 127: Group Firm Master (AddGroupFirmMaster.aspx?Id=, Masters 3270, in its add mode until its list is built),
+// Part 127: Group Firm Master's add/edit popup (AddGroupFirmMaster.aspx?Id=, opened by 146's list, Masters 3270),
 // Default Distributor CSV (Imports 3271), Inventory Rolling (JALTELIOInventorySales.aspx, Reports 3272) and Tab Demo
 // (Administration 3273). No page in the build writes purchases and sales, so the test writes them.
 public class Part127Tests
@@ -27,7 +27,8 @@ public class Part127Tests
     public async Task GroupFirmIsAddedThenRenamedWithItsCustomersThenDeleted()
     {
         string tag = NewId().TrimStart('0'), customer = NewId();
-        using var browser = await FromTheMenu("10.000", "3270.000", "AddGroupFirmMaster.aspx?Id=");
+        using var browser = await FromTheMenu("10.000", "3270.000", "GroupFirmMaster.aspx");
+        await browser.Open("AddGroupFirmMaster.aspx?Id=");  // the list's Add
         Assert.Contains("self.close()", await browser.Post("btnAdd", ("txtName", "Firm127 " + tag)));
         var id = Convert.ToString(Run("SELECT Id FROM GroupFirmMaster WHERE Name = @p0", "Firm127 " + tag));
         Assert.Matches("^[0-9]{15}$", id);
@@ -51,7 +52,8 @@ public class Part127Tests
     public async Task GroupFirmNameInUseIsRefused()
     {
         string name = "Twice127 " + NewId().TrimStart('0');
-        using var browser = await FromTheMenu("10.000", "3270.000", "AddGroupFirmMaster.aspx?Id=");
+        using var browser = await FromTheMenu("10.000", "3270.000", "GroupFirmMaster.aspx");
+        await browser.Open("AddGroupFirmMaster.aspx?Id=");  // the list's Add
         Assert.Contains("self.close()", await browser.Post("btnAdd", ("txtName", name)));
         await browser.Open("AddGroupFirmMaster.aspx?Id=");
         Assert.Contains("Alias Already Exist", await browser.Post("btnAdd", ("txtName", name)));

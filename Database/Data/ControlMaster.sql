@@ -451,10 +451,11 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2091.000, 'FolderExplorer - Delete', 0, NULL, '60.1090.01', '', NULL, 'FolderExplorer - Delete', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2092.000, 'FolderExplorer - Download', 0, NULL, '60.1090.02', '', NULL, 'FolderExplorer - Download', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2093.000, 'FolderExplorer - Upload', 0, NULL, '60.1090.03', '', NULL, 'FolderExplorer - Upload', '', '')
--- Part 127: Group Firm Master (Masters) in its add mode, until its list (146's GroupFirmMaster) is built; its rights are
--- 'Group Firm Master - Add' / '- Edit' / '- Delete' (1660.001-003). Default Distributor CSV (Imports), Inventory Rolling
+-- Part 127: Group Firm Master (Masters): 146's GroupFirmMaster, the firms' list, whose Add and names open 127's
+-- AddGroupFirmMaster; its rights are 'Group Firm Master - Add' / '- Edit' / '- Delete' (1660.001-003) and the list's
+-- '- ExportToExcel' / '- ExportToText' (1650.001-002). Default Distributor CSV (Imports), Inventory Rolling
 -- (Reports) and Tab Demo (Administration).
-INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3270.000, 'Group Firm Master', 0, 'AddGroupFirmMaster.aspx?Id=', '10.3270.00', '0,153,188', 10, 'Group Firm', 'Add a group firm', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3270.000, 'Group Firm Master', 0, 'GroupFirmMaster.aspx', '10.3270.00', '0,153,188', 10, 'Group Firm', 'Find, add and change group firms', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3271.000, 'Default Distributor CSV', 0, 'DefaultDistributorCsv.aspx', '30.3271.00', '96,60,186', 30, 'Default Distributor CSV', 'Customers'' default distributors for items from a date, from a CSV file', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3272.000, 'Inventory Rolling', 0, 'JALTELIOInventorySales.aspx', '35.3272.00', '227,162,26', 35, 'Inventory Rolling', 'Opening stock, purchases, sales and closing stock of each item over a period', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3273.000, 'Tab Demo', 0, 'TabDemo.aspx', '60.3273.00', '122,122,122', 60, 'Tab Demo', 'Two tabs', '')
@@ -500,3 +501,8 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 140 (3400): Price List Master Import (Imports): price lists inserted from, and their rates updated from, the CSV templates the page gives.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3400.000, 'Price List Master Import', 0, 'PriceListMasterImportingCSV.aspx', '30.3400.00', '96,60,186', 30, 'Price List Import', 'Price lists and their rates from CSV files of their templates', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3440.000, '9 LTR Shipment Summary', 0, '9LTRSummary.aspx', '35.3440.00', '227,162,26', 35, '9 LTR Shipment Summary', 'This month''s 9 LTR shipments by distributor, with the month''s projection', '')
+-- Part 144 (3410): UOM Key (Masters), 144's UOMKeyDetails in its add mode (its list, 136's uomKeyMaster, is not in yet);
+-- its rights, read from the user's RoleAccess.XML, are 'UOMKEY - Add' and 'UOMKEY - Delete'.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3410.000, 'UOM Key', 0, 'UOMKeyDetails.aspx', '10.3410.00', '0,153,188', 10, 'UOM Key', 'Add a unit of measure conversion key and its formula', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3410.001, 'UOMKEY - Add', 0, NULL, '10.3410.01', '', NULL, 'UOMKEY - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3410.002, 'UOMKEY - Delete', 0, NULL, '10.3410.02', '', NULL, 'UOMKEY - Delete', '', '')

@@ -1,0 +1,52 @@
+using System;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 144: UOM Key (UOMKeyDetails.aspx, Masters 3410, in its add mode; opened on ?id= by its list, not in yet): a unit
+// of measure conversion key and its formula added, changed and deleted; a key in use twice or a blank one is refused.
+public class Part144Tests
+{
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+    static string Tag() => Random.Shared.Next(1000000, int.MaxValue).ToString();
+
+    static async Task<Browser> FromTheMenu()
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-10.000");
+        Assert.Contains("go('UOMKeyDetails.aspx')", await browser.Post("Btn-3410.000"));
+        await browser.Open("UOMKeyDetails.aspx");
+        return browser;
+    }
+
+    [Fact]
+    public async Task UomKeyIsAddedChangedAndDeleted()
+    {
+        string key = "K144 " + Tag();
+        using var browser = await FromTheMenu();
+        Assert.Contains("UOM Key", browser.Html);
+        Assert.Contains("self.window.close()", await browser.Post("btnUpdate", ("txtUOMKey", key), ("txtFormula", "X*12")));
+        var id = Convert.ToString(Sql("SELECT ID FROM UOMKey WHERE UOMKey = @p0", key));
+        Assert.Equal("X*12", Sql("SELECT UOMFormula FROM UOMKey WHERE ID = @p0", id));
+
+        await browser.Open("UOMKeyDetails.aspx?id=" + id);
+        Assert.Contains("value=\"X*12\"", browser.Html);
+        Assert.Contains("self.window.close()", await browser.Post("btnUpdate", ("txtFormula", "X*24")));
+        Assert.Equal("X*24", Sql("SELECT UOMFormula FROM UOMKey WHERE ID = @p0", id));
+
+        await browser.Open("UOMKeyDetails.aspx?id=" + id);
+        Assert.Contains("self.window.close()", await browser.Post("btnDelete"));
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UOMKey WHERE ID = @p0", id)));
+    }
+
+    [Fact]
+    public async Task UomKeyThatIsBlankOrInUseIsRefused()
+    {
+        string key = "Twice144 " + Tag();
+        using var browser = await FromTheMenu();
+        Assert.Contains("Please Enter Key and Formula.", await browser.Post("btnUpdate", ("txtUOMKey", key), ("txtFormula", " ")));
+        Assert.Contains("self.window.close()", await browser.Post("btnUpdate", ("txtUOMKey", key), ("txtFormula", "X")));
+        await browser.Open("UOMKeyDetails.aspx");
+        Assert.Contains("Key Already Exists.", await browser.Post("btnUpdate", ("txtUOMKey", key), ("txtFormula", "Y")));
+        Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UOMKey WHERE UOMKey = @p0", key)));
+    }
+}

@@ -98,3 +98,5 @@ INSERT INTO Settings (Id, Name) VALUES ('EvaluationMinRatingValue', '2')
 INSERT INTO Settings (Id, Name) VALUES ('AllowedFileExtensions', '.jpg,.jpeg,.csv,.png,.txt,.pdf,.xls,.xlsx')
 -- DistributorwiseQualityCheckReport: the colour of the cells its quality checks flag.
 INSERT INTO Settings (Id, Name) VALUES ('DistQualityCheckReport', '#FFC7CE')
+-- 141's Closing Stock Report: the longest period it reports at once, in days (both ends counted, plus one).
+INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')

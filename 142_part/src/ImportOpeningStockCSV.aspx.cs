@@ -647,7 +647,7 @@ public class ImportOpeningStockCSV : System.Web.UI.Page
         string sData = "";
         string content = "";
         string strFileName = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select name from settings where id='IMPORTPATH'");
-        strFileName = strFileName + "Log\\";
+        strFileName = strFileName + "\\Log\\";
         String fileLocation = strFileName + sFileName;
 
         if ((System.IO.File.Exists(fileLocation) == false))

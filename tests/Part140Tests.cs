@@ -31,7 +31,7 @@ public class Part140Tests
     [Fact]
     public async Task PriceListIsImportedFromItsTemplate()
     {
-        var item = "140" + DateTime.Now.ToString("HHmmssfff");
+        var item = "14" + DateTime.Now.ToString("HHmmssf");  // fits an int: 015 reads MAX(CAST(ItemMaster.Id AS int))
         Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, '140 Item')", item.PadLeft(15, '0'));
         var name = "140 List " + item;
         var (browser, header) = await TemplateFromTheMenu();

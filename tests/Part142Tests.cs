@@ -5,7 +5,7 @@ using Xunit;
 
 // Part 142: Import Opening Stock CSV (ImportOpeningStockCSV.aspx, Imports 3412): the page's template (downloaded through
 // its window.open), filled with a distributor's items, checked, then imported as their opening stock on the date chosen,
-// in the items' own units (a case: the item's BPC); a quantity that is no number is refused with the row it is on.
+// in the items' own units; a quantity that is no number is refused with the row it is on.
 public class Part142Tests
 {
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
@@ -24,16 +24,17 @@ public class Part142Tests
     [Fact]
     public async Task OpeningStockIsImportedFromThePagesTemplate()
     {
-        string distributor = NewId(), item = NewId(), other = NewId(), unit = "P142Case" + NewId().Substring(9);
-        Sql("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, 'P142 Distributor'); INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p1, 'P142 Item', 12), (@p2, 'P142 Other', 6);" +
-            "INSERT INTO UOMMaster (Id, UOMDescription, IsQuantity, ConvToBase) VALUES (@p3, @p4, 1, 'PITEM.BPC')", distributor, item, other, Random.Shared.Next(1000, 1000000), unit);
+        // The shipped unit only ('Units', ConvToBase 1): a unit added here would change 059's item master template.
+        string distributor = NewId(), item = NewId(), other = NewId();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, 'P142 Distributor'); INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p1, 'P142 Item', 12), (@p2, 'P142 Other', 6)",
+            distributor, item, other);
         var (browser, template) = await TemplateFromTheMenu();
         Assert.Equal("DistributorId,ItemId,UOM,Quantity", template.Trim());
-        var csv = template + $"{distributor.TrimStart('0')},{item},Units,7\n{distributor},{other},{unit},2\n";
+        var csv = template + $"{distributor.TrimStart('0')},{item},Units,7\n{distributor},{other},Units,2\n";
         Assert.Contains("CSV File is valid file.", await browser.PostFilesWithValues("btnValidate", new[] { ("txtDate", "01-Dec-2026") }, ("fupImportCSV", "stock.csv", Encoding.UTF8.GetBytes(csv))));
         Assert.Contains("CSV File Imported Succesfully.", await browser.Post("btnImportInsertCSV"));
         Assert.Equal(7m, Convert.ToDecimal(Sql("SELECT Stock FROM OpeningStock WHERE DistributorId = @p0 AND ItemId = @p1 AND Date = '2026-12-01'", distributor, item)));
-        Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT Stock FROM OpeningStock WHERE DistributorId = @p0 AND ItemId = @p1", distributor, other)));
+        Assert.Equal(2m, Convert.ToDecimal(Sql("SELECT Stock FROM OpeningStock WHERE DistributorId = @p0 AND ItemId = @p1", distributor, other)));
     }
 
     [Fact]

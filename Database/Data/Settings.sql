@@ -105,3 +105,5 @@ INSERT INTO Settings (Id, Name) VALUES ('MaxRecordCountPerSheetOfExcel', '65000'
 -- 154's ImageGallary: the folders (under site/) of the pictures taken with orders and of new outlets.
 INSERT INTO Settings (Id, Name) VALUES ('ImageUploadPathForOrder', 'SelrarenOrderImages')
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenNewPartyImages')
+-- 141's Closing Stock Report: the longest period it reports at once, in days (both ends counted, plus one).
+INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')

@@ -623,25 +623,17 @@ public class Customer_history : System.Web.Services.WebService
         return string.Format("{{\"First\":\"" + value.Replace("\"", "\\\"") + "\",\"Second\":\"" + id + "\"}}");
     } 
 
-    // MonthlyJourneyPlan's distributor/retailer search (090, 094, 113, 264): the active distributors and retailers of the
-    // executive that contextKey names (the chosen one, or the user) whose name holds the text typed, written as the page
-    // writes a plan's entries ("Dist:Name - Area(ERPCode) [Id]", "Ret:..."), whose type and bracketed id Save reads.
-    [WebMethod(EnableSession = true)]
-    public string[] GetDistAndCustName(string prefixText, string contextKey)
+    // The suggestions the session's own searches (GetDistAndCustName, GetRouteName, GetUserName) answer: the command's
+    // Name and Id rows as AutoCompleteItems on the SqlConnectionString, "---no data found---" when there is none.
+    private string[] Suggestions(Func<SqlCommand> command, string method)
     {
-        string strCon = ConfigurationSettings.AppSettings["SqlConnectionString"];
         List<string> items = new List<string>();
-        SqlConnection sqlConn = new SqlConnection(strCon.Trim());
+        SqlConnection sqlConn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"].Trim());
         try
         {
             sqlConn.Open();
-            string strSql = "SELECT 'Dist:' + Distributor + ' - ' + ISNULL(Area, '') + '(' + ISNULL(ERPCode, '') + ') [' + replace(ltrim(replace(DistributorId, '0', ' ')), ' ', '0') + ']' as Name, DistributorId as Id FROM PDistributor "
-                + "where IsActive = 1 and DistributorId in (select DistributorId from fnGetDistributorsOfUser(@ContextKey)) and Distributor like @prefixText union "
-                + "SELECT 'Ret:' + Party + ' - ' + ISNULL(Area, '') + '(' + ISNULL(ERPCode, '') + ') [' + replace(ltrim(replace(CustomerId, '0', ' ')), ' ', '0') + ']', CustomerId FROM PCustomer "
-                + "where IsActive = 1 and CustomerId in (select CustomerId from fnGetCustomersOfUser(@ContextKey)) and Party like @prefixText ORDER BY Name";
-            SqlCommand sqlCmd = new SqlCommand(strSql, sqlConn);
-            sqlCmd.Parameters.Add("@prefixText", SqlDbType.VarChar, 50).Value = "%" + prefixText.Trim() + "%";
-            sqlCmd.Parameters.Add("@ContextKey", SqlDbType.VarChar).Value = contextKey ?? string.Empty;
+            SqlCommand sqlCmd = command();  // made inside the try, so a bad search text is logged as before
+            sqlCmd.Connection = sqlConn;
             SqlDataReader dataReader = sqlCmd.ExecuteReader();
             while (dataReader.Read())
             {
@@ -654,7 +646,7 @@ public class Customer_history : System.Web.Services.WebService
         }
         catch (Exception ex)
         {
-            exp.WriteToLog("Customer_history.cs :GetDistAndCustName Operation ", ex.ToString());
+            exp.WriteToLog("Customer_history.cs :" + method + " Operation ", ex.ToString());
         }
         finally
         {
@@ -662,6 +654,25 @@ public class Customer_history : System.Web.Services.WebService
                 sqlConn.Close();
         }
         return items.ToArray();
+    }
+
+    // MonthlyJourneyPlan's distributor/retailer search (090, 094, 113, 264): the active distributors and retailers of the
+    // executive that contextKey names (the chosen one, or the user) whose name holds the text typed, written as the page
+    // writes a plan's entries ("Dist:Name - Area(ERPCode) [Id]", "Ret:..."), whose type and bracketed id Save reads.
+    [WebMethod(EnableSession = true)]
+    public string[] GetDistAndCustName(string prefixText, string contextKey)
+    {
+        return Suggestions(() =>
+        {
+            string strSql = "SELECT 'Dist:' + Distributor + ' - ' + ISNULL(Area, '') + '(' + ISNULL(ERPCode, '') + ') [' + replace(ltrim(replace(DistributorId, '0', ' ')), ' ', '0') + ']' as Name, DistributorId as Id FROM PDistributor "
+                + "where IsActive = 1 and DistributorId in (select DistributorId from fnGetDistributorsOfUser(@ContextKey)) and Distributor like @prefixText union "
+                + "SELECT 'Ret:' + Party + ' - ' + ISNULL(Area, '') + '(' + ISNULL(ERPCode, '') + ') [' + replace(ltrim(replace(CustomerId, '0', ' ')), ' ', '0') + ']', CustomerId FROM PCustomer "
+                + "where IsActive = 1 and CustomerId in (select CustomerId from fnGetCustomersOfUser(@ContextKey)) and Party like @prefixText ORDER BY Name";
+            SqlCommand sqlCmd = new SqlCommand(strSql);
+            sqlCmd.Parameters.Add("@prefixText", SqlDbType.VarChar, 50).Value = "%" + prefixText.Trim() + "%";
+            sqlCmd.Parameters.Add("@ContextKey", SqlDbType.VarChar).Value = contextKey ?? string.Empty;
+            return sqlCmd;
+        }, "GetDistAndCustName");
     }
 
     // MonthlyJourneyPlan's route search (113, 094, 264; its Route option): the routes of the active retailers of the
@@ -670,37 +681,15 @@ public class Customer_history : System.Web.Services.WebService
     [WebMethod(EnableSession = true)]
     public string[] GetRouteName(string prefixText, string contextKey)
     {
-        string strCon = ConfigurationSettings.AppSettings["SqlConnectionString"];
-        List<string> items = new List<string>();
-        SqlConnection sqlConn = new SqlConnection(strCon.Trim());
-        try
+        return Suggestions(() =>
         {
-            sqlConn.Open();
             string strSql = "SELECT DISTINCT RouteName as Name, RouteId as Id FROM PCustomer where IsActive = 1 and RouteId <> '' "
                 + "and CustomerId in (select CustomerId from fnGetCustomersOfUser(@ContextKey)) and RouteName like @prefixText ORDER BY RouteName";
-            SqlCommand sqlCmd = new SqlCommand(strSql, sqlConn);
+            SqlCommand sqlCmd = new SqlCommand(strSql);
             sqlCmd.Parameters.Add("@prefixText", SqlDbType.VarChar, 50).Value = "%" + prefixText.Trim() + "%";
             sqlCmd.Parameters.Add("@ContextKey", SqlDbType.VarChar).Value = contextKey ?? string.Empty;
-            SqlDataReader dataReader = sqlCmd.ExecuteReader();
-            while (dataReader.Read())
-            {
-                items.Add(AutoCompleteItem(Convert.ToString(dataReader["Name"]), Convert.ToString(dataReader["Id"])));
-            }
-            if (items.Count == 0)
-            {
-                items.Add(AutoCompleteItem("---no data found---", "0"));
-            }
-        }
-        catch (Exception ex)
-        {
-            exp.WriteToLog("Customer_history.cs :GetRouteName Operation ", ex.ToString());
-        }
-        finally
-        {
-            if (sqlConn.State == System.Data.ConnectionState.Open)
-                sqlConn.Close();
-        }
-        return items.ToArray();
+            return sqlCmd;
+        }, "GetRouteName");
     }
 
     // JALTELIOPortalAuditLogDetails' user search (113): the users below the login (Session UserId) whose login or name
@@ -708,36 +697,14 @@ public class Customer_history : System.Web.Services.WebService
     [WebMethod(EnableSession = true)]
     public string[] GetUserName(string prefixText, string contextKey)
     {
-        string strCon = ConfigurationSettings.AppSettings["SqlConnectionString"];
-        List<string> items = new List<string>();
-        SqlConnection sqlConn = new SqlConnection(strCon.Trim());
-        try
+        return Suggestions(() =>
         {
-            sqlConn.Open();
-            SqlCommand sqlCmd = new SqlCommand("prJALTELIOGetUserFilters", sqlConn);
+            SqlCommand sqlCmd = new SqlCommand("prJALTELIOGetUserFilters");
             sqlCmd.CommandType = CommandType.StoredProcedure;
             sqlCmd.Parameters.Add("@Prefix", SqlDbType.VarChar, 100).Value = prefixText.Trim();
             sqlCmd.Parameters.Add("@UserId", SqlDbType.VarChar).Value = (string)Session["UserId"] ?? string.Empty;
-            SqlDataReader dataReader = sqlCmd.ExecuteReader();
-            while (dataReader.Read())
-            {
-                items.Add(AutoCompleteItem(Convert.ToString(dataReader["Name"]), Convert.ToString(dataReader["Id"])));
-            }
-            if (items.Count == 0)
-            {
-                items.Add(AutoCompleteItem("---no data found---", "0"));
-            }
-        }
-        catch (Exception ex)
-        {
-            exp.WriteToLog("Customer_history.cs :GetUserName Operation ", ex.ToString());
-        }
-        finally
-        {
-            if (sqlConn.State == System.Data.ConnectionState.Open)
-                sqlConn.Close();
-        }
-        return items.ToArray();
+            return sqlCmd;
+        }, "GetUserName");
     }
 
     [WebMethod(EnableSession = true)]

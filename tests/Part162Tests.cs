@@ -15,7 +15,7 @@ public class Part162Tests
     public async Task SaveKeepsTheAnswersWithTheOutletAndOrder()
     {
         int n = Random.Shared.Next(1000000, int.MaxValue);
-        string user = n.ToString().PadLeft(15, '0'), outlet = "P162O" + n, order = "P162R" + n;
+        string user = n.ToString().PadLeft(15, '0'), outlet = n.ToString(), order = "P162R" + n;
         string md5 = Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes("pw" + n))).ToLowerInvariant();
         Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, AreaId, IsActive) VALUES (@p0, @p1, @p1, @p2, 1, '', 1);" +
             "INSERT INTO PCustomer (CustomerId, Party) VALUES (@p3, @p4);" +

@@ -56,7 +56,8 @@ partial class Session
     }
     public bool IsIdentity(string table, string col)
     {
-        using var c = Db.CreateCommand(); c.CommandText = "SELECT pk FROM pragma_table_info(@t) WHERE name = @c COLLATE NOCASE AND type = 'INTEGER' UNION ALL SELECT pk FROM temp.pragma_table_info(@t) WHERE name = @c COLLATE NOCASE AND type = 'INTEGER'";
+        using var c = Db.CreateCommand(); c.CommandText = "SELECT pk FROM pragma_table_info(@t) WHERE name = @c COLLATE NOCASE AND type = 'INTEGER' UNION ALL SELECT pk FROM temp.pragma_table_info(@t) WHERE name = @c COLLATE NOCASE AND type = 'INTEGER'"
+            + " UNION ALL SELECT 1 FROM sqlite_temp_master WHERE type = 'trigger' AND name = @t || '.' || @c || '.identity' COLLATE NOCASE UNION ALL SELECT 1 FROM sqlite_master WHERE type = 'trigger' AND name = @t || '.' || @c || '.identity' COLLATE NOCASE ORDER BY 1 DESC";  // an identity that is no primary key: see Tr.CreateTable
         c.Parameters.AddWithValue("@t", table); c.Parameters.AddWithValue("@c", col);
         return Convert.ToInt64(c.ExecuteScalar() ?? 0L) == 1;
     }
@@ -234,7 +235,7 @@ partial class Session
                     var tr = new Tr(this, f); var sql = tr.With(i.WithCtesAndXmlNamespaces) + tr.Insert(i.InsertSpecification, out var table);
                     if (i.InsertSpecification.OutputClause != null) { var r = Query(sql, tr, f, tr.Cols); Out(r); }
                     else Count(NonQuery(sql, tr, f), 0xC3);
-                    if (TableCols(table)?.Any(c => c.Type == "INTEGER" && IsIdentity(table, c.Name)) == true) Identity = (long)Scalar("SELECT last_insert_rowid()");
+                    if (TableCols(table)?.FirstOrDefault(c => c.Type == "INTEGER" && IsIdentity(table, c.Name)) is { } idc) Identity = Convert.ToInt64(Scalar($"SELECT {Tr.Q(idc.Name)} FROM {Tr.Q(table)} WHERE rowid = last_insert_rowid()") ?? Identity);
                     break;
                 }
             case UpdateStatement u:

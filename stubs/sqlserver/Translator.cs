@@ -736,12 +736,17 @@ class Tr
 
     public string CreateTable(string name, TableDefinition def, bool temp)
     {
-        bool ident = def.ColumnDefinitions.Any(c => c.IdentityOptions != null); var parts = new List<string>();
+        // An identity column that is the primary key is SQLite's rowid. One that is not keeps, as in SQL Server, the values
+        // inserted into it even when they repeat (116's OnlineEntry keeps an edited entry under its old Id): a plain column
+        // that a trigger numbers when the insert gives it no value.
+        var id = def.ColumnDefinitions.FirstOrDefault(c => c.IdentityOptions != null)?.ColumnIdentifier.Value; var parts = new List<string>();
+        bool ident = id != null && (def.ColumnDefinitions.Any(c => Eq(c.ColumnIdentifier.Value, id) && c.Constraints.Any(u => u is UniqueConstraintDefinition { IsPrimaryKey: true }))
+            || def.TableConstraints.Any(k => k is UniqueConstraintDefinition { IsPrimaryKey: true } u && u.Columns.Any(x => Eq(x.Column.MultiPartIdentifier.Identifiers[^1].Value, id))));
         scopes.Add(new());
         foreach (var c in def.ColumnDefinitions)
         {
             var sb = new StringBuilder(Q(c.ColumnIdentifier.Value));
-            if (c.IdentityOptions != null) { sb.Append(" INTEGER PRIMARY KEY AUTOINCREMENT"); parts.Add(sb.ToString()); continue; }
+            if (c.IdentityOptions != null) { sb.Append(ident ? " INTEGER PRIMARY KEY AUTOINCREMENT" : " INTEGER"); parts.Add(sb.ToString()); continue; }
             var t = c.DataType == null ? null : TypeText(c.DataType).Replace("(max)", "(-1)");
             if (c.ComputedColumnExpression != null) { parts.Add(sb + (t != null ? " " + t : "") + " GENERATED ALWAYS AS (" + E(c.ComputedColumnExpression) + ") VIRTUAL"); continue; }
             sb.Append(' ').Append(t);
@@ -756,7 +761,8 @@ class Tr
             if (k is UniqueConstraintDefinition u && u.Columns.Count > 0)
                 parts.Add((u.IsPrimaryKey && !ident ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", u.Columns.Select(x => Q(x.Column.MultiPartIdentifier.Identifiers[^1].Value))) + ")");
         scopes.RemoveAt(scopes.Count - 1);
-        return "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(name) + " (" + string.Join(", ", parts) + ")";
+        return "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(name) + " (" + string.Join(", ", parts) + ")" + (id == null || ident ? "" : $"; CREATE INDEX {Q(name + "." + id + ".identity")} ON {Q(name)} ({Q(id)});"
+            + $" CREATE {(temp ? "TEMP " : "")}TRIGGER {Q(name + "." + id + ".identity")} AFTER INSERT ON {Q(name)} WHEN NEW.{Q(id)} IS NULL BEGIN UPDATE {Q(name)} SET {Q(id)} = (SELECT COALESCE(MAX({Q(id)}), 0) + 1 FROM {Q(name)}) WHERE rowid = NEW.rowid; END");
     }
     public string ColumnDef(ColumnDefinition c) => CreateTable("x", new TableDefinition { ColumnDefinitions = { c } }, false) is var s ? s[(s.IndexOf('(') + 1)..^1] : null;
 }

@@ -59,7 +59,7 @@ public class Part116Tests
     static string Footer(string html, string id) => Regex.Matches(html, "name=\"(gdv\\$\\w+\\$" + id + ")\"").Last().Groups[1].Value;
 
     [Fact]
-    public async Task OnlineEntryKeepsAndDeletesTheSaleKeyedInForTheDay()
+    public async Task OnlineEntryKeepsEditsAndDeletesTheSaleKeyedInForTheDay()
     {
         var (browser, dist, item, customer) = await Prepare();
         using (browser)
@@ -78,14 +78,21 @@ public class Part116Tests
             Assert.Equal(29, Convert.ToInt32(Sql("SELECT SaleQuantity FROM ManualSalesEntry WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2 AND VoucherDate = '2025-01-15' AND IsDelete = 0", dist, customer, item)));
             Assert.Equal(29, Convert.ToInt32(Sql("SELECT SaleQuantity FROM Sales WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2 AND VoucherDate = '2025-01-15' AND ChalanNumber = 'CH116'", dist, customer, item)));
             Assert.Equal(new DateTime(2025, 1, 15), Convert.ToDateTime(Sql("SELECT LastInvoiceDate FROM PDistributor WHERE DistributorId = @p0", dist)));
+            // Edit: the changed entry is kept under the old one's Id, the old one as deleted, and its sale is changed.
+            page = await browser.Post(Regex.Match(page, "name=\"(gdv\\$\\w+\\$btnEdit)\"").Groups[1].Value, chosen);
+            page = await browser.Post(Regex.Match(page, "name=\"(gdv\\$\\w+\\$btnUpdate)\"").Groups[1].Value,
+                chosen.Append((Regex.Match(page, "name=\"(gdv\\$\\w+\\$txtSaleQuantity)\"").Groups[1].Value, "3")).ToArray());
+            Assert.Contains("Record saved successfully.", page);
+            Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualSalesEntry WHERE DistributorId = @p0 AND IsDelete = 1 AND SaleQuantity = 29 AND Id = (SELECT Id FROM ManualSalesEntry WHERE DistributorId = @p0 AND IsDelete = 0 AND SaleQuantity = 41)", dist)));
+            Assert.Equal(41, Convert.ToInt32(Sql("SELECT SaleQuantity FROM Sales WHERE DistributorId = @p0 AND ChalanNumber = 'CH116'", dist)));
             // Delete: the entry is kept as deleted, its sale goes, and the empty grid still offers its row to add.
             page = await browser.Post(Regex.Match(page, "name=\"(gdv\\$\\w+\\$btnDelete)\"").Groups[1].Value, chosen);
             Assert.DoesNotContain("P116 Party " + customer, page);
             Assert.Contains("btnInsert", page);
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualSalesEntry WHERE DistributorId = @p0 AND IsDelete = 1", dist)));
+            Assert.Equal(2, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualSalesEntry WHERE DistributorId = @p0 AND IsDelete = 1", dist)));
             Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM Sales WHERE DistributorId = @p0", dist)));
             Assert.Contains("Transaction posting successful", await browser.Post("btnProcessData", chosen));
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualSalesEntry WHERE DistributorId = @p0 AND TransUpdateFlag = 1", dist)));
+            Assert.Equal(2, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualSalesEntry WHERE DistributorId = @p0 AND TransUpdateFlag = 1", dist)));
         }
     }
 

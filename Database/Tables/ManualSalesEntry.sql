@@ -1,6 +1,7 @@
 -- Sales keyed in by hand for a distributor (ManualSalesEntry: the values in this order, then the time of entry).
+-- Id numbers 015's entries, which give none; it is no key, as 116's OnlineEntry keeps an edited entry under its old Id.
 CREATE TABLE ManualSalesEntry (
-    Id int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    Id int IDENTITY(1,1) NOT NULL,
     DistributorId varchar(15) NULL,
     VoucherNumber varchar(50) NULL,
     VoucherDate datetime NULL,
@@ -17,7 +18,7 @@ CREATE TABLE ManualSalesEntry (
     LastEditDate datetime NULL,
     InsertedDate datetime NULL,
     -- 116's OnlineEntry keeps an entry that is changed or deleted as deleted (IsDelete, DeleteDate), with the changed
-    -- one as a new entry, and TransUpdateFlag 0 until prNEWCHANGE_ManualSalesUpdates posts the changes.
+    -- one as a new entry under the same Id, and TransUpdateFlag 0 until prNEWCHANGE_ManualSalesUpdates posts the changes.
     IsDelete bit NULL,
     DeleteDate datetime NULL,
     TransUpdateFlag bit NULL

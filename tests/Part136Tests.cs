@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.IO;
@@ -6,7 +7,8 @@ using Xunit;
 
 // Part 136's screens, each opened from the menu: Unknown Party List (Reports, 3360; page BoxSaleSummary.aspx, class
 // UnknownPartyList) Performance Evaluation Report (Reports, 3361) and Log File Viewer (Administration, 3362)
-// Favourite Report Mail Sent Log (Administration, 3363), Item Master (Masters, 3364) and Link Customer Brand (Linking, 3367).
+// Favourite Report Mail Sent Log (Administration, 3363), Item Master (Masters, 3364), Link Customer Brand (Linking, 3367)
+// and Differential Report (Reports, 3730).
 // The distributors, customers, items, evaluations, their parties and sales are written to the database stand-in by the tests.
 public class Part136Tests
 {
@@ -204,5 +206,30 @@ public class Part136Tests
     {
         using var browser = await Screen("20.000", "3367.000", "LinkCustomerBrand.aspx");
         Assert.Contains("Select Customer And Brand", await browser.Post("btnUpdate"));
+    }
+
+    [Fact]
+    public async Task DifferentialReportListsTheChangedLinksOfTheCategoryAndExportsThem()
+    {
+        string tag = "136R" + Random.Shared.Next(1000000, 9999999), dist = Distributor(tag + " Dist"), oldItem = Id15(), newItem = Id15();
+        Sql("UPDATE PDistributor SET ERPCode = 'E1' WHERE DistributorId = @p0; INSERT INTO PCustomer (CustomerId, Party) VALUES (@p1, @p2), (@p3, @p4);" +
+            " INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'C1', @p5, @p3);" +
+            " INSERT INTO CustomerLinkHistory (LinkTableId, TargetId, TableName, FromDate, InsertDate)" +
+            " SELECT Id, @p1, 'CustomerLink', '2026-01-05', '2026-03-10 11:00' FROM CustomerLink WHERE DistributorId = @p0;" +
+            " INSERT INTO PItem (ItemId, Item) VALUES (@p6, @p7), (@p8, @p9);" +
+            " INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'I1', @p10, @p8);" +
+            " INSERT INTO ItemLog (DistributorId, Code, Name, TargetId, FromDate, ToDate) VALUES (@p0, 'I1', @p10, @p6, '2026-01-01', '2026-03-10')",
+            dist, Id15(), tag + " Old Party", Id15(), tag + " New Party", tag + " Cust", oldItem, tag + " Old Item", newItem, tag + " New Item", tag + " Code");
+        using var browser = await Screen("35.000", "3730.000", "DifferentialReport.aspx");
+        Assert.Contains(tag + " Dist (E1)", browser.Html);
+        (string, string)[] filter = { ("cmbDistributor", dist), ("txtFromDate", "09-Mar-2026"), ("txtToDate", "10-Mar-2026"), ("rbtlDateOption", "C") };
+        var page = await browser.Post("btSearch", filter.Append(("ddlCategory", "All Category")).ToArray());
+        Assert.Matches("<td>Customer Link</td><td>" + tag + " Dist</td><td>C1</td><td>" + tag + " Cust</td><td>" + tag + " Old Party</td><td>" + tag + " New Party</td><td>05 Jan 2026</td><td>10 Mar 2026</td>", page);
+        Assert.Contains("<td>" + tag + " Old Item</td><td>" + tag + " New Item</td>", page);
+        page = await browser.Post("btSearch", filter.Append(("ddlCategory", "Item Link")).ToArray());
+        Assert.Contains(tag + " New Item", page);
+        Assert.DoesNotContain(tag + " New Party", page);
+        Assert.Contains(tag + " Old Item", Browser.FileText(await browser.PostForPopupFile("btnExcel", filter.Append(("ddlCategory", "Item Link")).ToArray())));
+        Assert.DoesNotContain("<td>" + tag, await browser.Post("btSearch", filter.Append(("ddlCategory", "All Category")).Append(("rbtlDateOption", "L")).ToArray()));
     }
 }

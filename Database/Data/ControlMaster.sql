@@ -550,3 +550,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 143 (3413): Distributor Closing Stock Validation (Reports): the chosen distributors' last reported closing stock
 -- beside the stock their transactions give, prClosingStockValidation written from it.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3413.000, 'Distributor Closing Stock Validation', 0, 'DistributorClosingStockValidation.aspx', '35.3413.00', '227,162,26', 35, 'Closing Stock Validation', 'Distributors'' last closing stock against the stock their transactions give', '')
+-- Part 136 (3730): Differential Report (Reports): the distributors' customer and item links that were changed, prDifferentialReport written from the page.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3730.000, 'Differential Report', 0, 'DifferentialReport.aspx', '35.3730.00', '227,162,26', 35, 'Differential Report', 'The distributors'' customer and item links that were changed, with the old link and the new', '')

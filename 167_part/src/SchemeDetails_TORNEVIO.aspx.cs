@@ -698,7 +698,7 @@ public partial class SchemeDetails_TORNEVIO : System.Web.UI.Page
                                     lblparent = "";
                                 }
 
-                                custObj.UpdateSchemeMasterTORNEVIO(ConfigurationSettings.AppSettings["ConnectionString"], Pid, uid, txtName.Text, lblFromDt.Text.Trim(), lblToDt.Text.Trim(), strLicenceType, strBrand, strStock, strRetailer, mode, loginStatus, txtAreaID.Text, chkGroupApplicability.Checked, lblparent, strCustomerGroup, chkAvgGrp.Checked, ref strId1);
+                                custObj.UpdateSchemeMasterTORNEVIO(ConfigurationSettings.AppSettings["ConnectionString"], Pid, uid, txtName.Text, lblFromDt.Text.Trim(), lblToDt.Text.Trim(), strLicenceType, strBrand, strStock, strRetailer, mode, loginStatus, txtAreaID.Text, chkGroupApplicability.Checked, lblparent, strCustomerGroup, chkAvgGrp.Checked, out strId1);
                                 hfSchemeid.Value = strId1;
                                 Response.Write("<script language='javascript' type='text/javascript'> { window.resizeTo(950,650); }</script>"); ;
                                 btnAdd.Visible = false;
@@ -1518,7 +1518,7 @@ public partial class SchemeDetails_TORNEVIO : System.Web.UI.Page
                                     {
                                         lblparent = "";
                                     }
-                                    custObj.UpdateSchemeMasterTORNEVIO(ConfigurationSettings.AppSettings["ConnectionString"], Pid, uid, txtName.Text, lblFromDt.Text.Trim(), lblToDt.Text.Trim(), strLicenceType, strBrand, strStock, strRetailer, mode, loginStatus, txtAreaID.Text, chkGroupApplicability.Checked, lblparent, strCustomerGroup, chkAvgGrp.Checked, ref strId1);
+                                    custObj.UpdateSchemeMasterTORNEVIO(ConfigurationSettings.AppSettings["ConnectionString"], Pid, uid, txtName.Text, lblFromDt.Text.Trim(), lblToDt.Text.Trim(), strLicenceType, strBrand, strStock, strRetailer, mode, loginStatus, txtAreaID.Text, chkGroupApplicability.Checked, lblparent, strCustomerGroup, chkAvgGrp.Checked, out strId1);
                                     hfSchemeid.Value = strId1;
                                     //To Refresh the Grid
                                     Response.Write("<script language='javascript'> {window.opener.document.getElementById('ctl00_ContentPlaceHolder1_btnGo').click();self.window.close();} </script>");

@@ -550,3 +550,8 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 143 (3413): Distributor Closing Stock Validation (Reports): the chosen distributors' last reported closing stock
 -- beside the stock their transactions give, prClosingStockValidation written from it.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3413.000, 'Distributor Closing Stock Validation', 0, 'DistributorClosingStockValidation.aspx', '35.3413.00', '227,162,26', 35, 'Closing Stock Validation', 'Distributors'' last closing stock against the stock their transactions give', '')
+-- Part 167: Scheme Details (Transactions, 3720; page SchemeDetails_TORNEVIO.aspx, opened in its add mode) and the rights that
+-- enable its Add Slab and Delete.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3720.000, 'Scheme Details', 0, 'SchemeDetails_TORNEVIO.aspx?id=', '45.3720.00', '0,171,169', 45, 'Scheme Details', 'A scheme: its dates, licence types, brands or items, customer groups and customers, and its slabs', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3721.000, 'Scheme - AddSlab', 0, NULL, '45.3720.01', '', NULL, 'Scheme - AddSlab', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3722.000, 'Scheme - DeleteWhole', 0, NULL, '45.3720.02', '', NULL, 'Scheme - DeleteWhole', '', '')

@@ -107,3 +107,5 @@ INSERT INTO Settings (Id, Name) VALUES ('ImageUploadPathForOrder', 'SelrarenOrde
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenNewPartyImages')
 -- 141's Closing Stock Report: the longest period it reports at once, in days (both ends counted, plus one).
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')
+-- 167's Scheme Details: the customer groups (quoted ids, comma separated) shown under INDIVIDUAL PARTY; none here.
+INSERT INTO Settings (Id, Name) VALUES ('INDIVIDUALPARTY', '''''')

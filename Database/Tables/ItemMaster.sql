@@ -5,5 +5,7 @@ CREATE TABLE ItemMaster (
     DisplayOrder int NULL DEFAULT 0,
     Alias varchar(200) NULL,
     -- Whether the TSMs' outlet survey asks about the item ('1'; 113's Dashboard Summary lists its sizes).
-    TSMRelevance bit NULL
+    TSMRelevance bit NULL,
+    -- 167's Scheme Details: bottles a case; under 1 for draught beer, which its brand tree lists apart.
+    BottlePerCase float NULL
 )

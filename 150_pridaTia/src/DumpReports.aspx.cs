@@ -455,7 +455,7 @@ namespace pridaTia
                                 execStmtCriteria = execStmtCriteria + " INVOICE NUMBER : " + txtInvoiceNo.Text.Trim() + ",";
                             }
                             ViewState["ReportCriteria"] = execStmtCriteria;
-                            execStmtCriteria = ViewState["distributorCriteriaValue"].ToString() + "|" + ViewState["divisionCriteriaValue"].ToString() + "|" + ViewState["whereClauseValue"].ToString() + "|" + execStmtCriteria;
+                            execStmtCriteria = ViewState["distributorCriteriaValue"].ToString() + "|" + ViewState["divisionCriteriaValue"].ToString() + "|" + (string)ViewState["whereClauseValue"] + "|" + execStmtCriteria;
                             Session["ProcedureName"] = "prDumpReport";
                             string strLoginfo = Session["SubMenu"].ToString();
                             genObj.InsertRecentReport(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], (String)Session["UserId"], DateTime.Now.ToString(), genObj.getPageHeading(System.IO.Path.GetFileName(Request.Path), 0), "0", (String)Session["ProcedureName"] + "_" + strLoginfo, execStmt, execStmtCriteria, "");

@@ -550,3 +550,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 143 (3413): Distributor Closing Stock Validation (Reports): the chosen distributors' last reported closing stock
 -- beside the stock their transactions give, prClosingStockValidation written from it.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3413.000, 'Distributor Closing Stock Validation', 0, 'DistributorClosingStockValidation.aspx', '35.3413.00', '227,162,26', 35, 'Closing Stock Validation', 'Distributors'' last closing stock against the stock their transactions give', '')
+-- Part 150 (3740): Dump Reports (Reports): the sales or purchase lines of the user's distributors between two dates.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3740.000, 'Dump Reports', 0, 'DumpReports.aspx', '35.3740.00', '227,162,26', 35, 'Dump Reports', 'Sales or purchase lines of the distributors between two dates', '')

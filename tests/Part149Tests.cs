@@ -6,7 +6,8 @@ using Xunit;
 
 // Part 149: DSR Report (Reports), the distributors' linked company purchases shown and exported as CSV, and the unlinked ones; Purchase Order Report
 // (Reports), the orders that the purchase-order portal stand-in (stubs/poportal) holds, shown and downloaded; Selsalix
-// Template Details (Administration), a master template's definition in its add mode. No page in the build makes
+// Template Details (Administration), a master template's definition in its add mode, saved with the columns and relations
+// of its two popups (324's SelsalixTemplateColumnDetails and SelsalixTemplateTableRelations). No page in the build makes
 // company purchases or portal orders, so the tests write their own to the database and to the portal stand-in.
 public class Part149Tests
 {
@@ -119,6 +120,62 @@ public class Part149Tests
         var page = await browser.Open("SelsalixTemplateDetails.aspx?id=" + id);
         Assert.Contains("Update: " + name, page);
         Assert.Matches("name=\"hdfTemplateMasterId\"[^>]*value=\"" + id + "\"", page);
+    }
+
+    // The popup that one of the page's Add buttons opens (its window.open script), in the same browser session.
+    static async Task<string> Popup(Browser browser, string button) =>
+        await browser.Open(Regex.Unescape(Regex.Match(await browser.Post(button), @"location\.href='([^']+)'").Groups[1].Value));
+
+    [Fact]
+    public async Task TemplateDetailsSavesTheTemplateWithTheColumnsAndRelationsOfItsPopups()
+    {
+        var name = "149 Holidays " + NewId().Substring(9);  // hidden: 028's import lists every visible insert template
+        var rule = Random.Shared.Next(100000, int.MaxValue).ToString();
+        Run("INSERT INTO TemplateRules (RuleId, SourceControlID, SourceValue, TargetValue) VALUES (@R, 'x.AREA', 'A', 'B')", ("@R", rule));
+        using var browser = await Screen("60.000", "3492.000", "SelsalixTemplateDetails.aspx");
+        Uri url = browser.Url; string html = browser.Html;
+
+        // Add Columns: the template's holiday-remarks column; a column without its rule is refused.
+        async Task AddColumn()
+        {
+            Assert.Contains("Add: New", await Popup(browser, "btnAddNewColumn"));
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlBaseTable"), ("ddlBaseTable", "HolidayMaster"));
+            (string, string)[] column = { ("txtColumnSequance", "1"), ("txtColumnName", "Remark"), ("txtColumnWidth", "50"), ("ddlBaseTable", "HolidayMaster"),
+                ("ddlBaseTableColumn", "Remarks"), ("chkVisible", "on"), ("chkIsCompulsary", "on") };
+            Assert.Contains("alert('select RuleId');", await browser.Post("btnAddGrid", column));
+            Assert.Matches("<td>Remark</td><td>50</td><td>HolidayMaster</td><td>Remarks</td>", await browser.Post("btnAddGrid", [.. column, ("ddlValRuleId", rule)]));
+            await browser.Post("btnSave");
+            Assert.Contains("self.window.close()", await browser.Post("btnAddToDtails"));
+            browser.Back(url, html);
+        }
+        async Task<object> Save(string template)
+        {
+            Assert.Contains("self.window.close()", await browser.Post("btnAdd", ("txtTemplateName", template), ("ddlTemplateType", "Master"), ("TemplateMode", "rbtInsertTemplate")));
+            return Run("SELECT Id FROM SelsalixTemplateMaster WHERE TemplateName = @N AND TemplateType = 'Master' AND Visible = 0 AND IsUpdate = 0", ("@N", template));
+        }
+        await AddColumn();
+
+        // Add Table Relations: the holiday's id into the customer's id column.
+        await Popup(browser, "btnAddTableRelations");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlBaseTable"), ("ddlBaseTable", "HolidayMaster"));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlReferenceTable"), ("ddlBaseTable", "HolidayMaster"), ("ddlBaseTableColumn", "Id"), ("ddlReferenceTable", "PCustomer"));
+        Assert.Contains("<td>HolidayMaster</td><td>Id</td><td>PCustomer</td><td>CustomerId</td>", await browser.Post("btnAddGrid",
+            ("ddlBaseTable", "HolidayMaster"), ("ddlBaseTableColumn", "Id"), ("ddlReferenceTable", "PCustomer"), ("ddlReferenceTableColumn", "CustomerId")));
+        Assert.Contains("self.window.close()", await browser.Post("btnAddToDtails"));
+        browser.Back(url, html);
+
+        var id = await Save(name);
+        Assert.Equal("Remark|1|HolidayMaster|Remarks|1|50|" + rule, Run("SELECT ColumnName + '|' + CAST(d.Sequence AS varchar) + '|' + BaseTable + '|' + BaseTableColumn + '|' + CAST(IsCompulsory AS varchar)" +
+            " + '|' + ColumnWidth + '|' + CAST(RuleId AS varchar) FROM SelsalixTemplateDetails d JOIN SelsalixTemplateDetailsValidation v ON v.TemplateDetailsId = d.Id WHERE d.TemplateMasterId = @T", ("@T", id)));
+        Assert.Equal("HolidayMaster|Id|PCustomer|CustomerId", Run("SELECT BaseTable + '|' + BaseTableColumn + '|' + RefrenceTable + '|' + ReferenceColumn FROM SelsalixMasterRelation WHERE TemplateId = @T", ("@T", id)));
+
+        // The next template of the session, with a column and no relations, is saved without the first one's relations.
+        await browser.Open("SelsalixTemplateDetails.aspx");
+        url = browser.Url; html = browser.Html;
+        await AddColumn();
+        id = await Save(name + " B");
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM SelsalixTemplateDetails WHERE TemplateMasterId = @T", ("@T", id))));
+        Assert.Equal(0, Convert.ToInt32(Run("SELECT COUNT(*) FROM SelsalixMasterRelation WHERE TemplateId = @T", ("@T", id))));
     }
 
     [Fact]

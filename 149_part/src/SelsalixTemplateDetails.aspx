@@ -21,6 +21,7 @@
             <asp:CheckBox ID="chkVisible" runat="server" Text="Visible" />
             <asp:Button ID="btnAddNewColumn" runat="server" Text="Add Columns" OnClick="btnAddNewColumn_Click" />
             <asp:Button ID="btnAddTableRelations" runat="server" Text="Add Table Relations" OnClick="btnAddTableRelations_Click" />
+            <asp:Button ID="btnAddToDtails" runat="server" Text="" style="display:none" /><!-- the column and relation popups click it when they hand their rows over -->
             <asp:Button ID="btnAddPostProcExecutable" runat="server" Text="Add Post Process Executables" OnClick="btnAddPostProcExecutable_Click" />
             <div id="PopUps" runat="server">
                 <asp:HiddenField ID="hdValue" runat="server" />

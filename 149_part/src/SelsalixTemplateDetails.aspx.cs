@@ -73,11 +73,11 @@ public class SelsalixTemplateDetails : System.Web.UI.Page
         strConn = ConfigurationSettings.AppSettings["connectionstring"];
         strSqlConn = ConfigurationSettings.AppSettings["SqlConnectionString"];
         OdbcConnection myConnection = new OdbcConnection(strConn);
-        // These tables are filled by the popup pages. Each one is null until its popup has saved
-        // something.
-        dttableRelation = (DataTable)Session["TableRelationDetails"];
+        // These tables are filled by the popup pages. Until its popup has saved something, the
+        // relations and post-process tables stay empty (optional), the column table null.
+        dttableRelation = (DataTable)Session["TableRelationDetails"] ?? dttableRelation;
         dtColumnDetails = (DataTable)Session["ColumnDetails"];
-        dtPPExecutableDetails = (DataTable)Session["PPExecutableDetails"];
+        dtPPExecutableDetails = (DataTable)Session["PPExecutableDetails"] ?? dtPPExecutableDetails;
 
         // Page fields are rebuilt on every request, so the schema is added again here each time.
         dtMasterInfo.Columns.Add("TemplateName");
@@ -280,7 +280,7 @@ public class SelsalixTemplateDetails : System.Web.UI.Page
                         // save can be retried with the same data.
                         Session["PPExecutableDetails"] = null;
                         Session["ColumnDetails"] = null;
-                        Session["PPExecutableDetails"] = null;
+                        Session["TableRelationDetails"] = null;
                         Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
                     }
                 }

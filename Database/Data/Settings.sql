@@ -107,3 +107,5 @@ INSERT INTO Settings (Id, Name) VALUES ('ImageUploadPathForOrder', 'SelrarenOrde
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenNewPartyImages')
 -- 141's Closing Stock Report: the longest period it reports at once, in days (both ends counted, plus one).
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')
+-- 324's template column and relation popups (149's Template Details): the tables a master template's columns may fill or look up.
+INSERT INTO Settings (Id, Name) VALUES ('SelsalixTemplateMasterTableList', 'HolidayMaster,PCustomer,PDistributor,PItem,SubGroupMaster')

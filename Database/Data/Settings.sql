@@ -109,3 +109,5 @@ INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenN
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')
 -- 167's Scheme Details: the customer groups (quoted ids, comma separated) shown under INDIVIDUAL PARTY; none here.
 INSERT INTO Settings (Id, Name) VALUES ('INDIVIDUALPARTY', '''''')
+-- 324's template column and relation popups (149's Template Details): the tables a master template's columns may fill or look up.
+INSERT INTO Settings (Id, Name) VALUES ('SelsalixTemplateMasterTableList', 'HolidayMaster,PCustomer,PDistributor,PItem,SubGroupMaster')

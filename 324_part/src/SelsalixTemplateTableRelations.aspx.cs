@@ -413,7 +413,7 @@ public partial class SelsalixTemplateTableRelations : System.Web.UI.Page
                                     // The id comes from the query string. A non-numeric id throws
                                     // here, and the catch below only logs it.
                                     int templateId = Convert.ToInt32(Request.QueryString["id"]);
-                                    sql = "insert into SelsalixMasterRelation (TemplateId,BaseTable,BaseTableColumn,ReferenceTable,ReferenceColumn) values("
+                                    sql = "insert into SelsalixMasterRelation (TemplateId,BaseTable,BaseTableColumn,RefrenceTable,ReferenceColumn) values("
                                          + "@TemplateId,@BaseTable,@BaseTableColumn,@ReferenceTable"
                                          + ",@ReferenceColumn)";
                                     conn.Open();
@@ -502,8 +502,8 @@ public partial class SelsalixTemplateTableRelations : System.Web.UI.Page
                             // column. Every stored link for this template that shares that
                             // reference pair is rewritten, whatever its base table or column.
                             sql = "Update SelsalixMasterRelation set BaseTable=@BaseTable,BaseTableColumn="
-                            + "@BaseTableColumn,ReferenceTable=@ReferenceTable"
-                                              + ",ReferenceColumn=@ReferenceColumn where ReferenceTable="
+                            + "@BaseTableColumn,RefrenceTable=@ReferenceTable"
+                                              + ",ReferenceColumn=@ReferenceColumn where RefrenceTable="
                                               + "@OldReferenceTable and ReferenceColumn=@OldReferenceColumn and TemplateId=@TemplateId";
                             conn.Open();
                             sqlcommand1 = new SqlCommand(sql, conn);
@@ -727,7 +727,7 @@ public partial class SelsalixTemplateTableRelations : System.Web.UI.Page
                         // The delete matches the same way as the update: template id plus
                         // reference table and column. All links for this template that share that
                         // pair are removed.
-                        sql = "delete from SelsalixMasterRelation where ReferenceTable=@ReferenceTable AND ReferenceColumn=@ReferenceColumn AND TemplateId=@TemplateId";
+                        sql = "delete from SelsalixMasterRelation where RefrenceTable=@ReferenceTable AND ReferenceColumn=@ReferenceColumn AND TemplateId=@TemplateId";
                         conn.Open();
                         sqlcommand1 = new SqlCommand(sql, conn);
                         sqlcommand1.Parameters.AddWithValue("@ReferenceTable", Convert.ToString(dt.Rows[RowIndex][2]));

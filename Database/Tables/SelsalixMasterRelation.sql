@@ -5,6 +5,5 @@ CREATE TABLE SelsalixMasterRelation (
     BaseTable varchar(100) NULL,
     BaseTableColumn varchar(100) NULL,
     RefrenceTable varchar(100) NULL,
-    ReferenceColumn varchar(100) NULL,
-    ReferenceTable varchar(100) NULL  -- the name that 324's SelsalixTemplateTableRelations writes and matches on in a saved template's update mode
+    ReferenceColumn varchar(100) NULL
 )

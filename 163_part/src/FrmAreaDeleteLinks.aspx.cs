@@ -48,7 +48,7 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 //If the parent area has no remaining children there is nothing to relink, so return to the tree
                 if (!reader.HasRows)
                 {                    
-                    Response.Redirect("AreaTree.aspx");
+                    Response.Redirect("admn_areatree.aspx");
                 }
                 else 
                 {
@@ -184,7 +184,7 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 }
                 areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
             }
-            Response.Redirect("AreaTree.aspx");
+            Response.Redirect("admn_areatree.aspx");
         }
         catch (OdbcException ex)
         {

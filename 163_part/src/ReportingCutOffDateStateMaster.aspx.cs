@@ -227,7 +227,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
         }
         if (txtName.Text != "")
         {
-            strWhere = strWhere + " and UserMaster.Name Like '%" + EscapeSql(txtName.Text) + "%'";
+            strWhere = strWhere + " and pdistributor.Distributor Like '%" + EscapeSql(txtName.Text) + "%'";
             Criteria = Criteria + "Name Like " + txtName.Text + ",";
         }
 

@@ -107,3 +107,7 @@ INSERT INTO Settings (Id, Name) VALUES ('ImageUploadPathForOrder', 'SelrarenOrde
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenNewPartyImages')
 -- 141's Closing Stock Report: the longest period it reports at once, in days (both ends counted, plus one).
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')
+-- 163's NewItemLink offers the quantity "In Volume" only when IsUnitFromVolume is True; its DashboardTabExec lists the
+-- area level whose SeqNo AssetStateSequence names as the states (the region).
+INSERT INTO Settings (Id, Name) VALUES ('IsUnitFromVolume', 'False')
+INSERT INTO Settings (Id, Name) VALUES ('AssetStateSequence', '2')

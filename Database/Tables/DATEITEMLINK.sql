@@ -11,5 +11,9 @@ CREATE TABLE DATEITEMLINK (
     ToDate datetime NULL,
     QuantityInCase bit NULL,
     UnitFromVolume bit NULL,
-    DealerEndConversion float NULL
+    DealerEndConversion float NULL,
+    -- 163's NewItemLink: whether a user changed the link, who and when.
+    IsLinkUpdated bit NULL,
+    UserId varchar(15) NULL,
+    LastEditDate datetime NULL
 )

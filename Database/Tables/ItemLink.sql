@@ -10,5 +10,9 @@ CREATE TABLE ItemLink (
     OpeningStock int NULL DEFAULT 0,
     QuantityInCase bit NULL,
     UnitFromVolume bit NULL,
-    DealerEndConversion float NULL
+    DealerEndConversion float NULL,
+    -- 163's NewItemLink: whether a user changed the link, who and when.
+    IsLinkUpdated bit NULL,
+    UserId varchar(15) NULL,
+    LastEditDate datetime NULL
 )

@@ -28,5 +28,8 @@ CREATE TABLE PDistributor (
     -- The date of the distributor's latest invoice (116's OnlineEntry moves it on).
     LastInvoiceDate datetime NULL,
     -- The distributor's short name (126's DistributorAllocation lists the distributors by it).
-    DistributorAlias varchar(200) NULL
+    DistributorAlias varchar(200) NULL,
+    -- 163's NewItemLink: the distributor's quantities come as volume (UnitFromVolume) or in cases from its text file (UPCFromTextFile).
+    UnitFromVolume bit NULL DEFAULT 0,
+    UPCFromTextFile bit NULL DEFAULT 0
 )

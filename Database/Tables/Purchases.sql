@@ -17,5 +17,7 @@ CREATE TABLE Purchases (
     Value numeric(18,4) NULL,
     -- The received batch's number and manufacturing date (DepotStockReport; the batch is known by ExpiryDate).
     BatchNo varchar(50) NULL,
-    MfgDate datetime NULL
+    MfgDate datetime NULL,
+    -- 163's NewItemLink (a deleted link's rows re-priced): the price list the line was priced from.
+    PriceListId int NULL
 )

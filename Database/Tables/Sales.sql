@@ -16,5 +16,9 @@ CREATE TABLE Sales (
     Flag varchar(10) NULL,
     -- 116's OnlineEntry: 1 for a sale keyed in with its cases and units, and the customer's MDM id.
     txtBPC int NULL,
-    MDMID varchar(50) NULL
+    MDMID varchar(50) NULL,
+    -- 163's NewItemLink (a deleted link's rows re-priced): the price list the line was priced from, its rate and value.
+    PriceListId int NULL,
+    Rate numeric(18,4) NULL,
+    Value numeric(18,4) NULL
 )

@@ -1,0 +1,174 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 163: Customer Class (Masters 3710), the area node's Add/Edit popup (Masters 3711, its buttons enabled by the
+// rights 3712/3713), the wall bay dashboard tab (Dashboards 3714, DashboardTabExec running the statement its URL
+// carries), AreaDeleteLinks (frmAreaDeleteLinks, where 116's Area Delete leads), the item link popup NewItemLink
+// (Linking 3715, opened empty; a link's row gives it UniqueItemID), Reporting Cut Off Date State Master (Masters 3716)
+// and Secondary Sales As On Distributor (Reports 3717). Each test makes its own data.
+public class Part163Tests
+{
+    const string Admin = "000000000000001";
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static async Task<Browser> OpenFromMenu(string group, string tile, string page)
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-" + group);
+        Assert.Equal(page, Regex.Match(await browser.Post("Btn-" + tile), @"go\('([^']*)'\)").Groups[1].Value);
+        await browser.Open(page);
+        return browser;
+    }
+
+    [Fact]
+    public async Task CustomerClassIsAddedAndAnEmptyAliasRefused()
+    {
+        string name = "P163 Class " + NewId();
+        using var browser = await OpenFromMenu("10.000", "3710.000", "AddNewCustomerClass.aspx?Group=CUSTOMERCLASS&ID=");
+        var page = await browser.Post("btnAdd", ("txtName", name), ("txtAlias", ""));
+        Assert.Contains("Enter the alias", page);
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SubGroupMaster WHERE Name = @p0", name)));
+        Assert.Contains("self.window.close()", await browser.Post("btnAdd", ("txtName", name), ("txtAlias", "P163A"), ("txtErpCode", "E163")));
+        Assert.Equal("P163A", Sql("SELECT Alias FROM SubGroupMaster WHERE GroupId = 'CUSTOMERCLASS' AND Name = @p0", name));
+    }
+
+    [Fact]
+    public async Task AreaNodeOpensAddNewAreaForANewChildAndForTheNodeWithItsLevel()
+    {
+        AreaLevels.Restore();
+        string parent = NewId(), node = NewId();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', 'P163 Node', 'N163'); INSERT INTO AreaTree (AreaId, ParentId, LevelId) VALUES (@p0, @p1, '0000000004')", node, parent);
+        using var browser = await OpenFromMenu("10.000", "3711.000", "AddEditNode.aspx?ID=&Name=&ParentId=");
+        // The tree opens it on a node: Add offers a child of it, Edit the node itself with its alias and level.
+        await browser.Open($"AddEditNode.aspx?ID={node}&Name=P163 Node&ParentId={parent}");
+        Assert.Contains($"AddNewArea.aspx?ID=&Name=&ParentId={node}&Alias=&LevelId=", await browser.Post("btnAdd"));
+        await browser.Open($"AddEditNode.aspx?ID={node}&Name=P163 Node&ParentId={parent}");
+        Assert.Contains($"AddNewArea.aspx?ID={node}&Name=P163 Node&ParentId={parent}&Alias=N163&LevelId=Area", await browser.Post("btnEdit"));
+    }
+
+    [Fact]
+    public async Task WallBayTabShowsTheOutletsSalesOfTheChosenBrand()
+    {
+        string dist = NewId(), outlet = NewId(), item = NewId(), other = NewId(), brand = NewId(), asset = NewId();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, UnkItemId) VALUES (@p0, 'P163 WB Dist', @p5);" +
+            "INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId) VALUES (@p1, 'P163 WB Item', @p2, 'P163 Brand', '1'), (@p3, 'P163 WB Other', 'X' + @p2, 'P163 Other Brand', '1');" +
+            "INSERT INTO PCustomer (CustomerId, Party) VALUES (@p4, 'P163 WB Outlet'); INSERT INTO PWallBay (AssetId, CustomerId, WallBayDescription, WallBaySize) VALUES (@p5, @p4, 'P163 Bay', 12);" +
+            "INSERT INTO Sales (DistributorId, CustomerId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p4, @p1, '2024-06-10', 7), (@p0, @p4, @p3, '2024-06-11', 100)",
+            dist, item, brand, other, outlet, asset);
+        using var browser = await OpenFromMenu("40.000", "3714.000", "DashboardTabExec.aspx?exec=exec%20prWallBayReport%20@UserId,@StateId,%272024-2025%27,%27%27,@BrandId");
+        Assert.Contains("P163 Other Brand", browser.Html);
+        var page = await browser.PostSelected("btnGo", "lstbrand", brand);
+        // Its June sale (Q1 of 2024-2025) of the chosen brand only, and the year's total; the export holds the same row.
+        Assert.Contains("<td>P163 WB Outlet</td><td>&nbsp;</td><td>&nbsp;</td><td>P163 Bay</td><td>12.00</td><td>7.000</td><td>0.000</td><td>0.000</td><td>0.000</td><td>7.000</td>", page);
+        Assert.Contains("P163 WB Outlet", Browser.FileText(await browser.PostForPopupFile("btnExportToExcel")));
+    }
+
+    [Fact]
+    public async Task AreaDeleteLinksMovesTheDeletedAreasCustomersToTheChosenSibling()
+    {
+        string parent = NewId(), gone = NewId(), sibling = NewId(), customer = NewId();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AREA', 'P163 Parent'), (@p1, 'AREA', 'P163 Gone'), (@p2, 'AREA', 'P163 Sibling');" +
+            "INSERT INTO AreaTree (AreaId, ParentId) VALUES (@p1, @p0), (@p2, @p0); INSERT INTO UserMaster (Id, Name) VALUES (@p3, 'P163 Customer');" +
+            "INSERT INTO PCustomer (CustomerId, Party, UserId) VALUES (@p3, 'P163 Customer', @p3); INSERT INTO CustomerDetails (CustomerId, GroupId, SubGroupId) VALUES (@p3, 'AREA', @p1)",
+            parent, gone, sibling, customer);
+        using var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-10.000");
+        await browser.Post("Btn-1600.000");
+        await browser.Open("AreaTreeOptions.aspx");
+        await browser.Post("__EVENTTARGET", ("rdoAreaTreeOptions", "Area Delete"));
+        var page = await browser.Post("btnNext", ("ddlAreaDelete", gone));
+        Assert.Equal("/AreaDeleteLinks.aspx?areaId=" + gone, browser.Url.PathAndQuery);
+        // The deleted area's customer now stands in its parent, to be moved on to one of the parent's other areas.
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SubGroupMaster WHERE Id = @p0", gone)));
+        Assert.Equal(parent, Sql("SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", customer));
+        Assert.Contains("P163 Customer", page);
+        var list = Regex.Match(page, "name=\"([^\"]*ddlArea)\"").Groups[1].Value;
+        // Update moves it on and returns to the area tree (003's admn_areatree.aspx).
+        try { await browser.Post("btnUpdate", (list, sibling)); } catch (Exception) { }
+        Assert.Equal("/admn_areatree.aspx", browser.Url.AbsolutePath);
+        Assert.Equal(sibling, Sql("SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", customer));
+    }
+
+    // A distributor's item code linked to an item, with a sale of it; the popup opened on the link as the item link
+    // list opens it.
+    static async Task<(Browser Browser, string Dist, string Item, string NewItem, string Unknown, int Link)> ItemLinkPage()
+    {
+        string dist = NewId(), item = NewId(), newItem = NewId(), unknown = NewId();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, UnkItemId) VALUES (@p0, 'P163 Link Dist', @p3);" +
+            "INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p1, 'P163 Old Item', 12), (@p2, 'P163 New Item', 12), (@p3, 'P163 Unknown', 12);" +
+            "INSERT INTO Sales (DistributorId, ItemCode, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, 'C163', @p1, '2025-02-10', 5)",
+            dist, item, newItem, unknown);
+        int link = Convert.ToInt32(Sql("INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, BottlePerCase, InsertDate) VALUES (@p0, 'C163', 'Dist Item 163', @p1, '12', '2025-01-01'); SELECT MAX(ID) FROM ItemLink WHERE DistributorId = @p0", dist, item));
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-20.000");
+        Assert.Contains("go('NewItemLink.aspx?UniqueItemID=0&TableName=ITEMLINK&module=Linked&uid=')", await browser.Post("Btn-3715.000"));
+        await browser.Open($"NewItemLink.aspx?UniqueItemID={link}&TableName=ITEMLINK&module=Linked&uid={Admin}");
+        Assert.Contains("Dist Item 163", browser.Html);
+        return (browser, dist, item, newItem, unknown, link);
+    }
+
+    [Fact]
+    public async Task NewItemLinkRelinksTheCodeAndItsSalesToTheChosenItem()
+    {
+        var (browser, dist, _, newItem, _, link) = await ItemLinkPage();
+        using var _b = browser;
+        Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btUpdate", ("hdfItemid", newItem), ("txtItemCode", "P163 New Item")));
+        Assert.Equal(newItem, Sql("SELECT TargetId FROM ItemLink WHERE ID = @p0", link));
+        Assert.Equal(Admin, Sql("SELECT UserId FROM ItemLink WHERE ID = @p0", link));
+        Assert.Equal(newItem, Sql("SELECT ItemId FROM Sales WHERE DistributorId = @p0 AND ItemCode = 'C163'", dist));
+    }
+
+    [Fact]
+    public async Task NewItemLinkDeleteMovesTheCodeToTheUnknownItem()
+    {
+        var (browser, dist, item, _, unknown, link) = await ItemLinkPage();
+        using var _b = browser;
+        Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btDelete"));
+        Assert.Equal(unknown, Sql("SELECT TargetId FROM ItemLink WHERE ID = @p0", link));
+        Assert.Equal(unknown, Sql("SELECT ItemId FROM Sales WHERE DistributorId = @p0 AND ItemCode = 'C163'", dist));
+        Assert.Equal(item, Sql("SELECT TargetId FROM ItemLinkHistory WHERE LinkTableId = @p0", link));
+    }
+
+    // Two distributors of an area under the admin's: one without a cut-off date, one with 10 Jan 2025.
+    [Fact]
+    public async Task CutOffDateIsSetForTheCheckedDistributorsAndAnEarlierOneRefused()
+    {
+        string area = NewId(), fresh = NewId(), dated = NewId(), tag = NewId();
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1); INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p1, @p1);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@p2, 'P163 Fresh ' + @p4, @p1), (@p3, 'P163 Dated ' + @p4, @p1);" +
+            "INSERT INTO ReportingCutOffDate (DistributorId, CutOffDate, UserId, InsertedDate) VALUES (@p3, '2025-01-10', @p0, '2025-01-10')",
+            Admin, area, fresh, dated, tag);
+        using var browser = await OpenFromMenu("10.000", "3716.000", "ReportingCutOffDateStateMaster.aspx");
+        var page = await browser.Post("btnSearch", ("txtName", "P163 Fresh " + tag));
+        string Check(string html, string name) => Regex.Match(html, "name=\"([^\"]*chkbox)\"[^>]*/><label[^>]*>" + name).Groups[1].Value;
+        page = await browser.Post("btnUpdate", ("txtRCOD", "2025-02-01"), (Check(page, "P163 Fresh " + tag), "on"));
+        Assert.Contains("Insert Succesfull", page);
+        Assert.Equal(new DateTime(2025, 2, 1), Convert.ToDateTime(Sql("SELECT CutOffDate FROM ReportingCutOffDate WHERE DistributorId = @p0", fresh)));
+        page = await browser.Post("btnSearch", ("txtName", "P163 Dated " + tag));
+        page = await browser.Post("btnUpdate", ("txtRCOD", "2025-01-05"), (Check(page, "P163 Dated " + tag), "on"));
+        Assert.Contains("Cut Off Date must be less than today and greater than previous CutOffDate 10/Jan/2025", page);
+        Assert.Equal(new DateTime(2025, 1, 10), Convert.ToDateTime(Sql("SELECT CutOffDate FROM ReportingCutOffDate WHERE DistributorId = @p0", dated)));
+    }
+
+    [Fact]
+    public async Task SecondarySalesAsOnShowsTheDistributorsMonthsTargetAndSales()
+    {
+        string area = NewId(), dist = NewId();
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1); INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p1, @p1);" +
+            "INSERT INTO AreaLevelMaster (AreaId, City) VALUES (@p1, 'P163 City'); INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@p2, 'P163 SS Dist', @p1);" +
+            "INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity) VALUES (@p2, 'I', '2025-01-20', 40), (@p2, 'I', '2025-03-05', 9), (@p2, 'I', '2025-03-20', 100);" +
+            "INSERT INTO DistributorTarget (DistributorId, Year, Month, Quantity) VALUES (@p2, '2024-2025', 3, 30)",
+            Admin, area, dist);
+        using var browser = await OpenFromMenu("35.000", "3717.000", "SecondarySalesAsOnDistributor.aspx");
+        var page = await browser.Post("btnGenerate", ("txtToDate", "15-Mar-2025"));
+        // October to February, the target of March and March's sales to the 15th; growth over February (0) and % of target.
+        Assert.Contains("Mar*2025", page);
+        Assert.Matches("<td align=left>P163 SS Dist</td><td[^>]*>[^<]*</td><td>0[.0]*</td><td>0[.0]*</td><td>0[.0]*</td><td>40[.0]*</td><td>0[.0]*</td><td>30[.0]*</td><td>9[.0]*</td><td>9[.0]*</td><td>30[.0]*</td>", page);
+        Assert.Contains("P163 SS Dist", Browser.FileText(await browser.PostForFile("btnExcel", ("txtToDate", "15-Mar-2025"))));
+    }
+}

@@ -111,3 +111,7 @@ INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')
 INSERT INTO Settings (Id, Name) VALUES ('INDIVIDUALPARTY', '''''')
 -- 324's template column and relation popups (149's Template Details): the tables a master template's columns may fill or look up.
 INSERT INTO Settings (Id, Name) VALUES ('SelsalixTemplateMasterTableList', 'HolidayMaster,PCustomer,PDistributor,PItem,SubGroupMaster')
+-- 163's NewItemLink offers the quantity "In Volume" only when IsUnitFromVolume is True; its DashboardTabExec lists the
+-- area level whose SeqNo AssetStateSequence names as the states (the region).
+INSERT INTO Settings (Id, Name) VALUES ('IsUnitFromVolume', 'False')
+INSERT INTO Settings (Id, Name) VALUES ('AssetStateSequence', '2')

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Web;
 using System.Net.Mail;
 using System.Reflection;
+using Excel = Microsoft.Office.Interop.Excel;
 public class SelsalixTemplates : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
     protected System.Web.UI.WebControls.Label lblMonth;

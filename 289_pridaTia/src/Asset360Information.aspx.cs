@@ -29,7 +29,7 @@ namespace pridaTia
     DataTable dt = new DataTable();
     protected string JsonString = String.Empty;
 
-    protected pridaTia.UserControl_RedirectToLogin ucId;
+    protected UserControl_RedirectToLogin ucId;
     protected System.Web.UI.WebControls.HiddenField hidtab;
     protected System.Web.UI.ScriptManager ScriptManager1;
     protected System.Web.UI.WebControls.Button btnWallBay;

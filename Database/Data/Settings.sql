@@ -107,3 +107,10 @@ INSERT INTO Settings (Id, Name) VALUES ('ImageUploadPathForOrder', 'SelrarenOrde
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenNewPartyImages')
 -- 141's Closing Stock Report: the longest period it reports at once, in days (both ends counted, plus one).
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')
+-- 157's Classification Update: the classifications it may not move, a SQL list spliced into NOT IN ('' for none).
+INSERT INTO Settings (Id, Name) VALUES ('ExcludeClassificationForUpdate', '''''')
+-- 200's QR code labels (QRCodeGenerate): the sheet's top and left margins, and the gaps between labels, in pixels.
+INSERT INTO Settings (Id, Name) VALUES ('TopMarginOf_QRCode', '10')
+INSERT INTO Settings (Id, Name) VALUES ('LeftMarginOf_QRCode', '10')
+INSERT INTO Settings (Id, Name) VALUES ('ColumnGap_QRCode', '20')
+INSERT INTO Settings (Id, Name) VALUES ('RowGap_QRCode', '20')

@@ -14,6 +14,8 @@ CREATE TABLE PItem (
     Major varchar(100) NULL,
     MinorId varchar(15) NULL,
     Minor varchar(100) NULL,
+    -- 157's Classification Update sets it with MinorId and Minor.
+    MinorAlias varchar(100) NULL,
     IsActive bit NULL,
     ClassificationId varchar(15) NULL,
     DivisionSequence varchar(100) NULL,

@@ -7,5 +7,9 @@ CREATE TABLE PItemCompetition (
     BrandId varchar(15) NULL,
     Brand varchar(100) NULL,
     FlavourId varchar(15) NULL,
-    Flavour varchar(100) NULL
+    Flavour varchar(100) NULL,
+    -- 157's Classification Update moves the competition items of a minor group too.
+    MinorId varchar(15) NULL,
+    Minor varchar(100) NULL,
+    MinorAlias varchar(100) NULL
 )

@@ -9,6 +9,11 @@
 //   GET getAssetAllocationHistory?Id=  its allocations in order of start: Sr No, Allocated To, Allocated Date,
 //                                    Terminated Date, Attachment, CustomerId, ContractId
 //   GET getSales?AssetId=            its sales summed by month: one row a year and month, name (the year), x (Jan…), y
+//   GET getAllAssetInformation?AssetNo=&AssetType=&UserId=&status=&…  the assets it holds whose number holds AssetNo, whose
+//                                    Type is AssetType and whose outlet now (CustomerId) is UserId, each where given;
+//                                    status 1 those allocated now, 2 those not; one row an asset: Id, Asset No, Asset
+//                                    Type, Allocated To, Allocated Date (the other filters are not held here)
+//   GET GenerateQRCode?Id=           the asset's QR code (its Id) as a PNG, in base64 text
 // 404 for an asset it does not hold.
 // Usage: dotnet assetservice.dll [port]   (ASSETSERVICE_PORT, 11095; ASSETSERVICE_DATA, ./assetservice-data)
 using System.Globalization;
@@ -31,6 +36,9 @@ Reply Answer(HttpListenerContext context)
     {
         var route = context.Request.Url.AbsolutePath.Trim('/').Split('/').Last().ToLowerInvariant();
         var query = context.Request.QueryString;
+        if (route == "getallassetinformation") return new Reply(200, All(query));
+        if (route == "generateqrcode")
+            return Asset(query["Id"]) == null ? new Reply(404, "") : new Reply(200, Convert.ToBase64String(new QRCoder.PngByteQRCode(new QRCoder.QRCodeGenerator().CreateQrCode(query["Id"], QRCoder.QRCodeGenerator.ECCLevel.M)).GetGraphic(4)));
         var asset = Asset(route == "getassetallocationhistory" ? query["Id"] : query["AssetId"]);
         if (asset == null) { status = 404; body = "[]"; }
         else if (route == "getassetdetails") body = Details(asset);
@@ -77,6 +85,29 @@ string History(JsonObject asset)
             ["Terminated Date"] = Text(a["To"]), ["Attachment"] = Text(a["Attachment"]).ToLowerInvariant() == "true" ? "true" : "false",
             ["CustomerId"] = Text(a["CustomerId"]), ["ContractId"] = Text(a["ContractId"])
         });
+    return rows.ToJsonString(json);
+}
+
+string All(System.Collections.Specialized.NameValueCollection query)
+{
+    string Q(string key) => query[key] ?? "";
+    var rows = new JsonArray();
+    var folder = Path.Combine(data, "assets");
+    if (!Directory.Exists(folder)) return rows.ToJsonString(json);
+    foreach (var file in Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+    {
+        var asset = Asset(Path.GetFileNameWithoutExtension(file));
+        var now = Allocations(asset).LastOrDefault(a => a["To"] == null);
+        if (Q("AssetNo") != "" && Text(asset["Number"]).IndexOf(Q("AssetNo"), StringComparison.OrdinalIgnoreCase) < 0) continue;
+        if (Q("AssetType") != "" && !string.Equals(Text(asset["Type"]), Q("AssetType"), StringComparison.OrdinalIgnoreCase)) continue;
+        if (Q("UserId") != "" && (now == null || Text(now["CustomerId"]) != Q("UserId"))) continue;
+        if (Q("status") == "1" && now == null || Q("status") == "2" && now != null) continue;
+        rows.Add(new JsonObject
+        {
+            ["Id"] = Text(asset["Id"]), ["Asset No"] = Text(asset["Number"]), ["Asset Type"] = Text(asset["Type"]),
+            ["Allocated To"] = now == null ? "" : Text(now["Customer"]), ["Allocated Date"] = now == null ? "" : Text(now["From"])
+        });
+    }
     return rows.ToJsonString(json);
 }
 

@@ -1,0 +1,35 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="Flavour" %>
+<%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+    <title>Flavour</title>
+</head>
+<body>
+    <form id="Form1" runat="server">
+        <asp:Label ID="lblFlavour" runat="server" Text="Flavour" />
+        <asp:TextBox ID="txtFlavourName" runat="server" />
+        <asp:Label ID="lblAlias" runat="server" Text="Alias" />
+        <asp:TextBox ID="txtFlavourAlias" runat="server" />
+        <asp:Button ID="btSearch" runat="server" Text="Search" />
+        <asp:Button ID="btReset" runat="server" Text="Reset" />
+        <asp:Button ID="btnSelectedRecord" runat="server" Text="Refresh" Visible="false" />
+        <asp:Button ID="Export" runat="server" Text="Export To Excel" Enabled="false" />
+        <asp:Button ID="Text" runat="server" Text="Export To Text" Enabled="false" />
+        <asp:ListBox ID="lbNodes" runat="server" Visible="false" />
+        <div id="DIV1" runat="server">
+            <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="dgFlavour" />
+            <asp:DataGrid ID="dgFlavour" runat="server" AutoGenerateColumns="false" PagerStyle-Visible="false">
+                <Columns>
+                    <asp:TemplateColumn HeaderText="Flavour">
+                        <ItemTemplate><asp:LinkButton ID="lnkName" runat="server" CommandName="Add" CommandArgument='<%# DataBinder.Eval(Container.DataItem, "Id") %>' Text='<%# DataBinder.Eval(Container.DataItem, "Name") %>' /></ItemTemplate>
+                    </asp:TemplateColumn>
+                    <asp:BoundColumn DataField="Alias" HeaderText="Alias" />
+                </Columns>
+            </asp:DataGrid>
+            <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="dgFlavour" />
+            <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" DataGridName="dgFlavour" />
+        </div>
+    </form>
+</body>
+</html>

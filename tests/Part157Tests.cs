@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 157's screens, each from the menu (Database/Data/ControlMaster.sql, 3700-3706), and the two pages built in their
+// stead from other parts: 289's Asset 360 Information (its rows open 063's Asset360) and 200's QR code labels
+// (QRCodeGenerate.aspx, which 087's AssetDetails opens). No built page makes what they read: the tests write it.
+public class Part157Tests
+{
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
+
+    static string Tag() => Random.Shared.Next(1000000, int.MaxValue).ToString();
+
+    static async Task<Browser> Screen(string group, string id, string url)
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
+        await browser.Open(url);
+        return browser;
+    }
+
+    static string SiteFolder()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        return Path.Combine(dir.FullName, "site");
+    }
+
+    // A flavour found by its alias, exported to Excel and text; its name opens AddNew for the FLAVOUR group.
+    [Fact]
+    public async Task FlavourFindsTheFlavourAndOpensItForEditing()
+    {
+        string id = Tag().PadLeft(15, '0'), alias = "157F" + Tag();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@I, 'FLAVOUR', @N, @A)", ("@I", id), ("@N", "Mint " + alias), ("@A", alias));
+        using var browser = await Screen("10.000", "3702.000", "Flavour.aspx");
+        var page = await browser.Post("btSearch", ("txtFlavourName", ""), ("txtFlavourAlias", alias));
+        Assert.Contains(">Mint " + alias + "</a>", page);
+        Assert.Contains("Mint " + alias, Browser.FileText(await browser.PostForPopupFile("Export")));
+        Assert.Contains("Mint " + alias, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>Mint " + alias).Groups[1].Value;
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
+        Assert.Contains("AddNew.aspx?Group=FLAVOUR&ID=" + id, page);
+    }
+
+    // An item of one minor group is moved to another: the item's detail row, PItem and PItemCompetition follow.
+    [Fact]
+    public async Task ClassificationUpdateMovesTheItemsToTheTargetValue()
+    {
+        string tag = Tag(), item = tag.PadLeft(15, '0'), from = ("1" + tag).PadLeft(15, '0'), to = ("2" + tag).PadLeft(15, '0');
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@F, 'MINOR', @FN, 'F'), (@T, 'MINOR', @TN, @TA)",
+            ("@F", from), ("@FN", "157 From " + tag), ("@T", to), ("@TN", "157 To " + tag), ("@TA", "TA" + tag));
+        Run("INSERT INTO PItem (ItemId, Item, MinorId, Minor) VALUES (@I, @N, @F, 'x'); INSERT INTO PItemCompetition (ItemId, Item, MinorId) VALUES (@I, @N, @F);" +
+            "INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@I, 'MINOR', @F)", ("@I", item), ("@N", "157 Item " + tag), ("@F", from));
+        using var browser = await Screen("10.000", "3701.000", "ClassificationUpdate.aspx");
+        Assert.Contains("<option value=\"MINOR\">Minor</option>", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlSourceClassification"), ("ddlSourceClassification", "MINOR"));
+        Assert.Contains($"<option value=\"{from}\">157 From {tag}</option>", page);
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlTargetClassification"), ("ddlSourceClassification", "MINOR"), ("ddlSourceClassificationValue", from), ("ddlTargetClassification", "MINOR"));
+        page = await browser.Post("btnUpdate", ("ddlSourceClassification", "MINOR"), ("ddlSourceClassificationValue", from), ("ddlTargetClassification", "MINOR"), ("ddlTargetClassificationValue", to));
+        Assert.Contains("Updated Successfully", page);
+        Assert.Equal(to, Run("SELECT SubGroupId FROM ItemDetails WHERE ItemId = @I AND GroupId = 'MINOR'", ("@I", item)));
+        Assert.Equal("157 To " + tag + "|TA" + tag, Run("SELECT Minor + '|' + MinorAlias FROM PItem WHERE ItemId = @I AND MinorId = @T", ("@I", item), ("@T", to)));
+        Assert.Equal(to, Run("SELECT MinorId FROM PItemCompetition WHERE ItemId = @I", ("@I", item)));
+    }
+
+    // A product level is added at the end of the product tree's levels; a level of a name already there is refused.
+    [Fact]
+    public async Task HierarchyLevelSequenceAddsAProductLevelAndRefusesAName()
+    {
+        string name = "157 Level " + Tag();
+        using var browser = await Screen("60.000", "3703.000", "HierarchyLevelSequence.aspx");
+        Assert.Contains(">Company(1)</option>", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rbProduct"), ("Hierarchy", "rbProduct")));
+        try
+        {
+            var page = await browser.Post("btnLevelAdd", ("Hierarchy", "rbProduct"), ("txtAreaLevel", name));
+            var seq = Convert.ToInt32(Run("SELECT SeqNo FROM ProductLevelSequence WHERE LevelName = @N", ("@N", name)));
+            Assert.Equal(Convert.ToInt32(Run("SELECT MAX(SeqNo) FROM ProductLevelSequence")), seq);
+            Assert.Contains($">{name}({seq})</option>", page);
+            Assert.Contains("Product is available.", await browser.Post("btnLevelAdd", ("Hierarchy", "rbProduct"), ("txtAreaLevel", name)));
+        }
+        finally
+        {
+            Run("DELETE FROM ProductLevelSequence WHERE LevelName = @N", ("@N", name));
+        }
+    }
+
+    // The mailer's queue (PendingMail.xml in the SAPLMAILERPATH folder) is listed; a ticked mail is taken out of it.
+    [Fact]
+    public async Task PendingEmailListsTheQueueAndDeletesTheTickedMail()
+    {
+        string tag = Tag(), file = Path.Combine(SiteFolder(), "Mailer", "PendingMail.xml");
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, $"<PendingMail><Mail><ID>A{tag}</ID><Subject>157 First {tag}</Subject></Mail><Mail><ID>B{tag}</ID><Subject>157 Second {tag}</Subject></Mail></PendingMail>");
+        using var browser = await Screen("60.000", "3705.000", "PendingEmailxml.aspx");
+        Assert.Contains("157 Second " + tag, browser.Html);
+        var box = Regex.Match(browser.Html, "name=\"([^\"]*chkRow)\"[^>]*/>\\s*</td><td>A" + tag).Groups[1].Value;
+        Assert.NotEqual("", box);
+        var page = await browser.Post("BtnDelete", (box, "on"));
+        Assert.DoesNotContain("157 First " + tag, page);
+        Assert.Contains("157 Second " + tag, page);
+        Assert.DoesNotContain("A" + tag, File.ReadAllText(file));
+    }
+}

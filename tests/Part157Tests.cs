@@ -103,4 +103,50 @@ public class Part157Tests
         Assert.Contains("157 Second " + tag, page);
         Assert.DoesNotContain("A" + tag, File.ReadAllText(file));
     }
+
+    static string WriteAsset(string id, string number)
+    {
+        var folder = Path.Combine(Environment.GetEnvironmentVariable("ASSETSERVICE_DATA"), "assets");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, id + ".json"), "{\"Type\":\"Visi Cooler\",\"Number\":\"" + number + "\"," +
+            "\"Allocations\":[{\"Customer\":\"157 Shop\",\"CustomerId\":\"C157\",\"ContractId\":\"1\",\"From\":\"2018-03-05\",\"Attachment\":false}],\"Sales\":[{\"Date\":\"2018-03-10\",\"Amount\":100}]}");
+        return number;
+    }
+
+    // The asset service's assets found by number; a row opens 063's Asset360 for that asset.
+    [Fact]
+    public async Task Asset360InformationFindsTheAssetAndOpensItsAsset360()
+    {
+        string asset = Tag(), number = WriteAsset(asset, "157VC-" + asset);
+        WriteAsset(Tag(), "157VX-" + asset);
+        using var browser = await Screen("35.000", "3700.000", "Asset360Information.aspx");
+        Assert.Contains(">All</option>", browser.Html);
+        Assert.Contains("<td>" + number + "</td>", await browser.Post("btnWallBay"));
+        var page = await browser.Post("btnGetAsset", ("txtAssetNo", "157VC-" + asset));
+        Assert.Matches($"<td>{asset}</td><td>{number}</td><td>Visi Cooler</td><td>157 Shop</td><td>2018-03-05</td>", page);
+        Assert.DoesNotContain("157VX-" + asset, page);
+        page = await browser.Post("row", ("__EVENTTARGET", "gvAssetInfo"), ("__EVENTARGUMENT", "Select$0"));  // a click on the row
+        var link = Regex.Match(page, "'(Asset360\\.aspx\\?Id=)' \\+ encodeURIComponent\\('([^']*)'\\)");
+        Assert.Equal(asset, link.Groups[2].Value);
+        Assert.Contains("Visi Cooler (" + number + ")", await browser.Open(link.Groups[1].Value + link.Groups[2].Value));
+    }
+
+    // The QR code labels of two assets (the popup 087's AssetDetails opens after a save): each label's code comes from
+    // the asset service and is kept with the asset, with who made it.
+    [Fact]
+    public async Task QRCodeGenerateShowsEachAssetsCodeAndKeepsIt()
+    {
+        string first = Tag(), second = Tag();
+        foreach (var id in new[] { first, second })
+        {
+            WriteAsset(id, "157QR-" + id);
+            Run("INSERT INTO AssetMaster (Id, AssetNo, AssetName) VALUES (@I, @N, @N)", ("@I", id), ("@N", "157QR-" + id));
+        }
+        using var browser = await Browser.AdminOnMenu();
+        var page = await browser.Open($"QRCodeGenerate.aspx?&AssetId={first},{second}");
+        Assert.Equal(2, Regex.Matches(page, "src=\"data:image/png;base64,iVBOR").Count);
+        Assert.Contains("images/QRCodeImages/157QR-" + second + ".jpg", page);
+        Assert.StartsWith("iVBOR", (string)Run("SELECT QRCodeData FROM AssetMaster WHERE Id = @I", ("@I", second)));
+        Assert.Equal("000000000000001", Run("SELECT QRCodeGeneratedById FROM AssetMaster WHERE Id = @I", ("@I", first)));
+    }
 }

@@ -149,4 +149,52 @@ public class Part157Tests
         Assert.StartsWith("iVBOR", (string)Run("SELECT QRCodeData FROM AssetMaster WHERE Id = @I", ("@I", second)));
         Assert.Equal("000000000000001", Run("SELECT QRCodeGeneratedById FROM AssetMaster WHERE Id = @I", ("@I", first)));
     }
+
+    // The stock and sales template is made (the item and area groups as its rows and columns) and downloaded; asking
+    // for it before it is made is refused.
+    [Fact]
+    public async Task SelsalixTemplatesMakesTheStockAndSalesTemplate()
+    {
+        using var browser = await Screen("30.000", "3706.000", "SelsalixTemplates.aspx");
+        Assert.Contains("Create excel before download.", await browser.Post("btnDownloadStockSale"));
+        Assert.Contains("Stock and Sales Excel Sheet created Succesfully.", await browser.Post("btnCreateExcel"));
+        var sheet = Browser.SheetText(await browser.PostForFile("btnDownloadStockSale"));
+        Assert.Contains("Stock And Sales", sheet);
+        Assert.Contains("Row Sequence", sheet);
+        Assert.Contains("Division", sheet);
+    }
+
+    // A one-step survey that the test makes, opened as the salesmen's app opens it (its login and the survey in the
+    // address): New Survey, then Finish saves the answers and closes the survey.
+    [Fact]
+    public async Task OutletSurveyDetailsSavesTheSurvey()
+    {
+        string tag = Tag();
+        int survey = Random.Shared.Next(1000000, int.MaxValue), q = Random.Shared.Next(1000000, 100000000);
+        Run("INSERT INTO EvaluationMaster (Id, Name) VALUES (@Id, @Name)", ("@Id", survey), ("@Name", "157 Survey " + tag));
+        Run("INSERT INTO EvaluationQuestionMaster (Id, QuestionHeading, EvaluationMasterID) VALUES (@Id, 'Outlet remark', @E)", ("@Id", q), ("@E", survey));
+        Run("INSERT INTO EvaluationQuestionMapping (EvaluationMasterID, QuestionId, ParentId, Sequence, ControlType, DataValue, IsComments, Required, IsAttachment) VALUES (@E, @Id, 0, 1, 'Textbox', '', 0, 1, 0)", ("@E", survey), ("@Id", q));
+        // The survey's outlet category (a question whose heading holds ",["), which the page keeps for its steps.
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, @G, 'ON')", ("@Id", tag.PadLeft(15, '0')), ("@G", "OUTLETCATEGORY" + tag));
+        Run("INSERT INTO EvaluationQuestionMaster (Id, QuestionHeading, EvaluationMasterID) VALUES (@Id, 'Category,[of outlet]', @E)", ("@Id", q + 1), ("@E", survey));
+        Run("INSERT INTO EvaluationQuestionMapping (EvaluationMasterID, QuestionId, ParentId, Sequence, ControlType, DataValue, IsComments, Required, IsAttachment) VALUES (@E, @Id, 0, 2, 'RadioButton', @D, 0, 0, 0)",
+            ("@E", survey), ("@Id", q + 1), ("@D", "{[SubGroupMaster.Id],[SubGroupMaster.Name],[where GroupId = 'OUTLETCATEGORY" + tag + "']}"));
+        using var browser = new Browser();
+        var page = await browser.Open($"OutletSurveyDetails.aspx/EvaluationMasterID={survey}?userid=admin&password=admin");
+        Assert.Contains("New Survey", page);
+        Assert.Contains("Outlet remark", await browser.Post("Wizard1$btnAddNew"));
+        page = await browser.Post("Wizard1$FinishNavigationTemplateContainerID$FinishButton", ($"Wizard1$txt_{q}", "157 Remark " + tag));
+        Assert.Contains("has been completed Succesfully.", page);
+        var master = Run("SELECT ID FROM EvaluationQuestionAnswersMaster WHERE EvaluationMasterID = @E AND EvaluationComplete = 1", ("@E", survey));
+        Assert.Equal("157 Remark " + tag, Run("SELECT Answers FROM EvaluationQuestionAnswersDetails WHERE EvaluationQuestionAnswersMasterID = @M AND QuestionID = @Q", ("@M", master), ("@Q", q.ToString())));
+    }
+
+    // From the menu the survey has no login in its address: it refuses with its message and shows no wizard.
+    [Fact]
+    public async Task OutletSurveyDetailsWithoutALoginIsRefused()
+    {
+        using var browser = await Screen("45.000", "3704.000", "OutletSurveyDetails.aspx");
+        Assert.Contains("<span id=\"lblErrorMsg\">Invalid Credential</span>", browser.Html);
+        Assert.DoesNotContain("Wizard1", browser.Html);
+    }
 }

@@ -49,7 +49,8 @@ public class Part157Tests
     [Fact]
     public async Task ClassificationUpdateMovesTheItemsToTheTargetValue()
     {
-        string tag = Tag(), item = tag.PadLeft(15, '0'), from = ("1" + tag).PadLeft(15, '0'), to = ("2" + tag).PadLeft(15, '0');
+        // Ids in Int32's range, as GetNextID reads SubGroupMaster's ids.
+        string tag = Tag(), item = tag.PadLeft(15, '0'), from = Tag().PadLeft(15, '0'), to = Tag().PadLeft(15, '0');
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@F, 'MINOR', @FN, 'F'), (@T, 'MINOR', @TN, @TA)",
             ("@F", from), ("@FN", "157 From " + tag), ("@T", to), ("@TN", "157 To " + tag), ("@TA", "TA" + tag));
         Run("INSERT INTO PItem (ItemId, Item, MinorId, Minor) VALUES (@I, @N, @F, 'x'); INSERT INTO PItemCompetition (ItemId, Item, MinorId) VALUES (@I, @N, @F);" +

@@ -115,3 +115,10 @@ INSERT INTO Settings (Id, Name) VALUES ('SelsalixTemplateMasterTableList', 'Holi
 -- area level whose SeqNo AssetStateSequence names as the states (the region).
 INSERT INTO Settings (Id, Name) VALUES ('IsUnitFromVolume', 'False')
 INSERT INTO Settings (Id, Name) VALUES ('AssetStateSequence', '2')
+-- 157's Classification Update: the classifications it may not move, a SQL list spliced into NOT IN ('' for none).
+INSERT INTO Settings (Id, Name) VALUES ('ExcludeClassificationForUpdate', '''''')
+-- 200's QR code labels (QRCodeGenerate): the sheet's top and left margins, and the gaps between labels, in pixels.
+INSERT INTO Settings (Id, Name) VALUES ('TopMarginOf_QRCode', '10')
+INSERT INTO Settings (Id, Name) VALUES ('LeftMarginOf_QRCode', '10')
+INSERT INTO Settings (Id, Name) VALUES ('ColumnGap_QRCode', '20')
+INSERT INTO Settings (Id, Name) VALUES ('RowGap_QRCode', '20')

@@ -2,9 +2,9 @@
 -- SKU, AllInGrid and StockDetails, and fixes the file type to the first for module type 2.
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (1, 'File Import', 'ModuleType')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (2, 'Online Entry', 'ModuleType')
-INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (3, 'CSV', 'FileType')
+INSERT INTO FileTypeMaster (Id, Name, GroupId, ControlId) VALUES (3, 'CSV', 'FileType', 'CSV')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (4, 'Excel', 'FileType')
-INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (5, 'Text', 'FileType')
+INSERT INTO FileTypeMaster (Id, Name, GroupId, ControlId) VALUES (5, 'Text', 'FileType', 'TXT')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (6, 'Daily', 'Period')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (7, 'Weekly', 'Period')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (8, 'Monthly', 'Period')

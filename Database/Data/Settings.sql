@@ -107,3 +107,6 @@ INSERT INTO Settings (Id, Name) VALUES ('ImageUploadPathForOrder', 'SelrarenOrde
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenNewPartyImages')
 -- 141's Closing Stock Report: the longest period it reports at once, in days (both ends counted, plus one).
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')
+-- 168's DisplayDistributorFileNew: the inspection tool's folder, whose Log\InspectionLog.txt it shows a distributor's
+-- latest inspection from (the code appends '\' when the path lacks it).
+INSERT INTO Settings (Id, Name) VALUES ('IFIToolEXEPath', './IFITool\')

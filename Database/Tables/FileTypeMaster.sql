@@ -6,5 +6,7 @@ CREATE TABLE FileTypeMaster (
     Name varchar(100) NULL,
     GroupId varchar(50) NULL,
     DistributorId varchar(15) NULL,
-    SubGroupId varchar(15) NULL
+    SubGroupId varchar(15) NULL,
+    -- A file type's code: DisplayDistributorFileNew reads a distributor's files as TXT (fixed width) or CSV by it.
+    ControlId varchar(10) NULL
 )

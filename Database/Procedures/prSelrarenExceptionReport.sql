@@ -2,7 +2,8 @@
 -- between two dates, each with its deviation: the days from the transaction to its invoice (to today while none
 -- answers it). An empty filter takes all: @Executive a salesman (UserMaster's Id), @City an area (the parties of
 -- the areas under it), @TransactionType a CollectionType. @Deviation is the page's operator and quoted number
--- (">'3'", "<='0'"): only the transactions whose deviation compares so are listed.
+-- (">'3'", "<='0'"): only the transactions whose deviation compares so are listed. EntityId, the customer's id as a
+-- number, is matched as PCustomer's 15-digit text (not every CustomerId converts to int).
 CREATE PROCEDURE prSelrarenExceptionReport
     @Executive varchar(15), @FromDate datetime, @ToDate datetime, @City varchar(15), @TransactionType varchar(10),
     @Deviation varchar(50)
@@ -22,7 +23,7 @@ BEGIN
     INTO #Transactions
     FROM vw_AllOrderBooked v
     INNER JOIN UserMaster u ON u.Id = v.UserId
-    LEFT JOIN PCustomer c ON CAST(c.CustomerId AS int) = v.EntityId
+    LEFT JOIN PCustomer c ON c.CustomerId = RIGHT('000000000000000' + CAST(v.EntityId AS varchar(15)), 15)
     WHERE v.TransactionDate >= @FromDate AND v.TransactionDate < DATEADD(day, 1, @ToDate)
       AND (@Executive = '' OR v.UserId = @Executive)
       AND (@TransactionType = '' OR v.CollectionType = @TransactionType)

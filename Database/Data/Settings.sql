@@ -122,3 +122,6 @@ INSERT INTO Settings (Id, Name) VALUES ('TopMarginOf_QRCode', '10')
 INSERT INTO Settings (Id, Name) VALUES ('LeftMarginOf_QRCode', '10')
 INSERT INTO Settings (Id, Name) VALUES ('ColumnGap_QRCode', '20')
 INSERT INTO Settings (Id, Name) VALUES ('RowGap_QRCode', '20')
+-- 168's DisplayDistributorFileNew: the inspection tool's folder, whose Log\InspectionLog.txt it shows a distributor's
+-- latest inspection from (the code appends '\' when the path lacks it).
+INSERT INTO Settings (Id, Name) VALUES ('IFIToolEXEPath', './IFITool\')

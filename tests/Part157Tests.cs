@@ -94,15 +94,23 @@ public class Part157Tests
     {
         string tag = Tag(), file = Path.Combine(SiteFolder(), "Mailer", "PendingMail.xml");
         Directory.CreateDirectory(Path.GetDirectoryName(file));
+        string queue = File.Exists(file) ? File.ReadAllText(file) : null;  // the queue other pages (168's Add Email XML) fill: put back after
         File.WriteAllText(file, $"<PendingMail><Mail><ID>A{tag}</ID><Subject>157 First {tag}</Subject></Mail><Mail><ID>B{tag}</ID><Subject>157 Second {tag}</Subject></Mail></PendingMail>");
-        using var browser = await Screen("60.000", "3705.000", "PendingEmailxml.aspx");
-        Assert.Contains("157 Second " + tag, browser.Html);
-        var box = Regex.Match(browser.Html, "name=\"([^\"]*chkRow)\"[^>]*/>\\s*</td><td>A" + tag).Groups[1].Value;
-        Assert.NotEqual("", box);
-        var page = await browser.Post("BtnDelete", (box, "on"));
-        Assert.DoesNotContain("157 First " + tag, page);
-        Assert.Contains("157 Second " + tag, page);
-        Assert.DoesNotContain("A" + tag, File.ReadAllText(file));
+        try
+        {
+            using var browser = await Screen("60.000", "3705.000", "PendingEmailxml.aspx");
+            Assert.Contains("157 Second " + tag, browser.Html);
+            var box = Regex.Match(browser.Html, "name=\"([^\"]*chkRow)\"[^>]*/>\\s*</td><td>A" + tag).Groups[1].Value;
+            Assert.NotEqual("", box);
+            var page = await browser.Post("BtnDelete", (box, "on"));
+            Assert.DoesNotContain("157 First " + tag, page);
+            Assert.Contains("157 Second " + tag, page);
+            Assert.DoesNotContain("A" + tag, File.ReadAllText(file));
+        }
+        finally
+        {
+            if (queue == null) File.Delete(file); else File.WriteAllText(file, queue);
+        }
     }
 
     static string WriteAsset(string id, string number)

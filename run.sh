@@ -17,8 +17,9 @@ export ASSETSERVICE_PORT=${ASSETSERVICE_PORT:-$((PROCLAIMZ_PORT + 3000))}  # the
 export POPORTAL_PORT=${POPORTAL_PORT:-$((PROCLAIMZ_PORT + 4000))}  # the purchase-order portal stand-in's (stubs/poportal); web.config's POPortalApiUrl names 12095
 export CLOUDCONVERTER_PORT=${CLOUDCONVERTER_PORT:-$((PROCLAIMZ_PORT + 5000))}  # the cloud converter stand-in's (stubs/cloudconverter); SETTINGS' CloudConverterEndPoint names 13095
 export USERDATASERVICE_PORT=${USERDATASERVICE_PORT:-$((PROCLAIMZ_PORT + 6000))}  # the mobile app's user service stand-in's (stubs/userdataservice); web.config's SelrarenPlusApiUrl and SelrarenPlusOnGoApiUrl name 14095
+export SMTP_PORT=${SMTP_PORT:-$((PROCLAIMZ_PORT + 7000))}  # the mail server stand-in's (stubs/smtp); SETTINGS' SMTPPORTNO names 15095
 RUN=$ROOT/site/.run
-STANDINS="proclaimz smileservice orderservice assetservice poportal cloudconverter userdataservice"  # the outside servers' stand-ins, each in stubs/NAME, its data in NAME_DATA
+STANDINS="proclaimz smileservice orderservice assetservice poportal cloudconverter userdataservice smtp"  # the outside servers' stand-ins, each in stubs/NAME, its data in NAME_DATA
 export MONO_IOMAP=all
 
 build() {
@@ -55,6 +56,8 @@ start() {
   printf "UPDATE Settings SET Name = 'http://127.0.0.1:%s' WHERE Id = '%s' AND Name LIKE 'http://127.0.0.1:%%'\n" \
     "$SMILESERVICE_PORT" SmileServiceApiURL "$CLOUDCONVERTER_PORT" CloudConverterEndPoint |
     isql -b -k "Driver=FreeTDS;Server=127.0.0.1;Port=$SQL_PORT;Database=SalesDB;UID=sa;PWD=sa;TDS_Version=7.3;" > /dev/null
+  printf "UPDATE Settings SET Name = '%s' WHERE Id = 'SMTPPORTNO' AND EXISTS (SELECT 1 FROM Settings WHERE Id = 'SMTPSERVER' AND Name = '127.0.0.1')\n" "$SMTP_PORT" |
+    isql -b -k "Driver=FreeTDS;Server=127.0.0.1;Port=$SQL_PORT;Database=SalesDB;UID=sa;PWD=sa;TDS_Version=7.3;" > /dev/null
   export LD_LIBRARY_PATH="$ROOT/site/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"  # Mono finds libkernel32.so there (bin/ is shadow-copied)
   sed -i "s#127.0.0.1:8095/#127.0.0.1:$PROCLAIMZ_PORT/#" site/web.config
   serve proclaimz "$PROCLAIMZ_PORT"
@@ -68,6 +71,7 @@ start() {
   serve cloudconverter "$CLOUDCONVERTER_PORT"
   sed -i "s#127.0.0.1:14095/#127.0.0.1:$USERDATASERVICE_PORT/#" site/web.config
   serve userdataservice "$USERDATASERVICE_PORT"
+  serve smtp "$SMTP_PORT"
   sed -i "s#127.0.0.1:8080/portal/#127.0.0.1:$PORT/portal/#" site/web.config  # the portal's api, which web.config names on 8080
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"

@@ -125,3 +125,13 @@ INSERT INTO Settings (Id, Name) VALUES ('RowGap_QRCode', '20')
 -- 168's DisplayDistributorFileNew: the inspection tool's folder, whose Log\InspectionLog.txt it shows a distributor's
 -- latest inspection from (the code appends '\' when the path lacks it).
 INSERT INTO Settings (Id, Name) VALUES ('IFIToolEXEPath', './IFITool\')
+-- The mail server and addresses of 174's ReportIssue (and of SelsalixDetails' mails, sent when MAILREPORTS is true):
+-- stubs/smtp stands in for the server; ./run.sh start sets SMTPPORTNO to the port it gives it. The port reaches the
+-- mail only with a user and password (the page adds the server fields then), which the stand-in takes.
+INSERT INTO Settings (Id, Name) VALUES ('SMTPSERVER', '127.0.0.1')
+INSERT INTO Settings (Id, Name) VALUES ('SMTPPORTNO', '15095')
+INSERT INTO Settings (Id, Name) VALUES ('SMTPAUTHENTICATE', '1')
+INSERT INTO Settings (Id, Name) VALUES ('SMTPUSERNAME', 'salesdb')
+INSERT INTO Settings (Id, Name) VALUES ('SMTPPASSWORD', 'salesdb')
+INSERT INTO Settings (Id, Name) VALUES ('MAILFROM', 'salesdb@example.com')
+INSERT INTO Settings (Id, Name) VALUES ('ERRORLOGMAILID', 'support@example.com')

@@ -58,10 +58,10 @@ public class frmUserDelete : System.Web.UI.Page
     
     private void btnNext_Click(object sender, System.EventArgs e)
     {
-        // The chosen id is passed in the query string, so UserDeleteLinks.aspx receives whatever
+        // The chosen id is passed in the query string, so frmUserDeleteLinks.aspx receives whatever
         // value is selected, including the prompt item's.
         string userId = ddlUserDelete.SelectedValue.ToString();
-        Response.Redirect("UserDeleteLinks.aspx?userId="+userId);
+        Response.Redirect("frmUserDeleteLinks.aspx?userId="+userId);
     }
 
     private void btnBack_Click(object sender, System.EventArgs e)

@@ -5,7 +5,7 @@ CREATE TABLE CustomerTarget (
     BrandId varchar(15) NULL,
     Year varchar(9) NOT NULL,
     Month int NOT NULL,
-    Quantity numeric(18,3) NULL,
+    Quantity int NULL,  -- whole units, as SalesmanTarget's and DistributorTarget's: 169's CustomerTarget sums its months with Convert.ToInt32
     Date datetime NULL,
     ItemId varchar(15) NULL,
     TargetType int NULL

@@ -9,5 +9,10 @@ CREATE TABLE UnlinkedCompanyPurchases (
     PurchaseQuantity numeric(18,3) NULL,
     FreeQuantity numeric(18,3) NULL,
     BottlePerCase int NULL,
-    LastEditDate datetime NULL
+    LastEditDate datetime NULL,
+    -- The bill, price and expiry that 169's CompanyItemLinkCSV copies into CompanyPurchases when the code is linked.
+    BillNumber varchar(50) NULL,
+    BillDate datetime NULL,
+    PriceToStockiest numeric(18,4) NULL,
+    ExpiryDate datetime NULL
 )

@@ -11,7 +11,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using CLImport;
 
-public partial class _Default : System.Web.UI.Page
+public partial class DistributorWeeklyTracker : System.Web.UI.Page
 {
 
     System.DateTime dt;

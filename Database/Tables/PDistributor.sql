@@ -28,5 +28,7 @@ CREATE TABLE PDistributor (
     -- The date of the distributor's latest invoice (116's OnlineEntry moves it on).
     LastInvoiceDate datetime NULL,
     -- The distributor's short name (126's DistributorAllocation lists the distributors by it).
-    DistributorAlias varchar(200) NULL
+    DistributorAlias varchar(200) NULL,
+    -- 170's Distributor Sales Settings Master orders its list by it.
+    Id int NULL
 )

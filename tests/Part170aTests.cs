@@ -159,4 +159,45 @@ public class Part170aTests
         Assert.Contains("Count of distributors: 1", page);
         Assert.Matches($"<td>170 Dist {tag}</td><td>5(\\.0+)?</td><td>7(\\.0+)?</td>", page);
     }
+
+    // The asset reports name their area levels by the AssetRegionSequence, AssetStateSequence and AssetCitySequence
+    // settings (each site's own setup): the test makes State and City levels for them and takes them away after.
+    static async Task WithAssetLevels(Func<Task> test)
+    {
+        Sql("INSERT INTO AreaLevelSequence (LevelId, LevelName, SeqNo) VALUES ('0000009170', 'STATE', 9170), ('0000009171', 'CITY', 9171);" +
+            "INSERT INTO Settings (Id, Name) VALUES ('AssetRegionSequence', '2'), ('AssetStateSequence', '9170'), ('AssetCitySequence', '9171');" +
+            "IF NOT EXISTS (SELECT 1 FROM SubGroupMaster WHERE GroupId = 'AssetType' AND Name = 'WallBay') INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES ('000000000917001', 'AssetType', 'WallBay')");
+        try { await test(); }
+        finally
+        {
+            Sql("DELETE FROM AreaLevelSequence WHERE LevelId IN ('0000009170', '0000009171');" +
+                "DELETE FROM Settings WHERE Id IN ('AssetRegionSequence', 'AssetStateSequence', 'AssetCitySequence')");
+        }
+    }
+
+    [Fact]
+    public async Task AssetReportsListTheRegionsInstallationsAndSumThePayoutByState() => await WithAssetLevels(async () =>
+    {
+        string tag = NewId().Substring(8), region = NewId(), state = NewId();
+        Sql("INSERT INTO PostedTransactionWallBay (AssetId, AssetType, Customer, RegionId, Region, StateId, State, CityId, City, Salesman, WallBayDescription, InstallationDate, MonthlyPayout) VALUES " +
+            "(@p0, 'WallBay', @p1, @p2, @p3, @p4, @p5, @p6, @p7, 'Exec', 'Big', '2031-03-05', 40), (@p8, 'WallBay', @p9, @p2, @p3, @p4, @p5, @p6, @p7, 'Exec', 'Big', '2031-06-05', 60)",
+            "A1" + tag, "170 Outlet1 " + tag, region, "170 Region " + tag, state, "170 AState " + tag, NewId(), "170 City " + tag, "A2" + tag, "170 Outlet2 " + tag);
+        using var browser = await Screen("35.000", "3788.000", "AssetReports.aspx");
+        // The filters show once a report is chosen.
+        Assert.Contains($"<option value=\"{region}\">170 Region {tag}</option>", await browser.Post("btnInstallationListing"));
+        var page = await browser.Post("btnGo", ("ddlRegion", region), ("txtFromDate", "01-Mar-2031"), ("txtToDate", "31-Mar-2031"));
+        Assert.Contains($"<td>A1{tag}</td><td>170 Outlet1 {tag}</td><td>170 Region {tag}</td><td>170 AState {tag}</td><td>170 City {tag}</td>", page);
+        Assert.DoesNotContain($"A2{tag}", page);
+        await browser.Post("btnPayout");
+        page = await browser.Post("btnGo", ("ddlRegion", region), ("ddlGroupBy", "State"));
+        Assert.Matches($"<td>170 AState {tag}</td><td>2</td><td>100(\\.0+)?</td>", page);
+    });
+
+    [Fact]
+    public async Task AssetReportsAskForTheGroupBy() => await WithAssetLevels(async () =>
+    {
+        using var browser = await Screen("35.000", "3788.000", "AssetReports.aspx");
+        await browser.Post("btnAssetValuation");
+        Assert.Contains("Select Group By", await browser.Post("btnGo"));
+    });
 }

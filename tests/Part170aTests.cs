@@ -60,14 +60,18 @@ public class Part170aTests
             "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p1);" +
             "INSERT INTO DistributorTarget (DistributorId, BrandId, Year, Month, Quantity, TargetType) VALUES (@p0, (SELECT BrandId FROM PItem WHERE ItemId = @p2), @p3, 5, 100, 0)",
             dist, userArea, item, $"{year}-{year + 1}");
-        using var browser = await Screen("35.000", "3786.000", "DistributorWeeklyTracker.aspx");
-        Assert.Contains($"170 Dist {tag}</option>", browser.Html);
-        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlYear"), ("ddlYear", year.ToString()));
-        var page = await browser.Post("btnGenerate", ("ddlDistributor", dist), ("ddlMonth", "May"));
-        // Week 1 sold 5 of its 20 (25%), week 3 5 of its 25 (20%); the month 10 of 100.
-        Assert.Contains($"170 Brand {tag}", page);
-        Assert.Matches("<font color='Black'>20(\\.0+)?</font></td><td align=right ><font color='Black'>5(\\.0+)?</font></td><td align=right ><font color='Black'>25(\\.0+)?</font>", page);
-        Assert.Matches("<font color='Black'>100</font></td><td align=right ><font color='Black'>10(\\.0+)?</font></td><td align=right ><font color='Black'>10(\\.0+)?</font>", page);
+        try
+        {
+            using var browser = await Screen("35.000", "3786.000", "DistributorWeeklyTracker.aspx");
+            Assert.Contains($"170 Dist {tag}</option>", browser.Html);
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlYear"), ("ddlYear", year.ToString()));
+            var page = await browser.Post("btnGenerate", ("ddlDistributor", dist), ("ddlMonth", "May"));
+            // Week 1 sold 5 of its 20 (25%), week 3 5 of its 25 (20%); the month 10 of 100.
+            Assert.Contains($"170 Brand {tag}", page);
+            Assert.Matches("<font color='Black'>20(\\.0+)?</font></td><td align=right ><font color='Black'>5(\\.0+)?</font></td><td align=right ><font color='Black'>25(\\.0+)?</font>", page);
+            Assert.Matches("<font color='Black'>100</font></td><td align=right ><font color='Black'>10(\\.0+)?</font></td><td align=right ><font color='Black'>10(\\.0+)?</font>", page);
+        }
+        finally { Sql("DELETE FROM UserAreaMapping WHERE UserId = '000000000000001' AND UserAreaId = @p0", userArea); }
     }
 
     [Fact]

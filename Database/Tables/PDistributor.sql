@@ -31,5 +31,7 @@ CREATE TABLE PDistributor (
     DistributorAlias varchar(200) NULL,
     -- 163's NewItemLink: the distributor's quantities come as volume (UnitFromVolume) or in cases from its text file (UPCFromTextFile).
     UnitFromVolume bit NULL DEFAULT 0,
-    UPCFromTextFile bit NULL DEFAULT 0
+    UPCFromTextFile bit NULL DEFAULT 0,
+    -- 170's Distributor Sales Settings Master orders its list by it.
+    Id int NULL
 )

@@ -559,3 +559,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3722.000, 'Scheme - DeleteWhole', 0, NULL, '45.3720.02', '', NULL, 'Scheme - DeleteWhole', '', '')
 -- Part 150 (3740): Dump Reports (Reports): the sales or purchase lines of the user's distributors between two dates.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3740.000, 'Dump Reports', 0, 'DumpReports.aspx', '35.3740.00', '227,162,26', 35, 'Dump Reports', 'Sales or purchase lines of the distributors between two dates', '')
+-- Part 171: Dashboard Graph Drill Down (Dashboards), the posted sales of the months chosen as a pie drilled down level by
+-- level; Header12 (Administration), the company's name as a header page.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3800.000, 'Dashboard Graph Drill Down', 0, 'DashboardGraphDrillDown.aspx', '40.3800.00', '218,83,44', 40, 'Graph Drill Down', 'Sales of the months chosen by area and by group, a level down at each click', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3801.000, 'Header', 0, 'Header12.aspx', '60.3801.00', '122,122,122', 60, 'Header', 'The header page with the company''s name', '')

@@ -109,3 +109,8 @@ INSERT INTO Settings (Id, Name) VALUES ('SelrarenNewPartyImagesPath', 'SelrarenN
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockReportPeriodInDays', '31')
 -- 167's Scheme Details: the customer groups (quoted ids, comma separated) shown under INDIVIDUAL PARTY; none here.
 INSERT INTO Settings (Id, Name) VALUES ('INDIVIDUALPARTY', '''''')
+-- 171's Dashboard Graph Drill Down: the pie's colours in turn, its levels (ReportControlMaster ids, first shown first;
+-- [AREALEVEL] would start below the user's area level) and the unit it opens with (UOMMaster Id).
+INSERT INTO Settings (Id, Name) VALUES ('PieGraphColorCode', '#2f7ed8,#0d233a,#8bbc21,#910000,#1aadce')
+INSERT INTO Settings (Id, Name) VALUES ('DrilDownLevels', 'AREA,DIVISION,MAJOR,CUSTOMERGROUP')
+INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOM', '1')

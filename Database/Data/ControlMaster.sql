@@ -633,3 +633,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3787.001, 'GiftMaster - Add', 0, NULL, '10.3787.01', '', NULL, 'GiftMaster - Add', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3787.002, 'GiftMaster - Edit', 0, NULL, '10.3787.02', '', NULL, 'GiftMaster - Edit', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3787.003, 'GiftMaster - Delete', 0, NULL, '10.3787.03', '', NULL, 'GiftMaster - Delete', '', '')
+-- Part 171: Dashboard Graph Drill Down (Dashboards), the posted sales of the months chosen as a pie drilled down level by
+-- level; Header12 (Administration), the company's name as a header page.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3800.000, 'Dashboard Graph Drill Down', 0, 'DashboardGraphDrillDown.aspx', '40.3800.00', '218,83,44', 40, 'Graph Drill Down', 'Sales of the months chosen by area and by group, a level down at each click', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3801.000, 'Header', 0, 'Header12.aspx', '60.3801.00', '122,122,122', 60, 'Header', 'The header page with the company''s name', '')

@@ -75,7 +75,7 @@ public class Part170aTests
     }
 
     [Fact]
-    public async Task DistilleryMasterFindsDistilleriesByName()
+    public async Task DistilleryMasterFindsDistilleriesByNameAndExportsThem()
     {
         string tag = NewId().Substring(8), user = NewId(), id = NewId();
         Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 9, 1);" +
@@ -84,7 +84,7 @@ public class Part170aTests
         using var browser = await Screen("10.000", "3784.000", "DistilleryMaster.aspx");
         var page = await browser.Post("btnGo", ("txtName", "170 Distillery " + tag));
         Assert.Contains($"<td>170 Distillery {tag}</td><td>170 Contact {tag}</td><td>D{tag}</td>", page);
-        Assert.Contains("Export To Excel", page);
+        Assert.Contains("170 Contact " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));  // the file the link opens is the one written
     }
 
     [Fact]
@@ -165,17 +165,18 @@ public class Part170aTests
     }
 
     // The asset reports name their area levels by the AssetRegionSequence, AssetStateSequence and AssetCitySequence
-    // settings (each site's own setup): the test makes State and City levels for them and takes them away after.
+    // settings (each site's own setup; AssetStateSequence ships as the region): the test makes State and City levels for
+    // them and puts the settings back after.
     static async Task WithAssetLevels(Func<Task> test)
     {
         Sql("INSERT INTO AreaLevelSequence (LevelId, LevelName, SeqNo) VALUES ('0000009170', 'STATE', 9170), ('0000009171', 'CITY', 9171);" +
-            "INSERT INTO Settings (Id, Name) VALUES ('AssetRegionSequence', '2'), ('AssetStateSequence', '9170'), ('AssetCitySequence', '9171');" +
+            "INSERT INTO Settings (Id, Name) VALUES ('AssetRegionSequence', '2'), ('AssetCitySequence', '9171'); UPDATE Settings SET Name = '9170' WHERE Id = 'AssetStateSequence';" +
             "IF NOT EXISTS (SELECT 1 FROM SubGroupMaster WHERE GroupId = 'AssetType' AND Name = 'WallBay') INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES ('000000000917001', 'AssetType', 'WallBay')");
         try { await test(); }
         finally
         {
             Sql("DELETE FROM AreaLevelSequence WHERE LevelId IN ('0000009170', '0000009171');" +
-                "DELETE FROM Settings WHERE Id IN ('AssetRegionSequence', 'AssetStateSequence', 'AssetCitySequence')");
+                "DELETE FROM Settings WHERE Id IN ('AssetRegionSequence', 'AssetCitySequence'); UPDATE Settings SET Name = '2' WHERE Id = 'AssetStateSequence'");  // as shipped
         }
     }
 

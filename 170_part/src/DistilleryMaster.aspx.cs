@@ -214,7 +214,7 @@ public partial class DistilleryMaster : System.Web.UI.Page
 
           exp.AddExcelObject(contype,exclFile, strExt);
 
-          strScript = "<script language=JavaScript>window.open('DistilleryMaster.xls','DistilleryMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+          strScript = "<script language=JavaScript>window.open('" + fileName + "','DistilleryMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
 
           if (!ClientScript.IsStartupScriptRegistered("clientScript"))
           {

@@ -6,7 +6,7 @@ using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 046, second half: Item Link Update Through CSV (NewPartyUpdateTargetId, Imports, 9465); User Details (Administration,
-// 9466, in add mode: UserDetails.aspx?id=; 9467/9468 are its User - Edit/Delete rights, which enable its buttons); Sales Analysis (ReportCriterias_Trans, Reports, 9469).
+// 9466, in add mode: UserDetails.aspx?id=, now 180's fuller copy, which wants a salesman's parent; 9467/9468 are its User - Edit/Delete rights, which enable its buttons); Sales Analysis (ReportCriterias_Trans, Reports, 9469).
 public class Part046dTests
 {
     static object Scalar(string sql, params object[] values) => Db.Positional(sql, values);
@@ -45,12 +45,12 @@ public class Part046dTests
     [Fact]
     public async Task UserDetailsAddsTheUserInItsArea()
     {
-        string area = NewId(), login = "p46d" + area[^7..];
-        Scalar("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1)", area, "P046d Area " + area);
+        string area = NewId(), login = "p46d" + area[^7..], parent = Random.Shared.Next(1000000, 1000000000).ToString().PadLeft(15, '0');
+        Scalar("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1); INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p2, 'P046d Parent', 1, 1)", area, "P046d Area " + area, parent);
         using var browser = await OpenScreen("60.000", "9466.000", "UserDetails.aspx?id=");
         Assert.Contains(">Salesman</option>", browser.Html);
         Assert.Contains("should not be empty", await browser.Post("btnUpdate", ("txtName", "P046d User"), ("txtLogin", login), ("ddlUserType", "1")));
-        await browser.Post("btnUpdate", ("txtName", "P046d User"), ("txtLogin", login), ("ddlUserType", "1"), ("txtAreaID", area), ("txtAreaName", "P046d Area " + area));
+        await browser.Post("btnUpdate", ("txtName", "P046d User"), ("txtLogin", login), ("ddlUserType", "1"), ("txtAreaID", area), ("txtAreaName", "P046d Area " + area), ("txtParent", "P046d Parent"), ("txtUserID", parent));
         var id = (string)Scalar("SELECT Id FROM UserMaster WHERE Login = @p0 AND Name = 'P046d User' AND AreaId = @p1 AND Type = 1", login, area);
         Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", id, area)));
     }

@@ -1035,7 +1035,7 @@ namespace pridaTia
                                             try
                                             {
                                                 PasswordPolicyCL.PasswordPolicyRepository objPashwordPolicyRepository = new PasswordPolicyCL.PasswordPolicyRepository();
-                                                objPashwordPolicyRepository.AddNewUserInPasswordPolicy(USERid, false, txtLogin.Text, txtName.Text, (string)ViewState["AutoTempPassword"], out msg, out MailMessage);
+                                                objPashwordPolicyRepository.AddNewUserInPasswordPolicy(USERid, false, txtLogin.Text, txtName.Text, (string)ViewState["AutoTempPassword"], ref msg, ref MailMessage);
                                             }
                                             catch (Exception ex)
                                             {
@@ -1165,7 +1165,7 @@ namespace pridaTia
                                     {
                                         USERid = ViewState["uID"].ToString();
                                         PasswordPolicyCL.PasswordPolicyRepository objPashwordPolicyRepository = new PasswordPolicyCL.PasswordPolicyRepository();
-                                        objPashwordPolicyRepository.AddNewUserInPasswordPolicy(USERid, false, txtLogin.Text, txtName.Text, (string)ViewState["AutoTempPassword"], out msg, out MailMessage);
+                                        objPashwordPolicyRepository.AddNewUserInPasswordPolicy(USERid, false, txtLogin.Text, txtName.Text, (string)ViewState["AutoTempPassword"], ref msg, ref MailMessage);
 
                                         //created a user in password policy
                                         if (msg.Contains("successfully"))

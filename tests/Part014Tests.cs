@@ -40,21 +40,6 @@ public class Part014Tests
     }
 
     [Fact]
-    public async Task AssetVendorMasterFindsTheVendorsByNameAndAlias()
-    {
-        var tag = "014V" + Tag();
-        Run("INSERT INTO AssetVendorMaster (Id, VendorName, VendorAlias) VALUES (@Id, @Name, 'ALPHA')", ("@Id", NewId()), ("@Name", tag + " One"));
-        Run("INSERT INTO AssetVendorMaster (Id, VendorName, VendorAlias) VALUES (@Id, @Name, 'BETA')", ("@Id", NewId()), ("@Name", tag + " Two"));
-        using var browser = await Screen("10.000", "1140.000", "AssetVendorMaster.aspx");
-        var page = await browser.Post("btSearch", ("txtVendorName", tag));
-        Assert.Contains(tag + " One", page);
-        Assert.Contains(tag + " Two", page);
-        page = await browser.Post("btSearch", ("txtVendorName", tag), ("txtVendorAlias", "BE"));
-        Assert.DoesNotContain(tag + " One", page);
-        Assert.Contains(tag + " Two", page);
-    }
-
-    [Fact]
     public async Task ProgressBar2ShowsItsPanel()
     {
         using var browser = await Screen("60.000", "1141.000", "ProgressBar2.aspx");

@@ -92,7 +92,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1190.000, 'Wall Bay Report', 0, 'SelrarenWallBayReport.aspx', '35.0190.00', '227,162,26', 35, 'Wall Bay Report', 'An outlet''s wall bay and its sales month by month', '')
 -- Part 021's screen (1210-1219).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1210.000, 'Batch Wise Stock and Sales Report', 0, 'batchwisestockandsalesreport.aspx', '35.0210.00', '227,162,26', 35, 'Batch Wise Stock and Sales', 'Opening, purchases, sales and closing stock of each batch', '')
--- Part 014: Asset Vendor Master (Masters), the vendors of assets found by name and alias.
+-- Part 183 (over 014's copy): Asset Vendor Master (Masters), the vendors of assets found by name and alias.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1140.000, 'Asset Vendor Master', 0, 'AssetVendorMaster.aspx', '10.0140.00', '0,153,188', 10, 'Asset Vendor', 'Find asset vendors by name and alias', '')
 -- Part 014: Progress Bar (Administration), the progress panel page; it has no server-side behaviour of its own.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (1141.000, 'Progress Bar', 0, 'ProgressBar2.aspx', '60.0141.00', '122,122,122', 60, 'Progress Bar', 'The progress panel', '')

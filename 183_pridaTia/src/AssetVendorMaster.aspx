@@ -1,4 +1,5 @@
-<%@ Page Language="C#" AutoEventWireup="false" Inherits="AssetVendorMaster" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="pridaTia.AssetVendorMaster" %>
+<%@ Register Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" TagPrefix="uc" TagName="RedirectToLogin" %>
 <%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
 <!DOCTYPE html>
 <html>
@@ -7,6 +8,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <div id="DIV1" runat="server">
             <asp:Label ID="lblVendorName" runat="server" Text="Vendor Name" /> <asp:TextBox ID="txtVendorName" runat="server" />
             <asp:Label ID="lblVendorAlias" runat="server" Text="Vendor Alias" /> <asp:TextBox ID="txtVendorAlias" runat="server" />

@@ -22,7 +22,7 @@ public class Part182Tests
                 " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@D, 'V1', @Date, '1', @Now)",
                 ("@D", dist), ("@N", name), ("@B", branch), ("@BN", "182 Branch " + tag), ("@Cut", month.AddMonths(1).AddDays(-1)),
                 ("@Date", month.AddDays(3)), ("@Posted", posted), ("@Now", now));
-        var browser = await Browser.AdminOnMenu();
+        using var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-35.000");
         Assert.Contains("go('HistoricalDataDifference.aspx')", await browser.Post("Btn-3860.000"));
         Assert.Contains("182 Branch " + tag, await browser.Open("HistoricalDataDifference.aspx"));

@@ -559,3 +559,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3722.000, 'Scheme - DeleteWhole', 0, NULL, '45.3720.02', '', NULL, 'Scheme - DeleteWhole', '', '')
 -- Part 150 (3740): Dump Reports (Reports): the sales or purchase lines of the user's distributors between two dates.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3740.000, 'Dump Reports', 0, 'DumpReports.aspx', '35.3740.00', '227,162,26', 35, 'Dump Reports', 'Sales or purchase lines of the distributors between two dates', '')
+-- Part 172 (3810): Attendance Report (Reports): each day of a month of the user's salesmen, present on a day they took an order.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3810.000, 'Attendance Report', 0, 'AttendanceReport.aspx', '35.3810.00', '0,153,188', 35, 'Attendance Report', 'Each day of a month of the salesmen: present, holiday or absent', '')

@@ -2,8 +2,9 @@ using System;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 172: Attendance Report (Reports, 3810; AttendanceReport.aspx): each day of a month of the admin's salesmen, present on a
-// day they took an order (prAttendance). The test makes the salesman, under the admin, and his orders.
+// Part 172: Attendance Report (Reports, 3810; AttendanceReport.aspx, 294's pridaTia.AttendanceReport): each day of a month of the
+// admin's salesmen, present on a day they took an order (prAttendance). The list holds the salesmen active in the mobile app.
+// The test makes the salesman, under the admin and active in the mobile app, and his orders.
 public class Part172Tests
 {
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);
@@ -23,7 +24,7 @@ public class Part172Tests
         int n = Random.Shared.Next(1000000, int.MaxValue / 2);
         string id = n.ToString().PadLeft(15, '0'), name = "P172 Salesman " + n;
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001');" +
-            "INSERT INTO PUSER (UserId, Name, IsActive, Type) VALUES (@p0, @p1, 1, 2);" +
+            "INSERT INTO PUSER (UserId, Name, IsActive, Type) VALUES (@p0, @p1, 1, 2); INSERT INTO MobileAppUserActivation (UserId, IsActiveMobileUser) VALUES (@p0, 1);" +
             "INSERT INTO SelrarenOrderMaster (Id, UserId, CurrentDateTime) VALUES (@p2, @p0, '2026-02-03 10:00'), (@p2 + 1, @p0, '2026-02-03 16:30'), (@p2 + 2, @p0, '2026-02-05 11:00')",
             id, name, n);
 

@@ -115,18 +115,20 @@ namespace pridaTia
                     conn.Open();
                     DataSet ds = new DataSet();
                     // A # table lives only on the connection that created it, so the insert, the
-                    // SELECT that joins it and the DROP must all run on this same conn. Dropping
-                    // it first lets the batch run even if the table already exists on that
-                    // connection.
+                    // SELECT that joins it and the DROP must all run on this same conn. It is
+                    // created by a batch of its own: a batch with a parameter runs as
+                    // sp_executesql, and a # table created there ends with it. Dropping it first
+                    // lets the batch run even if the table already exists on that connection.
                     strQuery = "IF OBJECT_ID('tempdb..#UserIdsAttendaceReport') IS NOT NULL \r\n" +
                      "Drop TABLE #UserIdsAttendaceReport\r\n" +
                      "CREATE TABLE #UserIdsAttendaceReport\r\n" +
                      "(\r\n" +
                         "UserCode varchar(15)\r\n" +
                      ") ";
+                    new OdbcCommand(strQuery, conn).ExecuteNonQuery();
                     // INSERT ... EXEC keeps the procedure's result set, so prGetUserChildrenOnly
                     // must return one column that fits varchar(15).
-                    strQuery = strQuery + " Insert into #UserIdsAttendaceReport exec prGetUserChildrenOnly ? ";
+                    strQuery = " Insert into #UserIdsAttendaceReport exec prGetUserChildrenOnly ? ";
                     OdbcCommand myCommand = new OdbcCommand(strQuery, conn);
                     myCommand.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = (string)strLoginId;
                     OdbcDataAdapter da = new OdbcDataAdapter(myCommand);
@@ -548,7 +550,8 @@ namespace pridaTia
                     "(\r\n" +
                        "UserCode varchar(15)\r\n" +
                     ") ";
-                    strQuery = strQuery + " Insert into #UserIdsAttendaceReport exec prGetUserChildrenOnly ? ";
+                    new OdbcCommand(strQuery, conn).ExecuteNonQuery();
+                    strQuery = " Insert into #UserIdsAttendaceReport exec prGetUserChildrenOnly ? ";
                     OdbcCommand myCommand = new OdbcCommand(strQuery, conn);
                     myCommand.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = (string)strLoginId;
                     OdbcDataAdapter da = new OdbcDataAdapter(myCommand);

@@ -1,5 +1,5 @@
 -- The attendance of the salesmen (PUSER types 2 and 6, active) below @LoginId (fnGetUserChildren) in month @Month of
--- @Year, written from its caller (172's AttendanceReport): @UserId is the chosen users as quoted ids ('u1','u2'), empty
+-- @Year, written from its caller (294's AttendanceReport; 172's copy calls it the same way): @UserId is the chosen users as quoted ids ('u1','u2'), empty
 -- for all. One row a user a day: Present on a day the user took an order in the mobile app (SelrarenOrderMaster), with
 -- the orders; Holiday on a HolidayMaster date; Absent otherwise.
 CREATE PROCEDURE prAttendance

@@ -1,4 +1,5 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="AttendanceReport" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.AttendanceReport" %>
+<%@ Register Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" TagPrefix="uc" TagName="RedirectToLogin" %>
 <!DOCTYPE html>
 <html>
 <head>
@@ -6,6 +7,7 @@
 </head>
 <body>
     <form id="frmAttendanceReport" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:HiddenField ID="AttendanceReportId" runat="server" Value="AttendanceReport" />
         Month <asp:TextBox ID="txtFromDate" runat="server" />
         User <asp:ListBox ID="lstUser" runat="server" SelectionMode="Multiple" />

@@ -640,3 +640,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 182: Historical Data Difference (Reports), the posted months whose sales or purchases differ from the
 -- distributor's transactions now (prTrackHistoricalDataChanges).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3860.000, 'Historical Data Difference', 0, 'HistoricalDataDifference.aspx', '35.3860.00', '227,162,26', 35, 'Historical Difference', 'Posted months whose sales or purchases have changed since', '')
+-- Part 172 (3810): Attendance Report (Reports): each day of a month of the user's salesmen, present on a day they took an order.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3810.000, 'Attendance Report', 0, 'AttendanceReport.aspx', '35.3810.00', '0,153,188', 35, 'Attendance Report', 'Each day of a month of the salesmen: present, holiday or absent', '')

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// The rest of part 063: Menu Access Rights (1636) and Scheme Exception Customer (1637) from the menu, and Asset360,
+// The rest of part 063: Scheme Exception Customer (1637) from the menu (its Menu Access Rights, 1636, is 185's copy: Part185Tests), and Asset360,
 // which reads the asset service stand-in (stubs/assetservice) that the test gives an asset.
 public class Part063bTests
 {
@@ -30,33 +30,6 @@ public class Part063bTests
         Assert.Contains("go('" + page + "')", await browser.Post("Btn-" + tile));
         await browser.Open(page);
         return browser;
-    }
-
-    // A user the test makes gets the Tertiary Sales Report, and with it its group (Reports) and the main menu.
-    [Fact]
-    public async Task MenuAccessRightsGivesTheUserTheScreenAndTheGroupsAboveIt()
-    {
-        var user = NewId();
-        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive) VALUES (@Id, @Name, @Id, 'x', 1, 1)", ("@Id", user), ("@Name", "063b User " + user));
-        try
-        {
-            using var browser = await OpenFromMenu("60.000", "1636.000", "MenuAccessRights.aspx");
-            Assert.Contains("063b User " + user, browser.Html);
-            Assert.Contains("Please select User", await browser.Post("btnGo", ("cmbAccessFor", "All"), ("ddlUser", "All")));
-            var page = await browser.Post("btnGo", ("cmbAccessFor", "All"), ("ddlUser", user));
-            var box = Regex.Match(page, ">1630(\\.000)?</span>.*?name=\"([^\"]*chkbox)\"", RegexOptions.Singleline).Groups[2].Value;
-            Assert.NotEqual("", box);
-            page = await browser.Post("btnUpdate", ("cmbAccessFor", "All"), ("ddlUser", user), (box, "on"));
-            Assert.Contains("Access rights saved successfully.", page);
-            Assert.Equal(3, Convert.ToInt32(Run("SELECT COUNT(*) FROM ControlAccessRights WHERE UserId = @U AND ControlId IN (1630, 35, 1)", ("@U", user))));
-            Assert.Equal(3, Convert.ToInt32(Run("SELECT COUNT(*) FROM ControlAccessRights WHERE UserId = @U", ("@U", user))));
-            page = await browser.Post("btnGo", ("cmbAccessFor", "All"), ("ddlUser", user));  // the screens the user may open: the report and the main menu
-            Assert.Equal(2, Regex.Matches(page, "<input[^>]*chkbox\"[^>]*>").Count(m => m.Value.Contains("checked")));
-        }
-        finally
-        {
-            Run("DELETE FROM ControlAccessRights WHERE UserId = @U; DELETE FROM UserMaster WHERE Id = @U", ("@U", user));
-        }
     }
 
     // A customer class is left out of every scheme (the default exceptions).

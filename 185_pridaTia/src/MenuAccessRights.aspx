@@ -1,9 +1,11 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="MenuAccessRights" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.MenuAccessRights" %>
+<%@ Register Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" TagPrefix="uc" TagName="RedirectToLogin" %>
 <!DOCTYPE html>
 <html>
 <head><title>Menu Access Rights</title></head>
 <body>
     <form id="form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:Label ID="lblAccessFor" runat="server" Text="Access For" />
         <asp:DropDownList ID="cmbAccessFor" runat="server" AutoPostBack="true" OnSelectedIndexChanged="cmbAccessFor_SelectedIndexChanged" />
         <asp:Label ID="Label1" runat="server" Text="User" />
@@ -12,6 +14,7 @@
         <asp:Button ID="btnGo" runat="server" Text="Go" OnClick="btnGo_Click" />
         <asp:Button ID="btnUpdate" runat="server" Text="Update" OnClick="btnUpdate_Click" />
         <asp:Button ID="btnBack" runat="server" Text="Back" Visible="false" OnClick="btnBack_Click" />
+        <div id="outerDiv" runat="server">
         <asp:Label ID="lblSuccessMsg" runat="server" />
         <asp:Label ID="lblErrorMsg" runat="server" />
         <asp:TextBox ID="TextBox1" runat="server" Visible="false" />
@@ -26,6 +29,7 @@
             </Columns>
         </asp:DataGrid>
         </td></tr></table>
+        </div>
     </form>
 </body>
 </html>

@@ -1,0 +1,57 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 185's Menu Access Rights (pridaTia), opened from the menu (Administration, row 1636, which came with 063's copy):
+// which screens of the menu a user or user group may open.
+public class Part185Tests
+{
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
+
+    static async Task<Browser> OpenFromMenu()
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-60.000");
+        Assert.Contains("go('MenuAccessRights.aspx')", await browser.Post("Btn-1636.000"));
+        await browser.Open("MenuAccessRights.aspx");
+        return browser;
+    }
+
+    // A user the test makes gets the Tertiary Sales Report, and with it its group (Reports) and the main menu.
+    [Fact]
+    public async Task MenuAccessRightsGivesTheUserTheScreenAndTheGroupsAboveIt()
+    {
+        var user = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive) VALUES (@Id, @Name, @Id, 'x', 1, 1)", ("@Id", user), ("@Name", "185 User " + user));
+        try
+        {
+            using var browser = await OpenFromMenu();
+            Assert.Contains("185 User " + user, browser.Html);
+            var page = await browser.Post("btnGo", ("cmbAccessFor", "All"), ("ddlUser", user));
+            var box = Regex.Match(page, ">1630(\\.000)?</span>.*?name=\"([^\"]*chkbox)\"", RegexOptions.Singleline).Groups[2].Value;
+            Assert.NotEqual("", box);
+            page = await browser.Post("btnUpdate", ("cmbAccessFor", "All"), ("ddlUser", user), (box, "on"));
+            Assert.Contains("Access rights saved successfully.", page);
+            Assert.Equal(3, Convert.ToInt32(Run("SELECT COUNT(*) FROM ControlAccessRights WHERE UserId = @U AND ControlId IN (1630, 35, 1)", ("@U", user))));
+            Assert.Equal(3, Convert.ToInt32(Run("SELECT COUNT(*) FROM ControlAccessRights WHERE UserId = @U", ("@U", user))));
+            page = await browser.Post("btnGo", ("cmbAccessFor", "All"), ("ddlUser", user));  // the screens the user may open: the report and the main menu
+            Assert.Equal(2, Regex.Matches(page, "<input[^>]*chkbox\"[^>]*>").Count(m => m.Value.Contains("checked")));
+        }
+        finally
+        {
+            Run("DELETE FROM ControlAccessRights WHERE UserId = @U; DELETE FROM UserMaster WHERE Id = @U", ("@U", user));
+        }
+    }
+
+    // Go with neither a group nor a user chosen is refused, and no menus are listed.
+    [Fact]
+    public async Task MenuAccessRightsAsksForAUserOrGroup()
+    {
+        using var browser = await OpenFromMenu();
+        var page = await browser.Post("btnGo", ("cmbAccessFor", "All"), ("ddlUser", "All"));
+        Assert.Contains("Please select User", page);
+        Assert.DoesNotContain("chkbox\"", page);
+    }
+}

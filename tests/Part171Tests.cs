@@ -41,8 +41,9 @@ public class Part171Tests
         return id;
     }
 
+    // The division goes in the key that GraphParameters names it in (013's Update Graph Setting may reorder them).
     static void Sale(string distributor, string day, string division, int qty) =>
-        Run("INSERT INTO PostedTransaction (DistributorId, VoucherDate, Key1, SaleQuantity, InvoiceYear) VALUES (@p0, @p1, @p2, @p3, @p4)",
+        Run($"INSERT INTO PostedTransaction (DistributorId, VoucherDate, Key{Array.IndexOf(Run("SELECT Name FROM Settings WHERE Id = 'GraphParameters'").ToString().ToUpperInvariant().Split(','), "DIVISION") + 1}, SaleQuantity, InvoiceYear) VALUES (@p0, @p1, @p2, @p3, @p4)",
             distributor, DateTime.Parse(day), division, qty, DateTime.Parse(day).Year);
 
     // March 2041: area A sells 30 of one division and 10 of another, area B 25 (its April sale is not counted).

@@ -9,7 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.Odbc;
 
-public partial class ReportControlMaster : System.Web.UI.Page
+public partial class ReportControlMasterPage : System.Web.UI.Page
 {
     GenClass genObj = new GenClass();
     OdbcConnection con;
@@ -163,9 +163,8 @@ public partial class ReportControlMaster : System.Web.UI.Page
             }
             else
             {
-                // The fourth column is always inserted as 'false'; the parameters map to the first
-                // three columns in table order.
-                insertSql = "insert into ReportControlMaster values(?,?,?,'false')";
+                // The fourth column (IsAreaLevel) is always inserted as 'false'.
+                insertSql = "insert into ReportControlMaster (ControlName,ControlId,IsApplicable,IsAreaLevel) values(?,?,?,'false')";
                 con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
                 con.Open();
                 cmd = new OdbcCommand(insertSql, con);

@@ -59,7 +59,7 @@ public partial class CustomerAreaJumpingReport : System.Web.UI.Page
                 ddlMonth.DataBind();
                 ddlMonth.SelectedValue = DateTime.Now.Month.ToString();
 
-                strQuery = @"select distributorid as id,distributor as contactperson from pdistributor,AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + EscapeSql(strLoginId) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%')  and pdistributor.AREAID = AreaParentList.Areaid ";
+                strQuery = @"select distributorid as id,distributor as contactperson from pdistributor,AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + EscapeSql(strLoginId) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%'  and pdistributor.AREAID = AreaParentList.Areaid ";
                 strQuery = strQuery + " order by distributor";
                 DataSet odsDist = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "DistributorMaster", strQuery);
                 ddlDistributor.DataSource = odsDist.Tables["DistributorMaster"];

@@ -17,5 +17,7 @@ CREATE TABLE SchemeMaster (
     GroupScheme bit NULL,
     UploadFlag bit NULL,
     UploadedOn datetime NULL,
-    UploadedByUser varchar(15) NULL
+    UploadedByUser varchar(15) NULL,
+    -- 186's SchemeRevert: each revert's note (Reverted,ByUser:..,OnDate:..), '|' between them.
+    Remarks varchar(1000) NULL
 )

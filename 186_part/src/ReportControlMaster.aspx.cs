@@ -163,8 +163,9 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
             }
             else
             {
-                // The fourth column (IsAreaLevel) is always inserted as 'false'.
-                insertSql = "insert into ReportControlMaster (ControlName,ControlId,IsApplicable,IsAreaLevel) values(?,?,?,'false')";
+                // The fourth column is always inserted as 'false'; the parameters map to the first
+                // three columns in table order.
+                insertSql = "insert into ReportControlMaster values(?,?,?,'false')";
                 con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
                 con.Open();
                 cmd = new OdbcCommand(insertSql, con);

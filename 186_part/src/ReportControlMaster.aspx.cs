@@ -9,7 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.Odbc;
 
-public partial class ReportControlMaster : System.Web.UI.Page
+public partial class ReportControlMasterPage : System.Web.UI.Page
 {
     GenClass genObj = new GenClass();
     OdbcConnection con;

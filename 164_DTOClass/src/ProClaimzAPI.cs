@@ -70,4 +70,13 @@ public class ProClaimzAPI
         public string ValueExpr { get; set; }
         public Newtonsoft.Json.Linq.JArray DefaultValues { get; set; }
     }
+
+    /// <summary>
+    /// A scheme and whether the dashboard shows it, as 181's SchemeDashboard posts them to Scheme/UpdateDashboardSchemes.
+    /// </summary>
+    public class SchemeDashboardDetails
+    {
+        public string SchemeId { get; set; }
+        public bool IsDashboardScheme { get; set; }
+    }
 }

@@ -75,7 +75,7 @@ public class OrganizationLevel : System.Web.UI.Page
         }
     }
     /// <summary>
-    /// Builds the WHERE clause piece by piece. Each chosen filter adds "col=?and " and its
+    /// Builds the WHERE clause piece by piece. Each chosen filter adds "col=? and " and its
     /// parameter in the same order, because ODBC binds "?" markers by position, not by name.
     /// </summary>
     protected void btnSearch_Click(object sender, EventArgs e)
@@ -91,7 +91,7 @@ public class OrganizationLevel : System.Web.UI.Page
 
         if (ddlDivision.SelectedIndex > 0)
         {
-            strQuery += " OrgId=?" + str;
+            strQuery += " OrgId=? " + str;
             command.Parameters.AddWithValue("@OrgId", ddlDivision.SelectedItem.Value);
             // str1 keeps the last four characters, "and ", so the later branches can tell that the
             // clause ends in a dangling "and".
@@ -100,13 +100,13 @@ public class OrganizationLevel : System.Web.UI.Page
 
         if (ddlParent.SelectedIndex > 0)
         {
-            strQuery += " ParentId=?" + str;
+            strQuery += " ParentId=? " + str;
             command.Parameters.AddWithValue("@ParentId", ddlParent.SelectedItem.Value);
             str1 = strQuery.Substring(strQuery.Length - 4);
         }
         if (ddlLevel.SelectedIndex > 0)
         {
-            strQuery += "  SequenceNo=?" + str;
+            strQuery += "  SequenceNo=? " + str;
             command.Parameters.AddWithValue("@SequenceNo", ddlLevel.SelectedItem.Value);
             str1 = strQuery.Substring(strQuery.Length - 4);
         }

@@ -41,6 +41,7 @@
                 <asp:CommandField ShowEditButton="true" ShowDeleteButton="true" />
             </Columns>
         </asp:GridView>
+        <asp:Button ID="btnChangeColumnSeq" runat="server" Text="Change Column Sequence" OnClick="btnChangeColumnSeq_Click" />
         <asp:Button ID="btnSave" runat="server" Text="Save" OnClick="btnSave_Click" />
         <asp:Button ID="btnAddToDtails" runat="server" Text="Add To Details" Visible="false" OnClick="btnAddToDtails_Click" />
         <asp:Button ID="btnCancel" runat="server" Text="Cancel" />

@@ -14,6 +14,8 @@
 // Its own menus and roles, for the single-sign-on users that ControlAccessRights gives them to: menu/menus.json
 // ([ { "MenuId": 1, "MenuName": "…" } ]) and menu/roles.json ([ { "Id": 1, "Role Name": "…" } ]) in the data folder;
 // each single-sign-on user it keeps as sso/<its id>.json (the program's user id, ClientUserId, its RoleId and MenuIds).
+// The schemes that the dashboard shows (Scheme/GetSchemesForDashboard, Scheme/UpdateDashboardSchemes) it keeps in
+// dashboard/schemes.json ({ "<SchemeId>": true }).
 // Usage: dotnet proclaimz.dll [port]   (PROCLAIMZ_PORT, 8095; PROCLAIMZ_DATA, ./proclaimz-data)
 using System.Globalization;
 using System.Net;
@@ -25,6 +27,7 @@ var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PROCL
 var data = Environment.GetEnvironmentVariable("PROCLAIMZ_DATA") ?? Path.GetFullPath("proclaimz-data");
 Directory.CreateDirectory(data);
 var tokens = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+var dashboardLock = new object();
 await StandInServer.Serve(port, "claims service", data, Answer);
 
 Reply Answer(HttpListenerContext context)
@@ -85,6 +88,13 @@ Reply Answer(HttpListenerContext context)
             using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
             var ask = JsonNode.Parse(reader.ReadToEnd()).AsObject();
             body = route == "menu/createsinglesignonuser" ? CreateSingleSignOnUser(ask) : GiveMenus(ask);
+        }
+        else if (route == "scheme/getschemesfordashboard")
+            body = DashboardSchemes();
+        else if (route == "scheme/updatedashboardschemes" && context.Request.HttpMethod == "POST")
+        {
+            using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
+            body = UpdateDashboardSchemes(JsonNode.Parse(reader.ReadToEnd()).AsArray());
         }
         else { status = 404; body = new JsonObject { ["Message"] = "No route " + context.Request.Url.AbsolutePath }; }
     }
@@ -285,6 +295,33 @@ JsonObject CreateSingleSignOnUser(JsonObject ask)
         ["RoleId"] = Number(ask["RoleId"]), ["MenuIds"] = new JsonArray() };
     File.WriteAllText(Path.Combine(SsoFolder(), id + ".json"), user.ToJsonString());
     return new JsonObject { ["UserId"] = id, ["RoleId"] = user["RoleId"].DeepClone() };
+}
+
+// The schemes that the dashboard shows, as they are marked in the data folder's dashboard/schemes.json ({ "<SchemeId>": true }).
+string DashboardFile() => Path.Combine(Directory.CreateDirectory(Path.Combine(data, "dashboard")).FullName, "schemes.json");
+
+JsonObject Dashboard() => File.Exists(DashboardFile()) ? JsonNode.Parse(File.ReadAllText(DashboardFile())).AsObject() : new JsonObject();
+
+// Every scheme it holds, each with whether the dashboard shows it, as a form's control (Scheme/GetSchemesForDashboard).
+JsonObject DashboardSchemes()
+{
+    JsonObject shown;
+    lock (dashboardLock) shown = Dashboard();
+    var schemes = new JsonArray(Schemes().OrderBy(s => Text(s["SchemeName"])).Select(s => (JsonNode)new JsonObject
+        { ["SchemeId"] = Text(s["SchemeId"]), ["SchemeName"] = Text(s["SchemeName"]), ["IsDashboardScheme"] = shown[Text(s["SchemeId"])]?.GetValue<bool>() ?? false }).ToArray());
+    return new JsonObject { ["ValueExpr"] = "SchemeId", ["DisplayExpr"] = "SchemeName", ["DefaultValues"] = schemes };
+}
+
+// Marks each scheme posted ([ { "SchemeId": "…", "IsDashboardScheme": true } ]) shown on the dashboard or not.
+JsonObject UpdateDashboardSchemes(JsonArray schemes)
+{
+    lock (dashboardLock)
+    {
+        var shown = Dashboard();
+        foreach (var scheme in schemes) shown[Text(scheme["SchemeId"])] = scheme["IsDashboardScheme"]?.GetValue<bool>() ?? false;
+        File.WriteAllText(DashboardFile(), shown.ToJsonString());
+    }
+    return new JsonObject { ["Updated"] = schemes.Count };
 }
 
 // Gives the single-sign-on user the menus named ("1,3"), in place of those it had.

@@ -141,3 +141,5 @@ INSERT INTO Settings (Id, Name) VALUES ('PieGraphColorCode', '#2f7ed8,#0d233a,#8
 INSERT INTO Settings (Id, Name) VALUES ('DrilDownLevels', 'AREA,DIVISION,MAJOR,CUSTOMERGROUP')
 INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOM', '1')
 INSERT INTO Settings (Id, Name) VALUES ('DisallowedCharsInErpCodeForUserDetails', ';,%,#')
+-- 186's Evaluation Closed Setting: the last day of the month up to which evaluations are closed ('' until it is set; 101's EvaluationDetails reads it).
+INSERT INTO Settings (Id, Name) VALUES ('EvaluationClosureDate', '')

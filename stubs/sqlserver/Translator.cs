@@ -327,6 +327,8 @@ class Tr
                     var x = E(i.Expression); var cols = new List<Col>(); var sub = i.Subquery != null ? Query(i.Subquery.QueryExpression, cols) : null; var xt = Ty(i.Expression);
                     // Text against a subquery of numbers: SQL Server converts the text, as in a comparison.
                     if (xt != null && !IsNum(xt) && cols.Count > 0 && IsNum(cols[0]?.Type)) x = $"_cast({x}, 'float')";
+                    // A date against a subquery of text: SQL Server converts the text to datetime.
+                    else if (IsDate(xt) && sub != null && cols.Count > 0 && !IsDate(cols[0]?.Type)) sub = $"SELECT {Conv("_s." + Q(cols[0].Name), "datetime", null)} FROM ({sub}) AS _s";
                     else if (i.Expression is not ColumnReferenceExpression && !IsNum(xt)) x += " COLLATE TSQL";
                     return x + (i.NotDefined ? " NOT IN (" : " IN (") + (sub ?? string.Join(", ", i.Values.Select(E))) + ")";
                 }

@@ -1,0 +1,119 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 186's screens (first half), each opened from the menu (Database/Data/ControlMaster.sql, 3940-3942). No page in the
+// build makes what they read (sales, brands), so the test writes it to the database stand-in.
+public class Part186aTests
+{
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
+
+    static string Tag() => Random.Shared.Next(1000000, int.MaxValue).ToString();
+
+    static async Task<Browser> Screen(string group, string id, string url)
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
+        await browser.Open(url);
+        return browser;
+    }
+
+    // Live Sales Report: each distributor under the user's area, its bills and sales over the dates, and the export's file.
+    [Fact]
+    public async Task LiveSalesReportSumsEachDistributorsSalesOverTheDates()
+    {
+        string dist = Tag().PadLeft(15, '0'), area = Tag().PadLeft(15, '0'), name = "186 Dist " + Tag();
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@A, '186 Area', @A);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@D, @N, @A);" +
+            " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, SaleQuantity, FreeQuantity, PriceToStockiest) VALUES" +
+            " (@D, 'V1', '2024-03-01', 'C1', 10, 0, 5), (@D, 'V2', '2024-03-31', 'C2', 4, 1, 5), (@D, 'V3', '2024-04-01', 'C1', 100, 0, 5)",
+            ("@D", dist), ("@N", name), ("@A", area));
+        using var browser = await Screen("35.000", "3940.000", "04_LiveSalesReport.aspx");
+        Assert.Matches("value=\"1-[A-Z][a-z]{2}-[0-9]{4}\" name=\"txtFromDate\"", browser.Html);
+        var page = await browser.Post("btnGenrate", ("txtFromDate", "1-Mar-2024"), ("txtToDate", "31-Mar-2024"));
+        // Two bills to two outlets in March (April's is outside the dates): 14 sold, 1 free, 14 x 5 = 70.
+        var row = Regex.Match(page, "<tr>\\s*<td>" + name + "</td>.*?</tr>", RegexOptions.Singleline).Value;
+        Assert.Matches("<td>2</td><td>2</td><td>14(\\.0+)?</td><td>1(\\.0+)?</td><td>70(\\.0+)?</td>", Regex.Replace(row, "\\s+<", "<"));
+        var file = Regex.Match(await browser.Post("Export"), "window.open\\('([^']*_LiveSalesReport_[^']*)'").Groups[1].Value;
+        Assert.Contains(name, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+    }
+
+    // Distributor Product Contribution: its lists filled (the user's distributors, brands, months, years), and Enter opens
+    // 026's details for the choice.
+    [Fact]
+    public async Task DistributorProductContributionListsTheChoicesAndOpensTheDetails()
+    {
+        string dist = Tag().PadLeft(15, '0'), area = Tag().PadLeft(15, '0'), brand = Tag().PadLeft(15, '0'), name = "186 Dist " + Tag();
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@A, '186 Area', @A);" +
+            " INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @A);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@D, @N, @A);" +
+            " INSERT INTO PItem (ItemId, BrandId, Brand) VALUES (@B, @B, '186 Brand')",
+            ("@D", dist), ("@N", name), ("@A", area), ("@B", brand));
+        try
+        {
+            using var browser = await Screen("10.000", "3941.000", "DistributorProductContribution.aspx");
+            Assert.Contains("value=\"" + dist + "\">" + name.ToUpper() + "</option>", browser.Html);
+            Assert.Contains("value=\"" + brand + "\">186 Brand</option>", browser.Html);
+            Assert.Contains(">2024-2025</option>", browser.Html);
+            Assert.Contains("DistributorProductContributionDetails.aspx?BId=", browser.Html);
+        }
+        finally
+        {
+            Run("DELETE FROM UserAreaMapping WHERE UserAreaId = @A", ("@A", area));
+        }
+    }
+
+    // Evaluation Closed Setting: the month and year chosen are saved as the month's last day, and shown as the current
+    // setting; Save with no month is refused.
+    [Fact]
+    public async Task EvaluationClosedSettingSavesTheMonthsLastDay()
+    {
+        try
+        {
+            using var browser = await Screen("60.000", "3942.000", "EvaluationClosedSetting.aspx");
+            Assert.Contains(">Feb</option>", browser.Html);
+            var page = await browser.Post("btSave", ("ddlMonth", "Select Month"), ("ddlYear", "2024"));
+            Assert.Contains("Please select Month and Year.", page);
+            page = await browser.Post("btSave", ("ddlMonth", "2"), ("ddlYear", "2024"));
+            Assert.Contains("Value is updated Successfully.", page);
+            Assert.Equal("29-Feb-2024", Run("SELECT Name FROM Settings WHERE Id = 'EvaluationClosureDate'"));
+            Assert.Contains("Current Evaluation Closure is : Feb-2024", (await Screen("60.000", "3942.000", "EvaluationClosedSetting.aspx")).Html);
+        }
+        finally
+        {
+            Run("UPDATE Settings SET Name = '' WHERE Id = 'EvaluationClosureDate'");
+        }
+    }
+    // Offline Entry: a distributor and month chosen, the page makes its Excel sheet (the distributor's outlets, each with
+    // the brands and sizes of its area) and hands it out; Create with no month is refused.
+    [Fact]
+    public async Task OfflineEntryMakesTheDistributorsSheetForTheMonth()
+    {
+        string dist = Tag().PadLeft(15, '0'), area = Tag().PadLeft(15, '0'), item = Tag().PadLeft(15, '0'), outlet = Tag().PadLeft(15, '0'), name = "186 Offline " + Tag();
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@A, '186 Area', @A);" +
+            " INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @A);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@D, @N, @A);" +
+            " INSERT INTO DistributorFileTypeSettings (DistributorId, ModuleType, FileType, Period, QtyType) VALUES (@D, 2, 9, 8, 11);" +
+            " INSERT INTO PCustomer (CustomerId, Party, AreaId, Area, LicenceType, LicenceNo) VALUES (@C, '186 Outlet', @A, '186 Area', 'L1', '42');" +
+            " INSERT INTO PItem (ItemId, BrandId, Brand, ItemSize, ItemSizeId, ItemSizeSequence, BPC) VALUES (@I, @I, '186 Brand', '750ML', @I, '1', 12);" +
+            " INSERT INTO AreaItemRelevance (AreaId, ItemId, AreaParentId) VALUES (@A, @I, @A)",
+            ("@D", dist), ("@N", name), ("@A", area), ("@C", outlet), ("@I", item));
+        try
+        {
+            using var browser = await Screen("30.000", "3943.000", "OfflineEntry.aspx");
+            Assert.Contains("value=\"" + dist + "\">" + name + "</option>", browser.Html);
+            var year = DateTime.Today.Month >= 4 ? DateTime.Today.Year : DateTime.Today.Year - 1;
+            Assert.Contains("Please select Month and Year.", await browser.Post("btnCreateExcel", ("rblSelection", "0"), ("ddlDistUser", dist)));
+            Assert.Contains("Excel Sheet created Succesfully.", await browser.Post("btnCreateExcel", ("rblSelection", "0"), ("ddlDistUser", dist), ("ddlMonth", "4"), ("ddlYear", year.ToString())));
+            var sheet = Browser.FileText(await browser.PostForFile("btnDownload", ("rblSelection", "0"), ("ddlDistUser", dist), ("ddlMonth", "4"), ("ddlYear", year.ToString())));
+            Assert.Contains(name, sheet);
+            Assert.Contains("186 Outlet,186 Area,L1,42", sheet);
+        }
+        finally
+        {
+            Run("DELETE FROM UserAreaMapping WHERE UserAreaId = @A", ("@A", area));
+        }
+    }
+}

@@ -4,7 +4,7 @@ using System.Web.UI.WebControls;
 using Microsoft.Office.Interop.Excel;
 
 using System.Data;
-using System.Data.OleDb;
+using OleDbExcel; // the OLE DB Excel providers' stand-in (stubs/OleDbExcel): Mono's System.Data.OleDb is not implemented
 using System.Drawing;
 using System.IO;
 using System.Text;

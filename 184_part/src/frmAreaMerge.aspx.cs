@@ -128,7 +128,7 @@ public partial class frmAreaMerge : System.Web.UI.Page
                 ds.Dispose();
 
                 // returns Distributor Code(s)
-                ds = areaTree.getSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], sAreaId);
+                ds = areaTree.getDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], sAreaId);
                 for (int j = 0; j < ds.Tables[0].Rows.Count; j++)
                 {
                     sDistributorCode = ds.Tables[0].Rows[j]["DistributorId"].ToString();

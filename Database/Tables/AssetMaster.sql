@@ -23,5 +23,7 @@ CREATE TABLE AssetMaster (
     DepreciationValue varchar(20) NULL,
     QRCodeData varchar(500) NULL,
     QRCodeGeneratedDate datetime NULL,
-    QRCodeGeneratedById varchar(15) NULL
+    QRCodeGeneratedById varchar(15) NULL,
+    -- the asset's type as 184's AssetActivityDetails lists it
+    Type varchar(50) NULL
 )

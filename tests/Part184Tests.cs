@@ -84,7 +84,7 @@ public class Part184Tests
         using var browser = await OnTile("10.000", "3891.000", "CostCard.aspx");
         var page = await browser.Post("btnGo", ("txtAreaID", state));
         var name = Regex.Match(page, "Cost184 " + item.Substring(9) + "</span>.*?name=\"([^\"]*txtQTY)\"", RegexOptions.Singleline).Groups[1].Value;
-        Assert.NotEqual("", name);
+        Assert.True(name != "", page);
         page = await browser.Post("btnOctroiReimbursement", (name, "100"));
         // MRP 100 x 10 bottles = 1000: sales tax 180, retail margin 82, 918 - (0.1 / 1.05 + 180) = 737.90
         Assert.Contains("737.90", page);

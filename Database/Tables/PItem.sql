@@ -47,7 +47,5 @@ CREATE TABLE PItem (
     TSMRelevance bit NULL,
     -- The item's class (136's Item Master filters by it).
     ItemClassId varchar(15) NULL,
-    ItemClass varchar(100) NULL,
-    -- the bottles per case (184's CostCard multiplies the MRP by it)
-    BPC int NULL
+    ItemClass varchar(100) NULL
 )

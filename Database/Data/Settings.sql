@@ -143,3 +143,6 @@ INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOM', '1')
 INSERT INTO Settings (Id, Name) VALUES ('DisallowedCharsInErpCodeForUserDetails', ';,%,#')
 -- 186's Evaluation Closed Setting: the last day of the month up to which evaluations are closed ('' until it is set; 101's EvaluationDetails reads it).
 INSERT INTO Settings (Id, Name) VALUES ('EvaluationClosureDate', '')
+INSERT INTO Settings (Id, Name) VALUES ('DSRLAUNCH', '')
+INSERT INTO Settings (Id, Name) VALUES ('SalesTax', '100*18')
+INSERT INTO Settings (Id, Name) VALUES ('RetailMargin', '100*10')

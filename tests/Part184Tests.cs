@@ -69,9 +69,8 @@ public class Part184Tests
         using var browser = await OnTile("10.000", "1600.000", "AreaTreeOptions.aspx");
         Assert.Contains("Merge184 " + parent.Substring(9), await browser.Post("__EVENTTARGET", ("rdoAreaTreeOptions", "Area Merge")));
         Assert.Equal("/AreaMerge.aspx", browser.Url.AbsolutePath);
-        // it goes on to AreaTree.aspx, which no built page is served as yet
-        try { await browser.Post("btnUpdate", ("ddlParent", parent)); }
-        catch (Exception e) { Assert.Contains("AreaTree.aspx", e.Message); }
+        await browser.Post("btnUpdate", ("ddlParent", parent));
+        Assert.Equal("/admn_areatree.aspx", browser.Url.AbsolutePath);  // back to the area tree (003's admn_areatree.aspx)
         Assert.Equal(parent, Db.Positional("SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", new object[] { cust }));
         Assert.Equal(0L, Convert.ToInt64(Db.Positional("SELECT COUNT(*) FROM AreaTree WHERE AreaId = @p0", new object[] { child })));
     }

@@ -158,7 +158,7 @@ public partial class frmAreaMerge : System.Web.UI.Page
             }
             // Reached only when no ODBC error occurred; a failure part way leaves the earlier
             // updates applied and the page does not redirect.
-            Response.Redirect("AreaTree.aspx");
+            Response.Redirect("admn_areatree.aspx");
         }
         catch (OdbcException ex)
         {

@@ -289,7 +289,7 @@ namespace pridaTia
                                 Boolean bFavorite = false;
                                 if (!string.IsNullOrWhiteSpace(strIsFavoriteMenu))
                                 {
-                                    bFavorite = strIsFavoriteMenu == "1" ? true : false;
+                                    bFavorite = strIsFavoriteMenu == "1" || strIsFavoriteMenu == "True";
                                 }
                                 strQuery = "INSERT INTO controlaccessrights (ControlId, UserId, IsFavoriteMenu) VALUES (?, ?, ?)";
                                 myCommand.CommandText = strQuery;

@@ -16,6 +16,7 @@ using System.Configuration.Assemblies;
 using System.Data.SqlClient;
 using System.Diagnostics; 
 using CENTRUMDAL;
+using Excel = Microsoft.Office.Interop.Excel;
 using System.Globalization;
 using System.IO;
 using System.Text;

@@ -640,3 +640,8 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 182: Historical Data Difference (Reports), the posted months whose sales or purchases differ from the
 -- distributor's transactions now (prTrackHistoricalDataChanges).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3860.000, 'Historical Data Difference', 0, 'HistoricalDataDifference.aspx', '35.3860.00', '227,162,26', 35, 'Historical Difference', 'Posted months whose sales or purchases have changed since', '')
+-- Part 187: Pending Order Status Report (Reports), the booked orders that no invoice answers yet
+-- (prGetSelrarenPendingOrderStatus); Salesman Target Vs Achievement (Reports), a salesman's targets brand by brand and
+-- market by market against his customers' sales (prTargetVsAchivementSelsalixMiniSalesmanWise).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3930.000, 'Pending Order Status Report', 0, 'SelrarenPendingOrderStatusReport.aspx', '35.3930.00', '227,162,26', 35, 'Pending Orders', 'The booked orders not yet invoiced, with their units pending', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3931.000, 'Salesman Target Vs Achievement Report', 0, 'zylemminisalesmantargetvsachievementreport.aspx', '35.3931.00', '227,162,26', 35, 'Salesman Target Vs Ach', 'A salesman''s targets by brand and market against his customers'' sales', '')

@@ -94,7 +94,7 @@ public class frmUserSplit : System.Web.UI.Page
 		ddlBranch.DataTextField="Name";
 		ddlBranch.DataValueField="BranchId";
 		ddlBranch.DataBind();
-		ddlArea.DataSource=genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"],"","SubGroupMaster where groupID='AREA' order by name");
+		ddlArea.DataSource=genObj.FillDropDown(ConfigurationSettings.AppSettings["ConnectionString"],"SubGroupMaster where groupID='AREA' order by name");
 		ddlArea.DataTextField="Name";
 		ddlArea.DataValueField="id";
 		ddlArea.DataBind();

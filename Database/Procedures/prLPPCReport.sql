@@ -1,12 +1,12 @@
 -- 170's LPPC Report: lines per productive call of each distributor in the user's areas (UserAreaMapping, AreaParentList;
--- @AreaId narrows them to one area's tree) from @FromDate to @ToDate. A productive call is a bill (Sales.VoucherNumber)
--- to an outlet; its lines are the distinct items on it. Columns: the distributor's area, code and name, the outlets
--- billed, the calls, the lines and their LPPC (lines / calls) over the period, then the LPPC of each week of it, named
--- 'dd-MMM-yyyy_to_dd-MMM-yyyy' (the page draws them as "from TO to"). Filters: @ItemClassification (the page's
--- " pitem.itemtypeid in("…") " clause; '': all), @DivisionId (PItem), @Active (PDistributor.IsActive 1 or 0; else all),
--- @SelectedUserId (the outlets that salesman serves, CustomerDivisionSalesman), @CustomerClass (quoted PCustomer class
--- ids, comma separated; '': all). @ReportingUOM is the unit the quantities are shown in; the report counts bills and
--- lines, so it does not change them.
+-- @AreaId narrows them to one area's tree) from @FromDate to @ToDate. A productive call is a bill (Sales.VoucherNumber;
+-- a sale without one is no bill) to an outlet; its lines are the distinct items on it. Columns: the distributor's area,
+-- code and name, the outlets billed, the calls, the lines and their LPPC (lines / calls) over the period, then the LPPC
+-- of each week of it, named 'dd-MMM-yyyy_to_dd-MMM-yyyy' (the page draws them as "from TO to"). Filters:
+-- @ItemClassification (the page's " pitem.itemtypeid in("…") " clause; '': all), @DivisionId (PItem), @Active
+-- (PDistributor.IsActive 1 or 0; else all), @SelectedUserId (the outlets that salesman serves, CustomerDivisionSalesman),
+-- @CustomerClass (quoted PCustomer class ids, comma separated; '': all). @ReportingUOM is the unit the quantities are
+-- shown in; the report counts bills and lines, so it does not change them.
 CREATE PROCEDURE prLPPCReport
     @UserId varchar(15),
     @FromDate varchar(30),
@@ -37,7 +37,7 @@ BEGIN
     INNER JOIN PDistributor d ON d.DistributorId = s.DistributorId
     INNER JOIN PItem i ON i.ItemId = s.ItemId
     INNER JOIN PCustomer c ON c.CustomerId = s.CustomerId
-    WHERE s.VoucherDate >= @From AND s.VoucherDate < DATEADD(day, 1, @To)
+    WHERE s.VoucherDate >= @From AND s.VoucherDate < DATEADD(day, 1, @To) AND ISNULL(s.VoucherNumber, '') <> ''
       AND d.AreaId IN (SELECT a.AreaId FROM AreaParentList a, UserAreaMapping m
                        WHERE m.UserId = @UserId AND a.AreaParentId LIKE '%' + m.UserAreaId + '%')
       AND (ISNULL(@AreaId, '') = '' OR d.AreaId IN (SELECT AreaId FROM AreaParentList WHERE AreaParentId LIKE '%' + @AreaId + '%'))

@@ -17,5 +17,7 @@ CREATE TABLE SchemeMaster (
     GroupScheme bit NULL,
     UploadFlag bit NULL,
     UploadedOn datetime NULL,
-    UploadedByUser varchar(15) NULL
+    UploadedByUser varchar(15) NULL,
+    -- 179's SchemeDeactivate: 1 while the scheme is in force (its boxes tick the schemes set to 0).
+    Active bit NULL
 )

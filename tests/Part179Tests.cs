@@ -129,4 +129,18 @@ public class Part179Tests
         Assert.Contains(tag + " Soap", page);
         Assert.Contains("Bill Amount :30", page);
     }
+
+    // The party was linked after the invoice's date: the page says so.
+    [Fact]
+    public async Task InvoiceDetailsSaysWhenThePartyWasLinkedAfterTheInvoice()
+    {
+        string tag = Tag("179J"), dist = Distributor(tag + " Dealer"), cust = NewId();
+        Run("INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId, InsertDate) VALUES (@p0, @p1, @p2, @p3, '2041-06-01')", dist, "C" + tag, tag + " Shop", cust);
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, CustomerId, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p0, @p1, '2041-03-05', @p2, @p3, @p4, 1, 1)",
+            dist, "INV" + tag, "C" + tag, cust, NewId());
+        using var browser = await Screen("35.000", "3905.000", "InvoiceDetails.aspx");
+        var page = await browser.Open("InvoiceDetails.aspx?DistId=" + dist + "&Invoice=INV" + tag + "&InvoiceDate=2041-03-05");
+        Assert.Contains("CustomerLink insertdate is greater than invoicedate", page);
+        Assert.DoesNotContain("Sold To : " + tag, page);
+    }
 }

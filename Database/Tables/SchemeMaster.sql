@@ -19,5 +19,7 @@ CREATE TABLE SchemeMaster (
     UploadedOn datetime NULL,
     UploadedByUser varchar(15) NULL,
     -- 186's SchemeRevert: each revert's note (Reverted,ByUser:..,OnDate:..), '|' between them.
-    Remarks varchar(1000) NULL
+    Remarks varchar(1000) NULL,
+    -- 179's SchemeDeactivate: 1 while the scheme is in force (its boxes tick the schemes set to 0).
+    Active bit NULL
 )

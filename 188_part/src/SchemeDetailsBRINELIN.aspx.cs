@@ -469,7 +469,7 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
                                         sCustomer[i++] = item.Value;
                                     }
                                     exp.WriteToLog(" SchemeDetails.aspx.cs  ", "900");
-                                    custObj.UpdateSchemeMasterBRINELIN(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], str, uid, txtName.Text, lblFromDt.Text.Trim(), lblToDt.Text.Trim(), sLicenceType, dictBrand, strbrand, sCustomer, mode, loginStatus, txtAreaID.Text, chkGroupApplicability.Checked, ref schemeid);
+                                    custObj.UpdateSchemeMasterBRINELIN(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], str, uid, txtName.Text, lblFromDt.Text.Trim(), lblToDt.Text.Trim(), sLicenceType, dictBrand, strbrand, sCustomer, mode, loginStatus, txtAreaID.Text, chkGroupApplicability.Checked, out schemeid);
                                     hfSchemeid.Value = schemeid;
                                     Response.Write("<script language='javascript' type='text/javascript'> { window.resizeTo(950,650); }</script>");
                                     btnAdd.Enabled = false;
@@ -1043,7 +1043,7 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
                                             sCustomer[i++] = item.Value;
                                         }
                                         exp.WriteToLog(" SchemeDetails.aspx.cs  ", "900");
-                                        custObj.UpdateSchemeMasterBRINELIN(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], str, uid, txtName.Text, lblFromDt.Text.Trim(), lblToDt.Text.Trim(), sLicenceType, dictBrand, strbrand, sCustomer, mode, loginStatus, txtAreaID.Text, chkGroupApplicability.Checked, ref schemeid);
+                                        custObj.UpdateSchemeMasterBRINELIN(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], str, uid, txtName.Text, lblFromDt.Text.Trim(), lblToDt.Text.Trim(), sLicenceType, dictBrand, strbrand, sCustomer, mode, loginStatus, txtAreaID.Text, chkGroupApplicability.Checked, out schemeid);
                                         hfSchemeid.Value = schemeid;
 
                                         Response.Write("<script language='javascript'> {window.opener.document.getElementById('btnSelectedRecord').click();self.window.close();} </script>");

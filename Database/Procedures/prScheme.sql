@@ -3,11 +3,12 @@
 -- the free quantity and discount the scheme gives them. Result 1, the free issues: a row a distributor and free item,
 -- the outlets due it, the quantity due and the free quantity the distributor gave those outlets. Result 2, the
 -- exceptions: a row an excepted outlet, its quantity and the free quantity it was given. GRANDTOTAL closes 0 and 1.
+-- 188's SchemeMulti passes only @SchemeId and @LoginId: all distributors and divisions.
 CREATE PROCEDURE prScheme
     @SchemeId varchar(15),
     @LoginId varchar(15),
-    @DistributorId varchar(15),
-    @Division varchar(15)
+    @DistributorId varchar(15) = '',
+    @Division varchar(15) = ''
 AS
 BEGIN
     SET NOCOUNT ON

@@ -30,9 +30,9 @@ public class Part150Tests
         Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1);" +
             "INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p1, @p1, @p1, @p1);" +
             "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@p2, @p3, @p4, @p1, 1);" +
-            "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p2, 'DIV150', @p0);" +
-            "INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p2, 'DIV150', 1);" +
-            "INSERT INTO PItem (ItemId, Item, ERPCode, DivisionId, Division, IsActive) VALUES (@p5, @p6, @p6, 'DIV150', 'Div 150', 1);" +
+            "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p2, '000000000000150', @p0);" +
+            "INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p2, '000000000000150', 1);" +
+            "INSERT INTO PItem (ItemId, Item, ERPCode, DivisionId, Division, IsActive) VALUES (@p5, @p6, @p6, '000000000000150', 'Div 150', 1);" +
             "INSERT INTO PCustomer (CustomerId, Party) VALUES (@p7, @p8);" +
             "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, CustomerCode, ItemId, SaleQuantity, PriceToStockiest) VALUES " +
             "(@p2, @p9, '2024-04-10', @p7, 'C1', @p5, 6, 2.5), (@p2, @p10, '2024-04-11', NULL, 'C2', @p5, 4, 2.5), (@p2, @p11, '2024-05-02', @p7, 'C1', @p5, 1, 2.5)",

@@ -9,7 +9,7 @@ public class Part160Tests
     [Fact]
     public async Task GetListsTheDistributorsOfTheAreasTyped()
     {
-        string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), other = "9" + id.Substring(1);
+        string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), other = (long.Parse(id) - 1).ToString().PadLeft(15, '0');
         Db.Positional("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0), (@p1, @p1);" +
             "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p2, @p0, 1), (@p1, @p3, @p1, 1)",
             new object[] { id, other, "P160 Dist " + id, "P160 Other " + id });

@@ -54,12 +54,12 @@ public class Part163Tests
     [Fact]
     public async Task WallBayTabShowsTheOutletsSalesOfTheChosenBrand()
     {
-        string dist = NewId(), outlet = NewId(), item = NewId(), other = NewId(), brand = NewId(), asset = NewId();
+        string dist = NewId(), outlet = NewId(), item = NewId(), other = NewId(), brand = NewId(), asset = NewId(), otherBrand = NewId();
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, UnkItemId) VALUES (@p0, 'P163 WB Dist', @p5);" +
-            "INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId) VALUES (@p1, 'P163 WB Item', @p2, 'P163 Brand', '1'), (@p3, 'P163 WB Other', 'X' + @p2, 'P163 Other Brand', '1');" +
+            "INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId) VALUES (@p1, 'P163 WB Item', @p2, 'P163 Brand', '1'), (@p3, 'P163 WB Other', @p6, 'P163 Other Brand', '1');" +
             "INSERT INTO PCustomer (CustomerId, Party) VALUES (@p4, 'P163 WB Outlet'); INSERT INTO PWallBay (AssetId, CustomerId, WallBayDescription, WallBaySize) VALUES (@p5, @p4, 'P163 Bay', 12);" +
             "INSERT INTO Sales (DistributorId, CustomerId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p4, @p1, '2024-06-10', 7), (@p0, @p4, @p3, '2024-06-11', 100)",
-            dist, item, brand, other, outlet, asset);
+            dist, item, brand, other, outlet, asset, otherBrand);
         using var browser = await OpenFromMenu("40.000", "3714.000", "DashboardTabExec.aspx?exec=exec%20prWallBayReport%20@UserId,@StateId,%272024-2025%27,%27%27,@BrandId");
         Assert.Contains("P163 Other Brand", browser.Html);
         var page = await browser.PostSelected("btnGo", "lstbrand", brand);

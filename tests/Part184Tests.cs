@@ -4,8 +4,8 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 184: Asset Activity Details (Reports 3890), Cost Card (Masters 3891), DSR Launch (Transactions 3892), Generic Sub
-// Group Master (Masters 3893, 042_net's built copy of the screen), MDM Customer List (Linking 3894) and Area Merge
-// (AreaMerge.aspx, opened by Area Tree Options). The tests make their own rows.
+// Group Master (Masters 3893, 042_net's built copy of the screen), MDM Customer List (Linking 3894), Score Card Summary
+// (Reports 3895) and Area Merge (AreaMerge.aspx, opened by Area Tree Options). The tests make their own rows.
 public class Part184Tests
 {
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);
@@ -92,6 +92,31 @@ public class Part184Tests
         Assert.Contains("OctroiZone Rate Updated Successfully.", await browser.Post("btnSave", (name, "100")));
         Assert.Equal(100L, Convert.ToInt64(Db.Positional("SELECT MRP FROM ItemMRP WHERE ItemId = @p0 AND StateId = @p1", new object[] { item, state })));
         Assert.Equal(737.90m, Convert.ToDecimal(Db.Positional("SELECT Amount FROM ItemMRPDetails WHERE ItemMRPID = @p0 AND ZoneID = @p1", new object[] { item, zone })));
+    }
+
+    [Fact]
+    public async Task ScoreCardGivesEachStatesShareOfTheBrandsMonthAndItsYearToDate()
+    {
+        string brand = "SC184 " + NewId().Substring(9), item = NewId(), a = "StateA184 " + item.Substring(9), b = "StateB184 " + item.Substring(9);
+        int y = DateTime.Today.Year - 1;  // the page offers the financial years of the last calendar year
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p0, @p1, @p0, @p1)", item, brand);
+        void Sale(string state, decimal qty, DateTime date)
+        {
+            string dist = NewId();
+            Run("INSERT INTO PDistributor (DistributorId, Distributor, State) VALUES (@p0, @p0, @p1); INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '1', '000000000000001')", dist, state);
+            Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'SC1', @p1, @p2, @p3)", dist, date, item, qty);
+        }
+        Sale(a, 30, new DateTime(y, 3, 10));
+        Sale(a, 5, new DateTime(y - 1, 6, 1));    // earlier in the financial year (April to March)
+        Sale(a, 100, new DateTime(y - 1, 3, 31)); // the year before: left out
+        Sale(b, 10, new DateTime(y, 3, 20));
+        using var browser = await OnTile("35.000", "3895.000", "ScoreCard.aspx");
+        Assert.Contains($"<option selected=\"selected\" value=\"{y}-{y + 1}\">", browser.Html);  // the financial year that ends in this calendar year
+        var page = await browser.Post("btnGo", ("ddlMonth", "Mar"), ("ddlYear", $"{y - 1}-{y}"));
+        // A's share of the brand's March 30 / 40, its March and its year to March (30 + 5)
+        Assert.Matches($"<td>{a}</td>(?:(?!</tr>).)*<td>75</td><td>30</td><td>35</td>", page);
+        Assert.Matches($"<td>{b}</td>(?:(?!</tr>).)*<td>25</td><td>10</td><td>10</td>", page);
+        Assert.Contains(a, Browser.FileText(await browser.PostForPopupFile("ExportToExcel")));
     }
 
     static async Task<(Browser, string, string[])> DSRLaunchGrid()

@@ -60,9 +60,9 @@ public partial class ScoreCard : System.Web.UI.Page
             ddlYear.DataValueField = "FYear";
             ddlYear.DataBind();
 
-            // If the current calendar year is not among the listed fiscal years, SelectedValue
-            // throws, because the list is already bound.
-            ddlYear.SelectedValue = DateTime.Today.Year.ToString();
+            // The fiscal year that ends in the current calendar year (FYear reads "2025-2026"), the
+            // newest listed.
+            ddlYear.SelectedValue = (DateTime.Today.Year - 1) + "-" + DateTime.Today.Year;
 
 
             // A recent-report link carries an id after its last underscore; its saved parameter

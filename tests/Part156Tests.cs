@@ -100,4 +100,51 @@ public class Part156Tests
         int start = today.Month < 4 ? today.Year - 1 : today.Year;
         Assert.Matches($"FY {start + 1}.*FY {start}", file);
     }
+
+    // Target Details (Transactions 3980, pridaTia.TargetDetails, opened in its add mode) with InsertTarget, the popup
+    // of its grid's rows: a whole-period target of the Total, its figure typed in the popup, put back in the grid
+    // (Refresh, as the popup's script clicks it) and saved with the target.
+    static async Task<(Browser, string)> NewTarget(string name)
+    {
+        string type = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'TARGETTYPE', @p1)", type, "0156 Type " + type.Substring(9));
+        var browser = await OnTile("45.000", "3980.000", "TargetDetails.aspx?ID=");
+        var page = await browser.Open("TargetDetails.aspx?ID=");
+        Assert.Contains("Add: New", page);
+        string uom = Convert.ToString(Run("SELECT MIN(Id) FROM UOMMaster"));
+        page = await browser.Post("btnFillTarget", ("txtName", name), ("ddlDistributionLevel", "1"), ("ddlTargetOf", "1"), ("ddlClassification", "Total"),
+            ("ddlUOM", uom), ("ddlTargetType", type), ("rbtlPeriodType", "1"), ("rbtlFilterApp", "0"));
+        Assert.Contains("<td>Target</td>", page);
+        return (browser, type);
+    }
+
+    [Fact]
+    public async Task TargetDetailsTakesTheTotalsTargetFromInsertTargetAndSavesIt()
+    {
+        string name = "0156 Target " + NewId().Substring(9);
+        var (browser, type) = await NewTarget(name);
+        var link = Regex.Match(browser.Html, @"__doPostBack\(&#39;([^&]+)&#39;[^>]*>Total<").Groups[1].Value;
+        var details = browser.Url;
+        var popup = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)), "mywin.location.href='(InsertTarget.aspx[^']*)'").Groups[1].Value;
+        var html = browser.Html;
+
+        var page = await browser.Open(popup.Replace(" ", "%20"));
+        Assert.Contains("Target: ", page);
+        Assert.Contains("getElementById('btnRefreshTarget').click()", await browser.Post("btUpdate", ("txtTar", "250")));
+
+        browser.Back(details, html);
+        Assert.Matches(">Total</a>\\s*</td><td>250</td><td>250</td>", await browser.Post("btnRefreshTarget"));
+        Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btnUpdate"));
+        Assert.Equal("1|" + type + "|1|250", Convert.ToString(Run("SELECT CAST(m.DistributionLevel AS varchar) + '|' + m.TargetType + '|' + CAST(m.DatePeriodType AS varchar) + '|' + CAST(CAST(d.Target AS int) AS varchar) FROM TargetMaster m, TargetDetails d WHERE d.TargetMasterId = m.Id AND m.Name = @p0", name)));
+    }
+
+    [Fact]
+    public async Task TargetDetailsRefusesANameThatAnotherTargetHas()
+    {
+        string name = "0156 Target " + NewId().Substring(9);
+        Run("INSERT INTO TargetMaster (Name, DistributionLevel) VALUES (@p0, 1)", name);
+        var (browser, _) = await NewTarget(name);
+        Assert.Contains("ERPCode Already Exist", await browser.Post("btnUpdate"));
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM TargetMaster WHERE Name = @p0", name)));
+    }
 }

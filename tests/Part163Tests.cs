@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -6,7 +7,7 @@ using Xunit;
 // Part 163: Customer Class (Masters 3710), the area node's Add/Edit popup (Masters 3711, its buttons enabled by the
 // rights 3712/3713), the wall bay dashboard tab (Dashboards 3714, DashboardTabExec running the statement its URL
 // carries), AreaDeleteLinks (frmAreaDeleteLinks, where 116's Area Delete leads), the item link popup NewItemLink
-// (Linking 3715, opened empty; a link's row gives it UniqueItemID), Reporting Cut Off Date State Master (Masters 3716)
+// (a row's link in 212's Item Link list, Linking 1930, opens it), Reporting Cut Off Date State Master (Masters 3716)
 // and Secondary Sales As On Distributor (Reports 3717). Each test makes its own data.
 public class Part163Tests
 {
@@ -94,20 +95,22 @@ public class Part163Tests
         Assert.Equal(sibling, Sql("SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", customer));
     }
 
-    // A distributor's item code linked to an item, with a sale of it; the popup opened on the link as the item link
-    // list opens it.
+    // A distributor's item code (one of the admin's distributors) linked to an item, with a sale of it; the popup
+    // opened by the link's row in the Item Link list's linked items.
     static async Task<(Browser Browser, string Dist, string Item, string NewItem, string Unknown, int Link)> ItemLinkPage()
     {
         string dist = NewId(), item = NewId(), newItem = NewId(), unknown = NewId();
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, UnkItemId) VALUES (@p0, 'P163 Link Dist', @p3);" +
+            "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '1', @p4);" +
             "INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p1, 'P163 Old Item', 12), (@p2, 'P163 New Item', 12), (@p3, 'P163 Unknown', 12);" +
-            "INSERT INTO Sales (DistributorId, ItemCode, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, 'C163', @p1, '2025-02-10', 5)",
-            dist, item, newItem, unknown);
-        int link = Convert.ToInt32(Sql("INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, BottlePerCase, InsertDate) VALUES (@p0, 'C163', 'Dist Item 163', @p1, '12', '2025-01-01'); SELECT MAX(ID) FROM ItemLink WHERE DistributorId = @p0", dist, item));
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-20.000");
-        Assert.Contains("go('NewItemLink.aspx?UniqueItemID=0&TableName=ITEMLINK&module=Linked&uid=')", await browser.Post("Btn-3715.000"));
-        await browser.Open($"NewItemLink.aspx?UniqueItemID={link}&TableName=ITEMLINK&module=Linked&uid={Admin}");
+            "INSERT INTO Sales (DistributorId, ItemCode, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, 'C' + @p0, @p1, '2025-02-10', 5)",
+            dist, item, newItem, unknown, Admin);
+        int link = Convert.ToInt32(Sql("INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, BottlePerCase, InsertDate) VALUES (@p0, 'C' + @p0, 'Dist Item 163', @p1, '12', '2025-01-01'); SELECT MAX(ID) FROM ItemLink WHERE DistributorId = @p0", dist, item));
+        var browser = await OpenFromMenu("20.000", "1930.000", "ItemLink.aspx");
+        var page = await browser.Post("btSearch", ("rbnType", "Linked"), ("txtCode", "C" + dist));
+        var popup = WebUtility.HtmlDecode(Regex.Match(page, @"window\.open\('(NewItemLink\.aspx[^']*)'").Groups[1].Value);
+        Assert.Equal($"NewItemLink.aspx?UniqueItemID={link}&TableName=ITEMLINK&module=Linked&uid={Admin}", popup);
+        await browser.Open(popup);
         Assert.Contains("Dist Item 163", browser.Html);
         return (browser, dist, item, newItem, unknown, link);
     }
@@ -120,7 +123,7 @@ public class Part163Tests
         Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btUpdate", ("hdfItemid", newItem), ("txtItemCode", "P163 New Item")));
         Assert.Equal(newItem, Sql("SELECT TargetId FROM ItemLink WHERE ID = @p0", link));
         Assert.Equal(Admin, Sql("SELECT UserId FROM ItemLink WHERE ID = @p0", link));
-        Assert.Equal(newItem, Sql("SELECT ItemId FROM Sales WHERE DistributorId = @p0 AND ItemCode = 'C163'", dist));
+        Assert.Equal(newItem, Sql("SELECT ItemId FROM Sales WHERE DistributorId = @p0 AND ItemCode = 'C' + @p0", dist));
     }
 
     [Fact]
@@ -130,7 +133,7 @@ public class Part163Tests
         using var _b = browser;
         Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btDelete"));
         Assert.Equal(unknown, Sql("SELECT TargetId FROM ItemLink WHERE ID = @p0", link));
-        Assert.Equal(unknown, Sql("SELECT ItemId FROM Sales WHERE DistributorId = @p0 AND ItemCode = 'C163'", dist));
+        Assert.Equal(unknown, Sql("SELECT ItemId FROM Sales WHERE DistributorId = @p0 AND ItemCode = 'C' + @p0", dist));
         Assert.Equal(item, Sql("SELECT TargetId FROM ItemLinkHistory WHERE LinkTableId = @p0", link));
     }
 

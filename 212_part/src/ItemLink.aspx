@@ -54,6 +54,7 @@
                     <asp:BoundColumn DataField="Code" HeaderText="Item Code" />
                     <asp:BoundColumn DataField="Name" HeaderText="Item Name" />
                     <asp:BoundColumn DataField="Item" HeaderText="Linked Item" />
+                    <asp:TemplateColumn><ItemTemplate><a href="#" onclick="window.open('NewItemLink.aspx?UniqueItemID=<%# Eval("ID") %>&amp;TableName=ITEMLINK&amp;module=<%# rbnType.SelectedValue %>&amp;uid=<%# Session["LoginId"] %>','NewItemLink','width=800,height=500,scrollbars=yes');return false;">Change</a></ItemTemplate></asp:TemplateColumn>
                 </Columns>
             </asp:DataGrid>
             <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="dgItemLink" />

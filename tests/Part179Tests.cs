@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 179: Customer Group and Firm Master Customer List (Masters, 3900, 3901), Scheme Deactivate (Transactions, 3903),
-// Sales Details Remarks Report and Invoice Details (Reports, 3904, 3905). The data is the tests' own, named by a tag.
+// Sales Details Remarks Report and Invoice Details (Reports, 3904, 3905), Approval Import Blank Files (Imports, 3908). The data is the tests' own, named by a tag.
 public class Part179Tests
 {
     const string Admin = "000000000000001";
@@ -142,5 +142,32 @@ public class Part179Tests
         var page = await browser.Open("InvoiceDetails.aspx?DistId=" + dist + "&Invoice=INV" + tag + "&InvoiceDate=2041-03-05");
         Assert.Contains("CustomerLink insertdate is greater than invoicedate", page);
         Assert.DoesNotContain("Sold To : " + tag, page);
+    }
+
+    // The blank files set aside at import (MovedBlankFiles, named _<ERP code>_<type>.txt) are listed by distributor with
+    // their date range; Process sends the approved one on to the differential folder and deletes the one marked Delete.
+    [Fact]
+    public async Task ApprovalImportBlankFilesApprovesOneFileOnAndDeletesAnother()
+    {
+        var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
+        while (!System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        string moved = System.IO.Path.Combine(dir.FullName, "site", "MovedBlankFiles"), diff = System.IO.Path.Combine(dir.FullName, "site", "PeriodRejectedDiff");
+        foreach (var f in System.IO.Directory.GetFiles(moved)) System.IO.File.Delete(f);
+        using var browser = await Screen("30.000", "3908.000", "ApprovalImportBlankFiles.aspx");
+        Assert.Contains("Files not found for approval process", await browser.Post("btnGo"));
+
+        string tag = Tag("179A"), dist = Distributor(tag + " Dealer"), keep = "BLK_" + tag + "_SALE", drop = "BLK_" + tag + "_STOCK";
+        Run("UPDATE PDistributor SET ERPCode = @p0 WHERE DistributorId = @p1", tag, dist);
+        foreach (var f in new[] { keep, drop })
+            System.IO.File.WriteAllText(System.IO.Path.Combine(moved, f + ".txt"), "DATERANGE,\"01-Mar-2041\",\"31-Mar-2041\"\r\n");
+        var page = await browser.Post("btnGo");
+        Assert.Contains(tag + " Dealer", page);
+        Assert.Contains("01-Mar-2041-31-Mar-2041", page);
+        string Group(string file) => Regex.Match(page, "<tr[^>]*>(?:(?!</tr>).)*>" + file + "<(?:(?!</tr>).)*name=\"([^\"]+)\" value=\"rdbApproved\"", RegexOptions.Singleline).Groups[1].Value;
+        page = await browser.Post("btnProcess", (Group(keep), "rdbApproved"), (Group(drop), "rdbDelete"));
+        Assert.Contains("Approved files are submitted for next importing.", page);
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(diff, keep + ".txt")));
+        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(diff, drop + ".txt")));
+        Assert.Empty(System.IO.Directory.GetFiles(moved));
     }
 }

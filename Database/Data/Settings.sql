@@ -146,3 +146,8 @@ INSERT INTO Settings (Id, Name) VALUES ('EvaluationClosureDate', '')
 INSERT INTO Settings (Id, Name) VALUES ('DSRLAUNCH', '')
 INSERT INTO Settings (Id, Name) VALUES ('SalesTax', '100*18')
 INSERT INTO Settings (Id, Name) VALUES ('RetailMargin', '100*10')
+-- 179's Approval Import Blank Files: the folder of the blank files set aside at import, and the folders an approved
+-- file goes on to (the differential one, or the whole-file backup when the distributor has a differential cut-off date).
+INSERT INTO Settings (Id, Name) VALUES ('MovedBlankFiles', 'MovedBlankFiles')
+INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedDiffPath', 'PeriodRejectedDiff')
+INSERT INTO Settings (Id, Name) VALUES ('WholeFileBackupPath', 'WholeFileBackup')

@@ -710,3 +710,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3981.000, 'Target - Add', 0, NULL, '45.3980.01', '', NULL, 'Target - Add', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3982.000, 'Target - Edit', 0, NULL, '45.3980.02', '', NULL, 'Target - Edit', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3983.000, 'Target - Delete', 0, NULL, '45.3980.03', '', NULL, 'Target - Delete', '', '')
+-- Part 179's Approval Import Blank Files (Imports): the blank files set aside at import, approved on, deleted or left.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3908.000, 'Approval Import Blank Files', 0, 'ApprovalImportBlankFiles.aspx', '30.3908.00', '96,60,186', 30, 'Blank Files Approval', 'Approve, delete or keep the blank files set aside at import', '')

@@ -96,6 +96,7 @@ public partial class ClientDetails : System.Web.UI.Page
                         if (dr["AreaId"] != System.DBNull.Value)   //SQL Server Tables Contains no Client Area ID. in Null then if the clase will throw this null value so we pass this condition.
                         {
                             txtAreaID.Text = dr["AreaId"].ToString();
+                            dr.Close();
                             cm = new OdbcCommand("select name from subgroupmaster where id = ? and groupid = 'AREA'", con);
                             cm.Parameters.AddWithValue("@AreaId", txtAreaID.Text);
                             if (cm.ExecuteScalar() != null)

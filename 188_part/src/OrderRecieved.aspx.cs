@@ -38,7 +38,7 @@ public class OrderReceived : System.Web.UI.Page, System.Web.SessionState.IRequir
     private void Page_Load(object sender, System.EventArgs e)
     {
         if (!IsPostBack) {
-            ddlDistributor.DataSource = order.FillDropDown("select Distributorid,Distributor from PDistributor " + " where Areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping" + " where UserId ='000000000000001') as usermultiarea where AreaParentId like " + " '%' + usermultiarea.UserAreaId + '%' ORDER BY Distributor");
+            ddlDistributor.DataSource = order.FillDropDown("select Distributorid,Distributor from PDistributor " + " where Areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping" + " where UserId ='000000000000001') as usermultiarea where AreaParentId like " + " '%' + usermultiarea.UserAreaId + '%') ORDER BY Distributor");
             ddlDistributor.DataTextField = "Distributor";
             ddlDistributor.DataValueField = "Distributorid";
             ddlDistributor.DataBind();

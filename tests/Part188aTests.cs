@@ -83,4 +83,44 @@ public class Part188aTests
         Assert.NotNull(order);
         Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT Cases FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));
     }
+
+    // Manual Purchase Entry from the menu, opened in its add mode with the period (as its list page opens it).
+    static async Task<(Browser, string, string, string)> ManualPurchase(string tag)
+    {
+        string dist = NewId().PadLeft(15, '0'), user = NewId().PadLeft(15, '0'), supplier = NewId().PadLeft(15, '0'), item = NewId().PadLeft(15, '0');
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 3, 1)", dist, tag + " Dist");
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 4, 1)", user, tag + " Supplier");
+        Sql("INSERT INTO SupplierMaster (Id, UserId) VALUES (@p0, @p1)", supplier, user);
+        Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Gin");
+        var browser = await Screen("45.000", "3960.000", "ManualPurchaseEntry.aspx?id=");
+        var page = await browser.Open("ManualPurchaseEntry.aspx?id=&FromDate=01-Apr-2034&ToDate=31-Mar-2035");
+        Assert.Contains("<option value=\"" + dist + "\">" + tag + " Dist</option>", page);
+        Assert.Contains("<option value=\"" + item + "\">" + tag + " Gin</option>", page);
+        Assert.Contains(">" + tag + " Supplier</option>", page);
+        return (browser, dist, supplier, item);
+    }
+
+    [Fact]
+    public async Task ManualPurchaseEntrySavesThePurchase()
+    {
+        var tag = "188M" + NewId();
+        var (browser, dist, supplier, item) = await ManualPurchase(tag);
+        using var _ = browser;
+        await browser.Post("btnUpdate", ("ddlDistributor", dist), ("ddlSupplier", supplier), ("ddlItem", item), ("txtVoucherNo", tag),
+            ("txtVoucherDate", "05-May-2034"), ("txtPurchaseQty", "40"), ("txtFreeQty", "4"), ("txtBillNo", tag + "B"), ("txtBillDate", "04-May-2034"),
+            ("txtPrToStock", "150"), ("txtExpiryDate", "05-May-2036"));
+        Assert.Equal(40m, Convert.ToDecimal(Sql("SELECT PurchaseQuantity FROM ManualPurchaseEntry WHERE VoucherNumber = @p0 AND DistributorId = @p1 AND ItemId = @p2 AND FreeQuantity = 4", tag, dist, item)));
+    }
+
+    [Fact]
+    public async Task ManualPurchaseEntryRefusesMoreFreeThanPurchased()
+    {
+        var tag = "188F" + NewId();
+        var (browser, dist, supplier, item) = await ManualPurchase(tag);
+        using var _ = browser;
+        var page = await browser.Post("btnUpdate", ("ddlDistributor", dist), ("ddlSupplier", supplier), ("ddlItem", item), ("txtVoucherNo", tag),
+            ("txtVoucherDate", "05-May-2034"), ("txtPurchaseQty", "4"), ("txtFreeQty", "40"), ("txtBillDate", "04-May-2034"), ("txtExpiryDate", "05-May-2036"));
+        Assert.Contains("Free Quantity cannot be greater than Purchase Quantity", page);
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualPurchaseEntry WHERE VoucherNumber = @p0", tag)));
+    }
 }

@@ -123,4 +123,13 @@ public class Part188aTests
         Assert.Contains("Free Quantity cannot be greater than Purchase Quantity", page);
         Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualPurchaseEntry WHERE VoucherNumber = @p0", tag)));
     }
+
+    // Main Form draws CONTROLMASTER's rows as a tree of headings and links; the last heading (Administration, its own) too.
+    [Fact]
+    public async Task MainFormShowsTheMenuTree()
+    {
+        using var browser = await Screen("60.000", "3961.000", "MainForm.aspx");
+        Assert.Contains("<a href=\"MainForm.aspx\">Main Form</a>", browser.Html);
+        Assert.Contains("<li>Administration<ul>", browser.Html);
+    }
 }

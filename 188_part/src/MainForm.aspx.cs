@@ -33,37 +33,39 @@ public partial class MainForm : System.Web.UI.Page
         objCommand.Connection=objConn;
         objCommand.CommandText="SELECT Id, Name, Url, MenuId FROM  CONTROLMASTER where menuid is not null  and isnull(selected,0)!=1 order by menuid";     
         OdbcDataReader objReader=objCommand.ExecuteReader();
+        bool blneof=true;
+        // Past the last row the menu id reads as blanks, so that the loops below close the last heading and stop.
+        Func<string> menuId = () => blneof ? objReader["MenuId"].ToString() : "".PadRight(8);
         Session["ErrorPosition"] = "After ExecuteReader";
         skmMenu.MenuItem menuitem,menuitem2,menuitem3;
         // Create Strings which will store MenuId to construct tree of menus
         string strchk2="  ";
         string strchk3="  ";
-        bool blneof=true;
         Session["ErrorPosition"] = "Before Creating skmMenu Object";	
         menuitem=new skmMenu.MenuItem();
         menuitem3=new skmMenu.MenuItem();
-        objReader.Read();         
+        blneof=objReader.Read();         
         while (blneof==true)
         {
             Session["ErrorPosition"] = "Inside Loop for Creating skmMenu-Start";	
             //Check if Menu heading is coming for first time or not
-            if(objReader["MenuId"].ToString().Substring(0,2) !=strchk3) 
+            if(menuId().Substring(0,2) !=strchk3) 
             {
-                strchk3 = objReader["MenuId"].ToString().Substring(0,2);
+                strchk3 = menuId().Substring(0,2);
                 menuitem.Text=objReader["Name"].ToString();
             }
             menuitem2=new skmMenu.MenuItem();	
             //Loop to put sub menus under menu
-            while (objReader["MenuId"].ToString().Substring(0,2) == strchk3)
+            while (menuId().Substring(0,2) == strchk3)
             {
-                if (objReader["MenuId"].ToString().Length<=2)
+                if (menuId().Length<=2)
                 {
-                    objReader.Read();
+                    blneof=objReader.Read();
                     break;
                 }
-                string chk1=objReader["MenuId"].ToString();
+                string chk1=menuId();
                 chk1=chk1.PadRight(8,Convert.ToChar(" "));
-                if (objReader["MenuId"].ToString().Substring(3,2) !=strchk2) 
+                if (menuId().Substring(3,2) !=strchk2) 
                 {
                     strchk2 = chk1.Substring(3,2);
                     if (objReader["Url"]!=System.DBNull.Value)
@@ -77,14 +79,14 @@ public partial class MainForm : System.Web.UI.Page
                     }
                 }
                 menuitem3=new skmMenu.MenuItem();
-                while (chk1.Substring(3,2) == strchk2 && objReader["MenuId"].ToString().Substring(0,2) == strchk3)
+                while (chk1.Substring(3,2) == strchk2 && menuId().Substring(0,2) == strchk3)
                 {
-                    if (objReader["MenuId"].ToString().Length<=5)
+                    if (menuId().Length<=5)
                     {
-                        objReader.Read();
+                        blneof=objReader.Read();
                         break;
                     }
-                    string chk2=objReader["MenuId"].ToString();
+                    string chk2=menuId();
                     chk2=chk2.PadRight(8,Convert.ToChar(" "));
                     chk2.Substring(6,2);
                     //Check if Current MenuId has Url or not
@@ -97,11 +99,11 @@ public partial class MainForm : System.Web.UI.Page
                     {
                         menuitem3.Text=objReader["Name"].ToString();
                     }
-                    objReader.Read();
+                    blneof=objReader.Read();
                     menuitem2.SubItems.Add(menuitem3);
                     menuitem3=new skmMenu.MenuItem();
                 }
-                string chk3=objReader["MenuId"].ToString();
+                string chk3=menuId();
                 chk3=chk3.PadRight(8,Convert.ToChar(" "));
                 if(chk3.Substring(3,2) !=strchk2)
                 {
@@ -110,7 +112,7 @@ public partial class MainForm : System.Web.UI.Page
                 }
             }
             //Condition is 2 lines ahead of Read statement to check if user had reached to end of recordset
-            if(objReader["MenuId"].ToString().Substring(0,2) != strchk3 )
+            if(menuId().Substring(0,2) != strchk3 )
             {
                 Menu1.Items.Add(menuitem);
                 menuitem=new skmMenu.MenuItem();

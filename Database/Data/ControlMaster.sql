@@ -673,3 +673,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 188, first half: Manual Purchase Entry (Transactions; its list page, which would open it with the period as
 -- ?FromDate=…&ToDate=…, stands in no part).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3960.000, 'Manual Purchase Entry', 0, 'ManualPurchaseEntry.aspx?id=', '45.3960.00', '0,171,169', 45, 'Manual Purchase Entry', 'A distributor''s purchase of an item from a supplier, entered by hand', '')
+-- Part 188, first half: Main Form (Administration), the menu tree of CONTROLMASTER's rows drawn with skmMenu.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3961.000, 'Main Form', 0, 'MainForm.aspx', '60.3961.00', '122,122,122', 60, 'Main Form', 'The menu of every screen as a tree', '')

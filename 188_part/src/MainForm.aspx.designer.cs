@@ -1,0 +1,4 @@
+public partial class MainForm
+{
+    protected skmMenu.Menu Menu1;
+}

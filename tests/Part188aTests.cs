@@ -1,0 +1,135 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 188, first half: Client Details (the popup of 005's Client Master) and Order Received (the popup of 035's
+// Order Master). No page in the build makes clients' areas, distributors or items, so the test writes its own.
+public class Part188aTests
+{
+    const string Admin = "000000000000001";
+
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString();
+
+    static async Task<Browser> Screen(string group, string id, string url)
+    {
+        var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-" + group);
+        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
+        await browser.Open(url);
+        return browser;
+    }
+
+    // Client Master finds the client; its link opens Client Details, which loads the client and saves the new name.
+    static async Task<Browser> ClientDetailsOf(string id, string name)
+    {
+        var browser = await Screen("10.000", "1055.000", "ClientMaster.aspx");
+        var page = await browser.Post("btnGo", ("txtName", name));
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + name).Groups[1].Value;
+        Assert.Contains("ClientDetails.aspx?id=" + id, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
+        await browser.Open("ClientDetails.aspx?id=" + id);
+        return browser;
+    }
+
+    [Fact]
+    public async Task ClientDetailsUpdatesTheClient()
+    {
+        string id = NewId(), area = NewId().PadLeft(15, '0'), tag = "188C" + id;
+        Sql("INSERT INTO ClientMaster (ClientId, Client, ClientAlias, InsertedDate) VALUES (@p0, @p1, @p1, '2026-01-31')", int.Parse(id), tag + " Old");
+        Sql("INSERT INTO ClientAreaMapping (ClientId, AreaId) VALUES (@p0, @p1)", int.Parse(id), area);
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AREA', @p1)", area, tag + " Area");
+        using var browser = await ClientDetailsOf(id, tag + " Old");
+        Assert.Contains("value=\"" + tag + " Area\"", browser.Html);
+        await browser.Post("btnUpdate", ("txtClientName", tag + " New"), ("txtClientAlias", tag + " NewAlias"));
+        Assert.Equal(tag + " NewAlias", Sql("SELECT ClientAlias FROM ClientMaster WHERE Client = @p0", tag + " New"));
+    }
+
+    [Fact]
+    public async Task ClientDetailsRefusesAnEmptyName()
+    {
+        string id = NewId(), area = NewId().PadLeft(15, '0'), tag = "188E" + id;
+        Sql("INSERT INTO ClientMaster (ClientId, Client, ClientAlias, InsertedDate) VALUES (@p0, @p1, @p1, '2026-01-31')", int.Parse(id), tag);
+        Sql("INSERT INTO ClientAreaMapping (ClientId, AreaId) VALUES (@p0, @p1)", int.Parse(id), area);
+        using var browser = await ClientDetailsOf(id, tag);
+        Assert.Contains("Please enter client name", await browser.Post("btnUpdate", ("txtClientName", ""), ("txtClientAlias", tag + " X")));
+        Assert.Equal(tag, Sql("SELECT Client FROM ClientMaster WHERE ClientId = @p0", int.Parse(id)));
+    }
+
+    // Order Master's Add New opens Order Received: a distributor of admin's area, an item line added, then saved.
+    [Fact]
+    public async Task OrderReceivedSavesANewOrderWithItsLines()
+    {
+        string top = NewId().PadLeft(15, '0'), area = NewId().PadLeft(15, '0'), dealer = NewId().PadLeft(15, '0'), item = NewId().PadLeft(15, '0'), size = NewId().PadLeft(15, '0');
+        var tag = "188O" + dealer.Substring(9);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, top);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p2)", area, tag + " Area", top + "," + area);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dealer, tag + " Dealer", area);
+        Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Rum");
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'ITEMSIZE', '750ml')", size);
+        Sql("INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'ITEMSIZE', @p1)", item, size);
+
+        using var browser = await Screen("45.000", "1353.000", "OrderMaster.aspx");
+        Assert.Contains("OrderReceived.aspx?ORDERID=", await browser.Post("btnAddNew"));
+        var page = await browser.Open("OrderReceived.aspx?ORDERID=");
+        Assert.Contains("<option value=\"" + dealer + "\">" + tag + " Dealer</option>", page);
+        Assert.Contains("<option value=\"" + item + "\">" + tag + " Rum-750ml</option>", page);
+        page = await browser.Post("btnAdd", ("ddlDistributor", dealer), ("ddlItem", item), ("txtCases", "12"));
+        Assert.Contains(tag + " Rum-750ml", page);
+        await browser.Post("btnSave", ("ddlDistributor", dealer), ("ddlItem", item), ("txtContact", tag + " Contact"), ("txtRemarks", tag),
+            ("txtIndentDate", "03-May-2034"), ("txtDispatchDate", "10-May-2034"));
+        var order = (string)Sql("SELECT Id FROM OrderReceivedMaster WHERE DistributorId = @p0 AND Remarks = @p1 AND Contact = @p2", dealer, tag, tag + " Contact");
+        Assert.NotNull(order);
+        Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT Cases FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));
+    }
+
+    // Manual Purchase Entry from the menu, opened in its add mode with the period (as its list page opens it).
+    static async Task<(Browser, string, string, string)> ManualPurchase(string tag)
+    {
+        string dist = NewId().PadLeft(15, '0'), user = NewId().PadLeft(15, '0'), supplier = NewId().PadLeft(15, '0'), item = NewId().PadLeft(15, '0');
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 3, 1)", dist, tag + " Dist");
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 4, 1)", user, tag + " Supplier");
+        Sql("INSERT INTO SupplierMaster (Id, UserId) VALUES (@p0, @p1)", supplier, user);
+        Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Gin");
+        var browser = await Screen("45.000", "3960.000", "ManualPurchaseEntry.aspx?id=");
+        var page = await browser.Open("ManualPurchaseEntry.aspx?id=&FromDate=01-Apr-2034&ToDate=31-Mar-2035");
+        Assert.Contains("<option value=\"" + dist + "\">" + tag + " Dist</option>", page);
+        Assert.Contains("<option value=\"" + item + "\">" + tag + " Gin</option>", page);
+        Assert.Contains(">" + tag + " Supplier</option>", page);
+        return (browser, dist, supplier, item);
+    }
+
+    [Fact]
+    public async Task ManualPurchaseEntrySavesThePurchase()
+    {
+        var tag = "188M" + NewId();
+        var (browser, dist, supplier, item) = await ManualPurchase(tag);
+        using var _ = browser;
+        await browser.Post("btnUpdate", ("ddlDistributor", dist), ("ddlSupplier", supplier), ("ddlItem", item), ("txtVoucherNo", tag),
+            ("txtVoucherDate", "05-May-2034"), ("txtPurchaseQty", "40"), ("txtFreeQty", "4"), ("txtBillNo", tag + "B"), ("txtBillDate", "04-May-2034"),
+            ("txtPrToStock", "150"), ("txtExpiryDate", "05-May-2036"));
+        Assert.Equal(40m, Convert.ToDecimal(Sql("SELECT PurchaseQuantity FROM ManualPurchaseEntry WHERE VoucherNumber = @p0 AND DistributorId = @p1 AND ItemId = @p2 AND FreeQuantity = 4", tag, dist, item)));
+    }
+
+    [Fact]
+    public async Task ManualPurchaseEntryRefusesMoreFreeThanPurchased()
+    {
+        var tag = "188F" + NewId();
+        var (browser, dist, supplier, item) = await ManualPurchase(tag);
+        using var _ = browser;
+        var page = await browser.Post("btnUpdate", ("ddlDistributor", dist), ("ddlSupplier", supplier), ("ddlItem", item), ("txtVoucherNo", tag),
+            ("txtVoucherDate", "05-May-2034"), ("txtPurchaseQty", "4"), ("txtFreeQty", "40"), ("txtBillDate", "04-May-2034"), ("txtExpiryDate", "05-May-2036"));
+        Assert.Contains("Free Quantity cannot be greater than Purchase Quantity", page);
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualPurchaseEntry WHERE VoucherNumber = @p0", tag)));
+    }
+
+    // Main Form draws CONTROLMASTER's rows as a tree of headings and links; the last heading (Administration, its own) too.
+    [Fact]
+    public async Task MainFormShowsTheMenuTree()
+    {
+        using var browser = await Screen("60.000", "3961.000", "MainForm.aspx");
+        Assert.Contains("<a href=\"MainForm.aspx\">Main Form</a>", browser.Html);
+        Assert.Contains("<li>Administration<ul>", browser.Html);
+    }
+}

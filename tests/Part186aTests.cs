@@ -87,7 +87,8 @@ public class Part186aTests
         }
     }
     // Offline Entry: a distributor and month chosen, the page makes its Excel sheet (the distributor's outlets, each with
-    // the brands and sizes of its area) and hands it out; Create with no month is refused.
+    // the brands and sizes of its area) and hands it out; the sheet filled in and imported saves the sales it holds;
+    // Create with no month is refused.
     [Fact]
     public async Task OfflineEntryMakesTheDistributorsSheetForTheMonth()
     {
@@ -107,9 +108,17 @@ public class Part186aTests
             var year = DateTime.Today.Month >= 4 ? DateTime.Today.Year : DateTime.Today.Year - 1;
             Assert.Contains("Please select Month and Year.", await browser.Post("btnCreateExcel", ("rblSelection", "0"), ("ddlDistUser", dist)));
             Assert.Contains("Excel Sheet created Succesfully.", await browser.Post("btnCreateExcel", ("rblSelection", "0"), ("ddlDistUser", dist), ("ddlMonth", "4"), ("ddlYear", year.ToString())));
-            var sheet = Browser.FileText(await browser.PostForFile("btnDownload", ("rblSelection", "0"), ("ddlDistUser", dist), ("ddlMonth", "4"), ("ddlYear", year.ToString())));
+            var file = await browser.PostForFile("btnDownload", ("rblSelection", "0"), ("ddlDistUser", dist), ("ddlMonth", "4"), ("ddlYear", year.ToString()));
+            var sheet = Browser.FileText(file);
             Assert.Contains(name, sheet);
             Assert.Contains("186 Outlet,186 Area,L1,42", sheet);
+            // The outlet's brand row (its sheet OffLine1, row 5): 2 cases and 5 bottles of 750ML (12 a case) are 29 bottles.
+            var filled = Part100aTests.Fill(file, "sheet2.xml", ("D5", "2"), ("E5", "5"));
+            var page = await browser.PostFilesCheckedRadios("btnImportExcel", ("FileUpload1", "offline.xls", filled));
+            Assert.Contains("Excel Sheet Imported Succesfully.", page);
+            // Saved for the period's last day (the sheet's Period, C2 of OffLine), as a manual entry and as a sale.
+            Assert.Equal("29 " + year + "-04-30 0", Run("SELECT CAST(SaleQuantity AS varchar) + ' ' + CONVERT(varchar(10), VoucherDate, 120) + ' ' + CAST(IsDelete AS varchar) FROM ManualSalesEntry WHERE DistributorId = @D AND CustomerId = @C AND ItemId = @I", ("@D", dist), ("@C", outlet), ("@I", item)));
+            Assert.Equal(29, Convert.ToInt32(Run("SELECT SaleQuantity FROM Sales WHERE DistributorId = @D AND CustomerId = @C AND ItemId = @I", ("@D", dist), ("@C", outlet), ("@I", item))));
         }
         finally
         {

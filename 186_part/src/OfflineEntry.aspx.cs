@@ -142,7 +142,7 @@ public partial class OfflineEntry : System.Web.UI.Page
         try
         {
             string periodText = "";
-            Query = "SELECT FileTypeMaster.Name FROM FileTypeMaster,DistributorFileTypeSettings WHERE FileTypeMaster.ID = DistributorFileTypeSettings.Period AND DistributorId = '" + ddlDistUser.SelectedValue.Replace("'", "''") + "'";
+            Query = "SELECT FileTypeMaster.Name FROM FileTypeMaster,DistributorFileTypeSettings WHERE FileTypeMaster.ID = DistributorFileTypeSettings.Period AND DistributorFileTypeSettings.DistributorId = '" + ddlDistUser.SelectedValue.Replace("'", "''") + "'";
             string Period = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], Query);
             if (Period == "Monthly")
             {

@@ -174,5 +174,16 @@ public class Browser : IDisposable
         return browser;
     }
 
+    // The admin's browser on a screen opened as a user does: the menu group's button, then the tile, which must lead to
+    // the page's address.
+    public static async Task<Browser> AdminOnScreen(string group, string tile, string url)
+    {
+        var browser = await AdminOnMenu();
+        await browser.Post("MenuBtn-" + group);
+        Xunit.Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + tile));
+        await browser.Open(url);
+        return browser;
+    }
+
     public void Dispose() => http.Dispose();
 }

@@ -29,14 +29,7 @@ public class Part005Tests
     static string Tag() => Random.Shared.Next(1000000, int.MaxValue).ToString();
 
     // Logs in as admin and opens a screen from its group's tile on the menu.
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     [Fact]
     public async Task AreaLevelDetailsAddsTheLevel()

@@ -30,14 +30,7 @@ public class Part007Tests
     // Ids as the program makes them (15 digits, a number that fits an int: pages compute max(Id) + 1).
     static string NumericId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static async Task<Browser> OpenFromMenu(string group, string tile, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + tile));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> OpenFromMenu(string group, string tile, string url) => Browser.AdminOnScreen(group, tile, url);
 
     [Fact]
     public async Task AssetTypeClassificationSavesTheChosenPairWithTheClassificationsName()

@@ -29,14 +29,7 @@ public class Part020Tests
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     // Logged in, the group's tile, then the screen's tile, which sends the browser to the page.
-    static async Task<Browser> FromTheMenu(string group, string screen, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + screen));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> FromTheMenu(string group, string screen, string url) => Browser.AdminOnScreen(group, screen, url);
 
     // A salesman (type 1) under the administrator, in an area of its own.
     static string MakeSalesman(SqlConnection conn, string name)

@@ -18,14 +18,7 @@ public class Part026Tests
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     // Logs in as admin and opens a screen from its group's tile on the menu.
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     // A brand of two items: the distributor's brand share and the items' shares (summing to 100) are saved for the month.
     static async Task<(Browser, string, string, string, string)> Contribution()

@@ -27,14 +27,7 @@ public class Part046cTests
 
     static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
 
-    static async Task<Browser> OpenScreen(string group, string tile, string page)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
-        await browser.Open(page);
-        return browser;
-    }
+    static Task<Browser> OpenScreen(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
     // The name of the check box whose label starts with the text.
     static string BoxOf(string html, string label) =>

@@ -24,14 +24,7 @@ public class Part050Tests
         return Path.Combine(dir.FullName, "site");
     }
 
-    static async Task<Browser> OpenFromMenu(string group, string tile, string page)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + page + "')", await browser.Post("Btn-" + tile));
-        await browser.Open(page);
-        return browser;
-    }
+    static Task<Browser> OpenFromMenu(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
     [Fact]
     public async Task FavouriteSequenceSavesTheOrderOfTheList()

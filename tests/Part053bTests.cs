@@ -16,14 +16,7 @@ public class Part053bTests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     // A distributor allocated to the admin (fnGetDistributorOfUser), in an area of its own.
     static string Distributor(string name)

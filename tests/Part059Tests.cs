@@ -27,14 +27,7 @@ public class Part059Tests
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     // Logs in, opens the group's tile and the screen's tile, and opens the screen the tile names.
-    static async Task<Browser> Screen(string group, string tile, string page)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + page + "')", await browser.Post("Btn-" + tile));
-        await browser.Open(page);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
     // Stock norms by product ('P'): the items sold in the year before are listed; a checked item's norm is saved for
     // the month at every distributor, and the year's remaining months take it too.

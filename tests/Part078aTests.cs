@@ -17,14 +17,7 @@ public class Part078aTests
 
     static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     // A distributor in an area of the admin's (region @Region), with a sale of the item on the date.
     static void Distributor(string dist, string name, string area, string region, string item, decimal qty, decimal price, DateTime date)

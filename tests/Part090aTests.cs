@@ -18,14 +18,7 @@ public class Part090aTests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     // A distributor in an area of its own, of the group given, checked for its division, with an executive mapped to it.
     static string Distributor(string name, string group = null, string executive = Admin)

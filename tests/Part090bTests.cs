@@ -18,14 +18,7 @@ public class Part090bTests
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
     // Log in, Menu, the group's tile, the screen's tile, and the screen it leads to.
-    static async Task<Browser> Open(string group, string tile, string page)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
-        await browser.Open(page);
-        return browser;
-    }
+    static Task<Browser> Open(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
     // The site's folder (site/ beside tests/), where the password policy's file lives.
     static string SiteFolder()

@@ -16,14 +16,7 @@ public class Part100cTests
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     // Logs in as admin and opens a screen from its group's tile on the menu.
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     // The name a check box list posts for the item shown with this text (its value is the item's, as a browser posts it).
     static string Box(string page, string text) => Regex.Match(page, "name=\"([^\"]+)\"[^>]*/?>(?:</input>)?<label for=\"[^\"]+\">" + Regex.Escape(text) + "</label>").Groups[1].Value;

@@ -14,14 +14,7 @@ public class Part117Tests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     [Fact]
     public async Task OutletTypeFindsTheTypeAndOpensItForEditing()

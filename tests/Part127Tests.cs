@@ -14,14 +14,7 @@ public class Part127Tests
 
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static async Task<Browser> FromTheMenu(string group, string tile, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + tile));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> FromTheMenu(string group, string tile, string url) => Browser.AdminOnScreen(group, tile, url);
 
     [Fact]
     public async Task GroupFirmIsAddedThenRenamedWithItsCustomersThenDeleted()

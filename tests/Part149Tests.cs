@@ -15,14 +15,7 @@ public class Part149Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
 

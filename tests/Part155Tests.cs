@@ -12,14 +12,7 @@ public class Part155Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static async Task<Browser> OpenFromMenu(string group, string tile, string page)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
-        await browser.Open(page);
-        return browser;
-    }
+    static Task<Browser> OpenFromMenu(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
     [Fact]
     public async Task DailyStockAndSalesShowsTheChosenBrandsItemsDayByDayAndExportsThem()

@@ -21,14 +21,7 @@ public class Part168Tests
         return Path.Combine(dir.FullName, "site");
     }
 
-    static async Task<Browser> OnTile(string group, string tile, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + tile));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> OnTile(string group, string tile, string url) => Browser.AdminOnScreen(group, tile, url);
 
     [Fact]
     public async Task DefaultTrailShowsItsLabel()

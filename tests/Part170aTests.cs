@@ -13,14 +13,7 @@ public class Part170aTests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     // A distributor with a brand's item sold to an outlet on the dates given (quantity 5 each at 2.0).
     static (string Distributor, string Item) Sales(string tag, params string[] dates)

@@ -15,14 +15,7 @@ public class Part181Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static async Task<Browser> OnTile(string group, string tile, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains($"go('{url}')", await browser.Post("Btn-" + tile));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> OnTile(string group, string tile, string url) => Browser.AdminOnScreen(group, tile, url);
 
     [Fact]
     public async Task OrganizationLevelFindsTheDivisionsStaffOfTheLevelAndName()

@@ -11,14 +11,7 @@ public class Part186aTests
 
     static string Tag() => Random.Shared.Next(1000000, int.MaxValue).ToString();
 
-    static async Task<Browser> Screen(string group, string id, string url)
-    {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-" + group);
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-" + id));
-        await browser.Open(url);
-        return browser;
-    }
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
     // Live Sales Report: each distributor under the user's area, its bills and sales over the dates, and the export's file.
     [Fact]

@@ -53,11 +53,10 @@ start() {
   nohup dotnet site/.sqlserver/sqlserver.dll "$SQL_PORT" > "$RUN/sqlserver.log" 2>&1 & echo $! > "$RUN/sqlserver.pid"
   wait_port 127.0.0.1 "$SQL_PORT" 60
   # The SETTINGS rows that name a stand-in follow its port, as web.config's do (on a fresh database and an existing one).
-  printf "UPDATE Settings SET Name = 'http://127.0.0.1:%s' WHERE Id = '%s' AND Name LIKE 'http://127.0.0.1:%%'\n" \
-    "$SMILESERVICE_PORT" SmileServiceApiURL "$CLOUDCONVERTER_PORT" CloudConverterEndPoint |
-    isql -b -k "Driver=FreeTDS;Server=127.0.0.1;Port=$SQL_PORT;Database=SalesDB;UID=sa;PWD=sa;TDS_Version=7.3;" > /dev/null
-  printf "UPDATE Settings SET Name = '%s' WHERE Id = 'SMTPPORTNO' AND EXISTS (SELECT 1 FROM Settings WHERE Id = 'SMTPSERVER' AND Name = '127.0.0.1')\n" "$SMTP_PORT" |
-    isql -b -k "Driver=FreeTDS;Server=127.0.0.1;Port=$SQL_PORT;Database=SalesDB;UID=sa;PWD=sa;TDS_Version=7.3;" > /dev/null
+  { printf "UPDATE Settings SET Name = 'http://127.0.0.1:%s' WHERE Id = '%s' AND Name LIKE 'http://127.0.0.1:%%'\n" \
+      "$SMILESERVICE_PORT" SmileServiceApiURL "$CLOUDCONVERTER_PORT" CloudConverterEndPoint
+    printf "UPDATE Settings SET Name = '%s' WHERE Id = 'SMTPPORTNO' AND EXISTS (SELECT 1 FROM Settings WHERE Id = 'SMTPSERVER' AND Name = '127.0.0.1')\n" "$SMTP_PORT"
+  } | isql -b -k "Driver=FreeTDS;Server=127.0.0.1;Port=$SQL_PORT;Database=SalesDB;UID=sa;PWD=sa;TDS_Version=7.3;" > /dev/null
   export LD_LIBRARY_PATH="$ROOT/site/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"  # Mono finds libkernel32.so there (bin/ is shadow-copied)
   sed -i "s#127.0.0.1:8095/#127.0.0.1:$PROCLAIMZ_PORT/#" site/web.config
   serve proclaimz "$PROCLAIMZ_PORT"

@@ -605,12 +605,14 @@ class Tr
         var names = ins.Columns.Count > 0 ? ins.Columns.Select(c => c.MultiPartIdentifier.Identifiers[^1].Value).ToList() : info.Where(c => c.Type != "INTEGER" || !S.IsIdentity(tb, c.Name)).Select(c => c.Name).ToList();
         // Not as SQL Server: a positional VALUES list shorter than the table fills its leading columns (the rest take their
         // defaults), as the code writes Settings both as (Id, Name) and with its SettingType and Remark.
-        if (ins.Columns.Count == 0 && ins.InsertSource is ValuesInsertSource { IsDefaultValues: false } vs && vs.RowValues.Count > 0 && vs.RowValues[0].ColumnValues.Count < names.Count)
-            names = names.Take(vs.RowValues[0].ColumnValues.Count).ToList();
         // Nor this: a positional VALUES list with a value for every column gives the identity's too (as if IDENTITY_INSERT were
         // on), as 186's OfflineEntry gives ManualSalesEntry its Id.
-        else if (ins.Columns.Count == 0 && ins.InsertSource is ValuesInsertSource { IsDefaultValues: false } va && va.RowValues.Count > 0 && va.RowValues[0].ColumnValues.Count == info.Count)
-            names = info.Select(c => c.Name).ToList();
+        if (ins.Columns.Count == 0 && ins.InsertSource is ValuesInsertSource { IsDefaultValues: false } vs && vs.RowValues.Count > 0)
+        {
+            int given = vs.RowValues[0].ColumnValues.Count;
+            if (given < names.Count) names = names.Take(given).ToList();
+            else if (given == info.Count) names = info.Select(c => c.Name).ToList();
+        }
         var colTypes = names.Select(n => info.FirstOrDefault(c => Eq(c.Name, n))?.Type ?? throw new SqlErr(207, $"Invalid column name '{n}'.")).ToList();
         var sb = new StringBuilder("INSERT INTO " + Q(table) + " (" + string.Join(", ", names.Select(Q)) + ") ");
         scopes.Add(new());

@@ -12,13 +12,11 @@ public class Part187Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static async Task<Browser> OpenFromMenu(string tile, string page)
+    // The Target Vs Achievement page names its state level by SeqNo 2: the shipped levels are put back first.
+    static Task<Browser> OpenFromMenu(string tile, string page)
     {
-        var browser = await Browser.AdminOnMenu();
-        await browser.Post("MenuBtn-35.000");
-        Assert.Contains($"go('{page}')", await browser.Post("Btn-" + tile));
-        await browser.Open(page);
-        return browser;
+        AreaLevels.Restore();
+        return Browser.AdminOnScreen("35.000", tile, page);
     }
 
     // A salesman under the admin, an outlet of his (allotted to him in CustomerDivisionSalesman, of the distributor

@@ -151,3 +151,6 @@ INSERT INTO Settings (Id, Name) VALUES ('RetailMargin', '100*10')
 INSERT INTO Settings (Id, Name) VALUES ('MovedBlankFiles', 'MovedBlankFiles')
 INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedDiffPath', 'PeriodRejectedDiff')
 INSERT INTO Settings (Id, Name) VALUES ('WholeFileBackupPath', 'WholeFileBackup')
+-- The report controls that a target's figures can be shown by (ReportControlMaster ControlIds, quoted): 191's
+-- ImportTargetMasterCSV checks an imported target's OutputColumns against them, Target Details lists them.
+INSERT INTO Settings (Id, Name) VALUES ('TargetOutputColumns', '''DISTRIBUTOR'',''PARTY'',''ITEM''')

@@ -19,5 +19,7 @@ CREATE TABLE DistributorFileTypeSettings (
     Brand bit NULL,
     Chalan bit NULL,
     ChalanDate bit NULL,
-    Price bit NULL
+    Price bit NULL,
+    -- The order of its files (192's Distributor Settings Master lists it).
+    FileSequence int NULL
 )

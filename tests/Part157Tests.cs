@@ -199,4 +199,28 @@ public class Part157Tests
         Assert.Contains("<span id=\"lblErrorMsg\">Invalid Credential</span>", browser.Html);
         Assert.DoesNotContain("Wizard1", browser.Html);
     }
+
+    // A favourite dashboard (a sales analysis of a distributor's items) with its tile (CONTROLMASTER row, MenuId
+    // '05.<favourite id>.00'), as AddFavouriteReport saves them: the popup, opened from the menu with the tile's id as
+    // ReportId, runs it and shows its table.
+    [Fact]
+    public async Task DisplayDashboardPopupRunsTheFavouriteDashboard()
+    {
+        string tag = Tag(), dist = Tag().PadLeft(15, '0'), item = Tag().PadLeft(15, '0'), fav = Tag().PadLeft(15, '0');
+        int tile = Random.Shared.Next(100000, 99999999);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@D, @N, 1);" +
+            "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@D, '157', '000000000000001');" +
+            "INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@I, @IN, 1);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@D, 'V157', '2024-05-02', @I, 3, 0), (@D, 'V157', '2024-06-09', @I, 4, 0)",
+            ("@D", dist), ("@N", "157 Dist " + tag), ("@I", item), ("@IN", "157 Item " + tag));
+        Run("INSERT INTO FavouriteReport (Id, ReportTitle, Criteria, IsCompanyDashboard) VALUES (@F, @T, @C, 0);" +
+            "INSERT INTO FavouriteReportUsers (FavouriteId, UserId, IsDashBoard) VALUES (@F, '000000000000001', 1);" +
+            "INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Alias) VALUES (@C2, @T, 0, 'NewWelcomeFavourite.aspx', @M, '0,120,215', @T);" +
+            "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@C2, '000000000000001', 0)",
+            ("@F", fav), ("@T", "157 Dashboard " + tag), ("@C", "ROW:ITEM COL: WHERE:Sales.DistributorId=\"" + dist + "\" ORDER:0 DATA:SALE"),
+            ("@C2", tile), ("@M", "05." + (long.Parse(fav) % 100).ToString("00") + ".00"));
+        using var browser = await Screen("40.000", "4000.000", "DisplayDashBoardPopup.aspx?ReportId=");
+        var page = await browser.Open("DisplayDashBoardPopup.aspx?ReportId=" + tile);
+        Assert.Matches("157 Item " + tag + "\\s*</td><td[^>]*>\\s*7(\\.0+)?\\s*</td>", page);
+    }
 }

@@ -717,3 +717,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3960.000, 'Manual Purchase Entry', 0, 'ManualPurchaseEntry.aspx?id=', '45.3960.00', '0,171,169', 45, 'Manual Purchase Entry', 'A distributor''s purchase of an item from a supplier, entered by hand', '')
 -- Part 188, first half: Main Form (Administration), the menu tree of CONTROLMASTER's rows drawn with skmMenu.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3961.000, 'Main Form', 0, 'MainForm.aspx', '60.3961.00', '122,122,122', 60, 'Main Form', 'The menu of every screen as a tree', '')
+-- Part 157's Display Dashboard Popup (Dashboards, 4000): a favourite dashboard run as its table; no page in any part opens
+-- it, so the menu does, with ?ReportId= the favourite's tile (its CONTROLMASTER Id without ".000", MenuId '05.<id>.00').
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4000.000, 'Display Dashboard Popup', 0, 'DisplayDashBoardPopup.aspx?ReportId=', '40.4000.00', '218,83,44', 40, 'Dashboard Popup', 'A favourite dashboard''s table, by its tile''s id', '')

@@ -720,3 +720,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 157's Display Dashboard Popup (Dashboards, 4000): a favourite dashboard run as its table; no page in any part opens
 -- it, so the menu does, with ?ReportId= the favourite's tile (its CONTROLMASTER Id without ".000", MenuId '05.<id>.00').
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4000.000, 'Display Dashboard Popup', 0, 'DisplayDashBoardPopup.aspx?ReportId=', '40.4000.00', '218,83,44', 40, 'Dashboard Popup', 'A favourite dashboard''s table, by its tile''s id', '')
+-- Part 170: SNOP Report (Reports, 4005): each revision of a month's sales and operations plan against the month's sales,
+-- by state (prSNOP).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4005.000, 'SNOP Report', 0, 'SNOPReport.aspx', '35.4005.00', '227,162,26', 35, 'SNOP Report', 'The month''s plan revisions against its sales, by state and brand or item', '')

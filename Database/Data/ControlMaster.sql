@@ -717,3 +717,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3960.000, 'Manual Purchase Entry', 0, 'ManualPurchaseEntry.aspx?id=', '45.3960.00', '0,171,169', 45, 'Manual Purchase Entry', 'A distributor''s purchase of an item from a supplier, entered by hand', '')
 -- Part 188, first half: Main Form (Administration), the menu tree of CONTROLMASTER's rows drawn with skmMenu.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3961.000, 'Main Form', 0, 'MainForm.aspx', '60.3961.00', '122,122,122', 60, 'Main Form', 'The menu of every screen as a tree', '')
+-- Part 170: Target Vs Achievement (Reports, 4010), customers', distributors' or salesmen's targets against their sales,
+-- rows and columns as chosen (prTargetVsAchievement), shown in 029's report viewer.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4010.000, 'Target Vs Achievement', 0, 'TargetVsAchievement.aspx', '35.4010.00', '227,162,26', 35, 'Target Vs Achievement', 'Targets of customers, distributors or salesmen against their sales, in the rows and columns chosen', '')

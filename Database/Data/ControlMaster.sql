@@ -729,3 +729,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 170: SNOP Report (Reports, 4005): each revision of a month's sales and operations plan against the month's sales,
 -- by state (prSNOP).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4005.000, 'SNOP Report', 0, 'SNOPReport.aspx', '35.4005.00', '227,162,26', 35, 'SNOP Report', 'The month''s plan revisions against its sales, by state and brand or item', '')
+-- Part 170: Target Vs Achievement (Reports, 4010), customers', distributors' or salesmen's targets against their sales,
+-- rows and columns as chosen (prTargetVsAchievement), shown in 029's report viewer.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4010.000, 'Target Vs Achievement', 0, 'TargetVsAchievement.aspx', '35.4010.00', '227,162,26', 35, 'Target Vs Achievement', 'Targets of customers, distributors or salesmen against their sales, in the rows and columns chosen', '')

@@ -151,3 +151,5 @@ INSERT INTO Settings (Id, Name) VALUES ('RetailMargin', '100*10')
 INSERT INTO Settings (Id, Name) VALUES ('MovedBlankFiles', 'MovedBlankFiles')
 INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedDiffPath', 'PeriodRejectedDiff')
 INSERT INTO Settings (Id, Name) VALUES ('WholeFileBackupPath', 'WholeFileBackup')
+-- 170's TSM Survey Entry: how many promotions a brand or competition category can be found running at an outlet.
+INSERT INTO Settings (Id, Name) VALUES ('PROMOTION', '2')

@@ -8,5 +8,7 @@ CREATE TABLE TSMSurvey (
     EditDate datetime NULL,
     CreatedDate datetime NULL,
     SKUBilledCount int NULL,
-    IsEdited bit NULL
+    IsEdited bit NULL,
+    -- 170's TSM Survey Entry sets it once the survey's competition grid is saved (the survey is complete).
+    CompleteSurvey bit NULL
 )

@@ -732,3 +732,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 170: Target Vs Achievement (Reports, 4010), customers', distributors' or salesmen's targets against their sales,
 -- rows and columns as chosen (prTargetVsAchievement), shown in 029's report viewer.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4010.000, 'Target Vs Achievement', 0, 'TargetVsAchievement.aspx', '35.4010.00', '227,162,26', 35, 'Target Vs Achievement', 'Targets of customers, distributors or salesmen against their sales, in the rows and columns chosen', '')
+-- Part 170's TSM Survey Entry (Transactions, 4020): a TSM's outlet visit, its answers brand by brand and its competition grid.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4020.000, 'TSM Survey Entry', 0, 'TSMSurveyEntry.aspx', '45.4020.00', '0,153,188', 45, 'TSM Survey Entry', 'A TSM''s outlet visit: the survey of each brand and of the competition', '')

@@ -154,3 +154,5 @@ INSERT INTO Settings (Id, Name) VALUES ('WholeFileBackupPath', 'WholeFileBackup'
 -- The report controls that a target's figures can be shown by (ReportControlMaster ControlIds, quoted): 191's
 -- ImportTargetMasterCSV checks an imported target's OutputColumns against them, Target Details lists them.
 INSERT INTO Settings (Id, Name) VALUES ('TargetOutputColumns', '''DISTRIBUTOR'',''PARTY'',''ITEM''')
+-- 170's TSM Survey Entry: how many promotions a brand or competition category can be found running at an outlet.
+INSERT INTO Settings (Id, Name) VALUES ('PROMOTION', '2')

@@ -1,11 +1,12 @@
 -- Paths are relative to the site folder (site/), where the start command runs the web server; REPORTPATH,
 -- EXCELPATH and SAPLMAILERPATH end with a separator because file names are appended to them;
--- log files go to IMPORTPATH\Log\.
+-- log files go to IMPORTPATH\Log\. REPORTPATH ends with this machine's separator (174's ReportIssue attaches the file it
+-- saves there by that name, and Mono's File.Exists does not map '\').
 INSERT INTO Settings (Id, Name) VALUES ('COMPANYNAME', 'Sales and Distribution')
 INSERT INTO Settings (Id, Name) VALUES ('ROWCOUNT', '20')
 INSERT INTO Settings (Id, Name) VALUES ('NEWPARTY', '000000000000000')
 INSERT INTO Settings (Id, Name) VALUES ('IMPORTPATH', 'Import')
-INSERT INTO Settings (Id, Name) VALUES ('REPORTPATH', 'Reports\')
+INSERT INTO Settings (Id, Name) VALUES ('REPORTPATH', 'Reports/')
 INSERT INTO Settings (Id, Name) VALUES ('EXCELPATH', 'Reports\')
 INSERT INTO Settings (Id, Name) VALUES ('DASHBOARDPATH', 'DASHBOARD/')
 INSERT INTO Settings (Id, Name) VALUES ('SAPLMAILERPATH', 'Mailer\')

@@ -74,6 +74,25 @@ public class Part168Tests
         Assert.DoesNotContain("not present", page);
     }
 
+    // The Receive view of a file the inspection tool left in the inspected folder (InspectedFilePath, site/Inspected): a CSV
+    // distributor's sales file, read through FileToDatatable's Jet text driver query (stubs/OleDbExcel's text driver).
+    [Fact]
+    public async Task DisplayDistributorFileShowsAReceivedFilesRows()
+    {
+        string dist = NewId(), erp = "E" + dist.Substring(8), file = "SND_" + erp + "_SALE.csv";
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode) VALUES (@p0, @p1, @p2); INSERT INTO DistributorFileTypeSettings (DistributorId, FileType) VALUES (@p0, 3)",
+            dist, "168 Dist " + erp, erp);
+        var inspected = Path.Combine(SiteFolder(), "Inspected");
+        Directory.CreateDirectory(inspected);
+        File.WriteAllLines(Path.Combine(inspected, file), new[] { "V1001,05/03/2024,VEN1,PRD1,12,1,CH1,31/12/2025,6,150.5", "V1002,06/03/2024,VEN1,PRD2,3,0,CH2,,12,99", ",,,,,,,,," });
+        using var browser = await OnTile("30.000", "3762.000", "DisplayDistributorFileNew.aspx?FileName=&FileFolder=Distributor&ErpCode=");
+        var page = (await browser.Open($"DisplayDistributorFileNew.aspx?FileName={file}&FileFolder=Receive&ErpCode={erp}")).Replace("\r", "").Replace("\n", "");
+        Assert.Contains(file + "</span>", page);
+        Assert.Matches(@"<td>V1001</td>\s*<td>2024-03-05</td>\s*<td>VEN1</td>\s*<td>PRD1</td>\s*<td>12</td>\s*<td>1</td>\s*<td>CH1</td>\s*<td>2025-12-31</td>\s*<td>6</td>\s*<td>150.5</td>", page);
+        Assert.Matches(@"<td>V1002</td>\s*<td>2024-03-06</td>\s*<td>VEN1</td>\s*<td>PRD2</td>\s*<td>3</td>\s*<td>0</td>\s*<td>CH2</td>\s*<td>&nbsp;</td>", page);
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(page, "<td>V100").Count);
+    }
+
     [Fact]
     public async Task PriceListLinkingMasterFindsTheLinksAndExportsThem()
     {

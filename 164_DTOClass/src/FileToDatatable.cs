@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
-using System.Data.OleDb;
+using OleDbExcel; // the OLE DB providers' stand-in (stubs/OleDbExcel, its text driver): Mono's System.Data.OleDb is not implemented
 
 /// <summary>
 /// Loads distributor upload files into DataTables through the Jet text driver. Each read depends on
@@ -148,7 +148,7 @@ public class FileToDatatable
             }
 
 
-            using (OleDbConnection oledbConnection = new System.Data.OleDb.OleDbConnection(connectionString))
+            using (OleDbConnection oledbConnection = new OleDbConnection(connectionString))
             {
 
                 if (oledbConnection.State == ConnectionState.Open)
@@ -233,7 +233,7 @@ public class FileToDatatable
             }
 
 
-            using (OleDbConnection oledbConnection = new System.Data.OleDb.OleDbConnection(connectionString))
+            using (OleDbConnection oledbConnection = new OleDbConnection(connectionString))
             {
 
                 if (oledbConnection.State == ConnectionState.Open)

@@ -4,7 +4,8 @@
 // workbook's sheets as tables ("Name$"), and the adapter fills a DataSet with `SELECT * FROM [Name$]` (or a command's
 // reader reads it, also `[Name$A:F]`, a range of whole columns), the first row as the column names (HDR=YES, or F1, F2 …
 // with HDR=NO) and every value as text (IMEX=1). The cells are read with EPPlus (.xlsx content, which
-// the Excel stand-in writes also into files named .xls).
+// the Excel stand-in writes also into files named .xls). With `Extended Properties` naming `Text`, the connection is Jet's
+// text driver instead: its Data Source is a folder, each file in it a table, read as JetText.cs says.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -23,19 +24,26 @@ namespace OleDbExcel
     {
         readonly string file;
         internal readonly bool Header;
+        internal readonly bool Text;  // Jet's text driver: file is the folder, each file in it a table
+        internal readonly string CharacterSet;
 
         public OleDbConnection(string connectionString)
         {
             var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
             file = Convert.ToString(builder["Data Source"]);
-            Header = !Regex.IsMatch(builder.ContainsKey("Extended Properties") ? Convert.ToString(builder["Extended Properties"]) : "", @"HDR\s*=\s*NO", RegexOptions.IgnoreCase);
+            string properties = builder.ContainsKey("Extended Properties") ? Convert.ToString(builder["Extended Properties"]) : "";
+            Header = !Regex.IsMatch(properties, @"HDR\s*=\s*NO", RegexOptions.IgnoreCase);
+            Text = Regex.IsMatch(properties, @"(^|;)\s*text\s*(;|$)", RegexOptions.IgnoreCase);
+            CharacterSet = Regex.Match(properties, @"CharacterSet\s*=\s*(\w+)", RegexOptions.IgnoreCase).Groups[1].Value;
         }
+
+        internal string Folder => file;
 
         public ConnectionState State { get; private set; } = ConnectionState.Closed;
 
         public void Open()
         {
-            if (!File.Exists(file)) throw new InvalidOperationException("The Microsoft Jet database engine could not find the object '" + file + "'.");
+            if (Text ? !Directory.Exists(file) : !File.Exists(file)) throw new InvalidOperationException("The Microsoft Jet database engine could not find the object '" + file + "'.");
             State = ConnectionState.Open;
         }
 
@@ -57,9 +65,25 @@ namespace OleDbExcel
         }
     }
 
-    public class OleDbDataAdapter
+    public class OleDbDataAdapter : IDisposable
     {
         readonly string query, connectionString;
+        readonly OleDbConnection connection;
+
+        public OleDbDataAdapter(string selectCommandText, OleDbConnection selectConnection)
+        {
+            query = selectCommandText;
+            connection = selectConnection;
+        }
+
+        // Fills the table with the query's rows through the adapter's connection (opened when it is closed).
+        public int Fill(DataTable dataTable)
+        {
+            if (connection.State != ConnectionState.Open) connection.Open();
+            return connection.Text ? JetText.Load(dataTable, query, connection) : Load(dataTable, query, connection);
+        }
+
+        public void Dispose() { }
 
         public OleDbDataAdapter(string selectCommandText, string selectConnectionString)
         {
@@ -71,9 +95,9 @@ namespace OleDbExcel
         public int Fill(DataSet dataSet)
         {
             var table = dataSet.Tables.Contains("Table") ? dataSet.Tables["Table"] : dataSet.Tables.Add("Table");
-            var conn = new OleDbConnection(connectionString);
-            conn.Open();
-            return Load(table, query, conn);
+            var conn = connection ?? new OleDbConnection(connectionString);
+            if (conn.State != ConnectionState.Open) conn.Open();
+            return conn.Text ? JetText.Load(table, query, conn) : Load(table, query, conn);
         }
 
         // The rows of `SELECT * FROM [Name$]`, or of a range of whole columns (`[Name$A:F]`, those columns only).

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 179: Customer Group and Firm Master Customer List (Masters, 3900, 3901), Scheme Deactivate (Transactions, 3903),
-// Sales Details Remarks Report and Invoice Details (Reports, 3904, 3905), Approval Import Blank Files (Imports, 3908). The data is the tests' own, named by a tag.
+// Sales Details Remarks Report and Invoice Details with its History (Reports, 3904, 3905), Approval Import Blank Files (Imports, 3908). The data is the tests' own, named by a tag.
 public class Part179Tests
 {
     const string Admin = "000000000000001";
@@ -121,6 +121,27 @@ public class Part179Tests
         Assert.Contains("Address : Main Road", page);
         Assert.Contains(tag + " Soap", page);
         Assert.Contains("Bill Amount :30", page);
+    }
+
+    // History lists the lines that a differential import took out of the invoice (UNLINKEDSALES_DEL_LOG, prInvoiceInquery
+    // mode 4), not another invoice's; an invoice with none says so.
+    [Fact]
+    public async Task InvoiceDetailsHistoryListsTheInvoicesLoggedLines()
+    {
+        string tag = Tag("179H"), dist = Distributor(tag + " Dealer"), cust = NewId();
+        Run("INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId, InsertDate) VALUES (@p0, @p1, @p2, @p3, '2041-01-01')", dist, "C" + tag, tag + " Shop", cust);
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, CustomerId, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p0, @p1, '2041-03-05', @p2, @p3, @p4, 1, 1), (@p0, @p5, '2041-03-05', @p2, @p3, @p4, 1, 1)",
+            dist, "INV" + tag, "C" + tag, cust, NewId(), "NEW" + tag);
+        Run("INSERT INTO UNLINKEDSALES_DEL_LOG (DistributorId, VoucherNumber, VoucherDate, CustomerCode, ItemCode, SaleQuantity, FreeQuantity, LogDate) VALUES (@p0, @p1, '2041-03-05', @p2, @p3, 7, 1, '2041-03-09 10:30:00'), (@p0, @p4, '2041-03-05', @p2, @p5, 3, 0, '2041-03-09 10:30:00')",
+            dist, "INV" + tag, "C" + tag, "I" + tag, "OTHER" + tag, "X" + tag);
+        using var browser = await Screen("35.000", "3905.000", "InvoiceDetails.aspx");
+        await browser.Open("InvoiceDetails.aspx?DistId=" + dist + "&Invoice=INV" + tag + "&InvoiceDate=2041-03-05");
+        var page = await browser.Post("btnHistory");
+        Assert.Matches("<td>I" + tag + "</td><td>7[.0]*</td><td>1[.0]*</td><td>2041-03-09 10:30:00</td>", page);
+        Assert.DoesNotContain("X" + tag, page);
+        Assert.DoesNotContain("Record not found", page);
+        await browser.Open("InvoiceDetails.aspx?DistId=" + dist + "&Invoice=NEW" + tag + "&InvoiceDate=2041-03-05");
+        Assert.Contains("Record not found", await browser.Post("btnHistory"));
     }
 
     // The party was linked after the invoice's date: the page says so.

@@ -1,7 +1,8 @@
 -- Invoice enquiry over the sales of the dealers allocated to the user or the users below it (fnGetDistributorOfUser).
 -- @Condition is a WHERE fragment starting with " and", on SALES, PITEM, CUSTOMERLINK and PCUSTOMER pc; the list
 -- (@Mode 0) gets it with its quotes doubled, as Invoice Enquiry's search sends it. @Mode 0: one row an invoice with
--- its party, lines, quantity and value; @Mode 1: the lines of the invoices (product, quantities, rate, value).
+-- its party, lines, quantity and value; @Mode 1: the lines of the invoices (product, quantities, rate, value);
+-- @Mode 4: the invoice's change history, the lines logged in UNLINKEDSALES_DEL_LOG (@Condition on that table alone).
 CREATE PROCEDURE prInvoiceInquery
     @UserId varchar(15),
     @Condition varchar(max) = NULL,
@@ -28,5 +29,11 @@ BEGIN
             + ' SALES.FreeQuantity AS [Free Quantity], SALES.PriceToStockiest AS Rate,'
             + ' CONVERT(decimal(18,2), SALES.SaleQuantity * SALES.PriceToStockiest) AS Value' + @From
             + ' ORDER BY PITEM.ItemAlias'
+    ELSE IF @Mode = '4'
+        SET @Sql = 'SELECT UNLINKEDSALES_DEL_LOG.CustomerCode AS [Customer Code], UNLINKEDSALES_DEL_LOG.ItemCode AS [Item Code],'
+            + ' UNLINKEDSALES_DEL_LOG.SaleQuantity AS Quantity, UNLINKEDSALES_DEL_LOG.FreeQuantity AS [Free Quantity],'
+            + ' CONVERT(varchar(19), UNLINKEDSALES_DEL_LOG.LogDate, 120) AS [Log Date] FROM UNLINKEDSALES_DEL_LOG'
+            + ' WHERE UNLINKEDSALES_DEL_LOG.DistributorId IN (SELECT DistributorId FROM fnGetDistributorOfUser(''' + REPLACE(@UserId, '''', '''''') + ''')) ' + @Condition
+            + ' ORDER BY UNLINKEDSALES_DEL_LOG.LogDate, UNLINKEDSALES_DEL_LOG.ItemCode'
     IF @Sql IS NOT NULL EXEC (@Sql)
 END

@@ -120,7 +120,7 @@ public class Part035Tests
         foreach (var o in new[] { o1, o2 })
         {
             Run("INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate, DispatchDate, Remarks, Contact) VALUES (@p0, @p1, '2034-05-03', '2034-05-10', @p2, @p3)", o, dealer, tag + " " + o, tag + " Contact");
-            Run("INSERT INTO OrderReceivedDetails (OrderId, ItemId, Cases, Date) VALUES (@p0, @p1, 10, '2034-05-03')", o, item);
+            Run("INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty, Date) VALUES (@p0, @p1, 10, '2034-05-03')", o, item);
         }
         Run("INSERT INTO OrderPlacedMaster (Id, OrderReceivedId, DistilleryId, Date, Remarks) VALUES (@p0, @p1, '1', '2034-05-04', '')", p1, o1);
         Run("INSERT INTO OrderPlacedDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 10)", p1, item);

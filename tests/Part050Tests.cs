@@ -149,7 +149,7 @@ public class Part050Tests
         Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Item");
         Sql("INSERT INTO DistributorItemLink (DistributorId, ItemId, DistilleryId) VALUES (@p0, @p1, @p2)", dist, item, distillery);
         Sql("INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate) VALUES (@p0, @p1, @p2)", order, dist, DateTime.Today);
-        Sql("INSERT INTO OrderReceivedDetails (OrderId, ItemId, Cases) VALUES (@p0, @p1, 100)", order, item);
+        Sql("INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 100)", order, item);
 
         using var browser = await OpenFromMenu("45.000", "1504.000", "GenerateOrderPlaced.aspx");
         Assert.Contains($"<option value=\"{distillery}\">{tag} Distillery</option>", browser.Html);

@@ -28,7 +28,7 @@ public class Part051Tests
         Run("INSERT INTO UserMaster (Id, Name) VALUES (@p0, @p1); INSERT INTO DistributorMaster (Id, UserId) VALUES (@p0, @p0);" +
             "INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p2);" +
             "INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate, Remarks) VALUES (@p0, @p0, @p3, 'P051');" +
-            "INSERT INTO OrderReceivedDetails (OrderId, ItemId, Cases, Date) VALUES (@p0, @p0, 7, @p3)",
+            "INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty, Date) VALUES (@p0, @p0, 7, @p3)",
             id, "P051 Dist " + id, "P051 Item " + id, DateTime.Today);
         using var browser = await OpenFromMenu("1510.000", "Report1.aspx?REPORT=RECV");
         Assert.Contains("P051 Dist " + id, browser.Html);

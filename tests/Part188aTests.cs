@@ -50,19 +50,25 @@ public class Part188aTests
         Assert.Equal(tag, Sql("SELECT Client FROM ClientMaster WHERE ClientId = @p0", int.Parse(id)));
     }
 
-    // Order Master's Add New opens Order Received: a distributor of admin's area, an item line added, then saved.
-    [Fact]
-    public async Task OrderReceivedSavesANewOrderWithItsLines()
+    // A distributor of admin's area and a 750ml item, for Order Received's lists.
+    static (string Dealer, string Item, string Tag) OrderData(string prefix)
     {
         string top = NewId().PadLeft(15, '0'), area = NewId().PadLeft(15, '0'), dealer = NewId().PadLeft(15, '0'), item = NewId().PadLeft(15, '0'), size = NewId().PadLeft(15, '0');
-        var tag = "188O" + dealer.Substring(9);
+        var tag = prefix + dealer.Substring(9);
         Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, top);
         Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p2)", area, tag + " Area", top + "," + area);
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dealer, tag + " Dealer", area);
         Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Rum");
         Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'ITEMSIZE', '750ml')", size);
         Sql("INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'ITEMSIZE', @p1)", item, size);
+        return (dealer, item, tag);
+    }
 
+    // Order Master's Add New opens Order Received: a distributor of admin's area, an item line added, then saved.
+    [Fact]
+    public async Task OrderReceivedSavesANewOrderWithItsLines()
+    {
+        var (dealer, item, tag) = OrderData("188O");
         using var browser = await Screen("45.000", "1353.000", "OrderMaster.aspx");
         Assert.Contains("OrderReceived.aspx?ORDERID=", await browser.Post("btnAddNew"));
         var page = await browser.Open("OrderReceived.aspx?ORDERID=");
@@ -74,7 +80,25 @@ public class Part188aTests
             ("txtIndentDate", "03-May-2034"), ("txtDispatchDate", "10-May-2034"));
         var order = (string)Sql("SELECT Id FROM OrderReceivedMaster WHERE DistributorId = @p0 AND Remarks = @p1 AND Contact = @p2", dealer, tag, tag + " Contact");
         Assert.NotNull(order);
-        Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT Cases FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));
+        Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT Qty FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));
+    }
+
+    // An order's link in Order Master opens it in Order Received with its lines and their quantities.
+    [Fact]
+    public async Task OrderReceivedShowsAnOrdersLinesFromOrderMaster()
+    {
+        var (dealer, item, tag) = OrderData("188R");
+        string order = NewId().PadLeft(15, '0');
+        Sql("INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate, DispatchDate, Remarks, Contact) VALUES (@p0, @p1, '2034-05-03', '2034-05-10', @p2, @p3)", order, dealer, tag, tag + " Contact");
+        Sql("INSERT INTO OrderReceivedDetails VALUES (@p0, @p1, 17, '2034-05-08')", order, item);
+        using var browser = await Screen("45.000", "1353.000", "OrderMaster.aspx");
+        var page = await browser.Post("btnSearch", ("ddlDistributor", dealer), ("ddlOption", "0"));
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + order).Groups[1].Value;
+        Assert.Contains("OrderReceived.aspx?ORDERID=" + order, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("ddlDistributor", dealer)));
+        page = await browser.Open("OrderReceived.aspx?ORDERID=" + order);
+        Assert.Contains("value=\"" + tag + " Contact\"", page);
+        Assert.Matches("<td>" + tag + " Rum</td><td>17[.0]*</td>", page);
+        Assert.Contains("value=\"08 May 2034\"", page);
     }
 
     // Manual Purchase Entry from the menu, opened in its add mode with the period (as its list page opens it).

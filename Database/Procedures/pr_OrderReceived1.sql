@@ -11,7 +11,7 @@ BEGIN
     SET @DistributorId = ISNULL(@DistributorId, '')
 
     SELECT u.Name AS DISTRIBUTOR, m.Id AS [ORDER NO], CONVERT(varchar(11), m.IndentDate, 106) AS [INDENT DATE],
-           CONVERT(varchar(11), m.DispatchDate, 106) AS [DISPATCH DATE], i.Name AS ITEM, d.Cases AS CASES, m.Remarks AS REMARKS
+           CONVERT(varchar(11), m.DispatchDate, 106) AS [DISPATCH DATE], i.Name AS ITEM, d.Qty AS CASES, m.Remarks AS REMARKS
     FROM OrderReceivedMaster m
     INNER JOIN OrderReceivedDetails d ON d.OrderId = m.Id
     LEFT JOIN ItemMaster i ON i.Id = d.ItemId

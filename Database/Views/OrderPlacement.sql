@@ -1,6 +1,6 @@
 -- Each line of a received order (rid: the order) with the cases received and those placed on distilleries so far.
 CREATE VIEW OrderPlacement AS
-SELECT d.OrderId AS rid, d.ItemId AS itemid, i.Name AS itemname, d.Cases AS recv,
+SELECT d.OrderId AS rid, d.ItemId AS itemid, i.Name AS itemname, d.Qty AS recv,
        ISNULL((SELECT SUM(pd.Qty) FROM OrderPlacedMaster pm INNER JOIN OrderPlacedDetails pd ON pd.OrderId = pm.Id
                WHERE pm.OrderReceivedId = d.OrderId AND pd.ItemId = d.ItemId), 0) AS placed
 FROM OrderReceivedDetails d

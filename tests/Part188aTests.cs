@@ -101,7 +101,7 @@ public class Part188aTests
         Assert.Contains("value=\"08 May 2034\"", page);
     }
 
-    // Manual Purchase Entry from the menu, opened in its add mode with the period (as its list page opens it).
+    // Manual Purchase Entry from the menu, opened in its add mode with the period that its menu row gives.
     static async Task<(Browser, string, string, string)> ManualPurchase(string tag)
     {
         string dist = NewId().PadLeft(15, '0'), user = NewId().PadLeft(15, '0'), supplier = NewId().PadLeft(15, '0'), item = NewId().PadLeft(15, '0');
@@ -109,8 +109,8 @@ public class Part188aTests
         Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 4, 1)", user, tag + " Supplier");
         Sql("INSERT INTO SupplierMaster (Id, UserId) VALUES (@p0, @p1)", supplier, user);
         Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Gin");
-        var browser = await Screen("45.000", "3960.000", "ManualPurchaseEntry.aspx?id=");
-        var page = await browser.Open("ManualPurchaseEntry.aspx?id=&FromDate=01-Apr-2034&ToDate=31-Mar-2035");
+        var browser = await Screen("45.000", "3960.000", "ManualPurchaseEntry.aspx?id=&FromDate=01-Jan-2000&ToDate=31-Dec-2099");
+        var page = browser.Html;
         Assert.Contains("<option value=\"" + dist + "\">" + tag + " Dist</option>", page);
         Assert.Contains("<option value=\"" + item + "\">" + tag + " Gin</option>", page);
         Assert.Contains(">" + tag + " Supplier</option>", page);

@@ -50,19 +50,25 @@ public class Part188aTests
         Assert.Equal(tag, Sql("SELECT Client FROM ClientMaster WHERE ClientId = @p0", int.Parse(id)));
     }
 
-    // Order Master's Add New opens Order Received: a distributor of admin's area, an item line added, then saved.
-    [Fact]
-    public async Task OrderReceivedSavesANewOrderWithItsLines()
+    // A distributor of admin's area and a 750ml item, for Order Received's lists.
+    static (string Dealer, string Item, string Tag) OrderData(string prefix)
     {
         string top = NewId().PadLeft(15, '0'), area = NewId().PadLeft(15, '0'), dealer = NewId().PadLeft(15, '0'), item = NewId().PadLeft(15, '0'), size = NewId().PadLeft(15, '0');
-        var tag = "188O" + dealer.Substring(9);
+        var tag = prefix + dealer.Substring(9);
         Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, top);
         Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p2)", area, tag + " Area", top + "," + area);
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dealer, tag + " Dealer", area);
         Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Rum");
         Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'ITEMSIZE', '750ml')", size);
         Sql("INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'ITEMSIZE', @p1)", item, size);
+        return (dealer, item, tag);
+    }
 
+    // Order Master's Add New opens Order Received: a distributor of admin's area, an item line added, then saved.
+    [Fact]
+    public async Task OrderReceivedSavesANewOrderWithItsLines()
+    {
+        var (dealer, item, tag) = OrderData("188O");
         using var browser = await Screen("45.000", "1353.000", "OrderMaster.aspx");
         Assert.Contains("OrderReceived.aspx?ORDERID=", await browser.Post("btnAddNew"));
         var page = await browser.Open("OrderReceived.aspx?ORDERID=");
@@ -74,10 +80,28 @@ public class Part188aTests
             ("txtIndentDate", "03-May-2034"), ("txtDispatchDate", "10-May-2034"));
         var order = (string)Sql("SELECT Id FROM OrderReceivedMaster WHERE DistributorId = @p0 AND Remarks = @p1 AND Contact = @p2", dealer, tag, tag + " Contact");
         Assert.NotNull(order);
-        Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT Cases FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));
+        Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT Qty FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));
     }
 
-    // Manual Purchase Entry from the menu, opened in its add mode with the period (as its list page opens it).
+    // An order's link in Order Master opens it in Order Received with its lines and their quantities.
+    [Fact]
+    public async Task OrderReceivedShowsAnOrdersLinesFromOrderMaster()
+    {
+        var (dealer, item, tag) = OrderData("188R");
+        string order = NewId().PadLeft(15, '0');
+        Sql("INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate, DispatchDate, Remarks, Contact) VALUES (@p0, @p1, '2034-05-03', '2034-05-10', @p2, @p3)", order, dealer, tag, tag + " Contact");
+        Sql("INSERT INTO OrderReceivedDetails VALUES (@p0, @p1, 17, '2034-05-08')", order, item);
+        using var browser = await Screen("45.000", "1353.000", "OrderMaster.aspx");
+        var page = await browser.Post("btnSearch", ("ddlDistributor", dealer), ("ddlOption", "0"));
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + order).Groups[1].Value;
+        Assert.Contains("OrderReceived.aspx?ORDERID=" + order, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("ddlDistributor", dealer)));
+        page = await browser.Open("OrderReceived.aspx?ORDERID=" + order);
+        Assert.Contains("value=\"" + tag + " Contact\"", page);
+        Assert.Matches("<td>" + tag + " Rum</td><td>17[.0]*</td>", page);
+        Assert.Contains("value=\"08 May 2034\"", page);
+    }
+
+    // Manual Purchase Entry from the menu, opened in its add mode with the period that its menu row gives.
     static async Task<(Browser, string, string, string)> ManualPurchase(string tag)
     {
         string dist = NewId().PadLeft(15, '0'), user = NewId().PadLeft(15, '0'), supplier = NewId().PadLeft(15, '0'), item = NewId().PadLeft(15, '0');
@@ -85,8 +109,8 @@ public class Part188aTests
         Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 4, 1)", user, tag + " Supplier");
         Sql("INSERT INTO SupplierMaster (Id, UserId) VALUES (@p0, @p1)", supplier, user);
         Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, tag + " Gin");
-        var browser = await Screen("45.000", "3960.000", "ManualPurchaseEntry.aspx?id=");
-        var page = await browser.Open("ManualPurchaseEntry.aspx?id=&FromDate=01-Apr-2034&ToDate=31-Mar-2035");
+        var browser = await Screen("45.000", "3960.000", "ManualPurchaseEntry.aspx?id=&FromDate=01-Jan-2000&ToDate=31-Dec-2099");
+        var page = browser.Html;
         Assert.Contains("<option value=\"" + dist + "\">" + tag + " Dist</option>", page);
         Assert.Contains("<option value=\"" + item + "\">" + tag + " Gin</option>", page);
         Assert.Contains(">" + tag + " Supplier</option>", page);

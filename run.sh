@@ -18,8 +18,9 @@ export POPORTAL_PORT=${POPORTAL_PORT:-$((PROCLAIMZ_PORT + 4000))}  # the purchas
 export CLOUDCONVERTER_PORT=${CLOUDCONVERTER_PORT:-$((PROCLAIMZ_PORT + 5000))}  # the cloud converter stand-in's (stubs/cloudconverter); SETTINGS' CloudConverterEndPoint names 13095
 export USERDATASERVICE_PORT=${USERDATASERVICE_PORT:-$((PROCLAIMZ_PORT + 6000))}  # the mobile app's user service stand-in's (stubs/userdataservice); web.config's SelrarenPlusApiUrl and SelrarenPlusOnGoApiUrl name 14095
 export SMTP_PORT=${SMTP_PORT:-$((PROCLAIMZ_PORT + 7000))}  # the mail server stand-in's (stubs/smtp); SETTINGS' SMTPPORTNO names 15095
+export DATAEXCHANGE_PORT=${DATAEXCHANGE_PORT:-$((PROCLAIMZ_PORT + 8000))}  # the data exchange API stand-in's (stubs/dataexchange); Selsalix80/UploadPath.ini names 16095
 RUN=$ROOT/site/.run
-STANDINS="proclaimz smileservice orderservice assetservice poportal cloudconverter userdataservice smtp"  # the outside servers' stand-ins, each in stubs/NAME, its data in NAME_DATA
+STANDINS="proclaimz smileservice orderservice assetservice poportal cloudconverter userdataservice smtp dataexchange"  # the outside servers' stand-ins, each in stubs/NAME, its data in NAME_DATA
 export MONO_IOMAP=all
 
 build() {
@@ -71,6 +72,8 @@ start() {
   sed -i "s#127.0.0.1:14095/#127.0.0.1:$USERDATASERVICE_PORT/#" site/web.config
   serve userdataservice "$USERDATASERVICE_PORT"
   serve smtp "$SMTP_PORT"
+  sed -i "s#127.0.0.1:16095/#127.0.0.1:$DATAEXCHANGE_PORT/#" site/Selsalix80/UploadPath.ini
+  serve dataexchange "$DATAEXCHANGE_PORT"
   sed -i "s#127.0.0.1:8080/portal/#127.0.0.1:$PORT/portal/#" site/web.config  # the portal's api, which web.config names on 8080
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
   (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"

@@ -1,11 +1,14 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
 // Part 189, first half: Top 10 Accounts (JALTELIOInventoryTop10.aspx, Reports 4052): the ten customers with the
 // largest sales over a period; LS Audit Log Report (LSAuditLogReport.aspx, Reports 4053): the usage log of the users
-// below the login. No page in the build writes sales or the usage log: the tests write them.
+// below the login. No page in the build writes sales or the usage log: the tests write them. API Data Exchange
+// (APIDataExchange.aspx, Transactions 4050): the chosen distributors' masters and invoices read from the data exchange
+// API and posted back to it as files (the API's stand-in, stubs/dataexchange, holds its rows in DATAEXCHANGE_DATA).
 public class Part189aTests
 {
     const string Admin = "000000000000001";
@@ -68,5 +71,40 @@ public class Part189aTests
     {
         using var browser = await Browser.AdminOnScreen("35.000", "4053.000", "LSAuditLogReport.aspx");
         Assert.Contains("Please select date", await browser.Post("btnGo", ("txtFromDate", ""), ("txtToDate", "")));
+    }
+
+    [Fact]
+    public async Task ApiDataExchangePostsTheChosenDistributorsInvoicesOfTheMonths()
+    {
+        string dist = NewId(), erp = "E" + dist.TrimStart('0'), other = "O" + dist.TrimStart('0');
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode) VALUES (@p0, @p1, @p2)", dist, "Dx189 " + erp, erp);
+        var folder = Environment.GetEnvironmentVariable("DATAEXCHANGE_DATA");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "customers.json"), "[{\"Id\":\"1\",\"CustomerCode\":\"C189\",\"Customer\":\"Shop189\"}]");
+        File.WriteAllText(Path.Combine(folder, "products.json"), "[{\"Id\":\"1\",\"ProductCode\":\"P189\",\"Product\":\"Item189\"}]");
+        File.WriteAllText(Path.Combine(folder, "invoices.json"), "[" +
+            $"{{\"Id\":\"1\",\"Stockistcode\":\"{erp}\",\"Date\":\"2025-03-05\",\"Invoice\":\"March-{erp}\",\"Amount\":\"120\"}}," +
+            $"{{\"Id\":\"2\",\"Stockistcode\":\"{erp}\",\"Date\":\"2025-04-02\",\"Invoice\":\"April-{erp}\",\"Amount\":\"80\"}}," +
+            $"{{\"Id\":\"3\",\"Stockistcode\":\"{other}\",\"Date\":\"2025-03-07\",\"Invoice\":\"Other-{erp}\",\"Amount\":\"50\"}}]");
+        using var browser = await Browser.AdminOnScreen("45.000", "4050.000", "APIDataExchange.aspx");
+        Assert.Contains($"<option value=\"{erp}\">Dx189 {erp} ({erp})</option>", browser.Html);
+        Assert.Contains("<option value=\"{12}Mar-2025\">Mar-2025</option>", browser.Html);
+        var page = await browser.Post("btnUpload", ("lstDistributor", erp), ("ddlFromDate", "{12}Mar-2025"), ("ddlToDate", "{12}Mar-2025"));
+        Assert.Contains($"Data Uploaded for distributor :{erp} for date 01/Mar/2025 to 31/Mar/2025.", page);
+        Assert.Contains("Data Uploaded Successfully for selected Distributors", page);
+        // The API got the month's invoice of that distributor (without the first column, Id), and the masters.
+        var posted = File.ReadAllText(Path.Combine(folder, "posted", "invoices", $"Invoices_{erp}.txt"));
+        Assert.Contains($"Stockistcode|Date|Invoice|Amount", posted);
+        Assert.Contains($"{erp}|2025-03-05|March-{erp}|120", posted);
+        Assert.DoesNotContain("April-" + erp, posted);
+        Assert.DoesNotContain("Other-" + erp, posted);
+        Assert.Contains("C189|Shop189", File.ReadAllText(Path.Combine(folder, "posted", "customers", "Customers.txt")));
+    }
+
+    [Fact]
+    public async Task ApiDataExchangeWithoutDistributorIsRefused()
+    {
+        using var browser = await Browser.AdminOnScreen("45.000", "4050.000", "APIDataExchange.aspx");
+        Assert.Contains("Please select distributor", await browser.Post("btnUpload", ("ddlFromDate", "{12}Mar-2025"), ("ddlToDate", "{12}Mar-2025")));
     }
 }

@@ -151,3 +151,6 @@ INSERT INTO Settings (Id, Name) VALUES ('RetailMargin', '100*10')
 INSERT INTO Settings (Id, Name) VALUES ('MovedBlankFiles', 'MovedBlankFiles')
 INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedDiffPath', 'PeriodRejectedDiff')
 INSERT INTO Settings (Id, Name) VALUES ('WholeFileBackupPath', 'WholeFileBackup')
+-- 189's API Data Exchange: the folder of the data exchange's UploadPath.ini (its log and the files it posts go in
+-- Log and UploadFiles below it), relative to site/, where the server runs.
+INSERT INTO Settings (Id, Name) VALUES ('Selsalix80EXEPath', 'Selsalix80')

@@ -157,3 +157,6 @@ INSERT INTO Settings (Id, Name) VALUES ('WholeFileBackupPath', 'WholeFileBackup'
 INSERT INTO Settings (Id, Name) VALUES ('TargetOutputColumns', '''DISTRIBUTOR'',''PARTY'',''ITEM''')
 -- 170's TSM Survey Entry: how many promotions a brand or competition category can be found running at an outlet.
 INSERT INTO Settings (Id, Name) VALUES ('PROMOTION', '2')
+-- 189's API Data Exchange: the folder of the data exchange's UploadPath.ini (its log and the files it posts go in
+-- Log and UploadFiles below it), relative to site/, where the server runs.
+INSERT INTO Settings (Id, Name) VALUES ('Selsalix80EXEPath', 'Selsalix80')

@@ -48,4 +48,26 @@ public class Part189bTests
         using var browser = await Browser.AdminOnScreen("35.000", "4060.000", "SalesDumpAnalysis.aspx");
         Assert.Contains("value=\"05-Mar-2026\"", System.Text.RegularExpressions.Regex.Match(browser.Html, "<input[^>]*name=\"txtReportDate\"[^>]*>").Value);
     }
+
+    // The filters: a criterion's values come from prSalesanalysisLoad's lookups, and the one chosen joins the report's
+    // criteria; Add Criteria with no value chosen adds nothing. Skipped while prSalesanalysisLoad answers in the layout that
+    // 188's SalesAnalysisMetro and 046's ReportCriterias_Trans read (17 result sets): this page, like 136's, 302's and
+    // 240's copies of the report screens, reads the later one (32), and one procedure can't answer both.
+    [Fact(Skip = "prSalesanalysisLoad answers the older 17-set layout that 188 and 046 read; SalesDumpAnalysis reads the 32-set one")]
+    public async Task SalesDumpAnalysisAddsTheChosenRowAndCriterion()
+    {
+        var group = "G" + Random.Shared.Next(1000000, 9999999);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'CUSTOMERGROUP', @p1)", group, "Group " + group);
+        using var browser = await Browser.AdminOnScreen("35.000", "4060.000", "SalesDumpAnalysis.aspx");
+        await browser.Post("btnAddCriteria");
+        Assert.DoesNotContain("Select Value</option>", Criteria(browser.Html));
+        var page = await browser.Post("btnAddRows", ("lstGroup", "ITEM"));
+        Assert.Matches("<select name=\"lstRows\"[^>]*>\\s*<option value=\"ITEM\">Item</option>", page);
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlCriteria"), ("ddlCriteria", "CUSTOMERGROUP"));
+        Assert.Contains("<option value=\"" + group + "\">Group " + group + "</option>", page);
+        page = await browser.Post("btnAddCriteria", ("ddlCriteria", "CUSTOMERGROUP"), ("ddlValue", group));
+        Assert.Contains(">Customer Group:  Group " + group + "</option>", Criteria(page));
+    }
+
+    static string Criteria(string page) => System.Text.RegularExpressions.Regex.Match(page, "<select name=\"lstCriteria\"[\\s\\S]*?</select>").Value;
 }

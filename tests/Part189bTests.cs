@@ -50,10 +50,8 @@ public class Part189bTests
     }
 
     // The filters: a criterion's values come from prSalesanalysisLoad's lookups, and the one chosen joins the report's
-    // criteria; Add Criteria with no value chosen adds nothing. Skipped while prSalesanalysisLoad answers in the layout that
-    // 188's SalesAnalysisMetro and 046's ReportCriterias_Trans read (17 result sets): this page, like 136's, 302's and
-    // 240's copies of the report screens, reads the later one (32), and one procedure can't answer both.
-    [Fact(Skip = "prSalesanalysisLoad answers the older 17-set layout that 188 and 046 read; SalesDumpAnalysis reads the 32-set one")]
+    // criteria; Add Criteria with no value chosen adds nothing.
+    [Fact]
     public async Task SalesDumpAnalysisAddsTheChosenRowAndCriterion()
     {
         var group = "G" + Random.Shared.Next(1000000, 9999999);

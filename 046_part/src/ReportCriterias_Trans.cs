@@ -149,17 +149,17 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                 dtDistArea = dsCriteria.Tables[13];
                 if (Session["SelDevision"].ToString() == "")
                 {
-                    dt = dsCriteria.Tables[14];
-                    dtUserDiv = dsCriteria.Tables[14];
-                    dtItem = dsCriteria.Tables[15];
-                    dtManager = dsCriteria.Tables[16];
+                    dt = dsCriteria.Tables[25];
+                    dtUserDiv = dsCriteria.Tables[25];
+                    dtItem = dsCriteria.Tables[26];
+                    dtManager = dsCriteria.Tables[27];
                 }
                 else
                 {
-                    dt = dsCriteria.Tables[14];
-                    dtUserDiv = dsCriteria.Tables[15];
-                    dtItem = dsCriteria.Tables[16];
-                    dtManager = dsCriteria.Tables[17];
+                    dt = dsCriteria.Tables[25];
+                    dtUserDiv = dsCriteria.Tables[26];
+                    dtItem = dsCriteria.Tables[27];
+                    dtManager = dsCriteria.Tables[28];
                 }
                 Session["table1"] = dtUserCust;
                 Session["UserMst"] = dtUsermst;

@@ -104,23 +104,23 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
                 dtCustArea = dsCriteria.Tables[12];
                 dtDistArea = dsCriteria.Tables[13];
                 // The procedure returns one more table when a division is selected. With no
-                // division, table 14 serves as both the general table and the user-division table,
-                // and the item and manager tables sit at 15 and 16. With a division, each of those
+                // division, table 25 serves as both the general table and the user-division table,
+                // and the item and manager tables sit at 26 and 27. With a division, each of those
                 // moves up one index. The checks here must match the number of result sets the
                 // procedure returns in each case.
                 if (Session["SelDevision"].ToString() == "")
                 {
-                    dt = dsCriteria.Tables[14];
-                    dtUserDiv = dsCriteria.Tables[14];
-                    dtItem = dsCriteria.Tables[15];
-                    dtManager = dsCriteria.Tables[16];
+                    dt = dsCriteria.Tables[25];
+                    dtUserDiv = dsCriteria.Tables[25];
+                    dtItem = dsCriteria.Tables[26];
+                    dtManager = dsCriteria.Tables[27];
                 }
                 else
                 {
-                    dt = dsCriteria.Tables[14];
-                    dtUserDiv = dsCriteria.Tables[15];
-                    dtItem = dsCriteria.Tables[16];
-                    dtManager = dsCriteria.Tables[17];
+                    dt = dsCriteria.Tables[25];
+                    dtUserDiv = dsCriteria.Tables[26];
+                    dtItem = dsCriteria.Tables[27];
+                    dtManager = dsCriteria.Tables[28];
                 }
                 
                 Session["table1"] = dtUserCust;

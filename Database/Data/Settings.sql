@@ -160,3 +160,8 @@ INSERT INTO Settings (Id, Name) VALUES ('PROMOTION', '2')
 -- 189's API Data Exchange: the folder of the data exchange's UploadPath.ini (its log and the files it posts go in
 -- Log and UploadFiles below it), relative to site/, where the server runs.
 INSERT INTO Settings (Id, Name) VALUES ('Selsalix80EXEPath', 'Selsalix80')
+-- 210's Distributor File Upload Status: the area level (AreaLevelSequence's SeqNo) whose areas it offers as states
+-- (the region), and the colour and text of a day with a file imported and of a day without, comma-separated.
+INSERT INTO Settings (Id, Name) VALUES ('DFTSAreaLevel', '2')
+INSERT INTO Settings (Id, Name) VALUES ('FILEUPLOADSTATUSCOLOR', 'Green,Red')
+INSERT INTO Settings (Id, Name) VALUES ('FILEUPLOADSTATUSTEXT', 'Yes,No')

@@ -35,7 +35,7 @@ partial class Session
     public Tds T;                  // null while loading Database/
     List<Result> capture;          // INSERT ... EXEC
     public int Depth;
-    public bool NoCount, Dmy;
+    public bool NoCount, Dmy, FmtOnly;
     public long Identity, RowCount;
     public int TranCount;
     (int num, string msg, int sev, string proc) lastErr;
@@ -156,8 +156,30 @@ partial class Session
     {
         if (capture != null) { capture.Add(r); return; }
         if (T == null) return;
-        T.ColMetadata(r.Cols); foreach (var row in r.Rows) T.Row(r.Cols, row);
-        T.Done(Depth > 0 ? 0xFF : 0xFD, 0x11, 0xC1, r.Rows.Count);
+        T.ColMetadata(r.Cols); if (!FmtOnly) foreach (var row in r.Rows) T.Row(r.Cols, row);
+        T.Done(Depth > 0 ? 0xFF : 0xFD, 0x11, 0xC1, FmtOnly ? 0 : r.Rows.Count);
+    }
+    // OUTPUT's rows: to the client, or INTO a table (variable), its columns as listed or all but an identity
+    void Output(Result r, OutputIntoClause into, Frame f, int cmd)
+    {
+        if (into == null) { Out(r); return; }
+        var table = new Tr(this, f).TableName(into.IntoTable);
+        InsertRows(table, into.IntoTableColumns.Count > 0 ? into.IntoTableColumns.Select(c => c.MultiPartIdentifier.Identifiers[^1].Value).ToList() : null, r.Rows);
+        RowCount = r.Rows.Count; Count(r.Rows.Count, cmd);
+    }
+    // rows inserted as they are (no columns named: the table's, but an identity)
+    long InsertRows(string table, List<string> names, IEnumerable<object[]> rows)
+    {
+        names ??= (TableCols(table) ?? throw new SqlErr(208, $"Invalid object name '{table}'.")).Where(c => !(c.Type == "INTEGER" && IsIdentity(table, c.Name))).Select(c => c.Name).ToList();
+        long n = 0;
+        foreach (var row in rows)
+        {
+            using var c = Db.CreateCommand();
+            c.CommandText = "INSERT INTO " + Tr.Q(table) + " (" + string.Join(", ", names.Select(Tr.Q)) + ") VALUES (" + string.Join(", ", names.Select((_, i) => "@p" + i)) + ")";
+            for (int i = 0; i < names.Count; i++) c.Parameters.AddWithValue("@p" + i, Plain(row[i]) ?? DBNull.Value);
+            n += c.ExecuteNonQuery();
+        }
+        return n;
     }
     void Count(long n, int cmd)
     {
@@ -233,9 +255,11 @@ partial class Session
                 {
                     if (i.InsertSpecification.InsertSource is ExecuteInsertSource ex) { InsertExec(i.InsertSpecification, ex, f); break; }
                     var tr = new Tr(this, f); var sql = tr.With(i.WithCtesAndXmlNamespaces) + tr.Insert(i.InsertSpecification, out var table);
-                    if (i.InsertSpecification.OutputClause != null) { var r = Query(sql, tr, f, tr.Cols); Out(r); }
+                    Result r = null;
+                    if (i.InsertSpecification.OutputClause != null || i.InsertSpecification.OutputIntoClause != null) r = Query(sql, tr, f, tr.Cols);
                     else Count(NonQuery(sql, tr, f), 0xC3);
                     if (TableCols(table)?.FirstOrDefault(c => c.Type == "INTEGER" && IsIdentity(table, c.Name)) is { } idc) Identity = Convert.ToInt64(Scalar($"SELECT {Tr.Q(idc.Name)} FROM {Tr.Q(table)} WHERE rowid = last_insert_rowid()") ?? Identity);
+                    if (r != null) Output(r, i.InsertSpecification.OutputIntoClause, f, 0xC3);
                     break;
                 }
             case UpdateStatement u:
@@ -244,7 +268,7 @@ partial class Session
                     if (tr.Before != null)
                     {
                         Raw("DROP TABLE IF EXISTS temp._deleted"); NonQuery("CREATE TEMP TABLE _deleted AS " + tr.With(u.WithCtesAndXmlNamespaces) + tr.Before, tr, f);
-                        try { Out(Query(sql, tr, f, tr.Cols)); } finally { Raw("DROP TABLE IF EXISTS temp._deleted"); }
+                        try { Output(Query(sql, tr, f, tr.Cols), u.UpdateSpecification.OutputIntoClause, f, 0xC5); } finally { Raw("DROP TABLE IF EXISTS temp._deleted"); }
                     }
                     else Count(NonQuery(sql, tr, f), 0xC5);
                     break;
@@ -252,7 +276,8 @@ partial class Session
             case DeleteStatement d:
                 {
                     var tr = new Tr(this, f); var sql = tr.With(d.WithCtesAndXmlNamespaces) + tr.Delete(d.DeleteSpecification, out _);
-                    if (d.DeleteSpecification.OutputClause != null) Out(Query(sql, tr, f, tr.Cols)); else Count(NonQuery(sql, tr, f), 0xC4);
+                    if (d.DeleteSpecification.OutputClause != null || d.DeleteSpecification.OutputIntoClause != null) Output(Query(sql, tr, f, tr.Cols), d.DeleteSpecification.OutputIntoClause, f, 0xC4);
+                    else Count(NonQuery(sql, tr, f), 0xC4);
                     break;
                 }
             case MergeStatement m:
@@ -311,6 +336,7 @@ partial class Session
                 or SetIdentityInsertStatement or SetRowCountStatement or SetTransactionIsolationLevelStatement or SetTextSizeStatement or UseStatement or SetOnOffStatement
                 or CreateStatisticsStatement or UpdateStatisticsStatement or WaitForStatement or GrantStatement or DenyStatement or RevokeStatement or CheckpointStatement or CreateSchemaStatement:
                 if (st is PredicateSetStatement ps && (ps.Options & SetOptions.NoCount) != 0) NoCount = ps.IsOn;
+                if (st is PredicateSetStatement pf && (pf.Options & SetOptions.FmtOnly) != 0) FmtOnly = pf.IsOn;
                 break;
             case SetCommandStatement sc:
                 foreach (var c in sc.Commands.OfType<GeneralSetCommand>()) if (c.CommandType == GeneralSetCommandType.DateFormat) Dmy = Tr.Text(c.Parameter).Trim('\'', '"').StartsWith("d", StringComparison.OrdinalIgnoreCase);
@@ -396,6 +422,7 @@ partial class Session
             case CloseCursorStatement cc: CursorOf(cc.Cursor, f).Rows = null; break;
             case DeallocateCursorStatement dc: f.Cur.Remove(dc.Cursor.Name.Value); break;
             case LabelStatement: break;
+            case InsertBulkStatement ib: Bulk = (ib.To.BaseIdentifier.Value, ib.ColumnDefinitions.Select(c => c.Column.ColumnIdentifier.Value).ToList()); break;
             default: throw new SqlErr(40000, "Statement not supported by the stand-in: " + st.GetType().Name);
         }
         return Flow.Next;
@@ -523,8 +550,10 @@ partial class Session
             SelectFold(s, sets, f);
             return;
         }
-        var text = tr.Select(s, cols);
-        Out(Query(text, tr, f, tr.Cols));
+        var text = tr.Select(s, cols); var res = Query(text, tr, f, tr.Cols);
+        if (FmtOnly && s.QueryExpression is QuerySpecification { FromClause.TableReferences: [NamedTableReference one] })  // as SqlBulkCopy asks of its table: an identity flagged, (max) as such
+            foreach (var c in res.Cols) { c.Identity = c.Type == "INTEGER" && IsIdentity(one.SchemaObject.BaseIdentifier.Value, c.Name); if (c.Type?.Contains("(-1)") == true) c.Prec = 255; }
+        Out(res);
     }
     static object Plain(object v) => v is DateTime d ? Fn.Iso(d) : v is decimal m ? (double)m : v;
 
@@ -620,6 +649,12 @@ partial class Session
             for (int i = 2; i < args.Count; i++) outs[i] = fr.Get(args[i].Name ?? (i - 2 < declared.Count ? declared[i - 2].name : ""))?.Value;
             return 0;
         }
+        if (name.Equals("sp_tablecollations_100", StringComparison.OrdinalIgnoreCase))
+        {   // as SqlBulkCopy asks before INSERT BULK: a row a column of the table, its collation (none kept here)
+            var table = Base(args[0].Value?.ToString() ?? ""); var tc = TableCols(table) ?? throw new SqlErr(208, $"Invalid object name '{table}'.");
+            Out(new Result { Cols = new() { new Col("colid", "int"), new Col("name", "nvarchar"), new Col("tds_collation_28", "varbinary"), new Col("collation_name", "nvarchar") }, Rows = tc.Select((c, i) => new object[] { (long)i + 1, c.Name, null, null }).ToList() });
+            return 0;
+        }
         var o = Obj(name);
         if (o?.Def is not ProcedureStatementBody p) throw new SqlErr(2812, $"Could not find stored procedure '{name}'.");
         var f = new Frame();
@@ -631,13 +666,8 @@ partial class Session
             if ((k < 0 || args[k].Value is Tvp) && pp.DataType is UserDataTypeReference ut && Obj(ut.Name.BaseIdentifier.Value)?.Def is CreateTypeTableStatement tt)
             {   // a table-valued parameter: a table variable of the type's columns, filled with the rows sent (none when it is not passed, as in SQL Server)
                 var tv = f.NewTableVar(pn); Raw(new Tr(this, f).CreateTable(tv, tt.Definition, true));
-                foreach (var row in k < 0 ? new List<object[]>() : ((Tvp)args[k].Value).Rows)
-                {
-                    using var c = Db.CreateCommand(); var names = tt.Definition.ColumnDefinitions.Take(row.Length).Select(cd => Tr.Q(cd.ColumnIdentifier.Value)).ToList();
-                    c.CommandText = "INSERT INTO " + Tr.Q(tv) + " (" + string.Join(", ", names) + ") VALUES (" + string.Join(", ", names.Select((_, j) => "@v" + j)) + ")";
-                    for (int j = 0; j < names.Count; j++) c.Parameters.AddWithValue("@v" + j, row[j] ?? DBNull.Value);
-                    c.ExecuteNonQuery();
-                }
+                var rows = k < 0 ? new List<object[]>() : ((Tvp)args[k].Value).Rows;
+                InsertRows(tv, tt.Definition.ColumnDefinitions.Take(rows.FirstOrDefault()?.Length ?? 0).Select(cd => cd.ColumnIdentifier.Value).ToList(), rows);
                 continue;
             }
             object v;
@@ -669,18 +699,9 @@ partial class Session
     {
         var saved = capture; capture = new();
         try { Execute(ex.Execute, f); } finally { (capture, saved) = (saved, capture); }
-        var tr = new Tr(this, f); var table = Session.Base(Tr.Text(ins.Target));
+        var table = Session.Base(Tr.Text(ins.Target));
         if (table.StartsWith("@")) table = f.TableVar(table);
-        var info = TableCols(table) ?? throw new SqlErr(208, $"Invalid object name '{table}'.");
-        var names = ins.Columns.Count > 0 ? ins.Columns.Select(c => c.MultiPartIdentifier.Identifiers[^1].Value).ToList() : info.Where(c => !(c.Type == "INTEGER" && IsIdentity(table, c.Name))).Select(c => c.Name).ToList();
-        long n = 0;
-        foreach (var r in saved) foreach (var row in r.Rows)
-            {
-                using var c = Db.CreateCommand();
-                c.CommandText = "INSERT INTO " + Tr.Q(table) + " (" + string.Join(", ", names.Select(Tr.Q)) + ") VALUES (" + string.Join(", ", names.Select((_, i) => "@p" + i)) + ")";
-                for (int i = 0; i < names.Count; i++) c.Parameters.AddWithValue("@p" + i, Plain(row[i]) ?? DBNull.Value);
-                n += c.ExecuteNonQuery();
-            }
+        var n = InsertRows(table, ins.Columns.Count > 0 ? ins.Columns.Select(c => c.MultiPartIdentifier.Identifiers[^1].Value).ToList() : null, saved.SelectMany(r => r.Rows));
         RowCount = n; Count(n, 0xC3);
     }
 

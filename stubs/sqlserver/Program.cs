@@ -55,6 +55,7 @@ partial class Session
                     }
                 case 0x03: Rpc(msg, prepared); break;
                 case 0x0E: Transaction(msg); break;
+                case 0x07: BulkLoad(msg); break;
                 default: T.Message(true, 50000, 16, $"Unsupported TDS packet type {type}."); T.Done(0xFD, 0x02, 0, 0); break;
             }
             EndRequest();
@@ -67,7 +68,7 @@ partial class Session
         var names = new List<string>(); using (var r = c.ExecuteReader()) while (r.Read()) names.Add(r.GetString(0));
         foreach (var n in names) Raw("DROP TABLE temp." + Tr.Q(n));
         if (TranCount > 0) try { Rollback(); } catch { }
-        NoCount = false; Dmy = false; Identity = 0;
+        NoCount = false; Dmy = false; FmtOnly = false; Identity = 0; Bulk = default;
     }
     void Login(byte[] b)
     {
@@ -80,6 +81,15 @@ partial class Session
         T.PacketSize = size is >= 512 and <= 32767 ? size : 4096;
         T.EnvChange(4, T.PacketSize.ToString(), "4096");
         T.Done(0xFD, 0, 0, 0); T.Flush();
+    }
+    // SqlBulkCopy's rows (a bulk load, after its INSERT BULK) go into the table and columns that INSERT BULK named
+    public (string Table, List<string> Cols) Bulk;
+    void BulkLoad(byte[] msg)
+    {
+        long n = 0;
+        try { var (table, cols) = Bulk; Bulk = default; n = InsertRows(table ?? throw new SqlErr(4804, "A bulk load came with no INSERT BULK before it."), cols, Tds.ParseBulk(msg)); }
+        catch (Exception e) when (e is not IOException) { Error(e); }
+        T.Done(0xFD, Errored ? 0x02 : 0x10, 0, n);
     }
     void Transaction(byte[] b)
     {

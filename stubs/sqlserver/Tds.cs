@@ -6,6 +6,7 @@ class Col
     public string Name, Type;   // Type: T-SQL type name ("int", "nvarchar", "decimal(18,2)" ...)
     public char Kind;           // i int, l bigint, b bit, f float, d decimal, s nvarchar, t datetime, x varbinary
     public byte Prec = 38, Scale;
+    public bool Identity;       // flagged so in COLMETADATA (SqlBulkCopy leaves such a column out)
     public Col(string name, string type) { Name = name ?? ""; SetType(type); }
     public void SetType(string type)
     {
@@ -111,7 +112,7 @@ class Tds
     public void ColMetadata(List<Col> cols)
     {
         U8(0x81); U16(cols.Count);
-        foreach (var c in cols) { U32(0); U16(0x0009); TypeInfo(c); BStr(c.Name); }
+        foreach (var c in cols) { U32(0); U16(c.Identity ? 0x0019 : 0x0009); TypeInfo(c); BStr(c.Name); }
     }
     public void Row(List<Col> cols, object[] row) { U8(0xD1); for (int i = 0; i < cols.Count; i++) Value(cols[i], row[i]); }
     public void ReturnValue(int ord, string name, Col c, object v)
@@ -175,6 +176,42 @@ class Tds
             p++; r.Add((name, ps));
         }
         return r;
+    }
+
+    // a bulk load (SqlBulkCopy's rows, after its INSERT BULK): COLMETADATA, then a ROW token a row
+    public static List<object[]> ParseBulk(byte[] b)
+    {
+        int p = 1; if (b[0] != 0x81) throw new SqlErr(4804, "The bulk load holds no column metadata.");
+        var cols = Columns(b, ref p); return Rows(b, ref p, cols, 0xD1);
+    }
+    // columns as COLMETADATA, a TVP and a bulk load give them (user type, flags, TYPE_INFO, name): each one's TYPE_INFO
+    static List<byte[]> Columns(byte[] b, ref int p)
+    {
+        int n = BitConverter.ToUInt16(b, p); p += 2; var infos = new List<byte[]>();
+        for (int i = 0; i < (n == 0xFFFF ? 0 : n); i++)
+        {
+            p += 6; int tt = b[p], il = tt switch { 0x26 or 0x68 or 0x6D or 0x6F or 0x6E or 0x24 or 0x29 or 0x2A or 0x2B => 2, 0x6A or 0x6C => 4,
+                0xE7 or 0xA7 or 0xAF or 0xEF => 8, 0xA5 or 0xAD => 3, 0x63 or 0x23 => 10, 0x22 => 5, 0xF1 => 2, _ => 1 };
+            infos.Add(b[p..(p + il)]); p += il; p += 1 + b[p] * 2;
+        }
+        return infos;
+    }
+    // the rows that follow, each after its token (TVP_ROW 0x01, ROW 0xD1): its values read as their TYPE_INFO says
+    static List<object[]> Rows(byte[] b, ref int p, List<byte[]> infos, int token)
+    {
+        var rows = new List<object[]>();
+        while (p < b.Length && b[p] == token)
+        {
+            p++; var row = new object[infos.Count];
+            for (int i = 0; i < infos.Count; i++)
+            {   // a value up to 8000 bytes long, unless its type is PLP (max), text or xml
+                var info = infos[i]; bool big = info[0] == 0xF1 || info.Length > 2 && info[1] == 0xFF && info[2] == 0xFF;
+                var tmp = info.Concat(b[p..Math.Min(b.Length, big ? b.Length : p + 8010)]).ToArray(); int q = 0;
+                row[i] = ReadValue(tmp, ref q, out _); p += q - info.Length;
+            }
+            rows.Add(row);
+        }
+        return rows;
     }
 
     static object ReadValue(byte[] b, ref int p, out string type)
@@ -249,27 +286,11 @@ class Tds
                     return t == 0x22 ? data : t == 0x63 ? Encoding.Unicode.GetString(data) : Encoding.Latin1.GetString(data);
                 }
             case 0xF3:
-                {   // table-valued parameter: the type's three names, the columns' TYPE_INFO, optional tokens, then the rows
+                {   // table-valued parameter: the type's three names, the columns, optional tokens, then the rows
                     for (int i = 0; i < 3; i++) p += 1 + b[p] * 2;
-                    int n = BitConverter.ToUInt16(b, p); p += 2; var infos = new List<byte[]>(); type = "table";
-                    for (int i = 0; i < (n == 0xFFFF ? 0 : n); i++)
-                    {
-                        p += 6; int tt = b[p], il = tt switch { 0x26 or 0x68 or 0x6D or 0x6F or 0x6E or 0x24 or 0x29 or 0x2A or 0x2B => 2, 0x6A or 0x6C => 4,
-                            0xE7 or 0xA7 or 0xAF or 0xEF => 8, 0xA5 or 0xAD => 3, 0x63 or 0x23 => 10, 0x22 => 5, 0xF1 => 2, _ => 1 };
-                        infos.Add(b[p..(p + il)]); p += il; p += 1 + b[p] * 2;
-                    }
+                    var cols = Columns(b, ref p); type = "table";
                     while (b[p] != 0) p += 3 + BitConverter.ToUInt16(b, p + 1) * (b[p] == 0x10 ? 3 : 2);
-                    p++; var tvp = new Tvp();
-                    while (b[p++] == 0x01)
-                    {
-                        var row = new object[infos.Count];
-                        for (int i = 0; i < infos.Count; i++)
-                        {
-                            var tmp = infos[i].Concat(b[p..]).ToArray(); int q = 0;
-                            row[i] = ReadValue(tmp, ref q, out _); p += q - infos[i].Length;
-                        }
-                        tvp.Rows.Add(row);
-                    }
+                    p++; var tvp = new Tvp { Rows = Rows(b, ref p, cols, 0x01) }; p++;
                     return tvp;
                 }
             default: throw new SqlErr(8009, $"The incoming RPC protocol stream has an unsupported data type 0x{t:X2}.");

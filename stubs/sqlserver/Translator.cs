@@ -80,7 +80,7 @@ class Tr
         if (ctes.TryGetValue(b, out var cc)) return (Q(b), b, cc);
         return (Q(b), b, S.TableCols(b));
     }
-    string TableName(TableReference t) => t switch
+    public string TableName(TableReference t) => t switch
     {
         NamedTableReference n => n.SchemaObject.BaseIdentifier.Value.StartsWith("@") ? F.TableVar(n.SchemaObject.BaseIdentifier.Value) : n.SchemaObject.BaseIdentifier.Value,
         VariableTableReference v => F.TableVar(v.Variable.Name),
@@ -636,14 +636,14 @@ class Tr
             default: throw NS(ins.InsertSource);
         }
         scopes.RemoveAt(scopes.Count - 1);
-        if (ins.OutputClause != null) sb.Append(Returning(ins.OutputClause, table));
+        if ((ins.OutputClause?.SelectColumns ?? ins.OutputIntoClause?.SelectColumns) is { } oc) sb.Append(Returning(oc, table));
         return sb.ToString();
     }
-    string Returning(OutputClause o, string table)
+    string Returning(IList<SelectElement> o, string table)  // OUTPUT's columns, with or without INTO
     {
         scopes.Add(new() { new Src { Alias = "inserted", Table = table, Cols = S.TableCols(table) }, new Src { Alias = "deleted", Table = table, Cols = S.TableCols(table) } });
         var cols = new List<Col>();
-        var items = o.SelectColumns.SelectMany(c => c is SelectStarExpression st ? S.TableCols(table).Select(k => (SelectElement)new SelectScalarExpression { Expression = new ColumnReferenceExpression
+        var items = o.SelectMany(c => c is SelectStarExpression st ? S.TableCols(table).Select(k => (SelectElement)new SelectScalarExpression { Expression = new ColumnReferenceExpression
             { MultiPartIdentifier = new MultiPartIdentifier { Identifiers = { st.Qualifier?.Identifiers[^1] ?? new Identifier { Value = "inserted" }, new Identifier { Value = k.Name } } } } }) : new[] { c })
             .Select(c => c is SelectScalarExpression se ? Item(se, cols) : throw NS(c)).ToList();
         scopes.RemoveAt(scopes.Count - 1); Cols = cols;
@@ -690,8 +690,9 @@ class Tr
                 sets.Add((col, Conv(E(x), ct, Ty(x))));
             }
             var where = u.WhereClause?.SearchCondition != null ? " WHERE " + B(u.WhereClause.SearchCondition) : "";
-            if (u.OutputClause != null) { oldRows = table; Before = from == null ? "SELECT rowid AS _rid, * FROM " + Q(table) + where : $"SELECT rowid AS _rid, * FROM {Q(table)} WHERE rowid IN (SELECT {rid} FROM {from}{where})"; }
-            var ret = u.OutputClause != null ? Returning(u.OutputClause, table) : "";
+            var oc = u.OutputClause?.SelectColumns ?? u.OutputIntoClause?.SelectColumns;
+            if (oc != null) { oldRows = table; Before = from == null ? "SELECT rowid AS _rid, * FROM " + Q(table) + where : $"SELECT rowid AS _rid, * FROM {Q(table)} WHERE rowid IN (SELECT {rid} FROM {from}{where})"; }
+            var ret = oc != null ? Returning(oc, table) : "";
             if (from == null) return "UPDATE " + Q(table) + " SET " + string.Join(", ", sets.Select(s => Q(s.col) + " = " + s.val)) + where + ret;
             return $"UPDATE {Q(table)} SET {string.Join(", ", sets.Select((s, i) => Q(s.col) + " = _u._c" + i))} FROM (SELECT {rid} AS _rid{string.Concat(sets.Select((s, i) => ", " + s.val + " AS _c" + i))} FROM {from}{where}) AS _u WHERE {Q(table)}.rowid = _u._rid" + ret;
         }
@@ -731,13 +732,14 @@ class Tr
         try
         {
             string top = d.TopRowFilter != null ? " LIMIT " + E(d.TopRowFilter.Expression) : "";
+            var oc = d.OutputClause?.SelectColumns ?? d.OutputIntoClause?.SelectColumns;
             if (d.FromClause == null && top == "")
             {
                 table = TableName(d.Target); AddSrc(d.Target is NamedTableReference n ? n.SchemaObject.BaseIdentifier.Value : table, table, S.TableCols(table));
-                return "DELETE FROM " + Q(table) + (d.WhereClause?.SearchCondition != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "") + (d.OutputClause != null ? Returning(d.OutputClause, table) : "");
+                return "DELETE FROM " + Q(table) + (d.WhereClause?.SearchCondition != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "") + (oc != null ? Returning(oc, table) : "");
             }
             string rid, from = d.FromClause != null ? Target(d.Target, d.FromClause, out table, out rid) : Target(d.Target, new FromClause { TableReferences = { d.Target } }, out table, out rid);
-            return $"DELETE FROM {Q(table)} WHERE rowid IN (SELECT {rid} FROM {from}{(d.WhereClause?.SearchCondition != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "")}{top})" + (d.OutputClause != null ? Returning(d.OutputClause, table) : "");
+            return $"DELETE FROM {Q(table)} WHERE rowid IN (SELECT {rid} FROM {from}{(d.WhereClause?.SearchCondition != null ? " WHERE " + B(d.WhereClause.SearchCondition) : "")}{top})" + (oc != null ? Returning(oc, table) : "");
         }
         finally { scopes.RemoveAt(scopes.Count - 1); }
     }

@@ -5,7 +5,9 @@ using Xunit;
 
 // Part 191: Import Target Master CSV (Imports 4070): the Target Master template it hands out (Download), filled in
 // with a target of a distributor, checked (Validate) and imported into TargetMaster and TargetDetails. No built page
-// makes the distributor, the target type or the classification, so the test writes them.
+// makes the distributor, the target type or the classification, so the test writes them. Its Target Details template,
+// filled in for a target and a customer the test makes, is imported (the page passes the rows with SqlBulkCopy) and
+// then updated with another figure (the changed rows logged in AuditLog through OUTPUT … INTO).
 public class Part191Tests
 {
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);
@@ -45,5 +47,27 @@ public class Part191Tests
         Assert.Contains("CSV File is Not valid", page);
         Assert.Contains("Invalid value. Allowed values are 1, 2, or 3.", page);
         Assert.Equal(0, Convert.ToInt32(Run("SELECT COUNT(*) FROM TargetMaster WHERE Name = @p0", name)));
+    }
+
+    [Fact]
+    public async Task TheTargetDetailsTemplateIsImportedThenUpdatedWithItsFigure()
+    {
+        string cust = NewId(), name = "191 Details " + cust;
+        Run("INSERT INTO PCustomer (CustomerId, Party) VALUES (@p0, @p1)", cust.PadLeft(15, '0'), "191 Shop " + cust);
+        string target = Convert.ToString(Run("INSERT INTO TargetMaster (Name, DistributionLevel, TargetOf, DatePeriodType) VALUES (@p0, 3, 3, 1); SELECT SCOPE_IDENTITY()", name));
+        var browser = await Browser.AdminOnScreen("30.000", "4070.000", "importtargetmastercsv.aspx");
+        string template = Browser.FileText(await browser.PostForPopupFile("btnInsertDownload", ("chkTargetDetailsDwnload", "on")));
+        Assert.StartsWith("TargetMasterId,CustomerId,FromDate,ToDate,Qty", template);
+        byte[] Filled(string qty) => Encoding.UTF8.GetBytes(template.TrimEnd() + "\r\n" + string.Join(",", target, cust, "01-Apr-2026", "30-Apr-2026", qty) + "\r\n");
+        decimal Figure() => Convert.ToDecimal(Run("SELECT Target FROM TargetDetails WHERE TargetMasterId = @p0 AND EntityId = @p1 AND FromDate = '2026-04-01' AND ToDate = '2026-04-30'", int.Parse(target), cust.PadLeft(15, '0')));
+
+        Assert.Contains("CSV File is valid file.", await browser.PostFilesWithValues("btnValidate", new[] { ("ImportType", "radioTargetDetails") }, ("fupImportCSV", "details.csv", Filled("120"))));
+        Assert.Contains("CSV File Imported Succesfully.", await browser.PostFilesCheckedRadios("btnImportInsertCSV"));
+        Assert.Equal(120m, Figure());
+
+        Assert.Contains("CSV File is valid file.", await browser.PostFilesCheckedRadios("btnValidate", ("fupImportCSV", "details.csv", Filled("150.5"))));
+        Assert.Contains("CSV File Updated Succesfully.", await browser.PostFilesCheckedRadios("btnImportUpdateCSV"));
+        Assert.Equal(150.5m, Figure());
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM AuditLog WHERE LogOfChanges LIKE @p0", $"Bulk CSV Update: Updated TargetDetails with TargetMasterId:{target}, EntityId:{cust.PadLeft(15, '0')}, FromDate:2026-04-01 00:00:00, ToDate:2026-04-30 00:00:00, Target:150.5%")));
     }
 }

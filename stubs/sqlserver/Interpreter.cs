@@ -167,16 +167,16 @@ partial class Session
         InsertRows(table, into.IntoTableColumns.Count > 0 ? into.IntoTableColumns.Select(c => c.MultiPartIdentifier.Identifiers[^1].Value).ToList() : null, r.Rows);
         RowCount = r.Rows.Count; Count(r.Rows.Count, cmd);
     }
-    // rows inserted as they are (no columns named: the table's, but an identity)
-    long InsertRows(string table, List<string> names, IEnumerable<object[]> rows)
+    // rows inserted as they are (no columns named: the table's, but an identity); a bulk load's NULL takes the column's default unless KEEP_NULLS
+    long InsertRows(string table, List<string> names, IEnumerable<object[]> rows, bool nullsTakeDefaults = false)
     {
         names ??= (TableCols(table) ?? throw new SqlErr(208, $"Invalid object name '{table}'.")).Where(c => !(c.Type == "INTEGER" && IsIdentity(table, c.Name))).Select(c => c.Name).ToList();
         long n = 0;
         foreach (var row in rows)
         {
-            using var c = Db.CreateCommand();
-            c.CommandText = "INSERT INTO " + Tr.Q(table) + " (" + string.Join(", ", names.Select(Tr.Q)) + ") VALUES (" + string.Join(", ", names.Select((_, i) => "@p" + i)) + ")";
-            for (int i = 0; i < names.Count; i++) c.Parameters.AddWithValue("@p" + i, Plain(row[i]) ?? DBNull.Value);
+            using var c = Db.CreateCommand(); var at = Enumerable.Range(0, names.Count).Where(i => !nullsTakeDefaults || row[i] != null).ToList();
+            c.CommandText = "INSERT INTO " + Tr.Q(table) + (at.Count == 0 ? " DEFAULT VALUES" : " (" + string.Join(", ", at.Select(i => Tr.Q(names[i]))) + ") VALUES (" + string.Join(", ", at.Select(i => "@p" + i)) + ")");
+            foreach (var i in at) c.Parameters.AddWithValue("@p" + i, Plain(row[i]) ?? DBNull.Value);
             n += c.ExecuteNonQuery();
         }
         return n;
@@ -422,7 +422,7 @@ partial class Session
             case CloseCursorStatement cc: CursorOf(cc.Cursor, f).Rows = null; break;
             case DeallocateCursorStatement dc: f.Cur.Remove(dc.Cursor.Name.Value); break;
             case LabelStatement: break;
-            case InsertBulkStatement ib: Bulk = (ib.To.BaseIdentifier.Value, ib.ColumnDefinitions.Select(c => c.Column.ColumnIdentifier.Value).ToList()); break;
+            case InsertBulkStatement ib: Bulk = (ib.To.BaseIdentifier.Value, ib.ColumnDefinitions.Select(c => c.Column.ColumnIdentifier.Value).ToList(), ib.Options.Any(o => o.OptionKind == BulkInsertOptionKind.KeepNulls)); break;
             default: throw new SqlErr(40000, "Statement not supported by the stand-in: " + st.GetType().Name);
         }
         return Flow.Next;

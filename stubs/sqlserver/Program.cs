@@ -51,6 +51,7 @@ partial class Session
                 case 0x01:
                     {
                         var sql = Encoding.Unicode.GetString(msg, Tds.SkipHeaders(msg), msg.Length - Tds.SkipHeaders(msg));
+                        sql = System.Text.RegularExpressions.Regex.Replace(sql, @"^(\s*insert\s+bulk\s.*\bwith\s*\(.*)\bKEEP_NULLS\b", "$1KEEPNULLS", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);  // SqlBulkCopy's INSERT BULK option, as ScriptDom knows it
                         RunBatch(sql); T.Done(0xFD, Errored ? 0x02 : 0, 0, 0); break;
                     }
                 case 0x03: Rpc(msg, prepared); break;
@@ -83,11 +84,11 @@ partial class Session
         T.Done(0xFD, 0, 0, 0); T.Flush();
     }
     // SqlBulkCopy's rows (a bulk load, after its INSERT BULK) go into the table and columns that INSERT BULK named
-    public (string Table, List<string> Cols) Bulk;
+    public (string Table, List<string> Cols, bool KeepNulls) Bulk;
     void BulkLoad(byte[] msg)
     {
         long n = 0;
-        try { var (table, cols) = Bulk; Bulk = default; n = InsertRows(table ?? throw new SqlErr(4804, "A bulk load came with no INSERT BULK before it."), cols, Tds.ParseBulk(msg)); }
+        try { var (table, cols, keepNulls) = Bulk; Bulk = default; n = InsertRows(table ?? throw new SqlErr(4804, "A bulk load came with no INSERT BULK before it."), cols, Tds.ParseBulk(msg), !keepNulls); }
         catch (Exception e) when (e is not IOException) { Error(e); }
         T.Done(0xFD, Errored ? 0x02 : 0x10, 0, n);
     }

@@ -1,0 +1,4 @@
+public partial class dashboardTrial
+{
+    protected global::System.Web.UI.WebControls.Label Label1;
+}

@@ -523,7 +523,7 @@ namespace pridaTia
                         cm.Parameters.Add(new OdbcParameter("@IsActive", OdbcType.Bit)).Value = chkIsActive.Checked;
                         cm.Parameters.Add(new OdbcParameter("@AssetLifeSpan", OdbcType.VarChar)).Value = txtAssetLifeSpan.Text.Trim();
                         cm.Parameters.Add(new OdbcParameter("@DepreciationType", OdbcType.Int)).Value = ddlDepreciationType.SelectedValue;
-                        cm.Parameters.Add(new OdbcParameter("@DepreciationValue", OdbcType.Decimal)).Value = Convert.ToDecimal(txtDepreciationValue.Text.Trim());
+                        cm.Parameters.Add(new OdbcParameter("@DepreciationValue", OdbcType.Decimal)).Value = txtDepreciationValue.Text.Trim() == "" ? (object)DBNull.Value : Convert.ToDecimal(txtDepreciationValue.Text.Trim());
                         cm.CommandTimeout = 0;
                         cm.ExecuteNonQuery();
 

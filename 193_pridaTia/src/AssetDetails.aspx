@@ -1,4 +1,5 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="AssetDetails" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.AssetDetails" %>
+<%@ Register TagPrefix="uc" TagName="RedirectToLogin" Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" %>
 <!DOCTYPE html>
 <html>
 <head>
@@ -6,6 +7,7 @@
 </head>
 <body>
     <form id="Form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <asp:Label ID="lblMode" runat="server" />
         <asp:Label ID="lblAssetDetails" runat="server" Text="Asset Details" />

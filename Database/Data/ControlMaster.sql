@@ -725,3 +725,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4072.000, 'Promotion Details', 0, 'PromotionDetails.aspx?ID=', '10.4072.00', '0,153,188', 10, 'Promotion Details', 'A linked item''s promotion dates and the items it gives', '')
 -- Part 194: Shelf Allocation (Imports): the outlets' shelf hire letters from the CSV template it hands out.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4080.000, 'Shelf Allocation', 0, 'DelhiShelfAllocation.aspx', '30.4080.00', '153,51,153', 30, 'Shelf Allocation', 'The outlets'' shelf hire letters from a CSV file', '')
+-- Part 195: Resend NOC Link (Transactions, beside NOC Approval): the NOC distributors' tracker imported from its CSV
+-- template, and the NOC link sent again to the distributors chosen.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4081.000, 'Resend NOC Link', 0, 'resendnoclink.aspx', '45.4081.00', '204,102,0', 45, 'Resend NOC Link', 'The NOC distributors from a CSV file, and their NOC link sent again', '')

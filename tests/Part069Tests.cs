@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 069's AssetConfiguration: the popup in which 087's AssetDetails (not in the build yet) has an asset's
+// Part 069's AssetConfiguration: the popup in which 193's AssetDetails has an asset's
 // classifications filled in, opened as it opens it (?AssetTypeId=…&AssetId=…). The asset type's classifications
 // (007's Asset Type Classification maps them, without the list values and order that this page reads) and the
 // asset's saved values are written here to the database stand-in.

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 087: Asset Details (Masters, in add mode; the asset type's classifications are filled in 069's AssetConfiguration
+// Part 087: Asset Details (193's pridaTia.AssetDetails, the fuller copy; Masters, in add mode; the asset type's classifications are filled in 069's AssetConfiguration
 // popup), Sales Additional Details Update (the popup that 113's SalesAdditionalDetailsUpdate, Transactions, opens from
 // each voucher) and Selraren Order Booked (Reports). No built page makes asset lookups, vouchers or salesmen's orders, so the
 // tests write theirs to the database stand-in.

@@ -60,6 +60,7 @@ public partial class HelpDesk : System.Web.UI.Page
                     type = ty.ToString();
                 }
                 con1.Close();
+                ViewState["UserType"] = type;
 
                 cmdd = new OdbcCommand();                
                 // SaveData repeats this same call with the same parameters and filters the result
@@ -132,7 +133,7 @@ public partial class HelpDesk : System.Web.UI.Page
             query = "EXEC PrGetTaskListForExecution @ClientAlias=?,@UserType =?";            
             cmdTask1.CommandText = query;            
             cmdTask1.Parameters.Add(new OdbcParameter("@ClientAlias", OdbcType.VarChar)).Value = lblClient.Text;            
-            cmdTask1.Parameters.Add(new OdbcParameter("@UserType", OdbcType.VarChar)).Value = type;            
+            cmdTask1.Parameters.Add(new OdbcParameter("@UserType", OdbcType.VarChar)).Value = (string)ViewState["UserType"];            
             cmdTask1.Connection = conTaskIns;
             
             da1 = new OdbcDataAdapter(cmdTask1);           

@@ -29,6 +29,11 @@ public class Part208Tests
         Assert.Contains($"AddCustDivSalesman.aspx?CustomerId={linked}&amp;DivisionId={item}&amp;SalesmanId={salesman}", page);
         Assert.Contains($"<td>P208 Linked {linked}</td><td>P208 Div {item}</td><td>P208 Salesman {salesman}</td>", page);
         Assert.DoesNotContain("P208 Unlinked " + unlinked, page);
+        // The row's Edit link opens the link in 074's popup, the linked customer and salesman shown, Delete offered.
+        var popup = await browser.Open($"AddCustDivSalesman.aspx?CustomerId={linked}&DivisionId={item}&SalesmanId={salesman}");
+        Assert.Contains($"P208 Linked {linked}  Salesman ::  P208 Salesman {salesman}</span>", popup);
+        Assert.Contains("name=\"btDelete\"", popup);
+        browser.Back(new Uri(Browser.Site, "SalesmanDivision.aspx"), page);
         page = await browser.Post("btSearch", ("cmbOption", "Unlinked"), ("cmbSalesman", "Select Salesman"));
         Assert.Contains($"<td>P208 Unlinked {unlinked}</td>", page);
         Assert.DoesNotContain("P208 Linked " + linked, page);

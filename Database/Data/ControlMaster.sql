@@ -772,3 +772,12 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 195: Resend NOC Link (Transactions, beside NOC Approval): the NOC distributors' tracker imported from its CSV
 -- template, and the NOC link sent again to the distributors chosen.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4081.000, 'Resend NOC Link', 0, 'resendnoclink.aspx', '45.4081.00', '204,102,0', 45, 'Resend NOC Link', 'The NOC distributors from a CSV file, and their NOC link sent again', '')
+-- Part 206: Customer Master (Masters, 4110), customers found by their groups, name or id (prFetchCustomerMaster), exported.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4110.000, 'Customer Master', 0, 'CustomerMaster.aspx', '10.4110.00', '0,153,188', 10, 'Customer Master', 'Customers found by branch, area, classes, group, licence, firm or name', '')
+-- Its rights ('Customer - ExportToExcel', '- ExportToText': no tile) go into the user's RoleAccess.XML, which enables its export buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4110.001, 'Customer - ExportToExcel', 0, NULL, '10.4110.01', '', NULL, 'Customer - ExportToExcel', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4110.002, 'Customer - ExportToText', 0, NULL, '10.4110.02', '', NULL, 'Customer - ExportToText', '', '')
+-- Part 207: Help Desk (Administration, 4111), a task of the client's task list saved with its variables for the task engine.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4111.000, 'Help Desk', 0, 'HelpDesk.aspx', '60.4111.00', '122,122,122', 60, 'Help Desk', 'A support task chosen, its values filled in and sent for execution', '')
+-- Part 208: Salesman Division (Linking, 4112), customers' divisions and their salesmen, linked or not (prSalesmanDivision).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4112.000, 'Salesman Division', 0, 'SalesmanDivision.aspx', '20.4112.00', '0,138,0', 20, 'Salesman Division', 'Customers'' divisions and the salesmen linked to them', '')

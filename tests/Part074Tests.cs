@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 074: AddCustDivSalesman (pridaTia.AddCustDivSalesman), the popup of 208's SalesmanDivision (not in yet), reached
+// Part 074: AddCustDivSalesman (pridaTia.AddCustDivSalesman), the popup of 208's SalesmanDivision, also reached
 // from the menu (Linking, 1740). No built page makes customers, items or salesmen, so the test writes its own.
 public class Part074Tests
 {

@@ -192,6 +192,7 @@ public class DashboardGraphDrillDownPWallbay : System.Web.UI.Page
             ddlYear.DataSource = dtYear;
             ddlYear.DataTextField = "invoiceyear";
             ddlYear.DataValueField = "invoiceyear";
+            ddlYear.DataBind();
         }
         catch (Exception ex)
         {

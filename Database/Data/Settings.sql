@@ -160,3 +160,7 @@ INSERT INTO Settings (Id, Name) VALUES ('PROMOTION', '2')
 -- 189's API Data Exchange: the folder of the data exchange's UploadPath.ini (its log and the files it posts go in
 -- Log and UploadFiles below it), relative to site/, where the server runs.
 INSERT INTO Settings (Id, Name) VALUES ('Selsalix80EXEPath', 'Selsalix80')
+-- 213's Dashboard Graph Drill Down (wall bays): its levels (the wall bays' region, state, city and outlet) and the measure
+-- it opens with (Installation, Asset Value or Pay Out).
+INSERT INTO Settings (Id, Name) VALUES ('DrilDownLevelsWallbay', 'REGION,STATE,CITY,PARTY')
+INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOMWallbay', 'Installation')

@@ -3,7 +3,8 @@
 -- @Option '1' (Linked): each distributor's division and salesman (DistributorDivisionSalesman) of the division
 -- (@DivisionId) and salesman (@ExecutiveId) chosen ('': all), with the salesman's user type and mail and the mailers
 -- the link sends; @ItemTypeId, the session's chosen division (SelDevision; '' or none: all), limits the divisions too.
--- @Option '0' (Unlinked): the distributors with no salesman in the division chosen (any division when none is chosen).
+-- @Option '0' (Unlinked): the distributors with no salesman in the division chosen (any division when none is chosen);
+-- the page adds the linked rows' other columns to them, empty, in the linked rows' order.
 CREATE PROCEDURE prDistributiorDivision
     @UserId varchar(15),
     @DistributorId varchar(15),
@@ -22,8 +23,8 @@ BEGIN
       AND (ISNULL(@DistributorId, '') = '' OR d.DistributorId = @DistributorId)
 
     IF @Option = '1'
-        SELECT x.Distributor AS DistributorName, x.ERPCode, x.Area, x.Branch, v.Division AS DivisionName, u.Name AS UserName,
-               t.UserName AS UserType, u.EmailId, l.AutoDumpMailer, l.AutoNewPartyMailer,
+        SELECT x.Distributor AS DistributorName, x.ERPCode, x.Area, x.Branch, t.UserName AS UserType, u.EmailId,
+               u.Name AS UserName, v.Division AS DivisionName, l.AutoDumpMailer, l.AutoNewPartyMailer,
                x.DistributorId, l.DivisionId, l.UserId AS SalesmanId
         FROM #Dist x
         INNER JOIN DistributorDivisionSalesman l ON l.DistributorId = x.DistributorId

@@ -165,3 +165,7 @@ INSERT INTO Settings (Id, Name) VALUES ('Selsalix80EXEPath', 'Selsalix80')
 INSERT INTO Settings (Id, Name) VALUES ('DFTSAreaLevel', '2')
 INSERT INTO Settings (Id, Name) VALUES ('FILEUPLOADSTATUSCOLOR', 'Green,Red')
 INSERT INTO Settings (Id, Name) VALUES ('FILEUPLOADSTATUSTEXT', 'Yes,No')
+-- 213's Dashboard Graph Drill Down (wall bays): its levels (the wall bays' region, state, city and outlet) and the measure
+-- it opens with (Installation, Asset Value or Pay Out).
+INSERT INTO Settings (Id, Name) VALUES ('DrilDownLevelsWallbay', 'REGION,STATE,CITY,PARTY')
+INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOMWallbay', 'Installation')

@@ -5,5 +5,11 @@ CREATE TABLE AreaLevelMaster (
     Region varchar(100) NULL,
     City varchar(100) NULL,
     State varchar(100) NULL,
-    StateId varchar(15) NULL
+    StateId varchar(15) NULL,
+    -- 215's Omron Stock and Sales Report lists the zones under a region (CityId) and the sub-zones under a zone.
+    CityId varchar(15) NULL,
+    Zone varchar(100) NULL,
+    ZoneId varchar(15) NULL,
+    SubZone varchar(100) NULL,
+    SubZoneId varchar(15) NULL
 )

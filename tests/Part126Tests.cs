@@ -6,9 +6,9 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 126: Distributor Allocation (Linking, 3260), Duplicate Customer Mapping (Imports, 3261), New Dispatch
-// (Transactions, 3262), Unknown Party List (Imports, 3263), and the post-process sequence popup (StatementeSequence)
-// that 063's Template Post Process Executables opens.
+// Part 126: Distributor Allocation (Linking, 3260), New Dispatch (Transactions, 3262), Unknown Party List (Imports,
+// 3263), and the post-process sequence popup (StatementeSequence) that 063's Template Post Process Executables opens.
+// Its Duplicate Customer Mapping (Imports, 3261) is replaced by 217's fuller copy: Part217Tests tests it.
 public class Part126Tests
 {
     const string Admin = "000000000000001";
@@ -79,31 +79,6 @@ public class Part126Tests
         Run("INSERT INTO CustomerMaster (Id, UserId) VALUES (@Id, @User)", ("@Id", id), ("@User", user));
         Run("INSERT INTO PCustomer (CustomerId, Party, UserId, IsActive) VALUES (@Id, @Name, @User, 1)", ("@Id", id), ("@Name", name), ("@User", user));
         return id;
-    }
-
-    [Fact]
-    public async Task DuplicateCustomerMappingMovesTheDuplicatesLinksToTheCustomerThatReplacesIt()
-    {
-        string tag = NewId().TrimStart('0'), duplicate = Customer("Dup126 " + tag), kept = Customer("Kept126 " + tag);
-        Run("INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES ('1', @Code, 'x', @Target)", ("@Code", "C126" + tag), ("@Target", duplicate));
-        var (browser, page) = await OpenFromMenu("30.000", "3261.000", "DuplicateCustomerMapping.aspx");
-        using var _ = browser;
-        // The codes as a user types them: the page pads them with zeros to 15 characters.
-        var csv = Encoding.ASCII.GetBytes($"DuplicateCode,NewCode\r\n{duplicate.TrimStart('0')},{kept.TrimStart('0')}\r\n");
-        page = await browser.PostFiles("btnUpload", ("fileUpload", "duplicates.csv", csv));
-        Assert.Contains("Upload and Updated Successfully", page);
-        Assert.Equal(kept, Run("SELECT TargetId FROM CustomerLink WHERE Code = @Code", ("@Code", "C126" + tag)));
-        Assert.Equal("Duplicate Code -" + kept, Run("SELECT Fax FROM PCustomer WHERE CustomerId = @Id AND IsActive = 0", ("@Id", duplicate)));
-        Assert.Equal("Duplicate Code -" + kept, Run("SELECT u.Fax FROM UserMaster u, CustomerMaster c WHERE u.Id = c.UserId AND c.Id = @Id AND u.IsActive = 0", ("@Id", duplicate)));
-    }
-
-    [Fact]
-    public async Task DuplicateCustomerMappingRefusesAFileThatIsNoCsv()
-    {
-        var (browser, page) = await OpenFromMenu("30.000", "3261.000", "DuplicateCustomerMapping.aspx");
-        using var _ = browser;
-        page = await browser.PostFiles("btnUpload", ("fileUpload", "duplicates.txt", Encoding.ASCII.GetBytes("a,b\r\n1,2\r\n")));
-        Assert.Contains("Choose only .csv file", page);
     }
 
     [Fact]

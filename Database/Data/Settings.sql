@@ -165,3 +165,5 @@ INSERT INTO Settings (Id, Name) VALUES ('Selsalix80EXEPath', 'Selsalix80')
 INSERT INTO Settings (Id, Name) VALUES ('DFTSAreaLevel', '2')
 INSERT INTO Settings (Id, Name) VALUES ('FILEUPLOADSTATUSCOLOR', 'Green,Red')
 INSERT INTO Settings (Id, Name) VALUES ('FILEUPLOADSTATUSTEXT', 'Yes,No')
+-- 219's NewSuppLink (and 123's SupplierLinkCSV): supplier links are changed through PrIMP_BulkUpdate_SupplierLink.
+INSERT INTO Settings (Id, Name) VALUES ('SupplierLink_BulkUpdate', 'True')

@@ -25,6 +25,8 @@ CREATE TABLE PDistributor (
     Region varchar(100) NULL,
     -- The distributor's unknown customer, that an unlinked customer of its is linked to (079's NewLink Delete).
     UnkCustomerId varchar(15) NULL,
+    -- The distributor's unknown supplier, that a removed supplier link of its is linked back to (219's NewSuppLink Delete).
+    UnkSupplierId varchar(15) NULL,
     -- The date of the distributor's latest invoice (116's OnlineEntry moves it on).
     LastInvoiceDate datetime NULL,
     -- The distributor's short name (126's DistributorAllocation lists the distributors by it).

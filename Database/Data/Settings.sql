@@ -169,3 +169,5 @@ INSERT INTO Settings (Id, Name) VALUES ('FILEUPLOADSTATUSTEXT', 'Yes,No')
 -- it opens with (Installation, Asset Value or Pay Out).
 INSERT INTO Settings (Id, Name) VALUES ('DrilDownLevelsWallbay', 'REGION,STATE,CITY,PARTY')
 INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOMWallbay', 'Installation')
+-- 219's NewSuppLink (and 123's SupplierLinkCSV): supplier links are changed through PrIMP_BulkUpdate_SupplierLink.
+INSERT INTO Settings (Id, Name) VALUES ('SupplierLink_BulkUpdate', 'True')

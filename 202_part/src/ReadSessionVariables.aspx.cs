@@ -39,14 +39,13 @@ public class ReadSessionVariables : System.Web.UI.Page
 
         foreach (string s in Session.Contents)
         {
-            // Null values are left out of both the list and the total.
-            if (Session[s] != null)
+            // Null values, and values whose type is not marked serializable (which BinaryFormatter
+            // can't size), are left out of both the list and the total.
+            if (Session[s] != null && Session[s].GetType().IsSerializable)
             {
                 long lTmpSize=0;
                 BinaryFormatter bf = new BinaryFormatter();
                 MemoryStream ms = new MemoryStream();
-                // BinaryFormatter throws for any value whose type is not marked serializable,
-                // which aborts the whole page rather than skipping that entry.
                 bf.Serialize(ms, Session[s]);
                 // The size counts every serialized byte, including type and assembly metadata, so
                 // it exceeds the raw data size.

@@ -300,7 +300,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
         SqlCommand SQLCmd = new SqlCommand();
         DataSet SQLResult = new DataSet();
         string settingDBItemUpdateThroughExcel = string.Empty;
-        bool isCustomerlinkBulkUpdate = false;
+        bool isCustomerlinkBulkUpdate = false, isLegacy = false;
         DataTable dtCustomerlinkIssueList = new DataTable();
         bool IsErrorColumnExists = false;
 
@@ -314,6 +314,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
             errLbl.Text = "";
 
             DataTable dtIssueList = new DataTable();
+            dtMasterInfo.Columns.Add("ColumnName");
+            dtMasterInfo.Columns.Add("MasterId");
+            dtMasterInfo.Columns.Add("OldValue");
+            dtMasterInfo.Columns.Add("NewValue");
             DataTable dtValidData = Session["dtValidData"] as DataTable;
             DataRow dr;
 
@@ -395,7 +399,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                         }
 
                     }
-                    bool isLegacy = false;
+                    isLegacy = false;
                     if (!string.IsNullOrEmpty(settingDBItemUpdateThroughExcel))
                     {
                         settingDBItemUpdateThroughExcel = settingDBItemUpdateThroughExcel.Trim();
@@ -666,7 +670,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                 }
                 else
                 {
-                    dtCustomerlinkIssueList = SQLResult.Tables[0];
+                    if (SQLResult.Tables.Count > 0) dtCustomerlinkIssueList = SQLResult.Tables[0]; // the row-by-row import (CustomerLink_BulkUpdate false) runs no procedure, so there is no table
                     lblMessage.Text = "File Upload Successfully.";
                 }
             }

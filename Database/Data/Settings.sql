@@ -156,3 +156,6 @@ INSERT INTO Settings (Id, Name) VALUES ('WholeFileBackupPath', 'WholeFileBackup'
 INSERT INTO Settings (Id, Name) VALUES ('TargetOutputColumns', '''DISTRIBUTOR'',''PARTY'',''ITEM''')
 -- 170's TSM Survey Entry: how many promotions a brand or competition category can be found running at an outlet.
 INSERT INTO Settings (Id, Name) VALUES ('PROMOTION', '2')
+-- 205's CustomerLinkCSV imports only when this is set: 'false' re-links the file's rows one by one, 'true' hands them
+-- to PrIMP_BulkUpdate_CustomerLink (079's NewLink reads it too: false as when it is missing).
+INSERT INTO Settings (Id, Name) VALUES ('CustomerLink_BulkUpdate', 'false')

@@ -5,5 +5,8 @@ CREATE TABLE AreaLevelMaster (
     Region varchar(100) NULL,
     City varchar(100) NULL,
     State varchar(100) NULL,
-    StateId varchar(15) NULL
+    StateId varchar(15) NULL,
+    -- 201's Top N Outlet Report: the district (its State list) of the area.
+    DistrictId varchar(15) NULL,
+    District varchar(100) NULL
 )

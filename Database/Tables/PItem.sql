@@ -47,5 +47,8 @@ CREATE TABLE PItem (
     TSMRelevance bit NULL,
     -- The item's class (136's Item Master filters by it).
     ItemClassId varchar(15) NULL,
-    ItemClass varchar(100) NULL
+    ItemClass varchar(100) NULL,
+    -- The item's sub group (201's Top N Outlet Report lists them as its categories).
+    ItemSubGroupId varchar(15) NULL,
+    ItemSubGroup varchar(100) NULL
 )

@@ -171,3 +171,6 @@ INSERT INTO Settings (Id, Name) VALUES ('DrilDownLevelsWallbay', 'REGION,STATE,C
 INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOMWallbay', 'Installation')
 -- 219's NewSuppLink (and 123's SupplierLinkCSV): supplier links are changed through PrIMP_BulkUpdate_SupplierLink.
 INSERT INTO Settings (Id, Name) VALUES ('SupplierLink_BulkUpdate', 'True')
+-- 205's CustomerLinkCSV imports only when this is set: 'false' re-links the file's rows one by one, 'true' hands them
+-- to PrIMP_BulkUpdate_CustomerLink (079's NewLink reads it too: false as when it is missing).
+INSERT INTO Settings (Id, Name) VALUES ('CustomerLink_BulkUpdate', 'false')

@@ -11,5 +11,8 @@ CREATE TABLE AreaLevelMaster (
     Zone varchar(100) NULL,
     ZoneId varchar(15) NULL,
     SubZone varchar(100) NULL,
-    SubZoneId varchar(15) NULL
+    SubZoneId varchar(15) NULL,
+    -- 201's Top N Outlet Report: the district (its State list) of the area.
+    DistrictId varchar(15) NULL,
+    District varchar(100) NULL
 )

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="DepletionImport.aspx.cs" Inherits="DepletionImport" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="DepletionImport" %>
 
 <!DOCTYPE html>
 <html xmlns="http://www.w3.org/1999/xhtml">

@@ -48,6 +48,7 @@ public partial class _DistributorItemContribution : System.Web.UI.Page
 					li.Text = dr[1].ToString();
 					ddlBranch.Items.Add(li);
 				}
+				dr.Close();
 				cmd = new OdbcCommand();
 				cmd.Connection = con;
 				cmd.CommandText = "select id,name, null as qty from subgroupmaster where groupid = 'Brand'";

@@ -423,6 +423,9 @@ public partial class GiftMaster : System.Web.UI.Page
         this.btnSelectedRecord.Click += new System.EventHandler(this.btnSelectedRecord_Click);
         this.Export.Click += new System.EventHandler(this.Export_Click);
         this.Text.Click += new System.EventHandler(this.Text_Click);
+        this.dgLeftNav.Command += new System.Web.UI.WebControls.CommandEventHandler(this.dgLeftNav_Command);
+        this.dgCenterNav.Command += new System.Web.UI.WebControls.CommandEventHandler(this.dgCenterNav_Command);
+        this.dgRightNav.Command += new System.Web.UI.WebControls.CommandEventHandler(this.dgRightNav_Command);
     }
     #endregion
 

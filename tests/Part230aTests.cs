@@ -1,0 +1,117 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 230 (first half): Gift Master (Masters; its rows open 170's Gift Details), Depletion Import (Imports), Distributor
+// Item Contribution (Transactions) and Distributor Product Contribution Report (Reports). No built page makes branches,
+// brands, distributors, items or sales, so the tests write their own to the database stand-in.
+public class Part230aTests
+{
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
+
+    [Fact]
+    public async Task GiftMasterFindsAGiftAndItsRowOpensGiftDetailsToRenameIt()
+    {
+        string tag = NewId().Substring(8);
+        var id = Sql("INSERT INTO GiftMaster (GiftName) VALUES (@p0); SELECT SCOPE_IDENTITY()", "230 Gift " + tag).ToString();
+        using var browser = await Screen("10.000", "4190.000", "GiftMaster.aspx");
+        var page = await browser.Post("btSearch", ("txtName", "230 Gift " + tag));
+        var link = Regex.Match(page, "window.open\\('(GiftDetails.aspx\\?id=" + id + ")'[^>]*>230 Gift " + tag + "</a>");
+        Assert.True(link.Success, page);
+        Uri master = browser.Url; string masterHtml = page;
+        Assert.Contains($"value=\"230 Gift {tag}\"", await browser.Open(link.Groups[1].Value));
+        Assert.Contains("btnSelectedRecord", await browser.Post("btAdd", ("txtName", "230 Gift Renamed " + tag)));
+        Assert.Equal(id, Sql("SELECT Id FROM GiftMaster WHERE GiftName = @p0", "230 Gift Renamed " + tag)?.ToString());
+        browser.Back(master, masterHtml);  // the popup clicks its opener's Refresh
+        Assert.Contains($">230 Gift Renamed {tag}</a>", await browser.Post("btnSelectedRecord", ("txtName", "230 Gift")));
+    }
+
+    // 21 gifts found, at the ROWCOUNT setting's 20 a page: the navigator's second page shows the 21st.
+    [Fact]
+    public async Task GiftMasterPagesThroughTheGiftsFound()
+    {
+        string tag = NewId().Substring(8);
+        for (int i = 1; i <= 21; i++) Sql("INSERT INTO GiftMaster (GiftName) VALUES (@p0)", $"230 Page {tag} {i:00}");
+        using var browser = await Screen("10.000", "4190.000", "GiftMaster.aspx");
+        Assert.DoesNotContain($"230 Page {tag} 21<", await browser.Post("btSearch", ("txtName", $"230 Page {tag}")));
+        var page = await browser.Post("page", ("__EVENTTARGET", "dgLeftNav"), ("__EVENTARGUMENT", "PAGE_1"));
+        Assert.Contains($"230 Page {tag} 21<", page);
+        Assert.DoesNotContain($"230 Page {tag} 01<", page);
+    }
+
+    // Columns C (the area's ERP code), D (the item's alias), E (cases), I (the month counted from March, 0-11) and J (the
+    // year the financial year starts in): the cases times the item's bottles a case, on the month's last day, to the
+    // distributor of that area and its unknown customer.
+    static byte[] Depletion(string erp, string alias, string cases) => Part100aTests.Workbook("Sheet1",
+        new[] { "Region", "State", "Area", "Item", "Cases", "F", "G", "H", "Month", "Year" },
+        new[] { "R", "S", erp, alias, cases, "", "", "", "2", "2024" });
+
+    [Fact]
+    public async Task DepletionImportWritesTheCasesInBottlesToManualSalesAndSales()
+    {
+        string tag = NewId().Substring(8), area = NewId(), dist = NewId(), cust = NewId(), item = NewId();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, ERPCode) VALUES (@p0, 'AREA', @p1, @p2);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, UnkCustomerId, IsActive) VALUES (@p3, @p1, @p0, @p4, 1);" +
+            "INSERT INTO PItem (ItemId, Item, ItemAlias, BPC) VALUES (@p5, @p1, @p6, 12)",
+            area, "230 Depletion " + tag, "E" + tag, dist, cust, item, "A" + tag);
+        using var browser = await Screen("30.000", "4191.000", "DepletionImport.aspx");
+        // An item the sheet names that no item has: nothing is saved.
+        Assert.Contains("Error while Importing Excel Sheet", await browser.PostFiles("btnImportExcel", ("fupImportExcel", "230Wrong" + tag + ".xlsx", Depletion("E" + tag, "X" + tag, "5"))));
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM Sales WHERE DistributorId = @p0", dist)));
+        Assert.Contains("Excel Sheet Imported Succesfully.", await browser.PostFiles("btnImportExcel", ("fupImportExcel", "230Depletion" + tag + ".xlsx", Depletion("E" + tag, "A" + tag, "5"))));
+        // Month 2 from March 2024 is May: its last day.
+        Assert.Equal(60m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM Sales WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2 AND VoucherDate = '2024-05-31'", dist, cust, item)));
+        Assert.Equal(60, Convert.ToInt32(Sql("SELECT SaleQuantity FROM ManualSalesEntry WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2 AND VoucherDate = '2024-05-31' AND IsDelete = 0", dist, cust, item)));
+    }
+
+    [Fact]
+    public async Task DistributorItemContributionSpreadsABrandsPlanOverTheBranchsDistributorsBySales()
+    {
+        string tag = NewId().Substring(8), branch = NewId(), brand = NewId(), d1 = NewId(), d2 = NewId(), item = NewId();
+        string sold = DateTime.Today.AddMonths(-2).ToString("yyyy-MM-dd");
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'Branch', @p2), (@p1, 'Brand', @p3);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, BranchId, IsActive) VALUES (@p4, @p2, @p0, 1), (@p5, @p2, @p0, 1);" +
+            "INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p6, @p3, @p1, @p3);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p4, 'V', @p7, '1', @p6, 30), (@p5, 'V', @p7, '1', @p6, 10)",
+            branch, brand, "230 Branch " + tag, "230 Brand " + tag, d1, d2, item, sold);
+        using var browser = await Screen("45.000", "4192.000", "DistributorItemContribution.aspx");
+        Assert.Contains("Please select Branch and Month-Year", await browser.Post("btnGo"));
+        string month = Regex.Match(browser.Html, "<option value=\"([^\"]*)\">[A-Za-z]{3}-\\d{4}</option>").Groups[1].Value;  // this month
+        string box = Regex.Match(browser.Html, ">" + brand + "</span>.*?name=\"([^\"]*txtQTY)\"", RegexOptions.Singleline).Groups[1].Value;
+        await browser.Post("btnGenerate", ("ddlBranch", branch), ("ddlMonthYear", month), (box, "100"));
+        Assert.Equal(75m, Convert.ToDecimal(Sql("SELECT Qty FROM Forecast WHERE PlanType = 1 AND TargetId = @p0 AND BrandId = @p1 AND ItemId = @p2", d1, brand, item)));
+        Assert.Equal(25m, Convert.ToDecimal(Sql("SELECT Qty FROM Forecast WHERE PlanType = 1 AND TargetId = @p0 AND BrandId = @p1", d2, brand)));
+        var page = await browser.Post("btnGo", ("ddlBranch", branch), ("ddlMonthYear", month));
+        Assert.Matches(">" + brand + "</span></td><td>230 Brand " + tag + "</td><td><input[^>]*value=\"100(\\.0+)?\"", page);
+    }
+
+    [Fact]
+    public async Task DistributorProductContributionReportShowsEachItemsShareOfTheMonthAndExportsIt()
+    {
+        string tag = NewId().Substring(8), branch = NewId(), user = NewId(), dist = NewId(), other = NewId(), a = NewId(), b = NewId();
+        int year = DateTime.Today.Year - 1;
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'Branch', @p1);" +
+            "INSERT INTO UserMaster (Id, Name, Type, IsActive, BranchId) VALUES (@p2, @p1, 2, 1, @p0);" +
+            "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p2, '000000000000001');" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, BranchId, IsActive) VALUES (@p3, @p4, @p0, 1), (@p5, @p6, @p0, 1);" +
+            "INSERT INTO PItem (ItemId, Item, Brand) VALUES (@p7, @p8, @p10), (@p9, @p11, @p10);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES " +
+            "(@p3, 'V', @p12, '1', @p7, 30), (@p3, 'V', @p12, '1', @p9, 10), (@p5, 'V', @p12, '1', @p7, 50)",
+            branch, "230 Branch " + tag, user, dist, "230 Dist A " + tag, other, "230 Dist B " + tag,
+            a, "230 Item A " + tag, b, "230 Brand " + tag, "230 Item B " + tag, $"{year}-06-15");
+        using var browser = await Screen("35.000", "4193.000", "DistributorProductContributionReport.aspx");
+        Assert.Contains("Please select YEAR", await browser.Post("btnGenerate"));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlBranch"), ("ddlBranch", branch));
+        Assert.Contains("230 Dist B " + tag, browser.Html);
+        var page = await browser.Post("btnGenerate", ("ddlYear", year.ToString()), ("ddlMonth", "6"), ("chkDistributor$0", dist));
+        Assert.Matches($"<td>230 Dist A {tag}</td><td>230 Brand {tag}</td><td>230 Item A {tag}</td><td>30(\\.0+)?</td><td>75.00</td>", page);
+        Assert.Matches($"<td>230 Dist A {tag}</td><td>230 Brand {tag}</td><td>230 Item B {tag}</td><td>10(\\.0+)?</td><td>25.00</td>", page);
+        Assert.DoesNotContain("230 Dist B " + tag + "</td>", page);
+        Assert.Contains("230 Item B " + tag, Browser.FileText(await browser.PostForPopupFile("btnExcel")));
+    }
+}

@@ -24,6 +24,7 @@ public class Part230aTests
         var link = Regex.Match(page, "window.open\\('(GiftDetails.aspx\\?id=" + id + ")'[^>]*>230 Gift " + tag + "</a>");
         Assert.True(link.Success, page);
         Uri master = browser.Url; string masterHtml = page;
+        Assert.Contains("230 Gift " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));  // its export right enables it
         Assert.Contains($"value=\"230 Gift {tag}\"", await browser.Open(link.Groups[1].Value));
         Assert.Contains("btnSelectedRecord", await browser.Post("btAdd", ("txtName", "230 Gift Renamed " + tag)));
         Assert.Equal(id, Sql("SELECT Id FROM GiftMaster WHERE GiftName = @p0", "230 Gift Renamed " + tag)?.ToString());

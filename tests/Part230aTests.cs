@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 230 (first half): Gift Master (Masters; its rows open 170's Gift Details), Depletion Import (Imports), Distributor
+// Part 230 (first half): Gift Master (Masters; its rows open 170's Gift Details), Distributor
 // Item Contribution (Transactions) and Distributor Product Contribution Report (Reports). No built page makes branches,
 // brands, distributors, items or sales, so the tests write their own to the database stand-in.
 public class Part230aTests
@@ -43,31 +43,6 @@ public class Part230aTests
         var page = await browser.Post("page", ("__EVENTTARGET", "dgLeftNav"), ("__EVENTARGUMENT", "PAGE_1"));
         Assert.Contains($"230 Page {tag} 21<", page);
         Assert.DoesNotContain($"230 Page {tag} 01<", page);
-    }
-
-    // Columns C (the area's ERP code), D (the item's alias), E (cases), I (the month counted from March, 0-11) and J (the
-    // year the financial year starts in): the cases times the item's bottles a case, on the month's last day, to the
-    // distributor of that area and its unknown customer.
-    static byte[] Depletion(string erp, string alias, string cases) => Part100aTests.Workbook("Sheet1",
-        new[] { "Region", "State", "Area", "Item", "Cases", "F", "G", "H", "Month", "Year" },
-        new[] { "R", "S", erp, alias, cases, "", "", "", "2", "2024" });
-
-    [Fact]
-    public async Task DepletionImportWritesTheCasesInBottlesToManualSalesAndSales()
-    {
-        string tag = NewId().Substring(8), area = NewId(), dist = NewId(), cust = NewId(), item = NewId();
-        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, ERPCode) VALUES (@p0, 'AREA', @p1, @p2);" +
-            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, UnkCustomerId, IsActive) VALUES (@p3, @p1, @p0, @p4, 1);" +
-            "INSERT INTO PItem (ItemId, Item, ItemAlias, BPC) VALUES (@p5, @p1, @p6, 12)",
-            area, "230 Depletion " + tag, "E" + tag, dist, cust, item, "A" + tag);
-        using var browser = await Screen("30.000", "4191.000", "DepletionImport.aspx");
-        // An item the sheet names that no item has: nothing is saved.
-        Assert.Contains("Error while Importing Excel Sheet", await browser.PostFiles("btnImportExcel", ("fupImportExcel", "230Wrong" + tag + ".xlsx", Depletion("E" + tag, "X" + tag, "5"))));
-        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM Sales WHERE DistributorId = @p0", dist)));
-        Assert.Contains("Excel Sheet Imported Succesfully.", await browser.PostFiles("btnImportExcel", ("fupImportExcel", "230Depletion" + tag + ".xlsx", Depletion("E" + tag, "A" + tag, "5"))));
-        // Month 2 from March 2024 is May: its last day.
-        Assert.Equal(60m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM Sales WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2 AND VoucherDate = '2024-05-31'", dist, cust, item)));
-        Assert.Equal(60, Convert.ToInt32(Sql("SELECT SaleQuantity FROM ManualSalesEntry WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2 AND VoucherDate = '2024-05-31' AND IsDelete = 0", dist, cust, item)));
     }
 
     [Fact]

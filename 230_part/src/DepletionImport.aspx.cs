@@ -284,7 +284,7 @@ public partial class DepletionImport : System.Web.UI.Page
                                 QueryCount = QueryCount + 1;
                                 QueryErr = "Error while Inserting MANUALSALESENTRY";
 
-                                Query = "Insert into MANUALSALESENTRY (Id,DistributorId,VoucherNumber,VoucherDate,CustomerId,ItemId,SaleQuantity,FreeQuantity,ChalanNumber,ChalanDate,CustomerCode,ItemCode,PriceToStockiest,ExpiryDate,LastEditDate,IsDelete,DeleteDate,TransUpdateFlag) values(" + QueryCount + ",'" + DistributorId + "','" + QueryCount + "','" + VoucherDate.ToString("yyyy-MM-dd HH:mm:ss") + "','" + CustomerId + "','" + ItemId + "'," + FinalQtyPC + ",0,'','','','',0.0,'','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',0,'',0)";
+                                Query = "Insert into MANUALSALESENTRY values(" + QueryCount + ",'" + DistributorId + "','" + QueryCount + "','" + VoucherDate.ToString("yyyy-MM-dd HH:mm:ss") + "','" + CustomerId + "','" + ItemId + "'," + FinalQtyPC + ",0,'','','','',0.0,'','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',0,'',0)";
                                 myCommand.CommandText = Query;
                                 myCommand.ExecuteNonQuery();
                                 // The audit log gets its own connection string rather than this
@@ -338,7 +338,7 @@ public partial class DepletionImport : System.Web.UI.Page
                                 // This re-inserts into MANUALSALESENTRY with the ID that was just
                                 // soft-deleted. That only works if the table accepts a repeated ID
                                 // when the earlier row has IsDelete = 1.
-                                Query = "Insert into MANUALSALESENTRY (Id,DistributorId,VoucherNumber,VoucherDate,CustomerId,ItemId,SaleQuantity,FreeQuantity,ChalanNumber,ChalanDate,CustomerCode,ItemCode,PriceToStockiest,ExpiryDate,LastEditDate,IsDelete,DeleteDate,TransUpdateFlag) values(" + VoucherNumber + ",'" + DistributorId + "','" + VoucherNumber + "','" + VoucherDate.ToString("yyyy-MM-dd HH:mm:ss") + "','" + CustomerId + "','" + ItemId + "'," + FinalQtyPC + ",0,'','','','',0.0,'','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',0,'',0)";
+                                Query = "Insert into MANUALSALESENTRY values(" + VoucherNumber + ",'" + DistributorId + "','" + VoucherNumber + "','" + VoucherDate.ToString("yyyy-MM-dd HH:mm:ss") + "','" + CustomerId + "','" + ItemId + "'," + FinalQtyPC + ",0,'','','','',0.0,'','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',0,'',0)";
                                 myCommand.CommandText = Query;
                                 myCommand.ExecuteNonQuery();
                                 areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Depletion Sales Entry : Inserted new record in MANUALSALESENTRY with DistributorId:" + DistributorId + ",Customerid : " + CustomerId + ",ItemId: " + ItemId + ",Voucherdate : " + VoucherDate.ToString("yyyy-MM-dd") + " and SaleQty: " + FinalQtyPC + " ", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="OrderDispatchExcel.aspx.cs" Inherits="OrderDispatchExcel" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="OrderDispatchExcel" %>
 
 <%@ Register Assembly="AjaxControlToolkit" Namespace="AjaxControlToolkit" TagPrefix="cc1" %>
 

@@ -14,7 +14,7 @@ using System.IO;
 using System.Data.Odbc;
 using System.Reflection;
 
-using System.Data.OleDb;
+using OleDbExcel;
 using Microsoft.Office.Interop;
 
 public partial class OrderDispatchExcel : System.Web.UI.Page
@@ -143,6 +143,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
             strDynVisible[intcnt] = rdr["Visible"].ToString();
             intcnt = intcnt + 1;
         }
+        rdr.Close();  // closed as the first one is: the connection takes the next command (Create Excel's) only then
         #endregion
     }
     #endregion

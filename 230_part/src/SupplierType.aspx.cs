@@ -171,9 +171,8 @@ public partial class SupplierType : System.Web.UI.Page
         // larger result would be out of range for a smaller one.
         grdSupplierType.CurrentPageIndex = 0;
         grdSupplierType.DataBind();
-        // The returned filter string is not stored, so Session["SupplierTypeCriteria"] used by the
-        // Excel export keeps whatever value it already had.
-        string strSupplierTypeCriteria =  objGen.GetFilterString(Name,Alias,"SupplierTypeCriteria");
+        // GetFilterString stores the criteria in Session["SupplierTypeCriteria"] for the Excel export.
+        objGen.GetFilterString(Name,Alias,"SupplierTypeCriteria");
         btnSelectedRecord.Visible = true;
 
         // Pager and export buttons show only when the current page has rows.

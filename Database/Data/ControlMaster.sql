@@ -772,3 +772,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 195: Resend NOC Link (Transactions, beside NOC Approval): the NOC distributors' tracker imported from its CSV
 -- template, and the NOC link sent again to the distributors chosen.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4081.000, 'Resend NOC Link', 0, 'resendnoclink.aspx', '45.4081.00', '204,102,0', 45, 'Resend NOC Link', 'The NOC distributors from a CSV file, and their NOC link sent again', '')
+-- Part 230, second half: Order Dispatch Excel (Imports, 4200), QPNM (Reports, 4201), Template Master (Administration,
+-- 4202), Supplier Type (Masters, 4203).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4200.000, 'Order Dispatch Excel', 0, 'OrderDispatchExcel.aspx', '30.4200.00', '96,60,186', 30, 'Order Dispatch Excel', 'A distributor''s placed orders as a dispatch workbook, and the workbook imported back', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4201.000, 'QPNM', 0, 'QPNM.aspx', '35.4201.00', '227,162,26', 35, 'QPNM', 'Each item''s ordered, placed and dispatched quantities of the month till a day', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4202.000, 'Template Master', 0, 'SelsalixTemplateMaster.aspx', '60.4202.00', '122,122,122', 60, 'Template Master', 'The master templates, found by name', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4203.000, 'Supplier Type', 0, 'SupplierType.aspx', '10.4203.00', '0,153,188', 10, 'Supplier Type', 'The supplier types, found by name or alias', '')

@@ -22,19 +22,28 @@ namespace OleDbExcel
 
     public class OleDbConnection : IDisposable
     {
-        readonly string file;
-        internal readonly bool Header;
-        internal readonly bool Text;  // Jet's text driver: file is the folder, each file in it a table
-        internal readonly string CharacterSet;
+        string file;
+        internal bool Header;
+        internal bool Text;  // Jet's text driver: file is the folder, each file in it a table
+        internal string CharacterSet;
 
-        public OleDbConnection(string connectionString)
+        public OleDbConnection() { }
+
+        public OleDbConnection(string connectionString) { ConnectionString = connectionString; }
+
+        // 230's OrderDispatchExcel makes the connection first and sets its connection string after.
+        public string ConnectionString
         {
-            var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
-            file = Convert.ToString(builder["Data Source"]);
-            string properties = builder.ContainsKey("Extended Properties") ? Convert.ToString(builder["Extended Properties"]) : "";
-            Header = !Regex.IsMatch(properties, @"HDR\s*=\s*NO", RegexOptions.IgnoreCase);
-            Text = Regex.IsMatch(properties, @"(^|;)\s*text\s*(;|$)", RegexOptions.IgnoreCase);
-            CharacterSet = Regex.Match(properties, @"CharacterSet\s*=\s*(\w+)", RegexOptions.IgnoreCase).Groups[1].Value;
+            set
+            {
+                string connectionString = value;
+                var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
+                file = Convert.ToString(builder["Data Source"]);
+                string properties = builder.ContainsKey("Extended Properties") ? Convert.ToString(builder["Extended Properties"]) : "";
+                Header = !Regex.IsMatch(properties, @"HDR\s*=\s*NO", RegexOptions.IgnoreCase);
+                Text = Regex.IsMatch(properties, @"(^|;)\s*text\s*(;|$)", RegexOptions.IgnoreCase);
+                CharacterSet = Regex.Match(properties, @"CharacterSet\s*=\s*(\w+)", RegexOptions.IgnoreCase).Groups[1].Value;
+            }
         }
 
         internal string Folder => file;

@@ -36,6 +36,11 @@
                     <asp:BoundColumn DataField="DistributorName" />
                     <asp:BoundColumn DataField="MasterName" HeaderText="Master Name" />
                     <asp:BoundColumn DataField="MasterAlias" HeaderText="Master Alias" />
+                    <asp:TemplateColumn>
+                        <ItemTemplate>
+                            <asp:HyperLink ID="lnkLink" runat="server" Text="Link" Target="_blank" NavigateUrl='<%# "CompanyItemLink.aspx?UniqueItemID=" + HttpUtility.UrlEncode(Convert.ToString(Eval("ItemCode"))) + "&ItemName=" + HttpUtility.UrlEncode(Convert.ToString(Eval("ItemName"))) + "&ERPCODE=" + HttpUtility.UrlEncode(Convert.ToString(Eval("ERPCode"))) %>' />
+                        </ItemTemplate>
+                    </asp:TemplateColumn>
                 </Columns>
             </asp:DataGrid>
             <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="dgCompItemLink" />

@@ -16,5 +16,10 @@ CREATE TABLE CompanyPurchases (
     ExpiryDate datetime NULL,
     InsertedDate datetime NULL,
     -- Whether the line was verified (1) on the Company Purchase Verification screen.
-    Status bit NULL
+    Status bit NULL,
+    -- the quantities as the distributor's file wrote them, and the line's hash, that 220's CompanyItemLink copies from
+    -- UnlinkedCompanyPurchases when a code is linked
+    TextPurchaseQuantity varchar(50) NULL,
+    TextFreeQuantity varchar(50) NULL,
+    HashKey varchar(200) NULL
 )

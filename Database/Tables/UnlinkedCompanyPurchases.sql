@@ -14,5 +14,9 @@ CREATE TABLE UnlinkedCompanyPurchases (
     BillNumber varchar(50) NULL,
     BillDate datetime NULL,
     PriceToStockiest numeric(18,4) NULL,
-    ExpiryDate datetime NULL
+    ExpiryDate datetime NULL,
+    -- The quantities as written in the file and the line's hash, which 220's CompanyItemLink copies too.
+    TextPurchaseQuantity varchar(50) NULL,
+    TextFreeQuantity varchar(50) NULL,
+    HashKey varchar(200) NULL
 )

@@ -629,6 +629,14 @@ class Tr
             case SelectInsertSource s:
                 {
                     var cols = new List<Col>(); var q = Query(s.Select, cols);
+                    // Not as SQL Server either: a positional INSERT … SELECT of fewer columns than the table fills its leading
+                    // columns, as for VALUES (169's CompanyItemLinkCSV copies 15 columns into CompanyPurchases, to which 220's
+                    // CompanyItemLink names three more).
+                    if (ins.Columns.Count == 0 && cols.Count < names.Count)
+                    {
+                        names = names.Take(cols.Count).ToList(); colTypes = colTypes.Take(cols.Count).ToList();
+                        sb.Clear().Append("INSERT INTO " + Q(table) + " (" + string.Join(", ", names.Select(Q)) + ") ");
+                    }
                     if (cols.Count == names.Count && !cols.Contains(null))
                         q = "WITH _s(" + string.Join(", ", names.Select((_, i) => "c" + i)) + ") AS (" + q + ") SELECT " + string.Join(", ", names.Select((_, i) => Conv("c" + i, colTypes[i], cols[i].Type))) + " FROM _s";
                     sb.Append(q); break;

@@ -1,7 +1,7 @@
 -- Distributor group wise sales (DashboardDistributorGroupWiseReport.aspx): the sales of the distributors chosen
 -- (@DistributorIds, ids separated by commas; '': every distributor the user may see, as the screen's list: its own
 -- for user type 3, those of DISTRIBUTORDIVISIONSALESMAN for 7 and 8) in the financial year that starts in @Year
--- (PDate.FYear '<@Year>-...'), counted in the unit whose UOMKey is @UOMKey (UOMMaster.ConvToBase 'PITEM.BPC': the
+-- (PDate.FYear '<@Year>-...'; or the financial year @Year, '2020-2021', as 221's ExpandCollapseGrid passes its year list's value), counted in the unit whose UOMKey is @UOMKey (UOMMaster.ConvToBase 'PITEM.BPC': the
 -- item's BPC; otherwise, or no unit, the items' own units). First result: a row a group (PDistributor.DistributorGroup,
 -- the Dealer; distributors of no group are left out), its distributors and sales; second: a row a distributor of
 -- those groups, under its Dealer.
@@ -31,7 +31,7 @@ BEGIN
     INTO #Rows
     FROM #Dist x
     LEFT JOIN Sales s ON s.DistributorId = x.DistributorId
-         AND CONVERT(varchar(8), s.VoucherDate, 112) IN (SELECT CONVERT(varchar(8), p.Date, 112) FROM PDate p WHERE p.FYear LIKE @Year + '-%')
+         AND CONVERT(varchar(8), s.VoucherDate, 112) IN (SELECT CONVERT(varchar(8), p.Date, 112) FROM PDate p WHERE p.FYear LIKE @Year + '-%' OR p.FYear = @Year)
     LEFT JOIN PItem i ON i.ItemId = s.ItemId
     GROUP BY x.Dealer, x.DistributorId, x.Distributor
 

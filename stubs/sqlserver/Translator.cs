@@ -632,7 +632,7 @@ class Tr
                     // Not as SQL Server either: a positional INSERT … SELECT of fewer columns than the table fills its leading
                     // columns, as for VALUES (169's CompanyItemLinkCSV copies 15 columns into CompanyPurchases, to which 220's
                     // CompanyItemLink names three more).
-                    if (ins.Columns.Count == 0 && cols.Count < names.Count)
+                    if (ins.Columns.Count == 0 && cols.Count < names.Count && !cols.Contains(null))
                     {
                         names = names.Take(cols.Count).ToList(); colTypes = colTypes.Take(cols.Count).ToList();
                         sb.Clear().Append("INSERT INTO " + Q(table) + " (" + string.Join(", ", names.Select(Q)) + ") ");

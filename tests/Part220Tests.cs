@@ -55,4 +55,27 @@ public class Part220Tests
         Assert.Matches("Please select \\w+ for Linking", await browser.Post("btUpdate", ("hdfItemid", "")));
         Assert.Equal(DBNull.Value, Run("SELECT TargetId FROM CompanyItemLink WHERE Code = @C", ("@C", code)));
     }
+
+    // A code linked to an item of 12 a case is relinked to one of 6: its purchases follow, in the new pack size; the item
+    // it is linked to already is refused.
+    [Fact]
+    public async Task RelinkingACodeMovesItsPurchasesToTheNewItem()
+    {
+        string dist = NewId(), old = NewId(), item = NewId(), code = "C" + NewId();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode) VALUES (@D, '220 Stockist', @E)", ("@D", dist), ("@E", "E" + code));
+        Run("INSERT INTO PItemMaster (ItemId, Item, BPC) VALUES (@O, '220 Old Soap', 12)", ("@O", old));
+        Run("INSERT INTO PItem (ItemId, Item, BPC) VALUES (@O, '220 Old Soap', 12), (@I, '220 New Soap', 6)", ("@O", old), ("@I", item));
+        Run("INSERT INTO CompanyItemLink (Code, Name, TargetId, InsertedDate) VALUES (@C, '220 Soap', @O, '2024-05-06')", ("@C", code), ("@O", old));
+        Run("INSERT INTO CompanyPurchases (DistributorId, ItemId, ItemCode, VoucherNumber, VoucherDate, PurchaseQuantity) VALUES (@D, @O, @C, 'V220', '2024-05-06', 24)", ("@D", dist), ("@O", old), ("@C", code));
+
+        using var browser = await Browser.AdminOnScreen("20.000", "1157.000", "CompanyPurchasesItemLink.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rbnType$1"), ("rbnType", "Linked"));
+        var list = await browser.Post("btSearch", ("rbnType", "Linked"), ("txtCode", code));
+        await browser.Open(WebUtility.HtmlDecode(Regex.Match(list, "href=\"(CompanyItemLink\\.aspx\\?UniqueItemID=" + code + "[^\"]*)\"").Groups[1].Value));
+        Assert.Contains("220 Old Soap", browser.Html);
+        Assert.Matches("Please select \\w+ other than previous", await browser.Post("btUpdate", ("hdfItemid", old)));
+        await browser.Post("btUpdate", ("hdfItemid", item));
+        Assert.Equal(item, Run("SELECT TargetId FROM CompanyItemLink WHERE Code = @C", ("@C", code)));
+        Assert.Equal(12m, Convert.ToDecimal(Run("SELECT PurchaseQuantity FROM CompanyPurchases WHERE ItemCode = @C AND ItemId = @I", ("@C", code), ("@I", item))));  // 24 / 12 * 6
+    }
 }

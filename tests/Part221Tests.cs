@@ -48,6 +48,7 @@ public class Part221Tests
         Assert.Contains("NO OF OUTLET PURCHASED IN " + month, report);
         var cells = Regex.Matches(row, "<td[^>]*>\\s*([^<]*?)\\s*</td>").Select(m => m.Groups[1].Value).ToList();
         Assert.Equal(new[] { "2", "20.00", "2", "20.00" }, cells.Skip(cells.Count - 4));  // this month: 2 outlets, 40 / 2 each; the year to it the same
+        Assert.Contains("221 Soap " + tag, Browser.FileText(await browser.PostForPopupFile("btnExportExcel", (box, "on"), ("txtAreaID", area))));
     }
 
     // A distributor of the group given, checked for its division, mapped to the admin.

@@ -185,6 +185,7 @@ public class CompanyItemLink : System.Web.UI.Page, System.Web.SessionState.IRequ
                     ViewState["IsNewParty"] = false;
                     strqurey = "select item from PItemMaster where itemid= ?";
                     Odbc.CommandText = strqurey;
+                    Odbc.Parameters.Clear();
                     Odbc.Parameters.Add(new OdbcParameter("itemid", OdbcType.VarChar)).Value = strOldTargetIdReturn;
                     strItemCode = ReturnScaler(strConnstr, Odbc);
                     txtItemCode.Text = strItemCode;

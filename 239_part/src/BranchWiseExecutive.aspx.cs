@@ -166,7 +166,7 @@ public partial class BranchWiseExecutive : System.Web.UI.Page
             {
                 if (ddlBranch.SelectedValue != null && ddlBranch.SelectedIndex >= 0)
                 {
-                    strQuery = "select distinct um.id,um.Name, CL.IsActive from usermaster um Left Join SelrarenClientUserList CL ON  CL.UserID=um.Id where type in(2,6) and CL.IsActive is not null or CL.IsActive=1 and cl.isactive=1 and um.isactive=1  and BranchId='" + EscapeSql(ddlBranch.SelectedValue.ToString().Trim()) + "' order by um.Name";
+                    strQuery = "select distinct um.id,um.Name, CL.IsActive from usermaster um Left Join SelrarenClientUserList CL ON  CL.UserID=um.Id where type in(2,6) and CL.IsActive is not null and CL.IsActive=1 and cl.isactive=1 and um.isactive=1  and BranchId='" + EscapeSql(ddlBranch.SelectedValue.ToString().Trim()) + "' order by um.Name";
                     BindGrid(strQuery);
                 }
                 else

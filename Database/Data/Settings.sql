@@ -171,3 +171,5 @@ INSERT INTO Settings (Id, Name) VALUES ('DrilDownLevelsWallbay', 'REGION,STATE,C
 INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOMWallbay', 'Installation')
 -- 219's NewSuppLink (and 123's SupplierLinkCSV): supplier links are changed through PrIMP_BulkUpdate_SupplierLink.
 INSERT INTO Settings (Id, Name) VALUES ('SupplierLink_BulkUpdate', 'True')
+-- 239's Linking History Report colours the lags (in days) above this one.
+INSERT INTO Settings (Id, Name) VALUES ('LagDaysForLinking', '7')

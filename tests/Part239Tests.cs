@@ -37,6 +37,44 @@ public class Part239Tests
         Assert.DoesNotContain("P239 Elsewhere " + elsewhere + "</span>", page);
     }
 
+    // An executive of a new branch (with a second one, so that the executives' list offers "Select User"), on the
+    // page with Go run on it (status All): the grid shows it alone.
+    static async Task<(Browser, string)> ExecutiveFound(string deviceId)
+    {
+        string branch = NewId(), executive = NewId();
+        foreach (var id in new[] { executive, NewId() })
+            Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, BranchId, AreaId, IsActive) VALUES (@p0, @p1, @p0, 'pw', 2, @p2, '1', 0); INSERT INTO PUSER (UserId, Name, BranchId, Branch) VALUES (@p0, @p1, @p2, 'P239 Branch'); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p3)", id, "P239 Executive " + id, branch, Admin);
+        if (deviceId != null)
+            Run("INSERT INTO SelrarenClientUserList (UserID, Name, LoginID, ClientID, DeviceID, IsActive) VALUES (@p0, 'x', @p1, 'SELRAREN01', @p2, 1)", int.Parse(executive), executive, deviceId);
+        var browser = await Browser.AdminOnScreen("60.000", "4230.000", "BranchWiseExecutive.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlBranch"), ("ddlBranch", branch), ("ddlStatus", "All"));
+        await browser.Post("btnGo", ("ddlBranch", branch), ("ddlExecutive", executive), ("ddlStatus", "All"));
+        return (browser, executive);
+    }
+
+    [Fact]
+    public async Task UpdateActivatesTheTickedExecutive()
+    {
+        var (browser, executive) = await ExecutiveFound(null);
+        using var _ = browser;
+        var box = System.Text.RegularExpressions.Regex.Match(browser.Html, "name=\"(dgAllExecutives\\$ctl\\d+\\$chkIsActive)\"").Groups[1].Value;
+        var page = await browser.Post("btnUpdate", (box, "on"));
+        Assert.Contains("User data updated successfully !", page);
+        Assert.Equal(true, Run("SELECT IsActive FROM SelrarenClientUserList WHERE UserID = @p0 AND ClientID = 'SELRAREN01' AND LoginID = @p1", int.Parse(executive), executive));
+        Assert.Equal(true, Run("SELECT IsActive FROM UserMaster WHERE Id = @p0", executive));
+    }
+
+    [Fact]
+    public async Task ClearDeviceIdEmptiesTheExecutivesDevice()
+    {
+        var (browser, executive) = await ExecutiveFound("DEVICE-239");
+        using var _ = browser;
+        var row = System.Text.RegularExpressions.Regex.Match(browser.Html, "name=\"(dgAllExecutives\\$ctl\\d+\\$)btnClearDevice\"").Groups[1].Value;
+        var page = await browser.Post(row + "btnClearDevice", (row + "chkIsActive", "on"));  // its box ticked, as a browser sends it
+        Assert.Contains("DeviceId cleared  successfuly", page);
+        Assert.Equal("", Run("SELECT DeviceID FROM SelrarenClientUserList WHERE UserID = @p0", int.Parse(executive)));
+    }
+
     [Fact]
     public async Task SaveSequenceKeepsTheTabsInTheListsOrder()
     {

@@ -173,3 +173,5 @@ INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOMWallbay', 'Installati
 INSERT INTO Settings (Id, Name) VALUES ('SupplierLink_BulkUpdate', 'True')
 -- 239's Linking History Report colours the lags (in days) above this one.
 INSERT INTO Settings (Id, Name) VALUES ('LagDaysForLinking', '7')
+-- 239's BranchWiseExecutive: the company's client id with the mobile app's user service (SelrarenApiUrl).
+INSERT INTO Settings (Id, Name) VALUES ('SelrarenClientID', 'SELRAREN01')

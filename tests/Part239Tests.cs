@@ -115,6 +115,18 @@ public class Part239Tests
     }
 
     [Fact]
+    public async Task ExportWritesTheGeneratedLinks()
+    {
+        var (browser, dist) = await LinkingHistoryWithADistributor();
+        using var _ = browser;
+        await browser.Post("btnGenerate", ("rbItemCustomerCriteria", "Item"), ("rbLinkedNewCriteria", "New"), ("ddlBranch", "Select Branch"), ("ddlDist", dist));
+        var file = Browser.FileText(await browser.PostForPopupFile("btnExport", ("rbItemCustomerCriteria", "Item"), ("rbLinkedNewCriteria", "New"), ("ddlBranch", "Select Branch"), ("ddlDist", dist)));
+        Assert.Contains("Linking History Report", file);
+        Assert.Contains("New code", file);
+        Assert.DoesNotContain("Slow code", file);
+    }
+
+    [Fact]
     public async Task GenerateWithoutBranchOrDistributorIsRefused()
     {
         var (browser, _) = await LinkingHistoryWithADistributor();

@@ -174,3 +174,7 @@ INSERT INTO Settings (Id, Name) VALUES ('SupplierLink_BulkUpdate', 'True')
 -- 205's CustomerLinkCSV imports only when this is set: 'false' re-links the file's rows one by one, 'true' hands them
 -- to PrIMP_BulkUpdate_CustomerLink (079's NewLink reads it too: false as when it is missing).
 INSERT INTO Settings (Id, Name) VALUES ('CustomerLink_BulkUpdate', 'false')
+-- 239's Linking History Report colours the lags (in days) above this one.
+INSERT INTO Settings (Id, Name) VALUES ('LagDaysForLinking', '7')
+-- 239's BranchWiseExecutive: the company's client id with the mobile app's user service (SelrarenApiUrl).
+INSERT INTO Settings (Id, Name) VALUES ('SelrarenClientID', 'SELRAREN01')

@@ -34,4 +34,39 @@ public class Part206Tests
         Assert.Contains("Customer Master", text);
         Assert.Contains("P206 Outlet " + cust, text);
     }
+
+    // A row's name opens 211's CustomerDetails in its edit mode, through the address its link gives (the id followed by
+    // a space, ' &UID='); the changed name is saved to the customer's user and its posted row. The customer is made
+    // through the screen's Add New (CustomerDetails), with one of each list that its form asks for.
+    [Fact]
+    public async Task ARowsLinkOpensTheCustomerToEditAndSavesIt()
+    {
+        string area = NewId(), tag = area.TrimStart('0');
+        var groups = new[] { "BRANCH", "CUSTOMERCLASS", "CUSTOMERCLASS2", "CUSTOMERGROUP", "LICENCETYPE", "OCTROIZONE", "CUSTOMERSEGMENT", "CUSTOMERSUBSEGMENT" };
+        var ids = new string[groups.Length];
+        for (int i = 0; i < groups.Length; i++)
+            Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, @p1, @p2, @p2)", ids[i] = NewId(), groups[i], $"{groups[i]}206 {tag}");
+        // Another customer's group: the group list offers the groups other than those that PCustomer's rows name.
+        Run("INSERT INTO PCustomer (CustomerId, Party, CustomerGroupId, CustomerGroup) VALUES (@p0, 'Other206', @p1, 'OtherGroup206')", NewId(), NewId());
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1); INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0);" +
+            " INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, "Area206 " + tag, Admin);
+        using var browser = await Browser.AdminOnScreen("10.000", "4110.000", "CustomerMaster.aspx");
+        var (master, masterHtml) = (browser.Url, browser.Html);
+        Assert.Contains("window.open('CustomerDetails.aspx?ID='", System.Net.WebUtility.HtmlDecode(masterHtml));  // its Add New
+        await browser.Open("CustomerDetails.aspx?ID=");
+        Assert.Contains("Saved Successfully", await browser.Post("btnUpdate", ("txtName", "Cust206 " + tag), ("txtAddress", "6 Mill Road"), ("txtPin", "400206"), ("txtVisitFrequency", "4"), ("txtLicNo", "L206"),
+            ("txtContactPerson", "Owner206"), ("txtERPCode", "ERP206" + tag), ("ddlBranch", ids[0]), ("ddlCustClass", ids[1]), ("ddlCustClass2", ids[2]), ("ddlCustGrp", ids[3]),
+            ("ddlLicType", ids[4]), ("ddlOctroiZone", ids[5]), ("ddlSegment", ids[6]), ("ddlSubSegment", ids[7]), ("txtAreaID", area), ("txtAreaName", "Area206 " + tag), ("chkActive", "on")));
+        var user = Convert.ToString(Run("SELECT Id FROM UserMaster WHERE ERPCode = @p0", "ERP206" + tag));
+        var cust = Convert.ToString(Run("SELECT Id FROM CustomerMaster WHERE UserId = @p0", user));
+
+        browser.Back(master, masterHtml);
+        var page = System.Net.WebUtility.HtmlDecode(await browser.Post("btnGo", ("ddlBranch", ids[0])));
+        var link = System.Text.RegularExpressions.Regex.Match(page, "window.open\\('(CustomerDetails.aspx\\?ID=" + cust + "[^']*)'").Groups[1].Value;
+        Assert.Equal($"CustomerDetails.aspx?ID={cust} &UID={user}", link);
+        Assert.Contains("value=\"Cust206 " + tag + "\"", await browser.Open(link));
+        Assert.Contains("self.window.close()", await browser.Post("btnUpdate", ("txtName", "Renamed206 " + tag)));
+        Assert.Equal("Renamed206 " + tag, Run("SELECT Name FROM UserMaster WHERE Id = @p0", user));
+        Assert.Equal("Renamed206 " + tag, Run("SELECT Party FROM PCustomer WHERE CustomerId = @p0", cust));
+    }
 }

@@ -34,7 +34,7 @@
         <asp:TextBox ID="txtSelsalixId" runat="server" />
         <asp:Button ID="btnGo" runat="server" Text="Go" />
         <asp:Button ID="btnReset" runat="server" Text="Reset" />
-        <a id="AddNewIds" runat="server" href="#" onclick="window.open('CustomerDetails.aspx','OpenPop','width=1020,height=500,left=0,top=0,resizable=no,scrollbars=no');">Add New</a>
+        <a id="AddNewIds" runat="server" href="#" onclick="window.open('CustomerDetails.aspx?ID=','OpenPop','width=1020,height=500,left=0,top=0,resizable=no,scrollbars=no');">Add New</a>
         <asp:Button ID="btnSelectedRecord" runat="server" Text="Refresh" style="display:none" />
         <asp:Button ID="Export" runat="server" Text="Export To Excel" Enabled="false" />
         <asp:Button ID="Text" runat="server" Text="Export To Text" Enabled="false" />

@@ -189,9 +189,7 @@ public partial class CompanyDetails : System.Web.UI.Page
                     }
                     String _strSql = "select Name, Alias, IsCompetitor from CompanyMaster where Id = ? ";
                     cm = new OdbcCommand(_strSql, con);
-                    // The ID text is bound as TinyInt, so IDs outside that type's range are
-                    // rejected by the driver.
-                    cm.Parameters.Add(new OdbcParameter("Id", OdbcType.TinyInt)).Value = Request.QueryString["ID"];
+                    cm.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = Request.QueryString["ID"];
                     OdbcDataReader dr = cm.ExecuteReader();
                     if (dr.Read())
                     {

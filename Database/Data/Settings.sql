@@ -169,3 +169,7 @@ INSERT INTO Settings (Id, Name) VALUES ('FILEUPLOADSTATUSTEXT', 'Yes,No')
 -- it opens with (Installation, Asset Value or Pay Out).
 INSERT INTO Settings (Id, Name) VALUES ('DrilDownLevelsWallbay', 'REGION,STATE,CITY,PARTY')
 INSERT INTO Settings (Id, Name) VALUES ('DrilDownDefaultUOMWallbay', 'Installation')
+-- 235's Company Details: whether a company's competitor flag may be changed ('true'; empty leaves it read-only).
+INSERT INTO Settings (Id, Name) VALUES ('AllowCompanyUpdate', 'true')
+-- 238's Post Link: '0' while no customer link posting runs ('1' during one, which keeps its button off).
+INSERT INTO Settings (Id, Name) VALUES ('CustomerLinkingInProcess', '0')

@@ -178,3 +178,7 @@ INSERT INTO Settings (Id, Name) VALUES ('CustomerLink_BulkUpdate', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('LagDaysForLinking', '7')
 -- 239's BranchWiseExecutive: the company's client id with the mobile app's user service (SelrarenApiUrl).
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenClientID', 'SELRAREN01')
+-- 235's Company Details: whether a company's competitor flag may be changed ('true'; empty leaves it read-only).
+INSERT INTO Settings (Id, Name) VALUES ('AllowCompanyUpdate', 'true')
+-- 238's Post Link: '0' while no customer link posting runs ('1' during one, which keeps its button off).
+INSERT INTO Settings (Id, Name) VALUES ('CustomerLinkingInProcess', '0')

@@ -174,3 +174,5 @@ INSERT INTO Settings (Id, Name) VALUES ('SupplierLink_BulkUpdate', 'True')
 -- 205's CustomerLinkCSV imports only when this is set: 'false' re-links the file's rows one by one, 'true' hands them
 -- to PrIMP_BulkUpdate_CustomerLink (079's NewLink reads it too: false as when it is missing).
 INSERT INTO Settings (Id, Name) VALUES ('CustomerLink_BulkUpdate', 'false')
+-- 203's DashBoardGraph builds its tabs and graphs (the user's UserWiseDashboardGraph rows) only when this is 'True'.
+INSERT INTO Settings (Id, Name) VALUES ('IsGraphDisplay', 'True')

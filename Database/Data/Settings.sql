@@ -182,3 +182,5 @@ INSERT INTO Settings (Id, Name) VALUES ('SelrarenClientID', 'SELRAREN01')
 INSERT INTO Settings (Id, Name) VALUES ('AllowCompanyUpdate', 'true')
 -- 238's Post Link: '0' while no customer link posting runs ('1' during one, which keeps its button off).
 INSERT INTO Settings (Id, Name) VALUES ('CustomerLinkingInProcess', '0')
+-- 203's DashBoardGraph builds its tabs and graphs (the user's UserWiseDashboardGraph rows) only when this is 'True'.
+INSERT INTO Settings (Id, Name) VALUES ('IsGraphDisplay', 'True')

@@ -196,7 +196,7 @@ public partial class DistributorCustomerLinkReport : System.Web.UI.Page
 
             exportStoragePath = Server.MapPath(exportExcelFileName);
             exp.AddExcelObject(exportStoragePath, strFooter, excelFileExtension);
-            // url stays empty, so the new window opens a blank address.
+            url = exportExcelFileName;
             String strScript = "<script language=JavaScript>window.open('" + url + "','DistributorCustomerLinkReport','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
 
 

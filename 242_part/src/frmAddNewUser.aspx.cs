@@ -46,7 +46,7 @@ public partial  class frmAddNewUser : System.Web.UI.Page
                 ddlBranch.DataValueField = "BranchId";
                 ddlBranch.DataBind();
                 Session["ErrorPosition"] = "Before Select Query for Area combo()";
-                ddlArea.DataSource = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", "SubGroupMaster where groupID='AREA' order by name");
+                ddlArea.DataSource = genObj.FillDropDown(ConfigurationSettings.AppSettings["ConnectionString"], "SubGroupMaster where groupID='AREA' order by name");
                 ddlArea.DataTextField = "Name";
                 ddlArea.DataValueField = "id";
                 ddlArea.DataBind();
@@ -117,8 +117,7 @@ public partial  class frmAddNewUser : System.Web.UI.Page
         Session["ErrorPosition"] = "Before GetNextID()";
         try
         {
-            newID = genObj.GetNextID(ConfigurationSettings.AppSettings["ConnectionString"], "USERMASTER", "id");
-            newID = genObj.FillZero(newID, 15);
+            newID = genObj.FillZero(genObj.GetNextID(ConfigurationSettings.AppSettings["ConnectionString"], "USERMASTER", "id"), 15);
             user = orgTree.CheckInCustomerDetails(ConfigurationSettings.AppSettings["ConnectionString"], ddlParent.SelectedValue.ToString().Trim());
             supplier = orgTree.CheckInSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], ddlParent.SelectedValue.ToString().Trim());
             Session["ErrorPosition"] = "Before update()";

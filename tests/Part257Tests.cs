@@ -5,7 +5,8 @@ using Xunit;
 // Part 257: Menu.aspx, the start screen (its tiles: StartTests, MenuGroupTests). Here its favourite dashboards: the
 // Favourites button of a Selsalix.Master page (213's DashboardCustomerAnalysis, Dashboards 4140) lists them on the menu,
 // a favourite's button (FAVOURITEREPORT with its CONTROLMASTER tile, as AddFavouriteReport saves them) runs it and
-// shows its table, Generate runs it again on the date period typed in, and a date it can't read empties the table.
+// shows its table, Generate runs it again on the date period typed in, Export To Excel hands that table out as a file,
+// and a date it can't read empties the table.
 public class Part257Tests
 {
     static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
@@ -35,6 +36,7 @@ public class Part257Tests
         Assert.Matches("257 Item " + tag + "\\s*</td><td[^>]*>\\s*7(\\.0+)?\\s*</td>", page);
         page = await browser.Post("btnGenerate", ("txtFromDate", "01-May-2024"), ("txtToDate", "31-May-2024"));
         Assert.Matches("257 Item " + tag + "\\s*</td><td[^>]*>\\s*3(\\.0+)?\\s*</td>", page);
+        Assert.Matches("257 Item " + tag + "\\s*</td><td[^>]*>\\s*3(\\.0+)?\\s*</td>", Browser.FileText(await browser.PostForPopupFile("btnExportToExcel")));
         page = await browser.Post("btnGenerate", ("txtFromDate", "01-Mai-2024"), ("txtToDate", "31-May-2024"));
         Assert.Contains("value=\"01-Mai-2024\"", page);
         Assert.DoesNotContain("257 Item " + tag, page);

@@ -5,6 +5,8 @@ using System.Data.Odbc;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
+namespace pridaTia
+{
 public partial class DistributorDetails : System.Web.UI.Page 
 {
     #region Update chanes to Master
@@ -899,9 +901,5 @@ public partial class DistributorDetails : System.Web.UI.Page
         return flag;
     }
     #endregion
-
-    private static string EscapeSqlValue(string value)
-    {
-        return value == null ? null : value.Replace("'", "''");
-    }
+}
 }

@@ -102,6 +102,12 @@ namespace PasswordPolicyCL
             }
         }
 
+        /// <summary>Runs a statement on the policy's database: its first value as text, empty where there is none (as 161's repository).</summary>
+        public string executeScalar(string query)
+        {
+            return Convert.ToString(Scalar(query));
+        }
+
         private static object Scalar(string query)
         {
             using (SqlConnection conn = new SqlConnection(constr))

@@ -528,3 +528,8 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4130
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4130.008, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4130.009, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4130.010, '000000000000001', 0)
+-- Part 226: Distributor Details and its 'Distributors - …' rights.
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4180.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4180.001, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4180.002, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4180.003, '000000000000001', 0)

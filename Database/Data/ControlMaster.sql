@@ -762,3 +762,10 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4130.008, 'Customer - AddGroupFirm', 0, NULL, '10.4130.08', '', NULL, 'Customer - AddGroupFirm', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4130.009, 'Customer - AddSegment', 0, NULL, '10.4130.09', '', NULL, 'Customer - AddSegment', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4130.010, 'Customer - AddSubSegment', 0, NULL, '10.4130.10', '', NULL, 'Customer - AddSubSegment', '', '')
+-- Part 226: Distributor Details (Masters), the distributor add/edit popup that 095's Distributor Master opens
+-- (?id=<distributor>), here in its add mode (?id=); 'Distributors - Add/Edit' (1412-1413) and these
+-- 'Distributors - AddBranch/AddArea/Delete' rights (4180.001-003) go into the user's RoleAccess.XML, which enables its buttons.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4180.000, 'Distributor Details', 0, 'DistributorDetails.aspx?id=', '10.4180.00', '0,153,188', 10, 'Distributor Details', 'Add a distributor: its address, login, branch, area, group, type and ERP code', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4180.001, 'Distributors - AddBranch', 0, NULL, '10.4180.01', '', NULL, 'Distributors - AddBranch', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4180.002, 'Distributors - AddArea', 0, NULL, '10.4180.02', '', NULL, 'Distributors - AddArea', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4180.003, 'Distributors - Delete', 0, NULL, '10.4180.03', '', NULL, 'Distributors - Delete', '', '')

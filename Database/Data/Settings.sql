@@ -39,6 +39,8 @@ INSERT INTO Settings (Id, Name) VALUES ('FORECASTTYPE', '1')
 INSERT INTO Settings (Id, Name) VALUES ('GETALLITEMINFORECAST', '1')
 -- The area level (AreaLevelSequence's SeqNo) that stands for the distributors' state: the region.
 INSERT INTO Settings (Id, Name) VALUES ('pdistributorstate', '2')
+-- The area level (AreaLevelSequence's SeqNo) that stands for the distributors' district (226's DistributorDetails): the area.
+INSERT INTO Settings (Id, Name) VALUES ('pdistributordistrict', '4')
 -- The two area levels (AreaLevelSequence's SeqNo) that a sales rep's relevance (AreaUserRelevance's RegionId and
 -- StateId) names: the region, and below it the area, both of which AreaLevelMaster holds.
 INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceRegion', '2')

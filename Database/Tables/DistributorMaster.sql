@@ -15,6 +15,11 @@ CREATE TABLE DistributorMaster (
     LASTEDITDATE datetime NULL,
     SignOffDatetime datetime NULL,
     MDMID varchar(50) NULL,
+    -- 226's DistributorDetails: a closed distributor, its reporting ERP code, its unknown salesman (DBSR) and supplier.
+    IsClosed bit NULL,
+    ReportingERPCode varchar(50) NULL,
+    UNKDBSRID varchar(15) NULL,
+    UNKSupplierId varchar(15) NULL,
     -- The distributor's unknown customer and item (CustomerId, ItemId: DistributorClass saves them there) under
     -- the names the screens read; '' where a distributor has none, so that NOT IN lists stay true.
     UnkCustomerId AS ISNULL(CustomerId, ''),

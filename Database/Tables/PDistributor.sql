@@ -33,5 +33,7 @@ CREATE TABLE PDistributor (
     UnitFromVolume bit NULL DEFAULT 0,
     UPCFromTextFile bit NULL DEFAULT 0,
     -- 170's Distributor Sales Settings Master orders its list by it.
-    Id int NULL
+    Id int NULL,
+    -- 226's DistributorDetails: the distributor's reporting ERP code (its own where none is given).
+    ReportingERPCode varchar(50) NULL
 )

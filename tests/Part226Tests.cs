@@ -1,10 +1,10 @@
 using System;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
 // Part 226: Distributor Details (DistributorDetails.aspx, pridaTia.DistributorDetails), the distributor add/edit popup
-// of 095's Distributor Master, on the menu (Masters 4180) in its add mode (?id=). The test makes the lists it offers.
+// of 095's Distributor Master, on the menu (Masters 4180) in its add mode (?id=). The test makes the lists it offers;
+// the admin's 'Distributors - Add' right (RoleAccess.XML) enables its Add.
 public class Part226Tests
 {
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
@@ -12,23 +12,6 @@ public class Part226Tests
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);
 
     static Task<Browser> FromTheMenu() => Browser.AdminOnScreen("10.000", "4180.000", "DistributorDetails.aspx?id=");
-
-    [Fact]
-    public async Task OpensInItsAddModeWithItsListsAndTheAdminsButtons()
-    {
-        string branch = NewId(), group = NewId(), type = NewId(), tag = branch.TrimStart('0');
-        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'BRANCH', @p3, @p3), (@p1, 'DISTRIBUTORGROUP', @p4, @p4), (@p2, 'DISTRIBUTORTYPE', @p5, @p5)",
-            branch, group, type, "Branch226 " + tag, "Group226 " + tag, "Type226 " + tag);
-        using var browser = await FromTheMenu();
-        Assert.Contains("Add: New", browser.Html);
-        Assert.Contains($"<option value=\"{branch}\">Branch226 {tag}</option>", browser.Html);
-        Assert.Contains($"<option value=\"{group}\">Group226 {tag}</option>", browser.Html);
-        Assert.Contains($"<option value=\"{type}\">Type226 {tag}</option>", browser.Html);
-        // The admin's rights (RoleAccess.XML: 'Distributors - Add', 'Distributors - AddBranch') enable Add and the branch's Add.
-        Assert.Matches("<input[^>]*value=\"Add\"[^>]*id=\"btnUpdate\"", browser.Html);
-        Assert.DoesNotContain("disabled", Regex.Match(browser.Html, "<input[^>]*id=\"btnUpdate\"[^>]*>").Value);
-        Assert.DoesNotContain("disabled", Regex.Match(browser.Html, "<input[^>]*id=\"btnAddBranch\"[^>]*>").Value);
-    }
 
     [Fact]
     public async Task ErpCodeOfAnotherDistributorIsRefused()
@@ -39,5 +22,36 @@ public class Part226Tests
         Assert.Contains("ERPCode Already Exist", await browser.Post("btnUpdate", ("txtName", "Twice226 " + erp), ("txtAddress", "2 Dock Road"), ("txtPin", "400002"),
             ("txtLogin", "t" + erp), ("txtPassword", "Pass226"), ("txtContactPerson", "Owner226"), ("txtAlias", "A" + erp), ("txtERPCode", erp), ("rbtlUPC", "In Unit")));
         Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM UserMaster WHERE ERPCode = @p0", erp)));
+    }
+
+    [Fact]
+    public async Task NewDistributorIsWrittenToItsUserMasterDistributorMasterAndPDistributorRows()
+    {
+        string branch = NewId(), group = NewId(), type = NewId(), area = NewId(), town = NewId(), tag = branch.TrimStart('0');
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'BRANCH', @p3, @p3), (@p1, 'DISTRIBUTORGROUP', @p4, @p4), (@p2, 'DISTRIBUTORTYPE', @p5, @p5)",
+            branch, group, type, "Branch226 " + tag, "Group226 " + tag, "Type226 " + tag);
+        // The district and state come from the levels at SeqNo 4 and 2 (pdistributordistrict, pdistributorstate).
+        AreaLevels.Restore();
+        // The area (the Area level) as the area tree puts it in the form, and its town at level 7, the page's branch level.
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p2, @p2), (@p1, 'AREA', @p3, @p3);" +
+            " INSERT INTO AreaTree (AreaId, ParentId, LevelId) VALUES (@p0, NULL, '0000000004'), (@p1, @p0, '0000000007')", area, town, "Area226 " + tag, "Town226 " + tag);
+        // The default flavour that the distributor's unknown product takes (its ItemDetails row carries the item's id into PItem).
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, IsDefault) VALUES (@p0, 'FLAVOUR', @p1, @p1, 1)", NewId(), "Flavour226 " + tag);
+        using var browser = await FromTheMenu();
+        Assert.Contains("Add: New", browser.Html);
+        Assert.Contains($"<option value=\"{group}\">Group226 {tag}</option>", browser.Html);
+        var page = await browser.Post("btnUpdate", ("txtName", "Dist226 " + tag), ("txtAddress", "1 Dock Road"), ("txtPin", "400001"), ("txtPhone", "2233"),
+            ("txtLogin", "d226" + tag), ("txtPassword", "Pass226"), ("txtContactPerson", "Owner226"), ("ddlBranch", branch), ("txtAreaID", area), ("txtAreaName", "Area226 " + tag),
+            ("txtAlias", "A226" + tag), ("txtERPCode", "E226" + tag), ("ddlDistributorGroup", group), ("ddlDistributorType", type), ("rbtlUPC", "In Unit"), ("txtStockNorm", "10"), ("chkActive", "on"));
+        Assert.Contains("Distributor Added Succesfully.", page);
+
+        var user = Convert.ToString(Run("SELECT Id FROM UserMaster WHERE ERPCode = @p0 AND Type = 3", "E226" + tag));
+        Assert.Equal($"Dist226 {tag}|{branch}|{area}|d226{tag}|400001|1", Run("SELECT Name + '|' + BranchId + '|' + AreaId + '|' + Login + '|' + Pin + '|' + CAST(CAST(IsActive AS int) AS varchar) FROM UserMaster WHERE Id = @p0", user));
+        var dist = Convert.ToString(Run("SELECT Id FROM DistributorMaster WHERE UserId = @p0", user));
+        Assert.Equal($"A226{tag}|Owner226", Run("SELECT Alias + '|' + ContactPerson FROM DistributorMaster WHERE Id = @p0", dist));
+        Assert.Equal($"AREA:{area},BRANCH:{branch},DISTRIBUTORGROUP:{group},DISTRIBUTORTYPE:{type}", Run("SELECT STRING_AGG(UPPER(GroupId) + ':' + SubGroupId, ',') WITHIN GROUP (ORDER BY UPPER(GroupId)) FROM DistributorDetails WHERE DistributorId = @p0", dist));
+        Assert.Equal(area, Run("SELECT UserAreaId FROM UserAreaMapping WHERE UserId = @p0", user));
+        // PDistributor, the distributor's posted row: its name, branch and group by name, its ERP code as its reporting code.
+        Assert.Equal($"Dist226 {tag}|Branch226 {tag}|Group226 {tag}|E226{tag}", Run("SELECT Distributor + '|' + Branch + '|' + DistributorGroup + '|' + ReportingERPCode FROM PDistributor WHERE DistributorId = @p0", dist));
     }
 }

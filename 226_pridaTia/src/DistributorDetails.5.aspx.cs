@@ -49,6 +49,7 @@ namespace pridaTia
                 dtRelations.Rows.Add("3", "DistributorMaster", "Id", "DistributorDetails", "DistributorId");
                 dtRelations.Rows.Add("3", "DistributorMaster", "Id", "Pdistributor", "DistributorId");
                 dtRelations.Rows.Add("3", "UserMaster", "Id", "Pdistributor", "UserId");
+                dtRelations.Rows.Add("3", "UserMaster", "Id", "UserAreaMapping", "UserId");
             }
             return dtRelations;
         }

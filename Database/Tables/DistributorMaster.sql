@@ -20,8 +20,9 @@ CREATE TABLE DistributorMaster (
     ReportingERPCode varchar(50) NULL,
     UNKDBSRID varchar(15) NULL,
     UNKSupplierId varchar(15) NULL,
-    -- The distributor's unknown customer and item (CustomerId, ItemId: DistributorClass saves them there) under
-    -- the names the screens read; '' where a distributor has none, so that NOT IN lists stay true.
-    UnkCustomerId AS ISNULL(CustomerId, ''),
-    UnkItemId AS ISNULL(ItemId, '')
+    -- The distributor's unknown customer and item, which 226's DistributorDetails (and 084's and 099's template
+    -- imports) write under these names (DistributorClass, which no built page calls, puts them in CustomerId, ItemId);
+    -- '' where a distributor has none, so that NOT IN lists stay true.
+    UnkCustomerId varchar(15) NOT NULL DEFAULT '',
+    UnkItemId varchar(15) NOT NULL DEFAULT ''
 )

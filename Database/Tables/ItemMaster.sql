@@ -7,5 +7,24 @@ CREATE TABLE ItemMaster (
     -- Whether the TSMs' outlet survey asks about the item ('1'; 113's Dashboard Summary lists its sizes).
     TSMRelevance bit NULL,
     -- 167's Scheme Details: bottles a case; under 1 for draught beer, which its brand tree lists apart.
-    BottlePerCase float NULL
+    BottlePerCase float NULL,
+    -- 226's DistributorDetails: the rest of the new distributor's unknown product (its volume, codes, rates, unit).
+    Volume float NULL,
+    ExportCode varchar(50) NULL,
+    SchemeBPC float NULL,
+    ReportingQuantity varchar(50) NULL,
+    ErpCode varchar(50) NULL,
+    RateApplicability varchar(10) NULL,
+    IsActive bit NULL,
+    IsDashboard bit NULL,
+    StockNorm varchar(20) NULL,
+    MRP float NULL,
+    PTS float NULL,
+    PTR float NULL,
+    Rate float NULL,
+    WeightInGrams float NULL,
+    ReorderLevel float NULL,
+    ReportingUOMID varchar(15) NULL,
+    NetRate float NULL,
+    CompanyId varchar(15) NULL
 )

@@ -13,5 +13,13 @@ CREATE TABLE PItemMaster (
     ItemTypeId varchar(15) NULL,
     ItemSizeId varchar(15) NULL,
     ItemClassId varchar(15) NULL,
-    ItemGroupId varchar(15) NULL
+    ItemGroupId varchar(15) NULL,
+    -- 226's DistributorDetails writes a new distributor's unknown product here with PItem's columns.
+    ERPCode varchar(50) NULL,
+    TSMRelevance bit NULL,
+    StockNorm numeric(18,2) NULL,
+    CompanyId varchar(15) NULL,
+    ItemSequence varchar(250) NULL,
+    ItemAliasSequence varchar(250) NULL,
+    Flavour varchar(100) NULL
 )

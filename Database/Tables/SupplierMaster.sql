@@ -5,5 +5,7 @@ CREATE TABLE SupplierMaster (
     -- SupplierDetails (104): the supplier's alias, contact person and whether it takes transfers.
     Alias varchar(100) NULL,
     ContactPerson varchar(100) NULL,
-    Transfer int NULL
+    Transfer int NULL,
+    -- 226's DistributorDetails: the new distributor's unknown supplier's export code.
+    ExportCode varchar(50) NULL
 )

@@ -17,5 +17,12 @@ CREATE TABLE UserMaster (
     IsActive bit NULL,
     LASTEDITDATE datetime NULL,
     -- SupplierDetails (104): the supplier's GST number.
-    GSTNumber varchar(50) NULL
+    GSTNumber varchar(50) NULL,
+    -- 226's DistributorDetails: who made, changed or deleted the user and when (its distributor's salesman, DBSR, takes them).
+    CreatedBy varchar(100) NULL,
+    CreatedDate datetime NULL,
+    EditedBy varchar(100) NULL,
+    DeletedBy varchar(100) NULL,
+    DeletedDate datetime NULL,
+    DeleteFlag varchar(10) NULL
 )

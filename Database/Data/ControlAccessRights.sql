@@ -576,3 +576,8 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4103
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4250.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4251.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4252.000, '000000000000001', 0)
+-- Part 226: Distributor Details and its 'Distributors - …' rights.
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4180.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4180.001, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4180.002, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4180.003, '000000000000001', 0)

@@ -8,6 +8,24 @@ CREATE TABLE ItemMaster (
     TSMRelevance bit NULL,
     -- 167's Scheme Details: bottles a case; under 1 for draught beer, which its brand tree lists apart.
     BottlePerCase float NULL,
+    -- 226's DistributorDetails: the rest of the new distributor's unknown product (its volume, codes, rates, unit).
+    Volume float NULL,
+    ExportCode varchar(50) NULL,
+    SchemeBPC float NULL,
+    ReportingQuantity varchar(50) NULL,
+    ErpCode varchar(50) NULL,
+    RateApplicability varchar(10) NULL,
+    IsActive bit NULL,
+    IsDashboard bit NULL,
+    StockNorm varchar(20) NULL,
+    MRP float NULL,
+    PTS float NULL,
+    PTR float NULL,
+    Rate float NULL,
+    WeightInGrams float NULL,
+    ReorderLevel float NULL,
+    ReportingUOMID varchar(15) NULL,
+    NetRate float NULL,
     -- the company the item belongs to (CompanyMaster; 235's Company Details keeps a company with items from deletion)
     CompanyId varchar(15) NULL
 )

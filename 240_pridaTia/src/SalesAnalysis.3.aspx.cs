@@ -313,7 +313,7 @@ namespace pridaTia
                                 strQuery = "select Type from UserMaster where Id=?";
                                 lookupCommand = new OdbcCommand(strQuery, mainConnection);
                                 lookupCommand.Parameters.Add(new OdbcParameter("Id", System.Data.Odbc.OdbcType.VarChar)).Value = (string)Session["UserId"];
-                                strUserType = (string)lookupCommand.ExecuteScalar();
+                                strUserType = Convert.ToString(lookupCommand.ExecuteScalar());
                                 if (strUserType == "3")
                                 {
                                     strWhereClauseErp = strWhereClauseErp + " and Pdistributor.UserId =\"" + (string)Session["UserId"] + "\"";

@@ -174,3 +174,5 @@ INSERT INTO Settings (Id, Name) VALUES ('SupplierLink_BulkUpdate', 'True')
 -- 205's CustomerLinkCSV imports only when this is set: 'false' re-links the file's rows one by one, 'true' hands them
 -- to PrIMP_BulkUpdate_CustomerLink (079's NewLink reads it too: false as when it is missing).
 INSERT INTO Settings (Id, Name) VALUES ('CustomerLink_BulkUpdate', 'false')
+-- 240's SalesAnalysis ticks Include Validation from this at its first load (it must read true or false).
+INSERT INTO Settings (Id, Name) VALUES ('IncludeValidationFlag', 'false')

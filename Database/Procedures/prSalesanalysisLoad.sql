@@ -6,12 +6,32 @@
 -- items' groups (with the divisions among them when no division is chosen, or after them, the chosen one alone); the
 -- items; the managers (users with users under them); the product tree's levels; valid distributors, divisions, item
 -- aliases. Each gives Id and Name (and GroupId where the screen filters by group).
+-- 240's SalesAnalysis passes four more (sales for, include validation, @Criteria, ''): with a @Criteria (a filter of
+-- ReportControlMaster) it reads one list, that filter's values (Id, Name): items, distributors of the user, customers,
+-- or the SubGroupMaster group of that id.
 CREATE PROCEDURE prSalesanalysisLoad
     @LoginId varchar(15),
     @UserAreaId varchar(15),
-    @Division varchar(15)
+    @Division varchar(15),
+    @SalesFor varchar(10) = '',
+    @IncludeDateValidation bit = 0,
+    @Criteria varchar(50) = '',
+    @Reserved varchar(50) = ''
 AS
 BEGIN
+    IF ISNULL(@Criteria, '') <> ''
+    BEGIN
+        IF @Criteria = 'ITEM'
+            SELECT ItemId AS Id, Item AS Name FROM PItem WHERE ISNULL(@Division, '') = '' OR DivisionId = @Division ORDER BY Item
+        ELSE IF @Criteria = 'DISTRIBUTOR'
+            SELECT DistributorId AS Id, Distributor AS Name FROM PDistributor
+            WHERE DistributorId IN (SELECT DistributorId FROM fnGetDistributorOfUser(@LoginId)) ORDER BY Distributor
+        ELSE IF @Criteria = 'PARTY'
+            SELECT CustomerId AS Id, Party AS Name FROM PCustomer ORDER BY Party
+        ELSE
+            SELECT Id, Name FROM SubGroupMaster WHERE GroupId = @Criteria ORDER BY Name
+        RETURN
+    END
     SELECT s.GroupId, s.Id, s.Name FROM SubGroupMaster s
     WHERE s.GroupId IN (SELECT GroupId FROM GroupApplicability WHERE Applicable = 'CUSTOMER') ORDER BY s.GroupId, s.Name
     SELECT Id, Name, Type FROM UserMaster ORDER BY Name

@@ -49,6 +49,19 @@ public class Part240Tests
         var id = Regex.Match(page, @"Test\.aspx\?ID=([0-9A-Za-z]+)").Groups[1].Value;
         Assert.NotEqual("", id);
 
+        // Back on the criteria, Export To Excel and Export To CSV write the same report beside the page and open it.
+        await browser.Post("btnBack");
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExport"), ("ddlExport", "2"), ("ddlCriteria", "ITEM"));
+        var xls = Regex.Match(page, @"window\.open\('([^']*_SalesAnalysis_[^']*\.xls)'").Groups[1].Value;
+        Assert.NotEqual("", xls);
+        Assert.Matches(Cells("240 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(xls)));
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExport"), ("ddlExport", "3"), ("ddlCriteria", "ITEM"));
+        var file = Regex.Match(page, @"window\.open\('([^']*_SalesAnalysis_[^']*\.csv)'").Groups[1].Value;
+        Assert.NotEqual("", file);
+        var csv = System.Text.Encoding.UTF8.GetString(await browser.Download(file));
+        Assert.Contains("240 Soap " + tag + ",15.000,15.000", csv);
+        Assert.DoesNotContain("240 Salt " + tag, csv);
+
         page = await browser.Open("Test.aspx?ID=" + id);
         Assert.Contains(today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture), page);
         Assert.Matches(Cells("240 Soap " + tag, "15.000", "15.000"), page);

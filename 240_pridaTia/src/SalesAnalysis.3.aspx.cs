@@ -589,7 +589,7 @@ namespace pridaTia
                                         dtSalRunDtDt = DateTime.Now;
                                         dtSalRunDtDt = DateTime.Parse(dtSalRunDtDt.ToString());
                                         string file = UserName1 + ReportName1 + Convert.ToString(dtSalRunDtDt.ToString("yyyyMMMddhhmmss")) + ".xls";
-                                        mainConnection.Open();
+                                        if (mainConnection.State == System.Data.ConnectionState.Closed) mainConnection.Open();
                                         OdbcCommand cmdUser = new OdbcCommand("select Name from settings where Id='COMPANYNAME'", mainConnection);
                                         string strCompanyName = (string)cmdUser.ExecuteScalar();
                                         mainConnection.Close();
@@ -635,7 +635,7 @@ namespace pridaTia
                                         dtSalRunDtDt = DateTime.Now;
                                         dtSalRunDtDt = DateTime.Parse(dtSalRunDtDt.ToString());
                                         string FileName = UserName1 + ReportName1 + Convert.ToString(dtSalRunDtDt.ToString("yyyyMMMddhhmmss"));
-                                        mainConnection.Open();
+                                        if (mainConnection.State == System.Data.ConnectionState.Closed) mainConnection.Open();
                                         OdbcCommand cmdUser = new OdbcCommand("select Name from settings where Id='COMPANYNAME'", mainConnection);
                                         string strCompanyName = (string)cmdUser.ExecuteScalar();
                                         mainConnection.Close();

@@ -25,7 +25,7 @@ public class Part240Tests
     static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
 
     [Fact]
-    public async Task ItemsByMonthOfOneItemOpenInTheViewer()
+    public async Task ItemsByMonthOfOneItemOpenInTheViewerAndExport()
     {
         string dist = NewId(), shop = NewId(), soap = NewId(), salt = NewId(), tag = dist.Substring(7);
         var today = DateTime.Today;

@@ -313,7 +313,7 @@ namespace pridaTia
                                 strQuery = "select Type from UserMaster where Id=?";
                                 lookupCommand = new OdbcCommand(strQuery, mainConnection);
                                 lookupCommand.Parameters.Add(new OdbcParameter("Id", System.Data.Odbc.OdbcType.VarChar)).Value = (string)Session["UserId"];
-                                strUserType = (string)lookupCommand.ExecuteScalar();
+                                strUserType = Convert.ToString(lookupCommand.ExecuteScalar());
                                 if (strUserType == "3")
                                 {
                                     strWhereClauseErp = strWhereClauseErp + " and Pdistributor.UserId =\"" + (string)Session["UserId"] + "\"";
@@ -589,7 +589,7 @@ namespace pridaTia
                                         dtSalRunDtDt = DateTime.Now;
                                         dtSalRunDtDt = DateTime.Parse(dtSalRunDtDt.ToString());
                                         string file = UserName1 + ReportName1 + Convert.ToString(dtSalRunDtDt.ToString("yyyyMMMddhhmmss")) + ".xls";
-                                        mainConnection.Open();
+                                        if (mainConnection.State == System.Data.ConnectionState.Closed) mainConnection.Open();
                                         OdbcCommand cmdUser = new OdbcCommand("select Name from settings where Id='COMPANYNAME'", mainConnection);
                                         string strCompanyName = (string)cmdUser.ExecuteScalar();
                                         mainConnection.Close();
@@ -635,7 +635,7 @@ namespace pridaTia
                                         dtSalRunDtDt = DateTime.Now;
                                         dtSalRunDtDt = DateTime.Parse(dtSalRunDtDt.ToString());
                                         string FileName = UserName1 + ReportName1 + Convert.ToString(dtSalRunDtDt.ToString("yyyyMMMddhhmmss"));
-                                        mainConnection.Open();
+                                        if (mainConnection.State == System.Data.ConnectionState.Closed) mainConnection.Open();
                                         OdbcCommand cmdUser = new OdbcCommand("select Name from settings where Id='COMPANYNAME'", mainConnection);
                                         string strCompanyName = (string)cmdUser.ExecuteScalar();
                                         mainConnection.Close();

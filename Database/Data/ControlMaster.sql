@@ -845,3 +845,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4180.001, 'Distributors - AddBranch', 0, NULL, '10.4180.01', '', NULL, 'Distributors - AddBranch', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4180.002, 'Distributors - AddArea', 0, NULL, '10.4180.02', '', NULL, 'Distributors - AddArea', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4180.003, 'Distributors - Delete', 0, NULL, '10.4180.03', '', NULL, 'Distributors - Delete', '', '')
+-- Part 240 (4240): Sales Analysis (pridaTia.SalesAnalysis, Reports): sales summed in the rows and columns chosen, over a
+-- period and criteria, shown in 029's report viewer Test.aspx or exported.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4240.000, 'Sales Analysis', 0, 'SalesAnalysis.aspx', '35.4240.00', '227,162,26', 35, 'Sales Analysis', 'Sales summed in the rows and columns chosen, over a period and criteria', '')

@@ -186,3 +186,5 @@ INSERT INTO Settings (Id, Name) VALUES ('AllowCompanyUpdate', 'true')
 INSERT INTO Settings (Id, Name) VALUES ('CustomerLinkingInProcess', '0')
 -- 203's DashBoardGraph builds its tabs and graphs (the user's UserWiseDashboardGraph rows) only when this is 'True'.
 INSERT INTO Settings (Id, Name) VALUES ('IsGraphDisplay', 'True')
+-- 240's SalesAnalysis ticks Include Validation from this at its first load (it must read true or false).
+INSERT INTO Settings (Id, Name) VALUES ('IncludeValidationFlag', 'false')

@@ -274,7 +274,7 @@ class Tr
         {
             case "DATEADD": case "DATEDIFF": case "DATEPART": case "DATENAME": case "DATEDIFF_BIG":
                 return n.Replace("_BIG", "") + "(" + (ps[0] is ColumnReferenceExpression c ? Lit(c.MultiPartIdentifier.Identifiers[^1].Value) : ps[0] is IdentifierLiteral il ? Lit(il.Value) : E(ps[0])) + (ps.Count > 1 ? ", " + Args(1) : "") + ")";
-            case "ISNULL": return "coalesce(" + Args() + ")";
+            case "ISNULL": return ps.Count == 2 ? "coalesce(" + E(ps[0]) + ", " + Conv(E(ps[1]), Ty(ps[0]), Ty(ps[1])) + ")" : "coalesce(" + Args() + ")";  // the second takes the first's type
             case "COUNT": case "COUNT_BIG": return "count(" + distinct + Args() + ")" + over;
             case "AVG": return new Col("", Ty(ps[0])).Kind is 'i' or 'l' ? "CAST(avg(" + distinct + Args() + ")" + over + " AS INTEGER)" : "avg(" + distinct + Args() + ")" + over;
             case "SUBSTRING": return "substr(" + Args() + ")";

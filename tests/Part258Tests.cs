@@ -1,0 +1,75 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 258, first pages: Customer Sub Segment (Masters 4290: found by name or alias, exported), Edit Dispatch (the popup
+// that 099's Order Dispatched opens from a row: the items' dispatched cases saved, an item added), Order Booking
+// (Transactions 4291: the user's parties, and items each with an item list).
+public class Part258Tests
+{
+    const string Admin = "000000000000001";
+
+    static object Run(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    [Fact]
+    public async Task CustomerSubSegmentFindsTheSubSegmentAndExportsIt()
+    {
+        string id = NewId(), alias = "258S" + Random.Shared.Next(100000, 1000000);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'CUSTOMERSUBSEGMENT', @p1, @p2), (@p3, 'CUSTOMERSEGMENT', 'Not a sub segment', @p2)", id, "Sub " + alias, alias, NewId());
+        using var browser = await Browser.AdminOnScreen("10.000", "4290.000", "CustomerSubSegment.aspx");
+        var page = await browser.Post("btnSearch", ("txtName", ""), ("txtAlias", alias));
+        Assert.Contains(">Sub " + alias + "</a>", page);
+        Assert.DoesNotContain("Not a sub segment", page);
+        var file = Regex.Match(await browser.Post("Export"), "window.open\\('([^']*_CustomerSubSegmentMaster_[^']*)'").Groups[1].Value;
+        Assert.Contains("Sub " + alias, Browser.FileText(await browser.Download(file)));
+        Assert.Contains("Sub " + alias, Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+    }
+
+    [Fact]
+    public async Task EditDispatchSavesTheDispatchedCasesAndTheAddedItem()
+    {
+        string distillery = NewId(), distributor = NewId(), dispatch = NewId(), placed = NewId(), item = NewId(), added = NewId(), tag = dispatch.TrimStart('0');
+        string distilleryUser = NewId(), distributorUser = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, IsActive) VALUES (@p0, @p1, 1), (@p2, @p3, 1)", distilleryUser, "Distillery258 " + tag, distributorUser, "Distributor258 " + tag);
+        Run("INSERT INTO DistilleryMaster (Id, UserId) VALUES (@p0, @p1)", distillery, distilleryUser);
+        Run("INSERT INTO DistributorMaster (Id, UserId) VALUES (@p0, @p1)", distributor, distributorUser);
+        Run("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", item, "Item258 " + tag);
+        Run("INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@p0, @p1, '750ML')", added, "Added258 " + tag);
+        Run("INSERT INTO OrderPlacedMaster (Id, DistilleryId) VALUES (@p0, @p1)", placed, distillery);
+        Run("INSERT INTO OrderPlacedDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 10)", placed, item);
+        Run("INSERT INTO DispatchMaster (Id, OrderPlacedId, DistilleryId, DistributorId, Date, Remarks) VALUES (@p0, @p1, @p2, @p3, GETDATE(), @p4)", dispatch, placed, distillery, distributor, "Rem258" + tag);
+        Run("INSERT INTO DispatchDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 4)", dispatch, item);
+
+        using var browser = await Browser.AdminOnScreen("45.000", "1993.000", "OrderDispatched.aspx");
+        var page = await browser.Post("btnSearch", ("txtRemarks", "Rem258" + tag));
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + dispatch).Groups[1].Value;
+        Assert.Contains("EditDispatch.aspx?ORDERID=" + dispatch, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
+
+        page = await browser.Open("EditDispatch.aspx?ORDERID=" + dispatch);
+        Assert.Matches($"<td>Item258 {tag}</td><td>10(\\.00)?</td><td><input [^>]*value=\"4(\\.00)?\" name=\"[^\"]*txtPlacedCase\"", page);
+        page = await browser.Post("btnAdd", ("ddlItem", added), ("txtCases", "3"));
+        Assert.Contains($"<td>Added258 {tag}-750ML</td>", page);
+        var boxes = Regex.Matches(page, "name=\"([^\"]*txtPlacedCase)\"");
+        await browser.Post("btnSave", (boxes[0].Groups[1].Value, "7"));
+        Assert.Equal("7|3", Run("SELECT CAST(CAST(a.Qty AS int) AS varchar) + '|' + CAST(CAST(b.Qty AS int) AS varchar) FROM DispatchDetails a, DispatchDetails b WHERE a.OrderId = @p0 AND a.ItemId = @p1 AND b.OrderId = @p0 AND b.ItemId = @p2", dispatch, item, added));
+        Assert.Equal(2, Convert.ToInt32(Run("SELECT COUNT(*) FROM DispatchDetails WHERE OrderId = @p0", dispatch)));
+    }
+
+    [Fact]
+    public async Task OrderBookingListsTheUsersPartiesAndTheItems()
+    {
+        string customer = NewId(), item = NewId(), tag = customer.TrimStart('0');
+        Run("INSERT INTO PCustomer (CustomerId, Party, Area, LICENCETYPE, LICENCENO) VALUES (@p0, @p1, 'Area258', 'CL2', @p2)", customer, "Party258 " + tag, "LN" + tag);
+        Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, @p1, @p2)", customer, NewId(), Admin);
+        Run("INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p1)", item, "Item258 " + tag);
+        using var browser = await Browser.AdminOnScreen("45.000", "4291.000", "OrderBooking.aspx");
+        Assert.Contains($"<option value=\"{customer}\">Party258 {tag}_Area258_CL2_LN{tag}</option>", browser.Html);
+        var page = await browser.Post("btnInsert", ("ddlParty", customer));
+        Assert.Equal(Math.Min(10, Convert.ToInt32(Run("SELECT COUNT(*) FROM PItem"))), Regex.Matches(page, "<select name=\"[^\"]*ddlitem\"").Count);
+        Assert.Contains($"<option value=\"Item258 {tag}\">Item258 {tag}</option>", page);
+    }
+}

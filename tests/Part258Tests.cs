@@ -6,7 +6,8 @@ using Xunit;
 
 // Part 258, first pages: Customer Sub Segment (Masters 4290: found by name or alias, exported), Edit Dispatch (the popup
 // that 099's Order Dispatched opens from a row: the items' dispatched cases saved, an item added), Order Booking
-// (Transactions 4291: the user's parties, and items each with an item list).
+// (Transactions 4291: the user's parties, and items each with an item list), Download Scheme Template (Transactions
+// 4292: the schemes of a period chosen and written into a CSV file in the scheme master template's columns).
 public class Part258Tests
 {
     const string Admin = "000000000000001";
@@ -71,5 +72,33 @@ public class Part258Tests
         var page = await browser.Post("btnInsert", ("ddlParty", customer));
         Assert.Equal(Math.Min(10, Convert.ToInt32(Run("SELECT COUNT(*) FROM PItem"))), Regex.Matches(page, "<select name=\"[^\"]*ddlitem\"").Count);
         Assert.Contains($"<option value=\"Item258 {tag}\">Item258 {tag}</option>", page);
+    }
+
+    // The scheme master import template (its columns, in order): made once, as Master Template Importing keeps it.
+    static void SchemeTemplate()
+    {
+        if (Convert.ToInt32(Run("SELECT COUNT(*) FROM SelsalixTemplateDetails WHERE BaseTable = 'SchemeMaster' AND ColumnName = 'Active'")) > 0) return;
+        var master = Run("INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES ('Scheme Master', 'Master', 1, 0); SELECT SCOPE_IDENTITY()");
+        foreach (var (column, baseColumn, sequence) in new[] { ("Scheme Name", "Name", 1), ("From Date", "FromDate", 2), ("Active", "Active", 3) })
+            Run("INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, Sequence, BaseTable, BaseTableColumn, Visible, IsPrimary) VALUES (@p0, @p1, @p2, 'SchemeMaster', @p3, 1, 0)", master, column, sequence, baseColumn);
+    }
+
+    [Fact]
+    public async Task DownloadSchemeTemplateWritesTheChosenSchemesIntoTheTemplatesColumns()
+    {
+        SchemeTemplate();
+        int id = Random.Shared.Next(100000000, int.MaxValue);
+        var day = new DateTime(2090, 1, 1).AddDays(Random.Shared.Next(3000));
+        Run("INSERT INTO SchemeMaster (Id, Name, FromDate, ToDate, Active) VALUES (@p0, @p1, @p2, @p3, 1)", id, "Scheme258 " + id, day, day.AddDays(9));
+        using var browser = await Browser.AdminOnScreen("45.000", "4292.000", "DownloadSchemeTemplate.aspx");
+        var page = await browser.Post("btnScheme", ("txtFromDate", day.AddDays(2).ToString("dd-MMM-yyyy")), ("txtToDate", day.AddDays(3).ToString("dd-MMM-yyyy")));
+        var box = Regex.Match(page, "name=\"(chkScheme\\$\\d+)\"[^>]*/><label[^>]*>Scheme258 " + id + "<").Groups[1].Value;
+        Assert.Contains("Please select scheme.", await browser.Post("btnDownload"));
+        page = await browser.Post("btnDownload", (box, id.ToString()));
+        Assert.Contains("Scheme template created succesfully.", page);
+        var file = Regex.Match(page, "window.open\\('([^']*_SchemeMasterTemplate_[^']*)'").Groups[1].Value;
+        var csv = Browser.FileText(await browser.Download(file));
+        Assert.StartsWith("Scheme Name,From Date,Active", csv);
+        Assert.Contains($"Scheme258 {id},{day:dd/MMM/yyyy},1", csv);
     }
 }

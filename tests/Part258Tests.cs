@@ -7,7 +7,8 @@ using Xunit;
 // Part 258, first pages: Customer Sub Segment (Masters 4290: found by name or alias, exported), Edit Dispatch (the popup
 // that 099's Order Dispatched opens from a row: the items' dispatched cases saved, an item added), Order Booking
 // (Transactions 4291: the user's parties, and items each with an item list), Download Scheme Template (Transactions
-// 4292: the schemes of a period chosen and written into a CSV file in the scheme master template's columns).
+// 4292: the schemes of a period chosen and written into a CSV file in the scheme master template's columns), Purchase
+// And Sales Index Report (Reports 4293: a dealer's purchases and sales of a month, its 12 months' averages and index).
 public class Part258Tests
 {
     const string Admin = "000000000000001";
@@ -100,5 +101,30 @@ public class Part258Tests
         var csv = Browser.FileText(await browser.Download(file));
         Assert.StartsWith("Scheme Name,From Date,Active", csv);
         Assert.Contains($"Scheme258 {id},{day:dd/MMM/yyyy},1", csv);
+    }
+
+    [Fact]
+    public async Task PurchaseSalesReportShowsTheMonthsQuantitiesTheAveragesAndTheIndex()
+    {
+        string dealer = NewId(), area = NewId(), item = NewId(), tag = dealer.TrimStart('0');
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0)", area);
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId) VALUES (@p0, @p1, @p2, @p3)", dealer, "Dealer258 " + tag, "E" + tag, area);
+        Run("INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p0, @p1, 1)", dealer, NewId());
+        // The 12 months are Apr 2029 to Mar 2030: purchases 30 + 90 (500 is older), sales 20 + 130; the averages 10 and
+        // 12.5, and the index 10 / 12.5 = 0.8, in the Low band (0.8:Low:#FF0000).
+        foreach (var (date, qty) in new[] { ("2030-03-10", 30), ("2030-01-05", 90), ("2029-03-31", 500) })
+            Run("INSERT INTO Purchases (DistributorId, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, @p1, @p2, @p3)", dealer, date, item, qty);
+        foreach (var (date, qty) in new[] { ("2030-03-20", 20), ("2029-04-01", 130), ("2030-04-01", 700) })
+            Run("INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, @p1, @p2, @p3)", dealer, date, item, qty);
+
+        using var browser = await Browser.AdminOnScreen("35.000", "4293.000", "JALTELIOPurchaseSalesReport.aspx");
+        Assert.Contains($"<option value=\"{dealer}\">Dealer258 {tag}</option>", browser.Html);
+        Assert.Contains("Please select Month", await browser.Post("btnGenerate", ("ddlDealer", dealer)));
+        var page = await browser.Post("btnGenerate", ("ddlDealer", dealer), ("ddlMonth", "March"), ("ddlYear", "2030"));
+        var rows = Regex.Replace(Regex.Replace(page.Substring(page.IndexOf(">E" + tag + "<") + 1), "<[^>]*>", "|"), "(\\|\\s*)+", "|");
+        Assert.Matches($"^\\|E{tag}\\|Dealer258 {tag}\\|Purchase\\|30(\\.0+)?\\|10(\\.0+)?\\|12\\.50*\\|(Low_)?0\\.80*\\|E{tag}\\|Dealer258 {tag}\\|Sales\\|20(\\.0+)?\\|", "|" + rows);
+        var file = Regex.Match(await browser.Post("btnExportExcel"), "window.open\\('(PurchaseAndSalesIndexReport[^']*)'").Groups[1].Value;
+        Assert.Contains("Dealer258 " + tag, Browser.FileText(await browser.Download(file)));
     }
 }

@@ -97,8 +97,8 @@ public partial class DepletionDataDump : System.Web.UI.Page
 
     #region btnGo
     /// <summary>
-    /// async void is the form Web Forms uses for an event handler. Exceptions raised by the awaited
-    /// query come back at the await and are caught below.
+    /// async void is the form Web Forms uses for an event handler. Exceptions raised by the
+    /// query come back at .Result and are caught below.
     /// </summary>
     protected async void btnGo_Click(object sender, EventArgs e)
     {
@@ -172,7 +172,8 @@ public partial class DepletionDataDump : System.Web.UI.Page
                 // rather than as an identifier.
                 param = @"set quoted_identifier off exec prDepletionDataDumpDetails '" + EscapeSql(strLoginId) + @"','" + EscapeSql(strDistributor) + @"','" + EscapeSql(fromDate) + @"','" + EscapeSql(toDate) + @"'";
 
-                ds = await GetDataSetAsync(ConfigurationManager.AppSettings["SqlConnectionString"], param, "DepletionDataDump");
+                // Mono's System.Web does not wait for an async void handler, so the page waits for the query here.
+                ds = GetDataSetAsync(ConfigurationManager.AppSettings["SqlConnectionString"], param, "DepletionDataDump").Result;
 
                 #endregion
                 // The result is kept in Session so the Excel and CSV exports can reuse it without

@@ -474,7 +474,7 @@ namespace pridaTia
             sHTMLContent = ResultTable;
             // The page is 1024 by 1024 points, with 88-point left and right margins and 10-point
             // top and bottom margins, to fit a wide table.
-            using (Document document = new Document(new RectangleReadOnly(1024f, 1024f), 88f, 88f, 10f, 10f))
+            using (iTextSharp.text.Document document = new iTextSharp.text.Document(new RectangleReadOnly(1024f, 1024f), 88f, 88f, 10f, 10f))
             {
                 PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(fullPath, FileMode.Create));
                 document.Open();

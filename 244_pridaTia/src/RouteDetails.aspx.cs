@@ -160,6 +160,7 @@ namespace pridaTia
                                 exp.WriteToLog("RouteDetails.aspx.cs :Page_Load while binding data to controls ", ex.Message);
                             }
                         }
+                        dr.Close();
 
                         query = " select  RouteID,RouteAreaID,InsertDate from RouteAreaMapping where RouteId = ? ";
                         cm = new OdbcCommand(query, con);

@@ -54,7 +54,7 @@ public class Part189bTests
     [Fact]
     public async Task SalesDumpAnalysisAddsTheChosenRowAndCriterion()
     {
-        var group = "G" + Random.Shared.Next(1000000, 9999999);
+        var group = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');  // pages take SubGroupMaster ids as numbers
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'CUSTOMERGROUP', @p1)", group, "Group " + group);
         using var browser = await Browser.AdminOnScreen("35.000", "4060.000", "SalesDumpAnalysis.aspx");
         await browser.Post("btnAddCriteria");

@@ -5,8 +5,8 @@ using Xunit;
 
 // Part 087: Asset Details (193's pridaTia.AssetDetails, the fuller copy; Masters, in add mode; the asset type's classifications are filled in 069's AssetConfiguration
 // popup), Sales Additional Details Update (the popup that 113's SalesAdditionalDetailsUpdate, Transactions, opens from
-// each voucher) and Selraren Order Booked (Reports). No built page makes asset lookups, vouchers or salesmen's orders, so the
-// tests write theirs to the database stand-in.
+// each voucher); its Selraren Order Booked is a copy of 253's (Part253Tests). No built page makes asset lookups or vouchers,
+// so the tests write theirs to the database stand-in.
 public class Part087Tests
 {
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
@@ -68,34 +68,5 @@ public class Part087Tests
         Assert.Matches("05/Jan/2026</td><td>087IC</td><td>087 Item</td><td>7", page);
         page = await browser.Post("btnUpdate", ("txtRemark", "087 remark"), ("ddlSalesRepName", "Select Sales Representative"));
         Assert.Contains("Select Record.", page);
-    }
-
-    [Fact]
-    public async Task SelrarenOrderBookedTotalsTheCustomersItems()
-    {
-        string salesman = NewId(), customer = NewId(), item = NewId(), tag = NewId().Substring(8);
-        int order = Random.Shared.Next(100000000, int.MaxValue);
-        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1);" +
-            "INSERT INTO PCustomer (CustomerId, Party) VALUES (@p2, @p3);" +
-            "INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p4, @p5, 12);" +
-            "INSERT INTO SelrarenOrderMaster (Id, EntityId, CurrentDateTime, UserId) VALUES (@p6, @p7, '2026-01-05 10:00', @p0);" +
-            "INSERT INTO SelrarenOrderDetails (OrderId, ItemId, LargeUnit, SmallUnit, Rate) VALUES (@p6, @p4, 2, 3, 10)",
-            salesman, "087 Salesman " + tag, customer, "087 Party " + tag, item, "087 Item " + tag, order, int.Parse(customer));
-        using var browser = await FromTheMenu("35.000", "1872.000", "SelrarenOrderBooked.aspx");
-        var page = await browser.Post("Button1", ("ddlCollectionType", "Item Wise"), ("txtFrmDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"),
-            ("txtCustomerCode", "087 Party " + tag), ("hdfCustomerid", customer));
-        // 2 cases of 12 and 3 units: 27 units at 10.
-        Assert.Matches($"<td>087 Item {tag}</td><td>27</td><td>270(\\.00)?</td>", page);
-
-        var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("Export"), "window.open\\('([^']*_SelrarenOrderBooked_[^']*)'").Groups[1].Value;
-        Assert.Contains("087 Item " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
-    }
-
-    [Fact]
-    public async Task SelrarenOrderBookedWithoutACollectionTypeIsRefused()
-    {
-        using var browser = await FromTheMenu("35.000", "1872.000", "SelrarenOrderBooked.aspx");
-        var page = await browser.Post("Button1");
-        Assert.Contains("Please Select Collection Type For Report", page);
     }
 }

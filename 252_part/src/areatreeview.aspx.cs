@@ -13,7 +13,7 @@ using System.Web.UI.HtmlControls;
 /// <summary>
 /// Summary description for WebForm1.
 /// </summary>
-public class WebForm1 : System.Web.UI.Page,System.Web.SessionState.IRequiresSessionState
+public class areatreeview : System.Web.UI.Page,System.Web.SessionState.IRequiresSessionState
 {
     Export exp = new Export();
     protected HtmlHead Head1;

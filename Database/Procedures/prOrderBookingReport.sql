@@ -2,14 +2,16 @@
 -- type: 'Order Wise' each order with its value, 'Item Wise' each item's units and value, 'Day Wise' each salesman's
 -- orders on @FromDate alone (@ToDate is not read). Value: quantity in units (cases of PItem.BPC plus units) times the
 -- rate. An empty filter takes all; @CityId takes the parties of the areas under it. @IsCSV and @IsParentIndividual are
--- not read.
+-- not read. 253's page puts the logged-in user's id first (@UserId, not read) and hands the type's Id in
+-- SelrarenPlusCollectionType (-1: all, read as Order Wise); the name is taken from there.
 CREATE PROCEDURE prOrderBookingReport
-    @SalesmanId varchar(15), @CustomerId varchar(15), @FromDate datetime, @ToDate datetime, @RouteId varchar(15),
-    @DistributorId varchar(15), @CityId varchar(15), @IsCSV varchar(1), @CollectionType varchar(50),
-    @IsParentIndividual varchar(1)
+    @UserId varchar(15), @SalesmanId varchar(15), @CustomerId varchar(15), @FromDate datetime, @ToDate datetime,
+    @RouteId varchar(15), @DistributorId varchar(15), @CityId varchar(15), @IsCSV varchar(1),
+    @CollectionType varchar(50), @IsParentIndividual varchar(1)
 AS
 BEGIN
     SET NOCOUNT ON
+    SELECT @CollectionType = [Type] FROM SelrarenPlusCollectionType WHERE CAST(Id AS varchar(50)) = @CollectionType
     IF @CollectionType = 'Day Wise' SET @ToDate = @FromDate
 
     SELECT om.Id AS OrderId, om.CurrentDateTime AS OrderTime, u.Name AS Salesman, c.Party, i.Item,

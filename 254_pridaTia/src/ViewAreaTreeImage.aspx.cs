@@ -77,6 +77,22 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        // Mono's TreeView raises TreeNodeCheckChanged while it loads the posted boxes, before Page_Load has
+        // opened conn and wired tvCategories_CheckChanged: a tick seen then is handled once Page_Load has run,
+        // on the pages whose Add button Page_Load hides (those it wires the handler for).
+        bool blnTicked;
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            tvCategories.TreeNodeCheckChanged += delegate { blnTicked = true; };
+        }
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (blnTicked && !btnAdd.Visible)
+                tvCategories_CheckChanged(tvCategories, e);
+        }
+
         protected void Page_Load(object sender, EventArgs e)
         {
             string strUrl;

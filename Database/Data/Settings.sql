@@ -178,3 +178,5 @@ INSERT INTO Settings (Id, Name) VALUES ('CustomerLink_BulkUpdate', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('LagDaysForLinking', '7')
 -- 239's BranchWiseExecutive: the company's client id with the mobile app's user service (SelrarenApiUrl).
 INSERT INTO Settings (Id, Name) VALUES ('SelrarenClientID', 'SELRAREN01')
+-- The number of packing levels (the base unit, PITEM.BPC, PITEM.BPC2 …) that 256's UOMDetails adds before it asks for keyed units.
+INSERT INTO Settings (Id, Name) VALUES ('UPCLEVEL', '3')

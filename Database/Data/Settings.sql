@@ -188,3 +188,5 @@ INSERT INTO Settings (Id, Name) VALUES ('CustomerLinkingInProcess', '0')
 INSERT INTO Settings (Id, Name) VALUES ('IsGraphDisplay', 'True')
 -- 240's SalesAnalysis ticks Include Validation from this at its first load (it must read true or false).
 INSERT INTO Settings (Id, Name) VALUES ('IncludeValidationFlag', 'false')
+-- The number of packing levels (the base unit, PITEM.BPC, PITEM.BPC2 …) that 256's UOMDetails adds before it asks for keyed units.
+INSERT INTO Settings (Id, Name) VALUES ('UPCLEVEL', '3')

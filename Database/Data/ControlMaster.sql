@@ -848,3 +848,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 240 (4240): Sales Analysis (pridaTia.SalesAnalysis, Reports): sales summed in the rows and columns chosen, over a
 -- period and criteria, shown in 029's report viewer Test.aspx or exported.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4240.000, 'Sales Analysis', 0, 'SalesAnalysis.aspx', '35.4240.00', '227,162,26', 35, 'Sales Analysis', 'Sales summed in the rows and columns chosen, over a period and criteria', '')
+-- Part 258 (4300): Party Master Excel Sheet (Masters): the party master entry workbook for a TSM, with its lookups as lists.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4300.000, 'Party Master Excel Sheet', 0, 'PartyMasterExcelSheet.aspx', '10.4300.00', '227,162,26', 10, 'Party Master Excel Sheet', 'The party master entry workbook for a TSM', '')

@@ -488,8 +488,8 @@ namespace Microsoft.Office.Interop.Excel
             {
                 var n = all.AddIntegerValidation(At);
                 n.Operator = op;
-                n.Formula.Value = Convert.ToInt32(Formula1);
-                if (between) n.Formula2.Value = Convert.ToInt32(Formula2);
+                n.Formula.ExcelFormula = Convert.ToInt64(Formula1).ToString();  // whole numbers past int too (ten-digit phones)
+                if (between) n.Formula2.ExcelFormula = Convert.ToInt64(Formula2).ToString();
                 v = n;
             }
             v.ErrorStyle = ExcelDataValidationWarningStyle.stop;

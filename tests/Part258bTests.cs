@@ -3,7 +3,9 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 258, its later pages: PartyMasterExcelSheet (Masters 4300), the party master entry workbook for a TSM under the
-// admin, with the lookups (branches, areas … of PCustomer) as hidden list columns, saved in WODTarget as <TSM>_<id>.xls.
+// admin, with the lookups (branches, areas … of PCustomer) as hidden list columns, saved in WODTarget as <TSM>_<id>.xls;
+// RouteOutletMaster (Masters 4301, 293_pridaTia's pridaTia.RouteOutletMaster): the outlets of the routes whose name holds
+// the text searched for, each as party_area_licence type_licence number.
 public class Part258bTests
 {
     const string Admin = "000000000000001";
@@ -26,5 +28,18 @@ public class Part258bTests
         Assert.Contains("Name: 258 TSM " + tag, sheet);
         Assert.Contains("258 Branch " + tag, sheet);
         Assert.Contains("EXTERNAL PERMANENT VISIBILITY SPACE AVAILABLE", sheet);
+    }
+
+    [Fact]
+    public async Task RouteOutletMasterFindsTheOutletsOfTheRoutesSearchedFor()
+    {
+        string cust = Id15(), tag = Random.Shared.Next(1000000, int.MaxValue).ToString();
+        Sql("INSERT INTO RouteMaster (Name, Active) VALUES (@p0, 1);" +
+            " INSERT INTO PCustomer (CustomerId, Party, Area, LICENCETYPE, LICENCENO) VALUES (@p1, @p2, 'North', 'CL2', 'L42');" +
+            " INSERT INTO RouteOutletMaster (RouteId, OutletId) SELECT Id, @p1 FROM RouteMaster WHERE Name = @p0", "258 Route " + tag, cust, "258 Outlet " + tag);
+        using var browser = await Browser.AdminOnScreen("10.000", "4301.000", "RouteOutletMaster.aspx");
+        var page = await browser.Post("btSearch", ("txtName", "Route " + tag));
+        Assert.Matches("258 Route " + tag + "\\s*</td><td>\\s*258 Outlet " + tag + "_North_CL2_L42\\s*</td>", page);
+        Assert.DoesNotContain("258 Outlet " + tag, await browser.Post("btSearch", ("txtName", "Route " + tag + "x")));
     }
 }

@@ -5,7 +5,9 @@ using Xunit;
 // Part 258, its later pages: PartyMasterExcelSheet (Masters 4300), the party master entry workbook for a TSM under the
 // admin, with the lookups (branches, areas … of PCustomer) as hidden list columns, saved in WODTarget as <TSM>_<id>.xls;
 // RouteOutletMaster (Masters 4301, 293_pridaTia's pridaTia.RouteOutletMaster): the outlets of the routes whose name holds
-// the text searched for, each as party_area_licence type_licence number.
+// the text searched for, each as party_area_licence type_licence number; SchemeRate (Reports 4302): a cash discount
+// scheme of the admin's areas, its slabs for each of its items (prSchemeRate), shown and opened as the exported file, and
+// no scheme chosen refused.
 public class Part258bTests
 {
     const string Admin = "000000000000001";
@@ -41,5 +43,25 @@ public class Part258bTests
         var page = await browser.Post("btSearch", ("txtName", "Route " + tag));
         Assert.Matches("258 Route " + tag + "\\s*</td><td>\\s*258 Outlet " + tag + "_North_CL2_L42\\s*</td>", page);
         Assert.DoesNotContain("258 Outlet " + tag, await browser.Post("btSearch", ("txtName", "Route " + tag + "x")));
+    }
+
+    [Fact]
+    public async Task SchemeRateShowsTheSchemesCashDiscountSlabsForEachItem()
+    {
+        string area = Id15(), item = Id15(), tag = Random.Shared.Next(1000000, int.MaxValue).ToString();
+        int scheme = Random.Shared.Next(1000000, int.MaxValue);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p1, @p1, @p1);" +
+            " INSERT INTO SchemeMaster (Id, Name, SchemeArea, FromDate, ToDate) VALUES (@p2, @p3, @p1, '2024-01-01', '2024-03-31');" +
+            " INSERT INTO SchemeSlabs (SchemeId, Slab, LiftingQuantity, DiscountType, DiscountRate, SlabName) VALUES (@p2, 1, 10, 'c', 2.5, '258 Ten'), (@p2, 2, 50, 'c', 4, '258 Fifty'), (@p2, 3, 5, 'f', 1, '258 Free');" +
+            " INSERT INTO SchemeDetails (SchemeId, ControlId, ControlValue) VALUES (@p2, 'ITEM', @p4); INSERT INTO PItem (ItemId, Item) VALUES (@p5, @p6)",
+            Admin, area, scheme, "258 Scheme " + tag, "'" + item + "'", item, "258 Item " + tag);
+        using var browser = await Browser.AdminOnScreen("35.000", "4302.000", "SchemeRate.aspx");
+        Assert.Contains("value=\"" + scheme + "\">258 Scheme " + tag + "<", browser.Html);
+        Assert.Contains("Please select valid Scheme.", await browser.Post("btnSchemeDist", ("ddlSchemeDist", "Select Scheme")));
+        var page = await browser.Post("btnSchemeDist", ("ddlSchemeDist", scheme.ToString()));
+        Assert.Matches("258 Item " + tag + "\\s*</td>\\s*<td[^>]*>\\s*1\\s*</td>\\s*<td[^>]*>\\s*258 Ten\\s*</td>\\s*<td[^>]*>\\s*10\\s*</td>\\s*<td[^>]*>\\s*2.5\\s*</td>", page);
+        Assert.Contains("258 Fifty", page);
+        Assert.DoesNotContain("258 Free", page);
+        Assert.Contains("258 Fifty", Browser.FileText(await browser.PostForPopupFile("ExportToExcel", ("ddlSchemeDist", scheme.ToString()))));
     }
 }

@@ -852,3 +852,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4300.000, 'Party Master Excel Sheet', 0, 'PartyMasterExcelSheet.aspx', '10.4300.00', '227,162,26', 10, 'Party Master Excel Sheet', 'The party master entry workbook for a TSM', '')
 -- Part 258 (4301): Route Outlet (Masters, 293_pridaTia's pridaTia.RouteOutletMaster): the outlets of each route.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4301.000, 'Route Outlet', 0, 'RouteOutletMaster.aspx', '10.4301.00', '227,162,26', 10, 'Route Outlet', 'The outlets of each route', '')
+-- Part 258 (4302): Scheme Rate (Reports): a cash discount scheme's slabs for each of its items.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4302.000, 'Scheme Rate', 0, 'SchemeRate.aspx', '35.4302.00', '227,162,26', 35, 'Scheme Rate', 'A cash discount scheme''s slabs for each of its items', '')

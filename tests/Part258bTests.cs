@@ -7,7 +7,8 @@ using Xunit;
 // RouteOutletMaster (Masters 4301, 293_pridaTia's pridaTia.RouteOutletMaster): the outlets of the routes whose name holds
 // the text searched for, each as party_area_licence type_licence number; SchemeRate (Reports 4302): a cash discount
 // scheme of the admin's areas, its slabs for each of its items (prSchemeRate), shown and opened as the exported file, and
-// no scheme chosen refused.
+// no scheme chosen refused; TransactionTableProc (Transactions 4303, Invoice Enquiry): the dealer's invoices of a
+// franchise and customer ERP code in the dates (prInvoiceInquery), shown and exported, and dates the wrong way refused.
 public class Part258bTests
 {
     const string Admin = "000000000000001";
@@ -63,5 +64,25 @@ public class Part258bTests
         Assert.Contains("258 Fifty", page);
         Assert.DoesNotContain("258 Free", page);
         Assert.Contains("258 Fifty", Browser.FileText(await browser.PostForPopupFile("ExportToExcel", ("ddlSchemeDist", scheme.ToString()))));
+    }
+
+    [Fact]
+    public async Task TransactionTableProcFindsTheDealersInvoicesByFranchiseAndErpCode()
+    {
+        string dist = Id15(), item = Id15(), cust = Id15(), div = Id15(), tag = Random.Shared.Next(1000000, int.MaxValue).ToString();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1); INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p3, @p10); INSERT INTO PItem (ItemId, Item, DivisionId, Division) VALUES (@p2, 'I258', @p3, @p4);" +
+            " INSERT INTO PCustomer (CustomerId, Party, ERPCode) VALUES (@p5, 'P258', @p6);" +
+            " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, CustomerCode, ItemId, ItemCode, SaleQuantity, PriceToStockiest) VALUES" +
+            " (@p0, @p7, '2019-03-05', @p5, 'C1', @p2, 'I1', 2, 10), (@p0, @p8, '2019-03-06', @p5, 'C1', 'other', 'I2', 3, 5), (@p0, @p9, '2019-04-06', @p5, 'C1', @p2, 'I1', 3, 5)",
+            dist, "258 Dealer " + tag, item, div, "258 Franchise " + tag, cust, "ERP" + tag, "INVA" + tag, "INVB" + tag, "INVC" + tag, Admin);
+        using var browser = await Browser.AdminOnScreen("45.000", "4303.000", "TransactionTableProc.aspx");
+        Assert.Contains("258 Franchise " + tag, browser.Html);
+        (string, string)[] search = { ("txtDealerName", "258 Dealer " + tag), ("hdfDistributorid", dist), ("ddlFranchise", div), ("txtCustERPCode", "ERP" + tag), ("txtFromDate", "2019-03-01"), ("txtToDate", "2019-03-31") };
+        var page = await browser.Post("btnSearch", search);
+        Assert.Matches("INVA" + tag + "</td><td>2019-03-05</td><td>[^<]*</td><td>ERP" + tag + "</td><td>1</td><td>2[.0]*</td><td>20[.0]*</td>", page);
+        Assert.DoesNotContain("INVB" + tag, page);
+        Assert.DoesNotContain("INVC" + tag, page);
+        Assert.Contains("INVA" + tag, Browser.FileText(await browser.PostForPopupFile("btnExportToExcel", search)));
+        Assert.Contains("From date should be less than todate", await browser.Post("btnSearch", ("txtFromDate", "2019-03-31"), ("txtToDate", "2019-03-01")));
     }
 }

@@ -854,3 +854,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4301.000, 'Route Outlet', 0, 'RouteOutletMaster.aspx', '10.4301.00', '227,162,26', 10, 'Route Outlet', 'The outlets of each route', '')
 -- Part 258 (4302): Scheme Rate (Reports): a cash discount scheme's slabs for each of its items.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4302.000, 'Scheme Rate', 0, 'SchemeRate.aspx', '35.4302.00', '227,162,26', 35, 'Scheme Rate', 'A cash discount scheme''s slabs for each of its items', '')
+-- Part 258 (4303): Invoice Enquiry (Transactions, TransactionTableProc): the dealers' invoices found by the criteria.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4303.000, 'Invoice Enquiry', 0, 'TransactionTableProc.aspx', '45.4303.00', '227,162,26', 45, 'Invoice Enquiry', 'The dealers'' invoices found by the criteria', '')

@@ -1,5 +1,5 @@
 -- Invoice enquiry over the sales of the dealers allocated to the user or the users below it (fnGetDistributorOfUser).
--- @Condition is a WHERE fragment starting with " and", on SALES, PITEM, CUSTOMERLINK and PCUSTOMER pc; the list
+-- @Condition is a WHERE fragment starting with " and", on SALES, PITEM, CUSTOMERLINK and PCUSTOMER (pc or its own name); the list
 -- (@Mode 0) gets it with its quotes doubled, as Invoice Enquiry's search sends it. @Mode 0: one row an invoice with
 -- its party, lines, quantity and value; @Mode 1: the lines of the invoices (product, quantities, rate, value);
 -- @Mode 4: the invoice's change history, the lines logged in UNLINKEDSALES_DEL_LOG (@Condition on that table alone).
@@ -16,6 +16,7 @@ BEGIN
         + ' LEFT JOIN PITEM ON PITEM.ItemId = SALES.ItemId'
         + ' LEFT JOIN CUSTOMERLINK ON CUSTOMERLINK.DistributorId = SALES.DistributorId AND CUSTOMERLINK.Code = SALES.CustomerCode'
         + ' LEFT JOIN PCUSTOMER pc ON pc.CustomerId = SALES.CustomerId'
+        + ' LEFT JOIN PCUSTOMER ON PCUSTOMER.CustomerId = SALES.CustomerId'  -- the same party by its own name (TransactionTableProc's Pcustomer.ERPCODE)
         + ' WHERE SALES.DistributorId IN (SELECT DistributorId FROM fnGetDistributorOfUser(''' + REPLACE(@UserId, '''', '''''') + ''')) ' + @Condition
     IF @Mode = '0'
         SET @Sql = 'SELECT d.Distributor AS Dealer, SALES.DistributorId AS DealerId, SALES.VoucherNumber AS [Invoice No],'

@@ -1,10 +1,13 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
 // Part 249: AdvancedOptions (Reports 4310): the Reports group's screens as tiles, a screen's tile opening it and Back
 // going up to the main menu's groups; SampleDataShip (Reports 4311): a brand's shipments (purchases) of a month, one row
-// a distributor (SP_SampleDataShipment), shown and exported.
+// a distributor (SP_SampleDataShipment), shown and exported; ItemDetails (the item popup that 136's Item Master leads to
+// through 090's Hierarchylevel, ItemDetails.aspx?ID=&HierarchyId=): a new item under the hierarchy's node with its brand
+// and groups, saved in ItemMaster, ItemDetails, ITEMBPC and the company's PItemMaster, and no company refused.
 public class Part249Tests
 {
     static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
@@ -52,6 +55,43 @@ public class Part249Tests
         finally
         {
             Run("DELETE FROM SubGroupMaster WHERE Id = @Id", ("@Id", brand));
+        }
+    }
+    [Fact]
+    public async Task ItemDetailsAddsAnItemUnderTheHierarchysBrand()
+    {
+        string tag = Random.Shared.Next(100000, 1000000).ToString(), root = NewId(), company = NewId(), brandNode = NewId(), brand = NewId(), owner = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@R, 'PRODUCTHIERARCHY', 'Root', 'Root'), (@C, 'PRODUCTHIERARCHY', @CN, @CN), (@BN, 'PRODUCTHIERARCHY', @BNN, @BNA), (@B, 'BRAND', @BB, @BA)",
+            ("@R", root), ("@C", company), ("@CN", "249 Company " + tag), ("@BN", brandNode), ("@BNN", "249 Node " + tag), ("@BNA", "N" + tag), ("@B", brand), ("@BB", "249 Brand " + tag), ("@BA", "B" + tag));
+        // one of each other group that the form asks for
+        var groups = new[] { "FLAVOUR", "ITEMSIZE", "ITEMTYPE", "ITEMCLASS", "ITEMGROUP", "ITEMSUBGROUP" }.Select(g => (Group: g, Id: NewId())).ToArray();
+        foreach (var g in groups)
+            Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@I, @G, @N, @N)", ("@I", g.Id), ("@G", g.Group), ("@N", "249 " + g.Group + " " + tag));
+        Run("INSERT INTO ProductHierarchy (ChildId, ParentId, LevelId) VALUES (@C, @R, 1), (@BN, @C, 3)", ("@C", company), ("@R", root), ("@BN", brandNode));
+        Run("INSERT INTO CompanyMaster (Id, Name, IsCompetitor) VALUES (@O, @N, 0)", ("@O", owner), ("@N", "249 Owner " + tag));
+        // the case unit, that the form asks the bottles a case for
+        Run("INSERT INTO UOMMaster (Id, UOMDescription, IsQuantity, ConvToBase) VALUES (24901, '249Case', 1, 'PITEM.BPC')");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "3364.000", "ItemMaster.aspx");
+            Assert.Contains("href=\"Hierarchylevel.aspx\"", browser.Html);
+            var page = await browser.Open("ItemDetails.aspx?ID=&HierarchyId=" + brandNode);
+            Assert.Contains("249 Brand " + tag + "</option>", page);
+            (string, string)[] form = { ("txtName", "249 Item " + tag), ("txtAlias", "I" + tag), ("txtVolume", "750"), ("txtBPCase", "12"), ("txtshcemeBPC", "12"), ("ddlBrand", brand), ("chkActive", "on"),
+                ("ddlFlavour", groups[0].Id), ("ddlItemSize", groups[1].Id), ("ddlItemType", groups[2].Id), ("ddlItemClass", groups[3].Id), ("ddlItemGroup", groups[4].Id), ("ddlItemSubGroup", groups[5].Id) };
+            Assert.Contains("Please select Company", await browser.Post("btnUpdate", form));
+            page = await browser.Post("btnUpdate", form.Append(("ddlCompany", owner)).ToArray());
+            Assert.Contains("self.window.close()", page);
+            var id = Run("SELECT Id FROM ItemMaster WHERE Alias = @A", ("@A", "I" + tag)).ToString();
+            Assert.Equal("249 Item " + tag, Run("SELECT Name FROM ItemMaster WHERE Id = @I", ("@I", id)));
+            Assert.Equal(brandNode, Run("SELECT HierarchyID FROM ItemMaster WHERE Id = @I", ("@I", id)));
+            Assert.Equal(brand, Run("SELECT SubGroupId FROM ItemDetails WHERE ItemId = @I AND GroupId = 'BRAND'", ("@I", id)));
+            Assert.Equal(12.0, Convert.ToDouble(Run("SELECT BPC FROM ITEMBPC WHERE ItemId = @I AND LevelId = 1", ("@I", id))));
+            Assert.Equal("249 Item " + tag, Run("SELECT Item FROM PItemMaster WHERE ItemId = @I AND BrandId = @B", ("@I", id), ("@B", brand)));
+        }
+        finally
+        {
+            Run("DELETE FROM UOMMaster WHERE Id = 24901");
         }
     }
 }

@@ -875,3 +875,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 249 (4310, 4311): Advanced Options (Reports: the Reports group's tiles, as the dashboard opens them), Sample Data Shipment (Reports).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4310.000, 'Advanced Options', 0, 'AdvancedOptions.aspx?MenuId=35&Menu=Reports&MainMenuId=1', '35.4310.00', '227,162,26', 35, 'Advanced Options', 'The reports as tiles, one level at a time', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4311.000, 'Sample Data Shipment', 0, 'SampleDataShip.aspx', '35.4311.00', '227,162,26', 35, 'Sample Shipment', 'A brand''s shipments of a month by distributor', '')
+-- Part 249 (4312, 4313): the rights of 136's Item Master that enable ItemDetails' Add and Update.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4312.000, 'Item - Add', 0, NULL, '10.3364.03', '', NULL, 'Item - Add', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4313.000, 'Item - Update', 0, NULL, '10.3364.04', '', NULL, 'Item - Update', '', '')

@@ -190,3 +190,5 @@ INSERT INTO Settings (Id, Name) VALUES ('IsGraphDisplay', 'True')
 INSERT INTO Settings (Id, Name) VALUES ('IncludeValidationFlag', 'false')
 -- The number of packing levels (the base unit, PITEM.BPC, PITEM.BPC2 …) that 256's UOMDetails adds before it asks for keyed units.
 INSERT INTO Settings (Id, Name) VALUES ('UPCLEVEL', '3')
+-- 249's ItemDetails: 1 shows the rate applicability (per unit or per gram) of an item, 0 hides it.
+INSERT INTO Settings (Id, Name) VALUES ('RATEAPPLICABLE', '0')

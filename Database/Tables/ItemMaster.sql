@@ -27,5 +27,7 @@ CREATE TABLE ItemMaster (
     ReportingUOMID varchar(15) NULL,
     NetRate float NULL,
     -- the company the item belongs to (CompanyMaster; 235's Company Details keeps a company with items from deletion)
-    CompanyId varchar(15) NULL
+    CompanyId varchar(15) NULL,
+    -- 249's ItemDetails: the product hierarchy node the item was added under (090's Hierarchylevel passes it)
+    HierarchyID varchar(15) NULL
 )

@@ -254,7 +254,7 @@ public class Part010Tests
     [Fact]
     public async Task AbcForDealersClassesTheDistributorsBySales()
     {
-        string tag = Tag(), division = NumId(), item = "I" + tag + "0000";
+        string tag = Tag(), division = NumId(), item = NumId();  // pages take PItem's MAX(ItemId) as a number
         var dealers = new string[3];
         using (var conn = Db())
         {

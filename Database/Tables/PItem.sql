@@ -18,8 +18,6 @@ CREATE TABLE PItem (
     MinorAlias varchar(100) NULL,
     IsActive bit NULL,
     ClassificationId varchar(15) NULL,
-    -- The unit an item is reported in (256's UOMDetails will not delete a unit that an item names).
-    ReportingUOMId int NULL,
     DivisionSequence varchar(100) NULL,
     DivisionAliasSequence varchar(100) NULL,
     ItemSizeAlias varchar(100) NULL,

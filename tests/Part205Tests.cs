@@ -34,5 +34,7 @@ public class Part205Tests
         Assert.Contains("File Upload Successfully.", page);
         Assert.Contains("<span id=\"errLbl\"></span>", page);
         Assert.Equal(target, Run("SELECT TargetId FROM CustomerLink WHERE Id = @Id", ("@Id", id)));
+        // The import marks linking in progress while it runs and clears the mark when done: the linking screens open again.
+        Assert.Equal("0", Run("SELECT Name FROM Settings WHERE Id = 'LinkingInProcess'"));
     }
 }

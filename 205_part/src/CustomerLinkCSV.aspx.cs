@@ -655,6 +655,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                         genObj.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], "UPDATE SETTINGS SET NAME='0', Remark ='" + remarks + "' where id='BlockImportingProcess'");
                     }
                 }
+                genObj.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], "UPDATE SETTINGS SET NAME='0' where id='LinkingInProcess'");
 
                 if (IsErrorColumnExists && dtCustomerlinkIssueList.Rows.Count > 0)
                 {

@@ -15,7 +15,7 @@ public class Part258bTests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static string Id15() => Random.Shared.NextInt64(100000000000000, 999999999999999).ToString();
+    static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');  // pages take MAX(Id) of their tables as a number (an int)
 
     [Fact]
     public async Task PartyMasterExcelSheetSavesTheTsmsWorkbookWithItsLookups()

@@ -28,8 +28,8 @@ public class Part028Tests
         return cmd.ExecuteScalar();
     }
 
-    // One template for the class: the page lists every visible insert template as a radio button, and a form
-    // posted with several would choose none.
+    // One template for the class: the page lists every visible insert template as a radio button (other tests' too),
+    // and a form posted with each would choose none, so the posts name it.
     static readonly Lazy<string> Template = new(() =>
     {
         using var conn = Db();
@@ -67,10 +67,10 @@ public class Part028Tests
         Assert.Equal("HolidayDate,Remarks", header);
 
         // The filled template is checked, then imported.
-        var page = await browser.PostFiles("btnValidate", ("fupImportCSV", "028holidays.csv",
+        var page = await browser.PostFilesWithValues("btnValidate", new[] { ("rblTemplates", Template.Value) }, ("fupImportCSV", "028holidays.csv",
             Csv(header, "2031-01-15,028 Founders Day", "2031-03-02,028 Harvest Day")));
         Assert.Contains("File is valid.", page);
-        Assert.Contains("File Imported Succesfully.", await browser.Post("btnImportInsertCSV"));
+        Assert.Contains("File Imported Succesfully.", await browser.Post("btnImportInsertCSV", ("rblTemplates", Template.Value)));
 
         using var conn = Db();
         using var cmd = new SqlCommand("SELECT Date, Remarks FROM HolidayMaster WHERE Remarks LIKE '028 %' ORDER BY Date", conn);
@@ -85,7 +85,7 @@ public class Part028Tests
     public async Task BlankCompulsoryColumnIsReported()
     {
         using var browser = await FromTheMenu();
-        var page = await browser.PostFiles("btnValidate", ("fupImportCSV", "028blank.csv", Csv("HolidayDate,Remarks", "2031-05-05,")));
+        var page = await browser.PostFilesWithValues("btnValidate", new[] { ("rblTemplates", Template.Value) }, ("fupImportCSV", "028blank.csv", Csv("HolidayDate,Remarks", "2031-05-05,")));
         Assert.Contains("File is Not valid,The Details error are listed below.", page);
         Assert.Contains("Blank Value", page);
         // The refused rows are offered for download in the insert section, as a zip of one CSV file.

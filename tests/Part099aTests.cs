@@ -63,13 +63,14 @@ public class Part099aTests
         return browser;
     }
 
-    // Choosing the master to update posts back and lists its columns (all but the key) to tick.
-    static async Task<(string Name, string Value)> ChooseMaster(Browser browser)
+    // Choosing the master to update posts back and lists its columns (all but the key) to tick. The later posts name
+    // the master again: other tests' update templates stand beside it, and a form posted with each would choose none.
+    static async Task<((string Name, string Value) Master, (string Name, string Value) Column)> ChooseMaster(Browser browser)
     {
         var radio = Regex.Match(browser.Html, "id=\"(rblUpdateMaster_\\d+)\" type=\"radio\" name=\"rblUpdateMaster\" value=\"([^\"]*)\"[^>]*>\\s*<label for=\"[^\"]*\">099 Holiday Remarks<");
-        var page = await browser.Post("rblUpdateMaster", ("rblUpdateMaster", radio.Groups[2].Value), ("__EVENTTARGET", radio.Groups[1].Value.Replace('_', '$')));
+        var page = await browser.Post("__EVENTARGUMENT", ("rblUpdateMaster", radio.Groups[2].Value), ("__EVENTTARGET", radio.Groups[1].Value.Replace('_', '$')));
         var column = Regex.Match(page, "name=\"(chkMasterColumn\\$\\d+)\" value=\"([^\"]*)\"[^>]*>\\s*<label for=\"[^\"]*\">Remarks<");
-        return (column.Groups[1].Value, column.Groups[2].Value);
+        return (("rblUpdateMaster", radio.Groups[2].Value), (column.Groups[1].Value, column.Groups[2].Value));
     }
 
     static byte[] Csv(params string[] lines) => Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");
@@ -88,11 +89,11 @@ public class Part099aTests
         Assert.Equal("HolidayId,Remarks", header);
 
         // The filled template is checked against the ticked column, then imported.
-        var column = await ChooseMaster(browser);
-        var page = await browser.PostFilesWithValues("btnValidateUpdateFile", new[] { column },
+        var (master, column) = await ChooseMaster(browser);
+        var page = await browser.PostFilesWithValues("btnValidateUpdateFile", new[] { master, column },
             ("fuUpdateTemplate", "099holidays.csv", Csv(header, holiday + ",099 New Remarks")));
         Assert.Contains("File is valid.", page);
-        Assert.Contains("File Imported Succesfully.", await browser.Post("btnImportUpdateFile"));
+        Assert.Contains("File Imported Succesfully.", await browser.Post("btnImportUpdateFile", master));
         Assert.Equal("099 New Remarks", Remarks(holiday));
     }
 
@@ -101,8 +102,8 @@ public class Part099aTests
     {
         var holiday = Holiday("099 Kept Remarks");
         using var browser = await FromTheMenu();
-        await ChooseMaster(browser);
-        var page = await browser.PostFiles("btnValidateUpdateFile", ("fuUpdateTemplate", "099nocolumn.csv", Csv("HolidayId,Remarks", holiday + ",099 Changed")));
+        var (master, _) = await ChooseMaster(browser);
+        var page = await browser.PostFilesWithValues("btnValidateUpdateFile", new[] { master }, ("fuUpdateTemplate", "099nocolumn.csv", Csv("HolidayId,Remarks", holiday + ",099 Changed")));
         Assert.Contains("Please select column for Update.", page);
         Assert.DoesNotContain("File is valid.", page);
         Assert.Equal("099 Kept Remarks", Remarks(holiday));

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -28,7 +29,8 @@ public class Part195Tests
             (ecc, "195 Distributor " + ecc, "North", "BU195", "dist195@example.com", "SRA", "195 Coordinator", "195", "INSERT");
         var file = Encoding.UTF8.GetBytes(template.TrimEnd() + "\r\n" + string.Join(",", row) + "\r\n");
 
-        Assert.Contains("Validation successful! Found 1 data rows ready for import.", await browser.PostFiles("btnValidate", ("fileUpload", "noc195.csv", file)));
+        page = await browser.PostFiles("btnValidate", ("fileUpload", "noc195.csv", file));
+        Assert.Equal("Validation successful! Found 1 data rows ready for import.", Regex.Match(page, "id=\"lblMessage\"[^>]*>([^<]*)<").Groups[1].Value);
         page = await browser.PostFiles("btnImport");
         Assert.Contains("Import completed successfully! 1 records imported.", page);
         Assert.Equal("195 Distributor " + ecc + "|North|BU195|195 Coordinator", Run("SELECT [Name of the RDS] + '|' + Region + '|' + [Business unit] + '|' + [Claim Coordinator] FROM Tracker_10 WHERE [ECC code] = @p0", ecc));

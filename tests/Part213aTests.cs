@@ -114,8 +114,10 @@ public class Part213aTests
         var page = await browser.Post("btSearch", ("ddlDistributor", linked), ("ddlOption", "Linked"));
         Assert.Matches("<td>" + tag + "L</td><td>" + tag + " Linked</td><td>" + tag + " Area</td><td>[^<]*</td><td>" + tag + " Division</td><td>" + Regex.Escape(adminName) + "</td>", page);
 
-        page = await browser.Post("btSearch", ("ddlDistributor", "Select Distributor"), ("ddlOption", "Unlinked"));
+        // The grid shows 20 rows a page, and other tests add distributors to admin's areas: each is searched alone.
+        page = await browser.Post("btSearch", ("ddlDistributor", unlinked), ("ddlOption", "Unlinked"));
         Assert.Contains("<td>" + tag + "U</td><td>" + tag + " Unlinked</td>", page);
+        page = await browser.Post("btSearch", ("ddlDistributor", linked), ("ddlOption", "Unlinked"));
         Assert.DoesNotContain(tag + " Linked</td>", page);
     }
 }

@@ -112,12 +112,14 @@ public class Part078bTests
     }
 
     // The report needs its user to have an area (the admin has none), and takes a user's login from the address as
-    // the salesmen's app opens it: a manager with an area, under the admin; returns his id and the report's address.
+    // the salesmen's app opens it: a manager with an area, under the admin, with the screen's right (269's page checks
+    // it for the user it has logged in); returns his id and the report's address.
     static async Task<(string Manager, Browser Browser)> ComplianceAsManager(string tag)
     {
         var manager = NewId();
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive, Login, Password, AreaId) VALUES (@p0, @p1, 1, 1, @p2, 'pw', 'A1');" +
-            "INSERT INTO PUSER (UserId, Name, Type, IsActive) VALUES (@p0, @p1, 1, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001')",
+            "INSERT INTO PUSER (UserId, Name, Type, IsActive) VALUES (@p0, @p1, 1, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001');" +
+            "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1787, @p0, 0)",
             manager, "078b Manager " + tag, "m078b" + tag);
         var browser = await OpenFromMenu("1787.000", "SelsalixMiniComplianceReport.aspx");
         await browser.Open("SelsalixMiniComplianceReport.aspx?userid=m078b" + tag + "&password=pw");

@@ -1,4 +1,4 @@
--- Compliance of the salesmen's days (078's SelsalixMiniComplianceReport), from the orders they booked
+-- Compliance of the salesmen's days (269's pridaTiat.SelsalixMiniComplianceReport), from the orders they booked
 -- (SelrarenOrderMaster/Details) from @FromDate to @ToDate: @ExecutiveId's, or when it is '' those under @UserId
 -- (@IncludeChildren '1') or @UserId's own ('0'). For each salesman and day: the outlets planned in his journey plan
 -- (MJPMasterDetails, EntityType 2) and those of them ordered from, the unplanned outlets, the calls (orders), the

@@ -1,4 +1,5 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="SelsalixMiniComplianceReport" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTiat.SelsalixMiniComplianceReport" %>
+<%@ Register Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" TagPrefix="uc" TagName="RedirectToLogin" %>
 <%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
 <!DOCTYPE html>
 <html>
@@ -7,6 +8,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <asp:Label ID="lblLoginUserName" runat="server" />
         <asp:Label ID="lblManagerName" runat="server" />

@@ -880,3 +880,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 249 (4312, 4313): the rights of 136's Item Master that enable ItemDetails' Add and Update.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4312.000, 'Item - Add', 0, NULL, '10.3364.03', '', NULL, 'Item - Add', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4313.000, 'Item - Update', 0, NULL, '10.3364.04', '', NULL, 'Item - Update', '', '')
+-- Part 266 (4440, 4441): Company Purchases Importing (Imports) and New Order Placement (Transactions).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4440.000, 'Company Purchases Importing', 0, 'CompanyPurchasesImporting.aspx', '30.4440.00', '96,60,186', 30, 'Company Purchases Importing', 'A company purchase file handed to the inspection tool and the importer', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4441.000, 'New Order Placement', 0, 'NewOrderPlacement.aspx', '45.4441.00', '0,171,169', 45, 'New Order Placement', 'The received orders with cases still to place', '')

@@ -604,3 +604,7 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4310
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4311.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4312.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4313.000, '000000000000001', 0)
+-- Part 265: Purchase Order Approval, Add User Item Classification, Add Branch.
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4430.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4431.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4432.000, '000000000000001', 0)

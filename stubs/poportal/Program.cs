@@ -15,6 +15,11 @@
 //        distributors and items listed (comma-separated; none: all), of the status (1 approved, 2 pending; 0: all),
 //        ordered from FromDate to ToDate (either may be empty); the distributor's code and name come from
 //        distributors/<DistributorId>.json ({"Code":…, "Name":…}), the model and MOQ from its price list
+//   GET  Approval/ApprovalListing?loginId=&OrderNumber=&FromDate=&ToDate=&Status=   the orders held, as 265's Purchase
+//        Order Approval lists them: OrderNumber, OrderDate, DistributorName, OrderValue (the sum of its details'),
+//        Status (the order's IsApproved: 2 Approved, 3 Rejected, else Pending), NextApprovedId (its NextApprovarId)
+//        and NextApprovedName (its NextApprovarName); of an order number holding OrderNumber (empty: all), of the status
+//        (1 pending, 2 approved, 3 rejected; 0: all), ordered from FromDate to ToDate (either may be empty)
 // 404 for a distributor or order it does not hold.
 // Usage: dotnet poportal.dll [port]   (POPORTAL_PORT, 12095; POPORTAL_DATA, ./poportal-data)
 using System.Net;
@@ -41,6 +46,7 @@ Reply Answer(HttpListenerContext context)
             "savepo" => Save(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject()),
             "fetchpodata" => Order(query["OrderNumber"]),
             "purchaseorderreport" => Report(query),
+            "approvallisting" => Approvals(query),
             _ => null
         };
         if (body == null) { status = 404; body = "[]"; }
@@ -151,6 +157,34 @@ string Report(System.Collections.Specialized.NameValueCollection query)
                 ["OrderStatus"] = approved == "1" ? "Approved" : "Pending", ["StatusDetails"] = Text(order["NextApprovarId"])
             });
         }
+    }
+    return rows.ToJsonString();
+}
+
+string Approvals(System.Collections.Specialized.NameValueCollection query)
+{
+    DateTime? Date(string name) => DateTime.TryParse(query[name], System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var d) ? d : null;
+    string number = query["OrderNumber"] ?? "", status = string.IsNullOrEmpty(query["Status"]) ? "0" : query["Status"];
+    DateTime? from = Date("FromDate"), to = Date("ToDate");
+    var folder = Path.Combine(data, "orders");
+    var rows = new JsonArray();
+    var orders = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.json").OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f))) : Enumerable.Empty<string>();
+    foreach (var order in orders.Select(f => JsonNode.Parse(File.ReadAllText(f)).AsObject()))
+    {
+        string approved = Text(order["IsApproved"]), state = approved == "2" || approved == "3" ? approved : "1";
+        var date = DateTime.ParseExact(Text(order["OrderDate"]), "dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture);  // as PurchaseOrderEntry sends it
+        if (!Text(order["OrderNumber"]).Contains(number, StringComparison.OrdinalIgnoreCase) || (status != "0" && status != state)
+            || (from != null && date < from) || (to != null && date > to)) continue;
+        var file = Path.Combine(data, "distributors", Path.GetFileName(Text(order["DistributorId"])) + ".json");
+        var who = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : null;
+        decimal value = (order["PurchaseOrderDetails"]?.AsArray() ?? []).Sum(d => decimal.TryParse(Text(d["OrderValue"]), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : 0);
+        rows.Add(new JsonObject
+        {
+            ["OrderNumber"] = Text(order["OrderNumber"]), ["OrderDate"] = date.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture),
+            ["DistributorName"] = Text(who?["Name"]), ["OrderValue"] = value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
+            ["Status"] = state == "2" ? "Approved" : state == "3" ? "Rejected" : "Pending",
+            ["NextApprovedId"] = Text(order["NextApprovarId"]), ["NextApprovedName"] = Text(order["NextApprovarName"])
+        });
     }
     return rows.ToJsonString();
 }

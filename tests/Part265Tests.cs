@@ -51,12 +51,12 @@ public class Part265Tests
     [Fact]
     public async Task UserItemClassificationAllotsTheValueToTheUser()
     {
-        string user = NewId(), area = NewId(), major = NewId(), name = "265 Salesman " + user.Substring(8);
+        string user = NewId(), area = NewId(), major = NewId(), item = NewId(), name = "265 Salesman " + user.Substring(8);
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AREA', @p1)", area, name + " Area");
         Run("INSERT INTO UserMaster (Id, Name, Type, EmailId, AreaId) VALUES (@p0, @p1, 1, 'x@y.z', @p2)", user, name, area);
         Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", user, Admin);
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'MAJOR', @p1)", major, "265 Major " + major);
-        Run("INSERT INTO PItem (ItemId, Item, MajorId, Major) VALUES (@p0, '265 Item', @p1, @p2)", NewId(), major, "265 Major " + major);
+        Run("INSERT INTO PItem (ItemId, Item, MajorId, Major) VALUES (@p0, '265 Item', @p1, @p2)", item, major, "265 Major " + major);
 
         using var browser = await Browser.AdminOnScreen("10.000", "4431.000", "UserItemClassification.aspx?ID=");
         Assert.Contains($"<option value=\"{user}\">{name}</option>", browser.Html);
@@ -67,7 +67,8 @@ public class Part265Tests
         page = await browser.Post("btSave", ("ddlUsers", user), ("ddlClassification", "MAJOR"), ("ddlClassificationValue", major));
         Assert.Contains("self.window.close()", page);
         Assert.Equal("1|MAJOR", Run("SELECT CAST(Type AS varchar) + '|' + GroupId FROM UserItemClassification WHERE UserId = @p0 AND ClassificationId = @p1", user, major));
-        Run("DELETE FROM UserItemClassification WHERE UserId = @p0", user);
+        Run("DELETE FROM UserItemClassification WHERE UserId = @p0; DELETE FROM OrganizationTree WHERE UserId = @p0; DELETE FROM UserMaster WHERE Id = @p0;" +
+            "DELETE FROM PItem WHERE ItemId = @p1; DELETE FROM SubGroupMaster WHERE Id IN (@p2, @p3)", user, item, area, major);
     }
 
     [Fact]

@@ -606,3 +606,7 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4312
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4313.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4440.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4441.000, '000000000000001', 0)
+-- Part 265: Purchase Order Approval, Add User Item Classification, Add Branch.
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4430.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4431.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4432.000, '000000000000001', 0)

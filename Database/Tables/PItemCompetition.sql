@@ -11,5 +11,7 @@ CREATE TABLE PItemCompetition (
     -- 157's Classification Update moves the competition items of a minor group too.
     MinorId varchar(15) NULL,
     Minor varchar(100) NULL,
-    MinorAlias varchar(100) NULL
+    MinorAlias varchar(100) NULL,
+    -- 260's Last Three Months Average Sale lists the competitors' brands by it beside the own.
+    BrandAlias varchar(100) NULL
 )

@@ -1,0 +1,27 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="DealerwiseSalesExits" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <title>Dealerwise Data Status</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <input type="radio" name="FranchiseReport" value="Day" checked="checked" /> Day
+        <input type="radio" name="FranchiseReport" value="Month" /> Month
+        Month <asp:DropDownList ID="ddlMonth" runat="server" />
+        Year <asp:DropDownList ID="ddlYear" runat="server" />
+        Franchise <asp:TextBox ID="txtFranchiseName" runat="server" />
+        From <asp:TextBox ID="txtFromMonth" runat="server" />
+        To <asp:TextBox ID="txtToMonth" runat="server" />
+        Franchise <asp:TextBox ID="txtFranchiseNameMonth" runat="server" />
+        <asp:Label ID="lblDistributor" runat="server" />
+        <asp:TextBox ID="txt_Distributor" runat="server" />
+        <asp:HiddenField ID="hdfDistributorid" runat="server" />
+        <asp:CheckBox ID="ChkValidatedDealers" runat="server" Text="Validated Dealers" />
+        <asp:CheckBox ID="chkNoBusiness" runat="server" Text="No Business" />
+        <asp:Button ID="btnGenerate" runat="server" Text="Generate" OnClick="btnGenerate_Click" />
+        <asp:Button ID="btnExoprtToExcel" runat="server" Text="Export To Excel" OnClick="btnExoprtToExcel_Click" />
+        <asp:Label ID="lblDisplay" runat="server" />
+    </form>
+</body>
+</html>

@@ -52,8 +52,9 @@ public class Part260aTests
         {
             using var browser = await Browser.AdminOnScreen("35.000", "4401.000", "DealerwiseSalesExits.aspx");
             Assert.Contains("<option value=\"2016\">2016</option>", browser.Html);
-            var page = await browser.Post("btnGenerate", ("FranchiseReport", "Day"), ("ddlMonth", "3"), ("ddlYear", "2016"));
-            Assert.Contains("DEALERWISE DATA STATUS FOR Mar 2016", page);
+            // the dealer as its autocomplete picks it
+            var page = await browser.Post("btnGenerate", ("FranchiseReport", "Day"), ("ddlMonth", "3"), ("ddlYear", "2016"), ("txt_Distributor", "260 Dealer " + tag), ("hdfDistributorid", dist));
+            Assert.Contains("DEALERWISE DATA STATUS FOR Mar 2016 AS OF DATE " + DateTime.Today.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + " FOR 260 Dealer " + tag, page);
             Assert.Contains("<td> Mar 2016_01 </td><td> Mar 2016_02 </td>", page);
             // no sale on the 1st (red), a sale on the 2nd, none on the 3rd and 4th, one on the 5th; 26 days from the last to the 31st
             Assert.Matches("<td align=left>D260" + tag + "</td><td align=left>260 Dealer " + tag + "</td><td align=left></td>" +

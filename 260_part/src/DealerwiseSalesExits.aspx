@@ -3,9 +3,13 @@
 <html>
 <head runat="server">
     <title>Dealerwise Data Status</title>
+    <script type="text/javascript">
+        function DistributorSelected(source, e) { document.getElementById('hdfDistributorid').value = e.get_value(); }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <input type="radio" name="FranchiseReport" value="Day" checked="checked" /> Day
         <input type="radio" name="FranchiseReport" value="Month" /> Month
         Month <asp:DropDownList ID="ddlMonth" runat="server" />
@@ -16,6 +20,7 @@
         Franchise <asp:TextBox ID="txtFranchiseNameMonth" runat="server" />
         <asp:Label ID="lblDistributor" runat="server" />
         <asp:TextBox ID="txt_Distributor" runat="server" />
+        <asp:AutoCompleteExtender ID="aceDistributor" runat="server" TargetControlID="txt_Distributor" ServicePath="Customer_history.asmx" ServiceMethod="GetDistributorName" MinimumPrefixLength="3" OnClientItemSelected="DistributorSelected" />
         <asp:HiddenField ID="hdfDistributorid" runat="server" />
         <asp:CheckBox ID="ChkValidatedDealers" runat="server" Text="Validated Dealers" />
         <asp:CheckBox ID="chkNoBusiness" runat="server" Text="No Business" />

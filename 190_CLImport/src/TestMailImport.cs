@@ -23,6 +23,9 @@ namespace CLImport
         public string colGrpTemp = "";
         public string pubReportId = "";
         public string isDivision = "";
+        // 260's NewWelcomeFavourite: the item type chosen at login, and the criteria engine's filter
+        // (" and PItem.itemId in ('..')" ...) quoted for a literal (isCriteria) and as it is (isCriteriaSingle).
+        public string isDivisionSingle = "", isCriteria = "", isCriteriaSingle = "";
         public string currentMonthFromDate = "", currentMonthToDate = "", currentYearFromDate = "", currentYearToDate = "";
         public string PreviousFromMonth = "", PreviousToMonth = "", PreviousFromYear = "", PreviousToYear = "";
         public string CurrentWeekFrom = "", CurrentWeekTo = "", PreviousWeekFrom = "", PreviousWeekTo = "";
@@ -120,6 +123,8 @@ namespace CLImport
                 {
                     where = Regex.Replace(where, @"(day\(voucherdate\)\s*<=\s*)\d+", "${1}" + int.Parse(nDays), RegexOptions.IgnoreCase);
                 }
+
+                where = where + isCriteriaSingle;
 
                 GenClass gen = new GenClass();
                 string whereId = userId + DateTime.Now.ToString("yyyyMMMddhhmmss");

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="RetailingReport" EnableSessionState="True" CodeFile="RetailingReport.aspx.cs" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="RetailingReport" EnableSessionState="True" %>
 
 <%@ Register Assembly="AjaxControlToolkit" Namespace="AjaxControlToolkit" TagPrefix="asp" %>
 

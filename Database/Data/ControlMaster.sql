@@ -880,3 +880,11 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 249 (4312, 4313): the rights of 136's Item Master that enable ItemDetails' Add and Update.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4312.000, 'Item - Add', 0, NULL, '10.3364.03', '', NULL, 'Item - Add', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4313.000, 'Item - Update', 0, NULL, '10.3364.04', '', NULL, 'Item - Update', '', '')
+-- Part 260 (4410-4414): Surgeon Master (Masters: 287's pridaTia.SurgeonMaster, the surgeons searched by name, ERP code
+-- and area, each opening Surgeon Details) with its export rights, Retailing Report (Reports), Favourite Report (Reports:
+-- 260's NewWelcomeFavourite, the favourite dashboard last opened from the menu, run again for a period).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4410.000, 'Surgeon Master', 0, 'SurgeonMaster.aspx', '10.4410.00', '0,153,188', 10, 'Surgeon Master', 'The surgeons, searched by name, ERP code and area', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4411.000, 'Surgeon - ExportToExcel', 0, NULL, '10.4410.01', '', NULL, 'Surgeon - ExportToExcel', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4412.000, 'Surgeon - ExportToText', 0, NULL, '10.4410.02', '', NULL, 'Surgeon - ExportToText', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4413.000, 'Retailing Report', 0, 'RetailingReport.aspx', '35.4413.00', '227,162,26', 35, 'Retailing Report', 'The distributors'' sales to their retailers by licence type', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4414.000, 'Favourite Report', 0, 'NewWelcomeFavourite.aspx', '35.4414.00', '227,162,26', 35, 'Favourite Report', 'The favourite dashboard last opened, for a period', '')

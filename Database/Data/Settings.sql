@@ -192,3 +192,5 @@ INSERT INTO Settings (Id, Name) VALUES ('IncludeValidationFlag', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('UPCLEVEL', '3')
 -- 249's ItemDetails: 1 shows the rate applicability (per unit or per gram) of an item, 0 hides it.
 INSERT INTO Settings (Id, Name) VALUES ('RATEAPPLICABLE', '0')
+-- 260's NewWelcomeFavourite: '0' once an import has failed (the utilities and AltaTec's imports set it), shown as an error.
+INSERT INTO Settings (Id, Name) VALUES ('IMPORTERROR', '1')

@@ -42,4 +42,35 @@ public class Part260bTests
         }
         finally { DropArea(area); }
     }
+
+    [Fact]
+    public async Task RetailingReportShowsADistributorsSalesToItsRetailersOfALicenceTypeForThePeriod()
+    {
+        string area = AdminArea(NewId()), tag = area.TrimStart('0'), dist = NewId(), fl = NewId(), bar = NewId(), item = NewId(), barType = NewId();
+        try
+        {
+            // a licence type of its own (SUBGROUPMASTER LICENCETYPE, the page's list), taken out again
+            Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@L, 'LICENCETYPE', @LN)", ("@L", barType), ("@LN", "260b BAR " + tag));
+            Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@D, @DN, @A, 1);" +
+                "INSERT INTO PCustomer (CustomerId, Party, LICENCETYPE, LicenceTypeId) VALUES (@C1, @P1, 'FL', @T), (@C2, @P2, 'BAR', @L);" +
+                "INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@I, @IN, 1);" +
+                "INSERT INTO Sales (DistributorId, CustomerId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, Value) VALUES " +
+                "(@D, @C1, 'R1', '2024-05-03', @I, 4, 400), (@D, @C1, 'R2', '2024-05-20', @I, 6, 600), (@D, @C1, 'R3', '2024-06-02', @I, 9, 900), (@D, @C2, 'R4', '2024-05-05', @I, 5, 500)",
+                ("@D", dist), ("@DN", "260b Dist " + tag), ("@A", area), ("@C1", fl), ("@P1", "260b Shop " + tag), ("@C2", bar), ("@P2", "260b Bar " + tag),
+                ("@T", tag), ("@L", barType), ("@I", item), ("@IN", "260b Item " + tag));
+            using var browser = await Browser.AdminOnScreen("35.000", "4413.000", "RetailingReport.aspx");
+            Assert.Contains("<option value=\"" + dist + "\">260b Dist " + tag + "</option>", browser.Html);
+            var page = await browser.Post("btnGenerate", ("cmbDistributor", dist), ("txtFromDate", "01-May-2024"), ("txtToDate", "31-May-2024"));
+            Assert.Matches("260b Shop " + tag + "\\s*</td><td[^>]*>\\s*FL\\s*</td><td[^>]*>[^<]*</td><td[^>]*>\\s*10(\\.0+)?\\s*</td><td[^>]*>\\s*1000(\\.0+)?\\s*</td>", page);
+            Assert.Contains("260b Bar " + tag, page);
+            page = await browser.Post("btnGenerate", ("cmbDistributor", dist), ("cmbLicType", barType), ("txtFromDate", "01-May-2024"), ("txtToDate", "31-May-2024"));
+            Assert.Contains("260b Bar " + tag, page);
+            Assert.DoesNotContain("260b Shop " + tag, page);
+        }
+        finally
+        {
+            DropArea(area);
+            Run("DELETE FROM SubGroupMaster WHERE Id = @L", ("@L", barType));
+        }
+    }
 }

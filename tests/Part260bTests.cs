@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 260, its second half: Surgeon Master (Masters 4410, 287's pridaTia.SurgeonMaster: the surgeons of the user's
-// areas searched by name, exported), Retailing Report (Reports 4413: the distributors' sales to their retailers by
+// areas searched by name, searched again when its Surgeon Details popup saves, exported), Retailing Report (Reports 4413: the distributors' sales to their retailers by
 // licence type, through prRetailingReport), Favourite Report (Reports 4414, NewWelcomeFavourite: the favourite
 // dashboard last opened from the menu, run again for a period typed in, its table opened as the file it writes).
 public class Part260bTests
@@ -37,6 +37,10 @@ public class Part260bTests
             Assert.Contains("SA" + tag, page);
             Assert.DoesNotContain("Dr Beta " + tag, page);
             Assert.Contains("Dr Alpha " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
+            // Surgeon Details (the grid's popup) saves and clicks the list's btnSelectedRecord: the search runs again.
+            Run("UPDATE SurgeonMaster SET ContactNo = '97777' WHERE ERPCode = @E", ("@E", "SA" + tag));
+            Assert.Contains("97777", await browser.Post("btnSelectedRecord"));
+            Assert.Contains("97777", Browser.FileText(await browser.PostForPopupFile("Export")));
             page = await browser.Post("btnGo", ("txtName", "Gamma " + tag));
             Assert.DoesNotContain("Dr Alpha " + tag, page);
         }
@@ -71,6 +75,44 @@ public class Part260bTests
         {
             DropArea(area);
             Run("DELETE FROM SubGroupMaster WHERE Id = @L", ("@L", barType));
+        }
+    }
+
+    // A favourite dashboard (a sales analysis of a distributor's items) with its tile, as AddFavouriteReport saves them,
+    // opened from the menu (Menu.aspx?FavoriteId=), then Favourite Report: from date to date, Generate writes its table
+    // for that period to the file it opens; a date it can't read is refused with its message.
+    [Fact]
+    public async Task FavouriteReportRunsTheLastOpenedFavouriteForThePeriodTyped()
+    {
+        string dist = NewId(), item = NewId(), fav = NewId(), tag = fav.TrimStart('0');
+        int tile = Random.Shared.Next(100000, 99999999);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@D, @N, 1);" +
+            "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@D, '260', '000000000000001');" +
+            "INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@I, @IN, 1);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@D, 'V260', '2024-05-02', @I, 3, 0), (@D, 'V260', '2024-06-09', @I, 4, 0)",
+            ("@D", dist), ("@N", "260b Dist " + tag), ("@I", item), ("@IN", "260b Item " + tag));
+        Run("INSERT INTO FavouriteReport (Id, ReportTitle, Criteria, IsCompanyDashboard, SendMailAs, Format, Action) VALUES (@F, @T, @C, 0, '0', '1', 0);" +
+            "INSERT INTO FavouriteReportUsers (FavouriteId, UserId, IsDashBoard) VALUES (@F, '000000000000001', 1);" +
+            "INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Alias) VALUES (@C2, @T, 0, 'NewWelcomeFavourite.aspx', @M, '0,120,215', @T);" +
+            "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@C2, '000000000000001', 0)",
+            ("@F", fav), ("@T", "260b Dashboard " + tag), ("@C", "ROW:ITEM COL: WHERE:Sales.DistributorId=\"" + dist + "\" AND Sales.VoucherDate>=\"01-Jan-2024\" AND Sales.VoucherDate<=\"31-Dec-2024\" ORDER:0 DATA:SALE"),
+            ("@C2", tile), ("@M", "05." + long.Parse(fav) + ".00"));
+        try
+        {
+            using var browser = await Browser.AdminOnMenu();
+            Assert.Matches("260b Item " + tag + "\\s*</td><td[^>]*>\\s*7(\\.0+)?\\s*</td>", await browser.Open("Menu.aspx?CustID=0&RecentId=&FavoriteId=" + tile + ".000"));
+            await browser.Open("Menu.aspx");
+            await browser.Post("MenuBtn-35.000");
+            Assert.Contains("go('NewWelcomeFavourite.aspx')", await browser.Post("Btn-4414.000"));
+            Assert.Contains("260b Dashboard " + tag, await browser.Open("NewWelcomeFavourite.aspx"));
+            await browser.Post("__EVENTTARGET", ("cmbOption", "From Date - To Date"));
+            var file = Browser.FileText(await browser.PostForPopupFile("btnGenerate", ("lblFromDt", "01-May-2024"), ("lblToDt", "31-May-2024")));
+            Assert.Matches("260b Item " + tag + "\\s*</td><td[^>]*>\\s*3(\\.0+)?\\s*</td>", file);
+            Assert.Contains("Invalid Date, Enter date in 'dd-MMM-yyyy' format", await browser.Post("btnGenerate", ("lblFromDt", "01-Mai-2024"), ("lblToDt", "31-May-2024")));
+        }
+        finally
+        {
+            Run("DELETE FROM ControlAccessRights WHERE ControlId = @C2; DELETE FROM ControlMaster WHERE Id = @C2", ("@C2", tile));
         }
     }
 }

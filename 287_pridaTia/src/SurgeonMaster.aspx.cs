@@ -250,6 +250,7 @@ namespace pridaTia
 
                         // Keep the SQL Query in Session so that it can be used to fetch Selected Records
                         Session["whereClause"] = strQry;
+                        Session["whereParameters"] = parameters.ConvertAll(p => p.Value);
 
                         dgDistributors.CurrentPageIndex = 0;
                         dgDistributors.DataSource = ds;
@@ -427,7 +428,11 @@ namespace pridaTia
                 string strWhere = "";
                  strWhere = (string)Session["whereClause"];
                 // no recs are modified or deleted so no need for check
-                System.Data.DataSet ds = (DataSet)dmDistributor.Search(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], strWhere);
+                // The saved query has its values as ? markers: they are bound again, in their order.
+                OdbcDataAdapter daSelected = new OdbcDataAdapter(strWhere, System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
+                foreach (object value in (List<object>)Session["whereParameters"]) daSelected.SelectCommand.Parameters.AddWithValue("?", value);
+                System.Data.DataSet ds = new DataSet();
+                daSelected.Fill(ds);
                 dgDistributors.DataSource = ds;
                 Session["SessiondsSELECT"] = ds.Tables[0].Rows.Count;
 
@@ -502,7 +507,7 @@ namespace pridaTia
                     navigatorSetting(false);
                 }
                 Session["ErrorPosition"] = "Before Search";
-                Session["ds"] = ds;
+                Session["ds"] = ds.Tables[0];
                 Export.Visible = true;
                 Text.Visible = true;
                 btnSelectedRecord.Visible = false;

@@ -113,11 +113,14 @@ public class Part090aTests
     // The executive chosen, then a day of next month (the Calendar's postback argument: days since 1 Jan 2000).
     static async Task<(Browser, DateTime)> PlanDay(string executive)
     {
+        // 264's plan lists the executives whose mobile app is active.
+        Sql("INSERT INTO MobileAppUserActivation (UserId, IsActiveMobileUser) VALUES (@p0, 1)", executive);
         var browser = await Screen("45.000", "1903.000", "MonthlyJourneyPlan.aspx");
         await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExecutive"), ("ddlExecutive", executive));
         var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(1).AddDays(9);
         // Posted under another field's name: Post sets the "button" it is given to that input's own (empty) value.
-        var page = await browser.Post("__LASTFOCUS", ("__EVENTTARGET", "Calendar1"), ("__EVENTARGUMENT", (day - new DateTime(2000, 1, 1)).Days.ToString()));
+        // A form sends only its checked radio button: the search is by distributor or retailer until Route is clicked.
+        var page = await browser.Post("__LASTFOCUS", ("__EVENTTARGET", "Calendar1"), ("__EVENTARGUMENT", (day - new DateTime(2000, 1, 1)).Days.ToString()), ("rblResult", "0"));
         Assert.Contains("openModal();", page);
         return (browser, day);
     }
@@ -129,9 +132,9 @@ public class Part090aTests
         var (browser, day) = await PlanDay(executive);
         using var _ = browser;
         string distNo = dist.TrimStart('0');
-        await browser.Post("btnAdd", ("txtSearch", "Dist:090 Plan Dist " + tag + " - (" + dist + ") [" + distNo + "]"));
+        await browser.Post("btnAdd", ("txtSearch", "Dist:090 Plan Dist " + tag + " - (" + dist + ") [" + distNo + "]"), ("rblResult", "0"));
         Assert.Contains("[" + distNo + "]</option>", browser.Html);
-        await browser.Post("btnSave");
+        await browser.Post("btnSave", ("rblResult", "0"));
         Assert.Equal(distNo, Sql("SELECT d.EntityTypeID FROM MJPMasterDetails d INNER JOIN MJPMaster m ON m.ID = d.MJPMasterID WHERE m.ExecutiveID = @p0 AND d.PlannedDate = @p1 AND d.EntityType = '1'", executive, day));
         var month = Regex.Match(browser.Html, "<option[^>]*value=\"([^\"]*" + day.ToString("MMM-yyyy", CultureInfo.InvariantCulture) + ")\"").Groups[1].Value;
         var page = await browser.Post("btnGo", ("ddlMonthYear", month));
@@ -161,7 +164,7 @@ public class Part090aTests
     {
         var (browser, _) = await PlanDay(Executive("090 Idle " + Tag()));
         using var b = browser;
-        var page = await browser.Post("btnSave");
+        var page = await browser.Post("btnSave", ("rblResult", "0"));
         Assert.Contains("Please select Distributor/Retailer/other work", page);
     }
 

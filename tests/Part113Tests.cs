@@ -273,9 +273,11 @@ public class Part113Tests
     [Fact]
     public async Task MonthlyJourneyPlanPlansTheRetailersOfARoute()
     {
-        string tag = Tag(), executive = User("113 Planner " + tag), route = "R113" + tag, bar = Id15(), pub = Id15();
+        string tag = Tag(), executive = User("113 Planner " + tag), route = Random.Shared.Next(1000000, int.MaxValue).ToString(), bar = Id15(), pub = Id15();
         Sql("INSERT INTO PCustomer (CustomerId, Party, ERPCode, Area, RouteId, RouteName, IsActive) VALUES (@p0, '113 Bar', 'B1', 'East', @p2, @p3, 1), (@p1, '113 Pub', 'P1', 'East', @p2, @p3, 1);" +
             " INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, '1', @p4), (@p1, '1', @p4)", bar, pub, route, "113 Route " + tag, executive);
+        // 264's plan lists the executives whose mobile app is active, and reads a route's id as a number (RouteMaster's Id).
+        Sql("INSERT INTO MobileAppUserActivation (UserId, IsActiveMobileUser) VALUES (@p0, 1)", executive);
         using var browser = await Screen("45.000", "1903.000", "MonthlyJourneyPlan.aspx");
         await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExecutive"), ("ddlExecutive", executive));
         var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(1).AddDays(11);

@@ -192,7 +192,7 @@ namespace pridaTia
             {
                 string strLoginId = string.Empty; // EITS-17978
 
-                if (ddlExecutive.SelectedIndex > 0)
+                if (ddlExecutive.SelectedIndex >= 0)
                 {
                     strLoginId = Convert.ToString(ddlExecutive.SelectedValue);
                 }

@@ -1,4 +1,5 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="MonthlyJourneyPlan" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="pridaTia.MonthlyJourneyPlan" %>
+<%@ Register TagPrefix="uc" TagName="RedirectToLogin" Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" %>
 <!DOCTYPE html>
 <html>
 <head>
@@ -13,6 +14,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:ScriptManager ID="Scriptmanager1" runat="server" />
         <div id="divFilter" runat="server">
             <asp:Label ID="lblExecutive" runat="server" Text="Executive" />
@@ -38,6 +40,7 @@
                     <asp:Button ID="btnAdd" runat="server" Text="Add" OnClick="addButton_Click" />
                     <asp:ListBox ID="lstDist" runat="server" SelectionMode="Multiple" />
                     <asp:Button ID="btnRemove" runat="server" Text="Remove" OnClick="removeButton_Click" />
+                    <asp:Label ID="lblMessage" runat="server" />
                 </ContentTemplate>
             </asp:UpdatePanel>
             <asp:UpdatePanel ID="UplRowCol" runat="server">

@@ -1,0 +1,61 @@
+using System;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 264: Monthly Journey Plan (pridaTia.MonthlyJourneyPlan, Transactions 1903), the fuller version of the screen that
+// 090a's and 113's tests plan visits on: it lists the executives below the user whose mobile app is active, and its
+// search box asks for the chosen executive's distributors and retailers. No built page makes executives, so the tests do.
+public class Part264Tests
+{
+    const string Admin = "000000000000001";
+
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string Executive(string name)
+    {
+        string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2);" +
+            " INSERT INTO MobileAppUserActivation (UserId, IsActiveMobileUser) VALUES (@p0, 1)", id, name, Admin);
+        return id;
+    }
+
+    // The list has no 'Select' entry: its first executive, chosen as the page opens, is the one whose customers it offers.
+    [Fact]
+    public async Task MonthlyJourneyPlanSearchesTheFirstExecutivesCustomers()
+    {
+        string executive = Executive("!264 First " + Random.Shared.Next(1000000, 9999999));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "1903.000", "MonthlyJourneyPlan.aspx");
+            Assert.Contains("<option selected=\"selected\" value=\"" + executive + "\">", browser.Html);
+            Assert.Contains("Customer_history.asmx/GetDistAndCustName\",key:\"" + executive + "\"", browser.Html);
+        }
+        finally
+        {
+            Sql("DELETE FROM MobileAppUserActivation WHERE UserId = @p0", executive);
+        }
+    }
+
+    [Fact]
+    public async Task MonthlyJourneyPlanRefusesAnEntryListedAlready()
+    {
+        string executive = Executive("264 Planner " + Random.Shared.Next(1000000, 9999999));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "1903.000", "MonthlyJourneyPlan.aspx");
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExecutive"), ("ddlExecutive", executive));
+            var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(1).AddDays(5);
+            // A form sends only its checked radio button: the search is by distributor or retailer.
+            await browser.Post("__LASTFOCUS", ("__EVENTTARGET", "Calendar1"), ("__EVENTARGUMENT", (day - new DateTime(2000, 1, 1)).Days.ToString()), ("rblResult", "0"));
+            const string entry = "Dist:264 Depot - (264) [264]";
+            await browser.Post("btnAdd", ("txtSearch", entry), ("rblResult", "0"));
+            var page = await browser.Post("btnAdd", ("txtSearch", entry), ("rblResult", "0"));
+            Assert.Contains("Item already exists in the list!", page);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(page, @"\[264\]</option>"));
+        }
+        finally
+        {
+            Sql("DELETE FROM MobileAppUserActivation WHERE UserId = @p0", executive);
+        }
+    }
+}

@@ -1201,6 +1201,7 @@ namespace pridaTia
                             ",QtyType= " + ddlQtyType.SelectedValue + ",FileExtension= " + ddlFileExtension.SelectedValue + ",DatePeriodKey=" + ddlDatePeriodKey.SelectedItem.ToString() + ",IsDifferentialImport=" + cTempIsDifferentialImport +
                             ",FileReceive='" + ChkFileReceiveAlert.Checked + "',FileNotReceive='" + ChkFileNotReceiveAlert.Checked + "',IsNotForIssueCreation='" + ChkNotForIssueCreation.Checked + "',FileFormatId='" + ddlFileFormatType.SelectedValue + "',DisableImporting='" + IsDisableImporting +
                             "' where Distributorid=" + ddlDistributor.SelectedItem.ToString() + " columns : ";
+                        cm.Parameters.Clear();
                         for (int i = 0; i < chkLstColumns.Items.Count; i++)
                         {
 

@@ -18,3 +18,9 @@ INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (15, 'AllInGrid', 'Display
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (16, 'PageWise', 'Display')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (17, 'StockDetails', 'DisplayScreen')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (18, 'SalesDetails', 'DisplayScreen')
+-- The distributors' file settings (262's Distributor Settings Details): the files' extension and the quantity they give.
+INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (19, 'CSV', 'FileExtension')
+INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (20, 'TXT', 'FileExtension')
+INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (21, 'XLS', 'FileExtension')
+INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (22, 'Units', 'QtyType')
+INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (23, 'Cases', 'QtyType')

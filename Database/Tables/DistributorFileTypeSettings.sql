@@ -20,6 +20,23 @@ CREATE TABLE DistributorFileTypeSettings (
     Chalan bit NULL,
     ChalanDate bit NULL,
     Price bit NULL,
-    -- The order of its files (192's Distributor Settings Master lists it).
-    FileSequence int NULL
+    -- The files it sends, in order (192's Distributor Settings Master lists it): 262's Distributor Settings Details writes
+    -- their codes, PR,AD,IN … (NamingConvension 1) or PRODUCT,RETAILER,SALE … (2), and how many (NoOfFiles).
+    FileSequence varchar(200) NULL,
+    -- 262's Distributor Settings Details: the files' extension (FileTypeMaster's FileExtension group), which date the
+    -- period goes by, the file receive alerts, the import file format (IMP_FileFormatMaster), importing disabled, and
+    -- the auto link formulas (IMP_AutoLinkFormula, 0 for none).
+    FileExtension int NULL,
+    NamingConvension varchar(10) NULL,
+    NoOfFiles int NULL,
+    DatePeriodKey varchar(50) NULL,
+    Voucherdate bit NULL,
+    FileReceive bit NULL,
+    FileNotReceive bit NULL,
+    IsNotForIssueCreation bit NULL,
+    FileFormatId int NULL,
+    DisableImporting bit NULL,
+    ItemAutoLinkFormulaId int NULL,
+    CustomerAutoLinkFormulaId int NULL,
+    SupplierAutoLinkFormulaId int NULL
 )

@@ -9,5 +9,7 @@ CREATE TABLE FileWiseHashCode (
     MinDate datetime NULL,
     MaxDate datetime NULL,
     Approved bit NULL,
-    Rejected bit NULL
+    Rejected bit NULL,
+    -- Whether the sales file (IN) held a range of dates: 262's Distributor Settings Details shows the latest's.
+    IsDateRange bit NULL
 )

@@ -11,7 +11,6 @@ namespace pridaTia
 {
     public partial class SchemeDetails : System.Web.UI.Page
     {
-        string strMasterId;
 
         /// <summary>
         /// Saves one scheme inside a single ODBC transaction. Flag '0' inserts a new SchemeMaster
@@ -253,10 +252,10 @@ namespace pridaTia
                             // date, and that rolls back the save.
                             cmm.Parameters.Add(new OdbcParameter("FromDate", OdbcType.SmallDateTime)).Value = fromDate;
                             DateTime dt = DateTime.Parse(fromDate);
-                            cmm.Parameters["FromDate"].Value = dt.ToString("yyyy-MM-dd hh:mm:ss");
+                            cmm.Parameters["FromDate"].Value = dt.ToString("yyyy-MM-dd HH:mm:ss");
                             cmm.Parameters.Add(new OdbcParameter("ToDate", OdbcType.SmallDateTime)).Value = toDate;
                             DateTime td = DateTime.Parse(toDate);
-                            cmm.Parameters["ToDate"].Value = td.ToString("yyyy-MM-dd hh:mm:ss");
+                            cmm.Parameters["ToDate"].Value = td.ToString("yyyy-MM-dd HH:mm:ss");
                             cmm.Parameters.Add(new OdbcParameter("SchemeArea", OdbcType.VarChar)).Value = SchemeArea;
                             cmm.Parameters.Add(new OdbcParameter("GroupApplicable", OdbcType.Bit)).Value = GroupCheck;
                             cmm.Parameters.Add(new OdbcParameter("Parentscheme", OdbcType.VarChar)).Value = parentscheme;

@@ -30,27 +30,6 @@ namespace pridaTia
         protected System.Web.UI.WebControls.ListBox lstValue;
         protected System.Web.UI.WebControls.Label lblErrorMsg;
         protected System.Web.UI.WebControls.TextBox txtAreaID;
-        string strQuery;
-        protected string strOldValueMaster;
-        protected string strNewValueMaster;
-        protected string strOldValueDetails;
-        protected string strNewValueDetails;
-        protected string strNewValue;
-        protected string strOldValue;
-        protected string strMasterName;
-        protected string parentNode;
-        protected string strClassification;
-        protected string value;
-        protected DataRow[] drValue;
-        GenClass cmGen = null;
-        Export exp = null;
-
-        DataTable dtItemGroup;
-        DataTable dtMasterInfo;
-        DataSet dsTemplateDetails;
-        DataTable dtSchemeMasterInfo;
-        DataSet dsResult;
-        string strInvalidItemClassification;
         #endregion
 
         #region
@@ -179,8 +158,6 @@ namespace pridaTia
             }
             catch (OdbcException OdbcEx)
             {
-                // exp is a field that starts as null and is not assigned in this class; if it is
-                // still null here, logging throws NullReferenceException.
                 exp.WriteToLog("SchemeDetails ASPX.CS Class, isValidCopyScheme Event", OdbcEx.ToString());
             }
             return isValid;
@@ -690,21 +667,6 @@ namespace pridaTia
             }
         }
 
-
-        /// <summary>
-        /// Turns "a, 'b',c" into "'a','b','c'". Each part is trimmed and loses its outer quotes;
-        /// any quote left inside is doubled. An empty input yields "''", which matches nothing
-        /// rather than producing invalid SQL.
-        /// </summary>
-        private static string QuoteSqlList(string strValues)
-        {
-            string[] arrValues = strValues.Split(',');
-            for (int i = 0; i < arrValues.Length; i++)
-            {
-                arrValues[i] = "'" + arrValues[i].Trim().Trim('\'').Replace("'", "''") + "'";
-            }
-            return string.Join(",", arrValues);
-        }
 
         private static void SelectCheckBoxList(string valueToSelect, CheckBoxList lst)
         {

@@ -25,14 +25,13 @@ namespace pridaTia
         #region Variable Declaration
 
         private string strConn;
-        private string strQuery;
         private OdbcCommand cm;
-        private OdbcCommand cmd;
 
         private int Oldds;
         private int PageCount;
         private OdbcConnection con;
-        private OdbcConnection conn;
+        private DataSet ds;
+        private OdbcDataAdapter oda;
 
         protected string strLoginId;
         protected string strUserId;

@@ -880,3 +880,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 249 (4312, 4313): the rights of 136's Item Master that enable ItemDetails' Add and Update.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4312.000, 'Item - Add', 0, NULL, '10.3364.03', '', NULL, 'Item - Add', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4313.000, 'Item - Update', 0, NULL, '10.3364.04', '', NULL, 'Item - Update', '', '')
+-- Part 268 (4450): Scheme Details (pridaTia.SchemeDetails, page SchemeDetails.aspx, opened in its add mode): a scheme with its
+-- dates, areas, settings, items (brand tree or item classifications), distributors, customers or customer groups, and its slabs.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4450.000, 'Scheme Details (Areas and Distributors)', 0, 'SchemeDetails.aspx?id=', '45.4450.00', '0,171,169', 45, 'Scheme Areas', 'A scheme: its dates, areas, items, distributors, customers or customer groups, and its slabs', '')

@@ -3,5 +3,7 @@
 CREATE TABLE SchemeDetails (
     SchemeId int NOT NULL,
     ControlId varchar(50) NOT NULL,
-    ControlValue varchar(max) NULL
+    ControlValue varchar(max) NULL,
+    -- 268's SchemeDetails, with the item classification tree (SCHEMEITEMCLASSIFICATION 2): the row of the value above it.
+    ParentId int NULL
 )

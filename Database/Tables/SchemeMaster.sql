@@ -21,5 +21,21 @@ CREATE TABLE SchemeMaster (
     -- 186's SchemeRevert: each revert's note (Reverted,ByUser:..,OnDate:..), '|' between them.
     Remarks varchar(1000) NULL,
     -- 179's SchemeDeactivate: 1 while the scheme is in force (its boxes tick the schemes set to 0).
-    Active bit NULL
+    Active bit NULL,
+    -- 268's SchemeDetails (pridaTia.SchemeDetails) saves and reads these with the columns above.
+    IsMultipleLicences bit NULL,
+    ExcludeException bit NULL,
+    IsStandard bit NULL,
+    Remark varchar(500) NULL,
+    ProRata bit NULL,
+    MaxLimitValidation bit NULL,
+    SchemeRounding tinyint NULL,
+    SchemeApplicable tinyint NULL,
+    SchemeBeneficiary tinyint NULL,
+    ClaimType varchar(15) NULL,
+    GeneratedOn datetime NULL,
+    SlabAsPerDistributor bit NULL,
+    AdditionalRebate bit NULL,
+    SchemeOnVoucherTPDate tinyint NULL,
+    IncludeFreeQuantityInLifting bit NULL
 )

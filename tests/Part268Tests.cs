@@ -16,12 +16,18 @@ public class Part268Tests : IDisposable
     static string Id15(int n) => n.ToString().PadLeft(15, '0');
     static readonly (string, string)[] Choices = { ("rblSchemeType", "2"), ("rblSchemeApplicable", "1"), ("rblSchemeBeneficiary", "1"), ("rblSchemeOnVoucherTPDate", "1"), ("rblAddClassificationType", "0") };
 
-    public Part268Tests() => Run("DELETE FROM Settings WHERE Id = 'SCHEMEITEMCLASSIFICATION'; INSERT INTO Settings (Id, Name) VALUES ('SCHEMEITEMCLASSIFICATION', '2')");
-    public void Dispose() => Run("DELETE FROM Settings WHERE Id = 'SCHEMEITEMCLASSIFICATION'");
+    readonly int n = Random.Shared.Next(1000000, int.MaxValue - 2);
 
-    static async Task<(Browser, string Tag, string Area, string Distributor, string Major)> OpenFromMenu()
+    public Part268Tests() => Run("DELETE FROM Settings WHERE Id = 'SCHEMEITEMCLASSIFICATION'; INSERT INTO Settings (Id, Name) VALUES ('SCHEMEITEMCLASSIFICATION', '2')");
+
+    // The setting, and the test's area, distributor, classification and scheme, taken out again (other pages list them).
+    public void Dispose() => Run("DELETE FROM Settings WHERE Id = 'SCHEMEITEMCLASSIFICATION'; DELETE FROM AreaParentList WHERE AreaId = @p0;" +
+        "DELETE FROM PDistributor WHERE DistributorId = @p1; DELETE FROM SubGroupMaster WHERE Id = @p2;" +
+        "DELETE FROM SchemeDetails WHERE SchemeId IN (SELECT Id FROM SchemeMaster WHERE Name = @p3); DELETE FROM SchemeMaster WHERE Name = @p3",
+        Id15(n), Id15(n + 1), Id15(n + 2), "P268 Scheme " + n);
+
+    async Task<(Browser, string Tag, string Area, string Distributor, string Major)> OpenFromMenu()
     {
-        int n = Random.Shared.Next(1000000, int.MaxValue - 2);
         string tag = n.ToString(), area = Id15(n), distributor = Id15(n + 1), major = Id15(n + 2);
         Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p3, @p0);" +
             "INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@p1, @p4, @p0);" +

@@ -602,13 +602,16 @@ public class CXls
                 HttpContext.Current.Session["ErrorPosition"] = "Before Quit Application";
                 ExportExcelApp.Quit();
                 HttpContext.Current.Session["ErrorPosition"] = "Before Killing Current Process";
-                // This throws if no new Excel process was found. That is not an OdbcException, so
-                // it escapes this method.
-                ExcelProcess.Kill();
-                HttpContext.Current.Session["ErrorPosition"] = "Before Releasing Com Object";
-                Marshal.ReleaseComObject(ExportExcelApp);
-                Marshal.ReleaseComObject(ExportExcelWorkSheet);
-                Marshal.ReleaseComObject(ExportExcelWorkBook);
+                // No new Excel process is found where Excel runs in this process (the interop's
+                // stand-in, no COM server): then there is no process to end and no COM object to release.
+                if (ExcelProcess != null)
+                {
+                    ExcelProcess.Kill();
+                    HttpContext.Current.Session["ErrorPosition"] = "Before Releasing Com Object";
+                    Marshal.ReleaseComObject(ExportExcelApp);
+                    Marshal.ReleaseComObject(ExportExcelWorkSheet);
+                    Marshal.ReleaseComObject(ExportExcelWorkBook);
+                }
                 HttpContext.Current.Session["ErrorPosition"] = "After Releasing Com Object";
                 return FileName;
             }
@@ -802,13 +805,16 @@ public class CXls
                     HttpContext.Current.Session["ErrorPosition"] = "Before Application Quit";
                     ExportExcelApp.Quit();
                     HttpContext.Current.Session["ErrorPosition"] = "Before Current Process Kill";
-                    // This throws when no new Excel process was detected. That is not an
-                    // OdbcException, so it propagates to the caller.
-                    ExcelProcess.Kill();
-                    HttpContext.Current.Session["ErrorPosition"] = "Before Releasing Com Object";
-                    Marshal.ReleaseComObject(ExportExcelApp);
-                    Marshal.ReleaseComObject(ExportExcelWorkSheet);
-                    Marshal.ReleaseComObject(ExportExcelWorkBook);
+                    // No new Excel process is found where Excel runs in this process (the interop's
+                    // stand-in, no COM server): then there is no process to end and no COM object to release.
+                    if (ExcelProcess != null)
+                    {
+                        ExcelProcess.Kill();
+                        HttpContext.Current.Session["ErrorPosition"] = "Before Releasing Com Object";
+                        Marshal.ReleaseComObject(ExportExcelApp);
+                        Marshal.ReleaseComObject(ExportExcelWorkSheet);
+                        Marshal.ReleaseComObject(ExportExcelWorkBook);
+                    }
                     HttpContext.Current.Session["ErrorPosition"] = "After Releasing Com Object";
                     return FileName;
                 }

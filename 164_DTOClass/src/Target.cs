@@ -150,4 +150,57 @@ public class Target
             con.Close();
         }
     }
+
+    // 280's CustomerTarget_Wal: a query's rows (Code, Name, CustomerId, Brand, BrandId, Month, Quantity) turned
+    // into one row a customer and brand: Code, Name, CustomerId, Brand, BrandId, Month01..Month12 from the first
+    // month (setting) on, Total.
+    public DataView LoadFromDBCustTarget(string query, string connectionString, string setting)
+    {
+        int firstMonth = Convert.ToInt32(setting, 10);
+        DataTable dataTable = new DataTable();
+        foreach (string c in new string[] { "Code", "Name", "CustomerId", "Brand", "BrandId" })
+        {
+            dataTable.Columns.Add(new DataColumn(c, typeof(string)));
+        }
+        for (int m = 1; m <= 12; m++)
+        {
+            dataTable.Columns.Add(new DataColumn("Month" + m.ToString().PadLeft(2, '0'), typeof(string)));
+        }
+        dataTable.Columns.Add(new DataColumn("Total", typeof(decimal)));
+        Dictionary<string, DataRow> rows = new Dictionary<string, DataRow>();
+        OdbcConnection con = new OdbcConnection(connectionString);
+        try
+        {
+            HttpContext.Current.Session["ErrorLocation"] = "Target Class, LoadFromDBCustTarget Function";
+            con.Open();
+            OdbcDataReader rs = new OdbcCommand(query, con).ExecuteReader();
+            while (rs.Read())
+            {
+                string key = rs["CustomerId"].ToString() + "|" + rs["BrandId"].ToString();
+                DataRow row;
+                if (!rows.TryGetValue(key, out row))
+                {
+                    row = dataTable.NewRow();
+                    for (int c = 0; c < 5; c++) row[c] = rs[dataTable.Columns[c].ColumnName].ToString();
+                    row["Total"] = 0m;
+                    dataTable.Rows.Add(row);
+                    rows.Add(key, row);
+                }
+                int month = Convert.ToInt32(rs["Month"]);
+                decimal qty = rs["Quantity"] == DBNull.Value ? 0 : Convert.ToDecimal(rs["Quantity"]);
+                row[5 + (month - firstMonth + 12) % 12] = qty.ToString();
+                row["Total"] = (decimal)row["Total"] + qty;
+            }
+            rs.Close();
+        }
+        catch (OdbcException ex)
+        {
+            exp.WriteToLog("Target Class, LoadFromDBCustTarget Function", ex.ToString());
+        }
+        finally
+        {
+            con.Close();
+        }
+        return new DataView(dataTable);
+    }
 }

@@ -34,6 +34,7 @@ public class CreatePlacementExcel : System.Web.UI.Page
                 this.ddlDistillery.DataTextField = "name";
                 this.ddlDistillery.DataValueField = "id";
                 this.ddlDistillery.DataBind();
+                this.ddlDistillery.Items.Insert(0, "--Select Distillery--");
                 Session["ErrorPosition"] = "After DataBinding";
             }
             catch (OdbcException ex)

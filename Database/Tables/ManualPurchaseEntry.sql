@@ -7,8 +7,9 @@ CREATE TABLE ManualPurchaseEntry (
     VoucherDate datetime NULL,
     SupplierId varchar(15) NULL,
     ItemId varchar(15) NULL,
-    PurchaseQuantity numeric(18, 2) NULL,
-    FreeQuantity numeric(18, 2) NULL,
+    -- Whole units: the entry's edit mode reads them back and parses them as Int32 (280's ManualPurchaseGrid opens it).
+    PurchaseQuantity int NULL,
+    FreeQuantity int NULL,
     BillNumber varchar(50) NULL,
     BillDate datetime NULL,
     SupplierCode varchar(50) NULL,

@@ -713,7 +713,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 179's Approval Import Blank Files (Imports): the blank files set aside at import, approved on, deleted or left.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3908.000, 'Approval Import Blank Files', 0, 'ApprovalImportBlankFiles.aspx', '30.3908.00', '96,60,186', 30, 'Blank Files Approval', 'Approve, delete or keep the blank files set aside at import', '')
 -- Part 188, first half: Manual Purchase Entry (Transactions), in its add mode, with the period its save takes voucher
--- dates within (?FromDate=…&ToDate=…): no built page opens it (280's ManualPurchaseGrid, its list, has no markup).
+-- dates within (?FromDate=…&ToDate=…); 280's ManualPurchaseGrid, its list (4524), opens it too.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3960.000, 'Manual Purchase Entry', 0, 'ManualPurchaseEntry.aspx?id=&FromDate=01-Jan-2000&ToDate=31-Dec-2099', '45.3960.00', '0,171,169', 45, 'Manual Purchase Entry', 'A distributor''s purchase of an item from a supplier, entered by hand', '')
 -- Part 188, first half: Main Form (Administration), the menu tree of CONTROLMASTER's rows drawn with skmMenu.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3961.000, 'Main Form', 0, 'MainForm.aspx', '60.3961.00', '122,122,122', 60, 'Main Form', 'The menu of every screen as a tree', '')

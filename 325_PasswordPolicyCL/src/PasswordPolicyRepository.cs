@@ -56,6 +56,26 @@ namespace PasswordPolicyCL
             MailMsg = Convert.ToString(mail.Value);
         }
 
+        /// <summary>
+        /// An administrator's reset (271's AdminPasswordReset): a temporary password (one that follows the policy, of the
+        /// AutoPasswordLength_&lt;8_CHAR setting's length) for the login; EmailID and MailMsg are the mail that tells it.
+        /// </summary>
+        public void ResetPassowrd(ResetuserPassowrd model, bool isJaltelioPortal, ref string Msg, ref string PageName, ref string EmailID, ref string MailMsg)
+        {
+            string plainPassword = PasswordPolicyHelper.GeneratePassword(Convert.ToInt32(Scalar("SELECT ISNULL(VALUE,'0') FROM PPASSWORDPOLICYSETTINGS WHERE KEYNAME='AutoPasswordLength_<8_CHAR'")));
+            SqlParameter email = new SqlParameter("@EmailID", SqlDbType.NVarChar, 200) { Direction = ParameterDirection.Output };
+            SqlParameter mail = new SqlParameter("@MailMsg", SqlDbType.NVarChar, 2000) { Direction = ParameterDirection.Output };
+            Execute("pr_AdminResetPassword", ref Msg, ref PageName,
+                new SqlParameter("@userId", SqlDbType.NVarChar) { Value = model.UserName ?? string.Empty },
+                new SqlParameter("@IpAddress", SqlDbType.NVarChar) { Value = (object)model.IpAddress ?? DBNull.Value },
+                new SqlParameter("@isHoleModuleReset", SqlDbType.Bit) { Value = model.isHoleModuleReset },
+                new SqlParameter("@newPassword", SqlDbType.NVarChar) { Value = plainPassword },
+                new SqlParameter("@MD5NewPassword", SqlDbType.NVarChar) { Value = PasswordPolicyHelper.MD5Hash(plainPassword) },
+                email, mail);
+            EmailID = Convert.ToString(email.Value);
+            MailMsg = Convert.ToString(mail.Value);
+        }
+
         /// <summary>Puts a user (UserID, the login UserName) under the policy with Password as a temporary one; MailMsg tells it.</summary>
         public void AddNewUserInPasswordPolicy(string UserID, bool isJaltelioPortal, string UserName, string FullName, string Password, ref string Msg, ref string MailMsg)
         {

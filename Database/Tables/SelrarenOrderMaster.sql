@@ -10,5 +10,7 @@ CREATE TABLE SelrarenOrderMaster (
     UserId varchar(15) NULL,
     -- 154's ImageGallary: where the order was taken.
     latitude varchar(50) NULL,
-    Longitude varchar(50) NULL
+    Longitude varchar(50) NULL,
+    -- 271's DispatchOrder: the distributor the order goes to (PDistributor.DistributorId as a number).
+    DefaultDistributorId int NULL
 )

@@ -1,0 +1,106 @@
+using System;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 271, first half: Admin Password Reset (Administration 4470: a temporary password for a login under the password
+// policy, through pr_AdminResetPassword), AOP and SNOP (Transactions 4471: its checks before a workbook is made or read),
+// Daily Sales Report (Reports 4472: a salesman's month sheet of his dealers in the area and the items' sizes), Dashboard
+// Graphs Access Rights (Administration 4473: a user's dashboard tabs and graphs as a tree) and Dispatch Order
+// (Transactions 4474: the orders of the distributor's outlets through prDispachOrderReport, each opening its dispatch).
+public class Part271aTests
+{
+    const string Admin = "000000000000001";
+
+    static object Run(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    [Fact]
+    public async Task AdminPasswordResetGivesThePolicyUserATemporaryPasswordAndRefusesNoUser()
+    {
+        string user = NewId(), tag = "P271 " + user, login = "p271" + user.TrimStart('0');
+        int type = Random.Shared.Next(100000, int.MaxValue);
+        Run("INSERT INTO UserType (Id, UserName, UserGroup) VALUES (@p0, @p1, @p1)", type, tag + " Group");
+        Run("INSERT INTO UserMaster (Id, Name, Login, Type, EmailId) VALUES (@p0, @p1, @p2, @p3, 'p271@example.com')", user, tag + " User", login, type);
+        Run("INSERT INTO PAASSWORDPOLICY (USERID, LOGINID, CURRENTPASSWORD, ISTEMPPASSWORD, FALSELOGINCOUNT, ISLOCKED) VALUES (@p0, @p1, 'old', 0, 3, 1)", user, login);
+        using var browser = await Browser.AdminOnScreen("60.000", "4470.000", "AdminPasswordReset.aspx");
+        Assert.Contains(tag + " Group</option>", browser.Html);
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "cmbAccessFor"), ("cmbAccessFor", tag + " Group"));
+        Assert.Contains($"value=\"{login}\">{tag} User</option>", page);
+        Assert.Contains("Please select any one User to reset password", await browser.Post("btnSave", ("ddlUsers", "Select User "), ("RadioButtonListOption", "1")));
+        page = await browser.Post("btnSave", ("ddlUsers", login), ("RadioButtonListOption", "1"));
+        Assert.Contains("Password Reset SuccessFully.Please check email for new password.", page);
+        Assert.Equal("1/0/0", Run("SELECT CONVERT(varchar(1), ISTEMPPASSWORD) + '/' + CONVERT(varchar(5), FALSELOGINCOUNT) + '/' + CONVERT(varchar(1), ISLOCKED) FROM PAASSWORDPOLICY WHERE USERID = @p0 AND CURRENTPASSWORD <> 'old'", user));
+    }
+
+    [Fact]
+    public async Task AopNSnopRefusesNoTypeAndNoFile()
+    {
+        using var browser = await Browser.AdminOnScreen("45.000", "4471.000", "AopNSnop.aspx");
+        Assert.Contains("Select State</option>", browser.Html);
+        Assert.Contains("Please select Type Properly.", await browser.Post("btnCreateExcel", ("ddlType", "0")));
+        Assert.Contains("Please Select Excel File.", await browser.PostFiles("btnImportExcel", ("FileUpload1", "", Array.Empty<byte>())));
+    }
+
+    [Fact]
+    public async Task DailySalesReportWritesTheSalesmansDealersAndItemSizesAndRefusesNoMonth()
+    {
+        string area = NewId(), salesman = NewId(), dealer = NewId(), item = NewId(), size = NewId(), tag = "P271 " + area;
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, tag + " Area", Admin);
+        try
+        {
+            Run("INSERT INTO UserMaster (Id, Name, Type, AreaId) VALUES (@p0, @p1, 2, @p2), (@p3, @p4, 5, @p2); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p5); INSERT INTO CustomerDivisionSalesman (CustomerId, UserId) VALUES (@p3, @p0)",
+                salesman, tag + " Salesman", area, dealer, tag + " Dealer", Admin);
+            Run("INSERT INTO PItem (ItemId, Item, ItemAlias) VALUES (@p0, @p1, @p1); INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'ITEMSIZE', @p2); INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p2, 'ITEMSIZE', @p3, @p3)",
+                item, tag + " Brand", size, tag + " 750ML");
+            using var browser = await Browser.AdminOnScreen("35.000", "4472.000", "DailySalesReport.aspx");
+            Assert.Contains($"value=\"{salesman}\">{tag} Salesman</option>", browser.Html);
+            Assert.Contains("Select All Controls", await browser.Post("btnExport", ("ddlArea", area), ("ddlSalesman", salesman), ("ddlMonth", "0")));
+            var text = Browser.FileText(await browser.PostForFile("btnExport", ("ddlArea", area), ("ddlSalesman", salesman), ("ddlMonth", "3")));
+            Assert.Contains("For The Month: March" + DateTime.Today.Year, text);
+            Assert.Contains(tag + " Dealer", text);
+            Assert.Contains(tag + " Brand", text);
+            Assert.Contains(tag + " 750ML", text);
+        }
+        finally { Run("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", Admin, area); }
+    }
+
+    [Fact]
+    public async Task DashboardGraphsAccessRightsShowsTheUsersTabsAndGraphsAndRefusesNoUser()
+    {
+        string user = NewId(), tag = "P271 " + user;
+        int type = Random.Shared.Next(100000, int.MaxValue);
+        Run("INSERT INTO UserType (Id, UserName, UserGroup) VALUES (@p0, @p1, @p1); INSERT INTO UserMaster (Id, Name, Type) VALUES (@p2, @p3, @p0)", type, tag + " Group", user, tag + " User");
+        var tab = Run("INSERT INTO DashboardGraphTabs (TabName, TabSequence) VALUES (@p0, 1); SELECT MAX(Id) FROM DashboardGraphTabs WHERE TabName = @p0", tag + " Tab");
+        var graph = Run("INSERT INTO DashboardGraphs (GraphName) VALUES (@p0); SELECT MAX(Id) FROM DashboardGraphs WHERE GraphName = @p0", tag + " Graph");
+        Run("INSERT INTO UserWiseDashboardGraph (UserId, TabId, GraphId, GraphSequence) VALUES (@p0, @p1, @p2, 1)", user, tab, graph);
+        using var browser = await Browser.AdminOnScreen("60.000", "4473.000", "DashboardGraphsAccessRights.aspx");
+        Assert.Contains(tag + " Group</option>", browser.Html);
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlUserType"), ("ddlUserType", tag + " Group"));
+        Assert.Contains("Please select user.", await browser.Post("btnGo", ("txtAccessRightUser", "")));
+        var page = await browser.Post("btnGo", ("txtAccessRightUser", tag + " User"), ("hdfAccessRightUserId", user));
+        Assert.Contains(tag + " Tab", page);
+        Assert.Contains(tag + " Graph", page);
+    }
+
+    [Fact]
+    public async Task DispatchOrderListsTheOutletsOrdersAndOpensTheirDispatch()
+    {
+        string dist = NewId(), outlet = NewId(), tag = "P271 " + outlet;
+        int order = Random.Shared.Next(1000000, int.MaxValue - 1), invoiced = order + 1;
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, UserId, IsActive) VALUES (@p0, @p1, @p2, 1); INSERT INTO PCustomer (CustomerId, Party) VALUES (@p3, @p4)", dist, tag + " Dist", Admin, outlet, tag + " Outlet");
+        Run("INSERT INTO SelrarenOrderMaster (Id, EntityId, CurrentDateTime, DefaultDistributorId, InvoiceNumber) VALUES (@p0, @p2, @p4, @p3, NULL), (@p1, @p2, @p4, @p3, 'INV271')",
+            order, invoiced, int.Parse(outlet), int.Parse(dist), DateTime.Today.AddDays(-2));
+        using var browser = await Browser.AdminOnScreen("45.000", "4474.000", "DispatchOrder.aspx");
+        Assert.Contains($"value=\"{outlet}\">{tag} Outlet</option>", browser.Html);
+        string from = DateTime.Today.AddDays(-7).ToString("dd-MMM-yyyy"), to = DateTime.Today.ToString("dd-MMM-yyyy");
+        var page = await browser.Post("btnGo", ("lstOutlet", outlet), ("txtFromDate", from), ("txtToDate", to));
+        Assert.Contains($"DispatchOrderProducts.aspx?OrderNo={order}')>{order} </a>", page);
+        Assert.Contains("INV271", page);
+        page = await browser.Post("btnGo", ("lstOutlet", outlet), ("txtFromDate", from), ("txtToDate", to), ("NewOrderId", "on"));
+        Assert.Contains($"OrderNo={order}'", page);
+        Assert.DoesNotContain("INV271", page);
+        Assert.Contains("No Record found", await browser.Post("btnGo", ("lstOutlet", outlet), ("txtFromDate", DateTime.Today.AddDays(-30).ToString("dd-MMM-yyyy")), ("txtToDate", DateTime.Today.AddDays(-20).ToString("dd-MMM-yyyy"))));
+        Assert.Contains(tag + " Outlet", await browser.Open($"DispatchOrderProducts.aspx?OrderNo={order}"));
+    }
+}

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 271, first half: Admin Password Reset (Administration 4470: a temporary password for a login under the password
-// policy, through pr_AdminResetPassword), AOP and SNOP (Transactions 4471: its checks before a workbook is made or read),
+// policy, through pr_AdminResetPassword), AOP and SNOP (Transactions 4471: the financial year of an AOP, and its checks before a workbook is made or read),
 // Daily Sales Report (Reports 4472: a salesman's month sheet of his dealers in the area and the items' sizes), Dashboard
 // Graphs Access Rights (Administration 4473: a user's dashboard tabs and graphs as a tree) and Dispatch Order
 // (Transactions 4474: the orders of the distributor's outlets through prDispachOrderReport, each opening its dispatch).
@@ -34,11 +34,16 @@ public class Part271aTests
     }
 
     [Fact]
-    public async Task AopNSnopRefusesNoTypeAndNoFile()
+    public async Task AopNSnopTakesTheFinancialYearAndRefusesNoTypeNoStateAndNoFile()
     {
         using var browser = await Browser.AdminOnScreen("45.000", "4471.000", "AopNSnop.aspx");
         Assert.Contains("Select State</option>", browser.Html);
+        // AOP: the year box takes the financial year (April first) of this month from PDate.
+        int start = DateTime.Today.Month >= 4 ? DateTime.Today.Year : DateTime.Today.Year - 1;
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlType"), ("ddlType", "3"));
+        Assert.Matches($"<input[^>]*value=\"{start}-{start + 1}\"[^>]*name=\"txtYear\"", page);
         Assert.Contains("Please select Type Properly.", await browser.Post("btnCreateExcel", ("ddlType", "0")));
+        Assert.Contains("Please select State Properly.", await browser.Post("btnCreateExcel", ("ddlType", "2"), ("ddlState", "Select State")));
         Assert.Contains("Please Select Excel File.", await browser.PostFiles("btnImportExcel", ("FileUpload1", "", Array.Empty<byte>())));
     }
 

@@ -50,7 +50,7 @@ public class Part271aTests
     [Fact]
     public async Task DailySalesReportWritesTheSalesmansDealersAndItemSizesAndRefusesNoMonth()
     {
-        string area = NewId(), salesman = NewId(), dealer = NewId(), item = NewId(), size = NewId(), tag = "P271 " + area;
+        string area = NewId(), salesman = NewId(), dealer = NewId(), item = NewId(), noAlias = NewId(), noSize = NewId(), noAliasSize = NewId(), size = NewId(), tag = "P271 " + area;
         Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, tag + " Area", Admin);
         try
         {
@@ -58,6 +58,9 @@ public class Part271aTests
                 salesman, tag + " Salesman", area, dealer, tag + " Dealer", Admin);
             Run("INSERT INTO PItem (ItemId, Item, ItemAlias) VALUES (@p0, @p1, @p1); INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'ITEMSIZE', @p2); INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p2, 'ITEMSIZE', @p3, @p3)",
                 item, tag + " Brand", size, tag + " 750ML");
+            // Items without an alias come first in the sheet's columns; items without sizes get none.
+            Run("INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p1), (@p2, @p3); INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'ITEMSIZE', @p4); INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p4, 'ITEMSIZE', @p5, @p5)",
+                noAlias, tag + " No Alias", noSize, tag + " No Size", noAliasSize, tag + " 1L");
             using var browser = await Browser.AdminOnScreen("35.000", "4472.000", "DailySalesReport.aspx");
             Assert.Contains($"value=\"{salesman}\">{tag} Salesman</option>", browser.Html);
             Assert.Contains("Select All Controls", await browser.Post("btnExport", ("ddlArea", area), ("ddlSalesman", salesman), ("ddlMonth", "0")));
@@ -66,6 +69,7 @@ public class Part271aTests
             Assert.Contains(tag + " Dealer", text);
             Assert.Contains(tag + " Brand", text);
             Assert.Contains(tag + " 750ML", text);
+            Assert.Contains(tag + " 1L", text);
         }
         finally { Run("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", Admin, area); }
     }

@@ -150,7 +150,7 @@ public partial class DailySalesReport : System.Web.UI.Page
                 CustomerCell = "";
                 ColomnCount = 3;
                 string selectQueryForItemCode = "";
-                string TempAlias = "";
+                string TempAlias = null; // no alias before the first item: an item without one ("") is not merged with it
                 string FirstRowCell = "";
                 string MergeStartCell = "";               
                 row = 3;
@@ -169,8 +169,10 @@ public partial class DailySalesReport : System.Web.UI.Page
                     cmd = new OdbcCommand(strQuery, conn);
                     cmd.Parameters.AddWithValue("?", strCustId);
                     rdr1 = cmd.ExecuteReader();
+                    bool hasSize = false;
                     while (rdr1.Read())
                     {
+                        hasSize = true;
                         strCustId = rdr1["Alias"].ToString();
                         ColomnCount++;
                         ColomnCountForCustomerCode = ColomnCount;
@@ -202,6 +204,7 @@ public partial class DailySalesReport : System.Web.UI.Page
                         oRange.Locked = false;
                     }
                     ItemCount = row - 1;
+                    if (!hasSize) continue; // an item without sizes has no columns to head
                     if (strCustName == TempAlias)
                     {
                         TempAlias = lastColomnName + ItemCount;

@@ -37,5 +37,8 @@ CREATE TABLE PDistributor (
     -- 170's Distributor Sales Settings Master orders its list by it.
     Id int NULL,
     -- 226's DistributorDetails: the distributor's reporting ERP code (its own where none is given).
-    ReportingERPCode varchar(50) NULL
+    ReportingERPCode varchar(50) NULL,
+    -- 271's DistributorSignOff: the day (dd-Mon-yyyy) and time (hh:mm:ss) of the distributor's sign off, as text.
+    SignOffDate varchar(20) NULL,
+    SignOffTime varchar(10) NULL
 )

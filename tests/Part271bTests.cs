@@ -1,11 +1,14 @@
 using System;
+using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
 // Part 271, second half: Branch (Masters, 4480), Distributor Sign Off (Transactions, 4481) and Smile Service ERP Code
-// CSV (Imports, 4482), each opened from the menu, on branches, areas and distributors that the tests write.
+// CSV (Imports, 4482), each opened from the menu, on branches, areas and distributors that the tests write; Edit
+// Favourites, the popup that 286's Favourite Reports (Administration, 4483) opens for a favourite report the test writes
+// as the favourite screens keep it (the mailer folder's XML files and the tables).
 public class Part271bTests
 {
     const string Admin = "000000000000001";
@@ -71,4 +74,55 @@ public class Part271bTests
         Assert.Contains("<td>" + unknown + "</td><td>X" + code + "</td>", page);
         Assert.Equal(code, Sql("SELECT SmileServiceERPCode FROM SmileServiceERPCodeMapping WHERE DistributorId = @p0", dist));
     }
+
+    // The site's folder (site/ beside tests/), whose Mailer folder is the SAPLMAILERPATH setting's.
+    static string Mailer()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        return Directory.CreateDirectory(Path.Combine(dir.FullName, "site", "Mailer")).FullName;
+    }
+
+    // The admin's mailed favourite report (Excel, daily) in the mailer's two XML files (each kept as it was, the
+    // favourite added) and the tables; the files are put back as they were when the test ends.
+    static async Task WithFavourite(Func<string, string, Task> test)
+    {
+        string id = Number().ToString().PadLeft(15, '0'), title = "P271 Fav " + id.Substring(8);
+        string reports = Path.Combine(Mailer(), "FavouriteReport.xml"), users = Path.Combine(Mailer(), "FavouriteReportUsers.xml");
+        string oldReports = File.Exists(reports) ? File.ReadAllText(reports) : null, oldUsers = File.Exists(users) ? File.ReadAllText(users) : null;
+        string Add(string old, string node) => old != null && old.Contains("</DocumentElement>") ? old.Replace("</DocumentElement>", node + "</DocumentElement>") : "<DocumentElement>" + node + "</DocumentElement>";
+        File.WriteAllText(reports, Add(oldReports, $"<FAVOURITEREPORT><Id>{id}</Id><ControlId>1356.000</ControlId><UserId>{Admin}</UserId><ReportTitle>{title}</ReportTitle>" +
+            "<Criteria>Area : All : Period : This Month</Criteria><Format>2</Format><Action>1</Action><Frequency>1</Frequency><ExecutedOn /><Executeperuser>0</Executeperuser>" +
+            "<IsCompanyDashboard>0</IsCompanyDashboard><SendMailAs>2</SendMailAs><DayFrequency /><SendAt>-1</SendAt><TimeFrequency /><StartEndTime /><CriteriaControlValue /></FAVOURITEREPORT>"));
+        File.WriteAllText(users, Add(oldUsers, $"<FAVOURITEREPORTUSERS><FavouriteId>{id}</FavouriteId><UserId>{Admin}</UserId><IsDashboard>False</IsDashboard><GraphType /><IsPreProcessed>0</IsPreProcessed><DisplayOrder>1</DisplayOrder></FAVOURITEREPORTUSERS>"));
+        Sql("INSERT INTO FavouriteReport (Id, ControlId, UserId, ReportTitle, Criteria, Format, Action, Frequency, SendMailAs) VALUES (@p0, 1356, @p1, @p2, 'Area : All', '2', 1, '1', '2');" +
+            " INSERT INTO FavouriteReportUsers (FavouriteId, UserId, IsDashBoard, GraphType, IsPreProcessed, DisplayOrder) VALUES (@p0, @p1, 0, '', 0, 1)", id, Admin, title);
+        try { await test(id, title); }
+        finally
+        {
+            if (oldReports == null) File.Delete(reports); else File.WriteAllText(reports, oldReports);
+            if (oldUsers == null) File.Delete(users); else File.WriteAllText(users, oldUsers);
+        }
+    }
+
+    // Favourite Reports lists the admin's favourite, whose link opens Edit Favourites on it: a new title and a weekly
+    // frequency saved in the table and the mailer's file, its user kept; a day-wise frequency with no day is refused.
+    [Fact]
+    public Task EditFavoritesSavesTheFavouritesNewTitleAndFrequency() => WithFavourite(async (id, title) =>
+    {
+        using var browser = await Browser.AdminOnScreen("60.000", "4483.000", "Favourites.aspx");
+        var page = await browser.Post("btnSearch", ("txtName", title));
+        var link = Regex.Match(page, "window.open\\('(EditFavorites.aspx\\?Id=" + id + ")'").Groups[1].Value;
+        Assert.NotEqual("", link);
+        page = await browser.Open(link);
+        Assert.Contains("value=\"" + title + "\"", page);
+        Assert.Matches("<option value=\"" + Admin + "\">Administrator</option>", page);
+        Assert.Contains("Please select Days for report.", await browser.Post("btUpdate", ("cmbFrequency", "8")));
+        page = await browser.Post("btUpdate", ("pridaTia", title + " New"), ("cmbFrequency", "2"));
+        Assert.Contains("self.close()", page);
+        Assert.Equal(title + " New", Sql("SELECT ReportTitle FROM FavouriteReport WHERE Id = @p0", id));
+        Assert.Equal("2", Sql("SELECT Frequency FROM FavouriteReport WHERE Id = @p0", id));
+        Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM FavouriteReportUsers WHERE FavouriteId = @p0 AND UserId = @p1", id, Admin)));
+        Assert.Contains("<ReportTitle>" + title + " New</ReportTitle>", File.ReadAllText(Path.Combine(Mailer(), "FavouriteReport.xml")));
+    });
 }

@@ -1,7 +1,8 @@
 -- Paths are relative to the site folder (site/), where the start command runs the web server; REPORTPATH,
 -- EXCELPATH and SAPLMAILERPATH end with a separator because file names are appended to them;
 -- log files go to IMPORTPATH\Log\. REPORTPATH ends with this machine's separator (174's ReportIssue attaches the file it
--- saves there by that name, and Mono's File.Exists does not map '\').
+-- saves there by that name, and Mono's File.Exists does not map '\'); so does SAPLMAILERPATH (CLImport's ImportXmlData
+-- looks for the favourite reports' files with File.Exists before it reads them: 271's EditFavorites).
 INSERT INTO Settings (Id, Name) VALUES ('COMPANYNAME', 'Sales and Distribution')
 INSERT INTO Settings (Id, Name) VALUES ('ROWCOUNT', '20')
 INSERT INTO Settings (Id, Name) VALUES ('NEWPARTY', '000000000000000')
@@ -9,7 +10,7 @@ INSERT INTO Settings (Id, Name) VALUES ('IMPORTPATH', 'Import')
 INSERT INTO Settings (Id, Name) VALUES ('REPORTPATH', 'Reports/')
 INSERT INTO Settings (Id, Name) VALUES ('EXCELPATH', 'Reports\')
 INSERT INTO Settings (Id, Name) VALUES ('DASHBOARDPATH', 'DASHBOARD/')
-INSERT INTO Settings (Id, Name) VALUES ('SAPLMAILERPATH', 'Mailer\')
+INSERT INTO Settings (Id, Name) VALUES ('SAPLMAILERPATH', 'Mailer/')
 INSERT INTO Settings (Id, Name) VALUES ('FIRSTMONTH', '4')
 INSERT INTO Settings (Id, Name) VALUES ('IncludePromotionTrue', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('DefaultTileSize', '100,150')
@@ -192,3 +193,8 @@ INSERT INTO Settings (Id, Name) VALUES ('IncludeValidationFlag', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('UPCLEVEL', '3')
 -- 249's ItemDetails: 1 shows the rate applicability (per unit or per gram) of an item, 0 hides it.
 INSERT INTO Settings (Id, Name) VALUES ('RATEAPPLICABLE', '0')
+-- 271's EditFavorites (as 277's AddFavouriteReport): the polling window's limits in minutes for a mailed favourite report,
+-- and the colour of the menu tile it makes for a favourite.
+INSERT INTO Settings (Id, Name) VALUES ('MinPollingLimitInMIN', '15')
+INSERT INTO Settings (Id, Name) VALUES ('MaxPollingLimitInMIN', '1440')
+INSERT INTO Settings (Id, Name) VALUES ('DefaultTileColor', '227,162,26')

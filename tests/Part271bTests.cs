@@ -83,18 +83,18 @@ public class Part271bTests
         return Directory.CreateDirectory(Path.Combine(dir.FullName, "site", "Mailer")).FullName;
     }
 
-    // The admin's mailed favourite report (Excel, daily) in the mailer's two XML files (each kept as it was, the
-    // favourite added) and the tables; the files are put back as they were when the test ends.
+    // The admin's mailed favourite report (Excel, daily) in the mailer's two XML files and the tables; the files hold
+    // only this favourite (the reader stops at an entry that lacks one of its elements, as other tests' entries may); the
+    // files are put back as they were and the rows taken out when the test ends.
     static async Task WithFavourite(Func<string, string, Task> test)
     {
         string id = Number().ToString().PadLeft(15, '0'), title = "P271 Fav " + id.Substring(8);
         string reports = Path.Combine(Mailer(), "FavouriteReport.xml"), users = Path.Combine(Mailer(), "FavouriteReportUsers.xml");
         string oldReports = File.Exists(reports) ? File.ReadAllText(reports) : null, oldUsers = File.Exists(users) ? File.ReadAllText(users) : null;
-        string Add(string old, string node) => old != null && old.Contains("</DocumentElement>") ? old.Replace("</DocumentElement>", node + "</DocumentElement>") : "<DocumentElement>" + node + "</DocumentElement>";
-        File.WriteAllText(reports, Add(oldReports, $"<FAVOURITEREPORT><Id>{id}</Id><ControlId>1356.000</ControlId><UserId>{Admin}</UserId><ReportTitle>{title}</ReportTitle>" +
+        File.WriteAllText(reports, $"<DocumentElement><FAVOURITEREPORT><Id>{id}</Id><ControlId>1356.000</ControlId><UserId>{Admin}</UserId><ReportTitle>{title}</ReportTitle>" +
             "<Criteria>Area : All : Period : This Month</Criteria><Format>2</Format><Action>1</Action><Frequency>1</Frequency><ExecutedOn /><Executeperuser>0</Executeperuser>" +
-            "<IsCompanyDashboard>0</IsCompanyDashboard><SendMailAs>2</SendMailAs><DayFrequency /><SendAt>-1</SendAt><TimeFrequency /><StartEndTime /><CriteriaControlValue /></FAVOURITEREPORT>"));
-        File.WriteAllText(users, Add(oldUsers, $"<FAVOURITEREPORTUSERS><FavouriteId>{id}</FavouriteId><UserId>{Admin}</UserId><IsDashboard>False</IsDashboard><GraphType /><IsPreProcessed>0</IsPreProcessed><DisplayOrder>1</DisplayOrder></FAVOURITEREPORTUSERS>"));
+            "<IsCompanyDashboard>0</IsCompanyDashboard><SendMailAs>2</SendMailAs><DayFrequency /><SendAt>-1</SendAt><TimeFrequency /><StartEndTime /><CriteriaControlValue /></FAVOURITEREPORT></DocumentElement>");
+        File.WriteAllText(users, $"<DocumentElement><FAVOURITEREPORTUSERS><FavouriteId>{id}</FavouriteId><UserId>{Admin}</UserId><IsDashboard>False</IsDashboard><GraphType /><IsPreProcessed>0</IsPreProcessed><DisplayOrder>1</DisplayOrder></FAVOURITEREPORTUSERS></DocumentElement>");
         Sql("INSERT INTO FavouriteReport (Id, ControlId, UserId, ReportTitle, Criteria, Format, Action, Frequency, SendMailAs) VALUES (@p0, 1356, @p1, @p2, 'Area : All', '2', 1, '1', '2');" +
             " INSERT INTO FavouriteReportUsers (FavouriteId, UserId, IsDashBoard, GraphType, IsPreProcessed, DisplayOrder) VALUES (@p0, @p1, 0, '', 0, 1)", id, Admin, title);
         try { await test(id, title); }
@@ -102,6 +102,7 @@ public class Part271bTests
         {
             if (oldReports == null) File.Delete(reports); else File.WriteAllText(reports, oldReports);
             if (oldUsers == null) File.Delete(users); else File.WriteAllText(users, oldUsers);
+            Sql("DELETE FROM FavouriteReportUsers WHERE FavouriteId = @p0; DELETE FROM FavouriteReport WHERE Id = @p0", id);
         }
     }
 

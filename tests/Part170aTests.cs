@@ -138,7 +138,8 @@ public class Part170aTests
         using var browser = await Screen("40.000", "3781.000", "DashboardCurrentStatus.aspx");
         Assert.Contains("Welcome Administrator", browser.Html);
         Assert.Contains("You Last Logged In On:", browser.Html);
-        Assert.Contains("Favorite List is Empty", browser.Html);
+        // The favourites panel: other tests' favourite dashboards may stand in it.
+        Assert.Matches("Favorite List is Empty|class=\"FavoriteLinkButton\"", browser.Html);
     }
 
     [Fact]

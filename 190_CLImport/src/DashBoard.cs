@@ -65,6 +65,43 @@ namespace CLImport
             }
         }
 
+        /// <summary>The favourite report whose chart is drawn (277's AddFavouriteReport sets it before each user's chart).</summary>
+        public string FavouriteID;
+
+        /// <summary>
+        /// The chart's rows as DataSetToChart leaves them, as the DASHBOARD rows take them: row 0 the graph type, row 1
+        /// the title, then an item a row (column 0 its label, column 1 its value).
+        /// </summary>
+        public string[,] strDataValue;
+
+        /// <summary>
+        /// Written from its caller (277's AddFavouriteReport, a report's chart): the rows of the report's table as chart
+        /// items, labelled by the column of the row control (the first column when it has none) and valued by the last
+        /// column; drawn as USER-chart.gif in the DASHBOARDPATH folder.
+        /// </summary>
+        public void DataSetToChart(DataSet ds, string graphType, string title, string userId, string rowControl, string extra)
+        {
+            DataTable table = ds.Tables[0];
+            int label = table.Columns.Contains(rowControl) ? table.Columns.IndexOf(rowControl) : 0;
+            strDataValue = new string[table.Rows.Count + 2, 2];
+            strDataValue[0, 0] = graphType;
+            strDataValue[1, 0] = title;
+            List<KeyValuePair<string, decimal>> bars = new List<KeyValuePair<string, decimal>>();
+            for (int i = 0; i < table.Rows.Count; i++)
+            {
+                object value = table.Rows[i][table.Columns.Count - 1];
+                decimal number;
+                strDataValue[i + 2, 0] = table.Rows[i][label].ToString();
+                strDataValue[i + 2, 1] = decimal.TryParse(value.ToString(), out number) ? number.ToString() : "0";
+                bars.Add(new KeyValuePair<string, decimal>(strDataValue[i + 2, 0], number));
+            }
+            string path = new GenClass().ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select Name from settings where id='DASHBOARDPATH'");
+            using (FileStream file = File.Create(path + userId + "-chart.gif"))
+            {
+                DrawBars(title, bars).Save(file, ImageFormat.Gif);
+            }
+        }
+
         private static Bitmap DrawBars(string title, List<KeyValuePair<string, decimal>> bars)
         {
             int width = Math.Max(350, 40 + 70 * bars.Count), height = 260, baseLine = 220;

@@ -1,16 +1,17 @@
--- The names of the customer groups, shown for their ids in filters and report headings.
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Branch', 'BRANCH', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Group', 'CUSTOMERGROUP', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Licence Type', 'LICENCETYPE', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Class', 'CUSTOMERCLASS', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Class 2', 'CUSTOMERCLASS2', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Segment', 'CUSTOMERSEGMENT', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Customer Sub Segment', 'CUSTOMERSUBSEGMENT', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Octroi Zone', 'OCTROIZONE', 1, 1)
+-- The names of the customer groups, shown for their ids in filters and report headings; Parameter is the group's pair of
+-- columns (<Parameter>Id and <Parameter> of PCustomer, or of PItem below), as 272's Availability Analysis sends it.
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Branch', 'BRANCH', 1, 1, 'BRANCH')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Customer Group', 'CUSTOMERGROUP', 1, 1, 'CUSTOMERGROUP')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Licence Type', 'LICENCETYPE', 1, 1, 'LICENCETYPE')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Customer Class', 'CUSTOMERCLASS', 1, 1, 'CUSTOMERCLASS')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Customer Class 2', 'CUSTOMERCLASS2', 1, 1, 'CUSTOMERCLASS2')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Customer Segment', 'CUSTOMERSEGMENT', 1, 1, 'CUSTOMERSEGMENT')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Customer Sub Segment', 'CUSTOMERSUBSEGMENT', 1, 1, 'CUSTOMERSUBSEGMENT')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Octroi Zone', 'OCTROIZONE', 1, 1, 'OCTROIZONE')
 -- The item groups (GroupApplicability 'ITEM'): each is a pair of columns <ControlId>Id and <ControlId> of PItem.
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Division', 'DIVISION', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Major', 'MAJOR', 1, 1)
-INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria) VALUES ('Minor', 'MINOR', 1, 1)
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Division', 'DIVISION', 1, 1, 'DIVISION')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Major', 'MAJOR', 1, 1, 'MAJOR')
+INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Minor', 'MINOR', 1, 1, 'MINOR')
 -- The groups a price list links to besides the customer groups (PriceListLinkingDetails).
 INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Distributor', 'DISTRIBUTOR')
 INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Area', 'AREA')

@@ -192,3 +192,8 @@ INSERT INTO Settings (Id, Name) VALUES ('IncludeValidationFlag', 'false')
 INSERT INTO Settings (Id, Name) VALUES ('UPCLEVEL', '3')
 -- 249's ItemDetails: 1 shows the rate applicability (per unit or per gram) of an item, 0 hides it.
 INSERT INTO Settings (Id, Name) VALUES ('RATEAPPLICABLE', '0')
+-- 277's AddFavouriteReport: the polling window's limits in minutes for a mailed favourite report, and the tile colour
+-- setting it reads (it then draws a colour at random for the favourite's menu tile).
+INSERT INTO Settings (Id, Name) VALUES ('MinPollingLimitInMIN', '15')
+INSERT INTO Settings (Id, Name) VALUES ('MaxPollingLimitInMIN', '1440')
+INSERT INTO Settings (Id, Name) VALUES ('DefaultTileColor', '227,162,26')

@@ -118,6 +118,9 @@ public class Login : System.Web.UI.Page
                 // they give their files (the settings that other pages read themselves).
                 Session["IsExcel"] = Setting("USEEXCELOBJECT");
                 Session["ExcelFileExtension"] = Setting("FileExtension");
+                // The folder that 272's Availability Analysis writes its Excel export into and then opens by the file's
+                // name: the site's own.
+                Session["EXCELPATH"] = Request.PhysicalApplicationPath;
                 // The values the screens read that UserCombo (the user's area), the division choice
                 // ("": all divisions) and the master page (the item classification criterion) set.
                 OdbcCommand areaCmd = new OdbcCommand("select AreaId from UserMaster where id=?", conn);

@@ -615,4 +615,3 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4401
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4402.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4500.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4501.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4502.000, '000000000000001', 0)

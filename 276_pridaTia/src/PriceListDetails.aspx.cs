@@ -642,7 +642,7 @@ namespace pridaTia
             cmd.Parameters.Add(new OdbcParameter("PriceListDescription", OdbcType.VarChar)).Value = txtDescription.Text;
             if (!String.IsNullOrEmpty(PriceListID))
             {
-                cmd.Parameters.Add(new OdbcParameter("PriceListID", OdbcType.SmallInt)).Value = PriceListID;
+                cmd.Parameters.Add(new OdbcParameter("PriceListID", OdbcType.Int)).Value = PriceListID;
             }
             cmd.CommandTimeout = 0;
             object ID = cmd.ExecuteScalar();
@@ -693,7 +693,7 @@ namespace pridaTia
                     cmd.CommandText = query;
                     cmd.CommandTimeout = 0;
                     cmd.Parameters.Clear();
-                    cmd.Parameters.Add(new OdbcParameter("Id", OdbcType.SmallInt)).Value = MaxId;
+                    cmd.Parameters.Add(new OdbcParameter("Id", OdbcType.Int)).Value = MaxId;
                     cmd.Parameters.Add(new OdbcParameter("PriceListDescription", OdbcType.VarChar)).Value = txtDescription.Text.Trim();
                     cmd.Parameters.Add(new OdbcParameter("Applicability", OdbcType.VarChar)).Value = ddlApplicability.SelectedValue;
                     
@@ -1009,7 +1009,7 @@ namespace pridaTia
             cmd = new OdbcCommand(query, conn);
             cmd.CommandTimeout = 0;
             cmd.Parameters.Add(new OdbcParameter("IsItemLinking", OdbcType.SmallInt)).Value = 1;
-            cmd.Parameters.Add(new OdbcParameter("PriceListId", OdbcType.SmallInt)).Value = PriceListID;
+            cmd.Parameters.Add(new OdbcParameter("PriceListId", OdbcType.Int)).Value = PriceListID;
             cmd.Parameters.Add(new OdbcParameter("ItemId", OdbcType.VarChar)).Value = string.Empty;
             OdbcDataAdapter da = new OdbcDataAdapter(cmd);
             da.Fill(ds);
@@ -1193,7 +1193,7 @@ namespace pridaTia
                 query = "SELECT SupportingDocuments FROM PriceListMaster WHERE Id = ?";
                 cmd.Parameters.Clear();
                 cmd = new OdbcCommand(query, conn);
-                cmd.Parameters.Add(new OdbcParameter("Id", OdbcType.SmallInt)).Value = PriceListID;
+                cmd.Parameters.Add(new OdbcParameter("Id", OdbcType.Int)).Value = PriceListID;
                 OdbcDataAdapter da = new OdbcDataAdapter(cmd);
                 da.SelectCommand = cmd;
                 da.Fill(ds);
@@ -1221,7 +1221,7 @@ namespace pridaTia
                     cmd.Parameters.Clear();
                     cmd.Parameters.Add(new OdbcParameter("SupportingDocuments", OdbcType.VarChar)).Value = newresult;
 
-                    cmd.Parameters.Add(new OdbcParameter("Id", OdbcType.SmallInt)).Value = PriceListID;
+                    cmd.Parameters.Add(new OdbcParameter("Id", OdbcType.Int)).Value = PriceListID;
                     cmd.CommandTimeout = 0;
                     cmd.ExecuteNonQuery();
                 }
@@ -1262,7 +1262,7 @@ namespace pridaTia
             query = "SELECT Remarks FROM PriceListMaster WHERE ID = ?";
             cmd.Parameters.Clear();
             cmd = new OdbcCommand(query, conn);
-            cmd.Parameters.Add(new OdbcParameter("ID", OdbcType.SmallInt)).Value = PriceListID;
+            cmd.Parameters.Add(new OdbcParameter("ID", OdbcType.Int)).Value = PriceListID;
             object result = cmd.ExecuteScalar();
             if (result != null && result != DBNull.Value)
             {
@@ -1281,7 +1281,7 @@ namespace pridaTia
             Session["ErrorPosition"] = "Before executing query";
             cmd = new OdbcCommand(query, conn);
             cmd.Parameters.Clear();
-            cmd.Parameters.Add(new OdbcParameter("ID", OdbcType.SmallInt)).Value = PriceListID;
+            cmd.Parameters.Add(new OdbcParameter("ID", OdbcType.Int)).Value = PriceListID;
             object result = cmd.ExecuteScalar();
             if (result != null && result != DBNull.Value)
             {

@@ -197,6 +197,8 @@ INSERT INTO Settings (Id, Name) VALUES ('RATEAPPLICABLE', '0')
 INSERT INTO Settings (Id, Name) VALUES ('IMPORTERROR', '1')
 -- 271's EditFavorites (as 277's AddFavouriteReport): the polling window's limits in minutes for a mailed favourite report,
 -- and the colour of the menu tile it makes for a favourite.
+-- 277's AddFavouriteReport: the polling window's limits in minutes for a mailed favourite report, and the tile colour
+-- setting it reads (it then draws a colour at random for the favourite's menu tile).
 INSERT INTO Settings (Id, Name) VALUES ('MinPollingLimitInMIN', '15')
 INSERT INTO Settings (Id, Name) VALUES ('MaxPollingLimitInMIN', '1440')
 INSERT INTO Settings (Id, Name) VALUES ('DefaultTileColor', '227,162,26')

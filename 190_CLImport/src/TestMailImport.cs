@@ -15,7 +15,7 @@ namespace CLImport
     /// keeps the result for the dashboard screens (DataGrid1 for one table, DataGrid2 for several,
     /// rptTitle, colGrpTemp), gives the period dates of the period options, and writes the log.
     /// </summary>
-    public class TestMailImport
+    public partial class TestMailImport
     {
         public DataTable DataGrid1;
         public DataSet DataGrid2;

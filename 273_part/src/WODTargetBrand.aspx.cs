@@ -12,7 +12,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Data.Odbc;
 using System.Drawing;
-using System.Data.OleDb;
+using OleDbExcel; // the OLE DB Excel providers' stand-in (stubs/OleDbExcel): Mono's System.Data.OleDb is not implemented
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Reflection;
 

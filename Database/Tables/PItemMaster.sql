@@ -21,5 +21,8 @@ CREATE TABLE PItemMaster (
     CompanyId varchar(15) NULL,
     ItemSequence varchar(250) NULL,
     ItemAliasSequence varchar(250) NULL,
-    Flavour varchar(100) NULL
+    Flavour varchar(100) NULL,
+    -- the division's name and alias, which 273's AddBranchDivItem copies in when it links the item to a division
+    Division varchar(100) NULL,
+    DivisionAlias varchar(100) NULL
 )

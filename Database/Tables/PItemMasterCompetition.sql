@@ -13,5 +13,8 @@ CREATE TABLE PItemMasterCompetition (
     ItemTypeId varchar(15) NULL,
     ItemSizeId varchar(15) NULL,
     ItemClassId varchar(15) NULL,
-    ItemGroupId varchar(15) NULL
+    ItemGroupId varchar(15) NULL,
+    -- the division's name and alias, which 273's AddBranchDivItem copies in when it links the item to a division
+    Division varchar(100) NULL,
+    DivisionAlias varchar(100) NULL
 )

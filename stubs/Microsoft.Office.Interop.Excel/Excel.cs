@@ -411,6 +411,8 @@ namespace Microsoft.Office.Interop.Excel
         internal Font(Range r) { this.r = r; }
         public object Bold { set { r.X.Style.Font.Bold = Convert.ToBoolean(value); } }
         public object Color { set { r.Color(r.X.Style.Font.Color, value); } }
+        public object Name { set { r.X.Style.Font.Name = Convert.ToString(value); } }
+        public object Size { set { r.X.Style.Font.Size = Convert.ToSingle(value); } }
     }
 
     public partial class Interior

@@ -76,6 +76,8 @@ public class Part273Tests
         Assert.Equal(branch, Sql("SELECT SubGroupId FROM DistilleryDetails WHERE DistilleryId = @p0 AND GroupId = 'BRANCH'", id));
         Assert.Equal(area, Sql("SELECT SubGroupId FROM DistilleryDetails WHERE DistilleryId = @p0 AND GroupId = 'AREA'", id));
 
+        Assert.Contains("Update : " + tag + " Distillery", await browser.Open("DistilleryDetails.aspx?id=" + id));
+        Assert.Contains("value=\"" + tag + "E\"", browser.Html);
         await browser.Open("DistilleryDetails.aspx?id=");
         Assert.Contains("Alias Already Exist", await browser.Post("btnUpdate", form));
         Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM DistilleryMaster WHERE Alias = @p0", tag)));
@@ -125,11 +127,11 @@ public class Part273Tests
     [Fact]
     public async Task UserCustomerSupplierLinkHandsTheBaseUsersCustomerDivisionToTheNewUser()
     {
-        string tag = Tag("273U"), baseUser = Id15(), branch = Id15(), area = Id15(), customer = Id15(), division = Id15();
+        string tag = Tag("273U"), baseUser = Id15(), branch = Id15(), area = Id15(), customer = Id15(), division = Id15(), kept = Id15();
         Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'BRANCH', @p1, @p1), (@p2, 'AREA', @p3, @p3), (@p4, 'DIVISION', @p5, @p5);" +
-            " INSERT INTO UserMaster (Id, Name, Type, BranchId, IsActive) VALUES (@p6, @p7, 2, @p0, 1), (@p8, @p9, 3, @p0, 1);" +
-            " INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p8, @p4, @p6)",
-            branch, tag + " Branch", area, tag + " Area", division, tag + " Division", baseUser, tag + " Base", customer, tag + " Shop");
+            " INSERT INTO UserMaster (Id, Name, Type, BranchId, IsActive) VALUES (@p6, @p7, 2, @p0, 1), (@p8, @p9, 3, @p0, 1), (@p10, @p11, 3, @p0, 1);" +
+            " INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p8, @p4, @p6), (@p10, @p4, @p6)",
+            branch, tag + " Branch", area, tag + " Area", division, tag + " Division", baseUser, tag + " Base", customer, tag + " Shop", kept, tag + " Kept");
         using var browser = await Screen("60.000", "3794.000", "UserSplit.aspx");
         await browser.Post("btnNext", ("ddlLowestUser", baseUser));
         await browser.Post("btnAdd", ("ddlLowestUser", baseUser), ("txtName", tag + " New"), ("txtAddress", ""), ("txtPin", "560001"), ("txtTelephone", ""),
@@ -138,11 +140,13 @@ public class Part273Tests
         var page = await browser.Post("btnNext1", ("ddlLowestUser", baseUser));
         Assert.Equal("/UserCustomerSupplierLink.aspx?userId=" + baseUser, browser.Url.PathAndQuery);
         Assert.Contains("<td>" + tag + " Shop</td><td>" + tag + " Division</td>", page);
-        var list = Regex.Match(page, "<select name=\"([^\"]*ddlNewUser)\"").Groups[1].Value;
+        // The Shop's row is given the new user; the Kept row is left on "Select New User" and keeps the base user.
+        var list = Regex.Match(page, tag + " Shop</td>.*?<select name=\"([^\"]*ddlNewUser)\"", RegexOptions.Singleline).Groups[1].Value;
         Assert.Contains("<option value=\"" + newUser + "\">" + tag + " New</option>", page);
         await browser.Post("btnUpdate", (list, newUser));
         Assert.EndsWith("/UserMaster.aspx", browser.Url.AbsolutePath);
         Assert.Equal(newUser, Sql("SELECT UserId FROM CustomerDivisionSalesman WHERE CustomerId = @p0 AND DivisionId = @p1", customer, division));
+        Assert.Equal(baseUser, Sql("SELECT UserId FROM CustomerDivisionSalesman WHERE CustomerId = @p0 AND DivisionId = @p1", kept, division));
     }
 
     [Fact]

@@ -106,9 +106,7 @@ public class frmUserCustomerSupplierLink : System.Web.UI.Page
             String selectedUserId = grdCustArea.DataKeys[dgItem.ItemIndex].ToString();
             Label lblCustomerDivId = (Label)grdCustArea.Items[dgItem.ItemIndex].Cells[3].Controls[1];
             divisionId = lblCustomerDivId.Text.ToString();
-            // A row still on "Select New User" has a non-empty value, so it also passes this check
-            // and is sent as the new salesman.
-            if (selectedUserId != "" && selectedUser != "" && divisionId != "")
+            if (selectedUserId != "" && selectedUser != "" && selectedUser != "Select New User" && divisionId != "")
             {
                 orgTree.UpdateCustomerDivisionSalesman(ConfigurationSettings.AppSettings["ConnectionString"], selectedUserId.Trim(),divisionId.Trim(), selectedUser.Trim());
             }

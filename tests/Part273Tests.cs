@@ -107,21 +107,28 @@ public class Part273Tests
             " INSERT INTO UserMaster (Id, Name, Type, BranchId, AreaId, IsActive) VALUES (@p9, @p10, 1, @p0, @p11, 1);" +
             " INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p11, @p12, @p11); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p13, @p11)",
             branch, tag + " Branch", division, tag + " Division", tag + "DA", item, tag + " Soap", brand, tag + " Brand", user, tag + " User", area, tag + " Area", Admin);
-        using var browser = await Screen("20.000", "1532.000", "BranchDivisionitem.aspx");
-        var popup = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "lnkBtnBranchDivItem")), "AddBranchDivItem\\.aspx\\?[^'\"]*").Value;
-        Assert.Equal("AddBranchDivItem.aspx?Itemid=&BranchId=&DivisionId=&flagOwnItems=False", popup);
-        var page = await browser.Open(popup);
-        Assert.Matches("<option[^>]* value=\"" + branch + "\">" + tag + " Branch</option>", page);
-        Assert.DoesNotContain("disabled", Regex.Match(page, "<input[^>]*name=\"btAdd\"[^>]*>").Value);
-        page = await browser.Post("btGetItems", ("cmbBranch", branch), ("cmbDivision", division));
-        var box = Regex.Match(page, "name=\"(CheckBoxList2\\$\\d+)\" value=\"([^\"]*)\" /><label[^>]*>" + tag + " Soap-SKU</label>");
-        Assert.Equal(item + "-" + brand, box.Groups[2].Value);
-        page = await browser.Post("btAdd", ("cmbBranch", branch), ("cmbDivision", division), (box.Groups[1].Value, box.Groups[2].Value));
-        Assert.Contains("window.opener.document.getElementById('btSearch').click()", page);
-        Assert.Equal(division, Sql("SELECT DivisionId FROM BranchDivisionItem WHERE BranchId = @p0 AND ItemId = @p1", branch, item));
-        Assert.Equal(tag + "DA", Sql("SELECT DivisionAlias FROM PItem WHERE ItemId = @p0 AND DivisionId = @p1 AND Division = @p2", item, division, tag + " Division"));
-        Assert.Equal(tag + " Division", Sql("SELECT Division FROM PItemMaster WHERE ItemId = @p0 AND DivisionId = @p1", item, division));
-        Assert.DoesNotContain(tag + " Soap-SKU", page);
+        try
+        {
+            using var browser = await Screen("20.000", "1532.000", "BranchDivisionitem.aspx");
+            var popup = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "lnkBtnBranchDivItem")), "AddBranchDivItem\\.aspx\\?[^'\"]*").Value;
+            Assert.Equal("AddBranchDivItem.aspx?Itemid=&BranchId=&DivisionId=&flagOwnItems=False", popup);
+            var page = await browser.Open(popup);
+            Assert.Matches("<option[^>]* value=\"" + branch + "\">" + tag + " Branch</option>", page);
+            Assert.DoesNotContain("disabled", Regex.Match(page, "<input[^>]*name=\"btAdd\"[^>]*>").Value);
+            page = await browser.Post("btGetItems", ("cmbBranch", branch), ("cmbDivision", division));
+            var box = Regex.Match(page, "name=\"(CheckBoxList2\\$\\d+)\" value=\"([^\"]*)\" /><label[^>]*>" + tag + " Soap-SKU</label>");
+            Assert.Equal(item + "-" + brand, box.Groups[2].Value);
+            page = await browser.Post("btAdd", ("cmbBranch", branch), ("cmbDivision", division), (box.Groups[1].Value, box.Groups[2].Value));
+            Assert.Contains("window.opener.document.getElementById('btSearch').click()", page);
+            Assert.Equal(division, Sql("SELECT DivisionId FROM BranchDivisionItem WHERE BranchId = @p0 AND ItemId = @p1", branch, item));
+            Assert.Equal(tag + "DA", Sql("SELECT DivisionAlias FROM PItem WHERE ItemId = @p0 AND DivisionId = @p1 AND Division = @p2", item, division, tag + " Division"));
+            Assert.Equal(tag + " Division", Sql("SELECT Division FROM PItemMaster WHERE ItemId = @p0 AND DivisionId = @p1", item, division));
+            Assert.DoesNotContain(tag + " Soap-SKU", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", Admin, area);
+        }
     }
 
     [Fact]

@@ -1,0 +1,39 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 280, second half: Manual Sales Master (Transactions 4530) and the rest of its screens.
+public class Part280bTests
+{
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    // Two entries keyed in by hand for a distributor, one inside the dates and one a day after them: the list shows the
+    // first with its names, and its Excel export (ExportForm.aspx, opened as the page's popup) holds it.
+    [Fact]
+    public async Task ManualSalesMasterListsTheEntriesBetweenTheDates()
+    {
+        string dist = NewId(), cust = NewId(), item = NewId(), tag = dist[^6..];
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1);" +
+            "INSERT INTO PCustomer (CustomerId, Party) VALUES (@p2, @p3);" +
+            "INSERT INTO PItem (ItemId, Item) VALUES (@p4, @p5);" +
+            "INSERT INTO ManualSalesEntry (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES " +
+            "(@p0, @p6, '2003-02-14', @p2, @p4, 37), (@p0, @p7, '2003-02-16', @p2, @p4, 41)",
+            dist, "280b Dist " + tag, cust, "280b Cust " + tag, item, "280b Item " + tag, "V" + tag, "W" + tag);
+
+        using var browser = await Browser.AdminOnScreen("45.000", "4530.000", "ManualSalesMaster.aspx");
+        var list = await browser.Post("btnGo", ("txtFromDate", "10-Feb-2003"), ("txtToDate", "15-Feb-2003"));
+        Assert.Matches("<td>280b Dist " + tag + "</td><td>V" + tag + "</td><td>14 Feb 2003</td><td>280b Cust " + tag + "</td><td>280b Item " + tag + "</td><td>37</td>", list);
+        Assert.DoesNotContain("W" + tag, list);
+
+        var url = browser.Url;
+        var popup = Regex.Match(await browser.Post("Export", ("txtFromDate", "10-Feb-2003"), ("txtToDate", "15-Feb-2003")), "mywin.location.href=\"([^\"]+)\"").Groups[1].Value;
+        Assert.StartsWith("ExportForm.aspx?filename=ManualSalesMaster.xls", popup);
+        await browser.Open(popup);
+        var file = Browser.FileText(await browser.PostForFile("Export"));
+        Assert.Matches("280b Cust " + tag + "[\\s\\S]*37", file);
+        Assert.DoesNotContain("W" + tag, file);
+    }
+}

@@ -36,4 +36,26 @@ public class Part280bTests
         Assert.Matches("280b Cust " + tag + "[\\s\\S]*37", file);
         Assert.DoesNotContain("W" + tag, file);
     }
+
+    // A distributor's two linked items, one bought between the dates and one only after them: choosing the distributor
+    // lists the first, with its boxes to key in each figure, and not the second.
+    [Fact]
+    public async Task ManualSalesStockListsTheDistributorsItemsBoughtInTheDates()
+    {
+        string dist = NewId(), item = NewId(), later = NewId(), tag = dist[^6..];
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 3, 1);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, UserId) VALUES (@p0, @p1, @p0);" +
+            "INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, OpeningStock) VALUES (@p0, @p2, @p3, @p4, 5), (@p0, @p5, @p6, @p7, 5);" +
+            "INSERT INTO DISTRIBUTORSITEMMASTER (DistributorId, Code) VALUES (@p0, @p2), (@p0, @p5);" +
+            "INSERT INTO Purchases (DistributorId, VoucherDate, ItemId, PurchaseQuantity) VALUES " +
+            "(@p0, '2004-06-03', @p4, 12), (@p0, '2004-06-20', @p4, 30), (@p0, '2004-07-02', @p7, 500)",
+            dist, "280b Stockist " + tag, "C" + tag, "280b Linked " + tag, item, "D" + tag, "280b Later " + tag, later);
+
+        using var browser = await Browser.AdminOnScreen("45.000", "4532.000", "ManualSalesStock.aspx");
+        Assert.Contains(">280b Stockist " + tag + "</option>", browser.Html);
+        var grid = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlSalesStock"), ("ddlSalesStock", dist),
+            ("txtFromDate", "01-Jun-2004"), ("txtToDate", "30-Jun-2004"));
+        Assert.Matches("<td>280b Linked " + tag + "</td><td><input type=\"text\" value=\"txtOS1\"", grid);
+        Assert.DoesNotContain("280b Later " + tag, grid);
+    }
 }

@@ -86,6 +86,7 @@ public partial class ManualSalesStock : System.Web.UI.Page
             relationValues.Add(txtFromDate.Text);
             relationValues.Add(txtToDate.Text);
         }
+        rdr.Close();
 
         Query = "select Id,Type,[Key],Target,Visible,Description,Size from ManualStockAndSalesDesign where id > 1";
 
@@ -107,6 +108,7 @@ public partial class ManualSalesStock : System.Web.UI.Page
             }
             strSizes[count] = rdr["Size"].ToString();
         }
+        rdr.Close();
         colNames = colNames.Substring(0, colNames.Length - 1);
 
 
@@ -131,6 +133,7 @@ public partial class ManualSalesStock : System.Web.UI.Page
             strOpeningStock[count2] = rdr["OpeningStock"].ToString();
             count2++;
         }
+        rdr.Close();
 
         //Opening Stock Query End
 
@@ -179,7 +182,7 @@ public partial class ManualSalesStock : System.Web.UI.Page
         }
         else
         {
-            for (int i = 0; i <= cnt1+1; i++)
+            for (int i = 0; i <= cnt1; i++)
             {                
                 createColumn(i + 2,ic,e);                
                 ic++;

@@ -6,5 +6,6 @@ CREATE TABLE PUSER (
     AreaId varchar(15) NULL,
     Type int NULL,
     BranchId varchar(15) NULL,
-    Branch varchar(100) NULL
+    Branch varchar(100) NULL,
+    parentIdList varchar(500) NULL -- the user's id and its parents' up the tree, comma separated (the parent at 17, 15 long: 278's AssetApprovalSystem)
 )

@@ -1,12 +1,15 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
 // Part 265: Purchase Order Approval (Transactions 4430: the purchase-order portal's orders, stubs/poportal, with the
 // approve link on those awaiting this user), Add User Item Classification (Masters 4431: a classification value
 // allotted to a user), Add Branch (Masters 4432: a branch added to SubGroupMaster). Its TsmSurveyEdit is tested
-// with 170's TSM Survey Entry (Part170SurveyTests).
+// with 170's TSM Survey Entry (Part170SurveyTests); its AddSchemeAdditionalRebate (the contribution items popup of 268's
+// Scheme Details) through that screen.
 public class Part265Tests
 {
     const string Admin = "000000000000001";
@@ -84,5 +87,54 @@ public class Part265Tests
         Assert.Contains("window.close()", page);
         Assert.Equal("BRANCH|" + name + " Alias|E265", Run("SELECT GroupId + '|' + Alias + '|' + ERPCode FROM SubGroupMaster WHERE Name = @p0", name));
         Run("DELETE FROM SubGroupMaster WHERE Name = @p0", name);
+    }
+
+    // 268's Scheme Details (Transactions 4450) opens AddSchemeAdditionalRebate.aspx from its Contribution Item button once
+    // Additional Rebate is ticked and the scheme's items are chosen; the items ticked there are saved with the scheme as its
+    // CONTRIBUTIONITEM. The brand tree is narrowed to the test's own items by choosing a group scheme of them as the parent
+    // (the whole tree fails on other tests' items without a brand).
+    [Fact]
+    public async Task ContributionItemTickedInThePopupIsSavedWithTheScheme()
+    {
+        string area = NewId(), distributor = NewId(), brand = NewId(), item1 = NewId(), item2 = NewId(), tag = area.Substring(8);
+        int parent = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p3, @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@p1, @p4, @p0);" +
+            "INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p5, @p7, @p2, @p8), (@p6, @p9, @p2, @p8);" +
+            "INSERT INTO SchemeMaster (Id, Name, GroupScheme, GroupApplicable) VALUES (@p10, @p11, 1, 0);" +
+            "INSERT INTO SchemeDetails (SchemeId, ControlId, ControlValue) VALUES (@p10, 'ITEM', @p12)",
+            area, distributor, brand, "P265 Area " + tag, "P265 Distributor " + tag, item1, item2, "P265 Item A " + tag, "P265 Brand " + tag,
+            "P265 Item B " + tag, parent, "P265 Parent " + tag, "'" + item1 + "','" + item2 + "'");
+        try
+        {
+            using var browser = await Browser.AdminOnMenu();
+            await browser.Post("MenuBtn-45.000");
+            Assert.Contains("go('SchemeDetails.aspx?id=')", await browser.Post("Btn-4450.000"));
+            await browser.Open("SchemeDetails.aspx?id=");
+            var choices = new[] { ("ddlScheme", parent.ToString()), ("rblSchemeType", "2"), ("rblSchemeApplicable", "1"), ("rblSchemeBeneficiary", "1"), ("rblSchemeOnVoucherTPDate", "1") };
+            var page = await browser.Post("__EVENTARGUMENT", new[] { ("__EVENTTARGET", "ddlScheme") }.Concat(choices).ToArray());
+            string Box(string pattern) { var m = Regex.Match(page, pattern); Assert.True(m.Success, pattern); return m.Groups[1].Value; }
+            string Tick(string label) => Box("name=\"(tvBrand_cs_[\\d_]+)\" type=\"checkbox\"[^>]*><a[^>]*>" + label + "</a>");
+            // The scheme's items ticked (a browser posts ticked boxes as "on"), its area added, then Additional Rebate ticked.
+            choices = choices.Concat(new[] { (Tick("P265 Item A " + tag), "on"), (Tick("P265 Item B " + tag), "on") }).ToArray();
+            page = await browser.Post("btnAddArea", new[] { ("txtAreaName", "P265 Area " + tag), ("txtAreaID", area), ("lblFromDt", "01-Mar-2026"), ("lblToDt", "31-Mar-2026") }.Concat(choices).ToArray());
+            choices = choices.Append(("chkAdditionalRebate", "on")).ToArray();
+            page = await browser.Post("__EVENTARGUMENT", new[] { ("__EVENTTARGET", "chkAdditionalRebate") }.Concat(choices).ToArray());
+            page = await browser.Post("btnAddContributition", choices);
+            Assert.Contains("window.open('AddSchemeAdditionalRebate.aspx'", page);
+            var (schemeUrl, schemeHtml) = (browser.Url, page);
+            page = await browser.Open("AddSchemeAdditionalRebate.aspx");  // the popup lists the scheme's items; one is ticked
+            Assert.Contains("self.window.close()", await browser.Post("btnSubmit", (Tick("P265 Item B " + tag), "on")));
+            browser.Back(schemeUrl, page = schemeHtml);
+            page = await browser.Post("btnAdd", new[] { ("txtName", "P265 Scheme " + tag), (Box("name=\"(chkDistributor\\$\\d+)\"[^>]*value=\"" + distributor + "\""), distributor) }.Concat(choices).ToArray());
+            Assert.Contains("<span id=\"lblMode\">P265 Scheme " + tag + "</span>", page);
+            Assert.Equal("'" + item2 + "'", Run("SELECT ControlValue FROM SchemeDetails WHERE ControlId = 'CONTRIBUTIONITEM' AND SchemeId IN (SELECT Id FROM SchemeMaster WHERE Name = @p0 AND AdditionalRebate = 1)", "P265 Scheme " + tag));
+        }
+        finally
+        {
+            Run("DELETE FROM AreaParentList WHERE AreaId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p1; DELETE FROM PItem WHERE ItemId IN (@p2, @p3);" +
+                "DELETE FROM SchemeDetails WHERE SchemeId IN (SELECT Id FROM SchemeMaster WHERE Name IN (@p4, @p5)); DELETE FROM SchemeMaster WHERE Name IN (@p4, @p5)",
+                area, distributor, item1, item2, "P265 Parent " + tag, "P265 Scheme " + tag);
+        }
     }
 }

@@ -311,7 +311,7 @@ namespace pridaTia
                     cmd = new OdbcCommand(strInsSql, conn, dmlTran);
                     cmd.Parameters.Add(new OdbcParameter("SchemeId", OdbcType.VarChar)).Value = SchemeId;
                     cmd.Parameters.Add(new OdbcParameter("ControlId", OdbcType.VarChar)).Value = "CONTRIBUTIONITEM";
-                    cmd.Parameters.Add(new OdbcParameter("ControlValue", OdbcType.VarChar)).Value = ContributionItem.Replace("'","''");
+                    cmd.Parameters.Add(new OdbcParameter("ControlValue", OdbcType.VarChar)).Value = ContributionItem;
                     cmd.CommandTimeout = 0;
                     cmd.ExecuteNonQuery();
                     SDId = SDId + 1; 

@@ -389,9 +389,26 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Merge(object Across = null)
         {
-            if (Across is bool a && a) for (int r = R1; r <= R2; r++) S.Ws.Cells[r, C1, r, C2].Merge = true;
-            else X.Merge = true;
+            if (Across is bool a && a) for (int r = R1; r <= R2; r++) MergeArea(r, C1, r, C2);
+            else MergeArea(R1, C1, R2, C2);
             S.Wb.Saved = false;
+        }
+
+        // As Excel merges: a merged area that the range touches is taken into the new one (EPPlus refuses an overlap).
+        void MergeArea(int r1, int c1, int r2, int c2)
+        {
+            for (bool grown = true; grown;)
+            {
+                grown = false;
+                foreach (var area in S.Ws.MergedCells.Where(m => m != null).Select(m => new ExcelAddress(m)).ToList())
+                    if (area.Start.Row <= r2 && area.End.Row >= r1 && area.Start.Column <= c2 && area.End.Column >= c1)
+                    {
+                        S.Ws.Cells[area.Address].Merge = false;
+                        (r1, c1, r2, c2) = (Math.Min(r1, area.Start.Row), Math.Min(c1, area.Start.Column), Math.Max(r2, area.End.Row), Math.Max(c2, area.End.Column));
+                        grown = true;
+                    }
+            }
+            S.Ws.Cells[r1, c1, r2, c2].Merge = true;
         }
 
         public object AutoFit() { X.AutoFitColumns(); return true; }

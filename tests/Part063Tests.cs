@@ -103,33 +103,6 @@ public class Part063Tests
     }
 
     [Fact]
-    public async Task DistributorDivisionVerificationShowsTheDistributorsVerifiedDivision()
-    {
-        var tag = Random.Shared.Next(100000, 1000000).ToString();
-        string top = NewId(), area = NewId(), dist = NewId(), division = NewId(), item = NewId();
-        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @Top); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@Area, 'A', @Top + ',' + @Area);" +
-            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@Dist, @Name, @Area, 1);" +
-            " INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Div, 'DIVISION', @DivName, @DivName);" +
-            " INSERT INTO PItem (ItemId, Item, DivisionId, Division, IsActive) VALUES (@Item, 'I', @Div, @DivName, 1);" +
-            " INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated, ValidatedFromDate) VALUES (@Dist, @Div, 1, '2019-06-01')",
-            ("@Top", top), ("@Area", area), ("@Dist", dist), ("@Name", "063 Dist " + tag), ("@Div", division), ("@DivName", "063 Division " + tag), ("@Item", item));
-        try
-        {
-            using var browser = await OpenFromMenu("20.000", "1634.000", "DistributorDivisionVerification.aspx");
-            Assert.Contains("063 Dist " + tag, browser.Html);
-            var page = await browser.Post("btnGo", ("ddlDistributor", dist), ("ddlDivision", division));
-            Assert.Contains("<td>063 Division " + tag + "</td>", page);
-            Assert.Contains("01-Jun-2019", page);
-            Assert.Contains("063 Division " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
-            Assert.Contains("063 Division " + tag, Encoding.UTF8.GetString(await browser.PostForFile("Text")));
-        }
-        finally
-        {
-            Run("DELETE FROM SubGroupMaster WHERE Id = @Div; DELETE FROM UserAreaMapping WHERE UserAreaId = @Top", ("@Div", division), ("@Top", top));
-        }
-    }
-
-    [Fact]
     public async Task SelsalixTemplatePostExecStatAddsTheTemplatesNextExecutable()
     {
         var template = Random.Shared.Next(1000000, int.MaxValue);

@@ -1,10 +1,12 @@
-<%@ Page Language="C#" AutoEventWireup="false" Inherits="DistributorDivisionVerification" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="pridaTia.DistributorDivisionVerification" %>
 <%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
+<%@ Register Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" TagPrefix="uc" TagName="RedirectToLogin" %>
 <!DOCTYPE html>
 <html>
 <head><title>Distributor Division Verification</title></head>
 <body>
-    <form id="form1" runat="server">
+    <form id="Form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:Label ID="lblDistributor" runat="server" /> <asp:DropDownList ID="ddlDistributor" runat="server" />
         <asp:Label ID="lblDivision" runat="server" /> <asp:DropDownList ID="ddlDivision" runat="server" />
         <asp:TextBox ID="txtAreaID" runat="server" style="display:none" />

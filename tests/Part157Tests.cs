@@ -119,6 +119,7 @@ public class Part157Tests
     [Fact]
     public async Task Asset360InformationFindsTheAssetAndOpensItsAsset360()
     {
+        AreaLevels.Restore();  // the page's state and city lists are the levels the Asset*Sequence settings name
         string asset = Tag(), number = WriteAsset(asset, "157VC-" + asset);
         WriteAsset(Tag(), "157VX-" + asset);
         using var browser = await Screen("35.000", "3700.000", "Asset360Information.aspx");

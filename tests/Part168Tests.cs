@@ -113,6 +113,7 @@ public class Part168Tests
 
     static async Task<(Browser, string)> ExceptionReport()
     {
+        AreaLevels.Restore();  // the page's city list is the level at CitySequence (4)
         string salesman = NewId(), customer = NewId(), tag = "168 " + salesman.Substring(9);
         int order = Random.Shared.Next(100000000, int.MaxValue - 10);
         var today = DateTime.Today;

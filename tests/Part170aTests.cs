@@ -163,6 +163,7 @@ public class Part170aTests
     // them and puts the settings back after.
     static async Task WithAssetLevels(Func<Task> test)
     {
+        AreaLevels.Restore();  // the region level at AssetRegionSequence (2)
         Sql("INSERT INTO AreaLevelSequence (LevelId, LevelName, SeqNo) VALUES ('0000009170', 'STATE', 9170), ('0000009171', 'CITY', 9171);" +
             "INSERT INTO Settings (Id, Name) VALUES ('AssetRegionSequence', '2'), ('AssetCitySequence', '9171'); UPDATE Settings SET Name = '9170' WHERE Id = 'AssetStateSequence';" +
             "IF NOT EXISTS (SELECT 1 FROM SubGroupMaster WHERE GroupId = 'AssetType' AND Name = 'WallBay') INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES ('000000000917001', 'AssetType', 'WallBay')");

@@ -118,6 +118,7 @@ public class Part258Tests
         foreach (var (date, qty) in new[] { ("2030-03-20", 20), ("2029-04-01", 130), ("2030-04-01", 700) })
             Run("INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, @p1, @p2, @p3)", dealer, date, item, qty);
 
+        AreaLevels.Restore();  // the report's region is the level at PortalRegionSequence (2)
         using var browser = await Browser.AdminOnScreen("35.000", "4293.000", "JALTELIOPurchaseSalesReport.aspx");
         Assert.Contains($"<option value=\"{dealer}\">Dealer258 {tag}</option>", browser.Html);
         Assert.Contains("Please select Month", await browser.Post("btnGenerate", ("ddlDealer", dealer)));

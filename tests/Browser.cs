@@ -10,7 +10,9 @@ using System.Threading.Tasks;
 public class Browser : IDisposable
 {
     public static readonly Uri Site = new Uri(Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080/");
-    readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true });
+    // A page may take minutes (007's Customer Link Excel reads back a template whose column is formatted to the sheet's
+    // last row through the Excel stand-in), longer than HttpClient's default 100 seconds.
+    readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true }) { Timeout = TimeSpan.FromMinutes(10) };
     public Uri Url { get; private set; } = Site;
     public string Html { get; private set; } = "";
 

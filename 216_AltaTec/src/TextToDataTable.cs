@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using System.Data.OleDb;
+using OleDbExcel; // the OLE DB providers' stand-in (stubs/OleDbExcel, its text driver): Mono's System.Data.OleDb is not implemented
 using System.IO;
 using System.Globalization;
 using System.Data.Odbc;

@@ -202,3 +202,7 @@ INSERT INTO Settings (Id, Name) VALUES ('IMPORTERROR', '1')
 INSERT INTO Settings (Id, Name) VALUES ('MinPollingLimitInMIN', '15')
 INSERT INTO Settings (Id, Name) VALUES ('MaxPollingLimitInMIN', '1440')
 INSERT INTO Settings (Id, Name) VALUES ('DefaultTileColor', '227,162,26')
+-- AltaTec's import (051's TorrarixUtilities, Import and create outlets, through CLImport.FileImport): the folder of the
+-- distributors' received files (TYPE_<DistributorId>_<yyyyMMdd>_<hash>.<ext>) and the one an imported file is moved to.
+INSERT INTO Settings (Id, Name) VALUES ('RECEIVEPATH', './Receive')
+INSERT INTO Settings (Id, Name) VALUES ('BACKUPTXTPATH', './BackupTxt')

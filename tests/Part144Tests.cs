@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 144: UOM Key (UOMKeyDetails.aspx, Masters 3410, in its add mode; opened on ?id= by its list, not in yet): a unit
+// Part 144: UOM Key (UOMKeyDetails.aspx, the Add of 291's UOMKeyMaster, Masters 3410; opened on ?id= by its rows): a unit
 // of measure conversion key and its formula added, changed and deleted; a key in use twice or a blank one is refused.
 public class Part144Tests
 {
@@ -13,7 +13,8 @@ public class Part144Tests
     {
         var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
-        Assert.Contains("go('UOMKeyDetails.aspx')", await browser.Post("Btn-3410.000"));
+        Assert.Contains("go('UOMKeyMaster.aspx')", await browser.Post("Btn-3410.000"));
+        Assert.Contains("window.open('UOMKeyDetails.aspx'", await browser.Open("UOMKeyMaster.aspx"));
         await browser.Open("UOMKeyDetails.aspx");
         return browser;
     }

@@ -32,6 +32,7 @@ namespace pridaTia
             btReset.Attributes.Add("onclick", "this.disabled=true;" + ClientScript.GetPostBackEventReference(btReset, "").ToString());
             if (Session["UserId"] != null)
             {
+                strLoginId = (string)Session["UserId"];
                 if (!IsPostBack)
                 {
                     HandleUserAccess();

@@ -1,4 +1,5 @@
-<%@ Page Language="C#" AutoEventWireup="false" Inherits="AddBranchDivItem" %>
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="pridaTia.AddBranchDivItem" %>
+<%@ Register TagPrefix="uc" TagName="RedirectToLogin" Src="SkeletonDynamicsSolution-HCMS-UseCaseTYu.ascx" %>
 <!DOCTYPE html>
 <html>
 <head>
@@ -6,6 +7,7 @@
 </head>
 <body>
     <form id="Form1" runat="server">
+        <uc:RedirectToLogin ID="ucId" runat="server" OnInit="ucId_Init" />
         <asp:Label ID="lblBranch" runat="server" />
         <asp:DropDownList ID="cmbBranch" runat="server" AutoPostBack="true" />
         <asp:Label ID="lblDivision" runat="server" />

@@ -10,7 +10,7 @@ using System.Web.UI.HtmlControls;
 using System.Data.Odbc;
 using System.IO;
 
-public partial class BrandLaunching : System.Web.UI.Page
+public partial class ShortageReport : System.Web.UI.Page
 {
     #region CommonDeclarations
     DataSet oDS = new DataSet();

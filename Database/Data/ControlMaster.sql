@@ -950,3 +950,8 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4514.000, 'DistributorType - ExportToText', 0, NULL, '10.4512.02', '', NULL, 'DistributorType - ExportToText', '', '')
 -- Part 282 (4540): MDM Customer Link (Linking): a master-data customer (?MDMID=) linked to the local customer of its name.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4540.000, 'MDM Customer Link', 0, 'MDMLink.aspx', '20.4540.00', '0,138,0', 20, 'MDM Customer Link', 'Link a master-data customer to the local customer of its name', '')
+-- Part 280, the rest (4610-4619): Shortage Report (Reports; 280's BrandLaunching.aspx.cs, class ShortageReport): a
+-- stockist's items ordered in a period against those dispatched, and what is pending; Sales Details (Reports): a
+-- salesman's sales day by day, by stockist and area, with the vouchers' remarks.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4610.000, 'Shortage Report', 0, 'ShortageReport.aspx', '35.4610.00', '227,162,26', 35, 'Shortage Report', 'A stockist''s items ordered in a period against those dispatched, and what is pending', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4611.000, 'Sales Details', 0, 'SalesDetails.aspx', '35.4611.00', '227,162,26', 35, 'Sales Details', 'A salesman''s sales day by day, by stockist and area, with the vouchers'' remarks', '')

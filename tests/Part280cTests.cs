@@ -1,0 +1,83 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 280, the rest: Shortage Report (Reports 4610, 280's BrandLaunching.aspx.cs as ShortageReport.aspx) and Sales
+// Details (Reports 4611).
+public class Part280cTests
+{
+    const string Admin = "000000000000001";
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    // A stockist's item ordered in March (40 cartons; a later order of 99 is out of the period) and 15 dispatched: the
+    // report shows it pending 25, with the kilograms from its unit weight, and its export holds the row.
+    [Fact]
+    public async Task ShortageReportShowsTheStockistsOrderedDispatchedAndPendingItems()
+    {
+        string area = NewId(), dist = NewId(), item = NewId(), tag = dist[^6..];
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0);" +
+            "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p3, @p4, @p0, 1);" +
+            "INSERT INTO PItem (ItemId, Item, UnitWeight) VALUES (@p5, @p6, 2.5);" +
+            "INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate) VALUES (@p7, @p3, '2005-03-10'), (@p8, @p3, '2005-04-02');" +
+            "INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty, Date) VALUES (@p7, @p5, 40, '2005-03-10'), (@p8, @p5, 99, '2005-04-02');" +
+            "INSERT INTO DispatchMaster (Id, DistributorId, Date) VALUES (@p9, @p3, '2005-03-20');" +
+            "INSERT INTO DispatchDetails (OrderId, ItemId, Qty) VALUES (@p9, @p5, 15)",
+            area, "280c Area " + tag, Admin, dist, "280c Stockist " + tag, item, "280c Item " + tag, NewId(), NewId(), NewId());
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4610.000", "ShortageReport.aspx");
+            Assert.Contains(">280c Stockist " + tag + "</option>", browser.Html);
+            var page = await browser.Post("btnGenerate", ("ddlDistributor", dist), ("lblFromDt", "01-Mar-2005"), ("lblToDt", "31-Mar-2005"));
+            Assert.Matches("<td>1</td><td align=left>280c Item " + tag + "</td><td>40(\\.0+)?</td><td>15(\\.0+)?</td><td>37\\.50*</td><td>25(\\.0+)?</td><td>62\\.50*</td>", page);
+            var file = Regex.Match(await browser.Post("btnExportExcel", ("ddlDistributor", dist), ("lblFromDt", "01-Mar-2005"), ("lblToDt", "31-Mar-2005")),
+                "window.open\\('([^']+)'").Groups[1].Value;
+            Assert.Equal("ShortageReport.xls", file);
+            Assert.Contains("280c Item " + tag, Browser.FileText(await browser.Download(file)));
+        }
+        finally
+        {
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", Admin, area);
+        }
+    }
+
+    // A salesman under the admin sold 7 and then 3 of an item to a customer of the chosen area on two days of the period:
+    // each day has its pair of columns, the voucher's remark closes the row, and a TOTAL row follows.
+    [Fact]
+    public async Task SalesDetailsShowsTheSalesmansSalesDayByDayWithTheRemark()
+    {
+        string area = NewId(), dist = NewId(), salesman = NewId(), cust = NewId(), item = NewId(), tag = dist[^6..];
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0);" +
+            "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0);" +
+            "INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p5, @p6, 2, 1);" +
+            "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p5, @p2);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId) VALUES (@p7, @p4, @p3, @p0);" +
+            "INSERT INTO PCustomer (CustomerId, Party, AreaId) VALUES (@p8, @p9, @p0);" +
+            "INSERT INTO PItem (ItemId, Item) VALUES (@p10, @p11);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, Value) VALUES " +
+            "(@p7, @p12, '2006-05-02', @p8, @p10, 7, 70), (@p7, @p12, '2006-05-03', @p8, @p10, 3, 30), (@p7, @p12, '2006-05-09', @p8, @p10, 500, 5000);" +
+            "INSERT INTO SalesAdditionalDetails (DistributorId, VoucherNumber, SalesRepId, Remark) VALUES (@p7, @p12, @p5, @p13)",
+            area, "280c Area " + tag, Admin, "E" + tag, "280c Stockist " + tag, salesman, "280c Salesman " + tag, dist,
+            cust, "280c Shop " + tag, item, "280c Soap " + tag, "SD" + tag, "280c remark " + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4611.000", "SalesDetails.aspx");
+            Assert.Contains(">280c Salesman " + tag + "</option>", browser.Html);
+            Assert.Contains(">280c Stockist " + tag + " (E" + tag + ")</option>", browser.Html);
+            var page = await browser.Post("btnGenerate", ("ddlSalesMan", salesman), ("cmbDistributor", dist),
+                ("lblFromDt", "01-May-2006"), ("lblToDt", "03-May-2006"), ("txtAreaID", area), ("txtAreaName", "280c Area " + tag));
+            Assert.Contains("<FONT face=\"Book Antiqua\" size=\"2\">02 May 2006</FONT></TD>", page);
+            Assert.Matches("<td align=left>280c Salesman " + tag + "</td><td align=left>280c Shop " + tag + "</td><td align=left>280c Stockist " + tag
+                + "</td><td align=left>280c Soap " + tag + "</td>(<td align=right>0(\\.0+)?</td>){2}<td align=right>7(\\.0+)?</td><td align=right>70(\\.0+)?</td>"
+                + "<td align=right>3(\\.0+)?</td><td align=right>30(\\.0+)?</td><td align=left>280c remark " + tag + "</td>", page);
+            Assert.Matches("<td align=left  bgcolor='#CCCCCC'><b>TOTAL</b></td>", page);
+            Assert.DoesNotContain(">500", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1; DELETE FROM OrganizationTree WHERE UserId = @p2", Admin, area, salesman);
+        }
+    }
+}

@@ -80,4 +80,41 @@ public class Part280cTests
             Sql("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1; DELETE FROM OrganizationTree WHERE UserId = @p2", Admin, area, salesman);
         }
     }
+
+    // A distributor of the admin's counted 10 of an item of a new division on 5 Jan and 25 on 20 Jan, and 40 of an item of
+    // another division: the stock as on 15 Jan, by division, filtered to the first division, is 10 in the report viewer
+    // that the page opens, and the other division is left out.
+    [Fact]
+    public async Task StockAnalysisShowsTheStockAsOnTheDateByDivision()
+    {
+        string dist = NewId(), item = NewId(), other = NewId(), division = NewId(), division2 = NewId(), tag = dist[^6..];
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1);" +
+            "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p2, @p3);" +
+            "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p2, 'DIVISION', @p6, @p6), (@p8, 'DIVISION', @p9, @p9);" +
+            "INSERT INTO BranchDivisionItem (BranchId, DivisionId, ItemId) VALUES (@p0, @p2, @p4), (@p0, @p8, @p7);" +
+            "INSERT INTO PItem (ItemId, Item, DivisionId, Division) VALUES (@p4, @p5, @p2, @p6), (@p7, @p5, @p8, @p9);" +
+            "INSERT INTO ClosingStock (DistributorId, ItemId, ClosingAsOnDate, ClosingStock) VALUES (@p0, @p4, '2007-01-05', 10), (@p0, @p4, '2007-01-20', 25), (@p0, @p7, '2007-01-05', 40)",
+            dist, "280c Dist " + tag, division, Admin, item, "280c Item " + tag, "280c Division " + tag, other, division2, "280c Other " + tag);
+
+        using var browser = await Browser.AdminOnScreen("35.000", "4612.000", "StockAnalysis.aspx");
+        Assert.Contains("<option value=\"DIVISION\">Division</option>", browser.Html);
+        await browser.Post("btnAddRows", ("lstGroup", "DIVISION"));
+        Assert.Contains(">280c Division " + tag + "</option>", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlCriteria"), ("ddlCriteria", "DIVISION")));
+        await browser.Post("btnAddCriteria", ("ddlCriteria", "DIVISION"), ("ddlValue", division));
+        var page = await browser.Post("btnGenrate", ("txtFromDate", "15-Jan-2007"), ("ddlCriteria", "DIVISION"));
+        var id = Regex.Match(page, @"Test\.aspx\?ID=([0-9A-Za-z]+)").Groups[1].Value;
+        Assert.NotEqual("", id);
+        page = await browser.Open("Test.aspx?ID=" + id);
+        Assert.Matches("<td[^>]*>280c Division " + tag + "</td><td[^>]*>10(\\.0+)?</td>", page);
+        Assert.DoesNotContain("280c Other " + tag, page);
+    }
+
+    // A date that is no date is refused with the page's message.
+    [Fact]
+    public async Task StockAnalysisRefusesADateThatIsNoDate()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "4612.000", "StockAnalysis.aspx");
+        await browser.Post("btnAddRows", ("lstGroup", "DIVISION"));
+        Assert.Contains("Invalid Date, Enter date in 'dd-MMM-yyyy' format", await browser.Post("btnGenrate", ("txtFromDate", "31-Feb-2007")));
+    }
 }

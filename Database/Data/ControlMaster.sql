@@ -952,6 +952,8 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4540.000, 'MDM Customer Link', 0, 'MDMLink.aspx', '20.4540.00', '0,138,0', 20, 'MDM Customer Link', 'Link a master-data customer to the local customer of its name', '')
 -- Part 280, the rest (4610-4619): Shortage Report (Reports; 280's BrandLaunching.aspx.cs, class ShortageReport): a
 -- stockist's items ordered in a period against those dispatched, and what is pending; Sales Details (Reports): a
--- salesman's sales day by day, by stockist and area, with the vouchers' remarks.
+-- salesman's sales day by day, by stockist and area, with the vouchers' remarks; Stock Analysis (Reports): the
+-- distributors' stock as on a date in the rows and columns chosen.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4610.000, 'Shortage Report', 0, 'ShortageReport.aspx', '35.4610.00', '227,162,26', 35, 'Shortage Report', 'A stockist''s items ordered in a period against those dispatched, and what is pending', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4611.000, 'Sales Details', 0, 'SalesDetails.aspx', '35.4611.00', '227,162,26', 35, 'Sales Details', 'A salesman''s sales day by day, by stockist and area, with the vouchers'' remarks', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4612.000, 'Stock Analysis', 0, 'StockAnalysis.aspx', '35.4612.00', '227,162,26', 35, 'Stock Analysis', 'The distributors'' stock as on a date, in the rows and columns chosen', '')

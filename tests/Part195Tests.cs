@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -7,6 +9,10 @@ using Xunit;
 // Part 195: Resend NOC Link (pridaTia.ResendNOCLink, page resendnoclink.aspx, Transactions 4081): the NOC distributors'
 // template it hands out, filled in with a distributor, checked (Validate) and imported into the distributors' tracker
 // (Tracker_10); the distributor is then offered for the link and previewed. A download without the template ticked is refused.
+// Send Link (to the distributor) moves the distributor's NOC of this NOC quarter into history (prMoveNOCHistoryData) and
+// has 204's NonObjectionCertificate open a fresh one (prGetNOCDistributorsList) and post the pending NOC mail
+// (web/NOCMailFormat/PendingNOC.txt) to the mail API (stubs/assetservice's api/SendMail), which hands it to the mail
+// server stand-in (stubs/smtp, each mail kept in SMTP_DATA).
 public class Part195Tests
 {
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);
@@ -39,6 +45,30 @@ public class Part195Tests
         await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "resendNOC"));  // the Resend NOC Link tab
         page = await browser.PostSelected("btnPreview", "lstChannelPartner", ecc);
         Assert.Matches($"<td>{ecc}</td><td>(&nbsp;)?</td><td>195 Distributor {ecc}</td><td>North</td><td>BU195</td>", page);
+    }
+
+    [Fact]
+    public async Task SendLinkMovesTheDistributorsNocToHistoryAndMailsHimTheLink()
+    {
+        string ecc = "195" + Random.Shared.Next(1000000, int.MaxValue), name = "195 Distributor " + ecc, mail = "noc" + ecc + "@example.com";
+        int q = (DateTime.Now.Month - 1) / 3;  // the NOC quarter: the quarter before this one
+        string qtr = q == 0 ? "Dec-" + (DateTime.Now.Year - 1) : new[] { "", "Mar-", "Jun-", "Sep-" }[q] + DateTime.Now.Year;
+        Run("INSERT INTO Tracker_10 (ID, [ECC code], [Name of the RDS], Region, [Business unit], [Registered email id of CP], [Claim Type], [Claim Coordinator], [CC ID], [Claim Coordinator email ID], LASTEDITDATE, IsDelete) " +
+            "VALUES (1, @p0, @p1, 'North', 'BU195', @p2, 'SRA', '195 Coordinator', '195', 'cc195@example.com', GETDATE(), 0)", ecc, name, mail);
+        Run("INSERT INTO NonObjectionCertificateMaster (ERPCode, Distributor, Business, NOC_Qtr, NOC_SendDatetime, IsDistributorReplyNOC, Amount) VALUES (@p0, @p1, 'BU195', @p2, DATEADD(day, -20, GETDATE()), 1, 500)", ecc, name, qtr);
+
+        using var browser = await OnScreen();
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "resendNOC"));
+        Assert.Contains("Link sent successfully.", await browser.PostSelected("btnSendLink", "lstChannelPartner", ecc));
+
+        Assert.Equal("500|1", Run("SELECT CAST(Amount AS varchar) + '|' + CAST(IsDistributorReplyNOC AS varchar) FROM NonObjectionCertificateMaster_History WHERE ERPCode = @p0", ecc));
+        Assert.Equal("BU195|0|" + DateTime.Today.ToString("ddMMMyyyy", System.Globalization.CultureInfo.InvariantCulture), Run("SELECT Business + '|' + CAST(IsDistributorReplyNOC AS varchar) + '|' + FORMAT(NOC_SendDatetime, 'ddMMMyyyy') FROM NonObjectionCertificateMaster WHERE ERPCode = @p0", ecc));
+        var sent = Directory.GetFiles(Environment.GetEnvironmentVariable("SMTP_DATA"), "*.eml").Select(File.ReadAllText).Single(m => m.Contains("X-Receiver: " + mail));
+        Assert.Contains("X-Receiver: cc195@example.com", sent);
+        Assert.Contains("NOC Intimation_" + ecc + "_" + name + "_", sent.Replace("\r\n ", " "));
+        Assert.Matches("for the quarter " + qtr + " by " + DateTime.Today.AddDays(15).ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ": <a href='[^']*NonObjectionCertificateOfDistributor.aspx\\?Key=[^']+'>Click here</a>", sent);
+        // The link opens 077's NOC screen on the distributor's fresh NOC.
+        Assert.Contains(name, await browser.Open("NonObjectionCertificateOfDistributor.aspx?Key=" + Regex.Match(sent, "\\?Key=([^']+)'").Groups[1].Value));
     }
 
     [Fact]

@@ -202,3 +202,8 @@ INSERT INTO Settings (Id, Name) VALUES ('IMPORTERROR', '1')
 INSERT INTO Settings (Id, Name) VALUES ('MinPollingLimitInMIN', '15')
 INSERT INTO Settings (Id, Name) VALUES ('MaxPollingLimitInMIN', '1440')
 INSERT INTO Settings (Id, Name) VALUES ('DefaultTileColor', '227,162,26')
+-- 204's NOC mails (prGetNOCDistributorsList): the folder of their bodies (PendingNOC.txt …, web/NOCMailFormat),
+-- relative to site/, where the server runs, with its separator at the end; and how long a NOC link holds (077's NOC
+-- screen refuses an older link; the pending NOC mail gives the last day).
+INSERT INTO Settings (Id, Name) VALUES ('NOCMailBodyFormatPath', 'NOCMailFormat/')
+INSERT INTO Settings (Id, Name) VALUES ('NOCExpireLinkAge', 'Days,15')

@@ -15,6 +15,11 @@
 //                                    Type, Allocated To, Allocated Date (the other filters are not held here)
 //   GET GenerateQRCode?Id=           the asset's QR code (its Id) as a PNG, in base64 text
 // 404 for an asset it does not hold.
+// It also stands in for the mail API at the SelsalixWebAPIURL setting that 204's NonObjectionCertificate posts its NOC
+// mails to:
+//   POST api/SendMail  [ { "MailFrom", "MailTo", "MailCC", "MailSubject", "MailBody", "MailBodyFormat", … }, … ]: each mail
+//                      is handed to the mail server stand-in (stubs/smtp, at SMTP_PORT), and answered
+//                      {"Message":"Pending xml write successfully"}, as the class checks it; 500 when a mail is refused.
 // Usage: dotnet assetservice.dll [port]   (ASSETSERVICE_PORT, 11095; ASSETSERVICE_DATA, ./assetservice-data)
 using System.Globalization;
 using System.Net;
@@ -36,6 +41,7 @@ Reply Answer(HttpListenerContext context)
     {
         var route = context.Request.Url.AbsolutePath.Trim('/').Split('/').Last().ToLowerInvariant();
         var query = context.Request.QueryString;
+        if (route == "sendmail" && context.Request.HttpMethod == "POST") return SendMail(context.Request);
         if (route == "getallassetinformation") return new Reply(200, All(query));
         if (route == "generateqrcode")
             return Asset(query["Id"]) == null ? new Reply(404, "") : new Reply(200, Convert.ToBase64String(new QRCoder.PngByteQRCode(new QRCoder.QRCodeGenerator().CreateQrCode(query["Id"], QRCoder.QRCodeGenerator.ECCLevel.M)).GetGraphic(4)));
@@ -124,4 +130,21 @@ string Sales(JsonObject asset)
             ["y"] = m.Sum(s => s.Amount)
         });
     return rows.ToJsonString(json);
+}
+
+// Each mail of the posted list goes on to the mail server stand-in, as the mail API queues it for its mail server.
+Reply SendMail(HttpListenerRequest request)
+{
+    var mails = JsonNode.Parse(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd()).AsArray();
+    using var smtp = new System.Net.Mail.SmtpClient("127.0.0.1", int.Parse(Environment.GetEnvironmentVariable("SMTP_PORT") ?? "15095"));
+    foreach (var mail in mails)
+    {
+        string Field(string name) => ((string)mail[name] ?? "").Replace(';', ',').Trim(',', ' ');
+        using var message = new System.Net.Mail.MailMessage { From = new System.Net.Mail.MailAddress(Field("MailFrom")), Subject = (string)mail["MailSubject"] ?? "",
+            Body = (string)mail["MailBody"] ?? "", IsBodyHtml = Field("MailBodyFormat").ToUpperInvariant() == "HTML", BodyTransferEncoding = System.Net.Mime.TransferEncoding.SevenBit };
+        message.To.Add(Field("MailTo"));
+        if (Field("MailCC") != "") message.CC.Add(Field("MailCC"));
+        smtp.Send(message);
+    }
+    return new Reply(200, "{\"Message\":\"Pending xml write successfully\"}");
 }

@@ -206,3 +206,8 @@ INSERT INTO Settings (Id, Name) VALUES ('DefaultTileColor', '227,162,26')
 -- distributors' received files (TYPE_<DistributorId>_<yyyyMMdd>_<hash>.<ext>) and the one an imported file is moved to.
 INSERT INTO Settings (Id, Name) VALUES ('RECEIVEPATH', './Receive')
 INSERT INTO Settings (Id, Name) VALUES ('BACKUPTXTPATH', './BackupTxt')
+-- 204's NOC mails (prGetNOCDistributorsList): the folder of their bodies (PendingNOC.txt …, web/NOCMailFormat),
+-- relative to site/, where the server runs, with its separator at the end; and how long a NOC link holds (077's NOC
+-- screen refuses an older link; the pending NOC mail gives the last day).
+INSERT INTO Settings (Id, Name) VALUES ('NOCMailBodyFormatPath', 'NOCMailFormat/')
+INSERT INTO Settings (Id, Name) VALUES ('NOCExpireLinkAge', 'Days,15')

@@ -11,5 +11,13 @@ CREATE TABLE AssetAllocationHistory (
     ModifiedDate datetime NULL,
     ModifiedById varchar(15) NULL,
     DeAllocatedDate datetime NULL,
-    Remarks varchar(500) NULL
+    Remarks varchar(500) NULL,
+    -- 197's AssetContractAllocationFlow names these when it takes an asset back
+    AllocatedDate datetime NULL,
+    InsertedDate datetime NULL,
+    InsertedById varchar(15) NULL,
+    ContractId int NULL,
+    AssetApprovalId int NULL,
+    InstalledDate datetime NULL,
+    IsContractExpiry bit NULL
 )

@@ -88,6 +88,16 @@ public class Part249Tests
             Assert.Equal(brand, Run("SELECT SubGroupId FROM ItemDetails WHERE ItemId = @I AND GroupId = 'BRAND'", ("@I", id)));
             Assert.Equal(12.0, Convert.ToDouble(Run("SELECT BPC FROM ITEMBPC WHERE ItemId = @I AND LevelId = 1", ("@I", id))));
             Assert.Equal("249 Item " + tag, Run("SELECT Item FROM PItemMaster WHERE ItemId = @I AND BrandId = @B", ("@I", id), ("@B", brand)));
+            // posted: PItem takes PItemMaster's columns in their order
+            Assert.Equal("I" + tag + "|750|12|" + groups[0].Id, Run("SELECT ItemAlias + '|' + CAST(CAST(Volume AS int) AS varchar) + '|' + CAST(BPC AS varchar) + '|' + FlavourId FROM PItem WHERE ItemId = @I AND BrandId = @B", ("@I", id), ("@B", brand)));
+            // Item Master's grid opens the item (ItemDetails.aspx?Id=); Update saves the new name and volume in each table
+            page = await browser.Open("ItemDetails.aspx?Id=" + id);
+            Assert.Contains("value=\"249 Item " + tag + "\"", page);
+            page = await browser.Post("btnUpdate", form.Append(("ddlCompany", owner)).Append(("txtName", "249 Edited " + tag)).Append(("txtVolume", "500")).ToArray());
+            Assert.Contains("self.window.close()", page);
+            Assert.Equal("249 Edited " + tag, Run("SELECT Name FROM ItemMaster WHERE Id = @I", ("@I", id)));
+            Assert.Equal("249 Edited " + tag + "|500", Run("SELECT Item + '|' + CAST(CAST(Volume AS int) AS varchar) FROM PItemMaster WHERE ItemId = @I", ("@I", id)));
+            Assert.Equal("249 Edited " + tag + "|500", Run("SELECT Item + '|' + CAST(CAST(Volume AS int) AS varchar) FROM PItem WHERE ItemId = @I", ("@I", id)));
         }
         finally
         {

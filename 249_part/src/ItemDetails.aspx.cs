@@ -268,6 +268,7 @@ public partial class ItemDetails : System.Web.UI.Page
                         dtMasterInfo.Rows.Add(new object[] { "ITEMMASTER", "CompanyId", "", "ddlCompany", ddlCompany.SelectedValue.ToString(), "" });
 
                     }
+                    dr.Close();
 
                     //FillBPCEntries
                     strQry = "select * from ITEMBPC where Itemid='" + SqlSafe(Request.QueryString["id"]) + "' order by LevelId";

@@ -14,7 +14,8 @@ CREATE TABLE ItemMaster (
     SchemeBPC float NULL,
     ReportingQuantity varchar(50) NULL,
     ErpCode varchar(50) NULL,
-    RateApplicability varchar(10) NULL,
+    -- rate a gram (1) or a unit (0): 249's ItemDetails reads it as a bit when it opens an item
+    RateApplicability bit NULL,
     IsActive bit NULL,
     IsDashboard bit NULL,
     StockNorm varchar(20) NULL,

@@ -1,5 +1,7 @@
 -- The company's items with the ids of their groups (brand, flavour, size, type, class, group) and division: 136's Item
 -- Master lists them (ItemDetails writes them). 133's Company Purchases Item Link reads a linked code's master item here.
+-- 249's ItemDetails copies a new item into PItem by a positional INSERT … SELECT of these columns in this order: PItem's
+-- first columns are these, in the same order (a column added here goes into PItem at the same place).
 CREATE TABLE PItemMaster (
     ItemId varchar(15) NOT NULL PRIMARY KEY,
     Item varchar(200) NULL,
@@ -24,5 +26,7 @@ CREATE TABLE PItemMaster (
     Flavour varchar(100) NULL,
     -- the division's name and alias, which 273's AddBranchDivItem copies in when it links the item to a division
     Division varchar(100) NULL,
-    DivisionAlias varchar(100) NULL
+    DivisionAlias varchar(100) NULL,
+    -- ItemMaster's ReportingUOMID, that 226's DistributorDetails (with PItem's columns) and 249's ItemDetails copy in
+    ReportingUOMId varchar(15) NULL
 )

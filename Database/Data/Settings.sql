@@ -125,10 +125,8 @@ INSERT INTO Settings (Id, Name) VALUES ('ExcludeClassificationForUpdate', ''''''
 INSERT INTO Settings (Id, Name) VALUES ('TopMarginOf_QRCode', '10')
 INSERT INTO Settings (Id, Name) VALUES ('LeftMarginOf_QRCode', '10')
 INSERT INTO Settings (Id, Name) VALUES ('ColumnGap_QRCode', '20')
--- 288's QR Code Information: its grid's page size, and the area level whose SeqNo names the cities (AssetStateSequence
--- above names the states).
+-- 288's QR Code Information: its grid's page size.
 INSERT INTO Settings (Id, Name) VALUES ('QRCodePageSize', '20')
-INSERT INTO Settings (Id, Name) VALUES ('AssetCitySequence', '4')
 INSERT INTO Settings (Id, Name) VALUES ('RowGap_QRCode', '20')
 -- 168's DisplayDistributorFileNew: the inspection tool's folder, whose Log\InspectionLog.txt it shows a distributor's
 -- latest inspection from (the code appends '\' when the path lacks it).

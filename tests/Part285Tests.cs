@@ -1,0 +1,168 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 285, opened from the menu: Customers On Map (Reports 4620), Pocketwise TSEwise Growth (Reports 4621:
+// prPocketwiseTSEwiseGrowth, written from it), Tile Master (Administration 4622, the code of AreaUserRelevanceMaster.2),
+// Dealer wise Sales value (Reports 4623: prJALTELIODealerSales, written from it), Octroi Zone (Masters 4624), Area User
+// Relevance (Masters 4627, whose rows open 099's AreaUserRelevanceDetails) and Product Tree (Masters 4628).
+public class Part285Tests
+{
+    const string Admin = "000000000000001";
+
+    static object Run(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static string Tag() => "285" + Random.Shared.Next(1000000, 9999999);
+
+    [Fact]
+    public async Task CustomersOnMapOpensFromTheMenu()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "4620.000", "CustomersOnMap.aspx");
+        Assert.Contains("<form", browser.Html);
+        Assert.Contains("<title>Customers On Map</title>", browser.Html);
+    }
+
+    [Fact]
+    public async Task PocketwiseGrowthComparesTheSalesmansPocketsWithTheYearBefore()
+    {
+        string tag = Tag(), salesman = NewId(), area = NewId(), customer = NewId(), item = NewId(), division = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1);" +
+            " INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2);" +
+            " INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p3, @p4, @p3);" +
+            " INSERT INTO PCustomer (CustomerId, Party, AreaId) VALUES (@p5, @p6, @p3);" +
+            " INSERT INTO PItem (ItemId, Item, DivisionId) VALUES (@p7, @p6, @p8);" +
+            " INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p5, @p8, @p0);" +
+            " INSERT INTO Sales (DistributorId, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES" +
+            " (@p9, '2033-05-10', @p5, @p7, 10), (@p9, '2034-02-10', @p5, @p7, 5), (@p9, '2034-04-10', @p5, @p7, 12)",
+            salesman, tag + " TSE", Admin, area, tag + " Pocket", customer, tag + " Outlet", item, division, NewId());
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4621.000", "PocketwiseTSEwiseGrowth.aspx");
+            Assert.Contains($"<option value=\"{salesman}\">{tag} TSE</option>", browser.Html);
+            var page = await browser.Post("btnGenerate", ("ddlSalesman", salesman), ("ddlYear", "2034"), ("ddlMonth", "5"), ("txtAreaID", ""));
+            // The year before: 10 + 5; to May: 10 then, 12 now, 20 % up.
+            Assert.Matches($@"<td>{tag} Pocket</td>\s*<td>{tag} TSE</td>\s*<td>15\.00</td>\s*<td>10\.00</td>\s*<td>12\.00</td>\s*<td>20\.00</td>", page);
+            Assert.Contains(tag + " Pocket", Browser.FileText(await browser.PostForPopupFile("btnExportExcel", ("ddlSalesman", salesman), ("ddlYear", "2034"), ("ddlMonth", "5"))));
+        }
+        finally
+        {
+            Run("DELETE FROM Sales WHERE CustomerId = @p0; DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p0; DELETE FROM PCustomer WHERE CustomerId = @p0;" +
+                " DELETE FROM PItem WHERE ItemId = @p1; DELETE FROM OrganizationTree WHERE UserId = @p2; DELETE FROM UserMaster WHERE Id = @p2; DELETE FROM AreaParentList WHERE AreaId = @p3",
+                customer, item, salesman, area);
+        }
+    }
+
+    [Fact]
+    public async Task TileMasterFindsTheMenusTilesByName()
+    {
+        using var browser = await Browser.AdminOnScreen("60.000", "4622.000", "TileMaster.aspx");
+        var page = await browser.Post("btnGo", ("txtName", "Pocketwise TSEwise"));
+        Assert.Contains(">Pocketwise TSEwise Growth</a>", page);
+        Assert.DoesNotContain(">Octroi Zone</a>", page);
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>Pocketwise TSEwise Growth").Groups[1].Value;
+        Assert.Contains("UserDetails.aspx?id=4621", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
+    }
+
+    [Fact]
+    public async Task DealerSalesValuesTheDistributorsDealersSalesThisMonth()
+    {
+        string tag = Tag(), top = NewId(), area = NewId(), distributor = NewId(), division = NewId(), item = NewId(), dealer = NewId();
+        var today = DateTime.Today.ToString("yyyy-MM-dd");
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p2, 'A', @p1 + ',' + @p2);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p3, @p4, @p2, 1);" +
+            " INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p3, @p5, 1);" +
+            " INSERT INTO PItem (ItemId, Item, DivisionId, Division) VALUES (@p6, 'I', @p5, @p7);" +
+            " INSERT INTO PCustomer (CustomerId, Party) VALUES (@p8, @p9);" +
+            " INSERT INTO Sales (DistributorId, VoucherDate, CustomerId, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p3, @p10, @p8, @p6, 4, 2.5), (@p3, @p10, @p8, @p6, 6, 2.5)",
+            Admin, top, area, distributor, tag + " Dist", division, item, tag + " Segment", dealer, tag + " Dealer", today);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4623.000", "JALTELIODealerSales.aspx");
+            Assert.Contains($"<option value=\"{distributor}\">{tag} Dist</option>", browser.Html);
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlDistributor"), ("ddlDistributor", distributor));
+            Assert.Contains($"<option value=\"{division}\">{tag} Segment</option>", browser.Html);
+            var page = await browser.Post("btnGo", ("ddlDistributor", distributor), ("ddlDivision", division));
+            // 10 sold at 2.5 this month.
+            Assert.Matches($@"{tag} Dealer</td>\s*<td[^>]*>25\.00</td>", page);
+            var file = Regex.Match(await browser.Post("btnExportExcel", ("ddlDistributor", distributor), ("ddlDivision", division)), "window.open\\('([^']*_Dealer_wise_Sales_value_[^']*)'").Groups[1].Value;
+            Assert.Contains(tag + " Dealer", Browser.SheetText(await browser.Download(file)));
+        }
+        finally
+        {
+            Run("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM DistributorDivisionVerification WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0;" +
+                " DELETE FROM PItem WHERE ItemId = @p1; DELETE FROM PCustomer WHERE CustomerId = @p2; DELETE FROM UserAreaMapping WHERE UserAreaId = @p3; DELETE FROM AreaParentList WHERE AreaId = @p4",
+                distributor, item, dealer, top, area);
+        }
+    }
+
+    [Fact]
+    public async Task OctroiZoneFindsTheZoneAndOpensItForEditing()
+    {
+        string tag = Tag(), id = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'OCTROIZONE', @p1, @p2), (@p3, 'LICENCETYPE', @p4, @p2)",
+            id, tag + " Zone", tag + "Z", NewId(), tag + " Other");
+        using var browser = await Browser.AdminOnScreen("10.000", "4624.000", "OctroiZone.aspx");
+        var page = await browser.Post("btSearch", ("txtOctroiZoneName", ""), ("txtOctroiZoneAlias", tag + "Z"));
+        Assert.Contains(">" + tag + " Zone</a>", page);
+        Assert.DoesNotContain(tag + " Other", page);
+        Assert.Contains(tag + " Zone", Browser.FileText(await browser.PostForPopupFile("Export")));
+        Assert.Contains(tag + " Zone", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag).Groups[1].Value;
+        Assert.Contains("AddNew.aspx?Group=OCTROIZONE&ID=" + id, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
+    }
+
+    [Fact]
+    public async Task AreaUserRelevanceFindsTheRepsOfARegionAndStateAndSaysWhenNoneIs()
+    {
+        AreaLevels.Restore();
+        string tag = Tag(), region = NewId(), state = NewId();
+        // The settings name the Region and Area levels (their lists); the search shows the State and District of the row.
+        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region, StateId, State, DistrictId, District) VALUES (@p0, @p1, @p2, @p3, @p2, @p3, @p0, @p1);" +
+            " INSERT INTO AreaUserRelevance (SalesRepName, RegionId, StateId) VALUES (@p4, @p2, @p0)",
+            state, tag + " State", region, tag + " Region", tag + " Rep");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4627.000", "AreaUserRelevanceMaster.aspx");
+            Assert.Contains($"<option value=\"{region}\">{tag} Region</option>", browser.Html);
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlRegion"), ("ddlRegion", region));
+            Assert.Contains($"<option value=\"{state}\">{tag} State</option>", browser.Html);
+            var page = await browser.Post("btnGo", ("ddlRegion", region), ("ddlState", state), ("txtuser", "Rep"));
+            Assert.Matches($@">{tag} Rep</a>\s*</td>\s*<td>{tag} Region</td>\s*<td>{tag} State</td>", page);
+            Assert.Contains(tag + " Rep", Browser.FileText(await browser.PostForPopupFile("btnExport", ("ddlRegion", region), ("ddlState", state), ("txtuser", "Rep"))));
+            var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag).Groups[1].Value;
+            Assert.Matches("AreaUserRelevanceDetails.aspx\\?Id=\\d+", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("ddlRegion", region), ("ddlState", state)));
+            Assert.Contains("Record not found..", await browser.Post("btnGo", ("ddlRegion", region), ("ddlState", state), ("txtuser", tag + " Nobody")));
+        }
+        finally
+        {
+            Run("DELETE FROM AreaUserRelevance WHERE RegionId = @p0; DELETE FROM AreaLevelMaster WHERE AreaId = @p1", region, state);
+        }
+    }
+
+    [Fact]
+    public async Task ProductTreeFindsTheNodesUnderAParent()
+    {
+        string tag = Tag(), parent = NewId(), child = NewId(), other = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'PRODUCTHIERARCHY', @p3, 'P'), (@p1, 'PRODUCTHIERARCHY', @p4, 'C'), (@p2, 'PRODUCTHIERARCHY', @p5, 'O');" +
+            " INSERT INTO ProductHierarchy (ChildId, ParentId, LevelId) VALUES (@p0, @p0, 2), (@p1, @p0, 3), (@p2, @p2, 3)",
+            parent, child, other, tag + " Division", tag + " Brand", tag + " Other");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4628.000", "ProductTree.aspx");
+            Assert.Contains($"<option value=\"{parent}\">{tag} Division(Division)</option>", browser.Html);
+            var page = await browser.Post("btnSearch", ("txtName", tag), ("ddlParent", parent));
+            Assert.Matches($@"<td>{tag} Brand</td>\s*<td>C</td>\s*<td>Brand</td>\s*<td>{tag} Division</td>", page);
+            Assert.DoesNotContain(tag + " Other", page);
+            Assert.Contains(tag + " Brand", Browser.FileText(await browser.PostForPopupFile("Export")));
+            Assert.Contains(tag + " Brand", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+        }
+        finally
+        {
+            Run("DELETE FROM ProductHierarchy WHERE ChildId IN (@p0, @p1, @p2); DELETE FROM SubGroupMaster WHERE Id IN (@p0, @p1, @p2)", parent, child, other);
+        }
+    }
+}

@@ -165,4 +165,36 @@ public class Part285Tests
             Run("DELETE FROM ProductHierarchy WHERE ChildId IN (@p0, @p1, @p2); DELETE FROM SubGroupMaster WHERE Id IN (@p0, @p1, @p2)", parent, child, other);
         }
     }
+
+    [Fact]
+    public async Task SalesAndCompetitionSalesSetsTheBrandAgainstTheIndustry()
+    {
+        string tag = Tag(), top = NewId(), area = NewId(), distributor = NewId(), brand = NewId(), item = NewId(), rival = NewId();
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p2, 'A', @p1 + ',' + @p2);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p3, 'D', @p2, 1);" +
+            " INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p4, 'I', @p5, @p6);" +
+            " INSERT INTO PItemCompetition (ItemId, Item, BrandId, Brand) VALUES (@p7, 'R', @p7, @p8);" +
+            " INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity) VALUES (@p3, '2035-04-10', @p4, 4), (@p3, '2035-05-10', @p4, 6);" +
+            " INSERT INTO CompetitionSales (DistributorId, VoucherDate, ItemId, SaleQuantity) VALUES (@p3, '2035-05-12', @p7, 4)",
+            Admin, top, area, distributor, item, brand, tag + " Brand", rival, tag + " Rival");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4631.000", "SalesAndCompetitionSalesYTDReport.aspx");
+            Assert.Contains($"<option value=\"{brand}\">{tag} Brand</option>", browser.Html);
+            var page = await browser.Post("btnGenerate", ("txtFromDt", "01-May-2035"), ("txtToDt", "31-May-2035"));
+            // May: 6 of the brand and 4 of the rival, 60 % and 40 % of 10; April's 4 count in the year to date.
+            Assert.Matches($@"<td[^>]*>Own</td>\s*<td[^>]*>{tag} Brand</td>\s*<td[^>]*>6\.00</td>\s*<td[^>]*>10\.00</td>\s*<td[^>]*>60\.00</td>", page);
+            Assert.Matches($@"<td[^>]*>Competition</td>\s*<td[^>]*>{tag} Rival</td>\s*<td[^>]*>4\.00</td>\s*<td[^>]*>4\.00</td>\s*<td[^>]*>40\.00</td>", page);
+            Assert.Contains(tag + " Rival", Browser.FileText(await browser.PostForPopupFile("Export")));
+            Assert.Contains(tag + " Brand", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+            page = await browser.Post("btnGenerate0", ("txtFromDt", "01-May-2035"), ("txtToDt", "31-May-2035"), ("ddlBrand", brand));
+            Assert.Matches($@"<td[^>]*>10 May 2035</td>\s*<td[^>]*>Own</td>\s*<td[^>]*>{tag} Brand</td>\s*<td[^>]*>6\.00</td>", page);
+        }
+        finally
+        {
+            Run("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM CompetitionSales WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0;" +
+                " DELETE FROM PItem WHERE ItemId = @p1; DELETE FROM PItemCompetition WHERE ItemId = @p2; DELETE FROM UserAreaMapping WHERE UserAreaId = @p3; DELETE FROM AreaParentList WHERE AreaId = @p4",
+                distributor, item, rival, top, area);
+        }
+    }
 }

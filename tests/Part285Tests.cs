@@ -197,4 +197,40 @@ public class Part285Tests
                 distributor, item, rival, top, area);
         }
     }
+
+    [Fact]
+    public async Task TargetVsAchievementSetsTheSalesmansTargetAgainstHisCustomersSales()
+    {
+        string tag = Tag(), salesman = NewId(), customer = NewId(), item = NewId(), division = NewId(), distributor = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2);" +
+            " INSERT INTO TargetMaster (Name, DistributionLevel, TargetOf) VALUES (@p3, 2, 2);" +
+            " INSERT INTO TargetDetails (TargetMasterId, EntityId, FromDate, ToDate, Target) SELECT Id, @p0, '2036-05-01', '2036-05-31', 20 FROM TargetMaster WHERE Name = @p3;" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p4, 'D', 1); INSERT INTO PCustomer (CustomerId, Party) VALUES (@p5, 'C');" +
+            " INSERT INTO PItem (ItemId, Item, DivisionId) VALUES (@p6, 'I', @p7); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p5, @p7, @p0);" +
+            " INSERT INTO Sales (DistributorId, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p4, '2036-05-10', @p5, @p6, 15), (@p4, '2036-06-10', @p5, @p6, 7)",
+            salesman, tag + " Salesman", Admin, tag + " Target", distributor, customer, item, division);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4632.000", "TargetVsAchievementReport.aspx");
+            Assert.Contains("<option value=\"2\">Salesman</option>", browser.Html);
+            Assert.Contains("Please select Target Of.", await browser.Post("btnGenerate"));
+            var page = await browser.Post("btnFetchTarget", ("ddlTargetOf", "2"));
+            var target = Regex.Match(page, "name=\"(chkTargetName\\$\\d+)\"(?: value=\"([^\"]*)\")?[^>]*/><label for=\"[^\"]*\">" + tag + " Target<");
+            Assert.True(target.Success);
+            var (box, on) = (target.Groups[1].Value, target.Groups[2].Success ? target.Groups[2].Value : "on");
+            // (the helper posts every radio button; a browser sends the checked ones: Sales, by row)
+            page = await browser.Post("btnGenerate", ("ddlTargetOf", "2"), (box, on), ("rdoSales", "0"), ("rdoRowCol", "0"));
+            // May's target 20 against the 15 his customer bought in May: 5 short, 75 %.
+            Assert.Matches($@"{tag} Salesman</td>\s*<td[^>]*>20\.00</td>\s*<td[^>]*>15\.00</td>\s*<td[^>]*>-5\.00</td>\s*<td[^>]*>75\.00</td>", page);
+            Assert.Contains(tag + " Salesman", Browser.FileText(await browser.PostForPopupFile("Export", ("ddlTargetOf", "2"), (box, on), ("rdoSales", "0"), ("rdoRowCol", "0"))));
+            Assert.Contains(tag + " Salesman", Encoding.UTF8.GetString(await browser.PostForFile("Text", ("ddlTargetOf", "2"), (box, on), ("rdoSales", "0"), ("rdoRowCol", "0"))));
+        }
+        finally
+        {
+            Run("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0; DELETE FROM PCustomer WHERE CustomerId = @p1;" +
+                " DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p1; DELETE FROM PItem WHERE ItemId = @p2; DELETE FROM TargetDetails WHERE EntityId = @p3;" +
+                " DELETE FROM TargetMaster WHERE Name = @p4; DELETE FROM OrganizationTree WHERE UserId = @p3; DELETE FROM UserMaster WHERE Id = @p3",
+                distributor, customer, item, salesman, tag + " Target");
+        }
+    }
 }

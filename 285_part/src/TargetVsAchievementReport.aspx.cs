@@ -15,6 +15,7 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class TargetVsAchievementReport : System.Web.UI.Page
 {

@@ -22,3 +22,5 @@ INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Party Code', '
 -- The sales analysis screen's rows and columns (Parameter: the controls that prSalesAnalysis groups by); Item is a criterion too.
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Item', 'ITEM', 1, 1, 'ITEM')
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Month', 'MONTH', 1, 0, 'MONTH')
+-- The salesman, as 285's Target Vs Achievement Report names its "Target Of" choice and its salesman column.
+INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Salesman', 'SALESMAN')

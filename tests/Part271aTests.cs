@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
 // Part 271, first half: Admin Password Reset (Administration 4470: a temporary password for a login under the password
-// policy, through pr_AdminResetPassword), AOP and SNOP (Transactions 4471: the financial year of an AOP, and its checks before a workbook is made or read),
-// Daily Sales Report (Reports 4472: a salesman's month sheet of his dealers in the area and the items' sizes), Dashboard
+// policy, through pr_AdminResetPassword), AOP and SNOP (Transactions 4471: the financial year of an AOP, its checks before
+// a workbook is made or read, and its AOP and SNOP target workbooks made, filled in and imported back), Daily Sales Report (Reports 4472: a salesman's month sheet of his dealers in the area and the items' sizes), Dashboard
 // Graphs Access Rights (Administration 4473: a user's dashboard tabs and graphs as a tree) and Dispatch Order
 // (Transactions 4474: the orders of the distributor's outlets through prDispachOrderReport, each opening its dispatch).
 public class Part271aTests
@@ -45,6 +47,85 @@ public class Part271aTests
         Assert.Contains("Please select Type Properly.", await browser.Post("btnCreateExcel", ("ddlType", "0")));
         Assert.Contains("Please select State Properly.", await browser.Post("btnCreateExcel", ("ddlType", "2"), ("ddlState", "Select State")));
         Assert.Contains("Please Select Excel File.", await browser.PostFiles("btnImportExcel", ("FileUpload1", "", Array.Empty<byte>())));
+    }
+
+    // The AOP workbook lists each state's brands a row, the months a column; the admin types a state's target of a brand
+    // for the first month, the import keeps it as the state's first customer's current target (IsDelete 1) in place of
+    // yesterday's, and the next workbook shows it.
+    [Fact]
+    public async Task AopNSnopImportsTheFilledAopWorkbookAndTheNextWorkbookShowsIt()
+    {
+        string area = NewId(), state = NewId(), item = NewId(), brand = NewId(), division = NewId(), customer = NewId(), tag = "P271 " + state;
+        Run("INSERT INTO AreaLevelMaster (AreaId, Area, DistrictId, District) VALUES (@p0, @p1, @p2, @p3); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p4 + ',' + @p2 + ',' + @p0)",
+            area, tag + " Area", state, tag + " State", Admin);
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId, BrandSequence) VALUES (@p0, @p1, @p2, @p3, @p4, 1); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, ParentIdList) VALUES (@p5, @p4, @p6); INSERT INTO PCustomer (CustomerId, Party, AreaId, Transfer) VALUES (@p5, @p7, @p8, 0)",
+            item, tag + " Item", brand, tag + " Brand", division, customer, Admin, tag + " Party", area);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "4471.000", "AopNSnop.aspx");
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlType"), ("ddlType", "3"));
+            var book = await browser.PostForPopupFile("btnCreateExcel", ("ddlType", "3"));
+            int row = Row(book, tag + " Brand");
+            string month = Cell(book, "E7"), year = Regex.Match(browser.Html, "value=\"([^\"]*)\"[^>]*name=\"txtYear\"").Groups[1].Value;
+            // Yesterday's target of the month is kept, as replaced (IsDelete 0).
+            Run("INSERT INTO CustomerTarget (CustomerId, BrandId, Year, Month, Quantity, Date, ItemId, TargetType, IsDelete) VALUES (@p0, @p1, @p2, @p3, 10, DATEADD(day, -1, GETDATE()), @p4, 3, 1)", customer, brand, year, month, item);
+            var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "AopNSnopExcel_AOP.xls", Part100aTests.Fill(book, "sheet1.xml", ("E" + row, "25"))));
+            Assert.Contains("File imported successfully.", page);
+            Assert.Equal(10, Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND IsDelete = 0", customer));
+            Assert.Equal("25/" + month + "/" + year, Run("SELECT CONVERT(varchar(9), Quantity) + '/' + CONVERT(varchar(2), Month) + '/' + Year FROM CustomerTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND ItemId = @p2 AND TargetType = 3 AND IsDelete = 1", customer, brand, item));
+            book = await browser.PostForPopupFile("btnCreateExcel", ("ddlType", "3"));
+            Assert.Equal("25", Cell(book, "E" + Row(book, tag + " Brand")));
+        }
+        finally
+        {
+            Run("DELETE FROM CustomerTarget WHERE CustomerId = @p0; DELETE FROM PCustomer WHERE CustomerId = @p0; DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p0; DELETE FROM PItem WHERE ItemId = @p1; DELETE FROM AreaParentList WHERE AreaId = @p2; DELETE FROM AreaLevelMaster WHERE AreaId = @p2", customer, item, area);
+        }
+    }
+
+    // The SNOP workbook of a state's customer lists the brands a row; the quarter's months (the three after the chosen one)
+    // are open to type in, and the import keeps the target typed as the customer's current one.
+    [Fact]
+    public async Task AopNSnopImportsTheFilledSnopWorkbookOfTheCustomer()
+    {
+        string area = NewId(), state = NewId(), item = NewId(), brand = NewId(), division = NewId(), customer = NewId(), tag = "P271 " + state;
+        Run("INSERT INTO AreaLevelMaster (AreaId, Area, DistrictId, District) VALUES (@p0, @p1, @p2, @p3); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p4 + ',' + @p2 + ',' + @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p4, @p0)",
+            area, tag + " Area", state, tag + " State", Admin);
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId, BrandSequence) VALUES (@p0, @p1, @p2, @p3, @p4, 1); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, ParentIdList) VALUES (@p5, @p4, @p6); INSERT INTO PCustomer (CustomerId, Party, AreaId, Transfer) VALUES (@p5, @p7, @p8, 0)",
+            item, tag + " Item", brand, tag + " Brand", division, customer, Admin, tag + " Party", area);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "4471.000", "AopNSnop.aspx");
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlType"), ("ddlType", "2"));
+            Assert.Contains(tag + " Party</option>", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlState"), ("ddlState", state)));
+            var book = await browser.PostForPopupFile("btnCreateExcel", ("ddlCustomer", customer));
+            int row = Row(book, tag + " Brand");
+            string month = DateTime.Today.AddMonths(1).Month.ToString(), column = "EFGHIJKLMNOP".First(c => Cell(book, c + "7") == month).ToString();
+            var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "AopNSnopExcel_SNOP.xls", Part100aTests.Fill(book, "sheet1.xml", (column + row, "40"))));
+            Assert.Contains("File imported successfully.", page);
+            Assert.Equal(40, Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND ItemId = @p2 AND Month = @p3 AND TargetType = 2 AND IsDelete = 1", customer, brand, item, month));
+        }
+        finally
+        {
+            Run("DELETE FROM CustomerTarget WHERE CustomerId = @p0; DELETE FROM PCustomer WHERE CustomerId = @p0; DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p0; DELETE FROM PItem WHERE ItemId = @p1; DELETE FROM UserAreaMapping WHERE UserAreaId = @p2; DELETE FROM AreaParentList WHERE AreaId = @p2; DELETE FROM AreaLevelMaster WHERE AreaId = @p2", customer, item, area);
+        }
+    }
+
+    // A cell's text in the first sheet of an .xlsx workbook (a shared string, inline text or a number).
+    static string Cell(byte[] xlsx, string cell)
+    {
+        string text = Browser.SheetText(xlsx);
+        var strings = Regex.Matches(Regex.Match(text, "<sst.*?</sst>", RegexOptions.Singleline).Value, "<si>(.*?)</si>", RegexOptions.Singleline).Select(m => Regex.Replace(m.Groups[1].Value, "<[^>]+>", "")).ToList();
+        var c = Regex.Match(text, $"<c r=\"{cell}\"([^>]*?)(?:/>|>(.*?)</c>)", RegexOptions.Singleline);
+        string value = System.Net.WebUtility.HtmlDecode(Regex.Replace(c.Groups[2].Value, "<f>.*?</f>|<[^>]+>", ""));
+        return c.Groups[1].Value.Contains("t=\"s\"") ? System.Net.WebUtility.HtmlDecode(strings[int.Parse(value)]) : value;
+    }
+
+    // The row of the workbook whose D cell (the brand) holds the text.
+    static int Row(byte[] xlsx, string brand)
+    {
+        int row = 8;
+        while (Regex.IsMatch(Browser.SheetText(xlsx), $"<c r=\"D{row}\"")) if (Cell(xlsx, "D" + row++) == brand) return row - 1;
+        throw new Exception(brand + " is not in the workbook");
     }
 
     [Fact]

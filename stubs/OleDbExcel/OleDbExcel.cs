@@ -10,6 +10,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using OfficeOpenXml;
 
@@ -119,7 +120,10 @@ namespace OleDbExcel
                 var sheet = pkg.Workbook.Worksheets[name] ?? throw new InvalidOperationException("The Microsoft Jet database engine could not find the object '" + name + "$'.");
                 if (sheet.Dimension == null) return 0;
                 int first = conn.Header ? 2 : 1, rows = 0;
-                int left = from.Groups[2].Success ? new ExcelCellAddress(from.Groups[2].Value + "1").Column : 1;
+                // A whole sheet is read from its used range's first column, as Jet reads it (an empty text is no value in
+                // Excel): 271's AopNSnop reads its SNOP sheet, whose columns A and B it leaves empty, from column C.
+                int left = from.Groups[2].Success ? new ExcelCellAddress(from.Groups[2].Value + "1").Column
+                    : sheet.Cells.Where(x => Convert.ToString(x.Value) != "").Select(x => x.Start.Column).DefaultIfEmpty(1).Min();
                 int right = from.Groups[3].Success ? new ExcelCellAddress(from.Groups[3].Value + "1").Column : sheet.Dimension.End.Column;
                 for (int c = left; c <= right; c++)
                 {

@@ -6,9 +6,10 @@ using Xunit;
 
 // Part 271, first half: Admin Password Reset (Administration 4470: a temporary password for a login under the password
 // policy, through pr_AdminResetPassword), AOP and SNOP (Transactions 4471: the financial year of an AOP, its checks before
-// a workbook is made or read, and its AOP and SNOP target workbooks made, filled in and imported back), Daily Sales Report (Reports 4472: a salesman's month sheet of his dealers in the area and the items' sizes), Dashboard
-// Graphs Access Rights (Administration 4473: a user's dashboard tabs and graphs as a tree) and Dispatch Order
-// (Transactions 4474: the orders of the distributor's outlets through prDispachOrderReport, each opening its dispatch).
+// a workbook is made or read, and its AOP and SNOP target workbooks made, filled in and imported back), Daily Sales
+// Report (Reports 4472: a salesman's month sheet of his dealers in the area and the items' sizes), Dashboard Graphs Access
+// Rights (Administration 4473: a user's dashboard tabs and graphs as a tree) and Dispatch Order (Transactions 4474: the
+// orders of the distributor's outlets through prDispachOrderReport, each opening its dispatch).
 public class Part271aTests
 {
     const string Admin = "000000000000001";

@@ -40,4 +40,32 @@ public class Part286bTests
         Assert.Matches(Cells("1", tag + " Brand", "220.00", "120.00", "54.55"), page);
         Assert.Matches(Cells("", "GRANDTOTAL", "220.00", "120.00", "54.55"), page);
     }
+
+    [Fact]
+    public async Task UpdateSalesAdditionalDetailsListsTheDistributorsVouchersWithTheirSurgeonAndRepresentative()
+    {
+        string distributor = NewId(), customer = NewId(), rep = NewId(), other = NewId();
+        var tag = "P286B " + distributor.Substring(7);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", distributor, tag + " Distributor");
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", other, tag + " Idle Distributor");
+        Sql("INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1)", customer, tag + " Hospital");
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1)", rep, tag + " Rep");
+        Sql("INSERT INTO SurgeonMaster (SurgeonName) VALUES (@p0)", tag + " Surgeon");
+        var surgeon = Convert.ToString(Db.Positional("SELECT Id FROM SurgeonMaster WHERE SurgeonName = @p0", new object[] { tag + " Surgeon" }));
+        // Two vouchers in May, one with its details; one in July (after the dates).
+        foreach (var (voucher, date) in new[] { ("V1-" + tag, "2024-05-10"), ("V2-" + tag, "2024-05-11"), ("V3-" + tag, "2024-07-01") })
+            Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p0, @p1, @p2, @p3, '', 1)", distributor, voucher, DateTime.Parse(date), customer);
+        foreach (var voucher in new[] { "V1-" + tag, "V3-" + tag })
+            Sql("INSERT INTO SalesAdditionalDetails (DistributorId, VoucherNumber, HospitalId, SurgeonId, SalesRepId) VALUES (@p0, @p1, @p2, @p3, @p4)", distributor, voucher, customer, surgeon, rep);
+
+        using var browser = await Browser.AdminOnScreen("45.000", "4671.000", "UpdateSalesAdditionalDetails.aspx");
+        Assert.Contains($"<option value=\"{distributor}\">{tag} Distributor</option>", browser.Html);
+        var page = await browser.Post("btnGo", ("ddlDistributor", distributor), ("txtFromDate", "01-May-2024"), ("txtToDate", "31-May-2024"));
+        Assert.Matches(Cells(distributor, customer, "V1-" + tag, "&nbsp;", surgeon, tag + " Surgeon", rep, tag + " Rep"), page);
+        Assert.DoesNotContain("V2-" + tag, page);
+        Assert.DoesNotContain("V3-" + tag, page);
+
+        page = await browser.Post("btnGo", ("ddlDistributor", other), ("txtFromDate", "01-May-2024"), ("txtToDate", "31-May-2024"));
+        Assert.Contains("Data does not exists for selected criteria.", page);
+    }
 }

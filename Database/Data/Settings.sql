@@ -206,3 +206,7 @@ INSERT INTO Settings (Id, Name) VALUES ('DefaultTileColor', '227,162,26')
 -- distributors' received files (TYPE_<DistributorId>_<yyyyMMdd>_<hash>.<ext>) and the one an imported file is moved to.
 INSERT INTO Settings (Id, Name) VALUES ('RECEIVEPATH', './Receive')
 INSERT INTO Settings (Id, Name) VALUES ('BACKUPTXTPATH', './BackupTxt')
+-- 286's UpdateSalesAdditionalDetails: the hospital customers, whose name it shows (a PCustomer column prefix and the
+-- list of its ids, spliced into its SQL): none ('') shows no customer's name.
+INSERT INTO Settings (Id, Name) VALUES ('HospitalGroupId', 'CustomerClass')
+INSERT INTO Settings (Id, Name) VALUES ('HospitalSubgroupId', '''''')

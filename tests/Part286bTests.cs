@@ -68,4 +68,61 @@ public class Part286bTests
         page = await browser.Post("btnGo", ("ddlDistributor", other), ("txtFromDate", "01-May-2024"), ("txtToDate", "31-May-2024"));
         Assert.Contains("Data does not exists for selected criteria.", page);
     }
+
+    [Fact]
+    public async Task AuditLogReportExportsTheEntriesOfTheModuleChosen()
+    {
+        string user = NewId();
+        var tag = "P286B " + user.Substring(7);
+        string page1 = "P286B" + user.Substring(7) + "A.aspx", page2 = "P286B" + user.Substring(7) + "B.aspx";
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1)", user, tag + " Auditor");
+        Sql("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", user, Admin);
+        Sql("INSERT INTO AuditLogReportControl (ModuleName, ControlName) VALUES (@p0, @p1)", tag + " Module", page1);
+        var module = Convert.ToString(Db.Positional("SELECT Id FROM AuditLogReportControl WHERE ModuleName = @p0", new object[] { tag + " Module" }));
+        foreach (var (control, description, date) in new[] { (page1, tag + " price changed", "2024-05-10 10:00"), (page2, tag + " other page", "2024-05-11 10:00"), (page1, tag + " too late", "2024-06-02 10:00") })
+            Sql("INSERT INTO SelsalixAuditLog (UserId, MasterId, ChangeDateTime, ControlName, ChangeDescription, OperationType, BeforeValue, AfterValue) VALUES (@p0, 'M1', @p1, @p2, @p3, 'Update', '10', '12')",
+                user, DateTime.Parse(date), control, description);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4672.000", "SelsalixAuditLogReport.aspx");
+            Assert.Contains($"<option value=\"{module}\">{tag} Module</option>", browser.Html);
+            await browser.Post("btSearch", ("txtFromDate", "01-May-2024"), ("txtToDate", "31-May-2024"), ("ddlModules", module), ("rblReportAs", "D"));
+            var file = Browser.FileText(await browser.PostForPopupFile("btnExcel", ("cmbFormat", "HTML")));
+            Assert.Contains("Selsalix Audit Log Report", file);
+            Assert.Contains(tag + " price changed", file);
+            Assert.Contains(tag + " Auditor", file);
+            Assert.DoesNotContain(tag + " other page", file);
+            Assert.DoesNotContain(tag + " too late", file);
+        }
+        finally
+        {
+            Sql("DELETE FROM AuditLogReportControl WHERE ModuleName = @p0", tag + " Module");
+        }
+    }
+
+    [Fact]
+    public async Task WeeklyPlanReportShowsThePlanBesideEachWeeksSales()
+    {
+        string tse = NewId(), customer = NewId(), division = NewId(), brand = NewId(), item = NewId();
+        var tag = "P286B " + tse.Substring(7);
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1)", tse, tag + " TSE");
+        Sql("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", tse, Admin);
+        Sql("INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1)", customer, tag + " Shop");
+        Sql("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId, ParentIdList, Salesman) VALUES (@p0, @p1, @p2, @p3, @p4)", customer, division, tse, Admin + "," + tse, tag + " TSE");
+        Sql("INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId, Division, IsActive) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, 1)", item, tag + " Soap", brand, tag + " Brand", division, tag + " Division");
+        Sql("INSERT INTO BrandMonthWeekProjection (UserId, BrandId, Year, Month, Date, Week1, Week2, Week3, Week4) VALUES (@p0, @p1, 2024, 6, '2024-06-30', 10, 20, 30, 40)", tse, brand);
+        // Sold in June: day 3 (week 1) 5, day 20 (week 3) 7 + 1, day 28 (week 4) 9; July 1st 100 (after).
+        foreach (var (date, qty) in new[] { ("2024-06-03", 5), ("2024-06-20", 7), ("2024-06-21", 1), ("2024-06-28", 9), ("2024-07-01", 100) })
+            Sql("INSERT INTO Sales (VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES ('P286B', @p0, @p1, @p2, @p3)", DateTime.Parse(date), customer, item, qty);
+
+        using var browser = await Browser.AdminOnScreen("35.000", "4673.000", "WeeklyPlanReport.aspx");
+        Assert.Contains($"<option value=\"{tse}\">{tag} TSE</option>", browser.Html);
+        var page = await browser.Post("btnGenerate");
+        Assert.Contains("Salesman,Month or Year are not selected", page);
+
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlTSE"), ("ddlTSE", tse));
+        Assert.Contains($"<option value=\"{brand}\">{tag} Brand</option>", page);
+        page = await browser.Post("btnGenerate", ("ddlTSE", tse), ("ddlYear", "2024"), ("ddlMonth", "6"));
+        Assert.Matches(Cells(tag + " Brand", "10", "20", "30", "40", "5.00", "0.00", "8.00", "9.00"), page);
+    }
 }

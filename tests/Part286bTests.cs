@@ -125,4 +125,43 @@ public class Part286bTests
         page = await browser.Post("btnGenerate", ("ddlTSE", tse), ("ddlYear", "2024"), ("ddlMonth", "6"));
         Assert.Matches(Cells(tag + " Brand", "10", "20", "30", "40", "5.00", "0.00", "8.00", "9.00"), page);
     }
+
+    [Fact]
+    public async Task PackwiseSalesPlanningPlansWhatTheStockNormAsksForAndExportsIt()
+    {
+        string area = NewId(), distributor = NewId(), brand = NewId(), item = NewId();
+        var tag = "P286B " + area.Substring(7);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, tag + " Area", area + ",");
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", distributor, tag + " Distributor", area);
+        Sql("INSERT INTO PItem (ItemId, Item, BrandId, Brand, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", item, tag + " Soap", brand, tag + " Brand");
+        // Bought 100 on June 1st; sold 50 on June 10th and 20 on June 25th (the last ten days to June 30th); 500 in July.
+        Sql("INSERT INTO Purchases (DistributorId, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, '2024-06-01', @p1, 100)", distributor, item);
+        foreach (var (date, qty) in new[] { ("2024-06-10", 50), ("2024-06-25", 20), ("2024-07-02", 500) })
+            Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'P286B', @p1, @p2, @p3)", distributor, DateTime.Parse(date), item, qty);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4674.000", "PackwiseSalesPlanning.aspx");
+            Assert.Contains($"<option value=\"{distributor}\">{tag} Distributor</option>", browser.Html);
+            Assert.Contains($"<option value=\"{brand}\">{tag} Brand</option>", browser.Html);
+            var page = await browser.Post("btnGenerate", ("lblToDt", "30-Jun-2024"), ("txtNoOfDays", ""), ("txtStockNorms", "30"), ("txtAreaName", tag + " Area"), ("txtAreaID", area));
+            Assert.Contains("Number of Days Can Not be Blank", page);
+
+            page = await browser.Post("btnGenerate", ("lblToDt", "30-Jun-2024"), ("txtNoOfDays", "10"), ("txtStockNorms", "30"), ("txtAreaName", tag + " Area"), ("txtAreaID", area),
+                ("ddlDistributor", distributor), ("ddlBrand", brand));
+            // Sold 20 in the ten days: 2 a day; the norm asks for 30 days of it, 60, against a stock of 30: plan 30.
+            Assert.Matches(Cells(tag + " Brand", "&nbsp;", "&nbsp;", "20.00", "2.00", "30.00", "60.00", "30.00"), page);
+            Assert.Matches(Cells(tag + " Brand", tag + " Soap", "100", "20.00", "2.00", "30.00", "60.00", "30.00"), page);
+
+            var file = Browser.FileText(await browser.PostForPopupFile("btnExportExcel", ("lblToDt", "30-Jun-2024"), ("txtNoOfDays", "10"), ("txtStockNorms", "30"),
+                ("txtAreaName", tag + " Area"), ("txtAreaID", area), ("ddlDistributor", distributor), ("ddlBrand", brand)));
+            Assert.Contains("Packwise Sales Planning", file);
+            Assert.Contains(tag + " Brand", file);
+            Assert.Contains("60.00", file);
+        }
+        finally
+        {
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", Admin, area);
+        }
+    }
 }

@@ -213,3 +213,7 @@ INSERT INTO Settings (Id, Name) VALUES ('BACKUPTXTPATH', './BackupTxt')
 -- screen refuses an older link; the pending NOC mail gives the last day).
 INSERT INTO Settings (Id, Name) VALUES ('NOCMailBodyFormatPath', 'NOCMailFormat/')
 INSERT INTO Settings (Id, Name) VALUES ('NOCExpireLinkAge', 'Days,15')
+-- 286's UpdateSalesAdditionalDetails: the hospital customers, whose name it shows (a PCustomer column prefix and the
+-- list of its ids, spliced into its SQL): none ('') shows no customer's name.
+INSERT INTO Settings (Id, Name) VALUES ('HospitalGroupId', 'CustomerClass')
+INSERT INTO Settings (Id, Name) VALUES ('HospitalSubgroupId', '''''')

@@ -56,6 +56,23 @@ namespace PasswordPolicyCL
             MailMsg = Convert.ToString(mail.Value);
         }
 
+        /// <summary>A user's change of password under the policy (241's Settings), through pr_PwdPolicy_ChangePassword as the
+        /// portal's; EmailID and MailMsg are the mail that tells it.</summary>
+        public void ChangePassword(ChangePasswordModel model, bool isJaltelioPortal, ref string Msg, ref string PageName, ref string EmailID, ref string MailMsg)
+        {
+            SqlParameter email = new SqlParameter("@EmailID", SqlDbType.NVarChar, 200) { Direction = ParameterDirection.Output };
+            SqlParameter mail = new SqlParameter("@MailMsg", SqlDbType.NVarChar, 2000) { Direction = ParameterDirection.Output };
+            Execute("pr_PwdPolicy_ChangePassword", ref Msg, ref PageName,
+                new SqlParameter("@userId", SqlDbType.NVarChar) { Value = model.UserName ?? string.Empty },
+                new SqlParameter("@oldPassword", SqlDbType.NVarChar) { Value = model.CurrentPassword ?? string.Empty },
+                new SqlParameter("@newPassword", SqlDbType.NVarChar) { Value = model.NewPassword ?? string.Empty },
+                new SqlParameter("@MD5OldPassord", SqlDbType.NVarChar) { Value = PasswordPolicyHelper.MD5Hash(model.CurrentPassword) },
+                new SqlParameter("@MD5NewPassword", SqlDbType.NVarChar) { Value = PasswordPolicyHelper.MD5Hash(model.NewPassword) },
+                email, mail);
+            EmailID = Convert.ToString(email.Value);
+            MailMsg = Convert.ToString(mail.Value);
+        }
+
         /// <summary>
         /// An administrator's reset (271's AdminPasswordReset): a temporary password (one that follows the policy, of the
         /// AutoPasswordLength_&lt;8_CHAR setting's length) for the login; EmailID and MailMsg are the mail that tells it.

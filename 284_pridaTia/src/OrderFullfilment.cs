@@ -9,6 +9,7 @@ using System.Data.Odbc;
 using System.IO;
 using System.Globalization;
 using System.Linq;
+using Excel = Microsoft.Office.Interop.Excel;
 namespace pridaTia
 {
  public class OrderFullfilment : System.Web.UI.Page
@@ -395,7 +396,7 @@ namespace pridaTia
          }
          else
          {
-           strSelUserArea = " (select distinct subgroupid from customerdetails,pcustomer, "
+           strSelUserArea = ", (select distinct subgroupid from customerdetails,pcustomer, "
            + "(SELECT AreaId FROM AreaParentList,"
            + "(select userareaid from UserAreaMapping where UserId =?)"
            + " as usermultiarea where AreaParentId"
@@ -403,7 +404,7 @@ namespace pridaTia
            + " where  pcustomer.customerid =customerdetails.CustomerId and"
            +" pcustomer.areaid=area.AreaId ) as A where id = a.SubGroupId";
          }
-      query = "Select DISTINCT * From SUBGROUPMASTER, " + strSelUserArea;
+      query = "Select DISTINCT * From SUBGROUPMASTER " + strSelUserArea;
       daCriteria = new OdbcDataAdapter(query, conn);
       if (strSelUserArea != "")
       {

@@ -22,3 +22,6 @@ INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Party Code', '
 -- The sales analysis screen's rows and columns (Parameter: the controls that prSalesAnalysis groups by); Item is a criterion too.
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Item', 'ITEM', 1, 1, 'ITEM')
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Month', 'MONTH', 1, 0, 'MONTH')
+-- The order fulfilment report's rows and filters (IsSelrarenOrder; 284's OrderFullfilment): the salesman who took the
+-- order. The other controls join it as the administrator ticks them in Report Control Details.
+INSERT INTO ReportControlMaster (ControlName, ControlId, Parameter, IsSelrarenOrder) VALUES ('Salesman', 'SALESMAN', 'SALESMAN', 1)

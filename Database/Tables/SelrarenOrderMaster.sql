@@ -12,5 +12,7 @@ CREATE TABLE SelrarenOrderMaster (
     latitude varchar(50) NULL,
     Longitude varchar(50) NULL,
     -- 271's DispatchOrder: the distributor the order goes to (PDistributor.DistributorId as a number).
-    DefaultDistributorId int NULL
+    DefaultDistributorId int NULL,
+    -- 284's OrderFullfilment: the day the customer expects the goods.
+    ExpectedDeliveryDate datetime NULL
 )

@@ -25,12 +25,13 @@ namespace Microsoft.Office.Interop.Excel
     {
         Worksheet ActiveSheet { get; }
         Sheets Worksheets { get; }
+        Sheets Sheets { get; }
         void SaveAs(object Filename = null, object FileFormat = null, object Password = null, object WriteResPassword = null,
             object ReadOnlyRecommended = null, object CreateBackup = null, XlSaveAsAccessMode AccessMode = XlSaveAsAccessMode.xlNoChange,
             object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null);
         void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null);
     }
-    public interface _Worksheet { string Name { get; set; } Range Cells { get; } RangeOf Range { get; } Range get_Range(object Cell1, object Cell2 = null); Application Application { get; } bool EnableCalculation { get; set; } }
+    public interface _Worksheet { string Name { get; set; } Range Cells { get; } RangeOf Range { get; } Range get_Range(object Cell1, object Cell2 = null); Application Application { get; } bool EnableCalculation { get; set; } XlSheetVisibility Visible { get; set; } }
 
     // Application.Application (a class can't hold a member of its own name, so a base class does).
     public abstract class ApplicationBase { public Application Application => (Application)this; }

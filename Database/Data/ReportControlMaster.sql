@@ -24,3 +24,6 @@ INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteri
 INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Month', 'MONTH', 1, 0, 'MONTH')
 -- The salesman, as 285's Target Vs Achievement Report names its "Target Of" choice and its salesman column.
 INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES ('Salesman', 'SALESMAN')
+-- The order fulfilment report's rows and filters (IsSelrarenOrder; 284's OrderFullfilment): the salesman who took the
+-- order. The other controls join it as the administrator ticks them in Report Control Details.
+INSERT INTO ReportControlMaster (ControlName, ControlId, Parameter, IsSelrarenOrder) VALUES ('Salesman', 'SALESMAN', 'SALESMAN', 1)

@@ -964,3 +964,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 288 (4700): QR Code Information (Masters): the assets found by state, city, type, status and salesman, their QR codes
 -- generated through 200's QRCodeGenerate, and exported.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4700.000, 'QR Code Information', 0, 'QRCodeInfo.aspx', '10.4700.00', '0,153,188', 10, 'QR Code Information', 'The assets found by area, type and status, their QR codes generated and exported', '')
+-- Part 298 (4710): Contract Details (Masters): an outlet's contract for an asset type, from and to a date, with its images
+-- (no built page opens it: 197's AssetContractAllocationFlow makes its contracts itself).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4710.000, 'Contract Details', 0, 'ContractDetails.aspx', '10.4710.00', '0,153,188', 10, 'Contract Details', 'An outlet''s contract for an asset type, from and to a date, with its images', '')

@@ -4,7 +4,8 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 298: Contract Details (Masters 4710). No built page makes asset types or their mapping, so the test writes its own.
+// Part 298: Contract Details (Masters 4710) and InsertOutletTarget, the popup of 046's Outlet Target (Transactions 1465)
+// grid rows. No built page makes asset types, their mapping, outlets, targets or sales, so the tests write their own.
 public class Part298Tests
 {
     const string Admin = "000000000000001";
@@ -40,5 +41,35 @@ public class Part298Tests
             Run("DELETE FROM AssetTypeClassificationMapping WHERE AssetTypeId = @p0", asset);
             Run("DELETE FROM SubGroupMaster WHERE Id = @p0", asset);
         }
+    }
+
+    [Fact]
+    public async Task InsertOutletTargetChangesAddsAndTakesOutTheOutletsMonthlyTargets()
+    {
+        string cust = NewId(), user = NewId(), group = NewId(), brand = NewId(), item = NewId(), tag = "P298 " + cust.Substring(8);
+        int y = DateTime.Today.Year;
+        string year = y + "-" + (y + 1);
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive) VALUES (@p0, @p1, @p0, '', 3, 1)", user, tag + " Outlet");
+        Run("INSERT INTO CustomerMaster (Id, UserId) VALUES (@p0, @p1)", cust, user);
+        Run("INSERT INTO PCustomer (CustomerId, Party, CustomerGroupId, CustomerGroup, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", cust, tag + " Outlet", group, tag + " Group");
+        Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, '000000000000001', @p1)", cust, Admin);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1)", brand, tag + " Brand");
+        Run("INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'BRAND', @p1)", item, brand);
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, SaleQuantity) VALUES ('P298', 'P298', GETDATE(), @p0, 1)", cust);
+        foreach (var month in new[] { 4, 6 })
+            Run("INSERT INTO OutletTarget (CustomerId, BrandId, Year, Month, Quantity, ExtraSchemeRate) VALUES (@p0, @p1, @p2, @p3, 120, 2)", user, brand, year, month);
+        using var browser = await Browser.AdminOnScreen("45.000", "1465.000", "OutletTarget.aspx");
+        var page = await browser.Post("btGetTarget", ("cmbCustomerGroup", group), ("cmbYear", year));
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag + " Brand<").Groups[1].Value;
+        var popup = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)), "mywin.location.href='([^']*InsertOutletTarget.aspx[^']*)'").Groups[1].Value;
+        page = await browser.Open(WebUtility.HtmlDecode(popup));
+        Assert.Contains(tag + " Brand", page);
+        Assert.Contains("value=\"120.000\" name=\"txtApr\"", page);
+        page = await browser.Post("btUpdate", ("txtApr", "150"), ("txtAprESR", "2.5"), ("txtMay", "30"), ("txtMayESR", "1"), ("txtJun", ""), ("txtJunESR", ""));
+        Assert.Contains("btnSelectedRecord", page);
+        object Col(string column, int month) => Scalar("SELECT " + column + " FROM OutletTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND Year = @p2 AND Month = @p3", user, brand, year, month);
+        string Row(int month) => Col("Quantity", month) is object qty ? $"{Convert.ToDecimal(qty):0.###}/{Convert.ToDecimal(Col("ExtraSchemeRate", month)):0.###}/{Col("ItemId", month)}/{Col("OutletId", month)}" : "";
+        Assert.Equal(("150/2.5//", $"30/1/{item}/{group}", ""), (Row(4), Row(5), Row(6)));
+        Assert.Equal(new DateTime(y, 5, 31), Convert.ToDateTime(Scalar("SELECT [Date] FROM OutletTarget WHERE CustomerId = @p0 AND Month = 5", user)));
     }
 }

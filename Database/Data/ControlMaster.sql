@@ -991,3 +991,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 284 (4640): Order Fullfilment (Reports; 284_pridaTia's pridaTia.OrderFullfilment): the salesmen's orders of a
 -- period, by expected delivery or order date, in the rows chosen, ordered against dispatched.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4640.000, 'Order Fullfilment', 0, 'OrderFullfilment.aspx', '35.4640.00', '227,162,26', 35, 'Order Fullfilment', 'The salesmen''s orders of a period in the rows chosen, ordered against dispatched', '')
+-- Part 298 (4710): Contract Details (Masters): an outlet's contract for an asset type, from and to a date, with its images
+-- (no built page opens it: 197's AssetContractAllocationFlow makes its contracts itself).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4710.000, 'Contract Details', 0, 'ContractDetails.aspx', '10.4710.00', '0,153,188', 10, 'Contract Details', 'An outlet''s contract for an asset type, from and to a date, with its images', '')

@@ -39,7 +39,7 @@ public class ImportCustomerClass : System.Web.UI.Page
 
         string filename = Path.GetFileName(FileUpload1.PostedFile.FileName);
         string filepath = Server.MapPath("CustomerClass") + "\\" + filename;        
-        System.Data.OleDb.OleDbConnection conXLS = new System.Data.OleDb.OleDbConnection();
+        OleDbExcel.OleDbConnection conXLS = new OleDbExcel.OleDbConnection();
         try
         {
             if (!string.Equals(Path.GetExtension(filename), ".xls", StringComparison.OrdinalIgnoreCase))
@@ -72,14 +72,14 @@ public class ImportCustomerClass : System.Web.UI.Page
 
                         else
                         {
-                            System.Data.OleDb.OleDbCommand cmdreadheader = new System.Data.OleDb.OleDbCommand("SELECT TOP 1 * FROM [Sheet1$]", conXLS);
-                            System.Data.OleDb.OleDbDataReader drreadheader = cmdreadheader.ExecuteReader();
+                            OleDbExcel.OleDbCommand cmdreadheader = new OleDbExcel.OleDbCommand("SELECT TOP 1 * FROM [Sheet1$]", conXLS);
+                            OleDbExcel.OleDbDataReader drreadheader = cmdreadheader.ExecuteReader();
 
                             if (drreadheader.FieldCount >= 14)
                             {
                                 bool firstrow = false;
-                                System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand("SELECT * FROM [Sheet1$]", conXLS);
-                                System.Data.OleDb.OleDbDataReader dr = cmd.ExecuteReader();
+                                OleDbExcel.OleDbCommand cmd = new OleDbExcel.OleDbCommand("SELECT * FROM [Sheet1$]", conXLS);
+                                OleDbExcel.OleDbDataReader dr = cmd.ExecuteReader();
                                 while (dr.Read())
                                 {
                                     string insertquery = "INSERT INTO ImportCustomerClass ([DISTRIBUTORID],[CustomerId],[Name],[AreaId],[Area],[LicenceTypeId],[LicenceType],[LicenceNo],[Sales],[BeatId],[Beat],[DBSRId],[DBSR],[CustomerClassId],[CustomerClass],[CDOSId],[CDOS],[CustomerGroupId],[CustomerGroup],[FirmNameId],[FirmName] ,[OctroiZoneId],[OctroiZone],[TSMId],[TSM]) values (";

@@ -1,0 +1,81 @@
+using System;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 286's first half: Division Selection (login.aspx.cs, Administration 4650), Import Customer Class (CustomerClass.aspx.cs,
+// Imports 4651), Contract Master (Masters 4652), and the pages below them.
+public class Part286aTests
+{
+    static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static string Tag() => Random.Shared.Next(100000, 1000000).ToString();
+
+    // The item type chosen, the page goes on to the favourite report last opened (a dashboard the test makes, as 260b's does).
+    [Fact]
+    public async Task DivisionSelectionListsTheItemTypesAndGoesOnToTheFavouriteReport()
+    {
+        string tag = Tag(), type = NewId(), fav = NewId();
+        int tile = Random.Shared.Next(100000, 99999999);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'ITEMTYPE', @Name, @Name);" +
+            "INSERT INTO FavouriteReport (Id, ReportTitle, Criteria, IsCompanyDashboard, SendMailAs, Format, Action) VALUES (@F, @T, @C, 0, '0', '1', 0);" +
+            "INSERT INTO FavouriteReportUsers (FavouriteId, UserId, IsDashBoard) VALUES (@F, '000000000000001', 1);" +
+            "INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Alias) VALUES (@C2, @T, 0, 'NewWelcomeFavourite.aspx', @M, '0,120,215', @T);" +
+            "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@C2, '000000000000001', 0)",
+            ("@Id", type), ("@Name", "286 Type " + tag), ("@F", fav), ("@T", "286 Dashboard " + tag),
+            ("@C", "ROW:ITEM COL: WHERE:Sales.DistributorId=\"" + fav + "\" ORDER:0 DATA:SALE"), ("@C2", tile), ("@M", "05." + long.Parse(fav) + ".00"));
+        try
+        {
+            using var browser = await Browser.AdminOnMenu();
+            await browser.Open("Menu.aspx?CustID=0&RecentId=&FavoriteId=" + tile + ".000");
+            await browser.Open("Menu.aspx");
+            await browser.Post("MenuBtn-60.000");
+            Assert.Contains("go('DivisionSelection.aspx')", await browser.Post("Btn-4650.000"));
+            Assert.Contains(">286 Type " + tag + "<", await browser.Open("DivisionSelection.aspx"));
+            Assert.Contains("286 Dashboard " + tag, await browser.Post("btnLogin", ("ddlItemType", type)));
+            Assert.EndsWith("/NewWelcomeFavourite.aspx", browser.Url.AbsolutePath);
+        }
+        finally
+        {
+            Run("DELETE FROM SubGroupMaster WHERE Id = @Id; DELETE FROM ControlAccessRights WHERE ControlId = @C2; DELETE FROM ControlMaster WHERE Id = @C2;" +
+                " DELETE FROM FavouriteReportUsers WHERE FavouriteId = @F; DELETE FROM FavouriteReport WHERE Id = @F", ("@Id", type), ("@C2", tile), ("@F", fav));
+        }
+    }
+
+    [Fact]
+    public async Task ImportCustomerClassReadsTheDistributorsWorkbook()
+    {
+        string tag = Tag(), dist = NewId(), customer = NewId();
+        using var browser = await Browser.AdminOnScreen("30.000", "4651.000", "ImportCustomerClass.aspx");
+        string[] header = { "Code", "Name", "Area", "Licence Type", "Licence No", "Sales", "Beat", "DBSR", "Class", "CDOS", "Group", "Firm", "Octroi Zone", "TSM" };
+        var book = Part100aTests.Workbook("Sheet1", header, new[] { customer, "286 Shop " + tag, "North", "FL", "77", "1200", "Beat 1", "DBSR 1", "286 Class " + tag, "CDOS 1", "Group 1", "Firm 1", "Zone 1", "TSM 1" });
+        await browser.PostFiles("btnExcelToDB", ("FileUpload1", "286Class" + tag + "_" + dist + ".xls", book));
+        Assert.Equal("286 Class " + tag, Run("SELECT CustomerClass FROM ImportCustomerClass WHERE DISTRIBUTORID = @Dist AND CustomerId = @Id", ("@Dist", dist), ("@Id", customer)));
+        // a workbook short of the template's fourteen columns is refused
+        await browser.Open("ImportCustomerClass.aspx");
+        Assert.Contains("Please Check Column Name or No Of COlumn", await browser.PostFiles("btnExcelToDB", ("FileUpload1", "286Short" + tag + "_" + dist + ".xls", Part100aTests.Workbook("Sheet1", new[] { "Code", "Name" }, new[] { NewId(), "x" }))));
+        Run("DELETE FROM ImportCustomerClass WHERE DISTRIBUTORID = @Dist", ("@Dist", dist));
+    }
+
+    [Fact]
+    public async Task ContractMasterFindsTheCustomersContracts()
+    {
+        string tag = Tag(), customer = NewId(), asset = NewId();
+        Run("INSERT INTO PCustomer (CustomerId, Party) VALUES (@Cust, @Party); INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Asset, 'ASSETTYPE', @AssetName, @AssetName);" +
+            " INSERT INTO Contract (CustomerId, AssetTypeId, FromDate, ToDate) VALUES (@Cust, @Asset, '2024-01-01', '2024-12-31')",
+            ("@Cust", customer), ("@Party", "286 Outlet " + tag), ("@Asset", asset), ("@AssetName", "286 Cooler " + tag));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4652.000", "ContractMaster.aspx");
+            Assert.Contains(">286 Cooler " + tag + "<", browser.Html);
+            var page = await browser.Post("btnGo", ("txtCustomerName", "286 Outlet " + tag), ("ddlAssetType", asset));
+            Assert.Contains("<td>286 Outlet " + tag + "</td>", page);
+            Assert.Contains("<td>286 Cooler " + tag + "</td>", page);
+        }
+        finally
+        {
+            Run("DELETE FROM Contract WHERE CustomerId = @Cust; DELETE FROM SubGroupMaster WHERE Id = @Asset", ("@Cust", customer), ("@Asset", asset));
+        }
+    }
+}

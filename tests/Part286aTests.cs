@@ -78,4 +78,56 @@ public class Part286aTests
             Run("DELETE FROM Contract WHERE CustomerId = @Cust; DELETE FROM SubGroupMaster WHERE Id = @Asset", ("@Cust", customer), ("@Asset", asset));
         }
     }
+
+    [Fact]
+    public async Task BrandFindsTheBrandByItsNameAndExportsIt()
+    {
+        string tag = Tag(), id = NewId(), other = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'BRAND', @Name, @Alias); INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Other, 'BRAND', @OtherName, 'X')",
+            ("@Id", id), ("@Name", "286 Brand " + tag), ("@Alias", "B" + tag), ("@Other", other), ("@OtherName", "286 Other " + tag));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4653.000", "Brand.aspx");
+            var page = await browser.Post("btSearch", ("txtBrandName", "Brand " + tag));
+            Assert.Contains($"<td>286 Brand {tag}</td><td>B{tag}</td>", page);
+            Assert.DoesNotContain("286 Other " + tag, page);
+            Assert.Contains("286 Brand " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
+            Assert.Contains("286 Brand " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+        }
+        finally
+        {
+            Run("DELETE FROM SubGroupMaster WHERE Id IN (@Id, @Other)", ("@Id", id), ("@Other", other));
+        }
+    }
+
+    [Fact]
+    public async Task DistOctroiReimbSummaryReimbursesTheZonesRateOnTheDistributorsSales()
+    {
+        string tag = Tag(), area = NewId(), dist = NewId(), cust = NewId(), item = NewId(), brand = NewId(), zone = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@Area, @AreaName, @Area); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @Area);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@Dist, @DistName, @Area, 1);" +
+            " INSERT INTO PCustomer (CustomerId, Party, AreaId, OctroiZoneId, OctroiZone) VALUES (@Cust, @Shop, @Area, @Zone, @ZoneName);" +
+            " INSERT INTO CustomerDivisionSalesman (CustomerId, UserId) VALUES (@Cust, '000000000000001');" +
+            " INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@Item, @ItemName, @Brand, @BrandName); INSERT INTO OctroiZoneRate (OctroiZoneId, Rate) VALUES (@Zone, 4);" +
+            " INSERT INTO Sales (DistributorId, CustomerId, ItemId, VoucherDate, SaleQuantity, PriceToStockiest) VALUES (@Dist, @Cust, @Item, '2026-03-10', 10, 50), (@Dist, @Cust, @Item, '2026-04-10', 99, 50)",
+            ("@Area", area), ("@AreaName", "286 Area " + tag), ("@Dist", dist), ("@DistName", "286 Dist " + tag), ("@Cust", cust), ("@Shop", "286 Shop " + tag),
+            ("@Zone", zone), ("@ZoneName", "286 Zone " + tag), ("@Item", item), ("@ItemName", "286 Item " + tag), ("@Brand", brand), ("@BrandName", "286 Brand " + tag));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4654.000", "DistOctroiReimbSummary.aspx");
+            Assert.Contains($"<option value=\"{dist}\">286 Dist {tag}</option>", browser.Html);
+            var page = await browser.Post("btnGenerate", ("cmbDistributor", dist), ("cmbBrand", brand), ("cmbOZ", zone), ("txtFromDate", "01-Mar-2026"), ("txtToDate", "31-Mar-2026"));
+            // March's 10 at 50 is 500, and 4 % of it is reimbursed; April's sale is out of the dates.
+            var row = System.Text.RegularExpressions.Regex.Match(page, "<tr[^>]*>(?:(?!</tr>).)*286 Dist " + tag + "(?:(?!</tr>).)*</tr>", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
+            var cells = System.Text.RegularExpressions.Regex.Matches(row, "<td[^>]*>\\s*([^<]*?)\\s*</td>");
+            Assert.Equal(new[] { "286 Dist " + tag, "286 Brand " + tag, "286 Zone " + tag, "10", "500", "4", "20" },
+                System.Linq.Enumerable.Select(cells, c => System.Text.RegularExpressions.Regex.Replace(c.Groups[1].Value, "\\.0+$", "")));
+            var file = await browser.PostForPopupFile("btnExcel", ("cmbDistributor", dist), ("cmbBrand", brand), ("cmbOZ", zone), ("txtFromDate", "01-Mar-2026"), ("txtToDate", "31-Mar-2026"));
+            Assert.Contains(">286 Zone " + tag + "<", Browser.FileText(file));
+        }
+        finally
+        {
+            Run("DELETE FROM UserAreaMapping WHERE UserAreaId = @Area", ("@Area", area));
+        }
+    }
 }

@@ -1,0 +1,26 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="Brand" %>
+<%@ Register Assembly="Web" Namespace="Smile.net" TagPrefix="nav" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+    <title>Brand</title>
+</head>
+<body>
+    <form id="Form1" runat="server">
+        <asp:Label ID="lblBrand" runat="server" Text="Brand" /> <asp:TextBox ID="txtBrandName" runat="server" />
+        <asp:Label ID="lblAlias" runat="server" Text="Alias" /> <asp:TextBox ID="txtBrandAlias" runat="server" />
+        <asp:Button ID="btSearch" runat="server" Text="Search" />
+        <asp:Button ID="btReset" runat="server" Text="Reset" />
+        <asp:Button ID="btnSelectedRecord" runat="server" Text="Refresh" Visible="false" />
+        <asp:Button ID="Export" runat="server" Text="Export To Excel" Enabled="false" />
+        <asp:Button ID="Text" runat="server" Text="Export To Text" Enabled="false" />
+        <asp:ListBox ID="lbNodes" runat="server" Visible="false" />
+        <div id="DIV1" runat="server">
+            <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="dgBrand" />
+            <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="dgBrand" />
+            <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" DataGridName="dgBrand" />
+            <asp:DataGrid ID="dgBrand" runat="server" />
+        </div>
+    </form>
+</body>
+</html>

@@ -130,4 +130,32 @@ public class Part286aTests
             Run("DELETE FROM UserAreaMapping WHERE UserAreaId = @Area", ("@Area", area));
         }
     }
+    // The first tab: an executive's target for March against his distributor's sales of an own brand in March.
+    [Fact]
+    public async Task ExecutiveTargetVsAchievementSetsTheExecutivesTargetAgainstHisDistributorsSales()
+    {
+        string tag = Tag(), user = NewId(), dist = NewId(), item = NewId(), brand = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive) VALUES (@User, @UserName, @UserName, 'x', 2, 1);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@Dist, @DistName, 1); INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@Dist, '286', @User);" +
+            " INSERT INTO PItem (ItemId, Item, BrandId, Brand, Flag) VALUES (@Item, @ItemName, @Brand, @BrandName, 1);" +
+            " INSERT INTO TargetMaster (Name, DistributionLevel, TargetOf) VALUES (@UserName, 2, 2);" +
+            " INSERT INTO TargetDetails (TargetMasterId, EntityId, FromDate, ToDate, Target) SELECT MAX(Id), @User, '2026-03-01', '2026-03-31', 40 FROM TargetMaster WHERE Name = @UserName;" +
+            " INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity, PriceToStockiest) VALUES (@Dist, @Item, '2026-03-10', 30, 5), (@Dist, @Item, '2026-04-10', 99, 5)",
+            ("@User", user), ("@UserName", "286 Exec " + tag), ("@Dist", dist), ("@DistName", "286 Dist " + tag), ("@Item", item), ("@ItemName", "286 Item " + tag), ("@Brand", brand), ("@BrandName", "286 Brand " + tag));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4655.000", "ExecutiveTargetVsAchievement.aspx");
+            await browser.Post("btnExecutiveTargetVsAchievement");
+            Assert.Contains($"<option value=\"{brand}\">286 Brand {tag}</option>", browser.Html);
+            Assert.Contains("Please select MonthYear", await browser.Post("btnGo", ("txtUserID", user)));
+            var page = await browser.Post("btnGo", ("ddlMonthYear", "Mar-2026"), ("ddlBrand", brand), ("txtUserID", user));
+            Assert.Matches("<td>286 Exec " + tag + "</td><td>40(\\.0+)?</td><td>30(\\.0+)?</td>", page);
+            Assert.Contains("<td>286 Exec " + tag + "</td>", Browser.FileText(await browser.PostForPopupFile("btnExport")));
+        }
+        finally
+        {
+            Run("DELETE FROM TargetDetails WHERE EntityId = @User; DELETE FROM TargetMaster WHERE Name = @UserName; DELETE FROM DistributorDivisionSalesman WHERE UserId = @User; DELETE FROM UserMaster WHERE Id = @User",
+                ("@User", user), ("@UserName", "286 Exec " + tag));
+        }
+    }
 }

@@ -50,5 +50,7 @@ CREATE TABLE PItem (
     ItemClass varchar(100) NULL,
     -- The item's sub group (201's Top N Outlet Report lists them as its categories).
     ItemSubGroupId varchar(15) NULL,
-    ItemSubGroup varchar(100) NULL
+    ItemSubGroup varchar(100) NULL,
+    -- Whether the item is of the company's own brands (1; 286's Executive Target Vs Achievement lists their brands).
+    Flag bit NULL
 )

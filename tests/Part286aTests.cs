@@ -158,4 +158,29 @@ public class Part286aTests
                 ("@User", user), ("@UserName", "286 Exec " + tag));
         }
     }
+
+    // A distributor in the CSV with no cut-off date: only its differential flag is set, on Update (confirmed).
+    [Fact]
+    public async Task DistributorDifferentialFlagAndDateCSVSetsTheFlagOfADistributorWithoutADate()
+    {
+        string tag = Tag(), dist = NewId();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive) VALUES (@Dist, @Name, @Erp, 1); INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport) VALUES (@Dist, 0)",
+            ("@Dist", dist), ("@Name", "286 Dist " + tag), ("@Erp", "E" + tag));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4656.000", "DistributorDifferentialFlagAndDateCSV.aspx");
+            Assert.Contains("Select File", await browser.PostFiles("btnImportExcel"));
+            var csv = System.Text.Encoding.ASCII.GetBytes("DistributorId,DifferentialCutOffDate\r\n" + dist.TrimStart('0') + ",\r\n");
+            var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "286Diff" + tag + ".csv", csv));
+            Assert.Contains("286 Dist " + tag + "_E" + tag, page);
+            Assert.Contains("Only flag will be set, not Date", page);
+            page = await browser.PostFilesWithValues("btnUpdate", new[] { ("confirm_value", "Yes") });
+            Assert.Contains("Flag Set", page);
+            Assert.Equal(true, Run("SELECT IsDifferentialImport FROM DistributorFileTypeSettings WHERE DistributorId = @Dist", ("@Dist", dist)));
+        }
+        finally
+        {
+            Run("DELETE FROM DistributorFileTypeSettings WHERE DistributorId = @Dist", ("@Dist", dist));
+        }
+    }
 }

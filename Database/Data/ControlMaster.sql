@@ -976,3 +976,6 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Executive Target Vs Achievement (Reports: executives' targets against their distributors' sales in a month, their
 -- distributors' throughput, and the distributors' performance).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4655.000, 'Executive Target Vs Achievement', 0, 'ExecutiveTargetVsAchievement.aspx', '35.4655.00', '227,162,26', 35, 'Executive Target Vs Achievement', 'Executives'' targets against their distributors'' sales in a month', '')
+-- Distributor Differential Flag And Date CSV (Imports: the distributors of a CSV file flagged for differential imports,
+-- or imported again from a cut-off date).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4656.000, 'Distributor Differential Flag And Date CSV', 0, 'DistributorDifferentialFlagAndDateCSV.aspx', '30.4656.00', '96,60,186', 30, 'Differential Flag And Date CSV', 'Distributors flagged for differential imports, or imported again from a cut-off date, from a CSV file', '')

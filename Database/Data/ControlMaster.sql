@@ -994,3 +994,21 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 298 (4710): Contract Details (Masters): an outlet's contract for an asset type, from and to a date, with its images
 -- (no built page opens it: 197's AssetContractAllocationFlow makes its contracts itself).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4710.000, 'Contract Details', 0, 'ContractDetails.aspx', '10.4710.00', '0,153,188', 10, 'Contract Details', 'An outlet''s contract for an asset type, from and to a date, with its images', '')
+-- Part 286, first half (4650-4669): Division Selection (Administration; login.aspx.cs: the item type chosen after
+-- logging in, then the favourite report), Import Customer Class (Imports: a distributor's customers and their classes
+-- from its workbook), Contract Master (Masters: the assets' contracts by customer and asset type).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4650.000, 'Division Selection', 0, 'DivisionSelection.aspx', '60.4650.00', '122,122,122', 60, 'Division Selection', 'The item type to work on', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4651.000, 'Import Customer Class', 0, 'ImportCustomerClass.aspx', '30.4651.00', '96,60,186', 30, 'Import Customer Class', 'A distributor''s customers and their classes from its workbook', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4652.000, 'Contract Master', 0, 'ContractMaster.aspx', '10.4652.00', '0,153,188', 10, 'Contract Master', 'The assets'' contracts by customer and asset type', '')
+-- Brand (Masters: the brands found by name or alias; its export rights go into the user's RoleAccess.XML), Distributor
+-- Octroi Reimbursement Summary (Reports: the octroi reimbursed on a distributor's sales, by brand and octroi zone).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4653.000, 'Brand', 0, 'Brand.aspx', '10.4653.00', '0,153,188', 10, 'Brand', 'Find the brands by name or alias', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4653.001, 'Brand - ExportToExcel', 0, NULL, '10.4653.01', '', NULL, 'Brand - ExportToExcel', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4653.002, 'Brand - ExportToText', 0, NULL, '10.4653.02', '', NULL, 'Brand - ExportToText', '', '')
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4654.000, 'Distributor Octroi Reimbursement Summary', 0, 'DistOctroiReimbSummary.aspx', '35.4654.00', '227,162,26', 35, 'Distributor Octroi Reimbursement', 'Octroi reimbursed on a distributor''s sales, by brand and octroi zone', '')
+-- Executive Target Vs Achievement (Reports: executives' targets against their distributors' sales in a month, their
+-- distributors' throughput, and the distributors' performance).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4655.000, 'Executive Target Vs Achievement', 0, 'ExecutiveTargetVsAchievement.aspx', '35.4655.00', '227,162,26', 35, 'Executive Target Vs Achievement', 'Executives'' targets against their distributors'' sales in a month', '')
+-- Distributor Differential Flag And Date CSV (Imports: the distributors of a CSV file flagged for differential imports,
+-- or imported again from a cut-off date).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4656.000, 'Distributor Differential Flag And Date CSV', 0, 'DistributorDifferentialFlagAndDateCSV.aspx', '30.4656.00', '96,60,186', 30, 'Differential Flag And Date CSV', 'Distributors flagged for differential imports, or imported again from a cut-off date, from a CSV file', '')

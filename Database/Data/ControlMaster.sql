@@ -964,3 +964,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 288 (4700): QR Code Information (Masters): the assets found by state, city, type, status and salesman, their QR codes
 -- generated through 200's QRCodeGenerate, and exported.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4700.000, 'QR Code Information', 0, 'QRCodeInfo.aspx', '10.4700.00', '0,153,188', 10, 'QR Code Information', 'The assets found by area, type and status, their QR codes generated and exported', '')
+-- Part 300 (4730): Set Diff CutOff Date (Administration): a distributor's differential import cut-off date cleared.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4730.000, 'Set Diff CutOff Date', 0, 'SetDiffCutOffDate.aspx', '60.4730.00', '122,122,122', 60, 'Set Diff CutOff Date', 'Clear a distributor''s differential import cut-off date', '')

@@ -51,5 +51,8 @@ CREATE TABLE PCustomer (
     OctroiZoneAlias varchar(100) NULL,
     -- 154's ImageGallary: an order's customer, its contact person and address beside the order's pictures.
     ContactPerson varchar(100) NULL,
-    Address varchar(500) NULL
+    Address varchar(500) NULL,
+    -- The user's alert numbers, one column an AlertType of SubGroupMaster (its Alias), that 301's UserAlertDetails writes.
+    SMS varchar(10) NULL,
+    TELEGRAM varchar(200) NULL
 )

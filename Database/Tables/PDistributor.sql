@@ -40,5 +40,8 @@ CREATE TABLE PDistributor (
     ReportingERPCode varchar(50) NULL,
     -- 271's DistributorSignOff: the day (dd-Mon-yyyy) and time (hh:mm:ss) of the distributor's sign off, as text.
     SignOffDate varchar(20) NULL,
-    SignOffTime varchar(10) NULL
+    SignOffTime varchar(10) NULL,
+    -- The user's alert numbers, one column an AlertType of SubGroupMaster (its Alias), that 301's UserAlertDetails writes.
+    SMS varchar(10) NULL,
+    TELEGRAM varchar(200) NULL
 )

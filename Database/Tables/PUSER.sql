@@ -7,5 +7,8 @@ CREATE TABLE PUSER (
     Type int NULL,
     BranchId varchar(15) NULL,
     Branch varchar(100) NULL,
-    parentIdList varchar(500) NULL -- the user's id and its parents' up the tree, comma separated (the parent at 17, 15 long: 278's AssetApprovalSystem)
+    parentIdList varchar(500) NULL, -- the user's id and its parents' up the tree, comma separated (the parent at 17, 15 long: 278's AssetApprovalSystem)
+    -- The user's alert numbers, one column an AlertType of SubGroupMaster (its Alias), that 301's UserAlertDetails writes.
+    SMS varchar(10) NULL,
+    TELEGRAM varchar(200) NULL
 )

@@ -11,5 +11,7 @@ CREATE TABLE FileWiseHashCode (
     Approved bit NULL,
     Rejected bit NULL,
     -- Whether the sales file (IN) held a range of dates: 262's Distributor Settings Details shows the latest's.
-    IsDateRange bit NULL
+    IsDateRange bit NULL,
+    -- When the Windows importer took the file in (312's Distributor Database Compare Report shows the latest).
+    WinAppImportTime datetime NULL
 )

@@ -63,6 +63,7 @@ public class Part312Tests
         finally
         {
             File.Delete(file);
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = '000000000000001' AND UserAreaId = @p0", area);
         }
     }
 
@@ -71,7 +72,14 @@ public class Part312Tests
     {
         string area = Id15(), tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), erp = "E" + tag;
         AddDistributor(area, tag, erp);
-        using var browser = await Browser.AdminOnScreen("35.000", "4731.000", "DistributorDatabaseCompareReport.aspx");
-        Assert.Contains("Not Found.", await browser.PostSelected("btnGenerate", "lstDistributor", erp));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4731.000", "DistributorDatabaseCompareReport.aspx");
+            Assert.Contains("Not Found.", await browser.PostSelected("btnGenerate", "lstDistributor", erp));
+        }
+        finally
+        {
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = '000000000000001' AND UserAreaId = @p0", area);
+        }
     }
 }

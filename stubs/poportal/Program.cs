@@ -20,7 +20,18 @@
 //        Status (the order's IsApproved: 2 Approved, 3 Rejected, else Pending), NextApprovedId (its NextApprovarId)
 //        and NextApprovedName (its NextApprovarName); of an order number holding OrderNumber (empty: all), of the status
 //        (1 pending, 2 approved, 3 rejected; 0: all), ordered from FromDate to ToDate (either may be empty)
-// 404 for a distributor or order it does not hold.
+//   GET  Scheme/GetPOSchemeListing?SchemeName=&FromDate=&ToDate=   the schemes, as 286's PO Scheme Listing shows them: Id,
+//        SchemeName, FromDate, ToDate (dd/MM/yyyy), SchemeRule, Benefits, Remark; of a name holding SchemeName (empty: all),
+//        running on some day from FromDate to ToDate (either may be empty); deleted ones left out
+//   POST Scheme/POSaveSchemeDetails   a scheme from 286's PO Scheme Details (SchemeName, FromDate, ToDate, DistributorId,
+//        ItemId, SchemeRule, Benefits, Remark, SupportingDocument; CreatedBy for a new one, id and EditedBy for an edit):
+//        kept, answered "Data Inserted Successfully" or "Data Updated Successfully"; a name that another scheme has:
+//        "Scheme Name Already Exists"
+//   GET  Scheme/POSchemeDetails?id=   the scheme, one row: its columns, dates as dd/MM/yyyy
+//   POST Scheme/PODeleteSchemeDetails   {"Id":…, "DeletedBy":…, "IsDelete":true}: the scheme marked deleted, "Data Deleted Successfully"
+// The schemes are the portal's PurchaseOrderSchemeMaster table, which the site reads too (the next id, under which it files
+// a scheme's documents, and the documents' names): the same database, the SQL Server stand-in on 127.0.0.1:SQL_PORT (1433).
+// 404 for a distributor, order or scheme it does not hold.
 // Usage: dotnet poportal.dll [port]   (POPORTAL_PORT, 12095; POPORTAL_DATA, ./poportal-data)
 using System.Net;
 using System.Text;
@@ -47,6 +58,10 @@ Reply Answer(HttpListenerContext context)
             "fetchpodata" => Order(query["OrderNumber"]),
             "purchaseorderreport" => Report(query),
             "approvallisting" => Approvals(query),
+            "getposchemelisting" => Schemes(query),
+            "posaveschemedetails" => SaveScheme(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject()),
+            "poschemedetails" => Scheme(query["id"]),
+            "podeleteschemedetails" => DeleteScheme(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject()),
             _ => null
         };
         if (body == null) { status = 404; body = "[]"; }
@@ -187,4 +202,74 @@ string Approvals(System.Collections.Specialized.NameValueCollection query)
         });
     }
     return rows.ToJsonString();
+}
+
+Microsoft.Data.SqlClient.SqlConnection Sql() =>
+    new($"Data Source=127.0.0.1,{Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433"};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+
+// The query's rows as a JSON array, dates as dd/MM/yyyy.
+string Rows(string sql, params (string Name, object Value)[] values)
+{
+    using var conn = Sql();
+    conn.Open();
+    using var cmd = new Microsoft.Data.SqlClient.SqlCommand(sql, conn);
+    foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
+    using var reader = cmd.ExecuteReader();
+    var rows = new JsonArray();
+    while (reader.Read())
+    {
+        var row = new JsonObject();
+        for (int i = 0; i < reader.FieldCount; i++)
+            row[reader.GetName(i)] = reader.IsDBNull(i) ? "" : reader.GetValue(i) is DateTime d ? d.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) : Convert.ToString(reader.GetValue(i), System.Globalization.CultureInfo.InvariantCulture);
+        rows.Add(row);
+    }
+    return rows.ToJsonString();
+}
+
+object Day(string text) => DateTime.TryParse(text, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var d) ? d : null;
+
+string Schemes(System.Collections.Specialized.NameValueCollection query) =>
+    Rows("SELECT Id, SchemeName, FromDate, ToDate, SchemeRule, Benefits, Remark FROM PurchaseOrderSchemeMaster WHERE IsDelete = 0 AND SchemeName LIKE @name " +
+         "AND (@from IS NULL OR ToDate >= @from) AND (@to IS NULL OR FromDate <= @to) ORDER BY Id",
+        ("@name", "%" + (query["SchemeName"] ?? "") + "%"), ("@from", Day(query["FromDate"])), ("@to", Day(query["ToDate"])));
+
+string Scheme(string id)
+{
+    var rows = Rows("SELECT Id, SchemeName, FromDate, ToDate, DistributorId, ItemId, SchemeRule, Benefits, Remark, SupportingDocument FROM PurchaseOrderSchemeMaster WHERE Id = @id AND IsDelete = 0",
+        ("@id", int.TryParse(id, out var n) ? n : 0));
+    return rows == "[]" ? null : rows;
+}
+
+string SaveScheme(JsonObject scheme)
+{
+    lock (gate)
+    {
+        int id = scheme["id"] == null ? 0 : int.Parse(Text(scheme["id"]));
+        string name = Text(scheme["SchemeName"]);
+        if (Rows("SELECT Id FROM PurchaseOrderSchemeMaster WHERE SchemeName = @name AND IsDelete = 0 AND Id <> @id", ("@name", name), ("@id", id)) != "[]")
+            return "Scheme Name Already Exists";
+        using var conn = Sql();
+        conn.Open();
+        using var cmd = new Microsoft.Data.SqlClient.SqlCommand(id == 0
+            ? "INSERT INTO PurchaseOrderSchemeMaster (Id, SchemeName, FromDate, ToDate, DistributorId, ItemId, SchemeRule, Benefits, Remark, SupportingDocument, CreatedBy, IsDelete) " +
+              "SELECT ISNULL(MAX(Id), 0) + 1, @name, @from, @to, @dist, @item, @rule, @benefits, @remark, @docs, @by, 0 FROM PurchaseOrderSchemeMaster"
+            : "UPDATE PurchaseOrderSchemeMaster SET SchemeName = @name, FromDate = @from, ToDate = @to, DistributorId = @dist, ItemId = @item, SchemeRule = @rule, " +
+              "Benefits = @benefits, Remark = @remark, SupportingDocument = @docs, EditedBy = @by WHERE Id = @id AND IsDelete = 0", conn);
+        foreach (var (p, v) in new (string, object)[] { ("@name", name), ("@from", Day(Text(scheme["FromDate"]))), ("@to", Day(Text(scheme["ToDate"]))),
+            ("@dist", Text(scheme["DistributorId"])), ("@item", Text(scheme["ItemId"])), ("@rule", Text(scheme["SchemeRule"])), ("@benefits", Text(scheme["Benefits"])),
+            ("@remark", Text(scheme["Remark"])), ("@docs", Text(scheme["SupportingDocument"])), ("@by", Text(scheme[id == 0 ? "CreatedBy" : "EditedBy"])), ("@id", id) })
+            cmd.Parameters.AddWithValue(p, v ?? DBNull.Value);
+        if (cmd.ExecuteNonQuery() == 0) return null;
+        return id == 0 ? "Data Inserted Successfully" : "Data Updated Successfully";
+    }
+}
+
+string DeleteScheme(JsonObject scheme)
+{
+    using var conn = Sql();
+    conn.Open();
+    using var cmd = new Microsoft.Data.SqlClient.SqlCommand("UPDATE PurchaseOrderSchemeMaster SET IsDelete = 1, DeletedBy = @by WHERE Id = @id AND IsDelete = 0", conn);
+    cmd.Parameters.AddWithValue("@by", Text(scheme["DeletedBy"]));
+    cmd.Parameters.AddWithValue("@id", int.Parse(Text(scheme["Id"])));
+    return cmd.ExecuteNonQuery() == 0 ? null : "Data Deleted Successfully";
 }

@@ -1012,3 +1012,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Distributor Differential Flag And Date CSV (Imports: the distributors of a CSV file flagged for differential imports,
 -- or imported again from a cut-off date).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4656.000, 'Distributor Differential Flag And Date CSV', 0, 'DistributorDifferentialFlagAndDateCSV.aspx', '30.4656.00', '96,60,186', 30, 'Differential Flag And Date CSV', 'Distributors flagged for differential imports, or imported again from a cut-off date, from a CSV file', '')
+-- 286_part: Import One Distributor Closing Stock (the received closing stock files of a distributor, or of all).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4800.000, 'Import One Distributor Closing Stock', 0, 'ImportOneDistributorClosingStock.aspx', '30.4800.00', '96,60,186', 30, 'Import Closing Stock', 'The closing stock files received from a distributor, imported and posted', '')

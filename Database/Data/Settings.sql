@@ -217,3 +217,7 @@ INSERT INTO Settings (Id, Name) VALUES ('NOCExpireLinkAge', 'Days,15')
 -- list of its ids, spliced into its SQL): none ('') shows no customer's name.
 INSERT INTO Settings (Id, Name) VALUES ('HospitalGroupId', 'CustomerClass')
 INSERT INTO Settings (Id, Name) VALUES ('HospitalSubgroupId', '''''')
+-- 286's ImportOneDistributorClosingStock: the busy flag of the distributors' file imports ('0' idle, '1' while one runs),
+-- and the folder of the distributors' closing stock files (<COMPANYALIAS>_<ERPCode>_CLOSINGSTOCK.<ext>) that it lists.
+INSERT INTO Settings (Id, Name) VALUES ('IMPORTINGPROCESS', '0')
+INSERT INTO Settings (Id, Name) VALUES ('CLOSINGFILEPATH', './ClosingStock')

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 286: Import One Distributor Closing Stock (Imports 4800). A distributor's closing stock file waits in the
+// CLOSINGFILEPATH setting's folder (site/ClosingStock, SND_<ERPCode>_CLOSINGSTOCK.csv), which lists the distributor; its
+// received closing stock file (CL_<DistributorId>_<yyyyMMdd>_<hash>.txt in site/Receive, 216's fixed-width text: code,
+// stock, date, 10 wide each) is imported through 216's AltaTec import and posted to ClosingStock.
+public class Part286dTests
+{
+    const string Admin = "000000000000001";
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string SiteFolder()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        return Path.Combine(dir.FullName, "site");
+    }
+
+    [Fact]
+    public async Task ImportPostsTheDistributorsReceivedClosingStock()
+    {
+        string id = NewId(), area = NewId(), item = NewId(), erp = "K" + id.Substring(8), tag = "P286D " + id.Substring(7);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, tag + " Area", Admin);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive, AreaId) VALUES (@p0, @p1, @p2, 1, @p3); INSERT INTO DistributorMaster (Id) VALUES (@p0);" +
+            "INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileType, DateFormat) VALUES (@p0, 1, 5, 'dd/MM/yyyy');" +
+            "INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'SOAP1', 'Soap', @p4)", id, tag, erp, area, item);
+        string waiting = Path.Combine(SiteFolder(), "ClosingStock", "SND_" + erp + "_CLOSINGSTOCK.csv");
+        string name = "CL_" + int.Parse(id) + "_20250105_" + Guid.NewGuid().ToString("N") + ".txt";
+        string received = Path.Combine(SiteFolder(), "Receive", name);
+        File.WriteAllText(waiting, "\"SOAP1\",\"05/Jan/2025\",\"25\",\"0\",\"0\",\"0\"\r\n");
+        File.WriteAllLines(received, new[] { "SOAP1".PadRight(10) + "25".PadRight(10) + "05/01/2025", "OIL7".PadRight(10) + "40".PadRight(10) + "05/01/2025" });
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4800.000", "ImportOneDistributorClosingStock.aspx");
+            Assert.Contains($"<option value=\"{id}{erp}\">{tag}({erp})</option>", browser.Html);
+            Assert.Contains("<td>" + erp + "</td>", browser.Html);
+            Assert.Contains("Import Successful", await browser.Post("btnImport", ("ddlDistributor", id + erp)));
+            Assert.Equal(25m, Convert.ToDecimal(Sql("SELECT ClosingStock FROM ClosingStock WHERE DistributorId = @p0 AND ItemCode = 'SOAP1' AND ItemId = @p1 AND ClosingAsOnDate = '2025-01-05'", id, item)));
+            Assert.Equal(40m, Convert.ToDecimal(Sql("SELECT ClosingStock FROM ClosingStock WHERE DistributorId = @p0 AND ItemCode = 'OIL7' AND ItemId IS NULL AND ClosingAsOnDate = '2025-01-05'", id)));
+            Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UnlinkedClosingStock WHERE DistributorId = @p0", id)));
+            Assert.False(File.Exists(received));
+            Assert.True(File.Exists(Path.Combine(SiteFolder(), "BackupTxt", name)));
+        }
+        finally
+        {
+            File.Delete(waiting);
+            File.Delete(received);
+            File.Delete(Path.Combine(SiteFolder(), "BackupTxt", name));
+            Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0; DELETE FROM UnlinkedClosingStock WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0;" +
+                "DELETE FROM ItemLink WHERE DistributorId = @p0; DELETE FROM UserAreaMapping WHERE UserId = @p1 AND UserAreaId = @p2", id, Admin, area);
+        }
+    }
+
+    // The menu leads elsewhere while the busy flag is up, so the flag goes up after the page has opened.
+    [Fact]
+    public async Task NoImportWhileAnotherImportRuns()
+    {
+        using var browser = await Browser.AdminOnScreen("30.000", "4800.000", "ImportOneDistributorClosingStock.aspx");
+        Sql("UPDATE Settings SET Name = '1' WHERE Id = 'IMPORTINGPROCESS'");
+        try
+        {
+            string prompt = Regex.Match(browser.Html, "<option[^>]*value=\"([^\"]*)\"").Groups[1].Value;
+            string page = await browser.Post("btnImport", ("ddlDistributor", prompt));
+            Assert.Contains("Importing Running, Can not import files now", page);
+            Assert.DoesNotContain("Import Successful", page);
+        }
+        finally
+        {
+            Sql("UPDATE Settings SET Name = '0' WHERE Id = 'IMPORTINGPROCESS'");
+        }
+    }
+}

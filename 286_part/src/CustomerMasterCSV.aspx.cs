@@ -7,11 +7,12 @@ using System.Web.UI.WebControls;
 using System.Data.Odbc;
 using System.Data;
 using System.Configuration;
-using System.Data.OleDb;
+using OleDbExcel;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Data.SqlClient;
 using System.Text;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class CustomerMasterCSV : System.Web.UI.Page
 {
@@ -76,7 +77,7 @@ public partial class CustomerMasterCSV : System.Web.UI.Page
                     con.Close();
                 }
                 con.Open();
-                dtexcelSheetName = con.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Tables, new object[] { null, null, null, "Table" });
+                dtexcelSheetName = con.GetOleDbSchemaTable(OleDbExcel.OleDbSchemaGuid.Tables, new object[] { null, null, null, "Table" });
                 //GET THE NAME OF TABLE
                 foreach (DataRow dr in dtexcelSheetName.Rows)
                 {

@@ -1012,3 +1012,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Distributor Differential Flag And Date CSV (Imports: the distributors of a CSV file flagged for differential imports,
 -- or imported again from a cut-off date).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4656.000, 'Distributor Differential Flag And Date CSV', 0, 'DistributorDifferentialFlagAndDateCSV.aspx', '30.4656.00', '96,60,186', 30, 'Differential Flag And Date CSV', 'Distributors flagged for differential imports, or imported again from a cut-off date, from a CSV file', '')
+-- 286_part, customer master CSV (4810): Customer Master CSV (Imports: new customers' workbook checked, then written as a CSV with their ids).
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4810.000, 'Customer Master CSV', 0, 'CustomerMasterCSV.aspx', '30.4810.00', '96,60,186', 30, 'Customer Master CSV', 'A workbook of new customers checked, then written out as a CSV with their ids', '')

@@ -217,3 +217,10 @@ INSERT INTO Settings (Id, Name) VALUES ('NOCExpireLinkAge', 'Days,15')
 -- list of its ids, spliced into its SQL): none ('') shows no customer's name.
 INSERT INTO Settings (Id, Name) VALUES ('HospitalGroupId', 'CustomerClass')
 INSERT INTO Settings (Id, Name) VALUES ('HospitalSubgroupId', '''''')
+-- 286's CustomerMasterCSV: the area level (AreaLevelSequence's SeqNo) that is a customer's city, the titles taken out of
+-- a new outlet's name, the PCustomer columns whose joined text marks a customer already there (name, licence number and
+-- category, as the workbook's), and the PAN number's value that stands for none.
+INSERT INTO Settings (Id, Name) VALUES ('pdistributorcity', '4')
+INSERT INTO Settings (Id, Name) VALUES ('Title', 'M/s. ,Messrs. ')
+INSERT INTO Settings (Id, Name) VALUES ('duplicateCustomer', 'Party + LICENCENO + CustomerClass')
+INSERT INTO Settings (Id, Name) VALUES ('PanNoValidationKey', 'NA')

@@ -17,5 +17,8 @@ CREATE TABLE TemplateDetails (
     DivisionId varchar(100) NULL,
     ColumnId varchar(100) NULL,
     IsExist bit NULL,
-    IsNumber bit NULL
+    IsNumber bit NULL,
+    -- 286's CustomerMasterCSV: the workbook's column must be filled in (and not 'unknown'); with IsExist, its value must be
+    -- in the table and column that ColumnName names as Table.Column (SubGroupMaster.GroupId, AreaLevelMaster's city level).
+    IsMandatory bit NULL
 )

@@ -89,8 +89,9 @@ namespace OleDbExcel
         // Fills the table with the query's rows through the adapter's connection (opened when it is closed).
         public int Fill(DataTable dataTable)
         {
-            if (connection.State != ConnectionState.Open) connection.Open();
-            return connection.Text ? JetText.Load(dataTable, query, connection) : Load(dataTable, query, connection);
+            var conn = connection ?? new OleDbConnection(connectionString);  // 286's CustomerMasterCSV: an adapter made from a connection string
+            if (conn.State != ConnectionState.Open) conn.Open();
+            return conn.Text ? JetText.Load(dataTable, query, conn) : Load(dataTable, query, conn);
         }
 
         public void Dispose() { }

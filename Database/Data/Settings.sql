@@ -221,3 +221,10 @@ INSERT INTO Settings (Id, Name) VALUES ('HospitalSubgroupId', '''''')
 -- and the folder of the distributors' closing stock files (<COMPANYALIAS>_<ERPCode>_CLOSINGSTOCK.<ext>) that it lists.
 INSERT INTO Settings (Id, Name) VALUES ('IMPORTINGPROCESS', '0')
 INSERT INTO Settings (Id, Name) VALUES ('CLOSINGFILEPATH', './ClosingStock')
+-- 286's CustomerMasterCSV: the area level (AreaLevelSequence's SeqNo) that is a customer's city, the titles taken out of
+-- a new outlet's name, the PCustomer columns whose joined text marks a customer already there (name, licence number and
+-- category, as the workbook's), and the PAN number's value that stands for none.
+INSERT INTO Settings (Id, Name) VALUES ('pdistributorcity', '4')
+INSERT INTO Settings (Id, Name) VALUES ('Title', 'M/s. ,Messrs. ')
+INSERT INTO Settings (Id, Name) VALUES ('duplicateCustomer', 'Party + LICENCENO + CustomerClass')
+INSERT INTO Settings (Id, Name) VALUES ('PanNoValidationKey', 'NA')

@@ -994,3 +994,5 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 298 (4710): Contract Details (Masters): an outlet's contract for an asset type, from and to a date, with its images
 -- (no built page opens it: 197's AssetContractAllocationFlow makes its contracts itself).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4710.000, 'Contract Details', 0, 'ContractDetails.aspx', '10.4710.00', '0,153,188', 10, 'Contract Details', 'An outlet''s contract for an asset type, from and to a date, with its images', '')
+-- Part 188 (4790): Points Definition (Masters): the points of each value of the item classification that Settings' POINTCATEGORY names, over a period.
+INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4790.000, 'Points Definition', 0, 'PointsDefination.aspx', '10.4790.00', '0,153,188', 10, 'Points Definition', 'The points of each item classification value over a period', '')

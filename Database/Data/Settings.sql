@@ -217,3 +217,5 @@ INSERT INTO Settings (Id, Name) VALUES ('NOCExpireLinkAge', 'Days,15')
 -- list of its ids, spliced into its SQL): none ('') shows no customer's name.
 INSERT INTO Settings (Id, Name) VALUES ('HospitalGroupId', 'CustomerClass')
 INSERT INTO Settings (Id, Name) VALUES ('HospitalSubgroupId', '''''')
+-- 188's PointsDefination: the PItem classification whose values get points (its <name>ID and <name> columns).
+INSERT INTO Settings (Id, Name) VALUES ('POINTCATEGORY', 'Brand')

@@ -1,0 +1,34 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 188's Points Definition (Masters 4790, PointsDefination.aspx, class PointsDefination in App_Web_fy4xvkgs.3.cs):
+// each value of the item classification that Settings' POINTCATEGORY names (Brand), with its points over a period.
+public class Part188cTests
+{
+    static object Run(string sql, params object[] values) => Db.Positional(sql, values);
+
+    [Fact]
+    public async Task UpdateKeepsTheBrandsPointsForThePeriod()
+    {
+        int n = Random.Shared.Next(1000000, int.MaxValue);
+        string tag = n.ToString(), brand = n.ToString().PadLeft(15, '0');
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p0, @p1, @p0, @p2)", brand, "P188c Item " + tag, "P188c Brand " + tag);
+        using var browser = await Browser.AdminOnScreen("10.000", "4790.000", "PointsDefination.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-Mar-2026"), ("txtTodate", "31-Mar-2026"));
+        var box = Regex.Match(page, "P188c Brand " + tag + "</span>.*?name=\"([^\"]+txtPOINTS)\"", RegexOptions.Singleline);
+        Assert.True(box.Success, "the brand's row");
+        page = await browser.Post("btnupdate", (box.Groups[1].Value, "5"));
+        Assert.Equal("5", Convert.ToString(Run("SELECT Points FROM PointsDefination WHERE ClassificationId = @p0 AND FromDate = '2026-03-01' AND ToDate = '2026-03-31'", brand)));
+        Run("DELETE FROM PointsDefination WHERE ClassificationId = @p0", brand);
+    }
+
+    [Fact]
+    public async Task GoWithoutDatesIsRefused()
+    {
+        using var browser = await Browser.AdminOnScreen("10.000", "4790.000", "PointsDefination.aspx");
+        var page = await browser.Post("btnGo");
+        Assert.Contains("<span id=\"lblerrMessage\">Please select FromDate,ToDate </span>", page);
+    }
+}

@@ -20,6 +20,11 @@
 //        Status (the order's IsApproved: 2 Approved, 3 Rejected, else Pending), NextApprovedId (its NextApprovarId)
 //        and NextApprovedName (its NextApprovarName); of an order number holding OrderNumber (empty: all), of the status
 //        (1 pending, 2 approved, 3 rejected; 0: all), ordered from FromDate to ToDate (either may be empty)
+//   GET  Approval/FetchPOData?OrderNumber=   the order as 292's PurchaseOrderApproval reads it (cutting the text at its
+//        brackets): {"master":[{…}],"left":[…],"right":[…]}, the master in camel case, with approvedByName and
+//        approvedDateTime once the order is approved (IsApproved 2) or rejected (3)
+//   POST Approval/ApprovePO, Approval/RejectPO   a PurchaseOrderApprovalDetails: the order of its DistributorOrderMasterId
+//        approved (2) or rejected (3) by ApprovedBy, with its Remark, now; answered {"Id":…}
 // 404 for a distributor or order it does not hold.
 // Usage: dotnet poportal.dll [port]   (POPORTAL_PORT, 12095; POPORTAL_DATA, ./poportal-data)
 using System.Net;
@@ -38,7 +43,9 @@ Reply Answer(HttpListenerContext context)
     string body;
     try
     {
-        var route = context.Request.Url.AbsolutePath.Trim('/').Split('/').Last().ToLowerInvariant();
+        var path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+        var route = path.Last().ToLowerInvariant();
+        if (path.Length > 1 && path[^2].Equals("Approval", StringComparison.OrdinalIgnoreCase) && route != "approvallisting") route = "approval/" + route;
         var query = context.Request.QueryString;
         body = route switch
         {
@@ -47,6 +54,9 @@ Reply Answer(HttpListenerContext context)
             "fetchpodata" => Order(query["OrderNumber"]),
             "purchaseorderreport" => Report(query),
             "approvallisting" => Approvals(query),
+            "approval/fetchpodata" => ApprovalOrder(query["OrderNumber"]),
+            "approval/approvepo" => Decide(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject(), 2),
+            "approval/rejectpo" => Decide(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject(), 3),
             _ => null
         };
         if (body == null) { status = 404; body = "[]"; }
@@ -187,4 +197,40 @@ string Approvals(System.Collections.Specialized.NameValueCollection query)
         });
     }
     return rows.ToJsonString();
+}
+
+string ApprovalOrder(string orderNumber)
+{
+    var text = Order(orderNumber);
+    if (text == null) return null;
+    var answer = JsonNode.Parse(text).AsObject();
+    var master = new JsonObject();
+    foreach (var (key, value) in answer["master"].AsObject())
+        if (key != "ApprovedByName" && key != "ApprovedDateTime") master[char.ToLowerInvariant(key[0]) + key.Substring(1)] = value?.DeepClone();
+    string approved = Text(master["isApproved"]);
+    if (approved == "2" || approved == "3")
+    {
+        master["approvedByName"] = Text(answer["master"]["ApprovedByName"]);
+        master["approvedDateTime"] = Text(answer["master"]["ApprovedDateTime"]);
+    }
+    return new JsonObject { ["master"] = new JsonArray(master), ["left"] = answer["left"].DeepClone(), ["right"] = answer["right"].DeepClone() }.ToJsonString();
+}
+
+string Decide(JsonObject decision, int approved)
+{
+    lock (gate)
+    {
+        var file = Path.Combine(data, "orders", Path.GetFileName(Text(decision["DistributorOrderMasterId"])) + ".json");
+        if (!File.Exists(file)) return null;
+        var order = JsonNode.Parse(File.ReadAllText(file)).AsObject();
+        order["IsApproved"] = approved;
+        order["Remark"] = Text(decision["Remark"]);
+        order["ApprovedBy"] = Text(decision["ApprovedBy"]);
+        order["ApprovedByName"] = Text(decision["ApprovedBy"]);
+        order["ApprovedDateTime"] = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+        order["NextApprovarId"] = "";
+        order["NextApprovarName"] = "";
+        File.WriteAllText(file, order.ToJsonString());
+        return new JsonObject { ["Id"] = order["Id"]?.DeepClone() }.ToJsonString();
+    }
 }

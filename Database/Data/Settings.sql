@@ -228,3 +228,5 @@ INSERT INTO Settings (Id, Name) VALUES ('pdistributorcity', '4')
 INSERT INTO Settings (Id, Name) VALUES ('Title', 'M/s. ,Messrs. ')
 INSERT INTO Settings (Id, Name) VALUES ('duplicateCustomer', 'Party + LICENCENO + CustomerClass')
 INSERT INTO Settings (Id, Name) VALUES ('PanNoValidationKey', 'NA')
+-- 188's PointsDefination: the PItem classification whose values get points (its <name>ID and <name> columns).
+INSERT INTO Settings (Id, Name) VALUES ('POINTCATEGORY', 'Brand')

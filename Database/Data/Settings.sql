@@ -217,3 +217,5 @@ INSERT INTO Settings (Id, Name) VALUES ('NOCExpireLinkAge', 'Days,15')
 -- list of its ids, spliced into its SQL): none ('') shows no customer's name.
 INSERT INTO Settings (Id, Name) VALUES ('HospitalGroupId', 'CustomerClass')
 INSERT INTO Settings (Id, Name) VALUES ('HospitalSubgroupId', '''''')
+-- 313's File Import Approval: the folder a rejected inspected file is moved to (the code appends '\' and the file name).
+INSERT INTO Settings (Id, Name) VALUES ('RejectedFilePath', './Rejected')

@@ -11,5 +11,17 @@ CREATE TABLE FileWiseHashCode (
     Approved bit NULL,
     Rejected bit NULL,
     -- Whether the sales file (IN) held a range of dates: 262's Distributor Settings Details shows the latest's.
-    IsDateRange bit NULL
+    IsDateRange bit NULL,
+    -- 313's File Import Approval: the inspected file's size ('12KB', or '12KB - 10KB' with the previous one's), its
+    -- hash, the last and current month's sales in the database and in the file, whether it is ready for the window
+    -- app's import (FlagImport) and when that imported it, and who approved or rejected it.
+    FileSize varchar(50) NULL,
+    HashCode varchar(100) NULL,
+    LM_DBSale int NULL,
+    CM_DBSale int NULL,
+    LM_FileSale int NULL,
+    CM_FileSale int NULL,
+    FlagImport bit NULL,
+    WinAppImportTime datetime NULL,
+    UserId varchar(50) NULL
 )

@@ -39,7 +39,13 @@ public class Part313Tests
             File.WriteAllText(Path.Combine(inspected, f2), "V1,05/03/2024,VEN1,PRD1,12");
 
             using var browser = await Browser.AdminOnScreen("30.000", "4780.000", "FileImportApproval.aspx");
-            string Radio(string file) => Regex.Match(browser.Html, Regex.Escape(file) + "[\\s\\S]*?name=\"([^\"]+chkApproved)\"").Groups[1].Value;
+            var link = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]+lblFileName)&#39;[^>]*>" + Regex.Escape(f2)).Groups[1].Value;
+            var opened = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)), "mywin.location.href='([^']+)'").Groups[1].Value;
+            Assert.Equal($"DisplayDistributorFile.aspx?FileName={f2}&FileFolder=Receive&ErpCode=E{d2.Substring(8)}", opened);
+            var (url, html) = (browser.Url, browser.Html);
+            Assert.Contains("RadioButtonList1", await browser.Open(opened));  // 168's file view
+            browser.Back(url, html);
+            string Radio(string file) => Regex.Match(browser.Html, Regex.Escape(">" + file + "<") + "[\\s\\S]*?name=\"([^\"]+chkApproved)\"").Groups[1].Value;
             Assert.Contains(tag + " A", browser.Html);
             Assert.Contains("id=\"ctl00_ContentPlaceHolder1_lblFileStatus\"", browser.Html);
             var values = Regex.Matches(browser.Html, "name=\"([^\"]+chkApproved)\"").Select(m => (m.Groups[1].Value, "0")).Distinct().ToList();

@@ -230,3 +230,5 @@ INSERT INTO Settings (Id, Name) VALUES ('duplicateCustomer', 'Party + LICENCENO 
 INSERT INTO Settings (Id, Name) VALUES ('PanNoValidationKey', 'NA')
 -- 188's PointsDefination: the PItem classification whose values get points (its <name>ID and <name> columns).
 INSERT INTO Settings (Id, Name) VALUES ('POINTCATEGORY', 'Brand')
+-- 313's File Import Approval: the folder a rejected inspected file is moved to (the code appends '\' and the file name).
+INSERT INTO Settings (Id, Name) VALUES ('RejectedFilePath', './Rejected')

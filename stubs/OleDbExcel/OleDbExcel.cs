@@ -86,10 +86,11 @@ namespace OleDbExcel
             connection = selectConnection;
         }
 
-        // Fills the table with the query's rows through the adapter's connection (opened when it is closed).
+        // Fills the table with the query's rows through the adapter's connection (opened when it is closed), or one made
+        // from its connection string (286's CustomerMasterCSV).
         public int Fill(DataTable dataTable)
         {
-            var conn = connection ?? new OleDbConnection(connectionString);  // 286's CustomerMasterCSV: an adapter made from a connection string
+            var conn = connection ?? new OleDbConnection(connectionString);
             if (conn.State != ConnectionState.Open) conn.Open();
             return conn.Text ? JetText.Load(dataTable, query, conn) : Load(dataTable, query, conn);
         }
@@ -105,10 +106,7 @@ namespace OleDbExcel
         // Fills the DataSet's table "Table" (made when it has none) with the sheet's rows; returns the rows added.
         public int Fill(DataSet dataSet)
         {
-            var table = dataSet.Tables.Contains("Table") ? dataSet.Tables["Table"] : dataSet.Tables.Add("Table");
-            var conn = connection ?? new OleDbConnection(connectionString);
-            if (conn.State != ConnectionState.Open) conn.Open();
-            return conn.Text ? JetText.Load(table, query, conn) : Load(table, query, conn);
+            return Fill(dataSet.Tables.Contains("Table") ? dataSet.Tables["Table"] : dataSet.Tables.Add("Table"));
         }
 
         // The rows of `SELECT * FROM [Name$]`, or of a range of whole columns (`[Name$A:F]`, those columns only).

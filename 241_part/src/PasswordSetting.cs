@@ -1,6 +1,6 @@
 // The site's password policy as the Settings page (Change Password) checks a new password against it when the
-// password-policy login is off: Helper.GetPasswordSetting reads the first policy of the site's PasswordPolicy.xml,
-// as PasswordPolicyCL's PasswordPolicyHelper does.
+// password-policy login is off: Helper.GetPasswordSetting gives the first policy of the site's PasswordPolicy.xml,
+// as PasswordPolicyCL's PasswordPolicyHelper reads it.
 public class PasswordSetting
 {
     public int MinLength, MaxLength, NumsLength, Lowercaselength, UpperLength, SpecialLength;
@@ -11,10 +11,8 @@ public static class Helper
 {
     public static PasswordSetting GetPasswordSetting()
     {
-        System.Data.DataSet ds = new System.Data.DataSet();
-        ds.ReadXml(System.Web.Hosting.HostingEnvironment.MapPath("~/PasswordPolicy.xml"));
-        System.Data.DataRow policy = ds.Tables[0].Rows[0];
-        System.Func<string, int> number = name => policy.Table.Columns.Contains(name) ? System.Convert.ToInt32(policy[name]) : 0;
+        System.Data.DataRow policy = PasswordPolicyCL.PasswordPolicyHelper.Policy();
+        System.Func<string, int> number = name => PasswordPolicyCL.PasswordPolicyHelper.Number(policy, name);
         return new PasswordSetting
         {
             MinLength = number("MinLength"), MaxLength = number("MaxLength"), NumsLength = number("NumsLength"),

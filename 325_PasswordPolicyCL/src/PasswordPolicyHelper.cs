@@ -26,14 +26,15 @@ namespace PasswordPolicyCL
             }
         }
 
-        private static DataRow Policy()
+        // The policy's first row; 241's Helper.GetPasswordSetting reads it too.
+        internal static DataRow Policy()
         {
             DataSet ds = new DataSet();
             ds.ReadXml(HostingEnvironment.MapPath("~/PasswordPolicy.xml"));
             return ds.Tables[0].Rows[0];
         }
 
-        private static int Number(DataRow policy, string name)
+        internal static int Number(DataRow policy, string name)
         {
             return policy.Table.Columns.Contains(name) ? Convert.ToInt32(policy[name]) : 0;
         }

@@ -58,20 +58,21 @@ Reply Answer(HttpListenerContext context)
         var route = path.Last().ToLowerInvariant();
         if (path.Length > 1 && path[^2].Equals("Approval", StringComparison.OrdinalIgnoreCase) && route != "approvallisting") route = "approval/" + route;
         var query = context.Request.QueryString;
+        JsonObject Posted() => JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject();
         body = route switch
         {
             "fetchpocategorydata" => Columns(PriceList(query["SubgroupId"]), null),
-            "savepo" => Save(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject()),
+            "savepo" => Save(Posted()),
             "fetchpodata" => Order(query["OrderNumber"]),
             "purchaseorderreport" => Report(query),
             "approvallisting" => Approvals(query),
             "getposchemelisting" => Schemes(query),
-            "posaveschemedetails" => SaveScheme(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject()),
+            "posaveschemedetails" => SaveScheme(Posted()),
             "poschemedetails" => Scheme(query["id"]),
-            "podeleteschemedetails" => DeleteScheme(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject()),
+            "podeleteschemedetails" => DeleteScheme(Posted()),
             "approval/fetchpodata" => ApprovalOrder(query["OrderNumber"]),
-            "approval/approvepo" => Decide(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject(), 2),
-            "approval/rejectpo" => Decide(JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()).AsObject(), 3),
+            "approval/approvepo" => Decide(Posted(), 2),
+            "approval/rejectpo" => Decide(Posted(), 3),
             _ => null
         };
         if (body == null) { status = 404; body = "[]"; }
@@ -217,13 +218,29 @@ string Approvals(System.Collections.Specialized.NameValueCollection query)
 Microsoft.Data.SqlClient.SqlConnection Sql() =>
     new($"Data Source=127.0.0.1,{Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433"};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
 
+// The statement with its values bound, on an open connection.
+Microsoft.Data.SqlClient.SqlCommand Command(string sql, (string Name, object Value)[] values)
+{
+    var conn = Sql();
+    conn.Open();
+    var cmd = new Microsoft.Data.SqlClient.SqlCommand(sql, conn);
+    foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
+    return cmd;
+}
+
+// The statement run; the rows it changed.
+int Run(string sql, params (string Name, object Value)[] values)
+{
+    using var cmd = Command(sql, values);
+    using var conn = cmd.Connection;
+    return cmd.ExecuteNonQuery();
+}
+
 // The query's rows as a JSON array, dates as dd/MM/yyyy.
 string Rows(string sql, params (string Name, object Value)[] values)
 {
-    using var conn = Sql();
-    conn.Open();
-    using var cmd = new Microsoft.Data.SqlClient.SqlCommand(sql, conn);
-    foreach (var (name, value) in values) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
+    using var cmd = Command(sql, values);
+    using var conn = cmd.Connection;
     using var reader = cmd.ExecuteReader();
     var rows = new JsonArray();
     while (reader.Read())
@@ -258,31 +275,22 @@ string SaveScheme(JsonObject scheme)
         string name = Text(scheme["SchemeName"]);
         if (Rows("SELECT Id FROM PurchaseOrderSchemeMaster WHERE SchemeName = @name AND IsDelete = 0 AND Id <> @id", ("@name", name), ("@id", id)) != "[]")
             return "Scheme Name Already Exists";
-        using var conn = Sql();
-        conn.Open();
-        using var cmd = new Microsoft.Data.SqlClient.SqlCommand(id == 0
+        int saved = Run(id == 0
             ? "INSERT INTO PurchaseOrderSchemeMaster (Id, SchemeName, FromDate, ToDate, DistributorId, ItemId, SchemeRule, Benefits, Remark, SupportingDocument, CreatedBy, IsDelete) " +
               "SELECT ISNULL(MAX(Id), 0) + 1, @name, @from, @to, @dist, @item, @rule, @benefits, @remark, @docs, @by, 0 FROM PurchaseOrderSchemeMaster"
             : "UPDATE PurchaseOrderSchemeMaster SET SchemeName = @name, FromDate = @from, ToDate = @to, DistributorId = @dist, ItemId = @item, SchemeRule = @rule, " +
-              "Benefits = @benefits, Remark = @remark, SupportingDocument = @docs, EditedBy = @by WHERE Id = @id AND IsDelete = 0", conn);
-        foreach (var (p, v) in new (string, object)[] { ("@name", name), ("@from", Day(Text(scheme["FromDate"]))), ("@to", Day(Text(scheme["ToDate"]))),
+              "Benefits = @benefits, Remark = @remark, SupportingDocument = @docs, EditedBy = @by WHERE Id = @id AND IsDelete = 0",
+            ("@name", name), ("@from", Day(Text(scheme["FromDate"]))), ("@to", Day(Text(scheme["ToDate"]))),
             ("@dist", Text(scheme["DistributorId"])), ("@item", Text(scheme["ItemId"])), ("@rule", Text(scheme["SchemeRule"])), ("@benefits", Text(scheme["Benefits"])),
-            ("@remark", Text(scheme["Remark"])), ("@docs", Text(scheme["SupportingDocument"])), ("@by", Text(scheme[id == 0 ? "CreatedBy" : "EditedBy"])), ("@id", id) })
-            cmd.Parameters.AddWithValue(p, v ?? DBNull.Value);
-        if (cmd.ExecuteNonQuery() == 0) return null;
+            ("@remark", Text(scheme["Remark"])), ("@docs", Text(scheme["SupportingDocument"])), ("@by", Text(scheme[id == 0 ? "CreatedBy" : "EditedBy"])), ("@id", id));
+        if (saved == 0) return null;
         return id == 0 ? "Data Inserted Successfully" : "Data Updated Successfully";
     }
 }
 
-string DeleteScheme(JsonObject scheme)
-{
-    using var conn = Sql();
-    conn.Open();
-    using var cmd = new Microsoft.Data.SqlClient.SqlCommand("UPDATE PurchaseOrderSchemeMaster SET IsDelete = 1, DeletedBy = @by WHERE Id = @id AND IsDelete = 0", conn);
-    cmd.Parameters.AddWithValue("@by", Text(scheme["DeletedBy"]));
-    cmd.Parameters.AddWithValue("@id", int.Parse(Text(scheme["Id"])));
-    return cmd.ExecuteNonQuery() == 0 ? null : "Data Deleted Successfully";
-}
+string DeleteScheme(JsonObject scheme) =>
+    Run("UPDATE PurchaseOrderSchemeMaster SET IsDelete = 1, DeletedBy = @by WHERE Id = @id AND IsDelete = 0",
+        ("@by", Text(scheme["DeletedBy"])), ("@id", int.Parse(Text(scheme["Id"])))) == 0 ? null : "Data Deleted Successfully";
 string ApprovalOrder(string orderNumber)
 {
     var text = Order(orderNumber);

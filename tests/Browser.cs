@@ -166,6 +166,14 @@ public class Browser : IDisposable
     // Back to a page seen before (an opener, after its popup): its address and markup become the current page's.
     public void Back(Uri url, string html) { Url = url; Html = html; }
 
+    // The site's folder (site/ beside the tests), where the tests place and find the files the pages read and write.
+    public static string SiteFolder()
+    {
+        var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
+        while (!System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
+        return System.IO.Path.Combine(dir.FullName, "site");
+    }
+
     // A new browser logged in as the shipped admin user, on the menu: where most tests start.
     public static async Task<Browser> AdminOnMenu()
     {

@@ -160,19 +160,11 @@ public class Part010Tests
         Assert.Contains("Invalid ERP Code", result);
     }
 
-    // The site's folder (site/ beside tests/), where the password policy's settings file lives.
-    static string SiteFolder()
-    {
-        var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
-        while (!System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return System.IO.Path.Combine(dir.FullName, "site");
-    }
-
     [Fact]
     public async Task PasswordPolicyTellsTheRulesOfThePolicyFile()
     {
         // The policy's settings file, as the password settings screen writes it.
-        var file = System.IO.Path.Combine(SiteFolder(), "PasswordPolicy.XML");
+        var file = System.IO.Path.Combine(Browser.SiteFolder(), "PasswordPolicy.XML");
         System.IO.File.WriteAllText(file, "<PasswordPolicy><Policy><minLength>8</minLength><maxLength>14</maxLength><numsLength>2</numsLength>"
             + "<upperLength>1</upperLength><LowerCaseLength>0</LowerCaseLength><specialChars>@#</specialChars><specialCharLength>1</specialCharLength></Policy></PasswordPolicy>");
         try

@@ -16,21 +16,13 @@ public class Part050Tests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    // The site's folder (site/ beside tests/), whose Mailer folder is the SAPLMAILERPATH setting's.
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     static Task<Browser> OpenFromMenu(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
     [Fact]
     public async Task FavouriteSequenceSavesTheOrderOfTheList()
     {
         string first = NewNumber(), second = NewNumber();
-        var mailer = Path.Combine(SiteFolder(), "Mailer");
+        var mailer = Path.Combine(Browser.SiteFolder(), "Mailer");
         Directory.CreateDirectory(mailer);
         File.WriteAllText(Path.Combine(mailer, "FavouriteReport.xml"),
             $"<DocumentElement><FAVOURITEREPORT><Id>{first}</Id><ReportTitle>P050 Sales</ReportTitle></FAVOURITEREPORT>" +

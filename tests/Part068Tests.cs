@@ -15,13 +15,6 @@ public class Part068Tests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     // A distributor in an area under the admin's, its settings, and its sales file; the page opened from the menu.
     static async Task<(Browser Browser, string Id, string Erp, string Name, string File)> Prepare(params string[] lines)
     {
@@ -29,9 +22,9 @@ public class Part068Tests
         Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p1, 'P068', @p1);" +
             "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@p2, @p3, @p4, @p1, 1); INSERT INTO DistributorMaster (Id) VALUES (@p2);" +
             "INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileType, DateFormat) VALUES (@p2, 0, 3, 'dd/MM/yyyy')", Admin, area, id, name, erp);
-        var inspected = Path.Combine(SiteFolder(), "Inspected");
+        var inspected = Path.Combine(Browser.SiteFolder(), "Inspected");
         Directory.CreateDirectory(inspected);
-        Directory.CreateDirectory(Path.Combine(SiteFolder(), "OldBackup"));
+        Directory.CreateDirectory(Path.Combine(Browser.SiteFolder(), "OldBackup"));
         string file = Path.Combine(inspected, "SND_" + erp + "_SALE.txt");
         File.WriteAllLines(file, lines);
         var browser = await Browser.AdminOnMenu();
@@ -55,7 +48,7 @@ public class Part068Tests
             Assert.Equal(new DateTime(2025, 1, 9), Convert.ToDateTime(Sql("SELECT MAX(VoucherDate) FROM UnlinkedSales WHERE DistributorId = @p0 AND CustomerCode = 'CUST000002'", id)));
             Assert.Equal(DateTime.Today.ToString("dd-MM-yyyy"), Sql("SELECT TransferCode FROM DistributorMaster WHERE Id = @p0", id));
             Assert.False(File.Exists(file));
-            Assert.True(File.Exists(Path.Combine(SiteFolder(), "OldBackup", "SND_" + erp + "_SALE.txt")));
+            Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "OldBackup", "SND_" + erp + "_SALE.txt")));
         }
     }
 

@@ -20,18 +20,10 @@ public class Part090bTests
     // Log in, Menu, the group's tile, the screen's tile, and the screen it leads to.
     static Task<Browser> Open(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
-    // The site's folder (site/ beside tests/), where the password policy's file lives.
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     [Fact]
     public async Task PasswordSettingsWriteThePolicyFileAndSendItToThePortal()
     {
-        string file = Path.Combine(SiteFolder(), "PasswordPolicy.XML"), portalFile = Path.Combine(SiteFolder(), "portal", "PasswordPolicy.xml");
+        string file = Path.Combine(Browser.SiteFolder(), "PasswordPolicy.XML"), portalFile = Path.Combine(Browser.SiteFolder(), "portal", "PasswordPolicy.xml");
         string portalBefore = File.Exists(portalFile) ? File.ReadAllText(portalFile) : null;
         File.Delete(file);
         try

@@ -14,13 +14,6 @@ public class Part109Tests
 {
     static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
 
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     static (string X, string Y)[] Click(string button) => new[] { (button + ".x", "1"), (button + ".y", "1") };
 
     static async Task<Browser> Open()
@@ -35,7 +28,7 @@ public class Part109Tests
     [Fact]
     public async Task AFileUploadedToTheChosenFolderIsListedBesideItsOwnAndOneIsViewed()
     {
-        string tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), folder = Path.Combine(SiteFolder(), "P109_" + tag);
+        string tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), folder = Path.Combine(Browser.SiteFolder(), "P109_" + tag);
         Directory.CreateDirectory(folder);
         try
         {

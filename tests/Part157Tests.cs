@@ -15,13 +15,6 @@ public class Part157Tests
 
     static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     // A flavour found by its alias, exported to Excel and text; its name opens AddNew for the FLAVOUR group.
     [Fact]
     public async Task FlavourFindsTheFlavourAndOpensItForEditing()
@@ -85,7 +78,7 @@ public class Part157Tests
     [Fact]
     public async Task PendingEmailListsTheQueueAndDeletesTheTickedMail()
     {
-        string tag = Tag(), file = Path.Combine(SiteFolder(), "Mailer", "PendingMail.xml");
+        string tag = Tag(), file = Path.Combine(Browser.SiteFolder(), "Mailer", "PendingMail.xml");
         Directory.CreateDirectory(Path.GetDirectoryName(file));
         string queue = File.Exists(file) ? File.ReadAllText(file) : null;  // the queue other pages (168's Add Email XML) fill: put back after
         File.WriteAllText(file, $"<PendingMail><Mail><ID>A{tag}</ID><Subject>157 First {tag}</Subject></Mail><Mail><ID>B{tag}</ID><Subject>157 Second {tag}</Subject></Mail></PendingMail>");

@@ -14,13 +14,6 @@ public class Part168Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     static Task<Browser> OnTile(string group, string tile, string url) => Browser.AdminOnScreen(group, tile, url);
 
     [Fact]
@@ -40,7 +33,7 @@ public class Part168Tests
         Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p0, @p1)", dist, salesman);
         Run("INSERT INTO FileWiseHashCode (DistributorId, LastImportDate, FileName, MinDate, MaxDate) VALUES (@p0, @p1, @p2, '2025-03-01', '2025-03-31')",
             dist, DateTime.Today.AddDays(-2).AddHours(10), "IN" + dist.Substring(9) + ".txt");
-        var mailer = Path.Combine(SiteFolder(), "Mailer");
+        var mailer = Path.Combine(Browser.SiteFolder(), "Mailer");
         Directory.CreateDirectory(mailer);
         foreach (var (file, root) in new[] { ("PendingMail.xml", "PendingMail"), ("PendingSMS.xml", "PendingSMS") })
             if (!File.Exists(Path.Combine(mailer, file))) File.WriteAllText(Path.Combine(mailer, file), $"<{root}></{root}>");
@@ -58,7 +51,7 @@ public class Part168Tests
     public async Task DisplayDistributorFileShowsTheDistributorsLatestInspection()
     {
         string erp = "E" + NewId().Substring(8);
-        var log = Path.Combine(SiteFolder(), "IFITool", "Log");
+        var log = Path.Combine(Browser.SiteFolder(), "IFITool", "Log");
         Directory.CreateDirectory(log);
         File.WriteAllLines(Path.Combine(log, "InspectionLog.txt"), new[]
         {
@@ -82,7 +75,7 @@ public class Part168Tests
         string dist = NewId(), erp = "E" + dist.Substring(8), file = "SND_" + erp + "_SALE.csv";
         Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode) VALUES (@p0, @p1, @p2); INSERT INTO DistributorFileTypeSettings (DistributorId, FileType) VALUES (@p0, 3)",
             dist, "168 Dist " + erp, erp);
-        var inspected = Path.Combine(SiteFolder(), "Inspected");
+        var inspected = Path.Combine(Browser.SiteFolder(), "Inspected");
         Directory.CreateDirectory(inspected);
         File.WriteAllLines(Path.Combine(inspected, file), new[] { "V1001,05/03/2024,VEN1,PRD1,12,1,CH1,31/12/2025,6,150.5", "V1002,06/03/2024,VEN1,PRD2,3,0,CH2,,12,99", ",,,,,,,,," });
         using var browser = await OnTile("30.000", "3762.000", "DisplayDistributorFileNew.aspx?FileName=&FileFolder=Distributor&ErpCode=");

@@ -12,13 +12,6 @@ public class Part216Tests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     // Vouchernumber, Voucherdate, vendorcode, productcode, salequantity, freequantity, chalannumber, expirydate (10
     // wide each), packing (3), prst (10).
     static string Line(string voucher, string date, string customer, string item, string sale, string free) =>
@@ -33,7 +26,7 @@ public class Part216Tests
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive) VALUES (@p0, @p1, @p2, 1); INSERT INTO DistributorMaster (Id) VALUES (@p0);" +
             "INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileType, DateFormat) VALUES (@p0, 0, 5, 'dd/MM/yyyy')", id, "P216 Dist " + id, "E" + id.Substring(8));
         string name = "IN_" + id + "_20250105_" + Guid.NewGuid().ToString("N") + ".txt";
-        string file = Path.Combine(SiteFolder(), "Receive", name);
+        string file = Path.Combine(Browser.SiteFolder(), "Receive", name);
         File.WriteAllLines(file, new[] { Line("INV216A", "05/01/2025", customer, item, "12", "2"), Line("INV216B", "05/01/2025", customer, item, "30", "0") });
         try
         {
@@ -45,12 +38,12 @@ public class Part216Tests
             Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM CustomerLink WHERE DistributorId = @p0 AND Code = @p1", id, customer)));
             Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", id, item)));
             Assert.False(File.Exists(file));
-            Assert.True(File.Exists(Path.Combine(SiteFolder(), "BackupTxt", name)));
+            Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "BackupTxt", name)));
         }
         finally
         {
             File.Delete(file);
-            File.Delete(Path.Combine(SiteFolder(), "BackupTxt", name));
+            File.Delete(Path.Combine(Browser.SiteFolder(), "BackupTxt", name));
             Sql("DELETE FROM UnlinkedSales WHERE DistributorId = @p0; DELETE FROM CustomerLink WHERE DistributorId = @p0; DELETE FROM ItemLink WHERE DistributorId = @p0;" +
                 "DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0; UPDATE Settings SET Name = @p1 WHERE Id = 'IMPORTERROR'", id, error);
         }

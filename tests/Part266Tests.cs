@@ -17,17 +17,10 @@ public class Part266Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     [Fact]
     public async Task CompanyPurchasesImportingKeepsTheFileForTheInspectionAndRefusesNoFile()
     {
-        string name = "P266_" + NewId() + ".csv", saved = Path.Combine(SiteFolder(), "Import", "CompanyPurchase", name);
+        string name = "P266_" + NewId() + ".csv", saved = Path.Combine(Browser.SiteFolder(), "Import", "CompanyPurchase", name);
         try
         {
             using var browser = await Browser.AdminOnScreen("30.000", "4440.000", "CompanyPurchasesImporting.aspx");

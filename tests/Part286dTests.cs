@@ -16,13 +16,6 @@ public class Part286dTests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     [Fact]
     public async Task ImportPostsTheDistributorsReceivedClosingStock()
     {
@@ -31,9 +24,9 @@ public class Part286dTests
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive, AreaId) VALUES (@p0, @p1, @p2, 1, @p3); INSERT INTO DistributorMaster (Id) VALUES (@p0);" +
             "INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileType, DateFormat) VALUES (@p0, 1, 5, 'dd/MM/yyyy');" +
             "INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'SOAP1', 'Soap', @p4)", id, tag, erp, area, item);
-        string waiting = Path.Combine(SiteFolder(), "ClosingStock", "SND_" + erp + "_CLOSINGSTOCK.csv");
+        string waiting = Path.Combine(Browser.SiteFolder(), "ClosingStock", "SND_" + erp + "_CLOSINGSTOCK.csv");
         string name = "CL_" + int.Parse(id) + "_20250105_" + Guid.NewGuid().ToString("N") + ".txt";
-        string received = Path.Combine(SiteFolder(), "Receive", name);
+        string received = Path.Combine(Browser.SiteFolder(), "Receive", name);
         File.WriteAllText(waiting, "\"SOAP1\",\"05/Jan/2025\",\"25\",\"0\",\"0\",\"0\"\r\n");
         File.WriteAllLines(received, new[] { "SOAP1".PadRight(10) + "25".PadRight(10) + "05/01/2025", "OIL7".PadRight(10) + "40".PadRight(10) + "05/01/2025" });
         try
@@ -46,13 +39,13 @@ public class Part286dTests
             Assert.Equal(40m, Convert.ToDecimal(Sql("SELECT ClosingStock FROM ClosingStock WHERE DistributorId = @p0 AND ItemCode = 'OIL7' AND ItemId IS NULL AND ClosingAsOnDate = '2025-01-05'", id)));
             Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UnlinkedClosingStock WHERE DistributorId = @p0", id)));
             Assert.False(File.Exists(received));
-            Assert.True(File.Exists(Path.Combine(SiteFolder(), "BackupTxt", name)));
+            Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "BackupTxt", name)));
         }
         finally
         {
             File.Delete(waiting);
             File.Delete(received);
-            File.Delete(Path.Combine(SiteFolder(), "BackupTxt", name));
+            File.Delete(Path.Combine(Browser.SiteFolder(), "BackupTxt", name));
             Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0; DELETE FROM UnlinkedClosingStock WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0;" +
                 "DELETE FROM ItemLink WHERE DistributorId = @p0; DELETE FROM UserAreaMapping WHERE UserId = @p1 AND UserAreaId = @p2", id, Admin, area);
         }

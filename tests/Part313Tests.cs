@@ -15,13 +15,6 @@ public class Part313Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static string SiteFolder()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "site", "web.config"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "site");
-    }
-
     [Fact]
     public async Task FileImportApprovalApprovesOneFileAndRejectsAnother()
     {
@@ -35,7 +28,7 @@ public class Part313Tests
             foreach (var (d, f) in new[] { (d1, f1), (d2, f2) })
                 Run("INSERT INTO FileWiseHashCode (DistributorId, LastImportDate, FileName, FileType, FileSize, HashCode, LM_DBSale, CM_DBSale, LM_FileSale, CM_FileSale, FlagImport) VALUES (@p0, @p1, @p2, 'IN', '2KB', @p3, 10, 20, 5, 20, 0)",
                     d, DateTime.Now, f, "H" + d);
-            var inspected = Path.Combine(SiteFolder(), "Inspected");
+            var inspected = Path.Combine(Browser.SiteFolder(), "Inspected");
             File.WriteAllText(Path.Combine(inspected, f2), "V1,05/03/2024,VEN1,PRD1,12");
 
             using var browser = await Browser.AdminOnScreen("30.000", "4780.000", "FileImportApproval.aspx");
@@ -57,7 +50,7 @@ public class Part313Tests
             Assert.Equal("1|000000000000001", Run("SELECT CAST(CAST(Approved AS int) AS varchar(5)) + '|' + UserId FROM FileWiseHashCode WHERE DistributorId = @p0", d1).ToString());
             Assert.Equal("1", Run("SELECT CAST(Rejected AS int) FROM FileWiseHashCode WHERE DistributorId = @p0", d2).ToString());
             Assert.False(File.Exists(Path.Combine(inspected, f2)));
-            Assert.Single(Directory.GetFiles(Path.Combine(SiteFolder(), "Rejected"), f2.Replace(".csv", "_*_UserRejected.csv")));
+            Assert.Single(Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "Rejected"), f2.Replace(".csv", "_*_UserRejected.csv")));
         }
         finally
         {

@@ -256,6 +256,7 @@ namespace pridaTia
             this.btReset.Click += new System.EventHandler(this.btReset_Click);
             this.cmbSupplier.SelectedIndexChanged += new System.EventHandler(this.cmbSupplier_SelectedIndexChanged);
             this.btnSelectedRecord.Click += new System.EventHandler(this.btnSelectedRecord_Click);
+            this.dgSupplierLink.ItemCommand += new System.Web.UI.WebControls.DataGridCommandEventHandler(this.dgSupplierLink_ItemCommand);
             this.DataGridNavigator2.Command += new System.Web.UI.WebControls.CommandEventHandler(this.DataGridNavigator2_Command);
             this.DataGridNavigator1.Command += new System.Web.UI.WebControls.CommandEventHandler(this.DataGridNavigator1_Command);
             this.DataGridNavigator3.Command += new System.Web.UI.WebControls.CommandEventHandler(this.DataGridNavigator3_Command);

@@ -640,11 +640,11 @@ public partial class AuditLogReport : System.Web.UI.Page
                 for (int j = 0; j <= oDS.Tables[k].Rows.Count - 1; j++)
                 {
                     bool blnFore = false;
-                    bool blnDate = false;
                     string dt = string.Empty;
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");
                     for (int i = 0; i <= oDS.Tables[k].Columns.Count - 1; i++)
                     {
+                        bool blnDate = false;
                         // Once a footer marker is seen, blnFore skips the remaining cells of that
                         // row.
                         if (!blnFore)

@@ -694,3 +694,7 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4800
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4810.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4790.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4780.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4870.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4871.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4872.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4873.000, '000000000000001', 0)

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using Excel = Microsoft.Office.Interop.Excel;
 using System.Text;
 using System.Reflection;
 

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.IO;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class TestExcelIssue : System.Web.UI.Page
 {
@@ -57,7 +58,7 @@ public partial class TestExcelIssue : System.Web.UI.Page
                     {
                         str1 = CheckBoxList1.Items[i].Text;
                         SaveAsExcel(str1);
-                        sFilename = str1.Substring(str1.LastIndexOf("\\") + 1);
+                        sFilename = Path.GetFileName(str1);
 
                         string str = "<script language=JavaScript>window.open('" + sFilename + "','SupplierMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
                         if (!ClientScript.IsStartupScriptRegistered("clientScript"))

@@ -694,3 +694,6 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4800
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4810.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4790.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4780.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5020.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5021.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5022.000, '000000000000001', 0)

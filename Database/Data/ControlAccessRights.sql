@@ -698,3 +698,6 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4870
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4871.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4872.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4873.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5020.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5021.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5022.000, '000000000000001', 0)

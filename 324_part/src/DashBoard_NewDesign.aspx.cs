@@ -63,7 +63,7 @@ public class DashBoard_NewDesign : System.Web.UI.Page
     protected Button btnExportToExcel;
     protected Label lblDashBoard2;
     protected Panel panelDashboard2;
-    protected HtmlIframe ifurl2;
+    protected HtmlGenericControl ifurl2;  // HtmlIframe in ASP.NET 4.5; Mono's System.Web has no such type and parses <iframe runat="server"> as this
     protected HtmlGenericControl divPanelDashboard2;
     protected AccordionPane AccordionPane3;
     protected Accordion UserAccordion1;

@@ -12,6 +12,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using System.IO;
+using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class DistributorStatus : System.Web.UI.Page
 {

@@ -536,7 +536,8 @@ public partial class InsertTargetBRINELIN : System.Web.UI.Page
             }
             else if (DB == "CustomerTarget")
             {
-                 targetInsert = "insert into CustomerTarget values('" + VendorId + "','" + TypeId + "','" + Year + "'," + month + "," + qty + ",'" + date + "','" + BrandItemId + "'," + Convert.ToInt32(Request.QueryString["TargetType"]) + ",0)"; 
+                 // BrandId then ItemId: for a brand the brand is BrandItemId and its item TypeId, as the load, update and delete read them.
+                 targetInsert = "insert into CustomerTarget values('" + VendorId + "','" + (BrandItem == "0" ? BrandItemId : TypeId) + "','" + Year + "'," + month + "," + qty + ",'" + date + "','" + (BrandItem == "0" ? TypeId : BrandItemId) + "'," + Convert.ToInt32(Request.QueryString["TargetType"]) + ",0)"; 
 
             }
             else if (BrandItem =="0")

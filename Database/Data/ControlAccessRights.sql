@@ -694,3 +694,8 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4800
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4810.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4790.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4780.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5120.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5121.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5122.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5123.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5124.000, '000000000000001', 0)

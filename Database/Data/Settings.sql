@@ -232,3 +232,7 @@ INSERT INTO Settings (Id, Name) VALUES ('PanNoValidationKey', 'NA')
 INSERT INTO Settings (Id, Name) VALUES ('POINTCATEGORY', 'Brand')
 -- 313's File Import Approval: the folder a rejected inspected file is moved to (the code appends '\' and the file name).
 INSERT INTO Settings (Id, Name) VALUES ('RejectedFilePath', './Rejected')
+-- 324's DashBoard_NewDesign (and 280's Home): whether unknown parties and items are linked in the sales ('0': none,
+-- and the dashboard hides its Unknown links).
+INSERT INTO Settings (Id, Name) VALUES ('UNKPARTYEXISTS', '0')
+INSERT INTO Settings (Id, Name) VALUES ('UNKITEMEXISTS', '0')

@@ -18,7 +18,7 @@ using OfficeOpenXml.Style;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public enum XlFileFormat { xlWorkbookNormal = -4143, xlTextWindows = 20, xlCSVWindows = 23, xlHtml = 44, xlOpenXMLWorkbook = 51, xlWorkbookDefault = 51 }
+    public enum XlFileFormat { xlWorkbookNormal = -4143, xlCSV = 6, xlTextWindows = 20, xlTextMSDOS = 21, xlCSVWindows = 23, xlHtml = 44, xlOpenXMLWorkbook = 51, xlWorkbookDefault = 51 }
     public enum XlPlatform { xlWindows = 2 }
     public enum XlSaveAsAccessMode { xlNoChange = 1, xlExclusive = 3 }
     public enum XlSaveConflictResolution { xlUserResolution = 1, xlLocalSessionChanges = 2 }

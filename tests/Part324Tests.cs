@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 324, the rest: Growth Compare (Reports 5120, SP_OutletComparision), Distributor Dispatch Pending (Reports 5121,
+// ReportDist.aspx: pr_DistDispatchPending), Distributor Status (Reports 5122, prDistributorStatus), User Tree Options
+// (Administration 5123), the customer target popup InsertTargetBRINELIN (Transactions 5124) and the Espirit dashboard
+// DashBoard_NewDesign (Espirit.master's Home). SelsalixTemplateColumnDetails/TableRelations are Part149's.
+public class Part324Tests
+{
+    static object Run(string sql, params object[] values) => Db.Positional(sql, values);
+    static string Id15(int n) => n.ToString().PadLeft(15, '0');
+    static int Next() => Random.Shared.Next(1000000, int.MaxValue - 10);
+
+    [Fact]
+    public async Task GrowthCompareGivesTheOutletsQuarterAgainstTheYearBefore()
+    {
+        int n = Next();
+        string tag = n.ToString(), cust = Id15(n), item = Id15(n + 1), year = DateTime.Today.Year.ToString(), last = (DateTime.Today.Year - 1).ToString();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 4, 1); INSERT INTO CustomerMaster (Id, UserId) VALUES (@p0, @p0);" +
+            " INSERT INTO ItemMaster (Id, Name) VALUES (@p2, @p3);" +
+            " INSERT INTO Sales (DistributorId, CustomerId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p0, @p2, @p4, 15), (@p0, @p0, @p2, @p5, 10), (@p0, @p0, @p2, @p6, 99)",
+            cust, "P324 Outlet " + tag, item, "P324 Item " + tag, year + "-05-10", last + "-06-30", year + "-07-01");
+        using var browser = await Browser.AdminOnScreen("35.000", "5120.000", "GrowthCompare.aspx");
+        Assert.Contains($"<option value=\"{cust}\">P324 Outlet {tag}</option>", browser.Html);
+        Assert.Contains("<option value=\"Apr-Jun\">Apr-Jun</option>", browser.Html);
+        var page = await browser.Post("btnGenerate", ("ddlQuarter", "Apr-Jun"), ("ddlParty", cust), ("ddlItem", item));
+        Assert.Contains($"<td>P324 Outlet {tag}</td><td>10.00</td><td>15.00</td><td>50.00</td>", page);
+    }
+
+    [Fact]
+    public async Task GrowthCompareWithoutAQuarterIsRefused()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "5120.000", "GrowthCompare.aspx");
+        var page = await browser.Post("btnGenerate", ("ddlQuarter", ""));
+        Assert.Contains("<span id=\"lblMessage\">Select Quarter First</span>", page);
+    }
+
+    [Fact]
+    public async Task DispatchPendingShowsTheIndentWhatWasDispatchedAndWhatIsPendingAndItsExcel()
+    {
+        int n = Next();
+        string tag = n.ToString(), dist = Id15(n), item = Id15(n + 1), indent = Id15(n + 2), placed = Id15(n + 3), dispatch = Id15(n + 4);
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 3, 1); INSERT INTO DistributorMaster (Id, Alias, UserId) VALUES (@p0, @p1, @p0);" +
+            " INSERT INTO ItemMaster (Id, Name) VALUES (@p2, @p1);" +
+            " INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate) VALUES (@p3, @p0, '2026-03-10'); INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty) VALUES (@p3, @p2, 12);" +
+            " INSERT INTO OrderPlacedMaster (Id, OrderReceivedId) VALUES (@p4, @p3);" +
+            " INSERT INTO DispatchMaster (Id, OrderPlacedId, DistributorId, Date) VALUES (@p5, @p4, @p0, '2026-03-12'); INSERT INTO DispatchDetails (OrderId, ItemId, Qty) VALUES (@p5, @p2, 5)",
+            dist, "P324 Dist " + tag, item, indent, placed, dispatch);
+        using var browser = await Browser.AdminOnScreen("35.000", "5121.000", "ReportDist.aspx");
+        Assert.Contains($"<option value=\"{dist}\">P324 Dist {tag}</option>", browser.Html);
+        var page = await browser.Post("btnDisplay", ("ddlDistributor", dist), ("txtRecvDate", "10-Mar-2026"));
+        Assert.Matches($"<td>&nbsp;P324 Dist {tag}</td><td>&nbsp;{indent}</td><td>&nbsp;10 Mar 2026</td>.*<td>&nbsp;12.00</td><td>&nbsp;12 Mar 2026</td>.*<td>&nbsp;5.00</td>.*<td style='COLOR: #ff3300'>&nbsp;7.00</td></tr>", page);
+        var file = Browser.FileText(await browser.PostForPopupFile("btnExcel"));
+        Assert.Contains($"P324 Dist {tag}", file);
+        Assert.Contains("Dispatch", file);
+    }
+
+    [Fact]
+    public async Task DistributorStatusListsTheDistributorWithItsLatestInvoice()
+    {
+        int n = Next();
+        string tag = n.ToString(), dist = Id15(n);
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 3, 1); INSERT INTO DistributorMaster (Id, Alias, UserId) VALUES (@p0, @p1, @p0);" +
+            " INSERT INTO Sales (DistributorId, CustomerId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p0, @p0, '2026-02-17', 3)",
+            dist, "P324 Status " + tag);
+        using var browser = await Browser.AdminOnScreen("35.000", "5122.000", "DistributorStatus.aspx");
+        var page = await browser.Post("btnDisplay");
+        Assert.Matches($"<td>{dist}</td><td>P324 Status {tag}</td><td>[^<]*2026[^<]*</td>", page);
+    }
+
+    [Fact]
+    public async Task UserTreeOptionsLeadsToTheSplitAndDeletePages()
+    {
+        using var browser = await Browser.AdminOnScreen("60.000", "5123.000", "UserTreeOptions.aspx");
+        var menu = browser.Html;
+        Assert.Contains("<title>User Split</title>", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rdoUserOptions"), ("rdoUserOptions", "0")));
+        Assert.Equal("/UserSplit.aspx", browser.Url.AbsolutePath);
+        browser.Back(new Uri(Browser.Site, "UserTreeOptions.aspx"), menu);
+        Assert.Contains("<title>User Delete</title>", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rdoUserOptions"), ("rdoUserOptions", "2")));
+        Assert.Equal("/UserDelete.aspx", browser.Url.AbsolutePath);
+    }
+
+    // The popup after Customer Target (169's, which sets the financial year's first month): a brand's targets of two
+    // months saved, read back when it opens again, and an emptied month deleted.
+    [Fact]
+    public async Task CustomerTargetEntryKeepsTheBrandsMonthlyTargets()
+    {
+        int n = Next();
+        string tag = n.ToString(), cust = Id15(n), brand = Id15(n + 1), item = Id15(n + 2);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p1, 'BRAND', @p3); INSERT INTO ItemMaster (Id, Name) VALUES (@p2, @p3);" +
+            " INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p2, 'BRAND', @p1)", cust, brand, item, "P324 Brand " + tag);
+        using var browser = await Browser.AdminOnScreen("45.000", "3773.000", "CustomerTarget.aspx");
+        await browser.Open("Menu.aspx");
+        await browser.Post("MenuBtn-45.000");
+        const string url = "InsertTargetBRINELIN.aspx?DB=CustomerTarget&Field=CustomerId&BrandItem=0&TargetType=1";
+        Assert.Contains("go('" + url + "')", await browser.Post("Btn-5124.000"));
+        string popup = url + $"&TypeID={brand}&VendorID={cust}&Year=2026-2027&BrandName=P324";
+        await browser.Open(popup);
+        Assert.Contains("self.window.close();", await browser.Post("btUpdate", ("txtApr", "25"), ("txtJan", "5")));
+        Assert.Equal("25", Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND Year = '2026-2027' AND Month = 4 AND TargetType = 1", cust, brand)?.ToString());
+        Assert.Equal(item, Run("SELECT ItemId FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 1 AND Date = '2027-01-31'", cust));
+
+        var page = await browser.Open(popup);
+        Assert.Contains("value=\"25\" name=\"txtApr\"", page);
+        await browser.Post("btUpdate", ("txtApr", "30"), ("txtJan", ""));
+        Assert.Equal("30", Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 4", cust)?.ToString());
+        Assert.Null(Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 1", cust));
+    }
+
+    // The dashboard (Espirit.master's Home, from Dashboard Current Status): the user's dashboard favourites as panes,
+    // a stored table's page shown when its pane is opened.
+    [Fact]
+    public async Task DashboardShowsTheStoredTableOfTheFavouriteOpened()
+    {
+        int n = Next();
+        string tag = n.ToString(), fav = Id15(n);
+        Run("INSERT INTO FavouriteReport (Id, ControlId, UserId, ReportTitle, Criteria, IsCompanyDashboard) VALUES (@p0, 0, '000000000000001', @p1, '', 0);" +
+            " INSERT INTO FavouriteReportUsers (FavouriteId, UserId, IsDashBoard, GraphType, DisplayOrder) VALUES (@p0, '000000000000001', 1, 'TABLE', 9000)", fav, "P324 Dash " + tag);
+        var file = Path.Combine(Browser.SiteFolder(), "Reports", $"000000000000001_{fav}_DASHBOARDHTML.html");
+        File.WriteAllText(file, $"<table><tr><td>P324 Sales {tag}</td></tr></table>");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("40.000", "3781.000", "DashboardCurrentStatus.aspx");
+            var page = await browser.Post("ctl00$btnHome");
+            Assert.Equal("/DashBoard_NewDesign.aspx", browser.Url.AbsolutePath);
+            var pane = Regex.Match(page, "ajaxPane\\('([^']+)',(\\d+)\\)\"><a [^>]*href=\"javascript:__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">P324 Dash " + tag + "</a>");
+            Assert.True(pane.Success, page);
+            page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", pane.Groups[3].Value), (pane.Groups[1].Value.Replace('_', '$'), pane.Groups[2].Value));
+            Assert.Contains($"<td>P324 Sales {tag}</td>", page);
+        }
+        finally
+        {
+            File.Delete(file);
+            Run("DELETE FROM FavouriteReportUsers WHERE FavouriteId = @p0; DELETE FROM FavouriteReport WHERE Id = @p0", fav);
+        }
+    }
+}

@@ -701,3 +701,8 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (4873
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5020.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5021.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5022.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5120.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5121.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5122.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5123.000, '000000000000001', 0)
+INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5124.000, '000000000000001', 0)

@@ -69,6 +69,7 @@ public class Part324Tests
         using var browser = await Browser.AdminOnScreen("35.000", "5122.000", "DistributorStatus.aspx");
         var page = await browser.Post("btnDisplay");
         Assert.Matches($"<td>{dist}</td><td>P324 Status {tag}</td><td>[^<]*2026[^<]*</td>", page);
+        Assert.Contains($"P324 Status {tag}", Browser.FileText(await browser.PostForFile("btnExcel", ("cmbFormat", "2"))));
     }
 
     [Fact]

@@ -264,13 +264,17 @@ public partial class DistributorStatus : System.Web.UI.Page
                 wb.Close(Missing.Value, tempFileName, Missing.Value);
                 excel.Workbooks.Close();
                 excel.Quit();
-                //To kill the Excel process started here
-                excelProcess.Kill();
+                //To kill the Excel process started here (none where Excel runs in this process: the interop's
+                //stand-in, no COM server; then there is nothing to end or release)
+                if (excelProcess != null)
+                {
+                    excelProcess.Kill();
 
-                Marshal.ReleaseComObject(c1);
-                Marshal.ReleaseComObject(excel);
-                Marshal.ReleaseComObject(ws);
-                Marshal.ReleaseComObject(wb);
+                    Marshal.ReleaseComObject(c1);
+                    Marshal.ReleaseComObject(excel);
+                    Marshal.ReleaseComObject(ws);
+                    Marshal.ReleaseComObject(wb);
+                }
 
                 Response.ContentType = "application/vnd.ms-excel";
                 Response.AppendHeader("Content-Disposition", "attachment; filename=" + completeFile);

@@ -44,7 +44,7 @@ public partial class DistributorDayWiseDBDifference : System.Web.UI.Page
         {            
             if (!Page.IsPostBack)
             {
-                lblDistributor.Text = genClass.getLabelName("DISTIBUTOR"); 
+                lblDistributor.Text = genClass.getLabelName("DISTRIBUTOR"); 
 
                 strDistributorCode = Request.QueryString["ERPCode"].ToString();
                 strFileType = Request.QueryString["FWHCFileType"].ToString();

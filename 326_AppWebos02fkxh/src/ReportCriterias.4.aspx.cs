@@ -15,7 +15,6 @@ using System.Data.SqlClient;
 
 public partial class ReportCriterias : System.Web.UI.Page
 {
-    Exceptions exp = new Exceptions();
     //
     // Get Rows List
     //

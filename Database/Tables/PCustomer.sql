@@ -54,5 +54,8 @@ CREATE TABLE PCustomer (
     Address varchar(500) NULL,
     -- The user's alert numbers, one column an AlertType of SubGroupMaster (its Alias), that 301's UserAlertDetails writes.
     SMS varchar(10) NULL,
-    TELEGRAM varchar(200) NULL
+    TELEGRAM varchar(200) NULL,
+    -- The octroi zone's order written before its name and alias, by 326's OctroiZoneSequence.
+    OctroiZoneSequence varchar(150) NULL,
+    OctroiZoneAliasSequence varchar(150) NULL
 )

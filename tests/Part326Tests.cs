@@ -1,0 +1,154 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 326: the Sales Analysis Criteria screen (ReportCriterias, Reports) and the report viewer it opens, 029's Test.aspx;
+// Octroi Zone Sequence (Masters); UnBilled Outlet Report (Reports); the Price List Sequence's display order popup
+// (PriceListSequenceDetails, opened by 321's PriceListSequence). No page in the build makes distributors, items, sales
+// or octroi zones, so the tests write their own to the database stand-in and take them out again.
+public class Part326Tests
+{
+    const string Admin = "000000000000001";
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
+
+    [Fact]
+    public async Task ItemsByMonthOfOneItemOpenInTheViewer()
+    {
+        string dist = NewId(), shop = NewId(), soap = NewId(), salt = NewId(), tag = dist.Substring(7);
+        var today = DateTime.Today;
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", dist, "326 Dist " + tag);
+        Sql("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, 'P326', @p1)", dist, Admin);
+        Sql("INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1)", shop, "326 Shop " + tag);
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p0, @p1, 1)", soap, "326 Soap " + tag);
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p0, @p1, 1)", salt, "326 Salt " + tag);
+        foreach (var (date, item, qty) in new[] { (today, soap, 10), (today, soap, 5), (today, salt, 7), (today.AddYears(-1), soap, 40) })
+            Sql("INSERT INTO Sales (DistributorId, CustomerId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@p0, @p1, 'P326', @p2, @p3, @p4, 0)", dist, shop, date, item, qty);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "5170.000", "ReportCriterias.aspx");
+            Assert.Contains("<option value=\"ITEM\">Item</option>", browser.Html);
+            await browser.Post("btnAddRows", ("lstGroup", "ITEM"));
+            await browser.Post("btnAddCol", ("lstGroup", "MONTH"));
+            // The value is picked through the value box's autocomplete, which keeps the item's id in hdfValueid.
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlCriteria"), ("ddlCriteria", "ITEM"));
+            Assert.Contains("Item:  326 Soap " + tag, await browser.Post("btnAddCriteria", ("ddlCriteria", "ITEM"), ("txtValue", "326 Soap " + tag), ("hdfValueid", soap)));
+            var id = Regex.Match(await browser.Post("btnGenrate", ("ddlCriteria", "ITEM")), @"Test\.aspx\?ID=([0-9A-Za-z]+)").Groups[1].Value;
+            Assert.NotEqual("", id);
+
+            var page = await browser.Open("Test.aspx?ID=" + id);
+            Assert.Contains(today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture), page);
+            Assert.Matches(Cells("326 Soap " + tag, "15.000", "15.000"), page);
+            Assert.DoesNotContain("326 Salt " + tag, page);
+        }
+        finally
+        {
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM DistributorDivisionSalesman WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM PDistributor WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM PCustomer WHERE CustomerId = @p0", shop);
+            Sql("DELETE FROM PItem WHERE ItemId IN (@p0, @p1)", soap, salt);
+        }
+    }
+
+    [Fact]
+    public async Task GenerateWithoutRowsAndColumnsIsRefused()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "5170.000", "ReportCriterias.aspx");
+        Assert.Contains("Please add single entry in Rows & Columns Listbox.", await browser.Post("btnGenrate"));
+    }
+
+    [Fact]
+    public async Task OctroiZoneMovedUpIsSavedAndWrittenIntoTheCustomer()
+    {
+        string north = NewId(), south = NewId(), customer = NewId(), tag = north.Substring(7);
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'OCTROIZONE', @p2), (@p1, 'OCTROIZONE', @p3)", north, south, "326North" + tag, "326South" + tag);
+        Sql("INSERT INTO SubGroupMasterSequence (SubGroupId, DisplayOrder) VALUES (@p0, 1000), (@p1, 1001)", north, south);
+        Sql("INSERT INTO PCustomer (CustomerId, Party, OctroiZoneId, OctroiZone, OctroiZoneAlias) VALUES (@p0, '326 Party', @p1, @p2, 'SZ')", customer, south, "326South" + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "5171.000", "OctoriZoneSequence.aspx");
+            Assert.Contains($"326South{tag} (1001)", browser.Html);
+            Assert.Contains("Octroi zone List :", browser.Html);
+
+            await browser.Post("btnRowsUP", ("lbItemSequence", south));
+            await browser.Post("btAdd");
+            int order = Convert.ToInt32(Sql("SELECT DisplayOrder FROM SubGroupMasterSequence WHERE SubGroupId = @p0", south));
+            Assert.Equal(order + 1, Convert.ToInt32(Sql("SELECT DisplayOrder FROM SubGroupMasterSequence WHERE SubGroupId = @p0", north)));
+            Assert.Contains($"326South{tag} ({order})", browser.Html);
+            string code = "{" + order.ToString().PadLeft(2, '0') + "}";
+            Assert.Equal(code + "326South" + tag, Sql("SELECT OctroiZoneSequence FROM PCustomer WHERE CustomerId = @p0", customer));
+            Assert.Equal(code + "SZ", Sql("SELECT OctroiZoneAliasSequence FROM PCustomer WHERE CustomerId = @p0", customer));
+        }
+        finally
+        {
+            Sql("DELETE FROM PCustomer WHERE CustomerId = @p0", customer);
+            Sql("DELETE FROM SubGroupMasterSequence WHERE SubGroupId IN (@p0, @p1)", north, south);
+            Sql("DELETE FROM SubGroupMaster WHERE Id IN (@p0, @p1)", north, south);
+        }
+    }
+
+    [Fact]
+    public async Task OctroiZoneMovedPastTheEndIsRefused()
+    {
+        using var browser = await Browser.AdminOnScreen("10.000", "5171.000", "OctoriZoneSequence.aspx");
+        await browser.Open("OctoriZoneSequence.aspx?oldDispOrder=1&newDispOrder=100000&Id=1");
+        Assert.Contains("Display order should not greater than the number of Octroi Zone Sequences", browser.Html);
+    }
+
+    [Fact]
+    public async Task OutletsNotBilledTheItemInTheMonthAreListed()
+    {
+        string dist = NewId(), billed = NewId(), unbilled = NewId(), soap = NewId(), tag = dist.Substring(7);
+        var today = DateTime.Today;
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", dist, "326 Dist " + tag);
+        Sql("INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1), (@p2, @p3, 1)", billed, "326 Billed " + tag, unbilled, "326 Unbilled " + tag);
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p0, @p1, 1)", soap, "326 Soap " + tag);
+        foreach (var (shop, date) in new[] { (billed, today), (unbilled, today.AddYears(-1)) })
+            Sql("INSERT INTO Sales (DistributorId, CustomerId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@p0, @p1, 'U326', @p2, @p3, 4, 0)", dist, shop, date, soap);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "5172.000", "UnBilledOutletReport.aspx");
+            var month = today.Month.ToString();
+            var year = today.Year.ToString();
+            Assert.Contains($"<option selected=\"selected\" value=\"{year}\">{year}</option>", browser.Html);
+            var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlGranularity"), ("ddlGranularity", "Item"), ("ddlMonth", month), ("ddlYear", year));
+            var box = Regex.Match(page, "name=\"(chkSelection\\$\\d+)\"[^>]*/><label for=\"[^\"]*\">326 Soap " + tag + "</label>").Groups[1].Value;
+            Assert.NotEqual("", box);
+
+            page = await browser.Post("btnGenrate", ("ddlGranularity", "Item"), ("ddlMonth", month), ("ddlYear", year), (box, soap));
+            Assert.Contains("326 Unbilled " + tag, page);
+            Assert.DoesNotContain("326 Billed " + tag, page);
+        }
+        finally
+        {
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM PDistributor WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM PCustomer WHERE CustomerId IN (@p0, @p1)", billed, unbilled);
+            Sql("DELETE FROM PItem WHERE ItemId = @p0", soap);
+        }
+    }
+
+    [Fact]
+    public async Task UnBilledReportWithoutGranularityIsRefused()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "5172.000", "UnBilledOutletReport.aspx");
+        Assert.Contains("Please select Granularity.", await browser.Post("btnGenrate"));
+    }
+
+    [Fact]
+    public async Task PriceListDisplayOrderGoesBackToTheList()
+    {
+        using var browser = await Browser.AdminOnMenu();
+        await browser.Open("PriceListSequenceDetails.aspx?itemId=326A&DispOrder=3");
+        Assert.Contains("value=\"3\"", browser.Html);
+        var page = await browser.Post("btnUpdate", ("txtName", "5"));
+        Assert.Contains("window.opener.location = 'PriceListSequence.aspx?Reload=100&oldDispOrder=3&newDispOrder=5&itemId=326A'", page);
+        Assert.Contains("self.close()", page);
+    }
+}

@@ -329,6 +329,8 @@ class Tr
                     if (xt != null && !IsNum(xt) && cols.Count > 0 && IsNum(cols[0]?.Type)) x = $"_cast({x}, 'float')";
                     // A date against a subquery of text: SQL Server converts the text to datetime.
                     else if (IsDate(xt) && sub != null && cols.Count > 0 && !IsDate(cols[0]?.Type)) sub = $"SELECT {Conv("_s." + Q(cols[0].Name), "datetime", null)} FROM ({sub}) AS _s";
+                    // Text against a list of numbers (326's sales analysis criteria: PItem.ItemId IN (123, 456)): the same.
+                    else if (xt != null && !IsNum(xt) && sub == null && i.Values.Count > 0 && i.Values.All(v => IsNum(Ty(v)))) x = $"_cast({x}, 'float')";
                     else if (i.Expression is not ColumnReferenceExpression && !IsNum(xt)) x += " COLLATE TSQL";
                     return x + (i.NotDefined ? " NOT IN (" : " IN (") + (sub ?? string.Join(", ", i.Values.Select(E))) + ")";
                 }

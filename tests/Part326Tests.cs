@@ -151,4 +151,53 @@ public class Part326Tests
         Assert.Contains("window.opener.location = 'PriceListSequence.aspx?Reload=100&oldDispOrder=3&newDispOrder=5&itemId=326A'", page);
         Assert.Contains("self.close()", page);
     }
+
+    [Fact]
+    public async Task ItemsStockShowsAndSalesKeyedInGiveTheClosingStock()
+    {
+        string area = NewId(), dist = NewId(), soap = NewId(), tag = dist.Substring(7);
+        var today = DateTime.Today;
+        var first = new DateTime(today.Year, today.Month, 1);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, '326 Area', @p0)", area);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive, AreaId) VALUES (@p0, @p1, 1, @p2)", dist, "326 Dist " + tag, area);
+        // Sales (13) keyed in as cases and units (16), item by item (SKU, 20), all items on one grid (24).
+        Sql("INSERT INTO DistributorSalesEntrySettings (DistributorId, ModuleType, FileType, Period, QtyEntered, Unit, Granularity, Display, PurchaseFrom, DisplayScreen) VALUES (@p0, 1, 0, 0, 13, 16, 20, 0, 0, 24)", dist);
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive, BPC) VALUES (@p0, @p1, 1, 12)", soap, "326 Soap " + tag);
+        // 30 units in stock before the month (2 cases 6 units), 24 bought in it (2 cases).
+        Sql("INSERT INTO ClosingStock (DistributorId, ItemId, ClosingAsOnDate, ClosingStock, StockInTransit) VALUES (@p0, @p1, @p2, 30, 0)", dist, soap, first.AddDays(-1));
+        Sql("INSERT INTO Purchases (DistributorId, VoucherNumber, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, 'P326', @p1, @p2, 24)", dist, first, soap);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "5173.000", "DistributorSalesEntryOnline.aspx");
+            Assert.Contains($"<option value=\"{dist}\">326 Dist {tag}</option>", browser.Html);
+            var page = await browser.Post("btnDisplay", ("rblSelection", "0"), ("ddlDistCust", dist), ("ddlMonth", today.Month.ToString()), ("ddlYear", today.Year.ToString()));
+            var row = Regex.Match(page, ">" + soap + "</span>(?:(?!</tr>).)*?</tr>", RegexOptions.Singleline).Value;
+            Assert.Matches(Cells("326 Soap " + tag, "2", "6", "2", "0"), row);
+
+            // 1 case and 3 units sold leave 54 - 15 = 39 units: 3 cases 3 units.
+            var cases = Regex.Match(row, "name=\"([^\"]*txtSaleCases)\"").Groups[1].Value;
+            var units = Regex.Match(row, "name=\"([^\"]*txtSaleUnit)\"").Groups[1].Value;
+            page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", units), ("rblSelection", "0"), (cases, "1"), (units, "3"));
+            row = Regex.Match(page, ">" + soap + "</span>(?:(?!</tr>).)*?</tr>", RegexOptions.Singleline).Value;
+            Assert.Matches("<td[^>]*>3</td>\\s*<td[^>]*>3</td>\\s*</tr>", row);
+        }
+        finally
+        {
+            Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM Purchases WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM DistributorSalesEntrySettings WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM PDistributor WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM PItem WHERE ItemId = @p0", soap);
+            Sql("DELETE FROM AreaParentList WHERE AreaId = @p0", area);
+            Sql("DELETE FROM UserAreaMapping WHERE UserAreaId = @p0", area);
+        }
+    }
+
+    [Fact]
+    public async Task SalesEntryWithoutDistributorIsRefused()
+    {
+        using var browser = await Browser.AdminOnScreen("45.000", "5173.000", "DistributorSalesEntryOnline.aspx");
+        Assert.Contains("Please Select Distributor,Month,Year to proceed.", await browser.Post("btnDisplay", ("rblSelection", "0"), ("ddlDistCust", "Select Distributor")));
+    }
 }

@@ -41,6 +41,12 @@ public class Part326Tests
             var id = Regex.Match(await browser.Post("btnGenrate", ("ddlCriteria", "ITEM")), @"Test\.aspx\?ID=([0-9A-Za-z]+)").Groups[1].Value;
             Assert.NotEqual("", id);
 
+            // Back on the criteria, Export To Excel writes the same report beside the page and opens it.
+            await browser.Post("btnBack");
+            var xls = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExport"), ("ddlExport", "2"), ("ddlCriteria", "ITEM")), @"window\.open\('([^']*_SalesAnalysis_[^']*\.xls)'").Groups[1].Value;
+            Assert.NotEqual("", xls);
+            Assert.Matches(Cells("326 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(xls)));
+
             var page = await browser.Open("Test.aspx?ID=" + id);
             Assert.Contains(today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture), page);
             Assert.Matches(Cells("326 Soap " + tag, "15.000", "15.000"), page);
@@ -124,6 +130,13 @@ public class Part326Tests
             page = await browser.Post("btnGenrate", ("ddlGranularity", "Item"), ("ddlMonth", month), ("ddlYear", year), (box, soap));
             Assert.Contains("326 Unbilled " + tag, page);
             Assert.DoesNotContain("326 Billed " + tag, page);
+
+            // Export To Excel writes the report beside the page and opens it.
+            var xls = Regex.Match(await browser.Post("btnExportExcel", ("ddlGranularity", "Item"), ("ddlMonth", month), ("ddlYear", year)), @"window\.open\('([^']*_UnBilledOutletReport_[^']*\.xls)'").Groups[1].Value;
+            Assert.NotEqual("", xls);
+            var sheet = System.Text.Encoding.UTF8.GetString(await browser.Download(xls));
+            Assert.Contains("326 Unbilled " + tag, sheet);
+            Assert.DoesNotContain("326 Billed " + tag, sheet);
         }
         finally
         {

@@ -48,7 +48,6 @@
                 <asp:ListBox ID="lstSubTotalBy" runat="server" />
                 <asp:Button ID="btnSubTotalRemove" runat="server" Text="Remove" OnClick="btnSubTotalRemove_Click" />
                 <asp:DropDownList ID="ddlCriteria" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlCriteria_SelectedIndexChanged" />
-                <asp:DropDownList ID="ddlValue" runat="server" />
                 <asp:TextBox ID="txtValue" runat="server" />
                 <asp:AutoCompleteExtender ID="aceValue" runat="server" TargetControlID="txtValue" />
                 <asp:HiddenField ID="hdfValueid" runat="server" />

@@ -14,7 +14,6 @@ public partial class ReportCriterias
     protected global::System.Web.UI.WebControls.ListBox lstOrderBy;
     protected global::System.Web.UI.WebControls.ListBox lstSubTotalBy;
     protected global::System.Web.UI.WebControls.DropDownList ddlCriteria;
-    protected global::System.Web.UI.WebControls.DropDownList ddlValue;
     protected global::System.Web.UI.WebControls.TextBox txtValue;
     protected global::System.Web.UI.WebControls.HiddenField hdfValueid;
     protected global::System.Web.UI.WebControls.TextBox txtAreaName;

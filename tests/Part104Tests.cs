@@ -4,7 +4,7 @@ using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 104: Supplier Details (Masters menu; SupplierDetails.aspx?id= adds a supplier, ?id=N edits supplier N, as 170's
-// Supplier Master, not in yet, opens it): a supplier's user, master, groups and PSupplier row. The test writes the branch,
+// Supplier Master opens it): a supplier's user, master, groups and PSupplier row. The test writes the branch,
 // supplier group, type, class and area it chooses to the database stand-in.
 public class Part104Tests
 {

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 110: Add Generation Rate (Transactions, 2100), the generation-rate popup of the scheme details screens (not in yet),
+// Part 110: Add Generation Rate (Transactions, 2100), the generation-rate popup of the scheme details screens,
 // which keep the chosen items in the session; from the menu no items are chosen, so it shows none, and Submit keeps the
 // (empty) rates and closes the popup.
 public class Part110Tests

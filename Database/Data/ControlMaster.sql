@@ -428,9 +428,9 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 108: Selsalix Audit Log (Administration): who changed what on which page, from the audit log's month tables.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2080.000, 'Selsalix Audit Log', 0, 'SelsalixAuditLog.aspx', '60.1080.00', '122,122,122', 60, 'Audit Log', 'Who changed what on which page, and when', '')
 -- Part 110: Add Generation Rate (Transactions): the generation rate of each chosen item of a scheme; the popup of the
--- scheme details screens (188/268/315/324, not in yet), which choose the items.
+-- scheme details screens (188/268/315/324), which choose the items.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2100.000, 'Add Generation Rate', 0, 'AddGenerationRate.aspx', '45.1100.00', '0,171,169', 45, 'Generation Rate', 'The generation rate of each item chosen for a scheme', '')
--- Part 104: Supplier Details (Masters), the popup that 170's Supplier Master (not in yet) opens to add (?id=), edit or delete
+-- Part 104: Supplier Details (Masters), the popup that 170's Supplier Master opens to add (?id=), edit or delete
 -- (?id=<supplier>) a supplier; 'Supplier - ...' are the rights that enable its buttons (Welcome writes them to RoleAccess.XML).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2040.000, 'Supplier Details', 0, 'SupplierDetails.aspx?id=', '10.1040.00', '0,153,188', 10, 'Supplier', 'Add, edit or delete a supplier, its branch, groups and area', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (2041.000, 'Supplier - Add', 0, NULL, '10.1040.01', '', NULL, 'Supplier - Add', '', '')
@@ -527,7 +527,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3350.000, 'Customer Master Import', 0, 'ImportCustomerMasterCSV.aspx', '30.3350.00', '96,60,186', 30, 'Customer Import', 'Customers from CSV files of their templates', '')
 -- Add Geo Location Configuration (Administration, 3520): part 152, adds a geo location key and its lookup fields (026's Geo Location Configuration lists them).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3520.000, 'Add Geo Location Configuration', 0, 'AddGeoLocationConfig.aspx', '60.3520.00', '122,122,122', 60, 'Add Geo Location', 'A new geo location key and its lookup fields', '')
--- Part 156's screens (3560-3579): Distributor Additional Information (Masters: DistributorDetails' popup, not in yet; ?nID= names the distributor), Salesman Target (Transactions), Sales Dump Comparison (Reports).
+-- Part 156's screens (3560-3579): Distributor Additional Information (Masters: DistributorDetails' popup; ?nID= names the distributor), Salesman Target (Transactions), Sales Dump Comparison (Reports).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3560.000, 'Distributor Additional Information', 0, 'DistributorAdditionalInformation.aspx?nID=', '10.3560.00', '0,153,188', 10, 'Distributor Additional Information', 'A distributor''s client, warehouse and login', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3561.000, 'Salesman Target', 0, 'SalesmanTarget.aspx', '45.3561.00', '0,171,169', 45, 'Salesman Target', 'A salesman''s targets of a financial year, month by month', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3562.000, 'Sales Dump Comparison', 0, 'SalesDumpComparison.aspx', '35.3562.00', '227,162,26', 35, 'Sales Dump Comparison', 'Each distributor''s sales of this financial year to date beside last year''s', '')
@@ -585,7 +585,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3706.000, 'Selsalix Templates', 0, 'SelsalixTemplates.aspx', '30.3706.00', '96,60,186', 30, 'Selsalix Templates', 'The stock and sales, sales and dump report Excel templates', '')
 -- Part 168 (3760-3764): Add Email XML (Administration): queues the data-status mails and the data-not-received texts
 -- into the mailer folder's XML files; Default Trail (Administration), a trial page; Display Distributor File (Imports):
--- the file view of FileImportApproval (not in yet), a distributor's latest inspection log (?ErpCode=); Price List
+-- the file view of FileImportApproval, a distributor's latest inspection log (?ErpCode=); Price List
 -- Linking Master (Linking); Selraren Exception Report (Reports).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3760.000, 'Add Email XML', 0, 'AddEmailXml.aspx', '60.3760.00', '122,122,122', 60, 'Add Email XML', 'Queue the distributors'' data status mails and texts', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3761.000, 'Default Trail', 0, 'DefaultTrail.aspx', '60.3761.00', '122,122,122', 60, 'Default Trail', 'A trial page', '')
@@ -620,7 +620,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3772.002, 'CustomerSegment - ExportToText', 0, NULL, '10.3772.02', '', NULL, 'CustomerSegment - ExportToText', '', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3773.000, 'Customer Target', 0, 'CustomerTarget.aspx', '45.3773.00', '0,171,169', 45, 'Customer Target', 'A customer''s targets of a financial year, month by month', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3774.000, 'User Delete', 0, 'frmUserDelete.aspx', '60.3774.00', '122,122,122', 60, 'User Delete', 'Choose a user with nobody under him to delete', '')
--- Part 170a (3780-3788): 170's first ten pages. Gift Details is 230's GiftMaster's popup (not in yet), here in its add mode
+-- Part 170a (3780-3788): 170's first ten pages. Gift Details is 230's GiftMaster's popup, here in its add mode
 -- (?id=); 'GiftMaster - ...' are the rights that enable its buttons (Welcome writes them to RoleAccess.XML).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3780.000, 'All India Depletion Report', 0, 'AllIndiaDepletionReport.aspx', '35.3780.00', '227,162,26', 35, 'All India Depletion', 'A month''s sales of every distributor the user sees, by state and brand', '')
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (3781.000, 'Dashboard Current Status', 0, 'DashboardCurrentStatus.aspx', '40.3781.00', '218,83,44', 40, 'Current Status', 'The Espirit dashboard frame: recent and favourite reports', '')

@@ -9,7 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.Odbc;
-using System.Data.OleDb;
+using OleDbExcel; // the OLE DB Excel providers' stand-in (stubs/OleDbExcel): Mono's System.Data.OleDb is not implemented
 using Excel = Microsoft.Office.Interop.Excel;
 
 public partial class TSMUniverseTarget : System.Web.UI.Page

@@ -108,18 +108,20 @@ public class Part316Tests
         Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2);" +
             " INSERT INTO TSMHIERARCHY (TSMId, Universe) VALUES (@p0, 4); INSERT INTO ItemMaster (Id, Name, TSMRelevance) VALUES (@p3, @p5, 1);" +
             " INSERT INTO PItem (ItemId, Item, ItemSizeId, ItemSize, TSMRelevance) VALUES (@p3, @p5, @p4, @p6, 1); INSERT INTO PCustomer (CustomerId, Party) VALUES (@p7, @p8);" +
-            " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p9, @p1, @p10, @p3, 1)",
-            tsm, tag + " TSM", Admin, item, size, tag + " Item", tag + "ML", outlet, tag + " Outlet", dist, today);
-        var survey = Sql("INSERT INTO TSMSurvey (TSMID, OutletId, VisitDate) VALUES (@p0, @p1, @p2); SELECT MAX(ID) FROM TSMSurvey WHERE TSMID = @p0", tsm, outlet, today);
+            " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p9, @p1, @p10, @p3, 1), (@p9, @p1, @p11, @p3, 1)",
+            tsm, tag + " TSM", Admin, item, size, tag + " Item", tag + "ML", outlet, tag + " Outlet", dist, today, today.AddYears(-1));
+        // The survey is of the month a year ago: the report is asked for that month of the year chosen.
+        var survey = Sql("INSERT INTO TSMSurvey (TSMID, OutletId, VisitDate) VALUES (@p0, @p1, @p2); SELECT MAX(ID) FROM TSMSurvey WHERE TSMID = @p0", tsm, outlet, today.AddYears(-1));
         Sql("INSERT INTO TSMSurveyAnswers (TSMSurveyId, QuestionId, ItemId, AnswerValue) VALUES (@p0, 1, @p1, 1)", survey, item);
         try
         {
             using var browser = await Screen("35.000", "4923.000", "TSMSummary.aspx");
             Assert.Contains($"<option value=\"{tsm}\">{tag} TSM</option>", browser.Html);
             var month = today.ToString("MMM", System.Globalization.CultureInfo.InvariantCulture);
-            var page = await browser.Post("btnGenerate", ("ddlTSM", tsm), ("ddlItemSize", size), ("ddlMonth", month));
+            var year = (today.Year - 1).ToString();
+            var page = await browser.Post("btnGenerate", ("ddlTSM", tsm), ("ddlItemSize", size), ("ddlMonth", month), ("ddlYear", year));
             Assert.Matches(tag + " TSM</td><td[^>]*>4</td><td[^>]*>1</td><td[^>]*>25(\\.00)?</td><td[^>]*>1</td>", page);
-            Assert.Contains(tag + " TSM", Browser.FileText(await browser.PostForPopupFile("btnExportToExcel", ("ddlTSM", tsm), ("ddlItemSize", size), ("ddlMonth", month))));
+            Assert.Contains(tag + " TSM", Browser.FileText(await browser.PostForPopupFile("btnExportToExcel", ("ddlTSM", tsm), ("ddlItemSize", size), ("ddlMonth", month), ("ddlYear", year))));
         }
         finally
         {
@@ -143,6 +145,9 @@ public class Part316Tests
             var page = await browser.Post("btnGenrate", ("txtFromDate", Month(day.AddDays(-1))), ("txtToDate", Month(day.AddDays(1))));
             Assert.Matches(tag + " Salesman</td><td>2</td><td>1</td><td>5(\\.0+)?</td><td>1(\\.0+)?</td><td>50(\\.0+)?</td>", page);
             Assert.Contains(tag + " Salesman", Browser.FileText(await browser.PostForPopupFile("Export")));
+            // The run is kept as a recent report, which replays it with the same user and dates.
+            var recent = Sql("SELECT MAX(Id) FROM RecentReport WHERE UserId = @p0 AND ProcedureName LIKE 'prLiveSalesSalesmanwiseReport%'", Admin);
+            Assert.Matches(tag + " Salesman</td><td>2</td>", await browser.Open("LiveSalesSalesmanwiseReport.aspx?DisplayRecent=prLiveSalesSalesmanwiseReport_" + recent));
         }
         finally { Sql("DELETE FROM DistributorDivisionSalesman WHERE DistributorId = @p0; DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p1", dist, customer); }
     }

@@ -79,7 +79,7 @@ public partial class LiveSalesSalesmanwiseReport : System.Web.UI.Page
             else
             {
                 lblRecentCriteria.Text = "";
-                execStmt = "'" + SqlText((string)Session["UserAreaID"]) + "','" + SqlText(txtFromDate.Text) + "','" + SqlText(txtToDate.Text) + "'";
+                execStmt = "'" + SqlText((string)Session["UserId"]) + "','" + SqlText(txtFromDate.Text) + "','" + SqlText(txtToDate.Text) + "'";
                 execStmtCriteria = "FROMDATE:" + txtFromDate.Text + ", TODATE:" + txtToDate.Text;
 
                 Session["ProcedureName"] = "prLiveSalesSalesmanwiseReport";

@@ -267,9 +267,9 @@ public partial class TSMSummary : System.Web.UI.Page
     {
         int q = ddlMonth.SelectedIndex;
         DateTime dt = DateTime.Today;
-        // The year comes from today's date, not from ddlYear. For example, index 1 gives the first
-        // of February this year.
-        DateTime FirstDayofMonth = new DateTime(dt.Year, (q + 1), 1);
+        // The year comes from ddlYear. For example, index 1 gives the first of February of the
+        // chosen year.
+        DateTime FirstDayofMonth = new DateTime(int.Parse(ddlYear.SelectedValue), (q + 1), 1);
         string FDOM = FirstDayofMonth.ToString("dd-MMM-yyyy");
         DateTime NextMonth = FirstDayofMonth.AddMonths(1);
         TimeSpan Next = new TimeSpan(24, 00, 00);

@@ -22,7 +22,7 @@ public class Part316Tests
     {
         string from = Id15(), to = Id15(), fromImei = "I" + Id15(), toImei = "I" + Id15();
         Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p2, 2, 1), (@p1, @p3, 2, 1);" +
-            " INSERT INTO AssetMaster (Id, UserId, Imei, Name) VALUES (@p4, @p0, @p6, @p8), (@p5, @p1, @p7, @p9);" +
+            " INSERT INTO AssetMaster (Id, UserId, Imei, AssetName) VALUES (@p4, @p0, @p6, @p8), (@p5, @p1, @p7, @p9);" +
             " INSERT INTO AssetActivityDetails (AssetId, UserId, ImeiNO, ActivityId) VALUES (@p4, @p0, @p6, 1), (@p5, @p1, @p7, 1)",
             from, to, tag + " From", tag + " To", Id15(), Id15(), fromImei, toImei, tag + " Device A", tag + " Device B");
         return (from, to, fromImei, toImei);

@@ -457,7 +457,7 @@ public partial class CustomerMasterCSV : System.Web.UI.Page
                             {
                                 PAN = m.ToString();
                                 con.Open();
-                                string CustomerGroupChk = "SELECT SUBSTRING((SELECT distinct customergroup + ','  from pcustomer,outlets where pan='" + PAN + "' and pcustomer.customerid=outlets.customerid FOR XML PATH('')),0,200000)";
+                                string CustomerGroupChk = "SELECT SUBSTRING((SELECT distinct customergroup + ','  from pcustomer,outlets where outlets.pan='" + PAN + "' and pcustomer.customerid=outlets.customerid FOR XML PATH('')),0,200000)";
                                 cmd = new SqlCommand(CustomerGroupChk, con);
                                 cmd.CommandType = CommandType.Text;
                                 CustomerGroup = cmd.ExecuteScalar().ToString();

@@ -57,7 +57,7 @@ public partial class SwapDevice : System.Web.UI.Page
                         ddlUserTo.Items.Insert(0, "Select " + lblUserTo.Text.Substring(0, lblUserTo.Text.Length - 1));
 
                         ds.Clear();
-                        ds = gen.FillCombo(strConnectionString, "", "select Imei,Name from assetMaster where Imei  in(select distinct ImeiNO from AssetActivityDetails where ImeiNO  is not null) ");
+                        ds = gen.FillCombo(strConnectionString, "", "select Imei,AssetName as Name from assetMaster where Imei  in(select distinct ImeiNO from AssetActivityDetails where ImeiNO  is not null) ");
                         ddlDeviceTo.DataSource = ds.Tables[0];
                         ddlDeviceTo.DataTextField = "Name";
                         ddlDeviceTo.DataValueField = "Imei";

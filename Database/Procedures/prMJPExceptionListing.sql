@@ -1,7 +1,7 @@
 -- MJP Exception Listing (316's MJPException, report 1): the exceptions to the executives' journey plans in the months
 -- @MonthName ('Jan-2026,Feb-2026,': PDate's MonthName-Year, comma-separated). Executives: the PUSER ids @UserId
 -- (comma-separated), or else the active executives (PUSER type 2) below @loginUserId (fnGetUserChildren), narrowed to
--- the zones @RegionId (their mapped areas', AreaLevelMaster.ZoneId) when given. A row an exception: an outlet planned
+-- the zones @RegionId (AreaLevelMaster.ZoneId of the areas under their mapped areas, AreaParentList) when given. A row an exception: an outlet planned
 -- for a day (MJPMasterDetails, EntityType 2) that the executive took no order from that day (SelrarenOrderMaster):
 -- 'Planned, not visited'; an outlet ordered from on a day that the plan did not hold: 'Visited, not planned'.
 CREATE PROCEDURE prMJPExceptionListing
@@ -22,7 +22,8 @@ BEGIN
     WHERE (@UserId <> '' AND ',' + @UserId + ',' LIKE '%,' + p.UserId + ',%')
        OR (@UserId = '' AND p.IsActive = 1 AND p.Type = 2
            AND p.UserId IN (SELECT UserCode FROM fnGetUserChildren(@loginUserId))
-           AND (@RegionId = '' OR EXISTS (SELECT 1 FROM UserAreaMapping m INNER JOIN AreaLevelMaster a ON a.AreaParentId LIKE '%' + m.UserAreaId + '%'
+           AND (@RegionId = '' OR EXISTS (SELECT 1 FROM UserAreaMapping m INNER JOIN AreaParentList l ON l.AreaParentId LIKE '%' + m.UserAreaId + '%'
+                                          INNER JOIN AreaLevelMaster a ON a.AreaId = l.AreaId
                                           WHERE m.UserId = p.UserId AND ',' + @RegionId + ',' LIKE '%,' + a.ZoneId + ',%')))
 
     SELECT Date INTO #Days FROM PDate WHERE ',' + @MonthName LIKE '%,' + MonthName + '-' + CAST(Year AS varchar(4)) + ',%'

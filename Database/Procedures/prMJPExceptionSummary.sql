@@ -23,7 +23,8 @@ BEGIN
     WHERE (@UserId <> '' AND ',' + @UserId + ',' LIKE '%,' + p.UserId + ',%')
        OR (@UserId = '' AND p.IsActive = 1 AND p.Type = 2
            AND p.UserId IN (SELECT UserCode FROM fnGetUserChildren(@loginUserId))
-           AND (@RegionId = '' OR EXISTS (SELECT 1 FROM UserAreaMapping m INNER JOIN AreaLevelMaster a ON a.AreaParentId LIKE '%' + m.UserAreaId + '%'
+           AND (@RegionId = '' OR EXISTS (SELECT 1 FROM UserAreaMapping m INNER JOIN AreaParentList l ON l.AreaParentId LIKE '%' + m.UserAreaId + '%'
+                                          INNER JOIN AreaLevelMaster a ON a.AreaId = l.AreaId
                                           WHERE m.UserId = p.UserId AND ',' + @RegionId + ',' LIKE '%,' + a.ZoneId + ',%')))
 
     SELECT DISTINCT m.ExecutiveID AS UserId, CONVERT(date, d.PlannedDate) AS Day, CAST(CAST(d.EntityTypeID AS int) AS varchar(15)) AS Outlet

@@ -14,7 +14,5 @@ CREATE TABLE AreaLevelMaster (
     SubZoneId varchar(15) NULL,
     -- 201's Top N Outlet Report: the district (its State list) of the area.
     DistrictId varchar(15) NULL,
-    District varchar(100) NULL,
-    -- the area's id and the ids of the areas above it (316's MJP Exception lists the executives mapped under a zone by it)
-    AreaParentId varchar(4000) NULL
+    District varchar(100) NULL
 )

@@ -25,7 +25,5 @@ CREATE TABLE AssetMaster (
     QRCodeGeneratedDate datetime NULL,
     QRCodeGeneratedById varchar(15) NULL,
     -- the asset's type as 184's AssetActivityDetails lists it
-    Type varchar(50) NULL,
-    -- the device's name, as 316's Swap Device lists the devices to swap with
-    Name varchar(200) NULL
+    Type varchar(50) NULL
 )

@@ -13,7 +13,7 @@ using System.IO;
 using Excel = Microsoft.Office.Interop.Excel;
 using Microsoft.Win32;
 
-    public partial class BrandLaunching : System.Web.UI.Page
+    public partial class WeeklyReport : System.Web.UI.Page
     {
         DataSet oDS = new DataSet();
         DataSet ds = new DataSet();

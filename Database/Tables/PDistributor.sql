@@ -43,5 +43,8 @@ CREATE TABLE PDistributor (
     SignOffTime varchar(10) NULL,
     -- The user's alert numbers, one column an AlertType of SubGroupMaster (its Alias), that 301's UserAlertDetails writes.
     SMS varchar(10) NULL,
-    TELEGRAM varchar(200) NULL
+    TELEGRAM varchar(200) NULL,
+    -- 302's Stock Sale Report: the distributor's zone (its Region list) and sub-zone (its State list), AreaLevelMaster's.
+    ZoneId varchar(15) NULL,
+    SubZoneId varchar(15) NULL
 )

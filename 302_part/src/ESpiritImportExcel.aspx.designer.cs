@@ -1,0 +1,5 @@
+public partial class ESpiritImportExcel
+{
+    protected global::System.Web.UI.WebControls.Label lblDistributor;
+    protected global::System.Web.UI.WebControls.DropDownList ddlDistributor;
+}

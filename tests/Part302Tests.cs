@@ -1,0 +1,319 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 302, the rest: Item Sub Group and Outlet Classification (Masters), TSM Productivity and Order Placed
+// (Transactions), Weekly Report, Live Distributor Upload Status and Stock Sale Report (Reports), ESpirit Import Excel,
+// Import One Distributor Differential and Import One Distributor IFI And Differential (Imports) from the menu, and
+// UserCombo, where a user of type 1 lands after logging in. The tests write the areas, distributors, sales and files.
+public class Part302Tests
+{
+    const string Admin = "000000000000001";
+
+    static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string Cells(params string[] values) => string.Join("\\s*", Array.ConvertAll(values, v => "<td[^>]*>(<[^>]*>)*\\s*" + Regex.Escape(v) + "(<[^>]*>)*</td>"));
+
+    // The control of the page that a link posts back through (__doPostBack('name','')), in the row that holds the text.
+    static string PostBackOf(string html, string rowText) =>
+        Regex.Match(html.Substring(html.IndexOf(rowText)), @"__doPostBack\((?:&#39;|')([^&']+)").Groups[1].Value;
+
+    // An area of the admin's (AreaParentList, UserAreaMapping) with an active distributor in it; the distributor's id.
+    static (string area, string dist) AdminsDistributor(string tag)
+    {
+        string area = NewId(), dist = NewId();
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, "P302 Area " + tag, Admin);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", dist, "P302 Dist " + tag, "E" + tag, area);
+        return (area, dist);
+    }
+
+    static void RemoveDistributor(string area, string dist)
+    {
+        Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM Purchases WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0", dist);
+        Sql("DELETE FROM UserAreaMapping WHERE UserAreaId = @p0; DELETE FROM AreaParentList WHERE AreaId = @p0", area);
+    }
+
+    [Fact]
+    public async Task ItemSubGroupsAreFoundByNameAndOpenForEditing()
+    {
+        string id = NewId(), tag = id.Substring(7);
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'ITEMSUBGROUP', @p1, @p2)", id, "P302 SubGroup " + tag, "SG" + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4820.000", "ItemSubGroup.aspx");
+            var page = await browser.Post("btSearch", ("txtBrandName", "P302 SubGroup " + tag));
+            Assert.Matches(Cells("P302 SubGroup " + tag, "SG" + tag), page);
+            page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", PostBackOf(page, "P302 SubGroup " + tag)));
+            Assert.Contains("AddNew.aspx?Group=ItemSubGroup&ID=" + id, page);
+        }
+        finally
+        {
+            Sql("DELETE FROM SubGroupMaster WHERE Id = @p0", id);
+        }
+    }
+
+    [Fact]
+    public async Task OutletClassesAreFoundByAliasAndOpenForEditing()
+    {
+        string id = NewId(), tag = id.Substring(7);
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'OUTLETCLASS', @p1, @p2)", id, "P302 Class " + tag, "OC" + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4821.000", "OutletClassification.aspx");
+            var page = await browser.Post("btnSearch", ("txtAlias", "OC" + tag));
+            Assert.Matches(Cells("P302 Class " + tag, "OC" + tag), page);
+            page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", PostBackOf(page, "P302 Class " + tag)));
+            Assert.Contains("AddNew.aspx?Group=OUTLETCLASS&ID=" + id, page);
+        }
+        finally
+        {
+            Sql("DELETE FROM SubGroupMaster WHERE Id = @p0", id);
+        }
+    }
+
+    [Fact]
+    public async Task TsmProductivityIsSavedForTheMonthAndTooManyDaysAreRefused()
+    {
+        string tsm = NewId(), dist = NewId(), tag = tsm.Substring(7);
+        string month = DateTime.Today.ToString("MMM"), year = DateTime.Today.Year.ToString();
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO TSMHIERARCHY (TSMId) VALUES (@p0); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2)",
+            tsm, "P302 TSM " + tag, Admin);
+        // A sale of this year puts the year in the page's list of years.
+        Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'P302', GETDATE(), '', 1)", dist);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "4822.000", "TSMProductivity.aspx");
+            Assert.Contains("P302 TSM " + tag, browser.Html);
+            var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlTSMName"), ("ddlTSMName", tsm), ("ddlMonth", month), ("ddlYear", year));
+            Assert.Contains(" days.", page);
+
+            page = await browser.Post("btnAdd", ("ddlTSMName", tsm), ("ddlMonth", month), ("ddlYear", year), ("txtMiscUnavail", "20"), ("txtPlanAdmin", "15"));
+            Assert.Contains("Sum is greater than no of days.", page);
+            Assert.Equal(0, Sql("SELECT COUNT(*) FROM TSMPRODUCTIVITY WHERE TSMID = @p0", tsm));
+
+            page = await browser.Post("btnAdd", ("ddlTSMName", tsm), ("ddlMonth", month), ("ddlYear", year), ("txtMiscUnavail", "2"), ("txtPlanAdmin", "1"),
+                ("txtGovtAdmin", "0"), ("txtProject", "3"), ("txtDaysSick", "1"), ("txtDaysTrainingDev", "2"));
+            Assert.Contains("Productivity information inserted successfully.", page);
+            Assert.Equal(3m, Sql("SELECT PROJECTSDAYS FROM TSMPRODUCTIVITY WHERE TSMID = @p0 AND MONTH(MonthYear) = @p1", tsm, DateTime.Today.Month));
+        }
+        finally
+        {
+            Sql("DELETE FROM TSMPRODUCTIVITY WHERE TSMID = @p0; DELETE FROM TSMHIERARCHY WHERE TSMId = @p0; DELETE FROM OrganizationTree WHERE UserId = @p0; DELETE FROM UserMaster WHERE Id = @p0", tsm);
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0", dist);
+        }
+    }
+
+    [Fact]
+    public async Task OrdersPlacedAreFoundByDistilleryAndDateAndDeleted()
+    {
+        string user = NewId(), distillery = NewId(), order = NewId(), other = NewId(), tag = order.Substring(7);
+        Sql("INSERT INTO UserMaster (Id, Name, Type) VALUES (@p0, @p1, 5); INSERT INTO DistilleryMaster (Id, UserId) VALUES (@p2, @p0)", user, "P302 Distillery " + tag, distillery);
+        Sql("INSERT INTO OrderPlacedMaster (Id, OrderReceivedId, DistilleryId, Date, Remarks) VALUES (@p0, '', @p1, '2031-03-05', @p2)", order, distillery, "P302 first " + tag);
+        Sql("INSERT INTO OrderPlacedMaster (Id, OrderReceivedId, DistilleryId, Date, Remarks) VALUES (@p0, '', @p1, '2031-03-06', @p2)", other, distillery, "P302 second " + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "4823.000", "OrderPlaced.aspx");
+            Assert.Contains("P302 Distillery " + tag, browser.Html);
+            var page = await browser.Post("btnSearch", ("ddlDistillery", distillery), ("txtDate", "05-Mar-2031"));
+            // The order was received from no distributor: its distributor's cell is empty.
+            Assert.Matches(Cells("P302 Distillery " + tag) + "\\s*<td>(&nbsp;)?</td>\\s*" + Cells("05 Mar 2031", "P302 first " + tag), page);
+            Assert.DoesNotContain("P302 second " + tag, page);
+
+            var check = Regex.Match(page, "name=\"([^\"]*ChkOrder)\"").Groups[1].Value;
+            await browser.Post("btnDelete", ("ddlDistillery", distillery), ("txtDate", "05-Mar-2031"), (check, "on"));
+            Assert.Equal(0, Sql("SELECT COUNT(*) FROM OrderPlacedMaster WHERE Id = @p0", order));
+            Assert.Equal(1, Sql("SELECT COUNT(*) FROM OrderPlacedMaster WHERE Id = @p0", other));
+        }
+        finally
+        {
+            Sql("DELETE FROM OrderPlacedMaster WHERE DistilleryId = @p0; DELETE FROM DistilleryMaster WHERE Id = @p0", distillery);
+            Sql("DELETE FROM UserMaster WHERE Id = @p0", user);
+        }
+    }
+
+    [Fact]
+    public async Task WeeklyReportSumsTheWeeksSalesOfDealersAndInstitutionsAndExportsThem()
+    {
+        string tag = NewId().Substring(7), item = NewId(), inst = NewId();
+        var (area, dist) = AdminsDistributor(tag);
+        Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1); INSERT INTO PCustomer (CustomerId, Party, CustomerClass) VALUES (@p2, @p3, 'Institution')", item, "P302 Item " + tag, inst, "P302 Hospital " + tag);
+        Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, Value) VALUES (@p0, 'W1', '2031-03-04', @p1, @p2, 7, 70)", dist, inst, item);
+        Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, Value) VALUES (@p0, 'W2', '2031-03-05', '', @p1, 5, 50)", dist, item);
+        Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, Value) VALUES (@p0, 'W3', '2031-03-15', '', @p1, 100, 1000)", dist, item);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4824.000", "WeeklyReport.aspx");
+            Assert.Contains("P302 Dist " + tag, browser.Html);
+            (string, string)[] form = { ("ddlDistributor", dist), ("lblFromDt", "02-Mar-2031"), ("lblToDt", "08-Mar-2031") };
+            var page = await browser.Post("btnGenerate", form);
+            Assert.Matches(Cells("1", "P302 Item " + tag, "0", "5.000", "7.000", "12.000", "120.0000"), page);
+            Assert.Matches(Cells("GRANDTOTAL", "0", "5.000", "7.000", "12.000"), page);
+
+            var file = Browser.FileText(await browser.PostForPopupFile("btnExportExcel", form));
+            Assert.Contains("P302 Item " + tag, file);
+            Assert.Contains("02-Mar-2031 To 08-Mar-2031", file);
+        }
+        finally
+        {
+            Sql("DELETE FROM ItemMaster WHERE Id = @p0; DELETE FROM PCustomer WHERE CustomerId = @p1", item, inst);
+            RemoveDistributor(area, dist);
+        }
+    }
+
+    [Fact]
+    public async Task LiveDistributorUploadStatusShowsEachDistributorsLatestUploadAndInvoice()
+    {
+        string tag = NewId().Substring(7);
+        var (area, dist) = AdminsDistributor(tag);
+        Sql("INSERT INTO FileWiseHashCode (DistributorId, LastImportDate, FileName, FileType) VALUES (@p0, '2031-03-06', 'P302', 'IN')", dist);
+        Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'L1', '2031-03-04', '', 1)", dist);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4825.000", "LiveDistributorUploadStatus.aspx");
+            var page = await browser.Post("btnGenerate");
+            Assert.Matches(Cells("P302 Dist " + tag, "E" + tag, "06 Mar 2031", "04 Mar 2031"), page);
+        }
+        finally
+        {
+            Sql("DELETE FROM FileWiseHashCode WHERE DistributorId = @p0", dist);
+            RemoveDistributor(area, dist);
+        }
+    }
+
+    [Fact]
+    public async Task StockSaleReportShowsTheRegionsOpeningPurchaseSaleAndClosing()
+    {
+        string tag = NewId().Substring(7), item = NewId(), zone = NewId(), subZone = NewId();
+        var (area, dist) = AdminsDistributor(tag);
+        Sql("INSERT INTO AreaLevelMaster (AreaId, Area, ZoneId, Zone, SubZoneId, SubZone, AreaParentId) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p0)",
+            area, "P302 Area " + tag, zone, "P302 Zone " + tag, subZone, "P302 SubZone " + tag);
+        Sql("UPDATE PDistributor SET ZoneId = @p1, SubZoneId = @p2 WHERE DistributorId = @p0; INSERT INTO ItemMaster (Id, Name) VALUES (@p3, @p4)", dist, zone, subZone, item, "P302 Item " + tag);
+        Sql("INSERT INTO Purchases (DistributorId, VoucherNumber, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, 'P1', '2031-02-10', @p1, 40)", dist, item);
+        Sql("INSERT INTO Purchases (DistributorId, VoucherNumber, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, 'P2', '2031-03-10', @p1, 30)", dist, item);
+        Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'S1', '2031-02-20', @p1, 15)", dist, item);
+        Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'S2', '2031-03-12', @p1, 20)", dist, item);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4826.000", "SelrarenStockSaleReport.aspx");
+            Assert.Contains("P302 Zone " + tag, browser.Html);
+            var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlRegion"), ("ddlRegion", zone));
+            Assert.Contains("P302 SubZone " + tag, page);
+            Assert.Contains("P302 Dist " + tag, page);
+
+            page = await browser.Post("btnGenerate", ("ddlRegion", zone), ("txtFromDate", "01-Mar-2031"), ("txtToDate", "31-Mar-2031"));
+            Assert.Matches(Cells("P302 Zone " + tag, "P302 SubZone " + tag, "", "P302 Dist " + tag, "P302 Item " + tag, "25.000", "30.000", "20.000", "35.000"), page);
+            Assert.Matches(Cells("GrandTotal", "", "", "", "", "25.000", "30.000", "20.000", "35.000"), page);
+
+            // A period with no stock or sale of the region's distributors.
+            page = await browser.Post("btnGenerate", ("ddlRegion", zone), ("txtFromDate", "01-Jan-2030"), ("txtToDate", "31-Jan-2030"));
+            Assert.Contains("No data found", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM AreaLevelMaster WHERE AreaId = @p0; DELETE FROM ItemMaster WHERE Id = @p1", area, item);
+            RemoveDistributor(area, dist);
+        }
+    }
+
+    [Fact]
+    public async Task ESpiritImportWorkbookHoldsTheDistributorsCustomerLinks()
+    {
+        string tag = NewId().Substring(7);
+        var (area, dist) = AdminsDistributor(tag);
+        // The link's Name holds the party in its first 100 characters and the area after them.
+        Sql("INSERT INTO CustomerLink (DistributorId, Code, Name, Address, LicenceType, LicenceNo) VALUES (@p0, @p1, @p2, @p3, 'L302', @p4)",
+            dist, "C" + tag, ("P302 Party " + tag).PadRight(100) + "P302 Town " + tag, "P302 Street " + tag, "LN" + tag);
+        var name = "P302_Dist_" + tag + "_ESpiritImport.xls";
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4827.000", "ESpiritImportExcel.aspx");
+            Assert.Contains("P302 Dist " + tag, browser.Html);
+            await browser.Post("btnGenerate", ("ddlDistributor", dist));
+            var sheet = Browser.FileText(await browser.Download("ManualExcelSheet/" + name));
+            Assert.Contains("LICENCENO", sheet);
+            foreach (var value in new[] { dist, "C" + tag, "P302 Street " + tag, "P302 Town " + tag, "LN" + tag })
+                Assert.Contains(value, sheet);
+        }
+        finally
+        {
+            Sql("DELETE FROM CustomerLink WHERE DistributorId = @p0", dist);
+            RemoveDistributor(area, dist);
+            File.Delete(Path.Combine(Browser.SiteFolder(), "ManualExcelsheet", name));
+        }
+    }
+
+    [Fact]
+    public async Task ImportOneDistributorDifferentialListsTheDistributorsWaitingFiles()
+    {
+        string tag = NewId().Substring(7);
+        var (area, dist) = AdminsDistributor(tag);
+        Sql("INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileSequence, DiffCutOffDate) VALUES (@p0, 1, 'SALE', '2031-03-01')", dist);
+        var file = Path.Combine(Browser.SiteFolder(), "PeriodRejectedDiff", "SND_E" + tag + "_SALE.txt");
+        File.WriteAllText(file, "P302");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4828.000", "ImportOneDistributorDifferential.aspx");
+            Assert.Contains("P302 Dist " + tag + "(E" + tag + ")", browser.Html);
+            Assert.Matches(Cells(dist, "P302 Dist " + tag, "E" + tag, "1", "SND_E" + tag + "_SALE.txt(4 Bytes)"), browser.Html);
+        }
+        finally
+        {
+            File.Delete(file);
+            Sql("DELETE FROM DistributorFileTypeSettings WHERE DistributorId = @p0", dist);
+            RemoveDistributor(area, dist);
+        }
+    }
+
+    [Fact]
+    public async Task ImportOneDistributorIfiAndDifferentialListsTheReceivedFiles()
+    {
+        string tag = NewId().Substring(7);
+        var (area, dist) = AdminsDistributor(tag);
+        var file = Path.Combine(Browser.SiteFolder(), "Receive", "IN_" + long.Parse(dist) + "_20310301_1.TXT");
+        File.WriteAllText(file, "P302");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4829.000", "ImportOneDistributorIFIAndDiff.aspx");
+            Assert.Matches(Cells(dist, "P302 Dist " + tag, "E" + tag), browser.Html);
+        }
+        finally
+        {
+            File.Delete(file);
+            RemoveDistributor(area, dist);
+        }
+    }
+
+    [Fact]
+    public async Task AUserOfTypeOneChoosesTheUserToWorkAs()
+    {
+        string tag = NewId().Substring(7), area = NewId(), boss = NewId(), clerk = NewId();
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, "P302 Area " + tag, boss);
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw302', 1, 1, 0, @p3)", boss, "P302 Boss " + tag, "boss" + tag, area);
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw302', 2, 1, 0, @p3)", clerk, "P302 Clerk " + tag, "clerk" + tag, area);
+        Sql("INSERT INTO PUSER (UserId, Name, AreaId, IsActive, Type) VALUES (@p0, @p1, @p2, 1, 1)", boss, "P302 Boss " + tag, area);
+        Sql("INSERT INTO PUSER (UserId, Name, AreaId, IsActive, Type) VALUES (@p0, @p1, @p2, 1, 2)", clerk, "P302 Clerk " + tag, area);
+        try
+        {
+            using var browser = new Browser();
+            await browser.Open("Login.aspx");
+            var page = await browser.Post("btLogin", ("txtUserId", "boss" + tag), ("txtPassword", "pw302"));
+            Assert.EndsWith("/UserCombo.aspx", browser.Url.AbsolutePath);
+            Assert.Contains(">P302 Clerk " + tag + "<", page);
+
+            // The chosen user is logged in and the browser sent on to 260's Favourite Report (NewWelcomeFavourite), which
+            // needs a favourite dashboard in the session that this log-in sets nowhere; its failure is not this page's.
+            await Record.ExceptionAsync(() => browser.Post("btnLogin", ("ddlUser", clerk)));
+            Assert.EndsWith("/NewWelcomeFavourite.aspx", browser.Url.AbsolutePath);
+            Assert.Equal(true, Sql("SELECT LoginStatus FROM UserMaster WHERE Id = @p0", clerk));
+        }
+        finally
+        {
+            Sql("DELETE FROM PUSER WHERE UserId IN (@p0, @p1); DELETE FROM UserMaster WHERE Id IN (@p0, @p1)", boss, clerk);
+            Sql("DELETE FROM UserAreaMapping WHERE UserAreaId = @p0; DELETE FROM AreaParentList WHERE AreaId = @p0", area);
+        }
+    }
+}

@@ -47,6 +47,7 @@ public class Part302Tests
             using var browser = await Browser.AdminOnScreen("10.000", "4820.000", "ItemSubGroup.aspx");
             var page = await browser.Post("btSearch", ("txtBrandName", "P302 SubGroup " + tag));
             Assert.Matches(Cells("P302 SubGroup " + tag, "SG" + tag), page);
+            Assert.Contains("P302 SubGroup " + tag, Browser.FileText(await browser.PostForPopupFile("Export", ("txtBrandName", "P302 SubGroup " + tag))));
             page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", PostBackOf(page, "P302 SubGroup " + tag)));
             Assert.Contains("AddNew.aspx?Group=ItemSubGroup&ID=" + id, page);
         }
@@ -66,6 +67,7 @@ public class Part302Tests
             using var browser = await Browser.AdminOnScreen("10.000", "4821.000", "OutletClassification.aspx");
             var page = await browser.Post("btnSearch", ("txtAlias", "OC" + tag));
             Assert.Matches(Cells("P302 Class " + tag, "OC" + tag), page);
+            Assert.Contains("OC" + tag, Browser.FileText(await browser.PostForPopupFile("Export", ("txtAlias", "OC" + tag))));
             page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", PostBackOf(page, "P302 Class " + tag)));
             Assert.Contains("AddNew.aspx?Group=OUTLETCLASS&ID=" + id, page);
         }

@@ -12,9 +12,9 @@
         <asp:Button ID="btnSearch" runat="server" Text="Search" OnClick="btnSearch_Click" />
         <asp:Button ID="btnReset" runat="server" Text="Reset" OnClick="btnReset_Click" />
         <asp:Button ID="btnSelectedRecord" runat="server" Text="Selected Record" Visible="False" OnClick="btnSelectedRecord_Click" />
-        <asp:Button ID="Export" runat="server" Text="Export" Enabled="False" />
-        <asp:Button ID="Text" runat="server" Text="Generate Text" Enabled="False" />
-        <nav:DataGridNavigator ID="dgLeftNav" runat="server" DataGridName="grdOutletClass" />
+        <asp:Button ID="Export" runat="server" Text="Export" Enabled="False" OnClick="Export_Click" />
+        <asp:Button ID="Text" runat="server" Text="Generate Text" Enabled="False" OnClick="Text_Click" />
+        <nav:DataGridNavigator ID="dgLeftNav" runat="server" DataGridName="grdOutletClass" OnCommand="dgLeftNav_Command" />
         <asp:DataGrid ID="grdOutletClass" runat="server" AutoGenerateColumns="False" PagerStyle-Visible="false" OnItemCommand="grdOutletClass_ItemCommand">
             <Columns>
                 <asp:BoundColumn DataField="Name" HeaderText="Outlet Class" />
@@ -24,8 +24,8 @@
                 </asp:TemplateColumn>
             </Columns>
         </asp:DataGrid>
-        <nav:DataGridNavigator ID="dgCenterNav" runat="server" DataGridName="grdOutletClass" />
-        <nav:DataGridNavigator ID="dgRightNav" runat="server" DataGridName="grdOutletClass" />
+        <nav:DataGridNavigator ID="dgCenterNav" runat="server" DataGridName="grdOutletClass" OnCommand="dgCenterNav_Command" />
+        <nav:DataGridNavigator ID="dgRightNav" runat="server" DataGridName="grdOutletClass" OnCommand="dgRightNav_Command" />
         <asp:ListBox ID="lbNodes" runat="server" Visible="False" />
     </form>
 </body>

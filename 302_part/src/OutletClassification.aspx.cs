@@ -138,7 +138,7 @@ public partial class OutletClassification : System.Web.UI.Page
 
     #region " Three Navigator Setting - Left,Center and Right "
 
-    private void dgLeftNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
+    protected void dgLeftNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
 
         //Showing The Respective Records Of The Selected Page In Left Navigator In The DataGrid
@@ -173,7 +173,7 @@ public partial class OutletClassification : System.Web.UI.Page
         }
     }
 
-    private void dgCenterNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
+    protected void dgCenterNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
         //Showing The Respective Records Of The Selected Page In Center Navigator In The DataGrid
 
@@ -201,7 +201,7 @@ public partial class OutletClassification : System.Web.UI.Page
         }
     }
 
-    private void dgRightNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
+    protected void dgRightNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
         //Showing The Respective Records Of The Selected Page In Right Navigator In The DataGrid
 
@@ -257,7 +257,7 @@ public partial class OutletClassification : System.Web.UI.Page
         btnSelectedRecord.Visible = false;
     }
 
-    private void Export_Click(object sender, System.EventArgs e)
+    protected void Export_Click(object sender, System.EventArgs e)
     {
         string filename = string.Empty;
 
@@ -301,7 +301,7 @@ public partial class OutletClassification : System.Web.UI.Page
         }
     }
 
-    private void Text_Click(object sender, System.EventArgs e)
+    protected void Text_Click(object sender, System.EventArgs e)
     {
         string file = "OutletClass.txt";
         string title = "Outlet Class";

@@ -177,6 +177,10 @@ public class Part302Tests
         {
             using var browser = await Browser.AdminOnScreen("35.000", "4825.000", "LiveDistributorUploadStatus.aspx");
             var page = await browser.Post("btnGenerate");
+            // The list runs over pages of the user's RowCount (Settings' ROWCOUNT) rows: its navigator's next page until
+            // the distributor's row.
+            for (int i = 0; i < 50 && !page.Contains("P302 Dist " + tag) && page.Contains("NEXT"); i++)
+                page = await browser.Post("next", ("__EVENTTARGET", "dgLeftNav"), ("__EVENTARGUMENT", "NEXT"));
             Assert.Matches(Cells("P302 Dist " + tag, "E" + tag, "06 Mar 2031", "04 Mar 2031"), page);
         }
         finally
@@ -191,7 +195,7 @@ public class Part302Tests
     {
         string tag = NewId().Substring(7), item = NewId(), zone = NewId(), subZone = NewId();
         var (area, dist) = AdminsDistributor(tag);
-        Sql("INSERT INTO AreaLevelMaster (AreaId, Area, ZoneId, Zone, SubZoneId, SubZone, AreaParentId) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p0)",
+        Sql("INSERT INTO AreaLevelMaster (AreaId, Area, ZoneId, Zone, SubZoneId, SubZone) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
             area, "P302 Area " + tag, zone, "P302 Zone " + tag, subZone, "P302 SubZone " + tag);
         Sql("UPDATE PDistributor SET ZoneId = @p1, SubZoneId = @p2 WHERE DistributorId = @p0; INSERT INTO ItemMaster (Id, Name) VALUES (@p3, @p4)", dist, zone, subZone, item, "P302 Item " + tag);
         Sql("INSERT INTO Purchases (DistributorId, VoucherNumber, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, 'P1', '2031-02-10', @p1, 40)", dist, item);
@@ -230,6 +234,12 @@ public class Part302Tests
         Sql("INSERT INTO CustomerLink (DistributorId, Code, Name, Address, LicenceType, LicenceNo) VALUES (@p0, @p1, @p2, @p3, 'L302', @p4)",
             dist, "C" + tag, ("P302 Party " + tag).PadRight(100) + "P302 Town " + tag, "P302 Street " + tag, "LN" + tag);
         var name = "P302_Dist_" + tag + "_ESpiritImport.xls";
+        // The workbook has a column for each division (SubGroupMaster's DIVISION group) in X to AG, so at most nine
+        // divisions (a tenth runs past AG and leaves the workbook with its header row alone): the other tests' divisions
+        // are set aside for this test under a group of its own and put back after it, and the test's own is the one.
+        string hidden = "P302HIDDEN" + tag, division = NewId();
+        Sql("UPDATE SubGroupMaster SET GroupId = @p0 WHERE GroupId = 'DIVISION'", hidden);
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'DIVISION', @p1, @p1)", division, "P302 Division " + tag);
         try
         {
             using var browser = await Browser.AdminOnScreen("30.000", "4827.000", "ESpiritImportExcel.aspx");
@@ -237,11 +247,12 @@ public class Part302Tests
             await browser.Post("btnGenerate", ("ddlDistributor", dist));
             var sheet = Browser.FileText(await browser.Download("ManualExcelSheet/" + name));
             Assert.Contains("LICENCENO", sheet);
-            foreach (var value in new[] { dist, "C" + tag, "P302 Street " + tag, "P302 Town " + tag, "LN" + tag })
+            foreach (var value in new[] { dist, "C" + tag, "P302 Street " + tag, "P302 Town " + tag, "LN" + tag, "P302 Division " + tag, division })
                 Assert.Contains(value, sheet);
         }
         finally
         {
+            Sql("DELETE FROM SubGroupMaster WHERE Id = @p0; UPDATE SubGroupMaster SET GroupId = 'DIVISION' WHERE GroupId = @p1", division, hidden);
             Sql("DELETE FROM CustomerLink WHERE DistributorId = @p0", dist);
             RemoveDistributor(area, dist);
             File.Delete(Path.Combine(Browser.SiteFolder(), "ManualExcelsheet", name));

@@ -136,6 +136,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
             closinghead = closinghead + rdr1["Name"].ToString() + ",";
             s = s + "'" + rdr1["Name"].ToString().Replace("'", "''") + "',";
         }
+        rdr1.Close();
 
 
         string[] str1 = headertext.Split(',');
@@ -264,6 +265,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
                 xlRange.Value2 = rdr["LicenceNo"].ToString();
                 RowID = RowID + 1;
             }
+            rdr.Close();
 
             //Default CustomerClass
             RowID = 2;
@@ -287,6 +289,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
                 xlRange.EntireColumn.AutoFit();
                 xlRange.Value2 = rdr["Name"].ToString();
             }
+            rdr.Close();
 
             //Default CustomerGroup
             str = "select Id,Name from SUBGROUPMASTER where IsDefault=1 and groupid='CUSTOMERGROUP'";
@@ -309,6 +312,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
                 xlRange.EntireColumn.AutoFit();
                 xlRange.Value2 = rdr["Name"].ToString();
             }
+            rdr.Close();
 
             //Default Octroi Zone
             str = "select Id,Name from SUBGROUPMASTER where IsDefault=1 and groupid='OCTROIZONE'";
@@ -331,6 +335,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
                 xlRange.EntireColumn.AutoFit();
                 xlRange.Value2 = rdr["Name"].ToString();
             }
+            rdr.Close();
 
             //BranchID
             str = "select subgroupmaster.ID,subgroupmaster.name from subgroupmaster,USERMASTER where TYPE='3' and USERMASTER.ID in (select Userid from DISTRIBUTORMASTER where Id= ?) and subgroupmaster.id=usermaster.BranchId";
@@ -354,6 +359,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
                 xlRange.EntireColumn.AutoFit();
                 xlRange.Value2 = rdr["Name"].ToString();
             }
+            rdr.Close();
             
             //division
             RowID = 2;

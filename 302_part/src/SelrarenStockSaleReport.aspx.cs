@@ -70,7 +70,7 @@ public partial class SelrarenStockSaleReport : System.Web.UI.Page
 
             // Regions are limited to areas whose parent list contains one of the user's mapped
             // area ids as a substring. The same pattern is used for states and distributors.
-            strQuery = "SELECT DISTINCT ZoneId as ID,Zone as NAME FROM AREALEVELMASTER,(select UserAreaId from UserAreaMapping where UserId = '" + SqlSafe(strUserId) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%' order by Zone";
+            strQuery = "SELECT DISTINCT ZoneId as ID,Zone as NAME FROM AREALEVELMASTER,AREAPARENTLIST,(select UserAreaId from UserAreaMapping where UserId = '" + SqlSafe(strUserId) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%' and AREALEVELMASTER.AREAID = AREAPARENTLIST.AREAID order by Zone";
             ds = genClass.FillCombo(connectionString, "Region", strQuery);
 
             ddlRegion.DataSource = ds;
@@ -121,7 +121,7 @@ public partial class SelrarenStockSaleReport : System.Web.UI.Page
             }
             else
             {
-                strQuery = "SELECT DISTINCT SubZoneId as ID,SubZone as NAME FROM AREALEVELMASTER,(select UserAreaId from UserAreaMapping where UserId = '" + SqlSafe(strUserId) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%' order by SubZone";
+                strQuery = "SELECT DISTINCT SubZoneId as ID,SubZone as NAME FROM AREALEVELMASTER,AREAPARENTLIST,(select UserAreaId from UserAreaMapping where UserId = '" + SqlSafe(strUserId) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%' and AREALEVELMASTER.AREAID = AREAPARENTLIST.AREAID order by SubZone";
             }
             DataSet ds = genClass.FillCombo(connectionString, "State", strQuery);
 
@@ -407,7 +407,7 @@ public partial class SelrarenStockSaleReport : System.Web.UI.Page
             txtFromDate.Text = "01-" + strCurrentDate.Substring(3, 8); // From Date
             txtToDate.Text = strCurrentDate1; // To Date
 
-            strQuery = "SELECT DISTINCT ZoneId as ID,Zone as NAME FROM AREALEVELMASTER,(select UserAreaId from UserAreaMapping where UserId = '" + SqlSafe(strUserId) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%' order by Zone";
+            strQuery = "SELECT DISTINCT ZoneId as ID,Zone as NAME FROM AREALEVELMASTER,AREAPARENTLIST,(select UserAreaId from UserAreaMapping where UserId = '" + SqlSafe(strUserId) + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%' and AREALEVELMASTER.AREAID = AREAPARENTLIST.AREAID order by Zone";
             ds = genClass.FillCombo(connectionString, "Region", strQuery);
 
             ddlRegion.DataSource = ds;

@@ -14,7 +14,5 @@ CREATE TABLE AreaLevelMaster (
     SubZoneId varchar(15) NULL,
     -- 201's Top N Outlet Report: the district (its State list) of the area.
     DistrictId varchar(15) NULL,
-    District varchar(100) NULL,
-    -- 302's Stock Sale Report lists the zones of the areas under the user's (the area's own id and those above it).
-    AreaParentId varchar(4000) NULL
+    District varchar(100) NULL
 )

@@ -76,7 +76,12 @@ start() {
   serve dataexchange "$DATAEXCHANGE_PORT"
   sed -i "s#127.0.0.1:8080/portal/#127.0.0.1:$PORT/portal/#" site/web.config  # the portal's api, which web.config names on 8080
   # The server runs in site/, so the relative folders that SETTINGS names (Import, Reports …) lie there.
-  (cd site && exec nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
+  # The given code reads distributors' files with Encoding.Default and takes only "Windows-1252" (the Windows machines'
+  # default; 286's closing stock check, 216's CSV split): Mono takes it from the locale's codeset, so the web server
+  # alone runs under a locale whose codeset Mono maps to 1252 (built from Debian's locales' charmap; culture unchanged).
+  zcat /usr/share/i18n/charmaps/CP1252.gz | sed 's/^<code_set_name> CP1252/<code_set_name> windows-1252/' > "$RUN/cp1252"
+  localedef -i en_US -f "$RUN/cp1252" "$RUN/w1252"
+  (cd site && exec env -u LC_ALL LOCPATH="$RUN" LC_CTYPE=w1252 nohup fastcgi-mono-server4 /applications=/:"$ROOT/site/",/portal:"$ROOT/site/portal/" /socket=tcp:127.0.0.1:"$FCGI_PORT" /printlog=True > "$RUN/fastcgi.log" 2>&1) & echo $! > "$RUN/fastcgi.pid"
   sed -e "s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@SITE@#$ROOT/site#g; s#@RUN@#$RUN#g" web/nginx.conf > "$RUN/nginx.conf"
   nginx -c "$RUN/nginx.conf" -p "$RUN"
   wait_port 127.0.0.1 "$FCGI_PORT" 60

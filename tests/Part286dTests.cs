@@ -6,8 +6,9 @@ using Xunit;
 
 // Part 286: Import One Distributor Closing Stock (Imports 4800). A distributor's closing stock file waits in the
 // CLOSINGFILEPATH setting's folder (site/ClosingStock, SND_<ERPCode>_CLOSINGSTOCK.csv), which lists the distributor; its
-// received closing stock file (CL_<DistributorId>_<yyyyMMdd>_<hash>.txt in site/Receive, 216's fixed-width text: code,
-// stock, date, 10 wide each) is imported through 216's AltaTec import and posted to ClosingStock.
+// received closing stock file (CL_<DistributorId>_<yyyyMMdd>_<hash>.txt in site/Receive, in the CSV layout that Import All
+// splits a waiting file into: code, date dd/MMM/yyyy, stock, in transit, trucks waiting, inter depot transfer, each in
+// quotes) is imported through 216's AltaTec import and posted to ClosingStock.
 public class Part286dTests
 {
     const string Admin = "000000000000001";
@@ -22,13 +23,13 @@ public class Part286dTests
         string id = NewId(), area = NewId(), item = NewId(), erp = "K" + id.Substring(8), tag = "P286D " + id.Substring(7);
         Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, tag + " Area", Admin);
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive, AreaId) VALUES (@p0, @p1, @p2, 1, @p3); INSERT INTO DistributorMaster (Id) VALUES (@p0);" +
-            "INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileType, DateFormat) VALUES (@p0, 1, 5, 'dd/MM/yyyy');" +
+            "INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileType, DateFormat) VALUES (@p0, 1, 3, 'dd/MMM/yyyy');" +
             "INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'SOAP1', 'Soap', @p4)", id, tag, erp, area, item);
         string waiting = Path.Combine(Browser.SiteFolder(), "ClosingStock", "SND_" + erp + "_CLOSINGSTOCK.csv");
         string name = "CL_" + int.Parse(id) + "_20250105_" + Guid.NewGuid().ToString("N") + ".txt";
         string received = Path.Combine(Browser.SiteFolder(), "Receive", name);
         File.WriteAllText(waiting, "\"SOAP1\",\"05/Jan/2025\",\"25\",\"0\",\"0\",\"0\"\r\n");
-        File.WriteAllLines(received, new[] { "SOAP1".PadRight(10) + "25".PadRight(10) + "05/01/2025", "OIL7".PadRight(10) + "40".PadRight(10) + "05/01/2025" });
+        File.WriteAllLines(received, new[] { "\"SOAP1\",\"05/Jan/2025\",\"25\",\"0\",\"0\",\"0\"", "\"OIL7\",\"05/Jan/2025\",\"40\",\"0\",\"0\",\"0\"" });
         try
         {
             using var browser = await Browser.AdminOnScreen("30.000", "4800.000", "ImportOneDistributorClosingStock.aspx");
@@ -46,6 +47,43 @@ public class Part286dTests
             File.Delete(waiting);
             File.Delete(received);
             File.Delete(Path.Combine(Browser.SiteFolder(), "BackupTxt", name));
+            Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0; DELETE FROM UnlinkedClosingStock WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0;" +
+                "DELETE FROM ItemLink WHERE DistributorId = @p0; DELETE FROM UserAreaMapping WHERE UserId = @p1 AND UserAreaId = @p2", id, Admin, area);
+        }
+    }
+
+    // Import All: a distributor's closing stock file waiting in site/ClosingStock (SND_<ERPCode>_CLOSINGSTOCK.csv, quoted
+    // code, date dd/MMM/yyyy, stock …) is checked against the CLOSINGSTOCK columns of web/IFITool/SND_Settings.xml, split into
+    // a received file (CL_<id>_<today>_<hash>.TXT in site/Receive), backed up, imported and posted to ClosingStock.
+    [Fact]
+    public async Task ImportAllPostsAWaitingClosingStockFile()
+    {
+        string id = NewId(), area = NewId(), item = NewId(), erp = "A" + id.Substring(8), tag = "P286D " + id.Substring(7);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, tag + " Area", Admin);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive, AreaId) VALUES (@p0, @p1, @p2, 1, @p3); INSERT INTO DistributorMaster (Id) VALUES (@p0);" +
+            "INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileType, DateFormat) VALUES (@p0, 1, 3, 'dd/MMM/yyyy');" +
+            "INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'SOAP1', 'Soap', @p4)", id, tag, erp, area, item);
+        string closing = Path.Combine(Browser.SiteFolder(), "ClosingStock"), backup = Path.Combine(closing, "BACKUP", DateTime.Now.ToString("ddMMMyyyy"));
+        string waiting = Path.Combine(closing, "SND_" + erp + "_CLOSINGSTOCK.csv"), split = "CL_" + int.Parse(id) + "_*";
+        File.WriteAllText(waiting, "\"SOAP1\",\"05/Jan/2025\",\"25\",\"0\",\"0\",\"0\"\r\n\"OIL7\",\"05/Jan/2025\",\"40.5\",\"0\",\"0\",\"0\"\r\n");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4800.000", "ImportOneDistributorClosingStock.aspx");
+            Assert.Contains("<td>" + erp + "</td>", browser.Html);
+            Assert.Contains("Import Successful", await browser.Post("btnImportAll"));
+            Assert.Equal(25m, Convert.ToDecimal(Sql("SELECT ClosingStock FROM ClosingStock WHERE DistributorId = @p0 AND ItemCode = 'SOAP1' AND ItemId = @p1 AND ClosingAsOnDate = '2025-01-05'", id, item)));
+            Assert.Equal(40.5m, Convert.ToDecimal(Sql("SELECT ClosingStock FROM ClosingStock WHERE DistributorId = @p0 AND ItemCode = 'OIL7' AND ItemId IS NULL AND ClosingAsOnDate = '2025-01-05'", id)));
+            Assert.False(File.Exists(waiting));
+            Assert.Single(Directory.GetFiles(backup, "SND_" + erp + "_CLOSINGSTOCK_*.txt"));
+            Assert.Empty(Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "Receive"), split));
+            Assert.Single(Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "BackupTxt"), split));
+        }
+        finally
+        {
+            File.Delete(waiting);
+            foreach (var f in Directory.Exists(backup) ? Directory.GetFiles(backup, "SND_" + erp + "_*") : new string[0]) File.Delete(f);
+            foreach (var dir in new[] { "Receive", "BackupTxt" })
+                foreach (var f in Directory.GetFiles(Path.Combine(Browser.SiteFolder(), dir), split)) File.Delete(f);
             Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0; DELETE FROM UnlinkedClosingStock WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0;" +
                 "DELETE FROM ItemLink WHERE DistributorId = @p0; DELETE FROM UserAreaMapping WHERE UserId = @p1 AND UserAreaId = @p2", id, Admin, area);
         }

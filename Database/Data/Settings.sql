@@ -236,3 +236,20 @@ INSERT INTO Settings (Id, Name) VALUES ('RejectedFilePath', './Rejected')
 -- and the dashboard hides its Unknown links).
 INSERT INTO Settings (Id, Name) VALUES ('UNKPARTYEXISTS', '0')
 INSERT INTO Settings (Id, Name) VALUES ('UNKITEMEXISTS', '0')
+-- AltaTec's import (216): the settings its class reads before it takes the file layouts from <IFIToolEXEPath>\<COMPANYALIAS>_Settings.xml
+-- (web/IFITool/SND_Settings.xml): rows loaded on a distributor's first file ('False': not skipped), the mail of its log
+-- and the unknown customers' and items' limits (none), the folders of the files out of period, whether a customer or
+-- item file is made ('False'), the import's date format, the closing stock file's format ('FORMAT1') and the columns
+-- of 'FORMAT2' that a FORMAT1 file's rows get as 0, and the tables and procedures that it checks for first (none).
+INSERT INTO Settings (Id, Name) VALUES ('FIRSTSPLITIMP', 'False')
+INSERT INTO Settings (Id, Name) VALUES ('LOGFILEMAILID', '')
+INSERT INTO Settings (Id, Name) VALUES ('ADUNKLimit', '')
+INSERT INTO Settings (Id, Name) VALUES ('PRUNKLimit', '')
+INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedOldPath', 'PeriodRejectedOld')
+INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedSplitPath', 'PeriodRejectedSplit')
+INSERT INTO Settings (Id, Name) VALUES ('CREATE_AD_PR', 'False')
+INSERT INTO Settings (Id, Name) VALUES ('DateFormat', 'yyyy-MM-dd')
+INSERT INTO Settings (Id, Name) VALUES ('ClosingStockFileFormat', 'FORMAT1')
+INSERT INTO Settings (Id, Name) VALUES ('ClosingStockFileFormat2Columns', 'Demand,PendingIndent,UnloadedTruckInfo,NetEligibility,NetEligibilityPercent,BillNo')
+INSERT INTO Settings (Id, Name) VALUES ('ImpImportTables', '')
+INSERT INTO Settings (Id, Name) VALUES ('ImpImportProcedures', '')

@@ -318,6 +318,7 @@ public class DistributorProductContributionExcel : System.Web.UI.Page
     }
 }
 
+#if COPY_OF_230_DistributorProductContributionReport // a copy of 230_part's page, which is built
 public class _DistributorProductContributionReport : System.Web.UI.Page
 {
     protected HtmlHead Head1;
@@ -676,3 +677,4 @@ public class _DistributorProductContributionReport : System.Web.UI.Page
 
     }
 }
+#endif

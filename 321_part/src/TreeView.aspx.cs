@@ -12,6 +12,8 @@ using System.Data.Odbc;
 /// <summary>
 /// Summary description for TreeView
 /// </summary>
+namespace Part321 // the page class TreeView would hide System.Web.UI.WebControls.TreeView from every global-namespace file
+{
 public partial class TreeView : System.Web.UI.Page
     {
         string nodeParent = "";
@@ -224,3 +226,4 @@ public partial class TreeView : System.Web.UI.Page
         }
 
     }
+}

@@ -1,0 +1,2 @@
+// QueryExecuterForSettings.aspx.cs imports this namespace and uses nothing of it; no part holds it.
+namespace PrjClass { }

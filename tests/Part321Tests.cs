@@ -1,0 +1,100 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 321, the masters: Distributor Group and Item Size (Masters 5073, 5088: the sub groups of their group found by
+// name or alias, opened for editing and exported), MDM Item List (Linking 5079), Query Executer For Settings
+// (Administration 5083), Evaluation Master (Masters 5077, a page with nothing on it), each opened from the menu, on rows
+// the tests make.
+public class Part321Tests
+{
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static string Tag(string part) => part + Random.Shared.Next(1000000, 9999999);
+
+    [Fact]
+    public async Task DistributorGroupFindsTheGroupOpensItAndExportsIt()
+    {
+        string tag = Tag("321G"), id = Id15();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'DISTRIBUTORGROUP', @p1, @p2), (@p3, 'ITEMSIZE', @p4, @p2)",
+            id, tag + " Wholesale", tag + "W", Id15(), tag + " Large");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "5073.000", "DistributorGroup.aspx");
+            var page = await browser.Post("btSearch", ("txtDistributorGroup", tag), ("txtAlias", ""));
+            Assert.Contains(">" + tag + " Wholesale</a>", page);
+            Assert.DoesNotContain(tag + " Large", page);
+            Assert.Contains(tag + " Wholesale", Browser.FileText(await browser.PostForPopupFile("Export")));
+            Assert.Contains(tag + " Wholesale", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+            var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag).Groups[1].Value;
+            Assert.Contains("AddNew.aspx?Group=DISTRIBUTORGROUP&ID=" + id, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
+        }
+        finally
+        {
+            Sql("DELETE FROM SubGroupMaster WHERE Name LIKE @p0", tag + " %");
+        }
+    }
+
+    [Fact]
+    public async Task ItemSizeFindsTheSizeByItsAliasAndExportsIt()
+    {
+        string tag = Tag("321S"), id = Id15();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'ITEMSIZE', @p1, @p2), (@p3, 'DISTRIBUTORGROUP', @p4, @p2)",
+            id, tag + " Litre", tag + "L", Id15(), tag + " Retail");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "5088.000", "frmItemSize.aspx");
+            var page = await browser.Post("btnSearch", ("txtName", ""), ("txtAlias", tag + "L"));
+            Assert.Contains(">" + tag + " Litre</a>", page);
+            Assert.DoesNotContain(tag + " Retail", page);
+            Assert.Contains(tag + " Litre", Browser.FileText(await browser.PostForPopupFile("Export")));
+            Assert.Contains(tag + " Litre", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+            var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag).Groups[1].Value;
+            Assert.Contains("AddNew.aspx?Group=ITEMSIZE&ID=" + id, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
+        }
+        finally
+        {
+            Sql("DELETE FROM SubGroupMaster WHERE Name LIKE @p0", tag + " %");
+        }
+    }
+
+    [Fact]
+    public async Task MdmItemListShowsTheItemsNotYetLinked()
+    {
+        string tag = Tag("321M"), linked = "MDM" + tag + "L";
+        Sql("INSERT INTO MDMItem (ID, NAME, Volume__c) VALUES (@p0, @p1, '750'), (@p2, @p3, '500');" +
+            " INSERT INTO SelsalixItemMDMIntegration (ItemId, MDMID) VALUES (@p4, @p2)",
+            "MDM" + tag, tag + " Rum", linked, tag + " Gin", Id15());
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("20.000", "5079.000", "MDMItemList.aspx");
+            var page = await browser.Post("btnSelectedRecord");
+            Assert.Contains(tag + " Rum", page);
+            Assert.DoesNotContain(tag + " Gin", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM SelsalixItemMDMIntegration WHERE MDMID = @p0; DELETE FROM MDMItem WHERE ID IN (@p0, @p1)", linked, "MDM" + tag);
+        }
+    }
+
+    [Fact]
+    public async Task QueryExecuterForSettingsShowsTheRowsOfTheQuery()
+    {
+        string tag = Tag("321Q");
+        using var browser = await Browser.AdminOnScreen("60.000", "5083.000", "QueryExecuterForSettings.aspx");
+        var page = await browser.Post("btnExecute", ("txtQuery", "SELECT '" + tag + "' AS Tag, Name FROM UserMaster WHERE Id = '000000000000001'"));
+        Assert.Matches("<td>" + tag + "</td>\\s*<td>[^<]+</td>", page);
+    }
+
+    [Fact]
+    public async Task EvaluationMasterOpens()
+    {
+        using var browser = await Browser.AdminOnScreen("10.000", "5077.000", "EvaluationMaster.aspx");
+        Assert.Matches("<title>\\s*Evaluation Master\\s*</title>", browser.Html);
+    }
+}

@@ -298,7 +298,7 @@ public partial class ReportingCutOffDate : System.Web.UI.Page
                 {
                     if(!string.IsNullOrEmpty(txtDayOfMonth.Text.ToString()))
                     {
-                        strQuery = "update settings set Name='" + SqlEscape(txtDayOfMonth.Text.ToString()) + "' where id='GLOBALREPORTINGCUTOFFDAY'";
+                        strQuery = "update settings set Name='" + rbtYesGlobalcutoff.Checked + "' where id='GLOBALREPORTINGCUTOFFDAY'";
                         cmGen.ExecuteSQLStmt(strConn, strQuery);
 
                         strQuery = "update settings set Name='" + SqlEscape(txtDayOfMonth.Text.ToString()) + "' where id='REPORTINGCUTOFFDATE'";

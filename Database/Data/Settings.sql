@@ -232,3 +232,9 @@ INSERT INTO Settings (Id, Name) VALUES ('PanNoValidationKey', 'NA')
 INSERT INTO Settings (Id, Name) VALUES ('POINTCATEGORY', 'Brand')
 -- 313's File Import Approval: the folder a rejected inspected file is moved to (the code appends '\' and the file name).
 INSERT INTO Settings (Id, Name) VALUES ('RejectedFilePath', './Rejected')
+-- 321's Reporting Cut Off Date: whether a reporting cut off applies, whether one day applies to all distributors, that day,
+-- and whether each distributor's own day is imposed.
+INSERT INTO Settings (Id, Name) VALUES ('ApplyReportingCutOff', 'False')
+INSERT INTO Settings (Id, Name) VALUES ('GLOBALREPORTINGCUTOFFDAY', 'False')
+INSERT INTO Settings (Id, Name) VALUES ('REPORTINGCUTOFFDATE', '')
+INSERT INTO Settings (Id, Name) VALUES ('AutoImposeReportingCutOffDate', 'False')

@@ -6,7 +6,7 @@ using System.IO;
 using System.Web;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Runtime.InteropServices;
-using System.Data.OleDb;
+using OleDbExcel;
 
 public partial class OrderRecieveExcel : System.Web.UI.Page
 {
@@ -67,7 +67,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
 
             if (!Page.IsPostBack)
             {
-                ddlStockSales.DataSource = order.FillDropDown("select DistributorId as Id,Distributor as Name from PDistributor,  (select areaid as aid from AreaParentList, (select userareaid from UserAreaMapping where UserId = '" + (UserId ?? "").Replace("'", "''") + "') as a where AreaParentId like '%' + a.UserAreaId + '%') as usermultiarea where PDistributor.AREAID = usermultiarea.Areaid  ORDER BY NAME");
+                ddlStockSales.DataSource = order.FillDropDown("select DistributorId as Id,Distributor as Name from PDistributor,  (select areaid as aid from AreaParentList, (select userareaid from UserAreaMapping where UserId = '" + (UserId ?? "").Replace("'", "''") + "') as a where AreaParentId like '%' + a.UserAreaId + '%') as usermultiarea where PDistributor.AREAID = usermultiarea.aid  ORDER BY NAME");
                 ddlStockSales.DataTextField = "Name";
                 ddlStockSales.DataValueField = "Id";
                 ddlStockSales.DataBind();
@@ -108,6 +108,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
             strDynVisible[count] = rdr["Visible"].ToString();
             count++;
         }
+        rdr.Close();
     }
     protected void btnCreateExcel_Click(object sender, EventArgs e)
     {
@@ -352,7 +353,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
         try
         {
             FileUpload1.PostedFile.SaveAs(fileName);
-            System.Data.OleDb.OleDbConnection objConn = new System.Data.OleDb.OleDbConnection();
+            OleDbConnection objConn = new OleDbConnection();
 
 
             if (fileName != "")

@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 321, the order sheets and reports: Order Received Excel (Imports 5080: a distributor's sheet of its linked items
+// made, the cartons filled in and imported as the order received and placed), on rows the test makes.
+public class Part321cTests
+{
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static string Tag(string part) => part + Random.Shared.Next(1000000, 9999999);
+
+    [Fact]
+    public async Task OrderReceivedExcelImportsTheCartonsFilledIn()
+    {
+        string tag = Tag("321O"), name = tag + " Dist", dist = Id15(), area = Id15(), user = Id15(), dm = Id15(), distillery = Id15(), item = Id15();
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p2, @p3, @p0, 1);" +
+            " INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p4, @p3, 3, 1); INSERT INTO DistributorMaster (Id, UserId) VALUES (@p5, @p4);" +
+            " INSERT INTO DistilleryMaster (Id, UserId) VALUES (@p6, '000000000000001');" +
+            " INSERT INTO ItemMaster (Id, Name, Alias, DisplayOrder) VALUES (@p7, @p8, @p9, 1); INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p2, @p9, @p8, @p7)",
+            area, tag + " Area", dist, name, user, dm, distillery, item, tag + " Rum", "R" + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "5080.000", "OrderRecieveExcel.aspx");
+            Assert.Contains("Select Distributor", await browser.Post("btnCreateExcel", ("ddlStockSales", "--Select--")));
+            var date = Regex.Match(browser.Html, "name=\"txtToDate\"[^>]*value=\"([^\"]+)\"|value=\"([^\"]+)\"[^>]*name=\"txtToDate\"");
+            var day = date.Groups[1].Value + date.Groups[2].Value;
+            var sheet = new MemoryStream();
+            sheet.Write(await browser.PostForFile("btnCreateExcel", ("ddlStockSales", dist)));
+            using (var zip = new ZipArchive(sheet, ZipArchiveMode.Update, true))
+            {
+                var entry = zip.GetEntry("xl/worksheets/sheet1.xml");
+                string xml;
+                using (var reader = new StreamReader(entry.Open())) xml = reader.ReadToEnd();
+                Assert.Contains("R" + tag, Browser.SheetText(sheet.ToArray()));
+                xml = Regex.Replace(xml, "<c r=\"C6\"[^>]*?(/>|>.*?</c>)", "<c r=\"C6\"><v>7</v></c>");
+                xml = Regex.Replace(xml, "<c r=\"D6\"[^>]*?(/>|>.*?</c>)", "<c r=\"D6\"><f>C6</f><v>7</v></c>");
+                entry.Delete();
+                using var writer = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open());
+                writer.Write(xml);
+            }
+            var page = await browser.PostFiles("btnImport", ("FileUpload1", name.Replace(' ', '_') + "_OrderReceived-" + day + ".xls", sheet.ToArray()));
+            Assert.Contains("Import Successful", page);
+            var order = Sql("SELECT Id FROM OrderReceivedMaster WHERE DistributorId = @p0", dm);
+            Assert.Equal(7m, Convert.ToDecimal(Sql("SELECT Qty FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));
+            Assert.Equal(7m, Convert.ToDecimal(Sql("SELECT d.Qty FROM OrderPlacedDetails d JOIN OrderPlacedMaster m ON m.Id = d.OrderId WHERE m.OrderReceivedId = @p0 AND d.ItemId = @p1", order, item)));
+        }
+        finally
+        {
+            Sql("DELETE FROM OrderPlacedDetails WHERE ItemId = @p0; DELETE FROM OrderReceivedDetails WHERE ItemId = @p0;" +
+                " DELETE FROM OrderPlacedMaster WHERE OrderReceivedId IN (SELECT Id FROM OrderReceivedMaster WHERE DistributorId = @p1); DELETE FROM OrderReceivedMaster WHERE DistributorId = @p1;" +
+                " DELETE FROM ItemLink WHERE DistributorId = @p2; DELETE FROM ItemMaster WHERE Id = @p0; DELETE FROM DistilleryMaster WHERE Id = @p3; DELETE FROM DistributorMaster WHERE Id = @p1;" +
+                " DELETE FROM UserMaster WHERE Id = @p4; DELETE FROM PDistributor WHERE DistributorId = @p2; DELETE FROM UserAreaMapping WHERE UserAreaId = @p5; DELETE FROM AreaParentList WHERE AreaId = @p5",
+                item, dm, dist, distillery, user, area);
+        }
+    }
+}

@@ -1,13 +1,16 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
 // Part 321, the order sheets and reports: Order Received Excel (Imports 5080: a distributor's sheet of its linked items
-// made, the cartons filled in and imported as the order received and placed), on rows the test makes.
+// made, the cartons filled in and imported as the order received and placed), Distributor Product Contribution Excel
+// (Imports 5076: the chosen distributors' template of their brands and item sizes, prDistributorProductContributionExcel
+// written from it, filled in and imported), on rows the tests make.
 public class Part321cTests
 {
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
@@ -59,6 +62,38 @@ public class Part321cTests
                 " DELETE FROM ItemLink WHERE DistributorId = @p2; DELETE FROM ItemMaster WHERE Id = @p0; DELETE FROM DistilleryMaster WHERE Id = @p3; DELETE FROM DistributorMaster WHERE Id = @p1;" +
                 " DELETE FROM UserMaster WHERE Id = @p4; DELETE FROM PDistributor WHERE DistributorId = @p2; DELETE FROM UserAreaMapping WHERE UserAreaId = @p5; DELETE FROM AreaParentList WHERE AreaId = @p5",
                 item, dm, dist, distillery, user, area);
+        }
+    }
+
+    [Fact]
+    public async Task DistributorProductContributionExcelImportsTheSharesFilledIn()
+    {
+        string tag = Tag("321D"), dist = Id15(), brand = Id15(), item = Id15(), other = Id15();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1);" +
+            " INSERT INTO PItem (ItemId, Item, BrandId, Brand, ItemSize) VALUES (@p2, @p3, @p4, @p5, @p6), (@p7, @p8, @p4, @p5, @p9);" +
+            " INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'A', 'A', @p2), (@p0, 'B', 'B', @p7)",
+            dist, tag + " Stockist", item, tag + " Rum 750", brand, tag + " Rum", tag + " 750", other, tag + " Rum 375", tag + " 375");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "5076.000", "DistributorProductContributionExcel.aspx");
+            var box = Regex.Match(browser.Html, "name=\"(chkListDistributor\\$\\d+)\" value=\"(\\d+)\" /><label[^>]*>" + tag).Groups;
+            var csv = Encoding.UTF8.GetString(await browser.PostForFile("btnCreateExcel", (box[1].Value, box[2].Value), ("ddlFinacialYear", "2025-2026"), ("ddlMonthName", "5"))).Replace("\r", "").Split('\n');
+            Assert.Contains(",FYEAR,,2025-2026", csv);
+            var header = csv.First(l => l.StartsWith("DISTRIBUTORID,")).Split(',');
+            var row = csv.First(l => l.StartsWith(dist + ",")).Split(',');
+            Assert.Equal(tag + " Rum", row[3]);
+            row[4] = "60";
+            row[Array.IndexOf(header, tag + " 750")] = "40";
+            var filled = csv.Select(l => l.StartsWith(dist + ",") ? string.Join(",", row) : l);
+            await browser.PostFiles("btnImportExcel", ("FileUpload1", "dpc" + tag + ".csv", Encoding.UTF8.GetBytes(string.Join("\r\n", filled))));
+            Assert.Equal("2025|5|60|40|P", Sql("SELECT CAST(YEAR AS varchar(4)) + '|' + CAST(MONTH AS varchar(2)) + '|' + CAST(CAST(BRANDRATE AS int) AS varchar(5)) + '|' + CAST(CAST(ITEMRATE AS int) AS varchar(5)) + '|' + STATUS" +
+                " FROM DISTRIBUTOR_PRODUCT_CONTRIBUTION WHERE DISTRIBUTORID = @p0 AND ITEMID = @p1 AND FINANCIALYEAR = '2025-2026'", dist, item));
+            Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM DISTRIBUTOR_PRODUCT_CONTRIBUTION WHERE DISTRIBUTORID = @p0 AND ITEMID = @p1", dist, other)));
+        }
+        finally
+        {
+            Sql("DELETE FROM DISTRIBUTOR_PRODUCT_CONTRIBUTION WHERE DISTRIBUTORID = @p0; DELETE FROM ItemLink WHERE DistributorId = @p0; DELETE FROM PItem WHERE ItemId IN (@p1, @p2); DELETE FROM PDistributor WHERE DistributorId = @p0",
+                dist, item, other);
         }
     }
 }

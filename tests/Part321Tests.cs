@@ -6,8 +6,9 @@ using Xunit;
 
 // Part 321, the masters: Distributor Group and Item Size (Masters 5073, 5088: the sub groups of their group found by
 // name or alias, opened for editing and exported), MDM Item List (Linking 5079), Query Executer For Settings
-// (Administration 5083), Evaluation Master (Masters 5077, a page with nothing on it), each opened from the menu, on rows
-// the tests make.
+// (Administration 5083), Evaluation Master (Masters 5077, a page with nothing on it), Organisation Tree (Masters 5086: the
+// division's tree from its top level down, the division chosen on 181's Organization Level), each opened from the menu,
+// on rows the tests make.
 public class Part321Tests
 {
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
@@ -96,5 +97,31 @@ public class Part321Tests
     {
         using var browser = await Browser.AdminOnScreen("10.000", "5077.000", "EvaluationMaster.aspx");
         Assert.Matches("<title>\\s*Evaluation Master\\s*</title>", browser.Html);
+    }
+
+    [Fact]
+    public async Task OrganisationTreeShowsTheDivisionFromItsTopLevelDown()
+    {
+        string div = Random.Shared.Next(1000000, int.MaxValue).ToString(), head = Id15(), rep = Id15(), top = Id15(), low = Id15(), tag = Tag("321T");
+        Sql("INSERT INTO OrganizationLevel (Id, Name) VALUES (@p0, @p1);" +
+            " INSERT INTO OrganizationLevelMaster (Id, OLID, LevelName, SequenceNo) VALUES (@p2, @p0, 'Head', 2), (@p3, @p0, 'Rep', 1);" +
+            " INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p4, @p6, 1, 1), (@p5, @p7, 1, 1);" +
+            " INSERT INTO OrganizationTree (UserId, ParentId, OrgId, DisplayOrder, OLMID) VALUES (@p4, @p4, @p0, 2, @p2), (@p5, @p4, @p0, 1, @p3)",
+            div, tag + " Division", top, low, head, rep, tag + " Boss", tag + " Ravi");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "3880.000", "OrganizationLevel.aspx");
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlDivision"), ("ddlDivision", div));
+            await browser.Open("Menu.aspx");
+            await browser.Post("MenuBtn-10.000");
+            Assert.Contains("go('TreeView.aspx')", await browser.Post("Btn-5086.000"));
+            var page = await browser.Open("TreeView.aspx");
+            Assert.Matches(">Retailer</a>[\\s\\S]*>" + tag + " Boss\\(Head\\)</a>[\\s\\S]*>" + tag + " Ravi\\(Rep\\)</a>", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM OrganizationTree WHERE OrgId = @p0; DELETE FROM UserMaster WHERE Id IN (@p1, @p2); DELETE FROM OrganizationLevelMaster WHERE OLID = @p0; DELETE FROM OrganizationLevel WHERE Id = @p0",
+                div, head, rep);
+        }
     }
 }

@@ -10,7 +10,8 @@ using Xunit;
 // Part 321, the order sheets and reports: Order Received Excel (Imports 5080: a distributor's sheet of its linked items
 // made, the cartons filled in and imported as the order received and placed), Distributor Product Contribution Excel
 // (Imports 5076: the chosen distributors' template of their brands and item sizes, prDistributorProductContributionExcel
-// written from it, filled in and imported), on rows the tests make.
+// written from it, filled in and imported), Inventory Per State by Code (Reports 5078: the stock of each item code
+// in each state, prJALTELIOInventoryStateCode written from it), on rows the tests make.
 public class Part321cTests
 {
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
@@ -94,6 +95,34 @@ public class Part321cTests
         {
             Sql("DELETE FROM DISTRIBUTOR_PRODUCT_CONTRIBUTION WHERE DISTRIBUTORID = @p0; DELETE FROM ItemLink WHERE DistributorId = @p0; DELETE FROM PItem WHERE ItemId IN (@p1, @p2); DELETE FROM PDistributor WHERE DistributorId = @p0",
                 dist, item, other);
+        }
+    }
+
+    [Fact]
+    public async Task InventoryPerStateByCodeShowsTheStockOfTheItemInTheState()
+    {
+        string tag = Tag("321I"), dist = Id15(), area = Id15(), item = Id15(), division = Id15();
+        Sql("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, State) VALUES (@p1, @p2, @p0, @p3);" +
+            " INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p1, @p4, 1);" +
+            " INSERT INTO PItem (ItemId, Item, ERPCode, DivisionId, Division) VALUES (@p5, @p6, @p7, @p4, @p8);" +
+            " INSERT INTO Purchases (DistributorId, VoucherDate, ItemId, PurchaseQuantity, FreeQuantity) VALUES (@p1, DATEADD(day, -20, GETDATE()), @p5, 90, 10);" +
+            " INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@p1, DATEADD(day, -5, GETDATE()), @p5, 55, 5)",
+            area, dist, tag + " Dist", tag + " Goa", division, item, tag + " Gin", "C" + tag, tag + " Seg");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "5078.000", "JALTELIOInventoryStateCode.aspx");
+            Assert.Contains($"<option value=\"{dist}\">{tag} Dist</option>", browser.Html);
+            var page = await browser.Post("btnGo", ("ddlDistributor", dist), ("ddlDivision", division), ("txtDate", DateTime.Today.ToString("dd-MMM-yyyy")));
+            Assert.Contains("> " + tag + " Goa</td>", page);
+            var row = Regex.Replace(page.Substring(page.IndexOf("C" + tag)), "<[^>]*>", "|");
+            Assert.Matches("^C" + tag + "\\|+ *" + tag + " Gin *\\|+ *40(\\.00)? *\\|", row);
+        }
+        finally
+        {
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM Purchases WHERE DistributorId = @p0; DELETE FROM PItem WHERE ItemId = @p1;" +
+                " DELETE FROM DistributorDivisionVerification WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0;" +
+                " DELETE FROM UserAreaMapping WHERE UserAreaId = @p2; DELETE FROM AreaParentList WHERE AreaId = @p2", dist, item, area);
         }
     }
 }

@@ -11,7 +11,9 @@ using Xunit;
 // made, the cartons filled in and imported as the order received and placed), Distributor Product Contribution Excel
 // (Imports 5076: the chosen distributors' template of their brands and item sizes, prDistributorProductContributionExcel
 // written from it, filled in and imported), Inventory Per State by Code (Reports 5078: the stock of each item code
-// in each state, prJALTELIOInventoryStateCode written from it), on rows the tests make.
+// in each state, prJALTELIOInventoryStateCode written from it), Distributor Party Octroi Reimbursement Summary (Reports
+// 5072: prDistPartyOctroiReimbSummary written from it, as 286's prDistOctroiReimbSummary with the party), on rows the
+// tests make.
 public class Part321cTests
 {
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
@@ -123,6 +125,36 @@ public class Part321cTests
             Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM Purchases WHERE DistributorId = @p0; DELETE FROM PItem WHERE ItemId = @p1;" +
                 " DELETE FROM DistributorDivisionVerification WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0;" +
                 " DELETE FROM UserAreaMapping WHERE UserAreaId = @p2; DELETE FROM AreaParentList WHERE AreaId = @p2", dist, item, area);
+        }
+    }
+
+    [Fact]
+    public async Task DistributorPartyOctroiSummaryReimbursesTheZonesRateOnThePartysSales()
+    {
+        string tag = Tag("321Z"), area = Id15(), dist = Id15(), cust = Id15(), item = Id15(), brand = Id15(), zone = Id15();
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p2, @p3, @p0, 1);" +
+            " INSERT INTO PCustomer (CustomerId, Party, AreaId, OctroiZoneId, OctroiZone) VALUES (@p4, @p5, @p0, @p6, @p7);" +
+            " INSERT INTO CustomerDivisionSalesman (CustomerId, UserId) VALUES (@p4, '000000000000001');" +
+            " INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p8, @p9, @p10, @p11); INSERT INTO OctroiZoneRate (OctroiZoneId, Rate) VALUES (@p6, 4);" +
+            " INSERT INTO Sales (DistributorId, CustomerId, ItemId, VoucherDate, SaleQuantity, PriceToStockiest) VALUES (@p2, @p4, @p8, '2026-03-10', 10, 50), (@p2, @p4, @p8, '2026-04-10', 99, 50)",
+            area, tag + " Area", dist, tag + " Dist", cust, tag + " Shop", zone, tag + " Zone", item, tag + " Item", brand, tag + " Brand");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "5072.000", "DistPartyOctroiReimbSummary.aspx");
+            Assert.Contains($"<option value=\"{dist}\">{tag} Dist</option>", browser.Html);
+            var page = await browser.Post("btnGenerate", ("cmbDistributor", dist), ("cmbBrand", brand), ("cmbOZ", zone), ("txtFromDate", "01-Mar-2026"), ("txtToDate", "31-Mar-2026"));
+            // March's 10 at 50 is 500, and 4 % of it is reimbursed; April's sale is out of the dates.
+            var row = Regex.Match(page, "<tr[^>]*>(?:(?!</tr>).)*" + tag + " Dist(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+            var cells = Regex.Matches(row, "<td[^>]*>\\s*([^<]*?)\\s*</td>").Select(c => Regex.Replace(c.Groups[1].Value, "\\.0+$", ""));
+            Assert.Equal(new[] { tag + " Dist", tag + " Shop", tag + " Brand", tag + " Zone", "10", "500", "4", "20" }, cells);
+            Assert.Contains(">" + tag + " Shop<", Encoding.UTF8.GetString(await browser.PostForFile("btnExcel", ("cmbDistributor", dist), ("cmbBrand", brand), ("cmbOZ", zone), ("txtFromDate", "01-Mar-2026"), ("txtToDate", "31-Mar-2026"))));
+        }
+        finally
+        {
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM OctroiZoneRate WHERE OctroiZoneId = @p1; DELETE FROM PItem WHERE ItemId = @p2; DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p3;" +
+                " DELETE FROM PCustomer WHERE CustomerId = @p3; DELETE FROM PDistributor WHERE DistributorId = @p0; DELETE FROM UserAreaMapping WHERE UserAreaId = @p4; DELETE FROM AreaParentList WHERE AreaId = @p4",
+                dist, zone, item, cust, area);
         }
     }
 }

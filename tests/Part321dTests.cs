@@ -1,0 +1,70 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+// Part 321, the dashboards and analyses: Dashboard Outlet Segment (Dashboards 5071: the chosen distributors' sales of a
+// financial year by outlet segment, through 213's pr_DashboardCustomerSegmentAnalysis), Stock And Sales Analysis
+// (Reports 5084: its groups and filters, and a date it refuses) and Product Launching Report (Reports 5082: its
+// brand and item lists), each opened from the menu, on rows the tests make.
+public class Part321dTests
+{
+    static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
+
+    static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+
+    static string Tag(string part) => part + Random.Shared.Next(1000000, 9999999);
+
+    // FY 2019-2020: segment A sells 30 + 10, segment B 25; the sale of May 2018 is another year's.
+    [Fact]
+    public async Task DashboardOutletSegmentShowsEachSegmentsSalesOfTheYear()
+    {
+        string tag = Tag("321E"), dist = Id15(), item = Id15(), c1 = Id15(), c2 = Id15();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1); INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p0, @p0, 1);" +
+            " INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p2, @p3, 1); INSERT INTO PCustomer (CustomerId, Party, CustomerSegment) VALUES (@p4, @p5, @p6), (@p7, @p8, @p9);" +
+            " INSERT INTO Sales (DistributorId, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p0, '2019-06-05', @p4, @p2, 30), (@p0, '2020-02-05', @p4, @p2, 10), (@p0, '2019-09-05', @p7, @p2, 25), (@p0, '2018-05-05', @p7, @p2, 100)",
+            dist, tag + " Dealer", item, tag + " Item", c1, tag + " One", tag + " A", c2, tag + " Two", tag + " B");
+        try
+        {
+            var distValue = int.Parse(dist).ToString();
+            using var browser = await Browser.AdminOnScreen("40.000", "5071.000", "DashboardOutletSegment.aspx");
+            Assert.Contains("<option value=\"" + distValue + "\">" + tag + " Dealer</option>", browser.Html);
+            var page = await browser.Post("btnGo", ("lstDistributor", distValue), ("ddlYear", "2019-2020"), ("ddlUnit", "1"));
+            Assert.Matches("\\{\"name\": ?\"" + tag + " A\",\"y\":\"40(\\.00)?\"\\}", page);
+            Assert.Matches("\\{\"name\": ?\"" + tag + " B\",\"y\":\"25(\\.00)?\"\\}", page);
+            Assert.Contains("Count of distributors: 1", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM PCustomer WHERE CustomerId IN (@p1, @p2); DELETE FROM PItem WHERE ItemId = @p3;" +
+                " DELETE FROM DistributorDivisionVerification WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0", dist, c1, c2, item);
+        }
+    }
+
+    [Fact]
+    public async Task StockAndSalesAnalysisListsItsGroupsAndRefusesABadDate()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "5084.000", "ReportTransactionTrans.aspx");
+        Assert.Matches("<select name=\"lstGroup\"[^>]*>\\s*<option value=\"[^\"]+\">Division</option>", browser.Html);
+        Assert.Contains(">Select A Filter</option>", browser.Html);
+        Assert.Contains("Invalid Date, Enter date in &#39;dd-MMM-yyyy&#39; format",
+            await browser.Post("btnGenrate", ("cmbOption", "From Date - To Date"), ("txtFromDate", "31-Feb-2026"), ("txtToDate", "31-Mar-2026")).ContinueWith(t => t.Result.Replace("'", "&#39;")));
+    }
+
+    [Fact]
+    public async Task ProductLaunchingReportListsTheBrandsAndItems()
+    {
+        string tag = Tag("321B"), item = Id15(), brand = Id15();
+        Sql("INSERT INTO PItem (ItemId, Item, ItemAlias, BrandId, Brand, BrandAlias) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", item, tag + " Vodka", "V" + tag, brand, tag + " Frost", "F" + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "5082.000", "ProductLaunchingReport.aspx");
+            Assert.Contains($"<option value=\"{brand}_F{tag}\">{tag} Frost</option>", browser.Html);
+            Assert.Contains($"<option value=\"{item}_V{tag}\">{tag} Vodka</option>", browser.Html);
+        }
+        finally
+        {
+            Sql("DELETE FROM PItem WHERE ItemId = @p0", item);
+        }
+    }
+}

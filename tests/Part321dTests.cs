@@ -4,7 +4,8 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 321, the dashboards and analyses: Dashboard Outlet Segment (Dashboards 5071: the chosen distributors' sales of a
-// financial year by outlet segment, through 213's pr_DashboardCustomerSegmentAnalysis), Stock And Sales Analysis
+// financial year by outlet segment, through 213's pr_DashboardCustomerSegmentAnalysis, and their year to date against the
+// year before, prDashboardYTDSalesAnalysis written from it), Stock And Sales Analysis
 // (Reports 5084: its groups and filters, and a date it refuses) and Product Launching Report (Reports 5082: its
 // brand and item lists), each opened from the menu, on rows the tests make.
 public class Part321dTests
@@ -38,6 +39,32 @@ public class Part321dTests
         {
             Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM PCustomer WHERE CustomerId IN (@p1, @p2); DELETE FROM PItem WHERE ItemId = @p3;" +
                 " DELETE FROM DistributorDivisionVerification WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0", dist, c1, c2, item);
+        }
+    }
+
+    // This financial year to today: segment A sells 12 (of which 4 today); the same days of last year 8, a growth of 50 %.
+    [Fact]
+    public async Task DashboardOutletSegmentShowsEachSegmentsYearToDateAgainstLastYears()
+    {
+        string tag = Tag("321Y"), dist = Id15(), item = Id15(), c1 = Id15();
+        var year = Sql("SELECT FYear FROM PDate WHERE Date = CONVERT(datetime, CONVERT(varchar(10), GETDATE(), 120))").ToString();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1); INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p0, @p0, 1);" +
+            " INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p2, @p3, 1); INSERT INTO PCustomer (CustomerId, Party, CustomerSegment) VALUES (@p4, @p5, @p6);" +
+            " INSERT INTO Sales (DistributorId, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p0, GETDATE(), @p4, @p2, 4), (@p0, (SELECT MIN(Date) FROM PDate WHERE FYear = @p7), @p4, @p2, 8)," +
+            " (@p0, DATEADD(year, -1, GETDATE()), @p4, @p2, 8), (@p0, DATEADD(day, 2, DATEADD(year, -1, GETDATE())), @p4, @p2, 100)",
+            dist, tag + " Dealer", item, tag + " Item", c1, tag + " One", tag + " A", year);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("40.000", "5071.000", "DashboardOutletSegment.aspx");
+            await browser.Post("btnGo", ("lstDistributor", int.Parse(dist).ToString()), ("ddlYear", year), ("ddlUnit", "1"));
+            var page = await browser.Post("btnYTDSalesAnalysis");
+            Assert.Matches("<td>" + tag + " A</td><td>12(\\.00)?</td><td>8(\\.00)?</td><td>50(\\.00)?</td>", page);
+            Assert.Contains("Count of distributors: 1", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM PCustomer WHERE CustomerId = @p1; DELETE FROM PItem WHERE ItemId = @p2;" +
+                " DELETE FROM DistributorDivisionVerification WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0", dist, c1, item);
         }
     }
 

@@ -166,7 +166,7 @@ public partial class AreaLevelListing : System.Web.UI.Page
         Session["ErrorPosition"] = "Before Updation in AreaLevelSequence Table";
         maxCount = 0;
         // maxCount and firstAdd are set but not used by the loop below, which renumbers from 1.
-        maxCount = getItems.GetNextID(strConn, "AreaLevelSequence", "DisplayOrder");
+        maxCount = getItems.GetNextID(strConn, "AreaLevelSequence", "SeqNo");
         firstAdd = maxCount + 1;
         int strDispOrder;
         strDispOrder = 1;

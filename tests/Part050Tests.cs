@@ -101,8 +101,8 @@ public class Part050Tests
         using var browser = await OpenFromMenu("60.000", "1503.000", "QueryExecuterUserLogin.aspx");
         Assert.Contains("Invalid User Name Or Password", await browser.Post("btnLoginTop", ("txtUserName", login), ("txtPassword", "wrong")));
         Assert.Contains("You Do not have access to this page.", await browser.Post("btnLoginTop", ("txtUserName", login), ("txtPassword", "pw")));
-        // QueryExecuterForSettings.aspx comes with part 321; until then the redirect ends on a missing page.
-        var error = await Assert.ThrowsAnyAsync<Exception>(() => browser.Post("btnLoginTop", ("txtUserName", "admin"), ("txtPassword", "admin")));
+        // 321's QueryExecuterForSettings.aspx.
+        Assert.Contains("name=\"txtQuery\"", await browser.Post("btnLoginTop", ("txtUserName", "admin"), ("txtPassword", "admin")));
         Assert.EndsWith("/QueryExecuterForSettings.aspx", browser.Url.AbsolutePath);
     }
 

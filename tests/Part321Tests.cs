@@ -5,10 +5,10 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 321, the masters: Distributor Group and Item Size (Masters 5073, 5088: the sub groups of their group found by
-// name or alias, opened for editing and exported), MDM Item List (Linking 5079), Query Executer For Settings
-// (Administration 5083), Evaluation Master (Masters 5077, a page with nothing on it), Organisation Tree (Masters 5086: the
-// division's tree from its top level down, the division chosen on 181's Organization Level), each opened from the menu,
-// on rows the tests make.
+// name or alias, opened for editing and exported), MDM Item List (Linking 5079), Query Executer For Settings (where
+// 050's Query Executer Login leads the administrator), Evaluation Master (Masters 5077, a page with nothing on it) and
+// Organisation Tree (Masters 5086: the division's tree from its top level down, the division chosen on 181's
+// Organization Level), each opened from the start, on rows the tests make.
 public class Part321Tests
 {
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
@@ -87,7 +87,9 @@ public class Part321Tests
     public async Task QueryExecuterForSettingsShowsTheRowsOfTheQuery()
     {
         string tag = Tag("321Q");
-        using var browser = await Browser.AdminOnScreen("60.000", "5083.000", "QueryExecuterForSettings.aspx");
+        using var browser = await Browser.AdminOnScreen("60.000", "1503.000", "QueryExecuterUserLogin.aspx");  // 050's log in, which leads to it
+        await browser.Post("btnLoginTop", ("txtUserName", "admin"), ("txtPassword", "admin"));
+        Assert.EndsWith("/QueryExecuterForSettings.aspx", browser.Url.AbsolutePath);
         var page = await browser.Post("btnExecute", ("txtQuery", "SELECT '" + tag + "' AS Tag, Name FROM UserMaster WHERE Id = '000000000000001'"));
         Assert.Matches("<td>" + tag + "</td>\\s*<td>[^<]+</td>", page);
     }

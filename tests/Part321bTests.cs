@@ -52,6 +52,9 @@ public class Part321bTests
         string tag = Tag("321P");
         int first = Random.Shared.Next(100000000, 999999999), second = first + 1;
         Sql("INSERT INTO PriceListMaster (ID, PriceListDescription, Sequence) VALUES (@p0, @p1, 950000001), (@p2, @p3, 950000002)", first, tag + " Bar", second, tag + " Shop");
+        // A price list that other tests wrote without a sequence lists as a blank line, which the save can't take apart;
+        // the save numbers every price list anyway.
+        Sql("UPDATE PriceListMaster SET Sequence = 0 WHERE Sequence IS NULL");
         try
         {
             using var browser = await Browser.AdminOnScreen("10.000", "5081.000", "PriceListSequence.aspx");

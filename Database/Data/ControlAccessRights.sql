@@ -705,7 +705,6 @@ INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5079
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5080.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5081.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5082.000, '000000000000001', 0)
-INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5083.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5084.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5085.000, '000000000000001', 0)
 INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (5086.000, '000000000000001', 0)

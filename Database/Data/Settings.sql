@@ -253,3 +253,9 @@ INSERT INTO Settings (Id, Name) VALUES ('ClosingStockFileFormat', 'FORMAT1')
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockFileFormat2Columns', 'Demand,PendingIndent,UnloadedTruckInfo,NetEligibility,NetEligibilityPercent,BillNo')
 INSERT INTO Settings (Id, Name) VALUES ('ImpImportTables', '')
 INSERT INTO Settings (Id, Name) VALUES ('ImpImportProcedures', '')
+-- 321's Reporting Cut Off Date: whether a reporting cut off applies, whether one day applies to all distributors, that day,
+-- and whether each distributor's own day is imposed.
+INSERT INTO Settings (Id, Name) VALUES ('ApplyReportingCutOff', 'False')
+INSERT INTO Settings (Id, Name) VALUES ('GLOBALREPORTINGCUTOFFDAY', 'False')
+INSERT INTO Settings (Id, Name) VALUES ('REPORTINGCUTOFFDATE', '')
+INSERT INTO Settings (Id, Name) VALUES ('AutoImposeReportingCutOffDate', 'False')

@@ -7,7 +7,7 @@ using Xunit;
 
 // Part 090 (p090b's five screens): Password Policy Settings (Administration, 1905), Tableau Purchase Sales Dump
 // (Reports, 1906), TSM Route Link (Linking, 1907), Change Parent (Administration, 1908: the organisation tree's
-// popup, whose opener is not in yet) and Product Hierarchy (Masters, 1909). No built page makes their data, so the
+// popup; no built page opens it) and Product Hierarchy (Masters, 1909). No built page makes their data, so the
 // tests write it to the database stand-in.
 public class Part090bTests
 {

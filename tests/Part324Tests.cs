@@ -138,4 +138,39 @@ public class Part324Tests
             Run("DELETE FROM FavouriteReportUsers WHERE FavouriteId = @p0; DELETE FROM FavouriteReport WHERE Id = @p0", fav);
         }
     }
+
+    // The dashboard's Recent list (Espirit.master's, a RecentReport row as the reports save it): the report opened runs
+    // in the dashboard, Generate runs it again on the dates typed in, and Export To Excel hands that table out as a file.
+    [Fact]
+    public async Task DashboardRunsARecentReportGeneratesItForAPeriodAndExportsIt()
+    {
+        int n = Next();
+        string tag = n.ToString(), dist = Id15(n), item = Id15(n + 1);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1);" +
+            " INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '324', '000000000000001');" +
+            " INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p2, @p3, 1);" +
+            " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@p0, 'V324', '2024-05-02', @p2, 3, 0), (@p0, 'V324', '2024-06-09', @p2, 4, 0);" +
+            " INSERT INTO RecentReport (UserId, ExecuteDateTime, ReportTitle, ControlId, ProcedureName, Criteria) VALUES ('000000000000001', GETDATE(), @p4, '4140.000', 'prSalesAnalysis', @p5)",
+            dist, "P324 Dist " + tag, item, "P324 Item " + tag, "P324 Recent " + tag,
+            "ROW:ITEM COL: WHERE:Sales.DistributorId=\"" + dist + "\" AND Sales.VoucherDate>=\"01-Jan-2024\" AND Sales.VoucherDate<=\"31-Dec-2024\" ORDER:0 DATA:SALE");
+        string recent = Run("SELECT Id FROM RecentReport WHERE ReportTitle = @p0", "P324 Recent " + tag).ToString();
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("40.000", "3781.000", "DashboardCurrentStatus.aspx");
+            var page = await browser.Post("ctl00$btnHome");
+            var link = Regex.Match(page, "href=\"javascript:__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\"[^>]*>P324 Recent " + tag + "</a>");
+            Assert.True(link.Success, page);
+            page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link.Groups[1].Value));
+            Assert.Contains("RecentId=" + recent + "&", browser.Url.Query);
+            Assert.Matches("P324 Item " + tag + "\\s*</td><td[^>]*>\\s*7(\\.0+)?\\s*</td>", page);
+            const string form = "ctl00$ContentPlaceHolder1$";
+            page = await browser.Post(form + "btnGenerate", (form + "txtFromDate", "01-May-2024"), (form + "txtToDate", "31-May-2024"));
+            Assert.Matches("P324 Item " + tag + "\\s*</td><td[^>]*>\\s*3(\\.0+)?\\s*</td>", page);
+            Assert.Matches("P324 Item " + tag + "\\s*</td><td[^>]*>\\s*3(\\.0+)?\\s*</td>", Browser.FileText(await browser.PostForPopupFile(form + "btnExportToExcel")));
+        }
+        finally
+        {
+            Run("DELETE FROM RecentReport WHERE Id = @p0", recent);
+        }
+    }
 }

@@ -114,7 +114,7 @@ namespace AltaTec
                 }
                 // Returns one string of "typeControlId,extensionControlId,dateformat". The split
                 // below expects exactly these three parts in this order.
-                cmd = new OdbcCommand("select a.ControlId +','+b.ControlId +','+dateformat  from DistributorFileTypeSettings, FileTypeMaster a , FileTypeMaster b where DistributorId=? and FileType = a.Id and FileExtension=b.id", conn);
+                cmd = new OdbcCommand("select a.ControlId +','+b.ControlId +','+dateformat  from DistributorFileTypeSettings, FileTypeMaster a , FileTypeMaster b where DistributorFileTypeSettings.DistributorId=? and FileType = a.Id and FileExtension=b.id", conn);
                 cmd.Parameters.AddWithValue("@DistributorId", DIST_ID ?? "");
                 oresult = cmd.ExecuteScalar();
 
@@ -290,7 +290,7 @@ namespace AltaTec
                             strFileType = fi.Name.ToString().Substring(0, 2);
                             DIST_ID = fi.Name.ToString().Substring(2, 2);
                         }
-                        cmd = new OdbcCommand("select a.ControlId +','+b.ControlId +','+dateformat  from DistributorFileTypeSettings, FileTypeMaster a , FileTypeMaster b where DistributorId=? and FileType = a.Id and FileExtension=b.id", conn);
+                        cmd = new OdbcCommand("select a.ControlId +','+b.ControlId +','+dateformat  from DistributorFileTypeSettings, FileTypeMaster a , FileTypeMaster b where DistributorFileTypeSettings.DistributorId=? and FileType = a.Id and FileExtension=b.id", conn);
                         cmd.Parameters.AddWithValue("@DistributorId", DIST_ID ?? "");
                         oresult = cmd.ExecuteScalar();
 

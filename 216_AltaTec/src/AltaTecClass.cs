@@ -888,7 +888,7 @@ namespace AltaTec
 
                         // FINDOUT THE FILE TYPE / VALID DATE FORMATS \ EXTSNTION
                         cmdDistIDSettings = new OdbcCommand("select a.ControlId +','+b.ControlId +','+dateformat  from DistributorFileTypeSettings, FileTypeMaster a , FileTypeMaster b where " +
-                              "DistributorId=? and FileType = a.Id and FileExtension=b.id", conn);
+                              "DistributorFileTypeSettings.DistributorId=? and FileType = a.Id and FileExtension=b.id", conn);
                         cmdDistIDSettings.Parameters.AddWithValue("@DistributorId", DIST_ID);
 
                         oDistIDSettings = cmdDistIDSettings.ExecuteScalar();

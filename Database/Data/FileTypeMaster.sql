@@ -19,8 +19,9 @@ INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (16, 'PageWise', 'Display'
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (17, 'StockDetails', 'DisplayScreen')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (18, 'SalesDetails', 'DisplayScreen')
 -- The distributors' file settings (262's Distributor Settings Details): the files' extension and the quantity they give.
-INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (19, 'CSV', 'FileExtension')
-INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (20, 'TXT', 'FileExtension')
+-- 216's AltaTec import takes a distributor's file type and extension by their codes (ControlId: its split files' extension).
+INSERT INTO FileTypeMaster (Id, Name, GroupId, ControlId) VALUES (19, 'CSV', 'FileExtension', 'CSV')
+INSERT INTO FileTypeMaster (Id, Name, GroupId, ControlId) VALUES (20, 'TXT', 'FileExtension', 'TXT')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (21, 'XLS', 'FileExtension')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (22, 'Units', 'QtyType')
 INSERT INTO FileTypeMaster (Id, Name, GroupId) VALUES (23, 'Cases', 'QtyType')

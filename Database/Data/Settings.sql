@@ -155,7 +155,9 @@ INSERT INTO Settings (Id, Name) VALUES ('RetailMargin', '100*10')
 -- 179's Approval Import Blank Files: the folder of the blank files set aside at import, and the folders an approved
 -- file goes on to (the differential one, or the whole-file backup when the distributor has a differential cut-off date).
 INSERT INTO Settings (Id, Name) VALUES ('MovedBlankFiles', 'MovedBlankFiles')
-INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedDiffPath', 'PeriodRejectedDiff')
+-- './': AltaTec's import appends '\' to these folders and then adds '/' or '\' and a name, which Mono maps (MONO_IOMAP) only
+-- in a path that starts with a folder of its own (302's Import One Distributor Differential splits its files so).
+INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedDiffPath', './PeriodRejectedDiff')
 INSERT INTO Settings (Id, Name) VALUES ('WholeFileBackupPath', 'WholeFileBackup')
 -- The report controls that a target's figures can be shown by (ReportControlMaster ControlIds, quoted): 191's
 -- ImportTargetMasterCSV checks an imported target's OutputColumns against them, Target Details lists them.
@@ -246,7 +248,7 @@ INSERT INTO Settings (Id, Name) VALUES ('LOGFILEMAILID', '')
 INSERT INTO Settings (Id, Name) VALUES ('ADUNKLimit', '')
 INSERT INTO Settings (Id, Name) VALUES ('PRUNKLimit', '')
 INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedOldPath', 'PeriodRejectedOld')
-INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedSplitPath', 'PeriodRejectedSplit')
+INSERT INTO Settings (Id, Name) VALUES ('PeriodRejectedSplitPath', './PeriodRejectedSplit')
 INSERT INTO Settings (Id, Name) VALUES ('CREATE_AD_PR', 'False')
 INSERT INTO Settings (Id, Name) VALUES ('DateFormat', 'yyyy-MM-dd')
 INSERT INTO Settings (Id, Name) VALUES ('ClosingStockFileFormat', 'FORMAT1')

@@ -9,5 +9,8 @@ CREATE TABLE SupplierLink (
     Id int IDENTITY(1,1),  -- the row's number (SupplierLinkCSV's UniqueId)
     IsLinkUpdated bit NULL,  -- set when the link is changed, until prPostLinkSupplier posts it
     UserId varchar(15) NULL,
-    LastEditDate datetime NULL
+    LastEditDate datetime NULL,
+    -- AltaTec's posting (PostDataDeleteInsert) links a new supplier code to the distributor's unknown supplier: when.
+    InsertDate datetime NULL,
+    InsertedDate datetime NULL
 )

@@ -283,14 +283,18 @@ public class Part302Tests
 
     // A differential distributor's sales file waits in PeriodRejectedDiff (SND_<ERPCode>_SALE.csv, quoted voucher, date
     // dd/MMM/yyyy, customer, item, quantity …, in the SALES columns of web/IFITool/SND_Settings.xml): Import splits it by day
-    // through 216's AltaTec import, posts its sales and moves the file to WholeFileBackup.
+    // through 216's AltaTec import (the day files backed up in BackupTxt), replaces the distributor's posted sales of the
+    // file's days with its lines whose customer and item are linked (the rest wait in UnlinkedSales) and moves the file
+    // to WholeFileBackup.
     [Fact]
     public async Task ImportOneDistributorDifferentialPostsTheWaitingSalesFile()
     {
-        string tag = NewId().Substring(7), item = NewId();
+        string tag = NewId().Substring(7), item = NewId(), customer = NewId();
         var (area, dist) = AdminsDistributor(tag);
         Sql("INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileSequence, FileType, FileExtension, DateFormat) VALUES (@p0, 1, 'SALE', 3, 20, 'dd/MMM/yyyy');" +
-            "INSERT INTO DistributorMaster (Id) VALUES (@p0); INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'SOAP1', 'Soap', @p1)", dist, item);
+            "INSERT INTO DistributorMaster (Id) VALUES (@p0); INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'SOAP1', 'Soap', @p1);" +
+            "INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'C1', 'Shop', @p2);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p0, 'V0', '2025-01-05', @p2, @p1, 99)", dist, item, customer);
         string name = "SND_E" + tag + "_SALE.csv", file = Path.Combine(Browser.SiteFolder(), "PeriodRejectedDiff", name);
         File.WriteAllText(file, "\"V1\",\"05/Jan/2025\",\"C1\",\"SOAP1\",\"12\",\"0\",\"\",\"\",\"1\",\"5\"\r\n" +
             "\"V2\",\"06/Jan/2025\",\"C1\",\"OIL7\",\"3\",\"0\",\"\",\"\",\"1\",\"8\"\r\n");
@@ -299,8 +303,9 @@ public class Part302Tests
             using var browser = await Browser.AdminOnScreen("30.000", "4828.000", "ImportOneDistributorDifferential.aspx");
             var page = await browser.Post("btnImport", ("ddlDistributor", dist + "E" + tag));
             Assert.Contains("Distributor with Differential Import Completed", page);
-            Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM Sales WHERE DistributorId = @p0 AND VoucherNumber = 'V1' AND ItemId = @p1 AND VoucherDate = '2025-01-05'", dist, item)));
-            Assert.Equal(3m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM Sales WHERE DistributorId = @p0 AND VoucherNumber = 'V2' AND VoucherDate = '2025-01-06'", dist)));
+            Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT SUM(SaleQuantity) FROM Sales WHERE DistributorId = @p0 AND VoucherDate = '2025-01-05' AND CustomerId = @p1 AND ItemId = @p2", dist, customer, item)));
+            Assert.Equal(0, Sql("SELECT COUNT(*) FROM Sales WHERE DistributorId = @p0 AND VoucherNumber IN ('V0', 'V2')", dist));
+            Assert.Equal(3m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM UnlinkedSales WHERE DistributorId = @p0 AND VoucherNumber = 'V2' AND ItemCode = 'OIL7' AND VoucherDate = '2025-01-06'", dist)));
             Assert.False(File.Exists(file));
             Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "WholeFileBackup", name)));
             Assert.Equal(2, Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "BackupTxt"), "IN_" + long.Parse(dist) + "_2025010?_*.TXT").Length);

@@ -14,9 +14,10 @@ public class Part321eTests
 
     // The benchmark brand sells 120 over the 12 months of the target period: 10 a month, 2 purchases, a target of 50 %,
     // 5 a month, 15 for Aug-Oct 2011; the SKU sells 3 in August and 4 in October, the YTD SKU 2: 9, 60 % achieved;
-    // its purchases of 5 Aug and 5 Oct are 61 days apart (one F-60), its last 11 days before the end (status OK).
+    // its purchases of 5 Aug and 5 Oct are 61 days apart (one F-60), its last 11 days before the end (status OK); the
+    // export, opened through the page's link, holds the outlet's row.
     [Fact]
-    public async Task ProductLaunchingReportGeneratesAnOutletsSalesAgainstItsBenchmark()
+    public async Task ProductLaunchingReportGeneratesAndExportsAnOutletsSalesAgainstItsBenchmark()
     {
         string tag = Tag("321L"), branch = Id15(), area = Id15(), user = Id15(), dist = Id15(), cust = Id15(),
             bench = Id15(), sku = Id15(), ytd = Id15(), benchBrand = Id15(), brand = Id15();
@@ -36,6 +37,9 @@ public class Part321eTests
             Assert.Contains("<td align=left>" + tag + " Outlet</td><td align=left></td><td align=left></td><td align=left></td>" +
                 "<td>10.0</td><td>2</td><td>5.0</td><td>3</td><td>0</td><td>4</td><td>7</td><td>2</td><td>9</td><td>15</td><td>60%</td><td align=left>OK</td>" +
                 "<td><SPAN title=''>0</SPAN></td><td><SPAN title='05 Aug 2011 - 05 Oct 2011'>1</SPAN></td>", page);
+            var file = Browser.FileText(await browser.PostForPopupFile("btnExportToExcel"));
+            Assert.Contains(tag + " Outlet", file);
+            Assert.Contains("05 Aug 2011 - 05 Oct 2011", file);
         }
         finally
         {

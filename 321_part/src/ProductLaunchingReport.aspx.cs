@@ -279,7 +279,7 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
             {
                 dmGen.SaveAsExcel(Session["fileName"].ToString());
             }
-            string strScrpt1 = "<script language=JavaScript>window.open('" + Session["fileName"].ToString().Substring(Session["fileName"].ToString().LastIndexOf("\\") + 1) + "');</script>";
+            string strScrpt1 = "<script language=JavaScript>window.open('" + Session["fileName"].ToString().Substring(Session["fileName"].ToString().LastIndexOf(Path.DirectorySeparatorChar) + 1) + "');</script>";
             if (!ClientScript.IsStartupScriptRegistered("clientScript"))
             {
                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", strScrpt1);

@@ -13,7 +13,8 @@
 -- @Active / @Transfer '1' or '2': only the active / transferred customers, or only the others. @QtyValueRate is the
 -- unit that the page names (quantities are the items' own); @InvTP, @ExecutiveId, @AdditionalDetails,
 -- @IncludeDateValidation, @IncludePromotion, @SalesDataFor, @FromRPT and @AreaFilterIds are accepted as the callers
--- send them.
+-- send them. @CountOutlets 1 (prWODAnalysis): the outlets that bought, distinct customers whose measure is above 0, in
+-- place of the summed measure (a sub total and the grand total count an outlet once).
 CREATE PROCEDURE prSalesAnalysis
     @RowGroup varchar(max),
     @ColGroup varchar(max),
@@ -35,11 +36,12 @@ CREATE PROCEDURE prSalesAnalysis
     @IncludePromotion bit = 0,
     @SalesDataFor varchar(10) = '',
     @FromRPT bit = 0,
-    @AreaFilterIds nvarchar(max) = ''
+    @AreaFilterIds nvarchar(max) = '',
+    @CountOutlets bit = 0
 AS
 BEGIN
     SET NOCOUNT ON
-    DECLARE @Where nvarchar(max), @From nvarchar(max), @Measure nvarchar(200), @List varchar(max), @c varchar(100), @p int,
+    DECLARE @Where nvarchar(max), @From nvarchar(max), @Measure nvarchar(200), @Total nvarchar(400), @List varchar(max), @c varchar(100), @p int,
         @e nvarchar(400), @k nvarchar(400), @l nvarchar(200), @n int, @Cols nvarchar(max), @Sel nvarchar(max), @Group nvarchar(max),
         @Sub nvarchar(max), @SubCol nvarchar(400), @Order nvarchar(max), @Names nvarchar(max), @Grand nvarchar(max), @sql nvarchar(max),
         @ColKey nvarchar(max), @ColLabel nvarchar(max), @Key nvarchar(200), @Label nvarchar(200)
@@ -123,17 +125,20 @@ BEGIN
         @Names = @Names + N'[' + REPLACE(L, ']', ']]') + N'], '
     FROM #Ctl WHERE Axis = 0 ORDER BY Seq
     SET @Cols = N''
-    SELECT @Cols = @Cols + N'SUM(CASE WHEN ' + @ColKey + N' = N''' + REPLACE(K, '''', '''''') + N''' THEN ' + @Measure + N' ELSE 0 END) AS [{'
+    SELECT @Cols = @Cols + CASE WHEN @CountOutlets = 1
+            THEN N'COUNT(DISTINCT CASE WHEN ' + @ColKey + N' = N''' + REPLACE(K, '''', '''''') + N''' AND ' + @Measure + N' > 0 THEN Sales.CustomerId END)'
+            ELSE N'SUM(CASE WHEN ' + @ColKey + N' = N''' + REPLACE(K, '''', '''''') + N''' THEN ' + @Measure + N' ELSE 0 END)' END + N' AS [{'
             + REPLACE(REPLACE(K, ']', ']]'), '}', ')') + N'}' + REPLACE(L, ']', ']]') + N'], ',
         @Names = @Names + N'[{' + REPLACE(REPLACE(K, ']', ']]'), '}', ')') + N'}' + REPLACE(L, ']', ']]') + N'], '
     FROM #ColVal ORDER BY K
-    SET @Cols = @Cols + N'SUM(' + @Measure + N') AS TOTAL'
+    SET @Total = CASE WHEN @CountOutlets = 1 THEN N'COUNT(DISTINCT CASE WHEN ' + @Measure + N' > 0 THEN Sales.CustomerId END)' ELSE N'SUM(' + @Measure + N')' END
+    SET @Cols = @Cols + @Total + N' AS TOTAL'
     SET @Names = @Names + N'TOTAL'
 
     -- Each row, the sub totals, the grand total: one select each, ordered by Part (0 rows and sub totals, 1 grand total).
     SET @sql = N'SELECT ' + CASE WHEN ISNUMERIC(@TopClause) = 1 THEN N'TOP ' + CONVERT(nvarchar(10), CONVERT(int, @TopClause)) + N' ' ELSE N'' END
         + N'0 AS Part, 0 AS SubRow, ' + @Sel + @Cols + @From + @Where + N' GROUP BY ' + @Group
-        + CASE WHEN LTRIM(ISNULL(@HavingClause, '')) <> '' THEN N' HAVING SUM(' + @Measure + N') ' + @HavingClause ELSE N'' END
+        + CASE WHEN LTRIM(ISNULL(@HavingClause, '')) <> '' THEN N' HAVING ' + @Total + N' ' + @HavingClause ELSE N'' END
         + CASE WHEN ISNUMERIC(@TopClause) = 0 THEN N'' WHEN @OrderClause = '1' THEN N' ORDER BY TOTAL DESC' ELSE N' ORDER BY ' + @Group END
     SET @sql = N'SELECT * FROM (' + @sql + N') t'
 

@@ -1,7 +1,6 @@
 -- WOD (width of distribution) analysis, 320's WODAnalysis: the outlets (customers) that bought, counted once each, of
--- @UserId's distributors (fnGetDistributorOfUser), in a row a combination of the @RowGroup controls and, across, a
--- column a value of the @ColGroup controls, then TOTAL; the same controls, condition, ordering, sub totals and grand
--- total as prSalesAnalysis (see there), with the distinct customers whose measure (@DataClause: SALE the sale
+-- @UserId's distributors, in the rows and columns, condition, ordering, sub totals and grand total of prSalesAnalysis
+-- (see there), which computes it with @CountOutlets: the distinct customers whose measure (@DataClause: SALE the sale
 -- quantity, FREE the free quantity, else both) is above 0 in place of the summed quantity. A sub total and the grand
 -- total count an outlet once however many rows it buys in; @HavingClause is a condition on a row's TOTAL ('>0').
 CREATE PROCEDURE prWODAnalysis
@@ -27,130 +26,10 @@ CREATE PROCEDURE prWODAnalysis
 AS
 BEGIN
     SET NOCOUNT ON
-    DECLARE @Where nvarchar(max), @From nvarchar(max), @Measure nvarchar(200), @List varchar(max), @c varchar(100), @p int,
-        @e nvarchar(400), @k nvarchar(400), @l nvarchar(200), @n int, @Cols nvarchar(max), @Sel nvarchar(max), @Group nvarchar(max),
-        @Sub nvarchar(max), @SubCol nvarchar(400), @Order nvarchar(max), @Names nvarchar(max), @Grand nvarchar(max), @sql nvarchar(max),
-        @ColKey nvarchar(max), @ColLabel nvarchar(max), @Key nvarchar(200), @Label nvarchar(200)
-
-    SELECT @Where = WhereClause FROM StoredProcedureWhereClause WHERE Id = @WhereId
-    SET @Where = LTRIM(REPLACE(ISNULL(@Where, ''), '"', ''''))
-    IF @Where = '' SET @Where = N'WHERE 1 = 1'
-    ELSE IF UPPER(LEFT(@Where, 5)) <> 'WHERE' SET @Where = N'WHERE ' + @Where
-    SET @Where = @Where + N' AND Sales.DistributorId IN (SELECT DistributorId FROM fnGetDistributorOfUser(''' + REPLACE(@UserId, '''', '''''') + N'''))'
-        + CASE ISNULL(@Active, '') WHEN '1' THEN N' AND PCustomer.IsActive = 1' WHEN '2' THEN N' AND ISNULL(PCustomer.IsActive, 0) = 0' ELSE N'' END
-        + CASE ISNULL(@Transfer, '') WHEN '1' THEN N' AND PCustomer.Transfer = 1' WHEN '2' THEN N' AND ISNULL(PCustomer.Transfer, 0) = 0' ELSE N'' END
-    SET @From = N' FROM Sales LEFT JOIN PDistributor ON PDistributor.DistributorId = Sales.DistributorId
-        LEFT JOIN PCustomer ON PCustomer.CustomerId = Sales.CustomerId LEFT JOIN PItem ON PItem.ItemId = Sales.ItemId '
-    SET @Measure = CASE UPPER(ISNULL(@DataClause, '')) WHEN 'FREE' THEN N'ISNULL(Sales.FreeQuantity, 0)' WHEN 'SALE' THEN N'ISNULL(Sales.SaleQuantity, 0)'
-        WHEN '' THEN N'ISNULL(Sales.SaleQuantity, 0)' ELSE N'ISNULL(Sales.SaleQuantity, 0) + ISNULL(Sales.FreeQuantity, 0)' END
-
-    -- The controls: each one's value (e), sort key (k) and heading (l); rows first (Axis 0), then the columns (Axis 1).
-    CREATE TABLE #Ctl (Axis int, Seq int, Ctl varchar(100), E nvarchar(400), K nvarchar(400), L nvarchar(200))
-    SET @n = 0
-    WHILE @n < 2
-    BEGIN
-        SET @List = UPPER(LTRIM(RTRIM(ISNULL(CASE WHEN @n = 0 THEN @RowGroup ELSE @ColGroup END, '')))) + ','
-        SET @p = 0
-        WHILE CHARINDEX(',', @List) > 0
-        BEGIN
-            SET @c = LTRIM(RTRIM(LEFT(@List, CHARINDEX(',', @List) - 1)))
-            SET @List = SUBSTRING(@List, CHARINDEX(',', @List) + 1, LEN(@List) + 1)
-            IF @c <> ''
-            BEGIN
-                SET @e = CASE @c
-                    WHEN 'DISTRIBUTOR' THEN N'ISNULL(PDistributor.Distributor, Sales.DistributorId)'
-                    WHEN 'DEALERCODE' THEN N'ISNULL(PDistributor.ERPCode, '''')'
-                    WHEN 'VOUCHER' THEN N'ISNULL(Sales.VoucherNumber, '''')'
-                    WHEN 'DATE' THEN N'CONVERT(varchar(11), Sales.VoucherDate, 106)'
-                    WHEN 'ITEM' THEN N'ISNULL(PItem.Item, Sales.ItemId)'
-                    WHEN 'ITEMALIAS' THEN N'ISNULL(PItem.ItemAlias, '''')'
-                    WHEN 'ITEMCODE' THEN N'ISNULL(PItem.ERPCode, '''')'
-                    WHEN 'ITEMSIZE' THEN N'ISNULL(PItem.ItemSize, '''')'
-                    WHEN 'PARTY' THEN N'ISNULL(PCustomer.Party, Sales.CustomerId)'
-                    WHEN 'CUSTOMER' THEN N'ISNULL(PCustomer.Party, Sales.CustomerId)'
-                    WHEN 'AREA' THEN N'ISNULL(PCustomer.Area, '''')'
-                    WHEN 'ROUTE' THEN N'ISNULL(PCustomer.RouteName, '''')'
-                    WHEN 'MONTH' THEN N'SUBSTRING(''JanFebMarAprMayJunJulAugSepOctNovDec'', (MONTH(Sales.VoucherDate) - 1) * 3 + 1, 3) + ''-'' + CONVERT(varchar(4), YEAR(Sales.VoucherDate))'
-                    WHEN 'WEEK' THEN N'''Week '' + CONVERT(varchar(1), (DAY(Sales.VoucherDate) - 1) / 7 + 1)'
-                    WHEN 'YEAR' THEN N'CONVERT(varchar(4), YEAR(Sales.VoucherDate))'
-                    ELSE CASE WHEN EXISTS (SELECT 1 FROM GroupApplicability WHERE Applicable = 'ITEM' AND GroupId = @c)
-                        THEN N'ISNULL(PItem.' + @c + N', '''')' ELSE N'ISNULL(PCustomer.' + @c + N', '''')' END
-                    END
-                SET @k = CASE @c
-                    WHEN 'DATE' THEN N'CONVERT(varchar(8), Sales.VoucherDate, 112)'
-                    WHEN 'MONTH' THEN N'CONVERT(varchar(6), YEAR(Sales.VoucherDate) * 100 + MONTH(Sales.VoucherDate))'
-                    WHEN 'WEEK' THEN N'CONVERT(varchar(1), (DAY(Sales.VoucherDate) - 1) / 7 + 1)'
-                    ELSE @e END
-                SET @l = CASE @c WHEN 'DEALERCODE' THEN 'Dealer Code' WHEN 'ITEMALIAS' THEN 'Item Alias' WHEN 'ITEMCODE' THEN 'Item Code'
-                    WHEN 'ITEMSIZE' THEN 'Item Size' WHEN 'CUSTOMER' THEN 'Party'
-                    ELSE ISNULL((SELECT MAX(ControlName) FROM ReportControlMaster WHERE ControlId = @c), UPPER(LEFT(@c, 1)) + LOWER(SUBSTRING(@c, 2, 100))) END
-                SET @p = @p + 1
-                INSERT INTO #Ctl (Axis, Seq, Ctl, E, K, L) VALUES (@n, @p, @c, @e, @k, @l)
-            END
-        END
-        SET @n = @n + 1
-    END
-
-    -- The columns across: a value of the column controls each, in the order of their keys.
-    CREATE TABLE #ColVal (K nvarchar(200), L nvarchar(200))
-    IF EXISTS (SELECT 1 FROM #Ctl WHERE Axis = 1)
-    BEGIN
-        SET @ColKey = N''
-        SET @ColLabel = N''
-        SELECT @ColKey = @ColKey + CASE WHEN @ColKey = N'' THEN N'' ELSE N' + ''|'' + ' END + K,
-            @ColLabel = @ColLabel + CASE WHEN @ColLabel = N'' THEN N'' ELSE N' + '' '' + ' END + E
-        FROM #Ctl WHERE Axis = 1 ORDER BY Seq
-        SET @sql = N'INSERT INTO #ColVal (K, L) SELECT DISTINCT ' + @ColKey + N', ' + @ColLabel + @From + @Where
-        EXEC sp_executesql @sql
-    END
-
-    SET @Sel = N''
-    SET @Group = N''
-    SET @Names = N''
-    SELECT @Sel = @Sel + E + N' AS [' + REPLACE(L, ']', ']]') + N'], ', @Group = @Group + CASE WHEN @Group = N'' THEN N'' ELSE N', ' END + E,
-        @Names = @Names + N'[' + REPLACE(L, ']', ']]') + N'], '
-    FROM #Ctl WHERE Axis = 0 ORDER BY Seq
-    SET @Cols = N''
-    SELECT @Cols = @Cols + N'COUNT(DISTINCT CASE WHEN ' + @ColKey + N' = N''' + REPLACE(K, '''', '''''') + N''' AND ' + @Measure + N' > 0 THEN Sales.CustomerId END) AS [{'
-            + REPLACE(REPLACE(K, ']', ']]'), '}', ')') + N'}' + REPLACE(L, ']', ']]') + N'], ',
-        @Names = @Names + N'[{' + REPLACE(REPLACE(K, ']', ']]'), '}', ')') + N'}' + REPLACE(L, ']', ']]') + N'], '
-    FROM #ColVal ORDER BY K
-    SET @Cols = @Cols + N'COUNT(DISTINCT CASE WHEN ' + @Measure + N' > 0 THEN Sales.CustomerId END) AS TOTAL'
-    SET @Names = @Names + N'TOTAL'
-
-    -- Each row, the sub totals, the grand total: one select each, ordered by Part (0 rows and sub totals, 1 grand total).
-    SET @sql = N'SELECT ' + CASE WHEN ISNUMERIC(@TopClause) = 1 THEN N'TOP ' + CONVERT(nvarchar(10), CONVERT(int, @TopClause)) + N' ' ELSE N'' END
-        + N'0 AS Part, 0 AS SubRow, ' + @Sel + @Cols + @From + @Where + N' GROUP BY ' + @Group
-        + CASE WHEN LTRIM(ISNULL(@HavingClause, '')) <> '' THEN N' HAVING COUNT(DISTINCT CASE WHEN ' + @Measure + N' > 0 THEN Sales.CustomerId END) ' + @HavingClause ELSE N'' END
-        + CASE WHEN ISNUMERIC(@TopClause) = 0 THEN N'' WHEN @OrderClause = '1' THEN N' ORDER BY TOTAL DESC' ELSE N' ORDER BY ' + @Group END
-    SET @sql = N'SELECT * FROM (' + @sql + N') t'
-
-    SET @c = UPPER(LTRIM(RTRIM(LEFT(ISNULL(@SubTotal, '') + ',', CHARINDEX(',', ISNULL(@SubTotal, '') + ',') - 1))))
-    SELECT @SubCol = L FROM #Ctl WHERE Axis = 0 AND Ctl = @c
-    IF @SubCol IS NOT NULL
-    BEGIN
-        SET @Sub = N''
-        SELECT @Sub = @Sub + CASE WHEN Ctl = @c THEN E ELSE N'''SUBTOTAL''' END + N' AS [' + REPLACE(L, ']', ']]') + N'], '
-        FROM #Ctl WHERE Axis = 0 ORDER BY Seq
-        SET @sql = @sql + N' UNION ALL SELECT 0, 1, ' + @Sub + @Cols + @From + @Where + N' GROUP BY ' + (SELECT E FROM #Ctl WHERE Axis = 0 AND Ctl = @c)
-    END
-    SET @Grand = N''
-    SELECT @Grand = @Grand + CASE WHEN Seq = 1 THEN N'''GRANDTOTAL''' ELSE N'''''' END + N' AS [' + REPLACE(L, ']', ']]') + N'], '
-    FROM #Ctl WHERE Axis = 0 ORDER BY Seq
-    SET @sql = @sql + N' UNION ALL SELECT 1, 0, ' + @Grand + @Cols + @From + @Where
-
-    SET @Order = N'Part'
-    IF @SubCol IS NOT NULL SET @Order = @Order + N', [' + REPLACE(@SubCol, ']', ']]') + N'], SubRow'
-    IF @OrderClause = '1' SET @Order = @Order + N', TOTAL DESC'
-    ELSE
-    BEGIN
-        SET @l = NULL
-        SELECT @l = L FROM #Ctl WHERE Axis = 0 AND Ctl = UPPER(LTRIM(RTRIM(ISNULL(@OrderBy, ''))))
-        IF @l IS NOT NULL SET @Order = @Order + N', [' + REPLACE(@l, ']', ']]') + N']'
-        SELECT @Order = @Order + N', [' + REPLACE(L, ']', ']]') + N']' FROM #Ctl WHERE Axis = 0 ORDER BY Seq
-    END
-    SET @sql = N'SELECT ' + @Names + N' FROM (' + @sql + N') r ORDER BY ' + @Order
-    EXEC sp_executesql @sql
-    DROP TABLE #ColVal
-    DROP TABLE #Ctl
+    EXEC prSalesAnalysis @RowGroup = @RowGroup, @ColGroup = @ColGroup, @WhereId = @WhereId, @OrderClause = @OrderClause,
+        @HavingClause = @HavingClause, @DataClause = @DataClause, @UserId = @UserId, @InvTP = @InvTP, @TopClause = @TopClause,
+        @SubTotal = @SubTotal, @OrderBy = @OrderBy, @QtyValueRate = @QtyValueRate, @ExecutiveId = @ExecutiveId,
+        @Transfer = @Transfer, @Active = @Active, @AdditionalDetails = @AdditionalDetails,
+        @IncludeDateValidation = @IncludeDateValidation, @IncludePromotion = @IncludePromotion, @SalesDataFor = @SalesDataFor,
+        @CountOutlets = 1
 END

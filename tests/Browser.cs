@@ -138,6 +138,9 @@ public class Browser : IDisposable
     }
 
     // The text of an exported file: its workbook's (an .xlsx, see SheetText), or the file's own (HTML, CSV, text).
+    // A pattern for table cells in a row, one a value, in order: each value whole between its <td ...> and </td>.
+    public static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
+
     public static string FileText(byte[] file) =>
         file.Length > 1 && file[0] == 'P' && file[1] == 'K' ? SheetText(file) : System.Text.Encoding.UTF8.GetString(file);
 

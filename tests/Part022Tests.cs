@@ -32,8 +32,6 @@ public class Part022Tests
         return browser;
     }
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task ShowsTheSalesmansTargetAgainstHisSalesBrandByBrandAndExportsIt()
     {
@@ -65,14 +63,14 @@ public class Part022Tests
         Assert.Contains("TARGET VS ACHIEVEMENT", page);
         // The month: target 120, achieved 90 (75%), a year before 60 (+50%); cumulative: 320, 260 (81.25%), 100 (+160%);
         // the year: target 470, 260 run over twelve months 1040 (221.28%), 210 left, 23.33 a remaining month.
-        Assert.Matches(Cells("1", tag + " Oil Brand", "0.00", "10.00"), page);
-        Assert.Matches(Cells("2", tag + " Soap Brand", "120.00", "90.00", "75.00", "60.00", "50.00", "320.00", "260.00", "81.25", "100.00", "160.00",
+        Assert.Matches(Browser.Cells("1", tag + " Oil Brand", "0.00", "10.00"), page);
+        Assert.Matches(Browser.Cells("2", tag + " Soap Brand", "120.00", "90.00", "75.00", "60.00", "50.00", "320.00", "260.00", "81.25", "100.00", "160.00",
             "470.00", "260.00", "1040.00", "221.28", "210.00", "23.33"), page);
-        Assert.Matches(Cells("", "GRANDTOTAL", "120.00", "100.00", "83.33"), page);
+        Assert.Matches(Browser.Cells("", "GRANDTOTAL", "120.00", "100.00", "83.33"), page);
 
         page = await browser.Post("btnExportExcel", ("cmbUser", salesman), ("ddlMonth", "6"), ("ddlYear", "2024-2025"));
         Assert.Contains($"For {tag.ToUpper()} SALESMAN for period Jun-2024-2025", page);
-        Assert.Matches(Cells("2", tag + " Soap Brand", "120.00", "90.00"), page);
+        Assert.Matches(Browser.Cells("2", tag + " Soap Brand", "120.00", "90.00"), page);
     }
 
     [Fact]

@@ -31,8 +31,6 @@ public class Part030Tests
         return browser;
     }
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task ShowsTheDistributorsSalesToItsOutletsOwnAndCompetitionAndExportsThem()
     {
@@ -58,8 +56,8 @@ public class Part030Tests
         Assert.Contains($"<option value=\"{int.Parse(rivalBrand)}\">{tag} Rival Brand</option>", page);
 
         page = await browser.Post("btnGo", ("ddlSalesfor", "2"), ("lstDistributor", distValue), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"), ("chkIncludePromotion", "on"));
-        Assert.Matches(Cells(tag + " Dist " + dist, customer, tag + " Shop", tag + " Rival Soap", tag + " Rival Brand", "7.000", "21.00"), page);
-        Assert.Matches(Cells(tag + " Dist " + dist, customer, tag + " Shop", tag + " Soap", tag + " Soap Brand", "16.000", "70.00"), page);
+        Assert.Matches(Browser.Cells(tag + " Dist " + dist, customer, tag + " Shop", tag + " Rival Soap", tag + " Rival Brand", "7.000", "21.00"), page);
+        Assert.Matches(Browser.Cells(tag + " Dist " + dist, customer, tag + " Shop", tag + " Soap", tag + " Soap Brand", "16.000", "70.00"), page);
         Assert.DoesNotContain(tag + " Dist " + other + "</td>", page);
 
         page = await browser.Post("btnCSV", ("ddlSalesfor", "2"));
@@ -69,7 +67,7 @@ public class Part030Tests
 
         // With the invoice details, one row a bill.
         page = await browser.Post("btnGo", ("ddlSalesfor", "2"), ("lstDistributor", distValue), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"), ("chkIncludeInvoiceDetails", "on"));
-        Assert.Matches(Cells(tag + " Dist " + dist, "P030", "20 Mar 2024", customer, tag + " Shop", tag + " Soap", tag + " Soap Brand", "4.000", "20.00"), page);
+        Assert.Matches(Browser.Cells(tag + " Dist " + dist, "P030", "20 Mar 2024", customer, tag + " Shop", tag + " Soap", tag + " Soap Brand", "4.000", "20.00"), page);
     }
 
     [Fact]

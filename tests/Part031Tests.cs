@@ -33,8 +33,6 @@ public class Part031Tests
         return browser;
     }
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task FactoryDispatchEntryListsTheCompanysInvoices()
     {
@@ -45,7 +43,7 @@ public class Part031Tests
 
         using var browser = await FromTheMenu("1310.000", "FactoryDispatchEntry.aspx");
         var page = await browser.Post("btnDisplay");
-        Assert.Matches(Cells("031 Dist " + dist.Substring(7), invoice, "05 Jun 2024", "031 Soap " + item.Substring(7), "12.000", "2.000", "2.5000", "30.00"), page);
+        Assert.Matches(Browser.Cells("031 Dist " + dist.Substring(7), invoice, "05 Jun 2024", "031 Soap " + item.Substring(7), "12.000", "2.000", "2.5000", "30.00"), page);
         // Excel opens the list as a file beside the page; Text sends it.
         var file = Regex.Match(await browser.Post("btnExcel"), @"window\.open\('([^']*_FactoryDispatchEntry_[^']*)'").Groups[1].Value;
         Assert.Contains(">" + invoice + "<", Browser.SheetText(await browser.Download(file)));
@@ -66,9 +64,9 @@ public class Part031Tests
 
         using var browser = await FromTheMenu("1311.000", "ReportAchievement.aspx");
         var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "PerAchievement"));
-        Assert.Matches(Cells("031 Dist " + tag, "031 Brand " + tag, "75.00", "75.00"), page);
+        Assert.Matches(Browser.Cells("031 Dist " + tag, "031 Brand " + tag, "75.00", "75.00"), page);
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "LastYear"));
-        Assert.Matches(Cells("031 Dist " + tag, "031 Brand " + tag, "40.00", "40.00"), page);
+        Assert.Matches(Browser.Cells("031 Dist " + tag, "031 Brand " + tag, "40.00", "40.00"), page);
         var file = Regex.Match(await browser.Post("btnExcel"), @"window\.open\('([^']*_SALESANALYSIS_[^']*)'").Groups[1].Value;
         Assert.Contains(">031 Brand " + tag + "<", Browser.SheetText(await browser.Download(file)));
         Assert.Contains("031 Brand " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnText")));
@@ -104,14 +102,14 @@ public class Part031Tests
         Assert.Contains($"<option value=\"{scheme}\">031 Scheme {tag}</option>", browser.Html);
 
         var page = await browser.Post("btnGenerate", ("ddlScheme", scheme));
-        Assert.Matches(Cells("1", "031 Dist " + tag, "P031A") + ".*" + Cells("031 Shop " + tag, "12.00", "1.00", "120.00", "1", "1.00", "2.40", "0.00"), page);
-        Assert.Matches(Cells("P031B") + ".*" + Cells("60.00", "5.00", "600.00", "2", "6.00", "100.00", "-1.00"), page);
-        Assert.Matches(Cells("P031C") + ".*" + Cells("5.00", "0.00", "50.00", "", "0.00", "0.00", "0.00"), page);
-        Assert.Matches(Cells("GRANDTOTAL", "", "", "", "77.00", "6.00", "770.00", "", "7.00", "102.40", "-1.00"), page);
+        Assert.Matches(Browser.Cells("1", "031 Dist " + tag, "P031A") + ".*" + Browser.Cells("031 Shop " + tag, "12.00", "1.00", "120.00", "1", "1.00", "2.40", "0.00"), page);
+        Assert.Matches(Browser.Cells("P031B") + ".*" + Browser.Cells("60.00", "5.00", "600.00", "2", "6.00", "100.00", "-1.00"), page);
+        Assert.Matches(Browser.Cells("P031C") + ".*" + Browser.Cells("5.00", "0.00", "50.00", "", "0.00", "0.00", "0.00"), page);
+        Assert.Matches(Browser.Cells("GRANDTOTAL", "", "", "", "77.00", "6.00", "770.00", "", "7.00", "102.40", "-1.00"), page);
 
         await browser.Post("btnBack");
         page = await browser.Post("btnGenerateReport", ("ddlScheme", scheme));
-        Assert.Matches("(?i)" + Cells("031 Dist " + tag, "3", "2", "77.00", "6.00", "7.00", "102.40"), page);
+        Assert.Matches("(?i)" + Browser.Cells("031 Dist " + tag, "3", "2", "77.00", "6.00", "7.00", "102.40"), page);
         var file = Regex.Match(await browser.Post("exportToExcel", ("ddlScheme", scheme)), @"window\.open\('([^']*_DistribuorInvoiceWiseSchemeReport_[^']*)'").Groups[1].Value;
         Assert.Contains(">031 Dist " + tag + "<", Browser.SheetText(await browser.Download(file)));
     }
@@ -139,7 +137,7 @@ public class Part031Tests
         Assert.Contains("Item Wise Monthly Sales", await browser.Post("Btn-3101"));
         var page = await browser.Post("btnGenerate", ("txtFromDay", "1"), ("txtFromMonth", "1"), ("txtFromYear", "2031"), ("txtToDay", "31"), ("txtToMonth", "3"), ("txtToYear", "2031"));
         Assert.Matches("<td>Item</td><td>Jan-2031</td><td>Feb-2031</td><td>Mar-2031</td><td>TOTAL</td>", page);
-        Assert.Matches(Cells("031 Soap " + tag, "10.000", "20.000", "40.000", "70.000"), page);
+        Assert.Matches(Browser.Cells("031 Soap " + tag, "10.000", "20.000", "40.000", "70.000"), page);
         var file = Regex.Match(await browser.Post("btnExcel", ("txtFromDay", "1"), ("txtFromMonth", "1"), ("txtFromYear", "2031"), ("txtToDay", "31"), ("txtToMonth", "3"), ("txtToYear", "2031")),
             @"window\.open\('([^']*_Item Wise Monthly Sales_[^']*)'").Groups[1].Value;
         Assert.Contains(">031 Soap " + tag + "<", Browser.SheetText(await browser.Download(file)));

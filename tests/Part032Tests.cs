@@ -24,8 +24,6 @@ public class Part032Tests
         cmd.ExecuteNonQuery();
     }
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task DistributorTargetShowsTheBrandsTargetsMonthByMonthWithTheirTotals()
     {
@@ -53,8 +51,8 @@ public class Part032Tests
 
         page = await browser.Post("btGetTarget", ("cmbDistributor", dist), ("cmbYear", year), ("ddlType", "2"));
         Assert.Contains("<td>Brand Name </td><td>Apr</td><td>May</td>", page);
-        Assert.Matches(@">Target</a>\s*</td>" + Cells(tag + " Brand", "120", "30", "&nbsp;") + ".*" + Cells("150"), page);
-        Assert.Matches(Cells("Total Target", "120", "30", "0"), page);
+        Assert.Matches(@">Target</a>\s*</td>" + Browser.Cells(tag + " Brand", "120", "30", "&nbsp;") + ".*" + Browser.Cells("150"), page);
+        Assert.Matches(Browser.Cells("Total Target", "120", "30", "0"), page);
     }
 
     [Fact]

@@ -27,8 +27,6 @@ public class Part041Tests
 
     static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task ReportShowsTheChosenDistributorsItemLinksAndExportsThem()
     {
@@ -48,8 +46,8 @@ public class Part041Tests
         var page = await browser.Post("btnAdd", ("txt_Distributor", tag + " Dist " + dist), ("hdfDistributorid", dist));
         Assert.Contains($"<option value=\"{dist}\">{tag} Dist {dist}</option>", page);
         page = await browser.Post("btnGo");
-        Assert.Matches(Cells("E" + dist.Substring(8), tag + " Dist " + dist, "C1", tag + " Bath Soap", item, tag + " Soap"), page);
-        Assert.Matches(Cells("E" + dist.Substring(8), tag + " Dist " + dist, "C2", tag + " Unknown"), page);
+        Assert.Matches(Browser.Cells("E" + dist.Substring(8), tag + " Dist " + dist, "C1", tag + " Bath Soap", item, tag + " Soap"), page);
+        Assert.Matches(Browser.Cells("E" + dist.Substring(8), tag + " Dist " + dist, "C2", tag + " Unknown"), page);
         Assert.DoesNotContain(tag + " Other Soap", page);
 
         page = await browser.Post("btnExcel");

@@ -25,8 +25,6 @@ public class Part046cTests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     static Task<Browser> OpenScreen(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
     // The name of the check box whose label starts with the text.
@@ -93,7 +91,7 @@ public class Part046cTests
         Assert.Contains($"<option value=\"{group}\">{tag} Group</option>", browser.Html);
         var page = await browser.Post("btGetTarget", ("cmbCustomerGroup", group), ("cmbYear", year));
         Assert.Contains($"<option selected=\"selected\" value=\"{user}\">{tag} Outlet</option>", page);
-        Assert.Matches(">" + tag + " Brand</a>\\s*</td>" + Cells("150", "120", "30"), Regex.Replace(page, @"\.000<", "<"));
+        Assert.Matches(">" + tag + " Brand</a>\\s*</td>" + Browser.Cells("150", "120", "30"), Regex.Replace(page, @"\.000<", "<"));
     }
 
     // The financial year (from April, the FIRSTMONTH setting) that today falls in, as the target screens label it.
@@ -110,7 +108,7 @@ public class Part046cTests
         using var browser = await OpenScreen("45.000", "1466.000", "PrimaryTarget.aspx");
         Assert.Contains($"value=\"{dist}\">{tag} Dist</option>", browser.Html);
         var page = await browser.Post("btGetTarget", ("cmbDistributor", dist), ("cmbYear", year));
-        Assert.Matches(@">Target</a>\s*</td>" + Cells(tag + " Brand", "120", "30") + ".*" + Cells("150"), Regex.Replace(page, @"\.000<", "<"));
+        Assert.Matches(@">Target</a>\s*</td>" + Browser.Cells(tag + " Brand", "120", "30") + ".*" + Browser.Cells("150"), Regex.Replace(page, @"\.000<", "<"));
     }
 
     [Fact]
@@ -134,8 +132,8 @@ public class Part046cTests
         Assert.Contains("Date should not be blank", await browser.Post("btnGenerate", ("ddlState", state)));
         var page = await browser.Post("btnGenerate", ("ddlState", state), ("txtDt", today.ToString("MM/dd/yyyy")));
         // Plan 200, bought 50 and sold 20 this month on an opening stock of 70: closing 100, the norm 10 days, 25% achieved.
-        Assert.Matches(Cells(tag + " Dist", "200.00", "50.00", "0.00", "20.00", "70.00", "100.00", "10"), page);
-        Assert.Matches(Cells("25.00", "0.00"), page);
-        Assert.Matches(Cells(tag + " Dist", "200.00"), System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExcel")));
+        Assert.Matches(Browser.Cells(tag + " Dist", "200.00", "50.00", "0.00", "20.00", "70.00", "100.00", "10"), page);
+        Assert.Matches(Browser.Cells("25.00", "0.00"), page);
+        Assert.Matches(Browser.Cells(tag + " Dist", "200.00"), System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExcel")));
     }
 }

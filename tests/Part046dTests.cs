@@ -71,11 +71,9 @@ public class Part046dTests
         Assert.NotEqual("", id);
         var page = await browser.Open("Test.aspx?ID=" + id);
         Assert.Contains(today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture), page);
-        Assert.Matches(Cells("P046d Salt " + tag, "7.000", "7.000") + "[\\s\\S]*" + Cells("P046d Soap " + tag, "15.000", "15.000"), page);
-        Assert.Matches(Cells("GRANDTOTAL", "22.000", "22.000"), page);
+        Assert.Matches(Browser.Cells("P046d Salt " + tag, "7.000", "7.000") + "[\\s\\S]*" + Browser.Cells("P046d Soap " + tag, "15.000", "15.000"), page);
+        Assert.Matches(Browser.Cells("GRANDTOTAL", "22.000", "22.000"), page);
     }
-
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
 
     [Fact]
     public async Task SalesAnalysisOpensWithItsControlsAndRefusesNoDates()

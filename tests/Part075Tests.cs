@@ -32,8 +32,6 @@ public class Part075Tests
         return browser;
     }
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task ShowsTheMonthsPlanAgainstItsSalesByStateBrandAndSaleTypeAndExportsIt()
     {
@@ -71,13 +69,13 @@ public class Part075Tests
         (string, string)[] form = { ("ddlUserList", salesman), ("txtAreaID", root), ("txtAreaName", tag + " Zone"), ("ddlMonth", "6"), ("ddlYear", "2024-2025") };
         page = await browser.Post("btnDisplay", form);
         // By state: north 100 planned, 90 achieved (Soap 80, Oil 10: 90%); south 50, 60 (120%); in all 150 and 150.
-        Assert.Matches(Cells("P075 " + salesman.Substring(8) + " North", "100.00", "90.00", "-10.00", "90.00"), page);
-        Assert.Matches(Cells("P075 " + salesman.Substring(8) + " South", "50.00", "60.00", "10.00", "120.00"), page);
-        Assert.Matches(Cells("Total", "150.00", "150.00", "0.00", "100.00"), page);
+        Assert.Matches(Browser.Cells("P075 " + salesman.Substring(8) + " North", "100.00", "90.00", "-10.00", "90.00"), page);
+        Assert.Matches(Browser.Cells("P075 " + salesman.Substring(8) + " South", "50.00", "60.00", "10.00", "120.00"), page);
+        Assert.Matches(Browser.Cells("Total", "150.00", "150.00", "0.00", "100.00"), page);
         // By brand: Oil unplanned 10; Soap 150 against 140. By sale type: planned 140, unplanned 10.
-        Assert.Matches(Cells(tag + " Oil", "0.00", "10.00", "10.00", "0.00"), page);
-        Assert.Matches(Cells(tag + " Soap", "150.00", "140.00", "-10.00", "93.33"), page);
-        Assert.Matches(Cells("Planned", "140.00") + @"\s*</tr>\s*<tr[^>]*>\s*" + Cells("Unplanned", "10.00"), page);
+        Assert.Matches(Browser.Cells(tag + " Oil", "0.00", "10.00", "10.00", "0.00"), page);
+        Assert.Matches(Browser.Cells(tag + " Soap", "150.00", "140.00", "-10.00", "93.33"), page);
+        Assert.Matches(Browser.Cells("Planned", "140.00") + @"\s*</tr>\s*<tr[^>]*>\s*" + Browser.Cells("Unplanned", "10.00"), page);
 
         var file = Regex.Match(await browser.Post("btnExcel", form), "window.open\\('([^']*_MonthlyPlanAchieve_[^']*)'").Groups[1].Value;
         var sheet = Browser.SheetText(await browser.Download(file));

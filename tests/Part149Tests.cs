@@ -17,8 +17,6 @@ public class Part149Tests
 
     static Task<Browser> Screen(string group, string id, string url) => Browser.AdminOnScreen(group, id, url);
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task DsrReportListsTheLinkedPurchasesOfTheDistributorDivisionAndDatesAndExportsThem()
     {
@@ -36,7 +34,7 @@ public class Part149Tests
         Assert.Contains($"<option value=\"{dist}\">{tag} Dist</option>", browser.Html);
         Assert.Contains($"<option value=\"{div}\">{tag} Div</option>", browser.Html);
         var page = await browser.Post("btnSearch", ("rbnType", "0"), ("ddlDistributor", dist), ("ddlDivision", div), ("txtFromDate", "2026-03-01"), ("txtToDate", "2026-03-31"));
-        Assert.Matches(Cells(dist, tag + " Dist", "E" + dist.Substring(9), tag + "-V1", "05-Mar-2026", "SUP1", "SC1", item, "S1"), page);
+        Assert.Matches(Browser.Cells(dist, tag + " Dist", "E" + dist.Substring(9), tag + "-V1", "05-Mar-2026", "SUP1", "SC1", item, "S1"), page);
         Assert.DoesNotContain(tag + "-V2", page);  // after the dates
         Assert.DoesNotContain(tag + "-V3", page);  // another division
 
@@ -50,7 +48,7 @@ public class Part149Tests
             "INSERT INTO UnlinkedCompanyPurchases (ItemCode, ERPCode, SupplierCode, VoucherNumber, VoucherDate, PurchaseQuantity, FreeQuantity, BottlePerCase) VALUES (@T + '-U', @E, 'SC9', @T + '-V4', '2026-03-09', 3, 1, 6)",
             ("@T", tag), ("@I", item), ("@D", dist), ("@E", "E" + dist.Substring(9)));
         page = await browser.Post("btnSearch", ("rbnType", "1"), ("ddlDistributor", dist), ("txtFromDate", "2026-03-01"), ("txtToDate", "2026-03-31"));
-        Assert.Matches(Cells(dist, tag + " Dist", "E" + dist.Substring(9), tag + "-V4", "09-Mar-2026", "SUP9", "SC9", item, tag + "-U"), page);
+        Assert.Matches(Browser.Cells(dist, tag + " Dist", "E" + dist.Substring(9), tag + "-V4", "09-Mar-2026", "SUP9", "SC9", item, tag + "-U"), page);
     }
 
     static (string Dist, string Item) PortalDistributor(string tag)
@@ -84,7 +82,7 @@ public class Part149Tests
         using var browser = await Screen("35.000", "3491.000", "PurchaseOrderReport.aspx");
         Assert.Contains($"<option value=\"{dist}\">{tag} Dist</option>", browser.Html);
         var page = await browser.Post("btnGo", ("cboDistributor", dist), ("cboFromDate", "2026-03-01"), ("cboToDate", "2026-03-31"));
-        Assert.Matches(Cells(number, "10-Mar-2026", "C" + dist.Substring(9), tag + " Dist", tag + " Soap", "6", "5", "12.40", "62.00", "Approved"), page);
+        Assert.Matches(Browser.Cells(number, "10-Mar-2026", "C" + dist.Substring(9), tag + " Dist", tag + " Soap", "6", "5", "12.40", "62.00", "Approved"), page);
         Assert.DoesNotContain(number + "L", page);  // ordered after the To date
 
         var sheet = Browser.FileText(await browser.PostForPopupFile("btnDownloadReport"));

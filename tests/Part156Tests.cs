@@ -15,8 +15,6 @@ public class Part156Tests
 
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     static async Task<Browser> OnTile(string group, string tile, string url)
     {
         var browser = await Browser.AdminOnMenu();
@@ -70,10 +68,10 @@ public class Part156Tests
 
         page = await browser.Post("btGetTarget", ("ddlSalesMan", salesman), ("ddlYear", year), ("ddlType", "2"));
         Assert.Contains("<td>Apr</td><td>May</td>", page);
-        Assert.Matches(@">Target</a>\s*</td>" + Cells(tag + " Brand", "120", "30", "&nbsp;") + ".*" + Cells("150"), page);
+        Assert.Matches(@">Target</a>\s*</td>" + Browser.Cells(tag + " Brand", "120", "30", "&nbsp;") + ".*" + Browser.Cells("150"), page);
         // A brand with no target yet is listed to be given one, with nothing in its months.
-        Assert.Matches(@">Target</a>\s*</td>" + Cells(tag + " Other", "&nbsp;"), page);
-        Assert.Matches(Cells("Total Target", "120", "30", "0"), page);
+        Assert.Matches(@">Target</a>\s*</td>" + Browser.Cells(tag + " Other", "&nbsp;"), page);
+        Assert.Matches(Browser.Cells("Total Target", "120", "30", "0"), page);
     }
     [Fact]
     public async Task SalesDumpComparisonSetsThisYearsSalesBesideLastYearsAndExportsThem()
@@ -93,7 +91,7 @@ public class Part156Tests
         var page = await browser.Open("SalesDumpComparison.aspx");
         Assert.Contains($"value=\"{dist}\">{tag} Dist, {tag} Area</option>", page);
         page = await browser.Post("btSearch", ("ddlDistributor", dist), ("ddlBrand", item), ("txtAreaID", area), ("txtAreaName", tag + " Area"));
-        Assert.Matches(Cells(dist, tag + " Dist", tag + " Area", today.ToString("yyyy-MM-dd"), "15.000", "30.000", "2", "2", "1", "1", "7.000", "14.000", "1", "1", "1", "1", "10.000", "20.000"), page);
+        Assert.Matches(Browser.Cells(dist, tag + " Dist", tag + " Area", today.ToString("yyyy-MM-dd"), "15.000", "30.000", "2", "2", "1", "1", "7.000", "14.000", "1", "1", "1", "1", "10.000", "20.000"), page);
         var file = Browser.FileText(await browser.PostForPopupFile("btnExcel"));
         Assert.Contains("Sales Dump Comparison", file);
         Assert.Contains(tag + " Dist", file);

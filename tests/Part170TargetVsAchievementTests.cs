@@ -15,8 +15,6 @@ public class Part170TargetVsAchievementTests
 
     static Task<Browser> Screen() => Browser.AdminOnScreen("35.000", "4010.000", "TargetVsAchievement.aspx");
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     // An outlet of the admin's with a target of 200 this month; it sold 50 this month and 7 a month before.
     [Fact]
     public async Task CustomersTargetAgainstItsSalesThisMonth()
@@ -44,7 +42,7 @@ public class Part170TargetVsAchievementTests
         var page = await browser.Open("Test.aspx?ID=" + id);
         Assert.Contains("TARGET OF : Party DETAILS AS : Columns", page);
         Assert.Contains(today.ToString("MMM-yyyy", CultureInfo.InvariantCulture) + "-TARGET", page);
-        Assert.Matches(Cells("170T Outlet " + tag, "C" + tag, "200.000", "50.000", "25", "200.000", "50.000", "25"), page);
+        Assert.Matches(Browser.Cells("170T Outlet " + tag, "C" + tag, "200.000", "50.000", "25", "200.000", "50.000", "25"), page);
         // Back to the criteria, the same report exported to Excel, opened through the page's link.
         browser.Back(url, report);
         await browser.Post("btnBack");

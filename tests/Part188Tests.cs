@@ -31,8 +31,6 @@ public class Part188Tests
         return browser;
     }
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task ItemsByMonthOfOneItemOpenInTheViewerAndExportAsText()
     {
@@ -60,15 +58,15 @@ public class Part188Tests
         page = await browser.Open("Test.aspx?ID=" + id);
         var month = today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
         Assert.Contains(month, page);
-        Assert.Matches(Cells("188 Soap " + tag, "15.000", "15.000"), page);
-        Assert.Matches(Cells("GRANDTOTAL", "15.000", "15.000"), page);
+        Assert.Matches(Browser.Cells("188 Soap " + tag, "15.000", "15.000"), page);
+        Assert.Matches(Browser.Cells("GRANDTOTAL", "15.000", "15.000"), page);
         Assert.DoesNotContain("188 Salt " + tag, page);
 
         // Export (as Excel) and Export Data write the report beside the page and open it.
         var file = Regex.Match(await browser.Post("btnExcel", ("cmbFormat", "Excel")), @"window\.open\('([^']*_SalesAnalysis_[^']*\.xls)'").Groups[1].Value;
-        Assert.Matches(Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Matches(Browser.Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
         file = Regex.Match(await browser.Post("btnDSExport"), @"window\.open\('(Sales_Analysis\.xls)'").Groups[1].Value;
-        Assert.Matches(Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Matches(Browser.Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
 
         var text = await browser.Post("btnText");
         Assert.Contains("188 Soap " + tag, text);

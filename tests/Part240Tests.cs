@@ -22,8 +22,6 @@ public class Part240Tests
         cmd.ExecuteNonQuery();
     }
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task ItemsByMonthOfOneItemOpenInTheViewerAndExport()
     {
@@ -54,7 +52,7 @@ public class Part240Tests
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExport"), ("ddlExport", "2"), ("ddlCriteria", "ITEM"));
         var xls = Regex.Match(page, @"window\.open\('([^']*_SalesAnalysis_[^']*\.xls)'").Groups[1].Value;
         Assert.NotEqual("", xls);
-        Assert.Matches(Cells("240 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(xls)));
+        Assert.Matches(Browser.Cells("240 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(xls)));
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExport"), ("ddlExport", "3"), ("ddlCriteria", "ITEM"));
         var file = Regex.Match(page, @"window\.open\('([^']*_SalesAnalysis_[^']*\.csv)'").Groups[1].Value;
         Assert.NotEqual("", file);
@@ -64,7 +62,7 @@ public class Part240Tests
 
         page = await browser.Open("Test.aspx?ID=" + id);
         Assert.Contains(today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture), page);
-        Assert.Matches(Cells("240 Soap " + tag, "15.000", "15.000"), page);
+        Assert.Matches(Browser.Cells("240 Soap " + tag, "15.000", "15.000"), page);
         Assert.DoesNotContain("240 Salt " + tag, page);
     }
 

@@ -14,8 +14,6 @@ public class Part320Tests
 
     static void Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task OutletsOfOneItemByMonthOpenInTheViewerAndExport()
     {
@@ -47,11 +45,11 @@ public class Part320Tests
         page = await browser.Post("btnExportExcel", ("ddlCriteria", "ITEM"));
         var xls = Regex.Match(page, @"window\.open\('([^']*_WODAnalysis_[^']*\.xls)'").Groups[1].Value;
         Assert.NotEqual("", xls);
-        Assert.Matches(Cells("320 Soap " + tag, "2", "2"), System.Text.Encoding.UTF8.GetString(await browser.Download(xls)));
+        Assert.Matches(Browser.Cells("320 Soap " + tag, "2", "2"), System.Text.Encoding.UTF8.GetString(await browser.Download(xls)));
 
         page = await browser.Open("Test.aspx?ID=" + id);
         Assert.Contains(today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture), page);
-        Assert.Matches(Cells("320 Soap " + tag, "2", "2"), page);
+        Assert.Matches(Browser.Cells("320 Soap " + tag, "2", "2"), page);
         Assert.DoesNotContain("320 Salt " + tag, page);
     }
 

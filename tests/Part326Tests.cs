@@ -15,8 +15,6 @@ public class Part326Tests
 
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    static string Cells(params string[] values) => string.Join("", Array.ConvertAll(values, v => "<td[^>]*>" + Regex.Escape(v) + "</td>"));
-
     [Fact]
     public async Task ItemsByMonthOfOneItemOpenInTheViewer()
     {
@@ -45,11 +43,11 @@ public class Part326Tests
             await browser.Post("btnBack");
             var xls = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExport"), ("ddlExport", "2"), ("ddlCriteria", "ITEM")), @"window\.open\('([^']*_SalesAnalysis_[^']*\.xls)'").Groups[1].Value;
             Assert.NotEqual("", xls);
-            Assert.Matches(Cells("326 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(xls)));
+            Assert.Matches(Browser.Cells("326 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(xls)));
 
             var page = await browser.Open("Test.aspx?ID=" + id);
             Assert.Contains(today.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture), page);
-            Assert.Matches(Cells("326 Soap " + tag, "15.000", "15.000"), page);
+            Assert.Matches(Browser.Cells("326 Soap " + tag, "15.000", "15.000"), page);
             Assert.DoesNotContain("326 Salt " + tag, page);
         }
         finally
@@ -186,7 +184,7 @@ public class Part326Tests
             Assert.Contains($"<option value=\"{dist}\">326 Dist {tag}</option>", browser.Html);
             var page = await browser.Post("btnDisplay", ("rblSelection", "0"), ("ddlDistCust", dist), ("ddlMonth", today.Month.ToString()), ("ddlYear", today.Year.ToString()));
             var row = Regex.Match(page, ">" + soap + "</span>(?:(?!</tr>).)*?</tr>", RegexOptions.Singleline).Value;
-            Assert.Matches(Cells("326 Soap " + tag, "2", "6", "2", "0"), row);
+            Assert.Matches(Browser.Cells("326 Soap " + tag, "2", "6", "2", "0"), row);
 
             // 1 case and 3 units sold leave 54 - 15 = 39 units: 3 cases 3 units.
             var cases = Regex.Match(row, "name=\"([^\"]*txtSaleCases)\"").Groups[1].Value;

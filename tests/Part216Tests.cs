@@ -38,12 +38,12 @@ public class Part216Tests
             Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM CustomerLink WHERE DistributorId = @p0 AND Code = @p1", id, customer)));
             Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", id, item)));
             Assert.False(File.Exists(file));
-            Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "BackupTxt", name)));
+            Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH", name)));
         }
         finally
         {
             File.Delete(file);
-            File.Delete(Path.Combine(Browser.SiteFolder(), "BackupTxt", name));
+            File.Delete(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH", name));
             Sql("DELETE FROM UnlinkedSales WHERE DistributorId = @p0; DELETE FROM CustomerLink WHERE DistributorId = @p0; DELETE FROM ItemLink WHERE DistributorId = @p0;" +
                 "DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0; UPDATE Settings SET Name = @p1 WHERE Id = 'IMPORTERROR'", id, error);
         }

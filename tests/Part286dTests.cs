@@ -40,13 +40,13 @@ public class Part286dTests
             Assert.Equal(40m, Convert.ToDecimal(Sql("SELECT ClosingStock FROM ClosingStock WHERE DistributorId = @p0 AND ItemCode = 'OIL7' AND ItemId IS NULL AND ClosingAsOnDate = '2025-01-05'", id)));
             Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UnlinkedClosingStock WHERE DistributorId = @p0", id)));
             Assert.False(File.Exists(received));
-            Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "BackupTxt", name)));
+            Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH", name)));
         }
         finally
         {
             File.Delete(waiting);
             File.Delete(received);
-            File.Delete(Path.Combine(Browser.SiteFolder(), "BackupTxt", name));
+            File.Delete(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH", name));
             Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0; DELETE FROM UnlinkedClosingStock WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0;" +
                 "DELETE FROM ItemLink WHERE DistributorId = @p0; DELETE FROM UserAreaMapping WHERE UserId = @p1 AND UserAreaId = @p2", id, Admin, area);
         }
@@ -76,13 +76,13 @@ public class Part286dTests
             Assert.False(File.Exists(waiting));
             Assert.Single(Directory.GetFiles(backup, "SND_" + erp + "_CLOSINGSTOCK_*.txt"));
             Assert.Empty(Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "Receive"), split));
-            Assert.Single(Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "BackupTxt"), split));
+            Assert.Single(Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH"), split));
         }
         finally
         {
             File.Delete(waiting);
             foreach (var f in Directory.Exists(backup) ? Directory.GetFiles(backup, "SND_" + erp + "_*") : new string[0]) File.Delete(f);
-            foreach (var dir in new[] { "Receive", "BackupTxt" })
+            foreach (var dir in new[] { "Receive", Path.Combine("Import", "BACKUPTXTPATH") })
                 foreach (var f in Directory.GetFiles(Path.Combine(Browser.SiteFolder(), dir), split)) File.Delete(f);
             Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0; DELETE FROM UnlinkedClosingStock WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0;" +
                 "DELETE FROM ItemLink WHERE DistributorId = @p0; DELETE FROM UserAreaMapping WHERE UserId = @p1 AND UserAreaId = @p2", id, Admin, area);

@@ -282,10 +282,10 @@ public class Part302Tests
     }
 
     // A differential distributor's sales file waits in PeriodRejectedDiff (SND_<ERPCode>_SALE.csv, quoted voucher, date
-    // dd/MMM/yyyy, customer, item, quantity …, in the SALES columns of web/IFITool/SND_Settings.xml): Import splits it by day
-    // through 216's AltaTec import (the day files backed up in BackupTxt), replaces the distributor's posted sales of the
-    // file's days with its lines whose customer and item are linked (the rest wait in UnlinkedSales) and moves the file
-    // to WholeFileBackup.
+    // dd/MMM/yyyy, customer, item, quantity …, in the SALES columns of web/IFITool/SND_Settings.xml): Import splits it by
+    // day through 216's AltaTec import (the day files backed up in IMPORTPATH's BACKUPTXTPATH), replaces the distributor's
+    // posted sales of the file's days with its lines whose customer and item are linked (the rest wait in UnlinkedSales)
+    // and moves the file to WholeFileBackup.
     [Fact]
     public async Task ImportOneDistributorDifferentialPostsTheWaitingSalesFile()
     {
@@ -308,34 +308,55 @@ public class Part302Tests
             Assert.Equal(3m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM UnlinkedSales WHERE DistributorId = @p0 AND VoucherNumber = 'V2' AND ItemCode = 'OIL7' AND VoucherDate = '2025-01-06'", dist)));
             Assert.False(File.Exists(file));
             Assert.True(File.Exists(Path.Combine(Browser.SiteFolder(), "WholeFileBackup", name)));
-            Assert.Equal(2, Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "BackupTxt"), "IN_" + long.Parse(dist) + "_2025010?_*.TXT").Length);
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH"), "IN_" + long.Parse(dist) + "_2025010?_*.TXT").Length);
         }
         finally
         {
             File.Delete(file);
             File.Delete(Path.Combine(Browser.SiteFolder(), "WholeFileBackup", name));
-            foreach (var f in Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "BackupTxt"), "IN_" + long.Parse(dist) + "_*")) File.Delete(f);
+            foreach (var f in Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH"), "IN_" + long.Parse(dist) + "_*")) File.Delete(f);
             Sql("DELETE FROM DistributorFileTypeSettings WHERE DistributorId = @p0; DELETE FROM DistributorMaster WHERE Id = @p0; DELETE FROM ItemLink WHERE DistributorId = @p0;" +
                 "DELETE FROM CustomerLink WHERE DistributorId = @p0; DELETE FROM UnlinkedSales WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0; DELETE FROM DistributorDeletePeriod WHERE DistributorId = @p0", dist);
             RemoveDistributor(area, dist);
         }
     }
 
+    // A distributor's received day files (IN_<id>_<yyyyMMdd>_<hash>.TXT in RECEIVEPATH, in the layout that AltaTec's split
+    // writes) are listed; Import loads a day's first file whole and posts its linked lines to Sales. A changed file of
+    // that day is compared with the first (kept in IMPORTPATH's BACKUPTXTPATH): its new lines are posted, and the line it
+    // no longer holds leaves Sales and is logged in UNLINKEDSALES_DEL_LOG (prPostLinkedDiffSales).
     [Fact]
-    public async Task ImportOneDistributorIfiAndDifferentialListsTheReceivedFiles()
+    public async Task ImportOneDistributorIfiAndDifferentialPostsTheChangesOfAReceivedFile()
     {
-        string tag = NewId().Substring(7);
+        string tag = NewId().Substring(7), item = NewId(), customer = NewId();
         var (area, dist) = AdminsDistributor(tag);
-        var file = Path.Combine(Browser.SiteFolder(), "Receive", "IN_" + long.Parse(dist) + "_20310301_1.TXT");
-        File.WriteAllText(file, "P302");
+        Sql("INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileSequence, FileType, FileExtension, DateFormat) VALUES (@p0, 1, 'SALE', 3, 20, 'dd/MMM/yyyy');" +
+            "INSERT INTO DistributorMaster (Id) VALUES (@p0); INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'SOAP1', 'Soap', @p1);" +
+            "INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@p0, 'C1', 'Shop', @p2)", dist, item, customer);
+        string day = "IN_" + long.Parse(dist) + "_20250105_", receive = Path.Combine(Browser.SiteFolder(), "Receive");
+        string Line(string voucher, int quantity) => "\"" + voucher + "\",\"05/Jan/2025\",\"C1\",\"SOAP1\",\"" + quantity + "\",\"0\",\"CH1\",\"04/Jan/2025\",\"1\",\"5\"\r\n";
+        File.WriteAllText(Path.Combine(receive, day + new string('a', 32) + ".TXT"), Line("V1", 12) + Line("V2", 4));
         try
         {
             using var browser = await Browser.AdminOnScreen("30.000", "4829.000", "ImportOneDistributorIFIAndDiff.aspx");
             Assert.Matches(Cells(dist, "P302 Dist " + tag, "E" + tag), browser.Html);
+            var page = await browser.Post("btnImport", ("ddlDistributor", dist + "E" + tag));
+            Assert.Contains("Import Completed for P302 Dist " + tag, page);
+            Assert.Equal(16m, Convert.ToDecimal(Sql("SELECT SUM(SaleQuantity) FROM Sales WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2", dist, customer, item)));
+
+            File.WriteAllText(Path.Combine(receive, day + new string('b', 32) + ".TXT"), Line("V1", 12) + Line("V3", 7));
+            await browser.Post("btnImport", ("ddlDistributor", dist + "E" + tag));
+            Assert.Equal(19m, Convert.ToDecimal(Sql("SELECT SUM(SaleQuantity) FROM Sales WHERE DistributorId = @p0", dist)));
+            Assert.Equal(0, Sql("SELECT COUNT(*) FROM Sales WHERE DistributorId = @p0 AND VoucherNumber = 'V2'", dist));
+            Assert.Equal(4m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM UNLINKEDSALES_DEL_LOG WHERE DistributorId = @p0 AND VoucherNumber = 'V2'", dist)));
         }
         finally
         {
-            File.Delete(file);
+            foreach (var f in Directory.GetFiles(receive, day + "*")) File.Delete(f);
+            foreach (var f in Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH"), day + "*")) File.Delete(f);
+            Sql("DELETE FROM DistributorFileTypeSettings WHERE DistributorId = @p0; DELETE FROM DistributorMaster WHERE Id = @p0; DELETE FROM ItemLink WHERE DistributorId = @p0;" +
+                "DELETE FROM CustomerLink WHERE DistributorId = @p0; DELETE FROM UnlinkedSales WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0;" +
+                "DELETE FROM UNLINKEDSALES_DEL_LOG WHERE DistributorId = @p0", dist);
             RemoveDistributor(area, dist);
         }
     }

@@ -207,9 +207,10 @@ INSERT INTO Settings (Id, Name) VALUES ('MinPollingLimitInMIN', '15')
 INSERT INTO Settings (Id, Name) VALUES ('MaxPollingLimitInMIN', '1440')
 INSERT INTO Settings (Id, Name) VALUES ('DefaultTileColor', '227,162,26')
 -- AltaTec's import (051's TorrarixUtilities, Import and create outlets, through CLImport.FileImport): the folder of the
--- distributors' received files (TYPE_<DistributorId>_<yyyyMMdd>_<hash>.<ext>) and the one an imported file is moved to.
+-- distributors' received files (TYPE_<DistributorId>_<yyyyMMdd>_<hash>.<ext>) and the one an imported file is moved to: IMPORTPATH's BACKUPTXTPATH, where the differential import
+-- (ImportINFile) looks for a changed file's previous copy.
 INSERT INTO Settings (Id, Name) VALUES ('RECEIVEPATH', './Receive')
-INSERT INTO Settings (Id, Name) VALUES ('BACKUPTXTPATH', './BackupTxt')
+INSERT INTO Settings (Id, Name) VALUES ('BACKUPTXTPATH', './Import/BACKUPTXTPATH')
 -- 204's NOC mails (prGetNOCDistributorsList): the folder of their bodies (PendingNOC.txt …, web/NOCMailFormat),
 -- relative to site/, where the server runs, with its separator at the end; and how long a NOC link holds (077's NOC
 -- screen refuses an older link; the pending NOC mail gives the last day).

@@ -25,6 +25,7 @@ export MONO_IOMAP=all
 
 build() {
   dotnet build Web.csproj -c Release -nologo -v q
+  mcs -nologo -out:site/IFITool/FileInspection.exe stubs/fileinspection/FileInspection.cs  # the inspection tool's stand-in
   cc -shared -fPIC -O2 -o site/bin/libkernel32.so stubs/kernel32/kernel32.c  # Windows' INI reading call, for the IniFile classes
   dotnet build stubs/sqlserver -c Release -nologo -v q -o "$ROOT/site/.sqlserver"
   for n in $STANDINS; do dotnet build "stubs/$n" -c Release -nologo -v q -o "$ROOT/site/.$n"; done

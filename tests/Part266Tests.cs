@@ -5,10 +5,11 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 266: Company Purchases Importing (Imports 4440: the chosen file is kept in IMPORTPATH's CompanyPurchase folder and
-// handed to the inspection tool and the company purchases importer, outside programs that are not here) and New Order
-// Placement (Transactions 4441: the received orders with cases still to place, by distributor; a row opens 242's
-// Placement Details with the order). No built page makes the distributors or received orders, so the tests write them.
+// Part 266: Company Purchases Importing (Imports 4440: the chosen file is kept in IMPORTPATH's CompanyPurchase folder
+// and handed to the inspection tool, stubs/fileinspection, whose day's log the page shows; the company purchases
+// importer it then starts is not here) and New Order Placement (Transactions 4441: the received orders with cases still
+// to place, by distributor; a row opens 242's Placement Details with the order). No built page makes the distributors
+// or received orders, so the tests write them.
 public class Part266Tests
 {
     const string Admin = "000000000000001";
@@ -18,7 +19,7 @@ public class Part266Tests
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
 
     [Fact]
-    public async Task CompanyPurchasesImportingKeepsTheFileForTheInspectionAndRefusesNoFile()
+    public async Task CompanyPurchasesImportingKeepsTheFileAndShowsItsInspectionAndRefusesNoFile()
     {
         string name = "P266_" + NewId() + ".csv", saved = Path.Combine(Browser.SiteFolder(), "Import", "CompanyPurchase", name);
         try
@@ -28,7 +29,8 @@ public class Part266Tests
             var content = Encoding.ASCII.GetBytes("ERPCode,ItemCode,VoucherNumber,VoucherDate,PurchaseQuantity\r\nP266,I266,V266,05/01/2026,12\r\n");
             var page = await browser.PostFiles("btnExecute", ("fupImportCSV", name, content));
             Assert.DoesNotContain("Select File", page);
-            Assert.Contains("Inspecting File", page);
+            Assert.Contains("> File inspection stand-in: no inspection rules here, no file inspected<br />", page);
+            Assert.DoesNotContain("File Imported successfully", page);
             Assert.Equal(content, File.ReadAllBytes(saved));
         }
         finally { File.Delete(saved); }

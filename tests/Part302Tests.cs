@@ -324,7 +324,8 @@ public class Part302Tests
     // A distributor's received day files (IN_<id>_<yyyyMMdd>_<hash>.TXT in RECEIVEPATH, in the layout that AltaTec's split
     // writes) are listed; Import loads a day's first file whole and posts its linked lines to Sales. A changed file of
     // that day is compared with the first (kept in IMPORTPATH's BACKUPTXTPATH): its new lines are posted, and the line it
-    // no longer holds leaves Sales and is logged in UNLINKEDSALES_DEL_LOG (prPostLinkedDiffSales).
+    // no longer holds leaves Sales and is logged in UNLINKEDSALES_DEL_LOG (prPostLinkedDiffSales). Run IFI runs the
+    // inspection tool (stubs/fileinspection), whose day's log Show IFI Log shows.
     [Fact]
     public async Task ImportOneDistributorIfiAndDifferentialPostsTheChangesOfAReceivedFile()
     {
@@ -349,6 +350,8 @@ public class Part302Tests
             Assert.Equal(19m, Convert.ToDecimal(Sql("SELECT SUM(SaleQuantity) FROM Sales WHERE DistributorId = @p0", dist)));
             Assert.Equal(0, Sql("SELECT COUNT(*) FROM Sales WHERE DistributorId = @p0 AND VoucherNumber = 'V2'", dist));
             Assert.Equal(4m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM UNLINKEDSALES_DEL_LOG WHERE DistributorId = @p0 AND VoucherNumber = 'V2'", dist)));
+            Assert.Contains("File Inspection Tool Executed successfully", await browser.Post("btnRunIFI"));
+            Assert.Contains("StartProcess called", await browser.Post("btnShowIFILog"));
         }
         finally
         {

@@ -129,8 +129,9 @@ INSERT INTO Settings (Id, Name) VALUES ('ColumnGap_QRCode', '20')
 INSERT INTO Settings (Id, Name) VALUES ('QRCodePageSize', '20')
 INSERT INTO Settings (Id, Name) VALUES ('RowGap_QRCode', '20')
 -- 168's DisplayDistributorFileNew: the inspection tool's folder, whose Log\InspectionLog.txt it shows a distributor's
--- latest inspection from (the code appends '\' when the path lacks it).
-INSERT INTO Settings (Id, Name) VALUES ('IFIToolEXEPath', './IFITool\')
+-- latest inspection from (the code appends '\' when the path lacks it); the pages that start its FileInspection.exe join
+-- "//FileInspection.exe" to it, a path that Mono does not map when it ends in '\'.
+INSERT INTO Settings (Id, Name) VALUES ('IFIToolEXEPath', './IFITool')
 -- The mail server and addresses of 174's ReportIssue (and of SelsalixDetails' mails, sent when MAILREPORTS is true):
 -- stubs/smtp stands in for the server; ./run.sh start sets SMTPPORTNO to the port it gives it. The port reaches the
 -- mail only with a user and password (the page adds the server fields then), which the stand-in takes.

@@ -82,6 +82,7 @@ public class Part100cTests
             Assert.Contains("<option value=\"" + d.Classes[0] + "\">100c Class 1 " + tag + "</option>", page);
             // Rep A's customers of class 1 go to rep B: party 1 moves, party 2 (class 2) stays.
             page = await browser.Post("btnUpdate", ("ddlDistributor", d.Distributor), ("lstDBSR", d.RepA.ToString()), ("lstCustomerClass", d.Classes[0]), ("ddlNewDBSR", d.RepB.ToString()));
+            Assert.Contains("Updated Succesfully.", page);
             Assert.DoesNotContain("100c Party 1 " + tag, page);
             string rep = "SELECT DistributorSalesRepresentativeMasterId FROM DistributorSalesRepresentativeCustomerMapping WHERE CustomerId = @C";
             Assert.Equal(d.RepB, Run(rep, ("@C", d.Customers[0])));

@@ -192,8 +192,8 @@ public class DistributorDBSRLinking : System.Web.UI.Page
                     bStatus = UpdateDBSR(strQuery);
                     if (bStatus)
                     {
-                        this.lblMessage.Text = "Updated Succesfully.";
                         Clear();
+                        this.lblMessage.Text = "Updated Succesfully.";
                     }
                 }
             }

@@ -52,7 +52,11 @@ public class Part321cTests
                 using var writer = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open());
                 writer.Write(xml);
             }
-            var page = await browser.PostFiles("btnImport", ("FileUpload1", name.Replace(' ', '_') + "_OrderReceived-" + day + ".xls", sheet.ToArray()));
+            // A file named for no distributor is refused, and says so.
+            var page = await browser.PostFiles("btnImport", ("FileUpload1", "Nobody" + tag + "_OrderReceived-" + day + ".xls", sheet.ToArray()));
+            Assert.Contains("Excel Sheet Does Not Contain Data", page);
+            Assert.DoesNotContain("Import Successful", page);
+            page = await browser.PostFiles("btnImport", ("FileUpload1", name.Replace(' ', '_') + "_OrderReceived-" + day + ".xls", sheet.ToArray()));
             Assert.Contains("Import Successful", page);
             var order = Sql("SELECT Id FROM OrderReceivedMaster WHERE DistributorId = @p0", dm);
             Assert.Equal(7m, Convert.ToDecimal(Sql("SELECT Qty FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));

@@ -337,7 +337,6 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
     protected void btnImport_Click(object sender, EventArgs e)
     {
         ImportExcel();
-        lblMsg.Text = "Import Successful";
     }
     public void ImportExcel()
     {
@@ -490,7 +489,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                                 }
                             }
                         }
-
+                        lblMsg.Text = "Import Successful";
                     }
                     catch (Exception exc1)
                     {

@@ -48,8 +48,9 @@ public class Part249Tests
             Assert.Matches("<td>249 Dealer A" + tag + "</td><td[^>]*>3[.0]*</td><td[^>]*>24[.0]*</td>", page);
             Assert.Matches("<td>249 Dealer B" + tag + "</td><td[^>]*>3[.0]*</td><td[^>]*>15[.0]*</td>", page);
             Assert.Contains("249 Dealer B" + tag, Browser.FileText(await browser.PostForFile("Button2")));
-            // The text export leaves out the first row, as its code says.
+            // The text export writes every row, the first one too.
             var text = Browser.FileText(await browser.PostForFile("btnExportText", ("ddlBrand", "B249" + tag), ("ddlbToDateMonth", "Mar"), ("ddlbToDateYear", "2008")));
+            Assert.Matches("249 Dealer A" + tag + ",3[.0]*,24[.0]*", text);
             Assert.Matches("249 Dealer B" + tag + ",3[.0]*,15[.0]*", text);
         }
         finally

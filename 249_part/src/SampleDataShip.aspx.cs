@@ -307,15 +307,8 @@ public class SampleDataShip : System.Web.UI.Page
             DataTable DataGridToPrint = GetMyAttendance("SP_SampleDataShipment @Brand, @TillDate, @FromDate", ShipmentParameters());
 
             int Colnoo = DataGridToPrint.Columns.Count;
-            int Count = 0;
             foreach (DataRow Navrow in DataGridToPrint.Rows)
             {
-                // The first data row is skipped and is never written to the file.
-                if (Count == 0)
-                {
-                    Count = 1;
-                }
-                else
                 {
                     for (int i = 0; i < Colnoo; i++)
                     {

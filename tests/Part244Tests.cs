@@ -26,5 +26,8 @@ public class Part244Tests
         await browser.Open("RouteDetails.aspx?id=");
         await browser.Post("btnAddArea", ("txtAreaName", "244 Area " + area), ("txtAreaID", area));
         Assert.Contains("Route already exists", await browser.Post("btnUpdate", ("txtName", name), ("txtAlias", "X" + area.Substring(8)), ("chkActive", "on")));
+        // A new route with no area is refused with the page's own message.
+        await browser.Open("RouteDetails.aspx?id=");
+        Assert.Contains("Area can not be blank", await browser.Post("btnUpdate", ("txtName", "244 New " + area), ("txtAlias", "N" + area.Substring(8)), ("chkActive", "on")));
     }
 }

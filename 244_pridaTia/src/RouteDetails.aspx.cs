@@ -351,7 +351,7 @@ namespace pridaTia
                     {
                         strArrAreaID = strarea.Split(',');
                     }
-                    string newareas = (string)ViewState["TempUserArea"];
+                    string newareas = (string)ViewState["TempUserArea"] ?? "";
                     string[] arrayToCompareNew = newareas.Split(',');
                     string sPacksToInsert = string.Empty;
                     string sPacksToDelete = string.Empty;

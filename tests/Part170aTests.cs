@@ -91,10 +91,20 @@ public class Part170aTests
         Assert.Contains("<option value=\"7\">Weekly</option>", browser.Html);
         var page = await browser.Post("btnGo", ("txtName", "170 Settings " + tag), ("ddlFileType", "4"));
         Assert.Contains($"170 Settings {tag}</a></td><td>File Import</td><td>Excel</td><td>Weekly</td><td>Sales</td>", page);
-        // The distributor's name opens its settings in 041's details popup.
+        var list = (browser.Url, page);
+        // Export To Text sends the settings found as a text file.
+        var text = Browser.FileText(await browser.PostForFile("Text", ("ddlFileType", "4")));
+        Assert.Contains("170 Settings " + tag, text);
+        Assert.DoesNotContain("<form", text);
+        // The distributor's name opens its settings in 041's details popup; saved there, the list's Refresh shows them.
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">170 Settings|__doPostBack\\('([^']*)',''\\)\">170 Settings");
         string target = link.Groups[1].Success ? link.Groups[1].Value : link.Groups[2].Value;
-        Assert.Contains("mywin.location.href='DistributorSalesSettingsDetails.aspx?id=" + dist + "'", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", target)));
+        var popup = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", target), ("ddlFileType", "4")), "mywin.location.href='([^']*)'").Groups[1].Value;
+        Assert.Equal("DistributorSalesSettingsDetails.aspx?id=" + dist, popup);
+        Assert.Contains("<option selected=\"selected\" value=\"7\">Weekly</option>", await browser.Open(popup));
+        Assert.Contains("self.window.close()", await browser.Post("btnUpdate", ("ddlModuleType", "1"), ("ddlFileType", "4"), ("ddlPeriod", "8"), ("rbQtyEntered", "9")));
+        browser.Back(list.Url, list.page);
+        Assert.Contains($"170 Settings {tag}</a></td><td>File Import</td><td>Excel</td><td>Monthly</td><td>Sales</td>", await browser.Post("btnSelectedRecord"));
     }
 
     [Fact]

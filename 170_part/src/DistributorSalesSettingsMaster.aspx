@@ -13,9 +13,9 @@
         Period <asp:DropDownList ID="ddlPeriod" runat="server" />
         <asp:Button ID="btnGo" runat="server" Text="Go" OnClick="btnGo_Click" />
         <asp:Button ID="btnReset" runat="server" Text="Reset" OnClick="btnReset_Click" />
-        <asp:Button ID="btnSelectedRecord" runat="server" Text="Refresh" Visible="false" />
+        <asp:Button ID="btnSelectedRecord" runat="server" Text="Refresh" Visible="false" OnClick="btnSelectedRecord_Click" />
         <asp:Button ID="Export" runat="server" Text="Export To Excel" Enabled="false" Visible="false" OnClick="Export_Click" />
-        <asp:Button ID="Text" runat="server" Text="Export To Text" Enabled="false" Visible="false" />
+        <asp:Button ID="Text" runat="server" Text="Export To Text" Enabled="false" Visible="false" OnClick="Text_Click" />
         <asp:ListBox ID="lbNodes" runat="server" Visible="false" />
         <nav:DataGridNavigator ID="dgLeftNav" runat="server" DataGridName="dgDistributors" />
         <asp:DataGrid ID="dgDistributors" runat="server" AutoGenerateColumns="false" PagerStyle-Visible="false" OnItemCommand="dgDistributors_ItemCommand">

@@ -351,7 +351,16 @@ using System.Xml;
 			}
 			#endregion
 		}
-		private void btnSelectedRecord_Click(object sender, System.EventArgs e)
+		protected void Text_Click(object sender, System.EventArgs e)
+		{
+			Response.Clear();
+			Response.AddHeader("content-disposition", "attachment;filename=DistributorSalesSettingsMaster.txt");
+			Response.Charset = "";
+			Response.ContentType = "application/vnd.text";
+			Response.Write(exp.Export_To_Text(ConfigurationSettings.AppSettings["CompName"], "Distributor Sales Settings Master", "", "", "", (DataSet)Session["ds"], true, true));
+			Response.End();
+		}
+		protected void btnSelectedRecord_Click(object sender, System.EventArgs e)
 		{
 			#region
 			Session["ErrorLocation"] = "Error in DistributorSalesSettingsMaster.aspx.cs :btnSelectedRecord_Click()";

@@ -251,11 +251,11 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
                     + " and AreaId in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + EscapeSql(strLoginId) + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') " + strWhere;
 
             // The second part lists distributors with no ReportingCutOffDate row as 'Date Not
-            // Set', with Selected 'false'. It carries neither the area nor the strWhere filters.
+            // Set', with Selected 'false', under the same area and strWhere filters.
             // ORDER BY sorts the whole union. btnUpdate_Click looks for this same 'Date Not Set'
             // text.
             strQuery += " union " +
-                    "select distributorid,distributor,'Date Not Set' as CutOffDate,'false' as Selected from pdistributor where distributorid not in (select distributorid from ReportingCutOffDate) ORDER by Distributor";
+                    "select distributorid,distributor,'Date Not Set' as CutOffDate,'false' as Selected from pdistributor where distributorid not in (select distributorid from ReportingCutOffDate) and AreaId in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + EscapeSql(strLoginId) + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') " + strWhere + " ORDER by Distributor";
         }
         else
         {
@@ -264,7 +264,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
                     " where ReportingCutOffDate.DistributorId= pdistributor.DistributorId"
                     + " and AreaId in (SELECT AreaId FROM AreaParentList ,(select userareaid from UserAreaMapping where UserId ='" + EscapeSql(strLoginId) + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') and Distributor LIKE '%" + EscapeSql(txtName.Text) + "%' " + strWhere;
             strQuery += " union " +
-"select distributorid,distributor,'Date Not Set' as CutOffDate,'false' as Selected from pdistributor where distributorid not in (select distributorid from ReportingCutOffDate) ORDER by Distributor ";
+"select distributorid,distributor,'Date Not Set' as CutOffDate,'false' as Selected from pdistributor where distributorid not in (select distributorid from ReportingCutOffDate) and AreaId in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + EscapeSql(strLoginId) + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') " + strWhere + " ORDER by Distributor ";
 
         }
         OdbcConnection dbConnection = new OdbcConnection(strConn);
@@ -343,7 +343,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
 
 
             strQuery += " union " +
-"select distributorid,distributor,'Date Not Set' as CutOffDate,'' as lastEditdate from pdistributor where distributorid not in (select distributorid from ReportingCutOffDate) ORDER by Distributor";
+"select distributorid,distributor,'Date Not Set' as CutOffDate,'' as lastEditdate from pdistributor where distributorid not in (select distributorid from ReportingCutOffDate) and AreaId in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + EscapeSql(strLoginId) + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') " + TempSQLWhereClause + " ORDER by Distributor";
 
         }
         else
@@ -353,7 +353,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
                     " where ReportingCutOffDate.DistributorId= pdistributor.DistributorId"
                     + " and AreaId in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + EscapeSql(strLoginId) + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') and Distributor LIKE '%" + EscapeSql(txtName.Text) + "%' " + TempSQLWhereClause;
             strQuery += " union " +
-"select distributorid,distributor,'Date Not Set' as CutOffDate,'' as lastEditdate from pdistributor  where distributorid not in (select distributorid from ReportingCutOffDate) ORDER by Distributor ";
+"select distributorid,distributor,'Date Not Set' as CutOffDate,'' as lastEditdate from pdistributor  where distributorid not in (select distributorid from ReportingCutOffDate) and AreaId in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + EscapeSql(strLoginId) + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') " + TempSQLWhereClause + " ORDER by Distributor ";
 
         }
 

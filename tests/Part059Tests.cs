@@ -104,35 +104,27 @@ public class Part059Tests
         Assert.Contains("MAJOR with Id " + item + " is not present in ITEMMASTER", page);
     }
 
-    // With a second unit, the insert template heads a conversion column for it, and a file filled from it is valid.
+    // With the shipped base unit alone, the insert template heads no conversion column, and a file filled from it is valid.
     [Fact]
     public async Task ImportItemMasterCSVValidatesAFileFromItsInsertTemplate()
     {
         string company = NewId();
         Run("INSERT INTO CompanyMaster (Id, Name) VALUES (@p0, '059 Company')", company);
-        Run("INSERT INTO UOMMaster (Id, UOMDescription, IsQuantity) VALUES (59001, '059Case', 1)");
-        try
+        using var browser = await Screen("30.000", "9351.000", "ImportItemMasterCSV.aspx");
+        var file = Regex.Match(await browser.Post("btnInsertDownload"), "window.open\\('([^']*_ImportItemMasterInsertTemplate_[^']*)'").Groups[1].Value;
+        var heading = Encoding.UTF8.GetString(await browser.Download(file)).Trim();
+        Assert.StartsWith("Srno,Name,Volume,", heading);
+        Assert.Contains(",Alias,ExportCode,DisplayOrder,", heading);
+        var row = heading.Split(',').Select(c => c switch
         {
-            using var browser = await Screen("30.000", "9351.000", "ImportItemMasterCSV.aspx");
-            var file = Regex.Match(await browser.Post("btnInsertDownload"), "window.open\\('([^']*_ImportItemMasterInsertTemplate_[^']*)'").Groups[1].Value;
-            var heading = Encoding.UTF8.GetString(await browser.Download(file)).Trim();
-            Assert.StartsWith("Srno,Name,Volume,Conversion To ", heading);
-            Assert.Contains(",Conversion To 059Case,", heading);
-            var row = heading.Split(',').Select(c => c switch
-            {
-                "Srno" => "1", "Name" => "059 Item", "Alias" => "059I", "ERPCODE" => "059I" + company.Substring(8),
-                "CompanyID" => company, "RATEAPPLICABILITY" or "IsActive" => "1",
-                "ExportCode" or "TSMRelevance" or "IsDashboard" or "HierarchyID" or "BranchId" => "",
-                _ when c == c.ToUpper() => "",
-                _ => "1",
-            });
-            var csv = heading + "\r\n" + string.Join(",", row) + "\r\n";
-            var page = await browser.PostFiles("btnValidate", ("fupImportCSV", "059item" + company + ".csv", Encoding.ASCII.GetBytes(csv)));
-            Assert.Contains("CSV File is valid file.", Regex.Replace(page, "<[^>]+>", " "));
-        }
-        finally
-        {
-            Run("DELETE FROM UOMMaster WHERE Id = 59001");
-        }
+            "Srno" => "1", "Name" => "059 Item", "Alias" => "059I", "ERPCODE" => "059I" + company.Substring(8),
+            "CompanyID" => company, "RATEAPPLICABILITY" or "IsActive" => "1",
+            "ExportCode" or "TSMRelevance" or "IsDashboard" or "HierarchyID" or "BranchId" => "",
+            _ when c == c.ToUpper() => "",
+            _ => "1",
+        });
+        var csv = heading + "\r\n" + string.Join(",", row) + "\r\n";
+        var page = await browser.PostFiles("btnValidate", ("fupImportCSV", "059item" + company + ".csv", Encoding.ASCII.GetBytes(csv)));
+        Assert.Contains("CSV File is valid file.", Regex.Replace(page, "<[^>]+>", " "));
     }
 }

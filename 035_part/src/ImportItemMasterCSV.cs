@@ -1278,8 +1278,7 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
             {
                 // The conversion heading takes the unit name from the second column of UOMMaster,
                 // with units in id order.
-                csvHeading = csvHeading + "Conversion To " + dsUOMMaster.Tables[0].Rows[1][1].ToString() + ",";
-                for (int i = 2; i < dsUOMMaster.Tables[0].Rows.Count; i++)
+                for (int i = 1; i < dsUOMMaster.Tables[0].Rows.Count; i++)
                 {
                     csvHeading = csvHeading + "Conversion To " + dsUOMMaster.Tables[0].Rows[i][1].ToString() + ",";
                 }

@@ -17,6 +17,8 @@ public class Part188cTests
         Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p0, @p1, @p0, @p2)", brand, "P188c Item " + tag, "P188c Brand " + tag);
         using var browser = await Browser.AdminOnScreen("10.000", "4790.000", "PointsDefination.aspx");
         var page = await browser.Post("btnGo", ("txtFromDate", "01-Mar-2026"), ("txtTodate", "31-Mar-2026"));
+        // The dates typed and Go list the brand once.
+        Assert.Single(Regex.Matches(page, "P188c Brand " + tag + "<"));
         var box = Regex.Match(page, "P188c Brand " + tag + "</span>.*?name=\"([^\"]+txtPOINTS)\"", RegexOptions.Singleline);
         Assert.True(box.Success, "the brand's row");
         page = await browser.Post("btnupdate", (box.Groups[1].Value, "5"));

@@ -382,6 +382,8 @@ public class PointsDefination : System.Web.UI.Page, System.Web.SessionState.IReq
                     this.Cmdodbc.Connection = this.ConnOdbc1;
                     this.ConnOdbc1.Open();
                     gridAdapter = new System.Data.Odbc.OdbcDataAdapter(this.Cmdodbc);
+                    // A date's change and Go run this in one postback: the grid's rows are refilled, not added again.
+                    this.ds.Tables["GrdData"]?.Clear();
                     gridAdapter.Fill(this.ds, "GrdData");
                     this.gdv.DataSource = this.ds.Tables["GrdData"];
                     this.gdv.DataBind();

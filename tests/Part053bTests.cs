@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -53,8 +54,15 @@ public class Part053bTests
         Assert.Contains(tag + " Bar", Browser.FileText(await browser.PostForPopupFile("Export")));
         Assert.Contains(tag + " Bar", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag).Groups[1].Value;
+        var list = (browser.Url, page);
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
-        Assert.Contains("AddNew.aspx?Group=LICENCETYPE&ID=" + id, page);
+        var popup = WebUtility.HtmlDecode(Regex.Match(page, "AddNew\\.aspx\\?Group=LICENCETYPE&(?:amp;)?ID=[0-9]+").Value);
+        Assert.Equal("AddNew.aspx?Group=LICENCETYPE&ID=" + id, popup);
+        // The popup shows the type; saved there under a new name, the list's search finds it by that name.
+        Assert.Contains("value=\"" + tag + " Bar\"", await browser.Open(popup));
+        Assert.Contains("close()", await browser.Post("btAdd", ("txtName", tag + " Pub"), ("txtAlias", tag + "B"), ("txtErpCode", "")));
+        browser.Back(list.Url, list.page);
+        Assert.Contains(">" + tag + " Pub</a>", await browser.Post("btSearch", ("txtLicenceType", ""), ("txtAlias", tag + "B")));
     }
 
     [Fact]

@@ -37,21 +37,32 @@ public class Part264Tests
     }
 
     [Fact]
-    public async Task MonthlyJourneyPlanRefusesAnEntryListedAlready()
+    public async Task MonthlyJourneyPlanRefusesAnEntryListedAlreadyAndSavesTheDayTwice()
     {
         string executive = Executive("264 Planner " + Random.Shared.Next(1000000, 9999999));
+        // The reopened day lists its visits from PDistributor.
+        int depot = Random.Shared.Next(1000000, 100000000), store = depot + 1;
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, '264 Depot', 1), (@p1, '264 Store', 1)", depot.ToString().PadLeft(15, '0'), store.ToString().PadLeft(15, '0'));
         try
         {
             using var browser = await Browser.AdminOnScreen("45.000", "1903.000", "MonthlyJourneyPlan.aspx");
             await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExecutive"), ("ddlExecutive", executive));
             var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(1).AddDays(5);
             // A form sends only its checked radio button: the search is by distributor or retailer.
-            await browser.Post("__LASTFOCUS", ("__EVENTTARGET", "Calendar1"), ("__EVENTARGUMENT", (day - new DateTime(2000, 1, 1)).Days.ToString()), ("rblResult", "0"));
-            const string entry = "Dist:264 Depot - (264) [264]";
+            (string, string)[] pick = { ("__EVENTTARGET", "Calendar1"), ("__EVENTARGUMENT", (day - new DateTime(2000, 1, 1)).Days.ToString()), ("rblResult", "0") };
+            await browser.Post("__LASTFOCUS", pick);
+            string entry = "Dist:264 Depot - (" + depot + ") [" + depot + "]";
             await browser.Post("btnAdd", ("txtSearch", entry), ("rblResult", "0"));
             var page = await browser.Post("btnAdd", ("txtSearch", entry), ("rblResult", "0"));
             Assert.Contains("Item already exists in the list!", page);
-            Assert.Single(System.Text.RegularExpressions.Regex.Matches(page, @"\[264\]</option>"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(page, "\\[" + depot + "\\]</option>"));
+            // Saved, then the day reopened from the calendar and saved a second time with one more entry: one plan, both visits.
+            await browser.Post("btnSave", ("rblResult", "0"));
+            Assert.Contains("value=\"Update\"", await browser.Post("__LASTFOCUS", pick));
+            await browser.Post("btnAdd", ("txtSearch", "Dist:264 Store - (" + store + ") [" + store + "]"), ("rblResult", "0"));
+            await browser.Post("btnSave", ("rblResult", "0"));
+            Assert.Equal(depot + "," + store, Sql("SELECT STRING_AGG(d.EntityTypeID, ',') WITHIN GROUP (ORDER BY d.EntityTypeID) FROM MJPMasterDetails d INNER JOIN MJPMaster m ON m.ID = d.MJPMasterID WHERE m.ExecutiveID = @p0 AND d.PlannedDate = @p1", executive, day));
+            Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM MJPMaster WHERE ExecutiveID = @p0", executive)));
         }
         finally
         {

@@ -117,14 +117,22 @@ public class Part005Tests
     {
         var name = "005 Client " + Tag();
         var id = new Random().Next(500000, 900000);
-        Run("INSERT INTO ClientMaster (ClientId, Client, ClientAlias, InsertedDate) VALUES (@Id, @Name, @Name, '2026-01-31')", ("@Id", id), ("@Name", name));
+        Run("INSERT INTO ClientMaster (ClientId, Client, ClientAlias, InsertedDate) VALUES (@Id, @Name, @Name, '2026-01-31'); INSERT INTO ClientAreaMapping (ClientId, AreaId) VALUES (@Id, @Area);" +
+            " INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Area, 'AREA', @Name)", ("@Id", id), ("@Name", name), ("@Area", id.ToString().PadLeft(15, '0')));
         using var browser = await Screen("10.000", "1055.000", "ClientMaster.aspx");
         var page = await browser.Post("btnGo", ("txtName", name));
         Assert.Contains(">" + name + "</a>", page);
         Assert.Contains("2026", page);
         var link = System.Text.RegularExpressions.Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + name).Groups[1].Value;
+        var list = (browser.Url, page);
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
-        Assert.Contains("ClientDetails.aspx?id=" + id, page);
+        var popup = System.Text.RegularExpressions.Regex.Match(page, "ClientDetails\\.aspx\\?id=[0-9]+").Value;
+        Assert.Equal("ClientDetails.aspx?id=" + id, popup);
+        // The popup shows the client; saved there under a new name, the list's Go (that the popup presses) finds it by it.
+        Assert.Contains("value=\"" + name + "\"", await browser.Open(popup));
+        Assert.Contains("getElementById('btnGo').click()", await browser.Post("btnUpdate", ("txtClientName", name + " New"), ("txtClientAlias", name + " New")));
+        browser.Back(list.Url, list.page);
+        Assert.Contains(">" + name + " New</a>", await browser.Post("btnGo", ("txtName", name + " New")));
     }
 
     [Fact]

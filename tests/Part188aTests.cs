@@ -83,14 +83,16 @@ public class Part188aTests
         Assert.Equal(12m, Convert.ToDecimal(Sql("SELECT Qty FROM OrderReceivedDetails WHERE OrderId = @p0 AND ItemId = @p1", order, item)));
     }
 
-    // An order's link in Order Master opens it in Order Received with its lines and their quantities.
+    // An order's link in Order Master opens it in Order Received with its lines and their quantities; its second line
+    // ticked and deleted, the order is saved with the first.
     [Fact]
     public async Task OrderReceivedShowsAnOrdersLinesFromOrderMaster()
     {
         var (dealer, item, tag) = OrderData("188R");
-        string order = NewId().PadLeft(15, '0');
+        string order = NewId().PadLeft(15, '0'), second = NewId().PadLeft(15, '0');
         Sql("INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate, DispatchDate, Remarks, Contact) VALUES (@p0, @p1, '2034-05-03', '2034-05-10', @p2, @p3)", order, dealer, tag, tag + " Contact");
-        Sql("INSERT INTO OrderReceivedDetails VALUES (@p0, @p1, 17, '2034-05-08')", order, item);
+        Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1)", second, tag + " Vodka");
+        Sql("INSERT INTO OrderReceivedDetails VALUES (@p0, @p1, 17, '2034-05-08'), (@p0, @p2, 9, '2034-05-09')", order, item, second);
         using var browser = await Screen("45.000", "1353.000", "OrderMaster.aspx");
         var page = await browser.Post("btnSearch", ("ddlDistributor", dealer), ("ddlOption", "0"));
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + order).Groups[1].Value;
@@ -99,6 +101,12 @@ public class Part188aTests
         Assert.Contains("value=\"" + tag + " Contact\"", page);
         Assert.Matches("<td>" + tag + " Rum</td><td>17[.0]*</td>", page);
         Assert.Contains("value=\"08 May 2034\"", page);
+        var ticks = Regex.Matches(page, "name=\"([^\"]*ChkOrder)\"");
+        page = await browser.Post("btnDelete", (ticks[1].Groups[1].Value, "on"));
+        Assert.Contains(tag + " Rum", page);
+        Assert.DoesNotContain(tag + " Vodka", page);
+        await browser.Post("btnSave");
+        Assert.Equal("1:" + item, Sql("SELECT CAST(COUNT(*) AS varchar) + ':' + MAX(ItemId) FROM OrderReceivedDetails WHERE OrderId = @p0", order));
     }
 
     // Manual Purchase Entry from the menu, opened in its add mode with the period that its menu row gives.

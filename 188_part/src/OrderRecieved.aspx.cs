@@ -37,6 +37,13 @@ public class OrderReceived : System.Web.UI.Page, System.Web.SessionState.IRequir
 
     private void Page_Load(object sender, System.EventArgs e)
     {
+        int DispPage = Convert.ToInt32(Session["RowCount"]);
+        if (DispPage > 0) {
+            dgOrder.AllowPaging = true;
+            dgOrder.PageSize = DispPage;
+        } else {
+            dgOrder.AllowPaging = false;
+        }
         if (!IsPostBack) {
             ddlDistributor.DataSource = order.FillDropDown("select Distributorid,Distributor from PDistributor " + " where Areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping" + " where UserId ='000000000000001') as usermultiarea where AreaParentId like " + " '%' + usermultiarea.UserAreaId + '%') ORDER BY Distributor");
             ddlDistributor.DataTextField = "Distributor";
@@ -90,13 +97,6 @@ public class OrderReceived : System.Web.UI.Page, System.Web.SessionState.IRequir
             Session["OrderRecv"] = dt;
         }
 
-        int DispPage = Convert.ToInt32(Session["RowCount"]);
-        if (DispPage > 0) {
-            dgOrder.AllowPaging = true;
-            dgOrder.PageSize = DispPage;
-        } else {
-            dgOrder.AllowPaging = false;
-        }
     }
 
     protected override void OnInit(EventArgs e)

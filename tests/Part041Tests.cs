@@ -85,6 +85,9 @@ public class Part041Tests
         const string saved = "SELECT CONCAT(ModuleType, ',', FileType, ',', Period, ',', QtyEntered, ',', Unit, ',', Granularity, ',', Display, ',', PurchaseFrom, ',', DisplayScreen) FROM DistributorSalesEntrySettings WHERE DistributorId = @D";
         Assert.Equal("1,4,8,10,12,13,15,22,17", Run(saved, ("@D", dist)));
 
+        // A brand added in the session (004's AddNew) before the settings are opened again does not undo the update.
+        await browser.Open("AddNew.aspx?Group=BRAND&ID=");
+        await browser.Post("btAdd", ("txtName", tag + " Brand"), ("txtAlias", "041B" + dist.Substring(9)), ("txtErpCode", ""));
         page = await browser.Open("DistributorSalesSettingsDetails.aspx?id=" + dist);
         Assert.Contains($"Update : {tag} Dist {dist}", page);
         Assert.Contains("<option selected=\"selected\" value=\"8\">Monthly</option>", page);

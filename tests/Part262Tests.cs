@@ -40,6 +40,10 @@ public class Part262Tests
         {
             var (browser, dist) = await SettingsPopup(format);
             using var _ = browser;
+            // A brand added in the session (004's AddNew), and the popup opened again from the list's link.
+            await browser.Open("AddNew.aspx?Group=BRAND&ID=");
+            await browser.Post("btAdd", ("txtName", "262 Brand " + dist), ("txtAlias", "262B" + dist.Substring(9)), ("txtErpCode", ""));
+            await browser.Open("DistributorSettingsDetails.aspx?id=" + dist);
             var page = await browser.Post("btnUpdate", ("ddlModuleType", "1"), ("ddlFileType", "3"), ("ddlFileExtension", "19"), ("ddlPeriod", "8"),
                 ("ddlQtyType", "22"), ("txtDateFormat", "dd-MM-yyyy"), ("rbtlNamingConv", "2"), ("chklFiles$0", "PR"), ("chklFiles$2", "IN"),
                 ("ddlFileFormatType", format), ("chkIsPostClosingStock", "on"), ("ChkDisableImporting", "on"),

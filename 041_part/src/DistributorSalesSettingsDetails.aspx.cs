@@ -34,6 +34,7 @@ public partial class DistributorSalesSettingsDetails : System.Web.UI.Page
             con.Open(); uid = Request.QueryString["id"];
             if (!this.Page.IsPostBack)
             {
+                Session["Return"] = null;
                 ddlDistributor.Focus();
                 #region Populate all relavant cobbos
                 lblDist.Text = dmGen.getLabelName("DISTRIBUTOR");

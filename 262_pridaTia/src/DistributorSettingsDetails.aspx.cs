@@ -167,6 +167,7 @@ namespace pridaTia
                 uid = Request.QueryString["ID"];
                 if (!this.Page.IsPostBack)
                 {
+                    Session["Return"] = null;
                     ddlDistributor.Focus();
                     /// <summary>
                     /// ddlDistributor-For giving the Distributor name
@@ -1499,7 +1500,6 @@ namespace pridaTia
         {
 
             string ddlValue = "";
-            string sql = "";
             OdbcConnection con = new OdbcConnection(connectionString);
             try
             {
@@ -1510,10 +1510,8 @@ namespace pridaTia
                 ddlValue = string.Empty;
                 con.Open();
                 HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
-                OdbcCommand cm1 = new OdbcCommand();
-                cm1.Connection = con;
-                cm1.CommandText = sql;
-                OdbcDataReader dr = cm1.ExecuteReader();
+                cmd.Connection = con;
+                OdbcDataReader dr = cmd.ExecuteReader();
                 HttpContext.Current.Session["ErrorPosition"] = "After ExecuteReader";
                 if (dr.HasRows)
                 {

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 258, first pages: Customer Sub Segment (Masters 4290: found by name or alias, exported), Edit Dispatch (the popup
-// that 099's Order Dispatched opens from a row: the items' dispatched cases saved, an item added), Order Booking
+// that 099's Order Dispatched opens from a row: the dispatch's date, remarks and dispatched cases saved, an item added), Order Booking
 // (Transactions 4291: the user's parties, and items each with an item list), Download Scheme Template (Transactions
 // 4292: the schemes of a period chosen and written into a CSV file in the scheme master template's columns), Purchase
 // And Sales Index Report (Reports 4293: a dealer's purchases and sales of a month, its 12 months' averages and index).
@@ -43,7 +43,7 @@ public class Part258Tests
         Run("INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@p0, @p1, '750ML')", added, "Added258 " + tag);
         Run("INSERT INTO OrderPlacedMaster (Id, DistilleryId) VALUES (@p0, @p1)", placed, distillery);
         Run("INSERT INTO OrderPlacedDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 10)", placed, item);
-        Run("INSERT INTO DispatchMaster (Id, OrderPlacedId, DistilleryId, DistributorId, Date, Remarks) VALUES (@p0, @p1, @p2, @p3, GETDATE(), @p4)", dispatch, placed, distillery, distributor, "Rem258" + tag);
+        Run("INSERT INTO DispatchMaster (Id, OrderPlacedId, DistilleryId, DistributorId, Date, Remarks) VALUES (@p0, @p1, @p2, @p3, '2034-05-06', @p4)", dispatch, placed, distillery, distributor, "Rem258" + tag);
         Run("INSERT INTO DispatchDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 4)", dispatch, item);
 
         using var browser = await Browser.AdminOnScreen("45.000", "1993.000", "OrderDispatched.aspx");
@@ -52,11 +52,14 @@ public class Part258Tests
         Assert.Contains("EditDispatch.aspx?ORDERID=" + dispatch, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
 
         page = await browser.Open("EditDispatch.aspx?ORDERID=" + dispatch);
+        Assert.Contains($"value=\"Rem258{tag}\"", page);
+        Assert.Contains("value=\"06 May 2034\"", page);
         Assert.Matches($"<td>Item258 {tag}</td><td>10(\\.00)?</td><td><input [^>]*value=\"4(\\.00)?\" name=\"[^\"]*txtPlacedCase\"", page);
         page = await browser.Post("btnAdd", ("ddlItem", added), ("txtCases", "3"));
         Assert.Contains($"<td>Added258 {tag}-750ML</td>", page);
         var boxes = Regex.Matches(page, "name=\"([^\"]*txtPlacedCase)\"");
-        await browser.Post("btnSave", (boxes[0].Groups[1].Value, "7"));
+        await browser.Post("btnSave", (boxes[0].Groups[1].Value, "7"), ("txtDate", "08 May 2034"), ("txtRemark", "Rem258" + tag + " edited"));
+        Assert.Equal(new DateTime(2034, 5, 8), Convert.ToDateTime(Run("SELECT Date FROM DispatchMaster WHERE Id = @p0 AND Remarks = @p1", dispatch, "Rem258" + tag + " edited")));
         Assert.Equal("7|3", Run("SELECT CAST(CAST(a.Qty AS int) AS varchar) + '|' + CAST(CAST(b.Qty AS int) AS varchar) FROM DispatchDetails a, DispatchDetails b WHERE a.OrderId = @p0 AND a.ItemId = @p1 AND b.OrderId = @p0 AND b.ItemId = @p2", dispatch, item, added));
         Assert.Equal(2, Convert.ToInt32(Run("SELECT COUNT(*) FROM DispatchDetails WHERE OrderId = @p0", dispatch)));
     }

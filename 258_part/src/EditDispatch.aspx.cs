@@ -89,19 +89,18 @@ public partial class EditDispatch : System.Web.UI.Page
 
 
 
-                //Populate fields based on the attributes passed as query string
-
-                if (Request.QueryString["DISTILLERY"] != null && Request.QueryString["DISTILLERY"] != "")
-                    ddlDistillery.SelectedValue = Request.QueryString["DISTILLERY"];
-
-                if (Request.QueryString["DISTRIBUTOR"] != null && Request.QueryString["DISTRIBUTOR"] != "")
-                    ddlDistributor.SelectedValue = Request.QueryString["DISTRIBUTOR"];
-
-                if (Request.QueryString["DATE"] != null)
-                    txtDate.Text = Request.QueryString["DATE"];
-
-                if (Request.QueryString["REMARKS"] != null)
-                    txtRemark.Text = Request.QueryString["REMARKS"];
+                //Populate fields from the dispatch's row (its list, 099's OrderDispatched, passes only its id)
+                System.Data.Odbc.OdbcDataAdapter daMaster = new System.Data.Odbc.OdbcDataAdapter("select distilleryid,distributorid,convert(char(11),[date],113) as date,remarks from dispatchmaster where id=?", ConfigurationSettings.AppSettings["ConnectionString"]);
+                daMaster.SelectCommand.Parameters.AddWithValue("@id", Request.QueryString["ORDERID"] ?? "");
+                DataTable dtMaster = new DataTable();
+                daMaster.Fill(dtMaster);
+                foreach (DataRow drMaster in dtMaster.Rows)
+                {
+                    ddlDistillery.SelectedValue = drMaster["distilleryid"].ToString();
+                    ddlDistributor.SelectedValue = drMaster["distributorid"].ToString();
+                    txtDate.Text = drMaster["date"].ToString();
+                    txtRemark.Text = drMaster["remarks"].ToString();
+                }
 
 
 
@@ -166,7 +165,7 @@ public partial class EditDispatch : System.Web.UI.Page
                                 System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
 
             string strSql;
-            strSql = "update dispatchedmaster set date='" + EscapeSql(Request.QueryString["DATE"]) + "',remarks='" + EscapeSql(Request.QueryString["REMARKS"]) + "' where id='" + EscapeSql(Request.QueryString["ORDERID"]) + "'";
+            strSql = "update dispatchmaster set date='" + EscapeSql(txtDate.Text) + "',remarks='" + EscapeSql(txtRemark.Text) + "' where id='" + EscapeSql(Request.QueryString["ORDERID"]) + "'";
             order.ExecuteNonQuery(strSql);
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
                                 (string)Session.SessionID,

@@ -99,12 +99,14 @@ public class Part163Tests
     // opened by the link's row in the Item Link list's linked items.
     static async Task<(Browser Browser, string Dist, string Item, string NewItem, string Unknown, int Link)> ItemLinkPage()
     {
-        string dist = NewId(), item = NewId(), newItem = NewId(), unknown = NewId();
+        string dist = NewId(), item = NewId(), newItem = NewId(), unknown = NewId(), division = NewId();
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, UnkItemId) VALUES (@p0, 'P163 Link Dist', @p3);" +
             "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '1', @p4);" +
-            "INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p1, 'P163 Old Item', 12), (@p2, 'P163 New Item', 12), (@p3, 'P163 Unknown', 12);" +
+            "INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, @p5, @p4);" +
+            "INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p1, 'P163 Old Item', 12), (@p3, 'P163 Unknown', 12);" +
+            "INSERT INTO PItem (ItemId, Item, ItemAlias, BPC, DivisionId, IsActive) VALUES (@p2, 'P163 New ' + @p2, 'N163', 12, @p5, 1);" +
             "INSERT INTO Sales (DistributorId, ItemCode, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, 'C' + @p0, @p1, '2025-02-10', 5)",
-            dist, item, newItem, unknown, Admin);
+            dist, item, newItem, unknown, Admin, division);
         int link = Convert.ToInt32(Sql("INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, BottlePerCase, InsertDate) VALUES (@p0, 'C' + @p0, 'Dist Item 163', @p1, '12', '2025-01-01'); SELECT MAX(ID) FROM ItemLink WHERE DistributorId = @p0", dist, item));
         var browser = await OpenFromMenu("20.000", "1930.000", "ItemLink.aspx");
         var page = await browser.Post("btSearch", ("rbnType", "Linked"), ("txtCode", "C" + dist));
@@ -120,7 +122,15 @@ public class Part163Tests
     {
         var (browser, dist, _, newItem, _, link) = await ItemLinkPage();
         using var _b = browser;
-        Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btUpdate", ("hdfItemid", newItem), ("txtItemCode", "P163 New Item")));
+        // The item picked as a user picks it: its name typed into the box, whose extender asks its web method, and the
+        // answer chosen, whose value the page's selected handler puts into its field.
+        var (url, html) = (browser.Url, browser.Html);
+        var setup = Regex.Match(html, "ajaxComplete\\(\"txtItemCode\",\\{url:\"([^\"]+)\",key:\"([^\"]*)\".*?selected:\"(\\w+)\"");
+        var answer = await browser.PostBody(setup.Groups[1].Value, "application/json; charset=utf-8", $"{{\"prefixText\":\"P163 New {newItem}\",\"count\":10,\"contextKey\":\"{setup.Groups[2].Value}\"}}");
+        var pick = Regex.Match(answer, $"First\\\\\":\\\\\"(P163 New {newItem} \\(N163\\))\\\\\",\\\\\"Second\\\\\":\\\\\"(\\d+)");
+        var field = Regex.Match(html, "function " + setup.Groups[3].Value + "\\(sender, e\\) \\{ document.getElementById\\('(\\w+)'\\).value = e.get_value\\(\\)").Groups[1].Value;
+        browser.Back(url, html);
+        Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btUpdate", ("txtItemCode", pick.Groups[1].Value), (field, pick.Groups[2].Value)));
         Assert.Equal(newItem, Sql("SELECT TargetId FROM ItemLink WHERE ID = @p0", link));
         Assert.Equal(Admin, Sql("SELECT UserId FROM ItemLink WHERE ID = @p0", link));
         Assert.Equal(newItem, Sql("SELECT ItemId FROM Sales WHERE DistributorId = @p0 AND ItemCode = 'C' + @p0", dist));

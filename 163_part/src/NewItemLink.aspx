@@ -3,6 +3,9 @@
 <html>
 <head>
     <title>Item Link</title>
+    <script type="text/javascript">
+        function ItemSelected(sender, e) { document.getElementById('hdfItemid').value = e.get_value(); }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -23,7 +26,7 @@
         <asp:Label ID="lblItem" runat="server" />
         <asp:DropDownList ID="cmbItemName" runat="server" />
         <asp:TextBox ID="txtItemCode" runat="server" />
-        <asp:AutoCompleteExtender ID="aceCname" runat="server" TargetControlID="txtItemCode" ServiceMethod="GetItemName" MinimumPrefixLength="3" UseContextKey="true" />
+        <asp:AutoCompleteExtender ID="aceCname" runat="server" TargetControlID="txtItemCode" ServicePath="Customer_history.asmx" ServiceMethod="GetItemname" MinimumPrefixLength="3" UseContextKey="true" OnClientItemSelected="ItemSelected" />
         <asp:HiddenField ID="hdfItemid" runat="server" />
         <asp:RadioButtonList ID="rblPreviousLink" runat="server" />
         <asp:Button ID="btUpdate" runat="server" Text="Update" />

@@ -39,9 +39,10 @@ public class Part090bTests
             var page = await browser.Open("PasswordXMLsettings.aspx");
             Assert.Contains("value=\"Update_Xml\"", page);
             Assert.Contains("value=\"12\" name=\"txtMaxLength\"", page);
-            page = await browser.Post("btnAddUpdate", ("txtMinLength", "9"), ("txtMaxLength", "15"), ("ChkUpperCaseEssential", "on"), ("txtSpecialCharAllowedList", "!$"));
+            page = await browser.Post("btnAddUpdate", ("txtMinLength", "9"), ("txtMaxLength", "15"), ("ChkUpperCaseEssential", "on"), ("ChkLowerCaseEccential", "on"), ("txtSpecialCharAllowedList", "!$"));
             Assert.Contains("Password policy settings updated successfully in Selsalix and secondary sales portal", page);
             Assert.Contains("<minLength>9</minLength>", File.ReadAllText(file));
+            Assert.Contains("<LowerCaseLength>1</LowerCaseLength>", File.ReadAllText(file));
             Assert.Contains("<upperLength>1</upperLength>", File.ReadAllText(portalFile));
         }
         finally

@@ -67,6 +67,10 @@ public partial class PasswordXMLsettings : System.Web.UI.Page
 
             Int32 minDigitAllow = 0;
             Int32 LowerCaseAllow = 0;
+            if (ChkLowerCaseEccential.Checked)
+            {
+                LowerCaseAllow = 1;
+            }
             if (ChkMinDigitAllowed.Checked)
             {
                 minDigitAllow = 1;
@@ -84,6 +88,7 @@ public partial class PasswordXMLsettings : System.Web.UI.Page
                 ds.Tables[0].Rows[0]["maxLength"] = txtMaxLength.Text;
                 ds.Tables[0].Rows[0]["numsLength"] = minDigitAllow;
                 ds.Tables[0].Rows[0]["upperLength"] = UpperCaseAllow;
+                ds.Tables[0].Rows[0]["LowerCaseLength"] = LowerCaseAllow;
                 ds.Tables[0].Rows[0]["specialChars"] = txtSpecialCharAllowedList.Text;
                 ds.WriteXml(Server.MapPath("~/" + strXmlFileName));
                 if (isJaltelioClient)

@@ -92,6 +92,13 @@ public class Part169Tests
         Assert.Contains("Segment " + alias, Encoding.UTF8.GetString(await browser.PostForFile("Text")));
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>Segment " + alias).Groups[1].Value;
         Assert.Contains("AddNew.aspx?Group=CUSTOMERSEGMENT&ID=" + id, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));
+        // Renamed in the popup the link opens, the segment's customers carry its new name and alias.
+        string customer = NewId();
+        Run("INSERT INTO PCustomer (CustomerId, Party, CustomerSegmentId, CustomerSegment) VALUES (@p0, 'Shop169', @p1, @p2)", customer, id, "Segment " + alias);
+        page = await browser.Open("AddNew.aspx?Group=CUSTOMERSEGMENT&ID=" + id);
+        Assert.DoesNotMatch("<input[^>]*name=\"btAdd\"[^>]*disabled", page);
+        await browser.Post("btAdd", ("txtName", "Renamed " + alias), ("txtAlias", alias + "R"), ("txtErpCode", ""));
+        Assert.Equal("Renamed " + alias + "|" + alias + "R", Run("SELECT CustomerSegment + '|' + CustomerSegmentAlias FROM PCustomer WHERE CustomerId = @p0", customer));
     }
 
     [Fact]

@@ -57,5 +57,7 @@ CREATE TABLE PCustomer (
     TELEGRAM varchar(200) NULL,
     -- The octroi zone's order written before its name and alias, by 326's OctroiZoneSequence.
     OctroiZoneSequence varchar(150) NULL,
-    OctroiZoneAliasSequence varchar(150) NULL
+    OctroiZoneAliasSequence varchar(150) NULL,
+    -- The segment's alias beside its name (Brands.Edit renames a CUSTOMERSEGMENT row in both).
+    CustomerSegmentAlias varchar(100) NULL
 )

@@ -43,7 +43,7 @@ public class Part053bTests
     }
 
     [Fact]
-    public async Task LicenceTypeFindsTheTypeAndOpensItForEditing()
+    public async Task LicenceTypeFindsTheTypeWhichIsEditedAndDeleted()
     {
         string tag = "053L" + Random.Shared.Next(1000000, 9999999), id = Id15();
         Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'LICENCETYPE', @p1, @p2)", id, tag + " Bar", tag + "B");
@@ -55,6 +55,15 @@ public class Part053bTests
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag).Groups[1].Value;
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
         Assert.Contains("AddNew.aspx?Group=LICENCETYPE&ID=" + id, page);
+        // The admin renames it in the popup the link opens, and deletes it there when it is opened again.
+        await browser.Open("AddNew.aspx?Group=LICENCETYPE&ID=" + id);
+        Assert.DoesNotMatch("<input[^>]*name=\"btAdd\"[^>]*disabled", browser.Html);
+        await browser.Post("btAdd", ("txtName", tag + " Pub"), ("txtAlias", tag + "B"), ("txtErpCode", ""));
+        Assert.Equal(tag + " Pub", Sql("SELECT Name FROM SubGroupMaster WHERE Id = @p0", id));
+        await browser.Open("AddNew.aspx?Group=LICENCETYPE&ID=" + id);
+        Assert.DoesNotMatch("<input[^>]*name=\"btDelete\"[^>]*disabled", browser.Html);
+        await browser.Post("btDelete");
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SubGroupMaster WHERE Id = @p0", id)));
     }
 
     [Fact]

@@ -44,7 +44,7 @@ public class Part053bTests
     }
 
     [Fact]
-    public async Task LicenceTypeFindsTheTypeAndOpensItForEditing()
+    public async Task LicenceTypeFindsTheTypeWhichIsEditedAndDeleted()
     {
         string tag = "053L" + Random.Shared.Next(1000000, 9999999), id = Id15();
         Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'LICENCETYPE', @p1, @p2)", id, tag + " Bar", tag + "B");
@@ -58,11 +58,17 @@ public class Part053bTests
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
         var popup = WebUtility.HtmlDecode(Regex.Match(page, "AddNew\\.aspx\\?Group=LICENCETYPE&(?:amp;)?ID=[0-9]+").Value);
         Assert.Equal("AddNew.aspx?Group=LICENCETYPE&ID=" + id, popup);
-        // The popup shows the type; saved there under a new name, the list's search finds it by that name.
+        // The popup shows the type; saved there under a new name, the list's search finds it by that name, and opened
+        // again from the link, it deletes it.
         Assert.Contains("value=\"" + tag + " Bar\"", await browser.Open(popup));
+        Assert.DoesNotMatch("<input[^>]*name=\"btAdd\"[^>]*disabled", browser.Html);
         Assert.Contains("close()", await browser.Post("btAdd", ("txtName", tag + " Pub"), ("txtAlias", tag + "B"), ("txtErpCode", "")));
         browser.Back(list.Url, list.page);
         Assert.Contains(">" + tag + " Pub</a>", await browser.Post("btSearch", ("txtLicenceType", ""), ("txtAlias", tag + "B")));
+        await browser.Open(popup);
+        Assert.DoesNotMatch("<input[^>]*name=\"btDelete\"[^>]*disabled", browser.Html);
+        await browser.Post("btDelete");
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SubGroupMaster WHERE Id = @p0", id)));
     }
 
     [Fact]

@@ -90,7 +90,7 @@ public class Part317Tests
     }
 
     [Fact]
-    public async Task EditOrderPlacedSavesThePlacedCasesAgain()
+    public async Task EditOrderPlacedSavesThePlacedCasesDateAndRemarksAgain()
     {
         string distillery = Id15(), distilleryUser = Id15(), item = Id15(), order = Id15(), placement = Id15();
         var tag = "317 " + order.Substring(8);
@@ -100,17 +100,20 @@ public class Part317Tests
             distilleryUser, tag + " Distillery", distillery, item, tag + " Item", order, DateTime.Today);
         Sql("INSERT INTO OrderPlacedMaster (Id, OrderReceivedId, DistilleryId, Date, Remarks) VALUES (@p0, @p1, @p2, '2034-05-04', @p3);" +
             " INSERT INTO OrderPlacedDetails (OrderId, ItemId, Qty) VALUES (@p0, @p4, 30)", placement, order, distillery, tag, item);
-        using var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", "admin"), ("txtPassword", "admin"));
-        var page = await browser.Open("EditOrderPlaced.aspx?ORDERID=" + placement + "&DISTILLERY=" + distillery + "&DATE=2034-05-06&REMARKS=" + Uri.EscapeDataString(tag + " again"));
-        Assert.Contains($"<option selected=\"selected\" value=\"{distillery}\">{tag} Distillery</option>", page);
+        // Opened as 302's Order Placed opens it: the order's link in its list, with the order's id only.
+        using var browser = await Browser.AdminOnScreen("45.000", "4823.000", "OrderPlaced.aspx");
+        await browser.Post("btnSearch", ("ddlDistillery", distillery));
+        var link = Regex.Match(browser.Html, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + placement).Groups[1].Value;
+        var popup = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)), "location.href='([^']*)'").Groups[1].Value;
+        Assert.Equal("EditOrderPlaced.aspx?ORDERID=" + placement, popup);
+        var page = await browser.Open(popup);
         var row = Regex.Match(page, "<tr>(?:(?!</tr>).)*" + tag + " Item(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
         Assert.Matches("value=\"30(\\.0+)?\"", row);
         var box = Regex.Match(row, "name=\"([^\"]*txtPlacedCase)\"").Groups[1].Value;
-        Assert.Contains("window.close()", await browser.Post("btnSave", (box, "45")));
+        Assert.Contains("window.close()", await browser.Post("btnSave", (box, "45"), ("txtDate", "06-May-2034"), ("txtRemark", tag + " again")));
         Assert.Equal(45, Convert.ToDouble(Sql("SELECT Qty FROM OrderPlacedDetails WHERE OrderId = @p0 AND ItemId = @p1", placement, item)));
         Assert.Equal(tag + " again", Sql("SELECT Remarks FROM OrderPlacedMaster WHERE Id = @p0", placement));
+        Assert.Equal(new DateTime(2034, 5, 6), Convert.ToDateTime(Sql("SELECT Date FROM OrderPlacedMaster WHERE Id = @p0", placement)));
     }
 
     [Fact]

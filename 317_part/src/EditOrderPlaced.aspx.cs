@@ -126,9 +126,7 @@ public class EditOrderPlaced : System.Web.UI.Page {
             // that failed shows up as a "Before" entry with no matching entry after it.
             auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Before Updating OrderPlacedMaster",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
                 
-            // Date and remarks come from the query string the page was opened with, not from
-            // txtDate or txtRemark.
-            string strOrderMaster = "update orderplacedmaster set date='" + SqlText(Request.QueryString["DATE"]) + "',remarks='" + SqlText(Request.QueryString["REMARKS"]) + "' where id='" + SqlText(Request.QueryString["ORDERID"]) + "'";
+            string strOrderMaster = "update orderplacedmaster set date='" + SqlText(txtDate.Text) + "',remarks='" + SqlText(txtRemark.Text) + "' where id='" + SqlText(Request.QueryString["ORDERID"]) + "'";
             order.ExecuteNonQuery(strOrderMaster);
 
             auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Updated OrderPlacedMaster",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));

@@ -35,6 +35,10 @@ public class Part239Tests
         Assert.Contains("P239 Active " + active + "</span>", page);
         Assert.DoesNotContain("P239 Off " + off + "</span>", page);
         Assert.DoesNotContain("P239 Elsewhere " + elsewhere + "</span>", page);
+        // All, no executive chosen: the branch's three executives, whatever their activation.
+        page = await browser.Post("btnGo", ("ddlBranch", branch), ("ddlExecutive", "Select User"), ("ddlStatus", "All"));
+        Assert.Contains("P239 Off " + off + "</span>", page);
+        Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(page, "lblExecutiveName").Count);
     }
 
     // An executive of a new branch (with a second one, so that the executives' list offers "Select User"), on the

@@ -147,7 +147,7 @@ public partial class BranchWiseExecutive : System.Web.UI.Page
         {
             if (((ddlExecutive.SelectedIndex == 0 || ddlExecutive.SelectedIndex == -1)))
             {
-                strQuery = "select distinct um.id,um.Name,case  when CL.IsActive is null then 'false' else CL.IsActive end as IsActive from usermaster um Left Join SelrarenClientUserList CL ON  CL.UserID=um.Id where type in(2,6) and um.login!='' and um.Password!='' and um.login is not null and um.Password is not null  order by um.Name";
+                strQuery = "select distinct um.id,um.Name,case  when CL.IsActive is null then 'false' else CL.IsActive end as IsActive from usermaster um Left Join SelrarenClientUserList CL ON  CL.UserID=um.Id where type in(2,6) and BranchId='" + EscapeSql(ddlBranch.SelectedValue.ToString().Trim()) + "' and um.login!='' and um.Password!='' and um.login is not null and um.Password is not null  order by um.Name";
                 BindGrid(strQuery);
             }
             else

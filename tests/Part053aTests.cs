@@ -76,7 +76,7 @@ public class Part053aTests
         Assert.Contains("Asset allocated successfully..", page);
         Assert.DoesNotContain(tag + " Cooler", page);
         Assert.Contains(tag + " Rack", page);
-        Assert.Equal(user, Sql("SELECT AllocatedToId FROM AssetAllocation WHERE AssetId = @p0 AND CreatedById = @p1", asset, Admin));
+        Assert.Equal(int.Parse(user), Sql("SELECT AllocatedToId FROM AssetAllocation WHERE AssetId = @p0 AND CreatedById = @p1", asset, Admin));
     }
 
     [Fact]

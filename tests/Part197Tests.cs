@@ -76,8 +76,9 @@ public class Part197Tests
         using var browser = await Browser.AdminOnScreen("45.000", "4090.000", "AssetContractAllocationFlow.aspx");
         var row = await AddOnTab(browser, "btnAllocation", "btnAddAssetAllocation", tag);
         Assert.Contains(">197 Cooler " + tag + "</option>", browser.Html);
-        await browser.Post(row + "$btnAllocate", (row + "$chkAsset", "197 Cooler " + tag), (row + "$txtAssetAllocationDate", "01-Mar-2026"));
-        Assert.Equal(user, Sql("SELECT AllocatedToId FROM AssetAllocation WHERE AssetId = @p0 AND ContractId = @p1 AND AssetApprovalId = @p2 AND AllocatedFromDate = '2026-03-01' AND CreatedById = @p3", asset, contract, proposal, Admin));
+        var page = await browser.Post(row + "$btnAllocate", (row + "$chkAsset", "197 Cooler " + tag), (row + "$txtAssetAllocationDate", "01-Mar-2026"));
+        Assert.DoesNotContain("197 Outlet " + tag, page);
+        Assert.Equal(int.Parse(user), Sql("SELECT AllocatedToId FROM AssetAllocation WHERE AssetId = @p0 AND ContractId = @p1 AND AssetApprovalId = @p2 AND AllocatedFromDate = '2026-03-01' AND CreatedById = @p3", asset, contract, proposal, Admin));
         Assert.Equal(outlet, Sql("SELECT CustomerId FROM PWallBay WHERE AssetId = @p0", asset));
     }
 
@@ -112,7 +113,7 @@ public class Part197Tests
         var row = await AddOnTab(browser, "btnDeAllocation", "btnAddAssetDeAllocation", tag);
         await browser.Post(row + "$btnAssetDeAllocate", (row + "$txtDeAllocationDate", "10-Jun-2026"), (row + "$txtRemarks", "197 closed " + tag));
         Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM AssetAllocation WHERE AssetId = @p0", asset)));
-        Assert.Equal(user, Sql("SELECT AllocatedFromId FROM AssetAllocationHistory WHERE AssetId = @p0 AND ContractId = @p1 AND DeAllocatedDate = '2026-06-10' AND Remarks = @p2", asset, contract, "197 closed " + tag));
+        Assert.Equal(int.Parse(user).ToString(), Sql("SELECT AllocatedFromId FROM AssetAllocationHistory WHERE AssetId = @p0 AND ContractId = @p1 AND DeAllocatedDate = '2026-06-10' AND Remarks = @p2", asset, contract, "197 closed " + tag));
         Assert.Equal(DBNull.Value, Sql("SELECT CustomerId FROM PWallBay WHERE AssetId = @p0", asset));
     }
 }

@@ -72,6 +72,8 @@ public class Part286aTests
             var page = await browser.Post("btnGo", ("txtCustomerName", "286 Outlet " + tag), ("ddlAssetType", asset));
             Assert.Contains("<td>286 Outlet " + tag + "</td>", page);
             Assert.Contains("<td>286 Cooler " + tag + "</td>", page);
+            page = await browser.Post("btnReset", ("txtCustomerName", "286 Outlet " + tag), ("ddlAssetType", asset));
+            Assert.DoesNotContain("286 Outlet " + tag, page);
         }
         finally
         {
@@ -80,7 +82,7 @@ public class Part286aTests
     }
 
     [Fact]
-    public async Task BrandFindsTheBrandByItsNameAndExportsIt()
+    public async Task BrandFindsTheBrandByItsNameExportsItAndOpensIt()
     {
         string tag = Tag(), id = NewId(), other = NewId();
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Id, 'BRAND', @Name, @Alias); INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Other, 'BRAND', @OtherName, 'X')",
@@ -89,10 +91,13 @@ public class Part286aTests
         {
             using var browser = await Browser.AdminOnScreen("10.000", "4653.000", "Brand.aspx");
             var page = await browser.Post("btSearch", ("txtBrandName", "Brand " + tag));
-            Assert.Contains($"<td>286 Brand {tag}</td><td>B{tag}</td>", page);
+            Assert.Matches($">286 Brand {tag}</a>\\s*</td><td>B{tag}</td>", page);
             Assert.DoesNotContain("286 Other " + tag, page);
             Assert.Contains("286 Brand " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
             Assert.Contains("286 Brand " + tag, System.Text.Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+            // The brand's name opens it for editing.
+            var link = System.Text.RegularExpressions.Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>286 Brand " + tag).Groups[1].Value;
+            Assert.Contains("AddNew.aspx?Group=BRAND&ID=" + id, (await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link))).Replace("\\u0026", "&"));
         }
         finally
         {

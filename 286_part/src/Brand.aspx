@@ -19,7 +19,14 @@
             <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="dgBrand" />
             <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="dgBrand" />
             <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" DataGridName="dgBrand" />
-            <asp:DataGrid ID="dgBrand" runat="server" />
+            <asp:DataGrid ID="dgBrand" runat="server" AutoGenerateColumns="false" OnItemCommand="dgBrand_ItemCommand">
+                <Columns>
+                    <asp:TemplateColumn HeaderText="Brand">
+                        <ItemTemplate><asp:LinkButton ID="lnkName" runat="server" CommandName="Add" CommandArgument='<%# DataBinder.Eval(Container.DataItem, "Id") %>' Text='<%# DataBinder.Eval(Container.DataItem, "Name") %>' /></ItemTemplate>
+                    </asp:TemplateColumn>
+                    <asp:BoundColumn DataField="Alias" HeaderText="Alias" />
+                </Columns>
+            </asp:DataGrid>
         </div>
     </form>
 </body>

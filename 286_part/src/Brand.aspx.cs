@@ -191,7 +191,7 @@ public partial class Brand : System.Web.UI.Page
 
     #region ItemCommand
 
-    private void dgBrand_ItemCommand(object source, DataGridCommandEventArgs e)
+    protected void dgBrand_ItemCommand(object source, DataGridCommandEventArgs e)
     {
         //frame window scripts
         if (e.CommandName == "Add")

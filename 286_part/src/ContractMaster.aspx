@@ -12,7 +12,7 @@
         <asp:Label ID="lblAssetType" runat="server" Text="Asset Type" />
         <asp:DropDownList ID="ddlAssetType" runat="server" />
         <asp:Button ID="btnGo" runat="server" Text="Go" />
-        <asp:Button ID="btnReset" runat="server" Text="Reset" />
+        <asp:Button ID="btnReset" runat="server" Text="Reset" OnClick="btnReset_Click" />
         <asp:Button ID="btnSelectedRecord" runat="server" Text="All Records" />
         <div id="DIV1" runat="server">
             <nav:DataGridNavigator ID="dgLeftNav" runat="server" DataGridName="dgContractMaster" />

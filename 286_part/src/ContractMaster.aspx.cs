@@ -133,7 +133,7 @@ using System.Configuration;
 				navigatorSetting(false);
 		}
 
-		private void btnReset_Click(object sender, System.EventArgs e)
+		protected void btnReset_Click(object sender, System.EventArgs e)
 		{
 			this.txtCustomerName.Text="";
 			this.ddlAssetType.SelectedIndex=0;

@@ -46,8 +46,6 @@ public class Part206Tests
         var ids = new string[groups.Length];
         for (int i = 0; i < groups.Length; i++)
             Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, @p1, @p2, @p2)", ids[i] = NewId(), groups[i], $"{groups[i]}206 {tag}");
-        // Another customer's group: the group list offers the groups other than those that PCustomer's rows name.
-        Run("INSERT INTO PCustomer (CustomerId, Party, CustomerGroupId, CustomerGroup) VALUES (@p0, 'Other206', @p1, 'OtherGroup206')", NewId(), NewId());
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1); INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0);" +
             " INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, "Area206 " + tag, Admin);
         using var browser = await Browser.AdminOnScreen("10.000", "4110.000", "CustomerMaster.aspx");

@@ -17,13 +17,12 @@ public class Part211Tests
     public async Task NewCustomerIsWrittenToItsUserMasterAndPCustomerRows()
     {
         string branch = NewId(), cls = NewId(), area = NewId(), tag = branch.TrimStart('0');
-        // One of each list that the form asks for (its validators name them all), and another customer's group: the
-        // group list offers the groups other than those that PCustomer's rows already name.
+        // One of each list that the form asks for (its validators name them all); the group list offers the groups that no
+        // customer has yet, also on a fresh site, where no customer has a group.
         var groups = new[] { "BRANCH", "CUSTOMERCLASS", "CUSTOMERCLASS2", "CUSTOMERGROUP", "LICENCETYPE", "OCTROIZONE", "CUSTOMERSEGMENT", "CUSTOMERSUBSEGMENT" };
         var ids = new string[groups.Length];
         for (int i = 0; i < groups.Length; i++)
             Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, @p1, @p2, @p2)", ids[i] = i == 0 ? branch : i == 1 ? cls : NewId(), groups[i], $"{groups[i]}211 {tag}");
-        Run("INSERT INTO PCustomer (CustomerId, Party, CustomerGroupId, CustomerGroup) VALUES (@p0, 'Other211', @p1, 'OtherGroup211')", NewId(), NewId());
         // The area, one of the admin's, as the area tree puts it in the form.
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'AREA', @p1, @p1); INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0);" +
             " INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0)", area, "Area211 " + tag);

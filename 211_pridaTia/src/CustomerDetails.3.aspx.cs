@@ -312,10 +312,7 @@ namespace pridaTia
 
                 Session["ErrorPosition"] = "Before FillDropDown For Group";
 
-                // Unlike the other lists, this uses a cross join with "<>" instead of "not in". A
-                // group is excluded only when it is the single group id used in pcustomer; with
-                // two or more, every group can appear.
-                ddlCustGrp.DataSource = cmGen.ExecuteSQL(ConfigurationManager.AppSettings["ConnectionString"], "select distinct CustomerGroup as Name,customergroupid as id from pcustomer union SELECT NAME,ID FROM SUBGROUPMASTER, (select distinct customergroupid from pcustomer  where customergroupid is not null) as CustGroupID where SUBGROUPMASTER.Id <> CustGroupID.CUSTOMERGROUPID  and groupid='CUSTOMERGROUP' ORDER BY NAME"); ;
+                ddlCustGrp.DataSource = cmGen.ExecuteSQL(ConfigurationManager.AppSettings["ConnectionString"], "select distinct CustomerGroup as Name,customergroupid as id from pcustomer union SELECT NAME,ID FROM SUBGROUPMASTER where id not in (select distinct customergroupid from pcustomer  where customergroupid is not null) and groupid='CUSTOMERGROUP' ORDER BY NAME"); ;
                 ddlCustGrp.DataTextField = "Name";
                 ddlCustGrp.DataValueField = "id";
                 ddlCustGrp.DataBind();

@@ -53,6 +53,12 @@ public class Part147Tests
         var link = Regex.Match(page, @"__doPostBack\(&#39;(linkbtnDownload\d+)&#39;,&#39;&#39;\)"">invoice.txt<").Groups[1].Value;
         Assert.NotEqual("", link);
         Assert.Equal(content, await browser.PostForFile("__EVENTARGUMENT", ("__EVENTTARGET", link)));
+        // Its delete link, then Save with another file in its place: only the new one is listed.
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link.Replace("linkbtnDownload", "linkButtonDelete")));
+        await browser.PostFilesWithValues("btnSave", new[] { ("hdnFiles", "receipt.txt") }, ("fileSupportingDocuments", "receipt.txt", content));
+        page = await browser.Open("EditTracker.aspx?TrackerIdId=1");
+        Assert.Contains(">receipt.txt<", page);
+        Assert.DoesNotContain(">invoice.txt<", page);
     }
 
     // A date that is no date is refused with the page's message, and the row stays as it was.

@@ -576,13 +576,13 @@ public partial class EditTracker : System.Web.UI.Page
             dsTracker = GetTrackerFilePath();
             string name = Convert.ToString(dsTracker.Tables[0].Rows[0]["Name"]);
 
-            string docName = name + @"\TrackerFiles\" + TrackerId + "_" + TrackerIdId + "_" + exitingfiles[i];
+            string docName = name + System.IO.Path.DirectorySeparatorChar + TrackerId + "_" + TrackerIdId + "_" + exitingfiles[i];
 
             FileInfo file = new FileInfo(docName);
             if (file.Exists)//check file exsit or not
             {
                 string Filename = System.IO.Path.GetFileName(exitingfiles[i]);
-                string newfilename = name + TrackerId + "_" + TrackerIdId + "_deleted" + DateTime.Now.ToString("ddMMyyyy") + Filename;
+                string newfilename = name + System.IO.Path.DirectorySeparatorChar + TrackerId + "_" + TrackerIdId + "_deleted" + DateTime.Now.ToString("ddMMyyyy") + Filename;
                 file.MoveTo(newfilename); 
                 DeleteFile(Filename);
             } 

@@ -71,6 +71,23 @@ public class Part195Tests
         Assert.Contains(name, await browser.Open("NonObjectionCertificateOfDistributor.aspx?Key=" + Regex.Match(sent, "\\?Key=([^']+)'").Groups[1].Value));
     }
 
+    // The link to the approver for a NOC that the approver and the claim coordinator replied to already is refused, and
+    // the Resend NOC Link tab (where Send Link was pressed) tells so.
+    [Fact]
+    public async Task AnApproversLinkForAnAnsweredNocIsRefusedOnTheResendTab()
+    {
+        string ecc = "195" + Random.Shared.Next(1000000, int.MaxValue), name = "195 Distributor " + ecc;
+        // The NOC quarter as the page names it: the last month of the quarter before this one, with yesterday's year.
+        string qtr = new[] { "Dec-", "Mar-", "Jun-", "Sep-" }[(DateTime.Now.Month - 1) / 3] + DateTime.Now.AddDays(-1).Year;
+        Run("INSERT INTO Tracker_10 (ID, [ECC code], [Name of the RDS], Region, [Business unit], LASTEDITDATE, IsDelete) VALUES (1, @p0, @p1, 'North', 'BU195', GETDATE(), 0)", ecc, name);
+        Run("INSERT INTO NonObjectionCertificateMaster (ERPCode, Distributor, Business, NOC_Qtr, IsDistributorReplyNOC, IsClaimCoordinatorReplyNOC, IsApproverReplyNOC) VALUES (@p0, @p1, 'BU195', @p2, 1, 1, 1)", ecc, name, qtr);
+
+        using var browser = await OnScreen();
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "resendNOC"));
+        var page = await browser.PostFilesWithValues("btnSendLink", new[] { ("lstChannelPartner", ecc), ("ddlLinkType", "2") });
+        Assert.Equal("Already replied.", Regex.Match(page, "id=\"lblResendMessage\"[^>]*>([^<]*)<").Groups[1].Value);
+    }
+
     [Fact]
     public async Task ADownloadWithoutTheTemplateTickedIsRefused()
     {

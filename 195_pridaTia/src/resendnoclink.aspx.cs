@@ -1078,8 +1078,9 @@ namespace pridaTia
                 catch (Exception ex)
                 {
                     exp.WriteToLog("Error in ResendNOCLink", ex.ToString());
-                    lblMessage.Text = "Error while processing data, please contact admin.";
-                    lblMessage.ForeColor = Color.Red;
+                    lblResendMessage.Text = "Error while processing data, please contact admin.";
+                    lblResendMessage.ForeColor = Color.Red;
+                    return;
                 }
                 // Handle or log additional links
                 try
@@ -1115,8 +1116,8 @@ namespace pridaTia
                                 int count = Convert.ToInt32(cmd.ExecuteScalar());
                                 if (count > 0)
                                 {
-                                    lblMessage.Text = "Already replied.";
-                                    lblMessage.ForeColor = Color.Red;
+                                    lblResendMessage.Text = "Already replied.";
+                                    lblResendMessage.ForeColor = Color.Red;
                                     return;
                                 }
                             }
@@ -1137,8 +1138,9 @@ namespace pridaTia
                 catch (Exception ex)
                 {
                     exp.WriteToLog("Error in ResendNOCLink", ex.ToString());
-                    lblMessage.Text = "Error while processing data, please contact admin.";
-                    lblMessage.ForeColor = Color.Red;
+                    lblResendMessage.Text = "Error while processing data, please contact admin.";
+                    lblResendMessage.ForeColor = Color.Red;
+                    return;
                 }
 
                 lblResendMessage.Text = "Link sent successfully.";

@@ -61,4 +61,13 @@ public class Part140Tests
         Assert.Contains("File is Not valid,RatePerUnit Should Not Be Blank", page);
         Assert.Null(Sql("SELECT ID FROM PriceListMaster WHERE PriceListDescription = '140 Blank Rate'"));
     }
+
+    // The Update pane's Validate pressed with no file chosen is told in that pane, not in the Insert pane it hides.
+    [Fact]
+    public async Task UpdateValidateWithoutAFileIsToldInTheUpdatePane()
+    {
+        using var browser = await Browser.AdminOnScreen("30.000", "3400.000", "PriceListMasterImportingCSV.aspx");
+        var page = await browser.PostFiles("btnUpdateValidFile", ("fileUpdateImportCSV", "", Array.Empty<byte>()));
+        Assert.Equal("Please select File for Upload", System.Text.RegularExpressions.Regex.Match(page, "id=\"errUpdateLbl\"[^>]*>([^<]*)<").Groups[1].Value);
+    }
 }

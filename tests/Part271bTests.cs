@@ -59,7 +59,8 @@ public class Part271bTests
     }
 
     // The ERP codes of a CSV file in the page's format (a heading line, then distributor and code): the known
-    // distributor's code saved under its padded id, the unknown one listed back.
+    // distributor's code saved under its padded id (the import told a success, though the last row is unknown), the
+    // unknown one listed back.
     [Fact]
     public async Task SmileServiceErpCodeCsvSavesTheKnownDistributorsCodes()
     {
@@ -67,7 +68,7 @@ public class Part271bTests
         string unknown = Number().ToString(), code = "SSE" + Random.Shared.Next(100000, 999999);
         using var browser = await Browser.AdminOnScreen("30.000", "4482.000", "SmileServiceERPCodeCSV.aspx");
         Assert.Contains("Please select File for Upload", await browser.PostFiles("btnImportExcel", ("FileUpload1", "", Array.Empty<byte>())));
-        var csv = $"DistributorId,SmileServiceERPCode\r\n{unknown},X{code}\r\n{long.Parse(dist)},{code}\r\n";
+        var csv = $"DistributorId,SmileServiceERPCode\r\n{long.Parse(dist)},{code}\r\n{unknown},X{code}\r\n";
         var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "SSE" + code + ".csv", Encoding.UTF8.GetBytes(csv)));
         Assert.Contains("File Imported Successfully", page);
         Assert.Contains("Below entries does not exists.", page);

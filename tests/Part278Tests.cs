@@ -54,7 +54,8 @@ public class Part278Tests
         // The remark typed in the status popup, then Approve: step 2 is recorded as approved by the admin.
         await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", row + "$lnkStatus"));
         await browser.Post("btnSave", ("txtRemark", tag + " Fine"));
-        await browser.Post(row + "$imgbtnApprove", (row + "$imgbtnApprove.x", "1"), (row + "$imgbtnApprove.y", "1"));
+        page = await browser.Post(row + "$imgbtnApprove", (row + "$imgbtnApprove.x", "1"), (row + "$imgbtnApprove.y", "1"));
+        Assert.Contains("alert('Record updated Successfully.');", page);  // told, though the proposal's grid is emptied
         Assert.Equal("2:1:" + tag + " Fine", Sql("SELECT CAST(d.SerialNo AS varchar) + ':' + CAST(d.ApprovalStatus AS varchar) + ':' + d.Remarks FROM AssetApprovalDetails d" +
             " JOIN AssetApprovalMaster m ON m.ID = d.AssetApprovalId WHERE m.OutletId = @p0 AND d.UserId = @p1 AND d.ProcessFlowDetailsID = 2", outlet, Admin));
     }

@@ -72,11 +72,9 @@ public partial class SmileServiceERPCodeCSV : System.Web.UI.Page
             DataTable dtExcelData = DataSetGet(filepath, ',');
             // Each row is handled on its own with no transaction, so a failure partway leaves the
             // rows already written in place.
+            lblMessage.Text = "";
             for (int i = 0; i <= dtExcelData.Rows.Count - 1; i++)
             {
-                // The success message is cleared on every row, so it finally reflects only whether
-                // the last row succeeded.
-                lblMessage.Text = "";
                 // Ids are left-padded with zeros to 15 characters before lookup and storage, so
                 // "123" is matched as "000000000000123". Values longer than 15 characters are left
                 // as they are.

@@ -511,7 +511,7 @@ public partial class AssetApprovalSystem : System.Web.UI.Page
 
                         if (result)
                         {
-                            lblmsg.Text = "Record updated Successfully.";
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "alert", "alert('Record updated Successfully.');", true);
                         }
                         else
                         {
@@ -563,7 +563,7 @@ public partial class AssetApprovalSystem : System.Web.UI.Page
 
                         if (result)
                         {
-                            lblmsg.Text = "Record updated Successfully.";
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "alert", "alert('Record updated Successfully.');", true);
                         }
                         else
                         {
@@ -604,7 +604,7 @@ public partial class AssetApprovalSystem : System.Web.UI.Page
 
                     if (result)
                     {
-                        lblmsg.Text = "Record updated Successfully.";
+                        ScriptManager.RegisterStartupScript(this, this.GetType(), "alert", "alert('Record updated Successfully.');", true);
                     }
                     else
                     {
@@ -639,7 +639,7 @@ public partial class AssetApprovalSystem : System.Web.UI.Page
 
                     if (result)
                     {
-                        lblmsg.Text = "Record updated Successfully.";
+                        ScriptManager.RegisterStartupScript(this, this.GetType(), "alert", "alert('Record updated Successfully.');", true);
                     }
                     else
                     {

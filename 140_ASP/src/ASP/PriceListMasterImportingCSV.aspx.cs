@@ -1044,8 +1044,8 @@ namespace ASP
             catch (Exception exc)
             {
                 exp.WriteToLog("PriceListMasterImportingCSV page, CreateHeader", exc.Message);
-                errCreateInsertLbl.Text = "Error while Create CSV File Header";
-                lblCreateInsertMessage.Text = "";
+                errUpdateLbl.Text = "Error while Create CSV File Header";
+                lblCreateUpdateMessage.Text = "";
             }
 
             CsvHeader = System.Text.RegularExpressions.Regex.Replace(CsvHeader, @"\s", "");
@@ -1062,7 +1062,7 @@ namespace ASP
 
                 if (fileUpdateImportCSV.PostedFile.FileName == "")
                 {
-                    errCreateInsertLbl.Text = "Please select File for Upload";
+                    errUpdateLbl.Text = "Please select File for Upload";
                 }
                 else
                 {
@@ -1221,7 +1221,7 @@ namespace ASP
                 }
                 else
                 {
-                    lblCreateInsertMessage.Text = "File is Valid";
+                    lblCreateUpdateMessage.Text = "File is Valid";
                 }
 
 

@@ -52,7 +52,7 @@ public class Part312Tests
             rows = Regex.Replace(rows, "(\\|\\s*)+", "|");
             // File: 4 lines, 05 to 07 Jan; database: 2 sales, 1 unlinked in those dates, 3 rows, so a difference of -1 (-25 %).
             Assert.Contains($"|{dealer}|312 Dealer {tag}|{erp}|SALE|", rows);
-            Assert.Contains("|05/Jan/2032|07/Jan/2032|4|05/Jan/2032|07/Jan/2032|2|1|0|0|0|0|-1|-25.000|", rows);
+            Assert.Contains("|05/Jan/2032|07/Jan/2032|4|05/Jan/2032|07/Jan/2032|2|1|0|0|0|3|-1|-25.000|", rows);
             var csv = await browser.Post("btnExcel", ("cmbFormat", "CSV"));
             var link = Regex.Match(csv, "window.open\\('([^']+\\.csv)'").Groups[1].Value;
             Assert.NotEqual("", link);

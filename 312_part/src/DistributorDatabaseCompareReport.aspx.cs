@@ -776,7 +776,7 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
                                             Differencelink = intDifference.ToString();
                                         }
 
-                                        dtResult.Rows.Add(strDistributorId, strDistributor, DIST_ERPCODE, Selection, strLastUploadDate, strLastImportDate, longFileSize, minDate.ToString("dd/MMM/yyyy"), maxDate.ToString("dd/MMM/yyyy"), intFileRowCount, strAlertMinDate, strAlertMaxDate, strSalesDBRowCount, strUnlinkedDBRowCount, strCompetitionSalesDBRowCount, intSalesExceptionDBRecordsCount, intCompetitionExceptionDBRecordsCount, intTotalDBRecordCount, Differencelink, string.Format("{0:#,0.000}", decDiffPercentage), dtCreationDate.ToString("dd/MMM/yyyy"), files.Length);
+                                        dtResult.Rows.Add(strDistributorId, strDistributor, DIST_ERPCODE, Selection, strLastUploadDate, strLastImportDate, longFileSize, minDate.ToString("dd/MMM/yyyy"), maxDate.ToString("dd/MMM/yyyy"), intFileRowCount, strAlertMinDate, strAlertMaxDate, strSalesDBRowCount, strUnlinkedDBRowCount, strCompetitionSalesDBRowCount, intSalesExceptionDBRecordsCount, intCompetitionExceptionDBRecordsCount, intDBRecordCount, Differencelink, string.Format("{0:#,0.000}", decDiffPercentage), dtCreationDate.ToString("dd/MMM/yyyy"), files.Length);
                                     }
                                 }
 

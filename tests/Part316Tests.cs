@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -87,7 +88,13 @@ public class Part316Tests
         try
         {
             using var browser = await Screen("30.000", "4922.000", "TSMUniverseTarget.aspx");
+            // Generate clears the earlier Excel files of the ErrorLog folder, and only those.
+            string log = Path.Combine(Browser.SiteFolder(), "ErrorLog", tag + ".txt"), sheet = Path.ChangeExtension(log, ".xls");
+            File.WriteAllText(log, tag);
+            File.WriteAllText(sheet, tag);
             await browser.Post("btnGenerate");
+            Assert.True(File.Exists(log) && !File.Exists(sheet));
+            File.Delete(log);
             var template = await browser.Download(Regex.Match(browser.Html, "href=\"(WODTarget/TSMUniverse\\.xls)\"").Groups[1].Value);
             var cells = Part100aTests.Cells(template, "sheet1.xml");
             Assert.Equal("Universe", cells["C1"]);

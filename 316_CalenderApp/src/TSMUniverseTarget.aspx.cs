@@ -58,7 +58,7 @@ public partial class TSMUniverseTarget : System.Web.UI.Page
             {
                 strFilePath = PrvReportGenBackupDir + strFileName.Name;
 
-                if (PrvReportGenBackup.Contains(".xls"))
+                if (strFilePath.Contains(".xls"))
                 {
                     File.Delete(strFilePath);
                 }

@@ -126,12 +126,14 @@ public class Part026Tests
         using var browser = await Screen("35.000", "1263.000", "SelsalixMiniSalesmanTimeSheet.aspx");
         Assert.Contains($"<option value=\"{salesman}\">{tag} Salesman</option>", browser.Html);
         var page = await browser.Post("btnGo", ("ddlSalesman", salesman), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024"));
-        Assert.Contains($"<td>04 Mar 2024</td><td>Monday</td><td>{tag} First</td><td>{tag} Beat</td><td>09:30</td><td>11:00</td><td>90</td><td>2</td>", page);
-        Assert.Contains($"<td>05 Mar 2024</td><td>Tuesday</td><td>{tag} Second</td><td>{tag} Beat</td><td>10:15</td><td>10:15</td><td>0</td><td>1</td>", page);
+        Assert.Contains($"<td>04 Mar 2024</td><td>Monday</td><td>{tag} First</td><td>{tag} Beat</td><td>Mar  4 2024  9:30AM</td><td>Mar  4 2024 11:00AM</td><td>90</td><td>2</td>", page);
+        Assert.Contains($"<td>05 Mar 2024</td><td>Tuesday</td><td>{tag} Second</td><td>{tag} Beat</td><td>Mar  5 2024 10:15AM</td><td>Mar  5 2024 10:15AM</td><td>0</td><td>1</td>", page);
         Assert.Contains("myFunction('Billed')", page);
         var file = Regex.Match(await browser.Post("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"), ("ddlSalesman", salesman), ("txtFromDate", "01-Mar-2024"), ("txtToDate", "31-Mar-2024")),
             @"window\.open\('(ManualExcelsheet/[^']*_ExecutiveTimeSheet_[^']*\.xls)'").Groups[1].Value;
-        Assert.Contains($"<td align=left>{tag} Second</td>", Encoding.UTF8.GetString(await browser.Download(file)));
+        var sheet = Encoding.UTF8.GetString(await browser.Download(file));
+        Assert.Contains($"<td align=left>{tag} Second</td>", sheet);
+        Assert.Contains("<td align=left>Mar  4 2024  9:30AM</td><td align=left>Mar  4 2024 11:00AM</td>", sheet);  // the bill times whole
     }
 
     [Fact]

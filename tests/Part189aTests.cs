@@ -88,8 +88,8 @@ public class Part189aTests
             $"{{\"Id\":\"3\",\"Stockistcode\":\"{other}\",\"Date\":\"2025-03-07\",\"Invoice\":\"Other-{erp}\",\"Amount\":\"50\"}}]");
         using var browser = await Browser.AdminOnScreen("45.000", "4050.000", "APIDataExchange.aspx");
         Assert.Contains($"<option value=\"{erp}\">Dx189 {erp} ({erp})</option>", browser.Html);
-        Assert.Contains("<option value=\"{12}Mar-2025\">Mar-2025</option>", browser.Html);
-        var page = await browser.Post("btnUpload", ("lstDistributor", erp), ("ddlFromDate", "{12}Mar-2025"), ("ddlToDate", "{12}Mar-2025"));
+        Assert.Contains("<option value=\"{8E}Mar-2025\">Mar-2025</option>", browser.Html);
+        var page = await browser.Post("btnUpload", ("lstDistributor", erp), ("ddlFromDate", "{8E}Mar-2025"), ("ddlToDate", "{8E}Mar-2025"));
         Assert.Contains($"Data Uploaded for distributor :{erp} for date 01/Mar/2025 to 31/Mar/2025.", page);
         Assert.Contains("Data Uploaded Successfully for selected Distributors", page);
         // The API got the month's invoice of that distributor (without the first column, Id), and the masters.
@@ -105,6 +105,6 @@ public class Part189aTests
     public async Task ApiDataExchangeWithoutDistributorIsRefused()
     {
         using var browser = await Browser.AdminOnScreen("45.000", "4050.000", "APIDataExchange.aspx");
-        Assert.Contains("Please select distributor", await browser.Post("btnUpload", ("ddlFromDate", "{12}Mar-2025"), ("ddlToDate", "{12}Mar-2025")));
+        Assert.Contains("Please select distributor", await browser.Post("btnUpload", ("ddlFromDate", "{8E}Mar-2025"), ("ddlToDate", "{8E}Mar-2025")));
     }
 }

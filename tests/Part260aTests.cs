@@ -82,6 +82,7 @@ public class Part260aTests
 
         using var browser = await Browser.AdminOnScreen("35.000", "4402.000", "LastThreeMonthAvgSaleAndStock.aspx");
         Assert.Contains("B260" + tag + "</option>", browser.Html);
+        Assert.Matches("<option[^>]*>Select [^<]*</option>\\s*<option selected=\"selected\" value=\"" + month + "\">" + Name(0) + "</option>", browser.Html);  // this month first, and chosen
         Assert.Contains("Please select Area", await browser.Post("btnGo", ("ddlMonthYear", month), ("rdoSalesAndStock", "0")));
         var page = await browser.Post("btnGo", ("txtAreaName", "260 Area " + tag), ("txtAreaID", area), ("ddlMonthYear", month), ("rdoSalesAndStock", "0"));
         Assert.Contains("colspan = 4> Sale</td>", page);

@@ -13,8 +13,10 @@ BEGIN
             'Q' + CAST(@m / 3 + 1 AS varchar(1)), 'Sem' + CAST(@m / 6 + 1 AS varchar(1)))
     SET @d = DATEADD(day, 1, @d)
 END
--- MonthYear: '{07}Oct-2024', the month's order in the financial year (April first), its name and year.
-UPDATE PDate SET MonthYear = '{' + RIGHT('0' + CAST((MONTH(Date) + 8) % 12 + 1 AS varchar(2)), 2) + '}' + LEFT(DATENAME(month, Date), 3) + '-' + CAST(YEAR(Date) AS varchar(4))
+-- MonthYear: '{89}Oct-2024', the month's number from January 2000 in two base-36 digits (so that MonthYear sorts as the
+-- months run, as its lists ordered by it expect; the readers cut the text after its four characters), its name and year.
+UPDATE PDate SET MonthYear = '{' + SUBSTRING('0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ', ((YEAR(Date) - 2000) * 12 + MONTH(Date) - 1) / 36 + 1, 1)
+    + SUBSTRING('0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ', ((YEAR(Date) - 2000) * 12 + MONTH(Date) - 1) % 36 + 1, 1) + '}' + LEFT(DATENAME(month, Date), 3) + '-' + CAST(YEAR(Date) AS varchar(4))
 -- Day, WeekDay, Week: the day of the month, the weekday's name, the week of the year.
 UPDATE PDate SET Day = DAY(Date), WeekDay = DATENAME(weekday, Date), Week = DATEPART(week, Date)
 -- MonthOrder: the month's place in the calendar year.

@@ -22,7 +22,8 @@ BEGIN
             MonthName = LEFT(DATENAME(month, @d), 3), MonthNameOrder = @m + 1,
             FYear = CAST(YEAR(DATEADD(month, -@m, @d)) AS varchar(4)) + '-' + CAST(YEAR(DATEADD(month, -@m, @d)) + 1 AS varchar(4)),
             Quarter = 'Q' + CAST(@m / 3 + 1 AS varchar(1)), Semister = 'Sem' + CAST(@m / 6 + 1 AS varchar(1)),
-            MonthYear = '{' + RIGHT('0' + CAST(@m + 1 AS varchar(2)), 2) + '}' + LEFT(DATENAME(month, @d), 3) + '-' + CAST(YEAR(@d) AS varchar(4)),
+            MonthYear = '{' + SUBSTRING('0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ', ((YEAR(@d) - 2000) * 12 + MONTH(@d) - 1) / 36 + 1, 1)
+                + SUBSTRING('0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ', ((YEAR(@d) - 2000) * 12 + MONTH(@d) - 1) % 36 + 1, 1) + '}' + LEFT(DATENAME(month, @d), 3) + '-' + CAST(YEAR(@d) AS varchar(4)),
             Day = DAY(@d), WeekDay = DATENAME(weekday, @d), Week = DATEPART(week, @d)
         WHERE Date = @d
         SET @d = DATEADD(day, 1, @d)

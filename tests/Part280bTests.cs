@@ -24,6 +24,11 @@ public class Part280bTests
             dist, "280b Dist " + tag, cust, "280b Cust " + tag, item, "280b Item " + tag, "V" + tag, "W" + tag);
 
         using var browser = await Browser.AdminOnScreen("45.000", "4530.000", "ManualSalesMaster.aspx");
+        // The dates it opens with: last month's first and last days (December's of last year on a January day).
+        var last = DateTime.Today.AddMonths(-1);
+        string mon = last.ToString("MMM", System.Globalization.CultureInfo.InvariantCulture);
+        Assert.Contains($"value=\"1-{mon}-{last.Year}\"", browser.Html);
+        Assert.Contains($"value=\"{DateTime.DaysInMonth(last.Year, last.Month)}-{mon}-{last.Year}\"", browser.Html);
         var list = await browser.Post("btnGo", ("txtFromDate", "10-Feb-2003"), ("txtToDate", "15-Feb-2003"));
         Assert.Matches("<td>280b Dist " + tag + "</td><td>V" + tag + "</td><td>14 Feb 2003</td><td>280b Cust " + tag + "</td><td>280b Item " + tag + "</td><td>37</td>", list);
         Assert.DoesNotContain("W" + tag, list);

@@ -25,8 +25,8 @@ public partial class ManualSalesMaster : System.Web.UI.Page
         if (!this.Page.IsPostBack)
         {
             currentDay = System.DateTime.Today.Day;
-            currentMonth = System.DateTime.Today.Month;
-            currentYear = System.DateTime.Today.Year;
+            currentMonth = System.DateTime.Today.AddMonths(-1).Month + 1;
+            currentYear = System.DateTime.Today.AddMonths(-1).Year;
             Remain = currentYear % 4;
             string currentMonthName;
             currentMonthName = monthNames.getMonthInWords(currentMonth-1);

@@ -7,14 +7,17 @@ public class Part202Tests
 {
     // The admin's session after logging in: each value with its serialized size, and their total. Welcome keeps an open
     // data reader in the session (readerFavourite), which can't be serialized: it is left out, not a failure of the page.
+    // The login id, a string of 15 characters, takes 39 bytes: the formatter's header (17), the string's record (its
+    // type, a 4-byte id, the length and the 15 characters) and the end (1).
     [Fact]
     public async Task ReadSessionVariablesListsTheSessionsValuesAndTheirSize()
     {
         using var browser = await Browser.AdminOnScreen("60.000", "4101.000", "ReadSessionVariables.aspx");
-        var size = Regex.Match(browser.Html, "<option value=\"\\[LoginId\\]=000000000000001[0-9]*,Size=([0-9]+)\"").Groups[1].Value;
-        Assert.True(int.Parse(size) > 15);
+        Assert.Matches("<option value=\"\\[LoginId\\]=000000000000001[0-9]*,Size=39\"", browser.Html);
         Assert.DoesNotContain("[readerFavourite]", browser.Html);
+        long sum = 0;
+        foreach (Match m in Regex.Matches(browser.Html, "<option value=\"[^\"]*,Size=([0-9]+)\"")) sum += long.Parse(m.Groups[1].Value);
         var total = Regex.Match(browser.Html, "name=\"TextBox1\"[^>]*value=\"([0-9]+)\"|value=\"([0-9]+)\"[^>]*name=\"TextBox1\"");
-        Assert.True(long.Parse(total.Groups[1].Value + total.Groups[2].Value) > int.Parse(size));
+        Assert.Equal(sum, long.Parse(total.Groups[1].Value + total.Groups[2].Value));
     }
 }

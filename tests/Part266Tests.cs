@@ -27,9 +27,15 @@ public class Part266Tests
             using var browser = await Browser.AdminOnScreen("30.000", "4440.000", "CompanyPurchasesImporting.aspx");
             Assert.Contains("Select File", await browser.PostFiles("btnExecute", ("fupImportCSV", "", Array.Empty<byte>())));
             var content = Encoding.ASCII.GetBytes("ERPCode,ItemCode,VoucherNumber,VoucherDate,PurchaseQuantity\r\nP266,I266,V266,05/01/2026,12\r\n");
+            // An earlier run in the tool's day's log: the page shows only the lines of the run it started, without their
+            // "called" lines.
+            string log = Path.Combine(Browser.SiteFolder(), "IFITool", "Log", "InspectionLog_" + DateTime.Now.ToString("yyyyMMdd") + ".txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(log));
+            File.AppendAllText(log, $"{DateTime.Now} ### StartProcess called\r\n{DateTime.Now} ### COMPANYPRIM : {name} earlier run\r\n");
             var page = await browser.PostFiles("btnExecute", ("fupImportCSV", name, content));
             Assert.DoesNotContain("Select File", page);
-            Assert.Contains("> File inspection stand-in: no inspection rules here, no file inspected<br />", page);
+            Assert.Matches("id=\"lblProgressMessage\"[^>]*> File inspection stand-in: no inspection rules here, no file inspected<br /></span>", page);
+            Assert.DoesNotContain(name + " earlier run", page);
             Assert.DoesNotContain("File Imported successfully", page);
             Assert.Equal(content, File.ReadAllBytes(saved));
         }

@@ -25,6 +25,11 @@ public class Part269Tests
         Assert.Contains("User Name:269 Manager " + manager, browser.Html);
         await browser.Open("SelsalixMiniComplianceReport.aspx?userid=m269" + manager + "&password=pw");
         Assert.EndsWith("/Menu.aspx", browser.Url.AbsolutePath);
+        // Given the right, he stays on the report.
+        Run("INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1787, @p0, 0)", manager);
+        await browser.Open("SelsalixMiniComplianceReport.aspx?userid=m269" + manager + "&password=pw");
+        Assert.EndsWith("/SelsalixMiniComplianceReport.aspx", browser.Url.AbsolutePath);
+        Assert.Contains("User Name:269 Manager " + manager, browser.Html);
     }
 
     [Fact]

@@ -8,7 +8,10 @@ public class Part274Tests
     public async Task ManualOpensFromTheMenu()
     {
         using var browser = await Browser.AdminOnScreen("35.000", "4501.000", "Manual.aspx");
-        Assert.Contains("<title>Manual</title>", browser.Html);
-        Assert.Contains("<form", browser.Html);
+        // The page built by its class (its form's view state) and its grid, which nothing fills, rendered empty (no table),
+        // as it stays when posted back.
+        Assert.Contains("id=\"__VIEWSTATE\"", browser.Html);
+        Assert.DoesNotContain("<table", browser.Html);
+        Assert.DoesNotContain("<table", await browser.Post("__EVENTARGUMENT"));
     }
 }

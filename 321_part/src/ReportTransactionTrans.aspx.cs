@@ -562,13 +562,13 @@ public partial class ReportTransactionTrans : System.Web.UI.Page
             }
             if (bri != "")
             {
-                strWhere = strWhere + " where pdistributor.BranchId in (" + bri + ")";
+                strWhere = strWhere + " pdistributor.BranchId in (" + bri + ")";
                 strWhere += " and ";
             }
             {
                 if (dis != "")
                 {
-                    strWhere = strWhere + " where pdistributor.distributorid in (" + dis + ") and ";
+                    strWhere = strWhere + " pdistributor.distributorid in (" + dis + ") and ";
                 }
                 if (item != "")
                 {

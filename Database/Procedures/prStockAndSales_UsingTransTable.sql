@@ -7,7 +7,8 @@
 -- "<value> <measure>"), then the totals. @DtAmt '0' counts quantities, '1' amounts (the lines' Value, measures named
 -- ... VALUE), '2' both. A GRANDTOTAL row closes the table. The rows are those that the condition stored under @WhereId
 -- in STOREDPROCEDUREWHERECLAUSE keeps (the page's "pdistributor.distributorid in ('…') and PITEM.itemid in ('…') and …",
--- each part may begin with WHERE; its trailing AND dropped; none stored: every row). Headings are the controls'
+-- after "Where pitem.itemtypeid in ('…') AND" for the division chosen at log in; its trailing AND dropped; none stored:
+-- every row). Headings are the controls'
 -- ReportControlMaster names. @InvTP and @QtyValueRate (the unit that the page names; quantities are the items' own)
 -- are accepted as the page sends them.
 CREATE PROCEDURE prStockAndSales_UsingTransTable
@@ -29,7 +30,8 @@ BEGIN
         @Tot nvarchar(max), @TotNames nvarchar(max)
 
     SELECT @Where = WhereClause FROM StoredProcedureWhereClause WHERE Id = @WhereId
-    SET @Where = LTRIM(RTRIM(REPLACE(REPLACE(REPLACE(N' ' + ISNULL(@Where, '') + N' ', ' where ', ' '), ' Where ', ' '), ' WHERE ', ' ')))
+    SET @Where = LTRIM(RTRIM(ISNULL(@Where, '')))
+    IF UPPER(LEFT(@Where, 6)) = 'WHERE ' SET @Where = SUBSTRING(@Where, 7, LEN(@Where))
     IF UPPER(RIGHT(@Where, 3)) = 'AND' SET @Where = LEFT(@Where, LEN(@Where) - 3)
     SET @Fr = N'CONVERT(datetime, ''' + REPLACE(@FromDate, '''', '''''') + N''')'
     SET @To = N'DATEADD(day, 1, CONVERT(datetime, ''' + REPLACE(@ToDate, '''', '''''') + N'''))'

@@ -79,9 +79,8 @@ public class Part157Tests
     public async Task PendingEmailListsTheQueueAndDeletesTheTickedMail()
     {
         string tag = Tag(), file = Path.Combine(Browser.SiteFolder(), "Mailer", "PendingMail.xml");
-        Directory.CreateDirectory(Path.GetDirectoryName(file));
-        string queue = File.Exists(file) ? File.ReadAllText(file) : null;  // the queue other pages (168's Add Email XML) fill: put back after
-        File.WriteAllText(file, $"<PendingMail><Mail><ID>A{tag}</ID><Subject>157 First {tag}</Subject></Mail><Mail><ID>B{tag}</ID><Subject>157 Second {tag}</Subject></Mail></PendingMail>");
+        string queue = File.ReadAllText(file);  // as shipped (web/Mailer), or as other pages (168's Add Email XML) filled it: put back after
+        File.WriteAllText(file, queue.Replace("</PendingMail>", $"<Mail><ID>A{tag}</ID><Subject>157 First {tag}</Subject></Mail><Mail><ID>B{tag}</ID><Subject>157 Second {tag}</Subject></Mail></PendingMail>"));
         try
         {
             using var browser = await Screen("60.000", "3705.000", "PendingEmailxml.aspx");
@@ -95,7 +94,7 @@ public class Part157Tests
         }
         finally
         {
-            if (queue == null) File.Delete(file); else File.WriteAllText(file, queue);
+            File.WriteAllText(file, queue);
         }
     }
 

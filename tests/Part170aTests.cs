@@ -159,19 +159,18 @@ public class Part170aTests
     }
 
     // The asset reports name their area levels by the AssetRegionSequence, AssetStateSequence and AssetCitySequence
-    // settings (each site's own setup; AssetStateSequence ships as the region): the test makes State and City levels for
-    // them and puts the settings back after.
+    // settings (each site's own setup; all three ship as the region): the test makes State and City levels for the last
+    // two and puts the settings back after, and its wall bays are taken out.
     static async Task WithAssetLevels(Func<Task> test)
     {
         AreaLevels.Restore();  // the region level at AssetRegionSequence (2)
         Sql("INSERT INTO AreaLevelSequence (LevelId, LevelName, SeqNo) VALUES ('0000009170', 'STATE', 9170), ('0000009171', 'CITY', 9171);" +
-            "INSERT INTO Settings (Id, Name) VALUES ('AssetRegionSequence', '2'), ('AssetCitySequence', '9171'); UPDATE Settings SET Name = '9170' WHERE Id = 'AssetStateSequence';" +
-            "IF NOT EXISTS (SELECT 1 FROM SubGroupMaster WHERE GroupId = 'AssetType' AND Name = 'WallBay') INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES ('000000000917001', 'AssetType', 'WallBay')");
+            "UPDATE Settings SET Name = '9171' WHERE Id = 'AssetCitySequence'; UPDATE Settings SET Name = '9170' WHERE Id = 'AssetStateSequence'");
         try { await test(); }
         finally
         {
-            Sql("DELETE FROM AreaLevelSequence WHERE LevelId IN ('0000009170', '0000009171');" +
-                "DELETE FROM Settings WHERE Id IN ('AssetRegionSequence', 'AssetCitySequence'); UPDATE Settings SET Name = '2' WHERE Id = 'AssetStateSequence'");  // as shipped
+            Sql("DELETE FROM AreaLevelSequence WHERE LevelId IN ('0000009170', '0000009171'); DELETE FROM PostedTransactionWallBay WHERE Customer LIKE '170 Outlet%';" +
+                "UPDATE Settings SET Name = '2' WHERE Id IN ('AssetCitySequence', 'AssetStateSequence')");  // as shipped
         }
     }
 
@@ -193,11 +192,13 @@ public class Part170aTests
         Assert.Matches($"<td>170 AState {tag}</td><td>2</td><td>100(\\.0+)?</td>", page);
     });
 
+    // As shipped (a fresh site, the settings as shipped).
     [Fact]
-    public async Task AssetReportsAskForTheGroupBy() => await WithAssetLevels(async () =>
+    public async Task AssetReportsAskForTheGroupBy()
     {
+        AreaLevels.Restore();  // the region level at AssetRegionSequence (2)
         using var browser = await Screen("35.000", "3788.000", "AssetReports.aspx");
         await browser.Post("btnAssetValuation");
         Assert.Contains("Select Group By", await browser.Post("btnGo"));
-    });
+    }
 }

@@ -119,6 +119,10 @@ INSERT INTO Settings (Id, Name) VALUES ('SelsalixTemplateMasterTableList', 'Holi
 -- area level whose SeqNo AssetStateSequence names as the states (the region).
 INSERT INTO Settings (Id, Name) VALUES ('IsUnitFromVolume', 'False')
 INSERT INTO Settings (Id, Name) VALUES ('AssetStateSequence', '2')
+-- The asset screens' region and city levels (170's Asset Reports, 289's Asset360Information, 321's QRCodeInfo): the area
+-- level whose SeqNo they name, the shipped region level for both, as for the states above.
+INSERT INTO Settings (Id, Name) VALUES ('AssetRegionSequence', '2')
+INSERT INTO Settings (Id, Name) VALUES ('AssetCitySequence', '2')
 -- 157's Classification Update: the classifications it may not move, a SQL list spliced into NOT IN ('' for none).
 INSERT INTO Settings (Id, Name) VALUES ('ExcludeClassificationForUpdate', '''''')
 -- 200's QR code labels (QRCodeGenerate): the sheet's top and left margins, and the gaps between labels, in pixels.

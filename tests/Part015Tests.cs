@@ -177,7 +177,7 @@ public class Part015Tests
             ("txtVoucherNo", voucher), ("txtVoucherDate", "2024-03-05"), ("txtSaleQty", "10"), ("txtFreeQty", "2"), ("txtChalanNo", "CH1"),
             ("txtChalanDate", "2024-03-04"), ("txtPrToStock", "12.5"), ("txtExpiryDate", "2025-01-31"), ("txtCustomer", "C015"), ("txtItemCode", "I015"));
         Assert.Contains("getElementById('btnSelectedRecord').click()", result);
-        var sale = Row("SELECT DistributorId, CustomerId, ItemId, SaleQuantity, FreeQuantity, VoucherDate, PriceToStockiest FROM ManualSalesEntry WHERE VoucherNumber = @V", ("@V", voucher));
+        var sale = Row("SELECT DistributorId, CustomerId, ItemId, SaleQuantity, FreeQuantity, VoucherDate, PriceToStockiest, InsertedDate, Id FROM ManualSalesEntry WHERE VoucherNumber = @V", ("@V", voucher));
         Assert.Equal(distributor, sale[0]);
         Assert.Equal(customer, sale[1]);
         Assert.Equal(item, sale[2]);
@@ -185,6 +185,13 @@ public class Part015Tests
         Assert.Equal(2, Convert.ToInt32(sale[4]));
         Assert.Equal(new DateTime(2024, 3, 5), Convert.ToDateTime(sale[5]));
         Assert.Equal(12.5m, Convert.ToDecimal(sale[6]));
+        Assert.IsType<DateTime>(sale[7]);  // the time of entry
+        // Reopened on its Id after Manual Sales Master's Go (the list keeps its dates for it), 15 sold saves over it.
+        await browser.Open("ManualSalesMaster.aspx");
+        await browser.Post("btnGo", ("txtFromDate", "01-Jan-2024"), ("txtToDate", "31-Dec-2024"));
+        await browser.Open($"ManualSalesEntry.aspx?Id={sale[8]}");
+        Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btnUpdate", ("ddlDistributor", distributor), ("ddlCustomer", customer), ("ddlItem", item), ("txtSaleQty", "15")));
+        Assert.Equal(15, Convert.ToInt32(Row("SELECT SaleQuantity FROM ManualSalesEntry WHERE Id = @I AND VoucherNumber = @V", ("@I", sale[8]), ("@V", voucher))[0]));
     }
 
     [Fact]

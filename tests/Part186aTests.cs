@@ -112,6 +112,10 @@ public class Part186aTests
             // Saved for the period's last day (the sheet's Period, C2 of OffLine), as a manual entry and as a sale.
             Assert.Equal("29 " + year + "-04-30 0", Run("SELECT CAST(SaleQuantity AS varchar) + ' ' + CONVERT(varchar(10), VoucherDate, 120) + ' ' + CAST(IsDelete AS varchar) FROM ManualSalesEntry WHERE DistributorId = @D AND CustomerId = @C AND ItemId = @I", ("@D", dist), ("@C", outlet), ("@I", item)));
             Assert.Equal(29, Convert.ToInt32(Run("SELECT SaleQuantity FROM Sales WHERE DistributorId = @D AND CustomerId = @C AND ItemId = @I", ("@D", dist), ("@C", outlet), ("@I", item))));
+            // Imported again with 3 cases: the entry is kept as deleted and the 36 bottles take its Id.
+            page = await browser.PostFilesCheckedRadios("btnImportExcel", ("FileUpload1", "offline.xls", Part100aTests.Fill(file, "sheet2.xml", ("D5", "3"), ("E5", "0"))));
+            Assert.Contains("Excel Sheet Imported Succesfully.", page);
+            Assert.Equal("29 1, 36 0", Run("SELECT STRING_AGG(CAST(SaleQuantity AS varchar) + ' ' + CAST(IsDelete AS varchar), ', ') WITHIN GROUP (ORDER BY IsDelete DESC) FROM ManualSalesEntry WHERE DistributorId = @D AND ItemId = @I AND Id = VoucherNumber", ("@D", dist), ("@I", item)));
         }
         finally
         {

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 230 (first half): Gift Master (Masters; its rows open 170's Gift Details), Distributor
+// Part 230 (first half): Gift Master (Masters; its rows open 170's Gift Details), Depletion Import (Imports), Distributor
 // Item Contribution (Transactions) and Distributor Product Contribution Report (Reports). No built page makes branches,
 // brands, distributors, items or sales, so the tests write their own to the database stand-in.
 public class Part230aTests
@@ -43,6 +43,31 @@ public class Part230aTests
         var page = await browser.Post("page", ("__EVENTTARGET", "dgLeftNav"), ("__EVENTARGUMENT", "PAGE_1"));
         Assert.Contains($"230 Page {tag} 21<", page);
         Assert.DoesNotContain($"230 Page {tag} 01<", page);
+    }
+
+    // Depletion Import: a sheet's row (the area's ERP code, the item's alias, cases, the month counted from March and the
+    // year) becomes a manual sales entry and a sale of the cases' units, on the month's last day, for the area's distributor
+    // and its unknown customer; imported again with other cases, the entry is kept as deleted and the new one takes its Id.
+    [Fact]
+    public async Task DepletionImportSavesTheSheetsCasesAsManualSalesAndSales()
+    {
+        string area = NewId(), dist = NewId(), unknown = NewId(), item = NewId(), erp = "E" + area.Substring(8), alias = "A" + item.Substring(8);
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, ERPCode) VALUES (@p0, 'AREA', '230 Area', @p1);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, UnkCustomerId) VALUES (@p2, '230 Depletion', @p0, @p3);" +
+            " INSERT INTO PItem (ItemId, Item, ItemAlias, BPC) VALUES (@p4, '230 Rum', @p5, 12)", area, erp, dist, unknown, item, alias);
+        byte[] Sheet(string cases) => Part100aTests.Workbook("Depletion", new[] { "Zone", "State", "Area", "Item", "Cases", "", "", "", "Month", "Year" },
+            new[] { "North", "Delhi", erp, alias, cases, "", "", "", "1", "2024" });
+        string Entries() => (string)Sql("SELECT STRING_AGG(CAST(SaleQuantity AS varchar) + ' ' + CAST(IsDelete AS varchar) + ' ' + CAST(TransUpdateFlag AS varchar), ', ') WITHIN GROUP (ORDER BY IsDelete DESC)" +
+            " FROM ManualSalesEntry WHERE DistributorId = @p0 AND CustomerId = @p1 AND ItemId = @p2 AND VoucherDate = '2024-04-30' AND VoucherNumber = CAST(Id AS varchar)", dist, unknown, item);
+        using var browser = await Screen("30.000", "4191.000", "DepletionImport.aspx");
+        // 2 cases of 12 in April 2024.
+        Assert.Contains("Excel Sheet Imported Succesfully.", await browser.PostFiles("btnImportExcel", ("fupImportExcel", "depletion.xlsx", Sheet("2"))));
+        Assert.Equal("24 0 0", Entries());
+        var id = Sql("SELECT Id FROM ManualSalesEntry WHERE DistributorId = @p0", dist);
+        Assert.Contains("Excel Sheet Imported Succesfully.", await browser.PostFiles("btnImportExcel", ("fupImportExcel", "depletion.xlsx", Sheet("3"))));
+        Assert.Equal("24 1 0, 36 0 0", Entries());
+        Assert.Equal(2, Sql("SELECT COUNT(*) FROM ManualSalesEntry WHERE Id = @p0", id));
+        Assert.Equal("36", Sql("SELECT STRING_AGG(CAST(SaleQuantity AS varchar), ', ') FROM Sales WHERE DistributorId = @p0 AND ItemId = @p1 AND VoucherNumber = @p2", dist, item, id.ToString()));
     }
 
     [Fact]

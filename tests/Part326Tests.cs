@@ -164,7 +164,7 @@ public class Part326Tests
     }
 
     [Fact]
-    public async Task ItemsStockShowsAndSalesKeyedInGiveTheClosingStock()
+    public async Task ItemsStockShowsAndSalesKeyedInGiveTheClosingStockAndAreSaved()
     {
         string area = NewId(), dist = NewId(), soap = NewId(), tag = dist.Substring(7);
         var today = DateTime.Today;
@@ -192,9 +192,18 @@ public class Part326Tests
             page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", units), ("rblSelection", "0"), (cases, "1"), (units, "3"));
             row = Regex.Match(page, ">" + soap + "</span>(?:(?!</tr>).)*?</tr>", RegexOptions.Singleline).Value;
             Assert.Matches("<td[^>]*>3</td>\\s*<td[^>]*>3</td>\\s*</tr>", row);
+
+            // Save keeps the 15 units sold as a manual sales entry for the month's last day (its Id the voucher number,
+            // the time of entry set) and as a sale.
+            Assert.Contains("Record Saved Succesfully.", await browser.Post("btnSave", ("rblSelection", "0")));
+            var last = first.AddMonths(1).AddDays(-1);
+            Assert.Equal("15 True 0", Sql("SELECT CAST(SaleQuantity AS varchar) + ' ' + CASE WHEN InsertedDate IS NOT NULL AND VoucherNumber = CAST(Id AS varchar) THEN 'True' ELSE 'False' END + ' ' + CAST(IsDelete AS varchar) FROM ManualSalesEntry WHERE DistributorId = @p0 AND ItemId = @p1 AND VoucherDate = @p2", dist, soap, last));
+            Assert.Equal(15, Convert.ToInt32(Sql("SELECT SaleQuantity FROM Sales WHERE DistributorId = @p0 AND ItemId = @p1 AND VoucherDate = @p2", dist, soap, last)));
         }
         finally
         {
+            Sql("DELETE FROM ManualSalesEntry WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0", dist);
             Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0", dist);
             Sql("DELETE FROM Purchases WHERE DistributorId = @p0", dist);
             Sql("DELETE FROM DistributorSalesEntrySettings WHERE DistributorId = @p0", dist);

@@ -282,7 +282,7 @@ public class ManualSalesClass
             cmd.Transaction = Trans;
             if (Flag == '0')
             {
-                strsql = "INSERT INTO MANUALSALESENTRY Values(?,?,?,?,?,?,?,?,?,?,?,?,?,?,getdate())";
+                strsql = "INSERT INTO MANUALSALESENTRY (DistributorId,VoucherNumber,VoucherDate,CustomerId,ItemId,SaleQuantity,FreeQuantity,ChalanNumber,ChalanDate,CustomerCode,ItemCode,PriceToStockiest,ExpiryDate,LastEditDate,InsertedDate) Values(?,?,?,?,?,?,?,?,?,?,?,?,?,?,getdate())";
                 cmd.CommandText = strsql;
                 cmd.Parameters.AddWithValue("DistributorId", DistributorId.Trim());
                 cmd.Parameters.AddWithValue("VoucherNumber", VoucherNumber.Trim());

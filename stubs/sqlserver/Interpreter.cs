@@ -334,7 +334,7 @@ partial class Session
             case DropViewStatement d: foreach (var o in d.Objects) Raw("DROP VIEW IF EXISTS " + Tr.Q(o.BaseIdentifier.Value)); break;
             case CreateIndexStatement or DropIndexStatement or AlterTableConstraintModificationStatement or AlterTableAlterColumnStatement or AlterTableAddTableElementStatement
                 or SetIdentityInsertStatement or SetRowCountStatement or SetTransactionIsolationLevelStatement or SetTextSizeStatement or UseStatement or SetOnOffStatement
-                or CreateStatisticsStatement or UpdateStatisticsStatement or WaitForStatement or GrantStatement or DenyStatement or RevokeStatement or CheckpointStatement or CreateSchemaStatement:
+                or CreateStatisticsStatement or UpdateStatisticsStatement or WaitForStatement or GrantStatement or DenyStatement or RevokeStatement or CheckpointStatement or CreateSchemaStatement or CreateSequenceStatement:
                 if (st is PredicateSetStatement ps && (ps.Options & SetOptions.NoCount) != 0) NoCount = ps.IsOn;
                 if (st is PredicateSetStatement pf && (pf.Options & SetOptions.FmtOnly) != 0) FmtOnly = pf.IsOn;
                 break;

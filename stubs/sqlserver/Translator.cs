@@ -607,13 +607,10 @@ class Tr
         var names = ins.Columns.Count > 0 ? ins.Columns.Select(c => c.MultiPartIdentifier.Identifiers[^1].Value).ToList() : info.Where(c => c.Type != "INTEGER" || !S.IsIdentity(tb, c.Name)).Select(c => c.Name).ToList();
         // Not as SQL Server: a positional VALUES list shorter than the table fills its leading columns (the rest take their
         // defaults), as the code writes Settings both as (Id, Name) and with its SettingType and Remark.
-        // Nor this: a positional VALUES list with a value for every column gives the identity's too (as if IDENTITY_INSERT were
-        // on), as 186's OfflineEntry gives ManualSalesEntry its Id.
         if (ins.Columns.Count == 0 && ins.InsertSource is ValuesInsertSource { IsDefaultValues: false } vs && vs.RowValues.Count > 0)
         {
             int given = vs.RowValues[0].ColumnValues.Count;
             if (given < names.Count) names = names.Take(given).ToList();
-            else if (given == info.Count) names = info.Select(c => c.Name).ToList();
         }
         var colTypes = names.Select(n => info.FirstOrDefault(c => Eq(c.Name, n))?.Type ?? throw new SqlErr(207, $"Invalid column name '{n}'.")).ToList();
         var sb = new StringBuilder("INSERT INTO " + Q(table) + " (" + string.Join(", ", names.Select(Q)) + ") ");
@@ -758,15 +755,17 @@ class Tr
     {
         // An identity column that is the primary key is SQLite's rowid. One that is not keeps, as in SQL Server, the values
         // inserted into it even when they repeat (116's OnlineEntry keeps an edited entry under its old Id): a plain column
-        // that a trigger numbers when the insert gives it no value.
-        var id = def.ColumnDefinitions.FirstOrDefault(c => c.IdentityOptions != null)?.ColumnIdentifier.Value; var parts = new List<string>();
-        bool ident = id != null && (def.ColumnDefinitions.Any(c => Eq(c.ColumnIdentifier.Value, id) && c.Constraints.Any(u => u is UniqueConstraintDefinition { IsPrimaryKey: true }))
+        // that a trigger numbers when the insert gives it no value. So is a column whose default is NEXT VALUE FOR a sequence
+        // (ManualSalesEntry's Id), which is no identity: a positional insert counts it, as SQL Server does.
+        var seq = def.ColumnDefinitions.FirstOrDefault(c => c.DefaultConstraint?.Expression is NextValueForExpression or ParenthesisExpression { Expression: NextValueForExpression })?.ColumnIdentifier.Value;
+        var id = def.ColumnDefinitions.FirstOrDefault(c => c.IdentityOptions != null)?.ColumnIdentifier.Value ?? seq; var parts = new List<string>();
+        bool ident = id != null && id != seq && (def.ColumnDefinitions.Any(c => Eq(c.ColumnIdentifier.Value, id) && c.Constraints.Any(u => u is UniqueConstraintDefinition { IsPrimaryKey: true }))
             || def.TableConstraints.Any(k => k is UniqueConstraintDefinition { IsPrimaryKey: true } u && u.Columns.Any(x => Eq(x.Column.MultiPartIdentifier.Identifiers[^1].Value, id))));
         scopes.Add(new());
         foreach (var c in def.ColumnDefinitions)
         {
             var sb = new StringBuilder(Q(c.ColumnIdentifier.Value));
-            if (c.IdentityOptions != null) { sb.Append(ident ? " INTEGER PRIMARY KEY AUTOINCREMENT" : " INTEGER"); parts.Add(sb.ToString()); continue; }
+            if (c.IdentityOptions != null || c.ColumnIdentifier.Value == seq) { sb.Append(ident ? " INTEGER PRIMARY KEY AUTOINCREMENT" : " INTEGER"); parts.Add(sb.ToString()); continue; }
             var t = c.DataType == null ? null : TypeText(c.DataType).Replace("(max)", "(-1)");
             if (c.ComputedColumnExpression != null) { parts.Add(sb + (t != null ? " " + t : "") + " GENERATED ALWAYS AS (" + E(c.ComputedColumnExpression) + ") VIRTUAL"); continue; }
             sb.Append(' ').Append(t);
@@ -781,8 +780,8 @@ class Tr
             if (k is UniqueConstraintDefinition u && u.Columns.Count > 0)
                 parts.Add((u.IsPrimaryKey && !ident ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", u.Columns.Select(x => Q(x.Column.MultiPartIdentifier.Identifiers[^1].Value))) + ")");
         scopes.RemoveAt(scopes.Count - 1);
-        return "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(name) + " (" + string.Join(", ", parts) + ")" + (id == null || ident ? "" : $"; CREATE INDEX {Q(name + "." + id + ".identity")} ON {Q(name)} ({Q(id)});"
-            + $" CREATE {(temp ? "TEMP " : "")}TRIGGER {Q(name + "." + id + ".identity")} AFTER INSERT ON {Q(name)} WHEN NEW.{Q(id)} IS NULL BEGIN UPDATE {Q(name)} SET {Q(id)} = (SELECT COALESCE(MAX({Q(id)}), 0) + 1 FROM {Q(name)}) WHERE rowid = NEW.rowid; END");
+        return "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(name) + " (" + string.Join(", ", parts) + ")" + (id == null || ident ? "" : $"; CREATE INDEX {Q(name + "." + id + (id == seq ? ".next" : ".identity"))} ON {Q(name)} ({Q(id)});"
+            + $" CREATE {(temp ? "TEMP " : "")}TRIGGER {Q(name + "." + id + (id == seq ? ".next" : ".identity"))} AFTER INSERT ON {Q(name)} WHEN NEW.{Q(id)} IS NULL BEGIN UPDATE {Q(name)} SET {Q(id)} = (SELECT COALESCE(MAX({Q(id)}), 0) + 1 FROM {Q(name)}) WHERE rowid = NEW.rowid; END");
     }
     public string ColumnDef(ColumnDefinition c) => CreateTable("x", new TableDefinition { ColumnDefinitions = { c } }, false) is var s ? s[(s.IndexOf('(') + 1)..^1] : null;
 }

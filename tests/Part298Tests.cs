@@ -46,7 +46,9 @@ public class Part298Tests
     [Fact]
     public async Task InsertOutletTargetChangesAddsAndTakesOutTheOutletsMonthlyTargets()
     {
-        string cust = NewId(), user = NewId(), group = NewId(), brand = NewId(), item = NewId(), tag = "P298 " + cust.Substring(8);
+        // The list shows every brand, by id, over pages of the user's RowCount rows: the test's brand takes an id that comes
+        // first, so that other tests' brands don't put it on a later page.
+        string cust = NewId(), user = NewId(), group = NewId(), brand = "0000000000" + Random.Shared.Next(10000, 99999), item = NewId(), tag = "P298 " + cust.Substring(8);
         int y = DateTime.Today.Year;
         string year = y + "-" + (y + 1);
         Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive) VALUES (@p0, @p1, @p0, '', 3, 1)", user, tag + " Outlet");

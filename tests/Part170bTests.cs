@@ -18,14 +18,19 @@ public class Part170bTests
     [Fact]
     public async Task OctroiZoneRateKeepsTheRateTypedForEachZone()
     {
-        string zone = Id15(), tag = Tag("170Z");
-        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'OCTROIZONE', @p1, @p1)", zone, tag);
+        string zone = Id15(), next = Id15(), tag = Tag("170Z");
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'OCTROIZONE', @p1, @p1), (@p2, 'OCTROIZONE', @p3, @p3)", zone, tag + " A", next, tag + " B");
         using var browser = await Screen("10.000", "3790.000", "frmOctroiZoneRate.aspx");
-        var box = Regex.Match(browser.Html, ">" + tag + "</td><td><input[^>]*name=\"([^\"]+)\"").Groups[1].Value;
-        Assert.NotEqual("", box);
-        var page = await browser.Post("btnUpdate", (box, "7"));
+        string Box(string name) => Regex.Match(browser.Html, ">" + name + "</td><td><input[^>]*name=\"([^\"]+)\"").Groups[1].Value;
+        Assert.NotEqual("", Box(tag + " A"));
+        var page = await browser.Post("btnUpdate", (Box(tag + " A"), "7"));
         Assert.Contains("OctroiZone Rate Updated Successfully.", page);
         Assert.Equal(7m, Convert.ToDecimal(Sql("SELECT Rate FROM OctroiZoneRate WHERE OctroiZoneId = @p0", zone)));
+        // Opened again, it shows the first zone's rate back; a rate typed for the next zone is saved beside it.
+        await browser.Open("frmOctroiZoneRate.aspx");
+        await browser.Post("btnUpdate", (Box(tag + " B"), "9"));
+        Assert.Equal(7m, Convert.ToDecimal(Sql("SELECT Rate FROM OctroiZoneRate WHERE OctroiZoneId = @p0", zone)));
+        Assert.Equal(9m, Convert.ToDecimal(Sql("SELECT Rate FROM OctroiZoneRate WHERE OctroiZoneId = @p0", next)));
     }
 
     [Fact]

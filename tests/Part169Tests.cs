@@ -112,6 +112,12 @@ public class Part169Tests
         Assert.Contains("<td>Apr</td><td>May</td>", page);
         Assert.Matches($"(?s)>{tag} Brand</a>\\s*</td><td>120</td><td>30</td><td>&nbsp;</td>.*<td>150</td>", page);
         Assert.Matches("<td>Total Target</td><td>120</td><td>30</td><td>0</td>", page);
+
+        // The brand's link opens the month-by-month popup on this customer's SNOP targets of the year.
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">" + tag + " Brand</a>").Groups[1].Value;
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("hdfCustomerid", customer), ("txtCustomerCode", tag + " Customer"), ("cmbYear", year), ("ddlType", "2"));
+        var popup = Regex.Unescape(Regex.Match(page, "mywin.location.href='([^']+)'").Groups[1].Value);
+        Assert.Matches("value=\"120\"[^>]*name=\"txtApr\"|name=\"txtApr\"[^>]*value=\"120\"", await browser.Open(popup));
     }
 
     [Fact]

@@ -72,6 +72,13 @@ public class Part280aTests
             var page = await browser.Post("btGetTarget", ("ddlDivision", div), ("cmbYear", "2030-2031"));
             Assert.Matches(Cells("C" + tag, "P280 Cust " + tag, "P280 Brand " + tag, "11", "9"), page);
             Assert.Matches(Cells("20") + "\\s*</tr>", page.Substring(page.IndexOf("P280 Cust " + tag)));
+
+            // The customer's link opens the month-by-month popup of the row's brand; a June target typed there is kept.
+            var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">P280 Cust " + tag + "</a>").Groups[1].Value;
+            page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("ddlDivision", div), ("cmbYear", "2030-2031"));
+            await browser.Open(Regex.Unescape(Regex.Match(page, "mywin.location.href='([^']+)'").Groups[1].Value));
+            Assert.Contains("self.window.close();", await browser.Post("btUpdate", ("txtJun", "7")));
+            Assert.Equal(7, Convert.ToInt32(Db.Positional("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND Year = '2030-2031' AND Month = 6", new object[] { cust, brand })));
         }
         finally
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 // Part 324, the rest: Growth Compare (Reports 5120, SP_OutletComparision), Distributor Dispatch Pending (Reports 5121,
 // ReportDist.aspx: pr_DistDispatchPending), Distributor Status (Reports 5122, prDistributorStatus), User Tree Options
-// (Administration 5123), the customer target popup InsertTargetBRINELIN (Transactions 5124) and the Espirit dashboard
+// (Administration 5123), the customer target popup InsertTargetBRINELIN (169's Customer Target opens it) and the Espirit dashboard
 // DashBoard_NewDesign (Espirit.master's Home). SelsalixTemplateColumnDetails/TableRelations are Part149's.
 public class Part324Tests
 {
@@ -84,31 +84,34 @@ public class Part324Tests
         Assert.Equal("/UserDelete.aspx", browser.Url.AbsolutePath);
     }
 
-    // The popup after Customer Target (169's, which sets the financial year's first month): a brand's targets of two
-    // months saved, read back when it opens again, and an emptied month deleted.
+    // The popup that Customer Target's brand link opens (169's, which sets the financial year's first month): a brand's
+    // AOP targets (April's there before) of two months saved, read back when it opens again, and an emptied month deleted,
+    // its SNOP target kept.
     [Fact]
     public async Task CustomerTargetEntryKeepsTheBrandsMonthlyTargets()
     {
-        int n = Next();
-        string tag = n.ToString(), cust = Id15(n), brand = Id15(n + 1), item = Id15(n + 2);
+        int n = Next(), start = DateTime.Today.Month < 4 ? DateTime.Today.Year - 1 : DateTime.Today.Year;
+        string tag = n.ToString(), cust = Id15(n), brand = Id15(n + 1), item = Id15(n + 2), year = start + "-" + (start + 1);
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p1, 'BRAND', @p3); INSERT INTO ItemMaster (Id, Name) VALUES (@p2, @p3);" +
-            " INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p2, 'BRAND', @p1)", cust, brand, item, "P324 Brand " + tag);
+            " INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p2, 'BRAND', @p1);" +
+            " INSERT INTO CustomerTarget (CustomerId, BrandId, Year, Month, Quantity, TargetType) VALUES (@p0, @p1, @p4, 4, 60, 2), (@p0, @p1, @p4, 4, 80, 3)", cust, brand, item, "P324 Brand " + tag, year);
         using var browser = await Browser.AdminOnScreen("45.000", "3773.000", "CustomerTarget.aspx");
-        await browser.Open("Menu.aspx");
-        await browser.Post("MenuBtn-45.000");
-        const string url = "InsertTargetBRINELIN.aspx?DB=CustomerTarget&Field=CustomerId&BrandItem=0&TargetType=1";
-        Assert.Contains("go('" + url + "')", await browser.Post("Btn-5124.000"));
-        string popup = url + $"&TypeID={brand}&VendorID={cust}&Year=2026-2027&BrandName=P324";
-        await browser.Open(popup);
+        var page = await browser.Post("btGetTarget", ("hdfCustomerid", cust), ("txtCustomerCode", "P324 Customer"), ("cmbYear", year), ("ddlType", "3"));
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">P324 Brand " + tag + "</a>").Groups[1].Value;
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("hdfCustomerid", cust), ("txtCustomerCode", "P324 Customer"), ("cmbYear", year), ("ddlType", "3"));
+        string popup = Regex.Unescape(Regex.Match(page, "mywin.location.href='([^']+)'").Groups[1].Value);
+        Assert.StartsWith("InsertTargetBRINELIN.aspx?", popup);
+        Assert.Contains("value=\"80\" name=\"txtApr\"", await browser.Open(popup));
         Assert.Contains("self.window.close();", await browser.Post("btUpdate", ("txtApr", "25"), ("txtJan", "5")));
-        Assert.Equal("25", Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND Year = '2026-2027' AND Month = 4 AND TargetType = 1", cust, brand)?.ToString());
-        Assert.Equal(item, Run("SELECT ItemId FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 1 AND Date = '2027-01-31'", cust));
+        Assert.Equal("25", Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND Year = @p2 AND Month = 4 AND TargetType = 3", cust, brand, year)?.ToString());
+        Assert.Equal(item, Run("SELECT ItemId FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 1 AND Date = @p1", cust, (start + 1) + "-01-31"));
 
-        var page = await browser.Open(popup);
-        Assert.Contains("value=\"25\" name=\"txtApr\"", page);
-        await browser.Post("btUpdate", ("txtApr", "30"), ("txtJan", ""));
-        Assert.Equal("30", Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 4", cust)?.ToString());
-        Assert.Null(Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 1", cust));
+        page = await browser.Open(popup);
+        Assert.Contains("value=\"5\" name=\"txtJan\"", page);
+        await browser.Post("btUpdate", ("txtApr", ""), ("txtJan", "7"));
+        Assert.Equal("7", Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 1", cust)?.ToString());
+        Assert.Equal("60", Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 4 AND TargetType = 2", cust)?.ToString());
+        Assert.Null(Run("SELECT Quantity FROM CustomerTarget WHERE CustomerId = @p0 AND Month = 4 AND TargetType = 3", cust));
     }
 
     // The dashboard (Espirit.master's Home, from Dashboard Current Status): the user's dashboard favourites as panes,

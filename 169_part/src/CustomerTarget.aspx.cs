@@ -417,9 +417,9 @@ public class CustomerTarget : System.Web.UI.Page
             if (custId != null)
             {
                 Session["TargetBrandName"] = brandName;
-                // The query keys are the ones InsertTarget.aspx reads: BrandItem carries the brand
+                // The query keys are the ones InsertTargetBRINELIN.aspx reads: BrandItem carries the brand
                 // or item mode, TypeId carries the row id and VendorId carries the customer.
-                string targetUrl = "InsertTarget.aspx?" +
+                string targetUrl = "InsertTargetBRINELIN.aspx?" +
                        "BrandItem=" + HttpUtility.UrlEncode(TypeId) +
                        "&TypeId=" + HttpUtility.UrlEncode(BrandId) +
                        "&VendorId=" + HttpUtility.UrlEncode(custId) +

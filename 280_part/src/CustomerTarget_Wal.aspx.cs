@@ -306,7 +306,7 @@ public class CustomerTarget_Wal : System.Web.UI.Page
 			BrandId = lb.CommandArgument;
 			if(custId != null)
 			{
-				string strURL = "InsertTarget.aspx?BrandItem=" + HttpUtility.UrlEncode(TypeId) + "&TypeId=" + HttpUtility.UrlEncode(BrandId) + 
+				string strURL = "InsertTargetBRINELIN.aspx?BrandItem=" + HttpUtility.UrlEncode(TypeId) + "&TypeId=" + HttpUtility.UrlEncode(BrandId) + 
 					"&VendorId=" + HttpUtility.UrlEncode(custId) + "&BrandName=" + HttpUtility.UrlEncode(strbrand) + "&Year=" + HttpUtility.UrlEncode((string)Session["Year"])  +
 					"&DB=CustomerTarget&Field=CustomerId&CustName=" + HttpUtility.UrlEncode(strVenCode);
 				string newWin = "<Script language=javascript>mywin=window.open('','insert','status=no,scrollbars=1,width=550,height=400,location=center,top=125');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(strURL) + "';mywin.focus();</script>";

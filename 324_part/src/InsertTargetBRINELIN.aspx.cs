@@ -430,11 +430,11 @@ public partial class InsertTargetBRINELIN : System.Web.UI.Page
 
             if (BrandItem == "0")
             {
-                targetDelete = "delete " + DB + " where " + Field + "='" + VendorId + "' and BrandId='" + BrandItemId + "' and month=" + month + " and Year='" + Year + "'";
+                targetDelete = "delete " + DB + " where " + Field + "='" + VendorId + "' and BrandId='" + BrandItemId + "' and month=" + month + " and Year='" + Year + "' and TargetType =" + Convert.ToInt32(Request.QueryString["TargetType"]);
             }
             else
             {
-                targetDelete = "delete " + DB + " where " + Field + "='" + VendorId + "' and itemId='" + BrandItemId + "' and month=" + month + " and Year='" + Year + "'";
+                targetDelete = "delete " + DB + " where " + Field + "='" + VendorId + "' and itemId='" + BrandItemId + "' and month=" + month + " and Year='" + Year + "' and TargetType =" + Convert.ToInt32(Request.QueryString["TargetType"]);
             }
 
             target.SetTarget(connectionString, targetDelete);
@@ -530,9 +530,7 @@ public partial class InsertTargetBRINELIN : System.Web.UI.Page
             }
             else if (DB == "DistributorPrimaryTarget")
             {
-                 // BrandId is never assigned on this page, so it is null here and concatenates as
-                 // an empty string.
-                 targetInsert = "insert into DistributorPrimaryTarget(DistributorId,BrandId,[Year],[Month],Quantity,[Date]) values('" + VendorId + "','" + BrandId + "','" + Year + "'," + month + "," + qty + ",'" + date + "' )"; 
+                 targetInsert = "insert into DistributorPrimaryTarget(DistributorId,BrandId,[Year],[Month],Quantity,[Date]) values('" + VendorId + "','" + (BrandItem == "0" ? BrandItemId : TypeId) + "','" + Year + "'," + month + "," + qty + ",'" + date + "' )"; 
             }
             else if (DB == "CustomerTarget")
             {

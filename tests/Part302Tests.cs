@@ -84,23 +84,36 @@ public class Part302Tests
         string month = DateTime.Today.ToString("MMM"), year = DateTime.Today.Year.ToString();
         Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO TSMHIERARCHY (TSMId) VALUES (@p0); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2)",
             tsm, "P302 TSM " + tag, Admin);
+        // Last month's days, which this month's Update must leave alone.
+        Sql("INSERT INTO TSMPRODUCTIVITY VALUES (@p0, @p1, 0, 0, 0, 5, 0, 0)", tsm, DateTime.Today.AddMonths(-1));
         // A sale of this year puts the year in the page's list of years.
         Sql("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'P302', GETDATE(), '', 1)", dist);
         try
         {
             using var browser = await Browser.AdminOnScreen("45.000", "4822.000", "TSMProductivity.aspx");
             Assert.Contains("P302 TSM " + tag, browser.Html);
+            Assert.Contains($"<option selected=\"selected\" value=\"{month}\">", browser.Html);  // this month, chosen when the page opens
             var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlTSMName"), ("ddlTSMName", tsm), ("ddlMonth", month), ("ddlYear", year));
             Assert.Contains(" days.", page);
 
             page = await browser.Post("btnAdd", ("ddlTSMName", tsm), ("ddlMonth", month), ("ddlYear", year), ("txtMiscUnavail", "20"), ("txtPlanAdmin", "15"));
             Assert.Contains("Sum is greater than no of days.", page);
-            Assert.Equal(0, Sql("SELECT COUNT(*) FROM TSMPRODUCTIVITY WHERE TSMID = @p0", tsm));
+            Assert.Equal(0, Sql("SELECT COUNT(*) FROM TSMPRODUCTIVITY WHERE TSMID = @p0 AND MONTH(MonthYear) = @p1", tsm, DateTime.Today.Month));
 
             page = await browser.Post("btnAdd", ("ddlTSMName", tsm), ("ddlMonth", month), ("ddlYear", year), ("txtMiscUnavail", "2"), ("txtPlanAdmin", "1"),
                 ("txtGovtAdmin", "0"), ("txtProject", "3"), ("txtDaysSick", "1"), ("txtDaysTrainingDev", "2"));
             Assert.Contains("Productivity information inserted successfully.", page);
-            Assert.Equal(3m, Sql("SELECT PROJECTSDAYS FROM TSMPRODUCTIVITY WHERE TSMID = @p0 AND MONTH(MonthYear) = @p1", tsm, DateTime.Today.Month));
+            Assert.Equal(3, Convert.ToInt32(Sql("SELECT PROJECTSDAYS FROM TSMPRODUCTIVITY WHERE TSMID = @p0 AND MONTH(MonthYear) = @p1", tsm, DateTime.Today.Month)));
+
+            // Opened again, the TSM chosen shows this month's days; one changed and Update pressed.
+            await browser.Open("TSMProductivity.aspx");
+            page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlTSMName"), ("ddlTSMName", tsm), ("ddlMonth", month), ("ddlYear", year));
+            var project = Regex.Match(page, "<input[^>]*name=\"txtProject\"[^>]*>").Value;
+            Assert.Contains("value=\"3\"", project);
+            page = await browser.Post("btnUpdate", ("ddlTSMName", tsm), ("ddlMonth", month), ("ddlYear", year), ("txtProject", "4"));
+            Assert.Contains("Productivity information updated successfully.", page);
+            Assert.Equal(4, Convert.ToInt32(Sql("SELECT PROJECTSDAYS FROM TSMPRODUCTIVITY WHERE TSMID = @p0 AND MONTH(MonthYear) = @p1", tsm, DateTime.Today.Month)));
+            Assert.Equal(5, Convert.ToInt32(Sql("SELECT PROJECTSDAYS FROM TSMPRODUCTIVITY WHERE TSMID = @p0 AND MONTH(MonthYear) = @p1", tsm, DateTime.Today.AddMonths(-1).Month)));
         }
         finally
         {

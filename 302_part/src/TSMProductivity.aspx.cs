@@ -69,7 +69,7 @@ public partial class TSMProductivity : System.Web.UI.Page
 
                 ToDateFillMonth();
 
-                ddlMonth.SelectedIndex = DateTime.Today.Month - 1;
+                ddlMonth.SelectedValue = DateTime.Now.ToString("MMM");
 
                 query = "select distinct YEAR(voucherdate) as year from sales order by year";
                 dsYear = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "Year", query);
@@ -244,7 +244,7 @@ public partial class TSMProductivity : System.Web.UI.Page
                 }
                 con.Open();
 
-                cm = new OdbcCommand("Update TSMPRODUCTIVITY set MISCUNAVAILABLEDAYS=?, PLANNINGADMINDAYS = ?, GOVERMENTADMINDAYS =?, PROJECTSDAYS=?, SICKDAYS = ?, TRAININGDEVELOPMENTDAYS = ? where TSMID = ?", con);
+                cm = new OdbcCommand("Update TSMPRODUCTIVITY set MISCUNAVAILABLEDAYS=?, PLANNINGADMINDAYS = ?, GOVERMENTADMINDAYS =?, PROJECTSDAYS=?, SICKDAYS = ?, TRAININGDEVELOPMENTDAYS = ? where TSMID = ? and month(monthyear) = ? and YEAR(monthyear) = ?", con);
                 cm.Parameters.AddWithValue("@miscunavailable", txtMiscUnavail.Text);
                 cm.Parameters.AddWithValue("@planningadmin", txtPlanAdmin.Text);
                 cm.Parameters.AddWithValue("@govermentadmin", txtGovtAdmin.Text);
@@ -252,6 +252,8 @@ public partial class TSMProductivity : System.Web.UI.Page
                 cm.Parameters.AddWithValue("@sick", txtDaysSick.Text);
                 cm.Parameters.AddWithValue("@trainingdevelopment", txtDaysTrainingDev.Text);
                 cm.Parameters.AddWithValue("@tsmid", ddlTSMName.SelectedValue);
+                cm.Parameters.AddWithValue("@month", iMonthNo);
+                cm.Parameters.AddWithValue("@year", year);
                 cm.ExecuteNonQuery();
                 cm.Dispose();
                 con.Close();

@@ -15,6 +15,9 @@ static class Db
         return cmd.ExecuteScalar();
     }
 
+    // The password "pw" as UserMaster keeps it (its MD5 text), for the users that the tests write and log in as.
+    public const string Pw = "8fe4c11451281c094a6578e6ddbf5eed";
+
     public static object Positional(string sql, object[] values) =>
         Scalar(sql, p => { for (int i = 0; i < values.Length; i++) p.AddWithValue("@p" + i, values[i]); });
 

@@ -69,7 +69,7 @@ public class Part010Tests
     static string MakeUser(SqlConnection conn, string tag, string areaId, params string[] screens)
     {
         string id = NumId();
-        Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0, @p3)", id, "010 User " + tag, "u" + tag, areaId);
+        Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, '" + global::Db.Pw + "', 2, 1, 0, @p3)", id, "010 User " + tag, "u" + tag, areaId);
         foreach (var screen in screens)
             Run(conn, "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@p0, @p1, 0)", decimal.Parse(screen), id);
         return id;

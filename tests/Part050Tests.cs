@@ -96,7 +96,7 @@ public class Part050Tests
     {
         // A user of type 1 signs in and is turned away; the administrator (type 0) is sent on to the query settings.
         var login = "p050q" + Random.Shared.Next(100000, 999999);
-        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, LoginStatus, IsActive) VALUES (@p0, @p1, @p1, 'pw', 1, 0, 1)",
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, LoginStatus, IsActive) VALUES (@p0, @p1, @p1, '" + Db.Pw + "', 1, 0, 1)",
             Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), login);
         using var browser = await OpenFromMenu("60.000", "1503.000", "QueryExecuterUserLogin.aspx");
         Assert.Contains("Invalid User Name Or Password", await browser.Post("btnLoginTop", ("txtUserName", login), ("txtPassword", "wrong")));

@@ -15,7 +15,7 @@ public class Part071Tests
         using (var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false"))
         {
             conn.Open();
-            using var cmd = new SqlCommand("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, 'pw', 2, 1, 0)", conn);
+            using var cmd = new SqlCommand("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, '" + Db.Pw + "', 2, 1, 0)", conn);
             cmd.Parameters.AddWithValue("@p0", id);
             cmd.Parameters.AddWithValue("@p1", login);
             cmd.ExecuteNonQuery();

@@ -26,7 +26,7 @@ public class Part073Tests
     public async Task ShowChartDrawsTheChosenItemsOfAWelcomeThumbnail()
     {
         string user = NewId(), fav = NewId(), login = "u073" + user.Substring(9);
-        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, 'pw', 2, 1, 0)", user, login);
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, '" + Db.Pw + "', 2, 1, 0)", user, login);
         Run("INSERT INTO FavouriteReportUsers (FavouriteId, UserId, IsDashBoard, GraphType) VALUES (@p0, @p1, 1, 'Bar')", fav, user);
         Run("INSERT INTO Dashboard (UserId, FavouriteId, ReportId, SerialNo, Data, Value, Remark) VALUES (@p0, @p1, '3', 0, 'Bar', 0, @p1), (@p0, @p1, '3', 1, 'P073 Sales', 0, @p1)," +
             " (@p0, @p1, '3', 2, 'North', 40, @p1), (@p0, @p1, '3', 3, 'South', 25, @p1), (@p0, @p1, '3', 4, 'East', 30, @p1), (@p0, @p1, '3', 5, 'West', 10, @p1)," +

@@ -42,7 +42,7 @@ public class Part091Tests
             MakeArea(conn, top, "091 Top " + tag, "", "0000000001", top + ",");
             MakeArea(conn, zone, "091 Zone " + tag, top, "0000000002", zone + "," + top + ",");
             MakeArea(conn, north, "091 North " + tag, zone, "0000000003", north + "," + zone + "," + top + ",");
-            Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0, @p3)", user, "091 User " + tag, "u091" + tag, zone);
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, '" + global::Db.Pw + "', 2, 1, 0, @p3)", user, "091 User " + tag, "u091" + tag, zone);
             Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", user, zone);
             foreach (var screen in new[] { 35m, 1072m })
                 Run(conn, "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@p0, @p1, 0)", screen, user);

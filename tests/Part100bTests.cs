@@ -34,7 +34,7 @@ public class Part100bTests
     {
         string user = NewId(), dist = NewId(), region = NewId(), area = NewId(), hospital = NewId(), item = NewId(), rep = NewId();
         string tag = "100b" + area.Substring(8), voucher = Random.Shared.Next(100000000, int.MaxValue).ToString();
-        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw', 3, 1, 0, @p3)", user, tag + " Distributor", "u" + tag, area);
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, '" + Db.Pw + "', 3, 1, 0, @p3)", user, tag + " Distributor", "u" + tag, area);
         Sql("INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (45.000, @p0, 0), (2001.000, @p0, 0)", user);
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, UserId, AreaId, RegionId, IsActive) VALUES (@p0, @p1, @p2, @p3, @p4, 1)", dist, tag + " Distributor", user, area, region);
         Sql("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, tag + " Area", region + "," + area + ",");

@@ -49,7 +49,7 @@ public class Part117Tests
     public async Task ProClaimzReportsSignsTheUserInAndOpensTheServiceWithTheToken()
     {
         string tag = "117p" + Random.Shared.Next(1000000, 9999999), id = Id15(), mail = tag + "@example.com";
-        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, 'pw', 0, @p2, 1, 0);" +
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, '" + Db.Pw + "', 0, @p2, 1, 0);" +
             " INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (35.000, @p0, 0), (3173.000, @p0, 0)", id, tag, mail);
         var users = System.IO.Path.Combine(Environment.GetEnvironmentVariable("PROCLAIMZ_DATA"), "users");
         System.IO.Directory.CreateDirectory(users);

@@ -44,7 +44,7 @@ public class Part123Tests
     public async Task AUserWithoutTheRightIsSentToTheMenu()
     {
         string id = NewId(), login = "u123" + id.Substring(9);
-        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@I, @L, @L, 'pw', 2, 1, 0)", ("@I", id), ("@L", login));
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@I, @L, @L, '" + Db.Pw + "', 2, 1, 0)", ("@I", id), ("@L", login));
         using var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", "pw"));

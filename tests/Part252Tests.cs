@@ -38,7 +38,7 @@ public class Part252Tests
         {
             MakeArea(conn, zone, "252 Zone " + tag, "", "1");
             MakeArea(conn, north, "252 North " + tag, zone, "2");
-            Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0, @p3)", user, "252 User " + tag, "u" + tag, zone);
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, '" + global::Db.Pw + "', 2, 1, 0, @p3)", user, "252 User " + tag, "u" + tag, zone);
             foreach (var screen in new[] { 10m, 4270m })
                 Run(conn, "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (@p0, @p1, 0)", screen, user);
         }

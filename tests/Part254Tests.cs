@@ -26,7 +26,7 @@ public class Part254Tests
         MakeArea(top, "254 Top " + tag, "", "0000000001", top + ",");
         MakeArea(zone, "254 Zone " + tag, top, "0000000002", zone + "," + top + ",");
         MakeArea(north, "254 North " + tag, zone, "0000000003", north + "," + zone + "," + top + ",");
-        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0, @p3)", user, "254 User " + tag, "u254" + tag, zone);
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, '" + Db.Pw + "', 2, 1, 0, @p3)", user, "254 User " + tag, "u254" + tag, zone);
         Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", user, zone);
         using var browser = new Browser();
         await browser.Open("Login.aspx");

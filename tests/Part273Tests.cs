@@ -75,6 +75,12 @@ public class Part273Tests
         Assert.NotNull(id);
         Assert.Equal(branch, Sql("SELECT SubGroupId FROM DistilleryDetails WHERE DistilleryId = @p0 AND GroupId = 'BRANCH'", id));
         Assert.Equal(area, Sql("SELECT SubGroupId FROM DistilleryDetails WHERE DistilleryId = @p0 AND GroupId = 'AREA'", id));
+        using (var user = new Browser())  // the distillery's user logs in with the password typed for it
+        {
+            await user.Open("Login.aspx");
+            await user.Post("btLogin", ("txtUserId", tag), ("txtPassword", "pw"));
+            Assert.EndsWith("/Welcome.aspx", user.Url.AbsolutePath);
+        }
 
         Assert.Contains("Update : " + tag + " Distillery", await browser.Open("DistilleryDetails.aspx?id=" + id));
         Assert.Contains("value=\"" + tag + "E\"", browser.Html);

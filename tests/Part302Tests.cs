@@ -382,15 +382,15 @@ public class Part302Tests
     {
         string tag = NewId().Substring(7), area = NewId(), boss = NewId(), clerk = NewId();
         Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0)", area, "P302 Area " + tag, boss);
-        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw302', 1, 1, 0, @p3)", boss, "P302 Boss " + tag, "boss" + tag, area);
-        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, 'pw302', 2, 1, 0, @p3)", clerk, "P302 Clerk " + tag, "clerk" + tag, area);
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, '" + Db.Pw + "', 1, 1, 0, @p3)", boss, "P302 Boss " + tag, "boss" + tag, area);
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, '" + Db.Pw + "', 2, 1, 0, @p3)", clerk, "P302 Clerk " + tag, "clerk" + tag, area);
         Sql("INSERT INTO PUSER (UserId, Name, AreaId, IsActive, Type) VALUES (@p0, @p1, @p2, 1, 1)", boss, "P302 Boss " + tag, area);
         Sql("INSERT INTO PUSER (UserId, Name, AreaId, IsActive, Type) VALUES (@p0, @p1, @p2, 1, 2)", clerk, "P302 Clerk " + tag, area);
         try
         {
             using var browser = new Browser();
             await browser.Open("Login.aspx");
-            var page = await browser.Post("btLogin", ("txtUserId", "boss" + tag), ("txtPassword", "pw302"));
+            var page = await browser.Post("btLogin", ("txtUserId", "boss" + tag), ("txtPassword", "pw"));
             Assert.EndsWith("/UserCombo.aspx", browser.Url.AbsolutePath);
             Assert.Contains(">P302 Clerk " + tag + "<", page);
 

@@ -11,7 +11,7 @@ public class Part322Tests
     public async Task AUserWithoutTheRightIsSentBackToTheMenu()
     {
         string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), login = "u322" + id.Substring(7);
-        Db.Positional("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p2, 'pw', 2, 1, 0)", new object[] { id, "322 User " + id, login });
+        Db.Positional("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p2, '" + Db.Pw + "', 2, 1, 0)", new object[] { id, "322 User " + id, login });
         using var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", "pw"));

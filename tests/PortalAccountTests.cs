@@ -149,7 +149,7 @@ public class PortalUsageAndUploadTests
     public async Task TheUsageLogListsAUsersLogIn()
     {
         var id = NewId();
-        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, AreaId, IsActive) VALUES (@Id, @Name, @Login, 'pw', 1, '', '', 1)",
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, AreaId, IsActive) VALUES (@Id, @Name, @Login, '" + Db.Pw + "', 1, '', '', 1)",
             ("@Id", id), ("@Name", "Usage " + id), ("@Login", "l" + id.ToLowerInvariant()));
         Sql("INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (501, @Id, 0)", ("@Id", id));
         using (var user = await LogIn("l" + id.ToLowerInvariant(), "pw"))

@@ -783,14 +783,14 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
                 if (isClosed.ToUpper() == "TRUE" || isClosed == "1") { status = "0"; }
 
                 #region UserMaster
-                // Login and Password are both set to the new user id, Type 4 marks the row as a
+                // Login is set to the new user id and Password to its MD5 text, Type 4 marks the row as a
                 // customer, and LoginDateTime is left blank. Column indexes here refer to
                 // dtCustomerMaster, whose column list differs from the CSV's: index 22 onward is
                 // CustomerSegmentId and later.
                 query = "Insert Into UserMaster(Id,Name,Address,Pin,Telephone,Fax,Login,Password,Type,EmailId,BranchId,LoginStatus,AreaId,ERPCode,LoginDateTime,IsActive,LASTEDITDATE) "
                     + "Values ('" + userId + "','" + SqlText(dtCustomerMaster.Rows[a][1].ToString().Trim()) + "','" + SqlText(dtCustomerMaster.Rows[a][2].ToString().Trim()) + "','" + SqlText(dtCustomerMaster.Rows[a][3].ToString().Trim())
                                         + "','" + SqlText(dtCustomerMaster.Rows[a][4].ToString().Trim()) + "','" + SqlText(dtCustomerMaster.Rows[a][5].ToString().Trim())
-                                        + "','" + userId + "','" + userId + "','4','" + SqlText(dtCustomerMaster.Rows[a][6].ToString().Trim()) + "','" + SqlText(dtCustomerMaster.Rows[a][13].ToString().Trim()) + "',"
+                                        + "','" + userId + "','" + PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(userId) + "','4','" + SqlText(dtCustomerMaster.Rows[a][6].ToString().Trim()) + "','" + SqlText(dtCustomerMaster.Rows[a][13].ToString().Trim()) + "',"
                                         + "'0','" + SqlText(dtCustomerMaster.Rows[a][12].ToString().Trim()) + "','" + SqlText(dtCustomerMaster.Rows[a][8].ToString().Trim()) + "',"
                                         + "'','" + SqlText(status) + "','" + CDT.ToString("MM/dd/yyyy HH:mm:ss") + "')";
                 cmd.CommandText = query;

@@ -15,10 +15,11 @@ public class Clogin
     /// <summary>
     /// Returns true only when a row matches and its login and password equal the inputs exactly in
     /// C#, so any case-insensitive match from the database is still rejected. Out values stay empty
-    /// when no row is found.
+    /// when no row is found. The password typed is compared in the form it is kept in: its MD5 text.
     /// </summary>
     public bool CheckStatus(string connectionString,string UserId, string Password, out string id, out string name, out bool isAlreadyLogin, out string type)
     {
+        Password = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Password);
         id = "";
         name = "";
         type = "";
@@ -91,6 +92,7 @@ public class Clogin
     /// </summary>
     public bool CheckUserName(string connectionString, string UserId, string Password, out string id, out string name, out string type)
     {
+        Password = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Password);
         id = "";
         name = "";
         type = "";

@@ -153,7 +153,7 @@ public class CustomerClass
             {
                 SQLString = "UPDATE UserMaster Set Name='" + Name.Trim() + "',Address= '"
                     + Addrees.Trim() + "',Pin='" + Pin.Trim() + "',TelePhone='" + Phone.Trim() + "',Fax= '"
-                    + Fax.Trim() + "',Login='" + uid + "',Password='" + uid + "',EmailId='" + Email.Trim() + "',BranchId='"
+                    + Fax.Trim() + "',Login='" + uid + "',Password='" + PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(uid) + "',EmailId='" + Email.Trim() + "',BranchId='"
                     + Branch.Trim() + "',AreaId='" + Area.Trim() + "', ERPCode = '" + ERPCode + "',IsActive='" + IsActive + "' where id='" + uid + "'";
                 myCommand.CommandText = SQLString;
                 myCommand.ExecuteNonQuery();
@@ -608,7 +608,7 @@ public class CustomerClass
                 }
                 SQLString = "UPDATE UserMaster Set Name='" + Name.Trim() + "',Address= '"
                     + Addrees.Trim() + "',Pin='" + Pin.Trim() + "',TelePhone='" + Phone.Trim() + "',Fax= '"
-                    + Fax.Trim() + "',Login='" + uid + "',Password='" + uid + "',EmailId='" + Email.Trim() + "',BranchId='"
+                    + Fax.Trim() + "',Login='" + uid + "',Password='" + PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(uid) + "',EmailId='" + Email.Trim() + "',BranchId='"
                     + Branch.Trim() + "',AreaId='" + Area.Trim() + "', ERPCode = '" + ERPCode + "',IsActive='" + IsActive + "',LASTEDITDATE=getdate()  where id='" + uid + "'";
                 myCommand.CommandText = SQLString;
                 myCommand.ExecuteNonQuery();

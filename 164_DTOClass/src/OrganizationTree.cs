@@ -121,7 +121,7 @@ public class OrganizationTree
             cmd.Parameters.AddWithValue("@Telephone", Telephone.Trim());
             cmd.Parameters.AddWithValue("@Fax", Fax.Trim());
             cmd.Parameters.AddWithValue("@Login", Login.Trim());
-            cmd.Parameters.AddWithValue("@Password", Password.Trim());
+            cmd.Parameters.AddWithValue("@Password", PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Password.Trim()));
             cmd.Parameters.AddWithValue("@Type", Type.Trim());
             cmd.Parameters.AddWithValue("@EmailId", EmailId.Trim());
             cmd.Parameters.AddWithValue("@BranchId", BranchId.Trim());

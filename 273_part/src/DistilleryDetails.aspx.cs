@@ -246,7 +246,7 @@ public partial class DistilleryDetails : System.Web.UI.Page
 
 			if (txtPassword.Text == "")
 			{
-				password = uid;
+				password = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(uid);
 				if (Request.QueryString["Id"] != "")
 				{
 					string storedPassword = GetStoredPassword(Request.QueryString["Id"]);
@@ -258,7 +258,7 @@ public partial class DistilleryDetails : System.Web.UI.Page
 			}
 			else
 			{
-				password = txtPassword.Text.Trim();
+				password = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(txtPassword.Text.Trim());
 			}
 
 			char Mode = '0';

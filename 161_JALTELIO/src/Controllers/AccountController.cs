@@ -355,9 +355,9 @@ namespace JALTELIO.Controllers
                         if (!string.IsNullOrEmpty(SessionManager.ID))
                         {
                             string cmd = string.Format("SELECT PASSWORD FROM DBO.USERMASTER WHERE ID='{0}'", EscapeSql(SessionManager.ID));
-                            if (dmlRepository.executeScalar(cmd).Equals(model.CurrentPassword))
+                            if (dmlRepository.executeScalar(cmd).Equals(PasswordPolicyHelper.MD5Hash(model.CurrentPassword)))
                             {
-                                dmlRepository.executeNonQuery(string.Format("UPDATE DBO.USERMASTER SET PASSWORD='{0}' WHERE ID='{1}'", EscapeSql(model.NewPassword), EscapeSql(SessionManager.ID)));
+                                dmlRepository.executeNonQuery(string.Format("UPDATE DBO.USERMASTER SET PASSWORD='{0}' WHERE ID='{1}'", EscapeSql(PasswordPolicyHelper.MD5Hash(model.NewPassword)), EscapeSql(SessionManager.ID)));
 
                                 string desciption = "Password Changed";
                                 UserRepository userRepository = new UserRepository();

@@ -24,7 +24,7 @@ namespace JALTELIO.Repository
                 (password == null ? "" : " and Password = @Password") + " and isnull(IsActive, 1) = 1", con))
             {
                 cmd.Parameters.AddWithValue("@Login", userName ?? string.Empty);
-                if (password != null) cmd.Parameters.AddWithValue("@Password", password);
+                if (password != null) cmd.Parameters.AddWithValue("@Password", PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(password));  // kept as its MD5 text
                 new SqlDataAdapter(cmd).Fill(dt);
             }
             return dt;

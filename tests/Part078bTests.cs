@@ -117,7 +117,7 @@ public class Part078bTests
     static async Task<(string Manager, Browser Browser)> ComplianceAsManager(string tag)
     {
         var manager = NewId();
-        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive, Login, Password, AreaId) VALUES (@p0, @p1, 1, 1, @p2, 'pw', 'A1');" +
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive, Login, Password, AreaId) VALUES (@p0, @p1, 1, 1, @p2, '" + Db.Pw + "', 'A1');" +
             "INSERT INTO PUSER (UserId, Name, Type, IsActive) VALUES (@p0, @p1, 1, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001');" +
             "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1787, @p0, 0)",
             manager, "078b Manager " + tag, "m078b" + tag);

@@ -53,7 +53,7 @@ public class Part117Tests
             " INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (35.000, @p0, 0), (3173.000, @p0, 0)", id, tag, mail);
         var users = System.IO.Path.Combine(Environment.GetEnvironmentVariable("PROCLAIMZ_DATA"), "users");
         System.IO.Directory.CreateDirectory(users);
-        System.IO.File.WriteAllText(System.IO.Path.Combine(users, mail + ".json"), $"{{\"LoginEmailId\":\"{mail}\",\"Password\":\"pw\"}}");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(users, mail + ".json"), $"{{\"LoginEmailId\":\"{mail}\",\"Password\":\"{Db.Pw}\"}}");
         using var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", tag), ("txtPassword", "pw"));

@@ -17,7 +17,7 @@ public class Part269Tests
     public async Task ComplianceReportSendsAUserWithoutItsRightToTheMenu()
     {
         var manager = NewId();
-        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive, Login, Password, AreaId) VALUES (@p0, @p1, 1, 1, @p2, 'pw', 'A1');" +
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive, Login, Password, AreaId) VALUES (@p0, @p1, 1, 1, @p2, '" + Db.Pw + "', 'A1');" +
             "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p3)", manager, "269 Manager " + manager, "m269" + manager, Admin);
         using var browser = await Browser.AdminOnScreen("35.000", "1787.000", "SelsalixMiniComplianceReport.aspx");
         // The address logs the manager in (the admin's right let the page open); he has no right to the screen.

@@ -545,7 +545,7 @@ public partial class SelrarenWallBayReport : System.Web.UI.Page
 
                 OdbcDataAdapter authAdapter = new OdbcDataAdapter(SSQL, new OdbcConnection(ConnectionString));
                 authAdapter.SelectCommand.Parameters.AddWithValue("@Login", Request.QueryString["userid"].ToString());
-                authAdapter.SelectCommand.Parameters.AddWithValue("@Password", Request.QueryString["password"].ToString());
+                authAdapter.SelectCommand.Parameters.AddWithValue("@Password", PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString()));
                 authAdapter.Fill(ds);
                 if (ds.Tables[0].Rows.Count > 0)
                 {

@@ -36,7 +36,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
                 using (SqlCommand cmd = new SqlCommand(strSQL, con))
                 {
                     cmd.Parameters.AddWithValue("@Login", Request.QueryString["userid"].ToString());
-                    cmd.Parameters.AddWithValue("@Password", Request.QueryString["password"].ToString());
+                    cmd.Parameters.AddWithValue("@Password", PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString()));
                     new SqlDataAdapter(cmd).Fill(ds);
                 }
                 if (ds != null)

@@ -2044,7 +2044,7 @@ public partial class EvaluationDetails : System.Web.UI.Page
 
             if (Request.QueryString.AllKeys.Contains("userid") && Request.QueryString.AllKeys.Contains("password"))
             {
-                userQryStr = "select id, Name, type, Areaid from usermaster where Login='" + SqlText(Request.QueryString["userid"].ToString()) + "' and password='" + SqlText(Request.QueryString["password"].ToString()) + "'";
+                userQryStr = "select id, Name, type, Areaid from usermaster where Login='" + SqlText(Request.QueryString["userid"].ToString()) + "' and password='" + SqlText(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())) + "'";
                 dsLogin = genObj.ExecuteSQL(conn, userQryStr);
                 if (dsLogin != null)
                 {

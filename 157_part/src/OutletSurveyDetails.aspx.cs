@@ -1797,7 +1797,7 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
 
             if (Request.QueryString.AllKeys.Contains("userid") && Request.QueryString.AllKeys.Contains("password"))
             {
-                string strdisplay = string.Format("select id, Name, type, Areaid from usermaster where Login='{0}' and password='{1}'", EscapeSql(Request.QueryString["userid"].ToString()), EscapeSql(Request.QueryString["password"].ToString()));
+                string strdisplay = string.Format("select id, Name, type, Areaid from usermaster where Login='{0}' and password='{1}'", EscapeSql(Request.QueryString["userid"].ToString()), EscapeSql(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())));
                 ds = genObj.ExecuteSQL(strConnection, strdisplay);
                 if (ds != null)
                 {

@@ -163,7 +163,7 @@ public class SelrarenExceptionReport : System.Web.UI.Page
                 using (OdbcDataAdapter loginAdapter = new OdbcDataAdapter(strquery, loginConnection))
                 {
                     loginAdapter.SelectCommand.Parameters.AddWithValue("@Login", Request.QueryString["userid"].ToString());
-                    loginAdapter.SelectCommand.Parameters.AddWithValue("@Password", Request.QueryString["password"].ToString());
+                    loginAdapter.SelectCommand.Parameters.AddWithValue("@Password", PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString()));
                     loginAdapter.Fill(ds);
                 }
 

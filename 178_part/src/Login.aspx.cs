@@ -126,12 +126,13 @@ public class Login : System.Web.UI.Page
                 OdbcCommand areaCmd = new OdbcCommand("select AreaId from UserMaster where id=?", conn);
                 areaCmd.Parameters.AddWithValue("@id", sUser ?? "");
                 Session["UserAreaID"] = Convert.ToString(areaCmd.ExecuteScalar());
-                // The user's mail and password, which the claims service's screen (189's ProClaimz Reports) logs the
-                // user in to the claims service with (the single sign-on user that ControlAccessRights creates there).
+                // The user's mail and password (as UserMaster keeps it: its MD5 text), which the claims service's screen
+                // (189's ProClaimz Reports) logs the user in to the claims service with (the single sign-on user that
+                // ControlAccessRights creates there from UserMaster).
                 OdbcCommand mailCmd = new OdbcCommand("select EmailId from UserMaster where id=?", conn);
                 mailCmd.Parameters.AddWithValue("@id", sUser ?? "");
                 Session["LoginEmailId"] = Convert.ToString(mailCmd.ExecuteScalar());
-                Session["Password"] = txtPassword.Text;
+                Session["Password"] = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(txtPassword.Text);
                 Session["SelDevision"] = "";
                 Session["ItemClassificationCriteria"] = "";
  

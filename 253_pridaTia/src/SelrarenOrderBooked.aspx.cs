@@ -233,7 +233,7 @@ namespace pridaTia
                     string strSQ = "select id, Name, type, Areaid from usermaster where Login=? and password=?";
                     OdbcCommand cmdDetails = new OdbcCommand(strSQ, new OdbcConnection(constrStr));
                     cmdDetails.Parameters.Add(new OdbcParameter("Login", OdbcType.VarChar)).Value = Request.QueryString["userid"].ToString();
-                    cmdDetails.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = Request.QueryString["password"].ToString();
+                    cmdDetails.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString());
                     OdbcDataAdapter daDetails = new OdbcDataAdapter(cmdDetails);
                     daDetails.Fill(dsDetails);
                     if (dsDetails != null)

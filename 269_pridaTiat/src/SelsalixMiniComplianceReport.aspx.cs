@@ -182,7 +182,7 @@ namespace pridaTiat
                         strQuery = "select id from usermaster where login= ? and password= ?";
                         cmd = new OdbcCommand(strQuery, con);
                         cmd.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = Request.QueryString["userid"].ToString();
-                        cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = Request.QueryString["password"].ToString();
+                        cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString());
                         cmd.CommandTimeout = 0;
                         object objLoginID = cmd.ExecuteScalar();
                         if (objLoginID != null && objLoginID != DBNull.Value)
@@ -498,7 +498,7 @@ namespace pridaTiat
                 else
                 {
                     string sqlstring1 = "select id from usermaster where Login=? and password=?";
-                    Userid = ReturnScalar(strconnectionstring, sqlstring1, Request.QueryString["userid"].ToString(), Request.QueryString["password"].ToString());
+                    Userid = ReturnScalar(strconnectionstring, sqlstring1, Request.QueryString["userid"].ToString(), PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString()));
                     string sqlstring = "select id,Name,type,Areaid from usermaster where id=?";
                     DataSet dsuser = FillDataSet(strconnectionstring, sqlstring, Userid.ToString());
                     if (dsuser != null)
@@ -602,7 +602,7 @@ namespace pridaTiat
                     strQuery = "select id from usermaster where login= ? and password= ?";
                     cmd = new OdbcCommand(strQuery, con);
                     cmd.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = Request.QueryString["userid"].ToString();
-                    cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = Request.QueryString["password"].ToString();
+                    cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString());
                     cmd.CommandTimeout = 0;
                     object objLoginID = cmd.ExecuteScalar();
                     if (objLoginID != null && objLoginID != DBNull.Value)
@@ -973,7 +973,7 @@ namespace pridaTiat
                 strQuery = "select id from usermaster where login= ? and password= ?";
                 cmd = new OdbcCommand(strQuery, con);
                 cmd.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = Request.QueryString["userid"].ToString();
-                cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = Request.QueryString["password"].ToString();
+                cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString());
                 cmd.CommandTimeout = 0;
                 object objLoginID = cmd.ExecuteScalar();
                 if (objLoginID != null && objLoginID != DBNull.Value)

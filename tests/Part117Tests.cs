@@ -49,11 +49,11 @@ public class Part117Tests
     public async Task ProClaimzReportsSignsTheUserInAndOpensTheServiceWithTheToken()
     {
         string tag = "117p" + Random.Shared.Next(1000000, 9999999), id = Id15(), mail = tag + "@example.com";
-        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, 'pw', 0, @p2, 1, 0);" +
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, '" + Db.Pw + "', 0, @p2, 1, 0);" +
             " INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (35.000, @p0, 0), (3173.000, @p0, 0)", id, tag, mail);
         var users = System.IO.Path.Combine(Environment.GetEnvironmentVariable("PROCLAIMZ_DATA"), "users");
         System.IO.Directory.CreateDirectory(users);
-        System.IO.File.WriteAllText(System.IO.Path.Combine(users, mail + ".json"), $"{{\"LoginEmailId\":\"{mail}\",\"Password\":\"pw\"}}");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(users, mail + ".json"), $"{{\"LoginEmailId\":\"{mail}\",\"Password\":\"{Db.Pw}\"}}");
         using var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", tag), ("txtPassword", "pw"));

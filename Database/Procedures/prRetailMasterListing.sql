@@ -3,7 +3,7 @@
 -- @ParentUser = 1 (super user): every customer. '' in @DistributorId (default distributor), @AreaId (the area
 -- or any area below it), @GroupFirmId, @CreationDate (that day), @FromDate / @ToDate (creation dates from, to)
 -- sets no limit. @Active: '1' active, '0' inactive, anything else both. @Custfilter: the page's conditions on
--- PCustomer (" and PCustomer.BRANCHID in (...)"), appended as they are. Columns are named by control id.
+-- PCustomer (" and PCustomer.BRANCHID in ("id", ...)"), appended with their double quotes made single. Columns are named by control id.
 CREATE PROCEDURE prRetailMasterListing
     @UserId varchar(15),
     @DistributorId varchar(15),
@@ -47,7 +47,7 @@ BEGIN
         SET @sql = @sql + N' AND PCustomer.IsActive = 1'
     IF @Active = '0'
         SET @sql = @sql + N' AND ISNULL(PCustomer.IsActive, 0) = 0'
-    SET @sql = @sql + ISNULL(@Custfilter, N'') + N' ORDER BY PCustomer.Party'
+    SET @sql = @sql + ISNULL(REPLACE(@Custfilter, '"', ''''), N'') + N' ORDER BY PCustomer.Party'
     EXEC sp_executesql @sql,
         N'@UserId varchar(15), @DistributorId varchar(15), @AreaId varchar(15), @GroupFirmId varchar(15), @CreationDate varchar(50), @FromDate varchar(50), @ToDate varchar(50)',
         @UserId, @DistributorId, @AreaId, @GroupFirmId, @CreationDate, @FromDate, @ToDate

@@ -4,5 +4,7 @@ CREATE TABLE AssetTypeClassificationMapping (
     LabelName varchar(200) NULL,
     DataType varchar(50) NULL,
     Value varchar(1000) NULL,
-    Sequence int NULL
+    Sequence int NULL,
+    -- 087's AssetDetails counts an asset type's labels by it.
+    Id int IDENTITY(1,1) NOT NULL
 )

@@ -52,6 +52,8 @@ CREATE TABLE PCustomer (
     -- 154's ImageGallary: an order's customer, its contact person and address beside the order's pictures.
     ContactPerson varchar(100) NULL,
     Address varchar(500) NULL,
+    -- 211's CustomerDetails finds a customer already saved by its name, address, pin and ERP code.
+    Pin varchar(20) NULL,
     -- The user's alert numbers, one column an AlertType of SubGroupMaster (its Alias), that 301's UserAlertDetails writes.
     SMS varchar(10) NULL,
     TELEGRAM varchar(200) NULL,

@@ -13,5 +13,7 @@ CREATE TABLE PItemCompetition (
     Minor varchar(100) NULL,
     MinorAlias varchar(100) NULL,
     -- 260's Last Three Months Average Sale lists the competitors' brands by it beside the own.
-    BrandAlias varchar(100) NULL
+    BrandAlias varchar(100) NULL,
+    -- 084's report criteria and 320's WOD Analysis list the companies of the competitors' items.
+    CompanyId varchar(15) NULL
 )

@@ -206,7 +206,7 @@ partial class Session
         if ((x = Regex.Match(m, @"UNIQUE constraint failed: (\w+)\.")).Success) return (2627, 14, $"Violation of PRIMARY KEY constraint 'PK_{x.Groups[1].Value}'. Cannot insert duplicate key in object 'dbo.{x.Groups[1].Value}'.");
         if ((x = Regex.Match(m, @"NOT NULL constraint failed: (\w+)\.(\w+)")).Success) return (515, 16, $"Cannot insert the value NULL into column '{x.Groups[2].Value}', table 'App.dbo.{x.Groups[1].Value}'; column does not allow nulls. INSERT fails.");
         if ((x = Regex.Match(m, @"no such table: (?:\w+\.)?(.+)")).Success) return (208, 16, $"Invalid object name '{x.Groups[1].Value}'.");
-        if ((x = Regex.Match(m, @"no such column: (.+)")).Success) return (207, 16, $"Invalid column name '{Regex.Replace(x.Groups[1].Value, @"^.*\.", "")}'.");
+        if ((x = Regex.Match(m, @"no such column: (.+)")).Success) return (207, 16, $"Invalid column name '{Regex.Replace(x.Groups[1].Value, @" - should .*|^.*\.|""", "")}'.");
         if ((x = Regex.Match(m, @"table ""?([^ ""]+)""? already exists")).Success) return (2714, 16, $"There is already an object named '{x.Groups[1].Value}' in the database.");
         return (50000, 16, m);
     }

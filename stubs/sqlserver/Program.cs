@@ -13,6 +13,8 @@ partial class Session
     public Session()
     {
         Db = new SqliteConnection("Data Source=" + DbPath + ";Pooling=False"); Db.Open();
+        // a quoted name that is no column is an error, as SQL Server's "Invalid column name" (SQLite would read it as text)
+        SQLitePCL.raw.sqlite3_db_config(Db.Handle, 1013, 0, out _); SQLitePCL.raw.sqlite3_db_config(Db.Handle, 1014, 0, out _);  // SQLITE_DBCONFIG_DQS_DML, _DQS_DDL
         Fn.Register(Db);
         Db.CreateFunction<object>("_udf", a =>
         {

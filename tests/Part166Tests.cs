@@ -31,6 +31,8 @@ public class Part166Tests
         Assert.Contains("<td>P166 Dist " + id + "</td>", await browser.Post("btSearch", ("ddlDistributor", id)));
         var sheet = Browser.FileText(await browser.PostForFile("btnExcel", ("ddlDistributor", id)));
         Assert.Matches("P166 Item " + id + "</td>\\s*<td[^>]*>05-Jan-2026</td>\\s*<td[^>]*>10-Feb-2026", sheet);
+        // The product filter: its code goes into the query as a number (leading zeros dropped) against the text ItemId.
+        Assert.Contains("<td>P166 Item " + id + "</td>", await browser.Post("btSearch", ("ddlDistributor", id), ("cboProduct", id)));
     }
 
     [Fact]

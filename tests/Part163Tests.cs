@@ -72,11 +72,12 @@ public class Part163Tests
     [Fact]
     public async Task AreaDeleteLinksMovesTheDeletedAreasCustomersToTheChosenSibling()
     {
-        string parent = NewId(), gone = NewId(), sibling = NewId(), customer = NewId();
+        string parent = NewId(), gone = NewId(), sibling = NewId(), customer = NewId(), supplier = NewId();
         Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AREA', 'P163 Parent'), (@p1, 'AREA', 'P163 Gone'), (@p2, 'AREA', 'P163 Sibling');" +
             "INSERT INTO AreaTree (AreaId, ParentId) VALUES (@p1, @p0), (@p2, @p0); INSERT INTO UserMaster (Id, Name) VALUES (@p3, 'P163 Customer');" +
-            "INSERT INTO PCustomer (CustomerId, Party, UserId) VALUES (@p3, 'P163 Customer', @p3); INSERT INTO CustomerDetails (CustomerId, GroupId, SubGroupId) VALUES (@p3, 'AREA', @p1)",
-            parent, gone, sibling, customer);
+            "INSERT INTO PCustomer (CustomerId, Party, UserId) VALUES (@p3, 'P163 Customer', @p3); INSERT INTO CustomerDetails (CustomerId, GroupId, SubGroupId) VALUES (@p3, 'AREA', @p1);" +
+            "INSERT INTO UserMaster (Id, Name) VALUES (@p4, 'P163 Supplier'); INSERT INTO SupplierMaster (Id, UserId) VALUES (@p4, @p4); INSERT INTO SupplierDetails (SupplierId, GroupId, SubGroupId) VALUES (@p4, 'AREA', @p1)",
+            parent, gone, sibling, customer, supplier);
         using var browser = await Browser.AdminOnMenu();
         await browser.Post("MenuBtn-10.000");
         await browser.Post("Btn-1600.000");
@@ -87,6 +88,7 @@ public class Part163Tests
         // The deleted area's customer now stands in its parent, to be moved on to one of the parent's other areas.
         Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SubGroupMaster WHERE Id = @p0", gone)));
         Assert.Equal(parent, Sql("SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", customer));
+        Assert.Equal(parent, Sql("SELECT SubGroupId FROM SupplierDetails WHERE SupplierId = @p0", supplier));  // and its supplier
         Assert.Contains("P163 Customer", page);
         var list = Regex.Match(page, "name=\"([^\"]*ddlArea)\"").Groups[1].Value;
         // Update moves it on and returns to the area tree (003's admn_areatree.aspx).
@@ -102,7 +104,7 @@ public class Part163Tests
         string dist = NewId(), item = NewId(), newItem = NewId(), unknown = NewId();
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, UnkItemId) VALUES (@p0, 'P163 Link Dist', @p3);" +
             "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '1', @p4);" +
-            "INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p1, 'P163 Old Item', 12), (@p2, 'P163 New Item', 12), (@p3, 'P163 Unknown', 12);" +
+            "INSERT INTO PItem (ItemId, Item, BPC, IsActive) VALUES (@p1, 'P163 Old Item', 12, 1), (@p2, 'P163 New Item', 12, 1), (@p3, 'P163 Unknown', 12, 1);" +
             "INSERT INTO Sales (DistributorId, ItemCode, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, 'C' + @p0, @p1, '2025-02-10', 5)",
             dist, item, newItem, unknown, Admin);
         int link = Convert.ToInt32(Sql("INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, BottlePerCase, InsertDate) VALUES (@p0, 'C' + @p0, 'Dist Item 163', @p1, '12', '2025-01-01'); SELECT MAX(ID) FROM ItemLink WHERE DistributorId = @p0", dist, item));
@@ -112,6 +114,7 @@ public class Part163Tests
         Assert.Equal($"NewItemLink.aspx?UniqueItemID={link}&TableName=ITEMLINK&module=Linked&uid={Admin}", popup);
         await browser.Open(popup);
         Assert.Contains("Dist Item 163", browser.Html);
+        Assert.Matches("<input (?=[^>]*\"txtItemCode\")[^>]*value=\"P163 Old Item\"", browser.Html);  // the linked item's name
         return (browser, dist, item, newItem, unknown, link);
     }
 

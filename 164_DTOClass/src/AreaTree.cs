@@ -813,7 +813,7 @@ public class AreaTree
         query = "";
         // This moves the supplier to another area within the same group. A wrong id changes no
         // rows and raises no error.
-        query = "UPDATE SUPPLIERDETAILS SET subgroupId = ? WHERE groupId = ? AND DistributorId = ?";
+        query = "UPDATE SUPPLIERDETAILS SET subgroupId = ? WHERE groupId = ? AND SupplierId = ?";
         string trimmedSubgroupId = subgroupId.Trim();
         string trimmedSupplierId = supplierId.Trim();
         try

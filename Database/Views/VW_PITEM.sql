@@ -4,4 +4,6 @@ SELECT ItemId, Item, ItemAlias, BrandId, Brand, DivisionId, Division, CompanyId,
     FlavourId, Flavour, ItemSizeId, ItemSize, ItemType, ItemClassId, ItemClass, ItemGroupId, ItemGroup,
     -- 285's Sales and Competition Sales YTD Report fills its item sub-group list from these; 286's Executive Target Vs
     -- Achievement lists the own brands' items (Flag 1).
-    ItemSubGroupId, ItemSubGroup, Flag FROM PItem
+    ItemSubGroupId, ItemSubGroup, Flag,
+    -- 181's New Link marks a closed item by it.
+    IsActive FROM PItem

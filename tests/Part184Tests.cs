@@ -85,6 +85,13 @@ public class Part184Tests
         Assert.Contains("OctroiZone Rate Updated Successfully.", await browser.Post("btnSave", (name, "100")));
         Assert.Equal(100L, Convert.ToInt64(Db.Positional("SELECT MRP FROM ItemMRP WHERE ItemId = @p0 AND StateId = @p1", new object[] { item, state })));
         Assert.Equal(737.90m, Convert.ToDecimal(Db.Positional("SELECT Amount FROM ItemMRPDetails WHERE ItemMRPID = @p0 AND ZoneID = @p1", new object[] { item, zone })));
+        // A changed MRP saved a second time replaces the item's rows instead of adding to them
+        page = await browser.Post("btnGo", ("txtAreaID", state));
+        name = Regex.Match(page, "Cost184 " + item.Substring(9) + "</span>.*?name=\"([^\"]*txtQTY)\"", RegexOptions.Singleline).Groups[1].Value;
+        await browser.Post("btnOctroiReimbursement", (name, "120"));
+        await browser.Post("btnSave", (name, "120"));
+        Assert.Equal("1 120", Db.Positional("SELECT CAST(COUNT(*) AS varchar) + ' ' + CAST(MAX(MRP) AS varchar) FROM ItemMRP WHERE ItemId = @p0 AND StateId = @p1", new object[] { item, state }));
+        Assert.Equal(1L, Convert.ToInt64(Db.Positional("SELECT COUNT(*) FROM ItemMRPDetails WHERE ItemMRPID = @p0 AND ZoneID = @p1", new object[] { item, zone })));
     }
 
     [Fact]

@@ -261,13 +261,10 @@ public partial class CostCard : System.Web.UI.Page
 
                     if (OctroiZone != "" && ItemId != "")
                     {
-                        // The delete matches the amount as well, so an older row for the same item
-                        // and zone with a different amount stays in the table next to the new one.
-                        strSqlQuery = "delete from dbo.ItemMRPDetails where ItemMRPID=? and ZoneID=? and Amount=?";
+                        strSqlQuery = "delete from dbo.ItemMRPDetails where ItemMRPID=? and ZoneID=?";
                         OdbcCommand cmd = new OdbcCommand(strSqlQuery, con);
                         cmd.Parameters.AddWithValue("@ItemMRPID", ItemId);
                         cmd.Parameters.AddWithValue("@ZoneID", OctroiZone);
-                        cmd.Parameters.AddWithValue("@Amount", Convert.ToDecimal(decValue2));
                         cmd.ExecuteNonQuery();
                         // The insert lists no columns, so it depends on ItemMRPDetails having
                         // exactly three columns in this order.
@@ -303,13 +300,10 @@ public partial class CostCard : System.Web.UI.Page
                 {
                     if (Convert.ToInt32(txt.Text) > 0)
                     {
-                        // As with the zone amounts, only a row with this exact MRP is deleted
-                        // before the insert.
-                        strSqlQuery = "delete from dbo.ItemMRP where ItemID=? and StateId=? and MRP=?";
+                        strSqlQuery = "delete from dbo.ItemMRP where ItemID=? and StateId=?";
                         OdbcCommand cmd = new OdbcCommand(strSqlQuery, con);
                         cmd.Parameters.AddWithValue("@ItemID", lbl.Text);
                         cmd.Parameters.AddWithValue("@StateId", txtAreaID.Text);
-                        cmd.Parameters.AddWithValue("@MRP", Convert.ToInt32(txt.Text));
                         cmd.ExecuteNonQuery();
                         strSqlQuery = "INSERT INTO ItemMRP values(?,?,?)";
                         cmdUpdate = new OdbcCommand(strSqlQuery, con);

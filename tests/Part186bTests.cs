@@ -14,7 +14,7 @@ public class Part186bTests
 
     static Task<Browser> OpenFromMenu(string group, string tile, string page) => Browser.AdminOnScreen(group, tile, page);
 
-    // A control saved under a group; the same name again is refused.
+    // A control saved under a group; the same name again is refused, and Update moves it to the group then chosen.
     [Fact]
     public async Task ReportControlMasterSavesAControlOnce()
     {
@@ -25,9 +25,14 @@ public class Part186bTests
             Assert.Contains("<option value=\"HALFYEAR\">HALFYEAR</option>", browser.Html);
             await browser.Post("btnSave", ("txtControlName", name), ("cmbControl", "HALFYEAR"), ("CheckBox1", "on"));
             Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ReportControlMaster WHERE ControlName = @p0 AND ControlId = 'HALFYEAR' AND IsApplicable = 1", name)));
-            Assert.Contains("Item Already Exist, Do You Want to Update", await browser.Post("btnSave", ("txtControlName", name), ("cmbControl", "HALFYEAR")));
+            Assert.Contains("Item Already Exist, Do You Want to Update", await browser.Post("btnSave", ("txtControlName", name), ("cmbControl", "YEAR")));
+            // Update moves this control to the group; the group's other controls keep their names
+            Sql("INSERT INTO ReportControlMaster (ControlName, ControlId) VALUES (@p0, 'YEAR')", name + " other");
+            await browser.Post("btnUpdate", ("txtControlName", name), ("cmbControl", "YEAR"));
+            Assert.Equal("YEAR", Sql("SELECT ControlId FROM ReportControlMaster WHERE ControlName = @p0", name));
+            Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ReportControlMaster WHERE ControlName = @p0", name + " other")));
         }
-        finally { Sql("DELETE FROM ReportControlMaster WHERE ControlName = @p0", name); }
+        finally { Sql("DELETE FROM ReportControlMaster WHERE ControlName LIKE @p0", name + "%"); }
     }
 
     // A CSV in the columns the page reads (SchemeId, ControlId, ControlValue): the customer's row is saved with

@@ -190,17 +190,17 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
     }
 
     /// <summary>
-    /// Renames the control whose ControlId equals the selected group text, then re-enables Save.
+    /// Moves the control of this name to the selected group text, then re-enables Save.
     /// </summary>
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         insertSql = "";
-        insertSql = "Update ReportControlMaster set ControlName = ? where ControlId = ?";
+        insertSql = "Update ReportControlMaster set ControlId = ? where ControlName = ?";
         con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
         con.Open();
         cmd = new OdbcCommand(insertSql, con);
-        cmd.Parameters.AddWithValue("?", txtControlName.Text);
         cmd.Parameters.AddWithValue("?", cmbControl.SelectedItem.Text);
+        cmd.Parameters.AddWithValue("?", txtControlName.Text);
         cmd.ExecuteNonQuery();
         Session["ErrorPosition"] = "After cmd.ExecuteNonQuery()";
         btnSave.Enabled = true;

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -36,6 +37,17 @@ public class Part180Tests
         Assert.Equal(parent, Scalar("SELECT ParentId FROM OrganizationTree WHERE UserId = @p0", id));
         Assert.Equal(area, Scalar("SELECT AreaId FROM UserReportingArea WHERE UserId = @p0", id));
         Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", id, area)));
+
+        // Reopened from User Master's link, the edit loads the parent and saves a second time
+        Scalar("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, '000000000000001')", parent);
+        await browser.Open("UserMaster.aspx");
+        var found = await browser.Post("btnGo", ("txtName", "P180 User"));
+        var link = Regex.Match(found, "href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;[^>]*>P180 User[^<]*<(?:(?!</tr>).)*>" + login + "<", RegexOptions.Singleline).Groups[1].Value;
+        Assert.Contains("UserDetails.aspx?id=" + id, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("txtName", "P180 User")));
+        await browser.Open("UserDetails.aspx?id=" + id);
+        Assert.DoesNotContain("should not be empty", await browser.Post("btnUpdate", ("txtERPCode", "E180b")));
+        Assert.Equal("E180b", Scalar("SELECT ERPCode FROM UserMaster WHERE Id = @p0", id));
+        Assert.Equal(parent, Scalar("SELECT ParentId FROM OrganizationTree WHERE UserId = @p0", id));
     }
 
     [Fact]

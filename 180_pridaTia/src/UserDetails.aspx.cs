@@ -473,6 +473,7 @@ namespace pridaTia
                                     dtMasterInfo.Rows.Add("CUSTOMERDIVISIONSALESMAN", "Salesman", "", "txtName", objReader["Name"].ToString(), "");
                                 }
                             }
+                            objReader.Close();
                             cm = new OdbcCommand("select ClientMaster.ClientId from UserAreaMapping,ClientMaster where ClientMaster.ClientId=UserAreaMapping.ClientId and UserAreaMapping.UserId= ?", objOdbcCon1);
                             cm.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = uid;
                             if (cm.ExecuteScalar() != null)

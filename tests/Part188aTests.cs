@@ -37,6 +37,10 @@ public class Part188aTests
         Assert.Contains("value=\"" + tag + " Area\"", browser.Html);
         await browser.Post("btnUpdate", ("txtClientName", tag + " New"), ("txtClientAlias", tag + " NewAlias"));
         Assert.Equal(tag + " NewAlias", Sql("SELECT ClientAlias FROM ClientMaster WHERE Client = @p0", tag + " New"));
+        // Reopened from the list's link, an edit that keeps the name and alias saves its new area
+        using var again = await ClientDetailsOf(id, tag + " New");
+        Assert.DoesNotContain("already exits", await again.Post("btnUpdate", ("txtAreaID", Admin), ("txtAreaName", "Other")));
+        Assert.Equal(Admin, Sql("SELECT AreaId FROM ClientAreaMapping WHERE ClientId = @p0", int.Parse(id)));
     }
 
     [Fact]

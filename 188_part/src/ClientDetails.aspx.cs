@@ -421,10 +421,10 @@ public partial class ClientDetails : System.Web.UI.Page
         bool blnResult = true;
         // LIKE '%x%' counts any name that contains the entered text. For example, entering "Acme"
         // is rejected if "Acme Ltd" exists.
-        strQuery = "select count(Client) from ClientMaster where Client like '%" + SqlText(txtClientName.Text.ToString()) + "%'";
+        strQuery = "select count(Client) from ClientMaster where Client like '%" + SqlText(txtClientName.Text.ToString()) + "%' and ClientId <> isnull(" + QueryId() + ", -1)";
         ExistRecord = Convert.ToInt32(umGen.ReturnScaler(strConn, strQuery));
 
-        strQuery = "select count(Client) from ClientMaster where ClientAlias like '%" + SqlText(txtClientAlias.Text.ToString()) + "%'";
+        strQuery = "select count(Client) from ClientMaster where ClientAlias like '%" + SqlText(txtClientAlias.Text.ToString()) + "%' and ClientId <> isnull(" + QueryId() + ", -1)";
         int intUserGroup = Convert.ToInt32(umGen.ReturnScaler(strConn, strQuery));
         
         if (txtClientName.Text.ToString() == "" || string.IsNullOrEmpty(txtClientName.Text.ToString()))

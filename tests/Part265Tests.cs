@@ -70,6 +70,11 @@ public class Part265Tests
         page = await browser.Post("btSave", ("ddlUsers", user), ("ddlClassification", "MAJOR"), ("ddlClassificationValue", major));
         Assert.Contains("self.window.close()", page);
         Assert.Equal("1|MAJOR", Run("SELECT CAST(Type AS varchar) + '|' + GroupId FROM UserItemClassification WHERE UserId = @p0 AND ClassificationId = @p1", user, major));
+        // Reopened on its ID (the list's ID column), the edit shows the value and Update keeps it
+        var id = Convert.ToString(Run("SELECT ID FROM UserItemClassification WHERE UserId = @p0", user));
+        Assert.Contains($"<option selected=\"selected\" value=\"{major}\">", await browser.Open("UserItemClassification.aspx?ID=" + id));
+        Assert.Contains("self.window.close()", await browser.Post("btSave"));
+        Assert.Equal(major, Run("SELECT ClassificationId FROM UserItemClassification WHERE ID = @p0", id));
         Run("DELETE FROM UserItemClassification WHERE UserId = @p0; DELETE FROM OrganizationTree WHERE UserId = @p0; DELETE FROM UserMaster WHERE Id = @p0;" +
             "DELETE FROM PItem WHERE ItemId = @p1; DELETE FROM SubGroupMaster WHERE Id IN (@p2, @p3)", user, item, area, major);
     }

@@ -62,6 +62,7 @@ public partial class UserItemClassification : System.Web.UI.Page
                         ddlUsers.SelectedValue = dsResult.Tables[0].Rows[0]["UserId"].ToString();
                         ddlUsers.Enabled = false;
                         ddlClassification.SelectedValue = dsResult.Tables[0].Rows[0]["GroupId"].ToString();
+                        ddlClassification_SelectedIndexChanged(null, null);
                         ddlClassificationValue.SelectedValue = dsResult.Tables[0].Rows[0]["ClassificationId"].ToString();
                         btSave.Text = "Update";
                     }

@@ -71,6 +71,14 @@ public class Part242Tests
         var user = Convert.ToString(Run("SELECT Id FROM UserMaster WHERE Login = @p0 AND Name = @p1 AND AreaId = @p2", login, tag + " User", area));
         Assert.Equal(15, user.Length);
         Assert.Equal(parent, Convert.ToString(Run("SELECT ParentId FROM OrganizationTree WHERE UserId = @p0", user)));
+
+        // Reopened in its edit mode (?ID=&parentId=), a new name and parent are saved
+        string other = NewId();
+        Run("INSERT INTO UserMaster (Id, Name, Type) VALUES (@p0, @p1, 2)", other, tag + " Other");
+        Assert.Contains($"value=\"{tag} User\"", await browser.Open($"frmAddNewUser.aspx?ID={user}&parentId={parent}"));
+        await browser.Post("btnAdd", ("txtName", tag + " Renamed"), ("ddlParent", other));
+        Assert.Equal(area, Convert.ToString(Run("SELECT AreaId FROM UserMaster WHERE Id = @p0 AND Name = @p1", user, tag + " Renamed")));
+        Assert.Equal(other, Convert.ToString(Run("SELECT ParentId FROM OrganizationTree WHERE UserId = @p0", user)));
     }
 
     [Fact]

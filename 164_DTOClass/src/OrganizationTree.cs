@@ -182,7 +182,7 @@ public class OrganizationTree
         query = "update USERMASTER SET Name = ?, Address = ?,Pin = ?" +
                     ", Telephone = ?, Fax = ?, Login = ?" +
                     ", Password = ?, EmailId = ?" +
-                    ", BranchId = ?,Area=? WHERE USERMASTER.Id = ? ";
+                    ", BranchId = ?,AreaId=? WHERE USERMASTER.Id = ? ";
         try
         {
             HttpContext.Current.Session["ErrorLocation"] = "OrganizationTree Class, Update Function";
@@ -222,7 +222,7 @@ public class OrganizationTree
     public void UpdateOrganizationTree(string ConnectionString, string userId, string newParentId)
     {
         query = string.Empty;
-        query = "update ORGANIZATIONTREE set parentId=? where Id=?";
+        query = "update ORGANIZATIONTREE set parentId=? where UserId=?";
         try
         {
             HttpContext.Current.Session["ErrorLocation"] = "OrganizationTree Class, UpdateOrganizationTree Function";

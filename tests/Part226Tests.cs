@@ -53,5 +53,11 @@ public class Part226Tests
         Assert.Equal(area, Run("SELECT UserAreaId FROM UserAreaMapping WHERE UserId = @p0", user));
         // PDistributor, the distributor's posted row: its name, branch and group by name, its ERP code as its reporting code.
         Assert.Equal($"Dist226 {tag}|Branch226 {tag}|Group226 {tag}|E226{tag}", Run("SELECT Distributor + '|' + Branch + '|' + DistributorGroup + '|' + ReportingERPCode FROM PDistributor WHERE DistributorId = @p0", dist));
+
+        // Reopened as Distributor Master's link opens it (Part095a), the edit shows the distributor and saves its change.
+        page = await browser.Open("DistributorDetails.aspx?id=" + dist);
+        Assert.Contains("value=\"Owner226\"", page);
+        Assert.DoesNotContain("Error while Updating", await browser.Post("btnUpdate", ("txtContactPerson", "Owner226b"), ("rbtlUPC", "In Case")));
+        Assert.Equal("Owner226b|1|0", Run("SELECT ContactPerson + '|' + CAST(CAST(UPCFromTextFile AS int) AS varchar) + '|' + CAST(CAST(UnitFromVolume AS int) AS varchar) FROM DistributorMaster WHERE Id = @p0", dist));
     }
 }

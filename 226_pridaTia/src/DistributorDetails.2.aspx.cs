@@ -395,6 +395,7 @@ namespace pridaTia
                                 valuesBeforeOperation = "Before Changes In DistributorDetails Record with Name=" + txtName.Text + ",Address=" + txtAddress.Text + ",Pin=" + txtPin.Text + ",Phone=" + txtPhone.Text + ",Fax=" + txtFax.Text + ",LoginId=" + txtLogin.Text + ",Password=" + ViewState["Pwd"] + ",Email=" + txtEmail.Text + ",Contact Person=" + txtContactPerson.Text + ",Alias=" + txtAlias.Text + ",ERPCode=" + txtERPCode.Text + ",UId=" + uid + ",UPCFromTextFile=" + UPC + ",UnitFromVolume=" + UFV + ",StockNorm=" + txtStockNorm.Text + ",ReportingERPCode=" + txtDealerReportingErpCode.Text.Trim();
                                 Session["valuesBeforeOperation"] = valuesBeforeOperation;
                             }
+                            dr.Close();
                             //This is done because in case of another user other thanadmin the area id comes empty in the distributor details
                             lblMode.Text = "Update : " + txtName.Text;
                             //For Branch

@@ -557,6 +557,7 @@ namespace pridaTia
                                 }
                                 else
                                 {
+                                    DR.Close();
                                     strSQL = "SELECT NAME FROM USERMASTER WHERE ID= ?";
                                     cm = new OdbcCommand(strSQL, objOdbcCon1);
                                     cm.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = Session["UserTreeId"];

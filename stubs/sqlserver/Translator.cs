@@ -780,8 +780,9 @@ class Tr
             if (k is UniqueConstraintDefinition u && u.Columns.Count > 0)
                 parts.Add((u.IsPrimaryKey && !ident ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", u.Columns.Select(x => Q(x.Column.MultiPartIdentifier.Identifiers[^1].Value))) + ")");
         scopes.RemoveAt(scopes.Count - 1);
-        return "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(name) + " (" + string.Join(", ", parts) + ")" + (id == null || ident ? "" : $"; CREATE INDEX {Q(name + "." + id + (id == seq ? ".next" : ".identity"))} ON {Q(name)} ({Q(id)});"
-            + $" CREATE {(temp ? "TEMP " : "")}TRIGGER {Q(name + "." + id + (id == seq ? ".next" : ".identity"))} AFTER INSERT ON {Q(name)} WHEN NEW.{Q(id)} IS NULL BEGIN UPDATE {Q(name)} SET {Q(id)} = (SELECT COALESCE(MAX({Q(id)}), 0) + 1 FROM {Q(name)}) WHERE rowid = NEW.rowid; END");
+        var numbered = Q(name + "." + id + (id == seq ? ".next" : ".identity"));  // the index and trigger that number it
+        return "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(name) + " (" + string.Join(", ", parts) + ")" + (id == null || ident ? "" : $"; CREATE INDEX {numbered} ON {Q(name)} ({Q(id)});"
+            + $" CREATE {(temp ? "TEMP " : "")}TRIGGER {numbered} AFTER INSERT ON {Q(name)} WHEN NEW.{Q(id)} IS NULL BEGIN UPDATE {Q(name)} SET {Q(id)} = (SELECT COALESCE(MAX({Q(id)}), 0) + 1 FROM {Q(name)}) WHERE rowid = NEW.rowid; END");
     }
     public string ColumnDef(ColumnDefinition c) => CreateTable("x", new TableDefinition { ColumnDefinitions = { c } }, false) is var s ? s[(s.IndexOf('(') + 1)..^1] : null;
 }

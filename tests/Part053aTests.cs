@@ -48,6 +48,10 @@ public class Part053aTests
         var id = (string)Sql("SELECT Id FROM SubGroupMaster WHERE GroupId = 'PRODUCTHIERARCHY' AND Alias = @p0 AND Name = @p1 AND ERPCode = @p2", tag + " BR", tag + " Brand", tag);
         Assert.NotNull(id);
         Assert.Equal(3, Convert.ToInt32(Sql("SELECT LevelId FROM ProductHierarchy WHERE ChildId = @p0 AND ParentId = @p1", id, div)));
+        // The ERP code is optional: two brands without one are both added.
+        foreach (var n in new[] { "2", "3" })
+            Assert.DoesNotContain("ERPCode Already Exist", await browser.Post("btnAdd", ("ddlParent", div), ("txtName", tag + " Brand" + n), ("txtAlias", tag + " BR" + n), ("txtErpCode", "")));
+        Assert.Equal(2, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SubGroupMaster WHERE Alias IN (@p0, @p1) AND ERPCode = ''", tag + " BR2", tag + " BR3")));
     }
 
     [Fact]

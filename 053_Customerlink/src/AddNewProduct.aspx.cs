@@ -494,14 +494,14 @@ public partial class AddNewProduct : System.Web.UI.Page
 
                 {
 
-                    strWhere = "SELECT ID FROM SUBGROUPMASTER WHERE GroupId = 'PRODUCTHIERARCHY' and ERPCode='" + txtErpCode.Text.Trim().Replace("'", "''") + "'";
+                    strWhere = "SELECT ID FROM SUBGROUPMASTER WHERE GroupId = 'PRODUCTHIERARCHY' and ERPCode='" + txtErpCode.Text.Trim().Replace("'", "''") + "' and ERPCode<>''";
                 }
 
                 else
 
                 {
 
-                    strWhere = "SELECT ID FROM SUBGROUPMASTER WHERE GroupId = 'PRODUCTHIERARCHY' and ERPCode='" + txtErpCode.Text.Trim().Replace("'", "''") + "'" + " and id <> '" + Id.Trim().Replace("'", "''") + "'";
+                    strWhere = "SELECT ID FROM SUBGROUPMASTER WHERE GroupId = 'PRODUCTHIERARCHY' and ERPCode='" + txtErpCode.Text.Trim().Replace("'", "''") + "' and ERPCode<>''" + " and id <> '" + Id.Trim().Replace("'", "''") + "'";
                 }
 
                 OdbcDataReader objDR2 = genObj.SearchRecord(strConn, strWhere);

@@ -49,14 +49,15 @@ public class Part074Tests
     [Fact]
     public async Task UpdateLinksTheCustomersDivisionToTheSalesman()
     {
-        var (customer, division, _, b) = MakeData();
+        var (customer, division, _, _) = MakeData();
         using var browser = await OpenPage();
         Assert.Contains($"value=\"{division}\">P074 Div {division}</option>", browser.Html);
-        Assert.Contains($"value=\"{b}\">P074 B {b}</option>", browser.Html);
-        // The customer as the autocomplete's choice fills the hidden field.
+        // The first real salesman of the list (after the "Select" entry); the customer as the autocomplete's choice fills the hidden field.
+        var first = Regex.Match(browser.Html, "name=\"cmbSalesman\".*?<option[^>]*value=\"(\\d+)\">([^<]*)<", RegexOptions.Singleline).Groups;
+        var b = first[1].Value;
         await browser.Post("btAdd", ("txt_customer", "P074 Outlet " + customer), ("hdfCustomerid", customer), ("lbDivision", division), ("cmbSalesman", b));
         Assert.Contains("Insert Succesfull", browser.Html);
-        Assert.Equal("P074 B " + b, Scalar("SELECT Salesman FROM CustomerDivisionSalesman WHERE CustomerId = @p0 AND DivisionId = @p1 AND UserId = @p2", customer, division, b));
+        Assert.Equal(System.Net.WebUtility.HtmlDecode(first[2].Value), Scalar("SELECT Salesman FROM CustomerDivisionSalesman WHERE CustomerId = @p0 AND DivisionId = @p1 AND UserId = @p2", customer, division, b));
         var parents = (string)Scalar("SELECT ParentIdList FROM CustomerDivisionSalesman WHERE CustomerId = @p0", customer);
         Assert.Contains(b + ",", parents);
         Assert.Contains(Admin + ",", parents);

@@ -254,12 +254,12 @@ namespace pridaTia
 							lblCustomer.Enabled = false;
 							txt_customer.Enabled = false;
 							lblDisplay.Text = lblCustomer.Text + ":  " + strCustomerName;
-							// The prompt item occupies index 0. btAdd_Click relies on this when it
-							// treats SelectedIndex 0 as "no salesman chosen". Substring drops the
-							// last two characters of the label text; for example, "Salesman :"
-							// becomes "Salesman".
-							cmbSalesman.Items.Insert(0, "Select " + lblSalesman.Text.Substring(0, lblSalesman.Text.Length - 2));
 						}
+						// The prompt item occupies index 0. btAdd_Click relies on this when it
+						// treats SelectedIndex 0 as "no salesman chosen". Substring drops the
+						// last two characters of the label text; for example, "Salesman :"
+						// becomes "Salesman".
+						cmbSalesman.Items.Insert(0, "Select " + lblSalesman.Text.Substring(0, lblSalesman.Text.Length - 2));
 					}
 
 				}
@@ -683,7 +683,7 @@ namespace pridaTia
 					OdbcConnection con = new OdbcConnection(connectionString);
 					con.Open();
 					// SelectedIndex 0 is the "Select ..." prompt item inserted when the page
-					// opened for an unlinked customer.
+					// opened to add a link.
 					if (cmbSalesman.SelectedIndex != 0 && lbDivision.Rows != 0)
 					{
 						Session["ErrorPosition"] = "Before Select Query";

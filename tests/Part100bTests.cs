@@ -33,7 +33,7 @@ public class Part100bTests
     static (string Login, string Dist, string Voucher, string Hospital, string Surgeon, string Rep, string Tag) MakeVoucher()
     {
         string user = NewId(), dist = NewId(), region = NewId(), area = NewId(), hospital = NewId(), item = NewId(), rep = NewId();
-        string tag = "100b" + area.Substring(8), voucher = Random.Shared.Next(100000000, int.MaxValue).ToString();
+        string tag = "100b" + area.Substring(8), voucher = "VX9-S" + Random.Shared.Next(100000000, int.MaxValue);
         Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus, AreaId) VALUES (@p0, @p1, @p2, '" + Db.Pw + "', 3, 1, 0, @p3)", user, tag + " Distributor", "u" + tag, area);
         Sql("INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (45.000, @p0, 0), (2001.000, @p0, 0)", user);
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, UserId, AreaId, RegionId, IsActive) VALUES (@p0, @p1, @p2, @p3, @p4, 1)", dist, tag + " Distributor", user, area, region);

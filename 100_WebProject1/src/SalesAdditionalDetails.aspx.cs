@@ -405,7 +405,7 @@ public partial class SalesAdditionalDetails : System.Web.UI.Page
                     {
                         dt = (DataTable)Session["batchDetailsdt"];
                         DeleteBatchDetailsData(distId, strVoucherNumber);
-                        var rows = dt.Select("[VoucherNumber]=" + strVoucherNumber);
+                        var rows = dt.Select("[VoucherNumber]='" + strVoucherNumber.Replace("'", "''") + "'");
 
                         foreach (DataRow dr in rows)
                         {
@@ -489,7 +489,7 @@ public partial class SalesAdditionalDetails : System.Web.UI.Page
                         if (dr.Any(m => m.ItemArray[0].ToString() == voucherNo))
                         {
                             DeleteBatchDetailsData(distId, voucherNo);
-                            var rows = dt.Select("[VoucherNumber]=" + voucherNo);
+                            var rows = dt.Select("[VoucherNumber]='" + voucherNo.Replace("'", "''") + "'");
                             foreach (DataRow drb in rows)
                             {
                                 InsertBatchDetailsData(distId, voucherNo, drb["Code"].ToString(), drb["BatchNumber"].ToString());                                

@@ -55,7 +55,7 @@ public partial class editChildParentOrgn : System.Web.UI.Page
                 OdbcDataReader dr1 = insertCmd.ExecuteReader();
                 if (dr1.Read())
                 {
-                    lblOrgType.Text = dr1[0].ToString();
+                    lblOrgType.Text = dr1[1].ToString();
                 }
                 lblNameBind.Text = ChildName;
 

@@ -192,6 +192,12 @@ public class Part015Tests
         await browser.Open($"ManualSalesEntry.aspx?Id={sale[8]}");
         Assert.Contains("getElementById('btnSelectedRecord').click()", await browser.Post("btnUpdate", ("ddlDistributor", distributor), ("ddlCustomer", customer), ("ddlItem", item), ("txtSaleQty", "15")));
         Assert.Equal(15, Convert.ToInt32(Row("SELECT SaleQuantity FROM ManualSalesEntry WHERE Id = @I AND VoucherNumber = @V", ("@I", sale[8]), ("@V", voucher))[0]));
+        // Changed online to 9 as 326's Sales Entry Online changes it (the old row kept deleted under the Id), it reopens on 9 and saves it.
+        Run("UPDATE ManualSalesEntry SET IsDelete = 1 WHERE Id = @I; INSERT INTO ManualSalesEntry (Id, DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, FreeQuantity, IsDelete)" +
+            " VALUES (@I, @D, @V, '2024-03-05', @C, @T, 9, 0, 0)", ("@I", sale[8]), ("@D", distributor), ("@V", voucher), ("@C", customer), ("@T", item));
+        Assert.Matches("name=\"txtSaleQty\"[^>]*value=\"9\"|value=\"9\"[^>]*name=\"txtSaleQty\"", await browser.Open($"ManualSalesEntry.aspx?Id={sale[8]}"));
+        await browser.Post("btnUpdate");
+        Assert.Equal(new[] { 15, 9 }, new[] { 1, 0 }.Select(d => Convert.ToInt32(Row("SELECT SaleQuantity FROM ManualSalesEntry WHERE Id = @I AND IsDelete = @D", ("@I", sale[8]), ("@D", d))[0])));
     }
 
     [Fact]

@@ -56,7 +56,7 @@ public partial class ManualSalesEntry : System.Web.UI.Page
 
                 OdbcCommand cmd = new OdbcCommand();
                 cmd.Connection = conn;
-                cmd.CommandText = "select * from ManualSalesEntry where Id = ?";
+                cmd.CommandText = "select * from ManualSalesEntry where Id = ? and ISNULL(IsDelete, 0) = 0";
                 cmd.Parameters.AddWithValue("@Id", Request.QueryString["id"]);
                 OdbcDataReader idr = cmd.ExecuteReader();
 
@@ -116,9 +116,9 @@ public partial class ManualSalesEntry : System.Web.UI.Page
                 try
                 {
                    
-                    ddlDistributor.SelectedValue = manualSales.AssignToDropDown(strConn, "select DistributorId from ManualSalesEntry where Id='" + EscapeSqlValue(Request.QueryString["id"]) + "'");
-                    ddlCustomer.SelectedValue = manualSales.AssignToDropDown(strConn, "select CustomerId from ManualSalesEntry where Id='" + EscapeSqlValue(Request.QueryString["id"]) + "'");
-                    ddlItem.SelectedValue = manualSales.AssignToDropDown(strConn, "select ItemId from ManualSalesEntry where Id='" + EscapeSqlValue(Request.QueryString["id"]) + "'");
+                    ddlDistributor.SelectedValue = manualSales.AssignToDropDown(strConn, "select DistributorId from ManualSalesEntry where Id='" + EscapeSqlValue(Request.QueryString["id"]) + "' and ISNULL(IsDelete, 0) = 0");
+                    ddlCustomer.SelectedValue = manualSales.AssignToDropDown(strConn, "select CustomerId from ManualSalesEntry where Id='" + EscapeSqlValue(Request.QueryString["id"]) + "' and ISNULL(IsDelete, 0) = 0");
+                    ddlItem.SelectedValue = manualSales.AssignToDropDown(strConn, "select ItemId from ManualSalesEntry where Id='" + EscapeSqlValue(Request.QueryString["id"]) + "' and ISNULL(IsDelete, 0) = 0");
                 }
                 catch (Exception ) { }
 

@@ -302,7 +302,7 @@ public class ManualSalesClass
             }
             else
             {
-                strsql = "UPDATE MANUALSALESENTRY Set DistributorId=?,VoucherNumber=?,VoucherDate=?,CustomerId=?,ItemId=?,SaleQuantity=?,FreeQuantity=?,ChalanNumber=?,ChalanDate=?,CustomerCode=?,ItemCode=?,PriceToStockiest=?,ExpiryDate=?,LastEditDate=? where Id=?";
+                strsql = "UPDATE MANUALSALESENTRY Set DistributorId=?,VoucherNumber=?,VoucherDate=?,CustomerId=?,ItemId=?,SaleQuantity=?,FreeQuantity=?,ChalanNumber=?,ChalanDate=?,CustomerCode=?,ItemCode=?,PriceToStockiest=?,ExpiryDate=?,LastEditDate=? where Id=? and ISNULL(IsDelete, 0) = 0";
                 cmd.CommandText = strsql;
                 cmd.Parameters.AddWithValue("DistributorId", DistributorId.Trim());
                 cmd.Parameters.AddWithValue("VoucherNumber", VoucherNumber.Trim());

@@ -292,6 +292,7 @@ public class Part005Tests
         var page = await browser.Post("btnGo", ("txtFromDate", "01-Jan-2026"), ("txtToDate", "31-Jan-2026"));
         Assert.Contains("GetCustomerLogDetails(&quot;" + oldDist + "&quot;,&quot;C1&quot;)", page.Replace("\"", "&quot;"));
         Assert.Contains(">005 Party " + tag + "<", page);
+        Assert.Contains("name=\"ImageButton1\"", page);  // Go offers the Export
         var file = System.Text.RegularExpressions.Regex.Match(await browser.Post("ImageButton1", ("ImageButton1.x", "1"), ("ImageButton1.y", "1")),
             @"window\.open\('([^']*_AutoCustomerLink_[^']*\.xls)'").Groups[1].Value;
         Assert.Contains("005 Party " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));

@@ -179,6 +179,7 @@ public class CustomerLinkAuto : System.Web.UI.Page, IRequiresSessionState
 
                         lblTable.Text = strExportExcel;
                         btnVerify.Visible = true;
+                        ImageButton1.Visible = true;
                     }
                     else
                     {

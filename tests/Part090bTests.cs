@@ -149,6 +149,7 @@ public class Part090bTests
         // As the organisation tree opens it for a user of the division's second level.
         var page = await browser.Open($"editChildParentOrgn.aspx?DispOrder=2&DivisionId={org}&Name=P090+SO+{tag}&ChildID={child}");
         Assert.Contains($"<span id=\"lblNameBind\">P090 SO {tag}</span>", page);
+        Assert.Contains($"<span id=\"lblOrgType\">P090 Sales {tag}</span>", page);
         Assert.Contains($"<option value=\"{p1}\">P090 ASM One {tag}</option>", page);
         Assert.Contains($"<option value=\"{p2}\">P090 ASM Two {tag}</option>", page);
         await browser.Post("btnUpdate", ("ddlParent", p2));

@@ -54,16 +54,16 @@ public class Part031Tests
     public async Task ReportAchievementShowsThePlanAgainstThePurchasesOfTheMonth()
     {
         string dist = NewId(), item = NewId(), brand = NewId(), tag = dist.Substring(7);
-        var today = DateTime.Today;
+        var day = new DateTime(2019, 3, 15); // of a month typed into the boxes, not today's
         Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", dist, "031 Dist " + tag);
         Sql("INSERT INTO PItem (ItemId, Item, BrandId, Brand, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", item, "031 Soap " + tag, brand, "031 Brand " + tag);
-        Sql("INSERT INTO DistributorPrimaryTarget (DistributorId, BrandId, Year, Month, Quantity) VALUES (@p0, @p1, @p2, @p3, 120)", dist, brand, today.Year, today.Month);
-        // Bought this month 60 + 30, and 40 in the same month a year before.
-        foreach (var (date, qty) in new[] { (today, 60), (today, 30), (today.AddYears(-1), 40) })
+        Sql("INSERT INTO DistributorPrimaryTarget (DistributorId, BrandId, Year, Month, Quantity) VALUES (@p0, @p1, @p2, @p3, 120)", dist, brand, day.Year, day.Month);
+        // Bought that month 60 + 30, and 40 in the same month a year before.
+        foreach (var (date, qty) in new[] { (day, 60), (day, 30), (day.AddYears(-1), 40) })
             Sql("INSERT INTO CompanyPurchases (DistributorId, VoucherNumber, VoucherDate, ItemId, PurchaseQuantity) VALUES (@p0, 'P031', @p1, @p2, @p3)", dist, date, item, qty);
 
         using var browser = await FromTheMenu("1311.000", "ReportAchievement.aspx");
-        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "PerAchievement"));
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "PerAchievement"), ("txtMonth", "3"), ("txtYear", "2019"));
         Assert.Matches(Browser.Cells("031 Dist " + tag, "031 Brand " + tag, "75.00", "75.00"), page);
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "LastYear"));
         Assert.Matches(Browser.Cells("031 Dist " + tag, "031 Brand " + tag, "40.00", "40.00"), page);

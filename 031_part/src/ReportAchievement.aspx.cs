@@ -47,12 +47,9 @@ public partial class ReportAchievement : System.Web.UI.Page
             {
                 dgReport.AllowPaging = false;
             }
+            txtMonth.Text=DateTime.Today.Month.ToString();
+            txtYear.Text=DateTime.Today.Year.ToString();
         }
-
-        // This runs on every request, postbacks included, so each query runs with today's month
-        // and year rather than anything typed before the postback.
-        txtMonth.Text=DateTime.Today.Month.ToString();
-        txtYear.Text=DateTime.Today.Year.ToString();
 
     }
 

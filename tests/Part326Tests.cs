@@ -29,7 +29,14 @@ public class Part326Tests
             Sql("INSERT INTO Sales (DistributorId, CustomerId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@p0, @p1, 'P326', @p2, @p3, @p4, 0)", dist, shop, date, item, qty);
         try
         {
-            using var browser = await Browser.AdminOnScreen("35.000", "5170.000", "ReportCriterias.aspx");
+            // Order Fullfilment's report, made first in the same session, leaves its page name for the viewer.
+            using var browser = await Browser.AdminOnScreen("35.000", "4640.000", "OrderFullfilment.aspx");
+            await browser.Post("btnAddRows", ("lstGroup", "SALESMAN"));
+            Assert.Contains("Test.aspx?ID=", await browser.Post("btnGenrate", ("txtFromDate", "01-Mar-2008"), ("txtToDate", "31-Mar-2008")));
+            await browser.Open("Menu.aspx");
+            await browser.Post("MenuBtn-35.000");
+            await browser.Post("Btn-5170.000");
+            await browser.Open("ReportCriterias.aspx");
             Assert.Contains("<option value=\"ITEM\">Item</option>", browser.Html);
             await browser.Post("btnAddRows", ("lstGroup", "ITEM"));
             await browser.Post("btnAddCol", ("lstGroup", "MONTH"));

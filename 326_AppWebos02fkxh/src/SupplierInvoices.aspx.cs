@@ -522,6 +522,7 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                                 Session["ReportTitle"] = "SALES SUMMARY";
                                 Session["wClause"] = showPeriod;
                                 Session["FavouriteTitlePeriod"] = headDates;
+                                Session["PageName"] = "";
                                 Session["ControlHead"] = ControlHdr;
                                 Session["strSql"] = strSql;
                                 Session["Criteria"] = criteria.Trim();

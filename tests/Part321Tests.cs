@@ -126,4 +126,28 @@ public class Part321Tests
                 div, head, rep);
         }
     }
+
+    // Price List Sequence's Update Price List (Masters 5081) re-prices the sales from the price lists of their distributor.
+    [Fact]
+    public async Task PriceListSequenceUpdatePriceListRepricesTheSales()
+    {
+        string dist = Id15(), item = Id15();
+        int list = Random.Shared.Next(100000000, 999999999);
+        Sql("INSERT INTO PriceListMaster (ID, PriceListDescription, Applicability, Sequence) VALUES (@p0, @p1, '1', 1);" +
+            " INSERT INTO PriceListDetails (PriceListID, ItemID, RatePerUnit) VALUES (@p0, @p2, 7.25);" +
+            " INSERT INTO AreaPriceList (GroupId, SubGroupId, PriceListID, FromDate, ToDate) VALUES ('DISTRIBUTOR', @p3, @p0, '2024-01-01', '1900-01-01');" +
+            " INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p3, 'S321', '2024-03-02', @p2, 6, 1)",
+            list, Tag("321L"), item, dist);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "5081.000", "PriceListSequence.aspx");
+            Assert.Contains("Update Price List Completed Succesfully.", await browser.Post("btnUpdatePriceList"));
+            Assert.Equal(7.25m, Convert.ToDecimal(Sql("SELECT PriceToStockiest FROM Sales WHERE DistributorId = @p0", dist)));
+        }
+        finally
+        {
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM AreaPriceList WHERE SubGroupId = @p0;" +
+                " DELETE FROM PriceListDetails WHERE PriceListID = @p1; DELETE FROM PriceListMaster WHERE ID = @p1", dist, list);
+        }
+    }
 }

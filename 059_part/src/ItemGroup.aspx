@@ -18,7 +18,14 @@
         <asp:Button ID="Text" runat="server" Text="Export To Text" Enabled="false" />
         <div id="DIV1" runat="server">
             <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="dgItemGroup" />
-            <asp:DataGrid ID="dgItemGroup" runat="server" PagerStyle-Visible="false" />
+            <asp:DataGrid ID="dgItemGroup" runat="server" AutoGenerateColumns="false" PagerStyle-Visible="false">
+                <Columns>
+                    <asp:TemplateColumn HeaderText="Item Group">
+                        <ItemTemplate><asp:LinkButton ID="lnkName" runat="server" CommandName="Add" CommandArgument='<%# DataBinder.Eval(Container.DataItem, "Id") %>' Text='<%# DataBinder.Eval(Container.DataItem, "Name") %>' /></ItemTemplate>
+                    </asp:TemplateColumn>
+                    <asp:BoundColumn DataField="Alias" HeaderText="Alias" />
+                </Columns>
+            </asp:DataGrid>
             <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="dgItemGroup" />
             <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" DataGridName="dgItemGroup" />
         </div>

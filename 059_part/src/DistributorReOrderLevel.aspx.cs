@@ -147,12 +147,12 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
             string month = ddlFinYear.SelectedValue;
             char[] splitchar = { '-' };
             // Only the part of FYEAR before the first '-' is used as the start year. If FYEAR is
-            // "2023-24" and firstMonth is "Apr", dateS is "01-Apr-2023", res1 is 1 Apr 2023, and
+            // "2023-24" and firstMonth is "4", dateS is "2023-4-01", res1 is 1 Apr 2023, and
             // res is 31 Mar 2024.
             string[] monthyear = month.Split(splitchar);
-            string dateS = "01-" + firstMonth + "-" + monthyear[0];
-            // DateTime.Parse uses the server culture, so the month text in firstMonth and in pdate
-            // must parse under that culture.
+            string dateS = monthyear[0] + "-" + firstMonth + "-01";
+            // DateTime.Parse uses the server culture, so the month text in pdate must parse under
+            // that culture.
             DateTime res1 = DateTime.Parse(dateS);
             DateTime res2 = res1.AddYears(1);
             DateTime res = res2.AddDays(-1);
@@ -344,7 +344,7 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
             string month = ddlFinYear.SelectedValue;
             char[] splitchar = { '-' };
             string[] monthyear = month.Split(splitchar);
-            string dateS = "01-" + firstMonth + "-" + monthyear[0];
+            string dateS = monthyear[0] + "-" + firstMonth + "-01";
             DateTime res1 = DateTime.Parse(dateS);
             // res1 and res bound the selected financial year. They are shifted back a year when
             // choosing items from past sales.

@@ -105,8 +105,10 @@ public partial class TertiarySalesReport : System.Web.UI.Page
             DataTable dt = new DataTable();
             dt = ds.Tables[0];
             DataGrid dg = new DataGrid();
-            // The empty DataGrid and the row count are passed to Export_to_Excel together with the
-            // dataset; the returned file path is shown as the report link.
+            dg.DataSource = ds;
+            dg.DataBind();
+            // The bound DataGrid and the row count are passed to Export_to_Excel together with the
+            // dataset; the returned report markup is shown in lblReport.
             string strExportedFilePath = exp.Export_to_Excel(dg, dt.Rows.Count, "", "Tertiary Sales Report", "", "", "",ds);
 
 

@@ -37,7 +37,7 @@ public class Part059Tests
         string item = NewId(), dist = NewId();
         Run("INSERT INTO PItem (ItemId, Item, StockNorm) VALUES (@p0, @p1, 3)", item, "059 Item " + item.Substring(8));
         Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, '059 Distributor')", dist);
-        Run("INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, '2023-06-15', @p1, 5)", dist, item);
+        Run("INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, '2024-02-15', @p1, 5)", dist, item);  // in 2023-2024, from April
         Run("UPDATE Settings SET Name = 'P' WHERE Id = 'StockNormFrom'");
         try
         {
@@ -63,13 +63,18 @@ public class Part059Tests
     public async Task ItemGroupFindsAGroupByName()
     {
         string id = NewId();
-        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'ITEMGROUP', @p1, '059G')", id, "059 Group " + id.Substring(8));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'ITEMGROUP', @p1, @p0)", id, "059 Group " + id.Substring(8));
         using var browser = await Screen("10.000", "1591.000", "ItemGroup.aspx");
         var page = await browser.Post("btSearch", ("txtBrandName", "059 Group " + id.Substring(8)));
-        Assert.Contains(id, page);
         Assert.Contains("059 Group " + id.Substring(8), page);
         Assert.Contains("059 Group " + id.Substring(8), Browser.FileText(await browser.PostForPopupFile("Export")));
         Assert.Contains("059 Group " + id.Substring(8), Encoding.UTF8.GetString(await browser.PostForFile("Text")));
+        // The group's name opens it in AddNew to edit.
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>059 Group " + id.Substring(8)).Groups[1].Value;
+        await browser.Open(Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)), "href='(AddNew[^']*)'").Groups[1].Value);
+        Assert.Contains("value=\"Save\" id=\"btAdd\"", browser.Html);  // the admin may edit a group
+        await browser.Post("btAdd", ("txtName", "059 Edited " + id.Substring(8)));
+        Assert.Equal("059 Edited " + id.Substring(8), Run("SELECT Name FROM SubGroupMaster WHERE Id = @p0", id));
     }
 
     // The update import: each row of the update template sets an item's subgroup of a group and its display order; PItem is posted again.

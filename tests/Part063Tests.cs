@@ -37,6 +37,7 @@ public class Part063Tests
         var page = await browser.Post("ctl00$ContentPlaceHolder1$btnGo", ("ctl00$ContentPlaceHolder1$ddlMonth", "February"), ("ctl00$ContentPlaceHolder1$ddlYear", "2017"));
         // the report's title spans one column a row: the two sales are two rows (customer and item differ)
         Assert.Matches("colspan=2 [^>]*>Tertiary Sales Report", page);
+        Assert.Matches(Browser.Cells("063 Dealer " + tag, "C1", "I1"), page);
         // The master's Unknown Party link: the parties that sold while linked to the new party (the NEWPARTY setting).
         Run("INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@D, 'C1', @N, '000000000000000')", ("@D", dist), ("@N", "063 Unknown " + tag));
         Assert.Contains("063 Unknown " + tag, Browser.FileText(await browser.PostForPopupFile("__EVENTARGUMENT", ("__EVENTTARGET", "ctl00$lnkBtnUnknownParty"))));

@@ -60,4 +60,19 @@ public class Part226Tests
         Assert.DoesNotContain("Error while Updating", await browser.Post("btnUpdate", ("txtContactPerson", "Owner226b"), ("rbtlUPC", "In Case")));
         Assert.Equal("Owner226b|1|0", Run("SELECT ContactPerson + '|' + CAST(CAST(UPCFromTextFile AS int) AS varchar) + '|' + CAST(CAST(UnitFromVolume AS int) AS varchar) FROM DistributorMaster WHERE Id = @p0", dist));
     }
+
+    // A distributor added by 099's master template import, which writes only the columns its template maps (here not
+    // the flags), opened as Distributor Master's link opens it and saved.
+    [Fact]
+    public async Task DistributorAddedByTheTemplateImportIsOpenedAndSaved()
+    {
+        string user = NewId(), dist = NewId(), area = NewId(), tag = dist.TrimStart('0');
+        Run("INSERT INTO UserMaster (Id, Name, Type, ERPCode, Login, IsActive) VALUES (@p0, @p2, 3, @p3, @p3, 1); INSERT INTO DistributorMaster (Id, UserId, Alias, ContactPerson) VALUES (@p1, @p0, @p3, 'Owner099');" +
+            " INSERT INTO DistributorDetails (DistributorId, GroupId, SubGroupId) VALUES (@p1, 'AREA', @p4); INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p4, 'AREA', @p3), (@p5, 'AREA', @p2);" +
+            " INSERT INTO AreaTree (AreaId, ParentId, LevelId) VALUES (@p4, NULL, '0000000004'), (@p5, @p4, '0000000007')", user, dist, "Imported226 " + tag, "I226" + tag, area, NewId());
+        using var browser = await FromTheMenu();
+        Assert.Contains("value=\"Owner099\"", await browser.Open("DistributorDetails.aspx?id=" + dist));
+        Assert.DoesNotContain("Error while Updating", await browser.Post("btnUpdate", ("txtContactPerson", "Owner226c")));
+        Assert.Equal("Owner226c", Run("SELECT ContactPerson FROM DistributorMaster WHERE Id = @p0", dist));
+    }
 }

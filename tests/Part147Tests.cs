@@ -59,6 +59,13 @@ public class Part147Tests
         page = await browser.Open("EditTracker.aspx?TrackerIdId=1");
         Assert.Contains(">receipt.txt<", page);
         Assert.DoesNotContain(">invoice.txt<", page);
+        // Another file beside it, then Save with no upload: both stay listed.
+        await browser.PostFilesWithValues("btnSave", new[] { ("hdnFiles", "memo.txt") }, ("fileSupportingDocuments", "memo.txt", content));
+        await browser.Open("EditTracker.aspx?TrackerIdId=1");
+        await browser.Post("btnSave");
+        page = await browser.Open("EditTracker.aspx?TrackerIdId=1");
+        Assert.Contains(">receipt.txt<", page);
+        Assert.Contains(">memo.txt<", page);
     }
 
     // A date that is no date is refused with the page's message, and the row stays as it was.

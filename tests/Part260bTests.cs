@@ -4,7 +4,7 @@ using Xunit;
 
 // Part 260, its second half: Surgeon Master (Masters 4410, 287's pridaTia.SurgeonMaster: the surgeons of the user's
 // areas searched by name, searched again when its Surgeon Details popup saves, exported), Retailing Report (Reports 4413: the distributors' sales to their retailers by
-// licence type, through prRetailingReport), Favourite Report (Reports 4414, NewWelcomeFavourite: the favourite
+// licence type, through prRetailingReport), Favourite Report (NewWelcomeFavourite, opened by a favourite's tile: the favourite
 // dashboard last opened from the menu, run again for a period typed in, its table opened as the file it writes).
 public class Part260bTests
 {
@@ -100,10 +100,9 @@ public class Part260bTests
         try
         {
             using var browser = await Browser.AdminOnMenu();
+            // Reports has no tile of its own for the page, which needs a favourite opened first: the favourite's tile opens it.
+            Assert.DoesNotContain("title=\"Favourite Report\"", await browser.Post("MenuBtn-35.000"));
             Assert.Matches("260b Item " + tag + "\\s*</td><td[^>]*>\\s*7(\\.0+)?\\s*</td>", await browser.Open("Menu.aspx?CustID=0&RecentId=&FavoriteId=" + tile + ".000"));
-            await browser.Open("Menu.aspx");
-            await browser.Post("MenuBtn-35.000");
-            Assert.Contains("go('NewWelcomeFavourite.aspx')", await browser.Post("Btn-4414.000"));
             Assert.Contains("260b Dashboard " + tag, await browser.Open("NewWelcomeFavourite.aspx"));
             await browser.Post("__EVENTTARGET", ("cmbOption", "From Date - To Date"));
             var file = Browser.FileText(await browser.PostForPopupFile("btnGenerate", ("lblFromDt", "01-May-2024"), ("lblToDt", "31-May-2024")));

@@ -6,7 +6,7 @@ using Xunit;
 // Part 242: Distributor Customer Link Report (Reports 4250: the chosen distributors' party codes with the customers
 // they are linked to, VW_DIST_LINK_CUSTOMER, and its export), Placement Details (Transactions 4251, NewPlacementDetails:
 // a received order's cases still to place, placed on a distillery; 266's NewOrderPlacement opens it with the order) and
-// Add New User (Administration 4252, frmAddNewUser in its add mode). No built page makes the distributors, links,
+// Add New User (Administration 4252, frmAddNewUser in its add mode, whose user then logs in). No built page makes the distributors, links,
 // customers, orders or distilleries, so the tests write them.
 public class Part242Tests
 {
@@ -71,6 +71,10 @@ public class Part242Tests
         var user = Convert.ToString(Run("SELECT Id FROM UserMaster WHERE Login = @p0 AND Name = @p1 AND AreaId = @p2", login, tag + " User", area));
         Assert.Equal(15, user.Length);
         Assert.Equal(parent, Convert.ToString(Run("SELECT ParentId FROM OrganizationTree WHERE UserId = @p0", user)));
+        using var added = new Browser();
+        await added.Open("Login.aspx");
+        await added.Post("btLogin", ("txtUserId", login), ("txtPassword", "pw242"));
+        Assert.EndsWith("/Welcome.aspx", added.Url.AbsolutePath);
 
         // Reopened in its edit mode (?ID=&parentId=), a new name and parent are saved
         string other = NewId();

@@ -14,7 +14,8 @@ CREATE TABLE UserMaster (
     AreaId varchar(15) NULL,
     ERPCode varchar(50) NULL,
     LoginDateTime datetime NULL,
-    IsActive bit NULL,
+    -- 164's OrganizationTree.Add (242's, 170's and 166's Add New User) leaves it out: a user added is active.
+    IsActive bit NULL DEFAULT 1,
     LASTEDITDATE datetime NULL,
     -- SupplierDetails (104): the supplier's GST number.
     GSTNumber varchar(50) NULL,

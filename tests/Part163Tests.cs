@@ -156,12 +156,12 @@ public class Part163Tests
     {
         string area = NewId(), fresh = NewId(), dated = NewId(), tag = NewId();
         Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1); INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p1, @p1);" +
-            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@p2, 'P163 Fresh ' + @p4, @p1), (@p3, 'P163 Dated ' + @p4, @p1), (@p5, 'P163 Other ' + @p4, @p1);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, DistributorAlias) VALUES (@p2, 'P163 Fresh ' + @p4, @p1, 'A' + @p4), (@p3, 'P163 Dated ' + @p4, @p1, ''), (@p5, 'P163 Other ' + @p4, @p1, '');" +
             "INSERT INTO ReportingCutOffDate (DistributorId, CutOffDate, UserId, InsertedDate) VALUES (@p3, '2025-01-10', @p0, '2025-01-10')",
             Admin, area, fresh, dated, tag, NewId());
         using var browser = await OpenFromMenu("10.000", "3716.000", "ReportingCutOffDateStateMaster.aspx");
-        var page = await browser.Post("btnSearch", ("txtName", "P163 Fresh " + tag));
-        // The name finds the undated distributor and no other.
+        var page = await browser.Post("btnSearch", ("txtAlias", "A" + tag));
+        // The alias finds the undated distributor and no other.
         Assert.Contains("P163 Fresh " + tag, page);
         Assert.DoesNotContain("P163 Other " + tag, page);
         string Check(string html, string name) => Regex.Match(html, "name=\"([^\"]*chkbox)\"[^>]*/><label[^>]*>" + name).Groups[1].Value;

@@ -233,7 +233,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
 
         if (txtAlias.Text != "")
         {
-            strWhere = strWhere + " and DistributorMaster.Alias Like '%" + EscapeSql(txtAlias.Text) + "%'";
+            strWhere = strWhere + " and pdistributor.DistributorAlias Like '%" + EscapeSql(txtAlias.Text) + "%'";
             Criteria = Criteria + "Alias Like " + txtAlias.Text + ",";
         }
 

@@ -6,8 +6,8 @@ using Xunit;
 
 // Part 050: Favourite Sequence (Administration), the order of the user's favourite reports: the page lists
 // the favourites of the mailer folder's FavouriteReport.xml with their display order, and saving writes
-// the list's order into FavouriteReportUsers. No built page makes favourites, so the test writes the two
-// files as the favourite reports' screen keeps them, and the user's rows to the database stand-in.
+// the list's order into FavouriteReportUsers. No built page makes favourites, so the test writes them into the
+// two shipped files as the favourite reports' screen keeps them, and the user's rows to the database stand-in.
 public class Part050Tests
 {
     const string Admin = "000000000000001";
@@ -23,7 +23,8 @@ public class Part050Tests
     {
         string first = NewNumber(), second = NewNumber();
         var mailer = Path.Combine(Browser.SiteFolder(), "Mailer");
-        Directory.CreateDirectory(mailer);
+        using var browser = await OpenFromMenu("60.000", "1500.000", "FavouriteSequenceOrder.aspx");  // opens on the shipped files
+        Assert.Contains("id=\"lbFavouriteSequence\"", browser.Html);
         File.WriteAllText(Path.Combine(mailer, "FavouriteReport.xml"),
             $"<DocumentElement><FAVOURITEREPORT><Id>{first}</Id><ReportTitle>P050 Sales</ReportTitle></FAVOURITEREPORT>" +
             $"<FAVOURITEREPORT><Id>{second}</Id><ReportTitle>P050 Stock</ReportTitle></FAVOURITEREPORT></DocumentElement>");
@@ -32,8 +33,7 @@ public class Part050Tests
             $"<FAVOURITEREPORTUSERS><FavouriteId>{second}</FavouriteId><UserId>{Admin}</UserId><DisplayOrder>2</DisplayOrder></FAVOURITEREPORTUSERS></DocumentElement>");
         Sql("INSERT INTO FavouriteReportUsers (FavouriteId, UserId, DisplayOrder) VALUES (@p0, @p2, 1), (@p1, @p2, 2)", first, second, Admin);
 
-        using var browser = await OpenFromMenu("60.000", "1500.000", "FavouriteSequenceOrder.aspx");
-        Assert.Matches($"<option selected=\"selected\" value=\"{first}\">P050 Sales \\(1\\)</option>\\s*<option value=\"{second}\">P050 Stock \\(2\\)</option>", browser.Html);
+        Assert.Matches($"<option selected=\"selected\" value=\"{first}\">P050 Sales \\(1\\)</option>\\s*<option value=\"{second}\">P050 Stock \\(2\\)</option>", await browser.Open("FavouriteSequenceOrder.aspx"));
 
         // The second favourite moves up, and Save writes the list's order.
         var page = await browser.Post("btnRowsUP", ("lbFavouriteSequence", second));

@@ -7,7 +7,7 @@ using Xunit;
 // branches 7775/7776 whose latest file is not today's, queued into the mailer folder's PendingMail.xml and PendingSMS.xml),
 // Default Trail (Administration 3761), Display Distributor File (Imports 3762: a distributor's latest inspection log from
 // the inspection tool's Log\InspectionLog.txt), Price List Linking Master (Linking 3763) and the Selraren Exception Report
-// (Reports 3764). The tests write their own rows and files (the site's Mailer and IFITool\Log folders).
+// (Reports 3764). The tests write their own rows and files (the site's IFITool\Log folder; the Mailer folder's queues are shipped).
 public class Part168Tests
 {
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);
@@ -33,10 +33,7 @@ public class Part168Tests
         Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p0, @p1)", dist, salesman);
         Run("INSERT INTO FileWiseHashCode (DistributorId, LastImportDate, FileName, MinDate, MaxDate) VALUES (@p0, @p1, @p2, '2025-03-01', '2025-03-31')",
             dist, DateTime.Today.AddDays(-2).AddHours(10), "IN" + dist.Substring(9) + ".txt");
-        var mailer = Path.Combine(Browser.SiteFolder(), "Mailer");
-        Directory.CreateDirectory(mailer);
-        foreach (var (file, root) in new[] { ("PendingMail.xml", "PendingMail"), ("PendingSMS.xml", "PendingSMS") })
-            if (!File.Exists(Path.Combine(mailer, file))) File.WriteAllText(Path.Combine(mailer, file), $"<{root}></{root}>");
+        var mailer = Path.Combine(Browser.SiteFolder(), "Mailer");  // its PendingMail.xml and PendingSMS.xml as shipped
 
         using var browser = await OnTile("60.000", "3760.000", "AddEmailXml.aspx");
         Assert.Contains("Rows are inserted successfully...", await browser.Post("btnExecute"));

@@ -168,7 +168,7 @@ public class Part163Tests
         page = await browser.Post("btnUpdate", ("txtRCOD", "2025-02-01"), (Check(page, "P163 Fresh " + tag), "on"));
         Assert.Contains("Insert Succesfull", page);
         Assert.Equal(new DateTime(2025, 2, 1), Convert.ToDateTime(Sql("SELECT CutOffDate FROM ReportingCutOffDate WHERE DistributorId = @p0", fresh)));
-        page = await browser.Post("btnSearch", ("txtName", "P163 Dated " + tag));
+        page = await browser.Post("btnSearch", ("txtName", "P163 Dated " + tag), ("txtAlias", ""));
         page = await browser.Post("btnUpdate", ("txtRCOD", "2025-01-05"), (Check(page, "P163 Dated " + tag), "on"));
         Assert.Contains("Cut Off Date must be less than today and greater than previous CutOffDate 10/Jan/2025", page);
         Assert.Equal(new DateTime(2025, 1, 10), Convert.ToDateTime(Sql("SELECT CutOffDate FROM ReportingCutOffDate WHERE DistributorId = @p0", dated)));

@@ -146,12 +146,16 @@ public class Part271aTests
             using var browser = await Browser.AdminOnScreen("35.000", "4472.000", "DailySalesReport.aspx");
             Assert.Contains($"value=\"{salesman}\">{tag} Salesman</option>", browser.Html);
             Assert.Contains("Select All Controls", await browser.Post("btnExport", ("ddlArea", area), ("ddlSalesman", salesman), ("ddlMonth", "0")));
-            var text = Browser.FileText(await browser.PostForFile("btnExport", ("ddlArea", area), ("ddlSalesman", salesman), ("ddlMonth", "3")));
+            var file = await browser.PostForFile("btnExport", ("ddlArea", area), ("ddlSalesman", salesman), ("ddlMonth", "3"));
+            var text = Browser.FileText(file);
             Assert.Contains("For The Month: March" + DateTime.Today.Year, text);
             Assert.Contains(tag + " Dealer", text);
             Assert.Contains(tag + " Brand", text);
             Assert.Contains(tag + " 750ML", text);
             Assert.Contains(tag + " 1L", text);
+            // The item's alias heads its size's column (row 2 above row 3's size).
+            string column = Regex.Matches(text, "<c r=\"([A-Z]+)3\"").Select(m => m.Groups[1].Value).First(c => Cell(file, c + "3") == tag + " 750ML");
+            Assert.Equal(tag + " Brand", Cell(file, column + "2"));
         }
         finally { Run("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", Admin, area); }
     }

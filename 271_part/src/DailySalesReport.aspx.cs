@@ -205,6 +205,7 @@ public partial class DailySalesReport : System.Web.UI.Page
                     }
                     ItemCount = row - 1;
                     if (!hasSize) continue; // an item without sizes has no columns to head
+                    lastColomnName = GetLastColumnName(ColomnCount); // its alias heads its last size's column
                     if (strCustName == TempAlias)
                     {
                         TempAlias = lastColomnName + ItemCount;

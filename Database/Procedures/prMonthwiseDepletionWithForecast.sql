@@ -44,6 +44,6 @@ BEGIN
         CASE WHEN Lvl = 0 THEN Item ELSE '''' END AS ITEM' + @Columns + ', CAST(SUM(Qty) AS numeric(18, 2)) AS TOTAL
         FROM #Lines
         GROUP BY Division, Brand, Lvl, Item
-        ORDER BY Division, CASE WHEN Lvl = 2 THEN 1 ELSE 0 END, Brand, Lvl, Item'
+        ORDER BY SRNO'
     EXEC (@Sql)
 END

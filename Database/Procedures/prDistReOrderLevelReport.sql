@@ -2,7 +2,7 @@
 -- comma-separated) with its stock as on @AsOnDate (purchases less sales, free quantities included), its average daily
 -- sale over the 30 days up to that date, the stock that @StockNorm days of such sales need, and the quantity to order
 -- to reach it. @InvoiceTpDate 0 dates sales by invoice (VoucherDate), else by challan date. Without @ShowAllProducts
--- ('True') only the items to re-order are listed.
+-- (the check box, sent as a bit: 1, or as text: 'True') only the items to re-order are listed.
 CREATE PROCEDURE prDistReOrderLevelReport
     @UserID varchar(15),
     @Distributor varchar(8000),
@@ -33,6 +33,6 @@ BEGIN
           INNER JOIN PItem i ON i.ItemId = m.ItemId
           WHERE m.MoveDate < @To AND CHARINDEX(',' + m.DistributorId + ',', ',' + @Distributor + ',') > 0
           GROUP BY p.DistributorId, p.Distributor, i.ItemId, i.Item) r
-    WHERE @ShowAllProducts = 'True' OR r.Sold / 30 * @Norm > r.Stock
+    WHERE @ShowAllProducts IN ('1', 'True') OR r.Sold / 30 * @Norm > r.Stock
     ORDER BY r.Distributor, r.Item
 END

@@ -105,6 +105,8 @@ public class Part042Tests
         var page = await browser.Post("btnGenerate", ("lstDistributor", id), ("txtStockNorm", "15"));
         Assert.Matches("<td>P042 Dist " + id + "</td><td>P042 Item " + id + "</td><td>10(\\.00)?</td><td>3(\\.00)?</td><td>45(\\.00)?</td><td>35(\\.00)?</td>", page);
         Assert.Contains("P042 Item " + id, Browser.FileText(await browser.PostForPopupFile("btnExportExcel")));
+        // Show All Products lists it too when a 1 day norm (3) needs no order.
+        Assert.Matches("<td>P042 Item " + id + "</td><td>10(\\.00)?</td><td>3(\\.00)?</td><td>3(\\.00)?</td><td>0(\\.00)?</td>", await browser.Post("btnGenerate", ("lstDistributor", id), ("txtStockNorm", "1"), ("chkShowAllProducts", "on")));
     }
 
     [Fact]
@@ -114,16 +116,16 @@ public class Part042Tests
         string id = NewId();
         Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
             "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive, District) VALUES (@p0, @p0, @p0, 1, @p1);" +
-            "INSERT INTO PItem (ItemId, Item, Brand, Division) VALUES (@p0, @p2, @p3, @p4);" +
+            "INSERT INTO PItem (ItemId, Item, Brand, Division) VALUES (@p0, @p2, @p3, @p4), (@p5, @p2 + 'b', @p3 + 'b', @p4);" +
             "INSERT INTO Forecast (PlanType, TargetId, ItemId, Month, Year, Qty) VALUES (2, @p0, @p0, MONTH(GETDATE()), YEAR(GETDATE()), 20);" +
-            "INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p0, GETDATE(), 12)",
-            id, "P042D" + id, "P042 Item " + id, "P042 Brand " + id, "P042 Div " + id);
+            "INSERT INTO Sales (DistributorId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p0, GETDATE(), 12), (@p0, @p5, GETDATE(), 1)",
+            id, "P042D" + id, "P042 Item " + id, "P042 Brand " + id, "P042 Div " + id, NewId());
         using var browser = await OpenFromMenu("35.000", "1423.000", "DepletionForecastReport.aspx");
         var page = await browser.Post("btnGo");
         Assert.Contains("P042D" + id + "<FONT color=\"Red\" >*</FONT>", page);
         Assert.Matches("P042 Item " + id + "</td>(<td align=right \\\">0(\\.00)?</td>)*<td align=right \\\">12(\\.00)?</td>", page);
-        Assert.Contains(">P042 Brand " + id + "</td>", page);
-        Assert.Contains(">P042 Div " + id + "</td>", page);
+        // Each brand's row follows its items, the division's row its brands.
+        Assert.Matches($"(?s)P042 Item {id}</td>.*>P042 Brand {id}</td>.*P042 Item {id}b</td>.*>P042 Brand {id}b</td>.*>P042 Div {id}</td>", page);
         Assert.Contains("P042 Item " + id, Browser.FileText(await browser.PostForPopupFile("btnExcel")));
     }
 

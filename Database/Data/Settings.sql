@@ -43,9 +43,9 @@ INSERT INTO Settings (Id, Name) VALUES ('pdistributorstate', '2')
 -- The area level (AreaLevelSequence's SeqNo) that stands for the distributors' district (226's DistributorDetails): the area.
 INSERT INTO Settings (Id, Name) VALUES ('pdistributordistrict', '4')
 -- The two area levels (AreaLevelSequence's SeqNo) that a sales rep's relevance (AreaUserRelevance's RegionId and
--- StateId) names: the region, and below it the area, both of which AreaLevelMaster holds.
-INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceRegion', '2')
-INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceState', '4')
+-- StateId) names: the state, and below it the district, the AreaLevelMaster columns that 285's list joins them to.
+INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceRegion', '3')
+INSERT INTO Settings (Id, Name) VALUES ('AreaUserRelevanceState', '5')
 -- Targets (DistributorTarget.aspx) are set brand by brand ('0') or item by item (any other value).
 INSERT INTO Settings (Id, Name) VALUES ('TARGETTYPE', '0')
 -- The outlet survey reports, by evaluation (EvaluationMasterID 1, 2 …), as the outlet survey report lists them.

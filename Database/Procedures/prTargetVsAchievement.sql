@@ -12,20 +12,59 @@
 -- DISTRIBUTORALIAS, ITEMALIAS, BRANDALIAS), named "{sort key}label", then TOTAL. Figures: TARGET, ACHIEVEMENT and ACH%
 -- (achievement over target); @RowCol 1: three columns a value ("...:TARGET"), 0: three rows a row (DETAILS names the
 -- figure). @AreaId is taken as the page sends it.
+-- 285's Target Vs Achievement Report (a distributor's or a party's targets) sends nine values and no @AreaId: its
+-- LoginId, LoginAreaId, TargetIds, RowCol, Executive, State, DistributorStatus, CummulativeTarget and MainFilter, in
+-- @RowGroup to @UserId. For each distributor or party (TargetMaster's TargetOf 1 or 3) of the user's (or of the chosen
+-- executive's: fnGetDistributorOfUser, fnGetCustomersOnly) that the chosen targets (TargetMaster ids, comma separated)
+-- hold figures for (TargetDetails' EntityId): its target (the figures' sum) and its sales (Sales) within each
+-- figure's dates, with the variance and the achievement in per cent, as for its salesmen
+-- (prTargetVsAchievementReportExecutiveWise); State (quoted ids, AreaLevelMaster's StateId of the distributor's or
+-- party's area) and DistributorStatus ('1' active, '0' inactive, '' all) narrow the sales; the rest are accepted.
 CREATE PROCEDURE prTargetVsAchievement
     @RowGroup varchar(max),
     @ColGroup varchar(max),
-    @WhereId varchar(50),
+    @WhereId varchar(1000),
     @FromDate varchar(30),
     @ToDate varchar(30),
-    @RowCol int,
+    @RowCol varchar(max),
     @TargetOf varchar(20),
     @TargetAs varchar(5),
-    @UserId varchar(15),
-    @AreaId varchar(15)
+    @UserId varchar(50),
+    @AreaId varchar(15) = NULL
 AS
 BEGIN
     SET NOCOUNT ON
+    IF @AreaId IS NULL
+    BEGIN
+        DECLARE @LoginId varchar(15) = @RowGroup, @Executive varchar(15) = @ToDate, @State varchar(max) = @RowCol, @Query nvarchar(max)
+        SELECT m.TargetOf AS Kind, d.EntityId, COALESCE(pd.Distributor, pc.Party, d.EntityId) AS Name, d.FromDate, d.ToDate,
+               ISNULL(d.Target, 0) AS Target, CAST(0 AS numeric(18, 3)) AS Achieved
+        INTO #Figures
+        FROM TargetDetails d INNER JOIN TargetMaster m ON m.Id = d.TargetMasterId
+        LEFT JOIN PDistributor pd ON m.TargetOf = 1 AND pd.DistributorId = d.EntityId LEFT JOIN PCustomer pc ON m.TargetOf = 3 AND pc.CustomerId = d.EntityId
+        WHERE CHARINDEX(',' + CAST(d.TargetMasterId AS varchar(20)) + ',', ',' + REPLACE(@WhereId, ' ', '') + ',') > 0
+          AND (m.TargetOf = 1 AND d.EntityId IN (SELECT DistributorId FROM fnGetDistributorOfUser(ISNULL(NULLIF(@Executive, ''), @LoginId)))
+            OR m.TargetOf = 3 AND d.EntityId IN (SELECT CustomerId FROM fnGetCustomersOnly(ISNULL(NULLIF(@Executive, ''), @LoginId))))
+
+        UPDATE #Figures SET Achieved = ISNULL((SELECT SUM(ISNULL(sl.SaleQuantity, 0))
+                           FROM Sales sl
+                           INNER JOIN PDistributor p ON p.DistributorId = sl.DistributorId
+                           LEFT JOIN PCustomer c ON c.CustomerId = sl.CustomerId
+                           WHERE CASE WHEN #Figures.Kind = 1 THEN sl.DistributorId ELSE sl.CustomerId END = #Figures.EntityId
+                             AND sl.VoucherDate >= #Figures.FromDate AND sl.VoucherDate < DATEADD(day, 1, #Figures.ToDate)
+                             AND (ISNULL(@TargetOf, '') = '' OR p.IsActive = @TargetOf)
+                             AND (ISNULL(@State, '') = '' OR EXISTS (SELECT 1 FROM AreaLevelMaster a WHERE a.AreaId = CASE WHEN #Figures.Kind = 1 THEN p.AreaId ELSE c.AreaId END
+                                                                     AND CHARINDEX(CHAR(39) + a.StateId + CHAR(39), @State) > 0))), 0)
+
+        -- the first column is named by whom the targets are of (DISTRIBUTOR or PARTY, as the page's Target Of names them)
+        SET @Query = N'SELECT Name AS ' + CASE WHEN EXISTS (SELECT 1 FROM #Figures WHERE Kind = 1) THEN N'DISTRIBUTOR' ELSE N'PARTY' END
+            + N', CAST(SUM(Target) AS numeric(18, 2)) AS TARGET, CAST(SUM(Achieved) AS numeric(18, 2)) AS ACHIEVED,
+            CAST(SUM(Achieved) - SUM(Target) AS numeric(18, 2)) AS VARIANCE,
+            CASE WHEN SUM(Target) <> 0 THEN CAST(ROUND(100.0 * SUM(Achieved) / SUM(Target), 2) AS numeric(18, 2)) END AS [ACH%]
+            FROM #Figures GROUP BY EntityId, Name ORDER BY Name'
+        EXEC sp_executesql @Query
+        RETURN
+    END
     DECLARE @Where nvarchar(max), @SalesmanWhere nvarchar(max), @From varchar(8), @To varchar(8), @User nvarchar(40), @Sel nvarchar(max),
         @Day nvarchar(200), @TDay nvarchar(400), @TItem nvarchar(200), @TIn nvarchar(400), @sql nvarchar(max), @List varchar(max), @c varchar(100),
         @n int, @p int, @e nvarchar(400), @k nvarchar(400), @ColKey nvarchar(max), @ColLabel nvarchar(max), @Group nvarchar(max),

@@ -118,14 +118,14 @@ public class Part285Tests
     [Fact]
     public async Task AreaUserRelevanceFindsTheRepsOfARegionAndStateAndSaysWhenNoneIs()
     {
-        AreaLevels.Restore();
         string tag = Tag(), region = NewId(), state = NewId();
-        // The settings name the Region and Area levels (their lists); the search shows the State and District of the row.
-        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region, StateId, State, DistrictId, District) VALUES (@p0, @p1, @p2, @p3, @p2, @p3, @p0, @p1);" +
-            " INSERT INTO AreaUserRelevance (SalesRepName, RegionId, StateId) VALUES (@p4, @p2, @p0)",
-            state, tag + " State", region, tag + " Region", tag + " Rep");
+        // The settings name the State and District levels: a rep's region and state, saved by 099's Details page.
+        Run("INSERT INTO AreaLevelMaster (AreaId, StateId, State, DistrictId, District) VALUES (@p0, @p1, @p2, @p0, @p3)", state, region, tag + " Region", tag + " State");
         try
         {
+            using var details = await Browser.AdminOnScreen("10.000", "1992.000", "AreaUserRelevanceDetails.aspx");
+            await details.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlRegion"), ("ddlRegion", region));
+            Assert.Contains("btnGo", await details.Post("btnInsert", ("ddlRegion", region), ("ddlState", state), ("txtuser", tag + " Rep")));
             using var browser = await Browser.AdminOnScreen("10.000", "4627.000", "AreaUserRelevanceMaster.aspx");
             Assert.Contains($"<option value=\"{region}\">{tag} Region</option>", browser.Html);
             await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlRegion"), ("ddlRegion", region));
@@ -203,12 +203,14 @@ public class Part285Tests
     {
         string tag = Tag(), salesman = NewId(), customer = NewId(), item = NewId(), division = NewId(), distributor = NewId();
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1); INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p2);" +
-            " INSERT INTO TargetMaster (Name, DistributionLevel, TargetOf) VALUES (@p3, 2, 2);" +
+            " INSERT INTO TargetMaster (Name, DistributionLevel, TargetOf) VALUES (@p3, 2, 2), (@p8, 1, 1);" +
             " INSERT INTO TargetDetails (TargetMasterId, EntityId, FromDate, ToDate, Target) SELECT Id, @p0, '2036-05-01', '2036-05-31', 20 FROM TargetMaster WHERE Name = @p3;" +
-            " INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p4, 'D', 1); INSERT INTO PCustomer (CustomerId, Party) VALUES (@p5, 'C');" +
+            " INSERT INTO TargetDetails (TargetMasterId, EntityId, FromDate, ToDate, Target) SELECT Id, @p4, '2036-05-01', '2036-05-31', 30 FROM TargetMaster WHERE Name = @p8;" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p4, @p9, 1); INSERT INTO PCustomer (CustomerId, Party) VALUES (@p5, 'C');" +
+            " INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p4, @p7, @p0);" +
             " INSERT INTO PItem (ItemId, Item, DivisionId) VALUES (@p6, 'I', @p7); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p5, @p7, @p0);" +
             " INSERT INTO Sales (DistributorId, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p4, '2036-05-10', @p5, @p6, 15), (@p4, '2036-06-10', @p5, @p6, 7)",
-            salesman, tag + " Salesman", Admin, tag + " Target", distributor, customer, item, division);
+            salesman, tag + " Salesman", Admin, tag + " Target", distributor, customer, item, division, tag + " DTarget", tag + " Dist");
         try
         {
             using var browser = await Browser.AdminOnScreen("35.000", "4632.000", "TargetVsAchievementReport.aspx");
@@ -224,13 +226,18 @@ public class Part285Tests
             Assert.Matches($@"{tag} Salesman</td>\s*<td[^>]*>20\.00</td>\s*<td[^>]*>15\.00</td>\s*<td[^>]*>-5\.00</td>\s*<td[^>]*>75\.00</td>", page);
             Assert.Contains(tag + " Salesman", Browser.FileText(await browser.PostForPopupFile("Export", ("ddlTargetOf", "2"), (box, on), ("rdoSales", "0"), ("rdoRowCol", "0"))));
             Assert.Contains(tag + " Salesman", Encoding.UTF8.GetString(await browser.PostForFile("Text", ("ddlTargetOf", "2"), (box, on), ("rdoSales", "0"), ("rdoRowCol", "0"))));
+            target = Regex.Match(await browser.Post("btnFetchTarget", ("ddlTargetOf", "1")), "name=\"(chkTargetName\\$\\d+)\"(?: value=\"([^\"]*)\")?[^>]*/><label for=\"[^\"]*\">" + tag + " DTarget<");
+            (box, on) = (target.Groups[1].Value, target.Groups[2].Success ? target.Groups[2].Value : "on");
+            page = await browser.Post("btnGenerate", ("ddlTargetOf", "1"), (box, on), ("rdoSales", "0"), ("rdoRowCol", "0"));
+            // The distributor's May target 30 against the 15 it sold in May: 15 short, 50 %.
+            Assert.Matches($@"{tag} Dist</td>\s*<td[^>]*>30\.00</td>\s*<td[^>]*>15\.00</td>\s*<td[^>]*>-15\.00</td>\s*<td[^>]*>50\.00</td>", page);
         }
         finally
         {
             Run("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0; DELETE FROM PCustomer WHERE CustomerId = @p1;" +
-                " DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p1; DELETE FROM PItem WHERE ItemId = @p2; DELETE FROM TargetDetails WHERE EntityId = @p3;" +
-                " DELETE FROM TargetMaster WHERE Name = @p4; DELETE FROM OrganizationTree WHERE UserId = @p3; DELETE FROM UserMaster WHERE Id = @p3",
-                distributor, customer, item, salesman, tag + " Target");
+                " DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p1; DELETE FROM PItem WHERE ItemId = @p2; DELETE FROM TargetDetails WHERE EntityId IN (@p3, @p0);" +
+                " DELETE FROM TargetMaster WHERE Name IN (@p4, @p5); DELETE FROM OrganizationTree WHERE UserId = @p3; DELETE FROM UserMaster WHERE Id = @p3; DELETE FROM DistributorDivisionSalesman WHERE DistributorId = @p0",
+                distributor, customer, item, salesman, tag + " Target", tag + " DTarget");
         }
     }
 }

@@ -35,8 +35,8 @@ public class Part045Tests
     {
         string region = NewId(), area = NewId(), otherRegion = NewId(), otherArea = NewId();
         var tag = "P045 " + region.Substring(8);
-        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@p0, @p1, @p2, @p3)", area, tag + " Area", region, tag + " North");
-        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@p0, @p1, @p2, @p3)", otherArea, tag + " Far", otherRegion, tag + " South");
+        Run("INSERT INTO AreaLevelMaster (AreaId, DistrictId, District, StateId, State) VALUES (@p0, @p0, @p1, @p2, @p3)", area, tag + " Area", region, tag + " North");
+        Run("INSERT INTO AreaLevelMaster (AreaId, DistrictId, District, StateId, State) VALUES (@p0, @p0, @p1, @p2, @p3)", otherArea, tag + " Far", otherRegion, tag + " South");
         Run("INSERT INTO AreaUserRelevance (SalesRepName, RegionId, StateId, InsertDate) VALUES (@p0, @p1, @p2, getdate())", tag + " Ravi", region, area);
         Run("INSERT INTO AreaUserRelevance (SalesRepName, RegionId, StateId, InsertDate) VALUES (@p0, @p1, @p2, getdate())", tag + " Sunil", otherRegion, otherArea);
         // Ravi's hire in March, his hire in February (before the dates), and Sunil's in March (another region).

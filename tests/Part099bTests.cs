@@ -24,7 +24,7 @@ public class Part099bTests
     {
         AreaLevels.Restore();
         string regionId = NewId(), areaId = NewId(), tag = regionId.TrimStart('0');
-        Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@Area, @AreaName, @Region, @RegionName)",
+        Run("INSERT INTO AreaLevelMaster (AreaId, DistrictId, District, StateId, State) VALUES (@Area, @Area, @AreaName, @Region, @RegionName)",
             ("@Area", areaId), ("@AreaName", "A099" + tag), ("@Region", regionId), ("@RegionName", "R099" + tag));
         var (browser, page) = await OpenFromMenu("10.000", "1992.000", "AreaUserRelevanceDetails.aspx");
         using var _ = browser;

@@ -1,5 +1,5 @@
 // The shipped region and area levels (Database/Data/AreaLevelSequence.sql) put back at SeqNo 2 and 4, where the
-// settings and pages look them up: some tests add levels at those numbers (Part003, Part007) and others move them
+// pages look them up: some tests add levels at those numbers (Part003, Part007) and others move them
 // (AreaLevelDetails). Tests whose pages read a level by its SeqNo call this first.
 static class AreaLevels
 {

@@ -46,8 +46,8 @@ public class Part298Tests
     [Fact]
     public async Task InsertOutletTargetChangesAddsAndTakesOutTheOutletsMonthlyTargets()
     {
-        // The list shows every brand, by id, over pages of the user's RowCount rows: the test's brand takes an id that comes
-        // first, so that other tests' brands don't put it on a later page.
+        // The list shows every brand, by name (the order of its union's rows), over pages of the user's RowCount rows: the
+        // test's brand takes a name that comes first, so that other tests' brands don't put it on a later page.
         string cust = NewId(), user = NewId(), group = NewId(), brand = "0000000000" + Random.Shared.Next(10000, 99999), item = NewId(), tag = "P298 " + cust.Substring(8);
         int y = DateTime.Today.Year;
         string year = y + "-" + (y + 1);
@@ -55,14 +55,14 @@ public class Part298Tests
         Run("INSERT INTO CustomerMaster (Id, UserId) VALUES (@p0, @p1)", cust, user);
         Run("INSERT INTO PCustomer (CustomerId, Party, CustomerGroupId, CustomerGroup, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", cust, tag + " Outlet", group, tag + " Group");
         Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, '000000000000001', @p1)", cust, Admin);
-        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1)", brand, tag + " Brand");
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1)", brand, "0 " + tag + " Brand");
         Run("INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'BRAND', @p1)", item, brand);
         Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, SaleQuantity) VALUES ('P298', 'P298', GETDATE(), @p0, 1)", cust);
         foreach (var month in new[] { 4, 6 })
             Run("INSERT INTO OutletTarget (CustomerId, BrandId, Year, Month, Quantity, ExtraSchemeRate) VALUES (@p0, @p1, @p2, @p3, 120, 2)", user, brand, year, month);
         using var browser = await Browser.AdminOnScreen("45.000", "1465.000", "OutletTarget.aspx");
         var page = await browser.Post("btGetTarget", ("cmbCustomerGroup", group), ("cmbYear", year));
-        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag + " Brand<").Groups[1].Value;
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>0 " + tag + " Brand<").Groups[1].Value;
         var popup = Regex.Match(await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)), "mywin.location.href='([^']*InsertOutletTarget.aspx[^']*)'").Groups[1].Value;
         page = await browser.Open(WebUtility.HtmlDecode(popup));
         Assert.Contains(tag + " Brand", page);

@@ -33,7 +33,7 @@ public class Part258dTests
             "A" + tag, item, "B" + tag, "C" + tag, "D" + tag, "258d Rep " + tag, "258d Item " + tag, div, "258d Division " + tag);
         try
         {
-            AreaLevels.Restore();  // the shipped levels back at SeqNo 2 and 4
+            AreaLevels.Restore();  // the shipped levels back at SeqNo 2 to 5
             using var browser = await Browser.AdminOnScreen("35.000", "4600.000", "SchemeClosureReport.aspx");
             Assert.Contains($"<option value=\"{dealer}\">258d Dealer {tag}</option>", browser.Html);
             Assert.Contains($"<option value=\"{div}\">258d Division {tag}</option>", browser.Html);

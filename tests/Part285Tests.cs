@@ -120,6 +120,7 @@ public class Part285Tests
     {
         string tag = Tag(), region = NewId(), state = NewId();
         // The settings name the State and District levels: a rep's region and state, saved by 099's Details page.
+        AreaLevels.Restore();
         Run("INSERT INTO AreaLevelMaster (AreaId, StateId, State, DistrictId, District) VALUES (@p0, @p1, @p2, @p0, @p3)", state, region, tag + " Region", tag + " State");
         try
         {

@@ -1386,10 +1386,7 @@ public partial class EditTracker : System.Web.UI.Page
                                                     string files1 = Convert.ToString(ds.Tables[0].Rows[0]["SupportingDocuments"]);
                                                     string[] Files = files1.Split(',');
 
-                                                    for (int j = 0; j < Files.Count(); j++)
-                                                    {
-                                                        value = value + (j > 0 ? "," : "") + Files[j];
-                                                    }
+                                                    value = value + string.Join(",", Files);
                                                 }
                                             }
 

@@ -34,6 +34,7 @@ namespace pridaTia
 
         private OdbcConnection con;
         private OdbcCommand cmdUrl;
+        private bool isAccessDenied;
         private OdbcConnection conUrl;
 
         private GenClass objGen = new GenClass();
@@ -81,6 +82,9 @@ namespace pridaTia
                     // sent to the login page instead.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -288,6 +292,11 @@ namespace pridaTia
             {
                 exp.WriteToLog("RouteOutletDetails.aspx.cs :page_laod", ex.Message);
             }
+            finally
+            {
+                if (con != null)
+                    con.Close();
+            }
         }
 
 
@@ -323,6 +332,8 @@ namespace pridaTia
         }
         protected void btnUpdate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+                return;
             try
             {
                 errLabel.Text = "";
@@ -445,6 +456,8 @@ namespace pridaTia
         }
         protected void btnDelete_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+                return;
             try
             {
                 RouteId = ddlRoute.SelectedValue.ToString();
@@ -494,6 +507,8 @@ namespace pridaTia
         }
         protected void ddlExecutive_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+                return;
             try
             {
                 DataSet ds = new DataSet();

@@ -82,4 +82,14 @@ public class Part002Tests
         Assert.Contains("Select Distributor,Division and Salesman", browser.Html);
         Assert.DoesNotContain("Insert Succesfull", browser.Html);
     }
+
+    [Fact]
+    public async Task AddWithNoDivisionChosenAsksForOne()
+    {
+        var (dist, salesman, _) = MakeData();
+        using var browser = await OpenPage();
+        await browser.Post("btAdd", ("LinkTo", "rbtnSalesman"), ("ddlDistributor", dist), ("ddlSalesman", salesman));
+        Assert.Contains("Select Distributor,Division and Salesman", browser.Html);
+        Assert.DoesNotContain("Insert Succesfull", browser.Html);
+    }
 }

@@ -133,6 +133,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                         OdbcCommand com = new OdbcCommand("select UserId from PDistributor where DistributorId=?", con);
                         com.Parameters.AddWithValue("@DistributorId", DistributorId ?? "");
                         string UserId = com.ExecuteScalar().ToString();
+                        con.Close();
 
                         if (UserId == SalesmanId)
                         {
@@ -183,6 +184,8 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                         reader.Read();
                         Session["ErrorPosition"] = "After SELECT Query";
                         DistributorId = reader["Name"].ToString();
+                        reader.Close();
+                        con1.Close();
                         if (this.lblSalesman.Visible)
                         {
                             lblDisplay.Text = lblDistributor.Text + ":  " + DistributorId + "  " + lblSalesman.Text + ":  " + ddlSalesman.SelectedItem.Text;
@@ -279,9 +282,10 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
             {
                 OdbcConnection ConnectionKey = new OdbcConnection(connectionString);
                 ConnectionKey.Open();
+                ConnectionKey.Close();
                 if (DistributorId == "")                
                 {
-                    if (this.ddlDistributor.SelectedIndex > 0 && this.ddlSalesman.SelectedIndex > 0)
+                    if (this.ddlDistributor.SelectedIndex > 0 && this.ddlSalesman.SelectedIndex > 0 && Division != "")
                     {
                         Division.Substring(0, Division.Length - 1);
                         Session["ErrorPosition"] = "Before Select Query 1";
@@ -354,7 +358,8 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                         OdbcCommand cm = new OdbcCommand("select UserId from PDistributor where DistributorId=?", con);
                         cm.Parameters.AddWithValue("@DistributorId", ddlDistributor.SelectedValue);
                         userID = cm.ExecuteScalar().ToString();
-                        if (this.ddlDistributor.SelectedIndex > 0 && userID != "")
+                        con.Close();
+                        if (this.ddlDistributor.SelectedIndex > 0 && userID != "" && Division != "")
                         {
                             Division.Substring(0, Division.Length - 1);
                             Session["ErrorPosition"] = "Before Select Query 1";
@@ -468,6 +473,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                         OdbcCommand cm = new OdbcCommand("select UserId from PDistributor where DistributorId=?", con);
                         cm.Parameters.AddWithValue("@DistributorId", ddlDistributor.SelectedValue);
                         userID = cm.ExecuteScalar().ToString();
+                        con.Close();
                         if (count > 0)
                         {
                             string val;
@@ -495,7 +501,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                     }
                 }
             }
-            else if (this.ddlDistributor.SelectedIndex > 0 && this.ddlSalesman.SelectedIndex != 0 && this.lbDivision.Rows != 0)
+            else if (this.ddlDistributor.SelectedIndex > 0 && this.ddlSalesman.SelectedIndex != 0 && this.lbDivision.Rows != 0 && Division != "")
             {
 
                 Session["ErrorPosition"] = "Before Select Query 4";

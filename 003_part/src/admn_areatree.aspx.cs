@@ -35,6 +35,7 @@ public partial class frmAreaTree : System.Web.UI.Page
     OdbcCommand odbcCommand = new OdbcCommand(),cm;
     OdbcConnection conUrl = new OdbcConnection();
     OdbcCommand cmdUrl = new OdbcCommand(); 
+    bool blnAccessDenied = false;
    
     protected void ucId_Init(object sender, System.EventArgs e)
     {
@@ -77,10 +78,13 @@ public partial class frmAreaTree : System.Web.UI.Page
             if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
             {
                 // With false, no thread abort is raised, and CompleteRequest skips the later
-                // pipeline stages. The rest of Page_Load and the event handlers still run in this
-                // request.
+                // pipeline stages. The rest of Page_Load and the postback event handlers are
+                // skipped in this request.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                blnAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             
             // con is only built here, not opened. Export_Click opens it later, and if this try
@@ -282,6 +286,12 @@ public partial class frmAreaTree : System.Web.UI.Page
             //
             InitializeComponent();
             base.OnInit(e);
+        }
+
+        protected override void RaisePostBackEvent(System.Web.UI.IPostBackEventHandler sourceControl, string eventArgument)
+        {
+            if (blnAccessDenied) { return; }
+            base.RaisePostBackEvent(sourceControl, eventArgument);
         }
         
         /// <summary>

@@ -30,6 +30,7 @@ public partial class AddNew : System.Web.UI.Page
     OdbcConnection con;
     OdbcCommand cm;
     OdbcCommand cmdUrl;
+    bool isAccessDenied;
     #endregion
 
     protected void ucId_Init(object sender, EventArgs e)
@@ -61,6 +62,7 @@ public partial class AddNew : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
             }
             con.Close();
 
@@ -120,6 +122,7 @@ public partial class AddNew : System.Web.UI.Page
                         ",Alias=" + txtAlias.Text;
                     Session["valuesBeforeOperation"] = valuesBeforeOperation;
                 }
+                rdr.Close();
             }
             else
             {
@@ -766,6 +769,7 @@ public partial class AddNew : System.Web.UI.Page
     #region Web Controls Event handling
     private void btAdd_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied) return;
         connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
         string brandid = brands.GetBrandId(connectionString);
         string name = txtName.Text;
@@ -821,14 +825,22 @@ public partial class AddNew : System.Web.UI.Page
                     rdrErpCodeSearch = SearchRecord(connectionString, cmd);
                 }
 
-                if (rdrAliasSearch.HasRows == true)
+                bool aliasFound = rdrAliasSearch.HasRows;
+                bool erpCodeFound = rdrErpCodeSearch != null && rdrErpCodeSearch.HasRows;
+                rdrAliasSearch.Close();
+                if (rdrErpCodeSearch != null)
+                {
+                    rdrErpCodeSearch.Close();
+                }
+
+                if (aliasFound == true)
                 {
 
                     find = "Yes";
                     lblErrorMsg.Text = "Alias Already Exist";
 
                 }
-                else if ((rdrErpCodeSearch != null && rdrErpCodeSearch.HasRows == true) && Group != "BRANCH")
+                else if (erpCodeFound == true && Group != "BRANCH")
                 {
                     find = "Yes";
                     lblErrorMsg.Text = lblErrorMsg.Text + " ERPCode Already Exist";
@@ -917,6 +929,7 @@ public partial class AddNew : System.Web.UI.Page
 
     private void btDelete_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied) return;
         try
         {
             // To delete an existing record
@@ -1125,7 +1138,7 @@ public partial class AddNew : System.Web.UI.Page
             Conn.Open();
             cmd.Connection = Conn;
             cmd.CommandTimeout = 0;
-            dr = cmd.ExecuteReader();
+            dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             System.Web.HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
             return dr;
         }

@@ -298,8 +298,10 @@ namespace ASP
         {
             // Setting index 0 assumes the placeholder exists in both lists; dates and the checkbox
             // are not reset.
-            ddlScheme.SelectedIndex = 0;
-            ddlBeneficiary.SelectedIndex = 0;
+            if (ddlScheme.Items.Count > 0)
+                ddlScheme.SelectedIndex = 0;
+            if (ddlBeneficiary.Items.Count > 0)
+                ddlBeneficiary.SelectedIndex = 0;
 
             lblMessage.InnerText = string.Empty;
             dgTargetOnAID.DataSource = null;

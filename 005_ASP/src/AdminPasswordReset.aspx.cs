@@ -77,6 +77,10 @@ public partial class AdminPasswordReset : System.Web.UI.Page
                 // give " 'A','B'" once stuff replaces the leading comma with a space. The list is
                 // spliced into the IN clause below.
                 users = executeScalar(ZPFconstr, "select stuff( ( select distinct ','+''''+ UserID +'''' from  PAASSWORDPOLICY for xml path('')),1,1,' ') as Username");
+                if (string.IsNullOrEmpty(users.Trim()))
+                {
+                    users = "NULL";
+                }
                 strQuery = " select usermaster.Login as ID ,UserMaster.name from UserMaster where ID in(" + users + ") order by UserMaster.name ASC";
                 ddlUsers.DataSource = objGen.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 ddlUsers.DataTextField = "Name";
@@ -250,14 +254,16 @@ public partial class AdminPasswordReset : System.Web.UI.Page
         String strPara = "";
         try
         {
-            OdbcConnection con = new OdbcConnection(connectionString);
-            con.Open();
-            // The settings row names which server variable holds the client address. If the row is
-            // missing, strPara stays empty.
-            OdbcCommand cmd1 = new OdbcCommand("select name from settings where id = 'IPADDRESS'", con);
-            if (cmd1.ExecuteScalar() != null)
+            using (OdbcConnection con = new OdbcConnection(connectionString))
             {
-                strPara = cmd1.ExecuteScalar().ToString();
+                con.Open();
+                // The settings row names which server variable holds the client address. If the row is
+                // missing, strPara stays empty.
+                OdbcCommand cmd1 = new OdbcCommand("select name from settings where id = 'IPADDRESS'", con);
+                if (cmd1.ExecuteScalar() != null)
+                {
+                    strPara = cmd1.ExecuteScalar().ToString();
+                }
             }
             IPAdd = Request.ServerVariables[strPara];
 

@@ -128,6 +128,8 @@ public partial class AreaLevelDetails : System.Web.UI.Page
         }
         else
         {
+            rdr.Close();
+            conn.Close();
             lblErrorMsg.Text = "";
             lblErrorMsg.Visible = false;
             // The next id is zero-padded to 10 characters to match the stored LevelId format.
@@ -140,8 +142,8 @@ public partial class AreaLevelDetails : System.Web.UI.Page
                 Add(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], levelId, txtLevelName.Text.Trim(), txtSeqNo.Text.Trim());
                 Session["ErrorPosition"] = "After Add()";
                 areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Added Into AreaLevelSequence", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
-                // lblErrorMsg was cleared above and Add does not set it, so on success the dialog
-                // always reloads the listing and closes.
+                // lblErrorMsg was cleared above and Add sets it on failure, so only on success the
+                // dialog reloads the listing and closes.
                 if (lblErrorMsg.Text == "")
                 {
                     Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'AreaLevelListing.aspx?Reload=100'; }</script>");
@@ -170,6 +172,7 @@ public partial class AreaLevelDetails : System.Web.UI.Page
     {
 
     query = string.Empty;
+    OdbcTransaction tx = null;
 
         try
         {
@@ -190,8 +193,10 @@ public partial class AreaLevelDetails : System.Web.UI.Page
                 cmd = new OdbcCommand(query, con);
                 string areaLevelId = cmd.ExecuteScalar().ToString();
 
+                tx = con.BeginTransaction();
                 query = "update AreaLevelSequence set seqno=? where levelname='AREA'";
                 cmdUpdate = new OdbcCommand(query, con);
+                cmdUpdate.Transaction = tx;
                 cmdUpdate.Parameters.AddWithValue("@SeqNo", seqNo);
                 cmdUpdate.ExecuteNonQuery();
                 // The insert gives no column list, so values must follow the table's column order:
@@ -200,10 +205,12 @@ public partial class AreaLevelDetails : System.Web.UI.Page
 
                 Session["ErrorPosition"] = "After OdbcConnection";
                 cmdAdd = new OdbcCommand(query, con);
+                cmdAdd.Transaction = tx;
                 cmdAdd.Parameters.AddWithValue("@LevelId", levelId);
                 cmdAdd.Parameters.AddWithValue("@LevelName", levelName);
                 cmdAdd.Parameters.AddWithValue("@SeqNo", areaLevelId);
                 cmdAdd.ExecuteNonQuery();
+                tx.Commit();
             }
             else
             {
@@ -222,6 +229,12 @@ public partial class AreaLevelDetails : System.Web.UI.Page
         catch (OdbcException errobj)
         {
             exp.WriteToLog("AreaLevelDetails.aspx.cs:Add()", errobj.ToString());
+            if (tx != null && tx.Connection != null)
+            {
+                tx.Rollback();
+            }
+            lblErrorMsg.Text = "Unable to add the level";
+            lblErrorMsg.Visible = true;
         }
         finally
         {

@@ -136,6 +136,17 @@ public class Part005Tests
     }
 
     [Fact]
+    public async Task ClientMasterRefreshShowsTheClientsFoundAgain()
+    {
+        var tag = Tag();
+        var name = "005 Refresh " + tag;
+        Run("INSERT INTO ClientMaster (ClientId, Client, ClientAlias, InsertedDate) VALUES (@Id, @Name, @Name, '2026-01-31')", ("@Id", int.Parse(tag)), ("@Name", name));
+        using var browser = await Screen("10.000", "1055.000", "ClientMaster.aspx");
+        Assert.Contains(">" + name + "</a>", await browser.Post("btnGo", ("txtName", name)));
+        Assert.Contains(">" + name + "</a>", await browser.Post("btnSelectedRecord", ("txtName", name)));
+    }
+
+    [Fact]
     public async Task QueryExecuterShowsTheRowsOfTheQuery()
     {
         var name = "005 User " + Tag();

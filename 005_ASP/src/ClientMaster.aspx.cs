@@ -340,19 +340,18 @@ public partial class ClientMaster : System.Web.UI.Page
         if (txtName.Text != "")
         {
             // This filter is built first and appended after the main query, which is assigned
-            // below. It must start with "and" so it joins the WHERE clause.
-            strSql += " and UserMASTER.Name Like '%" + txtName.Text.Replace("'", "''") + "%'";
+            // below. It must start with "where" so it filters the main query.
+            strSql += " where Client Like '%" + txtName.Text.Replace("'", "''") + "%'";
 
         }
-        strSql = "SELECT DISTINCT CASE WHEN isActive = 1 then Name when isActive = 0 then Name + ' (CLOSED)' end as NAME, Pin, Telephone, Login, EmailId, Type,Id FROM USERMASTER WHERE Type in('1','2','6') " +
-            "and id in (select usercode from fnGetUserChildren ('" + strLoginId + "')) " + strSql + " order by name";
+        strSql = "select ClientId,Client,cast(InsertedDate as date) as InsertedDate from clientmaster" + strSql;
         DataSet ds = umUser.Search(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
         dgUser.DataSource = ds;
         Session["SessiondsSELECT"] = ds.Tables[0].Rows.Count;
         int ssds = Convert.ToInt32(Session["SessiondsSELECT"]);
-        int sspds = Convert.ToInt32(Session["UserMasterPgIndex"]);
+        int sspds = Convert.ToInt32(Session["ClientMasterPgIndex"]);
         int ssrc = Convert.ToInt32(Session["RowCount"]);
-        int sspgc = Convert.ToInt32(Session["UserMasterPgCount"]);
+        int sspgc = Convert.ToInt32(Session["ClientMasterPgCount"]);
         // c is the last page index. A reselect keeps the saved page unless that page was the last
         // one.
         int c = sspgc - 1;
@@ -377,7 +376,7 @@ public partial class ClientMaster : System.Web.UI.Page
         }
         else if (sspds < c)
         {
-            dgUser.CurrentPageIndex = Convert.ToInt32(Session["UserMasterPgIndex"]);
+            dgUser.CurrentPageIndex = Convert.ToInt32(Session["ClientMasterPgIndex"]);
             dgUser.DataBind();
         }
         else if (remainder == 0)
@@ -388,25 +387,25 @@ public partial class ClientMaster : System.Web.UI.Page
             int a = sspds - 1;
             if (a < 0)
             {
-                dgUser.CurrentPageIndex = Convert.ToInt32(Session["UserMasterPgIndex"]);
+                dgUser.CurrentPageIndex = Convert.ToInt32(Session["ClientMasterPgIndex"]);
                 dgUser.DataBind();
             }
             else if (ssds == spg)
             {
                 dgUser.CurrentPageIndex = sspds;
                 dgUser.DataBind();
-                Session["UserMasterPgIndex"] = this.dgUser.CurrentPageIndex;
+                Session["ClientMasterPgIndex"] = this.dgUser.CurrentPageIndex;
             }
             else
             {
                 dgUser.CurrentPageIndex = sspds - 1;
                 dgUser.DataBind();
-                Session["UserMasterPgIndex"] = this.dgUser.CurrentPageIndex;
+                Session["ClientMasterPgIndex"] = this.dgUser.CurrentPageIndex;
             }
         }
         else
         {
-            dgUser.CurrentPageIndex = Convert.ToInt32(Session["UserMasterPgIndex"]);
+            dgUser.CurrentPageIndex = Convert.ToInt32(Session["ClientMasterPgIndex"]);
             dgUser.DataBind();
         }
 

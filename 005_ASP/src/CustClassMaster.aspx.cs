@@ -164,6 +164,8 @@ public class frmCustomerClass : Page
         // the end of the new one.
         grdCustomerClass.CurrentPageIndex = 0;
         grdCustomerClass.DataBind();
+        Session["CustClassPgIndex"] = grdCustomerClass.CurrentPageIndex;
+        Session["CustClassPgCount"] = grdCustomerClass.PageCount;
         objGen.GetFilterString(Name, Alias, "CustomerClassCriteria");
         btnSelectedRecord.Visible = true;
         if (grdCustomerClass.Items.Count != 0)

@@ -750,24 +750,24 @@ public class CustomerLinkAuto : System.Web.UI.Page, IRequiresSessionState
                                     {
 
                                         sb.Append("<td style='padding:5px' align='left'><input class='big' type='radio' name='CustLogParty' onclick='handleClick(this);' " +
-                                            "value= '{ \"distid\":\"" + dsTable.Rows[j][0].ToString() + "\"," +
-                                            "\"custcode\":\"" + dsTable.Rows[j][1].ToString() + "\"," +
-                                            "\"zylempartyname\":\"" + dsTable.Rows[j][2].ToString() + "\"," +
-                                            "\"logpartyname\":\"" + dsTable.Rows[j][3].ToString() + "\"," +
-                                            "\"logpartyaddress\":\"" + dsTable.Rows[j][4].ToString() + "\"," +
-                                            "\"loglictype\":\"" + dsTable.Rows[j][5].ToString() + "\"," +
-                                            "\"loglicno\":\"" + dsTable.Rows[j][6].ToString() + "\"," +
-                                            "\"logfromdate\":\"" + dsTable.Rows[j][7].ToString() + "\"," +
-                                            "\"logtodate\":\"" + dsTable.Rows[j][8].ToString() + "\"," +
-                                            "\"logtargetid\":\"" + dsTable.Rows[j][9].ToString() + "\"," +
-                                            "\"linkdistributor\":\"" + dsTable.Rows[j][10].ToString() + "\"," +
-                                            "\"linkdistid\":\"" + dsTable.Rows[j][11].ToString() + "\"," +
-                                            "\"linkcustcode\":\"" + dsTable.Rows[j][12].ToString() + "\"," +
-                                            "\"linkpartyname\":\"" + dsTable.Rows[j][13].ToString() + "\"," +
-                                            "\"linkpartyaddress\":\"" + dsTable.Rows[j][14].ToString() + "\"," +
-                                            "\"linkInsertdate\":\"" + dsTable.Rows[j][15].ToString() + "\"," +
-                                            "\"linksrno\":\"" + dsTable.Rows[j][16].ToString() + "\"," +
-                                            "\"matchpercentage\":\"" + dsTable.Rows[j][17].ToString() + "\" }' checked></td>");
+                                            "value= '{ \"distid\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][0].ToString()) + "\"," +
+                                            "\"custcode\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][1].ToString()) + "\"," +
+                                            "\"zylempartyname\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][2].ToString()) + "\"," +
+                                            "\"logpartyname\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][3].ToString()) + "\"," +
+                                            "\"logpartyaddress\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][4].ToString()) + "\"," +
+                                            "\"loglictype\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][5].ToString()) + "\"," +
+                                            "\"loglicno\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][6].ToString()) + "\"," +
+                                            "\"logfromdate\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][7].ToString()) + "\"," +
+                                            "\"logtodate\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][8].ToString()) + "\"," +
+                                            "\"logtargetid\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][9].ToString()) + "\"," +
+                                            "\"linkdistributor\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][10].ToString()) + "\"," +
+                                            "\"linkdistid\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][11].ToString()) + "\"," +
+                                            "\"linkcustcode\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][12].ToString()) + "\"," +
+                                            "\"linkpartyname\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][13].ToString()) + "\"," +
+                                            "\"linkpartyaddress\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][14].ToString()) + "\"," +
+                                            "\"linkInsertdate\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][15].ToString()) + "\"," +
+                                            "\"linksrno\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][16].ToString()) + "\"," +
+                                            "\"matchpercentage\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][17].ToString()) + "\" }' checked></td>");
 
                                         DataTable dt = (DataTable)Session["dtOneToOneLinkCust"];
                                         if (Convert.ToBoolean(Session["checkFirsttime"].ToString()) == true)
@@ -800,24 +800,24 @@ public class CustomerLinkAuto : System.Web.UI.Page, IRequiresSessionState
                                     else if (j > 0 && k == 0)
                                     {
                                         sb.Append("<td style='padding:5px' align='left'><input class='big' type='radio' name='CustLogParty' onclick='handleClick(this);' " +
-                                               "value= '{ \"distid\":\"" + dsTable.Rows[j][0].ToString() + "\"," +
-                                               "\"custcode\":\"" + dsTable.Rows[j][1].ToString() + "\"," +
-                                               "\"zylempartyname\":\"" + dsTable.Rows[j][2].ToString() + "\"," +
-                                               "\"logpartyname\":\"" + dsTable.Rows[j][3].ToString() + "\"," +
-                                               "\"logpartyaddress\":\"" + dsTable.Rows[j][4].ToString() + "\"," +
-                                               "\"loglictype\":\"" + dsTable.Rows[j][5].ToString() + "\"," +
-                                               "\"loglicno\":\"" + dsTable.Rows[j][6].ToString() + "\"," +
-                                               "\"logfromdate\":\"" + dsTable.Rows[j][7].ToString() + "\"," +
-                                               "\"logtodate\":\"" + dsTable.Rows[j][8].ToString() + "\"," +
-                                               "\"logtargetid\":\"" + dsTable.Rows[j][9].ToString() + "\"," +
-                                               "\"linkdistributor\":\"" + dsTable.Rows[j][10].ToString() + "\"," +
-                                               "\"linkdistid\":\"" + dsTable.Rows[j][11].ToString() + "\"," +
-                                               "\"linkcustcode\":\"" + dsTable.Rows[j][12].ToString() + "\"," +
-                                               "\"linkpartyname\":\"" + dsTable.Rows[j][13].ToString() + "\"," +
-                                               "\"linkpartyaddress\":\"" + dsTable.Rows[j][14].ToString() + "\"," +
-                                               "\"linkInsertdate\":\"" + dsTable.Rows[j][15].ToString() + "\"," +
-                                               "\"linksrno\":\"" + dsTable.Rows[j][16].ToString() + "\"," +
-                                               "\"matchpercentage\":\"" + dsTable.Rows[j][17].ToString() + "\" }' ></td>");
+                                               "value= '{ \"distid\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][0].ToString()) + "\"," +
+                                               "\"custcode\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][1].ToString()) + "\"," +
+                                               "\"zylempartyname\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][2].ToString()) + "\"," +
+                                               "\"logpartyname\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][3].ToString()) + "\"," +
+                                               "\"logpartyaddress\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][4].ToString()) + "\"," +
+                                               "\"loglictype\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][5].ToString()) + "\"," +
+                                               "\"loglicno\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][6].ToString()) + "\"," +
+                                               "\"logfromdate\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][7].ToString()) + "\"," +
+                                               "\"logtodate\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][8].ToString()) + "\"," +
+                                               "\"logtargetid\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][9].ToString()) + "\"," +
+                                               "\"linkdistributor\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][10].ToString()) + "\"," +
+                                               "\"linkdistid\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][11].ToString()) + "\"," +
+                                               "\"linkcustcode\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][12].ToString()) + "\"," +
+                                               "\"linkpartyname\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][13].ToString()) + "\"," +
+                                               "\"linkpartyaddress\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][14].ToString()) + "\"," +
+                                               "\"linkInsertdate\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][15].ToString()) + "\"," +
+                                               "\"linksrno\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][16].ToString()) + "\"," +
+                                               "\"matchpercentage\":\"" + HttpUtility.JavaScriptStringEncode(dsTable.Rows[j][17].ToString()) + "\" }' ></td>");
 
                                     }
 

@@ -88,7 +88,7 @@ public partial class DefaultDistributor : System.Web.UI.Page
 
 
                 lblDistributor.Text = objGen.getLabelName("DISTRIBUTOR");
-                ddlDistributor.DataSource = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", "select distinct distributorid,RTRIM(DISTRIBUTOR) + ', ' + AREA as distributor from pdistributor where areaid in(SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + strLoginId + "') as a where AreaParentId like ('%' + a.UserAreaId + '%')) order by distributor");
+                ddlDistributor.DataSource = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", "select distinct distributorid,RTRIM(DISTRIBUTOR) + ', ' + AREA as distributor from pdistributor where areaid in(SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + (strLoginId ?? "").Replace("'", "''") + "') as a where AreaParentId like ('%' + a.UserAreaId + '%')) order by distributor");
                 ddlDistributor.DataTextField = "distributor";
                 ddlDistributor.DataValueField = "distributorId";
                 ddlDistributor.DataBind();
@@ -174,6 +174,13 @@ public partial class DefaultDistributor : System.Web.UI.Page
     {
         InitializeComponent();
         base.OnInit(e);
+    }
+
+    protected override void OnUnload(EventArgs e)
+    {
+        if (con != null)
+            con.Close();
+        base.OnUnload(e);
     }
 
     private void InitializeComponent()
@@ -699,6 +706,8 @@ public partial class DefaultDistributor : System.Web.UI.Page
             Session["ErrorLocation"] = "Error in DefaultDistributor.aspx.cs :btnCustomerGo_Click()";
             if (ddlDistributor.SelectedIndex > 0)
             {
+                if (con != null)
+                    con.Close();
                 con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
 
                 #region New
@@ -888,6 +897,8 @@ public partial class DefaultDistributor : System.Web.UI.Page
             Session["ErrorLocation"] = "Error in DefaultDistributor.aspx.cs :btnItemGo_Click()";
             if (ddlDistributor.SelectedIndex > 0)
             {
+                if (con != null)
+                    con.Close();
                 con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
 
                 #region New

@@ -50,11 +50,13 @@ public partial class DepletionReport : System.Web.UI.Page
                 {
                     // The record id is the text after the last '_' in DisplayRecent, e.g. "abc_42"
                     // gives "42". The last matching row wins.
-                    OdbcDataReader oDR = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                    while (oDR.Read())
+                    using (OdbcDataReader oDR = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                     {
-                        lblRecentCriteria.Text = oDR["criteria"].ToString();
-                        RecentReportParameter = oDR["parameter"].ToString();
+                        while (oDR.Read())
+                        {
+                            lblRecentCriteria.Text = oDR["criteria"].ToString();
+                            RecentReportParameter = oDR["parameter"].ToString();
+                        }
                     }
                     // Runs the report at once with RecentReportParameter set, so btnGo_Click
                     // replays the stored parameters.
@@ -96,9 +98,9 @@ public partial class DepletionReport : System.Web.UI.Page
                     {
                         strFavouriteReportCriteria = "UserId:" + strLoginId + " AreaId:" + strUserAreaId + " FromDate:" + txtFromDate.Text + " ToDate:" + txtToDate.Text + " IncludePromotion:" + chkIncludePromotion.Checked + " SalesDataFor:" + ddlSalesfor.SelectedValue + " IncludeInvoiceDetails:" + chkIncludeInvoiceDetails.Checked;
                         lblRecentCriteria.Text = "";
-                        // The stored list holds six quoted values, while the live call passes
-                        // seven. A replay therefore sends six arguments.
-                        execStmt = "'" + QuoteValue(strLoginId) + "', '" + QuoteValue(strUserAreaId) + "','" + QuoteValue(txtFromDate.Text) + "','" + QuoteValue(txtToDate.Text) + "','" + chkIncludePromotion.Checked + "','" + QuoteValue(ddlSalesfor.SelectedValue) + "'";
+                        // The stored list holds seven quoted values, matching the live call.
+                        // A replay therefore sends seven arguments.
+                        execStmt = "'" + QuoteValue(strLoginId) + "', '" + QuoteValue(txtAreaID.Text) + "','" + QuoteValue(txtFromDate.Text) + "','" + QuoteValue(txtToDate.Text) + "','" + chkIncludePromotion.Checked + "','" + QuoteValue(ddlSalesfor.SelectedValue) + "','" + chkIncludeInvoiceDetails.Checked + "'";
                         execStmtCriteria = "";
                         Session["ProcedureName"] = "prDepletionReport";
                         string pageHead = Session["SubMenu"].ToString();
@@ -107,8 +109,7 @@ public partial class DepletionReport : System.Web.UI.Page
                         cmGen.InsertRecentReport(ConfigurationSettings.AppSettings["ConnectionString"], ((string)Session["UserId"]), DateTime.Now.ToString(), cmGen.getPageHeading(System.IO.Path.GetFileName(Request.Path), 0), "0", ((string)Session["ProcedureName"]) + "_" + pageHead, execStmt, execStmtCriteria, "");
                         oDA = new OdbcDataAdapter("EXEC prDepletionReport ?, ?, ?, ?, ?, ?, ?", odbcConn);
                         oDA.SelectCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? "");
-                        // The live query takes AreaId from txtAreaID, but the stored list uses the
-                        // session value strUserAreaId.
+                        // The live query and the stored list both take AreaId from txtAreaID.
                         oDA.SelectCommand.Parameters.AddWithValue("@AreaId", txtAreaID.Text ?? "");
                         oDA.SelectCommand.Parameters.AddWithValue("@FromDate", txtFromDate.Text ?? "");
                         oDA.SelectCommand.Parameters.AddWithValue("@ToDate", txtToDate.Text ?? "");

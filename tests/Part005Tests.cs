@@ -63,6 +63,14 @@ public class Part005Tests
     }
 
     [Fact]
+    public async Task ItemSequenceDetailsStaysOpenWhenTheOrderIsNoNumber()
+    {
+        using var browser = await Screen("10.000", "1051.000", "ItemSequenceDetails.aspx?DispOrder=1&itemId=");
+        var page = await browser.Post("btnUpdate", ("txtName", "seven"));
+        Assert.DoesNotContain("ItemSequence.aspx?Reload=100", page);
+    }
+
+    [Fact]
     public async Task OrgTreeShowsTheUsersBelowAndRefusesATypeSixUser()
     {
         var tag = Tag();

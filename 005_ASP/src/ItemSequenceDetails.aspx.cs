@@ -61,12 +61,16 @@ public class ItemSequenceDetails : System.Web.UI.Page
             oldDispOrder = int.Parse(Request.QueryString["DispOrder"].ToString());
             newDispOrder = int.Parse(txtName.Text);
             itemId = Request.QueryString["itemId"];
-            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'ItemSequence.aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&itemId=" + itemId + "'; }</script>");
+            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'ItemSequence.aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&itemId=" + HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(itemId)) + "'; }</script>");
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }
         catch (OdbcException exe)
         {
             exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnUpdate_Click() Function", exe.ToString());
+        }
+        catch (FormatException fex)
+        {
+            exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnUpdate_Click() Function", fex.ToString());
         }
     }
 

@@ -120,10 +120,7 @@ public partial class OrgTree : System.Web.UI.Page
         foreach (TreeNode chknode in tvCategories.CheckedNodes)
         {
 
-            Session["popusername"] = chknode.Text;
-            Session["popuserid"] = chknode.Value;
-
-            intUserType = umGen.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "select type  from dbo.Usermaster where id = '" + SqlText((string)this.Session["popuserid"]) + "'").ToString();
+            intUserType = umGen.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "select type  from dbo.Usermaster where id = '" + SqlText(chknode.Value) + "'").ToString();
 
             // Convert.ToInt32 throws if the type query returns no row or a value that is not a
             // number.
@@ -137,6 +134,9 @@ public partial class OrgTree : System.Web.UI.Page
                 }
                 
             }
+
+            Session["popusername"] = chknode.Text;
+            Session["popuserid"] = chknode.Value;
         }
         // Registered under the same key as the type 6 alert, so when that alert is already
         // registered this call is skipped.

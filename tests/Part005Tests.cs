@@ -170,6 +170,16 @@ public class Part005Tests
     }
 
     [Fact]
+    public async Task QueryExecuterQuotesAValueWithACommaInTheCsv()
+    {
+        var name = "005 User, " + Tag();
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@Id, @Name, 2, 1)", ("@Id", Tag().PadLeft(15, '0')), ("@Name", name));
+        using var browser = await Screen("60.000", "1056.000", "QueryExecuter.aspx");
+        await browser.Post("btnExecute", ("txtQuery", "SELECT Name, Type FROM UserMaster WHERE Name = '" + name + "'"));
+        Assert.Equal("\"" + name + "\",2", System.Text.Encoding.UTF8.GetString(await browser.PostForFile("btnExcel", ("cmbFormat", "CSV"))).Trim());
+    }
+
+    [Fact]
     public async Task QueryExecuterRefusesAChange()
     {
         using var browser = await Screen("60.000", "1056.000", "QueryExecuter.aspx");

@@ -16,6 +16,7 @@ using System.Reflection;
 using System.Text;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Text.RegularExpressions;
+using System.Runtime.InteropServices;
 
 public class QueryExecuter : System.Web.UI.Page
 {
@@ -109,6 +110,7 @@ public class QueryExecuter : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("QueryExecuter.aspx.cs :Page_Load ", ex.ToString());
+            tblQueryExecuter.Visible = false;
         }
         finally
         {
@@ -134,11 +136,11 @@ public class QueryExecuter : System.Web.UI.Page
             foreach (var str in cmdname)
             {
 
-                String[] substrings = txtQuery.Text.Split(' ');
+                String[] substrings = Regex.Split(Regex.Replace(txtQuery.Text.ToUpper(), "'[^']*'", " "), @"\W+");
                 for(int i=0;i<substrings.Length;i++) 
                 {
 
-                    if (txtQuery.Text.Trim().ToUpper().ToString() == str.ToString())
+                    if (substrings[i] == str.ToString())
                     {                       
                         QryExClBt = true;
                         break;
@@ -245,6 +247,7 @@ public class QueryExecuter : System.Web.UI.Page
                                     }
                                     else
                                     {
+                                        Session["Id"] = dSet;
                                         dgOutput.DataSource = dSet;
                                         dgOutput.DataBind();
                                     }
@@ -696,7 +699,7 @@ public class QueryExecuter : System.Web.UI.Page
                         {
                             if (isColumnHeader)
                             {
-                                strContent.Append(dt.Rows[count][col].ToString());
+                                strContent.Append(CsvField(dt.Rows[count][col].ToString()));
                                 strContent.Append(",");
                             }
                         }
@@ -709,7 +712,7 @@ public class QueryExecuter : System.Web.UI.Page
                             }
                             else
                             {
-                                strContent.Append(dt.Rows[count][col].ToString());
+                                strContent.Append(CsvField(dt.Rows[count][col].ToString()));
                                 strContent.Append(",");
                             }
                         }
@@ -717,7 +720,7 @@ public class QueryExecuter : System.Web.UI.Page
                         {
                             if (isColumnHeader && dt.Columns[col].ColumnName != "SL")
                             {
-                                strContent.Append(dt.Rows[count][col].ToString());
+                                strContent.Append(CsvField(dt.Rows[count][col].ToString()));
                                 strContent.Append(",");
                             }
                         }
@@ -730,7 +733,7 @@ public class QueryExecuter : System.Web.UI.Page
                             }
                             else
                             {
-                                strContent.Append(dt.Rows[count][col].ToString());
+                                strContent.Append(CsvField(dt.Rows[count][col].ToString()));
                                 strContent.Append(",");
                             }
                         }
@@ -756,6 +759,15 @@ public class QueryExecuter : System.Web.UI.Page
 
 
 
+    private static string CsvField(string value)
+    {
+        if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+        {
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+        return value;
+    }
+
     protected void btnClear_Click(object sender, EventArgs e)
     {
         txtQuery.Text = "";
@@ -776,7 +788,7 @@ public class QueryExecuter : System.Web.UI.Page
         string FileName = "Report" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss"));
 
         string phyloc = string.Empty;
-        string tallymonth = FileName + ".xls";
+        string tallymonth = FileName + Guid.NewGuid().ToString("N") + ".xls";
         phyloc = Server.MapPath(tallymonth);
         if (File.Exists(phyloc))
         {
@@ -801,23 +813,38 @@ public class QueryExecuter : System.Web.UI.Page
     public void SaveAsExcel(string strFilePath)
     {
         Excel.Application objExcelApp = new Excel.ApplicationClass();
-        objExcelApp.SheetsInNewWorkbook = 1;
+        Excel.Workbook objBook = null;
+        try
+        {
+            objExcelApp.SheetsInNewWorkbook = 1;
 
-        Excel.Workbook objBook = objExcelApp.Workbooks.Open(strFilePath,
-            Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
-            Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
-            Type.Missing, Type.Missing, Type.Missing);
+            objBook = objExcelApp.Workbooks.Open(strFilePath,
+                Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
+                Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
+                Type.Missing, Type.Missing, Type.Missing);
 
-        objExcelApp.DisplayAlerts = false;
+            objExcelApp.DisplayAlerts = false;
 
-        objBook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing,
-            false, false, Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges,
-            Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            objBook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing,
+                false, false, Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges,
+                Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
-        objExcelApp.DisplayAlerts = true;
-        objBook.Close(true, strFilePath, Type.Missing);
-        objExcelApp.Workbooks.Close();
-        objExcelApp.Quit();
+            objExcelApp.DisplayAlerts = true;
+            objBook.Close(true, strFilePath, Type.Missing);
+            objExcelApp.Workbooks.Close();
+        }
+        finally
+        {
+            objExcelApp.DisplayAlerts = false;
+            objExcelApp.Quit();
+            // Excel that runs in this process (the interop's stand-in, no COM server) has no COM object to release.
+            if (Marshal.IsComObject(objExcelApp))
+            {
+                if (objBook != null)
+                    Marshal.ReleaseComObject(objBook);
+                Marshal.ReleaseComObject(objExcelApp);
+            }
+        }
 
     }
 

@@ -103,6 +103,18 @@ public class Part005Tests
     }
 
     [Fact]
+    public async Task SecurityQuestionsAsksForAQuestionWhenNoneIsChosen()
+    {
+        // The log in page's forgot password link keeps the typed login; the page then offers the questions to choose from.
+        using var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "lnkForgotPassword"), ("txtUserId", "admin"));
+        Assert.Contains(">Select Security Question<", await browser.Open("SecurityQuestions.aspx"));
+        var page = await browser.Post("btnTabPan_ForgotPassSubmit", ("Txtanswer", "005 answer"));
+        Assert.Contains("Please select a security question.", page);
+    }
+
+    [Fact]
     public async Task HolidayMasterFindsTheHolidayByItsRemarks()
     {
         var remarks = "005 Holiday " + Tag();

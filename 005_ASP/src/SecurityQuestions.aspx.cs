@@ -135,7 +135,13 @@ public partial class SecurityQuestions : System.Web.UI.Page
             if (Session["TempUserID"] != null)
             {
                 ppRepModel.UserName = Convert.ToString(Session["TempUserID"]);
-                ppRepModel.QuestionId = Convert.ToInt32(DDLSecurityQuestion.SelectedValue);
+                int questionId;
+                if (!int.TryParse(DDLSecurityQuestion.SelectedValue, out questionId))
+                {
+                    lblForgotMessage.Text = "Please select a security question.";
+                    return;
+                }
+                ppRepModel.QuestionId = questionId;
                 ppRepModel.Answer = Txtanswer.Text;
                 ppRepModel.isActive = true;
                 var returnId = string.Empty;
@@ -183,8 +189,15 @@ public partial class SecurityQuestions : System.Web.UI.Page
         Txtanswer.Text = "";
         lblQuestionset.Text = "";
         lblForgotMessage.Text = "";
-        DDLSecurityQuestion.SelectedValue = Convert.ToString(ViewState["selectedQuestionId"]);
-        DDLSecurityQuestion.Attributes.Add("disabled", "disabled");
+        if (isEdit)
+        {
+            DDLSecurityQuestion.SelectedValue = Convert.ToString(ViewState["selectedQuestionId"]);
+            DDLSecurityQuestion.Attributes.Add("disabled", "disabled");
+        }
+        else
+        {
+            DDLSecurityQuestion.ClearSelection();
+        }
     }
     protected void btnCancle_Click(object sender, EventArgs e)
     {

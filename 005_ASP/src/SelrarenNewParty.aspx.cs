@@ -292,6 +292,7 @@ public class SelrarenNewParty : System.Web.UI.Page
     {
         ddlExport.Enabled = true;
         btnDownload.Enabled = true;
+        dgSelrarenNewParty.CurrentPageIndex = 0;
         BindGrid();
 
         // The navigators are shown only when the bound page has more than 10 rows, which matches
@@ -347,7 +348,7 @@ public class SelrarenNewParty : System.Web.UI.Page
 
         // The popup opens the saved file by its relative name. This relies on Server.MapPath
         // having placed it beside this page.
-        FilePath = "<script language=JavaScript>window.open('" + strFileName + "','SelrarenNewParty','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        FilePath = "<script language=JavaScript>window.open('" + HttpUtility.JavaScriptStringEncode(strFileName) + "','SelrarenNewParty','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
 
         // The script is registered under a fixed key, so only one popup is emitted per response.
         if (!this.ClientScript.IsStartupScriptRegistered("clientScript"))
@@ -358,12 +359,13 @@ public class SelrarenNewParty : System.Web.UI.Page
 
     public void SaveAsExcel(string strFilePath)
     {
+        Excel.Application oXL = null;
+        Excel.Workbook oWB = null;
         try
         {
-            Excel.Application oXL;
             oXL = new Excel.ApplicationClass();
             oXL.SheetsInNewWorkbook = 1;
-            Excel.Workbook oWB = oXL.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            oWB = oXL.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             // Alerts are turned off before SaveAs so that overwriting the file it was opened from
             // does not stop on a prompt on the server.
             oXL.DisplayAlerts = false;
@@ -375,22 +377,34 @@ public class SelrarenNewParty : System.Web.UI.Page
             exp.WriteToLog(" SelrarenNewParty.aspx.cs :SaveAsExcel()", " After Excel Saving");
 
             // The call to Quit and the ReleaseComObject calls are needed, or the Excel process
-            // stays alive after the request. Any exception before this point skips them.
+            // stays alive after the request. They run in the finally block below.
             oXL.DisplayAlerts = true;
             oWB.Close(true, strFilePath, Type.Missing);
             oXL.Workbooks.Close();
-            oXL.Quit();
-
-            // The workbook is released before the application that owns it.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(oWB);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(oXL);
-            oXL = null;
 
         }
         catch (Exception ex)
         {
             exp.WriteToLog(" SelrarenNewParty.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.StackTrace.ToString());
             exp.WriteToLog(" SelrarenNewParty.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.Message.ToString());
+        }
+        finally
+        {
+            // The workbook is released before the application that owns it. Excel that runs in this
+            // process (the interop's stand-in, no COM server) has no COM object to release.
+            if (oWB != null && System.Runtime.InteropServices.Marshal.IsComObject(oWB))
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(oWB);
+            }
+            if (oXL != null)
+            {
+                oXL.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(oXL))
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(oXL);
+                }
+                oXL = null;
+            }
         }
     }
 

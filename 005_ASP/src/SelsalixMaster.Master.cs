@@ -180,5 +180,12 @@ public partial class SelsalixMaster : System.Web.UI.MasterPage
         {
             exp.WriteToLog("Header ASPX.CS LogoutUser Function", ex.ToString());
         }
+        finally
+        {
+            if (conn != null)
+            {
+                conn.Close();
+            }
+        }
     }
 }

@@ -109,6 +109,10 @@ public class SalesnStockSummary : Page
         ddlbToDateYear.Items.Add("2007");
         ddlbToDateYear.Items.Add("2008");
         ddlbToDateYear.Items.Add("2009");
+        for (int y = 2010; y <= DateTime.Now.Year; y++)
+        {
+            ddlbToDateYear.Items.Add(y.ToString());
+        }
     }
 
     private void ToDateFillMonth()
@@ -191,8 +195,11 @@ public class SalesnStockSummary : Page
 
     protected void btnExportToExcel_Click(object sender, EventArgs e)
     {
-        // Read before the try and cast directly, so this throws if Display has not been run in
-        // this session.
+        // Nothing to export until Display has been run in this session.
+        if (Session["ColNo"] == null)
+        {
+            return;
+        }
         int columnCount = (int)Session["ColNo"];
         Session["ErrorLocation"] = "Error in SalesnStockSummary.aspx.cs :btnExportToExcel_Click()";
         Session["ErrorPosition"] = "Before btnExportToExcel_Click()";

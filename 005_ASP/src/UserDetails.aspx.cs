@@ -46,11 +46,20 @@ public partial class UserDetails : System.Web.UI.Page
     string strLoginId;
     string type;
     bool IsActive;
-    static string uid = "";
+    string uid
+    {
+        get { return ViewState["uid"] == null ? "" : (string)ViewState["uid"]; }
+        set { ViewState["uid"] = value; }
+    }
 
     private static void AddParam(OdbcCommand command, object value)
     {
         command.Parameters.AddWithValue("?", value ?? "");
+    }
+
+    private static string SqlText(string value)
+    {
+        return (value ?? "").Replace("'", "''");
     }
 
     private void Page_Load(object sender, System.EventArgs e)
@@ -591,12 +600,15 @@ public partial class UserDetails : System.Web.UI.Page
                             valuesAfterOperation = "After Updated Record From UserDetails with Id=" + Id + ",Name=" + txtName.Text + ",Address=" + txtAddress.Text + ",Pin=" + txtPin.Text + ",Phone=" + txtPhone.Text + ",Fax=" + txtFax.Text + ",LoginId=" + txtLogin.Text + ",Password=" + ViewState["Pwd"] + ",Email=" + txtEmail.Text + ",UserId=" + uid + ",UserType=" + ddlUserType.SelectedItem.Text + ",Branch=" + ddlBranch.SelectedItem.Text + ",AreaId=" + (string)Session["AreaViewId"] + ",IsActive=" + IsActive;
                             if (ty == true)
                             {
+                            if (Isupdate == false)
+                            {
                             if (tmi.sendMailAboutPassword(txtEmail.Text, (string)ViewState["AutoTempPassword"], txtName.Text, txtLogin.Text))
                             {
                                 WriteToSelsalixAuditLog(" Password Mail Send SuccessFully");
                             }
                             else
                                 WriteToSelsalixAuditLog(" Password Mail Sending Failed");
+                            }
                             areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
                                 if (Isupdate == false)
                                 {
@@ -1360,12 +1372,12 @@ public partial class UserDetails : System.Web.UI.Page
                             else if (DsMasterData.Tables[j1].Columns[k].ColumnName.ToUpper() == "CLIENTID")
                             {
                                 ColumnName = ColumnName + DsMasterData.Tables[j1].Columns[k].ColumnName + ",";
-                                ColumnValueList = ColumnValueList + "'" + (string)DsMasterData.Tables[j1].Rows[i][k] + "',";
+                                ColumnValueList = ColumnValueList + "'" + SqlText((string)DsMasterData.Tables[j1].Rows[i][k]) + "',";
                             }
                             else if (DsMasterData.Tables[j1].Columns[k].ColumnName.ToUpper() == "USERAREAID")
                             {
                                 ColumnName = ColumnName + DsMasterData.Tables[j1].Columns[k].ColumnName + ",";
-                                ColumnValueList = ColumnValueList + "'" + (string)DsMasterData.Tables[j1].Rows[i][k] + "',";
+                                ColumnValueList = ColumnValueList + "'" + SqlText((string)DsMasterData.Tables[j1].Rows[i][k]) + "',";
                             }
                             else if (Request.QueryString["Id"] != "" && DsMasterData.Tables[j1].Columns[k].ColumnName.ToUpper() == "DELETEFLAG")
                             {
@@ -1383,14 +1395,14 @@ public partial class UserDetails : System.Web.UI.Page
                                     Isupdateqry = true;
 
                                 ColumnName = ColumnName + DsMasterData.Tables[j1].Columns[k].ColumnName + ",";
-                                ColumnValueList = ColumnValueList + "'" + (string)DsMasterData.Tables[j1].Rows[i][k] + "',";
+                                ColumnValueList = ColumnValueList + "'" + SqlText((string)DsMasterData.Tables[j1].Rows[i][k]) + "',";
                                 keyValue = (string)DsMasterData.Tables[j1].Rows[i][k];
                                 if (keyValue == "BLANK")
                                 {
                                     keyValue = "";
                                 }
                                 OdbcString = OdbcString + DsMasterData.Tables[j1].Columns[k].ColumnName + " : " + ((string)DsMasterData.Tables[j1].Rows[i][k]) + ",";
-                                LogOfChanges = LogOfChanges + DsMasterData.Tables[j1].Columns[k].ColumnName + " = '" + keyValue + "',";
+                                LogOfChanges = LogOfChanges + DsMasterData.Tables[j1].Columns[k].ColumnName + " = '" + SqlText(keyValue) + "',";
                             }
                             else
                             {
@@ -1466,9 +1478,9 @@ public partial class UserDetails : System.Web.UI.Page
                             {
                                 string chkStr = "";
                                 if (DsMasterData.Tables[j1].TableName.ToUpper() == "USERREPORTINGAREA" || DsMasterData.Tables[j1].TableName.ToUpper() == "ORGANIZATIONTREE")
-                                    strSql = "select count(*) from " + DsMasterData.Tables[j1].TableName + " where userid ='" + Request.QueryString["Id"].ToString() + "'";
+                                    strSql = "select count(*) from " + DsMasterData.Tables[j1].TableName + " where userid ='" + SqlText(Request.QueryString["Id"].ToString()) + "'";
                                 else
-                                    strSql = "select count(*) from " + DsMasterData.Tables[j1].TableName + " where userid ='" + Request.QueryString["Id"].ToString() + "' and groupid = '" + DsMasterData.Tables[j1].Rows[i]["GroupId"].ToString() + "'";
+                                    strSql = "select count(*) from " + DsMasterData.Tables[j1].TableName + " where userid ='" + SqlText(Request.QueryString["Id"].ToString()) + "' and groupid = '" + DsMasterData.Tables[j1].Rows[i]["GroupId"].ToString() + "'";
                                 cmd.CommandText = strSql;
                                 cmd.CommandTimeout = 0;
 
@@ -1489,9 +1501,9 @@ public partial class UserDetails : System.Web.UI.Page
                                     if (LogOfChanges != "")
                                     {
                                         if (DsMasterData.Tables[j1].TableName.ToUpper() == "USERREPORTINGAREA" || DsMasterData.Tables[j1].TableName.ToUpper() == "ORGANIZATIONTREE" || DsMasterData.Tables[j1].TableName.ToUpper() == "CUSTOMERDIVISIONSALESMAN")
-                                            strSql = "Update " + DsMasterData.Tables[j1].TableName + " set " + LogOfChanges + " where UserId='" + Request.QueryString["Id"] + "'";
+                                            strSql = "Update " + DsMasterData.Tables[j1].TableName + " set " + LogOfChanges + " where UserId='" + SqlText(Request.QueryString["Id"]) + "'";
                                         else
-                                            strSql = "Update " + DsMasterData.Tables[j1].TableName + " set " + LogOfChanges + " where UserId='" + Request.QueryString["Id"] + "' and groupid = '" + DsMasterData.Tables[j1].Rows[i]["GroupId"].ToString() + "'";
+                                            strSql = "Update " + DsMasterData.Tables[j1].TableName + " set " + LogOfChanges + " where UserId='" + SqlText(Request.QueryString["Id"]) + "' and groupid = '" + DsMasterData.Tables[j1].Rows[i]["GroupId"].ToString() + "'";
                                         
                                     }
                                 }
@@ -1501,9 +1513,9 @@ public partial class UserDetails : System.Web.UI.Page
                                 if (LogOfChanges != "")
                                 {
                                     if (DsMasterData.Tables[j1].TableName.ToUpper() == "CUSTOMERDIVISIONSALESMAN")
-                                        strSql = "Update " + DsMasterData.Tables[j1].TableName + " set " + LogOfChanges + " where UserId='" + Request.QueryString["Id"] + "'";
+                                        strSql = "Update " + DsMasterData.Tables[j1].TableName + " set " + LogOfChanges + " where UserId='" + SqlText(Request.QueryString["Id"]) + "'";
                                     else
-                                        strSql = "Update " + DsMasterData.Tables[j1].TableName + " set " + LogOfChanges + " where Id='" + Request.QueryString["Id"] + "'";
+                                        strSql = "Update " + DsMasterData.Tables[j1].TableName + " set " + LogOfChanges + " where Id='" + SqlText(Request.QueryString["Id"]) + "'";
                                     
                                 }
 
@@ -1511,7 +1523,7 @@ public partial class UserDetails : System.Web.UI.Page
                                 {
                                     if (strUuid == "")
                                     {
-                                        strSql = "Delete UserAreaMapping where UserId='" + Request.QueryString["Id"] + "'";
+                                        strSql = "Delete UserAreaMapping where UserId='" + SqlText(Request.QueryString["Id"]) + "'";
                                          cmd.CommandText = strSql;
                                          cmd.CommandTimeout = 0;
                                          cmd.ExecuteNonQuery();
@@ -1541,7 +1553,7 @@ public partial class UserDetails : System.Web.UI.Page
                             if (OdbcString != "")
                             {
                                 OdbcString = "Insert " + DsMasterData.Tables[j1].TableName + " through UserDetails page with values," + OdbcString;
-                                strSql = "insert into auditlog(SessionId,UserId,LogOfChanges,TimeOfChanges) values('" + Session.SessionID + "','" + (string)Session["UserId"] + "','" + OdbcString + "',convert(varchar,getdate(),120))";
+                                strSql = "insert into auditlog(SessionId,UserId,LogOfChanges,TimeOfChanges) values('" + Session.SessionID + "','" + (string)Session["UserId"] + "','" + SqlText(OdbcString) + "',convert(varchar,getdate(),120))";
                                 cmd.CommandText = strSql;
                                 cmd.ExecuteNonQuery();
                             }
@@ -1602,7 +1614,7 @@ public partial class UserDetails : System.Web.UI.Page
                 if (Isupdateqry == true)
                 {
                     string UserTeeUplineUser = umGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select SUBSTRING((SELECT UserCode + ',' FROM dbo.fnGetUserParent('" + masterId + "') FOR XML PATH('')),0,4000)");
-                    strSql=("Update customerdivisionsalesman set salesman='" + txtName.Text.Trim() + "',ParentIdList='" + UserTeeUplineUser + "' where userid='" + masterId + "'");
+                    strSql=("Update customerdivisionsalesman set salesman='" + SqlText(txtName.Text.Trim()) + "',ParentIdList='" + SqlText(UserTeeUplineUser) + "' where userid='" + SqlText(masterId) + "'");
                     umGen.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                 }
                 if (ddlUserType.SelectedValue == "1" || ddlUserType.SelectedValue == "2")
@@ -2131,7 +2143,7 @@ public partial class UserDetails : System.Web.UI.Page
                 }
                 Session["IdOfUserMaster"] = Id;
             }
-            string FileUrl = "UserAlertDetails.aspx?Id=" + UserId + "&Page=User";
+            string FileUrl = "UserAlertDetails.aspx?Id=" + HttpUtility.UrlEncode(UserId) + "&Page=User";
             string strScript = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=450,height=250,left=200,top=100\");mywin.location.href=\"" + FileUrl + "\";mywin.focus();</script>";
             Response.Write(strScript);
 

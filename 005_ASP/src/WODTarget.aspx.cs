@@ -69,7 +69,7 @@ public partial class WODTarget : System.Web.UI.Page
             }
             if (ddlMonth.SelectedItem.ToString() != "Select Month")
             {
-                fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year + ".csv";
+                fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year + ".csv";
             }
         }
         try
@@ -99,7 +99,7 @@ public partial class WODTarget : System.Web.UI.Page
             //************* Month *********//
             if (ddlMonth.SelectedItem.ToString() != "Select Month")
             {
-                s = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year;
+                s = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year;
             }
             sw.Write(s);
             sw.Write(sw.NewLine);
@@ -138,6 +138,8 @@ public partial class WODTarget : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            lblErrorMsg.Text = ex.Message;
+            return;
         }
         //******To Export the file*******
         string file = "WODTarget" + "\\" + fName;
@@ -268,7 +270,9 @@ public partial class WODTarget : System.Web.UI.Page
                 lblMessage.Text = "File Imported Sucessfully";
             }
             catch (Exception ex)
-            { }
+            {
+                lblErrorMsg.Text = ex.Message;
+            }
         }
     }
 }

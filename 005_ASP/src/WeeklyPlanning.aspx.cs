@@ -224,10 +224,18 @@ public partial class WeeklyPlanning : System.Web.UI.Page
                 {
                     // A TARGETDAY setting fixes the day of the stored projection date; a missing
                     // or zero setting falls back to the last day of the chosen month.
-                    string Cnt = genObj.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "SELECT * FROM SETTINGS WHERE ID='TARGETDAY'");
-                    if (Cnt != "")
+                    DataSet dsSettings = genObj.ExecuteSQL(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "SELECT * FROM SETTINGS WHERE ID='TARGETDAY'");
+                    if (dsSettings.Tables.Count != 0 && dsSettings.Tables[0].Rows.Count != 0)
                     {
-                        Days = Int32.Parse(Cnt);
+                        foreach (object Cnt in dsSettings.Tables[0].Rows[0].ItemArray)
+                        {
+                            int settingDay;
+                            if (Int32.TryParse(Convert.ToString(Cnt), out settingDay))
+                            {
+                                Days = settingDay;
+                                break;
+                            }
+                        }
                     }
                     if (Days == 0)
                     {

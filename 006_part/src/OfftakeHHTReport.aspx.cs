@@ -100,7 +100,7 @@ public partial class WeeklyPlanReport : System.Web.UI.Page
                     // Only the text after the last underscore in DisplayRecent is used as the
                     // recent-report key; with no underscore, LastIndexOf returns -1 and the whole
                     // value is used.
-                    OdbcDataReader oReader = genObj.SearchRecentRecord(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
+                    using (OdbcDataReader oReader = genObj.SearchRecentRecord(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                     // If several rows come back, the last one read wins for both the criteria
                     // label and the parameter.
                     while (oReader.Read())

@@ -72,6 +72,26 @@ public class Part006Tests
     }
 
     [Fact]
+    public async Task ResetTakesAwayThePageButtonsOfTheClearedSearch()
+    {
+        var id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@Id, @Id)", ("@Id", id));
+            Run(conn, "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@User, @Id)", ("@User", Admin), ("@Id", id));
+            Run(conn, "INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@Id, @Name, @Id)", ("@Id", id), ("@Name", "Dist " + id));
+            Run(conn, "INSERT INTO ItemLink (DistributorId, Code, Name) VALUES (@Id, @Code, 'Soap')", ("@Id", id), ("@Code", id + "A"));
+        }
+
+        var (browser, url) = await OpenFromMenu("10.000", "1060.000");
+        using var _ = browser;
+        await browser.Open(url);
+        Assert.Contains("id=\"dgCenterNav\"", await browser.Post("btSearch", ("ddlDistributor", id), ("txtCode", id)));
+        // The page buttons page through the search result, which Reset clears.
+        Assert.DoesNotContain("id=\"dgCenterNav\"", await browser.Post("btReset"));
+    }
+
+    [Fact]
     public async Task ReturnTakesTheDeviceBackFromItsUser()
     {
         var id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');  // as the program's ids

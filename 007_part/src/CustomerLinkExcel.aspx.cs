@@ -556,8 +556,14 @@ public partial class CustomerLinkExcel : System.Web.UI.Page
     protected void btnImportExcel_click(object sender, EventArgs e)
     {
         string path = Path.GetFileName(FileUpload1.PostedFile.FileName);
+        string uploadExt = Path.GetExtension(path).ToLowerInvariant();
+        if (uploadExt != ".xls" && uploadExt != ".xlsx")
+        {
+            errLbl.Text = "Please upload an Excel file (.xls or .xlsx).";
+            return;
+        }
 
-        string targetPath = Server.MapPath("ManualExcelSheet") + "\\" + path;
+        string targetPath = Server.MapPath("ManualExcelSheet") + "\\" + Guid.NewGuid().ToString("N") + uploadExt;
 
         FileUpload1.PostedFile.SaveAs(targetPath);
 
@@ -575,6 +581,11 @@ public partial class CustomerLinkExcel : System.Web.UI.Page
         string sort = null;
 
         ds = ReadExcelToTable(targetPath);
+        if (ds == null)
+        {
+            errLbl.Text = "Error While Imporing Excel Sheet.";
+            return;
+        }
 
         if (ds.Tables[0].Rows[1][9].ToString() == "2")
         {

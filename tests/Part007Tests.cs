@@ -87,8 +87,26 @@ public class Part007Tests
         Assert.Contains($"User :007 TSM {tag}", page);
         // 30 of 40 outlets (75 %), and 15 of 20 of the size (75 %).
         Assert.Matches($"rowspan=2>40</td><td[^>]*>30</td><td[^>]*>75(\\.00)?</td><td align=left>007 750ML {tag}</td><td align=right>20(\\.00)?&nbsp; </td>", page);
-        Assert.Contains("window.open('DSRLAUNCHREPORT.xls'", await browser.Post("Export"));
-        Assert.Contains("007 750ML " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download("DSRLAUNCHREPORT.xls")));
+        var file = Regex.Match(await browser.Post("Export"), @"window\.open\('(DSRLAUNCHREPORT[^']*\.xls)'").Groups[1].Value;
+        Assert.Contains("007 750ML " + tag, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+    }
+
+    [Fact]
+    public async Task DSRLaunchReportShowsATSMWithNoOutletsPlanned()
+    {
+        string tag = Tag(), tsm = NumericId(), brand = NumericId(), size = NumericId(), launch = NumericId();
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1)", tsm, "007 TSM " + tag);
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", tsm, Admin);
+            Run(conn, "INSERT INTO PItem (ItemId, Item, BrandId, Brand, ItemSizeId, ItemSize) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", NumericId(), "007 Item " + tag, brand, "007 Brand " + tag, size, "007 750ML " + tag);
+            Run(conn, "INSERT INTO DSRLaunch (Id, Date, UserId, BrandId, OutletPlan, OutletActual) VALUES (@p0, '2026-03-10', @p1, @p2, 0, 3)", launch, tsm, brand);
+            Run(conn, "INSERT INTO DSRLaunchDetail (DSRLaunchId, ItemSizeId, PlannedQty, ActualQty) VALUES (@p0, @p1, 20, 15)", launch, size);
+        }
+        using var browser = await OpenFromMenu("35.000", "1071.000", "DSRLaunchReport.aspx");
+        var name = Regex.Match(browser.Html, "name=\"(chkTSM[^\"]*)\" value=\"" + tsm + "\"").Groups[1].Value;
+        var page = await browser.Post("btnGo", ("txtFromDt", "01-Mar-2026"), ("txtToDt", "31-Mar-2026"), ("ddlBrand", brand), (name, "on"));
+        Assert.Matches($"User :007 TSM {tag}(?s).*rowspan=2>0</td><td[^>]*>3</td>", page);
     }
 
     [Fact]

@@ -80,6 +80,7 @@ public class DSRLaunchReport : System.Web.UI.Page
                     RecentReportParameter = RecentReportParameter.Substring(0, RecentReportParameter.LastIndexOf('_'));
 
                 }
+                dr.Close();
                 btnGo_Click(sender, e);
             }
         }
@@ -203,6 +204,12 @@ public class DSRLaunchReport : System.Web.UI.Page
                     toDate = recent.Length > 1 ? recent[1] : "";
                     brand = recent.Length > 2 ? recent[2] : "";
                     tsm = str5TSM;
+                    txtFromDt.Text = fromDate;
+                    txtToDt.Text = toDate;
+                    if (ddlBrand.Items.FindByValue(brand) != null)
+                    {
+                        ddlBrand.SelectedValue = brand;
+                    }
                 }
                 else
                 {
@@ -287,7 +294,8 @@ public class DSRLaunchReport : System.Web.UI.Page
         string strTemp = "";
         string strFileName = string.Empty;
         string newLocation = string.Empty;
-        newLocation = Server.MapPath("DSRLAUNCHREPORT.xls");
+        strFileName = "DSRLAUNCHREPORT_" + Guid.NewGuid().ToString("N") + ".xls";
+        newLocation = Server.MapPath(strFileName);
         if (System.IO.File.Exists(newLocation))
         {
             System.IO.File.Delete(newLocation);
@@ -305,7 +313,7 @@ public class DSRLaunchReport : System.Web.UI.Page
         {
             dmGen.SaveAsExcel(newLocation);
         }
-        String strTemp1 = "<script language=JavaScript>window.open('DSRLAUNCHREPORT.xls','DSRLAUNCHREPORT','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        String strTemp1 = "<script language=JavaScript>window.open('" + strFileName + "','DSRLAUNCHREPORT','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
         if (!this.ClientScript.IsStartupScriptRegistered("clientScript"))
         {
             ClientScript.RegisterStartupScript(this.GetType(), "clientScript", strTemp1);
@@ -364,7 +372,7 @@ public class DSRLaunchReport : System.Web.UI.Page
                 builder.Append(@"<tr align=right style=""background-color:#FFF;font-size:8pt;"">");
                 builder.Append(@"<td align=center valign=middle rowspan=" + rowSpan + ">" + ds.Tables[0].Rows[i][3].ToString() + "</td>");
                 builder.Append(@"<td align=center valign=middle rowspan=" + rowSpan + ">" + ds.Tables[0].Rows[i][4].ToString() + "</td>");
-                builder.Append(@"<td align=center valign=middle rowspan=" + rowSpan + ">" + Math.Round((Convert.ToDecimal(ds.Tables[0].Rows[i][4]) / Convert.ToDecimal(ds.Tables[0].Rows[i][3])) * 100, 2) + "</td>");
+                builder.Append(@"<td align=center valign=middle rowspan=" + rowSpan + ">" + (Convert.ToDecimal(ds.Tables[0].Rows[i][3]) == 0 ? "&nbsp;" : Math.Round((Convert.ToDecimal(ds.Tables[0].Rows[i][4]) / Convert.ToDecimal(ds.Tables[0].Rows[i][3])) * 100, 2).ToString()) + "</td>");
                 for (int j = 0; j < arrR1.Length; j++)
                 {
                     builder.Append("<td align=left>" + arrR1[j][1].ToString() + "</td>");

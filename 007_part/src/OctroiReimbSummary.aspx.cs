@@ -210,8 +210,8 @@ public class OctroiReimbSummary : System.Web.UI.Page
 
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
-        string lurl = "ViewAreaTreeImage.aspx?parentName=DistributorMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
-        String strjscr = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=490,height=610,left=230,top=80'); mywin.location.href='" + lurl + "';mywin.focus();</script>";
+        string lurl = "ViewAreaTreeImage.aspx?parentName=DistributorMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(txtAreaID.Text);
+        String strjscr = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=490,height=610,left=230,top=80'); mywin.location.href='" + HttpUtility.JavaScriptStringEncode(lurl) + "';mywin.focus();</script>";
         Response.Write(strjscr);
 
     }

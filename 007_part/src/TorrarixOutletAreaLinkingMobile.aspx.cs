@@ -284,8 +284,8 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
                 gdv.EditIndex = -1;
                 BindData();
                 errLabel.ForeColor = System.Drawing.Color.Blue;
-                // The success message is shown even when the transaction below rolled back,
-                // because that method swallows its own errors.
+                // The success message is shown only when the transaction below committed,
+                // because that method rethrows its errors after rolling back.
                 errLabel.Text = "Record saved successfully.";
             }
             else
@@ -295,8 +295,11 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
             }
 
         }
-        catch
-        { }
+        catch (Exception ex)
+        {
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = "Record could not be saved. " + ex.Message;
+        }
     }
 
     private void ExecuteSqlTransaction(string connectionString, string distId, string custId, string areaId, string erpCode, string uId, string areaName)
@@ -349,7 +352,7 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
                     // back on the server.
                 }
 
-
+                throw;
             }
         }
     }
@@ -399,9 +402,9 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
                 ddl.DataBind();
 
                 DataRowView dr = e.Row.DataItem as DataRowView;
-                // Setting SelectedValue throws if the outlet's current area is not among the
-                // listed areas; UpdateCustomer is not involved, so that error is not caught here.
-                ddl.SelectedValue = dr["AREAID"].ToString();
+                // The outlet's current area is selected only when it is among the listed areas.
+                if (dr != null && ddl.Items.FindByValue(dr["AREAID"].ToString()) != null)
+                    ddl.SelectedValue = dr["AREAID"].ToString();
             }
         }
     }

@@ -186,6 +186,29 @@ public class Part007Tests
     }
 
     [Fact]
+    public async Task DeletingAnAreaUnderAnAliasThatNoAreaHasDeletesNoArea()
+    {
+        var tag = Tag();
+        var (root, next) = MakeRootArea(tag);
+        var ward = NumericId();
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias, ERPCode) VALUES (@p0, 'AREA', @p1, @p1, @p1)", ward, "007 Ward " + tag);
+            Run(conn, "INSERT INTO AreaTree (AreaId, ParentId, LevelId, DisplayOrder) VALUES (@p0, @p1, @p2, 1)", ward, root, next);
+            Run(conn, "INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", ward, "007 Ward " + tag, root + "," + ward + ",");
+        }
+        using var browser = await OpenFromMenu("10.000", "1073.000", "AddNewArea.aspx?Group=AREA&ID=");
+        var page = await browser.Open($"AddNewArea.aspx?Group=AREA&ID={ward}&Name=007 Ward {tag}&ParentId={root}&Alias=007 Ward {tag}&LevelId=007 City {tag}&ERPCode=007 Ward {tag}");
+        Assert.Contains("name=\"btnDelete\"", page);
+
+        // The alias box edited to one that no area has: the delete finds no area, and deletes none.
+        await browser.Post("btnDelete", ("txtAlias", "007 Nowhere " + tag));
+        using (var conn = Db())
+            foreach (var area in new[] { root, ward })
+                Assert.Equal(1, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM AreaParentList WHERE AreaId = @p0", area)));
+    }
+
+    [Fact]
     public async Task CustomerLinkExcelSendsTheDistributorsLinksInASheet()
     {
         string tag = Tag(), area = NumericId(), dist = NumericId(), cust = NumericId();

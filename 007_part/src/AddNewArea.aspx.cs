@@ -153,6 +153,7 @@ public class frmAddNewArea : System.Web.UI.Page
                     btnAdd.Text = "Update";
 
                     this.valuesBeforeOperation = "Before Changes In AreaTree Record with Name=" + txtName.Text + ",Alias=" + txtAlias.Text + ",Parent=" + ddlParent.SelectedItem.Text + ",LevelName=" + lblLevelName.Text;
+                    ViewState["valuesBeforeOperation"] = this.valuesBeforeOperation;
 
                     //fethcing next level id on the basis of seqNo of present Parent named AreaLevelSequence
                     strsql = "select LevelId from AreaTree where AreaId='" + EscapeSql(Request.QueryString["ParentId"].ToString()) + "'";
@@ -161,9 +162,11 @@ public class frmAddNewArea : System.Web.UI.Page
                     cmd = new OdbcCommand(strsql, conn);
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         levelId1 = rdr["LevelId"].ToString();
+                        rdr.Close();
+                        conn.Close();
 
                         strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
 
@@ -172,10 +175,12 @@ public class frmAddNewArea : System.Web.UI.Page
                         cmd = new OdbcCommand(strsql, conn);
                         rdr = cmd.ExecuteReader();
                         Session["ErrorPosition"] = "After ExecuteReader()";
-                        if (rdr.HasRows)
+                        if (rdr.Read())
                         {
                             seqNo1 = rdr["SeqNo"].ToString();
                         }
+                        rdr.Close();
+                        conn.Close();
 
 
                         strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >'" + seqNo1 + "'order by seqno";
@@ -187,7 +192,7 @@ public class frmAddNewArea : System.Web.UI.Page
                         rdr = cmd.ExecuteReader();
                         Session["ErrorPosition"] = "After ExecuteReader()";
 
-                        if (rdr.HasRows)
+                        if (rdr.Read())
                         {
                             Session["nextLevelId"] = rdr["LevelId"].ToString();
                             nextLevelName = rdr["LevelName"].ToString();
@@ -223,7 +228,7 @@ public class frmAddNewArea : System.Web.UI.Page
 
                         cmd = new OdbcCommand(strsql, conn);
                         rdr = cmd.ExecuteReader();
-                        if (rdr.HasRows)
+                        if (rdr.Read())
                         {
                             ddlParent.SelectedValue = rdr["Id"].ToString();
                         }
@@ -245,7 +250,7 @@ public class frmAddNewArea : System.Web.UI.Page
                             cmd = new OdbcCommand(strsql, conn);
                             rdr = cmd.ExecuteReader();
                             Session["ErrorPosition"] = "After ExecuteReader()";
-                            if (rdr.HasRows)
+                            if (rdr.Read())
                             {
                                 levelId1 = rdr["Name"].ToString();
 
@@ -256,7 +261,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                 cmd = new OdbcCommand(strsql, conn);
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
-                                if (rdr.HasRows)
+                                if (rdr.Read())
                                 {
                                     seqNo1 = rdr["SeqNo"].ToString();
                                 }
@@ -271,7 +276,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
 
-                                if (rdr.HasRows)
+                                if (rdr.Read())
                                 {
                                     Session["nextLevelId"] = rdr["LevelId"].ToString();
                                     nextLevelName = rdr["LevelName"].ToString();
@@ -296,7 +301,7 @@ public class frmAddNewArea : System.Web.UI.Page
                             cmd = new OdbcCommand(strsql, conn);
                             rdr = cmd.ExecuteReader();
                             Session["ErrorPosition"] = "After ExecuteReader()";
-                            if (rdr.HasRows)
+                            if (rdr.Read())
                             {
                                 levelId1 = rdr["LevelId"].ToString();
 
@@ -307,7 +312,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                 cmd = new OdbcCommand(strsql, conn);
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
-                                if (rdr.HasRows)
+                                if (rdr.Read())
                                 {
                                     seqNo1 = rdr["SeqNo"].ToString();
                                 }
@@ -322,7 +327,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
 
-                                if (rdr.HasRows)
+                                if (rdr.Read())
                                 {
                                     Session["nextLevelId"] = rdr["LevelId"].ToString();
                                     nextLevelName = rdr["LevelName"].ToString();
@@ -485,9 +490,11 @@ public class frmAddNewArea : System.Web.UI.Page
                 cmd = new OdbcCommand(strsql, conn);
                 rdr = cmd.ExecuteReader();
                 Session["ErrorPosition"] = "After ExecuteReader()";
-                if (rdr.HasRows)
+                if (rdr.Read())
                 {
                     levelId1 = rdr["Name"].ToString();
+                    rdr.Close();
+                    conn.Close();
 
                     strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
 
@@ -496,10 +503,12 @@ public class frmAddNewArea : System.Web.UI.Page
                     cmd = new OdbcCommand(strsql, conn);
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         seqNo1 = rdr["SeqNo"].ToString();
                     }
+                    rdr.Close();
+                    conn.Close();
 
 
                     strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >'" + seqNo1 + "'order by seqno";
@@ -511,7 +520,7 @@ public class frmAddNewArea : System.Web.UI.Page
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
 
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         Session["nextLevelId"] = rdr["LevelId"].ToString();
                         nextLevelName = rdr["LevelName"].ToString();
@@ -542,7 +551,7 @@ public class frmAddNewArea : System.Web.UI.Page
                 cmd = new OdbcCommand(strsql, conn);
                 rdr = cmd.ExecuteReader();
                 Session["ErrorPosition"] = "After ExecuteReader()";
-                if (rdr.HasRows)
+                if (rdr.Read())
                 {
                     levelId1 = rdr["LevelId"].ToString();
 
@@ -553,7 +562,7 @@ public class frmAddNewArea : System.Web.UI.Page
                     cmd = new OdbcCommand(strsql, conn);
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         seqNo1 = rdr["SeqNo"].ToString();
                     }
@@ -568,7 +577,7 @@ public class frmAddNewArea : System.Web.UI.Page
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
 
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         Session["nextLevelId"] = rdr["LevelId"].ToString();
                         nextLevelName = rdr["LevelName"].ToString();
@@ -606,6 +615,7 @@ public class frmAddNewArea : System.Web.UI.Page
         string strcode = "";
         
         nextLevelId1 = (string)Session["nextLevelId"];
+        valuesBeforeOperation = (string)ViewState["valuesBeforeOperation"] ?? "";
 
         Session["ErrorLocation"] = "Error in AddNewArea.aspx.cs:In btnAdd_Click()";
         Session["ErrorPosition"] = "Before GetNextID()";
@@ -809,6 +819,11 @@ public class frmAddNewArea : System.Web.UI.Page
 
                 }
      
+                rdrcode.Close();
+                if (rdrerpcode != null)
+                {
+                    rdrerpcode.Close();
+                }
                 if (FormName != "CustomerDetails" && lblErrorMsg.Text == "")
                 {
                     Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
@@ -847,7 +862,9 @@ public class frmAddNewArea : System.Web.UI.Page
             //Check for Parent
             strsql = "select areaid from areatree where Parentid = '" + areaidforarealinked + "'";
             rdr = genObj.SearchRecord(strConn, strsql);
-            if (rdr.HasRows)
+            bool hasChildAreas = rdr.HasRows;
+            rdr.Close();
+            if (hasChildAreas)
             {
                 
                 strsql = "select Id,Name,AreaId,Type from USERMASTER where AreaId in(select AreaId from AreaParentList where AreaParentId like '%" + areaidforarealinked + "%')";
@@ -929,12 +946,13 @@ public class frmAddNewArea : System.Web.UI.Page
         catch (Exception ex)
         {
             lblErrorMsg.Text = "Error while deleting Area.";
+            flagforarealinked = true;
             exp.WriteToLog("AddNewArea.aspx.cs:btnDelete_Click()", ex.ToString());
         }
 
         //only delete if the area is not linked to any user
 
-        if (!flagforarealinked)
+        if (!flagforarealinked && !string.IsNullOrEmpty(areaidforarealinked))
         {
             OdbcTransaction objTrans = null;
 

@@ -66,6 +66,20 @@ public class Part008Tests
     }
 
     [Fact]
+    public async Task SavingASlabWritesItsAuditRowAtTheTimeOfTheSave()
+    {
+        var scheme = MakeScheme(Random.Shared.Next(1000000, int.MaxValue).ToString());
+        using var browser = await FromTheMenu();
+        await browser.Open($"SchemeSlab.aspx?schemeId={scheme}&disType=P&id=");
+        Assert.Contains("self.window.close()", await browser.Post("btnAdd", ("txtLiftQty", "30"), ("txtDiscount", "2")));
+        using var conn = Db();
+        var table = (string)Run(conn, "SELECT 'SelsalixAuditLog_' + CONVERT(varchar(6), GETDATE(), 112)");
+        // The new slab's values, logged under scheme:slab with the time they were saved.
+        var when = Run(conn, "SELECT ChangeDateTime FROM " + table + " WHERE MasterId = @Id AND OperationType = 'Insert' AND AfterValue LIKE '%LiftingQuantity:30%'", ("@Id", scheme + ":2"));
+        Assert.IsType<DateTime>(when);
+    }
+
+    [Fact]
     public async Task FreeQuantityWithoutAFreeItemIsRefused()
     {
         var scheme = MakeScheme(Random.Shared.Next(1000000, int.MaxValue).ToString());
@@ -73,6 +87,8 @@ public class Part008Tests
         await browser.Open($"SchemeSlab.aspx?schemeId={scheme}&disType=P&id=");
         var page = await browser.Post("btnAdd", ("txtLiftQty", "40"), ("txtDiscount", "1"), ("txtFreeQty", "2"));
         Assert.Contains("Please select Free Item", page);
+        page = await browser.Post("btnAdd", ("txtLiftQty", "40"), ("txtDiscount", "1"), ("txtFreeQty", "two"));
+        Assert.Contains("Please enter valid numeric values", page);
         using var conn = Db();
         Assert.Equal(1, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM SchemeSlabs WHERE SchemeId = @Id", ("@Id", scheme))));
     }

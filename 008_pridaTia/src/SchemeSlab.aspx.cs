@@ -230,7 +230,7 @@ namespace pridaTia
                     ddlGift.Items.Insert(0, "Select Gift");
 
                     string strsqlUOMDesc = "select UOMDescription from UOMMaster where id in(select liftingUOM from SCHEMEMASTER where id= ?)";
-                    // This uses the class-level conn, which is not closed by the finally block
+                    // This uses the class-level conn, which is closed by the finally block
                     // below.
                     conn.Open();
                     cmd = new OdbcCommand(strsqlUOMDesc, conn);
@@ -307,7 +307,7 @@ namespace pridaTia
                         cm.Parameters.Add(new OdbcParameter("Schemeid", OdbcType.VarChar)).Value = schemeId;
                         cm.Parameters.Add(new OdbcParameter("slab", OdbcType.VarChar)).Value = slabid;
                         OdbcDataReader dr = cm.ExecuteReader();
-                        if (dr.HasRows)
+                        if (dr.Read())
                         {
                             txtLiftQty.Text = dr["LiftingQuantity"].ToString();
                             // SelectedValue must match an item in the list. A stored id that is
@@ -352,6 +352,10 @@ namespace pridaTia
                     if (con.State == ConnectionState.Open)
                     {
                         con.Close();
+                    }
+                    if (conn.State == ConnectionState.Open)
+                    {
+                        conn.Close();
                     }
                 }
             }
@@ -477,18 +481,25 @@ namespace pridaTia
                         // Free item and gift are passed as "0" when their placeholders are
                         // selected. An empty lblSlabId makes the save insert a new slab.
                         UpdateSchemeSlabInLine(ConfigurationManager.AppSettings["ConnectionString"], schemeId, txtLiftQty.Text, Request.QueryString["disType"], txtDiscount.Text.Trim(), free, txtFreeQty.Text, lblSlabId.Text, txtSlabName.Text.Trim(), ddlCashDisType.SelectedValue, gift, txtGiftQuantity.Text, txtContributionPer.Text.Trim(), txtAdditionalBenefit.Text.Trim());
+                        if (lblErrorMsg.Text == "")
+                        {
                         lblErrorMsg.Text = "";
                         // Refreshes the opener's slab list by clicking its button, then closes
                         // this popup. This runs only after a save attempt with no validation
-                        // message.
+                        // or save error message.
                         Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('ctl11_Button2').click(); }</script>");
                         Response.Write("<script language='javascript'> {self.window.close();} </script>");
+                        }
                     }
                 }
             }
             catch (OdbcException ex)
             {
                 exp.WriteToLog("SchemeSlab ASPX.CS Class, btnAdd_Click Event", ex.ToString());
+            }
+            catch (FormatException)
+            {
+                lblErrorMsg.Text = "Please enter valid numeric values";
             }
             finally
             {
@@ -531,7 +542,7 @@ namespace pridaTia
                 SqlString = SqlString + "ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) ";
                 SqlString = SqlString + "values(?,?,?,?,?,?,?,?,?,?)";
 
-                conn = new OdbcConnection();
+                OdbcConnection conn = new OdbcConnection();
                 cmd = new OdbcCommand();
 
                 conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
@@ -544,7 +555,7 @@ namespace pridaTia
                 // QueryString lookup ignores case, so "Id" reads the same value as "id", the slab
                 // number being edited.
                 cmd.Parameters.Add(new OdbcParameter("MasterId", OdbcType.VarChar)).Value = Request.QueryString["Id"];
-                cmd.Parameters.Add(new OdbcParameter("ChangeDateTime", OdbcType.VarChar)).Value = "getdate()";
+                cmd.Parameters.Add(new OdbcParameter("ChangeDateTime", OdbcType.DateTime)).Value = DateTime.Now;
                 cmd.Parameters.Add(new OdbcParameter("ControlName", OdbcType.VarChar)).Value = System.IO.Path.GetFileName(this.Request.Path);
                 cmd.Parameters.Add(new OdbcParameter("ChangeDescription", OdbcType.VarChar)).Value = ChangeDescription;
                 cmd.Parameters.Add(new OdbcParameter("OperationType", OdbcType.VarChar)).Value = "";
@@ -729,6 +740,7 @@ namespace pridaTia
                 }
                 exp.WriteToLog("SchemeSlabs.aspx.cs UpdateSchemeSlabInLine", ex.ToString());
                 Console.WriteLine(ex.Message.ToString());
+                lblErrorMsg.Text = "Slab could not be saved.";
             }
             finally
             {
@@ -867,7 +879,7 @@ namespace pridaTia
                 SqlString = SqlString + "ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) ";
                 SqlString = SqlString + "values(?,?,?,?,?,?,?,?,?,?)";
 
-                conn = new OdbcConnection();
+                OdbcConnection conn = new OdbcConnection();
                 cmd = new OdbcCommand();
 
                 conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
@@ -878,7 +890,7 @@ namespace pridaTia
                 cmd = new OdbcCommand(SqlString, conn);
                 cmd.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["UserId"];
                 cmd.Parameters.Add(new OdbcParameter("MasterId", OdbcType.VarChar)).Value = MasterId;
-                cmd.Parameters.Add(new OdbcParameter("ChangeDateTime", OdbcType.VarChar)).Value = "getdate()";
+                cmd.Parameters.Add(new OdbcParameter("ChangeDateTime", OdbcType.DateTime)).Value = DateTime.Now;
                 cmd.Parameters.Add(new OdbcParameter("ControlName", OdbcType.VarChar)).Value = System.IO.Path.GetFileName(this.Request.Path);
                 cmd.Parameters.Add(new OdbcParameter("ChangeDescription", OdbcType.VarChar)).Value = ChangeDescription;
                 cmd.Parameters.Add(new OdbcParameter("OperationType", OdbcType.VarChar)).Value = OperationType;

@@ -161,6 +161,10 @@ public class EditBranchDivisionItem : System.Web.UI.Page
 			query = "insert into branchdivisionitem values ('" + SqlText(BranchId) + "','" + SqlText(id) + "','" + SqlText(ItemId) + "')";
 			Branchdivitem.Update(connectionString, query);
 			auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+			DataTable dtLog = dtMasterInfo.Clone();
+			dtLog.Rows.Add("BranchDivisionItem", "BranchId", BranchId, BranchId);
+			dtLog.Rows.Add("BranchDivisionItem", "DivisionId", DivisionId, id);
+			LogEntry(dtLog, ItemId, "Update");
 
 			query = "SELECT ID,NAME,ALIAS FROM SUBGROUPMASTER WHERE ID = '" + SqlText(id) + "'";
 			// Rows[0] is expected to exist. When the division id is not found in SUBGROUPMASTER,
@@ -283,7 +287,7 @@ public class EditBranchDivisionItem : System.Web.UI.Page
 					if (count == 0)
 					{
 						auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
-						query = ("update branchdivisionitem set branchid='" + SqlText(branch) + "' and divisionid='" + SqlText(division) + "' and Itemid='" + SqlText(item) + "' where branchid='" + SqlText(BranchId) + "' and divisionid='" + SqlText(DivisionId) + "' and itemid='" + SqlText(ItemId) + "'");
+						query = ("update branchdivisionitem set branchid='" + SqlText(branch) + "', divisionid='" + SqlText(division) + "', Itemid='" + SqlText(item) + "' where branchid='" + SqlText(BranchId) + "' and divisionid='" + SqlText(DivisionId) + "' and itemid='" + SqlText(ItemId) + "'");
 						Branchdivitem.Update(connectionString, query);
 						query = "SELECT ID,NAME,ALIAS FROM SUBGROUPMASTER WHERE ID = '" + SqlText(division) + "'";
 						DataSet ds = Branchdivitem.FillDropDown(connectionString, query, "SubGroupMaster");
@@ -312,6 +316,7 @@ public class EditBranchDivisionItem : System.Web.UI.Page
 
 						dtMasterInfo.Rows[0]["NewValue"] = branch;
 						dtMasterInfo.Rows[1]["NewValue"] = division;
+						LogEntry(dtMasterInfo, ItemId, "Update");
 
 						WriteToSelsalixAuditLog("Logging out for Branch Division Item  Update");
 					}
@@ -346,10 +351,8 @@ public class EditBranchDivisionItem : System.Web.UI.Page
 					dtMasterInfo.Rows[1]["NewValue"] = cmbDivision.SelectedValue;
 				}
 
-				// This is reached on all three paths. On the confirm paths, NewValue holds the
-				// division the user chose before confirming, so that change is logged at this
-				// point.
-				LogEntry(dtMasterInfo, ItemId, "Update");
+				// This is reached on all three paths. On the confirm paths, the change is logged
+				// by Update once the user has confirmed.
 				WriteToSelsalixAuditLog("Logging out for Branch Division Item  Update");
 			}
 		}

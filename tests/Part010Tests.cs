@@ -120,6 +120,24 @@ public class Part010Tests
         Assert.Equal(1, Convert.ToInt32(Run(db, "SELECT COUNT(*) FROM AssetActivityDetails d, ActivityMaster a WHERE a.Id = d.ActivityId AND a.Name = 'Accessprovided' AND d.UserId = @p0 AND d.LastEditedBYId = @p1", salesman, Admin)));
     }
 
+    [Fact]
+    public async Task AssetActivityProviderGivesAccessAgainToASalesmanWhoseAccessWasRemoved()
+    {
+        string tag = Tag(), name = "010 Salesman " + tag, salesman;
+        using (var conn = Db())
+        {
+            salesman = MakeUser(conn, tag, "");
+            Run(conn, "UPDATE UserMaster SET Name = @p0 WHERE Id = @p1", name, salesman);
+            Run(conn, "INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", salesman, Admin);
+            foreach (var activity in new[] { "Accessprovided", "AccessRemoved" })
+                Run(conn, "INSERT INTO AssetActivityDetails (UserId, ActivityId, DateTime, LastEditedBYId) SELECT @p0, Id, GETDATE(), @p1 FROM ActivityMaster WHERE Name = @p2", salesman, Admin, activity);
+        }
+        using var browser = await OpenFromMenu("60.000", "1102.000", "AssetActivityProvider.aspx");
+        var box = Regex.Match(browser.Html, "name=\"(chkUser\\$\\d+)\" value=\"" + salesman + "\" /><label[^>]*>" + name + "<").Groups[1].Value;
+        Assert.NotEmpty(box);
+        Assert.Matches("name=\"chkUserAllocated\\$\\d+\" checked=\"checked\" value=\"" + salesman + "\" />", await browser.Post("btnAssign", (box, salesman)));
+    }
+
     // A distributor in an area under an area that the admin is mapped to, with a sale and an imported file.
     static string MakeDistributor(SqlConnection conn, string tag)
     {

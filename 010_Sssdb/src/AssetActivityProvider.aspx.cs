@@ -43,11 +43,13 @@ public partial class AssetActivityProvider : System.Web.UI.Page
         }
         /// <summary>
         /// Adds a provided row for each checked user in chkUser that has none yet. Users who
-        /// already have such a row are skipped, so clicking twice adds no second row.
+        /// already have such a row with no later removed row are skipped, so clicking twice adds
+        /// no second row.
         /// </summary>
         protected void btnAssign_Click(object sender, EventArgs e)
         {
             string Query = "";
+            strAccessRemoved = gen.ReturnScaler(strconnectionString, "Select Id from ActivityMaster where Name='AccessRemoved'");
             try
             {
                 bool b;
@@ -57,7 +59,7 @@ public partial class AssetActivityProvider : System.Web.UI.Page
                     {
                         // Read from ViewState because strAccessprovided is empty on a postback.
                         strAccessprovided = (string)ViewState["ActivityId"];
-                        b = RecordExists("select Id from AssetActivityDetails where UserId=? and ActivityId=? ", lt.Value, strAccessprovided);
+                        b = RecordExists("select a.Id from AssetActivityDetails a where a.UserId=? and a.ActivityId=? and not exists (select 1 from AssetActivityDetails r where r.UserId=a.UserId and r.ActivityId=? and r.Id > a.Id)", lt.Value, strAccessprovided, strAccessRemoved);
                         if (b == false)
                          {
                             Query = "insert into AssetActivityDetails(UserId,ActivityId,DateTime,LastEditedBYId)values(?,?,getdate(),?)";

@@ -100,6 +100,11 @@ public partial class CompanyOpeningStockEntry : System.Web.UI.Page
             dgDistItemOpeningStock.DataBind();
 
         }
+        else
+        {
+            dgDistItemOpeningStock.DataSource = null;
+            dgDistItemOpeningStock.DataBind();
+        }
         lblSaveMessage.Text = "";
 
     }
@@ -152,4 +157,11 @@ public partial class CompanyOpeningStockEntry : System.Web.UI.Page
     }
 
     #endregion
+
+    protected override void OnUnload(System.EventArgs e)
+    {
+        if (con != null)
+            con.Dispose();
+        base.OnUnload(e);
+    }
 }

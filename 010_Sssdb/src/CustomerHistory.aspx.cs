@@ -974,6 +974,7 @@ public partial class CustomerHistory : System.Web.UI.Page
 
                 OdbcDataAdapter custda;
                 custda = new System.Data.Odbc.OdbcDataAdapter("EXEC prCustomerHistory '" + EscapeSql(str_gl) + "','" + EscapeSql((string)(Session["LoginId"])) + "','" + EscapeSql((string)(Session["SelDevision"])) + "'", concon);
+                ds = new DataSet();
                 custda.SelectCommand.CommandTimeout = 0;
                 Session["ErrorPosition"] = "After EXEC prCustomerHistory";
                 custda.Fill(ds);
@@ -1057,7 +1058,7 @@ public partial class CustomerHistory : System.Web.UI.Page
                 string colValue = oDS.Tables[i].Rows[j][0].ToString();
                 if (!string.IsNullOrEmpty(colValue))
                 {
-                    string newData = colValue.Substring(colValue.Length - 4, 4);
+                    string newData = colValue.Length >= 4 ? colValue.Substring(colValue.Length - 4, 4) : colValue;
                     if (newData == "ZZZZ")
                     {
                         oDS.Tables[i].Rows[j][0] = oDS.Tables[i].Rows[j][0].ToString().Replace("ZZZZ", "");

@@ -23,6 +23,8 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
         conn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
 
         conn.Open();
+        try
+        {
 
         String reportId = Request.QueryString["ReportId"].ToString();
 
@@ -49,7 +51,9 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
             conn.Open();
             da1.Fill(dt1);
 
-            // If no favourite matches, Rows[0] throws.
+            // If no favourite matches, nothing is shown.
+            if (dt1.Rows.Count == 0)
+                return;
             Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
             string strURL = dt1.Rows[0]["Url"].ToString();
             // The first placeholder found in the criteria picks the period mode, from 0 for {frmn}
@@ -140,6 +144,11 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
             }
             if (conn.State == ConnectionState.Open)
                 conn.Close();
+        }
+        }
+        finally
+        {
+            conn.Close();
         }
     }
     protected void btnGenerate_Click(object sender, EventArgs e)

@@ -121,7 +121,8 @@ public partial class DistributorUploadHistory : System.Web.UI.Page
             string Code = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], Query);
             if (Code.Trim() != "")
             {
-                ddlDistributor.SelectedValue = Code.Trim();
+                if (ddlDistributor.Items.FindByValue(Code.Trim()) != null)
+                    ddlDistributor.SelectedValue = Code.Trim();
                 btnGenerate.Enabled = true;
                 errLbl.Text = "";
                 lblMessage.Text = "";

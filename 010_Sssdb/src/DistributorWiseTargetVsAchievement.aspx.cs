@@ -445,11 +445,12 @@ public partial class DistributorWiseTargetVsAchievementReport : System.Web.UI.Pa
 
     protected void btnGenerate_Click(object sender, System.EventArgs e)
     {
+        OdbcConnection conn = null;
         try
         {
             string strUser = string.Empty;
             string connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
-            OdbcConnection conn = new OdbcConnection(connectionString);
+            conn = new OdbcConnection(connectionString);
             conn.Open();
             OdbcCommand cmd = new OdbcCommand();
             DataSet ds = new DataSet();
@@ -685,6 +686,13 @@ public partial class DistributorWiseTargetVsAchievementReport : System.Web.UI.Pa
         {
 
             exp.WriteToLog("DistributorWiseTargetVsAchievement.aspx.cs :Generate_Click()", ex.ToString());
+        }
+        finally
+        {
+            if (conn != null && conn.State == ConnectionState.Open)
+            {
+                conn.Close();
+            }
         }
 
     }

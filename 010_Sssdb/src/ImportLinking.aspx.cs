@@ -50,20 +50,26 @@ public partial class ImportLinking : System.Web.UI.Page
             conn.Close();
 
             exp.WriteToLog("--------Import Linking from UI Start-------", System.DateTime.Now.ToString());
+            // Bulk-insert linking runs for today's date when the setting is true; otherwise the
+            // row-by-row linking runs instead.
+            if (flagImportWithBulkInsert)
+            {
             exp.WriteToLog("BulkInsert Linking Customer", System.DateTime.Now.ToString());
-            // Bulk-insert linking runs for today's date whatever the setting holds, and the
-            // row-by-row linking always runs after it.
             objLink.getDistributorLinkBulkInsert(System.DateTime.Today);
 
             exp.WriteToLog("BulkInsert Linking Item", System.DateTime.Now.ToString());
 
             objLink.getItemLinkBulkInsert(System.DateTime.Today);                
             exp.WriteToLog("                ", "                ");
+            }
+            else
+            {
             exp.WriteToLog("Linking Customer", System.DateTime.Now.ToString());
             objLink.getDistributorLink();
 
             exp.WriteToLog("Linking Item", System.DateTime.Now.ToString());
             objLink.getItemLink();
+            }
 
             exp.WriteToLog("Start Linking DN (PURCHASE) ", System.DateTime.Now.ToString());
             // Documents are linked in the order DN, IN, then OT, before the customer history log

@@ -484,7 +484,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
             OdbcCommand command1 = new OdbcCommand(recordsperSheetSettings, conn1);
             conn1.Open();
             // If the Settings row is missing, recordsPerSheet stays 0. The xls loop below then
-            // never advances i, and the xlsx splitting check is true on every row.
+            // writes all rows as one chunk, and the xlsx splitting check is true on every row.
             object obj = command1.ExecuteScalar();
             if (obj != null)
             {
@@ -542,20 +542,22 @@ public partial class SelsalixTableView : System.Web.UI.Page
                     int rowCount = dataset1.Tables[0].Rows.Count;
                     int flag = rowCount;
                     int i = 0;
+                    int step = recordsPerSheet > 0 ? recordsPerSheet : flag;
                     while (i < flag)
                     {
                         int start = i;
                         // Each chunk covers rows start to end inclusive. For example, with 2500
                         // rows and 1000 per sheet, the chunks are 0–999, 1000–1999 and 2000–2499.
-                        int end = Math.Min(i + recordsPerSheet - 1, flag - 1);
+                        int end = Math.Min(i + step - 1, flag - 1);
 
                         FileFormat = GenerateXlsFormat(start, end, CompanyName, reportTitle, strCriteria, "", "", dataset1, true, true, recordsPerSheet);
                         // Every chunk's HTML table is appended to the same file. SaveAsExcel then
-                        // runs after each chunk, converting the file as it is so far, and one more
-                        // download link is added for that same file name.
+                        // runs once, after the last chunk, and one download link is added for that
+                        // file name.
                         StreamWriter txtfile = File.AppendText(strFilePath);
                         txtfile.WriteLine(FileFormat);
                         txtfile.Close();
+                        if (i + step < flag) { i = i + step; continue; }
 
                         export.WriteToLog("SelsalixTableView: btnExcel_Click()", "Before SaveAsExcel");
                         SaveAsExcel(strFilePath);
@@ -569,7 +571,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
                         link1.Style.Add("color", "green");
                         downloadLinksPlaceholder.Controls.Add(link1);
 
-                        i = i + recordsPerSheet;
+                        i = i + step;
                     }
                 }
                 else
@@ -697,7 +699,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
                 {
                     if (isColumnHeader)
                     {
-                        // arrCL is only filled on the second data row, so when the first sheet is
+                        // arrCL is only filled on the first data row, so when the first sheet is
                         // flushed before that, its header row is still blank.
                         oSheet.get_Range(oSheet.Cells[7, 1], oSheet.Cells[7, dt.Columns.Count]).Value2 = arrCL;
                         oSheet.get_Range(oSheet.Cells[7, 1], oSheet.Cells[7, dt.Columns.Count]).Font.Bold = true;
@@ -728,9 +730,8 @@ public partial class SelsalixTableView : System.Web.UI.Page
                 {
                     value2 = string.Empty;
 
-                    // Column names are captured while the second row is processed. A table with
-                    // exactly one row therefore gets an empty header row.
-                    if (Head_Row_Count == 2)
+                    // Column names are captured while the first row is processed.
+                    if (Head_Row_Count == 1)
                     {
                         arrCL[0, colLen] = dt.Columns[colLen].ColumnName;
                         colLen++;
@@ -1155,11 +1156,18 @@ public partial class SelsalixTableView : System.Web.UI.Page
         {
             string ConnectionStr = ConfigurationSettings.AppSettings["ConnectionString"];
             OdbcConnection _connection = new OdbcConnection(ConnectionStr);
-            _connection.Open();
-            OdbcCommand _command = new OdbcCommand("select name from settings where id='IsExcelErrorDebug'", _connection);
-            // If the setting row is missing, ExecuteScalar returns null and ToString throws. The
-            // general catch then logs this, and no conversion happens.
-            strErrorLogStatus = _command.ExecuteScalar().ToString();
+            try
+            {
+                _connection.Open();
+                OdbcCommand _command = new OdbcCommand("select name from settings where id='IsExcelErrorDebug'", _connection);
+                // If the setting row is missing, ExecuteScalar returns null and ToString throws. The
+                // general catch then logs this, and no conversion happens.
+                strErrorLogStatus = _command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                _connection.Close();
+            }
             if (strErrorLogStatus.ToUpper().Equals("TRUE"))
             {
                 WriteToExcelErrorLog(" Test.aspx.cs :SaveAsExcel()", "Method Start ");
@@ -1248,11 +1256,19 @@ public partial class SelsalixTableView : System.Web.UI.Page
         {
             string ConnectionStr = ConfigurationSettings.AppSettings["ConnectionString"];
             OdbcConnection _connection = new OdbcConnection(ConnectionStr);
-            _connection.Open();
-            OdbcCommand _command = new OdbcCommand("select name from settings where id='REPORTPATH'", _connection);
-            _command.ExecuteScalar().ToString();
-            _command = new OdbcCommand("select name from settings where id='IMPORTPATH'", _connection);
-            string result1 = _command.ExecuteScalar().ToString();
+            string result1;
+            try
+            {
+                _connection.Open();
+                OdbcCommand _command = new OdbcCommand("select name from settings where id='REPORTPATH'", _connection);
+                _command.ExecuteScalar().ToString();
+                _command = new OdbcCommand("select name from settings where id='IMPORTPATH'", _connection);
+                result1 = _command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                _connection.Close();
+            }
             result1 = result1 + @"\Log\";
             string strName = "ExcelErrorLog_" + DateTime.Now.Date.ToString("yyyyMMdd") + ".txt";
             if (!File.Exists(result1 + strName))
@@ -1261,21 +1277,27 @@ public partial class SelsalixTableView : System.Web.UI.Page
                 fs.Close();
             }
             TextWriter tw = new StreamWriter(result1 + strName, true);
-            tw.WriteLine(@" ");
-            tw.WriteLine(@" ------------------------------------------- ");
-            tw.WriteLine(@" ");
-            tw.WriteLine(DateTime.Now);
-            // Both locals are always non-null empty strings here, so each entry starts with " ###
-            // ### ".
-            if (strErrorLogStatus != null && LoginGuid != null)
+            try
             {
-                tw.WriteLine(strErrorLogStatus + " ### " + LoginGuid + " ### " + FunctionName + " ### " + message);
+                tw.WriteLine(@" ");
+                tw.WriteLine(@" ------------------------------------------- ");
+                tw.WriteLine(@" ");
+                tw.WriteLine(DateTime.Now);
+                // Both locals are always non-null empty strings here, so each entry starts with " ###
+                // ### ".
+                if (strErrorLogStatus != null && LoginGuid != null)
+                {
+                    tw.WriteLine(strErrorLogStatus + " ### " + LoginGuid + " ### " + FunctionName + " ### " + message);
+                }
+                else
+                {
+                    tw.WriteLine(FunctionName + " ### " + message);
+                }
             }
-            else
+            finally
             {
-                tw.WriteLine(FunctionName + " ### " + message);
+                tw.Close();
             }
-            tw.Close();
 
         }
         catch (Exception)

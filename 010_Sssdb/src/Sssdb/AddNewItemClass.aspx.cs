@@ -39,9 +39,16 @@ namespace Sssdb
 			if(!IsPostBack && Id !="")
 			{
 				reader = itemClass.GetBrandName(connectionString, Group, Id);
-				reader.Read();
-				txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-				txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+				try
+				{
+					reader.Read();
+					txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+					txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+				}
+				finally
+				{
+					reader.Close();
+				}
 			}
 		}
 		# endregion

@@ -297,8 +297,8 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
                     connection.Close();
                 }
 
-                // The success message below is shown even if this transaction rolled back, since
-                // that method swallows its errors.
+                // The success message below is shown only if this transaction commits, since
+                // that method rethrows its errors after rolling back.
                 ExecuteSqlTransaction(SqlConnectionString, lblDistributor.Text, lblCustomerId.Text, areaId, erpCode, uId, areaName);
 
                 gdv.EditIndex = -1;
@@ -312,9 +312,10 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
                 errLabel.Text = "Please fill required fields.";
             }
         }
-        catch
+        catch (Exception)
         {
-
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = "Record could not be saved.";
         }
     }
 
@@ -378,6 +379,7 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
                     // Do nothing here, transaction is not properly configured, most likely
                     // Connection failed.
                 }
+                throw;
             }
         }
     }
@@ -429,9 +431,11 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
             cmbArea.DataBind();
 
             DataRowView rowView = e.Row.DataItem as DataRowView;
-            // If the outlet's current AREAID is not among the choices, setting SelectedValue
-            // throws.
-            cmbArea.SelectedValue = rowView["AREAID"].ToString();
+            // SelectedValue is set only when the outlet's current AREAID is among the choices.
+            if (cmbArea.Items.FindByValue(rowView["AREAID"].ToString()) != null)
+            {
+                cmbArea.SelectedValue = rowView["AREAID"].ToString();
+            }
         }
     }
 
@@ -442,13 +446,15 @@ public partial class TorrarixOutletAreaLinkingMobile : System.Web.UI.Page
     private DataTable GetData(SqlCommand cmd)
     {
         DataTable dt = new DataTable();
-        SqlConnection constr = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
-        SqlDataAdapter sda = new SqlDataAdapter();
-        cmd.CommandType = CommandType.Text;
-        cmd.Connection = constr;
-        constr.Open();
-        sda.SelectCommand = cmd;
-        sda.Fill(dt);
+        using (SqlConnection constr = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]))
+        {
+            SqlDataAdapter sda = new SqlDataAdapter();
+            cmd.CommandType = CommandType.Text;
+            cmd.Connection = constr;
+            constr.Open();
+            sda.SelectCommand = cmd;
+            sda.Fill(dt);
+        }
         return dt;
     }
 

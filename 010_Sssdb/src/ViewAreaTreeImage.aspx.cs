@@ -106,6 +106,10 @@ public partial class ViewAreaTreeImage : System.Web.UI.Page
                         for (int i = 0; i < areaIdArray.Length; i++)
                         {
                             string parentId = objGen.ReturnScaler(ConfigurationSettings.AppSettings["connectionstring"], "select areaparentid from areaparentlist where areaid='" + SqlEscape(areaIdArray[i].ToString()) + "'");
+                            if (string.IsNullOrEmpty(parentId))
+                            {
+                                continue;
+                            }
                             parentId = parentId.Substring(0, parentId.Length - 1);
                             string[] parentIdArray = parentId.Split(',');
                             if (IsMultiClient)
@@ -290,6 +294,7 @@ public partial class ViewAreaTreeImage : System.Web.UI.Page
                 adptAreaTree.SelectCommand.CommandTimeout = 0;
                 dsAreaTree = new DataSet();
                 adptAreaTree.Fill(dsAreaTree);
+                myCon.Close();
                 dtAreaTree = null;
                 dtAreaTree = dsAreaTree.Tables[0];
                 Session["ErrorPosition"] = "After  Fill object";

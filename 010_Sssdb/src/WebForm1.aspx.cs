@@ -123,7 +123,7 @@ public partial class WebForm1 : System.Web.UI.Page
         }
         catch (Exception excep)
         {
-
+            exp.WriteToLog("ViewAreaTreeImage_PopulateTree()", excep.ToString());
         }
     }
 

@@ -45,6 +45,7 @@ public partial class HelpDesk : System.Web.UI.Page
                 if (result != null && result != DBNull.Value)
                 {
                     type = result.ToString();
+                    ViewState["UserType"] = type;
                 }
                 con1.Close();
 
@@ -75,6 +76,10 @@ public partial class HelpDesk : System.Web.UI.Page
             {
                 exp.WriteToLog("HelpDesk.aspx.cs :Page_Load ", Err.ToString());
             }
+            finally
+            {
+                con.Close();
+            }
         }
 
     }
@@ -96,6 +101,10 @@ public partial class HelpDesk : System.Web.UI.Page
         catch (OdbcException Err)
         {
             exp.WriteToLog("HelpDesk.aspx.cs :Page_Load ", Err.ToString());
+        }
+        finally
+        {
+            conTech.Close();
         }
 
         return CompanyAlias;
@@ -126,7 +135,7 @@ public partial class HelpDesk : System.Web.UI.Page
 
             cmdMailSchedule.Parameters.Add(new OdbcParameter("@ClientAlias", OdbcType.VarChar)).Value = lblClient.Text;
             
-            cmdMailSchedule.Parameters.Add(new OdbcParameter("@UserType", OdbcType.VarChar)).Value = type;
+            cmdMailSchedule.Parameters.Add(new OdbcParameter("@UserType", OdbcType.VarChar)).Value = Convert.ToString(ViewState["UserType"]);
             
             cmdMailSchedule.Connection = li_conn;
             sqlDA = new OdbcDataAdapter(cmdMailSchedule);
@@ -191,6 +200,10 @@ public partial class HelpDesk : System.Web.UI.Page
         catch (Exception Err)
         {
             exp.WriteToLog("HelpDesk.aspx.cs :Page_Load ", Err.ToString());
+        }
+        finally
+        {
+            li_conn.Close();
         }
     }
 
@@ -280,6 +293,10 @@ public partial class HelpDesk : System.Web.UI.Page
         catch (Exception Err)
         {
             exp.WriteToLog("HelpDesk.aspx.cs :Page_Load ", Err.ToString());
+        }
+        finally
+        {
+            li_conn.Close();
         }
 
 

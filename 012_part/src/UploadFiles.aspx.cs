@@ -45,6 +45,11 @@ public partial class UploadFiles : System.Web.UI.Page
             {
                 try
                 {
+                    if (IsServerExecutable(uploadFiles[i].FileName))
+                    {
+                        lblError.Text = lblError.Text + "File type not allowed <b>" + HttpUtility.HtmlEncode(uploadFiles[i].FileName) + "</b><br>";
+                        continue;
+                    }
                     uploadFiles[i].SaveAs(DataPath + "\\" + Path.GetFileName(uploadFiles[i].FileName));
                     lblMsg.Text = lblMsg.Text + "File <b>" + HttpUtility.HtmlEncode(uploadFiles[i].FileName) + "</b> Uploaded <br> ";
                 }
@@ -55,5 +60,12 @@ public partial class UploadFiles : System.Web.UI.Page
             }
         }
         conn.Close();
+    }
+
+    private static bool IsServerExecutable(string fileName)
+    {
+        string ext = Path.GetExtension(Path.GetFileName(fileName).TrimEnd('.', ' ')).ToLowerInvariant();
+        string[] blocked = { ".aspx", ".asp", ".asa", ".ashx", ".asmx", ".ascx", ".axd", ".svc", ".config", ".cshtml", ".vbhtml", ".master", ".shtml", ".php", ".exe", ".dll", ".bat", ".cmd", ".ps1", ".vbs", ".js" };
+        return Array.IndexOf(blocked, ext) >= 0;
     }
 }

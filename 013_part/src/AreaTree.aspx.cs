@@ -212,6 +212,8 @@ public class frmAreaTree : System.Web.UI.Page
         grdAreaTree.CurrentPageIndex = 0;
         grdAreaTree.DataSource = areaTree.Search(ConfigurationSettings.AppSettings["ConnectionString"], txtName.Text.Trim().ToString(), txtAlias.Text.Trim().ToString(), ddlParent.SelectedValue.ToString().Trim(), ddlLevel.SelectedValue.ToString().Trim(), strAreaId);
         grdAreaTree.DataBind();
+        Session["AreaTreePgIndex"] = grdAreaTree.CurrentPageIndex;
+        Session["AreaTreePgCount"] = grdAreaTree.PageCount;
         if (grdAreaTree.Items.Count != 0)
         {
             navigatorSetting(true);

@@ -234,6 +234,10 @@ public partial class PriceListDetails : System.Web.UI.Page
                     query = "select PriceListMaster.ID as PriceListID,PriceListMaster.PriceListDescription,PriceListMaster.Applicability,PriceListDetails.ItemID,Pitem.Item + '(' + Pitem.ItemAlias + ')' as ItemName,PriceListDetails.RatePerUnit," + strPriceList + " from PriceListMaster,PriceListDetails,pitem where PriceListMaster.ID = PriceListDetails.PriceListID and PriceListDetails.ItemID = pitem.ItemID and PriceListMaster.ID ='" + PriceListID + "'";
 
                 }
+                else
+                {
+                    query = "select PriceListMaster.ID as PriceListID,PriceListMaster.PriceListDescription,PriceListMaster.Applicability,PriceListDetails.ItemID,Pitem.Item + '(' + Pitem.ItemAlias + ')' as ItemName,PriceListDetails.RatePerUnit from PriceListMaster,PriceListDetails,pitem where PriceListMaster.ID = PriceListDetails.PriceListID and PriceListDetails.ItemID = pitem.ItemID and PriceListMaster.ID ='" + PriceListID + "'";
+                }
                 dsPriceList = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", query);
 
 
@@ -278,6 +282,7 @@ public partial class PriceListDetails : System.Web.UI.Page
     {
         lblErrorMsg.Text = string.Empty;
         bool IsValidTextBox = false;
+        double dRateValue;
         try
         {
             dtPriceListDetails = (DataTable)Session["dtPriceListDetails"];
@@ -309,7 +314,7 @@ public partial class PriceListDetails : System.Web.UI.Page
             {
                 lblErrorMsg.Text = "Please " + TextBoxWatermarkExtender1.WatermarkText + " and Rate Per Unit.";
             }
-            else if (!string.IsNullOrEmpty(txtRatePerUnit.Text) && Convert.ToDouble(txtRatePerUnit.Text) <= 0 && string.IsNullOrEmpty(strPriceListRateName) && txtRatePerUnit.Text.Length >= 10)
+            else if (!string.IsNullOrEmpty(txtRatePerUnit.Text) && (!double.TryParse(txtRatePerUnit.Text, out dRateValue) || dRateValue <= 0 && string.IsNullOrEmpty(strPriceListRateName)))
             {
                 lblErrorMsg.Text = "Rate Per Unit Must be greater than zero ";
                 BindGrid();
@@ -469,7 +474,7 @@ public partial class PriceListDetails : System.Web.UI.Page
     protected bool IsFormValidator(string strcontrolvalue, string fieldname)
     {
         bool blnvalidstatus = false;
-        Regex regName = new Regex(@"^[0-9]+(.[0-9]{0,2})*$");
+        Regex regName = new Regex(@"^([0-9]+(\.[0-9]{0,2})?)?$");
         if (regName.IsMatch(strcontrolvalue) == false)
         {
             lblErrorMsg.Text = "Please Enter only numeric values in " + fieldname + " field";
@@ -518,6 +523,8 @@ public partial class PriceListDetails : System.Web.UI.Page
                         {
                             oldValue = oldValue + "," + arrPriceListRate[DeletePriceList].ToString() + ":" + drOld[0][arrPriceListRate[DeletePriceList].ToString()].ToString();
                         }
+                        dtPriceListDetailsDelete.Rows.Add(Convert.ToInt32(drOld[0]["PriceListID"].ToString()), drOld[0]["PriceListDescription"], drOld[0]["ItemID"], drOld[0]["ItemName"], Convert.ToDecimal(drOld[0]["RatePerUnit"]));
+                        dtPriceListDetailsChanges.Rows.Add(0, oldValue, "", "Delete");
                     }
 
 
@@ -634,7 +641,11 @@ public partial class PriceListDetails : System.Web.UI.Page
                 {
                     query = "Insert into PriceListDetails(PriceListID,ItemID,RatePerUnit,";
                     string strcolvalue2 = " values(" + MaxId + ",'" + dtPriceListDetails.Rows[i]["ItemID"].ToString().Replace("'", "''") + "','" + dtPriceListDetails.Rows[i]["RatePerUnit"].ToString() + "'";
-                    if (arrInserCol.Length > 0)
+                    if (arrInserCol == null)
+                    {
+                        query = "Insert into PriceListDetails(PriceListID,ItemID,RatePerUnit)" + strcolvalue2 + ")";
+                    }
+                    else if (arrInserCol.Length > 0)
                     {
                         query = query + strPriceListRateName + ")";
                         for (int PriceListDetailsValue = 0; PriceListDetailsValue < arrInserCol.Length; PriceListDetailsValue++)
@@ -738,7 +749,11 @@ public partial class PriceListDetails : System.Web.UI.Page
                 {
                     query = "Insert into PriceListDetails(PriceListID,ItemID,RatePerUnit,";
                     string strcolvalue2 = " values(" + MaxId + ",'" + dtPriceListDetails.Rows[i]["ItemID"].ToString().Replace("'", "''") + "','" + dtPriceListDetails.Rows[i]["RatePerUnit"].ToString() + "'";
-                    if (arrInserCol.Length > 0)
+                    if (arrInserCol == null)
+                    {
+                        query = "Insert into PriceListDetails(PriceListID,ItemID,RatePerUnit)" + strcolvalue2 + ")";
+                    }
+                    else if (arrInserCol.Length > 0)
                     {
                         query = query + strPriceListRateName + ")";
                         for (int PriceListDetailsValue = 0; PriceListDetailsValue < arrInserCol.Length; PriceListDetailsValue++)
@@ -983,7 +998,11 @@ public partial class PriceListDetails : System.Web.UI.Page
                     
                     FileInfo fl = new FileInfo(findpath);
 
-                    fileUpload.SaveAs(findpath);
+                    HttpPostedFile postedFile = fileUpload.PostedFiles.FirstOrDefault(p => Path.GetFileName(p.FileName) == arrFile[i]) ?? fileUpload.PostedFile;
+                    if (postedFile != null)
+                    {
+                        postedFile.SaveAs(findpath);
+                    }
                 }
                 else
                 {

@@ -185,7 +185,8 @@ public class UpdateGraphSetting : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            // Errors are logged, not shown; the label keeps whatever text it had before.
+            // Errors are logged, not shown; the label is cleared so no earlier result remains.
+            lblErrorMsg.Text = "";
             if (transaction != null)
             {
                 transaction.Rollback();

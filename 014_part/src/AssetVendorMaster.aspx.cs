@@ -165,6 +165,10 @@ public partial class AssetVendorMaster : System.Web.UI.Page
         // result may not have.
         dgVendor.CurrentPageIndex = 0;
         Search();
+        Session["VendorPgIndex"] = dgVendor.CurrentPageIndex;
+        Session["VendorPgCount"] = dgVendor.PageCount;
+        Session["VendorOldDataSet"] = dgVendor.Items.Count;
+        Session["VendorPages"] = dgVendor.PageCount * dgVendor.Items.Count;
         btnSelectedRecord.Visible = true;
     }
     #endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
@@ -117,6 +118,28 @@ public class Part014Tests
         int Sequence(string id) => Convert.ToInt32(Run("SELECT Sequence FROM ClassificationSequence WHERE Classification = 'DIVISION' AND ClassificationID = @Id AND ClientID IS NULL", ("@Id", id)));
         Assert.Equal(Sequence(first) - 1, Sequence(second));
         Assert.Matches("^\\{[0-9]+\\}" + tag + " B$", (string)Run("SELECT DivisionSequence FROM PItem WHERE ItemId = @Id", ("@Id", item)));
+    }
+
+    // An item given the place it already holds (Arrange At) stays in the list and in the saved order.
+    [Fact]
+    public async Task ClientwiseClassificationSequenceKeepsAnItemGivenItsOwnPlace()
+    {
+        var tag = "014K" + Tag();
+        string first = NewId();
+        Run("DELETE FROM ClassificationSequence WHERE Classification = 'DIVISION' AND ClientID IS NULL");
+        Run("IF NOT EXISTS (SELECT 1 FROM GroupApplicability WHERE GroupID = 'DIVISION' AND Applicable = 'ITEM') INSERT INTO GroupApplicability (GroupID, Applicable) VALUES ('DIVISION', 'ITEM')");
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, 'DIVISION', @Name)", ("@Id", first), ("@Name", tag + " A"));
+        using var browser = await Screen("10.000", "1144.000", "ClientwiseClassificationSequence.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlApplicableFor"), ("ddlApplicableFor", "PITEM"));
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlClassification"), ("ddlClassification", "DIVISION"));
+        var list = System.Text.RegularExpressions.Regex.Match(page, "<select[^>]*name=\"lstClassification\"[^>]*>(.*?)</select>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+        var values = System.Text.RegularExpressions.Regex.Matches(list, "value=\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToList();
+        var place = values.IndexOf(first) + 1;
+        await browser.Post("btnUpdateOrder");
+        page = await browser.Post("btnGo", ("lstClassification", first), ("txtArrengeAT", place.ToString()));
+        Assert.Contains("Records updated successFully", page);
+        Assert.Contains(tag + " A", page);
+        Assert.Equal(place, Convert.ToInt32(Run("SELECT Sequence FROM ClassificationSequence WHERE Classification = 'DIVISION' AND ClassificationID = @Id AND ClientID IS NULL", ("@Id", first))));
     }
 
     [Fact]

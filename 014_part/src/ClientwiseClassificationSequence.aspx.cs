@@ -500,9 +500,9 @@ public class ClientwiseClassificationSequence : System.Web.UI.Page
                             // The selected item is skipped where it stands and written only at the
                             // destination. When the destination is below it, it goes after the
                             // item there; when it is above, it goes before.
-                            if (lstClassification.Items[i].Value != "" && i != tempSelectedIndex)
+                            if (lstClassification.Items[i].Value != "" && (i != tempSelectedIndex || i == destination))
                             {
-                                if (i != destination)
+                                if (i != destination || i == tempSelectedIndex)
                                 {
                                     DataRow dr = outputTable.NewRow();
                                     dr["ID"] = lstClassification.Items[i].Value;

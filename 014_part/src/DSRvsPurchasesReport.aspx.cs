@@ -228,10 +228,10 @@ public partial class DSRvsPurchasesReport : System.Web.UI.Page
                 da.SelectCommand.Parameters.AddWithValue("@ToDate", strToDate);
                 da.Fill(ds);
                 dgReport.DataSource = ds;
-                dgReport.DataBind();
-                // The index is reset after DataBind, so a bind at a stale page index beyond the
-                // new row count can still fail.
+                // The index is reset before DataBind, so a page index from an earlier result
+                // cannot exceed the new row count.
                 dgReport.CurrentPageIndex = 0;
+                dgReport.DataBind();
                 Session["dsDsrVsPurchase"] = ds;
                 this.ViewState["Criteria"] = strCriteria;
                 if (dgReport.Items.Count != 0)
@@ -251,7 +251,8 @@ public partial class DSRvsPurchasesReport : System.Web.UI.Page
         }
         catch (Exception)
         {
-
+            lblerror.Text = "Unable to load the report. Please try again.";
+            lblerror.Visible = true;
         }
     }
     #endregion

@@ -140,6 +140,7 @@ public class ImportOneDsitributor : System.Web.UI.Page
         #region Variable
 
         bool bolSpeedLogic = false;
+        bool bolImportFailed = false;
         string strSpeedLogic = "";
         FileAddToDB objFileAddToDB = new FileAddToDB();
         FileImport objFileImport = new FileImport();
@@ -268,6 +269,8 @@ public class ImportOneDsitributor : System.Web.UI.Page
                     foreach (DataRow dr in dsdistributor.Tables[0].Rows)
                     {
                         conn.Open();
+                        objFileImport.strDistDateFormat = "";
+                        bolDiff = false;
                         DBCommand = new OdbcCommand("SELECT DateFormat FROM DistributorFileTypeSettings WHERE DistributorID = ?", conn);
                         DBCommand.Parameters.AddWithValue("@DistributorID", dr["DistId"].ToString());
                         objResult = DBCommand.ExecuteScalar();
@@ -319,12 +322,14 @@ public class ImportOneDsitributor : System.Web.UI.Page
             }
             catch (Exception ex)
             {
-                lblMessage.Text = "Error while Importing Data For " + ddlDistributor.SelectedItem.ToString() + ".";
+                bolImportFailed = true;
+                lblMessage.Text = ddlDistributor.SelectedItem != null ? "Error while Importing Data For " + ddlDistributor.SelectedItem.ToString() + "." : "Error while Importing Data.";
                 objFileAddToDB.WriteToLogFile("btnImport_Click", ex.Message + ex.StackTrace);
             }
             finally
             {
-                conn.Open();
+                if (conn.State != ConnectionState.Open)
+                    conn.Open();
                 OdbcCommand updateLoginData = new OdbcCommand("UPDATE SETTINGS SET NAME='0' where id='BlockImportingProcess'", conn);
                 updateLoginData.ExecuteNonQuery();
                 conn.Close();
@@ -343,7 +348,7 @@ public class ImportOneDsitributor : System.Web.UI.Page
                     dgIssueGrid.DataSource = dtErrorList;
                     dgIssueGrid.DataBind();
                 }
-                else
+                else if (!bolImportFailed)
                 {
                     lblMessage.Text = "Import Data For " + ddlDistributor.SelectedItem.ToString() + " Completed";
                 }
@@ -358,7 +363,7 @@ public class ImportOneDsitributor : System.Web.UI.Page
                     dgIssueGrid.DataSource = dtErrorList;
                     dgIssueGrid.DataBind();
                 }
-                else
+                else if (!bolImportFailed)
                 {
                     lblMessage.Text = "Import Data For All Distributors Completed";
                 }

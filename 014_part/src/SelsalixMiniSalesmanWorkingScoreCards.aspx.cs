@@ -609,8 +609,7 @@ public partial class SelsalixMiniSalesmanWorkingScoreCards : System.Web.UI.Page
 
     /// <summary>
     /// Renders a DataTable as an HTML table for the page. In column names, text from the first "{"
-    /// is removed. In cells the "ZZZZZ:" marker is removed. Values are inserted without HTML
-    /// encoding.
+    /// is removed. In cells the "ZZZZZ:" marker is removed. Names and values are HTML encoded.
     /// </summary>
     public string ConvertDataTableToHTMLReport(DataTable dt)
     {
@@ -630,7 +629,7 @@ public partial class SelsalixMiniSalesmanWorkingScoreCards : System.Web.UI.Page
                 // the string end and throws. Example: "{1}Visits" becomes "Visits".
                 strdt = strdt.Remove(strdt.IndexOf('{'), (strdt.IndexOf('}') + 1));
             }
-            htmlTable.Append("<td>" + strdt + "</td>");
+            htmlTable.Append("<td>" + HttpUtility.HtmlEncode(strdt) + "</td>");
         }
         htmlTable.Append("</tr>");
 
@@ -646,11 +645,11 @@ public partial class SelsalixMiniSalesmanWorkingScoreCards : System.Web.UI.Page
                 strdt = dt.Rows[i][j].ToString();
                 if (strdt.Contains("ZZZZZ:"))
                 {
-                    htmlTable.Append("<td>" + strdt.Replace("ZZZZZ:", "") + "</td>");
+                    htmlTable.Append("<td>" + HttpUtility.HtmlEncode(strdt.Replace("ZZZZZ:", "")) + "</td>");
                 }
                 else
                 {
-                    htmlTable.Append("<td>" + strdt + "</td>");
+                    htmlTable.Append("<td>" + HttpUtility.HtmlEncode(strdt) + "</td>");
                 }
             }
             htmlTable.Append("</tr>");
@@ -1027,8 +1026,7 @@ public partial class SelsalixMiniSalesmanWorkingScoreCards : System.Web.UI.Page
     /// <summary>
     /// Export builds the criteria text from the current dropdowns, not from the values used by the
     /// last Go. It reads the DataSet that btnGo_Click stored in session. If Go has not run yet, the
-    /// session entry is null and the export throws something other than OdbcException, which is not
-    /// caught here.
+    /// session entry is null and the export stops with a message instead.
     /// </summary>
     protected void btnExport_Click(object sender, EventArgs e)
     {
@@ -1044,6 +1042,12 @@ public partial class SelsalixMiniSalesmanWorkingScoreCards : System.Web.UI.Page
         string reportcriteria = string.Empty;
         try
         {
+            if (ds == null)
+            {
+                lblErrorMsg.Visible = true;
+                lblErrorMsg.Text = "Data not found";
+                return;
+            }
             if (ddlSalesman.SelectedIndex > 0)
             {
                 reportcriteria = reportcriteria + ViewState["SALESMAN"].ToString() + " : " + ddlSalesman.SelectedItem.ToString();
@@ -1255,7 +1259,7 @@ public partial class SelsalixMiniSalesmanWorkingScoreCards : System.Web.UI.Page
 
             // Skips the blank spare row and leaves one more empty row before the next table's
             // header.
-            r = r + 2;
+            r = r + dt.Rows.Count + 2;
 
 
             objExcelWorksheet.get_Range(objExcelWorksheet.Cells[r, 1], objExcelWorksheet.Cells[r, dt1.Columns.Count]).Value2 = arrColumnNames2;
@@ -1267,7 +1271,7 @@ public partial class SelsalixMiniSalesmanWorkingScoreCards : System.Web.UI.Page
             objExcelWorksheet.get_Range(objExcelWorksheet.Cells[r, 1], objExcelWorksheet.Cells[dt1.Rows.Count + r, dt1.Columns.Count]).Value2 = arrRowValues1;
             objExcelWorksheet.get_Range(objExcelWorksheet.Cells[r, 1], objExcelWorksheet.Cells[dt1.Rows.Count + r, dt1.Columns.Count]).EntireColumn.AutoFit();
             objExcelWorksheet.get_Range(objExcelWorksheet.Cells[r, 1], objExcelWorksheet.Cells[dt1.Rows.Count + (r - 1), dt1.Columns.Count]).Borders.Color = ColorTranslator.ToOle(System.Drawing.Color.Black);
-            r = r + 2;
+            r = r + dt1.Rows.Count + 2;
 
 
             objExcelWorksheet.get_Range(objExcelWorksheet.Cells[r, 1], objExcelWorksheet.Cells[r, dt2.Columns.Count]).Value2 = arrColumnNames3;

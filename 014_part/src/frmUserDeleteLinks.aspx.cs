@@ -42,7 +42,9 @@ public class frmUserDeleteLinks : System.Web.UI.Page
             if (parentId != "")
             {
                 OdbcDataReader dr = orgTree.getImmediateUserChildren(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
-                if (!dr.HasRows)
+                bool hasRows = dr.HasRows;
+                dr.Close();
+                if (!hasRows)
                 {
                     Response.Redirect("UserMaster.aspx");
                 }
@@ -133,6 +135,7 @@ public class frmUserDeleteLinks : System.Web.UI.Page
                     orgTree.DeleteFromUserMaster(ConfigurationSettings.AppSettings["ConnectionString"], user);// delete the user
                 }
             }
+            reader.Close();
         }
     }
     #endregion

@@ -237,6 +237,10 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
         {
             exp.WriteToLog("AddGroupFirmMaster.aspx.cs :Add Update Operation ", exc.ToString());
         }
+        finally
+        {
+            conn1.Close();
+        }
     }
 
     protected void btnDelete_Click(object sender, EventArgs e)

@@ -51,6 +51,7 @@ public partial class CompanyPurchasesItemLink : System.Web.UI.Page
             SqlCommand strcmd = new SqlCommand("select AreaId from UserMaster where id=@LoginId", conn);
             strcmd.Parameters.AddWithValue("@LoginId", (object)strLoginId ?? DBNull.Value);
             strAreaId = (string)strcmd.ExecuteScalar();
+            conn.Close();
             // The login id is embedded with quotes doubled. LIKE with '%' on both sides matches a
             // user area anywhere inside AreaParentId, so branches under any parent area the user
             // maps to are listed.
@@ -247,12 +248,10 @@ public partial class CompanyPurchasesItemLink : System.Web.UI.Page
         FillGrid();
         Session["CompItemLinkPgIndex"] = dgCompItemLink.CurrentPageIndex;
         Session["CompItemLinkPgCount"] = dgCompItemLink.PageCount;
-        // This overwrites the DataSet that FillGrid stored under this key with an int row count. A
-        // later Excel export casts the session value to DataSet, and that cast fails after any
-        // navigator page change.
-        Session["dsCompanyItemLink"] = dgCompItemLink.Items.Count;
+        // The row count of the current page is kept in Oldds, so the DataSet that FillGrid stored
+        // under "dsCompanyItemLink" stays available for a later Excel export.
         PageCount = Convert.ToInt32(Session["CompItemLinkPgCount"]);
-        Oldds = Convert.ToInt32(Session["dsCompanyItemLink"]);
+        Oldds = dgCompItemLink.Items.Count;
         // The total is computed as page count times rows on the current page. For example, 4 pages
         // with 10 rows gives 40. The result is only exact when the current page is full.
         Session["Pages"] = PageCount * Oldds;
@@ -263,9 +262,8 @@ public partial class CompanyPurchasesItemLink : System.Web.UI.Page
         FillGrid();
         Session["CompItemLinkPgIndex"] = dgCompItemLink.CurrentPageIndex;
         Session["CompItemLinkPgCount"] = dgCompItemLink.PageCount;
-        Session["dsCompanyItemLink"] = dgCompItemLink.Items.Count;
         PageCount = Convert.ToInt32(Session["CompItemLinkPgCount"]);
-        Oldds = Convert.ToInt32(Session["dsCompanyItemLink"]);
+        Oldds = dgCompItemLink.Items.Count;
         Session["Pages"] = PageCount * Oldds;
     }
     private void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
@@ -274,9 +272,8 @@ public partial class CompanyPurchasesItemLink : System.Web.UI.Page
         FillGrid();
         Session["CompItemLinkPgIndex"] = dgCompItemLink.CurrentPageIndex;
         Session["CompItemLinkPgCount"] = dgCompItemLink.PageCount;
-        Session["dsCompanyItemLink"] = dgCompItemLink.Items.Count;
         PageCount = Convert.ToInt32(Session["CompItemLinkPgCount"]);
-        Oldds = Convert.ToInt32(Session["dsCompanyItemLink"]);
+        Oldds = dgCompItemLink.Items.Count;
         Session["Pages"] = PageCount * Oldds;
     }
 

@@ -116,6 +116,14 @@ public class Part015Tests
         Assert.Contains("Display order should not greater than the number of Customer Class Sequences", browser.Html);
     }
 
+    // Display Order clicked before a class is chosen leaves the page as it is.
+    [Fact]
+    public async Task CustomerClassDisplayOrderWithNoClassChosenKeepsThePage()
+    {
+        using var browser = await OpenFromMenu("10.000", "1151.000", "CustomerClassSequence.aspx");
+        Assert.Contains("btnUpdateDisp", await browser.Post("btnUpdateDisp"));
+    }
+
     [Fact]
     public async Task DashboardTabIsAddedAndOpensForUpdate()
     {

@@ -251,6 +251,10 @@ public partial class CustomerClassSequence : System.Web.UI.Page
         Session["ErrorPosition"] = "Before Select Query";
         // The name is taken from the selected item with its " (n)" suffix removed, and the row is
         // looked up by that name. If several rows share a name, the last one read wins.
+        if (lbItemSequence.SelectedIndex < 0)
+        {
+            return;
+        }
         string strLableName = (lbItemSequence.Items[lbItemSequence.SelectedIndex].Text).Remove((lbItemSequence.Items[lbItemSequence.SelectedIndex].Text).LastIndexOf(' '));
         try
         {

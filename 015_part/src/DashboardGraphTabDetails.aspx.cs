@@ -246,7 +246,7 @@ public partial class DashboardGraphTabDetails : System.Web.UI.Page
             {
                 // The bool is written as text, either "True" or "False", and the database has to
                 // convert it to its own type.
-                query = "update DashboardGraphTabs set tabName='" + tabName.Replace("'", "''") + "' ,IsUOMApplicable='" + IsUOMApplicable + "' where id= " + Convert.ToInt32(tabid) + " ";
+                query = "update DashboardGraphTabs set tabName='" + tabName.Replace("'", "''") + "' ,URL=null ,IsUOMApplicable='" + IsUOMApplicable + "' where id= " + Convert.ToInt32(tabid) + " ";
                 genClass.ExecuteSQLStmt(connectionString, query);
                 Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnGo').click(); }</script>");
                 Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");

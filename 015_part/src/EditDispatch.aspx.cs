@@ -143,7 +143,7 @@ public partial class EditDispatch : System.Web.UI.Page
         {
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)Session["UserId"], "Before Updating dispatchedmaster", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
 
-            string strSql = "update dispatchedmaster set date='" + EscapeSqlValue(Request.QueryString["DATE"]) + "',remarks='" + EscapeSqlValue(Request.QueryString["REMARKS"]) + "' where id='" + EscapeSqlValue(Request.QueryString["ORDERID"]) + "'";                        
+            string strSql = "update dispatchedmaster set date='" + EscapeSqlValue(txtDate.Text) + "',remarks='" + EscapeSqlValue(txtRemark.Text) + "' where id='" + EscapeSqlValue(Request.QueryString["ORDERID"]) + "'";                        
             order.ExecuteNonQuery(strSql);
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated dispatchedmaster", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting dispatchdetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
@@ -170,6 +170,7 @@ public partial class EditDispatch : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("EditDispatch.aspx.cs:In btnSave_Click Function", ex.ToString());
+            return;
         }
         Response.Write("<script language='javascript' type='text/javascript'> {window.close(); }</script>");
 

@@ -27,7 +27,7 @@ public partial class UserItemClassification : System.Web.UI.Page
     {
         try
         {
-            strItemClassificationId = Request.QueryString["ID"].ToString();
+            strItemClassificationId = Request.QueryString["ID"] ?? string.Empty;
             if (!Page.IsPostBack)
             {
                 query = "SELECT distinct USERNAME AS Name,USERCODE as Id FROM dbo.fnGetUserChildren('" + Session["UserId"].ToString() + "') WHERE (USERCODE IN (SELECT Id FROM USERMASTER WHERE (Type IN (1, 2, 6,0)))) order by Name";
@@ -66,6 +66,7 @@ public partial class UserItemClassification : System.Web.UI.Page
                         ddlUsers.SelectedValue = dsResult.Tables[0].Rows[0]["UserId"].ToString();
                         ddlUsers.Enabled = false;
                         ddlClassification.SelectedValue = dsResult.Tables[0].Rows[0]["GroupId"].ToString();
+                        ddlClassification_SelectedIndexChanged(null, null);
                         ddlClassificationValue.SelectedValue = dsResult.Tables[0].Rows[0]["ClassificationId"].ToString();
                         btSave.Text = "Update";
                     }

@@ -185,7 +185,7 @@ public partial class ManualSalesEntry : System.Web.UI.Page
         string Id = "0";
         Char Mode = '0';
         //Call Update
-        if (Request.QueryString["Id"] != "")
+        if (!string.IsNullOrEmpty(Request.QueryString["Id"]))
         {
           
             Mode = '1';
@@ -238,7 +238,7 @@ public partial class ManualSalesEntry : System.Web.UI.Page
 
 
         //Call insert
-        else if (Request.QueryString["Id"] == "")
+        else if (string.IsNullOrEmpty(Request.QueryString["Id"]))
         {
 
            

@@ -332,6 +332,18 @@ public class Part015Tests
     }
 
     [Fact]
+    public async Task ParentSchemesListedAreOnlyThoseOfTheUsersAreas()
+    {
+        var (area, scheme) = MakeScheme();
+        Run("UPDATE SchemeMaster SET ParentScheme = '' WHERE Id = @S", ("@S", scheme));
+        using var browser = await OpenFromMenu("35.000", "1155.000", "SchemeDistributor.aspx");
+        // Parent Scheme ticked with no area chosen lists the parent schemes of the user's areas, not another area's.
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "chkPScheme"), ("chkPScheme", "on"));
+        Assert.Contains(">Select Scheme Name </option>", page);
+        Assert.DoesNotContain(scheme.ToString(), Options(page, "ddlSchemeDist"));
+    }
+
+    [Fact]
     public async Task SchemeDistributorWithNoSchemeChosenIsRefused()
     {
         MakeScheme();

@@ -76,6 +76,7 @@ public partial class SchemeDistributor : System.Web.UI.Page
                         lblRecentCriteria.Text = drow["criteria"].ToString();
                         RecentReportParameter = drow["parameter"].ToString();
                     }
+                    drow.Close();
                     btnSchemeDist_Click(sender, e);
                 }
             }
@@ -284,7 +285,7 @@ public partial class SchemeDistributor : System.Web.UI.Page
                 }
                 else
                 {
-                    strquery = "select Id, Name from dbo.SCHEMEMASTER where Parentscheme = '' or Parentscheme is null and SchemeArea in (SELECT AREACODE FROM fnGetAreaChildren(?))";
+                    strquery = "select Id, Name from dbo.SCHEMEMASTER where (Parentscheme = '' or Parentscheme is null) and SchemeArea in (SELECT AREACODE FROM fnGetAreaChildren(?))";
                     strParam = strUserAreaId;
                 }
                 OdbcDataAdapter da1 = new OdbcDataAdapter(strquery, con);
@@ -317,13 +318,22 @@ public partial class SchemeDistributor : System.Web.UI.Page
     public void SaveAsExcel(string strFilePath)
     {
         string strExcelTest = "";
+        Excel.Application excelapp = null;
+        Excel.Workbook xlWorkBook = null;
         try
         {
             string ConStr = ConfigurationSettings.AppSettings["ConnectionString"];
             OdbcConnection conn = new OdbcConnection(ConStr);
             conn.Open();
             OdbcCommand cmd1 = new OdbcCommand("select name from settings where id='IsExcelErrorDebug'", conn);
-            strExcelTest = cmd1.ExecuteScalar().ToString();
+            try
+            {
+                strExcelTest = cmd1.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                conn.Close();
+            }
 
             if (strExcelTest.ToUpper().Equals("TRUE"))
             {
@@ -342,7 +352,7 @@ public partial class SchemeDistributor : System.Web.UI.Page
                 this.WriteToExcelErrorLog(" No. of Excel Processes already exist : ---- ", _ExcelCount.ToString());
             }
 
-            Excel.Application excelapp = new Excel.Application();
+            excelapp = new Excel.Application();
 
             if (strExcelTest.ToUpper().Equals("TRUE") && excelapp != null)
             {
@@ -351,7 +361,7 @@ public partial class SchemeDistributor : System.Web.UI.Page
 
             excelapp.SheetsInNewWorkbook = 1;
 
-            Excel.Workbook xlWorkBook = excelapp.Workbooks.Open(
+            xlWorkBook = excelapp.Workbooks.Open(
             strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing
             , Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
@@ -382,6 +392,7 @@ public partial class SchemeDistributor : System.Web.UI.Page
             excelapp.Workbooks.Close();
             excelapp.Quit();
             System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorkBook);
+            xlWorkBook = null;
             System.Runtime.InteropServices.Marshal.ReleaseComObject(excelapp);
             excelapp = null;
 
@@ -416,6 +427,22 @@ public partial class SchemeDistributor : System.Web.UI.Page
             exp.WriteToLog(" SchemeDistributor.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + err.StackTrace.ToString());
             exp.WriteToLog(" SchemeDistributor.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + err.Message.ToString());
 
+        }
+        finally
+        {
+            if (excelapp != null)
+            {
+                excelapp.DisplayAlerts = false;
+                excelapp.Quit();
+            }
+            if (xlWorkBook != null && System.Runtime.InteropServices.Marshal.IsComObject(xlWorkBook))
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorkBook);
+            }
+            if (excelapp != null && System.Runtime.InteropServices.Marshal.IsComObject(excelapp))
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(excelapp);
+            }
         }
     }
     public void WriteToExcelErrorLog(string FunctionName, string message)

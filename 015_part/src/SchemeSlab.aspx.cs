@@ -323,6 +323,10 @@ public class SchemeSlab : System.Web.UI.Page
         {
             exp.WriteToLog("SchemeSlab ASPX.CS Class, btnAdd_Click Event", Ex.ToString());
         }
+        catch (FormatException)
+        {
+            lblErrorMsg.Text = "Please enter valid numeric values";
+        }
         finally
         {
             if (con.State == ConnectionState.Open)
@@ -570,6 +574,7 @@ public class SchemeSlab : System.Web.UI.Page
             }
             exp.WriteToLog("SchemeSlabs.aspx.cs UpdateSchemeSlabInLine", Ex.ToString());
             Console.WriteLine(Ex.Message.ToString());
+            throw;
         }
         finally
         {

@@ -127,7 +127,7 @@ public partial class Sequence : System.Web.UI.Page {
         gen.ExecuteSQLStmt(strConn, strqry);
 
         // The distributor copies are updated only when the session flag is the string "true".
-        if (Session["flagIsDiffImport"].ToString() == "true")
+        if (Convert.ToString(Session["flagIsDiffImport"]) == "true")
         {
             strqry = "UPDATE DISTRIBUTORITEM SET SIZESEQUENCE = A.SEQUENCE FROM (SELECT SUBGROUPID,SEQUENCE FROM SIZESEQUENCE) AS A WHERE DISTRIBUTORITEM.ITEMSIZEID=A.SUBGROUPID";
             gen.ExecuteSQLStmt(strConn, strqry);

@@ -79,6 +79,7 @@ public partial class TemplateImporting : System.Web.UI.Page
         cmd1.Connection = con;
         SqlDataAdapter da = new SqlDataAdapter(cmd1);
         da.Fill(dtTransaction);
+        con.Close();
         return dtTransaction;
     }
 

@@ -124,6 +124,7 @@ namespace pridaTia
                     txtName.Text = odbcDataReader[0].ToString();
                     txtAlias.Text = odbcDataReader[1].ToString();
                     string strIsActive = odbcDataReader[2].ToString();
+                    odbcDataReader.Close();
                     // The driver may return the bit column as "1" or as "True". Both count as
                     // active.
                     if (strIsActive == "1" || strIsActive.ToLower() == "true")
@@ -219,7 +220,7 @@ namespace pridaTia
                 HttpContext.Current.Session["ErrorPosition"] = "After Connection Open";
                 command = new OdbcCommand(sqlString, conn);
                 command.Parameters.AddWithValue("?", Id);
-                odbcDataReader = command.ExecuteReader();
+                odbcDataReader = command.ExecuteReader(CommandBehavior.CloseConnection);
                 HttpContext.Current.Session["ErrorPosition"] = "After ExecuteReader";
             }
             catch (OdbcException ex)
@@ -577,7 +578,7 @@ namespace pridaTia
 
         /// <summary>
         /// Deletes by Id and writes script that refreshes the opener and shows an alert. Any
-        /// exception is only logged, so btDelete_Click still logs the deletion as finished.
+        /// exception is logged and passed on to btDelete_Click.
         /// </summary>
         private void Delete(string connectionString, string Id)
         {
@@ -605,6 +606,7 @@ namespace pridaTia
             catch (Exception ex)
             {
                 exp.WriteToLog("AssetVendorMaster Class, Edit Function", ex.ToString());
+                throw;
             }
             finally
             {

@@ -138,6 +138,7 @@ public partial class RouteDetails : System.Web.UI.Page
                         strValuesBeforeChanegs = "RouteAreaID='" + strMultipleAreaID + "' and Name='" + txtName.Text + "' and  Alias='" + txtAlias.Text + "'and  Active = '" + IsActive + "' for ID ='" + RouteID + "' ";
                         this.ViewState["TempUserArea"] = strMultipleAreaID;
                         this.ViewState["OldAreas"] = strMultipleAreaID;
+                        this.ViewState["ValuesBefore"] = strValuesBeforeChanegs;
                         if (!string.IsNullOrEmpty(strMultipleAreaID))
                         {
                             try
@@ -157,6 +158,7 @@ public partial class RouteDetails : System.Web.UI.Page
                                         li.Value = reader["areaId"].ToString();
                                         lstArea.Items.Add(li);
                                     }
+                                    reader.Close();
                                 }
                             }
                             catch (Exception ex)
@@ -176,6 +178,13 @@ public partial class RouteDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            exp.WriteToLog("RouteDetails.aspx.cs :Page_Load", ex.Message);
+            errLabel.Text = "Error while loading Route Master,Error : " + ex.Message;
+        }
+        finally
+        {
+            if (con != null)
+                con.Close();
         }
     }
 
@@ -256,9 +265,9 @@ public partial class RouteDetails : System.Web.UI.Page
             else
             {
                 if (Request.QueryString["id"] != "")
-                    strquery = "select count(*) from routemaster where Name = '" + strRouteAlias.Replace("'", "''") + "' and Id <> '" + (RouteID ?? "").Replace("'", "''") + "'";
+                    strquery = "select count(*) from routemaster where Alias = '" + strRouteAlias.Replace("'", "''") + "' and Id <> '" + (RouteID ?? "").Replace("'", "''") + "'";
                 else
-                    strquery = "select count(*) from routemaster where Name = '" + strRouteAlias.Replace("'", "''") + "'";
+                    strquery = "select count(*) from routemaster where Alias = '" + strRouteAlias.Replace("'", "''") + "'";
                 strResult = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strquery);
                 if (strResult.Trim() != "")
                 {
@@ -401,6 +410,7 @@ public partial class RouteDetails : System.Web.UI.Page
                                 {
                                     transaction.Rollback();
                                     exp.WriteToLog("RouteDetails.aspx.cs :btnUpdate_Click while updating records to database", ex.Message);
+                                    errLabel.Text = "Error while updating Route Master,Error : " + ex.Message;
                                 }
                                 finally
                                 {
@@ -408,8 +418,12 @@ public partial class RouteDetails : System.Web.UI.Page
                                 }
 
                             }
-                            strValuesAfterChange = strValuesBeforeChanegs + " Changed to " + strValuesAfterChange;
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,(string)Session["UserId"], strValuesAfterChange, (System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+                            strValuesBeforeChanegs = (string)this.ViewState["ValuesBefore"];
+                            if (errLabel.Text == "")
+                            {
+                                strValuesAfterChange = strValuesBeforeChanegs + " Changed to " + strValuesAfterChange;
+                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,(string)Session["UserId"], strValuesAfterChange, (System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
+                            }
                         }
                         else
                         {
@@ -458,6 +472,7 @@ public partial class RouteDetails : System.Web.UI.Page
                                 {
                                     transaction.Rollback();
                                     exp.WriteToLog("RouteDetails.aspx.cs :btnUpdate_Click while Adding records to database", ex.Message);
+                                    errLabel.Text = "Error while creating Route Master,Error : " + ex.Message;
                                 }
                                 finally
                                 {

@@ -101,6 +101,7 @@ public partial class Welcome : System.Web.UI.Page
 
         if (!IsPostBack)
         {
+            conn.Close();
             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             conn.Open();
 
@@ -130,6 +131,7 @@ public partial class Welcome : System.Web.UI.Page
             {
                 ipaddress = objipaddress.ToString();
             }
+            ipaddress = Request.UserHostAddress;
             string strSQL = "Insert into AuditTrail" + "(SessionId,UserId,LoginDateTime,IPAddress)" + "values" + "(?,?," + "convert(varchar,getdate(),120)" + ",?)";
             Session["ErrorPosition"] = "After OdbcConnection";
             cmd = new OdbcCommand(strSQL, conn);
@@ -172,6 +174,8 @@ public partial class Welcome : System.Web.UI.Page
                     }
                     Session["CompName"] = CompanyName;
                 }
+                DRTitle.Close();
+                sqlConn.Close();
                 Session["ErrorPosition"] = "After Read Data";               
             }
 
@@ -202,7 +206,9 @@ public partial class Welcome : System.Web.UI.Page
             pcmd.Parameters.AddWithValue("@UserId", UserId);
             OdbcDataReader p7 = pcmd.ExecuteReader();
 
-            if (p7.Read())
+            bool hasP7 = p7.Read();
+            p7.Close();
+            if (hasP7)
             {
                 /// set export excel available
                 btnExportToExcel.Visible = true;
@@ -406,7 +412,10 @@ public partial class Welcome : System.Web.UI.Page
             dashCmd = new OdbcCommand(sqlcmd, dashConn);
             dashCmd.Parameters.AddWithValue("@UserId", UserId);
             dr = dashCmd.ExecuteReader();
-            if (dr.Read())
+            bool hasTable = dr.Read();
+            dr.Close();
+            dashConn.Close();
+            if (hasTable)
             {
                 WebClient Client = new WebClient();
                 cmd = new OdbcCommand("select name from settings where id='REPORTPATH'", conn);
@@ -483,6 +492,7 @@ public partial class Welcome : System.Web.UI.Page
                     }
 
                 }
+                dr2.Close();
             }
         }
         #endregion
@@ -539,6 +549,7 @@ public partial class Welcome : System.Web.UI.Page
 
         xmlWriter.WriteEndDocument();
         xmlWriter.Close();
+        dr.Close();
         //End create Xml for RoleAccess
     }
     #endregion
@@ -597,6 +608,7 @@ public partial class Welcome : System.Web.UI.Page
                 xmlWriter.WriteWhitespace("\n");
             }
 
+            rdrTree.Close();
             Session["ErrorPosition"] = "After Writing Xml File";
             xmlWriter.WriteFullEndElement();
             xmlWriter.WriteWhitespace("\n");
@@ -613,6 +625,13 @@ public partial class Welcome : System.Web.UI.Page
 
     }
     #endregion
+
+    override protected void OnUnload(EventArgs e)
+    {
+        if (conn != null)
+            conn.Close();
+        base.OnUnload(e);
+    }
 
     #region Web Form Designer generated code
     override protected void OnInit(EventArgs e)
@@ -684,8 +703,8 @@ public partial class Welcome : System.Web.UI.Page
     {
         string ReportString = "";
         DataTable LdsTable;
-        LdsTable = (DataTable)Session["IndentReport"];
-        DataSet LDataSet = objGen.DataTableToDataSet(LdsTable);
+        LdsTable = Session["IndentReport"] as DataTable;
+        DataSet LDataSet = LdsTable != null ? objGen.DataTableToDataSet(LdsTable) : (DataSet)Session["IndentReport"];
         if (cmbFormat.SelectedIndex == 0)
         {
             Response.Clear();

@@ -161,6 +161,13 @@ using System.Data.Odbc;
       // Only ODBC errors are caught here, and the log entry is labelled with Page_Load.
       exp.WriteToLog("AreaMerge.aspx.cs:Page_Load()", ex.ToString());
     }
+    finally
+    {
+      if (reader != null)
+      {
+        reader.Close();
+      }
+    }
   }
 
   private void btnBack_Click(object sender, System.EventArgs e)

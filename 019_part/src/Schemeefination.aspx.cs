@@ -302,8 +302,23 @@ public partial class SchemeDefination : System.Web.UI.Page
     string strPath = Server.MapPath(@"ManualExcelSheet\" + strFileName);
     string strDiv = string.Empty;
     DataSet ods = (DataSet)Session["dsSchemeDefination"];
+    if (ods == null)
+    {
+      lblErrorMessage.Text = "Please Select valid Scheme.";
+      return;
+    }
     strDiv = ExportSchemeDefination(ods);
     string htmlSource = strDiv;
+    // The popup opens the PDF from the ManualExcelSheet folder once the response reaches the browser.
+    string popUpScriptPdf = "<script language=JavaScript>" +
+                          "window.open('ManualExcelSheet/" +
+                          strFileName + "', 'SchemeDefination'," +
+                          "'width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');" +
+                          "</script>";
+    if (!ClientScript.IsStartupScriptRegistered("clientScript"))
+    {
+      ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popUpScriptPdf);
+    }
 
     // This uses a 1024 by 1024 point page with 88-point left and right margins and 10-point top
     // and bottom margins.

@@ -336,7 +336,7 @@ public partial class AddFavouriteReport : System.Web.UI.Page
 
             #region Getting ControlId
 
-            if (Request.QueryString["RptTitle"] != null)
+            if (Request.QueryString["ControlId"] != null)
             {
                 ControlId = Request.QueryString["ControlId"].ToString();
                 
@@ -856,7 +856,7 @@ public partial class AddFavouriteReport : System.Web.UI.Page
 
                         #region Command To Generate Chart
 
-                        GenerateMultipeChart(l, Id);
+                        GenerateMultipeChart(l, Id, objTrans);
 
                         #endregion
 
@@ -1452,7 +1452,7 @@ public partial class AddFavouriteReport : System.Web.UI.Page
                                         
                                     }
                                     #region Command To Generate Chart
-                                    GenerateMultipeChart(chk.Text.Substring(chk.Text.Length - 15, 15), Id);
+                                    GenerateMultipeChart(chk.Text.Substring(chk.Text.Length - 15, 15), Id, objTrans);
                                     dBoard.FavouriteID = Id;
                                     GenerateGraph();
                                     #endregion
@@ -1731,12 +1731,16 @@ public partial class AddFavouriteReport : System.Web.UI.Page
     #endregion
 
     #region Method To Generate Multiple Chart
-    void GenerateMultipeChart(string UserId, string FavouriteId)
+    void GenerateMultipeChart(string UserId, string FavouriteId, OdbcTransaction trans = null)
     {
-        conn.Open();
+        bool openedHere = conn.State != ConnectionState.Open;
+        if (openedHere)
+        {
+            conn.Open();
+        }
 
     int RowNo = 1;
-    OdbcCommand cmdM = new OdbcCommand(@"SELECT MAX(REPORTID) FROM DASHBOARD WHERE USERID=?", conn);
+    OdbcCommand cmdM = new OdbcCommand(@"SELECT MAX(REPORTID) FROM DASHBOARD WHERE USERID=?", conn, trans);
     cmdM.Parameters.AddWithValue("@UserId", UserId ?? "");
 
     // Getting Maximum No. of Col From DataBase
@@ -1769,7 +1773,7 @@ public partial class AddFavouriteReport : System.Web.UI.Page
         #endregion
 
         string cmdText = "";
-        OdbcCommand cmd = new OdbcCommand("", conn);
+        OdbcCommand cmd = new OdbcCommand("", conn, trans);
 
         string GraphType="";
 
@@ -1818,7 +1822,10 @@ public partial class AddFavouriteReport : System.Web.UI.Page
         cmd.CommandText = cmdText;
         cmd.ExecuteNonQuery();
         cmd.Dispose();
-        conn.Close();
+        if (openedHere)
+        {
+            conn.Close();
+        }
     }
 
 
@@ -1951,7 +1958,10 @@ public partial class AddFavouriteReport : System.Web.UI.Page
                 lsbxUsers.DataTextField = chk.Text;
                 string Valuefield = chk.Text; Valuefield = Valuefield.Substring(Valuefield.Length - 15, 15);
                 string textfield = chk.Text.Substring(0, chk.Text.Length - 17);
-                lsbxUsers.Items.Add(new ListItem(textfield, Valuefield));
+                if (lsbxUsers.Items.FindByValue(Valuefield) == null)
+                {
+                    lsbxUsers.Items.Add(new ListItem(textfield, Valuefield));
+                }
             }
         }
 

@@ -168,4 +168,33 @@ public class Part020Tests
             Run(conn, "DELETE FROM StoredProcedureWhereClause WHERE Id = @Id", ("@Id", criterion));
         }
     }
+
+    // Voucher numbers of 20 digits, more than a long holds, go into the workbook as they are instead of ending the export.
+    [Fact]
+    public async Task ExportReportWithExcelObjectKeepsVoucherNumbersLongerThanALong()
+    {
+        string dist = NewId(), voucher = "1" + NewId() + "000", criterion = "0000000000000012017Oct27063537";
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@D, @D, @U)", ("@D", dist), ("@U", Admin));
+            for (int i = 1; i <= 5; i++)
+                Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, SaleQuantity) VALUES (@D, @V, '2020-01-15', 3)", ("@D", dist), ("@V", voucher + i));
+            Run(conn, "DELETE FROM StoredProcedureWhereClause WHERE Id = @Id; INSERT INTO StoredProcedureWhereClause (Id, WhereClause) VALUES (@Id, @W)",
+                ("@Id", criterion), ("@W", "WHERE Sales.DistributorId = '" + dist + "'"));
+        }
+        try
+        {
+            using var browser = await FromTheMenu("35.000", "1203.000", "ExportReportWithExcelObject.aspx");
+            var start = DateTime.UtcNow.AddSeconds(-2);
+            await browser.Post("Button1");
+            var written = System.IO.Directory.GetFiles(System.IO.Path.Combine(Browser.SiteFolder(), "UnknownPartyList"), "*_UnknownPartyListExcel_*.xlsx")
+                .Where(f => System.IO.File.GetLastWriteTimeUtc(f) >= start).Select(f => Browser.SheetText(System.IO.File.ReadAllBytes(f)));
+            Assert.Contains(written, sheet => sheet.Contains(">" + voucher + "5<"));
+        }
+        finally
+        {
+            using var conn = Db();
+            Run(conn, "DELETE FROM StoredProcedureWhereClause WHERE Id = @Id", ("@Id", criterion));
+        }
+    }
 }

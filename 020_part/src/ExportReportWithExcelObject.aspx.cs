@@ -127,22 +127,26 @@ public partial class ExportReportWithExcelObject : System.Web.UI.Page
                             }
                             cellValue = dr[dc].ToString();
                             // Values like "1.2.3" match IsNumber but are not decimals, so more
-                            // than one dot keeps them as text. Text such as "1,234" with no dot
-                            // goes to Convert.ToInt64 and may throw, which ends the export through
-                            // the catch.
+                            // than one dot keeps them as text. Text that matches but does not
+                            // parse as a number, such as "1,234" with no dot, is kept as text.
                             if (IsNumber(cellValue))
                             {
                                 if (cellValue.Contains("."))
                                 {
                                     int dotCount = cellValue.ToCharArray().Count(c => c == '.');
-                                    if (dotCount > 1)
+                                    decimal decValue;
+                                    if (dotCount > 1 || !decimal.TryParse(cellValue, out decValue))
                                         cellData[rowIndex, colIndex] = cellValue.ToString();
                                     else
-                                        cellData[rowIndex, colIndex] = Convert.ToDecimal(cellValue);
+                                        cellData[rowIndex, colIndex] = decValue;
                                 }
                                 else
                                 {
-                                    cellData[rowIndex, colIndex] = Convert.ToInt64(cellValue);
+                                    long longValue;
+                                    if (long.TryParse(cellValue, out longValue))
+                                        cellData[rowIndex, colIndex] = longValue;
+                                    else
+                                        cellData[rowIndex, colIndex] = cellValue.ToString();
                                 }
                             }
                             else

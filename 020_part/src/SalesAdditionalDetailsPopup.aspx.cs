@@ -32,9 +32,9 @@ public partial class SalesAdditionalDetailsPopup : System.Web.UI.Page
                 // runs when the parameter is absent.
                 if (Request.QueryString["id"] != "")
                 {
-                    lblVoucherName.Text = Request.QueryString["ID"];
-                    lblCustomerCode.Text = Request.QueryString["CustomerCode"];
-                    lblCustomerName.Text = Request.QueryString["Name"];
+                    lblVoucherName.Text = Server.HtmlEncode(Request.QueryString["ID"]);
+                    lblCustomerCode.Text = Server.HtmlEncode(Request.QueryString["CustomerCode"]);
+                    lblCustomerName.Text = Server.HtmlEncode(Request.QueryString["Name"]);
                     string CustomerId = Request.QueryString["CustomerId"];
                     // Hospital and sales-rep lists come from DataSets the opener page left in
                     // Session; this page does not query them.
@@ -202,7 +202,8 @@ public partial class SalesAdditionalDetailsPopup : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-
+            errLabel.ForeColor = Color.Red;
+            errLabel.Text = "Record could not be updated.";
         }
         finally
         {

@@ -73,10 +73,17 @@ public partial class YTDAvailability : System.Web.UI.Page
                     {
                         OdbcDataReader rdr;
                         rdr = genObj.SearchRecentRecord((System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]), Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                        while (rdr.Read())
+                        try
                         {
-                            lblRecentCriteria.Text = rdr["criteria"].ToString();
-                            RecentReportParameter = rdr["parameter"].ToString();
+                            while (rdr.Read())
+                            {
+                                lblRecentCriteria.Text = rdr["criteria"].ToString();
+                                RecentReportParameter = rdr["parameter"].ToString();
+                            }
+                        }
+                        finally
+                        {
+                            rdr.Close();
                         }
                         btnGenerate_Click(sender, e);
                     }
@@ -293,18 +300,18 @@ public partial class YTDAvailability : System.Web.UI.Page
                                         {
                                             if (blnIsNumeric)
                                             {
-                                                dispStr.Append("<td align=right bgcolor='#78A1AB'><font color='white'><b>" + oDS.Tables[iCntTbl].Rows[j][i].ToString() + "</b></font></td>");
+                                                dispStr.Append("<td align=right bgcolor='#78A1AB'><font color='white'><b>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString()) + "</b></font></td>");
                                             }
                                             else
                                             {
-                                                dispStr.Append("<td align=left  bgcolor='#78A1AB'><font color='white'><b>" + oDS.Tables[iCntTbl].Rows[j][i].ToString() + "</b></font></td>");
+                                                dispStr.Append("<td align=left  bgcolor='#78A1AB'><font color='white'><b>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString()) + "</b></font></td>");
                                             }
                                         }
                                         else
                                         {
                                             if (blnIsNumeric)
                                             {
-                                                dispStr.Append("<td align=right>" + oDS.Tables[iCntTbl].Rows[j][i].ToString() + "</td>");
+                                                dispStr.Append("<td align=right>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString()) + "</td>");
                                             }
                                             else
                                             {
@@ -312,21 +319,21 @@ public partial class YTDAvailability : System.Web.UI.Page
                                                 {
                                                     if (oDS.Tables[iCntTbl].Rows[j][i].ToString().IndexOf(":") != 14 && oDS.Tables[iCntTbl].Rows[j][i].ToString().IndexOf(":") != 15)
                                                     {
-                                                        dispStr.Append("<td align=left>" + oDS.Tables[iCntTbl].Rows[j][i].ToString().Substring(oDS.Tables[iCntTbl].Rows[j][i].ToString().IndexOf(":") + 1) + "</td>");
+                                                        dispStr.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString().Substring(oDS.Tables[iCntTbl].Rows[j][i].ToString().IndexOf(":") + 1)) + "</td>");
                                                     }
                                                     else
                                                     {
-                                                        dispStr.Append("<td align=left>" + oDS.Tables[iCntTbl].Rows[j][i].ToString().ToString() + "</td>");
+                                                        dispStr.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString().ToString()) + "</td>");
                                                     }
 
                                                 }
                                                 else if (oDS.Tables[iCntTbl].Rows[j][i].ToString().IndexOf("}") >= 0)
                                                 {
-                                                    dispStr.Append("<td align=left>" + oDS.Tables[iCntTbl].Rows[j][i].ToString().Substring(oDS.Tables[iCntTbl].Rows[j][i].ToString().IndexOf("}") + 1) + "</td>");
+                                                    dispStr.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString().Substring(oDS.Tables[iCntTbl].Rows[j][i].ToString().IndexOf("}") + 1)) + "</td>");
                                                 }
                                                 else
                                                 {
-                                                    dispStr.Append("<td align=left>" + oDS.Tables[iCntTbl].Rows[j][i].ToString().ToString() + "</td>");
+                                                    dispStr.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString().ToString()) + "</td>");
                                                 }
                                             }
                                         }
@@ -343,7 +350,7 @@ public partial class YTDAvailability : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            dispStr.Append("<td align=right>" + oDS.Tables[iCntTbl].Rows[j][i].ToString() + "</td>");
+                                            dispStr.Append("<td align=right>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString()) + "</td>");
                                         }
                                     }
                                 }
@@ -352,7 +359,7 @@ public partial class YTDAvailability : System.Web.UI.Page
                                     if (isColumnHeader == true)
                                     {
                                         if (oDS.Tables[iCntTbl].Columns[i].ColumnName != "SL")
-                                            dispStr.Append("<td align=right>" + oDS.Tables[iCntTbl].Rows[j][i].ToString() + "</td>");
+                                            dispStr.Append("<td align=right>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString()) + "</td>");
                                     }
                                 }
                                 if (isSrno == false)
@@ -369,7 +376,7 @@ public partial class YTDAvailability : System.Web.UI.Page
                                             }
                                             else
                                             {
-                                                dispStr.Append("<td align=right>" + oDS.Tables[iCntTbl].Rows[j][i].ToString() + "</td>");
+                                                dispStr.Append("<td align=right>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString()) + "</td>");
                                             }
                                         }
                                     }

@@ -139,6 +139,7 @@ namespace pridaTia
                 // 0 means the connection attempt waits with no limit.
                 connection.ConnectionTimeout = 0;
                 connection.Open();
+                connection.Close();
                 // FirstMonth is never assigned in the code shown, so it stays 0 and NextMonth is
                 // always 2.
                 NextMonth = FirstMonth + 2;

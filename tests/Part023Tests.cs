@@ -81,6 +81,22 @@ public class Part023Tests
     }
 
     [Fact]
+    public async Task StartWhenOnlyTheImportedListFoundTheDistributorDoesNotFail()
+    {
+        string dist = NewId(), erp = "E023" + dist.Substring(7);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive) VALUES (@p0, @p1, @p2, 1)", dist, "P023 Done " + dist, erp);
+        Sql("INSERT INTO IMP00_Sales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, ItemCode, SaleQuantity, FreeQuantity, Status) VALUES (@p0, @p1, @p2, 'C1', 'I1', 5, 0, 4)",
+            dist, erp + "V1", new DateTime(2024, 3, 1));
+
+        using var browser = await OpenImport();
+        // Nothing of the distributor waits for import, but its imported lines leave Start offered.
+        var page = await browser.Post("btnGetDetails", ("txtSearch", erp), ("chkShowGridView1", "on"));
+        Assert.DoesNotMatch("<input[^>]*name=\"btnStartImporting\"[^>]*disabled", page);
+        page = await browser.Post("btnStartImporting", ("txtSearch", erp), ("chkShowGridView1", "on"));
+        Assert.Contains($"<td>P023 Done {dist}</td>", page);
+    }
+
+    [Fact]
     public async Task AnUnknownDistributorFindsNoData()
     {
         using var browser = await OpenImport();

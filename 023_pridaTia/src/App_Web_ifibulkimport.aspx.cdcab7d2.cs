@@ -105,6 +105,7 @@ namespace pridaTia
         private OdbcConnection conUrl;
         private OdbcCommand cm;
         private OdbcCommand cmdUrl;
+        private bool isAccessDenied;
         #region used for apply accessibility of page in core setting
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -139,6 +140,7 @@ namespace pridaTia
                     // after this redirect. CompleteRequest only skips the later pipeline events.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
                 }
                 conUrl.Close();
                 exp.WriteToLog("CustomerLink.aspx.cs :Page Load ", "");
@@ -188,6 +190,10 @@ namespace pridaTia
         #region using for getting data
         protected void btnGetDetails_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string searchQuery = txtSearch.Text.Trim();
@@ -307,6 +313,10 @@ namespace pridaTia
 
         protected void btnStartImporting_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 bool isButtonEnabled = false;
@@ -329,6 +339,10 @@ namespace pridaTia
                 }
                 else
                 {
+                    if (gridView.HeaderRow == null)
+                    {
+                        return;
+                    }
                     List<string> distributorIds = new List<string>();
 
                     if (searchedDistributorIds.Count > 0)

@@ -70,6 +70,22 @@ public class Part024Tests
         Assert.Contains("Please select Price List.", await browser.Post("btnSave", ("ddlGroup", "DISTRIBUTOR")));
     }
 
+    // A From Date typed as a day that does not exist is refused with a message, and nothing is linked.
+    [Fact]
+    public async Task LinkingWithAFromDateThatIsNoDayAsksForValidDates()
+    {
+        string area = NewId(), distributor = NewId();
+        int list = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO PriceListMaster (ID, PriceListDescription, Applicability) VALUES (@L, @Name, '1')", ("@L", list), ("@Name", "024 List " + list));
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@A, @A, @A)", ("@A", area));
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@D, @Name, @A, 1)", ("@D", distributor), ("@Name", "024 Distributor " + distributor), ("@A", area));
+        using var browser = await Screen(await LoggedIn(), "20.000", "1240.000", "PriceListLinkingDetails.aspx?ID=");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlGroup"), ("ddlPriceList", list.ToString()), ("ddlGroup", "DISTRIBUTOR"));
+        var page = await browser.Post("btnSave", ("ddlPriceList", list.ToString()), ("ddlGroup", "DISTRIBUTOR"), ("ddlGroupValue", distributor), ("txtFromDt", "31-Feb-2030"));
+        Assert.Contains("Please enter valid From Date and To Date.", page);
+        Assert.Null(Run("SELECT PriceListID FROM AreaPriceList WHERE PriceListID = @L", ("@L", list)));
+    }
+
     // A salesman under admin with two outlets, one of them billed this month for two brands (twice for the first): the
     // current month of the current financial year (the page's defaults) shows each brand's outlets and bills, and one of
     // the two outlets billed; the export writes the same into its sheet.

@@ -244,10 +244,19 @@ public partial class PriceListLinkingDetails : System.Web.UI.Page
         }
 
         // Equal dates pass, so a one-day link is allowed.
-        if (!chkToDate.Checked && Convert.ToDateTime(txtFromDt.Text.Trim()) > Convert.ToDateTime(txtToDt.Text.Trim()))
+        if (!chkToDate.Checked)
         {
-            lblErrorMsg.Text = "To Date must be greater than or equal to From date.";
-            return;
+            DateTime fromDt, toDt;
+            if (!DateTime.TryParse(txtFromDt.Text.Trim(), out fromDt) || !DateTime.TryParse(txtToDt.Text.Trim(), out toDt))
+            {
+                lblErrorMsg.Text = "Please enter valid From Date and To Date.";
+                return;
+            }
+            if (fromDt > toDt)
+            {
+                lblErrorMsg.Text = "To Date must be greater than or equal to From date.";
+                return;
+            }
         }
 
 

@@ -989,6 +989,12 @@ public partial class SelsalixMiniSalesmanScoreCards : System.Web.UI.Page
     protected void btnExport_Click(object sender, EventArgs e)
     {
         DataSet dsData = (DataSet)Session["dsZMPScoreCards"];
+        if (dsData == null)
+        {
+            lblErrorMsg.Visible = true;
+            lblErrorMsg.Text = "Data not found";
+            return;
+        }
         Session["ErrorLocation"] = "Error in SelsalixMiniSalesmanScoreCards.aspx.cs :btnExport_Click()";
         Session["ErrorPosition"] = "Before Export()";
         bool isExcelFormat = false;

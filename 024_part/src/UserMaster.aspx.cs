@@ -293,6 +293,10 @@ public class UserMaster : System.Web.UI.Page
         dgUser.CurrentPageIndex = 0;
         dgUser.DataSource = this.umUser.Search(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
         dgUser.DataBind();
+        Session["UserMasterPgIndex"] = dgUser.CurrentPageIndex;
+        Session["UserMasterPgCount"] = dgUser.PageCount;
+        Session["OldDataSet"] = dgUser.Items.Count;
+        Session["Pages"] = dgUser.PageCount * dgUser.Items.Count;
         this.btnSelectedRecord.Visible = true;
         if (dgUser.Items.Count != 0)
         {
@@ -549,7 +553,7 @@ public class UserMaster : System.Web.UI.Page
 
         Userid = Convert.ToInt32(Session["type"]);
 
-        if (ddlBranch.SelectedValue != "Select Branch")
+        if (ddlBranch.SelectedIndex != 0)
         {
             strWhereString = " and Branchid ='" + SafeSqlLiteral(ddlBranch.SelectedValue) + "'";
         }

@@ -92,6 +92,7 @@ public partial class DistributorProductContributionDetails : System.Web.UI.Page
         }
         catch (Exception)
         {
+            lblErrorMsg.Text = "Unable to load details. Please try again.";
         }
 
         Response.Buffer = true;
@@ -190,6 +191,7 @@ public partial class DistributorProductContributionDetails : System.Web.UI.Page
             {
                 sqlTr.Rollback();
             }
+            lblErrorMsg.Text = "Unable to save details. Please try again.";
         }
         finally
         {

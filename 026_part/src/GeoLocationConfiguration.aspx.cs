@@ -39,6 +39,7 @@ public partial class GeoLocationConfiguration : System.Web.UI.Page
             grdKeys.DataSource = ds;
             grdKeys.DataBind();
             Session["ds"] = grdKeys.DataSource;
+            conn.Close();
         }
         catch (Exception ex)
         {
@@ -97,6 +98,7 @@ public partial class GeoLocationConfiguration : System.Web.UI.Page
             grdKeys.DataBind();
             Export.Visible = true;
             Session["ds"] = ds;
+            conn.Close();
         }
         catch (Exception ex)
         {

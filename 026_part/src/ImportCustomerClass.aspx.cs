@@ -21,7 +21,6 @@ public partial class ImportCustomerClass : System.Web.UI.Page
     {
         connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-        conn.Open();
         if (!IsPostBack)
         {
             lblErrorMsg.Text = "";
@@ -35,8 +34,11 @@ public partial class ImportCustomerClass : System.Web.UI.Page
         sheetName = Path.GetFileName(FileUpload1.PostedFile.FileName);
         string serverFileName = Server.MapPath("CustomerClass") + "\\" + sheetName;
         OleDbConnection excelConnection = new OleDbConnection();
+        OdbcTransaction trans = null;
         try
         {
+            conn.Open();
+            trans = conn.BeginTransaction();
             if (serverFileName != "")
             {
                 string extension = Path.GetExtension(sheetName);
@@ -90,7 +92,7 @@ public partial class ImportCustomerClass : System.Web.UI.Page
                             query = query.Substring(0, query.Length - 1) + ")";
                             if (TopHead == true)
                             {
-                                OdbcCommand cmd = new OdbcCommand(query, conn);
+                                OdbcCommand cmd = new OdbcCommand(query, conn, trans);
                                 foreach (string value in values)
                                 {
                                     cmd.Parameters.AddWithValue("?", value);
@@ -101,6 +103,7 @@ public partial class ImportCustomerClass : System.Web.UI.Page
                             TopHead = true;
                             query = "";
                         }
+                        trans.Commit();
                     }
                     else
                     {
@@ -115,7 +118,7 @@ public partial class ImportCustomerClass : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            ex.Message.ToString();              
+            lblErrorMsg.Text = ex.Message;
         }
         finally
         {

@@ -136,6 +136,16 @@ public class Part026Tests
         Assert.Contains("<td align=left>Mar  4 2024  9:30AM</td><td align=left>Mar  4 2024 11:00AM</td>", sheet);  // the bill times whole
     }
 
+    // Export before any Go in the session leaves the page as it was instead of failing.
+    [Fact]
+    public async Task SelsalixMiniSalesmanTimeSheetExportBeforeGoKeepsThePage()
+    {
+        using var browser = await Screen("35.000", "1263.000", "SelsalixMiniSalesmanTimeSheet.aspx");
+        var page = await browser.Post("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"));
+        Assert.Contains("id=\"btnGo\"", page);
+        Assert.DoesNotContain("window.open", page);
+    }
+
     [Fact]
     public async Task SelsalixMiniSalesmanTimeSheetAsksForASalesman()
     {

@@ -729,7 +729,7 @@ public partial class SelsalixMiniSalesmanTimeSheet : System.Web.UI.Page
             }
            
         }
-        catch (OdbcException ex)
+        catch (Exception ex)
         {
             export.WriteToLog("SelsalixMiniSalesmanTimeSheet.aspx.cs :btnExcel_Click()", ex.ToString());
         }

@@ -173,6 +173,8 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
         }
         catch (Exception Ex)
         {
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = "Unable to load data for selected criteria. Please check the values entered.";
         }
     }
     protected void btnHidden_Click(object sender, EventArgs e)

@@ -67,6 +67,20 @@ public class Part027Tests
     }
 
     [Fact]
+    public async Task ResetLeavesNoPageLinkToAReportItCleared()
+    {
+        var tag = "P027R" + NewId().Substring(9);
+        for (int i = 0; i < 21; i++)
+            Sql("INSERT INTO UnlinkedSales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, ItemCode, SaleQuantity, FreeQuantity) VALUES (@p0, @p1, @p2, 'C1', 'I1', 1, 0)", NewId(), tag + i, new DateTime(2011, 5, 2));
+
+        using var browser = await OpenReport();
+        await browser.Post("btSearch", ("ddlDistributor", "All Distributor"), ("rblDumpReport", "1"), ("txtFromDate", "02-May-2011"), ("txtToDate", "02-May-2011"));
+        Assert.Contains("dgCenterNav", await browser.Post("none", ("__EVENTTARGET", "dgCenterNav"), ("__EVENTARGUMENT", "NEXT"), ("rblDumpReport", "1")));
+        // A page link left after Reset would page through no report and fail.
+        Assert.DoesNotContain("dgCenterNav", await browser.Post("btReset", ("rblDumpReport", "1")));
+    }
+
+    [Fact]
     public async Task FromDateAfterToDateIsRefused()
     {
         using var browser = await OpenReport();

@@ -141,12 +141,17 @@ namespace pridaTia {
                 cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = path.Replace("/", "");
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
-                    System.Web.HttpContext.Current.Response.Redirect("Menu.aspx", false);
+                    conUrl.Close();
+                    System.Web.HttpContext.Current.Response.Redirect("Menu.aspx", true);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
                 }
                 conUrl.Close();
                 exp.WriteToLog("DumpUnlinkedReports.aspx.cs :Page Load ", "");
              
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
@@ -333,6 +338,7 @@ namespace pridaTia {
             txtToDate.Text = DateTime.Now.ToString("dd-MMM-yyyy");
             dgReport.DataSource = null;
             dgReport.DataBind();
+            navigatorSetting(false);
             IsDirectExport = false;
             txtDistERP.Text = "";
             lblErrorMsg.Text = "";
@@ -592,6 +598,7 @@ namespace pridaTia {
             Session["DumpReport"] = null;
             dgReport.DataSource = null;
             dgReport.DataBind();
+            navigatorSetting(false);
         }
 
         private void navigatorSetting(bool bVal)

@@ -81,6 +81,23 @@ public class Part028Tests
         Assert.Equal((new DateTime(2031, 3, 2), "028 Harvest Day"), (reader.GetDateTime(0), reader.GetString(1)));
     }
 
+    // A template of customer links (no customer master, so the links' bulk-update flag stays empty) points a link at
+    // another customer.
+    [Fact]
+    public async Task CustomerLinksArePointedAtTheirNewCustomer()
+    {
+        using var conn = Db();
+        var template = Convert.ToString(Run(conn, "INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES ('028 Customer Links', 'Master', 1, 0); SELECT SCOPE_IDENTITY()"));
+        foreach (var (column, baseColumn, sequence) in new[] { ("LinkId", "Id", 1), ("Customer", "TargetId", 2) })
+            Run(conn, "INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, ReferenceTable, ReferenceColumn, GroupId, CriteriaClause, Sequence, BaseTable, BaseTableColumn, DefaultValue, Visible, IsPrimary) " +
+                "VALUES (@T, @C, '', '', '', '', @S, 'CustomerLink', @B, '', 1, 0)", ("@T", template), ("@C", column), ("@S", sequence), ("@B", baseColumn));
+        var link = Convert.ToString(Run(conn, "INSERT INTO CustomerLink (DistributorId, Code, TargetId) VALUES ('000000000000028', '028C', '000000000000001'); SELECT SCOPE_IDENTITY()"));
+        using var browser = await FromTheMenu();
+        Assert.Contains("File is valid.", await browser.PostFilesWithValues("btnValidate", new[] { ("rblTemplates", template) }, ("fupImportCSV", "028links.csv", Csv("LinkId,Customer", link + ",000000000000028"))));
+        Assert.Contains("File Imported Succesfully.", await browser.Post("btnImportInsertCSV", ("rblTemplates", template)));
+        Assert.Equal("000000000000028", Run(conn, "SELECT TargetId FROM CustomerLink WHERE Id = @L", ("@L", link)));
+    }
+
     [Fact]
     public async Task BlankCompulsoryColumnIsReported()
     {

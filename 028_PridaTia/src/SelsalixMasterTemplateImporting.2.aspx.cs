@@ -593,7 +593,7 @@ namespace PridaTia
                                             else
                                             {
                                                 string[] strArrid = strTargetId.Split('|');
-                                                if (!Convert.ToBoolean(strIsMDMApplicable))
+                                                if (!string.Equals(strIsMDMApplicable, "TRUE", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     strvTargetId = dsImportData.Tables[i].Rows[j]["TargetId"].ToString();
                                                     n3 = 0;
@@ -1194,7 +1194,7 @@ namespace PridaTia
                                 if (rblTemplates.SelectedItem.ToString().ToUpper() == "CUSTOMERMASTER")
                                 {
                                     SaveDataPCustomer(dtCustomerData, strTableNames, "INSERT");
-                                    if (Convert.ToBoolean(strIsMDMApplicable))
+                                    if (string.Equals(strIsMDMApplicable, "TRUE", StringComparison.OrdinalIgnoreCase))
                                     {
                                         BulkUpdate_CustomerLink(MasterInvolvedtable);
                                     }

@@ -27,7 +27,7 @@
         <asp:Label ID="lblErrorMsg" runat="server" />
         <asp:ListBox ID="lbNodes" runat="server" Visible="false" />
         <div id="DIV1" runat="server">
-            <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" />
+            <nav:DataGridNavigator ID="DataGridNavigator1" runat="server" DataGridName="dgSelrarenNewParty" />
             <asp:DataGrid ID="dgSelrarenNewParty" runat="server" AutoGenerateColumns="false"
                 OnPageIndexChanged="dgSelrarenNewParty_PageIndexChanged" OnItemDataBound="dgSelrarenNewParty_ItemDataBound">
                 <Columns>
@@ -44,8 +44,8 @@
                     <asp:BoundColumn DataField="targetId" HeaderText="Linked To" />
                 </Columns>
             </asp:DataGrid>
-            <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" />
-            <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" />
+            <nav:DataGridNavigator ID="DataGridNavigator2" runat="server" DataGridName="dgSelrarenNewParty" />
+            <nav:DataGridNavigator ID="DataGridNavigator3" runat="server" DataGridName="dgSelrarenNewParty" />
         </div>
     </form>
 </body>

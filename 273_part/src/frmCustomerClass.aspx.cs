@@ -152,6 +152,8 @@ public partial class frmCustomerClass : System.Web.UI.Page
         // Resets to the first page because the new result may have fewer pages than the old one.
         grdCustomerClass.CurrentPageIndex = 0;
         grdCustomerClass.DataBind(); //Binds the datagrid with dataset
+        Session["CustClassPgIndex"] = grdCustomerClass.CurrentPageIndex;
+        Session["CustClassPgCount"] = grdCustomerClass.PageCount;
         objGen.GetFilterString(Name, Alias, "CustomerClassCriteria");
         btnSelectedRecord.Visible = true;
 

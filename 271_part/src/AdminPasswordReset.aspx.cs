@@ -86,8 +86,11 @@ public partial class AdminPasswordReset : System.Web.UI.Page
                 // Builds a quoted, comma-separated list of every UserID in the policy table. With
                 // the policy on, the chosen group is ignored and all policy users are listed.
                 strUserIDPassPoly = executeScalar(constr, "select stuff( ( select distinct ','+''''+ UserID +'''' from  PAASSWORDPOLICY for xml path('')),1,1,' ') as Username");
-                // If the policy table is empty the list is empty and the IN clause is invalid. The
-                // error is caught and logged below.
+                if (string.IsNullOrEmpty(strUserIDPassPoly.Trim()))
+                {
+                    strUserIDPassPoly = "NULL";
+                }
+                // If the policy table is empty the list is NULL, so the IN clause matches no user.
                 strQuery = " select usermaster.Login as ID ,UserMaster.name from UserMaster where ID in(" + strUserIDPassPoly + ") order by UserMaster.name ASC";
                 ddlUsers.DataSource = objGen.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 ddlUsers.DataTextField = "Name";
@@ -309,6 +312,7 @@ public partial class AdminPasswordReset : System.Web.UI.Page
             {
                 AppSettingValue = CmdAppValueForAppIPId.ExecuteScalar().ToString();
             }
+            myConnection.Close();
 
             // If the settings row is missing the header name is empty, the lookup yields nothing,
             // and the host fallback below is used.

@@ -113,6 +113,7 @@ namespace pridaTia
                             lblRecentCriteria.Text = odbcRead["criteria"].ToString();
                             RecentReportParameter = odbcRead["parameter"].ToString();
                         }
+                        odbcRead.Close();
                         btnGo_Click(sender, e);
                     }
                     FillCombo();
@@ -161,7 +162,7 @@ namespace pridaTia
                             BindFilters();
                             strFavouriteReportCriteria = "UserId:" + strLoginId + " AreaId:" + strUserAreaId + " FromDate:" + txtFromDate.Text + " ToDate:" + txtToDate.Text + " IncludePromotion:" + chkIncludePromotion.Checked + " SalesDataFor:" + ddlSalesfor.SelectedValue + " IncludeInvoiceDetails:" + chkIncludeInvoiceDetails.Checked;
                             lblRecentCriteria.Text = "";
-                            execStmt = "'" + strLoginId + "', '" + strUserAreaId + "','" + txtFromDate.Text + "','" + txtToDate.Text + "','" + chkIncludePromotion.Checked + "','" + ddlSalesfor.SelectedValue + "'";
+                            execStmt = "'" + strLoginId + "', '" + txtAreaID.Text + "','" + txtFromDate.Text + "','" + txtToDate.Text + "','" + chkIncludePromotion.Checked + "','" + ddlSalesfor.SelectedValue + "','" + chkIncludeInvoiceDetails.Checked + "'";
                             execStmtCriteria = "";
                             Session["ProcedureName"] = "prDepletionReport";
 

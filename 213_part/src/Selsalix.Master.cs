@@ -178,6 +178,13 @@ public class SelsalixMaster : System.Web.UI.MasterPage
             exp.WriteToLog("Header ASPX.CS LogoutUser Function", ex.ToString());
 
         }
+        finally
+        {
+            if (conn != null)
+            {
+                conn.Close();
+            }
+        }
     }
     protected new System.Web.Profile.DefaultProfile Profile
     {

@@ -179,7 +179,11 @@ public partial class SalesnStockSummary : System.Web.UI.Page
         string filePath = string.Empty;
         string FileExtn = string.Empty;
 
-        // This throws if Session has no ColNo, which is set only by GetMyAttendance.
+        // Nothing to export until Display has been run in this session (GetMyAttendance sets ColNo).
+        if (Session["ColNo"] == null)
+        {
+            return;
+        }
         int GetCol = (int)Session["ColNo"];
 
         Session["ErrorLocation"] = "Error in SalesnStockSummary.aspx.cs :btnExportToExcel_Click()";

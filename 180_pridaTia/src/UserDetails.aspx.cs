@@ -101,7 +101,11 @@ namespace pridaTia
         private string strLoginId;
         private string type;
         private bool IsActive;
-        private static string uid = "";
+        private string uid
+        {
+            get { return ViewState["uid"] == null ? "" : (string)ViewState["uid"]; }
+            set { ViewState["uid"] = value; }
+        }
 
         Export exp = new Export();
         GenClass umGen = new GenClass();
@@ -3036,7 +3040,7 @@ namespace pridaTia
 
                     Session["IdOfUserMaster"] = d;
                 }
-                string urlstr = "UserAlertDetails.aspx?Id=" + strId + "&Page=User";
+                string urlstr = "UserAlertDetails.aspx?Id=" + HttpUtility.UrlEncode(strId) + "&Page=User";
                 string gou = "<Script language=javascript>" + "mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=450,height=250,left=200,top=100\");" + "mywin.location.href=\"" + urlstr + "\";" + "mywin.focus();</script>";
                 Response.Write(gou);
             }

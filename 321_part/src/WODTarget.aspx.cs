@@ -89,9 +89,9 @@ public partial class WODTarget : System.Web.UI.Page
         // list when the other is set.
         if (ddlMonth.SelectedItem.ToString() != "Select Month")
         {
-            // The month file always uses the current year, even when the chosen month falls in the
-            // next year.
-            fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year + ".csv";
+            // The month file uses the year the chosen month falls in (the list holds the current
+            // month and the next two).
+            fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year + ".csv";
         }
 
         try
@@ -132,7 +132,7 @@ public partial class WODTarget : System.Web.UI.Page
             }
             if (ddlMonth.SelectedItem.ToString() != "Select Month")
             {
-                strRowData = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year;
+                strRowData = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year;
             }
             SW.Write(strRowData);
             SW.Write(SW.NewLine);
@@ -180,12 +180,12 @@ public partial class WODTarget : System.Web.UI.Page
             SW.Close();
             lblMessage.Text = "File Created Sucessfully";
         }
-        catch
+        catch (Exception ex)
         {
+            lblErrorMsg.Text = ex.Message;
+            return;
         }
 
-        // This runs even when the try block failed, so the download may point at a stale or
-        // missing file.
         string strPath = "WODTarget" + "\\" + fName;
 
         string filename = Path.GetFileName(strPath);
@@ -298,8 +298,8 @@ public partial class WODTarget : System.Web.UI.Page
 
                         for (int k = 0; k < arrColumnData.Count; k++)
                         {
-                            // A row with more fields than the header throws here, and the empty
-                            // catch then stops the import partway through.
+                            // A row with more fields than the header throws here, and the catch
+                            // then stops the import partway through and shows the error.
                             dr[k] = arrColumnData[k].ToString();
                         }
 
@@ -324,8 +324,9 @@ public partial class WODTarget : System.Web.UI.Page
 
                 lblMessage.Text = "File Imported Sucessfully";
             }
-            catch
+            catch (Exception ex)
             {
+                lblErrorMsg.Text = ex.Message;
             }
         }
     }

@@ -242,7 +242,7 @@ public partial class WeeklyPlanning : System.Web.UI.Page
                 {
                     // A TARGETDAY setting overrides the projection day; an empty result or a value
                     // of 0 falls back to the last day of the chosen month.
-                    string Days = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT * FROM SETTINGS WHERE ID='TARGETDAY'");
+                    string Days = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID='TARGETDAY'");
                     if (Days != "")
                     {
                         nDays = int.Parse(Days);

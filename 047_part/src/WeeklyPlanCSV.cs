@@ -309,7 +309,7 @@ public class WeeklyPlanCSV : System.Web.UI.Page
          if (lstImportMessage.Items.Count > 0)
              lstImportMessage.Items.Clear();
 
-         string settings = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT * FROM SETTINGS WHERE ID='TARGETDAY'");
+         string settings = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID='TARGETDAY'");
          if (settings != "")
          {
              targetDays = int.Parse(settings);
@@ -417,7 +417,7 @@ public class WeeklyPlanCSV : System.Web.UI.Page
         try
         {           
             DataTable imptable = new DataTable();
-            string settings = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT * FROM SETTINGS WHERE ID='TARGETDAY'");
+            string settings = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID='TARGETDAY'");
             if (settings != "")
             {
                 targetDays = int.Parse(settings);

@@ -140,7 +140,7 @@ public partial class WeeklyPlanReport :System.Web.UI.Page
                     // The recent-record key is the text after the last '_'. If there is no '_',
                     // LastIndexOf returns -1, so the whole query value is used. If several records
                     // come back, the last one read wins.
-                    OdbcDataReader drReportRecord = genObj.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
+                    using (OdbcDataReader drReportRecord = genObj.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                     while (drReportRecord.Read())
                     {
                         lblRecentCriteria.Text = drReportRecord["criteria"].ToString();

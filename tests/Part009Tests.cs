@@ -73,6 +73,21 @@ public class Part009Tests
     }
 
     [Fact]
+    public async Task DecliningTheOverwriteLogsNoDivisionChange()
+    {
+        var (branch, division, other, item) = MakeData();
+        using var browser = await OpenPage(branch, division, item);
+        Assert.Contains("Overwrite Existing Data", await browser.Post("btUpdate", ("cmbDivision", other)));
+        await browser.PostBody(browser.Url.PathAndQuery, "application/x-www-form-urlencoded", "txtVal=0");
+
+        using var conn = Db();
+        Assert.Equal(division, Run(conn, "SELECT DivisionId FROM BranchDivisionItem WHERE BranchId = @B AND ItemId = @I", ("@B", branch), ("@I", item)));
+        Run(conn, "EXEC prCreateMonthWiseTables 'SelsalixAuditLog'");
+        var table = (string)Run(conn, "SELECT 'SelsalixAuditLog_' + CONVERT(varchar(6), GETDATE(), 112)");
+        Assert.Equal(0, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM " + table + " WHERE MasterId = @I AND AfterValue LIKE @New", ("@I", item), ("@New", "%" + other + "%"))));
+    }
+
+    [Fact]
     public async Task DeleteOfADivisionAssignedToASalesmanIsRefused()
     {
         var (branch, division, _, item) = MakeData();

@@ -354,6 +354,10 @@ namespace pridaTia {
                 auditTrail.AddToAuditLog(
                 ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
                                              (string)Session["UserId"], "Inserted BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                DataTable dtLog = dtMasterInfo.Clone();
+                dtLog.Rows.Add("BranchDivisionItem", "BranchId", BranchId, BranchId);
+                dtLog.Rows.Add("BranchDivisionItem", "DivisionId", DivisionId, ModifiedDivisionId);
+                LogEntry(dtLog, ItemId, "Update");
 
 
 
@@ -654,10 +658,9 @@ namespace pridaTia {
                             auditTrail.AddToAuditLog(
                             ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
                                                          (string)Session["UserId"], "Before Updating BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
-                            // In the SQL SET clause, "a = ? and b = ?" is parsed as a single
-                            // assignment to branchid. The WHERE clause looks for the old link,
-                            // which the count above found to be absent.
-                            query = "update branchdivisionitem set branchid = ? and divisionid = ? and Itemid = ? where branchid = ? and divisionid = ? and itemid = ?";
+                            // The WHERE clause looks for the old link, which the count above
+                            // found to be absent.
+                            query = "update branchdivisionitem set branchid = ?, divisionid = ?, Itemid = ? where branchid = ? and divisionid = ? and itemid = ?";
 
                             try
                             {
@@ -844,7 +847,7 @@ namespace pridaTia {
                             // from the old ones.
                             dtMasterInfo.Rows[0]["NewValue"] = brid;
                             dtMasterInfo.Rows[1]["NewValue"] = divisionid;
-                            
+                            LogEntry( dtMasterInfo, ItemId, "Update");
 
                             WriteToSelsalixAuditLog("Logging out for Branch Division Item  Update");
                         }
@@ -880,9 +883,6 @@ namespace pridaTia {
                         dtMasterInfo.Rows[1]["NewValue"] = cmbDivision.SelectedValue;
                     }
                     
-                    // Runs on every branch of the code above. When only the prompt was shown, the
-                    // change is logged before the user answers it.
-                    LogEntry( dtMasterInfo, ItemId, "Update");
       
                     WriteToSelsalixAuditLog("Logging out for Branch Division Item  Update");
                 }

@@ -147,10 +147,14 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
         OdbcDataAdapter da = new OdbcDataAdapter(cmd);
         da.SelectCommand.CommandTimeout = 0;
         da.Fill(ds);
-        // An empty result leaves the grid showing whatever it was last bound to.
         if (ds.Tables[0].Rows.Count > 0)
         {
             dgDistItemOpeningStock.DataSource = ds.Tables[0];
+            dgDistItemOpeningStock.DataBind();
+        }
+        else
+        {
+            dgDistItemOpeningStock.DataSource = null;
             dgDistItemOpeningStock.DataBind();
         }
         lblSaveMessage.Text = "";
@@ -214,5 +218,12 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
                 lblSaveMessage.Text = "Updated Successful";
             }
         }
+    }
+
+    protected override void OnUnload(System.EventArgs e)
+    {
+        if (con != null)
+            con.Dispose();
+        base.OnUnload(e);
     }
 }

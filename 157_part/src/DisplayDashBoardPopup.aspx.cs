@@ -27,6 +27,8 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
         con1 = new SqlConnection(System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
         conn = new SqlConnection(System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
         conn.Open();
+        try
+        {
         // The id is read from the query string. The control id is that value with ".000" appended,
         // and the row must also be an area the user has access to.
         string ReportId = Request.QueryString["ReportId"].ToString();
@@ -46,7 +48,9 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
             }
             conn.Open();
             da.Fill(dt1);
-            // Only the first matching report is used. If nothing matches, Rows[0] throws.
+            // Only the first matching report is used. If nothing matches, nothing is shown.
+            if (dt1.Rows.Count == 0)
+                return;
             Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
             string strSql = dt1.Rows[0]["Url"].ToString();
 
@@ -142,6 +146,11 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
             {
                 conn.Close();
             }
+        }
+        }
+        finally
+        {
+            conn.Close();
         }
 
     }

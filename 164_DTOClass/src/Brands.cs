@@ -288,7 +288,7 @@ public class Brands
             cmd = new OdbcCommand(sql, conn);
             AddParameter(cmd, Group);
             AddParameter(cmd, ID);
-            rdr = cmd.ExecuteReader();
+            rdr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             HttpContext.Current.Session["ErrorPosition"] = "After ExecuteReader";
         }
         catch (OdbcException Error)

@@ -267,9 +267,9 @@ namespace pridaTia
                                 result = oAreaParentId.ToString();
                             }
                             // This removes the trailing comma. An empty result, when no row is
-                            // found, makes Substring throw with a length of -1, and that exception
-                            // is not an OdbcException.
-                            result = result.Substring(0, (result.Length - 1));
+                            // found, is left empty, so only the root itself can be checked below.
+                            if (result != "")
+                                result = result.Substring(0, (result.Length - 1));
                             string s = result;
                             char[] ch = new Char[1];
                             ch[0] = ',';

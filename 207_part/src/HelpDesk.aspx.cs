@@ -17,7 +17,7 @@ public partial class HelpDesk : System.Web.UI.Page
 
     /// <summary>
     /// These connections are created per page instance, that is, per request. Page_Load opens con
-    /// and does not close it.
+    /// and closes it when done.
     /// </summary>
     OdbcConnection con = new OdbcConnection(ConfigurationSettings.AppSettings["techConnectionString"]);
     OdbcConnection con1 = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
@@ -89,6 +89,10 @@ public partial class HelpDesk : System.Web.UI.Page
             {
                 exp.WriteToLog("HelpDesk.aspx.cs :Page_Load ", exc.ToString());
             }
+            finally
+            {
+                con.Close();
+            }
         }
     }
 
@@ -113,6 +117,10 @@ public partial class HelpDesk : System.Web.UI.Page
         catch (OdbcException exc)
         {
             exp.WriteToLog("HelpDesk.aspx.cs :Page_Load ", exc.ToString());
+        }
+        finally
+        {
+            con2.Close();
         }
         return client;
 
@@ -221,6 +229,10 @@ public partial class HelpDesk : System.Web.UI.Page
         {
             exp.WriteToLog("HelpDesk.aspx.cs :Page_Load ", exc.ToString());            
         }
+        finally
+        {
+            conTaskIns.Close();
+        }
     }
     protected void btnSave_Click(object sender, EventArgs e)
     {
@@ -321,6 +333,10 @@ public partial class HelpDesk : System.Web.UI.Page
         catch (Exception exc)
         {
             exp.WriteToLog("HelpDesk.aspx.cs :Page_Load ", exc.ToString());
+        }
+        finally
+        {
+            conTaskIns.Close();
         }
     }
     protected void dropdown_SelectedIndexChanged(object sender, EventArgs e)

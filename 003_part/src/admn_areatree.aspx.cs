@@ -333,6 +333,8 @@ public partial class frmAreaTree : System.Web.UI.Page
             grdAreaTree.CurrentPageIndex=0;
             grdAreaTree.DataSource=areaTree.Search(ConfigurationSettings.AppSettings["ConnectionString"], txtName.Text.Trim().ToString(), txtAlias.Text.Trim().ToString(), ddlParent.SelectedValue.ToString().Trim(), ddlLevel.SelectedValue.ToString().Trim(), strAreaId);
             grdAreaTree.DataBind();
+            Session["AreaTreePgIndex"] = grdAreaTree.CurrentPageIndex;
+            Session["AreaTreePgCount"] = grdAreaTree.PageCount;
             if(grdAreaTree.Items.Count != 0){navigatorSetting(true);}
             else{navigatorSetting(false);}
             Criteria = Criteria + (string)Session["CriteriaAreaTree"];

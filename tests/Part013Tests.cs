@@ -71,6 +71,39 @@ public class Part013Tests
         Assert.DoesNotContain("<td>000000000000001</td>", page);
     }
 
+    [Fact]
+    public async Task AddingAnItemWithARateThatIsNoNumberIsRefused()
+    {
+        using var browser = await FromTheMenu("10.000", "1130.000", "PriceListDetails.aspx?ID=");
+        var page = await browser.Post("btSaveDetails", ("txtDescription", "013 List " + NewId()), ("hdfItemid", "000000000000001"), ("txtRatePerUnit", "twelve"), ("txt_MRP", "4"));
+        Assert.Contains("Rate Per Unit Must be greater than zero", page);
+        Assert.DoesNotContain("<td>000000000000001</td>", page);
+    }
+
+    [Fact]
+    public async Task DeletingAnItemOfAListTakesTheListsRateOffItsSales()
+    {
+        string item = NewId(), distributor = NewId(), description = "013 List " + item;
+        using (var conn = Db())
+            Run(conn, "INSERT INTO PItem (ItemId, Item, ItemAlias, IsActive) VALUES (@Id, @Name, 'P013', 1)", ("@Id", item), ("@Name", "013 Item " + item));
+        using var browser = await FromTheMenu("10.000", "1130.000", "PriceListDetails.aspx?ID=");
+        await browser.Post("btSaveDetails", ("txtDescription", description), ("ddlApplicability", "3"), ("hdfItemid", item),
+            ("txtItemCode", "013 Item " + item), ("txtRatePerUnit", "12.5"), ("txt_MRP", "15"));
+        await browser.Post("btnSave", ("txtDescription", description), ("ddlApplicability", "3"));
+        int id;
+        using (var conn = Db())
+        {
+            id = Convert.ToInt32(Run(conn, "SELECT ID FROM PriceListMaster WHERE PriceListDescription = @D", ("@D", description)));
+            Run(conn, "INSERT INTO AreaPriceList (GroupId, SubGroupId, PriceListID, FromDate, ToDate) VALUES ('DISTRIBUTOR', @Dist, @Id, '2024-01-01', '1900-01-01')", ("@Dist", distributor), ("@Id", id));
+            Run(conn, "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, PriceToStockiest) VALUES (@Dist, '1', '2024-03-05', @Item, 4, 12.5)", ("@Dist", distributor), ("@Item", item));
+        }
+        var page = await browser.Open($"PriceListDetails.aspx?ID={id}");
+        await browser.Post("none", ("__EVENTTARGET", Regex.Match(page, @"__doPostBack\(&#39;([^&]*)&#39;,&#39;&#39;\)""[^>]*>Delete<").Groups[1].Value));
+        Assert.Contains("self.window.close()", await browser.Post("btnSave", ("txtDescription", description), ("ddlApplicability", "3")));
+        using var check = Db();
+        Assert.Equal(DBNull.Value, Run(check, "SELECT PriceToStockiest FROM Sales WHERE DistributorId = @Dist", ("@Dist", distributor)));  // no list holds the item now
+    }
+
     static async Task<string> AddKey(Browser browser, string classification, string key)
     {
         await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlClassification"), ("ddlClassification", classification));

@@ -259,6 +259,14 @@ namespace pridaTia
                             conn.Open();
                         cmd.Parameters.Add(new OdbcParameter("PriceListID", OdbcType.VarChar)).Value = PriceListID;
                     }
+                    else
+                    {
+                        query = "select PriceListMaster.ID as PriceListID,PriceListMaster.PriceListDescription,PriceListMaster.Applicability," +
+                         "PriceListDetails.ItemID,Pitem.Item + '(' + Pitem.ItemAlias + ')' as ItemName" +
+                         ",PriceListDetails.RatePerUnit from PriceListMaster,PriceListDetails,pitem where PriceListMaster.ID = PriceListDetails.PriceListID and PriceListDetails.ItemID = pitem.ItemID and PriceListMaster.ID =?";
+                        cmd = new OdbcCommand(query, conn);
+                        cmd.Parameters.Add(new OdbcParameter("PriceListID", OdbcType.VarChar)).Value = PriceListID;
+                    }
 
                     DataSet ds = new DataSet();
                     OdbcDataAdapter da = new OdbcDataAdapter(cmd);
@@ -312,6 +320,7 @@ namespace pridaTia
         {
             lblErrorMsg.Text = string.Empty;
             bool eventflag = false;
+            double dRateValue;
             try
             {
                 dtPriceListDetails = (DataTable)Session["dtPriceListDetails"];
@@ -336,7 +345,7 @@ namespace pridaTia
                 {
                     lblErrorMsg.Text = "Please " + TextBoxWatermarkExtender1.WatermarkText + " and Rate Per Unit.";
                 }
-                else if (!String.IsNullOrEmpty(txtRatePerUnit.Text) && Convert.ToDouble(txtRatePerUnit.Text) <= 0 && string.IsNullOrEmpty(strPriceListRateName) && txtRatePerUnit.Text.Length >= 10)
+                else if (!String.IsNullOrEmpty(txtRatePerUnit.Text) && (!double.TryParse(txtRatePerUnit.Text, out dRateValue) || dRateValue <= 0 && string.IsNullOrEmpty(strPriceListRateName)))
                 {
                     lblErrorMsg.Text = "Rate Per Unit Must be greater than zero ";
                     BindGrid();
@@ -556,6 +565,10 @@ namespace pridaTia
                                 {
                                     oldValue = oldValue + "," + arrPriceListRate[i].ToString() + ":" + resultOriginal[0][arrPriceListRate[i].ToString()].ToString() + "";
                                 }
+                                dtPriceListDetailsDelete.Rows.Add(Convert.ToInt32(resultOriginal[0]["PriceListID"].ToString()), resultOriginal[0]["PriceListDescription"],
+                                  resultOriginal[0]["ItemID"], resultOriginal[0]["ItemName"],
+                                  Convert.ToDecimal(resultOriginal[0]["RatePerUnit"]));
+                                dtPriceListDetailsChanges.Rows.Add(0, oldValue, "", "Delete");
                             }
                             else
                             {
@@ -626,6 +639,8 @@ namespace pridaTia
             conn.Close();
             if (!String.IsNullOrEmpty(strPriceListRateName))
                 arrInserCol = strPriceListRateName.Split(',');
+            else
+                arrInserCol = new string[0];
             lblErrorMsg.Text = string.Empty;
             string result = string.Empty;
             OdbcTransaction myTrans = null;
@@ -1112,7 +1127,11 @@ namespace pridaTia
 
                     if (!exists)
                     {
-                        fileUpload.SaveAs(FileName);
+                        HttpPostedFile postedFile = fileUpload.PostedFile;
+                        for (int f = 0; f < Request.Files.Count; f++)
+                            if (Path.GetFileName(Request.Files[f].FileName) == ExistNewName[i])
+                                postedFile = Request.Files[f];
+                        postedFile.SaveAs(FileName);
                     }
                     else
                     {

@@ -162,6 +162,10 @@ namespace pridaTia
             // the new result.
             dgVendor.CurrentPageIndex = 0;
             Search();
+            Session["VendorPgIndex"] = dgVendor.CurrentPageIndex;
+            Session["VendorPgCount"] = dgVendor.PageCount;
+            Session["VendorOldDataSet"] = dgVendor.Items.Count;
+            Session["VendorPages"] = dgVendor.PageCount * dgVendor.Items.Count;
             btnSelectedRecord.Visible = true;
         }
 

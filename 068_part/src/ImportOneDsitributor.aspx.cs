@@ -205,6 +205,7 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
     private void btnImport_Click(object sender, System.EventArgs e)
     {
         bool bolbulkimport = false;
+        bool bolImportFailed = false;
         string strbulk = "";
         FileAddToDB obFAToDB = new FileAddToDB();
         FileImport obImport = new FileImport();
@@ -348,12 +349,14 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
                     foreach (DataRow dr in dsImport.Tables[0].Rows)
                     {
                         conn.Open();
+                        obImport.strDistDateFormat = "";
+                        IsdifferntailImport = false;
                         OdbcCommand cmdImportSetting1 = new OdbcCommand("SELECT DateFormat FROM DistributorFileTypeSettings WHERE DistributorID =?", conn);
                         cmdImportSetting1.Parameters.Add(new OdbcParameter("DistributorID", OdbcType.VarChar)).Value = dr["DistId"].ToString();
                         object objresult = cmdImportSetting1.ExecuteScalar();
-                        // obImport and IsdifferntailImport live across loop passes. When a
-                        // distributor has no settings row, the date format and differential flag
-                        // of the previous distributor stay in effect.
+                        // The date format and differential flag are cleared for each
+                        // distributor, so one without a settings row is skipped instead of taking
+                        // the previous distributor's.
                         if (objresult != null && objresult != DBNull.Value)
                         {
                             obImport.strDistDateFormat = (string)objresult;
@@ -400,16 +403,17 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
             }
             catch (Exception Ex)
             {
-                // This message is replaced below for Id=1 and Id=2 once the import branch
-                // finishes.
-                lblMessage.Text = "Error while Importing Data For " + ddlDistributor.SelectedItem.ToString() + ".";
+                // The completed message below is not written over this one.
+                bolImportFailed = true;
+                lblMessage.Text = ddlDistributor.SelectedItem != null ? "Error while Importing Data For " + ddlDistributor.SelectedItem.ToString() + "." : "Error while Importing Data.";
                 obFAToDB.WriteToLogFile("btnImport_Click", Ex.Message + Ex.StackTrace);
             }
             finally
             {
                 // Runs whether the import succeeded or threw, so the shared block always returns
                 // to "0" once this request has claimed it.
-                conn.Open();
+                if (conn.State != System.Data.ConnectionState.Open)
+                    conn.Open();
                 OdbcCommand cmdImportsetting1 = new OdbcCommand("UPDATE SETTINGS SET NAME='0' where id='BlockImportingProcess'", conn);
                 cmdImportsetting1.ExecuteNonQuery();
                 conn.Close();
@@ -433,7 +437,7 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
                     dgIssueGrid.DataSource = dtErrorList;
                     dgIssueGrid.DataBind();
                 }
-                else
+                else if (!bolImportFailed)
                 {
                     lblMessage.Text = "Import Data For " + ddlDistributor.SelectedItem.ToString() + " Completed";
                     lblMessage.ForeColor = System.Drawing.Color.Green;
@@ -448,7 +452,7 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
                     dgIssueGrid.DataSource = dtErrorList;
                     dgIssueGrid.DataBind();
                 }
-                else
+                else if (!bolImportFailed)
                 {
                     lblMessage.Text = "Import Data For All Distributors Completed";
                 }

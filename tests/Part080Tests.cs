@@ -58,6 +58,14 @@ public class Part080Tests
         Assert.Contains(tag + " Beat", Browser.FileText(await browser.PostForPopupFile("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1"))));
     }
 
+    // Export before any Go has nothing to export, and the page says so.
+    [Fact]
+    public async Task SelsalixMiniSalesmanWorkingScoreCardsExportBeforeGoFindsNoData()
+    {
+        using var browser = await Screen();
+        Assert.Contains("Data not found", await browser.Post("btnExport", ("btnExport.x", "1"), ("btnExport.y", "1")));
+    }
+
     [Fact]
     public async Task SelsalixMiniSalesmanWorkingScoreCardsAsksForASalesman()
     {

@@ -925,6 +925,12 @@ namespace pridaTia
             string strTextFile = String.Empty, strFilePath = String.Empty, strFileVirtualPath = String.Empty, strFileName = String.Empty, strCName = string.Empty, strFileExtension = string.Empty, strFullPath = String.Empty, Criteria = string.Empty;
             try
             {
+                if (dsExportData == null)
+                {
+                    lblErrorMsg.Visible = true;
+                    lblErrorMsg.Text = "Data not found";
+                    return;
+                }
                 if (ddlSalesman.SelectedIndex > 0)
                 {
                     Criteria = Criteria + this.ViewState["SALESMAN"].ToString() + " : " + ddlSalesman.SelectedItem.ToString();
@@ -1068,7 +1074,7 @@ namespace pridaTia
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(dtDataSource.Rows.Count + (rowIndex)), dtDataSource.Columns.Count]).Value2 = arrValuesOfRow;
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(dtDataSource.Rows.Count + (rowIndex)), dtDataSource.Columns.Count]).EntireColumn.AutoFit();
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(dtDataSource.Rows.Count + (rowIndex - 1)), dtDataSource.Columns.Count]).Borders.Color = ColorTranslator.ToOle(Color.Black);
-                rowIndex = rowIndex + 2;
+                rowIndex = rowIndex + dtDataSource.Rows.Count + 2;
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportTotal.Columns.Count]).Value2 = arrHeaderNamesOfColumn1;
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportTotal.Columns.Count]).Font.Bold = true;
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportTotal.Columns.Count]).Interior.Color = ColorTranslator.ToOle(Color.Orange);
@@ -1078,7 +1084,7 @@ namespace pridaTia
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(reportTotal.Rows.Count + (rowIndex)), dtDataSource.Columns.Count]).EntireColumn.AutoFit();
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(reportTotal.Rows.Count + (rowIndex - 1)), dtDataSource.Columns.Count]).Borders.Color = ColorTranslator.ToOle(Color.Black);
 
-                rowIndex = rowIndex + 2;
+                rowIndex = rowIndex + reportTotal.Rows.Count + 2;
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportNumberOfOutlets.Columns.Count]).Value2 = arrHeaderNamesOfColumn2;
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportNumberOfOutlets.Columns.Count]).Font.Bold = true;
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportNumberOfOutlets.Columns.Count]).Interior.Color = ColorTranslator.ToOle(Color.Orange);

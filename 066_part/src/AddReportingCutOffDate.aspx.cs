@@ -317,6 +317,10 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
             exp.WriteToLog("AddReportingCutOffDate.aspx.cs :Add Update Operation ", ex.ToString());
 
         }
+        finally
+        {
+            conn1.Close();
+        }
     }
     protected void btnDelete_Click(object sender, EventArgs e)
     {

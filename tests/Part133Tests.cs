@@ -34,6 +34,24 @@ public class Part133Tests
         Assert.Contains("06 May 2024", row);
     }
 
+    // Paged with a navigator, the list still exports the rows of the search.
+    [Fact]
+    public async Task TheLinkedCodesExportAfterPaging()
+    {
+        string dist = NewId(), item = NewId(), code = "P" + NewId().Substring(8);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode) VALUES (@D, '133 Pager', @E)", ("@D", dist), ("@E", "E" + code));
+        Run("INSERT INTO PItemMaster (ItemId, Item, ItemAlias) VALUES (@I, '133 Paged Soap', '133 PS')", ("@I", item));
+        Run("INSERT INTO CompanyItemLink (Code, Name, TargetId, InsertedDate) VALUES (@C, '133 Soap', @I, '2024-05-06')", ("@C", code), ("@I", item));
+        Run("INSERT INTO CompanyPurchases (DistributorId, ItemId, ItemCode, VoucherNumber, VoucherDate) VALUES (@D, @I, @C, 'V1', '2024-05-06')", ("@D", dist), ("@I", item), ("@C", code));
+        using var browser = await Browser.AdminOnScreen("20.000", "1157.000", "CompanyPurchasesItemLink.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rbnType$1"), ("rbnType", "Linked"));
+        Assert.Contains("133 Paged Soap", await browser.Post("btSearch", ("rbnType", "Linked"), ("txtCode", code)));
+        await browser.Post("none", ("__EVENTTARGET", "DataGridNavigator1"), ("__EVENTARGUMENT", "NEXT"), ("rbnType", "Linked"));
+        var export = await browser.Post("btnExcel", ("rbnType", "Linked"));
+        Assert.Contains("133 Paged Soap", export);
+        Assert.DoesNotContain("__VIEWSTATE", export);
+    }
+
     [Fact]
     public async Task AUserWithoutTheRightIsSentToTheMenu()
     {

@@ -149,6 +149,7 @@ namespace pridaTia
                 // ExecuteScalar returns null when the user has no UserMaster row, and the ToString
                 // call in the log line below would then throw.
                 strAreaId = (string)cmdArea.ExecuteScalar();
+                conn.Close();
                 exp.WriteToLog("CompanyPurchasesItemLink.aspx.cs :Page Load ", strAreaId.ToString());
 
                 // Branches are limited to those of users whose area has, in its parent list, any
@@ -319,11 +320,10 @@ namespace pridaTia
             FillGrid();
             Session["CompItemLinkPgIndex"] = dgCompItemLink.CurrentPageIndex;
             Session["CompItemLinkPgCount"] = dgCompItemLink.PageCount;
-            // This overwrites the DataSet kept for the Excel export with the number of rows on the
-            // current page.
-            Session["dsCompanyItemLink"] = dgCompItemLink.Items.Count;
+            // The row count of the current page is kept in Oldds, so the DataSet that FillGrid
+            // stored for the Excel export stays in the session.
             PageCount = Convert.ToInt32(Session["CompItemLinkPgCount"]);
-            Oldds = Convert.ToInt32(Session["dsCompanyItemLink"]);
+            Oldds = dgCompItemLink.Items.Count;
             // Example: 5 pages with 20 rows on the current page gives 100, which is only an
             // estimate of the total row count.
             Session["Pages"] = PageCount * Oldds;
@@ -336,9 +336,8 @@ namespace pridaTia
             FillGrid();
             Session["CompItemLinkPgIndex"] = dgCompItemLink.CurrentPageIndex;
             Session["CompItemLinkPgCount"] = dgCompItemLink.PageCount;
-            Session["dsCompanyItemLink"] = dgCompItemLink.Items.Count;
             PageCount = Convert.ToInt32(Session["CompItemLinkPgCount"]);
-            Oldds = Convert.ToInt32(Session["dsCompanyItemLink"]);
+            Oldds = dgCompItemLink.Items.Count;
             Session["Pages"] = PageCount * Oldds;
             exp.WriteToLog("CompanyPurchasesItemLink.aspx.cs:", "DataGridNavigator2_Command");
         }
@@ -349,9 +348,8 @@ namespace pridaTia
             FillGrid();
             Session["CompItemLinkPgIndex"] = dgCompItemLink.CurrentPageIndex;
             Session["CompItemLinkPgCount"] = dgCompItemLink.PageCount;
-            Session["dsCompanyItemLink"] = dgCompItemLink.Items.Count;
             PageCount = Convert.ToInt32(Session["CompItemLinkPgCount"]);
-            Oldds = Convert.ToInt32(Session["dsCompanyItemLink"]);
+            Oldds = dgCompItemLink.Items.Count;
             Session["Pages"] = PageCount * Oldds;
             exp.WriteToLog("CompanyPurchasesItemLink.aspx.cs:", "DataGridNavigator3_Command");
         }

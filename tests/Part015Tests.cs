@@ -142,6 +142,21 @@ public class Part015Tests
         Assert.Contains("Update", browser.Html);
     }
 
+    // A page tab whose Is Page box is cleared on update becomes a tab of graphs: its URL goes.
+    [Fact]
+    public async Task DashboardPageTabUpdatedAsNoPageLosesItsUrl()
+    {
+        var name = "015 Page Tab " + NewId();
+        Run("INSERT INTO DashboardGraphTabs (TabName, TabSequence, DisplayOnLoad, Filter, IsDefault, IsDisplay, URL, IsUOMApplicable) VALUES (@N, 0, 1, '', 0, 1, 'Menu.aspx', 0)", ("@N", name));
+        var id = Row("SELECT Id FROM DashboardGraphTabs WHERE TabName = @N", ("@N", name))[0];
+        using var browser = await OpenFromMenu("40.000", "1152.000", "DashboardGraphTabDetails.aspx");
+        await browser.Open("DashboardGraphTabDetails.aspx?Id=" + id);
+        browser.Back(browser.Url, Regex.Replace(browser.Html, "(<input[^>]*name=\"chkIsPage\"[^>]*?) checked=\"checked\"", "$1"));
+        await browser.Post("none", ("__EVENTTARGET", "chkIsPage"));
+        Assert.Contains("getElementById('btnGo').click()", await browser.Post("btnAdd"));
+        Assert.Equal(DBNull.Value, Row("SELECT URL FROM DashboardGraphTabs WHERE Id = @I", ("@I", id))[0]);
+    }
+
     [Fact]
     public async Task DashboardTabWithoutNameIsRefused()
     {

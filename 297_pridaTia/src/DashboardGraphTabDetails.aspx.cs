@@ -283,7 +283,7 @@ namespace pridaTia
             {
                 if ((tabName != "") && (!string.IsNullOrEmpty(tabName)))
                 {
-                    query = "update DashboardGraphTabs set tabName=? ,IsUOMApplicable=? where id= ? ";
+                    query = "update DashboardGraphTabs set tabName=? ,URL=null ,IsUOMApplicable=? where id= ? ";
 
                     cm = new OdbcCommand(query, conUrl);
                     cm.Parameters.Add(new OdbcParameter("TabName", OdbcType.VarChar)).Value = tabName;

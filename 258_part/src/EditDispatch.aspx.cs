@@ -217,6 +217,7 @@ public partial class EditDispatch : System.Web.UI.Page
         catch(System.Data.Odbc.OdbcException err)
         {
         exp.WriteToLog("EditDispatch.aspx.cs:In btnSave_Click Function", err.ToString());
+        return;
         }
 
         //Closes the window once update is completed

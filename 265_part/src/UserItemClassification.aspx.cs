@@ -22,7 +22,7 @@ public partial class UserItemClassification : System.Web.UI.Page
     {
         try
         {
-            strItemClassificationId = Request.QueryString["ID"].ToString();
+            strItemClassificationId = Request.QueryString["ID"] ?? string.Empty;
             if (!IsPostBack)
             {              
                 query = @"SELECT distinct USERNAME AS Name,USERCODE as Id FROM dbo.fnGetUserChildren('" + Session["UserId"].ToString() +
@@ -62,6 +62,7 @@ public partial class UserItemClassification : System.Web.UI.Page
                         ddlUsers.SelectedValue = dsResult.Tables[0].Rows[0]["UserId"].ToString();
                         ddlUsers.Enabled = false;
                         ddlClassification.SelectedValue = dsResult.Tables[0].Rows[0]["GroupId"].ToString();
+                        ddlClassification_SelectedIndexChanged(null, null);
                         ddlClassification_SelectedIndexChanged(null, null);
                         ddlClassificationValue.SelectedValue = dsResult.Tables[0].Rows[0]["ClassificationId"].ToString();
                         btSave.Text = "Update";

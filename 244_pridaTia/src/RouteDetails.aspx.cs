@@ -190,6 +190,7 @@ namespace pridaTia
                             + "and  Active = '" + IsActive + "' for ID ='" + RouteID + "' ";
                         ViewState["TempUserArea"] = strMultipleAreaID;
                         ViewState["OldAreas"] = strMultipleAreaID;
+                        ViewState["ValuesBefore"] = strValuesBeforeChanegs;
                         if (!string.IsNullOrEmpty(strMultipleAreaID))
                         {
                             try
@@ -209,6 +210,7 @@ namespace pridaTia
                                         lilistTemp.Value = dr["areaId"].ToString();
                                         lstArea.Items.Add(lilistTemp);
                                     }
+                                    dr.Close();
                                 }
                             }
                             catch (Exception er)
@@ -229,8 +231,15 @@ namespace pridaTia
                     ViewState["isLevel"] = isLevel;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                exp.WriteToLog("RouteDetails.aspx.cs :Page_Load", ex.Message);
+                errLabel.Text = "Error while loading Route Master,Error : " + ex.Message;
+            }
+            finally
+            {
+                if (con != null)
+                    con.Close();
             }
         }
 
@@ -522,6 +531,7 @@ namespace pridaTia
                                         {
                                             Transaction.Rollback();
                                             exp.WriteToLog("RouteDetails.aspx.cs :btnUpdate_Click while updating records to database", ex.Message);
+                                            errLabel.Text = "Error while updating Route Master,Error : " + ex.Message;
                                         }
                                         finally
                                         {
@@ -531,11 +541,15 @@ namespace pridaTia
                                     }
 
                                 }
-                                strValuesAfterChange = strValuesBeforeChanegs + " Changed to " + strValuesAfterChange;
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"],
+                                strValuesBeforeChanegs = (string)ViewState["ValuesBefore"];
+                                if (errLabel.Text == "")
+                                {
+                                    strValuesAfterChange = strValuesBeforeChanegs + " Changed to " + strValuesAfterChange;
+                                    areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"],
    Session.SessionID, (string)Session["UserId"], strValuesAfterChange,
-   System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")
+   System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")
    );
+                                }
 
                             }
                             else
@@ -592,6 +606,7 @@ namespace pridaTia
                                     {
                                         Transaction.Rollback();
                                         exp.WriteToLog("RouteDetails.aspx.cs :btnUpdate_Click while Adding records to database", ex.Message);
+                                        errLabel.Text = "Error while creating Route Master,Error : " + ex.Message;
                                     }
                                     finally
                                     {

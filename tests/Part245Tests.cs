@@ -31,4 +31,22 @@ public class Part245Tests
         Assert.Contains("<td align='left'>Slab 2</td><td align='left'>50.00</td><td align='left'>P</td><td align='left'>4.50</td>", page);
         Assert.Contains("Slab 2", Browser.FileText(await browser.PostForPopupFile("ExportToExcel", ("ddlSchemeArea", area), ("ddlSchemeName", name))));
     }
+
+    [Fact]
+    public async Task ThePdfIsRefusedBeforeADefinationAndOpensAfterIt()
+    {
+        string tag = Random.Shared.Next(1000000, 9999999).ToString(), area = tag.PadLeft(15, '0'), name = "245 Pdf " + tag;
+        int scheme = 24600000 + Random.Shared.Next(100000);
+        Sql("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p1, @p0);" +
+            " INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AREA', @p2);" +
+            " INSERT INTO SchemeMaster (Id, Name, FromDate, ToDate, SchemeArea) VALUES (@p3, @p4, '2024-03-01', '2024-03-31', @p0);" +
+            " INSERT INTO SchemeSlabs (SchemeId, Slab, LiftingQuantity, DiscountType, DiscountRate) VALUES (@p3, 1, 10, 'P', 2)",
+            area, Admin, "245 Area " + tag, scheme, name);
+
+        using var browser = await Browser.AdminOnScreen("45.000", "4261.000", "SchemeDefination.aspx");
+        Assert.Contains("Please Select valid Scheme.", await browser.Post("ExportToPDF"));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlSchemeArea"), ("ddlSchemeArea", area));
+        await browser.Post("btnSchemeDefine", ("ddlSchemeArea", area), ("ddlSchemeName", name));
+        Assert.StartsWith("%PDF", Browser.FileText(await browser.PostForPopupFile("ExportToPDF", ("ddlSchemeArea", area), ("ddlSchemeName", name))));
+    }
 }

@@ -466,12 +466,23 @@ namespace pridaTia
             // page.
             string fullPath = Server.MapPath("ManualExcelSheet\\" + sFileName);
             ds = (DataSet)Session["dsSchemeDefination"];
+            if (ds == null)
+            {
+                lblErrorMessage.Text = "Please Select valid Scheme.";
+                return;
+            }
             string ResultTable;
             ResultTable = string.Empty;
             ResultTable = ExportSchemeDefination(ds);
 
             string sHTMLContent;
             sHTMLContent = ResultTable;
+            // The popup opens the PDF from the ManualExcelSheet folder once the response reaches the browser.
+            string s = "<script language=JavaScript>window.open('ManualExcelSheet/" + sFileName + "', 'SchemeDefination','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+            if (!ClientScript.IsStartupScriptRegistered("clientScript"))
+            {
+                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", s);
+            }
             // The page is 1024 by 1024 points, with 88-point left and right margins and 10-point
             // top and bottom margins, to fit a wide table.
             using (iTextSharp.text.Document document = new iTextSharp.text.Document(new RectangleReadOnly(1024f, 1024f), 88f, 88f, 10f, 10f))

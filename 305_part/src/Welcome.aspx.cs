@@ -138,6 +138,7 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
         #endregion
         if (!IsPostBack)
         {
+            conn.Close();
             conn = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
             conn.Open();
             cmd = new OdbcCommand("SELECT count(*) FROM VIEW_CUSTOMERLINK  where  customerId = (select name from settings where id='NEWPARTY') and  DistributorId+Code in (select DistributorId+CustomerCode from sales)", conn);
@@ -166,6 +167,7 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
         {
             ip = ipaddress.ToString();
         }
+        ip = Request.UserHostAddress;
             String strAuditTrailQuery = "Insert into AuditTrail(SessionId,UserId,LoginDateTime,IPAddress)" +
                                         "values(?,?,convert(varchar,getdate(),120),?)";
             Session["ErrorPosition"] = "After OdbcConnection";
@@ -208,6 +210,8 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
                     }
                     Session["CompName"] = CompanyName;
                 }
+                dr.Close();
+                dConn.Close();
                 Session["ErrorPosition"] = "After Read Data";
             }
             catch (OdbcException oE)
@@ -232,7 +236,9 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
                 cmdProcess.Parameters.AddWithValue("@UserId", UserId ?? "");
                 OdbcDataReader dr;
                 dr = cmdProcess.ExecuteReader();
-                if (dr.Read())
+                bool isPreprocessed = dr.Read();
+                dr.Close();
+                if (isPreprocessed)
                 {
                     btnExportToExcel.Visible = true;
                     cmbOption.Visible = false;
@@ -432,7 +438,10 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
                 myc = new OdbcCommand(sqlstmt, conn1);
                 myc.Parameters.AddWithValue("@UserId", UserId ?? "");
                 myr = myc.ExecuteReader();
-                if (myr.Read())
+                bool hasTable = myr.Read();
+                myr.Close();
+                conn1.Close();
+                if (hasTable)
                 {
                     //open Dashboard HTML
                     WebClient rp = new WebClient();
@@ -499,6 +508,7 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
                             #endregion
                         }
                     }
+                    chkDashboard.Close();
                 }
                 #endregion
             }
@@ -556,6 +566,7 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
         xmlWriter.WriteEndDocument();
 
         xmlWriter.Close();
+        myData.Close();
     }
     public void createNewXml(String UserId)
     {
@@ -613,6 +624,7 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
 
                 xmlWriter.WriteWhitespace("\n");
             }
+            rdrTree.Close();
             Session["ErrorPosition"] = "After Writing Xml File";
             xmlWriter.WriteFullEndElement();
             xmlWriter.WriteWhitespace("\n");
@@ -629,6 +641,12 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
         }
     }
     #endregion
+    override protected void OnUnload(EventArgs e)
+    {
+        if (conn != null)
+            conn.Close();
+        base.OnUnload(e);
+    }
     #region Web Form Designer generated code
     override protected void OnInit(EventArgs e)
     {
@@ -684,9 +702,9 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
     protected void btnExport_Click(object sender, System.EventArgs e)
     {
         String strData = "";
-        DataTable dSource = (DataTable)Session["IndentReport"];
+        DataTable dSource = Session["IndentReport"] as DataTable;
 
-        DataSet dSet = objGen.DataTableToDataSet(dSource);
+        DataSet dSet = dSource != null ? objGen.DataTableToDataSet(dSource) : (DataSet)Session["IndentReport"];
 
         if (cmbFormat.SelectedIndex == 0)
         {

@@ -142,6 +142,7 @@ namespace pridaTia
             cmd.Parameters.AddWithValue("@TemplateMasterId", templateMasterId);
             SqlDataAdapter sda = new SqlDataAdapter(cmd);
             sda.Fill(dt);
+            con.Close();
             return dt;
         }
 

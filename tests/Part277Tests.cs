@@ -53,4 +53,30 @@ public class Part277Tests
                 " DELETE FROM OrganizationTree WHERE UserId = @p1; DELETE FROM UserMaster WHERE Id = @p1; DELETE FROM PItem WHERE ItemId = @p2", title, user, major);
         }
     }
+
+    // A user ticked on his own and then again through select-all is saved for the favourite once.
+    [Fact]
+    public async Task AUserTickedAndThenSelectedWithAllIsSavedOnce()
+    {
+        var tag = "277D" + NewId().Substring(9);
+        string user = NewId(), type = Random.Shared.Next(100000, int.MaxValue).ToString(), title = tag + " Favourite";
+        Run("INSERT INTO UserType (Id, UserName, UserGroup) VALUES (@p0, @p1, 'Selsalix Users'); INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p2, @p3, @p0, 1);" +
+            " INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p2, @p4)", type, tag + " Type", user, tag + " User", Admin);
+        try
+        {
+            using var browser = await Browser.AdminOnMenu();
+            await browser.Open("AddFavouriteReport.aspx?ControlId=531&RptTitle=" + tag + "&selection=" + tag);
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlUserType"), ("ddlUserType", type));
+            var box = Regex.Match(browser.Html, "<input id=\"[^\"]*\" type=\"checkbox\" name=\"([^\"]*chkbox)\"[^>]*/><label[^>]*>" + tag + " User- " + user + "</label>").Groups[1].Value;
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", box), (box, "on"));
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "chkAllRights"), ("chkAllRights", "on"), (box, "on"));
+            Assert.Contains("Favourite report added successfully", await browser.Post("btAdd", ("txtReportTitle", title), ("cmbAction", "1"), ("cmbFrequency", "1"), ("cmbSendAt", "0"), ("txtSendAt", "09:00"), (box, "on"), ("chkAllRights", "on")));
+            Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM FavouriteReportUsers WHERE UserId = @p0 AND FavouriteId IN (SELECT Id FROM FavouriteReport WHERE ReportTitle = @p1)", user, title)));
+        }
+        finally
+        {
+            Run("DELETE FROM FavouriteReportUsers WHERE FavouriteId IN (SELECT Id FROM FavouriteReport WHERE ReportTitle = @p0); DELETE FROM FavouriteReport WHERE ReportTitle = @p0;" +
+                " DELETE FROM ControlAccessRights WHERE UserId = @p1; DELETE FROM OrganizationTree WHERE UserId = @p1; DELETE FROM UserMaster WHERE Id = @p1; DELETE FROM UserType WHERE Id = @p2", title, user, type);
+        }
+    }
 }

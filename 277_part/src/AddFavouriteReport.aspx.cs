@@ -388,7 +388,7 @@ public class AddFavouriteReport : System.Web.UI.Page
             // insert.
             newId = (maxId + 1).ToString().PadLeft(15, '0');
 
-            if (Request.QueryString["RptTitle"] != null)
+            if (Request.QueryString["ControlId"] != null)
             {
                 ControlId = Request.QueryString["ControlId"].ToString();
             }
@@ -767,7 +767,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                                 File.Copy(sourceFile, DashBoardPath + userCode + "_" + Id + ".gif", true);
                             }
                             dBoard.FavouriteID = Id;
-                            GenerateMultipeChart(userCode, Id);
+                            GenerateMultipeChart(userCode, Id, transaction);
                         }
                     }
                     Reset();
@@ -1211,7 +1211,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                                 // site's DashBoard folder, not DashBoardPath.
                                 File.Copy(HttpContext.Current.Server.MapPath("DashBoard\\" + (string)Session["UserId"] + "-1.gif"), HttpContext.Current.Server.MapPath("DashBoard\\" + chkUser.Text.Substring(chkUser.Text.Length - 15, 15) + "-1.gif"), true);
                             }
-                            GenerateMultipeChart(chkUser.Text.Substring(chkUser.Text.Length - 15, 15), Id);
+                            GenerateMultipeChart(chkUser.Text.Substring(chkUser.Text.Length - 15, 15), Id, transaction);
                             dBoard.FavouriteID = Id;
                             GenerateGraph();
                         }
@@ -1426,17 +1426,19 @@ public class AddFavouriteReport : System.Web.UI.Page
         }
     }
 
-    private void GenerateMultipeChart(string UserId, string FavouriteId)
+    private void GenerateMultipeChart(string UserId, string FavouriteId, OdbcTransaction transaction = null)
     {
         try
         {
-            // Closing then opening guarantees an open connection whatever state the caller left it
-            // in.
-            conn.Close();
-            conn.Open();
+            // A connection the caller left open keeps its transaction; a closed one is opened here.
+            bool openedHere = conn.State != ConnectionState.Open;
+            if (openedHere)
+            {
+                conn.Open();
+            }
             // The new chart number is one more than the user's largest REPORTID in DASHBOARD. No
             // rows gives 1.
-            OdbcCommand cmdReportId = new OdbcCommand("SELECT MAX(REPORTID) FROM DASHBOARD WHERE USERID=?", conn);
+            OdbcCommand cmdReportId = new OdbcCommand("SELECT MAX(REPORTID) FROM DASHBOARD WHERE USERID=?", conn, transaction);
             cmdReportId.Parameters.Add(new OdbcParameter("USERID", OdbcType.VarChar)).Value = UserId;
             int reportId = 1;
             OdbcDataReader reader = cmdReportId.ExecuteReader();
@@ -1472,7 +1474,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                 {
                     strInsert += "INSERT INTO DASHBOARD(UserId,FavouriteId,ReportId,SerialNo,Data,Value,Remark) VALUES (?,?,?,?,?,?,?);";
                 }
-                cmdInsert = new OdbcCommand(strInsert, conn);
+                cmdInsert = new OdbcCommand(strInsert, conn, transaction);
                 cmdInsert.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = UserId;
                 cmdInsert.Parameters.Add(new OdbcParameter("FavouriteId", OdbcType.VarChar)).Value = FavouriteId;
                 cmdInsert.Parameters.Add(new OdbcParameter("ReportId", OdbcType.VarChar)).Value = reportId;
@@ -1483,7 +1485,10 @@ public class AddFavouriteReport : System.Web.UI.Page
             }
             cmdInsert.ExecuteNonQuery();
             cmdInsert.Dispose();
-            conn.Close();
+            if (openedHere)
+            {
+                conn.Close();
+            }
         }
         catch (Exception ex)
         {
@@ -1635,7 +1640,10 @@ public class AddFavouriteReport : System.Web.UI.Page
                     // Drops the 15-character code and the "- " separator, so the list item shows
                     // only the name while its value holds the code.
                     string userName = chkUser.Text.Substring(0, chkUser.Text.Length - 17);
-                    lsbxUsers.Items.Add(new ListItem(userName, userCode));
+                    if (lsbxUsers.Items.FindByValue(userCode) == null)
+                    {
+                        lsbxUsers.Items.Add(new ListItem(userName, userCode));
+                    }
                 }
             }
             if (!chkAllRights.Checked)

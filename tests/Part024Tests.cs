@@ -124,6 +124,15 @@ public class Part024Tests
         Assert.Matches("Total Weightage % = 50(\\.0+)?", sheet);
     }
 
+    // Export before any Go in the session says there is no data instead of failing.
+    [Fact]
+    public async Task ScoreCardExportBeforeGoSaysDataNotFound()
+    {
+        AreaLevels.Restore();
+        using var browser = await Screen(await LoggedIn(), "35.000", "1241.000", "SelsalixMiniSalesmanScoreCards.aspx");
+        Assert.Contains("id=\"lblErrorMsg\">Data not found", await browser.Post("btnExport"));
+    }
+
     [Fact]
     public async Task ScoreCardAsksForASalesman()
     {

@@ -947,6 +947,12 @@ namespace pridaTia
 
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (Session["dsZMPScoreCards"] == null)
+            {
+                lblErrorMsg.Visible = true;
+                lblErrorMsg.Text = "Data not found";
+                return;
+            }
             Session["ErrorLocation"] = "Error in SelsalixMiniSalesmanScoreCards.aspx.cs :btnExport_Click()";
             Session["ErrorPosition"] = "Before Export()";
 

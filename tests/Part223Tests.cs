@@ -41,4 +41,19 @@ public class Part223Tests
         var link = Regex.Match(one, "href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;[^>]*>223 Anil").Groups[1].Value;
         Assert.Contains("UserDetails.aspx?id=" + anil, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("txtName", tag)));
     }
+
+    // The last of three pages of one search, then a search of two pages: Refresh shows the new search's first page.
+    [Fact]
+    public async Task RefreshAfterASmallerSearchStaysWithinItsPages()
+    {
+        string tag = Random.Shared.Next(1000000, 9999999).ToString();
+        for (int i = 0; i < 45; i++)
+            User($"223 {(i < 25 ? "B" : "A")}{tag} {i:00}", "", true);
+
+        using var browser = await Browser.AdminOnScreen("60.000", "4172.000", "UserMaster.aspx");
+        await browser.Post("btnGo", ("txtName", tag));
+        Assert.Contains($"223 B{tag} 24<", await browser.Post("nav", ("__EVENTTARGET", "dgCenterNav"), ("__EVENTARGUMENT", "LAST"), ("txtName", tag)));
+        await browser.Post("btnGo", ("txtName", "B" + tag));
+        Assert.Contains($"223 B{tag} 00<", await browser.Post("btnSelectedRecord", ("txtName", "B" + tag)));
+    }
 }

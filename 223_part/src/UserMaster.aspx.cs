@@ -268,6 +268,10 @@ public partial class UserMaster : System.Web.UI.Page
         dgUser.CurrentPageIndex = 0;
         dgUser.DataSource = (umUser.Search(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery));
         dgUser.DataBind();
+        Session["UserMasterPgIndex"] = dgUser.CurrentPageIndex;
+        Session["UserMasterPgCount"] = dgUser.PageCount;
+        Session["OldDataSet"] = dgUser.Items.Count;
+        Session["Pages"] = dgUser.PageCount * dgUser.Items.Count;
 
         btnSelectedRecord.Visible = true;
 

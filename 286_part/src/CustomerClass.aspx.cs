@@ -25,7 +25,6 @@ public class ImportCustomerClass : System.Web.UI.Page
     {
         connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-        conn.Open();
         if (!IsPostBack)
         {
             lblErrorMsg.Text = "";
@@ -78,6 +77,8 @@ public class ImportCustomerClass : System.Web.UI.Page
                             if (drreadheader.FieldCount >= 14)
                             {
                                 bool firstrow = false;
+                                conn.Open();
+                                OdbcTransaction trans = conn.BeginTransaction();
                                 OleDbExcel.OleDbCommand cmd = new OleDbExcel.OleDbCommand("SELECT * FROM [Sheet1$]", conXLS);
                                 OleDbExcel.OleDbDataReader dr = cmd.ExecuteReader();
                                 while (dr.Read())
@@ -98,13 +99,14 @@ public class ImportCustomerClass : System.Web.UI.Page
 
                                     if (firstrow)
                                     {
-                                        OdbcCommand odcmd = new OdbcCommand(insertquery, conn);
+                                        OdbcCommand odcmd = new OdbcCommand(insertquery, conn, trans);
                                         odcmd.ExecuteNonQuery();
                                     }
                                     firstrow = true;
 
                                     insertquery = "";
                                 }
+                                trans.Commit();
                             }
                             else
                             {
@@ -112,8 +114,9 @@ public class ImportCustomerClass : System.Web.UI.Page
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        lblErrorMsg.Text = ex.Message;
                     }
 
                     finally

@@ -230,7 +230,8 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
         }
         catch (Exception)
         {
-
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = "Unable to load data for selected criteria. Please check the values entered.";
         }
     }
 

@@ -194,6 +194,7 @@ public partial class DumpUnlinkedReports : System.Web.UI.Page
         txtToDate.Text = DateTime.Now.ToString("dd-MMM-yyyy");
         dgReport.DataSource = null;
         dgReport.DataBind();
+        navigatorSetting(false);
         IsDirectExport = false;
         txtDistERP.Text = "";
         lblErrorMsg.Text = "";
@@ -471,6 +472,7 @@ public partial class DumpUnlinkedReports : System.Web.UI.Page
         Session["DumpReport"] = null;
         dgReport.DataSource = null;
         dgReport.DataBind();
+        navigatorSetting(false);
     }
 
     private void navigatorSetting(bool bVal)

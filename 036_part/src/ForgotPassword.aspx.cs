@@ -34,6 +34,7 @@ public partial class ForgotPassword : System.Web.UI.Page
     bool isApplyPasswordPolicyOn;
     string query = "";
 
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         string strCon = "";
@@ -61,6 +62,9 @@ public partial class ForgotPassword : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                connect.Close();
+                return;
             }
             connect.Close();
             exp.WriteToLog("ForgotPassword.aspx.cs :Page Load ", "");
@@ -196,6 +200,10 @@ public partial class ForgotPassword : System.Web.UI.Page
         }
     protected void btnSubmitForgotPass_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         if (Session["TempUserID"] != null)
         {
             UserID = Session["TempUserID"].ToString();
@@ -247,6 +255,10 @@ public partial class ForgotPassword : System.Web.UI.Page
 
     protected void btnResetForgotPass_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         ddlForgotPass.SelectedItem.Enabled = false;
         Txtanswer.Text = "";
     }

@@ -53,6 +53,7 @@ namespace pridaTia
 
         OdbcConnection conUrl;
         OdbcCommand cmdUrl;
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -78,6 +79,9 @@ namespace pridaTia
                     //If execute scalar gives NotNull value for Url but current user has no access to that page, then redirect it to Menu.aspx page
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 //Code for Url Fetching to find to whether current user has access to the window - ends here.
                 conUrl.Close();
@@ -147,6 +151,10 @@ namespace pridaTia
         }
         protected void btnImportExcel_click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblMessage.Text = "";
             OdbcCommand cmdUpdate,cmdInsert;
             string constr = ConfigurationManager.AppSettings["ConnectionString"];

@@ -155,6 +155,7 @@ namespace pridaTia
 
 		//This function is for to check the invalid URL and redirects PageControlAccess menu page.
 
+		private bool isAccessDenied;
 		private void Page_Load(object sender, System.EventArgs e)
 
 		{
@@ -197,6 +198,9 @@ namespace pridaTia
 
                     Context.ApplicationInstance.CompleteRequest();
 
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
 
@@ -547,6 +551,10 @@ namespace pridaTia
         /// <param name="e">Standard Event</param>
         private void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             con.Open();
             String strDistributorId = "0";
             cm.Parameters.Clear();
@@ -650,6 +658,10 @@ namespace pridaTia
         /// <param name="e">Standard Event</param>
         private void btnDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["ErrorLocation"] = "Error in DistributorDetails.aspx.cs :fillCombo()";
             Session["ErrorPosition"] = "Before OdbcConnection()";
            

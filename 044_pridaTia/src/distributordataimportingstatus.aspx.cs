@@ -74,6 +74,7 @@ namespace pridaTia
         {
             get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             string myCon = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
@@ -95,6 +96,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("CustomerDetails.aspx.cs :Page Load ", "");
@@ -177,6 +181,10 @@ namespace pridaTia
 
         protected void gvDistFileStatus_Sorting(Object sender, System.Web.UI.WebControls.GridViewSortEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string sortDirection = ViewState["SortDirection"] as string;
             if (string.IsNullOrEmpty(sortDirection))
             {
@@ -244,6 +252,10 @@ namespace pridaTia
 
         protected void generateButton_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             reportType = "";
             try
             {
@@ -354,6 +366,10 @@ namespace pridaTia
 
         protected void resetButton_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtDistributorName.Text = string.Empty;
             hdfDistributorid.Value = "";
             ddlBranch.SelectedIndex = 0;
@@ -370,6 +386,10 @@ namespace pridaTia
 
         protected void exportButton_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 String strFileName = Session["UserName"] + "_DistributorDataImportingStatus_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";

@@ -26,6 +26,7 @@ namespace pridaTia
         OdbcCommand cm;
         protected void ucId_Init(object sender, EventArgs e) => ucId.Redirect();
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -45,6 +46,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("ShelfHireReport.aspx.cs :Page Load ", "");
@@ -195,6 +199,10 @@ namespace pridaTia
 
         protected void ddlRegion_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             getState();
         }
 
@@ -204,6 +212,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strRegion = string.Empty;
             string strState = string.Empty;
             string strUser = string.Empty;
@@ -342,6 +354,10 @@ namespace pridaTia
 
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstRegion.ClearSelection();
             lstUser.ClearSelection();
             lstState.ClearSelection();
@@ -392,6 +408,10 @@ namespace pridaTia
 
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet ds = (DataSet)Session["dsShelfHireReport"];
             string strFileName = string.Empty;
             try

@@ -78,6 +78,7 @@ namespace pridaTia
 
         DataSet dsState;
 
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -114,6 +115,9 @@ namespace pridaTia
                     // below, still runs on this request.
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
             }
@@ -184,6 +188,10 @@ namespace pridaTia
         /// </summary>
         public void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The posted checkbox states are saved before the grid is rebound. Rebinding first
             // would replace the rows and lose the user's ticks.
             iterateGrid();
@@ -203,6 +211,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // A grid is loaded only when a real SPR is chosen. The update button and select-all
             // box appear only after that.
             if (ddlSPR.SelectedIndex > 0)
@@ -416,6 +428,10 @@ namespace pridaTia
 
         protected void btnGetSPR_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMsg.Text = "";
             // Both grids are cleared first so that results from an earlier selection never appear
             // beside a new region or month.
@@ -493,6 +509,10 @@ namespace pridaTia
         /// </summary>
         protected void chkAll_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             foreach (DataGridItem dgi in grdControl.Items)
             {
                 CheckBox chk = (CheckBox)dgi.FindControl("chkbox");

@@ -56,6 +56,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -91,6 +92,7 @@ namespace pridaTia
                     exp.WriteToLog("PasswordPolicySettings.aspx.cs :Page_Load() ", "User do not have access rights");
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
                 }
                 // close to release resources to pool
                 conUrl.Close();
@@ -110,7 +112,7 @@ namespace pridaTia
             }
             strConnPassPoly = ConfigurationManager.AppSettings["PASSWORD_POLICYConnectionString"];
             strConnSelsalix = ConfigurationManager.AppSettings["ConnectionString"];
-            if (!Page.IsPostBack && !Response.IsRequestBeingRedirected)
+            if (!Page.IsPostBack && !isAccessDenied)
             {
                 getdata();
             }
@@ -147,7 +149,7 @@ namespace pridaTia
 
         protected void btnUpdateGrd_Click(object sender, EventArgs e)
         {
-            if (Response.IsRequestBeingRedirected)
+            if (isAccessDenied)
             {
                 return;
             }

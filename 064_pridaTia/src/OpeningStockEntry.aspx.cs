@@ -31,6 +31,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             //Check the Url is valid
@@ -64,6 +65,9 @@ namespace pridaTia
                     // without throwing ThreadAbortException. The rest of Page_Load still runs.
                     Response.Redirect("Menu.aspx",false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 //end of checking the url
                 conUrl.Close();
@@ -180,6 +184,10 @@ namespace pridaTia
         }
         protected void btnOk_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (txtOpeningDate.Text != "")
@@ -264,6 +272,10 @@ namespace pridaTia
 
         protected void btnUpdate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
 
@@ -479,6 +491,10 @@ namespace pridaTia
 
         protected void ddlUOM_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ResetDataGrid();
         }
        
@@ -567,6 +583,10 @@ namespace pridaTia
         }
         protected void ddlInvTP_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ResetDataGrid();
 
         }

@@ -75,6 +75,7 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
         }
 
     
+    private bool isAccessDenied;
     //------------------------------------------------------------------------
     //Function          -> Page_Load
     //Input Parameter   -> Other Events Like button Click
@@ -115,6 +116,9 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
                 // user to the login page instead.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
 
             conUrl.Close();
@@ -253,6 +257,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
     //------------------------------------------------------------------------
     protected void btnSearch_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // The saved filter text used in the spreadsheet header is cleared first, so a failed
         // search leaves none behind.
         Session.Remove("GroupFirmCriteria");
@@ -339,6 +347,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
     //------------------------------------------------------------------------
     protected void btnReset_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         txtName.Text = "";
        
         dgReportingCutOffDate.DataSource = null;
@@ -348,6 +360,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
 
     protected void btnSelectedRecord_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // These session entries record where the request was for error reporting.
         Session["ErrorLocation"] = "Error in ItemClass.aspx.cs:In btnSelectedRecord_Click()";
         Session["ErrorPosition"] = "Before binding of grdItemClass";
@@ -573,6 +589,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
     //------------------------------------------------------------------------
     protected void dgLeftNav_Command(Object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // The command argument holds the target page index. BindGrid must run after it is set, so
         // the grid shows that page.
         dgReportingCutOffDate.CurrentPageIndex = (int)e.CommandArgument;
@@ -599,6 +619,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
     //------------------------------------------------------------------------
     protected void dgCenterNav_Command(Object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgReportingCutOffDate.CurrentPageIndex = (int)e.CommandArgument;
 
         BindGrid();
@@ -619,6 +643,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
     //------------------------------------------------------------------------
     protected void dgRightNav_Command(Object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgReportingCutOffDate.CurrentPageIndex = (int)e.CommandArgument;
 
         BindGrid();
@@ -652,6 +680,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
     //------------------------------------------------------------------------
     protected void Export_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strCompName = "ReportingCutOffDateMaster";
         string strScript = "";
 
@@ -710,6 +742,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
     //------------------------------------------------------------------------
     protected void Text_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strFilename = "ReportingCutOffDateMaster.txt";
 
 

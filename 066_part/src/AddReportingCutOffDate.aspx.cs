@@ -35,6 +35,7 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
 
     public bool IsOktaLogin = Convert.ToBoolean(ConfigurationManager.AppSettings["IsOktaLogin"]);
     #endregion
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
 
@@ -61,6 +62,9 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                con.Close();
+                return;
             }
             con.Close();
             exp.WriteToLog("AddReportingCutOffDate.aspx.cs :Page Load ", "");
@@ -219,6 +223,10 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
 
     protected void btnAdd_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             string strSql = "";
@@ -324,6 +332,10 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
     }
     protected void btnDelete_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             conn1.Open();
@@ -357,6 +369,10 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
 
     protected void chkAll_CheckedChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         if (chkAll.Checked)
         {
             foreach (ListItem li in lbDistributor.Items)

@@ -50,6 +50,7 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
         ucId.Redirect();
     }
 
+    private bool isAccessDenied;
     private void Page_Load(object sender, System.EventArgs e)
     {
         try
@@ -77,6 +78,9 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
                 // CompleteRequest does not stop this method, so the code below still runs for a
                 // user who was redirected.
                 HttpContext.Current.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("ImportOneDsitributor.aspx.cs :Page Load ", "");
@@ -204,6 +208,10 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
     /// </summary>
     private void btnImport_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         bool bolbulkimport = false;
         bool bolImportFailed = false;
         string strbulk = "";

@@ -80,6 +80,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -108,6 +109,7 @@ namespace pridaTia
                     export.WriteToLog("AssetConfiguration.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
                     conUrl.Close();
                     return;
                 }
@@ -400,7 +402,7 @@ namespace pridaTia
 
         protected void ConfirmButton_Click(object sender, EventArgs e)
         {
-            if (Response.IsRequestBeingRedirected)
+            if (isAccessDenied)
             {
                 return;
             }

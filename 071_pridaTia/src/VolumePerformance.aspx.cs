@@ -89,6 +89,7 @@ namespace pridaTia
         #endregion
 
         #region "Page Load Event"
+        private bool isAccessDenied;
         /// <summary>
         ///-------------------------------------------------------------------------------
         /// Page_Load event is used to allow all necessary variables and               </br>
@@ -132,6 +133,9 @@ namespace pridaTia
                     Response.Redirect("Menu.aspx", false);
 
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -221,6 +225,10 @@ namespace pridaTia
         /// </summary>
         protected void ddlState_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             using (OdbcConnection cnn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]))
             {
                 cnn.Open();
@@ -308,6 +316,10 @@ namespace pridaTia
         /// <param name="sender"></param>
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             lblErrorMsg.Text = string.Empty;
             string strDistributorID = string.Empty;
@@ -428,6 +440,10 @@ namespace pridaTia
         /// <param name="sender"></param>
         protected void btnExportToExcel_Click(object sender, ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             try
             {
@@ -909,6 +925,10 @@ namespace pridaTia
         /// </summary>
         protected void btReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             lblErrorMsg.Text = string.Empty;
 
@@ -931,6 +951,10 @@ namespace pridaTia
         /// <param name="e"></param>
         protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = (string)Session["dtTimeStamp"];
             string strControlid = (string)Session["ControlId" + dtTimeStamp];
             string strToday = "";

@@ -49,6 +49,7 @@ namespace pridaTia
 		{
 			ucId.Redirect();
 		}
+		private bool isAccessDenied;
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			//Valid Page check
@@ -81,6 +82,9 @@ namespace pridaTia
 
 					Response.Redirect("Menu.aspx", false);
 					Context.ApplicationInstance.CompleteRequest();
+					isAccessDenied = true;
+					conUrl.Close();
+					return;
 				}
 
 				conUrl.Close();
@@ -307,6 +311,10 @@ namespace pridaTia
 		/// </summary>
 		private void btAdd_Click(object sender, System.EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			query = "";
 			string strValues = "";
 			string strNewValue = "";
@@ -910,6 +918,10 @@ namespace pridaTia
 		/// </summary>
 		private void btDelete_Click(object sender, System.EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			string strValues = "";
 			strOldValue = "";
 			//Check for transaction existence before deletion in Sales
@@ -1015,6 +1027,10 @@ namespace pridaTia
 
 		protected void chkAll_CheckedChanged(object sender, EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			if (chkAll.Checked)
 			{
 				foreach (ListItem li in lbDivision.Items)

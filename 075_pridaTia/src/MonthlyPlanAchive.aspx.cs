@@ -67,6 +67,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -95,6 +96,9 @@ namespace pridaTia
                     // Redirect to Menu.aspx if URL exists but user lacks access rights
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -192,6 +196,10 @@ namespace pridaTia
         }
         protected void btnDisplay_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMessage.Text = "";
             string strArea = "";
             string strAreaName = "";
@@ -484,6 +492,10 @@ namespace pridaTia
         }
         protected void btnExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strExcelFileName = string.Empty;
             string strFilePath = string.Empty;
             string strExt = string.Empty;
@@ -516,6 +528,10 @@ namespace pridaTia
         }
         protected void btnAddFavourite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strId = "524";
             string strSelection = "";
             string strReportHead = "";
@@ -551,6 +567,10 @@ namespace pridaTia
         }
         protected void ddlUserList_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string Query = "";
             string strUserId = "";
             if (ddlUserList.SelectedIndex > 0)

@@ -36,6 +36,7 @@ namespace pridaTia
         string DirectoryName = "CSVTemplate//", strTemplateUploadFTPOn = string.Empty;
 
         bool IsOktaLogin = Convert.ToBoolean(ConfigurationManager.AppSettings["IsOktaLogin"]);
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -63,6 +64,9 @@ namespace pridaTia
                     // thread abort that Response.Redirect(url) would raise inside this try block.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("TemplateImporting.aspx.cs :Page Load ", "");
@@ -172,6 +176,10 @@ namespace pridaTia
         //Template Button Click
         protected void btnTemplate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string TemplateId = string.Empty;
             string TemplateName = string.Empty;
             try
@@ -615,6 +623,10 @@ namespace pridaTia
         }
         protected void btnHidden_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // Every file in the folder is zipped, not only CSV files, because this handler can
@@ -678,6 +690,10 @@ namespace pridaTia
         //Reset Template
         protected void btnReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             errLabel.Text = string.Empty;
             ShowTemplateGrid();
         }

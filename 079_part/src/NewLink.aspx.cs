@@ -121,6 +121,7 @@ public partial class NewLink : System.Web.UI.Page
     /// </summary>
     public Boolean IsOktaLogin = Convert.ToBoolean(ConfigurationManager.AppSettings["IsOktaLogin"]);
 
+    private bool isAccessDenied;
     private void Page_Load(object sender, EventArgs e)
     {
         try
@@ -152,6 +153,9 @@ public partial class NewLink : System.Web.UI.Page
                 // follow.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("CustomerLink.aspx.cs :Page Load ", "");
@@ -679,6 +683,10 @@ public partial class NewLink : System.Web.UI.Page
 
     private void btUpdate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         strOldVal = "";
         strNewVal = "";
         String PageName = Request.QueryString["PageName"];
@@ -1176,6 +1184,10 @@ public partial class NewLink : System.Web.UI.Page
     /// </summary>
     private void btDelete_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         strOldVal = "";
         strNewVal = "";
         string customerId = Request.QueryString["CustomerId"];

@@ -85,6 +85,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -110,6 +111,9 @@ namespace pridaTia
                     Response.Redirect("Menu.aspx", false);//redirecting to "Menu.aspx   
                     Context.ApplicationInstance.CompleteRequest();//call to handle gracefully with Thread.Abort exception while redirecting
                     export.WriteToLog("SelsalixMiniSalesmanWorkingScoreCards.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    con.Close();
+                    return;
                 }
                 else
                 // Default page will be displyed. 
@@ -376,6 +380,10 @@ namespace pridaTia
 
         protected void ddlCity_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (ddlCity.SelectedIndex > 0)
@@ -391,6 +399,10 @@ namespace pridaTia
         }
         protected void ddlState_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (ddlState.SelectedIndex > 0)
@@ -408,6 +420,10 @@ namespace pridaTia
 
         protected void ddlSalesman_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (ddlSalesman.SelectedIndex > 0)
@@ -423,6 +439,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strState = string.Empty, strCity = string.Empty, strCustomerClass = string.Empty, strMinVoucherDate = string.Empty, strMaxVoucherDate = string.Empty; string strSalesman = string.Empty; dsZMPWorkingScoreCards = new DataSet();
             Int32 FirstMonth = Convert.ToInt32(ViewState["FirstMonth"]);
             try
@@ -583,6 +603,10 @@ namespace pridaTia
 
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             FillCityControl("");
             FillSalesManControl("", "");
             FillCustomerClass("");
@@ -917,6 +941,10 @@ namespace pridaTia
 
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             //Event for export.
             dsExportData = (DataSet)(Session["dsZMPWorkingScoreCards"]);
             Session["ErrorLocation"] = "Error in SelsalixMiniSalesmanWorkingScoreCards.aspx.cs :btnExport_Click()";

@@ -38,6 +38,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         private void Page_Load(object sender, EventArgs e)
         {
             try
@@ -62,6 +63,9 @@ namespace pridaTia
                         // rest of the pipeline, though this method keeps running.
                         Response.Redirect("Menu.aspx", false);
                         Context.ApplicationInstance.CompleteRequest();
+                        isAccessDenied = true;
+                        conUrl.Close();
+                        return;
                     }
                 }
                 conUrl.Close();
@@ -173,6 +177,10 @@ namespace pridaTia
 
         protected void btnUpload_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string folderPath = string.Empty;
             SourceFile = string.Empty;
             var uploadFileNameUnzip = string.Empty;
@@ -433,6 +441,10 @@ namespace pridaTia
         /// </summary>
         protected void btntrigger_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string folderPath = string.Empty;
@@ -658,6 +670,10 @@ namespace pridaTia
         }
         protected void btndelete_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string folderPath = string.Empty;

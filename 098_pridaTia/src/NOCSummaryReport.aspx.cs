@@ -152,6 +152,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         /// <summary>
         /// Handles the Load event of the Page control.
         /// </summary>
@@ -189,6 +190,9 @@ namespace pridaTia
                     // statements after this block in Page_Load still execute.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -390,6 +394,10 @@ namespace pridaTia
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         protected void ddlRegion_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strRegId = string.Empty;
             try
             {
@@ -517,6 +525,10 @@ namespace pridaTia
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         protected void lstBusiness_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strSBId = string.Empty;
             try
             {
@@ -625,6 +637,10 @@ namespace pridaTia
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strRegId = string.Empty;
             string strSBId = string.Empty; 
             string strRCM = string.Empty;
@@ -782,6 +798,10 @@ namespace pridaTia
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstRegion.ClearSelection(); 
             lstBusiness.ClearSelection(); 
             lstRCM.ClearSelection();
@@ -802,6 +822,10 @@ namespace pridaTia
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet dsNOCSummary = (DataSet)Session["dsNOCSummaryReport"];
             Session["ErrorLocation"] = "Error in NOCSummaryReport.aspx.cs :btnExport_Click()";
             Session["ErrorPosition"] = "Before Export()";

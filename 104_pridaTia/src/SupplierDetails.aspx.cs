@@ -42,6 +42,7 @@ namespace pridaTia
         #endregion
 
 
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             strConn = System.Configuration.ConfigurationManager.AppSettings["connectionstring"];
@@ -65,6 +66,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
 
@@ -466,6 +470,10 @@ namespace pridaTia
 
         private void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
 
             string Id = "0";
@@ -1217,6 +1225,10 @@ namespace pridaTia
 
         private void btnDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection conn = new OdbcConnection();
             OdbcCommand cmd = new OdbcCommand();
             OdbcTransaction tran = null;

@@ -48,6 +48,7 @@ namespace pridaTia
 		{
 			ucId.Redirect();
 		}
+		private bool isAccessDenied;
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
 			try
@@ -81,6 +82,9 @@ namespace pridaTia
 					// so the code below still runs within this call.
 					Response.Redirect("Menu.aspx", false);
 					HttpContext.Current.ApplicationInstance.CompleteRequest();
+					isAccessDenied = true;
+					conUrl.Close();
+					return;
 				}
 				//End Check
 				conUrl.Close();
@@ -192,6 +196,10 @@ namespace pridaTia
 
 		protected void btnSelectedRecord_Click(object sender, System.EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			Session["ErrorLocation"]="Error in Branch.aspx.cs:In btnSelectedRecord_Click()";
 			Session["ErrorPosition"]="In the function btnSelectedRecord_Click()";
 			Search();
@@ -278,6 +286,10 @@ namespace pridaTia
 
 		protected void btReset_Click(object sender, System.EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			// -1 clears the selection, so the list falls back to its first entry, the prompt.
 			ddlAssetType.SelectedIndex = -1;
 			dgBrand.DataSource = null;
@@ -288,6 +300,10 @@ namespace pridaTia
 
 		protected void btSearch_Click(object sender, System.EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			// A new search starts on the first page, because the earlier index may be past the end
 			// of the new result.
 			dgBrand.CurrentPageIndex = 0;
@@ -385,6 +401,10 @@ namespace pridaTia
 
 		private void DataGridNavigator1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			// The page index must be set before Search() binds, since DataBind shows the page
 			// given by CurrentPageIndex.
 			dgBrand.CurrentPageIndex = (int)e.CommandArgument;
@@ -401,6 +421,10 @@ namespace pridaTia
 		}
 		private void DataGridNavigator2_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			dgBrand.CurrentPageIndex = (int)e.CommandArgument;
 			Search();
 			
@@ -414,6 +438,10 @@ namespace pridaTia
 		}
 		private void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			dgBrand.CurrentPageIndex = (int)e.CommandArgument;
 			Search();
 			
@@ -428,6 +456,10 @@ namespace pridaTia
 
 		protected void dgBrand_DeleteCommand(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e)
 		{
+            if (isAccessDenied)
+            {
+                return;
+            }
             System.Data.Odbc.OdbcConnection myConnection;
             System.Data.Odbc.OdbcCommand mycommand;
 			myConnection = new System.Data.Odbc.OdbcConnection (strConnectionString);	

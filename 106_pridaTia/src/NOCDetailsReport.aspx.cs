@@ -55,6 +55,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -86,6 +87,9 @@ namespace pridaTia
                     {
                         Response.Redirect("Menu.aspx", false);
                         HttpContext.Current.ApplicationInstance.CompleteRequest();
+                        isAccessDenied = true;
+                        conUrl.Close();
+                        return;
                     }
                 }
                 conUrl.Close();
@@ -370,6 +374,10 @@ namespace pridaTia
         }
         protected void ddlRegion_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strRegionIds = string.Empty;
             try
             {
@@ -503,6 +511,10 @@ namespace pridaTia
         }
         protected void lstBusiness_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strBusinessIds = string.Empty;
             string strRegionIds = string.Empty;
             try
@@ -813,6 +825,10 @@ namespace pridaTia
         }
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strRegionIds = string.Empty;
             string strBusinessIds = string.Empty;
             string strRCMIds = string.Empty;
@@ -980,6 +996,10 @@ namespace pridaTia
         }
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstRegion.ClearSelection();
             lstBusiness.ClearSelection();
             lstRCM.ClearSelection();
@@ -998,6 +1018,10 @@ namespace pridaTia
         }
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet dsExport = (DataSet)Session["dsNOCDetailsReport"];
             Session["ErrorLocation"] = "Error in NOCDetailsReport.aspx.cs :btnExport_Click()";
             Session["ErrorPosition"] = "Before Export()";

@@ -71,6 +71,7 @@ namespace pridaTia
         OdbcCommand command;
         string query;
 
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -94,6 +95,9 @@ namespace pridaTia
                     exp.WriteToLog("FolderExplorer.aspx.cs :Page_Load() ", "User do not have access rights");
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
             }
@@ -292,6 +296,10 @@ namespace pridaTia
         //**********************************************************/
         protected void ImgBtnView_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 Reset();
@@ -368,6 +376,10 @@ namespace pridaTia
         //**********************************************************/
         protected void ImgBtnDelete_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Reset();
             List<String> lstFileNames = new List<String>();
             command = new OdbcCommand();
@@ -435,6 +447,10 @@ namespace pridaTia
         //**********************************************************/
         protected void ImgBtnDownload_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Reset();
             List<String> lstFileNames = new List<String>();
             try
@@ -523,6 +539,10 @@ namespace pridaTia
         //**********************************************************/
         protected void ddlFolderPath_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtFolderPath.Text = ddlFolderPath.SelectedValue.ToString();
             txtFileDisplay.Text = "";
             txtSearchKey.Text = "";
@@ -541,6 +561,10 @@ namespace pridaTia
         //**********************************************************/
         protected void ImgBtnSearch_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Reset();
             txtFileDisplay.Text = "";
             txtFileDisplay.Visible = false;
@@ -553,6 +577,10 @@ namespace pridaTia
         //*********************************************************
         protected void ImgBtnUpload_Click(object sender, System.Web.UI.ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Reset();
             string filePath = txtFolderPath.Text;
             if (filePath != "" && !IsAllowedFolder(filePath))

@@ -61,6 +61,7 @@ namespace pridaTia
 
         #endregion
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -86,6 +87,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 
                 conUrl.Close();               
@@ -122,6 +126,10 @@ namespace pridaTia
 
         protected void dgLeftNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgPriceList.CurrentPageIndex = (int)e.CommandArgument;
             ds = (DataSet)Session["PriceList"];
             Colno = ds.Tables[0].Columns.Count;
@@ -132,6 +140,10 @@ namespace pridaTia
 
         protected void dgCenterNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgPriceList.CurrentPageIndex = (int)e.CommandArgument;
             ds = (DataSet)Session["PriceList"];
             Colno = ds.Tables[0].Columns.Count;
@@ -143,6 +155,10 @@ namespace pridaTia
 
         protected void dgRightNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgPriceList.CurrentPageIndex = (int)e.CommandArgument;
             ds = (DataSet)Session["PriceList"];
             Colno = ds.Tables[0].Columns.Count;
@@ -158,6 +174,10 @@ namespace pridaTia
 
         protected void btSearch_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
            
             dgPriceList.DataSource = Search();
             dgPriceList.DataBind();
@@ -171,6 +191,10 @@ namespace pridaTia
 
         protected void btReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtName.Text = string.Empty;           
             dgPriceList.DataSource = null;
             dgPriceList.DataBind();
@@ -195,6 +219,10 @@ namespace pridaTia
        
         protected void Export_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             string FileName = string.Empty;
             Session["ErrorLocation"] = "Error in PriceListgMaster.aspx.cs :Export_Click()";

@@ -27,6 +27,7 @@ public partial class SubMenu : System.Web.UI.Page
     OdbcCommand cmdUrl;
     OdbcConnection conUrl;
     OdbcCommand cm;
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -47,6 +48,9 @@ public partial class SubMenu : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("SubMenu.aspx.cs :Page Load ", "");
@@ -358,6 +362,10 @@ public partial class SubMenu : System.Web.UI.Page
         }
         protected void DynamicButton_Click(Object sender, EventArgs e)
     {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
             string strMenuId = "";

@@ -41,6 +41,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -82,6 +83,9 @@ namespace pridaTia
                     // block.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
             }
@@ -151,6 +155,10 @@ namespace pridaTia
 
         protected void btnExportExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string dataToSend = "";
             string strFileName = string.Empty;
             string physicalFileName = string.Empty;
@@ -208,6 +216,10 @@ namespace pridaTia
         /// </summary>
         protected void btnImportExcel_click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblMessage.Text = "";
             errLbl.Text = "";
             string strCount = string.Empty;
@@ -653,6 +665,10 @@ namespace pridaTia
         #region CSV
         protected void btnInsertDownload_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strFileName = string.Empty;
             string strPhysicalFile = string.Empty;
             string strData = string.Empty;

@@ -51,6 +51,7 @@ namespace pridaTia
 
         #endregion
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
 
@@ -89,6 +90,9 @@ namespace pridaTia
                         // rest of Page_Load still runs before the response ends.
                         Response.Redirect("Menu.aspx", false);
                         Context.ApplicationInstance.CompleteRequest();
+                        isAccessDenied = true;
+                        conUrl.Close();
+                        return;
                     }
                 }
                 conUrl.Close();
@@ -280,6 +284,10 @@ namespace pridaTia
 
         protected void btnView_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // This call is made for the count labels it fills; initialize() then redraws the map
             // on the client.
             this.ConvertDataTabletoString();

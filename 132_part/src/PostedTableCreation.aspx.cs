@@ -23,6 +23,7 @@ public partial class PostedTableCreation : System.Web.UI.Page
     {
         ucId.Redirect();
     }
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -43,6 +44,9 @@ public partial class PostedTableCreation : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("PostedTableCreation.aspx.cs :Page Load ", "");
@@ -77,6 +81,10 @@ public partial class PostedTableCreation : System.Web.UI.Page
     }
     protected void ddlTableName_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         if (ddlTableName.SelectedItem.Text.ToUpper() == "PDATE")
         {
             displayTd.Attributes.Add("style", "display:normal");
@@ -101,6 +109,10 @@ public partial class PostedTableCreation : System.Web.UI.Page
     }
     protected void btnCreateTable_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         int index = -1;
         string strTblName = string.Empty; string strtTableName = string.Empty; string strproc = string.Empty; string strDateStr = string.Empty; string datestr1 = string.Empty; string datestr2 = string.Empty;
 

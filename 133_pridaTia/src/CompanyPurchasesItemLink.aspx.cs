@@ -75,6 +75,7 @@ namespace pridaTia
         private int Oldds;
         private OdbcConnection con;
         private OdbcCommand cm, cmdUrl;
+        private bool isAccessDenied;
         protected void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -104,6 +105,9 @@ namespace pridaTia
                     // Page_Load still runs in this request.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    con.Close();
+                    return;
                 }
                 con.Close();
                 exp.WriteToLog("CompanyPurchasesItemLink.aspx.cs :Page Load ", "");
@@ -217,10 +221,18 @@ namespace pridaTia
 
         protected void ddlBranch_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             fillDistributor();
         }
         protected void btnExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string strFileName;
@@ -274,6 +286,10 @@ namespace pridaTia
         }
         protected void btReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtCode.Text = "";
             ddlBranch.SelectedIndex = 0;
             ddlDistributor.SelectedIndex = 0;
@@ -286,6 +302,10 @@ namespace pridaTia
 
         protected void btSearch_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 lblErrorMsg.Text = "";
@@ -314,6 +334,10 @@ namespace pridaTia
         #region 'Navigator Settings'
         private void DataGridNavigator1_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The navigator passes the target page index as an int in CommandArgument; it must be
             // set before FillGrid so the rebinding shows that page.
             dgCompItemLink.CurrentPageIndex = (int)e.CommandArgument;
@@ -332,6 +356,10 @@ namespace pridaTia
 
         private void DataGridNavigator2_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgCompItemLink.CurrentPageIndex = (int)e.CommandArgument;
             FillGrid();
             Session["CompItemLinkPgIndex"] = dgCompItemLink.CurrentPageIndex;
@@ -344,6 +372,10 @@ namespace pridaTia
 
         private void DataGridNavigator3_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgCompItemLink.CurrentPageIndex = (int)e.CommandArgument;
             FillGrid();
             Session["CompItemLinkPgIndex"] = dgCompItemLink.CurrentPageIndex;
@@ -513,6 +545,10 @@ namespace pridaTia
 
         protected void rbnType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (rbnType.SelectedValue == "New")
             {
                 lblErpCode.Visible = true;

@@ -65,6 +65,7 @@ public class ImportOpeningStockCSV : System.Web.UI.Page
     {
         ucId.Redirect();
     }
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -83,6 +84,9 @@ public class ImportOpeningStockCSV : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("ImportOpeningStockCSV.aspx.cs :Page Load ", "");
@@ -117,6 +121,10 @@ public class ImportOpeningStockCSV : System.Web.UI.Page
     }
     protected void btnValidateInsertCSV_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         errInsertLbl.Text = "";
         lblInsertMessage.Text = "";
         dgIssueGrid.DataSource = null;
@@ -169,6 +177,10 @@ public class ImportOpeningStockCSV : System.Web.UI.Page
     }
     protected void btnImportInsertCSV_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
         errInsertLbl.Text = "";
         lblInsertMessage.Text = "";
@@ -783,6 +795,10 @@ public class ImportOpeningStockCSV : System.Web.UI.Page
     
     protected void btnInsertDownload_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string sFileName = string.Empty;
         string strFileName = string.Empty;
         string content = string.Empty;

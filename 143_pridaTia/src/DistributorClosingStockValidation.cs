@@ -54,6 +54,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -79,6 +80,9 @@ namespace pridaTia
                     exp.WriteToLog("DistributorClosingStockValidation.aspx.cs :Page_Load() ", "User do not have access rights");
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
             }
@@ -167,6 +171,10 @@ namespace pridaTia
         }
         protected void ddlCriteria_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (!string.IsNullOrEmpty(ddlCriteria.SelectedValue))
             {
                 string criteria = ddlCriteria.SelectedValue;
@@ -214,6 +222,10 @@ namespace pridaTia
         }
         protected void btnAddValue_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (ddlCriteria.SelectedItem.Text != "Select Criteria" && ddlValue.Text != "Select Value" && ddlValue.Text != "")
             {
                 lstCriteria.Items.Add(ddlCriteria.SelectedItem.Text + ": " + ddlValue.Text);
@@ -355,6 +367,10 @@ namespace pridaTia
         }
         protected void btnRemoveValue_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             foreach (var item in lstCriteria.Items.Cast<ListItem>().Where(item => item.Selected).ToList())
             {
                 lstCriteria.Items.Remove(item);
@@ -364,6 +380,10 @@ namespace pridaTia
        
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             gvResults.DataSource = null;
             lblErrorMsg.Text = "";
             string whereClause = string.Empty;
@@ -547,6 +567,10 @@ namespace pridaTia
         }
         protected void gvResults_PageIndexChanged(Object source, DataGridPageChangedEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             gvResults.CurrentPageIndex = e.NewPageIndex;
             DataTable existingData = Session["ClosingStockReport"] as DataTable;
             if (existingData != null)
@@ -557,6 +581,10 @@ namespace pridaTia
         }
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ddlDistributorPlaceholder.ClearSelection();
             ddlCriteria.ClearSelection();
             ddlHavingClause.ClearSelection();
@@ -571,6 +599,10 @@ namespace pridaTia
 
         protected void btnExportCsv_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             export.WriteToLog("DistributorClosingStockValidation.aspx.cs page ", " Inside btnExportCsv_Click() function");
             DataSet exportdataset = new DataSet();
             if (Session["ClosingStockReport"] != null)
@@ -610,6 +642,10 @@ namespace pridaTia
 
         protected void btnExportText_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             export.WriteToLog("DistributorClosingStockValidation.aspx.cs page ", " Inside btnExportText_Click() function");
             DataSet exportdataset = new DataSet();
             if (Session["ClosingStockReport"] != null)
@@ -653,6 +689,10 @@ namespace pridaTia
         }
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             export.WriteToLog("DistributorClosingStockValidation.aspx.cs page ", " Inside btnExport_Click() function");
             DataSet exportdataset = new DataSet();
             if (Session["ClosingStockReport"] != null)
@@ -716,6 +756,10 @@ namespace pridaTia
         }
         public void btnAddToFav_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = Convert.ToString(Session["StockValidationDtTimeStamp"]);
             string reportName = string.Empty;
             string controlId = "596";

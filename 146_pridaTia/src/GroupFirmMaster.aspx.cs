@@ -50,6 +50,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, System.EventArgs e)
         {
 
@@ -82,6 +83,9 @@ namespace pridaTia
                     // ThreadAbortException, but the rest of Page_Load still runs on this request.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();  
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("GroupFirmMaster.aspx.cs :Page Load ", "");
@@ -183,6 +187,10 @@ namespace pridaTia
         }
         protected void btnSearch_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The criteria are cleared first, so a search that fails leaves no stale criteria for
             // the Excel export.
             Session.Remove("GroupFirmCriteria");
@@ -251,6 +259,10 @@ namespace pridaTia
         }
         protected void btnReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtName.Text = "";
             dgGroupFirmMaster.DataSource = null;
             dgGroupFirmMaster.DataBind();
@@ -259,6 +271,10 @@ namespace pridaTia
 
         protected void btnSelectedRecord_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["ErrorLocation"] = "Error in ItemClass.aspx.cs:In btnSelectedRecord_Click()";
             Session["ErrorPosition"] = "Before binding of grdItemClass";
             string strCond = ""; 
@@ -379,6 +395,10 @@ namespace pridaTia
         }
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             // The navigator passes the target page index as its command argument. The grid is
             // rebound from the session result, so no new query is run.
@@ -399,6 +419,10 @@ namespace pridaTia
 
         protected void dgCenterNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             this.dgGroupFirmMaster.CurrentPageIndex = (int)(e.CommandArgument);
             BindGrid();
             Session["FavReportPgIndex"] = dgGroupFirmMaster.CurrentPageIndex;   // To assign Current Page Index
@@ -413,6 +437,10 @@ namespace pridaTia
         }
         protected void dgRightNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             this.dgGroupFirmMaster.CurrentPageIndex = (int)(e.CommandArgument);
             BindGrid();
             Session["FavReportPgIndex"] = dgGroupFirmMaster.CurrentPageIndex;
@@ -434,6 +462,10 @@ namespace pridaTia
         }
         protected void Export_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             //Excel Report Generation for Group Firm Master
             string strRptName = "GroupFirm Master";
 
@@ -481,6 +513,10 @@ namespace pridaTia
         }
         protected void Text_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strFileName = "GroupFirmMaster.txt";
             string strRptName = "Group Firm Master";
             string strDisType = "text";

@@ -53,6 +53,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
     #endregion
 
     #region Page Load
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -88,6 +89,9 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                 // runs.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
         }
@@ -184,6 +188,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
     #region Import Click
     protected void btnImportExcel_click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // The flag is read again at click time because the button state comes from when the page
         // was first loaded, and another user may have started a run since then.
         strLinkingInProcess = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select Name from Settings where Id='LinkingInProcess'");

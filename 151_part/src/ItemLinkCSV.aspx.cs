@@ -41,6 +41,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
 
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strMessage = "";
         string strFilename = String.Empty;
         string strFileAddress = String.Empty;
@@ -151,6 +155,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
 
     protected void btnInsertDownload_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strFileName = string.Empty;
         string strFileAddress = string.Empty;
         string TempData = string.Empty;
@@ -192,6 +200,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
 
     protected void btnImportCSV_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strFileName = String.Empty;
         string IsBlockImportingProcess = String.Empty;
         SqlConnection conn = new SqlConnection();
@@ -592,6 +604,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
 
     protected void btnValidate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strFileName = fuBrowseFile.PostedFile.FileName;
         if (!string.IsNullOrEmpty(strFileName) && !IsCsvFileName(strFileName))
         {
@@ -658,6 +674,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
 
     protected void btnValidateExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strFileName = FileUpload1.PostedFile.FileName;
         if (!string.IsNullOrEmpty(strFileName) && !IsCsvFileName(strFileName))
         {

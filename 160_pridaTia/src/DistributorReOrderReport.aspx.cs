@@ -96,6 +96,7 @@ namespace pridaTia
             get { return (ASP.global_asax)Context.ApplicationInstance; }
         }
         protected CLImport.TestMailImport clImport = new CLImport.TestMailImport();
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -121,6 +122,9 @@ namespace pridaTia
                     exp.WriteToLog("DistributorReOrderReport.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
             }
@@ -234,6 +238,10 @@ namespace pridaTia
 
         protected void btnGenerate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string distributor = string.Empty;
             string strdistributor = string.Empty;
             string strUOMID = string.Empty;
@@ -365,6 +373,10 @@ namespace pridaTia
 
         protected void btnExportExcel_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string fileName1 = (string)this.ViewState["FromDate"];
             fileName = "DistributorReOrderLevel.xls"; abc = "";
 
@@ -403,6 +415,10 @@ namespace pridaTia
 
         protected void btnAddFavourite_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string str;
 
             string ControlId = "529";
@@ -416,6 +432,10 @@ namespace pridaTia
         }
         protected void btnReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstDistributor.ClearSelection();
             txtAreaID.Text = "";
             t1 = System.DateTime.Today;
@@ -441,6 +461,10 @@ namespace pridaTia
 
         protected void ddlUOM_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblReport.Text = ""; dgDistReorderReport.DataSource = null;
             dgDistReorderReport.DataBind();
             exp.WriteToLog("DistributorReOrderReport.aspx.cs :ddlUOM_SelectedIndexChanged ", "");
@@ -453,6 +477,10 @@ namespace pridaTia
 
         protected void btnGetDistributor_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string areaId = txtAreaID.Text;
             string inputStmt = areaId;
             string[] values = inputStmt.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -508,6 +536,10 @@ namespace pridaTia
         }
         protected void dgLeftNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             dgDistReorderReport.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
@@ -522,6 +554,10 @@ namespace pridaTia
         }
         protected void dgCenterNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistReorderReport.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
             Session["DistReorderPgIndex"] = dgDistReorderReport.CurrentPageIndex;
@@ -534,6 +570,10 @@ namespace pridaTia
         }
         protected void dgRightNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistReorderReport.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
             Session["DistReorderPgIndex"] = dgDistReorderReport.CurrentPageIndex;

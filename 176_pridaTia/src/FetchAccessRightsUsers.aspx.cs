@@ -29,6 +29,7 @@ namespace pridaTia
         }
         OdbcConnection conUrl;
         OdbcCommand cmdUrl, cm;
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             string strUrl, url;
@@ -50,6 +51,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("FetchAccessRightsUsers.aspx.cs :Page Load ", "");
@@ -156,6 +160,10 @@ namespace pridaTia
 
         protected void btnUpdate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcCommand myCommand;
             OdbcTransaction myTransaction = null;
             OdbcConnection myConnection = new OdbcConnection();

@@ -128,6 +128,7 @@ namespace pridaTia
         // Added for specific okta or password policy login
         private bool IsOktaLogin = Convert.ToBoolean(ConfigurationManager.AppSettings["IsOktaLogin"]);
 
+        private bool isAccessDenied;
         private void Page_Load(object sender, EventArgs e)
         {
             string connectionString = "";
@@ -176,6 +177,9 @@ namespace pridaTia
                     Context.ApplicationInstance.CompleteRequest();
 
 
+                    isAccessDenied = true;
+                    objCon.Close();
+                    return;
                 }
                 //objCon is closed
                 objCon.Close();
@@ -788,6 +792,10 @@ namespace pridaTia
 
         private void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             exp.WriteToLog("btnUpdate_Click", "Start");
             if (txtAreaName.Text.Length > 0)
@@ -1256,6 +1264,10 @@ namespace pridaTia
 
         private void btnDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             //Deletes the user from USERMASTER, USERREPORTINGAREA, ORGANIZATIONTREE, FAVOURITEREPORTUSERS, CONTROLACCESSRIGHTS, USERAREAMAPPING and PUSER
             Session["ErrorLocation"] = "UserDetails ASPX.CS, btnDelete_Click Event";
@@ -2908,6 +2920,10 @@ namespace pridaTia
 
         protected void btnGetAreaTree_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (ddlClientId.Visible == true && ddlClientId.SelectedIndex <= 0)
             {
                 lblErrorMsg.Text = "Please select Client";
@@ -2935,12 +2951,20 @@ namespace pridaTia
 
         protected void ddlClientId_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["ClientId"] = ddlClientId.SelectedValue;
             lblErrorMsg.Text = "";
         }
 
         protected void ddlUserType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 VisibleControl(true);
@@ -2999,6 +3023,10 @@ namespace pridaTia
 
         protected void btnAlertDetails_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strName = string.Empty;
             string str = string.Empty;
             string strLogin = string.Empty;

@@ -54,6 +54,7 @@ namespace pridaTia
        
        
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -74,6 +75,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("HistoricalDataDifference.aspx.cs :Page Load ", "");
@@ -190,6 +194,10 @@ namespace pridaTia
 
         protected void btnGenerate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             conn = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
             try
             {
@@ -277,6 +285,10 @@ namespace pridaTia
         }
         protected void btnExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string strFilename = (string)Session["UserName"] + "_HistoricalDataDifference_" + (DateTime.Now.ToString("yyyyMMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture)) + ".xls";
@@ -413,6 +425,10 @@ namespace pridaTia
         }
         protected void ddlBranch_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             FillDistributor();
         }
 

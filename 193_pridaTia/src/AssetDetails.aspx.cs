@@ -132,6 +132,7 @@ namespace pridaTia
         private static int maxAssetID;
         OdbcConnection conUrl;
         OdbcCommand cmdUrl;
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -160,6 +161,9 @@ namespace pridaTia
 
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
             }
@@ -452,6 +456,10 @@ namespace pridaTia
 
         protected void btnAdd_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcCommand cm = new OdbcCommand();
             OdbcTransaction oTran = null;
             OdbcConnection conn = new OdbcConnection();
@@ -847,6 +855,10 @@ namespace pridaTia
 
         protected void ddlAssetType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 lblErrorMsg.Text = "";
@@ -938,6 +950,10 @@ namespace pridaTia
 
         protected void btnCancel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             WriteToSelsalixAuditLog("Close Asset Details page");
             Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
             string s = "<SCRIPT language=javascript>window.close();</SCRIPT>";
@@ -948,6 +964,10 @@ namespace pridaTia
 
         protected void btnDelete_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strQuery = string.Empty;
             strAssetId = string.Empty;
             strAssetId = Request.QueryString["Id"].ToString();
@@ -1290,6 +1310,10 @@ namespace pridaTia
         }
         protected void ddlAssetOwnerShip_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             exp.WriteToLog("AssetDetails ASPX.CS, ddlAssetOwnerShip_SelectedIndexChanged function","");
         }
     }

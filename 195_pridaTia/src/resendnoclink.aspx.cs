@@ -109,6 +109,7 @@ namespace pridaTia
                 return ((ASP.global_asax)(this.Context.ApplicationInstance));
             }
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             string res, SQLQuery;
@@ -138,6 +139,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -419,6 +423,10 @@ namespace pridaTia
         // Handle NOC template checkbox and download
         protected void btnDownloadTemplate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (chkNocTemplate.Checked)
@@ -451,6 +459,10 @@ namespace pridaTia
         // Validate uploaded file
         protected void btnValidate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // Clear previous messages and grid
@@ -546,6 +558,10 @@ namespace pridaTia
         }
         protected void btnImport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // Get the path from session
@@ -933,6 +949,10 @@ namespace pridaTia
         // Preview button click handler
         protected void btnPreview_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 //List to store selected channel partner Ids
@@ -1004,6 +1024,10 @@ namespace pridaTia
         // Send Link button click handler
         protected void btnSendLink_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
             DateTime date = DateTime.Now.AddDays(-1);
             string rawQtr = ViewState["NOCQtrMonth"].ToString(); // e.g., "OCT,NOV,DEC"

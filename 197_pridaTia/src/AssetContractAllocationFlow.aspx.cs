@@ -49,6 +49,7 @@ namespace pridaTia
         }
         #endregion
         #region Pageload, fillgrid,tab Click
+        private bool isAccessDenied;
         //Pageload
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -73,6 +74,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("AssetContractAllocationFlow.aspx.cs :Page Load ", "");
@@ -99,6 +103,10 @@ namespace pridaTia
         //Tab Contract Click
         protected void btnContract_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hidtab.Value = "1";//Contract
             lblTabName.Text = btnContract.Text;
             fillGrid();
@@ -109,6 +117,10 @@ namespace pridaTia
         //Add Button Click to show Contract panel
         protected void btnAddContract_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Button btn = sender as Button;
             //Find The Parent Control (Row) Of The Button
             GridViewRow gr = (GridViewRow)btn.NamingContainer;
@@ -130,6 +142,10 @@ namespace pridaTia
         //Add Contract Detail Button Click
         protected void btnAdd_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             #region Variable
             OdbcConnection con = new OdbcConnection(connectionString);
             OdbcCommand cmdT;
@@ -228,6 +244,10 @@ namespace pridaTia
         //Tab Asset Allocation Click
         protected void btnAllocation_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hidtab.Value = "2";//Asset Allocation
             lblTabName.Text = btnAllocation.Text;
             fillGrid();
@@ -236,6 +256,10 @@ namespace pridaTia
         //Add Button Click to show Asset Allocation panel
         protected void btnAddAllocation_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dicAsset = new Dictionary<string, string>();
             Button btn = sender as Button;
             //Find The Parent Control (Row) Of The Button
@@ -274,6 +298,10 @@ namespace pridaTia
         //Asset Allocate Click
         protected void btnAllocate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 Button btn = sender as Button;
@@ -391,6 +419,10 @@ namespace pridaTia
         //Tab Asset Installation Click
         protected void btnInstallation_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hidtab.Value = "3";//Asset Installation
             lblTabName.Text = btnInstallation.Text;
             fillGrid();
@@ -399,6 +431,10 @@ namespace pridaTia
         //Add Button Click to show Asset Installation panel
         protected void btnAddInstallation_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Button btn = sender as Button;
             //Find The Parent Control (Row) Of The Button
             GridViewRow gr = (GridViewRow)btn.NamingContainer;
@@ -409,6 +445,10 @@ namespace pridaTia
         //Get teh asset for particular Asset Type 
         protected void btnGetInstallationAsset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Dictionary<string, string> dicAsset = new Dictionary<string, string>();
             string classificationValues = string.Empty;
             string assetType = string.Empty;
@@ -464,6 +504,10 @@ namespace pridaTia
         //Asset Installation Click
         protected void btnAssetInstallation_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 Button btn = sender as Button;
@@ -503,6 +547,10 @@ namespace pridaTia
         //Tab Asset DeAllocation Click
         protected void btnDeAllocation_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hidtab.Value = "4";//Asset DeAllocation
             lblTabName.Text = btnDeAllocation.Text;
             fillGrid();
@@ -512,6 +560,10 @@ namespace pridaTia
         //Add Button Click to show Asset DeAllocation panel
         protected void btnAddDeAllocation_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Button btn = sender as Button;
             //Find The Parent Control (Row) Of The Button
             GridViewRow gr = (GridViewRow)btn.NamingContainer;
@@ -523,6 +575,10 @@ namespace pridaTia
         //Asset DeAllocation Click
         protected void btnAssetDeAllocate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
             try
             {
@@ -792,6 +848,10 @@ namespace pridaTia
         //Get teh asset for particular Asset Type 
         protected void btnGetAsset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Dictionary<string, string> dic = new Dictionary<string, string>();
             string classificationValues = string.Empty;
             string assetType = string.Empty;

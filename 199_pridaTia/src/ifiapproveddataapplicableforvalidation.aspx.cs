@@ -33,6 +33,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -62,6 +63,9 @@ namespace pridaTia
                     // thread. The rest of Page_Load, including the IsPostBack block, still runs.
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 else
                 {
@@ -94,6 +98,10 @@ namespace pridaTia
 
         protected void btnGetDistributors_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             GetDistributorsForValidation();
         }
         private void GetDistributorsForValidation()
@@ -148,6 +156,10 @@ namespace pridaTia
         }
         protected void btnSave_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 bool hasUncheckedRows = false;
@@ -322,6 +334,10 @@ namespace pridaTia
         }
         protected void GridView1_RowCommand(object sender, GridViewCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (e.CommandName == "SelectLogId")
             {
                 string logId = e.CommandArgument.ToString();
@@ -333,6 +349,10 @@ namespace pridaTia
         }
         protected void ddlAction_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // Get the DropDownList and find the corresponding Remark TextBox

@@ -68,6 +68,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         ucId.Redirect();
     }
 
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
 
@@ -97,6 +98,9 @@ public partial class DashBoardGraph : System.Web.UI.Page
                 WriteToLog("DashBoardGraph.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
         }
@@ -1441,6 +1445,10 @@ public partial class DashBoardGraph : System.Web.UI.Page
 
     protected void TabContainerContent_OnActiveTabChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             divFilterIcon.Visible = false;
@@ -1465,6 +1473,10 @@ public partial class DashBoardGraph : System.Web.UI.Page
 
     public void GetSelectedFilters(object sender, ImageClickEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
         try
         {
@@ -1496,6 +1508,10 @@ public partial class DashBoardGraph : System.Web.UI.Page
 
     protected void btnBack_click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
 
@@ -2067,6 +2083,10 @@ public partial class DashBoardGraph : System.Web.UI.Page
 
     public void btnFilter_Click(object sender, ImageClickEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             List<string> strMoreThanOneLevelFilter = new List<string>();
@@ -2497,6 +2517,10 @@ public partial class DashBoardGraph : System.Web.UI.Page
 
     protected void ddlUOM_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string UOM = hdnUOM.Value.ToString();
         if (UOM == "Select UOM")
         {

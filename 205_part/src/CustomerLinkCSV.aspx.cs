@@ -42,6 +42,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
     }
     #region Events
 
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -69,6 +70,9 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("CustomerLinkCSV.aspx.cs :Page Load ", "");
@@ -206,6 +210,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
 
     protected void btnValidateCSV_click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             if (FileUpload1.PostedFile.FileName == "")
@@ -227,6 +235,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
     }
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strMasterContent = "";
         string fileName = string.Empty;
         string pathString = string.Empty;
@@ -286,6 +298,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
 
     protected void btnImportExcel_click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         lblMessage.Text = "";
         errLbl.Text = "";
         string ID = string.Empty;
@@ -842,6 +858,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
     #endregion
     protected void btnInsertDownload_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string fileName = string.Empty;
         string pathString = string.Empty;
         string Rowdetail = string.Empty;

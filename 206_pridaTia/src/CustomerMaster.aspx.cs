@@ -172,6 +172,7 @@ namespace pridaTia
             }
         }
 
+        private bool isAccessDenied;
         /// <summary>
         /// Page Load Event
         /// </summary>
@@ -202,6 +203,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
 
@@ -490,6 +494,10 @@ namespace pridaTia
 
         private void btnGo_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["Branch"] = ddlBranch.SelectedValue;
             DataSet dsCustomers;
             string whereClause = GetWhereClause();
@@ -539,6 +547,10 @@ namespace pridaTia
 
         private void btnReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtLicenceNo.Text = "";
             txtName.Text = "";
             ddlBranch.SelectedIndex = -1;
@@ -611,6 +623,10 @@ namespace pridaTia
 
         private void Export_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strFileHeader = "Customer Master";
             string strFileData = "";
             //Create Unique File Name for each user when they create report     
@@ -920,6 +936,10 @@ namespace pridaTia
 
         private void Text_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strFileName = (string)Session["UserName"] + "_CustomerMaster_" + System.DateTime.Now.ToString("yyyyMMMddhhmmss") + ".txt";
             string strFileHeader = "Customer Master";
             string strFileData = "";
@@ -949,6 +969,10 @@ namespace pridaTia
         int PageCount;
         private void btnSelectedRecord_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string whereClause = GetWhereClause();
             //Name contains in Where Clause
             string nameClause = "";
@@ -1038,6 +1062,10 @@ namespace pridaTia
 
         protected void MyLnkButton_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             String strpath;
             strpath = "ViewAreaTreeImage.aspx?parentName=CustomerMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
             string s = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + strpath + "';mywin.focus();</script>";
@@ -1071,6 +1099,10 @@ namespace pridaTia
 
         protected void dgCustomer_PageIndexChanging(object sender, System.Web.UI.WebControls.GridViewPageEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (e.NewPageIndex >= 0)
             {
 
@@ -1085,12 +1117,20 @@ namespace pridaTia
         }
         protected void firstBtnImg_Click(object sender, ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             int pagecount = 0;
             dgCustomer.PageIndex = pagecount;
             BindGrid();
         }
         protected void nextBtnImg_Click(object sender, ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             int pagecount = dgCustomer.PageIndex + 1;
             if ((pagecount != -1) && (pagecount < dgCustomer.PageCount))
             {
@@ -1101,6 +1141,10 @@ namespace pridaTia
         }
         protected void lastBtnImg_Click(object sender, ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             int pagecount = dgCustomer.PageCount - 1;
             if ((pagecount != -1) && (pagecount < dgCustomer.PageCount))
             {
@@ -1110,6 +1154,10 @@ namespace pridaTia
         }
         protected void PrevBtnImg_Click(object sender, ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             int pagecount = dgCustomer.PageIndex - 1;
             if ((pagecount != -1) && (pagecount < dgCustomer.PageCount))
             {

@@ -55,6 +55,7 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
         //if not logged-in, redirect to login.aspx page
         ucId.Redirect();
     }
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -74,6 +75,9 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("DistributorFileUploadStatus.aspx.cs :Page Load ", "");
@@ -153,6 +157,10 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
     }
     protected void btnGenerate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strStateIdList = string.Empty;
         string strStateNameList = string.Empty;
         OdbcConnection con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
@@ -286,6 +294,10 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
     }
     protected void btnExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             string attachment = (string)Session["UserName"] + "_DistributorFileUploadStatus_"
@@ -554,6 +566,10 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
     }
     protected void btnAddFavourite_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         String strStateIdList = string.Empty;
         ControlId = "527";
         fvClause = "'" + txtNDays.Text.Replace("'", "''") + "'";
@@ -608,6 +624,10 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
     }
     protected void ddlBranch_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         if (ddlBranch.SelectedIndex > 0)
         {
             strStateIdList = string.Empty;
@@ -857,16 +877,28 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
 
     protected void ddlDistributorType_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         FillDistributorGroup();
     }
 
     protected void ddlDistributorGroup_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         FillDistributorType();
     }
 
     protected void chkState_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         strStateIdList = string.Empty;
         strStateNameList = string.Empty;
         string strArea = string.Empty;
@@ -898,6 +930,10 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
 
     protected void btReset_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         chkState.ClearSelection(); txtDistributorName.Text = string.Empty; hdfDistributorid.Value = "";
         ddlBranch.SelectedIndex = 0; ddlDistributorGroup.SelectedIndex = 0; ddlDistributorType.SelectedIndex = 0;
         gvDistFileStatus.DataSource = null; gvDistFileStatus.DataBind();

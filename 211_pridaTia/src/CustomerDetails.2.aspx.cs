@@ -13,6 +13,7 @@ namespace pridaTia
 
    public partial  class CustomerDetails : System.Web.UI.Page
    {
+      private bool isAccessDenied;
       private void Page_Load(object sender, System.EventArgs e)
       {
          #region  Page Security
@@ -39,6 +40,9 @@ namespace pridaTia
             {
                Response.Redirect("Menu.aspx", false);
                Context.ApplicationInstance.CompleteRequest();
+               isAccessDenied = true;
+               conUrl.Close();
+               return;
             }
 
             conUrl.Close();

@@ -404,6 +404,10 @@ namespace pridaTia
 
         private void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string CustId = "0";
             char addMode = '0';
             string sQry = "";

@@ -25,6 +25,10 @@ namespace pridaTia
 
         private void btnDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection myConnection = null;
             OdbcCommand myCommand = null;
             OdbcTransaction myTransaction = null;
@@ -220,6 +224,10 @@ namespace pridaTia
         }
         private void btnFormName_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
            
             ddlBranch.SelectedIndex = Convert.ToInt32(Session["Branch"]);
             ddlCustClass.SelectedIndex = Convert.ToInt32(Session["CustClass"]);
@@ -232,37 +240,65 @@ namespace pridaTia
         }
         private void ddlBranch_SelectedIndexChanged(Object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             Session["Branch"] = ddlBranch.SelectedIndex;
         }
         private void ddlCustClass_SelectedIndexChanged(Object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             Session["CustClass"] = ddlCustClass.SelectedIndex;
         }
         private void ddlLicType_SelectedIndexChanged(Object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             Session["LicenseType"] = ddlLicType.SelectedIndex;
         }
         private void ddlOctroiZone_SelectedIndexChanged(Object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             Session["OctroiZone"] = ddlOctroiZone.SelectedIndex;
         }
 
         private void ddlCustGrp_SelectedIndexChanged(Object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             Session["CustGroup"] = ddlCustGrp.SelectedIndex;
         }
         protected void ddlSegment_SelectedIndexChanged(Object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             Session["Segment"] = ddlSegment.SelectedIndex;
         }
         protected void ddlSubSegment_SelectedIndexChanged(Object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             Session["SubSegment"] = ddlSubSegment.SelectedIndex;
         }

@@ -300,6 +300,10 @@ namespace pridaTia
         }
         protected void btnAlertDetails_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strSql = string.Empty;
             string UserId = string.Empty;
 

@@ -51,6 +51,7 @@ public partial class ItemLink : System.Web.UI.Page
     {
         ucId.Redirect();
     }
+    private bool isAccessDenied;
     /// <summary>
     /// Order: access check, then the LinkingInProcess gate, first-load setup and rebinding. The
     /// finally block then sets the role-based export buttons and cache headers, which run even when
@@ -86,6 +87,9 @@ public partial class ItemLink : System.Web.UI.Page
                 // is still closed and the log line still written.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("ItemLink.aspx.cs :Page Load ", "");
@@ -447,6 +451,10 @@ public partial class ItemLink : System.Web.UI.Page
     }
     private void btSearch_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // FillGrid reads Session["ItemLinkPgIndex"] to pick the page, so it is reset first to make
         // a new search start on page one.
         dgItemLink.CurrentPageIndex = 0;
@@ -848,6 +856,10 @@ public partial class ItemLink : System.Web.UI.Page
     #region "Grid Navigator Event"
     private void DataGridNavigator1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // CommandArgument must be a boxed int page index, or the cast throws.
         dgItemLink.CurrentPageIndex = (int)e.CommandArgument;
         Session["ItemLinkPgIndex"] = dgItemLink.CurrentPageIndex;
@@ -864,6 +876,10 @@ public partial class ItemLink : System.Web.UI.Page
 
     private void DataGridNavigator2_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // Same as DataGridNavigator1_Command; the three navigators share one set of session
         // values.
         dgItemLink.CurrentPageIndex = (int)e.CommandArgument;
@@ -879,6 +895,10 @@ public partial class ItemLink : System.Web.UI.Page
 
     private void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // Same as DataGridNavigator1_Command; the three navigators share one set of session
         // values.
         dgItemLink.CurrentPageIndex = (int)e.CommandArgument;
@@ -895,6 +915,10 @@ public partial class ItemLink : System.Web.UI.Page
     #endregion
     private void btReset_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // -1 clears the selection, so the list renders with its first entry, the "All ..." item,
         // selected.
         cmbDistributor.SelectedIndex = -1;
@@ -924,6 +948,10 @@ public partial class ItemLink : System.Web.UI.Page
     /// </summary>
     private void btnSelectedRecord_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         Session["ErrorLocation"] = "Error in ItemLink.aspx.cs:In Page_Load()";
         Session["ErrorPosition"] = "Before defining the connectionstring";
         strAreaId = string.Empty;
@@ -1440,6 +1468,10 @@ public partial class ItemLink : System.Web.UI.Page
 
     protected void rbnType_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // Index 1 is the Linked option. HasSales is cleared and locked there, so Linked searches
         // started after this send HasSale as false.
         if (rbnType.SelectedIndex == 1)
@@ -1525,11 +1557,19 @@ public partial class ItemLink : System.Web.UI.Page
     }
     protected void cmbDistributor_SelectedIndexChanged1(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         this.aceCname.ContextKey = Convert.ToString(this.cmbDistributor.SelectedValue) + "," + Convert.ToString(this.rbnType.SelectedValue) + "," + Convert.ToString(this.chkHasSales.Checked) + "," + "\"" + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'") + "\"";
     }
 
     protected void btnExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string destFile = string.Empty;
         string excelName = string.Empty;
         string extension = string.Empty;
@@ -2214,6 +2254,10 @@ public partial class ItemLink : System.Web.UI.Page
     }
     protected void ddlState_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string AreaWhere = string.Empty;
 
         // Closed distributors stay listed with " (Closed)" appended. The text and value fields
@@ -2258,6 +2302,10 @@ public partial class ItemLink : System.Web.UI.Page
 
     protected void BtnExportToCsv_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         Session["ErrorLocation"] = "Error in CustomerLink.aspx.cs :Error in Exporting to Excel on BtnExportToCsv_Click";
         Session["ErrorPosition"] = "Before calling Export()";
 
@@ -2367,6 +2415,10 @@ public partial class ItemLink : System.Web.UI.Page
 
     protected void btnGetAreaTree_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             string js = "getAreaTree()";

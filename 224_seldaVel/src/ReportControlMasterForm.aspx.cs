@@ -34,6 +34,7 @@ namespace seldaVel
 
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
 
@@ -70,6 +71,9 @@ namespace seldaVel
                     // later pipeline stages, but the rest of Page_Load still runs.
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 
@@ -114,6 +118,10 @@ namespace seldaVel
         }
         protected void btnGo_Click(object sender, EventArgs e)
         {
+           if (isAccessDenied)
+           {
+               return;
+           }
            OdbcCommand cmd;
            OdbcConnection conn = new OdbcConnection(ConfigurationManager.AppSettings["connectionstring"]);
            DataSet ds = new DataSet();
@@ -174,6 +182,10 @@ namespace seldaVel
      
         protected void dgCenterNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             exp.WriteToLog("ReportControlMasterForm.aspx.cs :dgCenterNav_Command ", "dgCenterNav_Command");
             dgRptControl.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
@@ -192,6 +204,10 @@ namespace seldaVel
 
         protected void dgLeftNav_Command(Object sender, CommandEventArgs e)
         {
+             if (isAccessDenied)
+             {
+                 return;
+             }
 
              exp.WriteToLog("ReportControlMasterForm.aspx.cs :dgLeftNav_Command ", "dgLeftNav_Command");
             dgRptControl.CurrentPageIndex = (int)e.CommandArgument;
@@ -207,6 +223,10 @@ namespace seldaVel
 
         protected void dgRightNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             exp.WriteToLog("ReportControlMasterForm.aspx.cs :dgRightNav_Command ", "dgRightNav_Command");
             dgRptControl.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
@@ -240,6 +260,10 @@ namespace seldaVel
 
         protected void btnSelectedRecord_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             string strQuery = GetWhereClause();
 

@@ -425,6 +425,10 @@ namespace pridaTia
         /// </summary>
         protected void btnAlertDetails_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strQuery = string.Empty;
             string UserId = string.Empty;
             try

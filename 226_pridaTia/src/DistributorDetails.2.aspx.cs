@@ -21,6 +21,7 @@ namespace pridaTia
     public partial class DistributorDetails : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
     {
         #region PageLoad
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -45,6 +46,9 @@ namespace pridaTia
                     {
                         Response.Redirect("Menu.aspx", false);
                         Context.ApplicationInstance.CompleteRequest();
+                        isAccessDenied = true;
+                        conUrl.Close();
+                        return;
                     }
                 }
 

@@ -94,6 +94,10 @@ namespace pridaTia
 
         private void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strId = "0";
             string LoginId;
             string Password;

@@ -26,6 +26,10 @@ namespace pridaTia
     {
         private void btnDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // These session values record where processing had reached, so an error handler can
             // report the step. They are overwritten before each delete.
             Session["ErrorLocation"] = "Error in DistributorDetails.aspx.cs :fillCombo()";

@@ -58,6 +58,7 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
         ucId.Redirect();
     }
 
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -82,6 +83,9 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
                 // but the rest of Page_Load still runs after this.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                con.Close();
+                return;
             }
             con.Close();
             exp.WriteToLog("CompanyOpeningStockEntry.aspx.cs :Page Load ", "");           
@@ -135,6 +139,10 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
     }
     protected void btnOk_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
         DataSet ds = new DataSet();
         
@@ -161,6 +169,10 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
     }
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         TextBox txtId, txtOldBalance, txtCases, txtBottles;
         Decimal newBalance = 0, oldBalance = 0,finBal=0;
         Label lblBPC;

@@ -68,6 +68,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -106,6 +107,9 @@ namespace pridaTia
                     // method.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
             }
@@ -171,6 +175,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // Paging restarts at the first page for every new search, so an index left over
@@ -247,6 +255,10 @@ namespace pridaTia
 
         private void dgLeftNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // The navigator supplies the target page index as a boxed int in CommandArgument;
@@ -272,6 +284,10 @@ namespace pridaTia
 
         private void dgCenterNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 dgAssetMaster.CurrentPageIndex = (int)e.CommandArgument;
@@ -292,6 +308,10 @@ namespace pridaTia
 
         private void dgRightNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 dgAssetMaster.CurrentPageIndex = (int)e.CommandArgument;
@@ -351,6 +371,10 @@ namespace pridaTia
         /// </summary>
         protected void btnSelectedRecord_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 dgAssetMaster.CurrentPageIndex = 0;

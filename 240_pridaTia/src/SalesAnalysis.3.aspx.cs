@@ -11,6 +11,10 @@ namespace pridaTia
     {
         protected void btnGenrate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblOutletsOfMsg.Text = string.Empty;
             try
             {

@@ -185,6 +185,10 @@ namespace pridaTia
 
         protected void btnRemoveCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblOutletsOfMsg.Text = String.Empty;
             if (lstCriteria.SelectedIndex != -1)
             {
@@ -219,21 +223,37 @@ namespace pridaTia
 
         protected void btnRowsUP_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstRows, true);
         }
 
         protected void btnColUp_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstColumns, true);
         }
 
         protected void btnColDown_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstColumns, false);
         }
 
         protected void btnRowDown_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstRows, false);
         }
 
@@ -276,6 +296,10 @@ namespace pridaTia
 
         protected void btnRowToCol_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string temprowGrp = getRows();
             string[] arrRow = new string[0];
             isPresent = false;
@@ -321,6 +345,10 @@ namespace pridaTia
         /// </summary>
         protected void btnReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtValue.Text = "";
             hdfValueid.Value = "";
             lstGroup.SelectedIndex = -1;
@@ -388,6 +416,10 @@ namespace pridaTia
         /// </summary>
         protected void ddlDatabase_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string tempUOMId = "";
             string currentDatabase;
             string defaultUOM;
@@ -465,6 +497,10 @@ namespace pridaTia
         /// </summary>
         protected void cmbOption_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Report rpt = new Report();
             DateTime dt = DateTime.Today;
             lblNDays.Visible = false;
@@ -655,6 +691,10 @@ namespace pridaTia
         /// </summary>
         protected void txtNDays_TextChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (cmbOption.SelectedIndex == 4)
             {
                 DateTime dt = DateTime.Today;
@@ -725,6 +765,10 @@ namespace pridaTia
 
         protected void ddlCriteria_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The session value must already be set before this runs, because casting null to bool
             // throws before the try block.
             IsAutoCompleteValueControl = (bool)Session["IsAutoCompleteValueControl"];
@@ -782,6 +826,10 @@ namespace pridaTia
         /// </summary>
         protected void btnAddCriteria_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 dataTable = (DataTable)Session["grpList"];

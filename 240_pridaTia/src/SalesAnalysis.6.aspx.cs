@@ -18,6 +18,10 @@ namespace pridaTia
     {
         protected void btnOrderBy_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string[] colname=new string[0];
@@ -83,19 +87,35 @@ namespace pridaTia
         }
         protected void btnOrderUp_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstOrderBy, true);
         }
         protected void btnOrderDown_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstOrderBy, false);
         }
         protected void btnRemoveOrderBy_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstOrderBy.SelectedIndex != -1)
                 lstOrderBy.Items.Remove(lstOrderBy.SelectedItem);
         }
         protected void btnSubTotalBy_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // The source must come from exactly one list. On a user click,
@@ -171,14 +191,26 @@ namespace pridaTia
         }
         protected void lstRows_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstOrderBy.SelectedIndex = -1;
         }
         protected void lstOrderBy_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstRows.SelectedIndex = -1;
         }
         protected void btnSubTotalRemove_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstSubTotalBy.SelectedIndex != -1)
                 lstSubTotalBy.Items.Remove(lstSubTotalBy.SelectedItem);
         }
@@ -189,10 +221,18 @@ namespace pridaTia
         }
         protected void btnBack_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             mvSales.ActiveViewIndex = 0;
         }
         protected void ddlDataClause_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // RETURN selects a negative having filter; any other clause selects a positive one.
             if (ddlDataClause.SelectedValue.ToString() == "RETURN")
                 txtHaving.Text = "<0";
@@ -348,6 +388,10 @@ namespace pridaTia
         /// <param name="e"></param>        
         protected void btnUploadCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             bool IsFileValid = true;
             bool pdfOutput = true;
             bool xlsOutput = false;

@@ -69,6 +69,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -97,6 +98,9 @@ namespace pridaTia
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     exp.WriteToLog("SalesAnalysis.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 else
                 {

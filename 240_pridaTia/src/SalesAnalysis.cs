@@ -543,6 +543,10 @@ namespace pridaTia
         /// </summary>
         protected void btnAddRows_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string columns = getColumns();
             string[] strArray = new string[0];
             this.isPresent = false;
@@ -592,6 +596,10 @@ namespace pridaTia
         /// </summary>
         protected void btnAddCol_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             this.lblDateMessageGrp.Text = "";
             string rows = this.getRows();
             string columns = this.getColumns();
@@ -656,6 +664,10 @@ namespace pridaTia
         /// </summary>
         protected void btnRemoveRow_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (!(this.lstRows.SelectedIndex != -1))
                 return;
             ListItem listItem = new ListItem(this.lstRows.SelectedItem.Text, this.lstRows.SelectedItem.Value);

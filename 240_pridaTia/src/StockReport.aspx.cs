@@ -70,6 +70,10 @@ namespace pridaTia
         private string strFavId = "", strAreaReportingName = string.Empty;
         protected void chkIncludeDateValidation_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // A missing session entry makes strNewSession null and the next line throws; the
@@ -91,6 +95,10 @@ namespace pridaTia
         }
         protected void ddlExport_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // The option is matched either by its visible text or by its value, so renaming

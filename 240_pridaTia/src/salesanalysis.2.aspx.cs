@@ -16,6 +16,10 @@ namespace pridaTia
     {
         protected void btnRemoveCol_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // SelectedIndex is -1 when no column is chosen, so the click then does nothing.
             if (lstColumns.SelectedIndex != -1)
             {

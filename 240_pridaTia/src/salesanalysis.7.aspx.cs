@@ -237,6 +237,10 @@ namespace pridaTia
         }
         protected void ddlSalesfor_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ddlCriteria.SelectedIndex = 0;
             txtValue.Text = "";
             hdfValueid.Value = "";            
@@ -289,6 +293,10 @@ namespace pridaTia
         }
         protected void btnSaveFavCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string rows = getRows();

@@ -43,6 +43,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -74,6 +75,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    Conn.Close();
+                    return;
                 }
 
                 Conn.Close();
@@ -270,6 +274,10 @@ namespace pridaTia
 
         protected void btnUpdate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strAreaID = "";
             int ChildRouteID = 0;
             string[] strArrAreaID = null;
@@ -649,6 +657,10 @@ namespace pridaTia
 
         protected void btnDelete_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection odbc = new OdbcConnection();
             OdbcTransaction Transaction = null;
             try
@@ -702,6 +714,10 @@ namespace pridaTia
 
         protected void btnAddArea_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string TempUserAreaLocationTS = "";
             if (ViewState["TempUserArea"] != null)
             {
@@ -740,6 +756,10 @@ namespace pridaTia
 
         protected void btnRemoveArea_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string TempRemoveString = (string)ViewState["TempUserArea"];
             string LabelID = "";
             LabelID = txtAreaID.Text;

@@ -35,6 +35,7 @@ public class areatreeview : System.Web.UI.Page,System.Web.SessionState.IRequires
     private OdbcCommand cmdUrl;
 
 	#endregion
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"].ToString();
@@ -80,6 +81,9 @@ public class areatreeview : System.Web.UI.Page,System.Web.SessionState.IRequires
                 // Passing false to Redirect and then calling CompleteRequest avoids the
                 // ThreadAbortException, so the rest of Page_Load still runs for this request.
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
 
             conUrl.Close();
@@ -249,6 +253,10 @@ public class areatreeview : System.Web.UI.Page,System.Web.SessionState.IRequires
     /// </summary>
     protected void tvCategories_TreeNodePopulate(object sender, TreeNodeEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         TreeNode node = e.Node;
         string myCodeId;
         myCodeId = node.Value;
@@ -292,6 +300,10 @@ public class areatreeview : System.Web.UI.Page,System.Web.SessionState.IRequires
     /// </summary>
     protected void tvCategories_CheckChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         foreach (TreeNode tn in tvCategories.CheckedNodes)
         {
             Session["popareaname"] = tn.Text;

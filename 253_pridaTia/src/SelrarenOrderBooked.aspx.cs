@@ -55,6 +55,7 @@ namespace pridaTia
 
         #endregion
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             string absolutePath;
@@ -81,6 +82,9 @@ namespace pridaTia
                     Response.Redirect("Menu.aspx", false);
 
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
 
@@ -262,6 +266,10 @@ namespace pridaTia
 
         protected void btnView_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string strQuery = string.Empty;
@@ -556,6 +564,10 @@ namespace pridaTia
 
         protected void ddlExecutive_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             SetContextKey();
             OdbcConnection ConnUse = new OdbcConnection(strConnetionString);
             strQuery = "select AreaId from UserMaster where id= ?";
@@ -592,11 +604,19 @@ namespace pridaTia
 
         protected void ddlRoute_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             SetContextKey();
         }
 
         protected void Export_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             string reportTitle = "Selraren Order Booked";
             exp.WriteToLog("Export_Click() Function :", reportTitle);
@@ -652,6 +672,10 @@ namespace pridaTia
 
         protected void btnReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 ddlExecutive.SelectedIndex = 0;
@@ -674,6 +698,10 @@ namespace pridaTia
 
         protected void ddlCollectionType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             if (ddlCollectionType.SelectedValue == "2")
             {
@@ -706,6 +734,10 @@ namespace pridaTia
         #endregion
         protected void txtNDays_TextChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (cmbOption.SelectedIndex == 4)
             {
                 DateTime _Todt = DateTime.Today;
@@ -759,6 +791,10 @@ namespace pridaTia
         }
         protected void cmbOption_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Report rpt = new Report();
             DateTime _Today = System.DateTime.Today;
             lblNDays.Visible = false;
@@ -963,6 +999,10 @@ namespace pridaTia
 
         protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             //To get Favourite Report
             dtTimeStamp = (string)Session["dtTimeStamp"];
             string strControlId = (string)Session["ControlId" + dtTimeStamp];

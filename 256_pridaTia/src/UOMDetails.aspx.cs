@@ -50,6 +50,7 @@ namespace pridaTia
 
         #region Page Load
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -77,6 +78,9 @@ namespace pridaTia
                     // thread, so the rest of Page_Load still runs first.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("UOMDetails.aspx.cs :Page Load ", "");
@@ -297,6 +301,10 @@ namespace pridaTia
 
         protected void ddlUOMKey_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dsUOMKey = (DataSet)ViewState["dsUOMKey"];
             if (ddlUOMKey.SelectedIndex > 0)
                 txtFormula.Text = dsUOMKey.Tables[0].Rows[ddlUOMKey.SelectedIndex - 1]["UOMFormula"].ToString();
@@ -306,6 +314,10 @@ namespace pridaTia
 
         protected void btnUpdate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             query = "";
             int Quantity = 0;
             isLevel = (bool)ViewState["isLevel"];
@@ -444,6 +456,10 @@ namespace pridaTia
 
         protected void btnDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             UOMID = Request.QueryString["id"];
             try
             {

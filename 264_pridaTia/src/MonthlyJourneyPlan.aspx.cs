@@ -53,6 +53,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -86,6 +87,9 @@ namespace pridaTia
                     // this request.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();//To Stop Further Execution
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("MonthlyJourneyPlan.aspx.cs :Page Load ", "");
@@ -181,6 +185,10 @@ namespace pridaTia
 
         protected void ddlExecutive_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             SetContextKey();
         }
 
@@ -312,6 +320,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
 
         public void SaveButton_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             query = string.Empty;
             string EntityName = string.Empty;
             bool isEntityNamePresent = false;
@@ -570,6 +582,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
 
         protected void Calendar1_SelectionChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             export.WriteToLog("MonthlyJourneyPlan.aspx.cs :", "Inside Calendar1_SelectionChanged()");
 
             SetContextKey(); // EITS-21673
@@ -870,6 +886,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
 
         public void goButton_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string ddlValue = ddlMonthYear.SelectedValue; // "{05-2025} May 2025"
             // Keeps only the text after '}', which must parse as a month and year once "1-" is
             // prefixed.
@@ -888,6 +908,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
 
         public void addButton_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string Id = string.Empty;
             try
             {
@@ -959,6 +983,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
 
         public void removeButton_Click(object sender, EventArgs e)
         {
+                if (isAccessDenied)
+                {
+                    return;
+                }
                 // With nothing selected, Remove empties the whole list. Otherwise it removes the
                 // selected items from the end backwards so indexes stay valid.
                 bool listHasItems = lstDist.Items.Cast<ListItem>().Any(item => item.Selected);
@@ -988,6 +1016,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
         /// </summary>
         public void CloseButton_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtSearch.Text = "";
             hdfid.Value = "";
             lstDist.Items.Clear();
@@ -1004,6 +1036,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
         /// </summary>
         public void CloseButton_Click1(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtName.Text = "";
             txtAlias.Text = "";
             ScriptManager.RegisterStartupScript(this, GetType(), "Pop", "openModal();", true);
@@ -1011,6 +1047,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
 
         public void SaveButton_Click1(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             int rowCount = 0;
 
             DataSet dataset = new DataSet();
@@ -1117,6 +1157,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
 
         protected void RadioButtonChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 selectedIndex = (sender as RadioButtonList).SelectedIndex;

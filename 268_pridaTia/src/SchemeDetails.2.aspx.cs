@@ -15,6 +15,7 @@ namespace pridaTia
 {
     public partial class SchemeDetails : System.Web.UI.Page
     {
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -41,6 +42,9 @@ namespace pridaTia
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     exp.WriteToLog("SchemeDetails.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("SchemeDetails.aspx.cs :Page Load ", "");

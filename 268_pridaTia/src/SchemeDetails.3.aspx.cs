@@ -170,6 +170,10 @@ namespace pridaTia
         }
         protected void btnAdd_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             
             mID = "0"; dmlFlag = '0';
             string strAdditionalRebateItem = string.Empty;
@@ -468,6 +472,10 @@ namespace pridaTia
         }
         protected void btnCancel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["Slab"] = "";
             Session["Slab"] = null;
             Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnGo').click(); }</script>");
@@ -558,6 +566,10 @@ namespace pridaTia
 
         protected void dgRightNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgSchemeSlabs.CurrentPageIndex = (int)e.CommandArgument;
 
             BindGrid();
@@ -572,6 +584,10 @@ namespace pridaTia
         }
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgSchemeSlabs.CurrentPageIndex = (int)e.CommandArgument;
 
             BindGrid();
@@ -588,6 +604,10 @@ namespace pridaTia
         }
         protected void dgCenterNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgSchemeSlabs.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
             Session["SlabPgIndex"] = dgSchemeSlabs.CurrentPageIndex;
@@ -607,6 +627,10 @@ namespace pridaTia
         protected void dgSchemeSlabs_PageIndexChanged(object source,
            DataGridPageChangedEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgSchemeSlabs.CurrentPageIndex = e.NewPageIndex;
             BindGrid();
         }
@@ -618,6 +642,10 @@ namespace pridaTia
 
         protected void btnDeleteWhole_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcCommand cmd;
             OdbcTransaction trans = null;
             try
@@ -705,6 +733,10 @@ namespace pridaTia
 
         protected void btnLstArea_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strUserAreaID = Session["UserAreaID"].ToString();
             conn = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"].ToString());
             conn.Open();

@@ -106,6 +106,10 @@ namespace pridaTia
 
         protected void dgSchemeSlabs_ItemCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (e.CommandName == "Delete")
             {
                 int ID = int.Parse(e.Item.Cells[1].Text);
@@ -167,6 +171,10 @@ namespace pridaTia
 
         protected void rblSchemeType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             PopulateBrandTree();
         }
 
@@ -278,6 +286,10 @@ namespace pridaTia
 
         protected void lblFromDt_TextChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (rblSchemeType.SelectedIndex == 0 && ddlScheme.SelectedIndex == 0)
             {
                 PopulateBrandTree();
@@ -286,6 +298,10 @@ namespace pridaTia
 
         protected void lblToDt_TextChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (rblSchemeType.SelectedIndex == 0 && ddlScheme.SelectedIndex == 0)
             {
                 PopulateBrandTree();
@@ -294,6 +310,10 @@ namespace pridaTia
 
         protected void ddlScheme_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             PopulateBrandTree();
             strIsGroupScheme = string.Empty;
             if (Session["SchemeArray"] != null)
@@ -429,6 +449,10 @@ namespace pridaTia
 
         protected void rblSchemeApplicable_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (rblSchemeApplicable.SelectedValue == "1")
             {
                 rblSchemeBeneficiary.SelectedValue = "1";
@@ -466,6 +490,10 @@ namespace pridaTia
 
         protected void ddlGroup_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strSchemeCustomerGroupTree = (string)ViewState["strSchemeCustomerGroupTree"];
             if (ddlGroup.SelectedIndex == 0)
             {
@@ -565,6 +593,10 @@ namespace pridaTia
 
         protected void btnAddGroupValue_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtGroupValue = (DataTable)Session["dtGroupValue"];
 
             drValue = dtGroupValue.Select("GroupID ='" + ddlGroup.SelectedValue + "'");
@@ -612,6 +644,10 @@ namespace pridaTia
 
         protected void btnRemoveGroupValue_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             int removeGroup = 0;
             string GroupName = "";
             string CustomerId = "";
@@ -684,6 +720,10 @@ namespace pridaTia
 
         protected void btnAddArea_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string schemaArea = (string)Session["TempSchemeArea"];
             string tempSchemaArea = (string)Session["CopySchemeArea"];
             if (txtAreaName.Text != "")
@@ -722,6 +762,10 @@ namespace pridaTia
 
         protected void btnRemoveArea_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string schemaArea = (string)Session["TempSchemeArea"];
 
             string[] schemeAreaArray = schemaArea.Split(',');
@@ -812,6 +856,10 @@ namespace pridaTia
 
         protected void chkAdditionalRebate_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (chkAdditionalRebate.Checked == true)
             {
                 btnAddContributition.Visible = true;
@@ -826,6 +874,10 @@ namespace pridaTia
 
         protected void btnAddContributition_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMsg.Text = "";
             if (tvBrand.CheckedNodes.Count > 0)
             {

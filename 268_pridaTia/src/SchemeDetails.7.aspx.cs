@@ -336,6 +336,10 @@ namespace pridaTia
         }
         protected void ddlItemGroup_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dsResult = new DataSet();
             try
             {
@@ -381,6 +385,10 @@ namespace pridaTia
         }
         protected void btnAddItemGroupValue_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMsg.Text = string.Empty;
             string ItemId = string.Empty;
             string ParentId = string.Empty;
@@ -469,6 +477,10 @@ namespace pridaTia
         }
         protected void btnRemoveItemGroupValue_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtItemGroup = (DataTable)Session["dtItemGroup"];
             string itemType = "";
             string itemId = "";
@@ -514,6 +526,10 @@ namespace pridaTia
         }
         protected void btnCopyScheme_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             btnEditScheme_Click(null, null);
             isCopyScheme = true;
             this.ViewState["CopyScheme"] = "1";

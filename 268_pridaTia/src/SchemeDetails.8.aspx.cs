@@ -191,6 +191,10 @@ namespace pridaTia
         /// </summary>
         protected void btnDownloadTemplate_Click(Object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dsTemplateDetails = new DataSet();
             DataTable dtTemplate = new DataTable();
             DataRow drTemplateRow = null;
@@ -528,6 +532,10 @@ namespace pridaTia
         /// </summary>
         protected void rblAddClassificationType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strValue = string.Empty;
             string strGroupId = string.Empty;
             strQuery = string.Empty;
@@ -620,7 +628,12 @@ namespace pridaTia
               TreeNodeEventArgs e){rblAddClassificationType_SelectedIndexChanged(null,null);}
         protected void tvItemClassification_SelectedNodeChanged
             (object sender, EventArgs e)
-        {EditItemClassification(tvItemClassification.SelectedNode.Value);
+        {
+            if (isAccessDenied)
+            {
+                return;
+            }
+            EditItemClassification(tvItemClassification.SelectedNode.Value);
         }
         /// <summary>
         /// Loads the editor with one classification node: selects its group in ddlItemGroup,

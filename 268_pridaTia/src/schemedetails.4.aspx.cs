@@ -26,6 +26,10 @@ namespace pridaTia
         /// </summary>
         protected void tvArea_TreeNodePopulate(object sender, TreeNodeEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             TreeNode treeNd = e.Node;
 
             string nodeValue = treeNd.Value;
@@ -68,6 +72,10 @@ namespace pridaTia
 
         protected void Button1_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             WriteToSelsalixAuditLog("Button1_Click");
         }
 
@@ -415,6 +423,10 @@ namespace pridaTia
 
         protected void Button2_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strConn = ConfigurationManager.AppSettings["connectionstring"];
             DataSet ds = new DataSet();
             conn = new OdbcConnection(strConn);
@@ -499,6 +511,10 @@ namespace pridaTia
 
         protected void btnAddCustomer_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             itmCustomer = new ListItem();
             itmCustomer.Text = txtCustomerName.Text;
             itmCustomer.Value = hdfCustomerid.Value;
@@ -512,6 +528,10 @@ namespace pridaTia
 
         protected void btnRemove_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             itmCustomer = new ListItem();
             itmCustomer = lstCustomer.SelectedItem;
             lstCustomer.Items.Remove(itmCustomer);
@@ -519,6 +539,10 @@ namespace pridaTia
 
         protected void btnUpdate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             mID = "0";
             dmlFlag = '0';
             int intCK = 0;
@@ -788,6 +812,10 @@ namespace pridaTia
 
         protected void btnEditScheme_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strEntryInTracker = cmGen.ReturnScaler(strConn, @"select name from settings where id='IsSchemeApproval'");
             // With approval tracking on, a scheme whose tracker status is 1 or 3 is locked for
             // editing; otherwise editing is opened directly.
@@ -867,6 +895,10 @@ namespace pridaTia
 
         protected void btnAddRate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMsg.Text = "";
             // fillDictionary runs before the popup opens, so the rate page can see the current
             // checked items.

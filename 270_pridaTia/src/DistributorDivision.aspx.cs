@@ -69,6 +69,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             #region URL Rights
@@ -102,6 +103,9 @@ namespace pridaTia
                     // raises.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("DistributorDivision.aspx.cs :Page Load ", "");
@@ -295,6 +299,10 @@ namespace pridaTia
         #region SearchClick
         protected void btSearch_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The page index is reset before binding so that a smaller new result cannot leave the
             // grid on a page that no longer exists.
             dgDistributorDivSalesman.CurrentPageIndex = 0;
@@ -423,6 +431,10 @@ namespace pridaTia
 
         protected void DataGridNavigator2_Command1(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // Paging rebinds the DataView cached in Session["Data"] by the last search instead of
             // querying again, so the pages reflect the data as it was at search time.
             dgDistributorDivSalesman.CurrentPageIndex = (int)e.CommandArgument;
@@ -442,6 +454,10 @@ namespace pridaTia
 
         protected void DataGridNavigator3_Command2(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistributorDivSalesman.CurrentPageIndex = (int)e.CommandArgument;
             dgDistributorDivSalesman.DataSource = (DataView)Session["Data"];
             dgDistributorDivSalesman.DataBind();
@@ -457,6 +473,10 @@ namespace pridaTia
 
         protected void DataGridNavigator1_Command1(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistributorDivSalesman.CurrentPageIndex = (int)e.CommandArgument;
             dgDistributorDivSalesman.DataSource = (DataView)Session["Data"];
             dgDistributorDivSalesman.DataBind();
@@ -479,6 +499,10 @@ namespace pridaTia
         /// </summary>
         protected void btnSelectedRecord_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataView view;
             if (ddlOption.SelectedValue == "Linked")
             {
@@ -623,6 +647,10 @@ namespace pridaTia
         /// </summary>
         protected void btReset_Click1(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ddlDistributor.SelectedIndex = 0;
             ddlDivision.SelectedIndex = 0;
             ddlSalesman.SelectedIndex = 0;
@@ -782,6 +810,10 @@ namespace pridaTia
         /// </summary>
         protected void Export_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             string strHeader = "";
             string strFileName = string.Empty;

@@ -77,6 +77,7 @@ namespace pridaTia {
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
 
@@ -106,6 +107,9 @@ namespace pridaTia {
                     // method still runs after the redirect.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("ItemMaster.aspx.cs :Page Load ", "");
@@ -576,6 +580,10 @@ namespace pridaTia {
         /// </summary>
         private void btUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["ErrorLocation"] = "Error in EditBranchDivisionItem.aspx.cs:In btUpdate_Click()";
             Session["ErrorPosition"] = "Before executing the select and update query";
             try
@@ -903,6 +911,10 @@ namespace pridaTia {
         /// </summary>
         private void btDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMsg.Text = "";
             string strError = "";
             Session["ErrorLocation"] = "Error in EditBranchDivisionItem.aspx.cs:In btDelete_Click()";

@@ -51,6 +51,7 @@ namespace pridaTia
             ucId.Redirect();
 
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             // Get the permission from the database.
@@ -71,6 +72,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("PriceListDetails.aspx.cs :Page Load ", "");
@@ -318,6 +322,10 @@ namespace pridaTia
 
         protected void btSaveDetails_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMsg.Text = string.Empty;
             bool eventflag = false;
             double dRateValue;
@@ -531,12 +539,20 @@ namespace pridaTia
         }
         protected void btnCancelDetails_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ClearData();
             BindGrid();
         }
 
         protected void dgPriceListDetails_ItemCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtPriceListDetails = (DataTable)Session["dtPriceListDetails"];
             insertFlag = Convert.ToBoolean(Session["insertFlag"]);
 
@@ -622,12 +638,20 @@ namespace pridaTia
 
         protected void dgPriceListDetails_PageIndexChanged(object source, DataGridPageChangedEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgPriceListDetails.CurrentPageIndex = e.NewPageIndex;
             BindGrid();
         }
 
         protected void btnSave_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             insertFlag = Convert.ToBoolean(Session["insertFlag"]);
 
             query = "select name from settings where id='PriceListRate'";
@@ -1015,6 +1039,10 @@ namespace pridaTia
 
         protected void btnUpdateTransaction_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblMessage.Text = string.Empty;
             DataSet ds = new DataSet();
             if (conn.State != ConnectionState.Open)
@@ -1331,6 +1359,10 @@ namespace pridaTia
 
         private void LinkButtonDelete_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             LinkButton lDel = (LinkButton)sender;
             string delID = lDel.ID;
             string lastchar = delID.Substring("linkButtonDelete".Length);
@@ -1350,6 +1382,10 @@ namespace pridaTia
 
         private void LinkbtnDownload_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             LinkButton lnkbtn = (LinkButton)sender;
             string path = lnkbtn.CommandArgument;
             string filepath = PriceListID + "_" + lnkbtn.Text;

@@ -123,6 +123,7 @@ public class AddFavouriteReport : System.Web.UI.Page
         ucId.Redirect();
     }
 
+    private bool isAccessDenied;
     private void Page_Load(object sender, EventArgs e)
     {
         string strUrl;
@@ -151,6 +152,9 @@ public class AddFavouriteReport : System.Web.UI.Page
                 // ThreadAbortException that Redirect(url) would raise.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                con.Close();
+                return;
             }
             con.Close();
             exp.WriteToLog("AddFavouriteReport.aspx.cs :Page Load ", "");
@@ -1305,6 +1309,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void btAdd_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         int sendAtLength = 0;
         int startTimeLength = txtStartTime.Text.Length;
         int endTimeLength = txtEndTime.Text.Length;
@@ -1411,6 +1419,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void btnGenerate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             GenerateGraph();
@@ -1530,6 +1542,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void cmbFormat_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             // Index 4 is the chart format. Choosing it shows the graph types and clears and locks
@@ -1588,6 +1604,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void cmbAction_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             if (cmbAction.SelectedIndex != -1)
@@ -1620,6 +1640,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void chkAllRights_CheckedChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             if (chkAllRights.Checked)
@@ -1702,6 +1726,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void chkIsCompanyDashboard_CheckedChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             // A company dashboard disables every format, delivery and chart control while it is
@@ -1743,6 +1771,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void radioButtons_CheckedChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             RadioButton radioButton = (RadioButton)sender;
@@ -1789,6 +1821,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void cmbFrequency_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             // The day list is shown only for frequency "8", matching the check in insert().
@@ -2020,6 +2056,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void ddlUserType_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             // Changing type clears select-all but keeps lsbxUsers, so the rebound grid re-ticks
@@ -2076,6 +2116,10 @@ public class AddFavouriteReport : System.Web.UI.Page
 
     protected void chkbox_CheckedChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             CheckBox chkUser = (CheckBox)sender;

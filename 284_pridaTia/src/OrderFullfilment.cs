@@ -148,6 +148,7 @@ namespace pridaTia
    ucId.Redirect();
   }
 
+  private bool isAccessDenied;
   protected void Page_Load(object sender, EventArgs e)
   {
    #region"User Access rights"
@@ -176,6 +177,9 @@ namespace pridaTia
      {
       Response.Redirect("Menu.aspx", false);
       Context.ApplicationInstance.CompleteRequest();
+      isAccessDenied = true;
+      conUrl.Close();
+      return;
      }
     }
     conUrl.Close();
@@ -550,6 +554,10 @@ namespace pridaTia
 	}
   protected void btnAddRows_Click(object sender, EventArgs e)
   {
+   if (isAccessDenied)
+   {
+       return;
+   }
    if (lstGroup.SelectedIndex != -1)
    {
     ListItem NewLstRows = new ListItem(lstGroup.SelectedItem.Text, lstGroup.SelectedItem.Value);
@@ -561,6 +569,10 @@ namespace pridaTia
 
   protected void btnRemoveRow_Click(object sender, EventArgs e)
   {
+   if (isAccessDenied)
+   {
+       return;
+   }
    if (lstRows.SelectedIndex != -1)
    {
     ListItem lstRow = new ListItem(lstRows.SelectedItem.Text, lstRows.SelectedItem.Value);
@@ -583,6 +595,10 @@ namespace pridaTia
   
   protected void btnGenrate_Click(object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     string strcolGrp = "";
     string strNoColHideAllow = "";
     int intRowsCount = 0;
@@ -2867,6 +2883,10 @@ namespace pridaTia
   }
   protected void ddlCriteria_SelectedIndexChanged(object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     if((ddlCriteria.SelectedValue == "AREA") || (ddlCriteria.SelectedValue == "DISTAREA"))
     {
    
@@ -3036,6 +3056,10 @@ namespace pridaTia
   }
    protected void btnAddCriteria_Click(object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     if ((ddlCriteria.SelectedValue.ToString() == "AREA") || (ddlCriteria.SelectedValue.ToString() == "DISTAREA"))
     {
 
@@ -3074,6 +3098,10 @@ namespace pridaTia
   }
   protected void btnRemoveCriteria_Click(object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     string crtName = string.Empty;
     string rValue = string.Empty;
     string rCrt = string.Empty;
@@ -3123,15 +3151,27 @@ namespace pridaTia
   }
   protected void btnRowDown_Click(object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     Move.reorderList(lstRows, false);
 
   }
   protected void btnRowsUP_Click(object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     Move.reorderList(lstRows, true);
   }
 	protected void btnReset_Click(object sender, EventArgs e)
 	{
+		if (isAccessDenied)
+		{
+			return;
+		}
 		lstGroup.SelectedIndex = -1;
 		ddlCriteria.SelectedIndex = -1;
 		ddlValue.Items.Clear();
@@ -3166,6 +3206,10 @@ namespace pridaTia
 	}
   protected void cmbOption_SelectedIndexChanged(object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     Report Rpt = new Report();
     t = System.DateTime.Today;
     lblNDays.Visible = false;
@@ -3271,6 +3315,10 @@ namespace pridaTia
   }
   protected void txtNDays_TextChanged(Object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     t = System.DateTime.Today;
     bool isNumeric = IsNumeric(txtNDays.Text);
     if (isNumeric == false)
@@ -3299,6 +3347,10 @@ namespace pridaTia
 	}
   protected void btnBack_Click(object sender, EventArgs e)
   {
+    if (isAccessDenied)
+    {
+        return;
+    }
     mvStnsls.ActiveViewIndex = 0;
   }
   
@@ -3312,6 +3364,10 @@ namespace pridaTia
 
   protected void btnExportExcel_Click(object sender, EventArgs e)
   {
+   if (isAccessDenied)
+   {
+       return;
+   }
    IsDirectExport = true;
    btnGenrate_Click(null, null);
   }

@@ -31,6 +31,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -55,6 +56,9 @@ namespace pridaTia
                     //If Control mapping is not done then set No Rights
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("SurgeonMaster.aspx.cs :Page Load ", "");
@@ -190,6 +194,10 @@ namespace pridaTia
 
         private void btnGo_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session.Remove("DistMasterCriteria");
             areaViewId = System.String.Empty;;
             Criteria = "";
@@ -292,6 +300,10 @@ namespace pridaTia
         }
         private void btnReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             txtERPCode.Text = "";
             txtName.Text = "";
@@ -306,6 +318,10 @@ namespace pridaTia
         }
         private void dgLeftNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistributors.CurrentPageIndex =
                 (int)e.CommandArgument;
             BindGrid();
@@ -318,6 +334,10 @@ namespace pridaTia
         }
         private void dgCenterNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistributors.CurrentPageIndex =
                 (int)e.CommandArgument;
             BindGrid();
@@ -332,6 +352,10 @@ namespace pridaTia
 
         private void dgRightNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistributors.CurrentPageIndex =
                 (int)e.CommandArgument;
             BindGrid();
@@ -352,6 +376,10 @@ namespace pridaTia
         }
         private void Export_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             string path = "";
             string f = string.Empty;
@@ -393,6 +421,10 @@ namespace pridaTia
         }
         private void Text_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string fileName = "SurgeonMaster.txt";
             string title = "Surgeon Master";
             string format = "text";              
@@ -413,6 +445,10 @@ namespace pridaTia
         }
         private void dgDistributors_ItemCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             mv_Id = (string)e.CommandArgument;
             string ss = "SurgeonDetails.aspx?id=" + HttpUtility.UrlEncode(mv_Id);
             string strScript = "<Script language=javascript>mywin=window.open('','insert','status=no,width=900,location=center,height=320,left=50,top=220');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(ss) + "';mywin.focus();</script>";
@@ -420,6 +456,10 @@ namespace pridaTia
         }
         private void btnSelectedRecord_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             Session["ErrorLocation"] = "Error in SurgeonMaster.aspx.cs :btnSelectedRecord_Click()";
             Session["ErrorPosition"] = "Before Select Branch";

@@ -21,9 +21,14 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         private void Page_Load(System.Object sender, System.EventArgs e)
         {
             checkAccess();
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The button disables itself so that it cannot be clicked twice. The explicit postback
             // reference is added because a disabled button no longer posts back by itself.
             btnSelectedRecord.Attributes.Add("onclick", "this.disabled=true;" + ClientScript.GetPostBackEventReference(btnSelectedRecord, "").ToString());
@@ -107,6 +112,10 @@ namespace pridaTia
 
         private void btSearch_Click(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // A new search always starts on the first page. Without this, an index left over from
             // a longer result could be past the last page.
             dgUOM.CurrentPageIndex = 0;
@@ -152,6 +161,10 @@ namespace pridaTia
 
         private void btReset_Click(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             this.txtUOMName.Text = "";
             dgUOM.DataSource = null;
             dgUOM.DataBind();
@@ -163,6 +176,10 @@ namespace pridaTia
 
         private void DataGridNavigator1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The index must be set before Search so that DataBind renders the requested page. The
             // stored index, page count and row count must come from that bind.
             this.dgUOM.CurrentPageIndex = (int)e.CommandArgument;
@@ -181,6 +198,10 @@ namespace pridaTia
 
         private void DataGridNavigator2_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             this.dgUOM.CurrentPageIndex = (int)e.CommandArgument;
             this.Search();
             Session["BrandPgIndex"] = this.dgUOM.CurrentPageIndex;
@@ -194,6 +215,10 @@ namespace pridaTia
 
         private void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             this.dgUOM.CurrentPageIndex = (int)e.CommandArgument;
             this.Search();
             Session["BrandPgIndex"] = this.dgUOM.CurrentPageIndex;
@@ -207,6 +232,10 @@ namespace pridaTia
 
         private void Export_Click(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Context.Session["ErrorLocation"] = "Error in UOMMaster.aspx.cs:In Export_Click()";
             Context.Session["ErrorPosition"] = "Before Export to excel UOMMaster.aspx";
             fileName = "UOMKeyMaster.xls";
@@ -246,6 +275,10 @@ namespace pridaTia
 
         private void Text_Click(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string filename = "UOMMaster.txt";
             ReportHead = "UOMMaster";
             string con_fileformat = "text";
@@ -263,6 +296,10 @@ namespace pridaTia
 
         private void btnSelectedRecord_Click(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Context.Session["ErrorLocation"] = "Error in Branch.aspx.cs:In btnSelectedRecord_Click()";
             Context.Session["ErrorPosition"] = "In the function btnSelectedRecord_Click()";
             try
@@ -346,6 +383,7 @@ namespace pridaTia
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     exp.WriteToLog("SelsalixAuditLog.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
                 }
                 con.Close();
                 exp.WriteToLog("UOMKeyMaster.aspx.cs :Page Load ", "");

@@ -62,6 +62,7 @@ namespace pridaTia
       }
         
 
+		private bool isAccessDenied;
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
             try
@@ -99,6 +100,9 @@ namespace pridaTia
                     // request.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -219,6 +223,10 @@ namespace pridaTia
 
         protected void btSearch_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // A new search always starts at the first page. Otherwise the old index could lie past
             // the end of a smaller result.
             dgRouteMaster.CurrentPageIndex = 0;
@@ -295,6 +303,10 @@ namespace pridaTia
 
 		protected void btReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtName.Text = "";
             dgRouteMaster.DataSource = null;
             dgRouteMaster.DataBind();
@@ -348,6 +360,10 @@ namespace pridaTia
 		/// </summary>
 		private void DataGridNavigator1_Command(object sender, CommandEventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			//Changes the current page to the page selected in the datagrid navigator
 			dgRouteMaster.CurrentPageIndex = (int)e.CommandArgument;
 			Search();
@@ -363,6 +379,10 @@ namespace pridaTia
 
 		private void DataGridNavigator2_Command(object sender, CommandEventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 
 			//Changes the current page to the page selected in the datagrid navigator	
 			dgRouteMaster.CurrentPageIndex = (int)e.CommandArgument;
@@ -378,6 +398,10 @@ namespace pridaTia
 
 		private void DataGridNavigator3_Command(object sender, CommandEventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 
 			//Changes the current page to the page selected in the datagrid navigator	
 			dgRouteMaster.CurrentPageIndex = (int)e.CommandArgument;
@@ -394,6 +418,10 @@ namespace pridaTia
 
 		protected void Export_Click(object sender, System.EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			String strExcelPath = "";
 			HttpContext.Current.Session["ErrorLocation"] = "Error in RouteOutletMaster.aspx.cs:In Export_Click()";
 
@@ -439,6 +467,10 @@ namespace pridaTia
 
 		protected void Text_Click(object sender, System.EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			string strFileName = "RouteOutletMaster.txt";
 			string strReportName = "RouteOutletMaster";
 			string strType="text";
@@ -466,6 +498,10 @@ namespace pridaTia
 		/// </summary>
 		private void btnSelectedRecord_Click(object sender, System.EventArgs e)
 		{
+			if (isAccessDenied)
+			{
+				return;
+			}
 			Session["ErrorPosition"] = "In the function btnSelectedRecord_Click()";
 			
             try

@@ -43,6 +43,7 @@ namespace pridaTia
             ucId.Redirect();
         }
             
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -68,6 +69,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("TargetMaster.aspx.cs :Page Load ", "");
@@ -221,6 +225,10 @@ namespace pridaTia
 		
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
           
             Session["gridPageIndex"] = 0;
             if (txtFromDt.Text != "")
@@ -383,6 +391,10 @@ namespace pridaTia
         }
         protected void btnSelectedRecord_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strWhereClause = GetWhereClause() ;
             DataSet dsTemp = cmCust.Search(ConfigurationManager.AppSettings["ConnectionString"], strWhereClause);
             dgTarget.DataSource = dsTemp;
@@ -479,6 +491,10 @@ namespace pridaTia
         }
         protected void Text_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet dsT = (DataSet)Session["ds"];
             string strId = "";
 
@@ -543,6 +559,10 @@ namespace pridaTia
         }
         protected void Export_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet dsT = (DataSet)Session["ds"];
             Export objExt = new Export();
             string strExp = "";
@@ -605,6 +625,10 @@ namespace pridaTia
         }
         protected void dgRightNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             BindGrid();
 
@@ -623,6 +647,10 @@ namespace pridaTia
         }
         protected void dgCenterNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             dgTarget.CurrentPageIndex = (Int32)e.CommandArgument;
             BindGrid();
@@ -636,6 +664,10 @@ namespace pridaTia
         }
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             dgTarget.CurrentPageIndex = (Int32)e.CommandArgument;
             BindGrid();
@@ -650,6 +682,10 @@ namespace pridaTia
 
         protected void btnReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtTargetName.Text = "";
             txtAreaID.Text = "";
             txtFromDt.Text = "";
@@ -669,12 +705,20 @@ namespace pridaTia
 
         protected void dgTarget_PageIndexChanged(object source, DataGridPageChangedEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgTarget.CurrentPageIndex = e.NewPageIndex; //Assigns the new index value to the  CurrentPageIndex property.
             BindGrid();  //Rebinds the DataGrid control to its data source.
 
         }
         protected void dgTarget_ItemCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string cID = (string)e.CommandArgument;
             string strForAudit = "TargetDetails.aspx?ID=" + cID ;
             string strScript = "<Script language=javascript>mywin=window.open('','insert','status=no,width=900,location=center,height=320,left=50,top=220');mywin.location.href='" + strForAudit + "';mywin.focus();</script>";

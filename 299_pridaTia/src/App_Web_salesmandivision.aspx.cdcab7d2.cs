@@ -289,6 +289,7 @@ namespace pridaTia {
             ucId.Redirect();
         }
         
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e) {
             
             try {
@@ -320,6 +321,9 @@ namespace pridaTia {
                     // rest of Page_Load still runs for this request.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog(@"SalesmanDivision.aspx.cs :Page Load ", "");
@@ -437,6 +441,10 @@ namespace pridaTia {
         }
         
         private void btSearch_Click(object sender, System.EventArgs e) {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // Going back to page 0 before binding keeps an index from the previous result from
             // pointing past the end of a shorter new result.
             dgCustomerDivSalesman.CurrentPageIndex = 0;
@@ -552,6 +560,10 @@ namespace pridaTia {
         }
         
         private void btReset_Click(object sender, System.EventArgs e) {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txt_customer.Text = "";
             cmbDivision.SelectedIndex = 0;
             cmbSalesman.SelectedIndex = 0;
@@ -570,6 +582,10 @@ namespace pridaTia {
         /// On a full page of 10 it is 30.
         /// </summary>
         private void DataGridNavigator1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e) {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgCustomerDivSalesman.CurrentPageIndex = ((int)(e.CommandArgument));
             dgCustomerDivSalesman.DataSource = ((System.Data.DataView)(Session["Data"]));
             dgCustomerDivSalesman.DataBind();
@@ -585,6 +601,10 @@ namespace pridaTia {
         /// Same handling as DataGridNavigator1_Command.
         /// </summary>
         private void DataGridNavigator2_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e) {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgCustomerDivSalesman.CurrentPageIndex = ((int)(e.CommandArgument));
             dgCustomerDivSalesman.DataSource = ((System.Data.DataView)(Session["Data"]));
             dgCustomerDivSalesman.DataBind();
@@ -600,6 +620,10 @@ namespace pridaTia {
         /// Same handling as DataGridNavigator1_Command.
         /// </summary>
         private void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e) {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgCustomerDivSalesman.CurrentPageIndex = ((int)(e.CommandArgument));
             dgCustomerDivSalesman.DataSource = ((System.Data.DataView)(Session["Data"]));
             dgCustomerDivSalesman.DataBind();
@@ -617,6 +641,10 @@ namespace pridaTia {
         /// bound in every branch below, not here.
         /// </summary>
         private void btnSelectedRecord_Click(object sender, System.EventArgs e) {
+            if (isAccessDenied)
+            {
+                return;
+            }
             System.Data.DataView dv;
             
             if (cmbOption.SelectedValue == "Linked") {

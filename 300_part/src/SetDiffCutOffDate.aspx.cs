@@ -32,6 +32,7 @@ public partial class SetDiffCutOffDate : System.Web.UI.Page
     {
         ucId.Redirect();
     }
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -65,6 +66,9 @@ public partial class SetDiffCutOffDate : System.Web.UI.Page
                     // failure and send the user to the login page.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
             }
             conUrl.Close();
@@ -109,6 +113,10 @@ public partial class SetDiffCutOffDate : System.Web.UI.Page
     }
     protected void ddlBranch_SelectedValueChange(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         getDistributor();
     }
 
@@ -149,6 +157,10 @@ public partial class SetDiffCutOffDate : System.Web.UI.Page
 
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         lblMessage.Text = "";
         String strSql = string.Empty;
         String strCode = string.Empty;
@@ -200,6 +212,10 @@ public partial class SetDiffCutOffDate : System.Web.UI.Page
 
     protected void ddlDistributor_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         lblMessage.Text = "";
     }
 }

@@ -71,6 +71,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -103,6 +104,9 @@ namespace pridaTia
                     // pipeline stages, but the rest of Page_Load still runs for this request.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("ItemMaster.aspx.cs :Page Load ", "");
@@ -205,6 +209,10 @@ namespace pridaTia
 
 		private void btSearch_Click(object sender, System.EventArgs e)
 		{
+            if (isAccessDenied)
+            {
+                return;
+            }
             // A new search always starts from the first page, so a stale index cannot point past
             // the new result.
             dgItem.CurrentPageIndex = 0;
@@ -270,6 +278,10 @@ namespace pridaTia
         }
         protected void chkOwnItem_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The combos are rebuilt because their queries depend on the own-item box. The reset
             // then selects the placeholders and clears the grid.
             fillCombo();
@@ -610,6 +622,10 @@ namespace pridaTia
 
         private void btReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             cmbBrand.SelectedIndex = 0;
             cmbBranch.SelectedIndex = 0;
             cmbDivision.SelectedIndex = 0;
@@ -621,6 +637,10 @@ namespace pridaTia
 
         private void DataGridNavigator1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The navigator passes the target page index as CommandArgument. It must be an int, or
             // the cast throws.
             dgItem.CurrentPageIndex = (int)e.CommandArgument;
@@ -641,6 +661,10 @@ namespace pridaTia
 
         private void DataGridNavigator2_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgItem.CurrentPageIndex = (int)e.CommandArgument;
             dgItem.DataSource = (DataView)Session["Data"];
             dgItem.DataBind();
@@ -657,6 +681,10 @@ namespace pridaTia
 
         private void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgItem.CurrentPageIndex = (int)e.CommandArgument;
             dgItem.DataSource = (DataView)Session["Data"];
             dgItem.DataBind();
@@ -677,6 +705,10 @@ namespace pridaTia
         /// </summary>
         private void btnSelectedRecord_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["ErrorLocation"] = "Error in BranchDivisionitem.aspx.cs:In btnSelectedRecord_Click(()";
             Session["ErrorPosition"] = "While getting the selected record";
 

@@ -715,6 +715,10 @@ namespace seldaVel
         /// </summary>
         protected void btnAddRows_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string cols = getColumns();
             string[] cs = { };
             bool flg = false;
@@ -764,6 +768,10 @@ namespace seldaVel
         /// </summary>
         protected void btnAddCol_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblDateMessageGrp.Text = "";
             string rows = getRows();
             string cols = getColumns();
@@ -835,6 +843,10 @@ namespace seldaVel
         /// </summary>
         protected void btnRemoveRow_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstRows.SelectedIndex != -1)
             {
                 ListItem objItem = new ListItem(lstRows.SelectedItem.Text, lstRows.SelectedItem.Value);
@@ -883,6 +895,10 @@ namespace seldaVel
         /// </summary>
         protected void btnRemoveCol_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstColumns.SelectedIndex != -1)
                 {
                     ListItem objItem = new ListItem(lstColumns.SelectedItem.Text, lstColumns.SelectedItem.Value);

@@ -19,6 +19,10 @@ namespace seldaVel
        
         protected void btnGenrate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
 

@@ -210,6 +210,10 @@ namespace seldaVel
 
         protected void btnRemoveCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstCriteria.SelectedIndex != -1)
             {
                 // grpList is keyed on the display text "Criteria:  value". Rows.Find needs a
@@ -230,21 +234,37 @@ namespace seldaVel
 
         protected void btnRowsUP_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstRows, true);
         }
 
         protected void btnColUp_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstColumns, true);
         }
 
         protected void btnColDown_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstColumns, false);
         }
 
         protected void btnRowDown_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstRows, false);
         }
 
@@ -284,6 +304,10 @@ namespace seldaVel
         /// </summary>
         protected void btnRowToCol_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string[] rws = new string[] { };
             bool exists123 = false;
 
@@ -329,6 +353,10 @@ namespace seldaVel
         /// </summary>
         protected void btnReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtValue.Text = "";
             hdfValueid.Value="";
             lstGroup.SelectedIndex = -1;
@@ -384,6 +412,10 @@ namespace seldaVel
         /// </summary>
         protected void cmbOption_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             t = System.DateTime.Today;
             lblNDays.Visible = false;
             txtNDays.Visible = false;
@@ -560,6 +592,10 @@ namespace seldaVel
 
         protected void txtNDays_TextChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (cmbOption.SelectedIndex == 4)
             {
                 t = System.DateTime.Today;
@@ -628,6 +664,10 @@ namespace seldaVel
 
         protected void ddlCriteria_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
 
@@ -663,6 +703,10 @@ namespace seldaVel
 
         protected void btnAddCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dataTable = (DataTable)Session["grpList"];
             try
             {
@@ -719,6 +763,10 @@ namespace seldaVel
         /// </summary>
         protected void btnOrderBy_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string[] rws = { };
@@ -785,16 +833,28 @@ namespace seldaVel
 
         protected void btnOrderUp_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstOrderBy, true);
         }
 
         protected void btnOrderDown_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstOrderBy, false);
         }
 
         protected void btnRemoveOrderBy_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstOrderBy.SelectedIndex != -1)
             {
                 lstOrderBy.Items.Remove(lstOrderBy.SelectedItem);
@@ -807,6 +867,10 @@ namespace seldaVel
         /// </summary>
         protected void btnSubTotalBy_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             try
             {
@@ -896,16 +960,28 @@ namespace seldaVel
         /// </summary>
         protected void lstRows_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstOrderBy.SelectedIndex = -1;
         }
 
         protected void lstOrderBy_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstRows.SelectedIndex = -1;
         }
 
         protected void btnSubTotalRemove_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstSubTotalBy.SelectedIndex != -1)
             {
                 lstSubTotalBy.Items.Remove(lstSubTotalBy.SelectedItem);
@@ -924,11 +1000,19 @@ namespace seldaVel
 
         protected void btnBack_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             mvWOD.ActiveViewIndex = 0;
         }
 
         protected void ddlDataClause_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (ddlDataClause.SelectedValue.ToString() == "RETURN")
             {
                 // For returns the default filter shows negative totals.
@@ -942,6 +1026,10 @@ namespace seldaVel
 
         protected void btnExportExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The flag is set before the report is built so btnGenrate_Click exports the report
             // instead of showing it.
             IsDirectExport = true;

@@ -125,6 +125,10 @@ namespace seldaVel
          #region FavouriteExportImport
          protected void btnUploadCriteria_Click(object sender, EventArgs e)
          {
+             if (isAccessDenied)
+             {
+                 return;
+             }
              bool validFile = true;
              bool isOutputExcel = true;
              bool isOutputExcelshow = false;

@@ -51,6 +51,10 @@ namespace seldaVel
 
         protected void ddlSalesfor_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ddlCriteria.SelectedIndex = 0;
             txtValue.Text = "";
             hdfValueid.Value = "";
@@ -156,6 +160,10 @@ namespace seldaVel
 
         protected void btnSaveFavCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             String rowGroup = getRows();
             String colGroup = getColumns();
             String orderBy = getOrderList();

@@ -75,6 +75,7 @@ namespace seldaVel
             return value == null ? string.Empty : value.Replace("'", "''");
         }
 
+        private bool isAccessDenied;
         /// <summary>
         /// Two guarded blocks: the first checks page access, the second builds the selection
         /// controls. A failure in the first redirects, but the second block still runs on the same
@@ -111,6 +112,9 @@ namespace seldaVel
                     // after the handler. The rest of Page_Load still executes for this request.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("WODAnalysis.aspx.cs :Page Load ","");

@@ -111,8 +111,8 @@ namespace pridaTia
                 {
                     exp.WriteToLog("frmValidateScheme.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
                     // Passing false and calling CompleteRequest ends the request without a
-                    // ThreadAbortException. Code after this block, including the postback setup
-                    // below, still runs on this request.
+                    // ThreadAbortException. The return below skips the rest of Page_Load, including
+                    // the postback setup.
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

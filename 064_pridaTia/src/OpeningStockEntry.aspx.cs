@@ -62,7 +62,8 @@ namespace pridaTia
                 if ((cm.ExecuteScalar() == null) && (cmdUrl.ExecuteScalar() != null))
                 {
                     // Passing false and calling CompleteRequest skips the rest of the pipeline
-                    // without throwing ThreadAbortException. The rest of Page_Load still runs.
+                    // without throwing ThreadAbortException. The return below skips the rest of
+                    // Page_Load.
                     Response.Redirect("Menu.aspx",false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

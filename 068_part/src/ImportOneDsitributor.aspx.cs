@@ -75,7 +75,7 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
             if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
             {
                 Response.Redirect("Menu.aspx", false);
-                // CompleteRequest does not stop this method, so the code below still runs for a
+                // CompleteRequest does not stop this method, so the return below ends it for a
                 // user who was redirected.
                 HttpContext.Current.ApplicationInstance.CompleteRequest();
                 isAccessDenied = true;

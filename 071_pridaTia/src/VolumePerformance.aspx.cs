@@ -129,7 +129,7 @@ namespace pridaTia
                 {
                     export.WriteToLog("VolumePerformance.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
                     // Passing false and then calling CompleteRequest ends the request without
-                    // aborting the thread. Because of this, the rest of Page_Load still runs.
+                    // aborting the thread. The return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
 
                     Context.ApplicationInstance.CompleteRequest();

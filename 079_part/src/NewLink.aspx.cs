@@ -148,9 +148,9 @@ public partial class NewLink : System.Web.UI.Page
 
             if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
             {
-                // Redirect with false does not end the request. The rest of Page_Load and the
-                // page's handlers still run; CompleteRequest only skips the pipeline events that
-                // follow.
+                // Redirect with false does not end the request. The return below skips the rest of
+                // Page_Load, and the page's handlers return at once; CompleteRequest only skips the
+                // pipeline events that follow.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
                 isAccessDenied = true;

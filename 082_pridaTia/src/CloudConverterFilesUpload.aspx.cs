@@ -60,7 +60,7 @@ namespace pridaTia
                     if (cmdUrl.ExecuteScalar() != null)
                     {
                         // endResponse false avoids the thread abort. CompleteRequest skips the
-                        // rest of the pipeline, though this method keeps running.
+                        // rest of the pipeline, and the return below ends this method.
                         Response.Redirect("Menu.aspx", false);
                         Context.ApplicationInstance.CompleteRequest();
                         isAccessDenied = true;

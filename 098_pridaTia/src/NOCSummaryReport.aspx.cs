@@ -186,8 +186,8 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false avoids the ThreadAbortException that Response.Redirect(url)
-                    // raises. CompleteRequest then skips the remaining pipeline events, but the
-                    // statements after this block in Page_Load still execute.
+                    // raises. CompleteRequest then skips the remaining pipeline events, and the
+                    // return below skips the statements after this block in Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

@@ -79,7 +79,7 @@ namespace pridaTia
 				if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
 				{
 					// Passing false with CompleteRequest ends the request without a thread abort,
-					// so the code below still runs within this call.
+					// so the return below ends this call.
 					Response.Redirect("Menu.aspx", false);
 					HttpContext.Current.ApplicationInstance.CompleteRequest();
 					isAccessDenied = true;

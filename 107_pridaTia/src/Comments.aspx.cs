@@ -71,7 +71,7 @@ namespace pridaTia
                 else
                 {
                     // Passing false keeps the thread alive and CompleteRequest skips the remaining
-                    // pipeline events, so the rest of Page_Load still runs on this request.
+                    // pipeline events, so the return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
                     exp.WriteToLog("Comments.aspx.cs :Page Load ", "User do not have access rights");

@@ -101,8 +101,8 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false avoids the ThreadAbortException of Response.Redirect, so
-                    // CompleteRequest is needed to skip the rest of the pipeline; the remainder of
-                    // Page_Load still runs in this request.
+                    // CompleteRequest is needed to skip the rest of the pipeline; the return below
+                    // skips the remainder of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

@@ -80,7 +80,7 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false and calling CompleteRequest ends the request without a
-                    // ThreadAbortException, but the rest of Page_Load still runs on this request.
+                    // ThreadAbortException; the return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();  
                     isAccessDenied = true;

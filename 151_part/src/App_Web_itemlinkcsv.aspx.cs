@@ -85,8 +85,8 @@ public partial class ItemLinkCSV : System.Web.UI.Page
             {
                 exp.WriteToLog("PostLink.aspx.cs :Page_Load() ", "User do not have access rights");
                 // Passing false and then calling CompleteRequest ends the request without the
-                // ThreadAbortException that Redirect(url) raises. The rest of this method still
-                // runs.
+                // ThreadAbortException that Redirect(url) raises. The return below skips the rest
+                // of this method.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
                 isAccessDenied = true;

@@ -60,7 +60,8 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false plus CompleteRequest ends the request without aborting the
-                    // thread. The rest of Page_Load, including the IsPostBack block, still runs.
+                    // thread. The return below skips the rest of Page_Load, including the
+                    // IsPostBack block.
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

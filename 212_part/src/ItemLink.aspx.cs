@@ -83,8 +83,8 @@ public partial class ItemLink : System.Web.UI.Page
             if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
             {
                 // Passing false keeps the response alive, and CompleteRequest skips the rest of
-                // the pipeline. The statements below in this method still run, so the connection
-                // is still closed and the log line still written.
+                // the pipeline. The statements below close the connection and return, so the log
+                // line is not written.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
                 isAccessDenied = true;

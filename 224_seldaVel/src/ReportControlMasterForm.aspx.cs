@@ -68,7 +68,7 @@ namespace seldaVel
                     exp.WriteToLog("ReportControlMasterForm.aspx.cs :Page Load ", "user doesnt have access rights");
 
                     // With false the response is not ended at once. CompleteRequest then skips the
-                    // later pipeline stages, but the rest of Page_Load still runs.
+                    // later pipeline stages, and the return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

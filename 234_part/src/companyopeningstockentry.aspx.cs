@@ -80,7 +80,7 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
             if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
             {
                 // Passing false and then calling CompleteRequest avoids a ThreadAbortException,
-                // but the rest of Page_Load still runs after this.
+                // and the return below skips the rest of Page_Load.
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
                 isAccessDenied = true;

@@ -103,8 +103,7 @@ namespace pridaTia
                 {
                     export.WriteToLog("AssetMaster.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
                     // Passing false and calling CompleteRequest ends the pipeline without throwing
-                    // ThreadAbortException, so execution continues past this block in the current
-                    // method.
+                    // ThreadAbortException, so the return below ends the current method.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

@@ -94,7 +94,7 @@ namespace pridaTia
                 if (accessCommand.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // With endResponse false, the request thread is not aborted, so the statements
-                    // after this call still execute.
+                    // after this call run up to the return below.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     exp.WriteToLog("SalesAnalysis.aspx.cs :Page Load ", "User do not have access rights");

@@ -79,7 +79,7 @@ public class areatreeview : System.Web.UI.Page,System.Web.SessionState.IRequires
                 exp.WriteToLog("AreaTreeView.aspx.cs :Page Load ", "User do not have access rights");
                 Response.Redirect("Menu.aspx", false);
                 // Passing false to Redirect and then calling CompleteRequest avoids the
-                // ThreadAbortException, so the rest of Page_Load still runs for this request.
+                // ThreadAbortException, so the return below skips the rest of Page_Load.
                 Context.ApplicationInstance.CompleteRequest();
                 isAccessDenied = true;
                 conUrl.Close();

@@ -75,7 +75,7 @@ namespace pridaTia
                 if ((cm.ExecuteScalar() == null) && (cmdUrl.ExecuteScalar() != null))
                 {
                     // Passing false with CompleteRequest ends the request without aborting the
-                    // thread, so the rest of Page_Load still runs first.
+                    // thread, so the return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

@@ -83,8 +83,7 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false avoids the ThreadAbortException of the one-argument overload.
-                    // Neither call leaves Page_Load, so the second try block below still runs for
-                    // this request.
+                    // Neither call leaves Page_Load; the return below skips the second try block.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();//To Stop Further Execution
                     isAccessDenied = true;

@@ -103,8 +103,8 @@ namespace pridaTia {
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false to Redirect stops it from aborting the thread. CompleteRequest
-                    // then skips the remaining pipeline events, but the rest of Page_Load in this
-                    // method still runs after the redirect.
+                    // then skips the remaining pipeline events, and the return below skips the
+                    // rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

@@ -96,8 +96,7 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false and calling CompleteRequest avoids the ThreadAbortException
-                    // that Redirect(url) raises. The rest of Page_Load still runs for this
-                    // request.
+                    // that Redirect(url) raises. The return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

@@ -318,7 +318,7 @@ namespace pridaTia {
                 if (((cm.ExecuteScalar() == null) 
                             && (cmdUrl.ExecuteScalar() != null))) {
                     // Passing false and then calling CompleteRequest avoids a thread abort, so the
-                    // rest of Page_Load still runs for this request.
+                    // return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

@@ -101,7 +101,7 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false does not end the response. CompleteRequest skips later
-                    // pipeline stages, but the rest of Page_Load still runs for this request.
+                    // pipeline stages, and the return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

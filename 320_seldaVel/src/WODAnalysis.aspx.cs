@@ -78,8 +78,7 @@ namespace seldaVel
         private bool isAccessDenied;
         /// <summary>
         /// Two guarded blocks: the first checks page access, the second builds the selection
-        /// controls. A failure in the first redirects, but the second block still runs on the same
-        /// request.
+        /// controls. A refusal in the first redirects and returns before the second block.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -109,7 +108,7 @@ namespace seldaVel
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false skips the thread abort, and CompleteRequest ends the pipeline
-                    // after the handler. The rest of Page_Load still executes for this request.
+                    // after the handler. The return below skips the rest of Page_Load.
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;

@@ -87,7 +87,7 @@ namespace pridaTia
                     if (cmdUrl.ExecuteScalar() != null)
                     {
                         // Passing false and completing the request avoids a thread abort, so the
-                        // rest of Page_Load still runs before the response ends.
+                        // return below skips the rest of Page_Load.
                         Response.Redirect("Menu.aspx", false);
                         Context.ApplicationInstance.CompleteRequest();
                         isAccessDenied = true;

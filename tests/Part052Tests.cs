@@ -31,6 +31,11 @@ public class Part052Tests
         return id;
     }
 
+    // The tile and its page go again: a larger id than the shipped ones would be what 277's favourites number theirs after.
+    static void RemoveTile(SqlConnection conn, string tag) =>
+        Run(conn, "DELETE FROM ControlAccessRights WHERE ControlId IN (SELECT Id FROM ControlMaster WHERE Name IN (@T, @P)); DELETE FROM ControlMaster WHERE Name IN (@T, @P)",
+            ("@T", "052 Tile " + tag), ("@P", "052 Page " + tag));
+
     static async Task<Browser> OpenPage()
     {
         var browser = await Browser.AdminOnMenu();
@@ -62,6 +67,7 @@ public class Part052Tests
             var id = Convert.ToInt32(Run(conn, "SELECT Id FROM ControlMaster WHERE Name = @Name AND Main_Menu_Id = @Tile AND Url = 'Welcome.aspx' AND Tile_Color = '0,153,188'", ("@Name", "052 Page " + tag), ("@Tile", tile)));
             Assert.Equal($"{tile}.{id:0000}.00", Run(conn, "SELECT MenuId FROM ControlMaster WHERE Id = @Id", ("@Id", id)));
             Assert.Equal(1, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM ControlAccessRights WHERE ControlId = @Id AND UserId = '000000000000001'", ("@Id", id))));
+            RemoveTile(conn, tag);
         }
     }
 
@@ -80,6 +86,9 @@ public class Part052Tests
         using var browser = await OpenPage();
         Assert.Contains("PageName already exits..", await Add(browser, tile, "052 Page " + tag));
         using (var conn = Db())
+        {
             Assert.Equal(1, Convert.ToInt32(Run(conn, "SELECT COUNT(*) FROM ControlMaster WHERE Name = @Name", ("@Name", "052 Page " + tag))));
+            RemoveTile(conn, tag);
+        }
     }
 }

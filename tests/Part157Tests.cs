@@ -242,5 +242,7 @@ public class Part157Tests
         using var browser = await Screen("40.000", "4000.000", "DisplayDashBoardPopup.aspx?ReportId=");
         var page = await browser.Open("DisplayDashBoardPopup.aspx?ReportId=" + tile);
         Assert.Matches("157 Item " + tag + "\\s*</td><td[^>]*>\\s*7(\\.0+)?\\s*</td>", page);
+        // The tile goes again: a larger id than the shipped ones would be what 277's favourites number theirs after.
+        Run("DELETE FROM ControlAccessRights WHERE ControlId = @C2; DELETE FROM ControlMaster WHERE Id = @C2", ("@C2", tile));
     }
 }

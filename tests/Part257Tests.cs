@@ -40,5 +40,7 @@ public class Part257Tests
         page = await browser.Post("btnGenerate", ("txtFromDate", "01-Mai-2024"), ("txtToDate", "31-May-2024"));
         Assert.Contains("value=\"01-Mai-2024\"", page);
         Assert.DoesNotContain("257 Item " + tag, page);
+        // The tile goes again: a larger id than the shipped ones would be what 277's favourites number theirs after.
+        Run("DELETE FROM ControlAccessRights WHERE ControlId = @C2; DELETE FROM ControlMaster WHERE Id = @C2", ("@C2", tile));
     }
 }

@@ -472,7 +472,7 @@ public partial class TargetDetails : System.Web.UI.Page
 
                                             DataRow drGrpList = dataTable.NewRow();
                                             drGrpList["GroupID"] = criteriaControlId;
-                                            drGrpList["Name"] = criteriaControlId + ":  " + criteriaValueName;
+                                            drGrpList["Name"] = csvCriCtrl + ":  " + criteriaValueName;
                                             drGrpList["id"] = criteriaValue.Replace("'", "");
                                             dataTable.Rows.Add(drGrpList);
                                             Session["grpList"] = dataTable;
@@ -499,7 +499,7 @@ public partial class TargetDetails : System.Web.UI.Page
 
                                             DataRow drGrpList = dataTableEx.NewRow();
                                             drGrpList["GroupID"] = criteriaControlId;
-                                            drGrpList["Name"] = criteriaControlId + ":  " + criteriaValueName;
+                                            drGrpList["Name"] = csvCriCtrl + ":  " + criteriaValueName;
                                             drGrpList["id"] = criteriaValue.Replace("'", "");
                                             dataTableEx.Rows.Add(drGrpList);
                                             Session["grpListEx"] = dataTableEx;
@@ -600,7 +600,7 @@ public partial class TargetDetails : System.Web.UI.Page
 
     String FindControlIdByName(String strControlName)
     {
-        strQuery = "Select controlId from reportcontrolmaster where controlName='" + strControlName + "'";
+        strQuery = "Select controlId from reportcontrolmaster where controlName='" + strControlName.Replace("'", "''") + "'";
         String strControlId = dmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
 
         return strControlId;
@@ -722,6 +722,7 @@ public partial class TargetDetails : System.Web.UI.Page
         int iSecond;
         int iCnt;
         string csvColumns = "";
+        OdbcDataReader dr = null;
 
         try
         {
@@ -769,7 +770,7 @@ public partial class TargetDetails : System.Web.UI.Page
             {
                 strQuery = "SELECT ID FROM TARGETMASTER WHERE NAME='" + txtName.Text.Trim().Replace("'", "''") + "' and id <> '" + strTargetId + "'";
             }
-            OdbcDataReader dr = dmGen.SearchRecord(strConn, strQuery);
+            dr = dmGen.SearchRecord(strConn, strQuery);
             DataTable dtck = new DataTable();
 
             DateTime dtFrom;
@@ -886,7 +887,7 @@ public partial class TargetDetails : System.Web.UI.Page
                         {
                             strAppliedForValueName = rowsApp[iSecond][1].ToString();
                             strAppliedForValueName = strAppliedForValueName.Substring(0, strAppliedForValueName.IndexOf(":"));
-                            strCriteriaValue = strCriteriaValue + "''" + rowsApp[iSecond][2].ToString() + "'', ";
+                            strCriteriaValue = strCriteriaValue + "''" + rowsApp[iSecond][2].ToString().Replace("'", "''") + "'', ";
 
                             iCnt = strAppliedFor.IndexOf("\"" + drMonthSort[iFirst][0].ToString() + "\"");
                             if (iCnt != 0)
@@ -925,7 +926,7 @@ public partial class TargetDetails : System.Web.UI.Page
                         {
                             strAppliedForValueName = rows[iSecond][1].ToString();
                             strAppliedForValueName = strAppliedForValueName.Substring(0, strAppliedForValueName.IndexOf(":"));
-                            strCriteriaValue = strCriteriaValue + "''" + rows[iSecond][2].ToString() + "'', ";
+                            strCriteriaValue = strCriteriaValue + "''" + rows[iSecond][2].ToString().Replace("'", "''") + "'', ";
 
                             iCnt = strAppliedFor.IndexOf("\"" + drMonthSortEx[iFirst][0].ToString() + "\"");
                             if (iCnt != 0)
@@ -1024,7 +1025,7 @@ public partial class TargetDetails : System.Web.UI.Page
                         {
                             strAppliedForValueName = rowsApp[iSecond][1].ToString();
                             strAppliedForValueName = strAppliedForValueName.Substring(0, strAppliedForValueName.IndexOf(":"));
-                            strCriteriaValue = strCriteriaValue + "''" + rowsApp[iSecond][2].ToString() + "'', ";
+                            strCriteriaValue = strCriteriaValue + "''" + rowsApp[iSecond][2].ToString().Replace("'", "''") + "'', ";
 
                             iCnt = strAppliedFor.IndexOf("\"" + drMonthSort[iFirst][0].ToString() + "\"");
                             if (iCnt != 0)
@@ -1063,7 +1064,7 @@ public partial class TargetDetails : System.Web.UI.Page
                         {
                             strAppliedForValueName = rows[iSecond][1].ToString();
                             strAppliedForValueName = strAppliedForValueName.Substring(0, strAppliedForValueName.IndexOf(":"));
-                            strCriteriaValue = strCriteriaValue + "''" + rows[iSecond][2].ToString() + "'', ";
+                            strCriteriaValue = strCriteriaValue + "''" + rows[iSecond][2].ToString().Replace("'", "''") + "'', ";
 
                             iCnt = strAppliedFor.IndexOf("\"" + drMonthSortEx[iFirst][0].ToString() + "\"");
                             if (iCnt != 0)
@@ -1104,6 +1105,10 @@ public partial class TargetDetails : System.Web.UI.Page
     }
     finally
     {
+        if (dr != null)
+        {
+            dr.Close();
+        }
         if (con.State == ConnectionState.Open)
         {
             con.Close();
@@ -1280,7 +1285,7 @@ public partial class TargetDetails : System.Web.UI.Page
                 criteriaValueName = rowsApp[iSecond][1].ToString();
 
                 criteriaValueName = criteriaValueName.Substring(0, criteriaValueName.IndexOf(":"));
-                criteria1 = criteria1 + "'" + rowsApp[iSecond][2].ToString() + "', ";
+                criteria1 = criteria1 + "'" + rowsApp[iSecond][2].ToString().Replace("'", "''") + "', ";
 
                 iCnt = strAppliedFor.IndexOf("\"" + drMonthSort[iFirst][0].ToString() + "\"");
                 if (iCnt != 0)
@@ -1325,7 +1330,7 @@ public partial class TargetDetails : System.Web.UI.Page
                 criteriaValueName = rowsApp[iSecond][1].ToString();
 
                 criteriaValueName = criteriaValueName.Substring(0, criteriaValueName.IndexOf(":"));
-                criteria1 = criteria1 + "'" + rowsApp[iSecond][2].ToString() + "', ";
+                criteria1 = criteria1 + "'" + rowsApp[iSecond][2].ToString().Replace("'", "''") + "', ";
 
                 iCnt = strAppliedFor.IndexOf("\"" + drMonthSortEx[iFirst][0].ToString() + "\"");
                 if (iCnt != 0)
@@ -1876,7 +1881,7 @@ public partial class TargetDetails : System.Web.UI.Page
             Session["TargetBrandName"] = TargetBrandName;
 
             // Open 'Add' page.
-            string contents = "InsertTarget.aspx?ID=" + Request.QueryString["ID"]
+            string contents = "InsertTarget.aspx?ID=" + HttpUtility.UrlEncode(Request.QueryString["ID"] ?? "").Replace("'", "%27")
                             + @"&ClassType=" + ddlClassification.SelectedItem.ToString()
                             + @"&ClassTypeId=" + BrandId
                             + "&Year=" + (string)Session["Year"]

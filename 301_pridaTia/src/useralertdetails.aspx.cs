@@ -40,6 +40,7 @@ namespace pridaTia
             ucId.Redirect();
         }
         private static readonly Regex _regex = new Regex("[^0-9.-]+", RegexOptions.Compiled, TimeSpan.FromSeconds(1));
+        private bool isAccessDenied;
         
         protected void Page_Load(object sender, System.EventArgs e)
         {
@@ -68,6 +69,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("UserAlertDetails.aspx.cs :Page Load ", "");
@@ -288,10 +292,18 @@ namespace pridaTia
 
         private void btnCancel_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Response.Write("<script language='javascript'> {self.window.close();} </script>");
         }
         private void btnSave_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             AddUpadteUser();
         }
 
@@ -405,7 +417,7 @@ namespace pridaTia
                                 lblMsg.Text = lblMsg.Text + "Saved " + dtControlName.Rows[intRow][0].ToString() + ", ";
                             }
                         }
-                        if (memaddrReg)
+                        if (lstUpdateValues.Count > 0)
                         {
                             strUpdateOtherFields = strUpdateOtherFields.Remove(strUpdateOtherFields.Length - 1, 1);
                             strQryUpdateuser = strQryUpdateuser + strUpdateOtherFields + " where Userid = ?";
@@ -431,6 +443,8 @@ namespace pridaTia
             catch (Exception ex)
             {
                 exp.WriteToLog("UserAlertDetails.aspx.cs :Add Update Operation ", ex.ToString());
+                lblMsg.Text = "";
+                lblError.Text = "Alert details could not be saved.";
             }
             finally
             {

@@ -48,10 +48,17 @@ using Microsoft.Win32;
             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             UserId = (string)Session["UserId"];
             conn.Open();
+            try
+            {
             OdbcCommand cmdCompName = new OdbcCommand("select name from settings where id='FIRSTMONTH'", conn);
             // This runs on every request, postbacks included. It throws if the FIRSTMONTH row is
             // missing or not numeric.
             FirstMonth = int.Parse(cmdCompName.ExecuteScalar().ToString());
+            }
+            finally
+            {
+                conn.Close();
+            }
 
             txtAreaName.Attributes.Add("readonly", "readonly");
 

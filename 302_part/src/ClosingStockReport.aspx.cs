@@ -281,7 +281,9 @@ public class ClosingStockReport : System.Web.UI.Page
             // so one row comes out per distributor, item, date and the three transit values.
             strQuery += "ClosingAsOnDate,sum(ClosingStock/bpc) as ClosingStock,StockInTransit,TruckWaiting,InterDepotTranfer"
                      + " from " + strTableName + ",Pdistributor," + strItemTableName
-                     + " where " + strTableName + ".distributorid=Pdistributor.distributorid and " + strItemTableName + ".ItemId=" + strTableName + ".itemid";
+                     + " where " + strTableName + ".distributorid=Pdistributor.distributorid and " + strItemTableName + ".ItemId=" + strTableName + ".itemid"
+                     + " and PDistributor.AREAID IN (SELECT AreaId FROM AreaParentList where AreaParentId like ?)";
+            alParams.Add("%" + strUserAreaId + "%");
 
                     // Empty values come from the prompt items or blank date boxes, and they add no
                     // condition at all.
@@ -570,12 +572,13 @@ public class ClosingStockReport : System.Web.UI.Page
     {
         Excel.Application xlApp = null;
         Excel.Workbook xlWorkBook = null;
+        OdbcConnection connection_machine = null;
         try
         {
             string localMachine = ConfigurationSettings.AppSettings["ConnectionString"];
-            OdbcConnection connection_machine = new OdbcConnection(localMachine);
+            connection_machine = new OdbcConnection(localMachine);
 
-            // This connection is never closed in this method.
+            // This connection is closed in the finally block.
             connection_machine.Open();
 
             OdbcCommand cmd_machine = new OdbcCommand("select name from settings where id='IsExcelErrorDebug'", connection_machine);
@@ -633,12 +636,13 @@ public class ClosingStockReport : System.Web.UI.Page
         }
         finally
         {
+            if (connection_machine != null)
+            {
+                connection_machine.Close();
+            }
             // Excel cleanup 
             if (xlApp != null)
             {
-                xlApp.Workbooks.Close();
-                xlApp.Quit();
-
                 if (xlWorkBook != null)
                 {
                     // Runs only after a failure where Excel had started, and it releases whatever
@@ -646,6 +650,9 @@ public class ClosingStockReport : System.Web.UI.Page
                     xlWorkBook.Close(true, strFilePath, Type.Missing);
                     Marshal.ReleaseComObject(xlWorkBook);
                 }
+
+                xlApp.Workbooks.Close();
+                xlApp.Quit();
 
                 Marshal.ReleaseComObject(xlApp);
                 xlApp = null;

@@ -126,6 +126,8 @@ public partial class DistilleryMaster : System.Web.UI.Page
             dgDistillery.DataSource = dmDistributor.Search(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
 
             dgDistillery.DataBind();
+            Session["DistilleryMasterPgIndex"] = dgDistillery.CurrentPageIndex;
+            Session["DistilleryMasterPageCount"] = dgDistillery.PageCount;
             Session["ErrorPosition"] = "After DataBind()";
 
             if (dgDistillery.Items.Count != 0)
@@ -263,7 +265,7 @@ public partial class DistilleryMaster : System.Web.UI.Page
             Session["ErrorPosition"] = "After calling Button2_Click()";
             string strPath = Server.MapPath(strFilename);
             exp.AddExcelObject(strPath, strMsg, extension);
-            String strResponse1 = "<script language=JavaScript>window.open('DistilleryMaster.xls','DistilleryMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+            String strResponse1 = "<script language=JavaScript>window.open('" + HttpUtility.JavaScriptStringEncode(strFilename) + "','DistilleryMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
             if (!ClientScript.IsStartupScriptRegistered("clientScript"))
             {
                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", strResponse1);
@@ -303,7 +305,7 @@ public partial class DistilleryMaster : System.Web.UI.Page
 
             if (AreaId != "")
             {
-                filterqry = filterqry + " and DistilleryId in (select DistilleryId from Distillerydetails where subgroupid ='" + AreaId.Replace("'", "''") + "' and groupid='AREA') ";
+                filterqry = filterqry + " and DISTILLERYMASTER.Id in (select DistilleryId from Distillerydetails where subgroupid ='" + AreaId.Replace("'", "''") + "' and groupid='AREA') ";
             }
 
             if (txtName.Text != "")

@@ -143,6 +143,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
 
         string[] str2 = closinghead.Split(',');
         string[] str3 = r.Split(',');
+        bool completed = false;
 
         try
         {
@@ -150,7 +151,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
             System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(Server.MapPath("ManualExcelSheet\\"));
             foreach (System.IO.FileInfo file in di.GetFiles("*.*"))
             {
-                filePath = ddlDistributor.SelectedItem.Text.ToString() + "_ESpiritImport.xls";
+                filePath = Server.MapPath("ManualExcelSheet\\" + path);
                 System.IO.File.Delete(filePath);
             }
 
@@ -227,14 +228,14 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
                 xlRange.Font.Name = "Calibri";
                 xlRange.Font.Size = "8";
                 xlRange.EntireColumn.AutoFit();
-                xlRange.Value2 = rdr["Name"].ToString().Substring(0, 100); ;
+                xlRange.Value2 = rdr["Name"].ToString().Length > 100 ? rdr["Name"].ToString().Substring(0, 100) : rdr["Name"].ToString();
 
                 column = "N" + RowID.ToString();
                 xlRange = (Excel.Range)oSheet.get_Range(column, column);
                 xlRange.Font.Name = "Calibri";
                 xlRange.Font.Size = "8";
                 xlRange.EntireColumn.AutoFit();
-                xlRange.Value2 = rdr["Name"].ToString().Substring(100).Trim();
+                xlRange.Value2 = rdr["Name"].ToString().Length > 100 ? rdr["Name"].ToString().Substring(100).Trim() : "";
 
                 column = "F" + RowID.ToString();
                 xlRange = (Excel.Range)oSheet.get_Range(column, column);
@@ -380,14 +381,17 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
             }    
             
             oSheet.Protect(ConfigurationSettings.AppSettings["XlsPassword"], false, false, false, System.Type.Missing, false, false, false, false, false, false, false, false, false, false, false);
+            completed = true;
             
         } 
-        catch (Exception)
+        catch (Exception ex)
         {
+            exp.WriteToLog("ESpiritImportExcel.aspx.cs :btnGenerate_Click ", ex.ToString());
+            throw;
         }
         finally
         {
-            wb.Close(true, Server.MapPath("ManualExcelSheet\\" + path), System.Type.Missing);
+            wb.Close(completed, Server.MapPath("ManualExcelSheet\\" + path), System.Type.Missing);
             xlApp.Workbooks.Close();
             xlApp.Quit();
             if (conn.State == ConnectionState.Open)

@@ -63,7 +63,7 @@ public partial class FetchAccessRightsUsers : System.Web.UI.Page
                 }
                 else
                 {
-                    strQuery = "select Id,Name from usermaster where type in(select id from UserType where Id='" + EscapeSql(strSelectedUserType) + "') and id<> '" + EscapeSql(strSelectedUserId) + "' order by Name";
+                    strQuery = "select Id,Name from usermaster where type in(select id from UserType where UserGroup='" + EscapeSql(strSelectedUserType) + "') and id<> '" + EscapeSql(strSelectedUserId) + "' order by Name";
                 }
             }
             else
@@ -156,7 +156,10 @@ public partial class FetchAccessRightsUsers : System.Web.UI.Page
                         {
                             sUserId = dsUserList.Tables[0].Rows[iGroup]["Id"].ToString();
                             //Check for the user access rights delete if it exist.
-                            if (intcount > 0)
+                            objCommand.CommandText = "select count(*) from controlaccessrights where userid=?";
+                            objCommand.Parameters.Clear();
+                            objCommand.Parameters.AddWithValue("@UserId", sUserId);
+                            if (Convert.ToInt32(objCommand.ExecuteScalar()) > 0)
                             {
                                 strQuery = string.Empty;
                                 strQuery = "delete from controlaccessrights where userid=?";

@@ -188,15 +188,17 @@ public partial class GiftDetails : System.Web.UI.Page, IRequiresSessionState
             #endregion
             OdbcDataReader dr;
             dr = cmGen.SearchRecord(strConn, strsql);
+            bool blnHasRows = dr.HasRows;
+            dr.Close();
 
             #region Record Exists
-            if ((dr.HasRows == true) & txtName.Text.Trim() != "")
+            if ((blnHasRows == true) & txtName.Text.Trim() != "")
             {
                 lblErrorMsg.Text = "Gift Already Exist";
             }
             #endregion
             #region Record Not Exists
-            if ((dr.HasRows == false))
+            if ((blnHasRows == false))
             {
                 #region New Record
                 if (Id == "" || Id == null)

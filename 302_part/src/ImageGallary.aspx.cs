@@ -23,11 +23,15 @@ public partial class ImageGallary : System.Web.UI.Page
     DataTable dt = new DataTable();
     string sqlQuery = string.Empty;
     string btnId = string.Empty;
-    private static string strOrderId = string.Empty;
-    private static string strAssetId = string.Empty;
-    private static string strNewPartyId = string.Empty;
-    private static string strImageFilePathOrderId = string.Empty;
-    private static string strImagePathKey = string.Empty;
+    private static string strOrderId { get { return GetSessionValue("ImageGallary_strOrderId"); } set { HttpContext.Current.Session["ImageGallary_strOrderId"] = value; } }
+    private static string strAssetId { get { return GetSessionValue("ImageGallary_strAssetId"); } set { HttpContext.Current.Session["ImageGallary_strAssetId"] = value; } }
+    private static string strNewPartyId { get { return GetSessionValue("ImageGallary_strNewPartyId"); } set { HttpContext.Current.Session["ImageGallary_strNewPartyId"] = value; } }
+    private static string strImageFilePathOrderId { get { return GetSessionValue("ImageGallary_strImageFilePathOrderId"); } set { HttpContext.Current.Session["ImageGallary_strImageFilePathOrderId"] = value; } }
+    private static string strImagePathKey { get { return GetSessionValue("ImageGallary_strImagePathKey"); } set { HttpContext.Current.Session["ImageGallary_strImagePathKey"] = value; } }
+    private static string GetSessionValue(string key)
+    {
+        return (HttpContext.Current.Session[key] as string) ?? string.Empty;
+    }
     #endregion
     #region "Events"
     protected void Page_Load(object sender, EventArgs e)
@@ -521,7 +525,7 @@ public partial class ImageGallary : System.Web.UI.Page
             }
             else
             {
-                strpath = strImageFilePathOrderId;
+                strpath = strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/")) + strImg;
             }
             export.WriteToLog("ImageGallery_SaveRotateImage() strpath", strpath.ToString());
             string fileName = HttpContext.Current.Server.MapPath(strpath);
@@ -535,7 +539,12 @@ public partial class ImageGallary : System.Web.UI.Page
                     return "Error";
                 }
             }
-            System.Drawing.Image image = System.Drawing.Image.FromFile(fileName);
+            else if (!IsInsideFolder(fileName, HttpContext.Current.Server.MapPath(strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/")))))
+            {
+                export.WriteToLog("ImageGallery_SaveRotateImage() path outside gallery", strpath);
+                return "Error";
+            }
+            System.Drawing.Image image = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(fileName)));
 
             if (Degree == "90" || Degree == "0")
             {
@@ -570,7 +579,7 @@ public partial class ImageGallary : System.Web.UI.Page
     }
     //Ajax Function Method
     //here selected image come and save in thumbnail folder and we are overrride when user select new image
-    [System.Web.Services.WebMethod()]
+    [System.Web.Services.WebMethod(EnableSession = true)]
     public static void SetThumbnailImage(string url)
     {
         Export export = new Export();

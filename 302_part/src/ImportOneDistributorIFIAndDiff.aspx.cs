@@ -105,11 +105,14 @@ public class ImportOneDistributorIFIAndDiff : System.Web.UI.Page
                     {
                         FileInfo fileInfo = (FileInfo)fsfi;
 
-                        // Substring takes a start and a length, and the length here is the index
-                        // of the last '_'. For "X_123_A_B.TXT", the start is 2 and the length is
-                        // 7, giving "123_A_B". The next line cuts this to "123_A", and the line
-                        // after that gives "[123]".
-                        string distributorFileId = fileInfo.Name.Substring(fileInfo.Name.IndexOf('_') + 1, fileInfo.Name.LastIndexOf('_'));
+                        // Names with fewer than three '_' do not carry an ID in this form and are
+                        // skipped.
+                        if (fileInfo.Name.Split('_').Length < 4)
+                            continue;
+                        // Substring takes the rest of the name after the first '_'. For
+                        // "X_123_A_B.TXT", this gives "123_A_B.TXT". The next line cuts this to
+                        // "123_A", and the line after that gives "[123]".
+                        string distributorFileId = fileInfo.Name.Substring(fileInfo.Name.IndexOf('_') + 1);
                         distributorFileId = distributorFileId.Substring(0, distributorFileId.LastIndexOf('_'));
                         // The brackets stop Contains from matching one ID inside another, so "12"
                         // does not match within "123". They are stripped once the list is
@@ -233,6 +236,8 @@ public class ImportOneDistributorIFIAndDiff : System.Web.UI.Page
             OdbcCommand owlCmd1 = new OdbcCommand("UPDATE SETTINGS SET NAME='1' where id='IMPORTINGPROCESS'", conn);
             owlCmd1.ExecuteNonQuery();
 
+            try
+            {
             OdbcCommand owlCmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'IMPORTPATH'", conn);
             object objlReceivePath = owlCmd.ExecuteScalar();
             if (objlReceivePath != null && objlReceivePath != DBNull.Value)
@@ -252,8 +257,6 @@ public class ImportOneDistributorIFIAndDiff : System.Web.UI.Page
                 if (objlCOMPANYALIAS != DBNull.Value)
                     COMPANYALIAS = objlCOMPANYALIAS.ToString();
             }
-            try
-            {
                 // The dropdown value is DISTRIBUTORID followed by ERPCODE, and the ID takes the
                 // first 15 characters. A value shorter than 15 characters, such as the prompt
                 // item, throws here, and the catch resets the flag.
@@ -279,6 +282,7 @@ public class ImportOneDistributorIFIAndDiff : System.Web.UI.Page
                     clWrite.WriteToLogFile("Import with IFI and Diff. Import Started " + ddlDistributor.SelectedItem.ToString(), DateTime.Now.ToString());
                     zlmImport.ImportINFile(strConnString, strDistributorId, "");
                     zlmImport.PostData();
+                    conn.Close();
                     // listOfDistributors replaces the conn field with a new connection and closes
                     // it, so the conn opened above is no longer the one used after this call.
                     listOfDistributors();
@@ -298,6 +302,8 @@ public class ImportOneDistributorIFIAndDiff : System.Web.UI.Page
             {
                 // The flag must go back to '0' even when the import fails. Otherwise every later
                 // page load reports an import as running.
+                if (conn.State != ConnectionState.Open)
+                    conn.Open();
                 OdbcCommand owlCmd2 = new OdbcCommand("UPDATE SETTINGS SET NAME='0' where id='IMPORTINGPROCESS'", conn);
                 owlCmd2.ExecuteNonQuery();
 

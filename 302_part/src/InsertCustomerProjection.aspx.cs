@@ -85,9 +85,11 @@ public partial class InsertCustomerProjection : System.Web.UI.Page
 
     protected void txtProjection_TextChanged(object sender, EventArgs e)
     {
-        decimal d;
-        if (decimal.Parse(txtLYTDSale.Text) + decimal.Parse(txtLYTMSale.Text) != 0)
-            d = ((decimal.Parse(txtYTDSale.Text) + decimal.Parse(txtProjection.Text)) / (decimal.Parse(txtLYTDSale.Text) + decimal.Parse(txtLYTMSale.Text)) * 100 - 100);
+        decimal d, lytd, lytm, ytd, proj;
+        if (!decimal.TryParse(txtLYTDSale.Text, out lytd) || !decimal.TryParse(txtLYTMSale.Text, out lytm) || !decimal.TryParse(txtYTDSale.Text, out ytd) || !decimal.TryParse(txtProjection.Text, out proj))
+            d = 0;
+        else if (lytd + lytm != 0)
+            d = ((ytd + proj) / (lytd + lytm) * 100 - 100);
         else
             d = 0;
         txtEstimatedGrouth.Text = d.ToString();

@@ -448,6 +448,11 @@ public class ItemSubGroup : System.Web.UI.Page
             int ItemGroupPgIndex = System.Convert.ToInt32(Session["ItemSubGroupPgIndex"]);
             
             int RowCount = System.Convert.ToInt32(Session["RowCount"]);
+            if (RowCount > 0 && SessiondsSELECT > 0 && ItemGroupPgIndex > (SessiondsSELECT - 1) / RowCount)
+            {
+                ItemGroupPgIndex = (SessiondsSELECT - 1) / RowCount;
+                Session["ItemSubGroupPgIndex"] = ItemGroupPgIndex;
+            }
 
             int ItemGroupPgCount = System.Convert.ToInt32(Session["ItemSubGroupPgCount"]);
             // With no saved page count, LastPage is -1. Every saved index then counts as the last

@@ -71,7 +71,7 @@ public partial class LiveDistributorUploadStatus : System.Web.UI.Page
             {
                 btnExcel.Enabled = false;
             }
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Report.", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Report.", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         }
         catch (Exception ex)
         {

@@ -93,7 +93,8 @@ public partial class OrderPlaced : System.Web.UI.Page
         }
         if (txtDate.Text != "")
         {
-            DateTime d = Convert.ToDateTime(txtDate.Text);
+            DateTime d;
+            if (!DateTime.TryParse(txtDate.Text, out d)) return;
             if (str_t != "")
             {
                 str_t = str_t + " and placeddate='" + d.ToString("dd MMM yyyy") + "'";
@@ -179,7 +180,7 @@ public partial class OrderPlaced : System.Web.UI.Page
     #region dgLeftNav_Command
     private void dgLeftNav_Command(Object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
-        dgOrder.CurrentPageIndex = (int)e.CommandArgument;
+        dgOrder.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         this.BindGrid();
 
         //Updated the current page info in session
@@ -196,7 +197,7 @@ public partial class OrderPlaced : System.Web.UI.Page
     #region dgCenterNav_Command
     private void dgCenterNav_Command(Object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
-        dgOrder.CurrentPageIndex = (int)e.CommandArgument;
+        dgOrder.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         this.BindGrid();
 
         //Updated the current page info in session
@@ -213,7 +214,7 @@ public partial class OrderPlaced : System.Web.UI.Page
     #region dgRightNav_Command
     private void dgRightNav_Command(Object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
-        dgOrder.CurrentPageIndex = (int)e.CommandArgument;
+        dgOrder.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         this.BindGrid();
 
         //Updated the current page info in session

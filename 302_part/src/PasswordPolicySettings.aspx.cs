@@ -113,7 +113,7 @@ public partial class PasswordPolicySettings : System.Web.UI.Page
                                         {
                                             temp = intPassExpiryDays_exp_New - Convert.ToInt32(txtvaluenew);
                                         }
-                                        strquery = "Update  PAASSWORDPOLICY  set EXPIRYDATE=convert(varchar,DATEADD(DAY,CONVERT(INT,'" + temp + "'),getdate()),120) ";                                        
+                                        strquery = "Update  PAASSWORDPOLICY  set EXPIRYDATE=convert(varchar,DATEADD(DAY,-CONVERT(INT,'" + temp + "'),EXPIRYDATE),120) ";                                        
 
                                         ppRepository.executeNonQuery(strquery);
                                         strquery = "";
@@ -162,7 +162,7 @@ public partial class PasswordPolicySettings : System.Web.UI.Page
                 }
 
             }
-            Session["GrdData"] = null;           
+            if (bFlag) Session["GrdData"] = null;           
         }
         catch (Exception)
         {

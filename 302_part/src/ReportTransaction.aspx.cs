@@ -362,7 +362,7 @@ public partial class OrderFullfilment : System.Web.UI.Page
                 {
                     strSelUserArea = " (select distinct subgroupid from customerdetails,pcustomer, (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId =?) as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') as area where  pcustomer.customerid =customerdetails.CustomerId and pcustomer.areaid=area.AreaId ) as A where id = a.SubGroupId";
                 }
-                query = "Select DISTINCT * From SUBGROUPMASTER, " + strSelUserArea;
+                query = "Select DISTINCT * From SUBGROUPMASTER" + (strSelUserArea == "" ? "" : ", " + strSelUserArea);
                 daCriteria = new OdbcDataAdapter(query, conn);
                 if (strSelUserArea != "")
                 {
@@ -2641,6 +2641,7 @@ public partial class OrderFullfilment : System.Web.UI.Page
                 {
                     _Criteria = _Criteria + dr["Parameter"].ToString() + ",";
                 }
+                dr.Close();
             }
             Session["GetRows"] = rownames;
             conn.Close();
@@ -2697,7 +2698,7 @@ public partial class OrderFullfilment : System.Web.UI.Page
         DataView viewdiv = new DataView();
         viewdiv = new DataView(dtUserDiv);
 
-        dtDistributorERPCode = (DataTable)Session["dtDistributorERPCode"];
+        dtDistributorERPCode = (DataTable)Session["dtDistERPCode"];
         dtDistGroup = (DataTable)Session["DistGroup"];
         DataView view1 = new DataView(dt);
         DataView viewdist = new DataView(dtDistGroup);
@@ -2712,7 +2713,7 @@ public partial class OrderFullfilment : System.Web.UI.Page
         DataView viewProductData = new DataView(dtProductHierarchy);
         dtItemAlias = (DataTable)Session["dtItemAlias"];
         dtItemERPCode = (DataTable)Session["dtItemERPCode"];
-        dtDistBranch = (DataTable)Session["dtDistBranch"];
+        dtDistBranch = (DataTable)Session["DistBranch"];
         if (ddlCriteria.SelectedValue.ToString() == "DISTRIBUTOR")
         {
             viewUm.Sort = "Name";
@@ -2885,19 +2886,19 @@ public partial class OrderFullfilment : System.Web.UI.Page
         {
             if (ddlCriteria.SelectedIndex > 0 && ddlValue.SelectedIndex > 0)
             {
-                if (lstValue.Items.FindByText(ddlCriteria.SelectedValue + ":  " + ddlValue.SelectedValue) == null)
+                if (lstValue.Items.FindByText(ddlCriteria.SelectedItem.Text.ToString() + ":  " + ddlValue.SelectedItem.Text.ToString()) == null)
                 {
                     lstValue.Items.Add(new ListItem(ddlCriteria.SelectedItem.Text.ToString() + ":  " + ddlValue.SelectedItem.Text.ToString(), ddlValue.SelectedValue.ToString()));
+
+                    dataTable = (DataTable)Session["grpList"];
+                    DataRow NewGroup = dataTable.NewRow();
+                    NewGroup["GroupID"] = ddlCriteria.SelectedValue.ToString();
+                    NewGroup["Name"] = ddlCriteria.SelectedItem.Text + ":  " + ddlValue.SelectedItem.Text;
+                    NewGroup["id"] = ddlValue.SelectedValue.ToString();
+                    dataTable.Rows.Add(NewGroup);
+                    Session["grpList"] = dataTable;
                 }
             }
-
-            dataTable = (DataTable)Session["grpList"];
-            DataRow NewGroup = dataTable.NewRow();
-            NewGroup["GroupID"] = ddlCriteria.SelectedValue.ToString();
-            NewGroup["Name"] = ddlCriteria.SelectedItem.Text + ":  " + ddlValue.SelectedItem.Text;
-            NewGroup["id"] = ddlValue.SelectedValue.ToString();
-            dataTable.Rows.Add(NewGroup);
-            Session["grpList"] = dataTable;
         }
     }
     protected void btnRemoveCriteria_Click(object sender, EventArgs e)

@@ -396,6 +396,8 @@ public partial class SalesDumpComparison : System.Web.UI.Page
 
                     sb.Append("<table border=\"1\" cellspacing=\"0\" cellpadding=\"3\">");
 
+                    if (oDS.Tables[x].Rows.Count > 0)
+                    {
                     dt = DateTime.Parse(oDS.Tables[x].Rows[0][3].ToString());
                     query = "select FYear from pdate where date='" + dt.ToString("dd/MMM/yyyy") + "'";
 
@@ -407,6 +409,7 @@ public partial class SalesDumpComparison : System.Web.UI.Page
                     sb.Append("<td colspan=6>FY " + sampleView.Substring(5).ToString() + "</td>");
                     sb.Append("<td colspan=8>FY " + sampleView.Substring(0, 4).ToString() + "</td>");
                     sb.Append("</tr>");
+                    }
 
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");
 

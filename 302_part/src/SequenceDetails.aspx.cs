@@ -67,6 +67,10 @@ public partial class SequenceDetails : System.Web.UI.Page
         {
             exp.WriteToLog("SequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
         }
+        catch (FormatException ex)
+        {
+            exp.WriteToLog("SequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
+        }
     }
 
     protected void btnCancel_Click(object sender, System.EventArgs e)

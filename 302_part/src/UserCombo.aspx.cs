@@ -56,6 +56,7 @@ public partial class UserCombo : System.Web.UI.Page
             OdbcCommand cmdAreaId = new OdbcCommand("select AreaId from UserMaster where id=?", connAreaId);
             cmdAreaId.Parameters.AddWithValue("@id", strLoginId ?? "");
             strAreaId = (string)cmdAreaId.ExecuteScalar();
+            connAreaId.Close();
 
             Session["ErrorPosition"] = "After OdbcConnection";
 
@@ -102,6 +103,8 @@ public partial class UserCombo : System.Web.UI.Page
                 Session["ErrorPosition"] = "After ExecuteReader For LoginStatus Table";
 
                 string stat = rdr["loginstatus"].ToString();
+                rdr.Close();
+                connAreaId.Close();
 
                 bool ls = Boolean.Parse(stat);
 
@@ -176,6 +179,10 @@ public partial class UserCombo : System.Web.UI.Page
         {
             exp.WriteToLog("UserCombo ASPX.CS, btnCancel_Click Event", odbcex2.ToString());
 
+        }
+        finally
+        {
+            conn.Close();
         }
 
     }
@@ -265,6 +272,11 @@ public partial class UserCombo : System.Web.UI.Page
         {
             exp.WriteToLog("UserCombo ASPX.CS, ddlUser_SelectedIndexChanged Event", odbcex.ToString());
         }
+        finally
+        {
+            if (rdr != null) rdr.Close();
+            conn.Close();
+        }
 
     }
 
@@ -299,6 +311,10 @@ public partial class UserCombo : System.Web.UI.Page
         catch (OdbcException odbcex)
         {
             exp.WriteToLog("UserCombo ASPX.CS, LoginStatus_CheckedChanged Event", odbcex.ToString());
+        }
+        finally
+        {
+            conn.Close();
         }
 
     }

@@ -84,7 +84,7 @@ public partial class WODTarget : System.Web.UI.Page
 
         if (ddlMonth.SelectedItem.ToString() != "Select Month")
         {
-            fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + System.DateTime.Now.Year + ".csv";
+            fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + System.DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year + ".csv";
         }
 
         try
@@ -119,7 +119,7 @@ public partial class WODTarget : System.Web.UI.Page
 
                 if (ddlMonth.SelectedItem.ToString() != "Select Month")
                 {
-                    strData = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + System.DateTime.Now.Year;
+                    strData = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + System.DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year;
                 }
 
                 objWrite.Write(strData);
@@ -173,7 +173,8 @@ public partial class WODTarget : System.Web.UI.Page
             lblMessage.Text = "File Created Sucessfully";
         }
         catch (Exception){
-
+            lblErrorMsg.Text = "Unable to create the file.";
+            return;
         }
         {
             string strPath = "WODTarget\\" + fName;
@@ -224,7 +225,7 @@ public partial class WODTarget : System.Web.UI.Page
         if (filename != string.Empty)
         {
             string strDate;
-            string strPath = Server.MapPath("WODTarget") + "\\" + filename;
+            string strPath = Server.MapPath("WODTarget") + "\\" + System.IO.Path.ChangeExtension(filename, ".csv");
             FileUpload1.PostedFile.SaveAs(strPath);
 
             try
@@ -293,7 +294,7 @@ public partial class WODTarget : System.Web.UI.Page
                 lblMessage.Text = "File Imported Sucessfully";
             }
             catch (Exception){
-
+                lblErrorMsg.Text = "Unable to import the file completely.";
             }
         }
     }

@@ -526,13 +526,13 @@ public partial class AssetApprovalTracking : System.Web.UI.Page
                     {
                         strProcessFlowDetailsId = dsSearchSteps.Tables[1].Rows[i]["ID"].ToString() + "_" + dsSearchSteps.Tables[1].Rows[i]["ProcessFlowDetailsID"].ToString();
                         strProcessFlowStatus = "done";
-                        tabs.Controls.Add(new LiteralControl("<li Id=" + strProcessFlowDetailsId + " class=\"" + strProcessFlowStatus + "\"" + "title=\"" + dsSearchSteps.Tables[1].Rows[i]["StepRemark"].ToString() + "\"><span class=\"" + className + "\">" + strStepName + "</span><span class=\"" + strStepClass + "\"><span></span></span></li>"));
+                        tabs.Controls.Add(new LiteralControl("<li Id=" + strProcessFlowDetailsId + " class=\"" + strProcessFlowStatus + "\"" + "title=\"" + HttpUtility.HtmlAttributeEncode(dsSearchSteps.Tables[1].Rows[i]["StepRemark"].ToString()) + "\"><span class=\"" + className + "\">" + strStepName + "</span><span class=\"" + strStepClass + "\"><span></span></span></li>"));
                     }
                     else if (i == (Count - 1))
                     {
                         strProcessFlowDetailsId = dsSearchSteps.Tables[1].Rows[i]["ID"].ToString() + "_" + dsSearchSteps.Tables[1].Rows[i]["ProcessFlowDetailsID"].ToString();
                         strProcessFlowStatus = "active";
-                        tabs.Controls.Add(new LiteralControl("<li Id=" + strProcessFlowDetailsId + " class=\"" + strProcessFlowStatus + "\"" + "title=\"" + dsSearchSteps.Tables[1].Rows[i]["StepRemark"].ToString() + "\"><span class=\"" + className + "\">" + strStepName + "</span><span class=\"" + strStepClass + "\"><span></span></span></li>"));
+                        tabs.Controls.Add(new LiteralControl("<li Id=" + strProcessFlowDetailsId + " class=\"" + strProcessFlowStatus + "\"" + "title=\"" + HttpUtility.HtmlAttributeEncode(dsSearchSteps.Tables[1].Rows[i]["StepRemark"].ToString()) + "\"><span class=\"" + className + "\">" + strStepName + "</span><span class=\"" + strStepClass + "\"><span></span></span></li>"));
                     }
                     else
                     {
@@ -864,7 +864,7 @@ public partial class AssetApprovalTracking : System.Web.UI.Page
             lblProposedBy.Text = "Proposed By " + lblPendingApproval["UserName"].ToString() + " on " + lblPendingApproval["ProposedDate"].ToString();
 
             Label lblRemark = (Label)pnlPendingApproval.FindControl("lblRemark");
-            lblRemark.Text = "\"" + lblPendingApproval["Remarks"].ToString() + "\"";
+            lblRemark.Text = "\"" + HttpUtility.HtmlEncode(lblPendingApproval["Remarks"].ToString()) + "\"";
 
             Label lblTypeDescription = (Label)pnlPendingApproval.FindControl("lblTypeDescription");
             lblTypeDescription.Text = lblPendingApproval["TypeDescription"].ToString();

@@ -253,7 +253,13 @@ public class PriceListLinkingDetails : System.Web.UI.Page
                 return;
             }
         }
-        // Convert.ToDateTime throws on text it cannot parse, and this handler does not catch that.
+        // Both dates must parse before they are compared.
+        DateTime fromDt, toDt;
+        if (!chkToDate.Checked && (!DateTime.TryParse(txtFromDt.Text.Trim(), out fromDt) || !DateTime.TryParse(txtToDt.Text.Trim(), out toDt)))
+        {
+            lblErrorMsg.Text = "Please enter valid From Date and To Date.";
+            return;
+        }
         if (!chkToDate.Checked && Convert.ToDateTime(txtFromDt.Text.Trim()) > Convert.ToDateTime(txtToDt.Text.Trim()))
         {
             lblErrorMsg.Text = "To Date must be greater than or equal to From date.";
@@ -550,7 +556,8 @@ public class PriceListLinkingDetails : System.Web.UI.Page
         if (PriceListLinkingId != "")
         {
             DateTime oldDate = Convert.ToDateTime(this.ViewState["PriceListToDate"]);
-            if (!chkToDate.Checked && Convert.ToDateTime(txtToDt.Text) < oldDate)
+            DateTime newToDate;
+            if (!chkToDate.Checked && DateTime.TryParse(txtToDt.Text, out newToDate) && newToDate < oldDate)
             {
                 lblErrorMsg.Text = "To date must be greater than already defined date.";
             }

@@ -130,6 +130,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
 
     protected void btnGo_Click(object sender, System.EventArgs e)
     {
+        OdbcConnection odcReport = new OdbcConnection(strConnection);
         try
         {
             string strSelection = string.Empty;
@@ -150,7 +151,6 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
             string strItemClassId = string.Empty;
             string strItemGroupId = string.Empty;
             OdbcDataAdapter odaReport = new OdbcDataAdapter();
-            OdbcConnection odcReport = new OdbcConnection(strConnection);
             odcReport.Open();
             strReportName = strReportName.Replace(" ", "");
             strLoginUserId = (string)Session["LoginId"];
@@ -262,7 +262,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
 
                 strQueryForCmd = " EXEC [pr_SelrarenOrderBookedReport] '" + strLoginUserId + "','" + SqlText(strSalesManId) + "','" + strItemId + "','" + strCustomerId +
                                  "','" + StrRouteId + "','" + SqlText(strDivisionId) + "','" + SqlText(strBrandId) + "','" + strItemClassId + "','" + SqlText(strItemGroupId) + "','" + SqlText(txtFromDate.Text) +
-                                 "','" + SqlText(txtToDate.Text) + "','" + strReportNo + "' ";
+                                 "','" + SqlText(txtToDate.Text) + "','','','" + strReportNo + "' ";
                 DsReport = objGen.ExecuteSQL(strConnection, strQueryForCmd);
                 BindGridData(DsReport);
                 #endregion
@@ -351,7 +351,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
                 strSelection = strSelection + " ReportId:" + strReportNo;
                 strQueryForCmd = " EXEC [pr_SelrarenOrderBookedReport] '" + strLoginUserId + "','" + SqlText(strSalesManId) + "','" + strItemId + "','" + strCustomerId + "','" +
                                  StrRouteId + "','" + strDivisionId + "','" + strBrandId + "','" + strItemClassId + "','" + strItemGroupId + "','" + SqlText(txtFromDate.Text) + "','" +
-                                 SqlText(txtToDate.Text) + "','" + strReportNo + "' ";
+                                 SqlText(txtToDate.Text) + "','','','" + strReportNo + "' ";
                 DsReport = objGen.ExecuteSQL(strConnection, strQueryForCmd);
                 BindGridData(DsReport);
             }
@@ -385,7 +385,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
                 strSelection = strSelection + " ReportId:" + strReportNo;
                 strQueryForCmd = " EXEC [pr_SelrarenOrderBookedReport] '" + strLoginUserId + "','" + SqlText(strSalesManId) + "','" + strItemId + "','" + strCustomerId + "','" + StrRouteId +
                                  "','" + strDivisionId + "','" + strBrandId + "','" + strItemClassId + "','" + strItemGroupId + "','" + SqlText(txtFromDate.Text) + "','" + SqlText(txtToDate.Text) +
-                                 "','" + strReportNo + "' ";
+                                 "','','','" + strReportNo + "' ";
                 DsReport = objGen.ExecuteSQL(strConnection, strQueryForCmd);
                 BindGridData(DsReport);
 
@@ -408,6 +408,10 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("SelsalixMiniOrderBookedReport.aspx.cs :btnGo_Click()", ex.ToString());
+        }
+        finally
+        {
+            odcReport.Close();
         }
     }
 

@@ -99,7 +99,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         {
             // Reads the text after the last space in the stack trace as the line number for the
             // log.
-            int intLineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int intLineNo;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out intLineNo);
             exp.WriteToLog("SelsalixTemplate page, CreateHeader", ex.Message + " Line Number " + intLineNo);
         }
         return strText;

@@ -137,6 +137,7 @@ public class CustomerBrandLink : System.Web.UI.Page
                             chkbx.Checked = true;
                         }
                     }
+                    rdr.Close();
                 }
             }
 
@@ -174,6 +175,7 @@ public class CustomerBrandLink : System.Web.UI.Page
                             chkbx.Checked = true;
                         }
                     }
+                    rdr.Close();
                 }
             }            
         }

@@ -61,6 +61,8 @@ public partial class DistributorDataImportingStatus : System.Web.UI.Page
                     Session["ErrorPosition"] = "After EXEC PrIMP_LogIdHistory";
                     da.SelectCommand.CommandTimeout = 0;
                     da.Fill(ds);
+                    if (con.State == ConnectionState.Open)
+                        con.Close();
 
                     // The file name combines the user name and a timestamp to the second, using a
                     // 12-hour "hh" hour, so two exports by the same user in the same second share
@@ -351,6 +353,8 @@ public partial class DistributorDataImportingStatus : System.Web.UI.Page
             {
                 gvDistFileStatus.DataSource = null;
                 gvDistFileStatus.DataBind();
+                Session["IndentReport"] = null;
+                btnExcel.Enabled = false;
                 lblMessage.Text = "No Record Found";
             }
             if (con.State == ConnectionState.Open)

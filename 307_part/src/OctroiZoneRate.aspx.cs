@@ -55,30 +55,39 @@ public partial class OctroiZoneRate : System.Web.UI.Page
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         lblError.Text = "";
+        OdbcTransaction tran = null;
         try
         {
             con.Open();
+            tran = con.BeginTransaction();
             foreach (DataGridItem dg in dgForecastList.Items)
             {
                 Label lblID = (Label)dg.FindControl("lblID");
                 TextBox txt = (TextBox)dg.FindControl("txtQTY");
                 strSqlQuery = "delete from OctroiZoneRate where OctroiZoneID='" + SqlText(lblID.Text) + "' ";
-                OdbcCommand cmddelete = new OdbcCommand(strSqlQuery, con);
+                OdbcCommand cmddelete = new OdbcCommand(strSqlQuery, con, tran);
                 cmddelete.ExecuteNonQuery();
 
                 if (lblID.Text != "" && txt.Text != "" && Convert.ToInt32(txt.Text) > 0)
                 {
                     strSqlQuery = "INSERT INTO OctroiZoneRate values('" + SqlText(lblID.Text) + "','" + SqlText(txt.Text) + "')";
-                    cmdUpdate = new OdbcCommand(strSqlQuery, con);
+                    cmdUpdate = new OdbcCommand(strSqlQuery, con, tran);
                     cmdUpdate.ExecuteNonQuery();
                     lblError.Visible = true;
                     lblError.Text = " OctroiZone Rate Updated Successfully.";
                 }
             }
+            tran.Commit();
         }
         catch (Exception ex)
         {
+            if (tran != null && tran.Connection != null)
+            {
+                tran.Rollback();
+            }
             exp.WriteToLog("OctroiZoneRate: btnUpdate_Click()", ex.ToString());
+            lblError.Visible = true;
+            lblError.Text = " OctroiZone Rate could not be updated.";
         }
         finally
         {

@@ -59,7 +59,7 @@ public partial class TSMProductivity : System.Web.UI.Page
                 fillCombo();
                 ToDateFillMonth();
 
-                ddlMonth.SelectedIndex = DateTime.Today.Month - 1;
+                ddlMonth.SelectedIndex = ddlMonth.Items.Count - 1;
                 query = "select distinct YEAR(voucherdate) as year from sales order by year";
                 dsYear = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "Year", query);
                 dtYear = dsYear.Tables["Year"];
@@ -128,7 +128,7 @@ public partial class TSMProductivity : System.Web.UI.Page
             }
             else
             {
-                DateTime dt = new DateTime(DateTime.Today.Year, getMonth, Math.Min(DateTime.Today.Day, DateTime.DaysInMonth(DateTime.Today.Year, getMonth)));
+                DateTime dt = new DateTime(year, getMonth, Math.Min(DateTime.Today.Day, DateTime.DaysInMonth(year, getMonth)));
                 string da = dt.ToString("dd-MMM-yyyy");
 
                 if (con.State == ConnectionState.Open)
@@ -215,7 +215,8 @@ public partial class TSMProductivity : System.Web.UI.Page
                     con.Close();
                 }
                 con.Open();
-                cm = new OdbcCommand("Update TSMPRODUCTIVITY set MISCUNAVAILABLEDAYS=?, PLANNINGADMINDAYS = ?, GOVERMENTADMINDAYS =?, PROJECTSDAYS=?, SICKDAYS = ?, TRAININGDEVELOPMENTDAYS = ? where TSMID = ?", con);
+                string da = new DateTime(year, getMonth, 1).ToString("dd-MMM-yyyy");
+                cm = new OdbcCommand("Update TSMPRODUCTIVITY set MISCUNAVAILABLEDAYS=?, PLANNINGADMINDAYS = ?, GOVERMENTADMINDAYS =?, PROJECTSDAYS=?, SICKDAYS = ?, TRAININGDEVELOPMENTDAYS = ? where TSMID = ? and month(monthyear)= month(CONVERT(datetime, ?, 103)) and YEAR(monthyear) = YEAR(CONVERT(datetime, ?, 103))", con);
                 cm.Parameters.AddWithValue("@miscUnavail", txtMiscUnavail.Text);
                 cm.Parameters.AddWithValue("@planAdmin", txtPlanAdmin.Text);
                 cm.Parameters.AddWithValue("@govtAdmin", txtGovtAdmin.Text);
@@ -223,6 +224,8 @@ public partial class TSMProductivity : System.Web.UI.Page
                 cm.Parameters.AddWithValue("@daysSick", txtDaysSick.Text);
                 cm.Parameters.AddWithValue("@daysTrainingDev", txtDaysTrainingDev.Text);
                 cm.Parameters.AddWithValue("@tsmid", ddlTSMName.SelectedValue);
+                cm.Parameters.AddWithValue("@monthDate", da);
+                cm.Parameters.AddWithValue("@yearDate", da);
                 cm.ExecuteNonQuery();
                 cm.Dispose();
                 con.Close();

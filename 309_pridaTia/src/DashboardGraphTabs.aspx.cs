@@ -24,6 +24,7 @@ namespace pridaTia
         private OdbcCommand cm;
         private OdbcConnection conUrl;
         private OdbcCommand cmdUrl;
+        private bool isAccessDenied;
 
         #region Page Methods
 
@@ -68,12 +69,15 @@ namespace pridaTia
                 }
                 else
                 {
-                    // Passing false avoids the thread abort, so the code after the redirect still
-                    // runs; CompleteRequest then skips later pipeline stages.
+                    // Passing false avoids the thread abort, so the log and close below still run;
+                    // isAccessDenied then keeps the rest of Page_Load and every event handler from running.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
 
                     exp.WriteToLog("DashboardGraphTabs.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
 
                 }
                 // conUrl stays assigned after closing; btnSaveSeq_Click reopens it for each
@@ -116,6 +120,10 @@ namespace pridaTia
             /// </param>
         protected void TabTree_SelectedNodeChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // Only top-level nodes are tabs; the node Value carries the DashboardGraphTabs Id used
             // in the details URL.
             if (TabTree.SelectedNode.Depth == 0)
@@ -136,6 +144,10 @@ namespace pridaTia
         /// </param>
         protected void btnChangeSequence_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 tdList.Visible = true;
@@ -165,6 +177,10 @@ namespace pridaTia
         /// </param>
         protected void btnNewLink_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
           
                 tdTreeView.Visible = true;
                 tdList.Visible = false;
@@ -189,6 +205,10 @@ namespace pridaTia
         /// </param>
         protected void btnUp_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // Moves the selected list item up; the list keeps its order across postbacks through
             // view state, and btnSaveSeq_Click persists it.
             Move.reorderList(lstTabSequence, true);
@@ -208,6 +228,10 @@ namespace pridaTia
         /// </param>
         protected void btnDown_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Move.reorderList(lstTabSequence, false);
             buttonClick = "Down";
             Session["sessbuttonClick"] = buttonClick;
@@ -224,6 +248,10 @@ namespace pridaTia
         /// </param>
         protected void btnSaveSeq_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 // Sequence numbers are reassigned from 1 in the current list order, so three items
@@ -343,6 +371,10 @@ namespace pridaTia
         /// </param>
         public void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
            
             PopulateTree();
             exp.WriteToLog("DashboardGraphTabs.aspx.cs", "btnGo_Click()");

@@ -151,7 +151,7 @@ public partial class AuditLogReport : System.Web.UI.Page
 			Session["GeneratedOnDateTime"] = DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss");
 		
 			bool	FromValid = true,ToValid = true;
-			if(txtFromDate.Text != "" || txtToDate.Text != "")
+			if(txtFromDate.Text != "" && txtToDate.Text != "")
 			{
 				FromValid = true;
 				ToValid = true;
@@ -487,7 +487,7 @@ public partial class AuditLogReport : System.Web.UI.Page
 		
 		strConn=ConfigurationSettings.AppSettings["connectionstring"];
 		
-		if(txtFromDate.Text != "" || txtToDate.Text != "")
+		if(txtFromDate.Text != "" && txtToDate.Text != "")
 		{
 			bool	FromValid = true,ToValid = true;
 			
@@ -560,8 +560,8 @@ public partial class AuditLogReport : System.Web.UI.Page
 						{    
 							Conn.Open();
 						
-							whereClause ="select distinct Usermaster.Name as Id,SUBGROUPMASTER.Name as Branch,format(audittrail.logindatetime,'dd-MMM-yyyy hh:mm:ss') as LoginDateTime,auditlog.logofchanges,format(auditlog.timeofchanges,'dd-MMM-yyyy hh:mm:ss') as TimeOfChanges," +
-                                        "audittrail.ipaddress,case when audittrail.logoutdatetime <> '' then format(audittrail.logoutdatetime,'dd-MMM-yyyy hh:mm:ss')end as logoutdatetime " +
+							whereClause ="select distinct Usermaster.Name as Id,SUBGROUPMASTER.Name as Branch,format(audittrail.logindatetime,'dd-MMM-yyyy HH:mm:ss') as LoginDateTime,auditlog.logofchanges,format(auditlog.timeofchanges,'dd-MMM-yyyy HH:mm:ss') as TimeOfChanges," +
+                                        "audittrail.ipaddress,case when audittrail.logoutdatetime <> '' then format(audittrail.logoutdatetime,'dd-MMM-yyyy HH:mm:ss')end as logoutdatetime " +
                                         "from usermaster,audittrail,auditlog ,SUBGROUPMASTER where GroupId= 'Branch' and USERMASTER.BranchId=SUBGROUPMASTER.Id and audittrail.sessionid=auditlog.sessionid and audittrail.userid=auditlog.userid and usermaster.id=audittrail.userid and " + whereClause + " and AUDITLOG.SessionId = AUDITTRAIL.SessionId";
 							whereClause += " order by ID" ;
 

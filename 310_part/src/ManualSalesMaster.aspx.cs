@@ -193,6 +193,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
 			}
 
 			int Pages = Convert.ToInt32(Session["Pages"]);
+			int LastPage = Math.Max((Data + dgSales.PageSize - 1) / dgSales.PageSize - 1, 0);
 			
 			
 			if(Data < RecordCount)
@@ -204,8 +205,9 @@ public partial class ManualSalesMaster : System.Web.UI.Page
 			
 			else if(SalesMasterPgIndex < Page_Count)
 			{
-				dgSales.CurrentPageIndex = Convert.ToInt32(Session["SalesMasterPgIndex"]);
+				dgSales.CurrentPageIndex = Math.Min(SalesMasterPgIndex, LastPage);
 				dgSales.DataBind();
+				Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
 			}
 			else
 			{
@@ -221,13 +223,13 @@ public partial class ManualSalesMaster : System.Web.UI.Page
 					{
 						if(Data == Pages)
 						{
-							dgSales.CurrentPageIndex = SalesMasterPgIndex;
+							dgSales.CurrentPageIndex = Math.Min(SalesMasterPgIndex, LastPage);
 							dgSales.DataBind();
 							Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
 						}
 						else
 						{
-							dgSales.CurrentPageIndex = SalesMasterPgIndex-1;
+							dgSales.CurrentPageIndex = Math.Min(SalesMasterPgIndex-1, LastPage);
 							dgSales.DataBind();
 							Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
 						}
@@ -235,7 +237,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
 				}
 				else
 				{
-					dgSales.CurrentPageIndex = Convert.ToInt32(Session["SalesMasterPgIndex"]);
+					dgSales.CurrentPageIndex = Math.Min(SalesMasterPgIndex, LastPage);
 					dgSales.DataBind();
 				}
 			}

@@ -247,6 +247,10 @@ public class Menu : System.Web.UI.Page
             strIsQuickLink = (string)Session["QuickLink"];
             strIsFavouriteLink = (string)Session["FavouriteLink"];
             strIsSetting = (string)Session["SettingLink"];
+            if (conn != null)
+            {
+                conn.Close();
+            }
             conn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
             string sqlCmd = string.Empty;
             if (conn.State == ConnectionState.Open)
@@ -485,6 +489,13 @@ public class Menu : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("Menu.aspx :CreateDynamicButton ", ex.ToString());
+        }
+        finally
+        {
+            if (conn != null)
+            {
+                conn.Close();
+            }
         }
 
     }

@@ -82,7 +82,7 @@ public class InsertSale : System.Web.UI.Page
             try
             {
 
-                query = "select " + Month + "," + Quantity + " from " + SqlName(DB) + " where " + SqlName(DB) + ".BrandId='" + SqlText(BrandId) + "' and " + SqlName(DB) + "." + SqlName(Field) + "='" + SqlText(VendorId) + "' and Year(Date)='" + SqlText(Year) + "'";
+                query = "select " + Month + "," + Quantity + " from " + SqlName(DB) + " where " + SqlName(DB) + ".BrandId='" + SqlText(BrandId) + "' and " + SqlName(DB) + "." + SqlName(Field) + "='" + SqlText(VendorId) + "' and " + SqlName(DB) + ".[Year]='" + SqlText(Year) + "'";
 
                 rdr = target.GetTarget(connectionString, query);
                 Session["ErrorPosition"] = "After getting data in OdbcDataReader";
@@ -137,6 +137,10 @@ public class InsertSale : System.Web.UI.Page
     protected void btUpdate_Click(object sender, EventArgs e)
     {
         initial =(int[]) Session["initial"];
+        if (initial == null)
+        {
+            return;
+        }
         for (int i = 1; i <= 12; i++)
         {
             if (initial[i] == 1)
@@ -210,6 +214,7 @@ public class InsertSale : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         if (mon >= Fyear)
         {
             if (day == 0)
@@ -260,6 +265,7 @@ public class InsertSale : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         if (mon >= Fyear)
         {
             if (day == 0)
@@ -304,6 +310,7 @@ public class InsertSale : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         if (mon >= Fyear)
         {
             if (day == 0)

@@ -89,6 +89,7 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
     OdbcConnection conUrl;
     OdbcCommand cm;
     OdbcCommand cmdUrl;
+    bool isAccessDenied;
     public bool IsOktaLogin = Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["IsOktaLogin"]);
 
     protected void ucId_Init(object sender, EventArgs e)
@@ -132,8 +133,11 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
                     // Passing false and then calling CompleteRequest ends the request without the
                     // ThreadAbortException that Redirect(url) raises.
                     Response.Redirect("Menu.aspx", false);
+                    isAccessDenied = true;
 
                     this.Context.ApplicationInstance.CompleteRequest();
+                    conUrl.Close();
+                    return;
                 }
             }
 
@@ -283,11 +287,19 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
 
     protected void ddlBranch_SelectedValueChange(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         GetDistributor();
     }
 
     protected void ddlIsActive_SelectedValueChange(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         GetDistributor();
     }
 
@@ -349,6 +361,10 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
 
     protected void btnGenerate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
         strQuery = "SELECT NAME FROM SETTINGS WHERE ID = 'WholeFileBackupPath'";
         strWholeFIleBackupPath = genObj.ReturnScaler(strConn, strQuery);
@@ -676,6 +692,8 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
 
                                         DataSet dsFileWiseHashCode = new DataSet();
                                         dsFileWiseHashCode = ExecuteSQL(strConn, cmdFileHash);
+                                        strLastUploadDate = string.Empty;
+                                        strLastImportDate = string.Empty;
                                         if (dsFileWiseHashCode.Tables.Count > 0)
                                         {
                                             if (dsFileWiseHashCode.Tables[0].Rows.Count > 0)
@@ -890,6 +908,10 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
 
     public void DisplayDifferentialData(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         exp.WriteToLog("DistributorDatabaseCompareReport.aspx.cs :DisplayDifferentialData()", " Inside DisplayDifferentialData");
         try
         {
@@ -1123,6 +1145,10 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
 
     protected void btnExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             string strCriteria = string.Empty;
@@ -1348,6 +1374,10 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
     /// </summary>
     protected void btReset_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // Clearing the session report keeps an export after reset from using the previous result.
         Session["CompareReport"] = null;
         ChkException.Checked = true;

@@ -80,13 +80,16 @@ namespace CoreLog
 
                     if (Request.QueryString["DisplayRecent"] != null && Request.QueryString["DisplayRecent"].ToString() != "")
                     {
-                        OdbcDataReader myData = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                        while (myData.Read())
+                        using (OdbcDataReader myData = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                         {
-                            lblRecentCriteria.Text = myData["criteria"].ToString();
-                            RecentReportParameter = myData["parameter"].ToString();
-                            str5Lic = RecentReportParameter.Substring(RecentReportParameter.LastIndexOf('_') + 1);
-                            RecentReportParameter = RecentReportParameter.Substring(0, RecentReportParameter.LastIndexOf('_'));
+                            while (myData.Read())
+                            {
+                                lblRecentCriteria.Text = myData["criteria"].ToString();
+                                RecentReportParameter = myData["parameter"].ToString();
+                                str5Lic = RecentReportParameter.Substring(RecentReportParameter.LastIndexOf('_') + 1);
+                                RecentReportParameter = RecentReportParameter.Substring(0, RecentReportParameter.LastIndexOf('_'));
+                            }
+                            myData.Close();
                         }
                         btnGenerate_Click(sender, e);
                     }
@@ -282,7 +285,8 @@ namespace CoreLog
                     string strExcel = "";
                     string strExelCustomer = string.Empty;
                     string strExcelTemplate = string.Empty;
-                    strExcelTemplate = Server.MapPath("AvailabilityReport.xls");                    
+                    string strFile = "AvailabilityReport_" + Guid.NewGuid().ToString("N") + ".xls";
+                    strExcelTemplate = Server.MapPath(strFile);
 
                     if (System.IO.File.Exists(strExcelTemplate))
                     {
@@ -314,7 +318,7 @@ namespace CoreLog
 
                     //For Opening on Full Page
                     string popupScript2 = "<script language=JavaScript>" +
-                    "window.open('AvailabilityReport.xls'" + "," + "'AvailabilityReport'" + "," + "'width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes'" +
+                    "window.open('" + strFile + "'" + "," + "'AvailabilityReport'" + "," + "'width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes'" +
                     ");" +
                      "</" + "script>";
 

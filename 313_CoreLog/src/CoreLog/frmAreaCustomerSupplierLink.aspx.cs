@@ -130,12 +130,12 @@ namespace CoreLog
 					string strText=cbo.SelectedValue.ToString();
 					string strValue=grdCustArea.DataKeys[i.ItemIndex].ToString();
 
-					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Before Updating CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Before Updating CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 					if((strValue!="")&&(strText!="")&&(cbo.SelectedIndex >0))
 					{
 						areaTree.UpdateCustomerDetails(ConfigurationSettings.AppSettings["ConnectionString"],strValue,"AREA",strText);
 					}
-					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Updated CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Updated CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				}
 				Session["ErrorPosition"]="Before ddlNewArea1";
 				foreach (DataGridItem i in this.grdSuppArea.Items)
@@ -143,13 +143,13 @@ namespace CoreLog
 					DropDownList cbo=(DropDownList)i.FindControl("ddlNewArea1");
 					string strText=cbo.SelectedValue.ToString();
 					string strValue=grdSuppArea.DataKeys[i.ItemIndex].ToString();
-					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Before Updating SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Before Updating SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 					if((strValue!="")&&(strText!="")&&(cbo.SelectedIndex >0))
 					{
 				
 						areaTree.UpdateSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"],strValue,"AREA",strText);
 					}
-					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				}
 				Session["ErrorPosition"]="Before ddlNewArea2";
 				foreach (DataGridItem i in this.grdDistArea.Items)
@@ -157,7 +157,7 @@ namespace CoreLog
 					DropDownList cbo=(DropDownList)i.FindControl("ddlNewArea2");
 					string strText=cbo.SelectedValue.ToString();
 					string strValue=grdDistArea.DataKeys[i.ItemIndex].ToString();
-					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Before Updating DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Before Updating DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 					if((strValue!="")&&(strText!="")&&(cbo.SelectedIndex >0))
 					{
@@ -165,7 +165,7 @@ namespace CoreLog
 						areaTree.UpdateDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"],strValue,"AREA",strText);
 					}
 
-					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Updated DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+					areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],"Updated DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				}
 
 					

@@ -191,7 +191,7 @@ public partial class FileImportApproval : System.Web.UI.Page
                     lblStatus.Text = "Imported";
                     lblStatus.ForeColor = System.Drawing.Color.Green;
                     String message = lblDistName.Text + " : " + lblFileName.Text + " is Imported ";
-                    ScriptManager.RegisterClientScriptBlock(this.Page, this.GetType(), "ScriptRegistration", "changelabel('"+message+"');", true);
+                    ScriptManager.RegisterClientScriptBlock(this.Page, this.GetType(), "ScriptRegistration", "changelabel('"+HttpUtility.JavaScriptStringEncode(message)+"');", true);
                 }
                 else if (rdlApproved.Items[2].Selected)
                 {
@@ -213,7 +213,7 @@ public partial class FileImportApproval : System.Web.UI.Page
                     lblStatus.Text = "Rejected";
                     lblStatus.ForeColor = System.Drawing.Color.Red;
                     String message = lblDistName.Text + " : " + lblFileName.Text + " is Rejected ";
-                    ScriptManager.RegisterStartupScript(this, GetType(), "Script", "document.getElementById('ctl00_ContentPlaceHolder1_lblFileStatus').value='" + message + "';", true);
+                    ScriptManager.RegisterStartupScript(this, GetType(), "Script", "document.getElementById('ctl00_ContentPlaceHolder1_lblFileStatus').value='" + HttpUtility.JavaScriptStringEncode(message) + "';", true);
                 }
             }
             dgFileImport.DataSource = null;
@@ -242,13 +242,13 @@ public partial class FileImportApproval : System.Web.UI.Page
         if (command == "Distributor")
         {
             string url = "DisplayDistributorFile.aspx?FileName=" + command + "&FileFolder=Distributor&ErpCode=" + arr[1];
-            string s = "<Script language=javascript>mywin=window.open('','insert','status=no,width=900,location=center,height=320,left=50,top=220');mywin.location.href='" + url + "';mywin.focus();</script>";
+            string s = "<Script language=javascript>mywin=window.open('','insert','status=no,width=900,location=center,height=320,left=50,top=220');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(url) + "';mywin.focus();</script>";
             Response.Write(s);
         }
         else
         {
             string url = "DisplayDistributorFile.aspx?FileName=" + command + "&FileFolder=Receive&ErpCode=" + arr[1];
-            string s = "<Script language=javascript>mywin=window.open('','insert','status=no,width=900,location=center,height=320,left=50,top=220');mywin.location.href='" + url + "';mywin.focus();</script>";
+            string s = "<Script language=javascript>mywin=window.open('','insert','status=no,width=900,location=center,height=320,left=50,top=220');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(url) + "';mywin.focus();</script>";
             Response.Write(s);
         }        
     }

@@ -741,21 +741,21 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
                                                 {
                                                     if (!strcolValue.Contains(":{"))
                                                     {
-                                                        strb.Append("<td  style='padding:5px' align=left>" + strcolValue + "</td>");
+                                                        strb.Append("<td  style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strcolValue) + "</td>");
                                                     }
                                                     else
                                                     {
-                                                        strb.Append("<td  style='padding:5px' align=left>" + strcolValue.Substring(strcolValue.IndexOf(":") + 1) + "</td>");
+                                                        strb.Append("<td  style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strcolValue.Substring(strcolValue.IndexOf(":") + 1)) + "</td>");
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    strb.Append("<td  style='padding:5px' align=left>" + strcolValue + "</td>");
+                                                    strb.Append("<td  style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strcolValue) + "</td>");
                                                 }
                                             }
                                             else if (strcolValue.IndexOf("}") >= 0)
                                             {
-                                                strb.Append("<td align=left  style='padding:5px'>" + strcolValue.Substring(strcolValue.IndexOf("}") + 1) + "</td>");
+                                                strb.Append("<td align=left  style='padding:5px'>" + HttpUtility.HtmlEncode(strcolValue.Substring(strcolValue.IndexOf("}") + 1)) + "</td>");
                                             }
                                             else
                                             {
@@ -775,23 +775,23 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
                                                 {
                                                     if (j > 0 && Srno > 1)
                                                     {
-                                                        strb.Append("<td style='padding:5px' align=left rowspan= \"" + Srno + "\" >" + strcolValue + "</td>");
+                                                        strb.Append("<td style='padding:5px' align=left rowspan= \"" + Srno + "\" >" + HttpUtility.HtmlEncode(strcolValue) + "</td>");
                                                         Srno = 1;
                                                         Srno1 = 1;
                                                     }
 
                                                     else if (j == 0 && (flag1 != false) && rowsCount > 1)
                                                     {
-                                                        strb.Append("<td style='padding:5px' align=left rowspan=" + rowSpan + ">" + strcolValue + "</td>");
+                                                        strb.Append("<td style='padding:5px' align=left rowspan=" + rowSpan + ">" + HttpUtility.HtmlEncode(strcolValue) + "</td>");
                                                         flag1 = false;
                                                     }
                                                     else if (j == 0 && rowsCount == 1)
                                                     {
-                                                        strb.Append("<td style='padding:5px' align=left>" + strcolValue + "</td>");
+                                                        strb.Append("<td style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strcolValue) + "</td>");
                                                     }
                                                     else if (j != 0)
                                                     {
-                                                        strb.Append("<td style='padding:5px' align=left>" + strcolValue + "</td>");
+                                                        strb.Append("<td style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strcolValue) + "</td>");
                                                     }
                                                 }
                                             }
@@ -1571,7 +1571,7 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
                             {
                                 for (int daySales1 = 0; daySales1 < listDaySales1.Count; daySales1++)
                                 {
-                                    oSheetMarketVolumePerformance.Cells[excelRow, daySales1 + 1] = listDaySales1[daySales1];
+                                    oSheetMarketCoveragePerformance.Cells[excelRow, daySales1 + 1] = listDaySales1[daySales1];
                                 }
                             }
 

@@ -34,21 +34,23 @@ public partial class MDMCustomerReport : System.Web.UI.Page
        
     }
     /// <summary>
-    /// Opens a new connection per call that is not closed here; the caller passes a command without
+    /// Opens a new connection per call and closes it before returning; the caller passes a command without
     /// a connection.
     /// </summary>
     private DataTable GetData(SqlCommand cmd)
     {
         DataTable dt = new DataTable();
-        SqlConnection con = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
-        SqlDataAdapter da = new SqlDataAdapter();
+        using (SqlConnection con = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]))
+        {
+            SqlDataAdapter da = new SqlDataAdapter();
 
-        cmd.CommandType = CommandType.Text;
-        cmd.Connection = con;
-        con.Open();
+            cmd.CommandType = CommandType.Text;
+            cmd.Connection = con;
+            con.Open();
 
-        da.SelectCommand = cmd;
-        da.Fill(dt);
+            da.SelectCommand = cmd;
+            da.Fill(dt);
+        }
         return dt;
     }
 

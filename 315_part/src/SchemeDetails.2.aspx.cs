@@ -509,6 +509,7 @@ public partial class SchemeDetails : System.Web.UI.Page
         {
             this.exp.WriteToLog(" SchemeDetails.aspx.cs :Update()", exp.ToString());
             WriteToSelsalixAuditLog("Logging out for Scheme Master with exception");
+            lblErrorMsg.Text = "Can't Save Record !";
         }
     }
     protected void btnCancel_Click(object sender, EventArgs e)

@@ -582,7 +582,7 @@ public partial class SchemeDetails : Page, System.Web.SessionState.IRequiresSess
             if (lstArea.Items.Contains(item) == false)
             {
                 lstArea.Items.Add(item);
-                if (strSchemeArea.Contains(item.Value) == false)
+                if (("," + strSchemeArea + ",").Contains("," + item.Value + ",") == false)
                 {
                     if (strSchemeArea == "")
                     {
@@ -671,7 +671,7 @@ public partial class SchemeDetails : Page, System.Web.SessionState.IRequiresSess
             }
 
             strInsertSelsalixAuditLog = "insert into SelsalixAuditLog_" + strYearMonth + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) " +
-                                                "values('" + (string)Session["UserId"] + "','',getdate(),'" + System.IO.Path.GetFileName(Request.Path) + "','" + ChangeDescription + "','','','','" + (string)Session["IPAddress"] + "','" + Session.SessionID + "')";
+                                                "values('" + Convert.ToString(Session["UserId"]).Replace("'", "''") + "','',getdate(),'" + System.IO.Path.GetFileName(Request.Path).Replace("'", "''") + "','" + ChangeDescription.Replace("'", "''") + "','','','','" + Convert.ToString(Session["IPAddress"]).Replace("'", "''") + "','" + Session.SessionID.Replace("'", "''") + "')";
 
             cmGen.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strInsertSelsalixAuditLog);
         }
@@ -733,7 +733,7 @@ public partial class SchemeDetails : Page, System.Web.SessionState.IRequiresSess
             }
         }
 
-        strItemID = strItemID.Substring(0, strItemID.Length - 1);
+        strItemID = strItemID.TrimEnd(',');
 
         Session["SelectedItem"] = strItemID;
 

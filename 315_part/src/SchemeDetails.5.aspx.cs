@@ -52,10 +52,9 @@ public partial class SchemeDetails : System.Web.UI.Page
 
         try
         {
-            // The bound is inclusive and the count shrinks as items are removed, so the loop keeps
-            // running until no item is selected; each pass removes the current first selected
-            // entry.
-            for (int nCnt = 0; nCnt <= lstItemValue.Items.Count; nCnt++)
+            // One pass per entry present at the start, so the loop keeps running until no item is
+            // selected; each pass removes the current first selected entry.
+            for (int nCnt = lstItemValue.Items.Count; nCnt > 0; nCnt--)
             {
                 if (lstItemValue.SelectedIndex != -1)
                 {
@@ -82,9 +81,8 @@ public partial class SchemeDetails : System.Web.UI.Page
                     // must stay in the same order as dtItemGroup rows.
                     nIndex = lstItemValue.SelectedIndex;
                     lstItemValue.Items.RemoveAt(nIndex);
-                    // Delete only marks the row when it was unchanged or modified, so indexes of
-                    // later rows stay stable for the next pass.
-                    dtItemGroup.Rows[nIndex].Delete();
+                    // The row is removed outright so table indexes shift the same way as the list.
+                    dtItemGroup.Rows.RemoveAt(nIndex);
                 }
             }
             // The list is rebuilt from the table so the remaining entries match the rows still in
@@ -94,9 +92,8 @@ public partial class SchemeDetails : System.Web.UI.Page
             lstItemValue.DataTextField = "ControlText";
             lstItemValue.DataValueField = "ControlID";
             lstItemValue.DataBind();
-            // The updated table is stored under the customer classification key, not the
-            // "dtItemGroup" key it was read from.
-            Session["dtCustClassValue"] = dtItemGroup;
+            // The updated table is stored under the "dtItemGroup" key it was read from.
+            Session["dtItemGroup"] = dtItemGroup;
             chkAllItemGroup.Checked = false;
         }
         catch (Exception ec)

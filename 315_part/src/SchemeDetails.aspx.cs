@@ -220,13 +220,13 @@ public partial class SchemeDetails : System.Web.UI.Page
                                 // recorded as the old value.
                                 lblFromDt.Text = DateTime.Parse(iRead["FromDate"].ToString()).ToString("dd-MMM-yyyy");
                             }
-                            dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "FromDate", "", "lblFromDt", DateTime.Parse(iRead["FromDate"].ToString()).ToString("dd-MMM-yyyy"), "" });
+                            dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "FromDate", "", "lblFromDt", iRead["FromDate"] != System.DBNull.Value ? DateTime.Parse(iRead["FromDate"].ToString()).ToString("dd-MMM-yyyy") : "", "" });
 
                             if (iRead["ToDate"] != System.DBNull.Value)
                             {
                                 lblToDt.Text = DateTime.Parse(iRead["ToDate"].ToString()).ToString("dd-MMM-yyyy");
                             }
-                            dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "ToDate", "", "lblToDt", DateTime.Parse(iRead["ToDate"].ToString()).ToString("dd-MMM-yyyy"), "" });
+                            dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "ToDate", "", "lblToDt", iRead["ToDate"] != System.DBNull.Value ? DateTime.Parse(iRead["ToDate"].ToString()).ToString("dd-MMM-yyyy") : "", "" });
 
                             if (iRead["GroupApplicable"] != System.DBNull.Value)
                             {
@@ -745,7 +745,7 @@ public partial class SchemeDetails : System.Web.UI.Page
                             strArray = objectValue.ToString().Split(',');
                         
                         }
-                        else if (strSchemeItemClassification == "0")
+                        else if (strSchemeItemClassification == "0" && strQuery1.StartsWith("SELECT"))
                         {
                             // Reaching this branch relies on the group query built above.
                             strQuery = strQuery1;
@@ -772,10 +772,10 @@ public partial class SchemeDetails : System.Web.UI.Page
                                         {
                                             FindChildNodes(trvnode, strArray[i].Replace("'", ""));
                                         }
-                                        else if (trvnode.Value != strArray[i].Replace("'", ""))
+                                        else if (trvnode.Value == strArray[i].Replace("'", ""))
                                         {
                                             trvnode.Checked=true;
-                                            trvnode.Parent.Expand();
+                                            if (trvnode.Parent != null) trvnode.Parent.Expand();
                                         }
                                     }
                                 }

@@ -296,10 +296,12 @@ public partial class SchemeDetails : System.Web.UI.Page
             + "FROM SCHEMESLABS, SCHEMEMASTER,PItem "
             + "where SCHEMESLABS.SchemeId = SCHEMEMASTER.Id "            
             + " and SCHEMEMASTER.id='"
-            + SqlQuote(hfSchemeid.Value) + "'";
+            + SqlQuote(hfSchemeid.Value) + "'"
+            + " and SchemeSlabs.Slab not in (select ID from (" + whereClauseSlab + ") as FreeItemSlabs)";
         adptScheme = new OdbcDataAdapter(whereClauseSlab, conn);
         adptScheme.SelectCommand.CommandTimeout = 0;
         adptScheme.Fill(dsScheme, "SCHEMESLABS");
+        conn.Close();
         DataView dvScheme = new DataView();
         dvScheme = dsScheme.Tables["SCHEMESLABS"].DefaultView;
         dvScheme.Sort = "ID";
@@ -591,6 +593,7 @@ public partial class SchemeDetails : System.Web.UI.Page
         catch (Exception er)
         {
             exp.WriteToLog(" SchemeDetails.aspx.cs :Update()", er.ToString());
+            lblErrorMsg.Text = "Scheme could not be saved. Please try again.";
             WriteToSelsalixAuditLog("Logging out for Scheme Master Update with exception");
         }
         finally
@@ -675,7 +678,10 @@ public partial class SchemeDetails : System.Web.UI.Page
             }
         }
         ReturnGenerationRateDictionary(scheme);
-        itemID = itemID.Substring(0, itemID.Length - 1);
+        if (itemID != "")
+        {
+            itemID = itemID.Substring(0, itemID.Length - 1);
+        }
         Session["SelectedItem"] = itemID;
     }
     public void ReturnGenerationRateDictionary(String schemeID)

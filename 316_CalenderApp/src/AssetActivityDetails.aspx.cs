@@ -78,7 +78,7 @@ public partial class AssetActivityDetails : System.Web.UI.Page
     {
 
 
-        dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
+        dgReportGrid.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
 
         ds = (DataSet)Session["grdData"];
         Colno = ds.Tables[0].Columns.Count;
@@ -92,7 +92,7 @@ public partial class AssetActivityDetails : System.Web.UI.Page
     {
 
 
-        dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
+        dgReportGrid.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
 
         ds = (DataSet)Session["grdData"];
         Colno = ds.Tables[0].Columns.Count;
@@ -106,7 +106,7 @@ public partial class AssetActivityDetails : System.Web.UI.Page
     {
 
 
-        dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
+        dgReportGrid.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
 
         ds = (DataSet)Session["grdData"];
         Colno = ds.Tables[0].Columns.Count;

@@ -517,6 +517,7 @@ public class DistributorDatabaseCompareReport : System.Web.UI.Page
                                         string strDBMaxDate = dt1.Rows[0][1].ToString();
 
                                         int intDBRowCount = ds.Tables[2].Rows.Count;
+                                        intTotalDBRecordCount = intDBRowCount;
                                         dTable = ds.Tables[2];
 
                                         intDifference = intDBRowCount - intFileRowCount;

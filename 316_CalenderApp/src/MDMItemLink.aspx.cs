@@ -94,7 +94,15 @@ public partial class MDMItemLink : System.Web.UI.Page
         catch (Exception Ex)
         {
             exp.WriteToLog("MDMLink.aspx.cs :Page_Load()", Ex.ToString());
-        }       
+        }
+        finally
+        {
+            if (dr != null)
+            {
+                dr.Close();
+            }
+            con.Close();
+        }
     }
 
     /// <summary>

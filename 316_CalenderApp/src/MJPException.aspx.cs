@@ -251,6 +251,7 @@ public partial class MJPExceptionReport : System.Web.UI.Page
                     {
                         lblErrorMsg.Text = "Please select date";
                         lblErrorMsg.Visible = true;
+                        return;
                     }
                     else
                     {
@@ -260,6 +261,7 @@ public partial class MJPExceptionReport : System.Web.UI.Page
                         {
                             lblErrorMsg.Text = "To date should be greater than the From date";
                             lblErrorMsg.Visible = true;
+                            return;
                         }
                         else
                         {
@@ -270,6 +272,7 @@ public partial class MJPExceptionReport : System.Web.UI.Page
                             {
                                 lblErrorMsg.Text = "From Date and To Date should be of same month";
                                 lblErrorMsg.Visible = true;
+                                return;
                             }
                         }
                     }
@@ -319,7 +322,7 @@ public partial class MJPExceptionReport : System.Web.UI.Page
             htmlHeader = dt.Columns[i].ColumnName;
             if (htmlHeader.Contains("{") && htmlHeader.Contains("}"))
             {
-                htmlHeader = htmlHeader.Remove(htmlHeader.IndexOf('{'), htmlHeader.IndexOf('}') + 1);
+                htmlHeader = htmlHeader.Remove(htmlHeader.IndexOf('{'), htmlHeader.IndexOf('}') - htmlHeader.IndexOf('{') + 1);
             }
             sbHtmlContent.Append("<td>" + HttpUtility.HtmlEncode(htmlHeader) + "</td>");
         }

@@ -113,6 +113,14 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
         }
     }
 
+    protected override void OnUnload(EventArgs e)
+    {
+        base.OnUnload(e);
+        if (conn != null) conn.Close();
+        if (conn3 != null) conn3.Close();
+        if (con != null) con.Close();
+    }
+
     protected void btnCreateExcel_Click(object sender, EventArgs e)
     {
         string strDates = "";
@@ -726,6 +734,16 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                     xlwb.Close(true, Server.MapPath(@"ManualExcelSheet\" + strXlsFilename), Type.Missing);
                     xla.Workbooks.Close();
                     xla.Quit();
+                    // Excel that runs in this process (the interop's stand-in, no COM server) has no COM object to release.
+                    if (Marshal.IsComObject(xla))
+                    {
+                        if (rng != null) Marshal.ReleaseComObject(rng);
+                        if (xlsht != null) Marshal.ReleaseComObject(xlsht);
+                        Marshal.ReleaseComObject(xlwb);
+                        Marshal.ReleaseComObject(xla);
+                        GC.Collect();
+                        GC.WaitForPendingFinalizers();
+                    }
                 }
 
                 string strPath = @"ManualExcelSheet\" + strXlsFilename;
@@ -829,10 +847,11 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                         for (int i = 0; i < strTemp.Length - 1; i++)
                         {
                             GenClass cmGen = new GenClass();
-                            strCmd = "SELECT * FROM  dispatchmaster WHERE  DATE = ? AND DistributorId = ?";
+                            strCmd = "SELECT * FROM  dispatchmaster WHERE  DATE = ? AND DistributorId = ? AND OrderPlacedId = ?";
                             cmd = new OdbcCommand(strCmd, conn3);
                             cmd.Parameters.AddWithValue("@Date", date);
                             cmd.Parameters.AddWithValue("@DistributorId", DistId);
+                            cmd.Parameters.AddWithValue("@OrderPlacedId", strTemp[i].Trim('\''));
                             OdbcDataReader rdrDisp = cmd.ExecuteReader();
                             if (!rdrDisp.Read())
                             {
@@ -856,14 +875,14 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                     if (rdr.GetValue(0).ToString() != "" && !rdr.GetValue(0).ToString().Contains("Product"))
                                     {
                                         StrQty = rdr.GetValue(5).ToString();
-                                        if (StrQty != "" && int.Parse(StrQty) != 0 && DataCheck == strTemp[i])
+                                        if (StrQty != "" && decimal.Parse(StrQty) != 0 && DataCheck == strTemp[i])
                                         {
                                             strCmd = "";
                                             strCmd = "insert into DispatchDetails values(?,?,?)";
                                             cmd = new OdbcCommand(strCmd, con);
                                             cmd.Parameters.AddWithValue("@OrderId", OrderDispIdf);
                                             cmd.Parameters.AddWithValue("@ItemId", rdr.GetValue(11).ToString().PadLeft(15, '0'));
-                                            cmd.Parameters.AddWithValue("@Qty", int.Parse(StrQty));
+                                            cmd.Parameters.AddWithValue("@Qty", decimal.Parse(StrQty));
                                             cmd.ExecuteNonQuery();
                                         }
                                     }
@@ -880,13 +899,13 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                     if (rdrold.GetValue(0).ToString() != "" && !rdrold.GetValue(0).ToString().Contains("Product"))
                                     {
                                         StrQty = rdrold.GetValue(5).ToString();
-                                        if (StrQty != "" && int.Parse(StrQty) != 0 && DataCheck == strTemp[i])
+                                        if (StrQty != "" && decimal.Parse(StrQty) != 0 && DataCheck == strTemp[i])
                                         {
                                             strCmd = "";
                                             strCmd = "SELECT count(*) FROM  DispatchDetails WHERE itemID = ? AND orderid = ?";
                                             cmdD = new OdbcCommand(strCmd, conn);
                                             cmdD.Parameters.AddWithValue("@ItemId", rdrold.GetValue(11).ToString().PadLeft(15, '0'));
-                                            cmdD.Parameters.AddWithValue("@OrderId", rdrold.GetValue(12).ToString().PadLeft(15, '0'));
+                                            cmdD.Parameters.AddWithValue("@OrderId", rdrDisp["Id"].ToString());
                                             
                                             if (int.Parse(cmdD.ExecuteScalar().ToString()) == 0)
                                             {
@@ -894,15 +913,15 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                                 cmd = new OdbcCommand(strCmd, conn);
                                                 cmd.Parameters.AddWithValue("@OrderId", rdrDisp["Id"].ToString());
                                                 cmd.Parameters.AddWithValue("@ItemId", rdrold.GetValue(11).ToString().PadLeft(15, '0'));
-                                                cmd.Parameters.AddWithValue("@Qty", int.Parse(StrQty));
+                                                cmd.Parameters.AddWithValue("@Qty", decimal.Parse(StrQty));
                                                 cmd.ExecuteNonQuery();
                                             }
                                             else
                                             {
                                                 strCmd = "Update DispatchDetails set Qty = isnull(Qty,0) + ? where OrderId = ? and ItemId = ?";
                                                 cmd = new OdbcCommand(strCmd, conn);
-                                                cmd.Parameters.AddWithValue("@Qty", int.Parse(StrQty));
-                                                cmd.Parameters.AddWithValue("@OrderId", rdrold.GetValue(12).ToString().PadLeft(15, '0'));
+                                                cmd.Parameters.AddWithValue("@Qty", decimal.Parse(StrQty));
+                                                cmd.Parameters.AddWithValue("@OrderId", rdrDisp["Id"].ToString());
                                                 cmd.Parameters.AddWithValue("@ItemId", rdrold.GetValue(11).ToString().PadLeft(15, '0'));
                                                 cmd.ExecuteNonQuery();
                                             }
@@ -918,7 +937,8 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                     catch (Exception ex)
                     {
                         lblMsg.Text = "Excel Sheet Does Not Contain Data";
-                        ex.Message.ToString();
+                        exp.WriteToLog("CXls Class, ImportExcel Function", ex.Message);
+                        return;
                     }
                     finally
                     {

@@ -12,6 +12,7 @@ using System.Data.SqlClient;
 
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.IO.Ports;
 
 public partial class PriceListLinkingMaster : System.Web.UI.Page
@@ -136,19 +137,30 @@ public partial class PriceListLinkingMaster : System.Web.UI.Page
 
             Session["ErrorPosition"] = "After calling Button2_Click()";
 
-            // The file is written beside the page and opened by its relative name in a new window.
-            SaveFile = Server.MapPath(FileName);
+            // The file is written to a temporary location, sent to this user as a download and removed.
+            SaveFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "." + strExcName);
 
-            exp.AddExcelObject(SaveFile, tmpstr, strExcName);
-
-            string strOpenNewWin = "<script language=JavaScript>window.open('"
-                      + FileName + "', 'Price List Linking Master','width=1010,height=710,top=0,left=0,toolbar=yes," +
-                      "scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
-            // The startup script is registered only once per response.
-            if (!ClientScript.IsStartupScriptRegistered("clientScript"))
+            byte[] fileContent;
+            try
             {
-                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", strOpenNewWin);
+                exp.AddExcelObject(SaveFile, tmpstr, strExcName);
+                fileContent = File.ReadAllBytes(SaveFile);
             }
+            finally
+            {
+                if (File.Exists(SaveFile))
+                {
+                    File.Delete(SaveFile);
+                }
+            }
+
+            Response.Clear();
+            Response.ContentType = "application/octet-stream";
+            Response.AddHeader("Content-Disposition", "attachment; filename=\"" + FileName + "\"");
+            Response.BinaryWrite(fileContent);
+            Response.Flush();
+            Response.SuppressContent = true;
+            HttpContext.Current.ApplicationInstance.CompleteRequest();
         }
         catch (Exception Ex)
         {

@@ -168,6 +168,11 @@ public partial class SchemeDefination : System.Web.UI.Page
             string strData, strFinalData, strScript;
             // This is a local variable that hides the field named ds.
             DataSet ds = (DataSet)Session["dsSchemeDefination"];
+            if (ds == null)
+            {
+                lblErrorMessage.Text = "Please generate the Defination first.";
+                return;
+            }
             strData = string.Empty;
             strData = ExportSchemeDefination(ds);
 
@@ -323,6 +328,11 @@ public partial class SchemeDefination : System.Web.UI.Page
         string TemplatePath = Server.MapPath(@"ManualExcelSheet\" + filename);
         string excelPath = string.Empty;
         DataSet ds = (DataSet)Session["dsSchemeDefination"];
+        if (ds == null)
+        {
+            lblErrorMessage.Text = "Please generate the Defination first.";
+            return;
+        }
         excelPath = ExportSchemeDefination(ds);
 
         string html = excelPath;

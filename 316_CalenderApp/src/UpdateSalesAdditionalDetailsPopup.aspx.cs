@@ -38,7 +38,7 @@ public partial class UpdateSalesAdditionalDetailsPopup : System.Web.UI.Page
                     // key, because query string lookups ignore case.
                     if (Request.QueryString["id"] != "")
                     {
-                        lblVoucherName.Text = Request.QueryString["ID"];
+                        lblVoucherName.Text = HttpUtility.HtmlEncode(Request.QueryString["ID"]);
 
                         // All three lists are bound only on the first load. On postback, view
                         // state keeps the items and what the user selected.

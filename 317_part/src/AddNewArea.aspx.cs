@@ -139,7 +139,7 @@ public class frmAddNewArea : System.Web.UI.Page
                     cmd.Parameters.AddWithValue("@AreaId", Request.QueryString["ParentId"].ToString());
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         levelId1 = rdr["LevelId"].ToString();
                         strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
@@ -148,7 +148,7 @@ public class frmAddNewArea : System.Web.UI.Page
                         cmd = new OdbcCommand(strsql, conn);
                         rdr = cmd.ExecuteReader();
                         Session["ErrorPosition"] = "After ExecuteReader()";
-                        if (rdr.HasRows)
+                        if (rdr.Read())
                         {
                             seqNo1 = rdr["SeqNo"].ToString();
                         }
@@ -158,7 +158,7 @@ public class frmAddNewArea : System.Web.UI.Page
                         cmd = new OdbcCommand(strsql, conn);
                         rdr = cmd.ExecuteReader();
                         Session["ErrorPosition"] = "After ExecuteReader()";
-                        if (rdr.HasRows)
+                        if (rdr.Read())
                         {
                             Session["nextLevelId"] = rdr["LevelId"].ToString();
                             nextLevelName = rdr["LevelName"].ToString();
@@ -187,7 +187,7 @@ public class frmAddNewArea : System.Web.UI.Page
                         conn.Open();
                         cmd = new OdbcCommand(strsql, conn);
                         rdr = cmd.ExecuteReader();
-                        if (rdr.HasRows)
+                        if (rdr.Read())
                         {
                             txtParent.Text = rdr["Id"].ToString();
 
@@ -208,7 +208,7 @@ public class frmAddNewArea : System.Web.UI.Page
                             cmd = new OdbcCommand(strsql, conn);
                             rdr = cmd.ExecuteReader();
                             Session["ErrorPosition"] = "After ExecuteReader()";
-                            if (rdr.HasRows)
+                            if (rdr.Read())
                             {
                                 levelId1 = rdr["Name"].ToString();
                                 strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
@@ -217,7 +217,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                 cmd = new OdbcCommand(strsql, conn);
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
-                                if (rdr.HasRows)
+                                if (rdr.Read())
                                 {
                                     seqNo1 = rdr["SeqNo"].ToString();
                                 }
@@ -227,7 +227,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                 cmd = new OdbcCommand(strsql, conn);
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
-                                if (rdr.HasRows)
+                                if (rdr.Read())
                                 {
                                     Session["nextLevelId"] = rdr["LevelId"].ToString();
                                     nextLevelName = rdr["LevelName"].ToString();
@@ -251,7 +251,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                     cmd.Parameters.AddWithValue("@AreaId", Request.QueryString["ParentId"].ToString());
                                     rdr = cmd.ExecuteReader();
                                     Session["ErrorPosition"] = "After ExecuteReader()";
-                                    if (rdr.HasRows)
+                                    if (rdr.Read())
                                     {
                                         levelId1 = rdr["LevelId"].ToString();
                                         strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
@@ -260,7 +260,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                         cmd = new OdbcCommand(strsql, conn);
                                         rdr = cmd.ExecuteReader();
                                         Session["ErrorPosition"] = "After ExecuteReader()";
-                                        if (rdr.HasRows)
+                                        if (rdr.Read())
                                         {
                                             seqNo1 = rdr["SeqNo"].ToString();
                                         }
@@ -270,7 +270,7 @@ public class frmAddNewArea : System.Web.UI.Page
                                         cmd = new OdbcCommand(strsql, conn);
                                         rdr = cmd.ExecuteReader();
                                         Session["ErrorPosition"] = "After ExecuteReader()";
-                                        if (rdr.HasRows)
+                                        if (rdr.Read())
                                         {
                                             Session["nextLevelId"] = rdr["LevelId"].ToString();
                                             nextLevelName = rdr["LevelName"].ToString();
@@ -599,6 +599,8 @@ public class frmAddNewArea : System.Web.UI.Page
                         
                     }
                 }
+                dr.Close();
+                if (dr1 != null) dr1.Close();
                 if (FormName != "CustomerDetails" && lblErrorMsg.Text == "")
                 {
                     Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
@@ -640,7 +642,9 @@ public class frmAddNewArea : System.Web.UI.Page
         {
             strsql = "select areaid from areatree where Parentid = '" + (areaId) + "'";
             rdr = genObj.SearchRecord(strConn, strsql);
-            if (rdr.HasRows)
+            bool hasChildAreas = rdr.HasRows;
+            rdr.Close();
+            if (hasChildAreas)
             {
                 strsql = "select Id,Name,AreaId,Type from USERMASTER where AreaId in(select AreaId from AreaParentList where AreaParentId like '%" + (areaId) + "%')";
                 ds1 = genObj.FillCombo(strConn, "", strsql);
@@ -712,11 +716,12 @@ public class frmAddNewArea : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            check1 = true;
             lblErrorMsg.Text = "Error while deleting Area.";
             exp.WriteToLog("AddNewArea.aspx.cs:btnDelete_Click()", ex.ToString());
         }
 
-        if (!check1)
+        if (!check1 && !string.IsNullOrEmpty(areaId))
         {
             OdbcTransaction txtTrans = null;
 
@@ -875,13 +880,14 @@ public class frmAddNewArea : System.Web.UI.Page
         {
             if (txtParent.Text.Trim() == "INDIA")
             {
+                Session["nextParentName"] = txtParent.Text.Trim();
                 strsql = "select Name from Settings where Id='AREALEVEL1ID'";
                 conn = new OdbcConnection(strConn);
                 conn.Open();
                 cmd = new OdbcCommand(strsql, conn);
                 rdr = cmd.ExecuteReader();
                 Session["ErrorPosition"] = "After ExecuteReader()";
-                if (rdr.HasRows)
+                if (rdr.Read())
                 {
                     levelId1 = rdr["Name"].ToString();
                     strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
@@ -890,7 +896,7 @@ public class frmAddNewArea : System.Web.UI.Page
                     cmd = new OdbcCommand(strsql, conn);
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         seqNo1 = rdr["SeqNo"].ToString();
                     }
@@ -900,10 +906,11 @@ public class frmAddNewArea : System.Web.UI.Page
                     cmd = new OdbcCommand(strsql, conn);
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         Session["nextLevelId"] = rdr["LevelId"].ToString();
                         nextLevelName = rdr["LevelName"].ToString();
+                        Session["nextLevelName"] = nextLevelName;
                         nextSeqNo = rdr["SeqNo"].ToString();
                         lblLevelName.Text = nextLevelName;
                         lblErrorMsg.Text = "";
@@ -933,7 +940,7 @@ public class frmAddNewArea : System.Web.UI.Page
                     cmd.Parameters.AddWithValue("@AreaId", hdfAreaid.Value);
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows)
+                    if (rdr.Read())
                     {
                         levelId1 = rdr["LevelId"].ToString();
                         strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
@@ -942,7 +949,7 @@ public class frmAddNewArea : System.Web.UI.Page
                         cmd = new OdbcCommand(strsql, conn);
                         rdr = cmd.ExecuteReader();
                         Session["ErrorPosition"] = "After ExecuteReader()";
-                        if (rdr.HasRows)
+                        if (rdr.Read())
                         {
                             seqNo1 = rdr["SeqNo"].ToString();
                         }
@@ -952,7 +959,7 @@ public class frmAddNewArea : System.Web.UI.Page
                         cmd = new OdbcCommand(strsql, conn);
                         rdr = cmd.ExecuteReader();
                         Session["ErrorPosition"] = "After ExecuteReader()";
-                        if (rdr.HasRows)
+                        if (rdr.Read())
                         {
                             Session["nextLevelId"] = rdr["LevelId"].ToString();
                             nextLevelName = rdr["LevelName"].ToString();

@@ -29,6 +29,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
     OdbcDataReader rdr1, rdr2, rdr3, rdr4, rdr5, rdr6, rdr7, rdr8, rdr9, rdr10, rdrNext;
     GenClass getRdr = new GenClass();
     private static string filePath = @"treeImgs\AreaLevelTree.XML";
+    private static readonly object xmlFileLock = new object();
     string str2 = null;
 
     protected void Page_Load(object sender, EventArgs e)
@@ -36,7 +37,10 @@ public partial class AreaLevelTree : System.Web.UI.Page
         strConn = ConfigurationSettings.AppSettings["ConnectionString"];
         firstParent = "World";
         firstParentId = "0000000001";
-        createNewXml(firstParent, firstParentId);
+        lock (xmlFileLock)
+        {
+            createNewXml(firstParent, firstParentId);
+        }
     }
 
     public void createNewXml(string firstParent, string firstParentId)
@@ -57,7 +61,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             conn.Open();
             cmd = new OdbcCommand(fetchTreeSql, conn);
-            rdrTree = cmd.ExecuteReader();
+            rdrTree = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             Session["ErrorPosition"] = "After OdbcConnection()";
             while (rdrTree.Read())
             {
@@ -73,7 +77,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                 conn.Open();
                 cmd = new OdbcCommand(strQuery1, conn);
-                rdr1 = cmd.ExecuteReader();
+                rdr1 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 while (rdr1.Read())
                 {
                     string name1 = rdr1["Name"].ToString();
@@ -89,7 +93,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                     conn.Open();
                     cmd = new OdbcCommand(strQuery2, conn);
-                    rdr2 = cmd.ExecuteReader();
+                    rdr2 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                     while (rdr2.Read())
                     {
                         string name2 = rdr2["Name"].ToString();
@@ -104,7 +108,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                         conn.Open();
                         cmd = new OdbcCommand(strQuery3, conn);
-                        rdr3 = cmd.ExecuteReader();
+                        rdr3 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                         while (rdr3.Read())
                         {
                             string name3 = rdr3["Name"].ToString();
@@ -119,7 +123,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                             conn.Open();
                             cmd = new OdbcCommand(strQuery4, conn);
-                            rdr4 = cmd.ExecuteReader();
+                            rdr4 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                             while (rdr4.Read())
                             {
                                 string name4 = rdr4["Name"].ToString();
@@ -134,7 +138,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                 conn.Open();
                                 cmd = new OdbcCommand(strQuery5, conn);
-                                rdr5 = cmd.ExecuteReader();
+                                rdr5 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                 while (rdr5.Read())
                                 {
                                     string name5 = rdr5["Name"].ToString();
@@ -149,7 +153,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                     conn.Open();
                                     cmd = new OdbcCommand(strQuery6, conn);
-                                    rdr6 = cmd.ExecuteReader();
+                                    rdr6 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                     while (rdr6.Read())
                                     {
                                         string name6 = rdr6["Name"].ToString();
@@ -164,7 +168,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                         conn.Open();
                                         cmd = new OdbcCommand(strQuery7, conn);
-                                        rdr7 = cmd.ExecuteReader();
+                                        rdr7 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                         while (rdr7.Read())
                                         {
                                             string name7 = rdr7["Name"].ToString();
@@ -179,7 +183,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                             conn.Open();
                                             cmd = new OdbcCommand(strQuery8, conn);
-                                            rdr8 = cmd.ExecuteReader();
+                                            rdr8 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                             while (rdr8.Read())
                                             {
                                                 string name8 = rdr8["Name"].ToString();
@@ -194,7 +198,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                                 conn.Open();
                                                 cmd = new OdbcCommand(strQuery9, conn);
-                                                rdr9 = cmd.ExecuteReader();
+                                                rdr9 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                                 while (rdr9.Read())
                                                 {
                                                     string name9 = rdr9["Name"].ToString();
@@ -209,7 +213,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                                     conn.Open();
                                                     cmd = new OdbcCommand(strQuery10, conn);
-                                                    rdr10 = cmd.ExecuteReader();
+                                                    rdr10 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                                     while (rdr10.Read())
                                                     {
                                                         string name10 = rdr10["Name"].ToString();
@@ -226,48 +230,59 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                                         xmlhierarchy.WriteFullEndElement();
                                                         xmlhierarchy.WriteWhitespace("\n");
                                                     }
+                                                    rdr10.Close();
 
                                                     xmlhierarchy.WriteWhitespace("\t");
                                                     xmlhierarchy.WriteFullEndElement();
                                                     xmlhierarchy.WriteWhitespace("\n");
 
                                                 }
+                                                rdr9.Close();
                                                 xmlhierarchy.WriteWhitespace("\t");
                                                 xmlhierarchy.WriteFullEndElement();
                                                 xmlhierarchy.WriteWhitespace("\n");
                                             }
+                                            rdr8.Close();
                                             xmlhierarchy.WriteWhitespace("\t");
                                             xmlhierarchy.WriteFullEndElement();
                                             xmlhierarchy.WriteWhitespace("\n");
                                         }
+                                        rdr7.Close();
                                         xmlhierarchy.WriteWhitespace("\t");
                                         xmlhierarchy.WriteFullEndElement();
                                         xmlhierarchy.WriteWhitespace("\n");
                                     }
+                                    rdr6.Close();
                                     xmlhierarchy.WriteWhitespace("\t");
                                     xmlhierarchy.WriteFullEndElement();
                                     xmlhierarchy.WriteWhitespace("\n");
                                 }
+                                rdr5.Close();
                                 xmlhierarchy.WriteWhitespace("\t");
                                 xmlhierarchy.WriteFullEndElement();
                                 xmlhierarchy.WriteWhitespace("\n");
                             }
+                            rdr4.Close();
                             xmlhierarchy.WriteWhitespace("\t");
                             xmlhierarchy.WriteFullEndElement();
                             xmlhierarchy.WriteWhitespace("\n");
                         }
+                        rdr3.Close();
                         xmlhierarchy.WriteWhitespace("\t");
                         xmlhierarchy.WriteFullEndElement();
                         xmlhierarchy.WriteWhitespace("\n");
                     }
+                    rdr2.Close();
                     xmlhierarchy.WriteWhitespace("\t");
                     xmlhierarchy.WriteFullEndElement();
                     xmlhierarchy.WriteWhitespace("\n");
                 }
+                rdr1.Close();
                 xmlhierarchy.WriteWhitespace("\t");
                 xmlhierarchy.WriteFullEndElement();
                 xmlhierarchy.WriteWhitespace("\n");
             }
+            rdrTree.Close();
             xmlhierarchy.WriteEndDocument();
             xmlhierarchy.Close();
             if (conn.State == System.Data.ConnectionState.Open)
@@ -278,6 +293,10 @@ public partial class AreaLevelTree : System.Web.UI.Page
         catch (OdbcException odbce)
         {
             exp.WriteToLog("createNewXml()", odbce.ToString());
+        }
+        finally
+        {
+            xmlhierarchy.Close();
         }
 
     }
@@ -304,6 +323,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                 levelId = rdrNext["LevelId"].ToString();
                 parentId = rdrNext["ParentId"].ToString();
             }
+            rdrNext.Close();
             string url = "AddNewAreaLevel.aspx?levelId=" + levelId + "&levelName=" + name + "&parentId=" + parentId;
             string s = "<Script language=javascript>mywin=window.open('','AddNewAreaLevel','status=no,scrollbars=0,width=500,height=200,location=center,top=125');mywin.location.href='" + url + "';mywin.focus();</script>";
             Response.Write(s);

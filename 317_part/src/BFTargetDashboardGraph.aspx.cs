@@ -330,7 +330,7 @@ public class BFTargetDashboardGraph : System.Web.UI.Page
             DataView view = new DataView(dt);
             // One series for each distinct Name and YearSequence pair. YearSequence 2 shows the
             // series in the legend and 1 draws it dashed. A name that appears with both values
-            // gets a series for each, and each of them holds all rows for that name.
+            // gets a series for each, and each of them holds only the rows of its own YearSequence.
             uni = view.ToTable(true, new string[] { "Name", "YearSequence" });
             for (int i = 0; i < uni.Rows.Count; i++)
             {
@@ -345,7 +345,7 @@ public class BFTargetDashboardGraph : System.Web.UI.Page
                         ColorIndex = 0;
                     }
                     string returnDataPoint = string.Empty;
-                    DataRow[] dr = dt.Select("name='" + name.ToString().Replace("'", "''") + "'");
+                    DataRow[] dr = dt.Select("name='" + name.ToString().Replace("'", "''") + "' AND YearSequence='" + Convert.ToString(uni.Rows[i][1]).Replace("'", "''") + "'");
 
                     returnDataPointts = returnDataPointts + ",{type:`line`,name:`" + JsText(name) + "`";
 
@@ -424,16 +424,15 @@ public class BFTargetDashboardGraph : System.Web.UI.Page
                 columnJson1 = columnJson1 + "{ y:" + dt.Rows[i][column1] + ", label:\"" + JsText(dt.Rows[i]["Name"].ToString()) + "\"},";
                 columnJson2 = columnJson2 + "{ y:" + dt.Rows[i][column2] + ", label:\"" + JsText(dt.Rows[i]["Name"].ToString()) + "\"},";
             }
-            if (!string.IsNullOrEmpty(columnJson1))
+            if (columnJson1.EndsWith(","))
             {
-                // This check is always true because the prefix is never empty. It strips the last
-                // point's comma, or with no rows it strips the "[" of dataPoints, which is then
-                // put back by "]".
+                // Strips the last point's comma. With no rows there is no trailing comma, so the
+                // "[" of dataPoints is kept.
                 columnJson1 = columnJson1.Substring(0, columnJson1.Length - 1);
             }
             columnJson1 = columnJson1 + "],color:\"" + colorArry[0] + "\"}";
 
-            if (!string.IsNullOrEmpty(columnJson2))
+            if (columnJson2.EndsWith(","))
             {
                 columnJson2 = columnJson2.Substring(0, columnJson2.Length - 1);
             }

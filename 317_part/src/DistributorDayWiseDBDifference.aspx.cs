@@ -14,6 +14,7 @@ using AltaTec;
 using System.Linq;
 using System.Text;
 using System.IO;
+using System.Text.RegularExpressions;
 
 
 public partial class DistributorDayWiseDBDifference : System.Web.UI.Page
@@ -175,7 +176,7 @@ public partial class DistributorDayWiseDBDifference : System.Web.UI.Page
             {
                 if (sLine.Trim() != "" && sLine.Trim().Length > 25 && !sLine.Trim().Contains("DATERANGE"))
                 {
-                    string[] sColumn = sLine.Split(',');
+                    string[] sColumn = Regex.Split(sLine, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
 
                     rNew = dtFileDayWiseDifferenceData.NewRow();
 

@@ -110,6 +110,7 @@ public partial class EditFavorites : System.Web.UI.Page
                 }
             }
         }
+        conn.Close();
 
         if (cntrlId != null)
         {
@@ -496,7 +497,7 @@ public partial class EditFavorites : System.Web.UI.Page
         objFavouriteList = (List<CLImport.ImportXmlData.FavouriteReport>)Session["objFavouriteList"];
         for (int i = 0; i < objFavouriteList.Count; i++)
         {
-            if (strreporttittle.Equals(objFavouriteList[i].ReportTitle))
+            if (Id.Equals(objFavouriteList[i].Id) || pridaTia.Text.Equals(objFavouriteList[i].ReportTitle))
             {
                 rowcount = rowcount + 1;
             }
@@ -995,7 +996,8 @@ public partial class EditFavorites : System.Web.UI.Page
 
                 string k = chkbox.Text.Substring(0, chkbox.Text.Length - 17);
 
-                lsbxUsers.Items.Add(new ListItem(k, g));
+                if (lsbxUsers.Items.FindByValue(g) == null)
+                    lsbxUsers.Items.Add(new ListItem(k, g));
             }
         }
 

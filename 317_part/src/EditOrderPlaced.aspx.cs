@@ -79,16 +79,9 @@ public class EditOrderPlaced : System.Web.UI.Page {
                 if (Request.QueryString["REMARKS"] != null) {
                     txtRemark.Text = Request.QueryString["REMARKS"];
                 }
-                // A missing or zero RowCount turns paging off. Note that the grid has already been
-                // bound when this runs.
-                int size = Convert.ToInt32(Session["RowCount"]);
-                if (size > 0) {
-                    dgDetail.AllowPaging = true;
-                    dgDetail.PageSize = size;
-                }
-                else {
-                    dgDetail.AllowPaging = false;
-                }
+                // Paging stays off whatever the RowCount: save and add rebuild the order from the
+                // grid's rows, so every line of the order must be a row of the grid.
+                dgDetail.AllowPaging = false;
             }
         }
         catch (System.Data.Odbc.OdbcException err) {

@@ -175,13 +175,15 @@ public partial class Forecast : System.Web.UI.Page
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         ForecastTypeId = (string)Session["ForecastTypeId"];
+        OdbcTransaction trans = null;
         try
         {
             con.Open();
+            trans = con.BeginTransaction();
             if (ForecastTypeId == "0")
             {
                 strSqlQuery = "delete from forecast where plantype=? and targetid = ? and month = ? and year = ? ";
-                OdbcCommand cmdDelete = new OdbcCommand(strSqlQuery, con);
+                OdbcCommand cmdDelete = new OdbcCommand(strSqlQuery, con, trans);
                 cmdDelete.Parameters.AddWithValue("@plantype", this.ddlPlantypeList.SelectedValue.ToString());
                 cmdDelete.Parameters.AddWithValue("@targetid", this.ddlDistributor.SelectedValue.ToString());
                 cmdDelete.Parameters.AddWithValue("@month", ddlMonth.SelectedValue);
@@ -195,11 +197,11 @@ public partial class Forecast : System.Web.UI.Page
                     if ((lblid.Text != "") && (txt.Text != "") && (Convert.ToDecimal(txt.Text) > 0))
                     {
                         strSql = "select itemid from itemdetails where subgroupid=?";
-                        OdbcCommand cmditem = new OdbcCommand(strSql, con);
+                        OdbcCommand cmditem = new OdbcCommand(strSql, con, trans);
                         cmditem.Parameters.AddWithValue("@subgroupid", lblid.Text);
                         itemid = cmditem.ExecuteScalar().ToString();
                         strSqlQuery = "INSERT INTO FORECAST values(?,?,?,?,?,?,?)";
-                        cmdUpdate = new OdbcCommand(strSqlQuery, con);
+                        cmdUpdate = new OdbcCommand(strSqlQuery, con, trans);
                         cmdUpdate.Parameters.AddWithValue("@plantype", this.ddlPlantypeList.SelectedValue);
                         cmdUpdate.Parameters.AddWithValue("@targetid", this.ddlDistributor.SelectedValue);
                         cmdUpdate.Parameters.AddWithValue("@brandid", lblid.Text);
@@ -217,7 +219,7 @@ public partial class Forecast : System.Web.UI.Page
             else if (ForecastTypeId == "1")
             {
                 strSqlQuery = "delete from forecast where plantype=? and targetid = ? and month = ? and year = ? ";
-                OdbcCommand cmdDelete = new OdbcCommand(strSqlQuery, con);
+                OdbcCommand cmdDelete = new OdbcCommand(strSqlQuery, con, trans);
                 cmdDelete.Parameters.AddWithValue("@plantype", this.ddlPlantypeList.SelectedValue.ToString());
                 cmdDelete.Parameters.AddWithValue("@targetid", this.ddlDistributor.SelectedValue.ToString());
                 cmdDelete.Parameters.AddWithValue("@month", ddlMonth.SelectedValue);
@@ -231,11 +233,11 @@ public partial class Forecast : System.Web.UI.Page
                     if ((lblid.Text != "") && (txt.Text != "") && (Convert.ToDecimal(txt.Text) > 0))
                     {
                         strSql = "select subgroupid from itemdetails where groupid='brand' and itemid=?";
-                        OdbcCommand cmditem = new OdbcCommand(strSql, con);
+                        OdbcCommand cmditem = new OdbcCommand(strSql, con, trans);
                         cmditem.Parameters.AddWithValue("@itemid", lblid.Text);
                         brandid = cmditem.ExecuteScalar().ToString();
                         strSqlQuery = "INSERT INTO FORECAST values(?,?,?,?,?,?,?)";
-                        cmdUpdate = new OdbcCommand(strSqlQuery, con);
+                        cmdUpdate = new OdbcCommand(strSqlQuery, con, trans);
                         cmdUpdate.Parameters.AddWithValue("@plantype", this.ddlPlantypeList.SelectedValue);
                         cmdUpdate.Parameters.AddWithValue("@targetid", this.ddlDistributor.SelectedValue);
                         cmdUpdate.Parameters.AddWithValue("@brandid", brandid);
@@ -248,9 +250,15 @@ public partial class Forecast : System.Web.UI.Page
 
                 }
             }
+            trans.Commit();
         }
         catch (Exception ex)
         {
+            if (trans != null && trans.Connection != null)
+            {
+                trans.Rollback();
+            }
+            lblErrorMsg.Text = "Forecast could not be saved. Please check the entered values and try again.";
             exp.WriteToLog("Forcast: btnUpdate_Click()", ex.ToString());
         }
         finally

@@ -33,19 +33,21 @@ public partial class MDMCustomerReport : System.Web.UI.Page
     }
 
 	/// <summary>
-	/// The connection opened here is not closed in this method, so each call leaves one connection
-	/// to the pool's cleanup.
+	/// The connection opened here is closed before this method returns, so each call gives its
+	/// connection back to the pool.
 	/// </summary>
 	DataTable GetData(SqlCommand cmd)
 	{
 		DataTable dt = new DataTable();
-        SqlConnection con = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
-        SqlDataAdapter sda = new SqlDataAdapter();
-		cmd.CommandType = CommandType.Text;
-		cmd.Connection = con;
-		con.Open();
-		sda.SelectCommand = cmd;
-		sda.Fill(dt);
+        using (SqlConnection con = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]))
+        {
+            SqlDataAdapter sda = new SqlDataAdapter();
+            cmd.CommandType = CommandType.Text;
+            cmd.Connection = con;
+            con.Open();
+            sda.SelectCommand = cmd;
+            sda.Fill(dt);
+        }
 		return dt;
     }
     #region "PROCEDURES"

@@ -122,8 +122,9 @@ public partial class WebForm1 : System.Web.UI.Page
             }//else
             Session["ErrorPosition"] = "After  PopulateTree ending";            
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            exp.WriteToLog("ViewAreaTreeImage_PopulateTree()", ex.ToString());
         }
     }
 

@@ -359,7 +359,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                               if (strDisplayType.ToLower() == "graph")
                               {
                                     //check if datatable is null or data not found(i.e no data found)
-                                   if (dtJson != null && dtJson.Rows[0][0].ToString().ToLower() != "data not found")
+                                   if (dtJson != null && dtJson.Rows.Count > 0 && dtJson.Rows[0][0].ToString().ToLower() != "data not found")
                                    {
                                        //stacked column contains sub dataset
                                       int intTotal = 0;
@@ -468,7 +468,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                        }
                                      
                                    }
-                                   else if (dtJson != null && dtJson.Rows[0][0].ToString().ToLower() == "data not found")
+                                   else if (dtJson != null && dtJson.Rows.Count > 0 && dtJson.Rows[0][0].ToString().ToLower() == "data not found")
                                    {
                                        //for display type graph need to handle the Data not found case
                                        //so that it does not brings empty column in a row
@@ -673,7 +673,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                                     {
                                                         strFilterKey1 = segmentResult[0];
                                                         getKeyStringVal = segmentResult[1];
-                                                        if (strFilterKey1.ToLower() == strColumn)
+                                                        if (strFilterKey1.ToLower() == strColumn.ToLower())
                                                         {
                                                             break;
                                                         }
@@ -685,7 +685,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                                 foreach (DataRow dr in dsFilterDetails.Tables[0].Rows)
                                                 {
 
-                                                    if (getKeyStringVal.Contains(dr[strColumn].ToString()))
+                                                    if (getKeyStringVal.Split(',').Contains(dr[strColumn].ToString()))
                                                     {
                                                         //dynamic string is created for checkbox
                                                         //eg.<li style="font-Size: 10px;margin-left:-35px;"><input type='checkbox' name='City' 
@@ -1337,7 +1337,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
     
     //BELOW ARE THE WEBMETHODS WHICH USED TO GENERATE DASHBOARD GRAPH
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string JsonforFourReagion(string pmonth, string BrandList)
     {
         string jsonReturn = string.Empty;
@@ -1345,7 +1345,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         try
         {
             DashboardChartService DashboardCharts = new DashboardChartService();
-            jsonReturn = DashboardCharts.getRegionwiseSales(pmonth, strLoginUserID, "");
+            jsonReturn = DashboardCharts.getRegionwiseSales(pmonth, (string)System.Web.HttpContext.Current.Session["UserId"], "");
             WriteToLog("JsonforFourreagion(string pmonth,string BrandList) ", "JsonforFourreagion(" + pmonth + ",'') ", logfile);
             WriteToLog("JsonforFourreagion", jsonReturn, logfile);
             return jsonReturn;
@@ -1710,11 +1710,12 @@ public partial class DashBoardGraph : System.Web.UI.Page
                     strURL = ds1.Tables[0].Rows[j]["URL"].ToString();
                     strFilter = ds1.Tables[0].Rows[j]["Filter"].ToString();
                      strApplicableUOM = ds1.Tables[0].Rows[j]["ApplicableUOM"].ToString();
+                    string strGraphFilterValue = filter;
                     if (!string.IsNullOrEmpty(strFilter))
                     {
                         if (!string.IsNullOrEmpty(filter))
                         {
-                            filter = ReturnGraphFilter(strFilter, filter);
+                            strGraphFilterValue = ReturnGraphFilter(strFilter, filter);
                         }
                     }
                     if (!string.IsNullOrEmpty(strURL))
@@ -1781,7 +1782,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                         this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "setHeight", "<script language='javascript'>$(document).ready(function() {setHeight('" + activeTabId + "');});</script>");
                         //replace the key with original value
                         strGraphExecStmt = strGraphExecStmt.Replace("@UserId", (string)Session["UserId"]);
-                        strGraphExecStmt = strGraphExecStmt.Replace("@Filters", filter);
+                        strGraphExecStmt = strGraphExecStmt.Replace("@Filters", strGraphFilterValue);
                         strGraphExecStmt = strGraphExecStmt.Replace("@Region", region);
                         strGraphExecStmt = strGraphExecStmt.Replace("@FromDate", fromDate);
                         strGraphExecStmt = strGraphExecStmt.Replace("@ToDate", toDate);
@@ -2688,7 +2689,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                     string colname = clm+"id";
                     if (colname.ToLower() == strSplitClmName[0].ToString().ToLower())
                     {
-                        returnString = rslt + "!";
+                        returnString += rslt + "!";
                         break;
                     }
                 }

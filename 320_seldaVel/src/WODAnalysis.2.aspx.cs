@@ -584,8 +584,7 @@ namespace seldaVel
                 else if (spltFormula.ToLower().Contains("vw_customerareatree"))
                 {
                     // Every area level found in the clause overwrites the previous one. The last
-                    // listed level present decides the group and the name used for all ids in the
-                    // clause.
+                    // listed level present decides the group used for all ids in the clause.
                     string strControl = "AREA,CITY,DISTRICT,STATE,COUNTRY,SUBZONE,ZONE";
 
                     String[] arryControl = strControl.Split(',');
@@ -600,12 +599,6 @@ namespace seldaVel
                             OdbcCommand cmd = new OdbcCommand(query, con);
                             cmd.Parameters.Add(new OdbcParameter("controlid", OdbcType.VarChar)).Value = arryControl[strItem];
                             groupname = cmd.ExecuteScalar().ToString();
-                            query = "select Name from SUBGROUPMASTER where id=?";
-                            cmd = new OdbcCommand(query, con);
-                            // The name is looked up with the control id itself as the
-                            // SUBGROUPMASTER id, not with a parsed value.
-                            cmd.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = arryControl[strItem];
-                            SubGroupName = cmd.ExecuteScalar().ToString();
                         }
                     }
 
@@ -617,6 +610,10 @@ namespace seldaVel
                         StrSql = CriteriaWhereQuery.Substring(CriteriaWhereQuery.IndexOf("\"00") + 17);
                         CriteriaWhereQuery = CriteriaWhereQuery.Substring(CriteriaWhereQuery.IndexOf("\"00") + 17);
 
+                        query = "select Name from SUBGROUPMASTER where id=?";
+                        OdbcCommand cmd = new OdbcCommand(query, con);
+                        cmd.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = custId;
+                        SubGroupName = cmd.ExecuteScalar().ToString();
 
                         DataRow drow = dataTable.NewRow();
                         drow["GroupID"] = groupname;
@@ -686,11 +683,10 @@ namespace seldaVel
                     while (StrSql.Contains("\"00"))
                     {
                         custId = StrSql.Substring(StrSql.IndexOf("\"00") + 1, 15);
-                        // The name lookup uses the item table and itemId, which still holds the
-                        // last item id parsed earlier, or an empty string if none was parsed.
-                        query = "select Item from PItem where Itemid=?";
+                        // The name is looked up in the customer table with the parsed customer id.
+                        query = "select Party from PCustomer where Customerid=?";
                         OdbcCommand cmd = new OdbcCommand(query, con);
-                        cmd.Parameters.Add(new OdbcParameter("Itemid", OdbcType.VarChar)).Value = itemId;
+                        cmd.Parameters.Add(new OdbcParameter("Customerid", OdbcType.VarChar)).Value = custId;
                         string subgroupname = cmd.ExecuteScalar().ToString();
                         StrSql = CriteriaWhereQuery.Substring(CriteriaWhereQuery.IndexOf("\"00") + 17);
                         CriteriaWhereQuery = CriteriaWhereQuery.Substring(CriteriaWhereQuery.IndexOf("\"00") + 17);

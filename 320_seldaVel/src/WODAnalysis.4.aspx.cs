@@ -1325,7 +1325,7 @@ namespace seldaVel
                         strCustGroups = "FILL";
                     }
                 }
-                if (strRouteTag == "ROUTE" && strCustGroups != "FILL")
+                if (strRouteTag == "ROUTE" && strRouteGroups != "FILL")
                 {
                     strRouteGroups = strRouteGroups.Remove(1, 4);
                     if (strRouteGroups != "")

@@ -284,12 +284,13 @@ namespace seldaVel
                 if (lstColumns.SelectedIndex > -1 && rws[j] + "ALIAS" == (lstColumns.SelectedItem.Text))
                 {
                     lblDateMessage.Text = lstColumns.SelectedItem.Text + " Column Control can not be moved ";
+                    exists123 = true;
                 }
                 else if (lstColumns.SelectedIndex > -1 && rws[j] == lstColumns.SelectedItem.Text + "ALIAS")
                 {
                     lblDateMessage.Text = lstColumns.SelectedItem.Text + " Column Control can not be moved ";
+                    exists123 = true;
                 }
-                exists123 = true;
 
             }
             if (!exists123)
@@ -627,8 +628,8 @@ namespace seldaVel
             }
             if (cmbOption.SelectedIndex == 7)
             {
-                // A single day must be 1 to 31. int.Parse here assumes the text is numeric.
-                if (int.Parse(txtNDays.Text) <= 0 || int.Parse(txtNDays.Text) > 31)
+                // A single day must be a number from 1 to 31.
+                if (!IsNumeric(txtNDays.Text) || int.Parse(txtNDays.Text) <= 0 || int.Parse(txtNDays.Text) > 31)
                 {
                     errorMsg = "";
                     isContain = "YES";

@@ -4,6 +4,7 @@ using System.IO;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Text;
 using System.Reflection;
+using System.Runtime.InteropServices;
 
 using System.Data.Odbc;
 using System.Data.OleDb;
@@ -157,8 +158,12 @@ namespace seldaVel
                      {
                          //Checking file is available in savingpath
                          strfilepath = Path.GetFileName(fuBrowseExcel.PostedFile.FileName);
-                         strfilepathtocopy = Server.MapPath("ManualExcelSheet") + "\\" + strfilepath;
-                         fuBrowseExcel.PostedFile.SaveAs(strfilepathtocopy);
+                         string uploadExt = Path.GetExtension(strfilepath).ToLowerInvariant();
+                         if (uploadExt == ".xlsx" || uploadExt == ".xls")
+                         {
+                             strfilepathtocopy = Server.MapPath("ManualExcelSheet") + "\\" + Guid.NewGuid().ToString("N") + "_" + strfilepath;
+                             fuBrowseExcel.PostedFile.SaveAs(strfilepathtocopy);
+                         }
                      }
                  }
                  else
@@ -539,10 +544,14 @@ namespace seldaVel
          public void SaveAsExcel(string strFilePath)
          {
              Excel.Application excel = new Excel.ApplicationClass();
+             Excel.Workbook workbook = null;
+             Excel.Worksheet sheet = null;
 
+             try
+             {
              excel.SheetsInNewWorkbook = 1;
 
-             Excel.Workbook workbook = excel.Workbooks.Open(strFilePath, Type.Missing,
+             workbook = excel.Workbooks.Open(strFilePath, Type.Missing,
                                                                                                        Type.Missing,
                                                                                                        Type.Missing,
                                                                                                        Type.Missing,
@@ -559,19 +568,27 @@ namespace seldaVel
 
              excel.DisplayAlerts = false;
 
-             Excel.Worksheet sheet = (Excel.Worksheet)workbook.Sheets["Data"];
+             sheet = (Excel.Worksheet)workbook.Sheets["Data"];
 
              sheet.Visible = Excel.XlSheetVisibility.xlSheetVisible;        
 
-             workbook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Missing.Value, Missing.Value,
+             workbook.SaveAs(strFilePath, Path.GetExtension(strFilePath).ToLowerInvariant() == ".xls" ? Excel.XlFileFormat.xlWorkbookNormal : Excel.XlFileFormat.xlOpenXMLWorkbook, Missing.Value, Missing.Value,
                                                    false, false, Excel.XlSaveAsAccessMode.xlNoChange,
                                                    Excel.XlSaveConflictResolution.xlLocalSessionChanges, Missing.Value, Missing.Value,
                                                     Missing.Value, Missing.Value);
 
              excel.DisplayAlerts = true;
              workbook.Close(true, strFilePath, Type.Missing);
-             excel.Workbooks.Close();
-             excel.Quit();
+             }
+             finally
+             {
+                 excel.DisplayAlerts = false;
+                 excel.Workbooks.Close();
+                 excel.Quit();
+                 if (sheet != null && Marshal.IsComObject(sheet)) Marshal.ReleaseComObject(sheet);
+                 if (workbook != null && Marshal.IsComObject(workbook)) Marshal.ReleaseComObject(workbook);
+                 if (Marshal.IsComObject(excel)) Marshal.ReleaseComObject(excel);
+             }
          }
 
          private string FindNameById(string ControlName, string ControlValue)

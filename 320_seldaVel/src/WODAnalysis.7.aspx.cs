@@ -294,7 +294,7 @@ namespace seldaVel
                             whereClausetitle = "WHERE ChalanDate>=\"" + lblFromDt.Text + "\"";
                             Todate = "\"" + lblToDt.Text + "\"";
                             whereClause = "";
-                            whereClause = whereClause + whereClausetitle + " and ChalanDate <= " + Todate + " and day(voucherdate)<=" + txtNDays.Text;
+                            whereClause = whereClause + whereClausetitle + " and ChalanDate <= " + Todate + " and day(ChalanDate)<=" + txtNDays.Text;
                         }
                         else
                         {
@@ -341,7 +341,7 @@ namespace seldaVel
             {
                 for (int i = 0; i < dtColr.Rows.Count; i++)
                 {
-                    if (!Val.Contains(dtColr.Rows[i][0].ToString()))
+                    if (Val == "" || dtColr.Rows[i][0].ToString() != id)
                     {
                         if (Val != "" && dtColr.Rows[i][0].ToString() != id)
                         {

@@ -53,10 +53,10 @@ public partial class AreaLevelListing : System.Web.UI.Page
                 string strLevelId = Request.QueryString["levelId"];
                 if (strNewDispOrder != null)
                 {
-                    // The new position is 1-based and checked only against the upper bound, so a
-                    // value of zero or below, or a non-numeric value, fails in int.Parse or the
-                    // indexer instead of giving this message.
-                    if (int.Parse(strNewDispOrder) > lbAreaLevel.Items.Count)
+                    // The new position is 1-based; a value below 1, above the item count, or
+                    // non-numeric gives this message.
+                    int newOrder;
+                    if (!int.TryParse(strNewDispOrder, out newOrder) || newOrder < 1 || newOrder > lbAreaLevel.Items.Count)
                     {
 
                         lblErrorMsg.Text = "Display order should not greater than the number of Area level Sequences";
@@ -69,13 +69,14 @@ public partial class AreaLevelListing : System.Web.UI.Page
                         ListItem li = new ListItem(oldItem1 + " (" + strNewDispOrder + ")", strLevelId);
                         oldItem = lbAreaLevel.Items[int.Parse(strNewDispOrder) - 1].Text.Remove(lbAreaLevel.Items[int.Parse(strNewDispOrder) - 1].Text.LastIndexOf(' '));
                         ListItem oldLi = new ListItem(oldItem + " (" + strOldDispOrder + ")", strLevelId);
-                        // Moving down inserts first and then removes the old index, which has not
-                        // shifted because the insert is at a later position; moving up removes
+                        // Moving down inserts one past the new position and then removes the old
+                        // index, which has not shifted because the insert is at a later position,
+                        // so the item settles at the new position; moving up removes
                         // first so the insert index is not shifted by the item being moved. Equal
                         // positions change nothing.
                         if ((int.Parse(strOldDispOrder) - int.Parse(strNewDispOrder)) < 0)
                         {
-                            lbAreaLevel.Items.Insert(int.Parse(strNewDispOrder) - 1, li);
+                            lbAreaLevel.Items.Insert(int.Parse(strNewDispOrder), li);
                             lbAreaLevel.Items.RemoveAt(int.Parse(strOldDispOrder) - 1);
                         }
                         else if ((int.Parse(strOldDispOrder) - int.Parse(strNewDispOrder)) > 0)
@@ -188,6 +189,7 @@ public partial class AreaLevelListing : System.Web.UI.Page
             cmd.Parameters.AddWithValue("@SeqNo", strDispOrder.ToString());
             cmd.Parameters.AddWithValue("@levelid", lbAreaLevel.Items[i].Value);
             cmd.ExecuteNonQuery();
+            conn.Close();
             areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
             strDispOrder++;
         }
@@ -229,6 +231,14 @@ public partial class AreaLevelListing : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AreaLevelListing.aspx.cs:In btnUpdateDisp_Click() Function", ex.ToString());
+        }
+        finally
+        {
+            if (rdr != null)
+            {
+                rdr.Close();
+            }
+            conn.Close();
         }
         string sbURL;
         sbURL = "AreaLevelDetails.aspx?DispOrder=" + DispOrder + "&levelId=" + levelId;

@@ -84,7 +84,10 @@ public partial class AssetContractAllocationFlow : System.Web.UI.Page
              UploadImages();
          }
          if(Session["strImagesNames"]!=null)
+         {
             strImagesNames = Session["strImagesNames"].ToString();
+            Session["strImagesNames"] = null;
+         }
 
          HiddenField lblCustomerId = (HiddenField)gvrow.FindControl("lblCustomerId");
          HiddenField lblAssetApprovalId = (HiddenField)gvrow.FindControl("lblAssetApprovalId");
@@ -226,7 +229,7 @@ public partial class AssetContractAllocationFlow : System.Web.UI.Page
             HiddenField lblContractId = (HiddenField)gvrow.FindControl("lblContractId");
             strContractId = lblContractId.Value.ToString();
 
-            string[] strAssetIdCollection = strAssetIds.Split(',');
+            string[] strAssetIdCollection = strAssetIds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             bool blAllocateStatus = false;
             foreach (string strAssetId in strAssetIdCollection)
             {

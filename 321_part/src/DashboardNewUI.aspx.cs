@@ -29,6 +29,7 @@ public partial class DashboardNewUI : System.Web.UI.Page
         if (!string.IsNullOrEmpty(strUserId))
         {
             strLoginUserID = strUserId;
+            Session["LoginUserID"] = strUserId;
             lblMessage.Text = "FG";
             if (!IsPostBack)
             {
@@ -137,13 +138,13 @@ public partial class DashboardNewUI : System.Web.UI.Page
 
     #region metods
 
-    [System.Web.Services.WebMethod]
+    [System.Web.Services.WebMethod(EnableSession = true)]
     public static string JsonforFourReagion(string pmonth, string BrandList)
     {
         try
         {
             DashboardChartService objdashboard = new DashboardChartService();
-            string strjson = objdashboard.getRegionwiseSales(pmonth, strLoginUserID, "");
+            string strjson = objdashboard.getRegionwiseSales(pmonth, Convert.ToString(System.Web.HttpContext.Current.Session["LoginUserID"]), "");
             WriteToLog("JsonforFourreagion(string pmonth,string BrandList) ", "JsonforFourreagion(" + pmonth + ",'') ", logfile);
             WriteToLog("JsonforFourreagion", strjson, logfile);
 

@@ -22,11 +22,11 @@ public partial class DashboardOutletSegment : System.Web.UI.Page
         try
         {
             strUserId = Session["UserId"].ToString().Replace("'", "''");
+            strSqlQuery = "Select Type from UserMaster where id='" + strUserId + "'";
+            strUserType = genClass.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
             if (!this.Page.IsPostBack)
             {
 
-                strSqlQuery = "Select Type from UserMaster where id='" + strUserId + "'";
-                strUserType = genClass.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
 
                 strSqlQuery = "select Name from settings where Id='PieGraphColorCode'";
                 string sColorCode = genClass.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
@@ -203,7 +203,7 @@ public partial class DashboardOutletSegment : System.Web.UI.Page
 
         DataSet dsCustomerAnalysis = (DataSet)Session["dsCustomerAnalysis"];
 
-        string jsonResultForCustomerSegment = ConvertTableToJSON(dsCustomerAnalysis.Tables[1]);
+        string jsonResultForCustomerSegment = dsCustomerAnalysis == null ? string.Empty : ConvertTableToJSON(dsCustomerAnalysis.Tables[1]);
         if (!string.IsNullOrEmpty(jsonResultForCustomerSegment))
         {
             lblMessage.Style.Add("visibility", "hidden");
@@ -292,7 +292,7 @@ public partial class DashboardOutletSegment : System.Web.UI.Page
         if (reportId == "0" && Session["dsCustomerAnalysis"] != null)
         {
             DataSet dsCustomerAnalysis = (DataSet)Session["dsCustomerAnalysis"];
-            string jsonResultForCustomerSegment = ConvertTableToJSON(dsCustomerAnalysis.Tables[0]);
+            string jsonResultForCustomerSegment = ConvertTableToJSON(dsCustomerAnalysis.Tables[1]);
             this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "1",
                          "<script language='javascript'>$(document).ready(function() {" +
                          "loadPieGraph('" + jsonResultForCustomerSegment + "','divGraph');});</script>");
@@ -656,7 +656,7 @@ public partial class DashboardOutletSegment : System.Web.UI.Page
             if (reportId == "1")
             {
                 reportDs = (DataSet)Session["dsYTDSalesAnalysis"];
-                jsonResult = ConvertTableToJSON(reportDs.Tables[0]);
+                jsonResult = ConvertTableToJSON(reportDs.Tables[0].Copy());
             }
 
 

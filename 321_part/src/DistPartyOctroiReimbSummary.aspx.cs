@@ -236,6 +236,7 @@ public partial class DistPartyOctroiReimbSummary : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("DistPartyOctroiReimbSummary.aspx.cs : btnGenerate_Click ", ex.ToString());
+            Label1.Text = string.Empty;
 
         }
         finally

@@ -244,7 +244,7 @@ public partial class DistributorGroup : System.Web.UI.Page
         // requests twelve hours apart can produce the same name; any existing file is deleted
         // first because it is opened for append.
         exc = (string)Session["UserName"] + "_DistributorGroupMaster_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
-        comp = Server.MapPath(exc);
+        comp = Path.Combine(Path.GetTempPath(), exc);
         if (File.Exists(comp))
         {
             File.Delete(comp);
@@ -261,13 +261,14 @@ public partial class DistributorGroup : System.Web.UI.Page
         {
             objGen.SaveAsExcel(comp);
         }
-        string strScript;
-        strScript = "<script language=JavaScript>window.open('" + exc + "','DistributorGroupMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
-        // Registering under a fixed key means only one export popup script is added per response.
-        if (!(ClientScript.IsStartupScriptRegistered("clientScript")))
-        {
-            ClientScript.RegisterStartupScript(this.GetType(), "clientScript", strScript);
-        }
+        byte[] fileData = File.ReadAllBytes(comp);
+        File.Delete(comp);
+        Response.Clear();
+        Response.AddHeader("content-disposition", "attachment;filename=" + exc);
+        Response.Charset = "";
+        Response.ContentType = "application/vnd.ms-excel";
+        Response.BinaryWrite(fileData);
+        Response.End();
     }
 
 

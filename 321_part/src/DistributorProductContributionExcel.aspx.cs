@@ -84,7 +84,7 @@ public class DistributorProductContributionExcel : System.Web.UI.Page
         string strDistributorValueId = "";
 
         string sql = string.Empty;       
-        string strCSVFileName = "DistributorProductContributionExcel.csv";
+        string strCSVFileName = "DistributorProductContributionExcel_" + Guid.NewGuid().ToString("N") + ".csv";
         string path = Server.MapPath("ManualExcelSheet\\" + strCSVFileName);
         int intcnt;
         DataSet ds;
@@ -122,6 +122,7 @@ public class DistributorProductContributionExcel : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("DistributorProductContributionExcel page, create excel function", ex.Message);
+            return;
         }
         string filename = "ManualExcelSheet\\" + strCSVFileName;
         string path1 = System.IO.Path.GetFileName(filename);
@@ -146,7 +147,7 @@ public class DistributorProductContributionExcel : System.Web.UI.Page
 
         if (strfileName != string.Empty)
         {
-            string strPhysicalPath = Server.MapPath("ManualExcelSheet") + "\\" + strfileName;
+            string strPhysicalPath = Server.MapPath("ManualExcelSheet") + "\\" + Guid.NewGuid().ToString("N") + ".csv";
             FileUpload1.PostedFile.SaveAs(strPhysicalPath);
             try
             {
@@ -431,6 +432,7 @@ public class _DistributorProductContributionReport : System.Web.UI.Page
                             strDistListId = RecentReportParameter.Substring(RecentReportParameter.LastIndexOf('_') + 1);
                             RecentReportParameter = RecentReportParameter.Substring(0, RecentReportParameter.LastIndexOf('_'));
                         }
+                        odrReader.Close();
                         btnGenerate_Click(sender, e);
                     }
                     RecentReportParameter = "";
@@ -470,11 +472,11 @@ public class _DistributorProductContributionReport : System.Web.UI.Page
         string strGetParameters = "";
         string strGetParameters1 = "";
 
-        if (ddlYear.SelectedIndex > 0)
+        if (ddlYear.SelectedIndex > 0 || RecentReportParameter != "")
         {
-            if (ddlMonth.SelectedIndex > 0)
+            if (ddlMonth.SelectedIndex > 0 || RecentReportParameter != "")
             {
-                if (ddlBranch.SelectedIndex > 0)
+                if (ddlBranch.SelectedIndex > 0 || RecentReportParameter != "")
                 {
                     string strDistributorValue = "";
                     string strDistributorValueId = "";
@@ -486,7 +488,7 @@ public class _DistributorProductContributionReport : System.Web.UI.Page
                             strDistributorValue = strDistributorValue + chkDistributor.Items[i].Text + ",";
                         }
                     }
-                    if (strDistributorValueId != "")
+                    if (strDistributorValueId != "" || RecentReportParameter != "")
                     {
                         strConn = ConfigurationSettings.AppSettings["ConnectionString"];
                        
@@ -500,7 +502,7 @@ public class _DistributorProductContributionReport : System.Web.UI.Page
                         if (RecentReportParameter != "")
                         {
                             string[] monthYear = RecentReportParameter.Split(',');
-                            procArgs = new string[] { monthYear[0].Trim(), monthYear[1].Trim(), strDistListId };
+                            procArgs = new string[] { strDistListId.TrimEnd(','), monthYear[0].Trim(), monthYear[1].Trim() };
                         }
                         else
                         {

@@ -195,8 +195,10 @@ public partial class DuplicateCustomerMapping : System.Web.UI.Page
         }
         finally
         {
-            sw.Close();
-            fs.Close();
+            if (sw != null)
+                sw.Close();
+            if (fs != null)
+                fs.Close();
         }
     }
 }

@@ -187,7 +187,7 @@ public partial class FileImportApproval : System.Web.UI.Page
                     lblStatus.ForeColor = System.Drawing.Color.Green;
                     string oMsg;
                     oMsg = txtApprovedDistName.Text + " : " + txtFileName.Text + " is Imported ";
-                    ScriptManager.RegisterClientScriptBlock(this.Page, this.GetType(), "ScriptRegistration", "changelabel('" + oMsg + "');", true);
+                    ScriptManager.RegisterClientScriptBlock(this.Page, this.GetType(), "ScriptRegistration", "changelabel('" + HttpUtility.JavaScriptStringEncode(oMsg) + "');", true);
                 }
                 else if (chkApproved.Items[2].Selected == true)
                 {
@@ -207,7 +207,7 @@ public partial class FileImportApproval : System.Web.UI.Page
                     lblStatus.Text = "Rejected";
                     lblStatus.ForeColor = System.Drawing.Color.Red;
                     string oMsg = txtApprovedDistName.Text + " : " + txtFileName.Text + " is Rejected ";
-                    ScriptManager.RegisterStartupScript((Page)this, this.GetType(), "Script", "document.getElementById('ctl00_ContentPlaceHolder1_lblFileStatus').value='" + oMsg + "';", true);
+                    ScriptManager.RegisterStartupScript((Page)this, this.GetType(), "Script", "document.getElementById('ctl00_ContentPlaceHolder1_lblFileStatus').value='" + HttpUtility.JavaScriptStringEncode(oMsg) + "';", true);
                 }
             }
             dgFileImport.DataSource = null;

@@ -405,6 +405,7 @@ public partial class FolderExplorer : System.Web.UI.Page
                     Response.Flush();
                 }
 
+                conn.Close();
                 System.Web.HttpContext.Current.Response.End();
             }
             else
@@ -459,6 +460,8 @@ public partial class FolderExplorer : System.Web.UI.Page
         lblFileExist.ForeColor = System.Drawing.Color.Green;
         OdbcCommand odbcCommand = new OdbcCommand();
         conn.Open();
+        try
+        {
 
         HttpFileCollection fileCollection = Request.Files;
 
@@ -507,11 +510,15 @@ public partial class FolderExplorer : System.Web.UI.Page
                             {
                                 exp.WriteToLog("FolderExplorer.aspx.cs :ImgBtnUpload_Click() ", Exp.ToString());
                                 lblFileExist.Text = lblMessage.Text + "Error saving file <b>" + fileCollection[i].FileName + "</b>";
+                                blStatus = false;
                                 lblFileExist.ForeColor = System.Drawing.Color.Red;
                             }
                         }
                     }
-                    lblFileExist.Text = lblMessage.Text + "Files Uploaded Successfully ";
+                    if (blStatus == true)
+                    {
+                        lblFileExist.Text = lblMessage.Text + "Files Uploaded Successfully ";
+                    }
                 }
                 else
                 {
@@ -540,6 +547,11 @@ public partial class FolderExplorer : System.Web.UI.Page
         {
             lblFileExist.Text = lblMessage.Text + " Please select folder for upload ";
             lblFileExist.ForeColor = System.Drawing.Color.Red;
+        }
+        }
+        finally
+        {
+            conn.Close();
         }
     }
 

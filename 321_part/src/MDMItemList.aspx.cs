@@ -77,8 +77,8 @@ public partial class MDMItemList : System.Web.UI.Page
         // rebinding so the grid shows that page.
         this.dgMDMItems.CurrentPageIndex = (int)e.CommandArgument;
         bindGrid();
-        // Rebinds from the table cached by bindGrid; if the query returned no rows, the previous
-        // table in session is used.
+        // Rebinds from the table cached by bindGrid; if the query returned no rows, the session
+        // table is cleared and the grid stays empty.
         this.dgMDMItems.DataSource = (DataTable)Session["Data"];
         this.dgMDMItems.DataBind();
 
@@ -155,12 +155,12 @@ public partial class MDMItemList : System.Web.UI.Page
             {
                 dgMDMItems.DataSource = ds.Tables[0];
                 dgMDMItems.DataBind();
-                // The cached table is replaced only when rows exist, so an empty result leaves the
-                // old table in session.
+                // The cached table is replaced when rows exist; an empty result clears it below.
                 Session["Data"] = ds.Tables[0];
             }
             else
             {
+                Session["Data"] = null;
                 navigatorsetting(false);
             }
         }

@@ -652,9 +652,8 @@ namespace pridaTia {
                     CustomerId = "";
                 }
                 else {
-                    // Unlike Search, the linked branch also strips the first character here, so
-                    // the hidden value must be non-empty.
-                    CustomerId = hdfCustomerid.Value.ToString().Remove(0, 1);
+                    // As in Search, the linked branch takes the hidden value whole.
+                    CustomerId = hdfCustomerid.Value.ToString();
                 }
                 if ((cmbDivision.SelectedIndex == 0)) {
                     DivisionId = "";

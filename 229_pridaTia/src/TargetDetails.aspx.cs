@@ -509,7 +509,7 @@ namespace pridaTia
                                                 dataTable = (DataTable)Session["grpList"];
                                                 DataRow newCatRow = dataTable.NewRow();
                                                 newCatRow["GroupID"] = criteriaControlId;
-                                                newCatRow["Name"] = criteriaControlId + ":  " + criteriaValueName;
+                                                newCatRow["Name"] = str2 + ":  " + criteriaValueName;
                                                 newCatRow["id"] = criteriaValue.Replace("'", "");
                                                 dataTable.Rows.Add(newCatRow);
                                                 Session["grpList"] = dataTable;
@@ -536,7 +536,7 @@ namespace pridaTia
                                                 dataTableEx = (DataTable)Session["grpListEx"];
                                                 DataRow newCatRow = dataTableEx.NewRow();
                                                 newCatRow["GroupID"] = criteriaControlId;
-                                                newCatRow["Name"] = criteriaControlId + ":  " + criteriaValueName;
+                                                newCatRow["Name"] = str2 + ":  " + criteriaValueName;
                                                 newCatRow["id"] = criteriaValue.Replace("'", "");
                                                 dataTableEx.Rows.Add(newCatRow);
                                                 Session["grpListEx"] = dataTableEx;

@@ -1999,7 +1999,7 @@ namespace pridaTia
                 string CustName = "";
                 string typeid = e.CommandName;
                 Session["TargetBrandName"] = typeid;
-                string strLocation = "InsertTarget.aspx?" + "ID=" + Request.QueryString["ID"] + "&ClassType=" +
+                string strLocation = "InsertTarget.aspx?" + "ID=" + HttpUtility.UrlEncode(Request.QueryString["ID"] ?? "").Replace("'", "%27") + "&ClassType=" +
                     ddlClassification.SelectedItem.ToString() + "&ClassTypeId=" + BrandId + "&Year=" + (string)Session["Year"] +
                      "&TargetType=" + ddlTargetType.SelectedValue + "&DB=" + "SalesmanTarget" + "&Field=" + "SalesmanId" + "&CustName=" + CustName +
                     "&VendorID=" + distId + "&UOM=" + ddlUOM.SelectedItem;

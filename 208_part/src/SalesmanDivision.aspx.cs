@@ -285,7 +285,7 @@ public partial class SalesmanDivision : System.Web.UI.Page
             }
             else
             {
-                CustomerId = hdfCustomerid.Value.ToString().Remove(0, 1);
+                CustomerId = hdfCustomerid.Value.ToString();
             }
             if (cmbDivision.SelectedIndex == 0)
             {

@@ -325,11 +325,15 @@ public partial class UserAlertDetails : System.Web.UI.Page
                         }
 
                     }
-                    if (sFlag == true)
+                    if (strColumnnameValues != "")
                     {
                         strColumnnameValues = strColumnnameValues.Remove(strColumnnameValues.Length - 1, 1);
                         strquery += strColumnnameValues + " where Userid = '" + EscapeSql(conStr) + "'";
-                        umGen.ExecuteSQLQuery(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], strquery);
+                        if (!umGen.ExecuteSQLQuery(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], strquery))
+                        {
+                            lblMsg.Text = "";
+                            lblError.Text = "Alert details could not be saved.";
+                        }
                     }
                 }
                 

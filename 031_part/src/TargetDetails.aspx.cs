@@ -876,6 +876,7 @@ public partial class TargetDetails : System.Web.UI.Page
         int i;
         string[] strArrayWith = {"GroupID"};
         string query = "";
+        OdbcDataReader dr = null;
 
         try
         {
@@ -924,7 +925,7 @@ public partial class TargetDetails : System.Web.UI.Page
                 query = "SELECT ID FROM TARGETMASTER WHERE NAME='" + txtName.Text.Trim().Replace("'", "''") + "' and id <> " + QuoteSqlLiteral(ProductId);
             }
 
-            OdbcDataReader dr = dmGen.SearchRecord(strConn, query);
+            dr = dmGen.SearchRecord(strConn, query);
 
 
 
@@ -1047,7 +1048,7 @@ public partial class TargetDetails : System.Web.UI.Page
                         DataRow[] dr1 = newDataTable.Select("GroupID = '" + drFilter[p][0].ToString() + "'", "Name ASC");
                         for (i = 0; i <= dr1.GetUpperBound(0); i++)
                         {
-                            strfilterValue = strfilterValue + "''" + dr1[i][2].ToString() + "'', ";
+                            strfilterValue = strfilterValue + "''" + dr1[i][2].ToString().Replace("'", "''") + "'', ";
                             strFilterId = dr1[i][0].ToString();
                         }
 
@@ -1067,7 +1068,7 @@ public partial class TargetDetails : System.Web.UI.Page
                         DataRow[] drNeg = newDataTableEx.Select("GroupID = '" + drFilterEx[p][0].ToString() + "'", "Name ASC");
                         for (i = 0; i <= drNeg.GetUpperBound(0); i++)
                         {
-                            strfilterValue = strfilterValue + "''" + drNeg[i][2].ToString() + "'', ";
+                            strfilterValue = strfilterValue + "''" + drNeg[i][2].ToString().Replace("'", "''") + "'', ";
                             strFilterId = drNeg[i][0].ToString();
                         }
 
@@ -1151,7 +1152,7 @@ public partial class TargetDetails : System.Web.UI.Page
                         DataRow[] dr1 = newDataTable.Select("GroupID = '" + drFilter[p][0].ToString() + "'", "Name ASC");
                         for (i = 0; i <= dr1.GetUpperBound(0); i++)
                         {
-                            strfilterValue = strfilterValue + "''" + dr1[i][2].ToString() + "'', ";
+                            strfilterValue = strfilterValue + "''" + dr1[i][2].ToString().Replace("'", "''") + "'', ";
                             strFilterId = dr1[i][0].ToString();
                         }
 
@@ -1171,7 +1172,7 @@ public partial class TargetDetails : System.Web.UI.Page
                         DataRow[] drNeg = newDataTableEx.Select("GroupID = '" + drFilterEx[p][0].ToString() + "'", "Name ASC");
                         for (i = 0; i <= drNeg.GetUpperBound(0); i++)
                         {
-                            strfilterValue = strfilterValue + "''" + drNeg[i][2].ToString() + "'', ";
+                            strfilterValue = strfilterValue + "''" + drNeg[i][2].ToString().Replace("'", "''") + "'', ";
                             strFilterId = drNeg[i][0].ToString();
                         }
 
@@ -1202,6 +1203,10 @@ public partial class TargetDetails : System.Web.UI.Page
         }
         finally
         {
+            if (dr != null)
+            {
+                dr.Close();
+            }
             if (con.State == ConnectionState.Open)
             {
                 con.Close();
@@ -1385,7 +1390,7 @@ public partial class TargetDetails : System.Web.UI.Page
             p = 0;
             while (p <= newrow.GetUpperBound(0))
             {
-                q2 = q2 + "'" + newrow[p][2] + "', ";
+                q2 = q2 + "'" + newrow[p][2].ToString().Replace("'", "''") + "', ";
 
                 i = strFilterid.IndexOf("\"" + drFilter[k][0].ToString() + "\"");
                 if (i != 0)
@@ -1421,7 +1426,7 @@ public partial class TargetDetails : System.Web.UI.Page
             p = 0;
             while (p <= newrow.GetUpperBound(0))
             {
-                q2 = q2 + "'" + newrow[p][2] + "', ";
+                q2 = q2 + "'" + newrow[p][2].ToString().Replace("'", "''") + "', ";
 
                 i = strFilterid.IndexOf("\"" + drFilterEx[k][0].ToString() + "\"");
                 if (i != 0)
@@ -1925,7 +1930,7 @@ public partial class TargetDetails : System.Web.UI.Page
             Session["TargetBrandName"] = BrandName;
             String Item;
 
-            Item = "InsertTarget.aspx?ID=" + Request.QueryString["ID"] + "&ClassType=" + ddlClassification.SelectedItem.ToString() + "&ClassTypeId=" + BrandId + "&Year=" + (String)Session["Year"] 
+            Item = "InsertTarget.aspx?ID=" + HttpUtility.UrlEncode(Request.QueryString["ID"] ?? "").Replace("'", "%27") + "&ClassType=" + ddlClassification.SelectedItem.ToString() + "&ClassTypeId=" + BrandId + "&Year=" + (String)Session["Year"] 
             +"&TargetType=" + ddlTargetType.SelectedValue.ToString() + "&DB=SalesmanTarget&Field=SalesmanId&CustName=" + Brand + "&VendorID=" + distId+ "&UOM="+ddlUOM.SelectedItem;
 
             String script1 = "<Script language=javascript>mywin=window.open('','insert','status=no,scrollbars=1," + "width=430,height=225,left=270,top=220');mywin.location.href='" + Item + "';mywin.focus();</script>";

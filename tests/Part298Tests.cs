@@ -74,4 +74,30 @@ public class Part298Tests
         Assert.Equal(("150/2.5//", $"30/1/{item}/{group}", ""), (Row(4), Row(5), Row(6)));
         Assert.Equal(new DateTime(y, 5, 31), Convert.ToDateTime(Scalar("SELECT [Date] FROM OutletTarget WHERE CustomerId = @p0 AND Month = 5", user)));
     }
+
+    // Target Details (Transactions 3980, 229's pridaTia.TargetDetails, the built copy of 298's) opened on a saved target
+    // (?ID=n): an include criterion loaded with it is taken out, and the target saved without it.
+    [Fact]
+    public async Task TargetDetailsTakesOutALoadedCriterionWhenTheTargetIsSaved()
+    {
+        string group = NewId(), cust = NewId(), type = NewId(), tag = "P298 " + group.Substring(8);
+        string uom = Convert.ToString(Scalar("SELECT MIN(Id) FROM UOMMaster"));
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'TARGETTYPE', @p1)", type, tag + " Type");
+        Run("INSERT INTO PCustomer (CustomerId, Party, CustomerGroupId, CustomerGroup, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", cust, tag + " Outlet", group, tag + " Group");
+        Run("INSERT INTO TargetMaster (Name, DistributionLevel, TargetOf, Classification, UOM, TargetType, ItemFilterApplicable, DatePeriodType, OutputColumns)" +
+            " VALUES (@p0, 1, 1, 'Total', @p1, @p2, 1, 1, 'DISTRIBUTOR,')", tag + " Target", uom, type);
+        string target = Convert.ToString(Scalar("SELECT MAX(Id) FROM TargetMaster WHERE Name = @p0", tag + " Target"));
+        Run("INSERT INTO TargetDetails (TargetMasterId, EntityId, FromDate, ToDate, Target) VALUES (@p0, '000000000000001', '2031-04-01', '2031-04-30', 10)", int.Parse(target));
+        Run("INSERT INTO TargetFilterApplicability (TargetMasterId, ApplicableFor, EntityId, Include) VALUES (@p0, 'CUSTOMERGROUP', @p1, 1)", int.Parse(target), "'" + group + "', ");
+        using var browser = await Browser.AdminOnScreen("45.000", "3980.000", "TargetDetails.aspx?ID=");
+        Assert.Contains(">Customer Group:  " + tag + " Group</option>", await browser.Open("TargetDetails.aspx?ID=" + target));
+        var values = new[] { ("ddlDistributionLevel", "1"), ("ddlTargetOf", "1"), ("ddlClassification", "Total"), ("ddlUOM", uom), ("ddlTargetType", type),
+            ("rbtlPeriodType", "1"), ("rbtlFilterApp", "1") };
+        int Criteria() => Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TargetFilterApplicability WHERE TargetMasterId = @p0", int.Parse(target)));
+        await browser.Post("btnUpdate", values);
+        Assert.Equal(1, Criteria());
+        Assert.DoesNotContain(tag + " Group</option>", await browser.Post("btnRemoveIncludeCriteria", ("lstIncludeCriteria", "Customer Group:  " + tag + " Group")));
+        await browser.Post("btnUpdate", values);
+        Assert.Equal(0, Criteria());
+    }
 }

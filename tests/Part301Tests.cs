@@ -54,5 +54,7 @@ public class Part301Tests
         var page = await browser.Post(button, ("txtSMS", "9876543210"), ("txtTELEGRAM", "TOK301"));
         Assert.Contains("TELEGRAM not Saved, Enter TELEGRAM like TOKENID + '|' + CHATID", page);
         Assert.Null(Sql("SELECT Value FROM UserAlertDetails WHERE UserId = @p0 AND GroupId = 'TELEGRAM'", user));
+        // The other types are saved in the user's PUSER columns all the same.
+        Assert.Equal("9876543210", Sql("SELECT SMS FROM PUSER WHERE UserId = @p0", user));
     }
 }

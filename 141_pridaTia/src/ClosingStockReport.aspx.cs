@@ -1290,13 +1290,13 @@ namespace pridaTia
             {
                 if (oXL != null)
                 {
-                    oXL.Workbooks.Close();
-                    oXL.Quit();
                     if (oWB != null)
                     {
                         oWB.Close(true, strFilePath);
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(oWB);
                     }
+                    oXL.Workbooks.Close();
+                    oXL.Quit();
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(oXL);
                     oXL = null;
                 }

@@ -85,6 +85,8 @@ public partial class DistilleryMaster : System.Web.UI.Page
             dgDistillery.CurrentPageIndex = 0;
             dgDistillery.DataSource = dmDistributor.Search(ConfigurationSettings.AppSettings["ConnectionString"], strcri);
             dgDistillery.DataBind();
+            Session["DistilleryMasterPgIndex"] = dgDistillery.CurrentPageIndex;
+            Session["DistilleryMasterPageCount"] = dgDistillery.PageCount;
 
             Session["ErrorPosition"]  = "After DataBind()";
            

@@ -280,7 +280,7 @@ public partial class DistilleryMaster : System.Web.UI.Page
 
             if (strAreaid != "")
             {
-                strcri = strcri + " and DistilleryId in (select DistilleryId from Distillerydetails where subgroupid ='" + SqlText(strAreaid) + "' and groupid='AREA') ";
+                strcri = strcri + " and DISTILLERYMASTER.Id in (select DistilleryId from Distillerydetails where subgroupid ='" + SqlText(strAreaid) + "' and groupid='AREA') ";
             }
 
 

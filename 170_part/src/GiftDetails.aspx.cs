@@ -194,12 +194,14 @@ public partial class GiftDetails : System.Web.UI.Page
 
 
             OdbcDataReader dr = cmGen.SearchRecord(strConn, cmdtext); //calling public function of General class
+            bool blnHasRows = dr.HasRows;
+            dr.Close();
 
-            if (dr.HasRows == true && txtName.Text.Trim() != "")
+            if (blnHasRows == true && txtName.Text.Trim() != "")
             {
                 lblErrorMsg.Text = "Gift Already Exist";
             }
-            if (dr.HasRows == false) //no row in table - the gift does not exist yet
+            if (blnHasRows == false) //no row in table - the gift does not exist yet
             {
             
 

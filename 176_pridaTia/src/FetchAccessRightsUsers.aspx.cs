@@ -245,7 +245,10 @@ namespace pridaTia
                             {
                                 strUser = oDs.Tables[0].Rows[j]["Id"].ToString();
 
-                                if (iCountRows > 0)
+                                myCommand.CommandText = "select count(*) from controlaccessrights where userid = ?";
+                                myCommand.Parameters.Clear();
+                                myCommand.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = strUser;
+                                if (Convert.ToInt32(myCommand.ExecuteScalar()) > 0)
                                 {
                                     strQuery = "DELETE FROM controlaccessrights WHERE userid = ?";
                                     myCommand.CommandText = strQuery;

@@ -33,13 +33,17 @@ namespace pridaTia
         DataTable dt = new DataTable();
         string sqlQuery = string.Empty;
 
-        private static string strOrderId = string.Empty;
-        private static string strAssetId = string.Empty;
-        private static string strNewPartyId = string.Empty;
+        private static string strOrderId { get { return GetSessionValue("ImageGallary_strOrderId"); } set { HttpContext.Current.Session["ImageGallary_strOrderId"] = value; } }
+        private static string strAssetId { get { return GetSessionValue("ImageGallary_strAssetId"); } set { HttpContext.Current.Session["ImageGallary_strAssetId"] = value; } }
+        private static string strNewPartyId { get { return GetSessionValue("ImageGallary_strNewPartyId"); } set { HttpContext.Current.Session["ImageGallary_strNewPartyId"] = value; } }
         string btnId = string.Empty;
-        private static string strImageFilePathOrderId = string.Empty;
+        private static string strImageFilePathOrderId { get { return GetSessionValue("ImageGallary_strImageFilePathOrderId"); } set { HttpContext.Current.Session["ImageGallary_strImageFilePathOrderId"] = value; } }
 
-        private static string strImagePathKey = string.Empty;
+        private static string strImagePathKey { get { return GetSessionValue("ImageGallary_strImagePathKey"); } set { HttpContext.Current.Session["ImageGallary_strImagePathKey"] = value; } }
+        private static string GetSessionValue(string key)
+        {
+            return (HttpContext.Current.Session[key] as string) ?? string.Empty;
+        }
 
         #endregion
 
@@ -737,7 +741,7 @@ namespace pridaTia
         #endregion
 
         #region SetThumbnail
-        [System.Web.Services.WebMethod]
+        [System.Web.Services.WebMethod(EnableSession = true)]
         public static void SetThumbnailImage(string url)
         {
             Export export = new Export();

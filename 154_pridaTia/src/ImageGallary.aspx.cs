@@ -677,7 +677,7 @@ namespace pridaTia
                 }
                 else
                 {
-                    strpath = strImageFilePathOrderId;
+                    strpath = strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/")) + imgName;
                 }
 
                 export.WriteToLog("ImageGallery_SaveRotateImage() strpath", strpath);
@@ -691,6 +691,11 @@ namespace pridaTia
                         export.WriteToLog("ImageGallery_SaveRotateImage() Invalid path", strpath);
                         return "Error";
                     }
+                }
+                else if (!IsInsideFolder(path, currContext.Server.MapPath(strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/")))))
+                {
+                    export.WriteToLog("ImageGallery_SaveRotateImage() Invalid path", strpath);
+                    return "Error";
                 }
 
                 System.Drawing.Image bmp = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(path)));

@@ -42,8 +42,15 @@ public partial class ShortageReport : System.Web.UI.Page
 
         UserId = (string)Session["UserId"];
         conn.Open();
+        try
+        {
         OdbcCommand cmd = new OdbcCommand("select name from settings where id='FIRSTMONTH'", conn);
         FirstMonth = System.Int32.Parse(cmd.ExecuteScalar().ToString());
+        }
+        finally
+        {
+            conn.Close();
+        }
 
         if (!Page.IsPostBack)
         {

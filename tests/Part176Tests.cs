@@ -63,4 +63,30 @@ public class Part176Tests
         Assert.Equal(1, Rights(target, "35"));
         Assert.Equal(0, Rights(target, "1, 1110"));
     }
+
+    // Apply to Group (UserTypeId): every user of that type gets the picked user's rights in place of the ones they had,
+    // also when the user the popup was opened for has none.
+    [Fact]
+    public async Task ApplyToGroupReplacesEachMembersRights()
+    {
+        int type = Random.Shared.Next(100000, int.MaxValue);
+        string group = "176 Group " + type, target = NewUser("176 Target"), member = NewUser("176 Member"), source = NewUser("176 Source");
+        Run("INSERT INTO UserType (Id, UserName, UserGroup) VALUES (@T, @G, @G); UPDATE UserMaster SET Type = @T WHERE Id IN (@A, @B, @S)",
+            ("@T", type), ("@G", group), ("@A", target), ("@B", member), ("@S", source));
+        Run("INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1, @B, 0); INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (35, @B, 0);" +
+            "INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1, @S, 0); INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1110, @S, 1)", ("@B", member), ("@S", source));
+        try
+        {
+            using var browser = await Browser.AdminOnMenu();
+            await browser.Open("FetchAccessRightsUsers.aspx?UserId=" + target + "&Type=" + Uri.EscapeDataString(group) + "&IsApplyToGroup=true&UserTypeId=" + type);
+            Assert.Contains("Access rights saved successfully.", await browser.Post("btnUpdate", ("ddlUser", source)));
+            Assert.Equal(2, Rights(member, "1, 1110"));
+            Assert.Equal(0, Rights(member, "35"));
+            Assert.Equal(2, Rights(target, "1, 1110"));
+        }
+        finally
+        {
+            Run("DELETE FROM UserType WHERE Id = @T", ("@T", type));
+        }
+    }
 }

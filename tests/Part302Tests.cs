@@ -246,6 +246,9 @@ public class Part302Tests
         // The link's Name holds the party in its first 100 characters and the area after them.
         Sql("INSERT INTO CustomerLink (DistributorId, Code, Name, Address, LicenceType, LicenceNo) VALUES (@p0, @p1, @p2, @p3, 'L302', @p4)",
             dist, "C" + tag, ("P302 Party " + tag).PadRight(100) + "P302 Town " + tag, "P302 Street " + tag, "LN" + tag);
+        // A name shorter than 100 characters is the party alone.
+        Sql("INSERT INTO CustomerLink (DistributorId, Code, Name, Address, LicenceType, LicenceNo) VALUES (@p0, @p1, @p2, @p3, 'L302', @p4)",
+            dist, "D" + tag, "P302 Shop " + tag, "P302 Lane " + tag, "LM" + tag);
         var name = "P302_Dist_" + tag + "_ESpiritImport.xls";
         // The workbook has a column for each division (SubGroupMaster's DIVISION group) in X to AG, so at most nine
         // divisions (a tenth runs past AG and leaves the workbook with its header row alone): the other tests' divisions
@@ -260,7 +263,7 @@ public class Part302Tests
             await browser.Post("btnGenerate", ("ddlDistributor", dist));
             var sheet = Browser.FileText(await browser.Download("ManualExcelSheet/" + name));
             Assert.Contains("LICENCENO", sheet);
-            foreach (var value in new[] { dist, "C" + tag, "P302 Street " + tag, "P302 Town " + tag, "LN" + tag, "P302 Division " + tag, division })
+            foreach (var value in new[] { dist, "C" + tag, "P302 Street " + tag, "P302 Town " + tag, "LN" + tag, "P302 Division " + tag, division, "D" + tag, "P302 Shop " + tag, "P302 Lane " + tag, "LM" + tag })
                 Assert.Contains(value, sheet);
         }
         finally
@@ -375,6 +378,44 @@ public class Part302Tests
                 "DELETE FROM UNLINKEDSALES_DEL_LOG WHERE DistributorId = @p0", dist);
             RemoveDistributor(area, dist);
         }
+    }
+
+    // A received file whose name runs longer before its first '_' than after its last, and one with fewer '_' than an id
+    // needs, do not stop the page: the first file's distributor is listed, the other file is passed over.
+    [Fact]
+    public async Task ImportOneDistributorIfiAndDifferentialListsAFileWithALongPrefix()
+    {
+        string tag = NewId().Substring(7);
+        var (area, dist) = AdminsDistributor(tag);
+        Sql("INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport) VALUES (@p0, 1)", dist);
+        string receive = Path.Combine(Browser.SiteFolder(), "Receive");
+        string[] files = { Path.Combine(receive, "INVOICE_" + long.Parse(dist) + "_20250105_1.TXT"), Path.Combine(receive, "P302_" + tag + ".TXT") };
+        foreach (var f in files) File.WriteAllText(f, "");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4829.000", "ImportOneDistributorIFIAndDiff.aspx");
+            Assert.Contains(">P302 Dist " + tag + "</option>", browser.Html);
+        }
+        finally
+        {
+            foreach (var f in files) File.Delete(f);
+            Sql("DELETE FROM DistributorFileTypeSettings WHERE DistributorId = @p0", dist);
+            RemoveDistributor(area, dist);
+        }
+    }
+
+    // The party projection popup of 083's Weekly Planning (InsertCustomerProjection) works the estimated growth out as the
+    // projection is typed; a cleared projection gives none.
+    [Fact]
+    public async Task CustomerProjectionPopupTakesAClearedProjection()
+    {
+        using var browser = await Browser.AdminOnMenu();
+        await browser.Open("InsertCustomerProjection.aspx?id=" + NewId() + "&Name=P302&Brand=" + NewId() + "&TSE=&Year=2031&Month=03&Date=01-Mar-2031");
+        // Last year's 80 and 20 against this year's 100: 50 more is 50% up.
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "txtProjection"), ("txtLYTDSale", "80"), ("txtLYTMSale", "20"), ("txtYTDSale", "100"), ("txtProjection", "50"));
+        Assert.Matches("value=\"50(\\.0*)?\" name=\"txtEstimatedGrouth\"", page);
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "txtProjection"), ("txtProjection", ""));
+        Assert.Matches("value=\"0\" name=\"txtEstimatedGrouth\"", page);
     }
 
     [Fact]

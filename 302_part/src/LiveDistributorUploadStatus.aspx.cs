@@ -143,7 +143,7 @@ public partial class LiveDistributorUploadStatus : System.Web.UI.Page
             {
                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", str);
             }
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Excel File.", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Excel File.", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
         }
         catch (OdbcException ex)

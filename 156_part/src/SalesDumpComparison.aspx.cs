@@ -356,6 +356,8 @@ public partial class SalesDumpComparison : System.Web.UI.Page
                     _str.Append("<tr><TD colspan=" + intCols + " style=" + excelTitle.ToString() + "> Generated On: " + DateTime.Now);
                     _str.Append("</TD></tr></table>");
                     _str.Append("<table border=\"1\" cellspacing=\"0\" cellpadding=\"3\">");
+                    if (oDS.Tables[i].Rows.Count > 0)
+                    {
                         DateTime date =  DateTime.Parse(oDS.Tables[i].Rows[0][3].ToString());
 
                         query = "select FYear from pdate where date='" + date.ToString("dd/MMM/yyyy") + "'";                      
@@ -366,6 +368,7 @@ public partial class SalesDumpComparison : System.Web.UI.Page
                         _str.Append("<td colspan=6>FY " + year.Substring(5).ToString() + "</td>");
                         _str.Append("<td colspan=8>FY " + year.Substring(0, 4).ToString() + "</td>");                        
                     _str.Append("</tr>");
+                    }
                     _str.Append("<tr style=" + excelHeader.ToString() + ">");
                     for (int j = 0; j <= oDS.Tables[i].Columns.Count - 1; j++)
                     {

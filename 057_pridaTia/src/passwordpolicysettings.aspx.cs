@@ -202,7 +202,7 @@ namespace pridaTia
 
                                             }
 
-                                            strquery = "Update  PAASSWORDPOLICY  set EXPIRYDATE=convert(varchar,DATEADD(DAY,CONVERT(INT,'" + daystoadd + "'),getdate()),120) ";
+                                            strquery = "Update  PAASSWORDPOLICY  set EXPIRYDATE=convert(varchar,DATEADD(DAY,-CONVERT(INT,'" + daystoadd + "'),EXPIRYDATE),120) ";
                                             UpdateCount = ppRepository.executeNonQuery(strquery);
                                             strquery = "";
                                         }

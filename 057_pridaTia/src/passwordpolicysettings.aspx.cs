@@ -243,7 +243,7 @@ namespace pridaTia
                         i = i + 1;
                     }
                 }
-                Session["GrdData"] = null;
+                if (isValid) Session["GrdData"] = null;
             }
             catch (Exception ex)
             {

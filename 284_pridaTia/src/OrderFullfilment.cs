@@ -2853,6 +2853,7 @@ namespace pridaTia
         {
           strdata.Append(dr["Parameter"].ToString()).Append(",");
         }
+        dr.Close();
       }
       string strInpForLabel = selItems.ToString();
       strMData = strdata.ToString();

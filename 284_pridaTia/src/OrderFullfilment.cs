@@ -2912,7 +2912,7 @@ namespace pridaTia
     dtUserDiv = (DataTable)Session["UserDiv"];
     DataView DV = new DataView(dtUserDiv);
 
-    dtDistributorERPCode = (DataTable)Session["dtDistributorERPCode"];
+    dtDistributorERPCode = (DataTable)Session["dtDistERPCode"];
     dtDistGroup = (DataTable)Session["DistGroup"];
     DataView dtd = new DataView(dt);
     DataView DVD = new DataView(dtDistGroup);

@@ -3085,10 +3085,9 @@ namespace pridaTia
 
 
 
-    if (ddlCriteria.SelectedIndex > 0 && ddlValue.SelectedIndex > 0 && lstValue.Items.FindByText(ddlCriteria.SelectedValue + ":  " + ddlValue.SelectedValue) == null)
+    if (ddlCriteria.SelectedIndex > 0 && ddlValue.SelectedIndex > 0 && lstValue.Items.FindByText(ddlCriteria.SelectedItem.Text.ToString() + ":  " + ddlValue.SelectedItem.Text.ToString()) == null)
     {
       lstValue.Items.Add(new ListItem(ddlCriteria.SelectedItem.Text.ToString() + ":  " + ddlValue.SelectedItem.Text.ToString(), ddlValue.SelectedValue.ToString()));
-    }
     dataTable = (DataTable)Session["grpList"];
     DataRow dr1 = dataTable.NewRow();
     dr1["GroupID"] = ddlCriteria.SelectedValue.ToString();
@@ -3096,6 +3095,7 @@ namespace pridaTia
     dr1["id"] = ddlValue.SelectedValue.ToString();
     dataTable.Rows.Add(dr1);
     Session["grpList"] = dataTable;
+    }
   }
   protected void btnRemoveCriteria_Click(object sender, EventArgs e)
   {

@@ -753,6 +753,7 @@ public partial class ReportTransactionTrans : System.Web.UI.Page
             {
                 rg = rg + dr["Parameter"].ToString() + ",";
             }
+            dr.Close();
         }
         conn.Close();
         if (rg == "")
@@ -785,6 +786,7 @@ public partial class ReportTransactionTrans : System.Web.UI.Page
             {
                 rg = rg + dr["Parameter"].ToString() + ",";
             }
+            dr.Close();
         }
         conn.Close();
         if (rg == "")

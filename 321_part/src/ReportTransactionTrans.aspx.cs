@@ -874,7 +874,7 @@ public partial class ReportTransactionTrans : System.Web.UI.Page
     {
         if (ddlCriteria.SelectedIndex > 0 && ddlValue.SelectedIndex > 0)
         {
-            if (lstValue.Items.FindByText(ddlCriteria.SelectedValue + "=" + ddlValue.SelectedValue) == null)
+            if (lstValue.Items.FindByText(ddlCriteria.SelectedItem.Text.ToString() + ":  " + ddlValue.SelectedItem.Text.ToString()) == null)
             {
                 lstValue.Items.Add(new ListItem(ddlCriteria.SelectedItem.Text.ToString() + ":  " + ddlValue.SelectedItem.Text.ToString(), ddlValue.SelectedValue.ToString()));
                 dataTable = (DataTable)Session["grpList"];

@@ -57,6 +57,34 @@ public class Part302Tests
         }
     }
 
+    // A search of three pages with its last page shown, then a smaller search of two: Selected Record shows a page of
+    // the new search (its last) where the saved page index is past its pages.
+    [Fact]
+    public async Task ItemSubGroupSelectedRecordKeepsToTheNewSearchsPages()
+    {
+        string name = "P302 Pg" + NewId().Substring(7);
+        var values = new object[90];
+        var rows = new string[45];
+        for (int i = 0; i < 45; i++)
+        {
+            (values[2 * i], values[2 * i + 1]) = (NewId(), name + (i < 25 ? " A" : " B") + i.ToString("00"));
+            rows[i] = $"(@p{2 * i}, 'ITEMSUBGROUP', @p{2 * i + 1}, '')";
+        }
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES " + string.Join(", ", rows), values);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4820.000", "ItemSubGroup.aspx");
+            await browser.Post("btSearch", ("txtBrandName", name));
+            Assert.Contains(name + " B44", await browser.Post("last", ("__EVENTTARGET", "DataGridNavigator1"), ("__EVENTARGUMENT", "LAST"), ("txtBrandName", name)));
+            await browser.Post("btSearch", ("txtBrandName", name + " A"));
+            Assert.Contains(name + " A24", await browser.Post("btnSelectedRecord", ("txtBrandName", name + " A")));
+        }
+        finally
+        {
+            Sql("DELETE FROM SubGroupMaster WHERE Name LIKE @p0", name + "%");
+        }
+    }
+
     [Fact]
     public async Task OutletClassesAreFoundByAliasAndOpenForEditing()
     {
@@ -133,6 +161,8 @@ public class Part302Tests
         {
             using var browser = await Browser.AdminOnScreen("45.000", "4823.000", "OrderPlaced.aspx");
             Assert.Contains("P302 Distillery " + tag, browser.Html);
+            // A date that is no date: the page stays, with no search run.
+            Assert.DoesNotContain("P302 first " + tag, await browser.Post("btnSearch", ("ddlDistillery", distillery), ("txtDate", "31-Feb-2031")));
             var page = await browser.Post("btnSearch", ("ddlDistillery", distillery), ("txtDate", "05-Mar-2031"));
             // The order was received from no distributor: its distributor's cell is empty.
             Assert.Matches(Cells("P302 Distillery " + tag) + "\\s*<td>(&nbsp;)?</td>\\s*" + Cells("05 Mar 2031", "P302 first " + tag), page);

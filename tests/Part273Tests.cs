@@ -98,6 +98,8 @@ public class Part273Tests
         var popup = Regex.Match(await browser.Post("btnUpdateDisp", ("lbItemSequence", id)), "SequenceDetails\\.aspx\\?[^']*").Value;
         Assert.Equal("SequenceDetails.aspx?GroupId=CUSTOMERCLASS&PageName=CustomerClassSequence&DispOrder=4321&Id=" + id, popup);
         Assert.Contains("value=\"4321\"", await browser.Open(popup));
+        // An order that is no number: the popup stays, with nothing sent back.
+        Assert.DoesNotContain("window.opener.location", await browser.Post("btnUpdate", ("txtName", "two")));
         var page = await browser.Post("btnUpdate", ("txtName", "2"));
         Assert.Contains("window.opener.location = 'CustomerClassSequence.aspx?Reload=100&oldDispOrder=4321&newDispOrder=2&Id=" + id + "'", page);
         Assert.Contains("self.close()", page);

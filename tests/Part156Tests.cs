@@ -97,6 +97,10 @@ public class Part156Tests
         Assert.Contains(tag + " Dist", file);
         int start = today.Month < 4 ? today.Year - 1 : today.Year;
         Assert.Matches($"FY {start + 1}.*FY {start}", file);
+
+        // An area with none of the user's distributors: no rows, and the export still comes with its columns.
+        await browser.Post("btSearch", ("ddlDistributor", dist), ("ddlBrand", item), ("txtAreaID", NewId()), ("txtAreaName", tag + " None"));
+        Assert.Contains("Distributor Code", Browser.FileText(await browser.PostForPopupFile("btnExcel")));
     }
 
     // Target Details (Transactions 3980, pridaTia.TargetDetails, opened in its add mode) with InsertTarget, the popup

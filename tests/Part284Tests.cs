@@ -32,6 +32,9 @@ public class Part284Tests
         await browser.Post("btnAddRows", ("lstGroup", "SALESMAN"));
         Assert.Contains(">284 Salesman " + tag + "</option>", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlCriteria"), ("ddlCriteria", "SALESMAN")));
         await browser.Post("btnAddCriteria", ("ddlCriteria", "SALESMAN"), ("ddlValue", salesman));
+        // The same salesman again, and Add with no value chosen: the list keeps the one filter.
+        await browser.Post("btnAddCriteria", ("ddlCriteria", "SALESMAN"), ("ddlValue", salesman));
+        Assert.Single(Regex.Matches(await browser.Post("btnAddCriteria", ("ddlCriteria", "SALESMAN"), ("ddlValue", "Select Value")), ">Salesman:  284 Salesman " + tag + "<"));
         var page = await browser.Post("btnGenrate", ("txtFromDate", "01-Mar-2008"), ("txtToDate", "31-Mar-2008"), ("chkDispatchDate", "on"), ("ddlCriteria", "SALESMAN"));
         var id = Regex.Match(page, @"Test\.aspx\?ID=([0-9A-Za-z]+)").Groups[1].Value;
         Assert.NotEqual("", id);

@@ -6,7 +6,7 @@ using Microsoft.Data.SqlClient;
 using Xunit;
 
 // Part 057: Password Policy Settings (Administration), the policy's settings in a grid whose values are edited in place.
-// A changed PASSWORDEXPIRYDAYS moves every policy user's expiry date by the old days less the new; the test puts
+// A changed PASSWORDEXPIRYDAYS moves every policy user's expiry date by the new days less the old; the test puts
 // the settings and the dates back as they were.
 public class Part057Tests
 {
@@ -39,15 +39,18 @@ public class Part057Tests
             using var reader = new SqlCommand("SELECT USERID, EXPIRYDATE FROM PAASSWORDPOLICY", conn).ExecuteReader();
             while (reader.Read()) dates.Add((reader.GetString(0), reader.GetValue(1)));
         }
-        Sql("INSERT INTO PAASSWORDPOLICY (USERID, LOGINID, CURRENTPASSWORD, ISTEMPPASSWORD, FALSELOGINCOUNT, ISLOCKED) VALUES (@Id, @Id, 'x', 0, 0, 0)", ("@Id", id));
+        var locked = Sql("SELECT Value FROM PPASSWORDPOLICYSETTINGS WHERE KeyName = 'PASSWORDLOGINLOCKEDLIMIT'").ToString();
+        Sql("INSERT INTO PAASSWORDPOLICY (USERID, LOGINID, CURRENTPASSWORD, EXPIRYDATE, ISTEMPPASSWORD, FALSELOGINCOUNT, ISLOCKED) VALUES (@Id, @Id, 'x', DATEADD(DAY, 30, GETDATE()), 0, 0, 0)", ("@Id", id));
         try
         {
             using var browser = await AtSettings();
             Assert.Contains($">PASSWORDEXPIRYDAYS</td><td>{old}</td>", browser.Html.Replace("\r\n", "").Replace("\n", ""));
-            var page = await browser.Post("btnUpdateGrd", (Box(browser.Html, "PASSWORDEXPIRYDAYS"), (old - 7).ToString()));
+            // A refused value first: the expiry days changed after it still move the dates.
+            Assert.Contains("should be integer only", await browser.Post("btnUpdateGrd", (Box(browser.Html, "PASSWORDLOGINLOCKEDLIMIT"), "three")));
+            var page = await browser.Post("btnUpdateGrd", (Box(browser.Html, "PASSWORDLOGINLOCKEDLIMIT"), locked), (Box(browser.Html, "PASSWORDEXPIRYDAYS"), (old - 7).ToString()));
             Assert.Contains("Values get updated succesfully", page);
             Assert.Equal((old - 7).ToString(), Sql("SELECT Value FROM PPASSWORDPOLICYSETTINGS WHERE KeyName = 'PASSWORDEXPIRYDAYS'"));
-            Assert.Equal(7, Sql("SELECT DATEDIFF(DAY, GETDATE(), EXPIRYDATE) FROM PAASSWORDPOLICY WHERE USERID = @Id", ("@Id", id)));
+            Assert.Equal(23, Sql("SELECT DATEDIFF(DAY, GETDATE(), EXPIRYDATE) FROM PAASSWORDPOLICY WHERE USERID = @Id", ("@Id", id)));
         }
         finally
         {

@@ -710,13 +710,13 @@ namespace pridaTia
                         {
                             id = dsprogress.Tables[1].Rows[i]["ID"].ToString() + "_" + dsprogress.Tables[1].Rows[i]["ProcessFlowDetailsID"].ToString();
                             clsDone = "done";
-                            tabs.Controls.Add(new LiteralControl("<li Id=" + id + " class=\"" + clsDone + "\"title=\"" + dsprogress.Tables[1].Rows[i]["StepRemark"].ToString() + "\"><span class=\"" + clsName + "\">" + strStepAlias + "</span><span class=\"" + clsSpan + "\"><span></span></span></li>"));
+                            tabs.Controls.Add(new LiteralControl("<li Id=" + id + " class=\"" + clsDone + "\"title=\"" + HttpUtility.HtmlAttributeEncode(dsprogress.Tables[1].Rows[i]["StepRemark"].ToString()) + "\"><span class=\"" + clsName + "\">" + strStepAlias + "</span><span class=\"" + clsSpan + "\"><span></span></span></li>"));
                         }
                         else if (i == Bar - 1)
                         {
                             id = dsprogress.Tables[1].Rows[i]["ID"].ToString() + "_" + dsprogress.Tables[1].Rows[i]["ProcessFlowDetailsID"].ToString();
                             clsDone = "active";
-                            tabs.Controls.Add(new LiteralControl("<li Id=" + id + " class=\"" + clsDone + "\"title=\"" + dsprogress.Tables[1].Rows[i]["StepRemark"].ToString() + "\"><span class=\"" + clsName + "\">" + strStepAlias + "</span><span class=\"" + clsSpan + "\"><span></span></span></li>"));
+                            tabs.Controls.Add(new LiteralControl("<li Id=" + id + " class=\"" + clsDone + "\"title=\"" + HttpUtility.HtmlAttributeEncode(dsprogress.Tables[1].Rows[i]["StepRemark"].ToString()) + "\"><span class=\"" + clsName + "\">" + strStepAlias + "</span><span class=\"" + clsSpan + "\"><span></span></span></li>"));
                         }
                         else
                         {
@@ -1124,7 +1124,7 @@ namespace pridaTia
                 lblProposedBy.Text = "Proposed By " + rowView["UserName"].ToString() + " on " + rowView["ProposedDate"].ToString();
 
                 Label lblRemark = (Label)pnl.FindControl("lblRemark");
-                lblRemark.Text = "\"" + rowView["Remarks"].ToString() + "\"";
+                lblRemark.Text = "\"" + HttpUtility.HtmlEncode(rowView["Remarks"].ToString()) + "\"";
 
                 Label lblTypeDescription = (Label)pnl.FindControl("lblTypeDescription");
                 lblTypeDescription.Text = rowView["TypeDescription"].ToString();

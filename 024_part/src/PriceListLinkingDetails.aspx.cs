@@ -545,7 +545,8 @@ public partial class PriceListLinkingDetails : System.Web.UI.Page
             DateTime Tdate = Convert.ToDateTime(ViewState["PriceListToDate"]);
             if (!chkToDate.Checked)
             {
-                if (Convert.ToDateTime(txtToDt.Text) < Tdate)
+                DateTime newToDate;
+                if (DateTime.TryParse(txtToDt.Text, out newToDate) && newToDate < Tdate)
                 {
                     lblErrorMsg.Text = "To date must be greater than already defined date.";
                 }

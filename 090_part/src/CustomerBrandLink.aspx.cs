@@ -158,6 +158,7 @@ public partial class CustomerBrandLink : System.Web.UI.Page
                             cb.Checked = true;
                         }
                     }
+                    rdr.Close();
                 }
                 #endregion
             }
@@ -200,6 +201,7 @@ public partial class CustomerBrandLink : System.Web.UI.Page
                             cb.Checked = true;
                         }
                     }
+                    rdr.Close();
 
                 }
                 #endregion

@@ -321,6 +321,8 @@ namespace pridaTia
                 {
                     gvDistFileStatus.DataSource = null;
                     gvDistFileStatus.DataBind();
+                    Session["IndentReport"] = null;
+                    btnExcel.Enabled = false;
                     lblMessage.Text = "No Record Found";
                 }
             }

@@ -72,11 +72,12 @@ public partial class OctroiZoneRate : System.Web.UI.Page
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         lblError.Text = "";
-        
+        OdbcTransaction tran = null;
 
         try
         {
             con.Open();
+            tran = con.BeginTransaction();
 
             foreach (DataGridItem dgitem in dgForecastList.Items)
             {
@@ -85,7 +86,7 @@ public partial class OctroiZoneRate : System.Web.UI.Page
 
                 strSqlQuery = "delete from OctroiZoneRate where OctroiZoneID=? ";
 
-                OdbcCommand cmd = new OdbcCommand(strSqlQuery, con);
+                OdbcCommand cmd = new OdbcCommand(strSqlQuery, con, tran);
                 cmd.Parameters.AddWithValue("@OctroiZoneID", lblID.Text);
 
                 cmd.ExecuteNonQuery();
@@ -96,7 +97,7 @@ public partial class OctroiZoneRate : System.Web.UI.Page
                 if (lblID.Text != "" && txtQty.Text != "" && Convert.ToInt32(txtQty.Text) > 0)
                 {
                     strSqlQuery = "INSERT INTO OctroiZoneRate values(?,?)";
-                    cmdUpdate = new OdbcCommand(strSqlQuery, con);
+                    cmdUpdate = new OdbcCommand(strSqlQuery, con, tran);
                     cmdUpdate.Parameters.AddWithValue("@OctroiZoneID", lblID.Text);
                     cmdUpdate.Parameters.AddWithValue("@Rate", txtQty.Text);
                     cmdUpdate.ExecuteNonQuery();
@@ -105,10 +106,17 @@ public partial class OctroiZoneRate : System.Web.UI.Page
                     lblError.Text = " OctroiZone Rate Updated Successfully.";
                 }
             }
+            tran.Commit();
         }
         catch (Exception excep)
         {
+            if (tran != null && tran.Connection != null)
+            {
+                tran.Rollback();
+            }
             exp.WriteToLog("OctroiZoneRate: btnUpdate_Click()", excep.ToString());
+            lblError.Visible = true;
+            lblError.Text = " OctroiZone Rate could not be updated.";
         }
         finally
         {

@@ -155,7 +155,7 @@ public partial class TSMProductivity : System.Web.UI.Page
             else
             {
                 DateTime dtCurrent = DateTime.Today;
-                DateTime currentDt = new DateTime(dtCurrent.Year, iMonthNo, Math.Min(dtCurrent.Day, DateTime.DaysInMonth(dtCurrent.Year, iMonthNo)));
+                DateTime currentDt = new DateTime(year, iMonthNo, Math.Min(dtCurrent.Day, DateTime.DaysInMonth(year, iMonthNo)));
                 string strCurrent = currentDt.ToString("dd-MMM-yyyy");
 
 

@@ -46,10 +46,17 @@ public partial class frmAddNewItemType : System.Web.UI.Page
         if (!IsPostBack && Id != "")
         {
             reader = itemType.GetBrandName(connectionString, Group, Id);
-            // The result of Read is not checked, so an unknown ID fails on the field reads.
-            reader.Read();
-            txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-            txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+            try
+            {
+                // The result of Read is not checked, so an unknown ID fails on the field reads.
+                reader.Read();
+                txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+                txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
     }
 

@@ -79,7 +79,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         catch (Exception e)
 
         {
-            int contactNumber = Convert.ToInt32(e.StackTrace.Substring(e.StackTrace.LastIndexOf(' ')));
+            int contactNumber;
+            int.TryParse(e.StackTrace.Substring(e.StackTrace.LastIndexOf(' ')), out contactNumber);
             exp.WriteToLog("SelsalixTemplate page, CreateHeader", e.Message + " Line Number " + contactNumber);
         }
         return tableColNames;

@@ -434,7 +434,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
             // Takes the text after the last space in the stack trace, which is the line number
             // only when debug symbols are present. Without them this conversion throws inside the
             // catch block, and that exception escapes the method.
-            int strLine = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int strLine;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out strLine);
             exp.WriteToLog("EditTracker.aspx.cs:CreateDynamicForm()", ex.ToString() + " Line Number " + strLine + "");
 
         }

@@ -464,7 +464,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            int linenumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int linenumber;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out linenumber);
             exp.WriteToLog("SelsalixTemplate.aspx.cs:CreateDynamicForm_Update()", ex.ToString() + "Line Number " + linenumber);
         }
     }

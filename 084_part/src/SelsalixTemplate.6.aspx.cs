@@ -125,7 +125,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         {
             // Parses the text after the last space of the stack trace as the line number; this
             // needs line info in the trace, or Convert.ToInt32 throws inside the catch block.
-            int LineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int LineNo;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out LineNo);
             Exp.WriteToLog("SelsalixTemplate ASPX.CS, WriteToSelsalixAuditLog function", ex.ToString() + "Line no : " + LineNo);
         }
         finally
@@ -152,7 +153,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            int LineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int LineNo;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out LineNo);
             Exp.WriteToLog("SelsalixTemplate ASPX.CS, WriteToSelsalixAuditLog with Value function", ex.ToString() + " Line no : " + LineNo);
         }
         finally

@@ -897,7 +897,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
             // Takes the text after the last space in the stack trace as the line number; if that
             // text is not numeric, Convert throws inside the catch and the exception escapes
             // without being logged.
-            int ErrorLine = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int ErrorLine;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out ErrorLine);
             objExport.WriteToLog("SelsalixTemplate.aspx.cs :CreateImportQuery()", ex.ToString()
                             + " strQuery " + strQuery
                             + " Line Number " + ErrorLine);

@@ -75,7 +75,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
         }
         catch (Exception ex)
         {
-            int iLine = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int iLine;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out iLine);
             exp.WriteToLog("Zylemtemplate.aspx.cs :ddlTemplate_SelectedIndexChanged() Error : ", ex.Message + "Line Number " + iLine);
         }
     }

@@ -467,7 +467,8 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
                 }
                 else
                 {
-                    cmd = new OdbcCommand("select isdashboard from favouritereportusers,dashboard where favouritereportusers.favouriteid=dashboard.remark", conn);
+                    cmd = new OdbcCommand("select isdashboard from favouritereportusers,dashboard where favouritereportusers.favouriteid=dashboard.remark and favouritereportusers.userid=?", conn);
+                    cmd.Parameters.AddWithValue("@UserId", UserId ?? "");
                     OdbcDataReader chkDashboard = cmd.ExecuteReader();
                     while (chkDashboard.Read())
                     {
@@ -499,7 +500,7 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
                                     {
                                         strHTML += "</TR><TR>";
                                     }
-                                    strHTML += "<TD><a href='javascript:CallChartFunction(" + ReportId + ");' >" + Remarks + "</a></br><a class='thumbnail' href='" + strDashpath + UserId + "-" + ReportId + ".gif' rel ='lightbox'><IMG src='" + strDashpath + UserId + "-" + ReportId + ".gif' height='210px' width='350px' border='0' style='Z-INDEX: 101;'></a></TD>";
+                                    strHTML += "<TD><a href='javascript:CallChartFunction(" + ReportId + ");' >" + HttpUtility.HtmlEncode(Remarks) + "</a></br><a class='thumbnail' href='" + strDashpath + UserId + "-" + ReportId + ".gif' rel ='lightbox'><IMG src='" + strDashpath + UserId + "-" + ReportId + ".gif' height='210px' width='350px' border='0' style='Z-INDEX: 101;'></a></TD>";
                                     n = n + 1;
                                 }
                             }

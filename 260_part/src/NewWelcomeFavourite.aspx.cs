@@ -856,7 +856,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
                                 ChartImagePath = ChartImagePath + "</TR>";
                                 ChartImagePath = ChartImagePath + "<TR>";
                             }
-                            ChartImagePath = ChartImagePath + "<TD><a href='javascript:CallChartFunction(C:\\\\ZalbeNo 2005\\\\DASHBOARD\\\\000000000000001-1.gif);' >" + Remarks + "</a></br>" +
+                            ChartImagePath = ChartImagePath + "<TD><a href='javascript:CallChartFunction(C:\\\\ZalbeNo 2005\\\\DASHBOARD\\\\000000000000001-1.gif);' >" + HttpUtility.HtmlEncode(Remarks) + "</a></br>" +
                                 "<a class='thumbnail' href='" + filePath + UserId + "-" + ReportId + ".gif' rel ='lightbox'>" +
                                 "<IMG src='" + filePath + UserId + "-" + ReportId + ".gif' height='210px' width='350px' border='0' ></a></TD>";
                             k = k + 1;

@@ -86,6 +86,24 @@ public class Part024Tests
         Assert.Null(Run("SELECT PriceListID FROM AreaPriceList WHERE PriceListID = @L", ("@L", list)));
     }
 
+    // Editing a saved link (ID in the address), clearing the To Date box posts the box back: the page stays, with
+    // no error page from reading the empty box as a date.
+    [Fact]
+    public async Task EditingALinkAndClearingItsToDateKeepsThePage()
+    {
+        string distributor = NewId();
+        int list = Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO PriceListMaster (ID, PriceListDescription, Applicability) VALUES (@L, @Name, '1')", ("@L", list), ("@Name", "024 List " + list));
+        Run("INSERT INTO SubGroupMaster (Id, Name, GroupId) VALUES (@D, @Name, 'DISTRIBUTOR')", ("@D", distributor), ("@Name", "024 Distributor " + distributor));
+        var id = Convert.ToString(Run("INSERT INTO AreaPriceList (GroupId, SubGroupId, PriceListID, FromDate, ToDate) VALUES ('DISTRIBUTOR', @D, @L, '2030-01-01', '2030-01-31'); SELECT SCOPE_IDENTITY()",
+            ("@D", distributor), ("@L", list)));
+        using var browser = await Screen(await LoggedIn(), "20.000", "1240.000", "PriceListLinkingDetails.aspx?ID=");
+        Assert.Contains("value=\"31-Jan-2030\"", await browser.Open("PriceListLinkingDetails.aspx?ID=" + id));
+        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "txtToDt"), ("txtToDt", ""));
+        Assert.Contains("name=\"txtToDt\"", page);
+        Assert.DoesNotContain("To date must be greater", page);
+    }
+
     // A salesman under admin with two outlets, one of them billed this month for two brands (twice for the first): the
     // current month of the current financial year (the page's defaults) shows each brand's outlets and bills, and one of
     // the two outlets billed; the export writes the same into its sheet.

@@ -70,6 +70,27 @@ public class Part044Tests
         Assert.DoesNotContain("INV-B1", sheet);
     }
 
+    // A search that finds a file, then one that finds none: the export of the first search's rows is no longer offered.
+    [Fact]
+    public async Task ASearchFindingNothingTurnsOffTheEarlierSearchsExport()
+    {
+        string area = NewId(), dist = NewId(), branch = NewId(), log = NewId();
+        var tag = "P044 " + area.Substring(7);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, tag + " Area", area + ",");
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive, BranchId, Branch) VALUES (@p0, @p1, @p0, @p2, 1, @p3, @p4)",
+            dist, tag + " Dist " + dist, area, branch, tag + " Branch " + branch);
+        Sql("INSERT INTO IMP00_Sales (DistributorId, VoucherNumber, VoucherDate, CustomerCode, ItemCode, SaleQuantity, FreeQuantity, Status, LogId, LogDate) VALUES (@p0, 'INV-E1', GETDATE(), 'C1', 'I1', 5, 0, 1, @p1, GETDATE())",
+            dist, log);
+        using var browser = await OpenFromMenu();
+        var page = await browser.Post("generateButton", ("ddlBranch", branch));
+        Assert.Contains("logId=" + log, page);
+        Assert.DoesNotContain("disabled", Regex.Match(page, "<input[^>]*name=\"btnExcel\"[^>]*>").Value);
+        page = await browser.Post("generateButton", ("ddlBranch", branch), ("txtFrom", "01-Jan-1990"), ("txtTo", "02-Jan-1990"));
+        Assert.Contains("No Record Found", page);
+        Assert.Contains("disabled", Regex.Match(page, "<input[^>]*name=\"btnExcel\"[^>]*>").Value);
+    }
+
     [Fact]
     public async Task SaysNoRecordFoundForDatesWithNoFileRead()
     {

@@ -33,6 +33,22 @@ public class Part170bTests
         Assert.Equal(9m, Convert.ToDecimal(Sql("SELECT Rate FROM OctroiZoneRate WHERE OctroiZoneId = @p0", next)));
     }
 
+    // Two zones with rates, the second given a rate with decimals that the page does not take: the update is refused
+    // with a message and both zones keep the rates they had (the first zone's new rate is not kept alone).
+    [Fact]
+    public async Task OctroiZoneRateRefusedForOneZoneKeepsEveryZonesRate()
+    {
+        string zone = Id15(), next = Id15(), tag = Tag("170Z");
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'OCTROIZONE', @p1, @p1), (@p2, 'OCTROIZONE', @p3, @p3);" +
+            " INSERT INTO OctroiZoneRate (OctroiZoneId, Rate) VALUES (@p0, 4), (@p2, 5)", zone, tag + " A", next, tag + " B");
+        using var browser = await Screen("10.000", "3790.000", "frmOctroiZoneRate.aspx");
+        string Box(string name) => Regex.Match(browser.Html, ">" + name + "</td><td><input[^>]*name=\"([^\"]+)\"").Groups[1].Value;
+        var page = await browser.Post("btnUpdate", (Box(tag + " A"), "6"), (Box(tag + " B"), "2.5"));
+        Assert.Contains("OctroiZone Rate could not be updated.", page);
+        Assert.Equal(4m, Convert.ToDecimal(Sql("SELECT Rate FROM OctroiZoneRate WHERE OctroiZoneId = @p0", zone)));
+        Assert.Equal(5m, Convert.ToDecimal(Sql("SELECT Rate FROM OctroiZoneRate WHERE OctroiZoneId = @p0", next)));
+    }
+
     [Fact]
     public async Task ItemSizeAddsTheSizeAndClosesAndIsRefusedWithoutAnAlias()
     {

@@ -135,8 +135,8 @@ public partial class AuditLogReport : System.Web.UI.Page
         try
         {
             Session["GeneratedOnDateTime"] = DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss");
-            // Searching needs only one date to be non-blank, but both are parsed further down.
-            if (txtFromDate.Text != "" || txtToDate.Text != "")
+            // Both dates are needed, as both are parsed further down.
+            if (txtFromDate.Text != "" && txtToDate.Text != "")
             {
                 bool blnFromDate = true;
                 bool blnToDate = true;
@@ -428,7 +428,7 @@ public partial class AuditLogReport : System.Web.UI.Page
         // The lowercase key reads the same setting, because appSettings lookups ignore case.
         strConn = ConfigurationSettings.AppSettings["connectionstring"];
 
-        if (txtFromDate.Text != "" || txtToDate.Text != "")
+        if (txtFromDate.Text != "" && txtToDate.Text != "")
         {
             bool blnFromDate = true;
             bool blnToDate = true;

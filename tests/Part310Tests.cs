@@ -42,4 +42,11 @@ public class Part310Tests
         var page = await browser.Post("btnGo", ("txtFromDate", "10-Mar-2024"), ("txtToDate", "05-Mar-2024"));
         Assert.Contains("To Date Should Be Greater Than Or Equal To From Date", page);
     }
+
+    [Fact]
+    public async Task AOneDateSearchAsksForBothDates()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "4870.000", "AuditLogReport.aspx");
+        Assert.Contains("Date Should not be blank.", await browser.Post("btnGo", ("txtFromDate", ""), ("txtToDate", "05-Mar-2024")));
+    }
 }

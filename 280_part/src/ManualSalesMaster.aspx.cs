@@ -165,6 +165,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
         }
 
         int Temp_PrevPage = Convert.ToInt32(Session["Pages"]);
+        int LastPage = Math.Max((RowCount1 + dgSales.PageSize - 1) / dgSales.PageSize - 1, 0);
 
 
         if (RowCount1 < RowCount)
@@ -176,8 +177,9 @@ public partial class ManualSalesMaster : System.Web.UI.Page
         {
             if (temp1 < PC)
             {
-                dgSales.CurrentPageIndex = Convert.ToInt32(Session["SalesMasterPgIndex"]);
+                dgSales.CurrentPageIndex = Math.Min(temp1, LastPage);
                 dgSales.DataBind();
+                Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
 
             }
             else
@@ -195,7 +197,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
                     {
                         if (RowCount1 == Temp_PrevPage)
                         {
-                            dgSales.CurrentPageIndex = temp1;
+                            dgSales.CurrentPageIndex = Math.Min(temp1, LastPage);
                             dgSales.DataBind();
 
                             Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
@@ -203,7 +205,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
                         }
                         else
                         {
-                            dgSales.CurrentPageIndex = temp1 - 1;
+                            dgSales.CurrentPageIndex = Math.Min(temp1 - 1, LastPage);
                             dgSales.DataBind();
 
                             Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
@@ -215,7 +217,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
                 }
                 else
                 {
-                    dgSales.CurrentPageIndex = Convert.ToInt32(Session["SalesMasterPgIndex"]);
+                    dgSales.CurrentPageIndex = Math.Min(temp1, LastPage);
                     dgSales.DataBind();
 
                 }

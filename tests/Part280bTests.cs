@@ -42,6 +42,37 @@ public class Part280bTests
         Assert.DoesNotContain("W" + tag, file);
     }
 
+    // 35 entries over two months, the list paged on to its third page (then to its last), then the dates narrowed to the
+    // first month (two pages) and Selected Records pressed: the list shows that month's last page, not an invalid page.
+    [Fact]
+    public async Task SelectedRecordsAfterNarrowingTheDatesKeepsAValidPage()
+    {
+        string tag = NewId()[^6..];
+        int year = Random.Shared.Next(1901, 1990);
+        var rows = new System.Collections.Generic.List<string>();
+        for (int n = 1; n <= 35; n++) rows.Add($"('{tag}-{n:00}', '{year}-{(n <= 20 ? 1 : 2):00}-{(n <= 20 ? n : n - 20):00}', {n})");
+        Sql("INSERT INTO ManualSalesEntry (VoucherNumber, VoucherDate, SaleQuantity) VALUES " + string.Join(", ", rows));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "4530.000", "ManualSalesMaster.aspx");
+            (string, string) from = ("txtFromDate", $"01-Jan-{year}"), to = ("txtToDate", $"28-Feb-{year}");
+            await browser.Post("btnGo", from, to);
+            await browser.Post("nav", ("__EVENTTARGET", "dgCenterNav"), ("__EVENTARGUMENT", "NEXT"), from, to);
+            Assert.Contains($"<td>{tag}-21</td>", await browser.Post("nav", ("__EVENTTARGET", "dgCenterNav"), ("__EVENTARGUMENT", "NEXT"), from, to));
+            var page = await browser.Post("btnSelectedRecord", from, ("txtToDate", $"31-Jan-{year}"));
+            Assert.Contains($"<td>{tag}-20</td>", page);
+            Assert.DoesNotContain($"<td>{tag}-21</td>", page);
+            // The same from the last page.
+            await browser.Post("btnGo", from, to);
+            Assert.Contains($"<td>{tag}-35</td>", await browser.Post("nav", ("__EVENTTARGET", "dgCenterNav"), ("__EVENTARGUMENT", "LAST"), from, to));
+            Assert.Contains($"<td>{tag}-20</td>", await browser.Post("btnSelectedRecord", from, ("txtToDate", $"31-Jan-{year}")));
+        }
+        finally
+        {
+            Sql("DELETE FROM ManualSalesEntry WHERE VoucherNumber LIKE @p0", tag + "-%");
+        }
+    }
+
     // A distributor's two linked items, one bought between the dates and one only after them: choosing the distributor
     // lists the first, with its boxes to key in each figure, and not the second.
     [Fact]

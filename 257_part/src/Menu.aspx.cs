@@ -527,6 +527,13 @@ public partial class Menu : System.Web.UI.Page
         {
             exp.WriteToLog("Menu.aspx :CreateDynamicButton ", ex.ToString());
         }
+        finally
+        {
+            if (conn != null)
+            {
+                conn.Close();
+            }
+        }
     }
 
     protected void DynamicButton_Click(object sender, EventArgs e)

@@ -171,6 +171,10 @@ public partial class InsertSale : System.Web.UI.Page
     private void btUpdate_Click(object sender, System.EventArgs e)
     {
         initial = (int[])Session["initial"];
+        if (initial == null)
+        {
+            return;
+        }
 
         for (int i = 1; i <= 12; i++)
         {
@@ -282,6 +286,7 @@ public partial class InsertSale : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
 
         if (mon >= fyear)
         {
@@ -334,6 +339,7 @@ public partial class InsertSale : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
 
         if (mon >= fyear)
         {
@@ -382,6 +388,7 @@ public partial class InsertSale : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
 
         if (mon >= fyear)
         {

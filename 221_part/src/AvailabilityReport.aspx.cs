@@ -82,6 +82,7 @@ public partial class AvailabilityReport : System.Web.UI.Page
                         RecentReportParameter = RecentReportParameter.Substring(0, RecentReportParameter.LastIndexOf('_'));
 
                     }
+                    dr.Close();
 
                     // Runs the report immediately with the values just loaded into
                     // RecentReportParameter and str5Lic.
@@ -261,8 +262,8 @@ public partial class AvailabilityReport : System.Web.UI.Page
         }
     }
     /// <summary>
-    /// Writes the cached report to the fixed file AvailabilityReport.xls in this folder. Every user
-    /// exports to this same file, and an existing copy is deleted first so AppendText starts empty.
+    /// Writes the cached report to AvailabilityReport_<new GUID>.xls in this folder, one file an
+    /// export, and an existing copy is deleted first so AppendText starts empty.
     /// </summary>
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
@@ -281,7 +282,8 @@ public partial class AvailabilityReport : System.Web.UI.Page
                 string strExportFilePath = "";
                 string strTodayDate = ""; string strToOrgCat = string.Empty;
                 string strPath = string.Empty;
-                strPath = Server.MapPath("AvailabilityReport.xls");
+                string strFile = "AvailabilityReport_" + Guid.NewGuid().ToString("N") + ".xls";
+                strPath = Server.MapPath(strFile);
                 if (File.Exists(strPath))
                     File.Delete(strPath);
 
@@ -300,7 +302,7 @@ public partial class AvailabilityReport : System.Web.UI.Page
 
 
                 // The window name is fixed, so each export reuses the same browser window.
-                string msg = "<script language=JavaScript>window.open('" + "AvailabilityReport.xls" + "','AvailabilityReport','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+                string msg = "<script language=JavaScript>window.open('" + strFile + "','AvailabilityReport','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
                 if (!this.ClientScript.IsStartupScriptRegistered("clientScript"))
                 {
                     ClientScript.RegisterStartupScript(this.GetType(), "clientScript", msg);

@@ -143,12 +143,12 @@ public class frmAreaCustomerSupplierLink : System.Web.UI.Page, IRequiresSessionS
                 String userId = grdCustArea.DataKeys[dt.ItemIndex].ToString();
                 // The audit entries before and after are written for every row, even when no move
                 // happens.
-                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Before Updating CustomerDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Before Updating CustomerDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 // A row is moved only when it has an id and a real area is chosen rather than the
                 // placeholder.
                 if (userId != "" && newArea != "" && ddlNewArea.SelectedIndex > 0)
                     areaTree.UpdateCustomerDetails(ConfigurationManager.AppSettings["ConnectionString"], userId, "AREA", newArea);
-                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Updated CustomerDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Updated CustomerDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
             Session["ErrorPosition"] = "Before ddlNewArea1";
             foreach (DataGridItem dt in grdSuppArea.Items)
@@ -156,10 +156,10 @@ public class frmAreaCustomerSupplierLink : System.Web.UI.Page, IRequiresSessionS
                 DropDownList ddlNewArea = (DropDownList)dt.FindControl("ddlNewArea1");
                 String newArea = ddlNewArea.SelectedValue.ToString();
                 String userId = grdSuppArea.DataKeys[dt.ItemIndex].ToString();
-                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Before Updating SupplierDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Before Updating SupplierDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (userId != "" && newArea != "" && ddlNewArea.SelectedIndex > 0)
                     areaTree.UpdateSupplierDetails(ConfigurationManager.AppSettings["ConnectionString"], userId, "AREA", newArea);
-                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Updated SupplierDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Updated SupplierDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
 
             Session["ErrorPosition"] = "Before ddlNewArea2";
@@ -168,10 +168,10 @@ public class frmAreaCustomerSupplierLink : System.Web.UI.Page, IRequiresSessionS
                 DropDownList ddlNewArea = (DropDownList)dt.FindControl("ddlNewArea2");
                 String newArea = ddlNewArea.SelectedValue.ToString();
                 String userId = grdDistArea.DataKeys[dt.ItemIndex].ToString();
-                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Before Updating DistributorDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Before Updating DistributorDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (userId != "" && newArea != "" && ddlNewArea.SelectedIndex > 0)
                     areaTree.UpdateDistributorDetails(ConfigurationManager.AppSettings["ConnectionString"], userId, "AREA", newArea);
-                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Updated DistributorDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Updated DistributorDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
 
             // The redirect runs only after all three grids have been processed.

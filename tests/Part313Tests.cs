@@ -58,4 +58,30 @@ public class Part313Tests
             Run("DELETE FROM FileWiseHashCode WHERE DistributorId IN (@p0, @p1)", d1, d2);
         }
     }
+
+    // A distributor whose name holds an apostrophe: the message the page's script shows keeps it as text (escaped in
+    // the script), not as the end of the script's string.
+    [Fact]
+    public async Task FileImportApprovalShowsANameWithAnApostrophe()
+    {
+        string d = NewId(), name = "313 O'Brien " + d.Substring(9), f = "SND_E" + d.Substring(8) + "_SALE.csv";
+        bool added = Run("SELECT COUNT(*) FROM Settings WHERE Id = 'ApprovalRequired'").ToString() == "0";
+        if (added) Run("INSERT INTO Settings (Id, Name) VALUES ('ApprovalRequired', 'true')");
+        try
+        {
+            Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1);" +
+                " INSERT INTO FileWiseHashCode (DistributorId, LastImportDate, FileName, FileType, FileSize, HashCode, LM_DBSale, CM_DBSale, LM_FileSale, CM_FileSale, FlagImport) VALUES (@p0, @p2, @p3, 'IN', '2KB', @p4, 10, 20, 5, 20, 0)",
+                d, name, DateTime.Now, f, "H" + d);
+            using var browser = await Browser.AdminOnScreen("30.000", "4780.000", "FileImportApproval.aspx");
+            var values = Regex.Matches(browser.Html, "name=\"([^\"]+chkApproved)\"").Select(m => (m.Groups[1].Value, "0")).Distinct().ToList();
+            values.Add((Regex.Match(browser.Html, Regex.Escape(">" + f + "<") + "[\\s\\S]*?name=\"([^\"]+chkApproved)\"").Groups[1].Value, "1"));
+            var page = await browser.Post("ctl00$ContentPlaceHolder1$btnUpdate", values.ToArray());
+            Assert.Contains($"changelabel('313 O\\u0027Brien {d.Substring(9)} : {f} is Imported ');", page);
+        }
+        finally
+        {
+            if (added) Run("DELETE FROM Settings WHERE Id = 'ApprovalRequired'");
+            Run("DELETE FROM FileWiseHashCode WHERE DistributorId = @p0", d);
+        }
+    }
 }

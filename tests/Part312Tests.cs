@@ -82,4 +82,33 @@ public class Part312Tests
             Sql("DELETE FROM UserAreaMapping WHERE UserId = '000000000000001' AND UserAreaId = @p0", area);
         }
     }
+
+    // A user without the right to the screen who posts its form (as the admin's page had it, the report on it) back is
+    // sent to the menu, and the Export does not run for him: no export file of his is written.
+    [Fact]
+    public async Task AUserWithoutTheRightGetsNoExport()
+    {
+        string area = Id15(), tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), erp = "E" + tag, login = "u312" + tag;
+        AddDistributor(area, tag, erp);
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, '" + Db.Pw + "', 2, 1, 0)", Id15(), login);
+        string file = Path.Combine(Site(), "WholeFileBackup", "SND_" + erp + "_SALE.txt");
+        File.WriteAllText(file, "\"V1\",\"05/01/2032\",\"VEN\",\"P1\",\"10\",\"0\",\"C1\",\"05/01/2032\",\"1\",\"12.5\"\n");
+        try
+        {
+            using var admin = await Browser.AdminOnScreen("35.000", "4731.000", "DistributorDatabaseCompareReport.aspx");
+            Assert.Contains("name=\"btnExcel\"", await admin.PostSelected("btnGenerate", "lstDistributor", erp));
+            using var other = new Browser();
+            await other.Open("Login.aspx");
+            await other.Post("btLogin", ("txtUserId", login), ("txtPassword", "pw"));
+            other.Back(admin.Url, admin.Html);
+            await other.Post("btnExcel", ("cmbFormat", "CSV"));
+            Assert.EndsWith("/Menu.aspx", other.Url.AbsolutePath);
+            Assert.Empty(Directory.GetFiles(Site(), login + "_DistributorDatabaseFileCompareReport_*"));
+        }
+        finally
+        {
+            File.Delete(file);
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = '000000000000001' AND UserAreaId = @p0", area);
+        }
+    }
 }

@@ -784,9 +784,8 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
 
             }
         }
-        // Strips the trailing comma. If no leaf node is checked, the string is empty and Substring
-        // throws.
-        strSelectedItem = strSelectedItem.Substring(0, strSelectedItem.Length - 1);
+        // Strips the trailing comma. If no leaf node is checked, the string stays empty.
+        strSelectedItem = strSelectedItem.TrimEnd(',');
         Session["SelectedItem"] = strSelectedItem;
     }
 }

@@ -209,10 +209,10 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                             // Style 106 returns "dd Mon yyyy" text. It is parsed back and
                             // reformatted to the dd-MMM-yyyy form the labels use.
                             if (dr["FromDate"] != DBNull.Value) lblFromDt.Text = System.DateTime.Parse(dr["FromDate"].ToString()).ToString("dd-MMM-yyyy");
-                            dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "FromDate", "", "lblFromDt", System.DateTime.Parse(dr["FromDate"].ToString()).ToString("dd-MMM-yyyy"), "" });
+                            dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "FromDate", "", "lblFromDt", dr["FromDate"] != DBNull.Value ? System.DateTime.Parse(dr["FromDate"].ToString()).ToString("dd-MMM-yyyy") : "", "" });
 
                             if (dr["ToDate"] != DBNull.Value) lblToDt.Text = System.DateTime.Parse(dr["ToDate"].ToString()).ToString("dd-MMM-yyyy");
-                            dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "ToDate", "", "lblToDt", System.DateTime.Parse(dr["ToDate"].ToString()).ToString("dd-MMM-yyyy"), "" });
+                            dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "ToDate", "", "lblToDt", dr["ToDate"] != DBNull.Value ? System.DateTime.Parse(dr["ToDate"].ToString()).ToString("dd-MMM-yyyy") : "", "" });
 
                             if (dr["GroupApplicable"] != DBNull.Value)
                             {
@@ -728,7 +728,7 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                             // used only when no ITEM row exists and the brand tree is in use.
                             item = result.ToString().Split(',');
                         }
-                        else if (strSchemeItemClassification == "0")
+                        else if (strSchemeItemClassification == "0" && whereItem.StartsWith("SELECT"))
                         {
                             strQuery = whereItem;
                             com = new OdbcCommand(strQuery, con);

@@ -806,9 +806,9 @@ public partial class SchemeDetails : System.Web.UI.Page
         {
 
             // Each pass removes the currently selected list entry and the row at the same index.
-            // This relies on the list being bound from dtItemGroup in the same order. The loop
-            // stops removing once nothing is selected.
-            for (int i = 0; i <= lstItemValue.Items.Count; i++)
+            // This relies on the list being bound from dtItemGroup in the same order. One pass per
+            // entry present at the start; the loop stops removing once nothing is selected.
+            for (int i = lstItemValue.Items.Count; i > 0; i--)
             {
                 if (lstItemValue.SelectedIndex != -1)
                 {
@@ -829,9 +829,8 @@ public partial class SchemeDetails : System.Web.UI.Page
                     }
                     index = lstItemValue.SelectedIndex;
                     lstItemValue.Items.RemoveAt(index);
-                    // Delete() only marks the row. The rebind below then lists the rows that are
-                    // still present.
-                    dtItemGroup.Rows[index].Delete();
+                    // The row is removed outright so table indexes shift the same way as the list.
+                    dtItemGroup.Rows.RemoveAt(index);
                 }
             }
             lstItemValue.Items.Clear();
@@ -839,7 +838,7 @@ public partial class SchemeDetails : System.Web.UI.Page
             lstItemValue.DataTextField = "ControlText";
             lstItemValue.DataValueField = "ControlID";
             lstItemValue.DataBind();
-            Session["dtCustClassValue"] = dtItemGroup;
+            Session["dtItemGroup"] = dtItemGroup;
             chkAllItemGroup.Checked = false;
         }
         catch (Exception ex)

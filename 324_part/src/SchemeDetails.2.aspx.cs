@@ -453,6 +453,7 @@ public partial class SchemeDetails : System.Web.UI.Page
         {
             exp.WriteToLog(" SchemeDetails.aspx.cs :Update()", odbcSQLEx.ToString());
             WriteToSelsalixAuditLog("Logging out for Scheme Master with exception");
+            lblErrorMsg.Text = "Can't Save Record !";
         }
     }
     protected void btnCancel_Click(object sender, EventArgs e)

@@ -345,11 +345,13 @@ public partial class SchemeDetails : System.Web.UI.Page
         adptSchemeSlabs.SelectCommand.CommandTimeout = 0;
         adptSchemeSlabs.Fill(ds, "SCHEMESLABS");
 
-        whereClauseSlab = "SELECT DISTINCT SchemeSlabs.Slab as ID, SchemeSlabs.LiftingQuantity,'' as FreeItemName,SchemeSlabs.FreeItemQuantity, SchemeSlabs.Discounttype, SchemeSlabs.DiscountRate, SchemeSlabs.SlabName FROM SCHEMESLABS, SCHEMEMASTER,PItem where SCHEMESLABS.SchemeId = SCHEMEMASTER.Id  and SCHEMEMASTER.id='" + hfSchemeid.Value.Replace("'", "''") + "'";
+        whereClauseSlab = "SELECT DISTINCT SchemeSlabs.Slab as ID, SchemeSlabs.LiftingQuantity,'' as FreeItemName,SchemeSlabs.FreeItemQuantity, SchemeSlabs.Discounttype, SchemeSlabs.DiscountRate, SchemeSlabs.SlabName FROM SCHEMESLABS, SCHEMEMASTER,PItem where SCHEMESLABS.SchemeId = SCHEMEMASTER.Id  and SCHEMEMASTER.id='" + hfSchemeid.Value.Replace("'", "''") + "'"
+            + " and SchemeSlabs.Slab not in (select ID from (" + whereClauseSlab + ") as FreeItemSlabs)";
 
         adptSchemeSlabs = new OdbcDataAdapter(whereClauseSlab, conn);
         adptSchemeSlabs.SelectCommand.CommandTimeout = 0;
         adptSchemeSlabs.Fill(ds, "SCHEMESLABS");
+        conn.Close();
         DataView dvSchemeSlabs = new DataView();
         dvSchemeSlabs = ds.Tables["SCHEMESLABS"].DefaultView;
         dvSchemeSlabs.Sort = "ID";
@@ -663,6 +665,7 @@ public partial class SchemeDetails : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog(" SchemeDetails.aspx.cs :Update()", ex.ToString());
+            lblErrorMsg.Text = "Scheme could not be saved. Please try again.";
             WriteToSelsalixAuditLog("Logging out for Scheme Master Update with exception");
         }
         finally

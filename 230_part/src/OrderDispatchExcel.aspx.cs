@@ -148,6 +148,14 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
     }
     #endregion
 
+    protected override void OnUnload(EventArgs e)
+    {
+        base.OnUnload(e);
+        if (conn != null) conn.Close();
+        if (conn3 != null) conn3.Close();
+        if (con != null) con.Close();
+    }
+
     #region CreateExcel Button Click
     protected void btnCreateExcel_Click(object sender, EventArgs e)
     {
@@ -824,6 +832,14 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                     excelWorkbook1.Close(true, strAttachment, Type.Missing);
                     excelApp1.Workbooks.Close();
                     excelApp1.Quit();
+                    // Excel that runs in this process (the interop's stand-in, no COM server) has no COM object to release.
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(excelApp1))
+                    {
+                        if (range != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(range);
+                        if (excelWorkSheet1 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(excelWorkSheet1);
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(excelWorkbook1);
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp1);
+                    }
                 }
 
                 string strDownloadPath = "ManualExcelSheet\\" + strFileName;
@@ -943,10 +959,11 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                         for (int i1 = 0; i1 < aInvoiceNo.Length - 1; i1++)
                         {
                             GenClass n = new GenClass();
-                            s1 = "SELECT * FROM  dispatchmaster WHERE  DATE = ? AND DistributorId = ?";
+                            s1 = "SELECT * FROM  dispatchmaster WHERE  DATE = ? AND DistributorId = ? AND OrderPlacedId = ?";
                             OdbcCommand cmd1 = new OdbcCommand(s1, conn3);
                             cmd1.Parameters.AddWithValue("@date", strDate);
                             cmd1.Parameters.AddWithValue("@distributorid", DistId);
+                            cmd1.Parameters.AddWithValue("@orderplacedid", aInvoiceNo[i1].Trim('\''));
                             OdbcDataReader rdr1 = cmd1.ExecuteReader();
 
                             if (!rdr1.Read())
@@ -982,7 +999,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
 
                                             Qty = rdrexcel.GetValue(5).ToString();
 
-                                            if (Qty != "" && int.Parse(Qty) != 0 && strInvoice == aInvoiceNo[i1])
+                                            if (Qty != "" && decimal.Parse(Qty) != 0 && strInvoice == aInvoiceNo[i1])
                                             {
 
                                                 s = "insert into DispatchDetails values(?,?,?)";
@@ -990,7 +1007,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                                 cmd = new OdbcCommand(s, con);
                                                 cmd.Parameters.AddWithValue("@orderid", orderid);
                                                 cmd.Parameters.AddWithValue("@itemid", rdrexcel.GetValue(11).ToString().PadLeft(15, '0'));
-                                                cmd.Parameters.AddWithValue("@qty", int.Parse(Qty));
+                                                cmd.Parameters.AddWithValue("@qty", decimal.Parse(Qty));
                                                 cmd.ExecuteNonQuery();
                                             }
                                         }
@@ -1013,13 +1030,13 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
 
                                             Qty = rdrexcel.GetValue(5).ToString();
 
-                                            if (Qty != "" && int.Parse(Qty) != 0 && strInvoice == aInvoiceNo[i1])
+                                            if (Qty != "" && decimal.Parse(Qty) != 0 && strInvoice == aInvoiceNo[i1])
                                             {
                                                 s = "";
                                                 s = "SELECT count(*) FROM  DispatchDetails WHERE itemID = ? AND orderid = ?";
                                                 cmd1 = new OdbcCommand(s, conn);
                                                 cmd1.Parameters.AddWithValue("@itemid", rdrexcel.GetValue(11).ToString().PadLeft(15, '0'));
-                                                cmd1.Parameters.AddWithValue("@orderid", rdrexcel.GetValue(12).ToString().PadLeft(15, '0'));
+                                                cmd1.Parameters.AddWithValue("@orderid", rdr1["Id"].ToString());
                                                 int intCnt = int.Parse(cmd1.ExecuteScalar().ToString());
 
                                                 if (intCnt == 0)
@@ -1030,7 +1047,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                                     cmd = new OdbcCommand(s, conn);
                                                     cmd.Parameters.AddWithValue("@orderid", rdr1["Id"].ToString());
                                                     cmd.Parameters.AddWithValue("@itemid", rdrexcel.GetValue(11).ToString().PadLeft(15, '0'));
-                                                    cmd.Parameters.AddWithValue("@qty", int.Parse(Qty));
+                                                    cmd.Parameters.AddWithValue("@qty", decimal.Parse(Qty));
                                                     cmd.ExecuteNonQuery();
 
                                                 }
@@ -1039,8 +1056,8 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                                     s = "";
                                                     s = "Update DispatchDetails set Qty = isnull(Qty,0) + ? where OrderId = ? and ItemId = ?";
                                                     cmd = new OdbcCommand(s, conn);
-                                                    cmd.Parameters.AddWithValue("@qty", int.Parse(Qty));
-                                                    cmd.Parameters.AddWithValue("@orderid", rdrexcel.GetValue(12).ToString().PadLeft(15, '0'));
+                                                    cmd.Parameters.AddWithValue("@qty", decimal.Parse(Qty));
+                                                    cmd.Parameters.AddWithValue("@orderid", rdr1["Id"].ToString());
                                                     cmd.Parameters.AddWithValue("@itemid", rdrexcel.GetValue(11).ToString().PadLeft(15, '0'));
                                                     cmd.ExecuteNonQuery();
                                                 }
@@ -1056,7 +1073,8 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                     catch (Exception ex)
                     {
                         lblMsg.Text = "Excel Sheet Does Not Contain Data";
-                        ex.Message.ToString();
+                        exp.WriteToLog("CXls Class, ImportExcel Function", ex.Message);
+                        return;
                     }
                     finally
                     {

@@ -96,7 +96,7 @@ public class Part168Tests
         Assert.Matches($"<td>{tag}</td><td>Branch</td><td>{tag} Branch</td>", page);
         Assert.DoesNotContain($"<td>{tag}</td>", await browser.Post("btSearch", ("txtDescription", tag), ("txtFromDt", "15-Jul-2024")));
         await browser.Post("btSearch", ("txtDescription", tag), ("txtFromDt", ""));
-        var file = Browser.FileText(await browser.PostForPopupFile("Export"));
+        var file = Browser.FileText(await browser.PostForFile("Export"));
         Assert.Contains("Price List Linking Master", file);
         Assert.Contains(tag + " Branch", file);
     }

@@ -148,18 +148,27 @@ public class PriceListLinkingMaster : System.Web.UI.Page {
          
             Session["ErrorPosition"] = "After calling Button2_Click()";            
             
-            FileName1 = Server.MapPath(strFile1);            
-            
-            this.exp.AddExcelObject(FileName1, ExportToExcel1, ExcelExtension);
+            // The file is written to a temporary location, sent to this user as a download and removed.
+            FileName1 = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + "." + ExcelExtension);
 
-         
-         
-            string PopUpSctipt1;          
-            PopUpSctipt1 = "<script language=JavaScript>" + "window.open('" + strFile1 + "', 'Price List Linking Master'," + "'width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes," + "location=center,resizable=yes,status=yes');</script>";
-            
-            if (!ClientScript.IsStartupScriptRegistered("clientScript")) {
-                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", PopUpSctipt1);
-            }            
+            byte[] fileContent;
+            try {
+                this.exp.AddExcelObject(FileName1, ExportToExcel1, ExcelExtension);
+                fileContent = System.IO.File.ReadAllBytes(FileName1);
+            }
+            finally {
+                if (System.IO.File.Exists(FileName1)) {
+                    System.IO.File.Delete(FileName1);
+                }
+            }
+
+            Response.Clear();
+            Response.ContentType = "application/octet-stream";
+            Response.AddHeader("Content-Disposition", "attachment; filename=\"" + strFile1 + "\"");
+            Response.BinaryWrite(fileContent);
+            Response.Flush();
+            Response.SuppressContent = true;
+            HttpContext.Current.ApplicationInstance.CompleteRequest();
         }
         catch (Exception exp) {
             this.exp.WriteToLog("PriceListMaster.aspx.cs:In Export_Click ", exp.ToString());

@@ -310,6 +310,11 @@ namespace pridaTia
                 // users apart.
                 strAppend = Session["UserName"] + "_SchemeDefination_" + DateTime.Now.ToString("yyyyMMMddHHmmss", CultureInfo.InvariantCulture) + "." + strExt; ; 
                 ds = (DataSet)Session["dsSchemeDefination"];
+                if (ds == null)
+                {
+                    lblErrorMessage.Text = "Please Select valid Scheme.";
+                    return;
+                }
                 string ResultTable;
                 ResultTable = string.Empty;
                 ResultTable = ExportSchemeDefination(ds);

@@ -514,6 +514,7 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
                                         strDBMaxDate = dtDate.Rows[0][1].ToString();
 
                                         int intRecordCount = dsFileCompareCount.Tables[2].Rows.Count;
+                                        intTotalDBRecordCount = intRecordCount;
                                         dtData = dsFileCompareCount.Tables[2];
 
 

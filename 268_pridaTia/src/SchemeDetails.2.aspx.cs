@@ -215,12 +215,12 @@ namespace pridaTia
                                 {
                                     lblFromDt.Text = DateTime.Parse(dr["FromDate"].ToString()).ToString("dd-MMM-yyyy");
                                 }
-                                dtMasterInfo.Rows.Add("SCHEMEMASTER", "FromDate", "", "lblFromDt", DateTime.Parse(dr["FromDate"].ToString()).ToString("dd-MMM-yyyy"), "");
+                                dtMasterInfo.Rows.Add("SCHEMEMASTER", "FromDate", "", "lblFromDt", dr["FromDate"] != DBNull.Value ? DateTime.Parse(dr["FromDate"].ToString()).ToString("dd-MMM-yyyy") : "", "");
                                 if (dr["ToDate"] != DBNull.Value)
                                 {
                                     lblToDt.Text = DateTime.Parse(dr["ToDate"].ToString()).ToString("dd-MMM-yyyy");
                                 }
-                                dtMasterInfo.Rows.Add("SCHEMEMASTER", "ToDate", "", "lblToDt", DateTime.Parse(dr["ToDate"].ToString()).ToString("dd-MMM-yyyy"), "");
+                                dtMasterInfo.Rows.Add("SCHEMEMASTER", "ToDate", "", "lblToDt", dr["ToDate"] != DBNull.Value ? DateTime.Parse(dr["ToDate"].ToString()).ToString("dd-MMM-yyyy") : "", "");
                                 
                                 if (dr["GroupApplicable"] != DBNull.Value)
                                 {
@@ -674,7 +674,7 @@ namespace pridaTia
                             {
                                 strArray = objValue.ToString().Split(',');
                             }
-                            else if (strSchemeItemClassification == "0")
+                            else if (strSchemeItemClassification == "0" && strItemIdQuery.StartsWith("SELECT"))
                             {
                                 strQuery = strItemIdQuery;
                                 cm = new OdbcCommand(strQuery, con);
@@ -703,10 +703,10 @@ namespace pridaTia
                                             }
                                             else
                                             {
-                                                if (tn.Value != strArray[i].Replace("'", ""))
+                                                if (tn.Value == strArray[i].Replace("'", ""))
                                                 {
                                                     tn.Checked = true;
-                                                    tn.Parent.Expand();
+                                                    if (tn.Parent != null) tn.Parent.Expand();
                                                 }
                                             }
                                         }

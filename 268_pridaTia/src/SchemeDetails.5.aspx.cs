@@ -52,7 +52,7 @@ namespace pridaTia
             }
 
             ReturnGenerationRateDictionary(range);
-            selectedValue = selectedValue.Substring(0, selectedValue.Length - 1);
+            selectedValue = selectedValue.TrimEnd(',');
             Session["SelectedItem"] = selectedValue;
         }
 
@@ -402,10 +402,10 @@ namespace pridaTia
                                     }
                                     else  // Make Check if Perent Node
                                     {
-                                        if (StrNodeTop.Value != strArray[index].Replace("'", ""))
+                                        if (StrNodeTop.Value == strArray[index].Replace("'", ""))
                                         {
                                             StrNodeTop.Checked = true;
-                                            StrNodeTop.Parent.Expand();
+                                            if (StrNodeTop.Parent != null) StrNodeTop.Parent.Expand();
                                         }
                                     }
                                 }
@@ -569,7 +569,7 @@ namespace pridaTia
                         }
                         else  // Make Check if Perent Node
                         {
-                            if (StrNodeTop.Value != value)
+                            if (StrNodeTop.Value == value)
                             {
                                 StrNodeTop.Checked = true;
                             }
@@ -654,7 +654,7 @@ namespace pridaTia
 
             dtGroupValue = (DataTable)Session["dtGroupValue"];
 
-            for (int i = 0; i <= lstValue.Items.Count; i++)
+            for (int i = lstValue.Items.Count; i > 0; i--)
             {
                 if (lstValue.SelectedIndex != -1)
                 {
@@ -674,7 +674,7 @@ namespace pridaTia
 
                     removeGroup = lstValue.SelectedIndex;
                     lstValue.Items.RemoveAt(removeGroup);
-                    dtGroupValue.Rows[removeGroup].Delete();
+                    dtGroupValue.Rows.RemoveAt(removeGroup);
                 }
             }
 
@@ -734,7 +734,7 @@ namespace pridaTia
                 if (!lstArea.Items.Contains(area))
                 {
                     lstArea.Items.Add(area);
-                    if (!schemaArea.Contains(area.Value))
+                    if (!("," + schemaArea + ",").Contains("," + area.Value + ","))
                     {
                         if (schemaArea == "")
                         {
@@ -920,7 +920,7 @@ namespace pridaTia
                 }
             }
 
-            selectedValue = selectedValue.Substring(0, selectedValue.Length - 1);
+            selectedValue = selectedValue.TrimEnd(',');
             Session["SelectedItem"] = selectedValue;
         }
     }

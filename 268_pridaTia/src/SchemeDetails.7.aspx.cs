@@ -488,7 +488,7 @@ namespace pridaTia
             int index = 0;
             try
             {
-                for (int k = 0; k <= lstItemValue.Items.Count; k++)
+                for (int k = lstItemValue.Items.Count; k > 0; k--)
                 {
                     if (lstItemValue.SelectedIndex != -1)
                     {
@@ -516,7 +516,7 @@ namespace pridaTia
                 lstItemValue.DataTextField = "ControlText";
                 lstItemValue.DataValueField = "ControlID";
                 lstItemValue.DataBind();
-                Session["dtCustClassValue"] = dtItemGroup;
+                Session["dtItemGroup"] = dtItemGroup;
                 chkAllItemGroup.Checked = false;
             }
             catch (Exception er)

@@ -468,6 +468,7 @@ namespace pridaTia
             {
                 exp.WriteToLog(" SchemeDetails.aspx.cs :Update()", ex.ToString());
                 WriteToSelsalixAuditLog("Logging out for Scheme Master with exception");
+                lblErrorMsg.Text = "Can't Save Record !";
             }
         }
         protected void btnCancel_Click(object sender, EventArgs e)

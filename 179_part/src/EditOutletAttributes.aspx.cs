@@ -608,6 +608,11 @@ public partial class OutletAttributesDetails : System.Web.UI.Page
 		txtOPhone.Text = "";
 		txtOwnerName.Text = "";
         txtLandmark.Text = "";
+        txtPan.Text = "";
+        rbtlRiskCategory.ClearSelection();
+        rbtlListedOnMenu.ClearSelection();
+        rbtlOwnership.ClearSelection();
+        rbtlSourcing.ClearSelection();
 		
 		ddlDistributor.SelectedIndex = 0;
 		ddlOutletClass.SelectedIndex = 0;

@@ -163,6 +163,11 @@ public partial class SchemeDefination : System.Web.UI.Page
       // minute and second produce the same name.
       ReportName = (string)Session["UserName"] + "_SchemeDefination_" + Convert.ToString((DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")).ToString()) + "." + excelextension;
       DataSet ods = (DataSet)Session["dsSchemeDefination"];
+      if (ods == null)
+      {
+        lblErrorMessage.Text = "Please Select valid Scheme.";
+        return;
+      }
       string strDiv = string.Empty;
       strDiv = ExportSchemeDefination(ods);
       Session["ErrorPosition"] = "After calling Export()";

@@ -80,6 +80,22 @@ public class Part316Tests
         finally { Sql("DELETE FROM OutletAttributeMaster WHERE ID = @p0", attribute); }
     }
 
+    // A customer with no outlet row, opened after one that has it: the first's PAN and choices are not saved to him.
+    [Fact]
+    public async Task OutletAttributesDetailsSavesNoneOfThePreviousCustomersChoicesToTheNext()
+    {
+        string tag = Tag("316P"), first = Id15(), next = Id15(), user = Id15();
+        Sql("INSERT INTO UserMaster (Id, Name, Address, Telephone) VALUES (@p0, @p3, 'Street', '5550316');" +
+            " INSERT INTO PCustomer (CustomerId, Party, UserId) VALUES (@p1, @p3, @p0), (@p2, @p4, @p0); INSERT INTO CustomerDetails (CustomerId) VALUES (@p1), (@p2);" +
+            " INSERT INTO Outlets (CustomerId, OwnerName, PAN, RiskCategory, ListedOnMenu, Ownership, Sourcing) VALUES (@p1, 'Owner', @p5, 'High', 'Yes', 'Owned', 'Distributor')",
+            user, first, next, tag + " First", tag + " Next", "PAN" + tag);
+        using var browser = await Screen("10.000", "4921.000", "OutletAttributesDetails.aspx");
+        Assert.Contains("PAN" + tag, await browser.Post("btnCallMethod", ("hdfCustomerid", first), ("txtCustomerCode", tag + " First")));
+        Assert.DoesNotContain("PAN" + tag, await browser.Post("btnCallMethod", ("hdfCustomerid", next), ("txtCustomerCode", tag + " Next")));
+        Assert.Contains("Record Saved Successfully", await browser.PostFilesCheckedRadios("btnSave"));
+        Assert.Equal("", Convert.ToString(Sql("SELECT ISNULL(PAN, '') + ISNULL(RiskCategory, '') + ISNULL(ListedOnMenu, '') + ISNULL(Ownership, '') + ISNULL(Sourcing, '') FROM Outlets WHERE CustomerId = @p0", next)));
+    }
+
     [Fact]
     public async Task TsmUniverseTargetHandsOutTheTemplateAndImportsTheUniverseTypedIn()
     {
@@ -182,7 +198,13 @@ public class Part316Tests
             Assert.Contains($"<td>{tag} Exec</td><td>{tag} Unplanned</td><td>Visited, not planned</td>", page);
             Assert.DoesNotContain(tag + " Planned<", page);
             await browser.Post("btnMJPExceptionSummary");
-            Assert.Contains("Please select date", await browser.Post("btnGo", ("lstUser", exec), ("txtFromDate", ""), ("txtToDate", "")));
+            // A date left out, or From after To: the message, and no summary of other dates.
+            page = await browser.Post("btnGo", ("lstUser", exec), ("txtFromDate", ""), ("txtToDate", ""));
+            Assert.Contains("Please select date", page);
+            Assert.DoesNotContain("<td>Compliance %</td>", page);
+            page = await browser.Post("btnGo", ("lstUser", exec), ("txtFromDate", Month(day.AddDays(1))), ("txtToDate", Month(day.AddDays(-1))));
+            Assert.Contains("To date should be greater than the From date", page);
+            Assert.DoesNotContain("<td>Compliance %</td>", page);
             page = await browser.Post("btnGo", ("lstUser", exec), ("txtFromDate", Month(day.AddDays(-1))), ("txtToDate", Month(day.AddDays(1))));
             Assert.Contains($"<td>{tag} Exec</td><td>2</td><td>1</td><td>1</td><td>1</td><td>50.00</td>", page);
         }

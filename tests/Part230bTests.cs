@@ -45,7 +45,7 @@ public class Part230bTests
     }
 
     // The workbook with numbers typed into cells, in place of the cells' own values, as a user fills it in.
-    static byte[] Typed(byte[] book, params (string Cell, int Value)[] cells)
+    static byte[] Typed(byte[] book, params (string Cell, decimal Value)[] cells)
     {
         var stream = new MemoryStream();
         stream.Write(book);
@@ -56,7 +56,7 @@ public class Part230bTests
             using (var r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
             entry.Delete();
             using var w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open());
-            foreach (var (cell, value) in cells) xml = Regex.Replace(xml, $"<c r=\"{cell}\"[^>]*?(/>|>.*?</c>)", $"<c r=\"{cell}\"><v>{value}</v></c>");
+            foreach (var (cell, value) in cells) xml = Regex.Replace(xml, $"<c r=\"{cell}\"[^>]*?(/>|>.*?</c>)", $"<c r=\"{cell}\"><v>{value.ToString(System.Globalization.CultureInfo.InvariantCulture)}</v></c>");
             w.Write(xml);
         }
         return stream.ToArray();
@@ -93,6 +93,24 @@ public class Part230bTests
         var dispatch = (string)Sql("SELECT Id FROM DispatchMaster WHERE DistributorId = @p0 AND OrderPlacedId = @p1 AND Date = @p2", dist, placed, day);
         Assert.NotNull(dispatch);
         Assert.Equal(7m, Sql("SELECT Qty FROM DispatchDetails WHERE OrderId = @p0 AND ItemId = @p1", dispatch, item));
+    }
+
+    // The sheet imported again with a part case more (2.5, as the sheet's decimal check lets through): it adds to the
+    // dispatch's row of the item, one row, not a second.
+    [Fact]
+    public async Task OrderDispatchExcelReimportAddsAFractionalQuantityToTheDispatch()
+    {
+        var day = Day();
+        string tag = Random.Shared.Next(1000000, 9999999).ToString(), name = "ODR Dist " + tag, date = day.ToString("dd-MMM-yyyy");
+        var (dist, item, placed) = Order(name, Id15(), day);
+        using var browser = await Screen("30.000", "4200.000", "OrderDispatchExcel.aspx");
+        var book = await browser.PostForFile("btnCreateExcel", ("ddlStockSales", dist), ("txtToDate", date), ("rbtlLastOrAll", "0"));
+        string file = name.Replace(' ', '_') + "_OrderDispatch-" + date + ".xls";
+        Assert.Contains("Import Successful", await browser.PostFiles("btnImport", ("FileUpload1", file, Typed(book, ("F6", 7)))));
+        Assert.Contains("Import Successful", await browser.PostFiles("btnImport", ("FileUpload1", file, Typed(book, ("F6", 2.5m)))));
+        var dispatch = (string)Sql("SELECT Id FROM DispatchMaster WHERE DistributorId = @p0 AND OrderPlacedId = @p1", dist, placed);
+        Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM DispatchDetails WHERE OrderId = @p0", dispatch)));
+        Assert.Equal(9.5m, Sql("SELECT Qty FROM DispatchDetails WHERE OrderId = @p0 AND ItemId = @p1", dispatch, item));
     }
 
     [Fact]

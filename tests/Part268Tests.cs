@@ -105,5 +105,11 @@ public class Part268Tests : IDisposable
         Assert.Equal(id, Run("SELECT Id FROM SchemeMaster WHERE Name = @p0 AND ToDate = '2026-03-30' AND SchemeArea = @p1", "P268 Scheme " + tag, area));
         Assert.Equal("'" + itemA + "','" + itemB + "'", Run("SELECT ControlValue FROM SchemeDetails WHERE SchemeId = @p0 AND ControlId = 'ITEM'", id));
         Assert.Equal("'" + distributor + "'", Run("SELECT ControlValue FROM SchemeDetails WHERE SchemeId = @p0 AND ControlId = 'DISTRIBUTOR'", id));
+
+        // A scheme kept without its dates opens all the same: its area and distributor are shown.
+        Run("UPDATE SchemeMaster SET FromDate = NULL, ToDate = NULL WHERE Id = @p0", id);
+        page = await browser.Open("SchemeDetails.aspx?id=" + id);
+        Assert.Contains("<option value=\"" + area + "\">P268 Area " + tag + "</option>", page);
+        Assert.Matches("checked=\"checked\" value=\"" + distributor + "\"", page);
     }
 }

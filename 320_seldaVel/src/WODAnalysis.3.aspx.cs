@@ -231,7 +231,7 @@ namespace seldaVel
                                     frnDt = "WHERE ChalanDate>=\"" + lblFromDt.Text + "\"";
                                     toDt = "\"" + lblToDt.Text + "\"";
                                     rptCriteria = "";
-                                    rptCriteria = rptCriteria + frnDt + " and ChalanDate <= " + toDt + " and day(voucherdate)<=" + txtNDays.Text;
+                                    rptCriteria = rptCriteria + frnDt + " and ChalanDate <= " + toDt + " and day(ChalanDate)<=" + txtNDays.Text;
                                     bfrHCLS = bfrHCLS + " and day(ChalanDate)<=" + txtNDays.Text;
                                 }
                                 else

@@ -59,4 +59,23 @@ public class Part320Tests
         using var browser = await Browser.AdminOnScreen("35.000", "5020.000", "WODAnalysis.aspx");
         Assert.Contains("Please add single entry in Rows & Columns Listbox.", await browser.Post("btnGenrate"));
     }
+
+    // By the Day takes a day of the month: a word typed in its box is refused with the day message, not an error page.
+    [Fact]
+    public async Task ByTheDayRefusesADayThatIsNoNumber()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "5020.000", "WODAnalysis.aspx");
+        Assert.Contains("txtNDays", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "cmbOption"), ("cmbOption", "By the Day")));
+        Assert.Contains("Day Cannot be less than 0 and greater than 31", await browser.Post("btnColUp", ("cmbOption", "By the Day"), ("txtNDays", "ten")));
+    }
+
+    // Upload Criteria reads Excel workbooks: a text file is refused and not kept in the site's ManualExcelSheet folder.
+    [Fact]
+    public async Task UploadCriteriaKeepsNoFileThatIsNoWorkbook()
+    {
+        string name = "320 notes " + NewId() + ".txt";
+        using var browser = await Browser.AdminOnScreen("35.000", "5020.000", "WODAnalysis.aspx");
+        Assert.Contains("Please select criteria file.", await browser.PostFiles("btnUploadCriteria", ("fuBrowseExcel", name, System.Text.Encoding.UTF8.GetBytes("notes"))));
+        Assert.Empty(System.IO.Directory.GetFiles(System.IO.Path.Combine(Browser.SiteFolder(), "ManualExcelSheet"), "*" + name));
+    }
 }

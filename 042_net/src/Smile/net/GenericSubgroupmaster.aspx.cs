@@ -127,6 +127,7 @@ namespace Smile.net
 		private void btSearch_Click(object sender, System.EventArgs e)
 		{
 			dgGenericSubGroup.CurrentPageIndex = 0;
+			Session["BrandPgIndex"]=0;
 			this.Search();
 			this.btnSelectedRecord.Visible = true;
 		}

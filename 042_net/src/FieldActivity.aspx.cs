@@ -137,6 +137,7 @@ public partial class FieldActivity : System.Web.UI.Page
         // A new search starts at page 0, since an old index could exceed the page count of the new
         // result.
         dgBrand.CurrentPageIndex = 0;
+        Session["BrandPgIndex"] = 0;
         Search();
         btnSelectedRecord.Visible = true;
     }

@@ -154,6 +154,7 @@ public partial class HolidayMaster : System.Web.UI.Page
     protected void btSearch_Click(object sender, System.EventArgs e)
     {
         dgHolidayMaster.CurrentPageIndex = 0;
+        Session["BrandPgIndex"] = 0;
         Search();
         btnSelectedRecord.Visible = true;
     }

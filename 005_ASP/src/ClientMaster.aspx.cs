@@ -182,6 +182,7 @@ public partial class ClientMaster : System.Web.UI.Page
         // The page index goes back to 0 because a new result may have fewer pages than the old
         // one.
         dgUser.CurrentPageIndex = 0;
+        Session["ClientMasterPgIndex"] = 0;
         dgUser.DataSource = umUser.Search(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
         dgUser.DataBind();
         btnSelectedRecord.Visible = true;

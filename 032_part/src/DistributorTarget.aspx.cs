@@ -223,6 +223,7 @@ public partial class DistributorTarget : System.Web.UI.Page, System.Web.SessionS
     {
         // To Start The First Page
         dgDistributorTarget.CurrentPageIndex = 0;
+        Session["DistTargetPgIndex"] = 0;
         // To Call FillDatagrid Function to fetch Distributor Bind
         FillDataGrid();
         if (dgDistributorTarget.Items.Count > 0)

@@ -130,6 +130,7 @@ public partial class CompanyMaster : System.Web.UI.Page
             sqlstring += " Order by name";
             Session["whereClause"] = sqlstring;
             dgDistributors.CurrentPageIndex = 0;
+            Session["DistMasterPgIndex"] = 0;
             dgDistributors.DataSource = dmDistributor.Search(ConfigurationSettings.AppSettings["ConnectionString"], sqlstring);
             dgDistributors.DataBind();
             if (dgDistributors.Items.Count != 0)

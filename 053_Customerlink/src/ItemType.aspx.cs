@@ -152,6 +152,8 @@ public class frmItemType : System.Web.UI.Page
         try
         {
             connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
+            grdItemType.CurrentPageIndex = 0;
+            Session["ItemTypePgIndex"] = 0;
             grdItemType.DataSource = itemType.Search(connectionString, Name, Alias, pageName);
             grdItemType.DataBind();
             objGen.GetFilterString(Name, Alias, "ItemTypeCriteria");

@@ -157,6 +157,7 @@ public partial class LicenceType : System.Web.UI.Page
     private void btSearch_Click(object sender, System.EventArgs e)
     {
         dgLicenceType.CurrentPageIndex = 0;
+        Session["LicenceTypePgIndex"] = 0;
         Search();
         btnSelectedRecord.Visible = true;
     }

@@ -242,6 +242,7 @@ public class ItemGroup : System.Web.UI.Page, System.Web.SessionState.IRequiresSe
     private void btSearch_Click(object sender, System.EventArgs e)
     {
         dgItemGroup.CurrentPageIndex = 0;
+        Session["ItemGroupPgIndex"] = 0;
         Search();
 		btnSelectedRecord.Visible = true;
     }

@@ -229,6 +229,7 @@ namespace pridaTia
             // A new search always starts at the first page. Otherwise the old index could lie past
             // the end of a smaller result.
             dgRouteMaster.CurrentPageIndex = 0;
+            Session["BrandPgIndex"] = 0;
             Search();
             btnSelectedRecord.Visible = true;            
         }

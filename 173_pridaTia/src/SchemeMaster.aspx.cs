@@ -260,6 +260,7 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            Session["SchMasterPgIndex"] = 0;
             if (lblFromDt.Text != "")
             {
                 bool flage = true;

@@ -151,6 +151,7 @@ public class frmSupplierClass : System.Web.UI.Page
         Group = "SUPPLIERCLASS";
         grdSupplierClass.DataSource = SupplierClass.Search(connectionString, Name, Alias, Group);
         grdSupplierClass.CurrentPageIndex = 0;
+        Session["supClassPgIndex"] = 0;
         grdSupplierClass.DataBind();
         objGen.GetFilterString(Name, Alias, "SupplierClassCriteria");
 

@@ -306,6 +306,8 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
 
             sqladapt.Fill(dsSearch);
 
+            dgReportingCutOffDate.CurrentPageIndex = 0;
+            Session["FavReportPgIndex"] = 0;
             dgReportingCutOffDate.DataSource = dsSearch;
             dgReportingCutOffDate.DataBind();
 

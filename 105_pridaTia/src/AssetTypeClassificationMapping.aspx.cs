@@ -307,6 +307,7 @@ namespace pridaTia
 			// A new search starts on the first page, because the earlier index may be past the end
 			// of the new result.
 			dgBrand.CurrentPageIndex = 0;
+			Session["AssetMappingPgIndex"] = 0;
 			Search();
 			btnSelectedRecord.Visible = true;
 		}

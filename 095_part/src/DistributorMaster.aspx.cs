@@ -261,6 +261,7 @@ public partial class DistributorMaster : System.Web.UI.Page, System.Web.SessionS
             Session["whereClause"] = whereClause;
             // A new search always starts at page 0. A stale index could point past the new result.
             dgDistributors.CurrentPageIndex = 0;
+            Session["DistMasterPgIndex"] = 0;
             dgDistributors.DataSource = dmDistributor.Search(ConfigurationSettings.AppSettings["ConnectionString"], whereClause);
             dgDistributors.DataBind();
             if (dgDistributors.Items.Count != 0)

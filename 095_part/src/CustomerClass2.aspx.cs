@@ -190,6 +190,7 @@ using System.Xml;
 			Group = "CUSTOMERCLASS2";
             grdCustomerClass.DataSource = customerClass.Search(connectionString, Name, Alias, Group); 
 			grdCustomerClass.CurrentPageIndex = 0;
+			Session["CustClassPgIndex"] = 0;
 			grdCustomerClass.DataBind();
 
             objGen.GetFilterString(Name, Alias, "CustomerClass2Criteria");

@@ -157,6 +157,7 @@ using System.IO;
         private void btSearch_Click(object sender, System.EventArgs e)
         {
             dgDivision.CurrentPageIndex = 0;
+            Session["DivPgIndex"] = 0;
             Search(); btnSelectedRecord.Visible = true;
         }
 

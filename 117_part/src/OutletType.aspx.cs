@@ -126,6 +126,7 @@ public partial class OutletType : System.Web.UI.Page
         Group = "OUTLETTYPE";
         grdOutletType.DataSource = customerClass.Search(connectionString,Name,Alias,Group);
         grdOutletType.CurrentPageIndex = 0;
+        Session["CustClassPgIndex"] = 0;
         grdOutletType.DataBind();
         btnSelectedRecord.Visible = true;
         if (grdOutletType.Items.Count != 0)

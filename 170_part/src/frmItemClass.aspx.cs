@@ -203,6 +203,7 @@ public partial class frmItemClass : System.Web.UI.Page
 
         // Reset the page index
         grdItemClass.CurrentPageIndex = 0;
+        Session["ItemClassPgIndex"] = 0;
         // The stored criteria text is dropped here and rebuilt by GetFilterString only after a
         // successful bind.
         Session.Remove("ItemClassCriteria");

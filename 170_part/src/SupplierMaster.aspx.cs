@@ -189,6 +189,7 @@ public partial class SupplierMaster : System.Web.UI.Page
                 " FROM USERMASTER,SUPPLIERDETAILS,SUPPLIERMASTER Where USERMASTER.Id = SUPPLIERMASTER.UserId and  SUPPLIERMASTER.Id = SUPPLIERDETAILS.SUPPLIERId " + sSelect ;
         
         dgSupplier.CurrentPageIndex = 0;
+        Session["SupplierMasterPgIndex"] = 0;
         Session["ds"] = smSupplier.Search(ConfigurationSettings.AppSettings["ConnectionString"], sSelect);
         dgSupplier.DataSource = (DataSet)Session["ds"];
         dgSupplier.DataBind();

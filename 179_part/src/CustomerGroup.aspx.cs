@@ -143,6 +143,7 @@ public partial class CustomerGroup : System.Web.UI.Page
     {
         Session.Remove("CustomerGroupCriteria");
         dgCustomerGroup.CurrentPageIndex = 0;
+        Session["CustGroupPgIndex"] = 0;
         Search();
         //changed for select all
         btnSelectedRecord.Visible = true;

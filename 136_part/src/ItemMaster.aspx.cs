@@ -707,6 +707,7 @@ public class ItemMaster : System.Web.UI.Page
             // A new search always starts on page 0; an old index could be beyond the last page of
             // a smaller result.
             dgItem.CurrentPageIndex = 0;
+            Session["ItemMasterPgIndex"] = 0;
             exp.WriteToLog("btnGoClick", strCountQuery);
 
             dgItem.DataSource = ItemDtls.Search(ConfigurationSettings.AppSettings["ConnectionString"], strCountQuery);

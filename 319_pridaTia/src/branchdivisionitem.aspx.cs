@@ -558,9 +558,10 @@ namespace pridaTia
                 // table is still listed, with an empty branch name.
                 DataRelation BrandRel = Item.Relations.Add("BrandRelDesc", Item.Tables["Branch"].Columns["id"], Item.Tables["BranchDivisionItem"].Columns["branchid"], false);
                 HttpContext.Current.Session["ErrorPosition"] = "After Adding Brand Relation";
-                // This relation is created with constraints. Every divisionid in the result must
-                // exist in the Division table, otherwise Add throws and the method returns null.
-                DataRelation DivisionRel = Item.Relations.Add("DivisionRelDesc", Item.Tables["Division"].Columns["id"], Item.Tables["BranchDivisionItem"].Columns["divisionid"]);
+                // Built without constraints too: with a device subgroup in session the Division
+                // table holds only that subgroup's divisions, while a chosen brand lists items of
+                // any division, so such an item is listed with an empty division name.
+                DataRelation DivisionRel = Item.Relations.Add("DivisionRelDesc", Item.Tables["Division"].Columns["id"], Item.Tables["BranchDivisionItem"].Columns["divisionid"], false);
                 HttpContext.Current.Session["ErrorPosition"] = "After Adding Division Relation";
 
                 foreach (DataRow CurrentRow in Item.Tables["BranchDivisionItem"].Rows)

@@ -770,7 +770,7 @@ namespace pridaTia
             }
 
             // Get total number of rows
-            Session["SessiondsSELECT"] = ds.Table.Rows.Count;
+            Session["SessiondsSELECT"] = ds == null ? 0 : ds.Table.Rows.Count;
             int iLen = Convert.ToInt32(Session["SessiondsSELECT"]);
             int iPage = Convert.ToInt32(Session["BranchDivItPgIndex"]);
             int iRowCount = Convert.ToInt32(Session["RowCount"]);

@@ -781,6 +781,12 @@ namespace pridaTia
             // page gives 5, and a RowCount of 0 is guarded to avoid division by zero.
             if (iRowCount == 0) iRem = 0; else iRem = (iLen % iRowCount);
             int iPages = Convert.ToInt32(Session["Pages"]);
+            // A new search or deletions can leave fewer pages than the stored index expects.
+            if (iRowCount > 0 && iPage > (iLen - 1) / iRowCount)
+            {
+                iPage = Math.Max((iLen - 1) / iRowCount, 0);
+                Session["BranchDivItPgIndex"] = iPage;
+            }
             // A result smaller than one page can only be shown on page 0.
             if (iLen < iRowCount)
             {

@@ -484,6 +484,7 @@ public class frmAddNewArea : System.Web.UI.Page
 
             if (ddlParent.SelectedItem.Text == "INDIA")
             {
+                Session["nextParentName"] = ddlParent.SelectedValue;
                 strsql = "select Name from Settings where Id='AREALEVEL1ID'";
                 conn = new OdbcConnection(strConn);
                 conn.Open();
@@ -524,6 +525,7 @@ public class frmAddNewArea : System.Web.UI.Page
                     {
                         Session["nextLevelId"] = rdr["LevelId"].ToString();
                         nextLevelName = rdr["LevelName"].ToString();
+                        Session["nextLevelName"] = nextLevelName;
                         nextSeqNo = rdr["SeqNo"].ToString();
                         lblLevelName.Text = nextLevelName;
                         lblErrorMsg.Text = "";

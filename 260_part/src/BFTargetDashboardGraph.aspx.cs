@@ -484,8 +484,8 @@ public partial class BFTargetDashboardGraph : System.Web.UI.Page
                     string strItemData = string.Empty;
                     DataRow[] foundRows;
                     // Single quotes are doubled so a name such as O'Neil filters correctly. The
-                    // filter matches on name alone, not on YearSequence.
-                    foundRows = dt.Select("name='" + strItemName.Replace("'", "''") + "'");
+                    // filter matches on name and on this series' YearSequence.
+                    foundRows = dt.Select("name='" + strItemName.Replace("'", "''") + "' AND YearSequence='" + Convert.ToString(tblGetDistinctName.Rows[reader][1]).Replace("'", "''") + "'");
 
                     returnStr = returnStr + ",{type:`line`,name:`" + JsText(strItemName) + "`";
                     // A YearSequence of 2 is drawn solid and shown in the legend. A YearSequence

@@ -572,13 +572,13 @@ public partial class BFTargetDashboardGraph : System.Web.UI.Page
 
 
             }
-            // This strips the trailing comma after the last point. With no rows, it strips the "["
-            // that opens the points array instead.
-            if (!string.IsNullOrEmpty(strFirstYearJSONArray))
+            // This strips the trailing comma after the last point. With no rows there is none,
+            // and the "[" that opens the points array stays.
+            if (strFirstYearJSONArray.EndsWith(","))
                 strFirstYearJSONArray = strFirstYearJSONArray.Substring(0, strFirstYearJSONArray.Length - 1);
             strFirstYearJSONArray = strFirstYearJSONArray + "],color:\"" + colors[0] + "\"}";
 
-            if (!string.IsNullOrEmpty(strSecondYearJSONArray))
+            if (strSecondYearJSONArray.EndsWith(","))
                 strSecondYearJSONArray = strSecondYearJSONArray.Substring(0, strSecondYearJSONArray.Length - 1);
             strSecondYearJSONArray = strSecondYearJSONArray + "],color:\"" + colors[1] + "\"}";
 

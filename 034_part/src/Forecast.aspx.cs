@@ -214,9 +214,11 @@ public partial class Forecast : System.Web.UI.Page
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         ForecastTypeId = (string)Session["ForecastTypeId"];
+        OdbcTransaction trans = null;
         try
         {            
             con.Open();
+            trans = con.BeginTransaction();
             TextBox TxtQty;
             Label lblID;
             // ForecastTypeId "0" means the grid rows are brands and "1" means they are items. Any
@@ -226,7 +228,7 @@ public partial class Forecast : System.Web.UI.Page
                 //first delete existing records
                 strSqlQuery = "delete from forecast where plantype=? and targetid = ?";
                 strSqlQuery = strSqlQuery + " and month = ? and year = ? ";
-                OdbcCommand objCommand = new OdbcCommand(strSqlQuery, con);
+                OdbcCommand objCommand = new OdbcCommand(strSqlQuery, con, trans);
                 objCommand.Parameters.AddWithValue("@plantype", ddlPlantypeList.SelectedValue.ToString());
                 objCommand.Parameters.AddWithValue("@targetid", ddlDistributor.SelectedValue.ToString());
                 objCommand.Parameters.AddWithValue("@month", ddlMonth.SelectedValue);
@@ -240,15 +242,14 @@ public partial class Forecast : System.Web.UI.Page
                     TxtQty = (TextBox)i.FindControl("txtQTY");
                     // Blank or zero quantities are left out, so clearing a cell removes that
                     // entry, because the delete above already ran. Text that is not a number makes
-                    // Convert.ToDecimal throw, which ends the loop with the earlier rows already
-                    // saved.
+                    // Convert.ToDecimal throw, which rolls the delete and the earlier rows back.
                     if (lblID.Text != "" && TxtQty.Text != "" && Convert.ToDecimal(TxtQty.Text) > 0)
                     {
                         strSql = "select itemid from itemdetails where subgroupid=?";
-                        OdbcCommand cmd = new OdbcCommand(strSql, con);
+                        OdbcCommand cmd = new OdbcCommand(strSql, con, trans);
                         cmd.Parameters.AddWithValue("@subgroupid", lblID.Text);
                         // ExecuteScalar returns null when the brand has no itemdetails row, so
-                        // ToString throws and the remaining rows go unsaved. When several rows
+                        // ToString throws and the whole save is rolled back. When several rows
                         // match, only the first itemid is stored.
                         itemid = cmd.ExecuteScalar().ToString();
 
@@ -258,7 +259,7 @@ public partial class Forecast : System.Web.UI.Page
                         // the table's column order.
                         strSqlQuery = "INSERT INTO FORECAST values(?,?,?,?,?,?,?)";
 
-                        cmdUpdate = new OdbcCommand(strSqlQuery, con);
+                        cmdUpdate = new OdbcCommand(strSqlQuery, con, trans);
                         cmdUpdate.Parameters.AddWithValue("@plantype", ddlPlantypeList.SelectedValue);
                         cmdUpdate.Parameters.AddWithValue("@targetid", ddlDistributor.SelectedValue);
                         cmdUpdate.Parameters.AddWithValue("@brandid", lblID.Text);
@@ -274,7 +275,7 @@ public partial class Forecast : System.Web.UI.Page
             {
                 strSqlQuery = "delete from forecast where plantype=? and targetid = ?";
                 strSqlQuery = strSqlQuery + " and month = ? and year = ? ";
-                OdbcCommand objCommand = new OdbcCommand(strSqlQuery, con);
+                OdbcCommand objCommand = new OdbcCommand(strSqlQuery, con, trans);
                 objCommand.Parameters.AddWithValue("@plantype", ddlPlantypeList.SelectedValue.ToString());
                 objCommand.Parameters.AddWithValue("@targetid", ddlDistributor.SelectedValue.ToString());
                 objCommand.Parameters.AddWithValue("@month", ddlMonth.SelectedValue);
@@ -289,17 +290,17 @@ public partial class Forecast : System.Web.UI.Page
                     if (lblID.Text != "" && TxtQty.Text != "" && Convert.ToDecimal(TxtQty.Text) > 0)
                     {
                         // Finds the brand that this item belongs to. If there is no brand row,
-                        // ExecuteScalar returns null and the save stops at this grid line.
+                        // ExecuteScalar returns null and the whole save is rolled back.
                         strSql = "select subgroupid from itemdetails where groupid='brand' and itemid=?";
 
-                        OdbcCommand cmd1 = new OdbcCommand(strSql, con);
+                        OdbcCommand cmd1 = new OdbcCommand(strSql, con, trans);
                         cmd1.Parameters.AddWithValue("@itemid", lblID.Text);
                         brandid = cmd1.ExecuteScalar().ToString();
 
                         // Form Insert Update Query
                         strSqlQuery = "INSERT INTO FORECAST values(?,?,?,?,?,?,?)";
 
-                        cmdUpdate = new OdbcCommand(strSqlQuery, con);
+                        cmdUpdate = new OdbcCommand(strSqlQuery, con, trans);
                         cmdUpdate.Parameters.AddWithValue("@plantype", ddlPlantypeList.SelectedValue);
                         cmdUpdate.Parameters.AddWithValue("@targetid", ddlDistributor.SelectedValue);
                         cmdUpdate.Parameters.AddWithValue("@brandid", brandid);
@@ -311,9 +312,15 @@ public partial class Forecast : System.Web.UI.Page
                     }
                 }
             }
+            trans.Commit();
         }
         catch (Exception ex)
         {            
+            if (trans != null && trans.Connection != null)
+            {
+                trans.Rollback();
+            }
+            lblErrorMsg.Text = "Forecast could not be saved. Please check the entered values and try again.";
             exp.WriteToLog("Forcast: btnUpdate_Click()", ex.ToString());
         }
         finally

@@ -552,7 +552,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
         objFavouriteList = (List<ImportXmlData.FavouriteReport>)Session["objFavouriteList"];
         for (int i = 0; i < objFavouriteList.Count; i++)
         {
-            if (strreporttittle.Equals(objFavouriteList[i].ReportTitle))
+            if (Id.Equals(objFavouriteList[i].Id) || pridaTia.Text.Equals(objFavouriteList[i].ReportTitle))
             {
                 cntrow++;
             }

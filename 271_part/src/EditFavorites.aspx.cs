@@ -1064,7 +1064,8 @@ if(strDayFrequency!=null && strDayFrequency!="")
                 string strcb = cb.Text;
                 strcb = strcb.Substring((strcb.Length - 15), 15);
                 string strname=cb.Text.Substring(0,(cb.Text.Length-17));
-                lsbxUsers.Items.Add(new ListItem(strname, strcb));
+                if (lsbxUsers.Items.FindByValue(strcb) == null)
+                    lsbxUsers.Items.Add(new ListItem(strname, strcb));
 
             }
         }

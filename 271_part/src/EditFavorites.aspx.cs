@@ -123,6 +123,7 @@ OdbcCommand cmd=new OdbcCommand("select name from settings where id='SAPLMAILERP
                 }
             }
         }
+        conn.Close();
 
         if (ControlId != null)
         {

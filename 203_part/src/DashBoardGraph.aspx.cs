@@ -622,7 +622,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                                         KeyName = filtercriterianames[0];
                                                         KeyValues = filtercriterianames[1];
 
-                                                        if (KeyName.ToLower() == KeyId)
+                                                        if (KeyName.ToLower() == KeyId.ToLower())
                                                         {
                                                             break;
                                                         }
@@ -636,7 +636,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                                 foreach (DataRow dr in stateds.Tables[0].Rows)
                                                 {
 
-                                                    if (KeyValues.Contains(dr[KeyId].ToString()))
+                                                    if (KeyValues.Split(',').Contains(dr[KeyId].ToString()))
                                                     {
                                                         accordionpane.ContentContainer.Controls.Add(new System.Web.UI.LiteralControl("<li style=\"font-Size: 10px;margin-left:-35px;\"><input type='checkbox' name='" + KeyValue + @"' id=""" + KeyValue + iCount + @"""  class='dCheckBoxClasss'  value=""" + KeyId + "_" + dr[KeyId] + @""" checked>" + dr[KeyValue] + "</li>"));
                                                     }
@@ -1988,7 +1988,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                             KeyName = filtercriterianames[0];
                                             KeyValues = filtercriterianames[1];
 
-                                            if (KeyName.ToLower() == KeyId)
+                                            if (KeyName.ToLower() == KeyId.ToLower())
                                             {
                                                 break;
                                             }
@@ -2001,7 +2001,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                 {
                                     foreach (DataRow dr in stateds.Tables[0].Rows)
                                     {
-                                        if (KeyValues.Contains(dr[KeyId].ToString()))
+                                        if (KeyValues.Split(',').Contains(dr[KeyId].ToString()))
                                         {
                                             accordionpane.ContentContainer.Controls.Add(new System.Web.UI.LiteralControl("<li style=\"font-Size: 10px;margin-left:-35px;\"><input type='checkbox' name='" + KeyValue + @"' id=""" + KeyValue + iCount + @"""  class='dCheckBoxClasss'  value=""" + KeyId + "_" + dr[KeyId] + @""" checked>" + dr[KeyValue] + "</li>"));
                                         }

@@ -365,7 +365,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                     dt = JsonStringToDataTable(strJsonReturn);
                                     if (strDisplayType.ToLower() == "graph")
                                     {
-                                        if (dt != null && dt.Rows[0][0].ToString().ToLower() != "data not found")
+                                        if (dt != null && dt.Rows.Count > 0 && dt.Rows[0][0].ToString().ToLower() != "data not found")
                                         {
                                             int grandTotal = 0;
                                             if (strGraphType.ToLower() != "odometer")
@@ -448,7 +448,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                             }
 
                                         }
-                                        else if (dt != null && dt.Rows[0][0].ToString().ToLower() == "data not found")
+                                        else if (dt != null && dt.Rows.Count > 0 && dt.Rows[0][0].ToString().ToLower() == "data not found")
                                         {
                                             if (intGraphsCount == 0)
                                             {

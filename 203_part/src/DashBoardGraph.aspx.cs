@@ -1597,9 +1597,10 @@ public partial class DashBoardGraph : System.Web.UI.Page
                     strURL = DsGraph.Tables[0].Rows[l]["URL"].ToString();
                     strFilter = DsGraph.Tables[0].Rows[l]["Filter"].ToString();
                     strUOM = DsGraph.Tables[0].Rows[l]["ApplicableUOM"].ToString();
+                    string strGraphFilterValue = filter;
                     if (!string.IsNullOrEmpty(strFilter) && !string.IsNullOrEmpty(filter))
                     {
-                        filter = ReturnGraphFilter(strFilter, filter);
+                        strGraphFilterValue = ReturnGraphFilter(strFilter, filter);
                     }
                     if (!string.IsNullOrEmpty(strURL))
                     {
@@ -1661,7 +1662,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                         this.Page.ClientScript.RegisterClientScriptBlock(GetType(), "setHeight", "<script language='javascript'>$(document).ready(function() {setHeight('" + TabContainerId + "');});</script>");
 
                         strGraphExecStmt = strGraphExecStmt.Replace("@UserId", (string)Session["UserId"]);
-                        strGraphExecStmt = strGraphExecStmt.Replace("@Filters", Uri.EscapeDataString(filter ?? string.Empty));
+                        strGraphExecStmt = strGraphExecStmt.Replace("@Filters", Uri.EscapeDataString(strGraphFilterValue ?? string.Empty));
                         strGraphExecStmt = strGraphExecStmt.Replace("@Region", Uri.EscapeDataString(region ?? string.Empty));
                         strGraphExecStmt = strGraphExecStmt.Replace("@FromDate", Uri.EscapeDataString(fromDate ?? string.Empty));
                         strGraphExecStmt = strGraphExecStmt.Replace("@ToDate", Uri.EscapeDataString(toDate ?? string.Empty));

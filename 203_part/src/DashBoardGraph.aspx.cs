@@ -2457,7 +2457,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
 
                     if (keyValue.ToLower() == selectedFilterCriteriaKeyValue[0].ToString().ToLower())
                     {
-                        ReturnFilter = item + "!";
+                        ReturnFilter += item + "!";
                         break;
                     }
                 }

@@ -1243,14 +1243,14 @@ public partial class DashBoardGraph : System.Web.UI.Page
         return dtMonth;
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string JsonforFourReagion(string pmonth, string BrandList)
     {
         try
         {
             DashboardChartService ObjDSC = new DashboardChartService();
 
-            string Json = ObjDSC.getRegionwiseSales(pmonth, strLoginUserID, "");
+            string Json = ObjDSC.getRegionwiseSales(pmonth, (string)System.Web.HttpContext.Current.Session["UserId"], "");
             WriteToLog("JsonforFourreagion(string pmonth,string BrandList) ", "JsonforFourreagion(" + pmonth + ",'') ");
             WriteToLog("JsonforFourreagion", Json);
             return Json;

@@ -117,6 +117,26 @@ public class Part317Tests
     }
 
     [Fact]
+    public async Task EditOrderPlacedKeepsEveryLineOfAnOrderLongerThanAPageWhenAnItemIsAdded()
+    {
+        string order = Id15(), placement = Id15(), added = Id15(), size = Id15();
+        var tag = "317L " + order.Substring(8);
+        // One line more than a page of the user's RowCount (Settings' ROWCOUNT, 20), each placed 4 cases.
+        for (int i = 0; i < 21; i++)
+            Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1); INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty) VALUES (@p2, @p0, 10);" +
+                " INSERT INTO OrderPlacedDetails (OrderId, ItemId, Qty) VALUES (@p3, @p0, 4)", Id15(), tag + " Item " + i, order, placement);
+        Sql("INSERT INTO OrderReceivedMaster (Id, IndentDate) VALUES (@p0, @p1); INSERT INTO OrderPlacedMaster (Id, OrderReceivedId, Date, Remarks) VALUES (@p2, @p0, '2034-05-04', @p3);" +
+            " INSERT INTO ItemMaster (Id, Name) VALUES (@p4, @p5); INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p6, 'ITEMSIZE', '750 ml');" +
+            " INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p4, 'ITEMSIZE', @p6)", order, DateTime.Today, placement, tag, added, tag + " Added", size);
+        using var browser = await Browser.AdminOnScreen("45.000", "4823.000", "OrderPlaced.aspx");
+        await browser.Open("EditOrderPlaced.aspx?ORDERID=" + placement);
+        await browser.Post("btnAdd", ("ddlItem", added), ("txtCases", "6"));
+        Assert.Contains("window.close()", await browser.Post("btnSave", ("txtDate", "06-May-2034")));
+        Assert.Equal(22, Convert.ToInt32(Sql("SELECT COUNT(*) FROM OrderPlacedDetails WHERE OrderId = @p0", placement)));
+        Assert.Equal(6, Convert.ToDouble(Sql("SELECT Qty FROM OrderPlacedDetails WHERE OrderId = @p0 AND ItemId = @p1", placement, added)));
+    }
+
+    [Fact]
     public async Task DayWiseDifferenceShowsEachDaysDifferenceAndExportsItsRows()
     {
         string area = Id15(), dealer = Id15(), item = Id15(), tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), erp = "E" + tag;
@@ -155,6 +175,36 @@ public class Part317Tests
             Assert.Contains("V4", xls);
             Assert.Contains("Data missing in Database", xls);
             Assert.DoesNotContain("V3", xls);
+        }
+        finally
+        {
+            File.Delete(file);
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", Admin, area);
+        }
+    }
+
+    [Fact]
+    public async Task DayWiseDifferenceReadsAQuotedFieldWithACommaAsOneField()
+    {
+        string area = Id15(), dealer = Id15(), item = Id15(), tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), erp = "E" + tag;
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p4, @p0); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p0, @p0);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@p1, @p2, @p3, @p0, 1);" +
+            " INSERT INTO DistributorFileTypeSettings (DistributorId, DateFormat) VALUES (@p1, 'dd/MMM/yyyy'); INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p5, @p5, 1)",
+            area, dealer, "317 Dealer " + tag, erp, Admin, item);
+        Sql("INSERT INTO Sales (DistributorId, ItemId, VoucherNumber, VoucherDate, CustomerCode, ItemCode, SaleQuantity, FreeQuantity, ChalanNumber, ChalanDate, PriceToStockiest)" +
+            " VALUES (@p0, @p1, 'V1', '2032-01-05', 'VEN', 'P1', 10, 0, 'C1', '2032-01-05', 12.5)", dealer, item);
+        // V8's customer is "VEN, North": one field, so the file holds one row more than the database on the 5th.
+        string file = Path.Combine(Browser.SiteFolder(), "WholeFileBackup", "SND_" + erp + "_SALE.txt");
+        File.WriteAllText(file, "\"V1\",\"05/Jan/2032\",\"VEN\",\"P1\",\"10\",\"0\",\"C1\",\"05/Jan/2032\",\"1\",\"12.5\"\n" +
+            "\"V8\",\"05/Jan/2032\",\"VEN, North\",\"P1\",\"3\",\"0\",\"C8\",\"05/Jan/2032\",\"1\",\"12.5\"\n");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4731.000", "DistributorDatabaseCompareReport.aspx");
+            var page = await browser.PostSelected("btnGenerate", "lstDistributor", erp);
+            await browser.Post("downloadExcel", ("differenceDataId", Regex.Match(page, "id='(" + erp + "_[^']*)'").Groups[1].Value));
+            page = await browser.Open("DistributorDayWiseDBDifference.aspx?FWHCFileType=SALE&ERPCode=" + erp);
+            var rows = Regex.Replace(Regex.Replace(page, "<[^>]*>", "|"), "(\\|\\s*)+", "|");
+            Assert.Contains("|05/Jan/2032|-1|", rows);
         }
         finally
         {

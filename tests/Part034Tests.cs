@@ -62,6 +62,25 @@ public class Part034Tests
     }
 
     [Fact]
+    public async Task AQuantityThatIsNoNumberKeepsTheSavedForecastAndSaysSo()
+    {
+        string area = NewId(), dist = NewId(), brand = NewId(), item = NewId();
+        var tag = "Q034" + area.Substring(7);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, tag + " Area", area + ",");
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dist, tag + " Dist", area);
+        Sql("INSERT INTO PItem (ItemId, Item, BrandId, Brand, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", item, tag + " Item", brand, tag + " Brand");
+        Sql("INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'Brand', @p1)", item, brand);
+
+        using var browser = await OpenForecast();
+        var choice = new[] { ("ddlPlantypeList", "2"), ("ddlDistributor", dist), ("ddlMonth", "4"), ("ddlYear", "2024") };
+        var box = QtyBox(await browser.Post("BtnDisplay", choice), item);
+        await browser.Post("btnUpdate", [.. choice, (box, "25")]);
+        Assert.Contains("Forecast could not be saved.", await browser.Post("btnUpdate", [.. choice, (box, "twenty")]));
+        Assert.Equal(25, Convert.ToDouble(Sql("SELECT Qty FROM Forecast WHERE TargetId = @p0 AND ItemId = @p1 AND PlanType = 2 AND Month = 4 AND Year = 2024", dist, item)));
+    }
+
+    [Fact]
     public async Task DisplayWithoutPlanTypeOrDistributorAsksForThem()
     {
         using var browser = await OpenForecast();

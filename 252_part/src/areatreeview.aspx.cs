@@ -245,7 +245,10 @@ public class areatreeview : System.Web.UI.Page,System.Web.SessionState.IRequires
 
             Session["ErrorPosition"] = "After  PopulateTree ending";
         }
-        catch (Exception){}
+        catch (Exception ex)
+        {
+            exp.WriteToLog("AreaTreeView.aspx.cs :PopulateTree", ex.ToString());
+        }
     }
     /// <summary>
     /// Runs when a node marked PopulateOnDemand is expanded; it adds every area whose ParentId is

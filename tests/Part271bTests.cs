@@ -127,4 +127,30 @@ public class Part271bTests
         Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM FavouriteReportUsers WHERE FavouriteId = @p0 AND UserId = @p1", id, Admin)));
         Assert.Contains("<ReportTitle>" + title + " New</ReportTitle>", File.ReadAllText(Path.Combine(Mailer(), "FavouriteReport.xml")));
     });
+
+    // Renamed to the title of a second favourite in the mailer's file, the favourite is refused and keeps its title.
+    [Fact]
+    public Task EditFavoritesRefusesATitleAnotherFavouriteHas() => WithFavourite(async (id, title) =>
+    {
+        string other = Number().ToString().PadLeft(15, '0'), reports = Path.Combine(Mailer(), "FavouriteReport.xml"), xml = File.ReadAllText(reports);
+        var second = Regex.Match(xml, "<FAVOURITEREPORT>.*</FAVOURITEREPORT>").Value.Replace(id, other).Replace(title, title + " Other");
+        File.WriteAllText(reports, xml.Replace("</DocumentElement>", second + "</DocumentElement>"));
+        using var browser = await Browser.AdminOnScreen("60.000", "4483.000", "Favourites.aspx");
+        await browser.Open("EditFavorites.aspx?Id=" + id);
+        Assert.Contains("Favourite report with this title already exists", await browser.Post("btUpdate", ("pridaTia", title + " Other")));
+        Assert.Equal(title, Sql("SELECT ReportTitle FROM FavouriteReport WHERE Id = @p0", id));
+    });
+
+    // All users checked on a favourite that the admin already receives: saved, the admin gets it once.
+    [Fact]
+    public Task EditFavoritesAllUsersKeepsEachUserOnce() => WithFavourite(async (id, title) =>
+    {
+        using var browser = await Browser.AdminOnScreen("60.000", "4483.000", "Favourites.aspx");
+        var page = await browser.Open("EditFavorites.aspx?Id=" + id);
+        // The admin's box in the users' grid stays checked, as a browser posts it.
+        var admin = (Regex.Match(page, "name=\"([^\"]*chkbox)\" checked=\"checked\"[^>]*/><label[^>]*>Administrator-").Groups[1].Value, "on");
+        await browser.Post("chkAllRights", admin, ("chkAllRights", "on"), ("__EVENTTARGET", "chkAllRights"));
+        Assert.Contains("self.close()", await browser.Post("btUpdate", admin, ("chkAllRights", "on")));
+        Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM FavouriteReportUsers WHERE FavouriteId = @p0 AND UserId = @p1", id, Admin)));
+    });
 }

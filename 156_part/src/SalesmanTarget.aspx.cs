@@ -183,6 +183,7 @@ public partial class SalesmanTarget : System.Web.UI.Page
         // A new search always starts on the first page, because the previous page index may not
         // exist in the new result.
         dgSalesmanTarget.CurrentPageIndex = 0;
+        Session["SalesmanTargetPgIndex"] = 0;
         FillDataGrid();
         if (dgSalesmanTarget.Items.Count > 0)
         {

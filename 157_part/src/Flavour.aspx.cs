@@ -187,6 +187,7 @@ public partial class Flavour : System.Web.UI.Page
     {
         //Initially make the Current Page index to 0.
         dgFlavour.CurrentPageIndex = 0;
+        Session["FlavourPgIndex"] = 0;
 
         //This function called after clicking on the search button
         Search();

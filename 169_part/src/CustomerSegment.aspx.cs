@@ -184,6 +184,7 @@ public class CustomerSegment : System.Web.UI.Page
         // The page index goes back to 0 before binding. A new result set may have fewer pages than
         // the index left from an earlier search.
         grdCustomerSegment.CurrentPageIndex = 0;
+        Session["CustClassPgIndex"] = 0;
         grdCustomerSegment.DataBind();
 
         // Stores the search criteria under "CustomerSegmentCriteria", which the Excel export uses

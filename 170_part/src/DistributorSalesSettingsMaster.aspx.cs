@@ -255,6 +255,7 @@ using System.Xml;
                 // The page index is reset before binding, because an index left over from an
                 // earlier, longer result could exceed the page count of the new result.
                 this.dgDistributors.CurrentPageIndex = 0;
+                Session["DistMasterPgIndex"] = 0;
                 this.dgDistributors.DataSource = dmDistributor.Search(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], whereClauseFinal);
                 this.dgDistributors.DataBind();
 

@@ -186,6 +186,7 @@ public partial class SupplierGroup : System.Web.UI.Page
         // new search always starts on page 1.
         Session.Remove("SupplierGroupCriteria");
         dgSupplierGroup.CurrentPageIndex = 0;
+        Session["SupGroupPgIndex"] = 0;
         Search();
         btnSelectedRecord.Visible = true;
     }

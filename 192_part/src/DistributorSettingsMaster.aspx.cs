@@ -266,6 +266,7 @@ public partial class DistributorSettingsMaster : System.Web.UI.Page
             // Paging goes back to the first page, so a new result is never shown at a page index
             // that no longer exists.
             dgDistributors.CurrentPageIndex = 0;
+            Session["DistMasterPgIndex"] = 0;
             dgDistributors.DataSource = dmDistributor.Search(ConfigurationSettings.AppSettings["ConnectionString"], sql);
             dgDistributors.DataBind();
 

@@ -109,6 +109,7 @@ public partial class GiftMaster : System.Web.UI.Page
         // A new search returns to the first page, because the old page index may be beyond the new
         // result set.
         dgGiftMaster.CurrentPageIndex = 0;
+        Session["DivPgIndex"] = 0;
         Search();
         btnSelectedRecord.Visible = true;
     }

@@ -170,6 +170,7 @@ public partial class SupplierType : System.Web.UI.Page
         // Reset to the first page before binding, because a page index left over from an earlier,
         // larger result would be out of range for a smaller one.
         grdSupplierType.CurrentPageIndex = 0;
+        Session["supClassPgIndex"] = 0;
         grdSupplierType.DataBind();
         // GetFilterString stores the criteria in Session["SupplierTypeCriteria"] for the Excel export.
         objGen.GetFilterString(Name,Alias,"SupplierTypeCriteria");

@@ -184,6 +184,7 @@ public class CustomerSubSegment : System.Web.UI.Page
         grdCustomerSubSegment.DataSource = (DataSet)customerSubSegment.Search(connectionString, Name, Alias, Group);
         //Assigning the Current page index to zero which will display the first page
         grdCustomerSubSegment.CurrentPageIndex = 0;
+        Session["CustClassPgIndex"] = 0;
         //Loading the filtered records into the Customer DataGrid.
         grdCustomerSubSegment.DataBind();
         // The criteria were removed above, so only this search's filter text reaches the Excel

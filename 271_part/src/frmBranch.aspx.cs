@@ -206,6 +206,7 @@ public partial class frmBranch : System.Web.UI.Page
             Session.Remove("BranchCriteria");
             
             grdBranch.CurrentPageIndex = 0;
+            Session["BranchCurrentPgIndex"] = 0;
 
             DataSet ds = Search1(connectionString,txtName.Text.Trim(),txtAlias.Text.Trim(), strAreaId);
 

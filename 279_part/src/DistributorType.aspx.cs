@@ -259,6 +259,7 @@ public partial class DistributorType : System.Web.UI.Page
     private void btSearch_Click(object sender, System.EventArgs e)
     {
         this.dgDistributorType.CurrentPageIndex = 0;
+        Session["DistTypePgIndex"] = 0;
         Search();
         this.btnSelectedRecord.Visible = true;
     }

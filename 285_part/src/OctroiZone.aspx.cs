@@ -191,6 +191,7 @@ public class OctroiZone : System.Web.UI.Page
         // Resetting to page 0 keeps a new, possibly shorter, result from being bound at a page
         // index it does not have.
         dgOctroi.CurrentPageIndex = 0;
+        Session["OctroiZonePgIndex"] = 0;
         Search();
         this.btnSelectedRecord.Visible = true;
 

@@ -229,6 +229,7 @@ protected System.Web.UI.HtmlControls.HtmlHead Head1;
 			// A new search always starts from the first page. Keeping an old index could point
 			// past the end of the new result.
 			grdProductTree.CurrentPageIndex=0;
+			Session["AreaTreePgIndex"]=0;
 
 			grdProductTree.DataSource = ProductSearch(ConfigurationSettings.AppSettings["ConnectionString"],
 													txtName.Text.Trim().ToString(),

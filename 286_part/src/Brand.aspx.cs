@@ -144,6 +144,7 @@ public partial class Brand : System.Web.UI.Page
     private void btSearch_Click(object sender, System.EventArgs e)
     {
         dgBrand.CurrentPageIndex = 0;//Reset to the first
+        Session["BrandPgIndex"] = 0;
         Search();
         btnSelectedRecord.Visible = true;
 

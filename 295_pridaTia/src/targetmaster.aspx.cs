@@ -231,6 +231,7 @@ namespace pridaTia
             }
           
             Session["gridPageIndex"] = 0;
+            Session["SchMasterPgIndex"] = 0;
             if (txtFromDt.Text != "")
             {
                 bool boolTemp = true;

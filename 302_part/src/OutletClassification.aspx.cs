@@ -119,6 +119,7 @@ public partial class OutletClassification : System.Web.UI.Page
         // The page index is reset before binding. Otherwise an index left over from a longer
         // earlier result could be past the last page of the new one.
         grdOutletClass.CurrentPageIndex = 0;
+        Session["CustClassPgIndex"] = 0;
         grdOutletClass.DataBind();
         btnSelectedRecord.Visible = true;
 

@@ -145,6 +145,7 @@ public partial class ClaimType : System.Web.UI.Page
         Group = "CLAIMTYPE";
         grdClaimType.DataSource = claimType.Search(connectionString, Name, Alias, Group);
         grdClaimType.CurrentPageIndex = 0;
+        Session["ClaimTypePgIndex"] = 0;
         grdClaimType.DataBind();
 
         objGen.GetFilterString(Name, Alias, "ClaimTypeCriteria");

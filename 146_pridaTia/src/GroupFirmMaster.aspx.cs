@@ -226,6 +226,7 @@ namespace pridaTia
                 // A timeout of zero lets the query run with no time limit.
                 aptGroupFirmMaster.SelectCommand.CommandTimeout = 0;
                 aptGroupFirmMaster.Fill(dsGroupFirmMaster);
+                dgGroupFirmMaster.CurrentPageIndex = 0;
                 dgGroupFirmMaster.DataSource = dsGroupFirmMaster;
                 dgGroupFirmMaster.DataBind();
                 //For Session(Crystal Report-User Defined)

@@ -146,6 +146,8 @@ public partial class frmItemSize : System.Web.UI.Page
         try
         {
             connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
+            grdItemSize.CurrentPageIndex = 0;
+            Session["ItemSizePgIndex"] = 0;
             grdItemSize.DataSource = itemSize.Search(connectionString, stName, stAlias, stGroup);
             grdItemSize.DataBind();
             objGen.GetFilterString(stName, stAlias, "ItemSizeCriteria");

@@ -107,6 +107,11 @@ public partial class PurchaseOrderSchemeListing : System.Web.UI.Page
                 int dsintra = Convert.ToInt32(Session["SessiondsSELECT"]);
                 int dsi = Convert.ToInt32(Session["DistMasterPgIndex"]);
                 int Rows = Convert.ToInt32(Session["RowCount"]);
+                if (Rows > 0 && dsi > (dsintra - 1) / Rows)
+                {
+                    dsi = (dsintra - 1) / Rows;
+                    Session["DistMasterPgIndex"] = dsi;
+                }
                 int Pgcount = Convert.ToInt32(Session["DistMasterPgCount"]);
                 // The page to show is worked out from the index and the page count saved by the
                 // last navigation. Example: with 25 rows and a page size of 10, divd is 5, so the

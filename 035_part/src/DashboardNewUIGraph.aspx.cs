@@ -231,7 +231,7 @@ public partial class DashboardGraphReport : System.Web.UI.Page
     /// Function Description-UI for national graph.
     /// Job-The function provides JSON for National graph.
     /// </summary>
-    [System.Web.Services.WebMethod]
+    [System.Web.Services.WebMethod(EnableSession = true)]
     public static string JsonforFourReagion(string pmonth, string BrandList)
     {
         try
@@ -246,7 +246,7 @@ public partial class DashboardGraphReport : System.Web.UI.Page
                     HttpContext.Current.Session["FinalData"] = null;
 
                     DashboardChartService objDshbrd = new DashboardChartService();
-                    nationalResult = objDshbrd.getRegionwiseSales(pmonth, strLoginUserID, BrandList);
+                    nationalResult = objDshbrd.getRegionwiseSales(pmonth, (string)HttpContext.Current.Session["UserId"], BrandList);
                     WriteToLog("JsonforFourreagion(string pmonth,string BrandList) ", "JsonforFourreagion(" + pmonth + "," + BrandList + ") ", logfile);
                     WriteToLog("JsonforFourreagion", nationalResult, logfile);
                     return nationalResult;

@@ -166,6 +166,7 @@ namespace pridaTia
             if (Session["strImagesNames"] != null)
             {
                 strImagesNames = Session["strImagesNames"].ToString();
+                Session["strImagesNames"] = null;
             }
             HiddenField lblCustomerId = (HiddenField)gr.FindControl("lblCustomerId");
             HiddenField lblAssetApprovalId = (HiddenField)gr.FindControl("lblAssetApprovalId");
@@ -340,7 +341,7 @@ namespace pridaTia
                 if (strAssetIds != null && strFromDate != null && strCustomerId != null && strAssetApprovalId != null)
                 {
                     int i = 0;
-                    String[] strAssetId = strAssetIds.Split(',');
+                    String[] strAssetId = strAssetIds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     bool res = false;
                     OdbcConnection conn = new OdbcConnection(connectionString);
                     foreach (string s in strAssetId)

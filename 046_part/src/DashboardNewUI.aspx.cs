@@ -37,6 +37,7 @@ public partial class DashboardNewUI : System.Web.UI.Page
         if (!string.IsNullOrEmpty(strUserId))
         {
             strLoginUserID = strUserId.ToString();
+            Session["LoginUserID"] = strUserId;
             lblMessage.Text = "FG";
             if (!IsPostBack)
             {
@@ -172,13 +173,13 @@ public partial class DashboardNewUI : System.Web.UI.Page
 
     #region Web Methods
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string JsonforFourReagion(string pmonth, string BrandList)
     {
         try
         {
             DashboardChartService objDashboardChartService = new DashboardChartService();
-            string strJson = objDashboardChartService.getRegionwiseSales(pmonth, strLoginUserID.ToString(), "");
+            string strJson = objDashboardChartService.getRegionwiseSales(pmonth, Convert.ToString(HttpContext.Current.Session["LoginUserID"]), "");
             WriteToLog("JsonforFourreagion(string pmonth,string BrandList) ", "JsonforFourreagion(" + pmonth + ",'') ", logfile);
             WriteToLog("JsonforFourreagion", strJson, logfile);
             return strJson;

@@ -511,6 +511,7 @@ namespace pridaTia
                         zip.Save(Response.OutputStream);
                         Response.Flush();
                     }
+                    conn.Close();
                     HttpContext.Current.Response.End();
                 }
                 else
@@ -592,6 +593,8 @@ namespace pridaTia
             lblFileExist.ForeColor = System.Drawing.Color.Green;
             command = new OdbcCommand();
             conn.Open();
+            try
+            {
             HttpFileCollection hfc = Request.Files;
             bool _FileExist = true;
             lblMessage.Text = "";
@@ -669,6 +672,7 @@ namespace pridaTia
 
                     if (_FileExist == true)
                     {
+                        bool blSaved = true;
                         for (int iUploadedCnt = 0; iUploadedCnt < hfc.Count; iUploadedCnt++)
                         {
                             if (hfc[iUploadedCnt] != null)
@@ -694,12 +698,16 @@ namespace pridaTia
                                 {
                                     exp.WriteToLog("FolderExplorer.aspx.cs :ImgBtnUpload_Click() ", ex.ToString());
                                     lblFileExist.Text = lblMessage.Text + "Error saving file <b>" + hfc[iUploadedCnt].FileName + "</b>";
+                                    blSaved = false;
                                     lblFileExist.ForeColor = System.Drawing.Color.Red;
                                 }
                             }
                         }
 
-                        lblFileExist.Text = lblMessage.Text + "Files Uploaded Successfully ";
+                        if (blSaved)
+                        {
+                            lblFileExist.Text = lblMessage.Text + "Files Uploaded Successfully ";
+                        }
                         
                     }
                     else
@@ -725,6 +733,11 @@ namespace pridaTia
             {
                 lblFileExist.Text = lblMessage.Text + " Please select folder for upload ";
                 lblFileExist.ForeColor = System.Drawing.Color.Red;
+            }
+            }
+            finally
+            {
+                conn.Close();
             }
         }
         public bool IsSafeCSVContent(string csvContent)

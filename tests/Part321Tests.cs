@@ -29,7 +29,10 @@ public class Part321Tests
             var page = await browser.Post("btSearch", ("txtDistributorGroup", tag), ("txtAlias", ""));
             Assert.Contains(">" + tag + " Wholesale</a>", page);
             Assert.DoesNotContain(tag + " Large", page);
-            Assert.Contains(tag + " Wholesale", Browser.FileText(await browser.PostForPopupFile("Export")));
+            // The export comes back with the post itself, not as a file left in the web folder for a popup.
+            var export = Browser.FileText(await browser.PostForFile("Export"));
+            Assert.Contains(tag + " Wholesale", export);
+            Assert.DoesNotContain("window.open", export);
             Assert.Contains(tag + " Wholesale", Encoding.UTF8.GetString(await browser.PostForFile("Text")));
             var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;[^>]*>" + tag).Groups[1].Value;
             Assert.Contains("AddNew.aspx?Group=DISTRIBUTORGROUP&ID=" + id, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link)));

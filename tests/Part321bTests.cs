@@ -44,6 +44,27 @@ public class Part321bTests
         using var browser = await Browser.AdminOnScreen("10.000", "5070.000", "AreaLevelListing.aspx");
         Assert.Contains("Display order should not greater than the number of Area level Sequences",
             await browser.Open("AreaLevelListing.aspx?oldDispOrder=1&newDispOrder=999999&levelId=0000000002"));
+        Assert.Contains("Display order should not greater than the number of Area level Sequences",
+            await browser.Open("AreaLevelListing.aspx?oldDispOrder=1&newDispOrder=0&levelId=0000000002"));
+    }
+
+    // The details popup sends a level moved down back to the list, which shows it at the place given.
+    [Fact]
+    public async Task AreaLevelListingShowsTheLevelAtThePlaceTheDetailsGaveIt()
+    {
+        string tag = Tag("321V"), first = Random.Shared.Next(100000000, 999999999).ToString(), second = (long.Parse(first) + 1).ToString();
+        Sql("INSERT INTO AreaLevelSequence (LevelId, LevelName, SeqNo) VALUES (@p0, @p1, 950000001), (@p2, @p3, 950000002)", first, tag + " Zone", second, tag + " Beat");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "5070.000", "AreaLevelListing.aspx");
+            int last = Regex.Matches(browser.Html, "<option").Count;
+            var page = await browser.Open($"AreaLevelListing.aspx?Reload=100&oldDispOrder={last - 1}&newDispOrder={last}&levelId={first}");
+            Assert.Matches(tag + " Beat \\([^)]*\\)</option>\\s*<option[^>]*>" + tag + " Zone \\(" + last + "\\)</option>", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM AreaLevelSequence WHERE LevelId IN (@p0, @p1)", first, second);
+        }
     }
 
     [Fact]

@@ -60,12 +60,23 @@ public class Part321dTests
             var page = await browser.Post("btnYTDSalesAnalysis");
             Assert.Matches("<td>" + tag + " A</td><td>12(\\.00)?</td><td>8(\\.00)?</td><td>50(\\.00)?</td>", page);
             Assert.Contains("Count of distributors: 1", page);
+            // The export keeps the report's own column names, in the file and in the grid shown after it.
+            Assert.Matches(">Outlet Segment</td><td[^>]*>YTD</td>", Browser.FileText(await browser.PostForPopupFile("btExcel", ("btExcel.x", "1"), ("btExcel.y", "1"))));
+            Assert.Matches(">Outlet Segment</t[dh]><t[dh][^>]*>YTD</t[dh]>", await browser.Post("btnYTDSalesAnalysis"));
         }
         finally
         {
             Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM PCustomer WHERE CustomerId = @p1; DELETE FROM PItem WHERE ItemId = @p2;" +
                 " DELETE FROM DistributorDivisionVerification WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0", dist, c1, item);
         }
+    }
+
+    [Fact]
+    public async Task DashboardOutletSegmentFindsNoDataAfterClear()
+    {
+        using var browser = await Browser.AdminOnScreen("40.000", "5071.000", "DashboardOutletSegment.aspx");
+        await browser.Post("btnClear");
+        Assert.Contains("Data not found", await browser.Post("btnOutletSegmentListing"));
     }
 
     [Fact]

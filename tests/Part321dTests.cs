@@ -79,6 +79,32 @@ public class Part321dTests
         Assert.Contains("Data not found", await browser.Post("btnOutletSegmentListing"));
     }
 
+    // A distributor's own login (type 3) lists only its distributors, also after choosing a distributor type.
+    [Fact]
+    public async Task DashboardOutletSegmentKeepsADistributorsLoginToItsOwnDistributors()
+    {
+        string tag = Tag("321R"), user = Id15(), login = "u321r" + user.Substring(9), type = Id15(), own = Id15(), other = Id15();
+        Sql("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, '" + Db.Pw + "', 3, 1, 0);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, IsActive, UserId, DistributorTypeId, DistributorType) VALUES (@p2, @p3, 1, @p0, @p4, @p5), (@p6, @p7, 1, @p8, @p4, @p5);" +
+            " INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated) VALUES (@p2, @p2, 1), (@p6, @p6, 1)",
+            user, login, own, tag + " Own", type, tag + " Type", other, tag + " Other", Id15());
+        try
+        {
+            using var browser = new Browser();
+            await browser.Open("Login.aspx");
+            await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", "pw"));
+            Assert.Contains(tag + " Own</option>", await browser.Open("DashboardOutletSegment.aspx"));
+            var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlDistributorType"), ("ddlDistributorType", type));
+            Assert.Contains(tag + " Own</option>", page);
+            Assert.DoesNotContain(tag + " Other</option>", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM DistributorDivisionVerification WHERE DistributorId IN (@p0, @p1); DELETE FROM PDistributor WHERE DistributorId IN (@p0, @p1); DELETE FROM UserMaster WHERE Id = @p2",
+                own, other, user);
+        }
+    }
+
     [Fact]
     public async Task StockAndSalesAnalysisListsItsGroupsAndRefusesABadDate()
     {

@@ -153,6 +153,8 @@ public class Part321cTests
             var cells = Regex.Matches(row, "<td[^>]*>\\s*([^<]*?)\\s*</td>").Select(c => Regex.Replace(c.Groups[1].Value, "\\.0+$", ""));
             Assert.Equal(new[] { tag + " Dist", tag + " Shop", tag + " Brand", tag + " Zone", "10", "500", "4", "20" }, cells);
             Assert.Contains(">" + tag + " Shop<", Encoding.UTF8.GetString(await browser.PostForFile("btnExcel", ("cmbDistributor", dist), ("cmbBrand", brand), ("cmbOZ", zone), ("txtFromDate", "01-Mar-2026"), ("txtToDate", "31-Mar-2026"))));
+            // A from date that is no day fails the report: the summary of the last run is not left standing as if it were this one's.
+            Assert.DoesNotContain(tag + " Shop", await browser.Post("btnGenerate", ("cmbDistributor", dist), ("cmbBrand", brand), ("cmbOZ", zone), ("txtFromDate", "31-Feb-2026"), ("txtToDate", "31-Mar-2026")));
         }
         finally
         {

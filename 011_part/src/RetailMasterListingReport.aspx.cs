@@ -87,6 +87,7 @@ public class RetailMasterListingReport : System.Web.UI.Page
         ucId.Redirect();
     }
 
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -126,6 +127,9 @@ public class RetailMasterListingReport : System.Web.UI.Page
             {
                 this.Response.Redirect("Menu.aspx", false);
                 this.Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                this.con.Close();
+                return;
             }
             this.con.Close();
             this.exp.WriteToLog("RetailMasterListingReport.aspx.cs :Page Load ", "");
@@ -221,6 +225,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void ddlCriteria_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             ddlValue.Items.Clear();
@@ -349,6 +357,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void btnAddCriteria_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             dataTable = new DataTable();
@@ -372,6 +384,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void btnRemoveCriteria_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         if (lstCriteria.SelectedIndex != -1)
         {
             dataTable = (DataTable)Session["grpList"];
@@ -387,6 +403,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void btnExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         Session["ErrorLocation"] = "Error in RetailMasterListingReport.aspx.cs :btnExcel_Click()";
         Session["ErrorPosition"] = "Before Export()";
         bool IsExcel = false;
@@ -515,6 +535,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void btnText_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         Session["ErrorLocation"] = "Error in RetailMasterListingReport.aspx.cs :btnText_Click()";
         Session["ErrorPosition"] = "Before Export()";
         try
@@ -566,6 +590,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void dgLeftNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgRetailMaster.CurrentPageIndex = (int)e.CommandArgument;
 
         BindGrid();
@@ -581,6 +609,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void dgCenterNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgRetailMaster.CurrentPageIndex = (int)e.CommandArgument;
 
         BindGrid();
@@ -595,6 +627,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void dgRightNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgRetailMaster.CurrentPageIndex = (int)e.CommandArgument;
         BindGrid();
         Session["PgIndex"] = dgRetailMaster.CurrentPageIndex;
@@ -608,6 +644,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string ControlId = "506";
         string Param="";
         string Param1 = "";
@@ -702,6 +742,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
     // This Procedure Call the Sp based on the Selected Criteria
     protected void btnGo_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string sqlStr = "";
         string Parameters = "";
         Session["PgIndex"] = 0;
@@ -1232,6 +1276,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void btnReset_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         txtAreaName.Text = "";
         txtAreaID.Text = "";
         lblErrorMsg.Visible = false;
@@ -1258,6 +1306,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     protected void txtFromDt_TextChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         ddlCreationDate.DataSource = null;
         ddlCreationDate.DataBind();
         string string1 = ConfigurationManager.AppSettings["ConnectionString"];
@@ -1322,6 +1374,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
     }
     protected void txtToDt_TextChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // Mono's PageAsyncTask has only the begin/end form: the task stands for the IAsyncResult.
         PageAsyncTask vstrAsyncTask = new PageAsyncTask((s, a, cb, st) => LoadCreationDatesAsync(), ar => ((Task)ar).Wait(), null, null);
         RegisterAsyncTask(vstrAsyncTask);

@@ -55,6 +55,7 @@ namespace pridaTia
             ucId.Redirect();
         }
         
+        private bool isAccessDenied;
         protected void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -84,10 +85,14 @@ namespace pridaTia
                 {
                     hasPageAccess = false;
                     // With endResponse false, this redirect does not abort the thread, so the rest
-                    // of the page lifecycle still runs. hasPageAccess is set first so that the
-                    // click handlers can refuse to act.
+                    // of the page lifecycle still runs. The return below skips the rest of
+                    // Page_Load, and every click handler returns at once on isAccessDenied (Add
+                    // and Delete also check hasPageAccess).
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("AssetVendorInfo.aspx.cs :Page Load ", "");
@@ -252,6 +257,10 @@ namespace pridaTia
         }
         private void btAdd_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The click handlers check the access flag and the button state again. Buttons are
             // enabled only by the role file read in Page_Load, and the access check can leave the
             // lifecycle running.
@@ -521,6 +530,10 @@ namespace pridaTia
         }
         private void btCancel_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // Closes the popup without saving and drops the before values stored for an edit.
             Response.Write("<script language='javascript'> {self.window.close();} </script>");
             Session.Remove("valuesBeforeOperation");
@@ -546,6 +559,10 @@ namespace pridaTia
 
         private void btDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (!hasPageAccess || !btDelete.Enabled)
             {
                 return;

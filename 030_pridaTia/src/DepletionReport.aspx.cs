@@ -48,6 +48,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -73,6 +74,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -129,6 +133,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReportGrid.CurrentPageIndex = 0;
             try
             {
@@ -848,6 +856,10 @@ namespace pridaTia
 
         protected void dgLeftNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
             oDS = (DataSet)Session["dsReport"];
             dgReportGrid.DataSource = oDS;
@@ -855,6 +867,10 @@ namespace pridaTia
         }
         protected void dgCenterNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
             oDS = (DataSet)Session["dsReport"];
             dgReportGrid.DataSource = oDS;
@@ -863,6 +879,10 @@ namespace pridaTia
         }
         protected void dgRightNav_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
             oDS = (DataSet)Session["dsReport"];
             dgReportGrid.DataSource = oDS;
@@ -872,6 +892,10 @@ namespace pridaTia
 
         protected void btnCSV_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string _Header = "";
             string strSqlFileName = string.Empty;
             string strFullPath = string.Empty;
@@ -931,6 +955,10 @@ namespace pridaTia
 
         protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = (string)Session["dtTimeStamp"];
             string ControlId = (string)Session["ControlId" + dtTimeStamp];
             String RptTitle = string.Empty;
@@ -945,12 +973,20 @@ namespace pridaTia
 
         protected void ddlSalesfor_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             FillCombo();
             ClientScript.RegisterStartupScript(this.GetType(), "alert", "GetDistributor();", true);
         }
 
         protected void btnLoadDistributor_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strAreaName = txtAreaName.Text;
             string strAreaId = txtAreaID.Text;
             string SqlStr = string.Empty;

@@ -37,6 +37,7 @@ namespace pridaTia
 
         OdbcConnection odbcConn, conUrl;
         OdbcCommand cmdUrl, cm;
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -59,6 +60,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("PotentialClaimReport.aspx.cs :Page Load ", "");
@@ -154,6 +158,10 @@ namespace pridaTia
 
         protected void btnPotential_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string cSummary = "";
             string Scheme = "";
             lblErrorMsg.Text = string.Empty;
@@ -288,6 +296,10 @@ namespace pridaTia
         /// <param name="e"></param>
         protected void btnCSV_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strRecords = "";
             string strFilename = string.Empty;
             string strFilepath = string.Empty;
@@ -399,6 +411,10 @@ namespace pridaTia
 
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
             oDS = (DataSet)Session["dsReport"];
             dgReportGrid.DataSource = oDS;
@@ -407,6 +423,10 @@ namespace pridaTia
 
         protected void dgCenterNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
             oDS = (DataSet)Session["dsReport"];
             dgReportGrid.DataSource = oDS;
@@ -416,6 +436,10 @@ namespace pridaTia
 
         protected void dgRightNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
             oDS = (DataSet)Session["dsReport"];
             dgReportGrid.DataSource = oDS;
@@ -429,6 +453,10 @@ namespace pridaTia
         /// <param name="e"></param>
         protected void ddlSPR_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             String strQry = String.Empty;
             try
             {
@@ -492,6 +520,10 @@ namespace pridaTia
         /// <param name="e"></param>
         protected void btnGetSPR_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ddlSPR.Visible = true;
             chkScheme.Visible = true;
             btnPotential.Visible = true;
@@ -554,6 +586,10 @@ namespace pridaTia
         /// <param name="e"></param>
         protected void chkAllScheme_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             bool blCheckVal = chkAllScheme.Checked;
             foreach (ListItem item in chkScheme.Items)
             {

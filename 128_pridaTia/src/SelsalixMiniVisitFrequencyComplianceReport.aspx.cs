@@ -39,6 +39,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -62,6 +63,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 export.WriteToLog("SelsalixMiniVisitFrequencyComplianceReport.aspx.cs :Page Load ", "");
@@ -163,6 +167,10 @@ namespace pridaTia
 
         protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = Convert.ToString(Session["VisitFrequencyDtTimeStamp"]);
             string strFileName = string.Empty;
 
@@ -176,6 +184,10 @@ namespace pridaTia
 
         protected void MyLnkButton_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 ClientScript.RegisterStartupScript(GetType(), "alert", "getAreaTree();", true);
@@ -205,6 +217,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string Area = string.Empty, customerSegment = string.Empty, customerSubSegment = string.Empty, strMonth = string.Empty, strsubCriteria = string.Empty,
                strUser = string.Empty, strMonthText = string.Empty;
             DataSet ds = new DataSet();
@@ -385,6 +401,10 @@ namespace pridaTia
 
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstCustomerSegment.ClearSelection();
             lstCustomerSubSegment.ClearSelection();
             lstUser.ClearSelection();
@@ -400,6 +420,10 @@ namespace pridaTia
 
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet myDataSet = (DataSet)Session["dsVisitFrequencyReport"];
             string strTitle = string.Empty;
             try
@@ -514,6 +538,10 @@ namespace pridaTia
 
         protected void chkIncludeAll_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strQuery = string.Empty;
             OdbcConnection myCon = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
             if (myCon.State == ConnectionState.Closed)
@@ -549,6 +577,10 @@ namespace pridaTia
 
         protected void btnExportCSV_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet myDataSet = (DataSet)Session["dsVisitFrequencyReport"];
             string strCriteria = string.Empty;
             try
@@ -582,6 +614,10 @@ namespace pridaTia
 
         protected void btnExportTxt_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet myDataSet = (DataSet)Session["dsVisitFrequencyReport"];
             string strCriteria = string.Empty;
             try

@@ -62,6 +62,7 @@ namespace pridaTia
 
         #region "Event Handlers"
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             #region Page Control Level Rights
@@ -86,6 +87,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                  export.WriteToLog("SelsalixMiniSalesmanScoreCards.aspx.cs :Page Load ", "");
@@ -400,6 +404,10 @@ namespace pridaTia
         /* ddlCity_SelectedIndexChanged() event is used to fill Salesman on the basis of city Selection */
         protected void ddlCity_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (ddlCity.SelectedIndex > 0)
@@ -417,6 +425,10 @@ namespace pridaTia
         /* ddlState_SelectedIndexChanged() event is used to fill Salesman and City on the basis of State Selection */
         protected void ddlState_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (ddlState.SelectedIndex > 0)
@@ -435,6 +447,10 @@ namespace pridaTia
         // ddlSalesman_SelectedIndexChanged Event starts.
         protected void ddlSalesman_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (ddlSalesman.SelectedIndex > 0)
@@ -453,6 +469,10 @@ namespace pridaTia
         // btnGo_Click Event starts.
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strStateId = string.Empty;
             string strCityId = string.Empty;
             string strCustomerClass = string.Empty;
@@ -638,6 +658,10 @@ namespace pridaTia
 
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             FillCityControl("");
             FillSalesManControl("", "");
             FillCustomerClass("");
@@ -947,6 +971,10 @@ namespace pridaTia
 
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (Session["dsZMPScoreCards"] == null)
             {
                 lblErrorMsg.Visible = true;

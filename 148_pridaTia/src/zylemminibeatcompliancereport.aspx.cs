@@ -30,6 +30,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -57,6 +58,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -103,6 +107,10 @@ namespace pridaTia
 
         protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = Convert.ToString(Session["BeatDtTimeStamp"]);
             string strTitle = string.Empty;
             string strControlId = "594";
@@ -122,6 +130,10 @@ namespace pridaTia
 
         protected void MyLnkButton_Click(object sender, EventArgs e)
         {   
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             { 
                 ClientScript.RegisterStartupScript(this.GetType(), "alert", "getAreaTree();", true);
@@ -151,6 +163,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string selecteditems = string.Empty;
             string fromDate = string.Empty;
             string toDate = string.Empty;
@@ -319,6 +335,10 @@ namespace pridaTia
 
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstUser.ClearSelection();
             chkIncludeAll.Checked = false;
             txtAreaID.Text = string.Empty;
@@ -332,6 +352,10 @@ namespace pridaTia
 
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet dataSet = (DataSet)Session["dsBeatReport"];
             string strFinalCriteria = string.Empty;
             try
@@ -500,6 +524,10 @@ namespace pridaTia
 
         protected void chkIncludeAll_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strQuery = string.Empty;
             try
             {
@@ -530,6 +558,10 @@ namespace pridaTia
 
         protected void btnExportCSV_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet dataSet = (DataSet)Session["dsBeatReport"];
             string strValue = string.Empty;
             try
@@ -576,6 +608,10 @@ namespace pridaTia
 
         protected void btnExportTxt_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet dataSet = (DataSet)Session["dsBeatReport"];
             string strCriteria= string.Empty;
 

@@ -84,6 +84,7 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
     }
     #endregion
 
+    private bool isAccessDenied;
     private void Page_Load(object sender, System.EventArgs e)
     {
         //function for url
@@ -116,6 +117,9 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
             }
             conUrl.Close();
@@ -214,6 +218,10 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
 
     private void btSearch_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgItem.CurrentPageIndex = 0;
         BindGrid();
         if (dgItem.Items.Count == 0) { navigatorsettings(false); }
@@ -224,17 +232,29 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
 
     private void DataGridNavigator1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgItem.CurrentPageIndex = (int)e.CommandArgument;
         BindGrid();
     }
 
     private void DataGridNavigator2_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgItem.CurrentPageIndex = (int)e.CommandArgument;
         BindGrid();
     }
     private void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgItem.CurrentPageIndex = (int)e.CommandArgument;
         BindGrid();
     }
@@ -242,6 +262,10 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
 
     private void btnDelete_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         String delString = "";
         OdbcConnection conn1 = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
         conn1.Open();

@@ -55,6 +55,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -82,10 +83,13 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false and calling CompleteRequest skips the rest of the pipeline
-                    // without a thread abort, but the remainder of Page_Load still runs in this
-                    // request.
+                    // without a thread abort; the return below skips the remainder of Page_Load,
+                    // and the page's handlers return at once.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("AssetTypecClassificationInfo.aspx.cs :Page Load ", "");
@@ -262,6 +266,10 @@ namespace pridaTia
 
         protected void dgBrand_DeleteCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
            
         }
 
@@ -272,6 +280,10 @@ namespace pridaTia
         /// </summary>
         protected void ddlAssetType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection OdbcCon = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
             try
             {
@@ -326,6 +338,10 @@ namespace pridaTia
 
         protected void btnAddNew_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataTable dt = (DataTable)Session["AssetTypeTable"];
             bool isvalid = true;
           
@@ -367,6 +383,10 @@ namespace pridaTia
 
         protected void btCancel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             WriteToSelsalixAuditLog("Close Asset Details page");
             string strscript = @"<SCRIPT language=javascript>window.close();</SCRIPT>";
             Response.Write(strscript);
@@ -379,6 +399,10 @@ namespace pridaTia
         /// </summary>
         protected void btAdd_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
             OdbcCommand OdbCmd;
             bool isSave = true;

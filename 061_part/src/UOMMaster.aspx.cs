@@ -50,6 +50,7 @@ public partial class UOMMaster : System.Web.UI.Page
     OdbcCommand cm;
     OdbcCommand cmd1;
     string query;
+    private bool isAccessDenied;
     private void Page_Load(object sender, System.EventArgs e)
     {
         string strYear;
@@ -84,10 +85,14 @@ public partial class UOMMaster : System.Web.UI.Page
             else
             {
                 exp.WriteToLog("UOMMater.aspx.cs :Page_Load() ", "User do not have access rights");
-                // Passing false means the rest of Page_Load still runs. CompleteRequest then skips
-                // the remaining pipeline events, so the redirect is what reaches the browser.
+                // Passing false does not stop Page_Load; the return below skips the rest of it,
+                // and the page's handlers return at once. CompleteRequest then skips the
+                // remaining pipeline events, so the redirect is what reaches the browser.
                 Response.Redirect("Menu.aspx", false);
                 this.Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             // Later handlers reuse conUrl while it is closed. OdbcDataAdapter.Fill opens a closed
             // connection itself and closes it again afterwards.
@@ -231,6 +236,10 @@ public partial class UOMMaster : System.Web.UI.Page
 
     private void btSearch_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // A new search always starts from the first page, so an old index cannot point past the
         // new result set.
         dgUOM.CurrentPageIndex = 0;
@@ -281,6 +290,10 @@ public partial class UOMMaster : System.Web.UI.Page
     }
     private void btReset_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         txtUOMName.Text = "";
         dgUOM.DataSource = null;
         dgUOM.DataBind();
@@ -290,6 +303,10 @@ public partial class UOMMaster : System.Web.UI.Page
 
     private void DataGridNavigator1_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // The navigator passes the target page index as its argument. Search rebinds the grid at
         // that index.
         dgUOM.CurrentPageIndex = ((int)(e.CommandArgument));
@@ -307,6 +324,10 @@ public partial class UOMMaster : System.Web.UI.Page
 
     private void DataGridNavigator2_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgUOM.CurrentPageIndex = ((int)(e.CommandArgument));
         Search();
         Session["BrandPgIndex"] = dgUOM.CurrentPageIndex;
@@ -319,6 +340,10 @@ public partial class UOMMaster : System.Web.UI.Page
 
     private void DataGridNavigator3_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgUOM.CurrentPageIndex = ((int)(e.CommandArgument));
         Search();
         Session["BrandPgIndex"] = dgUOM.CurrentPageIndex;
@@ -330,6 +355,10 @@ public partial class UOMMaster : System.Web.UI.Page
     }
     private void Export_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
         
         string Attribute = "";
@@ -370,6 +399,10 @@ public partial class UOMMaster : System.Web.UI.Page
 
     private void Text_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         DataSet ds = (DataSet)Session["ds"];
         GenClass objGen = new GenClass();
         string strPageHeading = "UOMMaster";
@@ -400,6 +433,10 @@ public partial class UOMMaster : System.Web.UI.Page
     /// </summary>
     private void btnSelectedRecord_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         DataSet ds = new DataSet();
 
         Session["ErrorLocation"] = "Error in Branch.aspx.cs:In btnSelectedRecord_Click()";

@@ -38,6 +38,7 @@ namespace pridaTia
         private OdbcCommand cmd = null;
         protected OdbcDataAdapter da = null;
         protected OdbcConnection con = null;
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -64,6 +65,9 @@ namespace pridaTia
                         exp.WriteToLog("AssetApprovalTracking.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
                         Response.Redirect("Menu.aspx", false);
                         this.Context.ApplicationInstance.CompleteRequest();
+                        isAccessDenied = true;
+                        conUrl.Close();
+                        return;
                     }
                     else
                     {
@@ -156,6 +160,10 @@ namespace pridaTia
 
         protected void btnPendingAction_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             anchorPendingAction.Attributes.Add("class", "activeTab");
             anchorPropose.Attributes.Remove("class");
             anchorSearch.Attributes.Remove("class");
@@ -371,6 +379,10 @@ namespace pridaTia
 
         protected void btnPropose_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             anchorPendingAction.Attributes.Remove("class");
             anchorPropose.Attributes.Add("class", "activeTab");
             anchorSearch.Attributes.Remove("class");
@@ -400,6 +412,10 @@ namespace pridaTia
         }
         protected void btnSearch_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             anchorPendingAction.Attributes.Remove("class");
             anchorPropose.Attributes.Remove("class");
             anchorSearch.Attributes.Add("class", "activeTab");
@@ -421,6 +437,10 @@ namespace pridaTia
         }
         protected void btnSubmit_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strRemark = string.Empty;
             string strProcessFlowDetailsID = string.Empty;
             isSuccess = true;
@@ -564,6 +584,10 @@ namespace pridaTia
         }
         protected void btnReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblMessage.Text = string.Empty;
             lblError.Text = string.Empty;
             txtCustomerID.Text = string.Empty;
@@ -574,6 +598,10 @@ namespace pridaTia
         protected DataSet dsPendingList;
         protected void btnSearchAsset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 strQuery = @"exec prSearchAssetApprovalStage ?, ?, ?, ?, ?, ?, ?, ?, ?";
@@ -733,6 +761,10 @@ namespace pridaTia
         }
        protected void btnResetSearch_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtAssetPartyName.Text = "";
             hdfAssetPartyId.Value = "";
             txtProposerId.Text = "";
@@ -832,6 +864,10 @@ namespace pridaTia
         }
         protected void Upload(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataTable dtAttachement = new DataTable();
             string strProcessFlowDetailsId = string.Empty;
             string strApprovalId = string.Empty;
@@ -866,6 +902,10 @@ namespace pridaTia
 
         protected void SaveAttachment(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataTable dtAttachement = new DataTable();
             string strAttachment = string.Empty;
             string strNextProcessFlowDetailsId = string.Empty;
@@ -942,6 +982,10 @@ namespace pridaTia
         }
         protected void Download_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string filePath = (sender as LinkButton).CommandArgument;
             strQuery = "select name from settings where id='AssetApprovalFilePath'";
             string strPath = genObj.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], strQuery) ?? string.Empty;
@@ -969,6 +1013,10 @@ namespace pridaTia
 
         protected void btnProposeType_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (ddlProposalType.SelectedValue == "1")
             {
                 CustAutoCompleteExtender1.ContextKey = "";
@@ -1134,6 +1182,10 @@ namespace pridaTia
         }
         protected void grdPendingActions_RowCommand(object sender, GridViewCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strMaxSrNo = string.Empty;
             isSuccess = false;
             strNextSerialNo = string.Empty;
@@ -1218,6 +1270,10 @@ namespace pridaTia
         }
         protected void Save(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strMaxSrNo = string.Empty;
             isSuccess = false;
             strNextSerialNo = string.Empty;
@@ -1514,6 +1570,10 @@ namespace pridaTia
         }
         protected void btnLoadAsset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dsAssets = new DataSet();
             try
             {
@@ -1576,6 +1636,10 @@ namespace pridaTia
         }
         protected void ddlAssetId_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
 

@@ -56,6 +56,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -83,6 +84,9 @@ namespace pridaTia
                     export.WriteToLog("MarketPerformanceReports.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
 
                 conUrl.Close();
@@ -145,6 +149,10 @@ namespace pridaTia
 
         protected void btnMarketSharePerformance_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hdnMarketShareReportId.Value = "1";
             divControlFilter.Style.Add("display", "block");
             lnkBtnFavoutrite.Visible = false;
@@ -155,6 +163,10 @@ namespace pridaTia
         }
         protected void btnVolumePerformance_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hdnMarketShareReportId.Value = "2";
             divControlFilter.Style.Add("display", "block");
             lnkBtnFavoutrite.Visible = false;
@@ -165,6 +177,10 @@ namespace pridaTia
         }
         protected void btnCoveragePerformance_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hdnMarketShareReportId.Value = "3";
             divControlFilter.Style.Add("display", "block");
             lnkBtnFavoutrite.Visible = false;
@@ -175,6 +191,10 @@ namespace pridaTia
         }
         protected void btnWallbayMarketShare_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hdnMarketShareReportId.Value = "4";
             divControlFilter.Style.Add("display", "block");
             lnkBtnFavoutrite.Visible = false;
@@ -196,6 +216,10 @@ namespace pridaTia
 
         protected void btnLargeGroupMarketInitiative_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hdnMarketShareReportId.Value = "6";
             divControlFilter.Style.Add("display", "block");
             divOctroizone.Style.Add("display", "initial");
@@ -207,6 +231,10 @@ namespace pridaTia
 
         protected void btnConsolidatedReport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hdnMarketShareReportId.Value = "7";
             divControlFilter.Style.Add("display", "block");
             divOctroizone.Style.Add("display", "initial");
@@ -218,6 +246,10 @@ namespace pridaTia
 
         protected void ddlState_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 using (OdbcCommand cmd = new OdbcCommand())
@@ -297,6 +329,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             strHdnMarketShareReportId = hdnMarketShareReportId.Value.ToString();
             lblTable.Text = string.Empty;
             lblErrorMsg.Text = string.Empty;
@@ -537,6 +573,10 @@ namespace pridaTia
 
         protected void btnExportToExcel_Click(object sender, ImageClickEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 strFileName = string.Empty;
@@ -1219,6 +1259,10 @@ namespace pridaTia
         }
         protected void btnReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMsg.Text = string.Empty;
             ddlState.SelectedIndex = 0;
             lstDistributor.Items.Clear();
@@ -1234,6 +1278,10 @@ namespace pridaTia
 
         protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = (string)Session["dtTimeStamp"];
             string ControlId = (string)Session["ControlId" + dtTimeStamp];
             string RptTitle = string.Empty;

@@ -82,6 +82,7 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
 		ucId.Redirect();
 	}
 
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -125,11 +126,15 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
                 exp.WriteToLog("SelsalixAuditLog.aspx.cs :Page Load ", "User have access rights");
             else
             {
-                // CompleteRequest skips the remaining pipeline events, but the rest of this method
-                // still runs, so the log line below is still written.
+                // CompleteRequest skips the remaining pipeline events, but not this method: the
+                // log line below is still written, then the return skips the rest of Page_Load,
+                // and the page's handlers return at once.
                 Response.Redirect("Menu.aspx", false);
                 this.Context.ApplicationInstance.CompleteRequest();
                 exp.WriteToLog("SelsalixAuditLog.aspx.cs :Page Load ", "User do not have access rights");
+                isAccessDenied = true;
+                con.Close();
+                return;
             }
             con.Close();
         }
@@ -201,6 +206,10 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
     }
     protected void btSearch_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string ReportCriteria = string.Empty;
         string query = string.Empty;
         // Clearing the flag makes the export use the grid result rather than the grouped HTML of
@@ -336,6 +345,10 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
     }
     protected void btReset_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         try
         {
             lbl_newFormat.Text = "";
@@ -359,18 +372,34 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
     }
     protected void ddlSalesman_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
     }
     protected void ddlActivity_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
     }
     protected void ddlActivityVia_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
     }
     protected void btnExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string masterAccess = string.Empty;
         string ExcelObject = "false";
         string ReportCriteria = string.Empty;
@@ -643,6 +672,10 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
     /// </summary>
     protected void dgLeftNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgReport.CurrentPageIndex = (int)e.CommandArgument;
         ds = (DataSet)ViewState["SelsalixAuditLog"];
         Colno = ds.Tables[0].Columns.Count;
@@ -652,6 +685,10 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
     }
     protected void dgCenterNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgReport.CurrentPageIndex = (int)e.CommandArgument;
         ds = (DataSet)ViewState["SelsalixAuditLog"];
         Colno = ds.Tables[0].Columns.Count;
@@ -661,6 +698,10 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
     }
     protected void dgRightNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgReport.CurrentPageIndex = (int)e.CommandArgument;
         ds = (DataSet)ViewState["SelsalixAuditLog"];
         Colno = ds.Tables[0].Columns.Count;
@@ -675,6 +716,10 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
     OdbcCommand cmdUrl;
     protected void btNewSearch_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string ReportCriteria = string.Empty;
         string query = string.Empty;
         lblErrorMsg.Text = "";

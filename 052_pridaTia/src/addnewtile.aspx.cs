@@ -49,12 +49,17 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
 
             // Runs on every request, before any other work, so an unauthorised user is redirected
             // before the data is loaded.
             checkAccess();
+            if (isAccessDenied)
+            {
+                return;
+            }
             strConn = ConfigurationManager.AppSettings["connectionstring"].ToString();
 
             conn = new OdbcConnection(strConn);
@@ -98,6 +103,10 @@ namespace pridaTia
 
         protected void btnUpdate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErr.Text = "";
 
             bool IsPageNameExists = false;
@@ -286,6 +295,10 @@ namespace pridaTia
 
         protected void ddlTile_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // Restores the value saved in session when the page loaded, because page fields do not
             // survive across postbacks.
             strMainMenuId = (string)Session["MainMenuId"];
@@ -354,6 +367,10 @@ namespace pridaTia
 
         protected void ddlColorTile_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string color = ddlColorTile.SelectedItem.ToString();
             string[] color1 = color.Split(',');
             if (color1[0].ToString() != "Select Color")
@@ -376,6 +393,10 @@ namespace pridaTia
 
         protected void btnDelete_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcTransaction tran = null;
             string menuId = string.Empty;
             strOldMenuId = string.Empty;
@@ -474,6 +495,10 @@ namespace pridaTia
         }
         protected void btnCancel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["imagename"] = null;
             Response.Write("<script language='javascript'> {self.window.close();} </script>");
         }
@@ -574,10 +599,15 @@ namespace pridaTia
                 else
                 {
                     // Passes false so the request is not aborted mid-method. CompleteRequest then
-                    // skips the rest of the pipeline, but the lines after this one still run.
+                    // skips the rest of the pipeline; the log line below still runs, then the
+                    // return leaves checkAccess, and Page_Load and the page's handlers return at
+                    // once on isAccessDenied.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
                     exp.WriteToLog("SelsalixAuditLog.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    con.Close();
+                    return;
                 }
                 con.Close();
 

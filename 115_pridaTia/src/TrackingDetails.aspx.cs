@@ -109,11 +109,16 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
             {
                 checkAccess();
+                if (isAccessDenied)
+                {
+                    return;
+                }
                 Session["ErrorPosition"] = "Before OdbcConnection";                
                 Session["ErrorLocation"] = "TrackingDetails.aspx.cs, Page_Load Event";
                 Session["RowCount7"]=7;
@@ -247,6 +252,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["CurrentPageIndex"] = 0;
             Search();
         }
@@ -410,6 +419,10 @@ namespace pridaTia
 
         protected void Delete_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (Convert.ToInt32(ddlTrackerId.SelectedValue) > 0)
@@ -449,6 +462,10 @@ namespace pridaTia
         /// </summary>
         protected void Edit_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 int id = Convert.ToInt32(e.CommandArgument.ToString());
@@ -806,6 +823,10 @@ namespace pridaTia
 
         private void Export_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 Session["ErrorLocation"] = "TrackingDetails.aspx.cs, Export_Click";
@@ -895,6 +916,10 @@ namespace pridaTia
 
         public void DataGridNavigator1_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             grdTracker.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
             Session["BrandPgIndex"] = grdTracker.CurrentPageIndex;
@@ -909,6 +934,10 @@ namespace pridaTia
 
         public void DataGridNavigator2_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             grdTracker.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
             Session["BrandPgIndex"] = grdTracker.CurrentPageIndex;
@@ -922,6 +951,10 @@ namespace pridaTia
 
         public void DataGridNavigator3_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             grdTracker.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
             Session["BrandPgIndex"] = grdTracker.CurrentPageIndex;
@@ -1345,6 +1378,10 @@ namespace pridaTia
 
         protected void btnReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["ds"] = null;
             Session["CurrentPageIndex"] = 0;            
             ddlTrackerId.SelectedIndex = 0;
@@ -1354,6 +1391,10 @@ namespace pridaTia
 
         protected void btnAdd_Click(object sender, EventArgs e)
         {             
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["CurrentPageIndex"] = grdTracker.CurrentPageIndex;
             Search();
         }
@@ -1492,6 +1533,10 @@ namespace pridaTia
         /// </summary>
         protected void DefaultExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 Session["ErrorLocation"] = "TrackingDetails.aspx.cs, DefaultExport_Click";
@@ -1600,6 +1645,9 @@ namespace pridaTia
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();                   
                     this.exp.WriteToLog("TrackingDetails.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    con.Close();
+                    return;
                 }
                 con.Close();
                 this.exp.WriteToLog("TrackingDetails.aspx.cs :Page Load ", "");

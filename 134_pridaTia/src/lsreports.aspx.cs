@@ -64,6 +64,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             string urlAddress;
@@ -90,9 +91,13 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && this.cmdUrl.ExecuteScalar() != null)
                 {
                     Response.Redirect("Menu.aspx", false);
-                    // Redirect with false does not end the request, so Page_Load keeps running
-                    // after CompleteRequest and still fills the filters below.
+                    // Redirect with false does not end the request, so Page_Load would keep
+                    // running after CompleteRequest and fill the filters below; the return below
+                    // stops it, and the page's handlers return at once.
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
 
@@ -144,6 +149,10 @@ namespace pridaTia
         }
         protected void btnDumpReport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblReport.Text = String.Empty;
             lstMajor.Visible = true;
             lstMinor.Visible = true;
@@ -160,6 +169,10 @@ namespace pridaTia
         }
         protected void btnStockAndSalesReport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblReport.Text = String.Empty;
             lstMajor.Visible = true;
             lstMinor.Visible = true;
@@ -173,6 +186,10 @@ namespace pridaTia
         }
         protected void btnHeatMapReport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblReport.Text = string.Empty;
             lstMajor.Visible = false;
             lstMinor.Visible = false;
@@ -186,6 +203,10 @@ namespace pridaTia
         }
         protected void btnDSRvsDealerPurchaseReport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblReport.Text = String.Empty;
             lstMajor.Visible = true;
             lstMinor.Visible = true;
@@ -199,14 +220,26 @@ namespace pridaTia
         }
         protected void ddlRegion_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             getDealer();
         }
         protected void ddlMajor_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             getMinor();
         }
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             String strRegionId = string.Empty;
             String strProductId = string.Empty;
             String strSubDescId = string.Empty;
@@ -525,6 +558,10 @@ namespace pridaTia
         }
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstRegion.ClearSelection();
             lstDealer.ClearSelection();
             lstMajor.ClearSelection();
@@ -542,6 +579,10 @@ namespace pridaTia
         }
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strFileExtension = string.Empty;
             DataSet dsExport = (DataSet)Session["dsLSReport"];
             string strExportFileName = string.Empty;
@@ -744,6 +785,10 @@ namespace pridaTia
         }
         protected void dgLSReport_PageIndexChanging(Object sender, GridViewPageEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The grid pages from the cached DataSet, so paging shows the last run without running
             // the procedure again.
             dgLSReport.PageIndex = e.NewPageIndex;

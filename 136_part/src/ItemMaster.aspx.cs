@@ -124,6 +124,7 @@ public class ItemMaster : System.Web.UI.Page
 
     public bool IsOktaLogin = Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["IsOktaLogin"]);
 
+    private bool isAccessDenied;
     private void Page_Load(object sender, System.EventArgs e)
     {
         string pathname;
@@ -153,10 +154,13 @@ public class ItemMaster : System.Web.UI.Page
             if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
             {
                 // The false argument with CompleteRequest ends the request without the
-                // ThreadAbortException that Redirect(url) raises, but the rest of Page_Load still
-                // runs.
+                // ThreadAbortException that Redirect(url) raises; the return below skips the rest
+                // of Page_Load, and the page's handlers return at once.
                 Response.Redirect("Menu.aspx", false);
                 this.Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("ItemMaster.aspx.cs :Page Load ", "");
@@ -603,6 +607,10 @@ public class ItemMaster : System.Web.UI.Page
     /// </summary>
     private void btnGo_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strDivisionWhere = "";
         Session.Remove("CriteriaItemMaster");
 
@@ -772,6 +780,10 @@ public class ItemMaster : System.Web.UI.Page
     /// </summary>
     private void dgLeftNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         // Storing page count and index here lets btnSelectedRecord_Click keep the user's page
         // after refreshing.
         dgItem.CurrentPageIndex = (int)e.CommandArgument;
@@ -792,6 +804,10 @@ public class ItemMaster : System.Web.UI.Page
     /// </summary>
     private void dgRightNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgItem.CurrentPageIndex = (int)e.CommandArgument;
         BindGrid();
         Session["ItemMasterPgIndex"] = dgItem.CurrentPageIndex;
@@ -808,6 +824,10 @@ public class ItemMaster : System.Web.UI.Page
     /// </summary>
     private void dgCenterNav_Command(object sender, CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         dgItem.CurrentPageIndex = (int)e.CommandArgument;
         BindGrid();
         Session["ItemMasterPgIndex"] = dgItem.CurrentPageIndex;
@@ -829,6 +849,10 @@ public class ItemMaster : System.Web.UI.Page
     /// </summary>
     private void btnReset_Click(Object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         txtAlias.Text = "";
         txtName.Text = "";
         // -1 clears the selection, so each list shows its first item, the "Select" prompt.
@@ -914,6 +938,10 @@ public class ItemMaster : System.Web.UI.Page
     #region Export_To_Excel
     private void Export_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         System.Data.Odbc.OdbcConnection objConn = new System.Data.Odbc.OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
         string strPageName = string.Empty;
         string strHTMLContent = "";
@@ -1211,6 +1239,10 @@ public class ItemMaster : System.Web.UI.Page
     #region Export_To_Text
     private void Text_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         String strFileName = "ItemMaster.txt";
         String strPageName = "Item Master";
         string strType = "text";
@@ -1268,6 +1300,10 @@ public class ItemMaster : System.Web.UI.Page
     /// </summary>
     private void btnSelectedRecord_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strDivisionWhere = "";
         String strWhere = "";
         Session["ErrorLocation"] = "Error in ItemMaster.aspx.cs:In btnSelectedRecord_Click()";
@@ -1437,6 +1473,10 @@ public class ItemMaster : System.Web.UI.Page
     /// </summary>
     protected void chkOwnItem_CheckedChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         fillCombo();
         btnReset_Click(sender, e);
     }

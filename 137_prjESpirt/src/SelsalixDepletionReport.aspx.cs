@@ -43,6 +43,7 @@ namespace prjESpirt
 			ucId.Redirect();
 		}
 
+		private bool isAccessDenied;
 		 protected void Page_Load(object sender, EventArgs e)
         {
 			try
@@ -58,7 +59,7 @@ namespace prjESpirt
 				cmdUrl = new OdbcCommand("select Id from CONTROLMASTER where Url = ?", conUrl);
 				cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = Url.Replace("/", "");
 				if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
-				{ Response.Redirect("Menu.aspx", false); this.Context.ApplicationInstance.CompleteRequest(); }
+				{ Response.Redirect("Menu.aspx", false); this.Context.ApplicationInstance.CompleteRequest(); isAccessDenied = true; conUrl.Close(); return; }
 				conUrl.Close();
 				exp.WriteToLog("SelsalixDepletionReport.aspx.cs :Page Load ", "");
 			}
@@ -106,6 +107,7 @@ namespace prjESpirt
 
 		protected void btnGo_Click(object sender, EventArgs e)
 		{
+			if (isAccessDenied) { return; }
 			try
 			{
 				odbcConn.Open();
@@ -235,6 +237,7 @@ namespace prjESpirt
 		}
 		protected void dgLeftNav_Command(object sender, CommandEventArgs e)
 		{
+			if (isAccessDenied) { return; }
 			dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
 			oDS = (DataSet)Session["dsReport"];
 			dgReportGrid.DataSource = oDS;
@@ -243,6 +246,7 @@ namespace prjESpirt
 
 		protected void dgCenterNav_Command(Object sender, CommandEventArgs e)
 		{
+			if (isAccessDenied) { return; }
 			dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
 			oDS = (DataSet)Session["dsReport"];
 			dgReportGrid.DataSource = oDS;
@@ -252,6 +256,7 @@ namespace prjESpirt
 
 		protected void dgRightNav_Command(Object sender, CommandEventArgs e)
 		{
+			if (isAccessDenied) { return; }
 			dgReportGrid.CurrentPageIndex = (int)e.CommandArgument;
 			oDS = (DataSet)Session["dsReport"];
 			dgReportGrid.DataSource = oDS;
@@ -267,6 +272,7 @@ namespace prjESpirt
 
 		protected void btnCSV_Click(object sender, EventArgs e)
 		{
+			if (isAccessDenied) { return; }
 			string ItemString = "";
 			string sCSVName = string.Empty;
 			string fname = string.Empty;

@@ -98,6 +98,7 @@ namespace pridaTia
         /// list, the distributor list and the default dates only on the first load. Later loads
         /// keep the user's selections through view state.
         /// </summary>
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -128,11 +129,16 @@ namespace pridaTia
                 // open to everyone.
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
-                    // Passing false means Redirect does not throw, so the rest of Page_Load still
-                    // runs in this request. CompleteRequest only skips the later pipeline events.
+                    // Passing false means Redirect does not throw, so Page_Load goes on: the log
+                    // line below is written, then the return skips the rest of Page_Load, and the
+                    // page's handlers return at once. CompleteRequest only skips the later
+                    // pipeline events.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
                     exp.WriteToLog("SelsalixAuditLog.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    con.Close();
+                    return;
                 }
                 else
                 {
@@ -216,6 +222,10 @@ namespace pridaTia
 
         protected void ddlBranch_SelectedValueChange(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             getDistributor();
         }
 
@@ -314,6 +324,10 @@ namespace pridaTia
         /// </summary>
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // Paging restarts at the first page on every new search. Without this, a page index
             // from an earlier, larger result could fall outside the new result.
             dgClosingStockReport.CurrentPageIndex = 0;
@@ -712,6 +726,10 @@ namespace pridaTia
 
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // CommandArgument holds the target page index as a boxed int. Casting any other type
             // would throw.
             dgClosingStockReport.CurrentPageIndex = (int)e.CommandArgument;
@@ -729,6 +747,10 @@ namespace pridaTia
 
         protected void dgCenterNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgClosingStockReport.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
             Session["ClosingStockPgIndex"] = dgClosingStockReport.CurrentPageIndex;
@@ -741,6 +763,10 @@ namespace pridaTia
 
         protected void dgRightNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgClosingStockReport.CurrentPageIndex = (int)e.CommandArgument;
             BindGrid();
             Session["ClosingStockPgIndex"] = dgClosingStockReport.CurrentPageIndex;
@@ -767,6 +793,10 @@ namespace pridaTia
         /// </summary>
         protected void btReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["dsClosingStock"] = null;
             // A SelectedIndex of -1 clears every selection in the multi-select distributor list.
             ddlDistributor.SelectedIndex = -1;
@@ -971,6 +1001,10 @@ namespace pridaTia
         /// </summary>
         protected void btnExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet GridDS = new DataSet();
             string strFileName = string.Empty;
             string strTableName = string.Empty;

@@ -41,4 +41,32 @@ public class Part061Tests
             Run("DELETE FROM UOMMaster WHERE Id IN (@Id, @Id + 1)", ("@Id", id));
         }
     }
+
+    // Issue 65: a user whose right to the screen is taken away while it is open is sent to the menu by the
+    // Export posted then, and no file is written for them.
+    [Fact]
+    public async Task AUserWhoseRightWasTakenAwayExportsNothing()
+    {
+        var id = Random.Shared.Next(100000, 1000000);
+        string user = id.ToString().PadLeft(15, '0'), login = "u061" + id;
+        Run("INSERT INTO UOMMaster (Id, UOMDescription, IsQuantity) VALUES (@Id, @Case, 1)", ("@Id", id), ("@Case", "061 Case " + id));
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@I, @L, @L, '" + Db.Pw + "', 2, 1, 0)", ("@I", user), ("@L", login));
+        Run("INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1610.000, @I, 0)", ("@I", user));
+        try
+        {
+            using var browser = new Browser();
+            await browser.Open("Login.aspx");
+            await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", "pw"));
+            await browser.Open("UOMMaster.aspx");
+            Assert.Contains("<td>061 Case " + id + "</td>", await browser.Post("btSearch", ("txtUOMName", "Case " + id)));
+            Run("DELETE FROM ControlAccessRights WHERE ControlId = 1610.000 AND UserId = @I", ("@I", user));
+            await browser.Post("Export");
+            Assert.EndsWith("/Menu.aspx", browser.Url.AbsolutePath);
+            Assert.Empty(System.IO.Directory.GetFiles(Browser.SiteFolder(), login + "_UOMMaster_*"));
+        }
+        finally
+        {
+            Run("DELETE FROM UOMMaster WHERE Id = @Id", ("@Id", id));
+        }
+    }
 }

@@ -103,6 +103,7 @@ namespace pridaTia
                 return (ASP.global_asax)this.Context.ApplicationInstance;
             }
         }
+        private bool isAccessDenied;
         protected void Page_Load(Object sender, EventArgs e)
         {
             try
@@ -126,6 +127,9 @@ namespace pridaTia
                     {
                         Response.Redirect("Menu.aspx", false);
                         this.Context.ApplicationInstance.CompleteRequest();
+                        isAccessDenied = true;
+                        Conn.Close();
+                        return;
                     }
                 }
                 Conn.Close();
@@ -298,6 +302,10 @@ namespace pridaTia
 
         protected void btSearch_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection odbcOConnection = new OdbcConnection();
             odbcOConnection.ConnectionString = System.Configuration.ConfigurationManager.AppSettings["ConnectionString"];
             string strDistributor = string.Empty;
@@ -536,6 +544,10 @@ namespace pridaTia
 
         protected void btReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["DumpReport"] = null;
             rblDumpReport.SelectedIndex = 0;
             ddlDistributor.SelectedIndex = 0;
@@ -551,6 +563,10 @@ namespace pridaTia
 
         protected void btnExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string reportCriteria = string.Empty;
@@ -827,6 +843,10 @@ namespace pridaTia
 
         protected void rblDumpReport_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["DumpReport"] = null;
             dgReport.DataSource = null;
             dgReport.DataBind();
@@ -848,6 +868,10 @@ namespace pridaTia
 
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             ds = (DataSet)Session["DumpReport"];
             Colno = ds.Tables[0].Columns.Count;
@@ -858,6 +882,10 @@ namespace pridaTia
 
         protected void dgCenterNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             ds = (DataSet)Session["DumpReport"];
             Colno = ds.Tables[0].Columns.Count;
@@ -869,6 +897,10 @@ namespace pridaTia
 
         protected void dgRightNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             ds = (DataSet)Session["DumpReport"];
             Colno = ds.Tables[0].Columns.Count;
@@ -879,12 +911,20 @@ namespace pridaTia
         }
         protected void chkIncludeDateValidation_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             FillCombo();
             dgReport.DataSource = null;
             dgReport.DataBind();
         }
         protected void chkIncludePromotion_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             FillCombo();
             dgReport.DataSource = null;
             dgReport.DataBind();
@@ -893,6 +933,10 @@ namespace pridaTia
 
         protected void btnUploadCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             bool IsValid = true;
             bool IsExcel = true;
             bool IsOutputAs = false;

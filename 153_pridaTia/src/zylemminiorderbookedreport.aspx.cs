@@ -87,6 +87,7 @@ namespace pridaTia
 
         #region Page Load
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -109,6 +110,9 @@ namespace pridaTia
                     {
                         Response.Redirect("Menu.aspx", false);
                         this.Context.ApplicationInstance.CompleteRequest();
+                        isAccessDenied = true;
+                        conUrl.Close();
+                        return;
                     }
                 }
                 conUrl.Close();
@@ -265,6 +269,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 string viewerStateUI = string.Empty;
@@ -938,6 +946,10 @@ namespace pridaTia
 
         protected void btReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ResetDefault();
         }
 
@@ -947,6 +959,10 @@ namespace pridaTia
 
         protected void btnExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             string reportname = string.Empty;
             string strFilename = string.Empty;
@@ -1054,6 +1070,10 @@ namespace pridaTia
 
         protected void ddlReport_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection con = new OdbcConnection(strConnection);
             con.Open();
             string distLable = "";
@@ -1570,6 +1590,10 @@ namespace pridaTia
 
         protected void ddlExecutive_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection con = new OdbcConnection(strConnection);
             con.Open();
             navigatorSetting(false);
@@ -1628,6 +1652,10 @@ namespace pridaTia
 
         protected void dgCenterNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             dsReport = (DataSet)Session["ReportData"];
             Colno = dsReport.Tables[0].Columns.Count;
@@ -1640,6 +1668,10 @@ namespace pridaTia
 
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             dsReport = (DataSet)Session["ReportData"];
             Colno = dsReport.Tables[0].Columns.Count;
@@ -1653,6 +1685,10 @@ namespace pridaTia
 
         protected void dgRightNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             dsReport = (DataSet)Session["ReportData"];
             Colno = dsReport.Tables[0].Columns.Count;
@@ -1676,6 +1712,10 @@ namespace pridaTia
 
         protected void ddlDivision_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection con = new OdbcConnection(strConnection);
             con.Open();
             strQuery = "select Distinct BrandId as Id,Brand  as Name from PItem where Divisionid= ? order by Brand";
@@ -1713,6 +1753,10 @@ namespace pridaTia
 
         protected void ddlBrand_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection con = new OdbcConnection(strConnection);
             con.Open();
             strQuery = "select distinct  ITEMGROUPID as ID , ITEMGROUP as Name from PItem where BrandId= ? order by ITEMGROUP";
@@ -1735,6 +1779,10 @@ namespace pridaTia
 
         protected void ddlBranch_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 fillExecutiveCombo();
@@ -1844,6 +1892,10 @@ namespace pridaTia
 
         protected void dgReport_ItemCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (e.CommandName == "goto")
             {
                 ImageButton bb = (ImageButton)e.CommandSource;
@@ -1860,6 +1912,10 @@ namespace pridaTia
 
         protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = (string)Session["dtTimeStamp"];
             string favReportName = string.Empty;
             string strControlId = "588";

@@ -55,6 +55,7 @@ namespace pridaTia
             }
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -77,6 +78,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("ItemDetails.aspx.cs :Page Load ", "");
@@ -318,6 +322,10 @@ namespace pridaTia
         #region ButtonEvents
         private void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 errLabel.Text = "";
@@ -419,12 +427,20 @@ namespace pridaTia
 
         private void btnCancel_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Response.Write("<script language='javascript'> {self.close();} </script>");
             Session.Remove("valuesBeforeOperation");
         }
 
         private void btnDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             OdbcConnection thisConnection = new OdbcConnection();
             try
             {

@@ -32,6 +32,7 @@ namespace pridaTia
         protected void ucId_Init(object sender, EventArgs e)
         { ucId.Redirect(); } 
         
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -65,6 +66,9 @@ namespace pridaTia
                     // of the pipeline events instead.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
 
@@ -158,6 +162,10 @@ namespace pridaTia
 
         void btSearch_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // A new search starts on the first page, because the old index may be past the end of
             // the new result.
             dgVendor.CurrentPageIndex = 0;
@@ -283,6 +291,10 @@ namespace pridaTia
         #endregion
         private void btReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             txtVendorAlias.Text = "";
             txtVendorName.Text = "";
             dgVendor.DataSource = null;
@@ -293,6 +305,10 @@ namespace pridaTia
 
         void DataGridNavigator1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // The navigator's argument is the target page index. The data is queried again for
             // that page.
             dgVendor.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
@@ -310,6 +326,10 @@ namespace pridaTia
 
         void DataGridNavigator2_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgVendor.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
             Search();
             Session["VendorPgIndex"] = dgVendor.CurrentPageIndex;
@@ -323,6 +343,10 @@ namespace pridaTia
 
         void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgVendor.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
             Search();
             Session["VendorPgIndex"] = dgVendor.CurrentPageIndex;
@@ -404,6 +428,10 @@ namespace pridaTia
 
         void btnSelectedRecord_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             HttpContext.Current.Session["ErrorLocation"] = "Error in Branch.aspx.cs:In btnSelectedRecord_Click()";
             HttpContext.Current.Session["ErrorPosition"] = "In the function btnSelectedRecord_Click()";
             String name;

@@ -38,11 +38,16 @@ public partial class MenuAccessRights : System.Web.UI.Page
     {
         ucId.Redirect();
     }
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         // Runs on every request, postbacks included, so a user without the right is sent to
-        // Menu.aspx before any handler runs.
+        // Menu.aspx; isAccessDenied then ends Page_Load here and every handler returns at once.
         checkAccess();
+        if (isAccessDenied)
+        {
+            return;
+        }
         strLoginId = (string)Session["LoginId"];
         if (Request.QueryString["IsMenuAccessRight"] != null)
         {
@@ -147,6 +152,9 @@ public partial class MenuAccessRights : System.Web.UI.Page
                 // the pipeline.
                 Response.Redirect("Menu.aspx", false);
                 this.Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
 
             }
             conUrl.Close();
@@ -235,6 +243,10 @@ public partial class MenuAccessRights : System.Web.UI.Page
     /// </summary>
     protected void cmbAccessFor_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         outerDiv.Visible = false;
         lblErrorMsg.Text = string.Empty;
         lblSuccessMsg.Text = string.Empty;
@@ -346,6 +358,10 @@ public partial class MenuAccessRights : System.Web.UI.Page
     /// </summary>
     protected void ddlUser_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         outerDiv.Visible = false;
         // Unbind data from grid
         grdControl.DataSource = null;
@@ -412,6 +428,10 @@ public partial class MenuAccessRights : System.Web.UI.Page
 
     protected void btnBack_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         Response.Redirect("UserAccessRights.aspx");
     }
 
@@ -575,6 +595,10 @@ public partial class MenuAccessRights : System.Web.UI.Page
     /// </summary>
     protected void chkAllRights_CheckedChanged(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         if (chkAllRights.Checked)
         {
             foreach (DataGridItem item in grdControl.Items)
@@ -672,6 +696,10 @@ public partial class MenuAccessRights : System.Web.UI.Page
     /// </summary>
     protected void btnGo_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         lblErrorMsg.Text = string.Empty;
         lblSuccessMsg.Text = string.Empty;
         bool isValidSelection = true;
@@ -708,6 +736,10 @@ public partial class MenuAccessRights : System.Web.UI.Page
     /// </summary>
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string userID = string.Empty;
         string userType = string.Empty;
         Dictionary<string, string> DicAccessRights = new Dictionary<string, string>();

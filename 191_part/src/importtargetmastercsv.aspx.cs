@@ -73,6 +73,7 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
     }
 
 
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
 
@@ -96,6 +97,9 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 this.Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
 
@@ -123,6 +127,10 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
 
     protected void btnInsertDownload_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         lblCreateInsertMessage.Text = "";
         errCreateInsertLbl.Text = "";
 
@@ -192,6 +200,10 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
 
     protected void btnValidateInsertCSV_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         errInsertLbl.Text = "";
         lblInsertMessage.Text = "";
 
@@ -260,6 +272,10 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
 
     protected void btnImportInsertCSV_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         errInsertLbl.Text = "";
         lblInsertMessage.Text = "";
         bool isValidFile = false;
@@ -1919,6 +1935,10 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
 
     protected void btnImportUpdateCSV_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         errInsertLbl.Text = "";
         lblInsertMessage.Text = "";
         bool isValidFile = false;

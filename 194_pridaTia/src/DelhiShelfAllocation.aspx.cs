@@ -29,6 +29,7 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
     {
         ucId.Redirect();
     }
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -52,6 +53,9 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 base.Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("DelhiShelfAllocation.aspx.cs :Page Load ", "");
@@ -76,6 +80,10 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
 
     protected void btnDownloadTemplate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         hdnDelhiShelfId.Value = "1";
         divControlFilter.Attributes["class"] = "disp-block";
         divDownloadTemplate.Attributes["class"] = "disp-block";
@@ -92,6 +100,10 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
 
     protected void btnInsertTemplate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         hdnDelhiShelfId.Value = "2";
         divControlFilter.Attributes["class"] = "disp-block";
         divInsertTemplate.Attributes["class"] = "disp-block";
@@ -108,6 +120,10 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
     }
     protected void btnShelfDetails_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
     }
 
@@ -116,6 +132,10 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
     /// </summary>
     protected void btnInsertDownload_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strFileName = string.Empty;
         string strPathandFIleName = string.Empty;
         string strColumn = string.Empty;
@@ -157,6 +177,10 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
 
     protected void btnValidate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         errInsertLbl.Text = "";
         lblInsertMessage.Text = "";
         dgDelhiShelfGrid.DataSource = null;
@@ -375,6 +399,10 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
 
     protected void btnImportInsertCSV_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         errInsertLbl.Text = "";
         lblInsertMessage.Text = "";
         Boolean isValidFile = false;
@@ -998,6 +1026,10 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
     /// </summary>
     protected void btnDownloadIncorrectData_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string filename = (String)(Session["UserName"]) + "_ShelfAllocationTemplate_Error_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".csv";
         string strPathAndName = Server.MapPath(DirectoryName + "\\" + filename);
         var strColumn = string.Empty;

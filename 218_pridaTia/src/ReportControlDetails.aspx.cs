@@ -73,10 +73,15 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             //Check for access rights
             checkAccess();
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 InitializeMasterInfoTable();
@@ -302,10 +307,14 @@ namespace pridaTia
                 {
                     exp.WriteToLog("ReportControlDetails.aspx.cs :Page Load ", "user does not have access rights");
                     // Passing false means Redirect does not abort the thread. CompleteRequest then
-                    // skips the remaining pipeline events, but the page code that called
-                    // checkAccess still returns normally.
+                    // skips the remaining pipeline events, but checkAccess still returns to
+                    // Page_Load, so isAccessDenied is set: Page_Load stops and every handler
+                    // returns at once.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
             }
@@ -351,6 +360,10 @@ namespace pridaTia
         }
         protected void btnSave_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             int intCount = 0;
             try
             {
@@ -433,6 +446,10 @@ namespace pridaTia
         }
         protected void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 WriteToSelsalixAuditLog("Logging in for Report Control Master Update");
@@ -512,10 +529,18 @@ namespace pridaTia
         }
         protected void btnCancel_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }
         protected void cmbControl_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 txtControlName.Text = "";

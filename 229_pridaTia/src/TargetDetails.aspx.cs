@@ -127,6 +127,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         private void Page_Load(object sender, System.EventArgs e)
         {
             try
@@ -150,6 +151,9 @@ namespace pridaTia
                     {
                         Response.Redirect("Menu.aspx", false);
                         this.Context.ApplicationInstance.CompleteRequest();
+                        isAccessDenied = true;
+                        conUrl.Close();
+                        return;
 
                     }
                 }
@@ -750,6 +754,10 @@ namespace pridaTia
         }
         private void btnUpdate_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strTargetMasterId = "0";
             DataRow[] strKeys = null;
             DataRow[] strKeysEx = null;
@@ -1323,11 +1331,19 @@ namespace pridaTia
         }
         private void btnCancel_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Response.Write("<script language='javascript'> {self.close();} </script>");
             Session.Remove("valuesBeforeOperation");
         }
         public void btnDelete_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["ErrorLocation"] = "Error in DistributorDetails.aspx.cs :fillCombo()";
             Session["ErrorPosition"] = "Before OdbcConnection()";
             OdbcConnection myConnection = new OdbcConnection(strConn);
@@ -1393,11 +1409,19 @@ namespace pridaTia
 
         protected void btnAddArea_Click1(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
         }
 
         protected void btnFillTarget_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             //Enabling DataGrid
             btnUpdate.Visible = true;
             btnDelete.Visible = true;
@@ -1938,6 +1962,10 @@ namespace pridaTia
         }
         public void DataGridNavigator3_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgTargetDetails.CurrentPageIndex = (int)e.CommandArgument;
 
 
@@ -1956,6 +1984,10 @@ namespace pridaTia
         }
         public void DataGridNavigator2_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgTargetDetails.CurrentPageIndex = (int)e.CommandArgument;
             for (int i = month.Length; i < 12; i++)
             {
@@ -1974,6 +2006,10 @@ namespace pridaTia
         }
         public void DataGridNavigator1_Command(Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgTargetDetails.CurrentPageIndex = (int)e.CommandArgument;
             for (int i = month.Length; i < 12; i++)
             {
@@ -1991,6 +2027,10 @@ namespace pridaTia
         }
         protected void dgTargetDetails_ItemCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (e.CommandName != "Page")
             {
                 BrandId = (string)e.CommandArgument;
@@ -2010,6 +2050,10 @@ namespace pridaTia
         }
         protected void ddlDistributionLevel_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (ddlDistributionLevel.SelectedValue.ToString() == "1")
             {
                 query = "select 1 as id,controlname as name from REPORTCONTROLMASTER where controlid='DISTRIBUTOR' order by name";
@@ -2034,9 +2078,17 @@ namespace pridaTia
 
         protected void ddlClassification_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
         }
         protected void ddlCriteria_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
             try
             {
@@ -2072,6 +2124,10 @@ namespace pridaTia
 
         protected void btnAddIncludeCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (ddlCriteria.SelectedValue.ToString() == "AREA")
@@ -2119,6 +2175,10 @@ namespace pridaTia
 
         protected void btnRemoveIncludeCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstIncludeCriteria.SelectedIndex != -1)
             {
                 dataTable = (DataTable)Session["grpList"];
@@ -2134,6 +2194,10 @@ namespace pridaTia
 
         protected void btnAddExcludeCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 if (ddlCriteria.SelectedValue.ToString() == "AREA")
@@ -2181,6 +2245,10 @@ namespace pridaTia
 
         protected void btnRemoveExcludeCriteria_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (lstExcludeCriteria.SelectedIndex != -1)
             {
                 dataTableEx = (DataTable)Session["grpListEx"];
@@ -2196,6 +2264,10 @@ namespace pridaTia
 
         protected void rbtlFilterApp_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (rbtlFilterApp.SelectedValue == "1")
             { 
                 UplCriteria.Visible = true;
@@ -2208,6 +2280,10 @@ namespace pridaTia
 
         protected void btnAddOutputColumns_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (txtOutputColumns.Text.Contains(ddlOutputColumns.SelectedValue.ToString()) == false)
             {
                 txtOutputColumns.Text = txtOutputColumns.Text + ddlOutputColumns.SelectedValue.ToString() + ",";
@@ -2217,6 +2293,10 @@ namespace pridaTia
 
         protected void btnClearTarget_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
            connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
             DataView dv;
             DateTime strFromDate = DateTime.Parse(txtFromDt.Text);
@@ -2296,17 +2376,29 @@ namespace pridaTia
 
         protected void Button1_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Response.Write("<script language='javascript'> {self.close();} </script>");
             Session.Remove("valuesBeforeOperation");
         }
 
         protected void rbtlPeriodType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
 
         }
 
         protected void btnRefreshTarget_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             //Enabling DataGrid
             btnUpdate.Visible = true;
             btnDelete.Visible = true;

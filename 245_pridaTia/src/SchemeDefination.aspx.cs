@@ -53,6 +53,7 @@ namespace pridaTia
 
         #endregion
 
+        private bool isAccessDenied;
         /// <summary>
         /// PageLoad Event
         /// </summary>
@@ -96,9 +97,13 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false plus CompleteRequest avoids the thread abort, so the rest of
-                    // Page_Load still runs for this request.
+                    // Page_Load would still run: isAccessDenied is set and Page_Load returns here,
+                    // and every handler returns at once.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("SchemeDefination.aspx.cs :Page Load ", "");
@@ -202,6 +207,10 @@ namespace pridaTia
 
         protected void ddlSchemeArea_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             fillCombo();
         }
 
@@ -212,6 +221,10 @@ namespace pridaTia
         /// <param name="e"></param>
         protected void btnSchemeDefine_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lblErrorMessage.Text = "";
             
             string strSQL = "";
@@ -295,6 +308,10 @@ namespace pridaTia
         /// <param name="e"></param>
         protected void ExportToExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strAppend = string.Empty;
             string strSourcePath = string.Empty;
 
@@ -466,6 +483,10 @@ namespace pridaTia
 
         protected void ExportToPDF_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string sFileName = Session["UserName"] + "_SchemeDefination_" + DateTime.Now.ToString("yyyyMMMddHHmmss", CultureInfo.InvariantCulture) + ".pdf";
             // PDF files go to the ManualExcelSheet folder, unlike Excel files, which go beside the
             // page.

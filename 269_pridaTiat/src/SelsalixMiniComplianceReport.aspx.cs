@@ -97,6 +97,7 @@ namespace pridaTiat
         }
 
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -119,6 +120,9 @@ namespace pridaTiat
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("SelsalixMiniComplianceReport.aspx.cs :Page Load ", "");
@@ -243,6 +247,10 @@ namespace pridaTiat
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string IncludeChildren = string.Empty;
             string SqlQuery = string.Empty;
             ds = new DataSet();
@@ -331,11 +339,19 @@ namespace pridaTiat
 
         protected void btReset_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ResetDefault();
         }
 
         protected void btnExcel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strTitle = string.Empty;
             string strPath = string.Empty;
             string ff = string.Empty;
@@ -650,6 +666,10 @@ namespace pridaTiat
 
         protected void dgCenterNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             dsReport = (DataSet)Session["ReportData"];
             Colno = dsReport.Tables[0].Columns.Count;
@@ -662,6 +682,10 @@ namespace pridaTiat
 
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             dsReport = (DataSet)Session["ReportData"];
             Colno = dsReport.Tables[0].Columns.Count;
@@ -675,6 +699,10 @@ namespace pridaTiat
 
         protected void dgRightNav_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgReport.CurrentPageIndex = (int)e.CommandArgument;
             dsReport = (DataSet)Session["ReportData"];
             Colno = dsReport.Tables[0].Columns.Count;
@@ -1003,6 +1031,10 @@ namespace pridaTiat
 
         protected void dgReport_ItemCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (e.CommandName == "goto")
             {
                 ImageButton imgButton = (ImageButton)e.CommandSource;
@@ -1016,6 +1048,10 @@ namespace pridaTiat
 
         protected void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = (string)Session["dtTimeStamp"];
             string strReportTitle = string.Empty;
             string strControlId = "591";   //default Control Id

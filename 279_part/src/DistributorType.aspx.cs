@@ -42,6 +42,7 @@ public partial class DistributorType : System.Web.UI.Page
     
     #region PAGE_LOAD
 
+    private bool isAccessDenied;
     /// <summary>
     /// Runs on every request, postbacks included, and checks whether the user may open this page
     /// before anything else is set up.
@@ -74,10 +75,14 @@ public partial class DistributorType : System.Web.UI.Page
                 if (cmdUrl.ExecuteScalar() != null)
                 {
                     // Passing false and calling CompleteRequest skips the rest of the pipeline
-                    // without a ThreadAbortException. The remaining Page_Load code still runs for
-                    // this request.
+                    // without a ThreadAbortException. The remaining Page_Load code would still run
+                    // for this request, so isAccessDenied is set and Page_Load returns here; every
+                    // handler then returns at once.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
             }
             conUrl.Close();
@@ -234,6 +239,10 @@ public partial class DistributorType : System.Web.UI.Page
     /// </summary>
     private void dgDistributorGroup_ItemCommand(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         if (e.CommandName == "Add")
         {
             string loc;
@@ -258,6 +267,10 @@ public partial class DistributorType : System.Web.UI.Page
     #region btSearch_Click
     private void btSearch_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         this.dgDistributorType.CurrentPageIndex = 0;
         Session["DistTypePgIndex"] = 0;
         Search();
@@ -300,6 +313,10 @@ public partial class DistributorType : System.Web.UI.Page
     #region  dgDISTRIBUTORGROUP_PageIndexChanged
     private void dgDISTRIBUTORGROUP_PageIndexChanged(object source, System.Web.UI.WebControls.DataGridPageChangedEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         this.dgDistributorType.CurrentPageIndex = e.NewPageIndex;
         Search();
     }
@@ -308,6 +325,10 @@ public partial class DistributorType : System.Web.UI.Page
     #region btReset_Click
     private void btReset_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         txtAlias.Text = "";
         txtDistributorType.Text = "";
         this.dgDistributorType.DataSource = null;
@@ -324,6 +345,10 @@ public partial class DistributorType : System.Web.UI.Page
     /// </summary>
     private void DataGridNavigator1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         this.dgDistributorType.CurrentPageIndex = (int)e.CommandArgument;
         Search();
 
@@ -342,6 +367,10 @@ public partial class DistributorType : System.Web.UI.Page
     #region DataGridNavigator2_Command
     private void DataGridNavigator2_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         this.dgDistributorType.CurrentPageIndex = (int)e.CommandArgument;
         Search();
 
@@ -358,6 +387,10 @@ public partial class DistributorType : System.Web.UI.Page
     #region DataGridNavigator3_Command
     private void DataGridNavigator3_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         this.dgDistributorType.CurrentPageIndex = (int)e.CommandArgument;
         Search();
 
@@ -377,6 +410,10 @@ public partial class DistributorType : System.Web.UI.Page
     #region Export_Click
     private void Export_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
         string strData = "";
         string strFileName = string.Empty;
@@ -421,6 +458,10 @@ public partial class DistributorType : System.Web.UI.Page
     /// </summary>
     private void Text_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string strFileName = "DISTRIBUTORTYPE.txt";
         string Reportname = "Distributor Type";
         string strFileType = "text";
@@ -444,6 +485,10 @@ public partial class DistributorType : System.Web.UI.Page
     /// </summary>
     private void btnSelectedRecord_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
 
         string distributorType = txtDistributorType.Text;

@@ -77,6 +77,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         //Page Load event
         private void Page_Load(object sender, System.EventArgs e)
         {
@@ -107,9 +108,13 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // With endResponse false no thread abort happens, so the rest of Page_Load
-                    // still runs in this request before the pipeline ends.
+                    // would still run in this request: isAccessDenied is set and Page_Load returns
+                    // here, and every handler returns at once.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("CustomerLink.aspx.cs :Page Load ", "");
@@ -363,6 +368,10 @@ namespace pridaTia
         /// </summary>
         private void btAdd_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session["ErrorLocation"] = "Error in AddBranchDivItem.aspx.cs:In btAdd_Click()";
             Session["ErrorPosition"] = "In btAdd_Click()";
             // cn stays open for the whole click and is used only by the shared command cm for the
@@ -561,6 +570,10 @@ namespace pridaTia
         /// </summary>
         private void Button1_Click(object sender, System.EventArgs e)
         {   //Items Select Button
+            if (isAccessDenied)
+            {
+                return;
+            }
             CheckBoxList2.ClearSelection();
             GetItems();
             foreach (ListItem li in CheckBoxList1.Items)
@@ -593,6 +606,10 @@ namespace pridaTia
         /// </summary>
         private void cmbBranch_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             CheckBoxList2.DataSource = null;
             CheckBoxList2.DataBind();
             CheckBoxList2.Items.Clear();
@@ -600,6 +617,10 @@ namespace pridaTia
 
         private void btGetItems_Click(object sender, EventArgs e)
         {   //Items Get Button
+            if (isAccessDenied)
+            {
+                return;
+            }
             GetItems();
             // Deselect all brand checkbox items after clicking on Get Items
             foreach (ListItem li in CheckBoxList1.Items)
@@ -667,6 +688,10 @@ namespace pridaTia
 
         private void btReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             CheckBoxList1.ClearSelection();
             CheckBoxList2.ClearSelection();
         }

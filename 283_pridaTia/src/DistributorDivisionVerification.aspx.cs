@@ -43,6 +43,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, System.EventArgs e)
         {
            
@@ -73,9 +74,13 @@ namespace pridaTia
                 {
                     // Passing false avoids the ThreadAbortException that Response.Redirect would
                     // otherwise raise. CompleteRequest then skips the rest of the pipeline, but
-                    // the remaining code in this method still runs.
+                    // the remaining code in this method would still run, so isAccessDenied is set
+                    // and Page_Load returns here; every handler then returns at once.
                     this.Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("ItemDetails.aspx.cs :Page Load ", "");
@@ -276,6 +281,10 @@ namespace pridaTia
         #region DataGridEvents
         private void dgLeftNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistributors.CurrentPageIndex = (int)(e.CommandArgument);
             /* Obtain a DataSet that contains all the data. */
             BindGrid();
@@ -296,6 +305,10 @@ namespace pridaTia
         }
         private void dgCenterNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistributors.CurrentPageIndex = (int)(e.CommandArgument);//assign pageindex to grid
             /* Obtain a DataSet that contains all the data. */
             BindGrid();
@@ -314,6 +327,10 @@ namespace pridaTia
         }
         private void dgRightNav_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgDistributors.CurrentPageIndex = (int)(e.CommandArgument);
             /* Obtain a DataSet that contains all the data. */
             BindGrid();
@@ -345,6 +362,10 @@ namespace pridaTia
 
         private void btnReset_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // On a DropDownList, -1 clears the selection, so the first item, the "Select ..."
             // prompt, is shown.
             ddlDistributor.SelectedIndex = -1;
@@ -362,6 +383,10 @@ namespace pridaTia
         #region Export
         private void Export_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strFileName = string.Empty;
 
 
@@ -406,6 +431,10 @@ namespace pridaTia
 
         private void Text_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string sFileName, FileType;
             FileType = "text";
             sFileName = "DistributorDivisionVerificationMaster" + ".txt";
@@ -478,6 +507,10 @@ namespace pridaTia
 
         private void btnGo_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             Session.Remove("DistMasterCriteria");
             areaViewId = "";
             Criteria = "";
@@ -557,6 +590,10 @@ namespace pridaTia
         #region btnSelectedRecord_Click
         private void btnSelectedRecord_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 String strSQL1 = "";

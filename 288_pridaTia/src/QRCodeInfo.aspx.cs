@@ -49,6 +49,7 @@ namespace pridaTia
         }
 
         bool IsOktaLogin = Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["IsOktaLogin"]);
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -69,6 +70,9 @@ namespace pridaTia
                 {
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 exp.WriteToLog("QRCodeInfo.aspx.cs :Page Load ", "");               
@@ -141,6 +145,10 @@ namespace pridaTia
 
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 dgAssetMaster.Visible = true;
@@ -237,6 +245,10 @@ namespace pridaTia
         }
         protected void btnSelectedRecord_Click(object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet objDataSet = new DataSet();
             string strAssetType = string.Empty;
             string strAssetName = string.Empty;
@@ -271,6 +283,10 @@ namespace pridaTia
 
         protected void IsSelectAll_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             CheckBox chk = (CheckBox)this.dgAssetMaster.HeaderRow.FindControl("IsSelectAll");
            
             CheckBox chkis;
@@ -295,6 +311,10 @@ namespace pridaTia
         }
         protected void dgAssetMaster_PageIndexChanging(Object sender, GridViewPageEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgAssetMaster.PageIndex = e.NewPageIndex;
             System.Data.DataSet objDataSet = new DataSet();
             if (Session["ds"] != null)
@@ -306,6 +326,10 @@ namespace pridaTia
         }
         protected void btnGenerate_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strAssetId = string.Empty;
             string strSelectRecordId = string.Empty;
             int i = 0;
@@ -343,6 +367,10 @@ namespace pridaTia
         }
         protected void ddlState_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strControl = string.Empty;
             string strControl1 = string.Empty;
             strControl = genClass.ReturnScaler(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], "select AreaLevelsequence.levelname from settings,AreaLevelsequence where id = 'AssetStateSequence' and settings.name=AreaLevelsequence.seqno");
@@ -394,10 +422,18 @@ namespace pridaTia
         }
         protected void ddlSalesman_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             
         }
         protected void ddlCity_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strControl = string.Empty;
             string strControl1 = string.Empty;
             strControl = genClass.ReturnScaler(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], "select AreaLevelsequence.levelname from settings,AreaLevelsequence where id = 'AssetStateSequence' and settings.name=AreaLevelsequence.seqno");
@@ -434,6 +470,10 @@ namespace pridaTia
        
         protected void chkIsSelect_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             GridViewRow gvRow = dgAssetMaster.Rows[0];
             CheckBox cb = (CheckBox)gvRow.FindControl("chkIsSelect");
             if (cb.Checked == true)
@@ -445,6 +485,10 @@ namespace pridaTia
 
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             GenClass genClass = new GenClass();
             DataSet objDataSet = (DataSet)Session["ds"];
             if (objDataSet != null)

@@ -84,6 +84,7 @@ namespace pridaTia
     {
        ucId.Redirect();
     }
+    private bool isAccessDenied;
     /// <summary>
     /// Access check first, then first-load setup. The page opens if the user holds a rights row for
     /// it, or if its URL has no CONTROLMASTER row at all, so an unregistered page is open to
@@ -122,9 +123,13 @@ namespace pridaTia
         {
           export.WriteToLog("Asset360Information.aspx.cs :Page Load ", "User do not have acces rights of DashBoardGraph.aspx.");
           // Passing false stops the thread from being aborted, and CompleteRequest skips the
-          // remaining pipeline stages. The rest of this Page_Load body still runs.
+          // remaining pipeline stages. The rest of this Page_Load body would still run, so
+          // isAccessDenied is set and Page_Load returns here; every handler then returns at once.
           Response.Redirect("Menu.aspx", false);
           this.Context.ApplicationInstance.CompleteRequest();
+          isAccessDenied = true;
+          conUrl.Close();
+          return;
         }
         conUrl.Close();
       }
@@ -180,6 +185,10 @@ namespace pridaTia
     /// </summary>
     protected void btnGetAssetInformation_Click(object sender, EventArgs e)
     {
+      if (isAccessDenied)
+      {
+        return;
+      }
       string strAssetType = string.Empty;
       string strAssetTypeId = string.Empty;
       Session["AssetTypeId"] = strAssetTypeId;
@@ -354,6 +363,10 @@ namespace pridaTia
     /// </summary>
     protected void gvAssetInfo_SelectedIndexChanged(object sender, EventArgs e)
     {
+      if (isAccessDenied)
+      {
+        return;
+      }
       mvSales.ActiveViewIndex = 1;
 
       var url = gvAssetInfo.SelectedRow.Cells[0].Text.ToString();
@@ -371,6 +384,10 @@ namespace pridaTia
     /// </summary>
     protected void gvAssetInfo_PageIndexChanging(object sender, GridViewPageEventArgs e)
     {
+      if (isAccessDenied)
+      {
+        return;
+      }
       gvAssetInfo.PageIndex = e.NewPageIndex;
 
       dt = new System.Data.DataTable();
@@ -384,6 +401,10 @@ namespace pridaTia
 
     protected void btnGetAssetDetails_Click(object sender, System.EventArgs e)
     {
+      if (isAccessDenied)
+      {
+        return;
+      }
       string strAssetTypeId = string.Empty;
       string strAssetType = string.Empty;
       string strState = string.Empty;
@@ -498,6 +519,10 @@ namespace pridaTia
     }
     protected void btnBack_Click(object sender, EventArgs e)
     {
+      if (isAccessDenied)
+      {
+        return;
+      }
       mvSales.ActiveViewIndex = 0;
     }
     protected void fillCombo()
@@ -555,6 +580,10 @@ namespace pridaTia
     /// </summary>
     protected void btnReset_Click(object sender, EventArgs e)
     {
+      if (isAccessDenied)
+      {
+        return;
+      }
       hdfState.Value = string.Empty;
       hdfCity.Value = string.Empty;
       hdfAllocatedTo.Value = string.Empty;

@@ -40,6 +40,7 @@ namespace pridaTia
         {
             ucId.Redirect();
         }
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
 
@@ -71,10 +72,14 @@ namespace pridaTia
                 else
                 {
                     // With endResponse false no exception stops the page, so the rest of Page_Load
-                    // still runs after this redirect and CompleteRequest.
+                    // would still run after this redirect and CompleteRequest: isAccessDenied is set
+                    // and Page_Load returns here, and every handler returns at once.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
                     export.WriteToLog("AttendanceReport.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
                 export.WriteToLog("AttendanceReport.aspx.cs :Page Load ", "");
@@ -179,6 +184,10 @@ namespace pridaTia
         #endregion
         private void lnkBtnFavoutrite_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dtTimeStamp = Convert.ToString(Session["AttendanceDtTimeStamp"]);
             ControlId = "592.000"; //Get this from ControlMaster
             this.reportTitle = "Attendance Report_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss"));
@@ -215,6 +224,10 @@ namespace pridaTia
         #region " Button Events"
         protected void btnGo_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strQuery = string.Empty;
             string strUserId = string.Empty;
             string userCodes = string.Empty;
@@ -372,6 +385,10 @@ namespace pridaTia
         }
         protected void btnClear_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             lstUser.ClearSelection();
             chkIncludeAll.Checked = false;
             txtFromDate.Text = string.Empty;
@@ -386,6 +403,10 @@ namespace pridaTia
 
         protected void btnExport_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet ds = (DataSet)Session["dsAttendanceLogReport"];
             string criteria = string.Empty;
             try
@@ -529,6 +550,10 @@ namespace pridaTia
 
         protected void chkIncludeAll_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string strQuery = string.Empty;
            
             try
@@ -590,6 +615,10 @@ namespace pridaTia
         }
         protected void btnExportCSV_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet ds1 = (DataSet)Session["dsAttendanceLogReport"];
             string criteria = string.Empty;
             string CriteriaTable = string.Empty;
@@ -629,6 +658,10 @@ namespace pridaTia
         }
         protected void btnExportTxt_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             DataSet ds1 = (DataSet)Session["dsAttendanceLogReport"];
             string criteria = string.Empty;
             string CriteriaTable = string.Empty;

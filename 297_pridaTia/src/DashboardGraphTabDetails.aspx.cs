@@ -34,6 +34,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         protected void Page_Load(object sender, EventArgs e)
         {
             try
@@ -62,6 +63,9 @@ namespace pridaTia
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
                     exp.WriteToLog("DashboardGraphTabDetails.aspx.cs :Page Load ", "User do not have access rights");
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 conUrl.Close();
 
@@ -147,6 +151,10 @@ namespace pridaTia
 
         protected void btnDelete_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             IsDeleted = true;
             OdbcCommand cmd = new OdbcCommand();
             OdbcTransaction myTrans = null;
@@ -194,6 +202,10 @@ namespace pridaTia
 
         protected void chkIsPage_CheckedChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (chkIsPage.Checked)
             {
                 lblURL.Visible = true;
@@ -212,6 +224,10 @@ namespace pridaTia
 
         protected void btnAdd_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             string tabName = txttabName.Text;
             string Url = txtURL.Text.ToString();
             bool IsUOMApplicable = chkIsUOMApplicable.Checked;
@@ -242,6 +258,10 @@ namespace pridaTia
 
         protected void btnCancel_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             ClientScript.RegisterClientScriptBlock(this.GetType(), "Close", "self.close();", true);
         }
 

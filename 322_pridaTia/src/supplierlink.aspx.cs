@@ -65,6 +65,7 @@ namespace pridaTia
             ucId.Redirect();
         }
 
+        private bool isAccessDenied;
         private void Page_Load(System.Object sender, System.EventArgs e)
         {
             OdbcConnection conUrl;
@@ -97,9 +98,14 @@ namespace pridaTia
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
                     // With endResponse false no ThreadAbortException is raised, so the rest of
-                    // Page_Load still runs for this request after the redirect is queued.
+                    // Page_Load would still run for this request after the redirect is queued:
+                    // isAccessDenied is set and Page_Load returns here, and every handler returns
+                    // at once.
                     Response.Redirect("Menu.aspx", false);
                     this.Context.ApplicationInstance.CompleteRequest();
+                    isAccessDenied = true;
+                    conUrl.Close();
+                    return;
                 }
                 else
                 {
@@ -282,6 +288,10 @@ namespace pridaTia
         /// </summary>
         private void cmbSupplier_SelectedIndexChanged(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (cmbSupplier.SelectedIndex > 0)
                 rbnType.SelectedValue = "Linked";
             else
@@ -299,6 +309,10 @@ namespace pridaTia
 
         private void btSearch_Click(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             try
             {
                 /// The Below Function Reloads The Navigator to the Beggining 
@@ -456,6 +470,10 @@ namespace pridaTia
         //Do Link Distributor and Supplier on Click
         private void dgSupplierLink_ItemCommand(object source, DataGridCommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             if (e.CommandName == "Edit")
             {
                 string distributorid = "";
@@ -490,6 +508,10 @@ namespace pridaTia
 
         private void btReset_Click(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             cmbDistributor.SelectedIndex = 0;
             cmbSupplier.SelectedIndex = 0;
             rbnType.SelectedValue = "New";
@@ -501,6 +523,10 @@ namespace pridaTia
         //Click First Navigator
         private void DataGridNavigator1_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // CommandArgument must arrive as a boxed int, otherwise this cast throws. The grid is
             // rebound from the session copy, not re-queried.
             dgSupplierLink.CurrentPageIndex = ((int)e.CommandArgument);
@@ -518,6 +544,10 @@ namespace pridaTia
         //Click Third Navigator
         private void DataGridNavigator3_Command(object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgSupplierLink.CurrentPageIndex = ((int)e.CommandArgument);
             BindGrid();
             Session["SupplierLinkPgIndex"] = dgSupplierLink.CurrentPageIndex;
@@ -530,6 +560,10 @@ namespace pridaTia
         //Click Second Navigator
         private void DataGridNavigator2_Command(System.Object sender, CommandEventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             dgSupplierLink.CurrentPageIndex = ((int)e.CommandArgument);
             BindGrid();
             Session["SupplierLinkPgIndex"] = dgSupplierLink.CurrentPageIndex;
@@ -548,6 +582,10 @@ namespace pridaTia
 
         private void btnSelectedRecord_Click(System.Object sender, System.EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // Returns to the page index last stored by a navigator and rebinds from the session
             // copy.
             dgSupplierLink.CurrentPageIndex = Convert.ToInt32(Session["SupplierLinkPgIndex"]);
@@ -564,6 +602,10 @@ namespace pridaTia
 
         protected void rbnType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             // With the second option chosen, Has Sales is cleared and locked, so HasTransaction is
             // sent as 0 for that search type.
             if (rbnType.SelectedIndex == 1)
@@ -579,6 +621,10 @@ namespace pridaTia
 
         protected void Export_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             exp = new Export();
             string strCon = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
             OdbcConnection conn = new OdbcConnection(strCon);

@@ -54,4 +54,33 @@ public class Part185Tests
         Assert.Contains("Please select User", page);
         Assert.DoesNotContain("chkbox\"", page);
     }
+
+    // A user without the right to the screen who posts the admin's form back (himself listed, a screen ticked) is sent
+    // to the menu, and Update saves no right for him.
+    [Fact]
+    public async Task AUserWithoutTheRightSavesNoRights()
+    {
+        var user = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        var login = "u185" + user.Substring(8);
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive, LoginStatus) VALUES (@Id, @Name, @Login, '" + Db.Pw + "', 2, 1, 0)", ("@Id", user), ("@Name", "185 User " + user), ("@Login", login));
+        Run("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@Id, '000000000000001')", ("@Id", user));  // listed as the admin's child
+        try
+        {
+            using var admin = await OpenFromMenu();
+            var page = await admin.Post("btnGo", ("cmbAccessFor", "All"), ("ddlUser", user));
+            var box = Regex.Match(page, ">1630(\\.000)?</span>.*?name=\"([^\"]*chkbox)\"", RegexOptions.Singleline).Groups[2].Value;
+            Assert.NotEqual("", box);
+            using var other = new Browser();
+            await other.Open("Login.aspx");
+            await other.Post("btLogin", ("txtUserId", login), ("txtPassword", "pw"));
+            other.Back(admin.Url, admin.Html);
+            await other.Post("btnUpdate", ("cmbAccessFor", "All"), ("ddlUser", user), (box, "on"));
+            Assert.EndsWith("/Menu.aspx", other.Url.AbsolutePath);
+            Assert.Equal(0, Convert.ToInt32(Run("SELECT COUNT(*) FROM ControlAccessRights WHERE UserId = @U", ("@U", user))));
+        }
+        finally
+        {
+            Run("DELETE FROM ControlAccessRights WHERE UserId = @U; DELETE FROM OrganizationTree WHERE UserId = @U; DELETE FROM UserMaster WHERE Id = @U", ("@U", user));
+        }
+    }
 }

@@ -294,7 +294,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                         if (count == 0)
                         {
                             Division = Division.Replace("'", "");
-                            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Inserting Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Inserting Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             foreach (string divkey in Division.Split(','))
                             {
                                 if (divkey.ToString() != "")
@@ -304,12 +304,12 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                                     distributorDivSalesman.Update(connectionString, query);
                                 }
                             }
-                            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Record Inserted Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Record Inserted Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             lblInsertMessage.Text = "Insert Succesfull";
                         }
                         else
                         {
-                            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Inserting Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Inserting Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             bool insertValue = false;
                             bool updateValue = false;
                             foreach (string divkey in Division.Split(','))
@@ -349,7 +349,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                             {
                                 lblInsertMessage.Text = "Update Succesfull";
                             }
-                            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Record Inserted Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Record Inserted Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
                     }
                     else if (this.rbtnDivision.Checked && this.ddlDistributor.SelectedIndex > 0)
@@ -368,7 +368,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                             if (count == 0)
                             {
                                 Division = Division.Replace("'", "");
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Inserting Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Inserting Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 foreach (string divkey in Division.Split(','))
                                 {
                                     if (divkey.ToString() != "")
@@ -378,12 +378,12 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                                         distributorDivSalesman.Update(connectionString, query);
                                     }
                                 }
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Record Inserted Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Record Inserted Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 lblInsertMessage.Text = "Insert Succesfull";
                             }
                             else
                             {
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Inserting Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Inserting Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 bool insertValue = false;
                                 bool updateValue = false;
                                 foreach (string divkey in Division.Split(','))
@@ -423,7 +423,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                                 {
                                     lblInsertMessage.Text = "Update Succesfull";
                                 }
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Record Inserted Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Record Inserted Into distributordivision salesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             }
                         }
                         else
@@ -438,7 +438,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                     if (ddlSalesman.SelectedIndex > 0)
                     {
 
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updations In Distributordivisionsalesman", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updations In Distributordivisionsalesman", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Session["ErrorPosition"] = "Before Select Query 3";
                         query = "select count(1) from distributordivisionsalesman where DistributorId='" + EscapeSql(DistributorId) + "' and divisionid in(" + Division.Substring(0, Division.Length - 1) + ")";
                         count = distributorDivSalesman.GetCount(connectionString, query);
@@ -465,7 +465,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                     }
                     else if (this.ddlDistributor.SelectedIndex > 0)
                     {
-                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Updations In Distributordivisionsalesman", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], this.Session.SessionID, (string)this.Session["UserId"], "Before Updations In Distributordivisionsalesman", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Session["ErrorPosition"] = "Before Select Query 3";
                         query = "select count(1) from distributordivisionsalesman where DistributorId='" + EscapeSql(DistributorId) + "' and divisionid in(" + Division.Substring(0, Division.Length - 1) + ")";
                         count = distributorDivSalesman.GetCount(connectionString, query);

@@ -860,7 +860,7 @@ public partial class AddNew : System.Web.UI.Page
                     // On  Page Add and Edit Logic
                     if (Id != "")
                     {
-                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         WriteToSelsalixAuditLog("Logging in for " + Group + " Edit");
 
@@ -872,7 +872,7 @@ public partial class AddNew : System.Web.UI.Page
                         //To record the current values of the particular record after updation
                         valuesAfterOperation = "After Updated Record From SubGroupmaster With Group=" + Group +
                         ",Id=" + Id + ",Name=" + txtName.Text + ",Alias=" + txtAlias.Text;
-                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         WriteToSelsalixAuditLog("Logging out for " + Group + " Edit");
                     }
@@ -881,7 +881,7 @@ public partial class AddNew : System.Web.UI.Page
                         // to add a new record
                         WriteToSelsalixAuditLog("Logging in for " + Group + " Add");
 
-                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         // added on 20/04/13 new column ERPCode to subgroupmaster table, this column is used to map data from ERP with subgroupmaster
 
                         brands.Add(connectionString, brandid, Group.ToUpper().ToString(), name, Alias, isDefault, txtErpCode.Text.Trim());
@@ -890,7 +890,7 @@ public partial class AddNew : System.Web.UI.Page
                         valuesAfterOperation = "After Inserted Record From SubGroupmaster With BrandId=" + brandid +
                              ",Group=" + Group + ",BrandName=" + name + ",BrandAlias=" + Alias;
 
-                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         WriteToSelsalixAuditLog("Logging out for " + Group + " Add");
                     }
 
@@ -934,14 +934,14 @@ public partial class AddNew : System.Web.UI.Page
         {
             // To delete an existing record
             WriteToSelsalixAuditLog("Logging in for " + Group + " Delete");
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             Delete(connectionString, Group.ToUpper().ToString(), Id);
 
             //To record the current values of the particular record after deletion
             valuesAfterOperation = "After Deleted Record From SubGroupMaster With Group=" + Group +
              ",Id=" + Id;
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             WriteToSelsalixAuditLog("Logging out for " + Group + " Delete");
             Session.Remove("valuesBeforeOperation");
         }

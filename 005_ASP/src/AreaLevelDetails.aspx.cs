@@ -138,10 +138,10 @@ public partial class AreaLevelDetails : System.Web.UI.Page
             try
             {
                 Session["ErrorPosition"] = "Before Add()";
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into AreaLevelSequence", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into AreaLevelSequence", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Add(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], levelId, txtLevelName.Text.Trim(), txtSeqNo.Text.Trim());
                 Session["ErrorPosition"] = "After Add()";
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Added Into AreaLevelSequence", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Added Into AreaLevelSequence", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 // lblErrorMsg was cleared above and Add sets it on failure, so only on success the
                 // dialog reloads the listing and closes.
                 if (lblErrorMsg.Text == "")

@@ -692,13 +692,13 @@ public class frmAddNewArea : System.Web.UI.Page
                                 {
                                     //For Audit Trail : Start                                       
                                     this.WriteToSelsalixAuditLog("Logging in for Area Edit");
-                                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                                     bool flagIsDiffImport = (bool)Session["flagIsDiffImport"];
                                    areaTree.Update(ConfigurationSettings.AppSettings["ConnectionString"], "AREA_" + Session["nextLevelName"].ToString(), Id, txtName.Text.Trim(), txtAlias.Text.Trim(), flagIsDiffImport, txtErpCode.Text.Trim());
                                    //For Audit Trail 
                                    this.valuesAfterOperation = "After Updated Record From SubGroupMaster With Id=" + Id + ",Name=" + txtName.Text.Trim() + ",Alias=" + txtAlias.Text.Trim();
-                                   areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                   areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                    this.WriteToSelsalixAuditLog("Logging out for Area Edit");
 
                                    if (ddlParent.SelectedValue.ToString().Trim() != prevParentId.Trim())
@@ -706,11 +706,11 @@ public class frmAddNewArea : System.Web.UI.Page
                                        this.WriteToSelsalixAuditLog("Logging in for AreaTree Edit");
                                    }
 
-                                   areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                   areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                    areaTree.UpdateAreaTree(ConfigurationSettings.AppSettings["ConnectionString"], Id, ddlParent.SelectedValue.ToString(), nextLevelId1);
                                    //For Audit Trail 
                                    this.valuesAfterOperation = "After Updated Record From AreaTree With Id=" + Id + ",Parent=" + ddlParent.SelectedItem.Text + ",LevelId=" + nextLevelId1;
-                                   areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                   areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                    this.WriteToSelsalixAuditLog("Logging out for AreaTree Edit");
                                 }
                                 else
@@ -737,24 +737,24 @@ public class frmAddNewArea : System.Web.UI.Page
                                     {
                                         //For Audit Trail 
                                         this.WriteToSelsalixAuditLog("Logging in for Area Edit");
-                                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                                         bool flagIsDiffImport = (bool)Session["flagIsDiffImport"];
                                        areaTree.Update(ConfigurationSettings.AppSettings["ConnectionString"], "AREA_" + Session["nextLevelName"].ToString(), Id, txtName.Text.Trim(), txtAlias.Text.Trim(), flagIsDiffImport, txtErpCode.Text.Trim());
                                        //For Audit Trail 
                                        this.valuesAfterOperation = "After Updated Record From SubGroupMaster With Id=" + Id + ",Name=" + txtName.Text.Trim() + ",Alias=" + txtAlias.Text.Trim();
-                                       areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                       areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                        this.WriteToSelsalixAuditLog("Logging out for Area Edit");  
 
                                         if (ddlParent.SelectedValue.ToString().Trim() != prevParentId.Trim())
                                         {
-                                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                         }
                                         this.WriteToSelsalixAuditLog("Logging in for AreaTree Edit");
                                         areaTree.UpdateAreaTree(ConfigurationSettings.AppSettings["ConnectionString"], Id, ddlParent.SelectedValue.ToString(), nextLevelId1);
                                         //For Audit Trail 
                                         this.valuesAfterOperation = "After Updated Record From AreaTree With Id=" + Id + ",Parent=" + ddlParent.SelectedItem.Text + ",LevelId=" + nextLevelId1;
-                                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                         this.WriteToSelsalixAuditLog("Logging out for AreaTree Edit");
 
                                     }
@@ -766,13 +766,13 @@ public class frmAddNewArea : System.Web.UI.Page
                                 else
                                 {
                                     this.WriteToSelsalixAuditLog("Logging in for Area Edit");
-                                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                                     bool flagIsDiffImport = (bool)Session["flagIsDiffImport"];
                                    areaTree.Update(ConfigurationSettings.AppSettings["ConnectionString"], "AREA_" + Session["nextLevelName"].ToString(), Id, txtName.Text.Trim(), txtAlias.Text.Trim(), flagIsDiffImport, txtErpCode.Text.Trim());
                                    //For Audit Trail 
                                    this.valuesAfterOperation = "After Updated Record From SubGroupMaster With Id=" + Id + ",Name=" + txtName.Text.Trim() + ",Alias=" + txtAlias.Text.Trim();
-                                   areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                   areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                    this.WriteToSelsalixAuditLog("Logging out for Area Edit");
                                     
                             }
@@ -792,12 +792,12 @@ public class frmAddNewArea : System.Web.UI.Page
 
                             //For Audit Trail
                             this.WriteToSelsalixAuditLog("Logging in for Area Add");
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             areaTree.Add(ConfigurationSettings.AppSettings["ConnectionString"], id, "AREA", txtName.Text.Trim(), txtAlias.Text.Trim(), txtErpCode.Text.Trim());
                             //For Audit Trial
                             this.valuesAfterOperation = "After Inserted Record From SubGroupMaster With Id=" + id + ",Name=" + txtName.Text.Trim() + ",Alias=" + txtAlias.Text.Trim();
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             this.WriteToSelsalixAuditLog("Logging out for Area Add"); 
 
                             //For Audit Trail
@@ -813,7 +813,7 @@ public class frmAddNewArea : System.Web.UI.Page
                             }
                             //For Audit Trail
                             this.valuesAfterOperation = "After Inserted Record From AreaTree With Id=" + id + ",Parent=" + ddlParent.SelectedItem.Text + ",LevelId=" + nextLevelId1;
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             this.WriteToSelsalixAuditLog("Logging out for AreaTree Add");
                             Session["ErrorPosition"] = "After Add()";
                         }

@@ -668,7 +668,7 @@ public partial class CustomerLinkExcel : System.Web.UI.Page
                         if (Execution)
                         {
                             areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                 "CustomerLink ExcelSheet Entry : update dbo.CUSTOMERLINK set TargetId = " + repName[0].ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                 "CustomerLink ExcelSheet Entry : update dbo.CUSTOMERLINK set TargetId = " + repName[0].ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
                         else
                         {

@@ -189,7 +189,7 @@ public partial class CustomerClassSequence : System.Web.UI.Page
             for (int i = 0; i < lbItemSequence.Items.Count; i++)
             {
                 //Insert the before update record and after update record into Audit Log
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 strsql = "Update subgroupmastersequence set Displayorder=? where subgroupid =?";
                 // intI is the 1-based position that is stored as the new DisplayOrder.
                 valuesAfterOperation = "After Updated Record From subgroupmastersequence with Displayorder " + intI + " and Name=" + lbItemSequence.Items[i].Text;
@@ -198,7 +198,7 @@ public partial class CustomerClassSequence : System.Web.UI.Page
                 cmd.Parameters.AddWithValue("@subgroupid", lbItemSequence.Items[i].Value);
                 cmd.ExecuteNonQuery();
 
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 intI++;
             }
             // The sort code is "{" + the order zero-padded to two digits + "}" + the class name.

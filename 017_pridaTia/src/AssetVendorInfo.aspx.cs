@@ -350,23 +350,23 @@ namespace pridaTia
                             // the first non-postback load of an edit. On Add no value was stored,
                             // so this entry has no before text.
                             areaObj.AddToAuditLog(connectionString, Session.SessionID, (string)Session["UserId"],
-                                         (string)Session["valuesBeforeOperation"],DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                         (string)Session["valuesBeforeOperation"],DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             WriteToSelsalixAuditLog("Logging in for AssetVendorMaster Edit");
                             isStatus = Edit(connectionString, Id, strName, strAlias, vchrChk);
                             valuesAfterOperation = "After Updated Record From AssetVendorMaster,Id=" + Id + ",Name=" + txtName.Text + ",Alias=" + txtAlias.Text;
                             areaObj.AddToAuditLog(connectionString, Session.SessionID, (string)Session["UserId"],
-                                        valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                        valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             WriteToSelsalixAuditLog("Logging out for AssetVendorMaster Edit");
                         }
                         else
                         {
                             WriteToSelsalixAuditLog("Logging in for AssetVendorMaster Add");
                             areaObj.AddToAuditLog(connectionString, Session.SessionID, (string)Session["UserId"],
-                                         (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                         (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             isStatus = Add(connectionString, strMaxId, strName, strAlias, vchrChk);
                             valuesAfterOperation = "After Inserted Record From AssetVendorMaster, Name=" + strName + ", Alias=" + strAlias;
                             areaObj.AddToAuditLog(connectionString, Session.SessionID, (string)Session["UserId"],
-                                                 valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                                 valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             WriteToSelsalixAuditLog("Logging out for AssetVendorMaster Add");
                         }
                         strAliasExist = "No";
@@ -574,11 +574,11 @@ namespace pridaTia
                 // opened.
                 WriteToSelsalixAuditLog("Logging in for AssetVendorMaster Delete");
                 areaObj.AddToAuditLog(connectionString, Session.SessionID, (string)Session["UserId"],
-                             (string)Session["valuesBeforeOperation"],DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                             (string)Session["valuesBeforeOperation"],DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Delete(connectionString, Id);
                 valuesAfterOperation = "After Deleted Record From AssetVendorMaster,Id=" + Id;
                 areaObj.AddToAuditLog(connectionString, Session.SessionID, (string)Session["UserId"],
-                                    valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                    valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 WriteToSelsalixAuditLog("Logging out for AssetVendorMaster Delete");
                 string ss;
                 ss = "<SCRIPT language=javascript>var Button=window.opener.document.getElementById('btnSelectedRecord'); if(Button!=null) {Button.click();}self.close();</SCRIPT>";

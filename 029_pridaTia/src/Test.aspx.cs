@@ -389,14 +389,14 @@ public class Test : System.Web.UI.Page {
 
                     areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], sessiondt, (string)Session["UserId"], lblReportTitle.Text
                         + " Row: " + (string)Session["fvrowGrp" + Id] + " Column: " + (string)Session["fvcolGrp" + Id] + " WhereClause: " +
-                          (string)Session["fvWhere" + Id], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                          (string)Session["fvWhere" + Id], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                 }
                 catch (OdbcException tr) {
                     areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], sessiondt, (string)Session["UserId"], lblReportTitle.Text
                             + " Row: " + (string)Session["fvrowGrp" + Id] + " Column: " + (string)Session["fvcolGrp" + Id] + " WhereClause: " +
-                                (string)Session["fvWhere" + Id] + " WITH ERROR", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                (string)Session["fvWhere" + Id] + " WITH ERROR", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     exp.WriteToLog(" ReportShow.aspx.cs :Generate()", tr.Message.ToString());
                     Session["ErrorMessage"] = tr.Message.ToString();
                     Server.Transfer("ErrorMessage.aspx");

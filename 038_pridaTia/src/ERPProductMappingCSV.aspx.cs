@@ -217,7 +217,7 @@ namespace pridaTia
 
                         if (successFlag)
                         {
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"].ToString(), Session.SessionID, (string)Session["UserId"], "ERPProdMapCSV : productId : " + productId.ToString() + ",erpStateCode : " + erpStateCode.ToString() + ",oldErpProductCode : " + oldErpProductCode + ",erpProductCode : " + erpProductCode + " ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"].ToString(), Session.SessionID, (string)Session["UserId"], "ERPProdMapCSV : productId : " + productId.ToString() + ",erpStateCode : " + erpStateCode.ToString() + ",oldErpProductCode : " + oldErpProductCode + ",erpProductCode : " + erpProductCode + " ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
                         else
                         {
@@ -266,7 +266,7 @@ namespace pridaTia
                             successFlag = k > 0;
                             if (successFlag)
                             {
-                                areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"].ToString(), Session.SessionID, (string)Session["UserId"], "ERPProdMapCSV : productId : " + productId.ToString() + ",erpStateCode : " + erpStateCode.ToString() + ",oldErpProductCode : " + oldErpProductCode + ",erpProductCode : " + erpProductCode + " ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"].ToString(), Session.SessionID, (string)Session["UserId"], "ERPProdMapCSV : productId : " + productId.ToString() + ",erpStateCode : " + erpStateCode.ToString() + ",oldErpProductCode : " + oldErpProductCode + ",erpProductCode : " + erpProductCode + " ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             }
                             else
                             {

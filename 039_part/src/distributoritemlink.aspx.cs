@@ -282,7 +282,7 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
                 try
                 {
                     if (conn1.State != ConnectionState.Open) conn1.Open();
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting DistributorItemLink", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting DistributorItemLink", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     delString = "delete distributoritemlink where distributorid=? and distilleryid=? and itemid=?";
                     cmd.CommandText = delString;
                     cmd.Parameters.Clear();
@@ -290,7 +290,7 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
                     cmd.Parameters.Add(new OdbcParameter("distilleryid", OdbcType.VarChar)).Value = gridrow.Cells[6].Text;
                     cmd.Parameters.Add(new OdbcParameter("itemid", OdbcType.VarChar)).Value = gridrow.Cells[7].Text;
                     cmd.ExecuteNonQuery();
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted DistributorItemLink", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted DistributorItemLink", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 catch (OdbcException ex)
                 {

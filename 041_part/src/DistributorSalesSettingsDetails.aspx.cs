@@ -340,7 +340,7 @@ public partial class DistributorSalesSettingsDetails : System.Web.UI.Page
                 cmd.Parameters.AddWithValue("@DisplayScreen", rbDS.SelectedValue);
                 cmd.ExecuteNonQuery();
                 valuesAfterOperation = "Inserted Into DistributorSalesEntrySettings values (" + ddlDistributor.SelectedItem.ToString() + "," + ddlModuleType.SelectedItem.ToString() + "," + ddlFileType.SelectedItem.ToString() + "," + ddlPeriod.SelectedItem.ToString() + ",'" + rbQtyEntered.SelectedValue + "','" + rbUnit.SelectedValue + "','" + rbGranularity.SelectedValue + "','" + rbDisplay.SelectedValue + "','" + purchaseForm.ToString() + "','" + rbDS.SelectedValue + "')";
-                this.areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                this.areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
             else
             {
@@ -358,9 +358,9 @@ public partial class DistributorSalesSettingsDetails : System.Web.UI.Page
                 cmd.Parameters.AddWithValue("@DisplayScreen", rbDS.SelectedValue);
                 cmd.Parameters.AddWithValue("@Distributorid", Request.QueryString["id"] ?? "");
                 cmd.ExecuteNonQuery();
-                this.areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                this.areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 valuesAfterOperation = "After Update DistributorSalesEntrySettings ModuleType='" + ddlModuleType.SelectedValue + "',FileType= '" + ddlFileType.SelectedValue + "',Period='" + ddlPeriod.SelectedValue + "',QtyEntered= '" + rbQtyEntered.SelectedValue + "', Unit= '" + rbUnit.SelectedValue + "', Granularity='" + rbGranularity.SelectedValue + "', Display='" + rbDisplay.SelectedValue + "',PurchaseFrom='" + purchaseForm.ToString() + "',DisplayScreen='" + rbDS.SelectedValue + "'";
-                this.areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                this.areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
             con.Close();
             Session.Remove("valuesBeforeOperation");

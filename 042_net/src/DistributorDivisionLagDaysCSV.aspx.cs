@@ -145,7 +145,7 @@ public partial class DistributorDivisionLagDaysCSV : System.Web.UI.Page
                     {
                         // The audit entry is written only after the update succeeds, and the same
                         // holds for the insert below.
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "DistributorDivisionMailLagDays : divisionId : " + divisionId.ToString() + ",DistributorId : " + distributorId.ToString() + ",lagDays : " + lagDays + " ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "DistributorDivisionMailLagDays : divisionId : " + divisionId.ToString() + ",DistributorId : " + distributorId.ToString() + ",lagDays : " + lagDays + " ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                     else
                     {
@@ -174,7 +174,7 @@ public partial class DistributorDivisionLagDaysCSV : System.Web.UI.Page
                         successFlag = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], Query);
                         if (successFlag)
                         {
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "DistributorDivisionMailLagDays : divisionId : " + divisionId.ToString() + ",DistributorId : " + distributorId.ToString() + ",lagDays : " + lagDays + " ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "DistributorDivisionMailLagDays : divisionId : " + divisionId.ToString() + ",DistributorId : " + distributorId.ToString() + ",lagDays : " + lagDays + " ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
                         else
                         {

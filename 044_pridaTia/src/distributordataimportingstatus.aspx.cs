@@ -160,7 +160,7 @@ namespace pridaTia
                         {
                             ClientScript.RegisterStartupScript(this.GetType(), "clientScript", strJscript);
                         }
-                        areaObj.AddToAuditLog(myCon, mySession, (String)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Excel File.", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(myCon, mySession, (String)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Excel File.", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         ds = (DataSet)Session["IndentReport"];
                         reportType = (String)Session["ReportType"];
                         gvDistFileStatus.DataSource = ds;
@@ -314,7 +314,7 @@ namespace pridaTia
                         btnExcel.Enabled = true;
                     else
                         btnExcel.Enabled = false;
-                    areaObj.AddToAuditLog(myCon, mySession, (String)Session["UserId"], "Generated DistributorDataImportingStatus Report.", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(myCon, mySession, (String)Session["UserId"], "Generated DistributorDataImportingStatus Report.", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     lblMessage.Text = "";
                 }
                 else
@@ -416,7 +416,7 @@ namespace pridaTia
                 reportType = (String)Session["ReportType"];
                 gvDistFileStatus.DataSource = ds;               
                 gvDistFileStatus.DataBind();
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], mySession, (String)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Excel File.", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], mySession, (String)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Excel File.", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
             catch (OdbcException ex)
             {

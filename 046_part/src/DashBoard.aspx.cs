@@ -183,7 +183,7 @@ public partial class DashBoard : System.Web.UI.Page
                                 objCmd.ExecuteNonQuery();
                                 // One audit entry is written for each checked row, not one per
                                 // save.
-                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated FavouriteReportUsers", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated FavouriteReportUsers", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 objCmd.Dispose();
                             }
                         }
@@ -215,7 +215,7 @@ public partial class DashBoard : System.Web.UI.Page
                             objCmd.Parameters.AddWithValue("@favouriteid", rb.Text.Substring(rb.Text.LastIndexOf('(') - 16, 15));
                             objCmd.Parameters.AddWithValue("@userid", UserID ?? "");
                             objCmd.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated FavouriteReportUsers", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated FavouriteReportUsers", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             objCmd.Dispose();
 
                         }

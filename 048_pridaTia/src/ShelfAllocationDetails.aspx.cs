@@ -475,7 +475,7 @@ namespace pridaTia
                     if (bRetVal)
                     {
                         areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation,
-                              System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                              System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         if (InsertOrUpdateFlag == '0')
                         {
@@ -490,7 +490,7 @@ namespace pridaTia
                     {
 
                         areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Error while inset/update of Customer master",
-                              System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                              System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         if (InsertOrUpdateFlag == '0')
                         {
@@ -1099,7 +1099,7 @@ namespace pridaTia
                 cmd.ExecuteNonQuery();
 
                 areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation,
-                      System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                      System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 tran.Commit();
 

@@ -205,7 +205,7 @@ public partial class SchemeUploadDate : System.Web.UI.Page
                         myCommand.Parameters.AddWithValue("@UploadedByUser", strLoginId ?? string.Empty);
                         myCommand.Parameters.AddWithValue("@Id", rowId);
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         myCommand.Dispose();
                     }
 

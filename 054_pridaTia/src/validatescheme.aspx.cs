@@ -374,7 +374,7 @@ namespace pridaTia
                     {
                         odbCmd.ExecuteNonQuery();
                         // One audit entry is written per row, and only after its update succeeds.
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         odbCmd.Dispose();
                     }
                     catch (OdbcException odbcExp)

@@ -480,7 +480,7 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
                 // month1 and toSave hold the values from the last month and the last row
                 // processed, so the audit text names only that month.
                 valuesAfterOperation = valuesBeforeOperation + " Distributor Re-Order level " + toSave + " for Date=01-" + month1 + "";
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, (System.DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, (System.DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
             }
             else if (strStockNormFrom == "D")
             {
@@ -549,7 +549,7 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
                     }
                 }
                 valuesAfterOperation = valuesBeforeOperation + " Distributor Re-Order level " + toSave + " for Date=01-" + month1 + "";
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, (System.DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, (System.DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
             }
             else if (strStockNormFrom == "P")
             {
@@ -612,7 +612,7 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
                     }
                 }
                 valuesAfterOperation = valuesBeforeOperation + " Distributor Re-Order level " + toSave + " for Date=01-" + month1 + "";
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, (System.DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, (System.DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
             }
 
             // This success text is set only when no exception occurs. Grids are cleared so a

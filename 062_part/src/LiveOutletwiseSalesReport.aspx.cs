@@ -174,7 +174,7 @@ public class LiveOutletwiseSalesReport : System.Web.UI.Page
             {
                 this.Export.Enabled = true;
             }
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Viewed Live Outletwise Sales Report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Viewed Live Outletwise Sales Report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         }
         catch (Exception Ex)
         {
@@ -230,7 +230,7 @@ public class LiveOutletwiseSalesReport : System.Web.UI.Page
         sw1.Close();
 
 
-        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Generated Excel of Live Outletwise Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Generated Excel of Live Outletwise Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         // Throws if IsExcel is missing from session or is not "True" or "False".
         bool blIsExcel = Convert.ToBoolean(Session["IsExcel"].ToString());
         if (blIsExcel == true)

@@ -247,7 +247,7 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
             {
                 DateTime dtCutOff = DateTime.Parse(lblCutOffDt.Text);
                 strDistId = strDistId.Replace("'", "");
-                auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into ReportingCutOffDateHistory salesman", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into ReportingCutOffDateHistory salesman", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 string[] strData = strDistId.Split(',');
 
@@ -273,14 +273,14 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
                                 cmda.Parameters.Add(new OdbcParameter("DistributorId", OdbcType.VarChar)).Value = DistributorId;
                                 cmda.ExecuteNonQuery();
 
-                                auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                                 strSql = "DELETE ReportingCutOffDate WHERE distributorid = ?";
                                 valuesAfterOperation = "After Deleted Record From ReportingCutOffDate With DistributorId" + DistributorId;
                                 OdbcCommand cmdDelete = new OdbcCommand(strSql, conn1);
                                 cmdDelete.Parameters.Add(new OdbcParameter("distributorid", OdbcType.VarChar)).Value = DistributorId;
                                 cmdDelete.ExecuteNonQuery();
-                                auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                                 strSqlSelect = "INSERT INTO ReportingCutOffDate(DistributorId,CutOffDate,UserId,InsertedDate) values(?,?,?,?)";
                                 OdbcCommand cmdInsert = new OdbcCommand(strSqlSelect, conn1);
@@ -289,7 +289,7 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
                                 cmdInsert.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["UserId"];
                                 cmdInsert.Parameters.Add(new OdbcParameter("InsertedDate", OdbcType.DateTime)).Value = DateTime.Now;
                                 cmdInsert.ExecuteNonQuery();
-                                auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 lblErrorMsg.Text = "Insert Succesfull";
                                 lblErrorMsg.ForeColor = System.Drawing.Color.Green;
                                 Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
@@ -309,7 +309,7 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
                             cmdInsert.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["UserId"];
                             cmdInsert.Parameters.Add(new OdbcParameter("InsertedDate", OdbcType.DateTime)).Value = DateTime.Now;
                             cmdInsert.ExecuteNonQuery();
-                            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             lblErrorMsg.Text = "Insert Succesfull";
                             lblErrorMsg.ForeColor = System.Drawing.Color.Green;
                             Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
@@ -344,14 +344,14 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
             OdbcCommand cmda = new OdbcCommand(strSql, conn1);
             cmda.Parameters.Add(new OdbcParameter("distributorid", OdbcType.VarChar)).Value = DistributorId;
             cmda.ExecuteNonQuery();
-            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             strSql = "DELETE ReportingCutOffDate WHERE DistributorId = ?";
             valuesAfterOperation = "After Deleted Record From ReportingCutOffDateHistory With Id" + DistributorId;
             OdbcCommand cmd = new OdbcCommand(strSql, conn1);
             cmd.Parameters.Add(new OdbcParameter("DistributorId", OdbcType.VarChar)).Value = DistributorId;
             cmd.ExecuteNonQuery();
-            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             conn1.Close();
             Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");

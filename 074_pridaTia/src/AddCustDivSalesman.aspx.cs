@@ -375,7 +375,7 @@ namespace pridaTia
 					// inserted separately.
 					if (CustomerId == "")
 					{
-						areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into customerdivision salesman", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+						areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into customerdivision salesman", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 						// Removing the quotes turns "'D1','D2'," into "D1,D2,". The trailing comma
 						// yields an empty item, which the check below skips.
 						strValues = strValues.Replace("'", "");
@@ -435,7 +435,7 @@ namespace pridaTia
 
 						if (insertedDivisions.Count > 0)
 						{
-							areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into customerdivision salesman", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+							areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into customerdivision salesman", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 							lblInsertMessage.Text = "Insert Successful for Divisions: " + string.Join(", ", insertedDivisions) + " for selected party and for User " + cmbSalesman.SelectedItem.Text;
 						}
 
@@ -489,7 +489,7 @@ namespace pridaTia
 						CustomerId = hdfCustomerid.Value;
 						WriteToSelsalixAuditLog("Logging in for Customer Division Salesman  Update");
 						Session["ErrorPosition"] = "Before Update Query";
-						areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updations In Customerdivisionsalesman", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+						areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updations In Customerdivisionsalesman", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 						// This builds one placeholder per selected division. For example, two
 						// divisions give "in(?,?)", and the parameters must be added in the same
 						// order: customer, each division, then user.
@@ -615,7 +615,7 @@ namespace pridaTia
 
 								dtMasterInfo.Rows[0]["NewValue"] = strNewValue;
 								dtMasterInfo.Rows[1]["NewValue"] = cmbSalesman.SelectedValue.ToString();
-								areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated Customerdivisionsalesman", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+								areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated Customerdivisionsalesman", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 							}
 							else

@@ -706,9 +706,7 @@ public partial class NewLink : System.Web.UI.Page
             }
             Update_CustomerLink(distId, custCode, protalCustomerId, liscNo, liscType, custName, PinCode, Address, connectionString, customerId, TableName, UniqueID, strLoginId, strFromDate, strToDate, strInsertDate, strRemark);
             valuesAfterOperation = (string)Session["valuesBeforeOperation"] + " AFTER Distributorid=" + distId + ", CustCode=" + custCode + ", CustomerName=" + custName + ", CustomerId=" + protalCustomerId + ", LicenceType=" + liscType + ", Licence No=" + liscNo + ", Area=" + area + ", PinCode=" + PinCode + ", Address=" + Address + ", Remark=" + strRemark;
-            // hh is the 12-hour clock and no AM/PM marker is written, so 13:05:00 and 01:05:00 are
-            // stored alike.
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             if (PageName == "DistMasterMapping.aspx")
             {
                 // The opener must contain an element with id btnGo (DistMasterMapping.aspx) or
@@ -737,7 +735,7 @@ public partial class NewLink : System.Web.UI.Page
             // This branch records txtCustomerCode.Text, the shown name of the linked customer, as
             // CustomerName.
             valuesAfterOperation = (string)Session["valuesBeforeOperation"] + " AFTER updated Record From Distributorid=" + distId + ",CustCode=" + custCode + ",CustomerName=" + txtCustomerCode.Text + ",CustomerId=" + protalCustomerId + ",LicenceType=" + liscType + ",Licence No=" + liscNo + ",Area=" + area + ",PinCode=" + PinCode + ",Address=" + Address + " ,Remark=" + strRemark;
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             if (PageName == "DistMasterMapping.aspx")
             {
@@ -1222,7 +1220,7 @@ public partial class NewLink : System.Web.UI.Page
             WriteToSelsalixAuditLog("", distId + ":" + txtCode.Text, strOldVal, strNewVal, "Delete");
             WriteToSelsalixAuditLog("Log out for Customer Link Delete");
             valuesAfterOperation = (string)Session["valuesBeforeOperation"] + " AFTER Deleted Record From Link ";
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
         }

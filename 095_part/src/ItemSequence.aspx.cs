@@ -219,7 +219,7 @@ public class ItemSequence : System.Web.UI.Page
                 cmd.ExecuteNonQuery();
                 newOrderId++;
             }
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Changed Item Sequence", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Changed Item Sequence", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             string id = "";
 
             // id is the digit count of the largest item id, for example 3 for 250. It becomes the

@@ -229,7 +229,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
                             // if the insert then fails.
                             valuesBeforeOperation = "BEFORE CHANGES in AreaUserRelevance Record with Name='" + strUserName + "'RegionId='" + strRegionId + "' StateId='" + strStateId + "'";
                             Session["valuesBeforeOperation"] = valuesBeforeOperation;
-                            areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["valuesBeforeOperation"]), (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+                            areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["valuesBeforeOperation"]), (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
                             strcommandText = "insert into AreaUserRelevance(SalesRepName ,RegionId,StateId,InsertDate)values(?,?,?,getdate())";
                             connOdbc = new OdbcConnection(strCon);
                     cmdOdbc = new OdbcCommand();
@@ -247,7 +247,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
 
                     ValuesAfterOperation = "Values after Changes in AreaUserRelevance Record with Name='" + strUserName + "'RegionId='" + strRegionId + "' StateId='" + strStateId + "'";
                     Session["ValuesAfterOperation"] = ValuesAfterOperation;
-                    areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["ValuesAfterOperation"]), (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+                    areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["ValuesAfterOperation"]), (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
                     // On success the opener page's btnGo is clicked to refresh its list, then this
                     // popup closes itself.
                     if (row > 0)
@@ -310,7 +310,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
             {
                 valuesBeforeOperation = "BEFORE CHANGES in AreaUserRelevance Record with Name='" + strUserName + "'RegionId='" + strRegionId + "' StateId='" + strStateId + "' id='" + ID + "' ";
                 Session["valuesBeforeOperation"] = valuesBeforeOperation;
-                areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["valuesBeforeOperation"]), (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+                areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["valuesBeforeOperation"]), (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
                 
                      
 
@@ -341,7 +341,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
 
                             ValuesAfterOperation = "Values after Changes in AreaUserRelevance Record with Name='" + strUserName + "'RegionId='" + strRegionId + "' StateId='" + strStateId + "' id='" + ID + "' ";
                             Session["ValuesAfterOperation"] = ValuesAfterOperation;
-                            areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["ValuesAfterOperation"]), (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+                            areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["ValuesAfterOperation"]), (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
                             Response.Write("<script language='javascript' type='text/javascript'> { window.opener.document.getElementById('btnGo').click(); }</script>");
                             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
                         }
@@ -375,7 +375,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
             // Only the id is logged, since the row is not read before it is removed.
             valuesBeforeOperation = "BEFORE Deleting Record in AreaUserRelevance Record with  Id='" + ID + "'";
             Session["valuesBeforeOperation"] = valuesBeforeOperation;
-            areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["valuesBeforeOperation"]), (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+            areaObj.AddToAuditLog(strCon, Session.SessionID, Convert.ToString(Session["UserId"]), Convert.ToString(Session["valuesBeforeOperation"]), (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
 
             strcommandText = "Delete from AreaUserRelevance  where " +
                              " Id='" + ID + "'";

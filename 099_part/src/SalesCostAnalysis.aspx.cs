@@ -138,7 +138,7 @@ public partial class SalesCostAnalysis : System.Web.UI.Page
                 navigatorSetting(false);
             }
 
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, Convert.ToString(Session["UserId"]), "Generated Sales cost analysis Report.", (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, Convert.ToString(Session["UserId"]), "Generated Sales cost analysis Report.", (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
             if (conn.State == ConnectionState.Open)
             {
                 conn.Close();
@@ -195,7 +195,7 @@ public partial class SalesCostAnalysis : System.Web.UI.Page
                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", Script2);
 
             }
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, Convert.ToString(Session["UserId"]), "Generated SalesCostAnalysis and exported.", (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, Convert.ToString(Session["UserId"]), "Generated SalesCostAnalysis and exported.", (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
         }
         catch (OdbcException ex)
         {

@@ -115,7 +115,7 @@ public partial class AddDistributorLink : System.Web.UI.Page
                 {
                     Session["ErrorPosition"] = "Before Insert";
 
-                    areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into distributoritemlink", (System.DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into distributoritemlink", (System.DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
                     s = "insert into distributoritemlink values(?,?,?)";
                     myCommand.CommandText = s;
                     myCommand.Parameters.Clear();
@@ -123,7 +123,7 @@ public partial class AddDistributorLink : System.Web.UI.Page
                     myCommand.Parameters.AddWithValue("@ItemId", li.Value);
                     myCommand.Parameters.AddWithValue("@DistilleryId", cmbDistillery.SelectedValue);
                     myCommand.ExecuteNonQuery();
-                    areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into distributoritemlink", (System.DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into distributoritemlink", (System.DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
                 }
             }
             myCommand.Dispose();

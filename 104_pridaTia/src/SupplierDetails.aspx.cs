@@ -587,7 +587,7 @@ namespace pridaTia
                     WriteToSelsalixAuditLog("Logging in for Supplier Update");
                 }
 
-                areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (String)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (String)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 blnSuccess = UpdateMaster();
 
@@ -596,7 +596,7 @@ namespace pridaTia
                                        + ",Contact Person=" + txtContactPerson.Text.Trim()
                                        + ",Alias="+ txtAlias.Text+",ERPCode=" + txtERPCode.Text + ",IsActive=" + IsActive + ",Branch=" + ddlBranch.SelectedItem + ",SupplierGroup=" + ddlSupplierGroup.SelectedItem + ",SupplierType=" + ddlSupplierType.SelectedItem + ",SupplierClass=" + ddlSupplierClass.SelectedItem;
 
-                areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (blnSuccess == true)
                 {
                     if (strUpdateOrInsert == '0')
@@ -610,7 +610,7 @@ namespace pridaTia
                 }
                 else
                 {
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Error while inset/update of Supplier master", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Error while inset/update of Supplier master", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     if (strUpdateOrInsert == '0')
                     {
                         WriteToSelsalixAuditLog("Logging out for Supplier Add with Exception.");
@@ -1261,33 +1261,33 @@ namespace pridaTia
                     tran = conn.BeginTransaction();
                     cmd.Connection = conn;
                     cmd.Transaction = tran;
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (String)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (String)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     string strDelete = "DELETE FROM SupplierDetails WHERE SupplierId = ?";
                     valuesAfterOperation = "After Deleted Record From SupplierDetails with Supplierid" + Request.QueryString["Id"];
                     cmd.CommandText = strDelete;
                     cmd.Parameters.Clear();
                     cmd.Parameters.AddWithValue("@SupplierId",Request.QueryString["Id"]);
                     cmd.ExecuteNonQuery();
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (String)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (String)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     strDelete = "DELETE FROM SupplierMaster WHERE Id = ?";
                     cmd.Parameters.Clear();
                     cmd.Parameters.AddWithValue("@Id",Request.QueryString["Id"]);
                     valuesAfterOperation = "After Deleted Record From SupplierMaster with Id" + Request.QueryString["Id"];
                     cmd.CommandText = strDelete;
                     cmd.ExecuteNonQuery();
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (String)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (String)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     strDelete = "DELETE FROM UserMaster WHERE Id = (select userid from PSupplier where SupplierId = ?)";
                     cmd.Parameters.Clear();
                     cmd.Parameters.AddWithValue("@SupplierId",Request.QueryString["Id"]);
                     valuesAfterOperation = "After Deleted Record From UserMaster with Id" + uid;
                     cmd.CommandText = strDelete;
                     cmd.ExecuteNonQuery();
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     valuesAfterOperation = "After Deleted Record From PSupplier with Id" + Request.QueryString["Id"];
                     strDelete = "DELETE FROM PSupplier WHERE SupplierId = ?";
@@ -1295,7 +1295,7 @@ namespace pridaTia
                     cmd.Parameters.AddWithValue("@Id",Request.QueryString["Id"]);
                     cmd.CommandText = strDelete;
                     cmd.ExecuteNonQuery();
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     tran.Commit();
 
                     dtMasterInfo = (DataTable)ViewState["dtMasterInfo"];
@@ -1303,7 +1303,7 @@ namespace pridaTia
 
                     WriteToSelsalixAuditLog("Logging out for Supplier Delete");
                     Response.Write("One Record Deleted !");
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Deleted Supplier", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], "Deleted Supplier", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                 }

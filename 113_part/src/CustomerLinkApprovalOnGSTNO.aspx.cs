@@ -250,7 +250,7 @@ public partial class CustomerLinkApprovalOnGSTNO : System.Web.UI.Page
                         command.ExecuteNonQuery();
                         // The audit record is written only after ExecuteNonQuery returns, so a
                         // failed update leaves no audit entry.
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], strlogmsg, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], strlogmsg, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         command.Dispose();
                         Session["ErrorPosition"] = "After Update TargetId in " + lblTableName.Text;
                     }

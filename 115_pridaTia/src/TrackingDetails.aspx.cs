@@ -434,7 +434,7 @@ namespace pridaTia
                         objGen.ExecuteSQLStmt(ConfigurationManager.AppSettings["ConnectionString"], query);
                         Session["CurrentPageIndex"] = 0;
                         string msg = string.Format("Tracker: User clicked Delete button for table Tracker_{0} in GridView for ID={1}", ddlTrackerId.SelectedValue, id);
-                        auditTrail.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], this.Session.SessionID, (string)Session["UserId"], msg, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        auditTrail.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], this.Session.SessionID, (string)Session["UserId"], msg, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Search();
                     }
                 }

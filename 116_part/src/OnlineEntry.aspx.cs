@@ -1665,14 +1665,14 @@ public partial class OnlineEntry : System.Web.UI.Page
 
                         UpdateData(strSaleId.ToString(), lastEditDate.ToString(), isupdate.ToString(), updDelDate.ToString(), connectionString, TransactionOdbc);
                         gdv.EditIndex = -1;
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In UpdateCustomer() : Update MANUALSALESENTRY TABLE id=" + strSaleId.ToString() + ",LastEditDate=" + lastEditDate.ToString() + ",UpdateStatus=" + isupdate.ToString() + ",LastUpdateDate=" + updDelDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In UpdateCustomer() : Update MANUALSALESENTRY TABLE id=" + strSaleId.ToString() + ",LastEditDate=" + lastEditDate.ToString() + ",UpdateStatus=" + isupdate.ToString() + ",LastUpdateDate=" + updDelDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         InsertData(strSaleId.ToString(), distId.ToString(), VouchNo, strVouchDt.ToString(), CustomerID, Product, SaleQty.ToString(), freeQty, chalanNo.ToString(), chalanDt.ToString(), custCode, itemCode, price, expiryDate.ToString(), lastEditDate.ToString(), delstatus.ToString(), delDt.ToString(), false, TransactionOdbc);
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In UpdateCustomer() : Insert MANUALSALESENTRY TABLE id=" + strSaleId.ToString() + ",distributorId=" + distId.ToString() + ",voucherNumber=" + strSaleId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",CustomerId=" + CustomerID + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",FreeQuantity=" + freeQty + ",ChalanNo=" + chalanNo.ToString() + ",ChalanDate=" + chalanDt.ToString() + ",CustomerCode=" + custCode.ToString() + ",ItemCode=" + itemCode.ToString() + ",PriceToStockiest=" + price + ",ExpiryDate=" + expiryDate.ToString() + ",LastEditDate=" + lastEditDate.ToString() + ",DeleteStatus=" + delstatus.ToString() + ",LastDeleteDate=" + delDt.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In UpdateCustomer() : Insert MANUALSALESENTRY TABLE id=" + strSaleId.ToString() + ",distributorId=" + distId.ToString() + ",voucherNumber=" + strSaleId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",CustomerId=" + CustomerID + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",FreeQuantity=" + freeQty + ",ChalanNo=" + chalanNo.ToString() + ",ChalanDate=" + chalanDt.ToString() + ",CustomerCode=" + custCode.ToString() + ",ItemCode=" + itemCode.ToString() + ",PriceToStockiest=" + price + ",ExpiryDate=" + expiryDate.ToString() + ",LastEditDate=" + lastEditDate.ToString() + ",DeleteStatus=" + delstatus.ToString() + ",LastDeleteDate=" + delDt.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         UpdateSales(distId.ToString(), VouchNo, VoucherNo, strVouchDt.ToString(), CustomerID, Product, SaleQty.ToString(), freeQty, chalanNo.ToString(), chalanDt.ToString(), custCode, itemCode, price, expiryDate.ToString(), lastEditDate.ToString(), TransactionOdbc, DistId);
                         gdv.EditIndex = -1;
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In UpdateCustomer() : Update SALES TABLE distributorId=" + distId.ToString() + ",voucherNumber=" + strSaleId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",CustomerId=" + CustomerID + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",FreeQuantity=" + freeQty + ",ChalanNo=" + chalanNo.ToString() + ",ChalanDate=" + chalanDt.ToString() + ",CustomerCode=" + custCode.ToString() + ",ItemCode=" + itemCode.ToString() + ",PriceToStockiest=" + price + ",ExpiryDate=" + expiryDate.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In UpdateCustomer() : Update SALES TABLE distributorId=" + distId.ToString() + ",voucherNumber=" + strSaleId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",CustomerId=" + CustomerID + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",FreeQuantity=" + freeQty + ",ChalanNo=" + chalanNo.ToString() + ",ChalanDate=" + chalanDt.ToString() + ",CustomerCode=" + custCode.ToString() + ",ItemCode=" + itemCode.ToString() + ",PriceToStockiest=" + price + ",ExpiryDate=" + expiryDate.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         TransactionOdbc.Commit();
                         ConnectionInsert.Close();
@@ -1708,9 +1708,9 @@ public partial class OnlineEntry : System.Web.UI.Page
 
                 UpdateTertiaryData(distId.ToString(), strVouchDt.ToString(), Product.ToString(), SaleQty.ToString(), updDelDate.ToString());
                 gdv.EditIndex = -1;
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : Update RETAILSALES TABLE distributorId=" + distId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : Update RETAILSALES TABLE distributorId=" + distId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 InsertTertiarySalesEntry(distId.ToString(), strVouchDt.ToString(), Product.ToString(), SaleQty.ToString(), lastEditDate.ToString());
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : INSERT INTO RETAILSALES_Backup TABLE distributorId=" + distId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : INSERT INTO RETAILSALES_Backup TABLE distributorId=" + distId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 BindData();
                 errLabel.ForeColor = System.Drawing.Color.Blue;
                 errLabel.Text = "Record Update successfully.";
@@ -2214,7 +2214,7 @@ AND VoucherNumber=? AND DistributorId=? AND  CustomerId=? AND ItemId=? ";
             strVouchNo = OldVoucherNo(strSaleId, isDelStatus, delDt);
             DeleteData(strSaleId.ToString(), delDate.ToString(), isDelStatus.ToString(), delDt.ToString(), CustomerID, Product);
             gdv.EditIndex = -1;
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowDeleting() : Update MANUALSALESENTRY TABLE id=" + strSaleId.ToString() + ",LastEditDate=" + delDate.ToString() + ",UpdateStatus=" + isDelStatus.ToString() + ",LastUpdateDate=" + delDt.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowDeleting() : Update MANUALSALESENTRY TABLE id=" + strSaleId.ToString() + ",LastEditDate=" + delDate.ToString() + ",UpdateStatus=" + isDelStatus.ToString() + ",LastUpdateDate=" + delDt.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             if (Convert.ToInt32(ViewState["VoucherNoActive"]) > 0)
             {
                 VoucherNum = (TextBox)row.FindControl("txtVoucherNo");
@@ -2226,17 +2226,17 @@ AND VoucherNumber=? AND DistributorId=? AND  CustomerId=? AND ItemId=? ";
             }
             DeleteSales(VoucherNo, Distributor.ToString(), strVouchDt.ToString(), CustomerID, Product);
             gdv.EditIndex = -1;
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowDeleting() : Delete SALES TABLE from VoucherNumber=" + strSaleId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",DistributorId=" + Distributor.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowDeleting() : Delete SALES TABLE from VoucherNumber=" + strSaleId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",DistributorId=" + Distributor.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         }
 
         if ((string)Session["tertiarySale"] == "1")
         {
             DeleteTertiarySales(strFinalItem.ToString(), Distributor.ToString(), strVouchDt.ToString());
             gdv.EditIndex = -1;
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowDeleting() : Delete RETAILSALES TABLE from VoucherDate=" + strVouchDt.ToString() + ",DistributorId=" + Distributor.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowDeleting() : Delete RETAILSALES TABLE from VoucherDate=" + strVouchDt.ToString() + ",DistributorId=" + Distributor.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             DeleteTertiarySalesEntry(delDt, strFinalItem.ToString(), Distributor.ToString(), strVouchDt.ToString());
             gdv.EditIndex = -1;
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowDeleting() : Update RETAILSALES_Backup TABLE from VoucherDate=" + strVouchDt.ToString() + ",DistributorId=" + Distributor.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowDeleting() : Update RETAILSALES_Backup TABLE from VoucherDate=" + strVouchDt.ToString() + ",DistributorId=" + Distributor.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         }
 
         BindData();
@@ -2914,10 +2914,10 @@ AND VoucherNumber=@VouchNo and customerId =@CustId and ItemId =@ItemId";
 
 
                             InsertData(maxId.ToString(), distId.ToString(), VoucherNo, strVouchDt.ToString(), CustomerID, Product, SaleQty.ToString(), freeQty, VouchNo.ToString(), strChalanNo.ToString(), custCode, itemCode, price, expiryDate.ToString(), lastEditDate.ToString(), delstatus.ToString(), delDt.ToString(), false, TransactionOdbc);
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : Insert MANUALSALESENTRY TABLE id=" + maxId.ToString() + ",distributorId=" + distId.ToString() + ",voucherNumber=" + maxId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",CustomerId=" + CustomerID + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",FreeQuantity=" + freeQty + ",ChalanNo=" + VouchNo.ToString() + ",ChalanDate=" + strChalanNo.ToString() + ",CustomerCode=" + custCode.ToString() + ",ItemCode=" + itemCode.ToString() + ",PriceToStockiest=" + price + ",ExpiryDate=" + expiryDate.ToString() + ",LastEditDate=" + lastEditDate.ToString() + ",DeleteStatus=" + delstatus.ToString() + ",LastDeleteDate=" + delDt.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : Insert MANUALSALESENTRY TABLE id=" + maxId.ToString() + ",distributorId=" + distId.ToString() + ",voucherNumber=" + maxId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",CustomerId=" + CustomerID + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",FreeQuantity=" + freeQty + ",ChalanNo=" + VouchNo.ToString() + ",ChalanDate=" + strChalanNo.ToString() + ",CustomerCode=" + custCode.ToString() + ",ItemCode=" + itemCode.ToString() + ",PriceToStockiest=" + price + ",ExpiryDate=" + expiryDate.ToString() + ",LastEditDate=" + lastEditDate.ToString() + ",DeleteStatus=" + delstatus.ToString() + ",LastDeleteDate=" + delDt.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             InsertSales(distId.ToString(), VoucherNo, strVouchDt.ToString(), CustomerID, Product, SaleQty.ToString(), freeQty, VouchNo.ToString(), strChalanNo.ToString(), custCode, itemCode, price, expiryDate.ToString(), lastEditDate.ToString(), TransactionOdbc, codeMDMID);
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : INSERT INTO SALES TABLE distributorId=" + distId.ToString() + ",voucherNumber=" + maxId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",CustomerId=" + CustomerID + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",FreeQuantity=" + freeQty + ",ChalanNo=" + VouchNo.ToString() + ",ChalanDate=" + strChalanNo.ToString() + ",CustomerCode=" + custCode.ToString() + ",ItemCode=" + itemCode.ToString() + ",PriceToStockiest=" + price + ",ExpiryDate=" + expiryDate.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : INSERT INTO SALES TABLE distributorId=" + distId.ToString() + ",voucherNumber=" + maxId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",CustomerId=" + CustomerID + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",FreeQuantity=" + freeQty + ",ChalanNo=" + VouchNo.ToString() + ",ChalanDate=" + strChalanNo.ToString() + ",CustomerCode=" + custCode.ToString() + ",ItemCode=" + itemCode.ToString() + ",PriceToStockiest=" + price + ",ExpiryDate=" + expiryDate.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             TransactionOdbc.Commit();
                             ConnectionInsert.Close();
@@ -2971,9 +2971,9 @@ AND VoucherNumber=@VouchNo and customerId =@CustId and ItemId =@ItemId";
                     }
 
                     InsertTertiarySales(distId.ToString(), strVouchDt.ToString(), Product.ToString(), SaleQty.ToString(), lastEditDate.ToString());
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : INSERT INTO RETAILSALES TABLE distributorId=" + distId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : INSERT INTO RETAILSALES TABLE distributorId=" + distId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     InsertTertiarySalesEntry(distId.ToString(), strVouchDt.ToString(), Product.ToString(), SaleQty.ToString(), lastEditDate.ToString());
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : INSERT INTO RETAILSALES_Backup TABLE distributorId=" + distId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "In gdv_RowCommand() : INSERT INTO RETAILSALES_Backup TABLE distributorId=" + distId.ToString() + ",VoucherDate=" + strVouchDt.ToString() + ",ItemId=" + Product + ",SaleQuantity=" + SaleQty.ToString() + ",LastEditDate=" + lastEditDate.ToString(), System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     BindData();
                     errLabel.ForeColor = System.Drawing.Color.Blue;
                     errLabel.Text = "Record inserted successfully.";
@@ -3309,7 +3309,7 @@ AND VoucherNumber=@VouchNo and customerId =@CustId and ItemId =@ItemId";
             LoadSales();
         }
 
-        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Viewed OnlineEntry Report ", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Viewed OnlineEntry Report ", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
     }
 
     private void getHideColumnsTrue()

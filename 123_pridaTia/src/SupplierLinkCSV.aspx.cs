@@ -337,7 +337,7 @@ namespace pridaTia
                                 successFlag = genObj.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], Query);
                                 if (successFlag)
                                 {
-                                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "SupplierLinkCSV : DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + " ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "SupplierLinkCSV : DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + " ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 }
                                 else
                                 {

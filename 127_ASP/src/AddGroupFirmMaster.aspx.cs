@@ -174,7 +174,7 @@ public class AddGroupFirmMaster : System.Web.UI.Page
                 if (Id == "")
                 {
                     strInsfn = objGenClass.FillZero(objGenClass.GetNextID(strConn, "GROUPFIRMMASTER", "ID"), 15);
-                    auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     strSql = "INSERT INTO GROUPFIRMMASTER VALUES (?,?)";
                     OdbcCommand cmd = new OdbcCommand(strSql, conn);
                     cmd.Parameters.AddWithValue("@Id", strInsfn);
@@ -183,11 +183,11 @@ public class AddGroupFirmMaster : System.Web.UI.Page
                     cmd.ExecuteNonQuery();
                     conn.Close();
                     valuesAfterOperation = "After Inserted Record From GroupFirmMaster with Id=" + strInsfn + ",Name=" + txtName.Text;
-                    auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 else
                 {
-                    auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     strSql = "UPDATE GROUPFIRMMASTER SET NAME = ? WHERE ID = ?";
                     valuesAfterOperation = "After Updated Record From GROUPFIRMMASTER with Name=" + txtName.Text + ", Where Id=" + Id;
                     OdbcCommand cmd1 = new OdbcCommand(strSql, conn);
@@ -196,7 +196,7 @@ public class AddGroupFirmMaster : System.Web.UI.Page
                     conn.Open(); cmd1.ExecuteNonQuery();
 
 
-                    auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     //now update firm in customermaster where firmname =this group firm
 
                     strSql = "UPDATE PCUSTOMER SET FIRMNAME = ? WHERE GroupFirmId = ?";
@@ -235,13 +235,13 @@ public class AddGroupFirmMaster : System.Web.UI.Page
     {
         try
         {
-            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             string strSql = "DELETE GROUPFIRMMASTER WHERE ID = ?";
             valuesAfterOperation = "After Deleted Record From GroupFirmmaster With Id" + Id;
             OdbcCommand cmd = new OdbcCommand(strSql, conn);
             cmd.Parameters.AddWithValue("@Id", Id);
             conn.Open(); cmd.ExecuteNonQuery();
-            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrial.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
              strSql = "Update Customermaster set groupfirmid='' where groupfirmid=?";
              valuesAfterOperation = "After Updated Record From Customermmaster With Id" + Id;

@@ -144,7 +144,7 @@ public partial class UnknownPartyList : System.Web.UI.Page
             lblReport.Text = abc;
 
             areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"],
-                    "Generated DistReOrderLevelReport Report.", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    "Generated DistReOrderLevelReport Report.", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             btnAddFavourite.Enabled = true;
             btnExportExcel.Enabled = true;

@@ -73,12 +73,12 @@ public partial class EditTracker : System.Web.UI.Page
                 if (isEdit)
                 { //Edit
                     auditlogString = string.Format("Tracker: User clicked Edit button for table Tracker_{0} and Id={1}", TrackerId, TrackerIdId);
-                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], auditlogString, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], auditlogString, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 else //Add New
                 {
                     auditlogString = string.Format("Tracker: User clicked Add New button for table Tracker_{0}", TrackerId);
-                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], auditlogString, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], auditlogString, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 CreateDynamicForm();
                 if (isEdit) //for Edit Path
@@ -1060,8 +1060,8 @@ public partial class EditTracker : System.Web.UI.Page
             bool result = objGen.ExecuteSQLQuery(strConn, updateQuery);
             if (result)
             {
-                auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
-                auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
+                auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 closeCurrentPage();
             }
             else
@@ -1507,7 +1507,7 @@ public partial class EditTracker : System.Web.UI.Page
         {
             auditlogString = string.Format("Tracker: User clicked Cancel button for table Tracker_{0} in Add New Mode", TrackerId);
         }
-        auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], auditlogString, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], auditlogString, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         closeCurrentPage();
     }
 
@@ -1522,7 +1522,7 @@ public partial class EditTracker : System.Web.UI.Page
         {
             auditlogString = string.Format("Tracker: User clicked Cancel button for table Tracker_{0} in Add New Mode", TrackerId);
         }
-        auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], auditlogString, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], auditlogString, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         closeCurrentPage();
     }
     #endregion

@@ -503,7 +503,7 @@ namespace pridaTia
                             dtSpExecutionEndTime = DateTime.Now;
                             TimeSpan ts = dtSpExecutionEndTime - dtSpExecutionStartTime;
                             btnExcel.Enabled = true;
-                            areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], rblDumpReport.SelectedItem.Text + " Dump Report : " + execStmtCriteria, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], rblDumpReport.SelectedItem.Text + " Dump Report : " + execStmtCriteria, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             string strQuery = "\"" + rblDumpReport.SelectedItem.Text + " Dump Report\",\"" + (String)Session["UserName"] + "\",\"" + System.DateTime.Now + "\",\"" + string.Empty + "\",\"" + string.Empty + "\",\"" + string.Empty + "\",\"" + execStmtCriteria + "\",\"" + dtSpExecutionStartTime.ToString("T") + "\",\"" + dtSpExecutionEndTime.ToString("T") + "\",\"" + DateTime.Now.ToString("T") + "\",\"" + ts.Hours + ":" + ts.Minutes + ":" + ts.Seconds + "\",\"SET QUOTED_IDENTIFIER OFF EXEC prDumpReport " + execStmt + "\" ";
                             exp.WriteToReportLog(strQuery);
 

@@ -255,7 +255,7 @@ public partial class AddGeoLocationConfig : System.Web.UI.Page, System.Web.Sessi
                 // The before-image comes from a session value set elsewhere. If it is absent, the
                 // concatenation treats null as empty.
                 valuesAfterOperation = (String)Session["valuesBeforeOperation"] + " AFTER Key=" + txtKey.Text.Trim() + ", Values=" + keyVal;
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], "", "", valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], "", "", valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 ClientScript.RegisterStartupScript(GetType(), "ClosePopup", @"window.close(); window.opener.location.reload();", true);
 
             }
@@ -283,7 +283,7 @@ public partial class AddGeoLocationConfig : System.Web.UI.Page, System.Web.Sessi
                         rtnVal = Convert.ToString(cmd.ExecuteScalar());
                     }
                     valuesAfterOperation = (String)Session["valuesBeforeOperation"] + " AFTER Key=" + txtKey.Text.Trim() + ", Values=" + keyVal;
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], "", "", valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], "", "", valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     ClientScript.RegisterStartupScript(GetType(), "ClosePopup", @"window.close(); window.opener.location.reload();", true);
 
 

@@ -489,10 +489,10 @@ public partial class frmControlAccessRights : System.Web.UI.Page
         }
         try
         {
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             DeleteFromControlAccessRights(cmbUser.SelectedValue.ToString().Trim());
             valuesAfterOperation = "After Deleted Record From ControlAccessRights with User" + cmbUser.SelectedItem.Text;
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             foreach (var item in DicAcessRights)
             {
@@ -552,7 +552,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                             myCmd.Parameters.AddWithValue("?", cmbUser.SelectedValue.ToString().Trim());
                             myCmd.Parameters.AddWithValue("?", item.Value.Substring(item.Value.IndexOf('_') + 1));
                             myCmd.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             myCmd.Dispose();
                         }
                         catch (OdbcException oexp)
@@ -599,10 +599,10 @@ public partial class frmControlAccessRights : System.Web.UI.Page
         }
         try
         {
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             DeleteFromControlAccessRights(cmbUser.SelectedValue.ToString().Trim());
             valuesAfterOperation = "After Deleted Record From ControlAccessRights with User" + cmbUser.SelectedItem.Text;
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             if (takeAllIds.Count > 0)
             {
                 foreach (var item in takeAllIds)
@@ -651,7 +651,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                             myCmd.Parameters.AddWithValue("?", cmbUser.SelectedValue.ToString().Trim());
                             myCmd.Parameters.AddWithValue("?", item.Value.Substring(item.Value.IndexOf('_') + 1));
                             myCmd.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             myCmd.Dispose();
                         }
                         catch (OdbcException oexp)
@@ -979,7 +979,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                         accessCmd.Parameters.AddWithValue("?", cmbUser.SelectedValue.ToString().Trim());
                         accessCmd.Parameters.AddWithValue("?", strLoginId ?? string.Empty);
                         accessCmd.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         accessCmd.Dispose();
                         result = 0;
                     }
@@ -991,7 +991,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                         accessCmd = new System.Data.Odbc.OdbcCommand(strMenuId, myConnection);
                         accessCmd.Parameters.AddWithValue("?", strLoginId ?? string.Empty);
                         accessCmd.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         accessCmd.Dispose();
                         result = 0;
                     }
@@ -1082,7 +1082,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
         System.Data.Odbc.OdbcCommand myCmd = null;
         try
         {
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             String strSelectCmd;
             if (chkMVP.Checked)
@@ -1106,7 +1106,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
 
             // Execute  the Non Query
             myCmd.ExecuteNonQuery();
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             Session["ErrorPosition"] = "After ExecuteNonQuery";
 
         }

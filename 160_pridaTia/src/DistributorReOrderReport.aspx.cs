@@ -350,7 +350,7 @@ namespace pridaTia
                         navigatorSetting(false);
                     }
 
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Generated DistReOrderLevelReport Report.", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Generated DistReOrderLevelReport Report.", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     btnAddFavourite.Enabled = true;
                     btnExportExcel.Enabled = true;
                 }

@@ -122,21 +122,21 @@ private void Page_Load(object sender, System.EventArgs e)
                     if (Id != "")
                     {
                         Session["ErrorPosition"] = "Before Edit()";
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating Subgroupmaster", (DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating Subgroupmaster", (DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
                         // The session value must be a bool here; a missing entry makes this
                         // unboxing cast throw, and only OdbcException is caught below.
                         bool flagIsDiffImport1 = (bool)Session["flagIsDiffImport"];
                         // Edit receives the name and alias untrimmed, while Add below receives
                         // them trimmed.
                         customerClass.Edit(connectionString, Group, Id, txtName.Text, txtAlias.Text, Check, flagIsDiffImport1,txtErpCode.Text.Trim());
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated Subgroupmaster", (DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated Subgroupmaster", (DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                     else
                     {
                          Session["ErrorPosition"] = "Before Add()";
-                         areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into Subgroupmaster", (DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                         areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into Subgroupmaster", (DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
                         customerClass.Add(connectionString, Id1, Group, txtName.Text.Trim(), txtAlias.Text.Trim(), Check, txtErpCode.Text.Trim());
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into Subgroupmaster", (DateTime.Now).ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into Subgroupmaster", (DateTime.Now).ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                     // The opener is refreshed by clicking its btnSelectedRecord button, so the
                     // opener page must have an element with that id.

@@ -145,9 +145,9 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 if (custId != "" && newArea != "" && newArea != "Select New Area")
                 {
                     Session["ErrorPosition"] = "Before UpdateCustomerDetails";
-                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     areaTree.UpdateCustomerDetails(ConfigurationSettings.AppSettings["ConnectionString"], custId, "AREA", newArea);
-                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 else
                 {
@@ -162,12 +162,12 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 DropDownList cmbArea = (DropDownList)DgItem.FindControl("ddlArea1");
                 string newArea = cmbArea.SelectedValue.ToString();
                 string suppId = grdSuppArea.DataKeys[(((DataGridItem)DgItem).ItemIndex)].ToString();
-                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (suppId != "" && newArea != "Select New Area")
                 {
                     areaTree.UpdateSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], suppId, "AREA", newArea);                    
                 }
-                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
 
 
@@ -177,12 +177,12 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 DropDownList cmbArea = (DropDownList)DgItem.FindControl("ddlArea2");
                 string newArea = cmbArea.SelectedValue.ToString();
                 string distId = grdDistArea.DataKeys[(((DataGridItem)DgItem).ItemIndex)].ToString();
-                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (distId != "" && newArea != "Select New Area")
                 {                    
                     areaTree.UpdateDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], distId, "AREA", newArea);                    
                 }
-                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
             Response.Redirect("admn_areatree.aspx");
         }
@@ -205,9 +205,9 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 if (ds.Tables[0].Rows[i]["CustomerId"].ToString() != "")
                 {
                     Session["ErrorPosition"] = "Before UpdateCustomerDetails";
-                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     areaTree.UpdateCustomerDetails(ConfigurationSettings.AppSettings["ConnectionString"], ds.Tables[0].Rows[i]["CustomerId"].ToString(), "AREA", parentId);
-                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated CustomerDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
             }
             DataSet ds1 = areaTree.getSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"],area);
@@ -216,15 +216,15 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 if (ds1.Tables[0].Rows[i]["SupplierId"].ToString() != "")
                 {
                     Session["ErrorPosition"] = "Before UpdateSupplierDetails :ddlArea1";
-                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     areaTree.UpdateSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], ds1.Tables[0].Rows[i]["SupplierId"].ToString(), "AREA", parentId);
-                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
             }
             Session["ErrorPosition"] = "Before DeleteFromSubGroupMaster";
-            areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting From SubgroupMaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting From SubgroupMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             areaTree.DeleteFromSubGroupMaster(ConfigurationSettings.AppSettings["ConnectionString"], area, "AREA" );
-            areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted From SubgroupMaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted From SubgroupMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             
         }

@@ -45,7 +45,7 @@ public partial class NewItemLink : System.Web.UI.Page
 
         areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
         Session.SessionID, Userids,
-        valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
         if (result == string.Empty)
         {

@@ -398,7 +398,7 @@ public partial class NewItemLink : System.Web.UI.Page
             }
 
             valuesAfterOperation = valuesBeforeOperation + " Changed to ItemName=" + itemName + ",ItemId=" + itemId + ",BPC=" + itemBPC + ",From Date=" + fromDate + ",To Date=" + toDate + ",OpeningStock=" + OpeningStock + ",QuantityInCase=" + QuantityInCase.ToString() + ",UnitFromVolume=" + UnitFromVolume.ToString() + ",DealerEndConversion=" + DealerEndConversion.ToString();
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, Userids, valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, Userids, valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         }
         
         if (isMappedTimeJourneyTable == string.Empty)

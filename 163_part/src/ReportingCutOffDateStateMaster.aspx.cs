@@ -603,7 +603,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
                                 myCommand.Parameters.AddWithValue("@distributorid", lblDistributorID.Text);
 
                                 myCommand.ExecuteNonQuery();
-                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                                 strAuditLogText = "DELETE ReportingCutOffDate WHERE distributorid = ?";
@@ -612,7 +612,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
                                 myCommand = new OdbcCommand(strAuditLogText, conn1);
                                 myCommand.Parameters.AddWithValue("@distributorid", lblDistributorID.Text);
                                 myCommand.ExecuteNonQuery();
-                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                                 // Values are matched by the table's column order: distributor,
@@ -623,7 +623,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
                                 myCommand.Parameters.AddWithValue("@cutoffdate", txtRCOD.Text);
                                 myCommand.Parameters.AddWithValue("@userid", (string)Session["UserId"] ?? "");
                                 myCommand.ExecuteNonQuery();
-                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                                 lblSuccessMsg.Text = "Insert Succesfull";
@@ -649,7 +649,7 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
                         myCommand.Parameters.AddWithValue("@cutoffdate", txtRCOD.Text);
                         myCommand.Parameters.AddWithValue("@userid", (string)Session["UserId"] ?? "");
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into ReportingCutOffDate ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                         lblSuccessMsg.Text = "Insert Succesfull";

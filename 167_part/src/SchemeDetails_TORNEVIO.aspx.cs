@@ -796,9 +796,9 @@ public partial class SchemeDetails_TORNEVIO : System.Web.UI.Page
 
             // updates To Audit Log
 
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeMaster";
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
             //  to delete record
@@ -815,7 +815,7 @@ public partial class SchemeDetails_TORNEVIO : System.Web.UI.Page
             valuesAfterOperation = "Deleted schemeslabs Of SchemeId " + hfSchemeid.Value + "";
             command.CommandText = sqlcmd;
             command.ExecuteNonQuery();
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On Schememaster";
 
@@ -942,9 +942,9 @@ public partial class SchemeDetails_TORNEVIO : System.Web.UI.Page
             Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeSlabs";
             // updates To Audit Log
 
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeMaster";
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             //  to delete record
 
@@ -960,7 +960,7 @@ public partial class SchemeDetails_TORNEVIO : System.Web.UI.Page
             valuesAfterOperation = "Deleted SchemeAreaApplicability Of SchemeId " + hfSchemeid.Value + "";
             command.CommandText = sqlcmd;
             command.ExecuteNonQuery();
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On Schememaster";
 

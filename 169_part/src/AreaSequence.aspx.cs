@@ -297,7 +297,7 @@ using CL;
              {
                  areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
                                              Session.SessionID, (string)Session["UserId"],
-                                             valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                             valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                  this.strsql = "Update areatree set Displayorder=? " +
                                      "where areaid =?";
 
@@ -308,7 +308,7 @@ using CL;
                 cmd.ExecuteNonQuery();
                              areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
                                                          Session.SessionID, (string)Session["UserId"],
-                                                         valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                                         valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                  i++;
              }
              cmbLevel.SelectedValue = (string)Session["sessLevel"];

@@ -211,7 +211,7 @@ public partial class DashboardSequence : System.Web.UI.Page
                 cmd.ExecuteNonQuery();
                 k++;
             }
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Changed Item Sequence", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Changed Item Sequence", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             // Rebinding reloads the list from the database, so the bracketed numbers show the
             // saved order.
             fillCombo();

@@ -210,7 +210,7 @@ public partial class GiftDetails : System.Web.UI.Page
                     int Nid = cmGen.GetNextID(strConn, "GIFTMASTER", "ID");
 
                     //auditing operation
-                    auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],(string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],(string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     cmdtext = "INSERT INTO GIFTMASTER VALUES (?)";
                     OdbcCommand odd = new OdbcCommand(cmdtext, con);
@@ -222,12 +222,12 @@ public partial class GiftDetails : System.Web.UI.Page
                     valuesAfterOperation = "After Inserted Record into GIFTMASTER with Id=" + Nid +",Name=" + txtName.Text;
 
                     //auditing operation
-                    auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],valuesAfterOperation,DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")); 
+                    auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],valuesAfterOperation,DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")); 
                 }
                 else // updating gift record
                 {
                     //auditing operation
-                    auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],(string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],(string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     cmdtext = "UPDATE GIFTMASTER SET GIFTNAME = ? WHERE ID = ?";
                     valuesAfterOperation = "After Updated Record into GIFTMASTER with Name=" + txtName.Text + ", Where Id=" + Id;
@@ -237,7 +237,7 @@ public partial class GiftDetails : System.Web.UI.Page
                     con.Open();
                     odd.ExecuteNonQuery();
                     //auditing operation
-                    auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],valuesAfterOperation,DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"],valuesAfterOperation,DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     con.Close();
 
@@ -276,7 +276,7 @@ public partial class GiftDetails : System.Web.UI.Page
         {
             Id = Request.QueryString["id"];
 
-            auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             OdbcCommand odd = new OdbcCommand("DELETE GIFTMASTER WHERE ID = ?", con);
             odd.Parameters.AddWithValue("@Id", Id ?? "");
@@ -285,7 +285,7 @@ public partial class GiftDetails : System.Web.UI.Page
             odd.ExecuteNonQuery();
             con.Close();
             valuesAfterOperation = "After Deleted Record From GiftMaster With ID=" + Id + ",GiftName=" + txtName.Text;
-            auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrial.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             string strCancel = "<SCRIPT language=javascript>var Button=window.opener.document.getElementById('btnSelectedRecord'); if(Button!=null) {Button.click();}self.close();</SCRIPT>";
             Response.Write(strCancel);

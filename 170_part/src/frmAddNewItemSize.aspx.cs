@@ -107,19 +107,19 @@ public partial class frmAddNewItemSize : System.Web.UI.Page
                     // ErrorPosition records the last step reached, for error reporting outside
                     // this page.
                     Session["ErrorPosition"] = "Before Edit()";
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "before Updating Subgroupmaster", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "before Updating Subgroupmaster", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     // Unboxing throws when the session flag was never set. That exception escapes,
                     // because only OdbcException is caught.
                     bool my = (bool)Session["flagIsDiffImport"];
                     itemSize.Edit(connectionString, Group, Id, txtName.Text, txtAlias.Text, Check, my, txtErpCode.Text.Trim());
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated Subgroupmaster", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated Subgroupmaster", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 else
                 {
                     Session["ErrorPosition"] = "Before Add()";
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into Subgroupmaster", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into Subgroupmaster", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     itemSize.Add(connectionString, nextId, Group, txtName.Text.Trim(), txtAlias.Text.Trim(), Check,txtErpCode.Text.Trim());
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into Subgroupmaster", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into Subgroupmaster", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
 
                 // The popup closes only after a save; on an OdbcException the error is logged and

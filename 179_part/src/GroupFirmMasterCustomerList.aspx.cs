@@ -143,7 +143,7 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
 
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
                 (string)Session["UserId"],
-                "Updated CustomerMaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                "Updated CustomerMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             foreach (GridViewRow r in dgCustList.Rows)
             {
@@ -177,7 +177,7 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
                     }
                     auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
                         (string)Session["UserId"],
-                        "Updated CustomerMaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        "Updated CustomerMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
             }
         }

@@ -1025,7 +1025,7 @@ namespace pridaTia
 
                             if (!IsLoginUpdatable) { WriteToSelsalixAuditLog("Logging in for User Add"); } else { WriteToSelsalixAuditLog("Logging in for User Update"); }
 
-                            areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             isOperationCompleted = UpdateMaster();
                             exp.WriteToLog("line no", "860");
@@ -1082,7 +1082,7 @@ namespace pridaTia
                                         exp.WriteToLog("UserDetails.aspx.cs :Adding new User in PasswordPolicy_ User get Added in UserMaster but not in PaasswordPolicy tbl of PasswordPolicy ", ex.ToString());
                                     }
                                 }
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 if (!IsLoginUpdatable) { WriteToSelsalixAuditLog("Logging out for User Add"); } else { WriteToSelsalixAuditLog("Logging out for User Update"); }
 
                                 //Script is written to refresh the user list of the opener
@@ -1098,7 +1098,7 @@ namespace pridaTia
                             }//ISUPDATE IS TRUE
                             else
                             {
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Error while inset/update of usermaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Error while inset/update of usermaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 if (!IsLoginUpdatable) { WriteToSelsalixAuditLog("Logging out for User Add with Exception."); } else { WriteToSelsalixAuditLog("Logging out for User Update with Exception."); }
                             }
                         }
@@ -1163,7 +1163,7 @@ namespace pridaTia
 
                             if (!IsLoginUpdatable) { WriteToSelsalixAuditLog("Logging in for User Add"); } else { WriteToSelsalixAuditLog("Logging in for User Update"); }
 
-                            areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             isOperationCompleted = UpdateMaster();
 
@@ -1201,7 +1201,7 @@ namespace pridaTia
                                         exp.WriteToLog("UserDetails.aspx.cs :Adding new User in PasswordPolicy_ User get Added in UserMaster but not in PaasswordPolicy tbl of PasswordPolicy ", ex.ToString());
                                     }
                                 }
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                                 if (!IsLoginUpdatable) { WriteToSelsalixAuditLog("Logging out for User Add"); } else { WriteToSelsalixAuditLog("Logging out for User Update"); }
 
@@ -1219,7 +1219,7 @@ namespace pridaTia
                             }//ISUPDATE IS TRUE
                             else
                             {
-                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Error while inset/update of usermaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Error while inset/update of usermaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 if (!IsLoginUpdatable) { WriteToSelsalixAuditLog("Logging out for User Add with Exception."); } else { WriteToSelsalixAuditLog("Logging out for User Update  with Exception."); }
                             }
                         }
@@ -1312,7 +1312,7 @@ namespace pridaTia
                     transaction = con.BeginTransaction();
                     Session["ErrorPosition"] = "After BeginTransaction";
 
-                    areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete";
                     string strDelSql = "DELETE FROM UserMaster WHERE Id= ?";
@@ -1323,7 +1323,7 @@ namespace pridaTia
 
                     command.ExecuteNonQuery();
 
-                    areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     strSql = "DELETE FROM UserReportingArea where userid= ?";
 

@@ -267,7 +267,7 @@ namespace pridaTia
                     lblMessage.Text = "No Difference Found";
                 }
                 
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Generated HistoricalDataDifference Report.", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Generated HistoricalDataDifference Report.", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (conn.State == ConnectionState.Open)
                 { conn.Close(); }
 
@@ -312,7 +312,7 @@ namespace pridaTia
                 if (!ClientScript.IsStartupScriptRegistered("clientScript"))
                     ClientScript.RegisterStartupScript(this.GetType(), "clientScript", str);
 
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Excel File.", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], "Viewed LiveDistributorUploadStatus & Generated Excel File.", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
             catch (OdbcException ex)
             {

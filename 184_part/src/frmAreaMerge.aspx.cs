@@ -98,12 +98,12 @@ public partial class frmAreaMerge : System.Web.UI.Page
                     if (sCustomerCode != "")
                     {
                         // update Customer Code
-                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "before Updating CustomerDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "before Updating CustomerDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         areaTree.UpdateCustomerDetails(ConfigurationSettings.AppSettings["ConnectionString"], sCustomerCode, "AREA", ddlParent.SelectedValue.ToString().Trim());
                         Session["ErrorPosition"] = "After UpdateCustomerDetails()";
 
-                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated CustomerDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated CustomerDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                 }
                 ds.Dispose();
@@ -117,12 +117,12 @@ public partial class frmAreaMerge : System.Web.UI.Page
                     {
                         Session["ErrorPosition"] = "After UpdateSupplierDetails()";
 
-                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating SupplierDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating SupplierDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         // update Sup Code
                         areaTree.UpdateSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], sSupplierCode, "AREA", ddlParent.SelectedValue.ToString().Trim());
 
-                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated SupplierDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated SupplierDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                 }
                 ds.Dispose();
@@ -134,26 +134,26 @@ public partial class frmAreaMerge : System.Web.UI.Page
                     sDistributorCode = ds.Tables[0].Rows[j]["DistributorId"].ToString();
                     if (sDistributorCode != "")
                     {
-                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating DistributorDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating DistributorDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         // update Dist Code
                         areaTree.UpdateDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], sDistributorCode, "AREA", ddlParent.SelectedValue.ToString().Trim());
                         Session["ErrorPosition"] = "After UpdateDistributorDetails()";
 
-                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated DistributorDetails", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated DistributorDetails", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                 }
                 ds.Dispose();
 
                 // Delete from AreaTree
 
-                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting AreaTree", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting AreaTree", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 // Runs only after the children's customers, suppliers and distributors have been
                 // repointed to the parent.
                 areaTree.DeleteFromAreaTree(ConfigurationSettings.AppSettings["ConnectionString"], sAreaId, ddlParent.SelectedValue.ToString());
 
-                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted AreaTree", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted AreaTree", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             }
             // Reached only when no ODBC error occurred; a failure part way leaves the earlier

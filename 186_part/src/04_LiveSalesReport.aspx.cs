@@ -109,7 +109,7 @@ public partial class LiveSalesReport : System.Web.UI.Page
         {
             Export.Enabled = true;
         }
-        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Viewed Live Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Viewed Live Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
     }
 
     protected void Export_Click(object sender, EventArgs e)
@@ -150,7 +150,7 @@ public partial class LiveSalesReport : System.Web.UI.Page
         sw.Close();
 
 
-        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Generated Excel of Live Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Generated Excel of Live Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
         // Session["IsExcel"] must be set. A missing entry throws here, after the file is already
         // written.

@@ -210,7 +210,7 @@ public class SchemeExceptionCustomerCSV : System.Web.UI.Page
                             {
                                 // The audit entry records the scheme id padded but the control
                                 // value as it was in the file.
-                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, ((string)Session["UserId"]), "SCHEMEEXECPTIONCUSTOMERCSV : SchemeId : " + schemeId + ",ControlId : " + controlId + ",ControlValue : " + controlValue + "", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, ((string)Session["UserId"]), "SCHEMEEXECPTIONCUSTOMERCSV : SchemeId : " + schemeId + ",ControlId : " + controlId + ",ControlValue : " + controlValue + "", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             }
                             else
                             {
@@ -263,7 +263,7 @@ public class SchemeExceptionCustomerCSV : System.Web.UI.Page
 
                     if (successFlag == true)
                     {
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, ((string)Session["UserId"]), "SCHEMEEXECPTIONCUSTOMERCSV : SchemeId : " + schemeId + ",ControlId : " + controlId + ",ControlValue : " + controlValue + "", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, ((string)Session["UserId"]), "SCHEMEEXECPTIONCUSTOMERCSV : SchemeId : " + schemeId + ",ControlId : " + controlId + ",ControlValue : " + controlValue + "", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                     else
                     {

@@ -187,7 +187,7 @@ public partial class SchemeRevert : System.Web.UI.Page
                         // The audit entry is written only after ExecuteNonQuery returns without
                         // throwing, so failed updates are never audited.
                         areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
-                           (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                           (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         odCMD.Dispose();
                         Session["ErrorPosition"] = "After Update UploadFlag and remarks in SCHEMEMASTER";
                     }

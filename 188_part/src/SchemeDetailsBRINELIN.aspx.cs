@@ -547,10 +547,10 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
             Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeSlabs";
 
             //Audit Log
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeMaster";
 
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             cmd.Parameters.AddWithValue("@SchemeId", hfSchemeid.Value);
 
@@ -570,7 +570,7 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
             cmd.ExecuteNonQuery();
 
             //Audit Log
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On Schememaster";
 
             objTrans.Commit();
@@ -692,10 +692,10 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
             Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeSlabs";
 
             //Audit Log
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeMaster";
 
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             cmd.Parameters.AddWithValue("@SchemeId", hfSchemeid.Value);
 
@@ -715,7 +715,7 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
             cmd.ExecuteNonQuery();
 
             //Audit Log
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On Schememaster";
 
             objTrans.Commit();

@@ -478,7 +478,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                         successFlag = ExecuteQueryWithParams(Query, targetId.ToString(), (string)Session["UserId"], UniqueId);
                                         if (successFlag)
                                         {
-                                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "CustomerLinkCSV : DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + " ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "CustomerLinkCSV : DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + " ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                         }
                                         else
                                         {
@@ -543,7 +543,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                             ChangeDescription = "CUSTOMERLINKEXCEPTION";
                                             if (successFlag)
                                             {
-                                                areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "CustomerLinkCSV :CUSTOMERLINKEXCEPTION DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + ",Groupid : " + GroupId + " and SubGroupId : " + SubGroupId + " ", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                                areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "CustomerLinkCSV :CUSTOMERLINKEXCEPTION DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + ",Groupid : " + GroupId + " and SubGroupId : " + SubGroupId + " ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                             }
                                             else
                                             {

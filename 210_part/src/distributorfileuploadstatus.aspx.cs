@@ -268,7 +268,7 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
                 {
                     btnExcel.Enabled = false;
                 }
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], @"Generated DistributorFileUploadStatus Report.", (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], @"Generated DistributorFileUploadStatus Report.", (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
                 btnAddFavourite.Enabled = true;
             }
             else
@@ -324,7 +324,7 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
             {
                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popWin);
             }
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], @"Viewed LiveDistributorUploadStatus & Generated Excel File.", (DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"], @"Viewed LiveDistributorUploadStatus & Generated Excel File.", (DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")));
         }
         catch (OdbcException err)
         {

@@ -530,9 +530,7 @@ namespace pridaTia
 
                     if (status)
                     {
-                        // The timestamp uses a 12-hour clock with no AM/PM marker, so 09:15 and
-                        // 21:15 are both logged as "09:15:00".
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         if (addMode == '0')
                         {
@@ -548,7 +546,7 @@ namespace pridaTia
 
                     else
                     {
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Error while inset/update of Customer master", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Error while inset/update of Customer master", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         if (addMode == '0')
                         {

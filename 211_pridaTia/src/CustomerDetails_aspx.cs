@@ -88,7 +88,7 @@ namespace pridaTia
                         myCommand.ExecuteNonQuery();
 
                         Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On CustomerDetails";
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Sqlstring = "DELETE FROM CustomerDetails WHERE CustomerId= ?";
 
                         myCommand = new OdbcCommand(Sqlstring, myConnection, myTransaction);
@@ -97,11 +97,11 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Deleted Record From CustomerDetails with CustomerId " + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On CustomerMaster";
 
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Sqlstring = "DELETE FROM CustomerMaster WHERE Id= ?";
 
                         myCommand = new OdbcCommand(Sqlstring, myConnection, myTransaction);
@@ -110,11 +110,11 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Deleted Record From CustomerMaster with Id " + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On UserMaster";
 
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Sqlstring = "DELETE FROM UserMaster WHERE Id= ?";
 
                         myCommand = new OdbcCommand(Sqlstring, myConnection, myTransaction);
@@ -123,7 +123,7 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Deleted Record From UserMaster with Id " + Request.QueryString["UId"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                         Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On UserMaster";
@@ -136,10 +136,10 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Deleted Record From UserAlertDetails with UserId " + Request.QueryString["UId"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On UserAlertDetails";
 
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         Sqlstring = "Update customerlink  set TargetId = unkCustomerId,islinkUpdated='true' from " +
                                      "Pdistributor,customerlink " +
@@ -151,10 +151,10 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Updated Record From customerlink with Id " + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Session["ErrorPosition"] = "After ExecuteNonQuery For Unknown customerid On customerlink";
 
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         Sqlstring = "Update customerlog set TargetId = unkCustomerId,islinkUpdated='true' from " +
                                     "Pdistributor,customerlog " +
@@ -166,10 +166,10 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Updated Record From customerlog with Id " + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Session["ErrorPosition"] = "After ExecuteNonQuery For Unknown customerid On customerlog";
 
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Sqlstring = "delete customerdivisionsalesman where customerid= ?";
 
                         myCommand = new OdbcCommand(Sqlstring, myConnection, myTransaction);
@@ -178,10 +178,10 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Deleted Record From customerdivisionsalesman with Id " + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On customerdivisionsalesman";
 
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Sqlstring = "delete ZYLEMCUSTOMERMDMINTEGRATION where customerid= ?";
 
                         myCommand = new OdbcCommand(Sqlstring, myConnection, myTransaction);
@@ -190,7 +190,7 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Deleted Record From customerdivisionsalesman with Id " + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On ZYLEMCUSTOMERMDMINTEGRATION";
 
                         myTransaction.Commit();

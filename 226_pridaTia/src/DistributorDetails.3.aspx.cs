@@ -182,7 +182,7 @@ namespace pridaTia
                 else
                 {
                     {
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         if (insOrUpd == '0')
                             WriteToSelsalixAuditLog("Logging in for Distributor Add");
                         else
@@ -190,7 +190,7 @@ namespace pridaTia
                         flag = UpdateMaster();//if UpdateMaster for all treeview nodes success flag = true else false
                         valuesAfterOperation = "After Update In DistributorDetails with Name=" + txtName.Text + ",Address=" + txtAddress.Text + ",Pin=" + txtPin.Text.Trim() + ",Phone=" + txtPhone.Text.Trim() + ",Fax=" + txtFax.Text.Trim() + ",LoginId=" + LoginId + ",Password=" + (string.IsNullOrEmpty(Password) ? "" : "******") + ",Email=" + txtEmail.Text.Trim() + ",Contact Person=" + txtContactPerson.Text.Trim() + ",Alias=" + txtAlias.Text.Trim() + ",ERPCode=" + txtERPCode.Text.Trim() + ",ERPCode=" + IsActive + ",UPCFromTextFile=" + UPC + ",UnitFromVolume=" + UFV + ",StockNorm=" + txtStockNorm.Text + ",ReportingERPCode=" + txtDealerReportingErpCode.Text;
 
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss")); 
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")); 
 
                         if (flag)
                         {
@@ -391,7 +391,7 @@ namespace pridaTia
                                 }
                             }
 
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             
                             if (insOrUpd == '0')
                                 WriteToSelsalixAuditLog("Logging out for Distributor Add");
@@ -401,7 +401,7 @@ namespace pridaTia
                         else
                         {//audit lof if flag false i.e Update master Error
                             areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                (string)Session["UserId"], "Error while inset/update of Distributor master", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                (string)Session["UserId"], "Error while inset/update of Distributor master", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             if (insOrUpd == '0')
                             {

@@ -102,7 +102,7 @@ namespace pridaTia
                             // "before" text and one with the "after" text built just below. The
                             // session value is removed in the outer finally, so it is only valid
                             // for this click.
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             // Within each customer/item pair, the user rows are deleted before the
                             // CUSTOMERMaster row. These statements find the user through a
                             // subquery on customermaster, so deleting the customer first would
@@ -115,19 +115,19 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = rdr["UnkCustomerId"].ToString();
                             valuesAfterOperation = "After Deleted Record From UserMaster with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             Session["ErrorPosition"] = "Before DELETE Query for UserAlertDetails";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             sql = "DELETE FROM UserAlertDetails WHERE UserId= (select UserId from customermaster where id=?)";
                             myCommand = new OdbcCommand(sql, myConnection, myTransaction);
                             myCommand.CommandTimeout = 0;
                             myCommand.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = rdr["UnkCustomerId"].ToString();
                             valuesAfterOperation = "After Deleted Record From UserAlertDetails with UserId" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             Session["ErrorPosition"] = "Before DELETE Query for CUSTOMERMaster";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             sql = "DELETE FROM CUSTOMERMaster WHERE Id=?";
                             myCommand = new OdbcCommand(sql, myConnection, myTransaction);
@@ -136,11 +136,11 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = rdr["UnkCustomerId"].ToString();
                             valuesAfterOperation = "After Deleted Record From CUSTOMERMaster with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                             Session["ErrorPosition"] = "Before DELETE Query for ITEMMaster";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             sql = "DELETE FROM ITEMMaster WHERE Id=?";
                             myCommand = new OdbcCommand(sql, myConnection, myTransaction);
@@ -149,11 +149,11 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = rdr["UnkItemId"].ToString();
                             valuesAfterOperation = "After Deleted Record From ITEMMaster with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                             Session["ErrorPosition"] = "Before DELETE Query for PCUSTOMER";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             sql = "DELETE FROM PCUSTOMER WHERE CustomerId=?";
                             myCommand = new OdbcCommand(sql, myConnection, myTransaction);
@@ -161,10 +161,10 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("CustomerId", OdbcType.VarChar)).Value = rdr["UnkCustomerId"].ToString();
                             valuesAfterOperation = "After Deleted Record From PCUSTOMER with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             Session["ErrorPosition"] = "Before DELETE Query for PITEM";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             sql = "DELETE FROM PITEM WHERE ItemId=?";
                             myCommand = new OdbcCommand(sql, myConnection, myTransaction);
@@ -172,10 +172,10 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("ItemId", OdbcType.VarChar)).Value = rdr["UnkItemId"].ToString();
                             valuesAfterOperation = "After Deleted Record From PITEM with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             Session["ErrorPosition"] = "Before DELETE Query for PITEMMASTER";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             sql = "DELETE FROM PITEMMASTER WHERE ItemId=?";
                             myCommand = new OdbcCommand(sql, myConnection, myTransaction);
@@ -184,7 +184,7 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("ItemId", OdbcType.VarChar)).Value = rdr["UnkItemId"].ToString();
                             valuesAfterOperation = "After Deleted Record From PITEMMASTER with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
 
                         // The customer/item reader must be closed before the sales-representative
@@ -203,7 +203,7 @@ namespace pridaTia
                         {
 
                             Session["ErrorPosition"] = "Before DELETE Query for USERMASTER";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             sql = "DELETE FROM USERMASTER WHERE ID=?";
                             myCommand = new OdbcCommand(sql, myConnection, myTransaction);
@@ -211,10 +211,10 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = rdrSalRep["UserId"].ToString();
                             valuesAfterOperation = "After Deleted Record From USERMASTER with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             Session["ErrorPosition"] = "Before DELETE Query for DistributorSalesRepresentativeCustomerMapping";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             sql = "DELETE FROM DistributorSalesRepresentativeCustomerMapping WHERE DistributorSalesRepresentativeMasterID=?";
                             myCommand = new OdbcCommand(sql, myConnection, myTransaction);
@@ -222,10 +222,10 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("DistributorSalesRepresentativeMasterID", OdbcType.VarChar)).Value = rdrSalRep["ID"].ToString();
                             valuesAfterOperation = "After Deleted Record From DistributorSalesRepresentativeCustomerMapping with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             Session["ErrorPosition"] = "Before DELETE Query for DistributorSalesRepresentativeMaster";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             // This statement filters on the distributor Id, not the representative
                             // Id, so one execution removes every representative row of the
@@ -236,7 +236,7 @@ namespace pridaTia
                             myCommand.Parameters.Add(new OdbcParameter("DistributorID", OdbcType.VarChar)).Value = Request.QueryString["Id"];
                             valuesAfterOperation = "After Deleted Record From DistributorSalesRepresentativeMaster with Id" + uid;
                             myCommand.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         }
 
@@ -249,16 +249,16 @@ namespace pridaTia
                         myCommand.Parameters.Add(new OdbcParameter("DistributorID", OdbcType.VarChar)).Value = Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
                         Session["ErrorPosition"] = "Before DELETE Query for DistributorDetails";
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         sql = "DELETE FROM DistributorDetails WHERE DistributorId= ?";
                         myCommand = new OdbcCommand(sql, myConnection, myTransaction);
                         myCommand.CommandTimeout = 0;
                         myCommand.Parameters.Add(new OdbcParameter("DistributorID", OdbcType.VarChar)).Value = Request.QueryString["Id"];
                         valuesAfterOperation = "After Deleted Record From DistributorDetails with DistributorId" + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         Session["ErrorPosition"] = "Before DELETE Query for DistributorMaster";
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         // DistributorMaster is deleted only after the child tables that were read
                         // from it earlier in this method.
                         sql = "DELETE FROM DistributorMaster WHERE Id= ?";
@@ -267,10 +267,10 @@ namespace pridaTia
                         myCommand.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = Request.QueryString["Id"];
                         valuesAfterOperation = "After Deleted Record From DistributorMaster with DistributorId" + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         Session["ErrorPosition"] = "Before DELETE Query for UserMaster";
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         sql = "DELETE FROM UserMaster WHERE Id=?";
                         myCommand = new OdbcCommand(sql, myConnection, myTransaction);
                         myCommand.CommandTimeout = 0;
@@ -279,27 +279,27 @@ namespace pridaTia
                         myCommand.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = uid;
                         valuesAfterOperation = "After Deleted Record From UserMaster with Id" + uid;
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         Session["ErrorPosition"] = "Before DELETE Query for DISTRIBUTORSITEMMASTER";
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         sql = "DELETE FROM DISTRIBUTORSITEMMASTER WHERE DISTRIBUTORID= ?";
                         myCommand = new OdbcCommand(sql, myConnection, myTransaction);
                         myCommand.CommandTimeout = 0;
                         myCommand.Parameters.Add(new OdbcParameter("DISTRIBUTORID", OdbcType.VarChar)).Value = Request.QueryString["Id"];
                         valuesAfterOperation = "After Deleted Record From DISTRIBUTORSITEMMASTER with Id" + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         Session["ErrorPosition"] = "Before DELETE Query for DISTRIBUTORSCUSTOMERMASTER";
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         sql = "DELETE FROM DISTRIBUTORSCUSTOMERMASTER WHERE DISTRIBUTORID= ?";
                         myCommand = new OdbcCommand(sql, myConnection, myTransaction);
                         myCommand.CommandTimeout = 0;
                         myCommand.Parameters.Add(new OdbcParameter("DISTRIBUTORID", OdbcType.VarChar)).Value = Request.QueryString["Id"];
                         valuesAfterOperation = "After Deleted Record From DISTRIBUTORSCUSTOMERMASTER with Id" + Request.QueryString["Id"];
                         myCommand.ExecuteNonQuery();
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         // Nothing above is visible to other connections until this commit. Any
                         // OdbcException before this point rolls back every delete in the batch.
@@ -371,7 +371,7 @@ namespace pridaTia
 
                         valuesAfterOperation = "After Deleted Record From PAASSWORDPOLICY with Id" + uid;
                         exp.WriteToLog("DistributorDetails.aspx.cs : After record delete from PAASSWORDPOLICY ", "");
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                 }
                 catch (OdbcException Ex)

@@ -102,14 +102,14 @@ public partial class frmAddNewItemType : System.Web.UI.Page
                 {
                     Session["ErrorPosition"] = "Before Edit()";
                     areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                        "Before Updating Subgroupmaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        "Before Updating Subgroupmaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     // Throws if the session flag is missing, since a null cannot be unboxed to
                     // bool.
                     bool IsDiffImport = (bool)Session["flagIsDiffImport"];
                     // Edit passes the untrimmed name and alias while Add trims them.
                     itemType.Edit(connectionString, Group, Id, txtName.Text, txtAlias.Text, Check, IsDiffImport, txtErpCode.Text.Trim());
                     areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                        "Updated Subgroupmaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        "Updated Subgroupmaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 else
                 {
@@ -117,10 +117,10 @@ public partial class frmAddNewItemType : System.Web.UI.Page
                     // Audit entries bracket the change, so a "Before" entry with no matching
                     // "after" entry marks a save that failed.
                     areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                        "Before Inserting Into Subgroupmaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        "Before Inserting Into Subgroupmaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     itemType.Add(connectionString, NewId, Group, txtName.Text.Trim(), txtAlias.Text.Trim(), Check, txtErpCode.Text.Trim());
                     areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                        "Inserted Into Subgroupmaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        "Inserted Into Subgroupmaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 string strJs = "<SCRIPT language=javascript>window.close();</SCRIPT>";
                 Response.Write(strJs);

@@ -125,14 +125,14 @@ public partial  class frmAddNewUser : System.Web.UI.Page
             {
                 if (user == "" && supplier == "")
                 {
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating UserMaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating UserMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     orgTree.update(ConfigurationSettings.AppSettings["ConnectionString"], userID, txtName.Text, txtAddress.Text, txtPin.Text, txtTelephone.Text, txtFax.Text, txtLogin.Text, txtPassword.Text, txtType.Text, txtEmail.Text, ddlBranch.SelectedValue.ToString(), ddlArea.SelectedValue.ToString());
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated UserMaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated UserMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     if (prevParentId != ddlParent.SelectedValue.ToString().Trim())
                     {
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "before Updating OrgnisationTree", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "before Updating OrgnisationTree", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         orgTree.UpdateOrganizationTree(ConfigurationSettings.AppSettings["ConnectionString"], userID, ddlParent.SelectedValue.ToString());
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated OrgnisationTree", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated OrgnisationTree", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     }
                     Session["ErrorPosition"] = "After update()";
                 }
@@ -150,7 +150,7 @@ public partial  class frmAddNewUser : System.Web.UI.Page
                     orgTree.Add(ConfigurationSettings.AppSettings["ConnectionString"], newID, txtName.Text, txtAddress.Text, txtPin.Text, txtTelephone.Text, txtFax.Text, txtLogin.Text, txtPassword.Text, txtType.Text, txtEmail.Text, ddlBranch.SelectedValue.ToString(), loginStatus, ddlArea.SelectedValue.ToString());
                     orgTree.AddToOrganizationTree(ConfigurationSettings.AppSettings["ConnectionString"], newID, ddlParent.SelectedValue.ToString());
                     Session["ErrorPosition"] = "After Add()";
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into UserMaster", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into UserMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 else
                 {

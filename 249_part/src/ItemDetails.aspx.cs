@@ -843,7 +843,7 @@ public partial class ItemDetails : System.Web.UI.Page
                 Session["lstBPC"] = lstBPC;
 
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                    (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 //Start of ymlog logic
                 if (cnt == '0')
@@ -869,12 +869,12 @@ public partial class ItemDetails : System.Web.UI.Page
                 Session["ErrorPosition"] = "After call to function Update()";
 
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                    valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 if (bRet)
                 {
                     auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     //Start of ymlog logic
                     if (cnt == '0')
@@ -890,7 +890,7 @@ public partial class ItemDetails : System.Web.UI.Page
                 else
                 {
                     auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                "Error while inset/update of Item master", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                "Error while inset/update of Item master", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     //Start of ymlog logic
                     if (cnt == '0')
@@ -1105,7 +1105,7 @@ public partial class ItemDetails : System.Web.UI.Page
                 }
 
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                        (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                        (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 // ItemDetails Table
                 strQuery = "DELETE FROM ItemDetails" +
@@ -1117,12 +1117,12 @@ public partial class ItemDetails : System.Web.UI.Page
                 cmd.CommandText = strQuery;
                 cmd.ExecuteNonQuery();
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Session["ErrorPosition"] = "After DELETE FROM ItemDetails";
 
                 // ItemMaster Table
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                       (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                       (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 strQuery = "DELETE FROM ItemMaster" +
                     " WHERE Id='" + SqlSafe(Request.QueryString["Id"]) + "'";
@@ -1132,12 +1132,12 @@ public partial class ItemDetails : System.Web.UI.Page
                 cmd.CommandText = strQuery;
                 cmd.ExecuteNonQuery();
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Session["ErrorPosition"] = "After DELETE FROM ItemMaster";
 
                 //Update ITEMLINK table
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 strQuery = "Update ITEMlink  set TargetId = (select name from settings where Id='NEWPRODUCT')" +
                     " WHERE TargetId='" + SqlSafe(Request.QueryString["Id"]) + "'";
 
@@ -1146,18 +1146,18 @@ public partial class ItemDetails : System.Web.UI.Page
                 cmd.CommandText = strQuery;
                 cmd.ExecuteNonQuery();
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Session["ErrorPosition"] = "After ExecuteNonQuery For Update On ITEMlink";
 
                 //ItemBranchMapping Table
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 strQuery = "delete BRANCHDIVISIONITEM" + " where itemid='" + SqlSafe(Request.QueryString["Id"]) + "'";
                 valuesAfterOperation = "After Deleted Record From BRANCHDIVISIONITEM with Id " + Request.QueryString["Id"];
                 cmd.CommandText = strQuery;
                 cmd.ExecuteNonQuery();
                 auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
-                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On BRANCHDIVISIONITEM";
                 objTrans.Commit();
                 //End of the logic

@@ -162,7 +162,7 @@ public partial class EditDispatch : System.Web.UI.Page
                                 (string)Session.SessionID,
                                 (string)Session["UserId"],
                                 "Before Updating dispatchedmaster",
-                                System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             string strSql;
             strSql = "update dispatchmaster set date='" + EscapeSql(txtDate.Text) + "',remarks='" + EscapeSql(txtRemark.Text) + "' where id='" + EscapeSql(Request.QueryString["ORDERID"]) + "'";
@@ -171,12 +171,12 @@ public partial class EditDispatch : System.Web.UI.Page
                                 (string)Session.SessionID,
                                 (string)Session["UserId"],
                                 "Updated dispatchedmaster",
-                                System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
                               (string)Session.SessionID,
                               (string)Session["UserId"],
                               "Before Deleting dispatchdetails",
-                              System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                              System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             strSql = "delete dispatchdetails where orderid='" + EscapeSql(Request.QueryString["ORDERID"]) + "'";
             order.ExecuteNonQuery(strSql);
 
@@ -184,7 +184,7 @@ public partial class EditDispatch : System.Web.UI.Page
                               (string)Session.SessionID,
                               (string)Session["UserId"],
                               "Deleted dispatchdetails",
-                              System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                              System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             Session["ErrorPosition"] = "After updating dispatchedmaster and deleting dispatchdetails table ";
 
 

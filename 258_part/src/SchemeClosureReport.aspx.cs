@@ -515,7 +515,7 @@ public partial class SchemeClosureReport : System.Web.UI.Page
             string SessionId = Session.SessionID;
             string UserId = (string)Session["UserId"];
             string Actiontype = "Scheme Closure Report : " + Criteria;
-            areaObjectForAddToAuditlog.AddToAuditLog(connectionString, SessionId, UserId, Actiontype, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObjectForAddToAuditlog.AddToAuditLog(connectionString, SessionId, UserId, Actiontype, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
             // To Write Report Execution TimeIntoFile . 

@@ -383,7 +383,7 @@ public partial class DealerwiseSalesExits : System.Web.UI.Page
 
                  // The audit log uses the "ConnectionString" app setting, not
                  // "SqlConnectionString".
-                 areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], strReportTitle, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                 areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], strReportTitle, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                  // Builds one quoted, comma-separated log line: report name, user, time, three
                  // empty fields, title, start, end, now, duration as h:m:s, and the executed call

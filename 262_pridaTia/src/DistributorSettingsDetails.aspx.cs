@@ -1157,7 +1157,7 @@ namespace pridaTia
                             valuesAfterOperation = valuesAfterOperation + chkLstColumns.Items[i].Text + "=false, ";
                         }
                     }
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 else
                 {
@@ -1196,7 +1196,7 @@ namespace pridaTia
                         /// <summary>
                         /// areaObj-Adding to AuditLog
                         /// </summary>
-                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                         valuesAfterOperation = "After Update DistributorFileTypeSettings ModuleType=" + ddlModuleType.SelectedItem.ToString() + ",FileType= " + ddlFileType.SelectedItem.ToString() + ",Period=" + ddlPeriod.SelectedItem.ToString() +
                             ",QtyType= " + ddlQtyType.SelectedValue + ",FileExtension= " + ddlFileExtension.SelectedValue + ",DatePeriodKey=" + ddlDatePeriodKey.SelectedItem.ToString() + ",IsDifferentialImport=" + cTempIsDifferentialImport +
@@ -1277,7 +1277,7 @@ namespace pridaTia
                             }
                         }
                     }
-                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 }
                 /// <summary>

@@ -504,11 +504,11 @@ namespace pridaTia
 
                 Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeSlabs";
 
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 WriteToSelsalixAuditLog("Logging in for Scheme Master Delete");
                 Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeMaster";
 
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 valuesAfterOperation = "After Deleted Record From SchemeMaster with Id " + hfSchemeid.Value;
 
@@ -531,7 +531,7 @@ namespace pridaTia
                 cmd.Parameters.Add(new OdbcParameter("SchemeId", OdbcType.VarChar)).Value = hfSchemeid.Value;
                 cmd.ExecuteNonQuery();
 
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On Schememaster";
 
                 trans.Commit();
@@ -666,11 +666,11 @@ namespace pridaTia
 
                 Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeSlabs";
 
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 WriteToSelsalixAuditLog("Logging in for Scheme Master Whole scheme Delete");
                 Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeMaster";
 
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], (string)Session["valuesBeforeOperation"], DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 String strQuery = "DELETE FROM SchemeMaster WHERE Id= ?";
                 cmd.CommandText = strQuery;
@@ -690,7 +690,7 @@ namespace pridaTia
                 cmd.Parameters.Add(new OdbcParameter("SchemeId", OdbcType.VarChar)).Value = hfSchemeid.Value;
                 valuesAfterOperation = "After Deleted Record From SchemeAreaApplicability with SchemeId " + hfSchemeid.Value;
                 iTemp = cmd.ExecuteNonQuery();                
-                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (String)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On Schememaster";
 
                 trans.Commit();

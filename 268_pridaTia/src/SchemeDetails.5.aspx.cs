@@ -135,7 +135,7 @@ namespace pridaTia
                     Session["ErrorPosition"] = "Before ExecuteNonQuery For Delete On SchemeSlabs";
                     areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"],
                                         Session.SessionID, (string)Session["UserId"],
-                                        valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                        valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     WriteToSelsalixAuditLog("Logging in for Scheme Master Slab Delete");
                     string deleteQuery = "DELETE FROM schemeslabs WHERE SchemeId= ? and Slab = ?";
@@ -146,7 +146,7 @@ namespace pridaTia
                     cmd.ExecuteNonQuery();
                     areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"],
                                         Session.SessionID, (string)Session["UserId"],
-                                        valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                        valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                     Session["ErrorPosition"] = "After ExecuteNonQuery For Delete On SchemeSlabs";
                     ODBCTrans.Commit();

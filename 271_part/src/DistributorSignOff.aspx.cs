@@ -173,9 +173,8 @@ public partial class DistributorSignOff : System.Web.UI.Page
                     OdbcCommand myOleDbCommand2 = new OdbcCommand(strUpdateQuery, myOleDbConnection);
                     myOleDbCommand2.ExecuteNonQuery();
                     myOleDbCommand2.Dispose();
-                    // The audit entry uses the web server's clock in a 12-hour format with no
-                    // AM/PM marker, unlike the database stamp written above.
-                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    // The audit entry uses the web server's clock, unlike the database stamp written above.
+                    areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
                 catch (OdbcException Ex)
                 {

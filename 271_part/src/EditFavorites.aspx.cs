@@ -600,7 +600,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
                 }
 
 
-                auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating FAVOURITEREPORT", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating FAVOURITEREPORT", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 conn.Open();
 
                 OdbcCommand cmd_defaultcol=new OdbcCommand("select name from settings where id='DefaultTileColor'",conn);
@@ -713,7 +713,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
                     sqlStr1 = "UPDATE FAVOURITEREPORT SET REPORTTITLE='" + EscapeSql(pridaTia.Text) + "', FORMAT = '" + EscapeSql(strFormat) + "', ACTION = '" + EscapeSql(cmbAction.SelectedValue.ToString()) + "', FREQUENCY = '" + EscapeSql(cmbFrequency.SelectedValue.ToString()) + "',ExecutePerUser='" + chkExecPerUser.Checked + "', IsCompanyDashboard='" + chkIsCompanyDashboard.Checked + "', SendMailAs = '" + EscapeSql(selectedSendMailAs) + "', ExecutedOn='" + dtExecOn.ToString("dd/MMM/yyyy") + "',DayFrequency='" + EscapeSql(strDayFrequency) + "' WHERE ID ='" + EscapeSql(strfavouriteid) + "'";
                     OdbcCommand cmd11 = new OdbcCommand(sqlStr1, conn);
                     cmd11.ExecuteNonQuery();
-                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated FAVOURITEREPORT", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated FAVOURITEREPORT", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
 
@@ -723,7 +723,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
                     OdbcCommand cmd_delexec = new OdbcCommand();
                     cmd_delexec.Connection = conn;
 
-                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     sqlStr1 = "DELETE FROM FavouriteReportUsers WHERE FavouriteId ='" + EscapeSql(strfavouriteid) + "'";
                     cmd_delexec.CommandText = sqlStr1;
                     cmd_delexec.ExecuteNonQuery();
@@ -735,7 +735,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
                         }
                     }
 
-                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     Session["ErrorPosition"] = "After DELETE Query ";
 
                     if (!(StrControlId.ToString().Equals("500.000") || StrControlId.ToString().Equals("500")))
@@ -863,7 +863,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
                         intDashboardOrder = 0;
                     }
 
-                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     sqlStr1 = "insert into FavouriteReportUsers values ('" + EscapeSql(strfavouriteid) + "', '" + EscapeSql(strPreProcessed) + "','" + strDashboard + "', '" + strGraphtype + "','" + strIsPre + "','" + intDashboardOrder.ToString() + "')";
 
                     OdbcCommand cmd12 = new OdbcCommand(sqlStr1, conn);
@@ -878,7 +878,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
                     objFavouriteReportUsers.DisplayOrder = intDashboardOrder.ToString();
 
                     objImportXML.insertXmlNodeFavouriteReportUsers("FavouriteReportUsers", objFavouriteReportUsers);
-                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     //Start CONTROLACCESSRIGHTS Entry
                     if (cmbAction.SelectedValue.ToString() != "1")
                     {
@@ -951,11 +951,11 @@ if(strDayFrequency!=null && strDayFrequency!="")
 
 
 
-            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             strsql13 = "DELETE FAVOURITEREPORTUSERS WHERE FAVOURITEID ='" + EscapeSql(strfavouriteid) + "'; DELETE FAVOURITEREPORT WHERE ID ='" + EscapeSql(strfavouriteid) + "'";
             OdbcCommand cmd = new OdbcCommand(strsql13, strConn);
             cmd.ExecuteNonQuery();
-            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
             string subId = "";

@@ -92,7 +92,7 @@ public partial class SmileServiceERPCodeCSV : System.Web.UI.Page
                     successFlag = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], Query);
                     if (successFlag == true)
                     {                                                
-                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "SmileServiceERPCodeCSV : DistributorId : " + distributorId.ToString() + ",SmileServiceERPCode : " + SmileServiceERPCode + " ", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "SmileServiceERPCodeCSV : DistributorId : " + distributorId.ToString() + ",SmileServiceERPCode : " + SmileServiceERPCode + " ", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         lblMessage.Text = "File Imported Successfully";
                     }
                     else
@@ -115,7 +115,7 @@ public partial class SmileServiceERPCodeCSV : System.Web.UI.Page
                         successFlag = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], Query);
                         if (successFlag == true)
                         {
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "DistributorDivisionMailLagDays : DistributorId : " + distributorId.ToString() + ",SmileServiceERPCode : " + SmileServiceERPCode + " ", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "DistributorDivisionMailLagDays : DistributorId : " + distributorId.ToString() + ",SmileServiceERPCode : " + SmileServiceERPCode + " ", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             lblMessage.Text = "File Imported Successfully";
                         }
                         else

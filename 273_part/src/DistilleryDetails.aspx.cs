@@ -308,7 +308,7 @@ public partial class DistilleryDetails : System.Web.UI.Page
 			}
 			else
 			{
-				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				dmDistributor.Update(userId, uid, txtName.Text, txtAddress.Text, txtPin.Text.Trim(),
 							txtPhone.Text.Trim(), txtFax.Text.Trim(), login, password, txtEmail.Text.Trim(),
 							txtContactPerson.Text.Trim(), txtAlias.Text.Trim(), txtAreaID.Text, ddlBranch.SelectedValue,
@@ -319,7 +319,7 @@ public partial class DistilleryDetails : System.Web.UI.Page
 						+ login + "," + "******" + "," + txtEmail.Text.Trim() + "," + txtContactPerson.Text.Trim() + "," + txtAlias.Text.Trim()
 						+ "," + txtERPCode.Text.Trim() + "," + IsActive.ToString();
 
-				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 				Response.Write("<script language='javascript'> {window.opener.document.getElementById('btnGo').click();self.window.close();} </script>");
 				Session["ErrorPosition"] = "After Update()";
@@ -371,7 +371,7 @@ public partial class DistilleryDetails : System.Web.UI.Page
 				UserTrans = cnUser.BeginTransaction();
 				cmdUser.Connection = cnUser;
 				cmdUser.Transaction = UserTrans;
-				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				Session["ErrorPosition"] = "Before DELETE Query for DistilleryDetails";
 				string strQuery = "DELETE FROM DistilleryDetails WHERE DistilleryId=?";
 				valuesAfterOperation = "After Deleted Record from DistilleryDetails with DistilleryId" + Request.QueryString["Id"];
@@ -379,25 +379,25 @@ public partial class DistilleryDetails : System.Web.UI.Page
 				cmdUser.Parameters.Clear();
 				cmdUser.Parameters.AddWithValue("@id", Request.QueryString["Id"] ?? "");
 				cmdUser.ExecuteNonQuery();
-				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				Session["ErrorPosition"] = "Before DELETE Query for DistilleryMaster";
-				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				strQuery = "DELETE FROM DistilleryMaster WHERE Id=?";
 				valuesAfterOperation = "After Deleted Record from DistilleryMaster with Id" + Request.QueryString["Id"];
 				cmdUser.CommandText = strQuery;
 				cmdUser.Parameters.Clear();
 				cmdUser.Parameters.AddWithValue("@id", Request.QueryString["Id"] ?? "");
 				cmdUser.ExecuteNonQuery();
-				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				Session["ErrorPosition"] = "Before DELETE Query for UserMaster";
-				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				strQuery = "DELETE FROM UserMaster WHERE Id=?";
 				valuesAfterOperation = "After Deleted Record from UserMaster with Id" + uid;
 				cmdUser.CommandText = strQuery;
 				cmdUser.Parameters.Clear();
 				cmdUser.Parameters.AddWithValue("@id", uid ?? "");
 				cmdUser.ExecuteNonQuery();
-				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+				areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 				UserTrans.Commit();
 			}
 			catch (OdbcException Ex)

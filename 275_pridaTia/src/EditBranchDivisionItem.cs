@@ -261,7 +261,7 @@ namespace pridaTia {
             {
                 auditTrail.AddToAuditLog(
                 ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                             (string)Session["UserId"], "Before Deleting BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                             (string)Session["UserId"], "Before Deleting BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 // Removes every division linked to this branch and item, so that exactly one link
                 // remains after the insert.
@@ -293,7 +293,7 @@ namespace pridaTia {
 
                 auditTrail.AddToAuditLog(
                 ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                             (string)Session["UserId"], "Deleted BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                             (string)Session["UserId"], "Deleted BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 // This narrower delete runs after the broad one above, so it normally matches no
                 // rows.
@@ -326,7 +326,7 @@ namespace pridaTia {
 
                 auditTrail.AddToAuditLog(
                 ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                             (string)Session["UserId"], "Before Inserting BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                             (string)Session["UserId"], "Before Inserting BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 query = "insert into branchdivisionitem(BranchId,DivisionId,ItemId) values (?,?,?)";
 
@@ -357,7 +357,7 @@ namespace pridaTia {
 
                 auditTrail.AddToAuditLog(
                 ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                             (string)Session["UserId"], "Inserted BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                             (string)Session["UserId"], "Inserted BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 DataTable dtLog = dtMasterInfo.Clone();
                 dtLog.Rows.Add("BranchDivisionItem", "BranchId", BranchId, BranchId);
                 dtLog.Rows.Add("BranchDivisionItem", "DivisionId", DivisionId, ModifiedDivisionId);
@@ -665,7 +665,7 @@ namespace pridaTia {
 
                             auditTrail.AddToAuditLog(
                             ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                                         (string)Session["UserId"], "Before Updating BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                                         (string)Session["UserId"], "Before Updating BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             // The WHERE clause looks for the old link, which the count above
                             // found to be absent.
                             query = "update branchdivisionitem set branchid = ?, divisionid = ?, Itemid = ? where branchid = ? and divisionid = ? and itemid = ?";
@@ -751,7 +751,7 @@ namespace pridaTia {
 
                             auditTrail.AddToAuditLog(
                             ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                                         (string)Session["UserId"], "Updated BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                                         (string)Session["UserId"], "Updated BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             if (Session["flagIsDiffImport"] != null && Session["flagIsDiffImport"].ToString() == "true")
                             {
@@ -784,7 +784,7 @@ namespace pridaTia {
                                 }
                                 auditTrail.AddToAuditLog(
                                 ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                                             (string)Session["UserId"], "Updated DISTRIBUTORITEM", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                                             (string)Session["UserId"], "Updated DISTRIBUTORITEM", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                             }
 
@@ -924,7 +924,7 @@ namespace pridaTia {
 
                 auditTrail.AddToAuditLog(
                 ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                             (string)Session["UserId"], "Before Deleting BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                             (string)Session["UserId"], "Before Deleting BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 int intCount = 0;
 
@@ -990,7 +990,7 @@ namespace pridaTia {
                 // deleted there.
                 auditTrail.AddToAuditLog(
                 ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
-                                             (string)Session["UserId"], "Deleted BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                             (string)Session["UserId"], "Deleted BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
                 Session["ErrorPosition"] = "After executing delete branchdivisionitem";

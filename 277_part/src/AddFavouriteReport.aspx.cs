@@ -464,7 +464,7 @@ public class AddFavouriteReport : System.Web.UI.Page
             Id = favourite.GetId(connectionString);
             Session["FavouriteReportId"] = Id;
             Session["FavouriteReportIdXml"] = "";
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into FavouriteReport", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into FavouriteReport", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             // Ticking the dashboard option forces format "5" whatever the format list shows.
             if (ChkIsDashboard.Checked)
@@ -588,7 +588,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                 // undo it.
                 xmlData.insertXmlNodeFavouriteReport("FavouriteReport.xml", report);
                 Session["ErrorPosition"] = "After insert Query ";
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into FavouriteReport", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into FavouriteReport", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 OdbcCommand cmdMaxId = new OdbcCommand("select max(id) from controlmaster", conn);
                 cmdMaxId.Transaction = transaction;
@@ -628,7 +628,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                     cmd.ExecuteNonQuery();
                 }
 
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting From FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting From FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 // Clears any user rows for this id before re-adding them, so the user list is
                 // exactly the current selection.
                 strQuery = "DELETE FROM FavouriteReportUsers WHERE FavouriteId =?";
@@ -637,7 +637,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                 cmdDelete.Transaction = transaction;
                 cmdDelete.ExecuteNonQuery();
                 xmlData.deleteXmlNodeFavouriteReportUsers("FavouriteReportUsers.xml", reportUser, Convert.ToInt32(newId));
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted From FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted From FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Session["ErrorPosition"] = "After DELETE Query ";
 
                 int displayOrder = 1;
@@ -718,7 +718,7 @@ public class AddFavouriteReport : System.Web.UI.Page
 
                         if (GraphType != "Line" || GraphType != "Pie" || GraphType != "Bar")
                         {
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             int isDashBoard = ChkIsDashboard.Checked ? 1 : 0;
                             int isPreProcessedValue = ChkIsPreProcessed.Checked ? 1 : 0;
                             strQuery = "insert into FavouriteReportUsers(FavouriteId,UserId,IsDashBoard,GraphType,IsPreProcessed,DisplayOrder) values (?, ?,?, ?,?,?)";
@@ -739,7 +739,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                             reportUser.IsPreProcessed = isPreProcessed;
                             reportUser.DisplayOrder = displayOrder.ToString();
                             xmlData.insertXmlNodeFavouriteReportUsers("FavouriteReportUsers.xml", reportUser);
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
 
                         // Control 600 is granted at most once per user, checked on a separate
@@ -797,7 +797,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                     {
                         if (GraphType == "Line" || GraphType == "Pie" || GraphType == "Bar")
                         {
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             query = "insert into FavouriteReportUsers(FavouriteId,UserId,IsDashBoard,GraphType,IsPreProcessed,DisplayOrder) values (?, ?,?, ?,?,?)";
                             OdbcCommand cmdGraph = new OdbcCommand(query, conn);
                             cmdGraph.Parameters.Add(new OdbcParameter("FavouriteId", OdbcType.VarChar)).Value = Id;
@@ -818,11 +818,11 @@ public class AddFavouriteReport : System.Web.UI.Page
                             reportUser.IsPreProcessed = "1";
                             reportUser.DisplayOrder = displayOrder.ToString();
                             xmlData.insertXmlNodeFavouriteReportUsers("FavouriteReportUsers.xml", reportUser);
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
                         else
                         {
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             int isDashBoard = ChkIsDashboard.Checked ? 1 : 0;
                             int isPreProcessedValue = ChkIsPreProcessed.Checked ? 1 : 0;
                             query = "insert into FavouriteReportUsers(FavouriteId,UserId,IsDashBoard,GraphType,IsPreProcessed,DisplayOrder) values  (?, ?,?, ?,?,?)";
@@ -843,7 +843,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                             reportUser.IsPreProcessed = isPreProcessed;
                             reportUser.DisplayOrder = displayOrder.ToString();
                             xmlData.insertXmlNodeFavouriteReportUsers("FavouriteReportUsers.xml", reportUser);
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
                         Reset();
                         lblMessage.Text = "Favourite report added successfully";
@@ -990,7 +990,7 @@ public class AddFavouriteReport : System.Web.UI.Page
             connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
             Id = favourite.GetId(connectionString);
             Session["FavouriteReportId"] = Id;
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into FavouriteReport", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into FavouriteReport", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             if (ChkIsDashboard.Checked)
             {
                 format = "5";
@@ -1055,7 +1055,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                 cmd.Parameters.Add(new OdbcParameter("DayFrequency", OdbcType.VarChar)).Value = dayFrequency;
                 cmd.ExecuteNonQuery();
                 Session["ErrorPosition"] = "After insert Query ";
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into FavouriteReport", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into FavouriteReport", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 OdbcCommand cmdMaxId = new OdbcCommand("select max(id) from controlmaster", conn);
                 cmdMaxId.Transaction = transaction;
@@ -1090,13 +1090,13 @@ public class AddFavouriteReport : System.Web.UI.Page
                     cmd.ExecuteNonQuery();
                 }
 
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting From FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting From FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 strQuery = "DELETE FROM FavouriteReportUsers WHERE FavouriteId =?";
                 OdbcCommand cmdDelete = new OdbcCommand(strQuery, conn);
                 cmdDelete.Parameters.Add(new OdbcParameter("FavouriteId", OdbcType.VarChar)).Value = Id;
                 cmdDelete.Transaction = transaction;
                 cmdDelete.ExecuteNonQuery();
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted From FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Deleted From FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Session["ErrorPosition"] = "After DELETE Query ";
 
                 foreach (DataGridItem item in grdControl.Items)
@@ -1175,7 +1175,7 @@ public class AddFavouriteReport : System.Web.UI.Page
 
                         if (GraphType != "Line" || GraphType != "Pie" || GraphType != "Bar")
                         {
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             strQuery = "insert into FavouriteReportUsers(FavouriteId,UserId,IsDashBoard,GraphType,IsPreProcessed,DisplayOrder) values (?, ?,?, ?,?,?)";
                             cmd = new OdbcCommand(strQuery, conn);
                             cmd.Parameters.Add(new OdbcParameter("FavouriteId", OdbcType.VarChar)).Value = Id;
@@ -1186,7 +1186,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                             cmd.Parameters.Add(new OdbcParameter("DisplayOrder", OdbcType.VarChar)).Value = displayOrder;
                             cmd.Transaction = transaction;
                             cmd.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
 
                         // The user code is the last 15 characters of the checkbox text.
@@ -1237,7 +1237,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                     {
                         if (GraphType == "Line" || GraphType == "Pie" || GraphType == "Bar")
                         {
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             strQuery = "insert into FavouriteReportUsers(FavouriteId,UserId,IsDashBoard,GraphType,IsPreProcessed,DisplayOrder) values (?,?,?, ?,?,?)";
                             cmd = new OdbcCommand(strQuery, conn);
                             cmd.Parameters.Add(new OdbcParameter("FavouriteId", OdbcType.VarChar)).Value = Id;
@@ -1247,11 +1247,11 @@ public class AddFavouriteReport : System.Web.UI.Page
                             cmd.Parameters.Add(new OdbcParameter("IsPreProcessed", OdbcType.VarChar)).Value = "1";
                             cmd.Parameters.Add(new OdbcParameter("DisplayOrder", OdbcType.VarChar)).Value = displayOrder;
                             cmd.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
                         else
                         {
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             strQuery = "insert into FavouriteReportUsers(FavouriteId,UserId,IsDashBoard,GraphType,IsPreProcessed,DisplayOrder) values (?, ?,?, ?,?,?)";
                             cmd = new OdbcCommand(strQuery, conn);
                             cmd.Parameters.Add(new OdbcParameter("FavouriteId", OdbcType.VarChar)).Value = Id;
@@ -1261,7 +1261,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                             cmd.Parameters.Add(new OdbcParameter("IsPreProcessed", OdbcType.VarChar)).Value = isPreProcessed;
                             cmd.Parameters.Add(new OdbcParameter("DisplayOrder", OdbcType.VarChar)).Value = displayOrder;
                             cmd.ExecuteNonQuery();
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                         }
                         Response.Write("<script language='javascript'> {self.window.close();} </script>");
                     }

@@ -430,7 +430,7 @@ namespace pridaTia
                         if (intCount == 0)
                         {
                             Session["ErrorPosition"] = "Before Insert Query";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into branchdivisionitem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Inserting Into branchdivisionitem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             // Values are bound by position in the table's column order: branch,
                             // division, item.
                             query = "insert into branchdivisionitem values (?,?,?)";
@@ -454,7 +454,7 @@ namespace pridaTia
                                 exp.WriteToLog("AddBranchDivItem.aspx.cs:btAdd_Click()", ex.ToString());
                             }
                             Session["ErrorPosition"] = "After Insert Query";
-                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into branchdivisionitem", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into branchdivisionitem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                             
                             //START: UPDATE ALL ITEM DIVISION MASTER WITH CONCERNING DIVISION
 

@@ -164,7 +164,7 @@ public partial class PurchaseOrderSchemeDetails : System.Web.UI.Page
                 areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
                                      Session.SessionID,
                                      Session["UserId"] as String,
-                                     Session["valuesBeforeOperation"] as String, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                     Session["valuesBeforeOperation"] as String, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (isactive)
                 {
                     if (txtRemarks.Text.Length > 255)
@@ -271,7 +271,7 @@ public partial class PurchaseOrderSchemeDetails : System.Web.UI.Page
             areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
                                      Session.SessionID,
                                      Session["UserId"] as String,
-                                     Session["valuesBeforeOperation"] as String, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                     Session["valuesBeforeOperation"] as String, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 Dictionary<string, object> PostObject = new Dictionary<string, object>();
                 PostObject.Add("id", Id);
                 PostObject.Add("SchemeName", dtMasterInfo.Rows[0]["SchemeName"].ToString());

@@ -179,7 +179,7 @@ public partial class Welcome : System.Web.UI.Page, IRequiresSessionState
             #endregion Audit Tiral Implimentation End
 
             // This is to save the login session information
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], SessionId, (String)Session["UserId"], "Viewed Application", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], SessionId, (String)Session["UserId"], "Viewed Application", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             try
             {
                 Session["ErrorLocation"] = "Welcome ASPX.CS, Page_Load Event";

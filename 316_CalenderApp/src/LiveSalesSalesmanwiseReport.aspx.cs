@@ -114,7 +114,7 @@ public partial class LiveSalesSalesmanwiseReport : System.Web.UI.Page
                 this.Export.Enabled = true;
             }
 
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Viewed Live Salesmanwise Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Viewed Live Salesmanwise Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         }
         catch (Exception ex)
         {
@@ -158,7 +158,7 @@ public partial class LiveSalesSalesmanwiseReport : System.Web.UI.Page
         strmE.WriteLine(strExport);
         strmE.Close();
 
-        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Generated Excel of Live Salesmanwise Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Generated Excel of Live Salesmanwise Sales Report report with Fromdate = " + txtFromDate.Text + " and Todate = " + txtToDate.Text, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
         bool isExcel = Convert.ToBoolean(Session["IsExcel"].ToString());
         if (isExcel)

@@ -117,22 +117,22 @@ public class EditOrderPlaced : System.Web.UI.Page {
         try {
             // Each database step gets a "Before" and an "Updated"/"Deleted" audit entry, so a step
             // that failed shows up as a "Before" entry with no matching entry after it.
-            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Before Updating OrderPlacedMaster",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Before Updating OrderPlacedMaster",DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 
             string strOrderMaster = "update orderplacedmaster set date='" + SqlText(txtDate.Text) + "',remarks='" + SqlText(txtRemark.Text) + "' where id='" + SqlText(Request.QueryString["ORDERID"]) + "'";
             order.ExecuteNonQuery(strOrderMaster);
 
-            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Updated OrderPlacedMaster",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Updated OrderPlacedMaster",DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             Session["ErrorPosition"] = "After update orderplacedmaster query";
-            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Before Deleting OrderPlacedDetails",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Before Deleting OrderPlacedDetails",DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
             // All detail rows for the order are deleted and then written again from the grid. A
             // failure part way through the loop leaves only the rows saved so far.
             strOrderMaster = "delete orderplaceddetails where orderid='" + SqlText(Request.QueryString["ORDERID"]) + "'";
             order.ExecuteNonQuery(strOrderMaster);
             
-            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Deleted OrderPlacedDetails",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID ,(string) Session["UserId"],"Deleted OrderPlacedDetails",DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 
             Session["ErrorPosition"] = "After delete orderplaceddetails query";
             string orderId=Request.QueryString["ORDERID"];

@@ -175,7 +175,7 @@ public partial class AreaLevelListing : System.Web.UI.Page
         // 1, 2 and 3. Each row writes a before entry and an after entry to the audit log.
         for (int i = 0; i < lbAreaLevel.Items.Count; i++)
         {
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesBeforeOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             string strLevelName = lbAreaLevel.Items[i].Text.Remove(lbAreaLevel.Items[i].Text.LastIndexOf(' '));
             strsql = "Update AreaLevelSequence set SeqNo=? where levelid =?";
             valuesAfterOperation = "After Updated Record From AreaLevelSequence with SeqNo " + strDispOrder + " And Name=" + lbAreaLevel.Items[i].Text;
@@ -190,7 +190,7 @@ public partial class AreaLevelListing : System.Web.UI.Page
             cmd.Parameters.AddWithValue("@levelid", lbAreaLevel.Items[i].Value);
             cmd.ExecuteNonQuery();
             conn.Close();
-            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+            areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID.ToString(), (string)Session["UserId"], valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             strDispOrder++;
         }
         try

@@ -214,7 +214,7 @@ public partial class OctoriZoneSequence : System.Web.UI.Page
             {
                // A "before" audit row is written once per list item, not once per save.
                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesBeforeOperation,
-                 DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                 DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
                 string selText = lbItemSequence.Items[cntr].Text;
                 string selValue = selText.Remove(selText.LastIndexOf(' '));
@@ -231,7 +231,7 @@ public partial class OctoriZoneSequence : System.Web.UI.Page
                cmd.Parameters.AddWithValue("@SubGroupId", lbItemSequence.Items[cntr].Value);
                cmd.ExecuteNonQuery();
                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], valuesAfterOperation,
-                   DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                   DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                i=i+1;
             }
             

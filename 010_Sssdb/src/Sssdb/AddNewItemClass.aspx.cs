@@ -98,17 +98,17 @@ namespace Sssdb
 					if(Id != "")
 					{
 						Session["ErrorPosition"] = "Before Edit()";
-						areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"],"before Updating Subgroupmaster",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));//Save to Audit Log.
+						areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"],"before Updating Subgroupmaster",DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));//Save to Audit Log.
 						bool flagIsImport = (bool)Session["flagIsDiffImport"];//flagIsDiffImport is True if Brand is used in mportedData
 						itemClass.Edit(connectionString, Group, Id, txtName.Text, txtAlias.Text , Check,flagIsImport,txtErpCode.Text.Trim());
-						areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"],"Updated Subgroupmaster",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));//Save to Audit Log.
+						areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"],"Updated Subgroupmaster",DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));//Save to Audit Log.
 					}
 					else
 					{
 						Session["ErrorPosition"] = "Before Add()";
-						areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"],"Before Inserting Into Subgroupmaster",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));//Save to Audit Log.
+						areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"],"Before Inserting Into Subgroupmaster",DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));//Save to Audit Log.
 						itemClass.Add(connectionString, NewId, Group, txtName.Text.Trim(), txtAlias.Text.Trim(), Check,txtErpCode.Text.Trim());
-						areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"],"Inserted Into Subgroupmaster",DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));//Save to Audit Log.
+						areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID, (string)Session["UserId"],"Inserted Into Subgroupmaster",DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));//Save to Audit Log.
 					}
 					string strIB= "<SCRIPT language=javascript>window.close();</SCRIPT>";
 					Response.Write(strIB);

@@ -174,7 +174,7 @@ namespace FavouriteSequencerOrder
 				{
 					// Two audit entries are written per item, before and after its update, so a
 					// list of n items adds 2n log rows.
-					areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"], valuesBeforeOperation,System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+					areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"], valuesBeforeOperation,System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 					strsql="Update FavouriteReportUsers set Displayorder=? where favouriteid =? and userid=?";
 					valuesAfterOperation="After Updated Record From FavouriteReportUsers with Displayorder "+tempCount+" And Name="+lbFavouriteSequence.Items[i].Text;
@@ -184,7 +184,7 @@ namespace FavouriteSequencerOrder
 					cmd.Parameters.AddWithValue("@UserId", UserId ?? "");
 		 			cmd.ExecuteNonQuery();
 
-					areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"], valuesAfterOperation,System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+					areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"],Session.SessionID,(string)Session["UserId"], valuesAfterOperation,System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
 
 					tempCount++;

@@ -40,6 +40,7 @@ public class Part005Tests
         var page = await browser.Post("btnAddNew", ("txtLevelName", name), ("txtSeqNo", seq));
         Assert.Contains("AreaLevelListing.aspx?Reload=100", page);
         Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM AreaLevelSequence WHERE LevelName = @Name", ("@Name", name))));
+        AreaLevels.Restore(); // the page gives a new level AREA's place and moves AREA to the number typed
     }
 
     [Fact]
@@ -51,6 +52,7 @@ public class Part005Tests
         await browser.Open("AreaLevelDetails.aspx?dispFlag=AddLevel");
         var page = await browser.Post("btnAddNew", ("txtLevelName", name), ("txtSeqNo", "990002"));
         Assert.Contains("Entered LevelName or SeqNo already exists in the list", page);
+        AreaLevels.Restore();
     }
 
     [Fact]

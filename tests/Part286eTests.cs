@@ -15,6 +15,7 @@ public class Part286eTests
 
     static async Task<Browser> Checked(string tag, params string[] row)
     {
+        AreaLevels.Restore(); // the page finds the city's level by the SeqNo that the setting pdistributorcity names
         var browser = await Browser.AdminOnScreen("30.000", "4810.000", "CustomerMasterCSV.aspx");
         await browser.PostFiles("btnReadExcel", ("FileUpload", "286Customers" + tag + ".xlsx", Part100aTests.Workbook("Sheet1", Header, row)));
         return browser;

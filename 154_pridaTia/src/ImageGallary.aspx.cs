@@ -671,13 +671,15 @@ namespace pridaTia
                 currContext.Session["buttonImageId"] = buttonId;
                 currContext.Session["buttonImageName"] = imgName;
                 string strpath = string.Empty;
+                string orderFolder = string.Empty;
                 if (strAssetId != "")
                 {
                     strpath = "~/UploadAssetImages/Gallery/" + strAssetId + "/" + imgName;
                 }
                 else
                 {
-                    strpath = strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/")) + imgName;
+                    orderFolder = strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/"));
+                    strpath = orderFolder + imgName;
                 }
 
                 export.WriteToLog("ImageGallery_SaveRotateImage() strpath", strpath);
@@ -692,7 +694,7 @@ namespace pridaTia
                         return "Error";
                     }
                 }
-                else if (!IsInsideFolder(path, currContext.Server.MapPath(strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/")))))
+                else if (!IsInsideFolder(path, currContext.Server.MapPath(orderFolder)))
                 {
                     export.WriteToLog("ImageGallery_SaveRotateImage() Invalid path", strpath);
                     return "Error";

@@ -519,13 +519,15 @@ public partial class ImageGallary : System.Web.UI.Page
             HttpContext.Current.Session["buttonImageId"] = btnIdLast;
             HttpContext.Current.Session["buttonImageName"] = strImg;
             string strpath = string.Empty;
+            string orderFolder = string.Empty;
             if (strAssetId != "")
             {
                 strpath = "~/UploadAssetImages/Gallery/" + strAssetId + "/" + strImg;
             }
             else
             {
-                strpath = strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/")) + strImg;
+                orderFolder = strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/"));
+                strpath = orderFolder + strImg;
             }
             export.WriteToLog("ImageGallery_SaveRotateImage() strpath", strpath.ToString());
             string fileName = HttpContext.Current.Server.MapPath(strpath);
@@ -539,7 +541,7 @@ public partial class ImageGallary : System.Web.UI.Page
                     return "Error";
                 }
             }
-            else if (!IsInsideFolder(fileName, HttpContext.Current.Server.MapPath(strImageFilePathOrderId.Substring(0, strImageFilePathOrderId.LastIndexOf("/")))))
+            else if (!IsInsideFolder(fileName, HttpContext.Current.Server.MapPath(orderFolder)))
             {
                 export.WriteToLog("ImageGallery_SaveRotateImage() path outside gallery", strpath);
                 return "Error";

@@ -194,7 +194,7 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            export.WriteToLog("MarketSharePerformance.aspx.cs:In ddlState_SelectedIndexChanged() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("MarketSharePerformance.aspx.cs:In ddlState_SelectedIndexChanged() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }
     }
     protected void btnGo_Click(object sender, EventArgs e)
@@ -422,7 +422,7 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            export.WriteToLog("MarketSharePerformance.aspx.cs:In btnGo_Click() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("MarketSharePerformance.aspx.cs:In btnGo_Click() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }
     }
     protected void btnExportToExcel_Click(object sender, ImageClickEventArgs e)
@@ -503,7 +503,7 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            export.WriteToLog("MarketSharePerformance.aspx.cs:In btnExportToExcel_Click() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("MarketSharePerformance.aspx.cs:In btnExportToExcel_Click() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }
     }
     public string CreateExportString(String ReportTitle, String WC, String Criteria, DataSet oDS, bool isColumnHeader, bool isSrno)
@@ -771,22 +771,22 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
                                                 {
                                                     if (k > 0 && rowspanOption > 1)
                                                     {
-                                                        ExportStr.Append("<td style='padding:5px' align=left rowspan= \"" + rowspanOption + "\" >" + strValue + "</td>");
+                                                        ExportStr.Append("<td style='padding:5px' align=left rowspan= \"" + rowspanOption + "\" >" + HttpUtility.HtmlEncode(strValue) + "</td>");
                                                         rowspanOption = 1;
                                                         rowSpanInstance = 1;
                                                     }
                                                     else if (k == 0 && isMerged != false && jk > 1)
                                                     {
-                                                        ExportStr.Append("<td style='padding:5px' align=left rowspan=" + ni + ">" + strValue + "</td>");
+                                                        ExportStr.Append("<td style='padding:5px' align=left rowspan=" + ni + ">" + HttpUtility.HtmlEncode(strValue) + "</td>");
                                                         isMerged = false;
                                                     }
                                                     else if (k == 0 && jk == 1)
                                                     {
-                                                        ExportStr.Append("<td style='padding:5px' align=left>" + strValue + "</td>");
+                                                        ExportStr.Append("<td style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strValue) + "</td>");
                                                     }
                                                     else if (k != 0)
                                                     {
-                                                        ExportStr.Append("<td style='padding:5px' align=left>" + strValue + "</td>");
+                                                        ExportStr.Append("<td style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strValue) + "</td>");
                                                     }
                                                 }
                                             }
@@ -1014,9 +1014,9 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
                                     }
                                     else
                                     {
-                                        value = Convert.ToDouble(strValue);
                                         if (!string.IsNullOrEmpty(strValue))
                                         {
+                                            value = Convert.ToDouble(strValue);
                                             rounded = (int)value;
                                             strValue = rounded.ToString();
                                         }
@@ -1185,9 +1185,9 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
                     }
                     else
                     {
-                        value = Convert.ToDouble(strNumerics);
                         if (!string.IsNullOrEmpty(strNumerics))
                         {
+                            value = Convert.ToDouble(strNumerics);
                             num = (int)value;
                             dsMarketShare.Tables[0].Rows[i][k] = num;
                         }
@@ -1396,6 +1396,7 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
                             strValue = z1.ToString();
                             column = Convert.ToInt32(thirdarray[strColumn].ToString());
                             oSheetMarketShare.Cells[row, column] = strValue;
+                            strColumn++;
                         }
 
                         int p1 = 0;
@@ -1567,7 +1568,7 @@ public partial class MarketPerformanceReports : System.Web.UI.Page
                         {
                             for (int i1 = 0; i1 < NewColumn.Count; i1++)
                             {
-                                oSheetMarketVolume.Cells[row, i1 + 1] = NewColumn[i1];
+                                oSheetMarketCoverage.Cells[row, i1 + 1] = NewColumn[i1];
                             }
                         }
                         strColumn = 0;

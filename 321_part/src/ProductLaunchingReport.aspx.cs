@@ -61,9 +61,10 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
 
                 while (drd.Read())
                 {
-                    lblRecentCriteria.Text = drd["criteria"].ToString();
+                    lblRecentCriteria.Text = Server.HtmlEncode(drd["criteria"].ToString());
                     RecentReportParameter = drd["parameter"].ToString();
                 }
+                drd.Close();
                 string[] recentValues = RecentReportParameter.Split(new string[] { "','" }, StringSplitOptions.None);
                 ddlBrand.SelectedValue = recentValues[1] + "_" + recentValues[2];
                 ddlSku.SelectedValue = recentValues[3] + "_" + recentValues[4];
@@ -313,7 +314,7 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
         ControlId = "519";
         fvClause = ddlBrand.SelectedValue.ToString() + "_" + ddlSku.SelectedValue.ToString() + "_" + ddlYtdSku.SelectedValue.ToString() + "_" + txtTargetPer.Text + "_" + txtFromDt.Text + "_" + txtToDt.Text + "_" + ddlBranch.SelectedValue.ToString() + "_" + Session["strMainBrandAlias"] + "_" + txtTargerFromDate.Text + "_" + txtTargetToDate.Text + "_1";
 
-        string url = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + fvClause + "&ReportHead=&ID=";
+        string url = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + HttpUtility.UrlEncode(fvClause) + "&ReportHead=&ID=";
         String strScript = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");mywin.location.href=\"" + url + "\";mywin.focus();</script>";
         Response.Write(strScript);
     }

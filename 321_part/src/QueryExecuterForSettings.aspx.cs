@@ -180,6 +180,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                             }
                             else
                             {
+                                Session["Id"] = dSet;
                                 dgOutput.DataSource = dSet;
                                 dgOutput.DataBind();
                             }
@@ -253,7 +254,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                     fileName1 = Session["LoginId"] + "_Report_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "." + fileExtension;                    
                     string attachment1 = string.Empty;
 
-                    attachment1 = exp.Export_Productivity_Dashboard((string)Session["CompName"], "Report", "", "", "", (DataSet)Session["ds"], true, true);
+                    attachment1 = exp.Export_Productivity_Dashboard((string)Session["CompName"], "Report", "", "", "", (DataSet)Session["Id"], true, true);
                     Session["ErrorPosition"] = "After calling Button2_Click()";
 
                     fileUrl = Server.MapPath(fileName1);
@@ -647,7 +648,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                         {
                             if (isColumnHeader)
                             {
-                                oStringBuilder.Append(dt.Rows[i][j].ToString());
+                                oStringBuilder.Append(CsvValue(dt.Rows[i][j].ToString()));
                                 oStringBuilder.Append(",");
                             }
                         }
@@ -659,7 +660,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                             }
                             else
                             {
-                                oStringBuilder.Append(dt.Rows[i][j].ToString());
+                                oStringBuilder.Append(CsvValue(dt.Rows[i][j].ToString()));
                                 oStringBuilder.Append(",");
                             }
                         }
@@ -667,7 +668,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                         {
                             if (isColumnHeader && dt.Columns[j].ColumnName != "SL")
                             {
-                                oStringBuilder.Append(dt.Rows[i][j].ToString());
+                                oStringBuilder.Append(CsvValue(dt.Rows[i][j].ToString()));
                                 oStringBuilder.Append(",");
                             }
                         }
@@ -679,7 +680,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                             }
                             else
                             {
-                                oStringBuilder.Append(dt.Rows[i][j].ToString());
+                                oStringBuilder.Append(CsvValue(dt.Rows[i][j].ToString()));
                                 oStringBuilder.Append(",");
                             }
                         }
@@ -698,6 +699,15 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
             Response.Write("Inside createTextFile() " + oE.ToString());
         }
         return oStringBuilder.ToString();
+    }
+
+    private static string CsvValue(string value)
+    {
+        if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+        {
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+        return value;
     }
 
     protected void btnClear_Click(object sender, EventArgs e)

@@ -233,7 +233,7 @@ using Smile.net;
                 }
                 if (txtAlias.Text != "")
                 {
-                    sqlStr = sqlStr + " or Alias like '%" + txtAlias.Text.Replace("'", "''") + "%'";
+                    sqlStr = sqlStr + (txtName.Text != "" ? " or" : " where") + " Alias like '%" + txtAlias.Text.Replace("'", "''") + "%'";
 
                 }
 

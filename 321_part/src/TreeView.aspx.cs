@@ -93,6 +93,7 @@ public partial class TreeView : System.Web.UI.Page
                         name = name + '(' + displayName + ')';
                         if (Session["idNotToRepeat"].ToString() != nodeParent)
                         {
+                            child1 = new TreeNode();
                             child1.Text = name;
                             child1.Value = nodeParent;
                             Session["idNotToRepeat"] = nodeParent;

@@ -153,7 +153,20 @@ using Smile.net;
             string lnkStand = (string)e.CommandArgument;
             string lnkName = e.CommandName;
             
-                Date = (string)Session["DateProj"];
+                if (ddlYear.SelectedIndex != 0 && ddlMonth.SelectedIndex != 0)
+                {
+                    int TargetDays = 0;
+                    string Days = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID='TARGETDAY'");
+                    if (Days != "")
+                    {
+                        TargetDays = int.Parse(Days);
+                    }
+                    if (TargetDays == 0)
+                    {
+                        TargetDays = DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue));
+                    }
+                    Date = ddlYear.SelectedValue.ToString() + "-" + ddlMonth.SelectedValue.PadLeft(2, '0') + "-" + TargetDays;
+                }
                 string url = "InsertCustomerProjection.aspx?id=" + lnkStand + "&Name=" + lnkName + "&Brand=" + ddlBrand.SelectedValue + "&TSE=" + ddlTSE.SelectedValue + "&Year=" +  ddlYear.SelectedValue + "&Month=" + ddlMonth.SelectedValue + "&Date= " + Date;
                 string OpenWin = "<Script language=javascript>mywin=window.open('','insert','status=no,width=700,height=250,left=70,top=250');mywin.location.href='" + url + "';mywin.focus();</script>";
                 Response.Write(OpenWin);

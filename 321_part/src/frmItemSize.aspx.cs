@@ -335,7 +335,8 @@ public partial class frmItemSize : System.Web.UI.Page
         string head, head1, details;
         string estimate;
         head = head1 = details = string.Empty;
-        head1 = Server.MapPath("ItemSize.xls");
+        string xlsName = "ItemSize" + Session.SessionID + ".xls";
+        head1 = Server.MapPath(xlsName);
         if (System.IO.File.Exists(head1))
             System.IO.File.Delete(head1);
         System.IO.StringWriter sw = new System.IO.StringWriter();
@@ -354,7 +355,7 @@ public partial class frmItemSize : System.Web.UI.Page
             objGen.SaveAsExcel(head1);
         }
 
-        String strScript = "<script language=JavaScript>window.open('ItemSize.xls','ItemSize','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        String strScript = "<script language=JavaScript>window.open('" + xlsName + "','ItemSize','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
         if (!ClientScript.IsStartupScriptRegistered("clientScript"))
             ClientScript.RegisterStartupScript(GetType(), "clientScript", strScript);
     }

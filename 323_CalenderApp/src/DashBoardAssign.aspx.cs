@@ -46,7 +46,14 @@ public partial class DashBoardAssign : System.Web.UI.Page
                 VConn.Close();
             }
             VConn.Open();
-            da.Fill(dt);
+            try
+            {
+                da.Fill(dt);
+            }
+            finally
+            {
+                VConn.Close();
+            }
             // Each checkbox carries the favourite id as its value, which btnDelete_Click later
             // binds to both deletes.
             for (int i = 0; i < dt.Rows.Count; i++)
@@ -64,6 +71,8 @@ public partial class DashBoardAssign : System.Web.UI.Page
         bool flag = false;
         conn = new OdbcConnection(strConn);
         conn.Open();
+        try
+        {
         foreach (ListItem li in chkDashboard.Items)
         {
             if (li.Selected)
@@ -101,6 +110,11 @@ public partial class DashBoardAssign : System.Web.UI.Page
         }
         // The popup closes itself only after every selected dashboard has been deleted.
         Response.Write("<script language='javascript'> {self.window.close();} </script>");
+        }
+        finally
+        {
+            conn.Close();
+        }
     }
 
     protected void btnCancel_Click(object sender, EventArgs e)

@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
+using System.Data;
 using System.Data.SqlClient;
 using System.Xml;
 using System.Data.Odbc;
@@ -36,6 +37,8 @@ public partial class ViewAreaTree : System.Web.UI.Page
 
     string str2;
 
+    private static readonly object treeXmlLock = new object();
+
     #endregion
 
     protected void Page_Load(object sender, EventArgs e)
@@ -57,6 +60,8 @@ public partial class ViewAreaTree : System.Web.UI.Page
 
     public void createNewXml(string[] treeNodeArray)
     {
+        lock (treeXmlLock)
+        {
         XmlTextWriter xmlWritter = new XmlTextWriter(HttpContext.Current.Server.MapPath("treeImgs\\FetchedTree.xml"), null);
         Session["ErrorLocation"] = "Error in AreaTreeView.aspx.cs:In createNewXml()";
         Session["ErrorPosition"] = "Before OdbcConnection()";
@@ -79,7 +84,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                 conn.Open();
                 cmd = new OdbcCommand(strQuery, conn);
                 cmd.Parameters.AddWithValue("@Parent", treeNodeArray[i]);
-                rdrTree = cmd.ExecuteReader();
+                rdrTree = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 Session["ErrorPosition"] = "After OdbcConnection()";
                 while (rdrTree.Read())
                 {
@@ -96,7 +101,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                     conn.Open();
                     cmd = new OdbcCommand(strQuery1, conn);
-                    rdr1 = cmd.ExecuteReader();
+                    rdr1 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                     while (rdr1.Read())
                     {
                         string strChildName1 = rdr1["ChildName"].ToString();
@@ -113,7 +118,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                         conn.Open();
                         cmd = new OdbcCommand(strQuery2, conn);
-                        rdr2 = cmd.ExecuteReader();
+                        rdr2 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                         while (rdr2.Read())
                         {
                             string strChildName2 = rdr2["ChildName"].ToString();
@@ -129,7 +134,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                             conn.Open();
                             cmd = new OdbcCommand(strQuery3, conn);
-                            rdr3 = cmd.ExecuteReader();
+                            rdr3 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                             while (rdr3.Read())
                             {
                                 string strChildName3 = rdr3["ChildName"].ToString();
@@ -145,7 +150,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                 conn.Open();
                                 cmd = new OdbcCommand(strQuery4, conn);
-                                rdr4 = cmd.ExecuteReader();
+                                rdr4 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                 while (rdr4.Read())
                                 {
                                     string strChildName4 = rdr4["ChildName"].ToString();
@@ -161,7 +166,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                     conn.Open();
                                     cmd = new OdbcCommand(strQuery5, conn);
-                                    rdr5 = cmd.ExecuteReader();
+                                    rdr5 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                     while (rdr5.Read())
                                     {
                                         string strChildName5 = rdr5["ChildName"].ToString();
@@ -177,7 +182,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                         conn.Open();
                                         cmd = new OdbcCommand(strQuery6, conn);
-                                        rdr6 = cmd.ExecuteReader();
+                                        rdr6 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                         while (rdr6.Read())
                                         {
                                             string strChildName6 = rdr6["ChildName"].ToString();
@@ -193,7 +198,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                             conn.Open();
                                             cmd = new OdbcCommand(strQuery7, conn);
-                                            rdr7 = cmd.ExecuteReader();
+                                            rdr7 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                             while (rdr7.Read())
                                             {
                                                 string strChildName7 = rdr7["ChildName"].ToString();
@@ -209,7 +214,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                                 conn.Open();
                                                 cmd = new OdbcCommand(strQuery8, conn);
-                                                rdr8 = cmd.ExecuteReader();
+                                                rdr8 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                                 while (rdr8.Read())
                                                 {
                                                     string strChildName8 = rdr8["ChildName"].ToString();
@@ -225,7 +230,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                                     conn.Open();
                                                     cmd = new OdbcCommand(strQuery9, conn);
-                                                    rdr9 = cmd.ExecuteReader();
+                                                    rdr9 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                                     while (rdr9.Read())
                                                     {
                                                         string strChildName9 = rdr9["ChildName"].ToString();
@@ -241,7 +246,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                                         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                                         conn.Open();
                                                         cmd = new OdbcCommand(strQuery10, conn);
-                                                        rdr10 = cmd.ExecuteReader();
+                                                        rdr10 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                                                         while (rdr10.Read())
                                                         {
                                                             string strChildName10 = rdr10["ChildName"].ToString();
@@ -257,63 +262,74 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                                             xmlWritter.WriteWhitespace("\n");
 
                                                         }
+                                                        rdr10.Close();
 
                                                         xmlWritter.WriteWhitespace("\t");
                                                         xmlWritter.WriteFullEndElement();
                                                         xmlWritter.WriteWhitespace("\n");
 
                                                     }
+                                                    rdr9.Close();
 
                                                     xmlWritter.WriteWhitespace("\t");
                                                     xmlWritter.WriteFullEndElement();
                                                     xmlWritter.WriteWhitespace("\n");
 
                                                 }
+                                                rdr8.Close();
 
                                                 xmlWritter.WriteWhitespace("\t");
                                                 xmlWritter.WriteFullEndElement();
                                                 xmlWritter.WriteWhitespace("\n");
 
                                             }
+                                            rdr7.Close();
 
                                             xmlWritter.WriteWhitespace("\t");
                                             xmlWritter.WriteFullEndElement();
                                             xmlWritter.WriteWhitespace("\n");
 
                                         }
+                                        rdr6.Close();
 
                                         xmlWritter.WriteWhitespace("\t");
                                         xmlWritter.WriteFullEndElement();
                                         xmlWritter.WriteWhitespace("\n");
 
                                     }
+                                    rdr5.Close();
 
                                     xmlWritter.WriteWhitespace("\t");
                                     xmlWritter.WriteFullEndElement();
                                     xmlWritter.WriteWhitespace("\n");
                                 }
+                                rdr4.Close();
 
                                 xmlWritter.WriteWhitespace("\t");
                                 xmlWritter.WriteFullEndElement();
                                 xmlWritter.WriteWhitespace("\n");
 
                             }
+                            rdr3.Close();
 
                             xmlWritter.WriteWhitespace("\t");
                             xmlWritter.WriteFullEndElement();
                             xmlWritter.WriteWhitespace("\n");
 
                         }
+                        rdr2.Close();
 
                         xmlWritter.WriteWhitespace("\t");
                         xmlWritter.WriteFullEndElement();
                         xmlWritter.WriteWhitespace("\n");
 
                     }
+                    rdr1.Close();
 
                     xmlWritter.WriteFullEndElement();
                     xmlWritter.WriteWhitespace("\n");
                 }
+                rdrTree.Close();
              }
 
               xmlWritter.WriteEndElement();
@@ -326,6 +342,19 @@ public partial class ViewAreaTree : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("createNewXml()", ex.ToString());
+        }
+        finally
+        {
+            xmlWritter.Close();
+            OdbcDataReader[] readers = { rdrTree, rdr1, rdr2, rdr3, rdr4, rdr5, rdr6, rdr7, rdr8, rdr9, rdr10 };
+            foreach (OdbcDataReader reader in readers)
+            {
+                if (reader != null && !reader.IsClosed)
+                    reader.Close();
+            }
+            if (conn != null)
+                conn.Close();
+        }
         }
     }
 }

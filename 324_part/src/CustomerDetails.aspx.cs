@@ -397,10 +397,15 @@ public class CustomerDetails : System.Web.UI.Page
                         this.txtAreaID.Text = (String)Session["AreaViewId"];
 
                         //Assign Area Name from All Level Table
-                        cmd = new OdbcCommand("SELECT NAME FROM SUBGROUPMASTER WHERE ID=?", cnn);
+                        cmd = new OdbcCommand("SELECT NAME FROM SUBGROUPMASTER WHERE ID=?", new OdbcConnection(strConn));
                         cmd.Parameters.AddWithValue("@Id", Convert.ToString(Session["AreaViewId"]));
 
-                        object AreaName = cmd.ExecuteScalar();
+                        object AreaName;
+                        using (cmd.Connection)
+                        {
+                            cmd.Connection.Open();
+                            AreaName = cmd.ExecuteScalar();
+                        }
                         if (AreaName != null && AreaName != DBNull.Value)
                         {
                             txtAreaName.Text = AreaName.ToString();
@@ -1057,8 +1062,8 @@ public class CustomerDetails : System.Web.UI.Page
             {
                 strSQL = "SELECT ID FROM USERMASTER WHERE ERPCODE='" + SqlLiteral(txtERPCode.Text.Trim()) + "' and type = '4' and id <> (select userid from CUSTOMERMASTER where id='" + SqlLiteral(strId) + "')";
             }
-            OdbcDataReader dr = cmGen.SearchRecord(strConn, strSQL);
-            if (dr.HasRows == true && txtERPCode.Text.Trim() != "")
+            bool erpExists = cmGen.ReturnScaler(strConn, strSQL) != "";
+            if (erpExists == true && txtERPCode.Text.Trim() != "")
             {
                 lblErrorMsg.Text = "ERPCode Already Exist";
             }
@@ -1135,9 +1140,9 @@ public class CustomerDetails : System.Web.UI.Page
                         WriteToSelsalixAuditLog("Logging out for Customer Update with Exception.");
                     }
                 }
+                this.btnUpdate.Enabled = false;
             }
 
-            this.btnUpdate.Enabled = false;
             Session.Remove("valuesBeforeOperation");
         }
         catch (Exception ex)
@@ -1921,7 +1926,7 @@ public class CustomerDetails : System.Web.UI.Page
                                 {
                                     strColumnValuesWithColumnNames = strColumnValuesWithColumnNames + dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName + ",";
                                     strPCustomerValues += "getdate(),";
-                                    strEmasterVal = strEmasterVal + dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName + " = 'getdate(),";
+                                    strEmasterVal = strEmasterVal + dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName + " = getdate(),";
                                 }
                             }
                             else if (Request.QueryString["Id"] != "" && dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName.ToUpper() == "DELETEFLAG")
@@ -1932,7 +1937,7 @@ public class CustomerDetails : System.Web.UI.Page
                                 {
                                     strColumnValuesWithColumnNames = strColumnValuesWithColumnNames + dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName + ",";
                                     strPCustomerValues += "'1',";
-                                    strEmasterVal = strEmasterVal + dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName + " = '1,";
+                                    strEmasterVal = strEmasterVal + dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName + " = '1',";
                                 }
                             }
                             else if ((dsPrimaryColumnDetails.Tables[k].TableName.ToUpper() == "ROUTEOUTLETMASTER") && dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName.ToUpper() == "ROUTEID")
@@ -1942,8 +1947,12 @@ public class CustomerDetails : System.Web.UI.Page
                                 string strValCount = string.Empty;
                                 if (strRouteId == "")
                                 {
+                                    strRouteId = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID ='UNKROUTE'");
+                                }
+                                if (strRouteId == "")
+                                {
                                     strValCount = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT count(*) FROM ROUTEMASTER");
-                                    if (strValCount != null || strValCount != "")
+                                    if (strValCount != null && strValCount != "")
                                     {
                                         int count = int.Parse(strValCount.ToString());
                                         if (count >= 0)                                        
@@ -1953,7 +1962,7 @@ public class CustomerDetails : System.Web.UI.Page
 
                                             strValCount = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Id FROM ROUTEMASTER WHERE Name ='N/A'");
 
-                                            if (strValCount != null || strValCount != "")
+                                            if (strValCount != null && strValCount != "")
                                             {
                                                 strRouteId = strValCount.ToString();
                                             }

@@ -894,10 +894,10 @@ public class DashBoard_NewDesign : System.Web.UI.Page
 
                 int FirstIndex = strCriteria.IndexOf(")<=", 0, strCriteria.Length);
                 int SecondIndex = strCriteria.IndexOf("ORDER", 0, strCriteria.Length);
-                // This branch skips four characters past ")<=" where the favourite branch in
-                // Page_Load skips three, so the two can yield different counts from the same
+                // This branch skips three characters past ")<=" as the favourite branch in
+                // Page_Load does, so the two yield the same count from the same
                 // criteria.
-                nDays = strCriteria.Substring(FirstIndex + 4, SecondIndex - (FirstIndex + 4));
+                nDays = strCriteria.Substring(FirstIndex + 3, SecondIndex - (FirstIndex + 3));
             }
             else
             {
@@ -1240,7 +1240,7 @@ public class DashBoard_NewDesign : System.Web.UI.Page
             OdbcDataAdapter da = new OdbcDataAdapter("select Distributor, NAME, BottlePerCase as BPC, OpeningStock from ITEMLINK,PDistributor where ITEMLINK.DistributorId = PDistributor.DistributorId "
                                                   + " and ITEMLINK.hassales = 1 and targetid = unkitemid and PDistributor.AREAID in "
                                                   + " (select AREAID from AreaParentList,(select UserAreaId from UserAreaMapping where UserId = ?) as a "
-                                                  + "    where AreaParentId like ('%' + a.UserAreaId + '%') "
+                                                  + "    where AreaParentId like ('%' + a.UserAreaId + '%')) "
                                                     + " ORDER BY Distributor, NAME", conn);
             da.SelectCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? "");
             da.SelectCommand.CommandTimeout = 0;

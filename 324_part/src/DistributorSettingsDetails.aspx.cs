@@ -37,7 +37,7 @@ public partial class DistributorSettingsDetails : System.Web.UI.Page
     string strConn;
     string strSqlConn;
     bool IsActive = false;
-    static string uid = "";
+    string uid = "";
     string strLoginId;
     string strAreaId;
     OdbcConnection con;

@@ -84,7 +84,7 @@ public partial class DistributorStatus : System.Web.UI.Page
     #region File Menu Events
     private void btnExcel_Click(object sender, System.EventArgs e)
     {
-        if (ds != null)
+        if (Session["IndentReport"] != null)
         {
             excel(ds, "AlexSampleReport", "Distributor Status", "Distributor Status", cmbFormat.SelectedValue);
         }
@@ -135,7 +135,7 @@ public partial class DistributorStatus : System.Web.UI.Page
 
         try
         {
-            string tempFileName = Server.MapPath(@"ExcelSheetReport\" + fileName);
+            string tempFileName = Server.MapPath(@"ExcelSheetReport\" + fileName + "_" + Guid.NewGuid().ToString("N"));
 
             string completeFile = fileName;
 
@@ -146,6 +146,7 @@ public partial class DistributorStatus : System.Web.UI.Page
             Excel.Worksheet ws = null;
             Excel.Range c1 = null;
             Process excelProcess = null;
+            bool failed = false;
 
             try
             {
@@ -162,7 +163,7 @@ public partial class DistributorStatus : System.Web.UI.Page
                     hadProcess = false;
 
                     foreach (Process Psc2 in ps1)
-                        if (Psc.Equals(Psc2))
+                        if (Psc.Id == Psc2.Id)
                         {
                             hadProcess = true;
                         }
@@ -182,6 +183,8 @@ public partial class DistributorStatus : System.Web.UI.Page
                 switch (format)
                 {
                     case "2":
+                    case "3":
+                    case "4":
                         goto case "1";
                     case "1":
                         {
@@ -258,6 +261,8 @@ public partial class DistributorStatus : System.Web.UI.Page
             catch (Exception e)
             {
                 string strErrMsg = e.Message;
+                failed = true;
+                exp.WriteToLog("DistributorStatus.aspx.cs :excel()", e.ToString());
             }
             finally
             {
@@ -276,10 +281,13 @@ public partial class DistributorStatus : System.Web.UI.Page
                     Marshal.ReleaseComObject(wb);
                 }
 
-                Response.ContentType = "application/vnd.ms-excel";
-                Response.AppendHeader("Content-Disposition", "attachment; filename=" + completeFile);
-                Response.WriteFile(tempFileName);
-                Response.End();
+                if (!failed)
+                {
+                    Response.ContentType = "application/vnd.ms-excel";
+                    Response.AppendHeader("Content-Disposition", "attachment; filename=" + completeFile);
+                    Response.WriteFile(tempFileName);
+                    Response.End();
+                }
 
             }
         }

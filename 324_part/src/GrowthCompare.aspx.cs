@@ -126,6 +126,16 @@ public partial class GrowthCompare : System.Web.UI.Page
         }
     }
     
+    protected override void OnUnload(EventArgs e)
+    {
+        // The connection lives for one request only and goes back to the pool here.
+        if (con != null)
+        {
+            con.Dispose();
+        }
+        base.OnUnload(e);
+    }
+
     protected void btnExit_Click(object sender, EventArgs e)
     {
 

@@ -64,11 +64,12 @@ public partial class ReportDist : System.Web.UI.Page
     {
         Session["ErrorLocation"] = "Error in ReportDist.aspx.cs :btnDisplay_Click()";
         Session["ErrorPosition"] = "Before OdbcConnection";
+        OdbcConnection objConnection = null;
         try
         {
             //Opening Connection
             string strConnection = ConfigurationSettings.AppSettings["ConnectionString"];
-            OdbcConnection objConnection = new OdbcConnection(strConnection);
+            objConnection = new OdbcConnection(strConnection);
             objConnection.Open();
             OdbcCommand objCommand = new OdbcCommand("select distinct count(*) from subgroupmaster where groupid='ITEMSIZE'", objConnection);
             // The extra column makes room for one column beyond the size count in each block; if
@@ -171,6 +172,13 @@ public partial class ReportDist : System.Web.UI.Page
         {  //calling WrittoLog() error
             exp.WriteToLog(" ReportDist.aspx.cs :btnDisplay_Click()", E.ToString());
         }
+        finally
+        {
+            if (objConnection != null)
+            {
+                objConnection.Close();
+            }
+        }
     }
 
     private void btnExcel_Click(object sender, System.EventArgs e)
@@ -190,8 +198,12 @@ public partial class ReportDist : System.Web.UI.Page
             // the extension from the session.
             excelFileName = (string)Session["LoginId"] + "_DistDispatch_" + Convert.ToString(DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "." + extension;
             string strData = string.Empty;
-            // If Display has not run in this session, the value is null and the ToString call here
-            // throws.
+            // If Display has not run in this session, the value is null and there is nothing to
+            // export.
+            if (Session["ReportDispatch"] == null)
+            {
+                return;
+            }
             strData = Session["ReportDispatch"].ToString();
             Session["ErrorPosition"] = "After calling Export()";
 

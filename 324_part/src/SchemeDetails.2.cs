@@ -56,6 +56,7 @@ public partial class SchemeDetails : System.Web.UI.Page
         string strValueID = string.Empty;
         string strValue = string.Empty;
         string strValueText = string.Empty;
+        string strSlabValue = string.Empty;
 
         if (ViewState["dtMasterInfo"] != null)
         {
@@ -247,15 +248,15 @@ public partial class SchemeDetails : System.Web.UI.Page
                         // example, "10|20|30" gives "||".
                         if (strColumnName.ToUpper() == "LIFTINGQUANTITY")
                         {
-                            strColumnValue = string.Empty;
+                            strSlabValue = string.Empty;
                             string[] str = dr[0]["OldValue"].ToString().Split('|');
                             for (int iStr = 0; iStr < str.Length; iStr++)
                             {
-                                strColumnValue += "|";
+                                strSlabValue += "|";
                             }
-                            if (strColumnValue.Length > 0)
+                            if (strSlabValue.Length > 0)
                             {
-                                strColumnValue = strColumnValue.Substring(0, strColumnValue.Length - 1);
+                                strSlabValue = strSlabValue.Substring(0, strSlabValue.Length - 1);
                             }
                         }
 
@@ -267,15 +268,15 @@ public partial class SchemeDetails : System.Web.UI.Page
                         }
                         else
                         {
-                            dR[strColumnName] = strColumnValue;
+                            dR[strColumnName] = strSlabValue;
                         }
                     }
                     else
                     {
-                        // strColumnValue is a field, so a slab column with no match receives
-                        // whatever the previous column left in it, not necessarily an empty
-                        // string.
-                        dR[strColumnName] = strColumnValue;
+                        // A slab column with no match receives the empty slots of the lifting
+                        // quantities (the import wants as many '|' parts in every slab column),
+                        // never the classification values joined above.
+                        dR[strColumnName] = strSlabValue;
                     }
                 }
                 else
@@ -316,8 +317,7 @@ public partial class SchemeDetails : System.Web.UI.Page
 
     protected void CreateCSV(DataTable dtData, string strFileName)
     {
-        // Values are joined without quoting. A comma or line break inside a value shifts or splits
-        // the CSV columns.
+        // Values containing a comma, quote or line break are quoted so the CSV columns stay aligned.
         string strTextData = "";
         //build the file path for the new csv file
         string filePath = Server.MapPath(strFileName);
@@ -347,7 +347,7 @@ public partial class SchemeDetails : System.Web.UI.Page
                 strTextData = "";
                 for (int iR = 0; iR < dtData.Columns.Count; iR++)
                 {
-                    strTextData = strTextData + dr[iR].ToString() + ",";
+                    strTextData = strTextData + CsvField(dr[iR].ToString()) + ",";
                 }
                 //remove the last comma
                 if (strTextData.Length > 0)
@@ -364,5 +364,14 @@ public partial class SchemeDetails : System.Web.UI.Page
         {
             exp.WriteToLog("SchemeDetails ASPX.CS Class, CreateCSV Event", ex.ToString());
         }
+    }
+
+    private static string CsvField(string value)
+    {
+        if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+        {
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+        return value;
     }
 }

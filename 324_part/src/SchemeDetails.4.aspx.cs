@@ -289,10 +289,11 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                                 }
                                 else
                                 {
-                                    if (parentNode.Value != strItemvalue[getitemval].Replace("'", ""))
+                                    if (parentNode.Value == strItemvalue[getitemval].Replace("'", ""))
                                     {
                                         parentNode.Checked = true;
-                                        parentNode.Parent.Expand();
+                                        if (parentNode.Parent != null)
+                                            parentNode.Parent.Expand();
                                     }
                                 }
 
@@ -445,7 +446,7 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                     }
                     else
                     {
-                        if (parentNode.Value != strGroupId )
+                        if (parentNode.Value == strGroupId )
                         {
                             parentNode.Checked = true;
                         }
@@ -660,6 +661,13 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                 }
             }
             Session["TempSchemeArea"] = strSchemeArea;
+            string strCopySchemeArea = "";
+            foreach (string strCopy in ((string)Session["CopySchemeArea"] ?? "").Split('|'))
+            {
+                if (strCopy != "" && strCopy != Convert.ToInt32(li.Value).ToString())
+                    strCopySchemeArea = strCopySchemeArea == "" ? strCopy : strCopySchemeArea + "|" + strCopy;
+            }
+            Session["CopySchemeArea"] = strCopySchemeArea;
             //remove area wise distributor
             LoadDistributor();
             if (rblSchemeType.SelectedIndex == 0 && ddlScheme.SelectedIndex == 0)

@@ -319,6 +319,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             dtMasterInfo = (DataTable)Session["ColumnDetails"];
             EnumerableRowCollection<DataRow> query = from db in dtMasterInfo.AsEnumerable()
                                                      where db.Field<string>("ColumnName") == txtColumnName.Text.ToString().Trim()
+                                                     && !(btnAddGrid.Text == "Update" && dtMasterInfo.Rows.IndexOf(db) == gvColumnDetails.EditIndex)
                                                      select db;
             int count = query.Count();
             if (count != 0)
@@ -434,7 +435,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
                                 }
 
                                 //show in grid
-                                string sqlSelect = "select ColumnName,ColumnWidth,BaseTable,BaseTableColumn,ReferenceTable,ReferenceColumn,DefaultValue,GroupId,CriteriaClause,RuleId,ValidationMessage,Visible,IsNumericValidation,IsBit,IsIDValidation,IsDuplicate,IsCompulsory,IsPrimary from SelsalixTemplateDetails,SelsalixTemplateDetailsValidation where SelsalixTemplateDetails.Id=TemplateDetailsId and TemplateMasterId=" + TemplateId() + " order by SelsalixTemplateDetails.Sequence";
+                                string sqlSelect = "select ColumnName,SelsalixTemplateDetails.Id,ColumnWidth,BaseTable,BaseTableColumn,ReferenceTable,ReferenceColumn,DefaultValue,GroupId,CriteriaClause,RuleId,ValidationMessage,Visible,IsNumericValidation,IsBit,IsIDValidation,IsDuplicate,IsCompulsory,IsPrimary from SelsalixTemplateDetails,SelsalixTemplateDetailsValidation where SelsalixTemplateDetails.Id=TemplateDetailsId and TemplateMasterId=" + TemplateId() + " order by SelsalixTemplateDetails.Sequence";
                                 dsTableInfo = cmCust.Search(ConfigurationSettings.AppSettings["ConnectionString"], sqlSelect);
                                 dtMasterInfo = dsTableInfo.Tables[0];
                                 AddAutoIncrementColumn(dtMasterInfo);
@@ -569,9 +570,9 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
 
                                 try
                                 {
-                                    string referenceTable = ddlReferenceTable.SelectedItem.Text.ToString();
-                                    string referenceColumn = ddlReferenceTableColumn.SelectedItem.Text.ToString();
-                                    string groupId = ddlGroupId.SelectedItem.Text.ToString();
+                                    string referenceTable = ddlReferenceTable.SelectedIndex == 0 ? "" : ddlReferenceTable.SelectedItem.Text.ToString();
+                                    string referenceColumn = ddlReferenceTableColumn.SelectedIndex == 0 ? "" : ddlReferenceTableColumn.SelectedItem.Text.ToString();
+                                    string groupId = ddlGroupId.SelectedIndex == 0 ? "" : ddlGroupId.SelectedItem.Text.ToString();
                                     int sequence = Convert.ToInt32(txtColumnSequance.Text);
                                     sql = "Update SelsalixTemplateDetails set ColumnName=@ColumnName,ReferenceTable=@ReferenceTable,ReferenceColumn=@ReferenceColumn,GroupId=@GroupId,CriteriaClause=@CriteriaClause,Sequence=@Sequence,BaseTable=@BaseTable,BaseTableColumn=@BaseTableColumn,DefaultValue=@DefaultValue,Visible=@Visible,IsPrimary=@IsPrimary where Id=@Id";
                                     sqlcommand1 = new SqlCommand(sql, connection);
@@ -626,6 +627,10 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
                                 catch (Exception ex)
                                 {
                                     exp.WriteToLog("SelsalixTemplateTableRelations ASPX.CS, btnAddGrid_Click function", ex.ToString());
+                                    message = "Record could not be updated.";
+                                    script = string.Format("alert('{0}');", message);
+                                    Page.ClientScript.RegisterStartupScript(Page.GetType(), "msgbox", script, true);
+                                    return;
                                 }
                             }
                         }
@@ -633,6 +638,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
 
                     else //update in grid
                     {
+                        int index = gvColumnDetails.EditIndex;
                         dtMasterInfo.Rows[index][0] = Convert.ToInt32(txtColumnSequance.Text.ToString());
                         dtMasterInfo.Rows[index][1] = txtColumnName.Text.ToString().Trim();
                         dtMasterInfo.Rows[index][2] = Convert.ToInt32(txtColumnWidth.Text);
@@ -744,9 +750,12 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
         chkIsIDValidation.Checked = false;
         chkIsPrimary.Checked = false;
 
-        strQuery = "select max(sequence) as seq from SelsalixTemplateDetails where templatemasterid=" + TemplateId();
-        intSeq = cmGen.GetIntID(ConfigurationSettings.AppSettings["ConnectionString"], strQuery, false);
-        txtColumnSequance.Text = intSeq.ToString();
+        if (!string.IsNullOrEmpty(TemplateId()))
+        {
+            strQuery = "select max(sequence) as seq from SelsalixTemplateDetails where templatemasterid=" + TemplateId();
+            intSeq = cmGen.GetIntID(ConfigurationSettings.AppSettings["ConnectionString"], strQuery, false);
+            txtColumnSequance.Text = intSeq.ToString();
+        }
 
     }
     private DataTable BindDll()
@@ -953,14 +962,16 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             ddlReferenceTable.DataSource = BindDll();
             ddlReferenceTable.DataValueField = "BaseTable";
             ddlReferenceTable.DataBind();
+            ddlReferenceTable.Items.Insert(0, "Select " + lblReferenceTable.Text.Substring(0, lblReferenceTable.Text.Length - 2));
             if (!string.IsNullOrEmpty(RefTable))
             {
-                ddlReferenceTable.SelectedItem.Text = RefTable;
+                ddlReferenceTable.SelectedValue = RefTable;
             }
             ddlReferenceTableColumn.DataSource = BindDll(ddlReferenceTable.SelectedItem.ToString());
             ddlReferenceTableColumn.DataValueField = "BaseTableColumn";
             ddlReferenceTableColumn.DataTextField = "BaseTableColumn";
             ddlReferenceTableColumn.DataBind();
+            ddlReferenceTableColumn.Items.Insert(0, "Select " + lblReferenceTableColumn.Text.Substring(0, lblReferenceTableColumn.Text.Length - 2));
             if (!string.IsNullOrEmpty(RefTable))
             {
                 ddlReferenceTableColumn.SelectedItem.Text = RefColumn;
@@ -969,7 +980,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             ddlValRuleId.DataTextField = "RuleID";
             ddlValRuleId.DataBind();
             ddlValRuleId.Items.Insert(0, "Select RuleId");
-            ddlValRuleId.SelectedItem.Text = RuleId;
+            ddlValRuleId.SelectedValue = RuleId;
 
 
 
@@ -977,7 +988,10 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             ddlGroupId.DataTextField = "GroupName";
             ddlGroupId.DataBind();
             ddlGroupId.Items.Insert(0, "Select GroupId");
-            ddlGroupId.SelectedItem.Text = GroupId;
+            if (!string.IsNullOrEmpty(GroupId))
+            {
+                ddlGroupId.SelectedValue = GroupId;
+            }
             chkVisible.Checked = IsVisible;
             chkIsBit.Checked = IsBit;
             chkIsCompulsary.Checked = IsCompulsary;
@@ -1058,7 +1072,8 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             dt2 = dt.AsEnumerable().Skip(rowNum).Take(rowsCount - rowNum).CopyToDataTable();
         }
         con.Open();
-        OdbcCommand obj = new OdbcCommand("select Sequence from SelsalixTemplateDetails where ColumnName=?", con);
+        OdbcCommand obj = new OdbcCommand("select Sequence from SelsalixTemplateDetails where templatemasterid=? and ColumnName=?", con);
+        obj.Parameters.AddWithValue("@TemplateMasterId", (object)Request.QueryString["id"] ?? DBNull.Value);
         obj.Parameters.AddWithValue("@ColumnName", (string)dt.Rows[rowIndex][1]);
         int UpdateSeq = Convert.ToInt32(obj.ExecuteScalar());
         con.Close();
@@ -1085,9 +1100,10 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
                             sqlcommand1.Parameters.AddWithValue("@ColumnName", (string)dt.Rows[rowIndex][1]);
                             sqlcommand1.ExecuteNonQuery();
 
-                            sql = "delete from SelsalixTemplateDetails where ColumnName=@ColumnName";
+                            sql = "delete from SelsalixTemplateDetails where templatemasterid=@TemplateMasterId and ColumnName=@ColumnName";
                             sqlcommand1 = new SqlCommand(sql, connection);
                             sqlcommand1.Transaction = sqlTrans;
+                            sqlcommand1.Parameters.AddWithValue("@TemplateMasterId", Request.QueryString["id"]);
                             sqlcommand1.Parameters.AddWithValue("@ColumnName", (string)dt.Rows[rowIndex][1]);
                             sqlcommand1.ExecuteNonQuery();
                             sqlTrans.Commit();
@@ -1095,13 +1111,18 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
                         catch (Exception ex)
                         {
                             exp.WriteToLog("SelsalixTemplateTableRelations ASPX.CS, btnAddGrid_Click function", ex.ToString());
+                            message = "Record could not be deleted.";
+                            script = string.Format("alert('{0}');", message);
+                            Page.ClientScript.RegisterStartupScript(Page.GetType(), "msgbox", script, true);
+                            return;
                         }
                     }
                     for (int j = 0; dt2 != null && j < dt2.Rows.Count; j++)
                     {
-                        sql = "Update SelsalixTemplateDetails SET Sequence=@Sequence Where ColumnName =@ColumnName";
+                        sql = "Update SelsalixTemplateDetails SET Sequence=@Sequence Where TemplateMasterId=@TemplateMasterId and ColumnName =@ColumnName";
                         sqlcommand1 = new SqlCommand(sql, connection);
                         sqlcommand1.Parameters.AddWithValue("@Sequence", UpdateSeq);
+                        sqlcommand1.Parameters.AddWithValue("@TemplateMasterId", Request.QueryString["id"]);
                         sqlcommand1.Parameters.AddWithValue("@ColumnName", (string)dt2.Rows[j][1]);
                         sqlcommand1.ExecuteNonQuery();
                         UpdateSeq++;

@@ -978,14 +978,14 @@ namespace PasswordPolicyCL
                     XmlDocument document = new XmlDocument();
                     document.Load(pathstr + "\\MailSent.xml");
 
-                    XmlNodeList UserFormNodes = document.SelectNodes("/Mail");
+                    XmlNodeList UserFormNodes = document.SelectNodes("/Mail/Mail");
                     foreach (XmlNode node in UserFormNodes)
                     {
                         MailSent _taskElement = new MailSent();
                         _taskElement.ID = node.SelectSingleNode("ID").InnerText;
                         if (node.SelectSingleNode("ScheduledDateTime").InnerText != "")
                         {
-                            _taskElement.ScheduledDateTime = node.SelectSingleNode("scheduledDateTime").InnerText;
+                            _taskElement.ScheduledDateTime = node.SelectSingleNode("ScheduledDateTime").InnerText;
                         }
                         if (node.SelectSingleNode("MailFrom").InnerText != "")
                         {
@@ -997,28 +997,29 @@ namespace PasswordPolicyCL
                         }
                         if (node.SelectSingleNode("MailCC").InnerText != "")
                         {
-                            _taskElement.MailTo = node.SelectSingleNode("MailCC").InnerText;
+                            _taskElement.MailCC = node.SelectSingleNode("MailCC").InnerText;
                         }
                         if (node.SelectSingleNode("MailBCC").InnerText != "")
                         {
-                            _taskElement.MailTo = node.SelectSingleNode("MailBCC").InnerText;
+                            _taskElement.MailBCC = node.SelectSingleNode("MailBCC").InnerText;
                         }
                         if (node.SelectSingleNode("MailBodyFormat").InnerText != "")
                         {
-                            _taskElement.MailTo = node.SelectSingleNode("MailBodyFormat").InnerText;
+                            _taskElement.MailBodyFormat = node.SelectSingleNode("MailBodyFormat").InnerText;
                         }
                         if (node.SelectSingleNode("MailImportance").InnerText != "")
                         {
-                            _taskElement.MailTo = node.SelectSingleNode("MailImportance").InnerText;
+                            _taskElement.MailImportance = node.SelectSingleNode("MailImportance").InnerText;
                         }
                         if (node.SelectSingleNode("MailSubjet").InnerText != "")
                         {
-                            _taskElement.MailTo = node.SelectSingleNode("MailSubjet").InnerText;
+                            _taskElement.MailSubjet = node.SelectSingleNode("MailSubjet").InnerText;
                         }
                         if (node.SelectSingleNode("MailAttachmentsPath").InnerText != "")
                         {
-                            _taskElement.MailTo = node.SelectSingleNode("MailAttachmentsPath").InnerText;
+                            _taskElement.MailAttachmentsPath = node.SelectSingleNode("MailAttachmentsPath").InnerText;
                         }
+                        taskcollection.Add(_taskElement);
                     }
                 }
             }
@@ -1333,9 +1334,9 @@ namespace PasswordPolicyCL
                 else
                 {
                     XmlDocument document = new XmlDocument();
-                    // The file is loaded from <exe folder>\Documents, while the existence check
-                    // above looks in the getPath() folder.
-                    document.Load(ImportprocessPath + "\\Documents\\Settings.xml");
+                    // The file is loaded from the same getPath() folder that the existence check
+                    // above looks in.
+                    document.Load(FileNamePathstr);
 
                     XmlNodeList UserFormNodes = document.SelectNodes("/Setting");
                     foreach (XmlNode node in UserFormNodes)
@@ -1521,17 +1522,17 @@ namespace PasswordPolicyCL
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.Load(pathstr);
 
-                    XmlNodeList objNodeList = xmlDocument.SelectNodes("//FavouriteReportUsers//Mail");
+                    XmlNodeList objNodeList = xmlDocument.SelectNodes("/DocumentElement/FAVOURITEREPORTUSERS");
                     foreach (XmlElement node in objNodeList)
                     {
-                        if (node.SelectSingleNode("FAVOURITEREPORTUSERS").InnerText == UpdateElement.FavouriteId)
+                        if (node.SelectSingleNode("FavouriteId").InnerText == UpdateElement.FavouriteId)
                         {
-                            node.SelectSingleNode("ControlId").InnerText = UpdateElement.FavouriteId;
+                            node.SelectSingleNode("FavouriteId").InnerText = UpdateElement.FavouriteId;
                             node.SelectSingleNode("UserId").InnerText = UpdateElement.UserId;
-                            node.SelectSingleNode("ReportTitle").InnerText = UpdateElement.IsDashboard;
-                            node.SelectSingleNode("Criteria").InnerText = UpdateElement.GraphType;
-                            node.SelectSingleNode("Format").InnerText = UpdateElement.IsPreProcessed;
-                            node.SelectSingleNode("Action").InnerText = UpdateElement.DisplayOrder;
+                            node.SelectSingleNode("IsDashboard").InnerText = UpdateElement.IsDashboard;
+                            node.SelectSingleNode("GraphType").InnerText = UpdateElement.GraphType;
+                            node.SelectSingleNode("IsPreProcessed").InnerText = UpdateElement.IsPreProcessed;
+                            node.SelectSingleNode("DisplayOrder").InnerText = UpdateElement.DisplayOrder;
                             xmlDocument.Save(pathstr);
                             returnvalue = true;
                         }
@@ -1615,8 +1616,7 @@ namespace PasswordPolicyCL
 
             string processPath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
             string ImportprocessPath = System.IO.Path.GetDirectoryName(processPath);
-            // The location comes from the running executable's folder, not from getPath(), so this
-            // method and insertteleXmlNode can resolve to different folders.
+            // The location comes from the running executable's folder, not from getPath().
             path = ImportprocessPath + "\\Documents\\" + path + ".xml";
             bool returnvalue = false;
             try
@@ -1718,9 +1718,9 @@ namespace PasswordPolicyCL
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.Load(pathstr);
 
-                    // The descendant query "//MailSent//Mail" only finds records nested under a
-                    // MailSent element.
-                    XmlNodeList objNodeList = xmlDocument.SelectNodes("//MailSent//Mail");
+                    // The query "/Mail/Mail" finds the records appended under the "Mail" root by
+                    // insertXmlNodeMailSent.
+                    XmlNodeList objNodeList = xmlDocument.SelectNodes("/Mail/Mail");
                     foreach (XmlElement node in objNodeList)
                     {
                         if (node.SelectSingleNode("ID").InnerText == UpdateElement.ID)
@@ -1773,9 +1773,9 @@ namespace PasswordPolicyCL
                 pathstr += "FavouriteReport.xml";
                 if (!File.Exists(pathstr))
                 {
-                    // The new file's root is created as "FAVOURITEREPORT", and the record is then
+                    // The new file's root is created as "DocumentElement", and the record is then
                     // appended under that root.
-                    CreateXMLfile(pathstr, "FAVOURITEREPORT");
+                    CreateXMLfile(pathstr, "DocumentElement");
 
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.Load(pathstr);
@@ -2393,7 +2393,7 @@ namespace PasswordPolicyCL
         }
         /// <summary>
         /// Appends a TELEGRAM record to PendingTelegram.xml in either the given folder or the
-        /// getPath() folder. Unlike the mail and SMS inserts, this writes the shared file in place
+        /// executable's Documents folder. Unlike the mail and SMS inserts, this writes the shared file in place
         /// with no raw folder and no move.
         /// </summary>
         public bool insertteleXmlNode(string path, PenddingTelegram createelement)
@@ -2403,8 +2403,8 @@ namespace PasswordPolicyCL
             {
                 if (string.IsNullOrEmpty(path))
                 {
-                    pathstr = getPath();
-                    pathstr += "\\PendingTelegram.xml";
+                    pathstr = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+                    pathstr += "\\Documents\\PendingTelegram.xml";
                 }
                 else
                 {

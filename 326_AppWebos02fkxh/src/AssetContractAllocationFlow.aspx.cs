@@ -110,6 +110,7 @@ public partial class AssetContractAllocationFlow : System.Web.UI.Page
         if (Session["strImagesNames"] != null)
         {
             strImagesNames = Session["strImagesNames"].ToString();
+            Session["strImagesNames"] = null;
         }
         HiddenField lblCustomerId = (HiddenField)gvr.FindControl("lblCustomerId");
 

@@ -416,7 +416,7 @@ public partial class AssetVendorMaster : System.Web.UI.Page
 
             dgVendor.DataSource = dSet.Tables["AssetVendorMaster"];
 
-            Session["VendorSessiondsSELECT"] = dSet.Tables[0].Rows.Count;
+            Session["VendorSessiondsSELECT"] = dSet.Tables.Count > 0 ? dSet.Tables[0].Rows.Count : 0;
 
 
 
@@ -443,6 +443,13 @@ public partial class AssetVendorMaster : System.Web.UI.Page
             ChkNoOfRows = 0;
         else
             ChkNoOfRows = NoOfRows % RowCount;
+
+        // A saved page index past the end of this result moves to its last page.
+        if (RowCount > 0 && NoOfRows > 0 && pageno > (NoOfRows - 1) / RowCount)
+        {
+            pageno = (NoOfRows - 1) / RowCount;
+            Session["VendorPgIndex"] = pageno;
+        }
 
         int pageno1 = Convert.ToInt32(Session["VendorPages"]);
 

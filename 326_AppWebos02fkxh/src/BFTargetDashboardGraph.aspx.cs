@@ -530,15 +530,15 @@ public class BFTargetDashboardGraph : System.Web.UI.Page
                 strBarJson2 = strBarJson2 + "{ y:" + dt.Rows[j][strColumn1] + ", label:\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[j]["Name"].ToString()) + "\"},";
                 strBarJson3 = strBarJson3 + "{ y:" + dt.Rows[j][strColumn2] + ", label:\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[j]["Name"].ToString()) + "\"},";
             }
-            if (!string.IsNullOrEmpty(strBarJson2))
+            if (strBarJson2.EndsWith(","))
             {
-                // This strips the trailing comma left by the last point. With zero rows it strips
-                // the "[" instead, which breaks the output.
+                // This strips the trailing comma left by the last point. With zero rows there is
+                // no comma, so nothing is stripped.
                 strBarJson2 = strBarJson2.Substring(0, strBarJson2.Length - 1);
             }
             strBarJson2 = strBarJson2 + "],color:\"" + colors[0] + "\"}";
 
-            if (!string.IsNullOrEmpty(strBarJson3))
+            if (strBarJson3.EndsWith(","))
             {
                 strBarJson3 = strBarJson3.Substring(0, strBarJson3.Length - 1);
             }

@@ -116,6 +116,7 @@ public partial class DistributorSalesEntryOnline : System.Web.UI.Page
             lblError.Text = "";
             lblMessage.Text = "";
             lblInfo.Text = "";
+            Session["DicSalesData"] = new Dictionary<string, string>();
 
             String strDate;
             Int32 i = DateTime.DaysInMonth(Convert.ToInt32(ddlYear.SelectedValue), Convert.ToInt32(ddlMonth.SelectedValue));
@@ -152,7 +153,7 @@ public partial class DistributorSalesEntryOnline : System.Web.UI.Page
                     grdSizeOnColumn.DataSource = dsData.Tables[0];
                     grdSizeOnColumn.DataBind();
 
-                    Cache["cols"] = grdSizeOnColumn.Columns;
+                    Cache["cols" + Session.SessionID] = grdSizeOnColumn.Columns;
                     Session["dsSizeOnColumnData"] = dsData;
                 }
                 btnSave.Visible = true;
@@ -1349,7 +1350,6 @@ public partial class DistributorSalesEntryOnline : System.Web.UI.Page
         GridViewRow row = (GridViewRow)((ImageButton)sender).NamingContainer;
         grdSalesEntryOne.DeleteRow(row.RowIndex);
         DataTable dt = (DataTable)ViewState["CurrentTable"];
-        dt.Rows.RemoveAt(row.RowIndex);
         ViewState["CurrentTable"] = dt;
     }
     protected void grdSalesEntryOne_RowCommand(object sender, GridViewCommandEventArgs e)
@@ -1374,21 +1374,24 @@ public partial class DistributorSalesEntryOnline : System.Web.UI.Page
                     ViewState["CurrentTable"] = dtChanged;
                     grdSalesEntryOne.DataSource = dtChanged;
                     grdSalesEntryOne.DataBind();
-                    DropDownList ddlItemBrand = (DropDownList)grdSalesEntryOne.Rows[rowIndex].Cells[1].FindControl("ddlItemBrand");
-                    FillDropDownList(ddlItemBrand, dsData.Tables[0]);
-                    if (Division == "13")
+                    if (rowIndex < grdSalesEntryOne.Rows.Count)
                     {
-                        TextBox txtSaleCases = (TextBox)grdSalesEntryOne.Rows[rowIndex].Cells[6].FindControl("txtSaleCases");
-                        txtSaleCases.Enabled = false;
-                        TextBox txtSaleUnit = (TextBox)grdSalesEntryOne.Rows[rowIndex].Cells[7].FindControl("txtSaleUnit");
-                        txtSaleUnit.Enabled = false;
-                    }
-                    else
-                    {
-                        TextBox txtClosingCases = (TextBox)grdSalesEntryOne.Rows[rowIndex].Cells[10].FindControl("txtClosingCases");
-                        txtClosingCases.Enabled = false;
-                        TextBox txtClosingUnit = (TextBox)grdSalesEntryOne.Rows[rowIndex].Cells[11].FindControl("txtClosingUnit");
-                        txtClosingUnit.Enabled = false;
+                        DropDownList ddlItemBrand = (DropDownList)grdSalesEntryOne.Rows[rowIndex].Cells[1].FindControl("ddlItemBrand");
+                        FillDropDownList(ddlItemBrand, dsData.Tables[0]);
+                        if (Division == "13")
+                        {
+                            TextBox txtSaleCases = (TextBox)grdSalesEntryOne.Rows[rowIndex].Cells[6].FindControl("txtSaleCases");
+                            txtSaleCases.Enabled = false;
+                            TextBox txtSaleUnit = (TextBox)grdSalesEntryOne.Rows[rowIndex].Cells[7].FindControl("txtSaleUnit");
+                            txtSaleUnit.Enabled = false;
+                        }
+                        else
+                        {
+                            TextBox txtClosingCases = (TextBox)grdSalesEntryOne.Rows[rowIndex].Cells[10].FindControl("txtClosingCases");
+                            txtClosingCases.Enabled = false;
+                            TextBox txtClosingUnit = (TextBox)grdSalesEntryOne.Rows[rowIndex].Cells[11].FindControl("txtClosingUnit");
+                            txtClosingUnit.Enabled = false;
+                        }
                     }
                     SetPreviousData();
                 }
@@ -1484,8 +1487,11 @@ public partial class DistributorSalesEntryOnline : System.Web.UI.Page
                     ViewState["CurrentTable"] = dtCurrentTable;
                     grdSalesEntryOne.DataSource = dtCurrentTable;
                     grdSalesEntryOne.DataBind();
-                    DropDownList ddlItemBrand = (DropDownList)grdSalesEntryOne.Rows[rowIndex].Cells[1].FindControl("ddlItemBrand");
-                    FillDropDownList(ddlItemBrand, dsData.Tables[0]);
+                    if (rowIndex < grdSalesEntryOne.Rows.Count)
+                    {
+                        DropDownList ddlItemBrand = (DropDownList)grdSalesEntryOne.Rows[rowIndex].Cells[1].FindControl("ddlItemBrand");
+                        FillDropDownList(ddlItemBrand, dsData.Tables[0]);
+                    }
                     SetPreviousData();
                 }
             }
@@ -1813,7 +1819,7 @@ public partial class DistributorSalesEntryOnline : System.Web.UI.Page
     }
     protected void restore_columns()
     {
-        DataControlFieldCollection fields = (DataControlFieldCollection)Cache["cols"];
+        DataControlFieldCollection fields = (DataControlFieldCollection)Cache["cols" + Session.SessionID];
         // Clears GridView columns.
         grdSizeOnColumn.Columns.Clear();
         // Iterates GridView columns and instantiate their template fields.

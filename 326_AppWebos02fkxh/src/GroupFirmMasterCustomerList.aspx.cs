@@ -121,23 +121,25 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
     }
    protected void btnUpdate_Click(object sender, EventArgs e)
     {
+        OdbcTransaction trans = null;
         try
         {
             conn.Open();
+            trans = conn.BeginTransaction();
             strSqlQuery = @"UPDATE CUSTOMERMASTER SET GROUPFIRMID='' WHERE GROUPFIRMID= ?";
-            OdbcCommand cmd = new OdbcCommand(strSqlQuery, conn);
+            OdbcCommand cmd = new OdbcCommand(strSqlQuery, conn, trans);
             cmd.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
             cmd.ExecuteNonQuery();
 
             strSqlQuery = @"UPDATE PCUSTOMER SET GROUPFIRMID ='' WHERE GROUPFIRMID = ?";
-            cmd = new OdbcCommand(strSqlQuery, conn);
+            cmd = new OdbcCommand(strSqlQuery, conn, trans);
             cmd.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
             cmd.ExecuteNonQuery();
 
             if (Session["flagIsDiffImport"].ToString() == "true")
             {
                 strSqlQuery = @"UPDATE DISTRIBUTORITEMCUSTOMER SET GROUPFIRMID ='' WHERE GROUPFIRMID = ?";
-                cmd = new OdbcCommand(strSqlQuery, conn);
+                cmd = new OdbcCommand(strSqlQuery, conn, trans);
                 cmd.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
                 cmd.ExecuteNonQuery();
             }
@@ -155,14 +157,14 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
                if (chkbox.Checked)
                 {
                     strSqlQuery = @"UPDATE CUSTOMERMASTER SET GROUPFIRMID=? WHERE ID = ?";
-                    cmd = new OdbcCommand(strSqlQuery, conn);
+                    cmd = new OdbcCommand(strSqlQuery, conn, trans);
                     cmd.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
                     cmd.Parameters.AddWithValue("@Id", txtBox.Text);
                     cmd.ExecuteNonQuery();
                     
                     strSqlQuery = @"UPDATE PCUSTOMER SET GROUPFIRMID=?,FIRMNAME = ? 
                                     WHERE CustomerId = ?";
-                    cmd = new OdbcCommand(strSqlQuery, conn);
+                    cmd = new OdbcCommand(strSqlQuery, conn, trans);
                     cmd.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
                     cmd.Parameters.AddWithValue("@FirmName", ddlFirmList.SelectedItem.Text);
                     cmd.Parameters.AddWithValue("@CustomerId", txtBox.Text);
@@ -172,7 +174,7 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
                     {
                         strSqlQuery = @"UPDATE DISTRIBUTORITEMCUSTOMER SET GROUPFIRMID=?,FIRMNAME = ? 
                                     WHERE CustomerId = ?";
-                        cmd = new OdbcCommand(strSqlQuery, conn);
+                        cmd = new OdbcCommand(strSqlQuery, conn, trans);
                         cmd.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
                         cmd.Parameters.AddWithValue("@FirmName", ddlFirmList.SelectedItem.Text);
                         cmd.Parameters.AddWithValue("@CustomerId", txtBox.Text);
@@ -186,9 +188,14 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
                                              System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
                 }
             }
+            trans.Commit();
         }
         catch (Exception ex)
         {
+            if (trans != null)
+            {
+                try { trans.Rollback(); } catch { }
+            }
             conn.Close();
             exp.WriteToLog("GroupFirmMasterCustomerList: btnUpdate_Click()", ex.ToString());
         }

@@ -30,6 +30,14 @@ public partial class ImportCustomerClass : System.Web.UI.Page
         }
     }
 
+    private void Page_Unload(object sender, EventArgs e)
+    {
+        if (conn != null)
+        {
+            conn.Close();
+        }
+    }
+
     protected void btnExcelToDB_Click(object sender, EventArgs e)
     {
         string ConStr = "", CreditorId = "";
@@ -44,7 +52,7 @@ public partial class ImportCustomerClass : System.Web.UI.Page
             {
                 string extension = Path.GetExtension(fileName);
 
-                if (extension.Equals(".xls"))
+                if (extension.Equals(".xls", StringComparison.OrdinalIgnoreCase))
                 {
                     FileUpload1.PostedFile.SaveAs(savePath);
                     ConStr = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + savePath + ";Extended Properties=\"Excel 8.0;HDR=No;IMEX=1\";";
@@ -123,7 +131,7 @@ public partial class ImportCustomerClass : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            ex.Message.ToString();
+            lblErrorMsg.Text = ex.Message;
          }
         finally
         {

@@ -139,10 +139,10 @@ public partial class ReportCriterias : System.Web.UI.Page
         {
             string prSalesanalysisLoad = (string)Session["prSalesanalysisLoad"];
 
-            // Checked.ToString() is "True" or "False", so val is true only when the stored string
-            // already ends with the new state. For example, stored "...False" with the box now
-            // checked gives EndsWith("True") = false, so val = false.
-            bool val = Convert.ToBoolean(Convert.ToBoolean(prSalesanalysisLoad.EndsWith(chkIncludeDateValidation.Checked.ToString())));
+            // Checked.ToString() is "True" or "False", so val is the new state when the stored
+            // string already ends with it, and the old (opposite) state otherwise. For example,
+            // stored "...False" with the box now checked gives EndsWith("True") = false, so val = false.
+            bool val = prSalesanalysisLoad.EndsWith(chkIncludeDateValidation.Checked.ToString()) ? chkIncludeDateValidation.Checked : !chkIncludeDateValidation.Checked;
 
             // This swaps the old state text for the new one. From the example, Replace("False",
             // "True"). When the string already ends with the new state, val equals it and Replace

@@ -1698,7 +1698,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                     strUniqueIds = ViewState["strUniqueIds"].ToString();
                     int aID = 0;
                     int i = 0;
-                    query = "SELECT ID FROM NonObjectionCertificateDetails WHERE NOCMasterID in (" + FormatIdList(strUniqueIds) + ") ";
+                    query = "SELECT ID FROM NonObjectionCertificateDetails WHERE NOCMasterID in (" + FormatIdList(strUniqueIds) + ") ORDER BY ID ";
                     if (con1.State == ConnectionState.Closed)
                     {
                         con1.Open();
@@ -1966,6 +1966,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                 }
                 
                 trans.Commit();
+                trans = null;
                 if (con1.State == ConnectionState.Open)
                 {
                     con1.Close();
@@ -2511,6 +2512,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
             {
                 con1.Open();
             }
+            query += " order by NonObjectionCertificateDetails.ID";
             OdbcDataAdapter odbcDataAdapter = new OdbcDataAdapter(query, con1);
             odbcDataAdapter.Fill(dtdetails);
             dgvNoc.DataSource = dtdetails;
@@ -2852,6 +2854,10 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                         rowValid = false;
                     }
                     if (!string.IsNullOrEmpty(Claimstatus) && Claimstatus == "--Select Business--" || !string.IsNullOrEmpty(Business) && Business == "--Select Claim status--" || !string.IsNullOrEmpty(Month) && Month == "--Select Claim Month--" || !string.IsNullOrEmpty(Year) && Year == "--Select Claim Year--" || !string.IsNullOrEmpty(txtumber) && txtumber == "--Select Claim Type--")
+                    {
+                        rowValid = false;
+                    }
+                    if (!string.IsNullOrEmpty(Year) && Year.Equals("--Select Claim Year--", StringComparison.OrdinalIgnoreCase))
                     {
                         rowValid = false;
                     }
@@ -3340,7 +3346,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
         if (Session["dtResponseDataOfDist"] != null)
         {
             dtExportData = (DataTable)Session["dtResponseDataOfDist"];
-            dsExport.Tables.Add(dtExportData);
+            dsExport.Tables.Add(dtExportData.Copy());
         }
         Session["ErrorLocation"] = "Error in NOCSummaryReport.aspx.cs :btnExport_Click()";
         Session["ErrorPosition"] = "Before Export()";
@@ -3490,7 +3496,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                 }
                 else 
                 {
-                    html.Append("<td style=\"text-align:left\">" + strValue + " </td>");
+                    html.Append("<td style=\"text-align:left\">" + HttpUtility.HtmlEncode(strValue) + " </td>");
                 }
             }
             html.Append("</tr>");

@@ -76,12 +76,12 @@ public partial class OctoriZoneSequence : System.Web.UI.Page
                         oldItem = lbItemSequence.Items[int.Parse(strNewDispOrder) - 1].Text;
                         oldItem = oldItem.Remove(oldItem.LastIndexOf(' '));
 
-                        // Moving down (old 2 to new 4 in a list A,B,C,D): inserting at index 3
+                        // Moving down (old 2 to new 4 in a list A,B,C,D): inserting at index 4
                         // first leaves the old item still at index 1, so it is removed there. The
                         // order is insert, then remove.
                         if ((int.Parse(strOldDispOrder) - int.Parse(strNewDispOrder)) < 0)
                         {
-                            lbItemSequence.Items.Insert(int.Parse(strNewDispOrder) - 1, li3);
+                            lbItemSequence.Items.Insert(int.Parse(strNewDispOrder), li3);
                             lbItemSequence.Items.RemoveAt(int.Parse(strOldDispOrder) - 1);
 
                         }
@@ -286,8 +286,11 @@ public partial class OctoriZoneSequence : System.Web.UI.Page
     {
         Session["ErrorLocation"] = "Error in OctroiZoneSequence.aspx.cs:In btnUpdateDisp_Click()";
         Session["ErrorPosition"] = "Before Select Query";
-        // A selection is required. If SelectedIndex is -1, the indexer throws before the try
-        // block.
+        // A selection is required. If SelectedIndex is -1, nothing is done.
+        if (lbItemSequence.SelectedIndex < 0)
+        {
+            return;
+        }
         String selText = lbItemSequence.Items[lbItemSequence.SelectedIndex].Text;
         string selValue = selText.Remove(selText.LastIndexOf(' '));
         try

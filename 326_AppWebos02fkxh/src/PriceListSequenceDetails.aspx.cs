@@ -62,7 +62,7 @@ public partial class PriceListSequenceDetails : System.Web.UI.Page
             // not kept across the postback.
             oldDispOrder = int.Parse(Request.QueryString["DispOrder"].ToString());
             // A non-numeric or out-of-range entry throws FormatException or OverflowException,
-            // which the OdbcException handler does not catch.
+            // which are caught and logged below.
             newDispOrder = int.Parse(txtName.Text);
             itemId = Request.QueryString["itemId"];
             // The opener reload carries both positions and the entry, so the list page does the
@@ -75,6 +75,14 @@ public partial class PriceListSequenceDetails : System.Web.UI.Page
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }
         catch (OdbcException ex)
+        {
+            exp.WriteToLog("PriceListSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
+        }
+        catch (FormatException ex)
+        {
+            exp.WriteToLog("PriceListSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
+        }
+        catch (OverflowException ex)
         {
             exp.WriteToLog("PriceListSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
         }

@@ -464,12 +464,10 @@ public partial class ReportCriterias : System.Web.UI.Page
             {
                 //manager
                 OdbcCommand tempCmd = new OdbcCommand("select controlname from REPORTCONTROLMASTER where controlid='MANAGER'", con);
-                // The display name is looked up once, before the loop, and shared by every id
+                // The control name is looked up once, before the loop, and shared by every id
                 // found in this segment.
                 String strTemp1 = tempCmd.ExecuteScalar().ToString();
-                tempCmd = new OdbcCommand("select Name from SUBGROUPMASTER where id=?", con);
-                tempCmd.Parameters.AddWithValue("@id", customerId);
-                String strName = tempCmd.ExecuteScalar().ToString();
+                String strName = "";
 
                 // search for "00"
                 whereClause = strWhereClauseArray[i];
@@ -480,6 +478,9 @@ public partial class ReportCriterias : System.Web.UI.Page
                     customerId = cmpXclause.Substring(cmpXclause.IndexOf("\"00") + 1, 15);
                     cmpXclause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                     whereClause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
+                    tempCmd = new OdbcCommand("select Name from SUBGROUPMASTER where id=?", con);
+                    tempCmd.Parameters.AddWithValue("@id", customerId);
+                    strName = tempCmd.ExecuteScalar().ToString();
                     DataRow dr = dtGrpList.NewRow();
                     dr["GroupID"] = strTemp1;
                     dr["Name"] = strTemp1 + ":  " + strName;
@@ -494,9 +495,7 @@ public partial class ReportCriterias : System.Web.UI.Page
                 //division
                 OdbcCommand tempCmd = new OdbcCommand("select controlname from REPORTCONTROLMASTER where controlid='DIVISION'", con);
                 String strTemp1 = tempCmd.ExecuteScalar().ToString();
-                tempCmd = new OdbcCommand("select Name from SUBGROUPMASTER where id=?", con);
-                tempCmd.Parameters.AddWithValue("@id", customerId);
-                String strName = tempCmd.ExecuteScalar().ToString();
+                String strName = "";
 
                 // search for "00"
                 whereClause = strWhereClauseArray[i];
@@ -507,6 +506,9 @@ public partial class ReportCriterias : System.Web.UI.Page
                     customerId = cmpXclause.Substring(cmpXclause.IndexOf("\"00") + 1, 15);
                     cmpXclause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                     whereClause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
+                    tempCmd = new OdbcCommand("select Name from SUBGROUPMASTER where id=?", con);
+                    tempCmd.Parameters.AddWithValue("@id", customerId);
+                    strName = tempCmd.ExecuteScalar().ToString();
                     DataRow dr = dtGrpList.NewRow();
                     dr["GroupID"] = strTemp1;
                     dr["Name"] = strTemp1 + ": " + strName;
@@ -534,8 +536,6 @@ public partial class ReportCriterias : System.Web.UI.Page
                     {
                         OdbcCommand tempCmd1 = new OdbcCommand("select controlname from REPORTCONTROLMASTER where controlid='" + strlev[j] + "'", con);
                         strTemp1 = tempCmd1.ExecuteScalar().ToString();
-                        tempCmd1 = new OdbcCommand("select Name from SUBGROUPMASTER where id='" + strlev[j] + "'", con);
-                        strName = tempCmd1.ExecuteScalar().ToString();
                     }
                 }
                 // search for "00"
@@ -543,6 +543,9 @@ public partial class ReportCriterias : System.Web.UI.Page
                 while (cmpXclause.Contains("\"00"))
                 {
                     areaId = cmpXclause.Substring(cmpXclause.IndexOf("\"00") + 1, 15);
+                    OdbcCommand tempCmd1 = new OdbcCommand("select Name from SUBGROUPMASTER where id=?", con);
+                    tempCmd1.Parameters.AddWithValue("@id", areaId);
+                    strName = tempCmd1.ExecuteScalar().ToString();
                     cmpXclause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                     whereClause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                     DataRow dr = dtGrpList.NewRow();

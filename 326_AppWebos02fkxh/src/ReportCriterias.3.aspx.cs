@@ -153,7 +153,7 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
         string gstNumbers = string.Empty;
         string gstWhere = string.Empty;
 
-        DataRow[] criteriaGroups = null;
+        DataRow[] criteriaGroups = new DataRow[0];
         Session["ColNo"] = 0;
         Dictionary<string, string> dictLevelCriteria = new Dictionary<string, string>();
         string lstValues = "";
@@ -481,7 +481,7 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
             Session["ErrorPosition"] = "Before AREA";
             if (criteriaGroups[i][0].ToString() == "AREA")
             {
-                areaIds += "\"";
+                areaIds = "";
                 DataRow[] dtrs3 = newDataTable.Select("GroupID = 'AREA'", "Name ASC");
                 for (int k = 0; k <= dtrs3.GetUpperBound(0); k++)
                 {
@@ -1555,7 +1555,7 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                     customerTags = "FILL";
                 }
             }
-            if (routeKey == "ROUTE" && customerTags != "FILL")
+            if (routeKey == "ROUTE" && routeTags != "FILL")
             {
                 routeTags = routeTags.Remove(1, 4);
                 if (routeTags != "")
@@ -1802,11 +1802,11 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                 territoryIds = territoryIds.Trim();
                 string strUser = "SELECT SUBSTRING((SELECT userid + ',' FROM Puser where Puser.TerritoryId in(" + territoryIds.Substring(0, territoryIds.Length - 1) + ") ORDER BY userid FOR XML PATH('')),0,200000)";
                 string User1 = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strUser);
-                if (userIds.Length > 0)
+                if (userIds.Length > 0 && !string.IsNullOrEmpty(User1))
                 {
                     userIds = userIds + "," + User1.Substring(0, User1.Length - 1);
                 }
-                else
+                else if (!string.IsNullOrEmpty(User1))
                 {
                     userIds = User1.Substring(0, User1.Length - 1);
                 }
@@ -1818,11 +1818,11 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                 designationIds = designationIds.Trim();
                 string strUser = "SELECT SUBSTRING((SELECT userid + ',' FROM Puser where Puser.DesignationId in(" + designationIds.Substring(0, designationIds.Length - 1) + ") ORDER BY userid FOR XML PATH('')),0,200000)";
                 string User1 = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strUser);
-                if (userIds.Length > 0)
+                if (userIds.Length > 0 && !string.IsNullOrEmpty(User1))
                 {
                     userIds = userIds + "," + User1.Substring(0, User1.Length - 1);
                 }
-                else
+                else if (!string.IsNullOrEmpty(User1))
                 {
                     userIds = User1.Substring(0, User1.Length - 1);
                 }

@@ -52,6 +52,7 @@ public partial class ReportCriterias : System.Web.UI.Page
 
                             rowGroup = rowGroup + rdr["Parameter"].ToString() + ",";
                         }
+                        rdr.Close();
                     }
 
                     // Holds the display names joined with a leading space, for example " Item

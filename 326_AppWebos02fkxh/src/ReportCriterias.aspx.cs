@@ -463,9 +463,9 @@ public partial class ReportCriterias : System.Web.UI.Page
                 case "Sales Analysis - Database Selection":
                     if (Request.QueryString["id"] != "")
                     {
-                        // Depends on strIsRPT_DBEnabled, stored on first load. After an empty
-                        // setting, bool.Parse("") throws here for users who have this feature.
-                        if (Boolean.Parse(Session["strIsRPT_DBEnabled"].ToString().ToLower()))
+                        // Depends on strIsRPT_DBEnabled, stored on first load. An empty setting
+                        // means the live database, so the panel stays hidden.
+                        if (Session["strIsRPT_DBEnabled"].ToString() != "" && Boolean.Parse(Session["strIsRPT_DBEnabled"].ToString().ToLower()))
                         {
                             PanelDatabaseSelection.Visible = true;
                         }

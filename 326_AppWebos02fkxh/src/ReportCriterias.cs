@@ -861,7 +861,7 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                 {
                     groupPrefix = gstRows[rowIndex][1].ToString();
                     groupPrefix = groupPrefix.Substring(0, groupPrefix.IndexOf(":"));
-                    gstNumbers = gstNumbers + gstRows[rowIndex][2].ToString() + ", ";
+                    gstNumbers = gstNumbers + "'" + gstRows[rowIndex][2].ToString().Replace("'", "''") + "', ";
                     groupPos = gstGroups.IndexOf("GSTNUMBER");
                     if (groupPos != 0)
                         gstGroups = gstGroups + gstRows[rowIndex][0].ToString() + ", ";
@@ -1166,13 +1166,13 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                 }
             }
             if (routeGroups != "" && routeGroups != "FILL")
-                routeTag = routeGroups.Substring(1, 5);
+                routeTag = routeGroups.Substring(0, 5);
             if (customerGroups != "" && customerGroups != "FILL")
-                customerTag = customerGroups.Substring(1, 8);
+                customerTag = customerGroups.Substring(0, 8);
             if (distributorLocationGroups != "" && distributorLocationGroups != "FILL")
-                distributorTag = distributorLocationGroups.Substring(1, 8);
+                distributorTag = distributorLocationGroups.Substring(0, 8);
             if (customerGroups != "" && customerGroups != "FILL")
-                customerBranchTag = customerGroups.Substring(1, 10);
+                customerBranchTag = customerGroups.PadRight(10).Substring(0, 10);
             if (distributorLocationGroups != "" && distributorLocationGroups != "FILL")
                 distributorBranchTag = distributorLocationGroups.Substring(0, 10);
             if (spareTag != "" && spareGroups != "FILL")
@@ -1225,7 +1225,7 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                     customerGroups = "FILL";
                 }
             }
-            if (routeTag == "ROUTE" && customerGroups != "FILL")
+            if (routeTag == "ROUTE" && routeGroups != "FILL")
             {
                 routeGroups = routeGroups.Remove(1, 4);
                 if (routeGroups != "")
@@ -1449,7 +1449,8 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                 territoryIds = territoryIds.Trim();
                 string territoryQuery = "SELECT SUBSTRING((SELECT cast(cast(userid as int) as varchar) + ',' FROM Puser where Puser.TerritoryId in(" + territoryIds.Substring(0, territoryIds.Length - 1) + ") ORDER BY userid FOR XML PATH('')),0,200000)";
                 string territoryUserIds = this.genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], territoryQuery);
-                userIds = userIds.Length <= 0 ? territoryUserIds.Substring(0, territoryUserIds.Length - 1) : userIds + "," + territoryUserIds.Substring(0, territoryUserIds.Length - 1);
+                if (!string.IsNullOrEmpty(territoryUserIds))
+                    userIds = userIds.Length <= 0 ? territoryUserIds.Substring(0, territoryUserIds.Length - 1) : userIds + "," + territoryUserIds.Substring(0, territoryUserIds.Length - 1);
                 this.Session["UId"] = userIds;
                 territoryIds = "FILL";
             }

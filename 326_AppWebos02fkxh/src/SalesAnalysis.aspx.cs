@@ -524,7 +524,11 @@ public partial class ReportCriterias : System.Web.UI.Page
 
             string conn = string.Empty;
 
-            conn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 12.0 Xml;HDR=NO;IMEX=1';";
+            OleDbConnectionStringBuilder connBuilder = new OleDbConnectionStringBuilder();
+            connBuilder.Provider = "Microsoft.ACE.OLEDB.12.0";
+            connBuilder.DataSource = path;
+            connBuilder["Extended Properties"] = "Excel 12.0 Xml;HDR=NO;IMEX=1";
+            conn = connBuilder.ConnectionString;
 
 
 

@@ -100,7 +100,7 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
         }
         catch (Exception exp)
         {
-            this.exp.WriteToLog("ImportCustomerLinkingExceptionTemplate.aspx.cs:In ddlState_SelectedIndexChanged() Function", exp.InnerException.Message.ToString());
+            this.exp.WriteToLog("ImportCustomerLinkingExceptionTemplate.aspx.cs:In ddlState_SelectedIndexChanged() Function", exp.InnerException != null ? exp.InnerException.Message : exp.Message);
         }
     }
     /// <summary>
@@ -128,7 +128,7 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
         }
         catch (Exception exp)
         {
-            this.exp.WriteToLog("ImportCustomerLinkingExceptionTemplate.aspx.cs:In ddlUser_SelectedIndexChanged() Function", exp.InnerException.Message.ToString());
+            this.exp.WriteToLog("ImportCustomerLinkingExceptionTemplate.aspx.cs:In ddlUser_SelectedIndexChanged() Function", exp.InnerException != null ? exp.InnerException.Message : exp.Message);
         }
     }
     /// <summary>
@@ -187,7 +187,7 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
         }
         catch (Exception exp)
         {
-            this.exp.WriteToLog("ImportCustomerLinkingExceptionTemplate.aspx.cs:In GetDistributor() Function", exp.InnerException.Message.ToString());
+            this.exp.WriteToLog("ImportCustomerLinkingExceptionTemplate.aspx.cs:In GetDistributor() Function", exp.InnerException != null ? exp.InnerException.Message : exp.Message);
         }
     }
     /// <summary>

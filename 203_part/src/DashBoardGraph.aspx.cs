@@ -809,7 +809,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("ReturnStackedColumnGraphJSON():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("ReturnStackedColumnGraphJSON():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("ReturnStackedColumnGraphJSON():Details Exception ----  ", ex.ToString());
         }
 
@@ -886,7 +886,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("ReturnStackedColumnsGraphJSON():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("ReturnStackedColumnsGraphJSON():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("ReturnStackedColumnGraphJSON():Details Exception ----  ", ex.ToString());
         }
 
@@ -949,7 +949,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("ReturnClusteredColumnGraphJSON():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("ReturnClusteredColumnGraphJSON():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("ReturnClusteredColumnGraphJSON():Details Exception ----  ", ex.ToString());
         }
         return returnJSON;
@@ -971,7 +971,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("RemoveBlankColumns():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("RemoveBlankColumns():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("RemoveBlankColumns():Details Exception ----  ", ex.ToString());
         }
         return dtJSON;
@@ -1032,7 +1032,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("ReturnDate():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("ReturnDate():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("ReturnDate():Details Exception ----  ", ex.ToString());
         }
         return returnDate;
@@ -1104,7 +1104,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("JsonStringToDataTable():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("JsonStringToDataTable():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("JsonStringToDataTable():Details Exception ----  ", ex.ToString());
         }
         return dt;
@@ -1173,7 +1173,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception Ex)
         {
-            WriteToLog("ConvertDatatableToHtmlTable():Exception ----  ", Ex.InnerException.Message);
+            WriteToLog("ConvertDatatableToHtmlTable():Exception ----  ", Ex.InnerException != null ? Ex.InnerException.Message : Ex.Message);
             WriteToLog("ConvertDatatableToHtmlTable():Exception ----  ", Ex.ToString());
         }
         return strTable;
@@ -1466,7 +1466,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("TabContainerContent_OnActiveTabChanged():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("TabContainerContent_OnActiveTabChanged():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("TabContainerContent_OnActiveTabChanged():Details Exception ----  ", ex.ToString());
         }
     }
@@ -1501,7 +1501,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("GetSelectedFilters():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("GetSelectedFilters():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("GetSelectedFilters():Deatils Exception ----  ", ex.ToString());
         }
     }
@@ -1528,7 +1528,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("btnBack_click():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("btnBack_click():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("btnBack_click():Details Exception ----  ", ex.ToString());
         }
     }
@@ -2207,7 +2207,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("btnFilter_Click():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("btnFilter_Click():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("btnFilter_Click():Details Exception ----  ", ex.ToString());
         }
     }
@@ -2236,7 +2236,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("GetFlag():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("GetFlag():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("GetFlag():Details Exception ----  ", ex.ToString());
         }
         finally
@@ -2433,7 +2433,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            WriteToLog("CreateDefaultTab():Exception ----  ", ex.InnerException.Message);
+            WriteToLog("CreateDefaultTab():Exception ----  ", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             WriteToLog("CreateDefaultTab():Details Exception ----  ", ex.ToString());
         }
     }

@@ -56,7 +56,7 @@ public partial class LastThreeMonthAvgSaleAndStock : System.Web.UI.Page
         catch (Exception ex)
         {
             // Logs only the inner exception's message.
-            export.WriteToLog("LastThreeMonthAvgSaleAndStock.aspx.cs:In Page_Load() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("LastThreeMonthAvgSaleAndStock.aspx.cs:In Page_Load() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }
     }
     protected void btnGo_Click(object sender, EventArgs e)
@@ -181,7 +181,7 @@ public partial class LastThreeMonthAvgSaleAndStock : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            export.WriteToLog("LastThreeMonthAvgSaleAndStock.aspx.cs:In btnGo_Click() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("LastThreeMonthAvgSaleAndStock.aspx.cs:In btnGo_Click() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }
     }
     
@@ -492,7 +492,7 @@ public partial class LastThreeMonthAvgSaleAndStock : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            export.WriteToLog("LastThreeMonthAvgSaleAndStock.aspx.cs:In CreateExportString() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("LastThreeMonthAvgSaleAndStock.aspx.cs:In CreateExportString() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }        
         return sb.ToString();
     }
@@ -563,7 +563,7 @@ public partial class LastThreeMonthAvgSaleAndStock : System.Web.UI.Page
         }
         catch(Exception ex)
         {
-            export.WriteToLog("LastThreeMonthsAverageSale.aspx.cs:In btnExportToExcel_Click() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("LastThreeMonthsAverageSale.aspx.cs:In btnExportToExcel_Click() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }
         
        
@@ -598,7 +598,7 @@ public partial class LastThreeMonthAvgSaleAndStock : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            export.WriteToLog("LastThreeMonthAvgSaleAndStock.aspx.cs:In GetBrandDetails() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("LastThreeMonthAvgSaleAndStock.aspx.cs:In GetBrandDetails() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }
     }
 }

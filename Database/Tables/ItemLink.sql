@@ -11,6 +11,8 @@ CREATE TABLE ItemLink (
     QuantityInCase bit NULL,
     UnitFromVolume bit NULL,
     DealerEndConversion float NULL,
+    -- Home's and 324's DashBoard_NewDesign's unknown items: the links with sales on an unknown item (as CustomerLink's).
+    HasSales bit NULL,
     -- 163's NewItemLink: whether a user changed the link, who and when.
     IsLinkUpdated bit NULL,
     UserId varchar(15) NULL,

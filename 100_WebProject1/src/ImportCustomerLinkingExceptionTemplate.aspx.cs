@@ -1004,13 +1004,21 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
             if (FileTYPE == ".xlsx")
             {
                 exp.WriteToLog("Before .xlsx connstring called", "Info");
-                connectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=YES;IMEX=1';";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 8.0;HDR=YES;IMEX=1";
+                connectionString = connBuilder.ConnectionString;
                 exp.WriteToLog("After .xlsx connstring called", "Info");
             }
             else if (FileTYPE == ".xls")
             {
                 exp.WriteToLog("Before .xls connstring called", "Info");
-                connectionString = "Provider=Microsoft.JET.OLEDB.4.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=YES;IMEX=1';";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.JET.OLEDB.4.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 8.0;HDR=YES;IMEX=1";
+                connectionString = connBuilder.ConnectionString;
                 exp.WriteToLog("After .xls connstring called", "Info");
             }
             OleDbConnection objConn = new OleDbConnection(connectionString);

@@ -575,12 +575,14 @@ namespace pridaTia
 
             finally
             {
-                // This closes the shared page connection, not insertCon or checkCon, which this
-                // method opens itself.
+                // This closes the shared page connection, and insertCon (with the ERP code's
+                // reader) and checkCon, which this method opens itself.
                 if (con.State == ConnectionState.Open)
                 {
                     con.Close();
                 }
+                insertCon.Close();
+                checkCon.Close();
 
                 // Success is judged only by an empty message label. A failed UpdateMaster leaves
                 // the label empty and still follows this path, while the catch block sets a

@@ -631,7 +631,7 @@ namespace pridaTia
                                     {
                                         strInsertColumnNames += dsMain.Tables[i].Columns[n].ColumnName + ",";
                                         strInsertColumnValues += "getdate()" + ",";
-                                        strPcustValues += dsMain.Tables[i].Columns[n].ColumnName + " = 'getdate(),";
+                                        strPcustValues += dsMain.Tables[i].Columns[n].ColumnName + " = getdate(),";
                                     }
                                     /// For Pcustomer
                                 }
@@ -644,7 +644,7 @@ namespace pridaTia
                                     {
                                         strInsertColumnNames += dsMain.Tables[i].Columns[n].ColumnName + ",";
                                         strInsertColumnValues += "'1'" + ",";
-                                        strPcustValues += dsMain.Tables[i].Columns[n].ColumnName + " = '1,";
+                                        strPcustValues += dsMain.Tables[i].Columns[n].ColumnName + " = '1',";
                                     }
                                     /// For Pcustomer
                                 }

@@ -656,6 +656,10 @@ namespace pridaTia
 
                                     if (tRouteId == "")
                                     {
+                                        tRouteId = cmGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID ='UNKROUTE'");
+                                    }
+                                    if (tRouteId == "")
+                                    {
                                         tUnknownRouteId = cmGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "SELECT count(*) FROM ROUTEMASTER");
                                         if (tUnknownRouteId != null || tUnknownRouteId != "")
                                         {

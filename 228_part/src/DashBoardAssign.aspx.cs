@@ -43,7 +43,14 @@ public partial class DashBoardAssign : System.Web.UI.Page
                 Con1.Close();
 
             Con1.Open();
-            reader.Fill(dt);
+            try
+            {
+                reader.Fill(dt);
+            }
+            finally
+            {
+                Con1.Close();
+            }
 
             // Each checkbox item carries the report id as its value, which the delete handler
             // sends back as FavouriteId.
@@ -66,6 +73,8 @@ public partial class DashBoardAssign : System.Web.UI.Page
         conn = new OdbcConnection(strConn);
         conn.Open();
 
+        try
+        {
         foreach (ListItem item in chkDashboard.Items)
         {
             if (item.Selected)
@@ -109,6 +118,11 @@ public partial class DashBoardAssign : System.Web.UI.Page
         // The window closes after all selected items are processed, whether or not any rows were
         // removed.
         Response.Write("<script language='javascript'> {self.window.close();} </script>");
+        }
+        finally
+        {
+            conn.Close();
+        }
     }
     protected void btnCancel_Click(object sender, EventArgs e)
     {

@@ -112,7 +112,7 @@ namespace pridaTia
         private OdbcCommand cm;
         private OdbcCommand cmdUrl;
         private bool isAccessDenied;
-        private static string uid = "";
+        private string uid = "";
 
         bool IsOktaLogin = Convert.ToBoolean(ConfigurationManager.AppSettings["IsOktaLogin"]);
         private void Page_Load(object sender, System.EventArgs e)

@@ -58,6 +58,16 @@ public class Part324Tests
         Assert.Contains("Dispatch", file);
     }
 
+    // Excel before Display has nothing to export: the page comes back as it was (it failed with a server error).
+    [Fact]
+    public async Task DispatchPendingExcelBeforeDisplayKeepsThePage()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "5121.000", "ReportDist.aspx");
+        var page = await browser.Post("btnExcel");
+        Assert.Contains("<title>Distributor Dispatch Pending</title>", page);
+        Assert.DoesNotContain("window.open", page);
+    }
+
     [Fact]
     public async Task DistributorStatusListsTheDistributorWithItsLatestInvoice()
     {

@@ -82,6 +82,14 @@ public class Part324Tests
         Assert.Contains($"P324 Status {tag}", Browser.FileText(await browser.PostForFile("btnExcel", ("cmbFormat", "2"))));
     }
 
+    // Excel before Display has nothing to export: the page comes back as it was (it failed with a server error).
+    [Fact]
+    public async Task DistributorStatusExcelBeforeDisplayKeepsThePage()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "5122.000", "DistributorStatus.aspx");
+        Assert.Contains("<title>Distributor Status</title>", await browser.Post("btnExcel", ("cmbFormat", "2")));
+    }
+
     [Fact]
     public async Task UserTreeOptionsLeadsToTheSplitAndDeletePages()
     {

@@ -139,7 +139,7 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                 strSchemeItemClassification = cmGen.ReturnScaler(strConn, "Select name from settings where id='SCHEMEITEMCLASSIFICATION'");
                 ViewState["strSchemeItemClassification"] = strSchemeItemClassification;
 
-                btnAddSlab.Visible = true;
+                btnAddSlab.Visible = !(Request.QueryString["id"] != "" && IsEditScheme == "0");
                 // A present, non-empty id means edit mode. The panels are disabled until the user
                 // chooses to edit.
                 if (Request.QueryString["id"] != "")
@@ -477,7 +477,8 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                             // the free item, so it also returns slabs without one, with an empty
                             // FreeItemName. PItem appears only in FROM, and DISTINCT collapses the
                             // repeated rows that this produces.
-                            whereClauseSlab = "SELECT DISTINCT SchemeSlabs.Slab as ID, SchemeSlabs.LiftingQuantity,'' as FreeItemName,SchemeSlabs.FreeItemQuantity, SchemeSlabs.Discounttype, SchemeSlabs.DiscountRate,SchemeSlabs.SlabName FROM SCHEMESLABS, SCHEMEMASTER,PItem where SCHEMESLABS.SchemeId = SCHEMEMASTER.Id and SCHEMEMASTER.id='" + strSchemeId + "' and SCHEMEMASTER.name Like '" + txtName.Text.Replace("'", "''") + "'";
+                            whereClauseSlab = "SELECT DISTINCT SchemeSlabs.Slab as ID, SchemeSlabs.LiftingQuantity,'' as FreeItemName,SchemeSlabs.FreeItemQuantity, SchemeSlabs.Discounttype, SchemeSlabs.DiscountRate,SchemeSlabs.SlabName FROM SCHEMESLABS, SCHEMEMASTER,PItem where SCHEMESLABS.SchemeId = SCHEMEMASTER.Id and SCHEMEMASTER.id='" + strSchemeId + "' and SCHEMEMASTER.name Like '" + txtName.Text.Replace("'", "''") + "'"
+                                + " and SchemeSlabs.Slab not in (select ID from (" + whereClauseSlab + ") as FreeItemSlabs)";
                             myAdap = new OdbcDataAdapter(whereClauseSlab, conn);
                             myAdap.SelectCommand.CommandTimeout = 0;
                             myAdap.Fill(dsSlab, "SCHEMESLABS");
@@ -938,7 +939,7 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                     dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "SchemeRounding", "", "ddlSchemeRounding", "", "" });
                     dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "IsMultipleLicences", "", "chkMultiLicence", "", "" });
                     dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "ExcludeException", "", "chkExcludeExcpt", "", "" });
-                    dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "IsStandard", "", "chkExcludeExcpt", "", "" });
+                    dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "IsStandard", "", "rblSchemeType", "", "" });
                     dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "SchemeApplicable", "", "rblSchemeApplicable", "", "" });
                     dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "SchemeBeneficiary", "", "rblSchemeBeneficiary", "", "" });
                     dtMasterInfo.Rows.Add(new object[] { "SCHEMEMASTER", "LiftingUOM", "", "ddlLiftingUOM", "", "" });

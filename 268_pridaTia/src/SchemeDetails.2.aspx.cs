@@ -161,7 +161,7 @@ namespace pridaTia
                     strSchemeItemClassification = strSchemeItemClassification.Trim();
                     ViewState["strSchemeItemClassification"] = strSchemeItemClassification;
 
-                    btnAddSlab.Visible = true;
+                    btnAddSlab.Visible = !(Request.QueryString["id"] != "" && IsEditScheme == "0");
                     if (Request.QueryString["id"] != "")
                     {
                         btnCopyScheme.Visible = true;

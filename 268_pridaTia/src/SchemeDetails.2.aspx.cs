@@ -913,7 +913,7 @@ namespace pridaTia
                         dtMasterInfo.Rows.Add("SCHEMEMASTER", "SchemeRounding", "", "ddlSchemeRounding", "", "");
                         dtMasterInfo.Rows.Add("SCHEMEMASTER", "IsMultipleLicences", "", "chkMultiLicence", "", "");
                         dtMasterInfo.Rows.Add("SCHEMEMASTER", "ExcludeException", "", "chkExcludeExcpt", "", "");
-                        dtMasterInfo.Rows.Add("SCHEMEMASTER", "IsStandard", "", "chkExcludeExcpt", "", "");
+                        dtMasterInfo.Rows.Add("SCHEMEMASTER", "IsStandard", "", "rblSchemeType", "", "");
                         dtMasterInfo.Rows.Add("SCHEMEMASTER", "SchemeApplicable", "", "rblSchemeApplicable", "", "");
                         dtMasterInfo.Rows.Add("SCHEMEMASTER", "SchemeBeneficiary", "", "rblSchemeBeneficiary", "", "");
                         dtMasterInfo.Rows.Add("SCHEMEMASTER", "LiftingUOM", "", "ddlLiftingUOM", "", "");

@@ -793,6 +793,13 @@ namespace pridaTia
                     }
                 }
                 Session["TempSchemeArea"] = schemaArea.TrimEnd(',');
+                string tempSchemaArea = "";
+                foreach (string copyArea in ((string)Session["CopySchemeArea"] ?? "").Split('|'))
+                {
+                    if (copyArea != "" && copyArea != Convert.ToInt32(area.Value).ToString())
+                        tempSchemaArea = tempSchemaArea == "" ? copyArea : tempSchemaArea + "|" + copyArea;
+                }
+                Session["CopySchemeArea"] = tempSchemaArea;
 
                 LoadDistributor();
                 if (rblSchemeType.SelectedIndex == 0 && ddlScheme.SelectedIndex == 0)

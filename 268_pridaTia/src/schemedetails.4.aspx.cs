@@ -801,6 +801,7 @@ namespace pridaTia
             {
                 exp.WriteToLog(" SchemeDetails.aspx.cs :Update()", ex.ToString());
                 WriteToSelsalixAuditLog("Logging out for Scheme Master Update with exception");
+                lblErrorMsg.Text = "Can't Save Record !";
             }
             finally
             {

@@ -468,9 +468,8 @@ namespace pridaTia
 
         /// <summary>
         /// Writes the table as comma-separated text, header first, to a file resolved relative to
-        /// the current page and overwritten if it already exists. Values are written without
-        /// quoting or escaping, so a value that contains a comma or a line break shifts or splits
-        /// its row.
+        /// the current page and overwritten if it already exists. A value that contains a comma,
+        /// a quote or a line break is quoted, so its row keeps its columns.
         /// </summary>
         protected void CreateCSV(DataTable dtData, string strFileName)
         {
@@ -505,7 +504,7 @@ namespace pridaTia
 
                     for (int ItemArrayCount = 0; ItemArrayCount < dtData.Columns.Count; ItemArrayCount++)
                     {
-                        strData = strData + row[ItemArrayCount].ToString() + ",";
+                        strData = strData + CsvField(row[ItemArrayCount].ToString()) + ",";
                     }
 
                     if (strData.Length > 0)
@@ -521,6 +520,15 @@ namespace pridaTia
             {
                 exp.WriteToLog("SchemeDetails ASPX.CS Class, CreateCSV Event", ex.ToString());
             }
+        }
+
+        private static string CsvField(string value)
+        {
+            if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+            {
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
+            }
+            return value;
         }
 
         #endregion

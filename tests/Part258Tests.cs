@@ -106,6 +106,22 @@ public class Part258Tests
         Assert.Contains($"Scheme258 {id},{day:dd/MMM/yyyy},1", csv);
     }
 
+    // A scheme name with a comma stays in its own column: the value is quoted, as the template import reads it.
+    [Fact]
+    public async Task DownloadSchemeTemplateQuotesANameWithAComma()
+    {
+        SchemeTemplate();
+        int id = Random.Shared.Next(100000000, int.MaxValue);
+        var day = new DateTime(2090, 1, 1).AddDays(Random.Shared.Next(3000));
+        Run("INSERT INTO SchemeMaster (Id, Name, FromDate, ToDate, Active) VALUES (@p0, @p1, @p2, @p3, 1)", id, "Scheme258, " + id, day, day.AddDays(9));
+        using var browser = await Browser.AdminOnScreen("45.000", "4292.000", "DownloadSchemeTemplate.aspx");
+        var page = await browser.Post("btnScheme", ("txtFromDate", day.AddDays(2).ToString("dd-MMM-yyyy")), ("txtToDate", day.AddDays(3).ToString("dd-MMM-yyyy")));
+        var box = Regex.Match(page, "name=\"(chkScheme\\$\\d+)\"[^>]*/><label[^>]*>Scheme258, " + id + "<").Groups[1].Value;
+        page = await browser.Post("btnDownload", (box, id.ToString()));
+        var file = Regex.Match(page, "window.open\\('([^']*_SchemeMasterTemplate_[^']*)'").Groups[1].Value;
+        Assert.Contains($"\"Scheme258, {id}\",{day:dd/MMM/yyyy},1", Browser.FileText(await browser.Download(file)));
+    }
+
     [Fact]
     public async Task PurchaseSalesReportShowsTheMonthsQuantitiesTheAveragesAndTheIndex()
     {

@@ -956,7 +956,6 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             ddlBaseTableColumn.DataValueField = "BaseTableColumn";
             ddlBaseTableColumn.DataTextField = "BaseTableColumn";
             ddlBaseTableColumn.DataBind();
-            ddlBaseTableColumn.SelectedItem.Text = BaseTableColumn;
             ddlBaseTableColumn.SelectedValue = BaseTableColumn;
 
             ddlReferenceTable.DataSource = BindDll();
@@ -974,7 +973,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             ddlReferenceTableColumn.Items.Insert(0, "Select " + lblReferenceTableColumn.Text.Substring(0, lblReferenceTableColumn.Text.Length - 2));
             if (!string.IsNullOrEmpty(RefTable))
             {
-                ddlReferenceTableColumn.SelectedItem.Text = RefColumn;
+                ddlReferenceTableColumn.SelectedValue = RefColumn;
             }
             ddlValRuleId.DataSource = cmGen.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], "select distinct RuleID from TemplateRules");
             ddlValRuleId.DataTextField = "RuleID";

@@ -170,6 +170,28 @@ public class Part149Tests
     }
 
     [Fact]
+    public async Task TemplateColumnDeletedInItsPopupStaysInAnotherTemplate()
+    {
+        // Two templates with a column of the same name: the column popup of the first deletes only its own.
+        var column = "149 Col " + NewId().Substring(9);
+        var rule = Random.Shared.Next(100000, int.MaxValue).ToString();
+        Run("INSERT INTO TemplateRules (RuleId, SourceControlID, SourceValue, TargetValue) VALUES (@R, 'x.AREA', 'A', 'B')", ("@R", rule));
+        string Template()
+        {
+            var id = Convert.ToString(Run("INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES (@N, 'Master', 0, 0); SELECT SCOPE_IDENTITY()", ("@N", column)));
+            var detail = Run("INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, Sequence, BaseTable, BaseTableColumn, Visible, IsPrimary) VALUES (@T, @C, 1, 'HolidayMaster', 'Remarks', 1, 0); SELECT SCOPE_IDENTITY()", ("@T", id), ("@C", column));
+            Run("INSERT INTO SelsalixTemplateDetailsValidation (TemplateDetailsId, ColumnWidth, RuleId) VALUES (@D, '50', @R)", ("@D", detail), ("@R", rule));
+            return id;
+        }
+        string first = Template(), second = Template();
+        using var browser = await Screen("60.000", "3492.000", "SelsalixTemplateDetails.aspx");
+        Assert.Contains("<td>" + column + "</td>", await browser.Open("SelsalixTemplateColumnDetails.aspx?ID=" + first));
+        await browser.Post("none", ("__EVENTTARGET", "gvColumnDetails"), ("__EVENTARGUMENT", "Delete$0"));
+        Assert.Equal(0, Convert.ToInt32(Run("SELECT COUNT(*) FROM SelsalixTemplateDetails WHERE TemplateMasterId = @T", ("@T", first))));
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM SelsalixTemplateDetails WHERE TemplateMasterId = @T AND ColumnName = @C", ("@T", second), ("@C", column))));
+    }
+
+    [Fact]
     public async Task TemplateDetailsAsksForTheTemplateName()
     {
         using var browser = await Screen("60.000", "3492.000", "SelsalixTemplateDetails.aspx");

@@ -1946,7 +1946,7 @@ namespace PasswordPolicyCL
         }
         /// <summary>
         /// Appends one FAVOURITEREPORTUSERS row. A file missing at the time is created with root
-        /// "FAVOURITEREPORTUSERS".
+        /// "DocumentElement", the root that the reader, the update and the deletes query.
         /// </summary>
         public bool insertXmlNodeFavouriteReportUsers(string path, FavouriteReportUsers CreateElement)
         {
@@ -1957,7 +1957,7 @@ namespace PasswordPolicyCL
                 pathstr += "FavouriteReportUsers.xml";
                 if (!File.Exists(pathstr))
                 {
-                    CreateXMLfile(pathstr, "FAVOURITEREPORTUSERS");
+                    CreateXMLfile(pathstr, "DocumentElement");
 
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.Load(pathstr);

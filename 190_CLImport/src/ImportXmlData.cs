@@ -221,7 +221,7 @@ namespace CLImport
                 {
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pathstr + "\\MailSent.xml");
-                    XmlNodeList mailSentlist = doc.SelectNodes("/Mail");
+                    XmlNodeList mailSentlist = doc.SelectNodes("/Mail/Mail");
 
                     foreach (XmlNode nde in mailSentlist)
                     {
@@ -229,7 +229,7 @@ namespace CLImport
                         CMiailsentemail.ID = nde.SelectSingleNode("ID").InnerText;
                         if (nde.SelectSingleNode("ScheduledDateTime").InnerText != "")
                         {
-                            CMiailsentemail.ScheduledDateTime = nde.SelectSingleNode("scheduledDateTime").InnerText;
+                            CMiailsentemail.ScheduledDateTime = nde.SelectSingleNode("ScheduledDateTime").InnerText;
                         }
 
                         if (nde.SelectSingleNode("MailFrom").InnerText != "")
@@ -244,34 +244,34 @@ namespace CLImport
 
                         if (nde.SelectSingleNode("MailCC").InnerText != "")
                         {
-                            CMiailsentemail.MailTo = nde.SelectSingleNode("MailCC").InnerText;
+                            CMiailsentemail.MailCC = nde.SelectSingleNode("MailCC").InnerText;
                         }
 
                         if (nde.SelectSingleNode("MailBCC").InnerText != "")
                         {
-                            CMiailsentemail.MailTo = nde.SelectSingleNode("MailBCC").InnerText;
+                            CMiailsentemail.MailBCC = nde.SelectSingleNode("MailBCC").InnerText;
                         }
 
                         if (nde.SelectSingleNode("MailBodyFormat").InnerText != "")
                         {
-                            CMiailsentemail.MailTo = nde.SelectSingleNode("MailBodyFormat").InnerText;
+                            CMiailsentemail.MailBodyFormat = nde.SelectSingleNode("MailBodyFormat").InnerText;
                         }
 
                         if (nde.SelectSingleNode("MailImportance").InnerText != "")
                         {
-                            CMiailsentemail.MailTo = nde.SelectSingleNode("MailImportance").InnerText;
+                            CMiailsentemail.MailImportance = nde.SelectSingleNode("MailImportance").InnerText;
                         }
 
                         if (nde.SelectSingleNode("MailSubjet").InnerText != "")
                         {
-                            CMiailsentemail.MailTo = nde.SelectSingleNode("MailSubjet").InnerText;
+                            CMiailsentemail.MailSubjet = nde.SelectSingleNode("MailSubjet").InnerText;
                         }
 
                         if (nde.SelectSingleNode("MailAttachmentsPath").InnerText != "")
                         {
-                            CMiailsentemail.MailTo = nde.SelectSingleNode("MailAttachmentsPath").InnerText;
+                            CMiailsentemail.MailAttachmentsPath = nde.SelectSingleNode("MailAttachmentsPath").InnerText;
                         }
-                        
+                        CXMLMailSENTEMail.Add(CMiailsentemail);
                     }
                 }
             }
@@ -1049,10 +1049,9 @@ namespace CLImport
                 {
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pathstr);
-                    // The "//MailSent//Mail" pattern needs Mail elements below a MailSent element
-                    // at any depth. Documents with another root give no match, and the method
-                    // returns false.
-                    XmlNodeList nodes = doc.SelectNodes("//MailSent//Mail");
+                    // The "/Mail/Mail" pattern finds the Mail entries that insertXmlNodeMailSent
+                    // appends under the "Mail" root.
+                    XmlNodeList nodes = doc.SelectNodes("/Mail/Mail");
 
                     foreach (XmlElement emp in nodes)
                     {

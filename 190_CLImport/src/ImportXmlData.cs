@@ -638,7 +638,7 @@ namespace CLImport
                 else
                 {
                     XmlDocument doc = new XmlDocument();
-                    doc.Load(OutputPath + @"\Documents\Settings.xml");
+                    doc.Load(FileNamePathstr);
                     XmlNodeList settinglist = doc.SelectNodes("/Setting");
 
                     foreach (XmlNode nde in settinglist)

@@ -846,18 +846,18 @@ namespace CLImport
                 {
                     XmlDocument doc = new XmlDocument();
                     doc.Load(pathstr);
-                    XmlNodeList nodes = doc.SelectNodes("//FavouriteReportUsers//Mail");
+                    XmlNodeList nodes = doc.SelectNodes("/DocumentElement/FAVOURITEREPORTUSERS");
 
                     foreach (XmlElement emp in nodes)
                     {
-                        if (emp.SelectSingleNode("FAVOURITEREPORTUSERS").InnerText == UpdateElement.FavouriteId)
+                        if (emp.SelectSingleNode("FavouriteId").InnerText == UpdateElement.FavouriteId)
                         {
-                            emp.SelectSingleNode("ControlId").InnerText = UpdateElement.FavouriteId;
+                            emp.SelectSingleNode("FavouriteId").InnerText = UpdateElement.FavouriteId;
                             emp.SelectSingleNode("UserId").InnerText = UpdateElement.UserId;
-                            emp.SelectSingleNode("ReportTitle").InnerText = UpdateElement.IsDashboard;
-                            emp.SelectSingleNode("Criteria").InnerText = UpdateElement.GraphType;
-                            emp.SelectSingleNode("Format").InnerText = UpdateElement.IsPreProcessed;
-                            emp.SelectSingleNode("Action").InnerText = UpdateElement.DisplayOrder;
+                            emp.SelectSingleNode("IsDashboard").InnerText = UpdateElement.IsDashboard;
+                            emp.SelectSingleNode("GraphType").InnerText = UpdateElement.GraphType;
+                            emp.SelectSingleNode("IsPreProcessed").InnerText = UpdateElement.IsPreProcessed;
+                            emp.SelectSingleNode("DisplayOrder").InnerText = UpdateElement.DisplayOrder;
                             doc.Save(pathstr);
                             update = true;
                         }

@@ -1107,9 +1107,9 @@ namespace CLImport
 
                 if (!File.Exists(pathstr))
                 {
-                    // A missing file is first created with a root element named FAVOURITEREPORT,
-                    // then reloaded so the new entry is appended under that root.
-                    CreateXMLfile(pathstr, "FAVOURITEREPORT");
+                    // A missing file is first created with a root element named DocumentElement,
+                    // the root the readers query, then reloaded so the new entry is appended under it.
+                    CreateXMLfile(pathstr, "DocumentElement");
 
 
                         XmlDocument doc = new XmlDocument();
@@ -1308,9 +1308,9 @@ namespace CLImport
                 if (!File.Exists(pathstr))
                 {
 
-                    // A missing file is created with a root element named FAVOURITEREPORTUSERS
-                    // before the first entry is added.
-                    CreateXMLfile(pathstr, "FAVOURITEREPORTUSERS");
+                    // A missing file is created with a root element named DocumentElement, the
+                    // root the readers query, before the first entry is added.
+                    CreateXMLfile(pathstr, "DocumentElement");
 
 
 

@@ -1805,12 +1805,12 @@ namespace CLImport
             bool insert = false;
             try
             {
-                // An empty path means the setting folder is used. In both cases the file is
-                // <folder>\PendingTelegram.xml.
+                // An empty path means the Documents folder beside the executable, where the reader,
+                // update and delete look. In both cases the file is <folder>\PendingTelegram.xml.
                 if (string.IsNullOrEmpty(path))
                 {
-                    pathstr = getPath();
-                    pathstr = pathstr + "\\PendingTelegram.xml";
+                    pathstr = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+                    pathstr = pathstr + "\\Documents\\PendingTelegram.xml";
                 }
                 else
                 {

@@ -446,7 +446,7 @@ namespace pridaTia
                 alais = txtVendorAlias.Text;
                 dSet = SearchData(strConnectionString, name, alais);
                 dgVendor.DataSource = dSet.Tables["AssetVendorMaster"];
-                Session["VendorSessiondsSELECT"] = dSet.Tables[0].Rows.Count;
+                Session["VendorSessiondsSELECT"] = dSet.Tables.Count > 0 ? dSet.Tables[0].Rows.Count : 0;
             }
             catch (OdbcException errExecuteNonQuery)
             {

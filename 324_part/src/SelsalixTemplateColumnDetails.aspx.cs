@@ -925,7 +925,8 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
         {
             index = e.NewEditIndex;
             string ColumnName = gvColumnDetails.DataKeys[e.NewEditIndex]["ColumnName"].ToString();
-            string colId = gvColumnDetails.DataKeys[e.NewEditIndex]["Id"].ToString();
+            dtMasterInfo = (DataTable)Session["ColumnDetails"];
+            string colId = dtMasterInfo.Columns.Contains("Id") ? dtMasterInfo.Rows[e.NewEditIndex]["Id"].ToString() : "";
             string columnWidth = gvColumnDetails.DataKeys[e.NewEditIndex]["ColumnWidth"].ToString();
             int Sequence = Convert.ToInt32(gvColumnDetails.DataKeys[e.NewEditIndex]["Sequence"]);
             string BaseTable = gvColumnDetails.DataKeys[e.NewEditIndex]["BaseTable"].ToString();
@@ -951,11 +952,13 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             ddlBaseTable.DataSource = BindDll();
             ddlBaseTable.DataValueField = "BaseTable";
             ddlBaseTable.DataBind();
+            ddlBaseTable.Items.Insert(0, "Select " + lblBaseTable.Text.Substring(0, lblBaseTable.Text.Length - 2));
             ddlBaseTable.SelectedValue = BaseTable;
             ddlBaseTableColumn.DataSource = BindDll(ddlBaseTable.SelectedItem.ToString());
             ddlBaseTableColumn.DataValueField = "BaseTableColumn";
             ddlBaseTableColumn.DataTextField = "BaseTableColumn";
             ddlBaseTableColumn.DataBind();
+            ddlBaseTableColumn.Items.Insert(0, "Select " + lblBaseTableColumn.Text.Substring(0, lblBaseTableColumn.Text.Length - 2));
             ddlBaseTableColumn.SelectedValue = BaseTableColumn;
 
             ddlReferenceTable.DataSource = BindDll();

@@ -644,10 +644,10 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
                         dtMasterInfo.Rows[index][2] = Convert.ToInt32(txtColumnWidth.Text);
                         dtMasterInfo.Rows[index][3] = ddlBaseTable.SelectedValue.ToString().Trim();
                         dtMasterInfo.Rows[index][4] = ddlBaseTableColumn.SelectedValue.ToString().Trim();
-                        dtMasterInfo.Rows[index][5] = ddlReferenceTable.SelectedValue.ToString().Trim();
-                        dtMasterInfo.Rows[index][6] = ddlReferenceTableColumn.SelectedValue.ToString().Trim();
+                        dtMasterInfo.Rows[index][5] = ddlReferenceTable.SelectedIndex == 0 ? "" : ddlReferenceTable.SelectedValue.ToString().Trim();
+                        dtMasterInfo.Rows[index][6] = ddlReferenceTableColumn.SelectedIndex == 0 ? "" : ddlReferenceTableColumn.SelectedValue.ToString().Trim();
                         dtMasterInfo.Rows[index][7] = txtDefaultVal.Text.ToString().Trim();
-                        dtMasterInfo.Rows[index][8] = ddlGroupId.SelectedValue.ToString().Trim();
+                        dtMasterInfo.Rows[index][8] = ddlGroupId.SelectedIndex == 0 ? "" : ddlGroupId.SelectedValue.ToString().Trim();
                         dtMasterInfo.Rows[index][9] = txtCriteriaCluase.Text.ToString().Trim();
                         dtMasterInfo.Rows[index][10] = Convert.ToInt32(ddlValRuleId.SelectedValue);
                         dtMasterInfo.Rows[index][11] = txtValidationMsg.Text.ToString().Trim();

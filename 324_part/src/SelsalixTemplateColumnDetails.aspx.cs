@@ -616,6 +616,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
                                     Session["ColumnDetails"] = dtMasterInfo;
 
                                     gvColumnDetails.EditIndex = -1;
+                                    btnAddGrid.Text = "Add";
                                     BindGrid();
                                     // Write to Selsalix Audit Log
                                     WriteToSelsalixAuditLog("update SelsalixTemplateDetails and SelsalixTemplateDetailsvalidation tables");
@@ -710,6 +711,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
                         dtMasterInfo.AcceptChanges();
                         Session["ColumnDetails"] = dtMasterInfo;
                         gvColumnDetails.EditIndex = -1;
+                        btnAddGrid.Text = "Add";
                         BindGrid();
                     }
                 }
@@ -1057,6 +1059,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
     protected void gvColumnDetails_RowCancelingEdit(object sender, GridViewCancelEditEventArgs e)
     {
         gvColumnDetails.EditIndex = -1;
+        btnAddGrid.Text = "Add";
         BindGrid();
     }
     protected void gvColumnDetails_RowDeleting(object sender, GridViewDeleteEventArgs e)
@@ -1136,6 +1139,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             dt.Rows[rowIndex].Delete();
             Session["ColumnDetails"] = dt;
             gvColumnDetails.EditIndex = -1;
+            btnAddGrid.Text = "Add";
             AddAutoIncrementColumn(dt);
         }
         catch (Exception ex)

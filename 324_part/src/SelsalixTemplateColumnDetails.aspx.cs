@@ -881,6 +881,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             string strTableName = ddlBaseTable.SelectedItem.ToString();
             ddlBaseTableColumn.DataSource = cmGen.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT COLUMN_NAME as Name FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = N'" + SqlText(strTableName) + "'");
             ddlBaseTableColumn.DataTextField = "Name";
+            ddlBaseTableColumn.DataValueField = "Name";
             ddlBaseTableColumn.DataBind();
             ddlBaseTableColumn.Items.Insert(0, "Select " + lblBaseTableColumn.Text.Substring(0, lblBaseTableColumn.Text.Length - 2));
         }
@@ -906,6 +907,7 @@ public partial class SelsalixTemplateColumnDetails : System.Web.UI.Page
             string strTableName = ddlReferenceTable.SelectedItem.ToString();
             ddlReferenceTableColumn.DataSource = cmGen.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT COLUMN_NAME as Name FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = N'" + SqlText(strTableName) + "'");
             ddlReferenceTableColumn.DataTextField = "Name";
+            ddlReferenceTableColumn.DataValueField = "Name";
             ddlReferenceTableColumn.DataBind();
             ddlReferenceTableColumn.Items.Insert(0, "Select " + lblReferenceTableColumn.Text.Substring(0, lblReferenceTableColumn.Text.Length - 2));
         }

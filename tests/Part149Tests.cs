@@ -192,6 +192,23 @@ public class Part149Tests
     }
 
     [Fact]
+    public async Task TemplateColumnEditedInItsPopupIsSaved()
+    {
+        // A saved template's column, opened in the column popup: Edit, a new width, Update.
+        var column = "149 Col " + NewId().Substring(9);
+        var rule = Random.Shared.Next(100000, int.MaxValue).ToString();
+        Run("INSERT INTO TemplateRules (RuleId, SourceControlID, SourceValue, TargetValue) VALUES (@R, 'x.AREA', 'A', 'B')", ("@R", rule));
+        var id = Convert.ToString(Run("INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES (@N, 'Master', 0, 0); SELECT SCOPE_IDENTITY()", ("@N", column)));
+        var detail = Run("INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, Sequence, BaseTable, BaseTableColumn, Visible, IsPrimary) VALUES (@T, @C, 1, 'HolidayMaster', 'Remarks', 1, 0); SELECT SCOPE_IDENTITY()", ("@T", id), ("@C", column));
+        Run("INSERT INTO SelsalixTemplateDetailsValidation (TemplateDetailsId, IsCompulsory, IsDuplicate, IsBit, IsIDValidation, IsNumericValidation, ColumnWidth, RuleId) VALUES (@D, 0, 0, 0, 0, 0, '50', @R)", ("@D", detail), ("@R", rule));
+        using var browser = await Screen("60.000", "3492.000", "SelsalixTemplateDetails.aspx");
+        await browser.Open("SelsalixTemplateColumnDetails.aspx?ID=" + id);
+        await browser.Post("none", ("__EVENTTARGET", "gvColumnDetails"), ("__EVENTARGUMENT", "Edit$0"));
+        await browser.Post("btnAddGrid", ("txtColumnWidth", "80"), ("ddlBaseTable", "HolidayMaster"), ("ddlBaseTableColumn", "Remarks"), ("ddlValRuleId", rule));
+        Assert.Equal(column + "|80", Run("SELECT ColumnName + '|' + ColumnWidth FROM SelsalixTemplateDetails d JOIN SelsalixTemplateDetailsValidation v ON v.TemplateDetailsId = d.Id WHERE d.Id = @D", ("@D", detail)));
+    }
+
+    [Fact]
     public async Task TemplateDetailsAsksForTheTemplateName()
     {
         using var browser = await Screen("60.000", "3492.000", "SelsalixTemplateDetails.aspx");

@@ -1459,7 +1459,8 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                 designationIds = designationIds.Trim();
                 string designationQuery = "SELECT SUBSTRING((SELECT cast(cast(userid as int) as varchar) + ',' FROM Puser where Puser.DesignationId in(" + designationIds.Substring(0, designationIds.Length - 1) + ") ORDER BY userid FOR XML PATH('')),0,200000)";
                 string designationUserIds = this.genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], designationQuery);
-                userIds = userIds.Length <= 0 ? designationUserIds.Substring(0, designationUserIds.Length - 1) : userIds + "," + designationUserIds.Substring(0, designationUserIds.Length - 1);
+                if (!string.IsNullOrEmpty(designationUserIds))
+                    userIds = userIds.Length <= 0 ? designationUserIds.Substring(0, designationUserIds.Length - 1) : userIds + "," + designationUserIds.Substring(0, designationUserIds.Length - 1);
                 this.Session["UId"] = userIds;
                 designationIds = "FILL";
             }

@@ -141,6 +141,7 @@ public partial class ReportCriterias : System.Web.UI.Page
                                 colGroup = colGroup + rdr["Parameter"].ToString() + ",";
                             }
                         }
+                        rdr.Close();
                     }
 
                     // Holds the column display names joined with a leading space, in the same way

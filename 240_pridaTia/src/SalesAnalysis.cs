@@ -383,10 +383,7 @@ namespace pridaTia
                     lookupCommand = new OdbcCommand(query, mainConnection);
                     lookupCommand.Parameters.Add(new OdbcParameter("controlid", OdbcType.VarChar)).Value = (object)"MANAGER";
                     string controlName = lookupCommand.ExecuteScalar().ToString();
-                    query = "select Name from SUBGROUPMASTER where id=?";
-                    lookupCommand = new OdbcCommand(query, mainConnection);
-                    lookupCommand.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (object)customerId;
-                    string name = lookupCommand.ExecuteScalar().ToString();
+                    string name = "";
                     whereClause = condition;
                     remaining = whereClause;
                     while (remaining.Contains("\"00"))
@@ -394,6 +391,10 @@ namespace pridaTia
                         customerId = remaining.Substring(remaining.IndexOf("\"00") + 1, 15);
                         remaining = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                         whereClause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
+                        query = "select Name from SUBGROUPMASTER where id=?";
+                        lookupCommand = new OdbcCommand(query, mainConnection);
+                        lookupCommand.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (object)customerId;
+                        name = lookupCommand.ExecuteScalar().ToString();
                         DataRow row = dataTable.NewRow();
                         row["GroupID"] = (object)controlName;
                         row["Name"] = (object)(controlName + ":  " + name);
@@ -406,10 +407,7 @@ namespace pridaTia
                 else if (condition.ToUpper().Contains("BRANCHDIVISIONITEM"))
                 {
                     string controlName = new OdbcCommand("select controlname from REPORTCONTROLMASTER where controlid='DIVISION'", mainConnection).ExecuteScalar().ToString();
-                    query = "select Name from SUBGROUPMASTER where id=?";
-                    lookupCommand = new OdbcCommand(query, mainConnection);
-                    lookupCommand.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (object)customerId;
-                    string name = lookupCommand.ExecuteScalar().ToString();
+                    string name = "";
                     whereClause = condition;
                     remaining = whereClause;
                     while (remaining.Contains("\"00"))
@@ -417,6 +415,10 @@ namespace pridaTia
                         customerId = remaining.Substring(remaining.IndexOf("\"00") + 1, 15);
                         remaining = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                         whereClause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
+                        query = "select Name from SUBGROUPMASTER where id=?";
+                        lookupCommand = new OdbcCommand(query, mainConnection);
+                        lookupCommand.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (object)customerId;
+                        name = lookupCommand.ExecuteScalar().ToString();
                         DataRow row = dataTable.NewRow();
                         row["GroupID"] = (object)controlName;
                         row["Name"] = (object)(controlName + ": " + name);
@@ -443,16 +445,16 @@ namespace pridaTia
                             lookupCommand = new OdbcCommand(query, mainConnection);
                             lookupCommand.Parameters.Add(new OdbcParameter("controlid", OdbcType.VarChar)).Value = (object)areaTypes[index];
                             controlName = lookupCommand.ExecuteScalar().ToString();
-                            query = "select Name from SUBGROUPMASTER where id=?";
-                            lookupCommand = new OdbcCommand(query, mainConnection);
-                            lookupCommand.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (object)areaTypes[index];
-                            areaName = lookupCommand.ExecuteScalar().ToString();
                         }
                     }
                     remaining = whereClause;
                     while (remaining.Contains("\"00"))
                     {
                         areaId = remaining.Substring(remaining.IndexOf("\"00") + 1, 15);
+                        query = "select Name from SUBGROUPMASTER where id=?";
+                        lookupCommand = new OdbcCommand(query, mainConnection);
+                        lookupCommand.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (object)areaId;
+                        areaName = lookupCommand.ExecuteScalar().ToString();
                         remaining = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                         whereClause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                         DataRow row = dataTable.NewRow();

@@ -2030,19 +2030,19 @@ namespace pridaTia
 
                 if (routeGroup != "" && routeGroup != "FILL")
                 {
-                    routeKey = routeGroup.Substring(1, 5);
+                    routeKey = routeGroup.Substring(0, 5);
                 }
                 if (custGroup != "" && custGroup != "FILL")
                 {
-                    custAreaKey = custGroup.Substring(1, 8);
+                    custAreaKey = custGroup.Substring(0, 8);
                 }
                 if (distGroup != "" && distGroup != "FILL")
                 {
-                    distAreaKey = distGroup.Substring(1, 8);
+                    distAreaKey = distGroup.Substring(0, 8);
                 }
                 if (custGroup != "" && custGroup != "FILL")
                 {
-                    custBranchKey = custGroup.Substring(1, 10);
+                    custBranchKey = custGroup.PadRight(10).Substring(0, 10);
                 }
                 if (distGroup != "" && distGroup != "FILL")
                 {
@@ -2090,7 +2090,7 @@ namespace pridaTia
                         custGroup = "FILL";
                     }
                 }
-                if (routeKey == "ROUTE" && custGroup != "FILL")
+                if (routeKey == "ROUTE" && routeGroup != "FILL")
                 {
                     routeGroup = routeGroup.Remove(1, 4);
                     if (routeGroup != "")

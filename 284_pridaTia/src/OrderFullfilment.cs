@@ -2560,7 +2560,7 @@ namespace pridaTia
           CustomerWhere = "FILL";
         }
       }
-      if (rwshle1 == "ROUTE" && CustomerWhere != "FILL")
+      if (rwshle1 == "ROUTE" && Rwhsle != "FILL")
       {
         Rwhsle = Rwhsle.Remove(1, 4);
         if (Rwhsle != "")

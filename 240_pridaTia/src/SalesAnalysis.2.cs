@@ -2293,11 +2293,11 @@ namespace pridaTia
                     lookupCommand.Parameters.Add(new OdbcParameter("TerritoryId", OdbcType.VarChar)).Value = terrCondition;
                     strRptInterestCond = (string)lookupCommand.ExecuteScalar();
 
-                    if (UId.Length > 0)
+                    if (UId.Length > 0 && !string.IsNullOrEmpty(strRptInterestCond))
                     {
                         UId = UId + "," + strRptInterestCond.Substring(0, strRptInterestCond.Length - 1);
                     }
-                    else
+                    else if (!string.IsNullOrEmpty(strRptInterestCond))
                     {
                         UId = strRptInterestCond.Substring(0, strRptInterestCond.Length - 1);
                     }
@@ -2315,11 +2315,11 @@ namespace pridaTia
                     lookupCommand.Parameters.Add(new OdbcParameter("DesignationId", OdbcType.VarChar)).Value = designationCondition;
                     strJobDutyCond = (string)lookupCommand.ExecuteScalar();
 
-                    if (UId.Length > 0)
+                    if (UId.Length > 0 && !string.IsNullOrEmpty(strJobDutyCond))
                     {
                         UId = UId + "," + strJobDutyCond.Substring(0, strJobDutyCond.Length - 1);
                     }
-                    else
+                    else if (!string.IsNullOrEmpty(strJobDutyCond))
                     {
                         UId = strJobDutyCond.Substring(0, strJobDutyCond.Length - 1);
                     }

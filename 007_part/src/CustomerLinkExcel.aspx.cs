@@ -826,11 +826,19 @@ public partial class CustomerLinkExcel : System.Web.UI.Page
             string excelConnectionString = string.Empty;
             if (file_extension == ".xlsx")
             {
-                excelConnectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=NO;IMEX=1';";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
+                excelConnectionString = connBuilder.ConnectionString;
             }
             else if (file_extension == ".xls")
             {
-                excelConnectionString = "Provider=Microsoft.JET.OLEDB.4.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=NO;IMEX=1';";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.JET.OLEDB.4.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
+                excelConnectionString = connBuilder.ConnectionString;
             }
 
             //connection

@@ -905,12 +905,20 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
             String connectionString = string.Empty;
             if (fileExt == ".xlsx")
             {
-                connectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=Yes;IMEX=1';";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 8.0;HDR=Yes;IMEX=1";
+                connectionString = connBuilder.ConnectionString;
 
             }
             else if (fileExt == ".xls")
             {
-                connectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 12.0;HDR=Yes;IMEX=1'";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 12.0;HDR=Yes;IMEX=1";
+                connectionString = connBuilder.ConnectionString;
 
             }
             OleDbConnection oledbconn = new OleDbConnection(connectionString);

@@ -987,11 +987,19 @@ public partial class OfflineEntry : System.Web.UI.Page
 
             if (extension == ".xlsx")
             {
-                hdr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=NO;IMEX=1';";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
+                hdr = connBuilder.ConnectionString;
             }
             else if (extension == ".xls")//2003 version
             {
-                hdr = "Provider=Microsoft.JET.OLEDB.4.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=NO;IMEX=1';";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.JET.OLEDB.4.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
+                hdr = connBuilder.ConnectionString;
             }
 
             DataSet ds = new DataSet();

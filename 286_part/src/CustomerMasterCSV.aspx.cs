@@ -63,11 +63,19 @@ public partial class CustomerMasterCSV : System.Web.UI.Page
 
             if (strFileType == ".xlsx")
             {
-                connString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=Yes;IMEX=1';";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 8.0;HDR=Yes;IMEX=1";
+                connString = connBuilder.ConnectionString;
             }
             else if (strFileType == ".xls")
             {
-                connString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 12.0;HDR=Yes;IMEX=1'";
+                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
+                connBuilder["Data Source"] = path;
+                connBuilder["Extended Properties"] = "Excel 12.0;HDR=Yes;IMEX=1";
+                connString = connBuilder.ConnectionString;
             }
             OleDbConnection con = new OleDbConnection(connString);
             try

@@ -363,7 +363,11 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                 {
                     try
                     {
-                        sConnectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + fileName + ";Extended Properties='Excel 8.0;HDR=NO;IMEX=1';";
+                        System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+                        connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
+                        connBuilder["Data Source"] = fileName;
+                        connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
+                        sConnectionString = connBuilder.ConnectionString;
                         objConn.ConnectionString = sConnectionString;
                         objConn.Open();
 

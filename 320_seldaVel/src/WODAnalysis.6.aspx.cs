@@ -494,7 +494,11 @@ namespace seldaVel
                  //Connection String
                  string connection = string.Empty;
 
-                 connection = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 12.0 Xml;HDR=NO;IMEX=1';";
+                 OleDbConnectionStringBuilder connBuilder = new OleDbConnectionStringBuilder();
+                 connBuilder.Provider = "Microsoft.ACE.OLEDB.12.0";
+                 connBuilder.DataSource = path;
+                 connBuilder["Extended Properties"] = "Excel 12.0 Xml;HDR=NO;IMEX=1";
+                 connection = connBuilder.ConnectionString;
 
                  OleDbConnection conn = new OleDbConnection(connection);
 

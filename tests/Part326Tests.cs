@@ -67,6 +67,59 @@ public class Part326Tests
         }
     }
 
+    // Two shops of one distributor buy the same item today, 3 and 8; the report by item and month, with one criterion
+    // whose value is the first shop's (its id in the list of values), shows what the viewer gives for the item.
+    static async Task<string> ItemReportOfTheFirstShop(string control, string shopColumn, string tag)
+    {
+        string dist = NewId(), near = NewId(), far = NewId(), soap = NewId(), value = NewId();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, 'C326 Dist', 1)", dist);
+        Sql("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, 'C326', @p1)", dist, Admin);
+        Sql($"INSERT INTO PCustomer (CustomerId, Party, IsActive, {shopColumn}) VALUES (@p0, 'C326 Near', 1, @p2), (@p1, 'C326 Far', 1, @p3)", near, far, value, NewId());
+        Sql("INSERT INTO CustomerDetails (CustomerId, GroupId, SubGroupId) VALUES (@p0, @p1, @p2)", near, control, value);
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive) VALUES (@p0, @p1, 1)", soap, "C326 Soap " + tag);
+        foreach (var (shop, qty) in new[] { (near, 3), (far, 8) })
+            Sql("INSERT INTO Sales (DistributorId, CustomerId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, FreeQuantity) VALUES (@p0, @p1, 'C326', @p2, @p3, @p4, 0)", dist, shop, DateTime.Today, soap, qty);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "5170.000", "ReportCriterias.aspx");
+            await browser.Post("btnAddRows", ("lstGroup", "ITEM"));
+            await browser.Post("btnAddCol", ("lstGroup", "MONTH"));
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlCriteria"), ("ddlCriteria", control));
+            await browser.Post("btnAddCriteria", ("ddlCriteria", control), ("txtValue", "C326 " + control), ("hdfValueid", long.Parse(value).ToString()));
+            var id = Regex.Match(await browser.Post("btnGenrate", ("ddlCriteria", control)), @"Test\.aspx\?ID=([0-9A-Za-z]+)").Groups[1].Value;
+            Assert.NotEqual("", id);
+            return await browser.Open("Test.aspx?ID=" + id);
+        }
+        finally
+        {
+            Sql("DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM DistributorDivisionSalesman WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM CustomerDetails WHERE CustomerId = @p0; DELETE FROM PCustomer WHERE CustomerId IN (@p0, @p1); DELETE FROM PItem WHERE ItemId = @p2", near, far, soap);
+        }
+    }
+
+    [Fact]
+    public async Task ABranchCriterionGivesTheBranchsSales()
+    {
+        var tag = NewId().Substring(7);
+        Assert.Matches(Browser.Cells("C326 Soap " + tag, "3.000", "3.000"), await ItemReportOfTheFirstShop("BRANCH", "BranchId", tag));
+    }
+
+    [Fact]
+    public async Task ARouteCriterionGivesTheRoutesSales()
+    {
+        var tag = NewId().Substring(7);
+        // No shipped row makes Route a criterion: the administrator's Report Control Details would.
+        Sql("INSERT INTO ReportControlMaster (ControlName, ControlId, IsApplicable, IsCriteria, Parameter) VALUES ('Route', 'ROUTE', 0, 1, 'ROUTE')");
+        try
+        {
+            Assert.Matches(Browser.Cells("C326 Soap " + tag, "3.000", "3.000"), await ItemReportOfTheFirstShop("ROUTE", "RouteId", tag));
+        }
+        finally
+        {
+            Sql("DELETE FROM ReportControlMaster WHERE ControlId = 'ROUTE'");
+        }
+    }
+
     [Fact]
     public async Task GenerateWithoutRowsAndColumnsIsRefused()
     {

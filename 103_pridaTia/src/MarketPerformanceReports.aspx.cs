@@ -921,22 +921,22 @@ namespace pridaTia
                                                     {
                                                         if (c > 0 && intRowSpanCount > 1)
                                                         {
-                                                            strColumn.Append("<td style='padding:5px' align=left rowspan= \"" + intRowSpanCount + "\" >" + strCellValue + "</td>");
+                                                            strColumn.Append("<td style='padding:5px' align=left rowspan= \"" + intRowSpanCount + "\" >" + HttpUtility.HtmlEncode(strCellValue) + "</td>");
                                                             intRowSpanCount = 1;
                                                             incrementor = 1;
                                                         }
                                                         else if (c == 0 && rowspanCount != false && countOfRowSpan > 1)
                                                         {
-                                                            strColumn.Append("<td style='padding:5px' align=left rowspan=" + countOneRowSpan + ">" + strCellValue + "</td>");
+                                                            strColumn.Append("<td style='padding:5px' align=left rowspan=" + countOneRowSpan + ">" + HttpUtility.HtmlEncode(strCellValue) + "</td>");
                                                             rowspanCount = false;
                                                         }
                                                         else if (c == 0 && countOfRowSpan == 1)
                                                         {
-                                                            strColumn.Append("<td style='padding:5px' align=left>" + strCellValue + "</td>");
+                                                            strColumn.Append("<td style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strCellValue) + "</td>");
                                                         }
                                                         else if (c != 0)
                                                         {
-                                                            strColumn.Append("<td style='padding:5px' align=left>" + strCellValue + "</td>");
+                                                            strColumn.Append("<td style='padding:5px' align=left>" + HttpUtility.HtmlEncode(strCellValue) + "</td>");
                                                         }
                                                     }
                                                 }

@@ -853,7 +853,7 @@ public class GenClass
             AddVarCharParameter(cmd, "id", strQuery);
             cmd.CommandTimeout = 0;
 
-            sqlReader = cmd.ExecuteReader();
+            sqlReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             
           
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";

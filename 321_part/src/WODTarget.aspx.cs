@@ -139,9 +139,8 @@ public partial class WODTarget : System.Web.UI.Page
             SW.Write(SW.NewLine);
 
             // Builds one empty column per distinct brand with TSMRelevance 1, for example "'' as
-            // [X],'' as [Y],". The trailing comma is cut next. The XML result is cut at 1000
-            // characters, which limits the length of the brand list.
-            DynaCol = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT SUBSTRING((SELECT ''''' as [' + BRAND + '],' FROM (select distinct brand,brandalias from PItem where TSMRelevance ='1') as ptem FOR XML PATH('')),0,1000)");
+            // [X],'' as [Y],". The trailing comma is cut next.
+            DynaCol = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT (SELECT ''''' as [' + BRAND + '],' FROM (select distinct brand,brandalias from PItem where TSMRelevance ='1') as ptem FOR XML PATH(''))");
             DynaCol = DynaCol.Substring(0, DynaCol.Length - 1);
 
             strQuery = "select Id, Name as TSMName ," + DynaCol + " from USERMASTER where Id in(select TSMID from TSMHIERARCHY) order by Name";

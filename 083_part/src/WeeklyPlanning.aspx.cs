@@ -144,9 +144,22 @@ public partial class WeeklyPlanning : System.Web.UI.Page
         string Id = (string)e.CommandArgument;
         string Name = e.CommandName;
         
-        // The date stored by the last save is passed on so the pop-up can write the projection
-        // against the same plan date.
-        Date = (string)Session["DateProj"];
+        // The plan date of the chosen year and month is passed on so the pop-up writes the
+        // projection against it, as the save works it out.
+        if (ddlYear.SelectedIndex != 0 && ddlMonth.SelectedIndex != 0)
+        {
+            int nDays = 0;
+            string Days = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID='TARGETDAY'");
+            if (Days != "")
+            {
+                nDays = int.Parse(Days);
+            }
+            if (nDays == 0)
+            {
+                nDays = DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue));
+            }
+            Date = ddlYear.SelectedValue.ToString() + @"-" + ddlMonth.SelectedValue.PadLeft(2, '0') + @"-" + nDays;
+        }
         string URL = "InsertCustomerProjection.aspx?id=" + HttpUtility.UrlEncode(Id) + "&Name=" + HttpUtility.UrlEncode(Name) + "&Brand=" + HttpUtility.UrlEncode(ddlBrand.SelectedValue) + "&TSE=" + HttpUtility.UrlEncode(ddlTSE.SelectedValue) + "&Year=" + HttpUtility.UrlEncode(ddlYear.SelectedValue) + "&Month=" + HttpUtility.UrlEncode(ddlMonth.SelectedValue) + "&Date= " + HttpUtility.UrlEncode(Date);
         // The URL is JavaScript-string encoded because it is placed inside a single-quoted script
         // literal; writing straight to the response opens the projection entry pop-up.
@@ -256,9 +269,8 @@ public partial class WeeklyPlanning : System.Web.UI.Page
                     // Builds a yyyy-MM-d text date; the month is zero-padded but the day is not,
                     // so day 5 gives 2024-03-5.
                     Date = ddlYear.SelectedValue.ToString() + @"-" + ddlMonth.SelectedValue.PadLeft(2, '0') + @"-" + nDays;
-                    // Kept in session because the customer pop-up link reads it on a later
-                    // postback. It is only set on the insert path, so after an update it keeps
-                    // whatever an earlier save stored.
+                    // Kept in session; the customer pop-up link works the same date out from the
+                    // chosen year and month, as this session value is set only on an insert.
                     Session["DateProj"] = Date;
 
                     // Column order must match the table: userid, brandid, year, month, date, then

@@ -97,6 +97,20 @@ public class Part321Tests
         Assert.Matches("<td>" + tag + "</td>\\s*<td>[^<]+</td>", page);
     }
 
+    // The query's rows go to the Excel export (the second format, the productivity grid's, of five columns or more), and
+    // to the CSV one with a value holding a comma kept in its one column.
+    [Fact]
+    public async Task QueryExecuterForSettingsExportsTheRowsOfTheQuery()
+    {
+        string tag = Tag("321X");
+        using var browser = await Browser.AdminOnScreen("60.000", "1503.000", "QueryExecuterUserLogin.aspx");
+        await browser.Post("btnLoginTop", ("txtUserName", "admin"), ("txtPassword", "admin"));
+        var query = ("txtQuery", "SELECT '" + tag + "' AS Tag, '" + tag + ", Ltd' AS Firm, 1 AS Week1, 2 AS Week2, 3 AS Week3");
+        await browser.Post("btnExecute", query);
+        Assert.Contains(tag + ", Ltd", Browser.FileText(await browser.PostForPopupFile("btnExcel", query, ("cmbFormat", "Excel"))));
+        Assert.Contains(tag + ",\"" + tag + ", Ltd\"", Encoding.UTF8.GetString(await browser.PostForFile("btnExcel", query, ("cmbFormat", "CSV"))));
+    }
+
     [Fact]
     public async Task EvaluationMasterOpens()
     {

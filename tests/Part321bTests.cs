@@ -141,6 +141,29 @@ public class Part321bTests
         }
     }
 
+    // Fifteen relevant brands of long names: their columns run past 1000 characters, and each is in the template.
+    [Fact]
+    public async Task WodTargetTemplateHasEveryRelevantBrand()
+    {
+        string tag = Tag("321V");
+        var brands = Enumerable.Range(1, 15).Select(i => tag + " Premium Reserve Blended Whisky " + i + " Limited Edition of the Year").ToArray();
+        foreach (var brand in brands)
+            Sql("INSERT INTO PItem (ItemId, Item, Brand, TSMRelevance) VALUES (@p0, @p1, @p1, 1)", Id15(), brand);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "5087.000", "WODTarget.aspx");
+            var fy = Regex.Match(browser.Html, "<option value=\"(\\d{4}-\\d{4})\"").Groups[1].Value;
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlFY"), ("ddlFY", fy));
+            var template = Encoding.UTF8.GetString(await browser.PostForFile("btnGenerate", ("ddlFY", fy))).Replace("\r", "").Split('\n');
+            var header = template.FirstOrDefault(l => l.StartsWith("Id,TSMName,")) ?? "";
+            Assert.All(brands, brand => Assert.Contains("," + brand, header));
+        }
+        finally
+        {
+            Sql("DELETE FROM PItem WHERE Brand LIKE @p0", tag + " %");
+        }
+    }
+
     [Fact]
     public async Task WodTargetAsksForTheYearOrMonth()
     {

@@ -121,6 +121,21 @@ public class Part083Tests
         Assert.Matches($"<td>{c2}</td>\\s*<td>\\s*<a[^>]*>{tag} Shop B</a>\\s*</td>\\s*<td>50[.0]*</td>", page);
     }
 
+    // A plan saved earlier, opened in a new session: a customer's popup is given the plan's date, June's last day.
+    [Fact]
+    public async Task ACustomersPopupOfAnEarlierPlanGetsThePlansDate()
+    {
+        var (salesman, brand, tag, c1, c2) = MakeSalesman();
+        using (var first = await OpenPage()) await SavePlan(first, salesman, brand);
+        using var browser = await OpenPage();
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlTSE"), ("ddlTSE", salesman), June2024[0], June2024[1]);
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlBrand"), ("ddlTSE", salesman), ("ddlBrand", brand), June2024[0], June2024[1]);
+        var page = await browser.Post("btnFetch");
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]*)&#39;[^>]*>" + tag + " Shop B<").Groups[1].Value;
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link));
+        Assert.EndsWith("&Date= 2024-06-30", Regex.Unescape(Regex.Match(page, "mywin.location.href='([^']*)'").Groups[1].Value));
+    }
+
     [Fact]
     public async Task SaveWithoutASalesmanAndBrandIsRefused()
     {

@@ -120,7 +120,7 @@ public class MarketSharePerformance : System.Web.UI.Page
         }
         catch (Exception Ex)
         {
-            export.WriteToLog("MarketSharePerformance.aspx.cs:In ddlState_SelectedIndexChanged() Function", Ex.InnerException.Message.ToString());
+            export.WriteToLog("MarketSharePerformance.aspx.cs:In ddlState_SelectedIndexChanged() Function", Ex.InnerException != null ? Ex.InnerException.Message : Ex.Message);
         }
 
     }
@@ -201,7 +201,7 @@ public class MarketSharePerformance : System.Web.UI.Page
         }
         catch (Exception Ex)
         {
-            export.WriteToLog("MarketSharePerformance.aspx.cs:In btnGo_Click() Function", Ex.InnerException.Message.ToString());
+            export.WriteToLog("MarketSharePerformance.aspx.cs:In btnGo_Click() Function", Ex.InnerException != null ? Ex.InnerException.Message : Ex.Message);
         }
 
     }
@@ -253,7 +253,7 @@ public class MarketSharePerformance : System.Web.UI.Page
         }
         catch (Exception Ex)
         {
-            export.WriteToLog("MarketSharePerformance.aspx.cs:In btnExportToExcel_Click() Function", Ex.InnerException.Message.ToString());
+            export.WriteToLog("MarketSharePerformance.aspx.cs:In btnExportToExcel_Click() Function", Ex.InnerException != null ? Ex.InnerException.Message : Ex.Message);
         }
 
     }
@@ -506,7 +506,7 @@ public class MarketSharePerformance : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            export.WriteToLog("MarketSharePerformance.aspx.cs:In Export_Master_Report() Function", ex.InnerException.Message.ToString());
+            export.WriteToLog("MarketSharePerformance.aspx.cs:In Export_Master_Report() Function", ex.InnerException != null ? ex.InnerException.Message : ex.Message);
         }
         return sb.ToString();
     }

@@ -275,6 +275,41 @@ public class Part326Tests
     }
 
     [Fact]
+    public async Task SalesKeyedInForOneDistributorAreNotSavedForTheNextOneDisplayed()
+    {
+        string area = NewId(), first = NewId(), next = NewId(), soap = NewId(), tag = first.Substring(7);
+        var today = DateTime.Today;
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, '326 Area', @p0)", area);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive, AreaId) VALUES (@p0, @p1, 1, @p3), (@p2, @p4, 1, @p3)", first, "326 First " + tag, next, area, "326 Next " + tag);
+        Sql("INSERT INTO DistributorSalesEntrySettings (DistributorId, ModuleType, FileType, Period, QtyEntered, Unit, Granularity, Display, PurchaseFrom, DisplayScreen) VALUES (@p0, 1, 0, 0, 13, 16, 20, 0, 0, 24), (@p1, 1, 0, 0, 13, 16, 20, 0, 0, 24)", first, next);
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive, BPC) VALUES (@p0, @p1, 1, 12)", soap, "326 Soap " + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "5173.000", "DistributorSalesEntryOnline.aspx");
+            var page = await browser.Post("btnDisplay", ("rblSelection", "0"), ("ddlDistCust", first), ("ddlMonth", today.Month.ToString()), ("ddlYear", today.Year.ToString()));
+            var row = Regex.Match(page, ">" + soap + "</span>(?:(?!</tr>).)*?</tr>", RegexOptions.Singleline).Value;
+            var units = Regex.Match(row, "name=\"([^\"]*txtSaleUnit)\"").Groups[1].Value;
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", units), ("rblSelection", "0"), (units, "3"));
+
+            // The next distributor is displayed and saved with nothing keyed in: the first one's 3 units are not its sales.
+            await browser.Post("btnDisplay", ("rblSelection", "0"), ("ddlDistCust", next));
+            Assert.Contains("Record Saved Succesfully.", await browser.Post("btnSave", ("rblSelection", "0"), ("ddlDistCust", next)));
+            Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualSalesEntry WHERE DistributorId IN (@p0, @p1)", first, next)));
+        }
+        finally
+        {
+            Sql("DELETE FROM ManualSalesEntry WHERE DistributorId IN (@p0, @p1)", first, next);
+            Sql("DELETE FROM Sales WHERE DistributorId IN (@p0, @p1)", first, next);
+            Sql("DELETE FROM DistributorSalesEntrySettings WHERE DistributorId IN (@p0, @p1)", first, next);
+            Sql("DELETE FROM PDistributor WHERE DistributorId IN (@p0, @p1)", first, next);
+            Sql("DELETE FROM PItem WHERE ItemId = @p0", soap);
+            Sql("DELETE FROM AreaParentList WHERE AreaId = @p0", area);
+            Sql("DELETE FROM UserAreaMapping WHERE UserAreaId = @p0", area);
+        }
+    }
+
+    [Fact]
     public async Task SalesEntryWithoutDistributorIsRefused()
     {
         using var browser = await Browser.AdminOnScreen("45.000", "5173.000", "DistributorSalesEntryOnline.aspx");

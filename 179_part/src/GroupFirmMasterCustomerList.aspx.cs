@@ -120,23 +120,25 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
         {
             return;
         }
+        OdbcTransaction trans = null;
         try
         {
             conn.Open();
+            trans = conn.BeginTransaction();
             strSqlQuery = "UPDATE CUSTOMERMASTER SET GROUPFIRMID='' WHERE GROUPFIRMID= ?";
-            OdbcCommand insertCommand = new OdbcCommand(strSqlQuery, conn);
+            OdbcCommand insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
             insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
             insertCommand.ExecuteNonQuery();
 
             strSqlQuery = "UPDATE PCUSTOMER SET GROUPFIRMID ='' WHERE GROUPFIRMID = ?";
-            insertCommand = new OdbcCommand(strSqlQuery, conn);
+            insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
             insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
             insertCommand.ExecuteNonQuery();
 
             if (Session["flagIsDiffImport"].ToString() == "true")
             {
                 strSqlQuery = "UPDATE DISTRIBUTORITEMCUSTOMER SET GROUPFIRMID ='' WHERE GROUPFIRMID = ?";
-                insertCommand = new OdbcCommand(strSqlQuery, conn);
+                insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
                 insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
                 insertCommand.ExecuteNonQuery();
             }
@@ -152,13 +154,13 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
                 if (chBoxCustList.Checked == true)
                 {
                     strSqlQuery = "UPDATE CUSTOMERMASTER SET GROUPFIRMID=? WHERE ID = ? AND ID IN (Select distinct customerid from fnGetCustomersOnly(?))";
-                    insertCommand = new OdbcCommand(strSqlQuery, conn);
+                    insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
                     insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
                     insertCommand.Parameters.AddWithValue("@Id", txtBox.Text);
                     insertCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? string.Empty);
                     insertCommand.ExecuteNonQuery();
                     strSqlQuery = "UPDATE PCUSTOMER SET GROUPFIRMID=?,FIRMNAME = ? WHERE CustomerId = ? AND CustomerId IN (Select distinct customerid from fnGetCustomersOnly(?))";
-                    insertCommand = new OdbcCommand(strSqlQuery, conn);
+                    insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
                     insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
                     insertCommand.Parameters.AddWithValue("@FirmName", ddlFirmList.SelectedItem.Text);
                     insertCommand.Parameters.AddWithValue("@CustomerId", txtBox.Text);
@@ -168,7 +170,7 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
                     if (Session["flagIsDiffImport"].ToString() == "true")
                     {
                         strSqlQuery = "UPDATE DISTRIBUTORITEMCUSTOMER SET GROUPFIRMID=?,FIRMNAME = ? WHERE CustomerId = ? AND CustomerId IN (Select distinct customerid from fnGetCustomersOnly(?))";
-                        insertCommand = new OdbcCommand(strSqlQuery, conn);
+                        insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
                         insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
                         insertCommand.Parameters.AddWithValue("@FirmName", ddlFirmList.SelectedItem.Text);
                         insertCommand.Parameters.AddWithValue("@CustomerId", txtBox.Text);
@@ -180,9 +182,14 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
                         "Updated CustomerMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
             }
+            trans.Commit();
         }
         catch (Exception exc)
         {
+            if (trans != null)
+            {
+                trans.Rollback();
+            }
             exp.WriteToLog("GroupFirmMasterCustomerList: btnUpdate_Click()", exc.ToString());
         }
         finally

@@ -50,7 +50,7 @@ public class ImportCustomerClass : System.Web.UI.Page
             {
                 int filextension = filepath.LastIndexOf(".");
                 string split = filepath.Substring(filextension,4);  
-                if (split.Equals(".xls"))
+                if (split.Equals(".xls", StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {

@@ -58,6 +58,19 @@ public class Part286aTests
         Run("DELETE FROM ImportCustomerClass WHERE DISTRIBUTORID = @Dist", ("@Dist", dist));
     }
 
+    // A workbook whose name ends in .XLS is read as one ending in .xls.
+    [Fact]
+    public async Task ImportCustomerClassReadsAWorkbookNamedInCapitals()
+    {
+        string tag = Tag(), dist = NewId(), customer = NewId();
+        using var browser = await Browser.AdminOnScreen("30.000", "4651.000", "ImportCustomerClass.aspx");
+        string[] header = { "Code", "Name", "Area", "Licence Type", "Licence No", "Sales", "Beat", "DBSR", "Class", "CDOS", "Group", "Firm", "Octroi Zone", "TSM" };
+        var book = Part100aTests.Workbook("Sheet1", header, new[] { customer, "286 Shop " + tag, "North", "FL", "77", "1200", "Beat 1", "DBSR 1", "286 Class " + tag, "CDOS 1", "Group 1", "Firm 1", "Zone 1", "TSM 1" });
+        await browser.PostFiles("btnExcelToDB", ("FileUpload1", "286CLASS" + tag + "_" + dist + ".XLS", book));
+        Assert.Equal("286 Class " + tag, Run("SELECT CustomerClass FROM ImportCustomerClass WHERE DISTRIBUTORID = @Dist AND CustomerId = @Id", ("@Dist", dist), ("@Id", customer)));
+        Run("DELETE FROM ImportCustomerClass WHERE DISTRIBUTORID = @Dist", ("@Dist", dist));
+    }
+
     [Fact]
     public async Task ContractMasterFindsTheCustomersContracts()
     {

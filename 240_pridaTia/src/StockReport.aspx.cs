@@ -79,10 +79,9 @@ namespace pridaTia
                 // A missing session entry makes strNewSession null and the next line throws; the
                 // catch only logs it, so the session stays unchanged.
                 string strNewSession = (string)Session["prSalesanalysisLoad"];
-                // EndsWith yields "True" or "False" about whether the stored string already ends
-                // with the new checkbox state; that word, not the old state, is what gets replaced
-                // below.
-                string strOldVal = strNewSession.EndsWith(chkIncludeDateValidation.Checked.ToString()).ToString();
+                // The old state: the new checkbox state where the stored string already ends with
+                // it (the replace below then changes nothing), else the opposite one.
+                string strOldVal = (strNewSession.EndsWith(chkIncludeDateValidation.Checked.ToString()) ? chkIncludeDateValidation.Checked : !chkIncludeDateValidation.Checked).ToString();
                 // Replace swaps every occurrence of the computed word in the session string, not
                 // only a trailing one.
                 strNewSession = strNewSession.Replace(strOldVal, chkIncludeDateValidation.Checked.ToString());

@@ -1775,7 +1775,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                     strUniqueIds = ViewState["strUniqueIds"].ToString();
                     Int64 rdsdtailsid = 0;
                     int gridrowindex = 0;
-                    query = "SELECT ID FROM NonObjectionCertificateDetails WHERE NOCMasterID in (" + GetSafeIdList(strUniqueIds) + ") ";
+                    query = "SELECT ID FROM NonObjectionCertificateDetails WHERE NOCMasterID in (" + GetSafeIdList(strUniqueIds) + ") ORDER BY ID ";
 
                     if (con1.State == ConnectionState.Closed)
                     {
@@ -2045,6 +2045,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                 }
                 exp.WriteToLog("NonObjectionCertificateOfDistributor.aspx.cs btnSubmit_Click", "Info - before commit transaction - " + query);
                 inscomponent.Commit();
+                inscomponent = null;
                 exp.WriteToLog("NonObjectionCertificateOfDistributor.aspx.cs btnSubmit_Click", "Info - after commit transaction - " + query);
                 if (con1.State == ConnectionState.Open)
                 {
@@ -2691,6 +2692,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
             {
                 con1.Open();
             }
+            query += " order by NonObjectionCertificateDetails.ID";
             OdbcDataAdapter ada = new OdbcDataAdapter(query, con1);
             ada.Fill(dtdetails);
             dgvNoc.DataSource = dtdetails;
@@ -3572,7 +3574,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
         if (Session["dtResponseDataOfDist"] != null)
         {
             table2 = (DataTable)Session["dtResponseDataOfDist"];
-            ds.Tables.Add(table2);
+            ds.Tables.Add(table2.Copy());
         }
         Session["ErrorLocation"] = "Error in NOCSummaryReport.aspx.cs :btnExport_Click()";
         Session["ErrorPosition"] = "Before Export()";
@@ -3728,7 +3730,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                 }
                 else
                 {
-                    strHTMLBuilder.Append("<td style=\"text-align:left\">" + tblContent + " </td>");
+                    strHTMLBuilder.Append("<td style=\"text-align:left\">" + HttpUtility.HtmlEncode(tblContent) + " </td>");
                 }
             }
             strHTMLBuilder.Append("</tr>");

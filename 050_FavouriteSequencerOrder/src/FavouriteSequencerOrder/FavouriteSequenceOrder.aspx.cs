@@ -114,7 +114,7 @@ namespace FavouriteSequencerOrder
 							// change nothing.
 							if(int.Parse(DispOrder) - int.Parse(NewDispOrder) <0)
 							{
-								lbFavouriteSequence.Items.Insert(int.Parse(NewDispOrder)-1,NewItem);
+								lbFavouriteSequence.Items.Insert(int.Parse(NewDispOrder),NewItem);
 								lbFavouriteSequence.Items.RemoveAt(int.Parse(DispOrder)-1);
 							}
 							else if(int.Parse(DispOrder) - int.Parse(NewDispOrder)>0)
@@ -213,8 +213,12 @@ namespace FavouriteSequencerOrder
 		             Session["ErrorLocation"] = "Error in FavouriteSequence.aspx.cs:In btnUpdateDisp_Click()";
                     Session["ErrorPosition"] = "Before Select Query";
 			
-			// Throws when nothing is selected, because SelectedIndex is then -1. The " (n)" suffix
+			// Nothing is done when nothing is selected (SelectedIndex -1). The " (n)" suffix
 			// is stripped so the name matches the stored Name.
+			if(lbFavouriteSequence.SelectedIndex<0)
+			{
+				return;
+			}
 			string SelFavName=lbFavouriteSequence.Items[lbFavouriteSequence.SelectedIndex].Text.Remove(lbFavouriteSequence.Items[lbFavouriteSequence.SelectedIndex].Text.LastIndexOf(' '));
 			conn=new OdbcConnection(strConn);
 			try

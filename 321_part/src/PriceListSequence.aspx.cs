@@ -262,7 +262,11 @@ public partial class PriceListSequence : System.Web.UI.Page
     {
         Session["ErrorLocation"] = "Error in PriceListSequence.aspx.cs:In btnUpdateDisp_Click()";
         Session["ErrorPosition"] = "Before Select Query";
-        // If nothing is selected, SelectedIndex is -1 and this line throws before the try block.
+        // If nothing is selected, SelectedIndex is -1 and nothing is done.
+        if (lbPriceListSequence.SelectedIndex < 0)
+        {
+            return;
+        }
         string lstitemValue = lbPriceListSequence.Items[lbPriceListSequence.SelectedIndex].Text.Remove(lbPriceListSequence.Items[lbPriceListSequence.SelectedIndex].Text.LastIndexOf(' '));
         try
         {

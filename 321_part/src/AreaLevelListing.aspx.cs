@@ -208,7 +208,11 @@ public partial class AreaLevelListing : System.Web.UI.Page
     {
         Session["ErrorLocation"] = "Error in ItemSequence.aspx.cs:In btnUpdateDisp_Click()";
         Session["ErrorPosition"] = "Before Select Query";
-        // Assumes an item is selected; a SelectedIndex of -1 throws here before the try.
+        // An item must be selected; with a SelectedIndex of -1 nothing is done.
+        if (lbAreaLevel.SelectedIndex < 0)
+        {
+            return;
+        }
         string strselectedItem = lbAreaLevel.Items[lbAreaLevel.SelectedIndex].Text.Remove(lbAreaLevel.Items[lbAreaLevel.SelectedIndex].Text.LastIndexOf(' '));
         try
         {

@@ -279,6 +279,10 @@ public class ItemSequence : System.Web.UI.Page
     {
         Session["ErrorLocation"] = "Error in ItemSequence.aspx.cs:In btnUpdateDisp_Click()";
         Session["ErrorPosition"] = "Before Select Query";
+        if (lbItemSequence.SelectedIndex < 0)
+        {
+            return;
+        }
         strItem = lbItemSequence.Items[lbItemSequence.SelectedIndex].Text.Remove(lbItemSequence.Items[lbItemSequence.SelectedIndex].Text.LastIndexOf(' '));
         try
         {

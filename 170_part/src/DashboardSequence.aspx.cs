@@ -233,8 +233,12 @@ public partial class DashboardSequence : System.Web.UI.Page
     {
         Session["ErrorLocation"] = "Error in ItemSequence.aspx.cs:In btnUpdateDisp_Click()";
         Session["ErrorPosition"] = "Before Select Query";
-        // This runs outside the try block, so a list with no selection or text with no space
-        // throws here.
+        // This runs outside the try block, so text with no space throws here; a list with no
+        // selection does nothing.
+        if (lbDashboardSequence.SelectedIndex < 0)
+        {
+            return;
+        }
         String itmnm = lbDashboardSequence.Items[lbDashboardSequence.SelectedIndex].Text.Remove(lbDashboardSequence.Items[lbDashboardSequence.SelectedIndex].Text.LastIndexOf(' '));
         try
         {

@@ -349,6 +349,10 @@ using CL;
          }
          Session["ErrorLocation"] = "Error in AreaSequence.aspx.cs:In btnUpdateDisp_Click()";
          Session["ErrorPosition"] = "Before Select Query";
+         if (lbAreaSequence.SelectedIndex < 0)
+         {
+             return;
+         }
          string stringAreaName = lbAreaSequence.Items[lbAreaSequence.SelectedIndex].Text.Remove(lbAreaSequence.Items[lbAreaSequence.SelectedIndex].Text.
                                                            LastIndexOf(' '));
          try

@@ -101,6 +101,14 @@ public class AreaSequenceDetails : System.Web.UI.Page
         {
             exp.WriteToLog("AreaSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
         }
+        catch (FormatException ex)
+        {
+            exp.WriteToLog("AreaSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
+        }
+        catch (OverflowException ex)
+        {
+            exp.WriteToLog("AreaSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
+        }
 
     }
 

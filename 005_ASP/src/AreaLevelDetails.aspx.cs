@@ -98,6 +98,14 @@ public partial class AreaLevelDetails : System.Web.UI.Page
         {
             exp.WriteToLog("AreaLevelDetails.aspx.cs:In btnUpdate_Click() Function", errobj.ToString());
         }
+        catch (FormatException errobj)
+        {
+            exp.WriteToLog("AreaLevelDetails.aspx.cs:In btnUpdate_Click() Function", errobj.ToString());
+        }
+        catch (OverflowException errobj)
+        {
+            exp.WriteToLog("AreaLevelDetails.aspx.cs:In btnUpdate_Click() Function", errobj.ToString());
+        }
         }
     
 

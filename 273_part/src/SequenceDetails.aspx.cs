@@ -69,6 +69,10 @@ public class SequenceDetails : System.Web.UI.Page
         {
             exp.WriteToLog("SequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
         }
+        catch (OverflowException ex)
+        {
+            exp.WriteToLog("SequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
+        }
     }//btnUpdate_Click
 
     protected void btnCancel_Click(object sender, System.EventArgs e)

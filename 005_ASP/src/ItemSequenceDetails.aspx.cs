@@ -72,6 +72,10 @@ public class ItemSequenceDetails : System.Web.UI.Page
         {
             exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnUpdate_Click() Function", fex.ToString());
         }
+        catch (OverflowException oex)
+        {
+            exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnUpdate_Click() Function", oex.ToString());
+        }
     }
 
     protected void btnCancel_Click(object sender, EventArgs e)

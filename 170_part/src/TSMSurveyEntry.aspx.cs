@@ -726,7 +726,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
         Session["dgCompetitionDataSource"] = dsCompetion;
         // The column set is kept so restore_columns can rebuild the same templates on later
         // postbacks. Session["CompititionData"] marks that this has happened.
-        Cache["cols"] = gdCompitition.Columns;
+        Cache["cols" + Session.SessionID] = gdCompitition.Columns;
         Session["CompititionData"] = "1";
     }
 
@@ -734,7 +734,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
     {
         // The column collection was put in the application Cache by LoadCompetitionData, so this
         // only works after that method has run at least once.
-        DataControlFieldCollection dcoll = (DataControlFieldCollection)Cache["cols"];
+        DataControlFieldCollection dcoll = (DataControlFieldCollection)Cache["cols" + Session.SessionID];
         gdCompitition.Columns.Clear();
         //bind your columns here    
         foreach (DataControlField col in dcoll)

@@ -72,7 +72,7 @@
                             </asp:TemplateField>
                             <asp:TemplateField HeaderText="SKU">
                                 <ItemTemplate>
-                                    <asp:DropDownList ID="ddlItemBrand" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlItemBrand_SelectedIndexChanged" />
+                                    <asp:DropDownList ID="ddlItemBrand" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlItemBrand_SelectedIndexChanged"><asp:ListItem>Select</asp:ListItem></asp:DropDownList>
                                     <asp:ImageButton ID="imgbtndelete" runat="server" CommandName="Delete" AlternateText="Delete" OnClick="imgbtndelete_Click" />
                                 </ItemTemplate>
                             </asp:TemplateField>
@@ -97,7 +97,8 @@
                                 <ItemTemplate><asp:TextBox ID="txtClosingUnit" runat="server" AutoPostBack="true" OnTextChanged="GridClosingTextBox_textchanged" /></ItemTemplate>
                             </asp:TemplateField>
                             <asp:TemplateField HeaderText="Closing Stock Cases" />
-                            <asp:TemplateField HeaderText="Closing Stock Units">
+                            <asp:TemplateField HeaderText="Closing Stock Units" />
+                            <asp:TemplateField>
                                 <FooterTemplate><asp:ImageButton ID="btnAddNewRow" runat="server" AlternateText="Add" OnClick="btnAddNewRow_Click" /></FooterTemplate>
                             </asp:TemplateField>
                         </Columns>

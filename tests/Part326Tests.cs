@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -304,6 +305,54 @@ public class Part326Tests
             Sql("DELETE FROM DistributorSalesEntrySettings WHERE DistributorId IN (@p0, @p1)", first, next);
             Sql("DELETE FROM PDistributor WHERE DistributorId IN (@p0, @p1)", first, next);
             Sql("DELETE FROM PItem WHERE ItemId = @p0", soap);
+            Sql("DELETE FROM AreaParentList WHERE AreaId = @p0", area);
+            Sql("DELETE FROM UserAreaMapping WHERE UserAreaId = @p0", area);
+        }
+    }
+
+    [Fact]
+    public async Task RowsAddedOneItemAtATimeAreDeletedOneByOne()
+    {
+        string area = NewId(), dist = NewId(), soap = NewId(), salt = NewId(), sugar = NewId(), tag = dist.Substring(7);
+        var today = DateTime.Today;
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, '326 Area', @p0)", area);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive, AreaId) VALUES (@p0, @p1, 1, @p2)", dist, "326 Dist " + tag, area);
+        // Sales keyed in as cases and units, one item a row added by the user (26).
+        Sql("INSERT INTO DistributorSalesEntrySettings (DistributorId, ModuleType, FileType, Period, QtyEntered, Unit, Granularity, Display, PurchaseFrom, DisplayScreen) VALUES (@p0, 1, 0, 0, 13, 16, 20, 0, 0, 26)", dist);
+        Sql("INSERT INTO PItem (ItemId, Item, IsActive, BPC) VALUES (@p0, @p1, 1, 12), (@p2, @p3, 1, 12), (@p4, @p5, 1, 12)", soap, "326 Soap " + tag, salt, "326 Salt " + tag, sugar, "326 Sugar " + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "5173.000", "DistributorSalesEntryOnline.aspx");
+            var page = await browser.Post("btnDisplay", ("rblSelection", "0"), ("ddlDistCust", dist), ("ddlMonth", today.Month.ToString()), ("ddlYear", today.Year.ToString()));
+            string Name(string control, int row) => Regex.Matches(page, "name=\"([^\"]*" + control + ")\"")[row].Groups[1].Value;
+            string Items() => string.Join(" ", Regex.Matches(page, "ddlItemBrand\"(?:(?!</select>).)*?selected=\"selected\" value=\"([^\"]*)\"", RegexOptions.Singleline).Select(m => m.Groups[1].Value));
+            // Each post sends every row's item; a row's item list posts back when picked, an image button by its click point.
+            async Task Send(string clicked, params string[] items)
+            {
+                var values = new System.Collections.Generic.List<(string, string)> { ("rblSelection", "0") };
+                for (int i = 0; i < items.Length; i++) values.Add((Name("ddlItemBrand", i), items[i]));
+                values.AddRange(clicked.EndsWith("ddlItemBrand") ? new[] { ("__EVENTTARGET", clicked) } : new[] { (clicked + ".x", "1"), (clicked + ".y", "1") });
+                page = await browser.Post("__EVENTARGUMENT", values.ToArray());
+            }
+            await Send(Name("ddlItemBrand", 0), soap);
+            await Send(Name("btnAddNewRow", 0), soap);
+            await Send(Name("ddlItemBrand", 1), soap, salt);
+            await Send(Name("btnAddNewRow", 0), soap, salt);
+            await Send(Name("ddlItemBrand", 2), soap, salt, sugar);
+            Assert.Equal($"{soap} {salt} {sugar}", Items());
+
+            await Send(Name("imgbtndelete", 1), soap, salt, sugar);
+            Assert.Equal($"{soap} {sugar}", Items());
+            await Send(Name("imgbtndelete", 1), soap, sugar);
+            Assert.Equal(soap, Items());
+            Assert.DoesNotContain("Error while", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM DistributorSalesEntrySettings WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM PDistributor WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM PItem WHERE ItemId IN (@p0, @p1, @p2)", soap, salt, sugar);
             Sql("DELETE FROM AreaParentList WHERE AreaId = @p0", area);
             Sql("DELETE FROM UserAreaMapping WHERE UserAreaId = @p0", area);
         }

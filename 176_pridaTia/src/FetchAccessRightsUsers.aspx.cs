@@ -245,18 +245,12 @@ namespace pridaTia
                             {
                                 strUser = oDs.Tables[0].Rows[j]["Id"].ToString();
 
-                                myCommand.CommandText = "select count(*) from controlaccessrights where userid = ?";
+                                strQuery = "DELETE FROM controlaccessrights WHERE userid = ?";
+                                myCommand.CommandText = strQuery;
+                                myCommand.CommandTimeout = 0;
                                 myCommand.Parameters.Clear();
                                 myCommand.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = strUser;
-                                if (Convert.ToInt32(myCommand.ExecuteScalar()) > 0)
-                                {
-                                    strQuery = "DELETE FROM controlaccessrights WHERE userid = ?";
-                                    myCommand.CommandText = strQuery;
-                                    myCommand.CommandTimeout = 0;
-                                    myCommand.Parameters.Clear();
-                                    myCommand.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = strUser;
-                                    myCommand.ExecuteNonQuery();
-                                }
+                                myCommand.ExecuteNonQuery();
 
                                 for (int i = 0; i < myDataSet.Tables[0].Rows.Count; i++)
                                 {

@@ -155,20 +155,14 @@ public partial class FetchAccessRightsUsers : System.Web.UI.Page
                         for (int iGroup = 0; iGroup <= dsUserList.Tables[0].Rows.Count - 1; iGroup++)
                         {
                             sUserId = dsUserList.Tables[0].Rows[iGroup]["Id"].ToString();
-                            //Check for the user access rights delete if it exist.
-                            objCommand.CommandText = "select count(*) from controlaccessrights where userid=?";
+                            //Delete the user's access rights (a user with none loses nothing).
+                            strQuery = string.Empty;
+                            strQuery = "delete from controlaccessrights where userid=?";
+                            objCommand.CommandText = strQuery;
                             objCommand.Parameters.Clear();
                             objCommand.Parameters.AddWithValue("@UserId", sUserId);
-                            if (Convert.ToInt32(objCommand.ExecuteScalar()) > 0)
-                            {
-                                strQuery = string.Empty;
-                                strQuery = "delete from controlaccessrights where userid=?";
-                                objCommand.CommandText = strQuery;
-                                objCommand.Parameters.Clear();
-                                objCommand.Parameters.AddWithValue("@UserId", sUserId);
-                                objCommand.CommandTimeout = 0;
-                                objCommand.ExecuteNonQuery();
-                            }
+                            objCommand.CommandTimeout = 0;
+                            objCommand.ExecuteNonQuery();
 
                             for (int iLoop = 0; iLoop < dsFromuser.Tables[0].Rows.Count; iLoop++)
                             {

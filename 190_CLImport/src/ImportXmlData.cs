@@ -622,8 +622,6 @@ namespace CLImport
 
         public List<SmSSetting> ReadTosettings()
         {
-            string MyExePath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-            string OutputPath = Path.GetDirectoryName(MyExePath);
             List<SmSSetting> CXMLTeleSMs = new List<SmSSetting>();
 
             try

@@ -1319,8 +1319,6 @@ namespace PasswordPolicyCL
         /// </summary>
         public List<SmSSetting> ReadTosettings()
         {
-            string processPath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-            string ImportprocessPath = System.IO.Path.GetDirectoryName(processPath);
             List<SmSSetting> taskcollection = new List<SmSSetting>();
             try
             {

@@ -91,9 +91,8 @@ public partial class OctroiZoneRate : System.Web.UI.Page
 
                 cmd.ExecuteNonQuery();
 
-                // Convert.ToInt32 throws on non-numeric text. The catch then ends the loop: rows
-                // already written stay written, this row's delete has already run, and later rows
-                // are not touched.
+                // Convert.ToInt32 throws on non-numeric text. The catch then ends the loop and
+                // rolls the whole update back, this row's delete and the rows already written too.
                 if (lblID.Text != "" && txtQty.Text != "" && Convert.ToInt32(txtQty.Text) > 0)
                 {
                     strSqlQuery = "INSERT INTO OctroiZoneRate values(?,?)";

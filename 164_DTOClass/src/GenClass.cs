@@ -885,7 +885,7 @@ public class GenClass
             cmd = new OdbcCommand(strQuery, Con);
             cmd.CommandTimeout = 0;
 
-            sqlReader = cmd.ExecuteReader();
+            sqlReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
              
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
            

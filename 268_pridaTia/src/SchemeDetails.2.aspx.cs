@@ -161,7 +161,6 @@ namespace pridaTia
                     strSchemeItemClassification = strSchemeItemClassification.Trim();
                     ViewState["strSchemeItemClassification"] = strSchemeItemClassification;
 
-                    btnAddSlab.Visible = !(Request.QueryString["id"] != "" && IsEditScheme == "0");
                     if (Request.QueryString["id"] != "")
                     {
                         btnCopyScheme.Visible = true;
@@ -215,12 +214,12 @@ namespace pridaTia
                                 {
                                     lblFromDt.Text = DateTime.Parse(dr["FromDate"].ToString()).ToString("dd-MMM-yyyy");
                                 }
-                                dtMasterInfo.Rows.Add("SCHEMEMASTER", "FromDate", "", "lblFromDt", dr["FromDate"] != DBNull.Value ? DateTime.Parse(dr["FromDate"].ToString()).ToString("dd-MMM-yyyy") : "", "");
+                                dtMasterInfo.Rows.Add("SCHEMEMASTER", "FromDate", "", "lblFromDt", dr["FromDate"] != DBNull.Value ? lblFromDt.Text : "", "");
                                 if (dr["ToDate"] != DBNull.Value)
                                 {
                                     lblToDt.Text = DateTime.Parse(dr["ToDate"].ToString()).ToString("dd-MMM-yyyy");
                                 }
-                                dtMasterInfo.Rows.Add("SCHEMEMASTER", "ToDate", "", "lblToDt", dr["ToDate"] != DBNull.Value ? DateTime.Parse(dr["ToDate"].ToString()).ToString("dd-MMM-yyyy") : "", "");
+                                dtMasterInfo.Rows.Add("SCHEMEMASTER", "ToDate", "", "lblToDt", dr["ToDate"] != DBNull.Value ? lblToDt.Text : "", "");
                                 
                                 if (dr["GroupApplicable"] != DBNull.Value)
                                 {

@@ -139,7 +139,6 @@ public partial class SchemeDetails : System.Web.UI.Page, System.Web.SessionState
                 strSchemeItemClassification = cmGen.ReturnScaler(strConn, "Select name from settings where id='SCHEMEITEMCLASSIFICATION'");
                 ViewState["strSchemeItemClassification"] = strSchemeItemClassification;
 
-                btnAddSlab.Visible = !(Request.QueryString["id"] != "" && IsEditScheme == "0");
                 // A present, non-empty id means edit mode. The panels are disabled until the user
                 // chooses to edit.
                 if (Request.QueryString["id"] != "")

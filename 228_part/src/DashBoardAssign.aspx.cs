@@ -42,15 +42,8 @@ public partial class DashBoardAssign : System.Web.UI.Page
             if (Con1.State == ConnectionState.Open)
                 Con1.Close();
 
-            Con1.Open();
-            try
-            {
-                reader.Fill(dt);
-            }
-            finally
-            {
-                Con1.Close();
-            }
+            // Fill opens the closed connection and closes it again, also when it throws.
+            reader.Fill(dt);
 
             // Each checkbox item carries the report id as its value, which the delete handler
             // sends back as FavouriteId.

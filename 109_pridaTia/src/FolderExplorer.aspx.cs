@@ -680,8 +680,6 @@ namespace pridaTia
                                 try
                                 {
                                     strQuery = "Insert Into FolderAccessLog ([UserId],[IPAddress],[ActionDateTime],[ActionType],[ActionDescription]) Values(?,?,getdate(),'Upload',?)";
-                                    conn = new OdbcConnection();
-                                    conn.ConnectionString = ConfigurationManager.AppSettings["ConnectionString"];
                                     if (conn.State != ConnectionState.Open)
                                     {
                                         conn.Open();
@@ -763,7 +761,7 @@ namespace pridaTia
             string result = string.Empty;
             query = "SELECT Name FROM Settings WHERE Id = 'AllowedFileExtensions'";
 
-            using (conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]))
+            using (OdbcConnection conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]))
             {
                 conn.Open();
 
@@ -786,7 +784,7 @@ namespace pridaTia
             string result = string.Empty;
             query = "SELECT Name FROM Settings WHERE Id = 'NonAllowCharPattern'";
 
-            using (conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]))
+            using (OdbcConnection conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]))
             {
                 conn.Open();
 

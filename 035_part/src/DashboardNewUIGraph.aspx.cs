@@ -41,7 +41,6 @@ public partial class DashboardGraphReport : System.Web.UI.Page
     GenClass objGen = new GenClass();
     GenClass ItemList = new GenClass();
     string strLoginId;
-     public static string strLoginUserID = string.Empty;
 
 
     SqlConnection SqlConn;
@@ -54,7 +53,6 @@ public partial class DashboardGraphReport : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
        
-        strLoginUserID = (string)Session["UserId"];
 
         if (!IsPostBack)
         {

@@ -28,7 +28,6 @@ public partial class DashboardNewUI : System.Web.UI.Page
     string strUserId = string.Empty;
     string strUserErpCode = string.Empty;
     public static string strJson = string.Empty;
-    public static string strLoginUserID = string.Empty;
     public static string strPreviousMonth = string.Empty;
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -36,7 +35,6 @@ public partial class DashboardNewUI : System.Web.UI.Page
         strUserId = objGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "select id from usermaster where erpcode='" + EscapeSql(strUserErpCode) + "'");
         if (!string.IsNullOrEmpty(strUserId))
         {
-            strLoginUserID = strUserId.ToString();
             Session["LoginUserID"] = strUserId;
             lblMessage.Text = "FG";
             if (!IsPostBack)

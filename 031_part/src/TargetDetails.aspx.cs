@@ -1390,7 +1390,7 @@ public partial class TargetDetails : System.Web.UI.Page
             p = 0;
             while (p <= newrow.GetUpperBound(0))
             {
-                q2 = q2 + "'" + newrow[p][2].ToString().Replace("'", "''") + "', ";
+                q2 = q2 + QuoteSqlLiteral(newrow[p][2].ToString()) + ", ";
 
                 i = strFilterid.IndexOf("\"" + drFilter[k][0].ToString() + "\"");
                 if (i != 0)
@@ -1426,7 +1426,7 @@ public partial class TargetDetails : System.Web.UI.Page
             p = 0;
             while (p <= newrow.GetUpperBound(0))
             {
-                q2 = q2 + "'" + newrow[p][2].ToString().Replace("'", "''") + "', ";
+                q2 = q2 + QuoteSqlLiteral(newrow[p][2].ToString()) + ", ";
 
                 i = strFilterid.IndexOf("\"" + drFilterEx[k][0].ToString() + "\"");
                 if (i != 0)

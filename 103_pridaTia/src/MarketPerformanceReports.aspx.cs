@@ -205,6 +205,10 @@ namespace pridaTia
         }
         protected void btnWallbayOtherMetrics_Click(object sender, EventArgs e)
         {
+            if (isAccessDenied)
+            {
+                return;
+            }
             hdnMarketShareReportId.Value = "5";
             divControlFilter.Style.Add("display", "block");
             lnkBtnFavoutrite.Visible = false;

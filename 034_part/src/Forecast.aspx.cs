@@ -207,9 +207,8 @@ public partial class Forecast : System.Web.UI.Page
     /// <summary>
     /// Saves the grid for the selected plan type, distributor, month and year by deleting every
     /// stored forecast row for that period and then inserting one row per grid line with a quantity
-    /// above zero. The delete and inserts share one connection but no transaction, so an exception
-    /// after the delete leaves the period with fewer rows than before. The exception is only logged
-    /// and the user sees no message.
+    /// above zero. The delete and inserts share one transaction, so an exception after the delete
+    /// rolls the period's rows back; it is logged and the user is told the forecast was not saved.
     /// </summary>
     protected void btnUpdate_Click(object sender, EventArgs e)
     {

@@ -148,17 +148,7 @@ public partial class WeeklyPlanning : System.Web.UI.Page
         // projection against it, as the save works it out.
         if (ddlYear.SelectedIndex != 0 && ddlMonth.SelectedIndex != 0)
         {
-            int nDays = 0;
-            string Days = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID='TARGETDAY'");
-            if (Days != "")
-            {
-                nDays = int.Parse(Days);
-            }
-            if (nDays == 0)
-            {
-                nDays = DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue));
-            }
-            Date = ddlYear.SelectedValue.ToString() + @"-" + ddlMonth.SelectedValue.PadLeft(2, '0') + @"-" + nDays;
+            Date = PlanDate();
         }
         string URL = "InsertCustomerProjection.aspx?id=" + HttpUtility.UrlEncode(Id) + "&Name=" + HttpUtility.UrlEncode(Name) + "&Brand=" + HttpUtility.UrlEncode(ddlBrand.SelectedValue) + "&TSE=" + HttpUtility.UrlEncode(ddlTSE.SelectedValue) + "&Year=" + HttpUtility.UrlEncode(ddlYear.SelectedValue) + "&Month=" + HttpUtility.UrlEncode(ddlMonth.SelectedValue) + "&Date= " + HttpUtility.UrlEncode(Date);
         // The URL is JavaScript-string encoded because it is placed inside a single-quoted script
@@ -235,9 +225,30 @@ public partial class WeeklyPlanning : System.Web.UI.Page
 
     }
 
+    /// <summary>The plan date of the chosen year and month, as a new plan is saved with it.</summary>
+    private string PlanDate()
+    {
+        int nDays = 0;
+        // A TARGETDAY setting overrides the projection day; an empty result or a value
+        // of 0 falls back to the last day of the chosen month.
+        string Days = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID='TARGETDAY'");
+        if (Days != "")
+        {
+            nDays = int.Parse(Days);
+        }
+        if (nDays == 0)
+        {
+            // Example: year 2024 and month 2 give 29 days, so the date becomes
+            // 2024-02-29.
+            nDays = DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue));
+        }
+        // Builds a yyyy-MM-d text date; the month is zero-padded but the day is not,
+        // so day 5 gives 2024-03-5.
+        return ddlYear.SelectedValue.ToString() + @"-" + ddlMonth.SelectedValue.PadLeft(2, '0') + @"-" + nDays;
+    }
+
     protected void btnSave_Click(object sender, System.EventArgs e)
     {       
-        int nDays=0;
         string cnt = "0";
         try
         {
@@ -253,22 +264,7 @@ public partial class WeeklyPlanning : System.Web.UI.Page
                 // "0".
                 if (cnt == "0")
                 {
-                    // A TARGETDAY setting overrides the projection day; an empty result or a value
-                    // of 0 falls back to the last day of the chosen month.
-                    string Days = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Name FROM SETTINGS WHERE ID='TARGETDAY'");
-                    if (Days != "")
-                    {
-                        nDays = int.Parse(Days);
-                    }
-                    if (nDays == 0)
-                    {
-                        // Example: year 2024 and month 2 give 29 days, so the date becomes
-                        // 2024-02-29.
-                        nDays = DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue));
-                    }
-                    // Builds a yyyy-MM-d text date; the month is zero-padded but the day is not,
-                    // so day 5 gives 2024-03-5.
-                    Date = ddlYear.SelectedValue.ToString() + @"-" + ddlMonth.SelectedValue.PadLeft(2, '0') + @"-" + nDays;
+                    Date = PlanDate();
                     // Kept in session; the customer pop-up link works the same date out from the
                     // chosen year and month, as this session value is set only on an insert.
                     Session["DateProj"] = Date;

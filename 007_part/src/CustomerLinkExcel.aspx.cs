@@ -826,19 +826,11 @@ public partial class CustomerLinkExcel : System.Web.UI.Page
             string excelConnectionString = string.Empty;
             if (file_extension == ".xlsx")
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-                excelConnectionString = connBuilder.ConnectionString;
+                excelConnectionString = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", path, "Excel 8.0;HDR=NO;IMEX=1");
             }
             else if (file_extension == ".xls")
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.JET.OLEDB.4.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-                excelConnectionString = connBuilder.ConnectionString;
+                excelConnectionString = Export.ExcelConnectionString("Microsoft.JET.OLEDB.4.0", path, "Excel 8.0;HDR=NO;IMEX=1");
             }
 
             //connection

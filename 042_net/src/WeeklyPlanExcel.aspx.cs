@@ -483,11 +483,7 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
         string brandid = ""; string count = "0";
         string strUserName = "";
         string strErrorRecord = ""; int daysofmonth = 0;
-        System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-        connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-        connBuilder["Data Source"] = filename;
-        connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-        string ConStr = connBuilder.ConnectionString;
+        string ConStr = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", filename, "Excel 8.0;HDR=NO;IMEX=1");
         OleDbConnection OleCon = new OleDbConnection(ConStr);
         OleDbCommand oledbcmd = new OleDbCommand("Select * from [WeeklyPlan$A:F]", OleCon);
 
@@ -594,11 +590,7 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
         string strExColID = ""; string year = ""; string month = "";
         string count = "0",picklistno="";
         int daysofmonth=0;
-        System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-        connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-        connBuilder["Data Source"] = filename;
-        connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-        string ConStr = connBuilder.ConnectionString;
+        string ConStr = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", filename, "Excel 8.0;HDR=NO;IMEX=1");
         OleDbConnection OleCon = new OleDbConnection(ConStr);
         OleDbCommand oledbcmd = new OleDbCommand("Select * from [WeeklyPlan$]", OleCon);
 

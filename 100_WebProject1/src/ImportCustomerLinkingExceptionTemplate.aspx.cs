@@ -1004,21 +1004,13 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
             if (FileTYPE == ".xlsx")
             {
                 exp.WriteToLog("Before .xlsx connstring called", "Info");
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=YES;IMEX=1";
-                connectionString = connBuilder.ConnectionString;
+                connectionString = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", path, "Excel 8.0;HDR=YES;IMEX=1");
                 exp.WriteToLog("After .xlsx connstring called", "Info");
             }
             else if (FileTYPE == ".xls")
             {
                 exp.WriteToLog("Before .xls connstring called", "Info");
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.JET.OLEDB.4.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=YES;IMEX=1";
-                connectionString = connBuilder.ConnectionString;
+                connectionString = Export.ExcelConnectionString("Microsoft.JET.OLEDB.4.0", path, "Excel 8.0;HDR=YES;IMEX=1");
                 exp.WriteToLog("After .xls connstring called", "Info");
             }
             OleDbConnection objConn = new OleDbConnection(connectionString);

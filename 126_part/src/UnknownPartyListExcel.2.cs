@@ -905,20 +905,12 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
             String connectionString = string.Empty;
             if (fileExt == ".xlsx")
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=Yes;IMEX=1";
-                connectionString = connBuilder.ConnectionString;
+                connectionString = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", path, "Excel 8.0;HDR=Yes;IMEX=1");
 
             }
             else if (fileExt == ".xls")
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 12.0;HDR=Yes;IMEX=1";
-                connectionString = connBuilder.ConnectionString;
+                connectionString = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", path, "Excel 12.0;HDR=Yes;IMEX=1");
 
             }
             OleDbConnection oledbconn = new OleDbConnection(connectionString);

@@ -796,4 +796,17 @@ public partial class Export
         return sb.ToString();
     }
     #endregion
+
+    /// <summary>
+    /// The OLE DB connection string of an uploaded workbook: the path goes in through a connection
+    /// string builder, so a file name with ';' or '=' cannot add or override the connection's properties.
+    /// </summary>
+    public static string ExcelConnectionString(string provider, string path, string extendedProperties)
+    {
+        System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
+        connBuilder["Provider"] = provider;
+        connBuilder["Data Source"] = path;
+        connBuilder["Extended Properties"] = extendedProperties;
+        return connBuilder.ConnectionString;
+    }
 }

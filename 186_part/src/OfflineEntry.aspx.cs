@@ -987,19 +987,11 @@ public partial class OfflineEntry : System.Web.UI.Page
 
             if (extension == ".xlsx")
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-                hdr = connBuilder.ConnectionString;
+                hdr = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", path, "Excel 8.0;HDR=NO;IMEX=1");
             }
             else if (extension == ".xls")//2003 version
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.JET.OLEDB.4.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-                hdr = connBuilder.ConnectionString;
+                hdr = Export.ExcelConnectionString("Microsoft.JET.OLEDB.4.0", path, "Excel 8.0;HDR=NO;IMEX=1");
             }
 
             DataSet ds = new DataSet();

@@ -816,11 +816,7 @@ public partial class AopNSnop : System.Web.UI.Page
         string sheetname = string.Empty;
         DataTable dt = null;
         DataTable dt3 = new DataTable();
-        System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-        connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-        connBuilder["Data Source"] = filename;
-        connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-        string strExcelPath = connBuilder.ConnectionString;
+        string strExcelPath = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", filename, "Excel 8.0;HDR=NO;IMEX=1");
 
         OleDbConnection cn = new OleDbConnection(strExcelPath);
         try

@@ -363,11 +363,7 @@ public class WODTargetBrand : System.Web.UI.Page
         String filepath = Server.MapPath("WODTarget") + "\\" + localpath;
         OleDbConnection con = new OleDbConnection();
         OdbcCommand cmd = new OdbcCommand();  
-        System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-        connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-        connBuilder["Data Source"] = filepath;
-        connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-        connectionstring = connBuilder.ConnectionString;
+        connectionstring = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", filepath, "Excel 8.0;HDR=NO;IMEX=1");
         con.ConnectionString = connectionstring;
         OleDbDataAdapter oleAdd = new OleDbDataAdapter("SELECT * FROM [WODTarget$]", con);
         DataSet dt = new DataSet();

@@ -63,19 +63,11 @@ public partial class CustomerMasterCSV : System.Web.UI.Page
 
             if (strFileType == ".xlsx")
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=Yes;IMEX=1";
-                connString = connBuilder.ConnectionString;
+                connString = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", path, "Excel 8.0;HDR=Yes;IMEX=1");
             }
             else if (strFileType == ".xls")
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                connBuilder["Data Source"] = path;
-                connBuilder["Extended Properties"] = "Excel 12.0;HDR=Yes;IMEX=1";
-                connString = connBuilder.ConnectionString;
+                connString = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", path, "Excel 12.0;HDR=Yes;IMEX=1");
             }
             OleDbConnection con = new OleDbConnection(connString);
             try

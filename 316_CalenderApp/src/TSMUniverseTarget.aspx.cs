@@ -142,11 +142,7 @@ public partial class TSMUniverseTarget : System.Web.UI.Page
             con.Open();
             if (strPath != "")
             {
-                System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                connBuilder["Data Source"] = strPath;
-                connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-                Excel_FileName = connBuilder.ConnectionString;
+                Excel_FileName = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", strPath, "Excel 8.0;HDR=NO;IMEX=1");
                 ExcelCon.ConnectionString = Excel_FileName;
                 ExcelCon.Open();
                 OleDbCommand oledbcmd = new OleDbCommand("SELECT * FROM [TSMUniverse$A:C]", ExcelCon);

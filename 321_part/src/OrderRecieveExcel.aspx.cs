@@ -363,11 +363,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                 {
                     try
                     {
-                        System.Data.Common.DbConnectionStringBuilder connBuilder = new System.Data.Common.DbConnectionStringBuilder();
-                        connBuilder["Provider"] = "Microsoft.ACE.OLEDB.12.0";
-                        connBuilder["Data Source"] = fileName;
-                        connBuilder["Extended Properties"] = "Excel 8.0;HDR=NO;IMEX=1";
-                        sConnectionString = connBuilder.ConnectionString;
+                        sConnectionString = Export.ExcelConnectionString("Microsoft.ACE.OLEDB.12.0", fileName, "Excel 8.0;HDR=NO;IMEX=1");
                         objConn.ConnectionString = sConnectionString;
                         objConn.Open();
 

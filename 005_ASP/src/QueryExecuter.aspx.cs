@@ -699,7 +699,7 @@ public class QueryExecuter : System.Web.UI.Page
                         {
                             if (isColumnHeader)
                             {
-                                strContent.Append(CsvField(dt.Rows[count][col].ToString()));
+                                strContent.Append(Export.CsvField(dt.Rows[count][col].ToString()));
                                 strContent.Append(",");
                             }
                         }
@@ -712,7 +712,7 @@ public class QueryExecuter : System.Web.UI.Page
                             }
                             else
                             {
-                                strContent.Append(CsvField(dt.Rows[count][col].ToString()));
+                                strContent.Append(Export.CsvField(dt.Rows[count][col].ToString()));
                                 strContent.Append(",");
                             }
                         }
@@ -720,7 +720,7 @@ public class QueryExecuter : System.Web.UI.Page
                         {
                             if (isColumnHeader && dt.Columns[col].ColumnName != "SL")
                             {
-                                strContent.Append(CsvField(dt.Rows[count][col].ToString()));
+                                strContent.Append(Export.CsvField(dt.Rows[count][col].ToString()));
                                 strContent.Append(",");
                             }
                         }
@@ -733,7 +733,7 @@ public class QueryExecuter : System.Web.UI.Page
                             }
                             else
                             {
-                                strContent.Append(CsvField(dt.Rows[count][col].ToString()));
+                                strContent.Append(Export.CsvField(dt.Rows[count][col].ToString()));
                                 strContent.Append(",");
                             }
                         }
@@ -758,15 +758,6 @@ public class QueryExecuter : System.Web.UI.Page
     }
 
 
-
-    private static string CsvField(string value)
-    {
-        if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
-        {
-            return "\"" + value.Replace("\"", "\"\"") + "\"";
-        }
-        return value;
-    }
 
     protected void btnClear_Click(object sender, EventArgs e)
     {

@@ -809,4 +809,14 @@ public partial class Export
         connBuilder["Extended Properties"] = extendedProperties;
         return connBuilder.ConnectionString;
     }
+
+    /// <summary>A value as one CSV field: quoted, with its quotes doubled, where it holds a comma, quote or line break.</summary>
+    public static string CsvField(string value)
+    {
+        if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+        {
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+        return value;
+    }
 }

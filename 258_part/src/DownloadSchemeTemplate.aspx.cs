@@ -623,7 +623,7 @@ public partial class DownloadSchemeTemplate : System.Web.UI.Page
                 Data = "";
                 for (int i = 0; i < dtData.Columns.Count; i++)
                 {
-                    Data = Data + CsvField(dataRow[i].ToString()) + ",";
+                    Data = Data + Export.CsvField(dataRow[i].ToString()) + ",";
                 }
                 if (Data.Length > 0)
                 {
@@ -640,15 +640,6 @@ public partial class DownloadSchemeTemplate : System.Web.UI.Page
         {
             exp.WriteToLog("DownloadSchemeTemplate ASPX.CS Class, CreateCSV Event", ex.ToString());
         }
-    }
-
-    private static string CsvField(string value)
-    {
-        if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
-        {
-            return "\"" + value.Replace("\"", "\"\"") + "\"";
-        }
-        return value;
     }
 
 }

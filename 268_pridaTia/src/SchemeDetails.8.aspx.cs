@@ -504,7 +504,7 @@ namespace pridaTia
 
                     for (int ItemArrayCount = 0; ItemArrayCount < dtData.Columns.Count; ItemArrayCount++)
                     {
-                        strData = strData + CsvField(row[ItemArrayCount].ToString()) + ",";
+                        strData = strData + Export.CsvField(row[ItemArrayCount].ToString()) + ",";
                     }
 
                     if (strData.Length > 0)
@@ -520,15 +520,6 @@ namespace pridaTia
             {
                 exp.WriteToLog("SchemeDetails ASPX.CS Class, CreateCSV Event", ex.ToString());
             }
-        }
-
-        private static string CsvField(string value)
-        {
-            if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
-            {
-                return "\"" + value.Replace("\"", "\"\"") + "\"";
-            }
-            return value;
         }
 
         #endregion

@@ -648,7 +648,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                         {
                             if (isColumnHeader)
                             {
-                                oStringBuilder.Append(CsvValue(dt.Rows[i][j].ToString()));
+                                oStringBuilder.Append(Export.CsvField(dt.Rows[i][j].ToString()));
                                 oStringBuilder.Append(",");
                             }
                         }
@@ -660,7 +660,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                             }
                             else
                             {
-                                oStringBuilder.Append(CsvValue(dt.Rows[i][j].ToString()));
+                                oStringBuilder.Append(Export.CsvField(dt.Rows[i][j].ToString()));
                                 oStringBuilder.Append(",");
                             }
                         }
@@ -668,7 +668,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                         {
                             if (isColumnHeader && dt.Columns[j].ColumnName != "SL")
                             {
-                                oStringBuilder.Append(CsvValue(dt.Rows[i][j].ToString()));
+                                oStringBuilder.Append(Export.CsvField(dt.Rows[i][j].ToString()));
                                 oStringBuilder.Append(",");
                             }
                         }
@@ -680,7 +680,7 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
                             }
                             else
                             {
-                                oStringBuilder.Append(CsvValue(dt.Rows[i][j].ToString()));
+                                oStringBuilder.Append(Export.CsvField(dt.Rows[i][j].ToString()));
                                 oStringBuilder.Append(",");
                             }
                         }
@@ -699,15 +699,6 @@ public partial class QueryExecuterForSettings : System.Web.UI.Page
             Response.Write("Inside createTextFile() " + oE.ToString());
         }
         return oStringBuilder.ToString();
-    }
-
-    private static string CsvValue(string value)
-    {
-        if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
-        {
-            return "\"" + value.Replace("\"", "\"\"") + "\"";
-        }
-        return value;
     }
 
     protected void btnClear_Click(object sender, EventArgs e)

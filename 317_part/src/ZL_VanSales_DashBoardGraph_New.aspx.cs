@@ -25,7 +25,6 @@ public partial class DashBoardGraph : System.Web.UI.Page
     GenClass objGen = new GenClass();
     //Below are variables used to generate dynamic graphs
     string strIsGraphOnLoad = "";
-    public static string strLoginUserID = string.Empty;
     string strTabName=string.Empty;
     string strGraphName = string.Empty;
     string strGraphType = string.Empty;
@@ -77,7 +76,6 @@ public partial class DashBoardGraph : System.Web.UI.Page
     #region"page events"
     protected void Page_Load(object sender, EventArgs e)
     {
-        strLoginUserID = (string)Session["UserId"];
         strUserAreaId = (string)Session["UserAreaID"];
         strUserId = (string)Session["UserID"];
         try

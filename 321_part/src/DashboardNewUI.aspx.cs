@@ -20,7 +20,6 @@ public partial class DashboardNewUI : System.Web.UI.Page
     public static string strlogFile = "DashboardNewUILog_" + DateTime.Now.Date.ToString("yyyyMMdd") + ".txt";
     public static string logfile = "C:\\JALTELIO\\SELSALIX\\REPORTS\\";
     public static string strJson = string.Empty;
-    public static string strLoginUserID = string.Empty;
     public static string strPreviousMonth = string.Empty;
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -28,7 +27,6 @@ public partial class DashboardNewUI : System.Web.UI.Page
         strUserId = objGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "select id from usermaster where erpcode='" + strUserErpCode.Replace("'", "''") + "'");
         if (!string.IsNullOrEmpty(strUserId))
         {
-            strLoginUserID = strUserId;
             Session["LoginUserID"] = strUserId;
             lblMessage.Text = "FG";
             if (!IsPostBack)

@@ -1349,8 +1349,6 @@ public partial class DistributorSalesEntryOnline : System.Web.UI.Page
     {
         GridViewRow row = (GridViewRow)((ImageButton)sender).NamingContainer;
         grdSalesEntryOne.DeleteRow(row.RowIndex);
-        DataTable dt = (DataTable)ViewState["CurrentTable"];
-        ViewState["CurrentTable"] = dt;
     }
     protected void grdSalesEntryOne_RowCommand(object sender, GridViewCommandEventArgs e)
     {

@@ -2853,11 +2853,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                     {
                         rowValid = false;
                     }
-                    if (!string.IsNullOrEmpty(Claimstatus) && Claimstatus == "--Select Business--" || !string.IsNullOrEmpty(Business) && Business == "--Select Claim status--" || !string.IsNullOrEmpty(Month) && Month == "--Select Claim Month--" || !string.IsNullOrEmpty(Year) && Year == "--Select Claim Year--" || !string.IsNullOrEmpty(txtumber) && txtumber == "--Select Claim Type--")
-                    {
-                        rowValid = false;
-                    }
-                    if (!string.IsNullOrEmpty(Year) && Year.Equals("--Select Claim Year--", StringComparison.OrdinalIgnoreCase))
+                    if (!string.IsNullOrEmpty(Claimstatus) && Claimstatus == "--Select Business--" || !string.IsNullOrEmpty(Business) && Business == "--Select Claim status--" || !string.IsNullOrEmpty(Month) && Month == "--Select Claim Month--" || !string.IsNullOrEmpty(Year) && Year.Equals("--Select Claim Year--", StringComparison.OrdinalIgnoreCase) || !string.IsNullOrEmpty(txtumber) && txtumber == "--Select Claim Type--")
                     {
                         rowValid = false;
                     }

@@ -425,6 +425,9 @@ namespace PridaTia
                     // header or from any data row, makes the method return false.
                     isValidFile = true;
                     strProvidedColumns = string.Empty;
+                    ViewState["isAdditionalRebate"] = false;
+                    boolVan = false;
+                    boolCustomer = false;
                     // colNo is the 1-based data row number shown in the issue grid, not counting
                     // the header.
                     colNo = i + 1;
@@ -499,7 +502,6 @@ namespace PridaTia
                             if (!string.IsNullOrEmpty(dr[r][8].ToString()))
                             {
                                 isvalidTemplate = true;
-                                isValidFile = true;
                                 string getReturnStr = "";
                                 string temp_Val = "";
                                 int sequence = 0;
@@ -546,16 +548,16 @@ namespace PridaTia
                                                 if (strRefColumn.ToUpper() == "NAME" || strRefColumn.ToUpper() == "ALIAS")
                                                 {
                                                     #region Source Value
-                                                    if (sequence > hsequence)
+                                                    if ((int)dr1[0]["Sequence"] > sequence)
                                                     {
-                                                        strQuery = " select ID from " + strReferenceTable + " where " + strReferenceColumn + "= ? ";
+                                                        strQuery = " select ID from " + dr1[0]["ReferenceTable"].ToString().Trim() + " where " + strRefColumn + "= ? ";
                                                         cm = new OdbcCommand(strQuery, conUrl);
-                                                        cm.Parameters.Add(new OdbcParameter(strReferenceColumn, OdbcType.NVarChar)).Value = strColumnData;
-                                                        if (strReferenceColumn.ToUpper() == "NAME")
+                                                        cm.Parameters.Add(new OdbcParameter(strRefColumn, OdbcType.NVarChar)).Value = strValue;
+                                                        if (strRefColumn.ToUpper() == "NAME")
                                                         {
                                                             strQuery = strQuery + " and GroupID=? ";
                                                             cm.CommandText = strQuery;
-                                                            cm.Parameters.Add(new OdbcParameter("GroupId", OdbcType.VarChar)).Value = headerGroup;
+                                                            cm.Parameters.Add(new OdbcParameter("GroupId", OdbcType.VarChar)).Value = dr1[0]["GroupId"].ToString();
                                                         }
                                                         strValue = Convert.ToString(cm.ExecuteScalar());
 
@@ -586,7 +588,7 @@ namespace PridaTia
                                                     // is compared as "000000000000042".
                                                     temp_Val = strColumnData.PadLeft(15, '0');
                                                 }
-                                                DataRow[] MATCHES = dt.Select(" SourceValue=" + strValue + " and TargetValue=" + temp_Val + " and RuleID=" + ruleId + "");
+                                                DataRow[] MATCHES = dt.Select(" SourceValue='" + strValue.Replace("'", "''") + "' and TargetValue='" + temp_Val.Replace("'", "''") + "' and RuleID=" + ruleId + "");
                                                 if(MATCHES.Length >= 1)
                                                 {
                                                     ViewState["isRecordPresentInTemplateRule"] = true;
@@ -740,7 +742,7 @@ namespace PridaTia
                                 // appended here restricts the file search to that group.
                                 if (dsDetails.Tables[0].Rows[j]["BaseTable"].ToString().Trim().ToUpper() == "SUBGROUPMASTER")
                                 {
-                                    isvalidTemplate = IsDuplicateInFile(strColumnData, dtData, dtData.Columns[j].ColumnName, " and " + strSubGroupColumn + "='" + (string)dtData.Rows[i][strSubGroupColumn] + "'");
+                                    isvalidTemplate = IsDuplicateInFile(strColumnData, dtData, dtData.Columns[j].ColumnName, " and " + strSubGroupColumn + "='" + ((string)dtData.Rows[i][strSubGroupColumn]).Replace("'", "''") + "'");
                                     DataRow[] dr2 = dsDetails.Tables[0].Select("ColumnName='" + dtData.Columns[j].ColumnName + "'");
                                     dataIsSave = IsDuplicateInDataBase(strColumnData, dr2[r]);                                  
                                 }
@@ -1472,7 +1474,7 @@ namespace PridaTia
                             {
 
                                 
-                                DateTime dateFormat= Convert.ToDateTime(dtData.Rows[0]["VALIDATEDFROMDATE"]);
+                                DateTime dateFormat= Convert.ToDateTime(dtData.Rows[i]["VALIDATEDFROMDATE"]);
                                 string strDateFormat = dateFormat.Date.ToString("yyyy-MM-dd HH:mm:ss");
 
                                 dtData.Rows[i][strColumnName] = strDateFormat;
@@ -1562,7 +1564,7 @@ namespace PridaTia
                             DataRow[] drSchemeSeparatercolumn1 = dsDetails.Tables[0].Select("BaseTableColumn ='" + stDependentSeparaterValue + "'");
                             if (drSchemeSeparatercolumn1 != null)
                             {
-                                for (int m = 0; m <= drSchemeSeparatercolumn.GetUpperBound(0); m++)
+                                for (int m = 0; m <= drSchemeSeparatercolumn1.GetUpperBound(0); m++)
                                 {
                                     strColumnName = drSlabDetails[m]["ColumnName"].ToString();
                                     strColumnNameDepenedent = drSchemeSeparatercolumn1[m]["ColumnName"].ToString();
@@ -1570,7 +1572,7 @@ namespace PridaTia
                                     strSeperaterDepenedentColumnVal = strHeaderValue1.Split('|');
                                 }
                             }
-                            if (strSeperaterColumnVal != null && strSeperaterColumnVal.Length == strSeperaterDepenedentColumnVal.Length)
+                            if (strSeperaterColumnVal != null && strSeperaterDepenedentColumnVal != null && strSeperaterColumnVal.Length == strSeperaterDepenedentColumnVal.Length)
                             {
                                 for (int m = 0; m < strSeperaterColumnVal.Length; m++)
                                 {
@@ -1676,7 +1678,7 @@ namespace PridaTia
                                     else if (strReferenceTable == "PITEM" && strReferenceColumn == "ITEMID" && strValueDesc == "CONTRIBUTIONITEM")
                                     {
                                         string strextraControlValue = dtData.Rows[i][strColumnName].ToString();
-                                        if ((bool)ViewState["isAdditionalRebate"] && !string.IsNullOrEmpty(strColumnData))
+                                        if ((bool)ViewState["isAdditionalRebate"] && !string.IsNullOrEmpty(strextraControlValue))
                                         {
                                             stringceck = (string[])ViewState["ItemIdToComapare"];
 

@@ -562,7 +562,7 @@ namespace PridaTia
                         strValue = string.Empty;
                         tableName = dtTable.Rows[j][0].ToString();
                         DataRow[] matches = dtTemplateDetails.Select("BaseTable = '" + tableName + "'");
-                        if (matches.Length > 1)
+                        if (matches.Length > 0)
                         {
                             if (tableName.ToUpper().Contains("DETAILS"))
                             {

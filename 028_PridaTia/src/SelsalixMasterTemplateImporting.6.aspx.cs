@@ -1103,7 +1103,7 @@ namespace PridaTia
                                     drFinal["OutletTypeId"] = drFinal["Outlettype"];
                                 }
 
-                                if (BaseTable.ToUpper().Trim() == "GROUPFIRMMASTER" && (Convert.ToBoolean(sOriginalIsUpdate)) == false)
+                                if (BaseTable.ToUpper().Trim() == "GROUPFIRMMASTER" && (sOriginalIsUpdate == "" || (Convert.ToBoolean(sOriginalIsUpdate)) == false))
                                 {
                                     long lngMaxGroupFirmID = 0;
                                     string groupFirmID = string.Empty;
@@ -1164,7 +1164,7 @@ namespace PridaTia
 
                                     if (dtFinal.Rows.Count > 0)
                                     {
-                                        var maxID = dtFinal.Compute("MAX(ID)", string.Empty);
+                                        object maxID = dtFinal.AsEnumerable().Max(r => Convert.ToInt32(r["ID"]));
 
                                         if (maxID != DBNull.Value)
                                         {

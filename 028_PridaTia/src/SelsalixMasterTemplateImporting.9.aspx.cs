@@ -197,6 +197,7 @@ namespace PridaTia
                                     {
                                         string custId = dsImportData.Tables[strOutlet].Rows[j]["ID"].ToString();
                                         string userIdStr;
+                                        memberId = 0;
                                         if (cusMap.TryGetValue(custId, out userIdStr) && userIdStr != "")
                                         {
                                             memberId = Convert.ToInt32(userIdStr);
@@ -299,7 +300,7 @@ namespace PridaTia
                                 int rowCount = dsImportData.Tables[k].Rows.Count;
                                 if (rowCount == 0) continue;
 
-                                if (tableNameUpper == "CUSTOMERMASTER")
+                                if (tableNameUpper == "CUSTOMERMASTER" && dtCustomerData.Columns.Contains("CustomerId"))
                                 {
                                     for (int j = 0; j < rowCount; j++)
                                         dtCustomerData.Rows.Add(dsImportData.Tables[k].Rows[j]["Id"].ToString());

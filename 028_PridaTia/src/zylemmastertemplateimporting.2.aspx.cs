@@ -130,10 +130,16 @@ namespace PridaTia
                     {
                         // Avoid breaking in the middle of a statement:
                         // end by semicolon if possible
-                        int nextSemi = sql.LastIndexOf(';', end, end - i);
+                        int nextSemi = -1;
+                        bool inQuote = false;
+                        for (int k = i; k <= end; k++)
+                        {
+                            if (sql[k] == '\'') inQuote = !inQuote;
+                            else if (sql[k] == ';' && !inQuote && k > i) nextSemi = k;
+                        }
                         // The search covers indices i+1 through end, so any hit is greater than i.
-                        // With no ';' in that range the chunk is cut at exactly chunkSize
-                        // characters.
+                        // With no ';' outside a quoted value in that range the chunk is cut at
+                        // exactly chunkSize characters.
                         if (nextSemi > i)
                         {
                             end = nextSemi + 1; // include the semicolon

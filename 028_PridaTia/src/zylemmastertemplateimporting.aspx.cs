@@ -55,9 +55,9 @@ namespace PridaTia
                         // empty table therefore yields an empty CSV, but the zip is still sent.
                         if (row == 0)
                         {
-                            headerData = headerData + _dtData.Columns[col].ColumnName + ",";
+                            headerData = headerData + Export.CsvField(_dtData.Columns[col].ColumnName) + ",";
                         }
-                        cellData = cellData + _dtData.Rows[row][col].ToString() + ",";
+                        cellData = cellData + Export.CsvField(_dtData.Rows[row][col].ToString()) + ",";
                     }
 
                     if (headerData.Length > 0)

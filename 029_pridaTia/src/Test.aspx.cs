@@ -110,15 +110,15 @@ public class Test : System.Web.UI.Page {
         }
         catch (Exception msg) {
             if (IsOktaLogin) {
-                Response.Redirect("DefaultOkta.aspx");
+                ClientRedirect("DefaultOkta.aspx");
             }
             else {
-                Response.Redirect("DynamicLogin.html");
+                ClientRedirect("DynamicLogin.html");
             }
             exp.WriteToLog("Test.aspx.cs :Page Load ", msg.ToString());
         }
         if (!hasAccess) {
-            Response.Redirect("Menu.aspx", true);
+            ClientRedirect("Menu.aspx");
             return;
         }
         String sessiondt = Session.SessionID;
@@ -212,6 +212,7 @@ public class Test : System.Web.UI.Page {
                         odbcDataAdapter.SelectCommand = cmSubAccount;
                         odbcDataAdapter.Fill(oDS);
                     }
+                    if (oDS == null) { oDS = (Session[Id] as DataSet) ?? new DataSet(); }
                     System.DateTime generatedonTimefrom = DateTime.Now;
                     System.DateTime generatedOn = System.DateTime.Now;
                     string strcreatedOn = generatedOn.ToString("T");
@@ -332,7 +333,7 @@ public class Test : System.Web.UI.Page {
                                 strReFormate = strVoucher;
                                 oDS.Tables[0].Rows[i][j] = strReFormate;
                             }
-                            if (Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "") {
+                            if (Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "" && oDS.Tables[0].Columns.Contains("CHALAN")) {
                                 string strBar = "UNKNOWN";
                                 DataRow oDR = oDS.Tables[0].Rows[i];
                                 oDR["CHALAN"] = strBar;
@@ -414,6 +415,16 @@ public class Test : System.Web.UI.Page {
             }
 
 
+        }
+    }
+
+    private void ClientRedirect(string url) {
+        if (!IsPostBack) {
+            Response.Write("<script type='text/javascript'>window.location.href='" + url + "';</script>");
+            Response.End();
+        }
+        else {
+            Response.Redirect(url, true);
         }
     }
 
@@ -797,6 +808,8 @@ public class Test : System.Web.UI.Page {
 
     public void SaveAsExcel(string strFilePath) {
         string excelErrorLog = "";
+        Excel.Application excelApp = null;
+        Excel.Workbook xlBook = null;
         try {
             string ConString = ConfigurationManager.AppSettings["ConnectionString"];
             OdbcConnection Myconnectionsql = new OdbcConnection(ConString);
@@ -816,12 +829,12 @@ public class Test : System.Web.UI.Page {
                 WriteToExcelErrorLog(" No. of Excel Processes already exist : ---- ", count.ToString());
             }
 
-            Excel.Application excelApp = new Excel.Application();
+            excelApp = new Excel.Application();
             if (excelErrorLog.ToUpper().Equals("TRUE") && excelApp != null) {
                 WriteToExcelErrorLog("SaveAsExcel()", "Excel Object created ");
             }
             excelApp.SheetsInNewWorkbook = 1;
-            Excel.Workbook xlBook = excelApp.Workbooks.Open(strFilePath);
+            xlBook = excelApp.Workbooks.Open(strFilePath);
             excelApp.DisplayAlerts = false;
             exp.WriteToLog(" Test.aspx.cs :SaveAsExcel()", " Before Excel Saving");
             xlBook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false,
@@ -869,6 +882,19 @@ public class Test : System.Web.UI.Page {
             exp.WriteToLog(" Test.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.StackTrace.ToString());
             exp.WriteToLog(" Test.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.Message.ToString());
 
+        }
+        finally {
+            if (excelApp != null) {
+                if (xlBook != null) {
+                    releaseObject(xlBook);
+                }
+                try {
+                    excelApp.Quit();
+                }
+                catch (COMException) {
+                }
+                releaseObject(excelApp);
+            }
         }
 
     }

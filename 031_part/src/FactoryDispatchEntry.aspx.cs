@@ -36,7 +36,7 @@ public partial class FactoryDispatchEntry : System.Web.UI.Page
             odba.Fill(ds);
             Session["ErrorPosition"] = "After Filling DataSet";
             // The export buttons read this DataSet from session rather than the grid, so they show
-            // the last displayed result and fail until Display has run once.
+            // the last displayed result; Excel exports nothing until Display has run once.
             Session["IndentReport"] = ds;
             Session["ColNo"] = ds.Tables[0].Columns.Count;
             dgDispatchEntry.DataSource = ds;
@@ -64,8 +64,11 @@ public partial class FactoryDispatchEntry : System.Web.UI.Page
 
         try
         {
-            // Unboxing throws if Display has not stored ColNo yet; only OdbcException is caught
-            // here, so that error escapes the handler.
+            // Nothing is exported until Display has stored ColNo in session.
+            if (Session["ColNo"] == null)
+            {
+                return;
+            }
             int intCols = (int)Session["ColNo"];
             strFileExt = Convert.ToString(Session["ExcelFileExtension"]).ToLower();
 

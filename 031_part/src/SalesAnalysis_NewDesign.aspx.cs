@@ -110,6 +110,15 @@ public class SalesAnalysis_NewDesign : System.Web.UI.Page
         btnExcel.Style.Add("background-color", "rgb(182,211,129)");
     }
 
+    protected override void OnUnload(EventArgs e)
+    {
+        base.OnUnload(e);
+        if (conn != null)
+        {
+            conn.Close();
+        }
+    }
+
     void CreateDynamicButton(string menuid)
     {
         string Query = Request.QueryString["MenuId"].ToString();

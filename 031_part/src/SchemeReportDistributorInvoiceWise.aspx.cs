@@ -194,11 +194,11 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
 
             if (!string.IsNullOrEmpty(selectedAreaID))
             {
-                strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + selectedAreaID + "')) or schemearea in(SELECT Areaid FROM AreaParentList where AreaParentid like '%" + selectedAreaID + "%')) and fromdate >=convert(date,'" + first + "',103) and todate<=convert(date,'" + lastDay + "',103) ORDER BY name";
+                strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + selectedAreaID + "')) or schemearea in(SELECT Areaid FROM AreaParentList where AreaParentid like '%" + selectedAreaID + "%')) and fromdate >=convert(date,'" + first + "',103) and todate<=convert(date,'" + lastDay + "',103)  and IsInvoiceBasedScheme ='1' ORDER BY name";
             }
             else
             {
-                strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + (string)Session["UserAreaID"] + "')) or schemearea in(SELECT Areaid FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + strLoginId + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and fromdate >=convert(date,'" + first + "',103) and todate<=convert(date,'" + lastDay + "',103) ORDER BY name";
+                strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + (string)Session["UserAreaID"] + "')) or schemearea in(SELECT Areaid FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + strLoginId + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and fromdate >=convert(date,'" + first + "',103) and todate<=convert(date,'" + lastDay + "',103)  and IsInvoiceBasedScheme ='1' ORDER BY name";
             }
            
             DataSet ds = genClass.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
@@ -414,7 +414,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 strRemoveClassiQuery = strRemoveClassiQuery.Substring(0, strRemoveClassiQuery.Length - 1);
                 strRemoveClassiQuery = "and " + strRemoveClassiQuery + ")";
                 aceCustomerName.ContextKey = strRemoveClassiQuery;
-                this.ViewState["strAddClassiQuery"] = strAddClassiQuery;
+                this.ViewState["strAddClassiQuery"] = strRemoveClassiQuery;
                 txtCustomerName.Text = "";
             }
             else
@@ -557,6 +557,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 strRemoveClassiQuery = strRemoveClassiQuery.Substring(0, strRemoveClassiQuery.Length - 1);
                 strRemoveClassiQuery = "and " + strRemoveClassiQuery + ")";
                 this.ViewState["sqlRemoveDistriQuery"] = strRemoveClassiQuery;
+                this.ViewState["sqlAddDistQuery"] = strRemoveClassiQuery;
                 LoadDistributorOnRemoveClick();
             }
             else
@@ -997,7 +998,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 }
                 if (CUSId.Trim() != "")
                 {
-                    strCustomer = "\"'" + CUSId + "'\"";
+                    strCustomer = CUSId.Replace("'", "''");
                 }
                 DataSet dsSchemeReport = new DataSet();
 
@@ -1103,6 +1104,8 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
             chkDistributorClass.ClearSelection();
             lstdistributorClassification.Items.Clear();
             aceCustomerName.ContextKey = "";
+            this.ViewState["strAddClassiQuery"] = null;
+            this.ViewState["sqlAddDistQuery"] = null;
             #endregion
             //Loading the Distributor In the list
             LoadDistributor();
@@ -1118,8 +1121,8 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
     {
         this.txtAreaName.Text = "";
         this.ViewState["OldAreaId"] = this.txtAreaID.Value;
-        string originalString = "ViewAreaTreeImage.aspx?parentName=SchemeReportDistributorInvoiceWise&Id=" + Session["UserAreaID"].ToString()+"&AreaId=" + this.txtAreaID.Value;
-        strScript = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=490,height=610,left=230,top=80'); mywin.location.href='" + originalString + "';mywin.focus();</script>";
+        string originalString = "ViewAreaTreeImage.aspx?parentName=SchemeReportDistributorInvoiceWise&Id=" + Session["UserAreaID"].ToString()+"&AreaId=" + HttpUtility.UrlEncode(this.txtAreaID.Value);
+        strScript = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=490,height=610,left=230,top=80'); mywin.location.href='" + HttpUtility.JavaScriptStringEncode(originalString) + "';mywin.focus();</script>";
 
         Response.Write(strScript);
     }
@@ -1767,7 +1770,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                             }
                             else
                             {
-                                strTextValue = oDS.Tables[0].Columns[iCol + 1].ColumnName.ToString().Trim();
+                                strTextValue = iCol + 1 < oDS.Tables[0].Columns.Count ? oDS.Tables[0].Columns[iCol + 1].ColumnName.ToString().Trim() : string.Empty;
                                 if (intEntryCount == 0)
                                 {
                                     if (strColName.IndexOf("_") > 0)

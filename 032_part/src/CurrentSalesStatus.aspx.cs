@@ -88,10 +88,17 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                         // value; a value without an underscore is used whole.
                         dataRecent = genClass.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
                         // If several rows match, the last row's criteria and parameter win.
-                        while (dataRecent.Read())
+                        try
                         {
-                            lblRecentCriteria.Text = dataRecent["criteria"].ToString();
-                            RecentReportParameter = dataRecent["parameter"].ToString();
+                            while (dataRecent.Read())
+                            {
+                                lblRecentCriteria.Text = dataRecent["criteria"].ToString();
+                                RecentReportParameter = dataRecent["parameter"].ToString();
+                            }
+                        }
+                        finally
+                        {
+                            dataRecent.Close();
                         }
                         // Called while RecentReportParameter is set, so the report replays the
                         // saved command instead of building one from the drop-downs.
@@ -148,10 +155,15 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                     // The procedure name is taken from a fixed literal rather than the matched
                     // text, so only these two names reach the SQL.
                     string recentProcedure = recent.Groups[1].Value.Equals("prCurrentSalesStatusSpecific", StringComparison.OrdinalIgnoreCase) ? "prCurrentSalesStatusSpecific" : "prCurrentSalesStatusGeneric";
-                    sqlDAdapter = CreateStatusAdapter(recentProcedure, recent.Groups[2].Value.Replace("''", "'"), recent.Groups[3].Value, recent.Groups[4].Value);
-                    // Takes the 15 characters after the first quote as the user code; a shorter
-                    // code throws here and the report is not shown.
-                    Id = RecentReportParameter.Substring(RecentReportParameter.IndexOf('\'') + 1, 15);
+                    string recentUser = recent.Groups[2].Value.Replace("''", "'");
+                    // Only user codes offered in the executive list for this login can be replayed.
+                    if (ddlExecutive.Items.FindByValue(recentUser) == null)
+                    {
+                        throw new InvalidOperationException("Recent report user is not available.");
+                    }
+                    sqlDAdapter = CreateStatusAdapter(recentProcedure, recentUser, recent.Groups[3].Value, recent.Groups[4].Value);
+                    // The user code read back from the saved command selects the layout.
+                    Id = recentUser;
                 }
                 else
                 {

@@ -404,7 +404,9 @@ public partial class DistributorTarget : System.Web.UI.Page, System.Web.SessionS
     {
         // Clear all Entry
         cmbDistributor.SelectedIndex = 0;
+        Session["distId"] = cmbDistributor.SelectedValue;
         cmbYear.SelectedIndex = 0;
+        Session["Year"] = cmbYear.SelectedValue;
         dgDistributorTarget.DataSource = null;
         dgDistributorTarget.DataBind();
         navigatorsetting(false);

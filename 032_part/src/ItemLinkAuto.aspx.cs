@@ -757,7 +757,7 @@ public partial class ItemLinkAuto : System.Web.UI.Page
 
                                         DataTable dt1 = (DataTable)Session["dtOneToOneLinkCust"];
                                         Session["dtOneToOneLinkCust"] = null;
-                                        DataTable dtFinal = dt1.Clone();
+                                        DataTable dtFinal = dt1.Copy();
                                         if (Convert.ToBoolean(Session["checkFirsttime"].ToString()))
                                         {
                                             DataRow dtrow = dtFinal.NewRow();
@@ -898,6 +898,7 @@ public partial class ItemLinkAuto : System.Web.UI.Page
     {
         export.WriteToLog("ItemLinkAuto","Click Auto Link Button");
         strUserId = Session["UserId"].ToString();
+        lblErrorMsg.Text = string.Empty;
         strFromDate = txtFromDate.Text;
         strToDate = txtToDate.Text;
 

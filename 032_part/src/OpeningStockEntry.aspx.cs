@@ -213,6 +213,7 @@ public partial class OpeningStockEntry : System.Web.UI.Page
         string strDistributorAreaId = string.Empty;
         DataSet pricelist = new DataSet();
         string strTablename = string.Empty;
+        OdbcTransaction tran = null;
         try
         {
             // The selected stock basis picks the target table: index 0 writes OPENINGSTOCK, any
@@ -226,6 +227,7 @@ public partial class OpeningStockEntry : System.Web.UI.Page
                 strTablename = "OPENINGSTOCKTPWISE";
             }
             con.Open();
+            tran = con.BeginTransaction();
             foreach (DataGridItem _dgi in dgDistItemOpeningStock.Items)
             {
                 strPrdCode = _dgi.Cells[8].Text;
@@ -303,17 +305,25 @@ public partial class OpeningStockEntry : System.Web.UI.Page
                         cmd = new OdbcCommand(sql, con);
                         AddOpeningStockParameters(cmd, strPrdCode, decTotal);
                     }
+                    cmd.Transaction = tran;
                     cmd.ExecuteNonQuery();
-                    // A failed insert jumps to the catch, so rows already written stay written and
-                    // there is no transaction to undo them.
+                    // A failed insert jumps to the catch, which rolls back the rows already
+                    // written in this save.
                     lblSaveMessage.Text = "Updated Successfully";
                     btnUpdate.Enabled = false;
                 }
             }
+            tran.Commit();
         }
         catch (Exception ex)
         {
             exp.WriteToLog("OpeningStockEntry.aspx.cs :Page_Load ", ex.ToString());
+            if (tran != null)
+            {
+                try { tran.Rollback(); } catch (Exception) { }
+            }
+            lblSaveMessage.Text = "Update failed; no rows were saved.";
+            btnUpdate.Enabled = true;
         }
         finally
         {

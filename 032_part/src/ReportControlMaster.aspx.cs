@@ -36,7 +36,7 @@ public partial class ReportControlMaster : System.Web.UI.Page
     #endregion
     #region BtnClick
     /// <summary>
-    /// The connection opened here is never closed on this page; the handlers replace it with new
+    /// The connection opened here is closed at the end of the load; the handlers open their own
     /// ones.
     /// </summary>
     protected void Page_Load(object sender, EventArgs e)
@@ -126,6 +126,7 @@ public partial class ReportControlMaster : System.Web.UI.Page
                 dsCriteria.Tables["MyGroup"].Rows.Add("AREALEVEL");
             }
         }
+        con.Close();
     }
     #endregion
     #region BtnClick
@@ -161,6 +162,7 @@ public partial class ReportControlMaster : System.Web.UI.Page
                 // Values map by position to name, group, applicability flag and a fixed 'false'
                 // fourth column.
                 insertSql = "insert into ReportControlMaster values(?,?,?,'false')";
+                con.Close();
                 con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                 con.Open();
                 cmd = new OdbcCommand(insertSql, con);
@@ -175,6 +177,11 @@ public partial class ReportControlMaster : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnSave_Click() Function", ex.ToString());
+            lblMessage.Text = "Save failed, please try again";
+        }
+        finally
+        {
+            con.Close();
         }
     }
 
@@ -190,11 +197,18 @@ public partial class ReportControlMaster : System.Web.UI.Page
         // being edited.
         insertSql = "Update ReportControlMaster set ControlName = ? where ControlId = ?";
         con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-        con.Open();
-        cmd = new OdbcCommand(insertSql, con);
-        cmd.Parameters.AddWithValue("@ControlName", txtControlName.Text);
-        cmd.Parameters.AddWithValue("@ControlId", cmbControl.SelectedItem.Text);
-        cmd.ExecuteNonQuery();
+        try
+        {
+            con.Open();
+            cmd = new OdbcCommand(insertSql, con);
+            cmd.Parameters.AddWithValue("@ControlName", txtControlName.Text);
+            cmd.Parameters.AddWithValue("@ControlId", cmbControl.SelectedItem.Text);
+            cmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            con.Close();
+        }
 
         Session["ErrorPosition"] = "After cmd.ExecuteNonQuery()";
         btnSave.Enabled = true;

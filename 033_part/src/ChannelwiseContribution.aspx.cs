@@ -57,6 +57,7 @@ public partial class ChannelwiseContribution : System.Web.UI.Page
                     lblRecentCriteria.Text = dataReader["criteria"].ToString();
                     RecentReportParameter = dataReader["parameter"].ToString();
                 }
+                dataReader.Close();
                 // The report is regenerated on first load with the stored parameters.
                 // RecentReportParameter must be set before this call, because that field is what
                 // makes btnGenerate_Click take the replay path.

@@ -132,10 +132,9 @@ public partial class BrandLaunching : System.Web.UI.Page
 
                 foreach (ListItem Li in lstRows.Items)
                 {
-                    // The Contains check works on the joined string, not on whole values. A value
-                    // that is a substring of one already added is skipped, so ordering matters
-                    // here.
-                    if (!strRows.Contains(Li.Value))
+                    // The Contains check compares whole comma-delimited values, so a value that
+                    // is a substring of one already added is still included.
+                    if (!("," + strRows).Contains("," + Li.Value + ","))
                     {
                         strRows = strRows + Li.Value + ",";
 
@@ -339,14 +338,18 @@ public partial class BrandLaunching : System.Web.UI.Page
 
 
         ControlId = "516";
-        // Substring(0, Length - 1) throws when no item, row or order-by entry has been chosen,
-        // because the string is empty. As a result, fvClause is never empty when the check below
-        // is reached.
+        if (itemIds == "" || strRows == "" || strOrderBy == "")
+        {
+            lblErrorMessage.Text = "Select Items, Row Controls and Order By Control";
+            return;
+        }
+        // Substring(0, Length - 1) drops the trailing comma. Empty selections return above, so
+        // fvClause is never empty when the check below is reached.
         fvClause = UserId + "_" + ddlBrand.SelectedValue.ToString() + "_" + itemIds.Substring(0, itemIds.Length - 1) + "_" + strRows.Substring(0, strRows.Length - 1) + "_" + strOrderBy.Substring(0, strOrderBy.Length - 1) + "_" + lblFromDt.Text + "_" + lblToDt.Text + "_" + txtNoOfMonths.Text;
 
         if (fvClause != "")
         {
-            string url = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + fvClause + "&ReportHead=&ID=";
+            string url = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + HttpUtility.UrlEncode(fvClause) + "&ReportHead=&ID=";
             string strScript = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");mywin.location.href=\"" + url + "\";mywin.focus();</script>";
             Response.Write(strScript);
         }

@@ -78,6 +78,7 @@ public partial class DailyStockAndSales : System.Web.UI.Page
                     RecentReportParameter = RecentReportParameter.Substring(0, RecentReportParameter.IndexOf('_'));
 
                 }
+                drd.Close();
                 btnGenerate_Click(sender, e);
             }
             
@@ -163,6 +164,8 @@ public partial class DailyStockAndSales : System.Web.UI.Page
                 }
 
                 lblRecentCriteria.Text = "";
+                ViewState["str1"] = str1;
+                ViewState["str2"] = str2;
 
                 execStmt =  "'" + dtFromDate.ToString("yyyy-MM-dd") + "'" + "," + "'" + dtToDate.ToString("yyyy-MM-dd") + "'" + "," + "'" + cmbDistributor.SelectedValue + "'" + "_" + strBrandid + "_" + strItemsizeid;
                 execStmtCriteria = "FROMDATE:" + dtFromDate.ToString("yyyy-MM-dd") + ", TODATE:" + dtToDate.ToString("yyyy-MM-dd") + ", DISTRIBUTOR:" + cmbDistributor.SelectedItem.ToString() + ", BRAND:" + strBrand + ", ITEMSIZE:" + strItemsize;
@@ -250,10 +253,14 @@ public partial class DailyStockAndSales : System.Web.UI.Page
     protected void btnAddFavourite_Click(object sender, EventArgs e)
     {
         ControlId = "521";
+        dtFromDate = DateTime.Parse(txtFromDate.Text);
+        dtToDate = DateTime.Parse(txtToDate.Text);
+        str1 = (string)ViewState["str1"];
+        str2 = (string)ViewState["str2"];
         fvClause = dtFromDate.ToString("yyyy-MM-dd") + "_" + dtToDate.ToString("yyyy-MM-dd") + "_" + "" + cmbDistributor.SelectedValue + "" + "_" + str1 + "_" + str2;
         
 
-        string pagepath = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=" + "" + "&selection=" + fvClause + "&ReportHead=" + "" + "&ID=";
+        string pagepath = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=" + "" + "&selection=" + HttpUtility.UrlEncode(fvClause) + "&ReportHead=" + "" + "&ID=";
         string s = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");mywin.location.href=\"" + pagepath + "\";mywin.focus();</script>";
         Response.Write(s);
     }

@@ -159,7 +159,12 @@ public partial class DispatchOrderProducts : System.Web.UI.Page
                 odbctrans.Rollback();
             }
             exp.WriteToLog("DispatchOrderProducts.aspx.cs:In btnSave_Click() Function", ex.ToString());
-
+            Response.Write("<script language='javascript'>alert('The dispatch details could not be saved.');</script>");
+            return;
+        }
+        finally
+        {
+            conn.Close();
         }
 
         Response.Write("<script language='javascript'> {window.opener.document.getElementById('btnGo').click(); }</script>");

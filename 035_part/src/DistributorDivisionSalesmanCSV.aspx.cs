@@ -101,12 +101,13 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
                 //checking for csv fileName heading
                 bool headingsCheck = true;
                 string savePath = string.Empty;
-                string fileName = Path.GetFileName(this.fupImportCSV.PostedFile.FileName);
+                string fileName = Guid.NewGuid().ToString("N") + ".csv";
                 savePath = Server.MapPath("ManualExcelSheet") + "\\" + fileName;
 
                 this.fupImportCSV.PostedFile.SaveAs(savePath);
 
                 DataTable dtCSV = ReadCSVToTable(Server.MapPath("ManualExcelSheet"), fileName, "*");
+                File.Delete(savePath);
                 if (rbDisDivSalesman.Checked == true)
                 {
                     string[] csvHeadingSplit = csvHeading.Split(',');
@@ -163,6 +164,7 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
                         successMsg.Text = "CSV File is valid file.";
                         errorMsg.Text = "";
                         this.ViewState["ValidDistDivSalesmanData"] = dtCSV;
+                        this.ViewState["ValidDistDivSalesmanMode"] = rbDisDivSalesman.Checked;
                     }
                 }
                 else
@@ -337,20 +339,27 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
         conn.ConnectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
         DataTable dtValidCSVDetails = new DataTable();
         string sqlQuery = string.Empty;
+        OdbcTransaction tran = null;
         try
         {
             Reset();
             dtValidCSVDetails = (DataTable)this.ViewState["ValidDistDivSalesmanData"];
+            if (!(this.ViewState["ValidDistDivSalesmanMode"] is bool) || (bool)this.ViewState["ValidDistDivSalesmanMode"] != rbDisDivSalesman.Checked)
+            {
+                dtValidCSVDetails = null;
+            }
             if (dtValidCSVDetails != null && dtValidCSVDetails.Rows.Count > 0)
             {
                 this.ViewState["InValidDistDivSalesmanData"] = null;
+                conn.Open();
+                tran = conn.BeginTransaction();
                 for (int i = 0; i < dtValidCSVDetails.Rows.Count; i++)
                 {
                     if (rbDisDivSalesman.Checked == true)
                     {
                         sqlQuery = "insert into DISTRIBUTORDIVISIONSALESMAN(DistributorId,DivisionId,UserId,AutoDumpMailer,AutoNewPartyMailer) values";
                         sqlQuery = sqlQuery + " ('" + SqlText(dtValidCSVDetails.Rows[i][0]) + "','" + SqlText(dtValidCSVDetails.Rows[i][1]) + "','" + SqlText(dtValidCSVDetails.Rows[i][2]) + "','" + SqlText(dtValidCSVDetails.Rows[i][3]) + "','" + SqlText(dtValidCSVDetails.Rows[i][4]) + "')";
-                        dmGen.ExecuteSQLQuery(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], sqlQuery);
+                        new OdbcCommand(sqlQuery, conn, tran).ExecuteNonQuery();
                     }
                     if (rbDisDivVerification.Checked == true)
                     {
@@ -362,9 +371,10 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
                         }
                         sqlQuery = "insert into DISTRIBUTORDIVISIONVERIFICATION(DistributorId,DivisionId,IsValidated,ValidatedFromDate) values";
                         sqlQuery = sqlQuery + " ('" + SqlText(dtValidCSVDetails.Rows[i][0]) + "','" + SqlText(dtValidCSVDetails.Rows[i][1]) + "','" + SqlText(dtValidCSVDetails.Rows[i][2]) + "','" + SqlText(dtValidCSVDetails.Rows[i][3]) + "')";
-                        dmGen.ExecuteSQLQuery(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], sqlQuery);
+                        new OdbcCommand(sqlQuery, conn, tran).ExecuteNonQuery();
                     }
                 }
+                tran.Commit();
                 successMsg.Text = "Data saved successfully";
             }
             else
@@ -383,6 +393,15 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
         catch (Exception ex)
         {
             export.WriteToLog("ImportOpeningStockCSV.aspx.cs :btnInsertCSV_Click()", ex.ToString());
+            if (tran != null && tran.Connection != null)
+            {
+                tran.Rollback();
+            }
+            errorMsg.Text = "Error while saving data";
+        }
+        finally
+        {
+            conn.Close();
         }
     }
 

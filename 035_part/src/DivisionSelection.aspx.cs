@@ -68,6 +68,7 @@ public partial class DivisionSelection : System.Web.UI.Page
             {
                 updateSql = "Update UserMaster set LoginStatus='true' where Id=? and Name=? and type <> '1'";
 
+                conn.Close();
                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                 conn.Open();
                 Session["ErrorPosition"] = "After OdbcConnection";
@@ -81,7 +82,8 @@ public partial class DivisionSelection : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-
+            if (!(ex is System.Threading.ThreadAbortException))
+                exp.WriteToLog("DivisionSelection ASPX.CS, btnLogin_Click Event", ex.ToString());
         }
         finally
         {

@@ -478,6 +478,10 @@ public partial class NewPartyUpdateTargetId : System.Web.UI.Page
                 {
                     conn.Close();
                 }
+                if (con.State == ConnectionState.Open)
+                {
+                    con.Close();
+                }
             }
         }
         else

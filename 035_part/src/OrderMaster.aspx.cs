@@ -163,6 +163,7 @@ public partial class OrderMaster : System.Web.UI.Page
     private void btnDelete_Click(object sender, System.EventArgs e)
     {
         DataView orderdv = (DataView)Session["ds"];
+        if (orderdv == null) return;
         DataTable orderdt = orderdv.ToTable();
         foreach (DataGridItem dgi in dgOrder.Items)
         {

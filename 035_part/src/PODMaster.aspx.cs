@@ -172,6 +172,7 @@ public partial class PODMaster : System.Web.UI.Page
         string strReportDataSource= string.Empty;
         DataTable objRssItem = new DataTable();
         string strProClaimzApiUrl = strAPIUrl;
+        lblReport.Text = string.Empty;
         try
         {
             if (string.IsNullOrEmpty(strProClaimzApiUrl))

@@ -48,6 +48,7 @@ public partial class SecondarySales : System.Web.UI.Page
                    lblRecentCriteria.Text = oRd["criteria"].ToString();
                    RecentReportParameter = oRd["parameter"].ToString();
                }
+               oRd.Close();
                btnGenerate_Click(sender, e);
            }
            

@@ -258,6 +258,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
                         else if (dsQuestion.Tables[0].Rows[i][3].ToString() == "2")
                         {
                             TextBox txtBox = (TextBox)tblQuestions.FindControl("txt_" + i.ToString() + j.ToString());
+                            if (txtBox.Text.Trim() == "") continue;
                             answerValue = ToSqlNumber(txtBox.Text);
 
                             updateanswer = "UPDATE TSMSurveyAnswers SET AnswerValue = " + answerValue + ",CreatedDate = '" + DateTime.Now.ToString("dd-MMM-yyyy") + "' WHERE TSMSurveyId = " + int.Parse(Session["TSMSurveyId"].ToString()) + " and QuestionId = " + promoAns + " and ItemId = '" + itemId + "'";
@@ -346,6 +347,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
                         {
                             RadioButtonList rbList = (RadioButtonList)tblQuestions.FindControl("rbList_" + i.ToString() + dsQuestion.Tables[0].Columns[j].ColumnName.ToString());
                             answerValue = rbList.SelectedValue.ToString();
+                            if (answerValue == "") continue;
 
                             insertAnswer = "INSERT INTO TSMSurveyAnswers VALUES(" + int.Parse(Session["TSMSurveyId"].ToString()) + "," + promoAns + ",'" + itemId + "'," + answerValue + ",'" + DateTime.Now.ToString("dd-MMM-yyyy") + "')";
                             genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], insertAnswer);
@@ -684,7 +686,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
  
 
 
-        Cache["cols"] = gdCompitition.Columns;
+        Session["cols"] = gdCompitition.Columns;
 
         Session["CompititionData"] = "1";
         #endregion
@@ -693,7 +695,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
     protected void restore_columns()
     {
 
-        DataControlFieldCollection flds = (DataControlFieldCollection)Cache["cols"];
+        DataControlFieldCollection flds = (DataControlFieldCollection)Session["cols"];
 
         gdCompitition.Columns.Clear();
 
@@ -840,7 +842,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
         }
         catch (Exception)
         {
-
+            throw;
         }
 
     }

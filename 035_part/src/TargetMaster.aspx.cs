@@ -421,7 +421,7 @@ public partial class TargetMaster : System.Web.UI.Page
         DataSet myDS1 = new DataSet();
         OdbcConnection mycon = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
         mycon.Open();
-        string myQuery = "Select * from View_SchemeInfo where SchemeId in (" + myId + ")";
+        string myQuery = "Select * from View_SchemeInfo where SchemeId in (" + (myId == "" ? "NULL" : myId) + ")";
 
         OdbcDataAdapter myDA = new OdbcDataAdapter(myQuery, mycon);
 
@@ -459,7 +459,7 @@ public partial class TargetMaster : System.Web.UI.Page
 
         string strFileName = "";
         string serverPath = "";
-        strFileName = (string)Session["UserName"] + "_TargetMaster_" + Convert.ToString(DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
+        strFileName = (string)Session["UserName"] + "_TargetMaster_" + Convert.ToString(DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "_" + Guid.NewGuid().ToString("N") + ".xls";
         serverPath = Server.MapPath(strFileName);
         if (System.IO.File.Exists(serverPath))
         {

@@ -369,9 +369,8 @@ public partial class VolumePerformance : System.Web.UI.Page
                                 {
                                     if (CName.IndexOf("_") > 0)
                                         str = CName.Substring(0, CName.IndexOf("_"));
-                                    temp++;
                                 }
-                                else if (DistributorName.IndexOf("_") == -1 || DistributorName.Substring(0, DistributorName.IndexOf("_")) != str)
+                                if (DistributorName.IndexOf("_") == -1 || DistributorName.Substring(0, DistributorName.IndexOf("_")) != str)
                                 {
                                     l = 1;
                                     temp++;

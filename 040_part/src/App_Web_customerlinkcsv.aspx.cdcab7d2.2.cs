@@ -40,6 +40,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
         ucId.Redirect();
     }
 
+    private bool isAccessDenied;
     protected void Page_Load(object sender, EventArgs e)
     {
 
@@ -70,6 +71,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 this.Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
             }
 
             conUrl.Close();
@@ -127,6 +129,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
     }
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string HtmlString = "";
         string Path = string.Empty;
         string Script = string.Empty;
@@ -193,6 +199,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
 
     protected void btnImportExcel_click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
 
         lblMessage.Text = "";
         errLbl.Text = "";
@@ -623,7 +633,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                 }
 
                 DataSet ds2 = new DataSet();
-                ds2.Tables.Add(ds1);
+                if (isCustomerlinkBulkUpdate) ds2 = ds; else ds2.Tables.Add(dtLog.Copy());
                 Session["dsLog"] = ds2;
 
                 if (!string.IsNullOrEmpty(CustomerLink_BulkUpdate))
@@ -647,6 +657,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("OfflineEntry page, btnImportExcel_click method", ex.Message);
+            if (isCustomerlinkBulkUpdate)
+            {
+                genObj.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], "UPDATE SETTINGS SET NAME='0', Remark ='" + EscapeSql((string)Session["LoginId"] + "|Linking in progress From CustomerinkCSV.aspx page") + "' where id='BlockImportingProcess'");
+            }
             errLbl.Text = "Error While Imporing Excel Sheet.";
             WriteToSelsalixAuditLog("Logging out for Customer Link Update Through CSV with exception");
         }

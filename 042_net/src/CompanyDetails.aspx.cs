@@ -149,6 +149,10 @@ public partial class CompanyDetails : System.Web.UI.Page
                                 catch (Exception)
                                 {
                                 }
+                                finally
+                                {
+                                    dr.Close();
+                                }
                         }                        
                         }
                         else
@@ -167,6 +171,13 @@ public partial class CompanyDetails : System.Web.UI.Page
             exp.WriteToLog("CompanyDetails.aspx.cs :Page load", ex.Message);
             if (errLabel.Text == "")
             errLabel.Text = "Error while creating Company Master,Error : " + ex.Message;
+        }
+        finally
+        {
+            if (con != null)
+            {
+                con.Close();
+            }
         }
     }
 
@@ -198,9 +209,9 @@ public partial class CompanyDetails : System.Web.UI.Page
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         OdbcTransaction oTrn = null;
+        OdbcConnection con = null;
         try
         {
-            OdbcConnection con;
             con = new OdbcConnection();
 
             con.ConnectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
@@ -338,6 +349,10 @@ public partial class CompanyDetails : System.Web.UI.Page
         }
         finally
         {
+            if (con != null)
+            {
+                con.Close();
+            }
             // A non-empty label means failure, so the popup stays open to show it. On success, the
             // opener's refresh button is clicked and the window closes.
             if (errLabel.Text == "")

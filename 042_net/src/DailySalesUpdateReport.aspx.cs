@@ -184,8 +184,8 @@ public partial class DailySalesUpdateReport : System.Web.UI.Page
 
             string strTitle = string.Empty;
 
-            // The dataset is stored only when the first table has rows. If that table is empty, no
-            // message is shown and lblTable keeps its previous content.
+            // The dataset is stored only when the first table has rows. If that table is empty, a
+            // message is shown and the previous table and dataset are cleared.
             if (DailySUR.Tables.Count > 0)
             {
                 if (DailySUR.Tables[0].Rows.Count > 0)
@@ -210,6 +210,13 @@ public partial class DailySalesUpdateReport : System.Web.UI.Page
                     lnkBtnFavoutrite.Visible = true;
                     Session["fvrowGrp" + dtTimeStamp] = "";
                     Session["selection" + dtTimeStamp] = strCriteria;
+                }
+                else
+                {
+                    lblErrorMsg.Text = "Data not found";
+                    lblTable.Text = string.Empty;
+                    this.ViewState["dsDailySUR"] = null;
+                    this.ViewState["strCriteria"] = null;
                 }
             }
             else
@@ -561,14 +568,16 @@ public partial class DailySalesUpdateReport : System.Web.UI.Page
                                         // with the same column-1 value and the same value in
                                         // column j. Rowcounter becomes the rowspan for this cell,
                                         // and maxRow is the offset of the next row to compare.
-                                        // Both are reset to 1 only when a spanned cell is written.
+                                        // Both start at 1 for each cell.
+                                        Rowcounter = 1;
+                                        maxRow = 1;
                                         while (i < oDS.Tables[0].Rows.Count - 1 && oDS.Tables[0].Rows.Count > i + maxRow && j > 0 && oDS.Tables[0].Rows[i][1].ToString() == oDS.Tables[0].Rows[i + maxRow][1].ToString() && oDS.Tables[0].Rows[i][j].ToString() == oDS.Tables[0].Rows[i + maxRow][j].ToString())
                                         {
                                             if (i == 0)
                                             {
                                                 Rowcounter += 1;
                                             }
-                                            else if (i > 0 && oDS.Tables[0].Rows[i][1].ToString() != oDS.Tables[0].Rows[i - 1][1].ToString())
+                                            else if (i > 0 && (oDS.Tables[0].Rows[i][1].ToString() != oDS.Tables[0].Rows[i - 1][1].ToString() || oDS.Tables[0].Rows[i][j].ToString() != oDS.Tables[0].Rows[i - 1][j].ToString()))
                                             {
                                                 Rowcounter += 1;
                                             }

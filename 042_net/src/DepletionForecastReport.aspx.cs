@@ -81,6 +81,7 @@ public partial class DepletionForecastReport : System.Web.UI.Page
                         lblRecentCriteria.Text = MyDataReader2["criteria"].ToString();
                         RecentReportParameter = MyDataReader2["parameter"].ToString();
                     }
+                    MyDataReader2.Close();
                     btnGo_Click(sender, e);
                 }
             }
@@ -94,6 +95,13 @@ public partial class DepletionForecastReport : System.Web.UI.Page
         try
         {
             HttpContext.Current.Session["GeneratedOnDateTime"] = DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss");
+
+            if (RecentReportParameter != "")
+            {
+                DateTime recentFrom = DateTime.Parse(SplitQuotedParameters(RecentReportParameter)[1]);
+                ddlMonth.SelectedIndex = recentFrom.Month - 1;
+                ddlYear.SelectedValue = recentFrom.Year.ToString();
+            }
 
             int month = ddlMonth.SelectedIndex;
             month = month + 1;
@@ -152,8 +160,10 @@ public partial class DepletionForecastReport : System.Web.UI.Page
             lblReport.Text = strMessage;
             btnExcel.Enabled = true;
         }
-        catch (Exception) 
+        catch (Exception ex) 
         {
+            exp.WriteToLog("DepletionForecastReport.aspx.cs :btnGo_Click()", ex.ToString());
+            lblReport.Text = "The report could not be generated.";
         }
         finally
         {

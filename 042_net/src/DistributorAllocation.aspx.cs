@@ -282,12 +282,13 @@ public partial class DistributorAllocation : System.Web.UI.Page
                         seqNo = 1;
                     }
                 }
+                sno.Close();
                 #endregion
                 if (isUpdate == "Update" && ddlDistributor.SelectedIndex > 0 && ddlCondition.SelectedIndex > 0)
                 {
                     strCmd = "UPDATE DISTRIBUTORALLOCATION SET WHERECLAUSE =? WHERE DISTRIBUTORID=? AND SERIALNO =?";
                     cmd = new OdbcCommand(strCmd, conn);
-                    cmd.Parameters.AddWithValue("@WhereClause", DistWhrCond.Replace("''", "'") + strValue);
+                    cmd.Parameters.AddWithValue("@WhereClause", (DistWhrCond + strValue).Replace("''", "'"));
                     cmd.Parameters.AddWithValue("@DistributorId", ddlDistributor.SelectedItem.Value);
                     cmd.Parameters.AddWithValue("@SerialNo", ddlCondition.SelectedItem.Value);
                     cmd.ExecuteNonQuery();
@@ -321,6 +322,7 @@ public partial class DistributorAllocation : System.Web.UI.Page
         catch (Exception Ex)
         {
             exp.WriteToLog("DistributorAllocation.aspx.cs : btSave_Click ", Ex.ToString());
+            lblErrorMessage.Text = "Allocation could not be saved";
         }
         finally
         {

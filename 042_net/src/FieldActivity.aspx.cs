@@ -137,8 +137,11 @@ public partial class FieldActivity : System.Web.UI.Page
         // A new search starts at page 0, since an old index could exceed the page count of the new
         // result.
         dgBrand.CurrentPageIndex = 0;
-        Session["BrandPgIndex"] = 0;
         Search();
+        Session["BrandPgIndex"] = dgBrand.CurrentPageIndex;
+        Session["BrandPgCount"] = dgBrand.PageCount;
+        Session["OldDataSet"] = dgBrand.Items.Count;
+        Session["Pages"] = dgBrand.PageCount * dgBrand.Items.Count;
         btnSelectedRecord.Visible = true;
     }
 

@@ -149,14 +149,16 @@ public partial class ImportPostProcess : System.Web.UI.Page
 
     public DataTable createPostFavouriteXML()
     {
+        OdbcConnection con = null;
         try
         {
             ConString = ConfigurationSettings.AppSettings["ConnectionString"];
-            OdbcConnection con = new OdbcConnection(ConString);
-            // The command is bound to the first connection object, but it is the reassigned con
-            // that gets opened, so the command's own connection is never opened.
+            con = new OdbcConnection(ConString);
+            // The command is first bound to the first connection object, then rebound to the
+            // reassigned con that gets opened.
             OdbcCommand cmd = new OdbcCommand("select name from settings where id='SAPLMAILERPATH'", con);
             con = new OdbcConnection(ConString);
+            cmd.Connection = con;
             con.Open();
             strSAPLMailerPath = cmd.ExecuteScalar().ToString();
             dtFav = new DataTable();
@@ -213,7 +215,7 @@ public partial class ImportPostProcess : System.Web.UI.Page
             // An empty file with only the schema is written first, so the file exists even if the
             // procedure call below fails.
             dtPostFav.WriteXml(strSAPLMailerPath + "//PostFavouriteReports.xml");
-            SqlConnection cn;
+            SqlConnection cn = null;
             SqlCommand cmdPost;
             DataSet ds = new DataSet();
             string sPage = "";
@@ -260,10 +262,18 @@ public partial class ImportPostProcess : System.Web.UI.Page
                 {
                     con.Close();
                 }
+                if (cn != null && cn.State == System.Data.ConnectionState.Open)
+                {
+                    cn.Close();
+                }
             }
         }
         catch (Exception ex)
         {
+            if (con != null && con.State == System.Data.ConnectionState.Open)
+            {
+                con.Close();
+            }
             objFileAddToDB.WriteToFavLogFile("createPostFavouriteXML", ex.Message.ToString() + " " + (ex.InnerException != null ? ex.InnerException.ToString() : ""));
         }
         // If the procedure call fails, the caller still gets the empty schema table built above.

@@ -87,7 +87,16 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
             strDynVisible[iter] = rdr["Visible"].ToString();
             iter++;
         }
+        rdr.Close();
+        cmd.Dispose();
 
+    }
+
+    protected override void OnUnload(EventArgs e)
+    {
+        base.OnUnload(e);
+        if (conn != null) conn.Close();
+        if (con != null) con.Close();
     }
 
     protected void btnCreateExcel_Click(object sender, EventArgs e)
@@ -278,6 +287,9 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                 catch(Exception ex)
                 {
                     ex.Message.ToString();
+                    exp.WriteToLog("OrderRecieveExcel, btnCreateExcel_Click", ex.Message);
+                    lblMsg.Text = "Unable to create Excel sheet";
+                    return;
                 }
                 finally
                 {
@@ -312,8 +324,8 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
 
     protected void btnImport_Click(object sender, EventArgs e)
     {
-        ImportExcel();
         lblMsg.Text = "Import Successful";
+        ImportExcel();
     }
 
     public void ImportExcel()
@@ -332,6 +344,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
         {
             if (name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0 || !System.IO.Path.GetExtension(name).StartsWith(".xls"))
             {
+                lblMsg.Text = "Invalid file";
                 return;
             }
 
@@ -395,6 +408,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                             OdbcDataReader rdr = cmdSel.ExecuteReader();
                             if (!(rdr.Read()))
                             {
+                                rdr.Close();
                                 orderId = g.FillZero(g.GetNextID(strConn, "OrderReceivedMaster", "Id").ToString(), 15);
 
                                 strQuery = "insert into Orderreceivedmaster(id,distributorid,indentdate,dispatchdate,remarks, contact) values(?,?,?,?,'trailImport','')";
@@ -419,6 +433,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                             else
                             {
                                 orderId = rdr["Id"].ToString();
+                                rdr.Close();
 
                                 strCmd = "Select Id FROM orderplacedmaster WHERE OrderReceivedId= ?";
                                 cmd = new OdbcCommand(strCmd, conn);
@@ -497,6 +512,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                     {
                         lblMsg.Text = "Excel Sheet Does Not Contain Data";
                         ex.Message.ToString();
+                        exp.WriteToLog("CXls Class, ImportExcel Function", ex.Message);
                     }
                     finally
                     {
@@ -510,6 +526,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("CXls Class, ImportExcel Function", ex.Message);
+            lblMsg.Text = "Import Failed";
         }
 
 

@@ -128,6 +128,7 @@ public partial class RouteDetails : System.Web.UI.Page
                     }
                     this.ViewState["AreaIDToDelete"] = ds.Tables[0];
                     strValuesBeforeChanegs = "RouteAreaID='" + strMultipleAreaID + "'  and Name='" + txtName.Text + "' and  Alias='" + txtAlias.Text + "'and  Active = '" + IsActive + "' for ID ='" + RouteID + "' ";
+                    this.ViewState["ValuesBeforeChanges"] = strValuesBeforeChanegs;
                     this.ViewState["TempUserArea"] = strMultipleAreaID;
                     this.ViewState["OldAreas"] = strMultipleAreaID;
                     if (!string.IsNullOrEmpty(strMultipleAreaID))
@@ -137,6 +138,7 @@ public partial class RouteDetails : System.Web.UI.Page
                             string[] strarr = strMultipleAreaID.Split(new Char[] { ',' });
                             foreach (string str in strarr)
                             {
+                                dr.Close();
                                 cm = new OdbcCommand();
                                 cm.Connection = con;
                                 cm.CommandText = " select Area ,Areaid from AreaParentList where Areaid ='" + SqlText(str) + "'";
@@ -171,6 +173,13 @@ public partial class RouteDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            exp.WriteToLog("RouteDetails.aspx.cs :Page_Load", ex.Message);
+            errLabel.Text = "Error while loading Route Master,Error : " + ex.Message;
+        }
+        finally
+        {
+            if (con != null)
+                con.Close();
         }
     }
 
@@ -242,12 +251,12 @@ public partial class RouteDetails : System.Web.UI.Page
             {
                 if (Request.QueryString["id"] != "")
                 {
-                    AddQuery = "select count(*) from routemaster where Name = '" + SqlText(strAlias) + "' and Id <> '" + SqlText(RouteID) + "'";
+                    AddQuery = "select count(*) from routemaster where Alias = '" + SqlText(strAlias) + "' and Id <> '" + SqlText(RouteID) + "'";
                 }
 
                 else
                 {
-                    AddQuery = "select count(*) from routemaster where Name = '" + SqlText(strAlias) + "'";
+                    AddQuery = "select count(*) from routemaster where Alias = '" + SqlText(strAlias) + "'";
                 }
 
                 sqlCount = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], AddQuery);
@@ -387,6 +396,7 @@ public partial class RouteDetails : System.Web.UI.Page
                                 }
                                 catch (Exception lx)
                                 {
+                                    errLabel.Text = "Error while updating Route Master,Error : " + lx.Message;
                                     tr.Rollback();
                                     exp.WriteToLog("RouteDetails.aspx.cs :btnUpdate_Click while updating records to database", lx.Message);
                                 }
@@ -395,9 +405,10 @@ public partial class RouteDetails : System.Web.UI.Page
                                     cnn.Close();
                                 }
                             }
-                            strValuesAfterChange = strValuesBeforeChanegs + " Changed to " + strValuesAfterChange;
-                            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
-                                (string)Session["UserId"], strValuesAfterChange, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                            strValuesAfterChange = (string)this.ViewState["ValuesBeforeChanges"] + " Changed to " + strValuesAfterChange;
+                            if (errLabel.Text == "")
+                                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
+                                    (string)Session["UserId"], strValuesAfterChange, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
                         }
                         //for Add New Route
                         else
@@ -443,6 +454,7 @@ public partial class RouteDetails : System.Web.UI.Page
                                 }
                                 catch (Exception lx)
                                 {
+                                    errLabel.Text = "Error while creating Route Master,Error : " + lx.Message;
                                     tr.Rollback();
                                     exp.WriteToLog("RouteDetails.aspx.cs :btnUpdate_Click while Adding records to database", lx.Message);
                                 }
@@ -538,11 +550,11 @@ public partial class RouteDetails : System.Web.UI.Page
             ListItem lstItm = new ListItem();
             lstItm.Text = txtAreaName.Text;
             lstItm.Value = txtAreaID.Text;
-            if (!str.Contains(lstItm.Value))
+            if (Array.IndexOf(str.Split(new Char[] { ',' }), lstItm.Value) == -1)
             {
                 lstArea.Items.Add(lstItm);
                 {
-                    if (!str.Contains(lstItm.Value))
+                    if (Array.IndexOf(str.Split(new Char[] { ',' }), lstItm.Value) == -1)
                     {
 
 
@@ -572,7 +584,7 @@ public partial class RouteDetails : System.Web.UI.Page
     {
 
 
-        string str = (string)this.ViewState["TempUserArea"];
+        string str = (string)this.ViewState["TempUserArea"] ?? "";
         string strAreaID = txtAreaID.Text;
         string[] strArry = str.Split(new Char[] { ',' });
         ListItem lstItm = new ListItem();

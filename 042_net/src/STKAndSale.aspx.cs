@@ -44,6 +44,7 @@ public partial class _Default : System.Web.UI.Page
                     lblRecentCriteria.Text = dr1["criteria"].ToString();
                     RecentReportParameter = dr1["parameter"].ToString();
                 }
+                dr1.Close();
                 btnGenerate_Click(sender, e);
             }
         }
@@ -153,7 +154,7 @@ public partial class _Default : System.Web.UI.Page
                 sb.Append("<table><tr><TD colspan=" + oDS.Tables[0].Columns.Count + " style=" + maintitle.ToString() + "> ");
             }
             else
-                sb.Append("<table><tr><TD colspan=" + oDS.Tables[0].Columns.Count + " style=" + maintitle.ToString() + "> " + ddlState.SelectedItem.Text.ToString() + " DISTRIBUTOR'S STOCK POSITION AS ON " + txtDt.Text);
+                sb.Append("<table><tr><TD colspan=" + oDS.Tables[0].Columns.Count + " style=" + maintitle.ToString() + "> " + ddlState.SelectedItem.Text.ToString() + " DISTRIBUTOR'S STOCK POSITION AS ON " + HttpUtility.HtmlEncode(txtDt.Text));
 
             for (int helper = oDS.Tables.Count - 1; helper > -1; helper--)
             {
@@ -345,7 +346,7 @@ public partial class _Default : System.Web.UI.Page
         string ControlId = "521";
         string selValue = "";
         string selText = "";
-        string rptTtl = ((string)Session["rptCriteria"]).Replace(',',' ') + " DISTRIBUTORS STOCK POSITION ";
+        string rptTtl = ((string)Session["rptCriteria"] ?? "").Replace(',',' ') + " DISTRIBUTORS STOCK POSITION ";
 
         string strNow;
         DateTime myDate = DateTime.Now;

@@ -116,8 +116,8 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
             cmd = new OdbcCommand(query, conn);
             cmd.Parameters.AddWithValue("@Id", Id.Trim());
             rdr = cmd.ExecuteReader();
-            rdr.Read();
-            result = rdr["Name"].ToString();
+            if (rdr.Read())
+                result = rdr["Name"].ToString();
         }
         catch (OdbcException)
         {
@@ -170,7 +170,7 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
 
                 }
             }
-            else
+            else if (errLabel.Text == "")
             {
                 errLabel.ForeColor = Color.Red;
                 errLabel.Text = "Data does not exists for selected criteria.";
@@ -218,6 +218,12 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            errLabel.ForeColor = Color.Red;
+            errLabel.Text = ex.Message;
+        }
+        finally
+        {
+            if (conn != null) conn.Close();
         }
     }
 

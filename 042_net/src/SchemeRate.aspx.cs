@@ -50,6 +50,7 @@ public partial class SchemeRate : System.Web.UI.Page
                         lblRecentCriteria.Text = dr["criteria"].ToString();
                         RecentReportParameter = dr["parameter"].ToString();
                     }
+                    dr.Close();
                     btnSchemeDist_Click(sender, e);
                 }
             }

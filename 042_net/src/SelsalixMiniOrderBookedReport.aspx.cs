@@ -74,7 +74,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
             }
             else
             {
-                strLoginId = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select id from usermaster where login='" + SqlText(Request.QueryString["userid"]) + "' ");
+                strLoginId = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select id from usermaster where login='" + SqlText(Request.QueryString["userid"]) + "' and password='" + PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"]) + "' ");
                 Session["LoginId"] = strLoginId;
                 strUseAreaID = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select AreaId from UserMaster where id='" + strLoginId + "'");
                 strQuery = "select name,id from usermaster where type='2' and id in (select usercode from fnGetUserChildren ('" + strLoginId + "')) and name<>'' and  id<>'' order by name";
@@ -104,6 +104,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
     }
     protected void btnGo_Click(object sender, EventArgs e)
     {
+        OdbcConnection con = null;
         try
         {
             string strFprmula = string.Empty;
@@ -126,7 +127,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
             string strProcedure = string.Empty;
 
             OdbcDataAdapter da = new OdbcDataAdapter();
-            OdbcConnection con = new OdbcConnection(strConnection);
+            con = new OdbcConnection(strConnection);
             con.Open();
             strReportName = strReportName.Replace(" ", "");
 
@@ -539,6 +540,13 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("SelsalixMiniOrderBookedReport.aspx.cs :btnGo_Click()", ex.ToString());
+        }
+        finally
+        {
+            if (con != null)
+            {
+                con.Dispose();
+            }
         }
     }
     private DataSet ExecuteSQL(string strConnection, string strSqlQuery)

@@ -443,7 +443,7 @@ public partial class SelsalixMiniVisitFrequencyComplianceReport : System.Web.UI.
             {
                 tr = dt.Rows[i][j].ToString();
 
-                strHTMLBuilder.Append("<td>" + tr + "</td>");
+                strHTMLBuilder.Append("<td>" + HttpUtility.HtmlEncode(tr) + "</td>");
             }
             strHTMLBuilder.Append("</tr>");
         }

@@ -116,7 +116,7 @@ public partial class Sequence : System.Web.UI.Page
         strQuery = "UPDATE PITEM SET ITEMSIZEALIASSEQUENCE = '{' +   RIGHT(REPLICATE('00000'+ cast(cast(A.SEQUENCE as int) as varchar),3)," + lengthOfNumericPart + ") + '}' + ITEMSIZEALIAS FROM PITEM, (SELECT SUBGROUPID,SEQUENCE FROM SIZESEQUENCE) AS A WHERE PITEM.ITEMSIZEID=A.SUBGROUPID";
         gen.ExecuteSQLStmt(connectionString, strQuery);
 
-        if (Session["flagIsDiffImport"].ToString() == "true")
+        if (Convert.ToString(Session["flagIsDiffImport"]) == "true")
         {
             strQuery = "UPDATE DISTRIBUTORITEM SET SIZESEQUENCE = A.SEQUENCE FROM (SELECT SUBGROUPID,SEQUENCE FROM SIZESEQUENCE) AS A WHERE DISTRIBUTORITEM.ITEMSIZEID=A.SUBGROUPID";
             gen.ExecuteSQLStmt(connectionString, strQuery);

@@ -314,7 +314,7 @@ namespace Smile.net
 			}
 			else if(Index < inSubPage )
 			{
-				dgGenericSubGroup.CurrentPageIndex=Convert.ToInt32(Session["BrandPgIndex"]);
+				dgGenericSubGroup.CurrentPageIndex=(rCount>0) ? Math.Min(Index,(dsCount-1)/rCount) : Index;
 				dgGenericSubGroup.DataBind();
 			}
 			else if(reminder==0) 
@@ -336,7 +336,7 @@ namespace Smile.net
 					}
 					else
 					{
-						dgGenericSubGroup.CurrentPageIndex=(Index-1);
+						dgGenericSubGroup.CurrentPageIndex=(rCount>0) ? Math.Min(Index-1,(dsCount-1)/rCount) : Index-1;
 						dgGenericSubGroup.DataBind();
 
 						Session["BrandPgIndex"]=dgGenericSubGroup.CurrentPageIndex;
@@ -345,7 +345,7 @@ namespace Smile.net
 			}
 			else 
 			{	
-				dgGenericSubGroup.CurrentPageIndex=Convert.ToInt32(Session["BrandPgIndex"]);
+				dgGenericSubGroup.CurrentPageIndex=(rCount>0) ? Math.Min(Index,(dsCount-1)/rCount) : Index;
 				dgGenericSubGroup.DataBind();
 			}
 

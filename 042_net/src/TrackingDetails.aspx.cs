@@ -70,6 +70,7 @@ public partial class TrackingDetails : System.Web.UI.Page
             {
                 Session["TrackerId"] = Convert.ToString(ddlTrackerId.SelectedValue);
             }
+            btnAdd.Enabled = false;
             if (ddlTrackerId.SelectedIndex > 0)
             {
                 query = string.Format("Select top 1 * from dbo.TrackerAccessRights where UserId='{0}' and TrackerId={1}", Convert.ToString(Session["UserID"]).Replace("'", "''"), ddlTrackerId.SelectedValue);
@@ -129,6 +130,13 @@ public partial class TrackingDetails : System.Web.UI.Page
         {
             ErrorMsg(ex.Message.ToString());
             exp.WriteToLog("TrackingDetails.aspx.cs:Page_Load()", ex.ToString());
+        }
+        finally
+        {
+            if (con != null)
+            {
+                con.Close();
+            }
         }
     }
     protected void grdTracker_ItemDataBound(Object sender, DataGridItemEventArgs e)
@@ -800,7 +808,6 @@ public partial class TrackingDetails : System.Web.UI.Page
         DataGridNavigator3.Visible = Value;
         this.Export.Enabled = Value;
         this.Export.Visible = Value;
-        isAddRight = true;
         if (isAddRight)
         {
             this.btnAdd.Enabled = true;
@@ -976,8 +983,10 @@ public partial class TrackingDetails : System.Web.UI.Page
             conn.Open();
             OdbcCommand cmd = new OdbcCommand("select name from settings where id='REPORTPATH'", conn);
             rptPath = cmd.ExecuteScalar().ToString();
+            cmd.Dispose();
             cmd = new OdbcCommand("select name from settings where id='IMPORTPATH'", conn);
             logFilePath = cmd.ExecuteScalar().ToString() + "\\Log\\";
+            cmd.Dispose();
             fetchExcelCss();
 
             CName = "";
@@ -1248,6 +1257,13 @@ public partial class TrackingDetails : System.Web.UI.Page
             ErrorMsg(ex.Message.ToString());
             exp.WriteToLog("TrackingDetails.aspx.cs:Export_Master_Excel()", ex.ToString());
         }
+        finally
+        {
+            if (conn != null)
+            {
+                conn.Close();
+            }
+        }
         return sb.ToString();
     }
     private void fetchExcelCss()
@@ -1426,7 +1442,10 @@ public partial class TrackingDetails : System.Web.UI.Page
                 string columnsList = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], query);
                 if (!string.IsNullOrEmpty(columnsList))
                 {
-                    columnsList += "LastComment,";
+                    if (dtTemp.Columns.Contains("LastComment"))
+                    {
+                        columnsList += "LastComment,";
+                    }
                     columnsList= columnsList.TrimEnd(',');
                     string[] col = columnsList.Split(',').ToArray();
                     DataTable dt = dtTemp.DefaultView.ToTable(false, col);

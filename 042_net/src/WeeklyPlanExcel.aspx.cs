@@ -98,6 +98,7 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
         string stringValue = ""; string cellColumn = ""; string cellColumn2 = "";
         OdbcDataReader rs;
         int availablerow = 6; int availablerow1 = 6; int availablerow2 = 6;
+        bool created = true;
         string ExcelName = "Brand_WeeklyPlanExcel_" + ddlExecutive.SelectedItem.Text + "_" + ddlMonthName.SelectedItem.Text + "_" + ddlFinacialYear.SelectedItem.Text + ".xls";
      
        
@@ -239,21 +240,27 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
             lblCreateMessage.Text = "Excel Sheet Created Successfully";
         }
 
-        catch (Exception)
+        catch (Exception ex)
         {
+            created = false;
+            exp.WriteToLog("WeeklyPlanExcel page, create brand excel", ex.Message);
             lblCreateMessage.Text = "Error While Creating File";
             lblCreateMessage.ForeColor = System.Drawing.Color.Red;
         }
 
         finally
         {
-            oWB.Close(true, Server.MapPath(subPath + "\\" + ExcelName), Type.Missing);
+            oWB.Close(created, Server.MapPath(subPath + "\\" + ExcelName), Type.Missing);
             oXL.Workbooks.Close();
             oXL.Quit();
             if (con.State == System.Data.ConnectionState.Open)
             {
                 con.Close();
             }
+        }
+        if (!created)
+        {
+            return;
         }
         string filetoupload2 = subPath + "\\" + ExcelName;
         string strFilename2 = System.IO.Path.GetFileName(filetoupload2);
@@ -276,6 +283,7 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
         string stringValue = ""; string cellColumn = ""; string cellColumn2 = "";
         OdbcDataReader rs;
         int availablerow = 7; int availablerow1 = 7; int availablerow2 =7;int availablerow3=5;
+        bool created = true;
         int asciiValue = 67; int asciiValue2 = 67;int asciiValue3=0;
         bool checkCol = true;
         string ExcelName = "Party_WeeklyPlanExcel_" + ddlExecutive.SelectedItem.Text + "_" + ddlMonthName.SelectedItem.Text + "_" + ddlFinacialYear.SelectedItem.Text + ".xls";
@@ -436,7 +444,14 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
                 cellColumn = 'C' + availablerow2.ToString();
                 if (!checkCol)
                 {
-                    cellColumn2 = ((char)asciiValue3).ToString() + ((char)(asciiValue-1)).ToString() + availablerow2.ToString();
+                    if (asciiValue == 65)
+                    {
+                        cellColumn2 = ((char)(asciiValue3 - 1)).ToString() + "Z" + availablerow2.ToString();
+                    }
+                    else
+                    {
+                        cellColumn2 = ((char)asciiValue3).ToString() + ((char)(asciiValue-1)).ToString() + availablerow2.ToString();
+                    }
                 }
                 else
                 {
@@ -450,21 +465,27 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
             lblCreateMessage.Text = "Excel Sheet Created Successfully";
         }
 
-        catch (Exception)
+        catch (Exception ex)
         {
+            created = false;
+            exp.WriteToLog("WeeklyPlanExcel page, create party excel", ex.Message);
             lblCreateMessage.Text = "Error While Creating File";
             lblCreateMessage.ForeColor = System.Drawing.Color.Red;
         }
 
         finally
         {
-            oWB.Close(true, Server.MapPath(subPath+ "\\" + ExcelName), Type.Missing);
+            oWB.Close(created, Server.MapPath(subPath+ "\\" + ExcelName), Type.Missing);
             oXL.Workbooks.Close();
             oXL.Quit();
             if (con.State == System.Data.ConnectionState.Open)
             {
                 con.Close();
             }
+        }
+        if (!created)
+        {
+            return;
         }
         string filetoupload2 = subPath + "\\" + ExcelName;
         string strFilename2 = System.IO.Path.GetFileName(filetoupload2);
@@ -582,6 +603,10 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
             exp.WriteToLog("WeeklyPlanExcel page, import excel function", ex.Message);
             lstImportMessage.Visible = false;
             lblMessage.Text = "Error while importing file.";
+        }
+        finally
+        {
+            OleCon.Close();
         }
     }
 
@@ -703,6 +728,10 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
             exp.WriteToLog("DistributorProductContributionExcel page, import excel function", ex.Message);
             lblMessage.Text = "Error while importing file.";
         }
+        finally
+        {
+            OleCon.Close();
+        }
     }
 
     protected void btnImportExcel_click(object sender, EventArgs e)
@@ -712,6 +741,12 @@ public partial class WeeklyPlanExcel : System.Web.UI.Page
             lstImportMessage.Items.Clear();
         lstImportMessage.Visible = false;
         string filename = System.IO.Path.GetFileName(FileUpload1.PostedFile.FileName);
+        string fileExt = System.IO.Path.GetExtension(filename).ToLower();
+        if (fileExt != ".xls" && fileExt != ".xlsx")
+        {
+            lblMessage.Text = "Please select an Excel file.";
+            return;
+        }
         String filetoupload2 = Server.MapPath (subPath+ "\\" + filename);
         FileUpload1.PostedFile.SaveAs(filetoupload2);
 

@@ -153,6 +153,10 @@ public partial class frmBranch : System.Web.UI.Page
             DataSet ds = Search1(connectionString, txtName.Text.Trim(), txtAlias.Text.Trim(), strAreaId);
             grdBranch.DataSource = ds;
             grdBranch.DataBind();
+            Session["BranchCurrentPgIndex"] = grdBranch.CurrentPageIndex;
+            Session["BranchPgCount"] = grdBranch.PageCount;
+            Session["OldDataSet"] = grdBranch.Items.Count;
+            Session["Pages"] = grdBranch.PageCount * grdBranch.Items.Count;
             //FilterCriteria
             cmGen.GetFilterString(txtName.Text.Trim(), txtAlias.Text.Trim(), "BranchCriteria");
 
@@ -470,9 +474,10 @@ public partial class frmBranch : System.Web.UI.Page
             else
                 navigatorSetting(false);
 
-            // The search runs a second time here, and its result is kept under a separate session
-            // key from the one paging reads.
+            // The search runs a second time here, and its result is also kept under the key that
+            // paging and exports read.
             Session["dsBranch"] = branch.Search(connectionString, txtName.Text.Trim(), txtAlias.Text.Trim(), strAreaId);
+            Session["ds"] = Session["dsBranch"];
         }
         catch (OdbcException Ex)
         {

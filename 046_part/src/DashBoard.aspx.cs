@@ -115,10 +115,12 @@ public partial class DashBoard : System.Web.UI.Page
         String checkGraphType = "";
 
         OdbcConnection connection = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"].Trim());
+        OdbcTransaction tx = null;
         try
         {
 
             connection.Open();
+            tx = connection.BeginTransaction();
 
             CheckBox rb = new CheckBox();
             foreach (DataGridItem dgi in dgControl.Items)
@@ -158,9 +160,10 @@ public partial class DashBoard : System.Web.UI.Page
                     if (iCount <= 4)
                     {
                         // All of the user's rows are cleared first so that rows left unchecked end
-                        // up '0'. The reset and the per-row updates are not in one transaction, so
-                        // a failure part way leaves some choices unsaved.
+                        // up '0'. The reset and the per-row updates run in one transaction, so
+                        // a failure part way leaves the earlier choices in place.
                         OdbcCommand resetCmd = new OdbcCommand("UPDATE FAVOURITEREPORTUSERS SET ISDASHBOARD='0' WHERE USERID = ?", connection);
+                        resetCmd.Transaction = tx;
                         resetCmd.Parameters.AddWithValue("@userid", UserID ?? "");
                         resetCmd.ExecuteNonQuery();
                         resetCmd.Dispose();
@@ -178,6 +181,7 @@ public partial class DashBoard : System.Web.UI.Page
                                 // last '('. This assumes every favouritereport.id is exactly 15
                                 // characters; a shorter or longer id yields the wrong text or
                                 // throws.
+                                objCmd.Transaction = tx;
                                 objCmd.Parameters.AddWithValue("@favouriteid", rb.Text.Substring(rb.Text.LastIndexOf('(') - 16, 15));
                                 objCmd.Parameters.AddWithValue("@userid", UserID ?? "");
                                 objCmd.ExecuteNonQuery();
@@ -199,6 +203,7 @@ public partial class DashBoard : System.Web.UI.Page
                     // A single table is accepted whatever else is checked, so any checked chart
                     // rows are also set to '1' in the loop below.
                     OdbcCommand resetCmd = new OdbcCommand("UPDATE FAVOURITEREPORTUSERS SET ISDASHBOARD='0' WHERE USERID = ?", connection);
+                    resetCmd.Transaction = tx;
                     resetCmd.Parameters.AddWithValue("@userid", UserID ?? "");
                     resetCmd.ExecuteNonQuery();
                     resetCmd.Dispose();
@@ -212,6 +217,7 @@ public partial class DashBoard : System.Web.UI.Page
                         {
                             strCmd = "UPDATE FAVOURITEREPORTUSERS SET ISDASHBOARD='1' WHERE FAVOURITEID=? AND USERID = ?";
                             objCmd = new OdbcCommand(strCmd, connection);
+                            objCmd.Transaction = tx;
                             objCmd.Parameters.AddWithValue("@favouriteid", rb.Text.Substring(rb.Text.LastIndexOf('(') - 16, 15));
                             objCmd.Parameters.AddWithValue("@userid", UserID ?? "");
                             objCmd.ExecuteNonQuery();
@@ -223,9 +229,15 @@ public partial class DashBoard : System.Web.UI.Page
                 }
                
             }
+            tx.Commit();
         }
         catch (OdbcException)
         {
+            if (tx != null)
+            {
+                tx.Rollback();
+            }
+            lblErrorMessage.Text = "Dashboard could not be updated.";
         }
         finally
         {

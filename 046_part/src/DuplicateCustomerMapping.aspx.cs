@@ -151,6 +151,9 @@ public partial class DuplicateCustomerMapping : System.Web.UI.Page
             catch (Exception ex)
             {
                 WriteToLog("btnUpload_Click", ex.Message, "Error");
+                lblError.Visible = true;
+                lblError.Text = "Error while uploading the file";
+                lblError.ForeColor = System.Drawing.Color.Red;
             }
 
         } //close fileupload
@@ -218,8 +221,8 @@ public partial class DuplicateCustomerMapping : System.Web.UI.Page
         finally
         {
 
-            log.Close();
-            fs.Close();
+            if (log != null) log.Close();
+            if (fs != null) fs.Close();
         }
     }
 

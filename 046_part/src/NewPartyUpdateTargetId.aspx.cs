@@ -198,6 +198,7 @@ public partial class NewPartyUpdateTargetId : System.Web.UI.Page
                         // import in the catch block, so rows after it are not processed.
                         QuantityInCase = bool.Parse(dtExcelData.Rows[index][3].ToString());
                         UnitFromVolume = bool.Parse(dtExcelData.Rows[index][4].ToString());
+                        dblDealerEndConversion = 0;
                         if (!string.IsNullOrEmpty(dtExcelData.Rows[index][5].ToString()))
                         {
                             dblDealerEndConversion = double.Parse(dtExcelData.Rows[index][5].ToString());
@@ -275,8 +276,7 @@ public partial class NewPartyUpdateTargetId : System.Web.UI.Page
                                 strMsg = string.Empty;
 
                                 // A conversion of zero is stored as 1 before it is passed to
-                                // Update_ItemLink. A value already set for an earlier row is kept
-                                // when this row's cell is empty.
+                                // Update_ItemLink. An empty cell for this row also gives 1.
                                 if (dblDealerEndConversion == 0)
                                 {
                                     dblDealerEndConversion = 1;
@@ -411,10 +411,14 @@ public partial class NewPartyUpdateTargetId : System.Web.UI.Page
             }
             finally
             {
-                // Only conn is closed here. con is closed only on the normal path.
+                // Both conn and con are closed here if still open.
                 if (conn.State == ConnectionState.Open)
                 {
                     conn.Close();
+                }
+                if (con.State == ConnectionState.Open)
+                {
+                    con.Close();
                 }
             }
         }

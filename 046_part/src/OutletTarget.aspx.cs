@@ -79,7 +79,8 @@ public partial class OutletTarget : System.Web.UI.Page
             OdbcCommand firstyear1 = new OdbcCommand("select min(year(voucherdate)) as year from sales", conn);
 
             conn.Open();
-            firstyear = Convert.ToInt32(firstyear1.ExecuteScalar().ToString());
+            object minYear = firstyear1.ExecuteScalar();
+            firstyear = (minYear == null || minYear == DBNull.Value) ? iYear : Convert.ToInt32(minYear.ToString());
             conn.Close();
             firstYearRange = Convert.ToString(firstyear) + "-" + Convert.ToString(firstyear + 1);
             cmbYear.Items.Add(new ListItem(firstYearRange, firstYearRange));
@@ -88,7 +89,8 @@ public partial class OutletTarget : System.Web.UI.Page
             OdbcCommand lastyear1 = new OdbcCommand("select max(year(voucherdate)) as year from sales", conn);
 
             conn.Open();
-            lastyear = Convert.ToInt32(lastyear1.ExecuteScalar().ToString());
+            object maxYear = lastyear1.ExecuteScalar();
+            lastyear = (maxYear == null || maxYear == DBNull.Value) ? firstyear : Convert.ToInt32(maxYear.ToString());
             conn.Close();
             nextyear = firstyear + 1;
             while (nextyear < (lastyear + 1))
@@ -314,10 +316,10 @@ public partial class OutletTarget : System.Web.UI.Page
 
             if (custId != null)
             {
-                string strUrl = "InsertOutletTarget.aspx?OutletItem=" + value + "&OutletCheck=" + CheckValue + "&BrandItem="
-                                + TypeId + "&TypeId=" + BrandId + "&VendorId=" + custId +
-                                "&BrandName=" + strBrand + "&Year=" + (string)Session["Year"] + "&DB=OutletTarget&Field=CustomerId&CustName=" + NewCustName;
-                string s = ("<Script language=javascript>mywin=window.open('','insert','status=no,scrollbars=1,width=550,height=300,left=260,top=220');mywin.location.href='" + strUrl + "';mywin.focus();</script>");
+                string strUrl = "InsertOutletTarget.aspx?OutletItem=" + HttpUtility.UrlEncode(value) + "&OutletCheck=" + CheckValue + "&BrandItem="
+                                + HttpUtility.UrlEncode(TypeId) + "&TypeId=" + HttpUtility.UrlEncode(BrandId) + "&VendorId=" + HttpUtility.UrlEncode(custId) +
+                                "&BrandName=" + HttpUtility.UrlEncode(strBrand) + "&Year=" + HttpUtility.UrlEncode((string)Session["Year"]) + "&DB=OutletTarget&Field=CustomerId&CustName=" + HttpUtility.UrlEncode(NewCustName);
+                string s = ("<Script language=javascript>mywin=window.open('','insert','status=no,scrollbars=1,width=550,height=300,left=260,top=220');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(strUrl) + "';mywin.focus();</script>");
                 Response.Write(s);
             }
         }

@@ -1759,7 +1759,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                     }
                     else if (cmbOption.SelectedIndex == 7)
                     {
-                        if (int.Parse(txtNDays.Text) <= 0 || int.Parse(txtNDays.Text) > 31)
+                        if (!IsNumeric(txtNDays.Text) || int.Parse(txtNDays.Text) <= 0 || int.Parse(txtNDays.Text) > 31)
                         {
                             containedControls = "";
                             isContained = "YES";
@@ -1767,7 +1767,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                             lblDateMessage.Text = "Day Cannot be greater less than 0 and greater than 31";
                         }
                     }
-                    else if (cmbOption.SelectedIndex == 4 && int.Parse(txtNDays.Text) < 0)
+                    else if (cmbOption.SelectedIndex == 4 && (!IsNumeric(txtNDays.Text) || int.Parse(txtNDays.Text) < 0))
                     {
                         containedControls = "";
                         isContained = "YES";
@@ -1888,6 +1888,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                     tempRow1 = tempRow1 + li.Text + ",";
                     rowGroup = rowGroup + rdr["Parameter"].ToString() + ",";
                 }
+                rdr.Close();
             }
             Session["GetRows"] = tempRowGroup1;
         }
@@ -1943,6 +1944,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                     tempCol1 = tempCol1 + li.Text + ",";
                     colGroup = colGroup + rdr["Parameter"].ToString() + ",";
                 }
+                rdr.Close();
             }
             Session["GetCols"] = tempColGroup1;
         }
@@ -2381,7 +2383,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
         }
         if (cmbOption.SelectedIndex == 7)
         {
-            if (int.Parse(txtNDays.Text) <= 0 || int.Parse(txtNDays.Text) > 31)
+            if (!IsNumeric(txtNDays.Text) || int.Parse(txtNDays.Text) <= 0 || int.Parse(txtNDays.Text) > 31)
             {
                 errorMsg = "";
                 isContain = "YES";
@@ -2773,6 +2775,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                         lstOrderBy.Items.Add(newItm);
                     }
                 }
+                rdr.Close();
             }
             con.Close();
         }

@@ -67,10 +67,11 @@ public partial class STKAndSale : System.Web.UI.Page
                 OdbcDataReader recdr = objGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_')+1));
                 while (recdr.Read())
                 {
-                    lblRecentCriteria.Text = recdr["criteria"].ToString();
+                    lblRecentCriteria.Text = HttpUtility.HtmlEncode(recdr["criteria"].ToString());
                     RecentReportParameter = recdr["parameter"].ToString();
 
                 }
+                recdr.Close();
                 btnGenerate_Click(sender, e);
             }
             
@@ -199,7 +200,7 @@ public partial class STKAndSale : System.Web.UI.Page
             }
             else
             {
-                excelString.Append("<table><tr><TD colspan=" + oDS.Tables[0].Columns.Count + " style=" + excelMainHeader.ToString() + "> " + ddlState.SelectedItem.Text.ToString() + " DISTRIBUTOR'S STOCK POSITION AS ON " + txtDt.Text + "");
+                excelString.Append("<table><tr><TD colspan=" + oDS.Tables[0].Columns.Count + " style=" + excelMainHeader.ToString() + "> " + HttpUtility.HtmlEncode(ddlState.SelectedItem.Text.ToString()) + " DISTRIBUTOR'S STOCK POSITION AS ON " + HttpUtility.HtmlEncode(txtDt.Text) + "");
 
             }
             
@@ -431,7 +432,7 @@ public partial class STKAndSale : System.Web.UI.Page
         string controlId = "521";
         string strSelection = "";
         String QG_Value = "";
-        String strReportHead = ((string)Session["rptCriteria"]).Replace(',',' ') + " DISTRIBUTORS STOCK POSITION ";
+        String strReportHead = Convert.ToString(Session["rptCriteria"]).Replace(',',' ') + " DISTRIBUTORS STOCK POSITION ";
         DateTime currDateTime = DateTime.Now;
         DateTime sysDateTime = DateTime.Parse(currDateTime.ToString());
         String fDay, fField, fName, fRedirect, reportName;

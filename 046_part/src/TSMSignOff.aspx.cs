@@ -57,10 +57,11 @@ public partial class TSMSignOff : System.Web.UI.Page, IRequiresSessionState
                     DataSet dsModuleList = new DataSet();
                     sqlCon.Open();
                     string sqlGetModuleList = "";
-                    // The left join lists every module in the MODULE group, even ones nobody has
-                    // signed off, with moduleid null for those.
-                    sqlGetModuleList = "SELECT SUBGROUPMASTER.Id, moduleid, NAME FROM SUBGROUPMASTER LEFT JOIN TSMSIGNOFF ON SUBGROUPMASTER.Id = TSMSignOff.ModuleId WHERE GROUPID='MODULE'";
+                    // The left join lists every module in the MODULE group, even ones this manager has
+                    // not signed off, with moduleid null for those.
+                    sqlGetModuleList = "SELECT SUBGROUPMASTER.Id, moduleid, NAME FROM SUBGROUPMASTER LEFT JOIN TSMSIGNOFF ON SUBGROUPMASTER.Id = TSMSignOff.ModuleId AND TSMSIGNOFF.TSMID = @TsmId WHERE GROUPID='MODULE'";
                     sqlDataAdapter = new SqlDataAdapter(sqlGetModuleList, sqlCon);
+                    sqlDataAdapter.SelectCommand.Parameters.AddWithValue("@TsmId", strLoginId ?? "");
                     // Zero removes the command timeout, so a slow query waits indefinitely.
                     sqlDataAdapter.SelectCommand.CommandTimeout = 0;
                     sqlDataAdapter.Fill(dsModuleList,"SUBGROUPMASTER");
@@ -128,6 +129,7 @@ public partial class TSMSignOff : System.Web.UI.Page, IRequiresSessionState
         catch (SqlException sqle)
         {
             exp.WriteToLog("TSMSignOff.aspx.cs :btnUpdate_Click ", sqle.ToString());
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "SaveFailed", "alert('The changes could not be saved. Please try again.');", true);
         }
         finally
         {

@@ -37,7 +37,7 @@ public partial class UserDetails : System.Web.UI.Page
 
     OdbcCommand cm = new OdbcCommand();
 
-    static String uid = "";
+    String uid = "";
 
     string valuesBeforeOperation = "";
     string valuesAfterOperation = "";
@@ -92,6 +92,7 @@ public partial class UserDetails : System.Web.UI.Page
             }
 
             strLoginId = (string)Session["LoginId"];
+            uid = Convert.ToString(ViewState["uid"]);
 
             txtAreaName.Attributes.Add("readonly", "readonly");
             txtReportingArea.Attributes.Add("readonly", "readonly");
@@ -212,6 +213,7 @@ public partial class UserDetails : System.Web.UI.Page
                             if (dr["ID"] != DBNull.Value)
                             {
                                 uid = dr["ID"].ToString();
+                                ViewState["uid"] = uid;
                                 dtMasterInfo.Rows.Add("USERMASTER", "ID", "", "", dr["ID"].ToString(), "");
                             }
                             if (dr["Type"] != DBNull.Value)

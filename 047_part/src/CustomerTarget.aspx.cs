@@ -136,12 +136,12 @@ public partial class CustomerTarget : System.Web.UI.Page
                     strDivision = " and SUBGROUPMASTER.id in (select subgroupid from itemdetails where itemid in (select itemid from itemdetails where subgroupid='" + SqlText(Session["SelDevision"].ToString()) + "'))";//generate substring for query
                 }
 
-                // The union adds every brand that has no target row for this customer and year,
+                // The union adds every brand that has no target row for this customer, year and type,
                 // with a quantity of 0, so that all brands show up.
                 CmdString = "select subgroupmaster.Name,subgroupmaster.id,customertarget.CustomerId,CustomerTarget.Quantity,CustomerTarget.Year,customerTarget.month from subgroupmaster,customertarget where customertarget.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and subgroupmaster.GroupId='BRAND' and customertarget.brandid=subgroupmaster.id" +
                             "  and  CustomerId='" + SqlText(custId) + "' and Year='" + SqlText(year) + "' " +
                             "union select Name,Id,'' as VendorId,0 as Quantity ,'' as Year,0 as Month from subgroupmaster where groupid='Brand' and id Not in " +
-                            "(select BrandId from customerTarget where CustomerId='" + SqlText(custId) + "' and Year='" + SqlText(year) + "')" + strDivision + " group by subgroupmaster.id,subgroupmaster.Name";//compose query
+                            "(select BrandId from customerTarget where CustomerId='" + SqlText(custId) + "' and Year='" + SqlText(year) + "' and TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + ")" + strDivision + " group by subgroupmaster.id,subgroupmaster.Name";//compose query
             }
             else//if type is itemwise
             {
@@ -153,11 +153,11 @@ public partial class CustomerTarget : System.Web.UI.Page
                 }
 
                 // This is the item version of the same union. Items with no target for this
-                // customer and year show up with zero quantity. displayorder is carried through
+                // customer, year and type show up with zero quantity. displayorder is carried through
                 // for ordering.
                 CmdString = "select ITEMMASTER.Name,ITEMMASTER.id,customertarget.CustomerId,customertarget.Quantity,customertarget.Year,customertarget.month, displayorder from ITEMMASTER,customertarget where customertarget.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and customertarget.ItemId=ITEMMASTER.id and CustomerId='" + SqlText(custId) + "' and customertarget.Year='" + SqlText(year) + "' " +
                             "union select Name,Id,'' as UserId, 0 as Quantity , '' as Year, 0 as Month,displayorder from itemmaster where id Not in " +
-                            "(select itemid from customertarget where customerid='" + SqlText(custId) + "' and Year='" + SqlText(year) + "')" + strDivision + " group by itemmaster.id,itemmaster.Name,displayorder";//compose query
+                            "(select itemid from customertarget where customerid='" + SqlText(custId) + "' and Year='" + SqlText(year) + "' and TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + ")" + strDivision + " group by itemmaster.id,itemmaster.Name,displayorder";//compose query
 
             }
 
@@ -323,9 +323,10 @@ public partial class CustomerTarget : System.Web.UI.Page
     private void btReset_Click(object sender, EventArgs e)
     {
         txtCustomerCode.Text = "";
-        // Resets the year selection to the first entry. Session["Year"] keeps its old value until
-        // the year combo changes.
+        // Resets the year selection to the first entry and stores it in session for the
+        // insert/update window.
         cmbYear.SelectedIndex = 0;
+        Session["Year"] = cmbYear.SelectedValue;
         dgCustomerTarget.DataSource = null;
         dgCustomerTarget.DataBind();
         navigatorsetting(false);

@@ -88,7 +88,9 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
                     string strDistributor = drReturn[0].ToString();
                     ddlDistributor.SelectedIndex = ddlDistributor.Items.IndexOf(ddlDistributor.Items.FindByText(strDistributor));
                 }
+                drReturn.Close();
             }
+            oConnection.Close();
 
             // New orders take today's date. In Edit and Display mode FillPoDetails replaces it
             // with the stored order date.
@@ -165,6 +167,8 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
             {
                 dist = drReturn[0].ToString();
             }
+            drReturn.Close();
+            oConnection.Close();
         }
         else
         {
@@ -405,6 +409,8 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
             {
                 distView = drReturn[0].ToString();
             }
+            drReturn.Close();
+            oConnection.Close();
         }
         else
         {

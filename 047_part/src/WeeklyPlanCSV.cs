@@ -80,7 +80,7 @@ public class WeeklyPlanCSV : System.Web.UI.Page
                 ddlFinacialYear.DataTextField = "Year";
                 ddlFinacialYear.DataValueField = "Year";
                 ddlFinacialYear.DataBind();
-                ddlFinacialYear.SelectedValue = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"],"select Year from pdate where date = '" + DateTime.Now.Date.ToString() + "'");
+                ddlFinacialYear.SelectedValue = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"],"select Year from pdate where date = '" + DateTime.Now.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'");
 
                 strQuery = "select distinct month,monthname,monthnameorder from pdate order by monthnameorder";
                 ddlMonthName.DataSource = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
@@ -156,6 +156,7 @@ public class WeeklyPlanCSV : System.Web.UI.Page
                     sw.Write(sw.NewLine);
                     linetowrite = string.Empty;
                 }
+                dr.Close();
 
                 sw.Close();
                 lblCreateMessage.Text = "CSV Created Successfully";
@@ -165,6 +166,8 @@ public class WeeklyPlanCSV : System.Web.UI.Page
         {
             lblCreateMessage.Text = "Error While Creating File";
             lblCreateMessage.ForeColor = System.Drawing.Color.Red;
+            exp.WriteToLog("WeeklyPlanExcel page, create brand csv", errException.Message);
+            return;
         }
         string excelPath = "WeeklyPlanExcel" + "\\" + filename;
         string name = Path.GetFileName(excelPath);
@@ -234,6 +237,7 @@ public class WeeklyPlanCSV : System.Web.UI.Page
                     linetowrite1 = linetowrite1 + dr["BrandId"].ToString() + ",";
                     empty += ",";
                 }
+                dr.Close();
                 sw.Write(linetowrite.Substring(0, linetowrite.Length - 1));
                 sw.Write(sw.NewLine);
                 sw.Write(linetowrite1.Substring(0, linetowrite1.Length - 1));
@@ -249,6 +253,7 @@ public class WeeklyPlanCSV : System.Web.UI.Page
                     linetowrite = string.Empty;
                 }
                 
+                dr.Close();
                  sw.Close();
             lblCreateMessage.Text = "CSV Created Successfully";
             
@@ -257,6 +262,8 @@ public class WeeklyPlanCSV : System.Web.UI.Page
         {
             lblCreateMessage.Text = "Error While Creating File";
             lblCreateMessage.ForeColor = System.Drawing.Color.Red;
+            exp.WriteToLog("WeeklyPlanExcel page, create party csv", errException.Message);
+            return;
         }
         string Path = "WeeklyPlanExcel" + "\\" + filename;
         string name = System.IO.Path.GetFileName(Path);
@@ -279,6 +286,11 @@ public class WeeklyPlanCSV : System.Web.UI.Page
         lstImportMessage.Visible = false;
 
         string filname = Path.GetFileName(FileUpload1.PostedFile.FileName);
+        if (!string.Equals(Path.GetExtension(filname), ".csv", StringComparison.OrdinalIgnoreCase))
+        {
+            lblMessage.Text = "Please select a CSV file.";
+            return;
+        }
 
         string path = Server.MapPath("WeeklyPlanExcel") + "\\" + filname;
         FileUpload1.PostedFile.SaveAs(path);
@@ -336,6 +348,18 @@ public class WeeklyPlanCSV : System.Web.UI.Page
                          userid = xlarr[0].ToString();
                          userid = userid.PadLeft(15, '0');
                          user = xlarr[2].ToString();
+                         OdbcCommand cmdAllowed = new OdbcCommand("select count(*) from usermaster where usermaster.Type='2' and usermaster.id=? and usermaster.id in (select usercode from fnGetUserChildren(?))", con);
+                         cmdAllowed.Parameters.AddWithValue("@UserId", userid);
+                         cmdAllowed.Parameters.AddWithValue("@LoginId", strLoginId ?? "");
+                         con.Open();
+                         string allowed = Convert.ToString(cmdAllowed.ExecuteScalar());
+                         con.Close();
+                         if (allowed == "0")
+                         {
+                             lstImportMessage.Visible = false;
+                             lblMessage.Text = "Error while importing file.";
+                             return;
+                         }
                      }
                      else if (txtLine != "" && txtLine.Contains("MonthYear"))
                      {

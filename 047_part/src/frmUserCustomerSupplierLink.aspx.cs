@@ -98,7 +98,7 @@ public class frmUserCustomerSupplierLink : System.Web.UI.Page
             string customerId = grdCustArea.DataKeys[dgItem.ItemIndex].ToString();
             Label lblDivId = (Label)grdCustArea.Items[dgItem.ItemIndex].Cells[3].Controls[1];
             divisionId = lblDivId.Text.ToString();
-            if (customerId != "" && newUserId != "" && divisionId != "")
+            if (customerId != "" && newUserId != "" && divisionId != "" && ddlArea.SelectedIndex > 0)
             {
                 orgTree.UpdateCustomerDivisionSalesman(ConfigurationSettings.AppSettings["ConnectionString"], customerId.Trim(), divisionId.Trim(), newUserId.Trim());
             }

@@ -451,7 +451,10 @@ namespace pridaTia
                     return;
                 }
 
-                lblErrorMsg.Text = "";
+                if (bIAdd)
+                {
+                    lblErrorMsg.Text = "";
+                }
                 if (InsertOrUpdateFlag == '0')
                 {
                     WriteToSelsalixAuditLog("Logging in for Customer Add");
@@ -770,6 +773,10 @@ namespace pridaTia
                                     strDateSql = strDateSql + dsM.Tables[i].Columns[k].ColumnName + " = ?,";
                                     updateValues.Add(strValue);
 
+                                }
+                                else if (dsM.Tables[i].Rows[j][k] != DBNull.Value)
+                                {
+                                    strDateSql = strDateSql + dsM.Tables[i].Columns[k].ColumnName + " = NULL,";
                                 }
                             }
                             d = Convert.ToDateTime(cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select getdate()"));
@@ -1121,6 +1128,7 @@ namespace pridaTia
                 }
                 WriteToSelsalixAuditLog("Logging out for Shelf Hire Delete with Exception");
                 Response.Write("Can't Delete Record !" + ex1.Message.ToString());
+                lblErrorMsg.Text = "Can't Delete Record !";
             }
             finally
             {

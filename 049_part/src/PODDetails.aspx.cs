@@ -431,7 +431,7 @@ public partial class PODDetails : System.Web.UI.Page
                         createDiv.Style.Add("text-align", "center");
 
                         Image img = new Image();
-                        img.ImageUrl = "~/PODImages/" + strImageName;
+                        img.ImageUrl = "~/PODImage/" + strImageName;
                         img.Style.Add("width", "450px");
                         img.Style.Add("height", "520px");
                         img.ID = "img_" + strPODValue + "_" + idivCount;

@@ -45,7 +45,7 @@ public partial class AssetActivityProvider : System.Web.UI.Page
                     strAccessprovided = Convert.ToInt64((string)this.ViewState["ActivityId"]).ToString();
                     string strSelectedUserId = li.Value.Replace("'", "''");
                     string strEditorId = Convert.ToString(Session["UserId"]).Replace("'", "''");
-                    if (!gen.isRecordExists(strconnectionString, "select Id from AssetActivityDetails where UserId='" + strSelectedUserId + "' and ActivityId=" + strAccessprovided + " "))
+                    if (!gen.isRecordExists(strconnectionString, "select a.Id from AssetActivityDetails a where a.UserId='" + strSelectedUserId + "' and a.ActivityId=" + strAccessprovided + " and not exists (select r.Id from AssetActivityDetails r where r.UserId=a.UserId and r.ActivityId=(Select Id from ActivityMaster where Name='AccessRemoved') and r.DateTime>=a.DateTime) "))
                     {
                         strInsertQuery = "insert into AssetActivityDetails(UserId,ActivityId,DateTime,LastEditedBYId)values('" + strSelectedUserId + "'," + strAccessprovided + ",getdate(),'" + strEditorId + "')";
                         gen.ExecuteSQLQuery(strconnectionString, strInsertQuery);

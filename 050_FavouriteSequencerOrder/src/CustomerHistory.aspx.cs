@@ -317,6 +317,8 @@ public partial class CustomerHistory : System.Web.UI.Page
                     }
                 }
                 string strQuery = "";
+                if (string.IsNullOrEmpty(_queryID))
+                    return;
                 if (_queryID.StartsWith("P"))
                 {
                     strQuery = "SELECT PARTYHISTORY as Name FROM PCUSTOMER WHERE CUSTOMERID ='" + EscapeSql(_queryID.Substring(1)) + "'";
@@ -954,6 +956,7 @@ public partial class CustomerHistory : System.Web.UI.Page
                 cmd.SelectCommand.CommandTimeout = 0;
                 Session["ErrorPosition"] = "After EXEC prCustomerHistory";
 
+                ds = new DataSet();
                 cmd.Fill(ds);
 
                 int i = 0;

@@ -11,6 +11,7 @@ public partial class GenerateOrderPlaced : System.Web.UI.Page
 {
 	Export exp = new Export();
 	GenClass cmGen = new GenClass();
+	private bool lastExecuteFailed = false;
 	
 	/// <summary>
 	/// Fills both filter lists and the grid only on the first request; on postback the lists keep
@@ -208,8 +209,9 @@ public partial class GenerateOrderPlaced : System.Web.UI.Page
 		else 
 		{
 			where += " and DistributorMaster.id in (select distributorid from PDistributor,"+
-				"(select areaid from AreaParentList,(select userareaid from UserAreaMapping where UserId ='000000000000001') as usermultiarea where AreaParentId like " +
+				"(select areaid from AreaParentList,(select userareaid from UserAreaMapping where UserId =?) as usermultiarea where AreaParentId like " +
 				" '%' + usermultiarea.UserAreaId + '%') as a where PDistributor.AREAID = a.Areaid)";
+			values.Add((string)Session["LoginId"]);
 		}
 		DateTime date;
 		if(txtDate.Text != "") 
@@ -245,6 +247,7 @@ public partial class GenerateOrderPlaced : System.Web.UI.Page
 			Session["ErrorPosition"] = "After OdbcConnection";
 			OdbcCommand cmd = new OdbcCommand(UpdateQry,cn);
 			object obj = cmd.ExecuteScalar();
+			cn.Close();
 			Session["ErrorPosition"] = "After ExecuteScalar";
 			if(obj != null) 
 			{
@@ -265,6 +268,7 @@ public partial class GenerateOrderPlaced : System.Web.UI.Page
 	{
 		try
 		{
+			lastExecuteFailed = false;
 			Session["ErrorLocation"] = "GenerateOrderPlaced ASPX.CS, Execute Function";
 			Session["ErrorPosition"] = "Before OdbcConnection";
 			OdbcConnection cn = new OdbcConnection();
@@ -283,6 +287,7 @@ public partial class GenerateOrderPlaced : System.Web.UI.Page
 		catch(OdbcException Err)
 		{
 			exp.WriteToLog("GenerateOrderPlaced ASPX.CS, Execute Function",Err.ToString());
+			lastExecuteFailed = true;
 		}
 	}
 	private void btnAdd_Click(object sender, System.EventArgs e)
@@ -314,7 +319,8 @@ public partial class GenerateOrderPlaced : System.Web.UI.Page
 						{
 							string qry = "insert into orderplacedmaster values(?,?,?,?,?)";
 							Execute(qry, newPlacedId, dgItem.Cells[10].Text, distillery.SelectedValue, plDate.Text, remarks.Text);
-							if(txtRecvd.Text != "") 
+							if(lastExecuteFailed) { newPlacedId = ""; ClientScript.RegisterStartupScript(GetType(), "placeFailed", "alert('The order could not be placed.');", true); }
+							if(newPlacedId != "" && txtRecvd.Text != "") 
 							{
 								qry = "insert into orderplaceddetails values (?,?,?)";
 								// Cell 11 supplies the item value stored with each detail row; a

@@ -84,6 +84,18 @@ public partial class NewDispatchDetail : System.Web.UI.Page
             }
 
         }
+        DataTable dtRows = ViewState["DetailRows"] as DataTable;
+        int intOffset = gvDetail.AllowPaging ? gvDetail.PageIndex * gvDetail.PageSize : 0;
+        if (dtRows != null)
+        {
+            for (int i = 0; i < dtRows.Rows.Count; i++)
+            {
+                if ((i < intOffset || i >= intOffset + gvDetail.Rows.Count) && dtRows.Rows[i][3].ToString().Trim() != "")
+                {
+                    order.SaveDispatchDetails(strDispatchId, dtRows.Rows[i][0].ToString(), dtRows.Rows[i][3].ToString());
+                }
+            }
+        }
         lblMessage.Text = "Saved Successfully";
         gvDetail.Visible = false;
         txtRemark.Text = "";
@@ -102,6 +114,8 @@ public partial class NewDispatchDetail : System.Web.UI.Page
         DataRow dr;
         TextBox txtPlaced;
         string strItemId, strItemName, strCases, strPlaced;
+        DataTable dtPrev = ViewState["DetailRows"] as DataTable;
+        int intOffset = gvDetail.AllowPaging ? gvDetail.PageIndex * gvDetail.PageSize : 0;
         foreach (GridViewRow gr in gvDetail.Rows)
         {
             txtPlaced = (TextBox)gr.FindControl("txtPlacedCase");
@@ -119,6 +133,19 @@ public partial class NewDispatchDetail : System.Web.UI.Page
                 dt.Rows.Add(dr);
             }
         }
+        if (dtPrev != null)
+        {
+            int intCount = dt.Rows.Count;
+            for (int i = 0; i < dtPrev.Rows.Count; i++)
+            {
+                if (i < intOffset || i >= intOffset + intCount)
+                {
+                    DataRow drPrev = dt.NewRow();
+                    drPrev.ItemArray = dtPrev.Rows[i].ItemArray;
+                    dt.Rows.InsertAt(drPrev, i < intOffset ? i : dt.Rows.Count);
+                }
+            }
+        }
         dr = dt.NewRow();
         dr["ItemId"] = ddlItem.SelectedValue;
         dr["ItemName"] = ddlItem.SelectedItem.Text;
@@ -127,6 +154,7 @@ public partial class NewDispatchDetail : System.Web.UI.Page
         dt.Rows.Add(dr);
         gvDetail.DataSource = dt;
         gvDetail.DataBind();
+        ViewState["DetailRows"] = dt;
 
         TextBox txtPlaced1;
         foreach (GridViewRow gr in gvDetail.Rows)
@@ -134,7 +162,7 @@ public partial class NewDispatchDetail : System.Web.UI.Page
             txtPlaced1 = (TextBox)gr.FindControl("txtPlacedCase");
             if (txtPlaced1 != null)
             {
-                txtPlaced1.Text = dt.Rows[gr.RowIndex].ItemArray[3].ToString();
+                txtPlaced1.Text = dt.Rows[gr.DataItemIndex].ItemArray[3].ToString();
             }
         }
 

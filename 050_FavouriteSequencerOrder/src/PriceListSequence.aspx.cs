@@ -246,7 +246,7 @@ public partial class PriceListSequence : System.Web.UI.Page
                 areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Price List Sequence Update - " + newValue, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             }
             // Clearing the pending changes stops them being logged again on the next save.
-            dtPriceListSequenceChanges = null;
+            dtPriceListSequenceChanges.Clear();
             Session["dtPriceListSequenceChanges"] = dtPriceListSequenceChanges;
             fillCombo();
             lbPriceListSequence.SelectedIndex = 0;

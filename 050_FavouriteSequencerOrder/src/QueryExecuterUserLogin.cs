@@ -122,7 +122,16 @@ public class QueryExecuterUserLogin : System.Web.UI.Page
             // binds ? placeholders by position, so the parameter name has no effect.
             OdbcCommand cmd = new OdbcCommand("select type from usermaster where id = ?", OdbcConn);
             cmd.Parameters.AddWithValue("@id", (string)Session["UserId"]);
-            String loginLev = cmd.ExecuteScalar().ToString();
+            String loginLev;
+            try
+            {
+                loginLev = cmd.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                cmd.Dispose();
+                OdbcConn.Close();
+            }
             // The type is compared as text, so only exactly "0" reaches the settings page.
             if (loginLev != "0")
             {

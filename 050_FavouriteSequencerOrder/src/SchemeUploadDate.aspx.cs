@@ -180,10 +180,11 @@ public partial class SchemeUploadDate : System.Web.UI.Page
                 TextBox txt = (TextBox)myItem.FindControl("txtValidatedOn");
                 Label lblID = (Label)myItem.FindControl("lblID");
 
+                strQry = string.Empty;
+
                 if (txt.Enabled == true)
                 {
-                    // strQry keeps its value from the previous row, so a later blank row sends the
-                    // previous row's update again.
+                    // strQry is cleared for each row, so a blank or locked row sends no update.
                     if (txt.Text.Trim() != "")
                     {                     
                             strQry = "update schememaster set UploadedOn=?, UploadedByUser=? where id=?";

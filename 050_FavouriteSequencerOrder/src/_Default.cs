@@ -56,6 +56,7 @@ public class _Default : System.Web.UI.Page
 						lblRecentCriteria.Text = odrecent["criteria"].ToString();
 						RecentReportParameter = odrecent["parameter"].ToString();
 					}
+					odrecent.Close();
 					btnGenerate_Click(sender, e);
 				}
 			}

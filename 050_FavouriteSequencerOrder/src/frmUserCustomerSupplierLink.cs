@@ -80,7 +80,7 @@ public class frmUserCustomerSupplierLink : System.Web.UI.Page
 			Label lblDivId = (Label)grdCustArea.Items[di.ItemIndex].Cells[3].Controls[1];
 			divisionId = lblDivId.Text.ToString();
 
-			if (dataKey != "" && userId != "" && divisionId != "")
+			if (dataKey != "" && userId != "" && ddlUser.SelectedIndex > 0 && divisionId != "")
 			{
 				orgTree.UpdateCustomerDivisionSalesman(ConfigurationSettings.AppSettings["ConnectionString"], dataKey.Trim(), divisionId.Trim(), userId.Trim());
 			}

@@ -61,6 +61,7 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
                     lblRecentCriteria.Text = odrRecent["criteria"].ToString();
                     RecentReportParameter = odrRecent["parameter"].ToString();
                 }
+                odrRecent.Close();
                 //Display
                 btnDisplay_Click(sender, e);
             }
@@ -92,6 +93,8 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
                 List<string> recentValues = SplitParameterList(RecentReportParameter);
                 PVSDAdapter = CreateExecAdapter("prPrimaryVsSecondaryAnalysis", recentValues, recentValues.Count - 1, PVSconnection);
                 SqlText = PVSDAdapter.SelectCommand.CommandText;
+                PVSDAdapter.SelectCommand.CommandTimeout = 0;
+                PVSDAdapter.Fill(ds, "TABLEONE");
                 PVSDAdapter = CreateExecAdapter("prPrimaryVsSecondaryCompare", recentValues, recentValues.Count, PVSconnection);
 
             }
@@ -112,6 +115,8 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
                     PVSDAdapter = new OdbcDataAdapter(SqlText, PVSconnection);
                     PVSDAdapter.SelectCommand.Parameters.AddWithValue("@LoginId", strLoginId);
                     PVSDAdapter.SelectCommand.Parameters.AddWithValue("@ToDate", t.ToString("yyyy-MM-dd"));
+                    PVSDAdapter.SelectCommand.CommandTimeout = 0;
+                    PVSDAdapter.Fill(ds, "TABLEONE");
                     Session["ErrorPosition"] = "After EXEC prPrimaryVsSecondaryAnalysis";
 
 
@@ -350,7 +355,7 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
     {
         ControlId = "525";
         fvClause =  strLoginId + "_" + lblToDt.Text + "_" + txtNoOfDays.Text;
-        string p = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + fvClause + "&ReportHead=&ID=";
+        string p = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + Server.UrlEncode(fvClause) + "&ReportHead=&ID=";
         string q = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");mywin.location.href=\"" + p + "\";mywin.focus();</script>";
         Response.Write(q);
     }

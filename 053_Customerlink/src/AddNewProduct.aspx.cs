@@ -134,6 +134,8 @@ public partial class AddNewProduct : System.Web.UI.Page
                         {
 
                             strsql = "select SeqNo from ProductLevelSequence where LevelId='" + levelId1 + "'order by seqno";
+                            rdr.Close();
+                            conn.Close();
                             conn = new OdbcConnection(strConn);
                             conn.Open();
                             cmd = new OdbcCommand(strsql, conn);
@@ -146,6 +148,8 @@ public partial class AddNewProduct : System.Web.UI.Page
 
                             }
                             strsql = "select Levelid,LevelName,SeqNo from ProductLevelSequence where SeqNo >'" + seqNo1 +"'order by seqno";
+                            rdr.Close();
+                            conn.Close();
                             conn = new OdbcConnection(strConn);
                             conn.Open();
                             cmd = new OdbcCommand(strsql, conn);
@@ -164,6 +168,7 @@ public partial class AddNewProduct : System.Web.UI.Page
                         }
 
                     }
+                    rdr.Close();
                     if (conn.State == ConnectionState.Open)
                     {
                         conn.Close();
@@ -182,11 +187,11 @@ public partial class AddNewProduct : System.Web.UI.Page
                         txtName.Text = Request.QueryString["Name"].ToString().Trim();
                         txtAlias.Text = Request.QueryString["Alias"].ToString().Trim();
                         ddlParent.SelectedValue = Request.QueryString["ParentId"].ToString().Trim();
-                        strsql = "select LevelId from AreaTree where AreaId=?";
+                        strsql = "select LevelId from ProductHierarchy where ChildId=?";
                         conn = new OdbcConnection(strConn);
                         conn.Open();
                         cmd = new OdbcCommand(strsql, conn);
-                        cmd.Parameters.AddWithValue("AreaId", Request.QueryString["ParentId"].ToString());
+                        cmd.Parameters.AddWithValue("ChildId", Request.QueryString["ParentId"].ToString());
                         rdr = cmd.ExecuteReader();
                         Session["ErrorPosition"] = "After ExecuteReader()";
 
@@ -195,7 +200,9 @@ public partial class AddNewProduct : System.Web.UI.Page
                             levelId1 = rdr["LevelId"].ToString();
                             {
 
-                                strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
+                                strsql = "select SeqNo from ProductLevelSequence where LevelId='" + levelId1 + "'order by seqno";
+                                rdr.Close();
+                                conn.Close();
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
                                 cmd = new OdbcCommand(strsql, conn);
@@ -207,7 +214,9 @@ public partial class AddNewProduct : System.Web.UI.Page
                                     seqNo1 = rdr["SeqNo"].ToString();
 
                                 }
-                                strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >'" + seqNo1 +"'order by seqno";
+                                strsql = "select Levelid,LevelName,SeqNo from ProductLevelSequence where SeqNo >'" + seqNo1 +"'order by seqno";
+                                rdr.Close();
+                                conn.Close();
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
                                 cmd = new OdbcCommand(strsql, conn);
@@ -390,6 +399,8 @@ public partial class AddNewProduct : System.Web.UI.Page
                 {
 
                     strsql = "select SeqNo from ProductLevelSequence where LevelId='" + levelId1 + "'order by seqno";
+                    rdr.Close();
+                    conn.Close();
                     conn = new OdbcConnection(strConn);
                     conn.Open();
                     cmd = new OdbcCommand(strsql, conn);
@@ -402,6 +413,8 @@ public partial class AddNewProduct : System.Web.UI.Page
 
                     }
                     strsql = "select Levelid,LevelName,SeqNo from ProductLevelSequence where SeqNo >'" + seqNo1 + "'order by seqno";
+                    rdr.Close();
+                    conn.Close();
                     conn = new OdbcConnection(strConn);
                     conn.Open();
                     cmd = new OdbcCommand(strsql, conn);
@@ -421,6 +434,7 @@ public partial class AddNewProduct : System.Web.UI.Page
                     else
                     {
                         lblErrorMsg.Text = "No Child Level Available to assign";
+                        Session["nextLevelId"] = null;
                     }
                 }
 
@@ -467,6 +481,11 @@ public partial class AddNewProduct : System.Web.UI.Page
                 lblErrorMsg.Text = "Please select the Parent";
                 lblErrorMsg.Visible = true;
             }
+            else if (Id == "" && nextLevelId1 == null)
+            {
+                lblErrorMsg.Text = "No Child Level Available to assign";
+                lblErrorMsg.Visible = true;
+            }
             else
             {
 
@@ -505,8 +524,13 @@ public partial class AddNewProduct : System.Web.UI.Page
                 }
 
                 OdbcDataReader objDR2 = genObj.SearchRecord(strConn, strWhere);
+                bool aliasExists = objDR1.HasRows;
+                bool erpCodeExists = objDR2 != null && objDR2.HasRows;
+                objDR1.Close();
+                if (objDR2 != null)
+                    objDR2.Close();
 
-                if (objDR1.HasRows)
+                if (aliasExists)
                 {
                     lblErrorMsg.Visible = true;
                     lblErrorMsg.Text = "Alias Already Exist";
@@ -515,7 +539,7 @@ public partial class AddNewProduct : System.Web.UI.Page
                 
                
 
-                else if (objDR2 != null && objDR2.HasRows)
+                else if (erpCodeExists)
                 {
                     lblErrorMsg.Visible = true;
                     lblErrorMsg.Text += " ERPCode Already Exist";
@@ -533,8 +557,8 @@ public partial class AddNewProduct : System.Web.UI.Page
                             string nextLevelName;
                             string parent;
                             string nextParentName;
-                            Oldname = Session["nextLevelNameOld"].ToString();
-                            nextLevelName = Session["nextLevelName"].ToString();
+                            Oldname = Convert.ToString(Session["nextLevelNameOld"]);
+                            nextLevelName = Convert.ToString(Session["nextLevelName"]);
                             if (Oldname != nextLevelName)
                             {
                                 ProductUpdate(ConfigurationSettings.AppSettings["ConnectionString"], "PRODUCTHIERARCHY", Id, txtName.Text.Trim(), txtAlias.Text.Trim(), IsDiffImport,txtErpCode.Text.Trim());
@@ -592,6 +616,8 @@ public partial class AddNewProduct : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AddNewArea.aspx.cs:btAdd_Click()", ex.ToString());
+            lblErrorMsg.Text = "Error while saving the product.";
+            lblErrorMsg.Visible = true;
         }
 
     }
@@ -624,6 +650,7 @@ public partial class AddNewProduct : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AreaTree Class, Update Function", ex.ToString());
+            throw;
         }
         finally
         {
@@ -655,6 +682,7 @@ public partial class AddNewProduct : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AreaTree Class, InsertProductTree() Function", ex.ToString());
+            throw;
         }
         finally
         {

@@ -59,6 +59,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
             {
                 ID = Convert.ToInt32(Request.QueryString["Id"]);
                 Session["idToEdit"] = ID;
+                ViewState["idToEdit"] = ID;
             }
 
             if (string.IsNullOrEmpty(Request.QueryString["Id"]))
@@ -108,6 +109,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
                     conn.Open();
                     OdbcDataAdapter adp = new OdbcDataAdapter(strcommandText, conn);
                     adp.Fill(ds);
+                    conn.Close();
 
                     if (ds.Tables[0].Rows.Count > 0)
                     {
@@ -239,7 +241,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
         int RowCount = 0;
         try
         {
-            ID = Convert.ToInt32(Session["idToEdit"]);
+            ID = Convert.ToInt32(ViewState["idToEdit"]);
 
             ////To update the Record
             connOdbc = new OdbcConnection(strCon);
@@ -250,6 +252,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
             connOdbc.Open();
             OdbcDataAdapter adp = new OdbcDataAdapter(strcommandText, connOdbc);
             adp.Fill(ds);
+            connOdbc.Close();
 
             if (ds.Tables[0].Rows.Count > 0)
             {
@@ -259,7 +262,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
             }
 
             //check for already exists
-            strcommandText = "select count(SalesRepName) from AreaUserRelevance where RegionID='" + strRegionId.Replace("'", "''") + "' and StateId='" + strStateId.Replace("'", "''") + "' and SalesRepName='" + txtuser.Text.Replace("'", "''") + "'";
+            strcommandText = "select count(SalesRepName) from AreaUserRelevance where RegionID='" + ddlRegion.SelectedItem.Value.Replace("'", "''") + "' and StateId='" + ddlState.SelectedItem.Value.Replace("'", "''") + "' and SalesRepName='" + txtuser.Text.Replace("'", "''") + "' and Id<>'" + ID + "'";
             RowCount = Convert.ToInt32(genObj.ReturnScaler(strCon, strcommandText));
             if (RowCount < 1)
             {
@@ -326,7 +329,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
     {
         try
         {
-            ID = Convert.ToInt32(Session["idToEdit"]);
+            ID = Convert.ToInt32(ViewState["idToEdit"]);
             connOdbc = new OdbcConnection(strCon);
             cmdOdbc = new OdbcCommand();
 

@@ -267,6 +267,9 @@ public partial class AssetAllocation : System.Web.UI.Page
         catch (Exception strException)
         {
             export.WriteToLog("btnAllocate_Click():Exception ----  ", strException.Message);
+            lblMessage.Style.Add("visibility", "visible");
+            lblMessage.Text = "Asset could not be allocated..";
+            lblMessage.Style.Add("color", "red");
         }
     }
     #endregion btnAllocate_Click
@@ -395,6 +398,13 @@ public partial class AssetAllocation : System.Web.UI.Page
             }
             export.WriteToLog("btnDeAllocate_Click():Exception ----  ", strException.Message);
         }
+        finally
+        {
+            if (myConnection.State == ConnectionState.Open)
+            {
+                myConnection.Close();
+            }
+        }
 
     }
     #endregion btnDeAllocate_Click
@@ -519,6 +529,7 @@ public partial class AssetAllocation : System.Web.UI.Page
                 txn.Rollback();
             }
             export.WriteToLog("updateAssetAllocation():Exception ----  ", strException.Message);
+            throw;
         }
 
     }

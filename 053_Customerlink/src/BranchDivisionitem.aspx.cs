@@ -311,16 +311,15 @@ public partial class BranchDivisionItem : System.Web.UI.Page
             oDbAdapter.SelectCommand.CommandTimeout = 0;
             oDbAdapter.Fill(ds, "BranchDivisionItem");
             Session["ErrorPosition"] = "After Filling DataSet For BranchDivisionItem";
-            // Only the Division relation builds constraints, since the Branch relation passes
-            // false. Every divisionid in the item rows must therefore match a Division row, or Add
-            // throws. The catch below then swallows the error and the method returns null.
+            // Neither relation builds constraints, since both pass false. An item row whose
+            // divisionid has no Division row is kept, and its division name stays empty.
             DataRelation relation = ds.Relations.Add("BrandRelDesc",
                                                       ds.Tables["Branch"].Columns["id"],
                                                       ds.Tables["BranchDivisionItem"].Columns["branchid"], false);
             Session["ErrorPosition"] = "After Adding Brand Relation";
             DataRelation relation1 = ds.Relations.Add("DivisionRelDesc",
                                                       ds.Tables["Division"].Columns["id"],
-                                                      ds.Tables["BranchDivisionItem"].Columns["divisionid"]);
+                                                      ds.Tables["BranchDivisionItem"].Columns["divisionid"], false);
             Session["ErrorPosition"] = "After Adding Division Relation";
             foreach (DataRow dRowItem in ds.Tables["BranchDivisionItem"].Rows)
             {
@@ -487,6 +486,7 @@ public partial class BranchDivisionItem : System.Web.UI.Page
             dataview = FillGrid(connectionString, idq, divq, Brandq,
                   (string)Session["UserAreaID"], (string)Session["SelDevision"], flagOwnItems);
             this.dgItem.DataSource = dataview;
+            Session["Data"] = dataview;
 
         }
         catch (OdbcException exception)
@@ -497,11 +497,16 @@ public partial class BranchDivisionItem : System.Web.UI.Page
         // This block picks the page to show after a reload so that CurrentPageIndex stays inside
         // the new page range. It uses the page index, page count and Pages product saved by the
         // navigator handlers. If this runs before any navigator has been used, those values read
-        // as 0. A failed FillGrid leaves dataview without a table here.
-        Session["SessiondsSELECT"] = dataview.Table.Rows.Count;
+        // as 0. A failed FillGrid leaves dataview null here, which counts as 0 rows.
+        Session["SessiondsSELECT"] = dataview == null ? 0 : dataview.Table.Rows.Count;
         int SELECT = Convert.ToInt32(Session["SessiondsSELECT"]);
         int acr = Convert.ToInt32(Session["BranchDivItPgIndex"]);
         int rows = Convert.ToInt32(Session["RowCount"]);
+        if (rows > 0 && acr > (SELECT - 1) / rows)
+        {
+            acr = Math.Max((SELECT - 1) / rows, 0);
+            Session["BranchDivItPgIndex"] = acr;
+        }
         int tcr = Convert.ToInt32(Session["BranchDivItPageCount"]);
         int jr = tcr - 1;
         int reminder;

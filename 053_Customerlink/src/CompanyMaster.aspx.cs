@@ -121,9 +121,9 @@ public partial class CompanyMaster : System.Web.UI.Page
                 sqlstring = sqlstring + " where Name Like '%" + txtName.Text.Replace("'", "''") + "%'";
                 Criteria = Criteria + "Name Like " + txtName.Text + ",";
             }
-            if (txtAlias.Text != "" && txtName.Text != "")
+            if (txtAlias.Text != "")
             {
-                sqlstring = sqlstring + " and Alias Like '%" + txtAlias.Text.Replace("'", "''") + "%'";
+                sqlstring = sqlstring + (sqlstring == "" ? " where" : " and") + " Alias Like '%" + txtAlias.Text.Replace("'", "''") + "%'";
                 Criteria = Criteria + "Alias Like " + txtAlias.Text + ",";
             }
             sqlstring = "select ID, Name, Alias, IsCompetitor from CompanyMaster" + sqlstring;

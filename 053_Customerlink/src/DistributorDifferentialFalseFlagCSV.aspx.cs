@@ -139,7 +139,7 @@ public class DistributorDifferentialFalseFlagCSV : System.Web.UI.Page
                 dtGrid.Columns.Add(colNew1);
 
                 String strFilePath = Path.GetFileName(FileUpload1.PostedFile.FileName);
-                String SavePath = Server.MapPath("ManualExcelSheet") + "\\" + strFilePath;
+                String SavePath = Server.MapPath("ManualExcelSheet") + "\\" + Path.ChangeExtension(strFilePath, ".csv");
                 FileUpload1.PostedFile.SaveAs(SavePath);
                 DataTable objMasterDT = DataSetGet(SavePath, ',');
 

@@ -112,6 +112,7 @@ public partial class ForgotPassword : System.Web.UI.Page
                         msg = "Invalid user";
                     }
                     Session["ErrorMessagePasswordPoly"] = msg;
+                    conn.Close();
                     pageName = "DynamicLogin.html";
                     Response.Redirect(pageName);
                 }
@@ -204,7 +205,8 @@ public partial class ForgotPassword : System.Web.UI.Page
         string t = "";
         try
         {
-            OdbcConnection odbcCon = new OdbcConnection(connectionString);
+            using (OdbcConnection odbcCon = new OdbcConnection(connectionString))
+            {
             odbcCon.Open();
             OdbcCommand odbcCmd = new OdbcCommand("select name from settings where id = 'IPADDRESS'", odbcCon);
             if (odbcCmd.ExecuteScalar() != null)
@@ -223,6 +225,7 @@ public partial class ForgotPassword : System.Web.UI.Page
                 }
             }
             return ip;
+            }
         }
         catch (OdbcException sqlException)
         {

@@ -116,6 +116,7 @@ public partial class NewDispatchDetail : System.Web.UI.Page
         dr["Cases"] = "0";
         dr["Placed"] = txtCases.Text;
         dt.Rows.Add(dr);
+        gvDetail.AllowPaging = false;
         gvDetail.DataSource = dt;
         gvDetail.DataBind();
         foreach (GridViewRow gvrow in gvDetail.Rows)

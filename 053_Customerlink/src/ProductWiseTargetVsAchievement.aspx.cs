@@ -74,7 +74,7 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
 
             
 
-           ddlSalesMan.DataSource = smTarget.FillDropDown(connectionString, "UserMaster", "select id,name from usermaster where type='2' and id in (select usercode from fnGetUserChildren ('" + (string)Session["LoginId"] + "')) ORDER BY name");
+           ddlSalesMan.DataSource = smTarget.FillDropDown(connectionString, "UserMaster", "select id,name from usermaster where type='2' and id in (select usercode from fnGetUserChildren ('" + ((string)Session["LoginId"] ?? "").Replace("'", "''") + "')) ORDER BY name");
            ddlSalesMan.DataTextField = "Name";
            ddlSalesMan.DataValueField = "id";
            ddlSalesMan.DataBind();
@@ -99,6 +99,15 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
 
         lblFromDt.Attributes.Add("readonly", "readonly");
         lblToDt.Attributes.Add("readonly", "readonly");
+    }
+
+    protected override void OnUnload(EventArgs e)
+    {
+        if (conn != null)
+        {
+            conn.Close();
+        }
+        base.OnUnload(e);
     }
 
     protected void btnGenerate_Click(object sender, EventArgs e)
@@ -148,7 +157,7 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
         
-        string relativePath = "ProductWiseTargetVsAchievement.xls";
+        string relativePath = "ProductWiseTargetVsAchievement_" + Session.SessionID + ".xls";
         string strTextToWrite = "";
         string pathToFolder = string.Empty;
         string tarGetPath = string.Empty;

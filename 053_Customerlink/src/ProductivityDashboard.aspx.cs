@@ -68,10 +68,17 @@ public partial class ProductivityDashboard : System.Web.UI.Page
             {
                 OdbcDataReader myReader;
                 myReader = genObj.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], (Request.QueryString["DisplayRecent"].ToString()).Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                while (myReader.Read())
+                try
                 {
-                    lblRecentCriteria.Text = myReader["criteria"].ToString();
-                    RecentReportParameter = myReader["parameter"].ToString();
+                    while (myReader.Read())
+                    {
+                        lblRecentCriteria.Text = myReader["criteria"].ToString();
+                        RecentReportParameter = myReader["parameter"].ToString();
+                    }
+                }
+                finally
+                {
+                    myReader.Close();
                 }
 
                 btnSchemeDist_Click(sender, e);
@@ -90,7 +97,7 @@ public partial class ProductivityDashboard : System.Web.UI.Page
             int intday;
             string strfromdate,strAccDate;
             DateTime today = DateTime.Today;
-            intday = Int32.Parse(today.Day.ToString());
+            intday = Math.Min(today.Day, DateTime.DaysInMonth(Int32.Parse(ddlYear.SelectedValue.ToString()), ddlMonth.SelectedIndex + 1));
             strfromdate = "";
             strAccDate = ddlYear.SelectedValue.ToString() + "-" + ddlMonth.SelectedValue.ToString() +"-"+ intday;
 

@@ -477,11 +477,13 @@ namespace Reports.Customerlink
             {
                 pg = int.Parse(Session["CustLinkPgIndex"].ToString());
             }
-            // When the row count is an exact multiple of 10, the saved page index steps back by
-            // one. For example, with 20 rows and a saved page of 2, the index becomes 1.
-            if (RecordCount % 10 == 0 && RecordCount > 0 && pg > 0)
+            // When the saved page index lies past the last page for the current row count and page
+            // size, it is moved to the last page. For example, with 20 rows, 10 per page and a
+            // saved page of 2, the index becomes 1.
+            int lastPage = (RecordCount > 0 && dgCustomerLink.PageSize > 0) ? (RecordCount - 1) / dgCustomerLink.PageSize : 0;
+            if (pg > lastPage)
             {
-                dgCustomerLink.CurrentPageIndex = pg - 1;
+                dgCustomerLink.CurrentPageIndex = lastPage;
             }
             else
             {
@@ -715,14 +717,14 @@ namespace Reports.Customerlink
         /// </summary>
         public void SaveAsExcel(string strFilePath)
         {
+            Excel.Application app = null;
+            Excel.Workbook mybook = null;
             try
             {
-                Excel.Application app;
                 app = new Excel.ApplicationClass();
                 app.SheetsInNewWorkbook = 1;
 
                 // Create a workbook
-                Excel.Workbook mybook;
                 mybook = app.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
 
@@ -744,11 +746,22 @@ namespace Reports.Customerlink
                 Marshal.ReleaseComObject(mybook);
                 Marshal.ReleaseComObject(app);
                 app = null;
+                mybook = null;
             }
             catch (Exception ex)
             {
                 exp.WriteToLog(" CustomerLink.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.StackTrace.ToString());
                 exp.WriteToLog(" CustomerLink.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.Message.ToString());
+                if (mybook != null && Marshal.IsComObject(mybook))
+                {
+                    Marshal.ReleaseComObject(mybook);
+                }
+                if (app != null && Marshal.IsComObject(app))
+                {
+                    app.DisplayAlerts = false;
+                    app.Quit();
+                    Marshal.ReleaseComObject(app);
+                }
             }
         }
 

@@ -332,6 +332,8 @@ public partial class CustomerHistory : System.Web.UI.Page
                 }
                 string strCustomerName = "";
                 
+                if (string.IsNullOrEmpty(winPartyId))
+                    return;
                 if (winPartyId.StartsWith("P"))
                 {
                     strCustomerName = "SELECT PARTYHISTORY as Name FROM PCUSTOMER WHERE CUSTOMERID ='" + EscapeSql(winPartyId.Substring(1)) + "'";

@@ -47,10 +47,11 @@ namespace FavouriteSequencerOrder
 
 		    conn = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
 			// ExecuteScalar returns null when no settings row matches, and ToString then throws
-			// before the try block. This connection is not closed in this method.
+			// before the try block. The connection is closed once the path is read.
 			OdbcCommand cmd = new OdbcCommand("select name from settings where id='SAPLMAILERPATH'", conn);
                     conn.Open(); 
                     strTORVOLORMailerPath=cmd.ExecuteScalar().ToString();
+                    conn.Close();
 			try
 			{
 				  dtFav = new DataTable("FAVOURITEREPORT");

@@ -276,8 +276,10 @@ namespace FavouriteSequencerOrder
 					// Assumes every favourite in FavouriteReport.xml has at least one row in
 					// FavouriteReportUsers.xml. If none matches, dr[0] throws
 					// IndexOutOfRangeException, which the OdbcException handler does not catch.
-					// Only the first match's DisplayOrder is shown, whoever the user is.
-					DataRow[] dr=dtFavUSers.Select("FavouriteId='" + dtFavSeq.Rows[i]["Id"] + "'");
+					// The current user's DisplayOrder is shown, or the first match's if the user has none.
+					DataRow[] dr=dtFavUSers.Select("FavouriteId='" + dtFavSeq.Rows[i]["Id"] + "' AND UserId='" + UserId + "'");
+					if(dr.Length==0)
+						dr=dtFavUSers.Select("FavouriteId='" + dtFavSeq.Rows[i]["Id"] + "'");
 					
 					dtFavSeq.Rows[i]["ReportTitle"]=dtFavSeq.Rows[i]["ReportTitle"] + " (" + dr[0]["DisplayOrder"] + ")";
 

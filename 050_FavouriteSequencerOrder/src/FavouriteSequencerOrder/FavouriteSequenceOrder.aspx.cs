@@ -271,6 +271,7 @@ namespace FavouriteSequencerOrder
 				// Copies only Id and ReportTitle, so appending " (n)" to titles leaves dtFav
 				// unchanged.
 				dtFavSeq=dtFav.DefaultView.ToTable(false,"Id","ReportTitle");
+				dtFavSeq.Columns.Add("DisplayOrder", typeof(int));
 				for(int i=0;i<dtFavSeq.Rows.Count;i++)
 				{
 					// Assumes every favourite in FavouriteReport.xml has at least one row in
@@ -282,11 +283,16 @@ namespace FavouriteSequencerOrder
 						dr=dtFavUSers.Select("FavouriteId='" + dtFavSeq.Rows[i]["Id"] + "'");
 					
 					dtFavSeq.Rows[i]["ReportTitle"]=dtFavSeq.Rows[i]["ReportTitle"] + " (" + dr[0]["DisplayOrder"] + ")";
+					int order;
+					if(int.TryParse(Convert.ToString(dr[0]["DisplayOrder"]), out order))
+						dtFavSeq.Rows[i]["DisplayOrder"]=order;
 
 
 				}
 					
 				
+				dtFavSeq.DefaultView.Sort="DisplayOrder";
+				dtFavSeq=dtFavSeq.DefaultView.ToTable();
 				dtFavSeq.AcceptChanges();
 				lbFavouriteSequence.DataSource=dtFavSeq;
 				lbFavouriteSequence.DataTextField="ReportTitle";

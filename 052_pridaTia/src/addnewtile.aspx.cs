@@ -492,6 +492,10 @@ namespace pridaTia
                 objEx.WriteToLog("Delete Records", ex.StackTrace.ToString());
                 lblMsg.Text = ex.StackTrace.ToString();
             }
+            finally
+            {
+                conn.Close();
+            }
         }
         protected void btnCancel_Click(object sender, EventArgs e)
         {

@@ -705,9 +705,8 @@ namespace pridaTia
             // IsUpdate is false for an insert. The stored procedure receives the same twelve
             // parameters for both insert and update, bound by position in the order shown.
             conCmd1.Parameters.Add(new OdbcParameter("?", OdbcType.Bit)).Value = false;
-            // Throws when Id is absent, which is the normal case in Add mode. The exception then
-            // propagates to btnUpdate_Click, which logs it.
-            conCmd1.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = Request.QueryString["Id"].ToString();
+            // Id is absent or empty in Add mode; it is then passed as empty text.
+            conCmd1.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = Request.QueryString["Id"] ?? "";
             conCmd1.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = ddlColorTile.SelectedItem.ToString();
             conCmd1.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = txtUrl.Text.ToString();
             conCmd1.Parameters.Add(new OdbcParameter("?", OdbcType.Bit)).Value = chkIsOperationsRights.Checked;

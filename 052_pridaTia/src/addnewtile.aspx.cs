@@ -796,8 +796,8 @@ namespace pridaTia
                 PageloadNewCondition();
                 strQuery = "SELECT menuid from CONTROLMASTER Where id in(SELECT Main_Menu_Id from CONTROLMASTER Where Id = ? ) ";
 
-                // This replaces conn, so the connection opened by PageloadNewCondition is never
-                // closed by this method.
+                // The connection opened by PageloadNewCondition is closed before conn is replaced.
+                conn.Close();
                 conn = new OdbcConnection(strConn);
                 conn.Open();
                 OdbcCommand commandSelect = new OdbcCommand(strQuery, conn);

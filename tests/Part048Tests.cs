@@ -34,9 +34,9 @@ public class Part048Tests
             outlet, customer.PadLeft(15, '0')));
         Assert.NotEmpty(id);
 
-        // A second hire of the same outlet in that quarter (Jul-Sep) is not saved.
+        // A second hire of the same outlet in that quarter (Jul-Sep) is not saved, and the popup says why.
         await browser.Open("ShelfAllocationDetails.aspx");
-        await browser.Post("btnUpdate", ("txtOutletName", outlet), ("txtSelsalixCode", customer), ("txtFromDt", "20-Sep-2033"));
+        Assert.Contains("Duplicate selsalix code", await browser.Post("btnUpdate", ("txtOutletName", outlet), ("txtSelsalixCode", customer), ("txtFromDt", "20-Sep-2033")));
         Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM ShelfHire WHERE OutletName = @p0", outlet)));
 
         // Opened on its Id, the form shows the hire; saved with another amount.

@@ -44,6 +44,23 @@ public class Part050Tests
     }
 
     [Fact]
+    public async Task FavouriteSequenceListsTheFavouritesInTheirDisplayOrder()
+    {
+        // The file keeps the second favourite first; the list shows them by their display order.
+        string first = NewNumber(), second = NewNumber();
+        var mailer = Path.Combine(Browser.SiteFolder(), "Mailer");
+        using var browser = await OpenFromMenu("60.000", "1500.000", "FavouriteSequenceOrder.aspx");
+        File.WriteAllText(Path.Combine(mailer, "FavouriteReport.xml"),
+            $"<DocumentElement><FAVOURITEREPORT><Id>{second}</Id><ReportTitle>P050 Stock</ReportTitle></FAVOURITEREPORT>" +
+            $"<FAVOURITEREPORT><Id>{first}</Id><ReportTitle>P050 Sales</ReportTitle></FAVOURITEREPORT></DocumentElement>");
+        File.WriteAllText(Path.Combine(mailer, "FavouriteReportUsers.xml"),
+            $"<DocumentElement><FAVOURITEREPORTUSERS><FavouriteId>{second}</FavouriteId><UserId>{Admin}</UserId><DisplayOrder>2</DisplayOrder></FAVOURITEREPORTUSERS>" +
+            $"<FAVOURITEREPORTUSERS><FavouriteId>{first}</FavouriteId><UserId>{Admin}</UserId><DisplayOrder>1</DisplayOrder></FAVOURITEREPORTUSERS></DocumentElement>");
+
+        Assert.Matches($"<option selected=\"selected\" value=\"{first}\">P050 Sales \\(1\\)</option>\\s*<option value=\"{second}\">P050 Stock \\(2\\)</option>", await browser.Open("FavouriteSequenceOrder.aspx"));
+    }
+
+    [Fact]
     public async Task TriggerTrialTellsWhichButtonWasClicked()
     {
         using var browser = await OpenFromMenu("60.000", "1501.000", "Trial.aspx");

@@ -52,6 +52,7 @@ public class Part051Tests
         var page = await browser.Post("btnDisplay", ("txtNoOfDays", "30"));
         Assert.Matches("STATE : P051 State " + id + "</td><td>20(\\.00)?</td><td>8(\\.00)?</td><td>12(\\.00)?</td>", page);
         Assert.Matches("- P051 Dist " + id + "</td><td>20(\\.00)?</td><td>8(\\.00)?</td><td>12(\\.00)?</td>", page);
+        Assert.Matches("(?s)id=\"GridView1\".*STATE : P051 State " + id + ".*id=\"GridView2\"", page);  // the analysis, this year's
         Assert.Contains("- P051 Dist " + id, Encoding.UTF8.GetString(await browser.PostForFile("btnExcel")));
         Assert.Contains("- P051 Dist " + id, Encoding.UTF8.GetString(await browser.PostForFile("btnText")));
     }

@@ -50,7 +50,7 @@ public partial class SalesnStockSummary : System.Web.UI.Page
                 Session["ErrorPosition"] = "After Fill()";
                 
                 // The column count is kept in Session because the Excel export reads it on a later
-                // postback. That export throws if Display has not been run first.
+                // postback. That export does nothing if Display has not been run first.
                 Colno = myDataSet.Tables[0].Columns.Count;
                 Session["ColNo"] = Colno;
            }

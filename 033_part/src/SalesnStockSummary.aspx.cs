@@ -259,14 +259,12 @@ public partial class SalesnStockSummary : System.Web.UI.Page
             gridTable = this.GetMyAttendance("SP_StocknSalesSummary'" + tillDate.ToString("yyyy/MM/dd") + "','" + fromDate.ToString("yyyy/MM/dd") + "'");
 
             int iColCount = gridTable.Columns.Count;
-            int count1 = 0;
 
             Session["ErrorPosition"] = "After calling SP_StocknSalesSummary";
 
             foreach (DataRow myRow in gridTable.Rows)
             {
-                // The first data row is always skipped, and no column header line is written.
-                if (count1 != 0)
+                // No column header line is written.
                 {
                     for (int i = 0; i < iColCount; i++)
                     {
@@ -279,7 +277,6 @@ public partial class SalesnStockSummary : System.Web.UI.Page
                     }
                     sb.Append("\n");
                 }
-                count1 = 1;
             }
         }
         catch (OdbcException ex)

@@ -257,17 +257,11 @@ public class SalesnStockSummary : Page
             tillDate = new DateTime(int.Parse(ddlbToDateYear.SelectedValue), ddlbToDateMonth.SelectedIndex + 1, daysInMonth);
             DataTable table = GetMyAttendance("SP_StocknSalesSummary", tillDate.ToString("yyyy/MM/dd"), fromDate.ToString("yyyy/MM/dd"));
             int columnCount = table.Columns.Count;
-            bool firstRowSkipped = false;
             Session["ErrorPosition"] = "After calling SP_StocknSalesSummary";
-            // The first row the procedure returns is left out of the CSV. Values are written as
-            // they are, without quotes, so a value containing a comma shifts the columns after it.
+            // Values are written as they are, without quotes, so a value containing a comma shifts
+            // the columns after it.
             foreach (DataRow row in table.Rows)
             {
-                if (!firstRowSkipped)
-                {
-                    firstRowSkipped = true;
-                    continue;
-                }
                 for (int column = 0; column < columnCount; column++)
                 {
                     if (!Convert.IsDBNull(row[column]))

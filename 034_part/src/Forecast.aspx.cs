@@ -216,6 +216,8 @@ public partial class Forecast : System.Web.UI.Page
         OdbcTransaction trans = null;
         try
         {            
+            if (ForecastTypeId == null)
+                ForecastTypeId = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT NAME FROM SETTINGS WHERE ID='FORECASTTYPE'");
             con.Open();
             trans = con.BeginTransaction();
             TextBox TxtQty;

@@ -164,6 +164,7 @@ public partial class Forecast : System.Web.UI.Page
                 DataSet bd = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strSqlQuery);
                 dgForecastList.DataSource = bd.Tables[0];
                 dgForecastList.DataBind();
+                ViewState["ForecastKey"] = ddlPlantypeList.SelectedValue + "|" + ddlDistributor.SelectedValue + "|" + ddlMonth.SelectedValue + "|" + ddlYear.SelectedValue;
             }
         }
         catch (Exception ex)
@@ -180,6 +181,11 @@ public partial class Forecast : System.Web.UI.Page
         {
             if (ForecastTypeId == null)
                 ForecastTypeId = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT NAME FROM SETTINGS WHERE ID='FORECASTTYPE'");
+            if (Convert.ToString(ViewState["ForecastKey"]) != ddlPlantypeList.SelectedValue + "|" + ddlDistributor.SelectedValue + "|" + ddlMonth.SelectedValue + "|" + ddlYear.SelectedValue)
+            {
+                lblErrorMsg.Text = "Selection has changed. Please click Display again before updating.";
+                return;
+            }
             con.Open();
             trans = con.BeginTransaction();
             if (ForecastTypeId == "0")

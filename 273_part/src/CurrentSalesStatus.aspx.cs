@@ -98,6 +98,7 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                             lblRecentCriteria.Text = dr["criteria"].ToString();
                             RecentReportParameter = dr["parameter"].ToString();
                         }
+                        dr.Close();
 
                         // Runs generation while RecentReportParameter is still set, so the stored
                         // command is replayed instead of the dropdown selections being used.

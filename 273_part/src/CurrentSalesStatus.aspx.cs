@@ -156,10 +156,8 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                 }
                 // Doubled quotes are turned back into single quotes because the stored text
                 // escaped them when it was built below.
-                sqlDAdapter = CreateReportAdapter(recent.Groups[1].Value, recent.Groups[2].Value.Replace("''", "'"), recent.Groups[3].Value, recent.Groups[4].Value);
-                // Takes a fixed 15 characters after the first quote; a shorter stored command
-                // makes Substring throw and the report is not produced.
-                executive = RecentReportParameter.Substring(RecentReportParameter.IndexOf('\'') + 1, 15);
+                executive = recent.Groups[2].Value.Replace("''", "'");
+                sqlDAdapter = CreateReportAdapter(recent.Groups[1].Value, executive, recent.Groups[3].Value, recent.Groups[4].Value);
             }
             else
             {

@@ -157,6 +157,11 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                 // Doubled quotes are turned back into single quotes because the stored text
                 // escaped them when it was built below.
                 executive = recent.Groups[2].Value.Replace("''", "'");
+                // Only an executive offered in this login's list can be replayed.
+                if (ddlExecutive.Items.FindByValue(executive) == null)
+                {
+                    throw new InvalidOperationException("Recent report executive is not available.");
+                }
                 sqlDAdapter = CreateReportAdapter(recent.Groups[1].Value, executive, recent.Groups[3].Value, recent.Groups[4].Value);
             }
             else

@@ -88,6 +88,7 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                             lblRecentCriteria.Text = ODR["criteria"].ToString();
                             RecentReportParameter = ODR["parameter"].ToString();                           
                         }
+                        ODR.Close();
 
                         btnGenrate_Click(sender, e);
                     }
@@ -137,6 +138,10 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                     throw new InvalidOperationException("Unrecognised recent report parameter.");
                 }
                 strEmpCode = recent.Groups[2].Value;
+                if (ddlExecutive.Items.FindByValue(strEmpCode) == null)
+                {
+                    throw new InvalidOperationException("Recent report executive is not available.");
+                }
                 sqlDAdapter = new SqlDataAdapter("exec " + recent.Groups[1].Value + " @ExecutiveCode, @FromDate, @ToDate", sqlConn);
                 sqlDAdapter.SelectCommand.Parameters.AddWithValue("@ExecutiveCode", recent.Groups[2].Value);
                 sqlDAdapter.SelectCommand.Parameters.AddWithValue("@FromDate", recent.Groups[3].Value);

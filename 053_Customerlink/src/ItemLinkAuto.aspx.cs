@@ -1132,6 +1132,7 @@ public partial class ItemLinkAuto : System.Web.UI.Page
         export.WriteToLog("ItemLinkAuto", "Click Auto Link Button");
 
         strUserId = Session["UserId"].ToString();
+        lblErrorMsg.Text = string.Empty;
         strFromDate = txtFromDate.Text;
         strToDate = txtToDate.Text;
 

@@ -277,6 +277,7 @@ namespace pridaTia
             {
                 return;
             }
+            OdbcTransaction tran = null;
             try
             {
 
@@ -303,6 +304,7 @@ namespace pridaTia
                         DOQUANTITY = "OPENINGSTOCKTPWISE";
                     }
                     con.Open();
+                    tran = con.BeginTransaction();
 
                     foreach (DataGridItem DataGridItem in dgDistItemOpeningStock.Items)
                     {
@@ -419,10 +421,12 @@ namespace pridaTia
                             }
 
 
-                            // Each row is inserted on its own with no transaction. If a later row
-                            // fails, the rows already saved stay saved, and the exception stops
-                            // the loop.
+                            // All rows are inserted in one transaction. If a later row fails,
+                            // the catch rolls back the rows already inserted. The command is
+                            // reused for the next row's look-ups, on connections of their own.
+                            odbcCommand.Transaction = tran;
                             odbcCommand.ExecuteNonQuery();
+                            odbcCommand.Transaction = null;
                             lblSaveMessage.Text = "Updated Successfully";
                             // The button is disabled once at least one row has saved, which
                             // prevents a second click from inserting the same rows again. It is
@@ -431,11 +435,18 @@ namespace pridaTia
                         }
 
                     }
+                    tran.Commit();
 
                 }
             catch (Exception ex)
             {
                 exp.WriteToLog("OpeningStockEntry.aspx.cs :Page_Load ", ex.ToString());
+                if (tran != null)
+                {
+                    tran.Rollback();
+                }
+                lblSaveMessage.Text = "Update failed; no rows were saved.";
+                btnUpdate.Enabled = true;
             }
             finally
             {

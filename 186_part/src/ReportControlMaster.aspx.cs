@@ -34,8 +34,8 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
     OdbcDataReader rdr;
     Export exp = new Export();
     /// <summary>
-    /// The connection opened here stays in the field and is used by the reader and the group
-    /// adapter on first load.
+    /// The connection opened here is used by the reader and the group adapter on first load, and
+    /// closed at the end of the load; the handlers open their own.
     /// </summary>
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -128,6 +128,7 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
                  dsCriteria.Tables["MyGroup"].Rows.Add("AREALEVEL");
             }
         }
+        con.Close();
     }
 
     /// <summary>
@@ -166,6 +167,7 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
                 // The fourth column is always inserted as 'false'; the parameters map to the first
                 // three columns in table order.
                 insertSql = "insert into ReportControlMaster values(?,?,?,'false')";
+                con.Close();
                 con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
                 con.Open();
                 cmd = new OdbcCommand(insertSql, con);
@@ -182,6 +184,10 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
         {
             exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnSave_Click() Function", odbcException.ToString());
         }
+        finally
+        {
+            con.Close();
+        }
 
     }
     protected void btnCancel_Click(object sender, EventArgs e)
@@ -197,11 +203,18 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
         insertSql = "";
         insertSql = "Update ReportControlMaster set ControlId = ? where ControlName = ?";
         con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
-        con.Open();
-        cmd = new OdbcCommand(insertSql, con);
-        cmd.Parameters.AddWithValue("?", cmbControl.SelectedItem.Text);
-        cmd.Parameters.AddWithValue("?", txtControlName.Text);
-        cmd.ExecuteNonQuery();
+        try
+        {
+            con.Open();
+            cmd = new OdbcCommand(insertSql, con);
+            cmd.Parameters.AddWithValue("?", cmbControl.SelectedItem.Text);
+            cmd.Parameters.AddWithValue("?", txtControlName.Text);
+            cmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            con.Close();
+        }
         Session["ErrorPosition"] = "After cmd.ExecuteNonQuery()";
         btnSave.Enabled = true;
     }

@@ -183,6 +183,7 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
         catch (OdbcException odbcException)
         {
             exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnSave_Click() Function", odbcException.ToString());
+            lblMessage.Text = "Save failed, please try again";
         }
         finally
         {

@@ -87,6 +87,15 @@ public partial class SalesAnalysis_NewDesign : System.Web.UI.Page
         btnExcel.Style.Add("background-color", "rgb(182,211,129)");
     }
 
+    protected override void OnUnload(EventArgs e)
+    {
+        base.OnUnload(e);
+        if (conn != null)
+        {
+            conn.Close();
+        }
+    }
+
     private void CreateDynamicButton(string menuid)
     {
         string MasterMenuId = Request.QueryString["MenuId"].ToString();

@@ -241,11 +241,11 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
             this.ViewState["fromDate"] = strFromDate;
             if (!string.IsNullOrEmpty(selectedAreaID))
             {
-                this.strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + selectedAreaID + "')) or schemearea in(SELECT Areaid FROM AreaParentList where AreaParentid like '%" + selectedAreaID + "%')) and fromdate >=convert(date,'" + startDate + "',103) and todate<=convert(date,'" + todate + "',103) ORDER BY name";
+                this.strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + selectedAreaID + "')) or schemearea in(SELECT Areaid FROM AreaParentList where AreaParentid like '%" + selectedAreaID + "%')) and fromdate >=convert(date,'" + startDate + "',103) and todate<=convert(date,'" + todate + "',103)  and IsInvoiceBasedScheme ='1' ORDER BY name";
             }
             else
             {
-                this.strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + (string)Session["UserAreaID"] + "')) or schemearea in(SELECT Areaid FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + strLoginId + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and fromdate >=convert(date,'" + startDate + "',103) and todate<=convert(date,'" + todate + "',103) ORDER BY name";
+                this.strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + (string)Session["UserAreaID"] + "')) or schemearea in(SELECT Areaid FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + strLoginId + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and fromdate >=convert(date,'" + startDate + "',103) and todate<=convert(date,'" + todate + "',103)  and IsInvoiceBasedScheme ='1' ORDER BY name";
             }
             this.ddlScheme.DataSource = genClass.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
             this.ddlScheme.DataTextField = "Name";
@@ -585,6 +585,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 strRemoveClassiQuery = strRemoveClassiQuery.Substring(0, strRemoveClassiQuery.Length - 1);
                 strRemoveClassiQuery = "and " + strRemoveClassiQuery + ")";
                 this.ViewState["sqlRemoveDistriQuery"] = strRemoveClassiQuery;
+                this.ViewState["sqlAddDistQuery"] = strRemoveClassiQuery;
                 this.LoadDistributorOnRemoveClick();
             }
             else
@@ -996,7 +997,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 }
                 if (strCustomerlog.Trim() != "")
                 {
-                    this.strCustomer = "\"'" + strCustomerlog + "'\"";
+                    this.strCustomer = strCustomerlog.Replace("'", "''");
                 }
                 #endregion
                 DataSet dsSchemeReport = new DataSet();
@@ -1092,6 +1093,8 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
             this.chkDistributorClass.ClearSelection();
             this.lstdistributorClassification.Items.Clear();
             this.aceCustomerName.ContextKey = "";
+            this.ViewState["strAddClassiQuery"] = null;
+            this.ViewState["sqlAddDistQuery"] = null;
             this.LoadDistributor();
         }
         catch (Exception ex)
@@ -1106,8 +1109,8 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
     {
         this.txtAreaName.Text = "";
         this.ViewState["OldAreaId"] = this.txtAreaID.Value;
-        string popUpURL = "ViewAreaTreeImage.aspx?parentName=SchemeReportDistributorInvoiceWise&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + this.txtAreaID.Value;
-        string strWindowAttributes = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=490,height=610,left=230,top=80'); mywin.location.href='" + popUpURL + "';mywin.focus();</script>";
+        string popUpURL = "ViewAreaTreeImage.aspx?parentName=SchemeReportDistributorInvoiceWise&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(this.txtAreaID.Value);
+        string strWindowAttributes = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=490,height=610,left=230,top=80'); mywin.location.href='" + HttpUtility.JavaScriptStringEncode(popUpURL) + "';mywin.focus();</script>";
         Response.Write(strWindowAttributes);
     }
     protected void btnBack_click(object sender, EventArgs e)
@@ -1707,7 +1710,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                                 }
                                 else
                                 {
-                                    strPropertyName2 = oDS.Tables[0].Columns[j1 + 1].ColumnName.ToString().Trim();
+                                    strPropertyName2 = j1 + 1 < oDS.Tables[0].Columns.Count ? oDS.Tables[0].Columns[j1 + 1].ColumnName.ToString().Trim() : string.Empty;
                                     if (j == 0)
                                     {
                                         if (CName.IndexOf("_") > 0)

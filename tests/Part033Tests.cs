@@ -105,4 +105,22 @@ public class Part033Tests
         Assert.Contains("FOR THE MONTH OF Feb-2008", sheet);
         Assert.Contains(tag + " Dealer", sheet);
     }
+
+    // The month's CSV export holds every row the grid shows, the first distributor's too (the text has no heading).
+    [Fact]
+    public async Task SalesnStockSummaryCsvHoldsTheMonthsFirstRow()
+    {
+        string dealer = NewId(), tag = "033C" + dealer.Substring(9);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, @p1, 1)", dealer, tag + " Dealer");
+        Run("INSERT INTO Purchases (DistributorId, VoucherDate, PurchaseQuantity, FreeQuantity) VALUES (@p0, '2008-02-05', 40, 0)", dealer);
+
+        using var browser = await Screen("1331.000", "SalesnStockSummary.aspx");
+        var page = await browser.Post("btnDisplay", ("ddlbToDateMonth", "Feb"), ("ddlbToDateYear", "2008"));
+        Assert.Matches(Cells(tag + " Dealer", "0.00", "40.00", "0.00", "40.00"), page);
+        var first = Regex.Match(page, "id=\"dgAttendance\".*?</tr>\\s*<tr[^>]*>\\s*<td[^>]*>([^<]*)<", RegexOptions.Singleline).Groups[1].Value;
+        Assert.NotEqual("", first);
+        var csv = Browser.FileText(await browser.PostForFile("btnExportToCSV", ("ddlbToDateMonth", "Feb"), ("ddlbToDateYear", "2008")));
+        Assert.Contains(System.Net.WebUtility.HtmlDecode(first) + ",", csv);
+        Assert.Contains(tag + " Dealer,0.00,40.00,0.00,40.00", csv);
+    }
 }

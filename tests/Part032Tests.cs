@@ -64,4 +64,46 @@ public class Part032Tests
         var page = await browser.Open("ErrorMessage.aspx");
         Assert.Contains("<span id=\"lblErrorDetails\"></span>", page);
     }
+
+    // Opening Stock Entry (032's screen, built from 064_pridaTia's copy): a count that is no number on the second row
+    // saves none of the rows, the first row's neither, and says so.
+    [Fact]
+    public async Task OpeningStockEntrySavesNoRowWhenARowsCountIsNoNumber()
+    {
+        string area = NewId(), dist = NewId(), div = NewId(), uom = NewId().Substring(8), tag = area.Substring(7);
+        Sql("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0)", area);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@p0, @p1, @p2)", dist, "032 Dist " + tag, area);
+        foreach (var item in new[] { NewId(), NewId() })
+            Sql("INSERT INTO PItem (ItemId, Item, DivisionId, Division, BPC) VALUES (@p0, @p1, @p2, @p3, 12)", item, "032 Item " + item.Substring(7), div, "032 Division " + tag);
+        Sql("INSERT INTO UOMMaster (Id, UOMDescription, IsQuantity, ConvToBase) VALUES (@p0, @p1, 1, 'PITEM.BPC')", uom, "032 Case " + tag);
+        try
+        {
+            using var browser = await Browser.AdminOnMenu();
+            await browser.Post("MenuBtn-45.000");
+            Assert.Contains("go('OpeningStockEntry.aspx')", await browser.Post("Btn-1640.000"));
+            await browser.Open("OpeningStockEntry.aspx");
+            (string, string)[] form = { ("ddlDistributor", dist), ("ddlDivision", div), ("ddlUOM", uom), ("ddlInvTP", "0"), ("txtOpeningDate", "05/Mar/2024") };
+            var page = await browser.Post("btnOk", form);
+            var boxes = Regex.Matches(page, "name=\"([^\"]*txtCases)\"");
+            Assert.Equal(2, boxes.Count);
+            page = await browser.Post("btnUpdate", [.. form, (boxes[0].Groups[1].Value, "3"), (boxes[1].Groups[1].Value, "3x")]);
+            Assert.Contains("Update failed; no rows were saved.", page);
+            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM OpeningStock WHERE DistributorId = @p0", dist)));
+        }
+        finally
+        {
+            Sql("DELETE FROM UOMMaster WHERE Id = @p0", uom);
+        }
+    }
+
+    static object Scalar(string sql, params object[] values)
+    {
+        var port = Environment.GetEnvironmentVariable("SQL_PORT") ?? "1433";
+        using var conn = new SqlConnection($"Data Source=127.0.0.1,{port};Initial Catalog=SalesDB;User ID=sa;Password=sa;Encrypt=false");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+        return cmd.ExecuteScalar();
+    }
 }

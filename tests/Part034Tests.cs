@@ -88,4 +88,26 @@ public class Part034Tests
         Assert.Contains("Please Select Plan Type  and Distributor", page);
         Assert.DoesNotContain("btnUpdate", page);
     }
+
+    // The grid of March shown, May chosen and Update pressed without Display: May's saved forecast stays as it was.
+    [Fact]
+    public async Task UpdateAfterTheMonthWasChangedKeepsThatMonthsForecast()
+    {
+        string area = NewId(), dist = NewId(), brand = NewId(), item = NewId();
+        var tag = "R034" + area.Substring(7);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, tag + " Area", area + ",");
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dist, tag + " Dist", area);
+        Sql("INSERT INTO PItem (ItemId, Item, BrandId, Brand, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", item, tag + " Item", brand, tag + " Brand");
+        Sql("INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p0, 'Brand', @p1)", item, brand);
+
+        using var browser = await OpenForecast();
+        var may = new[] { ("ddlPlantypeList", "2"), ("ddlDistributor", dist), ("ddlMonth", "5"), ("ddlYear", "2024") };
+        var box = QtyBox(await browser.Post("BtnDisplay", may), item);
+        await browser.Post("btnUpdate", [.. may, (box, "40")]);
+        var march = new[] { ("ddlPlantypeList", "2"), ("ddlDistributor", dist), ("ddlMonth", "3"), ("ddlYear", "2024") };
+        box = QtyBox(await browser.Post("BtnDisplay", march), item);
+        Assert.Contains("Please click Display again", await browser.Post("btnUpdate", [.. may, (box, "25")]));
+        Assert.Equal(40, Convert.ToDouble(Sql("SELECT Qty FROM Forecast WHERE TargetId = @p0 AND ItemId = @p1 AND PlanType = 2 AND Month = 5 AND Year = 2024", dist, item)));
+    }
 }

@@ -112,7 +112,7 @@ public partial class ReportControlMaster : System.Web.UI.Page
             }
 
         }
-
+        con.Close();
     }
     protected void btnSave_Click(object sender, EventArgs e)
     {
@@ -145,6 +145,7 @@ public partial class ReportControlMaster : System.Web.UI.Page
 
 
                 insertSql = "insert into ReportControlMaster values(?,?,?,'false')";
+                con.Close();
                 con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                 con.Open();
                 cmd = new OdbcCommand(insertSql, con);
@@ -161,6 +162,11 @@ public partial class ReportControlMaster : System.Web.UI.Page
         {
 
             exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnSave_Click() Function", err.ToString());
+            lblMessage.Text = "Save failed, please try again";
+        }
+        finally
+        {
+            con.Close();
         }
     }
     protected void btnCancel_Click(object sender, EventArgs e)
@@ -172,11 +178,18 @@ public partial class ReportControlMaster : System.Web.UI.Page
         insertSql = "";
         insertSql = "Update ReportControlMaster set ControlName = ? where ControlId = ?";
         con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-        con.Open();
-        cmd = new OdbcCommand(insertSql, con);
-        cmd.Parameters.AddWithValue("@ControlName", txtControlName.Text);
-        cmd.Parameters.AddWithValue("@ControlId", cmbControl.SelectedItem.Text);
-        cmd.ExecuteNonQuery();
+        try
+        {
+            con.Open();
+            cmd = new OdbcCommand(insertSql, con);
+            cmd.Parameters.AddWithValue("@ControlName", txtControlName.Text);
+            cmd.Parameters.AddWithValue("@ControlId", cmbControl.SelectedItem.Text);
+            cmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            con.Close();
+        }
         Session["ErrorPosition"] = "After cmd.ExecuteNonQuery()";
         btnSave.Enabled = true;
     }

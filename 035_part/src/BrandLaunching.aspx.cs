@@ -142,7 +142,7 @@ public partial class BrandLaunching : System.Web.UI.Page
                 }
                 foreach (ListItem Li in lstOrderBy.Items)
                 {
-                    if (!strOrderBy.Contains(Li.Value))
+                    if (!("," + strOrderBy).Contains("," + Li.Value + ","))
                     {
                         strOrderBy = strOrderBy + Li.Value + ",";
                     }
@@ -320,7 +320,7 @@ public partial class BrandLaunching : System.Web.UI.Page
         }
         foreach (ListItem Li in lstRows.Items)
         {
-            if (!strRows.Contains(Li.Value))
+            if (!("," + strRows).Contains("," + Li.Value + ","))
             {
                 strRows = strRows + Li.Value + ",";
 
@@ -329,7 +329,7 @@ public partial class BrandLaunching : System.Web.UI.Page
 
         foreach (ListItem Li in lstOrderBy.Items)
         {
-            if (!strOrderBy.Contains(Li.Value))
+            if (!("," + strOrderBy).Contains("," + Li.Value + ","))
             {
                 strOrderBy = strOrderBy + Li.Value + ",";
             }

@@ -123,13 +123,13 @@ public partial class BrandLaunching : System.Web.UI.Page
                 }
                 foreach (ListItem list in lstRows.Items)
                 {
-                    if (strRows.Contains(list.Value) == false)
+                    if (("," + strRows).Contains("," + list.Value + ",") == false)
                         strRows = strRows + list.Value + ",";
 
                 }
                 foreach (ListItem list in lstOrderBy.Items)
                 {
-                    if (strOrderBy.Contains(list.Value) == false)
+                    if (("," + strOrderBy).Contains("," + list.Value + ",") == false)
                         strOrderBy = strOrderBy + list.Value + ",";
                 }
                 if (ddlBrand.SelectedIndex > 0)
@@ -293,19 +293,24 @@ public partial class BrandLaunching : System.Web.UI.Page
         }
         foreach (ListItem list in lstRows.Items)
         {
-            if (strRows.Contains(list.Value) == false)
+            if (("," + strRows).Contains("," + list.Value + ",") == false)
                 strRows = strRows + list.Value + ",";
 
         }
         foreach (ListItem list in lstOrderBy.Items)
         {
-            if (strOrderBy.Contains(list.Value) == false)
+            if (("," + strOrderBy).Contains("," + list.Value + ",") == false)
                 strOrderBy = strOrderBy + list.Value + ",";
         }
 
         ControlId = "516";
+        if (itemIds == "" || strRows == "" || strOrderBy == "")
+        {
+            lblErrorMessage.Text = "Select Items, Row Controls and Order By Control";
+            return;
+        }
         fvClause = UserId + "_" + ddlBrand.SelectedValue.ToString() + "_" + itemIds.Substring(0, itemIds.Length - 1) + "_" + strRows.Substring(0, strRows.Length - 1) + "_" + strOrderBy.Substring(0, strOrderBy.Length - 1) + "_" + lblFromDt.Text + "_" + lblToDt.Text + "_" + txtNoOfMonths.Text;
-        string sQry = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + fvClause + "&ReportHead=&ID=";
+        string sQry = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + HttpUtility.UrlEncode(fvClause) + "&ReportHead=&ID=";
         string sPopUpString = "<Script language=javascript>" +
                 "mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");" +
                 "mywin.location.href=\"" + sQry + "\";" +

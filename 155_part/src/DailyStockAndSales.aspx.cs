@@ -75,6 +75,7 @@ public partial class DailyStockAndSales : System.Web.UI.Page
                     strRecentBrand = strtemp.Substring(strtemp.LastIndexOf('_') + 1);
                     RecentReportParameter = RecentReportParameter.Substring(0, RecentReportParameter.IndexOf('_'));
                 }
+                rdr.Close();
                 btnGenerate_Click(sender, e);
 
             }
@@ -163,6 +164,8 @@ public partial class DailyStockAndSales : System.Web.UI.Page
                         str2 = '"' + strItemsizeid + '"';
                     }
                     lblRecentCriteria.Text = "";
+                    ViewState["str1"] = str1;
+                    ViewState["str2"] = str2;
                     execStmt = "'" + dtFromDate.ToString("yyyy-MM-dd") + "','" + dtToDate.ToString("yyyy-MM-dd") + "','" + cmbDistributor.SelectedValue + "'_" + strBrandid + "_" + strItemsizeid;
 
                     execStmtCriteria = "FROMDATE:" + dtFromDate.ToString("yyyy-MM-dd") + ", TODATE:" + dtToDate.ToString("yyyy-MM-dd") + ", DISTRIBUTOR:" + cmbDistributor.SelectedItem.ToString() + ", BRAND:" + brandNames + ", ITEMSIZE:" + itemSizeNames;
@@ -253,13 +256,17 @@ public partial class DailyStockAndSales : System.Web.UI.Page
     {
 
         ControlId = "521";
+        dtFromDate = DateTime.Parse(txtFromDate.Text);
+        dtToDate = DateTime.Parse(txtToDate.Text);
+        str1 = (string)ViewState["str1"];
+        str2 = (string)ViewState["str2"];
         fvClause = dtFromDate.ToString("yyyy-MM-dd") + "_" + dtToDate.ToString("yyyy-MM-dd") + "_" + cmbDistributor.SelectedValue + "_" + str1 + "_" + str2;
 
 
 
 
         string strPath = "";
-        strPath = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + fvClause + "&ReportHead=" + "" + "&ID=";
+        strPath = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + HttpUtility.UrlEncode(fvClause) + "&ReportHead=" + "" + "&ID=";
 
         string strScript = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");";
         strScript += "mywin.location.href=\"" + strPath + "\";";

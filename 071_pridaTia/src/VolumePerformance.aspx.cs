@@ -673,8 +673,8 @@ namespace pridaTia
                                         nextChar = "_";
 
                                     // The first "_" column of a run starts a group and records its
-                                    // prefix in beforeChar. Later columns only add to the count
-                                    // until the next column's prefix differs or it has no "_".
+                                    // prefix in beforeChar. Every column adds to the count, and the
+                                    // group ends where the next column's prefix differs or it has no "_".
                                     if (mergeCellCheckCount == 0)
                                     {
                                         mergeColumnStartIndex = j;
@@ -682,10 +682,9 @@ namespace pridaTia
                                         if (CName.IndexOf("_") > 0)
                                             beforeChar = CName.Substring(0, CName.IndexOf("_"));
 
-                                        mergeCellCheckCount++;
                                         isMergingIncomplete = true;
                                     }
-                                    else if (nextChar.IndexOf("_") == -1 || nextChar.Substring(0, nextChar.IndexOf("_")) != beforeChar)
+                                    if (nextChar.IndexOf("_") == -1 || nextChar.Substring(0, nextChar.IndexOf("_")) != beforeChar)
                                     {
                                         mergeCellExecuted = 1;
                                         mergeCellCheckCount++;

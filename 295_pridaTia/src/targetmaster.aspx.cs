@@ -486,7 +486,7 @@ namespace pridaTia
                 query = query + "?,";
             }
             query = query.TrimEnd(new char[] { ',' });
-            query = query + ")";
+            query = query + (intArray.Length == 0 ? "NULL" : "") + ")";
 
             return query;
         }
@@ -512,7 +512,7 @@ namespace pridaTia
             DataSet ds = new DataSet();
             
              string str = strId;
-            string[] values = str.Split(new char[] { ',' });
+            string[] values = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             int[] schemeIds = new int[values.Length];
 
             for (int j = 0; j < values.Length; j++) 
@@ -569,7 +569,7 @@ namespace pridaTia
             string strExp = "";
             string strFileName = string.Empty;
             string filePath = string.Empty;
-            strFileName = (string)Session["UserName"] + "_TargetMaster_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
+            strFileName = (string)Session["UserName"] + "_TargetMaster_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "_" + Guid.NewGuid().ToString("N") + ".xls";
             filePath = Server.MapPath(strFileName);
             
             if (System.IO.File.Exists(filePath))

@@ -73,6 +73,7 @@ public partial class DivisionSelection : System.Web.UI.Page
             {
 
                 updateSql = "Update UserMaster set LoginStatus='true' where Id=? and Name=? and type <> '1'";
+                conn.Close();
                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                 conn.Open();
                 Session["ErrorPosition"] = "After OdbcConnection";
@@ -85,8 +86,10 @@ public partial class DivisionSelection : System.Web.UI.Page
                 string redirectPath = "NewWelcomeFavourite.aspx";
                 Response.Redirect(redirectPath);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            if (!(ex is System.Threading.ThreadAbortException))
+                exp.WriteToLog("DivisionSelection ASPX.CS, btnLogin_Click Event", ex.ToString());
         }
         finally
         {

@@ -121,11 +121,12 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
             if (fupImportCSV.PostedFile.FileName != "")
             {
                 bool cSVFileStatus = true;
-                string cSVFile = Path.GetFileName(fupImportCSV.PostedFile.FileName);
+                string cSVFile = Guid.NewGuid().ToString("N") + ".csv";
                 string cSVPathLocal = Server.MapPath("ManualExcelSheet") + "\\" + cSVFile;
                 fupImportCSV.PostedFile.SaveAs(cSVPathLocal);
 
                 DataTable csvTable = ReadCSVToTable(Server.MapPath("ManualExcelSheet"), cSVFile, "*");
+                File.Delete(cSVPathLocal);
 
                 if (rbDisDivSalesman.Checked)
                 {
@@ -186,6 +187,7 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
                         successMsg.Text = "CSV File is valid file.";
                         errorMsg.Text = "";
                         this.ViewState["ValidDistDivSalesmanData"] = csvTable;
+                        this.ViewState["ValidDistDivSalesmanMode"] = rbDisDivSalesman.Checked;
                     }
                 }
                 else
@@ -369,16 +371,23 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
         con.ConnectionString = ConfigurationSettings.AppSettings["ConnectionString"];
         DataTable dtdistData = new DataTable();
         string insertQuery = string.Empty;
+        OdbcTransaction tran = null;
 
         try
         {
             Reset();
 
             dtdistData = (DataTable)this.ViewState["ValidDistDivSalesmanData"];
+            if (!(this.ViewState["ValidDistDivSalesmanMode"] is bool) || (bool)this.ViewState["ValidDistDivSalesmanMode"] != rbDisDivSalesman.Checked)
+            {
+                dtdistData = null;
+            }
 
             if (dtdistData != null && dtdistData.Rows.Count > 0)
             {
                 this.ViewState["InValidDistDivSalesmanData"] = null;
+                con.Open();
+                tran = con.BeginTransaction();
 
                 for (int i = 0; i < dtdistData.Rows.Count; i++)
                 {
@@ -388,7 +397,7 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
 
                         insertQuery = insertQuery + " ('" + SqlText(dtdistData.Rows[i][0]) + "','" + SqlText(dtdistData.Rows[i][1]) + "','" + SqlText(dtdistData.Rows[i][2]) + "','" + SqlText(dtdistData.Rows[i][3]) + "','" + SqlText(dtdistData.Rows[i][4]) + "')";
 
-                        dmGen.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], insertQuery);
+                        new OdbcCommand(insertQuery, con, tran).ExecuteNonQuery();
 
                     }
 
@@ -404,10 +413,11 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
 
                         insertQuery = insertQuery + " ('" + SqlText(dtdistData.Rows[i][0]) + "','" + SqlText(dtdistData.Rows[i][1]) + "','" + SqlText(dtdistData.Rows[i][2]) + "','" + SqlText(dtdistData.Rows[i][3]) + "')";
 
-                        dmGen.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], insertQuery);
+                        new OdbcCommand(insertQuery, con, tran).ExecuteNonQuery();
                     }
                 }
 
+                tran.Commit();
                 successMsg.Text = "Data saved successfully";
             }
             else
@@ -427,6 +437,15 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
         catch (Exception ex)
         {
             export.WriteToLog("ImportOpeningStockCSV.aspx.cs :btnInsertCSV_Click()", ex.ToString());
+            if (tran != null && tran.Connection != null)
+            {
+                tran.Rollback();
+            }
+            errorMsg.Text = "Error while saving data";
+        }
+        finally
+        {
+            con.Close();
         }
     }
 

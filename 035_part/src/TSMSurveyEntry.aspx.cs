@@ -251,6 +251,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
                         {
                             RadioButtonList rbList = (RadioButtonList)tblQuestions.FindControl("rbList_" + i.ToString() + dsQuestion.Tables[0].Columns[j].ColumnName.ToString());
                             answerValue = rbList.SelectedValue.ToString();
+                            if (answerValue == "") continue;
 
                             updateanswer = "UPDATE TSMSurveyAnswers SET AnswerValue = " + answerValue + ",CreatedDate = '" + DateTime.Now.ToString("dd-MMM-yyyy") + "' WHERE TSMSurveyId = " + int.Parse(Session["TSMSurveyId"].ToString()) + " and QuestionId = " + promoAns + " and ItemId = '" + itemId + "'";
                             genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], updateanswer);
@@ -355,6 +356,7 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
                         else if (dsQuestion.Tables[0].Rows[i][3].ToString() == "2")
                         {
                             TextBox txtBox = (TextBox)tblQuestions.FindControl("txt_" + i.ToString() + j.ToString());
+                            if (txtBox.Text.Trim() == "") continue;
                             answerValue = ToSqlNumber(txtBox.Text);
 
                             insertAnswer = "INSERT INTO TSMSurveyAnswers VALUES(" + int.Parse(Session["TSMSurveyId"].ToString()) + "," + promoAns + ",'" + itemId + "'," + answerValue + ",'" + DateTime.Now.ToString("dd-MMM-yyyy") + "')";

@@ -108,6 +108,15 @@ public class Part035Tests
         Assert.Equal("95.00", Value(page, "gvProductDetails$ctl02$DispatchRate"));
     }
 
+    [Fact]
+    public async Task DispatchOrderProductsSaysWhenTheInvoiceDateIsWrong()
+    {
+        using var browser = await Screen("45.000", "1352.000", "DispatchOrderProducts.aspx");
+        var page = await browser.Post("btnSave", ("txtInvoiceNo", "035/INV"), ("txtInvoiceDate", "31-Feb-2034"));
+        Assert.Contains("could not be saved", page);
+        Assert.DoesNotContain("window.close()", page);
+    }
+
     // Two orders of a distributor in admin's area: one placed in full, one still pending; the pending one is found and deleted.
     [Fact]
     public async Task OrderMasterFindsPendingOrdersAndDeletesThem()
@@ -136,6 +145,12 @@ public class Part035Tests
         Assert.Matches(Cells(tag + " Dealer", "03 May 2034", "10 May 2034", tag + " " + o1, tag + " Contact", "1"), page);
         Assert.DoesNotContain(tag + " " + o2, page);
     }
+    [Fact]
+    public async Task OrderMasterDeleteBeforeASearchKeepsTheScreen()
+    {
+        using var browser = await Screen("45.000", "1353.000", "OrderMaster.aspx");
+        Assert.Contains("name=\"btnSearch\"", await browser.Post("btnDelete"));
+    }
     // Admin's invoices in the claims service: two yet to be uploaded in March 2034 and one uploaded; an invoice of
     // April and a claim are not listed.
     [Fact]
@@ -161,6 +176,21 @@ public class Part035Tests
         using var browser = await Screen("45.000", "1354.000", "PODMaster.aspx");
         var page = await browser.Post("btnGo", ("POD", "rbtnInvoice"), ("Upload", "rbtnYetToBeUploaded"), ("txtFromDate", "31-Mar-2034"), ("txtToDate", "01-Mar-2034"));
         Assert.Contains("From Date should be less then To Date", page);
+    }
+
+    // An invoice found in March 2035, then a search of April that finds nothing: March's list is not shown again.
+    [Fact]
+    public async Task PODMasterShowsNothingWhenASecondSearchFindsNothing()
+    {
+        var tag = "035Q" + NewId().Substring(9);
+        var folder = System.IO.Path.Combine(Environment.GetEnvironmentVariable("PROCLAIMZ_DATA"), "pod");
+        System.IO.Directory.CreateDirectory(folder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, tag + ".json"),
+            $"{{\"UniqueKey\":\"{tag}K\",\"Type\":1,\"DistributorId\":\"{Admin}\",\"UploadedType\":1,\"VoucherNumber\":\"{tag}/1\",\"VoucherDate\":\"2035-03-20\",\"ClaimFromDate\":\"2035-03-20\",\"Distributor\":\"{tag} Claim\",\"Customerid\":\"1\",\"CustomerName\":\"{tag} Shop\"}}");
+
+        using var browser = await Screen("45.000", "1354.000", "PODMaster.aspx");
+        Assert.Contains(tag + " Shop", await browser.Post("btnGo", ("POD", "rbtnInvoice"), ("Upload", "rbtnYetToBeUploaded"), ("txtFromDate", "01-Mar-2035"), ("txtToDate", "31-Mar-2035")));
+        Assert.DoesNotContain(tag + " Shop", await browser.Post("btnGo", ("POD", "rbtnInvoice"), ("Upload", "rbtnYetToBeUploaded"), ("txtFromDate", "01-Apr-2035"), ("txtToDate", "30-Apr-2035")));
     }
     // The template is downloaded; a file of two distributors' divisions and salesmen is validated, then saved.
     [Fact]
@@ -192,6 +222,19 @@ public class Part035Tests
         Assert.Contains("CSV File is valid file.", await browser.PostFilesCheckedRadios("btnValidateCSV", ("fupImportCSV", file, Encoding.ASCII.GetBytes(csv))));
         Assert.Contains("Data saved successfully", await browser.Post("btnInsertCSV", ("Template", "rbDisDivVerification")));
         Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionVerification WHERE DistributorId = @p0 AND DivisionId = @p1 AND IsValidated = 1", d1, division)));
+    }
+
+    // A salesman file validated, then the verification template chosen before Insert: the file is not saved as verifications.
+    [Fact]
+    public async Task DistributorDivisionSalesmanCSVSavesNothingWhenTheTemplateIsSwitchedAfterValidating()
+    {
+        string d1 = NewId(), division = NewId();
+        using var browser = await Screen("30.000", "1355.000", "DistributorDivisionSalesmanCSV.aspx");
+        var csv = $"DistributorId,DivisionId,UserId,AutoMailDumper,AutoNewPartyMailer\r\n{d1},{division},{Admin},1,0\r\n";
+        Assert.Contains("CSV File is valid file.", await browser.PostFilesCheckedRadios("btnValidateCSV", ("fupImportCSV", "035ddssw" + d1 + ".csv", Encoding.ASCII.GetBytes(csv))));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rbDisDivVerification"), ("Template", "rbDisDivVerification"));
+        Assert.DoesNotContain("Data saved successfully", await browser.Post("btnInsertCSV", ("Template", "rbDisDivVerification")));
+        Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionVerification WHERE DistributorId = @p0", d1)));
     }
 
     [Fact]
@@ -313,6 +356,21 @@ public class Part035Tests
         using var browser = await Screen("40.000", "1358.000", "DashboardNewUIGraph.aspx");
         var json = await browser.PostBody("DashboardNewUIGraph.aspx/JsonforFourReagion", "application/json; charset=utf-8", "{\"pmonth\":\"Select Month\",\"BrandList\":\"\"}");
         Assert.Equal("0", JsonDocument.Parse(json).RootElement.GetProperty("d").GetString());
+    }
+
+    // Daily Stock And Sales (155's copy of 035's screen): Add To Favourite after a Generate keeps its dates and the brand chosen.
+    [Fact]
+    public async Task DailyStockAndSalesAddsTheGeneratedChoiceToFavourites()
+    {
+        string user = NewId(), dist = NewId(), brand = NewId(), tag = "P35F" + dist.Substring(9);  // its brand sorts after Part324's, which Customer Target must list on its first page
+        Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 3, 1); INSERT INTO DistributorMaster (Id, UserId) VALUES (@p2, @p0)", user, tag + " Dist", dist);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'brand', @p1, @p1)", brand, tag + " Brand");
+        using var browser = await Screen("35.000", "3550.000", "DailyStockAndSales.aspx");
+        var box = Regex.Match(browser.Html, $"name=\"(ChkBrand\\$\\d+)\" value=\"{tag} Brand\"").Groups[1].Value;
+        await browser.Post("btnGenerate", ("cmbDistributor", dist), ("txtFromDate", "10-Mar-2035"), ("txtToDate", "11-Mar-2035"), (box, tag + " Brand"));
+        var page = await browser.Post("btnAddFavourite", ("cmbDistributor", dist), ("txtFromDate", "10-Mar-2035"), ("txtToDate", "11-Mar-2035"));
+        var href = Regex.Match(page, "location.href=\"([^\"]*)\"").Groups[1].Value;
+        Assert.Contains($"selection=2035-03-10_2035-03-11_{dist}_\"'{tag} Brand'\"_''&", System.Net.WebUtility.UrlDecode(href));
     }
 
     // A brand with items (PItem, ItemMaster, ItemDetails); BrandLaunching opened, the brand chosen (all its items

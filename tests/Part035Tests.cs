@@ -423,6 +423,22 @@ public class Part035Tests
         Assert.Matches(Cells(tag + " Alpha", "CAlpha", "15.00", "4.00", "19.00"), Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
+    // The rows moved to PARTYCODE, PARTY: the report has both, the outlet's code and its name.
+    [Fact]
+    public async Task BrandLaunchingReportsEveryRowControlWhateverItsOrder()
+    {
+        var tag = "035B" + NewId().Substring(9);
+        string brand = NewId(), a = NewId(), dealer = NewId(), party = NewId();
+        Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p1, @p2)", dealer, NewId(), Admin);
+        Run("INSERT INTO PCustomer (CustomerId, Party, ERPCode) VALUES (@p0, @p1, @p2)", party, tag + " Alpha", "C" + tag);
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity) VALUES (@p0, 'P035', '2042-01-05', @p1, @p2, 10)", dealer, party, a);
+
+        using var browser = await BrandLaunchingReady(brand, tag, a);
+        await browser.Post("btnRowsUP", ("ddlBrand", brand), ("lstRows", "PARTYCODE"));
+        var page = await browser.Post("btnGenerate", ("ddlBrand", brand), ("lblFromDt", "01-Jan-2042"), ("lblToDt", "31-Jan-2042"), ("txtNoOfMonths", "1"));
+        Assert.Matches(Cells("C" + tag, tag + " Alpha", "10.00"), page);
+    }
+
     [Fact]
     public async Task BrandLaunchingAsksForTheDates()
     {

@@ -726,15 +726,15 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
         Session["dgCompetitionDataSource"] = dsCompetion;
         // The column set is kept so restore_columns can rebuild the same templates on later
         // postbacks. Session["CompititionData"] marks that this has happened.
-        Cache["cols" + Session.SessionID] = gdCompitition.Columns;
+        Session["cols"] = gdCompitition.Columns;
         Session["CompititionData"] = "1";
     }
 
     protected void restore_columns()
     {
-        // The column collection was put in the application Cache by LoadCompetitionData, so this
+        // The column collection was put in the session by LoadCompetitionData, so this
         // only works after that method has run at least once.
-        DataControlFieldCollection dcoll = (DataControlFieldCollection)Cache["cols" + Session.SessionID];
+        DataControlFieldCollection dcoll = (DataControlFieldCollection)Session["cols"];
         gdCompitition.Columns.Clear();
         //bind your columns here    
         foreach (DataControlField col in dcoll)

@@ -80,7 +80,7 @@ public partial class DashboardNewUI : System.Web.UI.Page
         }
         else
         {
-            lblMessage.Text = "User with ERPCode=" + strUserErpCode + " Does not Exist";
+            lblMessage.Text = "User with ERPCode=" + Server.HtmlEncode(strUserErpCode) + " Does not Exist";
 
         }
     }

@@ -151,8 +151,10 @@ public partial class DuplicateCustomerMapping : System.Web.UI.Page
             }
             catch (Exception ex)
             {
-                // Failures are only logged; the page shows no error text for them.
                 WriteToLog("btnUpload_Click", ex.Message, "Error");
+                lblError.Visible = true;
+                lblError.Text = "Error while uploading the file";
+                lblError.ForeColor = System.Drawing.Color.Red;
             }
         }
     }

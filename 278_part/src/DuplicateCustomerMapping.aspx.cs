@@ -144,6 +144,9 @@ public partial class DuplicateCustomerMapping : System.Web.UI.Page
             catch (Exception ex)
             {
                 WriteToLog("btnUpload_Click", ex.Message, "Error");
+                lblError.Visible = true;
+                lblError.Text = "Error while uploading the file";
+                lblError.ForeColor = Color.Red;
             }
         }
     }
@@ -208,8 +211,8 @@ public partial class DuplicateCustomerMapping : System.Web.UI.Page
         }
         finally
         {
-            srFile.Close();
-            fsFile.Close();
+            if (srFile != null) srFile.Close();
+            if (fsFile != null) fsFile.Close();
         }
     }
 

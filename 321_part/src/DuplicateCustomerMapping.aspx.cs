@@ -143,6 +143,9 @@ public partial class DuplicateCustomerMapping : System.Web.UI.Page
             catch (Exception ex)
             {
                 WriteToLog("btnUpload_Click", ex.Message, "Error");
+                lblError.Visible = true;
+                lblError.Text = "Error while uploading the file";
+                lblError.ForeColor = Color.Red;
             }
         }
     }

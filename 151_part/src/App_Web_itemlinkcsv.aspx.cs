@@ -305,6 +305,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                         {
                             UnitFromVolume = false;
                         }
+                        dblDealerEndConversion = 0;
                         if (!string.IsNullOrEmpty(dt.Rows[fileRowCount][5].ToString()))
                         {
                             dblDealerEndConversion = double.Parse(dt.Rows[fileRowCount][5].ToString());
@@ -561,7 +562,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                 #endregion
             }
             finally
-            { if (conn.State == ConnectionState.Open) { conn.Close(); } }
+            { if (conn.State == ConnectionState.Open) { conn.Close(); } if (con.State == ConnectionState.Open) { con.Close(); } }
         }
         else
         {

@@ -480,11 +480,15 @@ public partial class ItemLinkCSV : System.Web.UI.Page
             }
             finally
             {
-                // Closes the per-row connection if an exception left it open partway through a
-                // row.
+                // Closes the per-row connection and the import's own if an exception left them
+                // open.
                 if (conn.State == ConnectionState.Open)
                 {
                     conn.Close();
+                }
+                if (con.State == ConnectionState.Open)
+                {
+                    con.Close();
                 }
             }
         }

@@ -517,10 +517,14 @@ public partial class ItemLinkCSV : System.Web.UI.Page
             }
             finally
             {
-                // Only conn is closed here; con is closed on the normal path above.
+                // Both conn and con are closed here if still open.
                 if (conn.State == ConnectionState.Open)
                 {
                     conn.Close();
+                }
+                if (con.State == ConnectionState.Open)
+                {
+                    con.Close();
                 }
             }
         }

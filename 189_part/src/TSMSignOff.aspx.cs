@@ -34,8 +34,8 @@ public partial class TSMSignOff : System.Web.UI.Page
     }
 
     /// <summary>
-    /// Binds every MODULE row. Because of the left join, moduleid is null where no sign-off row
-    /// exists.
+    /// Binds every MODULE row. Because of the left join, moduleid is null where this TSM has no sign-off row
+    /// for it.
     /// </summary>
     private void RadioListDisplay()
     {
@@ -46,10 +46,9 @@ public partial class TSMSignOff : System.Web.UI.Page
                 DataSet ds = new DataSet();
                 sqlCon.Open();
                 string strSQL = "";
-                // The join is not limited to the current TSM, so a module signed off by several
-                // TSMs appears once per sign-off row.
-                strSQL = "SELECT SUBGROUPMASTER.Id, moduleid, NAME FROM SUBGROUPMASTER LEFT JOIN TSMSIGNOFF ON SUBGROUPMASTER.Id = TSMSignOff.ModuleId WHERE GROUPID='MODULE'";
+                strSQL = "SELECT SUBGROUPMASTER.Id, moduleid, NAME FROM SUBGROUPMASTER LEFT JOIN TSMSIGNOFF ON SUBGROUPMASTER.Id = TSMSignOff.ModuleId AND TSMSIGNOFF.TSMID = @TsmId WHERE GROUPID='MODULE'";
                 sqlDataAdapter = new SqlDataAdapter(strSQL, sqlCon);
+                sqlDataAdapter.SelectCommand.Parameters.AddWithValue("@TsmId", strLoginId ?? string.Empty);
                 sqlDataAdapter.SelectCommand.CommandTimeout = 0;
                 sqlDataAdapter.Fill(ds, "SUBGROUPMASTER");
                 sqlDataAdapter.Dispose();
@@ -109,6 +108,7 @@ public partial class TSMSignOff : System.Web.UI.Page
         catch (SqlException ex)
         {
             exp.WriteToLog("TSMSignOff.aspx.cs :btnUpdate_Click ", ex.ToString());
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "SaveFailed", "alert('The changes could not be saved. Please try again.');", true);
         }
         finally
         {

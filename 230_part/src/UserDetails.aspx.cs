@@ -17,7 +17,11 @@ public partial class UserDetails : System.Web.UI.Page
     Export exp = new Export();
     GenClass umGen = new GenClass();
     UserClass umUser = new UserClass();
-    static string uid = "";
+    string uid
+    {
+        get { return ViewState["uid"] == null ? "" : (string)ViewState["uid"]; }
+        set { ViewState["uid"] = value; }
+    }
     OdbcCommand cm = new OdbcCommand();
     string valuesBeforeOperation = "";
     string valuesAfterOperation = "";

@@ -173,10 +173,10 @@ public class CustomerTarget : System.Web.UI.Page
                 {
                     strDivision = " and SUBGROUPMASTER.id in (select subgroupid from itemdetails where itemid in (select itemid from itemdetails where subgroupid='" + Session["SelDevision"].ToString().Replace("'", "''") + "'))";
                 }
-                // The second half of the union lists brands that have no target for this customer
-                // and year, with zero values, so every brand appears. The division filter applies
+                // The second half of the union lists brands that have no target for this customer,
+                // year and type, with zero values, so every brand appears. The division filter applies
                 // only to that half.
-                Query = "select subgroupmaster.Name,subgroupmaster.id,customertarget.CustomerId,CustomerTarget.Quantity,CustomerTarget.Year,customerTarget.month from subgroupmaster,customertarget where customertarget.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and subgroupmaster.GroupId='BRAND' and customertarget.brandid=subgroupmaster.id  and  CustomerId='" + sqlCustId + "' and Year='" + sqlYear + "' union select Name,Id,'' as VendorId,0 as Quantity ,'' as Year,0 as Month from subgroupmaster where groupid='Brand' and id Not in (select BrandId from customerTarget where CustomerId='" + sqlCustId + "' and Year='" + sqlYear + "')" + strDivision + " group by subgroupmaster.id,subgroupmaster.Name";
+                Query = "select subgroupmaster.Name,subgroupmaster.id,customertarget.CustomerId,CustomerTarget.Quantity,CustomerTarget.Year,customerTarget.month from subgroupmaster,customertarget where customertarget.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and subgroupmaster.GroupId='BRAND' and customertarget.brandid=subgroupmaster.id  and  CustomerId='" + sqlCustId + "' and Year='" + sqlYear + "' union select Name,Id,'' as VendorId,0 as Quantity ,'' as Year,0 as Month from subgroupmaster where groupid='Brand' and id Not in (select BrandId from customerTarget where CustomerId='" + sqlCustId + "' and Year='" + sqlYear + "' and TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + ")" + strDivision + " group by subgroupmaster.id,subgroupmaster.Name";
 
             }
             else
@@ -186,7 +186,7 @@ public class CustomerTarget : System.Web.UI.Page
                 {
                     strDivision = " and ITEMMASTER.id in (select itemid from itemdetails where subgroupid='" + Session["SelDevision"].ToString().Replace("'", "''") + "')";
                 }
-                Query = "select ITEMMASTER.Name,ITEMMASTER.id,customertarget.CustomerId,customertarget.Quantity,customertarget.Year,customertarget.month, displayorder from ITEMMASTER,customertarget where customertarget.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and customertarget.ItemId=ITEMMASTER.id and CustomerId='" + sqlCustId + "' and customertarget.Year='" + sqlYear + "' union select Name,Id,'' as UserId, 0 as Quantity , '' as Year, 0 as Month,displayorder from itemmaster where id Not in (select itemid from customertarget where customerid='" + sqlCustId + "' and Year='" + sqlYear + "')" + strDivision + " group by itemmaster.id,itemmaster.Name,displayorder";
+                Query = "select ITEMMASTER.Name,ITEMMASTER.id,customertarget.CustomerId,customertarget.Quantity,customertarget.Year,customertarget.month, displayorder from ITEMMASTER,customertarget where customertarget.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and customertarget.ItemId=ITEMMASTER.id and CustomerId='" + sqlCustId + "' and customertarget.Year='" + sqlYear + "' union select Name,Id,'' as UserId, 0 as Quantity , '' as Year, 0 as Month,displayorder from itemmaster where id Not in (select itemid from customertarget where customerid='" + sqlCustId + "' and Year='" + sqlYear + "' and TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + ")" + strDivision + " group by itemmaster.id,itemmaster.Name,displayorder";
             }
 
 
@@ -445,9 +445,8 @@ public class CustomerTarget : System.Web.UI.Page
     private void btReset_Click(object sender, System.EventArgs e)
     {
         txtCustomerCode.Text = "";
-        // Only the controls are reset. Session["Year"] keeps its last value until the year list
-        // changes.
         cmbYear.SelectedIndex = 0;
+        Session["Year"] = cmbYear.SelectedValue;
         dgCustomerTarget.DataSource = null;
         dgCustomerTarget.DataBind();
         navigatorsetting(false);

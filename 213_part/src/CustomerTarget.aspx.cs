@@ -134,13 +134,13 @@ public partial class CustomerTarget : System.Web.UI.Page
                 {
                     strDivision = " and SUBGROUPMASTER.id in (select subgroupid from itemdetails where itemid in (select itemid from itemdetails where subgroupid='" + EscapeSql(Session["SelDevision"].ToString()) + "'))";
                 }
-                // The union adds every brand that has no target for this customer and year, with
-                // zeroed values. This lets the grid list every brand, not only the ones already
+                // The union adds every brand that has no target for this customer, year and type,
+                // with zeroed values. This lets the grid list every brand, not only the ones already
                 // set.
                 strSelect = "select subgroupmaster.Name,subgroupmaster.id,customertarget.CustomerId,CustomerTarget.Quantity,CustomerTarget.Year,customerTarget.month from subgroupmaster,customertarget"
 + " where customertarget.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and subgroupmaster.GroupId='BRAND' and customertarget.brandid=subgroupmaster.id  and  CustomerId='" + EscapeSql(custId) + "' and Year='" + EscapeSql(year) + "' union "
  + "select Name,Id,'' as VendorId,0 as Quantity ,'' as Year,0 as Month from subgroupmaster"
- + " where groupid='Brand' and id Not in (select BrandId from customerTarget where CustomerId='" + EscapeSql(custId) + "' and Year='" + EscapeSql(year) + "')" + strDivision + " group by subgroupmaster.id,subgroupmaster.Name";
+ + " where groupid='Brand' and id Not in (select BrandId from customerTarget where CustomerId='" + EscapeSql(custId) + "' and Year='" + EscapeSql(year) + "' and TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + ")" + strDivision + " group by subgroupmaster.id,subgroupmaster.Name";
 
 
             }
@@ -158,7 +158,7 @@ public partial class CustomerTarget : System.Web.UI.Page
                 strSelect = "select ITEMMASTER.Name,ITEMMASTER.id,customertarget.CustomerId,customertarget.Quantity,customertarget.Year,customertarget.month, displayorder from ITEMMASTER,customertarget"
                + " where customertarget.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and customertarget.ItemId=ITEMMASTER.id and CustomerId='" + EscapeSql(custId) + "' and customertarget.Year='" + EscapeSql(year) + "' union "
                + "select Name,Id,'' as UserId, 0 as Quantity , '' as Year, 0 as Month,displayorder from itemmaster"
-               + " where id Not in (select itemid from customertarget where customerid='" + EscapeSql(custId) + "' and Year='" + EscapeSql(year) + "')" + strDivision + " group by itemmaster.id,itemmaster.Name,displayorder";
+               + " where id Not in (select itemid from customertarget where customerid='" + EscapeSql(custId) + "' and Year='" + EscapeSql(year) + "' and TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + ")" + strDivision + " group by itemmaster.id,itemmaster.Name,displayorder";
             }
             // LoadFromDB is given the first month, and its result is assumed to have Name,
             // BrandId, twelve month columns and Total.
@@ -317,6 +317,7 @@ public partial class CustomerTarget : System.Web.UI.Page
     {
         txtCustomerCode.Text = "";
         cmbYear.SelectedIndex = 0;
+        Session["Year"] = cmbYear.SelectedValue;
         dgCustomerTarget.DataSource = null;
         dgCustomerTarget.DataBind();
         navigatorsetting(false);

@@ -91,6 +91,7 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
                     Distributor = dr[0].ToString();
                     ddlDistributor.SelectedIndex = ddlDistributor.Items.IndexOf(ddlDistributor.Items.FindByText(Distributor));
                 }
+                dr.Close();
             }
             // The ship-to list and billing label are filled only when an order number is given.
             // New orders get them from FillGridView instead.
@@ -139,6 +140,7 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
 
                 }
             }
+            conn.Close();
             string strDate = DateTime.Now.ToString("dd/MMM/yyyy");
             lblOrderDate.Text = strDate;
             // Edit keeps the quantities editable and hides the remark. Display makes the rows
@@ -220,6 +222,8 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
             {
                 distributorId = dr[0].ToString();
             }
+            dr.Close();
+            conn.Close();
         }
         else
         {
@@ -474,6 +478,7 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
             {
                 ditributorId = dr[0].ToString();
             }
+            dr.Close();
         }
         else
         {
@@ -527,6 +532,7 @@ public partial class PurchaseOrderEntry : System.Web.UI.Page
                 ddlShippingTo.SelectedIndex = 0;
             }
         }
+        conn.Close();
         string apiUrl = strApiUrl + "Distributor/FetchPOCategoryData?SubgroupId=" + Uri.EscapeDataString(ditributorId ?? string.Empty) + "";
 
         HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(apiUrl);

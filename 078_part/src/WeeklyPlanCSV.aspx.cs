@@ -58,7 +58,7 @@ public partial class WeeklyPlanCSV : System.Web.UI.Page
                 ddlFinacialYear.DataBind();
 
                 ddlFinacialYear.SelectedValue = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"],
-                    "select Year from pdate where date = '" + DateTime.Now.Date.ToString() + "'");
+                    "select Year from pdate where date = '" + DateTime.Now.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'");
 
                 strQuery = "select distinct month,monthname,monthnameorder from pdate order by monthnameorder";
                 ddlMonthName.DataSource = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
@@ -151,6 +151,7 @@ public partial class WeeklyPlanCSV : System.Web.UI.Page
                 line = dr["BrandId"].ToString() + "," + dr["Brand"].ToString().Replace(",", "_") + "," + dr["week1"].ToString() + "," + dr["week2"].ToString() + "," + dr["week3"].ToString() + "," + dr["week4"].ToString();
                 sw.Write(line); sw.Write(sw.NewLine); line = String.Empty;
             }
+            dr.Close();
 
             sw.Close();
             lblCreateMessage.Text = "CSV Created Successfully";
@@ -159,6 +160,8 @@ public partial class WeeklyPlanCSV : System.Web.UI.Page
         {
             lblCreateMessage.Text = "Error While Creating File";
             lblCreateMessage.ForeColor = System.Drawing.Color.Red;
+            exp.WriteToLog("WeeklyPlanExcel page, create brand csv", ax.Message);
+            return;
         }
 
         string Filename = "WeeklyPlanExcel" + "\\" + fName;
@@ -229,6 +232,7 @@ public partial class WeeklyPlanCSV : System.Web.UI.Page
                 line1 += dr["BrandId"].ToString() + ",";
                 line2 += ",";
             }
+            dr.Close();
             sw.Write(line.Substring(0, line.Length - 1)); sw.Write(sw.NewLine); line = String.Empty;
             sw.Write(line1.Substring(0, line1.Length - 1)); sw.Write(sw.NewLine); line1 = String.Empty;
 
@@ -241,6 +245,7 @@ public partial class WeeklyPlanCSV : System.Web.UI.Page
                 line = dr["CustomerId"].ToString() + "," + dr["Party"].ToString().Replace(",", "_") + line2;
                 sw.Write(line); sw.Write(sw.NewLine); line = String.Empty;
             }
+            dr.Close();
 
             sw.Close();
             lblCreateMessage.Text = "CSV Created Successfully";
@@ -249,6 +254,8 @@ public partial class WeeklyPlanCSV : System.Web.UI.Page
         {
             lblCreateMessage.Text = "Error While Creating File";
             lblCreateMessage.ForeColor = System.Drawing.Color.Red;
+            exp.WriteToLog("WeeklyPlanExcel page, create party csv", ax.Message);
+            return;
         }
 
         string Filename = "WeeklyPlanExcel" + "\\" + fName;
@@ -271,6 +278,11 @@ public partial class WeeklyPlanCSV : System.Web.UI.Page
         lstImportMessage.Visible = false;
 
         string filename = System.IO.Path.GetFileName(FileUpload1.PostedFile.FileName);
+        if (!string.Equals(System.IO.Path.GetExtension(filename), ".csv", StringComparison.OrdinalIgnoreCase))
+        {
+            lblMessage.Text = "Please select a CSV file.";
+            return;
+        }
         String newFileName = Server.MapPath("WeeklyPlanExcel") + "\\" + filename;
         FileUpload1.PostedFile.SaveAs(newFileName);
 
@@ -327,6 +339,18 @@ public partial class WeeklyPlanCSV : System.Web.UI.Page
                         userId = ar[0].ToString();
                         userId = userId.PadLeft(15, '0');
                         executive = ar[2].ToString();
+                        OdbcCommand cmdAllowed = new OdbcCommand("select count(*) from usermaster where usermaster.Type='2' and usermaster.id=? and usermaster.id in (select usercode from fnGetUserChildren(?))", con);
+                        cmdAllowed.Parameters.AddWithValue("@UserId", userId);
+                        cmdAllowed.Parameters.AddWithValue("@LoginId", strLoginId ?? "");
+                        con.Open();
+                        string allowed = Convert.ToString(cmdAllowed.ExecuteScalar());
+                        con.Close();
+                        if (allowed == "0")
+                        {
+                            lstImportMessage.Visible = false;
+                            lblMessage.Text = "Error while importing file.";
+                            return;
+                        }
                     }
                     else
                         if (line != "" && line.Contains("MonthYear"))

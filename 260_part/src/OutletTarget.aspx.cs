@@ -55,13 +55,15 @@ public partial class OutletTarget : System.Web.UI.Page
             current_year = "";
             OdbcCommand command1 = new OdbcCommand("select min(year(voucherdate)) as year from sales", conn);
             conn.Open();
-            firstyear = Convert.ToInt32(command1.ExecuteScalar().ToString());
+            object minYear = command1.ExecuteScalar();
+            firstyear = (minYear == null || minYear == DBNull.Value) ? DateTime.Now.Year : Convert.ToInt32(minYear.ToString());
             conn.Close();
             year = Convert.ToString(firstyear) + "-" + Convert.ToString(firstyear + 1);
             cmbYear.Items.Add(new ListItem(year, year));
             OdbcCommand command = new OdbcCommand("select max(year(voucherdate)) as year from sales", conn);
             conn.Open();
-            lastyear = Convert.ToInt32(command.ExecuteScalar().ToString());
+            object maxYear = command.ExecuteScalar();
+            lastyear = (maxYear == null || maxYear == DBNull.Value) ? firstyear : Convert.ToInt32(maxYear.ToString());
             conn.Close();
             nextyear = firstyear + 1;
             while (nextyear < lastyear + 1)

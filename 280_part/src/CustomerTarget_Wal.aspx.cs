@@ -124,7 +124,8 @@ public class CustomerTarget_Wal : System.Web.UI.Page
 			OdbcCommand cmdFirstYear = new OdbcCommand("select min(year(voucherdate)) as year from sales"
 				,conn);
 			conn.Open();
-			firstyear = Convert.ToInt32(cmdFirstYear.ExecuteScalar().ToString());
+			object minYear = cmdFirstYear.ExecuteScalar();
+			firstyear = (minYear == null || minYear == DBNull.Value) ? DateTime.Now.Year : Convert.ToInt32(minYear.ToString());
 			conn.Close();
 			r1 = Convert.ToString(firstyear) + "-" + Convert.ToString(firstyear + 1);
 			cmbYear.Items.Add(new ListItem(r1,r1));
@@ -132,7 +133,8 @@ public class CustomerTarget_Wal : System.Web.UI.Page
 			OdbcCommand maxyear = new OdbcCommand("select max(year(voucherdate)) as year from sales"
 				,conn);
 			conn.Open();
-			lastyear = Convert.ToInt32(maxyear.ExecuteScalar().ToString());
+			object maxYear = maxyear.ExecuteScalar();
+			lastyear = (maxYear == null || maxYear == DBNull.Value) ? firstyear : Convert.ToInt32(maxYear.ToString());
 			conn.Close();
 			nextyear = firstyear + 1;
 

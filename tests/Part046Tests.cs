@@ -45,6 +45,18 @@ public class Part046Tests
         Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TSMSignOff WHERE TSMId = '000000000000001' AND ModuleId = @p0", other)));
     }
 
+    // A module that two other TSMs signed off is listed once, ticked No for this user (fails without the mend).
+    [Fact]
+    public async Task TsmSignOffShowsOnlyTheUsersOwnSignOffs()
+    {
+        string module = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'MODULE', @p1, @p1)", module, "P046 Claims " + module);
+        Run("INSERT INTO TSMSignOff (TSMId, ModuleId) VALUES ('P046 TSM A', @p0); INSERT INTO TSMSignOff (TSMId, ModuleId) VALUES ('P046 TSM B', @p0)", module);
+        using var browser = await OpenScreen("60.000", "1461.000", "TSMSignOff.aspx");
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(browser.Html, "P046 Claims " + module));
+        Assert.Matches("P046 Claims " + module + "</span>((?!</tr>).)*value=\"rdBtnNo\" checked", browser.Html.Replace("\n", " "));
+    }
+
     // The name of the check box whose label starts with the text.
     static string BoxOf(string html, string label) =>
         System.Text.RegularExpressions.Regex.Match(html, "name=\"([^\"]+)\"[^>]*/><label[^>]*>" + System.Text.RegularExpressions.Regex.Escape(label)).Groups[1].Value;

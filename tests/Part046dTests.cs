@@ -35,6 +35,21 @@ public class Part046dTests
         Assert.Equal(newItem, Scalar("SELECT ItemId FROM Sales WHERE DistributorId = @p0", dist));
     }
 
+    // A row whose conversion cell is empty gets 1, not the conversion of the row before it (fails without the mend).
+    [Fact]
+    public async Task ItemLinkCsvGivesAnEmptyConversionOne()
+    {
+        string dist = NewId(), oldItem = NewId(), newItem = NewId(), code = "P46E" + dist[^6..];
+        Scalar("INSERT INTO PItem (ItemId, Item) VALUES (@p0, 'P046d Old'); INSERT INTO PItem (ItemId, Item) VALUES (@p1, 'P046d New');" +
+            " INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, OpeningStock, InsertDate) VALUES (@p2, @p3, 'Soap', @p0, 0, '2020-01-01');" +
+            " INSERT INTO ItemLink (DistributorId, Code, Name, TargetId, OpeningStock, InsertDate) VALUES (@p2, @p4, 'Salt', @p0, 0, '2020-01-01')", oldItem, newItem, dist, code + "A", code + "B");
+        using var browser = await OpenScreen("30.000", "9465.000", "NewPartyUpdateTargetId.aspx");
+        var csv = Encoding.UTF8.GetString(await browser.PostForPopupFile("btnDownload")) + $"{dist},{code}A,{newItem},True,False,2\n{dist},{code}B,{newItem},True,False,\n";
+        Assert.Contains("File Upload Successfully.", await browser.PostFiles("btnImportExcel", ("FileUpload1", "p046e.csv", Encoding.ASCII.GetBytes(csv))));
+        Assert.Equal(2.0, Convert.ToDouble(Scalar("SELECT DealerEndConversion FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", dist, code + "A")));
+        Assert.Equal(1.0, Convert.ToDouble(Scalar("SELECT DealerEndConversion FROM ItemLink WHERE DistributorId = @p0 AND Code = @p1", dist, code + "B")));
+    }
+
     [Fact]
     public async Task UserDetailsAddsTheUserInItsArea()
     {

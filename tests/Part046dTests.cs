@@ -90,6 +90,17 @@ public class Part046dTests
         Assert.Matches(Browser.Cells("GRANDTOTAL", "22.000", "22.000"), page);
     }
 
+    // Date Wise with a day that is no number is refused with its message instead of an error page (fails without the mend).
+    [Fact]
+    public async Task SalesAnalysisRefusesADayThatIsNoNumber()
+    {
+        using var browser = await OpenScreen("35.000", "9469.000", "ReportCriterias_Trans.aspx");
+        await browser.Post("btnAddRows", ("lstGroup", "ITEM"));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "cmbOption"), ("cmbOption", "Date Wise"));
+        Assert.Contains("Day Cannot be greater less than 0 and greater than 31",
+            await browser.Post("btnGenrate", ("lblFromDt", "01-Jan-2025"), ("lblToDt", "31-Jan-2025"), ("txtNDays", "x")));
+    }
+
     [Fact]
     public async Task SalesAnalysisOpensWithItsControlsAndRefusesNoDates()
     {

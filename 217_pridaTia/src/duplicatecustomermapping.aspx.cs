@@ -230,6 +230,9 @@ namespace pridaTia
                 catch (Exception ex)
                 {
                     WriteToLog("btnUpload_Click", ex.Message, "Error");
+                    lblError.Visible = true;
+                    lblError.Text = "Error while uploading the file";
+                    lblError.ForeColor = System.Drawing.Color.Red;
                 }
             }
         }

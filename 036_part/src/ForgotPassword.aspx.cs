@@ -171,6 +171,7 @@ public partial class ForgotPassword : System.Web.UI.Page
                 }
                 Session["ErrorMessagePasswordPoly"] = msg;
                 pageName = "DynamicLogin.html";
+                con.Close();
                 Response.Redirect(pageName);
             }
         }    

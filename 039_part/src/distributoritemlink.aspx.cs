@@ -307,5 +307,6 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
                 }
             }
         }
+        btSearch_Click(sender, e);
     }
 }

@@ -182,6 +182,7 @@ public class DistributorItemLink : System.Web.UI.Page
                 }
             }
         }
+        btSearch_Click(sender, e);
     }
 
     #region Web Form Designer generated code

@@ -249,6 +249,13 @@ public partial class CompanyDetails : System.Web.UI.Page
 
             }
         }
+        finally
+        {
+            if (con != null)
+            {
+                con.Close();
+            }
+        }
     }
 
     /// <summary>
@@ -282,9 +289,10 @@ public partial class CompanyDetails : System.Web.UI.Page
             return;
         }
         OdbcTransaction objTrans = null;
+        OdbcConnection mySqlConnection2 = null;
         try
         {
-            OdbcConnection mySqlConnection2 = new OdbcConnection();
+            mySqlConnection2 = new OdbcConnection();
             mySqlConnection2.ConnectionString = ConfigurationSettings.AppSettings["ConnectionString"];
             mySqlConnection2.Open();
             objTrans = mySqlConnection2.BeginTransaction();
@@ -292,7 +300,7 @@ public partial class CompanyDetails : System.Web.UI.Page
             errLabel.Text = "";
             // Both length checks only set errLabel. The save block below runs only while errLabel
             // is still empty, and the transaction opened above is left without commit in that
-            // case.
+            // case (closing the connection below rolls it back).
             if (txtName.Text.Length > 50)
             {
                 errLabel.ForeColor = System.Drawing.Color.Red;
@@ -418,6 +426,10 @@ public partial class CompanyDetails : System.Web.UI.Page
         }
         finally
         {
+            if (mySqlConnection2 != null)
+            {
+                mySqlConnection2.Close();
+            }
             // The popup closes and the opener's btnSelectedRecord is clicked to refresh only when
             // errLabel is empty. Validation and database errors keep the window open so the
             // message stays visible.

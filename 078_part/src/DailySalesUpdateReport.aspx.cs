@@ -89,8 +89,8 @@ public class DailySalesUpdateReport : System.Web.UI.Page
             DataSet dsExport;
 
             strExtension = "xls";
-            // Export reuses the DataSet stored in ViewState by the last successful Go, so nothing
-            // is exported until a search returns rows.
+            // Export reuses the DataSet stored in ViewState by the last Go, which a Go that finds no
+            // rows clears, so nothing is exported until a search returns rows.
             dsExport = (DataSet)ViewState["dsDailySUR"];
 
             if (dsExport != null)
@@ -232,8 +232,8 @@ public class DailySalesUpdateReport : System.Web.UI.Page
             da.Fill(ds);
             string strTable = string.Empty;
 
-            // An empty first table with no rows leaves the previous table and error label
-            // untouched; "Data not found" appears only when no table comes back at all.
+            // An empty first table, or no table at all, shows "Data not found"; an empty one also
+            // clears the previous table and dataset.
             if (ds.Tables.Count > 0)
             {
                 if (ds.Tables[0].Rows.Count > 0)
@@ -251,6 +251,13 @@ public class DailySalesUpdateReport : System.Web.UI.Page
                     lnkBtnFavoutrite.Visible = true;
                     Session["fvrowGrp" + dtTimeStamp] = "";
                     Session["selection" + dtTimeStamp] = strCriteria;
+                }
+                else
+                {
+                    lblErrorMsg.Text = "Data not found";
+                    lblTable.Text = string.Empty;
+                    ViewState["dsDailySUR"] = null;
+                    ViewState["strCriteria"] = null;
                 }
 
             }
@@ -550,8 +557,9 @@ public class DailySalesUpdateReport : System.Web.UI.Page
 
                                         // Counts how many following rows repeat both column 1 and
                                         // this column, to get a rowspan. groupcount and count
-                                        // carry over between cells and are reset only when a
-                                        // merged cell is written.
+                                        // start at 1 for each cell.
+                                        count = 1;
+                                        groupcount = 1;
                                         while (iRows < oDS.Tables[0].Rows.Count - 1 && oDS.Tables[0].Rows.Count > iRows + groupcount && iCols > 0 && oDS.Tables[0].Rows[iRows][1].ToString() == oDS.Tables[0].Rows[iRows + groupcount][1].ToString() && oDS.Tables[0].Rows[iRows][iCols].ToString() == oDS.Tables[0].Rows[iRows + groupcount][iCols].ToString())
                                         {
                                             if (iRows == 0)
@@ -560,7 +568,7 @@ public class DailySalesUpdateReport : System.Web.UI.Page
                                             }
                                             else if (iRows > 0)
                                             {
-                                                if (oDS.Tables[0].Rows[iRows][1].ToString() != oDS.Tables[0].Rows[iRows - 1][1].ToString())
+                                                if (oDS.Tables[0].Rows[iRows][1].ToString() != oDS.Tables[0].Rows[iRows - 1][1].ToString() || oDS.Tables[0].Rows[iRows][iCols].ToString() != oDS.Tables[0].Rows[iRows - 1][iCols].ToString())
                                                 {
                                                     count = count + 1;
                                                 }

@@ -123,7 +123,7 @@ public class DistributorAllocation : System.Web.UI.Page
     /// <summary>
     /// This builds a filter condition from the checked zones, licence option and brands and then
     /// adds or updates a rule. The choice between the two depends on the mode stored in
-    /// Session["IsUpdate"]. Any exception is only logged, so the user gets no message for it.
+    /// Session["IsUpdate"]. Any exception is logged and the user is told that the save failed.
     /// </summary>
     protected void btSave_Click(object sender, System.EventArgs e)
     {
@@ -397,6 +397,7 @@ public class DistributorAllocation : System.Web.UI.Page
         catch (Exception oErr)
         {
             exp.WriteToLog("DistributorAllocation.aspx.cs : btSave_Click ", oErr.ToString());
+            lblErrorMessage.Text = "Allocation could not be saved";
         }
         finally
         {

@@ -307,12 +307,13 @@ public partial class DistributorAllocation : System.Web.UI.Page
                         iMaxSerial = 1;
                     }
                 }
+                dr.Close();
 
                 if (strUpdate == "Update" && ddlDistributor.SelectedIndex > 0 &&  ddlCondition.SelectedIndex > 0 )
                 {
                     str = "UPDATE DISTRIBUTORALLOCATION SET WHERECLAUSE =? WHERE DISTRIBUTORID=? AND SERIALNO =?";
                     cmd = new OdbcCommand(str, conn);
-                    cmd.Parameters.AddWithValue("@WHERECLAUSE", distributor + subgroup);
+                    cmd.Parameters.AddWithValue("@WHERECLAUSE", distributor + subgroup.Replace("''", "'"));
                     cmd.Parameters.AddWithValue("@DISTRIBUTORID", ddlDistributor.SelectedItem.Value);
                     cmd.Parameters.AddWithValue("@SERIALNO", ddlCondition.SelectedItem.Value);
                     cmd.ExecuteNonQuery();
@@ -345,6 +346,7 @@ public partial class DistributorAllocation : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("DistributorAllocation.aspx.cs : btSave_Click ", ex.ToString());
+            lblErrorMessage.Text = "Allocation could not be saved";
         }
         finally
         {

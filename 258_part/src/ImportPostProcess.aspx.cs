@@ -154,10 +154,11 @@ public partial class ImportPostProcess : System.Web.UI.Page
     }
     public DataTable createPostFavouriteXML()
     {
+        OdbcConnection objODBC = null;
         try
         {
             ConString = ConfigurationSettings.AppSettings["ConnectionString"];
-            OdbcConnection objODBC = new OdbcConnection(ConString);
+            objODBC = new OdbcConnection(ConString);
             OdbcCommand cmdsaplmailerfilepath = new OdbcCommand("select name from settings where id='SAPLMAILERPATH'", objODBC);                      
             objODBC = new OdbcConnection(ConString);
             objODBC.Open();
@@ -218,7 +219,7 @@ public partial class ImportPostProcess : System.Web.UI.Page
             dtPostFav.Columns.Add("ControlId", System.Type.GetType("System.String"));
             dtPostFav.WriteXml(strTORVOLORMailerPath + "//PostFavouriteReports.xml");
 
-            SqlConnection myConnection;
+            SqlConnection myConnection = null;
             SqlCommand myCommand;
             DataSet objDataSet = new DataSet();
             string ConnectionString = "";
@@ -261,6 +262,8 @@ public partial class ImportPostProcess : System.Web.UI.Page
             {
                 if (objODBC.State == System.Data.ConnectionState.Open)
                     objODBC.Close();
+                if (myConnection != null && myConnection.State == System.Data.ConnectionState.Open)
+                    myConnection.Close();
             }
            
            
@@ -270,6 +273,8 @@ public partial class ImportPostProcess : System.Web.UI.Page
        
         catch (Exception ex)
         {
+            if (objODBC != null && objODBC.State == System.Data.ConnectionState.Open)
+                objODBC.Close();
             objFileAddToDb.WriteToFavLogFile("createPostFavouriteXML", ex.Message.ToString() + " " + Convert.ToString(ex.InnerException));
         }
         return dtPostFav;

@@ -110,6 +110,12 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
         }
         rdr.Close();
     }
+    protected override void OnUnload(EventArgs e)
+    {
+        base.OnUnload(e);
+        if (conn != null) conn.Close();
+        if (con != null) con.Close();
+    }
     protected void btnCreateExcel_Click(object sender, EventArgs e)
     {
         if (ddlStockSales.SelectedIndex != 0)
@@ -305,6 +311,9 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                 catch (Exception ex)
                 {
                     ex.Message.ToString();
+                    exp.WriteToLog("OrderRecieveExcel, btnCreateExcel_Click", ex.Message);
+                    lblMsg.Text = "Unable to create Excel sheet";
+                    return;
                 }
                 finally
                 {
@@ -405,6 +414,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
 
                             if (!objDr1.Read())
                             {
+                                objDr1.Close();
                                 strOrderReceivedMasterID = objGen.FillZero(objGen.GetNextID(strConn, "OrderReceivedMaster", "Id"), 15);
                                 strQuery = "insert into Orderreceivedmaster(id,distributorid,indentdate,dispatchdate,remarks, contact) " +
                                     "values(?,?,?,?,'trailImport','')";
@@ -428,6 +438,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                             else
                             {
                                 strOrderReceivedMasterID = objDr1["Id"].ToString();
+                                objDr1.Close();
 
                                 strCmd = "Select Id FROM orderplacedmaster WHERE OrderReceivedId= ?";
                                 cmd = new OdbcCommand(strCmd, conn);
@@ -495,6 +506,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                     {
                         lblMsg.Text = "Excel Sheet Does Not Contain Data";
                         exc1.Message.ToString();
+                        exp.WriteToLog("CXls Class, ImportExcel Function", exc1.Message);
                     }
                     finally
                     {

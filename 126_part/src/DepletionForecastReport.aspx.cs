@@ -77,6 +77,7 @@ public class DepletionForecastReport : System.Web.UI.Page
                     lblRecentCriteria.Text = DRecent["criteria"].ToString();
                     RecentReportParameter = DRecent["parameter"].ToString();
                 }
+                DRecent.Close();
                 btnGo_Click(sender, e);
             }
             #endregion
@@ -91,6 +92,12 @@ public class DepletionForecastReport : System.Web.UI.Page
         try
         {
             Session["GeneratedOnDateTime"] = DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss");
+            if (RecentReportParameter != "")
+            {
+                DateTime recentFrom = DateTime.Parse(SplitProcedureArguments(RecentReportParameter)[1]);
+                ddlMonth.SelectedIndex = recentFrom.Month - 1;
+                ddlYear.SelectedValue = recentFrom.Year.ToString();
+            }
             int monthno = ddlMonth.SelectedIndex;
             monthno = monthno + 1;
 
@@ -148,9 +155,10 @@ public class DepletionForecastReport : System.Web.UI.Page
             lblReport.Text = str;
             btnExcel.Enabled = true;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-
+            exp.WriteToLog("DepletionForecastReport.aspx.cs :btnGo_Click()", ex.ToString());
+            lblReport.Text = "The report could not be generated.";
         }
         finally
         {

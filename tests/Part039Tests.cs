@@ -59,7 +59,10 @@ public class Part039Tests
         Assert.DoesNotContain(tag + " Dist " + other + "</td>", page);
         var check = Regex.Match(page, "name=\"([^\"]*chkDelete)\"[^<]*</td>(?:(?!</tr>).)*" + Regex.Escape(tag + " Oil"), RegexOptions.Singleline).Groups[1].Value;
         Assert.NotEqual("", check);
-        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "btnDelete"), ("cmbDistributor", dist), ("cmbDistillery", distillery), (check, "on"));
+        page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "btnDelete"), ("cmbDistributor", dist), ("cmbDistillery", distillery), (check, "on"));
+        // The list is shown again without the deleted link.
+        Assert.Matches(Row(tag + " Dist " + dist, tag + " Distillery", tag + " Soap"), page);
+        Assert.DoesNotMatch(Row(tag + " Dist " + dist, tag + " Distillery", tag + " Oil"), page);
         Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM DistributorItemLink WHERE DistributorId = @p0 AND ItemId = @p1", dist, oil)));
         Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM DistributorItemLink WHERE DistributorId = @p0 AND ItemId = @p1", dist, soap)));
         Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM DistributorItemLink WHERE DistributorId = @p0", other)));

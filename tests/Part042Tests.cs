@@ -146,6 +146,23 @@ public class Part042Tests
     }
 
     [Fact]
+    public async Task DailySalesUpdateSpansEachRunOfEqualInvoicesWithinADaysGroup()
+    {
+        // Three distributors, each selling on two days of February 2025: A on two invoices, B and C on one each. Within
+        // the group of two days, B's one invoice spans C's row too, so C's row keeps its own quantity in its place.
+        string id = NewId(), a = NewId(), b = NewId(), c = NewId(), tag = "P042R" + id;
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p0, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p1, @p4 + ' A', @p0, 1), (@p2, @p4 + ' B', @p0, 1), (@p3, @p4 + ' C', @p0, 1);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p1, 'A1', '2025-02-03', @p0, 1), (@p1, 'A2', '2025-02-04', @p0, 2)," +
+            " (@p2, 'B1', '2025-02-03', @p0, 3), (@p2, 'B1', '2025-02-04', @p0, 4), (@p3, 'C1', '2025-02-03', @p0, 5), (@p3, 'C1', '2025-02-04', @p0, 6)",
+            id, a, b, c, tag);
+        using var browser = await OpenFromMenu("35.000", "1424.000", "DailySalesUpdateReport.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-Feb-2025"), ("txtToDate", "28-Feb-2025"));
+        Assert.Matches(tag + " B</td><td style='padding:5px' align=left rowspan= \"2\" >1</td><td style='padding:5px' align=left>7(\\.00)?</td>", page);
+        Assert.Matches(tag + " C</td><td style='padding:5px' align=left>11(\\.00)?</td>", page);
+    }
+
+    [Fact]
     public async Task DailySalesUpdateOverTwoMonthsSaysSo()
     {
         using var browser = await OpenFromMenu("35.000", "1424.000", "DailySalesUpdateReport.aspx");

@@ -695,6 +695,10 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("OfflineEntry page, btnImportExcel_click method", ex.Message);
+            if (isCustomerlinkBulkUpdate)
+            {
+                genObj.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], "UPDATE SETTINGS SET NAME='0' where id='BlockImportingProcess'");
+            }
             errLbl.Text = "Error While Imporing Excel Sheet.";
             WriteToSelsalixAuditLog("Logging out for Customer Link Update Through CSV with exception");
         }

@@ -763,6 +763,7 @@ namespace pridaTia
             {
                 ds = FillGrid(connectionString, branch, division, brand, (string)Session["UserAreaID"], (string)Session["SelDevision"], flagownitem);
                 dgItem.DataSource = ds;
+                Session["Data"] = ds;
             }
             catch (OdbcException sqlexception)
             {

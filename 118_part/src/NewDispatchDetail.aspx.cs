@@ -128,6 +128,7 @@ public partial class NewDispatchDetail : System.Web.UI.Page
         dr1["Cases"] = "0";
         dr1["Placed"] = txtCases.Text;
         table.Rows.Add(dr1);
+        gvDetail.AllowPaging = false;
         gvDetail.DataSource = table;
         gvDetail.DataBind();
         // Rebinding clears the text boxes, so each one is refilled from the table row at the same

@@ -56,9 +56,10 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
                 // A non-numeric Id throws FormatException here, which the OdbcException handlers
                 // below do not catch.
                 ID = Convert.ToInt32(Request.QueryString["Id"]);
-                // Edit and delete read the record id from Session, not from the query string, so
-                // it must be stored while the page is first shown.
+                // Edit and delete read the record id from this page's view state, not from the
+                // query string, so it must be stored while the page is first shown.
                 Session["idToEdit"] = ID;
+                ViewState["idToEdit"] = ID;
             }
             if ((string.IsNullOrEmpty(Request.QueryString["Id"])))
             {
@@ -107,6 +108,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
                     conn.Open();
                     OdbcDataAdapter adap = new OdbcDataAdapter(strcommandText, conn);
                     adap.Fill(Ds);
+                    conn.Close();
                     // When no row has this id the strings stay empty and both lists fall back to
                     // their placeholder item.
                     if ((Ds.Tables[0].Rows.Count) > 0)
@@ -193,17 +195,18 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
     }
 
     /// <summary>
-    /// Returns how many rows already hold this exact region, state and name; the insert and edit
-    /// handlers go ahead only when it is 0.
+    /// Returns how many rows other than the one with id exceptId already hold this exact region,
+    /// state and name; the insert and edit handlers go ahead only when it is 0.
     /// </summary>
-    private int CountUserRelevance(string regionId, string stateId, string userName)
+    private int CountUserRelevance(string regionId, string stateId, string userName, int exceptId = 0)
     {
         using (OdbcConnection connCount = new OdbcConnection(strCon))
-        using (OdbcCommand cmdCount = new OdbcCommand("select count(SalesRepName) from AreaUserRelevance where RegionID=? and StateId=? and SalesRepName=?", connCount))
+        using (OdbcCommand cmdCount = new OdbcCommand("select count(SalesRepName) from AreaUserRelevance where RegionID=? and StateId=? and SalesRepName=? and Id<>?", connCount))
         {
             cmdCount.Parameters.AddWithValue("RegionID", regionId ?? string.Empty);
             cmdCount.Parameters.AddWithValue("StateId", stateId ?? string.Empty);
             cmdCount.Parameters.AddWithValue("SalesRepName", userName ?? string.Empty);
+            cmdCount.Parameters.AddWithValue("Id", exceptId);
             connCount.Open();
             return Convert.ToInt32(cmdCount.ExecuteScalar());
         }
@@ -284,9 +287,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
         {
 
 
-            // Convert.ToInt32 gives 0 when the session value is missing, so an expired session
-            // edits or deletes id 0.
-            ID = Convert.ToInt32(Session["idToEdit"]);
+            ID = Convert.ToInt32(ViewState["idToEdit"]);
 
             connOdbc = new OdbcConnection(strCon);
             DataSet Ds = new DataSet();
@@ -294,6 +295,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
             connOdbc.Open();
             OdbcDataAdapter adap = new OdbcDataAdapter(strcommandText, connOdbc);
             adap.Fill(Ds);
+            connOdbc.Close();
             if ((Ds.Tables[0].Rows.Count) > 0)
             {
 
@@ -303,9 +305,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
 
                 strUserName = Ds.Tables[0].Rows[0]["SalesRepName"].ToString();
             }
-            // The duplicate check uses the record's stored region and state with the new name, not
-            // the region and state now selected in the lists.
-            row = CountUserRelevance(strRegionId, strStateId, txtuser.Text);
+            row = CountUserRelevance(ddlRegion.SelectedItem.Value, ddlState.SelectedItem.Value, txtuser.Text, ID);
             if (row < 1)
             {
                 valuesBeforeOperation = "BEFORE CHANGES in AreaUserRelevance Record with Name='" + strUserName + "'RegionId='" + strRegionId + "' StateId='" + strStateId + "' id='" + ID + "' ";
@@ -369,7 +369,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
     {
         try
         {
-            ID = Convert.ToInt32(Session["idToEdit"]);
+            ID = Convert.ToInt32(ViewState["idToEdit"]);
             connOdbc = new OdbcConnection(strCon);
             cmdOdbc = new OdbcCommand();
             // Only the id is logged, since the row is not read before it is removed.

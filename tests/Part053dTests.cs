@@ -2,7 +2,8 @@ using System;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 053's mends seen through a run: Company Master (Masters, 1533) found by its alias alone.
+// Part 053's mends seen through a run: Company Master (Masters, 1533) found by its alias alone, and the Area User
+// Relevance Details popup (099's, Masters 1992, the built copy of 053's) saving a rep moved to another state.
 public class Part053dTests
 {
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
@@ -20,5 +21,29 @@ public class Part053dTests
         var page = await browser.Post("btnGo", ("txtName", ""), ("txtAlias", "OWN" + own));
         Assert.Contains($"<td>{tag} Own</td>", page);
         Assert.DoesNotContain(tag + " Rival", page);
+    }
+
+    [Fact]
+    public async Task AreaUserRelevanceDetailsSavesARepMovedToAnotherState()
+    {
+        string region = NewId(), first = NewId(), second = NewId();
+        var tag = "P053d " + region.Substring(7);
+        AreaLevels.Restore();
+        Sql("INSERT INTO AreaLevelMaster (AreaId, StateId, State, DistrictId, District) VALUES (@p0, @p2, @p3, @p0, @p4), (@p1, @p2, @p3, @p1, @p5)",
+            first, second, region, tag + " Region", tag + " First", tag + " Second");
+        Sql("INSERT INTO AreaUserRelevance (SalesRepName, RegionId, StateId) VALUES (@p0, @p1, @p2)", tag + " Rep", region, first);
+        var id = Convert.ToInt32(Sql("SELECT ID FROM AreaUserRelevance WHERE SalesRepName = @p0", tag + " Rep"));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "1992.000", "AreaUserRelevanceDetails.aspx");
+            Assert.Contains($"<option selected=\"selected\" value=\"{first}\">{tag} First</option>", await browser.Open("AreaUserRelevanceDetails.aspx?Id=" + id));
+            var page = await browser.Post("btnEdit", ("ddlRegion", region), ("ddlState", second), ("txtuser", tag + " Rep"));
+            Assert.DoesNotContain("already exists", page);
+            Assert.Equal(second, Sql("SELECT StateId FROM AreaUserRelevance WHERE ID = @p0", id));
+        }
+        finally
+        {
+            Sql("DELETE FROM AreaUserRelevance WHERE RegionId = @p0; DELETE FROM AreaLevelMaster WHERE AreaId IN (@p1, @p2)", region, first, second);
+        }
     }
 }

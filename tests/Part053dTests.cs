@@ -2,8 +2,9 @@ using System;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 053's mends seen through a run: Company Master (Masters, 1533) found by its alias alone, and the Area User
-// Relevance Details popup (099's, Masters 1992, the built copy of 053's) saving a rep moved to another state.
+// Part 053's mends seen through a run: Company Master (Masters, 1533) found by its alias alone, the Area User
+// Relevance Details popup (099's, Masters 1992, the built copy of 053's) saving a rep moved to another state, and
+// Retailer Link (CustomerLink, Linking 9530) refreshed on its second page.
 public class Part053dTests
 {
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
@@ -45,5 +46,24 @@ public class Part053dTests
         {
             Sql("DELETE FROM AreaUserRelevance WHERE RegionId = @p0; DELETE FROM AreaLevelMaster WHERE AreaId IN (@p1, @p2)", region, first, second);
         }
+    }
+
+    // Forty new codes, twenty a page: on the second page, Refresh (the selected-record button) keeps the second page.
+    [Fact]
+    public async Task RetailerLinkRefreshStaysOnTheSecondPage()
+    {
+        string dist = NewId(), area = NewId(), tag = dist.Substring(8);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, ERPCode) VALUES (@p0, @p1, @p2, @p0);" +
+            " INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p2, @p1, @p2);" +
+            " INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '1', '000000000000001')", dist, "053d Pages " + tag, area);
+        for (int i = 0; i < 40; i++)
+            Sql("INSERT INTO CustomerLink (DistributorId, Code, Name, LicenceType, LicenceNo, TargetId) VALUES (@p0, @p1, @p2, 'FL2', '', '')",
+                dist, "Q" + tag + i.ToString("00"), "053d Shop " + tag + " " + i.ToString("00"));
+        using var browser = await Browser.AdminOnScreen("20.000", "9530.000", "CustomerLink.aspx");
+        Assert.Contains("053d Shop " + tag + " 05", await browser.Post("btSearch", ("txtCode", "Q" + tag), ("rbnType", "New")));
+        Assert.Contains("053d Shop " + tag + " 25", await browser.Post("none", ("__EVENTTARGET", "DataGridNavigator1"), ("__EVENTARGUMENT", "NEXT"), ("txtCode", "Q" + tag), ("rbnType", "New")));
+        var page = await browser.Post("btnSelectedRecord", ("txtCode", "Q" + tag), ("rbnType", "New"));
+        Assert.Contains("053d Shop " + tag + " 25", page);
+        Assert.DoesNotContain("053d Shop " + tag + " 05", page);
     }
 }

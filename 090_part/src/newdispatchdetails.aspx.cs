@@ -122,6 +122,7 @@ public partial class NewDispatchDetail : System.Web.UI.Page
         dr["Cases"] = "0";
         dr["Placed"] = txtCases.Text;
         dt.Rows.Add(dr);
+        gvDetail.AllowPaging = false;
         gvDetail.DataSource = dt;
         gvDetail.DataBind();
         foreach (GridViewRow r in gvDetail.Rows)

@@ -510,9 +510,10 @@ namespace pridaTia
                 {
                     CPageIndex = int.Parse(Session["CustLinkPgIndex"].ToString());
                 }
-                if (TotCount % 10 == 0 && TotCount > 0 && CPageIndex > 0)
+                int lastPage = (TotCount > 0 && dgCustomerLink.PageSize > 0) ? (TotCount - 1) / dgCustomerLink.PageSize : 0;
+                if (CPageIndex > lastPage)
                 {
-                    dgCustomerLink.CurrentPageIndex = CPageIndex - 1;
+                    dgCustomerLink.CurrentPageIndex = lastPage;
                 }
                 else
                 {

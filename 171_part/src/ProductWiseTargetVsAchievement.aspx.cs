@@ -68,6 +68,14 @@ public partial class ProductWiseTargetVsAchievement : System.Web.UI.Page
         lblFromDt.Attributes.Add("readonly", "readonly");
         lblToDt.Attributes.Add("readonly", "readonly");
     }
+    protected override void OnUnload(EventArgs e)
+    {
+        if (conn != null)
+        {
+            conn.Close();
+        }
+        base.OnUnload(e);
+    }
     protected void btnGenerate_Click(object sender, EventArgs e)
     {
         if (lblFromDt.Text != "" && lblToDt.Text != "")
@@ -102,7 +110,7 @@ public partial class ProductWiseTargetVsAchievement : System.Web.UI.Page
     }
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
-        string strFileName = "ProductWiseTargetVsAchievement.xls";
+        string strFileName = "ProductWiseTargetVsAchievement_" + Session.SessionID + ".xls";
         string strHTML = "";
         string strScript = string.Empty;
         string fileNameWithPath = string.Empty;

@@ -1,10 +1,13 @@
 using System;
+using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
 // Part 053's mends seen through a run: Company Master (Masters, 1533) found by its alias alone, the Area User
 // Relevance Details popup (099's, Masters 1992, the built copy of 053's) saving a rep moved to another state, and
-// Retailer Link (CustomerLink, Linking 9530) refreshed on its second page.
+// Retailer Link (CustomerLink, Linking 9530) refreshed on its second page, and 118's New Dispatch Detail (the built copy
+// of 053's) saving an item added past its first page.
 public class Part053dTests
 {
     static string NewId() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
@@ -65,5 +68,34 @@ public class Part053dTests
         var page = await browser.Post("btnSelectedRecord", ("txtCode", "Q" + tag), ("rbnType", "New"));
         Assert.Contains("053d Shop " + tag + " 25", page);
         Assert.DoesNotContain("053d Shop " + tag + " 05", page);
+    }
+
+    // An order of twenty items (a page of twenty rows) on a new distillery, opened in 118's New Dispatch Detail (the built
+    // copy of 053's) as Part118Tests does: an item added makes a twenty-first row, and its cases are saved.
+    [Fact]
+    public async Task NewDispatchDetailSavesAnItemAddedPastTheFirstPage()
+    {
+        string tag = NewId().TrimStart('0'), distillery = NewId(), user = NewId(), dist = NewId(), area = NewId(), received = NewId(), placed = NewId(), added = NewId();
+        Sql("INSERT INTO UserMaster (Id, Name, IsActive) VALUES (@p0, @p1, 1); INSERT INTO DistilleryMaster (Id, UserId) VALUES (@p2, @p0);" +
+            " INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@p3, @p3); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p3);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@p4, @p5, @p3); INSERT INTO OrderReceivedMaster (Id, DistributorId) VALUES (@p6, @p4);" +
+            " INSERT INTO OrderPlacedMaster (Id, OrderReceivedId, DistilleryId, Date) VALUES (@p7, @p6, @p2, GETDATE());" +
+            " INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@p8, @p9, '750ML')",
+            user, "Distillery053d " + tag, distillery, area, dist, "Dist053d " + tag, received, placed, added, "Added053d " + tag);
+        for (int i = 0; i < 20; i++)
+        {
+            var item = NewId();
+            Sql("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1); INSERT INTO OrderPlacedDetails (OrderId, ItemId, Qty) VALUES (@p2, @p0, 10)", item, "Item053d " + tag + " " + i, placed);
+        }
+        using var browser = await Browser.AdminOnScreen("45.000", "1993.000", "OrderDispatched.aspx");
+        await browser.Post("btnAdd");
+        var window = await browser.Open("Dispatch.htm");
+        await browser.Open(Regex.Match(window, "<frame name=\"Order\" src=\"([^\"]+)\"").Groups[1].Value);
+        var page = WebUtility.HtmlDecode(await browser.Post("btnSearch", ("ddlDistillery", distillery)));
+        await browser.Open(Regex.Match(page, "frames\\['Detail'\\]\\.location='(NewDispatchDetail\\.aspx\\?ORDERID=" + placed + "[^']*)'").Groups[1].Value);
+        await browser.Post("btnAdd", ("ddlItem", added), ("txtCases", "3"));
+        Assert.Contains("Saved Successfully", await browser.Post("btnSave", ("txtRemark", "Rem053d" + tag)));
+        var dispatch = (string)Sql("SELECT Id FROM DispatchMaster WHERE Remarks = @p0", "Rem053d" + tag);
+        Assert.Equal(3m, Convert.ToDecimal(Sql("SELECT Qty FROM DispatchDetails WHERE OrderId = @p0 AND ItemId = @p1", dispatch, added)));
     }
 }

@@ -181,6 +181,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
             for (; iIndex < dtData.Rows.Count; iIndex++)
             {
                 bValid = true;
+                HttpContext.Current.Session["isAdditionalRebate"] = false;
                 items = "";
 
                 iRowIndex = iIndex + 1;
@@ -251,7 +252,6 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                         {
 
                             isValidRow = true;
-                            bValid = true;
                             RecdCntAsperTable = "";
                             strID = "";
                             int currentSequence = 0;
@@ -272,7 +272,6 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                 for (int i = 0; i < SourceCName.Rows.Count; i++)
                                 {
                                     targetControlId = SourceCName.Rows[i]["ColumnName"].ToString();
-                                    var SourceValueColSeq = (int)SourceCName.Rows[i]["Sequence"];
                                     if (curr_field_name.ToUpper() == targetControlId.ToUpper())
                                     {
                                         rule_Controlid = SourceCName.Rows[i]["RuleId"].ToString();
@@ -289,14 +288,14 @@ public partial class SelsalixTemplate : System.Web.UI.Page
 
                                             if (sReferenceColumn.ToUpper() == "NAME" || sReferenceColumn.ToUpper() == "ALIAS")
                                             {
-                                                if (currentSequence > SourceValueColSeq)
+                                                if ((int)dr1[0]["Sequence"] > currentSequence)
                                                 {
                                                     strQuery = " select ID from "
-                                                            + ReferenceTable
-                                                            + " where " + ReferenceColumn + "='" + sFieldName.Replace("'", "''") + "'  ";
-                                                    if (ReferenceColumn.ToUpper() == "NAME")
+                                                            + dr1[0]["ReferenceTable"].ToString().Trim()
+                                                            + " where " + sReferenceColumn + "='" + s_Value.Replace("'", "''") + "'  ";
+                                                    if (sReferenceColumn.ToUpper() == "NAME")
                                                     {
-                                                        strQuery = strQuery + " and GroupID='" + ruleGroupId + "' ";
+                                                        strQuery = strQuery + " and GroupID='" + dr1[0]["GroupId"].ToString() + "' ";
                                                     }
                                                     s_Value = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                                                 }
@@ -318,7 +317,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                 strID = sFieldName.PadLeft(15, '0');
                                             }
 
-                                            if (RuleDataTalbl.Select(" SourceValue=" + s_Value + " and TargetValue=" + strID + " and RuleID=" + rule_Controlid + " ").Length >= 1)
+                                            if (RuleDataTalbl.Select(" SourceValue='" + s_Value.Replace("'", "''") + "' and TargetValue='" + strID.Replace("'", "''") + "' and RuleID=" + rule_Controlid + " ").Length >= 1)
                                             {
                                                 #region Value Is Present In Template Rules
                                                 HttpContext.Current.Session["isRecordPresentInTemplateRule"] = true;
@@ -456,7 +455,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                 if (dsColumns.Tables[0].Rows[iCols]["BaseTable"].ToString().Trim().ToUpper() == "SUBGROUPMASTER")
                                 {
                                     isValidRow = TemplateValidation.IsDuplicateInFile(sFieldName, dtData, dtData.Columns[iCols].ColumnName,
-                                        " and " + sGroupIdColumn + "='" + (string)dtData.Rows[iIndex][sGroupIdColumn] + "'");
+                                        " and " + sGroupIdColumn + "='" + ((string)dtData.Rows[iIndex][sGroupIdColumn]).Replace("'", "''") + "'");
                                     DataRow[] drDuplicateColumns = dsColumns.Tables[0].Select("ColumnName='" + dtData.Columns[iCols].ColumnName + "'");
                                     isIdExists = TemplateValidation.IsDuplicateInDataBase(sFieldName, drDuplicateColumns[iVRows]);
                                 }
@@ -1195,7 +1194,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                         DataRow[] drColumnscolDependValue = dsColumns.Tables[0].Select("BaseTableColumn ='" + dependantColumn + "'");
                         if (drColumnscolDependValue != null)
                         {
-                            for (int k = 0; k <= drColumnscolSourceValue.GetUpperBound(0); k++)
+                            for (int k = 0; k <= drColumnscolDependValue.GetUpperBound(0); k++)
                             {
                                 curr_field_name_SchemeSlabsValue = drSlabs[k]["ColumnName"].ToString();
                                 colDependValue = drColumnscolDependValue[k]["ColumnName"].ToString();
@@ -1205,7 +1204,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
 
                             }
                         }
-                        if (SchemeSlabsValSplitArr2.Length == SchemeSlabsValSplitArr3.Length)
+                        if (SchemeSlabsValSplitArr2 != null && SchemeSlabsValSplitArr3 != null && SchemeSlabsValSplitArr2.Length == SchemeSlabsValSplitArr3.Length)
                         {
                             for (int i = 0; i < SchemeSlabsValSplitArr2.Length; i++)
                             {
@@ -1312,7 +1311,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                 }
                                 else if (ReferenceTable == "PITEM" && ReferenceColumn == "ITEMID" && GrupIdValue == "CONTRIBUTIONITEM")
                                 {
-                                    if ((bool)HttpContext.Current.Session["isAdditionalRebate"] == true && !string.IsNullOrEmpty(sFieldName))
+                                    if ((bool)HttpContext.Current.Session["isAdditionalRebate"] == true && !string.IsNullOrEmpty(row1[curr_field_name_SchemeSlabsValue5].ToString()))
                                     {
                                         ItemIdToComapare = (string[])HttpContext.Current.Session["ItemIdToComapare"];
                                         string sContributionIds = row1[curr_field_name_SchemeSlabsValue5].ToString();

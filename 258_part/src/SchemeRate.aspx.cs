@@ -43,6 +43,7 @@ public partial class SchemeRate : System.Web.UI.Page
                         this.lblRecentCriteria.Text = dr["criteria"].ToString();
                         RecentReportParameter = dr["parameter"].ToString();
                     }
+                    dr.Close();
                     btnSchemeDist_Click(sender, e);
                 }
             }

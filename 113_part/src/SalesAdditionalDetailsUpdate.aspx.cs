@@ -157,8 +157,8 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
             cmd = new OdbcCommand(query, conn);
             cmd.Parameters.AddWithValue("@Id", Id.Trim());
             reader = cmd.ExecuteReader();
-            reader.Read();
-            result = reader["Name"].ToString();
+            if (reader.Read())
+                result = reader["Name"].ToString();
 
         }
         catch (OdbcException ex)
@@ -214,7 +214,7 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
 
 
             }
-            else
+            else if (errLabel.Text == "")
             {
                 errLabel.ForeColor = System.Drawing.Color.Red;
                 this.errLabel.Text = "Data does not exists for selected criteria.";
@@ -262,6 +262,12 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
         }
         catch (Exception exp)
         {
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = exp.Message;
+        }
+        finally
+        {
+            if (conn != null) conn.Close();
         }
     }
     #endregion Bind data to grid

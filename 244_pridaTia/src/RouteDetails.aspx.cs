@@ -728,10 +728,10 @@ namespace pridaTia
                 ListItem liArea = new ListItem();
                 liArea.Text = txtAreaName.Text;
                 liArea.Value = txtAreaID.Text;
-                if (!TempUserAreaLocationTS.Contains(liArea.Value))
+                if (Array.IndexOf(TempUserAreaLocationTS.Split(','), liArea.Value) == -1)
                 {
                     lstArea.Items.Add(liArea);
-                    if (TempUserAreaLocationTS.Contains(liArea.Value) == false)
+                    if (Array.IndexOf(TempUserAreaLocationTS.Split(','), liArea.Value) == -1)
                     {
                         if (TempUserAreaLocationTS == "")
                         {
@@ -760,7 +760,7 @@ namespace pridaTia
             {
                 return;
             }
-            string TempRemoveString = (string)ViewState["TempUserArea"];
+            string TempRemoveString = (string)ViewState["TempUserArea"] ?? "";
             string LabelID = "";
             LabelID = txtAreaID.Text;
             string[] desstring = TempRemoveString.Split(',');

@@ -528,7 +528,7 @@ namespace pridaTia
                 for (int i = 0; i < dt.Columns.Count; i++)
                 {
                     strValue = dt.Rows[j][i].ToString();
-                    sb.Append("<td>" + strValue + "</td>");
+                    sb.Append("<td>" + HttpUtility.HtmlEncode(strValue) + "</td>");
                 }
                 sb.Append("</tr>");
             }

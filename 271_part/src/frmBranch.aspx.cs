@@ -663,6 +663,7 @@ public partial class frmBranch : System.Web.UI.Page
             }
             Session["dsBranch"] = branch.Search(connectionString,
                                           txtName.Text.Trim(),txtAlias.Text.Trim(), strAreaId);
+            Session["ds"] = Session["dsBranch"];
 
         }
             

@@ -188,6 +188,13 @@ namespace pridaTia
                 ErrorMsg(exp.Message.ToString());
                 this.exp.WriteToLog("TrackingDetails.aspx.cs:Page_Load()", exp.ToString());
             }
+            finally
+            {
+                if (con != null)
+                {
+                    con.Close();
+                }
+            }
         }
 
         protected void grdTracker_ItemDataBound(object sender, DataGridItemEventArgs e)

@@ -131,6 +131,7 @@ namespace pridaTia
                 {
                     Session["TrackerId"] = ddlTrackerId.SelectedValue;
                 }
+                btnAdd.Enabled = false;
                 if (ddlTrackerId.SelectedIndex > 0)
                 {
                     query = string.Format("Select top 1 * from dbo.TrackerAccessRights where UserId='{0}' and TrackerId={1}", Convert.ToString(Session["UserID"]).Replace("'", "''"), ddlTrackerId.SelectedValue);
@@ -904,8 +905,8 @@ namespace pridaTia
             DataGridNavigator3.Visible = Value;
             Export.Enabled = Value;
             Export.Visible = Value;
-            isAddRight = true;
-            btnAdd.Enabled = true;
+            if (isAddRight)
+                btnAdd.Enabled = true;
             lblNote.Visible = Value;
             if (!Value)
             {

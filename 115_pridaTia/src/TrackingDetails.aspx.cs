@@ -1584,7 +1584,10 @@ namespace pridaTia
                     string defaultCol = objGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], query);
                     if (!string.IsNullOrEmpty(defaultCol))
                     {
-                        defaultCol = defaultCol + "LastComment,";
+                        if (dt.Columns.Contains("LastComment"))
+                        {
+                            defaultCol = defaultCol + "LastComment,";
+                        }
                         defaultCol = defaultCol.TrimEnd(',');
                         string[] strArray = defaultCol.Split(',').ToArray();
                         DataTable faultView = dt.DefaultView.ToTable(false,strArray);

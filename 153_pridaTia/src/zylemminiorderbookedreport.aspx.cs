@@ -174,9 +174,10 @@ namespace pridaTia
 
                 if ((Request.QueryString.AllKeys.Contains("userid")) || (Request.QueryString.AllKeys.Contains("password")))
                 {
-                    StrQuery = "select id from usermaster where login= ? ";
+                    StrQuery = "select id from usermaster where login= ? and password= ? ";
                     cmd = new OdbcCommand(StrQuery, con);
                     cmd.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = Request.QueryString["userid"];
+                    cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"]);
                     cmd.CommandTimeout = 0;
 
                     object strresult = cmd.ExecuteScalar();
@@ -1167,9 +1168,10 @@ namespace pridaTia
 
                         if ((Request.QueryString.AllKeys.Contains("userid")) && (Request.QueryString.AllKeys.Contains("password")))
                         {
-                            StrQuery = "select id from usermaster where login= ? ";
+                            StrQuery = "select id from usermaster where login= ? and password= ? ";
                             cmd = new OdbcCommand(StrQuery, con);
                             cmd.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = Request.QueryString["userid"];
+                            cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"]);
                             cmd.CommandTimeout = 0;
 
                             object strresult = cmd.ExecuteScalar();
@@ -1280,9 +1282,10 @@ namespace pridaTia
 
                         if ((Request.QueryString.AllKeys.Contains("userid")) && (Request.QueryString.AllKeys.Contains("password")))
                         {
-                            StrQuery = "select id from usermaster where login= ?";
+                            StrQuery = "select id from usermaster where login= ? and password= ?";
                             cmd = new OdbcCommand(StrQuery, con);
                             cmd.Parameters.Add(new OdbcParameter("", OdbcType.VarChar)).Value = Request.QueryString["userid"];
+                            cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"]);
                             cmd.CommandTimeout = 0;
 
                             object strresult = cmd.ExecuteScalar();
@@ -1520,9 +1523,10 @@ namespace pridaTia
                 }
                 else
                 {
-                    StrQuery = "select id from usermaster where login= ?";
+                    StrQuery = "select id from usermaster where login= ? and password= ?";
                     cmd = new OdbcCommand(StrQuery, con);
                     cmd.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = Request.QueryString["userid"];
+                    cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"]);
                     cmd.CommandTimeout = 0;
 
                     object strresult = cmd.ExecuteScalar();
@@ -1829,9 +1833,10 @@ namespace pridaTia
 
                 if ((Request.QueryString.AllKeys.Contains("userid")) || (Request.QueryString.AllKeys.Contains("password")))
                 {
-                    StrQuery = "select id from usermaster where login= ?";
+                    StrQuery = "select id from usermaster where login= ? and password= ?";
                     cmd = new OdbcCommand(StrQuery, con);
                     cmd.Parameters.Add(new OdbcParameter("login", OdbcType.VarChar)).Value = Request.QueryString["userid"];
+                    cmd.Parameters.Add(new OdbcParameter("password", OdbcType.VarChar)).Value = PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"]);
                     cmd.CommandTimeout = 0;
 
                     object strresult = cmd.ExecuteScalar();

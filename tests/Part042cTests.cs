@@ -96,6 +96,21 @@ public class Part042cTests
         Assert.Equal(1, Run("SELECT COUNT(*) FROM CustomerTarget WHERE CustomerId = @p0 AND BrandId = @p1 AND Year = '2024' AND Month = 3 AND Quantity = 25 AND TargetType = 3", customer, brand));
     }
 
+    // Fifty brands fill the party sheet's brand columns C to AZ exactly; its customers' rows end at AZ.
+    [Fact]
+    public async Task WeeklyPlanExcelPartySheetTakesBrandsUpToColumnAZ()
+    {
+        var (exec, _, tag, _) = ExecutiveWithBrand();
+        var division = Run("SELECT DivisionId FROM CustomerDivisionSalesman WHERE UserId = @p0", exec);
+        for (int i = 2; i <= 50; i++)
+            Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, BrandAlias, BrandSequence, BrandAliasSequence, DivisionId) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)",
+                NewId(), tag + " Item " + i, NewId(), tag + " Brand " + i, tag + " B" + i, i, i.ToString("00"), division);
+        using var browser = await OpenFromMenu("30.000", "1428.000", "WeeklyPlanExcel.aspx");
+        var sheet = Browser.SheetText(await browser.PostForFile("btnCreatePartyExcel", ("ddlExecutive", exec), ("ddlFinacialYear", "2024"), ("ddlMonthName", "3")));
+        Assert.Contains(tag + " B50", sheet);
+        Assert.Contains(tag + " Store,Hill,FL", sheet);
+    }
+
     [Fact]
     public async Task PostProcessRunsQueuedReportsAndDrawsDashboards()
     {

@@ -61,6 +61,19 @@ public class Part042dTests
     }
 
     [Fact]
+    public async Task VisitFrequencyShowsAnOutletsNameAsWritten()
+    {
+        var tag = NewId().Substring(8);
+        var (salesman, customer) = SalesmanAndOutlet(tag);
+        Run("UPDATE PCustomer SET Party = @p1 WHERE CustomerId = @p0", customer, "042d Smith & Sons " + tag);
+        var plan = Run("INSERT INTO MJPMaster (ExecutiveID, MonthYear, IsActive) VALUES (@p0, '2026-01-01', 1); SELECT MAX(ID) FROM MJPMaster WHERE ExecutiveID = @p0", salesman);
+        Run("INSERT INTO MJPMasterDetails (MJPMasterID, PlannedDate, EntityType, EntityTypeID) VALUES (@p0, '2026-01-05', '2', @p1)", plan, customer);
+        using var browser = await OpenFromMenu("9421.000", "SelsalixMiniVisitFrequencyComplianceReport.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", "Jan-2026"), ("lstUser", salesman), ("lstCustomerSegment", customer));
+        Assert.Contains("<td>042d Smith &amp; Sons " + tag + "</td>", page);
+    }
+
+    [Fact]
     public async Task VisitFrequencyWithoutAMonthAsksForIt()
     {
         using var browser = await OpenFromMenu("9421.000", "SelsalixMiniVisitFrequencyComplianceReport.aspx");

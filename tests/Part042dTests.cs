@@ -104,6 +104,23 @@ public class Part042dTests
         Assert.DoesNotContain("Pune", report);
     }
 
+    // A tracker whose table has no LastComment column: its default export holds its default columns.
+    [Fact]
+    public async Task TrackingDetailsDefaultExportOfATrackerWithoutComments()
+    {
+        var id = Random.Shared.Next(1000000, 100000000);
+        var tag = id.ToString();
+        Run("INSERT INTO Tracker (ID, TrackerName) VALUES (@p0, @p1);" +
+            "INSERT INTO TrackerColumns (TrackerID, ColumnName, DataType, IsSearch, Sequence, DefaultReport) VALUES (@p0, 'Name', 'varchar(100)', 1, 1, 1), (@p0, 'City', 'varchar(100)', 0, 2, 0)", id, "042d Tracker " + tag);
+        Run($"CREATE TABLE Tracker_{id} (ID int, Name varchar(100), City varchar(100), LastEditDate datetime, IsDelete bit);" +
+            $"INSERT INTO Tracker_{id} (ID, Name, City, LastEditDate) VALUES (1, 'Alpha {tag}', 'Pune', GETDATE())");
+        using var browser = await OpenFromMenu("9422.000", "TrackingDetails.aspx");
+        Assert.Contains("<td>Alpha " + tag + "</td><td>Pune</td>", await browser.Post("btnGo", ("ddlTrackerId", tag)));
+        var report = Browser.FileText(await browser.PostForPopupFile("DefaultExport"));
+        Assert.Contains("Alpha " + tag, report);
+        Assert.DoesNotContain("Pune", report);
+    }
+
     [Fact]
     public async Task TrackingDetailsWithoutATrackerAsksForOne()
     {

@@ -121,6 +121,17 @@ public class Part042dTests
         Assert.DoesNotContain("Pune", report);
     }
 
+    // 153's Order Booked Report (the built copy of 042's) takes a user named in its address only with that user's password.
+    [Fact]
+    public async Task OrderBookedReportKeepsTheUserWhenTheAddressHasAWrongPassword()
+    {
+        var tag = NewId().Substring(8);
+        var (salesman, _) = SalesmanAndOutlet(tag);
+        Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive) VALUES (@p0, @p1, @p2, @p3, 2, 1)", NewId(), "042d Other " + tag, "other042d" + tag, Db.Pw);
+        using var browser = await OpenFromMenu("9420.000", "zylemminiorderbookedreport.aspx");
+        Assert.Contains(">042d Salesman " + tag + "<", await browser.Open($"zylemminiorderbookedreport.aspx?userid=other042d{tag}&password=wrong"));
+    }
+
     [Fact]
     public async Task TrackingDetailsWithoutATrackerAsksForOne()
     {

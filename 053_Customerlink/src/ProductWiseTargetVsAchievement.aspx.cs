@@ -157,7 +157,7 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
         
-        string relativePath = "ProductWiseTargetVsAchievement_" + Session.SessionID + ".xls";
+        string relativePath = "ProductWiseTargetVsAchievement_" + Guid.NewGuid().ToString("N") + ".xls";
         string strTextToWrite = "";
         string pathToFolder = string.Empty;
         string tarGetPath = string.Empty;

@@ -110,7 +110,7 @@ public partial class ProductWiseTargetVsAchievement : System.Web.UI.Page
     }
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
-        string strFileName = "ProductWiseTargetVsAchievement_" + Session.SessionID + ".xls";
+        string strFileName = "ProductWiseTargetVsAchievement_" + Guid.NewGuid().ToString("N") + ".xls";
         string strHTML = "";
         string strScript = string.Empty;
         string fileNameWithPath = string.Empty;

@@ -19,6 +19,8 @@ public partial class Forecast : System.Web.UI.Page
 
     string strConn;
     string strSqlQuery, ForecastTypeId;
+    // The plan type, distributor, month and year now chosen; Display keeps them, and Update saves only for the same.
+    string SelectionKey { get { return ddlPlantypeList.SelectedValue + "|" + ddlDistributor.SelectedValue + "|" + ddlMonth.SelectedValue + "|" + ddlYear.SelectedValue; } }
     String strSql, itemid, brandid;
     string FirstMonth;
     String strError, GetAllItemInForecast;
@@ -196,7 +198,7 @@ public partial class Forecast : System.Web.UI.Page
                 DataSet objDs = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strSqlQuery);
                 dgForecastList.DataSource = objDs.Tables[0];
                 dgForecastList.DataBind();
-                ViewState["ForecastKey"] = ddlPlantypeList.SelectedValue + "|" + ddlDistributor.SelectedValue + "|" + ddlMonth.SelectedValue + "|" + ddlYear.SelectedValue;
+                ViewState["ForecastKey"] = SelectionKey;
             }
         }       
         catch (Exception ex)
@@ -219,7 +221,7 @@ public partial class Forecast : System.Web.UI.Page
         {            
             if (ForecastTypeId == null)
                 ForecastTypeId = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT NAME FROM SETTINGS WHERE ID='FORECASTTYPE'");
-            if (Convert.ToString(ViewState["ForecastKey"]) != ddlPlantypeList.SelectedValue + "|" + ddlDistributor.SelectedValue + "|" + ddlMonth.SelectedValue + "|" + ddlYear.SelectedValue)
+            if (Convert.ToString(ViewState["ForecastKey"]) != SelectionKey)
             {
                 lblErrorMsg.Text = "Selection has changed. Please click Display again before updating.";
                 return;

@@ -13,6 +13,8 @@ public partial class Forecast : System.Web.UI.Page
     string strConn;
     string strSqlQuery;
     string ForecastTypeId;
+    // The plan type, distributor, month and year now chosen; Display keeps them, and Update saves only for the same.
+    string SelectionKey { get { return ddlPlantypeList.SelectedValue + "|" + ddlDistributor.SelectedValue + "|" + ddlMonth.SelectedValue + "|" + ddlYear.SelectedValue; } }
     string strSql;
     string itemid;
     string brandid;
@@ -164,7 +166,7 @@ public partial class Forecast : System.Web.UI.Page
                 DataSet bd = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strSqlQuery);
                 dgForecastList.DataSource = bd.Tables[0];
                 dgForecastList.DataBind();
-                ViewState["ForecastKey"] = ddlPlantypeList.SelectedValue + "|" + ddlDistributor.SelectedValue + "|" + ddlMonth.SelectedValue + "|" + ddlYear.SelectedValue;
+                ViewState["ForecastKey"] = SelectionKey;
             }
         }
         catch (Exception ex)
@@ -181,7 +183,7 @@ public partial class Forecast : System.Web.UI.Page
         {
             if (ForecastTypeId == null)
                 ForecastTypeId = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT NAME FROM SETTINGS WHERE ID='FORECASTTYPE'");
-            if (Convert.ToString(ViewState["ForecastKey"]) != ddlPlantypeList.SelectedValue + "|" + ddlDistributor.SelectedValue + "|" + ddlMonth.SelectedValue + "|" + ddlYear.SelectedValue)
+            if (Convert.ToString(ViewState["ForecastKey"]) != SelectionKey)
             {
                 lblErrorMsg.Text = "Selection has changed. Please click Display again before updating.";
                 return;

@@ -306,6 +306,8 @@ namespace Smile.net
 			
 			
 			int newPgs=Convert.ToInt32(Session["Pages"]);
+			// The new result's last page; a page index kept from the last search goes no further.
+			int lastPage=(rCount>0) ? (dsCount-1)/rCount : int.MaxValue;
 
 			if( dsCount < rCount)
 			{
@@ -314,7 +316,7 @@ namespace Smile.net
 			}
 			else if(Index < inSubPage )
 			{
-				dgGenericSubGroup.CurrentPageIndex=(rCount>0) ? Math.Min(Index,(dsCount-1)/rCount) : Index;
+				dgGenericSubGroup.CurrentPageIndex=Math.Min(Index,lastPage);
 				dgGenericSubGroup.DataBind();
 			}
 			else if(reminder==0) 
@@ -336,7 +338,7 @@ namespace Smile.net
 					}
 					else
 					{
-						dgGenericSubGroup.CurrentPageIndex=(rCount>0) ? Math.Min(Index-1,(dsCount-1)/rCount) : Index-1;
+						dgGenericSubGroup.CurrentPageIndex=Math.Min(Index-1,lastPage);
 						dgGenericSubGroup.DataBind();
 
 						Session["BrandPgIndex"]=dgGenericSubGroup.CurrentPageIndex;
@@ -345,7 +347,7 @@ namespace Smile.net
 			}
 			else 
 			{	
-				dgGenericSubGroup.CurrentPageIndex=(rCount>0) ? Math.Min(Index,(dsCount-1)/rCount) : Index;
+				dgGenericSubGroup.CurrentPageIndex=Math.Min(Index,lastPage);
 				dgGenericSubGroup.DataBind();
 			}
 

@@ -362,7 +362,7 @@ public class Part035Tests
     [Fact]
     public async Task DailyStockAndSalesAddsTheGeneratedChoiceToFavourites()
     {
-        string user = NewId(), dist = NewId(), brand = NewId(), tag = "P35F" + dist.Substring(9);  // its brand sorts after Part324's, which Customer Target must list on its first page
+        string user = NewId(), dist = NewId(), brand = NewId(), tag = "P35F" + dist.Substring(9);
         Run("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 3, 1); INSERT INTO DistributorMaster (Id, UserId) VALUES (@p2, @p0)", user, tag + " Dist", dist);
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'brand', @p1, @p1)", brand, tag + " Brand");
         using var browser = await Screen("35.000", "3550.000", "DailyStockAndSales.aspx");

@@ -104,7 +104,8 @@ public class Part324Tests
 
     // The popup that Customer Target's brand link opens (169's, which sets the financial year's first month): a brand's
     // AOP targets (April's there before) of two months saved, read back when it opens again, and an emptied month deleted,
-    // its SNOP target kept.
+    // its SNOP target kept. The list shows every brand by name over pages of the user's RowCount rows: the brand takes a
+    // name that comes first, so that other tests' brands don't put it on a later page.
     [Fact]
     public async Task CustomerTargetEntryKeepsTheBrandsMonthlyTargets()
     {
@@ -112,10 +113,10 @@ public class Part324Tests
         string tag = n.ToString(), cust = Id15(n), brand = Id15(n + 1), item = Id15(n + 2), year = start + "-" + (start + 1);
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p1, 'BRAND', @p3); INSERT INTO ItemMaster (Id, Name) VALUES (@p2, @p3);" +
             " INSERT INTO ItemDetails (ItemId, GroupId, SubGroupId) VALUES (@p2, 'BRAND', @p1);" +
-            " INSERT INTO CustomerTarget (CustomerId, BrandId, Year, Month, Quantity, TargetType) VALUES (@p0, @p1, @p4, 4, 60, 2), (@p0, @p1, @p4, 4, 80, 3)", cust, brand, item, "P324 Brand " + tag, year);
+            " INSERT INTO CustomerTarget (CustomerId, BrandId, Year, Month, Quantity, TargetType) VALUES (@p0, @p1, @p4, 4, 60, 2), (@p0, @p1, @p4, 4, 80, 3)", cust, brand, item, "0 P324 Brand " + tag, year);
         using var browser = await Browser.AdminOnScreen("45.000", "3773.000", "CustomerTarget.aspx");
         var page = await browser.Post("btGetTarget", ("hdfCustomerid", cust), ("txtCustomerCode", "P324 Customer"), ("cmbYear", year), ("ddlType", "3"));
-        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">P324 Brand " + tag + "</a>").Groups[1].Value;
+        var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">0 P324 Brand " + tag + "</a>").Groups[1].Value;
         page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", link), ("hdfCustomerid", cust), ("txtCustomerCode", "P324 Customer"), ("cmbYear", year), ("ddlType", "3"));
         string popup = Regex.Unescape(Regex.Match(page, "mywin.location.href='([^']+)'").Groups[1].Value);
         Assert.StartsWith("InsertTargetBRINELIN.aspx?", popup);

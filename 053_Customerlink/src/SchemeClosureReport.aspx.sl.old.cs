@@ -15,6 +15,7 @@ using System.Data.Odbc;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.IO;
 using System.Drawing;
+using System.Runtime.InteropServices;
 
 public class SchemeClosureReport : System.Web.UI.Page
 {
@@ -72,11 +73,11 @@ public class SchemeClosureReport : System.Web.UI.Page
     {       
         String strConn = ConfigurationSettings.AppSettings["ConnectionString"];      
         // Dates are parsed on every request so btnGo_Click can compare them. Text that cannot be
-        // parsed throws here, outside any catch.
+        // parsed leaves the date at its default value.
         if (txtFromDt.Text != "" && txtToDt.Text != "")
         {
-            dtFromDate = Convert.ToDateTime(txtFromDt.Text);
-            dtToDate = Convert.ToDateTime(txtToDt.Text);
+            DateTime.TryParse(txtFromDt.Text, out dtFromDate);
+            DateTime.TryParse(txtToDt.Text, out dtToDate);
         }
         if (!IsPostBack)
         {
@@ -776,8 +777,8 @@ public class SchemeClosureReport : System.Web.UI.Page
     string excelTable;
 
     /// <summary>
-    /// Rebinds the grid from the session copy, then writes the file under the site root and streams
-    /// it back. Reaching here without a report run leaves Session["ReportData"] null and the export
+    /// Rebinds the grid from the session copy, then writes the file to the temp folder, streams it
+    /// back and deletes it. Reaching here without a report run leaves Session["ReportData"] null and the export
     /// fails.
     /// </summary>
     protected void btnExport_Click(object sender, EventArgs e)
@@ -803,14 +804,14 @@ public class SchemeClosureReport : System.Web.UI.Page
 
             strCriteria = strCriteria + " Generated on " + DateTime.Now;
 
-            // Creates the Reports folder, but the file path below is mapped from the bare name and
-            // so is not inside that folder.
+            // Creates the Reports folder, but the file path below is in the temp folder and so is
+            // not inside that folder.
             bool isExists = System.IO.Directory.Exists(Server.MapPath("Reports\\"));
 
             if (!isExists)
                 System.IO.Directory.CreateDirectory(Server.MapPath("Reports\\"));
 
-            path = Server.MapPath(sFileName);
+            path = Path.Combine(Path.GetTempPath(), sFileName);
 
             // Removes a leftover file, because the HTML branch appends rather than overwrites.
             if (System.IO.File.Exists(path))
@@ -838,7 +839,8 @@ public class SchemeClosureReport : System.Web.UI.Page
             response.Clear();
             response.ContentType = "application/xls";
             response.AddHeader("Content-Disposition", "attachment; filename=" + sFileName + ";");
-            response.TransmitFile(path);
+            response.BinaryWrite(System.IO.File.ReadAllBytes(path));
+            System.IO.File.Delete(path);
             response.Flush();
             // Response.End raises ThreadAbortException, which the catch below logs every time.
             Response.End();
@@ -1512,8 +1514,8 @@ public class SchemeClosureReport : System.Web.UI.Page
     {
         // Starts an Excel instance through Office Interop for each export; Excel must be installed
         // on the web server and each call runs in a separate process.
-        Excel.Application excel = new Excel.Application();
-        Excel.Workbook workbook = excel.Workbooks.Add(Type.Missing);
+        Excel.Application excel = null;
+        Excel.Workbook workbook = null;
         Excel.Worksheet worksheet = null;
         Excel.Worksheet tempWorksheet = null;
         Excel.Range Rng = null;
@@ -1533,6 +1535,8 @@ public class SchemeClosureReport : System.Web.UI.Page
 
         try
         {
+            excel = new Excel.Application();
+            workbook = excel.Workbooks.Add(Type.Missing);
             // worksheet is always null at this point, so the first sheet of the new workbook is
             // always used as the report sheet.
             if (worksheet != null)
@@ -1834,13 +1838,36 @@ public class SchemeClosureReport : System.Web.UI.Page
         {
             // Saving runs in finally, so a workbook is written to filename even when building it
             // failed part-way; the caller then streams whatever was saved.
-            workbook.Close(true, filename, Type.Missing);           
-            // DisplayAlerts is set only after the close; Workbooks.Close and Quit then run without
-            // prompting on the server.
-            excel.DisplayAlerts = false;
-            excel.Workbooks.Close();
-            excel.Quit();
+            try
+            {
+                if (workbook != null)
+                    workbook.Close(true, filename, Type.Missing);           
+                // DisplayAlerts is set only after the close; Workbooks.Close and Quit then run without
+                // prompting on the server.
+                if (excel != null)
+                {
+                    excel.DisplayAlerts = false;
+                    excel.Workbooks.Close();
+                    excel.Quit();
+                }
+            }
+            finally
+            {
+                ReleaseCom(Rng);
+                ReleaseCom(tempWorksheet);
+                ReleaseCom(worksheet);
+                ReleaseCom(workbook);
+                ReleaseCom(excel);
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
         }
+    }
+
+    private static void ReleaseCom(object o)
+    {
+        if (o != null && Marshal.IsComObject(o))
+            Marshal.ReleaseComObject(o);
     }
 
     private const string _letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";

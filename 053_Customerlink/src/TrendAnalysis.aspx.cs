@@ -44,7 +44,7 @@ public partial class TrendAnalysis : System.Web.UI.Page
         ds = new DataSet();
         OdbcDataAdapter da = new OdbcDataAdapter("EXEC TrendAnalysis ?,?,?", con);
         da.SelectCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? "");
-        da.SelectCommand.Parameters.AddWithValue("@Division", strSelDivision.ToString());
+        da.SelectCommand.Parameters.AddWithValue("@Division", strSelDivision ?? "");
         da.SelectCommand.Parameters.AddWithValue("@ToDate", txtToDate.Text);
         da.SelectCommand.CommandTimeout = 0;
         Session["ErrorPosition"] = "After EXEC TrendAnalysis";

@@ -735,10 +735,15 @@ public class NewLink : System.Web.UI.Page, System.Web.SessionState.IRequiresSess
             WriteToSelsalixAuditLog("", distId + ":" + custCode, strOldVal, strNewVal, "Update_Error");
             WriteToSelsalixAuditLog("Log out for " + TableName + " with Error.");
 
-            // Only OdbcException is caught here, and rollback happens after the error is logged.
+            // Only OdbcException is caught here: it is logged, rolled back when the transaction was
+            // begun, and passed on, so the caller writes no success entry and keeps the popup open.
             // Any other exception skips the rollback and reaches the caller. The connection is
             // closed in finally either way.
-            tran.Rollback();
+            if (tran != null)
+            {
+                tran.Rollback();
+            }
+            throw;
         }
         finally
         {

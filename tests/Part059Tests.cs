@@ -59,6 +59,36 @@ public class Part059Tests
         }
     }
 
+    // A norm that is no number stops the save: the norm of the item before it is not kept either, and the page says so.
+    [Fact]
+    public async Task DistributorReOrderLevelSavesNothingWhenANormIsNoNumber()
+    {
+        string a = NewId(), b = NewId(), dist = NewId();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, '059 Distributor')", dist);
+        foreach (var item in new[] { a, b })
+        {
+            Run("INSERT INTO PItem (ItemId, Item, StockNorm) VALUES (@p0, @p1, 3)", item, "059 Item " + item.Substring(8));
+            Run("INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, '2024-02-15', @p1, 5)", dist, item);
+        }
+        Run("UPDATE Settings SET Name = 'P' WHERE Id = 'StockNormFrom'");
+        try
+        {
+            using var browser = await Screen("10.000", "1590.000", "DistributorReOrderLevel.aspx");
+            var page = await browser.Post("btnOk", ("ddlFinYear", "2024-2025"), ("ddlMonth", "Oct"));
+            string Prefix(string item) => Regex.Match(page, "value=\"" + item + "\"[^>]*name=\"(dgDistOrItem\\$[^\"]*\\$)txtID\"").Groups[1].Value;
+            var (first, second) = page.IndexOf("value=\"" + a + "\"") < page.IndexOf("value=\"" + b + "\"") ? (a, b) : (b, a);
+            Assert.NotEqual("", Prefix(first));
+            page = await browser.Post("btnUpdate", ("ddlFinYear", "2024-2025"), ("ddlMonth", "Oct"), (Prefix(first) + "txtStockNorm", "7"), (Prefix(first) + "chkStockNorm", "on"),
+                (Prefix(second) + "txtStockNorm", "7x"), (Prefix(second) + "chkStockNorm", "on"));
+            Assert.Contains("Not Saved", page);
+            Assert.Null(Run("SELECT StockNorm FROM DistributorReOrderLevel WHERE ItemId = @p0 AND Date = '2024-10-01'", first));
+        }
+        finally
+        {
+            Run("UPDATE Settings SET Name = 'R' WHERE Id = 'StockNormFrom'");
+        }
+    }
+
     [Fact]
     public async Task ItemGroupFindsAGroupByName()
     {

@@ -351,6 +351,7 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
             DateTime res = res1.AddYears(1).AddDays(-1);
 
             con.Open();
+            new OdbcCommand("BEGIN TRANSACTION", con).ExecuteNonQuery();
             if (ddlMonth.SelectedValue == "All Month")
             {
                 dtFromDate = DateTime.Parse(dateS);
@@ -411,8 +412,7 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
                             if (txtStockNorm.Text != "" && txtStockNorm.Text != "0")
                             {
                                 // decimal.Parse throws on non-numeric input. That aborts the whole
-                                // save partway and is only logged, leaving earlier months already
-                                // written.
+                                // save; the catch rolls back what was written and says Not Saved.
                                 decimal StType = decimal.Parse(txtStockNorm.Text);
                                 sQuery = "INSERT INTO DistributorReOrderLevel (DistributorId, ItemId, Date, StockNorm) values(?,?,?,?)";
                                 cmd = new OdbcCommand(sQuery, con);
@@ -617,6 +617,7 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
 
             // This success text is set only when no exception occurs. Grids are cleared so a
             // second click cannot resave stale rows.
+            new OdbcCommand("COMMIT TRANSACTION", con).ExecuteNonQuery();
             lblSaveMessage.Text = "Updated Succesfully";
             lblSaveMessage.ForeColor = System.Drawing.Color.Green;
 
@@ -631,6 +632,17 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("DistributorReOrderLevel.aspx.cs :btnUpdate_Click ", ex.ToString());
+            try
+            {
+                if (con.State == ConnectionState.Open)
+                    new OdbcCommand("IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION", con).ExecuteNonQuery();
+            }
+            catch (Exception exRollback)
+            {
+                exp.WriteToLog("DistributorReOrderLevel.aspx.cs :btnUpdate_Click ", exRollback.ToString());
+            }
+            lblSaveMessage.Text = "Not Saved";
+            lblSaveMessage.ForeColor = System.Drawing.Color.Red;
         }
         finally
         {

@@ -215,7 +215,7 @@ public partial class ImportItemMasterCSV : System.Web.UI.Page
                     DataSet ds = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", sqlUOMMaster);
                     if (ds.Tables[0].Rows.Count > 0)
                     {
-                        for (int k = 2; k < ds.Tables[0].Rows.Count; k++)
+                        for (int k = 1; k < ds.Tables[0].Rows.Count; k++)
                         {
                             ValidateSubgroup("Insert", dtData.Columns[j].ColumnName, "", "", dtData.Rows[i][j].ToString().Trim(), true, true, i + 1);//MAIN volume
                             j++;

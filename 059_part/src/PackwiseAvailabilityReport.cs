@@ -139,6 +139,7 @@ using AjaxControlToolkit;
 								lblRecentCriteria.Text = dr["criteria"].ToString();
 								RecentReportParameter = dr["parameter"].ToString();
 							}
+							dr.Close();
 							btnGenerate_Click(sender, e);
 						}
 					}

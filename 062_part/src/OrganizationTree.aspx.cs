@@ -248,7 +248,7 @@ public class frmOrganizationTree : System.Web.UI.Page
             // The command is a field that lives for one request, but it is cleared here so a
             // second bind in the same request does not carry extra parameters.
             odbccmd.Parameters.Clear();
-            if (ddlAutoOrganizationLevel.SelectedIndex != 0)
+            if (ddlAutoOrganizationLevel.SelectedIndex > 0)
             {
                 // The name filter is an exact match on LevelName, not a partial match.
                 if (txtName.Text == string.Empty)
@@ -282,8 +282,9 @@ public class frmOrganizationTree : System.Web.UI.Page
             odbccmd.Connection = odbcCon;
             odbcCon.Open();
             OdbcDataAdapter odbcDa = new OdbcDataAdapter(odbccmd);
-            // Fill appends to the "GrdData" table in the page-level data set, so two binds in one
-            // request stack their rows.
+            // Fill appends to the "GrdData" table in the page-level data set, so the set is cleared
+            // first to keep two binds in one request from stacking their rows.
+            ds.Clear();
             odbcDa.Fill(ds, "GrdData");
             odbcCon.Close();
             grdOrgTree.DataSource = ds.Tables["GrdData"];

@@ -86,6 +86,8 @@ public class QueryExecuterUserLogin : System.Web.UI.Page
             Session["LoginType"] = intMyTypes;
 
             OdbcConn.Open();
+            try
+            {
 
             string strUserType;
             string strCheckUsertype = "select type from usermaster where id = ?";
@@ -102,6 +104,11 @@ public class QueryExecuterUserLogin : System.Web.UI.Page
             else
             {
                 Response.Redirect("QueryExecuterForSettings.aspx");
+            }
+            }
+            finally
+            {
+                OdbcConn.Close();
             }
         }
         else

@@ -29,7 +29,7 @@ public class WODTarget : System.Web.UI.Page
     protected HtmlForm Form1;
 
     string fileName = "";
-    Excel.Application excelApp = new Excel.ApplicationClass();
+    Excel.Application excelApp;
     string strCol = "";
     string strCol1 = "";
 
@@ -96,8 +96,10 @@ public class WODTarget : System.Web.UI.Page
         }
         if (ddlMonth.SelectedItem.ToString() != "Select Month")
         {
-            fName = "TSMWODTarget_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year + ".xls";
+            fName = "TSMWODTarget_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year + ".xls";
         }
+        excelApp = new Excel.ApplicationClass();
+        bool failed = false;
 
         try
         {
@@ -145,7 +147,7 @@ public class WODTarget : System.Web.UI.Page
                 range.Font.Bold = true;
 
                 range.ColumnWidth = 40;
-                range.Value2 = "Month : " + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year;
+                range.Value2 = "Month : " + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year;
             }
 
             range = sheet.get_Range("C5", "C5");
@@ -200,11 +202,16 @@ public class WODTarget : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            failed = true;
+            lblErrorMsg.Text = "Unable to generate the file: " + ex.Message;
             
         }
         finally
         {
-            WB.Close(true, Server.MapPath(subPath + "\\" + fName), System.Reflection.Missing.Value); 
+            if (rdr != null) rdr.Close();
+            con.Close();
+            if (WB != null)
+                WB.Close(!failed, Server.MapPath(subPath + "\\" + fName), System.Reflection.Missing.Value);
             excelApp.Workbooks.Close();
             excelApp.Quit();
         }
@@ -262,9 +269,9 @@ public class WODTarget : System.Web.UI.Page
         con.Open();
         while (dexcel.Read())
         {
-            if (dexcel.GetValue(1).ToString().Contains("Fiscal Year") || dexcel.GetValue(1).ToString().Contains("Month"))
+            if (dexcel.GetValue(2).ToString().Contains("Fiscal Year") || dexcel.GetValue(2).ToString().Contains("Month"))
             {
-                string myStr = dexcel.GetValue(1).ToString();
+                string myStr = dexcel.GetValue(2).ToString();
                 if (myStr.Length == 23)
                 {
                     fromDate = "01-Apr-" + myStr.Substring(myStr.IndexOf(":") + 2, 4);
@@ -289,13 +296,13 @@ public class WODTarget : System.Web.UI.Page
                 }
             }
 
-            if (dexcel.GetValue(0).ToString() != "" && dexcel.GetValue(0).ToString() != "TSMId" && dexcel.GetValue(2).ToString() != "")
+            if (dexcel.GetValue(1).ToString() != "" && dexcel.GetValue(1).ToString() != "TSMId" && dexcel.GetValue(3).ToString() != "")
             {
 
 
                 string strInsert = "INSERT INTO TSMWODTarget (TSMId, FromDate, ToDate, Target, MonthYearType) values (?, ?, ?, ?, ?)";
-                String tsmid = dexcel.GetValue(0).ToString();
-                String target = dexcel.GetValue(2).ToString();
+                String tsmid = dexcel.GetValue(1).ToString();
+                String target = dexcel.GetValue(3).ToString();
 
                 OdbcCmd = new OdbcCommand(strInsert, con);
                 OdbcCmd.Parameters.AddWithValue("@TSMId", tsmid.PadLeft(15, '0'));
@@ -307,5 +314,8 @@ public class WODTarget : System.Web.UI.Page
                 strInsert = "";
             }
         }
+        dexcel.Close();
+        OleConExcel.Close();
+        con.Close();
     }
 }

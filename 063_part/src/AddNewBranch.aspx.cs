@@ -28,12 +28,21 @@ public partial class frmAddNewBranch : System.Web.UI.Page
         connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
         if (!IsPostBack)
         {
-            if (Id != "")
+            if (!string.IsNullOrEmpty(Id))
             {
                 reader = branch.GetBrandName(connectionString, Group, Id);
-                reader.Read();
-                txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-                txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+                try
+                {
+                    if (reader.Read())
+                    {
+                        txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+                        txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+                    }
+                }
+                finally
+                {
+                    reader.Close();
+                }
 
             }
         }

@@ -67,6 +67,8 @@ public partial class Asset360 : System.Web.UI.Page
 
         strUrl = strApiUrl + "getAssetDetails?AssetId=" + strAssetId;
 
+        Session["AssetAllocatedDate"] = string.Empty;
+
         using (WebClient client = new WebClient())
         {
             client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
@@ -221,9 +223,12 @@ public partial class Asset360 : System.Web.UI.Page
             System.Globalization.DateTimeFormatInfo dateInfo = new System.Globalization.DateTimeFormatInfo();
             dateInfo.ShortDatePattern = "dd-MM-yyyy";
 
-            DateTime convertedDate = Convert.ToDateTime(strPeriod.ToString(), dateInfo);
+            DateTime convertedDate;
 
-            strPeriod = convertedDate.ToString("dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            if (DateTime.TryParse(strPeriod, dateInfo, System.Globalization.DateTimeStyles.None, out convertedDate))
+                strPeriod = convertedDate.ToString("dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            else
+                strPeriod = string.Empty;
 
             string strAllocatedPeriod = "";
 
@@ -239,7 +244,7 @@ public partial class Asset360 : System.Web.UI.Page
             }
 
 
-            jsonData = LineGraphJSON(jsonString, strAllocationPeriod, strMonth[2], strAllocatedPeriod);
+            jsonData = LineGraphJSON(jsonString, strAllocationPeriod, strMonth.Count() > 2 ? strMonth[2] : string.Empty, strAllocatedPeriod);
 
             ClientScriptManager cs = Page.ClientScript;
             Type cstype = this.GetType();
@@ -703,6 +708,8 @@ public partial class Asset360 : System.Web.UI.Page
                 zip.Save(Response.OutputStream);
 
                 Response.Flush();
+                Response.SuppressContent = true;
+                HttpContext.Current.ApplicationInstance.CompleteRequest();
                 export.WriteToLog("strPathNew", strdownloadPath + strFileName);
             }
         }

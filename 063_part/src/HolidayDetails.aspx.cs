@@ -99,6 +99,7 @@ public partial class HolidayDetails : System.Web.UI.Page
                         catch (Exception ex)
                         { }
                     }
+                    dr.Close();
                 }
                 else
                 {
@@ -110,6 +111,13 @@ public partial class HolidayDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            exp.WriteToLog("HolidayDetails.aspx.cs :Page_Load", ex.Message);
+            errLabel.Text = "Error while loading Holiday Master,Error : " + ex.Message;
+        }
+        finally
+        {
+            if (con != null)
+                con.Close();
         }
     }
 

@@ -183,6 +183,7 @@ public partial class frmItemSize : System.Web.UI.Page
 			#endregion
 
 			connectionString=ConfigurationSettings.AppSettings["ConnectionString"];
+			grdItemSize.CurrentPageIndex=0;
 			grdItemSize.DataSource = itemSize.Search(connectionString,strName,strAlias,Group);
 
 			grdItemSize.DataBind();

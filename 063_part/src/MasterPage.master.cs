@@ -166,6 +166,13 @@ public partial class MasterPage : System.Web.UI.MasterPage
         {
             exp.WriteToLog("Header ASPX.CS LogoutUser Function", OdbcEx.ToString()); 
         }
+        finally
+        {
+            if (conn != null && conn.State == ConnectionState.Open)
+            {
+                conn.Close();
+            }
+        }
     }
 
     protected void ddlItemType_SelectedIndexChanged(object sender, EventArgs e)

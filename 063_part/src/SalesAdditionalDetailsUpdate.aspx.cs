@@ -194,7 +194,7 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
                 }
 
             }
-            else
+            else if (errLabel.Text == "")
             {
                 errLabel.ForeColor = System.Drawing.Color.Red;
                 errLabel.Text = "Data does not exists for selected criteria.";
@@ -245,7 +245,17 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
             gdv.DataSource = ds;
             gdv.DataBind();
         }
-        catch (Exception Ex) { }
+        catch (Exception Ex)
+        {
+            gdv.DataSource = null;
+            gdv.DataBind();
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = "Unable to load data for the selected criteria.";
+        }
+        finally
+        {
+            if (conn != null) conn.Close();
+        }
     }
     #endregion
 

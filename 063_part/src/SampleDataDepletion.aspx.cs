@@ -188,6 +188,8 @@ public partial class SampleDataDepletion : System.Web.UI.Page
     private void Button2_Click(object sender, System.EventArgs e)
     {
         string CurrentFile, FileToCreate, strExtn;  
+        if (Session["ColNo"] == null)
+            return;
         int Cols = (int)Session["ColNo"];
         Session["ErrorLocation"] = "Error in SampleDataDepletion.aspx.cs :Button2_Click()";
         Session["ErrorPosition"] = "Before Button2_Click()";

@@ -343,7 +343,7 @@ namespace pridaTia
                                 TextBoxPlaceHolder.Controls.Add(lbox);
                             }
                         }
-                        else if (strDataValues.Contains("<!>") && (string.IsNullOrEmpty(strClassificationId)))
+                        else if (strDataValues.Contains("<!>") && (!string.IsNullOrEmpty(strClassificationId)))
                         {
 
                             dtClassificationValues = new DataTable();
@@ -508,9 +508,12 @@ namespace pridaTia
             {
                 int startIndex = DataType.IndexOf("(") + "(".Length;
                 int endIndex = DataType.LastIndexOf(")");
-                DataType = DataType.Substring(startIndex, endIndex - startIndex);
+                if (startIndex > 0 && endIndex > startIndex)
+                {
+                    DataType = DataType.Substring(startIndex, endIndex - startIndex);
+                }
 
-                DataTypeLength = Convert.ToInt32(DataType);
+                int.TryParse(DataType, out DataTypeLength);
                 if (DataTypeLength != 0)
                 {
                     if (value.Length > DataTypeLength)

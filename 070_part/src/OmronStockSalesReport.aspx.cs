@@ -342,10 +342,14 @@ public partial class OmronStockSalesReport : System.Web.UI.Page
             else
             {
                 // The "All" product query repeats the area placeholder four times, once per union
-                // branch, so four parameters with the city text are added in the same order.
+                // branch, so four parameters with the city text, or the state text when every city
+                // is chosen, are added in the same order.
+                if (ddlcity.SelectedItem.Value == "All")
+                    cmdfillCrit.CommandText = query = query.Replace("where Area = ?", "where zone = ?");
+                string areaFilter = (ddlcity.SelectedItem.Value != "All") ? ddlcity.SelectedItem.Text : ddlstate.SelectedItem.Text;
                 for (int i = 0; i < 4; i++)
                 {
-                    cmdfillCrit.Parameters.Add(new OdbcParameter("Area" + i, OdbcType.VarChar)).Value = ddlcity.SelectedItem.Text;
+                    cmdfillCrit.Parameters.Add(new OdbcParameter("Area" + i, OdbcType.VarChar)).Value = areaFilter;
                 }
             }
             dsCriteria = NewFillCombo("PItem", cmdfillCrit);
@@ -372,9 +376,10 @@ public partial class OmronStockSalesReport : System.Web.UI.Page
     }
     protected void btnOk_Click(object sender, EventArgs e)
     {
+        SqlConnection cn = null;
         try
         {
-            SqlConnection cn = new SqlConnection((ConfigurationSettings.AppSettings["SqlConnectionString"]));
+            cn = new SqlConnection((ConfigurationSettings.AppSettings["SqlConnectionString"]));
             dgItemGroup.Visible = false;
             cn.Open();
             DataSet oDSProResult = new DataSet();
@@ -535,12 +540,15 @@ public partial class OmronStockSalesReport : System.Web.UI.Page
         }
         finally
         {
-            // This closes the ODBC connection field, not cn; on a request that only clicks OK the
-            // field has just been opened and closed by Page_Load, and cn is left for the pool to
-            // reclaim.
+            // This closes the ODBC connection field and cn; on a request that only clicks OK the
+            // field has just been opened and closed by Page_Load.
             if (con.State == ConnectionState.Open)
             {
                 con.Close();
+            }
+            if (cn != null)
+            {
+                cn.Dispose();
             }
         }
 

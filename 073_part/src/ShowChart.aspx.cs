@@ -91,10 +91,8 @@ using CLImport;
 			Font		fData =new Font("Arial", 8);
 			Font		fTitle =new Font("Arial", 24);
 					
-			// The outer loop runs twice, so the bar sequence is drawn twice, the second pass
-			// 85*(Count-1) px further right. The inner loop stops before the last item.
-			for(int k=0;k<2;k++)
-				for(int i=0;i<aX.Count-1;i++)
+			// Every item is drawn once, 85 px apart.
+			for(int i=0;i<aX.Count;i++)
 
 				{
 
@@ -112,7 +110,7 @@ using CLImport;
 					j=j+85;
 				}
 			g.DrawString(strTitle,fTitle,b, (float)((x/2)- (strTitle.Length * 6 )), (float)430);
-			Graph.Save ("C:\\graph.gif", ImageFormat.Gif);
+			Graph.Save (TempChartPath(), ImageFormat.Gif);
 			Graph.Save(Response.OutputStream,ImageFormat.Gif);
 			g.Dispose();
 			Graph.Dispose();
@@ -638,6 +636,8 @@ using CLImport;
 						path = (myReader["Name"].ToString());
 						
 					}
+					myReader.Close();
+					conn.Close();
 					Image1.ImageUrl=path+UserID+ "-"+ReportID +"-Temp.gif";
 			}
 				Response.Write("<script language='javascript' type='text/javascript'> {window.reload(false); }</script>");

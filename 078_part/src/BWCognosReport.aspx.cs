@@ -64,6 +64,7 @@ public partial class BWCognosReport : System.Web.UI.Page
                         lblRecentCriteria.Text = dr["criteria"].ToString();
                         RecentReportParameter = dr["parameter"].ToString();
                     }
+                    dr.Close();
                     // The replay runs through btnGo_Click while RecentReportParameter holds the
                     // stored values, so the saved login id and dates are used instead of the
                     // dropdowns.

@@ -161,10 +161,9 @@ using System.Text;
                 using (SqlCommand cmd = new SqlCommand("select Distinct DIVISIONID  from Pitem where DIVISION=@Division", ConnectionDealerSales1))
                 {
                     cmd.Parameters.AddWithValue("@Division", strDivisionName);
-                    // ExecuteScalar gives null when no division matches, so ToString throws
-                    // NullReferenceException, which this catch does not handle. Only a
-                    // SqlException comes back as "".
-                    strReturnResult = cmd.ExecuteScalar().ToString();
+                    // ExecuteScalar gives null when no division matches, and Convert.ToString
+                    // turns that into "". A SqlException also comes back as "".
+                    strReturnResult = Convert.ToString(cmd.ExecuteScalar());
                 }
                 ConnectionDealerSales1.Close();
             }

@@ -589,8 +589,8 @@ public class HistoricalDataPosting : System.Web.UI.Page
             else
             {
                 // With a cutoff, offers months after the cutoff month and before the current
-                // month. The comparison is by month number only.
-                strQuery = "select distinct MonthName +'-' + cast(Year as varchar) as CurrentMonthYear,MonthYear from pdate where date >='" + SqlEscape(lblCutOffDate.Text.Trim()) + "' and date < getdate() and month < month(getdate()) and month > month('" + SqlEscape(lblCutOffDate.Text.Trim()) + "') order by MonthYear";
+                // month. The comparison is by year and month together.
+                strQuery = "select distinct MonthName +'-' + cast(Year as varchar) as CurrentMonthYear,MonthYear from pdate where date >='" + SqlEscape(lblCutOffDate.Text.Trim()) + "' and date < getdate() and (Year * 12 + month) < (year(getdate()) * 12 + month(getdate())) and (Year * 12 + month) > (year('" + SqlEscape(lblCutOffDate.Text.Trim()) + "') * 12 + month('" + SqlEscape(lblCutOffDate.Text.Trim()) + "')) order by MonthYear";
                 DataSet dsOrg = genObj.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
 
                 // If no month qualifies, the dropdown stays unbound, and submit skips that row

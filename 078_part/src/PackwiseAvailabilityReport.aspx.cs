@@ -87,11 +87,13 @@ public partial class PackwiseAvailabilityReport : System.Web.UI.Page
                 {
                     // Only the text after the last underscore in DisplayRecent is used as the
                     // record key; with no underscore the whole value is used.
-                    OdbcDataReader dr = dmGen.SearchRecentRecord(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], (Request.QueryString["DisplayRecent"].ToString()).Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                    while (dr.Read())
+                    using (OdbcDataReader dr = dmGen.SearchRecentRecord(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], (Request.QueryString["DisplayRecent"].ToString()).Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                     {
-                        lblRecentCriteria.Text = dr["criteria"].ToString();
-                        RecentReportParameter = dr["parameter"].ToString();
+                        while (dr.Read())
+                        {
+                            lblRecentCriteria.Text = dr["criteria"].ToString();
+                            RecentReportParameter = dr["parameter"].ToString();
+                        }
                     }
                     // Called directly so the recent report shows on first load;
                     // RecentReportParameter is set just above, which makes btnGenerate_Click take

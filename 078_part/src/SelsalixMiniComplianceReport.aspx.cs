@@ -170,6 +170,7 @@ public class SelsalixMiniComplianceReport : System.Web.UI.Page, System.Web.Sessi
         string strLoginId = string.Empty;
         string strextraData = string.Empty;
         string sp = string.Empty;
+        OdbcConnection conn = null;
 
         try
         {
@@ -177,7 +178,7 @@ public class SelsalixMiniComplianceReport : System.Web.UI.Page, System.Web.Sessi
             Session["strReportName"] = strReportName;
             this.ViewState["ReportName"] = strReportName;
             OdbcDataAdapter odAdap = new OdbcDataAdapter();
-            OdbcConnection conn = new OdbcConnection(strConnection);
+            conn = new OdbcConnection(strConnection);
             conn.Open();
             strReportName = strReportName.Replace(" ", "");
 
@@ -226,6 +227,11 @@ public class SelsalixMiniComplianceReport : System.Web.UI.Page, System.Web.Sessi
         catch (Exception ex)
         {
             exp.WriteToLog("SelsalixMiniComplianceReport.aspx.cs :btnGo_Click()", ex.ToString());
+        }
+        finally
+        {
+            if (conn != null)
+                conn.Dispose();
         }
     }
 

@@ -39,12 +39,21 @@ public class frmAddNewItemSize : System.Web.UI.Page
         Group = Request.QueryString["Group"];
         Id = Request.QueryString["ID"];
         connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
-        if (!IsPostBack && Id != "")
+        if (!IsPostBack && !string.IsNullOrEmpty(Id))
         {
             reader = itemSize.GetBrandName(connectionString, Group, Id);
-            reader.Read();
-            txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-            txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+            try
+            {
+                if (reader.Read())
+                {
+                    txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+                    txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+                }
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
     }
 

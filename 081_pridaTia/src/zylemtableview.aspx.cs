@@ -96,9 +96,15 @@ public partial class SelsalixTableView : System.Web.UI.Page
                 Response.Redirect("Menu.aspx", false);
                 this.Context.ApplicationInstance.CompleteRequest();
                 export.WriteToLog("SelsalixTableView.aspx.cs :Page Load ", "User do not have access rights");
+                con.Close();
+                Response.End();
             }
             con.Close();
             export.WriteToLog("ClosingStockReport.aspx.cs :Page Load ", "");
+        }
+        catch (System.Threading.ThreadAbortException)
+        {
+            throw;
         }
         catch (Exception ex)
         {
@@ -540,6 +546,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
             conn.Open();
             cmd = new OdbcCommand("select name from settings where id='IsExcelErrorDebug'", conn);
             strIsExceHTMLFileSize = cmd.ExecuteScalar().ToString();
+            conn.Close();
 
             if (strIsExceHTMLFileSize.ToUpper().Equals("TRUE"))
             {
@@ -628,6 +635,16 @@ public partial class SelsalixTableView : System.Web.UI.Page
                 , strFilePath + " ---- " + ex.StackTrace.ToString());
             export.WriteToLog(" SelsalixTableView.aspx.cs :SaveAsExcel()"
                 , strFilePath + " ---- " + ex.Message.ToString());
+        }
+        finally
+        {
+            if (this.excelApp != null)
+            {
+                this.excelApp.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(this.excelApp))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.excelApp);
+                this.excelApp = null;
+            }
         }
     }
     public void WriteToExcelErrorLog(string FunctionName, string message)
@@ -739,7 +756,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
                 foreach (DataColumn dc in dtExcel.Columns)
                 {
 
-                    if (l == 2)
+                    if (l == 1)
                     {
                         SubTotal[0, i] = dtExcel.Columns[i].ColumnName;
                         i = i + 1;

@@ -190,8 +190,7 @@ public partial class DataQCItemLinkTransMismatch : System.Web.UI.Page
                 ds = link.FillGrid(cn, strSql, "distributorsitemmaster");
 
                 OdbcConnection cnDeleteChk = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-
-                cnDeleteChk.Open();
+                // Fill opens the connection and closes it again.
                 Session["ErrorPosition"] = "After call to the FillGrid function";
 
                 OdbcDataAdapter odaclosing = new OdbcDataAdapter(strSql, cnDeleteChk);

@@ -332,7 +332,7 @@ public partial class ReportCriterias : System.Web.UI.Page
             {
                 for (int i = 0; i < dtGetControlValue.Rows.Count; i++)
                 {
-                    if (!getCriteriaOfControl.Contains(dtGetControlValue.Rows[i][0].ToString()))
+                    if (dtGetControlValue.Rows[i][0].ToString() != strGetValue)
                     {
                         if (getCriteriaOfControl != "" && dtGetControlValue.Rows[i][0].ToString() != strGetValue)
                         {

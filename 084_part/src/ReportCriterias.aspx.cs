@@ -220,11 +220,11 @@ public partial class ReportCriterias : System.Web.UI.Page
                 lstRows.SelectedValue = _subTotal;
                 btnOrderBy_Click(null, null);
             }
-            // Split always returns at least one element, so an empty SUBTOTAL value still selects
-            // an empty string here.
+            // Split always returns at least one element, so an empty SUBTOTAL value is skipped
+            // here.
             String[] outPutSubRes = strSubTtl.Split(',');
 
-            if (outPutSubRes.Length > 0)
+            if (outPutSubRes.Length > 0 && outPutSubRes[0] != "")
             {
                 lstRows.SelectedValue = outPutSubRes[0];  /*we can subtotal against only one column*/
                 btnSubTotalBy_Click(null, null);
@@ -457,7 +457,7 @@ public partial class ReportCriterias : System.Web.UI.Page
 
                     // The control name is taken from the start of the piece up to its first '.'.
                     // For BRANCH it tells apart customer-side and distributor-side filters.
-                    strCtrlName = strControl.Substring(0, strControl.IndexOf(".")).Trim();
+                    strCtrlName = arrWhere[i].Substring(0, arrWhere[i].IndexOf(".")).Trim();
                     strSubGroupItem = strControl.Substring(strControl.IndexOf("\"00") + 1, 15);
 
                     strControl = strString.Substring(strString.IndexOf("\"00") + 17);
@@ -602,8 +602,6 @@ public partial class ReportCriterias : System.Web.UI.Page
                         //getting alex name for LOCATION
                         OdbcCommand comm2 = new OdbcCommand("select controlname from REPORTCONTROLMASTER where controlid='" + arrLoc[j] + "'", con);
                         strLocCtrlName = comm2.ExecuteScalar().ToString();
-                        comm2 = new OdbcCommand("select Name from SUBGROUPMASTER where id='" + arrLoc[j] + "'", con);
-                        strLocName = comm2.ExecuteScalar().ToString();
                     }
                 }
 
@@ -611,11 +609,14 @@ public partial class ReportCriterias : System.Web.UI.Page
 
 
 
-                // Every id in a location piece gets the same name, which was looked up once above
-                // rather than per id.
+                // Each id in a location piece gets its own name, looked up by that id.
                 while (strControl.Contains("\"00"))
                 {
                     strFilterID = strControl.Substring(strControl.IndexOf("\"00") + 1, 15);
+
+                    OdbcCommand comm2 = new OdbcCommand("select Name from SUBGROUPMASTER where id=?", con);
+                    comm2.Parameters.AddWithValue("@id", strFilterID);
+                    strLocName = comm2.ExecuteScalar().ToString();
 
                     strControl = strString.Substring(strString.IndexOf("\"00") + 17);
                     strString = strString.Substring(strString.IndexOf("\"00") + 17);

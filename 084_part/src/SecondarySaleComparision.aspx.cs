@@ -72,6 +72,8 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
                     {
                         objOdbcAdp.SelectCommand.Parameters.AddWithValue("@p" + i, recentValues[i]);
                     }
+                    objOdbcAdp.SelectCommand.CommandTimeout = 0;
+                    objOdbcAdp.Fill(ds, "TABLEONE");
                     objOdbcAdp = new OdbcDataAdapter("EXEC prPrimaryVsSecondaryCompare " + string.Join(",", Enumerable.Repeat("?", recentValues.Length)), objOdbcCon);
                     for (int i = 0; i < recentValues.Length; i++)
                     {
@@ -94,6 +96,8 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
                         objGen.InsertRecentReport(ConfigurationSettings.AppSettings["ConnectionString"], (string)Session["UserId"], System.DateTime.Now.ToString(), objGen.getPageHeading(System.IO.Path.GetFileName(Request.Path), 0), "0", Session["ProcedureName"] + "_" + SubMenuOptions, execStmt, execStmtCriteria, "");
                         strQry = "EXEC prPrimaryVsSecondaryAnalysis '" + strLoginId + "','" + date.ToString("yyyy-MM-dd") + "'";
                         objOdbcAdp = new OdbcDataAdapter(strQry, objOdbcCon);
+                        objOdbcAdp.SelectCommand.CommandTimeout = 0;
+                        objOdbcAdp.Fill(ds, "TABLEONE");
                         Session["ErrorPosition"] = "After EXEC prPrimaryVsSecondaryAnalysis";
                         objOdbcAdp = new OdbcDataAdapter("EXEC prPrimaryVsSecondaryCompare ?,?,?", objOdbcCon);
                         objOdbcAdp.SelectCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? "");
@@ -281,7 +285,7 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
     {
         ControlId = "525";
         fvClause = strLoginId + "_" + lblToDt.Text + "_" + txtNoOfDays.Text;
-        string strQry = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=" + "" + "&selection=" + fvClause + "&ReportHead=" + "" + "&ID=";
+        string strQry = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=" + "" + "&selection=" + HttpUtility.UrlEncode(fvClause) + "&ReportHead=" + "" + "&ID=";
         string strScript = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");mywin.location.href=\"" + strQry + "\";mywin.focus();</script>";
         Response.Write(strScript);
     }

@@ -41,11 +41,13 @@ public partial class _Default : System.Web.UI.Page
             txtDt.Text = date_time.Day.ToString().PadLeft(2, '0') + "-" + rpt.getMonthInWords(date_time.Month) + "-" + date_time.Year.ToString();
             if ((Request.QueryString["DisplayRecent"] != null) && (Request.QueryString["DisplayRecent"].ToString() != ""))
             {
-                OdbcDataReader odrReport = genObj.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                while (odrReport.Read())
+                using (OdbcDataReader odrReport = genObj.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                 {
-                    lblRecentCriteria.Text = odrReport["criteria"].ToString();
-                    RecentReportParameter = odrReport["parameter"].ToString();
+                    while (odrReport.Read())
+                    {
+                        lblRecentCriteria.Text = odrReport["criteria"].ToString();
+                        RecentReportParameter = odrReport["parameter"].ToString();
+                    }
                 }
                 btnGenerate_Click(sender, e);
             }

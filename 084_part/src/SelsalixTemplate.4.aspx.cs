@@ -456,14 +456,14 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                             strQuery = "select  count(*) from CUSTOMERLINKEXCEPTION where DistributorId=? and  Code=? and GroupId=? and SubGroupId=?";
                                             objCmd.CommandText = strQuery;
                                             objCmd.CommandTimeout = 0;
-                                            SetCommandParameters(objCmd, (dist.Split('|')[cnt]).ToString().PadLeft(15, '0'), (dcode.Split('|')[cnt]).ToString(), GroupId, GroupId);
+                                            SetCommandParameters(objCmd, (dist.Split('|')[cnt]).ToString().PadLeft(15, '0'), (dcode.Split('|')[cnt]).ToString(), GroupId, SubGroupId.PadLeft(15, '0'));
                                             int i = Convert.ToInt32(objCmd.ExecuteScalar());
                                             if (i != 0)
                                             {
                                                 strQuery = "Update CUSTOMERLINKEXCEPTION set TargetId=?,IsLinkUpdated=1 where DistributorId=? and  Code=? and GroupId=? and SubGroupId=?";
                                                 objCmd.CommandText = strQuery;
                                                 objCmd.CommandTimeout = 0;
-                                                SetCommandParameters(objCmd, dsImportData.Tables[intTableCount].Rows[intRowCount]["TargetId"].ToString(), (dist.Split('|')[cnt]).ToString().PadLeft(15, '0'), (dcode.Split('|')[cnt]).ToString(), GroupId, GroupId);
+                                                SetCommandParameters(objCmd, dsImportData.Tables[intTableCount].Rows[intRowCount]["TargetId"].ToString(), (dist.Split('|')[cnt]).ToString().PadLeft(15, '0'), (dcode.Split('|')[cnt]).ToString(), GroupId, SubGroupId.PadLeft(15, '0'));
                                                 objCmd.ExecuteNonQuery();
                                                 strAuditMsg = "SelsalixTemplate:Update CUSTOMERLINKEXCEPTION set TargetId=" + dsImportData.Tables[intTableCount].Rows[intRowCount]["TargetId"] + ",IsLinkUpdated=1 where" +
                                                         " DistributorId=" + (dist.Split('|')[cnt]).ToString().PadLeft(15, '0') + " and  Code=" + (dcode.Split('|')[cnt]).ToString() + " and GroupId=" + GroupId + " and SubGroupId=" + GroupId.PadLeft(15, '0');

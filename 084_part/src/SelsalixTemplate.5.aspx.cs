@@ -186,12 +186,14 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                             {
                                 SQL = "select UserId from " + BaseTable + " where Id='" + EscapeSqlValue(ds2.Tables[BaseTable].Rows[k]["ID"].ToString()) + "'";
                                 strUserId = objComm.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], SQL);
-                                // If the lookup returns nothing, intUserId keeps the value from
-                                // the previous row (0 for the first row) and is written again for
-                                // this row.
+                                // If the lookup returns nothing, intUserId is 0 for this row.
                                 if (strUserId != "")
                                 {
                                     intUserId = Convert.ToInt32(strUserId);
+                                }
+                                else
+                                {
+                                    intUserId = 0;
                                 }
                                 // User ids are stored as 15-character zero-padded strings. For
                                 // example, 42 becomes "000000000000042".
@@ -574,6 +576,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                             }
                                             else if (ds2.Tables[idx].Columns[i1].ColumnName.ToUpper() == "UPDATEDBY" || ds2.Tables[idx].Columns[i1].ColumnName.ToUpper() == "EDITEDBY")
                                             {
+                                                columns = columns + ds2.Tables[idx].Columns[i1].ColumnName + ",";
+                                                updatecolumns = updatecolumns + "" + ds2.Tables[idx].Columns[i1].ColumnName + " = '" + HttpContext.Current.Session["UserId"] + "',";
                                                 columnValues = columnValues + "'" + HttpContext.Current.Session["UserId"] + "',";
                                             }
                                             // In *DETAILS tables, GroupId becomes part of the row

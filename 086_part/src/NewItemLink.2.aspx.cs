@@ -68,7 +68,7 @@ public partial class NewItemLink : System.Web.UI.Page
         // Written to the general audit log whether or not the delete succeeded.
         valuesAfterOperation = valuesBeforeOperation + " ,Link Deleted. ";
 
-        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+        areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], (string)valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
         // When opened from DistMasterMapping.aspx, the opener's Go button is clicked and the
         // window closed before the result is checked, so this script is emitted even on failure.

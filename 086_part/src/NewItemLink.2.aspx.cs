@@ -41,6 +41,10 @@ public partial class NewItemLink : System.Web.UI.Page
     /// <param name="e"></param>
     private void btDelete_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         string excepmessagee = System.String.Empty;
         strOldVal = "";
         strNewVal = "";

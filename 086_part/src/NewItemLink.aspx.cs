@@ -44,6 +44,7 @@ public partial class  NewItemLink : System.Web.UI.Page
     int UniqueItemID = 0;
     OdbcConnection con;
     bool IsUnitFrmVol = false;
+    bool isAccessDenied;
     #endregion
     #region Protected Methods
     protected void ucId_Init(object sender, EventArgs e)
@@ -78,6 +79,9 @@ public partial class  NewItemLink : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             #endregion
@@ -207,6 +211,8 @@ public partial class  NewItemLink : System.Web.UI.Page
                 {
                     strRemark = dataReader1["Remarks"].ToString();
                 }
+                dataReader1.Close();
+                con1.Close();
                 
                 distId = dataReader["DistributorId"].ToString();
                 itemCode = dataReader["ItemCode"].ToString();
@@ -379,6 +385,8 @@ public partial class  NewItemLink : System.Web.UI.Page
                 strSQL2 = "select name from Settings where Id = 'IsUnitFromVolume'";
                 OdbcCommand cmd2 = new OdbcCommand();
                 con.Open();
+                try
+                {
                 cmd2.Connection = con;
                 cmd2.CommandText = strSQL2;
                 // Throws if the IsUnitFromVolume setting is missing. Index 2 ("In Volume") exists
@@ -479,6 +487,14 @@ public partial class  NewItemLink : System.Web.UI.Page
                         }
                     }
                 }
+                }
+                finally
+                {
+                    if (con.State == ConnectionState.Open)
+                    {
+                        con.Close();
+                    }
+                }
             }
         }
     }
@@ -521,6 +537,10 @@ public partial class  NewItemLink : System.Web.UI.Page
     }
     private void btUpdate_Click(object sender, System.EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         strOldVal = "";
         strNewVal = "";
         string result = string.Empty;
@@ -607,10 +627,9 @@ public partial class  NewItemLink : System.Web.UI.Page
                 {
                     result = Update_ItemLink(connectionString, distId, itemCode, itemName, itemBPC, selectedItemId, tableName, fromDate, toDate, OpeningStock, UniqueItemID, itemId, QuantityInCase, UnitFromVolume, _DealerEndConversion, strLoginId);
                 }
-                // The audit entry logs the field DealerEndConversion, which was loaded on the
-                // first request, not the validated _DealerEndConversion value being saved.
-                valuesAfterOperation = valuesBeforeOperation + " Changed to ItemName=" + itemName + ",ItemId=" + selectedItemId + ",BPC=" + itemBPC + ",From Date=" + fromDate + ",To Date=" + toDate + ",OpeningStock=" + OpeningStock + ",QuantityInCase=" + QuantityInCase.ToString() + ",UnitFromVolume=" + UnitFromVolume.ToString() + ",DealerEndConversion=" + DealerEndConversion.ToString();
-                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, Userids, valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                // The audit entry logs the validated _DealerEndConversion value being saved.
+                valuesAfterOperation = valuesBeforeOperation + " Changed to ItemName=" + itemName + ",ItemId=" + selectedItemId + ",BPC=" + itemBPC + ",From Date=" + fromDate + ",To Date=" + toDate + ",OpeningStock=" + OpeningStock + ",QuantityInCase=" + QuantityInCase.ToString() + ",UnitFromVolume=" + UnitFromVolume.ToString() + ",DealerEndConversion=" + _DealerEndConversion.ToString();
+                areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, strLoginId, valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
             }
         }
         // An empty result means the update succeeded, or that no item was chosen. In either case

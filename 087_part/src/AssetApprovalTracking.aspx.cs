@@ -294,7 +294,7 @@ public partial class AssetApprovalTracking : System.Web.UI.Page
                             strQuery = "SELECT ID FROM [ProcessFlowDetails] where Processid='" + SqlText(ddlProcess.SelectedValue) + "' and SrNo=1";
                             ProcessFlowDetailsID = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
 
-                            if (ddlProposalType.SelectedValue == "2")
+                            if (ddlProposalType.SelectedValue == "2" || (ddlProposalType.SelectedValue == "3" && ddlAssetId.SelectedIndex > 0))
                             {
                                 strQuery = "insert into AssetApprovalMaster(OutletId,ProcessFlowDetailsID,ProposerUserID,ProposedDate,ProposerRemarks,IsApproved,ApproverRemarks,Type,Subject,AssetId,NextApproverId)";
                                 strQuery = strQuery + " values('" + SqlText(CustomerId) + "','" + SqlText(ProcessFlowDetailsID) + "','" + SqlText((string)Session["UserId"]) + "',getdate(),'" + SqlText(ProcessFlowMasterId) + "','0','','" + SqlText(ddlProposalType.SelectedValue) + "','" + SqlText(txtSubject.Text) + "','" + SqlText(ddlAssetId.SelectedValue) + "','" + SqlText(ApproverId) + "')";
@@ -523,13 +523,13 @@ public partial class AssetApprovalTracking : System.Web.UI.Page
                     {
                         controlId = ds.Tables[1].Rows[i]["ID"].ToString() + "_" + ds.Tables[1].Rows[i]["ProcessFlowDetailsID"].ToString();
                         classValue = "done";
-                        tabs.Controls.Add(new LiteralControl("<li Id=" + controlId + " class=\"" + classValue + "\"" + "title=\"" + ds.Tables[1].Rows[i]["StepRemark"].ToString() + "\"><span class=\"" + spanvalue + "\">" + Title + "</span><span class=\"" + stepclass + "\"><span></span></span></li>"));
+                        tabs.Controls.Add(new LiteralControl("<li Id=" + controlId + " class=\"" + classValue + "\"" + "title=\"" + HttpUtility.HtmlAttributeEncode(ds.Tables[1].Rows[i]["StepRemark"].ToString()) + "\"><span class=\"" + spanvalue + "\">" + Title + "</span><span class=\"" + stepclass + "\"><span></span></span></li>"));
                     }
                     else if (i == MaxSerialNo - 1)
                     {
                         controlId = ds.Tables[1].Rows[i]["ID"].ToString() + "_" + ds.Tables[1].Rows[i]["ProcessFlowDetailsID"].ToString();
                         classValue = "active";
-                        tabs.Controls.Add(new LiteralControl("<li Id=" + controlId + " class=\"" + classValue + "\"" + "title=\"" + ds.Tables[1].Rows[i]["StepRemark"].ToString() + "\"><span class=\"" + spanvalue + "\">" + Title + "</span><span class=\"" + stepclass + "\"><span></span></span></li>"));
+                        tabs.Controls.Add(new LiteralControl("<li Id=" + controlId + " class=\"" + classValue + "\"" + "title=\"" + HttpUtility.HtmlAttributeEncode(ds.Tables[1].Rows[i]["StepRemark"].ToString()) + "\"><span class=\"" + spanvalue + "\">" + Title + "</span><span class=\"" + stepclass + "\"><span></span></span></li>"));
                     }
                     else
                     {
@@ -897,7 +897,7 @@ public partial class AssetApprovalTracking : System.Web.UI.Page
             lblProposedBy.Text = "Proposed By " + drv["UserName"].ToString() + " on " + drv["ProposedDate"].ToString();
 
             Label lblRemark = (Label)pnlPendingApproval.FindControl("lblRemark");
-            lblRemark.Text = "\"" + drv["Remarks"].ToString() + "\"";
+            lblRemark.Text = "\"" + HttpUtility.HtmlEncode(drv["Remarks"].ToString()) + "\"";
 
             Label lblTypeDescription = (Label)pnlPendingApproval.FindControl("lblTypeDescription");
             lblTypeDescription.Text = drv["TypeDescription"].ToString();

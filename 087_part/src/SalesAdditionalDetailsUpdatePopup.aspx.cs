@@ -35,7 +35,7 @@ public partial class SalesAdditionalDetailsUpdatePopup : System.Web.UI.Page
             {
                 if (Request.QueryString["id"] != "")
                 {
-                    lblVoucherName.Text = Request.QueryString["ID"];
+                    lblVoucherName.Text = HttpUtility.HtmlEncode(Request.QueryString["ID"]);
                     hdfCustomerid.Value = Request.QueryString["CustomerId"];
                     hdfSurgeonId.Value = Request.QueryString["SurgeonId"];
                     strDistId = Request.QueryString["DistributorId"];
@@ -99,13 +99,15 @@ public partial class SalesAdditionalDetailsUpdatePopup : System.Web.UI.Page
     {
         string strConnstring = ConfigurationSettings.AppSettings.Get("SqlConnectionString");
         DataTable dt = new DataTable();
-        SqlConnection con = new SqlConnection(strConnstring);
-        SqlDataAdapter sda = new SqlDataAdapter();
-        cmd.CommandType = CommandType.Text;
-        cmd.Connection = con;
-        con.Open();
-        sda.SelectCommand = cmd;
-        sda.Fill(dt);
+        using (SqlConnection con = new SqlConnection(strConnstring))
+        using (SqlDataAdapter sda = new SqlDataAdapter())
+        {
+            cmd.CommandType = CommandType.Text;
+            cmd.Connection = con;
+            con.Open();
+            sda.SelectCommand = cmd;
+            sda.Fill(dt);
+        }
 
 
         return dt;

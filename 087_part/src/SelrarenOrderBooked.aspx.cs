@@ -87,6 +87,11 @@ public class SelrarenOrderBooked : System.Web.UI.Page
         {
             strLoginId = (string)Session["LoginId"];   
         }
+        if (string.IsNullOrEmpty(strLoginId))
+        {
+            Response.Redirect("DynamicLogin.html");
+            return;
+        }
         if (!IsPostBack)
         {
             string strSequence = "select AreaLevelsequence.levelname from settings,AreaLevelsequence where id = 'CitySequence' and settings.name=AreaLevelsequence.seqno";
@@ -318,7 +323,7 @@ public class SelrarenOrderBooked : System.Web.UI.Page
         }
         else
         {
-            pContext = pContext + (string)Session["LoginId"] + ",";
+            pContext = pContext + strLoginId + ",";
         }
 
         if (ddlRoute.SelectedIndex > 0)
@@ -384,7 +389,7 @@ public class SelrarenOrderBooked : System.Web.UI.Page
             strmWrite.WriteLine(mySheet);
             strmWrite.Close();
             bool isExcel;
-            isExcel = System.Convert.ToBoolean(Session["IsExcel"].ToString());
+            isExcel = System.Convert.ToBoolean(Session["IsExcel"]);
             if (isExcel)
             {
                 genClass.SaveAsExcel(filename);

@@ -560,7 +560,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
             string SQLSTR = "";
             sqlConn.Open();
 
-            SQLSTR = " SELECT TorrarixSalesMaster.ID, TorrarixSalesMaster.DistributorId, [TorrarixOrderid], [DistOrderID], [InvoiceID], ERPCode + '_' + [DistInvoiceID] AS DistInvoiceID, CONVERT(char(10), ForDate,126) as ForDate, [OutletID],[DistOutletCode],[SelsalixOutletID], Amount, [Discount],[Mode] ,[Location] ,1 as PJPOutlet,[VariableDiscount] ,[ApplyScheme],[Status]  from TorrarixSalesMaster, PDistributor  where TorrarixSalesMaster.distributorid = PDistributor.distributorid and isuploaded = 0 and (OutletId is not null or OutletId != '' or OutletId!=0) and (invoiceId is null or invoiceid = '') and TorrarixSalesMaster.id in (select salesmasterid from TorrarixSalesDetails where (skuid is not null or skuid !='' or skuid != 0) and salesmasterid not in (  select salesmasterid from TorrarixSalesDetails where (skuid is null or skuid = '' or skuid = 0))) ";
+            SQLSTR = " SELECT TorrarixSalesMaster.ID, TorrarixSalesMaster.DistributorId, [TorrarixOrderid], [DistOrderID], [InvoiceID], ERPCode + '_' + [DistInvoiceID] AS DistInvoiceID, CONVERT(char(10), ForDate,126) as ForDate, [OutletID],[DistOutletCode],[SelsalixOutletID], Amount, [Discount],[Mode] ,[Location] ,1 as PJPOutlet,[VariableDiscount] ,[ApplyScheme],[Status]  from TorrarixSalesMaster, PDistributor  where TorrarixSalesMaster.distributorid = PDistributor.distributorid and isuploaded = 0 and (OutletId is not null and OutletId != '' and OutletId!=0) and (invoiceId is null or invoiceid = '') and TorrarixSalesMaster.id in (select salesmasterid from TorrarixSalesDetails where (skuid is not null or skuid !='' or skuid != 0) and salesmasterid not in (  select salesmasterid from TorrarixSalesDetails where (skuid is null or skuid = '' or skuid = 0))) ";
 
             SqlCommand cmd2 = new SqlCommand(SQLSTR, sqlConn);
             rdr = cmd2.ExecuteReader();
@@ -745,7 +745,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
 
                         Colvalue = rdr3["ChequeDate"].ToString();
                         xmlWriter.WriteStartElement("checkdate");
-                        xmlWriter.WriteValue(Colvalue.Substring(0, 10));
+                        xmlWriter.WriteValue(Colvalue.Length > 10 ? Colvalue.Substring(0, 10) : Colvalue);
                         xmlWriter.WriteFullEndElement();
                         xmlWriter.WriteWhitespace("\n");
 

@@ -124,11 +124,11 @@ namespace ns_ReportControl
                                 chkCriteria.Checked = System.Boolean.Parse(rdr["IsCriteria"].ToString());
                                 txtRefColumn.Text = rdr["ReferenceColumn"].ToString();
                                 chkIsInvCount.Checked = System.Boolean.Parse(rdr["IsInvCount"].ToString());
-                                if (rdr["IsDateControl"] != null)
+                                if (rdr["IsDateControl"] != DBNull.Value)
                                 {
                                     chkIsDateControl.Checked = System.Boolean.Parse(rdr["IsDateControl"].ToString());
                                 }
-                                if (rdr["IsSelrarenOrder"] != null)
+                                if (rdr["IsSelrarenOrder"] != DBNull.Value)
                                 {
                                     chkIsSelrarenApp.Checked = System.Boolean.Parse(rdr["IsSelrarenOrder"].ToString());
                                 }
@@ -446,8 +446,12 @@ namespace ns_ReportControl
             {
                 txtControlName.Text = "";
                 chkApplicable.Checked = false;
-                // This reuses the connection field, which Page_Load opens and closes, so it is not
-                // opened here.
+                // This reuses the connection field, which Page_Load opens and closes, so it is
+                // opened again here.
+                if (con.State != System.Data.ConnectionState.Open)
+                {
+                    con.Open();
+                }
                 strQuery = "select * from ReportControlMaster where ControlId = ?";
                 cmd1 = new OdbcCommand(strQuery, con);
                 cmd1.Parameters.AddWithValue("@ControlId", cmbControl.SelectedItem.Text);
@@ -464,10 +468,10 @@ namespace ns_ReportControl
                         txtControlName.Text = "";
                     }
 
-                    // The id, not the Parameter column, is what fills txtParameter here.
-                    if (rdr["ControlId"].ToString() != "")
+                    // The Parameter column is what fills txtParameter here.
+                    if (rdr["Parameter"].ToString() != "")
                     {
-                        txtParameter.Text = rdr["ControlId"].ToString();
+                        txtParameter.Text = rdr["Parameter"].ToString();
                     }
                     else
                     {

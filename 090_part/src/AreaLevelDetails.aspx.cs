@@ -69,7 +69,7 @@ public partial class AreaLevelDetails : System.Web.UI.Page
             newDispOrder = Int32.Parse(txtSeqNo.Text);
             levelId = Request.QueryString["LevelId"];
 
-            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'AreaLevelListing.aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&levelId=" + levelId + "'; }</script>");
+            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'AreaLevelListing.aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&levelId=" + (HttpUtility.UrlEncode(levelId) ?? "").Replace("'", "%27") + "'; }</script>");
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }
         catch (OdbcException ex)
@@ -132,6 +132,7 @@ public partial class AreaLevelDetails : System.Web.UI.Page
 
     protected void Add(string ConnectionString, string levelId, string levelName, string seqNo)
     {
+        OdbcConnection conn = new OdbcConnection();
         query = string.Empty;
         try
         {
@@ -178,6 +179,7 @@ public partial class AreaLevelDetails : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AreaLevelDetails.aspx.cs:Add()", ex.ToString());
+            throw;
         }
         finally
         {

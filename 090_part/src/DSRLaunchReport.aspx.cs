@@ -205,7 +205,8 @@ public partial class DSRLaunchReport : System.Web.UI.Page
     private void Export_Click(object sender, EventArgs e)
     {
         string strPath = "";
-        strPath = Server.MapPath("DSRLAUNCHREPORT.xls");
+        string strFileName = "DSRLAUNCHREPORT_" + Guid.NewGuid().ToString("N") + ".xls";
+        strPath = Server.MapPath(strFileName);
         if (File.Exists(strPath))
         {
             File.Delete(strPath);
@@ -224,7 +225,7 @@ public partial class DSRLaunchReport : System.Web.UI.Page
             dmGen.SaveAsExcel(strPath);
         }
 
-        string newWin = "<script language=JavaScript>window.open('" + "DSRLAUNCHREPORT.xls" + "','" + "DSRLAUNCHREPORT" + "','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        string newWin = "<script language=JavaScript>window.open('" + strFileName + "','" + "DSRLAUNCHREPORT" + "','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
         if (!ClientScript.IsStartupScriptRegistered("clientScript"))
         {
             ClientScript.RegisterStartupScript(this.GetType(), "clientScript", newWin);
@@ -286,7 +287,14 @@ public partial class DSRLaunchReport : System.Web.UI.Page
                 sb.Append("<tr align=right style=\"background-color:#FFF;font-size:8pt;\">");
                 sb.Append("<td align=center valign=middle rowspan=" + counter + ">" + ds.Tables[0].Rows[i][3].ToString() + "</td>");
                 sb.Append("<td align=center valign=middle rowspan=" + counter + ">" + ds.Tables[0].Rows[i][4].ToString() + "</td>");
-                sb.Append("<td align=center valign=middle rowspan=" + counter + ">" + Math.Round(Convert.ToDecimal(ds.Tables[0].Rows[i][4]) / Convert.ToDecimal(ds.Tables[0].Rows[i][3]) * 100, 2) + "</td>");
+                if (Convert.ToDecimal(ds.Tables[0].Rows[i][3]) == 0)
+                {
+                    sb.Append("<td align=center valign=middle rowspan=" + counter + "> &nbsp; </td>");
+                }
+                else
+                {
+                    sb.Append("<td align=center valign=middle rowspan=" + counter + ">" + Math.Round(Convert.ToDecimal(ds.Tables[0].Rows[i][4]) / Convert.ToDecimal(ds.Tables[0].Rows[i][3]) * 100, 2) + "</td>");
+                }
 
                 //Populate Item Details
                 for (int j = 0; j < foundRows.Length; j++)

@@ -251,7 +251,8 @@ public partial class DifferentialReport : System.Web.UI.Page
 
 				string strQuery = "{call prDifferentialReport(?,?,?,?,?,?,?)}";
 
-				System.Data.Odbc.OdbcConnection mCon = new System.Data.Odbc.OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
+				using (System.Data.Odbc.OdbcConnection mCon = new System.Data.Odbc.OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]))
+				{
 				mCon.Open();
 				Session["ErrorPosition"] = "After call to the FillGrid function";
 				System.Data.Odbc.OdbcDataAdapter da = new System.Data.Odbc.OdbcDataAdapter(strQuery, mCon);
@@ -266,6 +267,7 @@ public partial class DifferentialReport : System.Web.UI.Page
 				ds = new DataSet();
 				da.SelectCommand.CommandTimeout = 0;
 				da.Fill(ds, "distributorsitemmaster");
+				}
 
 				DataView MyView = new DataView();
 				MyView.Table = ds.Tables["distributorsitemmaster"];

@@ -124,6 +124,7 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
                     lblRecentCriteria.Text = rdrRecent["criteria"].ToString();
                     RecentReportParameter = rdrRecent["parameter"].ToString();
                 }
+                rdrRecent.Close();
                 btnGenerate_Click(sender, e);
             }
         }

@@ -185,7 +185,7 @@ public class MonthlyJourneyPlan : System.Web.UI.Page, System.Web.SessionState.IR
                             + "CreatedByID,"
                             + "CreatedDateTime,"
                             + "EditedByID,"
-                            + "EditedDateTime,IsActive)values(?,\'"
+                            + "EditedDateTime,IsActive) OUTPUT INSERTED.ID values(?,\'"
                             + vdate_entryFrom.ToString("dd-MMM-yyyy")
                             + "\',\'"
                             + Session["UserId"].ToString()
@@ -195,10 +195,8 @@ public class MonthlyJourneyPlan : System.Web.UI.Page, System.Web.SessionState.IR
                 conn.Open();
                 cmd = new System.Data.Odbc.OdbcCommand(query, conn);
                 cmd.Parameters.AddWithValue("@ExecutiveID", ddlExecutive.SelectedValue);
-                cmd.ExecuteNonQuery();
+                MJPMasterId = System.Convert.ToString(cmd.ExecuteScalar());
                 conn.Close();
-                strSqlQuery = "SELECT TOP(1) ID FROM MJPMaster ORDER BY 1 DESC";
-                MJPMasterId = genClass.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
             }
             
             if ((btnSave.Text == "Update"))
@@ -248,6 +246,10 @@ public class MonthlyJourneyPlan : System.Web.UI.Page, System.Web.SessionState.IR
                     EntityType = 1;
                     int posA = info.IndexOf("[") + 1;
                     int posB = info.IndexOf("]", posA);
+                    if ((posB < posA))
+                    {
+                        continue;
+                    }
                     int adjustedPosA = posA;
                     int adjustedPosB = posB - posA;
                     EntityTypeId = info.Substring(adjustedPosA, adjustedPosB);
@@ -257,6 +259,10 @@ public class MonthlyJourneyPlan : System.Web.UI.Page, System.Web.SessionState.IR
                     EntityType = 2;
                     int posA = info.IndexOf("[") + 1;
                     int posB = info.IndexOf("]", posA);
+                    if ((posB < posA))
+                    {
+                        continue;
+                    }
                     int adjustedPosA = posA;
                     int adjustedPosB = posB - posA;
                     EntityTypeId = info.Substring(adjustedPosA, adjustedPosB);
@@ -462,15 +468,25 @@ public class MonthlyJourneyPlan : System.Web.UI.Page, System.Web.SessionState.IR
         {
             for (i = 0; (i < count); i++)
             {
-                myDict.Add(ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][0].ToString());
+                string dictKey = ds.Tables[0].Rows[i][1].ToString();
+                string dictType = ds.Tables[0].Rows[i][0].ToString();
+                if (myDict.ContainsKey(dictKey))
+                {
+                    myDict[dictKey] = myDict[dictKey] + "," + dictType;
+                }
+                else
+                {
+                    myDict.Add(dictKey, dictType);
+                }
             }
             
             foreach (System.Collections.Generic.KeyValuePair<string, string> de in myDict)
             {
-                if (de.Value.Contains("1"))
+                long distId;
+                if (de.Value.Contains("1") && long.TryParse(de.Key, out distId))
                 {
                     strSqlQuery = ("select DistributorId,Distributor,ERPCode,AREA from PDistributor where DistributorId = "
-                                + (de.Key));
+                                + (distId));
                     ds = genClass.FillCombo(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "", strSqlQuery);
                     dist = ("Dist:"
                                 + (ds.Tables[0].Rows[0][1].ToString()
@@ -484,10 +500,11 @@ public class MonthlyJourneyPlan : System.Web.UI.Page, System.Web.SessionState.IR
                     lstDist.Items.Add(dist);
                 }
                 
-                if (de.Value.Contains("2"))
+                long retId;
+                if (de.Value.Contains("2") && long.TryParse(de.Key, out retId))
                 {
                     strSqlQuery = ("select CustomerId,Party,ERPCode,AREA from PCustomer where CustomerId = "
-                                + (de.Key));
+                                + (retId));
                     ds = genClass.FillCombo(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "", strSqlQuery);
                     retailer = ("Ret:"
                                 + (ds.Tables[0].Rows[0][1].ToString()
@@ -622,7 +639,7 @@ public class MonthlyJourneyPlan : System.Web.UI.Page, System.Web.SessionState.IR
             
             if ((totFiledActiv.Length > 0))
             {
-                totAllData = (totAllData + (totFiledActiv.TrimEnd(',') + "<br />"));
+                totAllData = (totAllData + (System.Web.HttpUtility.HtmlEncode(totFiledActiv.TrimEnd(',')) + "<br />"));
             }
 
             e.Cell.Text = ("<a href = " + (e.SelectUrl + (">" + (e.Day.DayNumberText + ("</a><br />" + totAllData)))));

@@ -113,7 +113,7 @@ public partial class SelrarenNewPartyDetails : System.Web.UI.Page
             string strQuery = "Select distinct pcustomer.CustomerId, pcustomer.party+','+pcustomer.AREA+','+pcustomer.BRANCH+','+pcustomer.LICENCETYPE+','"+
                                "+ pcustomer.LICENCENO + ',[ '+usermaster.Address+' ]' as Party "+
                                "from pcustomer,usermaster where customerid in(select customerid from customerdivisionsalesman where "+ 
-                               " UserId = @UserId )and soundex(pcustomer.Party) = soundex(@outletName) ";
+                               " UserId = @UserId ) and usermaster.Id = @UserId and soundex(pcustomer.Party) = soundex(@outletName) ";
             sqlCmd = new SqlCommand(strQuery, sqlConn);
             sqlCmd.Parameters.AddWithValue("@UserId", Convert.ToString(Session["SelrarenNewPartyUserId"]));
             sqlCmd.Parameters.AddWithValue("@outletName", strAllOutlet ?? string.Empty);

@@ -103,6 +103,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
     }
     protected void btnGo_Click(object sender, EventArgs e)
     {
+        OdbcConnection conn = null;
         try
         {
             DataSet DsReport = new DataSet();
@@ -125,7 +126,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
 
             #endregion
             OdbcDataAdapter da = new OdbcDataAdapter();
-            OdbcConnection conn = new OdbcConnection(strConnection);
+            conn = new OdbcConnection(strConnection);
             conn.Open();
 
             strReportName = strReportName.Replace(" ", "");
@@ -488,6 +489,13 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("SelsalixMiniOrderBookedReport.aspx.cs :btnGo_Click()", ex.ToString());
+        }
+        finally
+        {
+            if (conn != null)
+            {
+                conn.Dispose();
+            }
         }
 
     }

@@ -146,6 +146,7 @@ public partial class TsmRouteLink : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("TsmRouteLink.aspx.cs :btnUpdate_Click", ex.Message);
+            confirmLabel.Text = "";
             errLabel.Text = "Error while Inserting records in TSMRouteLink, Error : " + ex.Message.ToString();
         }        
     }
@@ -185,6 +186,7 @@ public partial class TsmRouteLink : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("TsmRouteLink.aspx.cs :getConnection() ", ex.Message);
+            throw;
         }
     }
     protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)
@@ -199,7 +201,7 @@ public partial class TsmRouteLink : System.Web.UI.Page
             ddl.DataValueField = "SurveyId";                     
             
             query = "";
-            query = "select RouteMaster.Id as SurveyId, Name as Survey from RouteMaster left join TSMRouteLink on RouteId = RouteMaster.Id";
+            query = "select distinct RouteMaster.Id as SurveyId, Name as Survey from RouteMaster left join TSMRouteLink on RouteId = RouteMaster.Id";
             SqlCommand cmd = new SqlCommand(query);
             ddl.DataSource = GetData(cmd);
             ddl.DataBind();

@@ -26,6 +26,8 @@ public partial class Hierarchylevel : System.Web.UI.Page
         if(!IsPostBack)
         {
             sqlCon.Open();
+            try
+            {
             sqlCmd = new SqlCommand("select * from ProductLevelSequence",sqlCon);
             sqlAdp = new SqlDataAdapter(sqlCmd);
             ds = new DataSet();
@@ -76,6 +78,12 @@ public partial class Hierarchylevel : System.Web.UI.Page
                     Session["PreTextBox"] = PreTextBox;
                     GenerateTextBox(strLevelName, nLevelId, strChildId);
                 }
+            }
+            finally
+            {
+                if (sqldr != null) sqldr.Close();
+                sqlCon.Close();
+            }
         }
     }
     
@@ -132,9 +140,6 @@ public partial class Hierarchylevel : System.Web.UI.Page
                 strLevelName = Row["LevelName"].ToString();
                 nLevelId = Convert.ToInt32(Row["LevelId"]);
             }
-
-            if (sqlCon.State == System.Data.ConnectionState.Closed)
-                sqlCon.Open();
 
             // The text before the first '|' becomes the next box's context key. A value without
             // '|' makes Substring throw.

@@ -148,7 +148,7 @@ using System.Collections.Generic;
 
                                 // The stored ancestor list ends with a trailing separator, which
                                 // is cut off before splitting on commas.
-                                strQuery = strQuery.Substring(0, strQuery.Length - 1);
+                                strQuery = string.IsNullOrEmpty(strQuery) ? string.Empty : strQuery.Substring(0, strQuery.Length - 1);
                                 string[] word = strQuery.Split(',');
 
                                 if (IsMultiClient)

@@ -61,7 +61,7 @@ public partial class MDMItemLink : System.Web.UI.Page
                 {
                     if (dr["ItemId"] != System.DBNull.Value)
                     {
-                        // The Update handler takes the item id from this hidden field, so it must
+                        // Unless a candidate is ticked, Update takes the item id from this field, so it must
                         // be filled on the first load.
                         hdfItemid.Value = dr["ItemId"].ToString();
                     }
@@ -169,18 +169,19 @@ public partial class MDMItemLink : System.Web.UI.Page
 
             Session["ErrorLocation"] = "ItemDetails ASPX.CS Class, btUpdate_Click Event";
             string SoundexIdToBeUpdated = string.Empty;
-            if (!string.IsNullOrEmpty(hdfItemid.Value))
+            if (!string.IsNullOrEmpty(hdfItemid.Value) || !string.IsNullOrEmpty(CheckBoxList1.SelectedValue))
             {
                 string Id = hdfItemid.Value;
                 string CheckboxlistValue=string.Empty;
                 if (!string.IsNullOrEmpty(CheckBoxList1.SelectedValue))
                 { 
                     CheckboxlistValue=CheckBoxList1.SelectedValue;
+                    Id = CheckboxlistValue;
                 }
 
                 // One link row is written per click. Nothing in this method checks whether the
                 // pair already exists.
-                query = string.Format("insert into dbo.SelsalixItemMDMIntegration(ItemId,MDMID) values('{0}','{1}')", EscapeSql(hdfItemid.Value), EscapeSql(MDMID));
+                query = string.Format("insert into dbo.SelsalixItemMDMIntegration(ItemId,MDMID) values('{0}','{1}')", EscapeSql(Id), EscapeSql(MDMID));
                 Session["ErrorPosition"] = "Before OdbcConnection";
                 cmGen.ExecuteSQLStmt(connectionString, query);
 

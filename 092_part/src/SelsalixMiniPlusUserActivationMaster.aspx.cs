@@ -305,6 +305,13 @@ public partial class SelsalixMiniPlusUserActivationMaster : System.Web.UI.Page
             exp.WriteToLog("SelsalixMiniPlusUserActivationMaster ASPX.CS, btnUpdate_Click event", odbcex.ToString());
 
         }
+        catch (Exception ex)
+        {
+            exp.WriteToLog("SelsalixMiniPlusUserActivationMaster ASPX.CS, btnUpdate_Click event", ex.ToString());
+            lblErrorMsg.Visible = true;
+            lblErrorMsg.Text = "Error occurred while updating data";
+            lblErrorMsg.ForeColor = Color.Red;
+        }
     }
 
     /// <summary>
@@ -420,12 +427,12 @@ public partial class SelsalixMiniPlusUserActivationMaster : System.Web.UI.Page
                     httpRequest.ContentType = "application/json";
                     httpRequest.Method = "POST";
                     httpRequest.KeepAlive = true;
-                    // The length is counted in characters. This matches the byte count only
-                    // because the writer below uses ASCII, which writes one byte per character.
-                    httpRequest.ContentLength = json.Length;
+                    // The length is counted in bytes of the UTF-8 text that the writer below
+                    // sends, without a byte order mark.
+                    httpRequest.ContentLength = Encoding.UTF8.GetByteCount(json);
 
                     using (var streamWriter = httpRequest.GetRequestStream())
-                    using (var textWriter = new StreamWriter(streamWriter, Encoding.ASCII))
+                    using (var textWriter = new StreamWriter(streamWriter, new UTF8Encoding(false)))
                     {
                         textWriter.Write(json);
                     }
@@ -459,10 +466,10 @@ public partial class SelsalixMiniPlusUserActivationMaster : System.Web.UI.Page
                         httpRequest.ContentType = "application/json";
                         httpRequest.Method = "POST";
                         httpRequest.KeepAlive = true;
-                        httpRequest.ContentLength = json.Length;
+                        httpRequest.ContentLength = Encoding.UTF8.GetByteCount(json);
 
                         using (var streamWriter = httpRequest.GetRequestStream())
-                        using (var textWriter = new StreamWriter(streamWriter, Encoding.ASCII))
+                        using (var textWriter = new StreamWriter(streamWriter, new UTF8Encoding(false)))
                         {
                             textWriter.Write(json);
                         }

@@ -68,12 +68,18 @@ namespace Calvavex
                 cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = pageUrl.Replace("/", "");
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
+                    conUrl.Close();
                     Response.Redirect("Menu.aspx", false);
                     Context.ApplicationInstance.CompleteRequest();
+                    Response.End();
                 }
                 conUrl.Close();
                 exp.WriteToLog("ItemLink.aspx.cs :Page Load ", "");
 
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
@@ -391,7 +397,7 @@ namespace Calvavex
                 {
                     if (spdistributorstatename != "")
                     {
-                        sStatename = sStatename + " and pdistributor." + spdistributorstatename + "ID = ''" + ddlState.SelectedValue + "''";
+                        sStatename = sStatename + " and pdistributor." + spdistributorstatename + "ID = '" + ddlState.SelectedValue.Replace("'", "''") + "'";
                     }
                     else
                     {
@@ -585,6 +591,13 @@ namespace Calvavex
             catch (OdbcException er)
             {
                 exp.WriteToLog("ItemLink.aspx.cs:In FillGrid() Function", er.ToString());
+            }
+            finally
+            {
+                if (conn.State == ConnectionState.Open)
+                {
+                    conn.Close();
+                }
             }
         }
 
@@ -1145,6 +1158,13 @@ namespace Calvavex
             catch (OdbcException er)
             {
                 exp.WriteToLog("Itemlink.aspx.cs :btnExcel_Click()", er.ToString());
+            }
+            finally
+            {
+                if (conn.State == ConnectionState.Open)
+                {
+                    conn.Close();
+                }
             }
         }
 

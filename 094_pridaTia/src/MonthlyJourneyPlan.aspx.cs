@@ -80,11 +80,16 @@ namespace pridaTia
                 cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = path.Replace("/", "");
                 if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
                 {
-                    Response.Redirect("Menu.aspx", false);
+                    conUrl.Close();
+                    Response.Redirect("Menu.aspx", true);
                     this.Context.ApplicationInstance.CompleteRequest();
                 }
                 conUrl.Close();
                 exp.WriteToLog("MonthlyJourneyPlan.aspx.cs :Page Load ", "");
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
@@ -254,7 +259,7 @@ namespace pridaTia
                 if (btnSave.Text == "Save")
                 {
                     query = "insert into MJPMaster(ExecutiveID,MonthYear,CreatedByID,CreatedDateTime,EditedByID,EditedDateTime,IsActive)" +
-                        "values(?,?,?,?,null,null,?)";
+                        " OUTPUT INSERTED.ID values(?,?,?,?,null,null,?)";
 
                     conn.Open();
                     cmd = new OdbcCommand(query, conn);
@@ -263,11 +268,8 @@ namespace pridaTia
                     cmd.Parameters.AddWithValue("?", Session["UserId"].ToString());
                     cmd.Parameters.AddWithValue("?", DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss"));
                     cmd.Parameters.AddWithValue("?", 1);
-                    cmd.ExecuteNonQuery();
+                    MJPMasterId = Convert.ToString(cmd.ExecuteScalar());
                     conn.Close();
-
-                    strSqlQuery = "SELECT TOP(1) ID FROM MJPMaster ORDER BY 1 DESC";
-                    MJPMasterId = genClass.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], strSqlQuery);
                 }
 
                 if (btnSave.Text == "Update")
@@ -517,7 +519,12 @@ namespace pridaTia
             {
                 for (int i = 0; i < count; i++)
                 {
-                    myDict.Add(ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][0].ToString());
+                    string dictKey = ds.Tables[0].Rows[i][1].ToString();
+                    string dictType = ds.Tables[0].Rows[i][0].ToString();
+                    if (myDict.ContainsKey(dictKey))
+                        myDict[dictKey] = myDict[dictKey] + "," + dictType;
+                    else
+                        myDict.Add(dictKey, dictType);
                 }
 
                 foreach (KeyValuePair<string, string> pair in myDict)
@@ -699,7 +706,7 @@ namespace pridaTia
                                 }
                             }
 
-                            otherFieldName = otherFieldName + SubGRPNAme + ",";
+                            otherFieldName = otherFieldName + HttpUtility.HtmlEncode(SubGRPNAme) + ",";
                         }
                     }
 

@@ -46,9 +46,16 @@ public partial class frmAddNewItemType : System.Web.UI.Page
             if (Id != "")
             {
                 reader = itemType.GetBrandName(connectionString, Group, Id);
-                reader.Read();
-                txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-                txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+                try
+                {
+                    reader.Read();
+                    txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+                    txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+                }
+                finally
+                {
+                    reader.Close();
+                }
             }
         }
     }

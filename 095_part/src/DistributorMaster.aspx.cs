@@ -264,6 +264,9 @@ public partial class DistributorMaster : System.Web.UI.Page, System.Web.SessionS
             Session["DistMasterPgIndex"] = 0;
             dgDistributors.DataSource = dmDistributor.Search(ConfigurationSettings.AppSettings["ConnectionString"], whereClause);
             dgDistributors.DataBind();
+            Session["DistMasterPgCount"] = dgDistributors.PageCount;
+            Session["OldDataSet"] = dgDistributors.Items.Count;
+            Session["Pages"] = dgDistributors.PageCount * dgDistributors.Items.Count;
             if (dgDistributors.Items.Count != 0)
             {
                 navigatorSetting(true);

@@ -292,6 +292,7 @@ public partial class DistributorwiseQualityCheckReport : System.Web.UI.Page
         int xReportId = 0;
         int xflag = 0;
         string iQuery = string.Empty;
+        OdbcConnection con = null;
         try
         {
             strDistriwiseQualityCheckReportId = DistriwiseQualityCheckReportId.Value;
@@ -446,7 +447,7 @@ public partial class DistributorwiseQualityCheckReport : System.Web.UI.Page
                     }
                 }
 
-                OdbcConnection con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
+                con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                 if (con.State == ConnectionState.Open)
                 {
                     con.Close();
@@ -794,6 +795,13 @@ public partial class DistributorwiseQualityCheckReport : System.Web.UI.Page
         catch (Exception Ex)
         {
             export.WriteToLog("DistributorwiseQualityCheckReport.aspx page, btnGo_Click function", Ex.Message);
+        }
+        finally
+        {
+            if (con != null)
+            {
+                con.Dispose();
+            }
         }
     }
 

@@ -832,6 +832,10 @@ public partial class EvaluationDetails : System.Web.UI.Page
             Session["EvaluationQuestionAnswersMasterID"] = intEvaluationQuestionAnswersMasterID;
             FillData(intEvaluationMasterID, intEvaluationQuestionAnswersMasterID);
         }
+        else
+        {
+            Session["EvaluationQuestionAnswersMasterID"] = null;
+        }
 
 
 
@@ -927,14 +931,20 @@ public partial class EvaluationDetails : System.Web.UI.Page
             if (rating1.CurrentRating <= thresholdValue)
             {
                 RequiredFieldValidator rfvComment =  (RequiredFieldValidator)this.Wizard1.FindControl("RFVComment_" + strQuestionID);
-                rfvComment.Visible = true;
-                rfvComment.IsValid = true;
+                if (rfvComment != null)
+                {
+                    rfvComment.Visible = true;
+                    rfvComment.IsValid = true;
+                }
             }
             else
             {
                 RequiredFieldValidator rfvComment = (RequiredFieldValidator)this.Wizard1.FindControl("RFVComment_" + strQuestionID);
-                rfvComment.Visible = false;
-                rfvComment.IsValid = false;
+                if (rfvComment != null)
+                {
+                    rfvComment.Visible = false;
+                    rfvComment.IsValid = false;
+                }
             }
         }
         catch (Exception)
@@ -1379,25 +1389,24 @@ public partial class EvaluationDetails : System.Web.UI.Page
                 else
                 {
 
-                    strQuery = "select isnull(max(ID),0) from EvaluationQuestionAnswersMaster";
+                    strQuery = "Insert into EvaluationQuestionAnswersMaster(ID,EvaluatorID, UserId,CreatedDate,ModifiedDate,EvaluationComplete) select isnull(max(ID),0) + 1,'" + EscapeSql(strLogin) + "','" + EscapeSql(strExecutiveUserID) + "',getdate(),getdate(),0 from EvaluationQuestionAnswersMaster with (tablockx)";
+                    bool bQuery = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
+                    if (!bQuery)
+                    {
+                        throw new Exception("Error while executing Query.");
+                    }
+
+                    strQuery = "select isnull(max(ID),0) from EvaluationQuestionAnswersMaster where EvaluatorID='" + EscapeSql(strLogin) + "'";
                     strMaxEvaluationID = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                     if (strMaxEvaluationID.Length > 0)
                     {
                         intEvaluationQuestionAnswersMasterID = Convert.ToInt32(strMaxEvaluationID);
-                        intEvaluationQuestionAnswersMasterID = intEvaluationQuestionAnswersMasterID + 1;
                     }
                     else
                     {
                         intEvaluationQuestionAnswersMasterID = 1;
                     }
                     Session["EvaluationQuestionAnswersMasterID"] = intEvaluationQuestionAnswersMasterID;
-
-                    strQuery = "Insert into EvaluationQuestionAnswersMaster(ID,EvaluatorID, UserId,CreatedDate,ModifiedDate,EvaluationComplete) values(" + intEvaluationQuestionAnswersMasterID + ",'" + EscapeSql(strLogin) + "','" + EscapeSql(strExecutiveUserID) + "',getdate(),getdate(),0)";
-                    bool bQuery = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
-                    if (!bQuery)
-                    {
-                        throw new Exception("Error while executing Query.");
-                    }
                 }
                 #endregion
             }

@@ -238,8 +238,7 @@ public partial class FocusBrand :System.Web.UI.Page
 
                             if (countNodes == 0 && intCount == 0)
                             {
-                                if (strWhereClause.Contains(strName) == false)
-                                    strWhereClause = strName;
+                                strWhereClause = strName;
 
                                 strQuery = "INSERT INTO " + strTablename + " VALUES (@Value, @AreaId, SUBSTRING((SELECT AREACODE + ',' FROM	dbo.fnGetUserAreaParent(@AreaId) FOR XML PATH('')),0,4000)); ";
                                 sqlCon.Open();
@@ -266,6 +265,7 @@ public partial class FocusBrand :System.Web.UI.Page
 			catch(Exception ex)
 			{
 				exp.WriteToLog("FocusBrand.aspx.cs :btnSave ", ex.ToString());
+				lblErrorMsg.Text = "The selection could not be saved completely. Please select the items and save again.";
 			}
             finally
             { if (sqlCon.State == ConnectionState.Open) { sqlCon.Close(); } }
@@ -352,10 +352,12 @@ public partial class FocusBrand :System.Web.UI.Page
                         xmlWriterBrand.WriteFullEndElement();
                         xmlWriterBrand.WriteWhitespace("\n");
                     }
+                    dr1.Close();
 
                     xmlWriterBrand.WriteFullEndElement();
                     xmlWriterBrand.WriteWhitespace("\n");
                 }
+                dr.Close();
             }
 
             xmlWriterBrand.WriteFullEndElement();

@@ -87,6 +87,18 @@ public class Part095bTests
     }
 
     [Fact]
+    public async Task ItemSequenceRefusesAZeroOrder()
+    {
+        var (_, b, _, _) = Items();
+        using var browser = await Screen("1957.000", "ItemSequence.aspx");
+        var page = await browser.Post("btnUpdateDisp", ("lbItemSequence", b));
+        await browser.Open(Regex.Match(page, "ItemSequenceDetails\\.aspx\\?DispOrder=0&itemId=" + b).Value);
+        page = await browser.Post("btnUpdate", ("txtName", "0"));
+        page = await browser.Open(Regex.Match(page, "ItemSequence\\.aspx\\?Reload=100&oldDispOrder=0&newDispOrder=0&itemId=" + b).Value);
+        Assert.Contains("Invalid display order", page);
+    }
+
+    [Fact]
     public async Task FocusBrandKeepsTheCheckedItemsOfTheArea()
     {
         string tag = Tag(), brand = Id15(), item = Id15(), area = Id15(), parent = Id15();

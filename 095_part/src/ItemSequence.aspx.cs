@@ -74,12 +74,17 @@ public class ItemSequence : System.Web.UI.Page
                 string dispOrder = Request.QueryString["newDispOrder"];
                 string itemID = Request.QueryString["itemId"];
                 // Handles a move requested through the query string. Both orders are 1-based list
-                // positions, and orderText must be present whenever newDispOrder is.
+                // positions; a missing or out-of-range order is refused.
                 if (dispOrder != null)
                 {
-                    if (int.Parse(dispOrder) > lbItemSequence.Items.Count)
+                    int newPos, oldPos;
+                    if (int.TryParse(dispOrder, out newPos) && newPos > lbItemSequence.Items.Count)
                     {
                         lblErrorMsg.Text = "Display order should not greater than the number of Item level Sequences";
+                    }
+                    else if (newPos < 1 || !int.TryParse(orderText, out oldPos) || oldPos < 1 || oldPos > lbItemSequence.Items.Count)
+                    {
+                        lblErrorMsg.Text = "Invalid display order";
                     }
                     else
                     {

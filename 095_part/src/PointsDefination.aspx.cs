@@ -234,7 +234,7 @@ public partial class PointsDefination : System.Web.UI.Page
                             Cmdodbc.Parameters.AddWithValue("@FromDate", (string)Session["strFromDate"] ?? "");
                             Cmdodbc.Parameters.AddWithValue("@ToDate", (string)Session["strToDate"] ?? "");
                             Cmdodbc.Parameters.AddWithValue("@ClassificationID", strId);
-                            Cmdodbc.Parameters.AddWithValue("@InsertBy", Session["UserId"].ToString());
+                            Cmdodbc.Parameters.AddWithValue("@InsertBy", Session["UserId"].ToString().PadLeft(15, '0'));
                             Cmdodbc.Connection = ConnOdbc;
                             ConnOdbc.Open();
                             Cmdodbc.ExecuteNonQuery();
@@ -263,6 +263,7 @@ public partial class PointsDefination : System.Web.UI.Page
         {
 
             exp.WriteToLog("PointsDefination.aspx.cs :btnupdate_Click ", ex.ToString());
+            lblerrMessage.Text = "Points could not be updated. Please check the values entered.";
         }
 
 
@@ -414,6 +415,10 @@ public partial class PointsDefination : System.Web.UI.Page
                     Cmdodbc.Connection = ConnOdbc1;
                     ConnOdbc1.Open();
                     OdbcDataAdapter DaspointsDef = new OdbcDataAdapter(Cmdodbc);
+                    if (ds.Tables.Contains("GrdData"))
+                    {
+                        ds.Tables["GrdData"].Clear();
+                    }
                     DaspointsDef.Fill(ds, "GrdData");
                     gdv.DataSource = ds.Tables["GrdData"];
                     gdv.DataBind();
@@ -469,7 +474,8 @@ public partial class PointsDefination : System.Web.UI.Page
             Label lblFromDate = (Label)gdvrow.FindControl("lblFromDate");
             Label lblToDate = (Label)gdvrow.FindControl("lblToDate");
             TextBox txtPoints = (TextBox)gdvrow.FindControl("txtPoints");
-            if (double.Parse(txtPoints.Text) > 0)
+            double dPoints;
+            if (double.TryParse(txtPoints.Text, out dPoints) && dPoints > 0)
             {
                 if (lblFromDate.Text == (string)Session["strFromDate"] && lblToDate.Text == (string)Session["strToDate"])
                 {

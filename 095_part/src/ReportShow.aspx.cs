@@ -80,6 +80,7 @@ public class ReportShow : System.Web.UI.Page
                 Colno = oDS.Tables[0].Columns.Count;
                  rowNo = oDS.Tables[0].Rows.Count;
                 // Print an unknown chalan where the CHALAN column is empty
+                cindex = -1;
                 for (int i = 0; i < Colno; i++)
                 {
                     string colName = oDS.Tables[0].Columns[i].ColumnName.ToString();
@@ -93,7 +94,7 @@ public class ReportShow : System.Web.UI.Page
                 {
                     // DBNull and empty strings both convert to "", so null and blank challan
                     // numbers are both replaced.
-                    if (Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "")
+                    if (cindex >= 0 && Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "")
                     {
                         string strDemoChalan = "UNKNOWN";
                         System.Data.DataRow dr = oDS.Tables[0].Rows[i];
@@ -101,7 +102,7 @@ public class ReportShow : System.Web.UI.Page
                         // AcceptChanges marks the edited row unchanged, so the DataSet kept in
                         // session carries no pending edits.
                         dr.AcceptChanges();
-                        oDS.Tables[0].Rows[i].ItemArray.SetValue(strDemoChalan, 3);
+                        oDS.Tables[0].Rows[i][cindex] = strDemoChalan;
                         oDS.Tables[0].AcceptChanges();
                     }
                 }
@@ -133,6 +134,8 @@ public class ReportShow : System.Web.UI.Page
                 {
                     this.dgReportGrid.AllowPaging = true;
                     this.dgReportGrid.PageSize = pageSize;
+                    currRow = 0;
+                    this.dgReportGrid.DataBind();
                 }
                 else
                 {

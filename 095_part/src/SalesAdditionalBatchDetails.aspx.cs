@@ -61,13 +61,15 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
     {
         DataTable spDt = new DataTable();
         string SqlConnectionString = System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"];
-        SqlConnection conn = new SqlConnection(SqlConnectionString);
-        SqlDataAdapter sda = new SqlDataAdapter();
-        cmd.CommandType = System.Data.CommandType.Text;
-        cmd.Connection = conn;
-        conn.Open();
-        sda.SelectCommand = cmd;
-        sda.Fill(spDt);
+        using (SqlConnection conn = new SqlConnection(SqlConnectionString))
+        {
+            SqlDataAdapter sda = new SqlDataAdapter();
+            cmd.CommandType = System.Data.CommandType.Text;
+            cmd.Connection = conn;
+            conn.Open();
+            sda.SelectCommand = cmd;
+            sda.Fill(spDt);
+        }
         return spDt;
     }
 
@@ -131,12 +133,14 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
 
             query = @"select distinct sales.DistributorId,sales.VoucherNumber,sales.CustomerId,sales.ItemId,sales.SaleQuantity,itemlink.Name,itemlink.Code, BatchNumber 
                         from sales left outer join itemlink on itemlink.code=sales.itemcode and sales.DistributorId=itemlink.DistributorId left join SALESADDITIONALBATCHDETAILS on SALESADDITIONALBATCHDETAILS.DistributorId=sales.distributorid and SALESADDITIONALBATCHDETAILS.VoucherNumber=sales.VoucherNumber and SALESADDITIONALBATCHDETAILS.ItemCode=SALES.ItemCode
-                        where sales.vouchernumber=@VoucherNumber and sales.distributorid=@DistributorId and itemlink.distributorid=@DistributorId";
+                        where sales.vouchernumber=@VoucherNumber and sales.distributorid=@DistributorId and itemlink.distributorid=@DistributorId
+                        and sales.distributorid in (select DistributorId from dbo.PDistributor where UserId = @UserId)";
 
             SqlCommand cmd = new SqlCommand(query);
             cmd.CommandTimeout = 0;
             cmd.Parameters.AddWithValue("@VoucherNumber", voucherNo);
             cmd.Parameters.AddWithValue("@DistributorId", distributorID);
+            cmd.Parameters.AddWithValue("@UserId", (object)strUserId ?? DBNull.Value);
             dt = GetData(cmd);
             Session["dt"] = dt;
             gdv.DataSource = dt;
@@ -204,6 +208,9 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
             }
             catch (Exception ex)
             {
+                Trace.Warn("SalesAdditionalBatchDetails", "Saving batch details failed.", ex);
+                errLabel.ForeColor = System.Drawing.Color.Red;
+                errLabel.Text = "Unable to save batch details.";
             }
         }
         else

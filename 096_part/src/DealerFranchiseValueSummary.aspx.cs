@@ -114,10 +114,9 @@ public partial class DealerFranchiseValueSummary : System.Web.UI.Page
             dsExcel = (DataSet)Session["DealerFranchiseValueSummary"];
             strCriteria = (string)ViewState["strCriteria"];
             Title = (string)ViewState["strHeader"];
-            // The timestamp uses a 12-hour clock to the minute, so two exports within the same
-            // minute, or twelve hours apart, get the same name. That is why any existing file is
-            // deleted first.
-            fileName = "DealerFranchiseValueSummary" + System.DateTime.Now.ToString("yyyyMMMddhhmm") + ".xls";
+            // The timestamp uses a 12-hour clock to the minute, so a unique suffix keeps two
+            // exports from sharing a name. Any existing file is still deleted first.
+            fileName = "DealerFranchiseValueSummary" + System.DateTime.Now.ToString("yyyyMMMddhhmm") + Guid.NewGuid().ToString("N") + ".xls";
 
             //Delete existing file.....
             string filepath = string.Empty;
@@ -163,6 +162,8 @@ public partial class DealerFranchiseValueSummary : System.Web.UI.Page
         Session["ErrorPosition"] = "Before in fillCombo";
         try
         {
+            strAreaId = (string)Session["UserAreaID"];
+            strLoginId = (string)Session["LoginId"];
             if (chkValidatedDealer.Checked)
             {
                 strQuery = "SELECT distinct Pitem.DIVISIONID as Id, DIVISION as Name FROM Pitem,distributordivisionverification where Pitem.DIVISIONID=distributordivisionverification.DivisionId  and Pitem.DIVISIONID is not null and Pitem.DIVISION is not null order by name ";
@@ -384,11 +385,9 @@ public partial class DealerFranchiseValueSummary : System.Web.UI.Page
             for (int i = 0; i < ctl.Controls.Count; i++)
             {
                 TableCell cell = (TableCell)ctl.Controls[i];
-                // Both the Amount and the LastInvoicedate column of a franchise match here, so
-                // every franchise is added to alColNames twice. Only the first half of the list is
-                // reached, because the loop below stops once row has walked past the remaining
-                // cells.
-                if (cell.Text.Contains("Amount")|| cell.Text.Contains("LastInvoicedate"))
+                // Only the Amount column of a franchise matches here, so every franchise is added
+                // to alColNames once.
+                if (cell.Text.Contains("Amount"))
                 {
                     columnName = FirstString(cell.Text);
                     alColNames.Add(columnName);

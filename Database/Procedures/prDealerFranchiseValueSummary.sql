@@ -3,8 +3,7 @@
 -- page's dealer list: AreaParentList) that sold in that span. @DistributorId and @DivisionId narrow it (' ' for all);
 -- @Validated '1' keeps the dealer and franchise pairs that are validated (DistributorDivisionVerification).
 -- Five dealer columns, then for each franchise [<franchise>_Amount] and [<franchise>_LastInvoiceDate]: the page heads
--- each pair with the name before the last '_' of the columns whose names hold 'Amount' (or 'LastInvoicedate', so not the
--- second: one caption a pair).
+-- each pair with the name before the last '_' of the columns whose names hold 'Amount' (one caption a pair).
 CREATE PROCEDURE prDealerFranchiseValueSummary
     @UserId varchar(15),
     @FromDate varchar(30),

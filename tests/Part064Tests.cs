@@ -91,6 +91,34 @@ public class Part064Tests
     }
 
     [Fact]
+    public async Task OpeningStockEntryCountsTheLooseBottlesWithTheCases()
+    {
+        string tag = Tag(), area = tag.PadLeft(15, '0'), dist = Tag().PadLeft(15, '0'), item = Tag().PadLeft(15, '0');
+        string div = Tag().PadLeft(15, '0'), uom = Tag();
+        Run("INSERT INTO AreaParentList (AreaId, AreaParentId) VALUES (@A, @A);" +
+            " INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@U, @A);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@D, @N, @A);" +
+            " INSERT INTO PItem (ItemId, Item, DivisionId, Division, BPC) VALUES (@I, '064 Item', @V, @VN, 12);" +
+            " INSERT INTO UOMMaster (Id, UOMDescription, IsQuantity, ConvToBase) VALUES (@M, @MN, 1, 'PITEM.BPC')",
+            ("@A", area), ("@U", Admin), ("@D", dist), ("@N", "064 Dist " + tag), ("@I", item), ("@V", div), ("@VN", "064 Division " + tag),
+            ("@M", uom), ("@MN", "064 Case " + tag));
+        try
+        {
+            using var browser = await Screen();
+            (string, string)[] form = { ("ddlDistributor", dist), ("ddlDivision", div), ("ddlUOM", uom), ("ddlInvTP", "0"), ("txtOpeningDate", "05/Mar/2024") };
+            var cases = Regex.Match(await browser.Post("btnOk", form), "name=\"([^\"]*)txtCases\"").Groups[1].Value;
+            // 1 case of 12 and 4 loose bottles counted, none expected: 16 units.
+            Assert.Contains("Updated Successfully", await browser.Post("btnUpdate", form[0], form[1], form[2], form[3], form[4],
+                (cases + "txtCases", "1"), (cases + "txtBottles", "4")));
+            Assert.Equal(16m, Convert.ToDecimal(Run("SELECT Stock FROM OpeningStock WHERE DistributorId = @D AND ItemId = @I", ("@D", dist), ("@I", item))));
+        }
+        finally
+        {
+            Run("DELETE FROM UOMMaster WHERE Id = @M", ("@M", uom));
+        }
+    }
+
+    [Fact]
     public async Task OpeningStockEntryAsksForTheDate()
     {
         using var browser = await Screen();

@@ -329,10 +329,11 @@ namespace pridaTia
                                 strCasesQty = "0";
                             }
                             // Counted stock is cases times the per-case figure read from grid
-                            // column 2; the bottles box only makes the row count as entered.
-                            // Example: 3 cases at 12 per case gives qty = 36. qty is set only when
+                            // column 2, plus the loose bottles entered.
+                            // Example: 3 cases at 12 per case and 4 bottles gives qty = 40. qty is set only when
                             // a box has text, so a blank row keeps the previous row's value.
-                            qty = System.Convert.ToDecimal(strCasesQty) * System.Convert.ToDecimal(strItemBPC);
+                            qty = System.Convert.ToDecimal(strCasesQty) * System.Convert.ToDecimal(strItemBPC)
+                                + System.Convert.ToDecimal(txtBottlesText.Text == "" ? "0" : txtBottlesText.Text);
                        }
                         // The expected stock cell must hold a number in parentheses, e.g. "2 (24)"
                         // yields 24. If there is no "(" or ")", Substring throws and the catch

@@ -256,9 +256,10 @@ public partial class OpeningStockEntry : System.Web.UI.Page
                     {
                         strCases = "0";
                     }
-                    // Only the cases box feeds the quantity; the bottles box just makes the row
-                    // count as entered. Example: 3 cases at BPC 12 is 36 units.
-                    decTotalConfigQty = Convert.ToDecimal(strCases) * Convert.ToDecimal(strBPC);
+                    // The cases at their BPC plus the loose bottles entered. Example: 3 cases at
+                    // BPC 12 and 4 bottles is 40 units.
+                    decTotalConfigQty = Convert.ToDecimal(strCases) * Convert.ToDecimal(strBPC)
+                        + Convert.ToDecimal(_txtBottles.Text == "" ? "0" : _txtBottles.Text);
                 }
 
                 if (_txtCases.Text.Trim() != "" || _txtBottles.Text.Trim() != "")

@@ -227,7 +227,8 @@ public partial class OpeningStockEntry : System.Web.UI.Page, IRequiresSessionSta
                     s = s.Replace("SALEQUANTITY", saleQuery);
                     s = s.Replace("PITEM.BPC", BottlesConv);
                     s = s.Replace("PITEM.VOLUME", volume);
-                    tcases = (Convert.ToDecimal(saleQuery) * Convert.ToDecimal(BottlesConv));
+                    tcases = (Convert.ToDecimal(saleQuery) * Convert.ToDecimal(BottlesConv))
+                        + Convert.ToDecimal(b.Text == "" ? "0" : b.Text);
                 }
                 int startIndex = ItemDescription.IndexOf('(') + 1;
                 int endIndex = ItemDescription.IndexOf(')');

@@ -179,6 +179,7 @@ namespace pridaTia
                 return;
             }
            
+            dgPriceList.CurrentPageIndex = 0;
             dgPriceList.DataSource = Search();
             dgPriceList.DataBind();
             if (dgPriceList.Items.Count > 0)

@@ -66,6 +66,7 @@ public partial class PriceListMaster : System.Web.UI.Page
 
     protected void btSearch_Click(object sender, EventArgs e)
     {
+        dgPriceList.CurrentPageIndex = 0;
         dgPriceList.DataSource = Search();
         dgPriceList.DataBind(); 
 

@@ -775,6 +775,7 @@ namespace pridaTia
                                             }
                                             else
                                             {
+                                                intRowSpanCounter = 1;
                                                 while (r < oDS.Tables[i].Rows.Count - 1 && oDS.Tables[i].Rows.Count > r + intRowSpanCounter && c > 0 && oDS.Tables[i].Rows[r][1].ToString() == oDS.Tables[i].Rows[r + intRowSpanCounter][1].ToString() && oDS.Tables[i].Rows[r][c].ToString() == oDS.Tables[i].Rows[r + intRowSpanCounter][c].ToString())
                                                 {
                                                     // The rowspan only grows while r is the first row of

@@ -97,7 +97,7 @@ namespace pridaTia
 
             fuAttachment.Attributes["onchange"] = "UploadFile(this)";
 
-            if (!string.IsNullOrEmpty((Context.Request.QueryString["UserId"])))
+            if (!string.IsNullOrEmpty((Context.Request.QueryString["UserId"])) && Session["UserId"] == null)
             {
                 strLoginUserId = Context.Request.QueryString["UserId"].ToString();
                 Session["UserId"] = strLoginUserId;
@@ -488,7 +488,7 @@ namespace pridaTia
                                     }
                                 }
 
-                                if (ddlProposalType.SelectedValue == "2")
+                                if (ddlProposalType.SelectedValue == "2" || (ddlProposalType.SelectedValue == "3" && ddlAssetId.SelectedIndex > 0))
                                 {
                                     strQuery = @"
                                                INSERT INTO AssetApprovalMaster
@@ -940,13 +940,9 @@ namespace pridaTia
                 {
                     strAttachment = "";
                 }
-                if (strApprovalId == "")
+                ViewState["strFileList"] = strAttachment;
+                if (strApprovalId != "")
                 {
-                    ViewState["strFileList"] = strAttachment;
-                }
-                else
-                {
-                    ViewState["strFileList"] = null;
 
                     strQuery = @"
                                        UPDATE AssetApprovalDetails 
@@ -1233,6 +1229,10 @@ namespace pridaTia
                 }
 
                 ViewState["ProcessFlowDetailsID"] = strNextProcessFlowDetailsID;
+                if ((string)ViewState["AssestApprovalID"] != lblApprovalId.Text)
+                {
+                    ViewState["strFileList"] = null;
+                }
                 ViewState["AssestApprovalID"] = lblApprovalId.Text;
                 if (e.CommandName == "Approve")
                 {

@@ -209,6 +209,7 @@ namespace pridaTia
 					cmbSalesman.DataTextField = "Name";
 					cmbSalesman.DataValueField = "id";
 					cmbSalesman.DataBind();
+					con.Close();
 					if (!string.IsNullOrEmpty(CustomerId))
 					{
 						Session["ErrorPosition"] = "Before OdbcConnection";
@@ -226,6 +227,8 @@ namespace pridaTia
 						reader.Read();
 						Session["ErrorPosition"] = "After SELECT Query";
 						strCustomerName = reader["name"].ToString();
+						reader.Close();
+						con.Close();
 
 					}
 
@@ -685,6 +688,7 @@ namespace pridaTia
 						LogEntry(dtMasterInfo, strMasterId, "Update");
 						WriteToSelsalixAuditLog("Logging in for Customer Division Salesman  Update");
 					}
+					con.Close();
 				}
 				else
 				{
@@ -741,6 +745,7 @@ namespace pridaTia
 								}
 
 							}
+							con1.Close();
 							//for auditlog
 							strNewValue = "CustomerDivisionSalesman_I_[DivisionId:" + strValues.ToString() + ";UserId:" + cmbSalesman.SelectedValue + ";ParentIdList:" + strPLvalue + ";Salesman:" + cmbSalesman.SelectedItem + ";FromDate:" + DateTime.Now + "]";
 							strMasterId = hdfCustomerid.Value;
@@ -757,6 +762,7 @@ namespace pridaTia
 					{
 						lblErrorMsg.Text = "Select " + lblDivision.Text.Substring(0, lblDivision.Text.Length - 2) + " and " + lblSalesman.Text.Substring(0, lblSalesman.Text.Length - 2);
 					}
+					con.Close();
 
 				}
 
@@ -809,6 +815,7 @@ namespace pridaTia
 			Session["ErrorLocation"] = "Error in AddCustDivSalesman.aspx.cs:In Update()";
 			Session["ErrorPosition"] = "Before delete Query";
 			OdbcConnection con = new OdbcConnection(connectionString);
+			OdbcTransaction tx = null;
 
 			try
 			{
@@ -820,6 +827,7 @@ namespace pridaTia
 
 				string strPLvalue = "";
 				if (Cmd.ExecuteScalar().ToString() != "") { strPLvalue = Cmd.ExecuteScalar().ToString(); }
+				tx = con.BeginTransaction();
 				string strValues = (string)Session["DivisionId1"];
 				strValues = strValues.Replace("'", "");
 				// Pass 1 removes the opened salesman's rows for each pending division.
@@ -829,7 +837,7 @@ namespace pridaTia
 					{
 						query = "INSERT INTO customerdivisionsalesman_log SELECT *, getdate() FROM customerdivisionsalesman WHERE customerid = ? AND divisionid = ? AND userid = ?";
 
-						OdbcCommand Cmd1 = new OdbcCommand(query, con);
+						OdbcCommand Cmd1 = new OdbcCommand(query, con, tx);
 						Cmd1.Parameters.Add(new OdbcParameter("customerid", OdbcType.VarChar)).Value = CustomerId;
 						Cmd1.Parameters.Add(new OdbcParameter("divisionid", OdbcType.VarChar)).Value = str.ToString();
 						Cmd1.Parameters.Add(new OdbcParameter("userid", OdbcType.VarChar)).Value = SalesmanId;
@@ -837,7 +845,7 @@ namespace pridaTia
 
 						query = "DELETE FROM customerdivisionsalesman WHERE customerid = ? AND divisionid = ? AND userid = ?";
 
-						Cmd1 = new OdbcCommand(query, con);
+						Cmd1 = new OdbcCommand(query, con, tx);
 						Cmd1.Parameters.Add(new OdbcParameter("customerid", OdbcType.VarChar)).Value = CustomerId;
 						Cmd1.Parameters.Add(new OdbcParameter("divisionid", OdbcType.VarChar)).Value = str.ToString();
 						Cmd1.Parameters.Add(new OdbcParameter("userid", OdbcType.VarChar)).Value = SalesmanId;
@@ -852,14 +860,14 @@ namespace pridaTia
 					{
 						query = "INSERT INTO customerdivisionsalesman_log SELECT *, getdate() FROM customerdivisionsalesman WHERE customerid = ? AND divisionid = ?";
 
-						OdbcCommand Cmd2 = new OdbcCommand(query, con);
+						OdbcCommand Cmd2 = new OdbcCommand(query, con, tx);
 						Cmd2.Parameters.Add(new OdbcParameter("customerid", OdbcType.VarChar)).Value = CustomerId;
 						Cmd2.Parameters.Add(new OdbcParameter("divisionid", OdbcType.VarChar)).Value = str.ToString();
 						Cmd2.ExecuteNonQuery();
 
 						query = "DELETE FROM customerdivisionsalesman WHERE customerid = ? AND divisionid = ?";
 
-						Cmd2 = new OdbcCommand(query, con);
+						Cmd2 = new OdbcCommand(query, con, tx);
 						Cmd2.Parameters.Add(new OdbcParameter("customerid", OdbcType.VarChar)).Value = CustomerId;
 						Cmd2.Parameters.Add(new OdbcParameter("divisionid", OdbcType.VarChar)).Value = str.ToString();
 						Cmd2.ExecuteNonQuery();
@@ -874,7 +882,7 @@ namespace pridaTia
 					{
 						query = "INSERT INTO customerdivisionsalesman (customerid, divisionid, userid, ParentIdList, Salesman, fromdate) VALUES (?, ?, ?, ?, ?, getdate())";
 
-						OdbcCommand Cmd3 = new OdbcCommand(query, con);
+						OdbcCommand Cmd3 = new OdbcCommand(query, con, tx);
 						Cmd3.Parameters.Add(new OdbcParameter("customerid", OdbcType.VarChar)).Value = CustomerId;
 						Cmd3.Parameters.Add(new OdbcParameter("divisionid", OdbcType.VarChar)).Value = str.ToString();
 						Cmd3.Parameters.Add(new OdbcParameter("userid", OdbcType.VarChar)).Value = (string)Session["SalesmanId"];
@@ -883,12 +891,14 @@ namespace pridaTia
 						Cmd3.ExecuteNonQuery();
 					}
 				}
+				tx.Commit();
 				// This refreshes the opener's search grid and then closes this popup window.
 				Response.Write("<script language='javascript'> {window.opener.document.getElementById('btSearch').click();self.window.close();} </script>");
 			}
 			catch (OdbcException err)
 			{
-
+				if (tx != null) { tx.Rollback(); }
+				lblErrorMsg.Text = "Error while Updating";
 				exp.WriteToLog("AddCustDivSalesman.aspx.cs:Update()", err.ToString());
 			}
 			finally
@@ -934,6 +944,7 @@ namespace pridaTia
 				OdbcCommand Cmd = new OdbcCommand("select SUBSTRING((SELECT Id + ',' FROM dbo.SUBGROUPMASTER where GroupId = 'Division' FOR XML PATH('')),0,4000)");
 				Cmd.Connection = con;
 				if (Cmd.ExecuteScalar().ToString() != "") { strValues = Cmd.ExecuteScalar().ToString(); }
+				con.Close();
 			}
 			else
 			{
@@ -961,6 +972,7 @@ namespace pridaTia
 				if (transactionCount > 0)
 				{
 					Response.Write("<script>alert('Cannot delete customer. Transactions exist in the sales table.');</script>");
+					con.Close();
 					return; // Exit the method without deletion
 				}
 				// Assuming SalesmanId = "Salesman" means invalid usercode for division unlink
@@ -1004,6 +1016,7 @@ namespace pridaTia
 
 				WriteToSelsalixAuditLog("", CustomerId, strOldValue, "", "Delete");
 				Response.Write("<script language='javascript'> {window.opener.document.getElementById('btSearch').click();self.window.close();} </script>");
+				con.Close();
 			}
 			catch (OdbcException err)
 			{
@@ -1165,6 +1178,7 @@ namespace pridaTia
 				cmd.Parameters.Add(new OdbcParameter("IpAddress", OdbcType.VarChar)).Value = (string)Session["IPAddress"];
 				cmd.Parameters.Add(new OdbcParameter("SessionId", OdbcType.VarChar)).Value = Session.SessionID;
 				cmd.ExecuteNonQuery();
+				con.Close();
 			}
 			catch (Exception ex)
 			{

@@ -291,7 +291,7 @@ public partial class AssetConfiguration : System.Web.UI.Page
                             TextBoxPlaceHolder.Controls.Add(listBox);
                         }
                     }
-                    else if (strDataValues.Contains("<!>") && string.IsNullOrEmpty(strClassificationId))   //For Dynamically Collecting DropdownList Values
+                    else if (strDataValues.Contains("<!>") && !string.IsNullOrEmpty(strClassificationId))   //For Dynamically Collecting DropdownList Values
                     {
                         DataTable dt = new DataTable();
                         string[] dArray = null;
@@ -369,8 +369,11 @@ public partial class AssetConfiguration : System.Web.UI.Page
         {
             int firstBracePos = DataType.IndexOf("(") + "(".Length;
             int lastBracePos = DataType.LastIndexOf(")");
-            DataType = DataType.Substring(firstBracePos, lastBracePos - firstBracePos);
-            sizeOfDataType = Convert.ToInt32(DataType);
+            if (firstBracePos > 0 && lastBracePos > firstBracePos)
+            {
+                DataType = DataType.Substring(firstBracePos, lastBracePos - firstBracePos);
+            }
+            int.TryParse(DataType, out sizeOfDataType);
             if (sizeOfDataType != 0 && value.Length > sizeOfDataType)
             {
                 valid = false;

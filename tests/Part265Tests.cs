@@ -94,6 +94,14 @@ public class Part265Tests
         Run("DELETE FROM SubGroupMaster WHERE Name = @p0", name);
     }
 
+    // A branch id that no row holds (the branch deleted meanwhile) opens the form empty.
+    [Fact]
+    public async Task AddBranchOpensEmptyForABranchIdWithNoRow()
+    {
+        using var browser = await Browser.AdminOnScreen("10.000", "4432.000", "frmAddNewBranch.aspx?Group=BRANCH&ID=");
+        Assert.Contains("name=\"txtName\"", await browser.Open("frmAddNewBranch.aspx?Group=BRANCH&ID=" + NewId()));
+    }
+
     // 268's Scheme Details (Transactions 4450) opens AddSchemeAdditionalRebate.aspx from its Contribution Item button once
     // Additional Rebate is ticked and the scheme's items are chosen; the items ticked there are saved with the scheme as its
     // CONTRIBUTIONITEM. The brand tree is narrowed to the test's own items by choosing a group scheme of them as the parent

@@ -31,9 +31,12 @@ public partial class frmAddNewBranch : System.Web.UI.Page
         if (IsPostBack == false && Id != "")
         {
             reader = branch.GetBrandName(connectionString, Group, Id);
-            reader.Read();
-            txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-            txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+            if (reader.Read())
+            {
+                txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+                txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+            }
+            reader.Close();
         }
     }
 

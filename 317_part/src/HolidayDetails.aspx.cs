@@ -116,6 +116,8 @@ public partial class HolidayDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            exp.WriteToLog("HolidayDetails.aspx.cs :Page_Load", ex.Message);
+            errLabel.Text = "Error while loading Holiday Master,Error : " + ex.Message;
         }
     }
 

@@ -88,6 +88,7 @@ public partial class QueryExecuterUserLogin : System.Web.UI.Page
             // The type is read again from usermaster and compared as text, so only the string "0"
             // redirects.
             String res = cmd1.ExecuteScalar().ToString();
+            OdbcConn.Close();
             if (res != "0")
             {
                 lblMessage.Font.Size = 12;

@@ -73,7 +73,7 @@ public partial class WODTarget : System.Web.UI.Page
 
         if (ddlMonth.SelectedItem.ToString() != "Select Month")
         {
-            fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year + ".csv";
+            fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year + ".csv";
         }
 
         try
@@ -104,7 +104,7 @@ public partial class WODTarget : System.Web.UI.Page
             }
             if (ddlMonth.SelectedItem.ToString() != "Select Month")
             {
-                dataValue = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year;
+                dataValue = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year;
             }
             outputFile.Write(dataValue);
             outputFile.Write(outputFile.NewLine);

@@ -75,7 +75,7 @@ public class WODTarget : System.Web.UI.Page
         }
         if (ddlMonth.SelectedItem.ToString() != "Select Month")
         {
-            fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year + ".csv";
+            fName = "TSMWODTarget1_" + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year + ".csv";
         }
 
         try
@@ -105,7 +105,7 @@ public class WODTarget : System.Web.UI.Page
             }
             if (ddlMonth.SelectedItem.ToString() != "Select Month")
             {
-                temp = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.Year;
+                temp = ",Month : ," + ddlMonth.SelectedItem.ToString() + "-" + DateTime.Now.AddMonths(ddlMonth.SelectedIndex - 1).Year;
             }
             
             sw.Write(temp);

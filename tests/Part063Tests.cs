@@ -81,6 +81,14 @@ public class Part063Tests
         }
     }
 
+    // Export before any display has nothing to export: the page stays as it is.
+    [Fact]
+    public async Task SampleDataDepletionExportBeforeDisplayKeepsThePage()
+    {
+        using var browser = await OpenFromMenu("35.000", "1632.000", "SampleDataDepletion.aspx");
+        Assert.Contains("FOR THE MONTH OF", await browser.Post("Button2"));
+    }
+
     [Fact]
     public async Task SupplierLinkCSVRelinksTheSupplierAndPostsItToThePurchases()
     {

@@ -125,6 +125,8 @@ public partial class NewItemLink : System.Web.UI.Page
                         {
                             strRemark = dataReader1["Remarks"].ToString();
                         }
+                        dataReader1.Close();
+                        connection.Close();
                         
                         distId = dataReader["DistributorId"].ToString();
                         itemCode = dataReader["ItemCode"].ToString();
@@ -230,6 +232,8 @@ public partial class NewItemLink : System.Web.UI.Page
             String IsUnitFrmVolSql = "select name from Settings where Id = 'IsUnitFromVolume'";
             OdbcCommand cmdISUnit = new OdbcCommand();
             con.Open();
+            try
+            {
             cmdISUnit.Connection = con;
             cmdISUnit.CommandText = IsUnitFrmVolSql;
             IsUnitFrmVol  = bool.Parse(cmdISUnit.ExecuteScalar().ToString()); 
@@ -327,6 +331,14 @@ public partial class NewItemLink : System.Web.UI.Page
                     }
                 }
             }
+            }
+            finally
+            {
+                if (con.State == ConnectionState.Open)
+                {
+                    con.Close();
+                }
+            }
         }
     }
     protected void btCancel_Click(object sender, EventArgs e)
@@ -397,8 +409,8 @@ public partial class NewItemLink : System.Web.UI.Page
                 isMappedTimeJourneyTable = Update_ItemLink(connectionString, distId, itemCode, itemName, itemBPC, itemId, tableName, fromDate, toDate, OpeningStock, UniqueItemID, this.itemId, QuantityInCase, UnitFromVolume, dealerEndCte, strLoginId);
             }
 
-            valuesAfterOperation = valuesBeforeOperation + " Changed to ItemName=" + itemName + ",ItemId=" + itemId + ",BPC=" + itemBPC + ",From Date=" + fromDate + ",To Date=" + toDate + ",OpeningStock=" + OpeningStock + ",QuantityInCase=" + QuantityInCase.ToString() + ",UnitFromVolume=" + UnitFromVolume.ToString() + ",DealerEndConversion=" + DealerEndConversion.ToString();
-            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, Userids, valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
+            valuesAfterOperation = valuesBeforeOperation + " Changed to ItemName=" + itemName + ",ItemId=" + itemId + ",BPC=" + itemBPC + ",From Date=" + fromDate + ",To Date=" + toDate + ",OpeningStock=" + OpeningStock + ",QuantityInCase=" + QuantityInCase.ToString() + ",UnitFromVolume=" + UnitFromVolume.ToString() + ",DealerEndConversion=" + dealerEndCte.ToString();
+            areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, strLoginId, valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
         }
         
         if (isMappedTimeJourneyTable == string.Empty)

@@ -665,7 +665,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
             sqlConn.Open();
             // Only sales not yet uploaded, without an invoice id, and whose detail lines all have
             // a SKU id are chosen; one detail without a SKU keeps the whole sale back.
-            query = " SELECT TorrarixSalesMaster.ID, TorrarixSalesMaster.DistributorId, [TorrarixOrderid], [DistOrderID], [InvoiceID], ERPCode + '_' + [DistInvoiceID] AS DistInvoiceID, CONVERT(char(10), ForDate,126) as ForDate, [OutletID],[DistOutletCode],[SelsalixOutletID], Amount, [Discount],[Mode] ,[Location] ,1 as PJPOutlet,[VariableDiscount] ,[ApplyScheme],[Status]  from TorrarixSalesMaster, PDistributor  where TorrarixSalesMaster.distributorid = PDistributor.distributorid and isuploaded = 0 and (OutletId is not null or OutletId != '' or OutletId!=0) and (invoiceId is null or invoiceid = '') and TorrarixSalesMaster.id in (select salesmasterid from TorrarixSalesDetails where (skuid is not null or skuid !='' or skuid != 0) and salesmasterid not in (  select salesmasterid from TorrarixSalesDetails where (skuid is null or skuid = '' or skuid = 0))) ";
+            query = " SELECT TorrarixSalesMaster.ID, TorrarixSalesMaster.DistributorId, [TorrarixOrderid], [DistOrderID], [InvoiceID], ERPCode + '_' + [DistInvoiceID] AS DistInvoiceID, CONVERT(char(10), ForDate,126) as ForDate, [OutletID],[DistOutletCode],[SelsalixOutletID], Amount, [Discount],[Mode] ,[Location] ,1 as PJPOutlet,[VariableDiscount] ,[ApplyScheme],[Status]  from TorrarixSalesMaster, PDistributor  where TorrarixSalesMaster.distributorid = PDistributor.distributorid and isuploaded = 0 and (OutletId is not null and OutletId != '' and OutletId!=0) and (invoiceId is null or invoiceid = '') and TorrarixSalesMaster.id in (select salesmasterid from TorrarixSalesDetails where (skuid is not null or skuid !='' or skuid != 0) and salesmasterid not in (  select salesmasterid from TorrarixSalesDetails where (skuid is null or skuid = '' or skuid = 0))) ";
             SqlCommand cmdMasterList = new SqlCommand(query, sqlConn);
             masterReader = cmdMasterList.ExecuteReader();
             // The master reader holds sqlConn open for the whole loop, so detail, payment and
@@ -844,7 +844,7 @@ public partial class TorrarixUtilities : System.Web.UI.Page
 
                         value = detailReader["ChequeDate"].ToString();
                         xmlInvoiceFulFilment.WriteStartElement("checkdate");
-                        xmlInvoiceFulFilment.WriteValue(value.Substring(0, 10));
+                        xmlInvoiceFulFilment.WriteValue(value.Length > 10 ? value.Substring(0, 10) : value);
                         xmlInvoiceFulFilment.WriteFullEndElement();
                         xmlInvoiceFulFilment.WriteWhitespace("\n");
 

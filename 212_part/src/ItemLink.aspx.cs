@@ -556,7 +556,7 @@ public partial class ItemLink : System.Web.UI.Page
                 }
                 if (distributorlevelname != "")
                 {
-                    AreaWhere = AreaWhere + " and pdistributor." + distributorlevelname + "ID = ''" + EscapeSqlLiteral(EscapeSqlLiteral(ddlState.SelectedValue)) + "''";
+                    AreaWhere = AreaWhere + " and pdistributor." + distributorlevelname + "ID = '" + EscapeSqlLiteral(ddlState.SelectedValue) + "'";
                 }
                 else
                 {
@@ -783,6 +783,13 @@ public partial class ItemLink : System.Web.UI.Page
         catch (OdbcException Ex)
         {
             exp.WriteToLog("ItemLink.aspx.cs:In FillGrid() Function", Ex.ToString());
+        }
+        finally
+        {
+            if (conn.State == ConnectionState.Open)
+            {
+                conn.Close();
+            }
         }
         #endregion
     }
@@ -1769,6 +1776,13 @@ public partial class ItemLink : System.Web.UI.Page
         catch (OdbcException Ex)
         {
             exp.WriteToLog("Itemlink.aspx.cs :btnExcel_Click()", Ex.ToString());
+        }
+        finally
+        {
+            if (conn.State == ConnectionState.Open)
+            {
+                conn.Close();
+            }
         }
     }
     #endregion            

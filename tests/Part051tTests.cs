@@ -42,4 +42,22 @@ public class Part051tTests
         Assert.Contains(name, kept);
         Assert.Contains(area, kept);
     }
+    // Upload fulfilled orders: a sale paid by a cheque with no date is sent; a sale with no outlet is not.
+    [Fact]
+    public async Task UploadFulfilledOrdersSendsAChequeSaleWithoutDateAndSkipsOneWithoutOutlet()
+    {
+        string dist = NewId();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode) VALUES (@p0, '051 Dist', 'E051')", dist);
+        int sent = Convert.ToInt32(Run("INSERT INTO TorrarixSalesMaster (DistributorId, OutletID, TorrarixOrderid, DistInvoiceID, ForDate, Amount, Mode, IsUploaded) VALUES (@p0, '7', 'O051', 'I051', '2025-03-01', 10, 'check', 0); SELECT MAX(ID) FROM TorrarixSalesMaster", dist));
+        int kept = Convert.ToInt32(Run("INSERT INTO TorrarixSalesMaster (DistributorId, OutletID, TorrarixOrderid, DistInvoiceID, ForDate, Amount, Mode, IsUploaded) VALUES (@p0, '', 'O051', 'J051', '2025-03-01', 10, 'check', 0); SELECT MAX(ID) FROM TorrarixSalesMaster", dist));
+        foreach (var id in new[] { sent, kept })
+        {
+            Run("INSERT INTO TorrarixSalesDetails (SalesMasterID, SkuID, Units, Rate) VALUES (@p0, '1', 2, 5)", id);
+            Run("INSERT INTO TorrarixSalesPayment (SalesMasterID, ChequeNo, ChequeDate) VALUES (@p0, '051', NULL)", id);
+        }
+        using var browser = await Browser.AdminOnScreen("30.000", "1514.000", "TorrarixUtilities.aspx");
+        await browser.Post("btnSync", ("cblistProcessFlow$4", "5"));
+        Assert.True(Convert.ToBoolean(Run("SELECT IsUploaded FROM TorrarixSalesMaster WHERE ID = @p0", sent)));
+        Assert.False(Convert.ToBoolean(Run("SELECT IsUploaded FROM TorrarixSalesMaster WHERE ID = @p0", kept)));
+    }
 }

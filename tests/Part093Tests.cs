@@ -54,4 +54,23 @@ public class Part093Tests
         Assert.DoesNotContain(tag + "New" + dist, page);
         Assert.DoesNotContain(tag + "Linked" + other, page);
     }
+    // A search with a region chosen (setting pdistributorstate: the distributor's RegionId) lists that region's items.
+    [Fact]
+    public async Task SearchWithARegionListsItsDistributorsNewItems()
+    {
+        string area = NewId(), dist = NewId(), region = NewId();
+        var tag = "P093" + area.Substring(7);
+        Sql("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p0, @p1)", Admin, area);
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaAlias, AreaParentId) VALUES (@p0, @p1, @p1, @p2)", area, tag + "Area", area + ",");
+        Sql("INSERT INTO AreaLevelMaster (AreaId, RegionId, Region) VALUES (@p0, @p1, @p2)", area, region, "0 " + tag + "Region");
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1)", dist, tag + "Dist");
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, UserId, AreaId, RegionId, IsActive) VALUES (@p0, @p1, @p0, @p2, @p3, 1)", dist, tag + "Dist", area, region);
+        Sql("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '1', @p1)", dist, Admin);
+        Sql("INSERT INTO ItemLink (DistributorId, Code, Name, TargetId) VALUES (@p0, @p1, @p2, NULL)", dist, "N" + dist, tag + "New");
+
+        using var browser = await Browser.AdminOnScreen("20.000", "1930.000", "ItemLink.aspx");
+        Assert.Contains($"<option value=\"{region}\">", browser.Html);
+        var page = await browser.Post("btSearch", ("ddlState", region), ("cmbDistributor", dist), ("rbnType", "New"));
+        Assert.Matches("<td>N" + dist + "</td>\\s*<td>" + tag + "New</td>", page);
+    }
 }

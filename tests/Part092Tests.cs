@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
@@ -69,6 +70,27 @@ public class Part092Tests
         using var cmd = new SqlCommand("SELECT ItemId FROM SelsalixItemMDMIntegration WHERE MDMID = @p0", check);
         cmd.Parameters.AddWithValue("@p0", mdm);
         Assert.Equal(item, Convert.ToString(cmd.ExecuteScalar()));
+    }
+
+    [Fact]
+    public async Task MDMItemLinkLinksTheTickedSoundexCandidate()
+    {
+        string tag = new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(6).ToArray()), mdm = "M" + tag, item = NumId(), other = NumId();
+        string name = "Qbdf" + tag, candidate = name + "Two";
+        using (var conn = Db())
+        {
+            Run(conn, "INSERT INTO MDMItem (ID, NAME, Volume__c) VALUES (@p0, @p1, '750')", mdm, name);
+            Run(conn, "INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p1), (@p2, @p3)", item, name, other, candidate);
+        }
+        using var browser = await Open("20.000", "1921.000", "MDMItemLink.aspx");
+        var page = await browser.Open("MDMItemLink.aspx?MDMID=" + mdm);
+        var box = Regex.Match(page, "name=\"(CheckBoxList1\\$\\d+)\"[^>]*/?>\\s*<label[^>]*>" + candidate + "<").Groups[1].Value;
+        Assert.NotEqual("", box);
+        Assert.Contains("btnSelectedRecord", await browser.Post("btUpdate", (box, other)));
+        using var check = Db();
+        using var cmd = new SqlCommand("SELECT ItemId FROM SelsalixItemMDMIntegration WHERE MDMID = @p0", check);
+        cmd.Parameters.AddWithValue("@p0", mdm);
+        Assert.Equal(other, Convert.ToString(cmd.ExecuteScalar()));
     }
 
     [Fact]

@@ -144,15 +144,18 @@ public partial class MDMItemLink : System.Web.UI.Page
             string itemId = string.Empty;
             string itemSrcId = string.Empty;
 
-            if (!string.IsNullOrEmpty(hdfItemid.Value))
+            if (!string.IsNullOrEmpty(hdfItemid.Value) || !string.IsNullOrEmpty(CheckBoxList1.SelectedValue))
             {
                 itemId = hdfItemid.Value;
 
                 if (!string.IsNullOrEmpty(CheckBoxList1.SelectedValue))
+                {
                     itemSrcId = CheckBoxList1.SelectedValue;
+                    itemId = itemSrcId;
+                }
 
                 query = string.Format("insert into dbo.SelsalixItemMDMIntegration(ItemId,MDMID) " 
-                    + "values('{0}','{1}')", hdfItemid.Value.Replace("'", "''"), MDMID.Replace("'", "''"));
+                    + "values('{0}','{1}')", itemId.Replace("'", "''"), MDMID.Replace("'", "''"));
 
                 Session["ErrorPosition"] = "Before OdbcConnection";
                 cmGen.ExecuteSQLStmt(connectionString, query);

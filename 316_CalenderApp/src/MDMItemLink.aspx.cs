@@ -154,8 +154,8 @@ public partial class MDMItemLink : System.Web.UI.Page
     }
                 
     /// <summary>
-    /// Records the link between the local item found on load and this MDM id, then clicks the
-    /// opener's refresh button and closes the window. It does nothing when no local item was found.
+    /// Records the link between the ticked candidate, else the local item found on load, and this MDM id, then clicks the
+    /// opener's refresh button and closes the window. It does nothing when neither is there.
     /// </summary>
     protected void btUpdate_Click(object sender, EventArgs e)
     {
@@ -165,13 +165,14 @@ public partial class MDMItemLink : System.Web.UI.Page
             string RankCode = string.Empty;
             string ItemName = string.Empty;
             string ItemId;
-            if (!string.IsNullOrEmpty(hdfItemid.Value))
+            if (!string.IsNullOrEmpty(hdfItemid.Value) || !string.IsNullOrEmpty(CheckBoxList1.SelectedValue))
             {
                 ItemId = hdfItemid.Value ;
 
                 if (!string.IsNullOrEmpty(CheckBoxList1.SelectedValue))
                 {
                     ItemName = CheckBoxList1.SelectedValue;
+                    ItemId = ItemName;
                 }
                 // Both values go inside quoted literals, so their single quotes are doubled.
                 query = string.Format("insert into dbo.SelsalixItemMDMIntegration(ItemId,MDMID) values('{0}','{1}')", ItemId.Replace("'", "''"), MDMID.Replace("'", "''"));

@@ -138,8 +138,7 @@ public partial class CustomerBrandLink : System.Web.UI.Page
                 string strCustomerId = hdfCustomerid.Value.ToString().Remove(0, 1);
                 conn.Open();
                 // The same query is run once per grid row, so the number of queries grows with the
-                // number of brands. Each reader is left open on the shared connection until that
-                // connection closes.
+                // number of brands. Each reader is closed before the next row's query.
                 foreach (GridViewRow gr in grdBrand.Rows)
                 {
                     cmd = new OdbcCommand();

@@ -150,6 +150,7 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
                     lblRecentCriteria.Text = dr["criteria"].ToString();
                     RecentReportParameter = dr["parameter"].ToString();
                 }
+                dr.Close();
                 txtNDays.Text = RecentReportParameter.Split(',')[2].Trim('\'');
                 btnGenerate_Click(sender, e);
             }

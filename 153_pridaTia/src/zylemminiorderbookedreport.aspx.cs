@@ -933,6 +933,7 @@ namespace pridaTia
                 Session["dtTimeStamp"] = dtTimeStamp;
                 Session["fvrowGrp" + dtTimeStamp] = "";
                 Session["selection" + dtTimeStamp] = viewerStateUI;
+                con.Close();
 
             }
             catch (Exception Ex)

@@ -242,6 +242,7 @@ public class Part015Tests
             ("@P", party), ("@U", long.Parse(salesman)));
         Run("INSERT INTO PCustomer (CustomerId, Party, Area, Branch, LICENCETYPE, LICENCENO) VALUES (@C, 'Sharma Store', 'North', 'Pune', 'Retail', 'L1')", ("@C", customer));
         Run("INSERT INTO CustomerDivisionSalesman (CustomerId, UserId) VALUES (@C, @U)", ("@C", customer), ("@U", salesman));
+        Run("INSERT INTO UserMaster (Id, Name, Address, Type, IsActive) VALUES (@U, '015 Salesman', 'Mill Lane', 2, 1)", ("@U", salesman));
         var browser = await OpenFromMenu("20.000", "1156.000", "SelrarenNewPartyLinking.aspx?partyid=&RouteId=");
         // The new parties' list opens it on the party, with the outlet's name to look for.
         await browser.Open($"SelrarenNewPartyLinking.aspx?partyid={party}&RouteId=&outletName=Sharma%20Stores");
@@ -258,6 +259,14 @@ public class Part015Tests
         var result = await browser.Post("btnAdd", ("txtSearch", ""), ("rblOutletName", customer));
         Assert.Contains("getElementById('btnGo').click()", result);
         Assert.Equal(customer, Row("SELECT targetId FROM SelrarenNewParty WHERE partyid = @P", ("@P", party))[0]);
+    }
+
+    [Fact]
+    public async Task NewPartysCandidateShowsItsSalesmansAddress()
+    {
+        var (browser, _, customer) = await NewPartyPage();
+        using var _ = browser;
+        Assert.Matches($"value=\"{customer}\"[^>]*/><label[^>]*>Sharma Store,North,Pune,Retail,L1,\\[ Mill Lane \\]</label>", browser.Html);
     }
 
     [Fact]

@@ -126,7 +126,7 @@ public partial class SelrarenNewPartyDetails : System.Web.UI.Page
             // Candidates are matched by SOUNDEX on the party name, so names that sound alike are
             // listed as well as exact matches.
             string strSelect = "Select distinct pcustomer.CustomerId, pcustomer.party+','+pcustomer.AREA+','+pcustomer.BRANCH+','+pcustomer.LICENCETYPE+','+ pcustomer.LICENCENO + ',[ '+usermaster.Address+' ]' as Party from pcustomer,usermaster where customerid in" +
-                               "(select customerid from customerdivisionsalesman where  UserId = @UserId )and soundex(pcustomer.Party) = soundex(@OutletName) ";
+                               "(select customerid from customerdivisionsalesman where  UserId = @UserId ) and usermaster.Id = @UserId and soundex(pcustomer.Party) = soundex(@OutletName) ";
             sqlCmd = new SqlCommand(strSelect, sqlConn);
             sqlCmd.Parameters.AddWithValue("@UserId", Convert.ToString(Session["SelrarenNewPartyUserId"]));
             sqlCmd.Parameters.AddWithValue("@OutletName", strSearch ?? "");

@@ -126,6 +126,21 @@ public class Part090bTests
     }
 
     [Fact]
+    public async Task TsmRouteLinkListsARouteOnceThoughLinkedOnTwoDays()
+    {
+        string tsm = NewId(), tag = tsm.Substring(7);
+        Sql("INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 2, 1)", tsm, "P090 TSM " + tag);
+        Sql("INSERT INTO OrganizationTree (UserId, ParentId) VALUES (@p0, @p1)", tsm, Admin);
+        var route = Sql("INSERT INTO RouteMaster (Name, Alias, Active) VALUES (@p0, @p0, 1); SELECT SCOPE_IDENTITY()", "P090 Route " + tag).ToString();
+        Sql("INSERT INTO TSMRouteLink VALUES (@p0, '2024-03-01', @p1), (@p0, '2024-03-02', @p1)", tsm, route);
+
+        using var browser = await Open("20.000", "1907.000", "TsmRouteLink.aspx");
+        var page = await browser.Post("btnGo", ("ddlTsm", tsm), ("ddlMonthYear", "Mar-2024"), ("rblFormat", "0"));
+        var day = Regex.Match(page, "<td>2024-03-01</td>\\s*<td>\\s*<select(?:(?!</select>).)*</select>", RegexOptions.Singleline).Value;
+        Assert.Single(Regex.Matches(day, $"value=\"{route}\""));
+    }
+
+    [Fact]
     public async Task TsmRouteLinkWithoutATsmIsRefused()
     {
         using var browser = await Open("20.000", "1907.000", "TsmRouteLink.aspx");

@@ -69,4 +69,32 @@ public class Part264Tests
             Sql("DELETE FROM MobileAppUserActivation WHERE UserId = @p0", executive);
         }
     }
+
+    // A distributor and a retailer may share a number: the reopened day lists both.
+    [Fact]
+    public async Task MonthlyJourneyPlanReopensADayWithADistributorAndARetailerOfOneNumber()
+    {
+        string executive = Executive("264 Shared " + Random.Shared.Next(1000000, 9999999));
+        int id = Random.Shared.Next(1000000, 100000000);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, IsActive) VALUES (@p0, '264 Depot', 1); INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, '264 Shop', 1)", id.ToString().PadLeft(15, '0'));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "1903.000", "MonthlyJourneyPlan.aspx");
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlExecutive"), ("ddlExecutive", executive));
+            var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(1).AddDays(7);
+            (string, string)[] pick = { ("__EVENTTARGET", "Calendar1"), ("__EVENTARGUMENT", (day - new DateTime(2000, 1, 1)).Days.ToString()), ("rblResult", "0") };
+            await browser.Post("__LASTFOCUS", pick);
+            await browser.Post("btnAdd", ("txtSearch", "Dist:264 Depot - () [" + id + "]"), ("rblResult", "0"));
+            await browser.Post("btnAdd", ("txtSearch", "Ret:264 Shop - () [" + id + "]"), ("rblResult", "0"));
+            await browser.Post("btnSave", ("rblResult", "0"));
+            var page = await browser.Post("__LASTFOCUS", pick);
+            Assert.Contains("value=\"Update\"", page);
+            Assert.Contains("Ret:264 Shop", page);
+            Assert.Contains("Dist:264 Depot", page);
+        }
+        finally
+        {
+            Sql("DELETE FROM MobileAppUserActivation WHERE UserId = @p0", executive);
+        }
+    }
 }

@@ -345,7 +345,7 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                 if (btnSave.Text == "Save")
                 {
                     query = "insert into MJPMaster(ExecutiveID,MonthYear,CreatedByID,CreatedDateTime,EditedByID,EditedDateTime,IsActive)" +
-                        "values(?,?,?,?,null,null,?)";
+                        " OUTPUT INSERTED.ID values(?,?,?,?,null,null,?)";
                     conn.Open();
                     cmd = new OdbcCommand(query, conn);
                     cmd.Parameters.AddWithValue("?", ddlExecutive.SelectedValue);
@@ -353,14 +353,9 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                     cmd.Parameters.AddWithValue("?", Session["UserId"].ToString());
                     cmd.Parameters.AddWithValue("?", DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss"));
                     cmd.Parameters.AddWithValue("?", 1);
-                    cmd.ExecuteNonQuery();
+                    // The insert hands back the new header's own ID.
+                    MJPMasterId = Convert.ToString(cmd.ExecuteScalar());
                     conn.Close();
-
-                    // The new header is read back as the largest ID. This depends on IDs
-                    // increasing with each insert and on no other MJPMaster insert landing between
-                    // the two statements.
-                    strSqlQuery = "SELECT TOP(1) ID FROM MJPMaster ORDER BY 1 DESC";
-                    MJPMasterId = genClass.ReturnScaler(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], strSqlQuery);
                 }
 
                 if (btnSave.Text == "Update")
@@ -638,8 +633,14 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                 {
                     for (int i = 0; i < rowCount; i++)
                     {
-                        // The key is the stored EntityTypeID and the value is its EntityType code.
-                        myDict.Add(ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][0].ToString());
+                        // The key is the stored EntityTypeID and the value its EntityType codes: a
+                        // distributor and a retailer of the same id share one key, "1,2".
+                        string dictKey = ds.Tables[0].Rows[i][1].ToString();
+                        string dictType = ds.Tables[0].Rows[i][0].ToString();
+                        if (myDict.ContainsKey(dictKey))
+                            myDict[dictKey] = myDict[dictKey] + "," + dictType;
+                        else
+                            myDict.Add(dictKey, dictType);
                     }
 
                     foreach (KeyValuePair<string, string> item in myDict)

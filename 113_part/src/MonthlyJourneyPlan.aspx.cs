@@ -152,17 +152,15 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
             {
 
                 query = "insert into MJPMaster(ExecutiveID,MonthYear,CreatedByID,CreatedDateTime,EditedByID,EditedDateTime,IsActive)" +
-                    "values(?,?,?,?,'','',1)";
+                    " OUTPUT INSERTED.ID values(?,?,?,?,'','',1)";
                 conn.Open();
                 cmd = new OdbcCommand(query, conn);
                 cmd.Parameters.AddWithValue("@ExecutiveID", ddlExecutive.SelectedValue);
                 cmd.Parameters.AddWithValue("@MonthYear", MonthOfCalendarpage.ToString("dd-MMM-yyyy"));
                 cmd.Parameters.AddWithValue("@CreatedByID", Session["UserId"].ToString());
                 cmd.Parameters.AddWithValue("@CreatedDateTime", DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss"));
-                cmd.ExecuteNonQuery();
+                MJPMasterId = Convert.ToString(cmd.ExecuteScalar());
                 conn.Close();
-                strSqlQuery = "SELECT TOP(1) ID FROM MJPMaster ORDER BY 1 DESC";
-                MJPMasterId = genClass.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
             }
             #endregion
 
@@ -215,6 +213,10 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
                     EntityType = 1;
                     int myStart = strItems.IndexOf("[") + 1;
                     int myEnd = strItems.IndexOf("]", myStart);
+                    if (myEnd < myStart)
+                    {
+                        continue;
+                    }
                     EntityTypeId = strItems.Substring(myStart, myEnd - myStart);
                 }
                 else if (strItems.Contains("Ret"))
@@ -222,6 +224,10 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
                     EntityType = 2;
                     int myStart = strItems.LastIndexOf("[") + 1;
                     int myEnd = strItems.IndexOf("]", myStart);
+                    if (myEnd < myStart)
+                    {
+                        continue;
+                    }
                     EntityTypeId = strItems.Substring(myStart, myEnd - myStart);
                 }
 
@@ -390,7 +396,12 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
         {
             for (int i = 0; i < Cnt; i++)
             {
-                myDict.Add(ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][0].ToString());
+                string dictKey = ds.Tables[0].Rows[i][1].ToString();
+                string dictType = ds.Tables[0].Rows[i][0].ToString();
+                if (myDict.ContainsKey(dictKey))
+                    myDict[dictKey] = myDict[dictKey] + "," + dictType;
+                else
+                    myDict.Add(dictKey, dictType);
             }
             #region Bind the MJP List Data
 
@@ -513,7 +524,7 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
                     {
                         strSqlQuery = "select distinct Name from SUBGROUPMASTER where id='" + dr["EntityTypeId"].ToString().PadLeft(15, '0') + "'";
                         string Id = genClass.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"],strSqlQuery);
-                        strValueOther += Id + ",";
+                        strValueOther += HttpUtility.HtmlEncode(Id) + ",";
                     }
                 }
             }

@@ -1127,6 +1127,10 @@ public partial class EvaluationDetails : System.Web.UI.Page
             FillData(intEvaluationMasterID, evqamid);
 
         }
+        else
+        {
+            Session["EvaluationQuestionAnswersMasterID"] = null;
+        }
     }
 
     protected void dropdownlistArea_SelectedIndexChanged(object sender, System.EventArgs e)
@@ -1203,14 +1207,20 @@ public partial class EvaluationDetails : System.Web.UI.Page
             if (rt.CurrentRating <= RatingMinValue)
             {
                 RequiredFieldValidator rfv = (RequiredFieldValidator)Wizard1.FindControl("RFVComment_" + questionID);
-                rfv.Visible = true;
-                rfv.IsValid = true;
+                if (rfv != null)
+                {
+                    rfv.Visible = true;
+                    rfv.IsValid = true;
+                }
             }
             else
             {
                 RequiredFieldValidator rfv = (RequiredFieldValidator)Wizard1.FindControl("RFVComment_" + questionID);
-                rfv.Visible = false;
-                rfv.IsValid = false;
+                if (rfv != null)
+                {
+                    rfv.Visible = false;
+                    rfv.IsValid = false;
+                }
            }
         }
         catch (Exception)
@@ -1821,13 +1831,20 @@ public partial class EvaluationDetails : System.Web.UI.Page
                     }
                 else
                 {
-                    strQuery = "select isnull(max(ID),0) from EvaluationQuestionAnswersMaster";
+                    strQuery = "Insert into EvaluationQuestionAnswersMaster(ID,EvaluatorID, UserId,CreatedDate,ModifiedDate,EvaluationComplete,EvaluationMasterID) select isnull(max(ID),0) + 1,'" +
+                         strLoginId + "','" + SqlText(strUserId) + "',getdate(),getdate(),0," + intEvaluationMasterID + " from EvaluationQuestionAnswersMaster with (tablockx)";
+                    bool isInsert = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
+                    if (!isInsert)
+                    {
+                        throw new Exception("Error while executing Query."+ strQuery);
+                    }
+
+                    strQuery = "select isnull(max(ID),0) from EvaluationQuestionAnswersMaster where EvaluatorID='" + strLoginId + "'";
                     strMaxId = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
 
                     if (strMaxId.Length > 0)
                     {
                         intEvaluationQuestionAnswersMasterID = Convert.ToInt32(strMaxId);
-                        intEvaluationQuestionAnswersMasterID++;
                     }
                     else
                     {
@@ -1835,14 +1852,6 @@ public partial class EvaluationDetails : System.Web.UI.Page
                     }
 
                     Session["EvaluationQuestionAnswersMasterID"] = intEvaluationQuestionAnswersMasterID;
-
-                    strQuery = "Insert into EvaluationQuestionAnswersMaster(ID,EvaluatorID, UserId,CreatedDate,ModifiedDate,EvaluationComplete,EvaluationMasterID) values(" +
-                         intEvaluationQuestionAnswersMasterID + ",'" + strLoginId + "','" + SqlText(strUserId) + "',getdate(),getdate(),0," + intEvaluationMasterID + ")";
-                    bool isInsert = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
-                    if (!isInsert)
-                    {
-                        throw new Exception("Error while executing Query."+ strQuery);
-                    }
                 }
             }
             else

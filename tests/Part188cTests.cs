@@ -27,6 +27,19 @@ public class Part188cTests
     }
 
     [Fact]
+    public async Task PointsThatAreNoNumberAreRefusedWithAMessage()
+    {
+        int n = Random.Shared.Next(1000000, int.MaxValue);
+        string tag = n.ToString(), brand = n.ToString().PadLeft(15, '0');
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p0, @p1, @p0, @p2)", brand, "P188c Item " + tag, "P188c Brand " + tag);
+        using var browser = await Browser.AdminOnScreen("10.000", "4790.000", "PointsDefination.aspx");
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-Apr-2026"), ("txtTodate", "30-Apr-2026"));
+        var box = Regex.Match(page, "P188c Brand " + tag + "</span>.*?name=\"([^\"]+txtPOINTS)\"", RegexOptions.Singleline);
+        page = await browser.Post("btnupdate", (box.Groups[1].Value, "five"));
+        Assert.Contains("Points could not be updated. Please check the values entered.", page);
+    }
+
+    [Fact]
     public async Task GoWithoutDatesIsRefused()
     {
         using var browser = await Browser.AdminOnScreen("10.000", "4790.000", "PointsDefination.aspx");

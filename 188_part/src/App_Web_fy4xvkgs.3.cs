@@ -224,7 +224,7 @@ public class PointsDefination : System.Web.UI.Page, System.Web.SessionState.IReq
                                 this.Cmdodbc.Parameters.AddWithValue("@FromDate", ((string)(this.Session["strFromDate"])));
                                 this.Cmdodbc.Parameters.AddWithValue("@ToDate", ((string)(this.Session["strToDate"])));
                                 this.Cmdodbc.Parameters.AddWithValue("@ClassificationID", classificationId);
-                                this.Cmdodbc.Parameters.AddWithValue("@InsertBy", this.Session["UserId"].ToString());
+                                this.Cmdodbc.Parameters.AddWithValue("@InsertBy", this.Session["UserId"].ToString().PadLeft(15, '0'));
                                 this.Cmdodbc.Connection = this.ConnOdbc;
                                 this.ConnOdbc.Open();
                                 this.Cmdodbc.ExecuteNonQuery();
@@ -245,6 +245,7 @@ public class PointsDefination : System.Web.UI.Page, System.Web.SessionState.IReq
         }
         catch (System.Exception ex) {
             this.exp.WriteToLog("PointsDefination.aspx.cs :btnupdate_Click ", ex.ToString());
+            this.lblerrMessage.Text = "Points could not be updated. Please check the values entered.";
         }
     }
     
@@ -434,7 +435,8 @@ public class PointsDefination : System.Web.UI.Page, System.Web.SessionState.IReq
             // keep the default enabled state. The comparison is on text. The labels show SQL style
             // 106 with dashes (dd-MMM-yyyy), so the typed dates must be in that same form to
             // match.
-            if ((double.Parse(pointsBox.Text) > 0)) {
+            double shownPoints;
+            if ((double.TryParse(pointsBox.Text, out shownPoints) && (shownPoints > 0))) {
                 if (((fromDateLabel.Text == ((string)(this.Session["strFromDate"]))) && (toDateLabel.Text == ((string)(this.Session["strToDate"]))))) {
                     pointsBox.Enabled = true;
                 }

@@ -62,13 +62,15 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
     private DataTable GetData( SqlCommand cmd )
     {
         DataTable dt = new DataTable();
-        SqlConnection con = new SqlConnection( System.Configuration.ConfigurationSettings.AppSettings[ "SqlConnectionString" ] );
-        SqlDataAdapter sda = new SqlDataAdapter();
-        cmd.CommandType = CommandType.Text;
-        cmd.Connection = con;
-        con.Open();
-        sda.SelectCommand = cmd;
-        sda.Fill( dt );
+        using( SqlConnection con = new SqlConnection( System.Configuration.ConfigurationSettings.AppSettings[ "SqlConnectionString" ] ) )
+        {
+            SqlDataAdapter sda = new SqlDataAdapter();
+            cmd.CommandType = CommandType.Text;
+            cmd.Connection = con;
+            con.Open();
+            sda.SelectCommand = cmd;
+            sda.Fill( dt );
+        }
         return dt;
     }
     private void DataBindToGrid()
@@ -130,10 +132,12 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
             query = string.Empty;
             query = "select distinct sales.DistributorId,sales.VoucherNumber,sales.CustomerId,sales.ItemId,sales.SaleQuantity,itemlink.Name,itemlink.Code, BatchNumber \r\n" +
                         "                        from sales left outer join itemlink on itemlink.code=sales.itemcode and sales.DistributorId=itemlink.DistributorId left join SALESADDITIONALBATCHDETAILS on SALESADDITIONALBATCHDETAILS.DistributorId=sales.distributorid and SALESADDITIONALBATCHDETAILS.VoucherNumber=sales.VoucherNumber and SALESADDITIONALBATCHDETAILS.ItemCode=SALES.ItemCode\r\n" +
-                        "                        where sales.vouchernumber=@VoucherNumber and sales.distributorid=@DistributorId and itemlink.distributorid=@DistributorId";
+                        "                        where sales.vouchernumber=@VoucherNumber and sales.distributorid=@DistributorId and itemlink.distributorid=@DistributorId\r\n" +
+                        "                        and sales.distributorid in (select DistributorId from dbo.PDistributor where UserId = @UserId)";
             SqlCommand cmd = new SqlCommand( query );
             cmd.Parameters.AddWithValue( "@VoucherNumber", voucherNo );
             cmd.Parameters.AddWithValue( "@DistributorId", distributorID );
+            cmd.Parameters.AddWithValue( "@UserId", ( object )strUserId ?? DBNull.Value );
             cmd.CommandTimeout = 0;
             dtsales = GetData( cmd );
             Session[ "dt" ] = dtsales;
@@ -204,7 +208,11 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
             }
 
             catch( Exception ex )
-            { }
+            {
+                Trace.Warn( "SalesAdditionalBatchDetails", "Saving batch details failed.", ex );
+                errLabel.ForeColor = System.Drawing.Color.Red;
+                errLabel.Text = "Unable to save batch details.";
+            }
 
         }
         else

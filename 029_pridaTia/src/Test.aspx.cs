@@ -333,12 +333,11 @@ public class Test : System.Web.UI.Page {
                                 strReFormate = strVoucher;
                                 oDS.Tables[0].Rows[i][j] = strReFormate;
                             }
-                            if (Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "" && oDS.Tables[0].Columns.Contains("CHALAN")) {
+                            if (oDS.Tables[0].Columns.Contains("CHALAN") && Convert.ToString(oDS.Tables[0].Rows[i]["CHALAN"]) == "") {
                                 string strBar = "UNKNOWN";
                                 DataRow oDR = oDS.Tables[0].Rows[i];
                                 oDR["CHALAN"] = strBar;
                                 oDR.AcceptChanges();
-                                oDS.Tables[0].Rows[i].ItemArray.SetValue(strBar, 3);
                                 oDS.Tables[0].AcceptChanges();
                             }
                         }

@@ -59,6 +59,8 @@ public class Part264Tests
             // Saved, then the day reopened from the calendar and saved a second time with one more entry: one plan, both visits.
             await browser.Post("btnSave", ("rblResult", "0"));
             Assert.Contains("value=\"Update\"", await browser.Post("__LASTFOCUS", pick));
+            // A typed entry without a bracketed id is passed over, not the end of the save.
+            await browser.Post("btnAdd", ("txtSearch", "Dist 264 typed"), ("rblResult", "0"));
             await browser.Post("btnAdd", ("txtSearch", "Dist:264 Store - (" + store + ") [" + store + "]"), ("rblResult", "0"));
             await browser.Post("btnSave", ("rblResult", "0"));
             Assert.Equal(depot + "," + store, Sql("SELECT STRING_AGG(d.EntityTypeID, ',') WITHIN GROUP (ORDER BY d.EntityTypeID) FROM MJPMasterDetails d INNER JOIN MJPMaster m ON m.ID = d.MJPMasterID WHERE m.ExecutiveID = @p0 AND d.PlannedDate = @p1", executive, day));

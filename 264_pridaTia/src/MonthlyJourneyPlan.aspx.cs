@@ -417,12 +417,16 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                     // "Dist" is type 1 before "Ret" (type 2) is checked. The id is the text
                     // between the brackets, so "Dist:ABC - North(E1) [123]" gives "123".
                     // Search-box entries are parsed the same way, so they must carry the same tag
-                    // and bracketed id.
+                    // and bracketed id. An entry without a bracketed id is not saved.
                     if (EntityName.Contains("Dist"))
                     {
                         EntityType = 1;
                         int start = EntityName.IndexOf("[") + 1;
                         int end = EntityName.IndexOf("]", start);
+                        if (end < start)
+                        {
+                            continue;
+                        }
                         EntityTypeId = EntityName.Substring(start, end - start);
 
                     }
@@ -433,6 +437,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                         // last '['. Route entries end in "] " and still yield the id.
                         int start = EntityName.LastIndexOf("[") + 1;
                         int end = EntityName.IndexOf("]", start);
+                        if (end < start)
+                        {
+                            continue;
+                        }
                         EntityTypeId = EntityName.Substring(start, end - start);
                     }
                     if (btnSave.Text == "Save")

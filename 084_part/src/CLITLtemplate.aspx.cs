@@ -432,7 +432,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                 }
                                 foreach (string strSplit in sArray)
                                 {
-                                    isValidRow = TemplateValidation.IsCompulsory(strSplit);
+                                    isValidRow = TemplateValidation.IsCompulsory(strSplit) && isValidRow;
                                 }
                                 if (!isValidRow)
                                 {
@@ -501,7 +501,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                 string[] sArray = sFieldName.Split(Convert.ToChar("|"));
                                 foreach (string strSplit in sArray)
                                 {
-                                    isValidRow = TemplateValidation.IsBit(strSplit);
+                                    isValidRow = TemplateValidation.IsBit(strSplit) && isValidRow;
                                 }
                                 if (BaseTable == "SCHEMEMASTER" && BaseTableColumn == "AdditionalRebate" && sFieldName == "1")
                                 {
@@ -1149,7 +1149,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                             curr_field_name_SchemeSlabsValue = drSlabs[k]["ColumnName"].ToString();
                             curr_field_name_SchemeSlabsValue4 = drSlabs[k]["ColumnName"].ToString();
 
-                            if (curr_field_name_SchemeSlabsValue != "LiftingQuantity")
+                            if (curr_field_name_SchemeSlabsValue != "LiftingQuantity" && HttpContext.Current.Session["SlabCount"] is int)
                             {
                                 TotalSchemeSlabsCount = (int)HttpContext.Current.Session["SlabCount"];
                                 curr_field_name_SchemeSlabsValue2 = row1[curr_field_name_SchemeSlabsValue4].ToString();
@@ -1181,7 +1181,6 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                         {
                             for (int k = 0; k <= drColumnscolSourceValue.GetUpperBound(0); k++)
                             {
-                                curr_field_name_SchemeSlabsValue = drSlabs[k]["ColumnName"].ToString();
                                 colSourceValue = drColumnscolSourceValue[k]["ColumnName"].ToString();
                                 SchemeSlabsCol = drColumnscolSourceValue[k]["ColumnName"].ToString();
                                 curr_field_name_SchemeSlabsValue6 = row1[SchemeSlabsCol].ToString();
@@ -1196,7 +1195,6 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                         {
                             for (int k = 0; k <= drColumnscolDependValue.GetUpperBound(0); k++)
                             {
-                                curr_field_name_SchemeSlabsValue = drSlabs[k]["ColumnName"].ToString();
                                 colDependValue = drColumnscolDependValue[k]["ColumnName"].ToString();
                                 string curr_field_name_SchemeSlabsValue7 = row1[colDependValue].ToString();
 
@@ -1220,6 +1218,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                             dtIssue.Rows.Add("Insert",
                                                   iRowIndex,
                                                   colSourceValue, "  if  ' " + colSourceValue + "    Values  are empty  then '" + colDependValue + "' can not be Define ");
+                                            bValid = false;
                                         }
 
 
@@ -1229,6 +1228,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                             dtIssue.Rows.Add("Insert",
                                                   iRowIndex,
                                                   colDependValue, " '" + colDependValue + "'" + "Values can not be empty ");
+                                            bValid = false;
                                         }
 
                                     }

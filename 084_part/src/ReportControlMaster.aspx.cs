@@ -176,14 +176,15 @@ public partial class ReportControlMaster : System.Web.UI.Page
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         insertSql = "";
-        insertSql = "Update ReportControlMaster set ControlName = ? where ControlId = ?";
+        insertSql = "Update ReportControlMaster set ControlId = ?, IsApplicable = ? where ControlName = ?";
         con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
         try
         {
             con.Open();
             cmd = new OdbcCommand(insertSql, con);
-            cmd.Parameters.AddWithValue("@ControlName", txtControlName.Text);
             cmd.Parameters.AddWithValue("@ControlId", cmbControl.SelectedItem.Text);
+            cmd.Parameters.AddWithValue("@IsApplicable", CheckBox1.Checked.ToString());
+            cmd.Parameters.AddWithValue("@ControlName", txtControlName.Text);
             cmd.ExecuteNonQuery();
         }
         finally

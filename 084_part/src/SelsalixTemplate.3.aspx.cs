@@ -239,7 +239,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                         }
                                                         else if (controlType.Contains("int") || controlType.Contains("decimal") || controlType.Contains("money") || controlType == "numeric" || controlType == "float" || controlType == "real")
                                                         {
-                                                            sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><input type ='number' autocomplete='off' min='0'  class='form-control number' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' placeholder= 'Enter " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "' required  onkeypress='return isNumberKeyDecimal(event, this);' " + AllowFreeze + " value='" + strColumnValue + " ' /></div>");
+                                                            sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><input type ='number' autocomplete='off' min='0'  class='form-control number' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' placeholder= 'Enter " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "' required  onkeypress='return isNumberKeyDecimal(event, this);' " + AllowFreeze + " value='" + strColumnValue + "' /></div>");
                                                         }
                                                         else if (controlType.Contains("Date"))
                                                         {
@@ -250,17 +250,17 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                         }
                                                         else
                                                         {
-                                                            sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><input type ='text' autocomplete='off' class='form-control txt' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' placeholder= 'Enter " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "'  " + AllowFreeze + " value='" + strColumnValue + " ' /></div>");
+                                                            sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><input type ='text' autocomplete='off' class='form-control txt' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' placeholder= 'Enter " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "'  " + AllowFreeze + " value='" + System.Web.HttpUtility.HtmlEncode(strColumnValue) + " ' /></div>");
                                                         }
                                                         break;
                                                     case "1":
                                                         sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><select class='form-control combo' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' " + AllowFreeze + "><option value = '0'> SELECT " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</option>");
-                                                        if (dstable.Tables[0].Rows.Count > 0)
+                                                        if (dstable.Tables.Count > 0 && dstable.Tables[0].Rows.Count > 0)
                                                         {
                                                             for (int j = 0; j < dstable.Tables[0].Rows.Count; j++)
                                                             {
                                                                 string strSelected = "";
-                                                                if (strColumnValue.Contains(dstable.Tables[0].Rows[j]["ID"].ToString()) || strColumnValue.Contains(dstable.Tables[0].Rows[j]["Name"].ToString()))
+                                                                if (strColumnValue == dstable.Tables[0].Rows[j]["ID"].ToString() || strColumnValue == dstable.Tables[0].Rows[j]["Name"].ToString())
                                                                 {
                                                                     strSelected = "selected";
                                                                 }
@@ -318,9 +318,9 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                             for (int j = 0; j < dstable.Tables[0].Rows.Count; j++)
                                                             {
                                                                 string strSelected = "";
-                                                                if (strColumnValue.Contains(dstable.Tables[0].Rows[j]["ID"].ToString()) || strColumnValue.Contains(dstable.Tables[0].Rows[j]["Name"].ToString()))
+                                                                if (strColumnValue == dstable.Tables[0].Rows[j]["ID"].ToString() || strColumnValue == dstable.Tables[0].Rows[j]["Name"].ToString())
                                                                 {
-                                                                    strSelected = "selected";
+                                                                    strSelected = "checked";
                                                                 }
                                                                 sbResult.Append("<input type ='radio'  class='rdio' name='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' value='" + dstable.Tables[0].Rows[j]["Id"].ToString() + "'  " + AllowFreeze + " " + strSelected + "> " + dstable.Tables[0].Rows[j]["Name"].ToString() + "");
                                                             }
@@ -348,7 +348,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                             DateTime date = DateTime.Now;
                                                             date = date.Date;
                                                             String strDate = date.ToString("dd/MMM/yyyy");
-                                                            sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><input type ='text' autocomplete='off' class='form-control datepicker txt' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' placeholder= 'Enter " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "' required maxlength='11' value='" + strDate.Replace("-", "/") + "' " + AllowFreeze + " value='" + strColumnValue + "' /></div>");
+                                                            sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><input type ='text' autocomplete='off' class='form-control datepicker txt' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' placeholder= 'Enter " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "' required maxlength='11' value='" + (strColumnValue != "" ? Convert.ToDateTime(strColumnValue).ToString("dd/MMM/yyyy") : strDate).Replace("-", "/") + "' " + AllowFreeze + " /></div>");
 
                                                         }
                                                         else if (ds.Tables[0].Rows[i]["ColumnName"].ToString().Contains("Address"))
@@ -399,6 +399,12 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                             else if (strRadiolst.Length > 0 && strDataValues.Contains("|"))
                                             {
                                                 DataTable mytablebid = new DataTable();
+                                                mytablebid.Columns.Add("ID", typeof(string));
+                                                mytablebid.Columns.Add("NAME", typeof(string));
+                                                for (int x = 0; x < strRadiolst.Length; x++)
+                                                {
+                                                    mytablebid.Rows.Add(strRadiolst[x].ToString(), strRadiolst[x].ToString());
+                                                }
                                                 sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><select class='form-control list' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' " + AllowFreeze + " multiple>");
                                                 if (mytablebid.Rows.Count > 0)
                                                 {
@@ -429,7 +435,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                         DateTime date = DateTime.Now;
                                         date = date.Date;
                                         String strDate = date.ToString("dd/MMM/yyyy");
-                                        sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><input type ='text' autocomplete='off' class='form-control datepicker txt' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' placeholder= 'Enter " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "' required maxlength='11' value='" + strDate.Replace("-", "/") + "' " + AllowFreeze + " value='" + strColumnValue + "' /></div>");
+                                        sbResult.Append("<div class='form-group col-md-6'><label>" + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "</label><input type ='text' autocomplete='off' class='form-control datepicker txt' id='" + ds.Tables[0].Rows[i]["ColumnName"].ToString() + "' placeholder= 'Enter " + ds.Tables[0].Rows[i]["DisplayName"].ToString() + "' required maxlength='11' value='" + (strColumnValue != "" ? Convert.ToDateTime(strColumnValue).ToString("dd/MMM/yyyy") : strDate).Replace("-", "/") + "' " + AllowFreeze + " /></div>");
 
                                     }
                                     else if (ds.Tables[0].Rows[i]["ColumnName"].ToString().Contains("Address"))

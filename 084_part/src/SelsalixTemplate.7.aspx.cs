@@ -83,9 +83,11 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                     // template's own UserMaster rows are used unchanged.
                     if (dtn.Length == 0)
                     {
-                        // Added to the distinct list too, otherwise the loop below would never
-                        // visit UserMaster even though template rows now point to it.
-                        dtbase1.Rows.Add("UserMaster");
+                        // Added to the distinct list too, first, so the loop below visits
+                        // UserMaster (and looks up its area column) before the other tables.
+                        DataRow drUserMaster = dtbase1.NewRow();
+                        drUserMaster[0] = "UserMaster";
+                        dtbase1.Rows.InsertAt(drUserMaster, 0);
                         string columnName = string.Empty;
                         foreach (DataRow dr in dtTDB)
                         {
@@ -507,12 +509,11 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                         {
                             strQuery = "select columnName from SelsalixTemplateDetails where TemplateMasterId='" + TemplateId.Replace("'", "''") + "' and BaseTableColumn='OutletId'";
                             strOutletIdColumn = Convert.ToString(objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery));
-                            // With an OutletId mapping, only a '|'-separated cell adds rows; a
-                            // single value without '|' adds no RouteOutletMaster row for this
-                            // upload row.
+                            // With an OutletId mapping, a non-empty cell adds one row per
+                            // '|'-separated outlet, or one row for a single outlet.
                             if (strOutletIdColumn != "")
                             {
-                                if (dtData.Rows[k][strOutletIdColumn].ToString().ToUpper().Contains("|"))
+                                if (dtData.Rows[k][strOutletIdColumn].ToString().Trim() != "")
                                 {
                                     String[] strSplitDivisionId = dtData.Rows[k][strOutletIdColumn].ToString().Split('|');
                                     for (int l = 0; l < strSplitDivisionId.Length; l++)
@@ -895,8 +896,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         catch (Exception ex)
         {
             // Takes the text after the last space in the stack trace as the line number; if that
-            // text is not numeric, Convert throws inside the catch and the exception escapes
-            // without being logged.
+            // text is not numeric, 0 is logged as the line number.
             int ErrorLine;
             int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out ErrorLine);
             objExport.WriteToLog("SelsalixTemplate.aspx.cs :CreateImportQuery()", ex.ToString()

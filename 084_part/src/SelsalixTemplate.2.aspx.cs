@@ -432,8 +432,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         catch (Exception ex)
         {
             // Takes the text after the last space in the stack trace, which is the line number
-            // only when debug symbols are present. Without them this conversion throws inside the
-            // catch block, and that exception escapes the method.
+            // only when debug symbols are present. Without them the parse fails and the line
+            // number is logged as 0.
             int strLine;
             int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out strLine);
             exp.WriteToLog("EditTracker.aspx.cs:CreateDynamicForm()", ex.ToString() + " Line Number " + strLine + "");

@@ -124,7 +124,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         catch (Exception ex)
         {
             // Parses the text after the last space of the stack trace as the line number; this
-            // needs line info in the trace, or Convert.ToInt32 throws inside the catch block.
+            // needs line info in the trace, or the line number is logged as 0.
             int LineNo;
             int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out LineNo);
             Exp.WriteToLog("SelsalixTemplate ASPX.CS, WriteToSelsalixAuditLog function", ex.ToString() + "Line no : " + LineNo);

@@ -65,6 +65,16 @@ public class Part084aTests
         Assert.Equal(new DateTime(2032, 1, 15), Convert.ToDateTime(Run(conn, "SELECT Date FROM HolidayMaster WHERE Remarks = '084 Founders Day'")));
     }
 
+    // A value with a comma is saved whole.
+    [Fact]
+    public async Task RemarksWithACommaAreSavedWhole()
+    {
+        using var browser = await TheForm();
+        Assert.Contains("File Imported Succesfully.", await Save(browser, "17/Mar/2032", "084 Harvest, Day"));
+        using var conn = Db();
+        Assert.Equal(new DateTime(2032, 3, 17), Convert.ToDateTime(Run(conn, "SELECT Date FROM HolidayMaster WHERE Remarks = '084 Harvest, Day'")));
+    }
+
     [Fact]
     public async Task BlankCompulsoryFieldIsRefused()
     {

@@ -13,6 +13,8 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Web.Services;
 using System.Web.Script.Services;
+using System.Web.Script.Serialization;
+using System.Globalization;
 using AjaxControlToolkit;
 
 
@@ -93,30 +95,15 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
         DataTable dtCSVData = new DataTable();
         string strResult = string.Empty;
 
-        string x = JData;
-
-        x = x.Replace("\"JValue\":", "");
-
-        string[] rows = Regex.Split(x.Replace("[", "").Replace("]", ""), "},{");
+        List<Dictionary<string, object>> rows = ParseJsonRows(JData);
         List<string> columnlist = new List<string>();
         #region to change columns
-        foreach (string row in rows)
+        foreach (Dictionary<string, object> row in rows)
         {
-            string[] onerow = Regex.Split(row.Replace("{", "").Replace("}", ""), ",");
-
-            foreach (string col_val in onerow)
+            foreach (string col_name in row.Keys)
             {
-                try
-                {
-                    int i = col_val.IndexOf(":");
-                    string col_name = col_val.Substring(0, i - 1).Replace("\"", "");
-                    if (!columnlist.Contains(col_name))
-                        columnlist.Add(col_name);
-                }
-                catch (Exception ex)
-                {
-                    throw new Exception(String.Format("Error Parsing Column Name : {0}", col_val));
-                }
+                if (!columnlist.Contains(col_name))
+                    columnlist.Add(col_name);
             }
             break; ///we only need to loop thru 1 row to get the column names
         }
@@ -128,21 +115,16 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
         }
 
         //add rows to DataTable.
-        foreach (string row in rows)
+        foreach (Dictionary<string, object> row in rows)
         {
-            string[] colvalsinrow = Regex.Split(row.Replace("{", "").Replace("}", ""), ",");
             DataRow dr = dtCSVData.NewRow();
-            foreach (string colvalpair in colvalsinrow)
+            foreach (KeyValuePair<string, object> colvalpair in row)
             {
 
                 try
                 {
-                    //Split the rows with values into their column name and values
-                    int i = colvalpair.IndexOf(":");
-                    string[] valuepair = { colvalpair.Substring(0, i - 1), colvalpair.Substring(i + 1) };
-                    string strColumn = valuepair[0].Replace("\"", "");
-                    string strValue = valuepair[1].Replace("\"", "");
-                    dr[strColumn] = strValue;
+                    //Set each column value of the row
+                    dr[colvalpair.Key] = Convert.ToString(colvalpair.Value, CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -205,30 +187,15 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
         DataTable dtCSVData = new DataTable();
         string strResult = string.Empty;
 
-        string x = JData;
-
-        x = x.Replace("\"JValue\":", "");
-
-        string[] rows = Regex.Split(x.Replace("[", "").Replace("]", ""), "},{");
+        List<Dictionary<string, object>> rows = ParseJsonRows(JData);
         List<string> columnlist = new List<string>();
         #region to change columns
-        foreach (string row in rows)
+        foreach (Dictionary<string, object> row in rows)
         {
-            string[] onerow = Regex.Split(row.Replace("{", "").Replace("}", ""), ",");
-
-            foreach (string col_val in onerow)
+            foreach (string col_name in row.Keys)
             {
-                try
-                {
-                    int i = col_val.IndexOf(":");
-                    string col_name = col_val.Substring(0, i - 1).Replace("\"", "");
-                    if (!columnlist.Contains(col_name))
-                        columnlist.Add(col_name);
-                }
-                catch (Exception ex)
-                {
-                    throw new Exception(String.Format("Error Parsing Column Name : {0}", col_val));
-                }
+                if (!columnlist.Contains(col_name))
+                    columnlist.Add(col_name);
             }
             break; ///we only need to loop thru 1 row to get the column names
         }
@@ -240,21 +207,16 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
         }
 
         //add rows to DataTable.
-        foreach (string row in rows)
+        foreach (Dictionary<string, object> row in rows)
         {
-            string[] colvalsinrow = Regex.Split(row.Replace("{", "").Replace("}", ""), ",");
             DataRow dr = dtCSVData.NewRow();
-            foreach (string colvalpair in colvalsinrow)
+            foreach (KeyValuePair<string, object> colvalpair in row)
             {
 
                 try
                 {
-                    //Split the rows with values into their column name and values
-                    int i = colvalpair.IndexOf(":");
-                    string[] valuepair = { colvalpair.Substring(0, i - 1), colvalpair.Substring(i + 1) };
-                    string strColumn = valuepair[0].Replace("\"", "");
-                    string strValue = valuepair[1].Replace("\"", "");
-                    dr[strColumn] = strValue;
+                    //Set each column value of the row
+                    dr[colvalpair.Key] = Convert.ToString(colvalpair.Value, CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -357,5 +319,33 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
 
     }
 
+    // The posted rows, parsed as JSON: each row's fields, those inside a nested object
+    // (such as "JValue") taken as the row's own.
+    private static List<Dictionary<string, object>> ParseJsonRows(string json)
+    {
+        List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+        JavaScriptSerializer serializer = new JavaScriptSerializer();
+        serializer.MaxJsonLength = int.MaxValue;
+        object parsed = serializer.DeserializeObject(json);
+        foreach (object item in (parsed as object[]) ?? new object[] { parsed })
+        {
+            Dictionary<string, object> row = new Dictionary<string, object>();
+            FlattenJsonRow(item as Dictionary<string, object>, row);
+            rows.Add(row);
+        }
+        return rows;
+    }
+
+    private static void FlattenJsonRow(Dictionary<string, object> node, Dictionary<string, object> row)
+    {
+        if (node == null) return;
+        foreach (KeyValuePair<string, object> kv in node)
+        {
+            if (kv.Value is Dictionary<string, object>)
+                FlattenJsonRow((Dictionary<string, object>)kv.Value, row);
+            else
+                row[kv.Key] = kv.Value;
+        }
+    }
 
 }

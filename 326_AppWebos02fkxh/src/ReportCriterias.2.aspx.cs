@@ -221,10 +221,10 @@ public partial class ReportCriterias : System.Web.UI.Page
                     lstRows.SelectedValue = strArr;
                     btnOrderBy_Click(null, null);
                 }
-                // Split always returns at least one element, even for an empty string. So this
-                // branch always runs, and only the first subtotal entry is restored.
+                // Split always returns at least one element, even for an empty string, so an
+                // empty SUBTOTAL is skipped here; only the first subtotal entry is restored.
                 string[] strC = strSubTotal.Split(',');
-                if (strC.Length > 0)
+                if (strC.Length > 0 && strC[0] != "")
                 {
                     lstRows.SelectedValue = strC[0];
                     btnSubTotalBy_Click(null, null);
@@ -419,9 +419,9 @@ public partial class ReportCriterias : System.Web.UI.Page
                 // COMPANYDETAILS,
                 while (cmpXclause.Contains("\"00"))
                 {
-                    // The level is the text before the first '.'. It is used below to tell a
+                    // The level is the segment's text before its first '.'. It is used below to tell a
                     // customer branch from a distributor branch.
-                    strLevel = cmpXclause.Substring(0, cmpXclause.IndexOf(".")).Trim();
+                    strLevel = strWhereClauseArray[i].Substring(0, strWhereClauseArray[i].IndexOf(".")).Trim();
                     // An id is the 15 characters right after the opening quote, "00" included.
                     // Advancing by 17 skips the quote, the 15 characters and one more character.
                     // For "x=\"00ABCDEFGHIJKLM\" ", the id is 00ABCDEFGHIJKLM.

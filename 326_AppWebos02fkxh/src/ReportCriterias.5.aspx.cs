@@ -526,7 +526,7 @@ public partial class ReportCriterias : System.Web.UI.Page
             {
                 for (int i = 0; i < dtGrpList.Rows.Count; i++)
                 {
-                    if (!strCriteriaControls.Contains(dtGrpList.Rows[i][0].ToString()))
+                    if (dtGrpList.Rows[i][0].ToString() != strGrpId)
                     {
                         if (strCriteriaControls != "" && dtGrpList.Rows[i][0].ToString() != strGrpId)
                         {

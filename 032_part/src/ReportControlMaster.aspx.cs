@@ -193,16 +193,16 @@ public partial class ReportControlMaster : System.Web.UI.Page
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         insertSql = "";
-        // Renames every control row that has the selected group as ControlId, not only the one
-        // being edited.
-        insertSql = "Update ReportControlMaster set ControlName = ? where ControlId = ?";
+        // Moves the control of this name to the selected group and sets its applicable flag.
+        insertSql = "Update ReportControlMaster set ControlId = ?, IsApplicable = ? where ControlName = ?";
         con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
         try
         {
             con.Open();
             cmd = new OdbcCommand(insertSql, con);
-            cmd.Parameters.AddWithValue("@ControlName", txtControlName.Text);
             cmd.Parameters.AddWithValue("@ControlId", cmbControl.SelectedItem.Text);
+            cmd.Parameters.AddWithValue("@IsApplicable", CheckBox1.Checked.ToString());
+            cmd.Parameters.AddWithValue("@ControlName", txtControlName.Text);
             cmd.ExecuteNonQuery();
         }
         finally

@@ -197,18 +197,20 @@ public partial class ReportControlMasterPage : System.Web.UI.Page
     }
 
     /// <summary>
-    /// Moves the control of this name to the selected group text, then re-enables Save.
+    /// Moves the control of this name to the selected group text and sets its applicable flag,
+    /// then re-enables Save.
     /// </summary>
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
         insertSql = "";
-        insertSql = "Update ReportControlMaster set ControlId = ? where ControlName = ?";
+        insertSql = "Update ReportControlMaster set ControlId = ?, IsApplicable = ? where ControlName = ?";
         con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
         try
         {
             con.Open();
             cmd = new OdbcCommand(insertSql, con);
             cmd.Parameters.AddWithValue("?", cmbControl.SelectedItem.Text);
+            cmd.Parameters.AddWithValue("?", CheckBox1.Checked.ToString());
             cmd.Parameters.AddWithValue("?", txtControlName.Text);
             cmd.ExecuteNonQuery();
         }

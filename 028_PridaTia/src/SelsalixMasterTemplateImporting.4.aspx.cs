@@ -722,7 +722,7 @@ namespace PridaTia
 
                                 foreach (string strcheckblank in strInputToCheckBlank)
                                 {
-                                    isvalidTemplate = IsCompulsory(strcheckblank);
+                                    isvalidTemplate = IsCompulsory(strcheckblank) && isvalidTemplate;
                                 }
                                 if (!isvalidTemplate)
                                 {
@@ -784,7 +784,7 @@ namespace PridaTia
                                 strInputToCheckBlank = strColumnData.Split('|');
                                 foreach (string strcheckNumeric in strInputToCheckBlank)
                                 {
-                                    isvalidTemplate = IsBit(strcheckNumeric);
+                                    isvalidTemplate = IsBit(strcheckNumeric) && isvalidTemplate;
                                 }                             
 
                                 // The additional rebate flag is set only when the whole cell is

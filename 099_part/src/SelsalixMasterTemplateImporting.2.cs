@@ -523,7 +523,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                             }
                             foreach (string sSid in arrValues)
                             {
-                                blFlag = IsCompulsory(sSid);
+                                blFlag = IsCompulsory(sSid) && blFlag;
                             }    
                             if (!blFlag)
                             {
@@ -582,7 +582,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                             string[] arrValues = Finalstring.Split('|');
                             foreach (string sSid in arrValues)
                             {
-                                blFlag = IsBit(sSid);
+                                blFlag = IsBit(sSid) && blFlag;
                             }
                             // A 1 in SchemeMaster.AdditionalRebate switches on the contribution
                             // item subset check later in the same row.

@@ -157,6 +157,10 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                 {
                                     iCount = Convert.ToInt32(strInsertedBy);
                                 }
+                                else
+                                {
+                                    iCount = 0;
+                                }
                                 dsImportingData.Tables[TemplatePOId].Rows[temp]["USERID"] = iCount.ToString().Trim().PadLeft(15, '0');
 
                                 if (dsImportingData.Tables.Contains("USERMASTER"))
@@ -510,6 +514,9 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                             }
                                             else if (dsImportingData.Tables[table].Columns[col].ColumnName.ToUpper() == "UPDATEDBY" || dsImportingData.Tables[table].Columns[col].ColumnName.ToUpper() == "EDITEDBY")
                                             {
+                                                ADD_COLUMNS += dsImportingData.Tables[table].Columns[col].ColumnName + ",";
+                                                UPDATE_STRING += dsImportingData.Tables[table].Columns[col].ColumnName + " = ?,";
+                                                lstUpdateValues.Add(System.Web.HttpContext.Current.Session["UserId"]);
                                                 ADD_STRING += "?,";
                                                 lstAddValues.Add(System.Web.HttpContext.Current.Session["UserId"]);
                                             }

@@ -185,6 +185,11 @@ public class MarketSharePerformance : System.Web.UI.Page
                         Session["fvrowGrp" + dtTimeStamp] = "";
                         Session["selection" + dtTimeStamp] = "DISTRIBUTORID :" + strDistributorId;
                     }
+                    else
+                    {
+                        lblErrorMsg.Text = "Data not found";
+                        lblTable.Text = string.Empty;
+                    }
 
                 }
 
@@ -424,7 +429,7 @@ public class MarketSharePerformance : System.Web.UI.Page
                                             {
                                                 if (!oDS.Tables[z].Rows[i][j].ToString().Contains(":{"))
                                                 {
-                                                    sb.Append("<td align=left>" + oDS.Tables[z].Rows[i][j].ToString().ToString() + "</td>");
+                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[z].Rows[i][j].ToString()) + "</td>");
                                                 }
 
                                                 else

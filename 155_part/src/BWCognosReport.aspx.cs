@@ -80,6 +80,7 @@ public partial class BWCognosReport : System.Web.UI.Page
                         lblRecentCriteria.Text = dr["criteria"].ToString();
                         RecentReportParameter = dr["parameter"].ToString();
                     }
+                    dr.Close();
 
                     btnGo_Click(sender, e);
                 }

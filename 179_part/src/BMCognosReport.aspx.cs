@@ -76,6 +76,7 @@ public class BMCognosReport : System.Web.UI.Page
                         lblRecentCriteria.Text = OdbcRec["criteria"].ToString();
                         RecentReportParameter = OdbcRec["parameter"].ToString();
                     }
+                    OdbcRec.Close();
                     btnGo_Click(sender, e);
                 }
                 RecentReportParameter = "";

@@ -57,6 +57,7 @@ public partial class PackwiseAvailabilityReport : System.Web.UI.Page
                         lblRecentCriteria.Text = rdr["criteria"].ToString();
                         RecentReportParameter = rdr["parameter"].ToString();
                     }
+                    rdr.Close();
                     btnGenerate_Click(sender, e);
                 }
             }

@@ -179,8 +179,8 @@ public partial class DealerwiseSalesExits : System.Web.UI.Page
                  {
                      cmd.Parameters.AddWithValue("@Division", strDivisionName);
                      // ExecuteScalar returns only the first column of the first row, so one id is
-                     // used even when several match.
-                     DivsionId = cmd.ExecuteScalar().ToString();
+                     // used even when several match; none gives "".
+                     DivsionId = Convert.ToString(cmd.ExecuteScalar());
                  }
                  ConnectionDealerSales1.Close();
              }

@@ -405,7 +405,7 @@ public partial class HistoricalDataPosting : System.Web.UI.Page
             }
             else
             {
-                strQuery = "select distinct MonthName +'-' + cast(Year as varchar) as CurrentMonthYear,MonthYear from pdate where date >='" + lblCutOffdate.Text.Trim() + "' and date < getdate() and month < month(getdate()) and month > month('" + lblCutOffdate.Text.Trim() + "') order by MonthYear";
+                strQuery = "select distinct MonthName +'-' + cast(Year as varchar) as CurrentMonthYear,MonthYear from pdate where date >='" + lblCutOffdate.Text.Trim() + "' and date < getdate() and (Year * 12 + month) < (year(getdate()) * 12 + month(getdate())) and (Year * 12 + month) > (year('" + lblCutOffdate.Text.Trim() + "') * 12 + month('" + lblCutOffdate.Text.Trim() + "')) order by MonthYear";
                 dsTemp2 = genObj.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 if (dsTemp2.Tables[0].Rows.Count > 0)
                 {

@@ -72,14 +72,23 @@ public partial class frmAddNewItemSize : System.Web.UI.Page
 
         // The stored name and alias load only on first view, so a postback keeps what the user
         // typed.
-        if (!IsPostBack && Id != "")//Checks whether this is the first time the form is opened
+        if (!IsPostBack && !string.IsNullOrEmpty(Id))//Checks whether this is the first time the form is opened
         {
             ////Call GetBrandName in Brands.cs
             reader = itemSize.GetBrandName(connectionString, Group, Id);
-            // The result of Read is not checked, so when no row matches, GetValue throws.
-            reader.Read();
-            txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-            txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+            // When no row matches, the boxes stay empty.
+            try
+            {
+                if (reader.Read())
+                {
+                    txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+                    txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+                }
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
 
     }

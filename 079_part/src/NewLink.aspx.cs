@@ -917,11 +917,12 @@ public partial class NewLink : System.Web.UI.Page
             {
                 sql = string.Empty;
                 sql = "select Distributor from PDistributor where Distributorid= ?";
-                cmd = new OdbcCommand(sql, con);
+                cmd = new OdbcCommand(sql, con, oTrans);
                 cmd.Parameters.Add(new OdbcParameter("Distributorid", OdbcType.Int)).Value = distId;
                 string tCustDist = Convert.ToString(cmd.ExecuteScalar());
 
                 cmd = new OdbcCommand(sql, con, oTrans);
+                cmd.Parameters.Add(new OdbcParameter("Distributorid", OdbcType.Int)).Value = distId;
                 cmd.ExecuteNonQuery();
                 errLbl.Text = "Record not found in retailer link table of Distributor = '" + tCustDist + "' and Code = '" + custCode + "'";
             }
@@ -958,7 +959,7 @@ public partial class NewLink : System.Web.UI.Page
                 exp.WriteToLog("Value of strItemLinkBulkUpdate:", strItemLinkBulk.ToString());
                 // Bulk mode hands the change to a stored procedure on a separate SqlClient
                 // connection, outside oTrans. A later rollback does not undo it. Its own failures
-                // are only logged, and the remark write and commit below still go ahead.
+                // are logged and roll back oTrans, skipping the remark write and commit below.
                 if (strItemLinkBulk)
                 {
                     string systemIPAddress = HttpContext.Current.Request.UserHostAddress;
@@ -1036,6 +1037,10 @@ public partial class NewLink : System.Web.UI.Page
                     catch (Exception ex)
                     {
                         exp.WriteToLog("", ex.ToString());
+                        WriteToSelsalixAuditLog("", distId + ":" + custCode, strOldVal, strNewVal, "Update_Error");
+                        WriteToSelsalixAuditLog("Log out for " + TableName + " with Error.");
+                        oTrans.Rollback();
+                        return;
                     }
                 }
                 else
@@ -1433,6 +1438,8 @@ public partial class NewLink : System.Web.UI.Page
                 catch (Exception ex)
                 {
                     exp.WriteToLog("", ex.ToString());
+                    oTrans.Rollback();
+                    return;
                 }
             }
             else

@@ -1108,9 +1108,9 @@ namespace pridaTia
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportTotal.Columns.Count]).Interior.Color = ColorTranslator.ToOle(Color.Orange);
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportTotal.Columns.Count]).Borders.Color = ColorTranslator.ToOle(Color.Black);
                 rowIndex++;
-                oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(reportTotal.Rows.Count + (rowIndex)), dtDataSource.Columns.Count]).Value2 = arrValuesOfRow1;
-                oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(reportTotal.Rows.Count + (rowIndex)), dtDataSource.Columns.Count]).EntireColumn.AutoFit();
-                oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(reportTotal.Rows.Count + (rowIndex - 1)), dtDataSource.Columns.Count]).Borders.Color = ColorTranslator.ToOle(Color.Black);
+                oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(reportTotal.Rows.Count + (rowIndex)), reportTotal.Columns.Count]).Value2 = arrValuesOfRow1;
+                oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(reportTotal.Rows.Count + (rowIndex)), reportTotal.Columns.Count]).EntireColumn.AutoFit();
+                oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[(reportTotal.Rows.Count + (rowIndex - 1)), reportTotal.Columns.Count]).Borders.Color = ColorTranslator.ToOle(Color.Black);
 
                 rowIndex = rowIndex + reportTotal.Rows.Count + 2;
                 oSheet.get_Range(oSheet.Cells[rowIndex, 1], oSheet.Cells[rowIndex, reportNumberOfOutlets.Columns.Count]).Value2 = arrHeaderNamesOfColumn2;

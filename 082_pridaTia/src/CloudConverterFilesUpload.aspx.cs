@@ -225,9 +225,9 @@ namespace pridaTia
                 conUrl.Open();
                 folderPath = Convert.ToString(cm.ExecuteScalar());
                 conUrl.Close();
-                // The staging folder is IMPORTPATH with the suffix appended directly, so
-                // IMPORTPATH must end with a path separator.
-                folderPath = folderPath + "CloudConverterFilesUpload";
+                // The staging folder is a per-session subfolder under IMPORTPATH with the suffix
+                // appended directly, so IMPORTPATH must end with a path separator.
+                folderPath = folderPath + "CloudConverterFilesUpload" + backslash + Session.SessionID;
                 if (!Directory.Exists(folderPath))
                 {
                     Directory.CreateDirectory(folderPath);
@@ -465,7 +465,7 @@ namespace pridaTia
                 conUrl.Open();
                 folderPath = Convert.ToString(cm.ExecuteScalar());
                 conUrl.Close();
-                folderPath = folderPath + "CloudConverterFilesUpload";
+                folderPath = folderPath + "CloudConverterFilesUpload" + backslash + Session.SessionID;
                 if (!Directory.Exists(folderPath))
                 {
                     Directory.CreateDirectory(folderPath);
@@ -683,7 +683,8 @@ namespace pridaTia
                 conUrl.Open();
                 folderPath = Convert.ToString(cm.ExecuteScalar());
                 conUrl.Close();
-                folderPath = folderPath + "CloudConverterFilesUpload";
+                folderPath = folderPath + "CloudConverterFilesUpload" + backslash + Session.SessionID;
+                Directory.CreateDirectory(folderPath);
                 zipFileName = string.Empty;
                 // Cancel clears the staged files, so a later trigger finds nothing to send.
                 string[] files = Directory.GetFiles(folderPath);

@@ -279,6 +279,7 @@ public partial class WeeklyPlanning : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog(" WeeklyPlanning.aspx.cs : btnSave_Click", ex.ToString());
+            lblErrorMessage.Text = "The plan could not be saved. Please check the week values and try again.";
         }
     }
 

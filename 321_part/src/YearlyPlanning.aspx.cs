@@ -293,6 +293,7 @@ using Smile.net;
             catch (Exception ex)
             {
                 exp.WriteToLog(" WeeklyPlanning.aspx.cs : btnSave_Click", ex.ToString());
+                lblErrorMessage.Text = "The plan could not be saved. Please check the week values and try again.";
 
             }
         }

@@ -1152,6 +1152,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
     public void SaveAsExcel(string strFilePath)
     {
         string strErrorLogStatus = "";
+        Excel.Application excelApp = null;
         try
         {
             string ConnectionStr = ConfigurationSettings.AppSettings["ConnectionString"];
@@ -1180,7 +1181,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
                 int __excelProcs = processesByName.Length;
                 WriteToExcelErrorLog(" No. of Excel Processes already exist : ---- ", __excelProcs.ToString());
             }
-            Excel.Application excelApp = new Excel.Application();
+            excelApp = new Excel.Application();
             if (strErrorLogStatus.ToUpper().Equals("TRUE"))
             {
                 if (excelApp != null)
@@ -1241,6 +1242,16 @@ public partial class SelsalixTableView : System.Web.UI.Page
             }
             export.WriteToLog(" SelsalixTableView.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.StackTrace.ToString());
             export.WriteToLog(" SelsalixTableView.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.Message.ToString());
+        }
+        finally
+        {
+            // A failure before the release above still quits Excel, so no process is left running.
+            if (excelApp != null)
+            {
+                excelApp.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(excelApp))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
+            }
         }
     }
 

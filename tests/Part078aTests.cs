@@ -78,6 +78,20 @@ public class Part078aTests
         Assert.Contains("078 Share B " + tag, Browser.FileText(await browser.PostForPopupFile("ImageButton1", ("ImageButton1.x", "1"), ("ImageButton1.y", "1"))));
     }
 
+    // A distributor that sold nothing: the report says so.
+    [Fact]
+    public async Task MarketSharePerformanceSaysWhenTheDistributorSoldNothing()
+    {
+        string area = Id15(), region = Id15(), dist = Id15(), tag = dist[^6..];
+        Area(area, region, "078 Region " + tag, Id15(), "078 Idle Item " + tag);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, RegionId, IsActive) VALUES (@D, @N, @N, @A, @R, 1);" +
+            " INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@D, '1', @Admin)",
+            ("@D", dist), ("@N", "078 Idle " + tag), ("@A", area), ("@R", region), ("@Admin", Admin));
+        using var browser = await Screen("35.000", "1781.000", "MarketSharePerformance.aspx");
+        Assert.Contains("078 Idle " + tag, await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlState"), ("ddlState", region)));
+        Assert.Contains("Data not found", await PostList(browser, "btnGo", "lstDistributor", new[] { dist }));
+    }
+
     [Fact]
     public async Task MarketSharePerformanceAsksForADistributor()
     {
@@ -99,6 +113,22 @@ public class Part078aTests
         Assert.Contains("Posting of data is successful.", page);
         Assert.Equal(4m, Convert.ToDecimal(Run("SELECT SUM(SaleQuantity) FROM HistoricalSales WHERE DistributorId = @D", ("@D", dist))));
         Assert.Contains("078 History " + tag + " (078 History " + tag + ") (" + DateTime.DaysInMonth(last.Year, last.Month) + "-" + last.ToString("MMM") + "-" + last.Year + ")", page);
+    }
+
+    // A distributor posted up to a day of last year's month 13 months ago: the months after it up to last month are offered.
+    [Fact]
+    public async Task HistoricalDataPostingOffersTheMonthsAfterACutoffOfLastYear()
+    {
+        string area = Id15(), dist = Id15(), item = Id15(), tag = dist[^6..];
+        Area(area, Id15(), "078 Region " + tag, item, "078 Cutoff Item " + tag);
+        Distributor(dist, "078 Cutoff " + tag, area, "", item, 1, 1, DateTime.Today.AddMonths(-14));
+        Run("INSERT INTO HistoricalCutOffDate (DistributorId, CutOffDate, IsPhysical) VALUES (@D, @C, 1)", ("@D", dist), ("@C", DateTime.Today.AddMonths(-13)));
+        using var browser = await Screen("60.000", "1782.000", "HistoricalDataPosting.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rblPosting"), ("rblPosting", "1"), ("rblCutOff", "1"));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rblCutOff"), ("rblPosting", "1"), ("rblCutOff", "2"));
+        var page = await browser.Post("btnLoadCutOffDist", ("chkDistributor", dist), ("rblPosting", "1"), ("rblCutOff", "2"));
+        var last = DateTime.Today.AddMonths(-1).ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
+        Assert.Contains("<option value=\"" + last + "\">" + last + "</option>", page);
     }
 
     [Fact]

@@ -68,6 +68,16 @@ public class Part260aTests
         }
     }
 
+    // A franchise name that no item has: the report runs over every division instead of failing.
+    [Fact]
+    public async Task DealerwiseSalesExitsRunsForAFranchiseThatNoItemHas()
+    {
+        string tag = Random.Shared.Next(100000, 1000000).ToString();
+        using var browser = await Browser.AdminOnScreen("35.000", "4401.000", "DealerwiseSalesExits.aspx");
+        var page = await browser.Post("btnGenerate", ("FranchiseReport", "Day"), ("ddlMonth", "3"), ("ddlYear", "2016"), ("txtFranchiseName", "260 Franchise " + tag));
+        Assert.Contains("DEALERWISE DATA STATUS FOR Mar 2016", page);
+    }
+
     [Fact]
     public async Task LastThreeMonthAvgSaleShowsTheAreasBrandsSalesAndStock()
     {

@@ -64,6 +64,14 @@ public class Part170bTests
         Assert.NotNull(Sql("SELECT Sequence FROM SizeSequence WHERE SubGroupId = @p0", id));
     }
 
+    // Opened without an ID, the item size page shows its empty form.
+    [Fact]
+    public async Task ItemSizeOpensWithoutAnId()
+    {
+        using var browser = await Browser.AdminOnMenu();
+        Assert.Contains("name=\"btnAdd\"", await browser.Open("frmAddNewItemSize.aspx?Group=ITEMSIZE"));
+    }
+
     [Fact]
     public async Task ItemClassMasterFindsTheClassAndOpensItForEditing()
     {

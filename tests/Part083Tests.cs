@@ -144,4 +144,17 @@ public class Part083Tests
         Assert.Contains("Brand,Salesman,Month or Year are not selected", page);
         Assert.Contains("name=\"btnSave\"", page);
     }
+
+    // A week left empty: nothing is saved, and the page says so.
+    [Fact]
+    public async Task SaveWithAnEmptyWeekSaysThePlanWasNotSaved()
+    {
+        var (salesman, brand, _, _, _) = MakeSalesman();
+        using var browser = await OpenPage();
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlTSE"), ("ddlTSE", salesman), June2024[0], June2024[1]);
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlBrand"), ("ddlTSE", salesman), ("ddlBrand", brand), June2024[0], June2024[1]);
+        var page = await browser.Post("btnSave", ("ddlTSE", salesman), ("ddlBrand", brand), June2024[0], June2024[1],
+            ("txtWeek1", "10"), ("txtWeek2", ""), ("txtWeek3", "30"), ("txtWeek4", "40"));
+        Assert.Contains("The plan could not be saved.", page);
+    }
 }

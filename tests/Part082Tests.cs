@@ -78,5 +78,23 @@ public class Part082Tests
         }
     }
 
+    // Two users upload at about the same time: the first one's send carries his own file, not the other's.
+    [Fact]
+    public async Task CloudConverterFilesUploadSendsEachUsersOwnFile()
+    {
+        var (first, id, tag, month) = await Screen();
+        var (second, other, otherTag, _) = await Screen();
+        using (first)
+        using (second)
+        {
+            await first.PostFilesWithValues("btnUpload", new[] { ("ddldistri", id), ("ddlyear", month) }, ("FileUpLoad", tag + ".csv", Encoding.UTF8.GetBytes("item,qty\n")));
+            await second.PostFilesWithValues("btnUpload", new[] { ("ddldistri", other), ("ddlyear", month) }, ("FileUpLoad", otherTag + ".csv", Encoding.UTF8.GetBytes("item,qty\n")));
+            var page = await first.Post("btntrigger", ("ddldistri", id), ("ddlyear", month));
+            var requestId = Regex.Match(page, "File uploaded successfully. Response Id - (\\d+)").Groups[1].Value;
+            using var zip = ZipFile.OpenRead(Path.Combine(Environment.GetEnvironmentVariable("CLOUDCONVERTER_DATA"), requestId + ".zip"));
+            Assert.NotNull(zip.GetEntry(tag + ".csv"));
+        }
+    }
+
     static string WebUtility(string html) => System.Net.WebUtility.HtmlDecode(html);
 }

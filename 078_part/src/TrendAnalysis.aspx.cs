@@ -61,9 +61,9 @@ public class TrendAnalysis : System.Web.UI.Page
         ds = new DataSet();
         OdbcDataAdapter adp1 = new OdbcDataAdapter("EXEC TrendAnalysis ?,?,?", con);
         adp1.SelectCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? string.Empty);
-        // Calling ToString here throws if the division is missing from session, unlike the login
-        // id, which falls back to an empty string.
-        adp1.SelectCommand.Parameters.AddWithValue("@Division", strSelDivision.ToString());
+        // A division missing from session falls back to an empty string (all divisions), as the
+        // login id does.
+        adp1.SelectCommand.Parameters.AddWithValue("@Division", strSelDivision ?? string.Empty);
         adp1.SelectCommand.Parameters.AddWithValue("@ToDate", txtToDate.Text);
         adp1.SelectCommand.CommandTimeout = 0;
         Session["ErrorPosition"] = "After EXEC TrendAnalysis";

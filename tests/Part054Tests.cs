@@ -60,6 +60,25 @@ public class Part054Tests
     }
 
     [Fact]
+    public async Task ValidatesATickedSchemeOfARegionWithTwoAreas()
+    {
+        string region = NewId(), area = NewId(), other = NewId();
+        int id = Random.Shared.Next(1000000, 100000000);
+        var tag = "P054 " + region.Substring(7);
+        Sql("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region) VALUES (@p0, @p1, @p2, @p3)", area, tag + " Area", region, tag + " Region");
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p2 + ',' + @p0), (@p3, @p4, @p2 + ',' + @p3)", area, tag + " Area", region, other, tag + " Other");
+        Sql("INSERT INTO SchemeMaster (Id, Name, SchemeArea, FromDate, ToDate) VALUES (@p0, @p1, @p2, '2024-03-01', '2024-03-31')", id, tag + " SPR;North", region + "," + area);
+
+        using var browser = await OpenPage();
+        var form = new[] { ("ddlState", region), ("ddlMonth", "3"), ("ddlYear", "2024") };
+        await browser.Post("btnGetSPR", form);
+        var page = await browser.Post("btnGo", [.. form, ("ddlSPR", tag + " SPR")]);
+        var box = Regex.Match(page, $"name=\"([^\"]*chkbox)\"[^>]*/>(?:(?!</tr>).)*>{id}</span>", RegexOptions.Singleline).Groups[1].Value;
+        await browser.Post("btnUpdate", [.. form, ("ddlSPR", tag + " SPR"), (box, "on")]);
+        Assert.Equal(Admin, Sql("SELECT ValidatedByUser FROM SchemeMaster WHERE Id = @p0 AND ValidatedOn IS NOT NULL", id));
+    }
+
+    [Fact]
     public async Task AsksForTheStateWhenNoneIsChosen()
     {
         using var browser = await OpenPage();

@@ -253,9 +253,9 @@ namespace pridaTia
                 // the first ';', equals the chosen SPR. For example, "Diwali;North" matches SPR
                 // "Diwali". Group schemes are excluded.
                 string query1 = @"SELECT SCHEMEMASTER.* 
-                  FROM SCHEMEMASTER, 
-                  (SELECT Areaid FROM dbo.AreaParentList WHERE AreaParentId LIKE ?) AS Area 
-                  WHERE SchemeArea LIKE ? 
+                  FROM SCHEMEMASTER 
+                  WHERE EXISTS (SELECT 1 FROM dbo.AreaParentList WHERE AreaParentId LIKE ? 
+                         AND (SCHEMEMASTER.SchemeArea LIKE '%' + Areaid + '%' OR SCHEMEMASTER.SchemeArea LIKE ?)) 
                   AND ToDate >= ? 
                   AND ToDate <= ? 
                   AND (CASE 
@@ -284,9 +284,9 @@ namespace pridaTia
               // This uses the same filter as query1, but only for schemes that are already
               // validated. It fills the read-only validated list.
               string query2 = @"SELECT Name AS ValidatedScheme 
-                  FROM SCHEMEMASTER, 
-                  (SELECT Areaid FROM dbo.AreaParentList WHERE AreaParentId LIKE ?) AS Area 
-                  WHERE SchemeArea LIKE ? 
+                  FROM SCHEMEMASTER 
+                  WHERE EXISTS (SELECT 1 FROM dbo.AreaParentList WHERE AreaParentId LIKE ? 
+                         AND (SCHEMEMASTER.SchemeArea LIKE '%' + Areaid + '%' OR SCHEMEMASTER.SchemeArea LIKE ?)) 
                   AND ToDate >= ? 
                   AND ToDate <= ? 
                   AND (CASE 

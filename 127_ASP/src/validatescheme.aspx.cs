@@ -110,7 +110,7 @@ public partial class frmValidateScheme : System.Web.UI.Page
             // The scheme name is compared only up to its first ';', so "Diwali;North" matches the
             // choice "Diwali". The region id is a ? parameter, while the dates are spliced in as
             // text.
-            strFetchDetails = "Select SCHEMEMASTER.* from SCHEMEMASTER,(select Areaid from dbo.AreaParentList where AreaParentId like ('%' + ? + '%')) as Area where SchemeArea like '%' + Area.Areaid + '%' and ToDate >= '" + strFromDate + "' and ToDate <= '" + strToDate + "' and case when charindex(';',Schememaster.Name) > 0 then SUBSTRING(Schememaster.Name,0,charindex(';',Schememaster.Name)) else Schememaster.Name end = ? and ValidatedOn is Null and isnull(groupscheme,'false') <> 1";
+            strFetchDetails = "Select SCHEMEMASTER.* from SCHEMEMASTER where exists (select 1 from dbo.AreaParentList where AreaParentId like ('%' + ? + '%') and SchemeArea like '%' + Areaid + '%') and ToDate >= '" + strFromDate + "' and ToDate <= '" + strToDate + "' and case when charindex(';',Schememaster.Name) > 0 then SUBSTRING(Schememaster.Name,0,charindex(';',Schememaster.Name)) else Schememaster.Name end = ? and ValidatedOn is Null and isnull(groupscheme,'false') <> 1";
 
             odpData = new OdbcDataAdapter(strFetchDetails, con);
             // A timeout of 0 lets the query run without a time limit.
@@ -122,7 +122,7 @@ public partial class frmValidateScheme : System.Web.UI.Page
             oDS.AcceptChanges();
 
 
-            strFetchDetails = "Select Name as ValidatedScheme from SCHEMEMASTER,(select Areaid from dbo.AreaParentList where AreaParentId like ('%' + ? + '%')) as Area where SchemeArea like '%' + Area.Areaid + '%' and ToDate >= '" + strFromDate + "' and ToDate <= '" + strToDate + "' and case when charindex(';',Schememaster.Name) > 0 then SUBSTRING(Schememaster.Name,0,charindex(';',Schememaster.Name)) else Schememaster.Name end = ? and ValidatedOn is not Null and isnull(groupscheme,'false') <> 1";
+            strFetchDetails = "Select Name as ValidatedScheme from SCHEMEMASTER where exists (select 1 from dbo.AreaParentList where AreaParentId like ('%' + ? + '%') and SchemeArea like '%' + Areaid + '%') and ToDate >= '" + strFromDate + "' and ToDate <= '" + strToDate + "' and case when charindex(';',Schememaster.Name) > 0 then SUBSTRING(Schememaster.Name,0,charindex(';',Schememaster.Name)) else Schememaster.Name end = ? and ValidatedOn is not Null and isnull(groupscheme,'false') <> 1";
 
             odpData = new OdbcDataAdapter(strFetchDetails, con);
             odpData.SelectCommand.CommandTimeout = 0;

@@ -103,7 +103,7 @@ namespace pridaTia
                 exp.WriteToLog("AssetTypecClassificationInfo.aspx.cs :Page Load ", ex.ToString());
             }
 
-            Id = Request.QueryString["TypeId"];
+            Id = Request.QueryString["TypeId"] ?? "";
             ValueId = Request.QueryString["ValueId"];
             lblErrorMsg.Text = "";
             strLoginId = (string)Session["LoginId"];
@@ -413,7 +413,7 @@ namespace pridaTia
             {
                 try
                 {
-                    foreach (DataRow dr in dt.Rows)
+                    foreach (DataRow dr in dt.Select())
                     {
                         string strQueryLable = "Select Name from SUBGROUPMASTER where Id = ?";
                         //open connection
@@ -448,16 +448,20 @@ namespace pridaTia
                             conn.Close();
                             // Every insert is followed by its own audit entry.
                             WriteToSelsalixAuditLog("insert record into AssetTypeClassificationMapping" + strQuery);
+                            dt.Rows.Remove(dr);
                        
                     }
 
                 }
                 catch (Exception ex)
                 {
-                    // There is no transaction, so rows inserted before the failing one stay saved.
-                    // On failure the window stays open and the list remains in Session.
+                    // There is no transaction, so rows inserted before the failing one stay saved;
+                    // they have left the list. On failure the window stays open with the unsaved rows.
                     isSave = false;
                     exp.WriteToLog("AssetTypecClassificationInfo.aspx.cs :btAdd_Click ", ex.ToString());
+                    lblErrorMsg.Text = "Some records could not be saved.";
+                    dgBrand.DataSource = dt;
+                    dgBrand.DataBind();
                 }
                 finally
                 {

@@ -31,7 +31,7 @@ public partial class AssetTypecClassificationInfo : System.Web.UI.Page
     string strLoginId;
     protected void Page_Load(object sender, EventArgs e)
     {
-        Id = Request.QueryString["TypeId"];
+        Id = Request.QueryString["TypeId"] ?? "";
         ValueId = Request.QueryString["ValueId"];
         connectionString = ConfigurationSettings.AppSettings["ConnectionString"].ToString();
         lblErrorMsg.Text = "";
@@ -41,8 +41,7 @@ public partial class AssetTypecClassificationInfo : System.Web.UI.Page
             ddlAssetType.Focus();
             BindComboData(Id, ValueId);
 
-            // A missing TypeId query parameter leaves Id null, and null != "" is true, so this
-            // branch runs as if editing; only an empty TypeId hides Delete.
+            // A missing TypeId query parameter counts as an empty one, which hides Delete.
             if (Id != "")
             {
                 valuesBeforeOperation = "Before Changes In AssetTypeClassification Record with Name=";

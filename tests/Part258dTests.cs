@@ -58,6 +58,14 @@ public class Part258dTests
     }
 
     [Fact]
+    public async Task SchemeClosureReportStaysUpOnADateItCannotRead()
+    {
+        AreaLevels.Restore();
+        using var browser = await Browser.AdminOnScreen("35.000", "4600.000", "SchemeClosureReport.aspx");
+        Assert.Contains("btnGo", await browser.Post("btnGo", ("txtFromDt", "2032-13-45"), ("txtToDt", "2032-01-31")));
+    }
+
+    [Fact]
     public async Task SchemeClosureReportRefusesDatesTheWrongWay()
     {
         AreaLevels.Restore();

@@ -51,8 +51,8 @@ public partial class SchemeClosureReport : System.Web.UI.Page
         
         if (txtFromDt.Text != "" && txtToDt.Text != "")
         {
-            dtFromDate = Convert.ToDateTime(txtFromDt.Text);
-            dtToDate = Convert.ToDateTime(txtToDt.Text);
+            DateTime.TryParse(txtFromDt.Text, out dtFromDate);
+            DateTime.TryParse(txtToDt.Text, out dtToDate);
         }
         if (!IsPostBack)
         {
@@ -632,7 +632,7 @@ public partial class SchemeClosureReport : System.Web.UI.Page
             {
                 Directory.CreateDirectory(Server.MapPath("Reports\\"));
             }
-            path = Server.MapPath(attachment);
+            path = Path.Combine(Path.GetTempPath(), attachment);
             if (File.Exists(path)) { File.Delete(path); }
 
             if (chkAllInvoice.Checked)
@@ -658,7 +658,8 @@ public partial class SchemeClosureReport : System.Web.UI.Page
             response.Clear();
             response.ContentType = "application/xls";
             response.AddHeader("Content-Disposition", "attachment; filename=" + attachment + ";");
-            response.TransmitFile(path);
+            response.BinaryWrite(File.ReadAllBytes(path));
+            File.Delete(path);
             response.Flush();
             Response.End();
         }
@@ -1212,7 +1213,7 @@ public partial class SchemeClosureReport : System.Web.UI.Page
     private void ExportSchemeClosureReportToExcel(string fileName, string ReportTitle, string Control, string WC, string Criteria, DataSet dsData, string filename)
     {
         Excel.Application excelapp = new Excel.ApplicationClass();
-        Excel.Workbook xlWorkbook = excelapp.Workbooks.Add(Type.Missing);
+        Excel.Workbook xlWorkbook = null;
         Excel.Worksheet worksheet1 = null;
         Excel.Worksheet worksheet2 = null;
         Excel.Range range;
@@ -1231,6 +1232,7 @@ public partial class SchemeClosureReport : System.Web.UI.Page
 
         try
         {
+            xlWorkbook = excelapp.Workbooks.Add(Type.Missing);
             if (worksheet1 != null)
             {
                 worksheet1 = xlWorkbook.Worksheets.Add(Type.Missing, worksheet1, Type.Missing, Type.Missing) as Excel.Worksheet;
@@ -1456,10 +1458,14 @@ public partial class SchemeClosureReport : System.Web.UI.Page
         }
         finally
         {
-            xlWorkbook.Close(true, filename, Type.Missing);
+            if (xlWorkbook != null)
+                xlWorkbook.Close(true, filename, Type.Missing);
             excelapp.DisplayAlerts = false;
             excelapp.Workbooks.Close();
             excelapp.Quit();
+            foreach (object o in new object[] { worksheet2, worksheet1, xlWorkbook, excelapp })
+                if (o != null && System.Runtime.InteropServices.Marshal.IsComObject(o))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(o);
         }
     }
     public string ConvertToColumnName(int value)

@@ -146,6 +146,7 @@ public class SelrarenNewPartyDetails : System.Web.UI.Page
             string query = "Select distinct pcustomer.CustomerId, pcustomer.party+','+pcustomer.AREA+','+pcustomer.BRANCH+','+pcustomer.LICENCETYPE+','+ pcustomer.LICENCENO + ',[ '+usermaster.Address+' ]'" +
                " as Party from pcustomer,usermaster " +
                 " where customerid in(select customerid from customerdivisionsalesman where  UserId = @UserId )" +
+               " and usermaster.Id = @UserId " +
                " and soundex(pcustomer.Party) = soundex(@outletName) ";
             sqlCmd = new SqlCommand(query, sqlConn);
             sqlCmd.Parameters.AddWithValue("@UserId", Convert.ToString(Session["SelrarenNewPartyUserId"]));

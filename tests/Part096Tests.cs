@@ -49,6 +49,21 @@ public class Part096Tests
     }
 
     [Fact]
+    public async Task WallBayReportListsEveryOutletOfACity()
+    {
+        string area = NewId(), state = NewId(), outlet = "!096 City Outlet " + state;
+        Run("INSERT INTO AreaLevelMaster (AreaId, Area, City, State, StateId) VALUES (@A, '096 Area', '096 City', @S, @A)", ("@A", area), ("@S", "096 State " + state));
+        for (int i = 0; i < 3; i++)
+            Run("INSERT INTO PCustomer (CustomerId, Party, AreaId) VALUES (@C, @P, @A); INSERT INTO PWallBay (AssetId, CustomerId, WallBayDescription, WallBaySize) VALUES (@C, @C, '096 Bay', 12)",
+                ("@C", NewId()), ("@P", outlet + " " + i), ("@A", area));
+
+        using var browser = await LogIn();
+        await browser.Post("Btn-1961.000");
+        await browser.Open("WallBayReport.aspx");
+        Assert.Contains(outlet + " 2</td>", await browser.Post("btSearch", ("ddlState", area)));
+    }
+
+    [Fact]
     public async Task DealerFranchiseValueSummaryShowsADealersValueAndLastInvoiceInEachFranchise()
     {
         string dealer = NewId(), area = NewId(), itemA = NewId(), itemB = NewId(), divA = NewId(), divB = NewId();

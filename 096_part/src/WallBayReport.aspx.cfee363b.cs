@@ -361,7 +361,7 @@ public class WallBayReport : System.Web.UI.Page
                             }
                             else
                             {
-                                strNextColumn_healderName = oDS.Tables[0].Columns[iheader + 1].ColumnName.ToString().Trim();
+                                strNextColumn_healderName = iheader + 1 < oDS.Tables[0].Columns.Count ? oDS.Tables[0].Columns[iheader + 1].ColumnName.ToString().Trim() : string.Empty;
                                 if (colspan == 0)
                                 {
                                     if (strCurrentColumn_healderName.IndexOf("_") > 0)
@@ -369,6 +369,10 @@ public class WallBayReport : System.Web.UI.Page
                                         columnValue = strCurrentColumn_healderName.Substring(0, strCurrentColumn_healderName.IndexOf("_"));
                                     }
                                     colspan = colspan + 1;
+                                    if (strNextColumn_healderName.IndexOf("_") == -1 || strNextColumn_healderName.Substring(0, strNextColumn_healderName.IndexOf("_")) != columnValue)
+                                    {
+                                        span = 1;
+                                    }
                                 }
                                 else if (strNextColumn_healderName.IndexOf("_") == -1 || strNextColumn_healderName.Substring(0, strNextColumn_healderName.IndexOf("_")) != columnValue)
                                 {
@@ -481,7 +485,7 @@ public class WallBayReport : System.Web.UI.Page
                                                 {
                                                     dspan++;
                                                 }
-                                                else if (iRecord > 0 && oDS.Tables[iTable].Rows[iRecord][1].ToString() == oDS.Tables[iTable].Rows[iRecord - 1][1].ToString() && oDS.Tables[iTable].Rows[iRecord][1].ToString() == oDS.Tables[iTable].Rows[iRecord + 1][1].ToString() && oDS.Tables[iTable].Rows[iRecord][1].ToString() != oDS.Tables[iTable].Rows[iRecord + 2][1].ToString())
+                                                else if (iRecord > 0 && oDS.Tables[iTable].Rows[iRecord][1].ToString() == oDS.Tables[iTable].Rows[iRecord - 1][1].ToString() && oDS.Tables[iTable].Rows[iRecord][1].ToString() == oDS.Tables[iTable].Rows[iRecord + 1][1].ToString() && (iRecord + 2 >= oDS.Tables[iTable].Rows.Count || oDS.Tables[iTable].Rows[iRecord][1].ToString() != oDS.Tables[iTable].Rows[iRecord + 2][1].ToString()))
                                                 {
                                                     dspan++;
                                                 }
@@ -567,6 +571,7 @@ public class WallBayReport : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("WallBayReport Export Excel Function", ex.ToString());
+            throw;
         }
 
         return oStringBuilder.ToString();

@@ -64,12 +64,19 @@ public partial class AvailabilityReport : System.Web.UI.Page
                 {
                     OdbcDataReader dr;
                     dr = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
+                    try
+                    {
                     while (dr.Read())
                     {
                         lblRecentCriteria.Text = dr["criteria"].ToString();
                         RecentReportParameter = dr["parameter"].ToString();
                         str5Lic= RecentReportParameter.Substring(RecentReportParameter.LastIndexOf('_') + 1);
                         RecentReportParameter = RecentReportParameter.Substring(0, RecentReportParameter.LastIndexOf('_'));
+                    }
+                    }
+                    finally
+                    {
+                        dr.Close();
                     }
                     btnGenerate_Click(sender, e);
                 }
@@ -231,7 +238,7 @@ public partial class AvailabilityReport : System.Web.UI.Page
                 string exportTo = "AvailabilityReport";
                 string fileFullPath = string.Empty;
 
-                exportTo = "AvailabilityReport.xls";
+                exportTo = "AvailabilityReport_" + Guid.NewGuid().ToString("N") + ".xls";
                 fileFullPath = Server.MapPath(exportTo);
 
                 if (File.Exists(fileFullPath))

@@ -55,9 +55,9 @@ public partial class CostCard : System.Web.UI.Page
                 strSqlQuery = "select a.ItemId Id, a.Item Name, b.MRP qty from ";
                 // Items whose name starts with "NEWPRODUCT_" are left out. The left join keeps
                 // items that have no MRP row; their qty cell is empty.
-                strSqlQuery = strSqlQuery + "(select ItemId, Item from dbo.PItem where Item not like 'NEWPRODUCT_%') A left join dbo.ItemMRP B on a.ItemId = b.ItemId";
+                strSqlQuery = strSqlQuery + "(select ItemId, Item from dbo.PItem where Item not like 'NEWPRODUCT_%') A left join dbo.ItemMRP B on a.ItemId = b.ItemId and b.StateId = ?";
                 strSqlQuery = strSqlQuery + " order by a.Item";
-                DataSet DSTemp = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strSqlQuery);
+                DataSet DSTemp = objGen.FillComboQuery(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery, areaViewId);
                 this.dgForecastList.DataSource = DSTemp.Tables[0];
                 this.dgForecastList.DataBind();
             }
@@ -162,6 +162,8 @@ public partial class CostCard : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("CostCard: btnOctroiReimbursement_Click()", ex.ToString());
+            btnSave.Visible = false;
+            Session.Remove("dtSession");
         }
         finally
         {

@@ -64,10 +64,10 @@ public partial class CostCard : System.Web.UI.Page
                 // The price column is aliased qty because the grid's txtQTY box is bound to it;
                 // products with no ItemMRP row show a blank price.
                 strSqlQuery = "select a.ItemId Id, a.Item Name, b.MRP qty from ";
-                strSqlQuery += "(select ItemId, Item from dbo.PItem where Item not like 'NEWPRODUCT_%') A left join dbo.ItemMRP B on a.ItemId = b.ItemId";
+                strSqlQuery += "(select ItemId, Item from dbo.PItem where Item not like 'NEWPRODUCT_%') A left join dbo.ItemMRP B on a.ItemId = b.ItemId and b.StateId = ?";
                 strSqlQuery += " order by a.Item";
 
-                DataSet ds1 = objGen.FillCombo(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "", strSqlQuery);
+                DataSet ds1 = objGen.FillComboQuery(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery, areaViewId);
                 dgForecastList.DataSource = ds1.Tables[0];
                 dgForecastList.DataBind();
 
@@ -197,6 +197,7 @@ public partial class CostCard : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("CostCard: btnOctroiReimbursement_Click()", ex.ToString());
+            btnSave.Visible = false;
         }
         finally
         {

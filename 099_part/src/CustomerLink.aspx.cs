@@ -392,12 +392,12 @@ public partial class CustomerLink : System.Web.UI.Page
             intPgIndex = int.Parse(Session["CustLinkPgIndex"].ToString());
         }
 
-        // When the row count is an exact multiple of 10, a stored page index above zero is stepped
-        // back one page. For example, 20 rows with index 2 shows index 1. The test uses 10
-        // whatever PageSize is.
-        if (((TotalRow % 10) == 0 && TotalRow > 0 && intPgIndex > 0))
+        // A stored page index beyond the last page of the new result is moved to the last page.
+        // For example, 20 rows with a page size of 10 and index 2 shows index 1.
+        int intLastPage = TotalRow > 0 ? (TotalRow - 1) / dgCustomerLink.PageSize : 0;
+        if (intPgIndex > intLastPage)
         {
-            dgCustomerLink.CurrentPageIndex = intPgIndex - 1;
+            dgCustomerLink.CurrentPageIndex = intLastPage;
         }
         else
         {

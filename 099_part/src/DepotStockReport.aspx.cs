@@ -38,7 +38,7 @@ public partial class DepotStockReport : System.Web.UI.Page
 
     /// <summary>
     /// Everything in the try block is skipped on any error, including the list binding, and that
-    /// failure is swallowed.
+    /// failure is logged and shown on the page.
     /// </summary>
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -57,7 +57,7 @@ public partial class DepotStockReport : System.Web.UI.Page
         {
             conn.Open();
             OdbcCommand cmdM = new OdbcCommand("select name from settings where id='FIRSTMONTH'", conn);
-            // Parse throws if the setting is missing or not numeric, and the empty catch then
+            // Parse throws if the setting is missing or not numeric, and the catch then
             // skips the first-load setup.
             this.FirstMonth = int.Parse(cmdM.ExecuteScalar().ToString());
 
@@ -83,8 +83,10 @@ public partial class DepotStockReport : System.Web.UI.Page
             this.lblAsOnDt.Attributes.Add("readonly", "readonly");
 
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            exp.WriteToLog("Page_Load()", ex.ToString());
+            Label3.Text = "Unable to load the page data. Please try again later.";
         }
         finally
         {

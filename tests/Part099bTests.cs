@@ -74,6 +74,19 @@ public class Part099bTests
     }
 
     [Fact]
+    public async Task DispatchRemarksWithAnApostropheAreFound()
+    {
+        string distillery = NewId(), distributor = NewId(), tag = distillery.TrimStart('0');
+        Run("INSERT INTO UserMaster (Id, Name, IsActive) VALUES (@Id, @Name, 1), (@Id2, 'Distributor099', 1);" +
+            "INSERT INTO DistilleryMaster (Id, UserId) VALUES (@Id, @Id); INSERT INTO DistributorMaster (Id, UserId) VALUES (@Id2, @Id2);" +
+            "INSERT INTO DispatchMaster (Id, DistilleryId, DistributorId, Date, Remarks) VALUES (@Id, @Id, @Id2, GETDATE(), @Remarks)",
+            ("@Id", distillery), ("@Id2", distributor), ("@Name", "Distillery099 " + tag), ("@Remarks", "O'Neil099 " + tag));
+        var (browser, page) = await OpenFromMenu("45.000", "1993.000", "OrderDispatched.aspx");
+        using var _ = browser;
+        Assert.Contains($"<td>Distillery099 {tag}</td>", await browser.Post("btnSearch", ("txtRemarks", "O'Neil099 " + tag)));
+    }
+
+    [Fact]
     public async Task InventoryDaysAndReorderQuantityAreComputedFromPurchasesAndSales()
     {
         string distributor = NewId(), area = NewId(), item = NewId(), division = NewId(), tag = item.TrimStart('0');

@@ -148,11 +148,11 @@ public class OrderDispatched : System.Web.UI.Page
         {
             if (temp != "")
             {
-                temp = temp + " and Remarks like '" + txtRemarks.Text + "%'";
+                temp = temp + " and Remarks like '" + EscapeLikeValue(txtRemarks.Text) + "%'";
             }
             else
             {
-                temp = " Remarks like '" + txtRemarks.Text + "%'";
+                temp = " Remarks like '" + EscapeLikeValue(txtRemarks.Text) + "%'";
             }
         }
 
@@ -192,6 +192,32 @@ public class OrderDispatched : System.Web.UI.Page
                 order.ExecuteNonQuery(strDetleteOrderMaster);
             }
         }
+        dgOrder.CurrentPageIndex = 0;
+        btnSearch_Click(sender, e);
+    }
+
+    private static string EscapeLikeValue(string value)
+    {
+        System.Text.StringBuilder sb = new System.Text.StringBuilder(value.Length);
+        foreach (char c in value)
+        {
+            switch (c)
+            {
+                case '[':
+                case ']':
+                case '%':
+                case '*':
+                    sb.Append('[').Append(c).Append(']');
+                    break;
+                case '\'':
+                    sb.Append("''");
+                    break;
+                default:
+                    sb.Append(c);
+                    break;
+            }
+        }
+        return sb.ToString();
     }
 
     private void dgOrder_ItemDataBound(object sender, System.Web.UI.WebControls.DataGridItemEventArgs e)

@@ -214,7 +214,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page
         else
         {
             btnImportInsertCSV.Enabled = false;
-            btnDownloadIncorrectUpdateData.Visible = true;
+            btnDownloadIncorrectData.Visible = true;
             errInsertLbl.Text = "File is Not valid,The Details error are listed below.";
             lblInsertMessage.Text = "";
             Session["isValidFile"] = false;

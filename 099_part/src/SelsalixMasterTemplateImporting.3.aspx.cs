@@ -37,7 +37,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page
                 #region Gridview
                 while ((csv_data = objReader.ReadLine()) != null)
                 {
-                    string[] strCol = csv_data.Split(new string[] { "," }, StringSplitOptions.None);
+                    string[] strCol = Regex.Split(csv_data, @",(?=(?:[^""]*""[^""]*"")*[^""]*$)");
 
                     if (strCol.Length > 0)
                     {
@@ -479,7 +479,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page
                     strInsertFields = string.Empty;
                     strValue = string.Empty;
                     DataRow[] drTemplateDetails = dtTemplateDetails.Select("BaseTable = '" + strBaseTable + "'");
-                    if (drTemplateDetails.Length > 1)
+                    if (drTemplateDetails.Length > 0)
                     {
                         if (strBaseTable.ToUpper().Contains("DETAILS"))
                         {

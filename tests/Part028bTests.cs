@@ -53,4 +53,22 @@ public class Part028bTests
         Assert.Equal(new DateTime(2031, 1, 15), Run(conn, "SELECT ValidatedFromDate FROM DistributorDivisionVerification WHERE DistributorId = @D AND DivisionId = '000000000000001'", ("@D", dist)));
         Assert.Equal(new DateTime(2031, 6, 20), Run(conn, "SELECT ValidatedFromDate FROM DistributorDivisionVerification WHERE DistributorId = @D AND DivisionId = '000000000000002'", ("@D", dist)));
     }
+
+    // A route outlet row with a single outlet (no '|') is imported as that route's outlet.
+    [Fact]
+    public async Task SingleOutletOfARouteIsImported()
+    {
+        using var conn = Db();
+        var template = Convert.ToString(Run(conn, "INSERT INTO SelsalixTemplateMaster (TemplateName, TemplateType, Visible, IsUpdate) VALUES ('028b Route Outlets', 'Master', 1, 0); SELECT SCOPE_IDENTITY()"));
+        foreach (var (column, sequence) in new[] { ("RouteId", 1), ("OutletId", 2) })
+            Run(conn, "INSERT INTO SelsalixTemplateDetails (TemplateMasterId, ColumnName, ReferenceTable, ReferenceColumn, GroupId, CriteriaClause, Sequence, BaseTable, BaseTableColumn, DefaultValue, Visible, IsPrimary) " +
+                "VALUES (@T, @C, '', '', '', '', @S, 'RouteOutletMaster', @C, '', 1, 0)", ("@T", template), ("@C", column), ("@S", sequence));
+        string route = Random.Shared.Next(1000000, int.MaxValue).ToString();
+
+        using var browser = await FromTheMenu();
+        Assert.Contains("File is valid.", await browser.PostFilesWithValues("btnValidate", new[] { ("rblTemplates", template) }, ("fupImportCSV", "028broutes.csv",
+            Csv("RouteId,OutletId", route + ",000000000000028"))));
+        Assert.Contains("File Imported Succesfully.", await browser.Post("btnImportInsertCSV", ("rblTemplates", template)));
+        Assert.Equal("000000000000028", Run(conn, "SELECT OutletId FROM RouteOutletMaster WHERE RouteId = @R", ("@R", route)));
+    }
 }

@@ -600,8 +600,12 @@ namespace PridaTia
                                             if (cp != "")
                                             {
                                                 drFinal[BaseTableColumn] = cp;
-                                                dtFinal.Rows.Add(drFinal);
                                             }
+                                            else
+                                            {
+                                                drFinal[BaseTableColumn] = rRowCount[j]["DefaultValue"].ToString();
+                                            }
+                                            dtFinal.Rows.Add(drFinal);
                                         }
                                         else
                                         {
@@ -841,9 +845,9 @@ namespace PridaTia
                             {
                                 if (OutletColumnName != "")
                                 {
-                                    // Rows come only from the pipe entries of the outlet cell, one
-                                    // per outlet.
-                                    if (dtData.Rows[i1][OutletColumnName].ToString().ToUpper().Contains("|"))
+                                    // A non-empty outlet cell adds one row per '|'-separated
+                                    // outlet, or one row for a single outlet.
+                                    if (dtData.Rows[i1][OutletColumnName].ToString().Trim() != "")
                                     {
 
                                         string[] OutletArray;

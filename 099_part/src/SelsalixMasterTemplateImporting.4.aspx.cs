@@ -262,8 +262,12 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page
                                         if (strBaseTablVal != "")
                                         {
                                             drBaseTable[strBaseTablCol] = strBaseTablVal;
-                                            dtbasetable.Rows.Add(drBaseTable);
                                         }
+                                        else
+                                        {
+                                            drBaseTable[strBaseTablCol] = dr["DefaultValue"].ToString();
+                                        }
+                                        dtbasetable.Rows.Add(drBaseTable);
                                     }
                                     else
                                     {
@@ -420,7 +424,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page
                             strOutletColumn = ReturnTemplateScaler(strQuery, TemplateId);
                             if (strOutletColumn != "")
                             {
-                                if (dtData.Rows[j][strOutletColumn].ToString().ToUpper().Contains("|"))
+                                if (dtData.Rows[j][strOutletColumn].ToString().Trim() != "")
                                 {
                                     string[] outletIds = dtData.Rows[j][strOutletColumn].ToString().Split('|');
                                     for (int o = 0; o < outletIds.Length; o++)

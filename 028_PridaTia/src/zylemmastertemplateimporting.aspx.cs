@@ -544,10 +544,10 @@ namespace PridaTia
             }
             catch (Exception ex)
             {
-                // Unlike the party and default-data methods, failures here are only logged and not
-                // rethrown, so the caller receives whatever rows were added before the error,
-                // possibly none.
+                // Like the party and default-data methods, the failure is rethrown after it is
+                // logged, so the caller does not import a partial table.
                 exp.WriteToLog("DistributorDetails.aspx.cs :CreateDefaultData() ", ex.ToString());
+                throw new Exception("Error while creating Unknown Supplier for Distributor.", ex);
             }
             return dtPartyData;
         }

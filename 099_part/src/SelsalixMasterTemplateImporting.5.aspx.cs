@@ -448,6 +448,7 @@ using Ionic.Zip;
             {
 
                 exp.WriteToLog("DistributorDetails.aspx.cs :CreateDefaultData() ", e.ToString());
+                throw new Exception("Error while creating Unknown Supplier for Distributor.", e);
 
             }
 
@@ -650,7 +651,7 @@ using Ionic.Zip;
             }
 
             //Read the file and validate the csv file.
-            string filename = Path.GetFileName(fuUpdateTemplate.PostedFile.FileName);
+            string filename = Path.ChangeExtension(Path.GetFileName(fuUpdateTemplate.PostedFile.FileName), ".csv");
             string fullFilePath = Server.MapPath("SelsalixTemplate") + @"\" + filename;
             fuUpdateTemplate.PostedFile.SaveAs(fullFilePath);
             DataSet dsCSVData = new DataSet(); ;

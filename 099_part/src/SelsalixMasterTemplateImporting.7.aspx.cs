@@ -158,6 +158,7 @@ public partial class SelsalixMasterTemplateImporting : Page
                             {
                                 str = "select UserId from " + str1 + " where Id='" + EscapeSql(dsTables.Tables[str1].Rows[irow]["ID"].ToString()) + "'";
                                 gencode = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], str);
+                                templateId_ret = 0;
                                 if (gencode != "")
                                 {
                                     templateId_ret = Convert.ToInt32(gencode);
@@ -341,7 +342,7 @@ public partial class SelsalixMasterTemplateImporting : Page
 
 
                                 #region For Supplier Collection Commission Link
-                                if (dsTables.Tables[i].TableName.ToString().ToUpper() == "SUPPLIERLINK")
+                                else if (dsTables.Tables[i].TableName.ToString().ToUpper() == "SUPPLIERLINK")
                                 {
                                     Link = dsTables.Tables[i].Rows[irow]["ID"].ToString().Trim();  //   this will contain uid list  of supplierlink
                                     if (Link == "")
@@ -648,6 +649,7 @@ public partial class SelsalixMasterTemplateImporting : Page
                                             }
                                             else if (dsTables.Tables[i].Columns[col_cnt].ColumnName.ToUpper() == "UPDATEDBY" || dsTables.Tables[i].Columns[col_cnt].ColumnName.ToUpper() == "EDITEDBY")
                                             {
+                                                fldName = fldName + dsTables.Tables[i].Columns[col_cnt].ColumnName + ",";
                                                 fldValues = fldValues + "'" + EscapeSql((string)Session["UserId"]) + "',";
                                             }
 

@@ -1209,6 +1209,14 @@ namespace PridaTia
 
                                             if (blnIsMultiple)
                                             {
+                                                if (ipCount == 5 && strDBSRTemplateId != "")
+                                                {
+                                                    TemplateId = strDBSRTemplateId;
+                                                }
+                                                if (ipCount == 4 && strSupplierTemplateId != "")
+                                                {
+                                                    TemplateId = strSupplierTemplateId;
+                                                }
                                                 if (ipCount == 3)
                                                 {
                                                     TemplateId = strCustomerTemplateId;

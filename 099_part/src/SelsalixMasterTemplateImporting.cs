@@ -1025,7 +1025,8 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page
                             {
                                 if (blnDistributorTemplate)
                                 {
-                                    if (intTemplateCounter == 3) { TemplateId = strSubTemplateId; }
+                                    if (intTemplateCounter == 4) { TemplateId = strOrgTemplateId2; }
+                                    else if (intTemplateCounter == 3) { TemplateId = strSubTemplateId; }
                                     else if (intTemplateCounter == 2) { TemplateId = strOrgTemplateId; }
                                     else if (intTemplateCounter == 1)
                                     {

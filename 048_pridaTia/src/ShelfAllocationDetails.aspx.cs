@@ -1066,6 +1066,7 @@ namespace pridaTia
             OdbcConnection conn = null;
             OdbcCommand cmd = null;
             OdbcTransaction tran = null;
+            SqlConnection sqlCon = null;
 
             try
             {
@@ -1089,7 +1090,7 @@ namespace pridaTia
                 cmd.Transaction = tran;
                 String strSqlQry;
 
-                SqlConnection sqlCon = new SqlConnection(strSqlConn);
+                sqlCon = new SqlConnection(strSqlConn);
                 sqlCon.Open();
 
 
@@ -1132,6 +1133,10 @@ namespace pridaTia
             }
             finally
             {
+                if (sqlCon != null)
+                {
+                    sqlCon.Dispose();
+                }
                 if (conn.State == ConnectionState.Open)
                 {
                     conn.Close();

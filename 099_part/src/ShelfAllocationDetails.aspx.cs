@@ -230,14 +230,14 @@ public partial class ShelfAllocationDetails : System.Web.UI.Page
             switch (li.ToString())
             {
                 case "Customer - Update":
-                    if (Request.QueryString["id"] != "")
+                    if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                     {
                         btnUpdate.Enabled = true;
                     }
                     break;
 
                 case "Customer - Add":
-                    if (Request.QueryString["id"] == "")
+                    if (string.IsNullOrEmpty(Request.QueryString["id"]))
                     {
                         btnUpdate.Enabled = true;
                     }
@@ -929,6 +929,7 @@ public partial class ShelfAllocationDetails : System.Web.UI.Page
         OdbcConnection conn = null;
         OdbcCommand cm = null;
         OdbcTransaction trans = null;
+        SqlConnection sqlConnection = null;
         try
         {
             Session["ErrorLocation"] = "ShelfAllocationDetails ASPX.CS Class, btnDelete_Click Event";
@@ -943,7 +944,7 @@ public partial class ShelfAllocationDetails : System.Web.UI.Page
             cm.Connection = conn;
             cm.Transaction = trans;
             String sqlStatement;
-            SqlConnection sqlConnection = new SqlConnection(strSqlConn);
+            sqlConnection = new SqlConnection(strSqlConn);
             sqlConnection.Open();
             WriteToSelsalixAuditLog("Logging in for Shelf Hire Delete");
 
@@ -976,6 +977,10 @@ public partial class ShelfAllocationDetails : System.Web.UI.Page
         }
         finally
         {
+            if (sqlConnection != null)
+            {
+                sqlConnection.Dispose();
+            }
             if (conn.State == System.Data.ConnectionState.Open)
             {
                 conn.Close();

@@ -141,7 +141,7 @@ public partial class ShelfHireReport : System.Web.UI.Page
             {
                 strQuery = "select distinct " + getDistrict + "ID as ID," + getDistrict + " as Name"
                 + " from AreaLevelMaster where " + getDistrict + " <> ''" +
-                   " and "+ getRegion + " in (" + SelectedRegions + ")" +
+                   " and "+ getRegion + "ID in (" + SelectedRegions + ")" +
                 " order by " + getDistrict;
             }
             
@@ -396,7 +396,7 @@ public partial class ShelfHireReport : System.Web.UI.Page
             {
                 strColValue = dt.Rows[i][j].ToString();
 
-                strHTMLBuilder.Append("<td>" + strColValue + "</td>");
+                strHTMLBuilder.Append("<td>" + HttpUtility.HtmlEncode(strColValue) + "</td>");
             }
 
             strHTMLBuilder.Append("</tr>");

@@ -323,7 +323,8 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
         catch(Exception ex)
         {
             exp.WriteToLog("AddReportingCutOffDate.aspx.cs :Add Update Operation ", ex.ToString());
-
+            lblErrorMsg.Text = "Add/Update failed. Please check the cut off date and try again.";
+            lblErrorMsg.ForeColor = System.Drawing.Color.Red;
         }
         finally
         {
@@ -359,7 +360,8 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
         catch(Exception ex)
         {
             exp.WriteToLog("AddReportingCutOffDate.aspx.cs :Delete Operation", ex.ToString());
-
+            lblErrorMsg.Text = "Delete failed. Please try again.";
+            lblErrorMsg.ForeColor = System.Drawing.Color.Red;
         }
         finally
         {

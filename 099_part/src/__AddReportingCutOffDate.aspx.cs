@@ -223,6 +223,12 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("AddGroupFirmMaster.aspx.cs :Add Update Operation ", ex.ToString());
+            lblErrorMsg.Text = "Add/Update failed. Please check the cut off date and try again.";
+            lblErrorMsg.ForeColor = System.Drawing.Color.Red;
+        }
+        finally
+        {
+            conn1.Close();
         }
     }
 
@@ -257,6 +263,8 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("AddGroupFirmMaster.aspx.cs :Delete Operation", ex.ToString());
+            lblErrorMsg.Text = "Delete failed. Please try again.";
+            lblErrorMsg.ForeColor = System.Drawing.Color.Red;
         }
         finally
         {

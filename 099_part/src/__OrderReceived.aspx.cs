@@ -9,7 +9,7 @@ public partial class OrderReceived : System.Web.UI.Page
     {
         if (!Page.IsPostBack)
         {
-            ddlDistributor.DataSource = order.FillDropDown("select Distributorid,Distributor from PDistributor  where Areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='000000000000001') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%' ORDER BY Distributor");
+            ddlDistributor.DataSource = order.FillDropDown("select Distributorid,Distributor from PDistributor  where Areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='000000000000001') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%') ORDER BY Distributor");
             ddlDistributor.DataTextField = "Distributor";
             ddlDistributor.DataValueField = "Distributorid";
             ddlDistributor.DataBind();

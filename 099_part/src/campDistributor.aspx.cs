@@ -55,7 +55,7 @@ public partial class OpeningStockEntry : System.Web.UI.Page
            
             // Only distributors in areas mapped to the logged-in user are listed. The login id has
             // its quotes doubled because it is concatenated into the SQL text.
-            query = "select distinct DistributorId,Distributor from pDistributor where areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (strLoginId ?? "").Replace("'", "''") + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%'  order by Distributor";
+            query = "select distinct DistributorId,Distributor from pDistributor where areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (strLoginId ?? "").Replace("'", "''") + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')  order by Distributor";
 
             dsCriteria = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"],"Distributor", query);
             dtCr = dsCriteria.Tables["Distributor"];

@@ -77,7 +77,7 @@ public class OpeningStockEntry : System.Web.UI.Page, System.Web.SessionState.IRe
             query = "";
             // Single quotes in the login id are doubled before being put into the SQL. The query
             // lists distributors whose area matches any of the user's mapped areas.
-            query = "select distinct DistributorId,Distributor from pDistributor where areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (strLoginId ?? "").Replace("'", "''") + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%'  order by Distributor";
+            query = "select distinct DistributorId,Distributor from pDistributor where areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (strLoginId ?? "").Replace("'", "''") + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')  order by Distributor";
             dsCriteria = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "Distributor", query);
             dtCr = dsCriteria.Tables["Distributor"];
             Session["dtCra"] = dtCr;

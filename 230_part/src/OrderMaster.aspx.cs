@@ -23,7 +23,7 @@ public partial class OrderMaster : System.Web.UI.Page
 
 			ddlDistributor.DataSource = order.FillDropDown("select Distributorid,Distributor from PDistributor " +
 			" where Areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + ((string)Session["LoginId"] ?? "").Replace("'", "''") + "') as usermultiarea where AreaParentId like " +
-			" '%' + usermultiarea.UserAreaId + '%' ORDER BY Distributor");
+			" '%' + usermultiarea.UserAreaId + '%') ORDER BY Distributor");
 
 			ddlDistributor.DataTextField = "Distributor";
 			ddlDistributor.DataValueField = "Distributorid";

@@ -61,7 +61,7 @@ public partial class OpeningStockEntry : System.Web.UI.Page
             // The login id has its quotes doubled because it is placed directly in the SQL text. A
             // distributor is listed when its area appears under any of the user's mapped areas in
             // AreaParentList.
-            query = "select distinct DistributorId,Distributor from pDistributor where areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (strLoginId ?? "").Replace("'", "''") + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%'  order by Distributor";
+            query = "select distinct DistributorId,Distributor from pDistributor where areaid in (SELECT AreaId FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (strLoginId ?? "").Replace("'", "''") + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')  order by Distributor";
             dsCriteria = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "Distributor", query);
             dtCr = dsCriteria.Tables["Distributor"];
             Session["dtCra"] = dtCr;

@@ -97,7 +97,9 @@ public partial class OpeningStockEntry : System.Web.UI.Page
        
         OdbcCommand lCmd;
         string qUpdated;
-
+        OdbcTransaction lTrans = con.BeginTransaction();
+        try
+        {
         foreach (DataGridItem GridItem in dgDistItemOpeningStock.Items)
         {
             
@@ -146,6 +148,7 @@ public partial class OpeningStockEntry : System.Web.UI.Page
                 qUpdated = qUpdated + ",convert(varchar,getdate(),120))";
 
                 lCmd = new OdbcCommand(qUpdated, con);
+                lCmd.Transaction = lTrans;
                 lCmd.Parameters.AddWithValue("@DistributorId", ddlDistributor.SelectedValue.ToString());
                 lCmd.Parameters.AddWithValue("@ItemId", ltxtItemid.Text);
                 lCmd.Parameters.AddWithValue("@OpeningDate", txtOpeningDate.Text);
@@ -158,13 +161,26 @@ public partial class OpeningStockEntry : System.Web.UI.Page
                 {
                     lCmd.Parameters.AddWithValue("@StockRATE", OldRATEStock.ToString());
                 }
-                // Each row is inserted on its own. A failure on one row leaves the earlier rows
-                // saved and throws out of the handler.
+                // All rows are inserted in one transaction. A failure on any row rolls back the
+                // earlier rows and shows the error.
                 lCmd.ExecuteNonQuery();
                 lblSaveMessage.Text = "Updated Successful";
             }
         }
+            lTrans.Commit();
+        }
+        catch (Exception ex)
+        {
+            exp.WriteToLog("OpeningStockEntry.aspx.cs :btnUpdate_Click ", ex.ToString());
+            lTrans.Rollback();
+            lblSaveMessage.Text = "Update failed; no rows were saved.";
+        }
+    }
 
+    protected override void OnUnload(EventArgs e)
+    {
+        if (con != null) con.Dispose();
+        base.OnUnload(e);
     }
 
     protected void dgDistItemOpeningStock_ItemDataBound(object sender, DataGridItemEventArgs e)

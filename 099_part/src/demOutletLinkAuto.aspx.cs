@@ -189,10 +189,10 @@ public partial class ItemLinkAndLogMappingAuto : System.Web.UI.Page
                     int srno = Convert.ToInt32(dt.Rows[j]["SrNo"].ToString());
 
                     sb.Append("<td style='padding:5px;align:left'>" + srno + " </td>");
-                    Value1 = dt.Rows[j][10].ToString();
+                    Value1 = HttpUtility.HtmlEncode(dt.Rows[j][10].ToString());
                     sb.Append("<td style='padding:2px; valign=top'><table id='tblItemLink' class='tblItemLink' cellspacing='0' cellpadding='3' style='z-index: '-1'; position: 'relative'; width:'100%''><tr><td style='padding:2px;font-weight:bold;font-size:12px; align:left'><label style='Visibility:hidden'><br/> </td></tr><tr><td style='padding:2px;font-weight:bold;font-size:12px; align:left'><label style='Visibility:hidden'><br/> </td></tr><tr style='font-weight: bold;color: black;font-family:Helvetica,Arial,sans-serif;font-size: 12px;color:#007eff;'><td style='padding:2px;font-weight:bold;font-size:14px;color:#007eff align:left'> Link Item Name: " + Value1 + "</td></tr>");
 
-                    Value1 = dt.Rows[j][9].ToString();
+                    Value1 = HttpUtility.HtmlEncode(dt.Rows[j][9].ToString());
                     sb.Append("<tr><td style='padding:2px;font-weight:bold;font-size:14px;color:#8b0000;align:left'> Link Item Code: " + Value1 + "</td></tr>");
 
                     Value1 = dt.Rows[j][11].ToString();
@@ -240,14 +240,14 @@ public partial class ItemLinkAndLogMappingAuto : System.Web.UI.Page
 
 
                     sb.Append("<td style='padding:2px' align:'left'><table id='tblItemLog' class='tblItemLog' cellspacing='0' cellpadding='3' style='z-index: '-1'; position:'relative';width:'100%''><tr style='font-weight: bold;color: black;font-family:Helvetica,Arial,sans-serif;font-size: 12px;'><td style='padding:2px;font-weight:bold;font-size:14px;align:left'></td></tr>");
-                    Value2 = dt.Rows[j][2].ToString();
+                    Value2 = HttpUtility.HtmlEncode(dt.Rows[j][2].ToString());
                     sb.Append("<tr><td style='padding:2px;font-size:14px;font-weight:bold;align:left'> Selsalix Item Name: " + Value2 + "</td></tr>");
 
 
-                    Value2 = dt.Rows[j][3].ToString();
+                    Value2 = HttpUtility.HtmlEncode(dt.Rows[j][3].ToString());
                     sb.Append("<tr><td style='padding:2px;font-weight:bold;font-size:14px;color:#007eff; align:left'> Log Item Name: " + Value2 + "</td></tr>");
 
-                    Value2 = dt.Rows[j][1].ToString();
+                    Value2 = HttpUtility.HtmlEncode(dt.Rows[j][1].ToString());
                     sb.Append("<tr><td style='padding:2px;font-weight:bold;font-size:14px;color:#8b0000;align:left'> Log Item Code: " + Value2 + "</td></tr>");
 
                     Value2 = dt.Rows[j][8].ToString();

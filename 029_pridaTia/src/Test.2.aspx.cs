@@ -27,10 +27,11 @@ namespace pridaTia
         /// </summary>
         public ExcelWrapperNew(string userId)
         {
-            this.excel = this.CreateExcelApplication(userId);
-            // The lookup uses the caption set in CreateExcelApplication, so the same userId must
+            string instanceId = userId + Guid.NewGuid().ToString("N");
+            this.excel = this.CreateExcelApplication(instanceId);
+            // The lookup uses the caption set in CreateExcelApplication, so the same id must
             // be passed here; a zero handle results if no window has that exact caption.
-            this.windowHandle = Window.FindExcel(ExcelWindowCaption + userId);
+            this.windowHandle = Window.FindExcel(ExcelWindowCaption + instanceId);
             // The process id is read now, while the window exists, because after Quit the window
             // is gone and cannot be looked up.
             this.processId = Window.GetWindowThreadProcessId(this.windowHandle);

@@ -13,8 +13,9 @@ using Excel = Microsoft.Office.Interop.Excel;
 
 		public ExcelWrapperNew(string userId)
 		{
-			excel = CreateExcelApplication(userId);
-			windowHandle = Window.FindExcel(ExcelWindowCaption + userId);
+			string instanceId = userId + Guid.NewGuid().ToString("N");
+			excel = CreateExcelApplication(instanceId);
+			windowHandle = Window.FindExcel(ExcelWindowCaption + instanceId);
 			processId = Window.GetWindowThreadProcessId(windowHandle);
 
 		}

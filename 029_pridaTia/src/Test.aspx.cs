@@ -124,6 +124,7 @@ public class Test : System.Web.UI.Page {
         String sessiondt = Session.SessionID;
         Id = Request.QueryString["ID"].ToString();
         ControlId = (string)Session["ControlId" + Id];
+        CompName = (string)Session["CompName"];
         if (Session["strDynHideCol"] != null) {
             strDynHideCols = (string)Session["strDynHideCol"];
         }
@@ -150,7 +151,6 @@ public class Test : System.Web.UI.Page {
             chkSrNo.Visible = true;
             chkColHead.Visible = true;
 
-            CompName = (string)Session["CompName"];
             lblReportTitle.Text = (string)Session["ReportTitle"] + " " + (string)Session["wClause"];
             lblWC.Text = (string)Session["rptWC"];
             lblRptCriteria.Text = (string)Session["Criteria"];
@@ -815,6 +815,7 @@ public class Test : System.Web.UI.Page {
             Myconnectionsql.Open();
             OdbcCommand cmSettingsLogic = new OdbcCommand("select name from settings where id='IsExcelErrorDebug'", Myconnectionsql);
             excelErrorLog = cmSettingsLogic.ExecuteScalar().ToString();
+            Myconnectionsql.Close();
 
             if (excelErrorLog.ToUpper().Equals("TRUE")) {
                 WriteToExcelErrorLog(" Test.aspx.cs :SaveAsExcel()", "Method Start ");

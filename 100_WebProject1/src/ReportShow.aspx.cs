@@ -285,7 +285,7 @@ public class Test : System.Web.UI.Page, IRequiresSessionState
                                      strCheck = p;
                                      oDS.Tables[0].Rows[i][j] = strCheck;
                                  }
-                                 if (Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "")
+                                 if (oDS.Tables[0].Columns.Contains("CHALAN") && Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "")
                                  {
                                      string s = "UNKNOWN";
                                      DataRow row = oDS.Tables[0].Rows[i];
@@ -495,6 +495,8 @@ public class Test : System.Web.UI.Page, IRequiresSessionState
     /// </summary>
     private void btnDSExport_Click(object sender, EventArgs e)
     {
+        ControlId = (string)Session["ControlId" + Id];
+        CompName = (string)Session["CompName"];
         string filename = "";
         if (ControlId == "501")
         {
@@ -563,6 +565,8 @@ public class Test : System.Web.UI.Page, IRequiresSessionState
     /// </summary>
     private void btnText_Click(object sender, EventArgs e)
     {
+        ControlId = (string)Session["ControlId" + Id];
+        CompName = (string)Session["CompName"];
         string filename = "";
         if (ControlId == "501")
         {
@@ -892,6 +896,7 @@ public class Test : System.Web.UI.Page, IRequiresSessionState
     public void SaveAsExcel(string strFilePath)
     {
         string strExcelErrorDebugValue = "";
+        Excel.Application objXL = null;
 
         try
         {
@@ -901,7 +906,14 @@ public class Test : System.Web.UI.Page, IRequiresSessionState
             OdbcCommand cmd7 = new OdbcCommand("select name from settings where id='IsExcelErrorDebug'", conn);
             // When the IsExcelErrorDebug setting is "TRUE" (any case), file sizes and Excel
             // process counts are logged around the save.
-            strExcelErrorDebugValue = cmd7.ExecuteScalar().ToString();
+            try
+            {
+                strExcelErrorDebugValue = cmd7.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                conn.Close();
+            }
             
 
             if (strExcelErrorDebugValue.ToUpper().Equals("TRUE"))
@@ -920,7 +932,7 @@ public class Test : System.Web.UI.Page, IRequiresSessionState
                 WriteToExcelErrorLog(" No. of Excel Processes already exist : ---- ", countBefore.ToString());
             }
 
-            Excel.Application objXL = new Excel.ApplicationClass();
+            objXL = new Excel.ApplicationClass();
             if ((strExcelErrorDebugValue.ToUpper().Equals("TRUE")) && objXL != null)
             {
                 WriteToExcelErrorLog("SaveAsExcel()", "Excel Object created ");
@@ -990,6 +1002,22 @@ public class Test : System.Web.UI.Page, IRequiresSessionState
             }
             exp.WriteToLog(" Test.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.StackTrace.ToString());            
             exp.WriteToLog(" Test.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.Message.ToString());
+        }
+        finally
+        {
+            if (objXL != null)
+            {
+                try
+                {
+                    objXL.DisplayAlerts = false;
+                    objXL.Workbooks.Close();
+                    objXL.Quit();
+                }
+                catch (Exception)
+                {
+                }
+                releaseObject(objXL);
+            }
         }
     }
 
@@ -1172,12 +1200,13 @@ public class Test : System.Web.UI.Page, IRequiresSessionState
     }
     
     /// <summary>
-    /// This accepts any number of leading hyphens followed by digits, commas and dots. For example,
-    /// "1,234.5" and "--3" both match, and the conversions above must then cope with them.
+    /// This accepts any number of leading hyphens followed by digits, commas and dots, when the
+    /// text also parses as a decimal. For example, "1,234.5" matches, but "--3" does not.
     /// </summary>
     public bool IsNumber(string strValue)
     {
-        if (System.Text.RegularExpressions.Regex.Match(strValue, @"^-*[0-9,\.]+$").Success)
+        decimal number;
+        if (System.Text.RegularExpressions.Regex.Match(strValue, @"^-*[0-9,\.]+$").Success && decimal.TryParse(strValue, out number))
         {
             return true;
         }

@@ -126,11 +126,11 @@ public class Part100cTests
         Assert.Contains("<option value=\"" + user + "\">100c User " + tag + "</option>", browser.Html);
         string day = today.ToString("dd-MMM-yyyy");
         var page = await browser.Post("btSearch", ("ddlLoginUser", user), ("txtFromDate", day), ("txtToDate", day));
-        Assert.Contains("<td>1</td><td>" + login + "</td><td>today" + tag + "</td><td>" + day + " 2:05:00 PM</td><td>10.0.0.5</td>", page);
-        Assert.DoesNotContain("before" + tag, page);
+        Assert.Contains("<td>1</td><td>" + login + "</td><td>********</td><td>" + day + " 2:05:00 PM</td><td>10.0.0.5</td>", page);
+        Assert.DoesNotContain("10.0.0.6", page);
 
         var file = Regex.Match(await browser.Post("btnExcel", ("cmbFormat", "CSV")), "window.open\\('([^']*_UnAuthorizedLoginAttemptReport_[^']*)'").Groups[1].Value;
-        Assert.Contains("\"" + login + "\",\"today" + tag + "\"", System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
+        Assert.Contains("\"" + login + "\",\"********\"", System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
     }
 
     [Fact]

@@ -105,7 +105,7 @@ public partial class UnAuthorizedLoginAttempt : System.Web.UI.Page
 
                     }
 
-                    srQuery = "select row_number() over(order by UserName asc) as [SrNo], UserName as [User Name], Password as [Password],REPLACE(CONVERT(CHAR(11),  LASTLOGINFAILTIME , 106),' ','-') + ' ' + LTRIM(RIGHT(CONVERT(CHAR(20), LASTLOGINFAILTIME, 22), 11)) as [Last Login Fail Time], IPAddress as [IP Address] from UnAuthorizedLoginAttempt where UserName = @Login and Convert(Date,LASTLOGINFAILTIME,103) >= Convert(Date,@FromDate,103) and  Convert(Date,LASTLOGINFAILTIME,103) <= Convert(Date,@ToDate,103)";
+                    srQuery = "select row_number() over(order by UserName asc) as [SrNo], UserName as [User Name], '********' as [Password],REPLACE(CONVERT(CHAR(11),  LASTLOGINFAILTIME , 106),' ','-') + ' ' + LTRIM(RIGHT(CONVERT(CHAR(20), LASTLOGINFAILTIME, 22), 11)) as [Last Login Fail Time], IPAddress as [IP Address] from UnAuthorizedLoginAttempt where UserName = @Login and Convert(Date,LASTLOGINFAILTIME,103) >= Convert(Date,@FromDate,103) and  Convert(Date,LASTLOGINFAILTIME,103) <= Convert(Date,@ToDate,103)";
                 }
 
                 if (ddlLoginUser.SelectedIndex == 0)
@@ -114,7 +114,7 @@ public partial class UnAuthorizedLoginAttempt : System.Web.UI.Page
 
                     UserId = ddlLoginUser.SelectedItem.Value;
 
-                    srQuery = "select row_number() over(order by UserName asc) as [SrNo], UserName as [User Name], Password as [Password],REPLACE(CONVERT(CHAR(11),  LASTLOGINFAILTIME , 106),' ','-') + ' ' + LTRIM(RIGHT(CONVERT(CHAR(20), LASTLOGINFAILTIME, 22), 11)) as [Last Login Fail Time], IPAddress as [IP Address] from UnAuthorizedLoginAttempt where Convert(Date,LASTLOGINFAILTIME,103) >= Convert(Date,@FromDate,103) and  Convert(Date,LASTLOGINFAILTIME,103) <= Convert(Date,@ToDate,103)";
+                    srQuery = "select row_number() over(order by UserName asc) as [SrNo], UserName as [User Name], '********' as [Password],REPLACE(CONVERT(CHAR(11),  LASTLOGINFAILTIME , 106),' ','-') + ' ' + LTRIM(RIGHT(CONVERT(CHAR(20), LASTLOGINFAILTIME, 22), 11)) as [Last Login Fail Time], IPAddress as [IP Address] from UnAuthorizedLoginAttempt where Convert(Date,LASTLOGINFAILTIME,103) >= Convert(Date,@FromDate,103) and  Convert(Date,LASTLOGINFAILTIME,103) <= Convert(Date,@ToDate,103)";
                 }
 
                 ViewState["ReportCriteria"] = sDateCriteria;
@@ -206,7 +206,7 @@ public partial class UnAuthorizedLoginAttempt : System.Web.UI.Page
             {
                 fileExtension = "txt";
             }
-            strFileName = (string)Session["UserName"] + "_UnAuthorizedLoginAttemptReport_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "." + fileExtension;
+            strFileName = (string)Session["UserName"] + "_UnAuthorizedLoginAttemptReport_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "_" + Guid.NewGuid().ToString("N") + "." + fileExtension;
 
             strTitle = "UnAuthorized Login Attempt Report";
             string filename = string.Empty;

@@ -152,6 +152,13 @@ public partial class frmAreaMerge : System.Web.UI.Page
         {
             exp.WriteToLog("AreaMerge.aspx.cs:Page_Load()", ex.ToString());
         }
+        finally
+        {
+            if (reader != null)
+            {
+                reader.Close();
+            }
+        }
     }
     private void btnBack_Click(object sender, EventArgs e)
     {

@@ -104,8 +104,10 @@ public partial class TempDailyDispatch : System.Web.UI.Page
 
     private void Button2_Click(object sender, EventArgs e)
     {
-        // ColNo is set only by GetMyAttendance, so this cast fails if no report ran in this
+        // ColNo is set only by GetMyAttendance, so nothing is exported if no report ran in this
         // session.
+        if (Session["ColNo"] == null)
+            return;
         int ColNum = (int)Session["ColNo"];
         Response.Clear();
         Response.AddHeader("content-disposition", "attachment;filename=DAILY DISPATCH.xls");

@@ -43,9 +43,8 @@ public partial class DistributorProductContribution : System.Web.UI.Page
 			cmbDistributor.SelectedIndex = 0;
 
 
-			// Throws if the session value is missing, since ToString is called on it; an empty
-			// value lists every brand.
-			if (Session["ItemClassificationCriteria"].ToString() != "")
+			// A missing or empty value lists every brand.
+			if (Convert.ToString(Session["ItemClassificationCriteria"]) != "")
 			{
 				// The stored criteria are appended as a where clause, with double quotes turned
 				// into single quotes for SQL literals.

@@ -73,9 +73,8 @@ public class DistributorProductContribution : System.Web.UI.Page
             // Setting SelectedIndex to 0 assumes each list returned at least one row.
             cmbDistributor.SelectedIndex = 0;
 
-            // Throws if ItemClassificationCriteria is absent from the session, since ToString is
-            // called on it.
-            if(Session["ItemClassificationCriteria"].ToString() != "")
+            // A missing or empty ItemClassificationCriteria lists every brand.
+            if(Convert.ToString(Session["ItemClassificationCriteria"]) != "")
             {
                 // The session criteria is used as the WHERE clause, with double quotes turned into
                 // single quotes for SQL literals.

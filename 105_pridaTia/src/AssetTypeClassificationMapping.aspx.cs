@@ -270,7 +270,8 @@ namespace pridaTia
 			}
 			else
 			{
-				dgBrand.CurrentPageIndex = Convert.ToInt32(Session["AssetMappingPgIndex"]);
+				// The partial last page has index intDataSetCount / intCurnt_RowCount.
+				dgBrand.CurrentPageIndex = Math.Min(Convert.ToInt32(Session["AssetMappingPgIndex"]), intDataSetCount / intCurnt_RowCount);
 				dgBrand.DataBind();
 			}
 			//End Paging Code
@@ -356,6 +357,11 @@ namespace pridaTia
                 myodbccommand.Fill(dsAssetType, "AssetMapping");
 				Session["ErrorPosition"]="After Filling DataSet For SubGroupMaster";
 				dgBrand.DataSource = dsAssetType.Tables["AssetMapping"];
+				int intRowTotal = dsAssetType.Tables["AssetMapping"].Rows.Count;
+				if (dgBrand.AllowPaging && dgBrand.CurrentPageIndex > 0 && dgBrand.CurrentPageIndex * dgBrand.PageSize >= intRowTotal)
+				{
+					dgBrand.CurrentPageIndex = intRowTotal == 0 ? 0 : (intRowTotal - 1) / dgBrand.PageSize;
+				}
 				dgBrand.DataBind();
 
 				// The bound table is kept in Session for the delete handler, which finds a row by

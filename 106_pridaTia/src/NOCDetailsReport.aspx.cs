@@ -666,6 +666,13 @@ namespace pridaTia
             {
                 export.WriteToLog("NOCDetailsReport.aspx.cs page, getRDS method strQuery" + strQuery, ex.Message);
             }
+            finally
+            {
+                if (conUrl.State == ConnectionState.Open)
+                {
+                    conUrl.Close();
+                }
+            }
         }
         private void getRDS(string strRegion, string strBusiness)
         {
@@ -731,6 +738,13 @@ namespace pridaTia
             catch (Exception ex)
             {
                 export.WriteToLog("NOCDetailsReport.aspx.cs page, getRDS method", ex.Message);
+            }
+            finally
+            {
+                if (conUrl.State == ConnectionState.Open)
+                {
+                    conUrl.Close();
+                }
             }
         }
         private void getRCM(DataTable dtRCM)
@@ -1643,8 +1657,9 @@ namespace pridaTia
             {
                 dispCri = (string)Session["NOCDetailsReportCriteria"];
             }
-            // This removes SrNo from the DataTable that is stored in the session. A second HTML
-            // export of the same result then throws, because the column no longer exists.
+            // This removes SrNo from a copy, so the DataTable stored in the session keeps the
+            // column for later exports of the same result.
+            dt = dt.Copy();
             dt.Columns.Remove("SrNo");
             dt.AcceptChanges();
             sb.Append("<table class=\"table\"  border=\"1\" style=\"border-collapse: collapse;\">");

@@ -153,7 +153,7 @@ public partial class JALTELIOPortalAuditLogDetails : System.Web.UI.Page
             {
                 using (cmdAutoComp = new OdbcCommand(strSPCall, ConnectionDealerSales2))
                 {
-                    cmdAutoComp.CommandType = CommandType.StoredProcedure;
+                    cmdAutoComp.CommandType = CommandType.Text;
                     cmdAutoComp.Parameters.AddWithValue("@LoginUserId", loginUserId ?? string.Empty);
                     cmdAutoComp.Parameters.AddWithValue("@UserName", userName);
                     cmdAutoComp.Parameters.AddWithValue("@FromDate", FromDate ?? string.Empty);

@@ -128,6 +128,7 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
                     lblRecentCriteria.Text = odbcreader["criteria"].ToString();
                     RecentReportParameter = odbcreader["parameter"].ToString();
                 }
+                odbcreader.Close();
                 // The procedure name decides which of the three report views is replayed. An
                 // unrecognised name only loads the dropdowns.
                 if (prName == "prScheme")
@@ -186,6 +187,7 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
     protected void btnDisplay_Click(object sender, EventArgs e)
 
     {
+        OdbcConnection myConnection = null;
         try
         {
             Session["ErrorLocation"] = "FactoryDispatchEntry ASPX.CS, btnDisplay_Click Event";
@@ -199,7 +201,7 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
             else
                 dis = cmbDistributor.SelectedValue;
 
-            OdbcConnection myConnection = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
+            myConnection = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             myConnection.Open();
             
             OdbcDataAdapter myCommand = new OdbcDataAdapter();
@@ -254,6 +256,11 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
         catch (OdbcException ex)
         {
             exp.WriteToLog("SchemeReport ASPX.CS, btnDisplay_Click Event", ex.ToString());
+        }
+        finally
+        {
+            if (myConnection != null)
+                myConnection.Close();
         }
     }
 
@@ -425,6 +432,7 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
     protected void btnOutletDetails_Click(object sender, EventArgs e)
 
     {
+        OdbcConnection myConnection = null;
         try
         {
             Session["ErrorLocation"] = "FactoryDispatchEntry ASPX.CS, btnDisplay_Click Event";
@@ -438,7 +446,7 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
             else
                 dis = cmbDistributor.SelectedValue;
 
-            OdbcConnection myConnection = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
+            myConnection = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             myConnection.Open();
             
             OdbcDataAdapter myCommand = new OdbcDataAdapter();
@@ -486,6 +494,11 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
         {
             exp.WriteToLog("SchemeReport ASPX.CS, btnOutletDetails_Click Event", ex.ToString());
         }
+        finally
+        {
+            if (myConnection != null)
+                myConnection.Close();
+        }
     }
     /// <summary>
     /// Distributor summary view. Only the first result table is used; the free-item and exception
@@ -493,6 +506,7 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
     /// </summary>
     protected void btnSummury_Click(object sender, EventArgs e)
     {
+        OdbcConnection myConnection = null;
         try
         {
             Session["ErrorLocation"] = "FactoryDispatchEntry ASPX.CS, btnDisplay_Click Event";
@@ -506,7 +520,7 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
             else
                 dis = cmbDistributor.SelectedValue;
 
-            OdbcConnection myConnection = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
+            myConnection = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             myConnection.Open();
 
             OdbcDataAdapter myCommand = new OdbcDataAdapter();
@@ -551,6 +565,11 @@ public partial class SchemeReport : System.Web.UI.Page,IRequiresSessionState
         catch (OdbcException ex)
         {
             exp.WriteToLog("SchemeReport ASPX.CS, btnSummury_Click Event", ex.ToString());
+        }
+        finally
+        {
+            if (myConnection != null)
+                myConnection.Close();
         }
     }
     /// <summary>

@@ -78,4 +78,19 @@ public class Part147Tests
         Assert.Contains("Error while Updating,Please check log.", page);
         Assert.Equal("Alpha", Run($"SELECT Name FROM Tracker_{id} WHERE ID = 1"));
     }
+
+    // A lookup list column stores the ids of its choices: the row's stored choice is shown chosen, not lost on a save.
+    [Fact]
+    public async Task EditTrackerShowsALookupListsStoredChoice()
+    {
+        var (browser, id) = await EditFromTrackingDetails();
+        using var _ = browser;
+        // A SubGroupMaster id as the program makes them (15 digits): pages number new rows max(Id) + 1.
+        var region = id.ToString().PadLeft(15, '0');
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p3, @p1, 'North');" +
+            "INSERT INTO TrackerColumns (TrackerID, ColumnName, DataType, DataValues, IsSearch, Sequence, EditSequence) VALUES (@p0, 'Region', 'varchar(100)', @p2, 0, 5, 5)",
+            id.ToString(), "T147" + id, "{[SubGroupMaster.Id],[SubGroupMaster.Name],[where GroupId='T147" + id + "'],[2],[],[]}", region);
+        Run($"ALTER TABLE Tracker_{id} ADD Region varchar(100); UPDATE Tracker_{id} SET Region = '{region}'");
+        Assert.Contains($"<option selected=\"selected\" value=\"{region}\">North</option>", await browser.Open("EditTracker.aspx?TrackerIdId=1"));
+    }
 }

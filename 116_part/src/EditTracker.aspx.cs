@@ -237,12 +237,11 @@ public partial class EditTracker : System.Web.UI.Page,IRequiresSessionState
                                                         string[] values = selValues.Split(',');
                                                         foreach (string val in values)
                                                         {
-                                                            // ListItem equality compares both Text and Value. An
-                                                            // item is selected only when its text and value both
-                                                            // equal the stored piece. Stored "A,B" selects items
-                                                            // A and B, and pieces with no such item are ignored.
-                                                            if (lst.Items.Contains(new ListItem(val)))
-                                                                lst.Items.FindByText(val).Selected = true;
+                                                            // Each stored piece is matched against the item
+                                                            // values. Stored "A,B" selects the items whose values
+                                                            // are A and B, and pieces with no such item are ignored.
+                                                            if (lst.Items.FindByValue(val) != null)
+                                                                lst.Items.FindByValue(val).Selected = true;
                                                         }
                                                         valuesBeforeOperation += string.Format("[{0}]={1},", ColumnName, selValues);
                                                     }
@@ -287,8 +286,8 @@ public partial class EditTracker : System.Web.UI.Page,IRequiresSessionState
                                                         string[] values = selValues.Split(',');
                                                         foreach (string val in values)
                                                         {
-                                                            if (cklst.Items.Contains(new ListItem(val)))
-                                                                cklst.Items.FindByText(val).Selected = true;
+                                                            if (cklst.Items.FindByValue(val) != null)
+                                                                cklst.Items.FindByValue(val).Selected = true;
                                                         }
                                                         valuesBeforeOperation += string.Format("[{0}]={1},", ColumnName, selValues);
                                                     }
@@ -318,7 +317,7 @@ public partial class EditTracker : System.Web.UI.Page,IRequiresSessionState
                                                 }
                                                 break;
                                             case "6":
-                                                Label lbl = (Label)PlaceHolder1.FindControl("txt" + Convert.ToString(ds.Tables[0].Rows[i]["ColumnName"]));
+                                                Label lbl = (Label)PlaceHolder1.FindControl("lbl" + Convert.ToString(ds.Tables[0].Rows[i]["ColumnName"]));
                                                 if (lbl != null)
                                                 {
                                                     string val = Convert.ToString(dt.Tables[0].Rows[0][ColumnName].ToString());
@@ -694,7 +693,6 @@ public partial class EditTracker : System.Web.UI.Page,IRequiresSessionState
     {
         try
         {
-            CreateDynamicForm();
             if (!String.IsNullOrEmpty(value))
             {
                 lblMsg.Text = value;
@@ -897,7 +895,6 @@ public partial class EditTracker : System.Web.UI.Page,IRequiresSessionState
                 ErrorMsg("Error while Updating,Please check log.");
             }
             Session["ErrorPosition"] = "After auditTrail.AddToAuditLog BeforeValues";
-            closeCurrentPage();
         }
         catch (Exception ex)
         {

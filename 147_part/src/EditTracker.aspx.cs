@@ -222,9 +222,9 @@ public partial class EditTracker : System.Web.UI.Page
                                                             string[] entries = value.Split(',');
                                                             foreach (string item in entries)
                                                             {
-                                                                if (lbox.Items.Contains(new ListItem(item)))
+                                                                if (lbox.Items.FindByValue(item) != null)
                                                                 {
-                                                                    lbox.Items.FindByText(item).Selected = true;
+                                                                    lbox.Items.FindByValue(item).Selected = true;
                                                                 }
                                                             }
 
@@ -275,9 +275,9 @@ public partial class EditTracker : System.Web.UI.Page
                                                             string[] entries = value.Split(',');
                                                             foreach (string item in entries)
                                                             {
-                                                                if (chkBoxList.Items.Contains(new ListItem(item)))
+                                                                if (chkBoxList.Items.FindByValue(item) != null)
                                                                 {
-                                                                    chkBoxList.Items.FindByText(item).Selected = true;
+                                                                    chkBoxList.Items.FindByValue(item).Selected = true;
                                                                 }
                                                             }
 
@@ -320,7 +320,7 @@ public partial class EditTracker : System.Web.UI.Page
                                             case "6": //Label
                                                 {
 
-                                                    Label label = (Label)PlaceHolder1.FindControl("txt" + Convert.ToString(ds.Tables[0].Rows[i]["ColumnName"]));
+                                                    Label label = (Label)PlaceHolder1.FindControl("lbl" + Convert.ToString(ds.Tables[0].Rows[i]["ColumnName"]));
 
                                                     if (label != null)
                                                     {
@@ -886,7 +886,6 @@ public partial class EditTracker : System.Web.UI.Page
     {
         try
         {
-            CreateDynamicForm();
             if (!string.IsNullOrEmpty(value))
             {
                 lblMsg.Text = value;
@@ -1069,7 +1068,6 @@ public partial class EditTracker : System.Web.UI.Page
                 ErrorMsg("Error while Updating,Please check log.");
             }
             Session["ErrorPosition"] = "After auditTrail.AddToAuditLog BeforeValues";
-            closeCurrentPage();
         }
         catch (Exception ex)
         {

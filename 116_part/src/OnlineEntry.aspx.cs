@@ -36,10 +36,10 @@ public partial class OnlineEntry : System.Web.UI.Page
     int chkParty;
     int chkBrand;
     int chkItem;
-    static int grdParty;
-    static int grdBrand;
-    static int grdItem;
-    static int itemBrand;
+    int grdParty;
+    int grdBrand;
+    int grdItem;
+    int itemBrand;
     int party;
     int item;
     int sQty;
@@ -53,6 +53,8 @@ public partial class OnlineEntry : System.Web.UI.Page
     int returnValue;
 
     OdbcTransaction TransactionOdbc;
+    string oldCustomerId = "";
+    string oldItemId = "";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -65,6 +67,11 @@ public partial class OnlineEntry : System.Web.UI.Page
 
         errLabel.Text = "";
         errLbl.Text = "";
+
+        grdParty = Convert.ToInt32(ViewState["grdParty"]);
+        grdBrand = Convert.ToInt32(ViewState["grdBrand"]);
+        grdItem = Convert.ToInt32(ViewState["grdItem"]);
+        itemBrand = Convert.ToInt32(ViewState["itemBrand"]);
 
         if (!Page.IsPostBack)
         {
@@ -386,6 +393,10 @@ public partial class OnlineEntry : System.Web.UI.Page
                 grdBrand = 0;
                 grdItem = 0;
                 grdParty = 0;
+                ViewState["grdParty"] = grdParty;
+                ViewState["grdBrand"] = grdBrand;
+                ViewState["grdItem"] = grdItem;
+                ViewState["itemBrand"] = itemBrand;
             }
             else
             {
@@ -484,6 +495,9 @@ public partial class OnlineEntry : System.Web.UI.Page
         {
             grdItem = 0;
         }
+        ViewState["grdParty"] = grdParty;
+        ViewState["grdBrand"] = grdBrand;
+        ViewState["grdItem"] = grdItem;
         ClearGrid();
     }
 
@@ -1656,6 +1670,8 @@ public partial class OnlineEntry : System.Web.UI.Page
                     try
                     {
                         DistId = OldDistId(strSaleId, isupdate, updDelDate);
+                        oldCustomerId = OldSaleValue(strSaleId, "CustomerId");
+                        oldItemId = OldSaleValue(strSaleId, "ItemId");
 
                         if (VoucherNum.Text != "") { VouchNo = VoucherNum.Text; }
                         else { VouchNo = VoucherNo; }
@@ -1821,6 +1837,31 @@ public partial class OnlineEntry : System.Web.UI.Page
         return OldDist;
     }
 
+    private string OldSaleValue(string id, string column)
+    {
+        string value = "";
+        string SQLConnection = ConfigurationSettings.AppSettings["SqlConnectionString"];
+        string Query = @"Select " + column + " from MANUALSALESENTRY where  Id=@Id and IsDelete='false' and TransUpdateFlag='false' ";
+        using (SqlConnection sqlcon = new SqlConnection(SQLConnection))
+        {
+            try
+            {
+                sqlcon.Open();
+                using (SqlCommand command = new SqlCommand(Query, sqlcon))
+                {
+                    command.CommandTimeout = 0;
+                    command.Parameters.AddWithValue("@Id", id ?? "");
+                    value = Convert.ToString(command.ExecuteScalar());
+                }
+            }
+            catch (Exception ex)
+            {
+                exp.WriteToLog("OnlineEntry.aspx.cs :OldSaleValue Query:" + Query, ex.ToString());
+            }
+        }
+        return value;
+    }
+
     private string OldVoucherNo(string id, string isUpdt, string delDt)
     {
         String VNo = "";
@@ -1882,7 +1923,7 @@ AND VoucherNumber=? AND DistributorId=? AND  CustomerId=? AND ItemId=? ";
             {
                 updCmd2.Transaction = TransactionOdbc;
                 updCmd2.CommandTimeout = 0;
-                foreach (object value in new object[] { distId, custId, itemId, sQty, fQty.ToString(), chalanNo, chalanDt, custCode, itemCode, priceToStock.ToString(), expiryDt, lstEditDt, vouchDt, vouchNo, vouchDt, oldVouchNo, oldDistId, custId, itemId })
+                foreach (object value in new object[] { distId, custId, itemId, sQty, fQty.ToString(), chalanNo, chalanDt, custCode, itemCode, priceToStock.ToString(), expiryDt, lstEditDt, vouchDt, vouchNo, vouchDt, oldVouchNo, oldDistId, oldCustomerId, oldItemId })
                     updCmd2.Parameters.AddWithValue("?", value ?? "");
                 updCmd2.ExecuteNonQuery();
             }
@@ -1967,7 +2008,7 @@ AND VoucherNumber=? AND DistributorId=? AND  CustomerId=? AND ItemId=? ";
         Query = "";
         if (Session["ItemClassificationCriteria"].ToString() != "")
         {
-            Query = "select distinct ItemId, Item from PItem where ITEMTYPEID='" + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'") + @"' and ItemId in(select itemid from AreaItemRelevance where AreaParentId like '%" + (string)Session["strAreaId"] + @"%' union select distinct itemid from AreaItemRelevance where areaid in (select areacode from fnGetUserAreaParent('" + (string)Session["strAreaId"] + @"'))) order by Item ";
+            Query = "select distinct ItemId, Item from PItem where " + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'") + @" and ItemId in(select itemid from AreaItemRelevance where AreaParentId like '%" + (string)Session["strAreaId"] + @"%' union select distinct itemid from AreaItemRelevance where areaid in (select areacode from fnGetUserAreaParent('" + (string)Session["strAreaId"] + @"'))) order by Item ";
         }
         else
         {
@@ -2928,6 +2969,7 @@ AND VoucherNumber=@VouchNo and customerId =@CustId and ItemId =@ItemId";
                             exp.WriteToLog("OnlineEntry.aspx.cs : gdv_RowCommand Query:" + Query, ex.ToString());
                             errLabel.ForeColor = System.Drawing.Color.Red;
                             errLabel.Text = "Error while Inseting Record.";
+                            return;
                         }
                         try
                         {

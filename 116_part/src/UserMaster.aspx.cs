@@ -330,6 +330,7 @@ public class UserMaster : System.Web.UI.Page, IRequiresSessionState
         ddlUserType.DataTextField = "Name";
         ddlUserType.DataValueField = "id";
         ddlUserType.DataBind();
+        ddlUserType.Items.Insert(0, "Select Type");
         }
         else
         {

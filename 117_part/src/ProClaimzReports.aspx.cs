@@ -133,6 +133,7 @@ public partial class ProClaimzReports : System.Web.UI.Page
                                         {
                                             //Close the window holding the tab
                                             ((WindowPattern)element.GetCurrentPattern(WindowPattern.Pattern)).Close();
+                                            break;
                                         }
                                     }
                                 }

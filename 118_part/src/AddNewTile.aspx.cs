@@ -203,7 +203,7 @@ public partial class AddNewTile : System.Web.UI.Page
                 string strNewParentMainMenuId = Convert.ToString(objGen.ReturnScaler(strConn, getID));
                 pageNameExits = checkPageNameExists(strOldMainMenuId, strNewParentMainMenuId, btnUpdate.Text);
 
-                string strparentmaster = "select name from controlmaster where id in(select main_menu_id from controlmaster where id='" + EscapeSql(Request.QueryString["Id"].ToString()) + "')";
+                string strparentmaster = "select name from controlmaster where id in(select main_menu_id from controlmaster where id='" + EscapeSql(Convert.ToString(Request.QueryString["Id"])) + "')";
                 String data = Convert.ToString(objGen.ReturnScaler(strConn, strparentmaster));
                 if (!String.IsNullOrEmpty(data) && data.ToLower() == "masters")
                 {
@@ -229,7 +229,7 @@ public partial class AddNewTile : System.Web.UI.Page
                     if (btnUpdate.Text == "Add")
                     {
                         strQuery = "exec [pr_AddNewMenu_Update] '" + EscapeSql(txtPageName.Text) + "','" + EscapeSql(txtPageAlias.Text) + "','" + EscapeSql(strMenuId) + "','" + chkIsFavourite.Checked +
-                                   "','" + EscapeSql(txtMenuDesc.Text.ToString()) + "','" + EscapeSql(ImgUpload.FileName.ToString()) + "','" + false + "','" + EscapeSql(Request.QueryString["Id"].ToString()) +
+                                   "','" + EscapeSql(txtMenuDesc.Text.ToString()) + "','" + EscapeSql(ImgUpload.FileName.ToString()) + "','" + false + "','" + EscapeSql(Convert.ToString(Request.QueryString["Id"])) +
                                    "','" + EscapeSql(ddlColorTile.SelectedItem.ToString()) + "','" + EscapeSql(txtUrl.Text.ToString()) + "','" + chkIsOperationsRights.Checked + "','" + EscapeSql(strOldMenuId) + "'";
                     }
                     else if (btnUpdate.Text == "Update")
@@ -436,6 +436,10 @@ public partial class AddNewTile : System.Web.UI.Page
             }
             objEx.WriteToLog("Delete Records", ex.StackTrace.ToString());
             lblMsg.Text = ex.StackTrace.ToString();
+        }
+        finally
+        {
+            conn.Close();
         }
     }
 

@@ -33,11 +33,12 @@ public partial class NewDispatchDetail : System.Web.UI.Page
 
             #region "Pagination"
 
-            // A missing session value converts to 0, which turns paging off.
+            // A missing session value converts to 0. Paging stays off either way, because Save and Add
+            // read every item row from the grid.
             int rowctCount = Convert.ToInt32(Session["RowCount"]);
             if (rowctCount > 0)
             {
-                gvDetail.AllowPaging = true;
+                gvDetail.AllowPaging = false;
                 gvDetail.PageSize = rowctCount;
             }
             else

@@ -865,12 +865,12 @@ public class ClientwiseClassificationSequence : System.Web.UI.Page
 
                 strUpdate = " UPDATE " + QuoteName(strTablename) + " SET " + QuoteName(strClassificationSelected + "SEQUENCE") + " = A.UpdateColumnVal  FROM " + QuoteName(strTablename) + ",\t";
                 strUpdate = strUpdate + "(  Select distinct ClassificationSequence.ClassificationID ,";
-                // Example: sequence 7 with iRowLen 4 gives REPLICATE('000007',3) =
-                // '000007000007000007'; the right 4 characters are '0007', so the label is
-                // "{0007}Name". With iRowLen above 18 the label stops at the 18 characters that
-                // REPLICATE produces.
-                strUpdate = strUpdate + "'{' +   RIGHT(REPLICATE('00000'+ cast(ClassificationSequence.SEQUENCE  as varchar),3),Cast( " +
-                    iRowLen + " as varchar) ) +'}'+SubgroupMaster.Name as UpdateColumnVal, ";
+                // The pad width is iRowLen, widened to the digit count of the item count when that
+                // is larger. Example: sequence 7 with iRowLen 4 is left-padded with zeros to
+                // '0007', so the label is "{0007}Name".
+                int iPadWidth = Math.Max(iRowLen, lstClassification.Items.Count.ToString().Length);
+                strUpdate = strUpdate + "'{' +   RIGHT(REPLICATE('0', " + iPadWidth + ") + cast(ClassificationSequence.SEQUENCE  as varchar), " +
+                    iPadWidth + ") +'}'+SubgroupMaster.Name as UpdateColumnVal, ";
                 
                 strUpdate = strUpdate + " ClassificationSequence.Classification from ClassificationSequence,SubgroupMaster,GroupApplicability ";
                 strUpdate = strUpdate + "  where SubgroupMaster.GroupID=ClassificationSequence.Classification ";

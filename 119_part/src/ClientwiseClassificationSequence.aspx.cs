@@ -471,11 +471,11 @@ public class ClientwiseClassificationSequence : System.Web.UI.Page
                         // to 3 gives B,C,A,D, and moving D to 2 gives A,D,B,C.
                         for (int iCounter = 1; iCounter < lstClassification.Items.Count; iCounter++)
                         {
-                            // Skips the placeholder and the selected item's original slot, so each
-                            // real item is written exactly once.
-                            if (lstClassification.Items[iCounter].Value != "" && ((iCounter) != (iSelectedToarrenge)))
+                            // Skips the placeholder and the selected item's original slot, unless that
+                            // slot is also the target, so each real item is written exactly once.
+                            if (lstClassification.Items[iCounter].Value != "" && ((iCounter) != (iSelectedToarrenge) || iCounter == iEnterinTxttoarrenge))
                             {
-                                if (iCounter != iEnterinTxttoarrenge)
+                                if (iCounter != iEnterinTxttoarrenge || iCounter == iSelectedToarrenge)
                                 {
                                     DataRow drnewReportRow;
                                     drnewReportRow = dt.NewRow();
@@ -873,11 +873,12 @@ public class ClientwiseClassificationSequence : System.Web.UI.Page
 
                 // Builds each posted value as '{' + zero-padded sequence + '}' + subgroup name, so
                 // a plain text sort on the column follows the saved order. The pad width is
-                // iCount, the digit count of the largest master ID. For example, with a largest ID
-                // of 12345, iCount is 5: sequence 7 gives REPLICATE('000007',3) =
-                // '000007000007000007', whose rightmost 5 characters are '00007', so the value is
+                // iCount, the digit count of the largest master ID, widened to the digit count of
+                // the item count when that is larger. For example, with a largest ID
+                // of 12345, iCount is 5: sequence 7 is left-padded with zeros to '00007', so the value is
                 // '{00007}Name'. Sequence 12 gives '{00012}Name'.
-                strUpdateClassificationSEQuenceStr = strUpdateClassificationSEQuenceStr + "'{' +   RIGHT(REPLICATE('00000'+ cast(ClassificationSequence.SEQUENCE  as varchar),3),Cast( " + iCount + " as varchar) ) +'}'+SubgroupMaster.Name as UpdateColumnVal, ";
+                int iPadWidth = Math.Max(iCount, lstClassification.Items.Count.ToString().Length);
+                strUpdateClassificationSEQuenceStr = strUpdateClassificationSEQuenceStr + "'{' +   RIGHT(REPLICATE('0', " + iPadWidth + ") + cast(ClassificationSequence.SEQUENCE  as varchar), " + iPadWidth + ") +'}'+SubgroupMaster.Name as UpdateColumnVal, ";
                 strUpdateClassificationSEQuenceStr += " ClassificationSequence.Classification from ClassificationSequence,SubgroupMaster,GroupApplicability ";
                 strUpdateClassificationSEQuenceStr += "  where SubgroupMaster.GroupID=ClassificationSequence.Classification ";
                 strUpdateClassificationSEQuenceStr += "  and SubgroupMaster.ID=ClassificationSequence.ClassificationID ";
@@ -913,9 +914,8 @@ public class ClientwiseClassificationSequence : System.Web.UI.Page
 
                 if (iColumnCounter == 0)
                 {
-                    // This reuses the ALTER text from the SEQUENCE step. That text is assigned
-                    // only when the SEQUENCE column was missing in this pass or an earlier one.
-                    stralterTablByclass = stralterTablByclass.Replace(QuoteIdentifier(strClassificationSelected + "SEQUENCE"), QuoteIdentifier(strClassificationSelected + "ALIASSEQUENCE"));
+                    // The ALTER text is built for the current table in this pass.
+                    stralterTablByclass = " Alter Table " + QuoteIdentifier(strTablename) + " Add  " + QuoteIdentifier(strClassificationSelected + "ALIASSEQUENCE") + " varchar(100)";
                     odbcCmd.CommandText = stralterTablByclass;
                     odbcCmd.ExecuteNonQuery();
                 }

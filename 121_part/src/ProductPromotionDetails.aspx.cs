@@ -408,14 +408,12 @@ public partial class ProductPromotionDetails : System.Web.UI.Page
                 DBCommand.CommandText = query;
                 DBCommand.CommandTimeout = 0;
                 DBCommand.ExecuteNonQuery();
-                AccTrans.Commit();
                 // If the grid is empty, the promotion is left with no detail rows after the delete
                 // above.
                 for (int i = 0; i < dtPromotionDetails.Rows.Count; i++)
                 {
                     DBCommand = new OdbcCommand();
                     DBCommand.Connection = DBConnection;
-                    AccTrans = DBConnection.BeginTransaction();
                     query = "Insert into promotiondetails(PromotionId,TargetID,Ratio,ReverseFromSale,AddtoSales,ReverseFromPurchase,AddtoPurchase,ReverseFromAdjustment,AddtoAdjustment) values(?,?,?,?,?,?,?,?,?)";
                     DBCommand.Parameters.Add(new OdbcParameter("PromotionId", OdbcType.Int)).Value = MaxId;
                     DBCommand.Parameters.Add(new OdbcParameter("TargetID", OdbcType.VarChar)).Value = dtPromotionDetails.Rows[i]["TargetID"].ToString();
@@ -430,8 +428,8 @@ public partial class ProductPromotionDetails : System.Web.UI.Page
                     DBCommand.CommandText = query;
                     DBCommand.CommandTimeout = 0;
                     DBCommand.ExecuteNonQuery();
-                    AccTrans.Commit();
                 }
+                AccTrans.Commit();
                 DBConnection.Close();
             }
             catch (OdbcException excep)

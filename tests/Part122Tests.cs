@@ -57,6 +57,17 @@ public class Part122Tests
         Assert.False(Ticked(page, Box(page, "1633.000", "chkbox")));
     }
 
+    // A user whose one stored right is a screen sees its box ticked (the last right read was left unticked, and a save dropped it).
+    [Fact]
+    public async Task TheUsersOnlyStoredScreenIsShownTicked()
+    {
+        var (browser, user, _) = await OpenForNewUser();
+        using var __ = browser;
+        Run("INSERT INTO ControlAccessRights (ControlId, UserId, IsFavoriteMenu) VALUES (1630, @U, 0)", ("@U", user));
+        var page = await browser.Post("btnGo", ("cmbUser", user));
+        Assert.True(Ticked(page, Box(page, "1630.000", "chkbox")));
+    }
+
     // The claims tab: the user gets a role and a menu of the claims service, as a single-sign-on user of it.
     [Fact]
     public async Task TheClaimsTabGivesTheUserARoleAndMenusInTheClaimsService()

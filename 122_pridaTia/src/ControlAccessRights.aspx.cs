@@ -122,12 +122,17 @@ namespace pridaTia
                 else
                 {
                     exp.WriteToLog("ReportControlDetails.aspx.cs :Page Load ", "user does not have access rights");
-                    // The false argument together with CompleteRequest ends the request without a
-                    // ThreadAbortException, so the catch below does not fire on this redirect.
-                    Response.Redirect("Menu.aspx", false);
+                    // The redirect ends the request at once, so no later page event runs; its
+                    // ThreadAbortException is passed on by the first catch below.
+                    conUrl.Close();
+                    Response.Redirect("Menu.aspx", true);
                     Context.ApplicationInstance.CompleteRequest();
                 }
                 conUrl.Close();
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
@@ -332,10 +337,8 @@ namespace pridaTia
 						oDS.Tables["CONTROLMASTER"].Rows[i]["IsFavoriteMenu"] = 0;
 						oDS.Tables["CONTROLMASTER"].Rows[i]["Selected"] = 0;
 					}
-					// The bound is Count-1, so this loop never reaches the last
-					// CONTROLACCESSRIGHTS row; with ControlId DESC ordering, that skipped row is
-					// the one with the lowest ControlId.
-					for (int i = 0; i < oDS.Tables["CONTROLACCESSRIGHTS"].Rows.Count-1; i++)
+					// Every CONTROLACCESSRIGHTS row is visited.
+					for (int i = 0; i < oDS.Tables["CONTROLACCESSRIGHTS"].Rows.Count; i++)
 					{
 						for (int j = 0; j <= (oDS.Tables["CONTROLMASTER"].Rows.Count - 1); j++)
 						{
@@ -930,7 +933,7 @@ namespace pridaTia
                 }
 
                 Dictionary<object, object> para = new Dictionary<object, object>();
-                para.Add("MenuId", selectedMenuIds);
+                para.Add("MenuId", selectedMenuIds.ToString());
                 para.Add("UserId", clientUserId);
 
                 // A zero id means there is no linked account, so one is created first, and the
@@ -1020,6 +1023,7 @@ namespace pridaTia
 				xmlWriter.WriteFullEndElement();
 				xmlWriter.WriteWhitespace("\n");
 			}
+			oRead.Close();
 			xmlWriter.WriteFullEndElement();
 			xmlWriter.WriteWhitespace("\n");
 			xmlWriter.WriteEndDocument();
@@ -1043,7 +1047,7 @@ namespace pridaTia
 				if(chkMVP.Checked)
 					sql = "Delete FROM CONTROLACCESSRIGHTS WHERE ControlId in(select Id from controlmaster where selected='true') and userID =  ? AND CONTROLID < '600'";
 				else
-					sql = "Delete FROM CONTROLACCESSRIGHTS WHERE ControlId in(select Id from controlmaster where selected='false') and userID =  ? ";
+					sql = "Delete FROM CONTROLACCESSRIGHTS WHERE ControlId in(select Id from controlmaster where isnull(selected,0)!=1) and userID =  ? ";
 				valuesAfterOperation = "After Deleted Record From ControlAccessRights with userID = "+ userID;
 				conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"].Trim());
 				conn.Open();

@@ -293,7 +293,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                     oDS.Tables["CONTROLMASTER"].Rows[iCounter]["Selected"] = 0;
                 }
 
-                for (int iMemoryLimit = 0; iMemoryLimit < oDS.Tables["CONTROLACCESSRIGHTS"].Rows.Count - 1; iMemoryLimit++)
+                for (int iMemoryLimit = 0; iMemoryLimit < oDS.Tables["CONTROLACCESSRIGHTS"].Rows.Count; iMemoryLimit++)
                 {
 
                     for (int iFlushCount = 0; iFlushCount <= oDS.Tables["CONTROLMASTER"].Rows.Count - 1; iFlushCount++)
@@ -1060,6 +1060,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
             xmlWriter.WriteFullEndElement();
             xmlWriter.WriteWhitespace("\n");
         }
+        myDataReader.Close();
         xmlWriter.WriteFullEndElement();
         xmlWriter.WriteWhitespace("\n");
         xmlWriter.WriteEndDocument();
@@ -1091,7 +1092,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
             }
             else
             {
-                strSelectCmd = "Delete FROM CONTROLACCESSRIGHTS WHERE ControlId in(select Id from controlmaster where selected='false') and userID = ? ";
+                strSelectCmd = "Delete FROM CONTROLACCESSRIGHTS WHERE ControlId in(select Id from controlmaster where isnull(selected,0)!=1) and userID = ? ";
             }
             valuesAfterOperation = "After Deleted Record From ControlAccessRights with userID = " + userID;
 

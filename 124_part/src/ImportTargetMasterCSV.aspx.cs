@@ -1084,6 +1084,7 @@ public partial class ImportTargetMasterCSV : System.Web.UI.Page
     {
         string rtnValue = string.Empty;
         string splitValue = string.Empty;
+        query = string.Empty;
 
         if (ControlValue != null)
         {

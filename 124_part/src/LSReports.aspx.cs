@@ -931,11 +931,10 @@ public partial class LSReports : System.Web.UI.Page
                 count3++;
                 foreach (DataColumn col in boundTable.Columns)
                 {
-                    // Column names are captured only while the second data row is processed. A
-                    // result with exactly one row therefore leaves colNames all null and the
-                    // header row blank. colValue advances only here, so it indexes columns just on
+                    // Column names are captured only while the first data row is processed.
+                    // colValue advances only here, so it indexes columns just on
                     // that pass.
-                    if (count3 == 2)
+                    if (count3 == 1)
                     {
                         colNames[0, colValue] = boundTable.Columns[colValue].ColumnName;
                         colValue++;

@@ -226,6 +226,7 @@ public partial class OmronStockSalesDashboard : System.Web.UI.Page
 
     protected void btnOk_Click(Object sender, EventArgs e)
     {
+        SqlConnection connection = null;
 
 
         try
@@ -233,7 +234,7 @@ public partial class OmronStockSalesDashboard : System.Web.UI.Page
             HttpContext.Current.Session["ErrorLocation"] = "";
             HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection";
 
-            SqlConnection connection = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
+            connection = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
 
             GridView1.Visible = false;
             connection.Open();
@@ -304,16 +305,22 @@ public partial class OmronStockSalesDashboard : System.Web.UI.Page
             {
                 con.Close();
             }
+            if (connection != null)
+            {
+                connection.Close();
+            }
         }
     }
 
     protected void lnkbtn_Click(object sender, EventArgs e)
     {
+        SqlConnection connection = null;
+        OdbcConnection myConnection = null;
 
 
         try
         {
-            SqlConnection connection = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
+            connection = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
             connection.Open();
             DataSet ds = new DataSet();
 
@@ -327,7 +334,7 @@ public partial class OmronStockSalesDashboard : System.Web.UI.Page
             string start_date = dt.Date.ToString("MMM dd, yyyy");
             string end_date = dt.AddMonths(1).AddDays(-1).ToString("MMM dd, yyyy");
 
-            OdbcConnection myConnection = new OdbcConnection();
+            myConnection = new OdbcConnection();
             OdbcCommand myCommand = new OdbcCommand();
                                
             myConnection = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
@@ -375,6 +382,14 @@ public partial class OmronStockSalesDashboard : System.Web.UI.Page
             if (con.State == ConnectionState.Open)
             {
                 con.Close();
+            }
+            if (connection != null)
+            {
+                connection.Close();
+            }
+            if (myConnection != null)
+            {
+                myConnection.Close();
             }
         }
     }   

@@ -340,6 +340,7 @@ namespace pridaTia
 					OdbcCommand Cmd = new OdbcCommand("select SUBSTRING((SELECT '''' + Id + ''',' FROM dbo.SUBGROUPMASTER where GroupId = 'Division' FOR XML PATH('')),0,4000)");
 					Cmd.Connection = con;
 					if (Cmd.ExecuteScalar().ToString() != "") { strValues = Cmd.ExecuteScalar().ToString(); }
+					con.Close();
 				}
 				else
 				{
@@ -696,7 +697,7 @@ namespace pridaTia
 					con.Open();
 					// SelectedIndex 0 is the "Select ..." prompt item inserted when the page
 					// opened to add a link.
-					if (cmbSalesman.SelectedIndex != 0 && lbDivision.Rows != 0)
+					if (cmbSalesman.SelectedIndex != 0 && lbDivision.SelectedIndex != -1)
 					{
 						Session["ErrorPosition"] = "Before Select Query";
 						// Nothing is inserted if any selected division is already linked to this

@@ -144,6 +144,8 @@ public partial class AddCustDivSalesman : System.Web.UI.Page
 
                         Session["ErrorPosition"] = "After SELECT Query";
                         CustomerId = reader["Name"].ToString();
+                        reader.Close();
+                        con.Close();
                         lblDisplay.Text = lblCustomer.Text + ":  " + CustomerId + "  " + lblSalesman.Text + ":  " + cmbSalesman.SelectedItem.Text;
                         cmbCustomer.Visible = false;
                         btDelete.Visible = true;
@@ -210,6 +212,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page
                 {
                     DivId = cmd.ExecuteScalar().ToString();
                 }
+                con1.Close();
             }
             else
             {
@@ -244,6 +247,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page
                     strParentIdList = cmd.ExecuteScalar().ToString();
 
                 }
+                con.Close();
                 if (CustomerId == "")
                 {
                     query = "select count(*) from customerdivisionsalesman where customerid='" + SqlText(cmbCustomer.SelectedValue) + "' and divisionid in(" + DivId1.Substring(0, DivId1.Length - 1) + ")";
@@ -419,7 +423,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page
                     WriteToSelsalixAuditLog("Logging in for Customer Division Salesman  Update");
                 }
             }
-            else if (cmbSalesman.SelectedIndex != 0 && lbDivision.Rows != 0)
+            else if (cmbSalesman.SelectedIndex != 0 && lbDivision.SelectedIndex != -1)
             {
                 Session["ErrorPosition"] = "Before Select Query";
                 query = "select count(*) from customerdivisionsalesman where customerid='" + SqlText(cmbCustomer.SelectedValue) + "' and divisionid in(" + DivId1.Substring(0, DivId1.Length - 1) + ")";
@@ -440,6 +444,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page
                         strParentIdList = cmd.ExecuteScalar().ToString();
 
                     }
+                    conn.Close();
                     DivId = DivId.Replace("'", "");
                     foreach (string s in DivId.Split(','))
                     {
@@ -574,6 +579,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page
             {
                 strDivisionId = cmd.ExecuteScalar().ToString();
             }
+            con1.Close();
         }
         else
         {
@@ -705,7 +711,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page
                     "values('" + (string)Session["UserId"] + "','" +
                     "" + "'" + "," +
                     "getdate()" + ",'" +
-                    System.IO.Path.GetFileName(Request.Path) + "','" +
+                    SqlText(System.IO.Path.GetFileName(Request.Path)) + "','" +
                     ChangeDescription + "','" +
                     "" + "'" + ",'" +
                     "" + "'" + ",'" +

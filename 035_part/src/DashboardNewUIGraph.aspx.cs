@@ -137,7 +137,8 @@ public partial class DashboardGraphReport : System.Web.UI.Page
         if (lstBrand.SelectedIndex != -1)
         {
             string mystr = hfOtherBrands.Value;
-            mystr = mystr.Replace("," + lstBrand.SelectedItem.Value, "");
+            mystr = (mystr + ",").Replace("," + lstBrand.SelectedItem.Value + ",", ",");
+            mystr = mystr.Substring(0, mystr.Length - 1);
             ListItem lt = new ListItem(lstBrand.SelectedItem.Text, lstBrand.SelectedItem.Value);
             lstBrand.Items.Remove(lt);
             lstOtherBrands.Items.Add(lt);

@@ -413,7 +413,8 @@ public partial class DashboardGraphReport : System.Web.UI.Page
         if (lstBrand.SelectedIndex != -1)
         {
             string strTemp = hfOtherBrands.Value;
-            strTemp = strTemp.Replace("," + lstBrand.SelectedItem.Value, "");
+            strTemp = (strTemp + ",").Replace("," + lstBrand.SelectedItem.Value + ",", ",");
+            strTemp = strTemp.Substring(0, strTemp.Length - 1);
             ListItem litem = new ListItem(lstBrand.SelectedItem.Text, lstBrand.SelectedItem.Value);
 
             lstBrand.Items.Remove(litem);

@@ -56,6 +56,7 @@ public partial class PocketwiseTSEwiseGrowth : System.Web.UI.Page
                         lblRecentCriteria.Text = drR["criteria"].ToString();
                         RecentReportParameter = drR["parameter"].ToString();
                     }
+                    drR.Close();
                     btnGenerate_Click(sender, e);
                 }
                 RecentReportParameter = "";                

@@ -103,6 +103,7 @@ public partial class PocketwiseTSEwiseGrowth : System.Web.UI.Page
 
                         RecentReportParameter = Dr["parameter"].ToString();
                     }
+                    Dr.Close();
                     btnGenerate_Click(sender, e);
                 }
                 RecentReportParameter = "";

@@ -62,7 +62,7 @@ public partial class Settings : System.Web.UI.Page
                     sendEmailId = cmd.ExecuteScalar().ToString();
                 }
                 userCon.Close();
-                errlabel.Text = Request.QueryString["ReturnMessage"];
+                errlabel.Text = HttpUtility.HtmlEncode(Request.QueryString["ReturnMessage"]);
             }
             else if ((string)Session["LoginId"] != null)
             {

@@ -123,7 +123,7 @@ public class Settings : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
             this.cmd.Parameters.Add(new System.Data.Odbc.OdbcParameter("Login", System.Data.Odbc.OdbcType.VarChar)).Value = strLogintextboxValue;
             sendEmailId = this.cmd.ExecuteScalar().ToString();
             conn.Close();
-            errlabel.Text = Request.QueryString["ReturnMessage"];
+            errlabel.Text = System.Web.HttpUtility.HtmlEncode(Request.QueryString["ReturnMessage"]);
         }
     }
     

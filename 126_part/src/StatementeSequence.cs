@@ -101,13 +101,14 @@ public partial class StatementeSequence : System.Web.UI.Page
                 // string literal.
                 strQuery = "insert into SelsalixTemplatePostProcess(TemplateMasterId,PostProcessExecutable,Sequence)Values(" + strCustomerId + ",'" + row["PostProcessExecutable"].ToString().Replace("'", "''") + "'," + row["Sequence"].ToString()
                      + ")";
-                Status = genClass.ExecuteSQLQuery(connectionString, strQuery);
+                if (!genClass.ExecuteSQLQuery(connectionString, strQuery))
+                    Status = false;
 
             }
         }
 
-        // Only the last insert's result reaches this check, so the window closes unless that final
-        // write failed.
+        // Any failed insert reaches this check, so the window closes only when every write
+        // succeeded.
         if (Status)
         {
             ClientScript.RegisterClientScriptBlock(this.GetType(), "Close", "window.close();", true);

@@ -868,6 +868,13 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
         if (!string.IsNullOrEmpty(FileUpload.PostedFile.FileName))
         {
             string filename = Path.GetFileName(FileUpload.PostedFile.FileName);
+            string uploadExt = Path.GetExtension(filename).ToLowerInvariant();
+            if (uploadExt != ".xls" && uploadExt != ".xlsx")
+            {
+                lblErrorMsg.Text = "Please select an Excel file.";
+                lblErrorMsg.Style.Add("visibility", "visible");
+                return;
+            }
             string folderPath = Server.MapPath("SelectedFiles\\");
             string path = Server.MapPath("SelectedFiles\\" + filename);
             if (!(Directory.Exists(folderPath)))
@@ -1661,6 +1668,7 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
                                         if (basecolval == "Id")
                                         {
                                             cellval = cellval.PadLeft(15, '0');
+                                            queryc = "";
                                             if (strColVal.Contains(targetcolval))
                                             {
                                                 string strAlias = "select alias from subgroupmaster where id = ?";
@@ -1930,6 +1938,8 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
                     if (strCheckId == "0")
                     {
                         itemid = itemmaxid.ToString().PadLeft(15, '0');
+                        items.Clear();
+                        bpcValues = "";
 
                         string strbpid = "";
                         strbpid = "1," + BPC;
@@ -1968,6 +1978,7 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
                         }
 
                         strCon = "insert into itemmaster (id," + itemcol + ",Volume,BottlePerCase,Isactive,TSMRelevance,IsDashboard) values ('" + itemid + "'," + itemcolval + ",'" + Volume + "','" + BPC + "','true','false','false')";
+                        ExecuteImportCommand(cmdcon, strCon, new List<object>());
                         sbColumns.Length = 0;
                         sbValues.Length = 0;
                         exp.WriteToLog("", "entry in itemmaster");
@@ -1978,7 +1989,7 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
                           
                             string[] strFields = mFields.Split(',');
                             string itq = "Insert Into ITEMBPC Values('" + itemid + "'," + strFields[0].ToString() + ",'" + strFields[1].ToString() + "')";
-                            cmdcon.CommandText = itq;
+                            ExecuteImportCommand(cmdcon, itq, new List<object>());
                             bpcValues = bpcValues + "'" + strFields[1].ToString() + "',";
 
                         }
@@ -2017,6 +2028,7 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
                                         if (q2basecolval == "Id")
                                         {
                                             cellval = cellval.PadLeft(15, '0');
+                                            queryc = "";
                                             if (strCheckVal.Contains(targetcolval))
                                             {
                                                 sqlcon.Open();
@@ -2057,7 +2069,7 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
                         }
 
                         strCon = "insert into PItem (Itemid,BPC,BPC1,BPC2," + pitemcol + "," + strNonOption + ",Isactive) values ('" + itemid + "'," + bpcValues + " " + pitemcolval + "," + baseclausecolval + ",'true')";
-                        cmdcon.CommandText = strCon;
+                        ExecuteImportCommand(cmdcon, strCon, new List<object>());
                         sbColumns.Length = 0;
                         sbValues.Length = 0;
                         sbClause.Length = 0;
@@ -2081,7 +2093,7 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
                                         targetid = drTemppi[subgroupcol].ToString();
 
                                         strCon = "insert into ItemDetails (ItemId,GroupId,SubGroupId) values ('" + itemid + "','" + targettable.ToUpper() + "','" + targetid.PadLeft(15, '0') + "')";
-                                        cmdcon.CommandText = strCon;
+                                        ExecuteImportCommand(cmdcon, strCon, new List<object>());
 
                                     }
 
@@ -2121,7 +2133,7 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
                         }
 
                         strCon = "update itemlink set targetid='" + itemid + "' where  distributorId= '" + que.PadLeft(15, '0') + "' and Code='" + query + "'";
-                        cmdcon.CommandText = strCon;
+                        ExecuteImportCommand(cmdcon, strCon, new List<object>());
                         exp.WriteToLog("", "entry in itemlink");
 
                         itemmaxid++;

@@ -115,7 +115,7 @@ namespace pridaTia
             }
 
             strLoginId = (String)Session["LoginId"];
-            Id = Request.QueryString["ID"];
+            Id = Request.QueryString["ID"] ?? "";
             connectionString = System.Configuration.ConfigurationManager.AppSettings["ConnectionString"];
             if (!IsPostBack)
             {

@@ -185,7 +185,7 @@ namespace ASP {
         {
             
             strLoginId = (string)Session["LoginId"];
-            Id = Request.QueryString["ID"];
+            Id = Request.QueryString["ID"] ?? "";
             connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
             if (!IsPostBack)
             {
@@ -197,6 +197,7 @@ namespace ASP {
                     txtName.Text = odbcDataReader[0].ToString();
                     txtAlias.Text = odbcDataReader[1].ToString();
                     string flag = odbcDataReader[2].ToString();
+                    odbcDataReader.Close();
                     if(flag == "1" || flag.ToLower() == "true")
                     {
                         chkIsActive.Checked = true;
@@ -275,7 +276,7 @@ namespace ASP {
                 
                 OdbcCmd = new OdbcCommand(strSQLComm, OdbcConn);                
                 OdbcCmd.Parameters.AddWithValue("@Id", Id ?? "");
-                odbcDataReader = OdbcCmd.ExecuteReader();
+                odbcDataReader = OdbcCmd.ExecuteReader(CommandBehavior.CloseConnection);
                 HttpContext.Current.Session["ErrorPosition"] = "After ExecuteReader";
             }
             catch (OdbcException odbcException)
@@ -342,6 +343,8 @@ namespace ASP {
                     maxId = Convert.ToInt32(odbcDataReader[0].ToString(), 10); ;
                 }
                 maxId++;
+                odbcDataReader.Close();
+                OdbcConn.Close();
                 strMaxId = maxId.ToString().PadLeft(15, '0');               
                                    
                    
@@ -654,6 +657,7 @@ namespace ASP {
             catch (Exception odbcException)
             {
                 exp.WriteToLog("AssetVendorMaster Class, Edit Function", odbcException.ToString());
+                throw;
             }
             finally
             {

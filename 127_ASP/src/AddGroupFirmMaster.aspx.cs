@@ -164,11 +164,13 @@ public class AddGroupFirmMaster : System.Web.UI.Page
                 strSql = "SELECT ID FROM GROUPFIRMMASTER WHERE NAME='" + txtName.Text.Trim().Replace("'", "''") + "' and id <> '" + (Id ?? "").Replace("'", "''") + "'";
             }
             OdbcDataReader reader = objGenClass.SearchRecord(strConn, strSql);
-            if (reader.HasRows)
+            bool hasRows = reader.HasRows;
+            reader.Close();
+            if (hasRows)
             {
                 lblErrorMsg.Text = "Alias Already Exist";
             }
-            if (!reader.HasRows)
+            if (!hasRows)
             {
                 string strInsfn;
                 if (Id == "")

@@ -466,9 +466,8 @@ namespace pridaTia
             exp.WriteToLog("Line No", "380");
             try
             {
-                // Throws NullReferenceException if the IsExcel session value is missing. Only
-                // OdbcException is caught below, so that error is not handled here.
-                IsExcel = Convert.ToBoolean(Session["IsExcel"].ToString());
+                // A missing IsExcel session value counts as false, and no export is made.
+                IsExcel = Convert.ToBoolean(Session["IsExcel"]);
                 string urlall2 = string.Empty;
                 string strFile2 = string.Empty;
                 if (IsExcel == true)

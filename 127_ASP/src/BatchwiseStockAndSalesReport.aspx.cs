@@ -27,9 +27,10 @@ public partial class BatchwiseStockAndSalesReport : System.Web.UI.Page
     {
         strLoginId = (string)Session["LoginId"];
         strAreaId = (string)Session["UserAreaID"];
+        OdbcConnection connect = null;
         try
         {
-            OdbcConnection connect = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
+            connect = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             connect = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             connect.ConnectionTimeout = 0;
             connect.Open();
@@ -75,6 +76,10 @@ public partial class BatchwiseStockAndSalesReport : System.Web.UI.Page
         {
             exp.WriteToLog("BatchwiseStockAndSalesReport.aspx.cs :Page_Load ", ex.ToString());
 
+        }
+        finally
+        {
+            if (connect != null) connect.Close();
         }
 
     }
@@ -334,9 +339,8 @@ public partial class BatchwiseStockAndSalesReport : System.Web.UI.Page
         try
         {
             // Export runs only when Session["IsExcel"] is "true". If that session value is
-            // missing, ToString throws a NullReferenceException, which this OdbcException catch
-            // does not handle.
-            IsExcel = Convert.ToBoolean(Session["IsExcel"].ToString());
+            // missing, it counts as false and no export is made.
+            IsExcel = Convert.ToBoolean(Session["IsExcel"]);
             string nwfilenm = string.Empty;
             string filenamepath = string.Empty;
             strExcelGenPath = string.Empty;

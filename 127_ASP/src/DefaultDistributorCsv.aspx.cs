@@ -152,6 +152,8 @@ public partial class DefaultDistributorCsv : System.Web.UI.Page
         catch (Exception Ex)
         {
             exp.WriteToLog("DefaultDistributorCsv.aspx.cs :btnInsert_Click()", Ex.ToString());
+            lblErrorMsg.ForeColor = System.Drawing.Color.Red;
+            lblErrorMsg.Text = "Upload failed. Please try again.";
         }
     }
     #endregion

@@ -84,6 +84,7 @@ public partial class HistoricalDataDifference : System.Web.UI.Page
                     lblRecentCriteria.Text = objData0["criteria"].ToString();
                     RecentReportParameter = objData0["parameter"].ToString();
                 }
+                objData0.Close();
                 btnGenerate_Click(sender, e);
             }
         }

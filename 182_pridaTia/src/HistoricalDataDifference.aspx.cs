@@ -132,6 +132,7 @@ namespace pridaTia
                         RecentReportParameter = reader["parameter"].ToString();
                            
                     }
+                    reader.Close();
 
                     btnGenerate_Click(sender, e);
                 }

@@ -380,8 +380,22 @@ public partial class JALTELIOInventorySales : System.Web.UI.Page
                 chkRadio = "1";
             }
 
+            ds = new DataSet();
+
+            OdbcDataAdapter adap = new OdbcDataAdapter("EXEC prJALTELIOInventorySales ?,?,?,?,?,?,?", connectionString);
+            adap.SelectCommand.Parameters.AddWithValue("@UserId", strUserId ?? "");
+            adap.SelectCommand.Parameters.AddWithValue("@ItemClassificationId", itemClassificationId ?? "");
+            adap.SelectCommand.Parameters.AddWithValue("@DistributorId", distributorName ?? "");
+            adap.SelectCommand.Parameters.AddWithValue("@DivisionId", divisionId ?? "");
+            adap.SelectCommand.Parameters.AddWithValue("@FromDate", lblFromDt.Text ?? "");
+            adap.SelectCommand.Parameters.AddWithValue("@ToDate", lblToDt.Text ?? "");
+            adap.SelectCommand.Parameters.AddWithValue("@ValueOrQty", chkRadio ?? "");
+            adap.SelectCommand.CommandTimeout = 0;
+            adap.Fill(ds);
+            Session["ds"] = ds;
+
             string strFilter = string.Empty;
-            strFilter = exp.Export_Master_Excel((string)Session["CompName"], " Inventory rolling", filterValue.ToString(), "", "", (DataSet)Session["ds"], true, true);
+            strFilter = exp.Export_Master_Excel((string)Session["CompName"], " Inventory rolling", filterValue.ToString(), "", "", ds, true, true);
 
             Session["ErrorPosition"] = "After calling btnExportExcel_Click()";
 

@@ -34,7 +34,11 @@ public partial class OnlineEntry : System.Web.UI.Page
     string division = "", areaId = "", userId = "", strAreaId = "", strAreaId1 = "";
 
     int cntPeriod = 0, maxId = 0, chkParty = 0, chkBrand = 0, chkItem = 0;
-    static int grdParty = 0, grdBrand = 0, grdItem = 0, itemBrand = 0;
+    int grdParty { get { return Convert.ToInt32(ViewState["grdParty"]); } set { ViewState["grdParty"] = value; } }
+    int grdBrand { get { return Convert.ToInt32(ViewState["grdBrand"]); } set { ViewState["grdBrand"] = value; } }
+    int grdItem { get { return Convert.ToInt32(ViewState["grdItem"]); } set { ViewState["grdItem"] = value; } }
+    int itemBrand { get { return Convert.ToInt32(ViewState["itemBrand"]); } set { ViewState["itemBrand"] = value; } }
+    string oldCustId = "", oldItemId = "";
     int party = 0, item = 0, sQty = 0, sQtyC = 0, fQty = 0, price = 0, brand = 0;
     int chalanNo = 0, chalanDt = 0, Voucher = 0, returnValue = 0;
 
@@ -1589,6 +1593,7 @@ public partial class OnlineEntry : System.Web.UI.Page
                     try
                     {
                         oldDistId = OldDistId(id, blUpdateFlag, strLstUpdDt);
+                        ReadOldCustItem(id);
                         if (VoucherNum.Text != "")
                         {
                             VoucherNo = VoucherNum.Text;
@@ -1776,6 +1781,36 @@ public partial class OnlineEntry : System.Web.UI.Page
     }
 
 
+    private void ReadOldCustItem(string id)
+    {
+        oldCustId = "";
+        oldItemId = "";
+        string strSql = "Select CustomerId, ItemId from MANUALSALESENTRY where Id=@Id and IsDelete='false' and TransUpdateFlag='false' ";
+        using (SqlConnection conn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]))
+        {
+            try
+            {
+                conn.Open();
+                using (SqlCommand cmd = new SqlCommand(strSql, conn))
+                {
+                    cmd.Parameters.AddWithValue("@Id", id);
+                    using (SqlDataReader rdr = cmd.ExecuteReader())
+                    {
+                        if (rdr.Read())
+                        {
+                            oldCustId = Convert.ToString(rdr[0]);
+                            oldItemId = Convert.ToString(rdr[1]);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                exp.WriteToLog("OnlineEntry.aspx.cs :ReadOldCustItem Query:" + strSql, ex.ToString());
+            }
+        }
+    }
+
     private void UpdateData(string id, string lstEditDt, string isUpdt, string delDt, string connString, OdbcTransaction TransactionOdbc)
     {
         string strEditQry = string.Format(@"Update MANUALSALESENTRY set IsDelete='{0}', TransUpdateFlag='false' where ID={1} and IsDelete='false'", isUpdt, id);
@@ -1823,8 +1858,8 @@ AND VoucherNumber=? AND DistributorId=? AND  CustomerId=? AND ItemId=? ";
                 cmd.Parameters.AddWithValue("@OldVoucherDate", vouchDt);
                 cmd.Parameters.AddWithValue("@OldVoucherNumber", oldVouchNo ?? "");
                 cmd.Parameters.AddWithValue("@OldDistributorId", oldDistId);
-                cmd.Parameters.AddWithValue("@OldCustomerId", custId);
-                cmd.Parameters.AddWithValue("@OldItemId", itemId);
+                cmd.Parameters.AddWithValue("@OldCustomerId", oldCustId);
+                cmd.Parameters.AddWithValue("@OldItemId", oldItemId);
                 cmd.CommandTimeout = 0;
                 cmd.ExecuteNonQuery();
             }
@@ -2856,6 +2891,7 @@ AND VoucherNumber=@VoucherNumber and customerId =@CustomerId and ItemId =@ItemId
                                 exp.WriteToLog("OnlineEntry.aspx.cs : gdv_RowCommand Query:" + Query, ex.ToString());
                                 errLabel.ForeColor = System.Drawing.Color.Red;
                                 errLabel.Text = "Error while Inseting Record.";
+                                return;
                             }
 
                             try

@@ -58,7 +58,7 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
 
                 while (odrRecent.Read())
                 {
-                    lblRecentCriteria.Text = odrRecent["criteria"].ToString();
+                    lblRecentCriteria.Text = Server.HtmlEncode(odrRecent["criteria"].ToString());
                     RecentReportParameter = odrRecent["parameter"].ToString();
                 }
                 odrRecent.Close();

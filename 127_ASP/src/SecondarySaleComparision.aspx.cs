@@ -61,9 +61,10 @@ public class SecondarySaleComparision : System.Web.UI.Page
                 while (objODBCDatareader.Read())
                 {
 
-                    lblRecentCriteria.Text = objODBCDatareader["criteria"].ToString();
+                    lblRecentCriteria.Text = HttpUtility.HtmlEncode(objODBCDatareader["criteria"].ToString());
                     RecentReportParameter = objODBCDatareader["parameter"].ToString();
                 }
+                objODBCDatareader.Close();
                 btnDisplay_Click(sender, e);
             }
         }
@@ -83,6 +84,8 @@ public class SecondarySaleComparision : System.Web.UI.Page
             {
                 strSql = "EXEC prPrimaryVsSecondaryAnalysis " + RecentReportParameter.Substring(0, RecentReportParameter.LastIndexOf(','));
                 objODBCDataAdapter = new OdbcDataAdapter(strSql, objODBCConnection);
+                objODBCDataAdapter.SelectCommand.CommandTimeout = 0;
+                objODBCDataAdapter.Fill(ds, "TABLEONE");
 
                 objODBCDataAdapter = CreateCompareAdapter(SplitProcedureArguments(RecentReportParameter), objODBCConnection);
             }
@@ -101,6 +104,8 @@ public class SecondarySaleComparision : System.Web.UI.Page
 
                     strSql = "EXEC prPrimaryVsSecondaryAnalysis '" + strLoginId + "','" + dtTo.ToString("yyyy-MM-dd") + "'";
                     objODBCDataAdapter = new OdbcDataAdapter(strSql, objODBCConnection);
+                    objODBCDataAdapter.SelectCommand.CommandTimeout = 0;
+                    objODBCDataAdapter.Fill(ds, "TABLEONE");
                     Session["ErrorPosition"] = "After EXEC prPrimaryVsSecondaryAnalysis";
                     objODBCDataAdapter = CreateCompareAdapter(new string[] { strLoginId ?? "", dtTo.ToString("yyyy-MM-dd"), txtNoOfDays.Text }, objODBCConnection);
                     Session["ErrorPosition"] = "After EXEC prPrimaryVsSecondaryCompare";
@@ -324,7 +329,7 @@ public class SecondarySaleComparision : System.Web.UI.Page
     protected void btnAddFavourite_Click(object sender, EventArgs e)
     {
         ControlId = "525" ;
-        fvClause = strLoginId + "_" + lblToDt.Text + "_" + txtNoOfDays.Text;
+        fvClause = HttpUtility.UrlEncode(strLoginId + "_" + lblToDt.Text + "_" + txtNoOfDays.Text);
          
         string strScript = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");mywin.location.href=\"" + "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + fvClause + "&ReportHead=&ID=" + "\";mywin.focus();</script>";
         Response.Write(strScript);

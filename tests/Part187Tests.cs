@@ -87,4 +87,11 @@ public class Part187Tests
         using var browser = await OpenFromMenu("3931.000", "zylemminisalesmantargetvsachievementreport.aspx");
         Assert.Matches("id=\"lblErrorMsg\"[^>]*>Select Salesman <", await browser.Post("btnGo", ("ddlSalesman", "Select Salesman "), ("ddlPeriod", "5")));
     }
+
+    [Fact]
+    public async Task SalesmanTargetVsAchievementExportBeforeGoFindsNoData()
+    {
+        using var browser = await OpenFromMenu("3931.000", "zylemminisalesmantargetvsachievementreport.aspx");
+        Assert.Matches("id=\"lblErrorMsg\"[^>]*>Data not found<", await browser.Post("btnExport"));
+    }
 }

@@ -900,6 +900,13 @@ public partial class SelsalixMiniSalesmanTargetVsAchievementReport : System.Web.
         try
         {
 
+            if (ds == null)
+            {
+                lblErrorMsg.Visible = true;
+                lblErrorMsg.Text = "Data not found";
+                return;
+            }
+
             if (ddlSalesman.SelectedIndex > 0)
             {
                 strCriteria = strCriteria + " " + ViewState["SALESMAN"].ToString() + " : " + ddlSalesman.SelectedItem.ToString();

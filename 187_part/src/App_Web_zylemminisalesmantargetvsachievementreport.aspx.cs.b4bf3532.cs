@@ -950,8 +950,8 @@ public partial class SelsalixMiniSalesmanTargetVsAchievementReport : System.Web.
 
     protected void btnExport_Click(object sender, System.EventArgs e)
     {
-        // Holds the result of the last btnGo_Click in this session; if Go was never pressed, the
-        // export is built from a null DataSet.
+        // Holds the result of the last btnGo_Click in this session; if Go was never pressed, there
+        // is nothing to export.
         DataSet dsOrdDtl = (DataSet)Session["dsZMPTrVsAch"];
         Session["ErrorLocation"] = "Error in SelsalixMiniSalesmanTargetVsAchievementReport.aspx.cs :btnExport_Click()";
         Session["ErrorPosition"] = "Before Export()";
@@ -965,6 +965,12 @@ public partial class SelsalixMiniSalesmanTargetVsAchievementReport : System.Web.
 
         try
         {
+            if (dsOrdDtl == null)
+            {
+                lblErrorMsg.Visible = true;
+                lblErrorMsg.Text = "Data not found";
+                return;
+            }
             if (ddlSalesman.SelectedIndex > 0)
             {
                 parameters = parameters + " " + this.ViewState["SALESMAN"] + " : " + ddlSalesman.SelectedItem.ToString();

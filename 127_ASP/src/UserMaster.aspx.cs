@@ -281,10 +281,10 @@ public partial class ClientMaster : System.Web.UI.Page
 
         if (txtName.Text != "")
         {
-            Criteria = Criteria + " and UserMASTER.Name Like '%" + txtName.Text.Replace("'", "''") + "%'";
+            Criteria = Criteria + " where Client Like '%" + txtName.Text.Replace("'", "''") + "%'";
         }
 
-        Criteria = "SELECT DISTINCT CASE WHEN isActive = 1 then Name when isActive = 0 then Name + ' (CLOSED)' end as NAME, Pin, Telephone, Login, EmailId, Type,Id FROM USERMASTER WHERE Type in('1','2','6') and id in (select usercode from fnGetUserChildren ('" + strLoginId + "')) " + Criteria + " order by name";
+        Criteria = "select ClientId,Client,cast(InsertedDate as date) as InsertedDate from clientmaster" + Criteria;
 
 
 
@@ -294,9 +294,9 @@ public partial class ClientMaster : System.Web.UI.Page
 
         int Sessionds = Convert.ToInt32(Session["SessiondsSELECT"]); //No of rows in dataset
 
-        int PgIndex = Convert.ToInt32(Session["UserMasterPgIndex"]);//Page Index
+        int PgIndex = Convert.ToInt32(Session["ClientMasterPgIndex"]);//Page Index
         int RowCount = Convert.ToInt32(Session["RowCount"]);//No of rows in one page
-        int PgCount = Convert.ToInt32(Session["UserMasterPgCount"]);
+        int PgCount = Convert.ToInt32(Session["ClientMasterPgCount"]);
 
         int LastIndex = PgCount - 1; //Last Page Index
 
@@ -321,7 +321,7 @@ public partial class ClientMaster : System.Web.UI.Page
         }
         else if (PgIndex < LastIndex) //For Non-Last Page
         {
-            dgUser.CurrentPageIndex = Convert.ToInt32(Session["UserMasterPgIndex"]);
+            dgUser.CurrentPageIndex = Convert.ToInt32(Session["ClientMasterPgIndex"]);
             dgUser.DataBind();
         }
         else if (remainder == 0)//For Last-Page
@@ -331,25 +331,25 @@ public partial class ClientMaster : System.Web.UI.Page
             //Check Records in Before Page not empty.
             if (PgIndex1 < 0)
             {
-                dgUser.CurrentPageIndex = Convert.ToInt32(Session["UserMasterPgIndex"]);
+                dgUser.CurrentPageIndex = Convert.ToInt32(Session["ClientMasterPgIndex"]);
                 dgUser.DataBind();
             }
             else if (Sessionds == Pages)
             {
                 dgUser.CurrentPageIndex = PgIndex;
                 dgUser.DataBind();
-                Session["UserMasterPgIndex"] = dgUser.CurrentPageIndex;
+                Session["ClientMasterPgIndex"] = dgUser.CurrentPageIndex;
             }
             else
             {
                 dgUser.CurrentPageIndex = PgIndex - 1;
                 dgUser.DataBind();
-                Session["UserMasterPgIndex"] = dgUser.CurrentPageIndex;
+                Session["ClientMasterPgIndex"] = dgUser.CurrentPageIndex;
             }
         }
         else
         {
-            dgUser.CurrentPageIndex = Convert.ToInt32(Session["UserMasterPgIndex"]);
+            dgUser.CurrentPageIndex = Convert.ToInt32(Session["ClientMasterPgIndex"]);
             dgUser.DataBind();
         }
 

@@ -65,7 +65,7 @@ public partial class SelrarenWallBayReport : System.Web.UI.Page, System.Web.Sess
         else
         {
             strLoginId = (string)Session["LoginId"];
-            if (string.IsNullOrEmpty(strLoginId) && strLoginId != "")
+            if (!string.IsNullOrEmpty(strLoginId))
             {
                 DataShow();
             }
@@ -94,9 +94,9 @@ public partial class SelrarenWallBayReport : System.Web.UI.Page, System.Web.Sess
             DataTable chartData = new DataTable();
 
             //Initialise The User id,Asset id Assigned Form The Query String
-            userid = Request.QueryString["userid"].ToString();
-            strAssetId = Request.QueryString["assetid"].ToString();
-            strcustomerId = Request.QueryString["outletid"].ToString();
+            userid = Request.QueryString["userid"] ?? string.Empty;
+            strAssetId = Request.QueryString["assetid"] ?? string.Empty;
+            strcustomerId = Request.QueryString["outletid"] ?? string.Empty;
             strcustomerId = strcustomerId.PadLeft(15, '0');
 
 

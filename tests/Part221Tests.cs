@@ -85,4 +85,14 @@ public class Part221Tests
         using var browser = await Browser.AdminOnScreen("40.000", "4171.000", "ExpandCollapseGrid.aspx");
         Assert.Contains("Data not found", await browser.PostSelected("btnGo", "lstDistributor", int.Parse(alone).ToString()));
     }
+
+    [Fact]
+    public async Task GroupSalesNestTheDistributorsOfAGroupWithAnApostrophe()
+    {
+        string tag = Tag(), item = Id15(), quote = Distributor("221 Quote " + tag, "221 O'Group " + tag);
+        Sql("INSERT INTO PItem (ItemId, Item) VALUES (@p0, '221 Item'); INSERT INTO Sales (DistributorId, VoucherDate, ItemId, SaleQuantity) VALUES (@p1, '2020-06-10', @p0, 20)", item, quote);
+        using var browser = await Browser.AdminOnScreen("40.000", "4171.000", "ExpandCollapseGrid.aspx");
+        browser.Back(browser.Url, browser.Html + "<input type=\"hidden\" name=\"ddlYear\" value=\"2020-2021\">");
+        Assert.Contains("<td>221 Quote " + tag + "</td><td>20.00</td>", await browser.PostSelected("btnGo", "lstDistributor", int.Parse(quote).ToString()));
+    }
 }

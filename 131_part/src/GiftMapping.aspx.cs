@@ -238,7 +238,7 @@ public partial class ExpandCollapseGrid : System.Web.UI.Page
             string custId = e.Row.Cells[1].Text;
             DataSet ds = new DataSet();
             ds = (DataSet)Session["dsGetDistributorGroup"];
-            string filter = "Dealer ='" + custId + "'";
+            string filter = "Dealer ='" + Server.HtmlDecode(custId).Replace("'", "''") + "'";
             filter = filter.Replace("amp;", "");
             GridView gvOrders = e.Row.FindControl("gvOrders") as GridView;
             gvOrders.DataSource = ds.Tables[1].Select(filter).CopyToDataTable();
@@ -306,7 +306,7 @@ public partial class ExpandCollapseGrid : System.Web.UI.Page
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Data not found";
-                Session["dsCustomerAnalysis"] = null;
+                Session["dsGetDistributorGroup"] = null;
                 gvCustomers.DataSource = null;
                 gvCustomers.DataBind();
             }

@@ -309,9 +309,9 @@ public partial class ExpandCollapseGrid : System.Web.UI.Page
             string dealerName = e.Row.Cells[1].Text;
             DataSet ordersDataSource = new DataSet();
             ordersDataSource = (DataSet)Session["dsGetDistributorGroup"];
-            string sortExpression = "Dealer ='" + dealerName + "'";
-            // Cell text is HTML-encoded, so "A & B" arrives as "A &amp; B". Removing "amp;" turns
-            // it back into "A & B" for the filter.
+            string sortExpression = "Dealer ='" + Server.HtmlDecode(dealerName).Replace("'", "''") + "'";
+            // Cell text is HTML-encoded, so "A & B" arrives as "A &amp; B"; HtmlDecode turns it
+            // back into "A & B" for the filter, and removing "amp;" then finds nothing left.
             sortExpression = sortExpression.Replace("amp;", "");
             GridView gridView = e.Row.FindControl("gvOrders") as GridView;
             // CopyToDataTable throws when Select returns no rows, so every dealer in Table 0 needs
@@ -397,7 +397,7 @@ public partial class ExpandCollapseGrid : System.Web.UI.Page
             {
                 lblMessage.Visible = true;
                 lblMessage.Text = "Data not found";
-                Session["dsCustomerAnalysis"] = null;
+                Session["dsGetDistributorGroup"] = null;
                 gvCustomers.DataSource = null;
                 gvCustomers.DataBind();
             }

@@ -65,4 +65,17 @@ public class Part135Tests
         Assert.Contains("Blank Value", page);
         Assert.Null(Sql("SELECT Id FROM UserMaster WHERE Address = '135 Blank Street'"));
     }
+
+    [Fact]
+    public async Task CustomerWhoseErpCodeIsTakenIsRefused()
+    {
+        var tag = NumericId();
+        Sql("INSERT INTO UserMaster (Id, Name, Type, ERPCode, IsActive) VALUES (@p0, @p1, 4, @p2, 1)", tag.PadLeft(15, '0'), "135 Customer " + tag, "E135" + tag);
+        var (browser, header) = await TemplateFromTheMenu();
+        using var _ = browser;
+        var page = await browser.PostFiles("btnValidateInsertCSV", ("fupImportCSV", "135taken.csv", Csv(header,
+            ("Srno", "1"), ("Party", "135 Again " + tag), ("Address", "135 Street"), ("ERPCode", "E135" + tag), ("LicenceTypeId", "1"),
+            ("IsActive", "1"), ("Transfer", "0"), ("IsConsignment", "0"))));
+        Assert.Contains("ERPCode with value E135" + tag + " is allready present", page);
+    }
 }

@@ -234,8 +234,8 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
                     ValidateSubgroup("Insert", dtData.Columns[23].ColumnName, "Salesman", "USERMASTER", dtData.Rows[a][23].ToString().Trim(), true, (a + 1));
 
                     // Division and salesman lists must pair up one to one. The check runs only
-                    // when the salesman field has a pipe.
-                    if (dtData.Rows[a][23].ToString().Trim().Contains("|"))
+                    // when the division or salesman field has a pipe.
+                    if (dtData.Rows[a][22].ToString().Trim().Contains("|") || dtData.Rows[a][23].ToString().Trim().Contains("|"))
                     {
                         string[] arrDivision = dtData.Rows[a][22].ToString().Trim().Split('|');
                         string[] arrSalesman = dtData.Rows[a][23].ToString().Trim().Split('|');
@@ -254,6 +254,11 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
 
                     //VALIDATE VisitFrequency
                     ValidateSubgroup("Insert", dtData.Columns[26].ColumnName, "", "", dtData.Rows[a][26].ToString().Trim(), false, (a + 1));
+                    decimal visitFrequency;
+                    if (!decimal.TryParse(dtData.Rows[a][26].ToString().Trim(), NumberStyles.Number, CultureInfo.InvariantCulture, out visitFrequency))
+                    {
+                        dtIssue.Rows.Add("Insert", (a + 1).ToString(), dtData.Columns[26].ColumnName, "Incorrect Value(value should be a number)");
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -464,11 +469,11 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
             // issue, so re-importing the same customer is reported.
             if (tableName == "USERMASTER" && columnName == "ERPCode" && value != "")
             {
-                query = "select id from USERMASTER where ERPCode='" + SqlText(value.PadLeft(15, '0')) + "' and type = '4'";
+                query = "select id from USERMASTER where ERPCode='" + SqlText(value) + "' and type = '4'";
                 Exists = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], query);
                 if (Exists != "")
                 {
-                    dtIssue.Rows.Add(strAction, rowNo.ToString(), columnName, "ERPCode with value " + value.PadLeft(15, '0') + " is allready present in table " + tableName);
+                    dtIssue.Rows.Add(strAction, rowNo.ToString(), columnName, "ERPCode with value " + value + " is allready present in table " + tableName);
                     valid = false;
                 }
             }
@@ -806,7 +811,7 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
 
                 #region CustomerMaster
                 // VisitFrequency is written unquoted as a number through SqlNumber. A blank or
-                // non-numeric value throws there and rolls back the whole import.
+                // non-numeric value is refused when the file is validated.
                 query = "Insert Into CustomerMaster(Id,ContactPerson,UserId,Transfer,ExportCode,LicenceNo,DefaultDistributorId,GroupFirmId,OnConsignmentSale,CreationDate,VisitFrequency,LASTEDITDATE,MDMID,IsClosed) "
                     + "Values('" + customerId + "','" + SqlText(dtCustomerMaster.Rows[a][7].ToString().Trim()) + "','" + userId + "','" + SqlText(dtCustomerMaster.Rows[a][20].ToString().Trim()) + "','','"
                                         + SqlText(dtCustomerMaster.Rows[a][9].ToString().Trim()) + "', '" + SqlText(dtCustomerMaster.Rows[a][18].ToString().Trim())

@@ -28,6 +28,7 @@ public partial class ItemDetails : System.Web.UI.Page
     private bool IsDashboard;
     private OdbcCommand cmd1;
     private OdbcConnection conUrl;
+    private bool isAccessDenied;
     private OdbcCommand cm;
     private OdbcCommand cmdUrl;
     private GenClass GetId = new GenClass();
@@ -828,7 +829,7 @@ public partial class ItemDetails : System.Web.UI.Page
                             bpcRow["BPC"] = "1";
                             if (dtPosted.Columns.Contains("BPC" + (level - 1).ToString()))
                             {
-                                dtPosted.Rows[0]["BPC" + level.ToString()] = dsChanges.Tables["ITEMMASTER"].Rows[0]["BottlePerCase"].ToString();
+                                dtPosted.Rows[0]["BPC" + (level - 1).ToString()] = dsChanges.Tables["ITEMMASTER"].Rows[0]["BottlePerCase"].ToString();
                             }
                         }
                         dtBpc.Rows.Add(bpcRow);
@@ -905,7 +906,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                 if (dtPosted.Columns.Contains(colName) && !postedColumns.Contains(colName))
                                 {
                                     postedColumns = postedColumns + colName + ",";
-                                    postedValues = postedValues + (string)Session["UserId"] + ",";
+                                    postedValues = postedValues + "'" + EscapeSql((string)Session["UserId"]) + "',";
                                     postedUpdate = postedUpdate + colName + " = '" + EscapeSql((string)Session["UserId"]) + "',";
                                 }
                             }
@@ -916,7 +917,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                 if (dtPosted.Columns.Contains(colName) && !postedColumns.Contains(colName))
                                 {
                                     postedColumns = postedColumns + colName + ",";
-                                    postedValues = postedValues + (string)Session["UserId"] + ",";
+                                    postedValues = postedValues + "'" + EscapeSql((string)Session["UserId"]) + "',";
                                 }
                             }
                             else if (Request.QueryString["Id"] == "" && colUpper == "CREATEDDATE")
@@ -936,7 +937,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                 if (dtPosted.Columns.Contains(colName) && !postedColumns.Contains(colName))
                                 {
                                     postedColumns = postedColumns + colName + ",";
-                                    postedValues = postedValues + (string)Session["UserId"] + ",";
+                                    postedValues = postedValues + "'" + EscapeSql((string)Session["UserId"]) + "',";
                                 }
                             }
                             else if (Request.QueryString["Id"] != "" && colUpper == "DELETEDDATE")
@@ -1181,6 +1182,9 @@ public partial class ItemDetails : System.Web.UI.Page
                     else if (transaction != null)
                     {
                         transaction.Rollback();
+                        connection.Close();
+                        ERRLABEL.Text = "Error while updating data,please contact admin.";
+                        return false;
                     }
                 }
                 else
@@ -1563,6 +1567,9 @@ public partial class ItemDetails : System.Web.UI.Page
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
+                conUrl.Close();
+                return;
             }
             conUrl.Close();
             exp.WriteToLog("ItemDetails.aspx.cs :Page Load ", "");
@@ -2033,6 +2040,10 @@ public partial class ItemDetails : System.Web.UI.Page
     /// </summary>
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         ERRLABEL.Text = "";
         List<string> lstBPC = new List<string>();
         bool updated = true;
@@ -2115,7 +2126,7 @@ public partial class ItemDetails : System.Web.UI.Page
             {
                 ERRLABEL.Text = "Alias Already Exist";
             }
-            else if (erpReader.HasRows)
+            else if (txtErpCode.Text.Trim() != "" && erpReader.HasRows)
             {
                 ERRLABEL.Text = "ERPCode Already Exist";
             }
@@ -2236,6 +2247,10 @@ public partial class ItemDetails : System.Web.UI.Page
     /// </summary>
     private void btnDelete_Click(object sender, EventArgs e)
     {
+        if (isAccessDenied)
+        {
+            return;
+        }
         Session["ErrorLocation"] = "Error in ItemDetails.aspx.cs:In btnDelete_Click()";
         Session["ErrorPosition"] = "Before Call to Delete Query";
         OdbcConnection deleteConnection = new OdbcConnection();
@@ -2243,6 +2258,8 @@ public partial class ItemDetails : System.Web.UI.Page
         OdbcTransaction transaction = null;
         string query;
         bool isCompetitor = false;
+        SqlConnection checkConnection = null;
+        SqlConnection companyConnection = null;
         try
         {
             deleteConnection.ConnectionString = ConfigurationSettings.AppSettings["ConnectionString"];
@@ -2250,9 +2267,9 @@ public partial class ItemDetails : System.Web.UI.Page
             transaction = deleteConnection.BeginTransaction();
             deleteCommand.Connection = deleteConnection;
             deleteCommand.Transaction = transaction;
-            SqlConnection checkConnection = new SqlConnection(strSqlConn);
+            checkConnection = new SqlConnection(strSqlConn);
             checkConnection.Open();
-            SqlConnection companyConnection = new SqlConnection(strSqlConn);
+            companyConnection = new SqlConnection(strSqlConn);
             companyConnection.Open();
             SqlCommand checkCommand = new SqlCommand("select dbo.DELETEITEMRECORD(@ItemId)", checkConnection);
             checkCommand.Parameters.Add(new SqlParameter("@ItemId", SqlDbType.VarChar)).Value = Request.QueryString["Id"] ?? string.Empty;
@@ -2346,6 +2363,14 @@ public partial class ItemDetails : System.Web.UI.Page
         finally
         {
             deleteConnection.Close();
+            if (checkConnection != null)
+            {
+                checkConnection.Close();
+            }
+            if (companyConnection != null)
+            {
+                companyConnection.Close();
+            }
             Session.Remove("valuesBeforeOperation");
         }
         if (ERRLABEL.Text == "")

@@ -1044,6 +1044,8 @@ public partial class ItemDetails : System.Web.UI.Page
         OdbcTransaction objTrans = null;
         string strQuery;
         bool competitor = false;
+        SqlConnection cnpItem = null;
+        SqlConnection cnpItem1 = null;
 
         try
         {
@@ -1053,10 +1055,10 @@ public partial class ItemDetails : System.Web.UI.Page
             cmd.Connection = con;
             cmd.Transaction = objTrans;
 
-            SqlConnection cnpItem = new SqlConnection(strSqlConn);
+            cnpItem = new SqlConnection(strSqlConn);
 
             cnpItem.Open();
-            SqlConnection cnpItem1 = new SqlConnection(strSqlConn);
+            cnpItem1 = new SqlConnection(strSqlConn);
 
             cnpItem1.Open();
             SqlCommand cmdItem = new SqlCommand("select dbo.DELETEITEMRECORD('" + SqlSafe(Request.QueryString["Id"]) + "')", cnpItem);
@@ -1185,6 +1187,14 @@ public partial class ItemDetails : System.Web.UI.Page
         finally
         {
             con.Close();
+            if (cnpItem != null)
+            {
+                cnpItem.Close();
+            }
+            if (cnpItem1 != null)
+            {
+                cnpItem1.Close();
+            }
             Session.Remove("valuesBeforeOperation");
         }
 
@@ -2001,7 +2011,7 @@ public partial class ItemDetails : System.Web.UI.Page
                             drw["BPC"] = "1";
                             if (drwItem.Table.Columns.Contains("BPC" + (i - 1).ToString()))
                             {
-                                drwItem["BPC" + i.ToString()] = dSMaster.Tables["ITEMMASTER"].Rows[0]["BottlePerCase"].ToString();
+                                drwItem["BPC" + (i - 1).ToString()] = dSMaster.Tables["ITEMMASTER"].Rows[0]["BottlePerCase"].ToString();
                             }
                         }
 
@@ -2081,7 +2091,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                 if (dtItem.Columns.Contains(strCol) && !mItemColumn.Contains(strCol))
                                 {
                                     mItemColumn = mItemColumn + strCol + ",";
-                                    mItemDisplayColumn = mItemDisplayColumn + (string)Session["UserId"] + ",";
+                                    mItemDisplayColumn = mItemDisplayColumn + "'" + (string)Session["UserId"] + "',";
                                     strItemAliasColumn = strItemAliasColumn + strCol + " = '" + (string)Session["UserId"] + "',";
                                 }
                             }
@@ -2093,7 +2103,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                 if (dtItem.Columns.Contains(strCol) && !mItemColumn.Contains(strCol))
                                 {
                                     mItemColumn = mItemColumn + strCol + ",";
-                                    mItemDisplayColumn = mItemDisplayColumn + (string)Session["UserId"] + ",";
+                                    mItemDisplayColumn = mItemDisplayColumn + "'" + (string)Session["UserId"] + "',";
                                 }
                             }
                             else if (Request.QueryString["Id"] == "" && strCol.ToUpper() == "CREATEDDATE")
@@ -2115,7 +2125,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                 if (dtItem.Columns.Contains(strCol) && !mItemColumn.Contains(strCol))
                                 {
                                     mItemColumn = mItemColumn + strCol + ",";
-                                    mItemDisplayColumn = mItemDisplayColumn + (string)Session["UserId"] + ",";
+                                    mItemDisplayColumn = mItemDisplayColumn + "'" + (string)Session["UserId"] + "',";
                                 }
                             }
                             else if (Request.QueryString["Id"] != "" && strCol.ToUpper() == "DELETEDDATE")
@@ -2325,6 +2335,9 @@ public partial class ItemDetails : System.Web.UI.Page
                         {
                             objTrans.Rollback();
                         }
+                        con.Close();
+                        ERRLABEL.Text = "Error while updating data,please contact admin.";
+                        return false;
                     }
                 }
                 else

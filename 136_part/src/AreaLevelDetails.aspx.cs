@@ -156,6 +156,14 @@ public partial class AreaLevelDetails : System.Web.UI.Page
         {
             Session["ErrorLocation"] = "Error in AreaLevelDetails.aspx.cs:In Add()";
             Session["ErrorPosition"] = "Before insert query";
+            if (rdr != null && !rdr.IsClosed)
+            {
+                rdr.Close();
+            }
+            if (conn.State == ConnectionState.Open)
+            {
+                conn.Close();
+            }
             conn = new OdbcConnection(ConnectionString);
             con = new OdbcConnection(ConnectionString);
             con.Open();
@@ -196,6 +204,7 @@ public partial class AreaLevelDetails : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AreaLevelDetails.aspx.cs:Add()", ex.ToString());
+            throw;
         }
         finally
         {

@@ -70,6 +70,22 @@ public class Part230aTests
         Assert.Equal("36", Sql("SELECT STRING_AGG(CAST(SaleQuantity AS varchar), ', ') FROM Sales WHERE DistributorId = @p0 AND ItemId = @p1 AND VoucherNumber = @p2", dist, item, id.ToString()));
     }
 
+    // An upper-case .XLSX is read as .xlsx is, and an item with no BPC counts 12 units a case, not the row before's BPC.
+    [Fact]
+    public async Task DepletionImportReadsAnUpperCaseXlsxAndCountsTwelveUnitsACaseOfAnItemWithNoBpc()
+    {
+        string area = NewId(), dist = NewId(), unknown = NewId(), six = NewId(), none = NewId(), erp = "E" + area.Substring(8);
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, ERPCode) VALUES (@p0, 'AREA', '230 Area', @p1);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, UnkCustomerId) VALUES (@p2, '230 Depletion', @p0, @p3);" +
+            " INSERT INTO PItem (ItemId, Item, ItemAlias, BPC) VALUES (@p4, '230 Gin', @p5, 6); INSERT INTO PItem (ItemId, Item, ItemAlias) VALUES (@p6, '230 Vodka', @p7)",
+            area, erp, dist, unknown, six, "A" + six.Substring(8), none, "A" + none.Substring(8));
+        var sheet = Part100aTests.Workbook("Depletion", new[] { "Zone", "State", "Area", "Item", "Cases", "", "", "", "Month", "Year" },
+            new[] { "North", "Delhi", erp, "A" + six.Substring(8), "1", "", "", "", "1", "2024" }, new[] { "North", "Delhi", erp, "A" + none.Substring(8), "2", "", "", "", "1", "2024" });
+        using var browser = await Screen("30.000", "4191.000", "DepletionImport.aspx");
+        Assert.Contains("Excel Sheet Imported Succesfully.", await browser.PostFiles("btnImportExcel", ("fupImportExcel", "DEPLETION.XLSX", sheet)));
+        Assert.Equal(24m, Convert.ToDecimal(Sql("SELECT SaleQuantity FROM ManualSalesEntry WHERE DistributorId = @p0 AND ItemId = @p1", dist, none)));
+    }
+
     [Fact]
     public async Task DistributorItemContributionSpreadsABrandsPlanOverTheBranchsDistributorsBySales()
     {

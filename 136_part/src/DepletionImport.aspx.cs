@@ -72,7 +72,7 @@ public partial class DepletionImport : System.Web.UI.Page,IRequiresSessionState
         genObj.SaveAsExcel(path);
         try
         {
-            string ext = Path.GetExtension(path);
+            string ext = Path.GetExtension(path).ToLowerInvariant();
             string connStr = "";
             if (ext == ".xlsx")// for above excel 2007  
             {
@@ -155,6 +155,7 @@ public partial class DepletionImport : System.Web.UI.Page,IRequiresSessionState
                 itemid = "";
                 custid = "";
                 origdistid = "";
+                conversionfactor = 12;
                 for (int i = 0; i < dtData.Columns.Count; i++)
                 {
                     Data += dtData.Rows[rows][i] + ",";

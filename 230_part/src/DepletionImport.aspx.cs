@@ -81,12 +81,9 @@ public partial class DepletionImport : System.Web.UI.Page
            
             try
             {
-                connection = System.IO.Path.GetExtension(path);
+                connection = System.IO.Path.GetExtension(path).ToLowerInvariant();
 
                 string connectionString = string.Empty;
-                // The extension comparison is case-sensitive here, although the upload check
-                // ignores case. A ".XLS" file leaves the connection string empty, and Open then
-                // fails.
                 if (connection == ".xlsx")
                 {
                     // IMEX=1 makes the provider read mixed-type columns as text. Numeric codes and
@@ -154,8 +151,7 @@ public partial class DepletionImport : System.Web.UI.Page
         string ItemId = "";
         string CustomerId = "";
         int QueryCount, i;
-        // bpc starts at 12 and is only overwritten when PItem returns a value. An item with no bpc
-        // therefore takes the value left by the previous row, or 12 for the first row.
+        // bpc is 12 for each row and is only overwritten when PItem returns a value.
         double FinalQtyPC, Qty, bpc = 12.0;
         string DistributorId = "";
         DateTime VoucherDate;
@@ -191,6 +187,7 @@ public partial class DepletionImport : System.Web.UI.Page
                 ItemId = "";
                 CustomerId = "";
                 DistributorId = "";
+                bpc = 12.0;
                 for (int J = 0; J < dtData.Columns.Count; J++)
                 {
                     RowErr += dtData.Rows[i][J].ToString() + ",";
@@ -232,7 +229,7 @@ public partial class DepletionImport : System.Web.UI.Page
                         ItemId = ItemId.PadLeft(15, '0');
                     }
                     // If the item was not found, ItemId is empty and this lookup returns nothing.
-                    // bpc then keeps its previous value, but the row is rejected anyway.
+                    // bpc then stays 12, but the row is rejected anyway.
                     Query = "select cast(bpc as int) from PItem where ItemId ='" + ItemId + "'";
                     myCommand.CommandText = Query;
                     object bpcobj = myCommand.ExecuteScalar();

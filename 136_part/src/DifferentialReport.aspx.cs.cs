@@ -260,8 +260,14 @@ public partial class DifferentialReport : System.Web.UI.Page
                 ds = new DataSet();
                 // A timeout of 0 means no limit. An "All Category" run can take a long time.
                 odbcda.SelectCommand.CommandTimeout = 0;
-                odbcda.Fill(ds, "distributorsitemmaster");
-                odbccon.Close();
+                try
+                {
+                    odbcda.Fill(ds, "distributorsitemmaster");
+                }
+                finally
+                {
+                    odbccon.Close();
+                }
                 DataView dv = new DataView();
                 dv.Table = ds.Tables["distributorsitemmaster"];
                 dgDiffReport.DataSource = dv;

@@ -200,9 +200,9 @@ using System.Data.Odbc;
         Session[ "ErrorPosition" ] = "Before OdbcConnection";
 
         DataSet myDS = new DataSet();
+        OdbcConnection odbcConn = new OdbcConnection( connectionString );
         try
         {
-            OdbcConnection odbcConn = new OdbcConnection( connectionString );
             odbcConn.Open();
             String strSQL = TableName;
             OdbcDataAdapter odbcDa = new OdbcDataAdapter( strSQL, odbcConn );
@@ -217,9 +217,10 @@ using System.Data.Odbc;
         }
         finally
         {
-            // This checks the page-level conn, not odbcConn opened above.
-            if( conn.State == ConnectionState.Open )
-                conn.Close();
+            // This closes and releases odbcConn opened above.
+            if( odbcConn.State == ConnectionState.Open )
+                odbcConn.Close();
+            odbcConn.Dispose();
         }
         return myDS;
     }

@@ -56,8 +56,8 @@
                 {
                     if (txtFromDate.Text.Trim() != "" && txtToDate.Text.Trim() != "")
                     {
-                        // Convert.ToDateTime throws on text it cannot parse. The catch only logs
-                        // it, so the user sees no message in that case. Equal dates are allowed.
+                        // Convert.ToDateTime throws on text it cannot parse. The catch logs it and
+                        // shows an error message. Equal dates are allowed.
                         if ((Convert.ToDateTime(txtFromDate.Text)) <= (Convert.ToDateTime(txtToDate.Text.Trim())))
                         {
                             // These strings describe the request. The query itself binds its
@@ -107,6 +107,11 @@
                 catch (Exception ex)
                 {
                     exp.WriteToLog("EvaluationReport.aspx.cs:In btSearch_Click() Function", ex.ToString());
+                    lblErrorMsg.Text = "Error while fetching data. Please check the dates.";
+                    btnExcel.Enabled = false;
+                    dgReport.DataSource = null;
+                    dgReport.DataBind();
+                    navigatorSetting(false);
                 }
                 finally
                 {

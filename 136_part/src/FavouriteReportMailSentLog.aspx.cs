@@ -50,7 +50,12 @@ public class FavouriteReportMailSentLog : System.Web.UI.Page
             {
                 if (!Convert.IsDBNull(dr[i]))
                 {
-                    sw.Write(dr[i].ToString());
+                    string value = dr[i].ToString();
+                    if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+                    {
+                        value = "\"" + value.Replace("\"", "\"\"") + "\"";
+                    }
+                    sw.Write(value);
                 }
                 if (i < iColCount - 1)
                 {

@@ -222,6 +222,19 @@ public partial class LinkCustomerBrand : System.Web.UI.Page
 
         }
 
+        protected override void OnUnload(EventArgs e)
+        {
+            base.OnUnload(e);
+            if (con != null)
+            {
+                con.Close();
+            }
+            if (con1 != null)
+            {
+                con1.Close();
+            }
+        }
+
     #endregion
 
     #region Other Events

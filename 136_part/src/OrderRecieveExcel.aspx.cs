@@ -313,6 +313,8 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                 catch (Exception ex)
                 {
                     string err = ex.Message.ToString();
+                    lblMsg.Text = "Error creating Excel sheet";
+                    return;
                 }
                 finally
                 {
@@ -351,9 +353,9 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
   
     protected void btnImport_Click(object sender, System.EventArgs e)
     {
-        ImportExcel();
-
         lblMsg.Text = "Import Successful";
+
+        ImportExcel();
     }
       public void ImportExcel()
       {
@@ -365,6 +367,12 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
 
           try
           {
+
+              if (!Path.GetExtension(fname).StartsWith(".xls"))
+              {
+                  lblMsg.Text = "Select an Excel file (.xls)";
+                  return;
+              }
 
               FileUpload1.PostedFile.SaveAs(path);
 
@@ -545,6 +553,7 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
           catch (Exception ee)
           {
               exp.WriteToLog("CXls Class, ImportExcel Function", ee.Message);
+              lblMsg.Text = "Import Failed";
           }
       }
     

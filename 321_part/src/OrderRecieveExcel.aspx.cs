@@ -360,6 +360,11 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
         string fileName = Server.MapPath("ManualExcelSheet") + "\\" + strDistributor;
         try
         {
+            if (!Path.GetExtension(strDistributor).StartsWith(".xls"))
+            {
+                lblMsg.Text = "Select an Excel file (.xls)";
+                return;
+            }
             FileUpload1.PostedFile.SaveAs(fileName);
             OleDbConnection objConn = new OleDbConnection();
 

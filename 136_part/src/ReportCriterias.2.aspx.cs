@@ -50,6 +50,7 @@ using System.Configuration;
                                 temp = temp + li.Text + ",";
                                 rowGroup = rowGroup + rdr["Parameter"].ToString() + ",";
                             }
+                            rdr.Close();
                         }
                         Session["GetRows"] = tempRowGroup1;
                     }
@@ -624,7 +625,7 @@ using System.Configuration;
                 if (cmbOption.SelectedIndex == 7)
                 {
                     // For option 7 the day must be between 1 and 31.
-                    if ((int.Parse(txtNDays.Text) <= 0) || (int.Parse(txtNDays.Text) > 31))
+                    if (!IsNumeric(txtNDays.Text) || (int.Parse(txtNDays.Text) <= 0) || (int.Parse(txtNDays.Text) > 31))
                     {
                         errorMsg = "";
                         isContain = "YES";

@@ -537,7 +537,7 @@ public partial class ReportCriterias : System.Web.UI.Page
 
         try
         {
-            strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 12.0 Xml;HDR=NO;IMEX=1';";
+            strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 8.0;HDR=NO;IMEX=1';";
             
 
             OleDbConnection connection = new OleDbConnection(strConn);

@@ -32,8 +32,10 @@ public partial class frmAreaDeleteLinks : System.Web.UI.Page
             {
                 deleteLinks();
                 OdbcDataReader reader = areaTree.getImmediateChildren(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
+                bool hasRows = reader.HasRows;
+                reader.Close();
                
-                if (!reader.HasRows)
+                if (!hasRows)
                 {
                     Response.Redirect("AreaTree.aspx");
                 }
@@ -66,7 +68,7 @@ public partial class frmAreaDeleteLinks : System.Web.UI.Page
                     Session["ErrorPosition"] = "Before getSupplierDetails()";
                     DataSet ds1 = areaTree.getSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
 
-                    if (ds1.Tables[0].Rows.Count > 1)
+                    if (ds1.Tables[0].Rows.Count > 0)
                     {
                         grdSuppArea.DataSource = ds1.Tables[0];
                         grdSuppArea.DataBind();
@@ -90,7 +92,7 @@ public partial class frmAreaDeleteLinks : System.Web.UI.Page
                     Session["ErrorPosition"] = "Before getDistributorDetails()";
                     DataSet ds2 = areaTree.getDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
 
-                    if (ds2.Tables[0].Rows.Count > 1)
+                    if (ds2.Tables[0].Rows.Count > 0)
                     {
                         grdDistArea.DataSource = ds2.Tables[0];
                         grdDistArea.DataBind();
@@ -244,7 +246,7 @@ public partial class frmAreaDeleteLinks : System.Web.UI.Page
                     Session["ErrorPosition"] = "Before UpdateSupplierDetails :ddlArea1";
                     areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
 
-                    areaTree.UpdateSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], ds1.Tables[0].Rows[i]["SupplierId"].ToString(), "AREA", area.ToString());
+                    areaTree.UpdateSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], ds1.Tables[0].Rows[i]["SupplierId"].ToString(), "AREA", parentId);
                     
                     areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
                 }

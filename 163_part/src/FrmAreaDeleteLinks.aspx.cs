@@ -45,8 +45,10 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
 
                 
                 reader = areaTree.getImmediateChildren(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
+                bool hasRows = reader.HasRows;
+                reader.Close();
                 //If the parent area has no remaining children there is nothing to relink, so return to the tree
-                if (!reader.HasRows)
+                if (!hasRows)
                 {                    
                     Response.Redirect("admn_areatree.aspx");
                 }
@@ -77,7 +79,7 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                     }
                     Session["ErrorPosition"] = "Before getSupplierDetails()";
                     ds = areaTree.getSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
-                    if (ds.Tables[0].Rows.Count > 1)
+                    if (ds.Tables[0].Rows.Count > 0)
                     {
                         grdSuppArea.DataSource = ds.Tables[0];
                         grdSuppArea.DataBind();
@@ -100,7 +102,7 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                     }
                     Session["ErrorPosition"] = "Before getDistributorDetails()";
                     ds = areaTree.getDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
-                    if (ds.Tables[0].Rows.Count > 1)
+                    if (ds.Tables[0].Rows.Count > 0)
                     {
                         grdDistArea.DataSource = ds.Tables[0];
                         grdDistArea.DataBind();

@@ -518,7 +518,7 @@ public class AreaTree
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
             cmd = new OdbcCommand(query, conn);
             cmd.Parameters.AddWithValue("@ParentId", trimmedParentId);
-            reader = cmd.ExecuteReader();
+            reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             HttpContext.Current.Session["ErrorPosition"] = "After ExecuteNonQuery";
         }
         catch (OdbcException odbcex)
@@ -526,7 +526,7 @@ public class AreaTree
             exp.WriteToLog("AreaTree Class, GetImmediateChildren Function", odbcex.ToString());
         }
         // The reader is returned open over a still-open connection, and no finally closes them.
-        // The caller must close the reader and the connection.
+        // The caller must close the reader, which closes the connection too.
         return reader;
     }
 

@@ -420,7 +420,7 @@ public partial class SurgeonMaster : System.Web.UI.Page
     }
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
-        string tabValue = "ViewAreaTreeImage.aspx?parentName=SurgeonMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
+        string tabValue = "ViewAreaTreeImage.aspx?parentName=SurgeonMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(txtAreaID.Text));
         string scriptStr = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=490,height=610,left=230,top=80'); mywin.location.href='" + tabValue + "';mywin.focus();</script>";
         Response.Write(scriptStr);
     }

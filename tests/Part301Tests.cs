@@ -57,4 +57,14 @@ public class Part301Tests
         // The other types are saved in the user's PUSER columns all the same.
         Assert.Equal("9876543210", Sql("SELECT SMS FROM PUSER WHERE UserId = @p0", user));
     }
+
+    [Fact]
+    public async Task ARefusedTelegramKeepsTheOneSavedBefore()
+    {
+        var (browser, user, button) = await OpenFromUserDetails();
+        using var _ = browser;
+        await browser.Post(button, ("txtSMS", "9876543210"), ("txtTELEGRAM", "TOK301|CHAT301"));
+        Assert.Contains("TELEGRAM not Saved", await browser.Post(button, ("txtSMS", "9876543211"), ("txtTELEGRAM", "TOK302")));
+        Assert.Equal("TOK301|CHAT301", Sql("SELECT Value FROM UserAlertDetails WHERE UserId = @p0 AND GroupId = 'TELEGRAM'", user));
+    }
 }

@@ -257,7 +257,19 @@ public partial class UserAlertDetails : System.Web.UI.Page
             if (Request.QueryString["Id"] != "")
             {
                 conStr = Request.QueryString["Id"];
-                cm = new OdbcCommand("DELETE FROM UserAlertDetails where userid=?", con);
+                string strDeleteQuery = "DELETE FROM UserAlertDetails where userid=?";
+                for (int k = 0; k < dtControlName.Rows.Count; k++)
+                {
+                    if ((dtControlName.Rows[k][0].ToString()).ToUpper().Equals("TELEGRAM"))
+                    {
+                        TextBox TelegramControl = (TextBox)PlaceHolder1.FindControl("txt" + Convert.ToString(dtControlName.Rows[k][0]));
+                        if (TelegramControl != null && !TelegramControl.Text.Contains("|"))
+                        {
+                            strDeleteQuery += " and UPPER(GroupId)<>'TELEGRAM'";
+                        }
+                    }
+                }
+                cm = new OdbcCommand(strDeleteQuery, con);
                 cm.Parameters.AddWithValue("@userid", conStr ?? string.Empty);
                 cm.ExecuteNonQuery();
             }

@@ -346,6 +346,14 @@ namespace pridaTia
                 {
                     ID = Request.QueryString["Id"];
                     string strQryUpdate = "DELETE FROM UserAlertDetails where userid = ?";
+                    foreach (DataRow drControl in dtControlName.Rows)
+                    {
+                        TextBox txtTelegram = (TextBox)PlaceHolder1.FindControl("txt" + Convert.ToString(drControl[0]));
+                        if (drControl[0].ToString().ToUpper().Equals("TELEGRAM") && txtTelegram != null && !txtTelegram.Text.Contains("|"))
+                        {
+                            strQryUpdate += " and UPPER(GroupId) <> 'TELEGRAM'";
+                        }
+                    }
                     OdbcCommand cmd = new OdbcCommand(strQryUpdate, con);
                     cmd.Parameters.AddWithValue("?", ID);
                     cmd.ExecuteNonQuery();

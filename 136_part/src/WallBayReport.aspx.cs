@@ -85,7 +85,7 @@ public class WallBayReport : System.Web.UI.Page
                     ddlState.DataValueField = "ID";
                     ddlState.DataBind();
                     ddlState.Items.Insert(0, "Select State");
-                    ddlState.SelectedValue = "0";
+                    ddlState.SelectedIndex = 0;
                 }
 
                 strQuery = "select distinct FYear from Pdate order by FYear";
@@ -295,7 +295,7 @@ public class WallBayReport : System.Web.UI.Page
                             }
                             else
                             {
-                                new_var_test = oDS.Tables[0].Columns[j + 1].ColumnName.ToString().Trim();
+                                new_var_test = (j + 1 < oDS.Tables[0].Columns.Count) ? oDS.Tables[0].Columns[j + 1].ColumnName.ToString().Trim() : string.Empty;
                                 if (val == 0)
                                 {
                                     if (CName.IndexOf("_") > 0)

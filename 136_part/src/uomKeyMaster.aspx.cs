@@ -64,6 +64,7 @@ public partial class UOMKeyMaster : System.Web.UI.Page
                     }
                 }
             }
+            strLoginId = (string)(Session["UserId"]);
             string path = HttpContext.Current.Server.MapPath("treeimgs\\" + strLoginId + "RoleAccess.XML");
             XmlTextReader reader = new XmlTextReader(path);
             reader.WhitespaceHandling = WhitespaceHandling.None;

@@ -610,6 +610,10 @@ namespace pridaTia
             {
                 export.WriteToLog("SelsalixMiniSalesmanScoreCards.aspx.cs page, btnGo_Click() Event", ex.Message);
             }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         // btnGo_Click Event ends.

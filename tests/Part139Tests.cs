@@ -101,4 +101,19 @@ public class Part139Tests
         Assert.DoesNotContain("ddlNewArea", page);
         Assert.Contains("btnUpdate", page);
     }
+
+    [Fact]
+    public async Task NineLtrSummaryExportsBeforeTheGridIsDisplayed()
+    {
+        string tag = NewId().Substring(8), distributor = NewId(), nine = NewId();
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1);" +
+            "INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@p2, 'P139 Nine', '9 LTR');" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity) VALUES (@p0, 'V5', @p3, @p2, 7)",
+            distributor, "P139 C " + tag, nine, DateTime.Today);
+        using var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-35.000");
+        await browser.Post("Btn-3440.000");
+        await browser.Open("9LTRSummary.aspx");
+        Assert.Contains($"P139 C {tag}", Browser.FileText(await browser.PostForPopupFile("Button2")));
+    }
 }

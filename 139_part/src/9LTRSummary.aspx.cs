@@ -112,8 +112,8 @@ public class _9LTRSummary : System.Web.UI.Page, System.Web.SessionState.IRequire
             // A timeout of zero waits for the procedure with no limit.
             sdadlblattendance.SelectCommand.CommandTimeout = 0;
             sdadlblattendance.Fill(dlblattendance);
-            // The Excel export later reads this DataSet and its column count from session, so the
-            // grid must be displayed before exporting.
+            // The Excel export later reads this DataSet and its column count from session, and
+            // runs the procedure itself when they are not there yet.
             Session["ds"] = dlblattendance;
             Session["ErrorPosition"] = "After EXEC stored proc";
             Colno = dlblattendance.Tables[0].Columns.Count;
@@ -208,8 +208,14 @@ public class _9LTRSummary : System.Web.UI.Page, System.Web.SessionState.IRequire
             // session. For example, user "ab" with extension xls gives
             // "ab9LTRShipmentSummary2024Feb15031522.xls". The "hh" format is 12-hour.
             excelFilename = ((string)Session["LoginId"]) + "9LTRShipmentSummary" + (Convert.ToString(System.DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss"))) + "." + excelFileType;
-            // This throws if the grid was never displayed in this session, because ColNo is set
-            // only by GetMyAttendance.
+            // ColNo is set only by GetMyAttendance, so the grid is filled here if it was never
+            // displayed in this session.
+            if (Session["ColNo"] == null)
+            {
+                DataGrid1 = GetMyAttendance("SP_9LtrShipment " + day + "," + month + "," + year + "," + daysInMonth);
+                dgAttendance.DataSource = DataGrid1;
+                dgAttendance.DataBind();
+            }
             int Colno = (int)Session["ColNo"];
             DataSet ds = (DataSet)Session["ds"];
             string strHTML = "";

@@ -114,6 +114,10 @@ namespace pridaTia
             {
                 export.WriteToLog("SelsalixMiniVisitFrequencyComplianceReport.aspx.cs page, Page_Load() function", ex.Message);
             }
+            finally
+            {
+                con.Close();
+            }
         }
 
         private void getCustomerSegment()
@@ -397,6 +401,10 @@ namespace pridaTia
             {
                 export.WriteToLog("SelsalixMiniVisitFrequencyComplianceReport.aspx.cs page, btnGo_Click() function", ex.Message);
             }
+            finally
+            {
+                myCon.Close();
+            }
         }
 
         protected void btnClear_Click(object sender, EventArgs e)
@@ -572,6 +580,10 @@ namespace pridaTia
             catch (Exception ex)
             {
                 export.WriteToLog("SelsalixMiniVisitFrequencyComplianceReport.aspx.cs page, chkIncludeAll_CheckedChanged() function", ex.Message);
+            }
+            finally
+            {
+                myCon.Close();
             }
         }
 

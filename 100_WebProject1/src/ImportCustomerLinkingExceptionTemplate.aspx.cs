@@ -1059,6 +1059,13 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
         exp.WriteToLog("Before Assigned file name to FName var", "Info");
         string FName = Path.GetFileName(fupImportCSV.PostedFile.FileName);
         exp.WriteToLog("After Assigned file path to FName var", "Info");
+        string strExtension = Path.GetExtension(FName).ToLower();
+        if (strExtension != ".xls" && strExtension != ".xlsx")
+        {
+            errInsertLbl.Text = "Error while reading file.";
+            lblInsertMessage.Text = "";
+            return;
+        }
         string filename = Server.MapPath("SelsalixTemplate") + "\\" + FName;
         exp.WriteToLog("After Assigned file path to filename var", "Info");
         fupImportCSV.PostedFile.SaveAs(filename);
@@ -1375,6 +1382,7 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
         catch (Exception exp)
         {
             this.exp.WriteToLog("ImportCustomerLinkingExceptionTemplate.aspx.cs :IsIDExistsInDataBase()", exp.ToString());
+            isFound = false;
         }
         return isFound;
     }
@@ -1401,14 +1409,20 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
     public void SaveAsExcel(string strFilePath)
     {
         var objExcel = new Excel.Application { SheetsInNewWorkbook = 1 };
-        Excel.Workbook objBook = objExcel.Workbooks.Open(strFilePath);
-        objExcel.DisplayAlerts = false;
-        objBook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false,
-                       Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges);
-        objExcel.DisplayAlerts = true;
-        objBook.Close(true, strFilePath);
-        objExcel.Workbooks.Close();
-        objExcel.Quit();
+        try
+        {
+            Excel.Workbook objBook = objExcel.Workbooks.Open(strFilePath);
+            objExcel.DisplayAlerts = false;
+            objBook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false,
+                           Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges);
+            objExcel.DisplayAlerts = true;
+            objBook.Close(true, strFilePath);
+            objExcel.Workbooks.Close();
+        }
+        finally
+        {
+            objExcel.Quit();
+        }
     }
     #endregion[For_Validation]
 

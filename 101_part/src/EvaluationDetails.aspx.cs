@@ -365,7 +365,7 @@ public partial class EvaluationDetails : System.Web.UI.Page
                 strOutletQuestionId = strOutletProfileSurveyOutletOrderQuestionId;
             }
             strQuery = "";
-            strQuery = strQuery + "select distinct EvaluationQuestionAnswersMasterID from EvaluationQuestionAnswersDetails,EvaluationQuestionAnswersMaster where EvaluationQuestionAnswersDetails.EvaluationMasterID = EvaluationQuestionAnswersMaster.Id and EvaluationQuestionAnswersDetails.EvaluationMasterID = " + EvaluationMasterID + "  ";
+            strQuery = strQuery + "select distinct EvaluationQuestionAnswersMasterID from EvaluationQuestionAnswersDetails,EvaluationQuestionAnswersMaster where EvaluationQuestionAnswersDetails.EvaluationQuestionAnswersMasterID = EvaluationQuestionAnswersMaster.Id and EvaluationQuestionAnswersDetails.EvaluationMasterID = " + EvaluationMasterID + "  ";
             if (Request.QueryString.AllKeys.Contains("OutletId"))
             {
                 strQuery = strQuery + " and QuestionID in('" + strOutletQuestionId + "')" +
@@ -479,7 +479,7 @@ public partial class EvaluationDetails : System.Web.UI.Page
                                         " Order by " + sub_controlnames[1].ToString();
                                         IsSmallSection = true;
                                     }
-                                    if (sub_controlnames[2].ToString().ToUpper().Contains("FNGETCUSTOMERSONLY"))
+                                    else if (sub_controlnames[2].ToString().ToUpper().Contains("FNGETCUSTOMERSONLY"))
                                     {
                                         strQuery = "SELECT " + sub_controlnames[0].ToString() + " as ID," + sub_controlnames[1].ToString() + " as NAME" +
                                  " FROM pcustomer,(select distinct customerid as CustId from fnGetCustomersOnly('" + Session["UserId"] + "')) as Customers" +
@@ -1194,7 +1194,7 @@ public partial class EvaluationDetails : System.Web.UI.Page
             AjaxControlToolkit.Rating rt = (AjaxControlToolkit.Rating)sender;
             string questionID = rt.ID.Substring(rt.ID.IndexOf("_") + 1);
             ViewState["SelectedRating"] = rt.CurrentRating;
-            dtRating = (DataTable)Session["dtRating"];
+            dtRating = (DataTable)Session["dtRating"] ?? dtRating;
 
             DataRow[] dr = dtRating.Select("QuestionID='" + questionID + "'");
             if (dr.Length > 0)
@@ -1267,9 +1267,9 @@ public partial class EvaluationDetails : System.Web.UI.Page
                     if (strChilSubControlname.Contains('{'))
                     {
                         strChilSubControlname = strChilSubControlname.Substring(1, strChilSubControlname.Length - 2);
-                        strControlname = strControlname.Substring(1, strControlname.Length - 2);
+                        string strParentControlname = strControlname.Substring(1, strControlname.Length - 2);
                         string[] Child_sub_controlnames = strChilSubControlname.Split(new string[] { "],[" }, StringSplitOptions.None);
-                        string[] Parent_sub_controlnames = strControlname.Split(new string[] { "],[" }, StringSplitOptions.None);
+                        string[] Parent_sub_controlnames = strParentControlname.Split(new string[] { "],[" }, StringSplitOptions.None);
                         if (Child_sub_controlnames.Length > 0)
                         {
                             Child_sub_controlnames[0] = Child_sub_controlnames[0].ToString().Replace("[", "");
@@ -1348,7 +1348,11 @@ public partial class EvaluationDetails : System.Web.UI.Page
 
             int intActiveStepIndex = Wizard1.ActiveStepIndex;
             dtStepData = RetriveDataOfWizardControlStep(intEvaluationMasterID, intActiveStepIndex, chkNApplicable.Checked);
-            Save(dtStepData);
+            if (!Save(dtStepData))
+            {
+                e.Cancel = true;
+                return;
+            }
 
             if (Session["EvaluationQuestionAnswersMasterID"] != null)
             {
@@ -1582,7 +1586,7 @@ public partial class EvaluationDetails : System.Web.UI.Page
                     strOutletQuestionId = strOutletProfileSurveyOutletOrderQuestionId;
                 }
 
-                if (Request.QueryString.AllKeys.Contains("OrderId"))
+                if (Request.QueryString.AllKeys.Contains("OutletId"))
                 {
                     strOutletId = Request.QueryString["OutletId"].ToString();
                 }
@@ -1780,8 +1784,8 @@ public partial class EvaluationDetails : System.Web.UI.Page
                 {
                     strOutletQuestionId = strOutletProfileSurveyOutletOrderQuestionId;
                 }
-                strOutletId = Request.QueryString["OutletId"].ToString();
-                strOrderId = Request.QueryString["OrderId"].ToString();
+                strOutletId = Request.QueryString["OutletId"] ?? "";
+                strOrderId = Request.QueryString["OrderId"] ?? "";
             }
 
             strEvaluationMasterID = Request.QueryString["EvaluationMasterID"];

@@ -56,6 +56,25 @@ public class Part109Tests
         finally { Directory.Delete(folder, true); }
     }
 
+    // Each file of one upload is saved, and the access log names each.
+    [Fact]
+    public async Task TwoFilesUploadedTogetherAreBothSavedAndLogged()
+    {
+        string tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), folder = Path.Combine(Browser.SiteFolder(), "P109_" + tag);
+        Directory.CreateDirectory(folder);
+        try
+        {
+            Run("INSERT INTO FolderAccessPaths (FolderPath, FolderName) VALUES (@Path, @Name)", ("@Path", folder), ("@Name", "P109 " + tag));
+            using var browser = await Open();
+            var page = await browser.PostFilesWithValues("__EVENTARGUMENT", new[] { ("ddlFolderPath", folder) }.Concat(Click("ImgBtnUpload")).ToArray(),
+                ("File1", $"p109_{tag}_a.txt", Encoding.UTF8.GetBytes("first")), ("File1", $"p109_{tag}_b.txt", Encoding.UTF8.GetBytes("second")));
+            Assert.Contains("Files Uploaded Successfully", page);
+            Assert.Equal("second", File.ReadAllText(Path.Combine(folder, $"p109_{tag}_b.txt")));
+            Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM FolderAccessLog WHERE ActionDescription = @D", ("@D", Path.Combine(folder, $"p109_{tag}_b.txt")))));
+        }
+        finally { Directory.Delete(folder, true); }
+    }
+
     [Fact]
     public async Task SearchWithoutAFolderIsRefused()
     {

@@ -631,7 +631,8 @@ namespace pridaTia
 
                             if (System.IO.File.Exists(fullPath))
                             {
-                                break;
+                                _FileExist = false;
+                                continue;
                             }
 
                             try
@@ -686,6 +687,7 @@ namespace pridaTia
                                     }
                                     command.Connection = conn;
                                     command.CommandText = strQuery;
+                                    command.Parameters.Clear();
                                     command.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["UserId"];
                                     command.Parameters.Add(new OdbcParameter("IPAddress", OdbcType.VarChar)).Value = (string)Session["IPAddress"];
                                     command.Parameters.Add(new OdbcParameter("ActionDescription", OdbcType.VarChar)).Value = System.IO.Path.Combine(@filePath, System.IO.Path.GetFileName(hfc[iUploadedCnt].FileName));

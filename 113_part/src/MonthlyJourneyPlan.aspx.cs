@@ -208,10 +208,10 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
                 strItems = myItem.Text;
                 #region if addd then insert into MJPMasterDetails Table
 
-                if (strItems.Contains("Dist"))
+                if (strItems.StartsWith("Dist"))
                 {
                     EntityType = 1;
-                    int myStart = strItems.IndexOf("[") + 1;
+                    int myStart = strItems.LastIndexOf("[") + 1;
                     int myEnd = strItems.IndexOf("]", myStart);
                     if (myEnd < myStart)
                     {
@@ -219,7 +219,7 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
                     }
                     EntityTypeId = strItems.Substring(myStart, myEnd - myStart);
                 }
-                else if (strItems.Contains("Ret"))
+                else if (strItems.StartsWith("Ret"))
                 {
                     EntityType = 2;
                     int myStart = strItems.LastIndexOf("[") + 1;
@@ -229,6 +229,10 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
                         continue;
                     }
                     EntityTypeId = strItems.Substring(myStart, myEnd - myStart);
+                }
+                else
+                {
+                    continue;
                 }
 
                 if (btnSave.Text == "Save")
@@ -579,6 +583,7 @@ public partial class MonthlyJourneyPlan : System.Web.UI.Page
                     ds = genClass.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "Route", strSqlQuery);
                     if (ds.Tables["Route"].Rows.Count > 0)
                     {
+                        lstDist.AppendDataBoundItems = true;
                         lstDist.DataSource = ds;
                         lstDist.DataValueField = "Id";
                         lstDist.DataTextField = "Name";

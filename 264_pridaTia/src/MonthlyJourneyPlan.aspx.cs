@@ -413,15 +413,15 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                 {
                     EntityName = item.Text;
 
-                    // The type comes from the text tag, tested in this order: text containing
-                    // "Dist" is type 1 before "Ret" (type 2) is checked. The id is the text
-                    // between the brackets, so "Dist:ABC - North(E1) [123]" gives "123".
+                    // The type comes from the text tag: text starting with "Dist" is type 1 and
+                    // text starting with "Ret" type 2. The id is the text between the last
+                    // brackets, so "Dist:ABC - North(E1) [123]" gives "123".
                     // Search-box entries are parsed the same way, so they must carry the same tag
-                    // and bracketed id. An entry without a bracketed id is not saved.
-                    if (EntityName.Contains("Dist"))
+                    // and bracketed id. An entry without the tag or a bracketed id is not saved.
+                    if (EntityName.StartsWith("Dist"))
                     {
                         EntityType = 1;
-                        int start = EntityName.IndexOf("[") + 1;
+                        int start = EntityName.LastIndexOf("[") + 1;
                         int end = EntityName.IndexOf("]", start);
                         if (end < start)
                         {
@@ -430,7 +430,7 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                         EntityTypeId = EntityName.Substring(start, end - start);
 
                     }
-                    else if (EntityName.Contains("Ret"))
+                    else if (EntityName.StartsWith("Ret"))
                     {
                         EntityType = 2;
                         // A retailer name may itself hold brackets, so the id is read from the
@@ -442,6 +442,10 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                             continue;
                         }
                         EntityTypeId = EntityName.Substring(start, end - start);
+                    }
+                    else
+                    {
+                        continue;
                     }
                     if (btnSave.Text == "Save")
                     {
@@ -927,7 +931,7 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                 {
                     // The search mode comes from aceCname.ServiceMethod, set by
                     // VisibleAndHideControl. Route mode loads every active retailer on the route
-                    // in hdfid and, by rebinding, replaces what the list held.
+                    // in hdfid and adds them to what the list already holds.
                     if (aceCname.ServiceMethod == "GetRouteName")
                     {
                         Id = hdfid.Value;
@@ -952,6 +956,7 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
 
                         if (ds.Tables["Route"].Rows.Count > 0)
                         {
+                            lstDist.AppendDataBoundItems = true;
                             lstDist.DataSource = ds;
                             lstDist.DataValueField = "Id";
                             lstDist.DataTextField = "Name";

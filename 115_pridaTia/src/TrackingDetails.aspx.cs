@@ -436,7 +436,7 @@ namespace pridaTia
                 if (Convert.ToInt32(ddlTrackerId.SelectedValue) > 0)
                 {
                     int id = Convert.ToInt32(e.CommandArgument.ToString());
-                    if (id > 0)
+                    if (id > 0 && isDeleteRight)
                     {
                         query = string.Format("Update dbo.Tracker_{0} set [IsDelete]=1 where ID={1}", Convert.ToInt32(ddlTrackerId.SelectedValue), id);
                         objGen.ExecuteSQLStmt(ConfigurationManager.AppSettings["ConnectionString"], query);

@@ -57,6 +57,7 @@ public partial class SubMenu : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            if (conUrl != null) conUrl.Close();
             if (IsOktaLogin)
             {
                 Response.Redirect("DefaultOkta.aspx");
@@ -229,6 +230,7 @@ public partial class SubMenu : System.Web.UI.Page
             
             if (conn.State == ConnectionState.Open) conn.Close();
             conn.Open();
+            dt.Rows.Clear();
             adptMenu.Fill(dt);
 
             string strCount = string.Empty;

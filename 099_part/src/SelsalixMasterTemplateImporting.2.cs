@@ -200,13 +200,12 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                 strLinkDistributorColumn = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 strQuery = "select columnName from SelsalixTemplateDetails where TemplateMasterId=" + templateId + " and BaseTable='CUSTOMERLINK' and BaseTableColumn='Code'";
                 strLinkCodeColumn = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
-                // These SUPPLIERLINK lookups run after the CUSTOMERLINK ones and assign to the
-                // same variables. The values kept are therefore the SUPPLIERLINK column names, or
-                // empty text if there are none.
+                // These SUPPLIERLINK lookups run after the CUSTOMERLINK ones. Their results are
+                // not kept, so the CUSTOMERLINK column names stay for the link code check.
                 strQuery = "select columnName from SelsalixTemplateDetails where TemplateMasterId=" + templateId + " and BaseTable='SUPPLIERLINK' and BaseTableColumn='DistributorId'";
-                strLinkDistributorColumn = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
+                objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 strQuery = "select columnName from SelsalixTemplateDetails where TemplateMasterId=" + templateId + " and BaseTable='SUPPLIERLINK' and BaseTableColumn='Code'";
-                strLinkCodeColumn = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
+                objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 strQuery = "select columnName from SelsalixTemplateDetails where TemplateMasterId=" + templateId + " and BaseTable='CUSTOMERLINKEXCEPTION' and BaseTableColumn='DistributorId'";
                 objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 strQuery = "select columnName from SelsalixTemplateDetails where TemplateMasterId=" + templateId + " and BaseTable='CUSTOMERLINKEXCEPTION' and BaseTableColumn='Code'";
@@ -235,6 +234,8 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
             {
                 blValid = true;
                 strMsg = "";
+                blFlag1 = false;
+                blFlag4 = false;
                 // j is the 1 based row number shown in every issue. The catch block also uses it,
                 // so an error message names the row that was being processed.
                 j = i + 1;
@@ -409,10 +410,10 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                                                 // character form, so "42" becomes "000000000000042".
                                                 TargetValue = Finalstring.PadLeft(15, '0');
                                             }
-                                            // The filter puts Value and TargetValue in without
-                                            // quotes. The DataTable expression therefore reads
-                                            // them as numbers or column names, not as text.
-                                            DataRow[] drows1 = dt.Select(" SourceValue=" + Value + " and TargetValue=" + TargetValue + " and RuleID=" + RuleAR + "");
+                                            // The filter puts Value and TargetValue in as quoted
+                                            // text, so the DataTable expression reads them as
+                                            // values, not as column names.
+                                            DataRow[] drows1 = dt.Select(" SourceValue='" + (Value ?? string.Empty).Replace("'", "''") + "' and TargetValue='" + (TargetValue ?? string.Empty).Replace("'", "''") + "' and RuleID=" + RuleAR + "");
                                             if (drows1.Length >= 1)
                                             {
                                                 // A match on any source rule ends the search. The
@@ -469,7 +470,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                             {
                                 if (!string.IsNullOrEmpty(sPantId))
                                 {
-                                    blFlag = IsValidPanNo(sPantId);
+                                    blFlag = IsValidPanNo(sPantId) && blFlag;
                                 }
                             }
                             if (!blFlag)
@@ -495,7 +496,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                             {
                                 if (!string.IsNullOrEmpty(sPantId))
                                 {
-                                    blFlag = IsValidEmailId(sPantId);
+                                    blFlag = IsValidEmailId(sPantId) && blFlag;
                                 }
                             }
                             if (!blFlag)
@@ -553,7 +554,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                                 // the whole file column.
                                 string[] arrValues = Finalstring.Split('|');
                                 foreach(string sSId in arrValues)
-                                blFlag = IsDuplicateInFile(sSId, dtData, dtData.Columns[s].ColumnName,"");
+                                blFlag = IsDuplicateInFile(sSId, dtData, dtData.Columns[dsTemplate.Tables[0].Rows[s]["ColumnName"].ToString()].ColumnName,"");
                             }
                             if (!blFlag)
                             {
@@ -1023,7 +1024,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                                                                     dtData.Rows[i][strValues] = dtData.Rows[i][strValues] + sSid + "|";
                                                                 
                                                             }
-                                                            else if (Convert.ToBoolean(dataRows1[icount][6].ToString()))
+                                                            else if (!string.IsNullOrEmpty(dataRows1[icount][6].ToString()) && Convert.ToBoolean(dataRows1[icount][6].ToString()))
                                                             {
                                                                 dtData.Rows[i][strValues] = dtData.Rows[i][strValues] + sSid + valueSeperator;
                                                             }
@@ -1288,7 +1289,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                         }
                         // Parts are paired by position. An id without a quantity is reported, and
                         // so is a quantity without an id. These issues do not change blValid.
-                        if (strControlID1.Length == strControlID2.Length)
+                        if (strControlID1 != null && strControlID2 != null && strControlID1.Length == strControlID2.Length)
                         {
                             for (int t = 0; t < strControlID1.Length; t++)
                             {
@@ -1331,7 +1332,7 @@ public partial class SelsalixMasterTemplateImporting : System.Web.UI.Page, Syste
                         }
                         // Every '|' part must be in the allowed list. For example "1|4" checked
                         // against "1,2" leaves {"4"} and is reported.
-                        string[] result=(strValidateDivision.Except(splitvalueOfValid).ToArray());
+                        string[] result=((strValidateDivision ?? new string[0]).Except(splitvalueOfValid).ToArray());
                         if(result.Length>0)
                         {
                             string array = string.Join(",", splitvalueOfValid);

@@ -652,7 +652,7 @@ namespace PridaTia
                                 {
                                     if (!string.IsNullOrEmpty(strPANNo1))
                                     {
-                                        isvalidTemplate = IsValidPanNo(strPANNo1);
+                                        isvalidTemplate = IsValidPanNo(strPANNo1) && isvalidTemplate;
                                     }
                                 }
                                 if (!isvalidTemplate)
@@ -676,7 +676,7 @@ namespace PridaTia
                                 {
                                     if (!string.IsNullOrEmpty(strEmailId1))
                                     {
-                                        isvalidTemplate = IsValidEmailId(strEmailId1);
+                                        isvalidTemplate = IsValidEmailId(strEmailId1) && isvalidTemplate;
                                     }
                                 }
                                 if (!isvalidTemplate)
@@ -751,7 +751,7 @@ namespace PridaTia
                                     strIdToImport = strColumnData.Split('|');
                                     foreach (string strOutletId in strIdToImport)
                                     {
-                                        isvalidTemplate = IsDuplicateInFile(strOutletId, dtData, dtData.Columns[j].ColumnName, "");
+                                        isvalidTemplate = IsDuplicateInFile(strOutletId, dtData, dtData.Columns[dsDetails.Tables[0].Rows[j]["ColumnName"].ToString()].ColumnName, "");
                                     }
                                 }
                                 if (!isvalidTemplate)
@@ -1264,7 +1264,7 @@ namespace PridaTia
                                                                 // taken from this cell counts '|' parts.
                                                                 dtData.Rows[i][strColumnName] = dtData.Rows[i][strColumnName] + strgroupid + "|" ;
                                                             }
-                                                            else if (Convert.ToBoolean(dr[r][6].ToString()))
+                                                            else if (!string.IsNullOrEmpty(dr[r][6].ToString()) && Convert.ToBoolean(dr[r][6].ToString()))
                                                             {
                                                             // Columns flagged as numeric lists keep their plain
                                                             // value, for example a rate of 5 stays "5", instead

@@ -110,7 +110,7 @@ public partial class WODTarget : System.Web.UI.Page
             outputFile.Write(outputFile.NewLine);
             outputFile.Write(outputFile.NewLine);
 
-            strField = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT SUBSTRING((SELECT ''''' as [' + BRAND + '],' FROM (select distinct brand,brandalias from PItem where TSMRelevance ='1') as ptem FOR XML PATH('')),0,1000)");
+            strField = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT (SELECT ''''' as [' + BRAND + '],' FROM (select distinct brand,brandalias from PItem where TSMRelevance ='1') as ptem FOR XML PATH(''))");
             strField = strField.Substring(0, strField.Length - 1);
 
             strQuery = "select Id, Name as TSMName ," + strField + " from USERMASTER where Id in(select TSMID from TSMHIERARCHY) order by Name";
@@ -151,7 +151,8 @@ public partial class WODTarget : System.Web.UI.Page
         }
         catch (Exception)
         {
-
+            lblErrorMsg.Text = "File could not be created.";
+            return;
         }
 
         string filePath = "WODTarget\\" + fName;

@@ -456,7 +456,10 @@ namespace pridaTia
 
                     // The login id is bound after the region values so it lines up with the
                     // trailing "?" of the column filter.
-                    cmd.Parameters.AddWithValue("?", strLoginId);
+                    if (!string.IsNullOrEmpty(strColName))
+                    {
+                        cmd.Parameters.AddWithValue("?", strLoginId);
+                    }
                     DataSet dsLSConnection = new DataSet();
                     OdbcDataAdapter daLSConnection = new OdbcDataAdapter(cmd);
                     daLSConnection.Fill(dsLSConnection);
@@ -845,8 +848,8 @@ namespace pridaTia
                 // gives "2024Mar05030000", so runs twelve hours apart produce the same name.
                 fileName = (string)Session["UserName"] + "_NOCSummary_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss"));
                 strFileName = fileName + ".xls";
-                // This throws if IsExcel is missing from the session. Only OdbcException is caught
-                // below.
+                // This throws if IsExcel is missing from the session. The exception is caught and
+                // logged below.
                 isExcel = Convert.ToBoolean(Session["IsExcel"].ToString());
                 string reportName = "NOC Summary";
 
@@ -902,7 +905,7 @@ namespace pridaTia
                     }
                 }
             }
-            catch (OdbcException ex)
+            catch (Exception ex)
             {
                 export.WriteToLog("NOCSummaryReport.aspx.cs :btnExcel_Click()", ex.ToString());
             }

@@ -288,6 +288,11 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
 
 
             ID = Convert.ToInt32(ViewState["idToEdit"]);
+            if (ddlRegion.SelectedIndex <= 0 || ddlState.SelectedIndex <= 0)
+            {
+                lblerr.Text = "please provide all information..";
+                return;
+            }
 
             connOdbc = new OdbcConnection(strCon);
             DataSet Ds = new DataSet();
@@ -314,8 +319,7 @@ public partial class AreaUserRelevanceDetails : System.Web.UI.Page
                 
                      
 
-                        // The new values come from the lists; a list still at its placeholder
-                        // saves the placeholder's own value text.
+                        // The new values come from the lists, both past their placeholder item here.
                         strRegionId = ddlRegion.SelectedItem.Value;
                         strStateId = ddlState.SelectedItem.Value;
                         strUserName = txtuser.Text.ToString();

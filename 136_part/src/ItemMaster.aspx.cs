@@ -1365,12 +1365,19 @@ public class ItemMaster : System.Web.UI.Page
             if (Convert.ToString(Session["ItemClassificationCriteria"]) != "")
                 strDivisionWhere = " and " + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'") + " ";
 
-            // ORDER BY is appended to strWhere here, so it must stay the last piece of the query.
-            strWhere = strWhere + " ORDER BY ItemAlias";
-
-            // Unlike btnGo_Click, this query never adds the competitor union, so it lists
-            // own-company items only, whatever the checkbox says.
+            // As in btnGo_Click, the competitor union is added when own items are not required,
+            // and ORDER BY stays the last piece of the query.
             strCountQuery = "SELECT ItemId as Id, CASE WHEN isActive = 1 then Item when isActive = 0 then ITEM + ' (CLOSED)' end as NAME, Volume,BPC as BottlePerCase, ItemAlias as Alias FROM PItemMaster where DivisionId in (select distinct DivisionId from fnGetCustomersOfUser('" + SqlText((string)Session["LoginId"]) + "')) " + " " + strDivisionWhere + " " + strWhere;
+            if (!chkOwnItem.Checked)
+            {
+                if (strDivisionWhere != "")
+                {
+                    strDivisionWhere = strDivisionWhere.Replace("PItemMaster", "PItemMasterCompetition");
+                }
+                strCountQuery = strCountQuery + "  union all SELECT ItemId as Id, CASE WHEN isActive = 1 then Item when isActive = 0 then ITEM + ' (CLOSED)' end as NAME, Volume,BPC as BottlePerCase, ItemAlias as Alias FROM PItemMasterCompetition where DivisionId in (select distinct DivisionId from fnGetCustomersOfUser('" + SqlText((string)Session["LoginId"]) + "')) " + " " + strDivisionWhere + " " + strWhere;
+            }
+
+            strCountQuery = strCountQuery + " ORDER BY ItemAlias";
             
             dsSELECT = ItemDtls.Search(ConfigurationSettings.AppSettings["ConnectionString"], strCountQuery);
 

@@ -180,6 +180,7 @@ namespace pridaTia
 
                  cmd = new OdbcCommand("DROP TABLE #UserIdsRouteMap", Odcon);
                  cmd.ExecuteNonQuery();
+                 Odcon.Close();
               
                 ddlExecutive.DataSource = dSet;
                 ddlExecutive.DataTextField = "name";

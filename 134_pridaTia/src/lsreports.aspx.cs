@@ -146,6 +146,7 @@ namespace pridaTia
                 getMinor();
                 getDealer();
             }
+            con.Close();
         }
         protected void btnDumpReport_Click(object sender, EventArgs e)
         {
@@ -838,6 +839,10 @@ namespace pridaTia
             {
                 exp.WriteToLog("getRegion Function : ", ex.ToString());
             }
+            finally
+            {
+                con.Close();
+            }
         }
         protected void getMajor()
         {
@@ -899,6 +904,7 @@ namespace pridaTia
             OdbcDataAdapter adpt = new OdbcDataAdapter();
             adpt.SelectCommand = cmd;
             adpt.Fill(ds);
+            con.Close();
             lstMinor.DataSource = ds;
             lstMinor.DataValueField = "Id";
             lstMinor.DataTextField = "Name";
@@ -944,6 +950,7 @@ namespace pridaTia
             OdbcDataAdapter adpt = new OdbcDataAdapter();
             adpt.SelectCommand = cmd;
             adpt.Fill(ds);
+            con.Close();
             lstDealer.DataSource = ds;
             lstDealer.DataValueField = "Id";
             lstDealer.DataTextField = "Name";

@@ -94,6 +94,7 @@ namespace prjESpirt
                             lblRecentCriteria.Text = dr["criteria"].ToString();
                             RecentReportParameter = dr["parameter"].ToString();
                         }
+                        dr.Close();
                         btnGo_Click(sender, e);
                     }
                 }

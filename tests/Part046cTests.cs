@@ -83,7 +83,7 @@ public class Part046cTests
         Run("INSERT INTO CustomerMaster (Id, UserId) VALUES (@p0, @p1)", cust, user);
         Run("INSERT INTO PCustomer (CustomerId, Party, CustomerGroupId, CustomerGroup, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", cust, tag + " Outlet", group, tag + " Group");
         Run("INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p0, '000000000000001', @p1)", cust, Admin);
-        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1)", brand, tag + " Brand");
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1)", brand, "0 " + tag + " Brand");
         Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, SaleQuantity) VALUES ('P046c', 'P046c', GETDATE(), @p0, 1)", cust);
         foreach (var (month, qty) in new[] { (4, 120), (5, 30) })
             Run("INSERT INTO OutletTarget (CustomerId, BrandId, Year, Month, Quantity) VALUES (@p0, @p1, @p2, @p3, @p4)", user, brand, year, month, qty);
@@ -91,7 +91,7 @@ public class Part046cTests
         Assert.Contains($"<option value=\"{group}\">{tag} Group</option>", browser.Html);
         var page = await browser.Post("btGetTarget", ("cmbCustomerGroup", group), ("cmbYear", year));
         Assert.Contains($"<option selected=\"selected\" value=\"{user}\">{tag} Outlet</option>", page);
-        Assert.Matches(">" + tag + " Brand</a>\\s*</td>" + Browser.Cells("150", "120", "30"), Regex.Replace(page, @"\.000<", "<"));
+        Assert.Matches(">0 " + tag + " Brand</a>\\s*</td>" + Browser.Cells("150", "120", "30"), Regex.Replace(page, @"\.000<", "<"));
     }
 
     // The financial year (from April, the FIRSTMONTH setting) that today falls in, as the target screens label it.
@@ -102,13 +102,13 @@ public class Part046cTests
     {
         string dist = NewId(), brand = NewId(), tag = "P046c " + dist.Substring(8), year = FinancialYear(DateTime.Today);
         Run("INSERT INTO DistributorMaster (Id, ContactPerson) VALUES (@p0, @p1)", dist, tag + " Dist");
-        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1)", brand, tag + " Brand");
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1)", brand, "0 " + tag + " Brand");
         foreach (var (month, qty) in new[] { (4, 120), (5, 30) })
             Run("INSERT INTO DistributorPrimaryTarget (DistributorId, BrandId, Year, Month, Quantity) VALUES (@p0, @p1, @p2, @p3, @p4)", dist, brand, year, month, qty);
         using var browser = await OpenScreen("45.000", "1466.000", "PrimaryTarget.aspx");
         Assert.Contains($"value=\"{dist}\">{tag} Dist</option>", browser.Html);
         var page = await browser.Post("btGetTarget", ("cmbDistributor", dist), ("cmbYear", year));
-        Assert.Matches(@">Target</a>\s*</td>" + Browser.Cells(tag + " Brand", "120", "30") + ".*" + Browser.Cells("150"), Regex.Replace(page, @"\.000<", "<"));
+        Assert.Matches(@">Target</a>\s*</td>" + Browser.Cells("0 " + tag + " Brand", "120", "30") + ".*" + Browser.Cells("150"), Regex.Replace(page, @"\.000<", "<"));
     }
 
     [Fact]

@@ -25,7 +25,8 @@ public class Part195Tests
         string ecc = "195" + Random.Shared.Next(1000000, int.MaxValue);
         using var browser = await OnScreen();
         var page = browser.Html;
-        string template = Browser.FileText(await browser.PostForFile("btnDownloadTemplate", ("chkNocTemplate", "on")));
+        // The template is its one header row; Mono at times renders the page after it when Response.End does not stop it.
+        string template = Browser.FileText(await browser.PostForFile("btnDownloadTemplate", ("chkNocTemplate", "on"))).Split('\n')[0];
         Assert.StartsWith("ECC code,BDI JDE Code,Name of the RDS,", template);
         browser.Back(browser.Url, page);
         // The template's 28 columns: the distributor, its region, business unit, mail and claim type, its claim

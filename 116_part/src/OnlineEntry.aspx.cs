@@ -1670,8 +1670,7 @@ public partial class OnlineEntry : System.Web.UI.Page
                     try
                     {
                         DistId = OldDistId(strSaleId, isupdate, updDelDate);
-                        oldCustomerId = OldSaleValue(strSaleId, "CustomerId");
-                        oldItemId = OldSaleValue(strSaleId, "ItemId");
+                        ReadOldCustItem(strSaleId);
 
                         if (VoucherNum.Text != "") { VouchNo = VoucherNum.Text; }
                         else { VouchNo = VoucherNo; }
@@ -1837,11 +1836,12 @@ public partial class OnlineEntry : System.Web.UI.Page
         return OldDist;
     }
 
-    private string OldSaleValue(string id, string column)
+    private void ReadOldCustItem(string id)
     {
-        string value = "";
+        oldCustomerId = "";
+        oldItemId = "";
         string SQLConnection = ConfigurationSettings.AppSettings["SqlConnectionString"];
-        string Query = @"Select " + column + " from MANUALSALESENTRY where  Id=@Id and IsDelete='false' and TransUpdateFlag='false' ";
+        string Query = @"Select CustomerId, ItemId from MANUALSALESENTRY where  Id=@Id and IsDelete='false' and TransUpdateFlag='false' ";
         using (SqlConnection sqlcon = new SqlConnection(SQLConnection))
         {
             try
@@ -1851,15 +1851,21 @@ public partial class OnlineEntry : System.Web.UI.Page
                 {
                     command.CommandTimeout = 0;
                     command.Parameters.AddWithValue("@Id", id ?? "");
-                    value = Convert.ToString(command.ExecuteScalar());
+                    using (SqlDataReader reader = command.ExecuteReader())
+                    {
+                        if (reader.Read())
+                        {
+                            oldCustomerId = Convert.ToString(reader[0]);
+                            oldItemId = Convert.ToString(reader[1]);
+                        }
+                    }
                 }
             }
             catch (Exception ex)
             {
-                exp.WriteToLog("OnlineEntry.aspx.cs :OldSaleValue Query:" + Query, ex.ToString());
+                exp.WriteToLog("OnlineEntry.aspx.cs :ReadOldCustItem Query:" + Query, ex.ToString());
             }
         }
-        return value;
     }
 
     private string OldVoucherNo(string id, string isUpdt, string delDt)

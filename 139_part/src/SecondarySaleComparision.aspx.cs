@@ -64,6 +64,8 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
             {
                 strSql = "EXEC prPrimaryVsSecondaryAnalysis " + RecentReportParameter.Substring(0, RecentReportParameter.LastIndexOf(','));
                 MyCommand = new OdbcDataAdapter(strSql, MyConnection);
+                MyCommand.SelectCommand.CommandTimeout = 0;
+                MyCommand.Fill(ds, "TABLEONE");
                 MyCommand = new OdbcDataAdapter("EXEC prPrimaryVsSecondaryCompare " + RecentReportParameter, MyConnection);
             }
             else
@@ -85,6 +87,8 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
                         strSql = "EXEC prPrimaryVsSecondaryAnalysis '" + strLoginId + "','" + myDate.ToString("yyyy-MM-dd") + "'";
 
                         MyCommand = new OdbcDataAdapter(strSql, MyConnection);
+                        MyCommand.SelectCommand.CommandTimeout = 0;
+                        MyCommand.Fill(ds, "TABLEONE");
                         Session["ErrorPosition"] = "After EXEC prPrimaryVsSecondaryAnalysis";
                         MyCommand = new OdbcDataAdapter("EXEC prPrimaryVsSecondaryCompare ?,?,?", MyConnection);
                         MyCommand.SelectCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? "");

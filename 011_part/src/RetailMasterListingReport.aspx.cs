@@ -216,6 +216,7 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         lblRecentCriteria.Text = dr["criteria"].ToString();
                         RecentReportParameter = dr["parameter"].ToString();
                     }
+                    dr.Close();
                     btnGo_Click(sender, e);
                 }
                 RecentReportParameter = "";
@@ -509,11 +510,13 @@ public class RetailMasterListingReport : System.Web.UI.Page
 
     public void SaveAsExcel(string strFilePath)
     {
+        Excel.Application excel = null;
+        Excel.Workbook wb = null;
         try
         {
-            Excel.Application excel = new Excel.ApplicationClass();
+            excel = new Excel.ApplicationClass();
             excel.SheetsInNewWorkbook = 1;
-            Excel.Workbook wb = excel.Workbooks.Open(strFilePath);
+            wb = excel.Workbooks.Open(strFilePath);
             excel.DisplayAlerts = false;
             exp.WriteToLog(" RetailMasterListingReport.aspx.cs :SaveAsExcel()", " Before Excel Saving");
             wb.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false, Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges);
@@ -530,6 +533,12 @@ public class RetailMasterListingReport : System.Web.UI.Page
         {
             exp.WriteToLog(" RetailMasterListingReport.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + exp1.StackTrace.ToString());
             exp.WriteToLog(" RetailMasterListingReport.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + exp1.Message.ToString());
+            if (excel != null)
+            {
+                try { excel.Quit(); } catch (Exception) { }
+                releaseObject(wb);
+                releaseObject(excel);
+            }
         }
     }
 

@@ -149,6 +149,7 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         lblRecentCriteria.Text = ddr["criteria"].ToString();
                         RecentReportParameter = ddr["parameter"].ToString();
                     }
+                    ddr.Close();
 
                     btnGo_Click(sender, e);
                 }
@@ -390,11 +391,13 @@ public class RetailMasterListingReport : System.Web.UI.Page
     }
     public void SaveAsExcel(String strFilePath)
     {
+        Excel.Application exapp = null;
+        Excel.Workbook exbook = null;
         try
         {
-            Excel.Application exapp = new Excel.ApplicationClass();
+            exapp = new Excel.ApplicationClass();
             exapp.SheetsInNewWorkbook = 1;
-            Excel.Workbook exbook = exapp.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            exbook = exapp.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             exapp.DisplayAlerts = false;
             exp.WriteToLog(" RetailMasterListingReport.aspx.cs :SaveAsExcel()", " Before Excel Saving");
             exbook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false, Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -410,6 +413,12 @@ public class RetailMasterListingReport : System.Web.UI.Page
         {
             exp.WriteToLog(" RetailMasterListingReport.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + e.StackTrace.ToString());
             exp.WriteToLog(" RetailMasterListingReport.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + e.Message.ToString());
+            if (exapp != null)
+            {
+                try { exapp.Quit(); } catch (Exception) { }
+                releaseObject(exbook);
+                releaseObject(exapp);
+            }
         }
     }
 

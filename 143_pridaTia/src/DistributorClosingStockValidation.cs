@@ -484,7 +484,7 @@ namespace pridaTia
                             export.WriteToLog("btnGo_Click value", val);
                             using (OdbcCommand exeCommand = new OdbcCommand(exeClosingStockValidation, conn))
                             {
-                                exeCommand.CommandType = CommandType.StoredProcedure;
+                                exeCommand.CommandType = CommandType.Text;
 
                                 exeCommand.Parameters.Add(new OdbcParameter("@LoginId", OdbcType.VarChar)).Value = strLoginId;
                                 exeCommand.Parameters.Add(new OdbcParameter("@DistributorIds", OdbcType.VarChar)).Value = selectedDistributorId;

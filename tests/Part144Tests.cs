@@ -50,4 +50,19 @@ public class Part144Tests
         Assert.Contains("Key Already Exists.", await browser.Post("btnUpdate", ("txtUOMKey", key), ("txtFormula", "Y")));
         Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UOMKey WHERE UOMKey = @p0", key)));
     }
+
+    // A key in use, then a second popup opened on another key: the first popup's Delete still finds its own key in use.
+    [Fact]
+    public async Task UomKeyInUseIsNotDeletedAfterAnotherKeyIsOpened()
+    {
+        string used = "R144" + Tag(), other = "O144" + Tag(), item = Tag().PadLeft(15, '0');
+        Sql("INSERT INTO UOMKey (UOMKey, UOMFormula) VALUES (@p0, 'X'), (@p1, 'X'); INSERT INTO UOMMaster (UOMDescription, UOMKey) VALUES (@p0, @p0);" +
+            " INSERT INTO PItem (ItemId, Item, ReportingUOMId) VALUES (@p2, @p0, @p0)", used, other, item);
+        var id = Convert.ToString(Sql("SELECT ID FROM UOMKey WHERE UOMKey = @p0", used));
+        using var browser = await FromTheMenu();
+        await browser.Open("UOMKeyDetails.aspx?id=" + id);
+        await browser.Download("UOMKeyDetails.aspx?id=" + Sql("SELECT ID FROM UOMKey WHERE UOMKey = @p0", other));
+        Assert.Contains("as it is referenced by another table.", await browser.Post("btnDelete"));
+        Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UOMKey WHERE ID = @p0", id)));
+    }
 }

@@ -126,8 +126,7 @@ namespace pridaTia
                         if (ds.Tables[0].Rows.Count > 0)
                         {
                             txtUOMKey.Text = ds.Tables[0].Rows[0][1].ToString();
-                            // The key text is kept in session because the delete check looks up
-                            // references by key name, not by id.
+                            // The key text is kept in session.
                             Session["UOMKey"] = txtUOMKey.Text;
                             Formula = ds.Tables[0].Rows[0][2].ToString();
                             txtFormula.Text = Formula;
@@ -162,9 +161,9 @@ namespace pridaTia
             {
                 // Counts UOMMaster rows whose key is used as a REPORTINGUOMID on some item. Any
                 // count other than zero blocks the delete.
-                query = "select count(*) from UOMMaster where UOMKey in(select distinct REPORTINGUOMID from pitem) and UOMKey is not null and UOMKey =?";
+                query = "select count(*) from UOMMaster where UOMKey in(select distinct REPORTINGUOMID from pitem) and UOMKey is not null and UOMKey in(select UOMKey from UOMKey where ID=?)";
                 cmd = new OdbcCommand(query, con);
-                cmd.Parameters.Add(new OdbcParameter("UOMKey", OdbcType.NVarChar)).Value=(string)Session["UOMKey"];
+                cmd.Parameters.Add(new OdbcParameter("ID", OdbcType.SmallInt)).Value=UOMKeyID;
                 con.Open();
                 // The connection is closed between the check and the delete, so a reference added
                 // in between is not seen.

@@ -89,11 +89,10 @@ public partial class PriceListDetails : System.Web.UI.Page
                     // seed.
                     dtPriceListDetails.Merge(dsPriceList.Tables[0], true, MissingSchemaAction.Ignore);
                     Session["dtPriceListDetails"] = dtPriceListDetails;
-                    // The original snapshot and the working list are stored as the same DataTable
-                    // object, so later edits to the working list also show up when the snapshot is
-                    // read back; the audit "old value" therefore reflects the current row unless
-                    // the row was already gone.
-                    Session["dtPriceListDetailsOriginal"] = dtPriceListDetails;
+                    // The original snapshot is stored as a separate copy of the working list, so
+                    // later edits to the working list do not show up when the snapshot is read
+                    // back; the audit "old value" therefore reflects the row as first loaded.
+                    Session["dtPriceListDetailsOriginal"] = dtPriceListDetails.Copy();
                     oldValue = "PriceListDescription:" + dsPriceList.Tables[0].Rows[0]["PriceListDescription"].ToString() + ",Applicability:" + dsPriceList.Tables[0].Rows[0]["Applicability"].ToString() + ".";
                     ViewState["PriceListMasterOldValue"] = oldValue; 
                     BindGrid();

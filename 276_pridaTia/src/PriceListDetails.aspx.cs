@@ -286,7 +286,7 @@ namespace pridaTia
                         ddlApplicability.SelectedValue = dsPriceList.Tables[0].Rows[0]["Applicability"].ToString();
                         dtPriceListDetails.Merge(dsPriceList.Tables[0], true, System.Data.MissingSchemaAction.Ignore);
                         Session["dtPriceListDetails"] = dtPriceListDetails;
-                        Session["dtPriceListDetailsOriginal"] = dtPriceListDetails;
+                        Session["dtPriceListDetailsOriginal"] = dtPriceListDetails.Copy();
                         oldValue = "PriceListDescription:" + dsPriceList.Tables[0].Rows[0]["PriceListDescription"].ToString() + ",Applicability:" + dsPriceList.Tables[0].Rows[0]["Applicability"].ToString() + ".";
                         this.ViewState["PriceListMasterOldValue"] = oldValue;
                         BindGrid();

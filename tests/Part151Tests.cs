@@ -85,4 +85,20 @@ public class Part151Tests
         }
         Assert.Equal(oldItem, Run("SELECT TargetId FROM ItemLink WHERE ID = @p0", id));
     }
+
+    // A file whose check fails after an earlier file passed leaves nothing to import (the earlier file's rows stayed).
+    [Fact]
+    public async Task AFileThatFailsItsCheckLeavesNothingToImport()
+    {
+        string distributor = NewId(), code = "C" + NewId().Substring(9), oldItem = NewId(), newItem = NewId();
+        var id = Link(distributor, code, oldItem, newItem);
+        var (browser, template) = await PageAndTemplate();
+        using (browser)
+        {
+            Assert.Contains("File is valid.", await browser.PostFiles("btnValidate", ("fuBrowseFile", "151first.csv", Csv(template, $"{distributor},{code},{newItem},True,False,2.5,{id},ItemLink"))));
+            Assert.Contains("Error While Validate CSV file.", await browser.PostFiles("btnValidate", ("fuBrowseFile", "151second.csv", Csv(template, $"{distributor},{code},{oldItem},Yes,False,1,{id},ItemLink"))));
+            Assert.Contains("No valid data to import.", await browser.Post("btnImportCSV"));
+        }
+        Assert.Equal(oldItem, Run("SELECT TargetId FROM ItemLink WHERE ID = @p0", id));
+    }
 }

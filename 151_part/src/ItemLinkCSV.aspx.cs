@@ -456,6 +456,8 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                     {
                         dblDealerEndConversion = 0;
                     }
+                    strUniqueId = string.Empty;
+                    strTableName = string.Empty;
                     if (!string.IsNullOrEmpty(dt.Rows[i][6].ToString()))
                     {
                         strUniqueId = dt.Rows[i][6].ToString();
@@ -494,7 +496,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                     Query = "SELECT count(TargetId) FROM dbo.[" + strTableName.Replace("]", "]]") + "] WHERE Id = '" + SqlText(strUniqueId) + "'";
 
                     string strCount = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], Query);
-                    if (strCount.ToString() == "0")
+                    if (strCount.ToString() == "0" || strTableName == "")
                     {
                         tempMessage = tempMessage + ",UniqueId: " + strUniqueId + " Entry not exists in " + strTableName + "";
                     }
@@ -589,6 +591,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("ItemLinkCSV page, btnValidate_Click method", ex.Message);
+            Session["dtValidData"] = null;
             errImportCSV.Text = "Error While Validate CSV file.";
             exp.WriteToLog("ItemLinkCSV ", "Exception in ItemLink CSV Validation");
         }

@@ -478,6 +478,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("ItemLinkCSV page, btnValidate_Click method", ex.Message);
+            Session["dtValidData"] = null;
             errImportCSV.Text = "Error While Validate CSV file.";
             exp.WriteToLog("ItemLinkCSV ", "Exception in ItemLink CSV Validation");
         }

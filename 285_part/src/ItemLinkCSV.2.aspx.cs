@@ -347,6 +347,8 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                     {
                         dblDealerEndConversion = double.Parse(dtExcelReadTTs.Rows[i][5].ToString());
                     }
+                    strUniqueId = string.Empty;
+                    strTableName = string.Empty;
                     if(!string.IsNullOrEmpty(dtExcelReadTTs.Rows[i][6].ToString()))
                     {
                         strUniqueId = dtExcelReadTTs.Rows[i][6].ToString();
@@ -388,7 +390,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
 
                         Query = "SELECT count(TargetId) FROM dbo.[" + (strTableName ?? string.Empty).Replace("]", "]]") + "] WHERE Id = '" + SqlText(strUniqueId) + "'";
                         string ExistTargetId = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], Query);
-                        if (ExistTargetId.ToString() == "0")
+                        if (ExistTargetId.ToString() == "0" || strTableName == "")
                         {
                             result += ",UniqueId: " + strUniqueId + " Entry not exists in "+ strTableName;
                         }
@@ -478,6 +480,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("ItemLinkCSV page, btnValidate_Click method", ex.Message);
+            Session["dtValidData"] = null;
             errImportCSV.Text = "Error While Validate CSV file.";
             exp.WriteToLog("ItemLinkCSV ", "Exception in ItemLink CSV Validation");
         }

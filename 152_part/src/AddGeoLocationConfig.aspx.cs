@@ -298,9 +298,9 @@ public partial class AddGeoLocationConfig : System.Web.UI.Page, System.Web.Sessi
         catch (Exception ex)
         {
             exp.WriteToLog("AddKey.aspx.cs, Page_load Event", ex.ToString());
-            // On any error the pop-up still closes and reloads the opener. The user sees no
-            // message, and the failure appears only in the log.
-            ClientScript.RegisterStartupScript(GetType(), "ClosePopup", @"window.close(); window.opener.location.reload();", true);
+            // On any error the pop-up stays open and shows a message. The details appear only in
+            // the log.
+            lblerror.Text = "Unable to save the data. Please try again.";
 
         }
         finally

@@ -73,14 +73,14 @@ public partial class BWCognosReport : System.Web.UI.Page
             {
                 if (Request.QueryString["DisplayRecent"].ToString() != "")
                 {
-                    OdbcDataReader dr = objGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-
-                    while (dr.Read())
+                    using (OdbcDataReader dr = objGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                     {
-                        lblRecentCriteria.Text = dr["criteria"].ToString();
-                        RecentReportParameter = dr["parameter"].ToString();
+                        while (dr.Read())
+                        {
+                            lblRecentCriteria.Text = dr["criteria"].ToString();
+                            RecentReportParameter = dr["parameter"].ToString();
+                        }
                     }
-                    dr.Close();
 
                     btnGo_Click(sender, e);
                 }

@@ -65,10 +65,17 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
             {
                 OdbcDataReader dr = dmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
 
-                while (dr.Read())
+                try
                 {
-                    lblRecentCriteria.Text = dr["criteria"].ToString();
-                    RecentReportParameter = dr["parameter"].ToString();
+                    while (dr.Read())
+                    {
+                        lblRecentCriteria.Text = dr["criteria"].ToString();
+                        RecentReportParameter = dr["parameter"].ToString();
+                    }
+                }
+                finally
+                {
+                    dr.Close();
                 }
 
                 btnGenerate_Click(sender, e);
@@ -351,7 +358,7 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
 
         fvClause = ddlBrand.SelectedValue.ToString() + "_" + ddlSku.SelectedValue.ToString() + "_" + ddlYtdSku.SelectedValue.ToString() + "_" + txtTargetPer.Text + "_" + txtFromDt.Text + "_" + txtToDt.Text + "_" + ddlBranch.SelectedValue.ToString() + "_" + Session["strMainBrandAlias"] + "_" + txtTargerFromDate.Text + "_" + txtTargetToDate.Text + "_1";
 
-        Url = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + fvClause + "&ReportHead=&ID=";
+        Url = "AddFavouriteReport.aspx?ControlId=" + ControlId + "&RptTitle=&selection=" + HttpUtility.UrlEncode(fvClause) + "&ReportHead=&ID=";
 
         script = "<Script language=javascript>mywin=window.open(\"\",\"_blank\",\"status=no,scrollbars=1,width=650,height=500,left=200,top=100\");mywin.location.href=\"" + Url + "\";mywin.focus();</script>";
 

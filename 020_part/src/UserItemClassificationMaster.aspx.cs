@@ -82,6 +82,7 @@ public partial class UserItemClassificationMaster : System.Web.UI.Page
         DataSet dsSearch = Search();
         if (dsSearch != null)
         {
+            dgUserItemClassification.CurrentPageIndex = 0;
             dgUserItemClassification.DataSource = dsSearch;
             dgUserItemClassification.DataBind();
             

@@ -77,6 +77,7 @@ public partial class UserItemClassificationMaster : System.Web.UI.Page
 
         if (dsSelUserItemClassification != null)
         {
+            dgUserItemClassification.CurrentPageIndex = 0;
             dgUserItemClassification.DataSource = dsSelUserItemClassification;
             dgUserItemClassification.DataBind();
             if (dgUserItemClassification.Items.Count > 0)

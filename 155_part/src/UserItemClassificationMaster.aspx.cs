@@ -78,6 +78,7 @@ public partial class UserItemClassificationMaster : System.Web.UI.Page
         DataSet dsSearch = Search();
         if (dsSearch != null)
         {
+            dgUserItemClassification.CurrentPageIndex = 0;
             dgUserItemClassification.DataSource = dsSearch;
             dgUserItemClassification.DataBind();
             if (dgUserItemClassification.Items.Count > 0)

@@ -70,6 +70,7 @@ public partial class UserItemClassificationMaster : System.Web.UI.Page
         DataSet ds = Search();
         if (ds != null)
         {
+            dgUserItemClassification.CurrentPageIndex = 0;
             dgUserItemClassification.DataSource = ds;
             dgUserItemClassification.DataBind();
 

@@ -30,6 +30,7 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
         levelName = Request.QueryString["levelName"];
         if (!Page.IsPostBack)
         {
+            Session["status"] = "false";
             try
             {
                 Session["ErrorLocation"] = "Error in AddNewAreaLevel.aspx.cs:In Page_Load()";
@@ -56,7 +57,9 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
                     else if (parentId == "0000000001")
                     {
                         txtName.Text = Request.QueryString["levelName"];
-                        ddlParent.SelectedItem.Text = "World";
+                        if (ddlParent.Items.FindByValue(parentId) == null)
+                            ddlParent.Items.Insert(0, new ListItem("World", parentId));
+                        ddlParent.SelectedValue = parentId;
                     }
                     else
                     {
@@ -98,7 +101,9 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
                 {
                     newLevelId = rdrNew["LevelId"].ToString();
                 }
-                ddlParent.SelectedValue = newLevelId;
+                rdrNew.Close();
+                if (ddlParent.Items.FindByValue(newLevelId) != null)
+                    ddlParent.SelectedValue = newLevelId;
             }
             else
             {
@@ -226,6 +231,7 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
         catch (OdbcException oe)
         {
             exp.WriteToLog("AddNewAreaLevel.aspx.cs:Add()", oe.ToString());
+            throw;
         }
         finally
         {
@@ -256,6 +262,7 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
         catch (OdbcException oe)
         {
             exp.WriteToLog("AddNewAreaLevel.aspx.cs:Update()", oe.ToString());
+            throw;
         }
         finally
         {
@@ -317,6 +324,7 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
         {
             newLevelId = rdrNew["ParentId"].ToString();
         }
+        rdrNew.Close();
         query = "Select LevelId,Name FROM AreaLevelMaster where LevelId<>'" + (newLevelId ?? "").Replace("'", "''") + "' ORDER BY Name";
         DataSet ddlDt1 = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", query);
 

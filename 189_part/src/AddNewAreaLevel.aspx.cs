@@ -48,6 +48,7 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
 
         if (!this.Page.IsPostBack)
         {
+            Session["status"] = "false";
             Session["ErrorLocation"] = "Error in AddNewAreaLevel.aspx.cs:In Page_Load()";
             Session["ErrorPosition"] = "Before Select Query";
             try
@@ -70,7 +71,9 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
                     else if (parentId == "0000000001")
                     {
                         txtName.Text = Request.QueryString["levelName"];
-                        ddlParent.SelectedItem.Text = "World";
+                        if (ddlParent.Items.FindByValue(parentId) == null)
+                            ddlParent.Items.Insert(0, new ListItem("World", parentId));
+                        ddlParent.SelectedValue = parentId;
                     }
                     else
                     {
@@ -110,7 +113,9 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
                 {
                     newLevelId = rdrNew["LevelId"].ToString();
                 }
-                ddlParent.SelectedValue = newLevelId;
+                rdrNew.Close();
+                if (ddlParent.Items.FindByValue(newLevelId) != null)
+                    ddlParent.SelectedValue = newLevelId;
             }
             else
             {
@@ -228,6 +233,7 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AddNewAreaLevel.aspx.cs:Add()", ex.ToString());
+            throw;
         }
         finally
         {
@@ -256,6 +262,7 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AddNewAreaLevel.aspx.cs:Update()", ex.ToString());
+            throw;
         }
         finally
         {
@@ -312,6 +319,7 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
         {
             newLevelId = rdrNew["ParentId"].ToString();
         }
+        rdrNew.Close();
         query = "Select LevelId,Name FROM AreaLevelMaster where LevelId<>'" + newLevelId + "' ORDER BY Name";
         DataSet ds = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", query);
         ddlParent.DataSource = ds;

@@ -29,6 +29,8 @@ public partial class DistributorAdditionalInformation : System.Web.UI.Page
         OdbcCommand myCommand = new OdbcCommand();
 
         myConnection.Open();
+        try
+        {
         if (IsPostBack == false)
         {
             string vendor = Request.QueryString["nID"];
@@ -78,6 +80,11 @@ public partial class DistributorAdditionalInformation : System.Web.UI.Page
 
             }
 
+        }
+        }
+        finally
+        {
+            myConnection.Close();
         }
     }
 

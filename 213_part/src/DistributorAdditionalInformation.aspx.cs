@@ -23,6 +23,8 @@ public partial class DistributorAdditionalInformation : System.Web.UI.Page
         OdbcConnection con = new OdbcConnection(strConn);
         OdbcCommand cm = new OdbcCommand();
         con.Open();
+        try
+        {
         if (!IsPostBack)
         {
             if (Request.QueryString["nID"] != "")
@@ -59,6 +61,11 @@ public partial class DistributorAdditionalInformation : System.Web.UI.Page
                     }
                 }
             }
+        }
+        }
+        finally
+        {
+            con.Close();
         }
     }
     protected void btnAdd_Click(object sender, EventArgs e)

@@ -116,6 +116,22 @@ public class Part095bTests
         Assert.Matches("name=\"" + Regex.Escape(box) + "\"[^>]*checked", page);
     }
 
+    // The tree's root Brand box checked with the item: the item is kept all the same.
+    [Fact]
+    public async Task FocusBrandKeepsTheItemWhenTheRootIsCheckedToo()
+    {
+        string tag = Tag(), brand = Id15(), item = Id15(), area = Id15();
+        Run("INSERT INTO AreaTree (AreaId, ParentId, LevelId, DisplayOrder) VALUES (@A, '', '1', 0)", ("@A", area));
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, BrandAlias) VALUES (@I, @Name, @B, @Brand, @Brand)", ("@I", item), ("@Name", "095 Item " + tag), ("@B", brand), ("@Brand", "095 Brand " + tag));
+        using var browser = await Screen("1956.000", "FocusBrand.aspx?TableName=FocusBrand");
+        var page = await browser.Post("btnGo", ("txtAreaName", "095 Area"), ("txtAreaID", area));
+        var root = Regex.Match(page, "name=\"([^\"]+)\"[^>]*/?>\\s*<a[^>]*>Brand<").Groups[1].Value;
+        var box = Regex.Match(page, "name=\"([^\"]+)\"[^>]*/?>\\s*<a[^>]*>095 Item " + tag + "<").Groups[1].Value;
+        Assert.NotEmpty(root);
+        await browser.Post("btnSave", ("txtAreaName", "095 Area"), ("txtAreaID", area), (root, "on"), (box, "on"));
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM FocusBrand WHERE ItemId = @I AND AreaId = @A", ("@I", item), ("@A", area))));
+    }
+
     [Fact]
     public async Task FocusBrandAsksForAnArea()
     {

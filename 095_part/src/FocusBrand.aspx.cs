@@ -254,7 +254,7 @@ public partial class FocusBrand :System.Web.UI.Page
                         if (strValue == "Brand")
                         {
                             strWhereClause = "";
-                            break;
+                            continue;
                         }
 
                     
@@ -379,7 +379,7 @@ public partial class FocusBrand :System.Web.UI.Page
 
         protected void MyLnkButton_Click(object sender, System.EventArgs e)
         {
-            string strPopUpUrl = "ViewAreaTreeImage.aspx?parentName=FocusBrand&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
+            string strPopUpUrl = "ViewAreaTreeImage.aspx?parentName=FocusBrand&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(txtAreaID.Text).Replace("'", "%27");
             string strPopUpScript = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + strPopUpUrl + "';mywin.focus();</script>";
             Response.Write(strPopUpScript);
         }

@@ -218,7 +218,7 @@ public partial class FocusBrand : System.Web.UI.Page
                     }
                     if (count == 0 && i == 0)
                     {
-                        if (!(strWhereClause.Contains(rootValue)))
+                        if (strWhereClause != rootValue)
                         {
                             strWhereClause = rootValue;
                         }
@@ -238,7 +238,7 @@ public partial class FocusBrand : System.Web.UI.Page
                 else
                 {
                     strWhereClause = "";
-                    break;
+                    continue;
                 }
                 if (count == 0)
                 {
@@ -249,6 +249,7 @@ public partial class FocusBrand : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("FocusBrand.aspx.cs :btnSave ", ex.ToString());
+            lblErrorMsg.Text = "Unable to save the selection. Please try again.";
         }
         finally
         {
@@ -334,10 +335,12 @@ public partial class FocusBrand : System.Web.UI.Page
                     xmlWriterBrand.WriteWhitespace("\n");
 
                 }
+                reader1.Close();
 
                 xmlWriterBrand.WriteFullEndElement();
                 xmlWriterBrand.WriteWhitespace("\n");
             }
+            reader.Close();
         }
         xmlWriterBrand.WriteFullEndElement();
         xmlWriterBrand.WriteWhitespace("\n");
@@ -355,7 +358,7 @@ public partial class FocusBrand : System.Web.UI.Page
     }
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
-        string parentWinId = "ViewAreaTreeImage.aspx?parentName=FocusBrand&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
+        string parentWinId = "ViewAreaTreeImage.aspx?parentName=FocusBrand&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(txtAreaID.Text).Replace("'", "%27");
         string strScript = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + parentWinId + "';mywin.focus();</script>";
         Response.Write(strScript);
     }

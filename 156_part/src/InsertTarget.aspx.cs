@@ -75,8 +75,8 @@ public partial class InsertTarget : System.Web.UI.Page
         Field = Request.QueryString["Field"];
         TargetType =Convert.ToInt32(Request.QueryString["TargetType"]);
 
-        lblMode.Text = brandName;
-        lblUOM.Text = "In " + UOM;
+        lblMode.Text = Server.HtmlEncode(brandName);
+        lblUOM.Text = "In " + Server.HtmlEncode(UOM);
 
         dtTargetDetails = (DataTable)Session["dgTargetDetails"];
         dvtargetDetails = dtTargetDetails.DefaultView;
@@ -165,6 +165,7 @@ public partial class InsertTarget : System.Web.UI.Page
             rngVal.ControlToValidate = "txt" + month[cnt].Substring(month[cnt].IndexOf('}') + 1, 3);
             rngVal.MinimumValue = "0";
             rngVal.MaximumValue = "9999999";
+            rngVal.Type = ValidationDataType.Double;
             rngVal.ErrorMessage = "Target Must be > 0";
             rngVal.Attributes.Add("runat", "server");
             rngVal.ID = "validatorID" +month[cnt].Substring(month[cnt].IndexOf('}') + 1, 3);
@@ -241,6 +242,9 @@ public partial class InsertTarget : System.Web.UI.Page
     #endregion
     private void btUpdate_Click(object sender, System.EventArgs e)
     {
+
+        if (!Page.IsValid)
+            return;
 
         DataRow[] drs = dtTargetDetails.Select("BrandId='" + ClassTypeId + "'");
         int rowIndex = dtTargetDetails.Rows.IndexOf(drs[0]);        

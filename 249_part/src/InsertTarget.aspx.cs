@@ -70,8 +70,8 @@ public partial class InsertTarget : System.Web.UI.Page
         DB = Request.QueryString["DB"];
         Field = Request.QueryString["Field"];
         TargetType = Convert.ToInt32(Request.QueryString["TargetType"]);
-        lblMode.Text = brandName;
-        lblUOM.Text = "In " + UOM;
+        lblMode.Text = Server.HtmlEncode(brandName);
+        lblUOM.Text = "In " + Server.HtmlEncode(UOM);
         dtTargetDetails = (DataTable)Session["dgTargetDetails"];
 
         dvtargetDetails = dtTargetDetails.DefaultView;
@@ -157,6 +157,7 @@ public partial class InsertTarget : System.Web.UI.Page
 
                 rngValidator.MinimumValue = "0";
                 rngValidator.MaximumValue = "9999999";
+                rngValidator.Type = ValidationDataType.Double;
                 rngValidator.ErrorMessage = "Target Must be > 0";
                 rngValidator.Attributes.Add("runat", "server");
                 rngValidator.ID = "validatorID" + month[i].Substring(month[i].IndexOf('}') + 1, 3);
@@ -228,6 +229,9 @@ public partial class InsertTarget : System.Web.UI.Page
 
     private void btUpdate_Click(object sender, EventArgs e)
     {
+        if (!Page.IsValid)
+            return;
+
         DataRow[] chkrow = dtTargetDetails.Select("BrandId='" + SqlText(ClassTypeId) + "'");
         int j = dtTargetDetails.Rows.IndexOf(chkrow[0]);
 

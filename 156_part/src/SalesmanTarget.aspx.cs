@@ -225,6 +225,7 @@ public partial class SalesmanTarget : System.Web.UI.Page
                        " (select distinct divisionid from fnGetCustomersOfUser('" + SqlQuote(smId) + "')) as A " +
                        " where a.DivisionId = pitem.DIVISIONID and SALESMANTARGET.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and SALESMANTARGET.ItemId=pitem.itemid " +
                        " and  UserId='" + SqlQuote(smId) + "' and Year='" + SqlQuote(year) + "'" +
+                       (Session["SelDevision"].ToString() != "" ? " and pitem.itemtypeid='" + SqlQuote(Session["SelDevision"].ToString()) + "'" : "") +
                        " union " +
                        " select Brand as Name,pitem.BrandId as Id,'' as UserId, 0 as Quantity , '' as Year," +
                        " 0 as Month,BRANDSEQUENCE   from pitem,(select distinct divisionid from fnGetCustomersOfUser('" + SqlQuote(smId) + "')) as A  where pitem.divisionid = A.divisionid " +
@@ -244,6 +245,7 @@ public partial class SalesmanTarget : System.Web.UI.Page
                       " (select distinct divisionid from fnGetCustomersOfUser('" + SqlQuote(smId) + "')) as A " +
                        " where a.DivisionId = pitem.DIVISIONID and SALESMANTARGET.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and SALESMANTARGET.ItemId=pitem.itemid " +
                        " and  UserId='" + SqlQuote(smId) + "' and Year='" + SqlQuote(year) + "'  " +
+                       (Session["SelDevision"].ToString() != "" ? " and pitem.itemtypeid='" + SqlQuote(Session["SelDevision"].ToString()) + "'" : "") +
                        " union select item as Name,pitem.itemid as Id,'' as UserId, 0 as Quantity , '' as Year," +
                        " 0 as Month,itemsequence   from pitem,(select distinct divisionid from fnGetCustomersOfUser('" + SqlQuote(smId) + "')) as A  where pitem.divisionid = A.divisionid" +
                        " and itemid not in (select itemid from SALESMANTARGET where UserId='" + SqlQuote(smId) + "' and Year='" + SqlQuote(year) + "' and TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " ) ";
@@ -443,6 +445,7 @@ public partial class SalesmanTarget : System.Web.UI.Page
                        " (select distinct divisionid from fnGetCustomersOfUser('" + SqlQuote(smId) + "')) as A " +
                        " where a.DivisionId = pitem.DIVISIONID and SALESMANTARGET.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and SALESMANTARGET.ItemId=pitem.itemid " +
                        " and  UserId='" + SqlQuote(smId) + "' and Year='" + SqlQuote(year) + "'" +
+                       (Session["SelDevision"].ToString() != "" ? " and pitem.itemtypeid='" + SqlQuote(Session["SelDevision"].ToString()) + "'" : "") +
                        " union " +
                        " select Brand as Name,pitem.BrandId as Id,'' as UserId, 0 as Quantity , '' as Year," +
                        " 0 as Month,BRANDSEQUENCE   from pitem,(select distinct divisionid from fnGetCustomersOfUser('" + SqlQuote(smId) + "')) as A  where pitem.divisionid = A.divisionid" +
@@ -459,6 +462,7 @@ public partial class SalesmanTarget : System.Web.UI.Page
                         " (select distinct divisionid from fnGetCustomersOfUser('" + SqlQuote(smId) + "')) as A " +
                         "where a.DivisionId = pitem.DIVISIONID and SALESMANTARGET.TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " and SALESMANTARGET.ItemId=pitem.itemid " +
                        " and  UserId='" + SqlQuote(smId) + "' and Year='" + SqlQuote(year) + "'  " +
+                       (Session["SelDevision"].ToString() != "" ? " and pitem.itemtypeid='" + SqlQuote(Session["SelDevision"].ToString()) + "'" : "") +
                        " union select item as Name,pitem.itemid as Id,'' as UserId, 0 as Quantity , '' as Year," +
                        " 0 as Month,itemsequence   from pitem,(select distinct divisionid from fnGetCustomersOfUser('" + SqlQuote(smId) + "')) as A  where pitem.divisionid = A.divisionid" +
                        " and itemid not in (select itemid from SALESMANTARGET where UserId='" + SqlQuote(smId) + "' and Year='" + SqlQuote(year) + "' and TargetType = " + Convert.ToInt32(ddlType.SelectedValue) + " ) ";

@@ -193,6 +193,7 @@ public partial class Asset360Information : System.Web.UI.Page
                     }
                     catch (Exception ex)
                     {
+                        export.WriteToLog("Asset360Information.aspx.cs :JsonStringToDataTable ", ex.ToString());
                     }
                 }
             }

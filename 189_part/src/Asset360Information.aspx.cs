@@ -156,8 +156,9 @@ public partial class Asset360Information : System.Web.UI.Page
                             row = table.NewRow();
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        export.WriteToLog("Asset360Information.aspx.cs :JsonStringToDataTable ", ex.ToString());
                     }
                 }
             }

@@ -50,13 +50,13 @@ public partial class HierarchyLevelSequence : System.Web.UI.Page
                 lbAreaSequence.DataValueField = "id";
                 lbAreaSequence.DataBind();
                 // Setting SelectedIndex to 0 throws on an empty list. The exception is caught and
-                // logged as an OdbcException here, but as a general Exception in the radio
+                // logged as a general Exception here, as in the radio
                 // handlers.
                 lbAreaSequence.SelectedIndex = 0;
             }
             valuesBeforeOperation = "Before Changes in HierarchyLevelSequence Record with Area" + oldArea;
         }
-        catch (OdbcException ex)
+        catch (Exception ex)
         {
             exp.WriteToLog("HierarchyLevelSequence.aspx.cs:In Page_Load() Function", ex.ToString());
         }

@@ -1067,9 +1067,9 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
                 if (!String.IsNullOrEmpty(arrDataValueNew) && arrDataValueNew.Contains("{"))
                 {
                     arrDataValueNew = arrDataValueNew.Substring(1, arrDataValueNew.Length - 2);
-                    dataValue = dataValue.Substring(1, dataValue.Length - 2);
+                    string strMainDataValue = dataValue.Substring(1, dataValue.Length - 2);
                     arrDataValue = arrDataValueNew.Split(new[] { "],[" }, StringSplitOptions.None);
-                    string[] arrMainDataValue = dataValue.Split(new[] { "],[" }, StringSplitOptions.None);
+                    string[] arrMainDataValue = strMainDataValue.Split(new[] { "],[" }, StringSplitOptions.None);
                     if (arrDataValue.Length > 0)
                     {
                         arrDataValue[0] = arrDataValue[0].ToString().Replace("[", "");
@@ -1166,9 +1166,9 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
                     if (arrDataValueTemp.Contains("{"))
                     {
                         arrDataValueTemp = arrDataValueTemp.Substring(1, arrDataValueTemp.Length - 2);
-                        dataValue = dataValue.Substring(1, dataValue.Length - 2);
+                        string strMainDataValue = dataValue.Substring(1, dataValue.Length - 2);
                         arrDataValue = arrDataValueTemp.Split(new[] { "],[" }, StringSplitOptions.None);
-                        string[] arrMainDataValue = dataValue.Split(new[] { "],[" }, StringSplitOptions.None);
+                        string[] arrMainDataValue = strMainDataValue.Split(new[] { "],[" }, StringSplitOptions.None);
                         if (arrDataValue.Length > 0)
                         {
                             arrDataValue[0] = arrDataValue[0].ToString().Replace("[", "");
@@ -1252,14 +1252,20 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
             if (rat.CurrentRating <= intMinRatingValue)
             {
                 RequiredFieldValidator RFVComment = (RequiredFieldValidator)Wizard1.FindControl("RFVComment_" + strRatingQuestionId);
-                RFVComment.Visible = true;
-                RFVComment.IsValid = true;
+                if (RFVComment != null)
+                {
+                    RFVComment.Visible = true;
+                    RFVComment.IsValid = true;
+                }
             }
             else
             {
                 RequiredFieldValidator RFVComment = (RequiredFieldValidator)Wizard1.FindControl("RFVComment_" + strRatingQuestionId);
-                RFVComment.Visible = false;
-                RFVComment.IsValid = false;
+                if (RFVComment != null)
+                {
+                    RFVComment.Visible = false;
+                    RFVComment.IsValid = false;
+                }
             }
         }
         catch (Exception)
@@ -1319,7 +1325,11 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
             dtStepData = RetriveDataOfWizardControlStep(intEvaluationMasterID, intIndex, chkNApplicable.Checked);
 
             //Save Data
-            Save(dtStepData);
+            if (!Save(dtStepData))
+            {
+                e.Cancel = true;
+                return;
+            }
 
             if (Session["EvaluationQuestionAnswersMasterID"] != null)
             {
@@ -1429,7 +1439,11 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
             if ((chkNApplicable.Visible == true) && (chkNApplicable.Checked == true))
             {
                 dtStepData = RetriveDataOfWizardControlStep(intEvaluationMasterID, intIndex, chkNApplicable.Checked);
-                Save(dtStepData);
+                if (!Save(dtStepData))
+                {
+                    e.Cancel = true;
+                    return;
+                }
             }
 
             intIndex = Wizard1.ActiveStepIndex;

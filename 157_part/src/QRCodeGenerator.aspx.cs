@@ -284,10 +284,12 @@ public partial class QRCodeGenerate : System.Web.UI.Page
             }
             catch (Exception ex)
             {
+                new Export().WriteToLog("QRCodeGenerate.aspx.cs :Page Load ", ex.ToString());
+                ClientScript.RegisterStartupScript(GetType(), "QRCodeError", "alert('The QR code sheet could not be generated.');", true);
             }
             finally
             {
-                // Every exception is swallowed, so this close is the only cleanup for a connection
+                // Every exception is caught above, so this close is the only cleanup for a connection
                 // left open when a query fails.
                 if (con.State == System.Data.ConnectionState.Open)
                 {

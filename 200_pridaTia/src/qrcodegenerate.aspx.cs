@@ -96,9 +96,9 @@ namespace pridaTia
                     con = new SqlConnection(strConnection);
                     strApiUrl = ConfigurationManager.AppSettings["SelsalixApiUrl"];
                     // AssetId is a comma-separated list of numeric AssetMaster ids. If it is
-                    // missing or a token is not numeric, an exception goes to the catch below and
-                    // is only logged. Rows already added stay on the page, but the row being built
-                    // is dropped.
+                    // missing or a token is not numeric, an exception goes to the catch below, is
+                    // logged and told to the user. Rows already added stay on the page, but the row
+                    // being built is dropped.
                     string strAssetId = Request.QueryString["AssetId"].ToString();
                     string[] strTokens = strAssetId.Split(',');
                     #region
@@ -269,6 +269,7 @@ namespace pridaTia
                 catch (Exception ex)
                 {
                     exp.WriteToLog("QRCodeGenerate.aspx.cs :Page Load ", ex.ToString());
+                    ClientScript.RegisterStartupScript(GetType(), "QRCodeError", "alert('The QR code sheet could not be generated.');", true);
                 }
                 finally
                 {

@@ -63,9 +63,9 @@ namespace JALTELIO.Controllers
                             {
                                 TempData["ErrorMsg"] = null;
                                 loginRepository.SetValuesAfterSuccessfullLogin(model.UserName, model.Password);
-                                string str = chekRepo.getValue("select type from usermaster where id like '%"+ EscapeSql(SessionManager.ID) + "%'");
+                                string str = chekRepo.getValue("select type from usermaster where id = '"+ EscapeSql(SessionManager.ID) + "'");
                                 Session["UserType"] = str;
-                                string userareaid = chekRepo.getValue("select areaid from usermaster where id like '%" + EscapeSql(SessionManager.ID) + "%'");
+                                string userareaid = chekRepo.getValue("select areaid from usermaster where id = '" + EscapeSql(SessionManager.ID) + "'");
                                 Session["UserAreaId"] = userareaid;
 
                                 FormsAuthentication.SetAuthCookie(model.UserName, createPersistentCookie: false);

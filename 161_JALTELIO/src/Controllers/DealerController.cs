@@ -254,6 +254,7 @@ namespace JALTELIO.Controllers
         /// nothing when Session["Data"] is empty. Layout: optional title, criteria and period rows,
         /// then one or two header rows, then the data block written in one assignment.
         /// </summary>
+        [NonAction]
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
             Application excel = null;
@@ -415,8 +416,8 @@ namespace JALTELIO.Controllers
                             }
 
                             #region Header 1
-                            excelSheet.Cells[rowCnt, cIndex] = item.Key.ToString();
-                            excelSheet.Cells[rowCnt, cIndex].Font.Bold = true;
+                            excelSheet.Cells[rowCnt, sIndex] = item.Key.ToString();
+                            excelSheet.Cells[rowCnt, sIndex].Font.Bold = true;
                             excelSheet.Range[excelSheet.Cells[rowCnt, sIndex], excelSheet.Cells[rowCnt, cIndex]].Merge();
                             excelSheet.Range[excelSheet.Cells[rowCnt, sIndex], excelSheet.Cells[rowCnt, cIndex]].HorizontalAlignment = XlHAlign.xlHAlignCenter;
                             Borders border = excelSheet.Range[excelSheet.Cells[rowCnt, sIndex], excelSheet.Cells[rowCnt, cIndex]].Borders;
@@ -570,7 +571,9 @@ namespace JALTELIO.Controllers
                     // on Excel's overwrite behaviour.
                     excelBook.SaveAs(string.Format("{0}", filepath), Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     excelBook.Close(Type.Missing, Type.Missing, Type.Missing);
+                    excelBook = null;
                     excel.Quit();
+                    excel = null;
 
 
                     #endregion
@@ -587,8 +590,16 @@ namespace JALTELIO.Controllers
             }
             finally
             {
-                // Only the references are dropped. On failure, the Excel process is not told to
-                // quit here.
+                // On failure, the workbook is closed unsaved and Excel is told to quit before the
+                // references are dropped.
+                if (excelBook != null)
+                {
+                    try { excelBook.Close(false, Type.Missing, Type.Missing); } catch (Exception) { }
+                }
+                if (excel != null)
+                {
+                    try { excel.Quit(); } catch (Exception) { }
+                }
                 excel = null;
                 excelSheet = null;
                 excelBook = null;

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
@@ -111,6 +113,21 @@ public class PortalDealerTests
         var html = browser.Html.Replace("\n", " ");
         Assert.Contains("<th>Month_Apr 2023</th>", html);
         Assert.Matches($"<td>[^<]*</td>\\s*<td>{name} Alpha</td>\\s*<td>{name} North</td>(\\s*<td>0</td>){{11}}\\s*<td>1</td>\\s*<td>26</td>\\s*<td>0</td>\\s*</tr>", html);
+    }
+
+    [Fact]
+    public async Task DealerHeatMapExportsItsRowsToExcel()
+    {
+        var name = "DHx" + NewId().Substring(9);
+        var (franchise, _, _, _) = MakeDealers(name);
+        using var browser = await LoggedIn();
+        await browser.Open("/portal/DealerHeatMap/DealerHeatMap?type=DealerHeatMap");
+        await browser.Post("cmd", ("franchise", franchise), ("radioGroup", "2"), ("fromDate", "01-Apr-2023"), ("toDate", "31-Mar-2024"));
+        var file = await browser.Open("/portal/DealerHeatMap/DealerHeatMap?cmd=excel");
+        var cells = Part100aTests.Cells(await browser.Download("/portal/DealerHeatMap/Download?file=" + Uri.EscapeDataString(file)), "sheet1.xml");
+        // the dealer's row: its months only coloured, then the days from the last invoice and from the last upload
+        var rows = cells.GroupBy(c => Regex.Match(c.Key, @"\d+").Value).Select(row => string.Join("|", row.Select(c => c.Value).Where(v => v != "")));
+        Assert.Contains($"E0000|{name} Alpha|{name} North|26|0", rows);
     }
 
     [Fact]

@@ -293,6 +293,7 @@ namespace JALTELIO.Controllers
 
 
         [HttpGet]
+        [Authorize]
         public virtual ActionResult Download(string file)
         {
             // Build the file path.
@@ -300,10 +301,11 @@ namespace JALTELIO.Controllers
             // Return the file.
             return File(filepath, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", file);
         }
+        [NonAction]
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
             string dir = System.IO.Path.Combine(Server.MapPath("~/Images/JALTELIOImages"), "redFlag.jpg");
-            _Application excel;
+            _Application excel = null;
             _Workbook excelWorkbook;
             _Worksheet excelSheet;
             Range excelRange, excelRange1;
@@ -321,7 +323,7 @@ namespace JALTELIO.Controllers
                     {
                         if (columnNames[i].Contains("{") && columnNames[i].Contains("}"))
                         {
-                            columnNames[i] = columnNames[i].Remove(columnNames[i].IndexOf('{'), columnNames[i].IndexOf('}') + 1);
+                            columnNames[i] = columnNames[i].Remove(columnNames[i].IndexOf('{'), columnNames[i].IndexOf('}') - columnNames[i].IndexOf('{') + 1);
                         }
                     }
                     excel = new Application();
@@ -359,12 +361,12 @@ namespace JALTELIO.Controllers
                     }
                     currentRow = currentRow + 2;
                     excelSheet.Cells[currentRow, 2] = text;
-                    excelSheet.Cells[currentRow, 1].Interior.Color = System.Drawing.Color.Red;
+                    excelSheet.Cells[currentRow, 1].Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red);
                     var range = excelSheet.Cells[currentRow, 1].Borders;
                     range.LineStyle = XlLineStyle.xlContinuous;
                     range.Weight = 2d;
                     currentRow = currentRow + 1;
-                    excelSheet.Cells[currentRow, 1].Interior.Color = System.Drawing.ColorTranslator.FromHtml("#92d050");
+                    excelSheet.Cells[currentRow, 1].Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml("#92d050"));
                     excelSheet.Cells[currentRow, 2] = text1;
 
                     var range22 = excelSheet.Cells[currentRow, 1].Borders;
@@ -599,7 +601,7 @@ namespace JALTELIO.Controllers
                         {
                             foreach (KeyValuePair<int, int> kp in item)
                             {
-                                excelSheet.Cells[kp.Key, kp.Value].Interior.Color = System.Drawing.ColorTranslator.FromHtml("#92d050");
+                                excelSheet.Cells[kp.Key, kp.Value].Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml("#92d050"));
                                 excelSheet.Cells[kp.Key, kp.Value].BorderAround(XlLineStyle.xlContinuous, 2d);
                             }
                         }
@@ -620,10 +622,18 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("DealerHeatMapController(): ExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                if (excel != null)
+                {
+                    excel.Quit();
+                }
                 throw ex;
             }
             finally
             {
+                if (excel != null && System.Runtime.InteropServices.Marshal.IsComObject(excel))
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excel);
+                }
                 excel = null;
                 excelSheet = null;
                 excelWorkbook = null;
@@ -731,7 +741,7 @@ namespace JALTELIO.Controllers
                         pValue = kp.Key;
                         if (kp.Key.Contains("{") && kp.Key.Contains("}"))
                         {
-                            pValue = kp.Key.Remove(kp.Key.IndexOf('{'), kp.Key.IndexOf('}') + 1);
+                            pValue = kp.Key.Remove(kp.Key.IndexOf('{'), kp.Key.IndexOf('}') - kp.Key.IndexOf('{') + 1);
                         }
                         if (kp.Value == 0)
                         {
@@ -753,7 +763,7 @@ namespace JALTELIO.Controllers
                         pValue = column;
                         if (column.Contains("{") && column.Contains("}"))
                         {
-                            pValue = column.Remove(column.IndexOf('{'), column.IndexOf('}') + 1);
+                            pValue = column.Remove(column.IndexOf('{'), column.IndexOf('}') - column.IndexOf('{') + 1);
                         }
                         columns += string.Format("<th>{0}</th>", pValue);
                     }
@@ -768,7 +778,7 @@ namespace JALTELIO.Controllers
                         foreach (KeyValuePair<string, object> vKp in itemVal)
                         {
                             string style = string.Empty;
-                            if ((vKp.Key.Contains("Lag Inv Days") == false) || (vKp.Key.Contains("Lag Upload Days")))
+                            if ((vKp.Key.Contains("Lag Invoice Days") == false) && (vKp.Key.Contains("Lag Upload Days") == false))
                             {
                                 if (vKp.Value.Equals(0))
                                 {
@@ -776,7 +786,7 @@ namespace JALTELIO.Controllers
                                 }
                             }
                             tableAppend += string.Format("<td style='{0}'>", style);
-                            if ((vKp.Key.Contains("Lag Inv Days") == false) || (vKp.Key.Contains("Lag Upload Days")))
+                            if ((vKp.Key.Contains("Lag Invoice Days") == false) && (vKp.Key.Contains("Lag Upload Days") == false))
                             {
                                 if ((!vKp.Value.Equals(0)) && (!vKp.Value.Equals(1)))
                                 {

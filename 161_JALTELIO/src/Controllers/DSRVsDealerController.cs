@@ -271,15 +271,17 @@ namespace JALTELIO.Controllers
             }
             return View(paginationData);
         }
+        [Authorize]
         public virtual ActionResult Download(string file)
         {
             // Only the file name part of the argument is kept, so the lookup stays in ExcelFiles.
             string fullPath = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(file));
             return File(fullPath, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", file);
         }
+        [NonAction]
         public void ExportToExcel(string fileName, string ReportTitle, string Criteria, string period, DataSet dsData)
         {
-            Microsoft.Office.Interop.Excel.Application excel;
+            Microsoft.Office.Interop.Excel.Application excel = null;
             Microsoft.Office.Interop.Excel.Workbook excelworkBook;
             Microsoft.Office.Interop.Excel.Worksheet excelSheet;
             Microsoft.Office.Interop.Excel.Range headerRange;
@@ -300,11 +302,10 @@ namespace JALTELIO.Controllers
                     {
                         // A header holding a {...} part has that part removed before it is
                         // written. For "{x}Name", the start index is 0 and the count is 3, which
-                        // leaves "Name". The count is the index of '}' plus one, so this only
-                        // removes exactly the braces part when '{' is the first character.
+                        // leaves "Name". The count is the length of the braces part.
                         if (allHeaders[i].ToUpper().Contains("{".ToUpper()) && allHeaders[i].ToUpper().Contains("}".ToUpper()))
                         {
-                            allHeaders[i] = allHeaders[i].Remove(allHeaders[i].IndexOf('{'), allHeaders[i].IndexOf('}') + 1);
+                            allHeaders[i] = allHeaders[i].Remove(allHeaders[i].IndexOf('{'), allHeaders[i].IndexOf('}') - allHeaders[i].IndexOf('{') + 1);
                         }
                     }
 
@@ -421,8 +422,8 @@ namespace JALTELIO.Controllers
                                 ColCnt += 1;
                             else
                                 ColCnt += Convert.ToInt16(item.Value);
-                            excelSheet.Cells[rowCount, ColCnt] = item.Key.ToString();
-                            excelSheet.Cells[rowCount, ColCnt].Font.Bold = true;
+                            excelSheet.Cells[rowCount, i] = item.Key.ToString();
+                            excelSheet.Cells[rowCount, i].Font.Bold = true;
                             excelSheet.Range[excelSheet.Cells[rowCount, i], excelSheet.Cells[rowCount, ColCnt]].Merge();
                             Excel.Range mainRange = (Excel.Range)excelSheet.Range[excelSheet.Cells[rowCount, i], excelSheet.Cells[rowCount, ColCnt]];
                             mainRange.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
@@ -519,15 +520,14 @@ namespace JALTELIO.Controllers
                                     value = "GRAND TOTAL";
                                 }
                                 int cntDots = value.Split('.').Length - 1;
-                                // Numbers are written as Int64 when there is no '.', so Excel
-                                // stores them as numbers rather than text. Values that do contain
-                                // a dot take the string branch, because cntDots is at least 1
-                                // there.
+                                // Numbers are written as Int64 when there is no '.', and as
+                                // decimals with one '.', so Excel stores them as numbers rather
+                                // than text.
                                 if (commonController.IsNumber(value))
                                 {
                                     if (value.Contains("."))
                                     {
-                                        if (cntDots < 1)
+                                        if (cntDots <= 1)
                                         {
                                             records[outerRowCount, innerColCount] = Convert.ToDecimal(value);
                                         }
@@ -568,8 +568,12 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("DSRVsDealerController(): ExportToExcel() :  " + e.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + e.Message;
-                // The error is logged and rethrown, so the caller's handler shows it. The Excel
-                // process is not quit on this path.
+                // The error is logged and rethrown, so the caller's handler shows it. Excel is
+                // quit first.
+                if (excel != null)
+                {
+                    excel.Quit();
+                }
                 throw e;
             }
             finally

@@ -12,6 +12,7 @@ namespace JALTELIO.Controllers
     using System.IO;
     using System.Data;
     using System.Data.OleDb;
+    using System.Runtime.InteropServices;
     using Excel = Microsoft.Office.Interop.Excel;
 
     /// <summary>
@@ -290,8 +291,10 @@ namespace JALTELIO.Controllers
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GenClass.WriteToLog("DumpReportController(): Index - Get() :  " + ex.Message);
+                this.ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
             }
             return this.View(records);
         }
@@ -347,6 +350,7 @@ namespace JALTELIO.Controllers
         /// <param name="reportTitle">reportTitle</param>
         /// <param name="criteria">criteria</param>
         /// <param name="period">period</param>
+        [NonAction]
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
             var criteriaStr = (string)Session["Criteria"];
@@ -373,7 +377,7 @@ namespace JALTELIO.Controllers
                     {
                         if (columnHeadersList[i].Contains("{") && columnHeadersList[i].Contains("}"))
                         {
-                            columnHeadersList[i] = columnHeadersList[i].Remove(columnHeadersList[i].IndexOf('{'), columnHeadersList[i].IndexOf('}') + 1);
+                            columnHeadersList[i] = columnHeadersList[i].Remove(columnHeadersList[i].IndexOf('{'), columnHeadersList[i].IndexOf('}') - columnHeadersList[i].IndexOf('{') + 1);
                         }
                     }
 
@@ -494,7 +498,7 @@ namespace JALTELIO.Controllers
                             {
                                 row_colIndex = row_colIndex + Convert.ToInt16(keyValuePair.Value);
                             }
-                            xlWorkSheet.Cells[sheetrow, row_colIndex] = keyValuePair.Key.ToString();
+                            xlWorkSheet.Cells[sheetrow, row_colIndex2] = keyValuePair.Key.ToString();
                             xlWorkSheet.Range[xlWorkSheet.Cells[sheetrow, row_colIndex2], xlWorkSheet.Cells[sheetrow, row_colIndex]].Merge(true);
                             xlWorkSheet.Range[xlWorkSheet.Cells[sheetrow, row_colIndex2], xlWorkSheet.Cells[sheetrow, row_colIndex]].HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                             Excel.Borders border2 = xlWorkSheet.Range[xlWorkSheet.Cells[sheetrow, row_colIndex2], xlWorkSheet.Cells[sheetrow, row_colIndex]].Borders;
@@ -607,15 +611,28 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("TransactionBankController(): " + "SExportToExcel() :  " + ex.Message);
                 this.ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                if (xlWorkBook != null)
+                {
+                    try { xlWorkBook.Close(false, System.Reflection.Missing.Value, System.Reflection.Missing.Value); } catch (Exception) { }
+                }
+                if (xlApp != null)
+                {
+                    try { xlApp.Quit(); } catch (Exception) { }
+                }
                 throw;
             }
             finally
             {
+                if (xlWorkSheet != null && Marshal.IsComObject(xlWorkSheet)) Marshal.ReleaseComObject(xlWorkSheet);
+                if (xlWorkBook != null && Marshal.IsComObject(xlWorkBook)) Marshal.ReleaseComObject(xlWorkBook);
+                if (xlApp != null && Marshal.IsComObject(xlApp)) Marshal.ReleaseComObject(xlApp);
                 xlWorkSheet = null;
                 xlWorkBook = null;
                 xlApp = null;
                 xlRange1 = null;
                 xlRange2 = null;
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
             }
         }
 
@@ -624,8 +641,14 @@ namespace JALTELIO.Controllers
         /// </summary>
         /// <param name="file"> File Name </param>
         /// <returns>return a type of ActionResult</returns>
+        [Authorize]
         public virtual ActionResult Download(string file)
         {
+            string requestedName = System.IO.Path.GetFileName(file);
+            if (string.IsNullOrEmpty(requestedName) || !requestedName.StartsWith(loginRepository.getUserLoginName() + "_", StringComparison.Ordinal))
+            {
+                return HttpNotFound();
+            }
             string fullPath = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), System.IO.Path.GetFileName(file));
             return File(fullPath, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", file);
         }

@@ -374,13 +374,23 @@ namespace JALTELIO.Controllers
         {
             // Path.GetFileName drops any directory part, so only files directly inside ExcelFiles
             // can be served.
+            if (GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
+            LoginRepository loginRepository = new LoginRepository();
+            if (string.IsNullOrEmpty(file) || !Path.GetFileName(file).StartsWith(loginRepository.getUserLoginName() + "_"))
+            {
+                return HttpNotFound();
+            }
             var fullPath = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(file));
             return File(fullPath, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", file);
         }
 
+        [NonAction]
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
-            Microsoft.Office.Interop.Excel.Application excelApp;
+            Microsoft.Office.Interop.Excel.Application excelApp = null;
             Workbook workBook;
             Worksheet workSheet;
             Range headerRange = null;
@@ -405,11 +415,10 @@ namespace JALTELIO.Controllers
                     {
                         if (uniqueKeys[i].Contains("{") && uniqueKeys[i].Contains("}"))
                         {
-                            // Strips everything from the first '{' for a length of (index of '}' +
-                            // 1). When the brace pair starts the key, e.g. "{3}Sales", this
-                            // removes "{3}" and leaves "Sales"; when the brace sits later in the
-                            // key, the length reaches past the closing brace.
-                            uniqueKeys[i] = uniqueKeys[i].Remove(uniqueKeys[i].IndexOf('{'), uniqueKeys[i].IndexOf('}') + 1);
+                            // Strips the "{...}" part, from the first '{' through the '}'. When
+                            // the brace pair starts the key, e.g. "{3}Sales", this removes "{3}"
+                            // and leaves "Sales".
+                            uniqueKeys[i] = uniqueKeys[i].Remove(uniqueKeys[i].IndexOf('{'), uniqueKeys[i].IndexOf('}') - uniqueKeys[i].IndexOf('{') + 1);
                         }
                     }
 
@@ -528,7 +537,7 @@ namespace JALTELIO.Controllers
                                 // Walks the groups in insertion order, advancing the column cursor
                                 // i1 by the group width (or by 1 for a plain column), and merges
                                 // columns i2..i1 for the group caption. The caption is written
-                                // into the last cell of the span before the merge.
+                                // into the first cell of the span before the merge.
                                 foreach (var singlevalue in headercountlist)
                                 {
                                     i2 = i1 + 1;
@@ -540,8 +549,8 @@ namespace JALTELIO.Controllers
                                     {
                                         i1 = i1 + Convert.ToInt16(singlevalue.Value);
                                     }
-                                    workSheet.Cells[xlrow, i1] = Convert.ToString(singlevalue.Key);
-                                    workSheet.Cells[xlrow, i1].Font.Bold = true;
+                                    workSheet.Cells[xlrow, i2] = Convert.ToString(singlevalue.Key);
+                                    workSheet.Cells[xlrow, i2].Font.Bold = true;
                                     workSheet.get_Range(workSheet.Cells[xlrow, i2], workSheet.Cells[xlrow, i1]).Merge();
                                     workSheet.get_Range(workSheet.Cells[xlrow, i2], workSheet.Cells[xlrow, i1]).HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
                                     workSheet.get_Range(workSheet.Cells[xlrow, i2], workSheet.Cells[xlrow, i1]).Borders.LineStyle = Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous;
@@ -638,16 +647,14 @@ namespace JALTELIO.Controllers
                                 {
                                     val = "GRAND TOTAL";
                                 }
-                                // Counts the dots in the value. "12.50" gives 1, so it is not
-                                // below 1 and the value is written as text. Only values with no
-                                // dot reach the Int64 branch, so the decimal branch is not
-                                // reached.
+                                // Counts the dots in the value. "12.50" gives 1 and is written as
+                                // a decimal; a value with more dots stays text.
                                 int decimalNumber = val.Split('.').Length - 1;
                                 if (commonController.IsNumber(val))
                                 {
                                     if (val.Contains("."))
                                     {
-                                        if (decimalNumber < 1)
+                                        if (decimalNumber <= 1)
                                         {
                                             rowData[z, y] = Convert.ToDecimal(val);
                                         }
@@ -692,8 +699,7 @@ namespace JALTELIO.Controllers
                     excelApp.ErrorCheckingOptions.NumberAsText = false;
 
                     // Close and Quit have to run before the references are released. If an
-                    // exception skips them, the finally block only nulls the locals and the Excel
-                    // process stays alive.
+                    // exception skips them, the catch block quits Excel.
                     workBook.Close(Type.Missing, Type.Missing, Type.Missing);
                     excelApp.Quit();
                 }
@@ -702,6 +708,10 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("ExceptionReport(): RExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                if (excelApp != null)
+                {
+                    excelApp.Quit();
+                }
                 // Rethrows to the caller with "throw ex", which resets the stack trace.
                 // ExceptionReport then reports the error through its own catch.
                 throw ex;

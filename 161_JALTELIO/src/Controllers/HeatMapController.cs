@@ -421,6 +421,7 @@ namespace JALTELIO.Controllers
             return File(fullPath, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", file);
         }
 
+        [NonAction]
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
             string imgJALTELIOPath = Path.Combine(Server.MapPath("~/Images/JALTELIOImages"), "redFlag.jpg");
@@ -450,12 +451,10 @@ namespace JALTELIO.Controllers
                     {
                         if (keys[i].Contains("{") && keys[i].Contains("}"))
                         {
-                            // Removes from the '{' up to a length of IndexOf('}')+1 characters.
-                            // This equals the whole "{...}" tag only when '{' is the first
-                            // character. For example, "{3}Sales" has '{' at 0 and '}' at 2, so 3
-                            // characters are removed, leaving "Sales". If the tag sits later in
-                            // the name, the count no longer matches the tag.
-                            keys[i] = keys[i].Remove(keys[i].IndexOf('{'), keys[i].IndexOf('}') + 1);
+                            // Removes the whole "{...}" tag, from the '{' to the '}'.
+                            // For example, "{3}Sales" has '{' at 0 and '}' at 2, so 3
+                            // characters are removed, leaving "Sales".
+                            keys[i] = keys[i].Remove(keys[i].IndexOf('{'), keys[i].IndexOf('}') - keys[i].IndexOf('{') + 1);
                         }
                     }
 
@@ -499,13 +498,13 @@ namespace JALTELIO.Controllers
                     // upload and a green cell for an upload. The wording follows the day or month
                     // mode saved in Session["dayMonth"].
                     iRow = iRow + 2;
-                    excelWorksheet.Cells[iRow, 1].Interior.Color = Color.Red;
+                    excelWorksheet.Cells[iRow, 1].Interior.Color = ColorTranslator.ToOle(Color.Red);
                     excelWorksheet.Cells[iRow, 2] = NoDataMsg;
                     excelWorksheet.Cells[iRow, 1].Borders.LineStyle = Excel.XlLineStyle.xlContinuous;
                     excelWorksheet.Cells[iRow, 1].Borders.Weight = 2d;
 
                     iRow = iRow + 1;
-                    excelWorksheet.Cells[iRow, 1].Interior.Color = System.Drawing.ColorTranslator.FromHtml("#92D050");
+                    excelWorksheet.Cells[iRow, 1].Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.ColorTranslator.FromHtml("#92D050"));
                     excelWorksheet.Cells[iRow, 2] = UploadedDataMsg;
                     excelWorksheet.Cells[iRow, 1].Borders.LineStyle = Excel.XlLineStyle.xlContinuous;
                     excelWorksheet.Cells[iRow, 1].Borders.Weight = 2d;
@@ -596,8 +595,8 @@ namespace JALTELIO.Controllers
                                 // starting at column 5 spans columns 5 to 7.
                                 col = col + Convert.ToInt16(pair.Value);
                             }
-                            excelWorksheet.Cells[iRow, col] = pair.Key.ToString();
-                            ((Excel.Range)excelWorksheet.Cells[iRow, col]).Font.Bold = true;
+                            excelWorksheet.Cells[iRow, oCol] = pair.Key.ToString();
+                            ((Excel.Range)excelWorksheet.Cells[iRow, oCol]).Font.Bold = true;
                             excelWorksheet.Range[excelWorksheet.Cells[iRow, oCol], excelWorksheet.Cells[iRow, col]].Merge();
                             excelWorksheet.Range[excelWorksheet.Cells[iRow, oCol], excelWorksheet.Cells[iRow, col]].HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
 
@@ -703,8 +702,7 @@ namespace JALTELIO.Controllers
                                 }
                                 // This counts the dots in value0. A value with two or more dots,
                                 // such as "1.2.3", is written as text rather than passed to
-                                // Convert.ToDecimal. Note that with the Contains(".") check above,
-                                // count < 1 is never true inside that branch.
+                                // Convert.ToDecimal.
                                 int count = value0.Split('.').Length - 1;
                                 // A column whose key is a single space shows "N" only for "false".
                                 // Any other value leaves the cell null, so it stays blank.
@@ -727,7 +725,7 @@ namespace JALTELIO.Controllers
                                         {
                                             if (value0.Contains("."))
                                             {
-                                                if (count < 1)
+                                                if (count <= 1)
                                                 {
                                                     valuesString[rowNumber, cNumber] = Convert.ToDecimal(value0);
                                                 }
@@ -826,8 +824,8 @@ namespace JALTELIO.Controllers
                                  , Excel.XlFormatConditionOperator.xlEqual, "=0", Type.Missing, Type.Missing, Type.Missing
                                  , Type.Missing, Type.Missing);
                     Excel.Interior interior = condition1.Interior;
-                    condition1.Font.Color = Color.Red;
-                    condition1.Interior.Color = Color.Red;
+                    condition1.Font.Color = ColorTranslator.ToOle(Color.Red);
+                    condition1.Interior.Color = ColorTranslator.ToOle(Color.Red);
 
                     Excel.FormatConditions condition2 = formatRange.FormatConditions;
                     Excel.FormatCondition condition3;
@@ -861,14 +859,24 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("HeatMapController(): ExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                if (excel != null)
+                {
+                    try
+                    {
+                        excel.Quit();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 // "throw ex" resets the stack trace. The caller in Index catches the exception and
                 // shows the message.
                 throw ex;
             }
             finally
             {
-                // Only the references are cleared here. Quit runs only on the success path, so
-                // when an exception is thrown the Excel process is left as it is.
+                // Only the references are cleared here. Quit runs on the success path, and in the
+                // catch block when an exception is thrown.
                 excel = null;
                 excelWorksheet = null;
                 excelworkBook = null;
@@ -1000,7 +1008,7 @@ namespace JALTELIO.Controllers
                             columnname = pair.Key;
                             if (pair.Key.Contains("{") && pair.Key.Contains("}"))
                             {
-                                columnname = pair.Key.Remove(pair.Key.IndexOf('{'), pair.Key.IndexOf('}') + 1);
+                                columnname = pair.Key.Remove(pair.Key.IndexOf('{'), pair.Key.IndexOf('}') - pair.Key.IndexOf('{') + 1);
                             }
 
                             if (pair.Value == 0)
@@ -1026,7 +1034,7 @@ namespace JALTELIO.Controllers
                             columnname = item;
                             if (item.Contains("{") && item.Contains("}"))
                             {
-                                columnname = item.Remove(item.IndexOf('{'), item.IndexOf('}') + 1);
+                                columnname = item.Remove(item.IndexOf('{'), item.IndexOf('}') - item.IndexOf('{') + 1);
                             }
                             str += string.Format("<th>{0}</th>", columnname);
                         }
@@ -1041,7 +1049,7 @@ namespace JALTELIO.Controllers
                             foreach (KeyValuePair<string, object> pair in item)
                             {
                                 string newstring = string.Empty;
-                                if (!(pair.Key.Contains("Lag Inv Days") || pair.Key.Contains("Lag Upload Days")))
+                                if (!(pair.Key.Contains("Lag Invoice Days") || pair.Key.Contains("Lag Upload Days")))
                                 {
                                     // This compares the boxed value with int 0. A 0 stored as
                                     // another type, such as long or decimal, is not matched and
@@ -1052,7 +1060,7 @@ namespace JALTELIO.Controllers
                                     }
                                 }
                                 str += string.Format("<td style='{0}'>", newstring);
-                                if (!(pair.Key.Contains("Lag Inv Days") || pair.Key.Contains("Lag Upload Days")))
+                                if (!(pair.Key.Contains("Lag Invoice Days") || pair.Key.Contains("Lag Upload Days")))
                                 {
                                     // The status values 0 and 1 are shown only as colour with an
                                     // empty cell. Lag columns always show their value.

@@ -385,6 +385,7 @@ namespace JALTELIO.Controllers
             return value == null ? null : value.Replace("'", "''");
         }
 
+        [NonAction]
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
             string filterApplied = "";
@@ -402,7 +403,7 @@ namespace JALTELIO.Controllers
                     changeDescription = "Export to Excel";
                     userRepository.setAuditLog("Invoice Enquiry", changeDescription, null, null, null, null);
                     string fullPath = Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
-                    List<Dictionary<string, object>> seList = new List<Dictionary<string, object>>();
+                    List<Dictionary<string, object>> seList = (List<Dictionary<string, object>>)Session["Data"];
                     if (!string.IsNullOrEmpty(filterApplied))
                     {
                         command = "0";
@@ -413,7 +414,7 @@ namespace JALTELIO.Controllers
                     {
                         if (cols[i].Contains("{") && cols[i].Contains("}"))
                         {
-                            cols[i] = cols[i].Remove(cols[i].IndexOf('{'), cols[i].IndexOf('}') + 1);
+                            cols[i] = cols[i].Remove(cols[i].IndexOf('{'), cols[i].IndexOf('}') - cols[i].IndexOf('{') + 1);
                         }
                     }
                     objExcel = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
@@ -524,8 +525,8 @@ namespace JALTELIO.Controllers
                                 j = j+Convert.ToInt16(header.Value);
                             }
 
-                            objSheet.Cells[row, j] = header.Key.ToString();
-                            objSheet.Cells[row, j].Font.Bold = true;
+                            objSheet.Cells[row, incre] = header.Key.ToString();
+                            objSheet.Cells[row, incre].Font.Bold = true;
                             objSheet.Range[objSheet.Cells[row, incre], objSheet.Cells[row, j]].Merge(Type.Missing);
                             objSheet.Range[objSheet.Cells[row, incre], objSheet.Cells[row, j]].HorizontalAlignment=XlHAlign.xlHAlignCenter;
 
@@ -569,13 +570,17 @@ namespace JALTELIO.Controllers
                     }
                     else
                     {
+                        int hCol = 0;
                         for (int i = 0; i < cols.Count; i++)
                         {
                             if (i == 0)
                                 row++;
-                            objSheet.Cells[row, i + 1] = cols[i];
-                            objSheet.Cells[row, i + 1].VerticalAlignment = XlVAlign.xlVAlignCenter;
-                            Borders border = objSheet.Cells[row, i + 1].Borders;
+                            if (cols[i].ToLower() == "distributorid")
+                                continue;
+                            hCol++;
+                            objSheet.Cells[row, hCol] = cols[i];
+                            objSheet.Cells[row, hCol].VerticalAlignment = XlVAlign.xlVAlignCenter;
+                            Borders border = objSheet.Cells[row, hCol].Borders;
                             border.LineStyle = XlLineStyle.xlContinuous;
                             border.Weight = 2d;
                         }
@@ -649,11 +654,17 @@ namespace JALTELIO.Controllers
             catch (Exception e)
             {
                 GenClass.WriteToLog("TransactionBankController(): SExportToExcel() :  " + e.Message);
+                try { if (objWb != null) objWb.Close(false, Type.Missing, Type.Missing); } catch { }
+                try { if (objExcel != null) objExcel.Quit(); } catch { }
                 ViewBag.ErrorMsg = "Error Occured : " + e.Message;
                 throw e;
             }
             finally
             {
+                if (rng != null) Marshal.ReleaseComObject(rng);
+                if (objSheet != null) Marshal.ReleaseComObject(objSheet);
+                if (objWb != null) Marshal.ReleaseComObject(objWb);
+                if (objExcel != null) Marshal.ReleaseComObject(objExcel);
                 objExcel = null;
                 objSheet = null;
                 objWb = null;
@@ -663,6 +674,7 @@ namespace JALTELIO.Controllers
 
         }
         #endregion
+        [Authorize]
         public virtual ActionResult Download(string file)
         {
             string baseDir = Path.GetFullPath(Server.MapPath("~/ExcelFiles"));

@@ -85,6 +85,8 @@ namespace JALTELIO.Controllers
             cmd.CommandType = CommandType.Text;
             cmd.CommandTimeout = 0;
             con.Open();
+            try
+            {
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             da.Fill(ds);
 
@@ -119,6 +121,11 @@ namespace JALTELIO.Controllers
             }
 
             return View(listUsers);
+            }
+            finally
+            {
+                con.Close();
+            }
         }
 
         /// <summary>
@@ -369,6 +376,7 @@ namespace JALTELIO.Controllers
         /// header and data starts on row 6. Otherwise row 3 holds a single header row and data
         /// starts on row 4.
         /// </summary>
+        [NonAction]
         public void ExportToExcel(string fileName)
         {
             string title = string.Empty;
@@ -409,11 +417,11 @@ namespace JALTELIO.Controllers
                     for (int j = 0; j < headers.Count; j++)
                     {
                         // Strips a braced tag from a header. Remove takes a start and a count, and
-                        // the count here is the index of '}' plus one. For "{x}Name" that is start
-                        // 0 and count 3, which leaves "Name".
+                        // the count here is the tag's length. For "{x}Name" that is start 0 and
+                        // count 3, which leaves "Name".
                         if (headers[j].Contains("{") && headers[j].Contains("}"))
                         {
-                            headers[j] = headers[j].Remove(headers[j].IndexOf('{'), headers[j].IndexOf('}') + 1);
+                            headers[j] = headers[j].Remove(headers[j].IndexOf('{'), headers[j].IndexOf('}') - headers[j].IndexOf('{') + 1);
                         }
                     }
 
@@ -519,7 +527,7 @@ namespace JALTELIO.Controllers
                         int m = 1;
                         // m is the first column and j the last column of the current parent cell.
                         // A plain column advances one column and a group advances by its child
-                        // count. The label is written at j, and the range m..j is then merged and
+                        // count. The label is written at m, and the range m..j is then merged and
                         // centred.
                         foreach (var item in dicParentHead)
                         {
@@ -533,8 +541,8 @@ namespace JALTELIO.Controllers
                                 j = j + Convert.ToInt16(item.Value);
                             }
 
-                            objSheet.Cells[row, j] = item.Key.ToString();
-                            objSheet.Cells[row, j].Font.Bold = true;
+                            objSheet.Cells[row, m] = item.Key.ToString();
+                            objSheet.Cells[row, m].Font.Bold = true;
                             objSheet.Range[objSheet.Cells[row, m], objSheet.Cells[row, j]].Merge();
                             objSheet.Range[objSheet.Cells[row, m], objSheet.Cells[row, j]].HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                             var border = objSheet.Range[objSheet.Cells[row, m], objSheet.Cells[row, j]].Borders;
@@ -644,7 +652,7 @@ namespace JALTELIO.Controllers
                                 {
                                     if (sheetData.Contains("."))
                                     {
-                                        if (valCount < 1)
+                                        if (valCount <= 1)
                                         {
                                             objData[r, c] = Convert.ToDecimal(sheetData);
                                         }
@@ -685,10 +693,17 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("DealerController(): ExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                if (objBook != null) { objBook.Close(false, Missing.Value, Missing.Value); }
+                if (objApp != null) { objApp.Quit(); }
                 throw ex;
             }
             finally
             {
+                if (lastCell != null && Marshal.IsComObject(lastCell)) { Marshal.ReleaseComObject(lastCell); }
+                if (firstCell != null && Marshal.IsComObject(firstCell)) { Marshal.ReleaseComObject(firstCell); }
+                if (objSheet != null && Marshal.IsComObject(objSheet)) { Marshal.ReleaseComObject(objSheet); }
+                if (objBook != null && Marshal.IsComObject(objBook)) { Marshal.ReleaseComObject(objBook); }
+                if (objApp != null && Marshal.IsComObject(objApp)) { Marshal.ReleaseComObject(objApp); }
                 objApp = null;
                 objSheet = null;
                 objBook = null;
@@ -771,13 +786,18 @@ namespace JALTELIO.Controllers
         /// Needs dsUnMapDealer from an earlier GetDealerInfo call in the same session. The title
         /// goes on row 1, headers on row 3 and data from row 4, written one cell at a time as text.
         /// </summary>
+        [NonAction]
         public void ExportToExcelUnMapDealer(string fileName)
         {
             string title = string.Empty;
 
             Excel.Application objApp = new Excel.Application();
-            Excel.Workbook objBook = objApp.Workbooks.Add();
-            Excel.Worksheet objSheet = (Excel.Worksheet)objBook.ActiveSheet;
+            Excel.Workbook objBook = null;
+            Excel.Worksheet objSheet = null;
+            try
+            {
+            objBook = objApp.Workbooks.Add();
+            objSheet = (Excel.Worksheet)objBook.ActiveSheet;
 
             title = "Selsalix Not Installed Dealers";
 
@@ -822,6 +842,19 @@ namespace JALTELIO.Controllers
             objBook.SaveAs(string.Format("{0}", fileNameWithPath), Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Excel.XlSaveAsAccessMode.xlNoChange, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value);
             objBook.Close(Missing.Value, Missing.Value, Missing.Value);
             objApp.Quit();
+            }
+            catch (Exception)
+            {
+                if (objBook != null) { objBook.Close(false, Missing.Value, Missing.Value); }
+                objApp.Quit();
+                throw;
+            }
+            finally
+            {
+                if (objSheet != null && Marshal.IsComObject(objSheet)) { Marshal.ReleaseComObject(objSheet); }
+                if (objBook != null && Marshal.IsComObject(objBook)) { Marshal.ReleaseComObject(objBook); }
+                if (Marshal.IsComObject(objApp)) { Marshal.ReleaseComObject(objApp); }
+            }
         }
 
         #endregion

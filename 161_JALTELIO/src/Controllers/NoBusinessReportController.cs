@@ -10,6 +10,7 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Web;
 using System.Web.Mvc;
 
@@ -301,6 +302,7 @@ namespace JALTELIO.Controllers
         }
 
         //For Excel Report
+        [NonAction]
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
             string imgFile = Path.Combine(Server.MapPath("~/Images/JALTELIOImages"), "redFlag.jpg"); //Setting path
@@ -321,7 +323,7 @@ namespace JALTELIO.Controllers
                     {
                         if (lstHeaders[j].Contains("{") && lstHeaders[j].Contains("}"))
                         {
-                            lstHeaders[j] = lstHeaders[j].Remove(lstHeaders[j].IndexOf('{'), (lstHeaders[j].IndexOf('}') + 1));
+                            lstHeaders[j] = lstHeaders[j].Remove(lstHeaders[j].IndexOf('{'), (lstHeaders[j].IndexOf('}') - lstHeaders[j].IndexOf('{') + 1));
                         }
                     }
                     excel = new Application();
@@ -362,13 +364,13 @@ namespace JALTELIO.Controllers
 
                     rowIndex = rowIndex + 2;
 
-                    sheet.Cells[rowIndex, 1].Interior.Color = Color.Red;
+                    sheet.Cells[rowIndex, 1].Interior.Color = ColorTranslator.ToOle(Color.Red);
                     sheet.Cells[rowIndex, 2] = redFlagDescriptionDisabled;
                     Borders border = sheet.Cells[rowIndex, 1].Borders;
                     border.LineStyle = XlLineStyle.xlContinuous;
                     border.Weight = 2d;
                     rowIndex = rowIndex + 1;
-                    sheet.Cells[rowIndex, 1].Interior.Color = ColorTranslator.FromHtml("#92D050");
+                    sheet.Cells[rowIndex, 1].Interior.Color = ColorTranslator.ToOle(ColorTranslator.FromHtml("#92D050"));
                     sheet.Cells[rowIndex, 2] = redFlagDescriptionEnabled;
                     border = sheet.Cells[rowIndex, 1].Borders;
                     border.LineStyle = XlLineStyle.xlContinuous;
@@ -450,8 +452,8 @@ namespace JALTELIO.Controllers
                             {
                                 index = index + Convert.ToInt16(itemInn.Value);
                             }
-                            sheet.Cells[rowIndex, index] = itemInn.Key.ToString();
-                            sheet.Cells[rowIndex, index].Font.Bold = true;
+                            sheet.Cells[rowIndex, incr] = itemInn.Key.ToString();
+                            sheet.Cells[rowIndex, incr].Font.Bold = true;
                             sheet.Range[sheet.Cells[rowIndex, incr], sheet.Cells[rowIndex, index]].Merge();
                             sheet.Range[sheet.Cells[rowIndex, incr], sheet.Cells[rowIndex, index]].HorizontalAlignment = XlHAlign.xlHAlignCenter;
                             Borders bottomBorder = sheet.Range[sheet.Cells[rowIndex, incr], sheet.Cells[rowIndex, index]].Borders;
@@ -654,7 +656,7 @@ namespace JALTELIO.Controllers
                         {
                             foreach (var item in keypair)
                             {
-                                sheet.Cells[item.Key, item.Value].Interior.Color = ColorTranslator.FromHtml("#92D050");
+                                sheet.Cells[item.Key, item.Value].Interior.Color = ColorTranslator.ToOle(ColorTranslator.FromHtml("#92D050"));
                                 sheet.Cells[item.Key, item.Value].BorderAround(XlLineStyle.xlContinuous, 2d, Type.Missing, Type.Missing);
                             }
                         }
@@ -679,15 +681,27 @@ namespace JALTELIO.Controllers
             finally
             {
                 //Releasing references
+                if (c1 != null && Marshal.IsComObject(c1)) Marshal.ReleaseComObject(c1);
+                if (c2 != null && Marshal.IsComObject(c2)) Marshal.ReleaseComObject(c2);
+                if (sheet != null && Marshal.IsComObject(sheet)) Marshal.ReleaseComObject(sheet);
+                if (wbooks != null && Marshal.IsComObject(wbooks)) Marshal.ReleaseComObject(wbooks);
+                if (excel != null)
+                {
+                    try { excel.Quit(); } catch (COMException) { }
+                    if (Marshal.IsComObject(excel)) Marshal.ReleaseComObject(excel);
+                }
                 excel = null;
                 sheet = null;
                 wbooks = null;
                 c1 = null;
                 c2 = null;
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
             }
         }
 
         [HttpGet]
+        [Authorize]
         public virtual ActionResult Download(string file)
         {
             string fullFileName = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(file)); //Setting path

@@ -5,6 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Web;
 using System.Web.Mvc;
 using JALTELIO.Repository;
@@ -612,6 +613,7 @@ namespace JALTELIO.Controllers
             return View(list);
         }
 
+        [NonAction]
         public void PnSExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
 
@@ -657,11 +659,9 @@ namespace JALTELIO.Controllers
                     {
                         if (headers[i].Contains("{") && headers[i].Contains("}"))
                         {
-                            // The second argument of Remove is a count, not an end index, so this
-                            // drops IndexOf('}') + 1 characters starting at '{'. Only when the
-                            // braces open the header is that exactly the "{...}" part; with text
-                            // before the brace, more characters are cut.
-                            headers[i] = headers[i].Remove(headers[i].IndexOf('{'), headers[i].IndexOf('}') + 1);
+                            // The second argument of Remove is a count, so the length from '{'
+                            // through '}' is passed, dropping exactly the "{...}" part.
+                            headers[i] = headers[i].Remove(headers[i].IndexOf('{'), headers[i].IndexOf('}') - headers[i].IndexOf('{') + 1);
                         }
                     }
                     ExcelApp = new Excel.Application();
@@ -728,7 +728,7 @@ namespace JALTELIO.Controllers
                             }
                             colFromHex = System.Drawing.ColorTranslator.FromHtml(lociwpwnd[i]);
 
-                            xlWorkSheet.Cells[intSrNo, 1].Interior.Color = colFromHex;
+                            xlWorkSheet.Cells[intSrNo, 1].Interior.Color = ColorTranslator.ToOle(colFromHex);
 
                             xlWorkSheet.Cells[intSrNo, 2] = ndormxdex;
                             xlWorkSheet.Cells[intSrNo, 2].NumberFormat = "@";
@@ -813,11 +813,10 @@ namespace JALTELIO.Controllers
                             else
                                 pnsm = pnsm + Convert.ToInt16(pair.Value);
 
-                            // The label is written into the last column of the span, and the merge
-                            // keeps the value of the top-left cell. The group label can therefore
-                            // disappear when a group spans more than one column.
-                            xlWorkSheet.Cells[intSrNo, pnsm] = pair.Key.ToString();
-                            xlWorkSheet.Cells[intSrNo, pnsm].Font.Bold = true;
+                            // The label is written into the first column of the span, which is
+                            // the top-left cell the merge keeps.
+                            xlWorkSheet.Cells[intSrNo, ln] = pair.Key.ToString();
+                            xlWorkSheet.Cells[intSrNo, ln].Font.Bold = true;
                             xlWorkSheet.Range[xlWorkSheet.Cells[intSrNo, ln], xlWorkSheet.Cells[intSrNo, pnsm]].Merge();
                             xlWorkSheet.Range[xlWorkSheet.Cells[intSrNo, ln], xlWorkSheet.Cells[intSrNo, pnsm]].HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                             Excel.Borders borderss = xlWorkSheet.Range[xlWorkSheet.Cells[intSrNo, ln], xlWorkSheet.Cells[intSrNo, pnsm]].Borders;
@@ -933,7 +932,7 @@ namespace JALTELIO.Controllers
                                         if (ctryt1.Contains("."))
                                         {
 
-                                            if (ilji < 1)
+                                            if (ilji <= 1)
                                             {
 
                                                 dataObject[i0, j] = Convert.ToDecimal(ctryt1);
@@ -1088,8 +1087,22 @@ namespace JALTELIO.Controllers
             }
             finally
             {
-                // Only the references are nulled. The COM objects are not released and
-                // ExcelApp.Quit is not called on error, so an Excel process can be left running.
+                // The workbook is closed, Excel is quit and the COM objects are released, so no
+                // Excel process is left running, also after an error.
+                if (xlWorkSheet != null && Marshal.IsComObject(xlWorkSheet))
+                {
+                    Marshal.ReleaseComObject(xlWorkSheet);
+                }
+                if (ExcelWorkBook != null)
+                {
+                    try { ExcelWorkBook.Close(false, Type.Missing, Type.Missing); } catch { }
+                    if (Marshal.IsComObject(ExcelWorkBook)) Marshal.ReleaseComObject(ExcelWorkBook);
+                }
+                if (ExcelApp != null)
+                {
+                    try { ExcelApp.Quit(); } catch { }
+                    if (Marshal.IsComObject(ExcelApp)) Marshal.ReleaseComObject(ExcelApp);
+                }
                 ExcelApp = null;
                 xlWorkSheet = null;
                 ExcelWorkBook = null;

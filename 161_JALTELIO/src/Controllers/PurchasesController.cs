@@ -376,6 +376,15 @@ namespace JALTELIO.Controllers
         /// <returns></returns>
         public virtual ActionResult Download(string file)
         {
+            if (GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
+            var loginBO = new LoginRepository();
+            if (!Path.GetFileName(file).StartsWith(loginBO.getUserLoginName() + "_"))
+            {
+                return HttpNotFound();
+            }
             string fullPath = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(file));
             return File(fullPath, @"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", file);
         }
@@ -399,15 +408,16 @@ namespace JALTELIO.Controllers
             Excel.Worksheet xlWorkSheet = null;
             Excel.Range startRange = null;
             Excel.Range endRange = null;
+            bool blnClosed = false;
             try
             {
-                if (Session["Data"] != null)
+                if (Session["Data"] != null && ((List<Dictionary<string, object>>)Session["Data"]).Count > 0)
                 {
                     changeDescription = "Export to Excel";
                     userRepository.setAuditLog(PageName.Purchases.ToString(), changeDescription, null, null, null, null);
 
                     GenClass.WriteToLog("Purchases(): Purchases -  Username - " + Session["UserName"] + ". Export to Excel. FileName = " + fileName);
-                    string strPath = Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    string strPath = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(fileName));
                     List<Dictionary<string, object>> result = (List<Dictionary<string, object>>)Session["Data"];
                     List<string> lstColumns = new List<string>(result.FirstOrDefault().Keys);
                     ////removing {} character from name (for tab headers)
@@ -677,6 +687,7 @@ namespace JALTELIO.Controllers
 
                     wkWorkbook.Close(Type.Missing, Type.Missing, Type.Missing);
                     xlApp.Quit();
+                    blnClosed = true;
                 }
             }
             catch (Exception ex)
@@ -688,11 +699,26 @@ namespace JALTELIO.Controllers
             }
             finally
             {
+                if (startRange != null && Marshal.IsComObject(startRange)) { Marshal.ReleaseComObject(startRange); }
+                if (endRange != null && Marshal.IsComObject(endRange)) { Marshal.ReleaseComObject(endRange); }
+                if (xlWorkSheet != null && Marshal.IsComObject(xlWorkSheet)) { Marshal.ReleaseComObject(xlWorkSheet); }
+                if (xlWorkBook != null)
+                {
+                    if (!blnClosed) { try { xlWorkBook.Close(false, Type.Missing, Type.Missing); } catch (COMException) { } }
+                    if (Marshal.IsComObject(xlWorkBook)) { Marshal.ReleaseComObject(xlWorkBook); }
+                }
+                if (xlApp != null)
+                {
+                    if (!blnClosed) { try { xlApp.Quit(); } catch (COMException) { } }
+                    if (Marshal.IsComObject(xlApp)) { Marshal.ReleaseComObject(xlApp); }
+                }
                 xlWorkSheet = null;
                 xlWorkBook = null;
                 xlApp = null;
                 startRange = null;
                 endRange = null;
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
             }
         }
         #endregion

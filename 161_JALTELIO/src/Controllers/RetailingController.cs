@@ -846,12 +846,20 @@ namespace JALTELIO.Controllers
         [HttpGet]
         public virtual ActionResult Download(string file)
         {
+            if (GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
             // The requested name is resolved to a full path. It is served only if the result stays
             // inside ExcelFiles and is not the folder itself, so names with ".." or absolute paths
             // get 404.
             string baseDir = Path.GetFullPath(Server.MapPath("~/ExcelFiles")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string filename = Path.GetFullPath(Path.Combine(baseDir, file ?? string.Empty));
             if (!filename.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase) || filename.Length == baseDir.Length)
+            {
+                return HttpNotFound();
+            }
+            if (!Path.GetFileName(filename).StartsWith(loginRepository.getUserLoginName() + "_", StringComparison.OrdinalIgnoreCase))
             {
                 return HttpNotFound();
             }
@@ -891,6 +899,8 @@ namespace JALTELIO.Controllers
             }
 
             string tempTitle = string.Empty;
+            Excel.Application excel = null;
+            Excel.Workbook oWB = null;
 
             try
             {
@@ -903,7 +913,7 @@ namespace JALTELIO.Controllers
                     tempTitle = ReportTitle;
                 }
 
-                fileName = Path + fileName;
+                fileName = Path + System.IO.Path.GetFileName(fileName);
 
                 if (NumberLine != "")
                 {
@@ -918,10 +928,9 @@ namespace JALTELIO.Controllers
 
                 GenClass.WriteToLog("Start Export to excel");
 
-                Excel.Application excel = new Excel.Application();
+                excel = new Excel.Application();
                 GenClass.WriteToLog("Excel object created");
 
-                Excel.Workbook oWB;
                 Excel.Worksheet oSheet;
                 oWB = excel.Workbooks.Add(Type.Missing);
                 GenClass.WriteToLog("Workbook object created");
@@ -1196,9 +1205,11 @@ namespace JALTELIO.Controllers
                 oWB.SaveAs(string.Format("{0}", fileName), Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Excel.XlSaveAsAccessMode.xlNoChange, Missing.Value, Missing.Value,
                     Missing.Value, Missing.Value, Missing.Value);
                 oWB.Close(Missing.Value, Missing.Value, Missing.Value);
-                // Quit runs only on success. If any step above throws, the catch only logs, and
-                // the Excel process and the workbook are left open.
+                oWB = null;
+                // Quit runs here on success. If any step above throws, the finally block closes
+                // the workbook and quits the Excel process.
                 excel.Quit();
+                excel = null;
             }
             catch(OdbcException ex)
             {
@@ -1207,6 +1218,13 @@ namespace JALTELIO.Controllers
             catch (Exception ex)
             {
                 GenClass.WriteToLog("RetailingController(): Index - " + (ex.InnerException ?? ex).Message);
+            }
+            finally
+            {
+                if (oWB != null)
+                    oWB.Close(false, Missing.Value, Missing.Value);
+                if (excel != null)
+                    excel.Quit();
             }
 
         }
@@ -1260,6 +1278,7 @@ namespace JALTELIO.Controllers
             // the try, so the finally block never runs.
             this.connection();
             DataSet dataSet = new DataSet();
+            OdbcConnection conn = null;
             try
             {
                 // A missing account code is sent to the procedure as an empty string.
@@ -1268,7 +1287,7 @@ namespace JALTELIO.Controllers
                     accountCode = "";
                 }
 
-                OdbcConnection conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
+                conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                 LoginRepository lgRepo = new LoginRepository();
                 // The ODBC placeholders are positional. The eight AddWithValue calls below must
                 // stay in the same order as the procedure's parameters, whatever names are given
@@ -1307,9 +1326,11 @@ namespace JALTELIO.Controllers
             }
             finally
             {
-                // This closes the SqlConnection built by connection(), not the OdbcConnection used
+                // This closes the SqlConnection built by connection() and the OdbcConnection used
                 // for the query.
                 con.Close();
+                if (conn != null)
+                    conn.Close();
             }
         }
 

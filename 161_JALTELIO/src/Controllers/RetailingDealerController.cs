@@ -480,6 +480,14 @@ namespace JALTELIO.Controllers
         [HttpGet]
         public virtual ActionResult Download(string file)
         {
+            if (GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
+            if (!Path.GetFileName(file).StartsWith(loginRepository.getUserLoginName() + "_"))
+            {
+                return HttpNotFound();
+            }
             // Path.GetFileName keeps only the last path segment, so the file is always looked up
             // directly inside ~/ExcelFiles.
             string fullPath = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(file));
@@ -489,7 +497,7 @@ namespace JALTELIO.Controllers
         {
             try
             {
-                return File(path, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName);
+                return File(Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(path)), "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName);
             }
             catch (Exception ex)
             { throw ex; }
@@ -516,7 +524,7 @@ namespace JALTELIO.Controllers
 
                     this.changeDescription = "Export to Excel";
                     userRepository.setAuditLog("Retailing:Dealer Wise Reporting", this.changeDescription, null, null, null, null);
-                    string filePath = Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    string filePath = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(fileName));
                     DataSet ds = new DataSet();
                     // This reads Tables[1], not the on-screen rows. If that table is empty,
                     // FirstOrDefault returns null and the next line throws, which the catch logs
@@ -527,7 +535,7 @@ namespace JALTELIO.Controllers
                     {
                         if (columns[i].Contains("{") && columns[i].Contains("}"))
                         {
-                            columns[i] = columns[i].Remove(columns[i].IndexOf('{'), columns[i].IndexOf('}') + 1);
+                            columns[i] = columns[i].Remove(columns[i].IndexOf('{'), columns[i].IndexOf('}') - columns[i].IndexOf('{') + 1);
                         }
                     }
 
@@ -738,7 +746,7 @@ namespace JALTELIO.Controllers
                                     {
                                         if (value.Contains("."))
                                         {
-                                            if (length < 1)
+                                            if (length == 1)
                                             {
                                                 data[rowIndex, colInde] = Convert.ToDecimal(value);
                                             }
@@ -783,12 +791,16 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("TransactionBankController(): RExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;   
+                if (excelApp != null)
+                {
+                    excelApp.Quit();
+                }
                 throw ex;
             }
             finally
             {
-                // Only the references are dropped here. The Excel process is closed by Quit above
-                // only when the export succeeds.
+                // Only the references are dropped here. The Excel process is closed by Quit above,
+                // in the try on success or in the catch on failure.
                 excelApp = null;
                 excelWorkSheet = null;
                 excelWorkbook = null;

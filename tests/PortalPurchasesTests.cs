@@ -102,6 +102,20 @@ public class PortalPurchasesTests
         Assert.Matches(Num("20") + Num("5") + Num("10") + Num("15"), Row(browser.Html, name));
     }
 
+    [Fact]
+    public async Task StockAndSalesListsOnlyTheDealerTicked()
+    {
+        var (dealer, name, item) = MakeDealer();
+        var (other, otherName, otherItem) = MakeDealer();
+        Purchase(dealer, item, "1987-09-03", 7, 1);
+        Purchase(other, otherItem, "1987-09-04", 9, 1);
+        using var browser = await OpenReport("/portal/SNS/TBank?type=ts");
+        await browser.Post("btnView", ("fromDate", "1987-09-01"), ("toDate", "1987-09-30"),
+            ("hidden_dealer", dealer + "," + other), ("hidden_dName", name + "," + otherName), ("dealers", dealer));
+        Assert.Matches(Num("0") + Num("7"), Row(browser.Html, name));
+        Assert.DoesNotContain(otherName, browser.Html);
+    }
+
     // The report's Export to Excel as the user clicks it (the link answers with the file's name, which Download serves):
     // the workbook's rows, each its cells' text joined by '|'.
     static async Task<string> Exported(Browser browser, string download)

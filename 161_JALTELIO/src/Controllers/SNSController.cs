@@ -106,9 +106,9 @@ namespace JALTELIO.Controllers
                 {
                     if (cmd.Equals("ts"))
                     {
-                        // Only cmd "ts" moves on to the report. Because a type is passed, Sns
-                        // clears SelectedAllValues before it reads any filters.
-                        return RedirectToAction("Sns", new { type = "ts", hdnDealerInfoCheck, txtSearchNew, fromDate, toDate, didNew });
+                        // Only cmd "ts" moves on to the report. No type is passed, so Sns keeps
+                        // the SelectedAllValues saved above when it reads the filters.
+                        return RedirectToAction("Sns", new { hdnDealerInfoCheck, txtSearchNew, fromDate, toDate, didNew });
                     }
                 }
 
@@ -383,6 +383,14 @@ namespace JALTELIO.Controllers
         [HttpGet]
         public virtual ActionResult Download(string file)
         {
+            if (Helper.GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
+            if (!Path.GetFileName(file).StartsWith(loginRepository.getUserLoginName() + "_"))
+            {
+                return HttpNotFound();
+            }
             // Path.GetFileName keeps only the last part of the name, so only files directly under
             // ExcelFiles can be served.
             string path = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(file));
@@ -406,7 +414,7 @@ namespace JALTELIO.Controllers
                     changeDescription = "Export to Excel";
                     userRepository.setAuditLog("Retailing", changeDescription);
 
-                    string savePath = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    string savePath = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), System.IO.Path.GetFileName(fileName));
                     List<Dictionary<string, object>> data = ((List<Dictionary<string, Object>>)Session["Data"]);
                     // Column titles come from the keys of the first row. Every row is written in
                     // its own key order, so all rows need the same keys in the same order.
@@ -615,13 +623,14 @@ namespace JALTELIO.Controllers
             {
                 Helper.GenClass.WriteToLog("SnsController(): RExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                CloseExcel(xlWorkBook, xlApp);
                 // The error is logged and stored in ViewBag, then passed on to the caller.
                 throw ex;
             }
             finally
             {
-                // Only the local references are cleared here; Quit is called only when the export
-                // succeeds.
+                // Only the local references are cleared here; Excel is closed in the try or
+                // catch block.
                 xlApp = null;
                 xlWorkSheet = null;
                 xlWorkBook = null;
@@ -648,8 +657,12 @@ namespace JALTELIO.Controllers
                     changeDescription = "Export to Excel";
                     userRepository.setAuditLog("Stock And Sales(SNS)", changeDescription);
 
-                    string savePath = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    string savePath = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), System.IO.Path.GetFileName(fileName));
                     List<Dictionary<string, object>> data = ((List<Dictionary<string, Object>>)Session["Data"]);
+                    if (data.Count == 0)
+                    {
+                        return;
+                    }
                     // Column order comes from the first row's keys, as in RExportToExcel.
                     List<string> keys = new List<string>(data.FirstOrDefault().Keys);
 
@@ -657,7 +670,7 @@ namespace JALTELIO.Controllers
                     {
                         if (keys[i].Contains("{") && keys[i].Contains("}"))
                         {
-                            keys[i] = keys[i].Remove(keys[i].IndexOf('{'), keys[i].IndexOf('}') + 1);
+                            keys[i] = keys[i].Remove(keys[i].IndexOf('{'), keys[i].IndexOf('}') - keys[i].IndexOf('{') + 1);
                         }
                     }
                     xlApp = new Excel.Application();
@@ -938,19 +951,25 @@ namespace JALTELIO.Controllers
             {
                 Helper.GenClass.WriteToLog("SnsController(): SExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                CloseExcel(xlWorkBook, xlApp);
                 // The error is logged and stored in ViewBag, then passed on to the caller.
                 throw ex;
             }
             finally
             {
-                // Only the local references are cleared here; Quit is called only when the export
-                // succeeds.
+                // Only the local references are cleared here; Excel is closed in the try or
+                // catch block.
                 xlApp = null;
                 xlWorkSheet = null;
                 xlWorkBook = null;
                 xlRange = null;
                 xlRange1 = null;
             }
+        }
+        private static void CloseExcel(Excel.Workbook xlWorkBook, Excel.Application xlApp)
+        {
+            try { if (xlWorkBook != null) { xlWorkBook.Close(false, Type.Missing, Type.Missing); } } catch { }
+            try { if (xlApp != null) { xlApp.Quit(); } } catch { }
         }
         /// <summary>
         /// The file is read from ExcelFiles using just the name part of path. fileName is the name

@@ -149,8 +149,10 @@ namespace JALTELIO.Controllers
                 }
                 #endregion
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GenClass.WriteToLog("SSPUsageLogController(): Index() :  " + ex.Message);
+                ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
             }
             return View(SSPData);
         }
@@ -214,8 +216,8 @@ namespace JALTELIO.Controllers
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
             string gridData = (string)Session["Criteria"];
-            Application xlApp;
-            Workbook tWorkBook;
+            Application xlApp = null;
+            Workbook tWorkBook = null;
             Worksheet tSheet;
             Range tRange, tRange1 = null;
             try
@@ -224,7 +226,7 @@ namespace JALTELIO.Controllers
                 {
                     this.changeDescription = "Export to Excel";
                     userRepository.setAuditLog("Usage Log", this.changeDescription, null, null, null, null);
-                    string fullFileName = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    string fullFileName = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), System.IO.Path.GetFileName(fileName));
                     List<Dictionary<string, Object>> dtSource = (List<Dictionary<string, Object>>)Session["Data"];
                     //get the Column names from the first row
                     List<string> ColumnHeader = new List<string>(dtSource.FirstOrDefault().Keys);
@@ -233,7 +235,7 @@ namespace JALTELIO.Controllers
                     {
                         if (ColumnHeader[i].Contains("{") && ColumnHeader[i].Contains("}"))
                         {
-                            ColumnHeader[i] = ColumnHeader[i].Remove(ColumnHeader[i].IndexOf('{'), ColumnHeader[i].IndexOf('}') + 1);
+                            ColumnHeader[i] = ColumnHeader[i].Remove(ColumnHeader[i].IndexOf('{'), ColumnHeader[i].IndexOf('}') - ColumnHeader[i].IndexOf('{') + 1);
                         }
                     }
 
@@ -477,8 +479,12 @@ namespace JALTELIO.Controllers
                         , Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing
                         , XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     tWorkBook.Close(Type.Missing, Type.Missing, Type.Missing);
+                    if (Marshal.IsComObject(tWorkBook)) Marshal.ReleaseComObject(tWorkBook);
+                    tWorkBook = null;
 
                     xlApp.Quit();
+                    if (Marshal.IsComObject(xlApp)) Marshal.ReleaseComObject(xlApp);
+                    xlApp = null;
 
                 }
             }
@@ -490,6 +496,16 @@ namespace JALTELIO.Controllers
             }
             finally
             {
+                if (tWorkBook != null)
+                {
+                    tWorkBook.Close(false, Type.Missing, Type.Missing);
+                    if (Marshal.IsComObject(tWorkBook)) Marshal.ReleaseComObject(tWorkBook);
+                }
+                if (xlApp != null)
+                {
+                    xlApp.Quit();
+                    if (Marshal.IsComObject(xlApp)) Marshal.ReleaseComObject(xlApp);
+                }
                 xlApp = null;
                 tSheet = null;
                 tWorkBook = null;
@@ -504,6 +520,14 @@ namespace JALTELIO.Controllers
         /// <param name="file">File name</param>
         public virtual ActionResult Download(string file)
         {
+            if (GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
+            if (!System.IO.Path.GetFileName(file).StartsWith(loginRepository.getUserLoginName() + "_"))
+            {
+                return HttpNotFound();
+            }
             string filepath = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), System.IO.Path.GetFileName(file));
             return File(filepath,
             "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", file);

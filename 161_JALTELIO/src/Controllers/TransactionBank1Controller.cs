@@ -561,6 +561,14 @@ namespace JALTELIO.Controllers
         [HttpGet]
         public virtual ActionResult Download(string file)
         {
+            if (GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
+            if (!Path.GetFileName(file).StartsWith(loginRepository.getUserLoginName() + "_"))
+            {
+                return HttpNotFound();
+            }
             // Path.GetFileName keeps only the last segment of the requested name, so the file is
             // always looked up directly inside ~/ExcelFiles.
             string fullPath = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(file));
@@ -595,7 +603,7 @@ namespace JALTELIO.Controllers
 
                     userRepository.setAuditLog("Retailing", changeDescription, null, null, null, null);
 
-                    xlFile = Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    xlFile = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(fileName));
 
                     var dataList = (List<Dictionary<string, object>>)Session["Data"];
 
@@ -928,7 +936,7 @@ namespace JALTELIO.Controllers
                                 {
                                     if (valueString.Contains("."))
                                     {
-                                        if (count<1)
+                                        if (count == 1)
                                         {
                                             values[rowcount, colcount] = Convert.ToDecimal(valueString);
                                         }
@@ -987,15 +995,23 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("TransactionBankController(): RExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                if (exApp != null)
+                {
+                    try { exApp.Quit(); } catch { }
+                }
                 // The error goes to the log and is then rethrown to the caller; "throw ex" resets
                 // the stack trace.
                 throw ex;
             }
             finally
             {
-                // Only the managed references are cleared here. The COM objects are not released
-                // with Marshal.ReleaseComObject, so an Excel process can keep running after a
-                // failure.
+                // The COM objects are released with Marshal.ReleaseComObject before the managed
+                // references are cleared.
+                if (obRange != null && Marshal.IsComObject(obRange)) Marshal.ReleaseComObject(obRange);
+                if (exRange != null && Marshal.IsComObject(exRange)) Marshal.ReleaseComObject(exRange);
+                if (exSheet != null && Marshal.IsComObject(exSheet)) Marshal.ReleaseComObject(exSheet);
+                if (exBook != null && Marshal.IsComObject(exBook)) Marshal.ReleaseComObject(exBook);
+                if (exApp != null && Marshal.IsComObject(exApp)) Marshal.ReleaseComObject(exApp);
                 exApp = null;
                 exSheet = null;
                 exBook = null;
@@ -1030,7 +1046,7 @@ namespace JALTELIO.Controllers
 
                     userRepository.setAuditLog("Stock And Sales(SNS)", changeDescription, null, null, null, null);
 
-                    xlFile = Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    xlFile = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(fileName));
 
                     var dataList = (List<Dictionary<string, object>>)Session["Data"];
 

@@ -237,7 +237,7 @@ namespace JALTELIO.Controllers
 
                             var allData = (List<Dictionary<string, object>>)Session["AllData"];
                             List<Dictionary<string, object>> lstsearchResult = new List<Dictionary<string, object>>();
-                            foreach (var item in allData)
+                            foreach (var item in allData ?? new List<Dictionary<string, object>>())
                             {
                                 foreach (KeyValuePair<string, object> prop in item.Where(m => (m.Key.Contains("Days Since Last Upload")) && (m.Value != null) && (!m.Value.Equals("NA")) && ((Convert.ToInt64(m.Value) >= noOfDays))))
                                 {
@@ -315,6 +315,14 @@ namespace JALTELIO.Controllers
         [HttpGet]
         public virtual ActionResult Download(string file)
         {
+            if (GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
+            if (!Path.GetFileName(file).StartsWith(loginRepository.getUserLoginName() + "_"))
+            {
+                return HttpNotFound();
+            }
             string baseFolder = Path.GetFullPath(Server.MapPath("~/ExcelFiles"));
             string fullPath = Path.GetFullPath(Path.Combine(baseFolder, file));
             string basePrefix = baseFolder.EndsWith(Path.DirectorySeparatorChar.ToString()) ? baseFolder : baseFolder + Path.DirectorySeparatorChar;
@@ -337,7 +345,7 @@ namespace JALTELIO.Controllers
                     changeDescription = "Export to Excel";
                     userRepository.setAuditLog("Upload-Status", changeDescription, null, null, null, null);
                     Color newRowColor;
-                    string path = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    string path = System.IO.Path.Combine(Server.MapPath("~/ExcelFiles"), System.IO.Path.GetFileName(fileName));
                     List<Dictionary<string, object>> lstGetUploadStatusDatas = (List<Dictionary<string, object>>)Session["Data"];
                     List<string> strColumns = new List<string>(lstGetUploadStatusDatas.FirstOrDefault().Keys);
 
@@ -578,7 +586,7 @@ namespace JALTELIO.Controllers
                         i2 = 0;
                         foreach (KeyValuePair<string, object> prop in item)
                         {
-                            if (!string.IsNullOrEmpty(Convert.ToString(prop)))
+                            if (!string.IsNullOrEmpty(Convert.ToString(prop.Value)))
                             {
                                 stringColumnToExport = prop.Value.ToString();
                                 if (prop.Key.ToLower() == "supervisor" && !string.IsNullOrEmpty(stringColumnToExport))
@@ -590,7 +598,7 @@ namespace JALTELIO.Controllers
                                 {
                                     if (stringColumnToExport.Contains("."))
                                     {
-                                        if (dotCount < 1)
+                                        if (dotCount == 1)
                                         {
                                             objData[i1, i2] = Convert.ToDecimal(stringColumnToExport);
                                         }
@@ -693,6 +701,10 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("UploadStatusController(): ExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                if (excel != null)
+                {
+                    excel.Quit();
+                }
                 throw ex;
             }
             finally
@@ -708,7 +720,7 @@ namespace JALTELIO.Controllers
         {
             try
             {
-                return File(path, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName);
+                return File(Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(path)), "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName);
             }
             catch (Exception ex)
             {
@@ -914,6 +926,7 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("DealerController(): ExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                throw;
             }
         }
         protected static string ColumnIndexToColumnLetter(int colIndex)

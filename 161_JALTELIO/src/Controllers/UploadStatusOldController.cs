@@ -312,6 +312,14 @@ namespace JALTELIO.Controllers
         [HttpGet]
         public virtual ActionResult Download(string file)
         {
+            if (GenClass.isSessionExpire())
+            {
+                return RedirectToAction("Login", "Account");
+            }
+            if (!Path.GetFileName(file).StartsWith(loginRepository.getUserLoginName() + "_"))
+            {
+                return HttpNotFound();
+            }
             var baseFolder = Path.GetFullPath(Server.MapPath("~/ExcelFiles")).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
             var filepath = Path.GetFullPath(Path.Combine(baseFolder, file));
             if (!filepath.StartsWith(baseFolder, StringComparison.OrdinalIgnoreCase))
@@ -324,7 +332,7 @@ namespace JALTELIO.Controllers
 
         public void ExportToExcel(string fileName, string reportTitle, string criteria, string period)
         {
-            Excel.Application xlApp;
+            Excel.Application xlApp = null;
             Excel.Workbook xlWorkBook;
             Excel.Worksheet xlWorkSheet;
             Excel.Range fr;
@@ -335,13 +343,13 @@ namespace JALTELIO.Controllers
                 {
                     changeDescription = "Export to Excel";
                     userRepository.setAuditLog("Upload-Status", changeDescription);
-                    var path = Path.Combine(Server.MapPath("~/ExcelFiles"), fileName);
+                    var path = Path.Combine(Server.MapPath("~/ExcelFiles"), Path.GetFileName(fileName));
                     List<Dictionary<string, object>> lst = (List<Dictionary<string, object>>)Session["Data"];
                     List<string> listHeaders = new List<string>(lst.FirstOrDefault().Keys);
                     for (int i = 0; i < listHeaders.Count; i++)
                     {
                         if (listHeaders[i].Contains("{") && listHeaders[i].Contains("}"))
-                            listHeaders[i] = listHeaders[i].Remove(listHeaders[i].IndexOf('{'), listHeaders[i].IndexOf('}') + 1);
+                            listHeaders[i] = listHeaders[i].Remove(listHeaders[i].IndexOf('{'), listHeaders[i].IndexOf('}') - listHeaders[i].IndexOf('{') + 1);
                     }
                     xlApp = new Excel.Application();
                     xlApp.DisplayAlerts = false;
@@ -565,7 +573,7 @@ namespace JALTELIO.Controllers
                         bint = 0;
                         foreach (KeyValuePair<string, object> item in datarow)
                         {
-                            if (!string.IsNullOrEmpty(Convert.ToString((item))))
+                            if (!string.IsNullOrEmpty(Convert.ToString((item.Value))))
                             {
                                 strRowValue = item.Value.ToString();
                                 if (IsNumber(strRowValue))
@@ -653,6 +661,11 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("UploadStatusController(): ExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                if (xlApp != null)
+                {
+                    xlApp.Quit();
+                    if (Marshal.IsComObject(xlApp)) Marshal.ReleaseComObject(xlApp);
+                }
                 throw ex;
             }
             finally
@@ -670,6 +683,11 @@ namespace JALTELIO.Controllers
         {
             try
             {
+                var baseFolder = Path.GetFullPath(Server.MapPath("~/ExcelFiles")).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                if (!Path.GetFullPath(path).StartsWith(baseFolder, StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new HttpException(404, "File not found");
+                }
                 return File(path, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",fileName);
 
             }
@@ -878,6 +896,7 @@ namespace JALTELIO.Controllers
             {
                 GenClass.WriteToLog("DealerController(): ExportToExcel() :  " + ex.Message);
                 ViewBag.ErrorMsg = "Error Occured : " + ex.Message;
+                throw;
             }
         }
         public bool IsNumber(String strValue)

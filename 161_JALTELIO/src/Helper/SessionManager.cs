@@ -40,8 +40,7 @@ namespace JALTELIO.Helper
             }
         }
         /// <summary>
-        /// ID shares the "ID" slot with the CurrentUserSessionId setter, so setting either
-        /// overwrites the other.
+        /// ID is stored in its own "ID" slot.
         /// </summary>
         public static string ID
         {
@@ -93,9 +92,9 @@ namespace JALTELIO.Helper
         }
         public static string CurrentUserSessionId
         {
-            // Returns ASP.NET's own session id, not the value stored by the setter.
-            get { return HttpContext.Current.Session.SessionID; }
-            set { HttpContext.Current.Session["ID"] = value; }
+            // Returns the value stored by the setter, or ASP.NET's own session id when none is stored.
+            get { return HttpContext.Current.Session["CurrentUserSessionId"] != null ? Convert.ToString(HttpContext.Current.Session["CurrentUserSessionId"]) : HttpContext.Current.Session.SessionID; }
+            set { HttpContext.Current.Session["CurrentUserSessionId"] = value; }
         }
         public static int currentUsersSecurityQuestionID
         {

@@ -514,7 +514,7 @@ namespace JALTELIO.Repository
         /// <summary>
         /// Dealer suggestions matched on the "Name(ERPCode)" text shown to the user. Type "3" users
         /// see only their own distributor, and everyone else is limited to the distributors
-        /// returned by fnGetDistributorOfUser for the fixed argument. If Distributor or ERPCode is
+        /// returned by fnGetDistributorOfUser for userId. If Distributor or ERPCode is
         /// NULL, the concatenation is NULL and the row never matches.
         /// </summary>
         public List<Dictionary<string, object>> getDealerName(string searchString, string userType, string userId)
@@ -540,7 +540,8 @@ namespace JALTELIO.Repository
                 }
                 else
                 {
-                    query += " and distributorid in (select DistributorId from fnGetDistributorOfUser('000000000000001')) ";
+                    query += " and distributorid in (select DistributorId from fnGetDistributorOfUser(@userId)) ";
+                    cmd.Parameters.AddWithValue("@userId", userId ?? string.Empty);
                 }
                 cmd.CommandText = query;
                 List<Dictionary<string, object>> rows = DataClass.Read(cmd.ExecuteReader());

@@ -331,11 +331,22 @@ namespace JALTELIO.Repository
             DataSet resultDataSet = new DataSet();
             System.Data.Odbc.OdbcDataAdapter odbcAdapter = new System.Data.Odbc.OdbcDataAdapter(query, odbcCon);
             odbcAdapter.SelectCommand.CommandTimeout = 0;
-            odbcCon.Open();
-            var reader = odbcAdapter.SelectCommand.ExecuteReader();
-            con.Open();
-            dictresult = DataClass.Read((DbDataReader)reader);
-            return dictresult;
+            try
+            {
+                odbcCon.Open();
+                var reader = odbcAdapter.SelectCommand.ExecuteReader();
+                connection();
+                con.Open();
+                dictresult = DataClass.Read((DbDataReader)reader);
+                reader.Close();
+                return dictresult;
+            }
+            finally
+            {
+                if (con != null)
+                    con.Close();
+                odbcCon.Close();
+            }
         }
 
 
@@ -372,8 +383,15 @@ namespace JALTELIO.Repository
             cmd.Parameters.AddWithValue("@SaleDistDiv", SessionManager.TypeSalesDistDivision);
             cmd.CommandType = System.Data.CommandType.StoredProcedure;
             cmd.CommandTimeout = 0;
-            con.Open();
-            return DataClass.Read((DbDataReader)cmd.ExecuteReader());
+            try
+            {
+                con.Open();
+                return DataClass.Read((DbDataReader)cmd.ExecuteReader());
+            }
+            finally
+            {
+                con.Close();
+            }
         }
     }
 }

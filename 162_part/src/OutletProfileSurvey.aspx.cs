@@ -274,6 +274,10 @@ public partial class OutletProfileSurvey : System.Web.UI.Page
                 Session["EvaluationQuestionAnswersMasterID"] = strEvaluationQuestionAnsMasterId;
                 isEdit = true;
             }
+            else if (!IsPostBack)
+            {
+                Session.Remove("EvaluationQuestionAnswersMasterID");
+            }
 
             //Getting Name of the Question and Description
             strQuery = "select QuestionHeading,Isnull(Descreption,'') as Descreption,QuestionId,Isnull(ParentId,0) as ParentId,Sequence,ControlType,DataValue,IsComments,Required,DataType,cast(isnull(GroupQuestionId,'0') as varchar) as GroupQuestionId from EvaluationQuestionMaster,EvaluationQuestionMapping where EvaluationQuestionMaster.Id = EvaluationQuestionMapping.QuestionId and EvaluationQuestionMaster.EvaluationMasterID = " + EvaluationMasterID + "  and QuestionId not in(" + strPriAndSecQuestion + ") order by sequence";
@@ -1250,7 +1254,10 @@ public partial class OutletProfileSurvey : System.Web.UI.Page
             strQuery = "select QuestionHeading,Descreption,QuestionId,Isnull(ParentId,0) as ParentId,Sequence,ControlType,DataValue,IsComments,Required from EvaluationQuestionMaster,EvaluationQuestionMapping where EvaluationQuestionMaster.Id = EvaluationQuestionMapping.QuestionId and EvaluationQuestionMaster.EvaluationMasterID = " + EvaluationMasterID + " ";
             DataSet dsWizard = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "EvaluationData", strQuery);
 
-            strParentID = Convert.ToString(dsWizard.Tables[0].Rows[WizardActiveIndex]["ParentId"]);
+            if (string.IsNullOrEmpty(strParentID))
+            {
+                strParentID = Convert.ToString(dsWizard.Tables[0].Rows[WizardActiveIndex]["ParentId"]);
+            }
             DataRow[] drWizardSave = dsWizard.Tables[0].Select("ParentId ='" + strParentID + "'");
 
             if (drWizardSave.Length > 0)
@@ -1344,6 +1351,7 @@ public partial class OutletProfileSurvey : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("OutletProfileSurvey.aspx.cs:SaveDataOfWizardControl()", ex.ToString());
+            throw;
         }
 
         return dt;
@@ -1496,7 +1504,7 @@ public partial class OutletProfileSurvey : System.Web.UI.Page
                 Session["EvaluationQuestionAnswersMasterID"] = intEvaluationQuestionAnswersMasterID;
 
                 strQuery = "Insert into EvaluationQuestionAnswersMaster(ID,EvaluatorID, UserId,CreatedDate,ModifiedDate,EvaluationComplete,Latitude,Longitude,EvaluationMasterID) " +
-                           "values(" + intEvaluationQuestionAnswersMasterID + ",'" + strLoginID + "','" + strLoginID + "',getdate(),getdate(),0,'" + EscapeSql(strLatitude) + "','" + EscapeSql(strLongitude) + "','" + Convert.ToInt32((string)Session["EvaluationMasterID"]) + "')";
+                           "values(" + intEvaluationQuestionAnswersMasterID + ",'" + strLoginID + "','" + strLoginID + "',getdate(),getdate(),0,'" + EscapeSql(strLatitude) + "','" + EscapeSql(strLongitude) + "','" + intEvaluationMasterID + "')";
 
                 bool blnUpdate = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 if (!blnUpdate)
@@ -1517,7 +1525,7 @@ public partial class OutletProfileSurvey : System.Web.UI.Page
 
                 if (strQueryID1 == "0")
                 {
-                    strQuery = "Insert into EvaluationQuestionAnswersDetails(EvaluationQuestionAnswersMasterID,QuestionID,Answers,EvaluationMasterID) values(" + intEvaluationQuestionAnswersMasterID + ",'" + dtStepData.Rows[j]["QuestionID"].ToString() + "','" + EscapeSql(dtStepData.Rows[j]["ColumnValue"].ToString()) + "','" + Convert.ToInt32((string)Session["EvaluationMasterID"]) + "')";
+                    strQuery = "Insert into EvaluationQuestionAnswersDetails(EvaluationQuestionAnswersMasterID,QuestionID,Answers,EvaluationMasterID) values(" + intEvaluationQuestionAnswersMasterID + ",'" + dtStepData.Rows[j]["QuestionID"].ToString() + "','" + EscapeSql(dtStepData.Rows[j]["ColumnValue"].ToString()) + "','" + intEvaluationMasterID + "')";
                 }
                 else
                 {

@@ -94,6 +94,7 @@ public partial class AddEditNode : System.Web.UI.Page
         {
             levelName = rdr["LevelName"].ToString();
         }
+        rdr.Close();
         Sql="";
 
         Sql = "Select Alias from subgroupmaster where id='" + safeId + "'";
@@ -102,8 +103,9 @@ public partial class AddEditNode : System.Web.UI.Page
         {
             Alias = rdr1["Alias"].ToString();
         }
+        rdr1.Close();
         string Loc = "AddNewArea.aspx?ID=" + id + "&Name=" + Name + "&ParentId=" + ParentId + "&Alias=" + Alias + "&LevelId=" + levelName;
-        string s = @"<Script language=javascript>mywin=window.open('','AddNewArea','status=no,scrollbars=0,width=500,height=200,location=center,top=125');mywin.location.href='" + Loc + "';mywin.focus();</script>";
+        string s = @"<Script language=javascript>mywin=window.open('','AddNewArea','status=no,scrollbars=0,width=500,height=200,location=center,top=125');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(Loc) + "';mywin.focus();</script>";
         Response.Write(s);
     }
     protected void btnAdd_Click(object sender, EventArgs e)
@@ -111,7 +113,7 @@ public partial class AddEditNode : System.Web.UI.Page
         Alias = "";
         Name = "";
         string Loc = "AddNewArea.aspx?ID=&Name=" + Name + "&ParentId=" + id + "&Alias=" + Alias + "&LevelId=" + levelName;
-        string s = @"<Script language=javascript>mywin=window.open('','AddNewArea','status=no,scrollbars=0,width=500,height=200,location=center,top=125');mywin.location.href='" + Loc + "';mywin.focus();</script>";
+        string s = @"<Script language=javascript>mywin=window.open('','AddNewArea','status=no,scrollbars=0,width=500,height=200,location=center,top=125');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(Loc) + "';mywin.focus();</script>";
         Response.Write(s);
 
     }

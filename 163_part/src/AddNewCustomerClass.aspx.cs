@@ -70,9 +70,16 @@ private void Page_Load(object sender, System.EventArgs e)
             reader = customerClass.GetBrandName(connectionString, Group, Id);
 			// The result of Read is not checked, so the two fields below are filled from the first
 			// row returned for this Group and Id.
+			try
+			{
 			reader.Read();
 			txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
 			txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+			}
+			finally
+			{
+				reader.Close();
+			}
 
 		}
 

@@ -971,7 +971,7 @@ namespace pridaTia
                 if (fuBrowseExcel.PostedFile.FileName != "")
                 {
                     IsExcelUpload = true;
-                    newFileName = System.IO.Path.GetFileName(fuBrowseExcel.PostedFile.FileName);
+                    newFileName = Guid.NewGuid().ToString("N") + (System.IO.Path.GetExtension(fuBrowseExcel.PostedFile.FileName).ToLower() == ".xlsx" ? ".xlsx" : ".xls");
                     strFileNameWithPath = Server.MapPath("ManualExcelSheet") + "\\" + newFileName;
                     fuBrowseExcel.PostedFile.SaveAs(strFileNameWithPath);
 
@@ -1399,17 +1399,32 @@ namespace pridaTia
         public static void SaveAsExcel(string strFilePath)
         {
             Microsoft.Office.Interop.Excel.Application app = new ApplicationClass();
-
-            app.SheetsInNewWorkbook = 1;
-            Workbook workbook = app.Workbooks.Open(strFilePath);
-            app.DisplayAlerts = false;
-            Worksheet wss = (Worksheet)workbook.Sheets["Data"];
-            wss.Visible = XlSheetVisibility.xlSheetVisible;
-            workbook.SaveAs(strFilePath, XlFileFormat.xlWorkbookNormal, System.Type.Missing, System.Type.Missing, false, false, XlSaveAsAccessMode.xlNoChange, XlSaveConflictResolution.xlLocalSessionChanges, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
-            app.DisplayAlerts = true;
-            workbook.Close(true, strFilePath);
-            app.Workbooks.Close();
-            app.Quit();
+            Workbook workbook = null;
+            Worksheet wss = null;
+            try
+            {
+                app.SheetsInNewWorkbook = 1;
+                workbook = app.Workbooks.Open(strFilePath);
+                app.DisplayAlerts = false;
+                wss = (Worksheet)workbook.Sheets["Data"];
+                wss.Visible = XlSheetVisibility.xlSheetVisible;
+                workbook.SaveAs(strFilePath, XlFileFormat.xlWorkbookNormal, System.Type.Missing, System.Type.Missing, false, false, XlSaveAsAccessMode.xlNoChange, XlSaveConflictResolution.xlLocalSessionChanges, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+                app.DisplayAlerts = true;
+                workbook.Close(true, strFilePath);
+                app.Workbooks.Close();
+            }
+            finally
+            {
+                app.DisplayAlerts = false;
+                app.Quit();
+                foreach (object comObject in new object[] { wss, workbook, app })
+                {
+                    if (comObject != null && System.Runtime.InteropServices.Marshal.IsComObject(comObject))
+                    {
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(comObject);
+                    }
+                }
+            }
         }
 
 

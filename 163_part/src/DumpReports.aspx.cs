@@ -14,6 +14,7 @@ using System.Text;
 using System.Collections.Generic;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Data.OleDb;
+using System.Runtime.InteropServices;
 
 public partial class DumpReports : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
@@ -898,7 +899,7 @@ public partial class DumpReports : System.Web.UI.Page, System.Web.SessionState.I
             if (fuBrowseExcel.PostedFile.FileName != "")
             {
                 IsExcelUpload = true;
-                string fileName = Path.GetFileName(fuBrowseExcel.PostedFile.FileName);
+                string fileName = Guid.NewGuid().ToString("N") + (Path.GetExtension(fuBrowseExcel.PostedFile.FileName).ToLower() == ".xlsx" ? ".xlsx" : ".xls");
                 string path = Server.MapPath("ManualExcelSheet") + "\\" + fileName;
                 Path.ChangeExtension(path, ".xls");
                 fuBrowseExcel.PostedFile.SaveAs(path);
@@ -1348,23 +1349,35 @@ public partial class DumpReports : System.Web.UI.Page, System.Web.SessionState.I
     public void SaveAsExcel(string strFilePath)
     {
         Excel.Application xla = new Excel.ApplicationClass();
-        xla.SheetsInNewWorkbook = 1;
+        Excel.Workbook workbook = null;
+        Excel.Worksheet xlWorkSheet = null;
         object missValue = System.Reflection.Missing.Value;
-        Excel.Workbook workbook = xla.Workbooks.Open(strFilePath, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue);
+        try
+        {
+            xla.SheetsInNewWorkbook = 1;
+            workbook = xla.Workbooks.Open(strFilePath, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue, missValue);
 
-        xla.DisplayAlerts = false;
+            xla.DisplayAlerts = false;
 
 
-        Excel.Worksheet xlWorkSheet = (Excel.Worksheet)workbook.Sheets["Data"];
+            xlWorkSheet = (Excel.Worksheet)workbook.Sheets["Data"];
 
-        xlWorkSheet.Visible = Excel.XlSheetVisibility.xlSheetVisible;
+            xlWorkSheet.Visible = Excel.XlSheetVisibility.xlSheetVisible;
 
-        //Save the Workbook and quit Excel.
-        workbook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, missValue, missValue, false, false, Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges, missValue, missValue, missValue, missValue);
-        xla.DisplayAlerts = true;
-        workbook.Close(true, strFilePath, missValue);
-        xla.Workbooks.Close();
-        xla.Quit();
+            //Save the Workbook and quit Excel.
+            workbook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, missValue, missValue, false, false, Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges, missValue, missValue, missValue, missValue);
+            xla.DisplayAlerts = true;
+            workbook.Close(true, strFilePath, missValue);
+            xla.Workbooks.Close();
+        }
+        finally
+        {
+            if (xlWorkSheet != null) Marshal.ReleaseComObject(xlWorkSheet);
+            if (workbook != null) Marshal.ReleaseComObject(workbook);
+            xla.DisplayAlerts = false;
+            xla.Quit();
+            Marshal.ReleaseComObject(xla);
+        }
     }
 
     private string FindNameById(string ControlName, string ControlValue)

@@ -185,6 +185,7 @@ namespace pridaTia
                             lblRecentCriteria.Text = dr["criteria"].ToString();
                             RecentReportParameter = dr["parameter"].ToString();
                         }
+                        dr.Close();
                         btnDisplay_Click(sender, e);
                     }
                 }

@@ -87,6 +87,7 @@ public partial class MonthlyPlanAchive : System.Web.UI.Page
                         lblRecentCriteria.Text = odbcDR["criteria"].ToString();
                         RecentReportParameter = odbcDR["parameter"].ToString();
                     }
+                    odbcDR.Close();
                     btnDisplay_Click(sender, e);
                 }
             }
@@ -165,7 +166,7 @@ public partial class MonthlyPlanAchive : System.Web.UI.Page
 
                     OdbcCommand cmdArea = new OdbcCommand("select name from subgroupmaster where id=?", conn);
                     cmdArea.Parameters.AddWithValue("@id", custName ?? "");
-                    areaName = cmdArea.ExecuteScalar().ToString();
+                    areaName = Convert.ToString(cmdArea.ExecuteScalar());
                     Session["rptCriteria"] = "Area :" + areaName;
 
                     lblRecentCriteria.Text = "";

@@ -87,7 +87,7 @@ public partial class NewItemLink : System.Web.UI.Page
             }
             strSql = "insert into SelsalixAuditLog_" + strYear + "" +
                                    "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) " +
-                                   "values('" + EscapeSql(Userids) + "','',getdate(),'" + System.IO.Path.GetFileName(Request.Path) + "','" + EscapeSql(ChangeDescription) + "'," +
+                                   "values('" + EscapeSql(Userids) + "','',getdate(),'" + EscapeSql(System.IO.Path.GetFileName(Request.Path)) + "','" + EscapeSql(ChangeDescription) + "'," +
                                    "'','','','" + Session["IPAddress"] + "','" + Session.SessionID + "')";
 
 
@@ -123,7 +123,7 @@ public partial class NewItemLink : System.Web.UI.Page
 
             strSql = "insert into SelsalixAuditLog_" + strYear + "" +
                                    "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) " +
-                                   "values('" + EscapeSql(Userids) + "','" + EscapeSql(MasterId) + "',getdate(),'" + System.IO.Path.GetFileName(Request.Path) + "','" + EscapeSql(ChangeDescription) + "'," +
+                                   "values('" + EscapeSql(Userids) + "','" + EscapeSql(MasterId) + "',getdate(),'" + EscapeSql(System.IO.Path.GetFileName(Request.Path)) + "','" + EscapeSql(ChangeDescription) + "'," +
                                    "'" + EscapeSql(OperationType) + "','" + EscapeSql(OldValue) + "','" + EscapeSql(NewValue) + "','" + Session["IPAddress"] + "','" +
                                    Session.SessionID + "')";
             genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strSql);

@@ -58,7 +58,7 @@ public partial class DownloadSchemeTemplate : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            exp.WriteToLog("DownloadSchemeTemplate : LoadBrand", ex.InnerException.Message);
+            exp.WriteToLog("DownloadSchemeTemplate : LoadBrand", ex.ToString());
             lblErrorMsg.Text = "Error while loading Brand.";
         }
     }
@@ -118,7 +118,7 @@ public partial class DownloadSchemeTemplate : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            exp.WriteToLog("DownloadSchemeTemplate : btnScheme_Click", ex.InnerException.Message);
+            exp.WriteToLog("DownloadSchemeTemplate : btnScheme_Click", ex.ToString());
             lblErrorMsg.Text = "Error while loading Scheme.";
         }
     }
@@ -485,6 +485,7 @@ public partial class DownloadSchemeTemplate : System.Web.UI.Page
                         else if (dsTemplateColumns.Tables[0].Rows[j]["BaseTable"].ToString().ToUpper() == "SCHEMESLABS")
                         {
                             RowReportingControllValue1 = string.Empty;
+                            strcolumnname = string.Empty;
                             if (dsSchemeSlb.Tables.Count > 0 && dsSchemeSlb.Tables[0].Rows.Count > 0)
                             {
                                 for (int slabidx = 0; slabidx < dsSchemeSlb.Tables[0].Rows.Count; slabidx++)
@@ -573,7 +574,7 @@ public partial class DownloadSchemeTemplate : System.Web.UI.Page
                 strBufferLine = "";
                 for (int i = 0; i < dtData.Columns.Count; i++)
                 {
-                    strBufferLine = strBufferLine + dr[i].ToString() + ",";
+                    strBufferLine = strBufferLine + Export.CsvField(dr[i].ToString()) + ",";
                 }
                 if (strBufferLine.Length > 0)
                 {

@@ -81,9 +81,10 @@ public partial class Addlink
             {
                 trans.Rollback();
             }
-            // OdbcException is logged and not rethrown, so the caller is not told that the unlink
+            // OdbcException is logged and rethrown, so the caller is told that the unlink
             // failed.
             exp.WriteToLog("AddLink Class, Delete_CustomerLink Function", ex.ToString());
+            throw;
         }
         finally
         {

@@ -107,6 +107,7 @@ public partial class Addlink
             // The transaction is null if the failure happened before BeginTransaction, and then
             // there is nothing to roll back.
             if (dbTrans != null) dbTrans.Rollback();
+            throw;
         }
         finally
         {

@@ -122,8 +122,9 @@ public partial class Addlink
 
         catch (OdbcException Ex)
         {
-            // Only ODBC errors are caught; whatever text was built before is returned.
+            // Only ODBC errors are caught; an empty result is returned.
             exp.WriteToLog("AddLink Class, fnCheckAvailability Function", Ex.Message.ToString());
+            RetVal = "";
         }
         finally
         {

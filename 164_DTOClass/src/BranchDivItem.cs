@@ -101,6 +101,7 @@ public class BranchDivItem
         catch (Exception ex)
         {
             exp.WriteToLog("BranchDivItem Class, Update ", ex.Message);
+            throw;
         }
         finally
         {
@@ -122,12 +123,16 @@ public class BranchDivItem
             conn.Open();
             HttpContext.Current.Session["ErrorPosition"] = "After Connection Open";
             cmd = new OdbcCommand(query, conn);
-            rdr = cmd.ExecuteReader();
+            rdr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             HttpContext.Current.Session["ErrorPosition"] = "After ExecuteReader";            
         }
         catch (Exception ex)
         {
             exp.WriteToLog("BranchDivItem Class, Filling Drop Down ", ex.Message);
+            if (conn != null && conn.State == ConnectionState.Open)
+            {
+                conn.Close();
+            }
         }        
         return rdr;
     }
@@ -258,7 +263,7 @@ public class BranchDivItem
             
             DataRelation drel = ds.Relations.Add("BrandRelDesc", ds.Tables["Branch"].Columns["id"], ds.Tables["BranchDivisionItem"].Columns["branchid"], false);
             HttpContext.Current.Session["ErrorPosition"] = "After Adding Brand Relation";
-            DataRelation drel1 = ds.Relations.Add("DivisionRelDesc", ds.Tables["Division"].Columns["id"], ds.Tables["BranchDivisionItem"].Columns["divisionid"]);
+            DataRelation drel1 = ds.Relations.Add("DivisionRelDesc", ds.Tables["Division"].Columns["id"], ds.Tables["BranchDivisionItem"].Columns["divisionid"], false);
             HttpContext.Current.Session["ErrorPosition"] = "After Adding Division Relation";
 
             foreach (DataRow bd in ds.Tables["BranchDivisionItem"].Rows)

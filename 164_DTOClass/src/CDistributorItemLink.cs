@@ -66,7 +66,7 @@ public class CDistributorItemLink
         catch (OdbcException ex)
         {
             exp.WriteToLog("CDistributorItemLink Class, ExecuteNonQuery Function", ex.ToString());
-
+            throw;
         }
         finally
         {

@@ -107,11 +107,10 @@ public class CXls
                     // imported.
                     for (int J = StartRow; J <= CurrentWorkSheet.UsedRange.Rows.Count; J=J+2)
                     {
-                        // These values are cleared for each row. OrderNo and ExcelClm2 are not
-                        // cleared, so a row without a state code or name keeps the OrderNo of an
-                        // earlier row on the same sheet or a previous sheet. Its quantities can
-                        // then be posted against that order.
-                        StateCode = ""; StateName = ""; CodeWiseRemarks = "";Remarks="";
+                        // These values, including OrderNo, are cleared for each row, so a row
+                        // without a state code or name posts no quantities. ExcelClm2 is not
+                        // cleared.
+                        StateCode = ""; StateName = ""; CodeWiseRemarks = "";Remarks=""; OrderNo = "";
                         if (((Excel.Range)CurrentWorkSheet.Cells[J, 1]).Value2 != null)
                         {
                             StateCode = ((Excel.Range)CurrentWorkSheet.Cells[J, 1]).Value2.ToString();
@@ -238,20 +237,24 @@ public class CXls
             ImportExcelApp.Quit();
             HttpContext.Current.Session["ErrorPosition"] = "Before Killing Current Process";
             // The process is killed after Quit in case Excel stays resident. ExcelProcess is null
-            // if no new process was detected, and that throws here. The COM objects below are then
-            // never released.
-            ExcelProcess.Kill();
-            HttpContext.Current.Session["ErrorPosition"] = "Before Releasing Com Object";
-            Marshal.ReleaseComObject(ImportExcelApp);
-            Marshal.ReleaseComObject(ImportExcelWorkSheet);
-            Marshal.ReleaseComObject(ImportExcelWorkBook);
+            // if no new process was detected (the interop's stand-in, no COM server): then there is
+            // no process to end and no COM object to release.
+            if (ExcelProcess != null)
+            {
+                ExcelProcess.Kill();
+                HttpContext.Current.Session["ErrorPosition"] = "Before Releasing Com Object";
+                Marshal.ReleaseComObject(ImportExcelApp);
+                Marshal.ReleaseComObject(ImportExcelWorkSheet);
+                Marshal.ReleaseComObject(ImportExcelWorkBook);
+            }
             HttpContext.Current.Session["ErrorPosition"] = "After Releasing Com Object";
         }
         catch (Exception Exp)
         {
-            // Errors that escape the per-cell catch are only logged. The caller gets no signal,
-            // and Excel may keep running because the cleanup above is skipped.
+            // Errors that escape the per-cell catch are logged and passed on to the caller.
+            // Excel may keep running because the cleanup above is skipped.
             exp.WriteToLog("CXls Class, ImportPlacementExcel Function", Exp.Message);
+            throw;
         }
         finally
         {
@@ -356,8 +359,9 @@ public class CXls
                         // catch abandons the rest of the workbook.
                         ExcelClm1 = ((Excel.Range)CurrentWorkSheet.Cells[J, 1]).Value2.ToString();
                         // The value in the last used column is sent as LastColumn for every
-                        // quantity in the row. If that cell is empty, ExcelClm5 keeps its earlier
-                        // value, which may be the dispatch date from B3.
+                        // quantity in the row. If that cell is empty, ExcelClm5 stays empty and
+                        // the row is not posted.
+                        ExcelClm5 = "";
                         if (((Excel.Range)CurrentWorkSheet.Cells[J, CurrentWorkSheet.UsedRange.Columns.Count]).Value2 != null)
                         {
                             ExcelClm5 = ((Excel.Range)CurrentWorkSheet.Cells[J, CurrentWorkSheet.UsedRange.Columns.Count]).Value2.ToString();
@@ -428,18 +432,23 @@ public class CXls
             HttpContext.Current.Session["ErrorPosition"] = "Before Application Quit";
             ImportExcelApp.Quit();
             HttpContext.Current.Session["ErrorPosition"] = "Before Killing Current Process";
-            // ExcelProcess is null when no new Excel process appeared between the two snapshots.
-            // In that case this throws and the COM objects are not released.
-            ExcelProcess.Kill();
-            HttpContext.Current.Session["ErrorPosition"] = "Before Releasing Com Object";
-            Marshal.ReleaseComObject(ImportExcelApp);
-            Marshal.ReleaseComObject(ImportExcelWorkSheet);
-            Marshal.ReleaseComObject(ImportExcelWorkBook);
+            // ExcelProcess is null when no new Excel process appeared between the two snapshots
+            // (the interop's stand-in, no COM server): then there is no process to end and no COM
+            // object to release.
+            if (ExcelProcess != null)
+            {
+                ExcelProcess.Kill();
+                HttpContext.Current.Session["ErrorPosition"] = "Before Releasing Com Object";
+                Marshal.ReleaseComObject(ImportExcelApp);
+                Marshal.ReleaseComObject(ImportExcelWorkSheet);
+                Marshal.ReleaseComObject(ImportExcelWorkBook);
+            }
             HttpContext.Current.Session["ErrorPosition"] = "After Releasing Com Object";
         }
         catch (Exception Exp)
         {
             exp.WriteToLog("CXls Class, ImportExcel Function", Exp.Message);
+            throw;
         }
         finally
         {

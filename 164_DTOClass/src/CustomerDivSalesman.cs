@@ -70,6 +70,7 @@ public class CustomerDivSalesman
         catch (OdbcException exc)
         {
             exp.WriteToLog("CustomerDivSalesman Class, Update Function", exc.ToString());
+            throw;
         }
         finally
         {

@@ -351,7 +351,7 @@ public class Customer_history : System.Web.Services.WebService
                 }
                 if (strLinkWith == "True")
                 {
-                    strSql = strSql + " and HasSales = 1 ";
+                    strSql = strSql.Replace(" UNION ", " and HasSales = 1 UNION ") + " and HasSales = 1 ";
                 }
                 strSql = strSql + " ORDER BY name ";
             }
@@ -1133,7 +1133,9 @@ public class Customer_history : System.Web.Services.WebService
 
             if (!String.IsNullOrEmpty(prefixText))
             {
-                strSql = strSql + " And Name LIKE '%' + @prefixText + '%'";
+                if (blnStatus)
+                    strSql = strSql.Replace(" where ", " where (") + ") And";
+                strSql = strSql + " Name LIKE '%' + @prefixText + '%'";
             }
             
             SqlCommand sqlCmd = new SqlCommand(strSql.Trim(), sqlConn);

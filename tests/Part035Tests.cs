@@ -350,6 +350,31 @@ public class Part035Tests
         Assert.Equal("25.00", regions[1].GetProperty("AcutualPercentage").GetString());
     }
 
+    // The states of one region, then of another: the second region's state keeps its name (not 'Others').
+    [Fact]
+    public async Task DashboardNewUIGraphAnswersTheStatesOfARegionAfterAnotherRegions()
+    {
+        string brand = NewId(), item = NewId(), tag = "035S" + brand.Substring(9);
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, IsActive) VALUES (@p0, @p1, @p2, @p3, 1)", item, tag + " Item", brand, tag + " Brand");
+        var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 10).AddMonths(-1);
+        foreach (var region in new[] { " North", " South" })
+        {
+            string area = NewId(), dealer = NewId();
+            Run("INSERT INTO AreaLevelMaster (AreaId, Area, RegionId, Region, State) VALUES (@p0, @p1, @p2, @p3, @p4)", area, tag + " Area", NewId(), tag + region, tag + region + " State");
+            Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p0, @p1, @p2, 1)", dealer, tag + " Dealer", area);
+            Run("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, @p1, @p2)", dealer, NewId(), Admin);
+            Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, ItemId, SaleQuantity, PriceToStockiest) VALUES (@p0, 'P035', @p1, @p2, 10, 10)", dealer, day, item);
+        }
+        var month = day.ToString("MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture).ToUpperInvariant();
+
+        using var browser = await Screen("40.000", "1358.000", "DashboardNewUIGraph.aspx");
+        await browser.PostBody("DashboardNewUIGraph.aspx/JsonforFourReagion", "application/json; charset=utf-8", "{\"pmonth\":\"" + month + "\",\"BrandList\":\"," + brand + "\"}");
+        await browser.PostBody("/DashboardNewUIGraph.aspx/StatewiseGraph", "application/json; charset=utf-8", "{\"pmonth\":\"" + month + "\",\"pRegion\":\"" + tag + " North\"}");
+        var json = await browser.PostBody("/DashboardNewUIGraph.aspx/StatewiseGraph", "application/json; charset=utf-8", "{\"pmonth\":\"" + month + "\",\"pRegion\":\"" + tag + " South\"}");
+        var states = JsonDocument.Parse(JsonDocument.Parse(json).RootElement.GetProperty("d").GetString()).RootElement;
+        Assert.Equal(tag + " South State", states[0].GetProperty("Region_Data").GetString());
+    }
+
     [Fact]
     public async Task DashboardNewUIGraphAnswersZeroWithoutABrand()
     {

@@ -508,7 +508,7 @@ public class DashboardChartService : System.Web.Services.WebService
         dtFinalBack = returnFinalData("", "", "");
         foreach (DataRow dr in dtFinalBack.Rows)
         {
-            if (!levelOTop.Contains(dr["Level2"].ToString()))
+            if ((string.IsNullOrEmpty(Region) || dr["Level1"].ToString() == Region) && !levelOTop.Contains(dr["Level2"].ToString()))
             {
                 dr["Level2"] = "Others";
             }
@@ -663,7 +663,7 @@ public class DashboardChartService : System.Web.Services.WebService
             MothlySales YM = new MothlySales();
             YM.Region_Data = vSorted.level2;
             YM.sales = Convert.ToDouble(vSorted.totalSales);
-            YM.AcutualPercentage = PercentagePerState(pmonth, region, YM.Region_Data, YM.sales, 0);
+            YM.AcutualPercentage = PercentagePerState(pmonth, region, YM.Region_Data, YM.sales, Convert.ToDouble(sortedGrad.Sum(y => y.totalSales)));
             monthWiseDetails.Add(YM);
         }
         JavaScriptSerializer js = new JavaScriptSerializer();
@@ -699,7 +699,7 @@ public class DashboardChartService : System.Web.Services.WebService
             MothlySales YM = new MothlySales();
             YM.Sales_Data = vSorted.level2;
             YM.sales = Convert.ToDouble(vSorted.totalSales);
-            YM.AcutualPercentage = PercentagePerState(pmonth, pRegion, YM.Sales_Data, YM.sales, 0);
+            YM.AcutualPercentage = PercentagePerState(pmonth, pRegion, YM.Sales_Data, YM.sales, Convert.ToDouble(gradSorted.Sum(y => y.totalSales)));
             monthWiseDetails.Add(YM);
         }
         JavaScriptSerializer js = new JavaScriptSerializer();

@@ -61,6 +61,7 @@ public class DistilleryClass
         HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection";
         string ConString = ConfigurationSettings.AppSettings["ConnectionString"];
         OdbcConnection Conn = new OdbcConnection();
+        OdbcTransaction trans = null;
         try
         {
             Conn.ConnectionString = ConString;
@@ -68,9 +69,11 @@ public class DistilleryClass
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
             OdbcCommand command = new OdbcCommand();
             command.Connection = Conn;
+            trans = Conn.BeginTransaction();
+            command.Transaction = trans;
 
-            // The statements share one open connection with no transaction, so a failure part way
-            // leaves the earlier inserts or updates in place.
+            // The statements share one open connection and one transaction, so a failure part way
+            // rolls back the earlier inserts or updates.
             if (Flag == '0')
             {
                 HttpContext.Current.Session["ErrorPosition"] = "Inside If True Condition";
@@ -172,10 +175,14 @@ public class DistilleryClass
             command.ExecuteNonQuery();
 
             HttpContext.Current.Session["ErrorPosition"] = "After ExecuteNonQuery For DistilleryDetails Insert Branch";
+            trans.Commit();
         }
         catch (OdbcException e)
         {
             exp.WriteToLog("DistilleryClass Class, Update Function", e.ToString());
+            if (trans != null)
+                trans.Rollback();
+            throw;
         }
         finally
         {

@@ -466,7 +466,7 @@ public class DistributorClass
             // Column names are assembled from level names, and the WHERE clause is the text built
             // above. For example, levels "District" and "State" give DistrictID, District, StateID
             // and State.
-            cmdText = "SELECT TOP 1 " + strDistrictLevel + "ID AS DISTRICTID, " + strDistrictLevel + " AS DISTRICT, " + strState + "ID AS STATEID, " + strState + " AS STATE FROM AreaLevelMaster WHERE " + strDistrict;
+            cmdText = "SELECT TOP 1 " + strDistrictLevel + "ID AS DISTRICTID, " + strDistrictLevel + " AS DISTRICT, " + strState + "ID AS STATEID, " + strState + " AS STATE FROM AreaLevelMaster WHERE " + (strDistrict == "" ? "1=0" : strDistrict);
             myCommand.CommandText = cmdText;
             tmpReader = myCommand.ExecuteReader();
             // strDistrict is reset here so it holds the district name rather than the filter text.

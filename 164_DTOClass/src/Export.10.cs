@@ -374,8 +374,7 @@ public partial class Export
         StringBuilder objstringBuilder = null;
 
         CName = "";
-        // brandalias is reset for each export. cnt is not, and is only reset once the first group
-        // is found.
+        // brandalias and cnt are reset again before each table's group row.
         brandalias = "";
 
         HttpContext.Current.Session["ErrorLocation"] = "Export Class, Export To Text Function";
@@ -406,6 +405,8 @@ public partial class Export
                     objstringBuilder.Append("<table border=\"1\" cellspacing=\"0\" cellpadding=\"3\">");
 
                     string size = "";
+                    brandalias = "";
+                    cnt = 0;
                     objstringBuilder.Append("<tr style=" + excelHeader.ToString() + ">");
                     for (var b = 0; b <= oDS.Tables[x].Columns.Count - 1; b++)
                     {
@@ -463,8 +464,7 @@ public partial class Export
 
                     }
                     // The last group is flushed after the loop because group headers are otherwise
-                    // written only when the group changes. cnt is an instance field that is reset
-                    // only when a new group starts.
+                    // written only when the group changes.
                     objstringBuilder.Append("<td colspan = " + cnt + " style=" + excelHeader.ToString() + "> " + brandalias + "</td>  ");
                     objstringBuilder.Append("</tr>");
 
@@ -689,6 +689,8 @@ public partial class Export
                     objstringBuilder.Append("<table border=\"1\" cellspacing=\"0\" cellpadding=\"3\">");
 
                     string size = "";
+                    brandalias = "";
+                    cnt = 0;
                     objstringBuilder.Append("<tr style=" + excelHeader.ToString() + ">");
                     for (var b = 0; b <= oDS.Tables[x].Columns.Count - 1; b++)
                     {
@@ -736,8 +738,7 @@ public partial class Export
 
                     }
                     // The last group never meets a following group, so it is flushed here after
-                    // the loop. If no column had "_", cnt and brandalias keep whatever values the
-                    // fields already hold.
+                    // the loop. If no column had "_", it is an empty cell.
                     objstringBuilder.Append("<td colspan = " + cnt + " style=" + excelHeader.ToString() + "> " + brandalias.ToString().Replace("ZZZ", "TOTAL") + "</td>  ");
                     objstringBuilder.Append("</tr>");
 

@@ -67,6 +67,8 @@ public partial class Export
                     HTMLStr.Append("<table border=\"1\" cellspacing=\"0\" cellpadding=\"3\">");
                     HTMLStr.Append("<tr style=" + excelHeader.ToString() + ">");
                     string strBrIt = "";
+                    brandalias = "";
+                    cnt = 0;
 
                     for (int j = 0; j <= oDS.Tables[p].Columns.Count - 1; j++)
                     {
@@ -92,9 +94,8 @@ public partial class Export
                             // contain the previous key, and that column gets a blank cell.
                             if (s1.Contains(strBrIt.ToString()))
                             {
-                                // brandalias and cnt are instance fields and are not reset in this
-                                // method. Their values from an earlier call on the same instance
-                                // are still present when the first group starts.
+                                // brandalias and cnt are instance fields. They are reset before
+                                // each table's header row, so the first group starts empty.
                                 if (strBrIt == brandalias)
                                 {
                                     cnt++;
@@ -433,6 +434,8 @@ public partial class Export
                     HTMLStr.Append("<table border=\"1\" cellspacing=\"0\" cellpadding=\"3\">");
                     HTMLStr.Append("<tr style=" + excelHeader.ToString() + ">");
                     string strBrIt = "";
+                    brandalias = "";
+                    cnt = 0;
 
                     for (int j = 0; j <= oDS.Tables[p].Columns.Count - 1; j++)
                     {
@@ -452,9 +455,8 @@ public partial class Export
                         {
                             if (s1.Contains(strBrIt.ToString()))
                             {
-                                // brandalias and cnt are instance fields and are not reset in this
-                                // method. Their values from an earlier call on the same instance
-                                // are still present when the first group starts.
+                                // brandalias and cnt are instance fields. They are reset before
+                                // each table's header row, so the first group starts empty.
                                 if (strBrIt == brandalias)
                                 {
                                     cnt++;
@@ -839,7 +841,7 @@ public partial class Export
                                 brName = s1.Substring(0, s1.IndexOf("_"));
                                 cntBrand++;
                             }
-                            else if (s1.Substring(0, s1.IndexOf("_")) != brName)
+                            else if (s1 != "TOTAL" && s1.Substring(0, s1.IndexOf("_")) != brName)
                             {
                                 cntNew = 1;
                             }
@@ -853,11 +855,16 @@ public partial class Export
                             if (cntNew == 1 || j == oDS.Tables[p].Columns.Count - 4)
                             {
                                 HTMLStr.Append("<td align=\"center\" colspan = " + cntBrand + " style=" + excelHeader.ToString() + "> " + brName + "</td>  ");
+                                bool lastNew = cntNew == 1 && j == oDS.Tables[p].Columns.Count - 4;
                                 cntBrand = 1;
                                 cntNew = 0;
                                 if (s1 != "TOTAL")
                                 {
                                     brName = s1.Substring(0, s1.IndexOf("_"));
+                                }
+                                if (lastNew)
+                                {
+                                    HTMLStr.Append("<td align=\"center\" colspan = 1 style=" + excelHeader.ToString() + "> " + brName + "</td>  ");
                                 }
 
                             }

@@ -582,6 +582,7 @@ public partial class Export
                         // This banner cell has no closing TD before its row closes.
                         sb.Append("<tr ><TD align=center colspan=" + oDS.Tables[0].Columns.Count + " style=" + excelMainHeader.ToString() + ">SCHEME DETAILS" + "</tr>");
                     }
+                    cnt = 0;
 
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");
                     for (int Counter = 0; Counter <= oDS.Tables[k].Columns.Count - 1; Counter++)
@@ -609,9 +610,8 @@ public partial class Export
                             // When the closing AvgScheme column matches the recorded distributor,
                             // that name is written once across cnt columns. For example,
                             // ABC~P1Sale, ABC~P1AvgScheme and ABCAvgScheme give "ABC" colspan 2
-                            // followed by the ABCAvgScheme cell. cnt is a field, so a group that
-                            // never meets its closer carries its count into the next table and the
-                            // next call.
+                            // followed by the ABCAvgScheme cell. cnt is a field, reset before each
+                            // table's header row.
                             if (distname == aa)
                             {
                                 sb.Append("<td align=\"center\" width ='30px' colspan = " + cnt + " style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(distname) + "</td>  ");

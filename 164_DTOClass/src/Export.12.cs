@@ -100,7 +100,7 @@ public partial class Export
                     {
                         stringWrite.Append("<TD bgcolor='#EE0000'></TD>");
                     }
-                    else if (tempValue != "")
+                    else
                     {
                         stringWrite.Append("<TD>" + HttpUtility.HtmlEncode(tempValue) + "</TD>");
                     }
@@ -267,7 +267,7 @@ public partial class Export
                             // cells stay aligned.
                             if (isSrno == false)
                             {
-                                if (isColumnHeader)
+                                if (isColumnHeader && i1 == 1)
                                 {
                                     if (oDS.Tables[TableCount].Columns[ColumnCount].ColumnName != "SL")
                                     {

@@ -94,7 +94,7 @@ public partial class Export
                     {
                         if (isColumnHeader)
                         {
-                            string s = oDS.Tables[n].Columns[j].ColumnName.ToString();
+                            string s = gs;
                             // Captions may carry a prefix. When a '}' is present the text after it
                             // is shown, otherwise the text after the first ':'. For example,
                             // "1:{Q}Sales" shows "Sales" and "2:Qty" shows "Qty".
@@ -121,7 +121,7 @@ public partial class Export
                         // loop, so captions stay in line with the cells.
                         if (isColumnHeader && oDS.Tables[n].Columns[j].ColumnName != "SL")
                         {
-                            sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(oDS.Tables[n].Columns[j].ColumnName.ToString()) + " </td>");
+                            sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(gs) + " </td>");
                         }
                     }
                 }
@@ -282,7 +282,7 @@ public partial class Export
                     {
                         if (isColumnHeader)
                         {
-                            string s = oDS.Tables[n].Columns[j].ColumnName.ToString();
+                            string s = gs;
                             if (s.IndexOf(":") >= 0)
                             {
                                 if (s.IndexOf("}") >= 0)
@@ -304,7 +304,7 @@ public partial class Export
                     {
                         if (isColumnHeader && oDS.Tables[n].Columns[j].ColumnName != "SL")
                         {
-                            sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(oDS.Tables[n].Columns[j].ColumnName.ToString()) + " </td>");
+                            sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(gs) + " </td>");
                         }
                     }
                 }
@@ -503,7 +503,7 @@ public partial class Export
 								{
                                     // Captions may hold several ":{...}" segments, which become
                                     // '-' separators.
-                                    string colscount = oDS.Tables[n].Columns[x].ColumnName.ToString();
+                                    string colscount = gs;
 
                                     int start = 0;
                                     if (colscount.IndexOf(":{") >= 0)
@@ -559,7 +559,7 @@ public partial class Export
 							{
 								if (isColumnHeader && oDS.Tables[n].Columns[x].ColumnName != "SL")
 								{
-                                    sb.Append("<td> " + HttpUtility.HtmlEncode(oDS.Tables[n].Columns[x].ColumnName.ToString()) + " </td>");
+                                    sb.Append("<td> " + HttpUtility.HtmlEncode(gs) + " </td>");
 
 								}
 							}

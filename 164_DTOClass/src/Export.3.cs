@@ -55,8 +55,11 @@ public partial class Export
 
                     
                     // Only the first table row, column 3, is parsed as a date to find the fiscal
-                    // year. An empty table or an unparsable value throws here, and only
-                    // OdbcException is caught, so that error reaches the caller.
+                    // year. An unparsable value throws here, and only OdbcException is caught,
+                    // so that error reaches the caller. An empty table leaves FYear blank.
+                    string res = "";
+                    if (oDS.Tables[icount].Rows.Count > 0)
+                    {
                     i = DateTime.Parse(oDS.Tables[icount].Rows[0][3].ToString());
                     conn = new OdbcConnection(connectionString);
                     conn.Open();
@@ -65,10 +68,11 @@ public partial class Export
                     // no effect. The date is sent as text in dd/MMM/yyyy form to match the pdate
                     // lookup.
                     command.Parameters.AddWithValue("@date", i.ToString("dd/MMM/yyyy"));
-                    // ExecuteScalar returns null when no pdate row matches that date, so ToString
-                    // fails for a date outside the table.
-                    string res = command.ExecuteScalar().ToString();
+                    // ExecuteScalar returns null when no pdate row matches that date, and FYear
+                    // is then left blank.
+                    res = Convert.ToString(command.ExecuteScalar());
                     conn.Close();
+                    }
 
                     oStringBuilder.Append("<tr style=" + excelHeader + ">");
                     // The blank 4-column span and the two 5-column spans assume the dump has 4
@@ -79,8 +83,8 @@ public partial class Export
                     // the second its first four characters. For a value of 2023-2024, that gives
                     // "FY 2024" and then "FY 2023". FYear needs at least six characters or
                     // Substring(5) throws.
-                    oStringBuilder.Append("<td colspan=5>" + "FY " + res.Substring(5) + "</td>");
-                    oStringBuilder.Append("<td colspan=5>" + "FY " + res.Substring(0, 4) + "</td>");
+                    oStringBuilder.Append("<td colspan=5>" + "FY " + (res == "" ? "" : res.Substring(5)) + "</td>");
+                    oStringBuilder.Append("<td colspan=5>" + "FY " + (res == "" ? "" : res.Substring(0, 4)) + "</td>");
                     oStringBuilder.Append("</tr>");
                     oStringBuilder.Append("<tr style=" + excelHeader + ">");
 

@@ -157,7 +157,8 @@ public partial class Export
                         if (col == "DATES60") {
                             col = "Date Difference for F-60 count";
                         }
-                        sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(col.ToString()) + " </td>");
+                        if (isSrno || oDS.Tables[Tbl].Columns[Col].ColumnName != "SL")
+                            sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(col.ToString()) + " </td>");
                     }
                     sb.Append("</tr>");
                 }
@@ -184,7 +185,7 @@ public partial class Export
                                 //Money Data
                                 P_u = Decimal.Parse(oDS.Tables[Tbl].Rows[Row][Col].ToString());
                                 //Rounding off decimal places
-                                if (oDS.Tables[0].Columns[Col].ColumnName != Col1BrandName.Substring(0, Col1BrandName.IndexOf(' ')) + "AVG_PM" && oDS.Tables[0].Columns[Col].ColumnName != skuMain.Substring(0, skuMain.IndexOf(' ')) + "TRGT_PM")
+                                if (oDS.Tables[Tbl].Columns[Col].ColumnName != Col1BrandName.Substring(0, Col1BrandName.IndexOf(' ')) + "AVG_PM" && oDS.Tables[Tbl].Columns[Col].ColumnName != skuMain.Substring(0, skuMain.IndexOf(' ')) + "TRGT_PM")
                                 {
                                     P_u = Decimal.Round(decimal.Parse(oDS.Tables[Tbl].Rows[Row][Col].ToString()), 0, MidpointRounding.AwayFromZero);
                                 }
@@ -367,8 +368,11 @@ public partial class Export
             {
                 //Start - To display Comments
                 Excel.Application ExcelApplication = new Excel.ApplicationClass();
+                Excel.Workbook Workbook = null;
+                try
+                {
                 ExcelApplication.SheetsInNewWorkbook = 1;
-                Excel.Workbook Workbook = ExcelApplication.Workbooks.Open(filepath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                Workbook = ExcelApplication.Workbooks.Open(filepath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
                 HttpContext.Current.Session["ErrorLocation"] = "after open";
                 HttpContext.Current.Session["ErrorPosition"] = "";
@@ -419,11 +423,18 @@ public partial class Export
                 HttpContext.Current.Session["ErrorPosition"] = "";
                 WriteToLog("comment completed", "");
                 // The workbook is saved and closed, then Quit ends the Excel process started for
-                // this call. An exception before Quit leaves that process running.
+                // this call, also when an exception occurs before that point.
                 Workbook.Save();
                 Workbook.Close(true, filepath, Type.Missing);
                 ExcelApplication.Workbooks.Close();
-                ExcelApplication.Quit();
+                }
+                finally
+                {
+                    ExcelApplication.DisplayAlerts = false;
+                    ExcelApplication.Quit();
+                    if (Workbook != null && Marshal.IsComObject(Workbook)) Marshal.ReleaseComObject(Workbook);
+                    if (Marshal.IsComObject(ExcelApplication)) Marshal.ReleaseComObject(ExcelApplication);
+                }
                 //End
             }
         }

@@ -199,7 +199,8 @@ public partial class Export
                         {
                             strColumnName = "Targeted";
                         }
-                        strRpt.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(strColumnName.ToString()) + " </td>");
+                        if (isSrno == true || oDS.Tables[i].Columns[x].ColumnName != "SL")
+                            strRpt.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(strColumnName.ToString()) + " </td>");
                     }
                     strRpt.Append("<" + "/tr>");
                 }

@@ -225,13 +225,13 @@ public partial class Export
                             {
                                 cellValue = decimal.Parse(oDS.Tables[i].Rows[k][m].ToString());
                                 // The average and target per-month columns are matched by the
-                                // column names of the first table, not the table now being
+                                // column names of the table now being
                                 // written. Those two keep one decimal place. Every other numeric
                                 // column is rounded to a whole number, with halves rounded away
                                 // from zero. For example, 12.45 becomes 12.5 in the average
                                 // column, and 2.5 becomes 3 elsewhere.
-                                if (oDS.Tables[0].Columns[m].ColumnName != Col1BrandName.Substring(0, Col1BrandName.IndexOf(' ')) + "AVG_PM" 
-                                    && oDS.Tables[0].Columns[m].ColumnName != skuMain.Substring(0, skuMain.IndexOf(' ')) + "TRGT_PM")
+                                if (oDS.Tables[i].Columns[m].ColumnName != Col1BrandName.Substring(0, Col1BrandName.IndexOf(' ')) + "AVG_PM" 
+                                    && oDS.Tables[i].Columns[m].ColumnName != skuMain.Substring(0, skuMain.IndexOf(' ')) + "TRGT_PM")
                                 {
                                     cellValue = decimal.Round(decimal.Parse(oDS.Tables[i].Rows[k][m].ToString()), 0, MidpointRounding.AwayFromZero);
                                 }

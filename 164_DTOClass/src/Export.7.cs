@@ -64,6 +64,7 @@ public partial class Export
                     sb.Append("<tr><TD colspan=" + j + " style=" + excelTitle.ToString() + ">" + WC);
                     sb.Append("</TD></tr>");
                     sb.Append("<tr><TD colspan=" + j + " style=" + excelTitle.ToString() + ">" + Criteria);
+                    sb.Append("</TD></tr></table>");
                     sb.Append("<table border=\"1\" cellspacing=\"0\" cellpadding=\"3\">");
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");
                     // The header is two fixed rows of eight cells (SL, code, product, two

@@ -322,6 +322,8 @@ public partial class Export
                         sb.Append("<tr><td height=\"10px\" colspan=" + oDS.Tables[0].Columns.Count + "></td></tr>");
                         sb.Append("<tr><TD align=center colspan=" + oDS.Tables[0].Columns.Count + " style=" + excelMainHeader.ToString() + ">SCHEME DETAILS</tr>");
                     }
+                    brandalias = "";
+                    cnt = 0;
 
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");
 
@@ -359,6 +361,11 @@ public partial class Export
                         }
                         else
                         {
+                            if (brandalias != "")
+                            {
+                                sb.Append("<td colspan = " + cnt + " style=" + excelTD.ToString() + "> " + brandalias + "</td>  ");
+                                brandalias = "";
+                            }
                             sb.Append("<td style=" + excelTD.ToString() + "> </td>  ");
                         }
 
@@ -367,7 +374,8 @@ public partial class Export
 
                     // The last group is still pending when the loop ends, so it is written here
                     // with its accumulated count.
-                    sb.Append("<td colspan = " + cnt + " style=" + excelTD.ToString() + "> " + brandalias + "</td>  ");
+                    if (brandalias != "")
+                        sb.Append("<td colspan = " + cnt + " style=" + excelTD.ToString() + "> " + brandalias + "</td>  ");
                     sb.Append("</tr>");
 
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");

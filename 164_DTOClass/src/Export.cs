@@ -623,7 +623,7 @@ public partial class Export
                                 sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(abc) + "</td>  ");
                             }
                         }
-                        else
+                        else if (isSrno || abc != "SL")
                         {
                             sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(oDS.Tables[k].Columns[Counter].ColumnName.ToString()) + "</td> ");
                         }

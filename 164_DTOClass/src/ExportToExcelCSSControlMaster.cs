@@ -97,7 +97,7 @@ public class ExportToExcelCSSControlMaster
     public void excelCssSession()
     {
 
-        GetStyleSheet(HttpContext.Current.Server.MapPath("App_Themes/CB/espirit.css"));
+        GetStyleSheet(HttpContext.Current.Server.MapPath("~/App_Themes/CB/espirit.css"));
         GetCssClassProperty(parts, "excelHeader", "excelHeader");
         GetCssClassProperty(parts, "excelTitle", "excelTitle");
         GetCssClassProperty(parts, "excelTD", "excelTD");
@@ -113,7 +113,7 @@ public class ExportToExcelCSSControlMaster
         for (int x = 0; x < classArray.Length - 1; x++)
         {
             string[] sp = classArray[x].Split(new char[] { '{' });
-            if ("#" + className == sp[0].ToString())
+            if ("#" + className == sp[0].ToString().Trim())
             {
                 string z = sp[1].ToString();
                 ss = z.ToString();

@@ -129,18 +129,29 @@ public class ItemClass
                 }
 
                 HttpContext.Current.Session["ErrorPosition"] = "Before Insert Into ItemMaster";
-                strSql = "Insert Into ItemMaster Values('" + mId + "','" + Name.Trim() +
-                    "','" + Volume.Trim() +
-                "','" + BPCase.Trim() +
-                "','" + Alias.Trim() +
-                "','" + Barcode + "','" + n + "','" + schemebpc.Trim() +
-                "','" + rateApplicable + "','" + IsActive + "','" + strItemMasterErpCode + "','" + IsRelevance +
+                strSql = "Insert Into ItemMaster Values(?,?" +
+                    ",?" +
+                ",?" +
+                ",?" +
+                ",?,'" + n + "',?" +
+                ",?,'" + IsActive + "',?,'" + IsRelevance +
                 "'," + ReportingQuantity + "," + strStockNorm + "," + strMRP + "," + strPriceToStk +
                 "," + strPriceToRetlr + "," + strRate + "," + strWeight + "," +
-                 strReorderLvl + ",'" + IsDashboard + "'," + ReportingUOMID + "," + strNetRate + "," + strParentParam + ",'" + companyId + "',getdate())";
+                 strReorderLvl + ",'" + IsDashboard + "'," + ReportingUOMID + "," + strNetRate + "," + strParentParam + ",?,getdate())";
                 dmlCmd.CommandText = strSql;
                 dmlCmd.Transaction = dmlTran;
+                dmlCmd.Parameters.AddWithValue("@Id", mId);
+                dmlCmd.Parameters.AddWithValue("@Name", Name.Trim());
+                dmlCmd.Parameters.AddWithValue("@Volume", Volume.Trim());
+                dmlCmd.Parameters.AddWithValue("@BPCase", BPCase.Trim());
+                dmlCmd.Parameters.AddWithValue("@Alias", Alias.Trim());
+                dmlCmd.Parameters.AddWithValue("@Barcode", Barcode ?? "");
+                dmlCmd.Parameters.AddWithValue("@SchemeBPC", schemebpc.Trim());
+                dmlCmd.Parameters.AddWithValue("@RateApplicable", rateApplicable ?? "");
+                dmlCmd.Parameters.AddWithValue("@ErpCode", strItemMasterErpCode ?? "");
+                dmlCmd.Parameters.AddWithValue("@CompanyId", companyId ?? "");
                 dmlCmd.ExecuteNonQuery();
+                dmlCmd.Parameters.Clear();
                 HttpContext.Current.Session["ErrorPosition"] = "After Insert Into ItemMaster";
             }
             else
@@ -811,14 +822,25 @@ public class ItemClass
             else
             {
                 HttpContext.Current.Session["ErrorPosition"] = "Before UPDATE Into ItemMaster";
-                strSql = "UPDATE ItemMaster Set Name='" + Name.Trim() + "',Volume= '" + Volume.Trim() + "',BottlePerCase='" + BPCase.Trim() + "',Alias='" + Alias.Trim() + "',ExportCode='" + Barcode.Trim() +
-                    "',SchemeBPC='" + schemebpc.Trim() + "',RateApplicability='" + rateApplicable + "',IsActive='" + IsActive + "' ,ErpCode='" + ErpCode + "', TSMRelevance='" + IsRelevance +
+                strSql = "UPDATE ItemMaster Set Name=?,Volume= ?,BottlePerCase=?,Alias=?,ExportCode=?" +
+                    ",SchemeBPC=?,RateApplicability=?,IsActive='" + IsActive + "' ,ErpCode=?, TSMRelevance='" + IsRelevance +
                     "', ReportingQuantity=" + strReportingQuantity + ", StockNorm=" + strStockNorm + ", MRP=" + strMRP + ", PTS=" + strPriceToStk + ", PTR=" + strPriceToRetlr +
                     ", Rate=" + strRate + ",WeightInGrams=" + strWeight + ", ReorderLevel=" + strReorderLvl + ",IsDashboard='" + IsDashboard + "',ReportingUOMID = " + ReportingUOMID +
-                    ",NetRate = " + strNetRate + ",CompanyID='" + companyId + "', LASTEDITDATE=getdate() where id='" + mId + "'";
+                    ",NetRate = " + strNetRate + ",CompanyID=?, LASTEDITDATE=getdate() where id=?";
                 dmlCmd.CommandText = strSql;
                 dmlCmd.Transaction = dmlTran;
+                dmlCmd.Parameters.AddWithValue("@Name", Name.Trim());
+                dmlCmd.Parameters.AddWithValue("@Volume", Volume.Trim());
+                dmlCmd.Parameters.AddWithValue("@BPCase", BPCase.Trim());
+                dmlCmd.Parameters.AddWithValue("@Alias", Alias.Trim());
+                dmlCmd.Parameters.AddWithValue("@Barcode", Barcode.Trim());
+                dmlCmd.Parameters.AddWithValue("@SchemeBPC", schemebpc.Trim());
+                dmlCmd.Parameters.AddWithValue("@RateApplicable", rateApplicable ?? "");
+                dmlCmd.Parameters.AddWithValue("@ErpCode", ErpCode ?? "");
+                dmlCmd.Parameters.AddWithValue("@CompanyId", companyId ?? "");
+                dmlCmd.Parameters.AddWithValue("@Id", mId);
                 dmlCmd.ExecuteNonQuery();
+                dmlCmd.Parameters.Clear();
                 HttpContext.Current.Session["ErrorPosition"] = "After UPDATE Into ItemMaster";
 
                 #region Volume-Block

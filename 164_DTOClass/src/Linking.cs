@@ -113,7 +113,9 @@ public class Linking
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
             cmd = new OdbcCommand("select branchid from usermaster where id=?", conn);
             cmd.Parameters.AddWithValue("@UserId", userId ?? "");
-            branchId = (string)cmd.ExecuteScalar();
+            object result = cmd.ExecuteScalar();
+            if (result != DBNull.Value)
+                branchId = (string)result;
             HttpContext.Current.Session["ErrorPosition"] = "After ExecuteScalar";
         }
         catch (OdbcException ex)

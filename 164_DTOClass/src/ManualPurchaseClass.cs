@@ -74,6 +74,7 @@ public class ManualPurchaseClass
                 Trans.Rollback();
             }
             Console.WriteLine(err.Message.ToString());
+            throw;
         }
         finally
         {

@@ -62,7 +62,7 @@ public partial class Export
                                 Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
             xlApp.DisplayAlerts = false;
-            xlWorkBook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false,
+            xlWorkBook.SaveAs(strFilePath, strFilePath.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? Excel.XlFileFormat.xlOpenXMLWorkbook : Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false,
                             Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
             xlApp.DisplayAlerts = true;
@@ -332,6 +332,7 @@ public class ManualSalesClass
             }
             err.Message.ToString();
             Console.WriteLine(err.Message.ToString());
+            throw;
         }
         finally
         {

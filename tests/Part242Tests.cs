@@ -57,6 +57,23 @@ public class Part242Tests
         Assert.Matches(tag + " Item</td><td>6(\\.0+)?</td>", await browser.Open("NewPlacementDetails.aspx?ORDERID=" + order));
     }
 
+    // A placement dated 31 Feb: its master row is refused, so no cases are saved against it.
+    [Fact]
+    public async Task PlacementOnADateThatDoesNotExistSavesNoCases()
+    {
+        string order = NewId(), item = NewId(), user = NewId(), distillery = NewId(), tag = "P242 " + order;
+        Run("INSERT INTO OrderReceivedMaster (Id, IndentDate) VALUES (@p0, '2026-01-05'); INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty) VALUES (@p0, @p1, 10)", order, item);
+        Run("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1); INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@p0, @p1, '750ML')", item, tag + " Item");
+        Run("INSERT INTO UserMaster (Id, Name, Type) VALUES (@p0, @p1, 2); INSERT INTO DistilleryMaster (Id, UserId) VALUES (@p2, @p0)", user, tag + " Distillery", distillery);
+        using var browser = await Browser.AdminOnScreen("45.000", "4251.000", "NewPlacementDetails.aspx");
+        var page = await browser.Open("NewPlacementDetails.aspx?ORDERID=" + order);
+        var row = Regex.Match(page, tag + " Item</td><td>10(\\.0+)?</td><td><input[^>]*name=\"([^\"]+txtPlacedCase)\"");
+        Assert.True(row.Success, page);
+        page = await browser.Post("btnSave", ("ddlDistillery", distillery), ("txtDate", "31-Feb-2026"), ("txtRemark", tag), (row.Groups[2].Value, "4"));
+        Assert.Contains("Record not saved", page);
+        Assert.Equal(0, Convert.ToInt32(Run("SELECT COUNT(*) FROM OrderPlacedDetails WHERE ItemId = @p0", item)));
+    }
+
     [Fact]
     public async Task AddNewUserAddsTheUserUnderItsParent()
     {

@@ -72,6 +72,11 @@ public partial class NewDispatchDetail : System.Web.UI.Page
         // The master row is saved first because its returned ID links every detail row saved
         // below.
         string ID = order.SaveDispatchMaster(ORDERID, DISTILLERYID, DISTRIBUTORID, DATE, REMARK);
+        if (ID == "")
+        {
+            lblMessage.Text = "Record not saved";
+            return;
+        }
         foreach (GridViewRow row in gvDetail.Rows)
         {
             TextBox txtDispatchCase = (TextBox)row.FindControl("txtPlacedCase");

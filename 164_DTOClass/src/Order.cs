@@ -214,8 +214,8 @@ public class Order
     }
 
     /// <summary>
-    /// Returns the new placement id for use with SavePlacementDetails. If the insert fails, the id
-    /// is still returned, so the caller cannot tell that no row exists.
+    /// Returns the new placement id for use with SavePlacementDetails. If the insert fails, an
+    /// empty string is returned.
     /// </summary>
     public string SavePlacementMaster(string OrderRecvId, string DistilleryId, string Date, string Remarks)
     {
@@ -251,6 +251,7 @@ public class Order
         catch (OdbcException ex)
         {
             exp.WriteToLog("Order Class, SavePlacementMaster Function", ex.ToString());
+            nxtId = "";
         }
         finally
         {
@@ -300,8 +301,7 @@ public class Order
     }
 
     /// <summary>
-    /// Returns the new dispatch id even when the insert fails, so callers must not treat a
-    /// non-empty result as success.
+    /// Returns the new dispatch id, or an empty string when the insert fails.
     /// </summary>
     public string SaveDispatchMaster(string OrderPlacedId, string DistilleryId, string DistributorId, string Date, string Remarks)
     {
@@ -336,6 +336,7 @@ public class Order
         catch (OdbcException ex)
         {
             exp.WriteToLog("Order Class, SaveDispatchMaster Function", ex.ToString());
+            nxtId = "";
         }
         finally
         {

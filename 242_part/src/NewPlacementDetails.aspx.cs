@@ -138,6 +138,11 @@ public partial class NewPlacementDetails : System.Web.UI.Page
                 string strRemark = txtRemark.Text;
 
                 string strPlacementMasterId = order.SavePlacementMaster(strOrderPlacementMaster, strDistilleryId, strPlacedDate, strRemark);
+                if (strPlacementMasterId == "")
+                {
+                    lblErrorMsg.Text = "Record not saved";
+                    return;
+                }
 
                 // Rows are read from the rendered grid controls below, not from this value.
                 DataTable dtGridValues = (DataTable)gvDetail.DataSource;

@@ -61,9 +61,9 @@ public class Report
     public void generateTable(DataSet dsTable, string tableName, string columnName, string dataType)
     {
         if (!getTable(dsTable, tableName))
-            table = ds.Tables.Add(tableName);
+            table = dsTable.Tables.Add(tableName);
         else
-            table.TableName = tableName;
+            table = dsTable.Tables[tableName];
         switch (dataType)
         {
             case "int":
@@ -214,6 +214,7 @@ public class Report
             adapter = new OdbcDataAdapter(query, con);
             // A timeout of 0 lets the query run with no time limit.
             adapter.SelectCommand.CommandTimeout = 0;
+            ds = new DataSet();
             adapter.Fill(ds);
             System.Web.HttpContext.Current.Session["ErrorPosition"] = "After Filling DataSet";
             columnCount = ds.Tables[0].Columns.Count;

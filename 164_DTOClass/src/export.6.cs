@@ -81,10 +81,9 @@ public partial class Export
                 // get the new (or current) EXCEL process only first time
                 foreach (System.Diagnostics.Process pOld in excelProcsOld)
                 {
-                    // This compares Process instances from two separate GetProcessesByName calls.
-                    // The outcome depends on how Process.Equals treats two instances for the same
-                    // process.
-                    if (pNew.Equals(pOld)) // if current exists in older processes.
+                    // The two GetProcessesByName calls give separate Process instances, so they
+                    // are matched by process id.
+                    if (pNew.Id == pOld.Id) // if current exists in older processes.
                     {
                         tempOld = true;   // igbore ...
                     }
@@ -308,26 +307,31 @@ public partial class Export
             HttpContext.Current.Session["ErrorPosition"] = "Before WorkBook Close";
             // Passing true together with FullFilePath saves the workbook again on close. By this
             // point FullFilePath already carries the extension added in the switch.
-            excelworkBook.Close(true, FullFilePath, System.Reflection.Missing.Value);
+            if (excelworkBook != null)
+                excelworkBook.Close(true, FullFilePath, System.Reflection.Missing.Value);
 
             HttpContext.Current.Session["ErrorPosition"] = "Before Excel Application Close";
-            excel.Workbooks.Close();
-            HttpContext.Current.Session["ErrorPosition"] = "Before Excel Application Quit";
-            excel.Quit();
+            if (excel != null)
+            {
+                excel.Workbooks.Close();
+                HttpContext.Current.Session["ErrorPosition"] = "Before Excel Application Quit";
+                excel.Quit();
+            }
 
             HttpContext.Current.Session["ErrorPosition"] = "Before Releasing COM Object";
             // Each COM reference taken above is released here, after Quit, so the runtime drops
             // its hold on the Excel objects before the process is killed.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(excelCellrange);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(excel);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(excelSheet);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(excelworkBook);
+            if (excelCellrange != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(excelCellrange);
+            if (excel != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(excel);
+            if (excelSheet != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(excelSheet);
+            if (excelworkBook != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(excelworkBook);
 
             HttpContext.Current.Session["ErrorPosition"] = "Before Current Process Kill";
             // This ends the Excel process found at the start. Quit and ReleaseComObject alone may
             // leave the process running on the server. sPr stays null when no new Excel process
             // was seen.
-            sPr.Kill();
+            if (sPr != null)
+                sPr.Kill();
             HttpContext.Current.Session["ErrorPosition"] = "After Current Process Kill";
 
 

@@ -188,6 +188,11 @@ public partial class Menu : System.Web.UI.Page
         {
             exp.WriteToLog("Menu.aspx :Page_Load ", ex.ToString());
         }
+        finally
+        {
+            if (conn != null)
+            { conn.Close(); }
+        }
     }
     #endregion
     private void CreateDynamicButton()
@@ -206,6 +211,8 @@ public partial class Menu : System.Web.UI.Page
             strFavouriteLinkCheck = (string)Session["FavouriteLink"];
             strSettingLinkCheck = (string)Session["SettingLink"];
 
+            if (conn != null)
+            { conn.Close(); }
             conn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
             string strQuery = string.Empty;
             if (conn.State == ConnectionState.Open)
@@ -416,6 +423,11 @@ public partial class Menu : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("Menu.aspx :CreateDynamicButton ", ex.ToString());
+        }
+        finally
+        {
+            if (conn != null)
+            { conn.Close(); }
         }
     }
     protected void DynamicButton_Click(object sender, EventArgs e)
@@ -720,7 +732,10 @@ public partial class Menu : System.Web.UI.Page
                 stDateMsg = "Date Period : " + txtFromDate.Text + " To " + txtToDate.Text;
             }
             exportToExcel(ds.Tables[0], filepath, path, (string)Session["CompName"], "Dashboard", stDateMsg);
-            lblDashBoard2.Text = Session["bindDataTable"].ToString();
+            if (Session["bindDataTable"] != null)
+            {
+                lblDashBoard2.Text = Session["bindDataTable"].ToString();
+            }
             panelDashboard2.Visible = true;
             Session["bindDataTable"] = null;
         }
@@ -854,7 +869,7 @@ public partial class Menu : System.Web.UI.Page
 
 
             oRng1 = ws.get_Range(ws.Cells[rangeEndRow + 1, 1], ws.Cells[rangeEndRow + 1, 1]);
-            oRng3 = ws.get_Range(ws.Cells[rangeEndRow, 8], ws.Cells[rowCount + 1, dt.Columns.Count]);
+            oRng3 = ws.get_Range(ws.Cells[rangeEndRow, 8], ws.Cells[rangeEndRow + rowCount, dt.Columns.Count]);
             oRng = ws.get_Range(oRng1, oRng3);
             oRng.Value2 = Detail;
             oRng.EntireColumn.AutoFit();

@@ -264,6 +264,13 @@ public partial class Menu : System.Web.UI.Page
             {
                 exp.WriteToLog("Menu.aspx :Page_Load ", ex.ToString());
             }
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Close();
+                }
+            }
         }
 
     }
@@ -283,6 +290,10 @@ public partial class Menu : System.Web.UI.Page
             strFavouriteLink = (string)Session["FavouriteLink"];
             strSettinLink = (string)Session["SettingLink"];
 
+            if (conn != null)
+            {
+                conn.Close();
+            }
             conn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
             string strQuery = string.Empty;
             if (conn.State == System.Data.ConnectionState.Open)

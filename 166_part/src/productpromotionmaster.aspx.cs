@@ -216,6 +216,7 @@ public partial class ProductPromotionMaster : System.Web.UI.Page
         dgItemLink.DataSource = null;
         dgItemLink.DataBind();
         btnExcel.Enabled = false;
+        navigatorSetting(false);
     }
     protected void btnExcel_Click(object sender, EventArgs e)
     {

@@ -129,6 +129,21 @@ public class Part170bTests
         Assert.Equal(baseUser, Sql("SELECT ParentId FROM OrganizationTree WHERE UserId = @p0", id));
     }
 
+    // Add while the base user list still shows its prompt: no user is made (it was linked under the prompt's text).
+    [Fact]
+    public async Task UserSplitAddsNoUserWhileNoBaseUserIsChosen()
+    {
+        string tag = Tag("170N"), baseUser = Id15(), branch = Id15(), area = Id15();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'BRANCH', @p1, @p1), (@p2, 'AREA', @p3, @p3);" +
+            " INSERT INTO UserMaster (Id, Name, Type, BranchId, IsActive) VALUES (@p4, @p5, 2, @p0, 1)",
+            branch, tag + " Branch", area, tag + " Area", baseUser, tag + " Base");
+        using var browser = await Screen("60.000", "3794.000", "UserSplit.aspx");
+        await browser.Post("btnNext");
+        await browser.Post("btnAdd", ("ddlLowestUser", "Select Base User"), ("txtName", tag + " New"), ("txtAddress", "Road 1"), ("txtPin", "560001"), ("txtTelephone", ""),
+            ("txtFax", ""), ("txtLogin", tag), ("txtPassword", "pw"), ("txtType", "2"), ("txtEmail", ""), ("ddlBranch", branch), ("ddlArea", area));
+        Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UserMaster WHERE Name = @p0", tag + " New")));
+    }
+
     [Fact]
     public async Task LppcReportShowsEachDistributorsLinesPerCallWeekByWeekAndRefusesAReversedPeriod()
     {

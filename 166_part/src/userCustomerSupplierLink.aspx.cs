@@ -29,8 +29,7 @@ public partial class frmUserSplit : System.Web.UI.Page
             ddlLowestUser.DataTextField = "Name";
             ddlLowestUser.DataValueField = "Id";
             ddlLowestUser.DataBind();
-            // Index 0 is a prompt; btnAdd_Click does not check for it, so adding while it is
-            // selected sends the prompt text as the parent id.
+            // Index 0 is a prompt; btnAdd_Click adds nothing while it is selected.
             ddlLowestUser.Items.Insert(0, "Select Base User");
         }
     }
@@ -87,6 +86,11 @@ public partial class frmUserSplit : System.Web.UI.Page
 
     private void btnAdd_Click(object sender, System.EventArgs e)
     {
+        if (ddlLowestUser.SelectedIndex == 0)
+        {
+            pnlUser.Visible = true;
+            return;
+        }
         // The new id is the next USERMASTER id padded to 15 characters, and the same id is used
         // for both the user row and the tree link.
         String id = genObj.FillZero(genObj.GetNextID(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "USERMASTER", "Id"),15);

@@ -108,6 +108,11 @@ public class frmUserSplit : System.Web.UI.Page
 
 	private void btnAdd_Click(object sender, System.EventArgs e)
 	{
+		if(ddlLowestUser.SelectedIndex==0)
+		{
+			pnlUser.Visible=true;
+			return;
+		}
 		string strUserId=genObj.FillZero(genObj.GetNextID(ConfigurationSettings.AppSettings["ConnectionString"],"USERMASTER","Id"),15);
 
 

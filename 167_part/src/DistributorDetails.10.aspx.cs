@@ -441,7 +441,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                         tableCount = "";
                         if (dsItemMaster.Tables[j].TableName.ToUpper().Contains("DETAILS"))
                         {
-                            selectText = "select count(*) from " + dsItemMaster.Tables[j].TableName + " where Itemid ='" + EscapeSqlValue(Request.QueryString["Id"].ToString()) + "' and groupid = '" + EscapeSqlValue(dsItemMaster.Tables[j].Rows[r]["GroupId"].ToString()) + "'";
+                            selectText = "select count(*) from " + dsItemMaster.Tables[j].TableName + " where Itemid ='" + EscapeSqlValue(strItemMasterId) + "' and groupid = '" + EscapeSqlValue(dsItemMaster.Tables[j].Rows[r]["GroupId"].ToString()) + "'";
 
                             dmCmd.CommandText = selectText;
                             dmCmd.CommandTimeout = 0;
@@ -453,7 +453,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                         }
                         else if (dsItemMaster.Tables[j].TableName.ToUpper().Contains("ITEMBPC"))
                         {
-                            selectText = "select count(*) from " + dsItemMaster.Tables[j].TableName + " where Itemid ='" + EscapeSqlValue(Request.QueryString["Id"].ToString()) + "' and LevelId = '" + EscapeSqlValue(dsItemMaster.Tables[j].Rows[r]["LevelId"].ToString()) + "'";
+                            selectText = "select count(*) from " + dsItemMaster.Tables[j].TableName + " where Itemid ='" + EscapeSqlValue(strItemMasterId) + "' and LevelId = '" + EscapeSqlValue(dsItemMaster.Tables[j].Rows[r]["LevelId"].ToString()) + "'";
 
                             dmCmd.CommandText = selectText;
                             dmCmd.CommandTimeout = 0;

@@ -492,7 +492,7 @@ namespace pridaTia
                                 odbcCmd = new OdbcCommand(strQuery, conCount);
                                 odbcCmd.CommandTimeout = 0;
                                 conCount.Open();
-                                odbcCmd.Parameters.Add(new OdbcParameter("Itemid", OdbcType.VarChar)).Value = Request.QueryString["Id"].ToString();
+                                odbcCmd.Parameters.Add(new OdbcParameter("Itemid", OdbcType.VarChar)).Value = strItemMasterId;
                                 odbcCmd.Parameters.Add(new OdbcParameter("groupid", OdbcType.VarChar)).Value = dsChildTable.Tables[i].Rows[j]["GroupId"].ToString();
                                 Object ob = odbcCmd.ExecuteScalar();
                                 if (ob != null && ob != DBNull.Value)
@@ -507,7 +507,7 @@ namespace pridaTia
                                 odbcCmd = new OdbcCommand(strQuery, conCount);
                                 odbcCmd.CommandTimeout = 0;
                                 conCount.Open();
-                                odbcCmd.Parameters.Add(new OdbcParameter("Itemid", OdbcType.VarChar)).Value = Request.QueryString["Id"].ToString();
+                                odbcCmd.Parameters.Add(new OdbcParameter("Itemid", OdbcType.VarChar)).Value = strItemMasterId;
                                 odbcCmd.Parameters.Add(new OdbcParameter("LevelId", OdbcType.VarChar)).Value = dsChildTable.Tables[i].Rows[j]["LevelId"].ToString();
                                 Object ob = odbcCmd.ExecuteScalar();
                                 if (ob != null && ob != DBNull.Value)

@@ -180,10 +180,10 @@ public partial class DistributorDetails : System.Web.UI.Page
                             break;
 
                         case "CREATEDDATE":
-                            // "hh" is a 12-hour clock with no AM/PM marker, so 14:05 and 02:05
-                            // produce the same text. The format also follows the server culture's
+                            // "HH" is a 24-hour clock, so 14:05 and 02:05 produce different
+                            // text. The format also follows the server culture's
                             // date separator.
-                            strValue = System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss");
+                            strValue = System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                             break;
 
                         case "EDITEDBY":

@@ -287,9 +287,9 @@ public partial class DistributorDetails : System.Web.UI.Page
                 Id = dmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQry);
             }
 
-            // The UserId from the query is placed in the URL without encoding. An empty result
+            // The UserId from the query is URL-encoded into the URL. An empty result
             // gives "Id=".
-            string url = "UserAlertDetails.aspx?Id=" + Id + "&Page=Distributor";
+            string url = "UserAlertDetails.aspx?Id=" + HttpUtility.UrlEncode(Id) + "&Page=Distributor";
 
             // The window is opened blank first and then navigated, and the script is written
             // straight into the response ahead of the page markup.

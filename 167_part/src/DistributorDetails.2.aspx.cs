@@ -297,6 +297,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                                          "ReportingERPCode=" + txtDealerReportingErpCode.Text.Trim();
                             Session["valuesBeforeOperation"] = valuesBeforeOperation;
                         }
+                        dr.Close();
 
                         lblMode.Text = "Update : " + txtName.Text;
                         ddlBranch.SelectedValue = dmGen.AssignToDropDown(strConn, "DISTRIBUTORDETAILS where groupID='BRANCH' and DISTRIBUTORId='" +

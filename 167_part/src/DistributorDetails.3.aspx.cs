@@ -138,11 +138,15 @@ public partial class DistributorDetails : System.Web.UI.Page
             else
                 strSql = "SELECT ID FROM USERMASTER WHERE ERPCODE='" + EscapeSql(txtERPCode.Text.Trim()) + "' and type = '3' and id <> (select userid from DISTRIBUTORMASTER where id='" + EscapeSql(strLoginID) + "')";
             OdbcDataReader rd1 = dmGen.SearchRecord(strConn, strSql);
+            bool aliasExists = rd.HasRows;
+            bool erpExists = rd1.HasRows;
+            rd.Close();
+            rd1.Close();
             // The alias is checked first, so when both clash only the alias message is shown and
             // nothing is saved.
-            if (rd.HasRows)
+            if (aliasExists)
                 errLabel.Text = "Alias Already Exist";
-            else if (rd1.HasRows)
+            else if (erpExists)
                 errLabel.Text = "ERPCode Already Exist";
             else
             {
@@ -610,6 +614,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                 WriteToSelsalixAuditLog("Logging out for Distributor Delete With Exception");
 
                 Response.Write("Can't Delete Record !" + exp.Message.ToString());
+                errLabel.Text = "Can't Delete Record !" + exp.Message.ToString();
             }
             finally
             {

@@ -171,11 +171,15 @@ namespace pridaTia
                     "3", txtERPCode.Text.Trim(), strId);
 
 
-                if (drSearch1.HasRows)
+                bool aliasExists = drSearch1.HasRows;
+                bool erpExists = drSearch.HasRows;
+                drSearch1.Close();
+                drSearch.Close();
+                if (aliasExists)
                 {
                     errLabel.Text = "Alias Already Exist";
                 }
-                else if (drSearch.HasRows)
+                else if (erpExists)
                 {
                     errLabel.Text = "ERPCode Already Exist";
                 }

@@ -383,6 +383,7 @@ namespace pridaTia
                     }
                     WriteToSelsalixAuditLog("Logging out for Distributor Delete With Exception");
                     Response.Write("Can't Delete Record !" + Ex.Message.ToString());
+                    errLabel.Text = "Can't Delete Record !" + Ex.Message.ToString();
                 }
                 finally
                 {
@@ -394,8 +395,7 @@ namespace pridaTia
                 }
 
                 // The pop-up refreshes its opener and closes only when no validation message was
-                // set. After an OdbcException, errLabel is still empty, so the pop-up also closes,
-                // and the error text written by Response.Write is shown only briefly.
+                // set. After an OdbcException, errLabel holds the error, so the pop-up stays open.
                 if (errLabel.Text == "")
                 {
                     // This clicks a control with Id btnSelectedRecord on the opening page, so that

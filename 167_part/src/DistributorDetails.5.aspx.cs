@@ -583,7 +583,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                                     {
 
                                         PSCol = PSCol + dsTAble.Tables[i].Columns[k].ColumnName + ",";
-                                        PSVal = PSVal + (string)Session["UserId"] + ",";
+                                        PSVal = PSVal + "'" + EscapeSqlValue((string)Session["UserId"]) + "',";
                                     }
                                 }
                                 else if (Request.QueryString["Id"] == "" && dsTAble.Tables[i].Columns[k].ColumnName.ToUpper() == "CREATEDDATE")
@@ -740,7 +740,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                                             if (dsTAble.Tables[i].TableName.ToUpper() == "USERREPORTINGAREA" ||
                                                 dsTAble.Tables[i].TableName.ToUpper() == "ORGANIZATIONTREE")
                                             {
-                                                strSQL = "Update " + dsTAble.Tables[i].TableName + " set " + sFrmCol + " where UserId='" + EscapeSqlValue(Request.QueryString["Id"].ToString()) + "'";
+                                                strSQL = "Update " + dsTAble.Tables[i].TableName + " set " + sFrmCol + " where UserId='" + EscapeSqlValue(pUserId) + "'";
                                             }
                                             else if (dsTAble.Tables[i].TableName.ToUpper() == "ROUTEOUTLETMASTER")
                                             {

@@ -36,7 +36,7 @@ public partial class DistributorDetails : System.Web.UI.Page
         }
         else if (TemplateId == "2")
         {
-            dtRelation.Rows.Add("2", "ItemMaster", "Id", "ItemDetails", "UserId");
+            dtRelation.Rows.Add("2", "ItemMaster", "Id", "ItemDetails", "ItemId");
             dtRelation.Rows.Add("2", "ItemMaster", "Id", "ItemBPC", "ItemId");
             dtRelation.Rows.Add("2", "ItemMaster", "Id", "Pitem", "ItemId");
         }

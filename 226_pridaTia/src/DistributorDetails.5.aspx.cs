@@ -39,7 +39,7 @@ namespace pridaTia
             }
             else if (TemplateId == "2")  //Product
             {
-                dtRelations.Rows.Add("2", "ItemMaster", "Id", "ItemDetails", "UserId");
+                dtRelations.Rows.Add("2", "ItemMaster", "Id", "ItemDetails", "ItemId");
                 dtRelations.Rows.Add("2", "ItemMaster", "Id", "ItemBPC", "ItemId");
                 dtRelations.Rows.Add("2", "ItemMaster", "Id", "Pitem", "ItemId");
             }

@@ -225,7 +225,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                             {
                                 drTableNew[columnName] = strSupplierId;
 
-                                if (drPSupplierNew.Table.Columns.Contains("CustomerId"))
+                                if (drPSupplierNew.Table.Columns.Contains("SupplierId"))
                                 {
                                     drPSupplierNew["SupplierId"] = strSupplierId;
                                 }
@@ -342,7 +342,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                                 }
                             }
                         }
-                        else if ((Request.QueryString["Id"] != "") && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "EDITEDBY"))
+                        else if ((!string.IsNullOrEmpty(Request.QueryString["Id"])) && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "EDITEDBY"))
                         {
                             tempQuery11 = tempQuery11 + dsTemp.Tables[i].Columns[k].ColumnName + ",";
                             tempQuery12 = tempQuery12 + "?,";
@@ -354,11 +354,12 @@ public partial class DistributorDetails : System.Web.UI.Page
                                 if (!strColumnNames.Contains(dsTemp.Tables[i].Columns[k].ColumnName))
                                 {
                                     strColumnNames = strColumnNames + dsTemp.Tables[i].Columns[k].ColumnName + ",";
-                                    strColumnValues = strColumnValues + Session["UserId"] + ",";
+                                    strColumnValues = strColumnValues + "?,";
+                                    lstColumnValues.Add(Convert.ToString(Session["UserId"]));
                                 }
                             }
                         }
-                        else if ((Request.QueryString["Id"] == "") && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "CREATEDBY"))
+                        else if ((string.IsNullOrEmpty(Request.QueryString["Id"])) && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "CREATEDBY"))
                         {
                             tempQuery11 = tempQuery11 + dsTemp.Tables[i].Columns[k].ColumnName + ",";
                             tempQuery12 = tempQuery12 + "?,";
@@ -369,11 +370,12 @@ public partial class DistributorDetails : System.Web.UI.Page
                                 if (!strColumnNames.Contains(dsTemp.Tables[i].Columns[k].ColumnName))
                                 {
                                     strColumnNames = strColumnNames + dsTemp.Tables[i].Columns[k].ColumnName + ",";
-                                    strColumnValues = strColumnValues + Session["UserId"] + ",";
+                                    strColumnValues = strColumnValues + "?,";
+                                    lstColumnValues.Add(Convert.ToString(Session["UserId"]));
                                 }
                             }
                         }
-                        else if ((Request.QueryString["Id"] == "") && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "CREATEDDATE"))
+                        else if ((string.IsNullOrEmpty(Request.QueryString["Id"])) && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "CREATEDDATE"))
                         {
                             tempQuery11 = tempQuery11 + dsTemp.Tables[i].Columns[k].ColumnName + ",";
                             tempQuery12 += "getdate(),";
@@ -387,7 +389,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                                 }
                             }
                         }
-                        else if ((Request.QueryString["Id"] != "") && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "DELETEDBY"))
+                        else if ((!string.IsNullOrEmpty(Request.QueryString["Id"])) && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "DELETEDBY"))
                         {
                             tempQuery11 = tempQuery11 + dsTemp.Tables[i].Columns[k].ColumnName + ",";
                             tempQuery12 = tempQuery12 + "?,";
@@ -398,11 +400,12 @@ public partial class DistributorDetails : System.Web.UI.Page
                                 if (!strColumnNames.Contains(dsTemp.Tables[i].Columns[k].ColumnName))
                                 {
                                     strColumnNames = strColumnNames + dsTemp.Tables[i].Columns[k].ColumnName + ",";
-                                    strColumnValues = strColumnValues + Session["UserId"] + ",";
+                                    strColumnValues = strColumnValues + "?,";
+                                    lstColumnValues.Add(Convert.ToString(Session["UserId"]));
                                 }
                             }
                         }
-                        else if ((Request.QueryString["Id"] != "") && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "DELETEDDATE"))
+                        else if ((!string.IsNullOrEmpty(Request.QueryString["Id"])) && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "DELETEDDATE"))
                         {
                             tempQuery11 = tempQuery11 + dsTemp.Tables[i].Columns[k].ColumnName + ",";
                             tempQuery12 += "getdate(),";
@@ -416,7 +419,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                                 }
                             }
                         }
-                        else if ((Request.QueryString["Id"] != "") && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "DELETEFLAG"))
+                        else if ((!string.IsNullOrEmpty(Request.QueryString["Id"])) && (dsTemp.Tables[i].Columns[k].ColumnName.ToUpper() == "DELETEFLAG"))
                         {
                             tempQuery11 = tempQuery11 + dsTemp.Tables[i].Columns[k].ColumnName + ",";
                             tempQuery12 += "'1',";
@@ -534,7 +537,7 @@ public partial class DistributorDetails : System.Web.UI.Page
             // Matching on the name plus a comma avoids treating a partial name as present.
             for (int k = 0; k < dtPSupplierNew.Columns.Count; k++)
             {
-                if (strColumnNames.Contains(dtPSupplierNew.Columns[k].ColumnName + ",") == false)
+                if (("," + strColumnNames).Contains("," + dtPSupplierNew.Columns[k].ColumnName + ",") == false)
                 {
                     if (dtPSupplierNew.Rows[0][k].ToString() != "")
                     {

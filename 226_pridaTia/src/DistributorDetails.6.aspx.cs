@@ -207,7 +207,7 @@ namespace pridaTia
                                 else if (strTableName.ToUpper() == "SUPPLIERMASTER" && strColumnName.ToUpper() == "ID" || strColumnName.ToUpper() == "SUPPLIERID")
                                 {
                                     drNew[strColumnName] = strSupplierId;
-                                    if (drSupplier.Table.Columns.Contains("CustomerId"))
+                                    if (drSupplier.Table.Columns.Contains("SupplierId"))
                                     {
                                         drSupplier["SupplierId"] = strSupplierId;
                                     }
@@ -485,9 +485,8 @@ namespace pridaTia
                 // are included only if MasterColumnWithBlankValue lists them.
                 for (int jintColumnNumber = 0; jintColumnNumber < dtSupplier.Columns.Count; jintColumnNumber++)
                 {
-                    // The trailing-comma match avoids partial hits only at the end of a name. A
-                    // column whose name ends another name already listed is skipped.
-                    if (!(strPColName.Contains(dtSupplier.Columns[jintColumnNumber].ColumnName + ",")))
+                    // Matching between commas avoids partial hits on a name already listed.
+                    if (!(("," + strPColName).Contains("," + dtSupplier.Columns[jintColumnNumber].ColumnName + ",")))
                     {
                         if (dtSupplier.Rows[0][jintColumnNumber].ToString() != "")
                         {

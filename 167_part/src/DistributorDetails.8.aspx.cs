@@ -486,7 +486,7 @@ public partial class DistributorDetails : System.Web.UI.Page, IRequiresSessionSt
             //To insert PCustomer Table
             for (int j = 0; j < dtPCustomer.Columns.Count; j++)
             {
-                if (!strTableColName.Contains(dtPCustomer.Columns[j].ColumnName + ","))
+                if (!("," + strTableColName).Contains("," + dtPCustomer.Columns[j].ColumnName + ","))
                 {
                     if (dtPCustomer.Columns[j].ColumnName.ToUpper() == "PARTYHISTORY")
                     {

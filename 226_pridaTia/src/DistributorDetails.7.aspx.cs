@@ -711,8 +711,8 @@ namespace pridaTia
                     {
 
                         // This pass adds PCustomer columns that no table insert has filled yet.
-                        // The trailing comma prevents a match on part of a listed name.
-                        if (!pCustomerColumnList.Contains(drPCustomer.Table.Columns[i].ColumnName + ","))
+                        // Matching between commas prevents a match on part of a listed name.
+                        if (!("," + pCustomerColumnList).Contains("," + drPCustomer.Table.Columns[i].ColumnName + ","))
                         {
                             // The party history key is the party name plus
                             // "_Area_LicenceType_LicenceNo". A name longer than 25 characters is

@@ -473,9 +473,10 @@ namespace pridaTia
             string strEmessage;
             string strFileName = string.Empty;
 
-            // The Excel export uses one fixed file in the application folder, so any earlier copy
-            // is deleted before the new content is appended.
-            strFileName = Server.MapPath("GroupFirmMaster.xls");
+            // The Excel export uses a file with a per-request name in the application folder, and
+            // any copy with that name is deleted before the new content is appended.
+            string strXlsName = "GroupFirmMaster" + Guid.NewGuid().ToString("N") + ".xls";
+            strFileName = Server.MapPath(strXlsName);
 
             if (File.Exists(strFileName))
                 File.Delete(strFileName);
@@ -503,7 +504,7 @@ namespace pridaTia
             }
             
             exp.WriteToLog("strScript:Start", "");
-            string strScript = "<script language=JavaScript>window.open('GroupFirmMaster.xls','GroupFirmMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+            string strScript = "<script language=JavaScript>window.open('" + strXlsName + "','GroupFirmMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
             // Registering the script under a fixed key ensures the file window opens only once per
             // response.
             if (!ClientScript.IsStartupScriptRegistered("clientScript"))

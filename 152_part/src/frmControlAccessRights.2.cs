@@ -558,6 +558,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                         catch (OdbcException oexp)
                         {
                             exp.WriteToLog("ControlAccessRights ASPX.CS, IterateGrid Function", oexp.ToString());
+                            throw;
                         }
                     }
                 }
@@ -657,6 +658,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                         catch (OdbcException oexp)
                         {
                             exp.WriteToLog("ControlAccessRights ASPX.CS, UpdateControlAcessMVP Function", oexp.ToString());
+                            throw;
                         }
 
 
@@ -966,6 +968,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                         result = accessDataReader.GetInt32(0);
 
                     }
+                    accessDataReader.Close();
 
 
                     if (result == 0)
@@ -1002,6 +1005,8 @@ public partial class frmControlAccessRights : System.Web.UI.Page
 
         catch (OdbcException oexp)
         {
+            lblErrorMsg.Text = "Error occurred while saving record.";
+            lblSuccessMsg.Text = string.Empty;
             exp.WriteToLog("ControlAccessRights ASPX.CS, IterateGrid Function", oexp.ToString());
         }
 

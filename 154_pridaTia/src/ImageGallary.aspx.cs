@@ -655,6 +655,10 @@ namespace pridaTia
             Export export = new Export();
             try
             {
+                if (HttpContext.Current.Session == null || HttpContext.Current.Session["LoginId"] == null)
+                {
+                    return "Error";
+                }
                 string[] btnval = imageId.Split('_');
                 string buttonId = "btn~" + btnval[1];
                 int indexOfSlash = url.LastIndexOf("/");
@@ -754,6 +758,10 @@ namespace pridaTia
             Export export = new Export();
             try
             {
+                if (HttpContext.Current.Session == null || HttpContext.Current.Session["LoginId"] == null)
+                {
+                    return;
+                }
                 int indexOfSlash = url.LastIndexOf("/");
 
                 string substrUrl = url.Substring(indexOfSlash).ToString();

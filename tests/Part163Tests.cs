@@ -114,6 +114,25 @@ public class Part163Tests
         Assert.Equal(sibling, Sql("SELECT SubGroupId FROM CustomerDetails WHERE CustomerId = @p0", customer));
     }
 
+    [Fact]
+    public async Task AreaDeleteLinksMovesTheDeletedAreasDistributorToItsParent()
+    {
+        string parent = NewId(), gone = NewId(), sibling = NewId(), user = NewId(), dist = NewId();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AREA', 'P163 Parent'), (@p1, 'AREA', 'P163 Gone'), (@p2, 'AREA', 'P163 Sibling');" +
+            "INSERT INTO AreaTree (AreaId, ParentId) VALUES (@p1, @p0), (@p2, @p0); INSERT INTO UserMaster (Id, Name) VALUES (@p3, 'P163 Distributor');" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, UserId) VALUES (@p4, 'P163 Distributor', @p3); INSERT INTO DistributorDetails (DistributorId, GroupId, SubGroupId) VALUES (@p4, 'AREA', @p1)",
+            parent, gone, sibling, user, dist);
+        using var browser = await Browser.AdminOnMenu();
+        await browser.Post("MenuBtn-10.000");
+        await browser.Post("Btn-1600.000");
+        await browser.Open("AreaTreeOptions.aspx");
+        await browser.Post("__EVENTTARGET", ("rdoAreaTreeOptions", "Area Delete"));
+        var page = await browser.Post("btnNext", ("ddlAreaDelete", gone));
+        // The deleted area's distributor stands in its parent too, listed to be moved on to one of the parent's other areas.
+        Assert.Equal(parent, Sql("SELECT SubGroupId FROM DistributorDetails WHERE DistributorId = @p0", dist));
+        Assert.Contains("P163 Distributor", page);
+    }
+
     // A distributor's item code (one of the admin's distributors) linked to an item, with a sale of it; the popup
     // opened by the link's row in the Item Link list's linked items.
     static async Task<(Browser Browser, string Dist, string Item, string NewItem, string Unknown, int Link)> ItemLinkPage()

@@ -223,6 +223,17 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                     areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 }
             }
+            DataSet ds2 = areaTree.getDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], area);
+            for (int i = 0; i < ds2.Tables[0].Rows.Count; i++)
+            {
+                if (ds2.Tables[0].Rows[i]["DistributorId"].ToString() != "")
+                {
+                    Session["ErrorPosition"] = "Before UpdateDistributorDetails :ddlArea2";
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
+                    areaTree.UpdateDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], ds2.Tables[0].Rows[i]["DistributorId"].ToString(), "AREA", parentId);
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Updated DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
+                }
+            }
             Session["ErrorPosition"] = "Before DeleteFromSubGroupMaster";
             areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Deleting From SubgroupMaster", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             areaTree.DeleteFromSubGroupMaster(ConfigurationSettings.AppSettings["ConnectionString"], area, "AREA" );

@@ -23,6 +23,8 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
         con1 = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
         conn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
         conn.Open();
+        try
+        {
         // Request.QueryString returns null when ReportId is missing, so ToString throws. An empty
         // ReportId skips the whole page.
         string pubReportId = Request.QueryString["ReportId"].ToString();
@@ -48,8 +50,10 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
             }
             conn.Open();
             dscmd1.Fill(dt1);
-            // Rows[0] throws when the user has no access to the report, or when it is a company
+            // Nothing is shown when the user has no access to the report, or when it is a company
             // dashboard.
+            if (dt1.Rows.Count == 0)
+                return;
             Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
             string reportCriteria = dt1.Rows[0]["Url"].ToString();
             // The order of these checks matters. The first placeholder found in the criteria
@@ -127,6 +131,11 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
                 conn.Close();
             }
 
+        }
+        }
+        finally
+        {
+            conn.Close();
         }
     }
 

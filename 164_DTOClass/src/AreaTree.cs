@@ -263,6 +263,8 @@ public class AreaTree
             }            
             query = "insert into areatree(AreaId,ParentId,LevelId,DisplayOrder) values(?,?,?,?)";
 
+            myTrans.Commit();
+            conn.Close();
             HttpContext.Current.Session["ErrorLocation"] = "AreaTree Class, AddToAreaTree Function";
             HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection";
             conn = new OdbcConnection(connectionString);
@@ -480,9 +482,9 @@ public class AreaTree
             cmd.Parameters.AddWithValue("@AreaId", AreaId);
             cmd.ExecuteNonQuery();
 
-            // Only the moved area's own ancestor list is rebuilt here. The lists stored for its
-            // descendants are not touched by this statement.
-            query = "update AreaParentList set AreaParentId=SUBSTRING((SELECT AREACODE + ',' FROM	dbo.fnGetUserAreaParent(areaid) FOR XML PATH('')),0,4000) where areaid=?";
+            // The moved area's own ancestor list and the lists stored for all its descendants are
+            // rebuilt here.
+            query = "update AreaParentList set AreaParentId=SUBSTRING((SELECT AREACODE + ',' FROM	dbo.fnGetUserAreaParent(areaid) FOR XML PATH('')),0,4000) where areaid in (select AreaCode from dbo.fnGetAreaChildren(?))";
             cmd = new OdbcCommand(query, conn);
             cmd.Parameters.AddWithValue("@AreaId", AreaId);
             cmd.ExecuteNonQuery();
@@ -524,9 +526,10 @@ public class AreaTree
         catch (OdbcException odbcex)
         {
             exp.WriteToLog("AreaTree Class, GetImmediateChildren Function", odbcex.ToString());
+            conn.Close();
         }
-        // The reader is returned open over a still-open connection, and no finally closes them.
-        // The caller must close the reader, which closes the connection too.
+        // The reader is returned open over a still-open connection. The caller must close the
+        // reader, which closes the connection too; on an error the connection is closed here.
         return reader;
     }
 

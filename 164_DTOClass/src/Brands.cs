@@ -294,6 +294,8 @@ public class Brands
         catch (OdbcException Error)
         {
             exp.WriteToLog("Brands Class, GetBrandName Function", Error.ToString());
+            conn.Close();
+            throw;
         }
         return rdr;
     }
@@ -332,7 +334,7 @@ public class Brands
             cmd.ExecuteNonQuery();
 
                 OdbcCommand cmd1 = new OdbcCommand("select distinct GroupId, Applicable from GROUPAPPLICABILITY where Applicable in ('ITEM','CUSTOMER','DISTRIBUTOR')", conn);
-                OdbcDataReader rdr1=cmd1.ExecuteReader();
+                OdbcDataReader rdr1=cmd1.ExecuteReader(CommandBehavior.CloseConnection);
                 while (rdr1.Read())
                 {
                 if (rdr1["GroupId"].ToString()==Group && rdr1["Applicable"].ToString()=="ITEM")
@@ -346,6 +348,7 @@ public class Brands
                     AddParameter(cmd, Alias);
                     AddParameter(cmd, Id);
                     cmd.ExecuteNonQuery();
+                    conn.Close();
 
                     s = "update PITEMCOMPETITION set " + Group + "=?, " + Group + "Alias=? where " + Group + "Id=?";
                     conn = new OdbcConnection(connectionString);
@@ -356,6 +359,7 @@ public class Brands
                     AddParameter(cmd, Alias);
                     AddParameter(cmd, Id);
                     cmd.ExecuteNonQuery();
+                    conn.Close();
                 }
 
                 if (rdr1["GroupId"].ToString() == Group && rdr1["Applicable"].ToString() == "CUSTOMER")
@@ -369,6 +373,7 @@ public class Brands
                     AddParameter(cmd, Alias);
                     AddParameter(cmd, Id);
                     cmd.ExecuteNonQuery();
+                    conn.Close();
                 }
 
                 if (rdr1["GroupId"].ToString() == Group && rdr1["Applicable"].ToString() == "DISTRIBUTOR")
@@ -382,8 +387,10 @@ public class Brands
                     AddParameter(cmd, Alias);
                     AddParameter(cmd, Id);
                     cmd.ExecuteNonQuery();
+                    conn.Close();
                 }
             }
+            rdr1.Close();
 
 
                 if (Group == "OCTROIZONE" || Group == "CUSTOMERCLASS")
@@ -419,6 +426,7 @@ public class Brands
                     AddParameter(cmd, Alias);
                     AddParameter(cmd, Id);
                     cmd.ExecuteNonQuery();
+                    conn.Close();
 
 
                     s = "update PITEMCOMPETITION set " + Group + "SEQUENCE=substring(" + Group + "SEQUENCE,1," + length + ") + ?, " + Group + "AliasSEQUENCE=substring(" + Group + "AliasSEQUENCE,1," + length + ") + ? where " + Group + "Id=?";
@@ -477,6 +485,7 @@ public class Brands
             }
             else
             {
+                rdr.Close();
                 cmd = new OdbcCommand(sql, conn);
                 AddParameter(cmd, Group);
                 AddParameter(cmd, Id);

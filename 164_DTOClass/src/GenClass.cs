@@ -46,7 +46,7 @@ public class GenClass
         catch (OdbcException MyException)
         {
             exp.WriteToLog("GenClass Class, GetNextID Function", MyException.ToString());
-
+            throw;
         }
         finally
         {
@@ -894,7 +894,7 @@ public class GenClass
         catch (Exception MyException)
         {
             exp.WriteToLog("GenClass Class, SearchRecord Function", MyException.ToString());
-
+            Con.Close();
         }
         return sqlReader;
     }
@@ -930,7 +930,7 @@ public class GenClass
             }
             cmd.CommandTimeout = 0;
 
-            sqlReader = cmd.ExecuteReader();
+            sqlReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             
             
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
@@ -940,7 +940,7 @@ public class GenClass
         catch (Exception MyException)
         {
             exp.WriteToLog("GenClass Class, SearchRecord Function", MyException.ToString());
-
+            Con.Close();
         }
         return sqlReader;
     }
@@ -976,7 +976,7 @@ public class GenClass
             }
             cmd.CommandTimeout = 0;
 
-            sqlReader = cmd.ExecuteReader();
+            sqlReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
 
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
@@ -986,7 +986,7 @@ public class GenClass
         catch (Exception MyException)
         {
             exp.WriteToLog("GenClass Class, SearchRecord Function", MyException.ToString());
-
+            Con.Close();
         }
         return sqlReader;
     }
@@ -1021,7 +1021,7 @@ public class GenClass
               }
               cmd.CommandTimeout = 0;
 
-            sqlReader = cmd.ExecuteReader();
+            sqlReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             
          
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
@@ -1030,7 +1030,7 @@ public class GenClass
         catch (Exception MyException)
         {
             exp.WriteToLog("GenClass Class, SearchRecord Function", MyException.ToString());
-
+            Con.Close();
         }
         return sqlReader;
     }

@@ -214,6 +214,7 @@ public partial class ItemDetails : System.Web.UI.Page
                             ddlCompany.SelectedValue = dr["CompanyId"].ToString();
                         dtMasterInfo.Rows.Add("ITEMMASTER", "CompanyId", "", "ddlCompany", ddlCompany.SelectedValue.ToString(), "");
                     }
+                    dr.Close();
                     strSql = "select * from ITEMBPC where Itemid='" + SqlText(Request.QueryString["id"]) + "' order by LevelId";
                     DataSet dsItemBPC = GetId.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strSql);
                     if (dsItemBPC.Tables[0].Rows.Count > 0)
@@ -641,12 +642,16 @@ public partial class ItemDetails : System.Web.UI.Page
                 }
             }
             OdbcDataReader dr1 = GetId.SearchRecord(ConfigurationSettings.AppSettings["connectionstring"], strSqlQuery);
+            bool blnAliasExists = dr.HasRows;
+            bool blnErpExists = dr1.HasRows;
+            dr.Close();
+            dr1.Close();
 
-            if (dr.HasRows)
+            if (blnAliasExists)
             {
                 ERRLABEL.Text = "Alias Already Exist";
             }
-            else if (dr1.HasRows)
+            else if (blnErpExists)
             {
                 ERRLABEL.Text = "ERPCode Already Exist";
             }
@@ -896,6 +901,7 @@ public partial class ItemDetails : System.Web.UI.Page
                 {
                     isCompetitor = Convert.ToBoolean(dr1[0].ToString());
                 }
+                dr1.Close();
 
             }
 
@@ -905,6 +911,9 @@ public partial class ItemDetails : System.Web.UI.Page
             {
                 intRetVal = int.Parse(dr[0].ToString());
             }
+            dr.Close();
+            myConnection1.Close();
+            myConnection2.Close();
 
             if (intRetVal == 1)
             {
@@ -1076,7 +1085,7 @@ public partial class ItemDetails : System.Web.UI.Page
     {
         HtmlTableRow tblNewRow = new HtmlTableRow();
         int cnt = 1;
-        if (dsUOMMaster.Tables[0].Rows.Count > 0)
+        if (dsUOMMaster.Tables[0].Rows.Count > 1)
         {
             lblBotPCase.Text = "Conversion To " + dsUOMMaster.Tables[0].Rows[1][1].ToString() + " :";
             for (int i = 2; i < dsUOMMaster.Tables[0].Rows.Count; i++)
@@ -1221,7 +1230,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                 TextBox txt = (TextBox)ctrl;
                                 dtMasterInfo.Rows[i]["NewValue"] = txt.Text;
                             }
-                            else if (ctrl is CheckBox)
+                            else if (ctrl is CheckBox && !(ctrl is RadioButton))
                             {
                                 CheckBox chk = (CheckBox)ctrl;
                                 if (chk.Checked == true)
@@ -1241,7 +1250,7 @@ public partial class ItemDetails : System.Web.UI.Page
                             else if (ctrl is RadioButton)
                             {
                                 RadioButton chk = (RadioButton)ctrl;
-                                if (chk.Checked == true)
+                                if (rdBtnGram.Checked == true)
                                 {
                                     dtMasterInfo.Rows[i]["NewValue"] = '1';
                                 }
@@ -1371,13 +1380,13 @@ public partial class ItemDetails : System.Web.UI.Page
                                                 }
                                                 if (PITableEachRow.Table.Columns.Contains(strGetId.ToUpper() + "ALIASSEQUENCE"))
                                                 {
-                                                    strSql = "SELECT '{' +  RIGHT(REPLICATE('00000'+ cast(cast(A.SEQUENCE as int) as varchar),3)," + LenValue + ") + '}' + '" + ds.Tables[0].Rows[0]["Alias"].ToString() + "' FROM (SELECT SUBGROUPID,SEQUENCE FROM SIZESEQUENCE) AS A WHERE A.SUBGROUPID = '" + dr["NewValue"].ToString() + "'";
+                                                    strSql = "SELECT '{' +  RIGHT(REPLICATE('00000'+ cast(cast(A.SEQUENCE as int) as varchar),3)," + LenValue + ") + '}' + '" + SqlText(ds.Tables[0].Rows[0]["Alias"].ToString()) + "' FROM (SELECT SUBGROUPID,SEQUENCE FROM SIZESEQUENCE) AS A WHERE A.SUBGROUPID = '" + dr["NewValue"].ToString() + "'";
                                                     strcol = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                                                     PITableEachRow[strGetId.ToUpper() + "ALIASSEQUENCE"] = strcol;
                                                 }
                                                 if (PITableEachRow.Table.Columns.Contains(strGetId.ToUpper() + "SEQUENCE"))
                                                 {
-                                                    strSql = "SELECT '{' +  RIGHT(REPLICATE('00000'+ cast(cast(A.SEQUENCE as int) as varchar),3)," + LenValue + ") + '}' + '" + ds.Tables[0].Rows[0]["Name"].ToString() + "' FROM (SELECT SUBGROUPID,SEQUENCE FROM SIZESEQUENCE) AS A WHERE A.SUBGROUPID = '" + dr["NewValue"].ToString() + "'";
+                                                    strSql = "SELECT '{' +  RIGHT(REPLICATE('00000'+ cast(cast(A.SEQUENCE as int) as varchar),3)," + LenValue + ") + '}' + '" + SqlText(ds.Tables[0].Rows[0]["Name"].ToString()) + "' FROM (SELECT SUBGROUPID,SEQUENCE FROM SIZESEQUENCE) AS A WHERE A.SUBGROUPID = '" + dr["NewValue"].ToString() + "'";
                                                     strcol = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                                                     PITableEachRow[strGetId.ToUpper() + "SEQUENCE"] = strcol;
                                                 }
@@ -1390,7 +1399,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                                     strcol = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                                                     if (strcol == "")
                                                     {
-                                                        strSql = "SELECT '{' + RIGHT(REPLICATE('00000'+ CAST(" + intDisplayOrder + " AS VARCHAR),3)," + LenValue + ") + '}' + '" + ds.Tables[0].Rows[0]["Alias"].ToString() + "'";
+                                                        strSql = "SELECT '{' + RIGHT(REPLICATE('00000'+ CAST(" + intDisplayOrder + " AS VARCHAR),3)," + LenValue + ") + '}' + '" + SqlText(ds.Tables[0].Rows[0]["Alias"].ToString()) + "'";
                                                         strcol = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                                                     }
                                                     PITableEachRow[strGetId.ToUpper() + "ALIASSEQUENCE"] = strcol;
@@ -1401,7 +1410,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                                     strcol = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                                                     if (strcol == "")
                                                     {
-                                                        strSql = "SELECT '{' + RIGHT(REPLICATE('00000'+ CAST(" + intDisplayOrder + " AS VARCHAR),3)," + LenValue + ") + '}' + '" + ds.Tables[0].Rows[0]["Name"].ToString() + "'";
+                                                        strSql = "SELECT '{' + RIGHT(REPLICATE('00000'+ CAST(" + intDisplayOrder + " AS VARCHAR),3)," + LenValue + ") + '}' + '" + SqlText(ds.Tables[0].Rows[0]["Name"].ToString()) + "'";
                                                         strcol = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                                                     }
                                                     PITableEachRow[strGetId.ToUpper() + "SEQUENCE"] = strcol;
@@ -1602,7 +1611,7 @@ public partial class ItemDetails : System.Web.UI.Page
                             var["BPC"] = "1";
                             if (PITableRow.Columns.Contains("BPC" + (u - 1).ToString()))
                             {
-                                PITableRow.Rows[0]["BPC" + u.ToString()] = dsItem.Tables["ITEMMASTER"].Rows[0]["BottlePerCase"].ToString();
+                                PITableRow.Rows[0]["BPC" + (u - 1).ToString()] = "1";
                             }
                         }
                         dtTBPC.Rows.Add(var);
@@ -1862,12 +1871,12 @@ public partial class ItemDetails : System.Web.UI.Page
                 }
                 strSql = "SELECT count(*) FROM INFORMATION_SCHEMA.TABLES  WHERE TABLE_NAME = 'SelsalixItemMDMIntegration'";
                 strReturnValue = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
-                if (Convert.ToInt32(strReturnValue) > 0)
+                if (Convert.ToInt32(strReturnValue) > 0 && !string.IsNullOrEmpty(MDMID))
                 {
-                    strSql = "select count(*) from SelsalixItemMDMIntegration where MDMID = ? ";
+                    strSql = "select count(*) from SelsalixItemMDMIntegration where ItemId = ? ";
                     odcmd.CommandText = strSql;
                     odcmd.CommandTimeout = 0;
-                    odcmd.Parameters.AddWithValue("@MDMID", MDMID);
+                    odcmd.Parameters.AddWithValue("@ItemId", id);
                     object val = odcmd.ExecuteScalar();
                     odcmd.Parameters.Clear();
                     if (val != null && val != DBNull.Value)
@@ -1897,8 +1906,8 @@ public partial class ItemDetails : System.Web.UI.Page
                 }
                 if (Request.QueryString["Id"] != "")
                 {
-                    string OldBPC = Session["OldBPC"].ToString();
-                    string OldVolume = Session["OldVolume"].ToString();
+                    string OldBPC = Convert.ToString(Session["OldBPC"]);
+                    string OldVolume = Convert.ToString(Session["OldVolume"]);
                     strSql = "exec prUpdateTransactionForItemBPCAndVolumnChange '" + SqlText(id) + "','" + SqlText(OldVolume) + "','" + SqlText(VolumeEditVal) + "','" + SqlText(OldBPC) + "','" + SqlText(BottlePerCaseEditVal) + "'";
                     DataSet ds1 = GetId.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strSql);
                     if (ds1.Tables[0].Rows[0][0].ToString() == "1")
@@ -1911,6 +1920,8 @@ public partial class ItemDetails : System.Web.UI.Page
                         {
                             odTrans.Rollback();
                         }
+                        blnResult = false;
+                        ERRLABEL.Text = "Error while updating data,please contact admin.";
                     }
                 }
                 else
@@ -1987,7 +1998,7 @@ public partial class ItemDetails : System.Web.UI.Page
                         strSql = "Insert into " + strPostedTableName + " (" + strPosted + ") Values(" + strSGVal + ") ";
                     }
                 }
-                if (strSql != "")
+                if (strSql != "" && blnResult)
                 {
                     blnResult = GetId.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                     if (blnResult == false)

@@ -762,12 +762,16 @@ public partial class ItemDetails : System.Web.UI.Page
             }
 
             OdbcDataReader objReader1 = GetId.SearchRecord(ConfigurationSettings.AppSettings["connectionstring"], strSqlQuery);
+            bool blnAliasExists = objReader.HasRows;
+            bool blnErpExists = objReader1.HasRows;
+            objReader.Close();
+            objReader1.Close();
 
-            if (objReader.HasRows)
+            if (blnAliasExists)
             {
                 ERRLABEL.Text = "Alias Already Exist";
             }
-            else if (objReader1.HasRows)
+            else if (blnErpExists)
             {
                 ERRLABEL.Text = "ERPCode Already Exist";
             }
@@ -1392,7 +1396,7 @@ public partial class ItemDetails : System.Web.UI.Page
 
             int iCount = 1;
             
-            if (dsUOMMaster.Tables[0].Rows.Count > 0)
+            if (dsUOMMaster.Tables[0].Rows.Count > 1)
             {
                 lblBotPCase.Text = "Conversion To " + dsUOMMaster.Tables[0].Rows[1][1].ToString() + " :";
                 for (int i = 2; i < dsUOMMaster.Tables[0].Rows.Count; i++)
@@ -1562,7 +1566,7 @@ public partial class ItemDetails : System.Web.UI.Page
                                 TextBox txt = (TextBox)ctrl;
                                 dtMasterInfo.Rows[iCount1]["NewValue"] = txt.Text;
                             }
-                            else if (ctrl is CheckBox)
+                            else if (ctrl is CheckBox && !(ctrl is RadioButton))
                             {
                                 CheckBox chk = (CheckBox)ctrl;
                                 if (chk.Checked == true)
@@ -1582,7 +1586,7 @@ public partial class ItemDetails : System.Web.UI.Page
                             else if (ctrl is RadioButton)
                             {
                                 RadioButton rd = (RadioButton)ctrl;
-                                if (rd.Checked == true)
+                                if (rdBtnGram.Checked == true)
                                 {
                                     dtMasterInfo.Rows[iCount1]["NewValue"] = '1';
                                 }
@@ -2011,7 +2015,7 @@ public partial class ItemDetails : System.Web.UI.Page
                             drw["BPC"] = "1";
                             if (drwItem.Table.Columns.Contains("BPC" + (i - 1).ToString()))
                             {
-                                drwItem["BPC" + (i - 1).ToString()] = dSMaster.Tables["ITEMMASTER"].Rows[0]["BottlePerCase"].ToString();
+                                drwItem["BPC" + (i - 1).ToString()] = "1";
                             }
                         }
 
@@ -2287,9 +2291,9 @@ public partial class ItemDetails : System.Web.UI.Page
                 strSqlQuery = "SELECT count(*) FROM INFORMATION_SCHEMA.TABLES  WHERE TABLE_NAME = 'SelsalixItemMDMIntegration'";
                 string strtblCount = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
 
-                if (Convert.ToInt32(strtblCount) > 0)
+                if (Convert.ToInt32(strtblCount) > 0 && !string.IsNullOrEmpty(MDMID))
                 {
-                    strSqlQuery = "select count(*) from SelsalixItemMDMIntegration where MDMID ='" + SqlSafe(MDMID) + "' ";
+                    strSqlQuery = "select count(*) from SelsalixItemMDMIntegration where ItemId ='" + SqlSafe(strMasterId) + "' ";
 
                     cmd.CommandText = strSqlQuery;
                     cmd.CommandTimeout = 0;
@@ -2317,8 +2321,8 @@ public partial class ItemDetails : System.Web.UI.Page
                 //END: To update item master with MDMID for MDM Integration.
                 if (Request.QueryString["Id"] != "")
                 {
-                    string strOldBPC = Session["OldBPC"].ToString();
-                    string strOldVolume = Session["OldVolume"].ToString();
+                    string strOldBPC = Convert.ToString(Session["OldBPC"]);
+                    string strOldVolume = Convert.ToString(Session["OldVolume"]);
                     
                     strSqlQuery = "exec prUpdateTransactionForItemBPCAndVolumnChange '" + SqlSafe(strMasterId) +
                         "','" + SqlSafe(strOldVolume) + "','" + SqlSafe(strVolume) + "','" + SqlSafe(strOldBPC) + "','" + SqlSafe(strBpc) + "'";

@@ -157,15 +157,24 @@ public partial class OrderReceived : System.Web.UI.Page
     {
         DataTable dtdata = (DataTable)Session["OrderRecv"];
         DataTable dtnew = dtdata.Clone();
+        bool[] removed = new bool[dtdata.Rows.Count];
+        int offset = dgOrder.AllowPaging ? dgOrder.CurrentPageIndex * dgOrder.PageSize : 0;
         foreach (System.Web.UI.WebControls.DataGridItem myItem in dgOrder.Items)
         {
             System.Web.UI.WebControls.CheckBox cb = (System.Web.UI.WebControls.CheckBox)myItem.FindControl("ChkOrder");
             if (cb != null)
             {
-                if (cb.Checked == false)
+                if (cb.Checked == true)
                 {
-                    dtnew.ImportRow((DataRow)dtdata.Rows[myItem.ItemIndex]);
+                    removed[offset + myItem.ItemIndex] = true;
                 }
+            }
+        }
+        for (int i = 0; i < dtdata.Rows.Count; i++)
+        {
+            if (!removed[i])
+            {
+                dtnew.ImportRow(dtdata.Rows[i]);
             }
         }
         Session["OrderRecv"] = dtnew;

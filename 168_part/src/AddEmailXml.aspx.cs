@@ -91,6 +91,11 @@ public partial class AddEmailXml : System.Web.UI.Page
         {
             exp.WriteToLog("AddEmailXml.aspx.CS Class, Page_load Event", ex.ToString());
         }
+        finally
+        {
+            if (conn != null)
+                conn.Close();
+        }
     }
     protected void btnExecute_Click(object sender, EventArgs e)
 
@@ -162,6 +167,11 @@ public partial class AddEmailXml : System.Web.UI.Page
         {
             exp.WriteToLog("AddEmailXml.aspx.CS Class, Page_load Event", ex.ToString());
 
+        }
+        finally
+        {
+            if (sqlConn != null)
+                sqlConn.Dispose();
         }
 
     }
@@ -492,6 +502,11 @@ public partial class AddEmailXml : System.Web.UI.Page
         {
             exp.WriteToLog("AddEmailXml.aspx.CS Class, Page_load Event", ex.ToString());
 
+        }
+        finally
+        {
+            if (sqlConn != null)
+                sqlConn.Dispose();
         }
 
     }

@@ -90,7 +90,7 @@ public partial class AreaLevelDetails : System.Web.UI.Page
             
             newDispOrder = int.Parse(txtSeqNo.Text);
             levelId = Request.QueryString["LevelId"];
-            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'AreaLevelListing.aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&levelId=" + levelId + "'; }</script>");
+            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'AreaLevelListing.aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&levelId=" + HttpUtility.UrlEncode(levelId ?? "").Replace("'", "%27") + "'; }</script>");
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }
         catch (OdbcException ex)
@@ -132,6 +132,8 @@ public partial class AreaLevelDetails : System.Web.UI.Page
         {
             lblErrorMsg.Text = "";
             lblErrorMsg.Visible = false;
+            rdr.Close();
+            conn.Close();
             levelId = genObj.FillZero(genObj.GetNextID(strConn, "AreaLevelSequence", "LevelId"), 10);
             try
             {
@@ -216,6 +218,7 @@ public partial class AreaLevelDetails : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AreaLevelDetails.aspx.cs:Add()", ex.ToString());
+            throw;
         }
         finally
         {

@@ -209,7 +209,7 @@ public partial class DisplayDistributorFile : System.Web.UI.Page
 
                     if (ctr == 0 || ctr == 1)
                     {
-                        if (line.Contains("MainForm_Load  ### " + ErpCode + " Inspection Started") || line.Contains("MainForm_Load  ### " + ErpCode + "Inspection Ended"))
+                        if (line.Contains("MainForm_Load  ### " + ErpCode + " Inspection Started") || line.Contains("MainForm_Load  ### " + ErpCode + " Inspection Ended") || line.Contains("MainForm_Load  ### " + ErpCode + "Inspection Ended"))
                         {
                             if (ctr == 0)
                             {
@@ -380,7 +380,7 @@ public partial class DisplayDistributorFile : System.Web.UI.Page
                                 filetodt.iniFileCreationRETURNS(InspectedFilePath, FileName);
                             }
 
-                            if (EncodingFound == "Windows-1252")
+                            if (string.Equals(EncodingFound, "Windows-1252", StringComparison.OrdinalIgnoreCase))
                             {
                                 dt_insert = new System.Data.DataTable();
                                 dt_insert = filetodt.returnTable(InspectedFilePath, FileName.ToString(), DistCode, type);
@@ -438,7 +438,7 @@ public partial class DisplayDistributorFile : System.Web.UI.Page
                             {
                                 filetodt.iniFileCreationRETURNSCSV(InspectedFilePath, FileName);
                             }
-                            if (EncodingFound == "Windows-1252")
+                            if (string.Equals(EncodingFound, "Windows-1252", StringComparison.OrdinalIgnoreCase))
                             {
                                 dt_insert = new System.Data.DataTable();
                                 dt_insert = filetodt.ReadCSVToTable(InspectedFilePath, FileName.ToString(), DistCode, type);

@@ -51,7 +51,7 @@ public partial class InsertTargetBRINELIN : System.Web.UI.Page
         }
         else
         {
-            brandName = Request.QueryString["BrandName"];
+            brandName = Server.HtmlEncode(Request.QueryString["BrandName"]);
         }
         DB = SqlName(Request.QueryString["DB"]);
         Field = SqlName(Request.QueryString["Field"]);
@@ -352,11 +352,11 @@ public partial class InsertTargetBRINELIN : System.Web.UI.Page
             connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
             if (BrandItem == "0")
             {
-                deleteQuery = "delete " + DB + " where " + Field + "='" + VendorId + "' and BrandId='" + BrandItemId + "' and month=" + strMonth + " and Year='" + Year+"'";
+                deleteQuery = "delete " + DB + " where " + Field + "='" + VendorId + "' and BrandId='" + BrandItemId + "' and month=" + strMonth + " and Year='" + Year + "' and TargetType =" + TargetType;
             }
             else
             {
-                deleteQuery = "delete " + DB + " where " + Field + "='" + VendorId + "' and itemId='" + BrandItemId + "' and month=" + strMonth + " and Year='" + Year + "'";
+                deleteQuery = "delete " + DB + " where " + Field + "='" + VendorId + "' and itemId='" + BrandItemId + "' and month=" + strMonth + " and Year='" + Year + "' and TargetType =" + TargetType;
             }
             target.SetTarget(connectionString, deleteQuery);
             Session["ErrorPosition"] = "After delete Query";
@@ -431,7 +431,7 @@ public partial class InsertTargetBRINELIN : System.Web.UI.Page
             }
             else if (DB == "DistributorPrimaryTarget")
             {
-                gpIdquery = "insert into DistributorPrimaryTarget(DistributorId,BrandId,[Year],[Month],Quantity,[Date]) values('" + VendorId + "','" + BrandId + "','" + Year + "'," + strMonth + "," + qty + ",'" + IDate + "' )";
+                gpIdquery = "insert into DistributorPrimaryTarget(DistributorId,BrandId,[Year],[Month],Quantity,[Date]) values('" + VendorId + "','" + (BrandItem == "0" ? BrandItemId : SqlText(TypeId)) + "','" + Year + "'," + strMonth + "," + qty + ",'" + IDate + "' )";
             }
             else if (DB == "CustomerTarget")
             {

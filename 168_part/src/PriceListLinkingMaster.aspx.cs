@@ -67,10 +67,8 @@ public class PriceListLinkingMaster : System.Web.UI.Page {
     protected void btSearch_Click(object sender, EventArgs e) {
         dgPriceList.DataSource = Search();
         dgPriceList.DataBind();
-        if (dgPriceList.Items.Count > 0) {
-            navigatorSetting(true);
-        }     
-        Export.Enabled = true;
+        navigatorSetting(dgPriceList.Items.Count > 0);
+        Export.Enabled = dgPriceList.DataSource != null;
     }
     private DataSet Search()
     {
@@ -108,6 +106,8 @@ public class PriceListLinkingMaster : System.Web.UI.Page {
         }
         catch (Exception exp) {
             this.exp.WriteToLog("PriceListLinkingMaster.aspx.cs:In Search() Function", exp.ToString());
+            Session.Remove("PriceListLink");
+            dsResult = null;
         }
         return dsResult;
     }

@@ -258,7 +258,8 @@ public class SelrarenExceptionReport : System.Web.UI.Page
 
         catch (OdbcException ex)
         {
-            int intLineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int intLineNo;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out intLineNo);
             exp.WriteToLog("SelrarenExceptionReport.aspx.cs :btnView_Click()", ex.ToString() + " Line Number : " + intLineNo + " sqlQuery " + sqlQuery);
         }
 
@@ -325,7 +326,8 @@ public class SelrarenExceptionReport : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            int intLineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')));
+            int intLineNo;
+            int.TryParse(ex.StackTrace.Substring(ex.StackTrace.LastIndexOf(' ')), out intLineNo);
             exportObj.WriteToLog("SelrarenExceptionReport.aspx.cs :Export_Click()", ex.ToString()
                                                                                 + " Line Number : " + intLineNo);
         }

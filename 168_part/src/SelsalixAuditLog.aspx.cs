@@ -567,6 +567,8 @@ public partial class SelsalixAuditLog : System.Web.UI.Page
                             HtmlTextWriter htmlWrite = new HtmlTextWriter(stringWrite1);
                             StringBuilder htmlTable = null;
                             htmlTable = new StringBuilder();
+                            lbl_newFormat.Text = "";
+                            lblErrorMsg.Text = "";
                             if (pageName.Rows.Count > 0)
                             {
                                 for (int p = 0; p < pageName.Rows.Count; p++)

@@ -97,6 +97,7 @@ public class TreeView : System.Web.UI.Page
                   //Set child node
                   if (Session["idNotToRepeat"].ToString() != nodeParent)
                   {
+                      child1 = new TreeNode();
                       child1.Text = Username;
                       child1.Value = nodeParent;
                       //Query for inner child

@@ -1309,6 +1309,7 @@ public partial class AddFavouriteReport : System.Web.UI.Page
     {
 
 
+        OdbcConnection conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
         conn.Open();
         OdbcCommand cmdDashBoardPath1 = new OdbcCommand("SELECT MAX(REPORTID) FROM DASHBOARD WHERE USERID=?", conn);
         AddParameter(cmdDashBoardPath1, UserId);
@@ -1486,7 +1487,8 @@ public partial class AddFavouriteReport : System.Web.UI.Page
                 string usercode = cb.Text;
                 usercode = usercode.Substring(usercode.Length - 15, 15);
                 string userName = cb.Text.Substring(0, cb.Text.Length - 17);
-                lsbxUsers.Items.Add(new ListItem(userName, usercode));
+                if (lsbxUsers.Items.FindByValue(usercode) == null)
+                    lsbxUsers.Items.Add(new ListItem(userName, usercode));
             }
         }
         if (chkAllRights.Checked == false)

@@ -150,6 +150,7 @@ using CL;
          // Call the recursive function to traverse the Xml Document.
          XmlNode nodTop = myXmlDocument.DocumentElement;
          AddWithChildren(nodTop, 1);
+         btAdd.Enabled = false;
          foreach (ListItem addItem in lbNodes.Items)
          {  switch (addItem.ToString())
                 {
@@ -260,8 +261,8 @@ using CL;
      protected void btnRowsUP_Click(object sender, EventArgs e)
      {
      
-         this.btAdd.Enabled = true;
-         this.btnUpdateDisp.Enabled = true;
+         this.btAdd.Enabled = lbNodes.Items.FindByText("Area Sequence - Update") != null;
+         this.btnUpdateDisp.Enabled = lbNodes.Items.FindByText("Area Sequence - UpdateOrder") != null;
          Move.reorderList(lbAreaSequence, true);
          buttonClick = "Up";
          Session["sessbuttonClick"] = buttonClick;
@@ -269,8 +270,8 @@ using CL;
      protected void btnRowDown_Click(object sender, EventArgs e)
      {
      
-         btAdd.Enabled = true;
-         this.btnUpdateDisp.Enabled = true;
+         btAdd.Enabled = lbNodes.Items.FindByText("Area Sequence - Update") != null;
+         this.btnUpdateDisp.Enabled = lbNodes.Items.FindByText("Area Sequence - UpdateOrder") != null;
          Move.reorderList(lbAreaSequence, false);
          buttonClick = "Down";
          Session["sessbuttonClick"] = buttonClick;

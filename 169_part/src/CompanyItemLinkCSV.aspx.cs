@@ -299,8 +299,7 @@ public partial class CompanyItemLinkCSV : System.Web.UI.Page
                         catch (OdbcException ex)
                         {
                             // Only OdbcException is caught per row; any other exception leaves the
-                            // loop and is not caught by the outer handler either, since that
-                            // handler also catches only OdbcException.
+                            // loop and is caught by the outer handler.
                             if (trans != null)
                             {
                                 trans.Rollback();
@@ -363,7 +362,7 @@ public partial class CompanyItemLinkCSV : System.Web.UI.Page
                 lblMessage.Text = "Please browse file to import";
             }
         }
-        catch (OdbcException ex)
+        catch (Exception ex)
         {
             exp.WriteToLog("CompanyItemLinkCSV page, btnImportExcel_click method", ex.Message);
             errLbl.Text = "Error While Imporing Excel Sheet.";
@@ -497,7 +496,7 @@ public partial class CompanyItemLinkCSV : System.Web.UI.Page
             // BottlePerCase is treated as 1 so the division never fails.
             strQry = strQry + ",((PurchaseQuantity/Case "+
                      " when A.BottlePerCase= 0 then 1 ELSE A.BottlePerCase"+
-                     "  end) * " + strShortName + " ), A.FreeQuantity, A.BillNumber, A.BillDate, A.SupplierCode, A.ItemCode, A.PriceToStockiest, A.ExpiryDate, A.LastEditDate, 0 " +
+                     "  end) * " + movefactor.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ), A.FreeQuantity, A.BillNumber, A.BillDate, A.SupplierCode, A.ItemCode, A.PriceToStockiest, A.ExpiryDate, A.LastEditDate, 0 " +
             "    FROM UNLINKEDCOMPANYPURCHASES A, COMPANYITEMLINK B, PDistributor C , SupplierLink D" +
             "  WHERE A.ItemCode = B.CODE AND A.ERPCode = C.ERPCode AND D.Code=A.SupplierCode AND D.DistributorId=C.DistributorId AND A.itemcode=? ";
             exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function in  if (isNewParty)  Insert Query= ", strQry);

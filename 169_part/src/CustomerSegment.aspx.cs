@@ -445,6 +445,7 @@ public class CustomerSegment : System.Web.UI.Page
     rem = ds % PageSize;
     }
     int Pages =Convert.ToInt32(Session["Pages"]);
+    int NewLastIndex = (PageSize==0 || ds==0) ? 0 : (ds-1)/PageSize;
 
     // A result smaller than one page always shows page 0.
     if(ds<PageSize)
@@ -456,7 +457,7 @@ public class CustomerSegment : System.Web.UI.Page
     {
     if(CurrentPage<LastIndex)
     {
-    grdCustomerSegment.CurrentPageIndex=Convert.ToInt32(Session["CustClassPgIndex"]);
+    grdCustomerSegment.CurrentPageIndex=Math.Min(CurrentPage, NewLastIndex);
     grdCustomerSegment.DataBind();
     }
     else
@@ -478,13 +479,13 @@ public class CustomerSegment : System.Web.UI.Page
     // and the current page is kept.
     if(ds==Pages)
     {	
-    grdCustomerSegment.CurrentPageIndex=CurrentPage;
+    grdCustomerSegment.CurrentPageIndex=Math.Min(CurrentPage, NewLastIndex);
     grdCustomerSegment.DataBind();
     Session["CustClassPgIndex"]=grdCustomerSegment.CurrentPageIndex;
     }
     else
     {
-    grdCustomerSegment.CurrentPageIndex=CurrentPage-1;
+    grdCustomerSegment.CurrentPageIndex=Math.Min(CurrentPage-1, NewLastIndex);
     grdCustomerSegment.DataBind();			
     Session["CustClassPgIndex"]=grdCustomerSegment.CurrentPageIndex;
     }
@@ -492,7 +493,7 @@ public class CustomerSegment : System.Web.UI.Page
     }
     else
     {
-    grdCustomerSegment.CurrentPageIndex=Convert.ToInt32(Session["CustClassPgIndex"]);
+    grdCustomerSegment.CurrentPageIndex=Math.Min(CurrentPage, NewLastIndex);
     grdCustomerSegment.DataBind();
     }
     }

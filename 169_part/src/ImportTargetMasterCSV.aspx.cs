@@ -89,9 +89,9 @@ public partial class ImportTargetMasterCSV : System.Web.UI.Page
             // When no file has been chosen, nothing happens and the grid stays empty.
             if (fupImportCSV.PostedFile.FileName != "")
             {
-                string fileName = Path.GetFileName(fupImportCSV.PostedFile.FileName);
-                // Only the bare file name is kept, so two uploads with the same name overwrite
-                // each other in ManualExcelSheet.
+                string fileName = Guid.NewGuid().ToString("N") + ".csv";
+                // The file is stored under a generated name, so each upload gets its own file in
+                // ManualExcelSheet.
                 string path = Server.MapPath("ManualExcelSheet") + "\\" + fileName;
 
                 // To save file in specified path before opening it.

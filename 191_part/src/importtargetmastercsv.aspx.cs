@@ -216,6 +216,7 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
             {
                 string fname = Path.GetFileName(fupImportCSV.PostedFile.FileName);
                 bool flgFileOk = Path.GetExtension(fname).Equals(".csv", StringComparison.OrdinalIgnoreCase);
+                fname = Guid.NewGuid().ToString("N") + ".csv";
 
                 string strPath = Server.MapPath("ManualExcelSheet") + "\\" + fname;
                 fupImportCSV.PostedFile.SaveAs(strPath);

@@ -192,6 +192,7 @@ public partial class OpeningStockEntry : System.Web.UI.Page, IRequiresSessionSta
         string areaid = string.Empty;
         DataSet ds = new DataSet();
         string distTable = string.Empty;
+        OdbcTransaction trans = null;
         try
         {
             if (ddlInvTP.SelectedIndex == 0)
@@ -204,6 +205,7 @@ public partial class OpeningStockEntry : System.Web.UI.Page, IRequiresSessionSta
             
             
             con.Open();
+            trans = con.BeginTransaction();
             foreach (DataGridItem dgItem in dgDistItemOpeningStock.Items)
             {
                 id = dgItem.Cells[8].Text.ToString();
@@ -264,6 +266,7 @@ public partial class OpeningStockEntry : System.Web.UI.Page, IRequiresSessionSta
                         saleQuery = "INSERT INTO " + distTable + " values(?,?,?,?,convert(varchar(10),getdate(),120),0,0,0)";
                     }
                     cm1 = new System.Data.Odbc.OdbcCommand(saleQuery, con);
+                    cm1.Transaction = trans;
                     cm1.Parameters.AddWithValue("@DistributorId", ddlDistributor.SelectedValue.ToString());
                     cm1.Parameters.AddWithValue("@ItemId", id);
                     cm1.Parameters.AddWithValue("@OpeningDate", txtOpeningDate.Text);
@@ -273,11 +276,18 @@ public partial class OpeningStockEntry : System.Web.UI.Page, IRequiresSessionSta
                     btnUpdate.Enabled = false;
                 }
             }
+            trans.Commit();
         }
         catch (System.Exception ex)
         {
             exp.WriteToLog("OpeningStockEntry.aspx.cs :Page_Load ", ex.ToString());
-
+            if (trans != null)
+            {
+                try { trans.Rollback(); }
+                catch (System.Exception) { }
+            }
+            lblSaveMessage.Text = "Update failed";
+            btnUpdate.Enabled = true;
         }
         finally
         {

@@ -71,6 +71,7 @@ public partial class SelsalixMaster : System.Web.UI.MasterPage
             object status = cm.ExecuteScalar();
             isDistPostOption = status.ToString();
         }
+        cons.Close();
         if (!string.IsNullOrEmpty(isDistPostOption) && isDistPostOption.ToLower().Equals("true"))
         {
             dltRSS.DataSource = (System.Data.DataSet)Session["dsDistStatus"];

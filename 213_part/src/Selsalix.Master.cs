@@ -95,6 +95,7 @@ public class SelsalixMaster : System.Web.UI.MasterPage
         {
             lblCopyrights.Text = @"©2005-Selsalix(1.1.0) Example Systems Pvt.Ltd, Sampletown";
         }
+        ConnectionStr.Close();
     }
     protected void btnReset_Click(object sender, System.EventArgs e)
     {

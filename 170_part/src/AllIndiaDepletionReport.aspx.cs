@@ -67,6 +67,7 @@ public partial class AllIndiaDepletionReport : System.Web.UI.Page
                     this.lblRecentCriteria.Text = odrReportCriteria["criteria"].ToString();
                     RecentReportParameter = odrReportCriteria["parameter"].ToString();
                 }
+                odrReportCriteria.Close();
                 this.btnGo_Click(sender, e);
             }
         }

@@ -246,7 +246,7 @@ public partial class AssetReports : System.Web.UI.Page
         ddlGroupBy.Visible = true;
         ddlAssetType.Visible = false;
         ResetAll();
-        ddlGroupBy.Items.Remove("Executive");
+        ddlGroupBy.Items.Remove(ddlGroupBy.Items.FindByValue("SALESMAN"));
         idAllocation.Visible = true;
         dgAssetReport.Visible = false;
         dgAssetReport.PageIndex = 0;
@@ -257,7 +257,7 @@ public partial class AssetReports : System.Web.UI.Page
 
         AssetReportId.Value = "3";
         ResetAll();
-        ddlGroupBy.Items.Remove("Executive");
+        ddlGroupBy.Items.Remove(ddlGroupBy.Items.FindByValue("SALESMAN"));
         ddlGroupBy.Visible = true;
         ddlAssetType.Visible = false;
         idAllocation.Visible = true;
@@ -271,7 +271,7 @@ public partial class AssetReports : System.Web.UI.Page
 
         AssetReportId.Value = "4";
         ResetAll();
-        ddlGroupBy.Items.Remove("Executive");
+        ddlGroupBy.Items.Remove(ddlGroupBy.Items.FindByValue("SALESMAN"));
         ddlGroupBy.Visible = false;
         ddlAssetType.Visible = false;
         idAllocation.Visible = true;

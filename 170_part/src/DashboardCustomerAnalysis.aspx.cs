@@ -560,10 +560,9 @@ public partial class DashboardCustomerAnalysis : System.Web.UI.Page
                 lblDistCount.Text = "Count of distributors: " + dsReport.Tables[2].Rows[0][0];
                 lblMessage.Visible = false;
                 lblMessage.Text = "";
-                // The JSON is placed inside a single-quoted JavaScript string, so the script
-                // breaks if a name contains a quote. The report id is the script key, so the same
-                // report registers only once per request.
-                ClientScript.RegisterClientScriptBlock(this.GetType(), strSelectedReport, "<script language='javascript'>" + "$(document).ready(function() {" + "loadPieGraph('" + json + "','divGraph');" + "});" + "</script>");
+                // The JSON is encoded as a single-quoted JavaScript string. The report id is the
+                // script key, so the same report registers only once per request.
+                ClientScript.RegisterClientScriptBlock(this.GetType(), strSelectedReport, "<script language='javascript'>" + "$(document).ready(function() {" + "loadPieGraph('" + System.Web.HttpUtility.JavaScriptStringEncode(json) + "','divGraph');" + "});" + "</script>");
             }
             else
             {
@@ -603,7 +602,7 @@ public partial class DashboardCustomerAnalysis : System.Web.UI.Page
 
     /// <summary>
     /// Renames the first two columns of dt to "name" and "y" and builds a JSON array with one
-    /// object per row. Values are not escaped. The table needs at least two columns.
+    /// object per row. Names are escaped as JSON strings. The table needs at least two columns.
     /// </summary>
     private string ConvertTableToJSON(DataTable dt)
     {
@@ -614,7 +613,7 @@ public partial class DashboardCustomerAnalysis : System.Web.UI.Page
         {
             // The "y" value is written as a JSON string, for example {"name":
             // "Retail","y":"1250"}. The client function receives numbers as text.
-            json = json + "{\"name\": \"" + dt.Rows[i]["name"] + "\",\"y\":\"" + dt.Rows[i]["y"] + "\"},";
+            json = json + "{\"name\": \"" + System.Web.HttpUtility.JavaScriptStringEncode(Convert.ToString(dt.Rows[i]["name"])) + "\",\"y\":\"" + dt.Rows[i]["y"] + "\"},";
         }
         if (!string.IsNullOrEmpty(json))
         {

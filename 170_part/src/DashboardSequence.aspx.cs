@@ -242,11 +242,12 @@ public partial class DashboardSequence : System.Web.UI.Page
         String itmnm = lbDashboardSequence.Items[lbDashboardSequence.SelectedIndex].Text.Remove(lbDashboardSequence.Items[lbDashboardSequence.SelectedIndex].Text.LastIndexOf(' '));
         try
         {
-            strsql = "select Id,Displayorder from itemmaster where Name =?";
+            strsql = "select favouriteid as Id,Displayorder from favouritereportusers where favouriteid =? and userid=?";
             conn = new OdbcConnection(strConn);
             conn.Open();
             cmd = new OdbcCommand(strsql, conn);
-            cmd.Parameters.AddWithValue("@Name", itmnm);
+            cmd.Parameters.AddWithValue("@favouriteid", lbDashboardSequence.Items[lbDashboardSequence.SelectedIndex].Value);
+            cmd.Parameters.AddWithValue("@userid", UserId);
             rdr = cmd.ExecuteReader();
             Session["ErrorPosition"] = "After cmd.ExecuteReader()";
             // If several rows match, the last one read wins; if none match, both values stay null

@@ -30,11 +30,10 @@ public partial class DashboardStockAndSales : System.Web.UI.Page
         try
         {
             strUserId = Session["UserId"].ToString().Replace("'", "''");
+            strSqlQuery = "Select Type from UserMaster where id='" + strUserId + "'";
+            strUserType = genClass.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
             if (!Page.IsPostBack)
             {
-                strSqlQuery = "Select Type from UserMaster where id='" + strUserId + "'";
-                strUserType = genClass.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
-
                 // To pass the color code of SNS Graph color code
                 strSqlQuery = "select Name from settings where Id='PieGraphColorCode'";
                 string strgraphColor = genClass.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
@@ -197,7 +196,7 @@ public partial class DashboardStockAndSales : System.Web.UI.Page
         dashboardStockAndSalesId.Value = "1";
         dgDashboardSnSDistributor.PageIndex = 0;
         dsData = (DataSet)Session["dsDashboardSnsBrand"];
-        dtData = dsData.Tables[0];
+        dtData = dsData != null ? dsData.Tables[0] : null;
 
         lblMessage.Style.Add("visibility", "hidden");
         lblMessage.Text = string.Empty;
@@ -233,7 +232,7 @@ public partial class DashboardStockAndSales : System.Web.UI.Page
         dashboardStockAndSalesId.Value = "2";
         dgDashboardSnSDistributor.PageIndex = 0;
         dsData = (DataSet)Session["dsDashboardSnsItemGroup"];
-        dtData = dsData.Tables[0];
+        dtData = dsData != null ? dsData.Tables[0] : null;
 
         lblMessage.Style.Add("visibility", "hidden");
         lblMessage.Text = string.Empty;
@@ -269,7 +268,7 @@ public partial class DashboardStockAndSales : System.Web.UI.Page
         dashboardStockAndSalesId.Value = "3";
         dgDashboardSnSDistributor.PageIndex = 0;
         dsData = (DataSet)Session["dsDashboardSnsCustomerSegment"];
-        dtData = dsData.Tables[0];
+        dtData = dsData != null ? dsData.Tables[0] : null;
 
         lblMessage.Style.Add("visibility", "hidden");
         lblMessage.Text = string.Empty;
@@ -298,7 +297,7 @@ public partial class DashboardStockAndSales : System.Web.UI.Page
     protected void ddlDistributorType_OnSelectedIndexChanged(object sender, EventArgs e)
     {
         DataSet myDS = new DataSet();
-        strSqlQuery = "select distinct cast(PDistributor.DistributorId as int) as DistributorId,Distributor from PDistributor,DistributorDivisionVerification where DistributorDivisionVerification.DistributorId=PDistributor.DistributorId and PDistributor.distributorid in (select distributorid from DISTRIBUTORDIVISIONSALESMAN where userid='" + strUserId + "')";
+        strSqlQuery = "select distinct cast(PDistributor.DistributorId as int) as DistributorId,Distributor from PDistributor,DistributorDivisionVerification where DistributorDivisionVerification.DistributorId=PDistributor.DistributorId";
 
         if (ddlDistributorType.SelectedIndex > 0)
         {
@@ -646,7 +645,7 @@ public partial class DashboardStockAndSales : System.Web.UI.Page
 
         for (int i = 0; i < dt.Rows.Count; i++)
         {
-            returnResult = returnResult + "{\"name\": \"" + dt.Rows[i]["name"] + "\",\"y\":\"" + dt.Rows[i]["y"] + "\"},";
+            returnResult = returnResult + "{\"name\": \"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(dt.Rows[i]["name"])) + "\",\"y\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(dt.Rows[i]["y"])) + "\"},";
 
 
         }
@@ -657,7 +656,7 @@ public partial class DashboardStockAndSales : System.Web.UI.Page
 
 
         returnResult = "[" + returnResult + "]";
-        return returnResult;
+        return HttpUtility.JavaScriptStringEncode(returnResult);
     }
 
     protected void dgDashboardSnSDistributor_PageIndexChanging(object sender, GridViewPageEventArgs e)

@@ -441,8 +441,10 @@ using System.Xml;
 				}
 				else
 				{
-					dgDistributors.CurrentPageIndex=System.Convert.ToInt32(Session["DistMasterPgIndex"]);
+					int intLastPage = intRowCount > 0 ? Math.Max((intSessionSELECT - 1) / intRowCount, 0) : 0;
+					dgDistributors.CurrentPageIndex=Math.Min(System.Convert.ToInt32(Session["DistMasterPgIndex"]), intLastPage);
 					dgDistributors.DataBind();
+					Session["DistMasterPgIndex"]=dgDistributors.CurrentPageIndex;
 				}
 			
 				if(this.dgDistributors.Items.Count != 0)

@@ -97,7 +97,12 @@ public partial class DistributorWeeklyTracker : System.Web.UI.Page
         ddlMonth.Enabled = true;
         ddlMonth.Items.Clear();
         ddlMonth.Items.Insert(0, "Select month");
-        // Throws if the placeholder "Select Year" is picked, since it is not a number.
+        // The placeholder "Select Year" is not a number, so no months are offered for it.
+        if (ddlYear.SelectedIndex <= 0)
+        {
+            ddlMonth.Enabled = false;
+            return;
+        }
         int Year = Convert.ToInt32(ddlYear.SelectedItem.Text);
 
         dt = System.DateTime.Now;

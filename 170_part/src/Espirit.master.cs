@@ -167,7 +167,7 @@ public partial class MetroUI : System.Web.UI.MasterPage
                         string strQuoteId = dt.Rows[intCount]["Id"].ToString();
                         LinkButton LnkBtn;
                         LnkBtn = new LinkButton();
-                        LnkBtn.ID = "LnkBtn-" + strQuoteId.ToString();
+                        LnkBtn.ID = "FavLnkBtn-" + strQuoteId.ToString();
 
                         string strURL = dt.Rows[intCount]["URL"].ToString();
                         if (strURL.Contains("{frmn}"))
@@ -346,6 +346,10 @@ public partial class MetroUI : System.Web.UI.MasterPage
                 if (conn.State == ConnectionState.Open)
                 {
                     conn.Close();
+                }
+                if (conn1.State == ConnectionState.Open)
+                {
+                    conn1.Close();
                 }
                 Response.Buffer = true;
                 Response.ExpiresAbsolute = System.DateTime.Now.AddDays(-1d);

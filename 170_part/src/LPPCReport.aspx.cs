@@ -106,7 +106,8 @@ public partial class LPPCReport : System.Web.UI.Page
                 odbcConn.Close();
 
 
-                string strSQL = " select type from USERMASTER where id='" + strUserName + "'";
+                string strSafeUserName = (strUserName ?? "").Replace("'", "''");
+                string strSQL = " select type from USERMASTER where id='" + strSafeUserName + "'";
 
                 string strAreaLevel = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSQL);
 
@@ -114,13 +115,13 @@ public partial class LPPCReport : System.Web.UI.Page
                 {
                     strSQL = "select UserId as Id,Name from puser where userid in(select userid from ORGANIZATIONTREE where " +
                           "userid in (select UserId from PUSER where Areaid in(select areaid " +
-                          "from AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (string)Session["LoginId"] + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and " +
-                          "ParentId not in (select UserId from PUSER where Areaid in(select areaid from AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (string)Session["LoginId"] + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%'))) order by name";
+                          "from AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + strSafeUserName + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and " +
+                          "ParentId not in (select UserId from PUSER where Areaid in(select areaid from AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + strSafeUserName + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%'))) order by name";
                 }
                 else
                 {
                     strSQL = "SELECT USERMASTER.NAME, USERMASTER.ID FROM USERMASTER WHERE USERMASTER.ID " +
-                             "IN (SELECT USERCODE FROM fnGetUserChildren('" + strUserName + "'))  order by Name";
+                             "IN (SELECT USERCODE FROM fnGetUserChildren('" + strSafeUserName + "'))  order by Name";
                 }
 
                 ddlUser.DataSource = genObj.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], strSQL);

@@ -287,8 +287,8 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                             // strIds is filled from index 1, so count ends one above the number of
                             // items. Later loops use "loop < count" or "k < count - 1" to visit
                             // each item once. With more than 149 items, index 150 throws. The
-                            // inner catch then ends the build, but the workbook is still saved and
-                            // sent from the finally block.
+                            // inner catch then ends the build; the workbook is still saved from the
+                            // finally block, but not sent.
                             strIds[count] = rdr["Id"].ToString();                            
                             count++;
                             j++;
@@ -895,12 +895,13 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                     }
                     catch (Exception ex)
                     {
-                        ex.Message.ToString();
+                        lblMsg.Text = "Unable to create the Excel sheet";
+                        throw;
                     }
                     finally
                     {
                         // Passing true with a path saves the workbook there. This runs in finally,
-                        // so a workbook whose build stopped part-way is still saved and then sent.
+                        // so a workbook whose build stopped part-way is still saved, but not sent.
                         xlWB.Close(true, Server.MapPath("ManualExcelSheet\\" + _fileName), Missing.Value);
                         xlApp.Workbooks.Close();
                         xlApp.Quit();

@@ -282,6 +282,10 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                         // The built query filters by distributor and InsertDate range through
                         // positional ? parameters. Parameters must be added in the order they
                         // appear, because ODBC ignores the names.
+                        if (con.State != ConnectionState.Open)
+                        {
+                            con.Open();
+                        }
                         strQuery = "select DisplayData,BoundData,Source from ManualStockAndSalesDesign where id = 1";
 
                         cmd = new OdbcCommand(strQuery, con);
@@ -356,6 +360,7 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                                 {
                                     exRange.Value2 = 0;
                                 }
+                                rdr.Close();
 
                                 // A whole-number rule over the full Int32 range accepts any
                                 // integer and rejects text or fractions at entry time. The same
@@ -891,9 +896,10 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                     }
                     catch (Exception ex)
                     {
-                        // A failure while building the sheet is swallowed here. The finally block
-                        // still saves whatever was built, and the file is still sent.
-                        ex.Message.ToString();
+                        // A failure while building the sheet is reported and rethrown. The finally
+                        // block still saves whatever was built, but the file is not sent.
+                        lblMsg.Text = "Unable to create the Excel sheet";
+                        throw;
                     }
                     finally
                     {
@@ -955,6 +961,8 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
     public void ImportExcel(string filename, string userid)
     {
         OdbcConnection conn = null;
+        Excel.Application exapp = null;
+        Process p3 = null;
         try
         {
 
@@ -969,7 +977,6 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
             p = Process.GetProcessesByName("Excel");
 
             HttpContext.Current.Session["ErrorPosition"] = "Before Creating Excel Application Object";
-            Excel.Application exapp;
             exapp = new Excel.Application();
 
             HttpContext.Current.Session["ErrorPosition"] = "Before Opening WorkBook";
@@ -983,13 +990,13 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
             Process[] p1;
             p1 = Process.GetProcessesByName("Excel");
             bool flag = false;
-            Process p3 = null;
+            p3 = null;
             foreach (Process px in p1)
             {
                 flag = false;
                 foreach (Process py in p)
                 {
-                    if (px.Equals(py))
+                    if (px.Id == py.Id)
                     {
                         flag = true;
                     }
@@ -1064,14 +1071,18 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                         }
                     }
                     int j;
-                    // Data rows start at 6. The loop stops one short of UsedRange.Rows.Count, and
-                    // the column loop likewise stops before the last used column, which holds
+                    // Data rows start at 6. The loop runs through the last used row, and the
+                    // column loop stops before the last used column, which holds
                     // remarks.
-                    for (j = 6; j < exsheet.UsedRange.Rows.Count; j++)
+                    for (j = 6; j < exsheet.UsedRange.Row + exsheet.UsedRange.Rows.Count; j++)
                     {
                         // A row's remarks replace the sheet-level remarks from B3 only when that
                         // last cell is filled. Otherwise the previous value carries forward.
-                        ItemCode = ((Excel.Range)exsheet.Cells[j, 1]).Value2.ToString();
+                        ItemCode = "";
+                        if (((Excel.Range)exsheet.Cells[j, 1]).Value2 != null)
+                        {
+                            ItemCode = ((Excel.Range)exsheet.Cells[j, 1]).Value2.ToString();
+                        }
                         if (((Excel.Range)exsheet.Cells[j, exsheet.UsedRange.Columns.Count]).Value2 != null)
                         {
                             remarks = ((Excel.Range)exsheet.Cells[j, exsheet.UsedRange.Columns.Count]).Value2.ToString();
@@ -1162,6 +1173,21 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("ManualStockSalesEntry.aspx.cs :ImportExcel ", ex.ToString());
+            try
+            {
+                if (p3 != null && !p3.HasExited)
+                {
+                    p3.Kill();
+                }
+                else if (exapp != null)
+                {
+                    exapp.Quit();
+                }
+            }
+            catch (Exception ex1)
+            {
+                exp.WriteToLog("ManualStockSalesEntry.aspx.cs :ImportExcel ", ex1.ToString());
+            }
         }
         finally
         {

@@ -691,9 +691,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
 
 
         string strPath = string.Empty;
-        // The file is written under a fixed name in the page folder, so every user shares it. It
-        // is deleted first so AppendText starts with an empty file.
-        strPath = Server.MapPath("ReportingCutOffDateMaster.xls");
+        // Each export is written under a name of its own in the page folder, so users do not share
+        // a file. It is deleted first so AppendText starts with an empty file.
+        string strFileName = "ReportingCutOffDateMaster_" + Guid.NewGuid().ToString("N") + ".xls";
+        strPath = Server.MapPath(strFileName);
         if (System.IO.File.Exists(strPath))
         {
             System.IO.File.Delete(strPath);
@@ -724,8 +725,8 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
 
         exp.WriteToLog("strScript:Start", "");
 
-        // The browser opens the saved file by its fixed name, relative to this page.
-        string strScript1 = "<script language=JavaScript>window.open('ReportingCutOffDateMaster.xls','ReportingCutOffDateMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        // The browser opens the saved file by its name, relative to this page.
+        string strScript1 = "<script language=JavaScript>window.open('" + strFileName + "','ReportingCutOffDateMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
 
         // The key stops the open-window script from being registered twice in one response.
         if (!(ClientScript.IsStartupScriptRegistered("clientScript")))

@@ -400,7 +400,8 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
         string @ss = String.Empty;
         // Any earlier file is deleted first, because AppendText would otherwise add this export
         // after the old content.
-        @ss = Server.MapPath("ReportingCutOffDateMaster.xls");
+        string fileName = "ReportingCutOffDateMaster_" + Guid.NewGuid().ToString("N") + ".xls";
+        @ss = Server.MapPath(fileName);
         if (File.Exists(@ss))
         {
             File.Delete(@ss);
@@ -418,7 +419,7 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
             objGen.SaveAsExcel(@ss);
         }
 
-        String strScript = "<script language=JavaScript>window.open('ReportingCutOffDateMaster.xls','ReportingCutOffDateMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        String strScript = "<script language=JavaScript>window.open('" + fileName + "','ReportingCutOffDateMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
 
         // The key keeps the window-opening script from being registered twice in one response.
         if (!this.ClientScript.IsStartupScriptRegistered("clientScript"))

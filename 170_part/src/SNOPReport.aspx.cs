@@ -83,6 +83,7 @@ public partial class SNOPReport : System.Web.UI.Page
                     lblRecentCriteria.Text = dsRec["criteria"].ToString();
                     RecentReportParameter = dsRec["parameter"].ToString();
                 }
+                dsRec.Close();
                 btnGo_Click(sender, e);
 
             }
@@ -103,6 +104,8 @@ public partial class SNOPReport : System.Web.UI.Page
         OdbcDataAdapter da = new OdbcDataAdapter();
 
         con.Open();
+        try
+        {
 
         // display recent selected item
         if (RecentReportParameter != "")
@@ -158,7 +161,11 @@ public partial class SNOPReport : System.Web.UI.Page
 
             }
         }
-        con.Close();
+        }
+        finally
+        {
+            con.Close();
+        }
     }
 
     private static string[] SplitParameterList(string list)

@@ -274,6 +274,7 @@ namespace pridaTia
             {
                 return;
             }
+            OdbcConnection con = null;
             try
             {
                 string viewerStateUI = string.Empty;
@@ -298,7 +299,7 @@ namespace pridaTia
                 string ItemClassId = string.Empty;
                 string ItemGroupId = string.Empty;
 
-                OdbcConnection con = new OdbcConnection(strConnection);
+                con = new OdbcConnection(strConnection);
                 con.Open();
 
                 strReportName = strReportName.Replace(" ", "");
@@ -939,6 +940,13 @@ namespace pridaTia
             catch (Exception Ex)
             {
                 exp.WriteToLog("SelsalixMiniOrderBookedReport.aspx.cs :btnGo_Click()", Ex.ToString());
+            }
+            finally
+            {
+                if (con != null)
+                {
+                    con.Close();
+                }
             }
         }
 

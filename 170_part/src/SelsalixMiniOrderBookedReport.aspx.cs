@@ -108,6 +108,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
 
     protected void btnGo_Click(object sender, EventArgs e)
     {
+        OdbcConnection cnn = null;
         try
         {
             string strLogin = string.Empty;
@@ -131,7 +132,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
             string distributorid = string.Empty;
             string strSP = string.Empty;
             OdbcDataAdapter da = new OdbcDataAdapter();
-            OdbcConnection cnn = new OdbcConnection(strConnection);
+            cnn = new OdbcConnection(strConnection);
             cnn.Open();
             strReportName = strReportName.Replace(" ", "");//remove blank in report name 
             strLoginUserId = (string)Session["LoginId"];
@@ -537,6 +538,13 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
         catch (Exception exc)
         {
             exp.WriteToLog("SelsalixMiniOrderBookedReport.aspx.cs :btnGo_Click()", exc.ToString());
+        }
+        finally
+        {
+            if (cnn != null)
+            {
+                cnn.Dispose();
+            }
         }
     }
 

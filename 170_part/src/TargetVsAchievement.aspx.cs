@@ -758,6 +758,7 @@ public partial class TargetVsAchievement : System.Web.UI.Page
                     {
                         rowGroup = rowGroup + dr["Parameter"].ToString() + ",";
                     }
+                    dr.Close();
                 }
             }
             Session["GetRows"] = strRowGroup;
@@ -996,6 +997,7 @@ public partial class TargetVsAchievement : System.Web.UI.Page
         lstRows.Items.Clear();
         lstColumns.Items.Clear();
         lstCriteria.Items.Clear();
+        ((DataTable)Session["grpList"]).Rows.Clear();
         lblFromDt.Text = "";
         lblToDt.Text = "";
         txtNDays.Text = "";

@@ -253,7 +253,7 @@ public partial class DashboardGraphDrillDown : System.Web.UI.Page
         try
         {
             string strExcelData = (string)HttpContext.Current.Session["DashboardGraphExelData"];
-            ScriptManager.RegisterStartupScript(this.Page, GetType(), "ScriptRegistration", "loadPieGraph(" + jsonResult + ",0,'"+ HttpUtility.JavaScriptStringEncode(strExcelData) + "');", true);
+            ScriptManager.RegisterStartupScript(this.Page, GetType(), "ScriptRegistration", "loadPieGraph(" + (string.IsNullOrEmpty(jsonResult) ? "[]" : jsonResult) + ",0,'"+ HttpUtility.JavaScriptStringEncode(strExcelData) + "');", true);
         }
         catch (Exception ex)
         {

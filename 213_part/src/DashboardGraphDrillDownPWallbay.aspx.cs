@@ -361,7 +361,7 @@ public class DashboardGraphDrillDownPWallbay : System.Web.UI.Page
     {
         try
         {
-			ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "ScriptRegistration", "loadPieGraph(" + jsonResult + ",0);", true);
+			ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "ScriptRegistration", "loadPieGraph(" + (string.IsNullOrEmpty(jsonResult) ? "[]" : jsonResult) + ",0);", true);
         }
         catch (Exception ex)
         {

@@ -15,19 +15,23 @@ public partial class Header12 : System.Web.UI.Page
         {
             Session["ErrorLocation"] = "Header12 ASPX.CS, Page_Load Event";
             Session["ErrorPosition"] = "Before OdbcConnection";
-            OdbcConnection myConnection = new OdbcConnection(strConnectionString);
-            myConnection.Open();
-            Session["ErrorPosition"] = "After OdbcConnection";
-            OdbcCommand myCommand = new OdbcCommand();
-            myCommand.Connection = myConnection;
-            myCommand.CommandText = "SELECT Name, Id FROM  SETTINGS WHERE (Id = 'COMPANYNAME')";
-            OdbcDataReader drrCompanyName = myCommand.ExecuteReader();
-            Session["ErrorPosition"] = "After ExecuteReader";
-            if (drrCompanyName.Read())
+            using (OdbcConnection myConnection = new OdbcConnection(strConnectionString))
             {
-                if (drrCompanyName["Name"] != System.DBNull.Value)
+                myConnection.Open();
+                Session["ErrorPosition"] = "After OdbcConnection";
+                OdbcCommand myCommand = new OdbcCommand();
+                myCommand.Connection = myConnection;
+                myCommand.CommandText = "SELECT Name, Id FROM  SETTINGS WHERE (Id = 'COMPANYNAME')";
+                using (OdbcDataReader drrCompanyName = myCommand.ExecuteReader())
                 {
-                    lblName.Text = HttpUtility.HtmlEncode(drrCompanyName["Name"].ToString());
+                    Session["ErrorPosition"] = "After ExecuteReader";
+                    if (drrCompanyName.Read())
+                    {
+                        if (drrCompanyName["Name"] != System.DBNull.Value)
+                        {
+                            lblName.Text = HttpUtility.HtmlEncode(drrCompanyName["Name"].ToString());
+                        }
+                    }
                 }
             }
             Session["ErrorPosition"] = "After Reading DataReader";

@@ -45,7 +45,7 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
         {
             if (fupImportCSV.PostedFile.FileName != "")
             {
-                string fileName = System.IO.Path.GetFileName(fupImportCSV.PostedFile.FileName);
+                string fileName = Guid.NewGuid().ToString("N") + ".csv";
                 string strpath = Server.MapPath("ManualExcelSheet") + "\\" + fileName;
                 fupImportCSV.PostedFile.SaveAs(strpath);
                 DataTable dt = new DataTable();
@@ -405,7 +405,7 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
             }
             if (tableName == "USERMASTER" && columnName == "ERPCode" && value != "")
             {
-                strSql = "select id from USERMASTER where ERPCode='" + SqlText(value.PadLeft(15, '0')) + "' and type = '4'";
+                strSql = "select id from USERMASTER where ERPCode='" + SqlText(value) + "' and type = '4'";
                 strTemp = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                 if (strTemp != "")
                 {

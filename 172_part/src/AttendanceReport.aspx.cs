@@ -370,7 +370,7 @@ public partial class AttendanceReport : System.Web.UI.Page
             for (int j = 0; j < dt.Columns.Count; j++)
             {
                 strData = dt.Rows[i][j].ToString();
-                                    strBuild.Append("<td>" + strData + "</td>");
+                                    strBuild.Append("<td>" + HttpUtility.HtmlEncode(strData) + "</td>");
             }
             strBuild.Append("</tr>");
         }

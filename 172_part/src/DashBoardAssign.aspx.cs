@@ -33,7 +33,14 @@ public partial class DashBoardAssign : System.Web.UI.Page
                 metaConn.Close();
             }
             metaConn.Open();
-            da.Fill(dt);
+            try
+            {
+                da.Fill(dt);
+            }
+            finally
+            {
+                metaConn.Close();
+            }
             for (int a = 0; a < dt.Rows.Count; a++)
             {
                 ListItem l1 = new ListItem();
@@ -48,6 +55,8 @@ public partial class DashBoardAssign : System.Web.UI.Page
         bool soo = false;
         conn = new OdbcConnection(strConn);
         conn.Open();
+        try
+        {
         foreach (ListItem li in chkDashboard.Items)
         {
             if (li.Selected)
@@ -74,6 +83,11 @@ public partial class DashBoardAssign : System.Web.UI.Page
                 cmd.Parameters.AddWithValue("@Id", li.Value);
                 cmd.ExecuteNonQuery();
             }
+        }
+        }
+        finally
+        {
+            conn.Close();
         }
         Response.Write("<script language='javascript'> {self.window.close();} </script>");
 

@@ -50,6 +50,7 @@ public partial class AssetApprovalSystem : System.Web.UI.Page
             DataSet dsProcessApprovalAccess = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
             for (int row = 0; row < dsProcessApprovalAccess.Tables[0].Rows.Count; row++)
             {
+                strQuery = string.Empty;
                 if (dsProcessApprovalAccess.Tables[0].Rows[row][2].ToString().ToUpper() == "SALESMAN")
                 {
                     strQuery = "select UserId from Puser ";
@@ -79,7 +80,7 @@ public partial class AssetApprovalSystem : System.Web.UI.Page
                     }
                 }
 
-                string vQry = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
+                string vQry = strQuery == "" ? "" : genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 if (vQry == "")
                 {
                     btNewProcess.Visible = false;

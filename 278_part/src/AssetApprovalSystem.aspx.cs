@@ -51,6 +51,7 @@ public partial class AssetApprovalSystem : System.Web.UI.Page
             //check user Type of first Approval step
             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
+                strQuery = string.Empty;
                 if (ds.Tables[0].Rows[i][2].ToString().ToUpper() == "SALESMAN")
                 {
                     strQuery = "select UserId from Puser ";
@@ -82,7 +83,7 @@ public partial class AssetApprovalSystem : System.Web.UI.Page
                         strQuery += " and Cast(userid as int) in(" + ds.Tables[0].Rows[i][3] + ") ";
                     }
                 }
-                string strAccess = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
+                string strAccess = strQuery == "" ? "" : genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                 if (strAccess == "")
                 {
                     btNewProcess.Visible = false;

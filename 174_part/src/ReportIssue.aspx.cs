@@ -87,7 +87,7 @@ public partial class _ReportIssue : System.Web.UI.Page
         String SMTPPORTNO = "";
         String SMTPUSERNAME = "";
         String SMTPPASSWORD = "";
-        switch (ftype)
+        switch (ftype.ToLowerInvariant())
         {
             case ".doc":
                 contentType = "application/vnd.ms-word";
@@ -178,8 +178,8 @@ public partial class _ReportIssue : System.Web.UI.Page
                 
                 mailMessage.To = multiMail;
                 mailMessage.Subject = "Issue(" + ddlType.SelectedValue.ToString() + ") on " + getSettings("COMPANYNAME") + " Raised By " + txtRName.Text;
-                mailMessage.Body = "Hi," + "<p>" + txtIssue.Text + "</p>";
-                mailMessage.Body = mailMessage.Body + "Regards" + "<p>" + txtRName.Text + "</p>";
+                mailMessage.Body = "Hi," + "<p>" + Server.HtmlEncode(txtIssue.Text) + "</p>";
+                mailMessage.Body = mailMessage.Body + "Regards" + "<p>" + Server.HtmlEncode(txtRName.Text) + "</p>";
                 
                 mailMessage.BodyEncoding = System.Text.Encoding.ASCII;
                 mailMessage.BodyFormat = MailFormat.Html;

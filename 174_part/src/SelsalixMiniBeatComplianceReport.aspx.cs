@@ -356,17 +356,17 @@ public partial class SelsalixMiniBeatComplianceReport : System.Web.UI.Page
                     
                     if (!String.IsNullOrEmpty(strValue) && (Convert.ToInt32(strValue) > 0))
                     {
-                        html.Append("<td><b><a href= \"javascript: myFunction('UncoveredRouteDetails.aspx?ID=" + dt.Rows[i][0].ToString() + "')\" > " + strValue + "</a></b></td>");
+                        html.Append("<td><b><a href= \"javascript: myFunction('UncoveredRouteDetails.aspx?ID=" + HttpUtility.UrlEncode(dt.Rows[i][0].ToString()) + "')\" > " + HttpUtility.HtmlEncode(strValue) + "</a></b></td>");
                     }
                     else
                     {
-                        html.Append("<td>" + strValue + "</td>");
+                        html.Append("<td>" + HttpUtility.HtmlEncode(strValue) + "</td>");
                     }
                     
                 }
                 else
                 {
-                    html.Append("<td>" + strValue + "</td>");
+                    html.Append("<td>" + HttpUtility.HtmlEncode(strValue) + "</td>");
                 }
             }
             html.Append("</tr>");

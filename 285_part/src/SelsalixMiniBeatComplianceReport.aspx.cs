@@ -376,16 +376,16 @@ public partial class SelsalixMiniBeatComplianceReport : System.Web.UI.Page
                 {
                     if (!string.IsNullOrEmpty(strRetColData) && (Convert.ToInt32(strRetColData) > 0))
                     {
-                        builder.Append("<td><b><a href= \"javascript: myFunction('UncoveredRouteDetails.aspx?ID=" + dt.Rows[i][0].ToString() + "')\" > " + strRetColData + "</a></b></td>");
+                        builder.Append("<td><b><a href= \"javascript: myFunction('UncoveredRouteDetails.aspx?ID=" + HttpUtility.UrlEncode(dt.Rows[i][0].ToString()) + "')\" > " + HttpUtility.HtmlEncode(strRetColData) + "</a></b></td>");
                     }
                     else
                     {
-                        builder.Append("<td>" + strRetColData + "</td>");
+                        builder.Append("<td>" + HttpUtility.HtmlEncode(strRetColData) + "</td>");
                     }
                 }
                 else
                 {
-                    builder.Append("<td>" + strRetColData + "</td>");
+                    builder.Append("<td>" + HttpUtility.HtmlEncode(strRetColData) + "</td>");
                 }
 
             }

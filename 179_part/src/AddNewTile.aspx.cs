@@ -185,7 +185,7 @@ public partial class AddNewTile : System.Web.UI.Page
                 string strMainMenuNewOldIdSql = "select cast(id as int) from controlmaster where menuid='" + EscapeSqlText(strMenuId) + "'";
                 string strMainMenuIdNew = Convert.ToString(objGen.ReturnScaler(strConn, strMainMenuNewOldIdSql));
                 IsPageNameExists = checkPageNameExists(strOldMainMenuId, strMainMenuIdNew, btnUpdate.Text);
-                string strMenuName = "select name from controlmaster where id in(select main_menu_id from controlmaster where id='" + EscapeSqlText(Request.QueryString["Id"].ToString()) + "')";
+                string strMenuName = "select name from controlmaster where id in(select main_menu_id from controlmaster where id='" + EscapeSqlText(Request.QueryString["Id"] ?? string.Empty) + "')";
                 string strMainMenuName = Convert.ToString(objGen.ReturnScaler(strConn, strMenuName));
                 // Under Masters, the first five characters of the menu id are the prefix shared by
                 // its sub-pages; any such sub-page with Main_Menu_Id 0 and Selected 0 blocks the
@@ -211,7 +211,7 @@ public partial class AddNewTile : System.Web.UI.Page
                     if (btnUpdate.Text == "Add")
                     {
                         strQuery = "exec [pr_AddNewMenu_Update] '" + EscapeSqlText(txtPageName.Text) + "','" + EscapeSqlText(txtPageAlias.Text) + "','" + EscapeSqlText(strMenuId) + "','" + chkIsFavourite.Checked + "','" + EscapeSqlText(txtMenuDesc.Text.ToString()) 
-                            + "','" + EscapeSqlText(ImgUpload.FileName.ToString()) + "','" + false + "','" + EscapeSqlText(Request.QueryString["Id"].ToString())  + "','" + EscapeSqlText(ddlColorTile.SelectedItem.ToString()) + "','" + EscapeSqlText(txtUrl.Text.ToString()) + "','" + chkIsOperationsRights.Checked + "','" + EscapeSqlText(strOldMenuId) + "'";
+                            + "','" + EscapeSqlText(ImgUpload.FileName.ToString()) + "','" + false + "','" + EscapeSqlText(Request.QueryString["Id"] ?? string.Empty)  + "','" + EscapeSqlText(ddlColorTile.SelectedItem.ToString()) + "','" + EscapeSqlText(txtUrl.Text.ToString()) + "','" + chkIsOperationsRights.Checked + "','" + EscapeSqlText(strOldMenuId) + "'";
                     }
                     else if (btnUpdate.Text == "Update")
                     {
@@ -354,8 +354,12 @@ public partial class AddNewTile : System.Web.UI.Page
     }
     protected void ddlColorTile_SelectedIndexChanged(object sender, EventArgs e)
     {
-        // The colour item text must be "R,G,B"; a value like the "Select Color" placeholder fails
-        // to parse.
+        // The colour item text must be "R,G,B"; the "Select Color" placeholder clears the colour.
+        if (ddlColorTile.SelectedIndex == 0)
+        {
+            txtSelectedColor.BackColor = Color.Empty;
+            return;
+        }
         var rgb = ddlColorTile.SelectedItem.ToString().Split(',');
         string strColor = rgb.ElementAt(0);
         txtSelectedColor.BackColor = Color.FromArgb(Convert.ToInt32(rgb.ElementAt(0)), Convert.ToInt32(rgb.ElementAt(1)), Convert.ToInt32(rgb.ElementAt(2)));

@@ -158,6 +158,10 @@ public partial class ApprovalImportBlankFiles : System.Web.UI.Page
         {
             objTestMail.WriteToLogFile("btnImport_Click", ex.Message + ex.StackTrace);
         }
+        finally
+        {
+            conn.Close();
+        }
 
         objTestMail.WriteToLogFile("Approval Import Blank Files Ended ", DateTime.Now.ToString() + Environment.NewLine);
     }
@@ -281,7 +285,9 @@ public partial class ApprovalImportBlankFiles : System.Web.UI.Page
                                     // Example: DATERANGE,"01-Jan","31-Jan" becomes 01-Jan-31-Jan.
                                     daterange = strDateRange[1].ToString().Replace("\"", "") + "-" + strDateRange[2].ToString().Replace("\"", "");
                                     drFile["DateRange"] = daterange;
-                                    dtTemp.Rows.Add(drFile);
+                                    DataRow drLine = dtTemp.NewRow();
+                                    drLine.ItemArray = drFile.ItemArray;
+                                    dtTemp.Rows.Add(drLine);
                                 }
                             }
                         }

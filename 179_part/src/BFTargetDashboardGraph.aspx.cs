@@ -112,8 +112,8 @@ public partial class BFTargetDashboardGraph : System.Web.UI.Page
                     {
                         html_table = CreateClusteredColumnGraphJSON(dtGraphData);
                     }
-                    Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "CreateDashboardGraph" + counter.ToString(), "<script language='javascript'>$(document).ready(function() {CreateDashboardGraph('" + html_table +
-                            "','idGraph" + counter + "','" + graphType.ToUpper() + "','" + graphName + "');});</script>");
+                    Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "CreateDashboardGraph" + counter.ToString(), "<script language='javascript'>$(document).ready(function() {CreateDashboardGraph('" + HttpUtility.JavaScriptStringEncode(html_table) +
+                            "','idGraph" + counter + "','" + HttpUtility.JavaScriptStringEncode(graphType.ToUpper()) + "','" + HttpUtility.JavaScriptStringEncode(graphName) + "');});</script>");
                 }
             }
         }
@@ -163,11 +163,11 @@ public partial class BFTargetDashboardGraph : System.Web.UI.Page
                 {
                     if (IsNumeric(dt.Rows[i][j].ToString()))
                     {
-                        Html_table += "<td style=\" font-size:11px;	text-align:right;font-family:Cambria,Verdana,Arial,Helvetica,sans-serif; padding: 4px;\">" + dt.Rows[i][j].ToString() + " </td>";
+                        Html_table += "<td style=\" font-size:11px;	text-align:right;font-family:Cambria,Verdana,Arial,Helvetica,sans-serif; padding: 4px;\">" + HttpUtility.HtmlEncode(dt.Rows[i][j].ToString()) + " </td>";
                     }
                     else
                     {
-                        Html_table += "<td style=\" font-size:11px;	text-align:left;font-family:Cambria,Verdana,Arial,Helvetica,sans-serif; padding: 4px;\">" + dt.Rows[i][j].ToString() + " </td>";
+                        Html_table += "<td style=\" font-size:11px;	text-align:left;font-family:Cambria,Verdana,Arial,Helvetica,sans-serif; padding: 4px;\">" + HttpUtility.HtmlEncode(dt.Rows[i][j].ToString()) + " </td>";
                     }
                 }
                 Html_table += "</tr>";

@@ -44,6 +44,7 @@ public partial class BrandLaunching : System.Web.UI.Page, IRequiresSessionState
         conn = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
         UserId = (string)Session["UserId"];
         conn.Open();
+        Unload += delegate { conn.Close(); };
 
 
         OdbcCommand cmdFirstMonth = new OdbcCommand("select name from settings where id='FIRSTMONTH'", conn);
@@ -96,6 +97,7 @@ public partial class BrandLaunching : System.Web.UI.Page, IRequiresSessionState
                         RecentReportParameter = oDR["parameter"].ToString();
 
                     }
+                    oDR.Close();
 
                     btnGenerate_Click(sender, e);
                 }

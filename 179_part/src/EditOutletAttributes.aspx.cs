@@ -181,7 +181,7 @@ public partial class OutletAttributesDetails : System.Web.UI.Page
                 {
                     lblDisplayFax.Text = dr["Fax"].ToString();
                 }
-                if (dr["DefaultDistributorId"] != DBNull.Value)
+                if (dr["DefaultDistributorId"] != DBNull.Value && ddlDistributor.Items.FindByValue(dr["DefaultDistributorId"].ToString()) != null)
                 {
                     ddlDistributor.SelectedValue = dr["DefaultDistributorId"].ToString();
                 }

@@ -213,7 +213,7 @@ public partial class OutletAttributesDetails : System.Web.UI.Page
                 {
                     lblDisplayFax.Text = odRead["Fax"].ToString();
                 }
-                if (odRead["DefaultDistributorId"] != System.DBNull.Value)
+                if (odRead["DefaultDistributorId"] != System.DBNull.Value && ddlDistributor.Items.FindByValue(odRead["DefaultDistributorId"].ToString()) != null)
                 {
                     ddlDistributor.SelectedValue = odRead["DefaultDistributorId"].ToString();
                 }

@@ -97,7 +97,7 @@ public partial class FavouriteSequence : System.Web.UI.Page
 
                     if ((int.Parse(displayOrder) - int.Parse(newDisOrder)) < 0)
                     {
-                        lbFavouriteSequence.Items.Insert(int.Parse(newDisOrder) - 1, dummy);
+                        lbFavouriteSequence.Items.Insert(int.Parse(newDisOrder), dummy);
                         lbFavouriteSequence.Items.RemoveAt(int.Parse(displayOrder) - 1);
                     }
                     else if ((int.Parse(displayOrder) - int.Parse(newDisOrder)) > 0)
@@ -163,7 +163,7 @@ public partial class FavouriteSequence : System.Web.UI.Page
 
                 foreach (DataRow drr in dr)
                 {
-                    dr[0]["Displayorder"] = DisOrder;
+                    drr["Displayorder"] = DisOrder;
                 }
 
                 dtFavUSers.AcceptChanges();
@@ -171,6 +171,7 @@ public partial class FavouriteSequence : System.Web.UI.Page
                 areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)(Session["UserId"]), valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
                 DisOrder++;
             }
+            dtFavUSers.WriteXml(strTORVOLORMailerPath + "//FavouriteReportUsers.xml");
             fillCombo();
         }
 
@@ -241,9 +242,10 @@ public partial class FavouriteSequence : System.Web.UI.Page
                 dtFavSeq = dtFav.DefaultView.ToTable(false, "Id", "ReportTitle");
                 for (int i = 0; i < dtFavSeq.Rows.Count; i++)
                 {
-                    DataRow[] dr = dtFavUSers.Select("FavouriteId='" + dtFavSeq.Rows[i]["Id"] + "'");
+                    DataRow[] dr = dtFavUSers.Select("FavouriteId='" + dtFavSeq.Rows[i]["Id"] + "' and UserId='" + UserId + "'");
                     
-                    dtFavSeq.Rows[i]["ReportTitle"] = dtFavSeq.Rows[i]["ReportTitle"] + " (" + dr[0]["DisplayOrder"] + ")";
+                    if (dr.Length > 0)
+                        dtFavSeq.Rows[i]["ReportTitle"] = dtFavSeq.Rows[i]["ReportTitle"] + " (" + dr[0]["DisplayOrder"] + ")";
                 }
                 dtFavSeq.AcceptChanges();
                 lbFavouriteSequence.DataSource = dtFavSeq;

@@ -274,13 +274,13 @@ namespace FavouriteSequencerOrder
 				dtFavSeq.Columns.Add("DisplayOrder", typeof(int));
 				for(int i=0;i<dtFavSeq.Rows.Count;i++)
 				{
-					// Assumes every favourite in FavouriteReport.xml has at least one row in
-					// FavouriteReportUsers.xml. If none matches, dr[0] throws
-					// IndexOutOfRangeException, which the OdbcException handler does not catch.
-					// The current user's DisplayOrder is shown, or the first match's if the user has none.
+					// The current user's DisplayOrder is shown, or the first match's if the user has none;
+					// a favourite with no row in FavouriteReportUsers.xml is listed without one.
 					DataRow[] dr=dtFavUSers.Select("FavouriteId='" + dtFavSeq.Rows[i]["Id"] + "' AND UserId='" + UserId + "'");
 					if(dr.Length==0)
 						dr=dtFavUSers.Select("FavouriteId='" + dtFavSeq.Rows[i]["Id"] + "'");
+					if(dr.Length==0)
+						continue;
 					
 					dtFavSeq.Rows[i]["ReportTitle"]=dtFavSeq.Rows[i]["ReportTitle"] + " (" + dr[0]["DisplayOrder"] + ")";
 					int order;

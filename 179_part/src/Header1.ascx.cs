@@ -134,6 +134,7 @@ public partial class Header1 : System.Web.UI.UserControl
 							}//if(flag2)
 
 							strSecondLevel=MenuDR["MenuId"].ToString().Substring(3,2);
+							strThirdLevel="  ";
 							SubMnuItem.Url=MenuDR["Url"].ToString();
 							SubMnuItem.Text=MenuDR["Name"].ToString() + "  ";
 							if(SubMnuItem.Url=="")
@@ -186,6 +187,10 @@ public partial class Header1 : System.Web.UI.UserControl
 			{
 				exp.WriteToLog("Header ASPX.CS Page_Load Event", e1.ToString());
 			}//catch(OdbcException e)
+			finally
+			{
+				conn.Close();
+			}//finally
 		}//if (!Page.IsPostBack)
 	}//void Page_Load(object sender, System.EventArgs e)
 	protected override void OnInit(EventArgs e)

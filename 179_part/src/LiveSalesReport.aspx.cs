@@ -48,6 +48,7 @@ public partial class LiveSalesReport : System.Web.UI.Page
                     this.lblRecentCriteria.Text = objodbc["criteria"].ToString();
                     RecentReportParameter = objodbc["parameter"].ToString();
                 }
+                objodbc.Close();
                 this.btnGenrate_Click(sender, e);
             }
         }

@@ -57,8 +57,8 @@ public class frmAreaSplit : System.Web.UI.Page, System.Web.SessionState.IRequire
                 ddlLowestArea.DataValueField = "Id";
                 ddlLowestArea.DataBind();
                 // Runs after DataBind so the prompt stays at index 0. It has no Id value, so
-                // btnAdd and btnNext1 would pass the prompt text as the area id if it is left
-                // selected.
+                // btnNext1 would pass the prompt text as the area id if it is left selected;
+                // btnAdd adds nothing then.
                 ddlLowestArea.Items.Insert(0, "Select Base Area");
             }
             catch (OdbcException exc)
@@ -94,6 +94,10 @@ public class frmAreaSplit : System.Web.UI.Page, System.Web.SessionState.IRequire
         Session["ErrorPosition"] = "Before GetNextID()";
         try
         {
+            if (ddlLowestArea.SelectedIndex <= 0)
+            {
+                return;
+            }
             // The new id is padded to 15 characters by FillZero before it is used as the
             // SUBGROUPMASTER key and the tree child id.
             String sGroupId = genObj.FillZero(genObj.GetNextID(ConfigurationSettings.AppSettings["ConnectionString"], "SUBGROUPMASTER", "Id"), 15);

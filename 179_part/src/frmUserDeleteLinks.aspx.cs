@@ -39,8 +39,10 @@ public class frmUserDeleteLinks : System.Web.UI.Page
             if (parentId != "")
             {
                 OdbcDataReader rd = orgTree.getImmediateUserChildren(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
+                bool hasRows = rd.HasRows;
+                rd.Close();
             
-                if (!(rd.HasRows))
+                if (!hasRows)
                 {
                     Response.Redirect("UserMaster.aspx");
                 }
@@ -126,6 +128,7 @@ public class frmUserDeleteLinks : System.Web.UI.Page
 
                 }
             }
+            reader.Close();
         }
     }
 

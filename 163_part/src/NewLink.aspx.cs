@@ -72,7 +72,7 @@ public partial class NewItemLink : System.Web.UI.Page
         UniqueItemID = Convert.ToInt32(Request.QueryString["UniqueItemID"].ToString());
        
         tableName = Request.QueryString["TableName"];
-        Userids = Request.QueryString["uid"];
+        Userids = strLoginId;
         if (tableName == "ITEMLINK")
         {
             lblToDate.Visible = false;
@@ -369,7 +369,11 @@ public partial class NewItemLink : System.Web.UI.Page
             {
                 itemId = hdfItemid.Value.ToString();
             }
-            OpeningStock = Convert.ToInt32(txtOpeningStock.Text);
+            if (!int.TryParse(txtOpeningStock.Text, out OpeningStock))
+            {
+                lblErrorMsg.Text = "Please enter valid OpeningStock number";
+                return;
+            }
             if (itemName == "")
             {
                 itemName = txtName.Text; 

@@ -67,7 +67,7 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
         // it before conversion.
         UniqueItemID = Convert.ToInt32(Request.QueryString["UniqueItemID"].ToString());
         tableName = Request.QueryString["TableName"];
-        Userids = Request.QueryString["uid"];
+        Userids = strLoginId;
         // Only date-ranged links (DATEITEMLINK) have an end date, so the To Date field is hidden
         // for ITEMLINK.
         if (tableName == "ITEMLINK")
@@ -245,6 +245,8 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
             Response.CacheControl = "no-cache";
             if (con.State == ConnectionState.Open)
                 con.Close();
+            if (con1.State == ConnectionState.Open)
+                con1.Close();
         }
         #endregion
 
@@ -311,7 +313,8 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
                 rbtlQuantityIn.Enabled = false;
                 // Index 2 exists only when the IsUnitFromVolume setting added the "In Volume" item
                 // above.
-                rbtlQuantityIn.SelectedIndex = 2;
+                if (rbtlQuantityIn.Items.Count > 2)
+                    rbtlQuantityIn.SelectedIndex = 2;
             }
             // A text-file distributor overrides the volume setting because this check comes after
             // it. Either flag locks the choice.
@@ -324,7 +327,7 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
             {
                 rbtlQuantityIn.SelectedIndex = 1;
             }
-            if (UnitFromVolume == true)
+            if (UnitFromVolume == true && rbtlQuantityIn.Items.Count > 2)
             {
                 rbtlQuantityIn.SelectedIndex = 2;
             }
@@ -364,6 +367,8 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
                 }
                 #endregion
             }
+            if (con.State == ConnectionState.Open)
+                con.Close();
         }
         #endregion
     }
@@ -431,9 +436,9 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
                 strItemId = selectedItem;
             else
                 strItemId = hdfItemid.Value.ToString();
-            // Throws on a non-numeric or empty opening stock, because Convert.ToInt32 on a string
-            // does not accept these.
-            OpeningStock = Convert.ToInt32(txtOpeningStock.Text);
+            // A non-numeric or empty opening stock sets an error message and blocks the update.
+            if (!int.TryParse(txtOpeningStock.Text, out OpeningStock))
+                res = "Please enter valid OpeningStock number";
             if (itemName == "")
                 itemName = txtName.Text;
             fromDate = txtFromDate.Text;
@@ -478,7 +483,7 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
             {
                 res = "Please enter valid DealerEndConversion number";
             }
-            else
+            else if (res == string.Empty)
             {
                 // Logged before the update runs, so the log entry exists even if the update fails.
                 WriteToSelsalixAuditLog("Log in into " + tableName + " update");

@@ -97,9 +97,11 @@ public partial class AssetActivityDetails : System.Web.UI.Page
     {
         // The command argument must be boxed as an Int32, or the unboxing cast throws.
         dgReportGrid.CurrentPageIndex = (Int32)e.CommandArgument;
-        // Throws NullReferenceException if the session expired or no rows were loaded, because
+        // Nothing is rebound if the session expired or no rows were loaded, because
         // grdData is then unset.
         ds = (DataSet)Session["grdData"];
+        if (ds == null)
+            return;
         Colno = ds.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;
 
@@ -112,6 +114,8 @@ public partial class AssetActivityDetails : System.Web.UI.Page
     {
         dgReportGrid.CurrentPageIndex = (Int32)e.CommandArgument;
         ds = (DataSet)Session["grdData"];
+        if (ds == null)
+            return;
         Colno = ds.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;
 
@@ -124,6 +128,8 @@ public partial class AssetActivityDetails : System.Web.UI.Page
     {
         dgReportGrid.CurrentPageIndex = (Int32)e.CommandArgument;
         ds = (DataSet)Session["grdData"];
+        if (ds == null)
+            return;
         Colno = ds.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;
         dgReportGrid.DataSource = ds;

@@ -96,13 +96,9 @@ public partial class _DSRLaunch: System.Web.UI.Page
     protected void btnGo_Click(object sender, EventArgs e)
     {
         bool valid = true;
-        // Only an 11-character date such as 5-Mar-2024 padded to 05-Mar-2024 is format-checked;
-        // any other length skips validation and is treated as valid.
-        if (txtSysDate.Text.Length == 11)
-        {
-            valid = Move.ValidateDate(txtSysDate.Text, "dd-MMM-yyyy");
-
-        }
+        // An 11-character date is checked as dd-MMM-yyyy and any other length as d-MMM-yyyy,
+        // so a one-digit day such as 5-Mar-2024 is still accepted.
+        valid = Move.ValidateDate(txtSysDate.Text, txtSysDate.Text.Length == 11 ? "dd-MMM-yyyy" : "d-MMM-yyyy");
         if (valid)
         {
             try
@@ -169,10 +165,7 @@ public partial class _DSRLaunch: System.Web.UI.Page
         {
             con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
             con.Open();
-            if (txtSysDate.Text.Length == 11)
-            {
-                valid = Move.ValidateDate(txtSysDate.Text, "dd-MMM-yyyy");
-            }
+            valid = Move.ValidateDate(txtSysDate.Text, txtSysDate.Text.Length == 11 ? "dd-MMM-yyyy" : "d-MMM-yyyy");
             
             if (valid)
             {

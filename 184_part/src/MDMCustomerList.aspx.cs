@@ -79,9 +79,10 @@ public partial class MDMCustomerList : System.Web.UI.Page
             Session["ErrorLocation"] = "MDMCustomerList ASPX.CS Class, bindGrid Event";
             dgMDMCustomers.DataSource = null;
             dgMDMCustomers.DataBind();
-            // Lists only master customers whose ID has no mdmid entry in the integration table; a
-            // NULL mdmid there makes NOT IN return no rows at all.
-            query = "select * from dbo.MDMCustomer where ID not in(select mdmid from dbo.SelsalixCustomerMDMIntegration)";
+            Session["Data"] = null;
+            // Lists only master customers whose ID has no mdmid entry in the integration table; rows
+            // with a NULL mdmid are skipped so NOT IN still matches.
+            query = "select * from dbo.MDMCustomer where ID not in(select mdmid from dbo.SelsalixCustomerMDMIntegration where mdmid is not null)";
             Session["ErrorPosition"] = "Before ExecuteSQL";
             ds = new DataSet();
             ds = objGen.ExecuteSQL(connectionString, query);

@@ -403,10 +403,9 @@ public partial class MenuAccessRights : System.Web.UI.Page
         }
         catch (OdbcException ex)
         {
-            export.WriteToLog("ControlAccessRights ASPX.CS, DeleteFromControlAccessRights Function", ex.StackTrace);
-            // Only OdbcException is caught here. Any other exception reaches the caller, which is
-            // inside its own try.
-            Response.Write(ex.StackTrace);
+            export.WriteToLog("ControlAccessRights ASPX.CS, DeleteFromControlAccessRights Function", ex.ToString());
+            // The error is logged and passed on to the caller, which is inside its own try.
+            throw;
         }
 
         finally
@@ -864,7 +863,7 @@ public partial class MenuAccessRights : System.Web.UI.Page
                         if (!DicTemp.ContainsKey(strParentID)
                             && strParentID != "")
                         {
-                            // Parents added automatically get "" as value. Substring(IndexOf('_')
+                            // Parents added automatically get "" as value. Substring(LastIndexOf('_')
                             // + 1) then gives Substring(0) on "", so the favourite flag passed is
                             // an empty string.
                             DicTemp.Add(strParentID, "");
@@ -923,7 +922,7 @@ public partial class MenuAccessRights : System.Web.UI.Page
                             cmd = new OdbcCommand(sql, con);
                             cmd.Parameters.AddWithValue("@ControlId", Child.Key);
                             cmd.Parameters.AddWithValue("@UserId", ddlUser.SelectedValue.ToString().Trim());
-                            cmd.Parameters.AddWithValue("@IsFavoriteMenu", Child.Value.Substring(Child.Value.IndexOf('_') + 1));
+                            cmd.Parameters.AddWithValue("@IsFavoriteMenu", Child.Value.Substring(Child.Value.LastIndexOf('_') + 1));
                             cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
@@ -1060,7 +1059,7 @@ public partial class MenuAccessRights : System.Web.UI.Page
                             foundRows = dt.Select("ControlId='" + strControlId + "' and UserId='" + userId + "'");
                             if (foundRows.Length == 0 && !string.IsNullOrEmpty(strControlId))
                             {
-                                dt.Rows.Add(userId, strControlId, Child.Value.Substring(Child.Value.IndexOf('_') + 1));
+                                dt.Rows.Add(userId, strControlId, Child.Value.Substring(Child.Value.LastIndexOf('_') + 1));
                             }
                             strMenuID = "";
                             strParentID = "";
@@ -1089,7 +1088,7 @@ public partial class MenuAccessRights : System.Web.UI.Page
                                     foundRows = dt.Select("ControlId='" + strParentID + "' and UserId='" + userId + "'");
                                     if (foundRows.Length == 0 && !string.IsNullOrEmpty(strParentID))
                                     {
-                                        dt.Rows.Add(userId, strParentID, Child.Value.Substring(Child.Value.IndexOf('_') + 1));
+                                        dt.Rows.Add(userId, strParentID, Child.Value.Substring(Child.Value.LastIndexOf('_') + 1));
                                     }
                                     // loop upto lowermost level of the menu
                                     strMenuID = strMenuID.Substring(0, strMenuID.LastIndexOf(".", strMenuID.Length));
@@ -1106,7 +1105,7 @@ public partial class MenuAccessRights : System.Web.UI.Page
                                     if (foundRows.Length == 0 && !string.IsNullOrEmpty(strParentID))
                                     {
 
-                                        dt.Rows.Add(userId, strParentID, Child.Value.Substring(Child.Value.IndexOf('_') + 1));
+                                        dt.Rows.Add(userId, strParentID, Child.Value.Substring(Child.Value.LastIndexOf('_') + 1));
                                     }
                                 }
                             }
@@ -1114,10 +1113,10 @@ public partial class MenuAccessRights : System.Web.UI.Page
                     }
                     strQuery = "select id from controlmaster where MenuId='00.00' ";
                     strBaseMenuID = genClass.ReturnScaler(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], strQuery);
-                    // The home menu is queued only when the query already shows the user holding
-                    // it, which needs it among the ticked ids. Its favourite flag is "".
+                    // The home menu is queued unless the query already shows the user holding
+                    // it. Its favourite flag is "".
                     foundRows = ds.Tables[0].Select("ControlId='" + strBaseMenuID + "' and UserId='" + userId + "'");
-                    if (foundRows.Length > 0)
+                    if (foundRows.Length == 0 && !string.IsNullOrEmpty(strBaseMenuID))
                     {
                         dt.Rows.Add(userId, strBaseMenuID, "");
                     }
@@ -1263,7 +1262,7 @@ public partial class MenuAccessRights : System.Web.UI.Page
             cmd.Parameters.AddWithValue("@UserId", userId.Trim());
             // For "" the index is -1 and the whole empty string is passed. For "Name_True" it
             // passes "True".
-            cmd.Parameters.AddWithValue("@IsFavoriteMenu", accessValue.Substring(accessValue.IndexOf('_') + 1));
+            cmd.Parameters.AddWithValue("@IsFavoriteMenu", accessValue.Substring(accessValue.LastIndexOf('_') + 1));
             cmd.ExecuteNonQuery();
         }
     }
@@ -1372,13 +1371,13 @@ public partial class MenuAccessRights : System.Web.UI.Page
                         {
                             // Unlike the non-MVP path, there is no dt.Select check here. The
                             // database existence check below stops repeated inserts.
-                            dt.Rows.Add(userId, strParentID, Child.Value.Substring(Child.Value.IndexOf('_') + 1));
+                            dt.Rows.Add(userId, strParentID, Child.Value.Substring(Child.Value.LastIndexOf('_') + 1));
                         }
                     }
                     strQuery = "select id from controlmaster where MenuId='00.00' ";
                     strBaseMenuID = genClass.ReturnScaler(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"], strQuery);
                     foundRows = ds.Tables[0].Select("ControlId='" + strBaseMenuID + "' and UserId='" + userId + "'");
-                    if (foundRows.Length > 0)
+                    if (foundRows.Length == 0 && !string.IsNullOrEmpty(strBaseMenuID))
                     {
                         dt.Rows.Add(userId, strBaseMenuID, "");
                     }

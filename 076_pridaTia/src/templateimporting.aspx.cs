@@ -120,6 +120,7 @@ namespace pridaTia
             cmddd1.Connection = con;
             adapter.SelectCommand = cmddd1;
             adapter.Fill(dt);
+            con.Close();
 
             gdv.DataSource = dt;
             gdv.DataBind();
@@ -556,11 +557,11 @@ namespace pridaTia
                         {
                             cmd.Parameters.AddWithValue("@GroupId", GroupId);
                         }
-                        // The cutoff is sent as text in a fixed day-month-year form, so SQL Server
-                        // must parse it back; DateTime.MinValue becomes "01-Jan-0001", which lies
-                        // outside the datetime range and makes the query fail instead of exporting
-                        // everything.
-                        cmd.Parameters.AddWithValue("@LastEditDate", dtLastDownload.ToString("dd-MMM-yyyy HH:mm:ss tt"));
+                        // The cutoff is sent as text in the ISO form, which SQL Server reads the same
+                        // under any language; DateTime.MinValue becomes "0001-01-01T00:00:00", which
+                        // lies outside the datetime range and makes the query fail instead of
+                        // exporting everything.
+                        cmd.Parameters.AddWithValue("@LastEditDate", dtLastDownload.ToString("yyyy-MM-dd'T'HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
                         using (DataTable dt = new DataTable())
                         {

@@ -15,6 +15,7 @@ using System.Drawing;
 using System.Web.Util;
 using Ionic.Zip;
 using System.Collections.Generic;
+using System.Globalization;
 public partial class TemplateImporting : System.Web.UI.Page
 {
     #region Declaration
@@ -85,6 +86,7 @@ public partial class TemplateImporting : System.Web.UI.Page
 
         adpt.SelectCommand = cmd;
         adpt.Fill(dtblGrid);
+        con.Close();
         gdv.DataSource = dtblGrid;
         gdv.DataBind();
     }
@@ -106,6 +108,7 @@ public partial class TemplateImporting : System.Web.UI.Page
         cmd.Connection = con;
         SqlDataAdapter adpt = new SqlDataAdapter(cmd);
         adpt.Fill(ds);
+        con.Close();
         return ds;
     }
 
@@ -354,7 +357,7 @@ public partial class TemplateImporting : System.Web.UI.Page
                 {
                     // The comparison is strictly greater than, so a row edited at exactly the
                     // cutoff instant is left out of the export.
-                    sqlQuery = "select " + queryField + " from SUBGROUPMASTER where GroupId = @GroupId and SUBGROUPMASTER.LASTEDITDATE > '" + dtLastDownload.ToString("dd-MMM-yyyy HH:mm:ss tt") + "'";
+                    sqlQuery = "select " + queryField + " from SUBGROUPMASTER where GroupId = @GroupId and SUBGROUPMASTER.LASTEDITDATE > '" + dtLastDownload.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture) + "'";
                 }
                 if (templateId.ToString() == "5")
                 {
@@ -362,12 +365,12 @@ public partial class TemplateImporting : System.Web.UI.Page
                         "ORGANIZATIONTREE,  (select distinct ORGANIZATIONTREE.ParentId, USERMASTER.Name from ORGANIZATIONTREE inner join USERMASTER " +
                         "on Type in('1','2','6')  and USERMASTER.Id = ORGANIZATIONTREE.ParentId) b  " +
                         "where Type in('1','2','6') and a.Id = AreaId and ORGANIZATIONTREE.UserId = USERMASTER.Id and b.ParentId = ORGANIZATIONTREE.ParentId " +
-                        " and USERMASTER.LASTEDITDATE > '" + dtLastDownload.ToString("dd-MMM-yyyy HH:mm:ss tt") + "'";
+                        " and USERMASTER.LASTEDITDATE > '" + dtLastDownload.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture) + "'";
                 }
 
                 if (templateId.ToString() == "6")
                 {
-                    sqlQuery = "select " + queryField + " from PDistributor, USERMASTER where PDistributor.UserId = USERMASTER.Id and PDistributor.LASTEDITDATE > '" + dtLastDownload.ToString("dd-MMM-yyyy HH:mm:ss tt") + "'";
+                    sqlQuery = "select " + queryField + " from PDistributor, USERMASTER where PDistributor.UserId = USERMASTER.Id and PDistributor.LASTEDITDATE > '" + dtLastDownload.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture) + "'";
                 }
 
                 if (templateId.ToString() == "7")
@@ -393,7 +396,7 @@ public partial class TemplateImporting : System.Web.UI.Page
                       "and cd.CustomerId = PCustomer.CustomerId and CD.UserId = UM.Id and OC.Id = Outlets.OutletClassificationId " +
                       "and OT.Id = Outlets.OutletTypeId " +
                       "and PCustomer.AREAID = AreaLevelMaster.AREAID  " +
-                      "and Outlets.CustomerId = PCustomer.CustomerId and RouteMaster.Id = RouteOutletMaster.RouteId " + DictValue + "and RouteOutletMaster.OutletId = PCustomer.CustomerId " + CustomerFilterClause + " and PCustomer.LASTEDITDATE > '" + dtLastDownload.ToString("dd-MMM-yyyy HH:mm:ss tt") + "'";
+                      "and Outlets.CustomerId = PCustomer.CustomerId and RouteMaster.Id = RouteOutletMaster.RouteId " + DictValue + "and RouteOutletMaster.OutletId = PCustomer.CustomerId " + CustomerFilterClause + " and PCustomer.LASTEDITDATE > '" + dtLastDownload.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture) + "'";
 
 
                 }
@@ -418,7 +421,7 @@ public partial class TemplateImporting : System.Web.UI.Page
                       "and cd.CustomerId = PCustomer.CustomerId and CD.UserId = UM.Id and OC.Id = Outlets.OutletClassificationId " +
                       "and OT.Id = Outlets.OutletTypeId " +
                       "and PCustomer.AREAID = AreaLevelMaster.AREAID  " +
-                      "and Outlets.CustomerId = PCustomer.CustomerId and RouteMaster.Id = RouteOutletMaster.RouteId " + DictValue + "and RouteOutletMaster.OutletId = PCustomer.CustomerId " + PopClause + " and PCustomer.LASTEDITDATE > '" + dtLastDownload.ToString("dd-MMM-yyyy HH:mm:ss tt") + "'";
+                      "and Outlets.CustomerId = PCustomer.CustomerId and RouteMaster.Id = RouteOutletMaster.RouteId " + DictValue + "and RouteOutletMaster.OutletId = PCustomer.CustomerId " + PopClause + " and PCustomer.LASTEDITDATE > '" + dtLastDownload.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture) + "'";
                 }
 
                 using (SqlCommand cmdProduct = new SqlCommand(sqlQuery))

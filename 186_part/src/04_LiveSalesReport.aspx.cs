@@ -52,10 +52,15 @@ public partial class LiveSalesReport : System.Web.UI.Page
                 dr = objGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
                 while (dr.Read())
                 {
-                    lblRecentCriteria.Text = dr["criteria"].ToString();
-                    RecentReportParameter = dr["parameter"].ToString();
+                    // Only reports stored for the current user's area are reused.
+                    if (dr["parameter"].ToString().StartsWith("'" + (string)Session["UserAreaID"] + "',"))
+                    {
+                        lblRecentCriteria.Text = dr["criteria"].ToString();
+                        RecentReportParameter = dr["parameter"].ToString();
+                    }
 
                 }
+                dr.Close();
                 // Runs the report straight away with the stored parameters, which
                 // RecentReportParameter carries into btnGenrate_Click.
                 btnGenrate_Click(sender, e);

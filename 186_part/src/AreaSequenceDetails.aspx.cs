@@ -73,7 +73,7 @@ public class AreaSequenceDetails : System.Web.UI.Page
             // The old order is read again from the query string because instance fields do not
             // survive a postback.
             oldDispOrder=int.Parse(Request.QueryString["DispOrder"].ToString());
-            newDispOrder =int.Parse(txtName.Text);
+            if (!int.TryParse(txtName.Text, out newDispOrder)) return;
             areaId = Request.QueryString["areaId"];
             
             // Reload=100 and both orders are passed to AreaSequence.aspx, which does the actual

@@ -146,7 +146,7 @@ public class EvaluationClosedSetting : System.Web.UI.Page
                 if (Convert.ToDateTime(strInputDate) < DateTime.Today)
                 {
                     //if not admin restrict
-                    if ((strLoginType != "0") && (Convert.ToDateTime(strInputDate) < Convert.ToDateTime(strEvaluationClosureDate)))
+                    if ((strLoginType != "0") && (strEvaluationClosureDate != "") && (Convert.ToDateTime(strInputDate) < Convert.ToDateTime(strEvaluationClosureDate)))
                     {
                         lblErrorMessage.Text = "Selected value is not allowed as it is less than current setting.";
                         lblMessage.Text = "";

@@ -92,6 +92,7 @@ public class LiveOutletwiseSalesReport : System.Web.UI.Page
                     lblRecentCriteria.Text = objOdbcDataReader["criteria"].ToString();
                     RecentReportParameter = objOdbcDataReader["parameter"].ToString();
                 }
+                objOdbcDataReader.Close();
                 // Runs on first load only, after RecentReportParameter is set, so the saved
                 // parameters are used instead of the date boxes.
                 btnGenrate_Click(sender, e);

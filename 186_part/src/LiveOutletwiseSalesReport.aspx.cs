@@ -51,6 +51,7 @@ public partial class LiveOutletwiseSalesReport : System.Web.UI.Page
                     lblRecentCriteria.Text = dr["criteria"].ToString();
                     RecentReportParameter = dr["parameter"].ToString();
                 }
+                dr.Close();
                
                 btnGenrate_Click(sender, e);
             }
@@ -86,7 +87,7 @@ public partial class LiveOutletwiseSalesReport : System.Web.UI.Page
             else
             {
                 lblRecentCriteria.Text = "";
-                execStmt = "'" + Convert.ToString(Session["UserAreaID"]).Replace("'", "''") + "','" + txtFromDate.Text.Replace("'", "''") + "','" + txtToDate.Text.Replace("'", "''") + "'";
+                execStmt = "'" + Convert.ToString(Session["UserId"]).Replace("'", "''") + "','" + txtFromDate.Text.Replace("'", "''") + "','" + txtToDate.Text.Replace("'", "''") + "'";
 
                 execStmtCriteria = "FROMDATE:" + txtFromDate.Text + ", TODATE:" + txtToDate.Text;
 
@@ -236,7 +237,7 @@ public partial class LiveOutletwiseSalesReport : System.Web.UI.Page
     protected void dgLeftNav_Command(Object sender, CommandEventArgs e)
     {
         //Display of the selected Page Index
-        grdSales.CurrentPageIndex = (int)e.CommandArgument;
+        grdSales.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         dsSalesOutlet = (DataSet)Session["SalesOutlet"];
         Colno = dsSalesOutlet.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;
@@ -246,7 +247,7 @@ public partial class LiveOutletwiseSalesReport : System.Web.UI.Page
     protected void dgCenterNav_Command(Object sender, CommandEventArgs e)
     {
         //Display of the selected Page Index
-        grdSales.CurrentPageIndex = (int)e.CommandArgument;
+        grdSales.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         dsSalesOutlet = (DataSet)Session["SalesOutlet"];
         Colno = dsSalesOutlet.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;
@@ -257,7 +258,7 @@ public partial class LiveOutletwiseSalesReport : System.Web.UI.Page
     protected void dgRightNav_Command(Object sender, CommandEventArgs e)
     {
         //Display of the selected Page Index
-        grdSales.CurrentPageIndex = (int)e.CommandArgument;
+        grdSales.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         dsSalesOutlet = (DataSet)Session["SalesOutlet"];
         Colno = dsSalesOutlet.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;

@@ -229,6 +229,15 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
                     }
                 }
 
+                if (strPostLinkStatus.ToUpper() == "TRUE")
+                {
+                    btUpdate.Enabled = false;
+                    btDelete.Enabled = false;
+                }
+                else if (module == "New")
+                {
+                    btDelete.Enabled = false;
+                }
                 #endregion
                 Response.Buffer = true;
                 Response.ExpiresAbsolute = DateTime.Now.AddDays(-1d);
@@ -236,6 +245,10 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
                 Response.CacheControl = "no-cache";
                 if (con.State == ConnectionState.Open)
                     con.Close();
+                if (dataReader1 != null && !dataReader1.IsClosed)
+                    dataReader1.Close();
+                if (remarkCon.State == ConnectionState.Open)
+                    remarkCon.Close();
             }
 
             #region Check for checkbox
@@ -250,6 +263,8 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
                     string query = "select name from Settings where Id = 'IsUnitFromVolume'";
                     OdbcCommand command = new OdbcCommand();
                     con.Open();
+                    try
+                    {
                     command.Connection = con;
                     command.CommandText = query;
                     IsUnitFrmVol = bool.Parse(command.ExecuteScalar().ToString());
@@ -341,6 +356,12 @@ public partial class NewItemLink : System.Web.UI.Page, System.Web.SessionState.I
                             if (con.State == ConnectionState.Open)
                                 con.Close();
                         }
+                    }
+                    }
+                    finally
+                    {
+                        if (con.State == ConnectionState.Open)
+                            con.Close();
                     }
                 }
 

@@ -252,12 +252,16 @@ public partial class OfflineEntry : System.Web.UI.Page
                 partyRow = 4;
                 cnt1 = 1;
                 cnt = 1;
+                oSheet2 = (Worksheet)oWB.Worksheets["OffLine1"];
+                oSheet2.Unprotect(ConfigurationSettings.AppSettings["XlsPassword"]);
                 for (i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
                     if (cnt + xrow >= 65500)
                     {
+                        oSheet2.Protect(ConfigurationSettings.AppSettings["XlsPassword"], true, true, true, Type.Missing, false, false, false, false, false, false, false, false, false, false, false);
                         cnt1++;
-                        oSheet2 = (Worksheet)oWB.Worksheets[cnt1];
+                        oSheet2 = (Worksheet)oWB.Worksheets["OffLine" + cnt1];
+                        oSheet2.Unprotect(ConfigurationSettings.AppSettings["XlsPassword"]);
                         cnt = 1;
                     }
 
@@ -597,12 +601,16 @@ public partial class OfflineEntry : System.Web.UI.Page
                 partyRow = 4;
                 cnt1 = 1;
                 cnt = 1;
+                oSheet2 = (Worksheet)oWB.Worksheets["OffLine1"];
+                oSheet2.Unprotect(ConfigurationSettings.AppSettings["XlsPassword"]);
                 for (i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
                     if (cnt + xrow >= 65500)
                     {
+                        oSheet2.Protect(ConfigurationSettings.AppSettings["XlsPassword"], true, true, true, Type.Missing, false, false, false, false, false, false, false, false, false, false, false);
                         cnt1++;
-                        oSheet2 = (Worksheet)oWB.Worksheets[cnt1];
+                        oSheet2 = (Worksheet)oWB.Worksheets["OffLine" + cnt1];
+                        oSheet2.Unprotect(ConfigurationSettings.AppSettings["XlsPassword"]);
                         cnt = 1;
                     }
 
@@ -843,7 +851,13 @@ public partial class OfflineEntry : System.Web.UI.Page
     protected void btnImportExcel_click(object sender, EventArgs e)
     {
         bool Status = true;
-        string filename = Path.GetFileName(FileUpload1.PostedFile.FileName);
+        string uploadExtension = Path.GetExtension(FileUpload1.PostedFile.FileName).ToLowerInvariant();
+        if (uploadExtension != ".xls" && uploadExtension != ".xlsx")
+        {
+            errLbl.Text = "File is not valid for " + rblSelection.SelectedItem.Text + ".";
+            return;
+        }
+        string filename = Guid.NewGuid().ToString("N") + uploadExtension;
         string filePath = Server.MapPath("ManualExcelSheet") + "\\" + filename;
         FileUpload1.PostedFile.SaveAs(filePath);
 
@@ -869,7 +883,7 @@ public partial class OfflineEntry : System.Web.UI.Page
 
         try
         {
-            if (ShortKey == MD5Key)
+            if (ShortKey == MD5Key && ddlDistUser.Items.FindByValue(dst.Tables[0].Rows[0][0].ToString().PadLeft(15, '0')) != null)
             {
                 lblMessage.Text = "";
                 errLbl.Text = "";
@@ -888,16 +902,16 @@ public partial class OfflineEntry : System.Web.UI.Page
                         string dtName = dst.Tables[i].Rows[1][2].ToString().Substring(13);
                         dt = new DateTime(int.Parse(dtName.Substring((dtName.LastIndexOf('/') + 1), 4)), int.Parse(dtName.Substring((dtName.IndexOf('/') + 1), 2)), int.Parse(dtName.Substring(0, 2)));
                     }
-                    else
+                    else if (dst.Tables[i].Columns.Count > 3)
                     {
                         string strExpr = "";
-                        for (int ik = 3; ik < dst.Tables[1].Columns.Count; ik++)
+                        for (int ik = 3; ik < dst.Tables[i].Columns.Count; ik++)
                         {
                             strExpr += "(F" + (ik + 1) + " <> 'X' and F" + (ik + 1) + " <> '0') or";
                         }
                         strExpr = strExpr.Substring(0, strExpr.Length - 3);
                         string sortExpression = null;
-                        DataView dv = new DataView(dst.Tables[1], strExpr, sortExpression,
+                        DataView dv = new DataView(dst.Tables[i], strExpr, sortExpression,
                                      DataViewRowState.CurrentRows);
 
                         DataTable dtSec = dv.ToTable("Intermediate");
@@ -1207,7 +1221,7 @@ public partial class OfflineEntry : System.Web.UI.Page
                                 {
                                     // Insert with new Qty
                                     ChkQty = dtData.Rows[i][j].ToString();
-                                    query = "Insert into MANUALSALESENTRY values(" + Id + ",'" + DistributorId + "','" + Id + "','" + VoucherDate.ToString("yyyy-MM-dd HH:mm:ss") + "','" + CstId + "','" + ItmLId + "'," + calQty + ",0,'','','','',0.0,'','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',0,'',0)";
+                                    query = "Insert into MANUALSALESENTRY values(" + Id + ",'" + DistributorId + "','" + Id + "','" + VoucherDate.ToString("yyyy-MM-dd HH:mm:ss") + "','" + CstId + "','" + ItmLId + "'," + calQty + ",0,'','','','',0.0,'','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',0,'',0,'')";
                                     cmd.Transaction = myTrans;
                                     cmd.CommandText = query;
                                     cmd.CommandTimeout = 0;

@@ -246,6 +246,12 @@ namespace Microsoft.Office.Interop.Excel
             if (Password is string p && p.Length > 0) Ws.Protection.SetPassword(p);
             Wb.Saved = false;
         }
+
+        public void Unprotect(object Password = null)
+        {
+            Ws.Protection.IsProtected = false;
+            Wb.Saved = false;
+        }
     }
 
     public class RangeOf

@@ -83,12 +83,20 @@ public partial class QueryExecuterUserLogin : System.Web.UI.Page
 
             OdbcConn.Open();
             OdbcCommand cmd1 = new OdbcCommand("select type from usermaster where id = ?", OdbcConn);
-            // Parameters are bound by position with ODBC, so the "?" name is ignored.
-            cmd1.Parameters.AddWithValue("?", (String)Session["UserId"] ?? "");
-            // The type is read again from usermaster and compared as text, so only the string "0"
-            // redirects.
-            String res = cmd1.ExecuteScalar().ToString();
-            OdbcConn.Close();
+            String res;
+            try
+            {
+                // Parameters are bound by position with ODBC, so the "?" name is ignored.
+                cmd1.Parameters.AddWithValue("?", (String)Session["UserId"] ?? "");
+                // The type is read again from usermaster and compared as text, so only the string "0"
+                // redirects.
+                res = cmd1.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                cmd1.Dispose();
+                OdbcConn.Close();
+            }
             if (res != "0")
             {
                 lblMessage.Font.Size = 12;

@@ -145,6 +145,11 @@ public class SchemeExceptionCustomerCSV : System.Web.UI.Page
             // Only the file name is kept, so an upload with the same name overwrites the earlier
             // file in ManualExcelSheet.
             string filepath = Path.GetFileName(FileUpload1.PostedFile.FileName);
+            if (!string.Equals(Path.GetExtension(filepath), ".csv", StringComparison.OrdinalIgnoreCase))
+            {
+                errLbl.Text = "Please select a CSV file.";
+                return;
+            }
            
 
             string fullpath = Server.MapPath("ManualExcelSheet") + "\\" + filepath;

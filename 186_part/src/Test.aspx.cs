@@ -286,7 +286,7 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
                         }
 
 
-                        if (Convert.ToString(oDS.Tables[0].Rows[z].ItemArray.GetValue(cindex)) == "")
+                        if (oDS.Tables[0].Columns.Contains("CHALAN") && Convert.ToString(oDS.Tables[0].Rows[z]["CHALAN"]) == "")
                         {
                             String strNewBlank = "UNKNOWN";
                             DataRow dRow = oDS.Tables[0].Rows[z];
@@ -438,6 +438,8 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
 
     private void btnDSExport_Click(object sender, System.EventArgs e)
     {
+        ControlId = (String)Session["ControlId" + Id];
+        CompName = (String)Session["CompName"];
         string strFileName = "";
         if (ControlId == "501")
         {
@@ -509,6 +511,8 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
 
     private void btnText_Click(object sender, System.EventArgs e)
     {
+        ControlId = (String)Session["ControlId" + Id];
+        CompName = (String)Session["CompName"];
         string strFileName = "";
         if (ControlId == "501")
         {
@@ -842,7 +846,14 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
             myConnection.Open();
 
             OdbcCommand cmdIsExcelErrorDebug = new OdbcCommand("select name from settings where id='IsExcelErrorDebug'", myConnection);
-            strException = cmdIsExcelErrorDebug.ExecuteScalar().ToString();
+            try
+            {
+                strException = cmdIsExcelErrorDebug.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                myConnection.Close();
+            }
             if (strException.ToUpper().Equals("TRUE"))
             {
                 WriteToExcelErrorLog(" Test.aspx.cs :SaveAsExcel()", "Method Start ");
@@ -862,13 +873,16 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
             }
 
             Excel.Application appApplciation = new Excel.ApplicationClass();
+            Excel.Workbook wbWorkBook = null;
+            try
+            {
 
             if (strException.ToUpper().Equals("TRUE") && appApplciation != null)
             {
                 WriteToExcelErrorLog("SaveAsExcel()", "Excel Object created ");
             }
             appApplciation.SheetsInNewWorkbook = 1;
-            Excel.Workbook wbWorkBook = (Excel.Workbook)appApplciation.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            wbWorkBook = (Excel.Workbook)appApplciation.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
             appApplciation.DisplayAlerts = false;
 
@@ -898,6 +912,29 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
             Marshal.ReleaseComObject(appApplciation);
 
             appApplciation = null;
+            }
+            finally
+            {
+                if (appApplciation != null)
+                {
+                    try
+                    {
+                        if (wbWorkBook != null)
+                        {
+                            ((Excel._Workbook)wbWorkBook).Close(false, Type.Missing, Type.Missing);
+                        }
+                        ((Excel._Application)appApplciation).Quit();
+                    }
+                    catch (COMException)
+                    {
+                    }
+                    if (wbWorkBook != null)
+                    {
+                        releaseObject(wbWorkBook);
+                    }
+                    releaseObject(appApplciation);
+                }
+            }
 
             if (strException.ToUpper().Equals("TRUE"))
             {

@@ -102,7 +102,8 @@ public partial class UserItemClassificationMaster : System.Web.UI.Page
         ddlUsers.SelectedIndex = 0;
         // Only the value dropdown is reset; the classification dropdown may be locked by the
         // SETTINGS key.
-        ddlClassificationValue.SelectedIndex = 0;
+        if (ddlClassificationValue.Items.Count > 0)
+            ddlClassificationValue.SelectedIndex = 0;
         lblErrorMsg.Text = "";
         dgUserItemClassification.DataSource = null;
         dgUserItemClassification.DataBind();

@@ -86,7 +86,8 @@ public partial class UserItemClassificationMaster : System.Web.UI.Page
     protected void btReset_Click(object sender, EventArgs e)
     {
         ddlUsers.SelectedIndex = 0;       
-        ddlClassificationValue.SelectedIndex = 0;
+        if (ddlClassificationValue.Items.Count > 0)
+            ddlClassificationValue.SelectedIndex = 0;
         lblErrorMsg.Text = "";
         dgUserItemClassification.DataSource = null;
         dgUserItemClassification.DataBind();

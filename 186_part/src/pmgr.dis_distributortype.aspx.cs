@@ -153,6 +153,8 @@ public partial class DistributorType : System.Web.UI.Page
     {
         dgDistributorType.CurrentPageIndex = 0;
         Search();
+        Session["DistTypePgIndex"] = dgDistributorType.CurrentPageIndex;
+        Session["DistTypePgCount"] = dgDistributorType.PageCount;
         btnSelectedRecord.Visible = true;
     }
     public void Search()

@@ -121,7 +121,7 @@ public partial class PasswordPolicySettings : System.Web.UI.Page
                                         if (strKeyName == "PASSWORDEXPIRYDAYS")
                                         {
                                             //PASSWORDEXPIRYDAY
-                                            updatedDate = PassDateFromDB - Convert.ToInt32(strValue);
+                                            updatedDate = Convert.ToInt32(strValue) - PassDateFromDB;
 
 
                                         }
@@ -129,15 +129,15 @@ public partial class PasswordPolicySettings : System.Web.UI.Page
                                             if (strKeyName == "PASSWORDTEMPEXPIRYDAY")
                                             {
                                                 // PASSWORDTEMPEXPIRYDAY
-                                                updatedDate = TempPassDateFromDB - Convert.ToInt32(strValue);
+                                                updatedDate = Convert.ToInt32(strValue) - TempPassDateFromDB;
 
 
                                             }
 
-                                        // Resets every expiry date to today plus the old days
-                                        // minus the new days. For example, old 90 and new 30 gives
-                                        // 60 days from now. No WHERE clause, so all rows change.
-                                        strquery = "Update  PAASSWORDPOLICY  set EXPIRYDATE=convert(varchar,DATEADD(DAY,CONVERT(INT,'" + updatedDate + "'),getdate()),120) ";
+                                        // Moves every expiry date by the new days minus the old
+                                        // days. For example, old 90 and new 30 moves each date
+                                        // 60 days earlier. No WHERE clause, so all rows change.
+                                        strquery = "Update  PAASSWORDPOLICY  set EXPIRYDATE=convert(varchar,DATEADD(DAY,CONVERT(INT,'" + updatedDate + "'),CONVERT(datetime,EXPIRYDATE,120)),120) ";
                                         ppRepository.executeNonQuery(strquery);
                                         strquery = "";
                                     }

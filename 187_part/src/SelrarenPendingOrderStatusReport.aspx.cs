@@ -219,10 +219,9 @@ public partial class SelrarenPendingOrderStatusReport : System.Web.UI.Page
             columnName = dt.Columns[iColcount].ColumnName;
             if (columnName.Contains("{") && columnName.Contains("}"))
             {
-                // Remove takes a start and a count; the count is the closing brace's index plus
-                // one, which equals the braced span only when "{" is the first character. For
-                // "{x}Qty" it removes "{x}".
-                columnName = columnName.Remove(columnName.IndexOf('{'), columnName.IndexOf('}') + 1);
+                // Remove takes a start and a count; the count is the length of the braced span,
+                // from "{" through "}". For "{x}Qty" it removes "{x}".
+                columnName = columnName.Remove(columnName.IndexOf('{'), columnName.IndexOf('}') - columnName.IndexOf('{') + 1);
             }
             htmlTable.Append("<td>" + HttpUtility.HtmlEncode(columnName) + "</td>");
         }

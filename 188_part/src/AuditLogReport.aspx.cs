@@ -133,7 +133,7 @@ public partial class AuditLogReport : System.Web.UI.Page
             Session["GeneratedOnDateTime"] = System.DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss");
 
             bool IsValidFromDate = true, IsValidToDate = true;
-            if ((txtFromDate.Text != "") || (txtToDate.Text != ""))
+            if ((txtFromDate.Text != "") && (txtToDate.Text != ""))
             {
                 if (txtFromDate.Text.Length == 11 && txtFromDate.Text != "")
                 { 
@@ -426,7 +426,7 @@ public partial class AuditLogReport : System.Web.UI.Page
         dgAuditLog.DataBind();
         dgAuditLog.Visible = true;
         strConn = ConfigurationSettings.AppSettings["connectionstring"];
-        if ((txtFromDate.Text != "") || (txtToDate.Text != ""))
+        if ((txtFromDate.Text != "") && (txtToDate.Text != ""))
         {
             bool IsValidFromDate = true, IsValidToDate = true;
             if (txtFromDate.Text.Length == 11 && txtFromDate.Text != "")

@@ -100,6 +100,8 @@ public partial class ManualPurchaseEntry : System.Web.UI.Page
                     }
                     
                 }
+                dr.Close();
+                objCon.Close();
                 string quotedId = (Request.QueryString["id"] ?? "").Replace("'", "''");
                 ddlDistributor.SelectedValue=manualPurchase.AssignToDropDown(strConn,"select DistributorId from MANUALPURCHASEENTRY where Id='"+ quotedId +"'");
                 ddlSupplier.SelectedValue=manualPurchase.AssignToDropDown(strConn,"select SupplierId from MANUALPURCHASEENTRY where Id='"+ quotedId +"'");
@@ -189,7 +191,7 @@ public partial class ManualPurchaseEntry : System.Web.UI.Page
             Int32 FreeQty = Convert.ToInt32(txtFreeQty.Text.Trim());
             Int32 PurchaseQty = Convert.ToInt32(txtPurchaseQty.Text.Trim());
 
-            if(parsedVoucherDate <= parsedFromDate || parsedVoucherDate >= parsedToDate)
+            if(parsedVoucherDate < parsedFromDate || parsedVoucherDate > parsedToDate)
             {
 				lblErrorMsg.Text = "Enter Date between " + parsedFromDate.ToShortDateString() + " And " + parsedToDate.ToShortDateString();
 			}
@@ -230,7 +232,7 @@ public partial class ManualPurchaseEntry : System.Web.UI.Page
             Int32 FreeQty = Convert.ToInt32(txtFreeQty.Text.Trim());
             Int32 PurchaseQty = Convert.ToInt32(txtPurchaseQty.Text.Trim());
 
-            if(parsedVoucherDate <= parsedFromDate || parsedVoucherDate >= parsedToDate)
+            if(parsedVoucherDate < parsedFromDate || parsedVoucherDate > parsedToDate)
             {
                 lblErrorMsg.Text = "Enter Date between " + parsedFromDate.ToShortDateString() + " And " + parsedToDate.ToShortDateString();
                 return;

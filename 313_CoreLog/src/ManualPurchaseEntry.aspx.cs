@@ -88,6 +88,8 @@ public partial class ManualPurchaseEntry : System.Web.UI.Page
                         this.txtExpiryDate.Text = drow["Expirydate"].ToString();
                     }
                 }
+                drow.Close();
+                objConn.Close();
 
                 string safeId = (Request.QueryString["id"] ?? "").Replace("'", "''");
                 ddlDistributor.SelectedValue = manualPurchase.AssignToDropDown(connectionstring, "select DistributorId from MANUALPURCHASEENTRY where Id='" + safeId + "'");
@@ -164,7 +166,7 @@ public partial class ManualPurchaseEntry : System.Web.UI.Page
             }
             int Fqty = Convert.ToInt32(txtFreeQty.Text.Trim());
             int Pqty = Convert.ToInt32(txtPurchaseQty.Text.Trim());
-            if (checkvdate <= checkfrom || checkvdate >= checkto)
+            if (checkvdate < checkfrom || checkvdate > checkto)
             {
                 lblErrorMsg.Text = "Enter Date between " + checkfrom.ToShortDateString() + " And " + checkto.ToShortDateString();
             }
@@ -202,7 +204,7 @@ public partial class ManualPurchaseEntry : System.Web.UI.Page
             }
             int Fqty = Convert.ToInt32(txtFreeQty.Text.Trim());
             int Pqty = Convert.ToInt32(txtPurchaseQty.Text.Trim());
-            if (checkvdate <= checkfrom1 || checkvdate >= checkto1)
+            if (checkvdate < checkfrom1 || checkvdate > checkto1)
             {
                 lblErrorMsg.Text = "Enter Date between" + checkfrom1.ToShortDateString() + " And " + checkto1.ToShortDateString();
                 return;

@@ -151,7 +151,7 @@ public partial class OrderReceived : System.Web.UI.Page
 
     private void dgOrder_ItemDataBound(object sender, System.Web.UI.WebControls.DataGridItemEventArgs e)
     {
-        TextBox textBox = (TextBox)e.Item.Cells[4].FindControl("txtDate");
+        TextBox textBox = (TextBox)e.Item.FindControl("txtDate");
         if (textBox != null)
             textBox.Text = DataBinder.Eval(e.Item.DataItem, "Date").ToString();
     }

@@ -186,7 +186,7 @@ public partial class OrderReceived : System.Web.UI.Page
 
     private void dgOrder_ItemDataBound(object sender, System.Web.UI.WebControls.DataGridItemEventArgs e)
     {
-        System.Web.UI.WebControls.TextBox txtdate = (System.Web.UI.WebControls.TextBox)e.Item.Cells[4].FindControl("txtDate");
+        System.Web.UI.WebControls.TextBox txtdate = (System.Web.UI.WebControls.TextBox)e.Item.FindControl("txtDate");
         if (txtdate != null)
         {
             txtdate.Text = DataBinder.Eval(e.Item.DataItem, "Date").ToString();

@@ -171,7 +171,7 @@ public class OrderReceived : System.Web.UI.Page, System.Web.SessionState.IRequir
 
     private void dgOrder_ItemDataBound(object sender, System.Web.UI.WebControls.DataGridItemEventArgs e)
     {
-        TextBox txt = (TextBox)e.Item.Cells[4].FindControl("txtDate");
+        TextBox txt = (TextBox)e.Item.FindControl("txtDate");
         if (txt != null) {
             txt.Text = System.Web.UI.DataBinder.Eval(e.Item.DataItem, "Date").ToString();
         }

@@ -291,6 +291,7 @@ namespace pridaTia
             catch (Exception ex)
             {
                 exp.WriteToLog("RouteOutletDetails.aspx.cs :page_laod", ex.Message);
+                errLabel.Text = "Error while loading RouteOutlet Master,Error : " + ex.Message;
             }
             finally
             {

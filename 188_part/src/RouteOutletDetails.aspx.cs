@@ -122,6 +122,13 @@ public partial class RouteOutletDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            exp.WriteToLog("RouteOutletDetails.aspx.cs :Page_Load", ex.Message);
+            errLabel.Text = "Error while loading RouteOutlet Master,Error : " + ex.Message;
+        }
+        finally
+        {
+            if (con != null)
+                con.Close();
         }
     }
 

@@ -15,6 +15,8 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
         if (con.State == ConnectionState.Closed)
             con.Open();
         string strAutoPopRows = "";
+        try
+        {
         foreach (ListItem lstItem in lstRows.Items)
         {
             if ((lstRows.Items.IndexOf(lstItem) >= 0) && lstRows.Items.IndexOf(lstItem) <= lstRows.Items.Count)
@@ -31,12 +33,17 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
                     strAutoPopRows = strAutoPopRows + lstItem.Text.ToString() + ",";
                     rowGroup = rowGroup + rdr["Parameter"].ToString() + ",";
                 }
+                rdr.Close();
             }
             // The session value is overwritten on every pass. After the loop it holds all row
             // texts, each preceded by a space.
             Session["GetRows"] = tempRowGroup1;
         }
-        con.Close();
+        }
+        finally
+        {
+            con.Close();
+        }
 
         // rowGroup is a field, so a null value here means no Parameter row matched any list item,
         // and an empty string is returned.
@@ -79,6 +86,8 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
         if (con.State == ConnectionState.Closed)
             con.Open();
         string strAutoPopCols = "";
+        try
+        {
         foreach (ListItem lstItem in lstColumns.Items)
         {
             if ((lstColumns.Items.IndexOf(lstItem) >= 0) && lstColumns.Items.IndexOf(lstItem) <= lstColumns.Items.Count)
@@ -104,11 +113,16 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
                         colGroup = colGroup + rdr["Parameter"].ToString() + ",";
                     }
                 }
+                rdr.Close();
             }
             // Holds the column texts joined with leading spaces once the loop ends.
             Session["GetCols"] = tempColGroup1;
         }
-        con.Close();
+        }
+        finally
+        {
+            con.Close();
+        }
         // A null colGroup means no Parameter row matched, and an empty string is returned.
         if (colGroup == null)
         {
@@ -526,7 +540,7 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
         if (cmbOption.SelectedIndex == 7)//Monthly Wise
         {
             // The day of the month must be from 1 to 31.
-            if ((int.Parse(txtNDays.Text) <= 0 || int.Parse(txtNDays.Text) > 31))
+            if (!IsNumeric(txtNDays.Text) || (int.Parse(txtNDays.Text) <= 0 || int.Parse(txtNDays.Text) > 31))
             {
                 errorMsg = "";
                 isContain = "YES";

@@ -280,7 +280,7 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
     {
         String strTempColumnsGroup = getColumns();
 
-        String[] strColumn = null;
+        String[] strColumn = new String[0];
 
 
         if (strTempColumnsGroup != null)
@@ -332,8 +332,8 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
     {
         String strTempRowsGroup = getRows();
         String strTempColumnsGroup = getColumns();
-        String[] strRow = null;
-        String[] strColumn = null;
+        String[] strRow = new String[0];
+        String[] strColumn = new String[0];
         
         if (strTempRowsGroup != null)
         {

@@ -376,6 +376,7 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
                         lstOrderBy.Items.Add(lst);
                     }
                 }
+                rdr.Close();
 
             }
             con.Close();
@@ -463,6 +464,8 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
                         lstSubTotalBy.Items.Add(lst);
                     }
                 }
+                rdr.Close();
+                con.Close();
             }
 
         }

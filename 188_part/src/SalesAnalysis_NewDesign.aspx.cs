@@ -114,7 +114,14 @@ public partial class SalesAnalysis_NewDesign : System.Web.UI.Page
         }
 
         conn.Open();
-        da1111.Fill(dt2);
+        try
+        {
+            da1111.Fill(dt2);
+        }
+        finally
+        {
+            conn.Close();
+        }
         SqlCommand cmd111 = null;
         if (dt2.Rows.Count == 0)
         {
@@ -138,7 +145,14 @@ public partial class SalesAnalysis_NewDesign : System.Web.UI.Page
 
         conn.Open();
         dt1.Rows.Clear();
-        da111.Fill(dt1);
+        try
+        {
+            da111.Fill(dt1);
+        }
+        finally
+        {
+            conn.Close();
+        }
         global++;
         panelButton.Controls.Clear();
 

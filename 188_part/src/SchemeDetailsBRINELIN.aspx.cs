@@ -163,7 +163,8 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
                                 txtAreaName.Text = objArea.ToString();
                             }
                         }
-                        Session["dsSlab"] = custObj.Search(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], whereClauseSlab);
+                        Session["dsSlab"] = ds;
+                        conn.Close();
 
                     }
                     cmdSchemeId.Dispose();
@@ -229,8 +230,18 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
                     sArray = null;
                     if (result != null && result != DBNull.Value)
                     {
-                        strQuery = "SELECT RTRIM(PARTY)+','+AREA as Name ,customerid as id FROM pcustomer where customerid in(" + result.ToString() + ")";
+                        string[] custIds = result.ToString().Split(',');
+                        string custMarks = "";
+                        for (int k = 0; k < custIds.Length; k++)
+                        {
+                            custMarks += (k == 0 ? "?" : ",?");
+                        }
+                        strQuery = "SELECT RTRIM(PARTY)+','+AREA as Name ,customerid as id FROM pcustomer where customerid in(" + custMarks + ")";
                         OdbcDataAdapter myAdap = new OdbcDataAdapter(strQuery,con);
+                        for (int k = 0; k < custIds.Length; k++)
+                        {
+                            myAdap.SelectCommand.Parameters.AddWithValue("@customerid" + k, custIds[k].Trim().Trim('\''));
+                        }
                         DataSet ds = new DataSet();
                         myAdap.Fill(ds);
                         lstCustomer.DataSource = ds.Tables[0];
@@ -296,6 +307,7 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
         Response.ExpiresAbsolute = DateTime.Now.AddDays(-1d);
         Response.Expires = 0;
         Response.CacheControl = "no-cache";
+        con.Close();
     }
     private void AddWithChildren(XmlNode xnod, int intLevel)
     {
@@ -921,6 +933,7 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
         {
             navigatorSetting(false);
         }
+        conn.Close();
 
     }
     protected void btnAddCustomer_Click(object sender, EventArgs e)
@@ -1116,7 +1129,7 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
                 }
             }
         }
-        code = code.Substring(0, code.Length - 1);
+        if (code.Length > 0) code = code.Substring(0, code.Length - 1);
 
         Session["SelectedItem"] = code;
 

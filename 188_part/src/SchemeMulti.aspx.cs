@@ -55,6 +55,8 @@ public partial class SchemeMulti : System.Web.UI.Page
                     }
                 }
             }
+            if (strSchemeIds.Length == 0)
+                return;
             strSchemeIds = strSchemeIds.Substring(0, strSchemeIds.Length - 3);
             Session["ErrorLocation"] = "FactoryDispatchEntry ASPX.CS, btnDisplay_Click Event";
             Session["ErrorPosition"] = "Before OdbcConnection";

@@ -378,7 +378,7 @@ public partial class ShelfAllocationDetails : System.Web.UI.Page
                 return;
             }
 
-            lblErrorMsg.Text = "";
+            if (lsavenext) { lblErrorMsg.Text = ""; }
             char insertUpdate = (bool)Session["flagIsDiffImport"] == true ? '0' : addEditMode;
             if (addEditMode == '0')
             {

@@ -389,7 +389,7 @@ public partial class ShelfAllocationDetails : System.Web.UI.Page
                 lblErrorMsg.Text = "From Date is required";
                 return;
             }
-            lblErrorMsg.Text = "";
+            if (blnRecordUpdated) { lblErrorMsg.Text = ""; }
 
             bool flagIsDiffImport = (bool)Session["flagIsDiffImport"];
 

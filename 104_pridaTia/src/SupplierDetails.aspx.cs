@@ -522,7 +522,7 @@ namespace pridaTia
             try
             {
                 con.Open();
-                drAlias = cm.ExecuteReader();
+                drAlias = cm.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch (Exception ex)
             {
@@ -550,7 +550,7 @@ namespace pridaTia
             try
             {
                 con.Open();
-                drERPCode = cm.ExecuteReader();
+                drERPCode = cm.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch (Exception ex)
             {
@@ -623,10 +623,15 @@ namespace pridaTia
 
                 }
 
-                Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
-                Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
+                if (blnSuccess == true)
+                {
+                    Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
+                    Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
+                }
             }
 
+            drAlias.Close();
+            drERPCode.Close();
             Session.Remove("valuesBeforeOperation");
             if (con.State == System.Data.ConnectionState.Open)
             {

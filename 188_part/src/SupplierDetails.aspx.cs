@@ -26,7 +26,7 @@ public partial class SupplierDetails : System.Web.UI.Page
     private string valuesBeforeOperation = "";
     private string valuesAfterOperation = "";
     private Export exp = new Export();
-    private static string uid = "";
+    private string uid = "";
     DataTable dtMasterInfo = new DataTable();
 
     private static string SqlEscape(string value)
@@ -39,6 +39,10 @@ public partial class SupplierDetails : System.Web.UI.Page
     private void Page_Load(object sender, System.EventArgs e)
     {
         strConn = System.Configuration.ConfigurationSettings.AppSettings["connectionstring"];
+        if (ViewState["uid"] != null)
+        {
+            uid = (string)ViewState["uid"];
+        }
         OdbcConnection cnn = new OdbcConnection(strConn);
 
         try
@@ -135,6 +139,7 @@ public partial class SupplierDetails : System.Web.UI.Page
                         if (dr["UserID"] != DBNull.Value)
                         {
                             uid = dr["UserID"].ToString();
+                            ViewState["uid"] = uid;
                         }
                         if (dr["gstnumber"] != DBNull.Value)
                         {
@@ -167,6 +172,7 @@ public partial class SupplierDetails : System.Web.UI.Page
                             dtMasterInfo.Rows.Add(new object[] { "USERMASTER", "IsActive", "", "chkActive", "0", "" });
                         }
                     }
+                    dr.Close();
                     lblMode.Text = "Update : " + txtName.Text;
                     ddlBranch.SelectedValue = smGen.AssignToDropDown(strConn, "SUPPLIERDETAILS where groupID='BRANCH' and SupplierId='" + SqlEscape(Request.QueryString["id"]) + "'");
                     dtMasterInfo.Rows.Add(new object[] { "SUPPLIERDETAILS", "SubGroupId", "BRANCH", "ddlBranch", ddlBranch.SelectedValue, "" });
@@ -452,10 +458,15 @@ public partial class SupplierDetails : System.Web.UI.Page
                     WriteToSelsalixAuditLog("Logging out for Supplier Update with Exception.");
                 }
             }
-            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
-            Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
+            if (boolSucessFlag == true)
+            {
+                Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
+                Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
+            }
         }
 
+        odrAlias.Close();
+        odrERPCode.Close();
         Session.Remove("valuesBeforeOperation");
     }
 

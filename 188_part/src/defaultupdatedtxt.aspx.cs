@@ -66,6 +66,8 @@ public partial class DashBoard_NewDesign : System.Web.UI.Page
             int iLoginType = (int)Session["LoginType"];
             con1 = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
             conn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
+            try
+            {
             conn.Open();
             SqlCommand cmdSize = new SqlCommand("select name from settings where id='DefaultTileSize'", conn);
             defaultTileSize = cmdSize.ExecuteScalar().ToString();
@@ -299,6 +301,8 @@ public partial class DashBoard_NewDesign : System.Web.UI.Page
                     }
                     conn.Open();
                     sda.Fill(dt1);
+                    if (dt1.Rows.Count > 0)
+                    {
                     Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
                     if (dt1.Rows[0]["ControlId"].ToString() != "0.000")
                     {
@@ -400,6 +404,7 @@ public partial class DashBoard_NewDesign : System.Web.UI.Page
                     {
                         string strProceureName = dt1.Rows[0]["ProcedureNameFinal"].ToString();
                         Response.Redirect("AdvancedOptions.aspx?MenuId=35&Menu=Reports&MainMenuId=35&DisplayRecent=" + strProceureName, false);
+                    }
                     }
                 }
 
@@ -551,7 +556,9 @@ public partial class DashBoard_NewDesign : System.Web.UI.Page
             Session["DicDashboardFile"] = dicDashboardFile;
 
             CreateDynamicButton();
-
+            }
+            finally
+            {
             if (conn.State == ConnectionState.Open)
             {
                 conn.Close();
@@ -559,6 +566,7 @@ public partial class DashBoard_NewDesign : System.Web.UI.Page
             if (con1.State == ConnectionState.Open)
             {
                 con1.Close();
+            }
             }
         }
 

@@ -383,7 +383,8 @@ public class DashBoard_NewDesign : System.Web.UI.Page
                     }
                     conn.Open();
                     da1.Fill(dt1);
-                    // An unknown RecentId for this user gives no rows and Rows[0] throws.
+                    if (dt1.Rows.Count > 0)
+                    {
                     Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
                     if (dt1.Rows[0]["ControlId"].ToString() != "0.000")
                     {
@@ -496,6 +497,7 @@ public class DashBoard_NewDesign : System.Web.UI.Page
                         // The second argument false ends the response without aborting the thread,
                         // so the rest of Page_Load still runs.
                         Response.Redirect("AdvancedOptions.aspx?MenuId=35&Menu=Reports&MainMenuId=35&DisplayRecent=" + strQuery + "", false);
+                    }
                     }
                 }
 
@@ -679,6 +681,19 @@ public class DashBoard_NewDesign : System.Web.UI.Page
             con1.Close();
         }
 
+    }
+
+    protected override void OnUnload(EventArgs e)
+    {
+        base.OnUnload(e);
+        if (conn != null)
+        {
+            conn.Close();
+        }
+        if (con1 != null)
+        {
+            con1.Close();
+        }
     }
     
     /// <summary>

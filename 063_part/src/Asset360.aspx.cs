@@ -417,7 +417,7 @@ public partial class Asset360 : System.Web.UI.Page
                 {
                     string col = string.Empty;
 
-                    if (colString.Contains("Table"))
+                    if (colString.Trim().Replace("\"", "").Replace(Environment.NewLine, "").Replace(" ", "").StartsWith("Table:", StringComparison.Ordinal))
                     {
                         col = colString.Trim();
 
@@ -475,7 +475,7 @@ public partial class Asset360 : System.Web.UI.Page
                     string col = string.Empty;
                     string objValue = string.Empty;
 
-                    if (colString.Contains("Table"))
+                    if (colString.Trim().Replace("\"", "").Replace(Environment.NewLine, "").Replace(" ", "").StartsWith("Table:", StringComparison.Ordinal))
                     {
                         objValue = colString.Trim();
 

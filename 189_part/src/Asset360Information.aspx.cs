@@ -168,10 +168,10 @@ public partial class Asset360Information : System.Web.UI.Page
 
     private static void ParseJsonField(string field, out string name, out string value)
     {
-        // Only fields containing "Table" are treated as wrapper-prefixed: quotes, newlines and
-        // every space are removed, then the first 6 characters are dropped. Spaces inside such a
-        // value are lost, unlike in the other branch.
-        if (field.Contains("Table"))
+        // Only fields that begin with the "Table" key are treated as wrapper-prefixed: quotes,
+        // newlines and every space are removed, then the first 6 characters are dropped. Spaces
+        // inside such a value are lost, unlike in the other branch.
+        if (field.Trim().Replace("\"", "").Replace(Environment.NewLine, "").Replace(" ", "").StartsWith("Table:", StringComparison.Ordinal))
         {
             string compact = field.Trim()
                 .Replace("\"", "")

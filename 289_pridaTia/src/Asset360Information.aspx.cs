@@ -229,13 +229,13 @@ namespace pridaTia
             try
             {
               string propName = string.Empty;
-              if (item.Contains("Table"))
+              if (item.Trim().Replace("\"", "").Replace(Environment.NewLine, "").Replace(" ", "").StartsWith("Table:", StringComparison.Ordinal))
               {
                 propName = item.Trim();
                 propName = propName.Replace("\"", "");
                 propName = propName.Replace(Environment.NewLine, "");
                 propName = propName.Replace(" ", "");
-                // For pieces containing "Table", quotes, newlines and spaces are stripped first,
+                // For pieces beginning with the "Table" key, quotes, newlines and spaces are stripped first,
                 // then the first six characters are dropped before reading the name up to the
                 // colon.
                 propName = propName.Substring(6);
@@ -290,7 +290,7 @@ namespace pridaTia
               string propName = string.Empty;
               string propVal = string.Empty;
 
-              if (rowData1.Contains("Table"))
+              if (rowData1.Trim().Replace("\"", "").Replace(Environment.NewLine, "").Replace(" ", "").StartsWith("Table:", StringComparison.Ordinal))
               {
                 propName = rowData1.Trim();
                 propName = propName.Replace("\"", "");

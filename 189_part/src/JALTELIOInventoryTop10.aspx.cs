@@ -262,8 +262,8 @@ public partial class JALTELIOInventoryTop10 : System.Web.UI.Page
         Session["ErrorPosition"] = "After EXEC prJALTELIOInventoryTop10";
         dataAdapter.Fill(ds);
 
-        // The export button reuses this cached result. If Export is clicked before Go,
-        // Session["ds"] may be missing or stale.
+        // The export button refreshes this cached result with the filters current at export
+        // time.
         Session["ds"] = ds;
 
         // Repeats the caption pieces built above. The caption ends in "and " when From is set but
@@ -367,8 +367,21 @@ public partial class JALTELIOInventoryTop10 : System.Web.UI.Page
                 sb.Append("To Date : " + lblToDt.Text);
             }
 
+            ds = new DataSet();
+            OdbcDataAdapter dataAdapter = new OdbcDataAdapter
+                ("EXEC prJALTELIOInventoryTop10 ?, ?, ?, ?, ?, ?", connectionString);
+            dataAdapter.SelectCommand.Parameters.AddWithValue("@UserId", strUserId ?? string.Empty);
+            dataAdapter.SelectCommand.Parameters.AddWithValue("@ItemClassificationId", itemClassificationId ?? string.Empty);
+            dataAdapter.SelectCommand.Parameters.AddWithValue("@DistributorId", distributorName);
+            dataAdapter.SelectCommand.Parameters.AddWithValue("@DivisionId", divisionName);
+            dataAdapter.SelectCommand.Parameters.AddWithValue("@FromDate", lblFromDt.Text);
+            dataAdapter.SelectCommand.Parameters.AddWithValue("@ToDate", lblToDt.Text);
+            dataAdapter.SelectCommand.CommandTimeout = 0;
+            dataAdapter.Fill(ds);
+            Session["ds"] = ds;
+
             string DisplayText = string.Empty;
-            DisplayText = exp.Export_Master_Excel(((string)(Session["CompName"])), "Top 10 Accounts", sb.ToString(), "", "", (DataSet)(Session["ds"]), true, true);
+            DisplayText = exp.Export_Master_Excel(((string)(Session["CompName"])), "Top 10 Accounts", sb.ToString(), "", "", ds, true, true);
             Session["ErrorPosition"] = "After calling btnExportExcel_Click()";
             // The file is written under the page's own virtual folder, and the popup opens it by
             // that same relative name.

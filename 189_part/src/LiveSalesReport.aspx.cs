@@ -47,6 +47,11 @@ public partial class LiveSalesReport : System.Web.UI.Page
 
                     RecentReportParameter = objReader["parameter"].ToString();
                 }
+                objReader.Close();
+                if (!RecentReportParameter.StartsWith("'" + (string)Session["UserAreaID"] + "','", StringComparison.Ordinal))
+                {
+                    RecentReportParameter = "";
+                }
 
 
                 btnGenrate_Click(sender, e);

@@ -34,7 +34,7 @@ public partial class RetailingReport : System.Web.UI.Page
 
             OdbcCommand cmd = new OdbcCommand("select AreaId from UserMaster where id=?", conn);
             cmd.Parameters.AddWithValue("@id", strLoginId ?? "");
-            strAreaId = (string)cmd.ExecuteScalar();
+            strAreaId = cmd.ExecuteScalar() as string;
 
             conn.Close();
             if (!IsPostBack)

@@ -38,9 +38,9 @@ public partial class RetailingReport : System.Web.UI.Page
             conn.Open();
             OdbcCommand CmdArea = new OdbcCommand("select AreaId from UserMaster where id=?", conn);
             CmdArea.Parameters.AddWithValue("@id", strLoginId ?? "");
-            // ExecuteScalar gives null when no user row matches. A DBNull AreaId makes this cast
-            // throw, which lands in the catch below and skips all dropdown setup on first load.
-            strAreaId = (string)CmdArea.ExecuteScalar();
+            // ExecuteScalar gives null when no user row matches, and a DBNull AreaId is taken as
+            // null too.
+            strAreaId = CmdArea.ExecuteScalar() as string;
             conn.Close();
             if (!IsPostBack)
             {

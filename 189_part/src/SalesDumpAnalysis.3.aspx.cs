@@ -327,6 +327,7 @@ public partial class SalesDumpAnalysis : System.Web.UI.Page
                         text = text + li.Text + ",";
                         strGroups = strGroups + DbReader["Parameter"].ToString() + ",";
                     }
+                    DbReader.Close();
                 }
                 Session["GetRows"] = strGroups1;
             }
@@ -418,7 +419,7 @@ public partial class SalesDumpAnalysis : System.Web.UI.Page
                             strGroups = strGroups + DbReader["Parameter"].ToString() + ",";
                         }
                     }
-
+                    DbReader.Close();
                 }
                 Session["GetCols"] = strGroups1;
             }

@@ -306,13 +306,13 @@ public partial class SalesDumpAnalysis : System.Web.UI.Page
             ListItem li = new ListItem(lstColumns.SelectedItem.Text, lstColumns.SelectedItem.Value);
             lstColumns.Items.Remove(li);
             lstColumnGroup.Items.Add(li);
-            // The columns use ControlName and Parameter although lstColumnGroup was first bound to
+            // The columns use ControlName and controlid since lstColumnGroup was first bound to
             // controlname and controlid; binding reuses the field names set at load, and DataTable
             // column lookup is case-insensitive only for an unambiguous match, so these names must
             // resolve to the bound fields.
             DataTable dt = new DataTable();
             dt.Columns.Add("ControlName", typeof(string));
-            dt.Columns.Add("Parameter", typeof(string));
+            dt.Columns.Add("controlid", typeof(string));
             foreach (ListItem item in lstColumnGroup.Items)
             {
                 dt.Rows.Add(item.Text.ToString(), item.Value.ToString());

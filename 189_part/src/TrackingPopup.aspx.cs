@@ -99,6 +99,7 @@ public partial class TrackingPopup : System.Web.UI.Page
                                             // column name that exists in Tracker_N.
                                             lbl.Text = Convert.ToString(rdr[Convert.ToString(ds.Tables[0].Rows[i][2])].ToString());
                                         }
+                                        rdr.Close();
                                     }
                                 }
                             }
@@ -182,6 +183,10 @@ public partial class TrackingPopup : System.Web.UI.Page
                 // Example: "[05-Mar-2024 02:15:09 Ravi] call back". hh is a 12-hour clock with no
                 // AM/PM, so morning and evening times look the same.
                 CommentWithDate = "[" + datetime.ToString("dd-MMM-yyyy hh:mm:ss") + " " + Username + "] " + txtRemark.InnerText.ToString();
+            }
+            else
+            {
+                CommentWithDate = "[" + datetime.ToString("dd-MMM-yyyy hh:mm:ss") + "] " + txtRemark.InnerText.ToString();
             }
             Session["ErrorPosition"] = "Before update LASTCOMMENT";
             query = string.Format("UPDATE DBO.TRACKER_{0} SET LASTCOMMENT='{1}',LastEditDate='{2}' WHERE ID={3}", TrackerId, SqlEscape(CommentWithDate), datetime.ToString(), TrackerIdId);

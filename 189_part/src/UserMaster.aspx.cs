@@ -433,7 +433,7 @@ public partial class UserMaster : System.Web.UI.Page
         int type=-1;
         string strCmd = "";
         type = Convert.ToInt32(Session["type"]);
-            if (ddlBranch.SelectedValue != "Select Branch")
+            if (ddlBranch.SelectedIndex != 0)
             {
                 strCmd = " and Branchid ='" + SqlText(ddlBranch.SelectedValue) + "'";
             }

@@ -445,6 +445,7 @@ public class CustomerTarget : System.Web.UI.Page
     private void btReset_Click(object sender, System.EventArgs e)
     {
         txtCustomerCode.Text = "";
+        hdfCustomerid.Value = "";
         cmbYear.SelectedIndex = 0;
         Session["Year"] = cmbYear.SelectedValue;
         dgCustomerTarget.DataSource = null;

@@ -105,4 +105,24 @@ public class Part249Tests
             Run("DELETE FROM UOMMaster WHERE Id = 24901");
         }
     }
+
+    // Run on the shipped unit master (its one unit, Units): no second unit for the bottles a case to convert to.
+    [Fact]
+    public async Task ItemDetailsAddsAnItemWhenTheUnitMasterHoldsOneUnit()
+    {
+        string tag = Random.Shared.Next(100000, 1000000).ToString(), company = NewId(), brandNode = NewId(), brand = NewId(), owner = NewId();
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@C, 'PRODUCTHIERARCHY', @CN, @CN), (@BN, 'PRODUCTHIERARCHY', @BNN, @BNN), (@B, 'BRAND', @BB, @BB)",
+            ("@C", company), ("@CN", "249U Company " + tag), ("@BN", brandNode), ("@BNN", "249U Node " + tag), ("@B", brand), ("@BB", "249U Brand " + tag));
+        Run("INSERT INTO ProductHierarchy (ChildId, ParentId, LevelId) VALUES (@BN, @C, 3); INSERT INTO CompanyMaster (Id, Name, IsCompetitor) VALUES (@O, @N, 0)",
+            ("@BN", brandNode), ("@C", company), ("@O", owner), ("@N", "249U Owner " + tag));
+        var groups = new[] { "FLAVOUR", "ITEMSIZE", "ITEMTYPE", "ITEMCLASS", "ITEMGROUP", "ITEMSUBGROUP" }.Select(g => (Group: g, Id: NewId())).ToArray();
+        foreach (var g in groups)
+            Run("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@I, @G, @N, @N)", ("@I", g.Id), ("@G", g.Group), ("@N", "249U " + g.Group + " " + tag));
+        using var browser = await Browser.AdminOnScreen("10.000", "3364.000", "ItemMaster.aspx");
+        Assert.Contains("249U Brand " + tag + "</option>", await browser.Open("ItemDetails.aspx?ID=&HierarchyId=" + brandNode));
+        var page = await browser.Post("btnUpdate", ("txtName", "249U Item " + tag), ("txtAlias", "U" + tag), ("txtVolume", "750"), ("txtBPCase", "12"), ("ddlBrand", brand), ("chkActive", "on"), ("ddlCompany", owner),
+            ("ddlFlavour", groups[0].Id), ("ddlItemSize", groups[1].Id), ("ddlItemType", groups[2].Id), ("ddlItemClass", groups[3].Id), ("ddlItemGroup", groups[4].Id), ("ddlItemSubGroup", groups[5].Id));
+        Assert.Contains("self.window.close()", page);
+        Assert.Equal("249U Item " + tag, Run("SELECT Name FROM ItemMaster WHERE Alias = @A", ("@A", "U" + tag)));
+    }
 }

@@ -282,12 +282,12 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            strwrite.Append("<td align=right bgcolor='#CCCCCC'><b>" + oDS.Tables[tableIndex].Rows[i][colCounter].ToString() + "</b></td>");
+                                            strwrite.Append("<td align=right bgcolor='#CCCCCC'><b>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][colCounter].ToString()) + "</b></td>");
                                         }
                                     }
                                     else
                                     {
-                                        strwrite.Append("<td align=left  bgcolor='#CCCCCC'><b>" + oDS.Tables[tableIndex].Rows[i][colCounter].ToString() + "</b></td>");
+                                        strwrite.Append("<td align=left  bgcolor='#CCCCCC'><b>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][colCounter].ToString()) + "</b></td>");
                                     }
                                 }
                                 else if (colCounter == 0 && oDS.Tables[tableIndex].Rows[i][1].ToString() != "")
@@ -300,11 +300,11 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
                                 }
                                 else if (isNumber)
                                 {
-                                    strwrite.Append("<td align=right>" + oDS.Tables[tableIndex].Rows[i][colCounter].ToString() + "</td>");
+                                    strwrite.Append("<td align=right>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][colCounter].ToString()) + "</td>");
                                 }
                                 else
                                 {
-                                    strwrite.Append("<td align=left>" + oDS.Tables[tableIndex].Rows[i][colCounter].ToString() + "</td>");
+                                    strwrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][colCounter].ToString()) + "</td>");
                                 }
                             }
                         }

@@ -239,12 +239,12 @@ public partial class ProductWiseTargetVsAchievement : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=right bgcolor='#CCCCCC'><b>" + oDS.Tables[dataTable].Rows[j][k].ToString() + "</b></td>");
+                                            sb.Append("<td align=right bgcolor='#CCCCCC'><b>" + HttpUtility.HtmlEncode(oDS.Tables[dataTable].Rows[j][k].ToString()) + "</b></td>");
                                         }
                                     }
                                     else
                                     {
-                                        sb.Append("<td align=left  bgcolor='#CCCCCC'><b>" + oDS.Tables[dataTable].Rows[j][k].ToString() + "</b></td>");
+                                        sb.Append("<td align=left  bgcolor='#CCCCCC'><b>" + HttpUtility.HtmlEncode(oDS.Tables[dataTable].Rows[j][k].ToString()) + "</b></td>");
                                     }
                                 }
                                 else
@@ -261,11 +261,11 @@ public partial class ProductWiseTargetVsAchievement : System.Web.UI.Page
                                     {
                                         if (IsNumericColumn)
                                         {
-                                            sb.Append("<td align=right>" + oDS.Tables[dataTable].Rows[j][k].ToString() + "</td>");
+                                            sb.Append("<td align=right>" + HttpUtility.HtmlEncode(oDS.Tables[dataTable].Rows[j][k].ToString()) + "</td>");
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=left>" + oDS.Tables[dataTable].Rows[j][k].ToString() + "</td>");
+                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[dataTable].Rows[j][k].ToString()) + "</td>");
                                         }
                                     }
                                 }

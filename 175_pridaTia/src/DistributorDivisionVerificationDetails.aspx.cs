@@ -349,9 +349,9 @@ namespace pridaTia
                         strValidatedFromDate = System.DateTime.Now.ToString("dd-MMM-yyyy");
                     }
 
-                    String checkQuery = "select DistributorId from dbo.DistributorDivisionVerification where DistributorId = ? and DivisionId = ? and IsValidated = ? and ValidatedFromDate = ?";
+                    String checkQuery = "select DistributorId from dbo.DistributorDivisionVerification where DistributorId = ? and DivisionId = ?";
                     String insertQuery = "insert into DistributorDivisionVerification values ( ?,?,?,?)";
-                    string updateQuery = "update DistributorDivisionVerification set IsValidated = ?, ValidatedFromDate = ? where DistributorId = ? and DivisionId = ?";
+                    string updateQuery = "update DistributorDivisionVerification set IsValidated = ?, ValidatedFromDate = ?, DistributorId = ?, DivisionId = ? where DistributorId = ? and DivisionId = ?";
 
                     using (OdbcConnection thisConnection = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]))
                     {
@@ -361,12 +361,10 @@ namespace pridaTia
                         {
                             checkCommand.Parameters.AddWithValue("DistributorId", ddlDistributor.SelectedValue.ToString());
                             checkCommand.Parameters.AddWithValue("DivisionId", ddlDivision.SelectedValue.ToString());
-                            checkCommand.Parameters.AddWithValue("IsValidated", IsValidated);
-                            checkCommand.Parameters.AddWithValue("ValidatedFromDate", strValidatedFromDate);
 
                             using (OdbcDataReader dr = checkCommand.ExecuteReader())
                             {
-                                if (dr.HasRows)
+                                if (dr.HasRows && !(ddlDistributor.SelectedValue.ToString() == Request.QueryString["ID"] && ddlDivision.SelectedValue.ToString() == Request.QueryString["DIVISIONID"]))
                                 {
                                     errLabel.Text = "Same entry already exist";
                                     return;
@@ -392,6 +390,8 @@ namespace pridaTia
                                     updateCommand.Parameters.AddWithValue("ValidatedFromDate", strValidatedFromDate);
                                     updateCommand.Parameters.AddWithValue("DistributorId", ddlDistributor.SelectedValue.ToString());
                                     updateCommand.Parameters.AddWithValue("DivisionId", ddlDivision.SelectedValue.ToString());
+                                    updateCommand.Parameters.AddWithValue("OrigDistributorId", Request.QueryString["ID"]);
+                                    updateCommand.Parameters.AddWithValue("OrigDivisionId", Request.QueryString["DIVISIONID"]);
                                     updateCommand.ExecuteNonQuery();
 
 

@@ -291,9 +291,9 @@ public class DistributorDivisionVerificationDetails : System.Web.UI.Page, System
                 }
 
                 string strAlreadyExist;
-                strAlreadyExist = "select DistributorId from dbo.DistributorDivisionVerification where DistributorId = '" + EscapeSql(ddlDistributor.SelectedValue.ToString()) + "' and DivisionId = '" + EscapeSql(ddlDivision.SelectedValue.ToString()) + "' and IsValidated = '" + IsValidated + "' and ValidatedFromDate = '" + EscapeSql(strValidatedFromDate) + "'";
+                strAlreadyExist = "select DistributorId from dbo.DistributorDivisionVerification where DistributorId = '" + EscapeSql(ddlDistributor.SelectedValue.ToString()) + "' and DivisionId = '" + EscapeSql(ddlDivision.SelectedValue.ToString()) + "'";
                 OdbcDataReader dr1 = dmGen.SearchRecord(strConn, strAlreadyExist);
-                if (dr1.HasRows)
+                if (dr1.HasRows && !(ddlDistributor.SelectedValue.ToString() == Request.QueryString["ID"] && ddlDivision.SelectedValue.ToString() == Request.QueryString["DIVISIONID"]))
                 {
                     errLabel.Text = "Same entry already exist";
                 }
@@ -305,7 +305,7 @@ public class DistributorDivisionVerificationDetails : System.Web.UI.Page, System
 
                 else
                 {
-                    strSql = "update DistributorDivisionVerification set IsValidated = '" + IsValidated + "', ValidatedFromDate = '" + EscapeSql(strValidatedFromDate) + "' where DistributorId = '" + EscapeSql(ddlDistributor.SelectedValue.ToString()) + "' and DivisionId ='" + EscapeSql(ddlDivision.SelectedValue.ToString()) + "'";
+                    strSql = "update DistributorDivisionVerification set IsValidated = '" + IsValidated + "', ValidatedFromDate = '" + EscapeSql(strValidatedFromDate) + "', DistributorId = '" + EscapeSql(ddlDistributor.SelectedValue.ToString()) + "', DivisionId = '" + EscapeSql(ddlDivision.SelectedValue.ToString()) + "' where DistributorId = '" + EscapeSql(Request.QueryString["ID"]) + "' and DivisionId ='" + EscapeSql(Request.QueryString["DIVISIONID"]) + "'";
                     dmGen.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strSql);
                 }
             }

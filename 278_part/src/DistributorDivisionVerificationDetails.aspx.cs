@@ -270,7 +270,7 @@ public partial class DistributorDivisionVerificationDetails : System.Web.UI.Page
                 }
 
                 string strSql;
-                strSql = "select DistributorId from dbo.DistributorDivisionVerification where DistributorId = ? and DivisionId = ? and IsValidated = ? and ValidatedFromDate = ?";
+                strSql = "select DistributorId from dbo.DistributorDivisionVerification where DistributorId = ? and DivisionId = ?";
 
                 if (con.State != System.Data.ConnectionState.Open)
                 {
@@ -280,13 +280,11 @@ public partial class DistributorDivisionVerificationDetails : System.Web.UI.Page
                 OdbcCommand cmdCheck = new OdbcCommand(strSql, con);
                 cmdCheck.Parameters.AddWithValue("@DistributorId", ddlDistributor.SelectedValue.ToString());
                 cmdCheck.Parameters.AddWithValue("@DivisionId", ddlDivision.SelectedValue.ToString());
-                cmdCheck.Parameters.AddWithValue("@IsValidated", IsValidated.ToString());
-                cmdCheck.Parameters.AddWithValue("@ValidatedFromDate", strValidatedFromDate);
 
                 bool blnExists;
                 using (OdbcDataReader MyDataReader = cmdCheck.ExecuteReader())
                 {
-                    blnExists = MyDataReader.HasRows;
+                    blnExists = MyDataReader.HasRows && !(ddlDistributor.SelectedValue.ToString() == Request.QueryString["ID"] && ddlDivision.SelectedValue.ToString() == Request.QueryString["DIVISIONID"]);
                 }
 
                 if (blnExists)
@@ -307,12 +305,14 @@ public partial class DistributorDivisionVerificationDetails : System.Web.UI.Page
                     }
                     else
                     {
-                        strSql = "update DistributorDivisionVerification set IsValidated = ?, ValidatedFromDate = ? where DistributorId = ? and DivisionId = ?";
+                        strSql = "update DistributorDivisionVerification set IsValidated = ?, ValidatedFromDate = ?, DistributorId = ?, DivisionId = ? where DistributorId = ? and DivisionId = ?";
                         OdbcCommand cmdUpdate = new OdbcCommand(strSql, con);
                         cmdUpdate.Parameters.AddWithValue("@IsValidated", IsValidated.ToString());
                         cmdUpdate.Parameters.AddWithValue("@ValidatedFromDate", strValidatedFromDate);
                         cmdUpdate.Parameters.AddWithValue("@DistributorId", ddlDistributor.SelectedValue.ToString());
                         cmdUpdate.Parameters.AddWithValue("@DivisionId", ddlDivision.SelectedValue.ToString());
+                        cmdUpdate.Parameters.AddWithValue("@OrigDistributorId", Request.QueryString["ID"]);
+                        cmdUpdate.Parameters.AddWithValue("@OrigDivisionId", Request.QueryString["DIVISIONID"]);
                         cmdUpdate.ExecuteNonQuery();
                     }
                 }

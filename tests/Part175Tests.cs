@@ -4,7 +4,7 @@ using Xunit;
 
 // Part 175: Distributor Division Verification Details (DistributorDivisionVerificationDetails.aspx, Linking 3840, in its
 // add mode; 063's Distributor Division Verification lists what it saves): a distributor's division marked verified
-// from a date; a save with no distributor or division chosen is refused.
+// from a date; a save with no distributor or division chosen, or of a pair already there, is refused.
 public class Part175Tests
 {
     static object Run(string sql, params (string Name, object Value)[] values) => Db.Named(sql, values);
@@ -35,6 +35,27 @@ public class Part175Tests
             Assert.Contains("self.window.close()", await browser.Post("btnUpdate", ("ddlDistributor", dist), ("ddlDivision", division), ("chkIsValidated", "on"), ("lblFromDt", "5-Jun-2019")));
             Assert.True(Convert.ToBoolean(Run("SELECT IsValidated FROM DistributorDivisionVerification WHERE DistributorId = @D AND DivisionId = @V", ("@D", dist), ("@V", division))));
             Assert.Equal(new DateTime(2019, 6, 5), Convert.ToDateTime(Run("SELECT ValidatedFromDate FROM DistributorDivisionVerification WHERE DistributorId = @D AND DivisionId = @V", ("@D", dist), ("@V", division))));
+        }
+        finally
+        {
+            Run("DELETE FROM SubGroupMaster WHERE Id = @Div; DELETE FROM UserAreaMapping WHERE UserAreaId = @Top", ("@Div", division), ("@Top", top));
+        }
+    }
+
+    [Fact]
+    public async Task DivisionVerificationOfAPairAlreadyThereIsRefused()
+    {
+        string top = NewId(), area = NewId(), dist = NewId(), division = NewId(), tag = NewId();
+        Run("INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @Top); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@Area, 'A', @Top + ',' + @Area);" +
+            " INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@Dist, @Name, @Area, 1);" +
+            " INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@Div, 'DIVISION', @DivName, @DivName);" +
+            " INSERT INTO DistributorDivisionVerification (DistributorId, DivisionId, IsValidated, ValidatedFromDate) VALUES (@Dist, @Div, 0, '2019-06-05')",
+            ("@Top", top), ("@Area", area), ("@Dist", dist), ("@Name", "175 Dist " + tag), ("@Div", division), ("@DivName", "175 Division " + tag));
+        try
+        {
+            using var browser = await FromTheMenu();
+            Assert.Contains("Same entry already exist", await browser.Post("btnUpdate", ("ddlDistributor", dist), ("ddlDivision", division), ("chkIsValidated", "on"), ("lblFromDt", "5-Jun-2019")));
+            Assert.Equal(1L, Convert.ToInt64(Run("SELECT COUNT(*) FROM DistributorDivisionVerification WHERE DistributorId = @D AND DivisionId = @V", ("@D", dist), ("@V", division))));
         }
         finally
         {

@@ -33,6 +33,19 @@ public class Part174Tests
     }
 
     [Fact]
+    public async Task ReportIssueKeepsAFileWhoseExtensionIsUpperCase()
+    {
+        var tag = "P174 " + Random.Shared.Next(1000000, int.MaxValue);
+        using var browser = await Browser.AdminOnScreen("60.000", "3830.000", "ReportIssue.aspx");
+        var page = await browser.PostFilesWithValues("btnSubmit",
+            new[] { ("ddlType", "Data"), ("txtIssue", "Scan " + tag), ("txtRName", tag), ("txtEmailId", ""), ("txtPhno", "98450") },
+            ("FileUpload1", "P174.PDF", Encoding.ASCII.GetBytes("%PDF-1.4 scan of " + tag)));
+        Assert.Contains("Report issue raised successfully.", page);
+        Assert.Equal("application/pdf", Db.Named("SELECT FileType FROM tblReportIssue WHERE ReportedBy = @Tag", new[] { ("@Tag", (object)tag) }));
+        Assert.Contains("P174.PDF", Mail(tag));
+    }
+
+    [Fact]
     public async Task ReportIssueRecordsTheIssueAndMailsItLeavingOutAFileOfAnotherKind()
     {
         var tag = "P174 " + Random.Shared.Next(1000000, int.MaxValue);

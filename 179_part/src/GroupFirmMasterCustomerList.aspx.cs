@@ -125,21 +125,24 @@ public partial class GroupFirmMasterCustomerList : System.Web.UI.Page
         {
             conn.Open();
             trans = conn.BeginTransaction();
-            strSqlQuery = "UPDATE CUSTOMERMASTER SET GROUPFIRMID='' WHERE GROUPFIRMID= ?";
+            strSqlQuery = "UPDATE CUSTOMERMASTER SET GROUPFIRMID='' WHERE GROUPFIRMID= ? AND ID IN (Select distinct customerid from fnGetCustomersOnly(?))";
             OdbcCommand insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
             insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
+            insertCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? string.Empty);
             insertCommand.ExecuteNonQuery();
 
-            strSqlQuery = "UPDATE PCUSTOMER SET GROUPFIRMID ='' WHERE GROUPFIRMID = ?";
+            strSqlQuery = "UPDATE PCUSTOMER SET GROUPFIRMID ='' WHERE GROUPFIRMID = ? AND CustomerId IN (Select distinct customerid from fnGetCustomersOnly(?))";
             insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
             insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
+            insertCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? string.Empty);
             insertCommand.ExecuteNonQuery();
 
             if (Session["flagIsDiffImport"].ToString() == "true")
             {
-                strSqlQuery = "UPDATE DISTRIBUTORITEMCUSTOMER SET GROUPFIRMID ='' WHERE GROUPFIRMID = ?";
+                strSqlQuery = "UPDATE DISTRIBUTORITEMCUSTOMER SET GROUPFIRMID ='' WHERE GROUPFIRMID = ? AND CustomerId IN (Select distinct customerid from fnGetCustomersOnly(?))";
                 insertCommand = new OdbcCommand(strSqlQuery, conn, trans);
                 insertCommand.Parameters.AddWithValue("@GroupFirmId", ddlFirmList.SelectedValue);
+                insertCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? string.Empty);
                 insertCommand.ExecuteNonQuery();
             }
 

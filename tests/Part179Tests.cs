@@ -184,4 +184,23 @@ public class Part179Tests
         Assert.False(System.IO.File.Exists(System.IO.Path.Combine(diff, drop + ".txt")));
         Assert.Empty(System.IO.Directory.GetFiles(moved));
     }
+
+    // A blank file with two DATERANGE lines is listed once for each of them.
+    [Fact]
+    public async Task ApprovalImportBlankFilesListsAFileOnceForEachDateRange()
+    {
+        string moved = System.IO.Path.Combine(Browser.SiteFolder(), "MovedBlankFiles");
+        foreach (var f in System.IO.Directory.GetFiles(moved)) System.IO.File.Delete(f);
+        string tag = Tag("179D"), dist = Distributor(tag + " Dealer"), file = System.IO.Path.Combine(moved, "BLK_" + tag + "_SALE.txt");
+        Run("UPDATE PDistributor SET ERPCode = @p0 WHERE DistributorId = @p1", tag, dist);
+        System.IO.File.WriteAllText(file, "DATERANGE,\"01-Mar-2041\",\"15-Mar-2041\"\r\nDATERANGE,\"16-Mar-2041\",\"31-Mar-2041\"\r\n");
+        try
+        {
+            using var browser = await Screen("30.000", "3908.000", "ApprovalImportBlankFiles.aspx");
+            var page = await browser.Post("btnGo");
+            Assert.Contains("01-Mar-2041-15-Mar-2041", page);
+            Assert.Contains("16-Mar-2041-31-Mar-2041", page);
+        }
+        finally { System.IO.File.Delete(file); }
+    }
 }

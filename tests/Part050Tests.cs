@@ -61,6 +61,24 @@ public class Part050Tests
     }
 
     [Fact]
+    public async Task FavouriteSequenceListsAFavouriteThatNoUserHasYet()
+    {
+        // The second favourite has no row in FavouriteReportUsers.xml: it is listed, without a display order.
+        string first = NewNumber(), second = NewNumber();
+        var mailer = Path.Combine(Browser.SiteFolder(), "Mailer");
+        using var browser = await OpenFromMenu("60.000", "1500.000", "FavouriteSequenceOrder.aspx");
+        File.WriteAllText(Path.Combine(mailer, "FavouriteReport.xml"),
+            $"<DocumentElement><FAVOURITEREPORT><Id>{first}</Id><ReportTitle>P050 Sales</ReportTitle></FAVOURITEREPORT>" +
+            $"<FAVOURITEREPORT><Id>{second}</Id><ReportTitle>P050 Stock</ReportTitle></FAVOURITEREPORT></DocumentElement>");
+        File.WriteAllText(Path.Combine(mailer, "FavouriteReportUsers.xml"),
+            $"<DocumentElement><FAVOURITEREPORTUSERS><FavouriteId>{first}</FavouriteId><UserId>{Admin}</UserId><DisplayOrder>1</DisplayOrder></FAVOURITEREPORTUSERS></DocumentElement>");
+
+        var page = await browser.Open("FavouriteSequenceOrder.aspx");
+        Assert.Contains($"value=\"{first}\">P050 Sales (1)</option>", page);
+        Assert.Contains($"value=\"{second}\">P050 Stock</option>", page);
+    }
+
+    [Fact]
     public async Task TriggerTrialTellsWhichButtonWasClicked()
     {
         using var browser = await OpenFromMenu("60.000", "1501.000", "Trial.aspx");

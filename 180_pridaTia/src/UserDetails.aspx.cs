@@ -1109,7 +1109,7 @@ namespace pridaTia
                             lblErrorMsg.Text = "Selected parent is already assigned to " + childUserLabel + ".Please Select Another Parent.";
                         }
 
-                        if (string.IsNullOrEmpty(Request.QueryString["ID"]))
+                        if (string.IsNullOrEmpty(Request.QueryString["ID"]) && isOperationCompleted && childUserCountBefOper == 0)
                         {
                             lblUpdateMessage.Text = "Added Succesfully.";
                             lblErrorMsg.Text = lblErrorMsg.Text + " Fill Alert Details ";
@@ -1414,7 +1414,7 @@ namespace pridaTia
                                 }
                             }
                         }
-                        catch (OdbcException ex)
+                        catch (SqlException ex)
                         {
                             exp.WriteToLog("UserDetails ASPX.CS, btnDelete_Click Event", ex.ToString());
 

@@ -186,6 +186,16 @@ public class Part163Tests
         Assert.Equal(item, Sql("SELECT TargetId FROM ItemLinkHistory WHERE LinkTableId = @p0", link));
     }
 
+    // Update with the opening stock left blank is refused with a message, and the link stays as it was.
+    [Fact]
+    public async Task NewItemLinkAsksForAValidOpeningStock()
+    {
+        var (browser, _, item, _, _, link) = await ItemLinkPage();
+        using var _b = browser;
+        Assert.Contains("Please enter valid OpeningStock number", await browser.Post("btUpdate", ("txtOpeningStock", "")));
+        Assert.Equal(item, Sql("SELECT TargetId FROM ItemLink WHERE ID = @p0", link));
+    }
+
     // Two distributors of an area under the admin's: one without a cut-off date, one with 10 Jan 2025.
     [Fact]
     public async Task CutOffDateIsSetForTheCheckedDistributorsAndAnEarlierOneRefused()

@@ -45,6 +45,30 @@ public class Part185Tests
         }
     }
 
+    // A user group's update gives its user the ticked screen, its group and the main menu, none of which he held.
+    [Fact]
+    public async Task MenuAccessRightsGivesAGroupsUserTheMainMenuToo()
+    {
+        var user = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        var type = Random.Shared.Next(100000, 1000000);
+        var group = "185 Group " + user;
+        Run("INSERT INTO UserType (Id, UserName, UserGroup) VALUES (@T, @G, @G); INSERT INTO UserMaster (Id, Name, Login, Password, Type, IsActive) VALUES (@Id, @Name, @Id, 'x', @T, 1)",
+            ("@T", type), ("@G", group), ("@Id", user), ("@Name", "185 User " + user));
+        try
+        {
+            using var browser = await OpenFromMenu();
+            var page = await browser.Post("btnGo", ("cmbAccessFor", group), ("ddlUser", "All"));
+            var box = Regex.Match(page, ">1630(\\.000)?</span>.*?name=\"([^\"]*chkbox)\"", RegexOptions.Singleline).Groups[2].Value;
+            Assert.NotEqual("", box);
+            Assert.Contains("Access rights saved successfully.", await browser.Post("btnUpdate", ("cmbAccessFor", group), ("ddlUser", "All"), (box, "on")));
+            Assert.Equal(3, Convert.ToInt32(Run("SELECT COUNT(*) FROM ControlAccessRights WHERE UserId = @U AND ControlId IN (1630, 35, 1)", ("@U", user))));
+        }
+        finally
+        {
+            Run("DELETE FROM ControlAccessRights WHERE UserId = @U; DELETE FROM UserMaster WHERE Id = @U; DELETE FROM UserType WHERE Id = @T", ("@U", user), ("@T", type));
+        }
+    }
+
     // Go with neither a group nor a user chosen is refused, and no menus are listed.
     [Fact]
     public async Task MenuAccessRightsAsksForAUserOrGroup()

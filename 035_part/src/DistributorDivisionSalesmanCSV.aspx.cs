@@ -375,6 +375,7 @@ public partial class DistributorDivisionSalesmanCSV : System.Web.UI.Page
                     }
                 }
                 tran.Commit();
+                this.ViewState["ValidDistDivSalesmanData"] = null;
                 successMsg.Text = "Data saved successfully";
             }
             else

@@ -237,6 +237,19 @@ public class Part035Tests
         Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionVerification WHERE DistributorId = @p0", d1)));
     }
 
+    // A validated file saved, then Insert clicked again: its rows are saved once.
+    [Fact]
+    public async Task DistributorDivisionSalesmanCSVSavesAValidatedFileOnce()
+    {
+        string d1 = NewId(), division = NewId();
+        using var browser = await Screen("30.000", "1355.000", "DistributorDivisionSalesmanCSV.aspx");
+        var csv = $"DistributorId,DivisionId,UserId,AutoMailDumper,AutoNewPartyMailer\r\n{d1},{division},{Admin},1,0\r\n";
+        Assert.Contains("CSV File is valid file.", await browser.PostFilesCheckedRadios("btnValidateCSV", ("fupImportCSV", "035ddsonce" + d1 + ".csv", Encoding.ASCII.GetBytes(csv))));
+        Assert.Contains("Data saved successfully", await browser.Post("btnInsertCSV"));
+        await browser.Post("btnInsertCSV");
+        Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM DistributorDivisionSalesman WHERE DistributorId = @p0", d1)));
+    }
+
     [Fact]
     public async Task DistributorDivisionSalesmanCSVRefusesARowWithoutASalesman()
     {

@@ -263,6 +263,7 @@ public partial class PointsDefination : System.Web.UI.Page
         {
 
             exp.WriteToLog("PointsDefination.aspx.cs :btnupdate_Click ", ex.ToString());
+            BindGrid();
             lblerrMessage.Text = "Points could not be updated. Please check the values entered.";
         }
 
@@ -371,9 +372,9 @@ public partial class PointsDefination : System.Web.UI.Page
                         strWhere = " where " + Session["ClassificationSelected"].ToString() + "Id=?";
                     }
 
-                    strquery1 = "select a.id, a.Name, [PointsDefination].Points,'True' as flag, REPLACE(CONVERT(CHAR(15), FromDate, 106),' ','-') as FromDate,"
+                    strquery1 = "select a.id, a.Name, [PointsDefination].Points,'True' as flag, REPLACE(CONVERT(VARCHAR(15), FromDate, 106),' ','-') as FromDate,"
 
-     + "REPLACE(CONVERT(CHAR(15), ToDate, 106),' ','-') as ToDate from [PointsDefination],"
+     + "REPLACE(CONVERT(VARCHAR(15), ToDate, 106),' ','-') as ToDate from [PointsDefination],"
     + "(select distinct " + Session["Category"].ToString() + "ID  as Id," + Session["Category"].ToString() + "  as Name from Pitem " + strWhere + " ) as a Where classificationId =a.Id ";
                     if (strWhere != "")
                     {
@@ -383,7 +384,7 @@ public partial class PointsDefination : System.Web.UI.Page
                     strquery1 = strquery1 + " and (fromdate>=? and fromdate<=?)";
                     Cmdodbc.Parameters.AddWithValue("@FromDate1", (string)Session["strFromDate"]);
                     Cmdodbc.Parameters.AddWithValue("@ToDate1", (string)Session["strToDate"]);
-                    strquery1 = strquery1 + " union select a.id, a.Name, [PointsDefination].Points,'True' as flag, REPLACE(CONVERT(CHAR(15), FromDate, 106),' ','-') as FromDate,REPLACE(CONVERT(CHAR(15), ToDate, 106),' ','-') as ToDate from [PointsDefination],(select distinct " + Session["Category"].ToString() + "ID  as Id," + Session["Category"].ToString() + "  as Name from Pitem " + strWhere + " ) as a Where classificationId =a.Id ";
+                    strquery1 = strquery1 + " union select a.id, a.Name, [PointsDefination].Points,'True' as flag, REPLACE(CONVERT(VARCHAR(15), FromDate, 106),' ','-') as FromDate,REPLACE(CONVERT(VARCHAR(15), ToDate, 106),' ','-') as ToDate from [PointsDefination],(select distinct " + Session["Category"].ToString() + "ID  as Id," + Session["Category"].ToString() + "  as Name from Pitem " + strWhere + " ) as a Where classificationId =a.Id ";
                     if (strWhere != "")
                     {
                         Cmdodbc.Parameters.AddWithValue("@Filter2", Session["SecondFilter"].ToString());

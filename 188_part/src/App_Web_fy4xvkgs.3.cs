@@ -245,6 +245,7 @@ public class PointsDefination : System.Web.UI.Page, System.Web.SessionState.IReq
         }
         catch (System.Exception ex) {
             this.exp.WriteToLog("PointsDefination.aspx.cs :btnupdate_Click ", ex.ToString());
+            this.BindGrid();
             this.lblerrMessage.Text = "Points could not be updated. Please check the values entered.";
         }
     }
@@ -339,7 +340,7 @@ public class PointsDefination : System.Web.UI.Page, System.Web.SessionState.IReq
                     // three returns every classification with no such definition, with 0 points,
                     // flagged 'false' and blank dates. UNION drops the duplicate when both dates
                     // of one definition fall in range.
-                    this.strquery1 = "select a.id, a.Name, [PointsDefination].Points,'True' as flag, REPLACE(CONVERT(CHAR(15), FromDate, 106),' ','-') as FromDate,REPLACE(CONVERT(CHAR(15), ToDate, 106),' ','-') as ToDate from [PointsDefination],(select distinct " + category + "ID  as Id," + category + "  as Name from Pitem " + itemFilter + " ) as a Where classificationId =a.Id ";
+                    this.strquery1 = "select a.id, a.Name, [PointsDefination].Points,'True' as flag, REPLACE(CONVERT(VARCHAR(15), FromDate, 106),' ','-') as FromDate,REPLACE(CONVERT(VARCHAR(15), ToDate, 106),' ','-') as ToDate from [PointsDefination],(select distinct " + category + "ID  as Id," + category + "  as Name from Pitem " + itemFilter + " ) as a Where classificationId =a.Id ";
                     if (isFiltered) {
                         // The filter value for part one has to come before that part's two date
                         // values, because its ? sits earlier in the SQL text.
@@ -348,7 +349,7 @@ public class PointsDefination : System.Web.UI.Page, System.Web.SessionState.IReq
                     this.strquery1 = this.strquery1 + " and (fromdate>=? and fromdate<=?)";
                     parameterValues.Add(((string)(this.Session["strFromDate"])));
                     parameterValues.Add(((string)(this.Session["strToDate"])));
-                    this.strquery1 = this.strquery1 + " union select a.id, a.Name, [PointsDefination].Points,'True' as flag, REPLACE(CONVERT(CHAR(15), FromDate, 106),' ','-') as FromDate,REPLACE(CONVERT(CHAR(15), ToDate, 106),' ','-') as ToDate from [PointsDefination],(select distinct " + category + "ID  as Id," + category + "  as Name from Pitem " + itemFilter + " ) as a Where classificationId =a.Id ";
+                    this.strquery1 = this.strquery1 + " union select a.id, a.Name, [PointsDefination].Points,'True' as flag, REPLACE(CONVERT(VARCHAR(15), FromDate, 106),' ','-') as FromDate,REPLACE(CONVERT(VARCHAR(15), ToDate, 106),' ','-') as ToDate from [PointsDefination],(select distinct " + category + "ID  as Id," + category + "  as Name from Pitem " + itemFilter + " ) as a Where classificationId =a.Id ";
                     if (isFiltered) {
                         parameterValues.Add(this.Session["SecondFilter"].ToString());
                     }

@@ -198,7 +198,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
             }
             else
             {
-                strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + (string)Session["UserAreaID"] + "')) or schemearea in(SELECT Areaid FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + strLoginId + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and fromdate >=convert(date,'" + first + "',103) and todate<=convert(date,'" + lastDay + "',103)  and IsInvoiceBasedScheme ='1' ORDER BY name";
+                strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + (string)Session["UserAreaID"] + "')) or schemearea in(SELECT Areaid FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (string)Session["LoginId"] + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and fromdate >=convert(date,'" + first + "',103) and todate<=convert(date,'" + lastDay + "',103)  and IsInvoiceBasedScheme ='1' ORDER BY name";
             }
            
             DataSet ds = genClass.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
@@ -230,6 +230,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 chkCustomerClass.DataTextField = "Name";
                 chkCustomerClass.DataValueField = "id";
                 chkCustomerClass.DataBind();
+                chkCustomerClass.Visible = true;
                 DataRow[] drCustClassi = dtCustClassValue.Select("GroupID ='" + ddlCustClass.SelectedValue + "'");
                 foreach (DataRow dr in drCustClassi)
                 {
@@ -339,9 +340,12 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 }
                 strAddClassiQuery = strAddClassiQuery + "'" + strIds + "',";
             }
-            strAddClassiQuery = strAddClassiQuery.Replace(",)", ")");
-            strAddClassiQuery = strAddClassiQuery.Substring(0, strAddClassiQuery.Length - 1);
-            strAddClassiQuery = "and " + strAddClassiQuery + ")";
+            if (strAddClassiQuery != "")
+            {
+                strAddClassiQuery = strAddClassiQuery.Replace(",)", ")");
+                strAddClassiQuery = strAddClassiQuery.Substring(0, strAddClassiQuery.Length - 1);
+                strAddClassiQuery = "and " + strAddClassiQuery + ")";
+            }
             aceCustomerName.ContextKey = strAddClassiQuery;
             this.ViewState["strAddClassiQuery"] = strAddClassiQuery;
         }
@@ -376,7 +380,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                     //Delete from all Classification List selected based on Classification selected
                     lstCustomerClassification.Items.RemoveAt(custClassiSelectedIndex);
                     //Delete from all Class Note : Datarows count starts from 0
-                    dtCustClassValue.Rows[custClassiSelectedIndex].Delete();
+                    dtCustClassValue.DefaultView[custClassiSelectedIndex].Row.Delete();
                 }
             }
             //Add the classification again

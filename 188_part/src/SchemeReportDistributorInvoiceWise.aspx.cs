@@ -245,7 +245,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
             }
             else
             {
-                this.strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + (string)Session["UserAreaID"] + "')) or schemearea in(SELECT Areaid FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + strLoginId + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and fromdate >=convert(date,'" + startDate + "',103) and todate<=convert(date,'" + todate + "',103)  and IsInvoiceBasedScheme ='1' ORDER BY name";
+                this.strQuery = "SELECT distinct SchemeMaster.Id,Schememaster.Name FROM SCHEMEMASTER where (schemearea in(select areacode from fnGetUserAreaParent('" + (string)Session["UserAreaID"] + "')) or schemearea in(SELECT Areaid FROM AreaParentList,(select userareaid from UserAreaMapping where UserId ='" + (string)Session["LoginId"] + "') as usermultiarea where AreaParentId like  '%' + usermultiarea.UserAreaId + '%')) and fromdate >=convert(date,'" + startDate + "',103) and todate<=convert(date,'" + todate + "',103)  and IsInvoiceBasedScheme ='1' ORDER BY name";
             }
             this.ddlScheme.DataSource = genClass.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
             this.ddlScheme.DataTextField = "Name";
@@ -273,6 +273,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 this.chkCustomerClass.DataTextField = "Name";
                 this.chkCustomerClass.DataValueField = "id";
                 this.chkCustomerClass.DataBind();
+                this.chkCustomerClass.Visible = true;
                 DataRow[] controlIDs = this.dtCustClassValue.Select("GroupID ='" + this.ddlCustClass.SelectedValue + "'");
                 foreach (DataRow dRow in controlIDs)
                 {
@@ -381,9 +382,12 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                 }
                 strAddClassiQuery = strAddClassiQuery + "'" + strIds + "',";
             }
-            strAddClassiQuery = strAddClassiQuery.Replace(",)", ")");
-            strAddClassiQuery = strAddClassiQuery.Substring(0, strAddClassiQuery.Length - 1);
-            strAddClassiQuery = "and " + strAddClassiQuery + ")";
+            if (strAddClassiQuery != "")
+            {
+                strAddClassiQuery = strAddClassiQuery.Replace(",)", ")");
+                strAddClassiQuery = strAddClassiQuery.Substring(0, strAddClassiQuery.Length - 1);
+                strAddClassiQuery = "and " + strAddClassiQuery + ")";
+            }
             aceCustomerName.ContextKey = strAddClassiQuery;
             this.ViewState["strAddClassiQuery"] = strAddClassiQuery;
         }
@@ -417,7 +421,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                     }
                     this.custClassiSelectedIndex = this.lstCustomerClassification.SelectedIndex;
                     this.lstCustomerClassification.Items.RemoveAt(this.custClassiSelectedIndex);
-                    this.dtCustClassValue.Rows[this.custClassiSelectedIndex].Delete();
+                    this.dtCustClassValue.DefaultView[this.custClassiSelectedIndex].Row.Delete();
                 }
             }
             this.lstCustomerClassification.Items.Clear();

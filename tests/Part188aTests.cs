@@ -153,6 +153,18 @@ public class Part188aTests
         Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualPurchaseEntry WHERE VoucherNumber = @p0", tag)));
     }
 
+    // A voucher dated on the period's first day is within the period and is saved.
+    [Fact]
+    public async Task ManualPurchaseEntrySavesAVoucherOfThePeriodsFirstDay()
+    {
+        var tag = "188P" + NewId();
+        var (browser, dist, supplier, item) = await ManualPurchase(tag);
+        using var _ = browser;
+        await browser.Post("btnUpdate", ("ddlDistributor", dist), ("ddlSupplier", supplier), ("ddlItem", item), ("txtVoucherNo", tag),
+            ("txtVoucherDate", "01-Jan-2000"), ("txtPurchaseQty", "40"), ("txtFreeQty", "4"), ("txtBillDate", "01-Jan-2000"), ("txtExpiryDate", "05-May-2036"));
+        Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ManualPurchaseEntry WHERE VoucherNumber = @p0 AND DistributorId = @p1", tag, dist)));
+    }
+
     // Main Form draws CONTROLMASTER's rows as a tree of headings and links; the last heading (Administration, its own) too.
     [Fact]
     public async Task MainFormShowsTheMenuTree()

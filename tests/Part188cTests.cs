@@ -27,6 +27,22 @@ public class Part188cTests
     }
 
     [Fact]
+    public async Task SavedPointsAreChangedOnASearchOfTheirPeriod()
+    {
+        int n = Random.Shared.Next(1000000, int.MaxValue);
+        string tag = n.ToString(), brand = n.ToString().PadLeft(15, '0');
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p0, @p1, @p0, @p2)", brand, "P188c Item " + tag, "P188c Brand " + tag);
+        using var browser = await Browser.AdminOnScreen("10.000", "4790.000", "PointsDefination.aspx");
+        string Box(string html) => Regex.Match(html, "P188c Brand " + tag + "</span>.*?name=\"([^\"]+txtPOINTS)\"", RegexOptions.Singleline).Groups[1].Value;
+        var page = await browser.Post("btnGo", ("txtFromDate", "01-May-2026"), ("txtTodate", "31-May-2026"));
+        await browser.Post("btnupdate", (Box(page), "5"));
+        page = await browser.Post("btnGo", ("txtFromDate", "01-May-2026"), ("txtTodate", "31-May-2026"));
+        await browser.Post("btnupdate", (Box(page), "7"));
+        Assert.Equal("7", Convert.ToString(Run("SELECT Points FROM PointsDefination WHERE ClassificationId = @p0", brand)));
+        Run("DELETE FROM PointsDefination WHERE ClassificationId = @p0", brand);
+    }
+
+    [Fact]
     public async Task PointsThatAreNoNumberAreRefusedWithAMessage()
     {
         int n = Random.Shared.Next(1000000, int.MaxValue);

@@ -517,7 +517,8 @@ public partial class SelsalixMiniSalesmanTargetVsAchievementReport : System.Web.
             ds = genClass.ExecuteSQL(connectionString, strDtQuery);
             
             // YTD runs from the first date of the financial year's first month up to the server's
-            // current date; the other periods use the Min and Max dates returned by PDate.
+            // current date, or up to the year's last day for a past year; the other periods use
+            // the Min and Max dates returned by PDate.
             if (Convert.ToInt32(ddlPeriod.SelectedValue.ToString()) != 19)
             {
                 DateTime dtFrom = Convert.ToDateTime(ds.Tables[0].Rows[0][0]);
@@ -532,6 +533,10 @@ public partial class SelsalixMiniSalesmanTargetVsAchievementReport : System.Web.
                 strFromDt = dtFrom.ToString("yyyy-MM-dd");
 
                 DateTime dtTo = DateTime.Now;
+                if (dtTo >= dtFrom.AddYears(1))
+                {
+                    dtTo = dtFrom.AddYears(1).AddDays(-1);
+                }
                 strToDt = dtTo.ToString("yyyy-MM-dd");
             }
 

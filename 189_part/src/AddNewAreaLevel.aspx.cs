@@ -66,7 +66,8 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
                     if (levelName == "World")
                     {
                         txtName.Text = Request.QueryString["levelName"];
-                        ddlParent.SelectedItem.Text = "NULL";
+                        ddlParent.Items.Insert(0, new ListItem("NULL", parentId ?? ""));
+                        ddlParent.SelectedIndex = 0;
                     }
                     else if (parentId == "0000000001")
                     {
@@ -119,7 +120,9 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
             }
             else
             {
-                ddlParent.SelectedItem.Text = "World";
+                if (ddlParent.Items.FindByValue("0000000001") == null)
+                    ddlParent.Items.Insert(0, new ListItem("World", "0000000001"));
+                ddlParent.SelectedValue = "0000000001";
             }
         }
         catch (OdbcException ex)
@@ -291,6 +294,8 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
             {
                 query = string.Empty;
                 query = "Delete AreaLevelMaster where LevelId=?";
+                rdrDelete.Close();
+                conn.Close();
                 conn = new OdbcConnection(ConnectionString);
                 conn.Open();
                 Session["ErrorPosition"] = "After OdbcConnection";
@@ -303,6 +308,8 @@ public partial class AddNewAreaLevel : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("AddNewAreaLevel.aspx.cs:Delete()", ex.ToString());
+            lblErrorMsg.Text = "Unable to delete the area level.";
+            lblErrorMsg.Visible = true;
         }
         finally
         {

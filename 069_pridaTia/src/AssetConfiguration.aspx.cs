@@ -186,7 +186,7 @@ namespace pridaTia
         public void CreateDynamicControls()
         {
             List<string> TextBoxIdCollection = new List<string>();
-            dtCliassification = (DataTable)Session["dtCliassification"];
+            dtCliassification = (DataTable)Session["dtCliassification"] ?? new DataTable();
             if (dtCliassification.Rows.Count > 0)
             {
                 row = new TableRow();
@@ -412,6 +412,10 @@ namespace pridaTia
 
             foreach (var item in this.TextBoxPlaceHolder.Controls)
             {
+                if (item is Label)
+                {
+                    i = Convert.ToInt32(((Label)item).ID.Substring(2));
+                }
                 if (item is TextBox)
                 {
                     strLabelName = dtCliassification.Rows[i]["Classification"].ToString();

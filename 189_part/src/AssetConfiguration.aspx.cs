@@ -106,7 +106,7 @@ public partial class AssetConfiguration : System.Web.UI.Page
     public void CreateDynamicControls()
     {
         List<string> idCollection = new List<string>();
-        dtCliassification = (DataTable)Session["dtCliassification"];
+        dtCliassification = (DataTable)Session["dtCliassification"] ?? new DataTable();
         if (dtCliassification.Rows.Count > 0)
         {
             TableRow tblRow = new TableRow();
@@ -418,6 +418,10 @@ public partial class AssetConfiguration : System.Web.UI.Page
         bool valid = true;
         foreach (Control c in TextBoxPlaceHolder.Controls)
         {
+            if (c is Label)
+            {
+                n = Convert.ToInt32(c.ID.Substring(2));
+            }
             if (c is TextBox)
             {
                 strLabelName = dtCliassification.Rows[n]["Classification"].ToString();

@@ -153,6 +153,27 @@ public class Part157Tests
         Assert.Contains("Visi Cooler (" + number + ")", await browser.Open(link.Groups[1].Value + link.Groups[2].Value));
     }
 
+    // An asset whose type holds the word Table is shown with its type as it is.
+    [Fact]
+    public async Task Asset360InformationShowsATableTypeAsItIs()
+    {
+        AreaLevels.Restore();
+        string asset = Tag(), number = "157TT-" + asset, file = Path.Combine(Environment.GetEnvironmentVariable("ASSETSERVICE_DATA"), "assets", asset + ".json");
+        WriteAsset(asset, number);
+        File.WriteAllText(file, File.ReadAllText(file).Replace("Visi Cooler", "Table Top Cooler"));
+        try
+        {
+            using var browser = await Screen("35.000", "3700.000", "Asset360Information.aspx");
+            await browser.Post("btnWallBay");
+            var page = await browser.Post("btnGetAsset", ("txtAssetNo", number));
+            Assert.Contains($"<td>{asset}</td><td>{number}</td><td>Table Top Cooler</td><td>157 Shop</td>", page);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
     // The QR code labels of two assets (the popup 087's AssetDetails opens after a save): each label's code comes from
     // the asset service and is kept with the asset, with who made it.
     [Fact]

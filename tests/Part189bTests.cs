@@ -67,5 +67,25 @@ public class Part189bTests
         Assert.Contains(">Customer Group:  Group " + group + "</option>", Criteria(page));
     }
 
+    // A date column taken back from the report's columns returns to the column list, beside the others.
+    [Fact]
+    public async Task SalesDumpAnalysisTakesAColumnBack()
+    {
+        var id = "D189" + Random.Shared.Next(1000000, int.MaxValue);
+        Run("INSERT INTO ReportControlMaster (ControlName, ControlId, IsDateControl) VALUES (@p0, @p1, 1), (@p2, @p3, 1)", "Month " + id, id, "Week " + id, "W" + id);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("35.000", "4060.000", "SalesDumpAnalysis.aspx");
+            await browser.Post("btnAddCol", ("lstColumnGroup", id));
+            var list = System.Text.RegularExpressions.Regex.Match(await browser.Post("btnRemoveCol", ("lstColumns", id)), "<select name=\"lstColumnGroup\"[\\s\\S]*?</select>").Value;
+            Assert.Contains($"<option value=\"{id}\">Month {id}</option>", list);
+            Assert.Contains($"<option value=\"W{id}\">Week {id}</option>", list);
+        }
+        finally
+        {
+            Run("DELETE FROM ReportControlMaster WHERE ControlId IN (@p0, @p1)", id, "W" + id);
+        }
+    }
+
     static string Criteria(string page) => System.Text.RegularExpressions.Regex.Match(page, "<select name=\"lstCriteria\"[\\s\\S]*?</select>").Value;
 }

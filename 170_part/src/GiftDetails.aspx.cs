@@ -54,7 +54,7 @@ public partial class GiftDetails : System.Web.UI.Page
             {
                 txtName.Focus();
 
-                if (Request.QueryString["id"] != "")
+                if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                 {
                     Id = Request.QueryString["id"];
                     Session["ErrorPosition"] = "After OdbcConnection Open";

@@ -44,13 +44,13 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
 
     /// <summary>
     /// Accepts plain numbers with an optional sign and a decimal point, such as "-12.5". Thousands
-    /// separators, exponents and other text become the literal NULL. Null or empty input is
-    /// returned unchanged.
+    /// separators, exponents and other text become the literal NULL. Null or empty input also
+    /// becomes the literal NULL.
     /// </summary>
     private static string SqlNumber(string value)
     {
         decimal number;
-        if (string.IsNullOrEmpty(value) || decimal.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out number))
+        if (!string.IsNullOrEmpty(value) && decimal.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out number))
         {
             return value;
         }
@@ -383,6 +383,21 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
                     // is kept, and any earlier promotion details are removed.
                     query = "DELETE from  TsmSurveyPromotionDetails where PromotionId =" + int.Parse(Session["TSMPromotionId"].ToString());
                     genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], query);
+                }
+            }
+            else
+            {
+                // Promotion set to no and no remark: an earlier promotion of the brand and its
+                // details are removed.
+                using (System.Data.Odbc.OdbcConnection con = new System.Data.Odbc.OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]))
+                {
+                    System.Data.Odbc.OdbcCommand cmd = new System.Data.Odbc.OdbcCommand("DELETE from TsmSurveyPromotionDetails where PromotionId in (select Id from TsmSurveyPromotion where TSMSurveyID = ? and BrandID = ?)", con);
+                    cmd.Parameters.AddWithValue("@TSMSurveyID", int.Parse(Session["TSMSurveyId"].ToString()));
+                    cmd.Parameters.AddWithValue("@BrandID", brandId);
+                    con.Open();
+                    cmd.ExecuteNonQuery();
+                    cmd.CommandText = "DELETE from TsmSurveyPromotion where TSMSurveyID = ? and BrandID = ?";
+                    cmd.ExecuteNonQuery();
                 }
             }
             
@@ -885,6 +900,8 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
         }
         catch (Exception)
         {
+            lblError.Text = "Unable to save the competition details";
+            UpTsmSurvey.Update();
         }
 
     }

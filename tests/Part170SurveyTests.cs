@@ -64,6 +64,17 @@ public class Part170SurveyTests
     }
 
     [Fact]
+    public async Task SurveyEntryStartsTheVisitWithTheSkusBilledLeftEmpty()
+    {
+        string shop = Id15();
+        Sql("INSERT INTO PCustomer (CustomerId, Party, OnOff) VALUES (@p0, '170 Inn', 'ON')", shop);
+        using var browser = await Screen();
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", P + "txtCustomerCode"), (P + "txtCustomerCode", shop), (P + "hdfCustomerid", shop));
+        await browser.Post(P + "btnSaveGetDetails", (P + "txtSkuBilled", ""));
+        Assert.NotNull(Sql("SELECT ID FROM TSMSurvey WHERE TSMID = @p0 AND OutletId = @p1 AND SKUBilledCount IS NULL", Admin, shop));
+    }
+
+    [Fact]
     public async Task SurveyEntryRefusesAVisitDateBeforeLastMonth()
     {
         string shop = Id15(), date = DateTime.Today.AddMonths(-3).ToString("dd-MMM-yyyy");

@@ -49,4 +49,30 @@ public class Part170TargetVsAchievementTests
         var file = Browser.FileText(await browser.PostForPopupFile("btnExportExcel", ("rdoTarget", "CUSTOMER"), ("rdoRowCol", "0")));
         Assert.Matches("170T Outlet " + tag + "[\\s\\S]*ACHIEVEMENT[\\s\\S]*50", file);
     }
+
+    // An outlet chosen as a criterion and then cleared by Reset filters the report no more: the other outlet is in it.
+    [Fact]
+    public async Task ResetClearsTheCriteriaOfTheReport()
+    {
+        string first = NewId(), second = NewId(), item = NewId(), tag = second[^6..];
+        var today = DateTime.Today;
+        int start = today.Month < 4 ? today.Year - 1 : today.Year;
+        Sql("INSERT INTO PCustomer (CustomerId, Party, ERPCode, Area, LicenceType, LicenceNo, IsActive) VALUES (@p0, @p1, @p2, 'A', 'L', '1', 1), (@p3, @p4, @p5, 'A', 'L', '1', 1);" +
+            "INSERT INTO CustomerDivisionSalesman (CustomerId, UserId) VALUES (@p0, '000000000000001'), (@p3, '000000000000001');" +
+            "INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p6, @p7, @p6, @p8);" +
+            "INSERT INTO CustomerTarget (CustomerId, BrandId, ItemId, Year, Month, Quantity) VALUES (@p0, @p6, @p6, @p9, @p10, 200), (@p3, @p6, @p6, @p9, @p10, 300);" +
+            "INSERT INTO Sales (CustomerId, ItemId, VoucherDate, SaleQuantity) VALUES (@p0, @p6, @p11, 50), (@p3, @p6, @p11, 60)",
+            first, "170R First " + tag, "F" + tag, second, "170R Second " + tag, "S" + tag, item, "170R Item " + tag, "170R Brand " + tag,
+            $"{start}-{start + 1}", today.Month, today);
+
+        using var browser = await Screen();
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlCriteria"), ("ddlCriteria", "PARTY"));
+        await browser.Post("btnAddCriteria", ("ddlCriteria", "PARTY"), ("ddlValue", first));
+        await browser.Post("btnReset");
+        await browser.Post("btnAddRows", ("lstGroup", "PARTY,PARTYCODE"));
+        await browser.Post("btnAddCol", ("lstGroup", "MONTH"));
+        var id = Regex.Match(await browser.Post("btnGenrate", ("rdoTarget", "CUSTOMER"), ("rdoRowCol", "1")), @"Test\.aspx\?ID=([0-9A-Za-z]+)").Groups[1].Value;
+        Assert.NotEqual("", id);
+        Assert.Contains("170R Second " + tag, await browser.Open("Test.aspx?ID=" + id));
+    }
 }

@@ -691,14 +691,10 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
 
 
         string strPath = string.Empty;
-        // Each export is written under a name of its own in the page folder, so users do not share
-        // a file. It is deleted first so AppendText starts with an empty file.
+        // Each export is written under a new name of its own in the page folder, so users do not
+        // share a file and AppendText starts with an empty one.
         string strFileName = "ReportingCutOffDateMaster_" + Guid.NewGuid().ToString("N") + ".xls";
         strPath = Server.MapPath(strFileName);
-        if (System.IO.File.Exists(strPath))
-        {
-            System.IO.File.Delete(strPath);
-        }
         System.IO.StringWriter stringWrite = new System.IO.StringWriter();
         System.Web.UI.HtmlTextWriter htmlWrite = new HtmlTextWriter(stringWrite);
         // The header uses the filter text saved by GetFilterString during the search.

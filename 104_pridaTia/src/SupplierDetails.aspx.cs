@@ -607,6 +607,8 @@ namespace pridaTia
                     {
                         WriteToSelsalixAuditLog("Logging out for Supplier Update");
                     }
+                    Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
+                    Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
                 }
                 else
                 {
@@ -621,12 +623,6 @@ namespace pridaTia
                     }
 
 
-                }
-
-                if (blnSuccess == true)
-                {
-                    Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
-                    Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
                 }
             }
 

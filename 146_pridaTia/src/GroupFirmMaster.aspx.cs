@@ -473,13 +473,10 @@ namespace pridaTia
             string strEmessage;
             string strFileName = string.Empty;
 
-            // The Excel export uses a file with a per-request name in the application folder, and
-            // any copy with that name is deleted before the new content is appended.
+            // The Excel export uses a new file with a per-request name in the application folder,
+            // so the content is appended to an empty file.
             string strXlsName = "GroupFirmMaster" + Guid.NewGuid().ToString("N") + ".xls";
             strFileName = Server.MapPath(strXlsName);
-
-            if (File.Exists(strFileName))
-                File.Delete(strFileName);
 
             strEmessage = exp.Export_Master_Excel(System.Configuration.ConfigurationManager.AppSettings["CompName"], strRptName, (string)Session["GroupFirmCriteria"], "", "", (DataSet)Session["ds"], true, true);
 

@@ -658,12 +658,13 @@ public class DashboardChartService : System.Web.Services.WebService
 
         var sortedGrad = gradSorted.OrderByDescending(y => y.totalSales);
 
+        double totalSales = Convert.ToDouble(sortedGrad.Sum(y => y.totalSales));
         foreach (var vSorted in sortedGrad)
         {
             MothlySales YM = new MothlySales();
             YM.Region_Data = vSorted.level2;
             YM.sales = Convert.ToDouble(vSorted.totalSales);
-            YM.AcutualPercentage = PercentagePerState(pmonth, region, YM.Region_Data, YM.sales, Convert.ToDouble(sortedGrad.Sum(y => y.totalSales)));
+            YM.AcutualPercentage = PercentagePerState(pmonth, region, YM.Region_Data, YM.sales, totalSales);
             monthWiseDetails.Add(YM);
         }
         JavaScriptSerializer js = new JavaScriptSerializer();
@@ -694,12 +695,13 @@ public class DashboardChartService : System.Web.Services.WebService
                              into g
                          select new { level2 = g.Key.level2, totalSales = g.Sum(x => x.SalesValue) };
 
+        double totalSales = Convert.ToDouble(gradSorted.Sum(y => y.totalSales));
         foreach (var vSorted in gradSorted)
         {
             MothlySales YM = new MothlySales();
             YM.Sales_Data = vSorted.level2;
             YM.sales = Convert.ToDouble(vSorted.totalSales);
-            YM.AcutualPercentage = PercentagePerState(pmonth, pRegion, YM.Sales_Data, YM.sales, Convert.ToDouble(gradSorted.Sum(y => y.totalSales)));
+            YM.AcutualPercentage = PercentagePerState(pmonth, pRegion, YM.Sales_Data, YM.sales, totalSales);
             monthWiseDetails.Add(YM);
         }
         JavaScriptSerializer js = new JavaScriptSerializer();

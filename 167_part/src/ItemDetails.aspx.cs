@@ -1249,7 +1249,6 @@ public partial class ItemDetails : System.Web.UI.Page
                             }
                             else if (ctrl is RadioButton)
                             {
-                                RadioButton chk = (RadioButton)ctrl;
                                 if (rdBtnGram.Checked == true)
                                 {
                                     dtMasterInfo.Rows[i]["NewValue"] = '1';

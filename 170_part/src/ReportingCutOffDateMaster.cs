@@ -398,14 +398,9 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
         string criterialine = "";
 
         string @ss = String.Empty;
-        // Any earlier file is deleted first, because AppendText would otherwise add this export
-        // after the old content.
+        // Each export gets a new file name, so AppendText starts with an empty file.
         string fileName = "ReportingCutOffDateMaster_" + Guid.NewGuid().ToString("N") + ".xls";
         @ss = Server.MapPath(fileName);
-        if (File.Exists(@ss))
-        {
-            File.Delete(@ss);
-        }
         // Builds the sheet from the dataset and filter text of the last search stored in the
         // session.
         criterialine = exp.Export_Master_Excel(ConfigurationSettings.AppSettings["CompName"], heading1, (string)Session["GroupFirmCriteria"], "", "", (DataSet)Session["ds"], true, true);

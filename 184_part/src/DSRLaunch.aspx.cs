@@ -96,9 +96,8 @@ public partial class _DSRLaunch: System.Web.UI.Page
     protected void btnGo_Click(object sender, EventArgs e)
     {
         bool valid = true;
-        // An 11-character date is checked as dd-MMM-yyyy and any other length as d-MMM-yyyy,
-        // so a one-digit day such as 5-Mar-2024 is still accepted.
-        valid = Move.ValidateDate(txtSysDate.Text, txtSysDate.Text.Length == 11 ? "dd-MMM-yyyy" : "d-MMM-yyyy");
+        // The date is checked as d-MMM-yyyy, which takes a one- or two-digit day (5-Mar-2024, 05-Mar-2024).
+        valid = Move.ValidateDate(txtSysDate.Text, "d-MMM-yyyy");
         if (valid)
         {
             try
@@ -165,7 +164,7 @@ public partial class _DSRLaunch: System.Web.UI.Page
         {
             con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
             con.Open();
-            valid = Move.ValidateDate(txtSysDate.Text, txtSysDate.Text.Length == 11 ? "dd-MMM-yyyy" : "d-MMM-yyyy");
+            valid = Move.ValidateDate(txtSysDate.Text, "d-MMM-yyyy");
             
             if (valid)
             {

@@ -445,6 +445,8 @@ public partial class SupplierDetails : System.Web.UI.Page
                 {
                     WriteToSelsalixAuditLog("Logging out for Supplier Update");
                 }
+                Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
+                Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
             }
             else
             {
@@ -457,11 +459,6 @@ public partial class SupplierDetails : System.Web.UI.Page
                 {
                     WriteToSelsalixAuditLog("Logging out for Supplier Update with Exception.");
                 }
-            }
-            if (boolSucessFlag == true)
-            {
-                Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
-                Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");
             }
         }
 

@@ -1585,7 +1585,6 @@ public partial class ItemDetails : System.Web.UI.Page
                             }
                             else if (ctrl is RadioButton)
                             {
-                                RadioButton rd = (RadioButton)ctrl;
                                 if (rdBtnGram.Checked == true)
                                 {
                                     dtMasterInfo.Rows[iCount1]["NewValue"] = '1';

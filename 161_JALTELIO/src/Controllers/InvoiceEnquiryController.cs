@@ -407,7 +407,6 @@ namespace JALTELIO.Controllers
                     if (!string.IsNullOrEmpty(filterApplied))
                     {
                         command = "0";
-                        seList = (List<Dictionary<string, object>>)Session["Data"];
                     }
                     List<string> cols = new List<string>(seList.FirstOrDefault().Keys);
                     for (int i = 0; i < cols.Count; i++)

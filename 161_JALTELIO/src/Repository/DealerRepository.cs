@@ -335,16 +335,12 @@ namespace JALTELIO.Repository
             {
                 odbcCon.Open();
                 var reader = odbcAdapter.SelectCommand.ExecuteReader();
-                connection();
-                con.Open();
                 dictresult = DataClass.Read((DbDataReader)reader);
                 reader.Close();
                 return dictresult;
             }
             finally
             {
-                if (con != null)
-                    con.Close();
                 odbcCon.Close();
             }
         }

@@ -219,10 +219,13 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
                 fname = Guid.NewGuid().ToString("N") + ".csv";
 
                 string strPath = Server.MapPath("ManualExcelSheet") + "\\" + fname;
-                fupImportCSV.PostedFile.SaveAs(strPath);
+                if (flgFileOk)
+                {
+                    fupImportCSV.PostedFile.SaveAs(strPath);
+                }
 
                 DataSet ds = new DataSet();
-                DataTable myDataTable = ReadCSVToTable(Server.MapPath("ManualExcelSheet"), fname, "*");
+                DataTable myDataTable = flgFileOk ? ReadCSVToTable(Server.MapPath("ManualExcelSheet"), fname, "*") : null;
                 bool isValidFile = false;
                 if (flgFileOk)
                 {
@@ -415,11 +418,11 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
                             {
                                 if (tempStr == "")
                                 {
-                                    tempStr = "'" + s.PadLeft(15, '0') + "'";
+                                    tempStr = "'" + PadEntityIdGroup(s) + "'";
                                 }
                                 else
                                 {
-                                    tempStr = (tempStr + "|" + "'" + s.PadLeft(15, '0') + "'");
+                                    tempStr = (tempStr + "|" + "'" + PadEntityIdGroup(s) + "'");
                                 }
                             }
                             drow[i] = tempStr;
@@ -875,6 +878,11 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
         return returnValue;
     }
 
+    private string PadEntityIdGroup(string group)
+    {
+        return string.Join(":", group.Split(':').Select(x => x == "" ? x : x.PadLeft(15, '0')));
+    }
+
     private void AddError(ref bool returnValue, int rowIndex, string columnName, string error)
     {
         returnValue = false;
@@ -900,7 +908,7 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
         String Value = "", TargetValue = "";
         string connectionString = ConfigurationManager.AppSettings["ConnectionString"];
 
-        HashSet<String> targetNamesFile = new HashSet<String>();
+        Dictionary<String, String> targetNamesFile = new Dictionary<String, String>();
         bool stringPresents = false;
 
         try
@@ -944,13 +952,15 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
                     }
 
                     // Checking duplicate names in file data
-                    if (!targetNamesFile.Add(targetName))
+                    string rowSrNo = dtData.Rows[i][0].ToString().Trim();
+                    if (targetNamesFile.ContainsKey(targetName) && targetNamesFile[targetName] != rowSrNo)
                     {
                         returnValue = false;
                         dtIssue.Rows.Add("Import", i + 1, "TargetName= " + dtData.Rows[i]["TargetName"].ToString().Trim(), "Duplicate target name found in the CSV file.");
                     }
                     else
                     {
+                        targetNamesFile[targetName] = rowSrNo;
                         // Checking classification present in Target classification or not.
                         Value = dtData.Rows[i][4].ToString().Trim();
                         strValue = "";

@@ -371,9 +371,8 @@ public partial class DistributorSettingsMaster : System.Web.UI.Page
 
 
     /// <summary>
-    /// Writes the cached result as HTML to one fixed file in the application folder, then opens it
-    /// in a popup. Because the file name is fixed, two users exporting at the same time overwrite
-    /// each other's file. FileName is built but never used.
+    /// Writes the cached result as HTML to a file named after the user and the time in the application
+    /// folder, then opens it in a popup, so two users exporting at the same time do not share a file.
     /// </summary>
     private void Export_Click(object sender, System.EventArgs e)
     {
@@ -395,7 +394,6 @@ public partial class DistributorSettingsMaster : System.Web.UI.Page
         {
             strSalesman = lblBranch.Text + " " + ddlBranch.SelectedItem.Text + " ";
         }
-        FullFileName = Server.MapPath("DistributorSettingsMaster.xls");
         if (File.Exists(FullFileName))
         {
             File.Delete(FullFileName);
@@ -412,7 +410,7 @@ public partial class DistributorSettingsMaster : System.Web.UI.Page
         {
             dmGen.SaveAsExcel(FullFileName);
         }
-        sendscripttoclient = "<script language=JavaScript>window.open('DistributorSettingsMaster.xls','DistributorSettingsMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        sendscripttoclient = "<script language=JavaScript>window.open('" + FileName + "','DistributorSettingsMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
         if (!ClientScript.IsStartupScriptRegistered("clientScript"))
         {
             ClientScript.RegisterStartupScript(this.GetType(), "clientScript", sendscripttoclient);

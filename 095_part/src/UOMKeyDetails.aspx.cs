@@ -52,7 +52,7 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                     }
                 }
                 {
-                    if (Request.QueryString["id"] != "")
+                    if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                     {
                         UOMKeyID = Request.QueryString["id"];
                         DataSet Ds = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", "select * from UOMKey where ID='" + SqlLiteral(UOMKeyID) + "'");
@@ -98,7 +98,7 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                 {
                     query = "";
 
-                    if (Request.QueryString["id"] != "")
+                    if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                     {
                         UOMKeyID = Request.QueryString["id"];
 
@@ -117,7 +117,7 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                         OdbcCommand Cmd = new OdbcCommand(query, Conn);
                         Cmd.Parameters.AddWithValue("@UOMKey", txtUOMKey.Text);
                         Cmd.Parameters.AddWithValue("@UOMFormula", txtFormula.Text);
-                        if (Request.QueryString["id"] != "")
+                        if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                         {
                             Cmd.Parameters.AddWithValue("@ID", UOMKeyID ?? "");
                         }

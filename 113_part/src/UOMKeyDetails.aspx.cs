@@ -73,7 +73,7 @@ public class UOMKeyDetails : System.Web.UI.Page
                             break;
                     }
                 }
-                if (Request.QueryString["id"] != "")
+                if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                 {
                     UOMKeyID = Request.QueryString["id"];
                     DataSet ds = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", "select * from UOMKey where ID='" + SqlText(UOMKeyID) + "'");
@@ -115,7 +115,7 @@ public class UOMKeyDetails : System.Web.UI.Page
                 try
                 {
                     query = "";
-                    if (Request.QueryString["id"] != "")
+                    if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                     {
                         UOMKeyID = Request.QueryString["id"];
                         query = "Update UOMKey set UOMKey = '" + SqlText(txtUOMKey.Text) + "',UOMFormula= '" + SqlText(txtFormula.Text) + "' WHERE ID ='" + SqlText(UOMKeyID) + "'";

@@ -60,7 +60,7 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                     }
 
                 }
-                if (Request.QueryString["id"] != "")
+                if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                 {
                     UOMKeyID = Request.QueryString["id"];
                     DataSet ds = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", "select * from UOMKey where ID='" + EscapeSql(UOMKeyID) + "'");
@@ -104,7 +104,7 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                 try
                 {
                     query = "";
-                    if (Request.QueryString["id"] != "")
+                    if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                     {
                         UOMKeyID = Request.QueryString["id"];
                         query = "Update UOMKey set UOMKey = ?,UOMFormula= ? WHERE ID =?";
@@ -123,7 +123,7 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                         OdbcCommand cmd = new OdbcCommand(query, odbcConn);
                         cmd.Parameters.AddWithValue("@UOMKey", txtUOMKey.Text);
                         cmd.Parameters.AddWithValue("@UOMFormula", txtFormula.Text);
-                        if (Request.QueryString["id"] != "")
+                        if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                         {
                             cmd.Parameters.AddWithValue("@ID", UOMKeyID ?? string.Empty);
                         }

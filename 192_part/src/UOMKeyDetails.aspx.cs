@@ -67,9 +67,8 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                     }
                 }
 
-                // A missing id gives null, and null is not equal to "", so this branch also runs
-                // with no id; in that case the lookup is done with an empty id.
-                if (Request.QueryString["id"] != "")
+                // A missing or empty id sets the page up for adding a new key.
+                if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                 {
                     UOMKeyID = Request.QueryString["id"];
                     DataSet dsCategory = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", "select * from UOMKey where ID='" + EscapeSql(UOMKeyID) + "'");
@@ -118,7 +117,7 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                 try
                 {
                     query = "";
-                    if (Request.QueryString["id"] != "")
+                    if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                     {
                         UOMKeyID = Request.QueryString["id"];
                         query = "Update UOMKey set UOMKey = ?,UOMFormula= ? WHERE ID =?";
@@ -139,7 +138,7 @@ public partial class UOMKeyDetails : System.Web.UI.Page
                         // order must match the order of markers in the SQL.
                         cmd.Parameters.AddWithValue("@UOMKey", txtUOMKey.Text);
                         cmd.Parameters.AddWithValue("@UOMFormula", txtFormula.Text);
-                        if (Request.QueryString["id"] != "")
+                        if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                         {
                             cmd.Parameters.AddWithValue("@ID", UOMKeyID ?? "");
                         }

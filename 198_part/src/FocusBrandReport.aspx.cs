@@ -62,13 +62,15 @@ public partial class FocusBrandReport : System.Web.UI.Page
                         lblRecentCriteria.Text = dtrRecent["criteria"].ToString();
                         RecentReportParameter = dtrRecent["parameter"].ToString();
                     }
+                    dtrRecent.Close();
                     //Execute report
                     btnGo_Click(sender, e);
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            exp.WriteToLog("FocusBrandReport.aspx.cs :Page_Load ", ex.ToString());
         }
     }
 

@@ -57,6 +57,7 @@ public partial class FocusBrandReport : System.Web.UI.Page
                             lblRecentCriteria.Text = dr["criteria"].ToString();
                             RecentReportParameter = dr["parameter"].ToString();
                         }
+                        dr.Close();
                         btnGo_Click(sender, e);
                     }
                 }
@@ -64,6 +65,7 @@ public partial class FocusBrandReport : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            exp.WriteToLog("FocusBrandReport.aspx.cs :Page_Load ", ex.ToString());
         }
     }
 

@@ -221,10 +221,10 @@ public partial class QRCodeGenerate : System.Web.UI.Page
                             cGraphics.Flush();
                             cGraphics.Dispose();
 
-                            // A '/' in an asset number would be treated as a directory separator
+                            // A '/' or '\' in an asset number would be treated as a directory separator
                             // in the file path, so it is replaced with '_'.
-                            string strSaveAssetNo = strAssetNo.Replace('/', '_');
-                            String imageExt = System.IO.Path.GetFileNameWithoutExtension(strSaveAssetNo) + ".jpg";
+                            string strSaveAssetNo = strAssetNo.Replace('/', '_').Replace('\\', '_');
+                            String imageExt = strSaveAssetNo + ".jpg";
 
                             // The file name comes only from the asset number. A later label for
                             // the same number overwrites this file.

@@ -217,12 +217,12 @@ namespace pridaTia
                                 graphics.DrawString(assetNo, font, new SolidBrush(System.Drawing.Color.FromArgb(0, 0, 0)), 0, 0);
                                 graphics.Flush();
                                 graphics.Dispose();
-                                // '/' cannot appear in a file name, so "A/12" is saved as
+                                // '/' and '\' cannot appear in a file name, so "A/12" is saved as
                                 // "A_12.jpg". Generating the same asset again overwrites its file
-                                // on disk. Asset numbers that differ only by '/' versus '_' share
-                                // the same file.
-                                string updatedAssetNo = assetNo.Replace('/', '_');
-                                string imageName1 = Path.GetFileNameWithoutExtension(updatedAssetNo) + ".jpg";
+                                // on disk. Asset numbers that differ only by '/' or '\' versus '_'
+                                // share the same file.
+                                string updatedAssetNo = assetNo.Replace('/', '_').Replace('\\', '_');
+                                string imageName1 = updatedAssetNo + ".jpg";
                                 // The web application needs write access to images/QRCodeImages
                                 // for this save to work.
                                 bmp.Save(Server.MapPath("~/images/QRCodeImages/") + imageName1, System.Drawing.Imaging.ImageFormat.Jpeg);

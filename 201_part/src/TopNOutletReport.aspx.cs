@@ -133,10 +133,17 @@ public partial class TopNOutletReport : System.Web.UI.Page
                     {
                         OdbcDataReader dr;
                         dr = objGen.SearchRecentRecord(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                        while (dr.Read())
+                        try
                         {
-                            lblRecentCriteria.Text = dr["criteria"].ToString();
-                            RecentReportParameter = dr["parameter"].ToString();
+                            while (dr.Read())
+                            {
+                                lblRecentCriteria.Text = dr["criteria"].ToString();
+                                RecentReportParameter = dr["parameter"].ToString();
+                            }
+                        }
+                        finally
+                        {
+                            dr.Close();
                         }
                         btnGenerate_Click(sender, e);
                     }

@@ -201,7 +201,8 @@ namespace pridaTia
 
                 if ((cm.ExecuteScalar() == null) && (cmdUrl.ExecuteScalar() != null))
                 {
-                    Response.Redirect("Menu.aspx", false);
+                    conUrl.Close();
+                    Response.Redirect("Menu.aspx", true);
                     Context.ApplicationInstance.CompleteRequest();
                     isAccessDenied = true;
                     conUrl.Close();
@@ -210,6 +211,10 @@ namespace pridaTia
                 conUrl.Close();
 
                 exp.WriteToLog("CustomerMaster.aspx.cs :Page Load ", "");
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
@@ -1067,7 +1072,7 @@ namespace pridaTia
                 return;
             }
             String strpath;
-            strpath = "ViewAreaTreeImage.aspx?parentName=CustomerMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
+            strpath = "ViewAreaTreeImage.aspx?parentName=CustomerMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(txtAreaID.Text));
             string s = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + strpath + "';mywin.focus();</script>";
             Response.Write(s);
 

@@ -201,8 +201,12 @@ public partial class ContractDetails : System.Web.UI.Page
             HttpPostedFile postedFile = Request.Files[i];
             if (postedFile.ContentLength > 0)
             {
-                string filename = Path.GetFileName(postedFile.FileName);
-                string Extension = Path.GetExtension(postedFile.FileName);
+                string Extension = Path.GetExtension(postedFile.FileName).ToLowerInvariant();
+                if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }, Extension) < 0)
+                {
+                    continue;
+                }
+                string filename = Guid.NewGuid().ToString("N") + Extension;
 
                 postedFile.SaveAs(Server.MapPath("~/Uploads/") + filename);
                 strImagesNames = strImagesNames + filename.ToString() + ",";

@@ -245,8 +245,12 @@ public partial class ContractDetails : System.Web.UI.Page
             HttpPostedFile myFile = Request.Files[i];
             if (myFile.ContentLength > 0)
             {
-                string FileName = Path.GetFileName(myFile.FileName);
-                string Fileextension = Path.GetExtension(myFile.FileName);
+                string Fileextension = Path.GetExtension(myFile.FileName).ToLowerInvariant();
+                if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }, Fileextension) < 0)
+                {
+                    continue;
+                }
+                string FileName = Guid.NewGuid().ToString("N") + Fileextension;
                 // Save the uploaded file to the server
                 myFile.SaveAs(Server.MapPath("~/Uploads/") + FileName);
 

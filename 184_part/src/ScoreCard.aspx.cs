@@ -77,6 +77,7 @@ public partial class ScoreCard : System.Web.UI.Page
                     lblRecentCriteria.Text = odbcRecentReader["criteria"].ToString();
                     RecentReportParameter = odbcRecentReader["parameter"].ToString();
                 }
+                odbcRecentReader.Close();
                 // Must run after RecentReportParameter is read, since btnGo_Click picks its inputs
                 // from it when it is non-empty.
                 btnGo_Click(sender, e);

@@ -48,12 +48,14 @@ public partial class ScoreCard : System.Web.UI.Page
 
             if (Request.QueryString["DisplayRecent"] != null && Request.QueryString["DisplayRecent"].ToString() != "")
             {                
-                OdbcDataReader oReader =cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"],Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
+                using (OdbcDataReader oReader =cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"],Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
+                {
                 while (oReader.Read())
                 {
                     lblRecentCriteria.Text = oReader["criteria"].ToString();
                     RecentReportParameter = oReader["parameter"].ToString();                       
                 }                
+                }
                 btnGo_Click(sender, e);
             }           
         }

@@ -207,7 +207,7 @@ namespace pridaTia
                     myTransaction.Rollback();
                 }
                  WriteToSelsalixAuditLog("Logging out for Customer Delete with Exception");
-                Response.Write("Can't Delete Record !" + Ex.Message.ToString());
+                Response.Write("Can't Delete Record !" + HttpUtility.HtmlEncode(Ex.Message.ToString()));
             }
             finally
             {

@@ -1320,7 +1320,7 @@ public class CustomerDetails : System.Web.UI.Page
             exp.WriteToLog("CustomerDetails ASPX.CS Class, btnDelete_Click Event", ex.ToString());
             if (objTransAutoDelMOT != null) { objTransAutoDelMOT.Rollback(); }
             WriteToSelsalixAuditLog("Logging out for Customer Delete with Exception");
-            Response.Write("Can't Delete Record !" + ex.Message.ToString());
+            Response.Write("Can't Delete Record !" + HttpUtility.HtmlEncode(ex.Message.ToString()));
         }
         finally
         {

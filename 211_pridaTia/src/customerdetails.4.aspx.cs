@@ -309,7 +309,7 @@ namespace pridaTia
 
             try
             {
-                if (Request.QueryString["Id"] != "")
+                if (!string.IsNullOrEmpty(Request.QueryString["Id"]))
                 {
                     String Id = Request.QueryString["Id"].ToString();
                     strSql = "select UserId from CUSTOMERMASTER where id= ?";
@@ -340,6 +340,10 @@ namespace pridaTia
             catch (Exception exec)
             {
                 exp.WriteToLog("CustomerDetails ASPX.CS, btnAlertDetails_Click()", exec.ToString());
+            }
+            finally
+            {
+                con.Close();
             }
         }
     }

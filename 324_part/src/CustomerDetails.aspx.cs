@@ -2458,7 +2458,7 @@ public class CustomerDetails : System.Web.UI.Page
         {
 
             string strIdentity;
-            if (Request.QueryString["Id"] != "")
+            if (!string.IsNullOrEmpty(Request.QueryString["Id"]))
             {
                 strIdentity = Request.QueryString["Id"].ToString();
                 strSQL = "select UserId from CUSTOMERMASTER where id='" + SqlLiteral(strIdentity) + "'";

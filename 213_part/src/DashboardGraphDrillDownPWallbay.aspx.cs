@@ -249,7 +249,14 @@ public class DashboardGraphDrillDownPWallbay : System.Web.UI.Page
                 ds = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], string.Empty, strSql);
                 dt = ds.Tables[0];
                 Session["dt"] = dt;
-                dt.WriteXml("D:\\CPA\\dtDrillDown.xml");
+                try
+                {
+                    dt.WriteXml("D:\\CPA\\dtDrillDown.xml");
+                }
+                catch (Exception exXml)
+                {
+                    export.WriteToLog("DashboardGraphDrillDown: GetJSONData() WriteXml", (exXml.InnerException ?? exXml).Message);
+                }
 
                 DataTable dtPieData = dt.Copy();
                 dtPieData.Columns[0].ColumnName = "name";
@@ -370,7 +377,7 @@ public class DashboardGraphDrillDownPWallbay : System.Web.UI.Page
 
     }
 
-    [System.Web.Services.WebMethod]
+    [System.Web.Services.WebMethod(EnableSession = true)]
     public static string GraphClick(string ControlId, string PreviousControlId, string ControlValue, string Months, string Year, string UOM)
     {
         Export export = new Export();

@@ -219,7 +219,9 @@ public partial class DistributorDivision : System.Web.UI.Page, IRequiresSessionS
         dgDistributorDivSalesman.CurrentPageIndex = 0;
       
         Session["Option"] = ddlOption.SelectedValue;
+        Session["SalesmanDivPgIndex"] = 0;
         Search();
+        Session["SalesmanDivPgCount"] = dgDistributorDivSalesman.PageCount;
 
         if (dgDistributorDivSalesman.Items.Count > 0)
         {

@@ -307,7 +307,9 @@ namespace pridaTia
             // grid on a page that no longer exists.
             dgDistributorDivSalesman.CurrentPageIndex = 0;
             Session["Option"] = ddlOption.SelectedValue;
+            Session["SalesmanDivPgIndex"] = 0;
             Search();
+            Session["SalesmanDivPgCount"] = dgDistributorDivSalesman.PageCount;
 
             if (dgDistributorDivSalesman.Items.Count > 0)
             {

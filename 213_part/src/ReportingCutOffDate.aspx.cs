@@ -272,7 +272,7 @@ public partial class ReportingCutOffDate : System.Web.UI.Page
                 {
                     if (!string.IsNullOrEmpty(txtDayOfMonth.Text.ToString()))
                     {
-                        strQuery = "update settings set Name='" + EscapeSql(txtDayOfMonth.Text.ToString()) + "' where id='GLOBALREPORTINGCUTOFFDAY'";
+                        strQuery = "update settings set Name='" + rbtYesGlobalcutoff.Checked.ToString() + "' where id='GLOBALREPORTINGCUTOFFDAY'";
                         cmGen.ExecuteSQLStmt(strConn, strQuery);
                         strQuery = "update settings set Name='" + EscapeSql(txtDayOfMonth.Text.ToString()) + "' where id='REPORTINGCUTOFFDATE'";
                         cmGen.ExecuteSQLStmt(strConn, strQuery);
@@ -304,6 +304,11 @@ public partial class ReportingCutOffDate : System.Web.UI.Page
                     strQuery = "update settings set Name='" + rbtYes.Checked.ToString() + "' where id='AutoImposeReportingCutOffDate'";
                     cmGen.ExecuteSQLStmt(strConn, strQuery);
                     AutoImposeRecord();
+                }
+                else
+                {
+                    strQuery = "update settings set Name='False' where id='AutoImposeReportingCutOffDate'";
+                    cmGen.ExecuteSQLStmt(strConn, strQuery);
                 }
             }
         }

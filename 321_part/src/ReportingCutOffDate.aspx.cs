@@ -336,6 +336,11 @@ public partial class ReportingCutOffDate : System.Web.UI.Page
 
                     AutoImposeRecord();                   
                 }                
+                else
+                {
+                    strQuery = "update settings set Name='False' where id='AutoImposeReportingCutOffDate'";
+                    cmGen.ExecuteSQLStmt(strConn, strQuery);
+                }
             }            
         }
         else

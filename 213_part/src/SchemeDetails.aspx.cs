@@ -304,7 +304,7 @@ public partial class SchemeDetails : System.Web.UI.Page
             strLine = "";
             for (int i = 0; i < dtData.Columns.Count; i++)
             {
-                strLine = strLine + dtData.Columns[i].ColumnName + ",";
+                strLine = strLine + Export.CsvField(dtData.Columns[i].ColumnName) + ",";
             }
 
             // Drops the trailing comma; a table with no columns writes nothing.
@@ -320,7 +320,7 @@ public partial class SchemeDetails : System.Web.UI.Page
                 strLine = "";
                 for (int i = 0; i < dtData.Columns.Count; i++)
                 {
-                    strLine = strLine + dr[i].ToString() + ",";
+                    strLine = strLine + Export.CsvField(dr[i].ToString()) + ",";
                 }
 
                 if (strLine.Length > 0)

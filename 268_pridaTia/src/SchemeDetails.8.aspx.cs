@@ -488,7 +488,7 @@ namespace pridaTia
 
                 for (int iColumnCount = 0; iColumnCount < dtData.Columns.Count; iColumnCount++)
                 {
-                    strData = strData + dtData.Columns[iColumnCount].ColumnName + ",";
+                    strData = strData + Export.CsvField(dtData.Columns[iColumnCount].ColumnName) + ",";
                 }
 
                 if (strData.Length > 0)

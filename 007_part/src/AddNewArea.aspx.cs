@@ -144,12 +144,12 @@ public class frmAddNewArea : System.Web.UI.Page
                     {
                         ddlParent.SelectedValue = Request.QueryString["ParentId"].ToString().Trim();
                     }
-                    lblLevelName.Text = Request.QueryString["LevelId"].ToString().Trim();
+                    lblLevelName.Text = HttpUtility.HtmlEncode(Request.QueryString["LevelId"].ToString().Trim());
                     txtErpCode.Text= Request.QueryString["ERPCode"].ToString().Trim();
                     
                     Session["nextParentName"] = ddlParent.SelectedValue;
                     Session["nextParentNameOld"] = ddlParent.SelectedValue;
-                    lblTitle.Text = "Update : " + txtName.Text;
+                    lblTitle.Text = "Update : " + HttpUtility.HtmlEncode(txtName.Text);
                     btnAdd.Text = "Update";
 
                     this.valuesBeforeOperation = "Before Changes In AreaTree Record with Name=" + txtName.Text + ",Alias=" + txtAlias.Text + ",Parent=" + ddlParent.SelectedItem.Text + ",LevelName=" + lblLevelName.Text;
@@ -232,6 +232,8 @@ public class frmAddNewArea : System.Web.UI.Page
                         {
                             ddlParent.SelectedValue = rdr["Id"].ToString();
                         }
+                        rdr.Close();
+                        conn.Close();
                     }
 
                     //in case of Level New(child) addition data should be refilled ,when Previous level is get selected
@@ -255,6 +257,8 @@ public class frmAddNewArea : System.Web.UI.Page
                                 levelId1 = rdr["Name"].ToString();
 
                                 strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
+                                rdr.Close();
+                                conn.Close();
 
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
@@ -268,6 +272,8 @@ public class frmAddNewArea : System.Web.UI.Page
 
 
                                 strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >'" + seqNo1 + "'order by seqno";
+                                rdr.Close();
+                                conn.Close();
 
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
@@ -306,6 +312,8 @@ public class frmAddNewArea : System.Web.UI.Page
                                 levelId1 = rdr["LevelId"].ToString();
 
                                 strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
+                                rdr.Close();
+                                conn.Close();
 
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
@@ -319,6 +327,8 @@ public class frmAddNewArea : System.Web.UI.Page
 
 
                                 strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >'" + seqNo1 + "'order by seqno";
+                                rdr.Close();
+                                conn.Close();
 
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
@@ -558,6 +568,8 @@ public class frmAddNewArea : System.Web.UI.Page
                     levelId1 = rdr["LevelId"].ToString();
 
                     strsql = "select SeqNo from AreaLevelSequence where LevelId='" + levelId1 + "'order by seqno";
+                    rdr.Close();
+                    conn.Close();
 
                     conn = new OdbcConnection(strConn);
                     conn.Open();
@@ -571,6 +583,8 @@ public class frmAddNewArea : System.Web.UI.Page
 
 
                     strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >'" + seqNo1 + "'order by seqno";
+                    rdr.Close();
+                    conn.Close();
 
                     conn = new OdbcConnection(strConn);
                     conn.Open();

@@ -91,6 +91,7 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
 
     private void Page_Load(object sender, System.EventArgs e)
     {
+        bool isAccessDenied = false;
         try
         {
             con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
@@ -112,6 +113,7 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
             {
                 Response.Redirect("Menu.aspx", false);
                 Context.ApplicationInstance.CompleteRequest();
+                isAccessDenied = true;
             }
             con.Close();
             exp.WriteToLog("AddNewArea.aspx.cs :Page Load ", "");
@@ -127,6 +129,10 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
                 Response.Redirect("DynamicLogin.html");
             }
             exp.WriteToLog("AddNewArea.aspx.cs :Page Load ", ex.ToString());
+        }
+        if (isAccessDenied)
+        {
+            Response.End();
         }
 
 
@@ -182,17 +188,18 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
                         txtParent.Text = Request.QueryString["ParentName"].ToString().Trim();
                     }
 
-                    lblLevelName.Text = Request.QueryString["LevelId"].ToString().Trim();
+                    lblLevelName.Text = HttpUtility.HtmlEncode(Request.QueryString["LevelId"].ToString().Trim());
 
                     txtErpCode.Text = Request.QueryString["ERPCode"].ToString().Trim();
 
                     Session["nextParentName"] = txtParent.Text;
                     Session["nextParentNameOld"] = txtParent.Text;
 
-                    lblTitle.Text = "Update : " + txtName.Text;
+                    lblTitle.Text = "Update : " + HttpUtility.HtmlEncode(txtName.Text);
                     btnAdd.Text = "Update";
 
                     valuesBeforeOperation = "Before Changes In AreaTree Record with Name=" + txtName.Text + ",Alias=" + txtAlias.Text + ",Parent=" + txtParent.Text + ",LevelName=" + lblLevelName.Text;
+                    ViewState["valuesBeforeOperation"] = valuesBeforeOperation;
 
                     conn = new OdbcConnection(strConn);
                     conn.Open();
@@ -214,31 +221,35 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
                     }
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows == true)
+                    if (rdr.HasRows == true && rdr.Read())
                     {
                         levelId1 = rdr["LevelId"].ToString();
 
                         strsql = "select SeqNo from AreaLevelSequence where LevelId=? order by seqno";
+                        rdr.Close();
+                        conn.Close();
                         conn = new OdbcConnection(strConn);
                         conn.Open();
                         cmd = new OdbcCommand(strsql, conn);
                         cmd.Parameters.Add(new OdbcParameter("LevelId", OdbcType.VarChar)).Value = levelId1;
                         rdr = cmd.ExecuteReader();
 
-                        if (rdr.HasRows == true)
+                        if (rdr.HasRows == true && rdr.Read())
                         {
                             seqNo1 = rdr["SeqNo"].ToString();
                         }
 
 
                         strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >? order by seqno";
+                        rdr.Close();
+                        conn.Close();
                         conn = new OdbcConnection(strConn);
                         conn.Open();
                         cmd = new OdbcCommand(strsql, conn);
                         cmd.Parameters.Add(new OdbcParameter("SeqNo", OdbcType.VarChar)).Value = seqNo1;
                         rdr = cmd.ExecuteReader();
                         Session["ErrorPosition"] = "After ExecuteReader()";
-                        if (rdr.HasRows == true)
+                        if (rdr.HasRows == true && rdr.Read())
                         {
                             Session["nextLevelId"] = rdr["LevelId"].ToString();
                             nextLevelName = rdr["LevelName"].ToString();
@@ -267,10 +278,12 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
                         conn.Open();
                         cmd = new OdbcCommand(strsql, conn);
                         rdr = cmd.ExecuteReader();
-                        if (rdr.HasRows == true)
+                        if (rdr.HasRows == true && rdr.Read())
                         {
                             txtParent.Text = rdr["Id"].ToString();
                         }
+                        rdr.Close();
+                        conn.Close();
                     }
 
                     if (prevParentId != null)
@@ -286,30 +299,34 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
                             cmd = new OdbcCommand(strsql, conn);
                             rdr = cmd.ExecuteReader();
                             Session["ErrorPosition"] = "After ExecuteReader()";
-                            if (rdr.HasRows == true)
+                            if (rdr.HasRows == true && rdr.Read())
                             {
                                 levelId1 = rdr["Name"].ToString();
 
                                 strsql = "select SeqNo from AreaLevelSequence where LevelId=? order by seqno";
+                                rdr.Close();
+                                conn.Close();
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
                                 cmd = new OdbcCommand(strsql, conn);
                                 cmd.Parameters.Add(new OdbcParameter("LevelId", OdbcType.VarChar)).Value = levelId1;
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
-                                if (rdr.HasRows == true)
+                                if (rdr.HasRows == true && rdr.Read())
                                 {
                                     seqNo1 = rdr["SeqNo"].ToString();
                                 }
 
                                 strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >? order by seqno";
+                                rdr.Close();
+                                conn.Close();
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
                                 cmd = new OdbcCommand(strsql, conn);
                                 cmd.Parameters.Add(new OdbcParameter("SeqNo", OdbcType.VarChar)).Value = seqNo1;
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
-                                if (rdr.HasRows == true)
+                                if (rdr.HasRows == true && rdr.Read())
                                 {
                                     Session["nextLevelId"] = rdr["LevelId"].ToString();
                                     nextLevelName = rdr["LevelName"].ToString();
@@ -336,30 +353,34 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
                             cmd.Parameters.Add(new OdbcParameter("AreaId", OdbcType.VarChar)).Value = Request.QueryString["ParentId"].ToString();
                             rdr = cmd.ExecuteReader();
                             Session["ErrorPosition"] = "After ExecuteReader()";
-                            if (rdr.HasRows == true)
+                            if (rdr.HasRows == true && rdr.Read())
                             {
                                 levelId1 = rdr["LevelId"].ToString();
 
                                 strsql = "select SeqNo from AreaLevelSequence where LevelId=? order by seqno";
+                                rdr.Close();
+                                conn.Close();
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
                                 cmd = new OdbcCommand(strsql, conn);
                                 cmd.Parameters.Add(new OdbcParameter("LevelId", OdbcType.VarChar)).Value = levelId1;
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
-                                if (rdr.HasRows == true)
+                                if (rdr.HasRows == true && rdr.Read())
                                 {
                                     seqNo1 = rdr["SeqNo"].ToString();
                                 }
 
                                 strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >?order by seqno";
+                                rdr.Close();
+                                conn.Close();
                                 conn = new OdbcConnection(strConn);
                                 conn.Open();
                                 cmd = new OdbcCommand(strsql, conn);
                                 cmd.Parameters.Add(new OdbcParameter("SeqNo", OdbcType.VarChar)).Value = seqNo1;
                                 rdr = cmd.ExecuteReader();
                                 Session["ErrorPosition"] = "After ExecuteReader()";
-                                if (rdr.HasRows == true)
+                                if (rdr.HasRows == true && rdr.Read())
                                 {
                                     Session["nextLevelId"] = rdr["LevelId"].ToString();
                                     nextLevelName = rdr["LevelName"].ToString();
@@ -505,6 +526,7 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
         String strCondString;
         lblErrorMsg.Text = "";
         nextLevelId1 = (string)Session["nextLevelId"];
+        valuesBeforeOperation = Convert.ToString(ViewState["valuesBeforeOperation"]);
 
         Session["ErrorLocation"] = "Error in AddNewArea.aspx.cs:In btnAdd_Click()";
         Session["ErrorPosition"] = "Before GetNextID()";
@@ -549,12 +571,19 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
 
 
                 OdbcDataReader rdrErpCode = genObj.SearchRecord(strConn, strCondString);
-                if (rdr.HasRows == true)
+                bool aliasExists = rdr.HasRows;
+                bool erpCodeExists = rdrErpCode != null && rdrErpCode.HasRows;
+                rdr.Close();
+                if (rdrErpCode != null)
+                {
+                    rdrErpCode.Close();
+                }
+                if (aliasExists == true)
                 {
                     lblErrorMsg.Visible = true;
                     lblErrorMsg.Text = "Alias Already Exist";
                 }
-                else if (rdrErpCode != null && rdrErpCode.HasRows == true)
+                else if (erpCodeExists == true)
                 {
                     lblErrorMsg.Visible = true;
                     lblErrorMsg.Text += " ERPCode Already Exist";
@@ -825,6 +854,7 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
 
             lblErrorMsg.Text = "Error while deleting Area.";
             exp.WriteToLog("AddNewArea.aspx.cs:btnDelete_Click()", ex.ToString());
+            return;
         }
 
         if (!isChildAreaLinkedWithUsers && !string.IsNullOrEmpty(areaId))
@@ -993,29 +1023,33 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
                 cmd = new OdbcCommand(strsql, conn);
                 rdr = cmd.ExecuteReader();
                 Session["ErrorPosition"] = "After ExecuteReader()";
-                if (rdr.HasRows == true)
+                if (rdr.HasRows == true && rdr.Read())
                 {
                     levelId1 = rdr["Name"].ToString();
                     strsql = "select SeqNo from AreaLevelSequence where LevelId=? order by seqno";
+                    rdr.Close();
+                    conn.Close();
                     conn = new OdbcConnection(strConn);
                     conn.Open();
                     cmd = new OdbcCommand(strsql, conn);
                     cmd.Parameters.Add(new OdbcParameter("LevelId", OdbcType.VarChar)).Value = levelId1;
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows == true)
+                    if (rdr.HasRows == true && rdr.Read())
                     {
                         seqNo1 = rdr["SeqNo"].ToString();
                     }
 
                     strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >? order by seqno";
+                    rdr.Close();
+                    conn.Close();
                     conn = new OdbcConnection(strConn);
                     conn.Open();
                     cmd = new OdbcCommand(strsql, conn);
                     cmd.Parameters.Add(new OdbcParameter("SeqNo", OdbcType.VarChar)).Value = seqNo1;
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows == true)
+                    if (rdr.HasRows == true && rdr.Read())
                     {
                         Session["nextLevelId"] = rdr["LevelId"].ToString();
                         nextLevelName = rdr["LevelName"].ToString();
@@ -1053,31 +1087,35 @@ public class frmAddNewArea : System.Web.UI.Page, System.Web.SessionState.IRequir
                 cmd.Parameters.Add(new OdbcParameter("AreaId", OdbcType.VarChar)).Value = this.hdfAreaid.Value;
                 rdr = cmd.ExecuteReader();
                 Session["ErrorPosition"] = "After ExecuteReader()";
-                if (rdr.HasRows == true)
+                if (rdr.HasRows == true && rdr.Read())
                 {
                     levelId1 = rdr["LevelId"].ToString();
 
                     strsql = "select SeqNo from AreaLevelSequence where LevelId=? order by seqno";
+                    rdr.Close();
+                    conn.Close();
                     conn = new OdbcConnection(strConn);
                     conn.Open();
                     cmd = new OdbcCommand(strsql, conn);
                     cmd.Parameters.Add(new OdbcParameter("LevelId", OdbcType.VarChar)).Value = levelId1;
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows == true)
+                    if (rdr.HasRows == true && rdr.Read())
                     {
                         seqNo1 = rdr["SeqNo"].ToString();
                     }
 
 
                     strsql = "select Levelid,LevelName,SeqNo from AreaLevelSequence where SeqNo >? order by seqno";
+                    rdr.Close();
+                    conn.Close();
                     conn = new OdbcConnection(strConn);
                     conn.Open();
                     cmd = new OdbcCommand(strsql, conn);
                     cmd.Parameters.Add(new OdbcParameter("SeqNo", OdbcType.VarChar)).Value = seqNo1;
                     rdr = cmd.ExecuteReader();
                     Session["ErrorPosition"] = "After ExecuteReader()";
-                    if (rdr.HasRows == true)
+                    if (rdr.HasRows == true && rdr.Read())
                     {
                         Session["nextLevelId"] = rdr["LevelId"].ToString();
                         nextLevelName = rdr["LevelName"].ToString();

@@ -45,10 +45,15 @@ namespace AltaTec
 
                     oresult = cmd.ExecuteScalar();
 
-                    // If no distributor matches, DIST_ID keeps the value set for an earlier file.
+                    // If no distributor matches, the file is not processed.
                     if (!(oresult == null || oresult == System.DBNull.Value))
                     {
                         DIST_ID = oresult.ToString();
+                    }
+                    else
+                    {
+                        conn.Close();
+                        throw new Exception("No distributor found for ERP code " + DIST_ERPCODE);
                     }
 
                     cmd = new OdbcCommand("SELECT DateFormat FROM DistributorFileTypeSettings WHERE DISTRIBUTORID = ?", conn);
@@ -105,6 +110,7 @@ namespace AltaTec
                 }
                 else
                 {
+                    conn = new OdbcConnection(ConString);
                     conn.Open();
                     // A name with no underscore holds the two-letter type first and the
                     // distributor id in the next two characters. For "IN05..." the type is "IN"
@@ -141,6 +147,7 @@ namespace AltaTec
                 conn = new OdbcConnection(ConString);
                 conn.Open();
 
+                result = true;
                 txtToDt.WriteToLogFile("End Process : SplitApprovedBlankFiles() ", System.Environment.NewLine);
             }
             catch (ThreadAbortException tae)

@@ -32,13 +32,14 @@ namespace AltaTec
             {
                 DirectoryInfo ary = new DirectoryInfo(SPLITFILEPATH);
 
-                if (Selection == "") Selection = "*.";
+                if (Selection == "") Selection = "*";
 
                 // Files are matched as <prefix>_<distributor id>_<date>_<time part>; an empty
-                // Selection becomes "*." so the pattern still carries the distributor id.
+                // Selection becomes "*" so the pattern still carries the distributor id.
                 foreach (FileInfo fileInfo in ary.GetFileSystemInfos(Selection + "_" + distid.ToString() + "_*"))
                 {
                     conn.ConnectionString = connectionstring;
+                    SqlConn.ConnectionString = SqlConnectionString;
                     try
                     {
                         conn.Open();
@@ -110,6 +111,7 @@ namespace AltaTec
                             // backup below.
                             if (!firstSplitImport)
                             {
+                                dt_cur = new DataTable();
                                 if (strFileType.ToUpper() == "TXT")
                                 {
                                     // The ini-creation call for each prefix must run before the
@@ -329,7 +331,7 @@ namespace AltaTec
                             // then written as an invariant "yyyy/MM/dd" string.
                             cmd.Parameters.AddWithValue("@FileDate", DateTime.Parse(strDtPSTime).ToString("yyyy/MM/dd", CultureInfo.InvariantCulture));
                             cmd.Parameters.AddWithValue("@FileTime", dtpstime);
-                            cmd.Parameters.AddWithValue("@ImportDate", DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss", CultureInfo.InvariantCulture));
+                            cmd.Parameters.AddWithValue("@ImportDate", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture));
                             cmd.ExecuteNonQuery();
 
                             // TRANSFERCODE receives today's server date in style 106 with spaces

@@ -402,9 +402,8 @@ namespace AltaTec
                                 // The values are positional and cover all eleven columns, so their
                                 // order must match the SPLITFILEINFO column order. The new record
                                 // starts with IMPORTFLAG 'True', so a file with the same hash is
-                                // skipped on later runs. The "hh" in the timestamp format is the
-                                // 12-hour clock and carries no AM/PM marker.
-                                string query = "insert into SPLITFILEINFO values(?,?,'" + (DateTime.Parse(date).ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture)) + "',?,'True','" + dtToday.ToString("yyyy/MM/dd hh:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "',null,null,null,null,null)";
+                                // skipped on later runs.
+                                string query = "insert into SPLITFILEINFO values(?,?,'" + (DateTime.Parse(date).ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture)) + "',?,'True','" + dtToday.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "',null,null,null,null,null)";
                                 myCmd.Connection = con;
                                 myCmd.CommandText = query;
                                 myCmd.Parameters.Clear();
@@ -1096,9 +1095,9 @@ namespace AltaTec
                                         {
                                             string query = "";
                                             if ((Selection == "AD") || (Selection == "CL") || (Selection == "OS") || (Selection == "PR"))
-                                                query = "update SPLITFILEINFO set HASHCODE = ?, IMPORTFLAG = 'True', TIMESTAMP = '" + dtToday.ToString("yyyy/MM/dd hh:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "' where DISTRIBUTOR = ? and FILETYPE = ? and IMPORTFLAG = 'False' ";
+                                                query = "update SPLITFILEINFO set HASHCODE = ?, IMPORTFLAG = 'True', TIMESTAMP = '" + dtToday.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "' where DISTRIBUTOR = ? and FILETYPE = ? and IMPORTFLAG = 'False' ";
                                             else
-                                                query = "update SPLITFILEINFO set HASHCODE = ?, IMPORTFLAG = 'True', TIMESTAMP = '" + dtToday.ToString("yyyy/MM/dd hh:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "' where DISTRIBUTOR = ? and FILETYPE = ? and DATE = '" + (DateTime.Parse(date).ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture)) + "' and IMPORTFLAG = 'False' ";
+                                                query = "update SPLITFILEINFO set HASHCODE = ?, IMPORTFLAG = 'True', TIMESTAMP = '" + dtToday.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "' where DISTRIBUTOR = ? and FILETYPE = ? and DATE = '" + (DateTime.Parse(date).ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture)) + "' and IMPORTFLAG = 'False' ";
                                             myCmd.Connection = con;
                                             myCmd.CommandText = query;
                                             myCmd.Parameters.Clear();

@@ -109,6 +109,7 @@ namespace AltaTec
                             // other value loads nothing.
                             myCmd = new OdbcCommand("select controlid from FileTypeMaster where ID = (select FileType from DistributorFileTypeSettings where DistributorId= ?)",con);
                             myCmd.Parameters.AddWithValue("@id", id);
+				            fileType = "";
 				            Object objfiletype = myCmd.ExecuteScalar();
 				            if (objfiletype != null && objfiletype != DBNull.Value) 
                             {
@@ -173,6 +174,7 @@ namespace AltaTec
                                 // compared against.
                                 if (!firstSplitImport)
                                 {
+                                    dt_cur = new DataTable();
                                     if (fileType.ToUpper() == "TXT")
                                     {
                                         if (Selection.StartsWith("IN") || Selection.StartsWith("OT"))
@@ -678,7 +680,7 @@ namespace AltaTec
                                                     }
                                                     else if (Selection.StartsWith("SU"))
                                                     {
-                                                        txtToDt.iniFileCreationSU(backupFilePath, file.Name.ToString());
+                                                        txtToDt.iniFileCreationSUCSV(backupFilePath, file.Name.ToString(), FIELDSEPARATOR);
                                                         dt_prev = txtToDt.ReadCSVToTableImporting(backupFilePath, file.Name.ToString(), Selection, id);
                                                     }
                                                     else if (Selection.StartsWith("BL"))
@@ -752,6 +754,7 @@ namespace AltaTec
                                                         txtToDt.WriteToLogFile("BulkCopyException IN : ", e.Message);
                                                         txtToDt.WriteToErrorLogFile(Environment.NewLine + "Error In File ", fileinfo1.Name.ToString(), logErrorFile);
                                                         txtToDt.WriteToErrorLogFile("BulkCopyException IN: ", e.Message, logErrorFile);
+                                                        throw;
                                                     }
                                                 }
                                                 else if (Selection.StartsWith("DN"))
@@ -813,6 +816,7 @@ namespace AltaTec
                                                         txtToDt.WriteToLogFile("BulkCopyException AD : ", e.Message);
                                                         txtToDt.WriteToErrorLogFile(Environment.NewLine + "Error In File ", fileinfo1.Name.ToString(), logErrorFile);
                                                         txtToDt.WriteToErrorLogFile("BulkCopyException AD: ", e.Message, logErrorFile);
+                                                        throw;
                                                     }
                                                 }
                                                 else if (Selection.StartsWith("PR"))
@@ -1120,10 +1124,11 @@ namespace AltaTec
                                     }
                                 }
                             }
-                            // The file is removed from the drop folder whether it was imported,
-                            // skipped or already moved. File.Delete does not throw if the file is
-                            // no longer there.
-                            File.Delete(filePath);
+                            // The file is removed from the drop folder unless its difference
+                            // import failed, so that it can be imported again. File.Delete does
+                            // not throw if the file is no longer there.
+                            if (obj == null || obj == DBNull.Value || importFlag)
+                                File.Delete(filePath);
                         }
                     }
                     catch (Exception e)

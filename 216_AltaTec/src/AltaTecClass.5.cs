@@ -220,6 +220,7 @@ namespace AltaTec
             else if (FILETYPE.ToUpper() == "CSV")
             {
                 string rowdata = ""; string md5; string rowValue = "";
+                string sourceFile = filename;
                 txtToDt.WriteToLogFile("splitFileDaywiseNewNamingBILL ", " called ");
                 #region Read data
                 // For CSV input, the column layout for the OS and CL types is prepared before the
@@ -386,13 +387,13 @@ namespace AltaTec
                     #region write row
                     if (dtRead.Rows.Count > 0)
                     {
-                        StreamReader re = File.OpenText(FOLDERPATH + "\\" + filename + ".txt");
+                        StreamReader re = File.OpenText(FOLDERPATH + "\\" + sourceFile);
                         rowdata = re.ReadToEnd();
                         re.Close();
 
                         md5 = getMd5Hash(rowdata);
                         
-                        File.Copy(FOLDERPATH + "\\" + filename + ".txt", VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtToday.Date.ToString("yyyyMMdd") + "_" + md5 + ".txt", true);
+                        File.Copy(FOLDERPATH + "\\" + sourceFile, VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtToday.Date.ToString("yyyyMMdd") + "_" + md5 + ".txt", true);
                         rowValue = "";
                     }
                     #endregion

@@ -359,8 +359,8 @@ namespace AltaTec
                             // starts with its flag set to 'false'.
                             cmdInsertFiles.CommandText = "insert into DistributorDeletePeriod values (?,?,?,?,'false')";
                             cmdInsertFiles.Parameters.AddWithValue("@DistributorId", DIST_ID ?? "");
-                            cmdInsertFiles.Parameters.AddWithValue("@StartDate", StartDate.ToString("dd/MMM/yyyy"));
-                            cmdInsertFiles.Parameters.AddWithValue("@EndDate", EndDate.ToString("dd/MMM/yyyy"));
+                            cmdInsertFiles.Parameters.AddWithValue("@StartDate", StartDate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
+                            cmdInsertFiles.Parameters.AddWithValue("@EndDate", EndDate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                             cmdInsertFiles.Parameters.AddWithValue("@FileType", strFileType ?? "");
                             cmdInsertFiles.Connection = conn;
                             cmdInsertFiles.CommandTimeout = 0;
@@ -401,8 +401,8 @@ namespace AltaTec
                             cmdInsertFiles.CommandText = "Delete SPLITFILEINFO where Distributor=? and FileType = ? and Date>=? and Date<=? ";
                             cmdInsertFiles.Parameters.AddWithValue("@DistributorId", DIST_ID ?? "");
                             cmdInsertFiles.Parameters.AddWithValue("@FileType", strFileType ?? "");
-                            cmdInsertFiles.Parameters.AddWithValue("@StartDate", StartDate.ToString("dd/MMM/yyyy"));
-                            cmdInsertFiles.Parameters.AddWithValue("@EndDate", EndDate.ToString("dd/MMM/yyyy"));
+                            cmdInsertFiles.Parameters.AddWithValue("@StartDate", StartDate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
+                            cmdInsertFiles.Parameters.AddWithValue("@EndDate", EndDate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                             cmdInsertFiles.Connection = conn;
                             cmdInsertFiles.CommandTimeout = 0;
                             txtToDt.WriteToLogFile("command::", "Delete SPLITFILEINFO " + strFileType);
@@ -461,9 +461,9 @@ namespace AltaTec
                             // The cut-off only moves earlier. The row changes only when it is
                             // already differential and its date is later than minDate.
                             cmdInsertFiles.CommandText = "update DistributorFileTypeSettings set DiffCutOffDate = ? where IsDifferentialImport='true' and Distributorid=? and DiffCutOffDate > ?";
-                            cmdInsertFiles.Parameters.AddWithValue("@DiffCutOffDate", minDate.ToString("dd/MMM/yyyy"));
+                            cmdInsertFiles.Parameters.AddWithValue("@DiffCutOffDate", minDate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                             cmdInsertFiles.Parameters.AddWithValue("@DistributorId", DIST_ID ?? "");
-                            cmdInsertFiles.Parameters.AddWithValue("@MinDate", minDate.ToString("dd/MMM/yyyy"));
+                            cmdInsertFiles.Parameters.AddWithValue("@MinDate", minDate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                             cmdInsertFiles.Connection = conn;
                             cmdInsertFiles.CommandTimeout = 0;
 
@@ -489,7 +489,7 @@ namespace AltaTec
                             else
                             {
                                 cmdInsertFiles.CommandText = "update DistributorFileTypeSettings set DiffCutOffDate = ? where IsDifferentialImport='true' and Distributorid=? ";
-                                cmdInsertFiles.Parameters.AddWithValue("@DiffCutOffDate", minDate.ToString("dd/MMM/yyyy"));
+                                cmdInsertFiles.Parameters.AddWithValue("@DiffCutOffDate", minDate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                                 cmdInsertFiles.Parameters.AddWithValue("@DistributorId", DIST_ID ?? "");
 
                             }

@@ -208,6 +208,8 @@ namespace AltaTec
                     }
                 }
 
+                try
+                {
                 // Stamps the import time once on imported FileWiseHashCode rows. Rows that already
                 // have a time keep it.
                 command.CommandText = "update FileWiseHashCode set WinAppImportTime = GETDATE() where FlagImport='true' and WinAppImportTime is NULL";
@@ -219,6 +221,9 @@ namespace AltaTec
                 strTriggerExists = "SELECT count(*) FROM sys.objects WHERE object_id = OBJECT_ID(N'[dbo].[trgInsertFileWiseHashCode]') AND type in (N'TR')";
                 ODCmdTriggerExists = new OdbcCommand(strTriggerExists, ODC1);
                 triggercountexists = Convert.ToInt32(ODCmdTriggerExists.ExecuteScalar());
+                }
+                finally
+                {
                 if (triggercountexists > 0)
                 {
                     try
@@ -234,6 +239,7 @@ namespace AltaTec
                         txtToDt.WriteToLogFile("PostData():EntryInFileWiseHashCode()," +
                                         "Error while ENABLING trgInsertFileWiseHashCode trigger, Error:" + ex.Message, System.DateTime.Now.ToString());
                     }
+                }
                 }
                 ODC1.Close();
             }
@@ -531,7 +537,7 @@ namespace AltaTec
 
                                     //insert
                                     SetCommandText(objCommand, "insert into DistributorDeletePeriod values (?,?,?,?,'false')", Load,
-                                        minimumDate.ToString("dd/MMM/yyyy"), maximumDate.ToString("dd/MMM/yyyy"),
+                                        minimumDate.ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture), maximumDate.ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture),
                                         Selection);
                                     objCommand.Connection = objConnection;
                                     objCommand.CommandTimeout = 0;

@@ -820,7 +820,7 @@ namespace AltaTec
 
                             // The constructor closes and disposes conn once it finishes reading
                             // settings, so the connection is reopened here whenever it is closed.
-                            if (conn.State == ConnectionState.Closed) conn.Open();
+                            if (conn.State == ConnectionState.Closed) { conn.ConnectionString = ConString; conn.Open(); }
                             cmdDistIDSettings = new OdbcCommand("SELECT distributorid FROM pdistributor WHERE ERPCode = ?", conn);
                             cmdDistIDSettings.Parameters.AddWithValue("@ERPCode", DIST_ERPCODE);
                             oDistIDSettings = cmdDistIDSettings.ExecuteScalar();
@@ -877,7 +877,7 @@ namespace AltaTec
                         }
                         else
                         {
-                            if (conn.State == ConnectionState.Closed) conn.Open();
+                            if (conn.State == ConnectionState.Closed) { conn.ConnectionString = ConString; conn.Open(); }
                             // A file name without an underscore is read by position. Its first two
                             // characters are the file type and the next two are the distributor
                             // id, so the name must be at least four characters long.
@@ -957,7 +957,7 @@ namespace AltaTec
             {
                 // The log tag indexes strArrFileSequence with cnt, so it depends on
                 // CHECKFILESEQUENCE having been read from the settings XML.
-                txtToDt.WriteToAppLogFile("importFiles " + strArrFileSequence[cnt] + " : " + DIST_ERPCODE + " ", ex.Message);
+                txtToDt.WriteToAppLogFile("importFiles " + (strArrFileSequence != null ? strArrFileSequence[cnt] : "") + " : " + DIST_ERPCODE + " ", ex.Message);
             }
         }
     }

@@ -1290,8 +1290,9 @@ namespace AltaTec
                             // Only lines that open with a double quote and do not carry the
                             // DATERANGE marker are data rows. Any other line, the header included,
                             // goes to the else branch, which reads the file's from and to dates.
-                            // An empty line makes Substring(0, 1) throw. The inner catch swallows
-                            // that and stops the read, leaving the rows loaded so far.
+                            // Empty lines are skipped. Any other failure ends the read, and the
+                            // outer catch logs it and returns null.
+                            if (Fulltext.Length == 0) continue;
                             if (Fulltext.Substring(0, 1) == "\"" && !Fulltext.Contains("DATERANGE"))
                             {
                                 // Removes the first and last character, the outer quotes, so that
@@ -1342,6 +1343,7 @@ namespace AltaTec
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 if (Selection.StartsWith("IN") || Selection.Contains("SALE") || Selection.StartsWith("DN") || Selection.Contains("PURCHASE") || Selection.StartsWith("OT") || Selection.Contains("ADJUSTMENT"))
                 {
@@ -1490,8 +1492,8 @@ namespace AltaTec
                                     dtCSV.Columns.Add(strMatch[j]);
                                     addString += "\"0\",";
                                 }
-                                dtCSV.Columns.Add("LastEditDate");
                             }
+                            dtCSV.Columns.Add("LastEditDate");
                         }
                     }
                 }

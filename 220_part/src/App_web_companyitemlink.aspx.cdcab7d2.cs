@@ -341,6 +341,10 @@ public class CompanyItemLink : System.Web.UI.Page, System.Web.SessionState.IRequ
                     exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function :", ex.ToString());
                     exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function Query :", strQurey);
                 }
+                finally
+                {
+                    ODBCcon.Close();
+                }
 
 
 
@@ -403,6 +407,10 @@ public class CompanyItemLink : System.Web.UI.Page, System.Web.SessionState.IRequ
                         if (!string.IsNullOrEmpty(strOldTargetValue))
                         {
                             oldItemBpc = Convert.ToDecimal(strOldTargetValue);
+                            if (oldItemBpc == 0)
+                            {
+                                oldItemBpc = 1;
+                            }
                         }
                         if (!string.IsNullOrEmpty(strnewItemBpc))
                         {
@@ -468,6 +476,10 @@ public class CompanyItemLink : System.Web.UI.Page, System.Web.SessionState.IRequ
                             lblErrorMsg.Text = "Error while Linking,Please contact Administrator.";
                             exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function", ex.ToString());
                             exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function Query :", strQurey);
+                        }
+                        finally
+                        {
+                            ODBCcon.Close();
                         }
                     }
                     else

@@ -297,25 +297,32 @@ public partial class DealerFranchiseValueSummary : System.Web.UI.Page
                 dgReport.DataBind();
                 btnExcel.Enabled = true;
                 // The result set is kept in Session so that paging and export can rebind without
-                // querying again. An empty result does not overwrite an earlier one.
+                // querying again. An empty result clears an earlier one.
                 Session.Add("DealerFranchiseValueSummary", dsResult);
             }
             else
             {
                 lblErrorMsg.Text = "Record not found ";
+                dgReport.DataSource = null;
+                dgReport.DataBind();
+                btnExcel.Enabled = false;
+                Session.Remove("DealerFranchiseValueSummary");
+                navigatorSetting(false);
             }
             if (dgReport.Items.Count > 0)
             {
                 navigatorSetting(true);
                 btnExcel.Enabled = true;
             }
-            // The connection is closed only on this path. An OdbcException thrown above leaves it
-            // open until it is collected.
             if (OdbcConn.State == ConnectionState.Open) OdbcConn.Close();
         }
         catch (OdbcException ex)
         {
             exp.WriteToLog("DealerFranchiseValueSummary.aspx.cs :btnGo_Click()", ex.ToString());
+        }
+        finally
+        {
+            if (OdbcConn != null && OdbcConn.State == ConnectionState.Open) OdbcConn.Close();
         }
     }
     #endregion

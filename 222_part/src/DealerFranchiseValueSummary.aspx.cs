@@ -256,6 +256,11 @@ public partial class DealerFranchiseValueSummary : System.Web.UI.Page
             else
             {
                 lblErrorMsg.Text = "Record not found ";
+                dgReport.DataSource = null;
+                dgReport.DataBind();
+                btnExcel.Enabled = false;
+                Session.Remove("DealerFranchiseValueSummary");
+                navigatorSetting(false);
             }
             if (dgReport.Items.Count > 0)
             {
@@ -271,6 +276,13 @@ public partial class DealerFranchiseValueSummary : System.Web.UI.Page
         catch (OdbcException ex)
         {
             exp.WriteToLog("DealerFranchiseValueSummary.aspx.cs :btnGo_Click()", ex.ToString());
+        }
+        finally
+        {
+            if (OdbcConn != null && OdbcConn.State == ConnectionState.Open)
+            {
+                OdbcConn.Close();
+            }
         }
     }
 

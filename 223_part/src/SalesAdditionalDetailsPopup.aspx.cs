@@ -90,15 +90,17 @@ public partial class SalesAdditionalDetailsPopup : System.Web.UI.Page
     {
         DataTable dt = new DataTable();
         String strConnString = ConfigurationSettings.AppSettings["SqlConnectionString"];
-        SqlConnection con = new SqlConnection(strConnString);
-        SqlDataAdapter sda = new SqlDataAdapter();
-        // The connection is opened here and never closed in this method.
-        cmd.CommandType = CommandType.Text;
-        cmd.Connection = con;
-        con.Open();
-        sda.SelectCommand = cmd;
-        sda.Fill(dt);
-        return dt;
+        using (SqlConnection con = new SqlConnection(strConnString))
+        {
+            SqlDataAdapter sda = new SqlDataAdapter();
+            // The connection is opened here and closed when this method returns.
+            cmd.CommandType = CommandType.Text;
+            cmd.Connection = con;
+            con.Open();
+            sda.SelectCommand = cmd;
+            sda.Fill(dt);
+            return dt;
+        }
     }
 
     private void getSurgeon()
@@ -191,6 +193,8 @@ public partial class SalesAdditionalDetailsPopup : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            errLabel.ForeColor = Color.Red;
+            errLabel.Text = "Record could not be updated.";
         }
 
         finally

@@ -123,6 +123,10 @@ public partial class UserMaster : System.Web.UI.Page
         {
             exp.WriteToLog("UserMaster.aspx.cs, Page_Load Event", oex.ToString());
         }
+        finally
+        {
+            myConnection.Close();
+        }
     }
 
     /// <summary>
@@ -661,7 +665,7 @@ public partial class UserMaster : System.Web.UI.Page
         }
         else
         {
-            dgUser.CurrentPageIndex = Convert.ToInt32(Session["UserMasterPgIndex"]);
+            dgUser.CurrentPageIndex = Math.Min(ipgIndex, (iRecord_SELECT + irowCount - 1) / irowCount - 1);
             dgUser.DataBind();
         }
         if (dgUser.Items.Count != 0)

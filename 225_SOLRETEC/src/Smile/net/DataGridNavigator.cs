@@ -393,10 +393,10 @@ namespace Smile.net
                     break;
                 case "NEXT":
                     // Clamped at the last page, e.g. PageCount 5 on page 4 yields 4.
-                    this.OnCommand(new CommandEventArgs("NEXT", (this.dgData.CurrentPageIndex != (this.dgData.PageCount - 1)) ? this.dgData.CurrentPageIndex + 1 : this.dgData.PageCount - 1));
+                    this.OnCommand(new CommandEventArgs("NEXT", (this.dgData.CurrentPageIndex < (this.dgData.PageCount - 1)) ? this.dgData.CurrentPageIndex + 1 : Math.Max(this.dgData.PageCount - 1, 0)));
                     break;
                 case "LAST":
-                    this.OnCommand(new CommandEventArgs("LAST", this.dgData.PageCount - 1));
+                    this.OnCommand(new CommandEventArgs("LAST", Math.Max(this.dgData.PageCount - 1, 0)));
                     break;
                 default:
                     // Page links post "PAGE_" followed by the zero-based index; the prefix is five
@@ -484,7 +484,7 @@ namespace Smile.net
                         Text = this.NextButtonText;
                         ImgUrl = this.NextButtonImageUrl;
                         Argument = "NEXT";
-                        Enable = this.dgData.CurrentPageIndex != this.dgData.PageCount - 1;
+                        Enable = this.dgData.CurrentPageIndex < this.dgData.PageCount - 1;
                     }
                     break;
                 case ButtonType.last:
@@ -492,7 +492,7 @@ namespace Smile.net
                         Text = this.LastButtonText;
                         ImgUrl = this.LastButtonImageUrl;
                         Argument = "LAST";
-                        Enable = this.dgData.CurrentPageIndex != this.dgData.PageCount - 1;
+                        Enable = this.dgData.CurrentPageIndex < this.dgData.PageCount - 1;
                     }
                     break;
                 default:

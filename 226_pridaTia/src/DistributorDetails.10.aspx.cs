@@ -448,35 +448,35 @@ namespace pridaTia
                                 // no parameter is added for it.
                                 strInsertValues += "getdate()" + ",";
                             }
-                            else if (Request.QueryString["Id"] != "" && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "EDITEDBY")
+                            else if (!string.IsNullOrEmpty(Request.QueryString["Id"]) && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "EDITEDBY")
                             {
                                 strInsertColumn = strInsertColumn + dsDBSR.Tables[n].Columns[i].ColumnName + ",";
                                 strInsertValues = strInsertValues + "?,";
                                 myCmd.Parameters.AddWithValue("p" + i, Session.SessionID + "|" + (string)Session["UserId"]);
                             }
-                            else if (Request.QueryString["Id"] == "" && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "CREATEDBY")
+                            else if (string.IsNullOrEmpty(Request.QueryString["Id"]) && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "CREATEDBY")
                             {
                                 strInsertColumn = strInsertColumn + dsDBSR.Tables[n].Columns[i].ColumnName + ",";
                                 strInsertValues = strInsertValues + "?,";
                                 myCmd.Parameters.AddWithValue("p" + i, Session.SessionID + "|" + (string)Session["UserId"]);
                             }
-                            else if (Request.QueryString["Id"] == "" && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "CREATEDDATE")
+                            else if (string.IsNullOrEmpty(Request.QueryString["Id"]) && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "CREATEDDATE")
                             {
                                 strInsertColumn = strInsertColumn + dsDBSR.Tables[n].Columns[i].ColumnName + ",";
                                 strInsertValues += "getdate()" + ",";
                             }
-                            else if (Request.QueryString["Id"] != "" && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "DELETEDBY")
+                            else if (!string.IsNullOrEmpty(Request.QueryString["Id"]) && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "DELETEDBY")
                             {
                                 strInsertColumn = strInsertColumn + dsDBSR.Tables[n].Columns[i].ColumnName + ",";
                                 strInsertValues = strInsertValues + "?,";
                                 myCmd.Parameters.AddWithValue("p" + i, Session.SessionID + "|" + (string)Session["UserId"]);
                             }
-                            else if (Request.QueryString["Id"] != "" && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "DELETEDDATE")
+                            else if (!string.IsNullOrEmpty(Request.QueryString["Id"]) && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "DELETEDDATE")
                             {
                                 strInsertColumn = strInsertColumn + dsDBSR.Tables[n].Columns[i].ColumnName + ",";
                                 strInsertValues += "getdate()" + ",";
                             }
-                            else if (Request.QueryString["Id"] != "" && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "DELETEFLAG")
+                            else if (!string.IsNullOrEmpty(Request.QueryString["Id"]) && dsDBSR.Tables[n].Columns[i].ColumnName.ToUpper() == "DELETEFLAG")
                             {
                                 strInsertColumn = strInsertColumn + dsDBSR.Tables[n].Columns[i].ColumnName + ",";
                                 strInsertValues = strInsertValues + "'1'" + ",";

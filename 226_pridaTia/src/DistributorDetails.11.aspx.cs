@@ -511,6 +511,13 @@ namespace pridaTia
             {
                 exp.WriteToLog("DistributorDetails.aspx.cs : Function GetDistributorLoginAndPasswordIsRequired ", ex.ToString());
             }
+            finally
+            {
+                if (conUrl != null && conUrl.State == System.Data.ConnectionState.Open)
+                {
+                    conUrl.Close();
+                }
+            }
             exp.WriteToLog("DistributorDetails.aspx.cs : Function GetDistributorLoginAndPasswordIsRequired after execution", "");
 
             return bRet;

@@ -313,9 +313,9 @@ namespace pridaTia
                     SqlCheckRdr.Close();
                     myConnection1.Close();
 
-                    // This block is outside the in-use check, so its condition alone decides
-                    // whether it runs.
-                    if (GetDistributorLoginAndPasswordIsRequired())
+                    // This block is outside the in-use check, so it repeats that check in its own
+                    // condition.
+                    if (reccount != 1 && GetDistributorLoginAndPasswordIsRequired())
                     {
                         Session["ErrorPosition"] = "Before DELETE Query for PasswordPolicy";
                         #region CL related configuration

@@ -2,9 +2,9 @@ using System;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 227: Distributor Order (Transactions 4210): every distributor by name and a period, both dates today on each
-// load; its Go and Add New do nothing, and Reset chooses the first distributor. No built page makes distributors, so
-// the test writes one.
+// Part 227: Distributor Order (Transactions 4210): every distributor by name and a period, both dates today on the first
+// load (a postback keeps the dates typed and the distributor chosen); its Go and Add New do nothing, and Reset chooses
+// the first distributor. No built page makes distributors, so the test writes one.
 public class Part227Tests
 {
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);

@@ -20,10 +20,12 @@ public partial class DistributorOrder : System.Web.UI.Page
     string query = string.Empty;
     protected void Page_Load(object sender, EventArgs e)
     {
-        // Runs on every request, postbacks included, so the dates typed by the user are
-        // overwritten with today before any button handler reads them.
-        txtFromDate.Text = System.DateTime.Now.ToString("dd-MMM-yyyy");
-        txtToDate.Text = System.DateTime.Now.ToString("dd-MMM-yyyy");
+        // Set only on the first request, so the dates typed by the user are kept on postbacks.
+        if (!IsPostBack)
+        {
+            txtFromDate.Text = System.DateTime.Now.ToString("dd-MMM-yyyy");
+            txtToDate.Text = System.DateTime.Now.ToString("dd-MMM-yyyy");
+        }
 
         try
         {
@@ -39,17 +41,24 @@ public partial class DistributorOrder : System.Web.UI.Page
             #region Get Distributor
             con.Open();
             query = "select DistributorId,Distributor from dbo.PDistributor order by Distributor";
-            // The list is rebound on every load, so the selection the user posted back is lost
-            // before the click handlers run.
-            ddlDistributorId.DataSource = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", query);
-            ddlDistributorId.DataTextField = "Distributor";
-            ddlDistributorId.DataValueField = "DistributorId";
-            ddlDistributorId.DataBind();
+            // The list is bound only on the first load, so the selection the user posted back is kept.
+            if (!IsPostBack)
+            {
+                ddlDistributorId.DataSource = objGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", query);
+                ddlDistributorId.DataTextField = "Distributor";
+                ddlDistributorId.DataValueField = "DistributorId";
+                ddlDistributorId.DataBind();
+            }
             #endregion
         }
 
         catch (Exception)
         {
+        }
+        finally
+        {
+            if (con != null)
+                con.Close();
         }
     }
     #endregion//Global Declaration

@@ -132,9 +132,9 @@ public partial class CustomerLinkApprovalOnGSTNO : System.Web.UI.Page
             {
                 if (strFilter == "" || strFilter == "STATE")
                 {
-                    // In state mode the filter is on the level-name column itself, while the
-                    // distributor list filters on its ID column.
-                    strQuery = strQuery + " and pdistributor." + PStateLevelName + " = '" + ddlState.SelectedValue.Replace("'", "''") + "' ";
+                    // In state mode the filter is on the level-name ID column, as the
+                    // distributor list also filters on its ID column.
+                    strQuery = strQuery + " and pdistributor." + PStateLevelName + "ID = '" + ddlState.SelectedValue.Replace("'", "''") + "' ";
                 }
                 else
                 {

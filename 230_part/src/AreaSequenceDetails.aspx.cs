@@ -57,12 +57,16 @@ public partial class AreaSequenceDetails : System.Web.UI.Page
 
             oldDispOrder = Int32.Parse(Request.QueryString["DispOrder"].ToString());
             newDispOrder = Int32.Parse(txtName.Text);
-            areaId = Request.QueryString["areaId"];
+            areaId = HttpUtility.UrlEncode(Request.QueryString["areaId"] ?? "").Replace("'", "%27");
 
             Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'AreaSequence.aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&areaId=" + areaId + "'; }</script>");
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }//try ends here
         catch (OdbcException objex)
+        {
+            exp.WriteToLog("AreaSequenceDetails.aspx.cs:In btnUpdate_Click() Function", objex.ToString());
+        }
+        catch (FormatException objex)
         {
             exp.WriteToLog("AreaSequenceDetails.aspx.cs:In btnUpdate_Click() Function", objex.ToString());
         }

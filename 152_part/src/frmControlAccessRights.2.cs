@@ -874,6 +874,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
                 eURL = strAPIUrl + "menu/GetSingleSignOnUserDetails?clientUserId=" + sUserId + "";
 
                 jsonRes = proClaimzAPI.GetJSON(eURL, "");
+                sUserId = 0;
                 if (!string.IsNullOrEmpty(jsonRes))
                 {
                     #region Added Username
@@ -1120,6 +1121,7 @@ public partial class frmControlAccessRights : System.Web.UI.Page
         {
             exp.WriteToLog("ControlAccessRights ASPX.CS, DeleteFromControlAccessRights Function", oexp.StackTrace);
             Response.Write(oexp.StackTrace);
+            throw;
         }
         finally
         {

@@ -472,6 +472,7 @@ public class frmControlAccessRights : System.Web.UI.Page
                         catch (OdbcException ex)
                         {
                             exp.WriteToLog("ControlAccessRights ASPX.CS, IterateGrid Function", ex.ToString());
+                            throw;
                         }
                     }
                 }
@@ -727,6 +728,7 @@ public class frmControlAccessRights : System.Web.UI.Page
             proClaimzUserId = Convert.ToInt32(cmbUser.SelectedValue);
             strURL = strAPIUrl + "menu/GetSingleSignOnUserDetails?clientUserId=" + proClaimzUserId;
             strResponse = proClaimzAPI.GetJSON(strURL, "");
+            proClaimzUserId = 0;
             DataTable SingleSignOnUser;
             if (!string.IsNullOrEmpty(strResponse))
             {
@@ -828,7 +830,7 @@ public class frmControlAccessRights : System.Web.UI.Page
             }
             else
             {
-                strSql = "Delete FROM CONTROLACCESSRIGHTS WHERE ControlId in(select Id from controlmaster where selected='false') and userID = ? AND CONTROLID < '600'";
+                strSql = "Delete FROM CONTROLACCESSRIGHTS WHERE ControlId in(select Id from controlmaster where isnull(selected,0)!=1) and userID = ? AND CONTROLID < '600'";
             }
             valuesAfterOperation = "After Deleted Record From ControlAccessRights with userID = " + userID;
             MyConnection = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"].Trim());
@@ -845,6 +847,7 @@ public class frmControlAccessRights : System.Web.UI.Page
         {
             exp.WriteToLog("ControlAccessRights ASPX.CS, DeleteFromControlAccessRights Function", ex.StackTrace);
             Response.Write(ex.StackTrace);
+            throw;
         }
         finally
         {
@@ -1201,6 +1204,10 @@ public class frmControlAccessRights : System.Web.UI.Page
         int proClaimzUserId = 0;
 
         
+        if (string.IsNullOrEmpty(cmbUser.SelectedValue))
+        {
+            return proClaimzUserId;
+        }
         proClaimzUserId = Convert.ToInt32(cmbUser.SelectedValue);
         string strURL = strAPIUrl + "menu/GetSingleSignOnUserDetails?clientUserId=" + proClaimzUserId;
         strResponse = proClaimzAPI.GetJSON(strURL, "");

@@ -211,6 +211,8 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
                 else
                 {
                     btnImportInsertCSV.Enabled = false;
+                    dtIssue.TableName = "dtInvalidRecords";
+                    ViewState["dtInvalidRecords"] = dtIssue;
                     errInsertLbl.Text = "CSV File is Not valid,The Details error are listed below.";
                     lblInsertMessage.Text = "";
                 }
@@ -585,10 +587,11 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
                     dtDefaultValue = dsShelfHire.Tables[0];
                     conn1.Close();
 
-                    // The DataTable filter compares FromDate as text, because the column came from
-                    // the CSV as strings. Rows are selected by string order between the quarter's
-                    // formatted bounds, not by date order.
-                    DataRow[] dr2 = newDTSorted.Select("FromDate >= '" + dtRegDate.Rows[dj]["RegMinDate"].ToString() + "' AND FromDate <= '" + dtRegDate.Rows[dj]["RegMaxDate"].ToString() + "'");
+                    // FromDate came from the CSV as text; it is compared as a date, parsed with the
+                    // invariant culture, between the quarter's bounds.
+                    DateTime regMin = DateTime.Parse(dtRegDate.Rows[dj]["RegMinDate"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                    DateTime regMax = DateTime.Parse(dtRegDate.Rows[dj]["RegMaxDate"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                    DataRow[] dr2 = newDTSorted.AsEnumerable().Where(r => { DateTime d = DateTime.Parse(r.Field<string>("FromDate"), System.Globalization.CultureInfo.InvariantCulture); return d >= regMin && d <= regMax; }).ToArray();
                     if (dr2.Length > 0)
                     {
                         dtTemp = dr2.CopyToDataTable();

@@ -243,6 +243,8 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
                 else
                 {
                     btnImportInsertCSV.Enabled = false;
+                    dtIssue.TableName = "dtInvalidRecords";
+                    this.ViewState["dtInvalidRecords"] = dtIssue;
                     errInsertLbl.Text = "CSV File is Not valid,The Details error are listed below.";
                     lblInsertMessage.Text = "";
                 }
@@ -611,9 +613,11 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
                     objDA.Fill(allvalue);
                     shelfCustomer = allvalue.Tables[0];
                     objConn.Close();
-                    // This filter compares FromDate as text, not as a date. The quarter bounds are
+                    // This filter compares FromDate as a date, parsed with the invariant culture. The quarter bounds are
                     // formatted as dd-MMM-yyyy, which matches values produced by ReadCSVToTable.
-                    DataRow[] drArr = newTable1.Select("FromDate >= '" + regWeeks.Rows[j]["RegMinDate"].ToString() + "' AND FromDate <= '" + regWeeks.Rows[j]["RegMaxDate"].ToString() + "'");
+                    DateTime regMin = DateTime.Parse(regWeeks.Rows[j]["RegMinDate"].ToString(), CultureInfo.InvariantCulture);
+                    DateTime regMax = DateTime.Parse(regWeeks.Rows[j]["RegMaxDate"].ToString(), CultureInfo.InvariantCulture);
+                    DataRow[] drArr = newTable1.AsEnumerable().Where(r => { DateTime d = DateTime.Parse(r.Field<string>("FromDate"), CultureInfo.InvariantCulture); return d >= regMin && d <= regMax; }).ToArray();
                     if (drArr.Length > 0)
                     {
                         csvCustomer = drArr.CopyToDataTable();

@@ -53,6 +53,7 @@ public partial class DepletionReport : System.Web.UI.Page
                         lblRecentCriteria.Text = Dr["criteria"].ToString();
                         RecentReportParameter = (Dr["parameter"].ToString());
                     }
+                    Dr.Close();
 
                     btnGo_Click(sender, e);
 
@@ -94,8 +95,9 @@ public partial class DepletionReport : System.Web.UI.Page
 
                         lblRecentCriteria.Text = "";
 
-                        execStmt = "'" + strLoginId + "', '" + strUserAreaId + "','" + txtFromDate.Text.Replace("'", "''") + "','" +
-                        txtToDate.Text.Replace("'", "''") + "','" + (chkIncludePromotion.Checked) + "','" + ddlSalesfor.SelectedValue.Replace("'", "''") + "'"; 
+                        execStmt = "'" + strLoginId + "', '" + txtAreaID.Text.Replace("'", "''") + "','" + txtFromDate.Text.Replace("'", "''") + "','" +
+                        txtToDate.Text.Replace("'", "''") + "','" + (chkIncludePromotion.Checked) + "','" + ddlSalesfor.SelectedValue.Replace("'", "''") + "','" + (chkIncludeInvoiceDetails.Checked) + "',"
+                            + strExecuteStmt; 
 
                         // store recent report
                         execStmtCriteria = "";

@@ -76,6 +76,11 @@ public partial class MDMLink : System.Web.UI.Page
         {
             exp.WriteToLog("MDMLink.aspx.cs :Page_Load()", ex.ToString());
         }
+        finally
+        {
+            if (dr != null) dr.Close();
+            con.Close();
+        }
     }
     private void setLabelValues()
     {
@@ -165,9 +170,9 @@ public partial class MDMLink : System.Web.UI.Page
                 string customerid = hdfCustomerid.Value;
                 if (!string.IsNullOrEmpty(CheckBoxList1.SelectedValue))
                 {
-                    string mdmid = CheckBoxList1.SelectedValue;
+                    customerid = CheckBoxList1.SelectedValue;
                 }
-                query = string.Format("insert into dbo.SelsalixCustomerMDMIntegration(CustomerId,MDMID) values('{0}','{1}')", hdfCustomerid.Value.Replace("'", "''"), MDMID.Replace("'", "''"));
+                query = string.Format("insert into dbo.SelsalixCustomerMDMIntegration(CustomerId,MDMID) values('{0}','{1}')", customerid.Replace("'", "''"), MDMID.Replace("'", "''"));
                 Session["ErrorPosition"] = "Before OdbcConnection";          
               cmGen.ExecuteSQLStmt(connectionString, query);
                 Response.Write("<script language='javascript'> {window.opener.document.getElementById('btnSelectedRecord').click();self.window.close();} </script>");

@@ -99,6 +99,11 @@ public partial class MDMLink : System.Web.UI.Page
         {
             exp.WriteToLog("MDMLink.aspx.cs :Page_Load()", Ex.ToString());
         }
+        finally
+        {
+            if (dr != null) dr.Close();
+            con.Close();
+        }
     }
     /// <summary>
     /// Fills the MDM record details for the MDMID from the query string; without an MDMID only the
@@ -175,10 +180,15 @@ public partial class MDMLink : System.Web.UI.Page
         {
             Session["ErrorLocation"] = "CustomerDetails ASPX.CS Class, btUpdate_Click Event";
             // No link is written unless Page_Load found a customer whose name matches, since that
-            // is the only place the hidden field is set.
+            // is the only place the hidden field is set; a customer ticked in the list is linked in its place.
             if (!string.IsNullOrEmpty(hdfCustomerid.Value))
             {
-                query = string.Format(@"insert into dbo.SelsalixCustomerMDMIntegration(CustomerId,MDMID) values('{0}','{1}')",hdfCustomerid.Value.Replace("'", "''"), MDMID.Replace("'", "''"));
+                string customerid = hdfCustomerid.Value;
+                if (!string.IsNullOrEmpty(CheckBoxList1.SelectedValue))
+                {
+                    customerid = CheckBoxList1.SelectedValue;
+                }
+                query = string.Format(@"insert into dbo.SelsalixCustomerMDMIntegration(CustomerId,MDMID) values('{0}','{1}')",customerid.Replace("'", "''"), MDMID.Replace("'", "''"));
 
                 Session["ErrorPosition"] = "Before OdbcConnection";
 

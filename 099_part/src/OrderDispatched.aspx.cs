@@ -132,7 +132,11 @@ public class OrderDispatched : System.Web.UI.Page
 
         if (txtDate.Text != "")
         {
-            DateTime txt = Convert.ToDateTime(txtDate.Text);
+            DateTime txt;
+            if (!DateTime.TryParse(txtDate.Text, out txt))
+            {
+                return;
+            }
 
             if (temp != "")
             {

@@ -107,7 +107,11 @@ public partial class OrderDispatched : System.Web.UI.Page
 
         if(txtDate.Text!="")
         {
-            DateTime d=Convert.ToDateTime(txtDate.Text);
+            DateTime d;
+            if(!DateTime.TryParse(txtDate.Text, out d))
+            {
+                return;
+            }
             if(fil != "")
             {
                 fil=fil+ " and date='" + d.ToString("dd MMM yyyy") + "'";            
@@ -145,6 +149,8 @@ public partial class OrderDispatched : System.Web.UI.Page
     private void btnDelete_Click(object sender, System.EventArgs e)
     {
         DataTable dt=(DataTable)Session["OrderDispatched"];
+        DataView dv=(DataView)Session["ds"];
+        int iOffset = dgOrder.AllowPaging ? dgOrder.CurrentPageIndex * dgOrder.PageSize : 0;
         foreach (DataGridItem dgItem in dgOrder.Items)
         {
             CheckBox chkDelete = (CheckBox)dgItem.FindControl("ChkOrder");
@@ -152,9 +158,9 @@ public partial class OrderDispatched : System.Web.UI.Page
             {
                 if(chkDelete.Checked)
                 {
-                    string sSql="delete dispatchdetails where orderid='" + dt.Rows[dgItem.ItemIndex].ItemArray[0] +"'";
+                    string sSql="delete dispatchdetails where orderid='" + dv[iOffset + dgItem.ItemIndex].Row.ItemArray[0] +"'";
                     order.ExecuteNonQuery(sSql);
-                    sSql="delete dispatchmaster where id='" + dt.Rows[dgItem.ItemIndex].ItemArray[0] + "'"; 
+                    sSql="delete dispatchmaster where id='" + dv[iOffset + dgItem.ItemIndex].Row.ItemArray[0] + "'"; 
                     order.ExecuteNonQuery(sSql);
                 }
             }

@@ -85,7 +85,9 @@ public partial class OrderMaster : System.Web.UI.Page
         }
         if (txtIndentDate.Text != "")
         {
-            DateTime indentdate = Convert.ToDateTime(txtIndentDate.Text);
+            DateTime indentdate;
+            if (!DateTime.TryParse(txtIndentDate.Text, out indentdate))
+                return;
             if (filterexpression != "")
             {
                 filterexpression = filterexpression + " and indentdate='" + indentdate.ToString("dd MMM yyyy") + "'";
@@ -97,7 +99,9 @@ public partial class OrderMaster : System.Web.UI.Page
         }
         if (txtDispatchDate.Text != "")
         {
-            DateTime despatchdate = Convert.ToDateTime(txtDispatchDate.Text);
+            DateTime despatchdate;
+            if (!DateTime.TryParse(txtDispatchDate.Text, out despatchdate))
+                return;
             if (filterexpression != "")
             {
                 filterexpression = filterexpression + " and dispatchdate='" + despatchdate.ToString("dd MMM yyyy") + "'";
@@ -136,6 +140,7 @@ public partial class OrderMaster : System.Web.UI.Page
 
         orderdv.RowFilter = filterexpression;
         dgOrder.DataSource = orderdv;
+        dgOrder.CurrentPageIndex = 0;
         dgOrder.DataBind();
 
         if (dgOrder.Items.Count != 0)

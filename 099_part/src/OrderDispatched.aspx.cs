@@ -163,6 +163,7 @@ public class OrderDispatched : System.Web.UI.Page
 
         dvQuery.RowFilter = temp;
         dgOrder.DataSource = dvQuery;
+        dgOrder.CurrentPageIndex = 0;
         dgOrder.DataBind();
         if (dgOrder.Items.Count != 0)
         {

@@ -136,6 +136,7 @@ public partial class OrderDispatched : System.Web.UI.Page
 
         dv.RowFilter=fil;
         dgOrder.DataSource =dv;
+        dgOrder.CurrentPageIndex = 0;
         dgOrder.DataBind();
         if (dgOrder.Items.Count != 0) 
         {  navigatorSetting(true);}

@@ -91,7 +91,9 @@ public partial class OrderMaster : System.Web.UI.Page
 		}
 		if (txtIndentDate.Text != "")
 		{
-			DateTime Fdt = Convert.ToDateTime(txtIndentDate.Text);
+			DateTime Fdt;
+			if (!DateTime.TryParse(txtIndentDate.Text, out Fdt))
+				return;
 			if (strSearch != "")
 			{
 				// The SQL formats both dates as 'dd MMM yyyy' text, so the filter matches by the
@@ -107,7 +109,9 @@ public partial class OrderMaster : System.Web.UI.Page
 
 		if (txtDispatchDate.Text != "")
 		{
-			DateTime Tdt = Convert.ToDateTime(txtDispatchDate.Text);
+			DateTime Tdt;
+			if (!DateTime.TryParse(txtDispatchDate.Text, out Tdt))
+				return;
 			if (strSearch != "")
 			{
 				strSearch = strSearch + " and dispatchdate='" + Tdt.ToString("dd MMM yyyy") + "'";
@@ -154,6 +158,7 @@ public partial class OrderMaster : System.Web.UI.Page
 		dv.RowFilter = strSearch;
 
 		dgOrder.DataSource = dv;
+		dgOrder.CurrentPageIndex = 0;
 		dgOrder.DataBind();
 
 		if (dgOrder.Items.Count != 0)

@@ -135,6 +135,7 @@ namespace pridaTia
                             lblRecentCriteria.Text = odbcDrReport["criteria"].ToString();
                             RecentReportParameter = odbcDrReport["parameter"].ToString();
                         }
+                        odbcDrReport.Close();
                         btnPotential_Click(sender, e);
                     }
                     #endregion
@@ -219,7 +220,7 @@ namespace pridaTia
 
                             strStoredProc = "SET QUOTED_IDENTIFIER OFF EXEC prSelsalixPotentialClaim ?, ?, ?, ?, ?, '0', ?";
                             cmd = new OdbcCommand(strStoredProc, odbcConn);
-                            cmd.Parameters.Add(new OdbcParameter("LoginId", OdbcType.VarChar)).Value = "2:" + strLoginId;
+                            cmd.Parameters.Add(new OdbcParameter("LoginId", OdbcType.VarChar)).Value = strLoginId ?? string.Empty;
                             cmd.Parameters.Add(new OdbcParameter("State", OdbcType.VarChar)).Value = ddlState.SelectedValue;
                             cmd.Parameters.Add(new OdbcParameter("Summary", OdbcType.VarChar)).Value = cSummary;
                             cmd.Parameters.Add(new OdbcParameter("FromDate", OdbcType.VarChar)).Value = dtFrom;

@@ -52,18 +52,6 @@ public partial class PotentialClaimReport : System.Web.UI.Page
                 }
                 navigatorSetting(false);
 
-
-                if (Request.QueryString["DisplayRecent"] != null && Request.QueryString["DisplayRecent"].ToString() != "")
-                {
-                    OdbcDataReader ReportRd = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                    while (ReportRd.Read())
-                    {
-                        lblRecentCriteria.Text = ReportRd["criteria"].ToString();
-                        RecentReportParameter = ReportRd["parameter"].ToString();
-                    }
-                    btnPotential_Click(sender, e);
-                }
-
                 strQuery = "select distinct Year from pdate order by Year";
 
                 ddlYear.DataSource = cmGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
@@ -78,6 +66,18 @@ public partial class PotentialClaimReport : System.Web.UI.Page
                 ddlMonth.DataValueField = "month";
                 ddlMonth.DataBind();
                 ddlMonth.SelectedValue = DateTime.Now.Month.ToString();
+
+                if (Request.QueryString["DisplayRecent"] != null && Request.QueryString["DisplayRecent"].ToString() != "")
+                {
+                    OdbcDataReader ReportRd = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
+                    while (ReportRd.Read())
+                    {
+                        lblRecentCriteria.Text = ReportRd["criteria"].ToString();
+                        RecentReportParameter = ReportRd["parameter"].ToString();
+                    }
+                    ReportRd.Close();
+                    btnPotential_Click(sender, e);
+                }
                 
             }
         }
@@ -161,7 +161,7 @@ public partial class PotentialClaimReport : System.Web.UI.Page
             {
                 strScheme = strScheme.Substring(0, strScheme.Length - 1);
             }
-            if (strScheme.Length > 0)
+            if (strScheme.Length > 0 || RecentReportParameter != "")
             {
                 string fDate = "01-" + ddlMonth.SelectedItem.ToString() + "-" + ddlYear.SelectedItem.ToString();
                 DateTime ddateParameter = LastDayOfMonthFromDateTime(DateTime.Parse(fDate.ToString()));
@@ -184,7 +184,7 @@ public partial class PotentialClaimReport : System.Web.UI.Page
                     cmGen.InsertRecentReport(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], (string)Session["UserId"], System.DateTime.Now.ToString(), cmGen.getPageHeading(System.IO.Path.GetFileName(Request.Path), 0), "0", Session["ProcedureName"] + "_" + strSubMenu, execStmt, execStmtCriteria, "");
 
                     oda = new OdbcDataAdapter("SET QUOTED_IDENTIFIER OFF EXEC prSelsalixPotentialClaim ?, ?, ?, ?, ?, '0', ?", odbcConn);
-                    oda.SelectCommand.Parameters.AddWithValue("@LoginId", "2:" + strLoginId);
+                    oda.SelectCommand.Parameters.AddWithValue("@LoginId", strLoginId ?? "");
                     oda.SelectCommand.Parameters.AddWithValue("@State", ddlState.SelectedValue);
                     oda.SelectCommand.Parameters.AddWithValue("@Summary", strSummary);
                     oda.SelectCommand.Parameters.AddWithValue("@FromDate", fDate);

@@ -189,6 +189,13 @@ public partial class PriceListDetails : System.Web.UI.Page
                             + " from PriceListMaster,PriceListDetails,pitem where PriceListMaster.ID = PriceListDetails.PriceListID and PriceListDetails.ItemID = pitem.ItemID "
                                 + "and PriceListMaster.ID ='" + PriceListID.Replace("'", "''") + "'";
                 }
+                else
+                {
+                    query = "select PriceListMaster.ID as PriceListID,PriceListMaster.PriceListDescription,PriceListMaster.Applicability,PriceListDetails.ItemID,"
+                            + "Pitem.Item + '(' + Pitem.ItemAlias + ')' as ItemName,PriceListDetails.RatePerUnit"
+                            + " from PriceListMaster,PriceListDetails,pitem where PriceListMaster.ID = PriceListDetails.PriceListID and PriceListDetails.ItemID = pitem.ItemID "
+                            + "and PriceListMaster.ID ='" + PriceListID.Replace("'", "''") + "'";
+                }
                 dsPriceList = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", query);
                 if (dsPriceList != null && dsPriceList.Tables[0].Rows.Count > 0)
                 {
@@ -273,7 +280,7 @@ public partial class PriceListDetails : System.Web.UI.Page
                     dataRowNew["PriceListDescription"] = txtDescription.Text;
                     dataRowNew["ItemID"] = hdfItemid.Value;
                     dataRowNew["ItemName"] = txtItemCode.Text;
-                    dataRowNew["RatePerUnit"] = Convert.ToDecimal(txtRatePerUnit.Text);
+                    dataRowNew["RatePerUnit"] = txtRatePerUnit.Text == string.Empty ? 0m : Convert.ToDecimal(txtRatePerUnit.Text);
                     if (!string.IsNullOrEmpty(strPriceListRateName))
                     {
                         arrPriceListRate = strPriceListRateName.Split(',');
@@ -296,7 +303,7 @@ public partial class PriceListDetails : System.Web.UI.Page
                 else if (btSaveDetails.Text == "Update")
                 {
                     DataRow[] dataRowUpdate = dtPriceListDetails.Select("ID='" + txtPriceListDetailsID.Text + "'");
-                    DataRow[] dataRowForOldValues = dtPriceListDetailsOriginal.Select("ID='" + txtPriceListDetailsID.Text + "'");
+                    DataRow[] dataRowForOldValues = dtPriceListDetailsOriginal == null ? null : dtPriceListDetailsOriginal.Select("ID='" + txtPriceListDetailsID.Text + "'");
                     if (dataRowForOldValues != null && dataRowForOldValues.Length > 0)
                     {
                         if (!string.IsNullOrEmpty(strPriceListRateName))
@@ -321,7 +328,7 @@ public partial class PriceListDetails : System.Web.UI.Page
                     dataRowUpdate[0]["PriceListDescription"] = txtDescription.Text;
                     dataRowUpdate[0]["ItemID"] = hdfItemid.Value;
                     dataRowUpdate[0]["ItemName"] = txtItemCode.Text;
-                    dataRowUpdate[0]["RatePerUnit"] = Convert.ToDecimal(txtRatePerUnit.Text);
+                    dataRowUpdate[0]["RatePerUnit"] = txtRatePerUnit.Text == string.Empty ? 0m : Convert.ToDecimal(txtRatePerUnit.Text);
                     if (!string.IsNullOrEmpty(strPriceListRateName))
                     {
                         arrPriceListRate = strPriceListRateName.Split(',');
@@ -395,14 +402,14 @@ public partial class PriceListDetails : System.Web.UI.Page
                     {
                         oldValue = "PriceListDescription:" + dataRowForOldValues[0]["PriceListDescription"] + ",ItemID:" + dataRowForOldValues[0]["ItemID"] + ",ItemName:"
                             + dataRowForOldValues[0]["ItemName"] + ",Rate Per Unit:" + dataRowForOldValues[0]["RatePerUnit"] + ".";
-                        dtPriceListDetailsDelete.Rows.Add(
-                        Convert.ToInt32(dataRowForOldValues[0]["PriceListID"].ToString()),
-                        dataRowForOldValues[0]["PriceListDescription"],
-                        dataRowForOldValues[0]["ItemID"],
-                        dataRowForOldValues[0]["ItemName"],
-                        Convert.ToDecimal(dataRowForOldValues[0]["RatePerUnit"]));
-                        dtPriceListDetailsChanges.Rows.Add(0, oldValue, "", "Delete");
                     }
+                    dtPriceListDetailsDelete.Rows.Add(
+                    Convert.ToInt32(dataRowForOldValues[0]["PriceListID"].ToString()),
+                    dataRowForOldValues[0]["PriceListDescription"],
+                    dataRowForOldValues[0]["ItemID"],
+                    dataRowForOldValues[0]["ItemName"],
+                    dataRowForOldValues[0]["RatePerUnit"]);
+                    dtPriceListDetailsChanges.Rows.Add(0, oldValue, "", "Delete");
                 }
             }
             dtPriceListDetails.Rows.Remove(dataRowSelect[0]);
@@ -509,14 +516,21 @@ public partial class PriceListDetails : System.Web.UI.Page
                         "Price List Master Insert - PriceListId:" + MaxId + ",PriceListDescription : " + txtDescription.Text.Trim() + ",Applicability: " + ddlApplicability.SelectedValue +",Sequence : "
                  + MaxSequence +" ,SupportingDocument :"+hdnFiles.Value, System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
-                SaveFilesToFolder();
-                hdnFiles.Value = "";
+                if (hdnFiles.Value != "")
+                {
+                    SaveFilesToFolder();
+                    hdnFiles.Value = "";
+                }
 
                 for (int row = 0; row < dtPriceListDetails.Rows.Count; row++)
                 {
                     query = "Insert into PriceListDetails(PriceListID,ItemID,RatePerUnit,";
                     string values = " values(" + MaxId + ",?,?";
-                    if (arrInserCol.Length > 0)
+                    if (arrInserCol == null)
+                    {
+                        query = query.TrimEnd(',') + ")" + values + ")";
+                    }
+                    else if (arrInserCol.Length > 0)
                     {
                         query = query + strPriceListRateName + ")";
                         for (int col = 0; col < arrInserCol.Length; col++)
@@ -616,7 +630,11 @@ public partial class PriceListDetails : System.Web.UI.Page
                 {
                     query = "Insert into PriceListDetails(PriceListID,ItemID,RatePerUnit,";
                     string values = " values(" + MaxId + ",?,?";
-                    if (arrInserCol.Length > 0)
+                    if (arrInserCol == null)
+                    {
+                        query = query.TrimEnd(',') + ")" + values + ")";
+                    }
+                    else if (arrInserCol.Length > 0)
                     {
                         query = query + strPriceListRateName + ")";
                         for (int col = 0; col < arrInserCol.Length; col++)
@@ -659,6 +677,7 @@ public partial class PriceListDetails : System.Web.UI.Page
                         if (ds != null && ds.Tables[0].Rows[0][0].ToString() == "0")
                         {
                             exp.WriteToLog("PriceListDetails.aspx.cs:In btnSave_Click Function:Update ", "Error in procedure prUpdateTransactionTableForPriceList while price list Update for deleted item " + dtPriceListDetailsDelete.Rows[row]["ItemName"] + ",transaction aborted.Query :" + query + ".Please check ERRORLOG table for more details.");
+                            ItemRCMName = genObj.getLabelName("ITEM");
                             if (lblErrorMsg.Text == string.Empty)
                             {
                                 lblErrorMsg.Text = "Error While Updating Transaction table for " + ItemRCMName.Substring(0, ItemRCMName.Length - 2) + " Name " + dtPriceListDetailsDelete.Rows[row]["ItemName"] + " ";
@@ -816,7 +835,7 @@ public partial class PriceListDetails : System.Web.UI.Page
             
             for (int i = 0; i < strArr.Length; i++)
             {
-                string filename = PriceListID + "_" + strArr[i];
+                string filename = PriceListID + "_" + Path.GetFileName(strArr[i]);
                 string newPath = existingFolderPath + filename;
 
                 string[] allfiles = Directory.GetFiles(existingFolderPath);
@@ -836,7 +855,11 @@ public partial class PriceListDetails : System.Web.UI.Page
                 if (!file_Exist)
                 {
                     FileInfo ObjFile = new FileInfo(newPath);
-                    fileUpload.SaveAs(newPath);
+                    var postedFile = fileUpload.PostedFiles.FirstOrDefault(f => PriceListID + "_" + Path.GetFileName(f.FileName) == filename);
+                    if (postedFile != null)
+                        postedFile.SaveAs(newPath);
+                    else
+                        fileUpload.SaveAs(newPath);
                 }
                 else
                     lblErrorMsg.Text = "Files Already Exist";
@@ -880,7 +903,7 @@ public partial class PriceListDetails : System.Web.UI.Page
     {
         LinkButton clickedImageButton = (LinkButton)sender;
         string lb = clickedImageButton.ID;
-        string length = lb.Substring(lb.Length - 1);
+        string length = lb.Substring("linkButtonDelete".Length);
         LinkButton hotLink = (LinkButton)FilesDiv.FindControl("linkbtnDownload" + length);
         hotLink.Visible = false;
         clickedImageButton.Visible = false;
@@ -920,7 +943,7 @@ public partial class PriceListDetails : System.Web.UI.Page
         for (int i = 0; i < strArr.Length; i++)
         {
             string existingFolderPath = GetImportPath();
-            string exisfilename = existingFolderPath + "PriceListDocuments\\" + PriceListID + "_" + strArr[i];
+            string exisfilename = existingFolderPath + "PriceListDocuments\\" + PriceListID + "_" + Path.GetFileName(strArr[i]);
             FileInfo ObjFile = new FileInfo(exisfilename);
             if (ObjFile.Exists)
             {

@@ -424,7 +424,7 @@ namespace pridaTia
                     {
 
                         DataRow[] resultUpdate = dtPriceListDetails.Select("ID='" + txtPriceListDetailsID.Text + "'");
-                        DataRow[] resultUpdateOriginal = dtPriceListDetailsOriginal.Select("ID='" + txtPriceListDetailsID.Text + "'");
+                        DataRow[] resultUpdateOriginal = dtPriceListDetailsOriginal == null ? null : dtPriceListDetailsOriginal.Select("ID='" + txtPriceListDetailsID.Text + "'");
 
                         if (resultUpdateOriginal != null && resultUpdateOriginal.Length > 0)
                         {
@@ -1203,7 +1203,7 @@ namespace pridaTia
                 {
 
                     string importpath = GetImportPath();
-                    string srcFilePath = importpath + "PriceListDocuments\\" + PriceListID + "_" + arr[i];
+                    string srcFilePath = importpath + "PriceListDocuments\\" + PriceListID + "_" + Path.GetFileName(arr[i]);
                     FileInfo FileToDeletefrom = new FileInfo(srcFilePath);
                     if (FileToDeletefrom.Exists)
                     {

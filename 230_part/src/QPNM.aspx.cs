@@ -136,11 +136,15 @@ public partial class QPNM : System.Web.UI.Page
             exp.WriteToLog(" QPNM.aspx.cs :btnDisplay_Click()", SQLExec.ToString());
         }
 
+        catch (FormatException FmtExec)
+        {
+            exp.WriteToLog(" QPNM.aspx.cs :btnDisplay_Click()", FmtExec.ToString());
+        }
+
     }
 
     /// <summary>
-    /// The Excel export needs ColNo from an earlier Display; without it, the unboxing cast throws a
-    /// NullReferenceException, and only SqlException is caught.
+    /// The Excel export needs ColNo from an earlier Display; without it, nothing is exported.
     /// </summary>
     private void Button2_Click(object sender, System.EventArgs e)
     {
@@ -150,6 +154,10 @@ public partial class QPNM : System.Web.UI.Page
 
         try
         {
+            if (Session["ColNo"] == null)
+            {
+                return;
+            }
             int Colno = (int)Session["ColNo"];
             Export objExport = new Export();
             Response.Clear();
@@ -257,6 +265,11 @@ public partial class QPNM : System.Web.UI.Page
         catch (SqlException SQLExec)
         {
             exp.WriteToLog(" QPNM.aspx.cs :Button2_Click()", SQLExec.ToString());
+        }
+
+        catch (FormatException FmtExec)
+        {
+            exp.WriteToLog(" QPNM.aspx.cs :createTextFile()", FmtExec.ToString());
         }
 
         return strOutput.ToString();

@@ -617,6 +617,7 @@ public partial class SelsalixAuditLog : System.Web.UI.Page
                     // Enable export button
                     btnExcel.Enabled = true;
 
+                    lbl_newFormat.Text = "";
                     if (dsResult.Tables.Count > 0)
                     {
                         // A "Message" column in the first table means the procedure returned a

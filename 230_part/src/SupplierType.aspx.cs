@@ -172,6 +172,8 @@ public partial class SupplierType : System.Web.UI.Page
         grdSupplierType.CurrentPageIndex = 0;
         Session["supClassPgIndex"] = 0;
         grdSupplierType.DataBind();
+        Session["supClassPgIndex"] = grdSupplierType.CurrentPageIndex;
+        Session["supClassPgCount"] = grdSupplierType.PageCount;
         // GetFilterString stores the criteria in Session["SupplierTypeCriteria"] for the Excel export.
         objGen.GetFilterString(Name,Alias,"SupplierTypeCriteria");
         btnSelectedRecord.Visible = true;

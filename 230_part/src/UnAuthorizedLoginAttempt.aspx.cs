@@ -98,7 +98,7 @@ public partial class UnAuthorizedLoginAttempt : System.Web.UI.Page
                         }
 
                         strsql = "select row_number() over(order by UserName asc) as [SrNo], " +
-                            "UserName as [User Name], Password as [Password]," +
+                            "UserName as [User Name], '********' as [Password]," +
                             "REPLACE(CONVERT(CHAR(11),  LASTLOGINFAILTIME , 106),' ','-') + ' ' + LTRIM(RIGHT(CONVERT(CHAR(20), LASTLOGINFAILTIME, 22), 11)) as [Last Login Fail Time], " +
                             "IPAddress as [IP Address] from UnAuthorizedLoginAttempt where UserName = @UserName and" +
                             " Convert(Date,LASTLOGINFAILTIME,103) BETWEEN Convert(Date,@FromDate,103) and Convert(Date,@ToDate,103)";
@@ -109,7 +109,7 @@ public partial class UnAuthorizedLoginAttempt : System.Web.UI.Page
                         keyVal = keyVal + " " + lblSelectUser.Text + " " + ddlLoginUser.SelectedItem.Text;
                         UserId = ddlLoginUser.SelectedItem.Value;
                         strsql = "select row_number() over(order by UserName asc) as [SrNo], " +
-                             "UserName as [User Name], Password as [Password]," +
+                             "UserName as [User Name], '********' as [Password]," +
                              "REPLACE(CONVERT(CHAR(11),  LASTLOGINFAILTIME , 106),' ','-') + ' ' + LTRIM(RIGHT(CONVERT(CHAR(20), LASTLOGINFAILTIME, 22), 11)) as [Last Login Fail Time], " +
                              "IPAddress as [IP Address] from UnAuthorizedLoginAttempt where " +
                              " Convert(Date,LASTLOGINFAILTIME,103) BETWEEN Convert(Date,@FromDate,103) and Convert(Date,@ToDate,103)";
@@ -358,7 +358,7 @@ public partial class UnAuthorizedLoginAttempt : System.Web.UI.Page
 
     protected void dgLeftNav_Command(Object sender, CommandEventArgs e)
     {
-        dgReport.CurrentPageIndex = ((int)e.CommandArgument);
+        dgReport.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         ds = (DataSet)ViewState["UnAuthLogin"];
         Colno = ds.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;
@@ -367,7 +367,7 @@ public partial class UnAuthorizedLoginAttempt : System.Web.UI.Page
     }
     protected void dgCenterNav_Command(Object sender, CommandEventArgs e)
     {
-        dgReport.CurrentPageIndex = ((int)e.CommandArgument);
+        dgReport.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         ds = (DataSet)ViewState["UnAuthLogin"];
         Colno = ds.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;
@@ -376,7 +376,7 @@ public partial class UnAuthorizedLoginAttempt : System.Web.UI.Page
     }
     protected void dgRightNav_Command(Object sender, CommandEventArgs e)
     {
-        dgReport.CurrentPageIndex = ((int)e.CommandArgument);
+        dgReport.CurrentPageIndex = Convert.ToInt32(e.CommandArgument);
         ds = (DataSet)ViewState["UnAuthLogin"];
         Colno = ds.Tables[0].Columns.Count;
         Session["ColNo"] = Colno;

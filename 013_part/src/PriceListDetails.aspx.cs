@@ -501,6 +501,10 @@ public partial class PriceListDetails : System.Web.UI.Page
     {
         dtPriceListDetails = (DataTable)Session["dtPriceListDetails"];
         insertFlag = Convert.ToBoolean(Session["insertFlag"]);
+        if (e.Item.ItemType == ListItemType.Pager)
+        {
+            return;
+        }
         DataRow[] foundRows = dtPriceListDetails.Select("ID='" + e.Item.Cells[1].Text + "'");
 
         if (e.CommandName == "Delete")
@@ -795,6 +799,7 @@ public partial class PriceListDetails : System.Web.UI.Page
                             exp.WriteToLog("PriceListDetails.aspx.cs:In btnSave_Click Function:Update ", "Error in procedure prUpdateTransactionTableForPriceList while price list Update for deleted item " + dtPriceListDetailsDelete.Rows[i]["ItemName"].ToString() + ",transaction aborted.Query :" + query + ".Please check ERRORLOG table for more details.");
                             if (lblErrorMsg.Text == string.Empty)
                             {
+                                ItemRCMName = genObj.getLabelName("ITEM");
                                 lblErrorMsg.Text = "Error While Updating Transaction table for " + ItemRCMName.Substring(0, ItemRCMName.Length - 2) + " Name " + dtPriceListDetailsDelete.Rows[i]["ItemName"].ToString() + " ";
                             }
                             else

@@ -375,6 +375,10 @@ public partial class PriceListDetails : System.Web.UI.Page
     {
         dtPriceListDetails = (DataTable)Session["dtPriceListDetails"];
         insertFlag = Convert.ToBoolean(Session["insertFlag"]);
+        if (e.Item.ItemType == ListItemType.Pager)
+        {
+            return;
+        }
         DataRow[] dataRowSelect = dtPriceListDetails.Select("ID='" + e.Item.Cells[1].Text + "'");
         if (e.CommandName == "Delete")
         {

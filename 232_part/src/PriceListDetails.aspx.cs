@@ -222,6 +222,13 @@ public partial class PriceListDetails : System.Web.UI.Page
                     query = strPriceList + " from PriceListMaster,PriceListDetails,pitem where PriceListMaster.ID = PriceListDetails.PriceListID and " +
                             "PriceListDetails.ItemID = pitem.ItemID and PriceListMaster.ID ='" + PriceListID.Replace("'", "''") + "'";
                 }
+                else
+                {
+                    query = "select PriceListMaster.ID as PriceListID,PriceListMaster.PriceListDescription,PriceListMaster.Applicability," +
+                            "PriceListDetails.ItemID,Pitem.Item + '(' + Pitem.ItemAlias + ')' as ItemName,PriceListDetails.RatePerUnit" +
+                            " from PriceListMaster,PriceListDetails,pitem where PriceListMaster.ID = PriceListDetails.PriceListID and " +
+                            "PriceListDetails.ItemID = pitem.ItemID and PriceListMaster.ID ='" + PriceListID.Replace("'", "''") + "'";
+                }
                 dsPriceList = genObj.FillCombo(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "", query);
                 if (dsPriceList != null && dsPriceList.Tables[0].Rows.Count > 0)
                 {
@@ -412,6 +419,10 @@ public partial class PriceListDetails : System.Web.UI.Page
                 ClearData();
             }
         }
+        catch (FormatException)
+        {
+            lblErrorMsg.Text = "Please Enter Valid Numeric Rates.";
+        }
         catch (OdbcException ex)
         {
             exp.WriteToLog("PriceListDetails.aspx.cs:In btSaveDetails_Click() Function", ex.ToString());
@@ -436,6 +447,10 @@ public partial class PriceListDetails : System.Web.UI.Page
         // 5 is RatePerUnit.
         dtPriceListDetails = ((DataTable)Session["dtPriceListDetails"]);
         insertFlag = Convert.ToBoolean(Session["insertFlag"]);
+        if (e.Item.ItemType == ListItemType.Pager)
+        {
+            return;
+        }
         DataRow[] drrow = dtPriceListDetails.Select("ID='" + e.Item.Cells[1].Text.Replace("'", "''") + "'");
 
         if (e.CommandName == "Delete")
@@ -461,13 +476,16 @@ public partial class PriceListDetails : System.Web.UI.Page
                         {
                             oldValue = oldValue + "," + arrPriceListRate[i].ToString() + ":" + rows[0][arrPriceListRate[i].ToString()].ToString();
                         }
+                        dtPriceListDetailsDelete.Rows.Add(Convert.ToInt32(rows[0]["PriceListID"].ToString()), rows[0]["PriceListDescription"],
+                        rows[0]["ItemID"], rows[0]["ItemName"], rows[0]["RatePerUnit"]);
+                        dtPriceListDetailsChanges.Rows.Add(new object[] { 0, oldValue, "", "Delete" });
                     }
                     else
                     {
                         oldValue = "PriceListDescription:" + rows[0]["PriceListDescription"] + ",ItemID:" +
                                     rows[0]["ItemID"] + ",ItemName:" + rows[0]["ItemName"] + ",Rate Per Unit:" +
                                     rows[0]["RatePerUnit"] + ".";
-                        // Only this branch, with no extra rate columns, queues the row for the
+                        // This branch, with no extra rate columns, also queues the row for the
                         // transaction update and adds a Delete audit entry.
                         dtPriceListDetailsDelete.Rows.Add(Convert.ToInt32(rows[0]["PriceListID"].ToString()), rows[0]["PriceListDescription"],
                         rows[0]["ItemID"], rows[0]["ItemName"], Convert.ToDecimal(rows[0]["RatePerUnit"]));
@@ -595,9 +613,13 @@ public partial class PriceListDetails : System.Web.UI.Page
                 {
                     query = "Insert into PriceListDetails(PriceListID,ItemID,RatePerUnit,";
                     string inserValue = " values(" + MaxId + ",?,?";
-                    // arrInserCol is set only when rates are configured, so this path assumes the
-                    // PriceListRate setting is not empty.
-                    if (arrInserCol.Length > 0)
+                    // arrInserCol is set only when rates are configured. Without rates the
+                    // column list is closed after RatePerUnit.
+                    if (arrInserCol == null)
+                    {
+                        query = query.Remove(query.Length - 1, 1) + ")" + inserValue + ")";
+                    }
+                    else if (arrInserCol.Length > 0)
                     {
                         // Extra rate values go into the statement text as literals, and an empty
                         // cell is written as NULL. ItemID and RatePerUnit go in as positional ?
@@ -696,7 +718,11 @@ public partial class PriceListDetails : System.Web.UI.Page
                 {
                     query = "Insert into PriceListDetails(PriceListID,ItemID,RatePerUnit,";
                     string inserValue = " values(" + MaxId + ",?,?";
-                    if (arrInserCol.Length > 0)
+                    if (arrInserCol == null)
+                    {
+                        query = query.Remove(query.Length - 1, 1) + ")" + inserValue + ")";
+                    }
+                    else if (arrInserCol.Length > 0)
                     {
                         query = query + strPriceListRateName + ")";
                         for (int i = 0; i < arrInserCol.Length; i++)
@@ -747,6 +773,7 @@ public partial class PriceListDetails : System.Web.UI.Page
                             + dtPriceListDetailsDelete.Rows[i]["ItemName"].ToString() + ",transaction aborted.Query :" + query + ".Please check ERRORLOG table for more details.");
                             if (lblErrorMsg.Text == string.Empty)
                             {
+                                ItemRCMName = genObj.getLabelName("ITEM");
                                 // Failed item names pile up in one message, for example "Error
                                 // While Updating Transaction table for X Name A ,B ".
                                 lblErrorMsg.Text = "Error While Updating Transaction table for " + ItemRCMName.Substring(0, ItemRCMName.Length - 2) + " Name " +

@@ -555,6 +555,10 @@ namespace pridaTia
             }
             dtPriceListDetails = (DataTable)Session["dtPriceListDetails"];
             insertFlag = Convert.ToBoolean(Session["insertFlag"]);
+            if (e.Item.ItemType == ListItemType.Pager)
+            {
+                return;
+            }
 
             DataRow[] result = dtPriceListDetails.Select("ID='" + e.Item.Cells[1].Text + "'");
 
@@ -952,6 +956,7 @@ namespace pridaTia
                             if (ds != null && ds.Tables[0].Rows[0][0].ToString() == "0")
                             {
                                 exp.WriteToLog("PriceListDetails.aspx.cs:In btnSave_Click Function:Update ", "Error in procedure prUpdateTransactionTableForPriceList while price list Update for deleted item " + dtPriceListDetailsDelete.Rows[i]["ItemName"].ToString() + ",transaction aborted.Query :" + query + ".Please check ERRORLOG table for more details.");
+                                ItemRCMName = genObj.getLabelName("ITEM");
                                 if (lblErrorMsg.Text == string.Empty)
                                     lblErrorMsg.Text = "Error While Updating Transaction table for " + ItemRCMName.Substring(0, ItemRCMName.Length - 2) + " Name " + dtPriceListDetailsDelete.Rows[i]["ItemName"].ToString() + " ";
                                 else

@@ -44,8 +44,8 @@ namespace CLImport
                 connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
                 SqlConnectionString = ConfigurationSettings.AppSettings["SqlConnectionString"];
 
-                // The new connection replaces the conn field on each call, and every reader,
-                // update and insert below calls getPath() once or more.
+                // The new connection replaces the conn field on each call and is closed before
+                // getPath() returns; every reader, update and insert below calls it once or more.
                 conn = new OdbcConnection(connectionString);
                 conn.Open();
                 OdbcCommand cmd1 = new OdbcCommand();
@@ -58,6 +58,11 @@ namespace CLImport
             catch (Exception ex)
             {
                 logObj.WriteToLog("Exception(getPath()):", ex.ToString());
+            }
+            finally
+            {
+                if (conn != null)
+                    conn.Close();
             }
             return pathxml;
         }

@@ -40,6 +40,19 @@ public class Part191Tests
     }
 
     [Fact]
+    public async Task ATargetOfTwoRowsIsImportedWithBothFigures()
+    {
+        var (browser, file, name, dist) = await FilledTemplate("1");
+        string dist2 = NewId(), text = Encoding.UTF8.GetString(file).TrimEnd().Replace(",False,1,", ",False,0,");
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1)", dist2.PadLeft(15, '0'), "191 Dist " + dist2);
+        string second = text.Substring(text.LastIndexOf('\n') + 1).Replace("," + dist + ",", "," + dist2 + ",").Replace(",250,,", ",300,,");
+        file = Encoding.UTF8.GetBytes(text + "\r\n" + second + "\r\n");
+        Assert.Contains("CSV File is valid file.", await browser.PostFilesCheckedRadios("btnValidate", ("fupImportCSV", "targets.csv", file)));
+        Assert.Contains("CSV File Imported Succesfully.", await browser.PostFilesCheckedRadios("btnImportInsertCSV"));
+        Assert.Equal(550m, Convert.ToDecimal(Run("SELECT SUM(d.Target) FROM TargetDetails d JOIN TargetMaster m ON m.Id = d.TargetMasterId WHERE m.Name = @p0 AND d.EntityId IN (@p1, @p2)", name, dist.PadLeft(15, '0'), dist2.PadLeft(15, '0'))));
+    }
+
+    [Fact]
     public async Task ALevelOutsideOneToThreeIsRefusedAndNothingImported()
     {
         var (browser, file, name, _) = await FilledTemplate("5");

@@ -53,6 +53,18 @@ public class Part191Tests
     }
 
     [Fact]
+    public async Task ATargetsFilterOfTwoItemsIsSavedWithBothItemIds()
+    {
+        var (browser, file, name, _) = await FilledTemplate("1");
+        string item1 = NewId(), item2 = NewId();
+        foreach (var item in new[] { item1, item2 }) Run("INSERT INTO PItem (ItemId, Item) VALUES (@p0, @p1)", item.PadLeft(15, '0'), "191 Item " + item);
+        file = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(file).Replace(",250,,,,", ",250,ITEM," + item1 + ":" + item2 + ",,"));
+        Assert.Contains("CSV File is valid file.", await browser.PostFilesCheckedRadios("btnValidate", ("fupImportCSV", "targets.csv", file)));
+        Assert.Contains("CSV File Imported Succesfully.", await browser.PostFilesCheckedRadios("btnImportInsertCSV"));
+        Assert.Equal($"'{item1.PadLeft(15, '0')}','{item2.PadLeft(15, '0')}',", Run("SELECT f.EntityId FROM TargetFilterApplicability f JOIN TargetMaster m ON m.Id = f.TargetMasterId WHERE m.Name = @p0 AND f.ApplicableFor = 'ITEM'", name));
+    }
+
+    [Fact]
     public async Task ALevelOutsideOneToThreeIsRefusedAndNothingImported()
     {
         var (browser, file, name, _) = await FilledTemplate("5");

@@ -417,6 +417,7 @@ private void InitializeComponent()
                     cmd.CommandText = strQuery;
                     cmd.CommandTimeout = 0;
                     cmd.ExecuteNonQuery();
+                    if (dtClassification != null)
                     foreach (DataRow dr in dtClassification.Rows)
                     {
                         string strAssetClassification = dr["Id"].ToString();
@@ -898,9 +899,17 @@ private void InitializeComponent()
                 {
                     if (txtAssetSerialNo.Text != "")
                     {
-                        strQuery = "select count(AssetSerialNo) from AssetMaster where AssetSerialNo='" + SqlText(txtAssetSerialNo.Text.ToString()) + "'";
-                        int count = Convert.ToInt32(cmGen.ReturnScaler(strConn, strQuery));
-                        if (count > 1)
+                        strQuery = "select count(AssetSerialNo) from AssetMaster where AssetSerialNo=? and Id<>?";
+                        int count;
+                        using (OdbcConnection countConn = new OdbcConnection(strConn))
+                        using (OdbcCommand countCmd = new OdbcCommand(strQuery, countConn))
+                        {
+                            countCmd.Parameters.AddWithValue("@p1", txtAssetSerialNo.Text);
+                            countCmd.Parameters.AddWithValue("@p2", Request.QueryString["Id"]);
+                            countConn.Open();
+                            count = Convert.ToInt32(countCmd.ExecuteScalar());
+                        }
+                        if (count > 0)
                         {
                             lblErrorMsg.Text = "Asset Serial No is already present";
                             return retValue = false;

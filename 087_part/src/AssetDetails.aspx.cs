@@ -90,7 +90,7 @@ public class AssetDetails : System.Web.UI.Page
     string strSqlConn = string.Empty;
     OdbcCommand cm;
     int id;
-    static int maxAssetID;
+    int maxAssetID;
     string strAssetType = string.Empty;
     string strAssetManufacturer = string.Empty;
     string strAssetOwnerShip = string.Empty;
@@ -450,6 +450,7 @@ public class AssetDetails : System.Web.UI.Page
                     myCommand.ExecuteNonQuery();
 
                     //Inserting records into AssetDetails
+                    if (dtClassification != null)
                     foreach (DataRow dr in dtClassification.Rows)
                     {
                                 string sClassificationID = dr["Id"].ToString();
@@ -722,6 +723,7 @@ public class AssetDetails : System.Web.UI.Page
             }
             catch (Exception ex)
             {
+                if (Tr != null && Tr.Connection != null)
                 Tr.Rollback();
                 exp.WriteToLog("AssetDetails.aspx.cs :btnAdd_Click()", ex.ToString());
             }
@@ -927,6 +929,7 @@ public class AssetDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            if (Tr != null && Tr.Connection != null)
             Tr.Rollback();
             IsDeleted = false;
             lblErrorMsg.Style.Add("color", "red");
@@ -994,9 +997,16 @@ public class AssetDetails : System.Web.UI.Page
             //Check for Asset Serial No
             if (txtAssetSerialNo.Text != "")
             {
-                strQuery = "select count(AssetSerialNo) from AssetMaster where AssetSerialNo='" + EscapeSql(txtAssetSerialNo.Text.ToString()) + "'";
-                SerialCount = Convert.ToInt32(cmGen.ReturnScaler(strConn, strQuery));
-                if (SerialCount > 1)
+                strQuery = "select count(AssetSerialNo) from AssetMaster where AssetSerialNo=? and Id<>?";
+                using (OdbcConnection countConn = new OdbcConnection(strConn))
+                using (OdbcCommand countCmd = new OdbcCommand(strQuery, countConn))
+                {
+                    countCmd.Parameters.AddWithValue("@p1", txtAssetSerialNo.Text);
+                    countCmd.Parameters.AddWithValue("@p2", Request.QueryString["Id"]);
+                    countConn.Open();
+                    SerialCount = Convert.ToInt32(countCmd.ExecuteScalar());
+                }
+                if (SerialCount > 0)
                 {
                     lblErrorMsg.Text = "Asset Serial No is already present";
                     return flag = false;

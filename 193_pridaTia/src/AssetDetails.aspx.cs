@@ -129,7 +129,7 @@ namespace pridaTia
         }
 
         #region Events
-        private static int maxAssetID;
+        private int maxAssetID;
         OdbcConnection conUrl;
         OdbcCommand cmdUrl;
         private bool isAccessDenied;
@@ -547,6 +547,7 @@ namespace pridaTia
                         cm.CommandTimeout = 0;
                         cm.ExecuteNonQuery();
 
+                        if (dtClassification != null)
                         foreach (DataRow dr in dtClassification.Rows)
                         {
                             string SubGroupID = dr["Id"].ToString();
@@ -610,7 +611,7 @@ namespace pridaTia
                                 case "AssetBarCodeNo": value = txtAssetBarCode.Text.Trim(); break;
                                 case "IsActive": dbType = OdbcType.Bit; value = chkIsActive.Checked; break;
                                 case "AssetLifeSpan": dbType = OdbcType.Int;
-                                    value = Convert.ToInt32(txtAssetLifeSpan.Text); break;
+                                    value = txtAssetLifeSpan.Text.Trim() == "" ? (object)DBNull.Value : Convert.ToInt32(txtAssetLifeSpan.Text); break;
                                 case "DepreciationValue":
                                     if (decimal.TryParse(txtDepreciationValue.Text, out decimal depValue))
                                     {
@@ -809,6 +810,7 @@ namespace pridaTia
                 }
                 catch (Exception Ex)
                 {
+                    if (oTran != null && oTran.Connection != null)
                     oTran.Rollback();
                     exp.WriteToLog("AssetDetails.aspx.cs :btnAdd_Click()", Ex.ToString());
 
@@ -1061,6 +1063,7 @@ namespace pridaTia
             }
             catch (Exception Ex)
             {
+                if (oTran != null && oTran.Connection != null)
                 oTran.Rollback();
                 postedValue = false;
                 lblErrorMsg.Style.Add("color", "red");
@@ -1132,9 +1135,9 @@ namespace pridaTia
                 //UPDATE
                 if (txtAssetSerialNo.Text != "")
                 {
-                    strQuery = "select count(AssetSerialNo) from AssetMaster where AssetSerialNo=?";
-                    int count = GetCount(strQuery, txtAssetSerialNo.Text.ToString());
-                    if (count > 1)
+                    strQuery = "select count(AssetSerialNo) from AssetMaster where AssetSerialNo=? and Id<>?";
+                    int count = GetCount(strQuery, txtAssetSerialNo.Text.ToString(), Request.QueryString["id"]);
+                    if (count > 0)
                     {
                         lblErrorMsg.Text = "Asset Serial No is already present";
                         return chkValue = false;
@@ -1231,7 +1234,7 @@ namespace pridaTia
         #region Methods
 
 
-        private int GetCount(string query, string value)
+        private int GetCount(string query, string value, string id = null)
         {
             try
             {
@@ -1239,6 +1242,7 @@ namespace pridaTia
                 using (OdbcCommand countCmd = new OdbcCommand(query, countConn))
                 {
                     countCmd.Parameters.Add(new OdbcParameter("@p1", OdbcType.VarChar)).Value = value ?? "";
+                    if (id != null) countCmd.Parameters.Add(new OdbcParameter("@p2", OdbcType.VarChar)).Value = id;
                     countConn.Open();
                     return Convert.ToInt32(countCmd.ExecuteScalar());
                 }

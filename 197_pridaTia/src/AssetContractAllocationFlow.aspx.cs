@@ -187,6 +187,7 @@ namespace pridaTia
             cmdT.Parameters.AddWithValue("?", strLoginId);
             bool res;
             int i = cmdT.ExecuteNonQuery();
+            con.Close();
             if (i > 0)
             {
                 res = true;
@@ -690,6 +691,7 @@ namespace pridaTia
                         res = true;
                     }
                 }
+                con.Close();
 
                 if (res)
                 {

@@ -232,6 +232,8 @@ namespace pridaTia
             catch (Exception ex)
             {
                 exp.WriteToLog("Error in btnSave_Click", ex.Message);
+                lblMessage.Text = "Error while saving data";
+                lblMessage.Visible = true;
             }
         }
 
@@ -240,7 +242,7 @@ namespace pridaTia
             string connectionString = ConfigurationManager.AppSettings["ConnectionString"];
             string insertQuery = "INSERT INTO IMP_ValidationActionLog (LogId, Action, UserId, Remark, InsertDateTime) VALUES (?, ?, ?, ?, ?)";
             // The LoginId session value must be an integer string. Otherwise this throws before
-            // any row is saved, and the catch in btnSave_Click only logs it.
+            // any row is saved, and the catch in btnSave_Click logs it and shows the error.
             int userId = Convert.ToInt32(Session["LoginId"]);
 
             var actionMapping = new Dictionary<string, short>(StringComparer.OrdinalIgnoreCase)
@@ -272,7 +274,7 @@ namespace pridaTia
                 }
 
                 // Each row opens its own connection with no shared transaction. A failed insert is
-                // logged, the loop carries on, and earlier inserts stay saved.
+                // logged and rethrown, which stops the loop, and earlier inserts stay saved.
                 using (OdbcConnection conn = new OdbcConnection(connectionString))
                 {
                     using (OdbcCommand cmd = new OdbcCommand(insertQuery, conn))
@@ -291,6 +293,7 @@ namespace pridaTia
                         catch (Exception ex)
                         {
                             exp.WriteToLog("Error while saving data", ex.Message);
+                            throw;
                         }
                     }
                 }

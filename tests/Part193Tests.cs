@@ -12,7 +12,7 @@ public class Part193Tests
     static object Run(string sql, params object[] values) => Db.Positional(sql, values);
 
     // The admin on Asset Details with a new asset type (its classification mapped), maker, ownership, status and vendor.
-    static async Task<(Browser Browser, (string, string)[] Form)> NewAssetForm(string tag, string number)
+    static async Task<(Browser Browser, (string, string)[] Form)> NewAssetForm(string tag, string number, bool classify = true)
     {
         string type = NewId(), maker = NewId(), owner = NewId(), status = NewId(), vendor = NewId(), capacity = NewId();
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AssetType', @p4), (@p1, 'AssetManufacturer', @p5), (@p2, 'AssetOwnerShip', @p5), (@p3, 'AssetStatus', @p5);" +
@@ -21,11 +21,14 @@ public class Part193Tests
         var browser = await Browser.AdminOnScreen("10.000", "1870.000", "AssetDetails.aspx?id=");
         Assert.Contains($"<option value=\"{type}\">193 Rack {tag}</option>", browser.Html);
         // Choosing the type opens 069's AssetConfiguration popup, where its classification's value is given.
-        var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlAssetType"), ("ddlAssetType", type));
-        var (url, details) = (browser.Url, page);
-        await browser.Open($"AssetConfiguration.aspx?AssetTypeId={type}&AssetId=");
-        await browser.Post("ConfirmButton", ("txt0", "40"));
-        browser.Back(url, details);
+        if (classify)
+        {
+            var page = await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlAssetType"), ("ddlAssetType", type));
+            var (url, details) = (browser.Url, page);
+            await browser.Open($"AssetConfiguration.aspx?AssetTypeId={type}&AssetId=");
+            await browser.Post("ConfirmButton", ("txt0", "40"));
+            browser.Back(url, details);
+        }
         return (browser, new[] { ("txtAssetName", "193 Rack " + tag), ("txtAssetNo", number), ("txtAssetAlias", "193R"),
             ("txtAssetSerialNo", "193S" + tag), ("txtAssetBarCode", "193B" + tag), ("txtInvoiceNo", "193I" + tag), ("txtPurchasedValue", "2400"),
             ("txtPurchasedDate", "10-Feb-2026"), ("txtAssetLifeSpan", "8"), ("txtDepreciationValue", "12.5"), ("ddlAssetType", type),
@@ -51,5 +54,15 @@ public class Part193Tests
         var (browser, form) = await NewAssetForm(tag, "193D" + tag);
         Assert.Contains("Asset No is already present", await browser.Post("btnAdd", form));
         Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM AssetMaster WHERE AssetNo = @p0", "193D" + tag)));
+    }
+
+    // An asset added without opening its type's classification popup is saved all the same.
+    [Fact]
+    public async Task AnAssetAddedWithoutItsClassificationsIsSaved()
+    {
+        string tag = NewId().Substring(7);
+        var (browser, form) = await NewAssetForm(tag, "193W" + tag, classify: false);
+        Assert.Contains("window.close();", await browser.Post("btnAdd", form));
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM AssetMaster WHERE AssetNo = @p0", "193W" + tag)));
     }
 }

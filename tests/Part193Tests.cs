@@ -65,4 +65,19 @@ public class Part193Tests
         Assert.Contains("window.close();", await browser.Post("btnAdd", form));
         Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM AssetMaster WHERE AssetNo = @p0", "193W" + tag)));
     }
+
+    // Editing an asset, a serial number that another asset holds is refused, and the asset keeps its own.
+    [Fact]
+    public async Task AnotherAssetsSerialNumberIsRefusedOnUpdate()
+    {
+        string tag = NewId().Substring(7);
+        var (browser, form) = await NewAssetForm(tag, "193U" + tag);
+        Assert.Contains("window.close();", await browser.Post("btnAdd", form));
+        string id = Run("SELECT Id FROM AssetMaster WHERE AssetNo = @p0", "193U" + tag).ToString();
+        Run("INSERT INTO AssetMaster (Id, AssetNo, AssetName, AssetSerialNo) VALUES (@p0, @p1, '193 Other', @p2)", NewId(), "193O" + tag, "193T" + tag);
+        await browser.Open("AssetDetails.aspx?id=" + id);
+        var edited = Array.ConvertAll(form, f => f.Item1 == "txtAssetSerialNo" ? (f.Item1, "193T" + tag) : f);
+        Assert.Contains("Asset Serial No is already present", await browser.Post("btnAdd", edited));
+        Assert.Equal("193S" + tag, Run("SELECT AssetSerialNo FROM AssetMaster WHERE Id = @p0", id));
+    }
 }

@@ -80,4 +80,18 @@ public class Part193Tests
         Assert.Contains("Asset Serial No is already present", await browser.Post("btnAdd", edited));
         Assert.Equal("193S" + tag, Run("SELECT AssetSerialNo FROM AssetMaster WHERE Id = @p0", id));
     }
+
+    // Editing an asset with its life span left empty saves the other changes.
+    [Fact]
+    public async Task AnAssetEditedWithAnEmptyLifeSpanIsSaved()
+    {
+        string tag = NewId().Substring(7);
+        var (browser, form) = await NewAssetForm(tag, "193L" + tag);
+        Assert.Contains("window.close();", await browser.Post("btnAdd", form));
+        string id = Run("SELECT Id FROM AssetMaster WHERE AssetNo = @p0", "193L" + tag).ToString();
+        await browser.Open("AssetDetails.aspx?id=" + id);
+        var edited = Array.ConvertAll(form, f => f.Item1 == "txtAssetLifeSpan" ? (f.Item1, "") : f.Item1 == "txtAssetName" ? (f.Item1, "193 Shelf " + tag) : f);
+        await browser.Post("btnAdd", edited);
+        Assert.Equal("193 Shelf " + tag, Run("SELECT AssetName FROM AssetMaster WHERE Id = @p0", id));
+    }
 }

@@ -193,6 +193,22 @@ public class Part157Tests
         Assert.Equal("000000000000001", Run("SELECT QRCodeGeneratedById FROM AssetMaster WHERE Id = @I", ("@I", first)));
     }
 
+    // Two assets whose numbers share the text before a dot each get a label image of their own.
+    [Fact]
+    public async Task QRCodeGenerateGivesNumbersWithADotTheirOwnImages()
+    {
+        string first = Tag(), second = Tag();
+        foreach (var (id, n) in new[] { (first, "1"), (second, "2") })
+        {
+            WriteAsset(id, "157QD-" + first + "." + n);
+            Run("INSERT INTO AssetMaster (Id, AssetNo, AssetName) VALUES (@I, @N, @N)", ("@I", id), ("@N", "157QD-" + first + "." + n));
+        }
+        using var browser = await Browser.AdminOnMenu();
+        var page = await browser.Open($"QRCodeGenerate.aspx?&AssetId={first},{second}");
+        Assert.Contains("images/QRCodeImages/157QD-" + first + ".1.jpg", page);
+        Assert.Contains("images/QRCodeImages/157QD-" + first + ".2.jpg", page);
+    }
+
     // The stock and sales template is made (the item and area groups as its rows and columns) and downloaded; asking
     // for it before it is made is refused.
     [Fact]

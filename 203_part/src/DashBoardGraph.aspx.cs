@@ -234,7 +234,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                     TP.ID = "TabPanel" + i.ToString();
                     int TabIndex = TP.TabIndex;
                     intTabId = Convert.ToInt32(Dset.Tables[0].Rows[i][0]);
-                    dtTabDetails.Rows.Add(i, intTabId, strFilter, "select Graphid,GraphName,GraphExeStmt,GraphType,GraphSequence,TabName,TabSequence,DashboardGraphs.Filter,DisplayType,IsMonthInclude,URL,ApplicableUOM,isnull(IsUOMApplicable,'false') as IsUOMApplicable from UserWiseDashboardGraph,DashboardGraphs,DashboardGraphTabs where  UserWiseDashboardGraph.TabId=DashboardGraphTabs.id and UserWiseDashboardGraph.graphid=DashboardGraphs.id and isnull(isdefault,0)=0  and tabid=? and userid=? union all   select '','','','','',TabName,TabSequence,'','','',URL,'','' from UserWiseDashboardGraph,DashboardGraphTabs where   UserWiseDashboardGraph.TabId=DashboardGraphTabs.id  and isnull(isdefault,0)=0    and tabid=? and userid=? and url is not null and url <>'' order by GraphSequence");
+                    dtTabDetails.Rows.Add(TabContainer1.Tabs.Count, intTabId, strFilter, "select Graphid,GraphName,GraphExeStmt,GraphType,GraphSequence,TabName,TabSequence,DashboardGraphs.Filter,DisplayType,IsMonthInclude,URL,ApplicableUOM,isnull(IsUOMApplicable,'false') as IsUOMApplicable from UserWiseDashboardGraph,DashboardGraphs,DashboardGraphTabs where  UserWiseDashboardGraph.TabId=DashboardGraphTabs.id and UserWiseDashboardGraph.graphid=DashboardGraphs.id and isnull(isdefault,0)=0  and tabid=? and userid=? union all   select '','','','','',TabName,TabSequence,'','','',URL,'','' from UserWiseDashboardGraph,DashboardGraphTabs where   UserWiseDashboardGraph.TabId=DashboardGraphTabs.id  and isnull(isdefault,0)=0    and tabid=? and userid=? and url is not null and url <>'' order by GraphSequence");
                     if (Session["isFirstGraphLoaded"] != null)
                         isFirstGraphLoaded = (bool)Session["isFirstGraphLoaded"];
 
@@ -381,7 +381,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                                 {
                                                     for (int p = 0; p < dt.Rows.Count; p++)
                                                     {
-                                                        grandTotal = grandTotal + Convert.ToInt32(dt.Rows[p][strColName]);
+                                                        grandTotal = grandTotal + (int)Convert.ToDecimal(dt.Rows[p][strColName]);
                                                     }
                                                 }
 
@@ -1203,7 +1203,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
                 var stringTask = client.GetStringAsync(strGraphUrl);
-                string msg = await stringTask;
+                string msg = await stringTask.ConfigureAwait(false);
                 strGraphData = msg;
                 WriteToLog("getJsonData():Get Data ----  ", strGraphData);
             }
@@ -1719,6 +1719,8 @@ public partial class DashBoardGraph : System.Web.UI.Page
                         {
                             if (strJsonReturn.Replace("\"", "") != "[]")
                                 tblgraphs = JsonStringToDataTable(strJsonReturn);
+                            else
+                                tblgraphs = null;
                             if (strDisplayType.ToLower() == "graph")
                             {
                                 if (tblgraphs != null && tblgraphs.Rows[0][0].ToString().ToLower() != "data not found")
@@ -2202,7 +2204,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
 
             TabPanel tab;
             tab = TabContainer1.ActiveTab;
-            int tabIndex = (int)Session["SelectTabIndex"];
+            int tabIndex = Session["SelectTabIndex"] != null ? (int)Session["SelectTabIndex"] : TabContainer1.ActiveTabIndex;
             getSelectedTabPanelGraphs(tab, tabIndex, string.Empty, CheckFilterValues, strFromDate, strToDate, string.Empty);
         }
         catch (Exception ex)

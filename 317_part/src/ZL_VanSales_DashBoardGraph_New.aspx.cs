@@ -206,7 +206,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
                   tabPanel.ID = "TabPanel" + i;
                     //Selected Tabpanels will be stored in datatable query will fetch data as per TabId
                     intTabId = Convert.ToInt32(ds.Tables[0].Rows[i][0]);
-                    dtTabDetails.Rows.Add(i, intTabId, strFilter, "select Graphid,GraphName,GraphExeStmt,GraphType,GraphSequence,TabName,TabSequence,DashboardGraphs.Filter,DisplayType,IsMonthInclude,URL,ApplicableUOM,isnull(IsUOMApplicable,'false') as IsUOMApplicable from UserWiseDashboardGraph,DashboardGraphs,DashboardGraphTabs where  UserWiseDashboardGraph.TabId=DashboardGraphTabs.id and UserWiseDashboardGraph.graphid=DashboardGraphs.id and isnull(isdefault,0)=0  and tabid='" + intTabId + "' and userid='" + (string)Session["UserId"] + "' union all   select '','','','','',TabName,TabSequence,'','','',URL,'','' from UserWiseDashboardGraph,DashboardGraphTabs where   UserWiseDashboardGraph.TabId=DashboardGraphTabs.id  and isnull(isdefault,0)=0    and tabid='" + intTabId + "' and userid='" + (string)Session["UserId"] + "' and url is not null and url <>'' order by GraphSequence");
+                    dtTabDetails.Rows.Add(TabContainer1.Tabs.Count, intTabId, strFilter, "select Graphid,GraphName,GraphExeStmt,GraphType,GraphSequence,TabName,TabSequence,DashboardGraphs.Filter,DisplayType,IsMonthInclude,URL,ApplicableUOM,isnull(IsUOMApplicable,'false') as IsUOMApplicable from UserWiseDashboardGraph,DashboardGraphs,DashboardGraphTabs where  UserWiseDashboardGraph.TabId=DashboardGraphTabs.id and UserWiseDashboardGraph.graphid=DashboardGraphs.id and isnull(isdefault,0)=0  and tabid='" + intTabId + "' and userid='" + (string)Session["UserId"] + "' union all   select '','','','','',TabName,TabSequence,'','','',URL,'','' from UserWiseDashboardGraph,DashboardGraphTabs where   UserWiseDashboardGraph.TabId=DashboardGraphTabs.id  and isnull(isdefault,0)=0    and tabid='" + intTabId + "' and userid='" + (string)Session["UserId"] + "' and url is not null and url <>'' order by GraphSequence");
                   
                   if (Session["isFirstGraphLoaded"] != null)
                   {
@@ -1838,6 +1838,8 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                 //formatting with minimal changes
                                 dtJson = JsonStringToDataTable(strJsonReturn);
                             }                               
+                            else
+                                dtJson = null;
                             //check if the graph type is tabular or graph
                             if (strDisplayType.ToLower() == "graph")
                             {
@@ -2353,7 +2355,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
             //get tabpanel selected tabcontroller
             AjaxControlToolkit.TabPanel TabPanelSelected = TabContainer1.ActiveTab;
             //get the index of the selected Tabcontroller
-            int intActiveTabIndex = (int)Session["SelectTabIndex"];
+            int intActiveTabIndex = Session["SelectTabIndex"] != null ? (int)Session["SelectTabIndex"] : TabContainer1.ActiveTabIndex;
 
             getSelectedTabPanelGraphs(TabPanelSelected, intActiveTabIndex, "", finalFilterString, strFromDate,strToDate, "");    
        }

@@ -43,6 +43,34 @@ public class Part298Tests
         }
     }
 
+    // Two outlets' contracts each get an image of the same file name: the first contract's image stays its own.
+    [Fact]
+    public async Task ContractImagesOfTheSameNameKeepEachContractsOwnImage()
+    {
+        string first = NewId(), second = NewId(), asset = NewId(), tag = "P298 " + first.Substring(8);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AssetType', @p1)", asset, tag + " Cooler");
+        Run("INSERT INTO AssetTypeClassificationMapping (AssetTypeId, AssetClassificationId) VALUES (@p0, @p0)", asset);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4710.000", "ContractDetails.aspx");
+            foreach (var cust in new[] { first, second })
+            {
+                Run("INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1)", cust, tag + " Outlet " + cust);
+                await browser.Open("ContractDetails.aspx");
+                var values = new[] { ("txtUser", tag + " Outlet " + cust), ("hdfUserId", cust), ("ddlAssetType", asset), ("txtFromDate", "2031-04-01"), ("txtToDate", "2032-03-31") };
+                Assert.Contains("window.close()", await browser.PostFilesWithValues("btnAdd", values, ("fuImageUpload", "photo.jpg", System.Text.Encoding.ASCII.GetBytes("image of " + cust))));
+            }
+            string images = Convert.ToString(Scalar("SELECT Images FROM Contract WHERE CustomerId = @p0 AND AssetTypeId = @p1", first, asset)).Trim();
+            Assert.Equal("image of " + first, System.IO.File.ReadAllText(System.IO.Path.Combine(Browser.SiteFolder(), "Uploads", images)));
+        }
+        finally
+        {
+            Run("DELETE FROM Contract WHERE CustomerId IN (@p0, @p1)", first, second);
+            Run("DELETE FROM AssetTypeClassificationMapping WHERE AssetTypeId = @p0", asset);
+            Run("DELETE FROM SubGroupMaster WHERE Id = @p0", asset);
+        }
+    }
+
     [Fact]
     public async Task InsertOutletTargetChangesAddsAndTakesOutTheOutletsMonthlyTargets()
     {

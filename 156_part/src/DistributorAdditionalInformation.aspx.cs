@@ -129,8 +129,8 @@ public partial class DistributorAdditionalInformation : System.Web.UI.Page
             if (Request.QueryString["nID"] != "")
             {
                 query = "update dbo.DistributorAdditionalInformation set ClientID = '"
-                    + txtClientId.Text.Replace("'", "''") + "', WarehouseId='" + txtWareHouseId.Text.Replace("'", "''") + "', UserID = '" + txtLoginId.Text.Replace("'", "''") + "', Password='"
-                    + txtPass.Text.Replace("'", "''") + "' where DistributorId ='" + (Request.QueryString["nID"] ?? "").Replace("'", "''") + "'";
+                    + txtClientId.Text.Replace("'", "''") + "', WarehouseId='" + txtWareHouseId.Text.Replace("'", "''") + "', UserID = '" + txtLoginId.Text.Replace("'", "''") + "'"
+                    + (txtPass.Text != "" ? ", Password='" + txtPass.Text.Replace("'", "''") + "'" : "") + " where DistributorId ='" + (Request.QueryString["nID"] ?? "").Replace("'", "''") + "'";
 
                 genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], query);
             }

@@ -107,7 +107,7 @@ public partial class DistributorAdditionalInformation : System.Web.UI.Page
         {
             if (Request.QueryString["nID"] != "")
             {
-                query = "update dbo.DistributorAdditionalInformation set ClientID = '" + EscapeSql(txtClientId.Text) + "', WarehouseId='" + EscapeSql(txtWareHouseId.Text) + "', UserID = '" + EscapeSql(txtLoginId.Text) + "', Password='" + EscapeSql(txtPass.Text) + "' where DistributorId ='" + EscapeSql(Request.QueryString["nID"]) + "'";
+                query = "update dbo.DistributorAdditionalInformation set ClientID = '" + EscapeSql(txtClientId.Text) + "', WarehouseId='" + EscapeSql(txtWareHouseId.Text) + "', UserID = '" + EscapeSql(txtLoginId.Text) + "'" + (txtPass.Text != "" ? ", Password='" + EscapeSql(txtPass.Text) + "'" : "") + " where DistributorId ='" + EscapeSql(Request.QueryString["nID"]) + "'";
                 genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], query);
             }
         }

@@ -273,7 +273,7 @@ public partial class ExpandCollapseGrid : System.Web.UI.Page
             da.Fill(ds);
             if ((ds.Tables[0] == null || ds.Tables[0].Rows.Count == 0))
             {
-                Session["dsCustomerAnalysis"] = null;
+                Session["dsGetDistributorGroup"] = null;
                 gvCustomers.DataSource = null;
                 gvCustomers.DataBind();
             }

@@ -91,4 +91,24 @@ public class Part096Tests
         Assert.Contains("096 Franchise A " + divA, System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
         Assert.Contains("Record not found", await browser.Post("btnGo", ("ddlDistributor", dealer), ("txtFromDate", "01-Jan-2001"), ("txtToDate", "31-Jan-2001")));
     }
+
+    // A dealer's sale of this month is found; a search of January 2001 finds none and shows none of it.
+    [Fact]
+    public async Task DealerFranchiseValueSummaryShowsNoOldRowsWhenANewSearchFindsNone()
+    {
+        string dealer = NewId(), area = NewId(), item = NewId(), div = NewId();
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@Ar, '096 Area', @Ar);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@D, @DN, @D, @Ar, 1);" +
+            "INSERT INTO PItem (ItemId, Item, DivisionId, Division) VALUES (@I, '096 Item', @V, @VN);" +
+            "INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, CustomerId, ItemId, SaleQuantity, PriceToStockiest) VALUES (@D, '096-9', @T, '1', @I, 3, 11)",
+            ("@Ar", area), ("@D", dealer), ("@DN", "096 Dealer " + dealer), ("@I", item), ("@V", div), ("@VN", "096 Franchise " + div), ("@T", DateTime.Today));
+
+        using var browser = await LogIn();
+        await browser.Post("Btn-1960.000");
+        await browser.Open("DealerFranchiseValueSummary.aspx");
+        Assert.Contains(">33.00<", await browser.Post("btnGo", ("ddlDistributor", dealer)));
+        var page = await browser.Post("btnGo", ("ddlDistributor", dealer), ("txtFromDate", "01-Jan-2001"), ("txtToDate", "31-Jan-2001"));
+        Assert.Contains("Record not found", page);
+        Assert.DoesNotContain(">33.00<", page);
+    }
 }

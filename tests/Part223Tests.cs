@@ -56,4 +56,19 @@ public class Part223Tests
         await browser.Post("btnGo", ("txtName", "B" + tag));
         Assert.Contains($"223 B{tag} 00<", await browser.Post("btnSelectedRecord", ("txtName", "B" + tag)));
     }
+
+    // The last of three pages of one search, then a third of its users renamed: Refresh shows the last of two pages.
+    [Fact]
+    public async Task RefreshAfterTheResultsShrinkStaysWithinTheirPages()
+    {
+        string tag = Random.Shared.Next(1000000, 9999999).ToString();
+        for (int i = 0; i < 45; i++)
+            User($"223 C{tag} {i:00}", "", true);
+
+        using var browser = await Browser.AdminOnScreen("60.000", "4172.000", "UserMaster.aspx");
+        await browser.Post("btnGo", ("txtName", tag));
+        Assert.Contains($"223 C{tag} 44<", await browser.Post("nav", ("__EVENTTARGET", "dgCenterNav"), ("__EVENTARGUMENT", "LAST"), ("txtName", tag)));
+        Sql("UPDATE UserMaster SET Name = '223 Renamed' WHERE Name LIKE @p0 AND Name >= @p1", $"223 C{tag} %", $"223 C{tag} 30");
+        Assert.Contains($"223 C{tag} 29<", await browser.Post("btnSelectedRecord", ("txtName", tag)));
+    }
 }

@@ -162,6 +162,10 @@ namespace pridaTia
                                     {
                                         string data = csvRows[j];
                                         string[] lineData = data.Split(',');
+                                        if (lineData.Length < 2)
+                                        {
+                                            continue;
+                                        }
                                         if (odDataSet.Tables[0].Rows.Count > 0)
                                         {
                                             for (int i = 0; i < odDataSet.Tables[0].Rows.Count; i++)

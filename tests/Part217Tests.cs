@@ -41,6 +41,17 @@ public class Part217Tests
     }
 
     [Fact]
+    public async Task ABlankLineInTheFileDoesNotStopTheUpload()
+    {
+        string tag = NewId().TrimStart('0'), duplicate = Customer("Dup217b " + tag, 1), kept = Customer("Kept217b " + tag, 0);
+        using var browser = await Browser.AdminOnScreen("30.000", "3261.000", "DuplicateCustomerMapping.aspx");
+        var csv = Encoding.ASCII.GetBytes($"DuplicateCode,NewCode\r\n{duplicate.TrimStart('0')},{kept.TrimStart('0')}\r\n\r\n");
+        var page = await browser.PostFiles("btnUpload", ("fileUpload", "duplicates.csv", csv));
+        Assert.Contains("Upload and Updated Successfully", page);
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM PCustomer WHERE CustomerId = @Id AND IsActive = 1", ("@Id", kept))));
+    }
+
+    [Fact]
     public async Task AFileThatIsNoCsvIsRefused()
     {
         using var browser = await Browser.AdminOnScreen("30.000", "3261.000", "DuplicateCustomerMapping.aspx");

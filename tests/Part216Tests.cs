@@ -48,4 +48,32 @@ public class Part216Tests
                 "DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0; UPDATE Settings SET Name = @p1 WHERE Id = 'IMPORTERROR'", id, error);
         }
     }
+    // 302's Import One Distributor Differential reads a differential distributor's CSV sales file (SND_<ERPCode>_SALE.csv
+    // in PeriodRejectedDiff) through AltaTec's CSV reader: a blank line between its lines loses none of them.
+    [Fact]
+    public async Task ABlankLineInADifferentialSalesFileLosesNoLines()
+    {
+        string tag = NewId().Substring(7), area = NewId(), dist = NewId();
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES ('000000000000001', @p0)", area, "P216 Area " + tag);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, AreaId, IsActive) VALUES (@p0, @p1, @p2, @p3, 1); INSERT INTO DistributorMaster (Id) VALUES (@p0);" +
+            "INSERT INTO DistributorFileTypeSettings (DistributorId, IsDifferentialImport, FileSequence, FileType, FileExtension, DateFormat) VALUES (@p0, 1, 'SALE', 3, 20, 'dd/MMM/yyyy')", dist, "P216 Dist " + tag, "E" + tag, area);
+        string name = "SND_E" + tag + "_SALE.csv", file = Path.Combine(Browser.SiteFolder(), "PeriodRejectedDiff", name);
+        File.WriteAllText(file, "\"V1\",\"05/Jan/2025\",\"C1\",\"SOAP1\",\"12\",\"0\",\"\",\"\",\"1\",\"5\"\r\n\r\n" +
+            "\"V2\",\"05/Jan/2025\",\"C1\",\"OIL7\",\"3\",\"0\",\"\",\"\",\"1\",\"8\"\r\n");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4828.000", "ImportOneDistributorDifferential.aspx");
+            await browser.Post("btnImport", ("ddlDistributor", dist + "E" + tag));
+            Assert.Equal(2, Convert.ToInt32(Sql("SELECT COUNT(*) FROM UnlinkedSales WHERE DistributorId = @p0 AND VoucherNumber IN ('V1', 'V2')", dist)));
+        }
+        finally
+        {
+            File.Delete(file);
+            File.Delete(Path.Combine(Browser.SiteFolder(), "WholeFileBackup", name));
+            foreach (var f in Directory.GetFiles(Path.Combine(Browser.SiteFolder(), "Import", "BACKUPTXTPATH"), "IN_" + long.Parse(dist) + "_*")) File.Delete(f);
+            Sql("DELETE FROM DistributorFileTypeSettings WHERE DistributorId = @p0; DELETE FROM DistributorMaster WHERE Id = @p0; DELETE FROM UnlinkedSales WHERE DistributorId = @p0;" +
+                "DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0; DELETE FROM DistributorDeletePeriod WHERE DistributorId = @p0; DELETE FROM Sales WHERE DistributorId = @p0; DELETE FROM PDistributor WHERE DistributorId = @p0", dist);
+            Sql("DELETE FROM UserAreaMapping WHERE UserAreaId = @p0; DELETE FROM AreaParentList WHERE AreaId = @p0", area);
+        }
+    }
 }

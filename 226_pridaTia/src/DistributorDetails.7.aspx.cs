@@ -308,7 +308,7 @@ namespace pridaTia
                                     drNewCustomerRow[columnName] = strCustomerUserId;
                                     if (drPCustomer.Table.Columns.Contains("ERPCode"))
                                     {
-                                        drPCustomer["UserId"] = strCustomerUserId;
+                                        drPCustomer["ERPCode"] = strCustomerUserId;
                                     }
 
                                 }

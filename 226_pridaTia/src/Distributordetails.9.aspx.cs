@@ -374,7 +374,7 @@ namespace pridaTia
                                 if (drInsert.Table.Columns.Contains(dsChildTable.Tables[i].Columns[k].ColumnName) && !strColumnValue.Contains(dsChildTable.Tables[i].Columns[k].ColumnName))
                                 {
                                     strColumnValue = strColumnValue + dsChildTable.Tables[i].Columns[k].ColumnName + ",";
-                                    strColumnName = strColumnName + (String)(Session["UserId"]) + ",";
+                                    strColumnName = strColumnName + "'" + Convert.ToString(Session["UserId"]).Replace("'", "''") + "',";
                                 }
                             }
                             else if (Request.QueryString["Id"] == "" && dsChildTable.Tables[i].Columns[k].ColumnName.ToUpper() == "CREATEDBY")
@@ -384,7 +384,7 @@ namespace pridaTia
                                 if (drInsert.Table.Columns.Contains(dsChildTable.Tables[i].Columns[k].ColumnName) && !strColumnValue.Contains(dsChildTable.Tables[i].Columns[k].ColumnName))
                                 {
                                     strColumnValue = strColumnValue + dsChildTable.Tables[i].Columns[k].ColumnName + ",";
-                                    strColumnName = strColumnName + (String)(Session["UserId"]) + ",";
+                                    strColumnName = strColumnName + "'" + Convert.ToString(Session["UserId"]).Replace("'", "''") + "',";
                                 }
                             }
                             else if (Request.QueryString["Id"] == "" && dsChildTable.Tables[i].Columns[k].ColumnName.ToUpper() == "CREATEDDATE")
@@ -404,7 +404,7 @@ namespace pridaTia
                                 if (drInsert.Table.Columns.Contains(dsChildTable.Tables[i].Columns[k].ColumnName) && !strColumnValue.Contains(dsChildTable.Tables[i].Columns[k].ColumnName))
                                 {
                                     strColumnValue = strColumnValue + dsChildTable.Tables[i].Columns[k].ColumnName + ",";
-                                    strColumnName = strColumnName + (String)(Session["UserId"]) + ",";
+                                    strColumnName = strColumnName + "'" + Convert.ToString(Session["UserId"]).Replace("'", "''") + "',";
                                 }
                             }
                             else if (Request.QueryString["Id"] != "" && dsChildTable.Tables[i].Columns[k].ColumnName.ToUpper() == "DELETEDDATE")
@@ -488,10 +488,8 @@ namespace pridaTia
                             if (dsChildTable.Tables[i].TableName.ToUpper().Contains("DETAILS"))
                             {
                                 strQuery = "select count(*) from " + QuoteTableName(dsChildTable.Tables[i].TableName) + " where Itemid = ? and groupid = ?";
-                                OdbcConnection conCount = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                                odbcCmd = new OdbcCommand(strQuery, conCount);
+                                odbcCmd = new OdbcCommand(strQuery, dmlTran.Connection, dmlTran);
                                 odbcCmd.CommandTimeout = 0;
-                                conCount.Open();
                                 odbcCmd.Parameters.Add(new OdbcParameter("Itemid", OdbcType.VarChar)).Value = strItemMasterId;
                                 odbcCmd.Parameters.Add(new OdbcParameter("groupid", OdbcType.VarChar)).Value = dsChildTable.Tables[i].Rows[j]["GroupId"].ToString();
                                 Object ob = odbcCmd.ExecuteScalar();
@@ -503,10 +501,8 @@ namespace pridaTia
                             else if (dsChildTable.Tables[i].TableName.ToUpper().Contains("ITEMBPC"))
                             {
                                 strQuery = "select count(*) from " + QuoteTableName(dsChildTable.Tables[i].TableName) + " where Itemid = ? and LevelId = ?";
-                                OdbcConnection conCount = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                                odbcCmd = new OdbcCommand(strQuery, conCount);
+                                odbcCmd = new OdbcCommand(strQuery, dmlTran.Connection, dmlTran);
                                 odbcCmd.CommandTimeout = 0;
-                                conCount.Open();
                                 odbcCmd.Parameters.Add(new OdbcParameter("Itemid", OdbcType.VarChar)).Value = strItemMasterId;
                                 odbcCmd.Parameters.Add(new OdbcParameter("LevelId", OdbcType.VarChar)).Value = dsChildTable.Tables[i].Rows[j]["LevelId"].ToString();
                                 Object ob = odbcCmd.ExecuteScalar();

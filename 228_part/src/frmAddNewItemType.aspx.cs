@@ -33,8 +33,7 @@ public partial class frmAddNewItemType : System.Web.UI.Page
     AreaTree areaObj = new AreaTree();
 
     /// <summary>
-    /// A missing ID query value is null, not empty, so it also takes the load path; with an empty
-    /// ID the form opens in add mode.
+    /// With an empty or missing ID the form opens in add mode.
     /// </summary>
     private void Page_Load(object sender, System.EventArgs e)
     {
@@ -43,7 +42,7 @@ public partial class frmAddNewItemType : System.Web.UI.Page
 
         connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
 
-        if (!IsPostBack && Id != "")
+        if (!IsPostBack && !string.IsNullOrEmpty(Id))
         {
             reader = itemType.GetBrandName(connectionString, Group, Id);
             try
@@ -98,7 +97,7 @@ public partial class frmAddNewItemType : System.Web.UI.Page
             // or nothing is saved and the window stays open.
             if (txtName.Text.Trim() != "" & txtAlias.Text.Trim() != "")
             {
-                if (Id != "")
+                if (!string.IsNullOrEmpty(Id))
                 {
                     Session["ErrorPosition"] = "Before Edit()";
                     areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],

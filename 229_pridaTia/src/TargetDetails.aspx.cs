@@ -807,7 +807,7 @@ namespace pridaTia
                 }
 
                 OdbcDataReader dr = null;
-
+                bool nameExists = false;
 
                 if (status == '1')
                 {
@@ -834,10 +834,12 @@ namespace pridaTia
 
                     myConnection.Open();
                     dr = cmd.ExecuteReader();
+                    nameExists = dr.HasRows;
                 }
                 catch (Exception e1)
                 {
                     exp.WriteToLog("TargetDetails.aspx.cs  ", e1.ToString());
+                    throw;
                 }
                 finally
                 {
@@ -873,7 +875,7 @@ namespace pridaTia
                 {
                     strOutputColumns = strOutputColumns + this.FindControlIdByName(colArray[x]) + ",";
                 }
-                if (dr.HasRows)
+                if (nameExists)
                 {
                     this.errLabel.Text = "ERPCode Already Exist";
                 }
@@ -1139,6 +1141,7 @@ namespace pridaTia
                     catch (Exception e1)
                     {
                         exp.WriteToLog("TargetDetails.aspx.cs  ", e1.ToString());
+                        throw;
                     }
                     if (Session["dgTargetDetails"] != null)
                     {

@@ -24,4 +24,17 @@ public class Part227Tests
         Assert.Contains($"value=\"{today}\" name=\"txtToDate\"", page);
         Assert.Matches("<select name=\"ddlDistributorId\" id=\"ddlDistributorId\">\\s*<option selected=\"selected\"", page);
     }
+
+    [Fact]
+    public async Task GoKeepsTheChosenDistributorAndTheDatesTyped()
+    {
+        string first = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), dist = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
+        // Another distributor that comes before it by name, so that the list's first is not the one chosen.
+        Run("INSERT INTO PDistributor (DistributorId, Distributor) VALUES (@p0, @p1), (@p2, @p3)", first, "P227 A " + first, dist, "P227 Go " + dist);
+        using var browser = await Browser.AdminOnScreen("45.000", "4210.000", "DistributorOrder.aspx");
+        var page = await browser.Post("btnGo", ("ddlDistributorId", dist), ("txtFromDate", "01-Jan-2020"), ("txtToDate", "31-Jan-2020"));
+        Assert.Contains($"<option selected=\"selected\" value=\"{dist}\">", page);
+        Assert.Contains("value=\"01-Jan-2020\" name=\"txtFromDate\"", page);
+        Assert.Contains("value=\"31-Jan-2020\" name=\"txtToDate\"", page);
+    }
 }

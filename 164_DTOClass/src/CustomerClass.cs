@@ -541,25 +541,25 @@ public class CustomerClass
 
                 if (strRoute == "")
                 {
-                    SQLString = cmGen.ReturnScaler(ConnectionString, "SELECT count(*) FROM ROUTEMASTER");
-                    if (SQLString != null || SQLString != "")
+                    SQLString = cmGen.ReturnScaler(ConnectionString, "SELECT count(*) FROM ROUTEMASTER WHERE Name ='N/A'");
+                    if (SQLString != null && SQLString != "")
                     {
                         int cnt = int.Parse(SQLString.ToString());
-                        if (cnt >= 0)
+                        if (cnt == 0)
                         {
                             SQLString = "Insert Into RouteMaster Values ('N/A','N/A','true')";
                             myCommand.CommandText = SQLString;
                             myCommand.ExecuteNonQuery();
-
-                            SQLString = cmGen.ReturnScaler(ConnectionString, "SELECT Id FROM ROUTEMASTER WHERE Name ='N/A'");
-                            if (SQLString != null || SQLString != "")
-                            {
-                                strRoute = SQLString.ToString();
-                            }
-
-                            SQLString = "Insert Into Settings Values ('UNKROUTE'," + strRoute + ")";
-                            cmGen.ExecuteSQLStmt(ConnectionString, SQLString);
                         }
+
+                        SQLString = cmGen.ReturnScaler(ConnectionString, "SELECT Id FROM ROUTEMASTER WHERE Name ='N/A'");
+                        if (SQLString != null && SQLString != "")
+                        {
+                            strRoute = SQLString.ToString();
+                        }
+
+                        SQLString = "Insert Into Settings Values ('UNKROUTE'," + strRoute + ")";
+                        cmGen.ExecuteSQLStmt(ConnectionString, SQLString);
                     }
                 }
             }

@@ -31,7 +31,7 @@ namespace pridaTia
             myconn.Open();
             sqry = "Select count(*) from PCustomer where CustomerId= ?";
             OdbcCommand cmd7 = new OdbcCommand(sqry, myconn);
-            cmd7.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = Request.QueryString["Id"].ToString();
+            cmd7.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (Request.QueryString["Id"] ?? "");
             cmd7.CommandTimeout = 0;
             object o1 = cmd7.ExecuteScalar();
             string strDataExists = "";
@@ -660,22 +660,21 @@ namespace pridaTia
                                     }
                                     if (tRouteId == "")
                                     {
-                                        tUnknownRouteId = cmGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "SELECT count(*) FROM ROUTEMASTER");
-                                        if (tUnknownRouteId != null || tUnknownRouteId != "")
+                                        tUnknownRouteId = cmGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "SELECT count(*) FROM ROUTEMASTER WHERE Name ='N/A'");
+                                        if (tUnknownRouteId != null && tUnknownRouteId != "")
                                         {
-                                            if (Int32.Parse(tUnknownRouteId.ToString()) >= 0)
+                                            if (Int32.Parse(tUnknownRouteId.ToString()) == 0)
                                             {
                                                 sqry = "Insert Into RouteMaster Values ('N/A','N/A','true')";
                                                 cmGen.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], sqry);
-
-                                                tUnknownRouteId = cmGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "SELECT Id FROM ROUTEMASTER WHERE Name ='N/A'");
-                                                if (tUnknownRouteId != null || tUnknownRouteId != "")
-                                                {
-                                                    tRouteId = tUnknownRouteId.ToString();
-                                                }
-                                                sqry = "Insert Into Settings Values ('UNKROUTE'," + tRouteId + ")";
-                                                cmGen.ExecuteSQLStmt(ConfigurationManager.AppSettings["ConnectionString"], sqry);
                                             }
+                                            tUnknownRouteId = cmGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "SELECT Id FROM ROUTEMASTER WHERE Name ='N/A'");
+                                            if (tUnknownRouteId != null && tUnknownRouteId != "")
+                                            {
+                                                tRouteId = tUnknownRouteId.ToString();
+                                            }
+                                            sqry = "Insert Into Settings Values ('UNKROUTE'," + tRouteId + ")";
+                                            cmGen.ExecuteSQLStmt(ConfigurationManager.AppSettings["ConnectionString"], sqry);
                                         }
                                     }
 
@@ -692,7 +691,7 @@ namespace pridaTia
                                     }
 
                                     sqry = "SELECT NAME FROM ROUTEMASTER WHERE ID= ?";
-                                    cmd6 = new OdbcCommand(sqry, myconn);
+                                    cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                     cmd6.CommandTimeout = 0;
                                     cmd6.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = tRouteId;
                                     o1 = cmd6.ExecuteScalar();
@@ -776,21 +775,21 @@ namespace pridaTia
                                     if (dsMain.Tables[i].TableName.ToUpper() == "USERREPORTINGAREA" || dsMain.Tables[i].TableName.ToUpper() == "ORGANIZATIONTREE")
                                     {
                                         sqry = getQueryCount(dsMain.Tables[i].TableName);
-                                        cmd6 = new OdbcCommand(sqry, myconn);
+                                        cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                         cmd6.CommandTimeout = 0;
                                         cmd6.Parameters.Add(new OdbcParameter("userid", OdbcType.VarChar)).Value = tUserId;
                                     }
                                     else if (dsMain.Tables[i].TableName.ToUpper() == "ROUTEOUTLETMASTER")
                                     {
                                         sqry = getQuery(dsMain.Tables[i].TableName);
-                                        cmd6 = new OdbcCommand(sqry, myconn);
+                                        cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                         cmd6.CommandTimeout = 0;
                                         cmd6.Parameters.Add(new OdbcParameter("outletid", OdbcType.VarChar)).Value = (Request.QueryString["Id"].ToString());
                                     }
                                     else
                                     {
                                         sqry = getCountStarQry(dsMain.Tables[i].TableName);
-                                        cmd6 = new OdbcCommand(sqry, myconn);
+                                        cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                         cmd6.CommandTimeout = 0;
                                         cmd6.Parameters.Add(new OdbcParameter("customerid", OdbcType.VarChar)).Value = (Request.QueryString["Id"].ToString());
                                         cmd6.Parameters.Add(new OdbcParameter("groupid", OdbcType.VarChar)).Value = dsMain.Tables[i].Rows[j]["GroupId"].ToString();
@@ -806,7 +805,7 @@ namespace pridaTia
                                         if (strColumnNames != "")
                                         {
                                             sqry = getUpdQuery(dsMain.Tables[i].TableName, strColumnNames, strColumnValues);
-                                            cmd6 = new OdbcCommand(sqry, myconn);
+                                            cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                             cmd6.CommandTimeout = 0;
                                           }
                                     }
@@ -815,21 +814,21 @@ namespace pridaTia
                                         if (dsMain.Tables[i].TableName.ToUpper() == "USERREPORTINGAREA" || dsMain.Tables[i].TableName.ToUpper() == "ORGANIZATIONTREE")
                                         {
                                             sqry = getqueryUser(dsMain.Tables[i].TableName, strValues);
-                                            cmd6 = new OdbcCommand(sqry, myconn);
+                                            cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                             cmd6.CommandTimeout = 0;
                                             cmd6.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (Request.QueryString["Id"].ToString());
                                        }
                                         else if (dsMain.Tables[i].TableName.ToUpper() == "ROUTEOUTLETMASTER")
                                         {
                                             sqry = getUpdqryOutlet(dsMain.Tables[i].TableName, strValues);
-                                            cmd6 = new OdbcCommand(sqry, myconn);
+                                            cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                             cmd6.CommandTimeout = 0;
                                             cmd6.Parameters.Add(new OdbcParameter("outletid", OdbcType.VarChar)).Value = (Request.QueryString["Id"].ToString());
                                         }
                                         else
                                         {
                                             sqry = getUpdQuerygroupid(dsMain.Tables[i].TableName, strValues);
-                                            cmd6 = new OdbcCommand(sqry, myconn);
+                                            cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                             cmd6.CommandTimeout = 0;
                                             cmd6.Parameters.Add(new OdbcParameter("CustomerId", OdbcType.VarChar)).Value = (Request.QueryString["Id"].ToString());
                                             cmd6.Parameters.Add(new OdbcParameter("groupid", OdbcType.VarChar)).Value = dsMain.Tables[i].Rows[j]["GroupId"].ToString();
@@ -841,14 +840,14 @@ namespace pridaTia
                                     if (dsMain.Tables[i].TableName.ToUpper() == "USERMASTER")
                                     {
                                         sqry = getUpdQryId(dsMain.Tables[i].TableName, strValues);
-                                        cmd6 = new OdbcCommand(sqry, myconn);
+                                        cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                         cmd6.CommandTimeout = 0;
                                         cmd6.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = tUserId;
                                     }
                                     else
                                     {
                                         sqry = getUpdQryId(dsMain.Tables[i].TableName, strValues);
-                                        cmd6 = new OdbcCommand(sqry, myconn);
+                                        cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                         cmd6.CommandTimeout = 0;
                                         cmd6.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = (Request.QueryString["Id"].ToString());
                                     }
@@ -859,7 +858,7 @@ namespace pridaTia
                                 if (strColumnNames != "")
                                 {
                                     sqry = getInsertQuery(dsMain.Tables[i].TableName, strColumnNames, strColumnValues);
-                                    cmd6 = new OdbcCommand(sqry, myconn);
+                                    cmd6 = new OdbcCommand(sqry, con, DbTrans);
                                     cmd6.CommandTimeout = 0;
                                  }
                             }
@@ -885,6 +884,7 @@ namespace pridaTia
                         }
                     }
                     DbTrans.Commit();
+                    DbTrans = null;
                     if (con.State == ConnectionState.Open)
                     {
                         con.Close();
@@ -1035,6 +1035,11 @@ namespace pridaTia
                 }
 
                 lblErrorMsg.Text = "Error while updating data,please contact admin.";
+            }
+            finally
+            {
+                con.Close();
+                myconn.Close();
             }
             return returnSuccess;
         }

@@ -1459,7 +1459,7 @@ public class CustomerDetails : System.Web.UI.Page
         string strGroupFirst = string.Empty;
         string strValue = string.Empty;
 
-        strSQL = "Select count(*) from PCustomer where CustomerId='" + SqlLiteral(Request.QueryString["Id"].ToString()) + "'";
+        strSQL = "Select count(*) from PCustomer where CustomerId='" + SqlLiteral(Request.QueryString["Id"] ?? "") + "'";
         string status = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSQL);
 
         OdbcConnection dataObj = new OdbcConnection();
@@ -1951,24 +1951,23 @@ public class CustomerDetails : System.Web.UI.Page
                                 }
                                 if (strRouteId == "")
                                 {
-                                    strValCount = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT count(*) FROM ROUTEMASTER");
+                                    strValCount = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT count(*) FROM ROUTEMASTER WHERE Name ='N/A'");
                                     if (strValCount != null && strValCount != "")
                                     {
                                         int count = int.Parse(strValCount.ToString());
-                                        if (count >= 0)                                        
+                                        if (count == 0)
                                         {
                                             strSQL = "Insert Into RouteMaster Values ('N/A','N/A','true')";
                                             cmGen.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strSQL);
-
-                                            strValCount = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Id FROM ROUTEMASTER WHERE Name ='N/A'");
-
-                                            if (strValCount != null && strValCount != "")
-                                            {
-                                                strRouteId = strValCount.ToString();
-                                            }
-                                            strSQL = "Insert Into Settings Values ('UNKROUTE'," + strRouteId + ")";
-                                            cmGen.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strSQL);
                                         }
+                                        strValCount = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "SELECT Id FROM ROUTEMASTER WHERE Name ='N/A'");
+
+                                        if (strValCount != null && strValCount != "")
+                                        {
+                                            strRouteId = strValCount.ToString();
+                                        }
+                                        strSQL = "Insert Into Settings Values ('UNKROUTE'," + strRouteId + ")";
+                                        cmGen.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strSQL);
                                     }
                                 }
                                 strColumnNames = strColumnNames + dsPrimaryColumnDetails.Tables[k].Columns[m].ColumnName + ",OutletId,";
@@ -2137,6 +2136,7 @@ public class CustomerDetails : System.Web.UI.Page
                     }
                 }
                 myTrans.Commit();
+                myTrans = null;
 
                 if (dataObj.State == ConnectionState.Open)
                 {

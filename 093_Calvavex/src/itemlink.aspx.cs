@@ -1630,7 +1630,7 @@ namespace Calvavex
                         if (!Convert.IsDBNull(dr1[k]))
                         {
                             Session["ErrorPosition"] = "Else part : Before Append";
-                            sb.Append("\"" + dr1[k].ToString() + "\"");
+                            sb.Append("\"" + dr1[k].ToString().Replace("\"", "\"\"") + "\"");
                             dr1[k].ToString();
                             Session["ErrorPosition"] = "Else part : Before Append";
                         }

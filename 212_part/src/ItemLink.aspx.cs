@@ -1631,6 +1631,10 @@ public partial class ItemLink : System.Web.UI.Page
             }
 
             DataSet dsItemLink = (DataSet)Session["dsItemLink"];
+            if (dsItemLink == null)
+            {
+                return;
+            }
 
             // Create a copy of the dataset for the export
             DataSet dsExcelExport = dsItemLink.Copy();
@@ -2404,7 +2408,7 @@ public partial class ItemLink : System.Web.UI.Page
                         if (!Convert.IsDBNull(dr[i]))
                         {
                             Session["ErrorPosition"] = "Else part : Before Append";
-                            StringBuilder Sb = sb.Append(("\"" + dr[i].ToString() + "\""));
+                            StringBuilder Sb = sb.Append(("\"" + dr[i].ToString().Replace("\"", "\"\"") + "\""));
                             dr[i].ToString();
                             Session["ErrorPosition"] = "Else part : Before Append";
                         }

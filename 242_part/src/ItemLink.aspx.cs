@@ -963,7 +963,7 @@ public partial class ItemLink : System.Web.UI.Page
                         if (!Convert.IsDBNull(dr[j]))
                         {
                             Session["ErrorPosition"] = "Else part : Before Append";
-                            str.Append("\"" + dr[j].ToString() + "\"");
+                            str.Append("\"" + dr[j].ToString().Replace("\"", "\"\"") + "\"");
                             String nfNum = dr[j].ToString();
                             Session["ErrorPosition"] = "Else part : Before Append";
                         }

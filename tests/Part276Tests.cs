@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -41,6 +42,30 @@ public class Part276Tests
         {
             Run("DELETE FROM PriceListDetails WHERE PriceListID IN (SELECT ID FROM PriceListMaster WHERE PriceListDescription IN (@p0, @p1));" +
                 " DELETE FROM PriceListMaster WHERE PriceListDescription IN (@p0, @p1); DELETE FROM PItem WHERE ItemId = @p2", description, "276 Large " + item, item);
+        }
+    }
+
+    [Fact]
+    public async Task AListOfElevenItemsTurnsToItsSecondPage()
+    {
+        string tag = NewId();
+        int id = Random.Shared.Next(40000, 1000000000);
+        Run("INSERT INTO PriceListMaster (ID, PriceListDescription, Applicability, Sequence) VALUES (@p0, @p1, '3', 1)", id, "276 Paged " + tag);
+        for (int i = 1; i <= 11; i++)
+            Run("INSERT INTO PItem (ItemId, Item, ItemAlias, IsActive) VALUES (@p0, @p1, 'P276', 1); INSERT INTO PriceListDetails (PriceListID, ItemID, RatePerUnit) VALUES (@p2, @p0, @p3)",
+                tag.Substring(0, 13) + i.ToString("00"), $"276 Paged {i} {tag}", id, i);
+        try
+        {
+            using var browser = await Browser.AdminOnMenu();
+            // The grid shows ten items a page; its pager's next-page link.
+            var page = await browser.Open("PriceListDetails.aspx?ID=" + id);
+            Assert.DoesNotContain($"276 Paged 11 {tag}", page);
+            var next = Regex.Match(page, "__doPostBack\\(&#39;(dgPriceListDetails[^&]*)&#39;,&#39;&#39;\\)\">&gt;<").Groups[1].Value;
+            Assert.Contains($"276 Paged 11 {tag}(P276)", await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", next)));
+        }
+        finally
+        {
+            Run("DELETE FROM PriceListDetails WHERE PriceListID = @p0; DELETE FROM PriceListMaster WHERE ID = @p0; DELETE FROM PItem WHERE Item LIKE @p1", id, "276 Paged % " + tag);
         }
     }
 }

@@ -340,6 +340,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                         {
                             strInvoiceView = strInvoiceView + "'" + rdr1111["id"].ToString() + "',";
                         }
+                        rdr1111.Close();
                         strInvArr = strInvoiceView.Split(new Char[] { ',' });
                         int resultsCnt = 0;
                         rowNo = 6;
@@ -409,6 +410,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                 //Increment Row By 1 because Save Records in each Row
                                 rowNo = rowNo + 1;
                             }
+                            rdr.Close();
 
                             strCmd = "select itemmaster.Id as Id, itemmaster.alias as alias, itemmaster.name as name, orderreceiveddetails.qty as orderedQty, orderplaceddetails.qty as Placedqty," +
                                         " orderplaceddetails.qty  as pending, orderplacedmaster.id as placedid from itemmaster,orderreceiveddetails,orderplaceddetails,orderreceivedmaster,orderplacedmaster where  orderplacedmaster.orderreceivedid=orderreceivedmaster.id and orderreceiveddetails.itemid=orderplaceddetails.itemid and orderplaceddetails.itemid=itemmaster.id" +
@@ -471,6 +473,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                 //Increment Row By 1 because Save Records in each Row
                                 rowNo = rowNo + 1;
                             }
+                            rdr.Close();
                         }
                         range = (Excel.Range)excelWorkSheet1.get_Range("B3", "B3");
                         range.Locked = true;
@@ -580,6 +583,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                         {
                             strInvoiceView = strInvoiceView + "'" + rdr11["id"].ToString() + "',";
                         }
+                        rdr11.Close();
                         strInvArr = strInvoiceView.Split(new Char[] { ',' });
 
                         int resultsCnt = 0;
@@ -650,6 +654,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                 //Increment Row By 1 because Save Records in each Row
                                 rowNo = rowNo + 1;
                             }
+                            rdr.Close();
 
                             strCmd = "select itemmaster.Id as Id, itemmaster.alias as alias, itemmaster.name as name, orderreceiveddetails.qty as orderedQty, orderplaceddetails.qty as Placedqty," +
                                         " orderplaceddetails.qty  as pending, orderplacedmaster.id as placedid from itemmaster,orderreceiveddetails,orderplaceddetails,orderreceivedmaster,orderplacedmaster where" +
@@ -714,6 +719,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                 //Increment Row By 1 because Save Records in each Row
                                 rowNo = rowNo + 1;
                             }
+                            rdr.Close();
                         }
 
                         range = (Excel.Range)excelWorkSheet1.get_Range("B3", "B3");
@@ -825,7 +831,9 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                 }
                 catch (Exception ex)
                 {
-                    ex.Message.ToString();
+                    exp.WriteToLog("OrderDispatchExcel, btnCreateExcel_Click", ex.Message);
+                    lblMsg.Text = "Error while creating Excel Sheet";
+                    return;
                 }
                 finally
                 {
@@ -883,6 +891,11 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
         string strFilePath = Server.MapPath("ManualExcelSheet") + "\\" + strPath;
         try
         {
+            if (!System.IO.Path.GetExtension(strPath).StartsWith(".xls"))
+            {
+                lblMsg.Text = "Select an Excel (.xls) file";
+                return;
+            }
             FileUpload1.PostedFile.SaveAs(strFilePath);
 
             OleDbConnection Excel_OLEDB_Connection = new OleDbConnection();
@@ -968,6 +981,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
 
                             if (!rdr1.Read())
                             {
+                                rdr1.Close();
                                 orderid = n.FillZero(n.GetNextID(strConn, "DispatchMaster", "Id"), 15);
 
 
@@ -1095,6 +1109,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
         catch (Exception ex1)
         {
             exp.WriteToLog("CXls Class, ImportExcel Function", ex1.Message);
+            lblMsg.Text = "Import Failed";
         }
     }
 

@@ -253,6 +253,7 @@ public partial class UserDetails : System.Web.UI.Page
                                 dtMasterInfo.Rows.Add(new object[] { "CUSTOMERDIVISIONSALESMAN", "Salesman", "", "txtName", dr["Name"].ToString(), "" });
                             }
                         }
+                        dr.Close();
 
                         string strQry = "select ClientMaster.ClientId from UserAreaMapping,ClientMaster where ClientMaster.ClientId=UserAreaMapping.ClientId and UserAreaMapping.UserId=?";
                         string strClientId = "";

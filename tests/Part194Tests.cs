@@ -43,4 +43,14 @@ public class Part194Tests
         Assert.Contains("Blank Value", page);
         Assert.Equal(0, Convert.ToInt32(Run("SELECT COUNT(*) FROM ShelfHire WHERE CustomerId = @p0", outlet.PadLeft(15, '0'))));
     }
+
+    [Fact]
+    public async Task TheRefusedRowsAreDownloadedWithTheirErrors()
+    {
+        var (browser, file, _) = await FilledTemplate("");
+        Assert.Contains("CSV File is Not valid", await browser.PostFiles("btnValidate", ("fupImportCSV", "shelves.csv", file)));
+        using var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(await browser.PostForFile("btnDownloadIncorrectData")));
+        var entry = Assert.Single(zip.Entries, e => e.FullName.EndsWith(".csv"));
+        Assert.Contains("Blank Value", new System.IO.StreamReader(entry.Open()).ReadToEnd());
+    }
 }

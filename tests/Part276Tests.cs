@@ -68,4 +68,25 @@ public class Part276Tests
             Run("DELETE FROM PriceListDetails WHERE PriceListID = @p0; DELETE FROM PriceListMaster WHERE ID = @p0; DELETE FROM PItem WHERE Item LIKE @p1", id, "276 Paged % " + tag);
         }
     }
+
+    [Fact]
+    public async Task ARowOfANewPriceListIsEditedBeforeTheListIsSaved()
+    {
+        string item = NewId(), description = "276 Edit " + item;
+        Run("INSERT INTO PItem (ItemId, Item, ItemAlias, IsActive) VALUES (@p0, @p1, 'P276', 1)", item, "276 Item " + item);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "1130.000", "PriceListDetails.aspx?ID=");
+            var page = await browser.Post("btSaveDetails", ("txtDescription", description), ("ddlApplicability", "3"), ("hdfItemid", item),
+                ("txtItemCode", "276 Item " + item + "(P276)"), ("txtRatePerUnit", "7.5"), ("txt_MRP", "9"));
+            await browser.Post("none", ("__EVENTTARGET", Regex.Match(page, @"__doPostBack\(&#39;([^&]*)&#39;,&#39;&#39;\)""[^>]*>Edit<").Groups[1].Value));
+            page = await browser.Post("btSaveDetails", ("txtRatePerUnit", "8.25"), ("txt_MRP", "9"));
+            Assert.Contains("<td>8.25</td>", page);
+            Assert.DoesNotContain("<td>7.5</td>", page);
+        }
+        finally
+        {
+            Run("DELETE FROM PItem WHERE ItemId = @p0", item);
+        }
+    }
 }

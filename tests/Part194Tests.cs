@@ -53,4 +53,15 @@ public class Part194Tests
         var entry = Assert.Single(zip.Entries, e => e.FullName.EndsWith(".csv"));
         Assert.Contains("Blank Value", new System.IO.StreamReader(entry.Open()).ReadToEnd());
     }
+
+    [Fact]
+    public async Task AShelfHireOfAnOutletThatHasOneInTheQuarterIsRefusedAsADuplicate()
+    {
+        var (browser, file, outlet) = await FilledTemplate("194 Owner");  // from 01-Feb-2026
+        Run("INSERT INTO ShelfHire (Id, OutletName, CustomerId, FromDate, ToDate) VALUES (@p0, @p1, @p2, '2026-01-05', '2026-01-31')",
+            Random.Shared.Next(100000000, 200000000), "194 Outlet " + outlet, outlet.PadLeft(15, '0'));
+        var page = await browser.PostFiles("btnValidate", ("fupImportCSV", "shelves.csv", file));
+        Assert.Contains("CSV File is Not valid", page);
+        Assert.Contains("Duplicate CustomerId", page);
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -74,5 +75,31 @@ public class Part226Tests
         Assert.Contains("value=\"Owner099\"", await browser.Open("DistributorDetails.aspx?id=" + dist));
         Assert.DoesNotContain("Error while Updating", await browser.Post("btnUpdate", ("txtContactPerson", "Owner226c")));
         Assert.Equal("Owner226c", Run("SELECT ContactPerson FROM DistributorMaster WHERE Id = @p0", dist));
+    }
+
+    // Delete (the admin's 'Distributors - Delete' right enables it) asks DELETEDISTRIBUTORRECORD: a distributor that
+    // nothing names is deleted, one with a sale is refused and kept.
+    [Fact]
+    public async Task DeleteRemovesADistributorNothingNamesAndRefusesOneWithSales()
+    {
+        string[] dists = { NewId(), NewId() };
+        foreach (var dist in dists)
+        {
+            string user = NewId(), area = NewId(), tag = dist.TrimStart('0');
+            Run("INSERT INTO UserMaster (Id, Name, Type, ERPCode, Login, IsActive) VALUES (@p0, @p2, 3, @p3, @p3, 1); INSERT INTO DistributorMaster (Id, UserId, Alias, ContactPerson) VALUES (@p1, @p0, @p3, 'Owner226');" +
+                " INSERT INTO DistributorDetails (DistributorId, GroupId, SubGroupId) VALUES (@p1, 'AREA', @p4); INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p4, 'AREA', @p3)",
+                user, dist, "Del226 " + tag, "D226" + tag, area);
+        }
+        Run("INSERT INTO Sales (DistributorId, VoucherNumber, VoucherDate, SaleQuantity) VALUES (@p0, 'V226', '2024-01-05', 1)", dists[1]);
+        using var browser = await FromTheMenu();
+
+        await browser.Open("DistributorDetails.aspx?id=" + dists[0]);
+        Assert.DoesNotContain("disabled", Regex.Match(browser.Html, "<input[^>]*id=\"btnDelete\"[^>]*>").Value);
+        Assert.DoesNotContain("Distributor Already Exist in Other Tables.", await browser.Post("btnDelete"));
+        Assert.Equal(0, Convert.ToInt32(Run("SELECT COUNT(*) FROM DistributorMaster WHERE Id = @p0", dists[0])));
+
+        await browser.Open("DistributorDetails.aspx?id=" + dists[1]);
+        Assert.Contains("Distributor Already Exist in Other Tables.", await browser.Post("btnDelete"));
+        Assert.Equal(1, Convert.ToInt32(Run("SELECT COUNT(*) FROM DistributorMaster WHERE Id = @p0", dists[1])));
     }
 }

@@ -370,8 +370,6 @@ public partial class CustomerMaster : System.Web.UI.Page
         dt.Columns.Add("Phone");
         dt.Columns.Add("ERPCode");
         dt.Columns.Add("LastEditDate");
-        con.Open();
-        con.Close();
 
         String strFields = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select Name from settings where ID='RetailerMasterGridColumn'");
         if (strFields != "")
@@ -604,8 +602,6 @@ public partial class CustomerMaster : System.Web.UI.Page
         dt.Columns.Add("Phone");
         dt.Columns.Add("ERPCode");
         dt.Columns.Add("LastEditDate");
-        con.Open();
-        con.Close();
 
         String strFields = cmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select Name from settings where ID='RetailerMasterGridColumn'");
         if (strFields != "")

@@ -267,11 +267,6 @@ public partial class DealerFranchiseValueSummary : System.Web.UI.Page
                 navigatorSetting(true);
                 btnExcel.Enabled = true;
             }
-
-            if (OdbcConn.State == ConnectionState.Open)
-            {
-                OdbcConn.Close();
-            }
         }
         catch (OdbcException ex)
         {

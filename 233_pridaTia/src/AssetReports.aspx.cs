@@ -71,16 +71,19 @@ public partial class AssetReports : System.Web.UI.Page
             // to every signed-in user.
             if(cm.ExecuteScalar()==null && cmdUrl.ExecuteScalar()!=null)
             {
-                // Passing false and then calling CompleteRequest avoids the thread abort that a
-                // plain Redirect raises. The rest of Page_Load, including the dropdown fill below,
-                // still runs for this request.
-                Response.Redirect("Menu.aspx", false);
-                Context.ApplicationInstance.CompleteRequest();
+                // Passing true ends the request here, so neither the rest of Page_Load nor any
+                // postback event handler runs for this request.
+                conUrl.Close();
+                Response.Redirect("Menu.aspx", true);
             }
             conUrl.Close();
             exp.WriteToLog("AssetReports.aspx.cs :Page Load ", "");
         }
 
+        catch (System.Threading.ThreadAbortException)
+        {
+            throw;
+        }
         catch (Exception ex)
         {
            
@@ -196,6 +199,7 @@ public partial class AssetReports : System.Web.UI.Page
                     cmd = new OdbcCommand(query, con);
                     cmd.Parameters.AddWithValue("?", ddlRegion.SelectedValue.ToString());
                     OdbcDataAdapter odda = new OdbcDataAdapter(cmd);
+                    ds = new DataSet();
                     odda.Fill(ds);
                     if (con.State == ConnectionState.Open)
                     {
@@ -396,7 +400,6 @@ public partial class AssetReports : System.Web.UI.Page
         OdbcConnection con = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
         try
         {
-            ddlCity.Items.Clear();
             strRegion = (string)ViewState["Region"];
             strState = (string)ViewState["State"];
             strCity = (string)ViewState["City"];

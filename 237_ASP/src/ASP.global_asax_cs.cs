@@ -27,11 +27,14 @@ namespace ASP
                 if (isDenyDirectUrlAccess)
                 {
                     // A missing referrer, or a referrer whose host differs from the requested
-                    // host, sends the request to the login page. Passing false keeps the request
-                    // running, so the headers below are still added.
-                    if (Context.Request.UrlReferrer == null || Context.Request.Url.Host != Context.Request.UrlReferrer.Host)
+                    // host, sends the request to the login page, except for the login page itself.
+                    // Passing false avoids a thread abort, so the headers below are still added
+                    // before the pipeline skips to the end of the request.
+                    if (!string.Equals(Context.Request.AppRelativeCurrentExecutionFilePath, "~/DynamicLogin.html", StringComparison.OrdinalIgnoreCase)
+                        && (Context.Request.UrlReferrer == null || Context.Request.Url.Host != Context.Request.UrlReferrer.Host))
                     {
                         Context.Response.Redirect("~/DynamicLogin.html", false);
+                        Context.ApplicationInstance.CompleteRequest();
                     }
                 }
                 HttpContext.Current.Response.AddHeader("X-Content-Type-Options", "nosniff");

@@ -117,11 +117,22 @@ namespace pridaTia
         {
             if (accessDenied)
                 return;
+            bool flagSet = false;
             try
             {
-                // The flag is set to '1' before the procedure starts, so other requests loading
-                // the page meanwhile see the button disabled.
-                objGen.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], "UPDATE SETTINGS SET NAME='1' where id='CustomerLinkingInProcess'");
+                // The flag is set to '1' before the procedure starts, only if it still reads '0',
+                // so other requests loading the page meanwhile see the button disabled.
+                conn = new OdbcConnection(connectionString);
+                OdbcCommand cmdFlag = new OdbcCommand("UPDATE SETTINGS SET NAME='1' where id='CustomerLinkingInProcess' and NAME='0'", conn);
+                conn.Open();
+                flagSet = cmdFlag.ExecuteNonQuery() > 0;
+                conn.Close();
+                if (!flagSet)
+                {
+                    btnPostLink.Enabled = false;
+                    lblMessage.Text = "Linking in progress, please try after some time ";
+                    return;
+                }
                 lblMessage.Text = "";
                 errLbl.Text = "";
                 conn = new OdbcConnection(connectionString);
@@ -132,8 +143,8 @@ namespace pridaTia
                 cmd.ExecuteNonQuery();
                 conn.Close();
                 lblMessage.Text = "Post Link Completed Succesfully.";
-                // The flag goes back to '0' only after the procedure succeeds; if it throws, the
-                // catch leaves the flag at '1' and the button stays disabled.
+                // The flag goes back to '0' after the procedure succeeds; if it throws, the
+                // catch sets the flag back to '0'.
                 objGen.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], "UPDATE SETTINGS SET NAME='0' where id='CustomerLinkingInProcess'");
 
             }
@@ -141,6 +152,8 @@ namespace pridaTia
             {
                 errLbl.Text = "Error while executing Post Link";
                 exp.WriteToLog("Post Linking:In btnPostLink_Click Function", ex.ToString());
+                if (flagSet)
+                    objGen.ExecuteSQLQuery(ConfigurationManager.AppSettings["ConnectionString"], "UPDATE SETTINGS SET NAME='0' where id='CustomerLinkingInProcess'");
             }
             finally
             {

@@ -27,8 +27,8 @@ public partial class LinkingHistoryReport : System.Web.UI.Page
     DataSet dsLinkHistory = new DataSet();
     string division = string.Empty,areaId = string.Empty,userId=string.Empty,strAreaId=string.Empty,strAreaId1=string.Empty;
     /// <summary>
-    /// Stays 0 unless btnGenerate_Click has just read the setting in this same request, so on
-    /// paging postbacks every positive lag cell is coloured.
+    /// Read from settings by btnGenerate_Click, and again by ItemDataBound on the first bound
+    /// item of each request.
     /// </summary>
     int lagDaysFromsetting;
     SqlConnection conn;
@@ -273,14 +273,19 @@ public partial class LinkingHistoryReport : System.Web.UI.Page
         {
             navigatorSetting(false);
         }
-        // Always true here, since the DataSet is created with the page, so Export is enabled even
-        // when no rows were found.
-        if (dsLinkHistory != null)
+        // Export is enabled only when this run found rows.
+        if (dsLinkHistory != null && dsLinkHistory.Tables[0].Rows.Count > 0)
             btnExport.Enabled = true;
+        else
+            btnExport.Enabled = false;
         }
         catch (Exception Ex)
         {
             exp.WriteToLog("LinkingHistoryReport.aspx.cs :RetrieveData ", Ex.ToString());
+        }
+        finally
+        {
+            con.Close();
         }
     }
 
@@ -356,6 +361,10 @@ public partial class LinkingHistoryReport : System.Web.UI.Page
             columnCount = columnCount - 1;
             try
             {
+                if (dummyCount == 0)
+                {
+                    lagDaysFromsetting = Convert.ToInt32(dmGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], "select Name from settings where id='LagDaysForLinking'"));
+                }
                 // Skips the first bound item, the header row.
                 if (dummyCount != 0)
                 {

@@ -102,6 +102,7 @@ public partial class RetailMasterListingReport : System.Web.UI.Page
                         lblRecentCriteria.Text = drRR["criteria"].ToString();
                         RecentReportParameter = drRR["parameter"].ToString();
                     }
+                    drRR.Close();
                     btnGo_Click(sender, e);
                 }
                 RecentReportParameter = "";

@@ -728,7 +728,15 @@ namespace pridaTia
             }
             if (cmbOption.SelectedIndex == 7)
             {
-                // This int.Parse is not preceded by IsNumeric, so non-numeric text throws here.
+                if (!IsNumeric(txtNDays.Text))
+                {
+                    errorMsg = "";
+                    isContain = "YES";
+                    lblDateMessage.Text = "Enter Valid Day.";
+                    txtNDays.Focus();
+                    return;
+                }
+                // int.Parse is safe here because IsNumeric has already passed.
                 if ((int.Parse(txtNDays.Text) <= 0) || (int.Parse(txtNDays.Text) > (31)))
                 {
                     errorMsg = "";

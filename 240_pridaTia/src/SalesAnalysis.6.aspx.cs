@@ -11,6 +11,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Configuration;
 using System.IO;
+using System.Runtime.InteropServices;
 using Excel = Microsoft.Office.Interop.Excel;
 namespace pridaTia
 {
@@ -755,7 +756,8 @@ namespace pridaTia
                 // That is why the caller skips heading rows itself and reads columns as F2, F17 or
                 // F18. IMEX=1 reads mixed-type columns as text, so numbers and labels in one
                 // column both arrive as strings.
-                cnnStr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='Excel 12.0 Xml;HDR=NO;IMEX=1';";
+                string excelVersion = extn.ToLowerInvariant() == ".xls" ? "Excel 8.0" : "Excel 12.0 Xml";
+                cnnStr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + path + ";Extended Properties='" + excelVersion + ";HDR=NO;IMEX=1';";
                 using (OleDbConnection conn = new OleDbConnection(cnnStr))
                 {
                     if (conn.State == ConnectionState.Open)
@@ -795,36 +797,54 @@ namespace pridaTia
         public void SaveAsExcel(string strFilePath)
         {
             // Opens the file in Excel, makes the sheet named "Data" visible and saves over the
-            // same path in xlWorkbookNormal format. The workbook must contain a sheet named
+            // same path in the format matching its extension. The workbook must contain a sheet named
             // "Data". Errors are logged and rethrown.
             exp.WriteToLog("SalesAnalysis page, btnUploadCriteria_Click function,SaveAsExcel", "Inside SaveAsExcel");
+            Excel.Application objXls = null;
+            Excel.Workbook objWorkBook = null;
+            Excel.Worksheet objWorkSheet = null;
             try
             {
-                Excel.Application objXls = new Excel.ApplicationClass();
+                objXls = new Excel.ApplicationClass();
                 objXls.SheetsInNewWorkbook = 1;
 
-                Excel.Workbook objWorkBook = objXls.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing,
+                objWorkBook = objXls.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                 // Alerts are off during SaveAs so Excel does not ask before overwriting the
                 // existing file; they are turned back on afterwards.
                 objXls.DisplayAlerts = false;
-                Excel.Worksheet objWorkSheet = (Excel.Worksheet)(objWorkBook.Sheets["Data"]);
+                objWorkSheet = (Excel.Worksheet)(objWorkBook.Sheets["Data"]);
                 objWorkSheet.Visible = Excel.XlSheetVisibility.xlSheetVisible;
-                objWorkBook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing,
+                Excel.XlFileFormat saveFormat = Path.GetExtension(strFilePath).ToLowerInvariant() == ".xlsx" ? Excel.XlFileFormat.xlOpenXMLWorkbook : Excel.XlFileFormat.xlWorkbookNormal;
+                objWorkBook.SaveAs(strFilePath, saveFormat, Type.Missing, Type.Missing,
                             false, false, Excel.XlSaveAsAccessMode.xlNoChange,
                             Excel.XlSaveConflictResolution.xlLocalSessionChanges, Type.Missing,
                             Type.Missing, Type.Missing, Type.Missing);
                 objXls.DisplayAlerts = true;
                 objWorkBook.Close(true, strFilePath, Type.Missing);
                 objXls.Workbooks.Close();
-                objXls.Quit();
                 exp.WriteToLog("SalesAnalysis page, btnUploadCriteria_Click function,SaveAsExcel", "After SaveAsExcel");
             }
             catch (Exception ex)
             {
                 exp.WriteToLog("Sales Analysis page, SaveAsExcel function", ex.Message);
                 throw;
+            }
+            finally
+            {
+                // Excel that runs in this process (the interop's stand-in, no COM server) has no COM object to release.
+                if (objWorkSheet != null && Marshal.IsComObject(objWorkSheet))
+                    Marshal.ReleaseComObject(objWorkSheet);
+                if (objWorkBook != null && Marshal.IsComObject(objWorkBook))
+                    Marshal.ReleaseComObject(objWorkBook);
+                if (objXls != null)
+                {
+                    objXls.DisplayAlerts = false;
+                    objXls.Quit();
+                    if (Marshal.IsComObject(objXls))
+                        Marshal.ReleaseComObject(objXls);
+                }
             }
         }
     }

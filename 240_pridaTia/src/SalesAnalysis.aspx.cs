@@ -112,6 +112,8 @@ namespace pridaTia
             }
             catch (Exception ex)
             {
+                if (conUrl != null)
+                    conUrl.Close();
                 // Any failure in the access check, including a missing LoginId session value or a
                 // database error, sends the user to the login page that fits the sign-in mode.
                 if (IsOktaLogin)

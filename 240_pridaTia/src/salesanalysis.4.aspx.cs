@@ -494,7 +494,7 @@ namespace pridaTia
                 Session["ErrorPosition"] = "Before AREA";
                 if (foundRow[sr][0].ToString() == "AREA")
                 {
-                    areaValues = areaValues + "\"";
+                    areaValues = "";
                     DataRow[] NewDataTableFilteredRows = newDataTable.Select("GroupID = 'AREA'", "Name ASC");
                     for (j = 0; j <= NewDataTableFilteredRows.GetUpperBound(0); j++)
                     {
@@ -964,7 +964,7 @@ namespace pridaTia
                     {
                         FilterName = NewDataTableFilteredRows[j][1].ToString();
                         FilterName = FilterName.Substring(0, FilterName.IndexOf(":"));
-                        distributorTypeValues = distributorTypeValues + "''" + NewDataTableFilteredRows[j][2] + "'', ";
+                        distributorTypeValues = distributorTypeValues + "'" + NewDataTableFilteredRows[j][2] + "', ";
 
                         i = distributorTypeGroups.IndexOf("DISTRIBUTORTYPE");
                         if (i != 0)
@@ -991,7 +991,7 @@ namespace pridaTia
                     {
                         FilterName = NewDataTableFilteredRows[j][1].ToString();
                         FilterName = FilterName.Substring(0, FilterName.IndexOf(":"));
-                        defaultDistValues = defaultDistValues + "''" + NewDataTableFilteredRows[j][2] + "'', ";
+                        defaultDistValues = defaultDistValues + "'" + NewDataTableFilteredRows[j][2] + "', ";
 
                         i = defaultDistGroups.IndexOf("DEFAULTDISTRIBUTOR");
                         if (i != 0)
@@ -1501,7 +1501,7 @@ namespace pridaTia
                 {
                     distAreaKey = distGroups.Substring(1, 8);
                 }
-                if (customerGroups != "" && customerGroups != "FILL")
+                if (customerGroups != "" && customerGroups != "FILL" && customerGroups.Length > 10)
                 {
                     custBranchKey = customerGroups.Substring(1, 10);
                 }
@@ -1578,7 +1578,7 @@ namespace pridaTia
                         customerGroups = "FILL";
                     }
                 }
-                if (routeKey == "ROUTE" && customerGroups != "FILL")
+                if (routeKey == "ROUTE" && routeGroups != "FILL")
                 {
                     routeGroups = routeGroups.Remove(1, 4);
                     if (routeGroups != "")
@@ -1876,15 +1876,19 @@ namespace pridaTia
                 if (territoryValues != "" && territoryValues != "FILL")
                 {
                     territoryValues = territoryValues.Trim();
-                    strQuery = "SELECT SUBSTRING((SELECT userid + ',' FROM Puser where Puser.TerritoryId in(?) ORDER BY userid FOR XML PATH('')),0,200000)";
+                    string[] territoryIds = territoryValues.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    strQuery = "SELECT SUBSTRING((SELECT userid + ',' FROM Puser where Puser.TerritoryId in(" + string.Join(",", Array.ConvertAll(territoryIds, t => "?")) + ") ORDER BY userid FOR XML PATH('')),0,200000)";
                     lookupCommand = new OdbcCommand(strQuery, mainConnection);
-                    lookupCommand.Parameters.Add(new OdbcParameter("TerritoryId", OdbcType.VarChar)).Value = territoryValues;
-                    string ref1 = (string)lookupCommand.ExecuteScalar();
-                    if (UId.Length > 0)
+                    foreach (string territoryId in territoryIds)
+                    {
+                        lookupCommand.Parameters.Add(new OdbcParameter("TerritoryId", OdbcType.VarChar)).Value = territoryId.Trim().Trim('\'');
+                    }
+                    string ref1 = lookupCommand.ExecuteScalar() as string;
+                    if (UId.Length > 0 && !string.IsNullOrEmpty(ref1))
                     {
                         UId = UId + "," + ref1.Substring(0, ref1.Length - 1);
                     }
-                    else
+                    else if (!string.IsNullOrEmpty(ref1))
                     {
                         UId = ref1.Substring(0, ref1.Length - 1);
                     }

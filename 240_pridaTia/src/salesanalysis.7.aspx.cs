@@ -494,7 +494,7 @@ namespace pridaTia
                 {
                     for (int cnt = 0; cnt < dtGrp.Rows.Count; cnt++)
                     {
-                        if (!control_value.Contains(dtGrp.Rows[cnt][0].ToString()))
+                        if (dtGrp.Rows[cnt][0].ToString() != strTemp)
                         {
                             if (control_value != "" && dtGrp.Rows[cnt][0].ToString() != strTemp)
                             {

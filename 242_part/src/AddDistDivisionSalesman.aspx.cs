@@ -128,6 +128,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                         OdbcCommand cmd = new OdbcCommand("select UserId from PDistributor where DistributorId=?", con);
                         cmd.Parameters.AddWithValue("@DistributorId", (object)DistributorId ?? DBNull.Value);
                         string UserId = cmd.ExecuteScalar().ToString();
+                        con.Close();
                         if(UserId == SalesmanId) 
                         {
                             ddlDistributor.SelectedValue = DistributorId;
@@ -168,6 +169,8 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                         reader.Read();
                         Session["ErrorPosition"] = "After SELECT Query";
                         DistributorId = reader["Name"].ToString();
+                        reader.Close();
+                        nameConnection.Close();
                         if (lblSalesman.Visible == true)
                         {
                             lblDisplay.Text = lblDistributor.Text + ":  " + DistributorId + "  " + lblSalesman.Text + ":  " + ddlSalesman.SelectedItem.Text;
@@ -256,10 +259,16 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
             {
                 OdbcConnection linkedCon = new OdbcConnection(connectionString);
                 linkedCon.Open();
+                linkedCon.Close();
                 if (DistributorId == "")
                 {
                     if ((ddlDistributor.SelectedIndex > 0) && (ddlSalesman.SelectedIndex > 0))
                     {
+                        if (divisionId == "")
+                        {
+                            lblErrorMsg.Text = "Please select " + lblDivision.Text.Substring(0, lblDivision.Text.Length - 2) + " ";
+                            return;
+                        }
                         divisionId.Substring(0, divisionId.Length - 1);
                         Session["ErrorPosition"] = "Before Select Query 1";
                         strCommand = "select count(1) from dbo.distributordivisionsalesman where distributorid='" + EscapeSql(ddlDistributor.SelectedValue) + "' and divisionid in(" + divisionId.Substring(0, divisionId.Length - 1) + ")";
@@ -332,6 +341,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                         con.Open();
                         OdbcCommand cmd = new OdbcCommand("select UserId from PDistributor where DistributorId='" + EscapeSql(ddlDistributor.SelectedValue) + "'", con);
                         UserID = cmd.ExecuteScalar().ToString();
+                        con.Close();
 
                         if ((ddlDistributor.SelectedIndex > 0) && (UserID != ""))
                         {
@@ -446,6 +456,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
                     con.Open();
                     OdbcCommand cmd = new OdbcCommand("select UserId from PDistributor where DistributorId='" + EscapeSql(ddlDistributor.SelectedValue) + "'", con);
                     UserID = cmd.ExecuteScalar().ToString();
+                    con.Close();
                     if (count > 0)
                     {
                         string popup = "<FORM NAME='FrmDistDiv' method='post'><INPUT TYPE='hidden' NAME='txtVal'></FORM><Script language=javascript> mywin=window.confirm('Overwrite Existing Data');if(mywin){FrmDistDiv.txtVal.value='1';FrmDistDiv.submit()}else{FrmDistDiv.txtVal.value='0';FrmDistDiv.submit()}</script>";
@@ -474,7 +485,7 @@ public partial class AddDistDivisionSalesman : System.Web.UI.Page
 
 
             }
-            else if ((ddlDistributor.SelectedIndex > 0) && (ddlSalesman.SelectedIndex != 0 && lbDivision.Rows != 0))
+            else if ((ddlDistributor.SelectedIndex > 0) && (ddlSalesman.SelectedIndex != 0 && divisionId != ""))
             {
 
                 Session["ErrorPosition"] = "Before Select Query 4";

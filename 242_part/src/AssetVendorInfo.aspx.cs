@@ -48,6 +48,7 @@ public partial class AssetVendorInfo : System.Web.UI.Page
                 txtName.Text = ((odbcDataReader[0])).ToString();
                 txtAlias.Text = ((odbcDataReader[1])).ToString();
                 string strActive = ((odbcDataReader[2])).ToString();
+                odbcDataReader.Close();
                 // The active flag may arrive as "1" or as a boolean text depending on the column
                 // type, so both forms count as checked.
                 if (strActive=="1" || strActive.ToLower()=="true")
@@ -138,7 +139,7 @@ public partial class AssetVendorInfo : System.Web.UI.Page
             Session["ErrorPosition"] = "After Connection Open";
             OdbcCmd = new OdbcCommand(strSearchSql, OdbcCon);
             OdbcCmd.Parameters.AddWithValue("@ID", Id ?? "");
-            odbcDataReader = OdbcCmd.ExecuteReader();
+            odbcDataReader = OdbcCmd.ExecuteReader(CommandBehavior.CloseConnection);
             Session["ErrorPosition"] = "After ExecuteReader";
         }
         catch (OdbcException odbcDbException)
@@ -212,6 +213,8 @@ public partial class AssetVendorInfo : System.Web.UI.Page
             else tempId = Convert.ToInt32((OdbcReader[0].ToString()), 10);
             tempId = tempId + 1;
             intId = tempId.ToString().PadLeft(15, '0');
+            OdbcReader.Close();
+            OdbcCon.Close();
             // With an empty name or alias nothing is saved and strAliasExist stays "", so the
             // window stays open with no message.
             if (strName != "" & strAlias != "")
@@ -341,10 +344,11 @@ public partial class AssetVendorInfo : System.Web.UI.Page
         }
         finally
         {
-            // If the connection constructor or Open throws, OdbcCmd is still null here and this
-            // line throws from the finally block.
-            OdbcCmd.Dispose();
-            if (OdbcCon.State == ConnectionState.Open)
+            // If the connection constructor or Open throws, OdbcCmd is still null here and is
+            // skipped.
+            if (OdbcCmd != null)
+            { OdbcCmd.Dispose(); }
+            if (OdbcCon != null && OdbcCon.State == ConnectionState.Open)
             { OdbcCon.Close(); }
         }
         return insertSuccess;
@@ -415,8 +419,8 @@ public partial class AssetVendorInfo : System.Web.UI.Page
     }
 
     /// <summary>
-    /// The opener refresh and window close run even if Delete failed, because Delete catches its
-    /// own exceptions.
+    /// The opener refresh and window close run only if Delete succeeded, because Delete passes its
+    /// exceptions on after logging them.
     /// </summary>
     private void btDelete_Click(object sender, System.EventArgs e)
     {
@@ -470,11 +474,13 @@ public partial class AssetVendorInfo : System.Web.UI.Page
         catch (Exception odbcDbException)
         {
             exp.WriteToLog("AssetVendorMaster Class, Edit Function", odbcDbException.ToString());
+            throw;
         }
         finally
         {
-            OdbcCmd.Dispose();
-            if (OdbcCon.State == ConnectionState.Open)
+            if (OdbcCmd != null)
+            { OdbcCmd.Dispose(); }
+            if (OdbcCon != null && OdbcCon.State == ConnectionState.Open)
             { OdbcCon.Close(); }
         }
     }

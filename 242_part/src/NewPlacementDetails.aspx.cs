@@ -39,11 +39,11 @@ public partial class NewPlacementDetails : System.Web.UI.Page
             }
             txtDate.Text = DateTime.Now.ToString("dd/MMM/yyyy");
 
-            // Unlike the report page, any positive RowCount turns paging on here.
+            // Paging stays off here so that every item is shown and saved; RowCount only sets the page size.
             int rows = Convert.ToInt32(Session["RowCount"]);
             if (rows > 0)
             {
-                gvDetail.AllowPaging = true;
+                gvDetail.AllowPaging = false;
                 gvDetail.PageSize = rows;
 
             }
@@ -165,7 +165,7 @@ public partial class NewPlacementDetails : System.Web.UI.Page
                 txtRemark.Text = "";
                 txtCases.Text = "";
 
-                Response.Write("<script language='javascript' type='text/javascript'> {window.opener.getElementById('btnClose').click(); }</script>");
+                Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnClose').click(); }</script>");
 
 
             }

@@ -129,7 +129,13 @@ public partial class SecurityQuestions : System.Web.UI.Page
             {
             
                 model.UserName = Convert.ToString(Session["TempUserID"]);
-                model.QuestionId = Convert.ToInt32(DDLSecurityQuestion.SelectedValue);
+                int questionId;
+                if (!int.TryParse(DDLSecurityQuestion.SelectedValue, out questionId))
+                {
+                    lblForgotMessage.Text = "Please select a security question.";
+                    return;
+                }
+                model.QuestionId = questionId;
                 model.Answer = Txtanswer.Text;
                 model.isActive = true;
 
@@ -171,8 +177,11 @@ public partial class SecurityQuestions : System.Web.UI.Page
         Txtanswer.Text = "";
         lblQuestionset.Text = "";
         lblForgotMessage.Text = "";
-        DDLSecurityQuestion.SelectedValue = Convert.ToString(this.ViewState["selectedQuestionId"]);
-        DDLSecurityQuestion.Attributes.Add("disabled", "disabled");
+        if (isEdit)
+        {
+            DDLSecurityQuestion.SelectedValue = Convert.ToString(this.ViewState["selectedQuestionId"]);
+            DDLSecurityQuestion.Attributes.Add("disabled", "disabled");
+        }
     }
 
     protected void btnCancle_Click(object sender, EventArgs e)

@@ -91,7 +91,7 @@ public class OrganizationTree
             HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
             cmd = new OdbcCommand(query, conn);
             cmd.Parameters.AddWithValue("@Id", Id ?? "");
-            reader = cmd.ExecuteReader();
+            reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             HttpContext.Current.Session["ErrorPosition"] = "After ExecuteReader";
         }
         catch (OdbcException e)

@@ -55,6 +55,8 @@ public partial  class frmAddNewUser : System.Web.UI.Page
                 if (userID != "")
                 {
                     reader = orgTree.getUserDetails(ConfigurationSettings.AppSettings["ConnectionString"], userID.Trim());
+                    try
+                    {
                     if (reader.Read())
                     {
                         txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
@@ -69,6 +71,11 @@ public partial  class frmAddNewUser : System.Web.UI.Page
                         txtEmail.Text = reader.GetValue(reader.GetOrdinal("Emailid")).ToString();
                         ddlBranch.SelectedValue = reader.GetValue(reader.GetOrdinal("BranchId")).ToString();
                         ddlArea.SelectedValue = reader.GetValue(reader.GetOrdinal("AreaId")).ToString();
+                    }
+                    }
+                    finally
+                    {
+                        reader.Close();
                     }
                     ddlParent.SelectedValue = prevParentId;
                 }

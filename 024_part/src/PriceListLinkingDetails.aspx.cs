@@ -257,6 +257,11 @@ public partial class PriceListLinkingDetails : System.Web.UI.Page
                 lblErrorMsg.Text = "To Date must be greater than or equal to From date.";
                 return;
             }
+            if (PriceListLinkingId != "" && toDt < Convert.ToDateTime(ViewState["PriceListToDate"]))
+            {
+                lblErrorMsg.Text = "To date must be greater than already defined date.";
+                return;
+            }
         }
 
 

@@ -182,6 +182,11 @@ public partial class PriceListLinkingDetails : System.Web.UI.Page
              lblErrorMsg.Text = "To Date must be greater than or equal to From date.";
              return;
          }
+         if (PriceListLinkingId != "" && !chkToDate.Checked && Convert.ToDateTime(txtToDt.Text.Trim()) < Convert.ToDateTime(ViewState["PriceListToDate"]))
+         {
+             lblErrorMsg.Text = "To date must be greater than already defined date.";
+             return;
+         }
         subGroupID = "";
         if (ddlGroup.SelectedValue.ToUpper() == "AREA")
         {

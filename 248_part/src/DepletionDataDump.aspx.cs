@@ -292,10 +292,10 @@ public partial class DepletionDataDump : System.Web.UI.Page
                     string extension = genClass.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "select Name from Settings where id='FileExtension'");
                     #endregion
 
-                    // The name holds only the day, for example SalesData20240315.xlsx. Every
-                    // export on the same day targets the same file, so it is deleted first and
-                    // replaced.
-                    strFileName = "SalesData" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + "." + extension;
+                    // The name holds the day and a unique suffix, for example
+                    // SalesData20240315_<guid>.xlsx, so each export gets its own file. An existing
+                    // file of the same name is deleted first and replaced.
+                    strFileName = "SalesData" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + "_" + Guid.NewGuid().ToString("N") + "." + extension;
                     string pathOfExcel = Server.MapPath("~/ManualExcelsheet");
                     string fileNameExcel = strFileName;
                     strFilePath = Path.Combine(pathOfExcel, fileNameExcel);
@@ -324,11 +324,11 @@ public partial class DepletionDataDump : System.Web.UI.Page
                     string script1 = string.Empty;
 
                     #region Settings
-                    strFileName = "SalesData_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + ".xls";
+                    strFileName = "SalesData_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + "_" + Guid.NewGuid().ToString("N") + ".xls";
                     #endregion
 
                     // This file is written with AppendText, so deleting it first keeps earlier
-                    // output from the same day out of the new file.
+                    // output out of the new file.
                     strFilePath = Server.MapPath(strFileName);
                     if (File.Exists(strFilePath))
                     {
@@ -492,7 +492,7 @@ public partial class DepletionDataDump : System.Web.UI.Page
         try
         {
             #region Settings
-            strCSVFileName = "SalesData" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + ".csv";
+            strCSVFileName = "SalesData" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + "_" + Guid.NewGuid().ToString("N") + ".csv";
             string pathOfExcel = Server.MapPath("~/ManualExcelsheet");
             string fileNameExcel = strCSVFileName;
             strFilePath = Path.Combine(pathOfExcel, fileNameExcel);

@@ -93,10 +93,12 @@ public partial class AdvancedOptions : System.Web.UI.Page
 
                     string[] strbreadURL1 = Session["MenuHierarchy"].ToString().Split(',');
 
-                    // MenuURL is cut back the same way so it stays aligned with MenuHierarchy.
-                    if (Session["MenuURL"] != null && Session["MenuURL"].ToString().Contains(Request.QueryString.ToString()))
+                    // MenuURL is cut back to the same number of entries so it stays aligned with MenuHierarchy.
+                    if (Session["MenuURL"] != null)
                     {
-                        Session["MenuURL"] = Session["MenuURL"].ToString().Substring(0, Session["MenuURL"].ToString().IndexOf(Request.QueryString.ToString()) + Request.QueryString.ToString().Length);
+                        string[] strAllURL = Session["MenuURL"].ToString().Split(',');
+                        if (strAllURL.Length > strbreadURL1.Length)
+                            Session["MenuURL"] = String.Join(",", strAllURL, 0, strbreadURL1.Length);
                     }
 
                     string[] strMURL = Session["MenuURL"].ToString().Split(',');
@@ -396,13 +398,13 @@ public partial class AdvancedOptions : System.Web.UI.Page
                 }
                 else
                 {
-                    // button1.Text becomes the Menu breadcrumb name on the next load.
-                    Response.Redirect("AdvancedOptions.aspx?MenuId=" + strBtnId + "&Menu=" + button1.Text + "&MainMenuId=" + dt1.Rows[0]["Main_Menu_Id"].ToString());
+                    // The tile's alias becomes the Menu breadcrumb name on the next load.
+                    Response.Redirect("AdvancedOptions.aspx?MenuId=" + strBtnId + "&Menu=" + HttpUtility.UrlEncode(button1 != null ? button1.Text : GetMenuAlias(strBtnId)) + "&MainMenuId=" + dt1.Rows[0]["Main_Menu_Id"].ToString());
                 }
             }
             else
             {
-                Response.Redirect("AdvancedOptions.aspx?MenuId=" + strBtnId + "&Menu=" + button1.Text + "&MainMenuId=" + dt2.Rows[0]["Main_Menu_Id"].ToString());
+                Response.Redirect("AdvancedOptions.aspx?MenuId=" + strBtnId + "&Menu=" + HttpUtility.UrlEncode(button1 != null ? button1.Text : GetMenuAlias(strBtnId)) + "&MainMenuId=" + dt2.Rows[0]["Main_Menu_Id"].ToString());
             }
         }
         catch (Exception ex)
@@ -416,6 +418,14 @@ public partial class AdvancedOptions : System.Web.UI.Page
                 conn.Close();
             }
         }
+    }
+
+    private string GetMenuAlias(string strBtnId)
+    {
+        SqlCommand cmdAlias = new SqlCommand("select Alias from CONTROLMASTER where ID=CAST(@Id AS numeric(18,3))", conn);
+        cmdAlias.Parameters.AddWithValue("@Id", strBtnId + ".000");
+        object alias = cmdAlias.ExecuteScalar();
+        return alias == null ? "" : alias.ToString();
     }
 
     /// <summary>
@@ -453,7 +463,7 @@ public partial class AdvancedOptions : System.Web.UI.Page
                         else
                             Session["MenuHierarchy"] = Session["MenuHierarchy"].ToString();
 
-                        Response.Redirect("AdvancedOptions.aspx?MenuId=" + strBtnId + "&Menu=" + breadText + "&MainMenuId=" + Session["MainMenuId"].ToString());
+                        Response.Redirect("AdvancedOptions.aspx?MenuId=" + strBtnId + "&Menu=" + HttpUtility.UrlEncode(breadText) + "&MainMenuId=" + Session["MainMenuId"].ToString());
                     }
                 }
                 else

@@ -621,6 +621,7 @@ public partial class DistributorDetails : System.Web.UI.Page, System.Web.Session
                 }
                 WriteToSelsalixAuditLog("Logging out for Distributor Delete With Exception");
                 Response.Write("Can't Delete Record !" + Ex.Message.ToString());
+                errLabel.Text = "Can't Delete Record !" + Ex.Message.ToString();
             }
         }
         finally

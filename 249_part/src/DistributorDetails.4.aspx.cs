@@ -41,7 +41,7 @@ public partial class DistributorDetails : System.Web.UI.Page, IRequiresSessionSt
         }
         else if (TemplateId == "2")
         {
-            dtRelations.Rows.Add(new object[] { "2", "ItemMaster", "Id", "ItemDetails", "UserId" });
+            dtRelations.Rows.Add(new object[] { "2", "ItemMaster", "Id", "ItemDetails", "ItemId" });
             dtRelations.Rows.Add(new object[] { "2", "ItemMaster", "Id", "ItemBPC", "ItemId" });
             dtRelations.Rows.Add(new object[] { "2", "ItemMaster", "Id", "Pitem", "ItemId" });
 

@@ -374,7 +374,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                             if (dr2.Table.Columns.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName) && !strMainSql.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName))
                             {
                                 strMainSql = strMainSql + dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName + ",";
-                                strFiledId = strFiledId + (string)(Session["UserId"]) + ",";
+                                strFiledId = strFiledId + "'" + ((string)(Session["UserId"]) ?? "").Replace("'", "''") + "',";
                             }
                             #endregion
                         }
@@ -387,7 +387,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                             if (dr2.Table.Columns.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName) && !strMainSql.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName))
                             {
                                 strMainSql = strMainSql + dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName + ",";
-                                strFiledId = strFiledId + (string)(Session["UserId"]) + ",";
+                                strFiledId = strFiledId + "'" + ((string)(Session["UserId"]) ?? "").Replace("'", "''") + "',";
                             }
                             #endregion
                         }
@@ -413,7 +413,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                             if (dr2.Table.Columns.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName) && !strMainSql.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName))
                             {
                                 strMainSql = strMainSql + dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName + ",";
-                                strFiledId = strFiledId + (string)(Session["UserId"]) + ",";
+                                strFiledId = strFiledId + "'" + ((string)(Session["UserId"]) ?? "").Replace("'", "''") + "',";
                             }
                             #endregion
                         }
@@ -505,7 +505,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                         strCountValue = "";
                         if (dsProductInfo.Tables[intTablesCount].TableName.ToUpper().Contains("DETAILS"))
                         {
-                            strSql = "select count(*) from " + dsProductInfo.Tables[intTablesCount].TableName + " where Itemid ='" + Request.QueryString["Id"].ToString().Replace("'", "''") + "' and groupid = '" + dsProductInfo.Tables[intTablesCount].Rows[introwCount]["GroupId"].ToString().Replace("'", "''") + "'";
+                            strSql = "select count(*) from " + dsProductInfo.Tables[intTablesCount].TableName + " where Itemid ='" + strItemMasterId.Replace("'", "''") + "' and groupid = '" + dsProductInfo.Tables[intTablesCount].Rows[introwCount]["GroupId"].ToString().Replace("'", "''") + "'";
                             dmlCmd.CommandText = strSql;
                             dmlCmd.CommandTimeout = 0;
                             Object objmlCmdRecords = dmlCmd.ExecuteScalar();
@@ -516,7 +516,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                         }
                         else if (dsProductInfo.Tables[intTablesCount].TableName.ToUpper().Contains("ITEMBPC"))
                         {
-                            strSql = "select count(*) from " + dsProductInfo.Tables[intTablesCount].TableName + " where Itemid ='" + Request.QueryString["Id"].ToString().Replace("'", "''") + "' and LevelId = '" + dsProductInfo.Tables[intTablesCount].Rows[introwCount]["LevelId"].ToString().Replace("'", "''") + "'";
+                            strSql = "select count(*) from " + dsProductInfo.Tables[intTablesCount].TableName + " where Itemid ='" + strItemMasterId.Replace("'", "''") + "' and LevelId = '" + dsProductInfo.Tables[intTablesCount].Rows[introwCount]["LevelId"].ToString().Replace("'", "''") + "'";
                             dmlCmd.CommandText = strSql;
                             dmlCmd.CommandTimeout = 0;
                             Object objmlCmdRecords = dmlCmd.ExecuteScalar();

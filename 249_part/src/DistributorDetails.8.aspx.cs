@@ -227,7 +227,7 @@ public partial class DistributorDetails : System.Web.UI.Page, System.Web.Session
                 {
                     // Timestamps are sent as text in month/day/year order. Month and day are not
                     // culture-dependent because the format string is explicit.
-                    strValue = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss");
+                    strValue = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                 }
                 else if (dtUserMajorInfoDB.Rows[i]["ColumnName"].ToString().ToUpper() == "EDITEDBY")
                 {
@@ -278,7 +278,7 @@ public partial class DistributorDetails : System.Web.UI.Page, System.Web.Session
                 }
                 else if (dtUserMajorInfoDB.Rows[i]["ColumnName"].ToString().ToUpper() == "CREATEDDATETIME")
                 {
-                    strValue = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss");
+                    strValue = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                 }
                 else if (dtUserMajorInfoDB.Rows[i]["ColumnName"].ToString().ToUpper() == "EDITEDBYID")
                 {
@@ -286,7 +286,7 @@ public partial class DistributorDetails : System.Web.UI.Page, System.Web.Session
                 }
                 else if (dtUserMajorInfoDB.Rows[i]["ColumnName"].ToString().ToUpper() == "EDITEDDATETIME")
                 {
-                    strValue = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss");
+                    strValue = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
                 }
                 else if ((dtUserMajorInfoDB.Rows[i]["ColumnName"].ToString().ToUpper() == "ID") && (dtUserMajorInfoDB.Rows[i]["TableName"].ToString().ToUpper() == "DISTRIBUTORSALESREPRESENTATIVECUSTOMERMAPPING"))
                 {

@@ -316,6 +316,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                                                     ",UPCFromTextFile=" + UPC + ",UnitFromVolume=" + UFV + ",StockNorm=" + txtStockNorm.Text + ",ReportingERPCode=" + txtDealerReportingErpCode.Text.Trim();
                             Session["valuesBeforeOperation"] = valuesBeforeOperation;
                         }
+                        dr.Close();
                         lblMode.Text = "Update : " + txtName.Text;
 
                         ddlBranch.SelectedValue = dmGen.AssignToDropDown(strConn, "DISTRIBUTORDETAILS where groupID='BRANCH' and DISTRIBUTORId='" + QuoteLiteral(Request.QueryString["id"]) + "'");

@@ -167,6 +167,7 @@ namespace pridaTia
                                 catch (Exception err)
                                 {
                                     exp.WriteToLog("DistributorDivisionVerificationDetails.aspx.cs :Page_Load()", err.ToString());
+                                    errLabel.Text = "The stored record could not be loaded completely: " + err.Message;
                                 }
                             }
                         }

@@ -110,8 +110,10 @@ public class DistributorDivisionVerificationDetails : System.Web.UI.Page, System
                                     lblFromDt.Text = date.ToString("dd/MMM/yyyy");
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex2)
                             {
+                                exp.WriteToLog("DistributorDivisionVerificationDetails.aspx.cs :Page_Load()", ex2.ToString());
+                                errLabel.Text = "The stored record could not be loaded completely: " + ex2.Message;
                             }
 
                         }

@@ -235,7 +235,8 @@ public class SampleDataShip : System.Web.UI.Page
 
           
             // Session["ColNo"] is set only by a Display or text export on this session; without it
-            // the unboxing throws NullReferenceException.
+            // nothing is exported.
+            if (Session["ColNo"] == null) return;
             int Colno = (int)Session["ColNo"];
             Export Tomexport = new Export();
             Response.Clear();

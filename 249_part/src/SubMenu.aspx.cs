@@ -83,8 +83,17 @@ public partial class Menu : System.Web.UI.Page
                 }
                 conn.Open();
                 da.Fill(dt1);
-                // Assumes the query returned at least one row; an unknown FavoriteId or one the
-                // user has no rights to makes Rows[0] throw.
+                // An unknown FavoriteId or one the user has no rights to returns no row and shows
+                // a message instead of the dashboard.
+                if (dt1.Rows.Count == 0)
+                {
+                    lblDashBoard2.Text = "No Data Exist";
+                    lblDashBoard2.CssClass = "lblReportTitle";
+                    panelDashboard2.Visible = true;
+                    btnDiv.Visible = false;
+                    conn.Close();
+                    return;
+                }
                 Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
                 Session["dashboardReportName"] = dt1.Rows[0]["Name"].ToString();
                 strShowDashbordAs = dt1.Rows[0]["SendMailAs"].ToString();
@@ -240,6 +249,7 @@ public partial class Menu : System.Web.UI.Page
         strRecent = (string)Session["QuickLink"];
         strFavorite = (string)Session["FavouriteLink"];
         strSetting = (string)Session["SettingLink"];
+        conn.Close();
         conn = new SqlConnection(System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"].ToString());
         string strSQLComm = string.Empty;
         if (conn.State == ConnectionState.Open)
@@ -532,6 +542,7 @@ public partial class Menu : System.Web.UI.Page
                 intST = intST + int.Parse(strSize[1]) + 20;
             }
         }
+        conn.Close();
     }
     /// <summary>
     /// Handles both real tile buttons and image clicks; for an image click sender is not a Button,
@@ -589,13 +600,13 @@ public partial class Menu : System.Web.UI.Page
         }
         conn.Open();
         da.Fill(dt2);
-        // No matching control means the id is treated as a company dashboard favourite; Rows[0]
-        // throws if that lookup is empty too.
+        // No matching control means the id is treated as a company dashboard favourite; if that
+        // lookup is empty too, a message is shown.
         if (dt2.Rows.Count == 0)
         {
-            // Unlike the personal-favourite queries, this pads the id to two digits without the
-            // length check, so ids of three or more digits keep only the last two.
-            cmd = new SqlCommand("select FAVOURITEREPORT.Id, FAVOURITEREPORT.ReportTitle as Name, CONTROLMASTER.Alias as Alias, 0 as selected, Criteria as Url, MenuId, Tile_COLOR, MAin_Menu_Id from CONTROLMASTER, CONTROLACCESSRIGHTS, FAVOURITEREPORT, FAVOURITEREPORTUSERS where  CONTROLACCESSRIGHTS.UserId=@LoginId and CONTROLMASTER.Id=CONTROLACCESSRIGHTS.ControlId  and CONTROLMASTER.MenuId =  '05.'+ right(replicate('0',2)+cast(cast(FAVOURITEREPORT.id as int) as varchar),2) + '.00' and FAVOURITEREPORT.Id=FAVOURITEREPORTUSERS.FavouriteId and FAVOURITEREPORTUSERS.UserId=CONTROLACCESSRIGHTS.UserId and iscompanyDashboard='true' and  CONTROLMASTER.Id = @nm + '.000'  and isnull(selected,0)!=1 ", conn);
+            // Like the personal-favourite queries, this pads the id to two digits only when it is
+            // shorter than three digits.
+            cmd = new SqlCommand("select FAVOURITEREPORT.Id, FAVOURITEREPORT.ReportTitle as Name, CONTROLMASTER.Alias as Alias, 0 as selected, Criteria as Url, MenuId, Tile_COLOR, MAin_Menu_Id from CONTROLMASTER, CONTROLACCESSRIGHTS, FAVOURITEREPORT, FAVOURITEREPORTUSERS where  CONTROLACCESSRIGHTS.UserId=@LoginId and CONTROLMASTER.Id=CONTROLACCESSRIGHTS.ControlId  and CONTROLMASTER.MenuId =  '05.'+ case when len(cast(FAVOURITEREPORT.id as int)) > 2 then cast(cast(FAVOURITEREPORT.id as int) as varchar) else right(replicate('0',2)+cast(cast(FAVOURITEREPORT.id as int) as varchar),2) end + '.00' and FAVOURITEREPORT.Id=FAVOURITEREPORTUSERS.FavouriteId and FAVOURITEREPORTUSERS.UserId=CONTROLACCESSRIGHTS.UserId and iscompanyDashboard='true' and  CONTROLMASTER.Id = @nm + '.000'  and isnull(selected,0)!=1 ", conn);
             cmd.Parameters.AddWithValue("@LoginId", Session["LoginId"].ToString());
             cmd.Parameters.AddWithValue("@nm", nm);
             cmd.CommandTimeout = 30;
@@ -607,6 +618,14 @@ public partial class Menu : System.Web.UI.Page
             }
             conn.Open();
             da.Fill(dt1);
+            if (dt1.Rows.Count == 0)
+            {
+                lblDashBoard2.Text = "No Data Exist";
+                lblDashBoard2.CssClass = "lblReportTitle";
+                panelDashboard2.Visible = true;
+                conn.Close();
+                return;
+            }
             Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
             string reportUrl = dt1.Rows[0]["Url"].ToString();
             if (reportUrl.Contains("{frmn}"))

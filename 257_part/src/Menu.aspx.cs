@@ -115,6 +115,14 @@ public partial class Menu : System.Web.UI.Page
                         }
                         conn.Open();
                         dsCMD1.Fill(dt1);
+                        if (dt1.Rows.Count == 0)
+                        {
+                            lblDashBoard2.Text = "No Data Exist";
+                            lblDashBoard2.CssClass = "lblReportTitle";
+                            panelDashboard2.Visible = true;
+                            btnDiv.Visible = false;
+                            return;
+                        }
                         Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
                         Session["dashboardReportName"] = dt1.Rows[0]["Name"].ToString();
 
@@ -606,7 +614,7 @@ public partial class Menu : System.Web.UI.Page
             SqlCommand selectCMD1 = null;
             if (dt2.Rows.Count == 0)
             {
-                string strQuery1 = "select FAVOURITEREPORT.Id, FAVOURITEREPORT.ReportTitle as Name, CONTROLMASTER.Alias as Alias, 0 as selected, Criteria as Url, MenuId, Tile_COLOR, MAin_Menu_Id from CONTROLMASTER, CONTROLACCESSRIGHTS, FAVOURITEREPORT, FAVOURITEREPORTUSERS where  CONTROLACCESSRIGHTS.UserId=@LoginId and CONTROLMASTER.Id=CONTROLACCESSRIGHTS.ControlId  and CONTROLMASTER.MenuId =  '05.'+ right(replicate('0',2)+cast(cast(FAVOURITEREPORT.id as int) as varchar),2) + '.00' and FAVOURITEREPORT.Id=FAVOURITEREPORTUSERS.FavouriteId and FAVOURITEREPORTUSERS.UserId=CONTROLACCESSRIGHTS.UserId and iscompanyDashboard='true' and  CONTROLMASTER.Id = @ControlId  and isnull(selected,0)!=1 ";
+                string strQuery1 = "select FAVOURITEREPORT.Id, FAVOURITEREPORT.ReportTitle as Name, CONTROLMASTER.Alias as Alias, 0 as selected, Criteria as Url, MenuId, Tile_COLOR, MAin_Menu_Id from CONTROLMASTER, CONTROLACCESSRIGHTS, FAVOURITEREPORT, FAVOURITEREPORTUSERS where  CONTROLACCESSRIGHTS.UserId=@LoginId and CONTROLMASTER.Id=CONTROLACCESSRIGHTS.ControlId  and CONTROLMASTER.MenuId =  '05.'+ case when len(cast(FAVOURITEREPORT.id as int)) > 2 then cast(cast(FAVOURITEREPORT.id as int) as varchar) else right(replicate('0',2)+cast(cast(FAVOURITEREPORT.id as int) as varchar),2) end + '.00' and FAVOURITEREPORT.Id=FAVOURITEREPORTUSERS.FavouriteId and FAVOURITEREPORTUSERS.UserId=CONTROLACCESSRIGHTS.UserId and iscompanyDashboard='true' and  CONTROLMASTER.Id = @ControlId  and isnull(selected,0)!=1 ";
                 selectCMD1 = new SqlCommand(strQuery1, conn);
                 selectCMD1.Parameters.AddWithValue("@LoginId", Session["LoginId"].ToString());
                 selectCMD1.Parameters.AddWithValue("@ControlId", strId + ".000");
@@ -619,7 +627,14 @@ public partial class Menu : System.Web.UI.Page
                 }
                 conn.Open();
                 dsCMD1.Fill(dt1);
-
+                if (dt1.Rows.Count == 0)
+                {
+                    lblDashBoard2.Text = "No Data Exist";
+                    lblDashBoard2.CssClass = "lblReportTitle";
+                    panelDashboard2.Visible = true;
+                    conn.Close();
+                    return;
+                }
                 Session["dashboardReport"] = dt1.Rows[0]["Id"].ToString();
 
 

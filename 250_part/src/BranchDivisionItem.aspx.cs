@@ -246,7 +246,7 @@ public partial class BranchDivisionItem : System.Web.UI.Page
             query = "SELECT distinct BRANDId as Id, BRAND as Name FROM VW_PItem ";
                 if (chkOwnItem.Checked)
                 {
-                    strDivision = ",CompanyMaster where VW_PItem.CompanyId = CompanyMaster.id and (IsCompetitor = 0) ";
+                    strDivision = ",CompanyMaster where VW_PItem.CompanyId = CompanyMaster.id and (IsCompetitor = 0) " + (string.IsNullOrEmpty(SelClasses) ? "" : " and " + SelClasses);
                 }
                 query = query + strDivision + " order by name";
             
@@ -327,7 +327,7 @@ public partial class BranchDivisionItem : System.Web.UI.Page
 
             List<string> itemParams = new List<string>();
             strPitem = "select branchid,branchdivisionitem.DivisionId,branchdivisionitem.itemid,ITEM +'-' + itemalias as name from branchdivisionitem,VW_PItem where branchdivisionitem.ItemId = VW_PItem.itemid ";
-            if (!string.IsNullOrEmpty(ItemId))
+            if (!string.IsNullOrEmpty(ItemId) && ItemId != "0")
             {
                 strPitem = strPitem + " and VW_PItem.itemid = ?";
                 itemParams.Add(ItemId);
@@ -384,7 +384,7 @@ public partial class BranchDivisionItem : System.Web.UI.Page
 
             DataRelation dtDivision = dtst.Relations.Add("DivisionRelDesc",
                 dtst.Tables["Division"].Columns["id"],
-                dtst.Tables["BranchDivisionItem"].Columns["divisionid"]);
+                dtst.Tables["BranchDivisionItem"].Columns["divisionid"], false);
 
             HttpContext.Current.Session["ErrorPosition"] = "After Adding Division Relation";
 
@@ -573,7 +573,7 @@ public partial class BranchDivisionItem : System.Web.UI.Page
             exp.WriteToLog("BranchDivisionitem Function", OdbcE.ToString());
         }
 
-        Session["SessiondsSELECT"] = dv.Table.Rows.Count;
+        Session["SessiondsSELECT"] = dv != null ? dv.Table.Rows.Count : 0;
 
         int dsSELECT;
 

@@ -399,9 +399,9 @@ namespace pridaTia
 
                 if (chkOwnItem.Checked == true)
                 {
-                    // When the own-item box is checked, this replaces the classification clause,
-                    // so the brand list is then filtered only by non-competitor companies.
-                    strDivision = ",CompanyMaster where VW_PItem.CompanyId = CompanyMaster.id and (IsCompetitor = 0) ";
+                    // When the own-item box is checked, the brand list is filtered by non-competitor
+                    // companies as well as by the classification criterion.
+                    strDivision = ",CompanyMaster where VW_PItem.CompanyId = CompanyMaster.id and (IsCompetitor = 0) " + (string.IsNullOrEmpty(strItemClassification) ? "" : " and " + strItemClassification);
                 }
 
                 query = query + strDivision + " order by name";

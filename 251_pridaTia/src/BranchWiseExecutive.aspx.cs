@@ -34,6 +34,7 @@ namespace pridaTia
         private OdbcConnection conUrl;
         private OdbcCommand cmdUrl;
         private OdbcCommand cm;
+        private bool accessDenied;
 
         string strQuery = string.Empty;
         String strConn = string.Empty;
@@ -77,6 +78,7 @@ namespace pridaTia
                 {
                     // Redirect is called with endResponse false and then CompleteRequest, so the
                     // rest of Page_Load still runs in this request.
+                    accessDenied = true;
                     Response.Redirect("Menu.aspx", false); this.Context.ApplicationInstance.CompleteRequest();
                 }
                 conUrl.Close();
@@ -173,44 +175,54 @@ namespace pridaTia
 
         public void btnGo_Click(object sender, EventArgs e)
         {
+            if (accessDenied)
+                return;
             Session["ds"] = null;
             Session["GridPageData"] = null;
             clientID = (string)this.ViewState["ClientID"];
             OdbcConnection objCon = new OdbcConnection(strConn);
             System.Data.DataSet DS = new System.Data.DataSet();
-            if (objCon.State != ConnectionState.Open)
-                objCon.Open();
-
-            if (ddlStatus.SelectedIndex > 0)
+            try
             {
-                // The two trailing arguments are always passed as '' and 0; only the login id and
-                // the status value (1 all, 2 active, 3 inactive) vary.
-                strQuery = "Exec prFetchZMPUserActivation ?,?,'',0 ";
-                OdbcCommand cmd = new OdbcCommand(strQuery, objCon);
-                cmd.Parameters.Add(new OdbcParameter("",OdbcType.VarChar)).Value = strLoginId;
-                cmd.Parameters.Add(new OdbcParameter("", OdbcType.VarChar)).Value = ddlStatus.SelectedValue.ToString();
-                WriteToLog("BranchWiseExecutive.aspx.cs btnGo_Click() Info Message : ", strQuery);
+                if (objCon.State != ConnectionState.Open)
+                    objCon.Open();
 
-                // A CommandTimeout of 0 lets the procedure run with no time limit.
-                cmd.CommandTimeout = 0;
-                OdbcDataAdapter dap = new OdbcDataAdapter();
-                dap.SelectCommand = cmd;
-                dap.Fill(DS);
-                dgAllExecutives.DataSource = DS;
-                dgAllExecutives.DataBind();
+                if (ddlStatus.SelectedIndex > 0)
+                {
+                    // The two trailing arguments are always passed as '' and 0; only the login id and
+                    // the status value (1 all, 2 active, 3 inactive) vary.
+                    strQuery = "Exec prFetchZMPUserActivation ?,?,'',0 ";
+                    OdbcCommand cmd = new OdbcCommand(strQuery, objCon);
+                    cmd.Parameters.Add(new OdbcParameter("",OdbcType.VarChar)).Value = strLoginId;
+                    cmd.Parameters.Add(new OdbcParameter("", OdbcType.VarChar)).Value = ddlStatus.SelectedValue.ToString();
+                    WriteToLog("BranchWiseExecutive.aspx.cs btnGo_Click() Info Message : ", strQuery);
 
-                #region :Added for Saving selected as Session
+                    // A CommandTimeout of 0 lets the procedure run with no time limit.
+                    cmd.CommandTimeout = 0;
+                    OdbcDataAdapter dap = new OdbcDataAdapter();
+                    dap.SelectCommand = cmd;
+                    dap.Fill(DS);
+                    dgAllExecutives.DataSource = DS;
+                    dgAllExecutives.DataBind();
 
-                // The bound DataSet is kept in session so StoreGridDataOnPageIndex can compare
-                // later checkbox states with the values it was bound with.
-                Session["ds"] = dgAllExecutives.DataSource;
+                    #region :Added for Saving selected as Session
 
-                #endregion
+                    // The bound DataSet is kept in session so StoreGridDataOnPageIndex can compare
+                    // later checkbox states with the values it was bound with.
+                    Session["ds"] = dgAllExecutives.DataSource;
+
+                    #endregion
+                }
+                else
+                {
+                    lblMessage.Text = "Please select status";
+                    lblMessage.ForeColor = Color.Red;
+                }
             }
-            else
+            finally
             {
-                lblMessage.Text = "Please select status";
-                lblMessage.ForeColor = Color.Red;
+                if (objCon.State == ConnectionState.Open)
+                    objCon.Close();
             }
         }
 
@@ -386,7 +398,7 @@ namespace pridaTia
             }
             catch (OdbcException odbcEx)
             {
-                WriteToLog("Export Class, Export Constructor", odbcEx.ToString());
+                exp.WriteToLog("Export Class, Export Constructor", odbcEx.ToString());
             }
             finally
             {

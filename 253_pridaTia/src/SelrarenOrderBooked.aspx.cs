@@ -222,6 +222,7 @@ namespace pridaTia
                 ddlCollectionType.Items.Insert(0, "Select CollectionType");
                 SetContextKey();
             }
+            ConnUse.Close();
         }
 
         private void IsAuthorizedUser()
@@ -594,6 +595,7 @@ namespace pridaTia
             OdbcDataAdapter da = new OdbcDataAdapter();
             da.SelectCommand = cmTemp;
             da.Fill(ds);
+            ConnUse.Close();
 
             ddlDistributor.DataSource = ds;
             ddlDistributor.DataTextField = "Name";
@@ -767,7 +769,7 @@ namespace pridaTia
 
             if (cmbOption.SelectedIndex == 7)
             {
-                if (Int32.Parse(txtNDays.Text) <= 0 || Int32.Parse(txtNDays.Text) > 31)
+                if (!IsNumeric(txtNDays.Text) || Int32.Parse(txtNDays.Text) <= 0 || Int32.Parse(txtNDays.Text) > 31)
                 {
                     errorMsg = "";
                     isContain = "YES";

@@ -257,6 +257,7 @@ namespace pridaTia
 						if (CustomerId != "")
 						{
 							txt_customer.Text = CustomerId;
+							hdfCustomerid.Value = CustomerId;
 							btDelete.Visible = false;
 							lblCustomer.Enabled = false;
 							txt_customer.Enabled = false;
@@ -1221,6 +1222,10 @@ namespace pridaTia
 									   .Select(r => dtCust.Columns.Cast<DataColumn>().ToDictionary(c => c.ColumnName, c => r[c]));
 						string strJsonString = JsonConvert.SerializeObject(jsonArray, Newtonsoft.Json.Formatting.Indented);
 						exp.WriteToLog("jsonArray", strJsonString);
+						foreach (DataRow dr in dtCust.Rows)
+						{
+							Items.Add(AutoCompleteItem(dr["First"].ToString(), dr["Second"].ToString()));
+						}
 
 
 					}

@@ -136,6 +136,8 @@ public partial class AddCustDivSalesman : System.Web.UI.Page, System.Web.Session
                     reader.Read();
                     Session["ErrorPosition"] = "After SELECT Query";
                     strCustomerName = reader["Name"].ToString();
+                    reader.Close();
+                    cnTemp.Close();
                 }
                 if (Option == "Linked")
                 {
@@ -160,6 +162,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page, System.Web.Session
                     if (CustomerId != "")
                     {
                         txt_customer.Text = CustomerId;
+                        hdfCustomerid.Value = CustomerId;
                         btDelete.Visible = false;
                         lblCustomer.Enabled = false;
                         txt_customer.Enabled = false;
@@ -230,6 +233,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page, System.Web.Session
                 {
                     strSelectedItem = cmdItem.ExecuteScalar().ToString();
                 }
+                cnItem.Close();
             }
 
             else
@@ -271,6 +275,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page, System.Web.Session
                 {
                     strParLst = cmdCmd.ExecuteScalar().ToString();
                 }
+                cnCmd.Close();
 
                 // An empty CustomerId means the page was opened for a new link. The customer then
                 // comes from the autocomplete hidden field rather than from the query string.
@@ -510,6 +515,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page, System.Web.Session
                         {
                             strParLst = cmdCmd.ExecuteScalar().ToString();
                         }
+                        cnCmd.Close();
                         strSelectedItem = strSelectedItem.Replace("'", "");
                         foreach (string strSelectedValue in strSelectedItem.Split(','))
                         {
@@ -666,6 +672,7 @@ public partial class AddCustDivSalesman : System.Web.UI.Page, System.Web.Session
             {
                 strSelectedItem = cmdItem.ExecuteScalar().ToString();
             }
+            cnItem.Close();
         }
 
         else
@@ -933,6 +940,10 @@ public partial class AddCustDivSalesman : System.Web.UI.Page, System.Web.Session
                 {
                     var rows = dtCust.AsEnumerable().Select(r => dtCust.Columns.Cast<DataColumn>().ToDictionary(c => c.ColumnName, c => r[c]));
                     JsonConvert.SerializeObject(rows, Newtonsoft.Json.Formatting.Indented);
+                    foreach (DataRow dr in dtCust.Rows)
+                    {
+                        items.Add(AutoCompleteItem(dr["First"].ToString(), dr["Second"].ToString()));
+                    }
                 }
                 else
                 {

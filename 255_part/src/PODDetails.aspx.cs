@@ -85,18 +85,18 @@ public partial class PODDetails : System.Web.UI.Page
             strDistributorId = strUniqueKey.Split('_')[3].ToString();
             var myval = Convert.ToDateTime(strUniqueKey.Split('_')[2].ToString());
             strVoucherDate = myval.ToString("dd-MMM-yyyy");
-            lblCustomer.Text = strCustomer;
+            lblCustomer.Text = HttpUtility.HtmlEncode(strCustomer);
             lblCustomer.Font.Size = 14;
             strVoucherNumber = strUniqueKey.Split('_')[1].ToString();
             if (strType.ToUpper() == "TRUE")
             {
-                lblInvoice.Text = "Invoice : " + strVoucherNumber;
+                lblInvoice.Text = "Invoice : " + HttpUtility.HtmlEncode(strVoucherNumber);
                 lblInvoice.Font.Size = 13;
             }
             else
             {
                 strClaimName = Request.QueryString["VoucherNumber"].ToString();
-                lblInvoice.Text = "Claim : " + strClaimName;
+                lblInvoice.Text = "Claim : " + HttpUtility.HtmlEncode(strClaimName);
                 lblInvoice.Font.Size = 13;
             }
             lblInvoiceDate.Text = " Date :" + strVoucherDate;
@@ -929,8 +929,8 @@ public partial class PODDetails : System.Web.UI.Page
                 {
                     imageName = string.Empty; imagePath = string.Empty;
                     imageName = oDt.Rows[i]["DocumentName"].ToString();
-                    imagePath = oDt.Rows[i]["DocumentPath"].ToString();
-                    imagePath = imagePath + "//" + imageName;
+                    imagePath = System.Web.HttpContext.Current.Server.MapPath("~/PODImage");
+                    imagePath = System.IO.Path.Combine(imagePath, imageName);
                     FileInfo file = new FileInfo(imagePath);
                     if (file.Exists)
                     {
@@ -1330,6 +1330,7 @@ public partial class PODDetails : System.Web.UI.Page
         string strPODMasterId = string.Empty;
         int podRecCount = -1, podMasterCount = -1;
         int poLinkRecCounts = 0, podLinkMastCount = -1;
+        List<int> lstPOIds = new List<int>();
         Label lblPODId = (Label)(gvrow.FindControl("lblPODId"));
         Label lblPODMasterId = (Label)(gvrow.FindControl("lblPODMasterId"));
         Label LinkProducts = (Label)(gvrow.FindControl("LinkProducts"));
@@ -1372,11 +1373,18 @@ public partial class PODDetails : System.Web.UI.Page
                 if (podLinkMastCount > 0)
                 {
                     strQuery = string.Empty;
-                    strQuery = "Select Distinct PODPONumberId from POD_PONumberLink where PODMasterId = @PODMasterId";
+                    strQuery = "Select Distinct PODPONumberId from POD_PONumberLink where PODMasterId = @PODMasterId and not exists (Select 1 from POD_PONumberLink l2 where l2.PODPONumberId = POD_PONumberLink.PODPONumberId and l2.PODMasterId <> @PODMasterId)";
                     ppCmd = new SqlCommand(strQuery, sqlConn);
                     ppCmd.Parameters.AddWithValue("@PODMasterId", strPODMasterId);
                     ppCmd.CommandTimeout = 0;
-                    poLinkRecCounts = Convert.ToInt32(ppCmd.ExecuteScalar());
+                    using (SqlDataReader poReader = ppCmd.ExecuteReader())
+                    {
+                        while (poReader.Read())
+                        {
+                            lstPOIds.Add(Convert.ToInt32(poReader[0]));
+                        }
+                    }
+                    poLinkRecCounts = lstPOIds.Count;
                 }
                 sqlConn.Close();
                 // Get connection string from web.config
@@ -1405,19 +1413,22 @@ public partial class PODDetails : System.Web.UI.Page
                             delPOLinkCmd.CommandText = "DELETE FROM POD_PONumberLink WHERE PODMasterId = @Condition";
                             delPOLinkCmd.Parameters.AddWithValue("@Condition", strPODMasterId);
 
-                            SqlCommand delPOLinkDetCmd = connection.CreateCommand();
-                            delPOLinkDetCmd.Transaction = transaction;
-                            delPOLinkDetCmd.CommandText = "DELETE FROM POD_PONumberDetails WHERE PODPONumberId = @PODPONumberId";
-                            delPOLinkDetCmd.Parameters.AddWithValue("@PODPONumberId", poLinkRecCounts);
-
-                            SqlCommand delPOLinkDet1Cmd = connection.CreateCommand();
-                            delPOLinkDet1Cmd.Transaction = transaction;
-                            delPOLinkDet1Cmd.CommandText = "DELETE FROM POD_PONumber WHERE Id = @POId";
-                            delPOLinkDet1Cmd.Parameters.AddWithValue("@POId", poLinkRecCounts);
-
                             delPOLinkCmd.ExecuteNonQuery();
-                            delPOLinkDetCmd.ExecuteNonQuery();
-                            delPOLinkDet1Cmd.ExecuteNonQuery();
+                            foreach (int poId in lstPOIds)
+                            {
+                                SqlCommand delPOLinkDetCmd = connection.CreateCommand();
+                                delPOLinkDetCmd.Transaction = transaction;
+                                delPOLinkDetCmd.CommandText = "DELETE FROM POD_PONumberDetails WHERE PODPONumberId = @PODPONumberId";
+                                delPOLinkDetCmd.Parameters.AddWithValue("@PODPONumberId", poId);
+
+                                SqlCommand delPOLinkDet1Cmd = connection.CreateCommand();
+                                delPOLinkDet1Cmd.Transaction = transaction;
+                                delPOLinkDet1Cmd.CommandText = "DELETE FROM POD_PONumber WHERE Id = @POId";
+                                delPOLinkDet1Cmd.Parameters.AddWithValue("@POId", poId);
+
+                                delPOLinkDetCmd.ExecuteNonQuery();
+                                delPOLinkDet1Cmd.ExecuteNonQuery();
+                            }
 
                             dgPO.DataSource = null;
                             dgPO.DataBind();
@@ -1437,6 +1448,7 @@ public partial class PODDetails : System.Web.UI.Page
                         {
                             export.WriteToLog("PODDetails.aspx.cs :btnDeletePOD_Click() Event ", "Rollback failed: " + ex1.ToString());
                         }
+                        return;
                     }
                 }
             }

@@ -14,6 +14,7 @@ using System.Data.Odbc;
 using System.Data;
 using System.Reflection;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 public partial class PartyMasterExcelSheet : System.Web.UI.Page
 {
@@ -72,8 +73,8 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
     /// <summary>
     /// Builds the PartyMaster template for the chosen TSM in a new Excel instance and saves it
     /// under the WODTarget folder. Visible columns A to AU hold the entry fields. Hidden column
-    /// pairs from BA onward hold the dropdown sources. The finally block saves and quits Excel even
-    /// when a step throws.
+    /// pairs from BA onward hold the dropdown sources. The finally block quits Excel even when a
+    /// step throws, and saves only a fully built sheet.
     /// </summary>
     protected void btnCreate_Click(object sender, EventArgs e)
     {
@@ -86,6 +87,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
         myApp.Workbooks.Add(Type.Missing);
         Excel.Worksheet mySheet = null;
         Excel.Range myRange = null;
+        bool saveBook = true;
         // The file name is the TSM display name plus id, so the same TSM always maps to the same
         // file and a new run replaces the old one.
         string sheetFileName = ddlTSMName.SelectedItem.ToString() + "_" + ddlTSMName.SelectedValue.ToString() + ".xls";
@@ -255,8 +257,8 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
             }
         }
         // This builds the list source from the row count. With 3 rows it is "=$BA$1:$BA$3". When
-        // the query returns nothing, endRange stays 0 and the string becomes "=$BA$1:$BA$0".
-        totalRange = "=$BA$1:$BA$" + endRange;
+        // the query returns nothing, the source falls back to the single empty cell BA1.
+        totalRange = "=$BA$1:$BA$" + Math.Max(endRange, 1);
         // Hiding any cell range hides the whole column, so BA disappears entirely.
         myRange = mySheet.Range["BA1", "BA996"];
         myRange.Columns.Hidden = true;
@@ -316,7 +318,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BC$1:$BC$" + endRange;
+        totalRange = "=$BC$1:$BC$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BC1", "BC996"];
         myRange.Columns.Hidden = true;
 
@@ -368,7 +370,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BE$1:$BE$" + endRange;
+        totalRange = "=$BE$1:$BE$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BE1", "BE996"];
         myRange.Columns.Hidden = true;
 
@@ -420,7 +422,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BG$1:$BG$" + endRange;
+        totalRange = "=$BG$1:$BG$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BG1", "BG996"];
         myRange.Columns.Hidden = true;
 
@@ -471,7 +473,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BI$1:$BI$" + endRange;
+        totalRange = "=$BI$1:$BI$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BI1", "BI996"];
         myRange.Columns.Hidden = true;
 
@@ -530,7 +532,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BK$1:$BK$" + endRange;
+        totalRange = "=$BK$1:$BK$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BK1", "BK996"];
         myRange.Columns.Hidden = true;
 
@@ -581,7 +583,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BM$1:$BM$" + endRange;
+        totalRange = "=$BM$1:$BM$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BM1", "BM996"];
         myRange.Columns.Hidden = true;
 
@@ -632,7 +634,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BO$1:$BO$" + endRange;
+        totalRange = "=$BO$1:$BO$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BO1", "BO996"];
         myRange.Columns.Hidden = true;
 
@@ -684,7 +686,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BQ$1:$BQ$" + endRange;
+        totalRange = "=$BQ$1:$BQ$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BQ1", "BQ996"];
         myRange.Columns.Hidden = true;
 
@@ -875,7 +877,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BU$1:$BU$" + endRange;
+        totalRange = "=$BU$1:$BU$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BU1", "BU996"];
         myRange.Columns.Hidden = true;
 
@@ -929,7 +931,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BW$1:$BW$" + endRange;
+        totalRange = "=$BW$1:$BW$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BW1", "BW996"];
         myRange.Columns.Hidden = true;
 
@@ -980,7 +982,7 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
 
             }
         }
-        totalRange = "=$BY$1:$BY$" + endRange;
+        totalRange = "=$BY$1:$BY$" + Math.Max(endRange, 1);
         myRange = mySheet.Range["BY1", "BY996"];
         myRange.Columns.Hidden = true;
 
@@ -1558,16 +1560,27 @@ public partial class PartyMasterExcelSheet : System.Web.UI.Page
         #endregion
         }
         catch (Exception) {
+            saveBook = false;
+            throw;
          } finally
         {
-           // Closing with SaveChanges true writes the workbook to the TSM file path. This runs in
-           // finally, so a partly built sheet is still saved if an earlier step threw.
-           myBook.Close(true, Server.MapPath(subPath + "\\" + sheetFileName), Type.Missing);
+           try
+           {
+               // Closing with SaveChanges true writes the workbook to the TSM file path. This runs
+               // in finally; a sheet whose build threw is closed without saving.
+               myBook.Close(saveBook, Server.MapPath(subPath + "\\" + sheetFileName), Type.Missing);
 
-            myApp.Workbooks.Close();
-            // Quit ends the Excel instance started for this request, so it does not stay running
-            // on the server.
-            myApp.Quit();
+               myApp.Workbooks.Close();
+           }
+           finally
+           {
+               // Quit ends the Excel instance started for this request, so it does not stay running
+               // on the server.
+               myApp.Quit();
+               foreach (object o in new object[] { myRange, mySheet, myBook, myApp })
+                   if (o != null && Marshal.IsComObject(o))
+                       Marshal.ReleaseComObject(o);
+           }
         
         
             // This closes the connection if an exception left it open in the middle of a block.

@@ -64,6 +64,7 @@ public partial class SNOPReport : System.Web.UI.Page
                     lblRecentCriteria.Text = dr["criteria"].ToString();
                     RecentReportParameter = dr["parameter"].ToString();
                 }
+                dr.Close();
                 btnGo_Click(sender, e);
             }
         }
@@ -113,6 +114,8 @@ public partial class SNOPReport : System.Web.UI.Page
 
         OdbcDataAdapter adp = new OdbcDataAdapter();
         con.Open();
+        try
+        {
 
         if (RecentReportParameter != "")
         {
@@ -164,6 +167,11 @@ public partial class SNOPReport : System.Web.UI.Page
                 lblReport.Text = abc;
                 ExportToExcel.Enabled = true;
             }
+        }
+        }
+        finally
+        {
+            con.Close();
         }
     }
     protected void ExportToExcel_Click(object sender, EventArgs e)

@@ -72,7 +72,7 @@ public partial class Settings : System.Web.UI.Page
                 sendEmailId = cmd.ExecuteScalar().ToString();
             }
             conn1.Close();
-            errlabel.Text = Request.QueryString["ReturnMessage"];
+            errlabel.Text = Server.HtmlEncode(Request.QueryString["ReturnMessage"]);
         }
     }
 

@@ -60,10 +60,12 @@ public partial class TrackingPopup : System.Web.UI.Page
                                     Label lblCtrl = (Label)tblDynamic.FindControl("lblText" + Convert.ToString(ds.Tables[0].Rows[i][2]));
                                     if (lblCtrl != null)
                                     {
-                                        rdr = objGen.SearchRecord(strConn, query);
-                                        while (rdr.Read())
+                                        using (rdr = objGen.SearchRecord(strConn, query))
                                         {
-                                            lblCtrl.Text = Convert.ToString(rdr[Convert.ToString(ds.Tables[0].Rows[i][2])].ToString());
+                                            while (rdr.Read())
+                                            {
+                                                lblCtrl.Text = Convert.ToString(rdr[Convert.ToString(ds.Tables[0].Rows[i][2])].ToString());
+                                            }
                                         }
                                     }
                                 }

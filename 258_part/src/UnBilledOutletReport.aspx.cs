@@ -33,19 +33,6 @@ public partial class UnBilledOutletReport : System.Web.UI.Page
             if (!this.Page.IsPostBack)
             {
 
-                if (Request.QueryString["DisplayRecent"] != null && Request.QueryString["DisplayRecent"].ToString() != "")
-                {
-                   
-                    OdbcDataReader dr;
-                    dr = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                    while (dr.Read())
-                    {
-                        this.lblRecentCriteria.Text = dr["criteria"].ToString();
-                        RecentReportParameter = dr["parameter"].ToString();
-                    }
-                    btnGenrate_Click(sender, e);
-                }
-                
                 strQuery = "select distinct Year from pdate order by Year";
                 ddlYear.DataSource = cmGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
                 ddlYear.DataTextField = "Year";
@@ -59,6 +46,19 @@ public partial class UnBilledOutletReport : System.Web.UI.Page
                 ddlMonth.DataValueField = "month";
                 ddlMonth.DataBind();
                 ddlMonth.SelectedValue = DateTime.Now.Month.ToString();
+
+                if (Request.QueryString["DisplayRecent"] != null && Request.QueryString["DisplayRecent"].ToString() != "")
+                {
+                   
+                    OdbcDataReader dr;
+                    dr = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
+                    while (dr.Read())
+                    {
+                        this.lblRecentCriteria.Text = dr["criteria"].ToString();
+                        RecentReportParameter = dr["parameter"].ToString();
+                    }
+                    btnGenrate_Click(sender, e);
+                }
             }
         }
         catch (Exception Ex)
@@ -126,13 +126,14 @@ public partial class UnBilledOutletReport : System.Web.UI.Page
         string strGranularity = string.Empty;
         string strCriteria = string.Empty;
         lblErrorMsg.Text = string.Empty;
-        this.lblRecentCriteria.Text = string.Empty;
+        if (RecentReportParameter == "")
+            this.lblRecentCriteria.Text = string.Empty;
         OdbcDataAdapter odbcDa = new OdbcDataAdapter();
         try
         {
             odbcConn.Open();
             strCriteria = "Month :" + ddlMonth.SelectedItem.Text + ", Year :" + ddlYear.SelectedItem.Text;
-            if (ddlGranularity.SelectedIndex > 0)
+            if (ddlGranularity.SelectedIndex > 0 || RecentReportParameter != "")
             {
                 strCriteria = strCriteria + ", Granularity :" + ddlGranularity.SelectedItem.Text + ",Values : ";
                 foreach (ListItem li in chkSelection.Items)
@@ -149,7 +150,7 @@ public partial class UnBilledOutletReport : System.Web.UI.Page
                     strGranularity = strGranularity.Substring(0, strGranularity.Length - 1);
                     strCriteria = strCriteria.Substring(0, strCriteria.Length - 1);
                 }
-                if (strGranularity.Length > 0)
+                if (strGranularity.Length > 0 || RecentReportParameter != "")
                 {
                     if (RecentReportParameter != "")
                     {

@@ -137,7 +137,8 @@ public partial class UnBilledOutletReport : System.Web.UI.Page
         string strSelection = string.Empty;
         string strCriteria = string.Empty;
         lblErrorMsg.Text = string.Empty;
-        lblRecentCriteria.Text = string.Empty;
+        if (RecentReportParameter == "")
+            lblRecentCriteria.Text = string.Empty;
 
         OdbcDataAdapter dAdapter = new OdbcDataAdapter();
 

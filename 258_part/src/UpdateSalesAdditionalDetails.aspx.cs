@@ -17,7 +17,7 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
     {
         string serverConnectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
         string sqlConnectionString = System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"];
-        strUserId = (string)Session["UserId"];
+        strUserId = Convert.ToString(Session["UserId"]);
         
         if (!Page.IsPostBack)
         {
@@ -120,7 +120,7 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
                     Session["dsHospital"] = dsHospital;
                 }
             }
-            else
+            else if (string.IsNullOrEmpty(errLabel.Text))
             {
                 errLabel.ForeColor = System.Drawing.Color.Red;
                 errLabel.Text = "Data does not exists for selected criteria.";
@@ -128,7 +128,8 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
         }
         catch (Exception exc)
         {
-            
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = exc.Message;
         }
     }
 
@@ -172,7 +173,8 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
         }
         catch (Exception exc)
         {
-
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = exc.Message;
         }
     }
 

@@ -49,7 +49,7 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
         string lconnectionString = ConfigurationSettings.AppSettings["ConnectionString"];
         string lScsconnectionString = ConfigurationSettings.AppSettings["SqlConnectionString"];
 
-        strUserId = (string)Session["UserId"];
+        strUserId = Convert.ToString(Session["UserId"]);
 
         if (!IsPostBack)
         {
@@ -191,14 +191,16 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
                     Session["dsHospital"] = dsHospital;
                 }
             }
-            else
+            else if (string.IsNullOrEmpty(errLabel.Text))
             {
                 errLabel.ForeColor = System.Drawing.Color.Red;
                 errLabel.Text = "Data does not exists for selected criteria.";
             }
         }
-        catch (Exception)
+        catch (Exception exc)
         {
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = exc.Message;
         }
     }
 
@@ -223,8 +225,8 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
             {
                 query = "select distinct SALES.DistributorId as ID,PCustomer.CustomerId, SALES.VoucherNumber, case when PCustomer." + HospitalGroupId + "ID in (" + HospitalSubgroupId + ") then Party else '' end as CustomerName, SURGEONMASTER.Id as SurgeonId,  SURGEONMASTER.SurgeonName, USERMASTER.Id as SalesRepId, USERMASTER.Name as SalesRepName from SALES, PCustomer, dbo.SALESADDITIONALDETAILS, dbo.SURGEONMASTER, dbo.USERMASTER where SALES.VoucherDate>='" + SqlQuote(txtFromDate.Text) + "' and SALES.VoucherDate<='" + SqlQuote(txtToDate.Text) + "' and SALES.distributorid='" + SqlQuote(ddlDistributor.SelectedValue.ToString()) + "' and PCustomer.customerid=SALES.CustomerId and SURGEONMASTER.Id = SALESADDITIONALDETAILS.SurgeonId and USERMASTER.Id = SALESADDITIONALDETAILS.SalesRepId and SALES.DistributorId+SALES.VoucherNumber = SALESADDITIONALDETAILS.DistributorId+SALESADDITIONALDETAILS.VoucherNumber order by SALES.VoucherNumber";
             }
-            // Any error leaves the grid with its previous contents, and btnGo_Click then treats
-            // the row count as the result.
+            // Any error leaves the grid with its previous contents and shows the message below,
+            // which btnGo_Click keeps.
             gdv.DataSource = dmGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", query);
             gdv.DataBind();
         }

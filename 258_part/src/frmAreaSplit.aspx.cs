@@ -84,6 +84,12 @@ using System.Data.Odbc;
 			Session["ErrorLocation"]="Error in AreaSplit.aspx.cs:In btnAdd_Click()";
 			Session["ErrorPosition"]="Before GetNextID()";
 
+			if (ddlLowestArea.SelectedIndex <= 0)
+			{
+				pnlArea.Visible = true;
+				return;
+			}
+
 			try
 			{
 				string ssID = genObj.FillZero(genObj.GetNextID(ConfigurationSettings.AppSettings["ConnectionString"],"SUBGROUPMASTER","Id"),15);

@@ -72,6 +72,7 @@ public partial class DistributorProductContributionDetails :System.Web.UI.Page
         }
         catch (Exception Ex)
         {
+            lblErrorMsg.Text = "Unable to load the contribution details.";
             
         }
         Response.Buffer = true;
@@ -164,6 +165,7 @@ public partial class DistributorProductContributionDetails :System.Web.UI.Page
         {
             if (transaction != null)
                 transaction.Rollback();
+            lblErrorMsg.Text = "Unable to save the contribution details.";
         }
         finally
         {

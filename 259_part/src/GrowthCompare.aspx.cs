@@ -100,6 +100,11 @@ public partial class GrowthCompare : System.Web.UI.Page
            
         }
     }
+    protected void Page_Unload(object sender, EventArgs e)
+    {
+        if (con != null)
+            con.Dispose();
+    }
     protected void btnExit_Click(object sender, EventArgs e)
     {
         

@@ -127,11 +127,11 @@ public partial class QRCodeInfo : System.Web.UI.Page
 					   "AssetAlias, AssetManufacturer,AssetModelNo,	AssetSerialNo,	AssetBarCodeNo, REPLACE(CONVERT(CHAR(11), am.CreationDate, 106),' ','-') CreatedDate from assetmaster am, assetdetails ad,subgroupmaster sb where am.id=ad.assetid and  sb.id =am.assettype and am.ID not in (select AssetID from assetallocation)";
             }
             
-            if (ddlState.SelectedIndex > 0)
+            if (ddlState.SelectedIndex > 0 && ddlStatus.SelectedIndex != 1)
             {
                 strWhereClause = strWhereClause + " and alm.stateid='" + EscapeSqlValue(ddlState.SelectedValue.ToString()) + "'";
             }
-            if (ddlCity.SelectedIndex > 0)
+            if (ddlCity.SelectedIndex > 0 && ddlStatus.SelectedIndex != 1)
             {
                 strWhereClause = strWhereClause + " and alm.cityid='" + EscapeSqlValue(ddlCity.SelectedValue.ToString()) + "'";
             }
@@ -144,7 +144,7 @@ public partial class QRCodeInfo : System.Web.UI.Page
             {
                 strWhereClause = strWhereClause + " and assettype ='" + EscapeSqlValue(strAssetType) + "'"; 
             }
-            if (ddlSalesman.SelectedIndex > 0)
+            if (ddlSalesman.SelectedIndex > 0 && ddlStatus.SelectedIndex != 1)
             {
                 strWhereClause = strWhereClause + " and ads.userid ='" + EscapeSqlValue(ddlSalesman.SelectedValue.ToString()) + "'"; 
             }
@@ -219,7 +219,7 @@ public partial class QRCodeInfo : System.Web.UI.Page
 
         if (ddlQRCode.SelectedIndex > 0)
         {
-            strWhereClause = " and assetname like '%" + EscapeSqlValue(strQRCode) + "%'";
+            strWhereClause = ddlQRCode.SelectedIndex == 1 ? " and am.QRCodeGeneratedDate is not null" : ddlQRCode.SelectedIndex == 2 ? " and am.QRCodeGeneratedDate is null" : "";
             
         }
 
@@ -299,7 +299,7 @@ public partial class QRCodeInfo : System.Web.UI.Page
                 {
                     HiddenField Hid = row.FindControl("hfId") as HiddenField;
 
-                    strId = strId + "," + Hid.Value;
+                    strId = strId + "," + HttpUtility.UrlEncode(Hid.Value).Replace("'", "%27");
                 }
             }
             strId = strId.Substring(1);

@@ -177,11 +177,11 @@ namespace pridaTia
                 }
 
 
-                if (ddlState.SelectedIndex > 0)
+                if (ddlState.SelectedIndex > 0 && ddlStatus.SelectedIndex != 1)
                 {
                     strSqlQuery += " and alm.stateid= ?";
                     objCommand .Parameters.AddWithValue ("?",ddlState.SelectedValue.ToString ());
-                } if (ddlCity.SelectedIndex > 0)
+                } if (ddlCity.SelectedIndex > 0 && ddlStatus.SelectedIndex != 1)
                 {
                     strSqlQuery += " and alm.cityid = ?";
                     objCommand.Parameters.AddWithValue("?", ddlCity.SelectedValue.ToString());
@@ -196,7 +196,7 @@ namespace pridaTia
                     strSqlQuery += " and am.assettype = ?";
                     objCommand.Parameters.AddWithValue("?", strAssetType);
                 }
-                if (ddlSalesman.SelectedIndex > 0)
+                if (ddlSalesman.SelectedIndex > 0 && ddlStatus.SelectedIndex != 1)
                 {
                     strSqlQuery += " and ads.userid = ?";
                     objCommand.Parameters.AddWithValue("?", ddlSalesman.SelectedValue.ToString());
@@ -261,8 +261,7 @@ namespace pridaTia
             OdbcConnection objOdbcConnection = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
             if (ddlQRCode.SelectedIndex > 0)
             {
-                strSortQuery += " and assetname like ?";
-                objCommand.Parameters.AddWithValue("?", "%"+strAssetName +"%");
+                strSortQuery += ddlQRCode.SelectedIndex == 1 ? " and am.QRCodeGeneratedDate is not null" : " and am.QRCodeGeneratedDate is null";
             }
             if (ddlAssetType.SelectedIndex > 0)
             {

@@ -66,6 +66,8 @@ public partial class SelsalixMaster : System.Web.UI.MasterPage
             connDistStatus.Close();
         }
         connDistStatus.Open();
+        try
+        {
 
         cm = new OdbcCommand("SELECT Name FROM SETTINGS WHERE (Id = 'IsDisplayDistWiseInvDate')", connDistStatus);
 
@@ -99,6 +101,11 @@ public partial class SelsalixMaster : System.Web.UI.MasterPage
         }
 
         lblCopyrights.Text = "©2005-Selsalix(1.1.0) Example Software Inc.";
+        }
+        finally
+        {
+            connDistStatus.Close();
+        }
     }
 
 

@@ -415,6 +415,10 @@ public class CompanyItemLink : System.Web.UI.Page, System.Web.SessionState.IRequ
                         if (!string.IsNullOrEmpty(strnewItemBpc))
                         {
                             newItemBpc = Convert.ToDecimal(strnewItemBpc);
+                            if (newItemBpc == 0)
+                            {
+                                newItemBpc = 1;
+                            }
                         }
 
 

@@ -177,6 +177,7 @@ public class CompanyItemLink : System.Web.UI.Page
                         
                         myTrans.Commit();
                        
+                        Mycon.Close();
                         if (isSAveSucess)
                         {
                             Response.Write ("<script language='javascript'> {window.opener.document.getElementById('btSearch').click();self.window.close();} </script>");
@@ -186,6 +187,7 @@ public class CompanyItemLink : System.Web.UI.Page
                     catch (Exception ex)
                     {
                         myTrans.Rollback();
+                        Mycon.Close();
                         lblErrorMsg.Text = "Error while Linking,Please contact Administrator.";
                         exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function :", ex.ToString());
                         exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function Query :", strQurey);
@@ -223,10 +225,20 @@ public class CompanyItemLink : System.Web.UI.Page
                                 if (!String.IsNullOrEmpty(strOldBpc))
                                 {
                                     OldItemBpc = Convert.ToDecimal(strOldBpc);
+                                    //Bpc should not be zero
+                                    if (OldItemBpc == 0)
+                                    {
+                                        OldItemBpc = 1;
+                                    }
                                 }
                                 if (!String.IsNullOrEmpty(strnewItemBpc))
                                 {
                                     newItemBpc = Convert.ToDecimal(strnewItemBpc);
+                                    //Bpc should not be zero
+                                    if (newItemBpc == 0)
+                                    {
+                                        newItemBpc = 1;
+                                    }
                                 }
                                 strQurey = "Update  COMPANYPURCHASES  set COMPANYPURCHASES.PurchaseQuantity=( (PurchaseQuantity/?) *? ) ,  ItemId=?   where   ItemId=?  and ItemCode=? ";
                                 exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function in ELSE if (isNewParty)  Insert Query= ",strQurey);
@@ -271,6 +283,10 @@ public class CompanyItemLink : System.Web.UI.Page
                                     lblErrorMsg.Text = "Error while Linking,Please contact Administrator.";
                                     exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function",ex.ToString());
                                     exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function Query :", strQurey);
+                                }
+                                finally
+                                {
+                                    Mycon.Close();
                                 }
                             }
                             else

@@ -370,6 +370,7 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
             // Because of the trailing comma, the last array element is always empty. For example,
             // "A,B," splits into {"A","B",""}. This is why every loop below stops at Length - 1.
             string[] strMonthArr = cmdMonYear.ExecuteScalar().ToString().Split(',');
+            new OdbcCommand("BEGIN TRANSACTION", con).ExecuteNonQuery();
 
 
             int intCount = 0;
@@ -617,6 +618,8 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
 
             }
 
+            new OdbcCommand("COMMIT TRANSACTION", con).ExecuteNonQuery();
+
             // The success message and grid clearing run even when no row was written, because
             // nothing above checks the counts.
             lblSaveMessage.Text = "Updated Succesfully";
@@ -629,6 +632,12 @@ public partial class DistributorReOrderLevel : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("DistributorReOrderLevel.aspx.cs :btnUpdate_Click ", ex.ToString());
+            lblSaveMessage.Text = "Update Failed";
+            lblSaveMessage.ForeColor = System.Drawing.Color.Red;
+            if (con.State == ConnectionState.Open)
+            {
+                new OdbcCommand("IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION", con).ExecuteNonQuery();
+            }
         }
         finally
         {

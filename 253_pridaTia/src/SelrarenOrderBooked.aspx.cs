@@ -552,7 +552,7 @@ namespace pridaTia
             }
             else
             {
-                strcustomerkeyvalues = strcustomerkeyvalues + (string)Session["LoginId"] + ",";
+                strcustomerkeyvalues = strcustomerkeyvalues + strLoginId + ",";
             }
 
             if (ddlRoute.SelectedIndex > 0)

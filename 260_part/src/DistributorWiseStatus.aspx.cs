@@ -271,7 +271,7 @@ public partial class SelrarenOrderBooked : System.Web.UI.Page
         }
         else
         {
-            contXtkEY = contXtkEY + (string)Session["LoginId"] + ",";
+            contXtkEY = contXtkEY + strLoginId + ",";
         }
 
         if (ddlRoute.SelectedIndex > 0)

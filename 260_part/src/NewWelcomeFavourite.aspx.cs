@@ -140,6 +140,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
         lblDateMessage.Text = "";
         btnExportToExcel.Visible = false;
         tdBrand.Visible = true;
+        OdbcConnection cNn = null;
         try
         {
             UserId = (string)Session["UserId"];
@@ -161,7 +162,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
             strLoginId = (string)Session["LoginId"];
             strAreaId = (string)Session["UserAreaID"];
             t = DateTime.Today;
-            OdbcConnection cNn = new OdbcConnection(strConn.Trim());
+            cNn = new OdbcConnection(strConn.Trim());
             cNn.Open();
             conn.Open();
             OdbcCommand myCommand = new OdbcCommand("select name from settings where id='CRITERIAENGINE'", cNn);
@@ -240,6 +241,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
                 OdbcDataReader dr = cmdCriteria.ExecuteReader();
                 dr.Read();
                 string tempC = dr["criteria"].ToString();
+                dr.Close();
                 tempC = tempC + "_" + lblToDt.Text;
                 string[] ArrCriteria = new string[18];
                 ArrCriteria = tempC.Split('_');
@@ -254,6 +256,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
                         li.Value = item["itemid"].ToString();
                         rbtlSKU.Items.Add(li);
                     }
+                    item.Close();
                     ListItem li1 = new ListItem();
                     li1.Text = "All SKU";
                     li1.Value = "1";  
@@ -877,6 +880,10 @@ public class NewWelcomeFavourite : System.Web.UI.Page
             if (conn.State == ConnectionState.Open)
             {
                 conn.Close();
+            }
+            if (cNn != null && cNn.State == ConnectionState.Open)
+            {
+                cNn.Close();
             }
         }
 
@@ -2252,6 +2259,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
                             OdbcDataReader dr1 = myCommand.ExecuteReader();
                             dr1.Read();
                             string tempC = dr1["criteria"].ToString();
+                            dr1.Close();
                             tempC = tempC + "_" + lblToDt.Text;
                             string[] ArrCriteria = new string[18];
                             ArrCriteria = tempC.Split('_');
@@ -2977,6 +2985,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
         xmlWriterBrand.WriteWhitespace("\n");
         xmlWriterBrand.WriteEndDocument();
         xmlWriterBrand.Close();
+        dbConnection.Close();
     }
     public void createCustClassXML()
     {

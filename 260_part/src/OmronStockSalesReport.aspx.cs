@@ -545,10 +545,10 @@ public partial class OmronStockSalesReport : System.Web.UI.Page
         string StrPath = string.Empty;
         string strScript;
         priceval = "";
-        strFileName = "Omron Stock & Sales Report.xls";
+        strFileName = "Omron Stock & Sales Report " + Guid.NewGuid().ToString("N") + ".xls";
         StrPath = Server.MapPath(strFileName);
 
-        // The export file sits at one fixed path shared by all users, so it is deleted first to
+        // Each export gets its own file path; any existing file is deleted first to
         // stop AppendText from adding to an earlier export.
         if (System.IO.File.Exists(StrPath))
         {

@@ -192,4 +192,13 @@ public partial class OpeningStockEntry : System.Web.UI.Page
             dgDistItemOpeningStock.Columns[6].Visible = false;
         }
     }
+
+    protected override void OnUnload(EventArgs e)
+    {
+        if (con != null)
+        {
+            con.Close();
+        }
+        base.OnUnload(e);
+    }
 }

@@ -56,6 +56,7 @@ public partial class Test : System.Web.UI.Page
         // The ID query value is required, because ToString on a missing value throws. It also keys
         // every per-report session entry.
         Id = Request.QueryString["ID"].ToString();
+        CompName = (string)Session["CompName"];
 
         if (!Page.IsPostBack)
         {
@@ -113,6 +114,7 @@ public partial class Test : System.Web.UI.Page
                     string ColName = "";
                     for (int j = 0; j < Colno; j++)
                     {
+                        ColName = oDS.Tables[0].Columns[j].ColumnName.ToString();
                         // Column renaming applies only to these four column groupings. In each
                         // column name the part up to and including the first "~" is dropped, so
                         // "X~ITEM" becomes "ITEM". The CHALAN index is picked up on that renamed
@@ -131,7 +133,7 @@ public partial class Test : System.Web.UI.Page
                             }
                         }
                         // cindex is set only when the name checked here is "CHALAN", so it keeps
-                        // its default of 0 for other groupings.
+                        // its default of 0 when no column has that name.
                         if (ColName == "CHALAN")
                         {
                             cindex = j;
@@ -142,7 +144,7 @@ public partial class Test : System.Web.UI.Page
 
                     Session["ErrorPosition"] = "Before AcceptChanges()";
 
-                    for (int k = 0; k < rowNo; k++)
+                    for (int k = 0; k < rowNo && oDS.Tables[0].Columns.Contains("CHALAN"); k++)
                     {
                         // Convert.ToString turns DBNull into an empty string, so both null and
                         // empty challan cells are caught here.
@@ -288,6 +290,7 @@ public partial class Test : System.Web.UI.Page
     }
     private void btnDSExport_Click(object sender, System.EventArgs e)
     {
+        ControlId = Session["ControlId" + Id].ToString();
         string fName = "";
         // ControlId chooses the export file name. Any other value leaves fName empty.
         if (ControlId == "501")

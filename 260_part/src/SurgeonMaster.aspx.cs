@@ -208,6 +208,10 @@ public partial class SurgeonMaster : System.Web.UI.Page
 
             dgDistributors.DataSource = dmDistributor.Search(ConfigurationSettings.AppSettings["ConnectionString"], strwhere);
             dgDistributors.DataBind();
+            Session["SurgMasterPgIndex"] = dgDistributors.CurrentPageIndex;
+            Session["DistMasterPgCount"] = dgDistributors.PageCount;
+            Session["OldDataSet"] = dgDistributors.Items.Count;
+            Session["Pages"] = dgDistributors.PageCount * dgDistributors.Items.Count;
 
             if (dgDistributors.Items.Count != 0)
             {

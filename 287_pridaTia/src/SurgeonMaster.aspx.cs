@@ -263,6 +263,10 @@ namespace pridaTia
                         dgDistributors.CurrentPageIndex = 0;
                         dgDistributors.DataSource = ds;
                         dgDistributors.DataBind();
+                        Session["SurgMasterPgIndex"] = dgDistributors.CurrentPageIndex;
+                        Session["DistMasterPgCount"] = dgDistributors.PageCount;
+                        Session["OldDataSet"] = dgDistributors.Items.Count;
+                        Session["Pages"] = dgDistributors.PageCount * dgDistributors.Items.Count;
                     }
                 }
 

@@ -70,7 +70,8 @@ public class TSMSummary : System.Web.UI.Page
                 ddlYear.DataTextField = "year";
                 ddlYear.DataValueField = "year";
                 ddlYear.DataBind();
-                ddlYear.SelectedValue = DateTime.Today.Year.ToString();
+                if (ddlYear.Items.FindByValue(DateTime.Today.Year.ToString()) != null)
+                    ddlYear.SelectedValue = DateTime.Today.Year.ToString();
 
                 query = "";
                 string SMIRNOFFFLAVOURID = genObj.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "SELECT NAME FROM SETTINGS WHERE ID ='SMIRNOFF_FLAVOUR_ID'");
@@ -156,6 +157,7 @@ public class TSMSummary : System.Web.UI.Page
                         lblMessage.CssClass = "lblRecentCriteria";
                         RecentReportParameter = dr["parameter"].ToString();
                     }
+                    dr.Close();
 
                     btnGenerate_Click(sender, e);
 

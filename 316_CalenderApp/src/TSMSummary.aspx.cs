@@ -74,9 +74,9 @@ public partial class TSMSummary : System.Web.UI.Page
                 ddlYear.DataValueField = "year";
                 ddlYear.DataBind();
                 
-                // Throws if the current year has no sales yet, because the value is then not in
-                // the list.
-                ddlYear.SelectedValue = DateTime.Today.Year.ToString();
+                // The current year is chosen only when it has sales, and so is in the list.
+                if (ddlYear.Items.FindByValue(DateTime.Today.Year.ToString()) != null)
+                    ddlYear.SelectedValue = DateTime.Today.Year.ToString();
 
                 query = "";
                 // Only type-2 users who appear in TSMHIERARCHY and sit under the logged-in user.
@@ -208,6 +208,7 @@ public partial class TSMSummary : System.Web.UI.Page
                         lblMessage.ForeColor = System.Drawing.Color.Green;
                         RecentReportParameter = objODBCDataReader["parameter"].ToString();
                     }
+                    objODBCDataReader.Close();
                     // Runs the report with the stored parameters. A non-empty
                     // RecentReportParameter makes the handler skip the statement built from the
                     // lists.

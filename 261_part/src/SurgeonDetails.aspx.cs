@@ -99,14 +99,15 @@ public partial class SurgeonDetails : System.Web.UI.Page
                                     }
                                     if (dr["AreaId"] != DBNull.Value)
                                     {
+                                        txtAreaID.Text = dr["AreaId"].ToString();
+                                        dr.Close();
                                         cm = new OdbcCommand("SELECT NAME FROM SUBGROUPMASTER WHERE ID=?", con);
-                                        cm.Parameters.AddWithValue("@ID", dr["AreaId"].ToString());
+                                        cm.Parameters.AddWithValue("@ID", txtAreaID.Text);
                                         Object strN = cm.ExecuteScalar();
                                         if (strN != null && strN!= DBNull.Value)
                                         {
                                             txtAreaName.Text = strN.ToString();
                                         }
-                                        txtAreaID.Text = dr["AreaId"].ToString();
                                     }
                                     valuesBeforeOperation = "Before Changes In DistributorDetails Record with Name=" + txtName.Text + ",ContactNo=" + txtContactNo.Text + ",ERPCode=" + txtERPCode.Text;
 
@@ -114,7 +115,9 @@ public partial class SurgeonDetails : System.Web.UI.Page
 
                                 }
                                 catch (Exception ex)
-                                { }
+                                {
+                                    exp.WriteToLog("SurgeonDetails.aspx.cs :Page_Load()", ex.ToString());
+                                }
                             }
                             lblMode.Text = "Update : " + txtName.Text;
                         }
@@ -259,8 +262,10 @@ public partial class SurgeonDetails : System.Web.UI.Page
 
             }
             OdbcDataReader dr = dmGen.SearchRecord(strConn, strSql);
+            bool exists = dr.HasRows;
+            dr.Close();
 
-            if (dr.HasRows)
+            if (exists)
             {
                 errLabel.Text = "ERPCode Already Exist";
             }

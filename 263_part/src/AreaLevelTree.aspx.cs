@@ -56,6 +56,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
     /// exist and be writable by the worker process.
     /// </summary>
     static string filePath = "treeImgs\\" + "AreaLevelTree.XML";
+    private static readonly object xmlFileLock = new object();
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -67,7 +68,10 @@ public partial class AreaLevelTree : System.Web.UI.Page
         // TreeView1_SelectedNodeChanged, which hard-codes the same text and LevelId.
         firstParent = "World";
         firstParentId = "0000000001";
-        createNewXml(firstParent, firstParentId);
+        lock (xmlFileLock)
+        {
+            createNewXml(firstParent, firstParentId);
+        }
     }
 
     #region createNewXml
@@ -107,7 +111,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
             conn.Open();
             cmd = new OdbcCommand(fetchTreeSql, conn);
             cmd.Parameters.AddWithValue("@ParentId", firstParentId);
-            rdrTree = cmd.ExecuteReader();
+            rdrTree = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
             Session["ErrorPosition"] = "After OdbcConnection()";
 
@@ -137,7 +141,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                 // reader is still open on its own connection while the children are read.
                 cmd = new OdbcCommand(strQuery1, conn);
                 cmd.Parameters.AddWithValue("@ParentId", id1);
-                rdr1 = cmd.ExecuteReader();
+                rdr1 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                 while (rdr1.Read())
                 {
@@ -157,7 +161,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                     conn.Open();
                     cmd = new OdbcCommand(strQuery2, conn);
                     cmd.Parameters.AddWithValue("@ParentId", id2);
-                    rdr2 = cmd.ExecuteReader();
+                    rdr2 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                     // Levels below this one repeat the same pattern: open a reader on the current
                     // row's LevelId, write a start element for each child, descend, then close
@@ -179,7 +183,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                         conn.Open();
                         cmd = new OdbcCommand(strQuery3, conn);
                         cmd.Parameters.AddWithValue("@ParentId", id3);
-                        rdr3 = cmd.ExecuteReader();
+                        rdr3 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                         while (rdr3.Read())
                         {
@@ -200,7 +204,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                             conn.Open();
                             cmd = new OdbcCommand(strQuery4, conn);
                             cmd.Parameters.AddWithValue("@ParentId", id4);
-                            rdr4 = cmd.ExecuteReader();
+                            rdr4 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                             while (rdr4.Read())
                             {
@@ -219,7 +223,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                 conn.Open();
                                 cmd = new OdbcCommand(strQuery5, conn);
                                 cmd.Parameters.AddWithValue("@ParentId", id5);
-                                rdr5 = cmd.ExecuteReader();
+                                rdr5 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                                 while (rdr5.Read())
                                 {
@@ -238,7 +242,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                     conn.Open();
                                     cmd = new OdbcCommand(strQuery6, conn);
                                     cmd.Parameters.AddWithValue("@ParentId", id6);
-                                    rdr6 = cmd.ExecuteReader();
+                                    rdr6 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                                     while (rdr6.Read())
                                     {
@@ -259,7 +263,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                         conn.Open();
                                         cmd = new OdbcCommand(strQuery7, conn);
                                         cmd.Parameters.AddWithValue("@ParentId", id7);
-                                        rdr7 = cmd.ExecuteReader();
+                                        rdr7 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                                         while (rdr7.Read())
                                         {
@@ -278,7 +282,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                             conn.Open();
                                             cmd = new OdbcCommand(strQuery8, conn);
                                             cmd.Parameters.AddWithValue("@ParentId", id8);
-                                            rdr8 = cmd.ExecuteReader();
+                                            rdr8 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                                             while (rdr8.Read())
                                             {
@@ -297,7 +301,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                                 conn.Open();
                                                 cmd = new OdbcCommand(strQuery9, conn);
                                                 cmd.Parameters.AddWithValue("@ParentId", id9);
-                                                rdr9 = cmd.ExecuteReader();
+                                                rdr9 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                                                 while (rdr9.Read())
                                                 {
@@ -316,7 +320,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                                     conn.Open();
                                                     cmd = new OdbcCommand(strQuery10, conn);
                                                     cmd.Parameters.AddWithValue("@ParentId", id10);
-                                                    rdr10 = cmd.ExecuteReader();
+                                                    rdr10 = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                                                     // This is the deepest level that is written. Each of
                                                     // its elements is closed at once, so its children
@@ -337,6 +341,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                                         textWriter.WriteFullEndElement();
                                                         textWriter.WriteWhitespace("\n");
                                                     }
+                                                    rdr10.Close();
                                                     // This closes the element opened by the enclosing
                                                     // loop's current row. It must follow the child loop
                                                     // so that the children stay nested inside it. For
@@ -347,43 +352,53 @@ public partial class AreaLevelTree : System.Web.UI.Page
                                                     textWriter.WriteFullEndElement();
                                                     textWriter.WriteWhitespace("\n");
                                                 }
+                                                rdr9.Close();
                                                 textWriter.WriteWhitespace("\t");
                                                 textWriter.WriteFullEndElement();
                                                 textWriter.WriteWhitespace("\n");
                                             }
+                                            rdr8.Close();
                                             textWriter.WriteWhitespace("\t");
                                             textWriter.WriteFullEndElement();
                                             textWriter.WriteWhitespace("\n");
                                         }
+                                        rdr7.Close();
                                         textWriter.WriteWhitespace("\t");
                                         textWriter.WriteFullEndElement();
                                         textWriter.WriteWhitespace("\n");
                                     }
+                                    rdr6.Close();
                                     textWriter.WriteWhitespace("\t");
                                     textWriter.WriteFullEndElement();
                                     textWriter.WriteWhitespace("\n");
                                 }
+                                rdr5.Close();
                                 textWriter.WriteWhitespace("\t");
                                 textWriter.WriteFullEndElement();
                                 textWriter.WriteWhitespace("\n");
                             }
+                            rdr4.Close();
                             textWriter.WriteWhitespace("\t");
                             textWriter.WriteFullEndElement();
                             textWriter.WriteWhitespace("\n");
                         }
+                        rdr3.Close();
                         textWriter.WriteWhitespace("\t");
                         textWriter.WriteFullEndElement();
                         textWriter.WriteWhitespace("\n");
                     }
+                    rdr2.Close();
                     textWriter.WriteWhitespace("\t");
                     textWriter.WriteFullEndElement();
                     textWriter.WriteWhitespace("\n");
                 }
+                rdr1.Close();
                 // This closes the first-level element for this row of rdrTree.
                 textWriter.WriteWhitespace("\t");
                 textWriter.WriteFullEndElement();
                 textWriter.WriteWhitespace("\n");
             }
+            rdrTree.Close();
 
             // WriteEndDocument also closes the root element that was opened before the loops.
             textWriter.WriteEndDocument();
@@ -397,6 +412,10 @@ public partial class AreaLevelTree : System.Web.UI.Page
         catch (OdbcException oe)
         {
             exp.WriteToLog("createNewXml()", oe.ToString());
+        }
+        finally
+        {
+            textWriter.Close();
         }
     }
     #endregion
@@ -449,6 +468,7 @@ public partial class AreaLevelTree : System.Web.UI.Page
                 levelId = rdrNext["LevelId"].ToString();
                 parentId = rdrNext["ParentId"].ToString();
             }
+            rdrNext.Close();
 
             string addNew;
             string Script;

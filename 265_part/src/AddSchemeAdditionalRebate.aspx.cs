@@ -47,7 +47,10 @@ public partial class AddSchemeAdditionalRebate : System.Web.UI.Page
                         else if (root.Value != split[i].Replace("'", ""))
                         {
                             root.Checked = true;
-                            root.Parent.Expand();
+                            if (root.Parent != null)
+                            {
+                                root.Parent.Expand();
+                            }
                         }
                     }
 

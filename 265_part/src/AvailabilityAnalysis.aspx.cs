@@ -198,7 +198,7 @@ public partial class AvailabilityAnalysis : System.Web.UI.Page
             string criteria = item.Text;
             iCnt += 1;
         }
-        if (iCnt > 0)
+        if (iCnt > 0 || RecentReportParameter != "")
         {
             string custcriteria = "";
             string itemcriteria = "";
@@ -256,7 +256,7 @@ public partial class AvailabilityAnalysis : System.Web.UI.Page
 												custcriteriavalue="";strcustId="";custcriteria="";
 											}
 
-											strcustId += "\"" + drData[i][2].ToString() + "\", ";
+											strcustId += "\"" + drData[i][2].ToString().Replace("\"", "\"\"") + "\", ";
 											RecCount = custcriteriavalue.IndexOf("\"" + Criteria + "\"");
 											if (RecCount != 0)
 											{

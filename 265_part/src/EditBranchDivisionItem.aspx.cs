@@ -253,7 +253,7 @@ public class EditBranchDivisionItem : System.Web.UI.Page
                     if (recordCount == 0)
                     {
                         auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating BranchDivisionItem", System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
-                        query = "update branchdivisionitem set branchid='" + BranchId + "' and divisionid='" + DivisionId + "' and Itemid='" + ItemId + "' where branchid='" + this.BranchId + "' and divisionid='" + this.DivisionId + "' and itemid='" + this.ItemId + "'";
+                        query = "insert into branchdivisionitem values ('" + BranchId + "','" + DivisionId + "','" + ItemId + "')";
 
                       
                         Branchdivitem.Update(connectionString, query);

@@ -666,9 +666,7 @@ namespace pridaTia {
                             auditTrail.AddToAuditLog(
                             ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID,
                                                          (string)Session["UserId"], "Before Updating BranchDivisionItem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
-                            // The WHERE clause looks for the old link, which the count above
-                            // found to be absent.
-                            query = "update branchdivisionitem set branchid = ?, divisionid = ?, Itemid = ? where branchid = ? and divisionid = ? and itemid = ?";
+                            query = "insert into branchdivisionitem(BranchId,DivisionId,ItemId) values (?,?,?)";
 
                             try
                             {
@@ -679,9 +677,6 @@ namespace pridaTia {
                                         cmd.Parameters.AddWithValue("?", brid);
                                         cmd.Parameters.AddWithValue("?", divisionid);
                                         cmd.Parameters.AddWithValue("?", itemid);
-                                        cmd.Parameters.AddWithValue("?", BranchId);
-                                        cmd.Parameters.AddWithValue("?", DivisionId);
-                                        cmd.Parameters.AddWithValue("?", ItemId);
                                         con.Open();
                                         System.Web.HttpContext.Current.Session["ErrorPosition"] = "After Connection Open";
                                         cmd.ExecuteNonQuery();

@@ -135,7 +135,7 @@ public partial class PurchaseOrderApprovalListing : System.Web.UI.Page
         {
             string jsonString = string.Empty;
             string completeAPIUrl = strApiUrl + "Approval/ApprovalListing";
-            completeAPIUrl = completeAPIUrl + "?loginId=" + LoginId + "&OrderNumber=" + txtOrderNumber.Text + "&FromDate=" + txtFromDate.Text + "&ToDate=" + txtToDate.Text + "&Status=" + ddlOrderStatus.SelectedValue;
+            completeAPIUrl = completeAPIUrl + "?loginId=" + HttpUtility.UrlEncode(LoginId) + "&OrderNumber=" + HttpUtility.UrlEncode(txtOrderNumber.Text) + "&FromDate=" + HttpUtility.UrlEncode(txtFromDate.Text) + "&ToDate=" + HttpUtility.UrlEncode(txtToDate.Text) + "&Status=" + HttpUtility.UrlEncode(ddlOrderStatus.SelectedValue);
             jsonString = GetJSON(completeAPIUrl);
 
             exp.WriteToLog("PurchaseOrderApprovalListing: btnGo_Click(): JSON Response: ", jsonString);

@@ -152,7 +152,10 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
         }
 
         catch( Exception Ex )
-        { }
+        {
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = "Unable to load batch details.";
+        }
 
     }
     protected void btnSaveBatchAdditionalDetails_Click( object sender, EventArgs e )

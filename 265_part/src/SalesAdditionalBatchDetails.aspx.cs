@@ -63,13 +63,15 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
     private DataTable GetData(SqlCommand cmd)
     {
         DataTable dt = new DataTable();
-        SqlConnection con = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]);
+        using (SqlConnection con = new SqlConnection(ConfigurationSettings.AppSettings["SqlConnectionString"]))
+        {
         SqlDataAdapter sda = new SqlDataAdapter();        
         cmd.CommandType = CommandType.Text;
         cmd.Connection = con;
         con.Open();
         sda.SelectCommand = cmd;
         sda.Fill(dt);        
+        }
         return dt;
     }
 
@@ -147,6 +149,8 @@ public partial class SalesAdditionalBatchDetails : System.Web.UI.Page
         }
         catch (Exception exc)
         {
+            errLabel.ForeColor = System.Drawing.Color.Red;
+            errLabel.Text = "Unable to load batch details.";
         }
     }
 

@@ -175,7 +175,7 @@ public partial class MonthlyPlanAchive : System.Web.UI.Page
 
                     var cmd = new OdbcCommand("select name from subgroupmaster where id=?", conn);
                     cmd.Parameters.AddWithValue("@id", (object)SubGroupId ?? DBNull.Value);
-                    Idname = cmd.ExecuteScalar().ToString();
+                    Idname = Convert.ToString(cmd.ExecuteScalar());
 
                     Session["rptCriteria"] = "Area :" + Idname;
 

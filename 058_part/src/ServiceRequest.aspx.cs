@@ -101,7 +101,7 @@ public partial class ServiceRequest : System.Web.UI.Page
                         //Uploading file start
                         var request = Request.Files;
                         string fileName = Path.GetFileName(txtAttachmentPath.PostedFile.FileName);
-                        string strPath = Server.MapPath("Files");
+                        string strPath = Server.MapPath("~/App_Data/Files");
                         if (!System.IO.Directory.Exists(strPath))
                         {
                             System.IO.Directory.CreateDirectory(strPath);
@@ -109,10 +109,10 @@ public partial class ServiceRequest : System.Web.UI.Page
                         strRequestId = dr[1].ToString();
                         int FileNo = 1;
                         // The saved name is id, file number and original name. Request 42 with
-                        // report.pdf becomes Files/42_1_report.pdf. FileNo is always 1, so one
+                        // report.pdf becomes App_Data/Files/42_1_report.pdf. FileNo is always 1, so one
                         // attachment per request.
-                        txtAttachmentPath.SaveAs(Server.MapPath("Files/" + strRequestId + "_" + FileNo + "_" + fileName));
-                        String fileuploadurl = Server.MapPath("Files/" + strRequestId + "_" + FileNo + "_" + fileName);
+                        txtAttachmentPath.SaveAs(Path.Combine(strPath, strRequestId + "_" + FileNo + "_" + fileName));
+                        String fileuploadurl = Path.Combine(strPath, strRequestId + "_" + FileNo + "_" + fileName);
                         var client = new HttpClient();
                         var stream = System.IO.File.Open(fileuploadurl, FileMode.Open);
                         System.IO.FileInfo fi = new System.IO.FileInfo(strRequestId + "_" + FileNo + "_" + fileName);
@@ -146,6 +146,12 @@ public partial class ServiceRequest : System.Web.UI.Page
                         // upload failure therefore aborts the handler before the success message
                         // is shown.
                         throw ex;
+                    }
+                    if (!uploaded)
+                    {
+                        lblErrorMsg.ForeColor = Color.Red;
+                        lblErrorMsg.Text = "Request sent, but attachment upload failed. Please contact with administration.";
+                        continue;
                     }
                 }
                 txtDistributorName.Text = "";

@@ -83,7 +83,7 @@ public partial class ServiceRequest : System.Web.UI.Page
                     {
                         HttpFileCollection uploadedFiles = Request.Files;
                         string fn = System.IO.Path.GetFileName(txtAttachmentPath.PostedFile.FileName);
-                        string LocalPath = Server.MapPath("Files");
+                        string LocalPath = Server.MapPath("~/App_Data/Files");
                         if (!Directory.Exists(LocalPath))
                         {
                             Directory.CreateDirectory(LocalPath);
@@ -92,8 +92,8 @@ public partial class ServiceRequest : System.Web.UI.Page
                         string strRequestId = drRequest[1].ToString();
 
                         int myVariable = 1;
-                        txtAttachmentPath.SaveAs(Server.MapPath("Files/" + strRequestId + "_" + myVariable + "_" + fn));
-                        string strFilePath = Server.MapPath("Files/" + strRequestId + "_" + myVariable + "_" + fn);
+                        txtAttachmentPath.SaveAs(Path.Combine(LocalPath, strRequestId + "_" + myVariable + "_" + fn));
+                        string strFilePath = Path.Combine(LocalPath, strRequestId + "_" + myVariable + "_" + fn);
 
                         //Create new instance of HttpClient
                         HttpClient httpClient = new HttpClient();
@@ -126,6 +126,12 @@ public partial class ServiceRequest : System.Web.UI.Page
                     {
                         uploaded = false;
                         throw exc;
+                    }
+                    if (!uploaded)
+                    {
+                        lblErrorMsg.ForeColor = Color.Red;
+                        lblErrorMsg.Text = "Request sent, but attachment upload failed. Please contact with administration.";
+                        continue;
                     }
                 }
                 txtDistributorName.Text = "";

@@ -113,9 +113,9 @@ public partial class CompanyPurchaseVerification : System.Web.UI.Page
             dgPurchases.DataSource = null;
             dgPurchases.DataBind();
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-
+            lblErrorMsg.Text = "Unable to save verification status: " + ex.Message;
         }
     }
 

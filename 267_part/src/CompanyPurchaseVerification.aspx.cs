@@ -113,6 +113,7 @@ public partial class CompanyPurchaseVerification : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            lblErrorMsg.Text = "Unable to save verification status: " + ex.Message;
         }
     }
 }

@@ -612,10 +612,9 @@ namespace pridaTia
             {
                 if (tn.ChildNodes.Count > 0)
                 {
-                    // Removing a child moves the following siblings down one place while iCount
-                    // still advances, so a checked node directly after another removed sibling is
-                    // skipped in this pass.
-                    for (int iCount = 0; iCount < tn.ChildNodes.Count; iCount++)
+                    // Children are visited from last to first, so removing one does not move the
+                    // siblings that are still to be visited.
+                    for (int iCount = tn.ChildNodes.Count - 1; iCount >= 0; iCount--)
                     {
                         Remove(tn.ChildNodes[iCount]);
                     }
@@ -749,10 +748,8 @@ namespace pridaTia
                 strOldValueDetails = "";
                 strNewValueDetails = "";
 
-                // When Id is absent, QueryString returns null, which is not equal to "", so the
-                // update/delete path is taken; only an explicitly empty Id reaches the Insert
-                // path.
-                if (Request.QueryString["Id"] != "")
+                // When Id is absent or empty, the Insert path is taken.
+                if (!string.IsNullOrEmpty(Request.QueryString["Id"]))
                 {
                     if (strOperationType.Trim() == "")
                     {
@@ -874,9 +871,9 @@ namespace pridaTia
                             // Replace throws, and the exception is caught and logged below.
                             strNewValue = strNewValue.Replace("'", "");
 
-                            // Details are compared by string length only. Edits that keep the same
-                            // length are not logged as detail changes.
-                            if (strOldValue.Length == strNewValue.Length)
+                            // Details are compared as whole strings, so any edit is logged as a
+                            // detail change.
+                            if (strOldValue == strNewValue)
                             {
                                 strParentNote = strOldValueMaster;
                                 strNewVals = strNewValueMaster;

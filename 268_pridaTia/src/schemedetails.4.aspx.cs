@@ -339,9 +339,9 @@ namespace pridaTia
                 Session["ErrorPosition"] = "Before  treeNode object";
                 TreeNode tn = new TreeNode(name, id);
                 // Same level-plus-id key as the brand tree; a group id that is listed under both
-                // GROUP PARTY and INDIVIDUAL PARTY gets two keys, because both rows sit at level 2
-                // with one id and Add throws on the second.
-                ht.Add(nodeLvl + id, tn);
+                // GROUP PARTY and INDIVIDUAL PARTY shares one level 2 key, so the later row
+                // replaces the entry, which is never used as a parent.
+                ht[nodeLvl + id] = tn;
                 if (tvCustomerGroup.Nodes.Count == 0)
                 {
                     tvCustomerGroup.Nodes.Add(tn);
@@ -459,10 +459,9 @@ namespace pridaTia
 
 
             cm = new OdbcCommand(whereClauseSlab, conn);
-            // This second query reads the id from the query string while the grid above uses
-            // hfSchemeid, and it runs on the connection closed above; the adapter opens it as
-            // needed.
-            cm.Parameters.Add(new OdbcParameter("SchemeId", OdbcType.VarChar)).Value = Request.QueryString["id"].ToString();
+            // Like the grid above, this second query reads the id from hfSchemeid, and it runs
+            // on the connection closed above; the adapter opens it as needed.
+            cm.Parameters.Add(new OdbcParameter("SchemeId", OdbcType.VarChar)).Value = hfSchemeid.Value.ToString();
             adptSeries = new OdbcDataAdapter(cm);
             adptSeries.SelectCommand.CommandTimeout = 0;
             adptSeries.Fill(ds1, "SCHEMESLABS");

@@ -232,9 +232,11 @@ namespace pridaTiat
                     }
                     setDate();
                     navigatorSetting(false);
+                    con.Close();
                 }
                 else
                 {
+                    con.Close();
                     Response.Redirect("");
                 }
             }
@@ -259,6 +261,7 @@ namespace pridaTiat
             string strQuery = string.Empty;
             string controlName = string.Empty;
             string controlId = string.Empty;
+            OdbcConnection con = new OdbcConnection(strConnection);
 
 
             try
@@ -267,7 +270,6 @@ namespace pridaTiat
                 Session["strReportName"] = strReportName;
                 this.ViewState["ReportName"] = strReportName;
                 OdbcDataAdapter sda;
-                OdbcConnection con = new OdbcConnection(strConnection);
                 con.Open();
                 strReportName = strReportName.Replace(" ", "");
                 strUserId = (string)Session["LoginId"];
@@ -333,6 +335,10 @@ namespace pridaTiat
             catch (Exception Ex)
             {
                 exp.WriteToLog("SelsalixMiniComplianceReport.aspx.cs :btnGo_Click()", Ex.ToString());
+            }
+            finally
+            {
+                con.Close();
             }
         }
 
@@ -592,12 +598,12 @@ namespace pridaTiat
         }
         public void ResetDefault()
         {
+            OdbcConnection con = new OdbcConnection(strConnection);
             try
             {
                 lblError.Text = "";
                 setDate();
                 ddlExecutive.SelectedIndex = 0;
-                OdbcConnection con = new OdbcConnection(strConnection);
                 con.Open();
                 ds = new DataSet();
                 if (!Request.QueryString.AllKeys.Contains("userid") && !Request.QueryString.AllKeys.Contains("password"))
@@ -661,6 +667,10 @@ namespace pridaTiat
             catch (Exception ex)
             {
                 exp.WriteToLog("SelsalixMiniComplianceReport.aspx.cs :ResetDefault()", ex.ToString());
+            }
+            finally
+            {
+                con.Close();
             }
         }
 

@@ -46,9 +46,18 @@ public partial class frmAddNewItemClass : System.Web.UI.Page
         if (!IsPostBack && Id != "")
         {
             reader = itemClass.GetBrandName(connectionString, Group, Id);
-            reader.Read();
-            txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-            txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+            try
+            {
+                if (reader.Read())
+                {
+                    txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+                    txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+                }
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
 
     }

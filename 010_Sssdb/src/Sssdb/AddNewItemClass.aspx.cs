@@ -41,9 +41,11 @@ namespace Sssdb
 				reader = itemClass.GetBrandName(connectionString, Group, Id);
 				try
 				{
-					reader.Read();
-					txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
-					txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+					if (reader.Read())
+					{
+						txtName.Text = reader.GetValue(reader.GetOrdinal("Name")).ToString();
+						txtAlias.Text = reader.GetValue(reader.GetOrdinal("Alias")).ToString();
+					}
 				}
 				finally
 				{

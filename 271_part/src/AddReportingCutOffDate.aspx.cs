@@ -200,6 +200,7 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
         try
         {
             string strQuery ="",strSubGroupId = "",strQuery1="";
+            string strCutOffError = "";
             GenClass cmGen = new GenClass();
 
             conn1.Open();
@@ -270,6 +271,7 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
                                     else
                                     {
                                         lblErrorMsg.Text = "Cut Off Date must be greater than today and " + dtCutOffDate.ToString("dd/MMM/yyyy");
+                                        strCutOffError = lblErrorMsg.Text;
                                     }
                                 }
                                 else
@@ -292,8 +294,15 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
                     }
                     conn1.Close();
 
-                    Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
-                    Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
+                    if (strCutOffError == "")
+                    {
+                        Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
+                        Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
+                    }
+                    else
+                    {
+                        lblErrorMsg.Text = strCutOffError;
+                    }
                 }
             
         }
@@ -301,6 +310,11 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
         {
             exp.WriteToLog("AddGroupFirmMaster.aspx.cs :Add Update Operation ", ex.ToString());
 
+        }
+        finally
+        {
+            conn.Close();
+            conn1.Close();
         }
     }
     protected void btnDelete_Click(object sender, EventArgs e)

@@ -131,7 +131,12 @@ public partial class AdminPasswordReset : System.Web.UI.Page
 
 
             // Value 1 resets the password only and value 2 resets the whole module. With no option
-            // chosen, SelectedItem is null and this line throws.
+            // chosen, the admin is asked to choose one.
+            if (RadioButtonListOption.SelectedItem == null)
+            {
+                lblErrorMessage.Text = "Please select a reset option";
+                return;
+            }
             if (RadioButtonListOption.SelectedItem.Value == "1")
             {
                 isModuleReset = false;
@@ -305,14 +310,15 @@ public partial class AdminPasswordReset : System.Web.UI.Page
 
         try
         {
-            OdbcConnection myConnection = new OdbcConnection(connectionString);
-            myConnection.Open();
-            OdbcCommand CmdAppValueForAppIPId = new OdbcCommand("select name from settings where id = 'IPADDRESS'", myConnection);
-            if (CmdAppValueForAppIPId.ExecuteScalar() != null)
+            using (OdbcConnection myConnection = new OdbcConnection(connectionString))
             {
-                AppSettingValue = CmdAppValueForAppIPId.ExecuteScalar().ToString();
+                myConnection.Open();
+                OdbcCommand CmdAppValueForAppIPId = new OdbcCommand("select name from settings where id = 'IPADDRESS'", myConnection);
+                if (CmdAppValueForAppIPId.ExecuteScalar() != null)
+                {
+                    AppSettingValue = CmdAppValueForAppIPId.ExecuteScalar().ToString();
+                }
             }
-            myConnection.Close();
 
             // If the settings row is missing the header name is empty, the lookup yields nothing,
             // and the host fallback below is used.

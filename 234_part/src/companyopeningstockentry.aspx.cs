@@ -230,6 +230,14 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
                 lblSaveMessage.Text = "Updated Successful";
             }
         }
+        // The grid is bound again, so its old stock shows the saved rows and a second click does
+        // not save the same difference twice.
+        if (dgDistItemOpeningStock.Items.Count > 0)
+        {
+            string strSaveMessage = lblSaveMessage.Text;
+            btnOk_Click(sender, e);
+            lblSaveMessage.Text = strSaveMessage;
+        }
     }
 
     protected override void OnUnload(System.EventArgs e)

@@ -294,7 +294,7 @@ namespace pridaTia
                     }
                 }
                 else
-                    Session["grpList"] = (object)CreateCriteriaFromWhere(criteria);
+                    Session["grpList"] = (object)CreateCriteriaFromWhere(whereCondition);
             }
             catch (Exception ex)
             {

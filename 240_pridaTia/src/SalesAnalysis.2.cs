@@ -2286,12 +2286,14 @@ namespace pridaTia
                 if (terrCondition != "" && terrCondition != "FILL")
                 {
                     terrCondition = terrCondition.Trim();
+                    string[] terrIds = terrCondition.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-                    strQuery = "SELECT SUBSTRING((SELECT cast(cast(userid as int) as varchar) + ',' FROM Puser where Puser.TerritoryId in(?) ORDER BY userid FOR XML PATH('')),0,200000)";
+                    strQuery = "SELECT SUBSTRING((SELECT cast(cast(userid as int) as varchar) + ',' FROM Puser where Puser.TerritoryId in(" + string.Join(",", Array.ConvertAll(terrIds, t => "?")) + ") ORDER BY userid FOR XML PATH('')),0,200000)";
                     lookupCommand = new OdbcCommand(strQuery, mainConnection);
 
-                    lookupCommand.Parameters.Add(new OdbcParameter("TerritoryId", OdbcType.VarChar)).Value = terrCondition;
-                    strRptInterestCond = (string)lookupCommand.ExecuteScalar();
+                    foreach (string terrId in terrIds)
+                        lookupCommand.Parameters.Add(new OdbcParameter("TerritoryId", OdbcType.VarChar)).Value = terrId.Trim().Trim('\'');
+                    strRptInterestCond = lookupCommand.ExecuteScalar() as string;
 
                     if (UId.Length > 0 && !string.IsNullOrEmpty(strRptInterestCond))
                     {
@@ -2308,12 +2310,14 @@ namespace pridaTia
                 if (designationCondition != "" && designationCondition != "FILL")
                 {
                     designationCondition = designationCondition.Trim();
+                    string[] designationIds = designationCondition.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-                    strQuery = "SELECT SUBSTRING((SELECT cast(cast(userid as int) as varchar) + ',' FROM Puser where Puser.DesignationId in(?) ORDER BY userid FOR XML PATH('')),0,200000)";
+                    strQuery = "SELECT SUBSTRING((SELECT cast(cast(userid as int) as varchar) + ',' FROM Puser where Puser.DesignationId in(" + string.Join(",", Array.ConvertAll(designationIds, t => "?")) + ") ORDER BY userid FOR XML PATH('')),0,200000)";
                     lookupCommand = new OdbcCommand(strQuery, mainConnection);
 
-                    lookupCommand.Parameters.Add(new OdbcParameter("DesignationId", OdbcType.VarChar)).Value = designationCondition;
-                    strJobDutyCond = (string)lookupCommand.ExecuteScalar();
+                    foreach (string designationId in designationIds)
+                        lookupCommand.Parameters.Add(new OdbcParameter("DesignationId", OdbcType.VarChar)).Value = designationId.Trim().Trim('\'');
+                    strJobDutyCond = lookupCommand.ExecuteScalar() as string;
 
                     if (UId.Length > 0 && !string.IsNullOrEmpty(strJobDutyCond))
                     {
@@ -2454,7 +2458,7 @@ namespace pridaTia
                 }
                 if (tblAreaDistrictCondition != "" && tblAreaDistrictCondition != "FILL")
                 {
-                    areaDistrictCond = " and AreaLevelMaster.Country_Name in (" + tblAreaDistrictCondition.Substring(0, tblAreaDistrictCondition.ToString().Length - 2) + ")";
+                    areaDistrictCond = " and AreaLevelMaster.District_Name in (" + tblAreaDistrictCondition.Substring(0, tblAreaDistrictCondition.ToString().Length - 2) + ")";
                     tblAreaDistrictCondition = "FILL";
                 }
 

@@ -37,4 +37,21 @@ public class Part234Tests
         page = await browser.Post("btnOk", ("ddlDistributor", dist), ("txtOpeningDate", "15-Jan-2026"));
         Assert.Matches(new Regex(tag + "</td>.*?value=\"3 Cases \\(41(\\.0+)?\\)\" name=\"[^\"]+txtOldStock\"", RegexOptions.Singleline), page);
     }
+
+    [Fact]
+    public async Task ASecondUpdateClickDoesNotSaveTheDifferenceAgain()
+    {
+        string area = NewId(), dist = NewId(), item = NewId(), tag = "P234 " + item;
+        Run("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, 'P234 Area', @p0); INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p1, @p0)", area, Admin);
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, AreaId) VALUES (@p0, @p1, @p2)", dist, "P234 Dist " + dist, area);
+        Run("INSERT INTO PItem (ItemId, Item, BPC) VALUES (@p0, @p1, 12)", item, tag);
+        using var browser = await Browser.AdminOnScreen("45.000", "4213.000", "companyopeningstockentry.aspx");
+        var page = await browser.Post("btnOk", ("ddlDistributor", dist), ("txtOpeningDate", "15-Jan-2026"));
+        var row = Regex.Match(page, tag + "</td>.*?value=\"" + item + "\" name=\"([^\"]+)txtID\"", RegexOptions.Singleline);
+        Assert.True(row.Success, page);
+        await browser.Post("btnUpdate", (row.Groups[1].Value + "txtCases", "1"));
+        // Clicked again as the page now stands: the count of 12 is the stock already, nothing more is saved.
+        await browser.Post("btnUpdate");
+        Assert.Equal(12m, Convert.ToDecimal(Run("SELECT SUM(Stock) FROM CompanyOpeningStock WHERE DistributorId = @p0 AND ItemId = @p1", dist, item)));
+    }
 }

@@ -18,4 +18,12 @@ public class Part237Tests
         Assert.Equal("SAMEORIGIN", string.Join(",", page.Headers.GetValues("X-Frame-Options")));
         Assert.Equal("nosniff", string.Join(",", page.Headers.GetValues("X-Content-Type-Options")));
     }
+
+    [Fact]
+    public async Task AScreenTypedInIsNotRun()
+    {
+        using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+        var page = await (await http.GetAsync(new System.Uri(Browser.Site, "Login.aspx"))).Content.ReadAsStringAsync();
+        Assert.DoesNotContain("<form", page);
+    }
 }

@@ -2373,6 +2373,10 @@ public partial class ItemLink : System.Web.UI.Page
 
             sb = new StringBuilder();
             DataSet ds1 = (DataSet)Session["dsItemLink"];
+            if (ds1 == null)
+            {
+                return sb.ToString();
+            }
             Session["ErrorPosition"] = "After callingStored Proceedure";
 
 

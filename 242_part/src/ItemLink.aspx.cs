@@ -817,11 +817,13 @@ public partial class ItemLink : System.Web.UI.Page
     }
     public void SaveAsExcel(string strFilePath)
     {
+        Excel.Application xlExcel = null;
+        Excel.Workbook xlWorkBook = null;
         try
         {
-            Excel.Application xlExcel = new Excel.Application();
+            xlExcel = new Excel.Application();
             xlExcel.SheetsInNewWorkbook = 1;
-            Excel.Workbook xlWorkBook = xlExcel.Workbooks.Open(strFilePath, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+            xlWorkBook = xlExcel.Workbooks.Open(strFilePath, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
             xlExcel.DisplayAlerts = false;
             exp.WriteToLog(" CustomerLink.aspx.cs :SaveAsExcel()", " Before Excel Saving");
             xlWorkBook.SaveAs(strFilePath, Excel.XlFileFormat.xlWorkbookNormal, System.Type.Missing, System.Type.Missing, false, false, Excel.XlSaveAsAccessMode.xlNoChange, Excel.XlSaveConflictResolution.xlLocalSessionChanges, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
@@ -829,15 +831,27 @@ public partial class ItemLink : System.Web.UI.Page
             xlExcel.DisplayAlerts = true;
             xlWorkBook.Close(true, strFilePath, System.Type.Missing);
             xlExcel.Workbooks.Close();
-            xlExcel.Quit();
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorkBook);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(xlExcel);
-            xlExcel = null;
         }
         catch (Exception ex)
         {
             exp.WriteToLog(" CustomerLink.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.StackTrace.ToString());
             exp.WriteToLog(" CustomerLink.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.Message.ToString());
+        }
+        finally
+        {
+            if (xlExcel != null)
+            {
+                xlExcel.Quit();
+            }
+            if (xlWorkBook != null)
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorkBook);
+            }
+            if (xlExcel != null)
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(xlExcel);
+            }
+            xlExcel = null;
         }
     }
     protected void HiddenField1_ValueChanged(object sender, EventArgs e)
@@ -933,6 +947,10 @@ public partial class ItemLink : System.Web.UI.Page
             str = new System.Text.StringBuilder();
 
             DataSet dsLoc = (DataSet)Session["dsItemLink"];
+            if (dsLoc == null)
+            {
+                return str.ToString();
+            }
 
 
             Session["ErrorPosition"] = "After callingStored Proceedure";

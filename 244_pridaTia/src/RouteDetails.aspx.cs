@@ -505,6 +505,7 @@ namespace pridaTia
                                                     }
                                                     catch (Exception ex)
                                                     {
+                                                        throw;
                                                     }
                                                     try
                                                     {
@@ -517,6 +518,7 @@ namespace pridaTia
                                                     }
                                                     catch (Exception ex)
                                                     {
+                                                        throw;
                                                     }
                                                 }
                                                 foreach (String strMultipleQuery in arrarelatedrawmaterial)//***Inserts
@@ -641,6 +643,8 @@ namespace pridaTia
             }
             finally
             {
+                if (con != null)
+                    con.Close();
 
                 if (errLabel.Text == "")
                 {
@@ -702,6 +706,7 @@ namespace pridaTia
             }
             finally
             {
+                odbc.Close();
 
                 if (errLabel.Text == "")
                 {

@@ -57,6 +57,28 @@ public class Part242Tests
         Assert.Matches(tag + " Item</td><td>6(\\.0+)?</td>", await browser.Open("NewPlacementDetails.aspx?ORDERID=" + order));
     }
 
+    // An order of one item more than a page of the user's RowCount (Settings' ROWCOUNT, 20): after Add, the placement
+    // still lists every item of the order and the added one.
+    [Fact]
+    public async Task PlacementKeepsEveryItemOfAnOrderLongerThanAPageWhenAnItemIsAdded()
+    {
+        string order = NewId(), extra = NewId(), tag = "P242 " + order;
+        Run("INSERT INTO OrderReceivedMaster (Id, IndentDate) VALUES (@p0, '2026-01-05'); INSERT INTO PItem (ItemId, Item, ItemSize) VALUES (@p1, @p2, '750ML')", order, extra, tag + " Item 21");
+        for (int i = 0; i < 21; i++)
+            Run("INSERT INTO ItemMaster (Id, Name) VALUES (@p0, @p1); INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty) VALUES (@p2, @p0, 10)", NewId(), tag + " Item " + i, order);
+        using var browser = await Browser.AdminOnScreen("45.000", "4251.000", "NewPlacementDetails.aspx");
+        await browser.Open("NewPlacementDetails.aspx?ORDERID=" + order);
+        Assert.Equal(22, Regex.Matches(await browser.Post("btnAdd", ("ddlItem", extra), ("txtCases", "1")), "<td>" + tag + " Item \\d+").Count);
+    }
+
+    // Item Link (212's, Linking 1930): Export To CSV before any search answers a file, not an error.
+    [Fact]
+    public async Task ItemLinkCsvExportBeforeAnySearchAnswersAFile()
+    {
+        using var browser = await Browser.AdminOnScreen("20.000", "1930.000", "ItemLink.aspx");
+        Assert.NotNull(await browser.PostForFile("BtnExportToCsv"));
+    }
+
     // A placement dated 31 Feb: its master row is refused, so no cases are saved against it.
     [Fact]
     public async Task PlacementOnADateThatDoesNotExistSavesNoCases()

@@ -121,6 +121,8 @@ public partial class ItemDetails : System.Web.UI.Page
                             txtName.Text = dr["Name"].ToString();
                         }
                         dtMasterInfo.Rows.Add(new object[] { "ITEMMASTER", "Name","","txtName",txtName.Text,"" });
+                        Session["OldVolume"] = "";
+                        Session["OldBPC"] = "";
                         if (dr["Volume"] != DBNull.Value)
                         {
                             txtVolume.Text = dr["Volume"].ToString();
@@ -1543,7 +1545,7 @@ public partial class ItemDetails : System.Web.UI.Page
         string iCount = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
 
         strSqlQuery = "Select count(*) from PItemCompetition where ItemId='" + SqlSafe(Request.QueryString["Id"].ToString()) + "'";
-        GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
+        string iCompCount = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
         //end of checking the item is already posted
 
         try
@@ -2432,13 +2434,14 @@ public partial class ItemDetails : System.Web.UI.Page
                     }
                     else
                     {
-                        if (int.Parse(iCount) == 0) // To check for posted exists or not
+                        string strPostedTable = ret1 ? competitoritem : componyvalue;
+                        if (int.Parse(strPostedTable.ToUpper() == "PITEMMASTER" ? iCount : iCompCount) == 0) // To check for posted exists or not
                         {
                             strSqlQuery = "SELECT SUBSTRING((SELECT COLUMN_NAME + ',' FROM INFORMATION_SCHEMA.COLUMNS WHERE " +
-                                    "TABLE_NAME = 'pitemmaster' and COLUMN_NAME <> 'Id' ORDER BY ORDINAL_POSITION FOR XML PATH('')),0,200000)";
+                                    "TABLE_NAME = '" + strPostedTable + "' and COLUMN_NAME <> 'Id' ORDER BY ORDINAL_POSITION FOR XML PATH('')),0,200000)";
                             string strmColumn = GetId.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
 
-                            strSqlQuery = "Insert into PItem select " + strmColumn.Substring(0, strmColumn.Length - 1) + " from PItemMaster where ItemId='" + SqlSafe(strMasterId) + "'";
+                            strSqlQuery = "Insert into " + strPostedTable.Replace("PItemMaster", "PItem") + " select " + strmColumn.Substring(0, strmColumn.Length - 1) + " from " + strPostedTable + " where ItemId='" + SqlSafe(strMasterId) + "'";
                             GetId.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strSqlQuery);
                         }
                         else

@@ -28,6 +28,15 @@ public class Part249Tests
     }
 
     [Fact]
+    public async Task AdvancedOptionsOpensTheGroupOfARecentMarker()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "4310.000", "AdvancedOptions.aspx?MenuId=35&Menu=Reports&MainMenuId=1");
+        // The main menu opened with a recent marker naming the Reports group (..._35_) goes down to that group's tiles.
+        var page = await browser.Open("AdvancedOptions.aspx?MenuId=1&Menu=Main+Menu&MainMenuId=0&DisplayRecent=NewWelcome_35_");
+        Assert.Contains("name=\"Btn-4311.000\" value=\"Sample Shipment\"", page);
+    }
+
+    [Fact]
     public async Task SampleDataShipSumsTheBrandsShipmentsOfTheMonth()
     {
         var tag = Random.Shared.Next(100000, 1000000).ToString();

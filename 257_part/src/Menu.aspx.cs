@@ -1166,7 +1166,7 @@ public partial class Menu : System.Web.UI.Page
                         {
                             strPlainValue = string.Empty; //while trying to findout datetime value
 
-                            if (iHeadingRowCount == 2)
+                            if (iHeadingRowCount == 1)
                             {
                                 arrStringColumnHeader[0, i] = dt.Columns[i].ColumnName;
                                 i++;

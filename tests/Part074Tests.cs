@@ -63,6 +63,18 @@ public class Part074Tests
         Assert.Contains(Admin + ",", parents);
     }
 
+    // Opened for a customer not yet linked (SalesmanDivision's Edit of an unlinked customer), Add links the customer of the address.
+    [Fact]
+    public async Task AddLinksTheCustomerTheScreenWasOpenedFor()
+    {
+        var (customer, division, a, _) = MakeData();
+        using var browser = await OpenPage();
+        await browser.Open($"AddCustDivSalesman.aspx?CustomerId={customer}&DivisionId=&SalesmanId=");
+        await browser.Post("btAdd", ("lbDivision", division), ("cmbSalesman", a));
+        Assert.Contains("Insert Succesfull", browser.Html);
+        Assert.Equal(a, Scalar("SELECT UserId FROM CustomerDivisionSalesman WHERE CustomerId = @p0 AND DivisionId = @p1", customer, division));
+    }
+
     [Fact]
     public async Task UpdateWithTheSalesmanLeftAtTheFirstEntryAsksForOne()
     {

@@ -31,6 +31,20 @@ public class Part288Tests
         Assert.Contains(name, Browser.FileText(await browser.Download(file)));
     }
 
+    // An unallocated asset has no outlet, so no state: a state chosen is no filter of the Unallocated list.
+    [Fact]
+    public async Task AnUnallocatedAssetIsFoundWithAStateChosen()
+    {
+        string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), name = "Cooler 288 " + id.TrimStart('0');
+        Db.Positional("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'ASSETTYPE', 'Type ' + @p1, 'T288');" +
+            " INSERT INTO AssetMaster (Id, AssetType, AssetNo, AssetName, CreationDate) VALUES (@p0, @p0, 'N' + @p0, @p1, GETDATE());" +
+            " INSERT INTO AssetDetails (AssetId, AssetTypeID) VALUES (@p0, @p0);" +
+            " INSERT INTO AreaLevelMaster (AreaId, Area, StateId, State) VALUES (@p0, @p1, @p0, 'State ' + @p1)", new object[] { id, name });
+        AreaLevels.Restore();
+        using var browser = await Browser.AdminOnScreen("10.000", "4700.000", "QRCodeInfo.aspx");
+        Assert.Matches(Browser.Cells(name), await browser.Post("btnGo", ("ddlAssetType", id), ("ddlStatus", "1"), ("ddlState", id), ("ddlQRCode", "0")));
+    }
+
     // A cooler allocated to an outlet (its user) with its salesman, state and city is listed as Allocated.
     [Fact]
     public async Task AnAllocatedAssetIsListedWithItsOutlet()

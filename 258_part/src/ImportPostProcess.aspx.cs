@@ -80,6 +80,7 @@ public partial class ImportPostProcess : System.Web.UI.Page
             mREader.Read();
             SendMail = mREader["NAME"].ToString();
             isMailReport = bool.Parse(SendMail);
+            mREader.Close();
 
             //Criteria Engine
             OdbcCommand cmdcriteengine = new OdbcCommand("select name from settings where id='CRITERIAENGINE'", objODBC);

@@ -935,6 +935,12 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                     if (aceCname.ServiceMethod == "GetRouteName")
                     {
                         Id = hdfid.Value;
+                        int routeId;
+                        if (!int.TryParse(Id, out routeId))
+                        {
+                            txtSearch.Focus();
+                            return;
+                        }
                         strSqlQuery = string.Empty;
                         ds = new DataSet();
                         // The replace/ltrim/replace chain strips leading zeros only: "000120"
@@ -947,7 +953,7 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                         using (OdbcConnection conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]))
                         using (OdbcCommand cmd = new OdbcCommand(strSqlQuery, conn))
                         {
-                            cmd.Parameters.AddWithValue("?", int.Parse(Id)); 
+                            cmd.Parameters.AddWithValue("?", routeId); 
                             using (OdbcDataAdapter da = new OdbcDataAdapter(cmd))
                             {
                                 da.Fill(ds, "Route");

@@ -326,7 +326,7 @@ public partial class BrandLaunching : System.Web.UI.Page
         DIV1.Visible = true;
         abc = "";
 
-        chkLstItems.DataSource = objGen.FillDropDown(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], " itemmaster where id in ( select distinct itemid  from itemdetails where Groupid='Brand' and subgroupid in ('" + ddlBrand.SelectedValue.ToString() + "'))" + " order by displayorder");
+        chkLstItems.DataSource = objGen.FillDropDown(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], " itemmaster where id in ( select distinct itemid  from itemdetails where Groupid='Brand' and subgroupid in ('" + ddlBrand.SelectedValue.ToString().Replace("'", "''") + "'))" + " order by displayorder");
         chkLstItems.DataTextField = "Name";
         chkLstItems.DataValueField = "id";
         chkLstItems.DataBind();

@@ -99,4 +99,13 @@ public class Part264Tests
             Sql("DELETE FROM MobileAppUserActivation WHERE UserId = @p0", executive);
         }
     }
+
+    // In route mode a typed name that was not picked from the suggestions carries no route id: Add passes it over.
+    [Fact]
+    public async Task MonthlyJourneyPlanRouteAddWithoutAPickedRouteKeepsThePage()
+    {
+        using var browser = await Browser.AdminOnScreen("45.000", "1903.000", "MonthlyJourneyPlan.aspx");
+        Assert.Contains("GetRouteName", await browser.Post("__LASTFOCUS", ("__EVENTTARGET", "rblResult$1"), ("rblResult", "1")));
+        Assert.Contains("name=\"txtSearch\"", await browser.Post("btnAdd", ("txtSearch", "264 typed route"), ("rblResult", "1")));
+    }
 }

@@ -27,7 +27,7 @@ namespace pridaTia
             string selectedValue = "";
 
 
-            if (Request.QueryString["id"] != "")
+            if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                 range = Request.QueryString["id"];
             else if (ddlScheme.SelectedIndex > 0)
                 range = ddlScheme.SelectedValue;
@@ -94,7 +94,7 @@ namespace pridaTia
                 Dictionary<string, string> schemeArrayOnSession = new Dictionary<string, string>();
                 for (int i = 0; i < itemArray.Length; i++)
                 {
-                    if (generationRateArray.Length == itemArray.Length)
+                    if (generationRateArray.Length == itemArray.Length && itemArray[i].Length >= 2)
                     {
                         schemeArrayOnSession.Add(itemArray[i].Substring(1, itemArray[i].Length - 2),
                             generationRateArray[i].ToString());
@@ -204,6 +204,7 @@ namespace pridaTia
                         itemIds.Add(storedItem.Replace("'", ""));
                     }
                 }
+                con.Close();
 
             }
             else

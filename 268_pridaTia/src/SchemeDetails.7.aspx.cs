@@ -117,11 +117,11 @@ namespace pridaTia
                         if (IsUpdate)
                         {
                             exp.WriteToLog(" SchemeDetails.aspx.cs :UpdateSchemeMasterInLine() ", "90");
-                            strInsSql = "INSERT INTO SCHEMEDETAILS (SchemeId,ControlId,ControlValue) VALUES (?,?,?)";
+                            strInsSql = "UPDATE SCHEMEDETAILS set Controlvalue = ? where controlid = ? and schemeid in (select id from schememaster where parentscheme = ?)";
                             cmd = new OdbcCommand(strInsSql, conn, dmlTran);
-                            cmd.Parameters.Add(new OdbcParameter("SchemeId", OdbcType.VarChar)).Value = uid;
-                            cmd.Parameters.Add(new OdbcParameter("ControlId", OdbcType.VarChar)).Value = "CUSTOMER";
-                            cmd.Parameters.Add(new OdbcParameter("ControlValue", OdbcType.VarChar)).Value = StrId.Remove(StrId.Length - 1, 1);
+                            cmd.Parameters.Add(new OdbcParameter("Controlvalue", OdbcType.VarChar)).Value = StrId.Remove(StrId.Length - 1, 1);
+                            cmd.Parameters.Add(new OdbcParameter("ControlId", OdbcType.VarChar)).Value = "ITEM";
+                            cmd.Parameters.Add(new OdbcParameter("parentscheme", OdbcType.VarChar)).Value = SchemeId;
                             cmd.ExecuteNonQuery();
                         }
                         if (this.ViewState["CopyScheme"] != null)
@@ -412,7 +412,6 @@ namespace pridaTia
                     foreach (DataRow dataRow in drValue)
                     {
                         ItemId = dataRow["ID"].ToString();
-                        dtItemGroup.Rows.Remove(dataRow);
                     }
                 }
                 else
@@ -443,6 +442,7 @@ namespace pridaTia
                     {
                         tvItemClassification.Nodes.Add(dtItem);
                         ParentId = "";
+                        foreach (DataRow dataRow in drValue) dtItemGroup.Rows.Remove(dataRow);
                         dtItemGroup.Rows.Add(new object[] { ItemId, ddlItemGroup.SelectedValue, ItemSelect, ddlItemGroup.SelectedItem.Text.ToString() + ":" + ItemDesc, ParentId });
                         Session["dtItemGroup"] = dtItemGroup;
                     }
@@ -458,6 +458,7 @@ namespace pridaTia
                             ParentId = tvItemClassification.CheckedNodes[0].Value;
 
                             tvItemClassification.CheckedNodes[0].Expand();
+                            foreach (DataRow dataRow in drValue) dtItemGroup.Rows.Remove(dataRow);
                             dtItemGroup.Rows.Add(new object[] { ItemId, ddlItemGroup.SelectedValue, ItemSelect, ddlItemGroup.SelectedItem.Text.ToString() + ":" + ItemDesc, ParentId });
                             Session["dtItemGroup"] = dtItemGroup;
                         }

@@ -61,6 +61,24 @@ public class Part268Tests : IDisposable
         Assert.Equal("'" + distributor + "'", Run("SELECT ControlValue FROM SchemeDetails WHERE SchemeId = @p0 AND ControlId = 'DISTRIBUTOR'", id));
     }
 
+    // Add under Child with no classification ticked is refused and keeps the classification already added.
+    [Fact]
+    public async Task ARefusedChildAddKeepsTheClassificationAlreadyAdded()
+    {
+        var (browser, tag, area, distributor, major) = await OpenFromMenu();
+        using var _ = browser;
+        var page = await browser.Post("btnAddArea", new[] { ("txtAreaName", "P268 Area " + tag), ("txtAreaID", area), ("ddlItemGroup", "MAJOR"),
+            ("lblFromDt", "01-Mar-2026"), ("lblToDt", "31-Mar-2026") }.Concat(Choices).ToArray());
+        string Box(string pattern) { var m = Regex.Match(page, pattern); Assert.True(m.Success, pattern); return m.Groups[1].Value; }
+        var value = (Box("name=\"(chkItemGroup\\$\\d+)\"[^>]*value=\"" + major + "\""), major);
+        await browser.Post("btnAddItemGroupValue", new[] { value }.Concat(Choices).ToArray());
+        page = await browser.Post("btnAddItemGroupValue", new[] { value }.Concat(Choices).Append(("rblAddClassificationType", "1")).ToArray());
+        Assert.Contains("Please select Classification to Add Sub Classification.", page);
+        await browser.Post("btnAdd", new[] { ("txtName", "P268 Scheme " + tag), (Box("name=\"(chkDistributor\\$\\d+)\"[^>]*value=\"" + distributor + "\""), distributor) }.Concat(Choices).ToArray());
+        var id = Run("SELECT Id FROM SchemeMaster WHERE Name = @p0", "P268 Scheme " + tag);
+        Assert.Equal(major, Run("SELECT ControlValue FROM SchemeDetails WHERE SchemeId = @p0 AND ControlId = 'MAJOR'", id));
+    }
+
     [Fact]
     public async Task SaveWithoutAnAreaIsRefused()
     {

@@ -130,4 +130,26 @@ public class Part268Tests : IDisposable
         Assert.Contains("<option value=\"" + area + "\">P268 Area " + tag + "</option>", page);
         Assert.Matches("checked=\"checked\" value=\"" + distributor + "\"", page);
     }
+
+    // Saving an edit of a scheme on the brand tree writes its items, and no CUSTOMER row of them.
+    [Fact]
+    public async Task AnEditedSchemeKeepsNoCustomerRowOfItsItems()
+    {
+        string brand = Id15(n + 3), itemA = Id15(n + 4);
+        Run("UPDATE PItem SET Brand = NULL WHERE BrandId IS NULL; INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'BRAND', @p1);" +
+            "INSERT INTO PItem (ItemId, Item, BrandId, Brand) VALUES (@p2, @p3, @p0, @p1)", brand, "P268 Brand " + n, itemA, "P268 Item A " + n);
+        var (browser, tag, area, distributor, _) = await OpenFromMenu(classificationTree: false);
+        using var __ = browser;
+        var page = await browser.Post("btnAddArea", new[] { ("txtAreaName", "P268 Area " + tag), ("txtAreaID", area),
+            ("lblFromDt", "01-Mar-2026"), ("lblToDt", "31-Mar-2026") }.Concat(Choices).ToArray());
+        string Box(string pattern) { var m = Regex.Match(page, pattern); Assert.True(m.Success, pattern); return m.Groups[1].Value; }
+        await browser.Post("btnAdd", new[] { ("txtName", "P268 Scheme " + tag), (Box("name=\"(tvBrand_cs_[\\d_]+)\" type=\"checkbox\" /><a [^>]*>P268 Item A " + tag + "</a>"), "on"),
+            (Box("name=\"(chkDistributor\\$\\d+)\"[^>]*value=\"" + distributor + "\""), distributor) }.Concat(Choices).ToArray());
+        var id = Run("SELECT Id FROM SchemeMaster WHERE Name = @p0", "P268 Scheme " + tag);
+        await browser.Open("SchemeDetails.aspx?id=" + id);
+        await browser.Post("btnEditScheme");
+        await browser.Post("btnAdd", ("lblToDt", "30-Mar-2026"));
+        Assert.Equal("'" + itemA + "'", Run("SELECT ControlValue FROM SchemeDetails WHERE SchemeId = @p0 AND ControlId = 'ITEM'", id));
+        Assert.Null(Run("SELECT ControlValue FROM SchemeDetails WHERE ControlValue = @p0 AND ControlId = 'CUSTOMER'", "'" + itemA + "'"));
+    }
 }

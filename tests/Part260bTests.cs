@@ -47,6 +47,24 @@ public class Part260bTests
         finally { DropArea(area); }
     }
 
+    // From the last of three pages, a new search of two pages, then Surgeon Details' refresh: the new search's first page.
+    [Fact]
+    public async Task SurgeonMasterRefreshesANewSearchFromItsFirstPage()
+    {
+        string area = AdminArea(NewId()), tag = area.TrimStart('0');
+        try
+        {
+            for (int i = 1; i <= 41; i++)
+                Run("INSERT INTO SurgeonMaster (SurgeonName, ERPCode, AreaId) VALUES (@N, @E, @A)", ("@N", $"Dr Pager {tag} {i:00}"), ("@E", (i <= 21 ? "PA" : "PB") + tag), ("@A", area));
+            using var browser = await Browser.AdminOnScreen("10.000", "4410.000", "SurgeonMaster.aspx");
+            await browser.Post("btnGo", ("txtName", "Pager " + tag));
+            Assert.Contains($"Dr Pager {tag} 41", await browser.Post("none", ("__EVENTTARGET", "dgRightNav"), ("__EVENTARGUMENT", "LAST")));
+            await browser.Post("btnGo", ("txtName", ""), ("txtERPCode", "PA" + tag));
+            Assert.Contains($"Dr Pager {tag} 01", await browser.Post("btnSelectedRecord"));
+        }
+        finally { DropArea(area); }
+    }
+
     [Fact]
     public async Task RetailingReportShowsADistributorsSalesToItsRetailersOfALicenceTypeForThePeriod()
     {

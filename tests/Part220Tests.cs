@@ -98,4 +98,23 @@ public class Part220Tests
         Assert.Equal(item, Run("SELECT TargetId FROM CompanyItemLink WHERE Code = @C", ("@C", code)));
         Assert.Equal(24m, Convert.ToDecimal(Run("SELECT PurchaseQuantity FROM CompanyPurchases WHERE ItemCode = @C AND ItemId = @I", ("@C", code), ("@I", item))));  // 4 / 1 * 6
     }
+
+    // A code is relinked to an item whose pack size is 0 (counted as 1 a case): its purchases keep their quantity.
+    [Fact]
+    public async Task RelinkingACodeToAnItemWithoutAPackSizeKeepsItsPurchases()
+    {
+        string dist = NewId(), old = NewId(), item = NewId(), code = "C" + NewId();
+        Run("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode) VALUES (@D, '220 Stockist', @E)", ("@D", dist), ("@E", "E" + code));
+        Run("INSERT INTO PItemMaster (ItemId, Item, BPC) VALUES (@O, '220 Old Soap', 1)", ("@O", old));
+        Run("INSERT INTO PItem (ItemId, Item, BPC) VALUES (@O, '220 Old Soap', 1), (@I, '220 Loose Soap', 0)", ("@O", old), ("@I", item));
+        Run("INSERT INTO CompanyItemLink (Code, Name, TargetId, InsertedDate) VALUES (@C, '220 Soap', @O, '2024-05-06')", ("@C", code), ("@O", old));
+        Run("INSERT INTO CompanyPurchases (DistributorId, ItemId, ItemCode, VoucherNumber, VoucherDate, PurchaseQuantity) VALUES (@D, @O, @C, 'V220', '2024-05-06', 4)", ("@D", dist), ("@O", old), ("@C", code));
+
+        using var browser = await Browser.AdminOnScreen("20.000", "1157.000", "CompanyPurchasesItemLink.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rbnType$1"), ("rbnType", "Linked"));
+        var list = await browser.Post("btSearch", ("rbnType", "Linked"), ("txtCode", code));
+        await browser.Open(WebUtility.HtmlDecode(Regex.Match(list, "href=\"(CompanyItemLink\\.aspx\\?UniqueItemID=" + code + "[^\"]*)\"").Groups[1].Value));
+        Assert.Contains("getElementById('btSearch').click()", await browser.Post("btUpdate", ("hdfItemid", item)));
+        Assert.Equal(4m, Convert.ToDecimal(Run("SELECT PurchaseQuantity FROM CompanyPurchases WHERE ItemCode = @C AND ItemId = @I", ("@C", code), ("@I", item))));  // 4 / 1 * 1
+    }
 }

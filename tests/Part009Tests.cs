@@ -100,4 +100,16 @@ public class Part009Tests
         using var db = Db();
         Assert.Equal(1, Convert.ToInt32(Run(db, "SELECT COUNT(*) FROM BranchDivisionItem WHERE BranchId = @B AND ItemId = @I", ("@B", branch), ("@I", item))));
     }
+
+    [Fact]
+    public async Task UpdateLinksAnItemThatTheBranchHasNoLinkFor()
+    {
+        var (branch, division, other, item) = MakeData();
+        using (var conn = Db())
+            Run(conn, "DELETE FROM BranchDivisionItem WHERE BranchId = @B", ("@B", branch));
+        using var browser = await OpenPage(branch, division, item);
+        await browser.Post("btUpdate", ("cmbDivision", other));
+        using var db = Db();
+        Assert.Equal(other, Run(db, "SELECT DivisionId FROM BranchDivisionItem WHERE BranchId = @B AND ItemId = @I", ("@B", branch), ("@I", item)));
+    }
 }

@@ -372,6 +372,7 @@ public partial class AopNSnop : System.Web.UI.Page
                     oRange.EntireRow.Hidden=true;
                     AsciCa = AsciCa + 1;
                 }
+                dr1.Close();
 
                 if (val.ToString() == "1")
                 {
@@ -522,6 +523,7 @@ public partial class AopNSnop : System.Web.UI.Page
                                         }
                                         asciC = asciC + 1;
                                     }
+                                    dr2.Close();
                                 }
                             }
                             else
@@ -544,11 +546,13 @@ public partial class AopNSnop : System.Web.UI.Page
                                         }
                                         asciC = asciC + 1;
                                     }
+                                    dr2.Close();
                                 }
                             }
                         }
                         intcurrentCell++;
                     }
+                    dr1.Close();
                 }
                 else
                 {
@@ -701,6 +705,7 @@ public partial class AopNSnop : System.Web.UI.Page
                                         }
                                         asciC = asciC + 1;
                                     }
+                                    dr2.Close();
                                 }
                             }
                             else
@@ -723,11 +728,13 @@ public partial class AopNSnop : System.Web.UI.Page
                                         }
                                         asciC = asciC + 1;
                                     }
+                                    dr2.Close();
                                 }
                             }
                         }
                         intcurrentCell++;
                     }
+                    dr1.Close();
                 }
 
                 xlWorkSheet.Protect(ddlType.SelectedItem.Text, true, true, true, Type.Missing, false, false, false, false, false, false, false, false, false, false, false);
@@ -779,7 +786,13 @@ public partial class AopNSnop : System.Web.UI.Page
         }
         lstImportMessage.Visible = false;
         string strFileName = Path.GetFileName(FileUpload1.PostedFile.FileName);
-        if (strFileName.ToString() != "")
+        string strExt = Path.GetExtension(strFileName).ToLowerInvariant();
+        if (strFileName.ToString() != "" && strExt != ".xls" && strExt != ".xlsx")
+        {
+            lblMessage.Text = "Please Select Excel File.";
+            lblMessage.ForeColor = Color.Red;
+        }
+        else if (strFileName.ToString() != "")
         {
             string path = Server.MapPath(subPath + "\\" + strFileName);
             theFI = new System.IO.FileInfo(path);
@@ -938,6 +951,7 @@ public partial class AopNSnop : System.Web.UI.Page
                         }
                     }
                 }
+                dr.Close();
 
                 #region tables
 
@@ -998,7 +1012,7 @@ public partial class AopNSnop : System.Web.UI.Page
                                             {
                                                 if (strCurDate.ToString() == Dat.ToString())
                                                 {
-                                                    strQuery = "update dbo.CUSTOMERTARGET set Quantity = '" + SqlText(dt3.Rows[rows][cols].ToString()) + "' where CustomerId ='" + strCustomerId + "' and BrandId ='" + strBrandId + "' and YEAR='" + strYear + "' and MONTH ='" + strMonth + "' and ItemId ='" + strItemId + "' and TargetType ='" + strType + "'";
+                                                    strQuery = "update dbo.CUSTOMERTARGET set Quantity = '" + SqlText(dt3.Rows[rows][cols].ToString()) + "' where CustomerId ='" + strCustomerId + "' and BrandId ='" + strBrandId + "' and YEAR='" + strYear + "' and MONTH ='" + strMonth + "' and ItemId ='" + strItemId + "' and TargetType ='" + strType + "' and IsDelete = '1'";
                                                     genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                                                 }
                                                 else
@@ -1081,7 +1095,7 @@ public partial class AopNSnop : System.Web.UI.Page
                                             {
                                                 if (strCurDate.ToString() == Dat.ToString())
                                                 {
-                                                    strQuery = "update dbo.CUSTOMERTARGET set Quantity = '" + SqlText(dt3.Rows[rows][cols].ToString()) + "' where CustomerId ='" + strCustomerId + "' and BrandId ='" + strBrandId + "' and YEAR='" + strYear + "' and MONTH ='" + strMonth + "' and ItemId ='" + strItemId + "' and TargetType ='" + strType + "'";
+                                                    strQuery = "update dbo.CUSTOMERTARGET set Quantity = '" + SqlText(dt3.Rows[rows][cols].ToString()) + "' where CustomerId ='" + strCustomerId + "' and BrandId ='" + strBrandId + "' and YEAR='" + strYear + "' and MONTH ='" + strMonth + "' and ItemId ='" + strItemId + "' and TargetType ='" + strType + "' and IsDelete = '1'";
                                                     genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                                                 }
                                                 else
@@ -1089,14 +1103,14 @@ public partial class AopNSnop : System.Web.UI.Page
                                                     strQuery = "update dbo.CUSTOMERTARGET set IsDelete = '0' where CustomerId ='" + strCustomerId + "' and BrandId ='" + strBrandId + "' and YEAR='" + strYear + "' and MONTH ='" + strMonth + "' and ItemId ='" + strItemId + "' and TargetType ='" + strType + "' and IsDelete = '1'";
                                                     genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
 
-                                                    strQuery = "insert into dbo.CUSTOMERTARGET values('" + strCustomerId + "','" + strBrandId + "','" + strYear + "','" + strMonth + "','" + SqlText(dt3.Rows[rows][cols].ToString()) + "','" + DateTime.Now + "','" + strItemId + "','" + strType + "','1')";
+                                                    strQuery = "insert into dbo.CUSTOMERTARGET values('" + strCustomerId + "','" + strBrandId + "','" + strYear + "','" + strMonth + "','" + SqlText(dt3.Rows[rows][cols].ToString()) + "','" + DateTime.Now.ToString("yyyyMMdd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','" + strItemId + "','" + strType + "','1')";
                                                     genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            strQuery = "insert into dbo.CUSTOMERTARGET values('" + strCustomerId + "','" + strBrandId + "','" + strYear + "','" + strMonth + "','" + SqlText(dt3.Rows[rows][cols].ToString()) + "','" + DateTime.Now + "','" + strItemId + "','" + strType + "','1')";
+                                            strQuery = "insert into dbo.CUSTOMERTARGET values('" + strCustomerId + "','" + strBrandId + "','" + strYear + "','" + strMonth + "','" + SqlText(dt3.Rows[rows][cols].ToString()) + "','" + DateTime.Now.ToString("yyyyMMdd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "','" + strItemId + "','" + strType + "','1')";
                                             genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                                         }
                                     }
@@ -1115,6 +1129,10 @@ public partial class AopNSnop : System.Web.UI.Page
         {
             exp.WriteToLog("AopNSnop.aspx page, import excel function", ex.Message);
             lblMessage.Text = "Error while importing file.";
+        }
+        finally
+        {
+            cn.Close();
         }        
     }
 

@@ -177,5 +177,8 @@ namespace OleDbExcel
         public bool Read() => ++row < table.Rows.Count;
 
         public object GetValue(int ordinal) => table.Rows[row][ordinal];
+
+        // The rows were read at once, so closing holds nothing more to release.
+        public void Close() { }
     }
 }

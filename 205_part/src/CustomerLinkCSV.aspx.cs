@@ -309,7 +309,6 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
         string SubGroupId = string.Empty;
         string UniqueId = string.Empty;
         string TableName = string.Empty;
-        string ChangeDescription = string.Empty;
 
         SqlConnection SQLcon = new SqlConnection();
         SQLcon.ConnectionString = ConfigurationManager.AppSettings["SqlConnectionString"];
@@ -334,6 +333,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
             dtMasterInfo.Columns.Add("MasterId");
             dtMasterInfo.Columns.Add("OldValue");
             dtMasterInfo.Columns.Add("NewValue");
+            dtMasterInfo.Columns.Add("LinkTable");
             DataTable dtValidData = Session["dtValidData"] as DataTable;
             DataRow dr;
 
@@ -461,7 +461,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                     if (oldTargetId.ToString() != "")
                                     {
                                         strMasterId = distributorId.ToString() + ":" + code.ToString();
-                                        dtMasterInfo.Rows.Add("TargetId", strMasterId, oldTargetId, targetId);
+                                        dtMasterInfo.Rows.Add("TargetId", strMasterId, oldTargetId, targetId, TableName.ToUpper());
 
                                         Query = "";
 
@@ -474,7 +474,6 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                         {
                                             this.Query = "update dbo.CUSTOMERLOG set TargetId = ?,IsLinkUpdated='true',UserId=?,LastEditDate = getdate() where id = ?";
                                         }
-                                        ChangeDescription = "CUSTOMERLINK";
                                         successFlag = ExecuteQueryWithParams(Query, targetId.ToString(), (string)Session["UserId"], UniqueId);
                                         if (successFlag)
                                         {
@@ -528,7 +527,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                             if (oldTargetId.Trim() != "")
                                             {
                                                 strMasterId = distributorId.ToString() + ":" + code.ToString();
-                                                dtMasterInfo.Rows.Add("TargetId", strMasterId, oldTargetId, targetId);
+                                                dtMasterInfo.Rows.Add("TargetId", strMasterId, oldTargetId, targetId, "CUSTOMERLINKEXCEPTION");
                                                 Query = "";
                                                 Query = "update dbo.CUSTOMERLINKEXCEPTION set TargetId = ?,IsLinkUpdated='true' where DistributorId = ? and Code = ? and Groupid=? and SubGroupId=?";
                                                 queryParams = new string[] { targetId.ToString(), distributorId.ToString(), code.ToString(), GroupId, SubGroupId };
@@ -540,7 +539,6 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                                 queryParams = new string[] { targetId.ToString(), GroupId, SubGroupId.PadLeft(15, '0'), distributorId.ToString(), code.ToString() };
                                             }
                                             successFlag = ExecuteQueryWithParams(Query, queryParams);
-                                            ChangeDescription = "CUSTOMERLINKEXCEPTION";
                                             if (successFlag)
                                             {
                                                 areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "CustomerLinkCSV :CUSTOMERLINKEXCEPTION DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + ",Groupid : " + GroupId + " and SubGroupId : " + SubGroupId + " ", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
@@ -609,8 +607,8 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                     {
                         if (dtMasterInfo.Rows[j]["OldValue"].ToString() != dtMasterInfo.Rows[j]["NewValue"].ToString())
                         {
-                            strOldValue = ChangeDescription + "_U_[" + dtMasterInfo.Rows[j]["ColumnName"].ToString().Trim() + ":" + dtMasterInfo.Rows[j]["OldValue"].ToString() + "]";
-                            strNewValue = ChangeDescription + "_U_[" + dtMasterInfo.Rows[j]["ColumnName"].ToString().Trim() + ":" + dtMasterInfo.Rows[j]["NewValue"].ToString() + "]";
+                            strOldValue = dtMasterInfo.Rows[j]["LinkTable"].ToString() + "_U_[" + dtMasterInfo.Rows[j]["ColumnName"].ToString().Trim() + ":" + dtMasterInfo.Rows[j]["OldValue"].ToString() + "]";
+                            strNewValue = dtMasterInfo.Rows[j]["LinkTable"].ToString() + "_U_[" + dtMasterInfo.Rows[j]["ColumnName"].ToString().Trim() + ":" + dtMasterInfo.Rows[j]["NewValue"].ToString() + "]";
                             WriteToSelsalixAuditLog("", dtMasterInfo.Rows[j]["MasterId"].ToString(), strOldValue, strNewValue, "Update");
                         }
                     }

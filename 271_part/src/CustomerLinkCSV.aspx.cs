@@ -176,6 +176,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
             dtMasterInfo.Columns.Add("MasterId");
             dtMasterInfo.Columns.Add("OldValue");
             dtMasterInfo.Columns.Add("NewValue");
+            dtMasterInfo.Columns.Add("LinkTable");
 
            
 
@@ -251,7 +252,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                 // Old and new values are queued here and written to the monthly
                                 // audit table only after the whole file is processed. The row is
                                 // queued even if the update below then fails.
-                                dtMasterInfo.Rows.Add("TargetId", strMasterId, oldTargetId, targetId);
+                                dtMasterInfo.Rows.Add("TargetId", strMasterId, oldTargetId, targetId, tableName.ToUpper());
                                 Query = "";
                                 if (tableName.ToUpper() == "CUSTOMERLINK")
                                 {
@@ -261,17 +262,16 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                 {
                                     Query = @"update dbo.CUSTOMERLOG set TargetId = '" + SqlSafe(targetId.ToString()) + "',IsLinkUpdated='true',UserId='" + SqlSafe((string)Session["UserId"]) + "',LastEditDate = getdate() where id = '" + SqlSafe(primaryKeyValue) + "'";
                                 }
-                                // This is also set for CUSTOMERLOG rows. The value that is current
-                                // when the loop ends prefixes every queued audit entry, so a mixed
-                                // file tags all entries with the table of its last processed row.
-                                linkTable = "CUSTOMERLINK";
+                                // Holds the table of the current row. Each queued audit entry
+                                // carries its own table name.
+                                linkTable = tableName.ToUpper();
                                 successFlag = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], Query);
 
                                 if (successFlag)
                                 {
                                     areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
                                         "CustomerLinkCSV : DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + " ",
-                                        DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                        DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                 }
                                 else
                                 {
@@ -333,7 +333,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                     if (oldTargetId.Trim() != "")
                                     {
                                         strMasterId = distributorId.ToString() + ":" + code.ToString();
-                                        dtMasterInfo.Rows.Add("TargetId", strMasterId, oldTargetId, targetId);
+                                        dtMasterInfo.Rows.Add("TargetId", strMasterId, oldTargetId, targetId, "CUSTOMERLINKEXCEPTION");
                                         Query = "";
                                         Query = @"update dbo.CUSTOMERLINKEXCEPTION set TargetId = '" + SqlSafe(targetId.ToString()) + "',IsLinkUpdated='true' where DistributorId = '" + SqlSafe(distributorId.ToString()) + "' and Code = '" + SqlSafe(code.ToString()) + "' and Groupid='" + SqlSafe(groupId) + "' and SubGroupId='" + SqlSafe(subGroupId) + "'";
                                     }
@@ -348,14 +348,14 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                         Query = @"Insert into CUSTOMERLINKEXCEPTION(DistributorId,Code,Name,LicenceType,LicenceNumber,PinCode,Address,TargetId,HasSales,FromDate,ToDate,IsLinkUpdated,GroupId,SubgroupId) select [DistributorId],[Code],[Name],[LicenceType],[LicenceNo],[PinCode],[Address],'" + SqlSafe(targetId.ToString()) + @"',[HasSales],[InsertDate],getdate(),1,'"+ SqlSafe(groupId) + "','"+ SqlSafe(subGroupId.PadLeft(15, '0')) + @"' from CustomerLink where DistributorId = '" + SqlSafe(distributorId.ToString()) + "' and Code = '" + SqlSafe(code.ToString()) + "'";
                                     }
                                     successFlag = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], Query);
-                                    // Set after the write, unlike the main-link branch, so it only
-                                    // affects the label of the queued audit entries.
+                                    // Set after the write, unlike the main-link branch. Queued
+                                    // audit entries carry their own table name.
                                     linkTable = "CUSTOMERLINKEXCEPTION";
                                     if (successFlag)
                                     {
                                         areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],
                                             "CustomerLinkCSV :CUSTOMERLINKEXCEPTION DistributorId : " + distributorId.ToString() + ",Code : " + code.ToString() + ",OldTargetId : " + oldTargetId + ",NewTargetId : " + targetId + ",Groupid : " + groupId + " and SubGroupId : " + subGroupId + " ",
-                                            DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                                            DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                                     }
                                     else
                                     {
@@ -426,8 +426,8 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                     {
                         // Before and after values have the form "<table>_U_[TargetId:<value>]",
                         // e.g. "CUSTOMERLINK_U_[TargetId:000000000000007]".
-                        strOldValue = linkTable + "_U_[" + dtMasterInfo.Rows[i]["ColumnName"].ToString().Trim() + ":" + dtMasterInfo.Rows[i]["OldValue"].ToString() + "]";
-                        strNewValue = linkTable + "_U_[" + dtMasterInfo.Rows[i]["ColumnName"].ToString().Trim() + ":" + dtMasterInfo.Rows[i]["NewValue"].ToString() + "]";
+                        strOldValue = dtMasterInfo.Rows[i]["LinkTable"].ToString() + "_U_[" + dtMasterInfo.Rows[i]["ColumnName"].ToString().Trim() + ":" + dtMasterInfo.Rows[i]["OldValue"].ToString() + "]";
+                        strNewValue = dtMasterInfo.Rows[i]["LinkTable"].ToString() + "_U_[" + dtMasterInfo.Rows[i]["ColumnName"].ToString().Trim() + ":" + dtMasterInfo.Rows[i]["NewValue"].ToString() + "]";
                         WriteToSelsalixAuditLog("", dtMasterInfo.Rows[i]["MasterId"].ToString(), strOldValue, strNewValue, "Update");
 
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Data;
 using System.Linq;
 using System.Web;
 using System.Web.Security;
@@ -130,6 +131,7 @@ public partial class DailySalesReport : System.Web.UI.Page
                     oRange = oSheet.Range[CustomerCell, CustomerCell];
                     oRange.Value2 = rdr["Name"].ToString();
                 }
+                rdr.Close();
                 EndRow = row;
                 StartRow = CustCount;
                 int TotalCustomer = StartRow + 5;
@@ -164,9 +166,9 @@ public partial class DailySalesReport : System.Web.UI.Page
                     strCustId = rdr["Id"].ToString();
                     strCustName = rdr["Alias"].ToString();
                     string strQuery = "SELECT DISTINCT SUBGROUPMASTER.Alias FROM PItem INNER JOIN ITEMDETAILS ON PItem.ItemId = ITEMDETAILS.ItemId INNER JOIN SUBGROUPMASTER ON ITEMDETAILS.SubGroupId = SUBGROUPMASTER.Id WHERE (SUBGROUPMASTER.GroupId = 'ITEMSIZE') AND (PItem.ItemId = ?) ORDER BY SUBGROUPMASTER.Alias";
-                    conn = new OdbcConnection(strConn);
-                    conn.Open();
-                    cmd = new OdbcCommand(strQuery, conn);
+                    OdbcConnection conn1 = new OdbcConnection(strConn);
+                    conn1.Open();
+                    cmd = new OdbcCommand(strQuery, conn1);
                     cmd.Parameters.AddWithValue("?", strCustId);
                     rdr1 = cmd.ExecuteReader();
                     bool hasSize = false;
@@ -203,6 +205,8 @@ public partial class DailySalesReport : System.Web.UI.Page
                         oRange = oSheet.Range[FirstRowCell, MergeStartCell];
                         oRange.Locked = false;
                     }
+                    rdr1.Close();
+                    conn1.Close();
                     ItemCount = row - 1;
                     if (!hasSize) continue; // an item without sizes has no columns to head
                     lastColomnName = GetLastColumnName(ColomnCount); // its alias heads its last size's column
@@ -284,7 +288,9 @@ public partial class DailySalesReport : System.Web.UI.Page
             }
             catch (Exception ex)
             {
-                ex.Message.ToString();
+                exp.WriteToLog("DailySalesReport.aspx.cs Class, Export_Click() Event", ex.ToString());
+                lblErrorMsg.Text = "Error while exporting";
+                return;
             }
             finally
             {
@@ -345,7 +351,7 @@ public partial class DailySalesReport : System.Web.UI.Page
             {
                 cmd.Parameters.AddWithValue("?", parameter);
             }
-            rdr = cmd.ExecuteReader();
+            rdr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
             Session["ErrorPosition"] = "After ExecuteReader()";
         }
         catch (OdbcException ex)
@@ -354,8 +360,11 @@ public partial class DailySalesReport : System.Web.UI.Page
         }
         finally
         {
-            cmd.Dispose();
-            conn.Close();
+            if (rdr == null || rdr.IsClosed)
+            {
+                cmd.Dispose();
+                conn.Close();
+            }
         }
         return rdr;
     }

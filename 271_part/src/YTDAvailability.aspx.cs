@@ -74,6 +74,7 @@ public partial class YTDAvailability : System.Web.UI.Page
                         lblRecentCriteria.Text = rs["criteria"].ToString();
                         RecentReportParameter = rs["parameter"].ToString();
                     }
+                    rs.Close();
                     btnGenerate_Click(sender, e);
                 }
             }
@@ -288,32 +289,32 @@ public partial class YTDAvailability : System.Web.UI.Page
                                     {
                                         if (IsNumeric)
                                         {
-                                            sb.Append("<td align=right bgcolor='#78A1AB'><font color='white'><b>" + oDS.Tables[Cnt].Rows[i][j].ToString() + "</b></font></td>");
+                                            sb.Append("<td align=right bgcolor='#78A1AB'><font color='white'><b>" + HttpUtility.HtmlEncode(oDS.Tables[Cnt].Rows[i][j].ToString()) + "</b></font></td>");
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=left  bgcolor='#78A1AB'><font color='white'><b>" + oDS.Tables[Cnt].Rows[i][j].ToString() + "</b></font></td>");
+                                            sb.Append("<td align=left  bgcolor='#78A1AB'><font color='white'><b>" + HttpUtility.HtmlEncode(oDS.Tables[Cnt].Rows[i][j].ToString()) + "</b></font></td>");
                                         }
                                     }
                                     else if (IsNumeric)
-                                        sb.Append("<td align=right>" + oDS.Tables[Cnt].Rows[i][j].ToString() + "</td>");
+                                        sb.Append("<td align=right>" + HttpUtility.HtmlEncode(oDS.Tables[Cnt].Rows[i][j].ToString()) + "</td>");
                                     else if (oDS.Tables[Cnt].Rows[i][j].ToString().IndexOf(":") >= 0)
                                     {
                                         if (oDS.Tables[Cnt].Rows[i][j].ToString().IndexOf(":") != 14 && oDS.Tables[Cnt].Rows[i][j].ToString().IndexOf(":") != 15)
                                         {
-                                            sb.Append("<td align=left>" + oDS.Tables[Cnt].Rows[i][j].ToString().Substring(oDS.Tables[Cnt].Rows[i][j].ToString().IndexOf(":") + 1) + "</td>");
+                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Cnt].Rows[i][j].ToString().Substring(oDS.Tables[Cnt].Rows[i][j].ToString().IndexOf(":") + 1)) + "</td>");
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=left>" + oDS.Tables[Cnt].Rows[i][j].ToString().ToString() + "</td>");
+                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Cnt].Rows[i][j].ToString().ToString()) + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[Cnt].Rows[i][j].ToString().IndexOf("}") >= 0)
                                     {
-                                        sb.Append("<td align=left>" + oDS.Tables[Cnt].Rows[i][j].ToString().Substring(oDS.Tables[Cnt].Rows[i][j].ToString().IndexOf("}") + 1) + "</td>");
+                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Cnt].Rows[i][j].ToString().Substring(oDS.Tables[Cnt].Rows[i][j].ToString().IndexOf("}") + 1)) + "</td>");
                                     }
                                     else
-                                        sb.Append("<td align=left>" + oDS.Tables[Cnt].Rows[i][j].ToString().ToString() + "</td>");
+                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Cnt].Rows[i][j].ToString().ToString()) + "</td>");
                                 }
                             }
                             if (isSrno == true && isColumnHeader == false && oDS.Tables[Cnt].Columns[j].ColumnName != "GRANDTOTAL")

@@ -661,8 +661,7 @@ public partial class frmBranch : System.Web.UI.Page
             {
                 navigatorSetting(false);
             }
-            Session["dsBranch"] = branch.Search(connectionString,
-                                          txtName.Text.Trim(),txtAlias.Text.Trim(), strAreaId);
+            Session["dsBranch"] = ds;
             Session["ds"] = Session["dsBranch"];
 
         }

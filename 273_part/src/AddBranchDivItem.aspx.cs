@@ -82,7 +82,7 @@ public class AddBranchDivItem : System.Web.UI.Page
                 // Branch list is limited to branches that have users in any area whose parent list
                 // contains one of the login user's mapped areas. The match is a LIKE substring
                 // test on AreaParentId.
-                query = "select name,id from subgroupmaster where groupid='BRANCH' and id in(select distinct branchid from usermaster where areaid in(select areaid from AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + strLoginId + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%')) order by name";
+                query = "select name,id from subgroupmaster where groupid='BRANCH' and id in(select distinct branchid from usermaster where areaid in(select areaid from AreaParentList,(select UserAreaId from UserAreaMapping where UserId = '" + (strLoginId ?? "").Replace("'", "''") + "' ) as usermultiarea where AreaParentId like '%' + usermultiarea.UserAreaId + '%')) order by name";
                 cmbBranch.DataSource = Branchdivitem.FillDropDown(connectionString, query, "subgroupmaster");
                 cmbBranch.DataTextField = "Name";
                 cmbBranch.DataValueField = "id";
@@ -290,8 +290,12 @@ public class AddBranchDivItem : System.Web.UI.Page
         string iDivisionId = "";
         string sDivision = "";
         string sDivisionAlias = "";
+        OdbcTransaction objTransaction = null;
         try
         {
+            objTransaction = objConnection.BeginTransaction();
+            objCmd.Connection = objConnection;
+            objCmd.Transaction = objTransaction;
 
             string strBranchId = cmbBranch.SelectedValue;
 
@@ -410,6 +414,8 @@ public class AddBranchDivItem : System.Web.UI.Page
                 }
             }
 
+            objTransaction.Commit();
+
             // Rebinds so the items just linked drop out of the unlinked list.
             CheckBoxList2.ClearSelection();
             CheckBoxList1.ClearSelection();
@@ -419,12 +425,17 @@ public class AddBranchDivItem : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("AddBranchDivItem.aspx.cs:btAdd_Click()", ex.ToString());
+            if (objTransaction != null)
+            {
+                objTransaction.Rollback();
+            }
             WriteToSelsalixAuditLog("Logging out for Branch Division Item Linking Add with Exception");
+            Response.Write("<script language='javascript' type='text/javascript'> { alert('Items could not be added.'); }</script>");
         }
         finally
         {
-            // Closes the connection even after an exception. Each insert and update above has
-            // already committed on its own, because no transaction is used.
+            // Closes the connection even after an exception. Work not committed above is
+            // rolled back as a whole.
             objConnection.Close();
         }
     }
@@ -480,8 +491,8 @@ public class AddBranchDivItem : System.Web.UI.Page
 
     }
     /// <summary>
-    /// Rebuilds the unlinked-item list for the selected branch. Unlike Page_Load, the criteria is
-    /// applied as stored, without the Pitem to VW_PItem rename.
+    /// Rebuilds the unlinked-item list for the selected branch. Like Page_Load, the criteria has
+    /// Pitem renamed to VW_PItem.
     /// </summary>
     public void GetItems()
     {
@@ -496,6 +507,7 @@ public class AddBranchDivItem : System.Web.UI.Page
             {
                 strItemClassificationCondition = (string)Session["ItemClassificationCriteria"].ToString();
 
+                strItemClassificationCondition = strItemClassificationCondition.Replace("Pitem", "VW_PItem");
                 strItemClassificationCondition = strItemClassificationCondition.Replace("\"", "'");
             }
 

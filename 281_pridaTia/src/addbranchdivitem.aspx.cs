@@ -363,8 +363,8 @@ namespace pridaTia
 
         /// <summary>
         /// This links each checked item to the selected branch and division. It then copies the
-        /// division onto the product tables and writes audit rows. Nothing runs in a transaction,
-        /// so a failure partway leaves the earlier steps in place.
+        /// division onto the product tables and writes audit rows. The links and the division copy run
+        /// in one transaction, so a failure partway takes back the earlier steps.
         /// </summary>
         private void btAdd_Click(object sender, System.EventArgs e)
         {
@@ -374,8 +374,8 @@ namespace pridaTia
             }
             Session["ErrorLocation"] = "Error in AddBranchDivItem.aspx.cs:In btAdd_Click()";
             Session["ErrorPosition"] = "In btAdd_Click()";
-            // cn stays open for the whole click and is used only by the shared command cm for the
-            // division copy. It is closed in finally.
+            // cn stays open for the whole click and carries the transaction tr, in which every link
+            // and division copy runs. It is closed in finally.
             OdbcConnection cn = new OdbcConnection(connectionString);
             cn.Open();
             OdbcCommand cm = new OdbcCommand();
@@ -386,8 +386,12 @@ namespace pridaTia
             string itemDivisionId="";
             string itemDivisionName = "";
             string itemDivisionAlias = ""; 
+            OdbcTransaction tr = null;
             try
             {
+                tr = cn.BeginTransaction();
+                cm.Connection = cn;
+                cm.Transaction = tr;
                 string strBranchId = cmbBranch.SelectedValue;
                 string strItemDivisonId = cmbDivision.SelectedValue;
                 WriteToSelsalixAuditLog("Logging in for Branch Division Item Linking Add");
@@ -402,22 +406,18 @@ namespace pridaTia
                         int intCount = 0;
                         try
                         {
-                            using (OdbcConnection conn = new OdbcConnection(connectionString))
+                            using (OdbcCommand cmd = new OdbcCommand(query, cn, tr))
                             {
-                                conn.Open();
-                                using (OdbcCommand cmd = new OdbcCommand(query, conn))
+                                cmd.CommandTimeout = 0;
+                                cmd.Parameters.AddWithValue("branchid", strBranchId);
+                                // The item id is the first 15 characters of the checkbox
+                                // value. This relies on item ids being exactly 15 characters
+                                // long, and a shorter value throws.
+                                cmd.Parameters.AddWithValue("itemid", item.Value.Substring(0, 15));
+                                object objResults = cmd.ExecuteScalar();
+                                if (objResults != null)
                                 {
-                                    cmd.CommandTimeout = 0;
-                                    cmd.Parameters.AddWithValue("branchid", strBranchId);
-                                    // The item id is the first 15 characters of the checkbox
-                                    // value. This relies on item ids being exactly 15 characters
-                                    // long, and a shorter value throws.
-                                    cmd.Parameters.AddWithValue("itemid", item.Value.Substring(0, 15));
-                                    object objResults = cmd.ExecuteScalar();
-                                    if (objResults != null)
-                                    {
-                                        intCount = int.Parse(objResults.ToString());
-                                    }
+                                    intCount = int.Parse(objResults.ToString());
                                 }
                             }
                         }
@@ -436,17 +436,13 @@ namespace pridaTia
                             query = "insert into branchdivisionitem values (?,?,?)";
                             try
                             {
-                                using (OdbcConnection conn = new OdbcConnection(connectionString))
+                                using (OdbcCommand cmd = new OdbcCommand(query, cn, tr))
                                 {
-                                    conn.Open();
-                                    using (OdbcCommand cmd = new OdbcCommand(query, conn))
-                                    {
-                                        cmd.CommandTimeout = 0;
-                                        cmd.Parameters.AddWithValue("BranchId", strBranchId);
-                                        cmd.Parameters.AddWithValue("DivisionId", strItemDivisonId);
-                                        cmd.Parameters.AddWithValue("ItemId", item.Value.Substring(0, 15));
-                                        cmd.ExecuteNonQuery();
-                                    }
+                                    cmd.CommandTimeout = 0;
+                                    cmd.Parameters.AddWithValue("BranchId", strBranchId);
+                                    cmd.Parameters.AddWithValue("DivisionId", strItemDivisonId);
+                                    cmd.Parameters.AddWithValue("ItemId", item.Value.Substring(0, 15));
+                                    cmd.ExecuteNonQuery();
                                 }
                             }
                             catch (Exception ex)
@@ -547,6 +543,7 @@ namespace pridaTia
                         }
                     }
                 }
+                tr.Commit();
                 // The lists are rebuilt afterwards, so newly linked items drop out of the item
                 // list.
                 CheckBoxList2.ClearSelection();
@@ -556,7 +553,12 @@ namespace pridaTia
             catch (Exception ex)
             {
 			  exp.WriteToLog("AddBranchDivItem.aspx.cs:btAdd_Click()", ex.ToString());
+              if (tr != null)
+              {
+                  tr.Rollback();
+              }
               WriteToSelsalixAuditLog("Logging out for Branch Division Item Linking Add with Exception");
+              Response.Write("<script language='javascript' type='text/javascript'> { alert('Items could not be added.'); }</script>");
             }
             finally
             {

@@ -123,12 +123,14 @@ namespace pridaTia
                 if (Id != "")
                 {
                     odbcDataReader = GetVendorDetails(connectionString, Id);
-                    // Read() is called without checking its result. An Id with no matching row
-                    // makes the indexer throw, and there is no catch around it.
-                    odbcDataReader.Read();
-                    txtName.Text = odbcDataReader[0].ToString();
-                    txtAlias.Text = odbcDataReader[1].ToString();
-                    string strIsActive = odbcDataReader[2].ToString();
+                    // An Id with no matching row leaves the fields empty.
+                    string strIsActive = "";
+                    if (odbcDataReader.Read())
+                    {
+                        txtName.Text = odbcDataReader[0].ToString();
+                        txtAlias.Text = odbcDataReader[1].ToString();
+                        strIsActive = odbcDataReader[2].ToString();
+                    }
                     odbcDataReader.Close();
                     // The driver may return the bit column as "1" or as "True". Both count as
                     // active.

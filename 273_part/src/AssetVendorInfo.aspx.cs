@@ -46,7 +46,7 @@ public class AssetVendorInfo : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
         strLoginId = (string)Session["LoginId"];
-        Id = Request.QueryString["ID"];
+        Id = Request.QueryString["ID"] ?? "";
 
         connectionString = ConfigurationSettings.AppSettings["ConnectionString"];
         if (!(IsPostBack))
@@ -55,14 +55,17 @@ public class AssetVendorInfo : System.Web.UI.Page
             if (Id != "")
             {
                 odbcDataReader = GetVendorDetails(connectionString, Id);
-                odbcDataReader.Read();
-                txtName.Text = odbcDataReader[0].ToString();
-                txtAlias.Text = odbcDataReader[1].ToString();
-                string flagActive = odbcDataReader[2].ToString();
-                if (flagActive == "1" || flagActive.ToLower() == "true")
-                    chkIsActive.Checked = true;
-                else
-                    chkIsActive.Checked = false;
+                if (odbcDataReader.Read())
+                {
+                    txtName.Text = odbcDataReader[0].ToString();
+                    txtAlias.Text = odbcDataReader[1].ToString();
+                    string flagActive = odbcDataReader[2].ToString();
+                    if (flagActive == "1" || flagActive.ToLower() == "true")
+                        chkIsActive.Checked = true;
+                    else
+                        chkIsActive.Checked = false;
+                }
+                odbcDataReader.Close();
  
                 lblTitle.Text = "Edit ";
                 valuesBeforeOperation = "Before Changes In AssetVendorMaster Record with Name=" + txtName.Text + ",Alias=" + txtAlias.Text;
@@ -140,7 +143,7 @@ public class AssetVendorInfo : System.Web.UI.Page
             HttpContext.Current.Session["ErrorPosition"] = "After Connection Open";
             oCmd = new OdbcCommand(sqlText, oCon);
             oCmd.Parameters.AddWithValue("@Id", Id ?? "");
-            odbcDataReader = oCmd.ExecuteReader();
+            odbcDataReader = oCmd.ExecuteReader(CommandBehavior.CloseConnection);
             HttpContext.Current.Session["ErrorPosition"] = "After ExecuteReader";
         }//try
         catch (OdbcException ex)
@@ -200,6 +203,8 @@ public class AssetVendorInfo : System.Web.UI.Page
             {
                 MaxId = Convert.ToInt32(dr[0].ToString(), 10);
             }//Else
+            dr.Close();
+            oCon.Close();
             MaxId = MaxId + 1;
             strMaxid = MaxId.ToString().PadLeft(15, '0');
      
@@ -217,7 +222,9 @@ public class AssetVendorInfo : System.Web.UI.Page
                 }//else
                 OdbcDataReader data1;
                 data1 = genClass.SearchRecord(connectionString, sql);
-                if (data1.HasRows)
+                bool aliasFound = data1.HasRows;
+                data1.Close();
+                if (aliasFound)
                 {
                     aliasExist = "Yes";
                     lblErrorMsg.Text = "Alias Already Exist";
@@ -450,7 +457,7 @@ public class AssetVendorInfo : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("AssetVendorMaster Class, Edit Function", ex.ToString());
-
+            throw;
         }//catch
         finally
         {

@@ -15,7 +15,7 @@ public partial class DistilleryDetails : System.Web.UI.Page
 	DistilleryClass dmDistributor = new DistilleryClass();
 	Export exp = new Export();
 	AreaTree areaObj = new AreaTree();
-	static String uid = "";
+	String uid = "";
 	bool loginStatus;
 	string strConn;
 	string valuesBeforeOperation = "";
@@ -71,6 +71,11 @@ public partial class DistilleryDetails : System.Web.UI.Page
 	private void Page_Load(object sender, System.EventArgs e)
 	{
 		strConn = ConfigurationSettings.AppSettings["connectionstring"];
+		if (Page.IsPostBack)
+		{
+			uid = Convert.ToString(ViewState["uid"]);
+			valuesBeforeOperation = Convert.ToString(ViewState["valuesBeforeOperation"]);
+		}
 		if (!Page.IsPostBack)
 		{
 			fillCombo();
@@ -78,9 +83,9 @@ public partial class DistilleryDetails : System.Web.UI.Page
 			{
 				Session["ErrorLocation"] = "Error in DistilleryDetails.aspx.cs :Page_Load()";
 				Session["ErrorPosition"] = "Before OdbcConnection";
+				OdbcConnection objConnection = new OdbcConnection(strConn);
 				try
 				{
-					OdbcConnection objConnection = new OdbcConnection(strConn);
 					objConnection.Open();
 					OdbcCommand odbcCommand = new OdbcCommand();
 					odbcCommand.Connection = objConnection;
@@ -148,6 +153,7 @@ public partial class DistilleryDetails : System.Web.UI.Page
 							chkActive.Checked = false;
 						}
 					}
+					odbcReader.Close();
 
 					lblMode.Text = "Update : " + txtName.Text;
 					ddlBranch.SelectedValue =
@@ -167,11 +173,17 @@ public partial class DistilleryDetails : System.Web.UI.Page
 							txtAddress.Text + "," + txtPin.Text + "," + txtPhone.Text + "," + txtFax.Text + "," +
 							txtLogin.Text + "," + "******" + "," + txtEmail.Text + "," + txtContactPerson.Text
 							+ "," + txtAlias.Text + "," + txtERPCode.Text + "," + uid;
+					ViewState["uid"] = uid;
+					ViewState["valuesBeforeOperation"] = valuesBeforeOperation;
 
 				}
 				catch (OdbcException Ex)
 				{
 					exp.WriteToLog("DistilleryDetails.aspx.cs :Page_Load()", Ex.ToString());
+				}
+				finally
+				{
+					objConnection.Close();
 				}
 			}
 			else
@@ -297,12 +309,16 @@ public partial class DistilleryDetails : System.Web.UI.Page
 							"' and type = '5' and id <> (select userid from DISTILLERYMASTER where id='" + SqlText(userId) + "')";
 			}
 			OdbcDataReader objODBCDataReader1 = dmGen.SearchRecord(strConn, strQuery);
+			bool aliasExists = objODBCDataReader.HasRows;
+			bool erpCodeExists = objODBCDataReader1.HasRows;
+			objODBCDataReader.Close();
+			objODBCDataReader1.Close();
 
-			if (objODBCDataReader.HasRows == true)
+			if (aliasExists == true)
 			{
 				lblErrorMsg.Text = "Alias Already Exist";
 			}
-			else if (objODBCDataReader1.HasRows == true)
+			else if (erpCodeExists == true)
 			{
 				lblErrorMsg.Text = "ERPCode Already Exist";
 			}
@@ -407,6 +423,7 @@ public partial class DistilleryDetails : System.Web.UI.Page
 					string strEx = Ex.Message;
 					UserTrans.Rollback();
 				}
+				throw;
 			}
 			finally
 			{

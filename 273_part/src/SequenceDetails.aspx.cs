@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.Odbc;
+using System.Text.RegularExpressions;
 
 public class SequenceDetails : System.Web.UI.Page
 {
@@ -58,7 +59,10 @@ public class SequenceDetails : System.Web.UI.Page
             oldDispOrder = int.Parse(Request.QueryString["DispOrder"].ToString());
             newDispOrder = int.Parse(txtName.Text);
             Id = Request.QueryString["Id"];
-            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = '" + HttpUtility.JavaScriptStringEncode(Request.QueryString["PageName"]) + ".aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&Id=" + HttpUtility.JavaScriptStringEncode(Uri.EscapeDataString(Id ?? "")) + "'; }</script>");
+            string pageName = Request.QueryString["PageName"] ?? "";
+            if (!Regex.IsMatch(pageName, @"^(?!//)[A-Za-z0-9_\-./]+$"))
+                return;
+            Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = '" + HttpUtility.JavaScriptStringEncode(pageName) + ".aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&Id=" + HttpUtility.JavaScriptStringEncode(Uri.EscapeDataString(Id ?? "")) + "'; }</script>");
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }//try
         catch (OdbcException ex)

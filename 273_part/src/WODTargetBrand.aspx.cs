@@ -33,7 +33,7 @@ public class WODTargetBrand : System.Web.UI.Page
 
     GenClass genObj = new GenClass();
     string fileName = "";
-    Excel.Application excelApp = new Excel.ApplicationClass();
+    Excel.Application excelApp;
     string strCol = "", strCol1 = "";
     string strId = "";
     string subPath = "WODTarget";
@@ -97,6 +97,8 @@ public class WODTargetBrand : System.Web.UI.Page
         }    
         
 
+        bool failed = false;
+        excelApp = new Excel.ApplicationClass();
         try
         {
             WB = excelApp.Workbooks.Add(Type.Missing);
@@ -283,16 +285,22 @@ public class WODTargetBrand : System.Web.UI.Page
 
         catch (Exception err)
         {
-
+            failed = true;
+            lblErrorMsg.Text = "Unable to generate the file.";
         }
 
         finally
         {
-            WB.Close(true, Server.MapPath(subPath + "\\" + fName), System.Type.Missing);
+            WB.Close(!failed, Server.MapPath(subPath + "\\" + fName), System.Type.Missing);
             excelApp.Workbooks.Close();
             excelApp.Quit();
+            if (System.Runtime.InteropServices.Marshal.IsComObject(excelApp))
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
         }
 
+
+        if (failed)
+            return;
 
         {
             string filePath = "WODTarget\\" + fName;

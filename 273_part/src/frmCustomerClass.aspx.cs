@@ -383,6 +383,11 @@ public partial class frmCustomerClass : System.Web.UI.Page
                 ROWCOUNTREMAIN = 0;
             else
                 ROWCOUNTREMAIN = ROWCOUNTNEW % ROWCOUNTCONFIG;
+            if (ROWCOUNTCONFIG > 0 && INDEX > (ROWCOUNTNEW - 1) / ROWCOUNTCONFIG)
+            {
+                INDEX = Math.Max(0, (ROWCOUNTNEW - 1) / ROWCOUNTCONFIG);
+                Session["CustClassPgIndex"] = INDEX;
+            }
             int PAGES = Convert.ToInt32(Session["Pages"]);
 
             // Fewer rows than one page means only page 0 exists.

@@ -18,6 +18,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
     OdbcDataReader rdr;
     string query, Month, Quantity, Id, brandName;
     OdbcConnection conn;
+    bool saveFailed;
 
     /* doubles single quotes so a value can sit inside an SQL string literal */
     private static string Esc(string value)
@@ -228,6 +229,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         {
             dayOfMonth = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         /*Date field in the DistributorPrimaryTarget Table.*/
         if (mon >= fyear)
         {
@@ -267,6 +269,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         catch (OdbcException odbcexp)
         {
             exp.WriteToLog("EditOrderPlaced.aspx.cs:In Update Function", odbcexp.ToString());
+            saveFailed = true;
         }
     }
 
@@ -286,6 +289,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         {
             dayOfMonth = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         /*Date field in the DistributorPrimaryTarget Table.*/
         if (mon >= fyear)
         {
@@ -324,6 +328,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         catch (OdbcException odbcexp)
         {
             exp.WriteToLog("EditOrderPlaced.aspx.cs:In Delete Function", odbcexp.ToString());
+            saveFailed = true;
         }
     }
 
@@ -343,6 +348,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         {
             dayOfMonth = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         /*Date field in the DistributorPrimaryTarget Table.*/
         if (mon >= fyear)
         {
@@ -377,11 +383,12 @@ public partial class InsertOutletTarget : System.Web.UI.Page
             OdbcCommand comm = new OdbcCommand(sql, conn);
             comm.Parameters.AddWithValue("@id", BrandItemId ?? "");
             conn.Open();
-            TypeId = comm.ExecuteScalar().ToString();
+            TypeId = Convert.ToString(comm.ExecuteScalar());
             conn.Close();
 
             if (DB == "DistributorPrimaryTarget")
             {
+                BrandId = BrandItem == "0" ? BrandItemId : TypeId;
                 sql = "insert into DistributorPrimaryTarget(DistributorId,BrandId,[Year],[Month],Quantity,[Date]) values(?,?,?,?,?,? )";
                 Execute(sql, VendorId ?? "", BrandId ?? "", Year, mon, qty, targetdate);
             }
@@ -402,6 +409,9 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         catch (OdbcException odbcexp)
         {
             exp.WriteToLog("EditOrderPlaced.aspx.cs:In Insert Function", odbcexp.ToString());
+            saveFailed = true;
+            // The month is still unsaved, so a second click inserts it again.
+            initial[mon] = 0;
         }
     }
 
@@ -434,6 +444,11 @@ public partial class InsertOutletTarget : System.Web.UI.Page
                     Insert(qty, i, qtyESR);
                 }
             }
+        }
+        if (saveFailed)
+        {
+            Response.Write("<script language='javascript' type='text/javascript'> { alert('Target could not be saved.'); }</script>");
+            return;
         }
         Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
         Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");

@@ -25,6 +25,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
     string BrandItem;
     string TypeId;
     bool Check;
+    bool saveFailed;
     Target target = new Target();
     Export exp = new Export();
     private OdbcDataReader rdr;
@@ -311,6 +312,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         catch (OdbcException err)
         {
             exp.WriteToLog("EditOrderPlaced.aspx.cs:In Update Function", err.ToString());
+            saveFailed = true;
         }
     }
 
@@ -365,6 +367,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         catch (OdbcException err)
         {
             exp.WriteToLog("EditOrderPlaced.aspx.cs:In Delete Function", err.ToString());
+            saveFailed = true;
         }
     }
 
@@ -445,6 +448,9 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         catch (OdbcException err)
         {
             exp.WriteToLog("EditOrderPlaced.aspx.cs:In Insert Function", err.ToString());
+            saveFailed = true;
+            // The month is still unsaved, so a second click inserts it again.
+            initial[mon] = 0;
         }
     }
 
@@ -478,6 +484,11 @@ public partial class InsertOutletTarget : System.Web.UI.Page
                     Insert(retval, i, retval1);
                 }
             }
+        }
+        if (saveFailed)
+        {
+            Response.Write("<script language='javascript' type='text/javascript'> { alert('Target could not be saved.'); }</script>");
+            return;
         }
         Response.Write("<script language='javascript' type='text/javascript'> {window.opener.document.getElementById('btnSelectedRecord').click(); }</script>");
         Response.Write("<script language='javascript' type='text/javascript'> { self.window.close(); }</script>");

@@ -82,6 +82,8 @@ public partial class DistStatus : System.Web.UI.Page
                     da.SelectCommand.Parameters.AddWithValue("@UserId", System.Convert.ToString(Session["UserId"]));
                 }
                 Session["ErrorPosition"] = "After EXEC prDistributorStatus";
+                if (da.SelectCommand == null)
+                    return;
                 da.SelectCommand.CommandTimeout = 0;
 
                 da.Fill(ds);
@@ -192,11 +194,13 @@ public partial class DistStatus : System.Web.UI.Page
     }
     public void SaveAsExcel(String strFilePath)
     {
+        Excel.Application m_objExcel = null;
+        Excel.Workbook m_objBooks = null;
         try
         {
-            Excel.Application m_objExcel = new Excel.Application();
+            m_objExcel = new Excel.Application();
             m_objExcel.SheetsInNewWorkbook = 1;
-            Excel.Workbook m_objBooks = (Excel.Workbook)m_objExcel.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            m_objBooks = (Excel.Workbook)m_objExcel.Workbooks.Open(strFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
             m_objExcel.DisplayAlerts = false;
             exp.WriteToLog(" DistStatus.aspx.cs :SaveAsExcel()", " Before Excel Saving");
@@ -209,6 +213,7 @@ public partial class DistStatus : System.Web.UI.Page
             System.Runtime.InteropServices.Marshal.ReleaseComObject(m_objBooks);
             System.Runtime.InteropServices.Marshal.ReleaseComObject(m_objExcel);
 
+            m_objBooks = null;
             m_objExcel = null;
         }
 
@@ -216,6 +221,18 @@ public partial class DistStatus : System.Web.UI.Page
         {
             exp.WriteToLog(" DistStatus.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.StackTrace.ToString());
             exp.WriteToLog(" DistStatus.aspx.cs :SaveAsExcel()", strFilePath + " ---- " + ex.Message.ToString());
+        }
+        finally
+        {
+            if (m_objBooks != null && System.Runtime.InteropServices.Marshal.IsComObject(m_objBooks))
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(m_objBooks);
+            if (m_objExcel != null)
+            {
+                m_objExcel.DisplayAlerts = false;
+                m_objExcel.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(m_objExcel))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_objExcel);
+            }
         }
 
     }

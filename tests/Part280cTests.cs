@@ -34,7 +34,7 @@ public class Part280cTests
             Assert.Matches("<td>1</td><td align=left>280c Item " + tag + "</td><td>40(\\.0+)?</td><td>15(\\.0+)?</td><td>37\\.50*</td><td>25(\\.0+)?</td><td>62\\.50*</td>", page);
             var file = Regex.Match(await browser.Post("btnExportExcel", ("ddlDistributor", dist), ("lblFromDt", "01-Mar-2005"), ("lblToDt", "31-Mar-2005")),
                 "window.open\\('([^']+)'").Groups[1].Value;
-            Assert.Equal("ShortageReport.xls", file);
+            Assert.Matches("^ShortageReport_[0-9a-f]{32}\\.xls$", file);
             Assert.Contains("280c Item " + tag, Browser.FileText(await browser.Download(file)));
         }
         finally

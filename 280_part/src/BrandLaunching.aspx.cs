@@ -133,12 +133,12 @@ public partial class ShortageReport : System.Web.UI.Page
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
       
-        string destFileName = "ShortageReport.xls";
+        string destFileName = "ShortageReport_" + Guid.NewGuid().ToString("N") + ".xls";
         string strReportDesc = "";
         string strFilter = string.Empty;
         string filePath = string.Empty;
-        // The file has one fixed name in the application folder, so every user's export overwrites
-        // the same file.
+        // The file name carries a new GUID, so each export writes a file of its own in the
+        // application folder.
         filePath = Server.MapPath(destFileName);
         if (System.IO.File.Exists(filePath))
         {

@@ -110,7 +110,7 @@ public partial class SalesDetails : System.Web.UI.Page
     }
     protected void btnExportExcel_Click(object sender, EventArgs e)
     {
-        string rptName = "SalesDetails.xls";
+        string rptName = "SalesDetails_" + Guid.NewGuid().ToString("N") + ".xls";
         string test= "";
         string strHead0 = string.Empty;
         string saveFileName = "";

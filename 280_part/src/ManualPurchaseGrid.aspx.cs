@@ -26,8 +26,8 @@ public partial class ManualPurchaseGrid : System.Web.UI.Page
 		
 
 					currentDay = DateTime.Today.Day;
-					currentMonth = DateTime.Today.Month;
-					currentYear = DateTime.Today.Year;
+					currentMonth = DateTime.Today.AddMonths(-1).Month + 1;
+					currentYear = DateTime.Today.AddMonths(-1).Year;
 					Remain = currentYear % 4;
 					String month = monthNames.getMonthInWords(currentMonth - 1);
 

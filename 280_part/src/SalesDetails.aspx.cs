@@ -71,6 +71,14 @@ public partial class SalesDetails : System.Web.UI.Page
         lblToDt.Attributes.Add("readonly", "readonly");
 
     }
+    protected override void OnUnload(EventArgs e)
+    {
+        if (conn != null)
+        {
+            conn.Close();
+        }
+        base.OnUnload(e);
+    }
     protected void btnGenerate_Click(object sender, EventArgs e)
     {
 

@@ -65,7 +65,7 @@ public class Part188Tests
         // Export (as Excel) and Export Data write the report beside the page and open it.
         var file = Regex.Match(await browser.Post("btnExcel", ("cmbFormat", "Excel")), @"window\.open\('([^']*_SalesAnalysis_[^']*\.xls)'").Groups[1].Value;
         Assert.Matches(Browser.Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
-        file = Regex.Match(await browser.Post("btnDSExport"), @"window\.open\('(Sales_Analysis\.xls)'").Groups[1].Value;
+        file = Regex.Match(await browser.Post("btnDSExport"), @"window\.open\('([0-9a-f]{32}_Sales_Analysis\.xls)'").Groups[1].Value;
         Assert.Matches(Browser.Cells("188 Soap " + tag, "15.000", "15.000"), System.Text.Encoding.UTF8.GetString(await browser.Download(file)));
 
         var text = await browser.Post("btnText");

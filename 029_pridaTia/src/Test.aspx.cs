@@ -512,6 +512,7 @@ public class Test : System.Web.UI.Page {
         abc = "";
         string strfilepath = string.Empty;
 
+        fileName = Guid.NewGuid().ToString("N") + "_" + fileName;
         strfilepath = Server.MapPath(fileName);
         if (File.Exists(strfilepath)) {
             File.Delete(strfilepath);

@@ -110,6 +110,7 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
                         string header = "";
                         for (int j = 0; j < Colno; j++)
                         {
+                            header = oDS.Tables[0].Columns[j].ColumnName.ToString();
                             if (Session["fvcolGrp" + Id].ToString() == "BRANDALIAS,ITEM" || Session["fvcolGrp" + Id].ToString() == "BRANDALIAS,ITEMALIAS" || Session["fvcolGrp" + Id].ToString() == "BRAND,ITEM" || Session["fvcolGrp" + Id].ToString() == "BRAND,ITEMALIAS")
                             {
                                 header = oDS.Tables[0].Columns[j].ColumnName.ToString();
@@ -134,7 +135,7 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
 
                         for (int i = 0; i < rowNo; i++)
                         {
-                            if (Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "")
+                            if (oDS.Tables[0].Columns.Contains("CHALAN") && Convert.ToString(oDS.Tables[0].Rows[i].ItemArray.GetValue(cindex)) == "")
                             {
                                 string strChalan = "UNKNOWN";
                                 DataRow _updDr = oDS.Tables[0].Rows[i];
@@ -286,6 +287,7 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
 
         strFilePath = "";
 
+        fName = Guid.NewGuid().ToString("N") + "_" + fName;
         strFilePath = Server.MapPath(fName);
         if (File.Exists(strFilePath))
         {
@@ -410,7 +412,7 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
             DataSet oDSExcel = (DataSet)Session[Id];
             DataTable dataTable = oDSExcel.Tables[0];
             string strFilePath = "";
-            string fName = FileName + ".xls";
+            string fName = FileName + "_" + Guid.NewGuid().ToString("N") + ".xls";
             strFilePath = Server.MapPath(fName);
             if (File.Exists(strFilePath))
             {

@@ -139,9 +139,9 @@ public partial class AreaUserRelevanceMaster : System.Web.UI.Page
             }
             else
             {                
-                // This branch uses the name column as ID, not the "ID" column, so these item
-                // values differ from the values bound in Page_Load.
-                strcommandText = "select distinct " + districtToGet + " as ID," + districtToGet + " as Name from AreaLevelMaster "
+                // This branch uses the "ID" column as ID, so these item values match the values
+                // bound in Page_Load.
+                strcommandText = "select distinct " + districtToGet + "ID as ID," + districtToGet + " as Name from AreaLevelMaster "
                                  +" order by " + districtToGet;                
             }
 
@@ -182,6 +182,7 @@ public partial class AreaUserRelevanceMaster : System.Web.UI.Page
             string strQueryCriteria = "";
             DataTable dt = new DataTable();
             // Reset and release the memory
+            grdControl.CurrentPageIndex = 0;
             grdControl.DataSource = null;
             grdControl.DataBind();
             // All three filters are empty, so the query needs no parameters.
@@ -446,10 +447,10 @@ public partial class AreaUserRelevanceMaster : System.Web.UI.Page
         grdControl.DataSource = null;
         grdControl.DataBind();
         navigatorSetting(false);
-        // The state list is rebuilt unfiltered, with the name column as both value and text, the
-        // same way as the region handler's no-region branch.
+        // The state list is rebuilt unfiltered, with the "ID" column as value and the name column
+        // as text, the same way as the region handler's no-region branch.
         districtToGet = ViewState["districtToGet"].ToString();
-        strcommandText = "select distinct " + districtToGet + " as ID," + districtToGet + " as Name from AreaLevelMaster order by " + districtToGet + " ";
+        strcommandText = "select distinct " + districtToGet + "ID as ID," + districtToGet + " as Name from AreaLevelMaster order by " + districtToGet + " ";
         ds = genObj.FillDictionary(strCon, strcommandText);
         ddlState.DataSource = ds;
         ddlState.DataValueField = "ID";

@@ -296,7 +296,7 @@ public partial class BranchWiseExecutive : System.Web.UI.Page
         }
         catch (OdbcException sqlex)
         {
-            WriteToLog("Export Class, Export Constructor", sqlex.ToString());
+            exp.WriteToLog("Export Class, Export Constructor", sqlex.ToString());
 
         }
         finally

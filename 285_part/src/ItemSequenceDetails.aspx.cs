@@ -56,6 +56,10 @@ public partial class ItemSequenceDetails : System.Web.UI.Page
         {
             exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
         }
+        catch (FormatException ex)
+        {
+            exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
+        }
 
     }
     protected void btnCancel_Click(object sender, EventArgs e)

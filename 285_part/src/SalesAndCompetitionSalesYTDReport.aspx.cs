@@ -323,6 +323,8 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
           string strConn1 = ConfigurationSettings.AppSettings["ConnectionString"];
           OdbcConnection conn = new OdbcConnection(strConn1);
           conn.Open();
+          try
+          {
 
           OdbcCommand cmd = new OdbcCommand();
           DataSet ds = new DataSet();
@@ -466,9 +468,12 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
           {
               Label4.Text = "No Data";
           }
-          // The connection is closed only on this path; an exception from Fill or the lookups
-          // leaves it open.
+          }
+          finally
+          {
+          // The connection is closed here whether or not Fill or the lookups throw.
           conn.Close();
+          }
 
       }
 
@@ -509,6 +514,8 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
          string strConn1 = ConfigurationSettings.AppSettings["ConnectionString"];
          OdbcConnection conn = new OdbcConnection(strConn1);
          conn.Open();
+         try
+         {
 
          OdbcCommand cmd = new OdbcCommand();
          DataSet ds = new DataSet();
@@ -624,7 +631,11 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
          {
              Label4.Text = "No Data";
          }
+         }
+         finally
+         {
          conn.Close();
+         }
 
      }
 
@@ -637,6 +648,8 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
          string strConn1 = ConfigurationSettings.AppSettings["ConnectionString"];
          OdbcConnection conn = new OdbcConnection(strConn1);
          conn.Open();
+         try
+         {
 
          OdbcCommand cmd = new OdbcCommand();
          DataSet ds = new DataSet();
@@ -755,9 +768,11 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
                  Criteria = "";
 
                  Criteria = objExport.Export_Master_Excel(ConfigurationSettings.AppSettings["CompName"], AppFileName, (string)Session["TargetMasterCriteria"], "", "Output In: " + strUOM, ds, true, true);
-                    StreamWriter a=File.AppendText(serverFileName);
+                    using (StreamWriter a=File.AppendText(serverFileName))
+                    {
                     a.WriteLine(Criteria);
                     a.Close();
+                    }
 
                  // The script opens the saved file by its relative name, so it must sit in the
                  // page's folder where Server.MapPath placed it. The registration key stops a
@@ -777,7 +792,11 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
          {
              Label4.Text = "No Data";
          }
+         }
+         finally
+         {
          conn.Close();
+         }
 
      }
 
@@ -791,6 +810,8 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
          string strConn1 = ConfigurationSettings.AppSettings["ConnectionString"];
          OdbcConnection conn = new OdbcConnection(strConn1);
          conn.Open();
+         try
+         {
 
          OdbcCommand cmd = new OdbcCommand();
          DataSet ds = new DataSet();
@@ -904,9 +925,11 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
                  Criteria = "";
 
                  Criteria = objExport.Export_Master_Excel(ConfigurationSettings.AppSettings["CompName"], AppFileName, (string)Session["TargetMasterCriteria"], "", "Output In: " + strUOM, ds, true, true);
-                    StreamWriter a=File.AppendText(serverFileName);
+                    using (StreamWriter a=File.AppendText(serverFileName))
+                    {
                     a.WriteLine(Criteria);
                     a.Close();
+                    }
 
                  string strScript = "<script language=JavaScript>window.open('" + filname + "','" + AppFileName + "','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
                  if (!ClientScript.IsStartupScriptRegistered("clientScript"))
@@ -923,7 +946,11 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
          {
              Label4.Text = "No Data";
          }
+         }
+         finally
+         {
          conn.Close();
+         }
 
      }
       #endregion

@@ -256,7 +256,7 @@ public partial class SchemeSlab : System.Web.UI.Page
             else
             {
                 // Convert.ToDecimal throws on non-numeric text. That is not an OdbcException, so
-                // the catch below does not handle it.
+                // the separate FormatException catch below handles it.
                 if (txtFreeQty.Text.Trim() != "" && Convert.ToDecimal(txtFreeQty.Text) > 0 && cmbFreeItem.SelectedIndex == 0)
                 {
                     lblErrorMsg.Text = "Please select " + this.lblFreeItem.Text.Substring(0, this.lblFreeItem.Text.Length - 2);
@@ -310,6 +310,11 @@ public partial class SchemeSlab : System.Web.UI.Page
         {
             exp.WriteToLog("SchemeSlab ASPX.CS Class, btnAdd_Click Event", ex.ToString());
         }
+        catch (FormatException ex)
+        {
+            lblErrorMsg.Text = "Please enter valid numeric values";
+            exp.WriteToLog("SchemeSlab ASPX.CS Class, btnAdd_Click Event", ex.ToString());
+        }
         finally
         {
             if (con.State == ConnectionState.Open) { con.Close(); }
@@ -338,7 +343,7 @@ public partial class SchemeSlab : System.Web.UI.Page
             }
             // This overload records only a description. The master id, operation type and
             // before/after values are left blank.
-            sqlQuery = "insert into SelsalixAuditLog_" + yearMonth + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + ((string)Session["UserId"]) + "','',getdate(),'" + System.IO.Path.GetFileName(Request.Path) + "','" + ChangeDescription.Replace("'", "''") + "','','','','" + ((string)Session["IPAddress"]) + "','" + Session.SessionID + "')";
+            sqlQuery = "insert into SelsalixAuditLog_" + yearMonth + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + ((string)Session["UserId"] ?? "").Replace("'", "''") + "','',getdate(),'" + (System.IO.Path.GetFileName(Request.Path) ?? "").Replace("'", "''") + "','" + ChangeDescription.Replace("'", "''") + "','','','','" + ((string)Session["IPAddress"] ?? "").Replace("'", "''") + "','" + Session.SessionID + "')";
             cmGen.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], sqlQuery);
         }
         catch (Exception ex)
@@ -508,6 +513,7 @@ public partial class SchemeSlab : System.Web.UI.Page
             if (tr != null) { tr.Rollback(); }
             exp.WriteToLog("SchemeSlabs.aspx.cs UpdateSchemeSlabInLine", ex.ToString());
             Console.WriteLine(ex.Message.ToString());
+            throw;
         }
         finally
         {
@@ -624,7 +630,7 @@ public partial class SchemeSlab : System.Web.UI.Page
             }
             // Free-text values have their single quotes doubled before being embedded in the
             // literal.
-            sqlQuery = "insert into SelsalixAuditLog_" + yearMonth + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + ((string)Session["UserId"]) + "','" + (MasterId ?? "").Replace("'", "''") + "',getdate(),'" + System.IO.Path.GetFileName(Request.Path) + "','" + (ChangeDescription ?? "").Replace("'", "''") + "','" + (OperationType ?? "").Replace("'", "''") + "','" + (OldValue ?? "").Replace("'", "''") + "','" + (NewValue ?? "").Replace("'", "''") + "','" + ((string)Session["IPAddress"]) + "','" + Session.SessionID + "')";
+            sqlQuery = "insert into SelsalixAuditLog_" + yearMonth + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + ((string)Session["UserId"] ?? "").Replace("'", "''") + "','" + (MasterId ?? "").Replace("'", "''") + "',getdate(),'" + (System.IO.Path.GetFileName(Request.Path) ?? "").Replace("'", "''") + "','" + (ChangeDescription ?? "").Replace("'", "''") + "','" + (OperationType ?? "").Replace("'", "''") + "','" + (OldValue ?? "").Replace("'", "''") + "','" + (NewValue ?? "").Replace("'", "''") + "','" + ((string)Session["IPAddress"] ?? "").Replace("'", "''") + "','" + Session.SessionID + "')";
             cmGen.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], sqlQuery);
         }
         catch (Exception ex)

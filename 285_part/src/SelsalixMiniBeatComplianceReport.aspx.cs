@@ -172,7 +172,7 @@ public partial class SelsalixMiniBeatComplianceReport : System.Web.UI.Page
                     string[] values = filterStr.Split(',');
                     foreach (string s in values)
                     {
-                        filteredAreaCode += " AreaParentId like (''%" + s + "%'') or";
+                        filteredAreaCode += " AreaParentId like (''%" + s.Replace("'", "''''") + "%'') or";
                     }
                     if (filteredAreaCode.Length > 0)
                     {
@@ -443,7 +443,7 @@ public partial class SelsalixMiniBeatComplianceReport : System.Web.UI.Page
                 Response.Charset = "";
                 Response.ContentType = "application/vnd.csv";
                 string val = "";
-                DataTable dtReport = HistoryDetailsDataset.Tables[0];
+                DataTable dtReport = HistoryDetailsDataset.Tables[0].Copy();
                 dtReport.Columns.RemoveAt(0);
                 dtReport.AcceptChanges();
                 val = export.Export_to_CSV(companyName, "Beat Compliance Report", "", "", "", dtReport, true, true);
@@ -481,6 +481,7 @@ public partial class SelsalixMiniBeatComplianceReport : System.Web.UI.Page
                 Response.Charset = "";
                 Response.ContentType = "application/vnd.text";
                 string val = "";
+                HistoryDetailsDataset = HistoryDetailsDataset.Copy();
                 DataTable dtReport = HistoryDetailsDataset.Tables[0];
                 dtReport.Columns.RemoveAt(0);
                 dtReport.AcceptChanges();

@@ -340,7 +340,7 @@ public partial class ShelfHireReport : System.Web.UI.Page
             sb.Append("<tr  class=\"TableCell\">");
             for (int j = 0; j < dt.Columns.Count; j++)
             {
-                HTMLText = dt.Rows[i][j].ToString();
+                HTMLText = Server.HtmlEncode(dt.Rows[i][j].ToString());
                 sb.Append("<td>" + HTMLText + "</td>");
             }
             sb.Append("</tr>");

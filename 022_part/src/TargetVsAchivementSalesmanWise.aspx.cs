@@ -123,6 +123,7 @@ public partial class TargetVsAchivementSalesmanWise : System.Web.UI.Page
                             lblRecentCriteria.Text = oReader["criteria"].ToString();
                             RecentReportParameter = oReader["parameter"].ToString();
                         }
+                        oReader.Close();
                         btnGenerate_Click(sender, e);
                     }
                 }

@@ -125,11 +125,13 @@ public class TargetVsAchivementSalesmanWise :   System.Web.UI.Page
                 // Get Recent Report Parameter
                 if (Request.QueryString["DisplayRecent"] != null && Request.QueryString["DisplayRecent"].ToString() != "")
                 {
-                    OdbcDataReader msd = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-                    while (msd.Read())
+                    using (OdbcDataReader msd = cmGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                     {
-                        lblRecentCriteria.Text = msd["criteria"].ToString();
-                        RecentReportParameter = msd["parameter"].ToString();
+                        while (msd.Read())
+                        {
+                            lblRecentCriteria.Text = msd["criteria"].ToString();
+                            RecentReportParameter = msd["parameter"].ToString();
+                        }
                     }
                     btnGenerate_Click(sender, e);
                 }

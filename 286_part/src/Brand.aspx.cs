@@ -343,6 +343,7 @@ public partial class Brand : System.Web.UI.Page
         catch (System.Data.Odbc.OdbcException odbcex)
         {
             exp.WriteToLog("btnSelectedRecord_Click() Function", odbcex.ToString());
+            return;
         }
 
         int DsSelect = Convert.ToInt32(Session["SessiondsSELECT"]);

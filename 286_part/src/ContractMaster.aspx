@@ -13,7 +13,7 @@
         <asp:DropDownList ID="ddlAssetType" runat="server" />
         <asp:Button ID="btnGo" runat="server" Text="Go" />
         <asp:Button ID="btnReset" runat="server" Text="Reset" OnClick="btnReset_Click" />
-        <asp:Button ID="btnSelectedRecord" runat="server" Text="All Records" />
+        <asp:Button ID="btnSelectedRecord" runat="server" Text="Selected Records" />
         <div id="DIV1" runat="server">
             <nav:DataGridNavigator ID="dgLeftNav" runat="server" DataGridName="dgContractMaster" />
             <asp:DataGrid ID="dgContractMaster" runat="server" AllowPaging="true" PageSize="20" PagerStyle-Visible="false" />

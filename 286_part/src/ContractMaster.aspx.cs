@@ -216,10 +216,20 @@ using System.Configuration;
 
 			SqlStr ="select c.Id, um.Party as Customer,sgm.Name as Asset,c.FromDate,c.ToDate from Contract c,pcustomer um,subgroupmaster sgm where c.CustomerId=um.CustomerId  and c.AssetTypeId=sgm.Id";
 
+			if(custname.Length>0)
+				StrFilter=" and um.Party like ?";
+	
+			if(ddlAssetType.SelectedIndex > 0)
+				StrFilter= StrFilter + " and assettypeid = ?";
+
 			if(StrFilter.Length>0)
 				SqlStr+=StrFilter;
 
 			OdbcDataAdapter OdbcDa = new OdbcDataAdapter(SqlStr,Con);
+			if(custname.Length>0)
+				OdbcDa.SelectCommand.Parameters.AddWithValue("@Party", "%"+custname+"%");
+			if(ddlAssetType.SelectedIndex > 0)
+				OdbcDa.SelectCommand.Parameters.AddWithValue("@AssetTypeId", assettype);
 			OdbcDa.SelectCommand.CommandTimeout=0;
 			OdbcDa.Fill(TempDs);
 			

@@ -225,9 +225,9 @@ public class DistOctroiReimbSummary : System.Web.UI.Page
 
         DataSet ds = new DataSet();
 
+        OdbcConnection odbcCnn = new OdbcConnection(connectionString);
         try
         {
-            OdbcConnection odbcCnn = new OdbcConnection(connectionString);
             odbcCnn.Open();
 
             string strSql = TableName;
@@ -245,9 +245,9 @@ public class DistOctroiReimbSummary : System.Web.UI.Page
         }
         finally
         {
-            if (conn.State == ConnectionState.Open)
+            if (odbcCnn.State == ConnectionState.Open)
             {
-                conn.Close();
+                odbcCnn.Close();
             }
         }
         return ds;

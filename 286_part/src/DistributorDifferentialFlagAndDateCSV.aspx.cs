@@ -217,10 +217,10 @@ public partial class DistributorDifferentialFlagAndDateCSV : System.Web.UI.Page
                                 var minMaxDates = getMinMaxDateFinal(distributorId, strPrefix, strDistDateFormat);
                                 var validdate = minMaxDates.Split('_');
                                 dtData.Rows[i][3] = validdate[0];
-                                dtData.Rows[i][4] = validdate[1];
+                                dtData.Rows[i][4] = validdate.Length > 1 ? validdate[1] : "";
                                 // Any text containing "Files" marks the min date as not a date, so
                                 // DateTime.Parse is skipped for it.
-                                if (!validdate[0].Contains("Files") && diffCutOffDate != "")  //Files Missing not in Cutoff date
+                                if (validdate.Length > 1 && !validdate[0].Contains("Files") && diffCutOffDate != "")  //Files Missing not in Cutoff date
                                 {
                                     DateTime dtMinDate = DateTime.Parse(validdate[0]);
                                     DateTime dtCutOffDate = DateTime.Parse(diffCutOffDate);
@@ -588,7 +588,7 @@ public partial class DistributorDifferentialFlagAndDateCSV : System.Web.UI.Page
                             // keep them distinct.
                             for (int k = 0; k < 3; k++)
                             {
-                                cmdDel.Parameters.AddWithValue("@DistributorId" + k, lblId.Text);
+                                cmdDel.Parameters.AddWithValue("@DistributorId" + k, distribuorID);
                                 cmdDel.Parameters.AddWithValue("@FromDate" + k, oldDate.ToString("dd/MMM/yyyy"));
                                 cmdDel.Parameters.AddWithValue("@ToDate" + k, minDate.ToString("dd/MMM/yyyy"));
                             }

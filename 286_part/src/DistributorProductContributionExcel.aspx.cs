@@ -71,7 +71,7 @@ public partial class DistributorProductContributionExcel : System.Web.UI.Page
         string DistributorName ="";
         string Distributor = "";
         string strFileName = "DistributorProductContributionExcel.csv";
-        string strtempFilePath = Server.MapPath("ManualExcelSheet\\" + strFileName);
+        string strtempFilePath = Server.MapPath("ManualExcelSheet\\" + Guid.NewGuid().ToString("N") + ".csv");
         for (int i = 0; i < chkListDistributor.Items.Count; i++)
         {
             if (chkListDistributor.Items[i].Selected)
@@ -99,6 +99,7 @@ public partial class DistributorProductContributionExcel : System.Web.UI.Page
         catch (Exception ex)
         {
             exp.WriteToLog("DistributorProductContributionExcel page, create excel function", ex.Message);
+            return;
         }
         string filePath = "ManualExcelSheet\\" + strFileName;
         string fileName = Path.GetFileName(filePath);
@@ -106,7 +107,7 @@ public partial class DistributorProductContributionExcel : System.Web.UI.Page
         Response.Buffer = true;
         Response.AppendHeader("content-disposition","attachment; filename=" + fileName);
         Response.ContentType = "text/csv";
-        Response.WriteFile(filePath);
+        Response.WriteFile(strtempFilePath);
         Response.End();
     }
 

@@ -30,6 +30,7 @@ public class EditTracker : System.Web.UI.Page, System.Web.SessionState.IRequires
     int TrackerId;
     OdbcDataReader rdr;
     bool isEdit = false;
+    bool formCreated = false;
 
     protected HtmlHead Head1;
     protected ScriptManager Scriptmanager1;
@@ -231,14 +232,14 @@ public class EditTracker : System.Web.UI.Page, System.Web.SessionState.IRequires
                                                     {
                                                         // Multi-select values are stored comma-separated,
                                                         // for example "A,B". Each part is matched against
-                                                        // item text, which equals the value for inline
+                                                        // item value, which equals the text for inline
                                                         // lists.
                                                         string[] listboxval = txtval.Split(',');
                                                         foreach (string listboxitem in listboxval)
                                                         {
-                                                            if (listbox.Items.Contains(new ListItem(listboxitem)))
+                                                            if (listbox.Items.FindByValue(listboxitem) != null)
                                                             {
-                                                                listbox.Items.FindByText(listboxitem).Selected = true;
+                                                                listbox.Items.FindByValue(listboxitem).Selected = true;
                                                             }
                                                         }
                                                         valuesBeforeOperation += string.Format("[{0}]={1},", colName, txtval);
@@ -280,9 +281,9 @@ public class EditTracker : System.Web.UI.Page, System.Web.SessionState.IRequires
                                                         string[] chkboxetval = txtval.Split(',');
                                                         foreach (string chkboxitem in chkboxetval)
                                                         {
-                                                            if (chkbxlst.Items.Contains(new ListItem(chkboxitem)))
+                                                            if (chkbxlst.Items.FindByValue(chkboxitem) != null)
                                                             {
-                                                                chkbxlst.Items.FindByText(chkboxitem).Selected = true;
+                                                                chkbxlst.Items.FindByValue(chkboxitem).Selected = true;
                                                             }
                                                         }
                                                         valuesBeforeOperation += string.Format("[{0}]={1},", colName, txtval);
@@ -692,7 +693,7 @@ public class EditTracker : System.Web.UI.Page, System.Web.SessionState.IRequires
     }
 
     /// <summary>
-    /// Rebuilds the form before the message is shown in red. Any exception here is only logged, so
+    /// Builds the form if it is not built yet, then shows the message in red. Any exception here is only logged, so
     /// the caller's own catch is never re-entered.
     /// </summary>
     protected void ErrorMsg(string value)
@@ -912,7 +913,6 @@ public class EditTracker : System.Web.UI.Page, System.Web.SessionState.IRequires
                 ErrorMsg("Error while Updating,Please check log.");
             }
             Session["ErrorPosition"] = "After auditTrail.AddToAuditLog BeforeValues";
-            closeCurrentPage();
         }
         catch (Exception ex)
         {
@@ -1223,6 +1223,9 @@ public class EditTracker : System.Web.UI.Page, System.Web.SessionState.IRequires
     private void CreateDynamicForm()
     {
         DataSet dsItems = new DataSet();
+        if (formCreated)
+            return;
+        formCreated = true;
         try
         {
             // Save is hidden at the start of Page_Load and shown only once form building has
@@ -1487,7 +1490,7 @@ public class EditTracker : System.Web.UI.Page, System.Web.SessionState.IRequires
                                             break;
                                         case "6":
                                             Label lbl = new Label();
-                                            lbl.ID = "lbl" + ds.Tables[0].Rows[i]["ColumnName"].ToString();
+                                            lbl.ID = "txt" + ds.Tables[0].Rows[i]["ColumnName"].ToString();
                                             lbl.CssClass = "tblLabel";
                                             lbl.EnableViewState = true;
                                             lbl.Width = 200;

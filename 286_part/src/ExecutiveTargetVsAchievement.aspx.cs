@@ -278,8 +278,12 @@ public partial class ExecutiveTargetVsAchievement : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            // Only the message is logged, not the stack trace, and the user sees no error text.
+            // Only the message is logged, not the stack trace.
             export.WriteToLog("ExecutiveTargetVsAchievement: btnGo_Click()", (ex.InnerException ?? ex).Message.ToString());
+            ViewState["dsReportData"] = null;
+            dgTargetVsAchievement.DataSource = null;
+            dgTargetVsAchievement.DataBind();
+            lblErrorMsg.Text = "Unable to load report data";
         }
         finally
         {

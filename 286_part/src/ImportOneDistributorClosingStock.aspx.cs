@@ -173,6 +173,8 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
             // catch path below write "0" back.
             OdbcCommand cmds1 = new OdbcCommand("UPDATE SETTINGS SET NAME='1' where id='IMPORTINGPROCESS'", conn);
             cmds1.ExecuteNonQuery();
+            try
+            {
             OdbcCommand cmds = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'CLOSINGFILEPATH'", conn);
             object objValue = cmds.ExecuteScalar();
             if (objValue != null && objValue != DBNull.Value)
@@ -201,8 +203,6 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
                 COMPANYALIAS = objValue.ToString();
             }
             #endregion
-            try
-            {
                 // Substring(15) throws when the value is shorter than 15 characters. An exception
                 // here lands in the catch, which still resets the flag.
                 if (ddlDistributor.SelectedValue.ToString().Substring(15) != "")
@@ -245,6 +245,8 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
             catch (Exception ex)
             {
                 // Resets the flag even after a failure, so later imports are not blocked.
+                if (conn.State == 0)
+                    conn.Open();
                 cmds1 = new OdbcCommand("UPDATE SETTINGS SET NAME='0' where id='IMPORTINGPROCESS'", conn);
                 cmds1.ExecuteNonQuery();
                 lblMessage.Text = "Error while Importing Data For " + ddlDistributor.SelectedItem.ToString() + ".";
@@ -475,6 +477,8 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
             conn.Open();
             OdbcCommand cmds1 = new OdbcCommand("UPDATE SETTINGS SET NAME='1' where id='IMPORTINGPROCESS'", conn);
             cmds1.ExecuteNonQuery();
+            try
+            {
             OdbcCommand cmds = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'CLOSINGFILEPATH'", conn);
             object objValue = cmds.ExecuteScalar();
             if (objValue != null && objValue != DBNull.Value)
@@ -511,8 +515,6 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
                 ClosingStockFileFormat = objValue.ToString();
             }
             #endregion
-            try
-            {
                 bool isvalidall = false;
                 objModel.WriteToLogFile("Validation Start For All ", DateTime.Now.ToString());
                 DirectoryInfo directoryInfo = new DirectoryInfo(CLOSINGFILEPATH);
@@ -580,6 +582,8 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
             }
             catch (Exception ex)
             {
+                if (conn.State == 0)
+                    conn.Open();
                 cmds1 = new OdbcCommand("UPDATE SETTINGS SET NAME='0' where id='IMPORTINGPROCESS'", conn);
                 cmds1.ExecuteNonQuery();
                 lblMessage.Text = "Error while Importing Data For " + ddlDistributor.SelectedItem.ToString() + ".";
@@ -599,7 +603,7 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
     #region "OB Upload Functions"
     /// <summary>
     /// Returns false when any row fails the checks below, or when the file is not read as
-    /// Windows-1252. An exception is only logged, and the value set so far is returned.
+    /// Windows-1252. An exception is logged and also makes the result false.
     /// </summary>
     public bool validateCLFileCSV(string filename)
     {
@@ -767,6 +771,7 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
         catch (Exception ex)
         {
             objModel.WriteToLogFile("validateCLFileCSV Exception: ", ex.Message + System.Environment.NewLine);
+            isValidFile = false;
         }
         return isValidFile;
 
@@ -802,6 +807,7 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
                 {
                     while ((line = textreader.ReadLine()) != null)
                     {
+                        if (line.Length == 0) continue;
                         // Data lines start with a double quote and do not contain DATERANGE. The
                         // outer quotes are stripped, and apostrophes become backticks. Fields are
                         // split on "," with the quotes, so commas inside a field survive.
@@ -842,6 +848,7 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
             }
             catch (Exception)
             {
+                throw;
             }
             {
                 {

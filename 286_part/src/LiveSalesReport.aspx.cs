@@ -45,9 +45,14 @@ public partial class LiveSalesReport : System.Web.UI.Page
 
                 while (dr.Read())
                 {
-                    lblRecentCriteria.Text = dr["criteria"].ToString();
-                    RecentReportParameter = dr["parameter"].ToString();
+                    string parameter = dr["parameter"].ToString();
+                    if (parameter.StartsWith("'" + SqlText(Session["UserAreaID"]) + "',", StringComparison.Ordinal))
+                    {
+                        lblRecentCriteria.Text = dr["criteria"].ToString();
+                        RecentReportParameter = parameter;
+                    }
                 }
+                dr.Close();
                 btnGenrate_Click(sender, e);
             }
         }

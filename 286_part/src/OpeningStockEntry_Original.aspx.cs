@@ -51,6 +51,15 @@ public partial class OpeningStockEntry_Original : System.Web.UI.Page,System.Web.
     }
   
    
+    protected override void OnUnload(EventArgs e)
+    {
+        if (con != null)
+        {
+            con.Dispose();
+        }
+        base.OnUnload(e);
+    }
+
     protected void btnOk_Click(object sender, EventArgs e)
     {
         DataSet ds = new DataSet();

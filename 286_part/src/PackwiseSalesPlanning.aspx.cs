@@ -110,13 +110,14 @@ public partial class PackwiseSalesPlanning : System.Web.UI.Page
                 // report.
                 if (Request.QueryString["DisplayRecent"] != null && Request.QueryString["DisplayRecent"].ToString() != "")
                 {
-                    OdbcDataReader recordset = objGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1));
-
-                    // If more than one record comes back, the last one read wins.
-                    while (recordset.Read())
+                    using (OdbcDataReader recordset = objGen.SearchRecentRecord(ConfigurationSettings.AppSettings["ConnectionString"], Request.QueryString["DisplayRecent"].ToString().Substring(Request.QueryString["DisplayRecent"].ToString().LastIndexOf('_') + 1)))
                     {
-                        lblRecentCriteria.Text = recordset["criteria"].ToString();
-                        RecentReportParameter = recordset["parameter"].ToString();
+                        // If more than one record comes back, the last one read wins.
+                        while (recordset.Read())
+                        {
+                            lblRecentCriteria.Text = recordset["criteria"].ToString();
+                            RecentReportParameter = recordset["parameter"].ToString();
+                        }
                     }
                     // This runs before the finally block closes conn. The handler opens its own
                     // connection anyway.

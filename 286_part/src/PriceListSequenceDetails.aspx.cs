@@ -77,6 +77,10 @@ public partial class PriceListSequenceDetails : System.Web.UI.Page
         {
             exp.WriteToLog("PriceListSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
         }
+        catch (Exception ex)
+        {
+            exp.WriteToLog("PriceListSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
+        }
     }
 
 

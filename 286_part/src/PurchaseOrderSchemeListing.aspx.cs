@@ -100,6 +100,9 @@ public partial class PurchaseOrderSchemeListing : System.Web.UI.Page
             {
                 lblErrorMessage.Text = "Data not found";
                 lblErrorMessage.Visible = true;
+                schemeDistributors.CurrentPageIndex = 0;
+                schemeDistributors.DataBind();
+                navigatorSetting(false);
             }
             else
             {

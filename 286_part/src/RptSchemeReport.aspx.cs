@@ -70,6 +70,7 @@ public partial class SchemeReport : System.Web.UI.Page
                     lblRecentCriteria.Text = objrec["criteria"].ToString();
                     RecentReportParameter = objrec["parameter"].ToString();
                 }
+                objrec.Close();
                 if (prName == "prScheme")
                     btnDisplay_Click(sender, e);
                 if (prName == "prScheme_OutletWiseDetail")
@@ -173,6 +174,7 @@ public partial class SchemeReport : System.Web.UI.Page
             MyCommand.SelectCommand.CommandTimeout = 0;
 			ds = new DataSet();		
             MyCommand.Fill(ds);
+            MyConnection.Close();
             Session["ErrorPosition"] = "After Filling DataSet";
             Session["IndentReport"] = ds;
             Session["ColNo"] = ds.Tables[0].Columns.Count;
@@ -375,6 +377,7 @@ public partial class SchemeReport : System.Web.UI.Page
             MyCommand.SelectCommand.CommandTimeout = 0;
 			ds = new DataSet();		
             MyCommand.Fill(ds);
+            MyConnection.Close();
             Session["ErrorPosition"] = "After Filling DataSet";
             Session["IndentReport"] = ds;
             Session["ColNo"] = ds.Tables[0].Columns.Count;
@@ -436,6 +439,7 @@ public partial class SchemeReport : System.Web.UI.Page
             MyCommand.SelectCommand.CommandTimeout = 0;
 			ds = new DataSet();		
             MyCommand.Fill(ds);
+            MyConnection.Close();
             Session["ErrorPosition"] = "After Filling DataSet";
             Session["IndentReport"] = ds;
             Session["ColNo"] = ds.Tables[0].Columns.Count;

@@ -514,6 +514,7 @@ public partial class SchemeExceptionCustomer : System.Web.UI.Page
 
             }
             conn.Close();
+            cmdconnarea.Close();
         }
     }
 

@@ -235,6 +235,10 @@ public partial class SchemeSlab : System.Web.UI.Page
                 {
                     con.Close();
                 }
+                if (conn.State == ConnectionState.Open)
+                {
+                    conn.Close();
+                }
             }
         }
     }
@@ -410,8 +414,8 @@ public partial class SchemeSlab : System.Web.UI.Page
             Cmd = new OdbcCommand(_query, conn);
             Cmd.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (String)Session["UserId"];
             Cmd.Parameters.Add(new OdbcParameter("MasterId", OdbcType.VarChar)).Value = Request.QueryString["Id"];
-            // This parameter receives the literal text "getdate()" as a varchar value.
-            Cmd.Parameters.Add(new OdbcParameter("ChangeDateTime", OdbcType.VarChar)).Value = "getdate()";
+            // This parameter receives the current date and time.
+            Cmd.Parameters.Add(new OdbcParameter("ChangeDateTime", OdbcType.DateTime)).Value = DateTime.Now;
             Cmd.Parameters.Add(new OdbcParameter("ControlName", OdbcType.VarChar)).Value = System.IO.Path.GetFileName(Request.Path);
             Cmd.Parameters.Add(new OdbcParameter("ChangeDescription", OdbcType.VarChar)).Value = ChangeDescription;
             Cmd.Parameters.Add(new OdbcParameter("OperationType", OdbcType.VarChar)).Value = "";
@@ -756,7 +760,7 @@ public partial class SchemeSlab : System.Web.UI.Page
             Cmd = new OdbcCommand(_query, conn);
             Cmd.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (String)Session["UserId"];
             Cmd.Parameters.Add(new OdbcParameter("MasterId", OdbcType.VarChar)).Value = MasterId;
-            Cmd.Parameters.Add(new OdbcParameter("ChangeDateTime", OdbcType.VarChar)).Value = "getdate()";
+            Cmd.Parameters.Add(new OdbcParameter("ChangeDateTime", OdbcType.DateTime)).Value = DateTime.Now;
             Cmd.Parameters.Add(new OdbcParameter("ControlName", OdbcType.VarChar)).Value = System.IO.Path.GetFileName(Request.Path);
             Cmd.Parameters.Add(new OdbcParameter("ChangeDescription", OdbcType.VarChar)).Value = ChangeDescription;
             Cmd.Parameters.Add(new OdbcParameter("OperationType", OdbcType.VarChar)).Value = OperationType;

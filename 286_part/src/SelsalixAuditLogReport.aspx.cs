@@ -48,7 +48,7 @@ public partial class SelsalixAuditLogReport : System.Web.UI.Page
           try
           {
 
-              ddlSalesman.DataSource = objGen.FillDropDown(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "UserMaster where id in (select usercode from fnGetUserChildren ('" + strLoginId + "')) ORDER BY NAME");
+              ddlSalesman.DataSource = objGen.FillDropDown(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "UserMaster where id in (select usercode from fnGetUserChildren ('" + (strLoginId ?? "").Replace("'", "''") + "')) ORDER BY NAME");
 
               ddlSalesman.DataTextField = "Name";
               ddlSalesman.DataValueField = "id";
@@ -157,10 +157,13 @@ public partial class SelsalixAuditLogReport : System.Web.UI.Page
             // Export is enabled only after a search completes without error, so the session
             // DataSet exists when the export runs.
             btnExcel.Enabled = true;
+            lblErrorMsg.Text = "";
         }
         catch (Exception ee)
         {
             exp.WriteToLog("SelsalixAuditLogReport.aspx.cs:In btSearch_Click() Function", ee.ToString());
+            btnExcel.Enabled = false;
+            lblErrorMsg.Text = "Error while searching data.";
         }
     }
     protected void btReset_Click(object sender, EventArgs e)

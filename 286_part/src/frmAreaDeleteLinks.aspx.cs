@@ -30,8 +30,10 @@ public partial class frmAreaDeleteLinks : System.Web.UI.Page,System.Web.SessionS
                 deleteLinks();
 
                 OdbcDataReader output = areaTree.getImmediateChildren(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
+                bool hasChildren = output.HasRows;
+                output.Close();
 
-                if (!output.HasRows)
+                if (!hasChildren)
                 {
                     Response.Redirect("AreaTree.aspx");
                 }
@@ -63,7 +65,7 @@ public partial class frmAreaDeleteLinks : System.Web.UI.Page,System.Web.SessionS
                     Session["ErrorPosition"] = "Before getSupplierDetails()";
                     DataSet outputSup = areaTree.getSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
                     
-                    if (outputSup.Tables[0].Rows.Count > 1)
+                    if (outputSup.Tables[0].Rows.Count > 0)
                     {
                         grdSuppArea.DataSource = outputSup.Tables[0];                        
                         grdSuppArea.DataBind();
@@ -86,7 +88,7 @@ public partial class frmAreaDeleteLinks : System.Web.UI.Page,System.Web.SessionS
                     Session["ErrorPosition"] = "Before getDistributorDetails()";
                     DataSet outputDist = areaTree.getDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], parentId);
 
-                    if (outputDist.Tables[0].Rows.Count > 1)
+                    if (outputDist.Tables[0].Rows.Count > 0)
                     {
                         grdDistArea.DataSource = outputDist.Tables[0];                        
                         grdDistArea.DataBind();
@@ -218,6 +220,19 @@ public partial class frmAreaDeleteLinks : System.Web.UI.Page,System.Web.SessionS
                     areaTree.UpdateSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], output1.Tables[0].Rows[j]["SupplierId"].ToString(), "AREA", parentId);
                     areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
                      (string)Session["UserId"], "Updated SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                }
+            }
+            DataSet output2 = areaTree.getDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], area);
+            for (int k = 0; k < output2.Tables[0].Rows.Count; k++)
+            {
+                if (output2.Tables[0].Rows[k]["DistributorId"].ToString() != "")
+                {
+                    Session["ErrorPosition"] = "Before UpdateDistributorDetails :ddlArea2";
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
+                     (string)Session["UserId"], "Before Updating DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                    areaTree.UpdateDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], output2.Tables[0].Rows[k]["DistributorId"].ToString(), "AREA", parentId);
+                    areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID,
+                     (string)Session["UserId"], "Updated DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
                 }
             }
 

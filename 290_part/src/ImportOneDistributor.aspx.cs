@@ -105,6 +105,7 @@ public partial class ImportOneDsitributor : System.Web.UI.Page
     private void btnImport_Click(object sender, System.EventArgs e)
     {
         bool boolBulkInsert = false;
+        bool boolImportFailed = false;
         String strBulkInsert = "";
 
         FileAddToDB objclfileadd = new FileAddToDB();
@@ -265,6 +266,7 @@ public partial class ImportOneDsitributor : System.Web.UI.Page
                     OdbcCommand cmdDistdateformat = new OdbcCommand("SELECT DateFormat FROM DistributorFileTypeSettings WHERE DistributorID = ?", conn);
                     cmdDistdateformat.Parameters.AddWithValue("@DistributorID", drRow["DistId"].ToString());
                     objTemp = cmdDistdateformat.ExecuteScalar();
+                    objclfile.strDistDateFormat = "";
                     if (objTemp != null && objTemp != DBNull.Value)
                     {
                         objclfile.strDistDateFormat = (string)objTemp;
@@ -330,6 +332,7 @@ public partial class ImportOneDsitributor : System.Web.UI.Page
                 lblMessage.Text = "Error while Importing Data.";
             }
             objclfileadd.WriteToLogFile("btnImport_Click", ex.Message + ex.StackTrace);
+            boolImportFailed = true;
         }
         finally
         {
@@ -354,7 +357,7 @@ public partial class ImportOneDsitributor : System.Web.UI.Page
                 dgIssueGrid.DataSource = dtErrorList;
                 dgIssueGrid.DataBind();
             }
-            else
+            else if (!boolImportFailed)
             {
                 lblMessage.Text = "Import Data For " + ddlDistributor.SelectedItem.ToString() + " Completed";
             }
@@ -368,7 +371,7 @@ public partial class ImportOneDsitributor : System.Web.UI.Page
                 dgIssueGrid.DataSource = dtErrorList;
                 dgIssueGrid.DataBind();
             }
-            else
+            else if (!boolImportFailed)
             {
                 lblMessage.Text = "Import Data For All Distributors Completed";
             }

@@ -333,6 +333,7 @@ namespace pridaTia
             remain = pageSize == 0 ? 0 : dataset % pageSize;
 
             SetCurrentPageIndex(dataset, pageSize, currentPageIndex, totalCount, remain, multiplication);
+            dgUOM.DataBind();
 
             if (dgUOM.Items.Count != 0)
             {
@@ -430,7 +431,8 @@ namespace pridaTia
             // A row count of 0 or less, or a missing value in session, turns paging off. In that
             // case the grid shows all rows.
             dgUOM.AllowPaging = rowCount > 0;
-            dgUOM.PageSize = rowCount;
+            if (rowCount > 0)
+                dgUOM.PageSize = rowCount;
         }
 
         private void LoadXmlAndSetRoleAccess()

@@ -479,7 +479,7 @@ namespace pridaTia
         }
         public static string getParametrisedQuery(int[] intArray)
         {
-            string query = "Select * from View_SchemeInfo where SchemeId in (";
+            string query = "Select * from TargetMaster where Id in (";
 
             for (int i = 0; i < intArray.Length; i++)
             {
@@ -544,7 +544,7 @@ namespace pridaTia
             string strFileName = "TargetMaster.txt";
 
 
-            string strHeader = "Scheme Master";
+            string strHeader = "Target Master";
 
             string strContentType = "text";
             Export objExport = new Export();

@@ -246,11 +246,11 @@ public partial class DistributorDetails : System.Web.UI.Page
                     Session["ErrorPosition"] = "Before DELETE Query for UserMaster";
                     areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, ((string)Session["UserId"]), (string)Session["valuesBeforeOperation"], System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
                     SqlStr = "DELETE FROM UserMaster WHERE Id=?";
-                    valuesAfterOperation = "After Deleted Record From UserMaster with Id" + uid;
+                    string delUserId = Convert.ToString(ViewState["userID"]);
+                    valuesAfterOperation = "After Deleted Record From UserMaster with Id" + delUserId;
                     Cmd.CommandText = SqlStr;
-                    // uid is a static field, so its value is shared by every request in the
-                    // application.
-                    SetOdbcParameter(Cmd, uid);
+                    // The user id is read from this page's ViewState for this request.
+                    SetOdbcParameter(Cmd, delUserId);
                     Cmd.ExecuteNonQuery();
                     areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, ((string)Session["UserId"]), valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
 
@@ -287,6 +287,8 @@ public partial class DistributorDetails : System.Web.UI.Page
 
                 // This delete goes through the password-policy repository, not the ODBC
                 // transaction, so it is not undone by the rollback.
+                if (val != 1)
+                {
                 Session["ErrorPosition"] = "Before DELETE Query for PasswordPolicy";
                 string str = "PasswordPolicyDbConnStrNameKey";
                 // constr is replaced only when the key is present and non-empty; otherwise it
@@ -305,6 +307,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                 valuesAfterOperation = "After Deleted Record From PAASSWORDPOLICY with Id" + uid;
                 ppRepository.executeNonQuery(strQry);
                 areaObj.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, ((string)Session["UserId"]), valuesAfterOperation, System.DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                }
             }
             catch (OdbcException oe)
             {

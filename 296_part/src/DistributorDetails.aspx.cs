@@ -130,7 +130,8 @@ public partial class DistributorDetails : System.Web.UI.Page
 
                         try
                         {
-                            uid = ViewState["userID"].ToString();
+                            string newUid = ViewState["userID"].ToString();
+                            uid = newUid;
                             PasswordPolicyRepository ppp = new PasswordPolicyRepository();
                             string pwdPolicyConnStrName = "PasswordPolicyDbConnStrNameKey";
                             if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings[pwdPolicyConnStrName]))
@@ -139,10 +140,10 @@ public partial class DistributorDetails : System.Web.UI.Page
                                 constr = ConfigurationManager.ConnectionStrings[pwdPolicyConStrName].ToString();
                             }
                             
-                            ppp.AddNewUserInPasswordPolicy(uid, false, txtLogin.Text, txtName.Text, txtPassword.Text, ref msg, ref MailMessage);
+                            ppp.AddNewUserInPasswordPolicy(newUid, false, txtLogin.Text, txtName.Text, txtPassword.Text, ref msg, ref MailMessage);
                             USERid = ViewState["userID"].ToString();
 
-                            string cp = "Select CURRENTPASSWORD From PAASSWORDPOLICY WHERE USERID  = '" + EscapeSql(uid) + "'";
+                            string cp = "Select CURRENTPASSWORD From PAASSWORDPOLICY WHERE USERID  = '" + EscapeSql(newUid) + "'";
                             string createPassword = ppp.executeScalar(cp);
                             string uop = "Update USERMASTER Set Password= ? WHERE ID  = ?";
                             OdbcCommand Cmd = new OdbcCommand();
@@ -150,7 +151,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                             con.Open();
                             Cmd.CommandText = uop;
                             Cmd.Parameters.AddWithValue("@Password", createPassword ?? "");
-                            Cmd.Parameters.AddWithValue("@ID", uid ?? "");
+                            Cmd.Parameters.AddWithValue("@ID", newUid ?? "");
                             Cmd.ExecuteNonQuery();
                             con.Close();
                             if (msg.Contains("successfully"))
@@ -181,12 +182,12 @@ public partial class DistributorDetails : System.Web.UI.Page
                     {
                         try
                         {
-                            if (txtPassword.Text.Length <= 20)
+                            if (txtPassword.Text != "" && txtPassword.Text.Length <= 20)
                             {
                                 string UID = ViewState["userID"].ToString();
                                 string Hspwd = PasswordPolicyHelper.MD5Hash(txtPassword.Text);
 
-                                string LastPass = "Update PAASSWORDPOLICY  set CURRENTPASSWORD = '" + EscapeSql(Hspwd) + "' WHERE USERID  = '" + EscapeSql(uid) + "'";
+                                string LastPass = "Update PAASSWORDPOLICY  set CURRENTPASSWORD = '" + EscapeSql(Hspwd) + "' WHERE USERID  = '" + EscapeSql(UID) + "'";
                                 ppRepository.executeScalar(LastPass);
                                 string um = "Update USERMASTER Set Password= ? WHERE ID  = ?";
                                 OdbcCommand Cmd = new OdbcCommand();
@@ -195,7 +196,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                                 con.Open();
                                 Cmd.CommandText = um;
                                 Cmd.Parameters.AddWithValue("@Password", Hspwd ?? "");
-                                Cmd.Parameters.AddWithValue("@ID", uid ?? "");
+                                Cmd.Parameters.AddWithValue("@ID", UID ?? "");
                                 Cmd.ExecuteNonQuery();
                                 con.Close();
                                 

@@ -55,7 +55,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         brandName = Request.QueryString["BrandName"];
         DB = Request.QueryString["DB"];
         Field = Request.QueryString["Field"];
-        lblMode.Text = brandName;
+        lblMode.Text = HttpUtility.HtmlEncode(brandName);
         if (!this.Page.IsPostBack)
         {
             Month = Name(DB) + ".Month";
@@ -276,6 +276,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         if (mon >= financialYear)
         {
             if (day == 0)
@@ -331,6 +332,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         if (mon >= financialYear)
         {
             if (day == 0)
@@ -386,6 +388,7 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         {
             day = int.Parse(rdr[1].ToString());
         }
+        rdr.Close();
         if (mon >= financialYear)
         {
             if (day == 0)
@@ -419,14 +422,14 @@ public partial class InsertOutletTarget : System.Web.UI.Page
             OdbcCommand cmd = new OdbcCommand(query, conn);
             cmd.Parameters.AddWithValue("@ItemId", BrandItemId ?? "");
             conn.Open();
-            TypeId = cmd.ExecuteScalar().ToString();
+            TypeId = Convert.ToString(cmd.ExecuteScalar());
             conn.Close();
 
             object[] values;
             if (DB == "DistributorPrimaryTarget")
             {
                 query = "insert into " + Name(DB) + "(DistributorId,BrandId,[Year],[Month],Quantity,[Date]) values(?,?,?,?,?,? )";
-                values = new object[] { VendorId, BrandId, Year, mon, qty, datetime };
+                values = new object[] { VendorId, BrandItemId, Year, mon, qty, datetime };
             }
             else if (BrandItem == "0")
             {

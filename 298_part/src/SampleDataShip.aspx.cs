@@ -186,6 +186,10 @@ public partial class SampleDataShip : System.Web.UI.Page
         Session["ErrorPosition"] = "Before calling stored proceedure";
         try
         {
+            if (Session["ColNo"] == null)
+            {
+                return;
+            }
             int intColNo = (int)Session["ColNo"];
             Export ftoe = new Export();
             Response.Clear();

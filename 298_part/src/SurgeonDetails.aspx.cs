@@ -139,14 +139,15 @@ public class SurgeonDetails: System.Web.UI.Page, IRequiresSessionState
                                 }
                                 if (dr["AreaId"] != System.DBNull.Value)
                                 {
+                                    txtAreaID.Text = dr["AreaId"].ToString();
+                                    dr.Close();
                                     cm = new OdbcCommand("SELECT NAME FROM SUBGROUPMASTER WHERE ID=?", con);
-                                    cm.Parameters.AddWithValue("@ID", dr["AreaId"].ToString());
+                                    cm.Parameters.AddWithValue("@ID", txtAreaID.Text);
                                     object a = cm.ExecuteScalar();
                                     if (a != null && a != System.DBNull.Value)
                                     {
                                         txtAreaName.Text = a.ToString();
                                     }
-                                    txtAreaID.Text = dr["AreaId"].ToString();
 
                                 }
                                 valuesBeforeOperation = "Before Changes In DistributorDetails Record with Name=" + txtName.Text +
@@ -318,8 +319,10 @@ public class SurgeonDetails: System.Web.UI.Page, IRequiresSessionState
             }
 
             OdbcDataReader dr = dmGen.SearchRecord(strConn, strSql);
+            bool hasRows = dr.HasRows;
+            dr.Close();
 
-            if (dr.HasRows)
+            if (hasRows)
             {
                 errLabel.Text = "ERPCode Already Exist";
             }

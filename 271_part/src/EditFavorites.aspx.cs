@@ -764,6 +764,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
            string strGetConId=conId.ExecuteScalar().ToString();
             string strSubConId = strGetConId.Substring(0, 3);                    
            strControlGroupId= Convert.ToString(Int32.Parse(strSubConId)+1)+".000" ;
+           if (StrControlIdDashboard != "") strControlGroupId = StrControlIdDashboard;
                         
 	//strControlGroupId END
                         if (cmbAction.SelectedValue.ToString() != "1" && (StrControlIdDashboard == ""))
@@ -840,7 +841,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
                         object minvalue = 0;
                         foreach (ImportXmlData.FavouriteReportUsers objFavouriteReportUser in objFavReportUsersList)
                         {
-                            if (Convert.ToInt32(minvalue) > Convert.ToInt32(objFavouriteReportUser.DisplayOrder))
+                            if (Convert.ToInt32(minvalue) < Convert.ToInt32(objFavouriteReportUser.DisplayOrder))
                             {
                                 minvalue = objFavouriteReportUser.DisplayOrder;
                             }
@@ -880,7 +881,7 @@ if(strDayFrequency!=null && strDayFrequency!="")
                     objImportXML.insertXmlNodeFavouriteReportUsers("FavouriteReportUsers", objFavouriteReportUsers);
                     auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                     //Start CONTROLACCESSRIGHTS Entry
-                    if (cmbAction.SelectedValue.ToString() != "1")
+                    if (cmbAction.SelectedValue.ToString() != "1" && strControlGroupId != "")
                     {
                         sqlStr1 = "SELECT UserId from ControlAccessRights WHERE Controlid ='" + strControlGroupId + "' and UserId = '" + EscapeSql(strPreProcessed) + "'";
                         StrControlIdDashboard = genClass.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], sqlStr1);

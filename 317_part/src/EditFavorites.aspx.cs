@@ -700,6 +700,7 @@ public partial class EditFavorites : System.Web.UI.Page
                         string genContrlId = maxId.ExecuteScalar().ToString();
                         string controlID = genContrlId.Substring(0, 3);
                         str2 = System.Convert.ToString(int.Parse(controlID) + 1) + ".000";
+                        if (strIdNo != "") str2 = strIdNo;
 
                         if (cmbAction.SelectedValue.ToString() != "1" && strIdNo == "")
                         {
@@ -814,7 +815,7 @@ public partial class EditFavorites : System.Web.UI.Page
 
                         objImportXML.insertXmlNodeFavouriteReportUsers("FavouriteReportUsers", objFavReportUsers);
                         auditTrail.AddToAuditLog(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Inserted Into FavouriteReportUsers", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
-                        if (cmbAction.SelectedValue.ToString() != "1")
+                        if (cmbAction.SelectedValue.ToString() != "1" && str2 != "")
                         {
                             string strGetControlRights = "SELECT UserId from ControlAccessRights WHERE Controlid ='" + str2 + "' and UserId = '" + SqlText(str3) + "'";
                             strIdNo = genClass.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], strGetControlRights);

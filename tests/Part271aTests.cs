@@ -83,6 +83,33 @@ public class Part271aTests
         }
     }
 
+    // Imported again the same day with another target, the AOP keeps the new one as current and leaves the target it
+    // replaced on an earlier day as it was.
+    [Fact]
+    public async Task AopNSnopReimportedTheSameDayKeepsTheReplacedTarget()
+    {
+        string area = NewId(), state = NewId(), item = NewId(), brand = NewId(), division = NewId(), customer = NewId(), tag = "P271 " + state;
+        Run("INSERT INTO AreaLevelMaster (AreaId, Area, DistrictId, District) VALUES (@p0, @p1, @p2, @p3); INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p4 + ',' + @p2 + ',' + @p0)",
+            area, tag + " Area", state, tag + " State", Admin);
+        Run("INSERT INTO PItem (ItemId, Item, BrandId, Brand, DivisionId, BrandSequence) VALUES (@p0, @p1, @p2, @p3, @p4, 1); INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, ParentIdList) VALUES (@p5, @p4, @p6); INSERT INTO PCustomer (CustomerId, Party, AreaId, Transfer) VALUES (@p5, @p7, @p8, 0)",
+            item, tag + " Item", brand, tag + " Brand", division, customer, Admin, tag + " Party", area);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("45.000", "4471.000", "AopNSnop.aspx");
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlType"), ("ddlType", "3"));
+            var book = await browser.PostForPopupFile("btnCreateExcel", ("ddlType", "3"));
+            string month = Cell(book, "E7"), year = Regex.Match(browser.Html, "value=\"([^\"]*)\"[^>]*name=\"txtYear\"").Groups[1].Value;
+            Run("INSERT INTO CustomerTarget (CustomerId, BrandId, Year, Month, Quantity, Date, ItemId, TargetType, IsDelete) VALUES (@p0, @p1, @p2, @p3, 10, DATEADD(day, -1, GETDATE()), @p4, 3, 0), (@p0, @p1, @p2, @p3, 20, GETDATE(), @p4, 3, 1)", customer, brand, year, month, item);
+            var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "AopNSnopExcel_AOP.xls", Part100aTests.Fill(book, "sheet1.xml", ("E" + Row(book, tag + " Brand"), "25"))));
+            Assert.Contains("File imported successfully.", page);
+            Assert.Equal("0:10,1:25", Run("SELECT STRING_AGG(CONVERT(varchar(1), IsDelete) + ':' + CONVERT(varchar(9), Quantity), ',') WITHIN GROUP (ORDER BY IsDelete) FROM CustomerTarget WHERE CustomerId = @p0", customer));
+        }
+        finally
+        {
+            Run("DELETE FROM CustomerTarget WHERE CustomerId = @p0; DELETE FROM PCustomer WHERE CustomerId = @p0; DELETE FROM CustomerDivisionSalesman WHERE CustomerId = @p0; DELETE FROM PItem WHERE ItemId = @p1; DELETE FROM AreaParentList WHERE AreaId = @p2; DELETE FROM AreaLevelMaster WHERE AreaId = @p2", customer, item, area);
+        }
+    }
+
     // The SNOP workbook of a state's customer lists the brands a row; the quarter's months (the three after the chosen one)
     // are open to type in, and the import keeps the target typed as the customer's current one.
     [Fact]

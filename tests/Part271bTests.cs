@@ -153,4 +153,15 @@ public class Part271bTests
         Assert.Contains("self.close()", await browser.Post("btUpdate", admin, ("chkAllRights", "on")));
         Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM FavouriteReportUsers WHERE FavouriteId = @p0 AND UserId = @p1", id, Admin)));
     });
+
+    // A free-text favourite (control 500, which has no tile of its own) saved as it stands: the popup closes.
+    [Fact]
+    public Task EditFavoritesSavesAFreeTextFavourite() => WithFavourite(async (id, title) =>
+    {
+        string reports = Path.Combine(Mailer(), "FavouriteReport.xml");
+        File.WriteAllText(reports, File.ReadAllText(reports).Replace("<ControlId>1356.000</ControlId>", "<ControlId>500.000</ControlId>"));
+        using var browser = await Browser.AdminOnScreen("60.000", "4483.000", "Favourites.aspx");
+        await browser.Open("EditFavorites.aspx?Id=" + id);
+        Assert.Contains("self.close()", await browser.Post("btUpdate"));
+    });
 }

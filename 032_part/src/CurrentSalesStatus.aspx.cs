@@ -60,9 +60,12 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                 ddlYear.DataTextField = "YEAR";
                 ddlYear.DataValueField = "YEAR";
                 ddlYear.DataBind();
-                // Throws if the current year has no PDATE row; the catch only logs it, leaving the
-                // month list empty.
-                ddlYear.SelectedValue = DateTime.Now.Year.ToString();
+                // The current year is selected only when it is among the PDATE years; otherwise
+                // the first listed year stays selected.
+                if (ddlYear.Items.FindByValue(DateTime.Now.Year.ToString()) != null)
+                {
+                    ddlYear.SelectedValue = DateTime.Now.Year.ToString();
+                }
                 ddlMonth.Items.Clear();
                 ddlMonth.Items.Add("Jan");
                 ddlMonth.Items.Add("Feb");

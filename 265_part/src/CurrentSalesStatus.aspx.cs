@@ -58,7 +58,12 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                 ddlYear.DataValueField = "YEAR";
                 ddlYear.DataBind();
 
-                ddlYear.SelectedValue = DateTime.Now.Year.ToString();
+                // The current year is selected only when it is among the PDATE years; otherwise
+                // the first listed year stays selected.
+                if (ddlYear.Items.FindByValue(DateTime.Now.Year.ToString()) != null)
+                {
+                    ddlYear.SelectedValue = DateTime.Now.Year.ToString();
+                }
 
                 ddlMonth.Items.Clear();
                 ddlMonth.Items.Add("Jan");

@@ -61,9 +61,12 @@ public partial class CurrentSalesStatus : System.Web.UI.Page
                 ddlYear.DataTextField = "YEAR";
                 ddlYear.DataValueField = "YEAR";
                 ddlYear.DataBind();
-                // If the current year is not among the PDATE years, this assignment throws, and
-                // the catch below skips the month list and the recent-report replay.
-                ddlYear.SelectedValue = DateTime.Now.Year.ToString();
+                // The current year is selected only when it is among the PDATE years; otherwise
+                // the first listed year stays selected.
+                if (ddlYear.Items.FindByValue(DateTime.Now.Year.ToString()) != null)
+                {
+                    ddlYear.SelectedValue = DateTime.Now.Year.ToString();
+                }
 
                 ddlMonth.Items.Clear();
                 ddlMonth.Items.Add("Jan");

@@ -64,4 +64,12 @@ public class Part017Tests
         Assert.Contains("Alias Already Exist", await browser.Post("btAdd", ("txtName", "Vendor " + alias), ("txtAlias", alias)));
         Assert.Equal("1", Vendor("COUNT(*)", alias));
     }
+
+    [Fact]
+    public async Task AVendorNoLongerThereOpensAnEmptyForm()
+    {
+        using var browser = await AtAssetVendor();
+        await browser.Open("AssetVendorInfo.aspx?ID=017999999999999");
+        Assert.Contains("id=\"lblTitle\">Edit </span>", browser.Html);
+    }
 }

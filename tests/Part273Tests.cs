@@ -90,6 +90,24 @@ public class Part273Tests
     }
 
     [Fact]
+    public async Task DistilleryDetailsDeletesTheUserOfTheDistilleryItOpened()
+    {
+        string tag = Tag("273X"), branch = Id15(), first = Id15(), second = Id15(), firstUser = Id15(), secondUser = Id15();
+        Sql("INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p0, 'BRANCH', @p1, @p1);" +
+            " INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p2, @p1 + 'A', 5, 1), (@p3, @p1 + 'B', 5, 1);" +
+            " INSERT INTO DistilleryMaster (Id, Alias, UserId) VALUES (@p4, @p1 + 'A', @p2), (@p5, @p1 + 'B', @p3);" +
+            " INSERT INTO DistilleryDetails (DistilleryId, GroupId, SubGroupId) VALUES (@p4, 'BRANCH', @p0), (@p5, 'BRANCH', @p0)",
+            branch, tag, firstUser, secondUser, first, second);
+        using var one = await Screen("10.000", "4491.000", "DistilleryDetails.aspx?id=");
+        using var two = await Screen("10.000", "4491.000", "DistilleryDetails.aspx?id=");
+        Assert.Contains("Update : " + tag + "A", await one.Open("DistilleryDetails.aspx?id=" + first));
+        Assert.Contains("Update : " + tag + "B", await two.Open("DistilleryDetails.aspx?id=" + second));
+        Assert.Contains("self.window.close()", await one.Post("btnDelete"));
+        Assert.Null(Sql("SELECT Id FROM UserMaster WHERE Id = @p0", firstUser));
+        Assert.Equal(secondUser, Sql("SELECT Id FROM UserMaster WHERE Id = @p0", secondUser));
+    }
+
+    [Fact]
     public async Task SequenceDetailsSendsTheNewDisplayOrderBackToCustomerClassSequence()
     {
         string id = Id15(), tag = Tag("273Q");

@@ -942,9 +942,9 @@ namespace pridaTia
                     if (dtPriceListDetailsDelete.Rows.Count > 0)
                     {
                         lblMessage.Text = string.Empty;
-                        DataSet dst = new DataSet();
                         for (int i = 0; i < dtPriceListDetailsDelete.Rows.Count; i++)
                         {
+                            DataSet dst = new DataSet();
                             query =
                             "exec prUpdateTransactionTableForPriceList '2', '0', ?";
                             cmd = new OdbcCommand(query, conn);
@@ -1143,7 +1143,7 @@ namespace pridaTia
                 for (int i = 0; i < ExistNewName.Length; i++)
                 {
 
-                    string filepath = PriceListID + "_" + ExistNewName[i];
+                    string filepath = PriceListID + "_" + Path.GetFileName(ExistNewName[i]);
                     string FileName = importpath + filepath;
                     string[] AfilePaths = Directory.GetFiles(importpath);
                     foreach (string currentFile in AfilePaths)
@@ -1160,11 +1160,12 @@ namespace pridaTia
 
                     if (!exists)
                     {
-                        HttpPostedFile postedFile = fileUpload.PostedFile;
+                        HttpPostedFile postedFile = null;
                         for (int f = 0; f < Request.Files.Count; f++)
                             if (Path.GetFileName(Request.Files[f].FileName) == ExistNewName[i])
                                 postedFile = Request.Files[f];
-                        postedFile.SaveAs(FileName);
+                        if (postedFile != null)
+                            postedFile.SaveAs(FileName);
                     }
                     else
                     {

@@ -1076,10 +1076,10 @@ public class AddFavouriteReport : System.Web.UI.Page
                 }
                 if (cmbAction.SelectedValue.ToString() != "1")
                 {
-                    // This reuses cmd, whose earlier parameters are still attached. The new values
-                    // are appended after them.
+                    // This reuses cmd after clearing its earlier parameters.
                     strQuery = "insert into ControlMaster(id,name,selected,url,menuid,TILE_COLOR,Alias) values(?,?,?,?,?,?,?)";
                     cmd.CommandText = strQuery;
+                    cmd.Parameters.Clear();
                     cmd.Parameters.Add(new OdbcParameter("id", OdbcType.Numeric)).Value = newControlId;
                     cmd.Parameters.Add(new OdbcParameter("name", OdbcType.VarChar)).Value = txtReportTitle.Text;
                     cmd.Parameters.Add(new OdbcParameter("selected", OdbcType.VarChar)).Value = "False";
@@ -1195,6 +1195,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                         {
                             strQuery = "insert into ControlAccessRights(Controlid,UserId) values(?,?)";
                             cmd.CommandText = strQuery;
+                            cmd.Parameters.Clear();
                             cmd.Parameters.Add(new OdbcParameter("Controlid", OdbcType.VarChar)).Value = 600d;
                             cmd.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = userCode;
                             cmd.ExecuteNonQuery();
@@ -1203,6 +1204,7 @@ public class AddFavouriteReport : System.Web.UI.Page
                         {
                             strQuery = "insert into ControlAccessRights(Controlid,UserId) values(?,?)";
                             cmd.CommandText = strQuery;
+                            cmd.Parameters.Clear();
                             cmd.Parameters.Add(new OdbcParameter("Controlid", OdbcType.Numeric)).Value = newControlId;
                             cmd.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = userCode;
                             cmd.ExecuteNonQuery();
@@ -1480,11 +1482,11 @@ public class AddFavouriteReport : System.Web.UI.Page
             {
                 if (serialNo < 2)
                 {
-                    strInsert += "INSERT INTO DASHBOARD (UserId,FavouriteId,ReportId,SerialNo,Data,Value,Remark) VALUES (?,?,?,?,?,?,?);";
+                    strInsert = "INSERT INTO DASHBOARD (UserId,FavouriteId,ReportId,SerialNo,Data,Value,Remark) VALUES (?,?,?,?,?,?,?);";
                 }
                 else
                 {
-                    strInsert += "INSERT INTO DASHBOARD(UserId,FavouriteId,ReportId,SerialNo,Data,Value,Remark) VALUES (?,?,?,?,?,?,?);";
+                    strInsert = "INSERT INTO DASHBOARD(UserId,FavouriteId,ReportId,SerialNo,Data,Value,Remark) VALUES (?,?,?,?,?,?,?);";
                 }
                 cmdInsert = new OdbcCommand(strInsert, conn, transaction);
                 cmdInsert.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = UserId;
@@ -1494,8 +1496,8 @@ public class AddFavouriteReport : System.Web.UI.Page
                 cmdInsert.Parameters.Add(new OdbcParameter("Data", OdbcType.VarChar)).Value = dataValues[serialNo, 0];
                 cmdInsert.Parameters.Add(new OdbcParameter("Value", OdbcType.VarChar)).Value = dataValues[serialNo, 1];
                 cmdInsert.Parameters.Add(new OdbcParameter("Remark", OdbcType.VarChar)).Value = " ";
+                cmdInsert.ExecuteNonQuery();
             }
-            cmdInsert.ExecuteNonQuery();
             cmdInsert.Dispose();
             if (openedHere)
             {

@@ -470,6 +470,7 @@ namespace pridaTia
                         myTrans.Rollback();
                     }
                     Response.Write("Can't Delete Record !" + eSql.Message.ToString());
+                    errLabel.Text = "Can't Delete Record !" + eSql.Message;
                 }
                 finally
                 {

@@ -102,6 +102,8 @@ public partial class DistributorDivisionVerificationDetails : System.Web.UI.Page
                             }
                             catch (Exception exp)
                             {
+                                this.exp.WriteToLog("DistributorDivisionVerificationDetails.aspx.cs :Page_Load()", exp.ToString());
+                                errLabel.Text = "The stored record could not be loaded completely: " + exp.Message;
                             }
                         }
                     }
@@ -373,6 +375,7 @@ public partial class DistributorDivisionVerificationDetails : System.Web.UI.Page
                 if (objSQLTrans != null)
                     objSQLTrans.Rollback();
                 Response.Write("Can't Delete Record !" + Ex.Message);
+                errLabel.Text = "Can't Delete Record !" + Ex.Message;
             }
             finally
             {

@@ -31,6 +31,14 @@ public class Part278Tests
         Assert.Contains(tag + " Dist", Encoding.UTF8.GetString(await browser.PostForFile("btnText")));
     }
 
+    // A recent report that is no longer stored opens Distributor Status empty, not an error page.
+    [Fact]
+    public async Task DistributorStatusOpensFromARecentReportNoLongerStored()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "4511.000", "DistStatus.aspx");
+        Assert.Contains("btnExcel", await browser.Open("DistStatus.aspx?DisplayRecent=prDistributorStatus_" + Random.Shared.Next(900000000, int.MaxValue)));
+    }
+
     [Fact]
     public async Task AssetApprovalSystemApprovesTheProposalOfTheAdminsSalesman()
     {

@@ -448,6 +448,7 @@ namespace pridaTia
                             catch (Exception ex)
                             {
                                 exp.WriteToLog("AddBranchDivItem.aspx.cs:btAdd_Click()", ex.ToString());
+                                continue;
                             }
                             Session["ErrorPosition"] = "After Insert Query";
                             areaObj.AddToAuditLog(ConfigurationManager.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Record Inserted Into branchdivisionitem", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
@@ -459,6 +460,9 @@ namespace pridaTia
                            cm.Parameters.AddWithValue("ITEMID",item.Value.Substring(0, 15));
                            cm.Connection = cn;
                            dr = cm.ExecuteReader();
+                           itemDivisionId = "";
+                           itemDivisionName = "";
+                           itemDivisionAlias = "";
                            while (dr.Read())
                            {
                                itemDivisionId = dr["ID"].ToString();
@@ -654,9 +658,8 @@ namespace pridaTia
                     string strDivision = string.Empty;
                     if (Session["ItemClassificationCriteria"] != null && Session["ItemClassificationCriteria"].ToString() != "")
                     {
-                        // Only quotes are converted here, so any Pitem name in the criteria
-                        // reaches SQL unchanged.
-                        strDivision = Session["ItemClassificationCriteria"].ToString().Replace("\"", "'");
+                        // Pitem names are mapped to the VW_PItem view and quotes are converted.
+                        strDivision = Session["ItemClassificationCriteria"].ToString().Replace("Pitem", "VW_PItem").Replace("\"", "'");
                     }
                     // Fill Items CheckBoxList, With reference to selected CheckBoxList1 value.
                     query = getItemMastQuery(strDivision);

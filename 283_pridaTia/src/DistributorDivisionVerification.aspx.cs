@@ -607,8 +607,9 @@ namespace pridaTia
                 int pagecount = (Convert.ToInt32(Session["SessiondsSELECT"]));
                 int index = (Convert.ToInt32(Session["DistMasterPgIndex"]));
                 int rowcount = (Convert.ToInt32(Session["RowCount"]));
-                // dpage is the last valid page index from the previous navigation. Earlier pages
-                // stay valid after the refresh.
+                int lastPage = rowcount == 0 ? 0 : Math.Max((pagecount + rowcount - 1) / rowcount - 1, 0);
+                // dpage is the last valid page index from the previous navigation. The refreshed
+                // result may have fewer pages, so each branch keeps the index within lastPage.
                 int dpage = (Convert.ToInt32(Session["DistMasterPgCount"]) - 1);
                 int mod;
                 // With paging off (RowCount 0), mod is forced to 0 to avoid dividing by zero.
@@ -632,7 +633,7 @@ namespace pridaTia
                 }
                 else if (index < dpage)
                 {
-                    dgDistributors.CurrentPageIndex = (Convert.ToInt32(Session["DistMasterPgIndex"]));
+                    dgDistributors.CurrentPageIndex = Math.Min(index, lastPage);
                     dgDistributors.DataBind();
                 }
                 else if (mod == 0)
@@ -653,13 +654,13 @@ namespace pridaTia
                         // to index 1, because page 2 would be empty.
                         if (pagecount == test)
                         {
-                            dgDistributors.CurrentPageIndex = index;
+                            dgDistributors.CurrentPageIndex = Math.Min(index, lastPage);
                             dgDistributors.DataBind();
                             Session["DistMasterPgIndex"] = dgDistributors.CurrentPageIndex;
                         }
                         else
                         {
-                            dgDistributors.CurrentPageIndex = index - 1;
+                            dgDistributors.CurrentPageIndex = Math.Min(index - 1, lastPage);
                             dgDistributors.DataBind();
                             Session["DistMasterPgIndex"] = dgDistributors.CurrentPageIndex;
                         }
@@ -667,7 +668,7 @@ namespace pridaTia
                 }
                 else
                 {
-                    dgDistributors.CurrentPageIndex = (Convert.ToInt32(Session["DistMasterPgIndex"]));
+                    dgDistributors.CurrentPageIndex = Math.Min(index, lastPage);
                     dgDistributors.DataBind();
                 }
                 if (dgDistributors.Items.Count != 0)

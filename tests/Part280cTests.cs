@@ -43,6 +43,39 @@ public class Part280cTests
         }
     }
 
+    // Two users export a stockist's Shortage Report one after the other, each of another month: the first one's export
+    // still holds its own month's order, not the second's.
+    [Fact]
+    public async Task ShortageReportExportsOfTwoUsersKeepEachOnesReport()
+    {
+        string area = NewId(), dist = NewId(), march = NewId(), april = NewId(), tag = dist[^6..];
+        Sql("INSERT INTO AreaParentList (AreaId, Area, AreaParentId) VALUES (@p0, @p1, @p0);" +
+            "INSERT INTO UserAreaMapping (UserId, UserAreaId) VALUES (@p2, @p0);" +
+            "INSERT INTO PDistributor (DistributorId, Distributor, AreaId, IsActive) VALUES (@p3, @p4, @p0, 1);" +
+            "INSERT INTO OrderReceivedMaster (Id, DistributorId, IndentDate) VALUES (@p5, @p3, '2006-03-10'), (@p6, @p3, '2006-04-02');" +
+            "INSERT INTO OrderReceivedDetails (OrderId, ItemId, Qty, Date) VALUES (@p5, @p5, 40, '2006-03-10'), (@p6, @p6, 99, '2006-04-02')",
+            area, "280c Area " + tag, Admin, dist, "280c Stockist " + tag, march, april);
+        try
+        {
+            async Task<string> Export(Browser user, string from, string to)
+            {
+                await user.Post("btnGenerate", ("ddlDistributor", dist), ("lblFromDt", from), ("lblToDt", to));
+                return Regex.Match(await user.Post("btnExportExcel", ("ddlDistributor", dist), ("lblFromDt", from), ("lblToDt", to)), "window.open\\('([^']+)'").Groups[1].Value;
+            }
+            using var first = await Browser.AdminOnScreen("35.000", "4610.000", "ShortageReport.aspx");
+            using var second = await Browser.AdminOnScreen("35.000", "4610.000", "ShortageReport.aspx");
+            var file = await Export(first, "01-Mar-2006", "31-Mar-2006");
+            await Export(second, "01-Apr-2006", "30-Apr-2006");
+            var text = Browser.FileText(await first.Download(file));
+            Assert.Contains(march, text);
+            Assert.DoesNotContain(april, text);
+        }
+        finally
+        {
+            Sql("DELETE FROM UserAreaMapping WHERE UserId = @p0 AND UserAreaId = @p1", Admin, area);
+        }
+    }
+
     // A salesman under the admin sold 7 and then 3 of an item to a customer of the chosen area on two days of the period:
     // each day has its pair of columns, the voucher's remark closes the row, and a TOTAL row follows.
     [Fact]

@@ -104,7 +104,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
 
             strQuery = "insert into SelsalixAuditLog_" + monthYear + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription" +
                     ",OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + (string)Session["UserId"] + "','',getdate(),'" +
-                    Path.GetFileName(Request.Path) + "','" + SqlText(ChangeDescription) + "','','','','" + (string)Session["IPAddress"] + "','" + Session.SessionID + "')";
+                    SqlText(Path.GetFileName(Request.Path)) + "','" + SqlText(ChangeDescription) + "','','','','" + (string)Session["IPAddress"] + "','" + Session.SessionID + "')";
 
             genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
         }
@@ -129,7 +129,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
 
             strQuery = "insert into SelsalixAuditLog_" + monthYear + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription" +
                     ",OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + (string)Session["UserId"] + "','" + SqlText(MasterId) + "',getdate(),'" +
-                    Path.GetFileName(Request.Path) + "','" + SqlText(ChangeDescription) + "','" + SqlText(OperationType) + "','" + SqlText(OldValue) + "','" + SqlText(NewValue) + "','" + (string)Session["IPAddress"] + "','" + Session.SessionID + "')";
+                    SqlText(Path.GetFileName(Request.Path)) + "','" + SqlText(ChangeDescription) + "','" + SqlText(OperationType) + "','" + SqlText(OldValue) + "','" + SqlText(NewValue) + "','" + (string)Session["IPAddress"] + "','" + Session.SessionID + "')";
 
             genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
         }

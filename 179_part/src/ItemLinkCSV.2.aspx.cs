@@ -105,7 +105,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                 genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQry);
             }
 
-            strQry = "insert into SelsalixAuditLog_" + YYYYMM + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + ((string)Session["UserId"]) + "','" + "" + "',getdate(),'" + System.IO.Path.GetFileName(Request.Path) + "','" + EscapeSqlLiteral(ChangeDescription) + "','" + "" + "','" + "" + "','" + "" + "','" + ((string)Session["IPAddress"]) + "','" + Session.SessionID + "')";
+            strQry = "insert into SelsalixAuditLog_" + YYYYMM + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + ((string)Session["UserId"]) + "','" + "" + "',getdate(),'" + EscapeSqlLiteral(System.IO.Path.GetFileName(Request.Path)) + "','" + EscapeSqlLiteral(ChangeDescription) + "','" + "" + "','" + "" + "','" + "" + "','" + ((string)Session["IPAddress"]) + "','" + Session.SessionID + "')";
 
             genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQry);
         }
@@ -132,7 +132,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                 genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQry);
             }
 
-            strQry = "insert into SelsalixAuditLog_" + YYYYMM + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + ((string)Session["UserId"]) + "','" + EscapeSqlLiteral(MasterId) + "',getdate(),'" + System.IO.Path.GetFileName(Request.Path) + "','" + EscapeSqlLiteral(ChangeDescription) + "','" + EscapeSqlLiteral(OperationType) + "','" + EscapeSqlLiteral(OldValue) + "','" + EscapeSqlLiteral(NewValue) + "','" + ((string)Session["IPAddress"]) + "','" + Session.SessionID + "')";
+            strQry = "insert into SelsalixAuditLog_" + YYYYMM + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + ((string)Session["UserId"]) + "','" + EscapeSqlLiteral(MasterId) + "',getdate(),'" + EscapeSqlLiteral(System.IO.Path.GetFileName(Request.Path)) + "','" + EscapeSqlLiteral(ChangeDescription) + "','" + EscapeSqlLiteral(OperationType) + "','" + EscapeSqlLiteral(OldValue) + "','" + EscapeSqlLiteral(NewValue) + "','" + ((string)Session["IPAddress"]) + "','" + Session.SessionID + "')";
 
             genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQry);
         }

@@ -86,7 +86,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                 CmdString = "exec prCreateMonthWiseTables 'SelsalixAuditLog'";
                 genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], CmdString);
             }
-            CmdString = "insert into SelsalixAuditLog_" + sqlFormattedDate + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + Session["UserId"] + "','',getdate(),'" + Path.GetFileName(Request.Path) + "','" + SqlText(ChangeDescription) + "','','','','" + Session["IPAddress"] + "','" + Session.SessionID + "')";
+            CmdString = "insert into SelsalixAuditLog_" + sqlFormattedDate + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + Session["UserId"] + "','',getdate(),'" + SqlText(Path.GetFileName(Request.Path)) + "','" + SqlText(ChangeDescription) + "','','','','" + Session["IPAddress"] + "','" + Session.SessionID + "')";
             genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], CmdString);
         }
         catch (Exception ex)
@@ -109,7 +109,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                 CmdString = "exec prCreateMonthWiseTables 'SelsalixAuditLog'";
                 genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], CmdString);
             }
-            CmdString = "insert into SelsalixAuditLog_" + sqlFormattedDate + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + Session["UserId"] + "','" + SqlText(MasterId) + "',getdate(),'" + Path.GetFileName(Request.Path) + "','" + SqlText(ChangeDescription) + "','" + SqlText(OperationType) + "','" + SqlText(OldValue) + "','" + SqlText(NewValue) + "','" + Session["IPAddress"] + "','" + Session.SessionID + "')";
+            CmdString = "insert into SelsalixAuditLog_" + sqlFormattedDate + "(UserId,MasterId,ChangeDateTime,ControlName,ChangeDescription,OperationType,BeforeValue,AfterValue,IpAddress,SessionId) values('" + Session["UserId"] + "','" + SqlText(MasterId) + "',getdate(),'" + SqlText(Path.GetFileName(Request.Path)) + "','" + SqlText(ChangeDescription) + "','" + SqlText(OperationType) + "','" + SqlText(OldValue) + "','" + SqlText(NewValue) + "','" + Session["IPAddress"] + "','" + Session.SessionID + "')";
             genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], CmdString);
         }
         catch (Exception ex)
@@ -346,6 +346,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                     if (!string.IsNullOrEmpty(dtExcelReadTTs.Rows[i][5].ToString()))
                     {
                         dblDealerEndConversion = double.Parse(dtExcelReadTTs.Rows[i][5].ToString());
+                    }
+                    else
+                    {
+                        dblDealerEndConversion = 0;
                     }
                     strUniqueId = string.Empty;
                     strTableName = string.Empty;

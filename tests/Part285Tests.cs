@@ -144,6 +144,30 @@ public class Part285Tests
         }
     }
 
+    // The state list filled again with every state (the region put back to its placeholder, or Reset) keeps the states' ids.
+    [Fact]
+    public async Task AreaUserRelevanceFindsAStateChosenFromTheWholeList()
+    {
+        string tag = Tag(), region = NewId(), state = NewId();
+        AreaLevels.Restore();
+        Run("INSERT INTO AreaLevelMaster (AreaId, StateId, State, DistrictId, District) VALUES (@p0, @p1, @p2, @p0, @p3);" +
+            " INSERT INTO AreaUserRelevance (SalesRepName, RegionId, StateId) VALUES (@p4, @p1, @p0)", state, region, tag + " Region", tag + " State", tag + " Rep");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4627.000", "AreaUserRelevanceMaster.aspx");
+            string State() => Regex.Match(browser.Html, $"<option value=\"([^\"]*)\">{tag} State</option>").Groups[1].Value;
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlRegion"), ("ddlRegion", region));
+            await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "ddlRegion"), ("ddlRegion", " Select Region"));
+            Assert.Contains($">{tag} Rep</a>", await browser.Post("btnGo", ("ddlRegion", " Select Region"), ("ddlState", State()), ("txtuser", "")));
+            await browser.Post("btnCancle");
+            Assert.Contains($">{tag} Rep</a>", await browser.Post("btnGo", ("ddlRegion", " Select Region"), ("ddlState", State()), ("txtuser", "")));
+        }
+        finally
+        {
+            Run("DELETE FROM AreaUserRelevance WHERE RegionId = @p0; DELETE FROM AreaLevelMaster WHERE AreaId = @p1", region, state);
+        }
+    }
+
     [Fact]
     public async Task ProductTreeFindsTheNodesUnderAParent()
     {

@@ -169,6 +169,28 @@ public class Part285Tests
     }
 
     [Fact]
+    public async Task AreaUserRelevanceSearchesAgainFromALaterPage()
+    {
+        string tag = Tag(), region = NewId(), state = NewId();
+        AreaLevels.Restore();
+        Run("INSERT INTO AreaLevelMaster (AreaId, StateId, State, DistrictId, District) VALUES (@p0, @p1, 'R', @p0, 'S')", state, region);
+        for (int i = 1; i <= 21; i++)
+            Run("INSERT INTO AreaUserRelevance (SalesRepName, RegionId, StateId) VALUES (@p0, @p1, @p2)", $"{tag} Rep {i:00}", region, state);
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4627.000", "AreaUserRelevanceMaster.aspx");
+            await browser.Post("btnGo", ("txtuser", tag));
+            Assert.Contains($">{tag} Rep 21</a>", await browser.Post("none", ("__EVENTTARGET", "dgRightNav"), ("__EVENTARGUMENT", "NEXT"), ("txtuser", tag)));
+            // On the second page, a search with one page of results shows its first page.
+            Assert.Contains($">{tag} Rep 01</a>", await browser.Post("btnGo", ("txtuser", tag + " Rep 01")));
+        }
+        finally
+        {
+            Run("DELETE FROM AreaUserRelevance WHERE RegionId = @p0; DELETE FROM AreaLevelMaster WHERE AreaId = @p1", region, state);
+        }
+    }
+
+    [Fact]
     public async Task ProductTreeFindsTheNodesUnderAParent()
     {
         string tag = Tag(), parent = NewId(), child = NewId(), other = NewId();

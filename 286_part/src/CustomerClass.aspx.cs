@@ -133,8 +133,9 @@ public class ImportCustomerClass : System.Web.UI.Page
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            lblErrorMsg.Text = ex.Message;
         }
         finally
         {

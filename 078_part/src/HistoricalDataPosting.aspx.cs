@@ -576,8 +576,9 @@ public class HistoricalDataPosting : System.Web.UI.Page
                     ddlMonths.DataSource = dsOrg;
                     ddlMonths.DataTextField = "CurrentMonthYear";
                     ddlMonths.DataValueField = "CurrentMonthYear";
-                    ddlMonths.SelectedValue = CurrentMonth;
                     ddlMonths.DataBind();
+                    if (ddlMonths.Items.FindByValue(CurrentMonth) != null)
+                        ddlMonths.SelectedValue = CurrentMonth;
 
                     lblMessage.Text = "Transaction minimum date is " + Convert.ToDateTime(mindate).ToString("dd/MMM/yyyy") + ".";
                 }

@@ -395,7 +395,8 @@ public partial class HistoricalDataPosting : System.Web.UI.Page
                     strQuery = "select distinct MonthName +'-' + cast(Year as varchar) as CurrentMonthYear,MonthYear from pdate where date >='" + StrMonth + "' and date < DATEADD(month, -1, GETDATE()) order by MonthYear";
                     dsTemp2 = genObj.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
                     ddlMonths.DataSource = dsTemp2;
-                    ddlMonths.DataTextField = "CurrentMonthYear"; ddlMonths.DataValueField = "CurrentMonthYear"; ddlMonths.SelectedValue = strMonth; ddlMonths.DataBind();
+                    ddlMonths.DataTextField = "CurrentMonthYear"; ddlMonths.DataValueField = "CurrentMonthYear"; ddlMonths.DataBind();
+                    if (ddlMonths.Items.FindByValue(strMonth) != null) ddlMonths.SelectedValue = strMonth;
                     lblMess.Text = "Transaction minimum date is " + Convert.ToDateTime(StrMonth).ToString("dd/MMM/yyyy") + ".";
                 }
                 else

@@ -131,6 +131,21 @@ public class Part078aTests
         Assert.Contains("<option value=\"" + last + "\">" + last + "</option>", page);
     }
 
+    // A distributor with no cutoff whose first sale was yesterday: listed, though no month is there to offer yet.
+    [Fact]
+    public async Task HistoricalDataPostingListsADistributorWhoseFirstSaleWasYesterday()
+    {
+        string area = Id15(), dist = Id15(), item = Id15(), tag = dist[^6..];
+        Area(area, Id15(), "078 Region " + tag, item, "078 Recent Item " + tag);
+        Distributor(dist, "078 Recent " + tag, area, "", item, 1, 1, DateTime.Today.AddDays(-1));
+        using var browser = await Screen("60.000", "1782.000", "HistoricalDataPosting.aspx");
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rblPosting"), ("rblPosting", "1"), ("rblCutOff", "1"));
+        await browser.Post("__EVENTARGUMENT", ("__EVENTTARGET", "rblCutOff"), ("rblPosting", "1"), ("rblCutOff", "2"));
+        var page = await browser.Post("btnLoadCutOffDist", ("chkDistributor", dist), ("rblPosting", "1"), ("rblCutOff", "2"));
+        Assert.Contains("078 Recent " + tag, page);
+        Assert.Contains("Transaction minimum date is", page);
+    }
+
     [Fact]
     public async Task HistoricalDataPostingAsksForADistributor()
     {

@@ -89,6 +89,32 @@ public class Part286dTests
         }
     }
 
+    // Import All: a waiting file with a line of seven fields amid its rows is not valid: it stays waiting, and none of it is posted.
+    [Fact]
+    public async Task ImportAllLeavesAFileWithABadLineWaiting()
+    {
+        string id = NewId(), erp = "B" + id.Substring(8);
+        Sql("INSERT INTO PDistributor (DistributorId, Distributor, ERPCode, IsActive) VALUES (@p0, @p1, @p2, 1)", id, "P286D " + erp, erp);
+        string closing = Path.Combine(Browser.SiteFolder(), "ClosingStock"), backup = Path.Combine(closing, "BACKUP", DateTime.Now.ToString("ddMMMyyyy"));
+        string waiting = Path.Combine(closing, "SND_" + erp + "_CLOSINGSTOCK.csv"), split = "CL_" + int.Parse(id) + "_*";
+        File.WriteAllText(waiting, "\"SOAP1\",\"05/Jan/2025\",\"25\",\"0\",\"0\",\"0\"\r\n\"SOAP2\",\"05/Jan/2025\",\"30\",\"0\",\"0\",\"0\",\"9\"\r\n\"OIL7\",\"05/Jan/2025\",\"40\",\"0\",\"0\",\"0\"\r\n");
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("30.000", "4800.000", "ImportOneDistributorClosingStock.aspx");
+            Assert.Contains("Files Not Valid: " + erp, await browser.Post("btnImportAll"));
+            Assert.True(File.Exists(waiting));
+            Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM ClosingStock WHERE DistributorId = @p0", id)));
+        }
+        finally
+        {
+            File.Delete(waiting);
+            foreach (var f in Directory.Exists(backup) ? Directory.GetFiles(backup, "SND_" + erp + "_*") : new string[0]) File.Delete(f);
+            foreach (var dir in new[] { "Receive", Path.Combine("Import", "BACKUPTXTPATH") })
+                foreach (var f in Directory.GetFiles(Path.Combine(Browser.SiteFolder(), dir), split)) File.Delete(f);
+            Sql("DELETE FROM ClosingStock WHERE DistributorId = @p0; DELETE FROM SPLITFILEINFO WHERE DISTRIBUTOR = @p0", id);
+        }
+    }
+
     // The menu leads elsewhere while the busy flag is up, so the flag goes up after the page has opened.
     [Fact]
     public async Task NoImportWhileAnotherImportRuns()

@@ -225,8 +225,7 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
             {
                 query = "select distinct SALES.DistributorId as ID,PCustomer.CustomerId, SALES.VoucherNumber, case when PCustomer." + HospitalGroupId + "ID in (" + HospitalSubgroupId + ") then Party else '' end as CustomerName, SURGEONMASTER.Id as SurgeonId,  SURGEONMASTER.SurgeonName, USERMASTER.Id as SalesRepId, USERMASTER.Name as SalesRepName from SALES, PCustomer, dbo.SALESADDITIONALDETAILS, dbo.SURGEONMASTER, dbo.USERMASTER where SALES.VoucherDate>='" + SqlQuote(txtFromDate.Text) + "' and SALES.VoucherDate<='" + SqlQuote(txtToDate.Text) + "' and SALES.distributorid='" + SqlQuote(ddlDistributor.SelectedValue.ToString()) + "' and PCustomer.customerid=SALES.CustomerId and SURGEONMASTER.Id = SALESADDITIONALDETAILS.SurgeonId and USERMASTER.Id = SALESADDITIONALDETAILS.SalesRepId and SALES.DistributorId+SALES.VoucherNumber = SALESADDITIONALDETAILS.DistributorId+SALESADDITIONALDETAILS.VoucherNumber order by SALES.VoucherNumber";
             }
-            // Any error leaves the grid with its previous contents and shows the message below,
-            // which btnGo_Click keeps.
+            // Any error empties the grid and shows the message below, which btnGo_Click keeps.
             gdv.DataSource = dmGen.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", query);
             gdv.DataBind();
         }
@@ -234,6 +233,8 @@ public partial class UpdateSalesAdditionalDetails : System.Web.UI.Page
         {
             errLabel.ForeColor = System.Drawing.Color.Red;
             errLabel.Text = "Unable to load data for selected criteria. Please check the values entered.";
+            gdv.DataSource = null;
+            gdv.DataBind();
         }
     }
 

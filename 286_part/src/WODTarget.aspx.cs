@@ -153,7 +153,8 @@ public class WODTarget : System.Web.UI.Page
 
         catch(Exception)
         {
-
+            lblErrorMsg.Text = "Error while generating the file.";
+            return;
         }
 
         var fname = "WODTarget" + "\\" + fName;

@@ -101,6 +101,16 @@ public class Part286bTests
     }
 
     [Fact]
+    public async Task AuditLogSearchThatFailsLeavesNoExportOfTheSearchBefore()
+    {
+        using var browser = await Browser.AdminOnScreen("35.000", "4672.000", "SelsalixAuditLogReport.aspx");
+        Assert.Contains("value=\"Export\" id=\"btnExcel\"", await browser.Post("btSearch", ("txtFromDate", "01-May-2024"), ("txtToDate", "31-May-2024"), ("rblReportAs", "D")));
+        var page = await browser.Post("btSearch", ("txtFromDate", "01-Mai-2024"), ("txtToDate", "31-May-2024"), ("rblReportAs", "D"));
+        Assert.Contains("Error while searching data.", page);
+        Assert.Contains("value=\"Export\" disabled=\"disabled\" id=\"btnExcel\"", page);
+    }
+
+    [Fact]
     public async Task WeeklyPlanReportShowsThePlanBesideEachWeeksSales()
     {
         string tse = NewId(), customer = NewId(), division = NewId(), brand = NewId(), item = NewId();

@@ -80,6 +80,23 @@ public class Part286cTests
     }
 
     [Fact]
+    public async Task SearchFindingNothingNoLongerShowsTheSchemesFoundBefore()
+    {
+        string tag = "POS286 " + NewId().Substring(8);
+        try
+        {
+            Run("INSERT INTO PurchaseOrderSchemeMaster (Id, SchemeName, FromDate, ToDate, DistributorId, ItemId, SchemeRule, Benefits, Remark, SupportingDocument, IsDelete) " +
+                "SELECT ISNULL(MAX(Id), 0) + 1, @p0, '2026-05-01', '2026-05-31', '1', '1', 'Buy 5', '2%', '', '', 0 FROM PurchaseOrderSchemeMaster", tag);
+            using var browser = await Browser.AdminOnScreen("45.000", "4750.000", "PurchaseOrderSchemeListing.aspx");
+            Assert.Contains($">{tag}</a>", await browser.Post("btnGo", ("txtSchemeName", tag)));
+            var page = await browser.Post("btnGo", ("txtSchemeName", tag), ("cboFromDate", "01-Jul-2026"), ("cboToDate", "31-Jul-2026"));
+            Assert.Contains("Data not found", page);
+            Assert.DoesNotContain($">{tag}</a>", page);
+        }
+        finally { Run("DELETE FROM PurchaseOrderSchemeMaster WHERE SchemeName = @p0", tag); }
+    }
+
+    [Fact]
     public async Task SchemeEndingBeforeItStartsIsRefused()
     {
         string tag = "POS286 " + NewId().Substring(8);

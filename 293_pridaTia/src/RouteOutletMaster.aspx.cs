@@ -570,7 +570,7 @@ namespace pridaTia
 			}
 			else if(curPage < lastPage)  
 			{
-				dgRouteMaster.CurrentPageIndex = Convert.ToInt32(Session["BrandPgIndex"]);
+				dgRouteMaster.CurrentPageIndex = Math.Min(curPage, (ids - 1) / dgRouteMaster.PageSize);
 				dgRouteMaster.DataBind();															   
 			}
 			else if(diff == 0)
@@ -588,7 +588,8 @@ namespace pridaTia
 					// Pages holds page count times the row count of the last page shown. For
 					// example, 3 pages with 20 rows on the last page gives 60. If the new total
 					// matches it, the last page is still fully populated and stays current.
-					// Otherwise the index moves back one page so it does not point past the end.
+					// Otherwise the index moves back one page, or further if the result has shrunk,
+					// so it does not point past the end.
 					if(ids == pages)
 					{
 						dgRouteMaster.CurrentPageIndex = curPage;
@@ -597,7 +598,7 @@ namespace pridaTia
 					}
 					else
 					{
-						dgRouteMaster.CurrentPageIndex = curPage - 1;
+						dgRouteMaster.CurrentPageIndex = Math.Min(curPage - 1, (ids - 1) / dgRouteMaster.PageSize);
 						dgRouteMaster.DataBind();	
 						Session["BrandPgIndex"] = dgRouteMaster.CurrentPageIndex;
 					}
@@ -605,7 +606,7 @@ namespace pridaTia
 			}
 			else
 			{
-				dgRouteMaster.CurrentPageIndex = Convert.ToInt32(Session["BrandPgIndex"]);
+				dgRouteMaster.CurrentPageIndex = Math.Min(curPage, (ids - 1) / dgRouteMaster.PageSize);
 				dgRouteMaster.DataBind();
 			}
 

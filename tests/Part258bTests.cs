@@ -46,6 +46,25 @@ public class Part258bTests
         Assert.DoesNotContain("258 Outlet " + tag, await browser.Post("btSearch", ("txtName", "Route " + tag + "x")));
     }
 
+    // 41 routes of one outlet, three pages of the user's RowCount (Settings' ROWCOUNT, 20): on the last page, 20 routes are
+    // taken out and the list refreshed; it shows the last of the two pages left.
+    [Fact]
+    public async Task RefreshAfterRowsAreTakenOutShowsTheLastPageLeft()
+    {
+        string cust = Id15(), tag = "293 R" + cust.Substring(8);
+        Sql("INSERT INTO PCustomer (CustomerId, Party, Area, LICENCETYPE, LICENCENO) VALUES (@p0, '293 Outlet', 'North', 'CL2', 'L42')", cust);
+        for (int i = 0; i < 41; i++)
+            Sql("INSERT INTO RouteMaster (Name, Active) VALUES (@p0, 1); INSERT INTO RouteOutletMaster (RouteId, OutletId) SELECT Id, @p1 FROM RouteMaster WHERE Name = @p0",
+                tag + " " + i.ToString("00"), cust);
+        using var browser = await Browser.AdminOnScreen("10.000", "4301.000", "RouteOutletMaster.aspx");
+        await browser.Post("btSearch", ("txtName", tag));
+        Assert.Contains(tag + " 40", await browser.Post("LAST", ("__EVENTTARGET", "DataGridNavigator1"), ("__EVENTARGUMENT", "LAST")));
+        Sql("DELETE FROM RouteOutletMaster WHERE OutletId = @p0 AND RouteId IN (SELECT Id FROM RouteMaster WHERE Name > @p1 AND Name LIKE @p2)", cust, tag + " 20", tag + "%");
+        var page = await browser.Post("btnSelectedRecord");
+        Assert.Contains(tag + " 20", page);
+        Assert.DoesNotContain(tag + " 19", page);
+    }
+
     [Fact]
     public async Task SchemeRateShowsTheSchemesCashDiscountSlabsForEachItem()
     {

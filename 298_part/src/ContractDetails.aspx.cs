@@ -67,6 +67,7 @@ public partial class ContractDetails : System.Web.UI.Page
             aceCname.ContextKey = txtUser.Text.ToString();
             if (!this.Page.IsPostBack)
             {
+                Session["strImagesNames"] = null;
                 BindDropdown();
                 if (!string.IsNullOrEmpty(Request.QueryString["id"]))
                 {

@@ -25,4 +25,16 @@ public class Part291Tests
         Assert.Contains(key, Browser.FileText(await browser.Download(file)));
         Assert.Contains(key, Encoding.UTF8.GetString(await browser.PostForFile("Text")));
     }
+
+    // A key found, then its formula changed (as its UOMKeyDetails popup saves it, which then presses the list's Refresh).
+    [Fact]
+    public async Task RefreshShowsTheKeysAsSavedSinceTheSearch()
+    {
+        string key = "K291 " + Random.Shared.Next(1000000, int.MaxValue);
+        Db.Positional("INSERT INTO UOMKey (UOMKey, UOMFormula) VALUES (@p0, 'X*6')", new object[] { key });
+        using var browser = await Browser.AdminOnScreen("10.000", "3410.000", "UOMKeyMaster.aspx");
+        Assert.Contains("X*6", await browser.Post("btSearch", ("txtUOMName", key)));
+        Db.Positional("UPDATE UOMKey SET UOMFormula = 'X*12' WHERE UOMKey = @p0", new object[] { key });
+        Assert.Contains("X*12", await browser.Post("btnSelectedRecord"));
+    }
 }

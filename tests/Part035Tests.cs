@@ -285,6 +285,19 @@ public class Part035Tests
     }
 
     [Fact]
+    public async Task ExportToTextHoldsTheTargetsFound()
+    {
+        string tag = "035X" + NewId().Substring(9);
+        Run("INSERT INTO TargetMaster (Name, DistributionLevel, Classification, TargetOf) VALUES (@p0, '2', 'BRAND', '1')", tag + " Summer");
+        Run("INSERT INTO TargetDetails (TargetMasterId, FromDate, ToDate) SELECT Id, '2034-04-01', '2034-04-30' FROM TargetMaster WHERE Name = @p0", tag + " Summer");
+        using var browser = await Screen("10.000", "1356.000", "TargetMaster.aspx");
+        Assert.Contains(tag + " Summer", await browser.Post("btnGo", ("txtTargetName", tag)));
+        var file = Encoding.UTF8.GetString(await browser.PostForFile("Text", ("txtTargetName", tag)));
+        Assert.Contains(tag + " Summer", file);
+        Assert.Contains("Target Master", file);
+    }
+
+    [Fact]
     public async Task TargetMasterRefusesAMalformedDate()
     {
         using var browser = await Screen("10.000", "1356.000", "TargetMaster.aspx");

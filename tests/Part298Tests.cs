@@ -71,6 +71,33 @@ public class Part298Tests
         }
     }
 
+    // An image chosen for a new contract that is refused (no asset type) is not saved with another contract updated next.
+    [Fact]
+    public async Task AContractUpdatedKeepsItsImagesAfterAnotherContractWasRefused()
+    {
+        string cust = NewId(), asset = NewId(), tag = "P298 " + cust.Substring(8);
+        Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p0, 'AssetType', @p1)", asset, tag + " Cooler");
+        Run("INSERT INTO AssetTypeClassificationMapping (AssetTypeId, AssetClassificationId) VALUES (@p0, @p0)", asset);
+        Run("INSERT INTO PCustomer (CustomerId, Party, IsActive) VALUES (@p0, @p1, 1); INSERT INTO UserMaster (Id, Name, Type, IsActive) VALUES (@p0, @p1, 1, 1)", cust, tag + " Outlet");
+        Run("INSERT INTO Contract (CustomerId, AssetTypeId, FromDate, ToDate, Images) VALUES (@p0, @p1, '2031-04-01', '2032-03-31', 'own.jpg')", cust, asset);
+        string id = Convert.ToString(Scalar("SELECT MAX(Id) FROM Contract WHERE CustomerId = @p0", cust));
+        try
+        {
+            using var browser = await Browser.AdminOnScreen("10.000", "4710.000", "ContractDetails.aspx");
+            var values = new[] { ("txtUser", tag + " Outlet"), ("hdfUserId", cust), ("txtFromDate", "2031-04-01"), ("txtToDate", "2032-03-31") };
+            Assert.Contains("Please select Asset type", await browser.PostFilesWithValues("btnAdd", values, ("fuImageUpload", "photo.jpg", System.Text.Encoding.ASCII.GetBytes("photo"))));
+            await browser.Open("ContractDetails.aspx?id=" + id);
+            Assert.Contains("window.close()", await browser.Post("btnAdd", ("txtToDate", "2033-03-31")));
+            Assert.Equal("own.jpg", Convert.ToString(Scalar("SELECT Images FROM Contract WHERE Id = @p0", int.Parse(id))));
+        }
+        finally
+        {
+            Run("DELETE FROM Contract WHERE CustomerId = @p0", cust);
+            Run("DELETE FROM AssetTypeClassificationMapping WHERE AssetTypeId = @p0", asset);
+            Run("DELETE FROM SubGroupMaster WHERE Id = @p0", asset);
+        }
+    }
+
     [Fact]
     public async Task InsertOutletTargetChangesAddsAndTakesOutTheOutletsMonthlyTargets()
     {

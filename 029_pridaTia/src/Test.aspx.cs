@@ -514,9 +514,6 @@ public class Test : System.Web.UI.Page {
 
         fileName = Guid.NewGuid().ToString("N") + "_" + fileName;
         strfilepath = Server.MapPath(fileName);
-        if (File.Exists(strfilepath)) {
-            File.Delete(strfilepath);
-        }
         abc = exp.Export_Master_Excel(CompName, lblReportTitle.Text, lblControl.Text, (string)Session["rptWC"], (string)Session["Criteria"], oDS1, chkColHead.Checked, chkSrNo.Checked);
         StreamWriter sw = File.AppendText(strfilepath);
         sw.WriteLine(abc);

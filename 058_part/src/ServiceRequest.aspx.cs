@@ -111,8 +111,8 @@ public partial class ServiceRequest : System.Web.UI.Page
                         // The saved name is id, file number and original name. Request 42 with
                         // report.pdf becomes App_Data/Files/42_1_report.pdf. FileNo is always 1, so one
                         // attachment per request.
-                        txtAttachmentPath.SaveAs(Path.Combine(strPath, strRequestId + "_" + FileNo + "_" + fileName));
                         String fileuploadurl = Path.Combine(strPath, strRequestId + "_" + FileNo + "_" + fileName);
+                        txtAttachmentPath.SaveAs(fileuploadurl);
                         var client = new HttpClient();
                         var stream = System.IO.File.Open(fileuploadurl, FileMode.Open);
                         System.IO.FileInfo fi = new System.IO.FileInfo(strRequestId + "_" + FileNo + "_" + fileName);

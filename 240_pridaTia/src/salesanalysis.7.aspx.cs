@@ -496,7 +496,7 @@ namespace pridaTia
                     {
                         if (dtGrp.Rows[cnt][0].ToString() != strTemp)
                         {
-                            if (control_value != "" && dtGrp.Rows[cnt][0].ToString() != strTemp)
+                            if (control_value != "")
                             {
                                 control_value = control_value.Substring(0, control_value.Length - 1);
                                 control_value = control_value + "<>";

@@ -39,15 +39,8 @@ public partial class NewPlacementDetails : System.Web.UI.Page
             }
             txtDate.Text = DateTime.Now.ToString("dd/MMM/yyyy");
 
-            // Paging stays off here so that every item is shown and saved; RowCount only sets the page size.
-            int rows = Convert.ToInt32(Session["RowCount"]);
-            if (rows > 0)
-            {
-                gvDetail.AllowPaging = false;
-                gvDetail.PageSize = rows;
-
-            }
-            else { gvDetail.AllowPaging = false; }
+            // Paging stays off here so that every item is shown and saved.
+            gvDetail.AllowPaging = false;
         }
         lblErrorMsg.Text = "";
         lblMessage.Text = "";

@@ -293,16 +293,11 @@ public partial class DepletionDataDump : System.Web.UI.Page
                     #endregion
 
                     // The name holds the day and a unique suffix, for example
-                    // SalesData20240315_<guid>.xlsx, so each export gets its own file. An existing
-                    // file of the same name is deleted first and replaced.
+                    // SalesData20240315_<guid>.xlsx, so each export gets its own file.
                     strFileName = "SalesData" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + "_" + Guid.NewGuid().ToString("N") + "." + extension;
                     string pathOfExcel = Server.MapPath("~/ManualExcelsheet");
                     string fileNameExcel = strFileName;
                     strFilePath = Path.Combine(pathOfExcel, fileNameExcel);
-                    if (File.Exists(strFilePath))
-                    {
-                        File.Delete(strFilePath);
-                    }
 
                     ExportURL = "ManualExcelsheet/" + fileNameExcel;
                     export.GenerateExcelUsingExcelObject((DataSet)Session["dsDepletionDataDump"], strFilePath, (string)Session["CompName"], reportID, "", "", (string)Session["DepletionDataDumpReportCriteria"], true, true, "dd/MM/yyyy HH:mm:ss");
@@ -327,13 +322,8 @@ public partial class DepletionDataDump : System.Web.UI.Page
                     strFileName = "SalesData_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + "_" + Guid.NewGuid().ToString("N") + ".xls";
                     #endregion
 
-                    // This file is written with AppendText, so deleting it first keeps earlier
-                    // output out of the new file.
+                    // This file is written with AppendText; its unique name keeps earlier output out of it.
                     strFilePath = Server.MapPath(strFileName);
-                    if (File.Exists(strFilePath))
-                    {
-                        File.Delete(strFilePath);
-                    }
 
                     StringWriter stringWrite = new StringWriter();
                     HtmlTextWriter htmlWrite = new HtmlTextWriter(stringWrite);

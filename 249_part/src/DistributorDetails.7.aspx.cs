@@ -374,7 +374,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                             if (dr2.Table.Columns.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName) && !strMainSql.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName))
                             {
                                 strMainSql = strMainSql + dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName + ",";
-                                strFiledId = strFiledId + "'" + ((string)(Session["UserId"]) ?? "").Replace("'", "''") + "',";
+                                strFiledId = strFiledId + "'" + QuoteLiteral((string)Session["UserId"]) + "',";
                             }
                             #endregion
                         }
@@ -387,7 +387,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                             if (dr2.Table.Columns.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName) && !strMainSql.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName))
                             {
                                 strMainSql = strMainSql + dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName + ",";
-                                strFiledId = strFiledId + "'" + ((string)(Session["UserId"]) ?? "").Replace("'", "''") + "',";
+                                strFiledId = strFiledId + "'" + QuoteLiteral((string)Session["UserId"]) + "',";
                             }
                             #endregion
                         }
@@ -413,7 +413,7 @@ public partial class DistributorDetails : System.Web.UI.Page
                             if (dr2.Table.Columns.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName) && !strMainSql.Contains(dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName))
                             {
                                 strMainSql = strMainSql + dsProductInfo.Tables[intTablesCount].Columns[intColCount].ColumnName + ",";
-                                strFiledId = strFiledId + "'" + ((string)(Session["UserId"]) ?? "").Replace("'", "''") + "',";
+                                strFiledId = strFiledId + "'" + QuoteLiteral((string)Session["UserId"]) + "',";
                             }
                             #endregion
                         }

@@ -1329,7 +1329,7 @@ public partial class PODDetails : System.Web.UI.Page
         string strPodImageId = string.Empty, strPodImage = string.Empty;
         string strPODMasterId = string.Empty;
         int podRecCount = -1, podMasterCount = -1;
-        int poLinkRecCounts = 0, podLinkMastCount = -1;
+        int podLinkMastCount = -1;
         List<int> lstPOIds = new List<int>();
         Label lblPODId = (Label)(gvrow.FindControl("lblPODId"));
         Label lblPODMasterId = (Label)(gvrow.FindControl("lblPODMasterId"));
@@ -1384,7 +1384,6 @@ public partial class PODDetails : System.Web.UI.Page
                             lstPOIds.Add(Convert.ToInt32(poReader[0]));
                         }
                     }
-                    poLinkRecCounts = lstPOIds.Count;
                 }
                 sqlConn.Close();
                 // Get connection string from web.config

@@ -177,7 +177,6 @@ public class CompanyItemLink : System.Web.UI.Page
                         
                         myTrans.Commit();
                        
-                        Mycon.Close();
                         if (isSAveSucess)
                         {
                             Response.Write ("<script language='javascript'> {window.opener.document.getElementById('btSearch').click();self.window.close();} </script>");
@@ -187,11 +186,14 @@ public class CompanyItemLink : System.Web.UI.Page
                     catch (Exception ex)
                     {
                         myTrans.Rollback();
-                        Mycon.Close();
                         lblErrorMsg.Text = "Error while Linking,Please contact Administrator.";
                         exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function :", ex.ToString());
                         exp.WriteToLog("CompanyItemLink.aspx.cs:In btUpdate_Click() Function Query :", strQurey);
                         
+                    }
+                    finally
+                    {
+                        Mycon.Close();
                     }
                 
 

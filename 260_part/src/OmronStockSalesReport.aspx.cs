@@ -548,12 +548,7 @@ public partial class OmronStockSalesReport : System.Web.UI.Page
         strFileName = "Omron Stock & Sales Report " + Guid.NewGuid().ToString("N") + ".xls";
         StrPath = Server.MapPath(strFileName);
 
-        // Each export gets its own file path; any existing file is deleted first to
-        // stop AppendText from adding to an earlier export.
-        if (System.IO.File.Exists(StrPath))
-        {
-            System.IO.File.Delete(StrPath);
-        }
+        // Each export gets its own file path, so AppendText starts an empty file.
         System.IO.StringWriter stringWrite = new System.IO.StringWriter();
         System.Web.UI.HtmlTextWriter htmlWrite = new HtmlTextWriter(stringWrite);
 

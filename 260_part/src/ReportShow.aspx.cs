@@ -66,7 +66,6 @@ public partial class Test : System.Web.UI.Page
             cmbFormat.SelectedIndex = 1;
             chkSrNo.Visible = true;
             chkColHead.Visible = true;
-            CompName = (string)Session["CompName"];
 
             // The title joins the report title and the where clause from session with a single
             // space.
@@ -121,7 +120,6 @@ public partial class Test : System.Web.UI.Page
                         // text.
                         if ((Session["fvcolGrp" + Id].ToString() == "BRANDALIAS,ITEM") || (Session["fvcolGrp" + Id].ToString() == "BRANDALIAS,ITEMALIAS") || (Session["fvcolGrp" + Id].ToString() == "BRAND,ITEM") || (Session["fvcolGrp" + Id].ToString() == "BRAND,ITEMALIAS"))
                         {
-                            ColName = oDS.Tables[0].Columns[j].ColumnName.ToString();
                             int find = 0;
                             if (ColName.Contains("~"))
                             {

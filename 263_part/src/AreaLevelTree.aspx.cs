@@ -402,7 +402,6 @@ public partial class AreaLevelTree : System.Web.UI.Page
 
             // WriteEndDocument also closes the root element that was opened before the loops.
             textWriter.WriteEndDocument();
-            textWriter.Close();
             // This closes only the connection opened last, which is the one `conn` refers to.
             if (conn.State == ConnectionState.Open)
             {

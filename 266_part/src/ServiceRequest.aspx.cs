@@ -92,8 +92,8 @@ public partial class ServiceRequest : System.Web.UI.Page
                         string strRequestId = drRequest[1].ToString();
 
                         int myVariable = 1;
-                        txtAttachmentPath.SaveAs(Path.Combine(LocalPath, strRequestId + "_" + myVariable + "_" + fn));
                         string strFilePath = Path.Combine(LocalPath, strRequestId + "_" + myVariable + "_" + fn);
+                        txtAttachmentPath.SaveAs(strFilePath);
 
                         //Create new instance of HttpClient
                         HttpClient httpClient = new HttpClient();

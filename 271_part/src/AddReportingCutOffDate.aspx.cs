@@ -292,7 +292,6 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
                         }
                         conn.Close();
                     }
-                    conn1.Close();
 
                     if (strCutOffError == "")
                     {

@@ -787,12 +787,7 @@ public partial class AopNSnop : System.Web.UI.Page
         lstImportMessage.Visible = false;
         string strFileName = Path.GetFileName(FileUpload1.PostedFile.FileName);
         string strExt = Path.GetExtension(strFileName).ToLowerInvariant();
-        if (strFileName.ToString() != "" && strExt != ".xls" && strExt != ".xlsx")
-        {
-            lblMessage.Text = "Please Select Excel File.";
-            lblMessage.ForeColor = Color.Red;
-        }
-        else if (strFileName.ToString() != "")
+        if (strFileName.ToString() != "" && (strExt == ".xls" || strExt == ".xlsx"))
         {
             string path = Server.MapPath(subPath + "\\" + strFileName);
             theFI = new System.IO.FileInfo(path);

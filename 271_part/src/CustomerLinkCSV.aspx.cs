@@ -145,7 +145,6 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
         string subGroupId = string.Empty;
         string groupId = string.Empty;
         string tableName = string.Empty;
-        string linkTable = string.Empty;
         string primaryKeyValue = string.Empty;
       
         try
@@ -262,9 +261,6 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                 {
                                     Query = @"update dbo.CUSTOMERLOG set TargetId = '" + SqlSafe(targetId.ToString()) + "',IsLinkUpdated='true',UserId='" + SqlSafe((string)Session["UserId"]) + "',LastEditDate = getdate() where id = '" + SqlSafe(primaryKeyValue) + "'";
                                 }
-                                // Holds the table of the current row. Each queued audit entry
-                                // carries its own table name.
-                                linkTable = tableName.ToUpper();
                                 successFlag = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], Query);
 
                                 if (successFlag)
@@ -348,9 +344,6 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
                                         Query = @"Insert into CUSTOMERLINKEXCEPTION(DistributorId,Code,Name,LicenceType,LicenceNumber,PinCode,Address,TargetId,HasSales,FromDate,ToDate,IsLinkUpdated,GroupId,SubgroupId) select [DistributorId],[Code],[Name],[LicenceType],[LicenceNo],[PinCode],[Address],'" + SqlSafe(targetId.ToString()) + @"',[HasSales],[InsertDate],getdate(),1,'"+ SqlSafe(groupId) + "','"+ SqlSafe(subGroupId.PadLeft(15, '0')) + @"' from CustomerLink where DistributorId = '" + SqlSafe(distributorId.ToString()) + "' and Code = '" + SqlSafe(code.ToString()) + "'";
                                     }
                                     successFlag = genObj.ExecuteSQLQuery(ConfigurationSettings.AppSettings["ConnectionString"], Query);
-                                    // Set after the write, unlike the main-link branch. Queued
-                                    // audit entries carry their own table name.
-                                    linkTable = "CUSTOMERLINKEXCEPTION";
                                     if (successFlag)
                                     {
                                         areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"],

@@ -1480,14 +1480,7 @@ public class AddFavouriteReport : System.Web.UI.Page
             OdbcCommand cmdInsert = new OdbcCommand();
             for (int serialNo = 0; serialNo < dataValues.Length / 2; serialNo++)
             {
-                if (serialNo < 2)
-                {
-                    strInsert = "INSERT INTO DASHBOARD (UserId,FavouriteId,ReportId,SerialNo,Data,Value,Remark) VALUES (?,?,?,?,?,?,?);";
-                }
-                else
-                {
-                    strInsert = "INSERT INTO DASHBOARD(UserId,FavouriteId,ReportId,SerialNo,Data,Value,Remark) VALUES (?,?,?,?,?,?,?);";
-                }
+                strInsert = "INSERT INTO DASHBOARD (UserId,FavouriteId,ReportId,SerialNo,Data,Value,Remark) VALUES (?,?,?,?,?,?,?);";
                 cmdInsert = new OdbcCommand(strInsert, conn, transaction);
                 cmdInsert.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = UserId;
                 cmdInsert.Parameters.Add(new OdbcParameter("FavouriteId", OdbcType.VarChar)).Value = FavouriteId;

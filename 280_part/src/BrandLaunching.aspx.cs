@@ -140,15 +140,9 @@ public partial class ShortageReport : System.Web.UI.Page
         // The file name carries a new GUID, so each export writes a file of its own in the
         // application folder.
         filePath = Server.MapPath(destFileName);
-        if (System.IO.File.Exists(filePath))
-        {
-            System.IO.File.Delete(filePath);
-        }
         System.IO.StringWriter stringWrite = new System.IO.StringWriter();
         System.Web.UI.HtmlTextWriter htmlWrite = new HtmlTextWriter(stringWrite);
         strReportDesc = exp.Export_Master_ExcelShortageReport((string)Session["CompName"], "Shortage Report", "  ", "", "", (DataSet)Session["ds"], true, true);
-        // The old file is deleted first, so AppendText starts an empty file rather than adding to
-        // earlier output.
         System.IO.StreamWriter writer = System.IO.File.AppendText(filePath);
         writer.WriteLine(strReportDesc);
         writer.Close();

@@ -123,10 +123,6 @@ public partial class SalesDetails : System.Web.UI.Page
         string strHead0 = string.Empty;
         string saveFileName = "";
         saveFileName = Server.MapPath(rptName);
-        if (System.IO.File.Exists(saveFileName))
-        {
-            System.IO.File.Delete(saveFileName);
-        }
         System.IO.StringWriter tw = new System.IO.StringWriter();
         HtmlTextWriter hw = new HtmlTextWriter(tw);       
         test = Export_Master_ExcelMonthWiseSales((string)Session["CompName"], "Sales Details", "For the period " + lblFromDt.Text + " to " + lblToDt.Text, "", "", (DataSet)Session["dsSet"], true, true);

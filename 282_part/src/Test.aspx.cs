@@ -113,8 +113,6 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
                             header = oDS.Tables[0].Columns[j].ColumnName.ToString();
                             if (Session["fvcolGrp" + Id].ToString() == "BRANDALIAS,ITEM" || Session["fvcolGrp" + Id].ToString() == "BRANDALIAS,ITEMALIAS" || Session["fvcolGrp" + Id].ToString() == "BRAND,ITEM" || Session["fvcolGrp" + Id].ToString() == "BRAND,ITEMALIAS")
                             {
-                                header = oDS.Tables[0].Columns[j].ColumnName.ToString();
-
                                 int ndx = 0;
                                 if (header.Contains("~"))
                                 {
@@ -289,10 +287,6 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
 
         fName = Guid.NewGuid().ToString("N") + "_" + fName;
         strFilePath = Server.MapPath(fName);
-        if (File.Exists(strFilePath))
-        {
-            File.Delete(strFilePath);
-        }
 
         StringWriter sWriter = new StringWriter();
         HtmlTextWriter Htw = new HtmlTextWriter(sWriter);
@@ -414,10 +408,6 @@ public class Test : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
             string strFilePath = "";
             string fName = FileName + "_" + Guid.NewGuid().ToString("N") + ".xls";
             strFilePath = Server.MapPath(fName);
-            if (File.Exists(strFilePath))
-            {
-                File.Delete(strFilePath);
-            }
 
             StringWriter sWriter = new StringWriter();
             HtmlTextWriter Htw = new HtmlTextWriter(sWriter);

@@ -52,10 +52,6 @@ public partial class ItemSequenceDetails : System.Web.UI.Page
             Response.Write("<script language='javascript' type='text/javascript'> {window.opener.location = 'ItemSequence.aspx?Reload=100&oldDispOrder=" + oldDispOrder + "&newDispOrder=" + newDispOrder + "&itemId=" + HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(itemId ?? string.Empty)) + "'; }</script>");
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }
-        catch (OdbcException ex)
-        {
-            exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
-        }
         catch (FormatException ex)
         {
             exp.WriteToLog("ItemSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());

@@ -771,7 +771,6 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
                     using (StreamWriter a=File.AppendText(serverFileName))
                     {
                     a.WriteLine(Criteria);
-                    a.Close();
                     }
 
                  // The script opens the saved file by its relative name, so it must sit in the
@@ -928,7 +927,6 @@ public partial class SalesAndCompetitionSales : System.Web.UI.Page
                     using (StreamWriter a=File.AppendText(serverFileName))
                     {
                     a.WriteLine(Criteria);
-                    a.Close();
                     }
 
                  string strScript = "<script language=JavaScript>window.open('" + filname + "','" + AppFileName + "','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";

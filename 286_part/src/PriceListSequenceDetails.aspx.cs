@@ -73,10 +73,6 @@ public partial class PriceListSequenceDetails : System.Web.UI.Page
             // closes.
             Response.Write("<script language='javascript' type='text/javascript'> { self.close(); }</script>");
         }
-        catch (OdbcException ex)
-        {
-            exp.WriteToLog("PriceListSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());
-        }
         catch (Exception ex)
         {
             exp.WriteToLog("PriceListSequenceDetails.aspx.cs:In btnUpdate_Click() Function", ex.ToString());

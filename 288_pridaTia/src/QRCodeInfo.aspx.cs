@@ -251,10 +251,8 @@ namespace pridaTia
             }
             DataSet objDataSet = new DataSet();
             string strAssetType = string.Empty;
-            string strAssetName = string.Empty;
             string strSortQuery = string.Empty;
             strAssetType = ddlAssetType.SelectedValue.ToString();
-            strAssetName = ddlQRCode.SelectedItem.ToString();
             strSortQuery = "select distinct am.Id,AssetNo,AssetName,REPLACE(CONVERT(CHAR(15), QRCodeGeneratedDate, 106),' ','-') from assetmaster am,assetdetails ad " +
                 ",subgroupmaster sb where am.id=ad.assetid and sb.id =am.assettype";
             OdbcCommand objCommand = new OdbcCommand();

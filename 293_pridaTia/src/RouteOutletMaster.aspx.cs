@@ -546,6 +546,7 @@ namespace pridaTia
 			int recCount = Convert.ToInt32(Session["RowCount"]);
 			int pageCount = Convert.ToInt32(Session["BrandPgCount"]);
 			int lastPage = pageCount - 1;
+			int lastIndex = (ids - 1) / dgRouteMaster.PageSize;  // the last page the re-queried rows fill
 			int diff;
 			// A page size of 0 means paging is off, and it would make the modulo throw. Treating
 			// the remainder as 0 avoids that.
@@ -570,7 +571,7 @@ namespace pridaTia
 			}
 			else if(curPage < lastPage)  
 			{
-				dgRouteMaster.CurrentPageIndex = Math.Min(curPage, (ids - 1) / dgRouteMaster.PageSize);
+				dgRouteMaster.CurrentPageIndex = Math.Min(curPage, lastIndex);
 				dgRouteMaster.DataBind();															   
 			}
 			else if(diff == 0)
@@ -598,7 +599,7 @@ namespace pridaTia
 					}
 					else
 					{
-						dgRouteMaster.CurrentPageIndex = Math.Min(curPage - 1, (ids - 1) / dgRouteMaster.PageSize);
+						dgRouteMaster.CurrentPageIndex = Math.Min(curPage - 1, lastIndex);
 						dgRouteMaster.DataBind();	
 						Session["BrandPgIndex"] = dgRouteMaster.CurrentPageIndex;
 					}
@@ -606,7 +607,7 @@ namespace pridaTia
 			}
 			else
 			{
-				dgRouteMaster.CurrentPageIndex = Math.Min(curPage, (ids - 1) / dgRouteMaster.PageSize);
+				dgRouteMaster.CurrentPageIndex = Math.Min(curPage, lastIndex);
 				dgRouteMaster.DataBind();
 			}
 

@@ -48,8 +48,8 @@ public class Part133Tests
         Assert.Contains("133 Paged Soap", await browser.Post("btSearch", ("rbnType", "Linked"), ("txtCode", code)));
         await browser.Post("none", ("__EVENTTARGET", "DataGridNavigator1"), ("__EVENTARGUMENT", "NEXT"), ("rbnType", "Linked"));
         var export = await browser.Post("btnExcel", ("rbnType", "Linked"));
+        Assert.StartsWith("<table", export);
         Assert.Contains("133 Paged Soap", export);
-        Assert.DoesNotContain("__VIEWSTATE", export);
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class Part061Tests
             Assert.DoesNotContain("061 Pack " + tag, page);
             Assert.Contains("061 Case " + tag, Browser.FileText(await browser.PostForPopupFile("Export")));
             var text = await browser.Post("Text");
-            Assert.DoesNotContain("<form", text);
+            Assert.DoesNotMatch(@"^\s*<", text);
             Assert.Contains("UOMMaster", text);
             Assert.Contains("061 Case " + tag, text);
             Assert.DoesNotContain("061 Pack " + tag, text);

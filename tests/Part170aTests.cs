@@ -95,7 +95,7 @@ public class Part170aTests
         // Export To Text sends the settings found as a text file.
         var text = Browser.FileText(await browser.PostForFile("Text", ("ddlFileType", "4")));
         Assert.Contains("170 Settings " + tag, text);
-        Assert.DoesNotContain("<form", text);
+        Assert.DoesNotMatch(@"^\s*<", text);
         // The distributor's name opens its settings in 041's details popup; saved there, the list's Refresh shows them.
         var link = Regex.Match(page, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">170 Settings|__doPostBack\\('([^']*)',''\\)\">170 Settings");
         string target = link.Groups[1].Success ? link.Groups[1].Value : link.Groups[2].Value;

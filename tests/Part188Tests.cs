@@ -70,7 +70,7 @@ public class Part188Tests
 
         var text = await browser.Post("btnText");
         Assert.Contains("188 Soap " + tag, text);
-        Assert.DoesNotContain("<form", text);
+        Assert.DoesNotMatch(@"^\s*<", text);
     }
 
     [Fact]

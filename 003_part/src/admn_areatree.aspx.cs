@@ -29,7 +29,6 @@ public partial class frmAreaTree : System.Web.UI.Page
      
     DataSet ds;
     string strConstring = string.Empty;
-    // Version 2.3 Task 8
     string strLoginId, strAreaId, strArea; 
     OdbcConnection con = new OdbcConnection(),odbcConn;
     OdbcCommand odbcCommand = new OdbcCommand(),cm;
@@ -113,7 +112,6 @@ public partial class frmAreaTree : System.Web.UI.Page
         
          //END VERSION 1.4 USER RIGHTS
 
-        // Version 2.3 Task 8
         //      Multi Area Support
        
 
@@ -125,7 +123,6 @@ public partial class frmAreaTree : System.Web.UI.Page
         // The key is lower case here but "ConnectionString" elsewhere. This still works because
         // AppSettings lookups ignore case.
         strConstring = ConfigurationSettings.AppSettings["connectionstring"];
-        //END Version 2.3 Task 8
       
          if (!this.Page.IsPostBack)
         {
@@ -138,7 +135,6 @@ public partial class frmAreaTree : System.Web.UI.Page
             HttpContext.Current.Session["ErrorLocation"] = "Error in AreaTree.aspx.cs:In Page_Load()";
             HttpContext.Current.Session["ErrorPosition"] = "Before Select Query for ddlParent combo()";
 
-        // Version 2.3 Task 8
         //      Multi Area Support
             //      All the areas which are following in the hierarchy of user area 
             string strCommand = "";
@@ -153,7 +149,6 @@ public partial class frmAreaTree : System.Web.UI.Page
             strCommand = strCommand + "order by Area";
             odbcCommand.CommandText = strCommand;
             odbcCommand.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)strLoginId;
-            // END Version 2.3 Task 8
            
             ds = FillCombo(strConstring, "", odbcCommand);
             ddlParent.DataSource = ds;
@@ -545,18 +540,15 @@ public partial class frmAreaTree : System.Web.UI.Page
 
 		    Session["ds"] = grdAreaTree.DataSource;
 
-            // Version 2.3 Task 8
             // Multi Area Support
             //
             HttpContext.Current.Session["ErrorPosition"] = "Before Select Query for Area";
-            //2.4 Issue5
             //Union of Parent 
             string strCommand = "";
             strCommand = "SELECT DISTINCT AREATREE.ParentId, SUBGROUPMASTER.Name ";
             strCommand = strCommand + "FROM SUBGROUPMASTER INNER ";
             strCommand = strCommand + "JOIN AREATREE ON SUBGROUPMASTER.Id = AREATREE.ParentId ";
             strCommand = strCommand + "WHERE(SUBGROUPMASTER.GroupId = 'AREA' and SUBGROUPMASTER.id in(SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = ?) as usermultiarea where AreaParentId like ('%' + usermultiarea.UserAreaId + '%')))";
-            // END Version 2.3 Task 8 
             odbcCommand.CommandText = strCommand;
             // odbcCommand is the field object, and it already carries the UserId parameter from
             // the first load only when this is the same request. On a postback it is new, so this

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
-// Part 028 (mends of issue 69): Master Template Importing's checks on plain input, through the page as a user does.
+// Part 028: Master Template Importing's checks on plain input, through the page as a user does.
 public class Part028bTests
 {
     static SqlConnection Db()

@@ -45,7 +45,7 @@ public class Part046Tests
         Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM TSMSignOff WHERE TSMId = '000000000000001' AND ModuleId = @p0", other)));
     }
 
-    // A module that two other TSMs signed off is listed once, ticked No for this user (fails without the mend).
+    // A module that two other TSMs signed off is listed once, ticked No for this user.
     [Fact]
     public async Task TsmSignOffShowsOnlyTheUsersOwnSignOffs()
     {

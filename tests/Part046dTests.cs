@@ -35,7 +35,7 @@ public class Part046dTests
         Assert.Equal(newItem, Scalar("SELECT ItemId FROM Sales WHERE DistributorId = @p0", dist));
     }
 
-    // A row whose conversion cell is empty gets 1, not the conversion of the row before it (fails without the mend).
+    // A row whose conversion cell is empty gets 1, not the conversion of the row before it.
     [Fact]
     public async Task ItemLinkCsvGivesAnEmptyConversionOne()
     {
@@ -90,7 +90,7 @@ public class Part046dTests
         Assert.Matches(Browser.Cells("GRANDTOTAL", "22.000", "22.000"), page);
     }
 
-    // Date Wise with a day that is no number is refused with its message instead of an error page (fails without the mend).
+    // Date Wise with a day that is no number is refused with its message instead of an error page.
     [Fact]
     public async Task SalesAnalysisRefusesADayThatIsNoNumber()
     {

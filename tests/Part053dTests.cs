@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 053's mends seen through a run: Company Master (Masters, 1533) found by its alias alone, the Area User
+// Part 053 through a run: Company Master (Masters, 1533) found by its alias alone, the Area User
 // Relevance Details popup (099's, Masters 1992, the built copy of 053's) saving a rep moved to another state, and
 // Retailer Link (CustomerLink, Linking 9530) refreshed on its second page, and 118's New Dispatch Detail (the built copy
 // of 053's) saving an item added past its first page.

@@ -42,7 +42,7 @@ public class Part061Tests
         }
     }
 
-    // Issue 65: a user whose right to the screen is taken away while it is open is sent to the menu by the
+    // A user whose right to the screen is taken away while it is open is sent to the menu by the
     // Export posted then, and no file is written for them.
     [Fact]
     public async Task AUserWhoseRightWasTakenAwayExportsNothing()

@@ -1,4 +1,4 @@
-// The program's libraries whose namespaces DistributorDetails imports (its .6 and .10 pieces) and no part holds. The
+// The program's libraries whose namespaces DistributorDetails imports (its SupplierMaster and DBSR pieces) and no part holds. The
 // page calls nothing in them (what it uses, GenClass, Export, AreaTree, stands in the global namespace): declaring
 // them lets the imports bind.
 namespace CLLib { }

@@ -1,5 +1,5 @@
-// The program's libraries whose namespaces 326's ReportCriterias imports (.2 GRFramework, .4 SelsalixLogWriter) and no
-// part holds. The page calls nothing in them (its log and exports go through Export, in the global namespace):
-// declaring them lets the imports bind.
+// The program's libraries whose namespaces 326's ReportCriterias imports (.FavouriteLoad.cs GRFramework,
+// .Selection.cs SelsalixLogWriter) and no part holds. The page calls nothing in them (its log and exports go through
+// Export, in the global namespace): declaring them lets the imports bind.
 namespace GRFramework { }
 namespace SelsalixLogWriter { }

@@ -7,8 +7,9 @@ using System.Text;
 
 namespace AltaTec
 {
-    // Written from the callers in AltaTecClass.2-5.cs: the day loop of the file splits, the row hash
-    // that tells changed rows apart, and the debug-mode dump of the rows to insert or delete.
+    // Written from the callers in AltaTecClass.DeleteInsert, .SplitImport, .DiffImport and
+    // .DaySplit.cs: the day loop of the file splits, the row hash that tells changed rows apart,
+    // and the debug-mode dump of the rows to insert or delete.
     public partial class AltaTecClass
     {
         IEnumerable<DateTime> EachDay(DateTime from, DateTime thru)

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Part 285, opened from the menu: Customers On Map (Reports 4620), Pocketwise TSEwise Growth (Reports 4621:
-// prPocketwiseTSEwiseGrowth, written from it), Tile Master (Administration 4622, the code of AreaUserRelevanceMaster.2),
+// prPocketwiseTSEwiseGrowth, written from it), Tile Master (Administration 4622, the code of TileMaster.aspx.cs),
 // Dealer wise Sales value (Reports 4623: prJALTELIODealerSales, written from it), Octroi Zone (Masters 4624), Area User
 // Relevance (Masters 4627, whose rows open 099's AreaUserRelevanceDetails) and Product Tree (Masters 4628).
 public class Part285Tests

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 188's Points Definition (Masters 4790, PointsDefination.aspx, class PointsDefination in App_Web_fy4xvkgs.3.cs):
+// Part 188's Points Definition (Masters 4790, PointsDefination.aspx, class PointsDefination in PointsDefination.aspx.cs):
 // each value of the item classification that Settings' POINTCATEGORY names (Brand), with its points over a period.
 public class Part188cTests
 {

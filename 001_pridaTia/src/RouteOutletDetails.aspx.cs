@@ -317,7 +317,7 @@ namespace pridaTia
                 System.Xml.XmlNamedNodeMap xmlAttrs = xnod.Attributes;
                 foreach (System.Xml.XmlNode xnod1 in xmlAttrs)
                 {
-                    string strNodeValue = ((System.Xml.XmlNode)xnod1).Value;
+                    string strNodeValue = xnod1.Value;
                 }
 
                 //Call this function recursively based on the number of childnodes

@@ -148,7 +148,7 @@ public partial class frmAreaTree : System.Web.UI.Page
             strCommand = strCommand + " and AreaParentId like ('%' + usermultiarea.UserAreaId + '%') ";
             strCommand = strCommand + "order by Area";
             odbcCommand.CommandText = strCommand;
-            odbcCommand.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)strLoginId;
+            odbcCommand.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = strLoginId;
            
             ds = FillCombo(strConstring, "", odbcCommand);
             ddlParent.DataSource = ds;
@@ -553,7 +553,7 @@ public partial class frmAreaTree : System.Web.UI.Page
             // odbcCommand is the field object, and it already carries the UserId parameter from
             // the first load only when this is the same request. On a postback it is new, so this
             // is its only parameter.
-            odbcCommand.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)strLoginId;
+            odbcCommand.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = strLoginId;
             ds = FillCombo(strConstring, "", odbcCommand);
 
             ddlParent.DataSource = ds;

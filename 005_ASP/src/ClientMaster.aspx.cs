@@ -119,7 +119,7 @@ public partial class ClientMaster : System.Web.UI.Page
 
             foreach (XmlNode tmpattrNod in attrCol)
             {
-                XmlNode attrNod = (XmlNode)tmpattrNod;
+                XmlNode attrNod = tmpattrNod;
             }
 
             if (xnod.HasChildNodes)   

@@ -34,7 +34,7 @@ namespace PridaTia
                 string line = null;
                 int i = 0;
                 string patternCSVComma = "\"([^\"]*)\"";
-                using (StreamReader sr = File.OpenText((string)(path + "\\" + fileName)))
+                using (StreamReader sr = File.OpenText(path + "\\" + fileName))
                 {
                     while ((line = sr.ReadLine()) != null)
                     {
@@ -84,7 +84,7 @@ namespace PridaTia
             string path = objGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"], "select name from settings where id='IMPORTPATH'");
             path = path + "\\Log\\";
 
-            string path1 = (string)(path + fn);
+            string path1 = path + fn;
 
             if (!(File.Exists(path1)))
             {

@@ -604,7 +604,7 @@ namespace PridaTia
                                                         strQuery = "select  count(*) from CUSTOMERLINK where ID=? ";
                                                         command = new OdbcCommand(strQuery, conn, transaction1);
                                                         command.CommandTimeout = 0;
-                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = (string)Convert.ToString(n3);
+                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
                                                         int checkalreadyexists = Convert.ToInt32(command.ExecuteScalar());
                                                         if (checkalreadyexists != 0)
                                                         {
@@ -613,7 +613,7 @@ namespace PridaTia
                                                             command.CommandTimeout = 0;
                                                             command.Parameters.Add(new OdbcParameter("TargetId", OdbcType.VarChar)).Value = strvTargetId;
                                                             command.Parameters.Add(new OdbcParameter("IsLinkUpdated", OdbcType.Bit)).Value = 1;
-                                                            command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = (string)Convert.ToString(n3);
+                                                            command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
                                                             command.ExecuteNonQuery();
                                                             strLogMessage = "SelsalixMasterTemplateImporting:Update CUSTOMERLINK set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(n3);
                                                             strSaveData1 = "insert into auditlog(SessionId,UserId,LogOfChanges,TimeOfChanges) values('" + Session.SessionID + "','" + Session["UserId"] + "','" + strLogMessage + "',convert(varchar,getdate(),120))";
@@ -703,7 +703,7 @@ namespace PridaTia
                                                     strQuery = "select  count(*) from SUPPLIERLINK where ID=? ";
                                                     command = new OdbcCommand(strQuery, conn, transaction1);
                                                     command.CommandTimeout = 0;
-                                                    command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = (string)Convert.ToString(n3);
+                                                    command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
                                                     int checkalreadyexists = Convert.ToInt32(command.ExecuteScalar());
                                                     if (checkalreadyexists != 0)
                                                     {
@@ -712,7 +712,7 @@ namespace PridaTia
                                                         command.CommandTimeout = 0;
                                                         command.Parameters.Add(new OdbcParameter("Code", OdbcType.VarChar)).Value = strvTargetId;
                                                         command.Parameters.Add(new OdbcParameter("IsLinkUpdated", OdbcType.Bit)).Value = 1;
-                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = (string)Convert.ToString(n3);
+                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
                                                         command.ExecuteNonQuery();
                                                         strLogMessage = "SelsalixMasterTemplateImporting:Update SUPPLIERLINK set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(n3);
                                                         strSaveData1 = "insert into auditlog(SessionId,UserId,LogOfChanges,TimeOfChanges) values('" + Session.SessionID + "','" + Session["UserId"] + "','" + strLogMessage + "',convert(varchar,getdate(),120))";
@@ -805,7 +805,7 @@ namespace PridaTia
                                                     strQuery = "select  count(*) from CUSTOMERLINKEXCEPTION where ID=? ";
                                                     command = new OdbcCommand(strQuery, conn, transaction1);
                                                     command.CommandTimeout = 0;
-                                                    command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = (string)Convert.ToString(n3);
+                                                    command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
                                                     int checkalreadyexists = Convert.ToInt32(command.ExecuteScalar());
                                                     if (checkalreadyexists != 0)
                                                     {
@@ -814,7 +814,7 @@ namespace PridaTia
                                                         command.CommandTimeout = 0;
                                                         command.Parameters.Add(new OdbcParameter("TargetId", OdbcType.VarChar)).Value = strvTargetId;
                                                         command.Parameters.Add(new OdbcParameter("IsLinkUpdated", OdbcType.Bit)).Value = 1;
-                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = (string)Convert.ToString(n3);
+                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = Convert.ToString(n3);
                                                         command.ExecuteNonQuery();
                                                         strLogMessage = "SelsalixMasterTemplateImporting:Update CUSTOMERLINKEXCEPTION set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(n3);
                                                         strSaveData1 = "insert into auditlog(SessionId,UserId,LogOfChanges,TimeOfChanges) values('" + Session.SessionID + "','" + Session["UserId"] + "','" + strLogMessage + "',convert(varchar,getdate(),120))";

@@ -203,7 +203,7 @@ public partial class DistributorTarget : System.Web.UI.Page, System.Web.SessionS
             distId = (String)Session["distId"];
             TableCell cell = e.Item.Cells[0];
             string DistName = (string)(cmbDistributor.SelectedItem.Text);
-            string BrandName = (string)e.CommandName;
+            string BrandName = e.CommandName;
 
             //Holding the BrandName
             Session["TargetBrandName"] = BrandName;

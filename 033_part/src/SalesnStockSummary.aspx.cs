@@ -224,7 +224,7 @@ public partial class SalesnStockSummary : System.Web.UI.Page
             Response.Charset = "";
             Response.ContentType = "application/vnd.text";
             String strCsv = "";
-            strCsv = this.createTextFile((string)Session["CompName"], (string)strHeading);
+            strCsv = this.createTextFile((string)Session["CompName"], strHeading);
 
             Response.Write(strCsv);
             // Response.End aborts the thread with ThreadAbortException. That exception is not an

@@ -506,7 +506,7 @@ public partial class BrandLaunching : System.Web.UI.Page
                     // check below stops repeats from being added.
                     foreach (ListItem li in lstRows.Items)
                     {
-                        ListItem onlyItem = (ListItem)li;
+                        ListItem onlyItem = li;
                         cmd1 = new OdbcCommand("", conn);
                         strQuery = "select controlname,controlid from ReportControlMaster where Controlid in (" + AddInParameters(cmd1, s) + ")";
                         cmd1.CommandText = strQuery;

@@ -105,7 +105,7 @@ public partial class LicenceType : System.Web.UI.Page
         {
             foreach (XmlNode xEachNod in xnod.Attributes)
             {
-                XmlNode xEachAttr = (XmlNode)xEachNod;
+                XmlNode xEachAttr = xEachNod;
             }
             // Add the node's children
             if (xnod.HasChildNodes)

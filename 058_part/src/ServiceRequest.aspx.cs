@@ -31,10 +31,10 @@ public partial class ServiceRequest : System.Web.UI.Page
         // Single quotes are doubled so a login id that contains one still forms a valid string
         // literal. A missing session value becomes an empty id.
         string strSql = "select Name from UserMaster where Id ='" + (strLogin ?? "").Replace("'", "''") + "'";
-        strUsername = (string)objGen.ReturnScaler(strConn, strSql);
+        strUsername = objGen.ReturnScaler(strConn, strSql);
 
         strSql = "select Name from SETTINGS where id = 'COMPANYALIAS'";
-        strClientAlias = (string)objGen.ReturnScaler(strConn, strSql);
+        strClientAlias = objGen.ReturnScaler(strConn, strSql);
 
         lblDistributor.Text = objGen.getLabelName("DISTRIBUTOR");
         TextBoxWatermarkExtender1.WatermarkText = "Enter " + objGen.getLabelName("DISTRIBUTOR").Replace(":", "") + " Name";

@@ -37,7 +37,7 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
 
     protected new DefaultProfile Profile
     {
-        get { return ((DefaultProfile)(((HttpContext)HttpContext.Current).Profile)); }
+        get { return ((DefaultProfile)(HttpContext.Current.Profile)); }
     }
 
     protected new ASP.global_asax ApplicationInstance

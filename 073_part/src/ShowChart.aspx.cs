@@ -102,14 +102,14 @@ using CLImport;
 					int xSize=Convert.ToInt32(375);
 					// Scales bars so the largest value is 375 px tall above y=400. The values in
 					// aY must be boxed ints, and a max of 0 throws.
-					decimal iValue=(decimal)c/(decimal)m;
-					iH=Convert.ToInt32(iValue * (decimal)Convert.ToInt32(375));
+					decimal iValue= c / (decimal)m;
+					iH=Convert.ToInt32(iValue * Convert.ToInt32(375));
 					g.FillRectangle(b, j , 400-iH , 60, iH);
-					g.DrawString (aX[i].ToString(), font,  b, (float)j, 400);
-					g.DrawString (aY[i].ToString(), fData,  b,(float) j, (float)(400-iH-15)); 
+					g.DrawString (aX[i].ToString(), font,  b, j, 400);
+					g.DrawString (aY[i].ToString(), fData,  b, j, 400 - iH - 15); 
 					j=j+85;
 				}
-			g.DrawString(strTitle,fTitle,b, (float)((x/2)- (strTitle.Length * 6 )), (float)430);
+			g.DrawString(strTitle,fTitle,b, (x / 2) - (strTitle.Length * 6), 430);
 			Graph.Save (TempChartPath(), ImageFormat.Gif);
 			Graph.Save(Response.OutputStream,ImageFormat.Gif);
 			g.Dispose();
@@ -187,21 +187,21 @@ using CLImport;
 					int c=int.Parse(drow[k].ToString());
 					int m=Convert.ToInt32(height);
 					int ySize=Convert.ToInt32(MaxHeight-yStart);
-					decimal iValue=(decimal)c/(decimal)m;
-					valH=Convert.ToInt32(iValue * (decimal)Convert.ToInt32(MaxHeight-yStart));
+					decimal iValue= c / (decimal)m;
+					valH=Convert.ToInt32(iValue * Convert.ToInt32(MaxHeight - yStart));
 					if(k!=2)
 					{
 						p1 = new System.Drawing.Point(lastX,MaxHeight-height1);
 						p2 = new System.Drawing.Point(xPos+Xgap+Xinterval,MaxHeight-valH);
 						g.DrawLine(p, p1, p2);
-						g.DrawString(colHeader,fType, b,(float)(xPos+5), (float)(MaxHeight-2));
-						g.DrawString("", fData,  b,(float)xPos, (float)(MaxHeight-valH-15)); 
+						g.DrawString(colHeader,fType, b, xPos + 5, MaxHeight - 2);
+						g.DrawString("", fData,  b, xPos, MaxHeight - valH - 15); 
 					}
 					if(k==2)
 					{		
 						g.DrawString(colHeader,fType, b,(float)(xPos+5), (float)(MaxHeight));
 
-						g.DrawString("", fData,  b,(float)xPos, (float)(MaxHeight-valH-15)); 
+						g.DrawString("", fData,  b, xPos, MaxHeight - valH - 15); 
 
 					}
 					height1=valH;
@@ -392,19 +392,19 @@ using CLImport;
 				int c=Convert.ToInt32(strValues[i]);
 				int m=Convert.ToInt32(max);
 				int xSize=Convert.ToInt32(275);
-				decimal rateValue=(decimal)c/(decimal)m;
-				valueSize=Convert.ToInt32(rateValue * (decimal)Convert.ToInt32(275));
+				decimal rateValue= c / (decimal)m;
+				valueSize=Convert.ToInt32(rateValue * Convert.ToInt32(275));
 				// Bars are scaled so the largest value is 275 px tall and stand on the baseline
 				// y=300; for max 200, a value of 100 gives a 138 px bar, rounded from 137.5. At 55
 				// px per bar, only about 18 bars fit in the 1000 px width.
 				objGraphics.FillRectangle(brush, xx , 300-valueSize , 45	, valueSize);
-				objGraphics.DrawString (strColHeader[i], fonts,  brush, (float)xx, 300);
-				objGraphics.DrawString (strValues[i], font,  brush,(float) xx, (float)(300-valueSize-15)); 
+				objGraphics.DrawString (strColHeader[i], fonts,  brush, xx, 300);
+				objGraphics.DrawString (strValues[i], font,  brush, xx, 300 - valueSize - 15); 
 				xx=xx+55;
 			}
 			// xx/3 is a rough horizontal centring based on how far the bars reached.
-			objGraphics.DrawString(strTitle,fonttitle,brush, (float)(xx/3), (float)320);
-			objGraphics.DrawString(((string)Session["reportTitle"]),fonttitle,brush, (float)(xx/3), (float)335);
+			objGraphics.DrawString(strTitle,fonttitle,brush, xx / 3, 320);
+			objGraphics.DrawString(((string)Session["reportTitle"]),fonttitle,brush, xx / 3, 335);
 			
 			objBitmap.Save(TempChartPath(),ImageFormat.Gif);
 			
@@ -452,11 +452,11 @@ using CLImport;
 				int c=Convert.ToInt32(strValues[i]);
 				int m=Convert.ToInt32(max);
 				int xSize=Convert.ToInt32(375);
-				decimal rateValue=(decimal)c/(decimal)m;
+				decimal rateValue= c / (decimal)m;
 				// Points are scaled so the largest value sits 375 px above the baseline y=400, 50
 				// px apart. Each segment joins the previous point to this one, so the first value
 				// only gets its labels.
-				ii=Convert.ToInt32(rateValue * (decimal)Convert.ToInt32(375));
+				ii=Convert.ToInt32(rateValue * Convert.ToInt32(375));
 				if(i!=0)
 				{
 					
@@ -477,13 +477,13 @@ using CLImport;
 					
 					objGraphics.DrawLine(blackPen, p1, p2);
 
-					objGraphics.DrawString (strColHeader[i], fonts, brush, (float)(xx+33), (float)(403));
-					objGraphics.DrawString (strValues[i], fontValue,  brush,(float) (xx+33), (float)(400-ii-15)); 
+					objGraphics.DrawString (strColHeader[i], fonts, brush, xx + 33, 403);
+					objGraphics.DrawString (strValues[i], fontValue,  brush, xx + 33, 400 - ii - 15); 
 				}
 				if(i==0)
 				{
-					objGraphics.DrawString (strColHeader[i], fonts, brush, (float)(xx+33), (float)(403));
-					objGraphics.DrawString (strValues[i], fontValue,  brush,(float) (xx+33), (float)(400-ii-15)); 
+					objGraphics.DrawString (strColHeader[i], fonts, brush, xx + 33, 403);
+					objGraphics.DrawString (strValues[i], fontValue,  brush, xx + 33, 400 - ii - 15); 
 				}
 				oldY=ii;
 				xx=xx+50;
@@ -508,8 +508,8 @@ using CLImport;
 				ii2=ii2+40;
 			}
 
-			objGraphics.DrawString(strTitle,fontTitle,brush, (float)(xx/3), (float)430);
-			objGraphics.DrawString(((string)Session["reportTitle"]),fontTitle,brush, (float)(xx/3), (float)445);
+			objGraphics.DrawString(strTitle,fontTitle,brush, xx / 3, 430);
+			objGraphics.DrawString(((string)Session["reportTitle"]),fontTitle,brush, xx / 3, 445);
 			
 			objBitmap.Save(TempChartPath(),ImageFormat.Gif);
 			

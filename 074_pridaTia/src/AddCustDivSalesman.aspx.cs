@@ -632,8 +632,8 @@ namespace pridaTia
 								string strRedirect = "<FORM NAME='FrmCustDiv' method='post'><INPUT TYPE='hidden' NAME='txtVal'></FORM><Script language=javascript> mywin=window.confirm('Overwrite Existing Data');if(mywin){FrmCustDiv.txtVal.value='1';FrmCustDiv.submit()}else{FrmCustDiv.txtVal.value='0';FrmCustDiv.submit()}</script>";
 								Response.Write(strRedirect);
 
-								Session["CustomerId"] = (string)CustomerId;
-								Session["DivisionId"] = (string)DivisionId;
+								Session["CustomerId"] = CustomerId;
+								Session["DivisionId"] = DivisionId;
 								Session["SalesmanId"] = cmbSalesman.SelectedValue;
 								Session["Salesman"] = cmbSalesman.SelectedItem.Text;
 								if (chkAll.Checked)
@@ -661,8 +661,8 @@ namespace pridaTia
 							string strRedirect = "<FORM NAME='FrmCustDiv' method='post'><INPUT TYPE='hidden' NAME='txtVal'></FORM><Script language=javascript> mywin=window.confirm('Overwrite Existing Data');if(mywin){FrmCustDiv.txtVal.value='1';FrmCustDiv.submit()}else{FrmCustDiv.txtVal.value='0';FrmCustDiv.submit()}</script>";
 							Response.Write(strRedirect);
 
-							Session["CustomerId"] = (string)CustomerId;
-							Session["DivisionId"] = (string)DivisionId;
+							Session["CustomerId"] = CustomerId;
+							Session["DivisionId"] = DivisionId;
 							Session["SalesmanId"] = cmbSalesman.SelectedValue;
 							Session["Salesman"] = cmbSalesman.SelectedItem.Text;
 							if (chkAll.Checked)

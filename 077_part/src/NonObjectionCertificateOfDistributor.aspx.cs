@@ -1675,7 +1675,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                             string[] bussinesss = new string[results.Rows.Count];
                             for (int i = 0; i < results.Rows.Count; i++)
                             {
-                                DataRow dr = (DataRow)results.Rows[i];
+                                DataRow dr = results.Rows[i];
                                 var value = dr["Business unit"].ToString();
                                 bussinesss[i] = value;
                             }
@@ -1908,7 +1908,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
                         string[] bussinesss = new string[results.Rows.Count];
                         for (int i = 0; i < results.Rows.Count; i++)
                         {
-                            DataRow dr = (DataRow)results.Rows[i];
+                            DataRow dr = results.Rows[i];
                             var value = dr["Business unit"].ToString();
                             bussinesss[i] = value;
                         }

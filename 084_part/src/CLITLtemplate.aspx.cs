@@ -736,7 +736,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                 }
                                                 else
                                                 {
-                                                    dtData.Rows[iIndex][curr_field_name] = (string)(strID.PadLeft(15, '0'));
+                                                    dtData.Rows[iIndex][curr_field_name] = strID.PadLeft(15, '0');
                                                 }
 
 
@@ -780,7 +780,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            dtData.Rows[iIndex][curr_field_name] = (string)(sFieldName.PadLeft(15, '0'));
+                                            dtData.Rows[iIndex][curr_field_name] = sFieldName.PadLeft(15, '0');
                                         }
                                     }
                                     else if (dsColumns.Tables[0].Rows[iCols]["ColumnName"].ToString().Trim().ToUpper() == sAreaColumnName.ToUpper() && isCCon != false)
@@ -806,7 +806,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                             }
                                             else
                                             {
-                                                dtData.Rows[iIndex][curr_field_name] = (string)(sFieldName.PadLeft(15, '0'));
+                                                dtData.Rows[iIndex][curr_field_name] = sFieldName.PadLeft(15, '0');
                                             }
                                         }
                                         else
@@ -1038,7 +1038,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                         }
                                                         else
                                                         {
-                                                            dtData.Rows[iIndex][curr_field_name] = (string)(strSplit.PadLeft(15, '0') + "|");
+                                                            dtData.Rows[iIndex][curr_field_name] = strSplit.PadLeft(15, '0') + "|";
                                                         }
                                                     }
 

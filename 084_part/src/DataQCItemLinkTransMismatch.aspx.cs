@@ -41,7 +41,7 @@ public partial class DataQCItemLinkTransMismatch : System.Web.UI.Page
             if (!Page.IsPostBack)
             {
                 btnExcel.Enabled = false;
-                lblDistributor.Text = (string)(genObj.getLabelName("DISTRIBUTOR"));
+                lblDistributor.Text = genObj.getLabelName("DISTRIBUTOR");
                     ds = link.FillDistributor(connectionString, "DistributorMaster",AreaId, "distributordetails", "distributorid",UserId);
                     cmbDistributor.DataSource = ds.Tables["DistributorMaster"];
                     cmbDistributor.DataTextField = "ContactPerson";

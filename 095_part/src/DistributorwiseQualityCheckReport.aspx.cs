@@ -1263,7 +1263,7 @@ public partial class DistributorwiseQualityCheckReport : System.Web.UI.Page
         oXL.SheetsInNewWorkbook = 1;
         oWB = (Excel.Workbook)(oXL.Workbooks.Add(oMissing));
         oSheet = (Excel.Worksheet)oWB.Worksheets.get_Item(1);
-        string catDir1 = (string)Server.MapPath(fileName);
+        string catDir1 = Server.MapPath(fileName);
         if (System.IO.File.Exists(catDir1))
         {
             System.IO.File.Delete(catDir1);

@@ -107,7 +107,7 @@ public partial class FocusBrand :System.Web.UI.Page
                                 TreeNode objRoot = TreeView1.Nodes[j];
                                 if (objRoot.ChildNodes.Count > 0)
                                 {
-                                    FindChildNodes((TreeNode)TreeView1.Nodes[j], itemArray[i].Replace("'", ""));
+                                    FindChildNodes(TreeView1.Nodes[j], itemArray[i].Replace("'", ""));
                                 }
                                 else if (objRoot.Value != itemArray[i].Replace("'", ""))
                                 {

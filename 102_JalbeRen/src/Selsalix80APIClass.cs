@@ -233,7 +233,7 @@ namespace JalbeRen
                             string strResponse = responsereader.ReadToEnd().Replace("\\", string.Empty);
                             DataTable dt = JsonStringToDataTable(strResponse);
                             strResponse = dataTableToCSV(dt, '|');
-                            int lines = (int)strResponse.Split(new string[] { "\\r\\n" }, StringSplitOptions.None).Length - 2;
+                            int lines = strResponse.Split(new string[] { "\\r\\n" }, StringSplitOptions.None).Length - 2;
 
                             if (!Directory.Exists(uploadPathDir))
                             {
@@ -355,7 +355,7 @@ namespace JalbeRen
                                     var dt = dview.ToTable("Final");
 
                                     strResponse = dataTableToCSV(dt, '|');
-                                    int lines = (int)strResponse.Split(new string[] { "\\r\\n" }, StringSplitOptions.None).Length - 2;
+                                    int lines = strResponse.Split(new string[] { "\\r\\n" }, StringSplitOptions.None).Length - 2;
 
                                     if (!Directory.Exists(uploadPathDir))
                                     {

@@ -763,7 +763,7 @@ namespace pridaTia
                             finally
                             {
                                 if (cmdSchema != null)
-                                    ((IDisposable)cmdSchema).Dispose();
+                                    cmdSchema.Dispose();
                             }
                         }
                         catch (Exception ex)

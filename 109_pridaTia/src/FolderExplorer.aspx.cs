@@ -135,7 +135,7 @@ namespace pridaTia
                     ddlFolderPath.Items.Insert(0, "Select Folder");
                 }
 
-                System.Xml.XmlTextReader objXTRead = new System.Xml.XmlTextReader(@HttpContext.Current.Server.MapPath("treeimgs\\" + (string)strLoginId + "RoleAccess.XML"));
+                System.Xml.XmlTextReader objXTRead = new System.Xml.XmlTextReader(@HttpContext.Current.Server.MapPath("treeimgs\\" + strLoginId + "RoleAccess.XML"));
                 objXTRead.XmlResolver = null;
                 objXTRead.WhitespaceHandling = System.Xml.WhitespaceHandling.None;
                 System.Xml.XmlDocument oXD = new System.Xml.XmlDocument();

@@ -81,7 +81,7 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
                 {
                     if (SqlCmd != null)
                     {
-                        ((IDisposable)SqlCmd).Dispose();
+                        SqlCmd.Dispose();
                     }
                 }
                 with_2.Close();
@@ -90,7 +90,7 @@ public partial class SalesAdditionalDetailsUpdate : System.Web.UI.Page
             {
                 if (with_2 != null)
                 {
-                    ((IDisposable)with_2).Dispose();
+                    with_2.Dispose();
                 }
             }
             query = string.Empty;

@@ -40,9 +40,9 @@ public partial class SubMenu : System.Web.UI.Page
             string str = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
             cm = new OdbcCommand(str, conUrl);
             cm.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (String)Session["LoginId"];
-            cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = (String)Url.Replace("/", "");
+            cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = Url.Replace("/", "");
             cmdUrl = new OdbcCommand("select Id from CONTROLMASTER where Url = ?", conUrl);
-            cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = (String)Url.Replace("/", "");
+            cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = Url.Replace("/", "");
             object u = cm.ExecuteScalar();
             if (u == null && cmdUrl.ExecuteScalar() != null)
             {

@@ -3103,7 +3103,7 @@ public partial class UnknownPartyListExcel : System.Web.UI.Page
         {
             mod = (div - 1) % 26;
             colLetter = (char)(65 + mod) + colLetter;
-            div = (int)((div - mod) / 26);
+            div = (div - mod) / 26;
         }
         return colLetter;
     }

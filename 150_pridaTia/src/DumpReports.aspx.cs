@@ -162,7 +162,7 @@ namespace pridaTia
                     btnExcel.Enabled = false;
                     lblDivision.Text = genObj.getLabelName("DIVISION");
                     lblDistributor.Text = genObj.getLabelName("DISTRIBUTOR");
-                    ((System.Web.UI.Control)dgCenterNav).Visible = false;
+                    dgCenterNav.Visible = false;
                     txtFromDate.Text = DateTime.Now.ToString("dd-MMM-yyyy");
                     txtToDate.Text = DateTime.Now.ToString("dd-MMM-yyyy");
                     FillCombo();
@@ -861,9 +861,9 @@ namespace pridaTia
         }
         private void navigatorSetting(bool bVal)
         {
-            ((System.Web.UI.Control)dgCenterNav).Visible = bVal;
-            ((System.Web.UI.Control)dgLeftNav).Visible = bVal;
-            ((System.Web.UI.Control)dgRightNav).Visible = bVal;
+            dgCenterNav.Visible = bVal;
+            dgLeftNav.Visible = bVal;
+            dgRightNav.Visible = bVal;
         }
 
         protected void dgLeftNav_Command(object sender, CommandEventArgs e)

@@ -322,7 +322,7 @@ public partial class SalesmanTarget : System.Web.UI.Page
     {
         // CommandArgument carries the row id and CommandName carries the display name, as set in
         // the grid markup.
-        BrandId = (string)e.CommandArgument.ToString();
+        BrandId = e.CommandArgument.ToString();
         smId = (string)Session["smId"];        
         System.Web.UI.WebControls.TableCell tc = (System.Web.UI.WebControls.TableCell)e.Item.Cells[0];
         string BrandName = e.CommandName.ToString();

@@ -64,7 +64,7 @@ public partial class AddEditNode : System.Web.UI.Page
 
         if (xnod.Value != null)
         {
-            string strNodeVal = (string)xnod.Value;
+            string strNodeVal = xnod.Value;
             lbNodes.Items.Add(strNodeVal);
         }
 

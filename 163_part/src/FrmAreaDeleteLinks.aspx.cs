@@ -143,7 +143,7 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
             {
                 DropDownList cmbArea = (DropDownList)DgItem.FindControl("ddlArea");
                 string newArea = cmbArea.SelectedValue.ToString();
-                string custId = grdCustArea.DataKeys[(((DataGridItem)DgItem).ItemIndex)].ToString();
+                string custId = grdCustArea.DataKeys[(DgItem.ItemIndex)].ToString();
                 if (custId != "" && newArea != "" && newArea != "Select New Area")
                 {
                     Session["ErrorPosition"] = "Before UpdateCustomerDetails";
@@ -163,7 +163,7 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 Session["ErrorPosition"] = "Before UpdateSupplierDetails :ddlArea1";
                 DropDownList cmbArea = (DropDownList)DgItem.FindControl("ddlArea1");
                 string newArea = cmbArea.SelectedValue.ToString();
-                string suppId = grdSuppArea.DataKeys[(((DataGridItem)DgItem).ItemIndex)].ToString();
+                string suppId = grdSuppArea.DataKeys[(DgItem.ItemIndex)].ToString();
                 areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating SupplierDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (suppId != "" && newArea != "Select New Area")
                 {
@@ -178,7 +178,7 @@ public class frmAreaDeleteLinks : System.Web.UI.Page
                 Session["ErrorPosition"] = "Before UpdateDistributorDetails :ddlArea2";
                 DropDownList cmbArea = (DropDownList)DgItem.FindControl("ddlArea2");
                 string newArea = cmbArea.SelectedValue.ToString();
-                string distId = grdDistArea.DataKeys[(((DataGridItem)DgItem).ItemIndex)].ToString();
+                string distId = grdDistArea.DataKeys[(DgItem.ItemIndex)].ToString();
                 areaTree.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], Session.SessionID, (string)Session["UserId"], "Before Updating DistributorDetails", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 if (distId != "" && newArea != "Select New Area")
                 {                    

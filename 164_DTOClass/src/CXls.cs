@@ -139,7 +139,7 @@ public class CXls
 
                             }
                             HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection";
-                            OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["connectionString"]);
+                            OCon = new OdbcConnection(ConfigurationSettings.AppSettings["connectionString"]);
                             // The adapter opens and closes OCon itself during Fill. The first
                             // column of the first returned row is taken as the order number.
                             OdbcDataAdapter OdbcDA = new OdbcDataAdapter("exec pr_ImportPlacement ?,?,?", OCon);
@@ -186,7 +186,7 @@ public class CXls
                                     // A new connection is opened and closed for each posted cell.
                                     // OCon is reassigned, so the finally block at the end only
                                     // sees the last connection.
-                                    OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["connectionString"]);
+                                    OCon = new OdbcConnection(ConfigurationSettings.AppSettings["connectionString"]);
                                     OCon.Open();
                                     OdbcCommand UpdateCmd = new OdbcCommand("exec pr_ImportPlacementDetails ?,?,?,?", OCon);
                                     UpdateCmd.Parameters.AddWithValue("@OrderNo", OrderNo);
@@ -207,7 +207,7 @@ public class CXls
                                 // catch.
                                 exp.WriteToLog("ImportPlacementExcel Function", Exp.Message);
                                 HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection Inside Catch";
-                                OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["connectionString"]);
+                                OCon = new OdbcConnection(ConfigurationSettings.AppSettings["connectionString"]);
                                 OCon.Open();
                                 HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection Inside Catch";
                                 OdbcCommand UpdateCmdR = new OdbcCommand("insert into importorderlog (userid,filename,datetime,remarks) values(?,?,?,?)", OCon);
@@ -336,7 +336,7 @@ public class CXls
                     if (SheetName != "" && ExcelClm6 != "" && ExcelClm5 != "")
                     {
                         HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection";
-                        OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["connectionString"]);
+                        OCon = new OdbcConnection(ConfigurationSettings.AppSettings["connectionString"]);
                         HttpContext.Current.Session["ErrorPosition"] = "Before Executing pr_ImportOrder Store Procedure";
                         OdbcDataAdapter OdbcDA = new OdbcDataAdapter("exec pr_ImportOrder ?,?,?,?", OCon);
                         OdbcDA.SelectCommand.Parameters.AddWithValue("@SheetName", SheetName);
@@ -388,7 +388,7 @@ public class CXls
                                 if (OfferName != "" && ExcelClm1 != "" & Convert.ToInt32(ExcelClm4) > 0 && ExcelClm5 !="")
                                 {
                                     HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection";
-                                    OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["connectionString"]);
+                                    OCon = new OdbcConnection(ConfigurationSettings.AppSettings["connectionString"]);
                                     OCon.Open();
                                     HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection";
                                     OdbcCommand UpdateCmd = new OdbcCommand("exec pr_ImportDetails ?,?,?,?,?", OCon);
@@ -407,7 +407,7 @@ public class CXls
                             {
                                 exp.WriteToLog("ImportExcel Function", Exp.Message);
                                 HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection Inside Catch";
-                                OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["connectionString"]);
+                                OCon = new OdbcConnection(ConfigurationSettings.AppSettings["connectionString"]);
                                 OCon.Open();
                                 HttpContext.Current.Session["ErrorPosition"] = "After OdbcConnection Inside Catch";
                                 OdbcCommand UpdateCmdR = new OdbcCommand("insert into importorderlog (userid,filename,datetime,remarks) values(?,?,?,?)", OCon);
@@ -466,7 +466,7 @@ public class CXls
     /// </summary>
     public string  CreatePlacementExcel(string distilleryid ,string distillery)
     {
-        OdbcConnection OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["ConnectionString"]);
+        OdbcConnection OCon = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
         try
         {
             HttpContext.Current.Session["ErrorLocation"] = "CXls Class, CreatePlacementExcel Function";
@@ -534,7 +534,7 @@ public class CXls
             ExportExcelWorkSheet.Name = distillery.Replace("&","").Replace("(", "").Replace(")", "").Replace(".", "");
             HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection";
             DataSet BrandDS = new DataSet();
-            OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["connectionString"]);
+            OCon = new OdbcConnection(ConfigurationSettings.AppSettings["connectionString"]);
             // Only the producer id is bound. The last two arguments are passed as empty string
             // literals.
             OdbcDataAdapter OdbcDA = new OdbcDataAdapter("exec pr_CreatePlacementExcel ?,'',''", OCon);
@@ -650,7 +650,7 @@ public class CXls
     {
         HttpContext.Current.Session["ErrorLocation"] = "CXls Class, CreateExcel Function";
         HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection";
-        OdbcConnection OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["ConnectionString"]);
+        OdbcConnection OCon = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
         try
         {
             OdbcCommand PathCmd = new OdbcCommand("select name from settings where id='EXCELPATH'", OCon);
@@ -669,7 +669,7 @@ public class CXls
             }
             string FileName = Path + XlsName;
             Process ExcelProcess = null;
-            OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["ConnectionString"]);
+            OCon = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             // Matching is on the area name, not its id. Only distributors with at least one entry
             // in distributoritemlink are included, ordered by user name.
             string AsmArea = "select usermaster.name,distributormaster.id from usermaster,distributormaster,distributordetails,subgroupmaster where  distributormaster.userid=usermaster.id and  distributormaster.id=distributordetails.distributorid  and distributordetails.subgroupid=subgroupmaster.id and  distributordetails.groupid='AREA' and subgroupmaster.name=? and distributormaster.id in(select distinct distributorid from distributoritemlink ) order by usermaster.name";
@@ -713,7 +713,7 @@ public class CXls
                 {
                     HttpContext.Current.Session["ErrorPosition"] = "Before OdbcConnection ForEach Dist Table";
                     DataSet BrandDS = new DataSet();
-                    OCon = new OdbcConnection((String)ConfigurationSettings.AppSettings["connectionString"]);
+                    OCon = new OdbcConnection(ConfigurationSettings.AppSettings["connectionString"]);
                     string AsmDist = "exec pr_CreateExcel ?";
                     HttpContext.Current.Session["ErrorPosition"] = "Before Executing  pr_CreateExcel Store Procedure";
                     OdbcDA = new OdbcDataAdapter(AsmDist, OCon);

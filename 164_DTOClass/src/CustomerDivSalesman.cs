@@ -148,7 +148,7 @@ public class CustomerDivSalesman
             da.SelectCommand.CommandTimeout = 0;
             da.Fill(ds);
             // On an ODBC error this is skipped and null is returned.
-            dv = new DataView((DataTable)ds.Tables[0]);
+            dv = new DataView(ds.Tables[0]);
             HttpContext.Current.Session["ErrorPosition"] = "After DataView Sorting ";
 
         }
@@ -190,7 +190,7 @@ public class CustomerDivSalesman
             da.SelectCommand.CommandTimeout = 0;
             da.Fill(dsCustomer, "CustomerDivisionItem");
             HttpContext.Current.Session["ErrorPosition"] = "After Filling DataSet For CustomerDivisionItem";
-            tblCustomer = (DataTable)dsCustomer.Tables["CustomerDivisionItem"];
+            tblCustomer = dsCustomer.Tables["CustomerDivisionItem"];
 
             // Adds blank columns the grid binds to, because the unlinked result does not contain
             // them.

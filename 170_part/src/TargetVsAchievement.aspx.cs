@@ -905,13 +905,13 @@ public partial class TargetVsAchievement : System.Web.UI.Page
             if ((iName == "FLAVOUR") || (iName == "ITEMGROUP") || (iName == "BRAND") || (iName == "ITEMTYPE") || (iName == "ITEMCLASS") || (iName == "ITEMSIZE") || (iName == "DIVISION"))
             {
                 Session["ErrorPosition"] = "Before Selecting from PITEM";
-                if ((string)Session["ItemClassificationCriteria"].ToString() == "")
+                if (Session["ItemClassificationCriteria"].ToString() == "")
                 {
                     strRestrict = "";
                 }
                 else
                 {
-                    strRestrict = " WHERE " + ((string)Session["ItemClassificationCriteria"].ToString().Replace("\"", "'")) + " ";
+                    strRestrict = " WHERE " + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'") + " ";
                 }
 
                 strQry = "SELECT DISTINCT " + iName + "ID AS ID," + iName + " AS NAME FROM PITEM " + strRestrict + " order by " + iName;

@@ -308,7 +308,7 @@ public partial class CustomerGroup : System.Web.UI.Page
         ds = brands.Search(connectionString, code, Alias, Group);
         dgCustomerGroup.DataSource = ds.Tables["subgroupmaster"];
 
-        Session["SessiondsSELECT"] = (int)ds.Tables["subgroupmaster"].Rows.Count;
+        Session["SessiondsSELECT"] = ds.Tables["subgroupmaster"].Rows.Count;
         int currecordcount = Convert.ToInt32(Session["SessiondsSELECT"]);
         int pageindex = Convert.ToInt32(Session["CustGroupPgIndex"]);
         int pagesize = Convert.ToInt32(Session["RowCount"]);

@@ -1772,7 +1772,7 @@ namespace pridaTia
                                         if (dr1["OldValue"].ToString().Trim() != dr1["NewValue"].ToString().Trim())
                                         {
                                             string[] areaList = dr1["NewValue"].ToString().Split(',');
-                                            dr[controlName] = (string)areaList[0];
+                                            dr[controlName] = areaList[0];
                                             Session["AreaListIds"] = areaList;
                                             if ((drPuser.Table.Columns.Contains("AreaId")) && (dt1.TableName.ToUpper() == "USERMASTER"))
                                             {
@@ -1782,7 +1782,7 @@ namespace pridaTia
                                                     string strQuerysgm = "Select Name,Alias from subgroupmaster where id= ?";
 
                                                     OdbcCommand cmdDS = new OdbcCommand(strQuerysgm, con);
-                                                    cmdDS.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (string)areaList[0];
+                                                    cmdDS.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = areaList[0];
                                                     DataSet dsVal = umGen.NewFillCombo("", cmdDS);
 
                                                     if (drPuser.Table.Columns.Contains("Area"))
@@ -1850,7 +1850,7 @@ namespace pridaTia
                                                     {
                                                         pwdsbHash.Append(pwdhashBytes[ii].ToString("x2"));
                                                     }
-                                                    dr["Login"] = (string)pwdsbHash.ToString();
+                                                    dr["Login"] = pwdsbHash.ToString();
                                                 }
                                             }
                                         }
@@ -2335,14 +2335,14 @@ namespace pridaTia
                             con.Open();
                             strDbsrSql = "Insert into DistributorSalesRepresentativeMaster(Id,DistributorId,UserId,IsActive,CreatedById,CreatedDateTime,EditedById,EditedDateTime) values(?, ?, ?, ?, ?, ?, ?,?)";
                             Objcmd = new OdbcCommand(strDbsrSql, con);
-                            Objcmd.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = (string)strNextId;
-                            Objcmd.Parameters.Add(new OdbcParameter("DistributorId", OdbcType.VarChar)).Value = (string)hdfid.Value;
+                            Objcmd.Parameters.Add(new OdbcParameter("Id", OdbcType.VarChar)).Value = strNextId;
+                            Objcmd.Parameters.Add(new OdbcParameter("DistributorId", OdbcType.VarChar)).Value = hdfid.Value;
                             Objcmd.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = ViewState["uID"];
-                            Objcmd.Parameters.Add(new OdbcParameter("IsActive", OdbcType.VarChar)).Value = (Boolean)true;
-                            Objcmd.Parameters.Add(new OdbcParameter("CreatedById", OdbcType.VarChar)).Value = (string)strLoginId;
-                            Objcmd.Parameters.Add(new OdbcParameter("CreatedDateTime", OdbcType.VarChar)).Value = (string)DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss");
-                            Objcmd.Parameters.Add(new OdbcParameter("EditedById", OdbcType.VarChar)).Value = (string)null;
-                            Objcmd.Parameters.Add(new OdbcParameter("EditedDateTime", OdbcType.VarChar)).Value = (string)null;
+                            Objcmd.Parameters.Add(new OdbcParameter("IsActive", OdbcType.VarChar)).Value = true;
+                            Objcmd.Parameters.Add(new OdbcParameter("CreatedById", OdbcType.VarChar)).Value = strLoginId;
+                            Objcmd.Parameters.Add(new OdbcParameter("CreatedDateTime", OdbcType.VarChar)).Value = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss");
+                            Objcmd.Parameters.Add(new OdbcParameter("EditedById", OdbcType.VarChar)).Value = null;
+                            Objcmd.Parameters.Add(new OdbcParameter("EditedDateTime", OdbcType.VarChar)).Value = null;
                             Objcmd.ExecuteNonQuery();
                             con.Close();
 

@@ -290,7 +290,7 @@ using System.Web.SessionState;
 				string WinString;
 				string Fullstr;
 
-                Fullstr = "InsertSale.aspx?BrandId=" + HttpUtility.UrlEncode(BrandId) + "&VendorId=" + HttpUtility.UrlEncode(distId) + "&BrandName=" + HttpUtility.UrlEncode(BrandName) + "&Year=" + HttpUtility.UrlEncode((string)txtYear.Text) + "&DB=DistributorPrimaryTarget&Field=DistributorId&CustName=" + HttpUtility.UrlEncode(DistName);
+                Fullstr = "InsertSale.aspx?BrandId=" + HttpUtility.UrlEncode(BrandId) + "&VendorId=" + HttpUtility.UrlEncode(distId) + "&BrandName=" + HttpUtility.UrlEncode(BrandName) + "&Year=" + HttpUtility.UrlEncode(txtYear.Text) + "&DB=DistributorPrimaryTarget&Field=DistributorId&CustName=" + HttpUtility.UrlEncode(DistName);
 
 				WinString = "<Script language=javascript>mywin=window.open('','insert','status=no,scrollbars=1,width=550,height=400,left=250,top=125');mywin.location.href='" + HttpUtility.JavaScriptStringEncode(Fullstr) + "';mywin.focus();</script>";
 				Response.Write(WinString);

@@ -210,7 +210,7 @@ public partial class SchemeDetailsBRINELIN : System.Web.UI.Page, System.Web.Sess
                             {
                                 for (int j = 0; j < tvBrand.Nodes.Count; j++)
                                 {
-                                    TreeNode n = (TreeNode)tvBrand.Nodes[j];
+                                    TreeNode n = tvBrand.Nodes[j];
                                     if (n.ChildNodes.Count > 0)
                                     {
                                         FindChildNodes(n, sArray[i].Replace("'", ""));

@@ -76,7 +76,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             string str = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
-            if ((int)conUrl.State == (int)System.Data.ConnectionState.Closed)
+            if (conUrl.State == (int)System.Data.ConnectionState.Closed)
             {
                 conUrl.Open();
             }

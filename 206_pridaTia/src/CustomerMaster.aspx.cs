@@ -582,7 +582,7 @@ namespace pridaTia
             Session["CustMasterPgCount"] = dgCustomer.PageCount;
             Session["OldDataSet"] = dgCustomer.Rows.Count;
 
-            PageCount = (int)(Convert.ToInt32(Session["CustMasterPgCount"]));
+            PageCount = Convert.ToInt32(Session["CustMasterPgCount"]);
             Oldds = Convert.ToInt32(Session["OldDataSet"]);
             Session["Pages"] = PageCount * Oldds;
         }
@@ -595,7 +595,7 @@ namespace pridaTia
             Session["CustMasterPgCount"] = dgCustomer.PageCount;
             Session["OldDataSet"] = dgCustomer.Rows.Count;
 
-            PageCount = (int)(Convert.ToInt32(Session["CustMasterPgCount"]));
+            PageCount = Convert.ToInt32(Session["CustMasterPgCount"]);
             Oldds = Convert.ToInt32(Session["OldDataSet"]);
             Session["Pages"] = PageCount * Oldds;
             exp.WriteToLog("dgCenterNav_Command", "dgCenterNav_Command");
@@ -610,7 +610,7 @@ namespace pridaTia
             Session["CustMasterPgCount"] = dgCustomer.PageCount;
             Session["OldDataSet"] = dgCustomer.Rows.Count;
 
-            PageCount = (int)(Convert.ToInt32(Session["CustMasterPgCount"]));
+            PageCount = Convert.ToInt32(Session["CustMasterPgCount"]);
             Oldds = Convert.ToInt32(Session["OldDataSet"]);
             Session["Pages"] = PageCount * Oldds;
             exp.WriteToLog("dgRightNav_Command", "dgRightNav_Command");

@@ -80,7 +80,7 @@ namespace pridaTia
                         cmd6.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = tOutletId1;
                         o1 = cmd6.ExecuteScalar();
                         if (o1 != null && o1 != System.DBNull.Value)
-                        { tUserId = (string)o1.ToString(); }
+                        { tUserId = o1.ToString(); }
                     }
                     else
                     {
@@ -696,7 +696,7 @@ namespace pridaTia
                                     cmd6.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = tRouteId;
                                     o1 = cmd6.ExecuteScalar();
                                     if (o1 != null && o1 != System.DBNull.Value)
-                                    { tRouteName = (string)o1.ToString(); }
+                                    { tRouteName = o1.ToString(); }
                                     if (dr1.Table.Columns.Contains("RouteName") && !strInsertColumnNames.Contains("RouteName"))
                                     {
                                         strInsertColumnNames += "RouteName,";
@@ -798,7 +798,7 @@ namespace pridaTia
                                     object o = cmd6.ExecuteScalar();
 
                                     if (o != null && o != System.DBNull.Value)
-                                    { tValue = (string)o.ToString(); }
+                                    { tValue = o.ToString(); }
                                     sqry = string.Empty;
                                     if (tValue == "0")
                                     {

@@ -171,7 +171,7 @@ public partial class ItemLink : System.Web.UI.Page
                     rbnType.Items[1].Text = "Linked " + lblItems.Text.Substring(0, lblItems.Text.Length - 2);
                     TextBoxWatermarkExtender1.WatermarkText = "Enter " + lblItems.Text.Substring(0, lblItems.Text.Length - 2) + " Name";
                     ds = link.FillDistributor(connectionString, "DistributorMaster", AreaId, "distributordetails", "distributorid", UserId);
-                    cmbDistributor.DataSource = (DataTable)ds.Tables["DistributorMaster"];
+                    cmbDistributor.DataSource = ds.Tables["DistributorMaster"];
                     cmbDistributor.DataTextField = "ContactPerson";
                     cmbDistributor.DataValueField = "Id";
                     cmbDistributor.DataBind();
@@ -584,7 +584,7 @@ public partial class ItemLink : System.Web.UI.Page
 
             // The match is exact and case-sensitive, so the radio list values must be "New" and
             // "Linked". Any other value binds nothing.
-            if ((string)(Convert.ToString(rbnType.SelectedValue)) == "New")
+            if (Convert.ToString(rbnType.SelectedValue) == "New")
             {
                 connectionString = ConfigurationManager.AppSettings["ConnectionString"];
                 if (cmbDistributor.SelectedIndex == 0)
@@ -668,7 +668,7 @@ public partial class ItemLink : System.Web.UI.Page
             }
             // A separate if rather than else-if; the value cannot match both, so at most one path
             // binds.
-            if ((String)(Convert.ToString(rbnType.SelectedValue)) == "Linked")
+            if (Convert.ToString(rbnType.SelectedValue) == "Linked")
             {
                 connectionString = ConfigurationManager.AppSettings["ConnectionString"];
                 if (txtItemCode.Text == "")
@@ -1036,7 +1036,7 @@ public partial class ItemLink : System.Web.UI.Page
             
             //------------------------------------------------DataGrid1----------------------------------------------------
             #region"DataGrid1"
-            if ((String)(Convert.ToString(rbnType.SelectedValue)) == "New")
+            if (Convert.ToString(rbnType.SelectedValue) == "New")
             {
                 connectionString = ConfigurationManager.AppSettings["ConnectionString"];
                 if (cmbDistributor.SelectedIndex == 0)
@@ -1136,7 +1136,7 @@ public partial class ItemLink : System.Web.UI.Page
             #endregion
             //------------------------------------------------DataGrid2----------------------------------------------------
             #region"DataGrid2"
-            if ((String)(Convert.ToString(rbnType.SelectedValue)) == "Linked")
+            if (Convert.ToString(rbnType.SelectedValue) == "Linked")
             {
                 connectionString = ConfigurationManager.AppSettings["ConnectionString"];
                 if (txtItemCode.Text == "")

@@ -35,10 +35,10 @@ namespace pridaTia
                 string str_Url = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
                 cm = new OdbcCommand(str_Url, conUrl);
                 cm.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["LoginId"];
-                cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = (string)path.Replace("/", "");
+                cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = path.Replace("/", "");
 
                 cmdUrl = new OdbcCommand("select Id from CONTROLMASTER where Url = ?", conUrl);
-                cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = (string)path.Replace("/", "");
+                cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = path.Replace("/", "");
 
                 if (cm.ExecuteScalar() == null)
                 {
@@ -403,19 +403,19 @@ namespace pridaTia
                             //This is done because in case of another user other thanadmin the area id comes empty in the distributor details
                             lblMode.Text = "Update : " + txtName.Text;
                             //For Branch
-                            ddlBranch.SelectedValue = dmGen.NewAssignToDropDown(strConn, "BRANCH", (string)Request.QueryString["id"]);
+                            ddlBranch.SelectedValue = dmGen.NewAssignToDropDown(strConn, "BRANCH", Request.QueryString["id"]);
                             dtMasterInfo.Rows.Add(new object[] { "DISTRIBUTORDETAILS", "SubGroupId", "BRANCH", "ddlBranch", this.ddlBranch.SelectedValue, "" });
 
                             //For DistributorGroup
-                            ddlDistributorGroup.SelectedValue = dmGen.NewAssignToDropDown(strConn, "DISTRIBUTORGROUP", (string)Request.QueryString["id"]);
+                            ddlDistributorGroup.SelectedValue = dmGen.NewAssignToDropDown(strConn, "DISTRIBUTORGROUP", Request.QueryString["id"]);
                             dtMasterInfo.Rows.Add(new object[] { "DISTRIBUTORDETAILS", "SubGroupId", "DISTRIBUTORGROUP", "ddlDistributorGroup", this.ddlDistributorGroup.SelectedValue, "" });
 
                             //For DistributorType
-                            ddlDistributorType.SelectedValue = dmGen.NewAssignToDropDown(strConn, "DISTRIBUTORTYPE", (string)Request.QueryString["id"]);
+                            ddlDistributorType.SelectedValue = dmGen.NewAssignToDropDown(strConn, "DISTRIBUTORTYPE", Request.QueryString["id"]);
                             dtMasterInfo.Rows.Add(new object[] { "DISTRIBUTORDETAILS", "SubGroupId", "DISTRIBUTORTYPE", "ddlDistributorType", this.ddlDistributorType.SelectedValue, "" });
 
                             //For Area
-                            Session["AreaViewId"] = dmGen.NewAssignToDropDown(strConn, "AREA", (string)Request.QueryString["id"]);
+                            Session["AreaViewId"] = dmGen.NewAssignToDropDown(strConn, "AREA", Request.QueryString["id"]);
 
                             txtAreaID.Text = (string)Session["AreaViewId"];
                             strQuery = "SELECT NAME FROM SUBGROUPMASTER WHERE ID=?";
@@ -492,10 +492,10 @@ namespace pridaTia
                             if (Request.QueryString["id"] != "")
                             {
                                 //For Branch
-                                ddlBranch.SelectedValue = dmGen.NewAssignToDropDown(strConn, "BRANCH", (string)Request.QueryString["id"]);
+                                ddlBranch.SelectedValue = dmGen.NewAssignToDropDown(strConn, "BRANCH", Request.QueryString["id"]);
 
                                 //For Area
-                                Session["AreaViewId"] = dmGen.NewAssignToDropDown(strConn, "AREA", (string)Request.QueryString["id"]);
+                                Session["AreaViewId"] = dmGen.NewAssignToDropDown(strConn, "AREA", Request.QueryString["id"]);
 
                                 txtAreaID.Text = (string)(Session["AreaViewId"]);
 

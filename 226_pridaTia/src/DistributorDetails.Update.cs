@@ -50,7 +50,7 @@ namespace pridaTia
 
                 foreach (XmlNode objItem in mapAttributes)
                 {
-                    XmlNode ReadOnly = (XmlNode)objItem;
+                    XmlNode ReadOnly = objItem;
                 }
 
                 //now, if this node has child nodes, we want to iterate through those

@@ -186,7 +186,7 @@ public partial class _DistributorProductContributionReport : System.Web.UI.Page
                     Session["ProcedureName"] = "VW_DIST_LINK_CUSTOMER";
                     string SubMenu = Session["SubMenu"].ToString();
 
-                    objGen.InsertRecentReport(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"].ToString(), ((string)Session["UserId"]), ((System.DateTime)DateTime.Now).ToString(), objGen.getPageHeading(Path.GetFileName(Request.Path), 0), 0.ToString(), ((string)Session["ProcedureName"] + "_" + SubMenu), DisplayRep, DisplayRepForRecent, "");
+                    objGen.InsertRecentReport(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"].ToString(), ((string)Session["UserId"]), DateTime.Now.ToString(), objGen.getPageHeading(Path.GetFileName(Request.Path), 0), 0.ToString(), ((string)Session["ProcedureName"] + "_" + SubMenu), DisplayRep, DisplayRepForRecent, "");
 
                     DistSelecteditem = "SET QUOTED_IDENTIFIER OFF EXEC [prDistributorProductContributionReport] ?,?,?";
                     reportParamValues.Add(strDist);
@@ -228,7 +228,7 @@ public partial class _DistributorProductContributionReport : System.Web.UI.Page
         {
             //For Excel File
             fileExtension = Convert.ToString(Session["ExcelFileExtension"]).ToLower();
-            strAttachment = ((string)(Session["UserName"] + "_DistributorProductDistributionReport_" + Convert.ToString((DateTime.Parse(DateTime.Now.ToString())).ToString("yyyyMMMddhhmmss")) + "." + fileExtension));
+            strAttachment = Session["UserName"] + "_DistributorProductDistributionReport_" + Convert.ToString((DateTime.Parse(DateTime.Now.ToString())).ToString("yyyyMMMddhhmmss")) + "." + fileExtension;
             string strexport = String.Empty;
             strexport = exp.Export_Master_Excel((string)Session["CompName"], "Distributor Product Distribution Report", "", "", (string)Session["rptCriteria"], (DataSet)Session["ds"], true, true);
            

@@ -44,7 +44,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
 
     #region Global Variables for Excel Data Fetching
 
-    private int columnNo = (int)'A';
+    private int columnNo = 'A';
 
     #endregion
 
@@ -304,7 +304,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                     int rowNo = 5;
 
                     string sColNo = "";
-                    int x = (int)'B';
+                    int x = 'B';
                     for (int i = 0; i < finalCount; i++)
                     {
                         sColNo = ((char)x).ToString() + rowNo.ToString();

@@ -240,7 +240,7 @@ public partial class SelsalixTemplateMaster : System.Web.UI.Page
         string script = string.Empty;
 
         //For Excel
-        attachment = (string)(Session["UserName"] + "_CustomerMaster_" + Convert.ToString((DateTime.Parse(DateTime.Now.ToString())).ToString("yyyyMMMddhhmmss")) + ".xls");
+        attachment = Session["UserName"] + "_CustomerMaster_" + Convert.ToString((DateTime.Parse(DateTime.Now.ToString())).ToString("yyyyMMMddhhmmss")) + ".xls";
         strPath = Server.MapPath(attachment);
         if (File.Exists(strPath))
             File.Delete(strPath);

@@ -566,7 +566,7 @@ namespace pridaTia
                                     string query = strSalesSql;
                                     foreach (OdbcParameter param in lookupCommand.Parameters)
                                     {
-                                        var param1 = param.Value == null ? (string)null : param.Value.ToString();
+                                        var param1 = param.Value == null ? null : param.Value.ToString();
                                         if (param.OdbcType == OdbcType.VarChar || param.OdbcType == OdbcType.NVarChar)
                                             param1 = "'" + (param1 == null ? "" : param1.Replace("'", "''")) + "'";
                                         else if (param.OdbcType == OdbcType.Bit)

@@ -189,7 +189,7 @@ namespace pridaTia
                             }
                         }
 
-                        ViewState["AreaIDToDelete"] = (DataTable)(dsArea.Tables[0]);
+                        ViewState["AreaIDToDelete"] = dsArea.Tables[0];
                         strValuesBeforeChanegs = "RouteAreaID='" + strMultipleAreaID + "' and Name='" + txtName.Text + "' and  Alias='" + txtAlias.Text + "'"
                             + "and  Active = '" + IsActive + "' for ID ='" + RouteID + "' ";
                         ViewState["TempUserArea"] = strMultipleAreaID;

@@ -85,7 +85,7 @@ public class CustomerSubSegment : System.Web.UI.Page
             reader.WhitespaceHandling = WhitespaceHandling.None;
             reader.XmlResolver = null;
             XmlDocument xmlRoleDoc = new XmlDocument();
-            xmlRoleDoc.Load((XmlReader)reader);
+            xmlRoleDoc.Load(reader);
             reader.Close();
             XmlNode NodeObj = xmlRoleDoc.DocumentElement;
             AddWithChildren(NodeObj, 1);
@@ -181,7 +181,7 @@ public class CustomerSubSegment : System.Web.UI.Page
 
         Group = "CUSTOMERSUBSEGMENT";
         //Filling the DataSet with data
-        grdCustomerSubSegment.DataSource = (DataSet)customerSubSegment.Search(connectionString, Name, Alias, Group);
+        grdCustomerSubSegment.DataSource = customerSubSegment.Search(connectionString, Name, Alias, Group);
         //Assigning the Current page index to zero which will display the first page
         grdCustomerSubSegment.CurrentPageIndex = 0;
         Session["CustClassPgIndex"] = 0;
@@ -206,7 +206,7 @@ public class CustomerSubSegment : System.Web.UI.Page
         }
 
         //Storing the Filtered data set into the Session for the NAV_CURRENT postback event
-        Session["ds"] = (DataSet)customerSubSegment.Search(connectionString, Name, Alias, Group);
+        Session["ds"] = customerSubSegment.Search(connectionString, Name, Alias, Group);
     }
 
         //Function for handling the the postback event for the Edit button.

@@ -159,7 +159,7 @@ public partial class EditDispatch : System.Web.UI.Page
         try
         {
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
-                                (string)Session.SessionID,
+                                Session.SessionID,
                                 (string)Session["UserId"],
                                 "Before Updating dispatchedmaster",
                                 System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
@@ -168,12 +168,12 @@ public partial class EditDispatch : System.Web.UI.Page
             strSql = "update dispatchmaster set date='" + EscapeSql(txtDate.Text) + "',remarks='" + EscapeSql(txtRemark.Text) + "' where id='" + EscapeSql(Request.QueryString["ORDERID"]) + "'";
             order.ExecuteNonQuery(strSql);
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
-                                (string)Session.SessionID,
+                                Session.SessionID,
                                 (string)Session["UserId"],
                                 "Updated dispatchedmaster",
                                 System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
-                              (string)Session.SessionID,
+                              Session.SessionID,
                               (string)Session["UserId"],
                               "Before Deleting dispatchdetails",
                               System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
@@ -181,7 +181,7 @@ public partial class EditDispatch : System.Web.UI.Page
             order.ExecuteNonQuery(strSql);
 
             auditTrail.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"],
-                              (string)Session.SessionID,
+                              Session.SessionID,
                               (string)Session["UserId"],
                               "Deleted dispatchdetails",
                               System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));

@@ -169,7 +169,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
             CriteEngine = bool.Parse(myCommand.ExecuteScalar().ToString());
             IsExcel = bool.Parse(Session["IsExcel"].ToString());
             cmd = new OdbcCommand("SELECT CONTROLID FROM FAVOURITEREPORT WHERE ID = '" + ReportId + "'", conn);
-            ControlId = (string)cmd.ExecuteScalar().ToString();
+            ControlId = cmd.ExecuteScalar().ToString();
             myCommand = new OdbcCommand("select name from settings where id='FIRSTMONTH'", cNn);
             FirstMonth = int.Parse(myCommand.ExecuteScalar().ToString());
             if (ReportId != "")
@@ -218,7 +218,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
                 }
                 cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID='IMPORTERROR'", conn);
                 cmd.CommandTimeout = 0;
-                str2 = (string)cmd.ExecuteScalar().ToString();
+                str2 = cmd.ExecuteScalar().ToString();
                 if (str2 == "0")
                 {
                     lblErrorMessage.Text = "Error Occured While Importing";
@@ -432,7 +432,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
                             dateSelect.Visible = true;
                         }
                         cmd = new OdbcCommand("SELECT CONTROLID FROM FAVOURITEREPORT WHERE ID = '" + ReportId + "'", conn);
-                        ControlId = (string)cmd.ExecuteScalar().ToString();
+                        ControlId = cmd.ExecuteScalar().ToString();
                         if (ControlId == "506.000")
                         {
                             cmbOption.Visible = false;

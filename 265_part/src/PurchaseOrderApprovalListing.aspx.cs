@@ -69,7 +69,7 @@ public partial class PurchaseOrderApprovalListing : System.Web.UI.Page
                 Session.Remove("ToDate");
             }
             string OrderStatus = (string)Session["OrderStatus"];
-            if ((int)Convert.ToInt32(OrderStatus) >= 0 && Session["OrderStatus"] != null)
+            if (Convert.ToInt32(OrderStatus) >= 0 && Session["OrderStatus"] != null)
             {
                 ddlOrderStatus.SelectedValue = OrderStatus;
                 Session.Remove("OrderStatus");

@@ -155,7 +155,7 @@ namespace pridaTia
 
                     myConnection1.Open();
                     cm = new OdbcCommand("select type from usermaster where id = ? ", myConnection1);
-                    cm.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = (string)strLoginId;
+                    cm.Parameters.Add(new OdbcParameter("id", OdbcType.VarChar)).Value = strLoginId;
                     // When the login has no usermaster row, type stays empty. fillCombo then takes
                     // the non-"0" branch, which leaves out user type 0.
                     if (cm.ExecuteScalar() != null)

@@ -128,7 +128,7 @@ public partial class frmBranch : System.Web.UI.Page
             XmlNamedNodeMap attribs = xnod.Attributes;
             for (int i = 0; i < attribs.Count; i++)
             {
-                XmlNode  attrib = (XmlNode )attribs.Item(i);
+                XmlNode  attrib = attribs.Item(i);
             }
             if (xnod.HasChildNodes ==  true )
             {
@@ -583,7 +583,7 @@ public partial class frmBranch : System.Web.UI.Page
             
             grdBranch.DataSource = ds;
 
-            Session["SessiondsSELECT"] = ((DataSet)ds).Tables["subgroupmaster"].Rows.Count;
+            Session["SessiondsSELECT"] = ds.Tables["subgroupmaster"].Rows.Count;
 
             int iRecCount = Convert.ToInt32(Session["SessiondsSELECT"]);  //total no of data in ds
             int pgIndex = Convert.ToInt32(Session["BranchCurrentPgIndex"]);

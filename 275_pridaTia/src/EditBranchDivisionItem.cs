@@ -273,8 +273,8 @@ namespace pridaTia {
                     {
                         using (OdbcCommand cmd = new OdbcCommand(query, con))
                         {
-                            cmd.Parameters.Add(new OdbcParameter("branchid", OdbcType.VarChar)).Value = (string)BranchId;
-                            cmd.Parameters.Add(new OdbcParameter("itemid", OdbcType.VarChar)).Value = (string)ItemId;
+                            cmd.Parameters.Add(new OdbcParameter("branchid", OdbcType.VarChar)).Value = BranchId;
+                            cmd.Parameters.Add(new OdbcParameter("itemid", OdbcType.VarChar)).Value = ItemId;
 
                             con.Open();
 
@@ -305,9 +305,9 @@ namespace pridaTia {
                     {
                         using (OdbcCommand cmd = new OdbcCommand(query, con))
                         {
-                            cmd.Parameters.Add(new OdbcParameter("branchid", OdbcType.VarChar)).Value = (string)BranchId;
-                            cmd.Parameters.Add(new OdbcParameter("itemid", OdbcType.VarChar)).Value = (string)ItemId;
-                            cmd.Parameters.Add(new OdbcParameter("divisionid", OdbcType.VarChar)).Value = (string)DivisionId;
+                            cmd.Parameters.Add(new OdbcParameter("branchid", OdbcType.VarChar)).Value = BranchId;
+                            cmd.Parameters.Add(new OdbcParameter("itemid", OdbcType.VarChar)).Value = ItemId;
+                            cmd.Parameters.Add(new OdbcParameter("divisionid", OdbcType.VarChar)).Value = DivisionId;
 
                             con.Open();
 
@@ -336,9 +336,9 @@ namespace pridaTia {
                     {
                         using (OdbcCommand cmd = new OdbcCommand(query, con))
                         {
-                            cmd.Parameters.Add(new OdbcParameter("branchid", OdbcType.VarChar)).Value = (string)BranchId;
-                            cmd.Parameters.Add(new OdbcParameter("Divisionid", OdbcType.VarChar)).Value = (string)ModifiedDivisionId;
-                            cmd.Parameters.Add(new OdbcParameter("ItemId", OdbcType.VarChar)).Value = (string)ItemId;
+                            cmd.Parameters.Add(new OdbcParameter("branchid", OdbcType.VarChar)).Value = BranchId;
+                            cmd.Parameters.Add(new OdbcParameter("Divisionid", OdbcType.VarChar)).Value = ModifiedDivisionId;
+                            cmd.Parameters.Add(new OdbcParameter("ItemId", OdbcType.VarChar)).Value = ItemId;
 
                             con.Open();
 
@@ -402,10 +402,10 @@ namespace pridaTia {
                         {
                             // If the division was not found, Rows[0] throws. The local catch logs
                             // the error, and that table keeps its old division values.
-                            cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][0].ToString();
-                            cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][1].ToString();
-                            cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][2].ToString();
-                            cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = (string)ItemId;
+                            cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][0].ToString();
+                            cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][1].ToString();
+                            cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][2].ToString();
+                            cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = ItemId;
 
                             con.Open();
 
@@ -435,10 +435,10 @@ namespace pridaTia {
                         {
                             using (OdbcCommand cmd = new OdbcCommand(query, con))
                             {
-                                cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][0].ToString();
-                                cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][1].ToString();
-                                cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][2].ToString();
-                                cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = (string)ItemId;
+                                cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][0].ToString();
+                                cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][1].ToString();
+                                cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][2].ToString();
+                                cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = ItemId;
 
                                 con.Open();
 
@@ -466,10 +466,10 @@ namespace pridaTia {
                     {
                         using (OdbcCommand cmd = new OdbcCommand(query, con))
                         {
-                            cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][0].ToString();
-                            cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][1].ToString();
-                            cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][2].ToString();
-                            cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = (string)ItemId;
+                            cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][0].ToString();
+                            cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][1].ToString();
+                            cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][2].ToString();
+                            cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = ItemId;
 
                             con.Open();
 
@@ -499,10 +499,10 @@ namespace pridaTia {
                         {
                             using (OdbcCommand cmd = new OdbcCommand(query, con))
                             {
-                                cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][0].ToString();
-                                cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][1].ToString();
-                                cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][2].ToString();
-                                cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = (string)ItemId;
+                                cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][0].ToString();
+                                cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][1].ToString();
+                                cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][2].ToString();
+                                cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = ItemId;
 
                                 con.Open();
 
@@ -723,10 +723,10 @@ namespace pridaTia {
                                 {
                                     using (OdbcCommand cmd = new OdbcCommand(query, con))
                                     {
-                                        cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][0].ToString();
-                                        cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][1].ToString();
-                                        cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][2].ToString();
-                                        cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = (string)itemid;
+                                        cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][0].ToString();
+                                        cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][1].ToString();
+                                        cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][2].ToString();
+                                        cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = itemid;
 
                                         con.Open();
 
@@ -758,10 +758,10 @@ namespace pridaTia {
                                     {
                                         using (OdbcCommand cmd = new OdbcCommand(query, con))
                                         {
-                                            cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][0].ToString();
-                                            cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][1].ToString();
-                                            cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][2].ToString();
-                                            cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = (string)itemid;
+                                            cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][0].ToString();
+                                            cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][1].ToString();
+                                            cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][2].ToString();
+                                            cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = itemid;
 
                                             con.Open();
 
@@ -793,10 +793,10 @@ namespace pridaTia {
                                 {
                                     using (OdbcCommand cmd = new OdbcCommand(query, con))
                                     {
-                                        cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][0].ToString();
-                                        cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][1].ToString();
-                                        cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][2].ToString();
-                                        cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = (string)itemid;
+                                        cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][0].ToString();
+                                        cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][1].ToString();
+                                        cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][2].ToString();
+                                        cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = itemid;
 
                                         con.Open();
 
@@ -823,10 +823,10 @@ namespace pridaTia {
                                     {
                                         using (OdbcCommand cmd = new OdbcCommand(query, con))
                                         {
-                                            cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][0].ToString();
-                                            cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][1].ToString();
-                                            cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = (string)dsTemp.Tables[0].Rows[0][2].ToString();
-                                            cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = (string)itemid;
+                                            cmd.Parameters.Add(new OdbcParameter("DIVISIONID", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][0].ToString();
+                                            cmd.Parameters.Add(new OdbcParameter("DIVISION", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][1].ToString();
+                                            cmd.Parameters.Add(new OdbcParameter("DIVISIONALIAS", OdbcType.VarChar)).Value = dsTemp.Tables[0].Rows[0][2].ToString();
+                                            cmd.Parameters.Add(new OdbcParameter("ITEMID", OdbcType.VarChar)).Value = itemid;
 
                                             con.Open();
 

@@ -148,7 +148,7 @@ public partial class TileMaster : System.Web.UI.Page
             foreach (System.Xml.XmlAttribute attr in attrs)
             {
 
-                System.Xml.XmlAttribute Attribute = (System.Xml.XmlAttribute)attr;
+                System.Xml.XmlAttribute Attribute = attr;
             }
 
 

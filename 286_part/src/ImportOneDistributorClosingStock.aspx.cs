@@ -831,7 +831,7 @@ public class ImportOneDistributorClosingStock : System.Web.UI.Page, IRequiresSes
                                     }
                                 }
                                 DataRow row = table.NewRow();
-                                row.ItemArray = (object[])columns;
+                                row.ItemArray = columns;
                                 table.Rows.Add(row);
                             }
                         }

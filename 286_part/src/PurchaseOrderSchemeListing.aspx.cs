@@ -155,13 +155,13 @@ public partial class PurchaseOrderSchemeListing : System.Web.UI.Page
                     {
                         schemeDistributors.CurrentPageIndex = dsi;
                         schemeDistributors.DataBind();
-                        Session["DistMasterPgIndex"] = (int)schemeDistributors.CurrentPageIndex;
+                        Session["DistMasterPgIndex"] = schemeDistributors.CurrentPageIndex;
                     }
                     else
                     {
                         schemeDistributors.CurrentPageIndex = (dsi - 1);
                         schemeDistributors.DataBind();
-                        Session["DistMasterPgIndex"] = (int)schemeDistributors.CurrentPageIndex;
+                        Session["DistMasterPgIndex"] = schemeDistributors.CurrentPageIndex;
                     }
                 }
                 else
@@ -230,7 +230,7 @@ public partial class PurchaseOrderSchemeListing : System.Web.UI.Page
         BindGrid();
         // The index, the page count and the row count of this page are saved after binding, so
         // that the next search can restore a valid page.
-        Session["DistMasterPgIndex"] = (int)schemeDistributors.CurrentPageIndex;
+        Session["DistMasterPgIndex"] = schemeDistributors.CurrentPageIndex;
         Session["DistMasterPgCount"] = schemeDistributors.PageCount;
         Session["OldDataSet"] = schemeDistributors.Items.Count;
         PageCount = Convert.ToInt32(Session["DistMasterPgCount"]);
@@ -242,7 +242,7 @@ public partial class PurchaseOrderSchemeListing : System.Web.UI.Page
     {
         schemeDistributors.CurrentPageIndex = (int)e.CommandArgument;
         BindGrid();
-        Session["DistMasterPgIndex"] = (int)schemeDistributors.CurrentPageIndex;
+        Session["DistMasterPgIndex"] = schemeDistributors.CurrentPageIndex;
         Session["DistMasterPgCount"] = schemeDistributors.PageCount;
         Session["OldDataSet"] = schemeDistributors.Items.Count;
         PageCount = Convert.ToInt32(Session["DistMasterPgCount"]);
@@ -253,7 +253,7 @@ public partial class PurchaseOrderSchemeListing : System.Web.UI.Page
     {
         schemeDistributors.CurrentPageIndex = (int)e.CommandArgument;
         BindGrid();
-        Session["DistMasterPgIndex"] = (int)schemeDistributors.CurrentPageIndex;
+        Session["DistMasterPgIndex"] = schemeDistributors.CurrentPageIndex;
         Session["DistMasterPgCount"] = schemeDistributors.PageCount;
         Session["OldDataSet"] = schemeDistributors.Items.Count;
         PageCount = Convert.ToInt32(Session["DistMasterPgCount"]);

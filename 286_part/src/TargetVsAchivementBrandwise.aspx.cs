@@ -27,7 +27,7 @@ public partial class TargetVsAchivementBrandwise : System.Web.UI.Page
     protected System.Web.UI.WebControls.Label Label1;
     protected System.Web.UI.HtmlControls.HtmlForm Form1;
 
-    OdbcConnection con = new OdbcConnection(((string)System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]));
+    OdbcConnection con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
     Export exp = new Export();
     DataSet ds = new DataSet();
    

@@ -446,7 +446,7 @@ public partial class WeeklyPlanReport :System.Web.UI.Page
                 da.Fill(ds);
                 DataTable myDatatable = ds.Tables[0];
 
-                int Colcount = ((DataTable)ds.Tables[0]).Columns.Count;              
+                int Colcount = ds.Tables[0].Columns.Count;              
 
                 string str = exp.Export_to_CSV("", "Weekl Plan Report", "For " + ddlTSE.SelectedItem.Text.ToString(), " For " + ddlMonth.SelectedItem.Text.ToString() + " " + ddlYear.SelectedItem.Text.ToString(), "", myDatatable, true, false);
                 string attachment = ddlTSE.SelectedItem.Text.ToString() + "_WeeklyPlanReport_For_" + ddlMonth.SelectedItem.Text.ToString() + "_" + ddlYear.SelectedItem.Text.ToString() + ".csv";

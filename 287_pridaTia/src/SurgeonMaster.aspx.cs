@@ -150,7 +150,7 @@ namespace pridaTia
             {
                 for (int j = 0; j < xnod.Attributes.Count; j++)
                 {
-                    XmlNode attrX = (XmlNode)xnod.Attributes[j];
+                    XmlNode attrX = xnod.Attributes[j];
                 }
                 if (xnod.HasChildNodes)
                 {

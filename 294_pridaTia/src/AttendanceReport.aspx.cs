@@ -135,7 +135,7 @@ namespace pridaTia
                     // must return one column that fits varchar(15).
                     strQuery = " Insert into #UserIdsAttendaceReport exec prGetUserChildrenOnly ? ";
                     OdbcCommand myCommand = new OdbcCommand(strQuery, conn);
-                    myCommand.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = (string)strLoginId;
+                    myCommand.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = strLoginId;
                     OdbcDataAdapter da = new OdbcDataAdapter(myCommand);
                     // A timeout of 0 waits without limit for the procedure.
                     da.SelectCommand.CommandTimeout = 0;
@@ -578,7 +578,7 @@ namespace pridaTia
                     new OdbcCommand(strQuery, conn).ExecuteNonQuery();
                     strQuery = " Insert into #UserIdsAttendaceReport exec prGetUserChildrenOnly ? ";
                     OdbcCommand myCommand = new OdbcCommand(strQuery, conn);
-                    myCommand.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = (string)strLoginId;
+                    myCommand.Parameters.Add(new OdbcParameter("?", OdbcType.VarChar)).Value = strLoginId;
                     OdbcDataAdapter da = new OdbcDataAdapter(myCommand);
                     da.SelectCommand.CommandTimeout = 0;
                     myCommand.CommandTimeout = 0;

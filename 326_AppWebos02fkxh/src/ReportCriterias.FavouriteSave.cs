@@ -582,7 +582,7 @@ public partial class ReportCriterias : System.Web.UI.Page
         DateTime CurrentDate = System.DateTime.Today;
         try
         {
-            switch ((string)key)
+            switch (key)
             {
                 case "frmn":
                     DateTime dtFrm = new DateTime(CurrentDate.Year, CurrentDate.Month, 1);

@@ -348,7 +348,7 @@ namespace ASP
                     row = newTable.NewRow();
                     for (int i = 0; i < dtHeader.Columns.Count; i++)
                     {
-                        row[i] = (string)dtHeader.Rows[z][i].ToString().Trim();
+                        row[i] = dtHeader.Rows[z][i].ToString().Trim();
                     }
                     newTable.Rows.Add(row);
 

@@ -177,7 +177,7 @@ namespace Reports.Customerlink
                 if (rowPerPage > 0)
                 {
                     dgCustomerLink.AllowPaging = true;
-                    dgCustomerLink.PageSize = (int)rowPerPage;
+                    dgCustomerLink.PageSize = rowPerPage;
                 }
                 else
                 {

@@ -1257,7 +1257,7 @@ public partial class CustomerHistory : System.Web.UI.Page
                                             {
                                                 if (!(oDS.Tables[DSet].Rows[i][j].ToString().Contains(":{")))
                                                 {
-                                                    sb.Append("<td align=left>" + oDS.Tables[DSet].Rows[i][j].ToString().ToString() + "</td>");
+                                                    sb.Append("<td align=left>" + oDS.Tables[DSet].Rows[i][j].ToString() + "</td>");
                                                 }
                                                 else
                                                 {
@@ -1266,7 +1266,7 @@ public partial class CustomerHistory : System.Web.UI.Page
                                             }
                                             else
                                             {
-                                                sb.Append("<td align=left>" + oDS.Tables[DSet].Rows[i][j].ToString().ToString() + "</td>");
+                                                sb.Append("<td align=left>" + oDS.Tables[DSet].Rows[i][j].ToString() + "</td>");
                                             }
                                         }
                                         else if(oDS.Tables[DSet].Rows[i][j].ToString().IndexOf("}") >= 0)
@@ -1275,7 +1275,7 @@ public partial class CustomerHistory : System.Web.UI.Page
                                         }
                                         else if(oDS.Tables[DSet].Rows[i][0].ToString() != "BLANK")
                                         {
-                                            sb.Append("<td align=left>" + oDS.Tables[DSet].Rows[i][j].ToString().ToString() + "</td>");
+                                            sb.Append("<td align=left>" + oDS.Tables[DSet].Rows[i][j].ToString() + "</td>");
                                         }
                                     }
                                 }

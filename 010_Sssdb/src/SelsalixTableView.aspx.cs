@@ -1058,7 +1058,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
                                             {
                                                 if (!oDS.Tables[iCurrentTable].Rows[iRow][iColumn].ToString().Contains(":{"))
                                                 {
-                                                    strbExcel.Append("<td align=left>" + oDS.Tables[iCurrentTable].Rows[iRow][iColumn].ToString().ToString() + "</td>");
+                                                    strbExcel.Append("<td align=left>" + oDS.Tables[iCurrentTable].Rows[iRow][iColumn].ToString() + "</td>");
                                                 }
                                                 else
                                                 {
@@ -1067,7 +1067,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
                                             }
                                             else
                                             {
-                                                strbExcel.Append("<td align=left>" + oDS.Tables[iCurrentTable].Rows[iRow][iColumn].ToString().ToString() + "</td>");
+                                                strbExcel.Append("<td align=left>" + oDS.Tables[iCurrentTable].Rows[iRow][iColumn].ToString() + "</td>");
                                             }
                                         }
                                         else if (oDS.Tables[iCurrentTable].Rows[iRow][iColumn].ToString().StartsWith("}"))
@@ -1076,7 +1076,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            strbExcel.Append("<td align=left>" + oDS.Tables[iCurrentTable].Rows[iRow][iColumn].ToString().ToString() + "</td>");
+                                            strbExcel.Append("<td align=left>" + oDS.Tables[iCurrentTable].Rows[iRow][iColumn].ToString() + "</td>");
                                         }
                                     }
                                 }

@@ -323,7 +323,7 @@ public partial class YTDAvailability : System.Web.UI.Page
                                                     }
                                                     else
                                                     {
-                                                        dispStr.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString().ToString()) + "</td>");
+                                                        dispStr.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString()) + "</td>");
                                                     }
 
                                                 }
@@ -333,7 +333,7 @@ public partial class YTDAvailability : System.Web.UI.Page
                                                 }
                                                 else
                                                 {
-                                                    dispStr.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString().ToString()) + "</td>");
+                                                    dispStr.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iCntTbl].Rows[j][i].ToString()) + "</td>");
                                                 }
                                             }
                                         }

@@ -469,7 +469,7 @@ public partial class TargetVsAchivementSalesmanWise : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=left>" + oDS.Tables[k].Rows[i][j].ToString().ToString() + "</td>");
+                                            sb.Append("<td align=left>" + oDS.Tables[k].Rows[i][j].ToString() + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[k].Rows[i][j].ToString().IndexOf("}") >= 0)
@@ -478,7 +478,7 @@ public partial class TargetVsAchivementSalesmanWise : System.Web.UI.Page
                                     }
                                     else
                                     {
-                                        sb.Append("<td align=left>" + oDS.Tables[k].Rows[i][j].ToString().ToString() + "</td>");
+                                        sb.Append("<td align=left>" + oDS.Tables[k].Rows[i][j].ToString() + "</td>");
                                     }
                                 }
                             }

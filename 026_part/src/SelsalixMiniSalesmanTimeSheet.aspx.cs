@@ -542,7 +542,7 @@ public partial class SelsalixMiniSalesmanTimeSheet : System.Web.UI.Page
                                                     }
                                                     else
                                                     {
-                                                        sb.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                                        sb.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                                     }
                                                 }
                                                 else
@@ -553,7 +553,7 @@ public partial class SelsalixMiniSalesmanTimeSheet : System.Web.UI.Page
                                                 }
                                                 else
                                                 {
-                                                    sb.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                                    sb.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                                 }
                                             }
                                             }

@@ -841,7 +841,7 @@ namespace pridaTia {
 
                                                         if (!oDS.Tables[tbl].Rows[dSetRowCnt][dsetColCnt].ToString().Contains(":{"))
                                                         {
-                                                            sBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbl].Rows[dSetRowCnt][dsetColCnt].ToString().ToString()) + "</td>");
+                                                            sBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbl].Rows[dSetRowCnt][dsetColCnt].ToString()) + "</td>");
                                                         }
                                                         else
                                                         {
@@ -850,7 +850,7 @@ namespace pridaTia {
                                                     }
                                                     else
                                                     {
-                                                        sBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbl].Rows[dSetRowCnt][dsetColCnt].ToString().ToString()) + "</td>");
+                                                        sBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbl].Rows[dSetRowCnt][dsetColCnt].ToString()) + "</td>");
                                                     }
                                                 }
                                                 else
@@ -861,7 +861,7 @@ namespace pridaTia {
                                                     }
                                                     else
                                                     {
-                                                        sBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbl].Rows[dSetRowCnt][dsetColCnt].ToString().ToString()) + "</td>");
+                                                        sBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbl].Rows[dSetRowCnt][dsetColCnt].ToString()) + "</td>");
                                                     }
                                                 }
                                             }

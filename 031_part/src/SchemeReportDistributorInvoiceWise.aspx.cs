@@ -1575,7 +1575,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                                 {
                                     if (isColumnHeader == true)
                                     {
-                                        oStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[iRow][iCol].ToString().ToString() + "</td>");                                       
+                                        oStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[iRow][iCol].ToString() + "</td>");                                       
                                     }
                                 }
                             }
@@ -1858,7 +1858,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                                                     {
                                                         if (!oDS.Tables[j].Rows[iRow][iCol].ToString().Contains(":{"))
                                                         {
-                                                            oStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                                            oStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[iRow][iCol].ToString() + "</td>");
                                                         }
                                                         else
                                                         {
@@ -1867,7 +1867,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                                                     }
                                                     else
                                                     {
-                                                        oStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                                        oStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[iRow][iCol].ToString() + "</td>");
                                                     }
 
                                                 }
@@ -1877,7 +1877,7 @@ public partial class SchemeReportDistributorInvoiceWise : System.Web.UI.Page
                                                 }
                                                 else
                                                 {
-                                                    oStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                                    oStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[iRow][iCol].ToString() + "</td>");
                                                 }
                                             }
                                         }

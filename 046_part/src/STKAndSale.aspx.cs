@@ -329,7 +329,7 @@ public partial class STKAndSale : System.Web.UI.Page
                                 }
                                 else
                                 {
-                                    excelString.Append("<td align=left>" + oDS.Tables[j].Rows[x][i].ToString().ToString() + "</td>");
+                                    excelString.Append("<td align=left>" + oDS.Tables[j].Rows[x][i].ToString() + "</td>");
                                 }
                             }
                             else if (oDS.Tables[j].Rows[x][i].ToString().IndexOf("}") >= 0)
@@ -339,7 +339,7 @@ public partial class STKAndSale : System.Web.UI.Page
                             else
                             {
 
-                                excelString.Append("<td align=left>" + oDS.Tables[j].Rows[x][i].ToString().ToString() + "</td>");
+                                excelString.Append("<td align=left>" + oDS.Tables[j].Rows[x][i].ToString() + "</td>");
                             }
                         }
 

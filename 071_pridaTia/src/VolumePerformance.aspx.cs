@@ -757,7 +757,7 @@ namespace pridaTia
                                                 {
                                                     if (oDS.Tables[i].Rows[r][c].ToString().Contains(":{") == false)
                                                     {
-                                                        strBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[r][c].ToString().ToString()) + "</td>");
+                                                        strBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[r][c].ToString()) + "</td>");
                                                     }
                                                     else
                                                     {
@@ -766,7 +766,7 @@ namespace pridaTia
                                                 }
                                                 else
                                                 {
-                                                    strBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[r][c].ToString().ToString()) + "</td>");
+                                                    strBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[r][c].ToString()) + "</td>");
                                                 }
                                             }
                                             else if (oDS.Tables[i].Rows[r][c].ToString().IndexOf("}") >= 0)
@@ -799,7 +799,7 @@ namespace pridaTia
                                                 {
                                                     if (c > 0 && intRowSpanCount > 1)
                                                     {
-                                                        strBuilder.Append("<td align=left rowspan= \"" + intRowSpanCount + "\" >" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[r][c].ToString().ToString()) + "</td>");
+                                                        strBuilder.Append("<td align=left rowspan= \"" + intRowSpanCount + "\" >" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[r][c].ToString()) + "</td>");
                                                         // Both counters go back to 1 after a spanned cell is
                                                         // written, so the next merge starts its count fresh.
                                                         intRowSpanCount = 1;
@@ -807,7 +807,7 @@ namespace pridaTia
                                                     }
                                                     else
                                                     {
-                                                        strBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[r][c].ToString().ToString()) + "</td>");
+                                                        strBuilder.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[r][c].ToString()) + "</td>");
                                                     }
                                                 }
                                             }

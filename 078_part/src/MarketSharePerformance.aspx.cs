@@ -440,7 +440,7 @@ public class MarketSharePerformance : System.Web.UI.Page
 
                                             }
                                             else
-                                                sb.Append("<td align=left>" + oDS.Tables[z].Rows[i][j].ToString().ToString() + "</td>");
+                                                sb.Append("<td align=left>" + oDS.Tables[z].Rows[i][j].ToString() + "</td>");
                                         }
                                         else
                                         {
@@ -464,12 +464,12 @@ public class MarketSharePerformance : System.Web.UI.Page
                                                 {
                                                     if (j > 0 && counter > 1)
                                                     {
-                                                        sb.Append("<td align=left rowspan= \"" + counter + "\" >" + oDS.Tables[z].Rows[i][j].ToString().ToString() + "</td>");
+                                                        sb.Append("<td align=left rowspan= \"" + counter + "\" >" + oDS.Tables[z].Rows[i][j].ToString() + "</td>");
                                                         counter = 1;
                                                         rowOffset = 1;
                                                     }
                                                     else
-                                                        sb.Append("<td align=left>" + oDS.Tables[z].Rows[i][j].ToString().ToString() + "</td>");
+                                                        sb.Append("<td align=left>" + oDS.Tables[z].Rows[i][j].ToString() + "</td>");
                                                 }
                                             }
                                         }

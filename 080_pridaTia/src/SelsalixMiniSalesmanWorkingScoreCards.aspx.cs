@@ -848,7 +848,7 @@ namespace pridaTia
                                                         }
                                                         else
                                                         {
-                                                            sb.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                                            sb.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                                         }
                                                     }
                                                     else if (oDS.Tables[i].Rows[j][k].ToString().StartsWith("}"))
@@ -857,7 +857,7 @@ namespace pridaTia
                                                     }
                                                     else
                                                     {
-                                                        sb.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                                        sb.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                                     }
 
                                                 }

@@ -455,7 +455,7 @@ public class WallBayReport : System.Web.UI.Page
                                             {
                                                 if (!oDS.Tables[iTable].Rows[iRecord][iCol].ToString().Contains(":{"))
                                                 {
-                                                    oStringBuilder.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRecord][iCol].ToString().ToString() + "</td>");
+                                                    oStringBuilder.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRecord][iCol].ToString() + "</td>");
                                                 }
                                                 else
                                                 {
@@ -464,7 +464,7 @@ public class WallBayReport : System.Web.UI.Page
                                             }
                                             else
                                             {
-                                                oStringBuilder.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRecord][iCol].ToString().ToString() + "</td>");
+                                                oStringBuilder.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRecord][iCol].ToString() + "</td>");
                                             }
                                         }
                                         else if (oDS.Tables[iTable].Rows[iRecord][iCol].ToString().IndexOf("}") >= 0)
@@ -505,13 +505,13 @@ public class WallBayReport : System.Web.UI.Page
                                             }
                                             else if (iCol > 0 && dspan > 1)
                                             {
-                                                oStringBuilder.Append("<td align=left rowspan= \"" + dspan + "\" >" + oDS.Tables[iTable].Rows[iRecord][iCol].ToString().ToString() + "</td>");
+                                                oStringBuilder.Append("<td align=left rowspan= \"" + dspan + "\" >" + oDS.Tables[iTable].Rows[iRecord][iCol].ToString() + "</td>");
                                                 dspan = 1;
                                                 rspan = 1;
                                             }
                                             else
                                             {
-                                                oStringBuilder.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRecord][iCol].ToString().ToString() + "</td>");
+                                                oStringBuilder.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRecord][iCol].ToString() + "</td>");
                                             }
                                             if (rspan > 1 && iRecord < oDS.Tables[iTable].Rows.Count - 1 && iCol > 0)
                                             {

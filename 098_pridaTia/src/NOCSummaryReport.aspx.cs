@@ -1342,7 +1342,7 @@ namespace pridaTia
                                                     }
                                                     else
                                                     {
-                                                        sb.Append("<td align=left>" + oDS.Tables[p].Rows[k][i].ToString().ToString() + "</td>");
+                                                        sb.Append("<td align=left>" + oDS.Tables[p].Rows[k][i].ToString() + "</td>");
                                                     }
                                                 }
                                                 else if (oDS.Tables[p].Rows[k][i].ToString().StartsWith("}"))
@@ -1353,7 +1353,7 @@ namespace pridaTia
                                                 }
                                                 else
                                                 {
-                                                    sb.Append("<td align=left>" + oDS.Tables[p].Rows[k][i].ToString().ToString() + "</td>");
+                                                    sb.Append("<td align=left>" + oDS.Tables[p].Rows[k][i].ToString() + "</td>");
                                                 }
                                             }
                                         }

@@ -1515,7 +1515,7 @@ namespace pridaTia
                                                     }
                                                     else
                                                     {
-                                                        sb.Append("<td align=left>" + oDS.Tables[j].Rows[x][y].ToString().ToString() + "</td>");
+                                                        sb.Append("<td align=left>" + oDS.Tables[j].Rows[x][y].ToString() + "</td>");
                                                     }
                                                 }
                                                 else if (oDS.Tables[j].Rows[x][y].ToString().StartsWith("}"))
@@ -1524,7 +1524,7 @@ namespace pridaTia
                                                 }
                                                 else
                                                 {
-                                                    sb.Append("<td align=left>" + oDS.Tables[j].Rows[x][y].ToString().ToString() + "</td>");
+                                                    sb.Append("<td align=left>" + oDS.Tables[j].Rows[x][y].ToString() + "</td>");
                                                 }
                                             }
                                         }

@@ -1277,7 +1277,7 @@ namespace pridaTia
                                                         {
                                                             if (!ds.Tables[tblIndex].Rows[i][j].ToString().Contains(":{"))
                                                             {
-                                                                ex.Append("<td align=left>" + ds.Tables[tblIndex].Rows[i][j].ToString().ToString() + "</td>");
+                                                                ex.Append("<td align=left>" + ds.Tables[tblIndex].Rows[i][j].ToString() + "</td>");
                                                             }
                                                             else
                                                             {
@@ -1286,7 +1286,7 @@ namespace pridaTia
                                                         }
                                                         else
                                                         {
-                                                            ex.Append("<td align=left>" + ds.Tables[tblIndex].Rows[i][j].ToString().ToString() + "</td>");
+                                                            ex.Append("<td align=left>" + ds.Tables[tblIndex].Rows[i][j].ToString() + "</td>");
                                                         }
 
                                                     }

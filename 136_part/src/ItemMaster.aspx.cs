@@ -1167,7 +1167,7 @@ public class ItemMaster : System.Web.UI.Page
                                             }
                                             else
                                             {
-                                                objBuilder.Append("<td align=left>" + oDS.Tables[k].Rows[i][j].ToString().ToString() + "</td>");
+                                                objBuilder.Append("<td align=left>" + oDS.Tables[k].Rows[i][j].ToString() + "</td>");
                                             }
                                         }
                                         else if (oDS.Tables[k].Rows[i][j].ToString().StartsWith("}"))
@@ -1176,7 +1176,7 @@ public class ItemMaster : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            objBuilder.Append("<td align=left>" + oDS.Tables[k].Rows[i][j].ToString().ToString() + "</td>");
+                                            objBuilder.Append("<td align=left>" + oDS.Tables[k].Rows[i][j].ToString() + "</td>");
                                         }
                                     }//EOF if for isColumnHeader
                                 }//EOF if for isSrno

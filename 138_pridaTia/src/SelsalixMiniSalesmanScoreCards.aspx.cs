@@ -898,7 +898,7 @@ namespace pridaTia
                                                         }
                                                         else
                                                         {
-                                                            sb.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString().ToString() + "</td>");
+                                                            sb.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString() + "</td>");
                                                         }
                                                     }
                                                     else if (oDS.Tables[j].Rows[i][k].ToString().StartsWith("}"))
@@ -907,7 +907,7 @@ namespace pridaTia
                                                     }
                                                     else
                                                     {
-                                                        sb.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString().ToString() + "</td>");
+                                                        sb.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString() + "</td>");
                                                     }
                                                 }
 

@@ -1540,7 +1540,7 @@ namespace pridaTia
                                                 {
                                                     if (!oDS.Tables[j].Rows[i][k].ToString().Contains(":{"))
                                                     {
-                                                        loStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString().ToString() + "</td>");
+                                                        loStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString() + "</td>");
                                                     }
                                                     else
                                                     {
@@ -1549,7 +1549,7 @@ namespace pridaTia
                                                 }
                                                 else
                                                 {
-                                                    loStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString().ToString() + "</td>");
+                                                    loStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString() + "</td>");
                                                 }
                                             }
                                             else if (oDS.Tables[j].Rows[i][k].ToString().IndexOf("}") >= 0)
@@ -1558,7 +1558,7 @@ namespace pridaTia
                                             }
                                             else
                                             {
-                                                loStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString().ToString() + "</td>");
+                                                loStringBuilder.Append("<td align=left>" + oDS.Tables[j].Rows[i][k].ToString() + "</td>");
                                             }
                                         }
                                     }

@@ -169,7 +169,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (txt != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             txt.Text = value;
@@ -193,7 +193,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (ddl != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             ddl.SelectedItem.Text = value;
@@ -216,7 +216,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (lbox != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             string[] entries = value.Split(',');
@@ -246,7 +246,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (chk != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             chk.Checked = Convert.ToBoolean(value);
@@ -269,7 +269,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (chkBoxList != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             string[] entries = value.Split(',');
@@ -300,7 +300,7 @@ public partial class EditTracker : System.Web.UI.Page
                                                     if (rdoBoxList != null)
                                                     {
                                                         
-                                                            string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                            string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             rdoBoxList.SelectedValue = value;
@@ -324,7 +324,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (label != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             label.Text = value;
@@ -346,7 +346,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (file != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             if (value != "")
@@ -373,7 +373,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (txt != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             txt.Text = value;
@@ -395,7 +395,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                                     if (txt != null)
                                                     {
-                                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                                         if (!string.IsNullOrEmpty(value))
                                                         {
                                                             txt.Text = value;
@@ -422,7 +422,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                     if (ddl != null)
                                     {
-                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                         if (!string.IsNullOrEmpty(value))
                                         {
                                             ddl.SelectedValue = value;
@@ -443,7 +443,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                     if (lbox != null)
                                     {
-                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                         if (!string.IsNullOrEmpty(value))
                                         {
                                             string[] entries = value.Split(',');
@@ -471,7 +471,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                 if (txt != null)
                                 {
-                                    string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                    string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                     if (!string.IsNullOrEmpty(value))
                                     {
                                         txt.Text = value;
@@ -682,7 +682,7 @@ public partial class EditTracker : System.Web.UI.Page
                                         ddl.DataValueField = "VALUE";
                                         ddl.DataBind();
 
-                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                         if (!string.IsNullOrEmpty(value))
                                         {
                                             ddl.SelectedValue = value;
@@ -718,7 +718,7 @@ public partial class EditTracker : System.Web.UI.Page
                                         lbox.DataValueField = "VALUE";
                                         lbox.DataBind();
 
-                                        string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                        string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                         if (!string.IsNullOrEmpty(value))
                                         {
                                             string[] entries = value.Split(',');
@@ -746,7 +746,7 @@ public partial class EditTracker : System.Web.UI.Page
 
                                 if (txt != null)
                                 {
-                                    string value = Convert.ToString(dsValues.Tables[0].Rows[0][columnName].ToString());
+                                    string value = dsValues.Tables[0].Rows[0][columnName].ToString();
                                     if (!string.IsNullOrEmpty(value))
                                     {
                                         txt.Text = value;

@@ -1785,7 +1785,7 @@ namespace pridaTia
                                             }
                                             else
                                             {
-                                                sb.Append("<td align=left>" + oDS.Tables[u].Rows[i][j].ToString().ToString() + "</td>");
+                                                sb.Append("<td align=left>" + oDS.Tables[u].Rows[i][j].ToString() + "</td>");
                                             }
                                         }
                                     }

@@ -510,12 +510,12 @@ public partial class SalesDumpComparison : System.Web.UI.Page
                                         if (oDS.Tables[i].Rows[j][k].ToString().IndexOf(":") != 14 && oDS.Tables[i].Rows[j][k].ToString().IndexOf(":") != 15)
                                         {
                                             if (!(oDS.Tables[i].Rows[j][k].ToString().Contains(":{")))
-                                                _str.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                                _str.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                             else
                                                 _str.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().Substring(oDS.Tables[i].Rows[j][k].ToString().IndexOf(":") + 1) + "</td>");
                                         }
                                         else
-                                            _str.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                            _str.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                     }
                                     else if (oDS.Tables[i].Rows[j][k].ToString().IndexOf("}") >= 0)
                                     {
@@ -523,7 +523,7 @@ public partial class SalesDumpComparison : System.Web.UI.Page
                                     }
                                     else
                                     {
-                                         _str.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                         _str.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                     }
                                 }
                               

@@ -300,13 +300,13 @@ public partial class Export
                                             // everything up to and including the first colon.
                                             if (oDS.Tables[p].Rows[i][j].ToString().IndexOf(":") == 14 || oDS.Tables[p].Rows[i][j].ToString().IndexOf(":") == 15)
                                             {
-                                                HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                                HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                             }
                                             else
                                             {
                                                 if (!oDS.Tables[p].Rows[i][j].ToString().Contains(":{"))
                                                 {
-                                                    HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                                    HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                                 }
                                                 else
                                                 {
@@ -320,25 +320,25 @@ public partial class Export
                                             // "{x}ABC" is shown as "ABC".
                                             HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString().Substring(oDS.Tables[p].Rows[i][j].ToString().IndexOf("}") + 1) + "</td>");
                                         }
-                                        else if (oDS.Tables[p].Rows[i][j].ToString().ToString().Contains("Same"))
+                                        else if (oDS.Tables[p].Rows[i][j].ToString().Contains("Same"))
                                         {
                                             // The change flags are coloured in this order: "Same"
                                             // yellow, "-Change" red, "+Change" green. A value
                                             // containing both "Same" and a change marker gets
                                             // yellow, because "Same" is tested first.
-                                            HTMLStr.Append("<td align=left style=\"background-color:#FFF202\">" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                            HTMLStr.Append("<td align=left style=\"background-color:#FFF202\">" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                         }
-                                        else if (oDS.Tables[p].Rows[i][j].ToString().ToString().Contains("-Change"))
+                                        else if (oDS.Tables[p].Rows[i][j].ToString().Contains("-Change"))
                                         {
-                                            HTMLStr.Append("<td align=left style=\"background-color:#FA0000\">" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                            HTMLStr.Append("<td align=left style=\"background-color:#FA0000\">" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                         }
-                                        else if (oDS.Tables[p].Rows[i][j].ToString().ToString().Contains("+Change"))
+                                        else if (oDS.Tables[p].Rows[i][j].ToString().Contains("+Change"))
                                         {
-                                            HTMLStr.Append("<td align=left style=\"background-color:#049800\">" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                            HTMLStr.Append("<td align=left style=\"background-color:#049800\">" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                         }
                                         else
                                         {
-                                          HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                          HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                         }
                                     }
                                 }
@@ -652,13 +652,13 @@ public partial class Export
                                             // everything up to and including the first colon.
                                             if (oDS.Tables[p].Rows[i][j].ToString().IndexOf(":") == 14 || oDS.Tables[p].Rows[i][j].ToString().IndexOf(":") == 15)
                                             {
-                                                HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                                HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                             }
                                             else
                                             {
                                                 if (!oDS.Tables[p].Rows[i][j].ToString().Contains(":{"))
                                                 {
-                                                    HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                                    HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                                 }
                                                 else
                                                 {
@@ -674,7 +674,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString().ToString() + "</td>");
+                                            HTMLStr.Append("<td align=left>" + oDS.Tables[p].Rows[i][j].ToString() + "</td>");
                                         }
                                     }
                                 }

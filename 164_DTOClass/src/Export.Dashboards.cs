@@ -225,7 +225,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                            sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString() + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[iTable].Rows[iRow][iCol].ToString().IndexOf("}") >= 0)
@@ -236,7 +236,7 @@ public partial class Export
                                     }
                                     else
                                     {
-                                        sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                        sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString() + "</td>");
                                     }
                                 }
                             }
@@ -414,7 +414,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                            sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString() + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[iTable].Rows[iRow][iCol].ToString().IndexOf("}") >= 0)
@@ -423,7 +423,7 @@ public partial class Export
                                     }
                                     else
                                     {
-                                        sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                        sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString() + "</td>");
                                     }
                                 }
                             }
@@ -799,7 +799,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                            sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString() + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[iTable].Rows[iRow][iCol].ToString().IndexOf("}") >= 0)
@@ -808,7 +808,7 @@ public partial class Export
                                     }
                                     else
                                     {
-                                        sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString().ToString() + "</td>");
+                                        sb_xls.Append("<td align=left>" + oDS.Tables[iTable].Rows[iRow][iCol].ToString() + "</td>");
                                     }
                                 }
                             }

@@ -347,12 +347,12 @@ public partial class Export
                                                 }
                                                 else
                                                 {
-                                                    strRpt.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[k][m].ToString().ToString()) + "</td>");
+                                                    strRpt.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[k][m].ToString()) + "</td>");
                                                 }
                                             }
                                             else
                                             {
-                                                strRpt.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[k][m].ToString().ToString()) + "</td>");
+                                                strRpt.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[i].Rows[k][m].ToString()) + "</td>");
                                             }
                                         }
                                     }

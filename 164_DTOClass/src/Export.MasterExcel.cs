@@ -177,7 +177,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString().ToString()) + "</td>");
+                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString()) + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[n].Rows[i][j].ToString().IndexOf("}") >= 0)
@@ -188,7 +188,7 @@ public partial class Export
                                     }
                                     else
                                     {
-                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString().ToString()) + "</td>");
+                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString()) + "</td>");
                                     }
                                 }
                             }
@@ -357,7 +357,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString().ToString()) + "</td>");
+                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString()) + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[n].Rows[i][j].ToString().IndexOf("}") >= 0)
@@ -366,7 +366,7 @@ public partial class Export
                                     }
                                     else
                                     {
-                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString().ToString()) + "</td>");
+                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString()) + "</td>");
                                     }
                                 }
                             }
@@ -647,7 +647,7 @@ public partial class Export
                                                     {
                                                         if (!oDS.Tables[n].Rows[i][j].ToString().Contains(":{"))
                                                         {
-                                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString().ToString()) + "</td>");
+                                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString()) + "</td>");
                                                         }
                                                         else
                                                         {
@@ -656,7 +656,7 @@ public partial class Export
                                                     }
                                                 else
                                                 {
-                                                      sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString().ToString()) + "</td>");
+                                                      sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString()) + "</td>");
                                                   }
 											}
 											else if (oDS.Tables[n].Rows[i][j].ToString().StartsWith("}"))
@@ -665,7 +665,7 @@ public partial class Export
 											}
 											else
 											{
-                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString().ToString()) + "</td>");
+                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[n].Rows[i][j].ToString()) + "</td>");
 											}
 										}
 									}

@@ -363,7 +363,7 @@ public partial class Export
                                             {
                                                 if (!oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().Contains(":{"))
                                                 {
-                                                    stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                                    stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                                 }
                                                 else
                                                 {
@@ -373,7 +373,7 @@ public partial class Export
                                             }
                                             else
                                             {
-                                                stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                                stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                             }
                                         }
                                         else if (oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().IndexOf("}") >= 0)
@@ -384,7 +384,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                            stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                         }
                                     }
                                 }
@@ -669,7 +669,7 @@ public partial class Export
                                             {
                                                 if (!oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().Contains(":{"))
                                                 {
-                                                    stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                                    stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                                 }
                                                 else
                                                 {
@@ -679,7 +679,7 @@ public partial class Export
                                             }
                                             else
                                             {
-                                                stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                                stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                             }
                                         }
                                         else if (oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().IndexOf("}") >= 0)
@@ -688,7 +688,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                            stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                         }
                                     }
                                 }
@@ -934,7 +934,7 @@ public partial class Export
                                             {
                                                 if (!oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().Contains(":{"))
                                                 {
-                                                    stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                                    stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                                 }
                                                 else
                                                 {
@@ -944,7 +944,7 @@ public partial class Export
                                             }
                                             else
                                             {
-                                                stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                                stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                             }
                                         }
                                         else if (oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().IndexOf("}") >= 0)
@@ -953,7 +953,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString().ToString()) + "</td>");
+                                            stringWrite.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[TableCount].Rows[RowCount][ColumnCount].ToString()) + "</td>");
                                         }
                                     }
                                 }

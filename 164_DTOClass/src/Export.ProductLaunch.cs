@@ -199,11 +199,11 @@ public partial class Export
                             // row's trg.
                             if (selReportId == 1)
                             {
-                                trg = oDS.Tables[Tbl].Rows[Row][2].ToString().ToString();
+                                trg = oDS.Tables[Tbl].Rows[Row][2].ToString();
                             }
                             else if (selReportId == 2 || selReportId == 3)
                             {
-                                trg = oDS.Tables[Tbl].Rows[Row][1].ToString().ToString();
+                                trg = oDS.Tables[Tbl].Rows[Row][1].ToString();
                             }
                             //--Reportable SrNo;
                             if (isSrno)
@@ -290,11 +290,11 @@ public partial class Export
                                                     sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Tbl].Rows[Row][Col].ToString().Substring(oDS.Tables[Tbl].Rows[Row][Col].ToString().IndexOf(":") + 1)) + "</td>");
                                                 }
                                                 else {
-                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Tbl].Rows[Row][Col].ToString().ToString()) + "</td>");
+                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Tbl].Rows[Row][Col].ToString()) + "</td>");
                                                 }
                                             }
                                             else {
-                                                sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Tbl].Rows[Row][Col].ToString().ToString()) + "</td>");
+                                                sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[Tbl].Rows[Row][Col].ToString()) + "</td>");
                                             }
                                         }
                                     }

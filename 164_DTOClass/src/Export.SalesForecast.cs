@@ -273,7 +273,7 @@ public partial class Export
                                             {
                                                 if (!(oDS.Tables[icount].Rows[j][k].ToString().Contains(":{")))
                                                 {
-                                                    oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString().ToString() + "</td>");
+                                                    oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString() + "</td>");
                                                 }
                                                 else
                                                 {
@@ -282,7 +282,7 @@ public partial class Export
                                             }
                                             else
                                             {
-                                                oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString().ToString() + "</td>");
+                                                oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString() + "</td>");
                                             }
                                         }
                                         else if (oDS.Tables[icount].Rows[j][k].ToString().IndexOf("}") >= 0)
@@ -293,7 +293,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString().ToString() + "</td>");
+                                            oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString() + "</td>");
                                         }
                                     }
                                 }
@@ -487,7 +487,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString().ToString() + "</td>");
+                                            oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString() + "</td>");
                                         }
 
                                     }
@@ -498,7 +498,7 @@ public partial class Export
                                     }
                                     else
                                     {
-                                        oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString().ToString() + "</td>");
+                                        oStringBuilder.Append("<td align=left>" + oDS.Tables[icount].Rows[j][k].ToString() + "</td>");
                                     }
                                 }
                             }

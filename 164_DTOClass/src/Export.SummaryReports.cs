@@ -232,7 +232,7 @@ public partial class Export
                                         }
                                         else
                                         {
-                                            objstringBuilder.Append("<td align=center style=" + excelTD.ToString() + ">" + oDS.Tables[x].Rows[r][c].ToString().ToString() + "</td>");
+                                            objstringBuilder.Append("<td align=center style=" + excelTD.ToString() + ">" + oDS.Tables[x].Rows[r][c].ToString() + "</td>");
                                         }
                                     }
                                     else if ((oDS.Tables[x].Rows[r][c].ToString().IndexOf("ZZZZZ_") >= 0))
@@ -243,16 +243,16 @@ public partial class Export
                                         // columns 70px, matching the header cells.
                                         if (c == 1)
                                         {
-                                            objstringBuilder.Append("<td align=left width= \"200px\">" + oDS.Tables[x].Rows[r][c].ToString().ToString() + "</td>");
+                                            objstringBuilder.Append("<td align=left width= \"200px\">" + oDS.Tables[x].Rows[r][c].ToString() + "</td>");
                                         }
                                         else
                                         {
-                                            objstringBuilder.Append("<td align=left width=\"70px\">" + oDS.Tables[x].Rows[r][c].ToString().ToString() + "</td>");
+                                            objstringBuilder.Append("<td align=left width=\"70px\">" + oDS.Tables[x].Rows[r][c].ToString() + "</td>");
                                         }
                                     }
                                     else
                                     {
-                                        objstringBuilder.Append("<td align=center>" + oDS.Tables[x].Rows[r][c].ToString().ToString() + "</td>");
+                                        objstringBuilder.Append("<td align=center>" + oDS.Tables[x].Rows[r][c].ToString() + "</td>");
                                     }
                                 }
                             }

@@ -172,7 +172,7 @@ public partial class Export
                                                 }
                                                 else
                                                 {
-                                                    sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString().ToString() + "</td>");
+                                                    sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString() + "</td>");
 
                                                 }
                                             }
@@ -186,7 +186,7 @@ public partial class Export
 
                                             else
                                             {
-                                                sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString().ToString() + "</td>");
+                                                sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString() + "</td>");
 
                                             }
                                         }
@@ -721,7 +721,7 @@ public partial class Export
                                                 }
                                                 else
                                                 {
-                                                    sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString().ToString() + "</td>");
+                                                    sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString() + "</td>");
 
                                                 }
                                             }
@@ -733,7 +733,7 @@ public partial class Export
 
                                             else
                                             {
-                                                sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString().ToString() + "</td>");
+                                                sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString() + "</td>");
 
                                             }
                                         }
@@ -939,7 +939,7 @@ public partial class Export
                                                 }
                                                 else
                                                 {
-                                                    sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString().ToString() + "</td>");
+                                                    sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString() + "</td>");
 
                                                 }
                                             }
@@ -951,7 +951,7 @@ public partial class Export
 
                                             else
                                             {
-                                                sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString().ToString() + "</td>");
+                                                sb.Append("<td align=left>" + oDS.Tables[ds].Rows[i][j].ToString() + "</td>");
 
                                             }
                                         }

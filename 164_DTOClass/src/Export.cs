@@ -445,16 +445,16 @@ public partial class Export
 
 
                                     }
-                                    else if (oDS.Tables[k].Rows[LooPrimary][col].ToString().ToString() != "")
+                                    else if (oDS.Tables[k].Rows[LooPrimary][col].ToString() != "")
                                     {
                                         // A text value of PLACED is shown in green.
-                                        if (oDS.Tables[k].Rows[LooPrimary][col].ToString().ToString() == "PLACED")
+                                        if (oDS.Tables[k].Rows[LooPrimary][col].ToString() == "PLACED")
                                         {
-                                            sb.Append("<td align=left><Font color=green >" + HttpUtility.HtmlEncode(oDS.Tables[k].Rows[LooPrimary][col].ToString().ToString()) + "</font></td>");
+                                            sb.Append("<td align=left><Font color=green >" + HttpUtility.HtmlEncode(oDS.Tables[k].Rows[LooPrimary][col].ToString()) + "</font></td>");
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[k].Rows[LooPrimary][col].ToString().ToString()) + "</td>");
+                                            sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[k].Rows[LooPrimary][col].ToString()) + "</td>");
                                         }
                                     }
                                     else

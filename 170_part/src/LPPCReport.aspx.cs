@@ -229,7 +229,7 @@ public partial class LPPCReport : System.Web.UI.Page
                         }
                         else
                         {
-                            if (Session["SelDevision"].ToString().ToString() != "")
+                            if (Session["SelDevision"].ToString() != "")
                             {
                                 strItemClassification = " pitem.itemtypeid in(\"" + Session["SelDevision"].ToString() + "\") ";
 
@@ -724,7 +724,7 @@ public partial class LPPCReport : System.Web.UI.Page
                                                 {
                                                     if (!oDS.Tables[k].Rows[l][m].ToString().Contains(":{"))
                                                     {
-                                                        buffer.Append("<td align=left>" + oDS.Tables[k].Rows[l][m].ToString().ToString() + "</td>");
+                                                        buffer.Append("<td align=left>" + oDS.Tables[k].Rows[l][m].ToString() + "</td>");
 
                                                     }
                                                     else
@@ -735,7 +735,7 @@ public partial class LPPCReport : System.Web.UI.Page
                                                 }
                                                 else
                                                 {
-                                                    buffer.Append("<td align=left>" + oDS.Tables[k].Rows[l][m].ToString().ToString() + "</td>");
+                                                    buffer.Append("<td align=left>" + oDS.Tables[k].Rows[l][m].ToString() + "</td>");
                                                 }
                                             }
                                             else if (oDS.Tables[k].Rows[l][m].ToString().IndexOf("}") >= 0)
@@ -745,7 +745,7 @@ public partial class LPPCReport : System.Web.UI.Page
                                             }
                                             else
                                             {
-                                                buffer.Append("<td align=left>" + oDS.Tables[k].Rows[l][m].ToString().ToString() + "</td>");
+                                                buffer.Append("<td align=left>" + oDS.Tables[k].Rows[l][m].ToString() + "</td>");
                                             }
                                         }
 

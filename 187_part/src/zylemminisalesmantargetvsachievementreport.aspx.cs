@@ -879,7 +879,7 @@ public partial class SelsalixMiniSalesmanTargetVsAchievementReport : System.Web.
                                             if(oDS.Tables[i].Rows[k][j].ToString().IndexOf(":")!=14 && oDS.Tables[i].Rows[k][j].ToString().IndexOf(":")!=15)
                                                 strHTMLExport.Append("<td align=left>" + oDS.Tables[i].Rows[k][j].ToString().Substring(oDS.Tables[i].Rows[k][j].ToString().IndexOf(":") + 1) + "</td>");
                                             else
-                                                strHTMLExport.Append("<td align=left>" + oDS.Tables[i].Rows[k][j].ToString().ToString() + "</td>");
+                                                strHTMLExport.Append("<td align=left>" + oDS.Tables[i].Rows[k][j].ToString() + "</td>");
                                         }
                                         else if (oDS.Tables[i].Rows[k][j].ToString().StartsWith("}"))
                                         {
@@ -890,7 +890,7 @@ public partial class SelsalixMiniSalesmanTargetVsAchievementReport : System.Web.
                                         }
                                         else
                                         {
-                                            strHTMLExport.Append("<td align=left>" + oDS.Tables[i].Rows[k][j].ToString().ToString() + "</td>");
+                                            strHTMLExport.Append("<td align=left>" + oDS.Tables[i].Rows[k][j].ToString() + "</td>");
                                         }
                                     }
                                 }

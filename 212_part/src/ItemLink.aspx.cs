@@ -2698,7 +2698,7 @@ public partial class ItemLink : System.Web.UI.Page
                                                             if (!oDS.Tables[itblCount].Rows[counter][i].ToString().Contains(":{"))
                                                             {
 
-                                                                sb.Append("<td align=left>" + oDS.Tables[itblCount].Rows[counter][i].ToString().ToString() + "</td>");
+                                                                sb.Append("<td align=left>" + oDS.Tables[itblCount].Rows[counter][i].ToString() + "</td>");
 
                                                             }
                                                             else
@@ -2710,7 +2710,7 @@ public partial class ItemLink : System.Web.UI.Page
                                                         }
                                                         else
                                                         {
-                                                            sb.Append("<td align=left>" + oDS.Tables[itblCount].Rows[counter][i].ToString().ToString() + "</td>");
+                                                            sb.Append("<td align=left>" + oDS.Tables[itblCount].Rows[counter][i].ToString() + "</td>");
 
                                                         }
 
@@ -2724,7 +2724,7 @@ public partial class ItemLink : System.Web.UI.Page
                                                     }
                                                     else
                                                     {
-                                                        sb.Append("<td align=left>" + oDS.Tables[itblCount].Rows[counter][i].ToString().ToString() + "</td>");
+                                                        sb.Append("<td align=left>" + oDS.Tables[itblCount].Rows[counter][i].ToString() + "</td>");
 
                                                     }
                                                 }

@@ -1138,7 +1138,7 @@ public partial class JALTELIOPurchaseSalesReport : System.Web.UI.Page, IRequires
                                         {
                                             if(!oDS.Tables[intLoopVar].Rows[rCount][count].ToString().Contains(":{"))
                                             {
-                                                sb.Append("<td align=center valign=middle>" + oDS.Tables[intLoopVar].Rows[rCount][count].ToString().ToString() + "</td>");
+                                                sb.Append("<td align=center valign=middle>" + oDS.Tables[intLoopVar].Rows[rCount][count].ToString() + "</td>");
                                             }
                                             else
                                             {
@@ -1147,7 +1147,7 @@ public partial class JALTELIOPurchaseSalesReport : System.Web.UI.Page, IRequires
                                         }
                                         else
                                         {
-                                            sb.Append("<td align=center valign=middle>" + oDS.Tables[intLoopVar].Rows[rCount][count].ToString().ToString() + "</td>");
+                                            sb.Append("<td align=center valign=middle>" + oDS.Tables[intLoopVar].Rows[rCount][count].ToString() + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[intLoopVar].Rows[rCount][count].ToString().IndexOf("}") >= 0)
@@ -1156,7 +1156,7 @@ public partial class JALTELIOPurchaseSalesReport : System.Web.UI.Page, IRequires
                                     }
                                     else
                                     {
-                                        sb.Append("<td align=center valign=middle>" + oDS.Tables[intLoopVar].Rows[rCount][count].ToString().ToString() + "</td>");
+                                        sb.Append("<td align=center valign=middle>" + oDS.Tables[intLoopVar].Rows[rCount][count].ToString() + "</td>");
 
                                     }
                                 }

@@ -863,7 +863,7 @@ public partial class TargetVsAchievKPIReport : System.Web.UI.Page
                                         {
                                             if (!(oDS.Tables[iLoop].Rows[iRLoop][iCLoop].ToString().Contains(":{")))
                                             {
-                                                objStrBuild.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iLoop].Rows[iRLoop][iCLoop].ToString().ToString()) + "</td>");
+                                                objStrBuild.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iLoop].Rows[iRLoop][iCLoop].ToString()) + "</td>");
                                             }
                                             else
                                             {
@@ -872,7 +872,7 @@ public partial class TargetVsAchievKPIReport : System.Web.UI.Page
                                         }
                                         else
                                         {
-                                            objStrBuild.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iLoop].Rows[iRLoop][iCLoop].ToString().ToString()) + "</td>");
+                                            objStrBuild.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iLoop].Rows[iRLoop][iCLoop].ToString()) + "</td>");
                                         }
                                     }
                                     else if (oDS.Tables[iLoop].Rows[iRLoop][iCLoop].ToString().IndexOf("(") >= 0)
@@ -882,7 +882,7 @@ public partial class TargetVsAchievKPIReport : System.Web.UI.Page
                                     }
                                     else
                                     {
-                                        objStrBuild.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iLoop].Rows[iRLoop][iCLoop].ToString().ToString()) + "</td>");
+                                        objStrBuild.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[iLoop].Rows[iRLoop][iCLoop].ToString()) + "</td>");
                                     }
                                 }
                             }

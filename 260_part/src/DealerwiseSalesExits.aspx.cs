@@ -732,7 +732,7 @@ public partial class DealerwiseSalesExits : System.Web.UI.Page
                                              {
                                                  if (oDS.Tables[tbCount].Rows[dataCount][colCount].ToString().Contains(":{") == false)
                                                  {
-                                                     sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbCount].Rows[dataCount][colCount].ToString().ToString()) + "</td>");
+                                                     sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbCount].Rows[dataCount][colCount].ToString()) + "</td>");
 
                                                  }
                                                  else
@@ -742,7 +742,7 @@ public partial class DealerwiseSalesExits : System.Web.UI.Page
                                              }
                                              else
                                              {
-                                                 sb.Append("<td align=left>[" + HttpUtility.HtmlEncode(oDS.Tables[tbCount].Rows[dataCount][colCount].ToString().ToString()) + "]</td>");
+                                                 sb.Append("<td align=left>[" + HttpUtility.HtmlEncode(oDS.Tables[tbCount].Rows[dataCount][colCount].ToString()) + "]</td>");
                                              }
                                          }
                                          else if (oDS.Tables[tbCount].Rows[dataCount][colCount].ToString().IndexOf("}") >= 0)
@@ -753,7 +753,7 @@ public partial class DealerwiseSalesExits : System.Web.UI.Page
                                          }
                                          else
                                          {
-                                             sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbCount].Rows[dataCount][colCount].ToString().ToString()) + "</td>");
+                                             sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tbCount].Rows[dataCount][colCount].ToString()) + "</td>");
                                          }
                                      }
                                  }

@@ -913,7 +913,7 @@ namespace pridaTiat
                                             }
                                             else
                                             {
-                                                sb.Append("<td align=left>" + oDS.Tables[x].Rows[j][a].ToString().ToString() + "</td>");
+                                                sb.Append("<td align=left>" + oDS.Tables[x].Rows[j][a].ToString() + "</td>");
                                             }
 
                                         }

@@ -210,14 +210,14 @@ public partial class DistributorsPerformanceYTD : System.Web.UI.Page
                                                 if (oDS.Tables[i].Rows[j][k].ToString().IndexOf(":") != 14 && oDS.Tables[i].Rows[j][k].ToString().IndexOf(":") != 15)
                                                     tblExcel.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().Substring(oDS.Tables[i].Rows[j][k].ToString().IndexOf(":") + 1) + "</td>");
                                                 else
-                                                    tblExcel.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                                    tblExcel.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                             }
                                             else if (oDS.Tables[i].Rows[j][k].ToString().IndexOf("}") >= 0)
                                             {
                                                 tblExcel.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().Substring(oDS.Tables[i].Rows[j][k].ToString().IndexOf("}") + 1) + "</td>");
                                             }
                                             else
-                                                tblExcel.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString().ToString() + "</td>");
+                                                tblExcel.Append("<td align=left>" + oDS.Tables[i].Rows[j][k].ToString() + "</td>");
                                         }
                                     }
                                 }

@@ -1183,7 +1183,7 @@ public partial class TargetVsAchievementReport : System.Web.UI.Page
                                     {
                                         if (!(oDS.Tables[index].Rows[k][j].ToString().Contains(":{")))
                                         {
-                                                strBuilder.Append("<td align=left>" + oDS.Tables[index].Rows[k][j].ToString().ToString() + "</td>");
+                                                strBuilder.Append("<td align=left>" + oDS.Tables[index].Rows[k][j].ToString() + "</td>");
                                         }
 
                                         else
@@ -1194,7 +1194,7 @@ public partial class TargetVsAchievementReport : System.Web.UI.Page
                                     }
                                     else
                                     {
-                                            strBuilder.Append("<td align=left>" + oDS.Tables[index].Rows[k][j].ToString().ToString() + "</td>");
+                                            strBuilder.Append("<td align=left>" + oDS.Tables[index].Rows[k][j].ToString() + "</td>");
                                     }
 
 
@@ -1210,7 +1210,7 @@ public partial class TargetVsAchievementReport : System.Web.UI.Page
                                         string columnName = oDS.Tables[index].Columns[j].ColumnName.ToString();
                                         if (!(columnName == "ParentId" || columnName == "isExpanded" || columnName == "indentationLevel"))
                                         {
-                                              strBuilder.Append("<td align=left>" + oDS.Tables[index].Rows[k][j].ToString().ToString() + "</td>");
+                                              strBuilder.Append("<td align=left>" + oDS.Tables[index].Rows[k][j].ToString() + "</td>");
                                         }
                                 }
                             }

@@ -710,7 +710,7 @@ public class SRSSReport : System.Web.UI.Page, IRequiresSessionState
                                                 {
                                                     if (!oDS.Tables[x].Rows[j][k].ToString().Contains(":{"))
                                                     {
-                                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[x].Rows[j][k].ToString().ToString()) + "</td>");
+                                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[x].Rows[j][k].ToString()) + "</td>");
                                                     }
                                                     else
                                                     {
@@ -721,7 +721,7 @@ public class SRSSReport : System.Web.UI.Page, IRequiresSessionState
 
                                                 else
                                                 {
-                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[x].Rows[j][k].ToString().ToString()) + "</td>");
+                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[x].Rows[j][k].ToString()) + "</td>");
                                                 }
 
                                             }
@@ -735,7 +735,7 @@ public class SRSSReport : System.Web.UI.Page, IRequiresSessionState
                                                 }
                                                 else
                                                 {
-                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[x].Rows[j][k].ToString().ToString()) + "</td>");
+                                                    sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[x].Rows[j][k].ToString()) + "</td>");
                                                 }
                                             }
                                         }

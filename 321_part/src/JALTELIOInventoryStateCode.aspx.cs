@@ -78,7 +78,7 @@ public partial class JALTELIOInventoryStateCode : System.Web.UI.Page
                         com.CommandType = CommandType.Text;
                         com.Parameters.AddWithValue("@UserId", strUserId.ToString());
                         distributorId = Convert.ToString(com.ExecuteScalar());
-                        Session["DistributorId"] = Convert.ToString(distributorId.ToString());
+                        Session["DistributorId"] = distributorId.ToString();
                     }
                     con.Close();
                 }

@@ -88,9 +88,9 @@ namespace CLImport
                     WriteToLog("TestMailImport, runReport", "Report " + reportId + " has no sales analysis criteria");
                     return;
                 }
-                Func<string, string> v = k => tag.ContainsKey(k) ? tag[k] : "";
+                Func<string, string> tagValue = k => tag.ContainsKey(k) ? tag[k] : "";
 
-                string where = v("WHERE");
+                string where = tagValue("WHERE");
                 string from = fromDate, to = toDate;
                 switch (selection)
                 {
@@ -137,13 +137,13 @@ namespace CLImport
                 tag["USERID"] = userId;
                 foreach (string k in new string[] { "ROW", "COL", "WHEREID", "ORDER", "HAVING", "DATA", "USERID", "INVTP", "TOPCLAUSE", "SUBTOTAL", "ORDERBY", "VALUEQTY", "SALESMAN", "TRANSFER", "ACTIVE" })
                 {
-                    cmd.Parameters.AddWithValue("@" + k, v(k));
+                    cmd.Parameters.AddWithValue("@" + k, tagValue(k));
                 }
-                cmd.Parameters.AddWithValue("@ADDDETAILS", v("ADDDETAILS") == "True");
-                cmd.Parameters.AddWithValue("@INCLUDEVALIDATION", v("INCLUDEVALIDATION") == "True");
-                cmd.Parameters.AddWithValue("@INCLUDEPROMOTION", includePromotion == "" ? v("INCLUDEPROMOTION") == "True" : bool.Parse(includePromotion.ToLower()));
-                cmd.Parameters.AddWithValue("@SALEDATAFOR", v("SALEDATAFOR"));
-                cmd.Parameters.AddWithValue("@FROMRPT", v("DATABASE") == "1");
+                cmd.Parameters.AddWithValue("@ADDDETAILS", tagValue("ADDDETAILS") == "True");
+                cmd.Parameters.AddWithValue("@INCLUDEVALIDATION", tagValue("INCLUDEVALIDATION") == "True");
+                cmd.Parameters.AddWithValue("@INCLUDEPROMOTION", includePromotion == "" ? tagValue("INCLUDEPROMOTION") == "True" : bool.Parse(includePromotion.ToLower()));
+                cmd.Parameters.AddWithValue("@SALEDATAFOR", tagValue("SALEDATAFOR"));
+                cmd.Parameters.AddWithValue("@FROMRPT", tagValue("DATABASE") == "1");
                 cmd.Parameters.AddWithValue("@AREAFILTERIDS", "");
 
                 DataSet ds = new DataSet();
@@ -152,7 +152,7 @@ namespace CLImport
                 {
                     gen.RemoveUnwantedCharacterInReports(connectionString, ds);
                 }
-                colGrpTemp = v("COL");
+                colGrpTemp = tagValue("COL");
                 if (ds.Tables.Count > 1)
                 {
                     DataGrid2 = ds;

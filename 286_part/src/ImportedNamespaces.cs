@@ -1,2 +1,2 @@
-// UpdateSalesAdditionalDetails_aspx.cs imports this namespace and uses nothing of it; no part holds it.
+// UpdateSalesAdditionalDetails.aspx.cs imports this namespace and uses nothing of it; no part holds it.
 namespace ExportToExcel { }

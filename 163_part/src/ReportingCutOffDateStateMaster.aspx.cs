@@ -169,8 +169,8 @@ public partial class ReportingCutOffDateStateMaster : System.Web.UI.Page
     {
         if (xnod.Value != null)
         {
-            String test1 = xnod.Value;
-            lbNodes.Items.Add(test1);
+            String nodeValue = xnod.Value;
+            lbNodes.Items.Add(nodeValue);
         }
         if (xnod.NodeType == XmlNodeType.Element)
         {

@@ -18,7 +18,7 @@ public partial class SecondarySalesAsOnDistributor : System.Web.UI.Page
     string strLoginId;
     int Oldds, PageCount;
     CustomerDivSalesman Customerdivsalesman = new CustomerDivSalesman();  
-    string abc = "";
+    string excelHtml = "";
     string connectionString;
     GenClass objGen = new GenClass();
 
@@ -57,10 +57,10 @@ public partial class SecondarySalesAsOnDistributor : System.Web.UI.Page
         da.Fill(ds);
         Session["ds"] = ds;
 
-        abc = exp.SecondarySaleAsOnDistributor((string)Session["CompName"], 
+        excelHtml = exp.SecondarySaleAsOnDistributor((string)Session["CompName"], 
             "SECONDARY SALES AS ON '" + HttpUtility.HtmlEncode(txtToDate.Text) + "'", "",
             "", "", ds, true, true);
-        Label1.Text = abc;
+        Label1.Text = excelHtml;
         btnExcel.Visible = true;
     }
     protected void btnExcel_Click(object sender, EventArgs e)
@@ -72,11 +72,11 @@ public partial class SecondarySalesAsOnDistributor : System.Web.UI.Page
        
         Response.ContentType = "application/ms-excel";
 
-        abc = exp.SecondarySaleAsOnDistributor((string)Session["CompName"],
+        excelHtml = exp.SecondarySaleAsOnDistributor((string)Session["CompName"],
             "SECONDARY SALES AS ON '" + HttpUtility.HtmlEncode(txtToDate.Text) + "'", "",
             "", "", (DataSet)Session["ds"], true, true);
 
-        Response.Write(abc);
+        Response.Write(excelHtml);
      
         Response.End();
 

@@ -279,10 +279,10 @@ public partial class Addlink
         // unlinked rows the count looks for an empty supplier code.
         try{
           sql = "select count(*) from purchases where suppliercode='" + SqlText(newsuppcode) + "' and distributorid ='" + SqlText(distId) + "'";
-          int abc = FindCode(connectionString,sql);
+          int purchaseCount = FindCode(connectionString,sql);
           // Repoints every existing purchase for this supplier code and distributor to the new
           // supplier id, whether or not it was moved just now.
-          if (abc != 0)
+          if (purchaseCount != 0)
           {
                HttpContext.Current.Session["ErrorPosition"] = "Before ExecuteNonQuery Insert For Purchases";
                sql = "update purchases set supplierid=? where suppliercode=? and distributorid =?";

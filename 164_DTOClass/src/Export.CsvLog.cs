@@ -639,9 +639,9 @@ public partial class Export
             // column count of its own table.
             sb.Append("<table>" + "<tr>" + "<TD colspan=" + oDS.Tables[0].Columns.Count + " " + "style=" + excelMainHeader.ToString() + ">" + HttpUtility.HtmlEncode(ReportTitle));
             // Tables are written last to first, so Tables[0] comes at the end of the output.
-            for (int aa = oDS.Tables.Count - 1; aa > -1; aa--)
+            for (int tableIndex = oDS.Tables.Count - 1; tableIndex > -1; tableIndex--)
             {
-                int columnCols = oDS.Tables[aa].Columns.Count;
+                int columnCols = oDS.Tables[tableIndex].Columns.Count;
                 if (isColumnHeader)
                 {
                     sb.Append("</TD>" + "</tr>");
@@ -659,9 +659,9 @@ public partial class Export
                 {
                     sb.Append("<table border=" + '"' + 1 + '"' + " " + "cellspacing=" + '"' + 0 + '"' + " " + "cellpadding=" + '"' + 3 + '"' + ">");
                     sb.Append("<tr" + " " + "style=" + excelHeader.ToString() + ">");
-                    for (int i = 0; i <= oDS.Tables[aa].Columns.Count - 1; i = i + 1)
+                    for (int i = 0; i <= oDS.Tables[tableIndex].Columns.Count - 1; i = i + 1)
                     {
-                        String tempColName = oDS.Tables[aa].Columns[i].ColumnName.ToString();
+                        String tempColName = oDS.Tables[tableIndex].Columns[i].ColumnName.ToString();
                         if (tempColName.Contains("AVAL"))
                         {
                             tempColName = tempColName.Replace("_", " ");
@@ -678,9 +678,9 @@ public partial class Export
                     }
                     sb.Append("</tr>");
                     sb.Append("<tr" + " " + "style=" + excelHeader.ToString() + ">");
-                    for (int i = 0; i <= oDS.Tables[aa].Columns.Count - 1; i = i + 1)
+                    for (int i = 0; i <= oDS.Tables[tableIndex].Columns.Count - 1; i = i + 1)
                     {
-                        String tempColumnName = oDS.Tables[aa].Columns[i].ColumnName.ToString();
+                        String tempColumnName = oDS.Tables[tableIndex].Columns[i].ColumnName.ToString();
                         int index = 0;
                         TestMailImport clSpl = new TestMailImport();
                         string colGroup1 = colGroup;
@@ -700,8 +700,8 @@ public partial class Export
                                         index = tempColumnName.IndexOf("~");
                                         string test = tempColumnName.Substring(index + 1);
                                         tempColumnName = test;
-                                        oDS.Tables[aa].Columns[i].ColumnName = test;
-                                        oDS.Tables[aa].AcceptChanges();
+                                        oDS.Tables[tableIndex].Columns[i].ColumnName = test;
+                                        oDS.Tables[tableIndex].AcceptChanges();
 
                                     }
                                 }
@@ -714,7 +714,7 @@ public partial class Export
                             if (isColumnHeader)
                             {
 
-                                string k = oDS.Tables[aa].Columns[i].ColumnName.ToString();
+                                string k = oDS.Tables[tableIndex].Columns[i].ColumnName.ToString();
                                 // The label keeps the name only up to its last underscore, then
                                 // swaps a known prefix for readable text. For example, AVAL_APR_1
                                 // becomes NO OF OUTLET PURCHASED IN APR. The checks run in order,
@@ -765,9 +765,9 @@ public partial class Export
 
                         if (isSrno == false)
                         {
-                            if (isColumnHeader && oDS.Tables[aa].Columns[i].ColumnName != "SL")
+                            if (isColumnHeader && oDS.Tables[tableIndex].Columns[i].ColumnName != "SL")
                             {
-                                sb.Append("<td" + ' ' + "style=" + excelTD.ToString() + ">" + ' ' + HttpUtility.HtmlEncode(oDS.Tables[aa].Columns[i].ColumnName.ToString()) + ' ' + "</td>");
+                                sb.Append("<td" + ' ' + "style=" + excelTD.ToString() + ">" + ' ' + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Columns[i].ColumnName.ToString()) + ' ' + "</td>");
                             }
                         }
                     }
@@ -775,18 +775,18 @@ public partial class Export
                 }
 
                 // Append the data .. Trim by a , ..
-                for (int i = 0; i <= oDS.Tables[aa].Rows.Count - 1; i = i + 1)
+                for (int i = 0; i <= oDS.Tables[tableIndex].Rows.Count - 1; i = i + 1)
                 {
                     bool isRightFalse1 = false;
                     // The whole row gets the excelTD style. Number cells use the default
                     // alignment; other cells are left-aligned.
                     sb.Append("<tr" + " " + "style = " + excelTD.ToString() + ">");
-                    for (int k = 0; k <= oDS.Tables[aa].Columns.Count - 1; k = k + 1)
+                    for (int k = 0; k <= oDS.Tables[tableIndex].Columns.Count - 1; k = k + 1)
                     {
                         if (isRightFalse1 == false)
                         {
                             bool isNumber;
-                            isNumber = IsNumeric(oDS.Tables[aa].Rows[i][k].ToString());
+                            isNumber = IsNumeric(oDS.Tables[tableIndex].Rows[i][k].ToString());
 
                             if (isSrno)
                             {
@@ -794,11 +794,11 @@ public partial class Export
                                 {
                                     if (isNumber == true)
                                     {
-                                        sb.Append("<td>" + HttpUtility.HtmlEncode(oDS.Tables[aa].Rows[i][k].ToString()) + "</td>");
+                                        sb.Append("<td>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][k].ToString()) + "</td>");
                                     }
                                     else
                                     {
-                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[aa].Rows[i][k].ToString()) + "</td>");
+                                        sb.Append("<td align=left>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][k].ToString()) + "</td>");
                                     }
 
                                 }
@@ -806,37 +806,37 @@ public partial class Export
                             }
 
 
-                            if (isSrno && isColumnHeader == false && oDS.Tables[aa].Columns[k].ColumnName != "GRANDTOTAL")
+                            if (isSrno && isColumnHeader == false && oDS.Tables[tableIndex].Columns[k].ColumnName != "GRANDTOTAL")
                             {
-                                string temp = oDS.Tables[aa].Rows[i][k].ToString();
+                                string temp = oDS.Tables[tableIndex].Rows[i][k].ToString();
                                 if (temp == "GRANDTOTAL" || temp == "AVAILABILITY")
                                 {
                                     isRightFalse1 = true;
                                 }
                                 else
                                 {
-                                    sb.Append("<td>" + HttpUtility.HtmlEncode(oDS.Tables[aa].Rows[i][k].ToString()) + "</td>");
+                                    sb.Append("<td>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][k].ToString()) + "</td>");
                                 }
 
 
                             }
                             if (isSrno == false)
                             {
-                                if (isColumnHeader && oDS.Tables[aa].Columns[k].ColumnName != "SL")
+                                if (isColumnHeader && oDS.Tables[tableIndex].Columns[k].ColumnName != "SL")
                                 {
-                                    sb.Append("<td>" + HttpUtility.HtmlEncode(oDS.Tables[aa].Rows[i][k].ToString()) + "</td>");
+                                    sb.Append("<td>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][k].ToString()) + "</td>");
                                 }
                             }
-                            if (isSrno == false && isColumnHeader == false && oDS.Tables[aa].Columns[k].ColumnName != "SL" && oDS.Tables[aa].Columns[k].ColumnName != "GRANDTOTAL")
+                            if (isSrno == false && isColumnHeader == false && oDS.Tables[tableIndex].Columns[k].ColumnName != "SL" && oDS.Tables[tableIndex].Columns[k].ColumnName != "GRANDTOTAL")
                             {
-                                string temp = oDS.Tables[aa].Rows[i][k].ToString();
+                                string temp = oDS.Tables[tableIndex].Rows[i][k].ToString();
                                 if (temp == "GRANDTOTAL" || temp == "AVAILABILITY")
                                 {
                                     isRightFalse1 = true;
                                 }
                                 else
                                 {
-                                    sb.Append("<td>" + HttpUtility.HtmlEncode(oDS.Tables[aa].Rows[i][k].ToString()) + "</td>");
+                                    sb.Append("<td>" + HttpUtility.HtmlEncode(oDS.Tables[tableIndex].Rows[i][k].ToString()) + "</td>");
                                 }
 
                             }

@@ -374,25 +374,25 @@ public partial class Export
                         {
                             if (isColumnHeader)
                             {
-                                string abc = oDS.Tables[k].Columns[Counter].ColumnName.ToString();
+                                string columnName = oDS.Tables[k].Columns[Counter].ColumnName.ToString();
                                 // In serial-number mode the header shows only the text after "}"
                                 // when the name has one, or otherwise the text after ":". For
                                 // example, "3:750ML" shows "750ML", and "3:{x}750ML" also shows
                                 // "750ML".
-                                if (abc.IndexOf(":") >= 0)
+                                if (columnName.IndexOf(":") >= 0)
                                 {
-                                    if (abc.IndexOf("}") >= 0)
+                                    if (columnName.IndexOf("}") >= 0)
                                     {
-                                        sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(abc.Substring(abc.IndexOf("}") + 1)) + " </td>");
+                                        sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(columnName.Substring(columnName.IndexOf("}") + 1)) + " </td>");
                                     }
                                     else
                                     {
-                                        sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(abc.Substring(abc.IndexOf(":") + 1)) + " </td>");
+                                        sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(columnName.Substring(columnName.IndexOf(":") + 1)) + " </td>");
                                     }
                                 }
                                 else
                                 {
-                                    sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(abc.ToString()) + " </td>");
+                                    sb.Append("<td style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(columnName.ToString()) + " </td>");
                                 }
                             }
                         }
@@ -587,8 +587,8 @@ public partial class Export
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");
                     for (int Counter = 0; Counter <= oDS.Tables[k].Columns.Count - 1; Counter++)
                     {
-                        string abc = oDS.Tables[k].Columns[Counter].ColumnName.ToString().Trim();
-                        string val = abc;
+                        string columnName = oDS.Tables[k].Columns[Counter].ColumnName.ToString().Trim();
+                        string val = columnName;
                         // The column names follow the pattern "Dist~PackSale" and
                         // "Dist~PackAvgScheme", and each distributor group is closed by a
                         // "DistAvgScheme" column. The checks run in this order, so a column with
@@ -597,33 +597,33 @@ public partial class Export
                         {
                             sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(oDS.Tables[k].Columns[Counter].ColumnName.ToString()) + "</td> ");
                         }
-                        else if (abc.Contains("~"))
+                        else if (columnName.Contains("~"))
                         {
                             // Every "~" column adds 1 to cnt and records the distributor name
                             // found before "~".
-                            distname = abc.Substring(0, abc.IndexOf("~"));
+                            distname = columnName.Substring(0, columnName.IndexOf("~"));
                             cnt = cnt + 1;
                         }
-                        else if (abc.Contains("AvgScheme"))
+                        else if (columnName.Contains("AvgScheme"))
                         {
-                            string aa = abc.Substring(0, abc.IndexOf("AvgScheme"));
+                            string avgSchemeDistName = columnName.Substring(0, columnName.IndexOf("AvgScheme"));
                             // When the closing AvgScheme column matches the recorded distributor,
                             // that name is written once across cnt columns. For example,
                             // ABC~P1Sale, ABC~P1AvgScheme and ABCAvgScheme give "ABC" colspan 2
                             // followed by the ABCAvgScheme cell. cnt is a field, reset before each
                             // table's header row.
-                            if (distname == aa)
+                            if (distname == avgSchemeDistName)
                             {
                                 sb.Append("<td align=\"center\" width ='30px' colspan = " + cnt + " style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(distname) + "</td>  ");
                                 cnt = 0;
-                                sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(abc) + "</td>  ");
+                                sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(columnName) + "</td>  ");
                             }
                             else
                             {
-                                sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(abc) + "</td>  ");
+                                sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(columnName) + "</td>  ");
                             }
                         }
-                        else if (isSrno || abc != "SL")
+                        else if (isSrno || columnName != "SL")
                         {
                             sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(oDS.Tables[k].Columns[Counter].ColumnName.ToString()) + "</td> ");
                         }
@@ -632,19 +632,19 @@ public partial class Export
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");
                     for (int Counter = 0; Counter <= oDS.Tables[k].Columns.Count - 1; Counter++)
                     {
-                        string abc = oDS.Tables[k].Columns[Counter].ColumnName.ToString().Trim();
+                        string columnName = oDS.Tables[k].Columns[Counter].ColumnName.ToString().Trim();
 
                         // The pack name is the text between "~" and "Sale", and it spans the Sale
                         // and AvgScheme cells of that pack. For example, "ABC~P1Sale" gives "P1".
                         // "Sale" must come after "~", otherwise the length is negative and
                         // Substring throws.
-                        if (abc.Contains("~") && abc.Contains("Sale"))
+                        if (columnName.Contains("~") && columnName.Contains("Sale"))
                         {
-                            int aa = Convert.ToInt32(abc.IndexOf("~")) + 1;
+                            int packStart = Convert.ToInt32(columnName.IndexOf("~")) + 1;
 
-                            int bb = Convert.ToInt32(abc.IndexOf("Sale"));
-                            int len = bb - aa;
-                            sb.Append("<td width ='30px' colspan = \"2\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(abc.Substring(aa, len)) + "</td>  ");
+                            int packEnd = Convert.ToInt32(columnName.IndexOf("Sale"));
+                            int len = packEnd - packStart;
+                            sb.Append("<td width ='30px' colspan = \"2\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(columnName.Substring(packStart, len)) + "</td>  ");
                         }
 
                     }
@@ -652,18 +652,18 @@ public partial class Export
                     sb.Append("<tr style=" + excelHeader.ToString() + ">");
                     for (int Counter = 0; Counter <= oDS.Tables[k].Columns.Count - 1; Counter++)
                     {
-                        string abc = oDS.Tables[k].Columns[Counter].ColumnName.ToString().Trim();
+                        string columnName = oDS.Tables[k].Columns[Counter].ColumnName.ToString().Trim();
 
                         // AvgScheme is checked before Sale, so each "~" column gets one label cell
                         // in the same order as the data cells.
-                        if (abc.Contains("~"))
+                        if (columnName.Contains("~"))
                         {
-                            if (abc.Contains("AvgScheme"))
+                            if (columnName.Contains("AvgScheme"))
                             {
                                 sb.Append("<td width ='30px' style=" + excelTD.ToString() + "> AvgScheme</td>  ");
 
                             }
-                            else if (abc.Contains("Sale"))
+                            else if (columnName.Contains("Sale"))
                             {
                                 sb.Append("<td width ='30px' style=" + excelTD.ToString() + "> Sale</td>  ");
 

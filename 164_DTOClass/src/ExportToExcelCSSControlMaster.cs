@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 
 public class ExportToExcelCSSControlMaster
 {
-    private string aa;
+    private string selectors;
     private string ss;
     private static string[] parts;
     private List<string> styleSheets;
@@ -62,20 +62,20 @@ public class ExportToExcelCSSControlMaster
     /// </summary>
     private void ParseStyleSheet(string path)
     {
-        string a1 = File.ReadAllText(path);
-        string response = CleanUp(a1);
+        string cssText = File.ReadAllText(path);
+        string response = CleanUp(cssText);
         parts = response.Split(new char[] { '}' });
         // The last piece follows the final brace and holds no rule, so it is skipped.
         for (int x = 0; x < parts.Length - 1; x++)
         {
-            string[] x2 = parts[x].Split(new char[] { '{' });
-            string xy = x2[0].ToString().Remove(0, 1);
-            aa = aa + xy + ",";
+            string[] ruleParts = parts[x].Split(new char[] { '{' });
+            string selector = ruleParts[0].ToString().Remove(0, 1);
+            selectors = selectors + selector + ",";
         }
-        // This throws when the sheet has no rules, since aa is then null.
-        int varIndex = aa.LastIndexOf(',');
-        string setNewString = aa.Remove(varIndex);
-        string setNewString1 = aa.Remove(varIndex - 1);
+        // This throws when the sheet has no rules, since selectors is then null.
+        int varIndex = selectors.LastIndexOf(',');
+        string setNewString = selectors.Remove(varIndex);
+        string setNewString1 = selectors.Remove(varIndex - 1);
         string[] argList = setNewString.Split(new Char[] { ',' });
     }
 

@@ -21,7 +21,7 @@ public partial class SNOPReport : System.Web.UI.Page
     GenClass genObj = new GenClass();
     GenClass cmGen = new GenClass();
     DataSet ds = new DataSet();
-    string abc = "";
+    string excelHtml = "";
 
     string Month = "";
     string Year = "";
@@ -125,8 +125,8 @@ public partial class SNOPReport : System.Web.UI.Page
             if (ds.Tables.Count > 0)
             {
 
-                abc = exp.Export_to_Excel_SNOP((string)Session["CompName"], "", "", ddlMonth.SelectedValue.ToString(),ddlMonth.SelectedItem.ToString(),ds,true,true);
-                lblReport.Text = abc;
+                excelHtml = exp.Export_to_Excel_SNOP((string)Session["CompName"], "", "", ddlMonth.SelectedValue.ToString(),ddlMonth.SelectedItem.ToString(),ds,true,true);
+                lblReport.Text = excelHtml;
                 ExportToExcel.Enabled = true;
             }
         }
@@ -155,8 +155,8 @@ public partial class SNOPReport : System.Web.UI.Page
 
             if (ds.Tables.Count > 0)
             {
-                abc = exp.Export_to_Excel_SNOP((string)Session["CompName"], "SNOP Report Summary", strcriteria, ddlMonth.SelectedValue.ToString(), ddlMonth.SelectedItem.ToString(), ds, true, true);
-                lblReport.Text = abc;
+                excelHtml = exp.Export_to_Excel_SNOP((string)Session["CompName"], "SNOP Report Summary", strcriteria, ddlMonth.SelectedValue.ToString(), ddlMonth.SelectedItem.ToString(), ds, true, true);
+                lblReport.Text = excelHtml;
                 ExportToExcel.Enabled = true;
 
             }

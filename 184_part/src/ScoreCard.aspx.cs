@@ -21,7 +21,7 @@ public partial class ScoreCard : System.Web.UI.Page
     GenClass cmGen = new GenClass();
     DataSet ds = new DataSet();
     String strLoginId;
-    String abc = "";
+    String excelHtml = "";
     String Month = "";
     String Year = "";
     String query;
@@ -227,8 +227,8 @@ public partial class ScoreCard : System.Web.UI.Page
                 // the query again.
                 Session["ds"] = ds;
 
-                abc = exp.Export_to_Excel_ScoreCard((String)Session["CompName"], "Score Card Summary", ReportCriteria, "", "", ds, true, true);
-                lblReport.Text = abc;
+                excelHtml = exp.Export_to_Excel_ScoreCard((String)Session["CompName"], "Score Card Summary", ReportCriteria, "", "", ds, true, true);
+                lblReport.Text = excelHtml;
                 this.ExportToExcel.Enabled = true;
             }
             catch (OdbcException exOdbc)

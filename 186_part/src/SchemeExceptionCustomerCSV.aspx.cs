@@ -318,9 +318,9 @@ public class SchemeExceptionCustomerCSV : System.Web.UI.Page
             lblMessage.Text = "File Upload Successfully. Below entries does not exists.";
 
         }
-        catch (Exception ee)
+        catch (Exception ex)
         {
-            exp.WriteToLog("OfflineEntry page, btnImportExcel_click method", ee.Message);
+            exp.WriteToLog("OfflineEntry page, btnImportExcel_click method", ex.Message);
             errLbl.Text = "Error While Imporing Excel Sheet.";
         }
     

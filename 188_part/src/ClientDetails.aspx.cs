@@ -541,10 +541,10 @@ public partial class ClientDetails : System.Web.UI.Page
             dvView.Sort = "TableName asc";
             DataTable dtSorted = dvView.ToTable();
 
-            string temp = "";
+            string newValues = "";
             string strlastTable = "";
             string tableName = "";
-            string temp2 = "";
+            string oldValues = "";
             strSql = "";
             strNewValue = "";
             int i;
@@ -566,13 +566,13 @@ public partial class ClientDetails : System.Web.UI.Page
                             if (strSql.Length > 0)
                             {
                                 strSql = strSql.Substring(0, strSql.Length - 1);
-                                temp2 = temp2 + strlastTable + "_U_[" + strSql + "]<>";
+                                oldValues = oldValues + strlastTable + "_U_[" + strSql + "]<>";
                                 strSql = "";
                             }
                             if (strNewValue.Length > 0)
                             {
                                 strNewValue = strNewValue.Substring(0, strNewValue.Length - 1);
-                                temp = temp + strlastTable + "_U_[" + strNewValue + "]<>";
+                                newValues = newValues + strlastTable + "_U_[" + strNewValue + "]<>";
                                 strNewValue = "";
                             }
 
@@ -601,18 +601,18 @@ public partial class ClientDetails : System.Web.UI.Page
                     if (strSql.Length > 0)
                     {
                         strSql = strSql.Substring(0, strSql.Length - 1);
-                        temp2 = temp2 + strlastTable + "_I_[" + strSql + "]";
+                        oldValues = oldValues + strlastTable + "_I_[" + strSql + "]";
                     }
                     else
-                        temp2 = temp2.Substring(0, temp2.Length - 2);
+                        oldValues = oldValues.Substring(0, oldValues.Length - 2);
 
                     if (strNewValue.Length > 0)
                     {
                         strNewValue = strNewValue.Substring(0, strNewValue.Length - 1);
-                        temp = temp + strlastTable + "_I_[" + strNewValue + "]";
+                        newValues = newValues + strlastTable + "_I_[" + strNewValue + "]";
                     }
                     else
-                        temp = temp.Substring(0, temp.Length - 2);
+                        newValues = newValues.Substring(0, newValues.Length - 2);
                 }
                 else
                 {
@@ -632,7 +632,7 @@ public partial class ClientDetails : System.Web.UI.Page
 
                             // In the delete path, a group is written even when it holds no
                             // changes; for example, Tbl_D_[] is possible.
-                            temp2 = temp2 + strlastTable + "_D_[" + strSql + "]<>";
+                            oldValues = oldValues + strlastTable + "_D_[" + strSql + "]<>";
                             strSql = "";
                         }
 
@@ -661,7 +661,7 @@ public partial class ClientDetails : System.Web.UI.Page
                     {
                         strSql = strSql.Substring(0, strSql.Length - 1);
                     }
-                    temp2 = temp2 + strlastTable + "_D_[" + strSql + "]";
+                    oldValues = oldValues + strlastTable + "_D_[" + strSql + "]";
                 }
             }
             else
@@ -678,7 +678,7 @@ public partial class ClientDetails : System.Web.UI.Page
                         {
                             strNewValue = strNewValue.Substring(0, strNewValue.Length - 1);
                         }
-                        temp = temp + strlastTable + "_I_[" + strNewValue + "]<>";
+                        newValues = newValues + strlastTable + "_I_[" + strNewValue + "]<>";
                         strNewValue = "";
 
                     }
@@ -708,13 +708,13 @@ public partial class ClientDetails : System.Web.UI.Page
                 {
                     strNewValue = strNewValue.Substring(0, strNewValue.Length - 1);
                 }
-                temp = temp + strlastTable + "_I_[" + strNewValue + "]";
+                newValues = newValues + strlastTable + "_I_[" + strNewValue + "]";
             }
 
             // A log row is written only if some before or after text was built.
-            if (!string.IsNullOrEmpty(temp2) || !string.IsNullOrEmpty(temp))
+            if (!string.IsNullOrEmpty(oldValues) || !string.IsNullOrEmpty(newValues))
             {
-                WriteToSelsalixAuditLog("", MasterId, temp2, temp, strOperationType);
+                WriteToSelsalixAuditLog("", MasterId, oldValues, newValues, strOperationType);
             }
         }
         catch (Exception ex)

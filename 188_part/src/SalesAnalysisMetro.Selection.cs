@@ -412,16 +412,16 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
             {
                 // The end is the day before FirstMonth in the current year's cycle, shifted back
                 // one year. With FirstMonth 4, a February run gives 31-March of last year.
-                DateTime d1 = new DateTime(d.Year, FirstMonth, 1);
+                DateTime fiscalYearStart = new DateTime(d.Year, FirstMonth, 1);
                 TimeSpan t = new TimeSpan(24, 0, 0);
-                DateTime result = d1.Subtract(t);
+                DateTime result = fiscalYearStart.Subtract(t);
                 lblToDt.Text = result.Day + "-" + rpt.getMonthInWords(result.Month) + "-" + (result.Year - 1);
             }
             else
             {
-                DateTime d1 = new DateTime(d.Year + 1, FirstMonth, 1);
+                DateTime fiscalYearStart = new DateTime(d.Year + 1, FirstMonth, 1);
                 TimeSpan t = new TimeSpan(24, 0, 0);
-                DateTime result = d1.Subtract(t);
+                DateTime result = fiscalYearStart.Subtract(t);
                 lblToDt.Text = result.Day + "-" + rpt.getMonthInWords(result.Month) + "-" + (result.Year - 1);
             }
             lblNDays.Visible = false;

@@ -262,9 +262,9 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
                 ddlValue.Items.Insert(0, " ");
             }
         }
-        catch (Exception ab)
+        catch (Exception ex)
         {
-            exp.WriteToLog("SalesAnalysis.aspx.cs :ddlCriteria_SelectedIndexChanged()", ab.ToString());
+            exp.WriteToLog("SalesAnalysis.aspx.cs :ddlCriteria_SelectedIndexChanged()", ex.ToString());
         }
     }
     /// <summary>
@@ -323,9 +323,9 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
 
             }
         }
-        catch (Exception ab)
+        catch (Exception ex)
         {
-            exp.WriteToLog("SalesAnalysis.aspx.cs :btnAddCriteria_Click()", ab.ToString());
+            exp.WriteToLog("SalesAnalysis.aspx.cs :btnAddCriteria_Click()", ex.ToString());
         }
     }
     /// <summary>

@@ -41,7 +41,7 @@ public partial class JALTELIOInventoryTop10 : System.Web.UI.Page
     OdbcConnection conn = new OdbcConnection();
     string distributorName = "";
     string divisionName = "";
-    string abc = "";
+    string excelHtml = "";
     string itemClassificationCriteria = "";
     private DateTime datetime;
     int FirstMonth;  
@@ -268,8 +268,8 @@ public partial class JALTELIOInventoryTop10 : System.Web.UI.Page
 
         // Repeats the caption pieces built above. The caption ends in "and " when From is set but
         // To is empty.
-        abc = exp.Export_Master_Excel(((string)(Session["CompName"])), "Top 10 Accounts", sb.ToString(), "", "", ds, true, true);
-        Label1.Text = abc;
+        excelHtml = exp.Export_Master_Excel(((string)(Session["CompName"])), "Top 10 Accounts", sb.ToString(), "", "", ds, true, true);
+        Label1.Text = excelHtml;
     }
     #endregion BtnGo Click
 
@@ -388,12 +388,12 @@ public partial class JALTELIOInventoryTop10 : System.Web.UI.Page
             strpath = Server.MapPath(strfile);
 
             exp.AddExcelObject(strpath, DisplayText, fileExtension);
-            string abc = "<script language=JavaScript>window.open('" + strfile + "', 'Top 10 Accounts','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+            string popupScript = "<script language=JavaScript>window.open('" + strfile + "', 'Top 10 Accounts','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
 
             // The script key stops the popup from being registered twice in one response.
             if (!ClientScript.IsStartupScriptRegistered("clientScript"))
             {
-                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", abc);
+                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
             }
         }
         catch (OdbcException ex)
@@ -497,16 +497,16 @@ public partial class JALTELIOInventoryTop10 : System.Web.UI.Page
             //current week
             lblFromDt.Enabled = false;
             lblToDt.Enabled = false;
-            DateTime d1 = System.DateTime.Today;
+            DateTime today = System.DateTime.Today;
             int todays4;
             int todays5;
             // Weeks run Sunday to Saturday because DayOfWeek.Sunday is 0. On Wednesday 17 Jan 2024
             // the range is 14-Jan to 20-Jan.
-            todays4 = (int)d1.DayOfWeek;
-            todays5 = 6 - (int)d1.DayOfWeek;
+            todays4 = (int)today.DayOfWeek;
+            todays5 = 6 - (int)today.DayOfWeek;
 
-            DateTime dtFromDate1 = (d1.Subtract(new System.TimeSpan(todays4, 0, 0, 0)));
-            DateTime dtToDate1 = d1.Add(new System.TimeSpan(todays5, 0, 0, 0));
+            DateTime dtFromDate1 = (today.Subtract(new System.TimeSpan(todays4, 0, 0, 0)));
+            DateTime dtToDate1 = today.Add(new System.TimeSpan(todays5, 0, 0, 0));
             this.lblFromDt.Text = dtFromDate1.ToString("dd-MMM-yyyy");
             this.lblToDt.Text = dtToDate1.ToString("dd-MMM-yyyy");
         }

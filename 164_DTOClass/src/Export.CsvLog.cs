@@ -698,9 +698,9 @@ public partial class Export
                                     {
 
                                         index = tempColumnName.IndexOf("~");
-                                        string test = tempColumnName.Substring(index + 1);
-                                        tempColumnName = test;
-                                        oDS.Tables[tableIndex].Columns[i].ColumnName = test;
+                                        string trimmedName = tempColumnName.Substring(index + 1);
+                                        tempColumnName = trimmedName;
+                                        oDS.Tables[tableIndex].Columns[i].ColumnName = trimmedName;
                                         oDS.Tables[tableIndex].AcceptChanges();
 
                                     }

@@ -114,8 +114,8 @@ public class CustomerSegment : System.Web.UI.Page
 
         if (xnod.Value != null)
         {
-            string test = xnod.Value;
-            lbNodes.Items.Add(test);
+            string nodeValue = xnod.Value;
+            lbNodes.Items.Add(nodeValue);
         }
         if (xnod.NodeType == XmlNodeType.Element)
         {

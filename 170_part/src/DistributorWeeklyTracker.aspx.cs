@@ -217,15 +217,15 @@ public partial class DistributorWeeklyTracker : System.Web.UI.Page
     private bool IsNumeric(string NDays)
     {
         // checks if string is number
-        bool test;
+        bool isNumber;
         int var;
-        test = int.TryParse(NDays, out var);
-        if (!test)
+        isNumber = int.TryParse(NDays, out var);
+        if (!isNumber)
         {
             double var2;
-            test = double.TryParse(NDays, out var2);
+            isNumber = double.TryParse(NDays, out var2);
         }
-        return test;
+        return isNumber;
     }
 
     public string gridbind(DataSet oDS)

@@ -359,8 +359,8 @@ public partial class TargetVsAchievement : System.Web.UI.Page
                     if (dr[i][0].ToString() == "BRAND")
                     {
                         BrandString = BrandString + "\"" + dr[i][2].ToString() + "\", ";
-                        int test = strDispRows.IndexOf("\"BRAND\"");
-                        if (test != 0)
+                        int foundAt = strDispRows.IndexOf("\"BRAND\"");
+                        if (foundAt != 0)
                         {
                             strDispRows = strDispRows + "\"" + dr[i][0].ToString() + "\", ";
                         }
@@ -377,8 +377,8 @@ public partial class TargetVsAchievement : System.Web.UI.Page
                     if (dr[i][0].ToString() == "BRANCH")
                     {
                         strBranchIds = strBranchIds + "\"" + dr[i][2].ToString() + "\", ";
-                        int test = strTestRows.IndexOf("BRANCH");
-                        if (test != 0)
+                        int foundAt = strTestRows.IndexOf("BRANCH");
+                        if (foundAt != 0)
                         {
                             strTestRows = strTestRows + "\"" + dr[i][0].ToString() + "\", ";
                         }
@@ -408,8 +408,8 @@ public partial class TargetVsAchievement : System.Web.UI.Page
                     if (dr[i][0].ToString() == "DISTRIBUTOR")
                     {
                         distString = distString + "\"" + dr[i][2].ToString() + "\", ";
-                        int test = strDispCols.IndexOf("DISTRIBUTOR");
-                        if (test != 0)
+                        int foundAt = strDispCols.IndexOf("DISTRIBUTOR");
+                        if (foundAt != 0)
                         {
                             strDispCols = strDispCols + "\"" + dr[i][0].ToString() + "\", ";
                         }
@@ -426,8 +426,8 @@ public partial class TargetVsAchievement : System.Web.UI.Page
                     if (dr[i][0].ToString() == "PARTY")
                     {
                         custString = custString + "\"" + dr[i][2].ToString() + "\", ";
-                        int test = strDispCols.IndexOf("CUSTOMER");
-                        if (test != 0)
+                        int foundAt = strDispCols.IndexOf("CUSTOMER");
+                        if (foundAt != 0)
                         {
                             strDispCols = strDispCols + "\"" + dr[i][0].ToString() + "\", ";
                         }
@@ -444,8 +444,8 @@ public partial class TargetVsAchievement : System.Web.UI.Page
                     if (dr[i][0].ToString() == "SALESMAN")
                     {
                         salesString = salesString + "\"" + dr[i][2].ToString() + "\", ";
-                        int test = strDispCols.IndexOf("SALESMAN");
-                        if (test != 0)
+                        int foundAt = strDispCols.IndexOf("SALESMAN");
+                        if (foundAt != 0)
                         {
                             strDispCols = strDispCols + "\"" + dr[i][0].ToString() + "\", ";
                         }
@@ -1089,15 +1089,15 @@ public partial class TargetVsAchievement : System.Web.UI.Page
             if (dt1.Month < FirstMonth)
             {
                 DateTime d1 = new DateTime(dt1.Year, FirstMonth, 1);
-                TimeSpan test = new TimeSpan(24, 0, 0);
-                DateTime d2 = d1.Subtract(test);
+                TimeSpan oneDay = new TimeSpan(24, 0, 0);
+                DateTime d2 = d1.Subtract(oneDay);
                 lblToDt.Text = d2.Day + "-" + Move.getMonthInWords(d2.Month) + "-" + (d2.Year - 1);
             }
             else
             {
                 DateTime d1 = new DateTime(dt1.Year + 1, FirstMonth, 1);
-                TimeSpan test = new TimeSpan(24, 0, 0);
-                DateTime d2 = d1.Subtract(test);
+                TimeSpan oneDay = new TimeSpan(24, 0, 0);
+                DateTime d2 = d1.Subtract(oneDay);
                 lblToDt.Text = d2.Day + "-" + Move.getMonthInWords(d2.Month) + "-" + (d2.Year - 1);
             }
             lblNDays.Visible = false;

@@ -63,9 +63,9 @@ public class SelsalixMaster : System.Web.UI.MasterPage
         cm = new System.Data.Odbc.OdbcCommand("SELECT Name FROM SETTINGS WHERE (Id = 'IsDisplayDistWiseInvDate')", ConnectionStr);
         if (cm.ExecuteScalar() != null)
         {
-            object cc;
-            cc = cm.ExecuteScalar();
-            strDistWise = cc.ToString();
+            object settingValue;
+            settingValue = cm.ExecuteScalar();
+            strDistWise = settingValue.ToString();
         }
 
         if (!string.IsNullOrEmpty(strDistWise) && strDistWise.ToLower().Equals("true"))

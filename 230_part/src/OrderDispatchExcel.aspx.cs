@@ -54,12 +54,12 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
     #endregion
 
     #region Global Variables for Export To Excel
-    string temp1 = "";
+    string dateFilter = "";
     string DistId = "";
     #endregion
 
     #region Global Variables for Export To Excel
-    string temp3 = "";
+    string distilleryId = "";
     #endregion
 
     OdbcConnection con;
@@ -164,20 +164,20 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
         DateTime strDt;
         DateTime strDt2;
         strDt = DateTime.Now;
-        temp1 = "";
+        dateFilter = "";
 
         #region DateConditions
         if (rbtlLastOrAll.SelectedIndex == 2)
         {
             strDt = DateTime.Parse(txtToDate.Text);
             strDt2 = DateTime.Parse(txtPeriodDate.Text);
-            temp1 = " and orderplacedmaster.date>='" + strDt.ToString("dd-MMM-yyyy") + "' and orderplacedmaster.date<='" + strDt2.ToString("dd-MMM-yyyy") + "'";
+            dateFilter = " and orderplacedmaster.date>='" + strDt.ToString("dd-MMM-yyyy") + "' and orderplacedmaster.date<='" + strDt2.ToString("dd-MMM-yyyy") + "'";
         }
 
         else if (rbtlLastOrAll.SelectedIndex == 0 || rbtlLastOrAll.SelectedIndex == 1)
         {
             strDt = DateTime.Parse(txtToDate.Text);
-            temp1 = " and orderplacedmaster.date<='" + strDt.ToString("dd-MMM-yyyy") + "'";
+            dateFilter = " and orderplacedmaster.date<='" + strDt.ToString("dd-MMM-yyyy") + "'";
         }
         #endregion
 
@@ -574,7 +574,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                     else if (rbtlLastOrAll.SelectedIndex == 1 || rbtlLastOrAll.SelectedIndex == 2)
                     {
                         strCmd = "select orderplacedmaster.id from orderplacedmaster,orderreceivedmaster where " +
-                        "orderreceivedmaster.id = orderplacedmaster.OrderReceivedId " + temp1 + " and orderreceivedmaster.distributorid=? order by orderplacedmaster.id ";
+                        "orderreceivedmaster.id = orderplacedmaster.OrderReceivedId " + dateFilter + " and orderreceivedmaster.distributorid=? order by orderplacedmaster.id ";
                         cmd = new OdbcCommand(strCmd, con);
                         cmd.Parameters.AddWithValue("@distributorid", ddlStockSales.SelectedValue.ToString());
                         OdbcDataReader rdr11 = cmd.ExecuteReader();
@@ -597,7 +597,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                         " and orderreceiveddetails.itemid=itemmaster.id and orderreceiveddetails.orderid=orderreceivedmaster.id and orderplaceddetails.orderid= orderplacedmaster.id " +
                                         " and dispatchdetails.itemid=itemmaster.id and dispatchmaster.id=dispatchdetails.orderid and orderplacedmaster.id=dispatchmaster.orderplacedid" +
                                         " and orderplaceddetails.itemid=dispatchdetails.itemid  " +
-                                        temp1 + " and orderplacedmaster.id in (?)" +
+                                        dateFilter + " and orderplacedmaster.id in (?)" +
                                         "  order by orderplacedmaster.id, itemmaster.displayorder;";
                             cmd = new OdbcCommand(strCmd, con);
                             cmd.Parameters.AddWithValue("@placedid", strInvArr[k].ToString().Trim('\''));
@@ -661,7 +661,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                         "  orderplacedmaster.orderreceivedid=orderreceivedmaster.id and orderreceiveddetails.itemid=orderplaceddetails.itemid and orderplaceddetails.itemid=itemmaster.id" +
                                         " and orderreceiveddetails.itemid=itemmaster.id and orderplaceddetails.itemid not in (select itemid from dispatchdetails where orderid in (select id" +
                                         " from dispatchmaster where orderplacedid in (?))) and orderreceiveddetails.orderid=orderreceivedmaster.id" +
-                                        " and orderplaceddetails.orderid= orderplacedmaster.id " + temp1 + " and orderplacedmaster.id in (?)" +
+                                        " and orderplaceddetails.orderid= orderplacedmaster.id " + dateFilter + " and orderplacedmaster.id in (?)" +
                                         "  order by orderplacedmaster.id, itemmaster.displayorder ";
                             cmd = new OdbcCommand(strCmd, con);
                             cmd.Parameters.AddWithValue("@placedid1", strInvArr[k].ToString().Trim('\''));
@@ -937,7 +937,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
 
                         strCmd = "Select DistilleryMaster.Id FROM Usermaster,DistilleryMaster WHERE usermaster.id=DistilleryMaster.userid ";
                         cmd = new OdbcCommand(strCmd, con);
-                        temp3 = cmd.ExecuteScalar().ToString();
+                        distilleryId = cmd.ExecuteScalar().ToString();
 
                         //--------------------------------------------------------------------------------
 
@@ -993,7 +993,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                                 cmd = new OdbcCommand(s, con);
                                 cmd.Parameters.AddWithValue("@id", orderid);
                                 cmd.Parameters.AddWithValue("@orderplacedid", aInvoiceNo[i1].Trim('\''));
-                                cmd.Parameters.AddWithValue("@distilleryid", temp3);
+                                cmd.Parameters.AddWithValue("@distilleryid", distilleryId);
                                 cmd.Parameters.AddWithValue("@distributorid", DistId);
                                 cmd.Parameters.AddWithValue("@date", strDate);
                                 cmd.ExecuteNonQuery();

@@ -699,8 +699,8 @@ namespace pridaTia
             {
                 DateTime dt = DateTime.Today;
 
-                bool b1 = IsNumeric(txtNDays.Text);
-                if (b1 == false)
+                bool isValidNDays = IsNumeric(txtNDays.Text);
+                if (isValidNDays == false)
                 {
                     lblDateMessage.Text = "Enter Valid N Days.";
                 }

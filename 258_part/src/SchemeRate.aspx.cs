@@ -14,7 +14,7 @@ public partial class SchemeRate : System.Web.UI.Page
     string strLoginId;
     String strSelDivision;
     String strUserId;
-    String abc = "";
+    String excelHtml = "";
     GenClass objGen = new GenClass();
     string execStmt = "";
     string execStmtCriteria = "";
@@ -135,8 +135,8 @@ public partial class SchemeRate : System.Web.UI.Page
                 Session["ErrorPosition"] = "After EXEC prSchemeRate";
                 da.Fill(ds);
                 Session["ds"] = ds;
-                abc = exp.Export_Master_Excel((string)Session["CompName"], "SCHEME RATE", "Scheme : " + ddlSchemeDist.SelectedItem, "", "", ds, true, true);
-                Label1.Text = abc;
+                excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "SCHEME RATE", "Scheme : " + ddlSchemeDist.SelectedItem, "", "", ds, true, true);
+                Label1.Text = excelHtml;
                 ExportToExcel.Enabled = true;
             }
         }

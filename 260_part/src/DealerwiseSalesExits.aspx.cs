@@ -412,8 +412,8 @@ public partial class DealerwiseSalesExits : System.Web.UI.Page
          try
          {
              string pth = string.Empty;
-             string abc = " ";
-             // If the session holds no choice, neither branch runs. abc stays " " and MapPath is
+             string fileName = " ";
+             // If the session holds no choice, neither branch runs. fileName stays " " and MapPath is
              // called on that.
              if (Session["SelectedRedio"] != null)
              {
@@ -423,20 +423,20 @@ public partial class DealerwiseSalesExits : System.Web.UI.Page
              {
 
                  strPageName = "DealerwiseDaywiseSales";
-                 abc = (string)Session["UserName"];
+                 fileName = (string)Session["UserName"];
                  // The file name is user_page_timestamp.xls, for example
                  // "jdoe_DealerwiseDaywiseSales_2014Oct06101530.xls". The hh format is 12-hour, so
                  // the same minute in the morning and the evening gives the same name.
-                 abc = abc + "_" + strPageName + "_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
+                 fileName = fileName + "_" + strPageName + "_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
 
              }
              else if (strOptionSelected == "Month")
              {
                  strPageName = "DealerwiseMonthwiseSales";
-                 abc = (string)Session["UserName"];
-                 abc = abc + "_" + strPageName + "_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
+                 fileName = (string)Session["UserName"];
+                 fileName = fileName + "_" + strPageName + "_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
              }
-             pth = Server.MapPath(abc);
+             pth = Server.MapPath(fileName);
              // AppendText would add to an existing file, so any old file of the same name is
              // removed first.
              if (System.IO.File.Exists(pth))
@@ -460,7 +460,7 @@ public partial class DealerwiseSalesExits : System.Web.UI.Page
 
              // Both the file name and the title are JavaScript-encoded, because the title becomes
              // the window name inside a quoted script string.
-             string chartScript = "<script language=JavaScript>window.open('" + HttpUtility.JavaScriptStringEncode(abc) + "','" + HttpUtility.JavaScriptStringEncode(Session["ReportTitle"].ToString()) + "' " +
+             string chartScript = "<script language=JavaScript>window.open('" + HttpUtility.JavaScriptStringEncode(fileName) + "','" + HttpUtility.JavaScriptStringEncode(Session["ReportTitle"].ToString()) + "' " +
                       ",'width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
 
 

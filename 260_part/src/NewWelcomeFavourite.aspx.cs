@@ -2373,8 +2373,8 @@ public class NewWelcomeFavourite : System.Web.UI.Page
         DateTime t = DateTime.Today;
         if (cmbOption.SelectedIndex == 4)
         {
-            bool test = IsNumeric(txtNDays.Text);
-            if (test == false)
+            bool isValidNDays = IsNumeric(txtNDays.Text);
+            if (isValidNDays == false)
             {
                 lblDateMessage.ForeColor = Color.Red;
                 lblDateMessage.Text = "Enter Valid N Days.";

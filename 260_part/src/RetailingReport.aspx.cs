@@ -19,7 +19,7 @@ public partial class RetailingReport : System.Web.UI.Page
     DataSet ds = new DataSet();
     OdbcCommand cm;
     string strLoginId, connectionString, strAreaId;
-    string abc = "";
+    string excelHtml = "";
 
     #region PageLoad
     protected void Page_Load(object sender, EventArgs e)
@@ -203,8 +203,8 @@ public partial class RetailingReport : System.Web.UI.Page
             // again.
             Session["ds"] = ds;
             // The returned markup is shown directly in Label1 as the spreadsheet-style table.
-            abc = exp.Export_Master_Excel((string)Session["CompName"], "Retailing Report", "", "", "", ds, true, true);
-            Label1.Text = abc;
+            excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "Retailing Report", "", "", "", ds, true, true);
+            Label1.Text = excelHtml;
             btnExcel.Visible = true;
         }
         catch (OdbcException ex)

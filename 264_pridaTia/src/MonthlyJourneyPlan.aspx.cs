@@ -333,8 +333,8 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
             {
                 // dt is the first of the selected month and is stored as MJPMaster.MonthYear. Day
                 // 17 becomes day 1 of the same month and year.
-                string aa = "1-" + Calendar1.SelectedDate.ToString("MMM") + "-" + Calendar1.SelectedDate.ToString("yyyy");
-                DateTime dt = Convert.ToDateTime(aa);
+                string firstOfMonthText = "1-" + Calendar1.SelectedDate.ToString("MMM") + "-" + Calendar1.SelectedDate.ToString("yyyy");
+                DateTime dt = Convert.ToDateTime(firstOfMonthText);
 
                 string conStr = System.Configuration.ConfigurationManager.AppSettings["ConnectionString"];
                 conn = new OdbcConnection(conStr);
@@ -361,7 +361,7 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                 if (btnSave.Text == "Update")
                 {
                     plannedDate = Calendar1.SelectedDate.ToString("dd-MMM-yyyy");
-                    DateTime aaa = Convert.ToDateTime(plannedDate);
+                    DateTime plannedDay = Convert.ToDateTime(plannedDate);
 
                     // The header is found through an existing detail row for this date and
                     // executive. Update mode is only set when the day had rows, so one is
@@ -373,7 +373,7 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
                     }
                     conn.Open();
                     cmd = new OdbcCommand(query, conn);
-                    cmd.Parameters.AddWithValue("?", aaa.ToString("dd-MMM-yyyy"));
+                    cmd.Parameters.AddWithValue("?", plannedDay.ToString("dd-MMM-yyyy"));
                     cmd.Parameters.AddWithValue("?", ddlExecutive.SelectedValue);
                     MJPMasterId = cmd.ExecuteScalar() != null ? cmd.ExecuteScalar().ToString() : "";
                     conn.Close();
@@ -906,8 +906,8 @@ IF OBJECT_ID('tempdb..#UserIdsMonthlyJourenyPlan') IS NOT NULL
             // Keeps only the text after '}', which must parse as a month and year once "1-" is
             // prefixed.
             string monthYearText = ddlValue.Substring(ddlValue.IndexOf('}') + 1); // "May 2025"
-            string aaa = "1-" + monthYearText;
-            DateTime dt = Convert.ToDateTime(aaa);
+            string firstOfMonthText = "1-" + monthYearText;
+            DateTime dt = Convert.ToDateTime(firstOfMonthText);
             int year = Convert.ToInt32(dt.Year);
             int month = Convert.ToInt32(dt.Month);
 

@@ -360,7 +360,7 @@ namespace pridaTiat
             }
             string strTitle = string.Empty;
             string strPath = string.Empty;
-            string ff = string.Empty;
+            string excelFilePath = string.Empty;
             try
             {
 
@@ -368,7 +368,7 @@ namespace pridaTiat
                 string t = string.Empty;
                 string frmcriteria;
                 strPath = (string)Session["UserName"] + "_" + strTitle + "_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
-                ff = Server.MapPath(strPath);
+                excelFilePath = Server.MapPath(strPath);
                 if ((string)ViewState["Criteria"] != "")
                     frmcriteria = "Generated for " + (string)ViewState["Criteria"] + ",";
                 else
@@ -377,13 +377,13 @@ namespace pridaTiat
 
                 string Reportheader = "Period: " + txtFromDate.Text + " to " + txtToDate.Text;
                 string chkRecords = Export_Master_Excel((System.Configuration.ConfigurationManager.AppSettings["CompName"]), strTitle, frmcriteria, Reportheader, t, (DataSet)Session["ReportData"], true, true);
-                StreamWriter swXsl = File.AppendText(ff);
+                StreamWriter swXsl = File.AppendText(excelFilePath);
                 swXsl.WriteLine(chkRecords);
                 swXsl.Close();
                 bool IsExcelSave = Convert.ToBoolean(Session["IsExcel"].ToString());
                 if (IsExcelSave)
                 {
-                    objGen.SaveAsExcel(ff);
+                    objGen.SaveAsExcel(excelFilePath);
                 }
             }
             catch (Exception ex)

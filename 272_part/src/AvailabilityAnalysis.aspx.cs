@@ -342,9 +342,9 @@ public partial class AvailabilityAnalysis : System.Web.UI.Page
                     Session["rptCriteria"] = rptCriteria;
 
                     string RandomNumber;
-                    DateTime test2 = DateTime.Now;
-                    DateTime test3 = DateTime.Parse(test2.ToString());
-                    RandomNumber = Convert.ToString(test3.ToString("yyyyMMMddhhmmss"));
+                    DateTime now = DateTime.Now;
+                    DateTime stampTime = DateTime.Parse(now.ToString());
+                    RandomNumber = Convert.ToString(stampTime.ToString("yyyyMMMddhhmmss"));
                     string TimeStampId = Session["UserId"] + RandomNumber;
                     genObj.InsertTimeStamp(ConfigurationSettings.AppSettings["ConnectionString"], TimeStampId, webCriteria);
 
@@ -457,9 +457,9 @@ public partial class AvailabilityAnalysis : System.Web.UI.Page
         string strSelection, strSelection1;
         string ReportTitle = "Availability Analysis For " + ((string)Session["rptCriteria"]).Replace(',', ' ');
         string RandomNumber;
-        DateTime test2 = DateTime.Now;
-        DateTime test3 = DateTime.Parse(test2.ToString());
-        RandomNumber = Convert.ToString(test3.ToString("yyyyMMMddhhmmss"));
+        DateTime now = DateTime.Now;
+        DateTime stampTime = DateTime.Parse(now.ToString());
+        RandomNumber = Convert.ToString(stampTime.ToString("yyyyMMMddhhmmss"));
 
         string TimeStampId = Session["UserId"] + RandomNumber;
         Session["fvrowGrp" + TimeStampId] = "";

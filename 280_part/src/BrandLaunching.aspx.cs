@@ -15,7 +15,7 @@ public partial class ShortageReport : System.Web.UI.Page
     #region CommonDeclarations
     DataSet oDS = new DataSet();
     DataSet ds = new DataSet();
-    string abc = "";
+    string excelHtml = "";
     Report Move = new Report();
     DataSet ds1 = new DataSet();
     Report rpt = new Report();
@@ -125,8 +125,8 @@ public partial class ShortageReport : System.Web.UI.Page
         Session["ds"] = ds;
       
 
-        abc = exp.Export_Master_ExcelShortageReport((string)Session["CompName"], "", "  ", "", "", ds, true, true);
-        Label1.Text = abc;
+        excelHtml = exp.Export_Master_ExcelShortageReport((string)Session["CompName"], "", "  ", "", "", ds, true, true);
+        Label1.Text = excelHtml;
         btnAddFavourite.Enabled = true;
         btnExportExcel.Enabled = true;
     }
@@ -155,12 +155,12 @@ public partial class ShortageReport : System.Web.UI.Page
             genObj.SaveAsExcel(filePath);
         }
 
-        string test = "<script language=JavaScript>window.open('" + destFileName + "','ShortageReport','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        string popupScript = "<script language=JavaScript>window.open('" + destFileName + "','ShortageReport','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
         // The same key is used for all scripts, so at most one popup script is registered per
         // response.
         if (!ClientScript.IsStartupScriptRegistered("clientScript"))
         {
-            ClientScript.RegisterStartupScript(this.GetType(), "clientScript", test);
+            ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
         }
 
         

@@ -29,7 +29,7 @@ public partial class DistributorsPerformanceYTD : System.Web.UI.Page
     string strLoginId;
     string query;
     string connectionString;
-    string abc = "";
+    string excelHtml = "";
     public string colGroup = "";
 
     protected void Page_Load(object sender, EventArgs e)
@@ -75,8 +75,8 @@ public partial class DistributorsPerformanceYTD : System.Web.UI.Page
             Session["ErrorPosition"] = "After EXEC Distributors As On Performance YTD ";
             objAdapt.Fill(ds);
             Session["ds"] = ds;
-           abc = DistPerformanceYTD((String)Session["CompName"], HttpUtility.HtmlEncode("'" + cmbDistributor.SelectedItem.Text + "' DISTRIBUTORS PERFORMANCE YTD '" + txtToDate.Text + "'"), "", "", "", ds, true, true);
-           Label1.Text = abc;
+           excelHtml = DistPerformanceYTD((String)Session["CompName"], HttpUtility.HtmlEncode("'" + cmbDistributor.SelectedItem.Text + "' DISTRIBUTORS PERFORMANCE YTD '" + txtToDate.Text + "'"), "", "", "", ds, true, true);
+           Label1.Text = excelHtml;
 
             btnExcel.Visible = true;
         }
@@ -96,9 +96,9 @@ public partial class DistributorsPerformanceYTD : System.Web.UI.Page
         Response.Charset = "";
         Response.ContentType = "application/ms-excel";
         {
-            abc = DistPerformanceYTD((String)Session["CompName"], HttpUtility.HtmlEncode("'" + cmbDistributor.SelectedItem.Text + "' DISTRIBUTORS PERFORMANCE YTD '" + txtToDate.Text + "'"), "", "", "", (DataSet)Session["ds"], true, true);
+            excelHtml = DistPerformanceYTD((String)Session["CompName"], HttpUtility.HtmlEncode("'" + cmbDistributor.SelectedItem.Text + "' DISTRIBUTORS PERFORMANCE YTD '" + txtToDate.Text + "'"), "", "", "", (DataSet)Session["ds"], true, true);
 
-            Response.Write(abc);
+            Response.Write(excelHtml);
             Response.End();
         }
     }

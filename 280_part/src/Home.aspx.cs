@@ -168,7 +168,7 @@ public partial class Home : System.Web.UI.Page
         adap.Fill(ds);
         conn.Close();
 
-        string abc = exp.Export_Master_Excel((string)Session["CompName"], "Unknown " + lblParty.Substring(0, (lblParty.Length - 2)) + " List", "", "", "", (DataSet)ds, true, true);
+        string excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "Unknown " + lblParty.Substring(0, (lblParty.Length - 2)) + " List", "", "", "", (DataSet)ds, true, true);
         string strFileName = string.Empty;
         string strFileNameFullPath = string.Empty;
 
@@ -183,12 +183,12 @@ public partial class Home : System.Web.UI.Page
             System.IO.File.Delete(strFileNameFullPath);
         }
         writer = System.IO.File.AppendText(strFileNameFullPath);
-        writer.WriteLine(abc);
+        writer.WriteLine(excelHtml);
         writer.Close();
-        string test = "<script language=JavaScript>window.open('" + strFileName + "');</script>";
+        string popupScript = "<script language=JavaScript>window.open('" + strFileName + "');</script>";
         if (!this.Page.ClientScript.IsStartupScriptRegistered("clientScript"))
         {
-            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "clientScript", test);
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
         }
     }
 
@@ -208,7 +208,7 @@ public partial class Home : System.Web.UI.Page
         adap.Fill(ds);
         conn.Close();
 
-        string abc = exp.Export_Master_Excel((string)Session["CompName"], "Unknown " + lblItem.Substring(0, (lblItem.Length - 2)) + " List", "", "", "", (DataSet)ds, true, true);
+        string excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "Unknown " + lblItem.Substring(0, (lblItem.Length - 2)) + " List", "", "", "", (DataSet)ds, true, true);
         string strFileName = string.Empty;
         string strFileNameFullPath = string.Empty;
 
@@ -222,12 +222,12 @@ public partial class Home : System.Web.UI.Page
             System.IO.File.Delete(strFileNameFullPath);
         }
         writer = System.IO.File.AppendText(strFileNameFullPath);
-        writer.WriteLine(abc);
+        writer.WriteLine(excelHtml);
         writer.Close();
-        string test = "<script language=JavaScript>window.open('" + strFileName + "');</script>";
+        string popupScript = "<script language=JavaScript>window.open('" + strFileName + "');</script>";
         if (!this.Page.ClientScript.IsStartupScriptRegistered("clientScript"))
         {
-            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "clientScript", test);
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
         }
     }
 

@@ -150,7 +150,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
 
         Session["SessiondsSELECT"] = ds.Tables[0].Rows.Count;
         int RowCount1 = Convert.ToInt32(Session["SessiondsSELECT"]);
-        int temp1 = Convert.ToInt32(Session["SalesMasterPgIndex"]);
+        int savedPageIndex = Convert.ToInt32(Session["SalesMasterPgIndex"]);
         int RowCount = Convert.ToInt32(Session["RowCount"]);
         int PgCount = Convert.ToInt32(Session["SalesMasterPgCount"]);
         int PC = PgCount - 1;
@@ -175,9 +175,9 @@ public partial class ManualSalesMaster : System.Web.UI.Page
         }
         else
         {
-            if (temp1 < PC)
+            if (savedPageIndex < PC)
             {
-                dgSales.CurrentPageIndex = Math.Min(temp1, LastPage);
+                dgSales.CurrentPageIndex = Math.Min(savedPageIndex, LastPage);
                 dgSales.DataBind();
                 Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
 
@@ -186,7 +186,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
             {
                 if (k == 0)
                 {
-                    int New_PGcount = temp1 - 1;
+                    int New_PGcount = savedPageIndex - 1;
                     if (New_PGcount < 0)
                     {
                         dgSales.CurrentPageIndex = Convert.ToInt32(Session["SalesMasterPgIndex"]);
@@ -197,7 +197,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
                     {
                         if (RowCount1 == Temp_PrevPage)
                         {
-                            dgSales.CurrentPageIndex = Math.Min(temp1, LastPage);
+                            dgSales.CurrentPageIndex = Math.Min(savedPageIndex, LastPage);
                             dgSales.DataBind();
 
                             Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
@@ -205,7 +205,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
                         }
                         else
                         {
-                            dgSales.CurrentPageIndex = Math.Min(temp1 - 1, LastPage);
+                            dgSales.CurrentPageIndex = Math.Min(savedPageIndex - 1, LastPage);
                             dgSales.DataBind();
 
                             Session["SalesMasterPgIndex"] = dgSales.CurrentPageIndex;
@@ -217,7 +217,7 @@ public partial class ManualSalesMaster : System.Web.UI.Page
                 }
                 else
                 {
-                    dgSales.CurrentPageIndex = Math.Min(temp1, LastPage);
+                    dgSales.CurrentPageIndex = Math.Min(savedPageIndex, LastPage);
                     dgSales.DataBind();
 
                 }

@@ -15,7 +15,7 @@ public partial class SalesDetails : System.Web.UI.Page
 {
     DataSet oDS = new DataSet();
     DataSet ds = new DataSet();
-    string abc = "";
+    string excelHtml = "";
     Report Move = new Report();
     DataSet ds1 = new DataSet();
     OdbcConnection conn;
@@ -108,8 +108,8 @@ public partial class SalesDetails : System.Web.UI.Page
             da.Fill(ds);
             Session["ds"] = ds;
             Session["dsSet"] = ds;
-            abc = Export_Master_ExcelMonthWiseSales((string)Session["CompName"], "Sales Details", "For the period " + lblFromDt.Text + " to " + lblToDt.Text, "", "", ds, true, true);
-            Label1.Text = abc;
+            excelHtml = Export_Master_ExcelMonthWiseSales((string)Session["CompName"], "Sales Details", "For the period " + lblFromDt.Text + " to " + lblToDt.Text, "", "", ds, true, true);
+            Label1.Text = excelHtml;
             btnAddFavourite.Enabled = true;
 
             btnExportExcel.Enabled = true;

@@ -25,7 +25,7 @@ public partial class JALTELIODealerSales : System.Web.UI.Page
     DataSet ds = new DataSet();
     OdbcConnection conn = new OdbcConnection();
     string distributorName = string.Empty;
-    string abc = string.Empty;
+    string excelHtml = string.Empty;
     string itemClassificationId = string.Empty;
     string appendQuery = string.Empty;
 
@@ -187,9 +187,9 @@ public partial class JALTELIODealerSales : System.Web.UI.Page
             OODA.Fill(ds);
         }
         Session["ds"] = ds;
-        abc = exp.Export_Master_Excel((string)Session["CompName"], "Dealer wise Sales value", SB.ToString(), ""
+        excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "Dealer wise Sales value", SB.ToString(), ""
        , "", ds, true, true);
-        Label1.Text = abc;
+        Label1.Text = excelHtml;
     }
     protected void ddlDistributor_SelectedIndexChanged(object sender, EventArgs e)
     {
@@ -274,13 +274,13 @@ public partial class JALTELIODealerSales : System.Web.UI.Page
             }
 
 
-            string abcd = string.Empty;
+            string excelFileHtml = string.Empty;
 
-            abcd = exp.Export_Master_Excel((string)Session["CompName"], "Dealer wise Sales value", SB.ToString(), ""
+            excelFileHtml = exp.Export_Master_Excel((string)Session["CompName"], "Dealer wise Sales value", SB.ToString(), ""
        , "", (DataSet)Session["ds"], true, true);
             Session["ErrorPosition"] = "After calling btnExportExcel_Click()";
             FileName = Server.MapPath(File_Name_Str);
-            exp.AddExcelObject(FileName, abcd, strFileExtension);
+            exp.AddExcelObject(FileName, excelFileHtml, strFileExtension);
             String strScript = "<script language=JavaScript>window.open('" + File_Name_Str + "', 'Dealer wise Sales value','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
             if (!ClientScript.IsStartupScriptRegistered("clientScript"))
             {

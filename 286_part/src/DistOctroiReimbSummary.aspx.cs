@@ -25,7 +25,7 @@ public class DistOctroiReimbSummary : System.Web.UI.Page
     string strLoginId;
     string connectionString;
     string strAreaId;
-    String abc = "";
+    String excelHtml = "";
 
     protected HtmlHead Head1;
     protected ScriptManager ScriptManager1;
@@ -200,8 +200,8 @@ public class DistOctroiReimbSummary : System.Web.UI.Page
             Session["ErrorPosition"] = "After EXEC prDistOctroiReimbSummary";
             da.Fill(ds);
             Session["ds"] = ds;
-            abc = exp.Export_OctroiReport_Excel((String)Session["CompName"], "Octroi Reimbursement Summary", "", "", "", ds, true, true, 3);
-            Label1.Text = abc;
+            excelHtml = exp.Export_OctroiReport_Excel((String)Session["CompName"], "Octroi Reimbursement Summary", "", "", "", ds, true, true, 3);
+            Label1.Text = excelHtml;
             btnExcel.Visible = true;
 
 
@@ -299,14 +299,14 @@ public class DistOctroiReimbSummary : System.Web.UI.Page
             }
 
             
-            string test = string.Empty;
-            test = exp.Export_OctroiReport_Excel((String)Session["CompName"], "Distributor Octroi Reimb Summary", strAreaDetails, strTimeFilter, strFilter, (DataSet)Session["ds"], true, true, 3);
+            string excelFileHtml = string.Empty;
+            excelFileHtml = exp.Export_OctroiReport_Excel((String)Session["CompName"], "Distributor Octroi Reimb Summary", strAreaDetails, strTimeFilter, strFilter, (DataSet)Session["ds"], true, true, 3);
 
             Session["ErrorPosition"] = "After calling btnExcel_Click()";
 
             strPath = Server.MapPath(Val);
 
-            exp.AddExcelObject(strPath,test, FileExtn);
+            exp.AddExcelObject(strPath,excelFileHtml, FileExtn);
 
             String fpage = "<script language=JavaScript>window.open('" + Val + "','" + "Distributor Octroi Reimb Summary" + "','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
             if (!this.ClientScript.IsStartupScriptRegistered("clientScript"))

@@ -19,7 +19,7 @@ using System.Web.Configuration;
 public partial class PackwiseSalesPlanning : System.Web.UI.Page
 {
     Export exp = new Export();
-    string abc = "";
+    string brandQuery = "";
    
     string strLoginId = "";
    
@@ -59,11 +59,11 @@ public partial class PackwiseSalesPlanning : System.Web.UI.Page
                 {
                     // The session criteria are pasted into the WHERE clause as raw SQL, with
                     // double quotes turned into single quotes. They are not passed as a parameter.
-                    abc = "SELECT DISTINCT BRANDID,BRAND FROM PITEM WHERE " + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'") + " ORDER BY BRAND";
+                    brandQuery = "SELECT DISTINCT BRANDID,BRAND FROM PITEM WHERE " + Session["ItemClassificationCriteria"].ToString().Replace("\"", "'") + " ORDER BY BRAND";
                 }
                 else
                 {
-                    abc = "SELECT DISTINCT BRANDID,BRAND FROM PITEM ORDER BY BRAND";
+                    brandQuery = "SELECT DISTINCT BRANDID,BRAND FROM PITEM ORDER BY BRAND";
                 }
 
 
@@ -94,7 +94,7 @@ public partial class PackwiseSalesPlanning : System.Web.UI.Page
 
 
                 dSet = new DataSet();
-                dataAdapter = new OdbcDataAdapter(abc, conn);
+                dataAdapter = new OdbcDataAdapter(brandQuery, conn);
                 dataAdapter.Fill(dSet);
 
                 ddlBrand.DataSource = dSet.Tables[0];
@@ -255,15 +255,15 @@ public partial class PackwiseSalesPlanning : System.Web.UI.Page
                 int ColCount = dSet.Tables[0].Columns.Count;
                 for (int j = 0; j < ColCount; j++)
                 {
-                    string abc = dSet.Tables[0].Columns[j].ColumnName.ToString();
+                    string columnName = dSet.Tables[0].Columns[j].ColumnName.ToString();
                     // A column named like "{x}Name" is renamed to "Name". Everything up to and
                     // including the first closing brace is removed, so only the text after it is
                     // shown as the header.
-                    if (abc.IndexOf("{") >= 0)
+                    if (columnName.IndexOf("{") >= 0)
                     {
-                        int clk = abc.IndexOf("}");
-                        string pit = abc.Substring((clk + 1));
-                        abc = pit;
+                        int clk = columnName.IndexOf("}");
+                        string pit = columnName.Substring((clk + 1));
+                        columnName = pit;
                         dSet.Tables[0].Columns[j].ColumnName = pit;
                         dSet.Tables[0].AcceptChanges();
                     }

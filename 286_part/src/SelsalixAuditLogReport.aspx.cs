@@ -67,9 +67,9 @@ public partial class SelsalixAuditLogReport : System.Web.UI.Page
               ddlModules.Items.Insert(0, "Select " + "Module");
 
           }
-          catch (Exception ee)
+          catch (Exception ex)
           {
-              exp.WriteToLog("SelsalixAuditLogReport.aspx.cs:In FillCombo() Function", ee.ToString());
+              exp.WriteToLog("SelsalixAuditLogReport.aspx.cs:In FillCombo() Function", ex.ToString());
           }
       }
     protected void btSearch_Click(object sender, EventArgs e)
@@ -159,9 +159,9 @@ public partial class SelsalixAuditLogReport : System.Web.UI.Page
             btnExcel.Enabled = true;
             lblErrorMsg.Text = "";
         }
-        catch (Exception ee)
+        catch (Exception ex)
         {
-            exp.WriteToLog("SelsalixAuditLogReport.aspx.cs:In btSearch_Click() Function", ee.ToString());
+            exp.WriteToLog("SelsalixAuditLogReport.aspx.cs:In btSearch_Click() Function", ex.ToString());
             btnExcel.Enabled = false;
             lblErrorMsg.Text = "Error while searching data.";
         }
@@ -387,9 +387,9 @@ public partial class SelsalixAuditLogReport : System.Web.UI.Page
                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", scriptText);
             }
         }
-        catch (Exception ee)
+        catch (Exception ex)
         {
-            exp.WriteToLog("SelsalixAuditLogReport.aspx.cs:In btnExcel_Click ", ee.ToString());
+            exp.WriteToLog("SelsalixAuditLogReport.aspx.cs:In btnExcel_Click ", ex.ToString());
             lblErrorMsg.Text = "Error while Exporting data.";
 
         }

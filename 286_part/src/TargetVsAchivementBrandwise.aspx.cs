@@ -38,7 +38,7 @@ public partial class TargetVsAchivementBrandwise : System.Web.UI.Page
 
     int Oldds;
     int PageCount;
-    String abc = "";
+    String excelHtml = "";
     GenClass objGen = new GenClass();
     String strLoginId;
     String strSelDivision;
@@ -86,8 +86,8 @@ public partial class TargetVsAchivementBrandwise : System.Web.UI.Page
         Session["ErrorPosition"] = "After EXEC TargetVsAchivementBrandwise";
         da.Fill(ds);
         Session["ds"] = ds;
-        abc = exp.TargetVsAchivementBrandwise((string)Session["CompName"], "TargetVsAchivementBrandwise", "", "", "", ds, true, true);
-        Label1.Text  = abc;
+        excelHtml = exp.TargetVsAchivementBrandwise((string)Session["CompName"], "TargetVsAchivementBrandwise", "", "", "", ds, true, true);
+        Label1.Text  = excelHtml;
         btnExcel.Visible = true;     
 
     }

@@ -17,7 +17,7 @@ using Microsoft.Win32;
     {
         DataSet oDS = new DataSet();
         DataSet ds = new DataSet();
-        string abc = "";
+        string excelHtml = "";
         Report Move = new Report();
         DataSet ds1 = new DataSet();
         Report rpt = new Report();
@@ -136,9 +136,9 @@ using Microsoft.Win32;
                 // exporter.
                 Session["ds"] = ds;
 
-                abc = exp.Export_Master_ExcelWeeklyReport((string)Session["CompName"], "", lblFromDt.Text + " - " + lblToDt.Text, "", "", ds, true, true);
+                excelHtml = exp.Export_Master_ExcelWeeklyReport((string)Session["CompName"], "", lblFromDt.Text + " - " + lblToDt.Text, "", "", ds, true, true);
 
-                Label1.Text = abc;
+                Label1.Text = excelHtml;
                 btnAddFavourite.Enabled = true;
                 btnExportExcel.Enabled = true;
 

@@ -621,25 +621,25 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
                                                 // the file is reported as an error.
                                                 string value = Convert.ToString(fields[1]);
                                                 value = value.Replace("\"", string.Empty);
-                                                DateTime x1 = DateTime.ParseExact(value, strDateFormat, CultureInfo.InvariantCulture);
+                                                DateTime voucherDate = DateTime.ParseExact(value, strDateFormat, CultureInfo.InvariantCulture);
                                                 // min stays empty until the first valid date, so the
                                                 // first date sets both bounds before later dates
                                                 // widen them.
                                                 if (min == "")
                                                 {
-                                                    min = x1.ToString();
-                                                    minDate = x1;
-                                                    maxDate = x1;
+                                                    min = voucherDate.ToString();
+                                                    minDate = voucherDate;
+                                                    maxDate = voucherDate;
                                                 }
                                                 else
                                                 {
-                                                    if (minDate > x1)
+                                                    if (minDate > voucherDate)
                                                     {
-                                                        minDate = x1;
+                                                        minDate = voucherDate;
                                                     }
-                                                    if (maxDate < x1)
+                                                    if (maxDate < voucherDate)
                                                     {
-                                                        maxDate = x1;
+                                                        maxDate = voucherDate;
                                                     }
                                                 }
                                             }

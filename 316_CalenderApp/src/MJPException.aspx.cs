@@ -147,7 +147,7 @@ public partial class MJPExceptionReport : System.Web.UI.Page
         DataSet ds = new DataSet();
         string strCriteria = string.Empty;
         string templateSource = string.Empty;
-        string temp2 = string.Empty;
+        string selectedTexts = string.Empty;
         try
         {
             strFromDate = txtFromDate.Text;
@@ -159,41 +159,41 @@ public partial class MJPExceptionReport : System.Web.UI.Page
             }
             lblErrorMsg.Text = string.Empty;
             string MJPReport = MJPExceptionReportId.Value.ToString();
-            temp2 = string.Empty;
+            selectedTexts = string.Empty;
             strCriteria = strCriteria + ",  Region: ";
             foreach (ListItem li in lstRegion.Items)
             {
                 if (li.Selected)
                 {
                     strRegion = strRegion + li.Value + ",";
-                    temp2 = temp2 + li.Text + ",";
+                    selectedTexts = selectedTexts + li.Text + ",";
                 }
             }
             if (strRegion.Length > 0)
             {
                 strRegion = strRegion.Substring(0, strRegion.Length - 1);
-                temp2 = temp2.Substring(0, temp2.Length - 1);
-                strCriteria = strCriteria + "[" + temp2 + "],";
+                selectedTexts = selectedTexts.Substring(0, selectedTexts.Length - 1);
+                strCriteria = strCriteria + "[" + selectedTexts + "],";
             }
             else
             {
                 strCriteria = strCriteria + "All" + ",";
             }
             strCriteria = strCriteria + ",  User: ";
-            temp2 = string.Empty;
+            selectedTexts = string.Empty;
             foreach (ListItem li in lstUser.Items)
             {
                 if (li.Selected)
                 {
                     strUser = strUser + li.Value + ",";
-                    temp2 = temp2 + li.Text + ",";
+                    selectedTexts = selectedTexts + li.Text + ",";
                 }
             }
             if (strUser.Length > 0)
             {
                 strUser = strUser.Substring(0, strUser.Length - 1);
-                temp2 = temp2.Substring(0, temp2.Length - 1);
-                strCriteria = strCriteria + "[" + temp2 + "],";
+                selectedTexts = selectedTexts.Substring(0, selectedTexts.Length - 1);
+                strCriteria = strCriteria + "[" + selectedTexts + "],";
             }
             else
             {
@@ -203,20 +203,20 @@ public partial class MJPExceptionReport : System.Web.UI.Page
             {
                 if (MJPReport == "1")
                 {
-                    temp2 = string.Empty;
+                    selectedTexts = string.Empty;
                     strCriteria = strCriteria + " Month:";
                     foreach (ListItem li in lstMonthYear.Items)
                     {
                         if (li.Selected)
                         {
                             strMonthYear = strMonthYear + li.Text + ",";
-                            temp2 = temp2 + li.Text + ",";
+                            selectedTexts = selectedTexts + li.Text + ",";
                         }
                     }
                     if (strMonthYear.Length > 0)
                     {
-                        temp2 = temp2.Substring(0, temp2.Length - 1);
-                        strCriteria = strCriteria + "[" + temp2 + "],";
+                        selectedTexts = selectedTexts.Substring(0, selectedTexts.Length - 1);
+                        strCriteria = strCriteria + "[" + selectedTexts + "],";
                     }
                     else
                     {
@@ -224,7 +224,7 @@ public partial class MJPExceptionReport : System.Web.UI.Page
                         foreach (ListItem li in lstMonthYear.Items)
                         {
                             strMonthYear = strMonthYear + li.Text + ",";
-                            temp2 = temp2 + li.Text + ",";
+                            selectedTexts = selectedTexts + li.Text + ",";
                         }
                     }
                     using (SqlCommand cmd = new SqlCommand("prMJPExceptionListing", con))

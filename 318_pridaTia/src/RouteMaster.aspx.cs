@@ -258,10 +258,10 @@ namespace pridaTia
         /// </summary>
         private void AddWithChildren(XmlNode xnod, int intLevel)
         {
-            string xx = xnod.Value;
-            if (xx != null)
+            string nodeValue = xnod.Value;
+            if (nodeValue != null)
             {
-                this.lbNodes.Items.Add(xx);
+                this.lbNodes.Items.Add(nodeValue);
             }
 
             if (xnod.NodeType == XmlNodeType.Element)

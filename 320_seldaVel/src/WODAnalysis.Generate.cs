@@ -555,9 +555,9 @@ namespace seldaVel
                                     {
                                         File.Delete(filePath);
                                     }
-                                    abc = exp.Export_Master_Excel("WOD ANALYSIS SUMMARY", "WOD ANALYSIS SUMMARY", OrderByTotal, wClause, rptMeasures.Trim(), ds, true, true);
+                                    excelHtml = exp.Export_Master_Excel("WOD ANALYSIS SUMMARY", "WOD ANALYSIS SUMMARY", OrderByTotal, wClause, rptMeasures.Trim(), ds, true, true);
                                     StreamWriter file = File.AppendText(filePath);
-                                    file.WriteLine(abc);
+                                    file.WriteLine(excelHtml);
                                     file.Close();
                                     bool flag = Convert.ToBoolean(Session["IsExcel"].ToString());
                                     if (flag)

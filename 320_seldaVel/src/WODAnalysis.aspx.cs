@@ -44,7 +44,7 @@ namespace seldaVel
         string strQuery,UserId,strLoginId;
         DateTime t;
         DateTime t1;
-        string abc;
+        string excelHtml;
         Boolean IsDirectExport;
         int SalesFor = 1;
 

@@ -19,7 +19,7 @@ public partial class DistPartyOctroiReimbSummary : System.Web.UI.Page
     string strAreaId;
     OdbcConnection conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
     DataSet ds = new DataSet();
-    string abc = "";
+    string excelHtml = "";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -226,8 +226,8 @@ public partial class DistPartyOctroiReimbSummary : System.Web.UI.Page
             // controls.
             Session["ds"] = ds;
 
-            abc = exp.Export_OctroiReport_Excel((string)Session["CompName"], "Distributor, Party wise Octroi Reimbursement Summary", "", "", "", ds, true, true, 4);
-            Label1.Text = abc;
+            excelHtml = exp.Export_OctroiReport_Excel((string)Session["CompName"], "Distributor, Party wise Octroi Reimbursement Summary", "", "", "", ds, true, true, 4);
+            Label1.Text = excelHtml;
             // Page_Load hides the button on every request, so it only shows after a Generate that
             // succeeded.
             btnExcel.Visible = true;
@@ -359,9 +359,9 @@ public partial class DistPartyOctroiReimbSummary : System.Web.UI.Page
         Response.AddHeader("content-disposition", "attachment;filename=" + strLoginName);
         Response.Charset = "";
         Response.ContentType = "application/ms-excel";
-        abc = exp.Export_OctroiReport_Excel((string)Session["CompName"], "Distributor Party Octroi Reimb Summary", Areafilter, strFilter, strDistributor,
+        excelHtml = exp.Export_OctroiReport_Excel((string)Session["CompName"], "Distributor Party Octroi Reimb Summary", Areafilter, strFilter, strDistributor,
             (DataSet)Session["ds"], true, true, 4);
-        Response.Write(abc);
+        Response.Write(excelHtml);
         // Ends the response so the page markup is not appended after the spreadsheet content.
         Response.End();
     }

@@ -211,21 +211,21 @@ public class DistributorProductContributionExcel : System.Web.UI.Page
                    
                         if (dtData.Rows[k][4].ToString() != "0")
                         {
-                            for (int abc = 5; abc < dtData.Columns.Count; abc++)
+                            for (int sizeColumnIndex = 5; sizeColumnIndex < dtData.Columns.Count; sizeColumnIndex++)
                             {
                                 string strdata="";
                                 string strquery="";
 
-                                if (dtData.Rows[k][abc].ToString() != "0" && dtData.Rows[k][abc].ToString() != "N/A" && dtData.Rows[k][abc].ToString() != "")
+                                if (dtData.Rows[k][sizeColumnIndex].ToString() != "0" && dtData.Rows[k][sizeColumnIndex].ToString() != "N/A" && dtData.Rows[k][sizeColumnIndex].ToString() != "")
                                 {                                   
-                                        strquery = "select itemid from pitem where brandid='" + SqlText(dtData.Rows[k][2].ToString().Trim().PadLeft(15,'0')) + "' and itemsize='" + SqlText(dtData.Columns[abc].ColumnName.ToString().Trim()) + "'";
+                                        strquery = "select itemid from pitem where brandid='" + SqlText(dtData.Rows[k][2].ToString().Trim().PadLeft(15,'0')) + "' and itemsize='" + SqlText(dtData.Columns[sizeColumnIndex].ColumnName.ToString().Trim()) + "'";
                                    
                                     strdata = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strquery);
                                    
                                     if (strdata != "")
                                     {
 
-                                        strquery = "insert into DISTRIBUTOR_PRODUCT_CONTRIBUTION values('" + SqlText(dtData.Rows[k][0].ToString().PadLeft(15, '0')) + "','" + SqlText(strdata) + "'," + SqlNumber(strCYear) + ",'" + SqlText(strypear) + "'," + SqlNumber(strmonth) + "," + SqlNumber(dtData.Rows[k][4].ToString()) + "," + SqlNumber(dtData.Rows[k][abc].ToString()) + ",'" + strsaleid + "')";
+                                        strquery = "insert into DISTRIBUTOR_PRODUCT_CONTRIBUTION values('" + SqlText(dtData.Rows[k][0].ToString().PadLeft(15, '0')) + "','" + SqlText(strdata) + "'," + SqlNumber(strCYear) + ",'" + SqlText(strypear) + "'," + SqlNumber(strmonth) + "," + SqlNumber(dtData.Rows[k][4].ToString()) + "," + SqlNumber(dtData.Rows[k][sizeColumnIndex].ToString()) + ",'" + strsaleid + "')";
 
                                         genObj.ExecuteSQLStmt(ConfigurationSettings.AppSettings["ConnectionString"], strquery);
 

@@ -24,7 +24,7 @@ public partial class JALTELIOInventoryStateCode : System.Web.UI.Page
     string distributorId = string.Empty, divisionId = string.Empty, appendQuery = string.Empty;
     Export exp = new Export();
     DataSet ds = new DataSet();
-    string distributorName = string.Empty, abc = string.Empty, chkRadio = string.Empty;
+    string distributorName = string.Empty, excelHtml = string.Empty, chkRadio = string.Empty;
     string itemClassificationId = string.Empty, itemClassificationCriteria = string.Empty;
     OdbcConnection conn = new OdbcConnection();
     DateTime datetime;
@@ -158,8 +158,8 @@ public partial class JALTELIOInventoryStateCode : System.Web.UI.Page
                 dAdapt.SelectCommand.Parameters.AddWithValue("@Date", txtDate.Text);
                 dAdapt.Fill(ds);
                 Session["ds"] = ds;
-                abc = exp.Export_TO_Excel_InventoryStateCode((string)Session["CompName"], "Inventory Per State by Code", sbDisplayVal.ToString(), "", "", ds, true, true);
-                Label2.Text = abc;
+                excelHtml = exp.Export_TO_Excel_InventoryStateCode((string)Session["CompName"], "Inventory Per State by Code", sbDisplayVal.ToString(), "", "", ds, true, true);
+                Label2.Text = excelHtml;
             }
         }
         catch (Exception err)
@@ -258,12 +258,12 @@ public partial class JALTELIOInventoryStateCode : System.Web.UI.Page
                 sbDisplayVal.Append("Date : " + txtDate.Text);
             }
 
-            string abc = string.Empty;
-            abc = exp.Export_TO_Excel_InventoryStateCode((string)Session["CompName"], "Inventory Per State by Code", sbDisplayVal.ToString(), "", "", (DataSet)Session["ds"], true, true);
+            string excelHtml = string.Empty;
+            excelHtml = exp.Export_TO_Excel_InventoryStateCode((string)Session["CompName"], "Inventory Per State by Code", sbDisplayVal.ToString(), "", "", (DataSet)Session["ds"], true, true);
 
             ///To generate excel
             gencsvPath = Server.MapPath(strExcelName);
-            exp.AddExcelObject(gencsvPath, abc, excelextn);
+            exp.AddExcelObject(gencsvPath, excelHtml, excelextn);
 
             ///To Open Excel
             string fpath = "<script language=JavaScript>window.open('" + strExcelName + "','Inventory Per State by Code','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes," +

@@ -22,7 +22,7 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
     string strQuery = "";
     DataSet ds = new DataSet();
     OdbcCommand cm;
-    string abc = "";
+    string excelHtml = "";
 
     Export exp = new Export();
 
@@ -227,7 +227,7 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
                 fileName = Session["UserName"] + "_NewBrandLaunching_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
                 exp.filepath = Server.MapPath(fileName);
                 Session["fileName"] = Server.MapPath(fileName);
-                abc = exp.Export_Master_ExcelProductLaunchingHtml((string)Session["CompName"], "", "", "", "", ds, true, true, "  -", "  Actual Seconsary Sale -", intColumns - 19, 1, " ", " ", " ", " ");
+                excelHtml = exp.Export_Master_ExcelProductLaunchingHtml((string)Session["CompName"], "", "", "", "", ds, true, true, "  -", "  Actual Seconsary Sale -", intColumns - 19, 1, " ", " ", " ", " ");
                 Session["strMainSKUAlias"] = strSku;
                 Session["strBrandAlias"] = strBrandAlias + " -";
                 Session["strMainSKUAliasHeader"] = strItemAlias + " Actual Seconsary Sale -";
@@ -246,7 +246,7 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
                 fileName = Session["UserName"] + "_NewBrandLaunching_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
                 exp.filepath = Server.MapPath(fileName);
                 Session["fileName"] = Server.MapPath(fileName);
-                abc = exp.Export_Master_ExcelProductLaunchingHtml((string)Session["CompName"], "", "", "", "", ds, true, true, strBrandAlias + " " + FromDateTarget.Year.ToString() + "-" + ToDateTarget.Year.ToString(), strItemAlias + " Actual Seconsary Sale " + FromDate.Year.ToString() + "-" + ToDate.Year.ToString(), intColumns - 19, 1, strSkuAlias, strYTDSkuAlias, strSku, strYTDSku);
+                excelHtml = exp.Export_Master_ExcelProductLaunchingHtml((string)Session["CompName"], "", "", "", "", ds, true, true, strBrandAlias + " " + FromDateTarget.Year.ToString() + "-" + ToDateTarget.Year.ToString(), strItemAlias + " Actual Seconsary Sale " + FromDate.Year.ToString() + "-" + ToDate.Year.ToString(), intColumns - 19, 1, strSkuAlias, strYTDSkuAlias, strSku, strYTDSku);
                 Session["strMainSKUAlias"] = strSku;
                 Session["strBrandAlias"] = strBrandAlias + " " + FromDateTarget.Year.ToString() + "-" + ToDateTarget.Year.ToString();
                 Session["strMainSKUAliasHeader"] = strItemAlias + " Actual Seconsary Sale " + FromDate.Year.ToString() + "-" + ToDate.Year.ToString();
@@ -254,7 +254,7 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
                 Session["strMainBrandAlias"] = strMainBrandAlias;
                 Session["strYTDSKUAlias"] = strYTDSku;
             }
-            lblDataGrid.Text = abc;
+            lblDataGrid.Text = excelHtml;
             btnExportToExcel.Visible = true;
             btnAddFavourite.Enabled = true;
             con.Close();
@@ -278,7 +278,7 @@ public partial class ProductLaunchingReport : System.Web.UI.Page
         {
             con.Open();
             exp.filepath = Session["fileName"].ToString();
-            abc = exp.Export_Master_ExcelProductLaunching((string)Session["CompName"], "New Brand Launching Report", "", "", "", (DataSet)Session["ds"], true, true, (string)Session["strBrandAlias"], (string)Session["strMainSKUAliasHeader"], (int)Session["intColumns"], 1, Session["skuMain"].ToString(), Session["skuOther"].ToString(), Session["strMainSKUAlias"].ToString(), Session["strYTDSKUAlias"].ToString());
+            excelHtml = exp.Export_Master_ExcelProductLaunching((string)Session["CompName"], "New Brand Launching Report", "", "", "", (DataSet)Session["ds"], true, true, (string)Session["strBrandAlias"], (string)Session["strMainSKUAliasHeader"], (int)Session["intColumns"], 1, Session["skuMain"].ToString(), Session["skuOther"].ToString(), Session["strMainSKUAlias"].ToString(), Session["strYTDSKUAlias"].ToString());
             bool Isexcel = Convert.ToBoolean(Session["IsExcel"].ToString());
             if (Isexcel)
             {

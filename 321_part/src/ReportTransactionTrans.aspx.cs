@@ -827,11 +827,11 @@ public partial class ReportTransactionTrans : System.Web.UI.Page
         }
         else
         {
-            string tmp = ddlCriteria.SelectedValue.ToString();
+            string criteriaValue = ddlCriteria.SelectedValue.ToString();
 
 
-            if (tmp == "FLAVOUR" || tmp == "ITEMGROUP" || tmp == "BRAND" || tmp == "ITEMTYPE"
-              || tmp == "ITEMCLASS" || tmp == "ITEMSIZE")
+            if (criteriaValue == "FLAVOUR" || criteriaValue == "ITEMGROUP" || criteriaValue == "BRAND" || criteriaValue == "ITEMTYPE"
+              || criteriaValue == "ITEMCLASS" || criteriaValue == "ITEMSIZE")
             {
                 Session["ErrorPosition"] = "Before Sort IF Else";
                 dv.Sort = "Name";
@@ -841,7 +841,7 @@ public partial class ReportTransactionTrans : System.Web.UI.Page
                 ddlValue.DataSource = dv;
                 Session["ErrorPosition"] = "Before Inside IF Else";
             }
-            if (tmp == "CUSTOMERCLASS" || tmp == "CUSTOMERGROUP" || tmp == "LICENCETYPE" || tmp == "OCTROIZONE" || tmp == "BRANCH")
+            if (criteriaValue == "CUSTOMERCLASS" || criteriaValue == "CUSTOMERGROUP" || criteriaValue == "LICENCETYPE" || criteriaValue == "OCTROIZONE" || criteriaValue == "BRANCH")
             {
                 Session["ErrorPosition"] = "Before Sort IF Else";
                 dv1.Sort = "Name";
@@ -852,7 +852,7 @@ public partial class ReportTransactionTrans : System.Web.UI.Page
                 Session["ErrorPosition"] = "Before Inside IF Else";
             }
 
-            if (tmp == "DIVISION")
+            if (criteriaValue == "DIVISION")
             {
                 Session["ErrorPosition"] = "Before Sort IF Else";
                 dv2.Sort = "Name";

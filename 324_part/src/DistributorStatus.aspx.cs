@@ -144,7 +144,7 @@ public partial class DistributorStatus : System.Web.UI.Page
             Excel.Application excel = null;
             Excel.Workbook wb = null;
             Excel.Worksheet ws = null;
-            Excel.Range c1 = null;
+            Excel.Range cellRange = null;
             Process excelProcess = null;
             bool failed = false;
 
@@ -191,16 +191,16 @@ public partial class DistributorStatus : System.Web.UI.Page
                             if (source.Tables[0].Rows.Count > 0)
                             {
                                 ws.Cells[1, 1] = title;
-                                c1 = ws.get_Range("A1", "D1");
-                                c1.EntireRow.Justify();
-                                c1.MergeCells = true;
-                                c1.Cells.Font.Bold = true;
+                                cellRange = ws.get_Range("A1", "D1");
+                                cellRange.EntireRow.Justify();
+                                cellRange.MergeCells = true;
+                                cellRange.Cells.Font.Bold = true;
 
                                 ws.Cells[3, 1] = title1;
-                                c1 = ws.get_Range("A3", "D3");
-                                c1.EntireRow.Justify();
-                                c1.MergeCells = true;
-                                c1.Cells.Font.Bold = true;
+                                cellRange = ws.get_Range("A3", "D3");
+                                cellRange.EntireRow.Justify();
+                                cellRange.MergeCells = true;
+                                cellRange.Cells.Font.Bold = true;
 
                                 Session["ErrorPosition"] = "Before create columns";
 
@@ -222,8 +222,8 @@ public partial class DistributorStatus : System.Web.UI.Page
                                 }
                             }
 
-                            c1 = ws.get_Range("A1", "IV1");
-                            c1.EntireColumn.AutoFit();
+                            cellRange = ws.get_Range("A1", "IV1");
+                            cellRange.EntireColumn.AutoFit();
 
                             excel.Visible = false;
                             excel.UserControl = false;
@@ -275,7 +275,7 @@ public partial class DistributorStatus : System.Web.UI.Page
                 {
                     excelProcess.Kill();
 
-                    Marshal.ReleaseComObject(c1);
+                    Marshal.ReleaseComObject(cellRange);
                     Marshal.ReleaseComObject(excel);
                     Marshal.ReleaseComObject(ws);
                     Marshal.ReleaseComObject(wb);

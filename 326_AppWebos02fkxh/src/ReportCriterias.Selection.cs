@@ -195,15 +195,15 @@ public partial class ReportCriterias : System.Web.UI.Page
     {
         // Joins the Value of every order-by item in list order, for example "12,7,3". An empty
         // list returns "".
-        String tmp = "";
+        String orderByValues = "";
         foreach (ListItem liItem in lstOrderBy.Items)
         {
-            tmp = tmp + liItem.Value + ",";
+            orderByValues = orderByValues + liItem.Value + ",";
         }
-        if (tmp != "")
-            return tmp.Remove(tmp.Length - 1);
+        if (orderByValues != "")
+            return orderByValues.Remove(orderByValues.Length - 1);
         else
-            return tmp;
+            return orderByValues;
     }
 
 
@@ -519,8 +519,8 @@ public partial class ReportCriterias : System.Web.UI.Page
                     lblFromDt.Enabled = false;
                     lblToDt.Enabled = false;
                     t1 = System.DateTime.Today;//Get Current Date
-                    DateTime test1, test2;
-                    TimeSpan test3;
+                    DateTime fiscalYearStart, fiscalYearEnd;
+                    TimeSpan oneDay;
                     // Previous financial year. With FirstMonth 4: in Feb-2024 the range is
                     // 01-Apr-2022 to 31-Mar-2023, and in Jun-2024 it is 01-Apr-2023 to
                     // 31-Mar-2024.
@@ -539,10 +539,10 @@ public partial class ReportCriterias : System.Web.UI.Page
                     }
                     else
                     {
-                        test1 = new DateTime(t1.Year + 1, FirstMonth, 1);
-                        test3 = new TimeSpan(24, 0, 0);
-                        test2 = test1.Subtract(test3);
-                        lblToDt.Text = test2.Day + "-" + rpt.getMonthInWords(test2.Month) + "-" + (test2.Year - 1);
+                        fiscalYearStart = new DateTime(t1.Year + 1, FirstMonth, 1);
+                        oneDay = new TimeSpan(24, 0, 0);
+                        fiscalYearEnd = fiscalYearStart.Subtract(oneDay);
+                        lblToDt.Text = fiscalYearEnd.Day + "-" + rpt.getMonthInWords(fiscalYearEnd.Month) + "-" + (fiscalYearEnd.Year - 1);
                     }
                     lblNDays.Visible = false;
                     txtNDays.Visible = false;

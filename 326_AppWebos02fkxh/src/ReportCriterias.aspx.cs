@@ -42,7 +42,7 @@ public partial class ReportCriterias : System.Web.UI.Page
     string strLoginId;
     DateTime t, t1;
     bool flagFav;
-    string abc;
+    string excelHtml;
     int intUserType;
 
     bool IsDirectExport = false;

@@ -514,7 +514,7 @@ public partial class ReportCriterias : System.Web.UI.Page
         DataSet ds = null;
         string SheetName;
         OleDbDataAdapter adap;
-        DataSet dd = new DataSet();
+        DataSet excelSheets = new DataSet();
 
 
         SaveAsExcel(path); //Save the Excel
@@ -549,13 +549,13 @@ public partial class ReportCriterias : System.Web.UI.Page
                     query = string.Format("SELECT * FROM [{0}]", SheetName);
 
                     adap = new OleDbDataAdapter(query, conn);
-                    adap.Fill(dd);
+                    adap.Fill(excelSheets);
 
                     //Renames the table Name to a WorkSheet Name
-                    dd.Tables[i].TableName = SheetName.Replace("$", "");
+                    excelSheets.Tables[i].TableName = SheetName.Replace("$", "");
                 }
 
-                ds = dd;
+                ds = excelSheets;
 
             }
         }

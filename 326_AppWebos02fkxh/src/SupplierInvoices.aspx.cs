@@ -473,9 +473,9 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                                 Session["FileName"] = FileName;
                                 StringWriter strwritter = new StringWriter();
                                 HtmlTextWriter htmlWrtter = new HtmlTextWriter(strwritter);
-                                abc = exp.Export_Master_Excel(Comp, "SALES SUMMARY " + showPeriod, ControlHdr, gDataOutput, criteria.Trim(), ds, true, true);
+                                excelHtml = exp.Export_Master_Excel(Comp, "SALES SUMMARY " + showPeriod, ControlHdr, gDataOutput, criteria.Trim(), ds, true, true);
                                 StreamWriter objWrite = File.AppendText(strPath);
-                                objWrite.WriteLine(abc);
+                                objWrite.WriteLine(excelHtml);
                                 objWrite.Close();
                                 Boolean IsExcel = Convert.ToBoolean(Session["IsExcel"].ToString());
                                 if (IsExcel == true)

@@ -1347,8 +1347,7 @@ public partial class TargetVsAchievementReport : System.Web.UI.Page
                 childRows = ds.Tables[0].Select("ParentId = '" + row["UserId"] + "'");
                 if (childRows.Length > 0)
                 {
-                    DataRow[] foo = childRows;
-                    BuildDataSetRecursive(foo, ref outputRows, indentationLevel + 1);
+                    BuildDataSetRecursive(childRows, ref outputRows, indentationLevel + 1);
                 }
             }
         }

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 131: Company Purchase Verification (Transactions, 3310: 131_part's ExpandCollapseGrid.aspx.cs, class
+// Part 131: Company Purchase Verification (Transactions, 3310: 131_part's CompanyPurchaseVerification.aspx.cs, class
 // CompanyPurchaseVerification, served as CompanyPurchaseVerification.aspx). A distributor of the user's area with its
 // sales entry settings, and its purchases from the company of this month, are made here.
 public class Part131Tests

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 280, the rest: Shortage Report (Reports 4610, 280's BrandLaunching.aspx.cs as ShortageReport.aspx) and Sales
+// Part 280, the rest: Shortage Report (Reports 4610, 280's ShortageReport.aspx) and Sales
 // Details (Reports 4611).
 public class Part280cTests
 {

@@ -964,7 +964,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4540.000, 'MDM Customer Link', 0, 'MDMLink.aspx', '20.4540.00', '0,138,0', 20, 'MDM Customer Link', 'Link a master-data customer to the local customer of its name', '')
 -- Part 258 (4600): Scheme Closure Report (Reports): each invoice of the chosen schemes against the free quantity and discount its slab gives.
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4600.000, 'Scheme Closure Report', 0, 'SchemeClosureReport.aspx', '35.4600.00', '227,162,26', 35, 'Scheme Closure Report', 'Each invoice of the chosen schemes against what its slab gives', '')
--- Part 280, the rest (4610-4619): Shortage Report (Reports; 280's BrandLaunching.aspx.cs, class ShortageReport): a
+-- Part 280, the rest (4610-4619): Shortage Report (Reports; 280's ShortageReport.aspx.cs, class ShortageReport): a
 -- stockist's items ordered in a period against those dispatched, and what is pending; Sales Details (Reports): a
 -- salesman's sales day by day, by stockist and area, with the vouchers' remarks; Stock Analysis (Reports): the
 -- distributors' stock as on a date in the rows and columns chosen.

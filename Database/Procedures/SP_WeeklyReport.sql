@@ -1,4 +1,4 @@
--- 302's Weekly Report (BrandLaunching.aspx.cs, class WeeklyReport): an officer's week, item by item, from @FromDate to
+-- 302's Weekly Report (WeeklyReport.aspx.cs, class WeeklyReport): an officer's week, item by item, from @FromDate to
 -- @ToDate, of the sales of the distributors under @UserId's areas (the distributor @DistributorId, those of the salesman
 -- @SalesManId in DistributorDivisionSalesman, those under the area @AreaId; '' for all): the salesman's target for the
 -- month (SalesmanTarget), the quantity sold to dealers and to institutions (customers whose class names an

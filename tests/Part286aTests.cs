@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Xunit;
 
-// Part 286's first half: Division Selection (login.aspx.cs, Administration 4650), Import Customer Class (CustomerClass.aspx.cs,
+// Part 286's first half: Division Selection (DivisionSelection.aspx.cs, Administration 4650), Import Customer Class (ImportCustomerClass.aspx.cs,
 // Imports 4651), Contract Master (Masters 4652), and the pages below them.
 public class Part286aTests
 {

@@ -1004,7 +1004,7 @@ INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Men
 -- Part 298 (4710): Contract Details (Masters): an outlet's contract for an asset type, from and to a date, with its images
 -- (no built page opens it: 197's AssetContractAllocationFlow makes its contracts itself).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4710.000, 'Contract Details', 0, 'ContractDetails.aspx', '10.4710.00', '0,153,188', 10, 'Contract Details', 'An outlet''s contract for an asset type, from and to a date, with its images', '')
--- Part 286, first half (4650-4669): Division Selection (Administration; login.aspx.cs: the item type chosen after
+-- Part 286, first half (4650-4669): Division Selection (Administration; DivisionSelection.aspx.cs: the item type chosen after
 -- logging in, then the favourite report), Import Customer Class (Imports: a distributor's customers and their classes
 -- from its workbook), Contract Master (Masters: the assets' contracts by customer and asset type).
 INSERT INTO ControlMaster (Id, Name, Selected, Url, MenuId, Tile_Color, Main_Menu_Id, Alias, MenuDescription, MenuImage) VALUES (4650.000, 'Division Selection', 0, 'DivisionSelection.aspx', '60.4650.00', '122,122,122', 60, 'Division Selection', 'The item type to work on', '')

@@ -1,6 +1,6 @@
 using System.Data.Odbc;
 
-// Update_ItemLink as NewItemLink's update (NewLink.aspx.cs) calls it, with the login last: no part holds this form.
+// Update_ItemLink as NewItemLink's update (NewItemLink.LoadAndUpdate.cs) calls it, with the login last: no part holds this form.
 // It is 046's ItemLinks.Update_ItemLink (the link re-pointed, its sales moved and priced again), after which the link
 // row is marked as a user's change, as Delete_ItemLink marks it (IsLinkUpdated, UserId, LastEditDate).
 public partial class NewItemLink

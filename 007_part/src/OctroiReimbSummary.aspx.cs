@@ -41,7 +41,7 @@ public class OctroiReimbSummary : System.Web.UI.Page
     OdbcConnection conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
     OdbcCommand cm;
     DataSet ds = new DataSet();
-    String abc = "";
+    String excelHtml = "";
 
     string strLoginId, connectionString;
     string strAreaId;
@@ -162,8 +162,8 @@ public class OctroiReimbSummary : System.Web.UI.Page
 
             da.Fill(ds);
             Session["ds"] = ds;
-            abc = exp.Export_OctroiReport_Excel((string)Session["CompName"], "Octroi Reimbursement Summary", "", "", "", ds, true, true, 2);
-            Label1.Text = abc;
+            excelHtml = exp.Export_OctroiReport_Excel((string)Session["CompName"], "Octroi Reimbursement Summary", "", "", "", ds, true, true, 2);
+            Label1.Text = excelHtml;
 
             btnExcel.Visible = true;
         }
@@ -218,7 +218,7 @@ public class OctroiReimbSummary : System.Web.UI.Page
 
     protected void btnExcel_Click(object sender, EventArgs e)
     {
-        string abc = string.Empty;
+        string fileName = string.Empty;
         string newLocation = string.Empty;
         string lblValue = string.Empty;
 
@@ -231,7 +231,7 @@ public class OctroiReimbSummary : System.Web.UI.Page
             lblValue = Convert.ToString(Session["ExcelFileExtension"]).ToLower();
             // Excel  
 
-            abc = Session["UserName"] + "_OctroiReimbSummary_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "." + lblValue;
+            fileName = Session["UserName"] + "_OctroiReimbSummary_" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "." + lblValue;
             string Desc = "";
             string AreaCrit = "";
             string Date = "";
@@ -250,10 +250,10 @@ public class OctroiReimbSummary : System.Web.UI.Page
             strCurrent = exp.Export_OctroiReport_Excel((string)Session["CompName"], "Octroi Reimb Summary", AreaCrit, Date, Desc, (DataSet)Session["ds"], true, true, 2);
 
             Session["ErrorPosition"] = "After calling btnExcel_Click()";
-            newLocation = Server.MapPath(abc);
+            newLocation = Server.MapPath(fileName);
             exp.AddExcelObject(newLocation, strCurrent, lblValue);
 
-            String strTemp1 = "<script language=JavaScript>window.open('" + abc + "', 'Octroi Reimb Summary','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+            String strTemp1 = "<script language=JavaScript>window.open('" + fileName + "', 'Octroi Reimb Summary','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
             if (!this.ClientScript.IsStartupScriptRegistered("clientScript"))
             {
                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", strTemp1);

@@ -993,12 +993,12 @@ public partial class DistributorWiseTargetVsAchievementReport : System.Web.UI.Pa
 
     private bool IsNumeric(string NDays)
     {
-        int foo;
-        bool result = int.TryParse(NDays, out foo);
+        int parsedInt;
+        bool result = int.TryParse(NDays, out parsedInt);
         if (!result)
         {
-            double foo1;
-            result = double.TryParse(NDays, out foo1);
+            double parsedDouble;
+            result = double.TryParse(NDays, out parsedDouble);
         }
         return result;
     }

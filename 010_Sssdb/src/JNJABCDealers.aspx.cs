@@ -16,7 +16,7 @@ public partial class JNJABCDealers : System.Web.UI.Page
         Export exp = new Export();
         System.Data.DataSet ds = new System.Data.DataSet();
         string distributorName = string.Empty;
-        String abc = string.Empty, chkRadio = string.Empty;
+        String excelHtml = string.Empty, chkRadio = string.Empty;
         DateTime datetime;
         int FirstMonth;
         string itemClassificationId = string.Empty;
@@ -242,8 +242,8 @@ public partial class JNJABCDealers : System.Web.UI.Page
                 // The export button reuses this DataSet instead of running the procedure again, so
                 // it exports whatever the last Go produced.
                 Session["ds"] = ds;
-                abc = exp.Export_Master_Excel((string)Session["CompName"], Sales.ToString(), filters.ToString(), "", "", ds, true, true);
-                Label2.Text = abc;
+                excelHtml = exp.Export_Master_Excel((string)Session["CompName"], Sales.ToString(), filters.ToString(), "", "", ds, true, true);
+                Label2.Text = excelHtml;
             }
             catch (Exception objError)
             {

@@ -20,7 +20,7 @@ public partial class SchemeDistributor : System.Web.UI.Page
     private Export exp = new Export();
     private OdbcCommand cm;
     private DataSet ds = new DataSet();
-    private String abc = "";
+    private String excelHtml = "";
     private GenClass objGen = new GenClass();
     String execStmt = "";
     String execStmtCriteria = "";
@@ -178,8 +178,8 @@ public partial class SchemeDistributor : System.Web.UI.Page
                 Session["ds"] = ds;
 
                 
-                    abc = exp.EXPORT_MASTER_SCHEME_DISTRIBUTOR((string)Session["CompName"], "", "", "", "", ds, true,true);
-                    Label1.Text = abc;
+                    excelHtml = exp.EXPORT_MASTER_SCHEME_DISTRIBUTOR((string)Session["CompName"], "", "", "", "", ds, true,true);
+                    Label1.Text = excelHtml;
                 ExportToExcel.Enabled = true;
         }
     }
@@ -202,14 +202,14 @@ public partial class SchemeDistributor : System.Web.UI.Page
 
             HtmlTextWriter htmlWrite = new HtmlTextWriter(writer);
 
-            abc = exp.EXPORT_MASTER_SCHEME_DISTRIBUTOR((string)Session["CompName"],
+            excelHtml = exp.EXPORT_MASTER_SCHEME_DISTRIBUTOR((string)Session["CompName"],
             "SCHEME DISTRIBUTOR",
             "",
             "",
             ddlSchemeDist.SelectedItem.Text,
             (DataSet)Session["ds"], true, true);
             StreamWriter sw = File.AppendText(file);
-            sw.WriteLine(abc);
+            sw.WriteLine(excelHtml);
             sw.Close();
 
             bool saveAsExcel = Convert.ToBoolean(Session["IsExcel"].ToString());

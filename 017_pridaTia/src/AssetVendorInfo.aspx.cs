@@ -382,9 +382,9 @@ namespace pridaTia
                 {
                     if (isStatus)
                     {
-                        string ss;
-                        ss = "<SCRIPT language=javascript>var Button=window.opener.document.getElementById('btnSelectedRecord'); if(Button!=null) {Button.click();}self.close();</SCRIPT>";
-                        Response.Write(ss);
+                        string closeScript;
+                        closeScript = "<SCRIPT language=javascript>var Button=window.opener.document.getElementById('btnSelectedRecord'); if(Button!=null) {Button.click();}self.close();</SCRIPT>";
+                        Response.Write(closeScript);
                     }
                     else
                     {
@@ -582,9 +582,9 @@ namespace pridaTia
                 areaObj.AddToAuditLog(connectionString, Session.SessionID, (string)Session["UserId"],
                                     valuesAfterOperation, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 WriteToSelsalixAuditLog("Logging out for AssetVendorMaster Delete");
-                string ss;
-                ss = "<SCRIPT language=javascript>var Button=window.opener.document.getElementById('btnSelectedRecord'); if(Button!=null) {Button.click();}self.close();</SCRIPT>";
-                Response.Write(ss);
+                string closeScript;
+                closeScript = "<SCRIPT language=javascript>var Button=window.opener.document.getElementById('btnSelectedRecord'); if(Button!=null) {Button.click();}self.close();</SCRIPT>";
+                Response.Write(closeScript);
 
                 Session.Remove("valuesBeforeOperation");
             }

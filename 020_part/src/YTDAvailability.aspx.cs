@@ -11,7 +11,7 @@ public partial class YTDAvailability : System.Web.UI.Page
         // declare the objects used in this page.
         DataSet oDS = new DataSet();
         DataSet ds = new DataSet();
-        string abc = "";
+        string excelHtml = "";
         Report Move = new Report();
         Report rpt = new Report();
         GenClass genObj = new GenClass();
@@ -171,8 +171,8 @@ public partial class YTDAvailability : System.Web.UI.Page
                     Session["ErrorPosition"] = "After EXEC prYTDAvailability";
                     da.Fill(ds);
                     Session["ds"] = ds;
-                    abc = Export_To_Excel((string)Session["CompName"], "", "", "", "", ds, true, true);
-                    Label1.Text = abc;
+                    excelHtml = Export_To_Excel((string)Session["CompName"], "", "", "", "", ds, true, true);
+                    Label1.Text = excelHtml;
                     btnExportExcel.Enabled = true;
                 }
             }

@@ -15,7 +15,7 @@ public partial class TargetVsAchivementSalesmanWise : System.Web.UI.Page
 {
     DataSet oDS = new DataSet();
     DataSet ds = new DataSet();
-    string abc = "";
+    string excelHtml = "";
 
     Report Move = new Report();
 
@@ -262,8 +262,8 @@ public partial class TargetVsAchivementSalesmanWise : System.Web.UI.Page
             Session["ErrorPosition"] = "After EXEC prTargetVsAchivementSalesmanWise";
             da.Fill(ds);
             Session["ds"] = ds;
-            abc = Export_TargetVsAchivementSalesmanWise((string)Session["CompName"], "", "", "", "", ds, true, true);
-            Label1.Text = abc;
+            excelHtml = Export_TargetVsAchivementSalesmanWise((string)Session["CompName"], "", "", "", "", ds, true, true);
+            Label1.Text = excelHtml;
             btnExportExcel.Enabled = true;
         }
         catch (OdbcException err)
@@ -292,9 +292,9 @@ public partial class TargetVsAchivementSalesmanWise : System.Web.UI.Page
         Response.Charset = "";
         Response.ContentType = "application/ms-excel";
 
-        abc = Export_TargetVsAchivementSalesmanWise((string)Session["CompName"], "TargetVsAchivement SalesmanWise for ", "For " + cmbUser.SelectedItem.ToString() + " for period " + ddlMonth.SelectedItem + "-" + ddlYear.SelectedValue.ToString() + "", "", "", (DataSet)Session["ds"], true, true);
+        excelHtml = Export_TargetVsAchivementSalesmanWise((string)Session["CompName"], "TargetVsAchivement SalesmanWise for ", "For " + cmbUser.SelectedItem.ToString() + " for period " + ddlMonth.SelectedItem + "-" + ddlYear.SelectedValue.ToString() + "", "", "", (DataSet)Session["ds"], true, true);
 
-        Response.Write(abc);
+        Response.Write(excelHtml);
         Response.End();
     }
 

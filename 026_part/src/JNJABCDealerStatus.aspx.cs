@@ -29,7 +29,7 @@ public partial class JNJABCDealerStatus : System.Web.UI.Page
     Export exp = new Export();
     DataSet ds = new DataSet();
     string distributorName = string.Empty;
-    string abc = string.Empty;
+    string excelHtml = string.Empty;
     string chkRadio = string.Empty;
     string itemClassificationId = string.Empty;
     string itemClassificationCriteria = string.Empty;
@@ -212,8 +212,8 @@ public partial class JNJABCDealerStatus : System.Web.UI.Page
 
             Session["ds"] = ds;
 
-            abc = exp.Export_To_Excel_ABCMonthCompare((string)Session["CompName"], "Month on month comp. ABC", resultBuilder.ToString(), "", "", ds,true,true);
-            Label2.Text = abc;
+            excelHtml = exp.Export_To_Excel_ABCMonthCompare((string)Session["CompName"], "Month on month comp. ABC", resultBuilder.ToString(), "", "", ds,true,true);
+            Label2.Text = excelHtml;
 
         }
         catch (Exception ex)

@@ -972,11 +972,11 @@ public class Test : System.Web.UI.Page {
             int i = 0;
             int headerCol = 0;
             for (j = 0; j < fvClause.Length; j++) {
-                string temp1 = fvClause[j];
-                arrayOfHeaders[i, headerCol] = temp1;
+                string headerText = fvClause[j];
+                arrayOfHeaders[i, headerCol] = headerText;
                 i++;
                 wbSheet.get_Range("A" + i.ToString(), wbSheet.get_Range(wbSheet.Cells[i, 1], wbSheet.Cells[i, dtData.Columns.Count])).Merge(true);
-                wbSheet.get_Range("A" + i.ToString(), wbSheet.get_Range(wbSheet.Cells[i, 1], wbSheet.Cells[i, dtData.Columns.Count])).Value2 = temp1;
+                wbSheet.get_Range("A" + i.ToString(), wbSheet.get_Range(wbSheet.Cells[i, 1], wbSheet.Cells[i, dtData.Columns.Count])).Value2 = headerText;
             }
             wbSheet.get_Range("A1", wbSheet.get_Range(wbSheet.Cells[1, 1], wbSheet.Cells[6, dtData.Columns.Count])).Font.Color = ColorTranslator.ToOle(Color.Chocolate);
             exp.WriteToLog(" Test.aspx.cs :GenerateExcelUsingExcelObject", "Before ForEach Loop datatable dtData row count" + dtData.Rows.Count);

@@ -36,7 +36,7 @@ public partial class BrandLaunching : System.Web.UI.Page
     DataSet ds = new DataSet();
     OdbcDataAdapter da;
     string strSelDivision;
-    string abc = "";
+    string excelHtml = "";
     #endregion
     #region Events
 
@@ -199,8 +199,8 @@ public partial class BrandLaunching : System.Web.UI.Page
                                                     // export can rebuild the same output without running
                                                     // the procedure again.
                                                     Session["ds"] = ds;
-                                                    abc = exp.Export_Master_ExcelKFUTrackingPara((string)Session["CompName"], "", "", "", "", ds, true, true);
-                                                    Label1.Text = abc;
+                                                    excelHtml = exp.Export_Master_ExcelKFUTrackingPara((string)Session["CompName"], "", "", "", "", ds, true, true);
+                                                    Label1.Text = excelHtml;
                                                     // The favourite and export buttons are enabled only
                                                     // after a successful run, because both rely on the
                                                     // result or selection of that run.
@@ -361,7 +361,7 @@ public partial class BrandLaunching : System.Web.UI.Page
     protected void ddlBrand_SelectedIndexChanged(object sender, EventArgs e)
     {
         DIV1.Visible = true;
-        abc = "";
+        excelHtml = "";
         // The brand id has its single quotes doubled because it is concatenated into the SQL text
         // rather than passed as a parameter.
         chkLstItems.DataSource = objGen.FillDropDown(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], " itemmaster where id in ( select distinct itemid  from itemdetails where Groupid='Brand' and subgroupid in ('" + ddlBrand.SelectedValue.ToString().Replace("'", "''") + "')) order by displayorder");

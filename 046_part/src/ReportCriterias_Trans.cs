@@ -2643,9 +2643,9 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
             }
             else
             {
-                string ss;
-                ss = ddlCriteria.SelectedValue.ToString();
-                if (ss == "FLAVOUR" || ss == "ITEMGROUP" || ss == "BRAND" || ss == "ITEMTYPE" || ss == "ITEMCLASS" || ss == "ITEMSIZE")
+                string selectedCriteria;
+                selectedCriteria = ddlCriteria.SelectedValue.ToString();
+                if (selectedCriteria == "FLAVOUR" || selectedCriteria == "ITEMGROUP" || selectedCriteria == "BRAND" || selectedCriteria == "ITEMTYPE" || selectedCriteria == "ITEMCLASS" || selectedCriteria == "ITEMSIZE")
                 {
                     Session["ErrorPosition"] = "Before Sort IF Else";
                     view.Sort = "Name";
@@ -2657,7 +2657,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                     
                 }
 
-                if (ss == "CUSTOMERCLASS" || ss == "CUSTOMERCLASS2" || ss == "CUSTOMERGROUP" || ss == "LICENCETYPE" || ss == "OCTROIZONE" || ss == "BRANCH")
+                if (selectedCriteria == "CUSTOMERCLASS" || selectedCriteria == "CUSTOMERCLASS2" || selectedCriteria == "CUSTOMERGROUP" || selectedCriteria == "LICENCETYPE" || selectedCriteria == "OCTROIZONE" || selectedCriteria == "BRANCH")
                 {
                     Session["ErrorPosition"] = "Before Sort IF Else";
                     viewcust.Sort = "Name";
@@ -2667,7 +2667,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                     ddlValue.DataSource = viewcust;
                     Session["ErrorPosition"] = "Before Inside IF Else";
                 }
-                if (ss == "DIVISION")
+                if (selectedCriteria == "DIVISION")
                 {
                     Session["ErrorPosition"] = "Before Sort IF Else";
                     viewUserDiv.Sort = "Name";

@@ -35,7 +35,7 @@ public partial class STKAndSale : System.Web.UI.Page
     protected Label lblMessage;
     protected Label lblDistrictReport;
     protected System.Web.UI.HtmlControls.HtmlForm Form1;
-    string abc = "";
+    string excelHtml = "";
     Export exp = new Export();
     GenClass objGen = new GenClass();
     TestMailImport tmImport = new TestMailImport();
@@ -150,13 +150,13 @@ public partial class STKAndSale : System.Web.UI.Page
                 da.Fill(ds);
                 if (RecentReportParameter != "")
                 {
-                    abc = Export_Master_Excel(ds, "");
+                    excelHtml = Export_Master_Excel(ds, "");
                 }
                 else
                 {
-                    abc = Export_Master_Excel(ds, "State : " + ddlState.SelectedItem);
+                    excelHtml = Export_Master_Excel(ds, "State : " + ddlState.SelectedItem);
                 }
-                lblDistrictReport.Text = abc;
+                lblDistrictReport.Text = excelHtml;
                 btnExcel.Enabled = true;
                 btnAddFavourite.Enabled = true;
 
@@ -422,8 +422,8 @@ public partial class STKAndSale : System.Web.UI.Page
         Response.AddHeader("content-disposition", "attachment;filename=" + szFile);
         Response.Charset = "";
         Response.ContentType = "application/ms-excel";
-        abc = lblDistrictReport.Text;
-        Response.Write(abc);
+        excelHtml = lblDistrictReport.Text;
+        Response.Write(excelHtml);
         Response.End();
     }
     protected void btnAddFavourite_Click(object sender, EventArgs e)

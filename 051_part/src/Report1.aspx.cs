@@ -251,10 +251,10 @@ public partial class Report1 : System.Web.UI.Page
             Response.AddHeader("content-disposition", "attachment;filename=" + "SALES ANALYSIS" + ".xls");
             Response.Charset = "";
             Response.ContentType = "application/vnd.ms-excel";
-            string ss = "";
+            string excelHtml = "";
             Session["ErrorPosition"] = "Before Export_to_Excel()";
-            ss = objExport.Export_to_Excel(dgReport, dgReport.Columns.Count, "", "", "", "", "", (DataSet)Session["IndentReport"]);
-            Response.Write(ss);
+            excelHtml = objExport.Export_to_Excel(dgReport, dgReport.Columns.Count, "", "", "", "", "", (DataSet)Session["IndentReport"]);
+            Response.Write(excelHtml);
             Response.End();
         }
         catch (OdbcException ex)
@@ -285,9 +285,9 @@ public partial class Report1 : System.Web.UI.Page
             Response.Charset = "";
             Response.ContentType = "application/vnd.text";
             Session["ErrorPosition"] = "Before Export_To_Text()";
-            string ss = "";
-            ss = objExport.Export_To_Text("", "", "", "", "", (DataSet)Session["IndentReport"], true, true);
-            Response.Write(ss);
+            string exportText = "";
+            exportText = objExport.Export_To_Text("", "", "", "", "", (DataSet)Session["IndentReport"], true, true);
+            Response.Write(exportText);
             Response.End();
         }
         catch (OdbcException ex)

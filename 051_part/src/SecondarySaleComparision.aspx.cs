@@ -16,7 +16,7 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
     private Export exp=new Export();
     private DataSet ds=new DataSet();
     private Report rpt=new Report();
-    string abc = "";
+    string excelHtml = "";
     private string strLoginId;
     GenClass objGen = new GenClass();
     private string ControlId = "";
@@ -144,9 +144,9 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
                 btnAddFavourite.Enabled = true;
             }
         }
-        catch (OdbcException abc)
+        catch (OdbcException ex)
         {
-            exp.WriteToLog("SecondaySaleComparison.aspx.cs :btnDisplay_Click()", abc.ToString());
+            exp.WriteToLog("SecondaySaleComparison.aspx.cs :btnDisplay_Click()", ex.ToString());
         }
         finally
         {
@@ -223,8 +223,8 @@ public partial class SecondarySaleComparision : System.Web.UI.Page
                 Response.AddHeader("content-disposition", "attachment;filename=" + excelfilename);
                 Response.Charset = "";
                 Response.ContentType = "application/ms-excel";
-                abc = exp.Export_Master_Excel((string)Session["CompName"], "Seconday Sale Comparison", "", "", "", ds, true, true);
-                Response.Write(abc);
+                excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "Seconday Sale Comparison", "", "", "", ds, true, true);
+                Response.Write(excelHtml);
                 Response.End();
             }
         }

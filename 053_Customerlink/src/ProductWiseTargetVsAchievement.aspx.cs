@@ -20,7 +20,7 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
     OdbcConnection conn ;
     DataSet oDS = new DataSet();
     DataSet ds = new DataSet();
-    String abc = "";
+    String excelHtml = "";
     Report Move = new Report();
     string connectionString;
     DataSet ds1 = new DataSet();
@@ -129,8 +129,8 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
                     dataAdapter.Fill(ds);
                     Session["ds"] = ds;
                     Session["dsSet"] = ds;
-                    abc = Export_Master_ExcelMonthWiseSales(((string)Session["CompName"]), "ProductWise TargetVsAchievement", "For the period " + lblFromDt.Text + " to " + lblToDt.Text, "", "", ds,  true,true);
-                    Label1.Text = abc;
+                    excelHtml = Export_Master_ExcelMonthWiseSales(((string)Session["CompName"]), "ProductWise TargetVsAchievement", "For the period " + lblFromDt.Text + " to " + lblToDt.Text, "", "", ds,  true,true);
+                    Label1.Text = excelHtml;
                 }
                 
 				else
@@ -146,8 +146,8 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
                     dataAdapter.Fill(ds);
                     Session["ds"] = ds;
                     Session["dsSet"] = ds;
-                    abc = Export_Master_ExcelMonthWiseSales(((string)Session["CompName"]), "ProductWise TargetVsAchievement", "For the period " + lblFromDt.Text + " to " + lblToDt.Text, "", "", ds,   true, true);
-                    Label1.Text = abc;
+                    excelHtml = Export_Master_ExcelMonthWiseSales(((string)Session["CompName"]), "ProductWise TargetVsAchievement", "For the period " + lblFromDt.Text + " to " + lblToDt.Text, "", "", ds,   true, true);
+                    Label1.Text = excelHtml;
                         }
                 btnAddFavourite.Enabled = true;
                 btnExportExcel.Enabled = true;

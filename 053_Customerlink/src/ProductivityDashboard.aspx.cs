@@ -19,7 +19,7 @@ public partial class ProductivityDashboard : System.Web.UI.Page
      GenClass genObj = new GenClass();
      GenClass cmGen = new GenClass();
      DataSet ds = new DataSet();
-     string abc = "";
+     string excelHtml = "";
      string strLoginId;
      GenClass objGen = new GenClass();
     string execStmt = "";
@@ -178,8 +178,8 @@ public partial class ProductivityDashboard : System.Web.UI.Page
 
             da.Fill(ds);
             Session["ds"] = ds;
-            abc = exp.Export_Productivity_Dashboard((string)Session["CompName"], "", "", "", "", ds, true, true);
-            lblReport.Text = abc;
+            excelHtml = exp.Export_Productivity_Dashboard((string)Session["CompName"], "", "", "", "", ds, true, true);
+            lblReport.Text = excelHtml;
             ExportToExcel.Enabled = true;
         }
         catch (Exception ex)
@@ -245,11 +245,11 @@ public partial class ProductivityDashboard : System.Web.UI.Page
         {
             strExcelExtension = System.Convert.ToString(Session["ExcelFileExtension"]).ToLower();
             strFileName = (string)Session["LoginId"] + "_" + "ProductivityDashboard" + "_" + System.Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "." + strExcelExtension;
-            string abc = "";
-            abc = exp.Export_Productivity_Dashboard((string)Session["CompName"], "PRODUCTIVITY DASHBOARD", "", "", "", (DataSet)Session["ds"], true, true);
+            string excelHtml = "";
+            excelHtml = exp.Export_Productivity_Dashboard((string)Session["CompName"], "PRODUCTIVITY DASHBOARD", "", "", "", (DataSet)Session["ds"], true, true);
             Session["ErrorPosition"] = "After calling Button2_Click()";
             path = Server.MapPath(strFileName);
-            exp.AddExcelObject(path, abc, strExcelExtension);
+            exp.AddExcelObject(path, excelHtml, strExcelExtension);
             string strNewWindow = "<script language=JavaScript>window.open('" + strFileName + "', 'PRODUCTIVITY DASHBOARD','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
             if (!ClientScript.IsStartupScriptRegistered("clientScript"))
                 ClientScript.RegisterStartupScript(this.GetType(), "clientScript", strNewWindow);

@@ -301,9 +301,9 @@ public class ItemGroup : System.Web.UI.Page, System.Web.SessionState.IRequiresSe
     private void Export_Click(object sender, System.EventArgs e)
     {
         string strData = "";
-        string abc = System.String.Empty, fileName = System.String.Empty, strOpenWindow=System.String.Empty;
-        abc = Session["UserName"] + "_ItemGroupMaster_" + System.Convert.ToString(System.DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
-        fileName = Server.MapPath(abc);
+        string relativeFileName = System.String.Empty, fileName = System.String.Empty, strOpenWindow=System.String.Empty;
+        relativeFileName = Session["UserName"] + "_ItemGroupMaster_" + System.Convert.ToString(System.DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
+        fileName = Server.MapPath(relativeFileName);
 
         if (System.IO.File.Exists(fileName))
         {
@@ -324,7 +324,7 @@ public class ItemGroup : System.Web.UI.Page, System.Web.SessionState.IRequiresSe
 		{
 		objGen.SaveAsExcel(fileName);
 		}
-        strOpenWindow = "<script language=JavaScript>window.open('" + abc + "','ItemGroupMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+        strOpenWindow = "<script language=JavaScript>window.open('" + relativeFileName + "','ItemGroupMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
         //To register startup script
         if (!ClientScript.IsStartupScriptRegistered("clientScript"))
         {

@@ -367,12 +367,12 @@ using CLImport;
 		private void DrawBarChart(string strTitle, string[] strValues, string[] strColHeader)
 		{
 			int max=0;
-			int yy=370;
+			int chartHeight=370;
 			Pen blackPen = new Pen(Color.Red);
 			Pen	p=new Pen(Color.Black,3);
-			Bitmap objBitmap = new Bitmap(1000,yy);
+			Bitmap objBitmap = new Bitmap(1000,chartHeight);
 			Graphics objGraphics= Graphics.FromImage(objBitmap);
-			objGraphics.FillRectangle(new SolidBrush(Color.White),0,0,1000,yy);
+			objGraphics.FillRectangle(new SolidBrush(Color.White),0,0,1000,chartHeight);
 			for(int j=0;j<strValues.Length;j++)
 			{
 				// A non-numeric value throws, and if every value is zero or below, max stays 0 and
@@ -381,7 +381,7 @@ using CLImport;
 				if(i>max)
 					max=i;
 			}
-			int xx=10;
+			int barX=10;
 			int valueSize;
 			SolidBrush brush= new SolidBrush(System.Drawing.Color.FromArgb(70,70,20));
 			System.Drawing.Font fonts =new System.Drawing.Font("Verdana", 8);
@@ -397,14 +397,14 @@ using CLImport;
 				// Bars are scaled so the largest value is 275 px tall and stand on the baseline
 				// y=300; for max 200, a value of 100 gives a 138 px bar, rounded from 137.5. At 55
 				// px per bar, only about 18 bars fit in the 1000 px width.
-				objGraphics.FillRectangle(brush, xx , 300-valueSize , 45	, valueSize);
-				objGraphics.DrawString (strColHeader[i], fonts,  brush, xx, 300);
-				objGraphics.DrawString (strValues[i], font,  brush, xx, 300 - valueSize - 15); 
-				xx=xx+55;
+				objGraphics.FillRectangle(brush, barX , 300-valueSize , 45	, valueSize);
+				objGraphics.DrawString (strColHeader[i], fonts,  brush, barX, 300);
+				objGraphics.DrawString (strValues[i], font,  brush, barX, 300 - valueSize - 15); 
+				barX=barX+55;
 			}
 			// xx/3 is a rough horizontal centring based on how far the bars reached.
-			objGraphics.DrawString(strTitle,fonttitle,brush, xx / 3, 320);
-			objGraphics.DrawString(((string)Session["reportTitle"]),fonttitle,brush, xx / 3, 335);
+			objGraphics.DrawString(strTitle,fonttitle,brush, barX / 3, 320);
+			objGraphics.DrawString(((string)Session["reportTitle"]),fonttitle,brush, barX / 3, 335);
 			
 			objBitmap.Save(TempChartPath(),ImageFormat.Gif);
 			
@@ -421,15 +421,15 @@ using CLImport;
 		{Point p1,p2;
 			
 			int max=0;
-			int yy=480;
+			int chartHeight=480;
 			Pen blackPen = new Pen(Color.Red);
 			Pen	p=new Pen(Color.Black,3);
 
 
 
-			Bitmap objBitmap = new Bitmap(1000,yy);
+			Bitmap objBitmap = new Bitmap(1000,chartHeight);
 			Graphics objGraphics= Graphics.FromImage(objBitmap);
-			objGraphics.FillRectangle(new SolidBrush(Color.White),0,0,1000,yy);
+			objGraphics.FillRectangle(new SolidBrush(Color.White),0,0,1000,chartHeight);
 			int oldX=0;
 			int oldY=0;
 			for(int j=0;j<strValues.Length;j++)
@@ -438,8 +438,8 @@ using CLImport;
 				if(i>max)
 					max=i;
 			}
-			int xx=0;
-			int ii;
+			int pointX=0;
+			int pointHeight;
 			SolidBrush brush= new SolidBrush(System.Drawing.Color.FromArgb(70,70,20));
 			System.Drawing.Font fonts =new System.Drawing.Font("Verdana", 8);
 			System.Drawing.Font fontValue =new System.Drawing.Font("Verdana", 8);
@@ -456,7 +456,7 @@ using CLImport;
 				// Points are scaled so the largest value sits 375 px above the baseline y=400, 50
 				// px apart. Each segment joins the previous point to this one, so the first value
 				// only gets its labels.
-				ii=Convert.ToInt32(rateValue * Convert.ToInt32(375));
+				pointHeight=Convert.ToInt32(rateValue * Convert.ToInt32(375));
 				if(i!=0)
 				{
 					
@@ -473,21 +473,21 @@ using CLImport;
 
 					p1 = new System.Drawing.Point(oldX,400-oldY);
 					
-					p2 = new System.Drawing.Point(xx+50,400-ii);
+					p2 = new System.Drawing.Point(pointX+50,400-pointHeight);
 					
 					objGraphics.DrawLine(blackPen, p1, p2);
 
-					objGraphics.DrawString (strColHeader[i], fonts, brush, xx + 33, 403);
-					objGraphics.DrawString (strValues[i], fontValue,  brush, xx + 33, 400 - ii - 15); 
+					objGraphics.DrawString (strColHeader[i], fonts, brush, pointX + 33, 403);
+					objGraphics.DrawString (strValues[i], fontValue,  brush, pointX + 33, 400 - pointHeight - 15); 
 				}
 				if(i==0)
 				{
-					objGraphics.DrawString (strColHeader[i], fonts, brush, xx + 33, 403);
-					objGraphics.DrawString (strValues[i], fontValue,  brush, xx + 33, 400 - ii - 15); 
+					objGraphics.DrawString (strColHeader[i], fonts, brush, pointX + 33, 403);
+					objGraphics.DrawString (strValues[i], fontValue,  brush, pointX + 33, 400 - pointHeight - 15); 
 				}
-				oldY=ii;
-				xx=xx+50;
-				oldX=xx;
+				oldY=pointHeight;
+				pointX=pointX+50;
+				oldX=pointX;
 			}
 			blackPen=new Pen(Color.Black);
 			p1 = new System.Drawing.Point(0,0);
@@ -495,21 +495,21 @@ using CLImport;
 			objGraphics.DrawLine(blackPen, p1, p2);
 			blackPen=new Pen(Color.Black);
 			p1 = new System.Drawing.Point(0,400);
-			p2 = new System.Drawing.Point(xx,400);
+			p2 = new System.Drawing.Point(pointX,400);
 			objGraphics.DrawLine(blackPen, p1, p2);
-			int ii2=0;
+			int gridLineY=0;
 			// Ten grey grid lines 40 px apart cover the 0 to 360 px band above the baseline.
 			for(int i=0;i<10;i++)
 			{
 				p=new Pen(Color.Gray);
-				p1 = new System.Drawing.Point(0,ii2);
-				p2 = new System.Drawing.Point(xx,ii2);
+				p1 = new System.Drawing.Point(0,gridLineY);
+				p2 = new System.Drawing.Point(pointX,gridLineY);
 				objGraphics.DrawLine(p, p1, p2);
-				ii2=ii2+40;
+				gridLineY=gridLineY+40;
 			}
 
-			objGraphics.DrawString(strTitle,fontTitle,brush, xx / 3, 430);
-			objGraphics.DrawString(((string)Session["reportTitle"]),fontTitle,brush, xx / 3, 445);
+			objGraphics.DrawString(strTitle,fontTitle,brush, pointX / 3, 430);
+			objGraphics.DrawString(((string)Session["reportTitle"]),fontTitle,brush, pointX / 3, 445);
 			
 			objBitmap.Save(TempChartPath(),ImageFormat.Gif);
 			

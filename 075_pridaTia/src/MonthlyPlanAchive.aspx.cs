@@ -58,7 +58,7 @@ namespace pridaTia
         string ConnectionString;
         Export exp = new Export();
         string execString;
-        string abc;
+        string excelHtml;
         string Query;
         string FirstMonth;
         string RecentReportParameter = "";
@@ -307,9 +307,9 @@ namespace pridaTia
                     dgTable2.DataSource = ds.Tables[2];
                     dgTable2.DataBind();
 
-                    abc = Export_Master_Excel(System.Configuration.ConfigurationManager.AppSettings["CompName"], "MonthlyPlanAchieve", ddlUserList.SelectedItem.ToString(), strAreaName, ds);
+                    excelHtml = Export_Master_Excel(System.Configuration.ConfigurationManager.AppSettings["CompName"], "MonthlyPlanAchieve", ddlUserList.SelectedItem.ToString(), strAreaName, ds);
 
-                    Session["prMonthlyPlanAchive1"] = abc;
+                    Session["prMonthlyPlanAchive1"] = excelHtml;
                     btnExcel.Visible = true;
                     btnAddFavourite.Visible = true;
                 }

@@ -18,7 +18,7 @@ public partial class BWCognosReport : System.Web.UI.Page
     DataSet ds = new DataSet();
     String strConn = "";
     String strLoginId;
-    String abc = "";
+    String excelHtml = "";
     GenClass objGen = new GenClass();
     DataSet oDS = new DataSet();
     String query;
@@ -141,13 +141,13 @@ public partial class BWCognosReport : System.Web.UI.Page
             if (RecentReportParameter != "")
             {
                 // A replayed report is rendered with blank title lines.
-                abc = exp.Export_Master_Excel((string)Session["CompName"], "", " ", "", "",oDS, true, true);
+                excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "", " ", "", "",oDS, true, true);
             }
             else
             {
-                abc = exp.Export_Master_Excel((string)Session["CompName"], "BWCognos Report", "Control : For the Month : " + fromDate + " TO " + toDate + " ", "", "",oDS, true, true);
+                excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "BWCognos Report", "Control : For the Month : " + fromDate + " TO " + toDate + " ", "", "",oDS, true, true);
             }
-            lblReport.Text = abc;
+            lblReport.Text = excelHtml;
             ExportToExcel.Enabled = true;
         }
         catch (Exception ex)

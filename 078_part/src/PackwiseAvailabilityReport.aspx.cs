@@ -16,7 +16,7 @@ public partial class PackwiseAvailabilityReport : System.Web.UI.Page
     String strSelDivision = "";
     String strQuery = "";
     DataSet ds = new DataSet();
-    String abc = "";
+    String excelHtml = "";
     Export exp = new Export();
     OdbcCommand cm;
     String strLoginId, strAreaId, strFirstMonth;
@@ -205,8 +205,8 @@ public partial class PackwiseAvailabilityReport : System.Web.UI.Page
                 DateTime opFromDate = Convert.ToDateTime(txtFromDt.Text);
                 DateTime opToDate = Convert.ToDateTime(txtToDt.Text);
 
-                abc = exp.Export_Master_ExcelPackwiseAvailability((string)Session["CompName"], "", "", "", "", ds, true, true);
-                lblDataGrid.Text = abc;
+                excelHtml = exp.Export_Master_ExcelPackwiseAvailability((string)Session["CompName"], "", "", "", "", ds, true, true);
+                lblDataGrid.Text = excelHtml;
                 btnExportToExcel.Visible = true;
                 btnAddFavourite.Enabled = true;
                 btnExportToExcel.Enabled = true;

@@ -31,7 +31,7 @@ public class TrendAnalysis : System.Web.UI.Page
     CustomerDivSalesman Customerdivsalesman = new CustomerDivSalesman();
     OdbcCommand cm;
     string strConn;
-    string abc = "";
+    string excelHtml = "";
     private int Oldds = 0;
     private int PageCount = 0;
     private string strLoginId;
@@ -71,8 +71,8 @@ public class TrendAnalysis : System.Web.UI.Page
         // The result is kept in session so the Excel download renders the same data without
         // running the procedure again.
         Session["ds"] = ds;
-        abc = exp.TrendAnalysis((String)(Session["CompName"]), "Trend Analysis", "", "", "", ds, true, true);
-        Label1.Text = abc;
+        excelHtml = exp.TrendAnalysis((String)(Session["CompName"]), "Trend Analysis", "", "", "", ds, true, true);
+        Label1.Text = excelHtml;
         btnExcel.Visible = true;
     }
     protected void btnExcel_Click(object sender, EventArgs e)
@@ -84,8 +84,8 @@ public class TrendAnalysis : System.Web.UI.Page
         Response.AddHeader("content-disposition", "attachment;filename=" + filename);
         Response.Charset = "";
         Response.ContentType = "application/ms-excel";
-        abc = exp.TrendAnalysis((String)(Session["CompName"]), "Trend Analysis", "", "", "", (DataSet)Session["ds"], true, true);
-        Response.Write(abc);
+        excelHtml = exp.TrendAnalysis((String)(Session["CompName"]), "Trend Analysis", "", "", "", (DataSet)Session["ds"], true, true);
+        Response.Write(excelHtml);
         // Ending the response stops the page markup from being appended after the Excel content.
         Response.End();
     }

@@ -621,9 +621,9 @@ public class WallBayReport : System.Web.UI.Page
             IsHeader = true;
 
             string result = Export_Master_WallBayReport("Wall Bay Report", "Wall Bay Report", "Wall Bay Report", strWhereTitle, "", dsExcel, true, true);
-            StreamWriter ss = File.AppendText(strFolderPath);
-            ss.WriteLine(result);
-            ss.Close();
+            StreamWriter fileWriter = File.AppendText(strFolderPath);
+            fileWriter.WriteLine(result);
+            fileWriter.Close();
 
             bool ConvertIsExcel = Convert.ToBoolean(Session["IsExcel"].ToString());
             if (ConvertIsExcel == true)

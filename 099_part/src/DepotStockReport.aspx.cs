@@ -22,7 +22,7 @@ public partial class DepotStockReport : System.Web.UI.Page
     String UserId;
     DataSet oDS = new DataSet();
     DataSet ds = new DataSet();
-    string abc = "";
+    string excelHtml = "";
     Report Move = new Report();
     DataSet ds1 = new DataSet();
     Report rpt = new Report();
@@ -114,8 +114,8 @@ public partial class DepotStockReport : System.Web.UI.Page
                 // again.
                 Session["ds"] = ds;
 
-                abc = exp.Export_Master_ExcelDepotStock((String)Session["CompName"], "", "DEPOT STOCK AS ON : " + this.lblAsOnDt.Text + " For " + this.ddlDistributor.SelectedItem.ToString(), "", "", ds, true, true);
-                Label1.Text = abc;
+                excelHtml = exp.Export_Master_ExcelDepotStock((String)Session["CompName"], "", "DEPOT STOCK AS ON : " + this.lblAsOnDt.Text + " For " + this.ddlDistributor.SelectedItem.ToString(), "", "", ds, true, true);
+                Label1.Text = excelHtml;
 
                 // Export and favourites become available only after a report has been generated on
                 // this page.

@@ -31,7 +31,7 @@ public partial class JALTELIOInventoryReorder : System.Web.UI.Page
     private DataSet ds = new DataSet();
     string connectionString = string.Empty;
     string distributorName = string.Empty;
-    string abc = string.Empty;
+    string excelHtml = string.Empty;
     DateTime datetime;
 
     string itemClassificationId = string.Empty;
@@ -184,10 +184,10 @@ public partial class JALTELIOInventoryReorder : System.Web.UI.Page
 
         // The same export builder produces the HTML shown in Label1 and, in the export handler,
         // the file content.
-        abc = exp.Export_Master_Excel((string)Session["CompName"], "Inventory Position in terms of days & Reorder Level",
+        excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "Inventory Position in terms of days & Reorder Level",
                                             strBuilder.ToString(), "", "", ds, true, true);
 
-        Label1.Text = abc;
+        Label1.Text = excelHtml;
 
     }
 

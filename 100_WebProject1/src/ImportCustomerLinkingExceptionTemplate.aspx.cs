@@ -655,8 +655,8 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
             range = oSheet2.Range["AB2", "AB" + (dtData.Rows.Count + 1).ToString()];
             conditions = range.FormatConditions;
             condition = conditions.Add(Excel.XlFormatConditionType.xlCellValue, Excel.XlFormatConditionOperator.xlGreaterEqual, "10000");
-            System.Drawing.ColorConverter cc = new System.Drawing.ColorConverter();
-            condition.Interior.Color = System.Drawing.ColorTranslator.ToOle((System.Drawing.Color)cc.ConvertFromString("green"));
+            System.Drawing.ColorConverter colorConverter = new System.Drawing.ColorConverter();
+            condition.Interior.Color = System.Drawing.ColorTranslator.ToOle((System.Drawing.Color)colorConverter.ConvertFromString("green"));
             #endregion[Legacy_GST]
 
             int SplitColumnIndex = 0;

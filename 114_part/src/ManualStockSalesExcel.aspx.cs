@@ -38,9 +38,9 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
     /// X, Y and Z are used for hidden per-row data further down.
     /// </summary>
     int columnNo = 65;
-    string temp = "";
-    string temp1 = "";
-    string temp3 = "";
+    string firstCell = "";
+    string secondCell = "";
+    string thirdCell = "";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -579,13 +579,13 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                                 rng = xlSheet.get_Range(strHorz, strHorz);
                                 rng.EntireColumn.Locked = true;
 
-                                temp = ColTR == 0 ? "0" : ((Char)ColTR) + j.ToString();
-                                temp1 = ColOI == 0 ? "0" : ((Char)ColOI) + j.ToString();
-                                string temp2 = ColSR == 0 ? "0" : ((Char)ColSR) + j.ToString();
+                                firstCell = ColTR == 0 ? "0" : ((Char)ColTR) + j.ToString();
+                                secondCell = ColOI == 0 ? "0" : ((Char)ColOI) + j.ToString();
+                                string srCell = ColSR == 0 ? "0" : ((Char)ColSR) + j.ToString();
                                 // Missing columns are replaced by the literal 0, so the formula
                                 // stays valid when a design row is hidden. With ColTR at F, ColOI
                                 // at G and ColSR at H on row 4, it writes =(F4-G4+H4).
-                                rng.Value2 = "=(" + temp + "-" + temp1  + "+" + temp2 + ")";
+                                rng.Value2 = "=(" + firstCell + "-" + secondCell  + "+" + srCell + ")";
                                 j++;
                             }
                         }
@@ -645,12 +645,12 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                             {
                                 strHorz = ((Char)columnNo).ToString() + j.ToString();
                                 rng = xlSheet.get_Range(strHorz, strHorz);
-                                temp = ColTSTK == 0 ? "0" : ((Char)ColTSTK) + j.ToString();
-                                temp1 = ColOPG == 0 ? "0" : ((Char)ColOPG) + j.ToString();
+                                firstCell = ColTSTK == 0 ? "0" : ((Char)ColTSTK) + j.ToString();
+                                secondCell = ColOPG == 0 ? "0" : ((Char)ColOPG) + j.ToString();
                                 // Written into the last claimed column. It subtracts the ColOPG
                                 // value from the ColTSTK value, for example =(J4-K4). An absent
                                 // column becomes 0.
-                                rng.Value2 = "=(" + temp + "-" + temp1 + ")";
+                                rng.Value2 = "=(" + firstCell + "-" + secondCell + ")";
                                 j++;
                             }
                         }
@@ -710,11 +710,11 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                             {
                                 strHorz = ((Char)columnNo).ToString() + j.ToString();
                                 rng = xlSheet.get_Range(strHorz, strHorz);
-                                temp = ColSLS == 0 ? "0" : ((Char)ColSLS) + j.ToString();
-                                temp1 = ColSOS == 0 ? "0" : ((Char)ColSOS) + j.ToString();
+                                firstCell = ColSLS == 0 ? "0" : ((Char)ColSLS) + j.ToString();
+                                secondCell = ColSOS == 0 ? "0" : ((Char)ColSOS) + j.ToString();
                                 // Adds the ColSLS and ColSOS cells of the same row. An absent
                                 // column becomes 0.
-                                rng.Value2 = "=(" + temp + "+" + temp1 + ")";
+                                rng.Value2 = "=(" + firstCell + "+" + secondCell + ")";
                                 j++;
                             }
                         }
@@ -756,16 +756,16 @@ public partial class ManualStockSalesExcel : System.Web.UI.Page
                                 // fixed columns: B + C - E of the same row.
                                 if (ColTSTK != 0 && ColTSLS != 0)
                                 {
-                                    temp = ColTSTK == 0 ? "0" : ((Char)ColTSTK) + j.ToString();
-                                    temp1 = ColTSLS == 0 ? "0" : ((Char)ColTSLS) + j.ToString();
-                                    rng.Value2 = "=" + "(" + temp + "-" + temp1 + "" + ")" + ""; 
+                                    firstCell = ColTSTK == 0 ? "0" : ((Char)ColTSTK) + j.ToString();
+                                    secondCell = ColTSLS == 0 ? "0" : ((Char)ColTSLS) + j.ToString();
+                                    rng.Value2 = "=" + "(" + firstCell + "-" + secondCell + "" + ")" + ""; 
                                 }
                                 else
                                 {
-                                    temp = "B" + j.ToString();
-                                    temp1 = "C" + j.ToString();
-                                    temp3 = "E" + j.ToString();
-                                    rng.Value2 = "=" + "(" + temp + "+" + temp1 + "-" + temp3 + ")";
+                                    firstCell = "B" + j.ToString();
+                                    secondCell = "C" + j.ToString();
+                                    thirdCell = "E" + j.ToString();
+                                    rng.Value2 = "=" + "(" + firstCell + "+" + secondCell + "-" + thirdCell + ")";
                                 }
                                 j++;
                             }

@@ -58,7 +58,7 @@ public partial class JALTELIOInventorySales : System.Web.UI.Page
     Export exp = new Export();
     DataSet ds = new DataSet();
     string distributorName = string.Empty;
-    string abc = string.Empty;
+    string excelHtml = string.Empty;
     string chkRadio = string.Empty;
     DateTime datetime;
     string itemClassificationId = string.Empty;
@@ -262,8 +262,8 @@ public partial class JALTELIOInventorySales : System.Web.UI.Page
             Session["ErrorPosition"] = "After EXEC prJALTELIOInventorySales";
             adap.Fill(ds);
             Session["ds"] = ds;
-            abc = exp.Export_Master_Excel((string)Session["CompName"], " Inventory rolling", filterValue.ToString(), "", "", ds, true, true);
-            Label2.Text = abc;
+            excelHtml = exp.Export_Master_Excel((string)Session["CompName"], " Inventory rolling", filterValue.ToString(), "", "", ds, true, true);
+            Label2.Text = excelHtml;
         }
         catch (Exception Ex)
         {

@@ -15,7 +15,7 @@ public partial class UnknownPartyList : System.Web.UI.Page
     DataSet ds = new DataSet();
     OdbcConnection conn;
     string connectionString = "";
-    string abc = "";
+    string excelHtml = "";
     Report Move = new Report();
     DataSet ds1 = new DataSet();
     Report rpt = new Report();
@@ -140,8 +140,8 @@ public partial class UnknownPartyList : System.Web.UI.Page
             // The result set is kept in the session so the Excel export can rebuild the same
             // output without running the query again.
             Session["ds"] = ds;
-            abc = exp.Export_Master_Excel((string)Session["CompName"], "Unknown Party List  ", "  ", "", "", ds, true, true);
-            lblReport.Text = abc;
+            excelHtml = exp.Export_Master_Excel((string)Session["CompName"], "Unknown Party List  ", "  ", "", "", ds, true, true);
+            lblReport.Text = excelHtml;
 
             areaObj.AddToAuditLog(ConfigurationSettings.AppSettings["ConnectionString"], mySession, (string)Session["UserId"],
                     "Generated DistReOrderLevelReport Report.", System.DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));

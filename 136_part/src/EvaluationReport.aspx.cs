@@ -153,7 +153,7 @@
                     strFileName = (string)Session["UserName"] + "_PerformanceEvaluationReport_" + (Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss"))) + "." + strFileType;
                     strReportName = "Performance Evaluation Report";
 
-                    string abc = String.Empty;
+                    string excelHtml = String.Empty;
                     // The file is written under the application directory so the browser can open
                     // it by relative name afterwards.
                     strpath = Server.MapPath(strFileName);
@@ -171,9 +171,9 @@
 
                         // Both html and xls start from the same HTML markup produced by the
                         // exporter.
-                        abc = exp.Export_Master_Excel(strCompanyName, strReportName, "", "", criteria, (DataSet)Session["PerformanceEvaluationReport"], true, true);
+                        excelHtml = exp.Export_Master_Excel(strCompanyName, strReportName, "", "", criteria, (DataSet)Session["PerformanceEvaluationReport"], true, true);
                         System.IO.StreamWriter objstrmWriter = System.IO.File.AppendText(strpath);
-                        objstrmWriter.WriteLine(abc);
+                        objstrmWriter.WriteLine(excelHtml);
                         objstrmWriter.Close();
 
                         if (cmbFormat.SelectedIndex == 1)

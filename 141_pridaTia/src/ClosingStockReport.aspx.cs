@@ -1409,49 +1409,49 @@ namespace pridaTia
                                 {
                                     if (isColumnHeader == true)
                                     {
-                                        String ss = oDS.Tables[j].Columns[i].ColumnName.ToString();
+                                        String headerText = oDS.Tables[j].Columns[i].ColumnName.ToString();
 
                                         int stPos = 0;
-                                        if (ss.IndexOf(":{") >= 0)
+                                        if (headerText.IndexOf(":{") >= 0)
                                         {
                                             string ChgFrmColName = "";
                                             // Each ":{...}" part is replaced with "-", and a
                                             // leading "-" is then dropped. For example, "A:{x}B"
                                             // becomes "A-B", and ":{x}B" becomes "B". Any colons
                                             // left after that are removed.
-                                            while (ss.IndexOf(":{") >= 0)
+                                            while (headerText.IndexOf(":{") >= 0)
                                             {
-                                                cont = ss.IndexOf("}");
-                                                stPos = ss.IndexOf(":{");
-                                                ChgFrmColName = ss.Substring(stPos, (cont + 1 - stPos));
-                                                ss = ss.Replace(ChgFrmColName, "-");
+                                                cont = headerText.IndexOf("}");
+                                                stPos = headerText.IndexOf(":{");
+                                                ChgFrmColName = headerText.Substring(stPos, (cont + 1 - stPos));
+                                                headerText = headerText.Replace(ChgFrmColName, "-");
 
-                                                if (ss.IndexOf("-") == 0)
+                                                if (headerText.IndexOf("-") == 0)
                                                 {
-                                                    cont = ss.IndexOf("-");
-                                                    string Desc = ss.Substring(cont + 1);
-                                                    ss = Desc;
+                                                    cont = headerText.IndexOf("-");
+                                                    string Desc = headerText.Substring(cont + 1);
+                                                    headerText = Desc;
                                                 }
                                             }
 
-                                            while (ss.IndexOf(":") >= 0)
+                                            while (headerText.IndexOf(":") >= 0)
                                             {
-                                                ChgFrmColName = ss.Substring(ss.IndexOf(":"), 1);
-                                                ss = ss.Replace(ChgFrmColName, "");
+                                                ChgFrmColName = headerText.Substring(headerText.IndexOf(":"), 1);
+                                                headerText = headerText.Replace(ChgFrmColName, "");
                                             }
-                                            loStringBuilder.Append("<td> " + ss + " </td>");
+                                            loStringBuilder.Append("<td> " + headerText + " </td>");
                                         }
-                                        else if (ss.ToString().Contains("}"))
+                                        else if (headerText.ToString().Contains("}"))
                                         {
                                             // The header keeps only the text from the first "}"
                                             // onward, with braces removed. For example, "x}Name"
                                             // becomes "Name".
-                                            string altHead = ss.Substring(ss.IndexOf('}'), (ss.Length - ss.IndexOf('}')));
+                                            string altHead = headerText.Substring(headerText.IndexOf('}'), (headerText.Length - headerText.IndexOf('}')));
                                             loStringBuilder.Append("<td> " + altHead.ToString().Replace("}", "").Replace("{", "") + " </td>");
                                         }
                                         else
                                         {
-                                            loStringBuilder.Append("<td> " + ss.ToString() + " </td>");
+                                            loStringBuilder.Append("<td> " + headerText.ToString() + " </td>");
                                         }
                                     }
                                 }
@@ -1488,14 +1488,14 @@ namespace pridaTia
                                         // Session["SalesSubTotal"] names the column that marks
                                         // subtotal rows. It is read only for reports titled "SALES
                                         // SUMMARY".
-                                        string ss = (string)System.Web.HttpContext.Current.Session["SalesSubTotal"];
-                                        if (ss == null || ss == "")
+                                        string subTotalColumn = (string)System.Web.HttpContext.Current.Session["SalesSubTotal"];
+                                        if (subTotalColumn == null || subTotalColumn == "")
                                         {
                                             Subtotal = "";
                                         }
                                         else
                                         {
-                                            Subtotal = oDS.Tables[j].Rows[i][ss].ToString();
+                                            Subtotal = oDS.Tables[j].Rows[i][subTotalColumn].ToString();
                                         }
                                     }
 

@@ -71,15 +71,15 @@ public class ImportOpeningStockCSV : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string ss = HttpContext.Current.Request.Url.AbsolutePath;
+            string pagePath = HttpContext.Current.Request.Url.AbsolutePath;
             if (conUrl.State == ConnectionState.Closed) conUrl.Open();
             string strSQL = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
             cm = new OdbcCommand(strSQL, conUrl);
             cm.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["LoginId"];
-            cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = ss.Replace("/", "");
+            cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = pagePath.Replace("/", "");
 
             cmdUrl = new OdbcCommand("select Id from CONTROLMASTER where Url = ?", conUrl);
-            cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = ss.Replace("/", "");
+            cmdUrl.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = pagePath.Replace("/", "");
             if (cm.ExecuteScalar() == null && cmdUrl.ExecuteScalar() != null)
             {
                 Response.Redirect("Menu.aspx", false);

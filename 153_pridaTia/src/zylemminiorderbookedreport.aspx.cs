@@ -1912,8 +1912,8 @@ namespace pridaTia
             }
             if (e.CommandName == "goto")
             {
-                ImageButton bb = (ImageButton)e.CommandSource;
-                exp.WriteToLog("SelsalixMiniOrderBookedReport.aspx.cs :dgReport_ItemCommand()", bb.ToString());
+                ImageButton imageButton = (ImageButton)e.CommandSource;
+                exp.WriteToLog("SelsalixMiniOrderBookedReport.aspx.cs :dgReport_ItemCommand()", imageButton.ToString());
                 string URL = "selrarenImageViewer.aspx?OrderID=" + e.CommandArgument.ToString();
                 string strScript = "<Script language=javascript>mywin=window.open('','insert','status=no,width=900,height=300,left=50,top=220');mywin.location.href='" + URL + "';mywin.focus();</script>";
                 Response.Write(strScript);

@@ -390,8 +390,8 @@ public partial class SalesDumpComparison : System.Web.UI.Page
                                     {
 
                                         str = colCaption.IndexOf("~");
-                                        string abc = colCaption.Substring(str + 1);
-                                        colCaption = abc;
+                                        string trimmedCaption = colCaption.Substring(str + 1);
+                                        colCaption = trimmedCaption;
 
                                     }
 

@@ -123,11 +123,11 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
             {
                 // Any existing file with this user-and-timestamp name is deleted first. The
                 // timestamp uses a 12-hour clock with no AM/PM marker.
-                string abc = (string)Session["UserName"] + "_Dashboard_" + Convert.ToString(DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
+                string excelFileName = (string)Session["UserName"] + "_Dashboard_" + Convert.ToString(DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
                 path = string.Empty;
                 string Query1 = string.Empty;
 
-                Query1 = Server.MapPath(abc);
+                Query1 = Server.MapPath(excelFileName);
                 if (File.Exists(Query1))
                 {
                     File.Delete(Query1);

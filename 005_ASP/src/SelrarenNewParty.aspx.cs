@@ -68,11 +68,11 @@ public class SelrarenNewParty : System.Web.UI.Page
             // Paging is turned on only when the per-session row count is above 10, and that count
             // becomes the page size. For example, a RowCount of 25 gives pages of 25 rows, while
             // 10 or less shows all rows.
-            int tmp = Convert.ToInt32(Session["RowCount"]);
-            if (tmp > 10)
+            int rowCount = Convert.ToInt32(Session["RowCount"]);
+            if (rowCount > 10)
             {
                 dgSelrarenNewParty.AllowPaging = true;
-                dgSelrarenNewParty.PageSize = tmp;
+                dgSelrarenNewParty.PageSize = rowCount;
             }
             else
             {

@@ -407,10 +407,10 @@ public partial class SelrarenWallBayReport : System.Web.UI.Page
                 cell1.Controls.Add(l);
                 tr.Cells.Add(cell1);
                 cell1.CssClass = "tblHeaderstyle";
-                string test = dr[PrevYear].ToString();
-                if (!string.IsNullOrEmpty(test))
+                string prevYearValue = dr[PrevYear].ToString();
+                if (!string.IsNullOrEmpty(prevYearValue))
                 {
-                    l3.Text = test;
+                    l3.Text = prevYearValue;
 
 
                 }

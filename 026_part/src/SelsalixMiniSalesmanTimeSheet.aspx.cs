@@ -568,8 +568,8 @@ public partial class SelsalixMiniSalesmanTimeSheet : System.Web.UI.Page
                                     if (oDS.Tables[i].Columns[k].ColumnName != "GRANDTOTAL")
                                     {
 
-                                        string str1 = oDS.Tables[i].Rows[j][k].ToString();
-                                        if (str1 == "GRANDTOTAL" || str1 == "AVAILABILITY")
+                                        string cellText = oDS.Tables[i].Rows[j][k].ToString();
+                                        if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                         {
                                             isTotalCheked = true;
                                         }
@@ -595,8 +595,8 @@ public partial class SelsalixMiniSalesmanTimeSheet : System.Web.UI.Page
                                     if (oDS.Tables[i].Columns[k].ColumnName != "SL" && oDS.Tables[i].Columns[k].ColumnName != "GRANDTOTAL")
                                     {
 
-                                        string str1 = oDS.Tables[i].Rows[j][k].ToString();
-                                        if (str1 == "GRANDTOTAL" || str1 == "AVAILABILITY")
+                                        string cellText = oDS.Tables[i].Rows[j][k].ToString();
+                                        if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                         {
                                             isTotalCheked = true;
                                         }
@@ -855,7 +855,7 @@ public partial class SelsalixMiniSalesmanTimeSheet : System.Web.UI.Page
     private object[,] GetRowsData(object[,] arrRowValues, DataTable dtData)
     {
         int rowIndex = 0;
-        double test;
+        double parsedValue;
         string rowValue = string.Empty;
         try
         {
@@ -868,7 +868,7 @@ public partial class SelsalixMiniSalesmanTimeSheet : System.Web.UI.Page
 
                     rowValue = string.Empty;
                     rowValue = row[col].ToString();
-                    if (!string.IsNullOrEmpty(rowValue) && double.TryParse((rowValue), out test))
+                    if (!string.IsNullOrEmpty(rowValue) && double.TryParse((rowValue), out parsedValue))
                     {
                         if (rowValue.Contains("."))
                             arrRowValues[rowIndex, colIndex] = Math.Round(Convert.ToDouble(rowValue, CultureInfo.CurrentCulture), 3);

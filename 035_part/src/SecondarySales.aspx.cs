@@ -378,8 +378,8 @@ public partial class SecondarySales : System.Web.UI.Page
 
                     da.Fill(oDS);
                    
-                    string str1 = gridbind(oDS);
-                    lblSecSalesReport.Text = str1;
+                    string reportHtml = gridbind(oDS);
+                    lblSecSalesReport.Text = reportHtml;
                     btnExcel.Enabled = true;
                 }
             }

@@ -346,11 +346,11 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
                 string val = (cmd1.ExecuteScalar()).ToString();
                 if (val != "")
                 {
-                    string[] val1 = null;
-                    val1 = val.Split(',');
-                    for (int i = 0; i < val1.Length; i++)
+                    string[] values = null;
+                    values = val.Split(',');
+                    for (int i = 0; i < values.Length; i++)
                     {
-                        ddlValueQty.Items.Add(val1[i]);
+                        ddlValueQty.Items.Add(values[i]);
                     }
                     PanelOutputIn.Visible = true;
                 }

@@ -276,22 +276,22 @@ public class frmSupplierClass : System.Web.UI.Page
     {
         string strText = "";
         string strFileName = string.Empty;
-        string str1 = string.Empty;
+        string filePath = string.Empty;
         string strscript = string.Empty;
         strFileName = (string)Session["UserName"] + "_SupplierClassMaster_" + System.Convert.ToString(System.DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
-        str1 = Server.MapPath(strFileName);
-        if (System.IO.File.Exists(str1))
+        filePath = Server.MapPath(strFileName);
+        if (System.IO.File.Exists(filePath))
         {
-            System.IO.File.Delete(str1);
+            System.IO.File.Delete(filePath);
         }
         strText = exp.Export_Master_Excel(ConfigurationSettings.AppSettings["CompName"], objGen.getPageHeading(System.IO.Path.GetFileName(Request.Path), 1), (string)Session["SupplierClassCriteria"], "", "", (DataSet)Session["ds"], true, true);
-        System.IO.StreamWriter sw = System.IO.File.AppendText(str1);
+        System.IO.StreamWriter sw = System.IO.File.AppendText(filePath);
         sw.WriteLine(strText);
         sw.Close();
         bool bSaveAsExcel = (System.Convert.ToBoolean(Session["IsExcel"].ToString()));
         if (bSaveAsExcel)
         {
-            objGen.SaveAsExcel(str1);
+            objGen.SaveAsExcel(filePath);
         }
         strscript = "<script language=JavaScript>window.open('" + strFileName + "','SupplierClassMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
         if (!ClientScript.IsStartupScriptRegistered("clientScript"))

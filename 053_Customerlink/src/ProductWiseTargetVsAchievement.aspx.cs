@@ -376,8 +376,8 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
 
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
-        string str1 = "ViewAreaTreeImage.aspx?parentName=ProductWiseTargetVsAchievement&Id=" + HttpUtility.UrlEncode(Session["UserAreaID"].ToString()) + "&AreaId=" + HttpUtility.UrlEncode(this.txtAreaID.Text) ;
-        string strPopUp = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + HttpUtility.JavaScriptStringEncode(str1) + "';mywin.focus();</script>";
+        string popupUrl = "ViewAreaTreeImage.aspx?parentName=ProductWiseTargetVsAchievement&Id=" + HttpUtility.UrlEncode(Session["UserAreaID"].ToString()) + "&AreaId=" + HttpUtility.UrlEncode(this.txtAreaID.Text) ;
+        string strPopUp = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + HttpUtility.JavaScriptStringEncode(popupUrl) + "';mywin.focus();</script>";
         Response.Write(strPopUp);
 
     }

@@ -166,15 +166,15 @@ public class SchemeExceptionCustomer : global::System.Web.UI.Page, System.Web.Se
                 if ((ddlCustGroup.SelectedItem.ToString() == "CUSTOMER")) {
                     if ((GridView1.Rows.Count > 0)) {
                         foreach (GridViewRow gv in GridView1.Rows) {
-                            string tmp = "";
+                            string existingValue = "";
                             OdbcCommand cmd = new OdbcCommand("select ControlValue from SCHEMEEXECPTIONCUSTOMER where schemeid=\'\' and controlId=? and ControlValue=?", pConn);
                             AddParameters(cmd, ddlCustGroup.SelectedValue, gv.Cells[3].Text);
                             Object obj = cmd.ExecuteScalar();
                             if (((obj != null) 
                                         && (obj != DBNull.Value))) {
-                                tmp = obj.ToString();
+                                existingValue = obj.ToString();
                             }
-                            if ((tmp == "")) {
+                            if ((existingValue == "")) {
                                 str = "Insert Into SCHEMEEXECPTIONCUSTOMER Values (\'\',?,?)";
                                 objExecuteNonQuery.CommandText = str;
                                 AddParameters(objExecuteNonQuery, ddlCustGroup.SelectedValue, gv.Cells[3].Text);
@@ -204,16 +204,16 @@ public class SchemeExceptionCustomer : global::System.Web.UI.Page, System.Web.Se
                     }
                     else {
                         foreach (ListItem li in chkGroup.Items) {
-                            string tmp = "";
+                            string existingValue = "";
                             if (li.Selected) {
                                 OdbcCommand cmd = new OdbcCommand("select ControlValue from SCHEMEEXECPTIONCUSTOMER where schemeid=\'\' and controlId=? and ControlValue=?", pConn);
                                 AddParameters(cmd, ddlCustGroup.SelectedValue, li.Value);
                                 Object obj = cmd.ExecuteScalar();
                                 if (((obj != null) 
                                             && (obj != DBNull.Value))) {
-                                    tmp = obj.ToString();
+                                    existingValue = obj.ToString();
                                 }
-                                if ((tmp == "")) {
+                                if ((existingValue == "")) {
                                     str = "Insert Into SCHEMEEXECPTIONCUSTOMER Values (\'\',?,?)";
                                     objExecuteNonQuery.CommandText = str;
                                     AddParameters(objExecuteNonQuery, ddlCustGroup.SelectedValue, li.Value);
@@ -234,15 +234,15 @@ public class SchemeExceptionCustomer : global::System.Web.UI.Page, System.Web.Se
                     if ((ddlCustGroup.SelectedItem.ToString() == "CUSTOMER")) {
                         if ((GridView1.Rows.Count > 0)) {
                             foreach (GridViewRow gv in GridView1.Rows) {
-                                string tmp = "";
+                                string existingValue = "";
                                 OdbcCommand cmd = new OdbcCommand("select ControlValue from SCHEMEEXECPTIONCUSTOMER where schemeid=? and controlId=? and ControlValue=?", pConn);
                                 AddParameters(cmd, ddlScheme.SelectedValue.ToString(), ddlCustGroup.SelectedValue, gv.Cells[3].Text);
                                 Object obj = cmd.ExecuteScalar();
                                 if (((obj != null) 
                                             && (obj != DBNull.Value))) {
-                                    tmp = obj.ToString();
+                                    existingValue = obj.ToString();
                                 }
-                                if ((tmp == "")) {
+                                if ((existingValue == "")) {
                                     str = "Insert Into SCHEMEEXECPTIONCUSTOMER Values (?,?,?)";
                                     objExecuteNonQuery.CommandText = str;
                                     AddParameters(objExecuteNonQuery, ddlScheme.SelectedValue.ToString(), ddlCustGroup.SelectedValue, gv.Cells[3].Text);
@@ -272,16 +272,16 @@ public class SchemeExceptionCustomer : global::System.Web.UI.Page, System.Web.Se
                         }
                         else {
                             foreach (ListItem li in chkGroup.Items) {
-                                string tmp = "";
+                                string existingValue = "";
                                 if (li.Selected) {
                                     OdbcCommand cmd = new OdbcCommand("select ControlValue from SCHEMEEXECPTIONCUSTOMER where schemeid=? and controlId=? and ControlValue=?", pConn);
                                     AddParameters(cmd, ddlScheme.SelectedValue.ToString(), ddlCustGroup.SelectedValue, li.Value);
                                     Object obj = cmd.ExecuteScalar();
                                     if (((obj != null) 
                                                 && (obj != DBNull.Value))) {
-                                        tmp = obj.ToString();
+                                        existingValue = obj.ToString();
                                     }
-                                    if ((tmp == "")) {
+                                    if ((existingValue == "")) {
                                         str = "Insert Into SCHEMEEXECPTIONCUSTOMER Values (?,?,?)";
                                         objExecuteNonQuery.CommandText = str;
                                         AddParameters(objExecuteNonQuery, ddlScheme.SelectedValue.ToString(), ddlCustGroup.SelectedValue, li.Value);

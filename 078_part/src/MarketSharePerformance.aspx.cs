@@ -479,8 +479,8 @@ public class MarketSharePerformance : System.Web.UI.Page
                                 if (isSrno == true && isColumnHeader == false && oDS.Tables[z].Columns[j].ColumnName != "GRANDTOTAL")
                                 {
 
-                                    string temp = oDS.Tables[z].Rows[i][j].ToString();
-                                    if (temp == "GRANDTOTAL" || temp == "AVAILABILITY")
+                                    string cellText = oDS.Tables[z].Rows[i][j].ToString();
+                                    if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                         LFlag = true;
                                     else
                                         sb.Append("<td >" + oDS.Tables[z].Rows[i][j].ToString() + "</td>");
@@ -494,8 +494,8 @@ public class MarketSharePerformance : System.Web.UI.Page
                                 if (isSrno == false && isColumnHeader == false && oDS.Tables[z].Columns[j].ColumnName != "SL" && oDS.Tables[z].Columns[j].ColumnName != "GRANDTOTAL")
                                 {
 
-                                    string temp = oDS.Tables[z].Rows[i][j].ToString();
-                                    if (temp == "GRANDTOTAL" || temp == "AVAILABILITY")
+                                    string cellText = oDS.Tables[z].Rows[i][j].ToString();
+                                    if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                         LFlag = true;
                                     else
                                         sb.Append("<td >" + oDS.Tables[z].Rows[i][j].ToString() + "</td>");

@@ -111,22 +111,22 @@ public class OrderDispatched : System.Web.UI.Page
         DataTable dtQuery = order.FillDropDown(strQuery);
         dvQuery = new DataView(dtQuery);
 
-        string temp = "";
+        string rowFilter = "";
 
         if (ddlDistillery.SelectedIndex != 0)
         {
-            temp = "distilleryid='" + ddlDistillery.SelectedValue + "'";
+            rowFilter = "distilleryid='" + ddlDistillery.SelectedValue + "'";
         }
 
         if (ddlDistributor.SelectedIndex != 0)
         {
-            if (temp != "")
+            if (rowFilter != "")
             {
-                temp = temp + "and distributorid='" + ddlDistributor.SelectedValue + "'";
+                rowFilter = rowFilter + "and distributorid='" + ddlDistributor.SelectedValue + "'";
             }
             else
             {
-                temp = "distributorid='" + ddlDistributor.SelectedValue + "'";
+                rowFilter = "distributorid='" + ddlDistributor.SelectedValue + "'";
             }
         }
 
@@ -138,30 +138,30 @@ public class OrderDispatched : System.Web.UI.Page
                 return;
             }
 
-            if (temp != "")
+            if (rowFilter != "")
             {
-                temp = temp + " and date='" + txt.ToString("dd MMM yyyy") + "'";
+                rowFilter = rowFilter + " and date='" + txt.ToString("dd MMM yyyy") + "'";
             }
             else
             {
-                temp = "date='" + txt.ToString("dd MMM yyyy") + "'";
+                rowFilter = "date='" + txt.ToString("dd MMM yyyy") + "'";
             }
         }
 
         if (txtRemarks.Text != "")
         {
-            if (temp != "")
+            if (rowFilter != "")
             {
-                temp = temp + " and Remarks like '" + EscapeLikeValue(txtRemarks.Text) + "%'";
+                rowFilter = rowFilter + " and Remarks like '" + EscapeLikeValue(txtRemarks.Text) + "%'";
             }
             else
             {
-                temp = " Remarks like '" + EscapeLikeValue(txtRemarks.Text) + "%'";
+                rowFilter = " Remarks like '" + EscapeLikeValue(txtRemarks.Text) + "%'";
             }
         }
 
 
-        dvQuery.RowFilter = temp;
+        dvQuery.RowFilter = rowFilter;
         dgOrder.DataSource = dvQuery;
         dgOrder.CurrentPageIndex = 0;
         dgOrder.DataBind();

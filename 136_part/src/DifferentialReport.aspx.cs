@@ -72,8 +72,8 @@ public partial class DifferentialReport : System.Web.UI.Page
                 if (linklevel != "")
                 {
                     strQuery = "select Name from settings where id='LinkFilter'";
-                    string temp = genObj.ReturnScaler(connectionString, strQuery);
-                    if (temp == "" || temp == "STATE")
+                    string linkFilter = genObj.ReturnScaler(connectionString, strQuery);
+                    if (linkFilter == "" || linkFilter == "STATE")
                     {
                         lblState.Text = linklevel + " : ";
                         // The level name read from settings becomes a column name. For example,
@@ -86,7 +86,7 @@ public partial class DifferentialReport : System.Web.UI.Page
                         ddlState.DataBind();
                         ddlState.Items.Insert(0, new ListItem("Select " + linklevel));
                         // The stored value is shown in the filter caption built in FillGrid.
-                        Session["strLinkFilter"] = temp;
+                        Session["strLinkFilter"] = linkFilter;
                     }
                     else
                     {
@@ -379,9 +379,9 @@ public partial class DifferentialReport : System.Web.UI.Page
             strShowGirdValue = exp.Export_Master_Excel((string)Session["CompName"], "", "", "Differential Report", stDivision, (DataSet)Session["dsDiffReport"], true, true);
             // AppendText adds to an existing file, which is why any earlier file was deleted
             // first.
-            System.IO.StreamWriter w1 = System.IO.File.AppendText(filepath);
-            w1.WriteLine(strShowGirdValue);
-            w1.Close();
+            System.IO.StreamWriter fileWriter = System.IO.File.AppendText(filepath);
+            fileWriter.WriteLine(strShowGirdValue);
+            fileWriter.Close();
             // Session["IsExcel"] must be set before export. If it is null, ToString throws an
             // exception that the OdbcException handler does not catch.
             bool IsExcel = Convert.ToBoolean(Session["IsExcel"].ToString());

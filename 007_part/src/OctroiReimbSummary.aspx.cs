@@ -188,8 +188,7 @@ public class OctroiReimbSummary : System.Web.UI.Page
         {
             objConn.Open();
 
-            String StrSQl = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(StrSQl, objConn);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, objConn);
             da.SelectCommand.CommandTimeout = 0;
             da.Fill(ds, DsData);
             Session["ErrorPosition"] = "After da.Fill()";

@@ -487,15 +487,14 @@ namespace pridaTia
                     // deleted just below.
                     FileName = Session["UserName"] + "_BatchwiseStockNSales_" + DateTime.Now.ToString("yyyyMMMddhhmmss") + "." + ExtType;
                     string subPath = Server.MapPath("~/ManualExcelsheet");
-                    string sName = FileName;
 
-                    FilePath = System.IO.Path.Combine(subPath, sName);
+                    FilePath = System.IO.Path.Combine(subPath, FileName);
 
                     if (System.IO.File.Exists(FilePath))
                     {
                         System.IO.File.Delete(FilePath);
                     }
-                    urlall2 = "ManualExcelsheet/" + sName;
+                    urlall2 = "ManualExcelsheet/" + FileName;
                     exp.WriteToLog("Line No", "412");
 
                     // DateFormatType: use "dd-MMM-yyyy HH:mm:ss" (default) if not specified

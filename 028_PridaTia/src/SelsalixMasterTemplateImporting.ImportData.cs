@@ -634,7 +634,6 @@ namespace PridaTia
                             }
                             else if (BaseTable.ToUpper().Contains("CUSTOMERDIVISIONSALESMAN"))
                             {
-                                string stParentIdList = parentIdList;
 
                                 if (dtData.Rows[i1][UserIdColumn].ToString().ToUpper().Trim() == "")
                                 {
@@ -642,7 +641,7 @@ namespace PridaTia
                                     // and a blank division by "ALL". Both are written back into
                                     // the sheet data, so any table processed later for this row
                                     // sees the filled values.
-                                    dtData.Rows[i1][UserIdColumn] = stParentIdList;
+                                    dtData.Rows[i1][UserIdColumn] = parentIdList;
                                 }
                                 if (dtData.Rows[i1][DivisionColumn].ToString().ToUpper().Trim() == "")
                                 {
@@ -1369,10 +1368,9 @@ namespace PridaTia
                     // SrNo carries the BranchId.
                     if ((sOriginalIsUpdate != "" && (Convert.ToBoolean(sOriginalIsUpdate)) == false) && (dsFinal.Tables.Contains("CUSTOMERMASTER")))
                     {
-                        string ismdm = ismdmapplicable;
 
 
-                        if (ismdm.ToUpper() == "TRUE")
+                        if (ismdmapplicable.ToUpper() == "TRUE")
                         {
                             DataRow[] drUserR = dsFinal.Tables["USERMASTER"].Select("SrNo ='" + (i1 + 1) + "'");
                             {

@@ -127,8 +127,7 @@ namespace PridaTia
                 odbcCommand.Parameters.Add(new OdbcParameter("TemplateMasterId", OdbcType.Int)).Value = TemplateId;
                 query = new StringBuilder();
                 queryParam = new StringBuilder();
-                string id = strColumnNameId;
-                string[] SplitIdNew = id.Split(',');
+                string[] SplitIdNew = strColumnNameId.Split(',');
                 NewMethodInclause(queryParam, SplitIdNew, "id", OdbcType.VarChar);
                 query.AppendLine(" select * from SelsalixTemplateDetails where TemplateMasterId=? and id in(");
                 query.AppendLine(queryParam.ToString().TrimEnd(','));
@@ -964,15 +963,14 @@ namespace PridaTia
                                                 if (lHdr.Trim() == "GROUPID" && isDetails != false)
                                                 {
                                                     string strColVal = dsImportData.Tables[k].Rows[j][l].ToString();
-                                                    string strGroupId = strColVal;
                                                     auditSb.Append(col).Append(" : ").Append(strColVal).Append(",");
                                                     for (int m = l + 1; m < colCount; m++)
                                                     {
                                                         if (custAllowedUpdateCols.Contains(colNameCache[m]) && colNameCache[m].ToUpper() != "ID")
                                                         {
                                                             string lastColValue = dsImportData.Tables[k].Rows[j][m].ToString();
-                                                            this.strQuery = "select " + colNameCache[m] + " from " + strOutlet + " where " + templateColName + "='" + linkId + "' and groupid='" + strGroupId + "'";
-                                                            dtAuditRequiredCols.Rows.Add(templateColName, linkId, strOutlet, strGroupId, lastColValue, "", this.strQuery);
+                                                            this.strQuery = "select " + colNameCache[m] + " from " + strOutlet + " where " + templateColName + "='" + linkId + "' and groupid='" + strColVal + "'";
+                                                            dtAuditRequiredCols.Rows.Add(templateColName, linkId, strOutlet, strColVal, lastColValue, "", this.strQuery);
                                                             break;
                                                         }
                                                     }

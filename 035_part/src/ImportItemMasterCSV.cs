@@ -449,10 +449,9 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
         System.Data.DataTable csvData = new System.Data.DataTable();
         try
         {
-            string fileName = csv_file_path;
             string[] temp;
 
-            string[] lines = System.IO.File.ReadAllLines(fileName);
+            string[] lines = System.IO.File.ReadAllLines(csv_file_path);
             temp = lines[0].Split(',');
 
             int Fieldcount = temp.GetLength(0);
@@ -1007,11 +1006,10 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
         System.Data.DataTable csvData = new System.Data.DataTable();
         try
         {
-            string fileName = csv_file_path;
             string[] temp;
             string[] templete;
 
-            string[] lines = System.IO.File.ReadAllLines(fileName);
+            string[] lines = System.IO.File.ReadAllLines(csv_file_path);
             temp = lines[0].Split(',');
             templete = lines[0].Split(',');
 

@@ -605,12 +605,11 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
 
         string[] colName1 = new string[1];
         colName1[0] = "GroupID";
-        string[] groupOrderBy = colName1;
         string finalOrderList = getOrderList();
 
         if (dataTable != null)
         {
-            dataTable = dataTable.DefaultView.ToTable(true, groupOrderBy);
+            dataTable = dataTable.DefaultView.ToTable(true, colName1);
             groupPos = dataTable.Select(null, "GroupID ASC");
         }
         Session["ErrorLocation"] = "Error in SalesAnalysis.aspx.cs :btnGenrate_Click()";
@@ -2279,10 +2278,9 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
             DateTime Now = DateTime.Today;
 
             int dayofweek = (int)Now.DayOfWeek;
-            int x = dayofweek;
             int y = 6 - (int)Now.DayOfWeek;
 
-            DateTime first = Now.Subtract(new TimeSpan(x, 0, 0, 0));
+            DateTime first = Now.Subtract(new TimeSpan(dayofweek, 0, 0, 0));
             DateTime end = Now.Add(new TimeSpan(y, 0, 0, 0));
             lblFromDt.Text = first.ToString("dd-MMM-yyyy");
             lblToDt.Text = end.ToString("dd-MMM-yyyy");
@@ -2297,9 +2295,8 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
             DateTime Now = DateTime.Today;
 
             int newdayofweek = (int)Now.DayOfWeek;
-            int newx = newdayofweek;
 
-            DateTime news = Now.Subtract(new TimeSpan(newx, 0, 0, 0));
+            DateTime news = Now.Subtract(new TimeSpan(newdayofweek, 0, 0, 0));
             DateTime first = news.Subtract(new TimeSpan(7, 0, 0, 0));
             DateTime end = first.Add(new TimeSpan(6, 0, 0, 0));
             lblFromDt.Text = first.ToString("dd-MMM-yyyy");

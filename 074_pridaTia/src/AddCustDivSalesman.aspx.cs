@@ -475,10 +475,9 @@ namespace pridaTia
 						//for auditlog
 
 						string strVal = string.Join(",", insertedDivisions);
-						string strPL = strPLvalue;
 						// Only divisions actually inserted appear in this audit value. Skipped
 						// duplicates are left out.
-						strNewValue = "CustomerDivisionSalesman_I_[DivisionId:" + strVal + ";UserId:" + cmbSalesman.SelectedValue + ";ParentIdList:" + strPL + ";Salesman:" + cmbSalesman.SelectedItem + ";FromDate:" + DateTime.Now + "]";
+						strNewValue = "CustomerDivisionSalesman_I_[DivisionId:" + strVal + ";UserId:" + cmbSalesman.SelectedValue + ";ParentIdList:" + strPLvalue + ";Salesman:" + cmbSalesman.SelectedItem + ";FromDate:" + DateTime.Now + "]";
 						strMasterId = hdfCustomerid.Value;
 						WriteToSelsalixAuditLog("Logging in for Customer Division Salesman Add");
 						WriteToSelsalixAuditLog("", strMasterId, "", strNewValue, "Insert");

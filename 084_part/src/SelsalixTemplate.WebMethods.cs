@@ -261,9 +261,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page, IRequiresSessionStat
             if (id.Length > 0)
             {
                 ValidateFile(Master_ID, dtCSVData, id);
-                DataTable dtValid = dtCSVData;
                 DataTable dtInvalid = (DataTable)System.Web.HttpContext.Current.Session["dtInvalidRecords"];
-                if (dtValid.Rows.Count > 0)
+                if (dtCSVData.Rows.Count > 0)
                 {
                     System.Web.HttpContext.Current.Session["dtCSVData"] = dtCSVData;
                     HttpContext.Current.Session["isValidFile"] = true;

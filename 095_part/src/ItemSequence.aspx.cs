@@ -157,8 +157,7 @@ public class ItemSequence : System.Web.UI.Page
         try
         {
             objConnection.Open();
-            String strsql = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(strsql, objConnection);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, objConnection);
             da.SelectCommand.CommandTimeout = 0;
             da.Fill(DS, TableName);
             Session["ErrorPosition"] = "After da.Fill()";

@@ -695,9 +695,8 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
                         strpanno1 = dtData.Rows[j]["PAN"].ToString();
                         if (!string.IsNullOrEmpty(strpanno1) && strpanno1.Length == 10)
                         {
-                            string strpan1 = strpanno1;
                             Regex regPAN = new Regex(@"^[a-zA-Z]{5}[0-9]{4}[a-zA-Z]{1}$");
-                            Match matchpan = regPAN.Match(strpan1);
+                            Match matchpan = regPAN.Match(strpanno1);
                             if (matchpan.Success)
                             {
                                 isSelsalixIDPresent = true;
@@ -715,9 +714,8 @@ public partial class ImportCustomerLinkingExceptionTemplate : System.Web.UI.Page
                     strpanno1 = dtData.Rows[j]["PAN"].ToString();
                     if (!string.IsNullOrEmpty(strpanno1) && strpanno1.Length == 10)
                     {
-                        string strpan1 = strpanno1;
                         Regex regPAN = new Regex(@"^[a-zA-Z]{5}[0-9]{4}[a-zA-Z]{1}$");
-                        Match matchpan = regPAN.Match(strpan1);
+                        Match matchpan = regPAN.Match(strpanno1);
                         if (matchpan.Success)
                         {
                             isSelsalixIDPresent = true;

@@ -319,8 +319,7 @@ namespace FavouriteSequencerOrder
 			{
 				conn.Open();
 				// TableName is run as the full SQL text, not just a table name.
-				String strQ = TableName;
-				OdbcDataAdapter da = new OdbcDataAdapter(strQ, conn);
+				OdbcDataAdapter da = new OdbcDataAdapter(TableName, conn);
                                     // A timeout of 0 lets the query wait indefinitely.
                                     da.SelectCommand.CommandTimeout = 0;
 				da.Fill(ds,TableName);

@@ -213,9 +213,8 @@ public partial class InsertSale : System.Web.UI.Page
     private string GetQty(int month)
     {
         string Qty = "";
-        int i = month;
 
-        switch (i)
+        switch (month)
         {
             case 1:
                 Qty = this.txtJan.Text;

@@ -1744,8 +1744,7 @@ public partial class OnlineEntry : System.Web.UI.Page
         string Query = @"Update RETAILSALES_Backup set ItemId=@ItemId, SaleQuantity=@SaleQty, LastEditDate=@LastEditDate where CustomerID=@CustId and convert(varchar(10),VoucherDate,120)=convert(varchar(10),@VouchDt,120) ";
 
         string strUpd_RetSales;
-        string strUpdQry = Query;
-        strUpd_RetSales = strUpdQry;
+        strUpd_RetSales = Query;
         using (SqlConnection sqlcon = new SqlConnection(SQLConnection))
         {
             try
@@ -3173,9 +3172,8 @@ AND VoucherNumber=@VouchNo and customerId =@CustId and ItemId =@ItemId";
     {
         string strInsQry1 = "Insert into MANUALSALESENTRY(Id,DistributorId,VoucherNumber,VoucherDate,CustomerId,ItemId,SaleQuantity,FreeQuantity,ChalanNumber,ChalanDate,CustomerCode,ItemCode,PriceToStockiest,ExpiryDate,LastEditDate,IsDelete,DeleteDate,TransUpdateFlag)" + "Values(?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)";
         string strIns_Sales;
-        string strInsert1_Sales = strInsQry1;
 
-        strIns_Sales = strInsert1_Sales;
+        strIns_Sales = strInsQry1;
         try
         {
             using (OdbcCommand updCmd1 = new OdbcCommand(strIns_Sales, ConnectionInsert))

@@ -874,8 +874,7 @@ namespace pridaTia
                     strMajorValue = strMajorValue + item.Value + ",";
                 }
             }
-            string Majorvalue = strMajorValue;
-            string value = Majorvalue.TrimEnd(','); 
+            string value = strMajorValue.TrimEnd(','); 
             // When nothing is selected, result holds one empty string. That is harmless only
             // because the IN clause is added just when strMajorValue is non-empty.
             String[] result = value.Split(',');

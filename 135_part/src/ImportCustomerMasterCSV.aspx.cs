@@ -164,8 +164,7 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
             // only one distinct ERPCode.
             DataTable dtSrNoProductId = dv.ToTable(true, "Srno", "ERPCode");
 
-            DataView dvErpCode = dv;
-            DataTable dtErpCode = dvErpCode.ToTable(true, "ERPCode");
+            DataTable dtErpCode = dv.ToTable(true, "ERPCode");
             if (dtErpCode.Rows.Count > 1 && dtSrNoProductId.Rows.Count > dtErpCode.Rows.Count)
             {
                 valid = false;
@@ -268,8 +267,7 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
                 }
             }
 
-            DataView dvCustomerMasterFinal = dv;
-            DataTable dtCustomerMasterFinal = dvCustomerMasterFinal.ToTable(true,
+            DataTable dtCustomerMasterFinal = dv.ToTable(true,
                                             "Srno",
                                             "Party",
                                             "Address",
@@ -520,8 +518,7 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
         DataTable csvData = new DataTable();
         try
         {
-            string path = csv_file_path;
-            string[] lines = System.IO.File.ReadAllLines(path);
+            string[] lines = System.IO.File.ReadAllLines(csv_file_path);
 
             //1st row must be column names
             string csvHeader = lines[0];
@@ -1145,8 +1142,7 @@ public partial class ImportCustomerMasterCSV : System.Web.UI.Page
         DataTable csvData = new DataTable();
         try
         {
-            string path = csv_file_path;
-            string[] lines = System.IO.File.ReadAllLines(path);
+            string[] lines = System.IO.File.ReadAllLines(csv_file_path);
 
 
             string csvHeader = lines[0];

@@ -1389,12 +1389,11 @@ namespace pridaTia
                                 int cont = 0;
                                 // displayText is always empty here, so the BRAND and ITEM "~"
                                 // trimming that follows never runs.
-                                string b = displayText;
                                 if (!tp.Contains("-"))
                                 {
-                                    if (b != null)
+                                    if (displayText != null)
                                     {
-                                        if (b.Contains("BRAND") || b.Contains("BRANDALIAS") || b.Contains("ITEMALIAS") || b.Contains("ITEM"))
+                                        if (displayText.Contains("BRAND") || displayText.Contains("BRANDALIAS") || displayText.Contains("ITEMALIAS") || displayText.Contains("ITEM"))
                                         {
                                             if (tp.Contains("~"))
                                             {

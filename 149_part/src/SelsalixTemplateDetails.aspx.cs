@@ -168,8 +168,7 @@ public class SelsalixTemplateDetails : System.Web.UI.Page
 
             if (strValue != null)
             {
-                string newValue = strValue;
-                lbNodes.Items.Add(newValue);
+                lbNodes.Items.Add(strValue);
             }
         }
 

@@ -628,14 +628,13 @@ namespace pridaTia
                     {
                         strFile = Session["UserName"] + "_" + rblDumpReport.SelectedItem.Text + "DumpReport_" + Convert.ToString(System.DateTime.Now.ToString("yyyyMMMddhhmmss")) + ".xlsx";
                         string RootPath = Server.MapPath("~/ManualExcelsheet");
-                        string FileName = strFile;
-                        strFilePath = System.IO.Path.Combine(RootPath, FileName);
+                        strFilePath = System.IO.Path.Combine(RootPath, strFile);
                         if (File.Exists(strFilePath))
                         {
                             File.Delete(strFilePath);
                         }
 
-                        fileName = "ManualExcelsheet/" + FileName;
+                        fileName = "ManualExcelsheet/" + strFile;
                         GenerateExcelUsingExcelObject((DataSet)Session["DumpReport"], strFilePath, (string)Session["CompName"], strDivision, "", "", reportCriteria, true, true, string.Empty);
                     }
                     else

@@ -418,8 +418,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
             else
             {
                 exp.WriteToLog("ItemLinkCSV ", "Start ItemLink CSV Validation");
-                string fileName = strFileName;
-                string filePath = Server.MapPath("ManualExcelSheet") + "\\" + fileName;
+                string filePath = Server.MapPath("ManualExcelSheet") + "\\" + strFileName;
 
                 DataTable dt = DataSetGet(filePath, ",");
 

@@ -34,11 +34,10 @@ public partial class DisplayDashboardPopup : System.Web.UI.Page
         string ReportId = Request.QueryString["ReportId"].ToString();
         if (ReportId != "")
         {
-            string mainMenu = ReportId;
 
             SqlCommand comm1 = new SqlCommand("select FAVOURITEREPORT.Id, FAVOURITEREPORT.ReportTitle as Name, CONTROLMASTER.Alias as Alias, 0 as selected, Criteria as Url, MenuId, Tile_COLOR, MAin_Menu_Id from CONTROLMASTER, CONTROLACCESSRIGHTS, FAVOURITEREPORT, FAVOURITEREPORTUSERS where  CONTROLACCESSRIGHTS.UserId=@UserId and CONTROLMASTER.Id=CONTROLACCESSRIGHTS.ControlId  and CONTROLMASTER.MenuId =  '05.'+ right(replicate('0',2)+cast(cast(FAVOURITEREPORT.id as int) as varchar),2) + '.00' and FAVOURITEREPORT.Id=FAVOURITEREPORTUSERS.FavouriteId and FAVOURITEREPORTUSERS.UserId=CONTROLACCESSRIGHTS.UserId and iscompanyDashboard='false' and  CONTROLMASTER.Id = @ControlId and isnull(selected,0)!=1 ", conn);
             comm1.Parameters.AddWithValue("@UserId", Session["LoginId"].ToString());
-            comm1.Parameters.AddWithValue("@ControlId", mainMenu + ".000");
+            comm1.Parameters.AddWithValue("@ControlId", ReportId + ".000");
             comm1.CommandTimeout = 30;
             SqlDataAdapter da = new SqlDataAdapter();
             da.SelectCommand = comm1;

@@ -70,8 +70,7 @@ public partial class HierarchyLevelSequence : System.Web.UI.Page
         try
         {
             OdbcConnection.Open();
-            string query = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(query, OdbcConnection);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, OdbcConnection);
             // A CommandTimeout of 0 means the query waits with no time limit.
             da.SelectCommand.CommandTimeout = 0;
             // The query text itself is used as the table name inside the DataSet.

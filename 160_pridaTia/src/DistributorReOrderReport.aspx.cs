@@ -482,8 +482,7 @@ namespace pridaTia
                 return;
             }
             string areaId = txtAreaID.Text;
-            string inputStmt = areaId;
-            string[] values = inputStmt.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] values = areaId.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             List<string> questionMarks = new List<string>();
             List<OdbcParameter> parameters = new List<OdbcParameter>();

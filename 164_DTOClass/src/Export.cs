@@ -588,12 +588,11 @@ public partial class Export
                     for (int Counter = 0; Counter <= oDS.Tables[k].Columns.Count - 1; Counter++)
                     {
                         string columnName = oDS.Tables[k].Columns[Counter].ColumnName.ToString().Trim();
-                        string val = columnName;
                         // The column names follow the pattern "Dist~PackSale" and
                         // "Dist~PackAvgScheme", and each distributor group is closed by a
                         // "DistAvgScheme" column. The checks run in this order, so a column with
                         // "~" is always counted here and never treated as the AvgScheme closer.
-                        if (val == "MONTH")
+                        if (columnName == "MONTH")
                         {
                             sb.Append("<td width ='30px' rowspan = \"3\" style=" + excelTD.ToString() + "> " + HttpUtility.HtmlEncode(oDS.Tables[k].Columns[Counter].ColumnName.ToString()) + "</td> ");
                         }

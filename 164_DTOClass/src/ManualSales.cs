@@ -380,10 +380,9 @@ public class ManualSalesClass
           try
           {
               Con.Open();
-              string strSql = TableName;
               OdbcCommand cmd = new OdbcCommand();
               cmd.Connection = Con;
-              cmd.CommandText = strSql;
+              cmd.CommandText = TableName;
               OdbcDataReader dr;
               dr = cmd.ExecuteReader();
               if (dr.HasRows && dr.Read())
@@ -412,8 +411,7 @@ public class ManualSalesClass
         try
         {
             conn.Open();
-            string query = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(query, conn);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, conn);
             da.SelectCommand.CommandTimeout = 0;
             da.Fill(ds, TableName);
             conn.Close();

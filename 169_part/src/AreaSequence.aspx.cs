@@ -237,8 +237,7 @@ using CL;
          try
          {
              con.Open();
-             string strSelect = TableName;
-             OdbcDataAdapter da = new OdbcDataAdapter(strSelect, con);
+             OdbcDataAdapter da = new OdbcDataAdapter(TableName, con);
              da.SelectCommand.CommandTimeout = 0;
              foreach (object value in values)
                  da.SelectCommand.Parameters.AddWithValue("?", value);

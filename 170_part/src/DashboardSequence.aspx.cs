@@ -140,8 +140,7 @@ public partial class DashboardSequence : System.Web.UI.Page
         try
         {
             cn.Open();
-            string SqlString = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(SqlString, cn);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, cn);
             // Zero means no command timeout.
             da.SelectCommand.CommandTimeout = 0;
             if (userId != null)

@@ -364,8 +364,7 @@ public partial class MetroUI : System.Web.UI.MasterPage
     string nDays = "";
     public string getDatePeriodForTitle(int selectOption)
     {
-        int strIndex = selectOption;
-        switch (strIndex)
+        switch (selectOption)
         {
             case 0:
                 {

@@ -1542,10 +1542,8 @@ namespace pridaTia
             characters += " a b c d e f g h i j k l m n o p q r s t u v w x y z";
             //capital alphabets are added
             characters += " A B C D E F G H I J K L M N O P Q R S T U V W X Y Z";
-            //Store in a variable
-            string All = characters;
             //the characters are split at the spaces
-            String[] choices = All.Split(' ');
+            String[] choices = characters.Split(' ');
             StringBuilder pwdBuilder = new StringBuilder();
             string temp = "";
             using (RandomNumberGenerator randerGenerator = RandomNumberGenerator.Create())

@@ -146,9 +146,8 @@ public partial class LiveSalesReport : System.Web.UI.Page
         string CompName = ConfigurationSettings.AppSettings["CompName"];
         string header2 = "Live Sales Report";
         string header3 = "For " + (string)Session["UserName"];
-        string header4 = strFilter;
         string header5 = "";
-        strData1 = exp.Export_Master_Excel(CompName, header2, header3, header4, header5, dsExp, true, true);
+        strData1 = exp.Export_Master_Excel(CompName, header2, header3, strFilter, header5, dsExp, true, true);
 
         StreamWriter sw = File.AppendText(filepath);
         sw.WriteLine(strData1);

@@ -1281,8 +1281,7 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
                 }
             }
 
-            DataView view = Dv;
-            DataTable selected = view.ToTable(true, "Srno", "TargetName", "DistributionLevel", "TargetOf", "Classification", "UOM", "TargetType", "IsFilterApplicable", "DatePeriodType", "OutputColumns");
+            DataTable selected = Dv.ToTable(true, "Srno", "TargetName", "DistributionLevel", "TargetOf", "Classification", "UOM", "TargetType", "IsFilterApplicable", "DatePeriodType", "OutputColumns");
             DataView dview = selected.DefaultView;
             DataTable distinctValues = dview.ToTable(true, "Srno");
 

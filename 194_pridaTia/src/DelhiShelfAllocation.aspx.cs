@@ -887,9 +887,8 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
         try
         {
 
-            string csvData1 = csv_file_path;
 
-            string[] lines = System.IO.File.ReadAllLines(csvData1);
+            string[] lines = System.IO.File.ReadAllLines(csv_file_path);
             // Unlike ReadCSVToTable, this version reads the whole file at once. A line with fewer
             // fields than the header throws, the catch logs it, and a partly filled table is
             // returned.

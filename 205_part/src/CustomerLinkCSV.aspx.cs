@@ -942,8 +942,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
             else
             {
                 exp.WriteToLog("CustomerLinkCSV ", "Start CustomerLinkCSV  Validation");
-                string filename = strFileName;
-                string path = Server.MapPath("ManualExcelSheet") + "\\" + filename;
+                string path = Server.MapPath("ManualExcelSheet") + "\\" + strFileName;
                 DataTable dt = new DataTable();
                 dt = DataSetGet(path, ",");
                 dtValidData = dt.Clone();

@@ -2529,14 +2529,13 @@ public partial class ItemLink : System.Web.UI.Page
 
                             new CLImport.TestMailImport();
 
-                            string ReplaceColName = FlagValue;
 
                             if (!strColumnName.Contains("-"))
                             {
-                                if (ReplaceColName != null)
+                                if (FlagValue != null)
                                 {
 
-                                    if (ReplaceColName.Contains("BRAND") || ReplaceColName.Contains("BRANDALIAS") || ReplaceColName.Contains("ITEMALIAS") || ReplaceColName.Contains("ITEM"))
+                                    if (FlagValue.Contains("BRAND") || FlagValue.Contains("BRANDALIAS") || FlagValue.Contains("ITEMALIAS") || FlagValue.Contains("ITEM"))
                                     {
                                         if (strColumnName.Contains("~"))
                                         {

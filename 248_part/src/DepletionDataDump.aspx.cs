@@ -296,10 +296,9 @@ public partial class DepletionDataDump : System.Web.UI.Page
                     // SalesData20240315_<guid>.xlsx, so each export gets its own file.
                     strFileName = "SalesData" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + "_" + Guid.NewGuid().ToString("N") + "." + extension;
                     string pathOfExcel = Server.MapPath("~/ManualExcelsheet");
-                    string fileNameExcel = strFileName;
-                    strFilePath = Path.Combine(pathOfExcel, fileNameExcel);
+                    strFilePath = Path.Combine(pathOfExcel, strFileName);
 
-                    ExportURL = "ManualExcelsheet/" + fileNameExcel;
+                    ExportURL = "ManualExcelsheet/" + strFileName;
                     export.GenerateExcelUsingExcelObject((DataSet)Session["dsDepletionDataDump"], strFilePath, (string)Session["CompName"], reportID, "", "", (string)Session["DepletionDataDumpReportCriteria"], true, true, "dd/MM/yyyy HH:mm:ss");
 
 
@@ -484,13 +483,12 @@ public partial class DepletionDataDump : System.Web.UI.Page
             #region Settings
             strCSVFileName = "SalesData" + Convert.ToString(DateTime.Parse(DateTime.Now.ToString()).ToString("yyyyMMdd")) + "_" + Guid.NewGuid().ToString("N") + ".csv";
             string pathOfExcel = Server.MapPath("~/ManualExcelsheet");
-            string fileNameExcel = strCSVFileName;
-            strFilePath = Path.Combine(pathOfExcel, fileNameExcel);
+            strFilePath = Path.Combine(pathOfExcel, strCSVFileName);
             System.IO.StreamWriter CSVFile = new System.IO.StreamWriter(strFilePath, false);
             DataSet ds = (DataSet)Session["dsDepletionDataDump"];
             #endregion
 
-            ExportURL = "ManualExcelsheet/" + fileNameExcel;
+            ExportURL = "ManualExcelsheet/" + strCSVFileName;
 
 
             s = "";

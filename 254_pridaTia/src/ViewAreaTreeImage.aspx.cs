@@ -270,11 +270,10 @@ namespace pridaTia
                             // found, is left empty, so only the root itself can be checked below.
                             if (result != "")
                                 result = result.Substring(0, (result.Length - 1));
-                            string s = result;
                             char[] ch = new Char[1];
                             ch[0] = ',';
                             string[] str1;
-                            str1 = s.Split(ch);
+                            str1 = result.Split(ch);
                             if (IsMultiClient)
                             {
                                 if (conn.State == System.Data.ConnectionState.Open)
@@ -420,11 +419,10 @@ namespace pridaTia
                         query1 = new StringBuilder();
                         queryParam = new StringBuilder();
                         areaId = areaId.Replace("'", "");
-                        string sa = areaId;
                         char[] ch = new Char[1];
                         ch[0] = ',';
                         string[] str1;
-                        str1 = sa.Split(ch);
+                        str1 = areaId.Split(ch);
                         NewMethodInclause(queryParam, str1, "AreaId", OdbcType.VarChar);
 
                         // Finds one level above the highest mapped area, zero-padded. For example,
@@ -453,11 +451,10 @@ namespace pridaTia
 
                         query1 = new StringBuilder();
                         queryParam = new StringBuilder();
-                        string s = areaId;
                         char[] ch1 = new Char[1];
                         ch1[0] = ',';
                         string[] str;
-                        str = s.Split(ch1);
+                        str = areaId.Split(ch1);
                         NewMethodInclause(queryParam, str, "AreaId", OdbcType.VarChar);
 
                         query1.AppendLine(" select LevelId,ParentId,AreaId,Name from AREATREE,SUBGROUPMASTER where AREATREE.AreaId = SUBGROUPMASTER.Id and AreaId in (");

@@ -723,8 +723,7 @@ public partial class Menu : System.Web.UI.Page
 
     public string getDatePeriodForTitle(int selectOption)
     {
-        int stype = selectOption;
-        switch (stype)
+        switch (selectOption)
         {
             case 0:
                 clImport.getCurrentMonth();

@@ -119,8 +119,7 @@ public partial class RetailingReport : System.Web.UI.Page
         try
         {
             myConnection.Open();
-            string strSQL = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(strSQL, myConnection);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, myConnection);
             // A timeout of 0 makes the command wait without limit.
             da.SelectCommand.CommandTimeout = 0;
             da.Fill(ds, DsData);

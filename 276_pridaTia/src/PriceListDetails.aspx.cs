@@ -952,8 +952,7 @@ namespace pridaTia
                             OdbcDataAdapter da = new OdbcDataAdapter(cmd);
                             da.SelectCommand.CommandTimeout = 0;
                             da.Fill(dst);
-                            DataSet ds = dst;
-                            if (ds != null && ds.Tables[0].Rows[0][0].ToString() == "0")
+                            if (dst != null && dst.Tables[0].Rows[0][0].ToString() == "0")
                             {
                                 exp.WriteToLog("PriceListDetails.aspx.cs:In btnSave_Click Function:Update ", "Error in procedure prUpdateTransactionTableForPriceList while price list Update for deleted item " + dtPriceListDetailsDelete.Rows[i]["ItemName"].ToString() + ",transaction aborted.Query :" + query + ".Please check ERRORLOG table for more details.");
                                 ItemRCMName = genObj.getLabelName("ITEM");
@@ -1061,8 +1060,7 @@ namespace pridaTia
             cmd.Parameters.Add(new OdbcParameter("ItemId", OdbcType.VarChar)).Value = string.Empty;
             OdbcDataAdapter da = new OdbcDataAdapter(cmd);
             da.Fill(ds);
-            DataSet dst = ds;
-            if (dst != null && dst.Tables[0].Rows[0][0].ToString() == "0")
+            if (ds != null && ds.Tables[0].Rows[0][0].ToString() == "0")
             {
                 exp.WriteToLog("PriceListDetails.aspx.cs:In btnUpdateTransaction_Click Function:Update ", "Error in procedure prUpdateTransactionTableForPriceList while price list Update,transaction aborted.Query :" + query + ".Please check ERRORLOG table for more details.");
                 lblErrorMsg.Text = "Error While Updating Transaction table.";
@@ -1092,8 +1090,7 @@ namespace pridaTia
             cmd.Parameters.Add(new OdbcParameter("Id", OdbcType.Int)).Value = PriceListID;
             OdbcDataAdapter da = new OdbcDataAdapter(cmd);
             da.Fill(ds);
-            DataSet ds1 = ds;
-            string savedfile = Convert.ToString(ds1.Tables[0].Rows[0]["SupportingDocuments"]);
+            string savedfile = Convert.ToString(ds.Tables[0].Rows[0]["SupportingDocuments"]);
 
 
             string[] arr = savedfile.Split(',');

@@ -119,9 +119,8 @@ public class OctroiZone : System.Web.UI.Page
         string strValue = xnod.Value;
         if (strValue != null)
         {
-            string strItems = strValue;
 
-            lbNodes.Items.Add(strItems);
+            lbNodes.Items.Add(strValue);
         }
         if (xnod.NodeType == XmlNodeType.Element)
         {

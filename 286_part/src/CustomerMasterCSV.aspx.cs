@@ -176,8 +176,7 @@ public partial class CustomerMasterCSV : System.Web.UI.Page
             cmd = new SqlCommand(groupName, con);
             cmd.CommandType = CommandType.Text;
             columnName = cmd.ExecuteScalar().ToString();
-            string settingColumns = columnName;
-            string[] setting = settingColumns.Split(',');
+            string[] setting = columnName.Split(',');
             duplicateColumns = "select name from settings where id='duplicateCustomer'";
             cmd = new SqlCommand(duplicateColumns, con);
             cmd.CommandType = CommandType.Text;
@@ -583,8 +582,7 @@ public partial class CustomerMasterCSV : System.Web.UI.Page
                             }
                         }
                         //For Replacing before and after and between these words with blank values
-                        string[] sentence = setting;
-                        foreach (string value in sentence)
+                        foreach (string value in setting)
                         {
                             if (excelOutletDuplicates.Contains(value))
                             {

@@ -230,8 +230,7 @@ public class DistOctroiReimbSummary : System.Web.UI.Page
         {
             odbcCnn.Open();
 
-            string strSql = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(strSql, odbcCnn);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, odbcCnn);
             da.SelectCommand.CommandTimeout = 0;
             da.Fill(ds, DsData);
 

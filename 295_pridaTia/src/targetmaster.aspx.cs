@@ -511,8 +511,7 @@ namespace pridaTia
             }
             DataSet ds = new DataSet();
             
-             string str = strId;
-            string[] values = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] values = strId.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             int[] schemeIds = new int[values.Length];
 
             for (int j = 0; j < values.Length; j++) 

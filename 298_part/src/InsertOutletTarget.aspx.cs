@@ -153,9 +153,8 @@ public partial class InsertOutletTarget : System.Web.UI.Page
     private string GetQty(int month)
     {
         string retval = "";
-        int mon = month;
 
-        switch (mon)
+        switch (month)
         {
             case 1:
                 retval = txtJan.Text;
@@ -214,9 +213,8 @@ public partial class InsertOutletTarget : System.Web.UI.Page
     private string GetQtyESR(int month)
     {
         string retval = "";
-        int mon = month;
 
-        switch (mon)
+        switch (month)
         {
             case 1:
                 retval = txtJanESR.Text;

@@ -129,9 +129,8 @@ public partial class AreaLevelListing : System.Web.UI.Page
         {
             OdbcConnection connection = new OdbcConnection(connectionString);
             connection.Open();
-            string strQ = TableName;
             // A command timeout of 0 means the fill waits with no time limit.
-            OdbcDataAdapter da = new OdbcDataAdapter(strQ, connection) { SelectCommand = { CommandTimeout = 0 } };
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, connection) { SelectCommand = { CommandTimeout = 0 } };
             da.Fill(ds, TableName);
             Session["ErrorPosition"] = "After da.Fill()";
             connection.Close();

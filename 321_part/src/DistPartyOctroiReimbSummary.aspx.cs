@@ -273,9 +273,8 @@ public partial class DistPartyOctroiReimbSummary : System.Web.UI.Page
 
             conn.Open();
 
-            string query = TableName;
 
-            OdbcDataAdapter da = new OdbcDataAdapter(query, conn) {SelectCommand = {CommandTimeout = 0}};
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, conn) {SelectCommand = {CommandTimeout = 0}};
 
             for (int i = 0; i < parameters.Length; i++)
             {

@@ -322,14 +322,13 @@ public partial class OrderRecieveExcel : System.Web.UI.Page
                     xlApp.Quit();
                 }
                 string filePath = "ManualExcelSheet/" + strFile;
-                String FilePath_ = filePath;
 
-                string FileName = System.IO.Path.GetFileName(FilePath_);
+                string FileName = System.IO.Path.GetFileName(filePath);
                 Response.Cache.SetCacheability(HttpCacheability.NoCache);
                 Response.Buffer = true;
                 Response.AppendHeader("content-disposition", "attachment; filename=" + FileName);
                 Response.ContentType = "application/msexcel";
-                Response.WriteFile(FilePath_);
+                Response.WriteFile(filePath);
 
                 Response.End();
             }

@@ -145,8 +145,7 @@ public partial class PriceListSequence : System.Web.UI.Page
         try
         {
             conn.Open();
-            string query = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(query, conn);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, conn);
             // A timeout of zero means the command waits with no limit.
             da.SelectCommand.CommandTimeout = 0;
             // On an ODBC error the empty DataSet is still returned, so the list box binds with no

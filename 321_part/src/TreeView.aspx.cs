@@ -70,13 +70,12 @@ public partial class TreeView : System.Web.UI.Page
                 string query1 = "";
                 string Displayorder = "";
                 string name = "";
-                int i = dispid;
                 int j = 0;
                 int cnt = 0;
                 query = "select distinct UserId,um.name,otn.displayOrder,olm.LevelName " +
                    "from OrganizationLevelMaster olm inner join OrganizationTree  otn on otn.OLMID=olm.id " +
                    "inner join USERMASTER um on UserId=um.Id " +
-                   "where  displayOrder='" + i + "' and otn.orgid='" + Convert.ToInt32(Session["DivisionID"]) + "' and  olm.sequenceNo=otn.displayOrder ";
+                   "where  displayOrder='" + dispid + "' and otn.orgid='" + Convert.ToInt32(Session["DivisionID"]) + "' and  olm.sequenceNo=otn.displayOrder ";
                 exp.WriteToLog("Query", query);
                 DataTable dt = new DataTable();
                 dt = GetData(query);

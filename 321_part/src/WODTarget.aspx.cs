@@ -243,8 +243,7 @@ public partial class WODTarget : System.Web.UI.Page
             try
             {
                 System.Data.DataTable dt = new System.Data.DataTable();
-                string strAbsoluteFile = Path;
-                string[] lines = File.ReadAllLines(strAbsoluteFile);
+                string[] lines = File.ReadAllLines(Path);
                 string wordLine = string.Empty;
 
                 for (int i = 0; i < lines.Length; i++)

@@ -306,15 +306,14 @@ public partial class AuditLogReport : System.Web.UI.Page
                 // existing file of that name is deleted first.
                 ExcelFile = (string)(Session["UserName"]) + "_AuditLog_" + Convert.ToString(System.DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + "." + elExtension;
                 string filePath = Server.MapPath(@"~/ManualExcelsheet");
-                string filename = ExcelFile;
-                filepathname = System.IO.Path.Combine(filePath, filename);
+                filepathname = System.IO.Path.Combine(filePath, ExcelFile);
                 if (System.IO.File.Exists(filepathname))
                 {
                     System.IO.File.Delete(filepathname);
                 }
                 // This is a relative URL for the browser, while filepathname is the disk path of
                 // the same file.
-                filenamepath = "ManualExcelsheet/" + filename;
+                filenamepath = "ManualExcelsheet/" + ExcelFile;
                 // Index 0 exports the summary set and index 1 the detail set. Any other index
                 // leaves the file unwritten, but the popup still opens.
                 if (radioButtonLog.SelectedIndex == 0)

@@ -153,8 +153,7 @@ public partial class OctoriZoneSequence : System.Web.UI.Page
         {
             
             cn.Open();
-            string SQLTable = TableName;
-            OdbcDataAdapter da = new OdbcDataAdapter(SQLTable, cn);
+            OdbcDataAdapter da = new OdbcDataAdapter(TableName, cn);
             // A CommandTimeout of zero lets the fill wait without limit.
             da.SelectCommand.CommandTimeout = 0;
             da.Fill(ds, TableName);

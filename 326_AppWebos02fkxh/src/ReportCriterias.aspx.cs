@@ -455,10 +455,9 @@ public partial class ReportCriterias : System.Web.UI.Page
         foreach (ListItem li in lbNodes.Items)
         {
             string nodevalue = li.ToString();
-            string innerText = nodevalue;
             // Each text node of the role XML becomes a feature name. Only the database-selection
             // feature is acted on here.
-            switch (innerText)
+            switch (nodevalue)
             {
                 case "Sales Analysis - Database Selection":
                     if (Request.QueryString["id"] != "")

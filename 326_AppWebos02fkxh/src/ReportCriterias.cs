@@ -1198,8 +1198,7 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
                 itemFilter = " and PItem.ItemId in (select itemid from ItemDetails where ";
                 if (itemGroups != "")
                 {
-                    string prefix = itemFilter;
-                    string[] parts = new string[6]{ prefix, " ItemDetails.SubGroupId in (", itemDetailIds.Substring(0, itemDetailIds.ToString().Length - 2), ")) and ITemid in (select itemid from BRANCHDIVISIONITEM where  BRANCHDIVISIONITEM.DivisionId in (", divisionIds.Substring(0, divisionIds.ToString().Length - 2), "))" };
+                    string[] parts = new string[6]{ itemFilter, " ItemDetails.SubGroupId in (", itemDetailIds.Substring(0, itemDetailIds.ToString().Length - 2), ")) and ITemid in (select itemid from BRANCHDIVISIONITEM where  BRANCHDIVISIONITEM.DivisionId in (", divisionIds.Substring(0, divisionIds.ToString().Length - 2), "))" };
                     itemFilter = string.Concat(parts);
                     divisionIds = "FILL";
                 }
@@ -1295,8 +1294,7 @@ public partial class ReportCriterias : System.Web.UI.Page, System.Web.SessionSta
             }
             else if (distributorLocationGroups != "" && distributorLocationGroups != "FILL" && distributorLocationGroups != "" && distributorLocationGroups != "FILL")
             {
-                string prefix = distributorLocationFilter;
-                string[] parts = new string[6]{ prefix, " DistributorDetails.GroupId in (", distributorLocationGroups.Substring(0, distributorLocationGroups.ToString().Length - 2), ") and DistributorDetails.SubGroupId in (", distributorLocationIds.Substring(0, distributorLocationIds.ToString().Length - 2), "))" };
+                string[] parts = new string[6]{ distributorLocationFilter, " DistributorDetails.GroupId in (", distributorLocationGroups.Substring(0, distributorLocationGroups.ToString().Length - 2), ") and DistributorDetails.SubGroupId in (", distributorLocationIds.Substring(0, distributorLocationIds.ToString().Length - 2), "))" };
                 distributorLocationFilter = string.Concat(parts);
                 distributorLocationGroups = "FILL";
             }

@@ -104,7 +104,7 @@ public partial class ExecutiveWiseDailyAchievementReport : System.Web.UI.Page
                 strFilePath = (string)Session["UserName"] + "_ExecutiveWiseDailyAchievementReport_" + System.Convert.ToString(System.DateTime.Parse(System.DateTime.Now.ToString()).ToString("yyyyMMMddhhmmss")) + ".xls";
 
                 CLImport.TestMailImport ZA = new CLImport.TestMailImport();
-                ZA.ExportPivoteExcelExecutiveWiseDailyAchievement("", strFilePath, "", "", "", (DataSet)ds, true, true);
+                ZA.ExportPivoteExcelExecutiveWiseDailyAchievement("", strFilePath, "", "", "", ds, true, true);
                 strFullPath = p_strFilePath + strFilePath;
 
                 HttpResponse response = HttpContext.Current.Response;

@@ -72,13 +72,13 @@ public partial class Export
 
                     for (int j = 0; j <= oDS.Tables[p].Columns.Count - 1; j++)
                     {
-                        string s1 = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
-                        if (s1.ToString().Contains("_"))
+                        string columnName = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
+                        if (columnName.ToString().Contains("_"))
                         {
                             // The group key here is the column name from its first underscore to
                             // the end, so "SALES_JAN" gives "_JAN". Columns sharing that suffix
                             // are merged under one header cell whose colspan is the running count.
-                            strBrIt = s1.Substring(s1.IndexOf('_'), s1.Length - s1.IndexOf('_'));
+                            strBrIt = columnName.Substring(columnName.IndexOf('_'), columnName.Length - columnName.IndexOf('_'));
                         }
                         // strBrIt keeps its last value when a column has no underscore. It is
                         // empty only until the first underscored column, so leading plain columns
@@ -92,7 +92,7 @@ public partial class Export
                             // When strBrIt was just taken from this name, the check always holds.
                             // It only fails for a later column without an underscore that doesn't
                             // contain the previous key, and that column gets a blank cell.
-                            if (s1.Contains(strBrIt.ToString()))
+                            if (columnName.Contains(strBrIt.ToString()))
                             {
                                 // brandalias and cnt are instance fields. They are reset before
                                 // each table's header row, so the first group starts empty.
@@ -136,7 +136,7 @@ public partial class Export
                     HTMLStr.Append("<tr style=" + excelHeader.ToString() + ">");  
                     for (int j = 0; j <= oDS.Tables[p].Columns.Count - 1; j++)
                     {
-                        string s1 = oDS.Tables[p].Columns[j].ColumnName.ToString();
+                        string columnName = oDS.Tables[p].Columns[j].ColumnName.ToString();
                         int ValueAt = 0;
 
                         TestMailImport cImpClass = new TestMailImport();
@@ -145,15 +145,15 @@ public partial class Export
 
                         // The text after "~" is computed here only when a brand or item grouping
                         // is active and the name has a tilde.
-                        if ((!s1.Contains("-") || !s1.Contains("-")) && colGroup != null)
+                        if ((!columnName.Contains("-") || !columnName.Contains("-")) && colGroup != null)
                         {
                             if (colGroup.Contains("BRAND") || colGroup.Contains("BRANDALIAS") || colGroup.Contains("ITEMALIAS") || colGroup.Contains("ITEM"))
                             {
-                                if (s1.Contains("~"))
+                                if (columnName.Contains("~"))
                                 {
-                                    ValueAt = s1.IndexOf("~");
-                                    string s1New = s1.Substring(ValueAt + 1);
-                                    s1 = s1New;
+                                    ValueAt = columnName.IndexOf("~");
+                                    string trimmedName = columnName.Substring(ValueAt + 1);
+                                    columnName = trimmedName;
                                 }
                             }
                         }
@@ -161,45 +161,45 @@ public partial class Export
                         {
                             if (isColumnHeader == true)
                             {
-                                string s2 = oDS.Tables[p].Columns[j].ColumnName.ToString();
+                                string headerText = oDS.Tables[p].Columns[j].ColumnName.ToString();
                                 int Start=0;
                                 // Each ":{...}" segment is replaced by "-", a leading "-" is
                                 // dropped, and all remaining colons are removed. For example,
                                 // "A:{x}B" becomes "A-B", and ":{x}B" becomes "B".
-                                if (s2.IndexOf(":{") >= 0)
+                                if (headerText.IndexOf(":{") >= 0)
                                 {
                                     string ClRemove = "";
-                                    while (s2.IndexOf(":{") >= 0)
+                                    while (headerText.IndexOf(":{") >= 0)
                                     {
-                                        ValueAt = s2.IndexOf("}");
-                                        Start = s2.IndexOf(":{");
-                                        ClRemove = s2.Substring(Start, (ValueAt + 1) - Start);
-                                        s2 = s2.Replace(ClRemove, "-");
-                                        if (s2.IndexOf("-") == 0)
+                                        ValueAt = headerText.IndexOf("}");
+                                        Start = headerText.IndexOf(":{");
+                                        ClRemove = headerText.Substring(Start, (ValueAt + 1) - Start);
+                                        headerText = headerText.Replace(ClRemove, "-");
+                                        if (headerText.IndexOf("-") == 0)
                                         {
-                                            ValueAt = s2.IndexOf("-");
-                                            ClRemove = s2.Substring(ValueAt + 1);
-                                            s2 = ClRemove;
+                                            ValueAt = headerText.IndexOf("-");
+                                            ClRemove = headerText.Substring(ValueAt + 1);
+                                            headerText = ClRemove;
                                         }
                                     }
-                                    while (s2.IndexOf(":") >= 0)
+                                    while (headerText.IndexOf(":") >= 0)
                                     {
-                                        ClRemove = s2.Substring(s2.IndexOf(":"), 1);
-                                        ClRemove = s2.Replace(ClRemove, "");
-                                        s2 = ClRemove;
+                                        ClRemove = headerText.Substring(headerText.IndexOf(":"), 1);
+                                        ClRemove = headerText.Replace(ClRemove, "");
+                                        headerText = ClRemove;
                                     }
-                                    HTMLStr.Append("<td> " + s2 + " </td>");
+                                    HTMLStr.Append("<td> " + headerText + " </td>");
                                 }
-                                else if (s2.Contains("_"))
+                                else if (headerText.Contains("_"))
                                 {
                                     // Cuts the name at its last underscore and removes "ZZ", so
                                     // "JAN_01" is shown as "JAN" and "ZZSTATUS_9" as "STATUS".
-                                    string s2new = s2.Substring(0, s2.LastIndexOf('_')); //after splitting month numeral from alphabet
-                                    HTMLStr.Append("<td> " + s2new.ToString().Replace("ZZ", "") + " </td>");
+                                    string trimmedHeader = headerText.Substring(0, headerText.LastIndexOf('_')); //after splitting month numeral from alphabet
+                                    HTMLStr.Append("<td> " + trimmedHeader.ToString().Replace("ZZ", "") + " </td>");
                                 }
                                 else
                                 {
-                                    HTMLStr.Append("<td> " + s2.ToString() + " </td>");
+                                    HTMLStr.Append("<td> " + headerText.ToString() + " </td>");
                                 }
                             }
                         }
@@ -347,8 +347,8 @@ public partial class Export
                             // row stops at a GRANDTOTAL or AVAILABILITY marker cell.
                             if (isSrno == true && isColumnHeader == false && oDS.Tables[p].Columns[j].ColumnName != "GRANDTOTAL")
                             {
-                                string s5 = oDS.Tables[p].Rows[i][j].ToString();
-                                if (s5 == "GRANDTOTAL" || s5 == "AVAILABILITY")
+                                string cellText = oDS.Tables[p].Rows[i][j].ToString();
+                                if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                 {
                                     isNumber = true;
                                 }
@@ -368,8 +368,8 @@ public partial class Export
                             // columns are omitted.
                             if (isSrno == false && isColumnHeader == false && oDS.Tables[p].Columns[j].ColumnName != "SL" && oDS.Tables[p].Columns[j].ColumnName != "GRANDTOTAL")
                             {
-                                string s5 = oDS.Tables[p].Rows[i][j].ToString();
-                                if (s5 == "GRANDTOTAL" || s5 == "AVAILABILITY")
+                                string cellText = oDS.Tables[p].Rows[i][j].ToString();
+                                if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                 {
                                     isNumber = true;
                                 }
@@ -439,13 +439,13 @@ public partial class Export
 
                     for (int j = 0; j <= oDS.Tables[p].Columns.Count - 1; j++)
                     {
-                        string s1 = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
-                        if (s1.ToString().Contains("_"))
+                        string columnName = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
+                        if (columnName.ToString().Contains("_"))
                         {
                             // The group key here is the text before the first underscore, so
                             // "KA_STOCK" gives "KA". This is the opposite end from the
                             // month-compare export, and it groups columns by state code.
-                            strBrIt = s1.Substring(0, s1.IndexOf('_'));
+                            strBrIt = columnName.Substring(0, columnName.IndexOf('_'));
                         }
                         if (strBrIt.ToString() == "")
                         {
@@ -453,7 +453,7 @@ public partial class Export
                         }
                         else
                         {
-                            if (s1.Contains(strBrIt.ToString()))
+                            if (columnName.Contains(strBrIt.ToString()))
                             {
                                 // brandalias and cnt are instance fields. They are reset before
                                 // each table's header row, so the first group starts empty.
@@ -492,22 +492,22 @@ public partial class Export
                     HTMLStr.Append("<tr style=" + excelHeader.ToString() + ">");  
                     for (int j = 0; j <= oDS.Tables[p].Columns.Count - 1; j++)
                     {
-                        string s1 = oDS.Tables[p].Columns[j].ColumnName.ToString();
+                        string columnName = oDS.Tables[p].Columns[j].ColumnName.ToString();
                         int ValueAt = 0;
 
                         TestMailImport cImpClass = new TestMailImport();
 
                         string colGroup = this.colGroup;
 
-                        if ((!s1.Contains("-") || !s1.Contains("-")) && colGroup != null)
+                        if ((!columnName.Contains("-") || !columnName.Contains("-")) && colGroup != null)
                         {
                             if (colGroup.Contains("BRAND") || colGroup.Contains("BRANDALIAS") || colGroup.Contains("ITEMALIAS") || colGroup.Contains("ITEM"))
                             {
-                                if (s1.Contains("~"))
+                                if (columnName.Contains("~"))
                                 {
-                                    ValueAt = s1.IndexOf("~");
-                                    string s1New = s1.Substring(ValueAt + 1);
-                                    s1 = s1New;
+                                    ValueAt = columnName.IndexOf("~");
+                                    string trimmedName = columnName.Substring(ValueAt + 1);
+                                    columnName = trimmedName;
                                 }
                             }
                         }
@@ -515,43 +515,43 @@ public partial class Export
                         {
                             if (isColumnHeader == true)
                             {
-                                string s2 = oDS.Tables[p].Columns[j].ColumnName.ToString();
+                                string headerText = oDS.Tables[p].Columns[j].ColumnName.ToString();
                                 int Start=0;
-                                if (s2.IndexOf(":{") >= 0)
+                                if (headerText.IndexOf(":{") >= 0)
                                 {
                                     string ClRemove = "";
-                                    while (s2.IndexOf(":{") >= 0)
+                                    while (headerText.IndexOf(":{") >= 0)
                                     {
-                                        ValueAt = s2.IndexOf("}");
-                                        Start = s2.IndexOf(":{");
-                                        ClRemove = s2.Substring(Start, (ValueAt + 1) - Start);
-                                        s2 = s2.Replace(ClRemove, "-");
-                                        if (s2.IndexOf("-") == 0)
+                                        ValueAt = headerText.IndexOf("}");
+                                        Start = headerText.IndexOf(":{");
+                                        ClRemove = headerText.Substring(Start, (ValueAt + 1) - Start);
+                                        headerText = headerText.Replace(ClRemove, "-");
+                                        if (headerText.IndexOf("-") == 0)
                                         {
-                                            ValueAt = s2.IndexOf("-");
-                                            ClRemove = s2.Substring(ValueAt + 1);
-                                            s2 = ClRemove;
+                                            ValueAt = headerText.IndexOf("-");
+                                            ClRemove = headerText.Substring(ValueAt + 1);
+                                            headerText = ClRemove;
                                         }
                                     }
-                                    while (s2.IndexOf(":") >= 0)
+                                    while (headerText.IndexOf(":") >= 0)
                                     {
-                                        ClRemove = s2.Substring(s2.IndexOf(":"), 1);
-                                        ClRemove = s2.Replace(ClRemove, "");
-                                        s2 = ClRemove;
+                                        ClRemove = headerText.Substring(headerText.IndexOf(":"), 1);
+                                        ClRemove = headerText.Replace(ClRemove, "");
+                                        headerText = ClRemove;
                                     }
-                                    HTMLStr.Append("<td> " + s2 + " </td>");
+                                    HTMLStr.Append("<td> " + headerText + " </td>");
                                 }
-                                else if (s2.Contains("_"))
+                                else if (headerText.Contains("_"))
                                 {
                                     // Keeps the part after the first underscore and drops
                                     // underscores, so "KA_STOCK" is shown as "STOCK" under its
                                     // "KA" group.
-                                    string s2new = s2.Substring(s2.IndexOf('_'), s2.Length - s2.IndexOf('_'));
-                                    HTMLStr.Append("<td> " + s2new.ToString().Replace("_", "") + " </td>");
+                                    string trimmedHeader = headerText.Substring(headerText.IndexOf('_'), headerText.Length - headerText.IndexOf('_'));
+                                    HTMLStr.Append("<td> " + trimmedHeader.ToString().Replace("_", "") + " </td>");
                                 }
                                 else
                                 {
-                                    HTMLStr.Append("<td> " + s2.ToString() + " </td>");
+                                    HTMLStr.Append("<td> " + headerText.ToString() + " </td>");
                                 }
                             }
                         }
@@ -683,8 +683,8 @@ public partial class Export
                             // row stops at a GRANDTOTAL or AVAILABILITY marker cell.
                             if (isSrno == true && isColumnHeader == false && oDS.Tables[p].Columns[j].ColumnName != "GRANDTOTAL")
                             {
-                                string s5 = oDS.Tables[p].Rows[i][j].ToString();
-                                if (s5 == "GRANDTOTAL" || s5 == "AVAILABILITY")
+                                string cellText = oDS.Tables[p].Rows[i][j].ToString();
+                                if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                 {
                                     isNumber = true;
                                 }
@@ -704,8 +704,8 @@ public partial class Export
                             // columns are omitted.
                             if (isSrno == false && isColumnHeader == false && oDS.Tables[p].Columns[j].ColumnName != "SL" && oDS.Tables[p].Columns[j].ColumnName != "GRANDTOTAL")
                             {
-                                string s5 = oDS.Tables[p].Rows[i][j].ToString();
-                                if (s5 == "GRANDTOTAL" || s5 == "AVAILABILITY")
+                                string cellText = oDS.Tables[p].Rows[i][j].ToString();
+                                if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                 {
                                     isNumber = true;
                                 }
@@ -795,25 +795,25 @@ public partial class Export
                     // or in the data rows.
                     for (int j = 1; j <= oDS.Tables[p].Columns.Count - 2; j++)
                     {
-                        string s1 = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
+                        string columnName = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
                         // The first four written columns show their raw names. Later columns show
                         // part of the name, for example "B1_ITEM" becomes "ITEM" and
                         // "ZOTHERBRAND_X" becomes "ZOTHERBRAND".
                         if (j <= 4 || j == oDS.Tables[p].Columns.Count - 1)
                         {
-                            HTMLStr.Append("<td style=" + excelHeader.ToString() + "> " + s1 + "</td>  ");
+                            HTMLStr.Append("<td style=" + excelHeader.ToString() + "> " + columnName + "</td>  ");
                         }
                         else
                         {
-                            if (s1.Contains("ZOTHERBRAND"))
+                            if (columnName.Contains("ZOTHERBRAND"))
                             {
-                                s1 = s1.Substring(0, s1.IndexOf("_"));
+                                columnName = columnName.Substring(0, columnName.IndexOf("_"));
                             }
                             else
                             {
-                                s1 = s1.Substring(s1.IndexOf("_") + 1);
+                                columnName = columnName.Substring(columnName.IndexOf("_") + 1);
                             }
-                            HTMLStr.Append("<td style=" + excelHeader.ToString() + "> " + s1 + "</td>  ");
+                            HTMLStr.Append("<td style=" + excelHeader.ToString() + "> " + columnName + "</td>  ");
                         }
                     }
                     HTMLStr.Append("</tr>");
@@ -822,13 +822,13 @@ public partial class Export
                 {
                     for (int j = 1; j <= oDS.Tables[p].Columns.Count - 2; j++)
                     {
-                        string s1 = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
+                        string columnName = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
                         // The fixed leading columns and the trailing total columns span both
                         // header rows. The brand columns between them get a group cell here and a
                         // sub-label in the next row.
                         if (j <= 4 || j >= oDS.Tables[p].Columns.Count - 3)
                         {
-                            HTMLStr.Append("<td rowspan = 2 style=" + excelHeader.ToString() + "> " + s1 + "</td>  ");
+                            HTMLStr.Append("<td rowspan = 2 style=" + excelHeader.ToString() + "> " + columnName + "</td>  ");
                         }
                         else
                         {
@@ -836,12 +836,12 @@ public partial class Export
                             // one brand. The brand's cell is written when the prefix changes or
                             // when the last brand column is reached. Each name here needs an
                             // underscore unless it is "TOTAL".
-                            if (cntBrand == 0 && s1 != "TOTAL")
+                            if (cntBrand == 0 && columnName != "TOTAL")
                             {
-                                brName = s1.Substring(0, s1.IndexOf("_"));
+                                brName = columnName.Substring(0, columnName.IndexOf("_"));
                                 cntBrand++;
                             }
-                            else if (s1 != "TOTAL" && s1.Substring(0, s1.IndexOf("_")) != brName)
+                            else if (columnName != "TOTAL" && columnName.Substring(0, columnName.IndexOf("_")) != brName)
                             {
                                 cntNew = 1;
                             }
@@ -858,9 +858,9 @@ public partial class Export
                                 bool lastNew = cntNew == 1 && j == oDS.Tables[p].Columns.Count - 4;
                                 cntBrand = 1;
                                 cntNew = 0;
-                                if (s1 != "TOTAL")
+                                if (columnName != "TOTAL")
                                 {
-                                    brName = s1.Substring(0, s1.IndexOf("_"));
+                                    brName = columnName.Substring(0, columnName.IndexOf("_"));
                                 }
                                 if (lastNew)
                                 {
@@ -876,13 +876,13 @@ public partial class Export
                     // and ZOTHERBRAND is shown as "OTHER BRAND".
                     for (int j = 5; j < oDS.Tables[p].Columns.Count - 3; j++)
                     {
-                        string s1 = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
-                        s1 = s1.Substring(s1.IndexOf("_") + 1);
-                        if (s1.Contains("ZOTHERBRAND"))
+                        string columnName = oDS.Tables[p].Columns[j].ColumnName.ToString().Trim();
+                        columnName = columnName.Substring(columnName.IndexOf("_") + 1);
+                        if (columnName.Contains("ZOTHERBRAND"))
                         {
-                            s1 = s1.Replace("ZOTHERBRAND", "OTHER BRAND");
+                            columnName = columnName.Replace("ZOTHERBRAND", "OTHER BRAND");
                         }
-                        HTMLStr.Append("<td style=" + excelHeader.ToString() + "> " + s1 + "</td>  ");
+                        HTMLStr.Append("<td style=" + excelHeader.ToString() + "> " + columnName + "</td>  ");
                     }
                     HTMLStr.Append("</tr>");
                 }

@@ -439,8 +439,8 @@ public partial class Export
                         }
                         if (isSrno && isColumnHeader == false && dt.Columns[k].ColumnName != "GRANDTOTAL")
                         {
-                            string temp = dt.Rows[i][k].ToString();
-                            if (temp == "GRANDTOTAL" || temp == "AVAILABILITY")
+                            string cellText = dt.Rows[i][k].ToString();
+                            if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                             {
                                 isRightfalse = true;
                             }
@@ -462,8 +462,8 @@ public partial class Export
                         }
                         if (isSrno == false && isColumnHeader == false && dt.Columns[k].ColumnName != "SL" && dt.Columns[k].ColumnName != "GRANDTOTAL")
                         {
-                            string temp = dt.Rows[i][k].ToString().Replace(",", " ");
-                            if (temp == "GRANDTOTAL" || temp == "AVAILABILITY")
+                            string cellText = dt.Rows[i][k].ToString().Replace(",", " ");
+                            if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                             {
                                 isRightfalse = true;
                             }
@@ -808,8 +808,8 @@ public partial class Export
 
                             if (isSrno && isColumnHeader == false && oDS.Tables[tableIndex].Columns[k].ColumnName != "GRANDTOTAL")
                             {
-                                string temp = oDS.Tables[tableIndex].Rows[i][k].ToString();
-                                if (temp == "GRANDTOTAL" || temp == "AVAILABILITY")
+                                string cellText = oDS.Tables[tableIndex].Rows[i][k].ToString();
+                                if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                 {
                                     isRightFalse1 = true;
                                 }
@@ -829,8 +829,8 @@ public partial class Export
                             }
                             if (isSrno == false && isColumnHeader == false && oDS.Tables[tableIndex].Columns[k].ColumnName != "SL" && oDS.Tables[tableIndex].Columns[k].ColumnName != "GRANDTOTAL")
                             {
-                                string temp = oDS.Tables[tableIndex].Rows[i][k].ToString();
-                                if (temp == "GRANDTOTAL" || temp == "AVAILABILITY")
+                                string cellText = oDS.Tables[tableIndex].Rows[i][k].ToString();
+                                if (cellText == "GRANDTOTAL" || cellText == "AVAILABILITY")
                                 {
                                     isRightFalse1 = true;
                                 }

@@ -192,9 +192,9 @@ public partial class Export
                             {
                                 if (isColumnHeader)
                                 {
-                                    string str1 = oDS.Tables[TableCount].Columns[ColumnCount].ColumnName.ToString();
+                                    string columnName = oDS.Tables[TableCount].Columns[ColumnCount].ColumnName.ToString();
                                     int first = 0;
-                                    if (str1.IndexOf(":{") >= 0)
+                                    if (columnName.IndexOf(":{") >= 0)
                                     {
                                         string second = "";
 
@@ -204,26 +204,26 @@ public partial class Export
                                         // ":{1}X", the result is "X". The first "}" in the name
                                         // must come after the first ":{", or Substring receives a
                                         // negative length and throws.
-                                        while (str1.IndexOf(":{") >= 0)
+                                        while (columnName.IndexOf(":{") >= 0)
                                         {
-                                            positionof = str1.IndexOf("}");
-                                            first = str1.IndexOf(":{");
-                                            second = str1.Substring(first, positionof + 1 - first);
-                                            str1 = str1.Replace(second, "-");
-                                            if (str1.IndexOf("-") == 0)
+                                            positionof = columnName.IndexOf("}");
+                                            first = columnName.IndexOf(":{");
+                                            second = columnName.Substring(first, positionof + 1 - first);
+                                            columnName = columnName.Replace(second, "-");
+                                            if (columnName.IndexOf("-") == 0)
                                             {
-                                                positionof = str1.IndexOf("-");
-                                                second = str1.Substring(positionof + 1);
-                                                str1 = second;
+                                                positionof = columnName.IndexOf("-");
+                                                second = columnName.Substring(positionof + 1);
+                                                columnName = second;
                                             }
 
                                         }
                                         // Removes every remaining ":" from the name.
-                                        while (str1.IndexOf(":") >= 0)
+                                        while (columnName.IndexOf(":") >= 0)
                                         {
-                                            second = str1.Substring(str1.IndexOf(":"), 1);
-                                            second = str1.Replace(second, "");
-                                            str1 = second;
+                                            second = columnName.Substring(columnName.IndexOf(":"), 1);
+                                            second = columnName.Replace(second, "");
+                                            columnName = second;
                                         }
                                     }
                                     if (i1 == 1)
@@ -236,7 +236,7 @@ public partial class Export
                                         // Substring then throws.
                                         if (ColumnCount >= noOfRowColumns)
                                         {
-                                            match = str1.Substring(0, str1.IndexOf('_'));
+                                            match = columnName.Substring(0, columnName.IndexOf('_'));
                                             stringWrite.Append("<td colspan=2> " + HttpUtility.HtmlEncode(match) + " </td>");
                                             ColumnCount = ColumnCount + 1;
                                         }
@@ -244,7 +244,7 @@ public partial class Export
                                         {
                                             // Plain columns span both header rows, so row two
                                             // writes nothing for them.
-                                            stringWrite.Append("<td rowspan = 2> " + HttpUtility.HtmlEncode(str1.ToString()) + " </td>");
+                                            stringWrite.Append("<td rowspan = 2> " + HttpUtility.HtmlEncode(columnName.ToString()) + " </td>");
                                         }
                                     }
                                     else
@@ -256,7 +256,7 @@ public partial class Export
                                         // spans.
                                         if (ColumnCount >= noOfRowColumns)
                                         {
-                                            match = str1.Substring(str1.IndexOf('_') + 1);
+                                            match = columnName.Substring(columnName.IndexOf('_') + 1);
                                             stringWrite.Append("<td> " + HttpUtility.HtmlEncode(match) + " </td>");
                                         }
                                     }
@@ -549,39 +549,39 @@ public partial class Export
                         {
                             if (isColumnHeader)
                             {
-                                string str1 = oDS.Tables[TableCount].Columns[ColumnCount].ColumnName.ToString();
+                                string columnName = oDS.Tables[TableCount].Columns[ColumnCount].ColumnName.ToString();
                                 int first = 0;
-                                if (str1.IndexOf(":{") >= 0)
+                                if (columnName.IndexOf(":{") >= 0)
                                 {
                                     string second = "";
 
                                     // The same ":{...}" stripping as in the tax report. For
                                     // "A:{1}B:{2}" the header shows "A-B-".
-                                    while (str1.IndexOf(":{") >= 0)
+                                    while (columnName.IndexOf(":{") >= 0)
                                     {
-                                        positionof = str1.IndexOf("}");
-                                        first = str1.IndexOf(":{");
-                                        second = str1.Substring(first, positionof + 1 - first);
-                                        str1 = str1.Replace(second, "-");
-                                        if (str1.IndexOf("-") == 0)
+                                        positionof = columnName.IndexOf("}");
+                                        first = columnName.IndexOf(":{");
+                                        second = columnName.Substring(first, positionof + 1 - first);
+                                        columnName = columnName.Replace(second, "-");
+                                        if (columnName.IndexOf("-") == 0)
                                         {
-                                            positionof = str1.IndexOf("-");
-                                            second = str1.Substring(positionof + 1);
-                                            str1 = second;
+                                            positionof = columnName.IndexOf("-");
+                                            second = columnName.Substring(positionof + 1);
+                                            columnName = second;
                                         }
 
                                     }
-                                    while (str1.IndexOf(":") >= 0)
+                                    while (columnName.IndexOf(":") >= 0)
                                     {
-                                        second = str1.Substring(str1.IndexOf(":"), 1);
-                                        second = str1.Replace(second, "");
-                                        str1 = second;
+                                        second = columnName.Substring(columnName.IndexOf(":"), 1);
+                                        second = columnName.Replace(second, "");
+                                        columnName = second;
                                     }
-                                    stringWrite.Append("<td> " + HttpUtility.HtmlEncode(str1) + " </td>");
+                                    stringWrite.Append("<td> " + HttpUtility.HtmlEncode(columnName) + " </td>");
                                 }
                                 else
                                 {
-                                    stringWrite.Append("<td> " + HttpUtility.HtmlEncode(str1.ToString()) + " </td>");
+                                    stringWrite.Append("<td> " + HttpUtility.HtmlEncode(columnName.ToString()) + " </td>");
                                 }
                             }
                         }
@@ -846,16 +846,16 @@ public partial class Export
                         {
                             if (isColumnHeader)
                             {
-                                string str1 = oDS.Tables[TableCount].Columns[ColumnCount].ColumnName.ToString();
+                                string columnName = oDS.Tables[TableCount].Columns[ColumnCount].ColumnName.ToString();
                                 // Row two shows the text after the last "-". "PERIOD-A-TGT" gives
                                 // "TGT". A name without "-" is shown whole.
-                                if (str1.IndexOf("-") >= 0)
+                                if (columnName.IndexOf("-") >= 0)
                                 {
-                                    stringWrite.Append("<td> " + HttpUtility.HtmlEncode(str1.Substring(str1.LastIndexOf('-') + 1)) + " </td>");
+                                    stringWrite.Append("<td> " + HttpUtility.HtmlEncode(columnName.Substring(columnName.LastIndexOf('-') + 1)) + " </td>");
                                 }
                                 else
                                 {
-                                    stringWrite.Append("<td> " + HttpUtility.HtmlEncode(str1.ToString()) + " </td>");
+                                    stringWrite.Append("<td> " + HttpUtility.HtmlEncode(columnName.ToString()) + " </td>");
                                 }
                             }
                         }

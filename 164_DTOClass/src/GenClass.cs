@@ -1415,28 +1415,28 @@ public class GenClass
                 int startIndex = 0;
                 OdbcCommand cmdrm = new OdbcCommand("select controlname from Reportcontrolmaster where controlid=?", Con);
                 AddVarCharParameter(cmdrm, "controlid", colname);
-                string str1 = (string)cmdrm.ExecuteScalar();
-                if (str1 != null)
+                string controlName = (string)cmdrm.ExecuteScalar();
+                if (controlName != null)
                 {
-                    ds.Tables[0].Columns[i].ColumnName = str1;
+                    ds.Tables[0].Columns[i].ColumnName = controlName;
                 }
                 if (colname.StartsWith("{"))
                 {
-                    string str2 = "";
+                    string braceSegment = "";
                     availableIndex = colname.IndexOf("}");
                     startIndex = colname.IndexOf("{");
-                    str2 = colname.Substring(startIndex, (availableIndex + 1) - startIndex);
-                    colname = colname.Replace(str2, "");
+                    braceSegment = colname.Substring(startIndex, (availableIndex + 1) - startIndex);
+                    colname = colname.Replace(braceSegment, "");
                     ds.Tables[0].Columns[i].ColumnName = colname;
                 }
                 if (colname.IndexOf(":{") > 0 && colname.LastIndexOf(":") == 0)
                 {
                     availableIndex = colname.IndexOf(":");
-                    string str4 = colname.Substring(availableIndex + 1);
-                    colname = str4;
-                    str4 = colname.Replace(colname.Substring(colname.IndexOf(":{") + 1, 4), "");
-                    colname = str4;
-                    ds.Tables[0].Columns[i].ColumnName = str4;
+                    string strippedName = colname.Substring(availableIndex + 1);
+                    colname = strippedName;
+                    strippedName = colname.Replace(colname.Substring(colname.IndexOf(":{") + 1, 4), "");
+                    colname = strippedName;
+                    ds.Tables[0].Columns[i].ColumnName = strippedName;
                 }
                 else if (colname.IndexOf(":{") >= 0)
                 {
@@ -1495,18 +1495,18 @@ public class GenClass
     }
     public void GetFilterString(string name, string alias, string group)
     {
-        string str1 = "";
+        string filterText = "";
         if (name != "")
         {
-            str1 = str1 + "Name Like " + name + ",";
+            filterText = filterText + "Name Like " + name + ",";
         }
         if (alias != "")
         {
-            str1 = str1 + "Alias Like " + alias + ",";
+            filterText = filterText + "Alias Like " + alias + ",";
         }
-        if (str1 != "")
+        if (filterText != "")
         {
-            HttpContext.Current.Session[group] = str1.Substring(0, str1.Length - 1);
+            HttpContext.Current.Session[group] = filterText.Substring(0, filterText.Length - 1);
         }
     }
     public bool ExecuteSQLQuery(string ConnectionString, string sql)

@@ -25,8 +25,8 @@ public class IniFile
     {
         // Reads at most 255 characters into the buffer, so a longer value comes back cut short. A
         // missing key or file yields the empty default.
-        System.Text.StringBuilder temp = new System.Text.StringBuilder(255);
-        GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
-        return temp.ToString();
+        System.Text.StringBuilder valueBuilder = new System.Text.StringBuilder(255);
+        GetPrivateProfileString(Section, Key, "", valueBuilder, 255, this.path);
+        return valueBuilder.ToString();
     }
 }

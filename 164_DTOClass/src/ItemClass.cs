@@ -180,28 +180,28 @@ public class ItemClass
             //Inserting the item bpc
             for (int i = 0; i < lstBPC.Count; i++)
             {
-                string[] temp = lstBPC[i].Split(',');
+                string[] bpcParts = lstBPC[i].Split(',');
 
                 HttpContext.Current.Session["ErrorPosition"] = "Before Insert Into ITEMBPC At Level " + (i + 1);
 
-                strSql = "Insert Into ITEMBPC Values('" + mId + "'," + temp[0].ToString() + ",'" + temp[1].ToString() + "')";
+                strSql = "Insert Into ITEMBPC Values('" + mId + "'," + bpcParts[0].ToString() + ",'" + bpcParts[1].ToString() + "')";
                 dmlCmd.CommandText = strSql;
                 dmlCmd.Transaction = dmlTran;
                 dmlCmd.ExecuteNonQuery();
                 if (Flag == '0')
                 {
-                    ParentItemBPCName = ParentItemBPCName + "'" + temp[1].ToString() + "',";
+                    ParentItemBPCName = ParentItemBPCName + "'" + bpcParts[1].ToString() + "',";
                 }
                 else
                 {
-                    BPC = BPC + "'" + temp[1].ToString() + "',";
+                    BPC = BPC + "'" + bpcParts[1].ToString() + "',";
                     if (i == 0)
                     {
-                        ParentItemBPCName = ParentItemBPCName + "BPC = '" + temp[1].ToString() + "',";
+                        ParentItemBPCName = ParentItemBPCName + "BPC = '" + bpcParts[1].ToString() + "',";
                     }
                     else
                     {
-                        ParentItemBPCName = ParentItemBPCName + "BPC" + i + " = '" + temp[1].ToString() + "',";
+                        ParentItemBPCName = ParentItemBPCName + "BPC" + i + " = '" + bpcParts[1].ToString() + "',";
                     }
                 }
                 HttpContext.Current.Session["ErrorPosition"] = "After Insert Into ITEMBPC At Level " + (i + 1);
@@ -1070,28 +1070,28 @@ public class ItemClass
             //Inserting the item bpc
             for (int i = 0; i < lstBPC.Count; i++)
             {
-                string[] temp = lstBPC[i].Split(',');
+                string[] bpcParts = lstBPC[i].Split(',');
 
                 HttpContext.Current.Session["ErrorPosition"] = "Before Insert Into ITEMBPC At Level " + (i + 1);
 
-                strSql = "Insert Into ITEMBPC Values('" + mId + "'," + temp[0].ToString() + ",'" + temp[1].ToString() + "')";
+                strSql = "Insert Into ITEMBPC Values('" + mId + "'," + bpcParts[0].ToString() + ",'" + bpcParts[1].ToString() + "')";
                 dmlCmd.CommandText = strSql;
                 dmlCmd.Transaction = dmlTran;
                 dmlCmd.ExecuteNonQuery();
                 if (Flag == '0')
                 {
-                    ParentItemBPCName = ParentItemBPCName + "'" + temp[1].ToString() + "',";
+                    ParentItemBPCName = ParentItemBPCName + "'" + bpcParts[1].ToString() + "',";
                 }
                 else
                 {
-                    BPC = BPC + "'" + temp[1].ToString() + "',";
+                    BPC = BPC + "'" + bpcParts[1].ToString() + "',";
                     if (i == 0)
                     {
-                        ParentItemBPCName = ParentItemBPCName + "BPC = '" + temp[1].ToString() + "',";
+                        ParentItemBPCName = ParentItemBPCName + "BPC = '" + bpcParts[1].ToString() + "',";
                     }
                     else
                     {
-                        ParentItemBPCName = ParentItemBPCName + "BPC" + i + " = '" + temp[1].ToString() + "',";
+                        ParentItemBPCName = ParentItemBPCName + "BPC" + i + " = '" + bpcParts[1].ToString() + "',";
                     }
                 }
                 HttpContext.Current.Session["ErrorPosition"] = "After Insert Into ITEMBPC At Level " + (i + 1);

@@ -113,10 +113,10 @@ public class UserClass
 			        cmd.CommandText = sql;
 			        SetParameters(cmd, uId);
 			        cmd.Transaction = dmlTran;
-			        object obj1 = cmd.ExecuteScalar();
-			        if (obj1 != null && obj1 != DBNull.Value)
+			        object parentIds = cmd.ExecuteScalar();
+			        if (parentIds != null && parentIds != DBNull.Value)
 			        {
-			        	ParentIdList = obj1.ToString();
+			        	ParentIdList = parentIds.ToString();
 			        }
 			        	sql = "Insert Into puser Values (?,?,?,?,?,?,?,?,?,'" + IsActive + "',?,?,getdate())";
 			        	cmd.CommandText = sql;
@@ -200,10 +200,10 @@ public class UserClass
 			        cmd.CommandText = sql;
 			        SetParameters(cmd, uId);
 			        cmd.Transaction = dmlTran;
-			        object obj1 = cmd.ExecuteScalar();
-			        if (obj1 != null && obj1 != DBNull.Value)
+			        object parentIds = cmd.ExecuteScalar();
+			        if (parentIds != null && parentIds != DBNull.Value)
 			        {
-			        	ParentIdList = obj1.ToString();
+			        	ParentIdList = parentIds.ToString();
 			        }
 			     		sql = "UPDATE Puser Set Name=?,Address= ?,BranchId=?,Branch=?,BranchAlias=?,AreaId=?,Area=?,AreaAlias=?,IsActive='" + IsActive + "',ParentIdList=?, Type=?,LASTEDITDATE=getdate() where userid=?";
 			        	cmd.CommandText = sql;

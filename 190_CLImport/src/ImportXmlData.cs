@@ -3021,9 +3021,9 @@ namespace CLImport
             {
                 // Values are read into a 255-character buffer, so longer values come back
                 // truncated to 254 characters plus the terminator.
-                StringBuilder temp = new StringBuilder(255);
-                int length = GetPrivateProfileString(Section, Key, "", temp, 255, path);
-                return temp.ToString();
+                StringBuilder valueBuilder = new StringBuilder(255);
+                int length = GetPrivateProfileString(Section, Key, "", valueBuilder, 255, path);
+                return valueBuilder.ToString();
             }
         }
     }

@@ -139,15 +139,15 @@ namespace AltaTec
                             myCmd.Parameters.AddWithValue("@id", id);
                             myCmd.Parameters.AddWithValue("@fileType", Selection);
                            
-                            Object obj1 = myCmd.ExecuteScalar();
+                            Object storedHash = myCmd.ExecuteScalar();
                             // A record already exists for this key. If the stored hash differs
                             // from the file's hash, the record is flagged 'False', which makes the
                             // IMPORTFLAG check further down do a difference import against the
                             // previous file. If the hashes match, the flag stays 'True', nothing
                             // is loaded, and the file is only deleted at the end of the loop.
-                            if (obj1 != null && obj1 != DBNull.Value)
+                            if (storedHash != null && storedHash != DBNull.Value)
                             {
-                                oldHash = obj1.ToString();
+                                oldHash = storedHash.ToString();
                                 if (oldHash != myHash)
                                 {
                                     string query = "";

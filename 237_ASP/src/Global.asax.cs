@@ -186,8 +186,8 @@ namespace ASP
                 int OutId = 0;
                 // SCOPE_IDENTITY after the insert returns the new row id, which ends up in
                 // Session["outId"].
-                Object obj2 = cmd.ExecuteScalar();
-                OutId = Convert.ToInt32(obj2);
+                Object newRowId = cmd.ExecuteScalar();
+                OutId = Convert.ToInt32(newRowId);
                 Session["outId"] = 0;
                 Session["outId"] = OutId;
                 con.Close();

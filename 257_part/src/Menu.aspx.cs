@@ -1057,9 +1057,9 @@ public partial class Menu : System.Web.UI.Page
                     txtParty = "Date Period : " + HttpUtility.HtmlEncode(txtFromDate.Text) + " To " + HttpUtility.HtmlEncode(txtToDate.Text);
                 }
                 strContent = exp.Export_Master_Excel((string)Session["CompName"], headerCaption, strHead, txtParty, "", dsQueryExecute, true, true);
-                StreamWriter s1 = File.AppendText(pathRpt);
-                s1.WriteLine(strContent);
-                s1.Close();
+                StreamWriter fileWriter = File.AppendText(pathRpt);
+                fileWriter.WriteLine(strContent);
+                fileWriter.Close();
                 exp.WriteToLog("Menu.aspx.cs btnExportToExcel_Click Function", "After Data export in excel" + pathRpt);
 
                 exp.WriteToLog("Menu.aspx.cs btnExportToExcel_Click Function", "Value of IsExcel -" + boolIsExcel);

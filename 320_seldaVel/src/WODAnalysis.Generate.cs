@@ -605,8 +605,8 @@ namespace seldaVel
                                     Session["fvActive" + frurl] = ddlActive.SelectedValue;
                                     Session["selection" + frurl] = "ROW:" + rptRowGrp + " COL:" + colGroup + " WHERE:"+ rptCriteria + "ORDER:" + srtBy + " HAVING:" + hvgCls + " DATA:" + ddlDataClause.SelectedItem.Text + " INVTP:" + strInTp + " TOPCLAUSE:" + TextBox7.Text + " SUBTOTAL:" + subTotal + " ORDERBY:" + rptOrderBy + " VALUEQTY:" + ddlValueQty.SelectedValue + " SALESMAN:" + SalesUser + " TRANSFER:" + ddlTransfer.SelectedValue + " ACTIVE:" + ddlActive.SelectedValue + " ADDDETAILS:" + chkAdditionalDetails.Checked + " INCLUDEVALIDATION:" + chkIncludeDateValidation.Checked + " INCLUDEPROMOTION:" + chkIncludePromotion.Checked + " SALEDATAFOR:" + SalesFor;
                                     Session["selectionFav"] = "ROW:" + rptRowGrp + " COL:" + colGroup + " WHERE:"+ rptCriteria + "ORDER:" + srtBy + " HAVING:" + hvgCls + " DATA:" + ddlDataClause.SelectedItem.Text + " INVTP:" + strInTp + " TOPCLAUSE:" + TextBox7.Text + " SUBTOTAL:" + subTotal + " ORDERBY:" + rptOrderBy + " VALUEQTY:" + ddlValueQty.SelectedValue + " SALESMAN:" + SalesUser + " TRANSFER:" + ddlTransfer.SelectedValue + " ACTIVE:" + ddlActive.SelectedValue + " ADDDETAILS:" + chkAdditionalDetails.Checked + " INCLUDEVALIDATION:" + chkIncludeDateValidation.Checked + " INCLUDEPROMOTION:" + chkIncludePromotion.Checked + " SALEDATAFOR:" + SalesFor;
-                                    string[] val2 = rptRowGrp.Split(',');
-                                    int cnt = (val2.Length);
+                                    string[] rowGroupNames = rptRowGrp.Split(',');
+                                    int cnt = (rowGroupNames.Length);
                                     Session["rowGroupCnt"] = cnt + 1;
                                     Session["frurl"] = frurl;
                                     mvWOD.ActiveViewIndex = 1;

@@ -67,9 +67,9 @@ namespace seldaVel
                 {
                     // Drops the trailing comma added by the loop, so "X,Y,X," becomes "X,Y,X".
                     rowGroup = rowGroup.Substring(0, rowGroup.Length - 1);
-                    string s13 = rowGroup;
-                    char[] c13 = { ',' };
-                    string[] rws = s13.Split(c13);
+                    string rowGroupList = rowGroup;
+                    char[] separators = { ',' };
+                    string[] rws = rowGroupList.Split(separators);
                     // Keeps the first occurrence of each value and its position. For example
                     // "X,Y,X" becomes "X,Y".
                     List<string> alphaTable = new List<string>();
@@ -155,9 +155,9 @@ namespace seldaVel
                     // On an empty column list this Substring throws; the catch logs it and "" is
                     // returned.
                     colGroup = colGroup.Substring(0, colGroup.Length - 1);
-                    string s13 = colGroup;
-                    char[] c13 = { ',' };
-                    string[] rws1 = s13.Split(c13);
+                    string colGroupList = colGroup;
+                    char[] separators = { ',' };
+                    string[] rws1 = colGroupList.Split(separators);
                     // Removes repeats while keeping order, as in getRows.
                     List<string> alpha = new List<string>();
                     foreach (string ss in rws1)
@@ -273,10 +273,10 @@ namespace seldaVel
             string[] rws = new string[] { };
             bool exists123 = false;
             int j;
-            string s131 = getColumns();
-            char[] c131 = { ',' };
-            if (s131 != null)
-                rws = s131.Split(c131);
+            string columnList = getColumns();
+            char[] separators = { ',' };
+            if (columnList != null)
+                rws = columnList.Split(separators);
 
             for (j = 0; j < rws.Length; j++)
             {
@@ -313,10 +313,10 @@ namespace seldaVel
             bool exists123 = false;
 
             int j;
-            string s131 = getRows();
-            char[] c131 = { ',' };
-            if (s131 != null)
-                rws = s131.Split(c131);
+            string rowList = getRows();
+            char[] separators = { ',' };
+            if (rowList != null)
+                rws = rowList.Split(separators);
             if (lstRows.SelectedIndex > -1)
             {
                 // These controls must stay as rows. The handler returns before the list is
@@ -771,19 +771,19 @@ namespace seldaVel
             try
             {
                 string[] rws = { };
-                string s13 = "";
+                string placeholders = "";
 
                 if (lstRows.SelectedIndex > -1)
                 {
-                    string s131 = lstRows.SelectedValue;
-                    char[] c131 = { ',' };
-                    if (s131 != null)
-                        rws = s131.Split(c131);
+                    string selectedValue = lstRows.SelectedValue;
+                    char[] separators = { ',' };
+                    if (selectedValue != null)
+                        rws = selectedValue.Split(separators);
 
                     for (int j = 0; j < rws.Length; j++)
                     {
                         // One "?" per id, so "A,B" becomes "?,?" once the last comma is removed.
-                        s13 = s13 + "?" + ",";
+                        placeholders = placeholders + "?" + ",";
                     }
 
                     con.Open();
@@ -791,7 +791,7 @@ namespace seldaVel
                     // from being added.
                     foreach (ListItem lItem1 in lstRows.Items)
                     {
-                        strQuery = "select controlname,controlid from ReportControlMaster where Controlid in (" + s13.Remove(s13.Length - 1) + ")";
+                        strQuery = "select controlname,controlid from ReportControlMaster where Controlid in (" + placeholders.Remove(placeholders.Length - 1) + ")";
                         cmd1 = new OdbcCommand(strQuery, con);
                         for (int j = 0; j < rws.Length; j++)
                         {
@@ -886,17 +886,17 @@ namespace seldaVel
                 {
                     if (lstRows.SelectedIndex > -1)
                     {
-                        string s131 = lstRows.SelectedItem.Value;
-                        char[] c131 = { ',' };
-                        if (s131 != null)
-                            rws = s131.Split(c131);
+                        string selectedValue = lstRows.SelectedItem.Value;
+                        char[] separators = { ',' };
+                        if (selectedValue != null)
+                            rws = selectedValue.Split(separators);
                     }
                     else if (lstOrderBy.SelectedIndex > -1)
                     {
-                        string s131 = lstOrderBy.SelectedItem.Value;
-                        char[] c131 = { ',' };
-                        if (s131 != null)
-                            rws = s131.Split(c131);
+                        string selectedValue = lstOrderBy.SelectedItem.Value;
+                        char[] separators = { ',' };
+                        if (selectedValue != null)
+                            rws = selectedValue.Split(separators);
                     }
                     if (rws != null)
                     {

@@ -143,8 +143,8 @@ public partial class AddEmailXml : System.Web.UI.Page
                     mail.MailAttachmentsPath = DiffTable.Rows[j]["MailAttachmentsPath"].ToString();
                     mail.SentOn = DiffTable.Rows[j]["SentOn"].ToString();
                     mail.ZipAttachement = DiffTable.Rows[j]["ZipAttachement"].ToString();
-                    bool temp = insertXmlNode(mail);
-                    if (temp)
+                    bool isInserted = insertXmlNode(mail);
+                    if (isInserted)
                     {
                         count = count + 1;
                     }
@@ -478,8 +478,8 @@ public partial class AddEmailXml : System.Web.UI.Page
                     SMS.SchedulerDate = DiffTable.Rows[j]["SCHEDULERDATE"].ToString();
                     SMS.PendingFlag = DiffTable.Rows[j]["PENDINGFLAG"].ToString();
                     SMS.ExpiryDate = DiffTable.Rows[j]["EXPIRYDATE"].ToString();
-                    bool temp = insertSMSXmlNode(SMS);
-                    if (temp)
+                    bool isInserted = insertSMSXmlNode(SMS);
+                    if (isInserted)
                     {
                         count = count + 1;
                     }

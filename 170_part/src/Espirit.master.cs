@@ -69,14 +69,14 @@ public partial class MetroUI : System.Web.UI.MasterPage
             cm = new OdbcCommand("SELECT Name FROM SETTINGS WHERE (Id = 'LOGO')", conn1);
             if (cm.ExecuteScalar() != null)
             {
-                object temp = cm.ExecuteScalar();
-                companyLogo = temp.ToString();
+                object logoValue = cm.ExecuteScalar();
+                companyLogo = logoValue.ToString();
             }
             cm = new OdbcCommand("SELECT Name FROM SETTINGS WHERE (Id = 'DistributorStatusScroll')", conn1);
             if (cm.ExecuteScalar() != null)
             {
-                object temp = cm.ExecuteScalar();
-                isDistStatusScroll = Boolean.Parse(temp.ToString());
+                object scrollSetting = cm.ExecuteScalar();
+                isDistStatusScroll = Boolean.Parse(scrollSetting.ToString());
             }
             if (companyLogo.ToUpper() == "LOGO")
             {

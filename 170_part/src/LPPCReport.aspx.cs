@@ -181,13 +181,13 @@ public partial class LPPCReport : System.Web.UI.Page
             string strDistributorId = "";
             string strDivisionId = "";
             string strUserId = "";
-            DateTime t1 = Convert.ToDateTime(txtFromDate.Text);
-            DateTime t2 = Convert.ToDateTime(txtToDate.Text.Trim());
+            DateTime fromDate = Convert.ToDateTime(txtFromDate.Text);
+            DateTime toDate = Convert.ToDateTime(txtToDate.Text.Trim());
             if (txtFromDate.Text.Trim() != "" && txtToDate.Text.Trim() != "")
             {
-                if (t1 <= t2)
+                if (fromDate <= toDate)
                 {
-                    TimeSpan n = t2 - t1;
+                    TimeSpan n = toDate - fromDate;
                     double days = n.TotalDays;
                     if (days<31)
                     {

@@ -759,25 +759,25 @@ public partial class TSMSurveyEntry : System.Web.UI.Page
             //templates are not deep cloned so it is mandatory to repeat the instantiation in each refresh, except for the last cell.        
             if (col.GetType() == typeof(TemplateField))
             {
-                TemplateField tmp = (TemplateField)col;
-                int ind = gdCompitition.Columns.IndexOf(tmp);
+                TemplateField templateField = (TemplateField)col;
+                int ind = gdCompitition.Columns.IndexOf(templateField);
                 // for header row
-                if (tmp.HeaderTemplate != null)
+                if (templateField.HeaderTemplate != null)
                 {
-                    tmp.HeaderTemplate.InstantiateIn(gdCompitition.HeaderRow.Cells[ind]);
+                    templateField.HeaderTemplate.InstantiateIn(gdCompitition.HeaderRow.Cells[ind]);
                 }
                 //for data rows 
                 foreach (GridViewRow row in gdCompitition.Rows)
                 {
-                    if (tmp.ItemTemplate != null)
+                    if (templateField.ItemTemplate != null)
                     {
-                        tmp.ItemTemplate.InstantiateIn(row.Cells[ind]);
+                        templateField.ItemTemplate.InstantiateIn(row.Cells[ind]);
                     }
                 }
                 //for footer row
-                if (tmp.FooterTemplate != null)
+                if (templateField.FooterTemplate != null)
                 {
-                    tmp.FooterTemplate.InstantiateIn(gdCompitition.FooterRow.Cells[ind]);
+                    templateField.FooterTemplate.InstantiateIn(gdCompitition.FooterRow.Cells[ind]);
                 }
             }
         }

@@ -1545,7 +1545,7 @@ namespace pridaTia
             //the characters are split at the spaces
             String[] choices = characters.Split(' ');
             StringBuilder pwdBuilder = new StringBuilder();
-            string temp = "";
+            string choice = "";
             using (RandomNumberGenerator randerGenerator = RandomNumberGenerator.Create())
             {
                 byte[] randomBytes = new byte[4];
@@ -1554,8 +1554,8 @@ namespace pridaTia
                     //a random character is chosen for each position
                     randerGenerator.GetBytes(randomBytes);
                     int index = (int)(BitConverter.ToUInt32(randomBytes, 0) % (uint)choices.Length);
-                    temp = choices[index];
-                    pwdBuilder.Append(temp);
+                    choice = choices[index];
+                    pwdBuilder.Append(choice);
                 }
             }
             return pwdBuilder.ToString();

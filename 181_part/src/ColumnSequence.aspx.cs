@@ -36,8 +36,8 @@ public class ColumnSequence : System.Web.UI.Page
         {
             // Session["ColumnDetails"] must hold rows with ColumnName and Id columns. The page
             // selects the first item so the Up and Down buttons have a target.
-            object temp = Session["ColumnDetails"];
-            lstColumnList.DataSource = temp;
+            object columnDetails = Session["ColumnDetails"];
+            lstColumnList.DataSource = columnDetails;
             lstColumnList.DataTextField = "ColumnName";
             lstColumnList.DataValueField = "Id";
             lstColumnList.DataBind();

@@ -80,7 +80,7 @@ public class OrganizationLevel : System.Web.UI.Page
     /// </summary>
     protected void btnSearch_Click(object sender, EventArgs e)
     {
-        string str1 = "";
+        string queryTail = "";
         string str = "and ";
         OdbcConnection conn = new OdbcConnection(connectionString);
         OdbcCommand command = new OdbcCommand();
@@ -93,22 +93,22 @@ public class OrganizationLevel : System.Web.UI.Page
         {
             strQuery += " OrgId=? " + str;
             command.Parameters.AddWithValue("@OrgId", ddlDivision.SelectedItem.Value);
-            // str1 keeps the last four characters, "and ", so the later branches can tell that the
+            // queryTail keeps the last four characters, "and ", so the later branches can tell that the
             // clause ends in a dangling "and".
-            str1 = strQuery.Substring(strQuery.Length - 4);
+            queryTail = strQuery.Substring(strQuery.Length - 4);
         }
 
         if (ddlParent.SelectedIndex > 0)
         {
             strQuery += " ParentId=? " + str;
             command.Parameters.AddWithValue("@ParentId", ddlParent.SelectedItem.Value);
-            str1 = strQuery.Substring(strQuery.Length - 4);
+            queryTail = strQuery.Substring(strQuery.Length - 4);
         }
         if (ddlLevel.SelectedIndex > 0)
         {
             strQuery += "  SequenceNo=? " + str;
             command.Parameters.AddWithValue("@SequenceNo", ddlLevel.SelectedItem.Value);
-            str1 = strQuery.Substring(strQuery.Length - 4);
+            queryTail = strQuery.Substring(strQuery.Length - 4);
         }
         // The name filter is added last and does a prefix match: "Sm" becomes "Sm%". Because it
         // comes last it needs no trailing "and".
@@ -117,7 +117,7 @@ public class OrganizationLevel : System.Web.UI.Page
             strQuery += " um.Name like ?  ";
             command.Parameters.AddWithValue("@Name", txtName.Text + "%");
         }
-        else if (str1.Equals(str))
+        else if (queryTail.Equals(str))
         {
             strQuery = strQuery.Remove(strQuery.Length - 4);
         }

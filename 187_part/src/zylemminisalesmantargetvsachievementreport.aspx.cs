@@ -717,8 +717,8 @@ public partial class SelsalixMiniSalesmanTargetVsAchievementReport : System.Web.
         isint = Int32.TryParse(NDays, out nInt);
         if (!isint)
         {
-            double n8;
-            isint = double.TryParse(NDays, out n8);
+            double parsedDouble;
+            isint = double.TryParse(NDays, out parsedDouble);
         }
         return isint;
     }

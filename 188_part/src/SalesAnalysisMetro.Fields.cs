@@ -62,80 +62,80 @@ public partial class SalesAnalysisMetro : System.Web.UI.Page
     {
         Colno = ds.Tables[0].Columns.Count;
         rowNo = ds.Tables[0].Rows.Count;
-        string temp = "";
+        string columnName = "";
         for (int j = 0; j < Colno; j++)
         {
             if (con.State == System.Data.ConnectionState.Closed)
                 con.Open();
-            temp = ds.Tables[0].Columns[j].ColumnName.ToString();
+            columnName = ds.Tables[0].Columns[j].ColumnName.ToString();
             int firstIndex = 0;
             int lastIndex = 0;
             OdbcCommand cmmd = new OdbcCommand("select controlname from Reportcontrolmaster where controlid=?", con);
-            cmmd.Parameters.AddWithValue("@controlid", temp);
+            cmmd.Parameters.AddWithValue("@controlid", columnName);
 
             string b = (string)cmmd.ExecuteScalar();
 
             if (b != null)
                 ds.Tables[0].Columns[j].ColumnName = b;
 
-            if (temp.StartsWith("{"))
+            if (columnName.StartsWith("{"))
             {
                 string Keyword = "";
-                firstIndex = temp.IndexOf("}");
-                lastIndex = temp.IndexOf("{");
-                Keyword = temp.Substring(lastIndex, (firstIndex + 1) - lastIndex);
-                temp = temp.Replace(Keyword, "");
-                ds.Tables[0].Columns[j].ColumnName = temp;
+                firstIndex = columnName.IndexOf("}");
+                lastIndex = columnName.IndexOf("{");
+                Keyword = columnName.Substring(lastIndex, (firstIndex + 1) - lastIndex);
+                columnName = columnName.Replace(Keyword, "");
+                ds.Tables[0].Columns[j].ColumnName = columnName;
             }
-            if (temp.IndexOf(":{") > 0 && temp.LastIndexOf(":") == 0)
+            if (columnName.IndexOf(":{") > 0 && columnName.LastIndexOf(":") == 0)
             {
-                firstIndex = temp.IndexOf(":");
-                string keyWrd = temp.Substring(firstIndex + 1);
-                temp = keyWrd;
-                keyWrd = temp.Replace(temp.Substring(temp.IndexOf(":{") + 1, 4), "");
-                temp = keyWrd;
+                firstIndex = columnName.IndexOf(":");
+                string keyWrd = columnName.Substring(firstIndex + 1);
+                columnName = keyWrd;
+                keyWrd = columnName.Replace(columnName.Substring(columnName.IndexOf(":{") + 1, 4), "");
+                columnName = keyWrd;
                 ds.Tables[0].Columns[j].ColumnName = keyWrd;
             }
-            else if (temp.IndexOf(":{") >= 0)
+            else if (columnName.IndexOf(":{") >= 0)
             {
                 string Keyword = "";
-                while (temp.IndexOf(":{") >= 0)
+                while (columnName.IndexOf(":{") >= 0)
                 {
-                    firstIndex = temp.IndexOf("}");
-                    lastIndex = temp.IndexOf(":{");
-                    Keyword = temp.Substring(lastIndex, (firstIndex + 1) - lastIndex);
-                    temp = temp.Replace(Keyword, "-");
-                    if (temp.IndexOf("-") == 0)
+                    firstIndex = columnName.IndexOf("}");
+                    lastIndex = columnName.IndexOf(":{");
+                    Keyword = columnName.Substring(lastIndex, (firstIndex + 1) - lastIndex);
+                    columnName = columnName.Replace(Keyword, "-");
+                    if (columnName.IndexOf("-") == 0)
                     {
-                        firstIndex = temp.IndexOf("-");
-                        Keyword = temp.Substring(firstIndex + 1);
-                        temp = Keyword;
+                        firstIndex = columnName.IndexOf("-");
+                        Keyword = columnName.Substring(firstIndex + 1);
+                        columnName = Keyword;
                     }
                 }
 
-                while (temp.IndexOf(":") >= 0)
+                while (columnName.IndexOf(":") >= 0)
                 {
-                    Keyword = temp.Substring(temp.IndexOf(":"), 1);
-                    Keyword = temp.Replace(Keyword, "");
-                    temp = Keyword;
+                    Keyword = columnName.Substring(columnName.IndexOf(":"), 1);
+                    Keyword = columnName.Replace(Keyword, "");
+                    columnName = Keyword;
                 }
-                ds.Tables[0].Columns[j].ColumnName = temp;
+                ds.Tables[0].Columns[j].ColumnName = columnName;
             }
-            else if (temp.IndexOf(":") >= 0)
+            else if (columnName.IndexOf(":") >= 0)
             {
                 string Keyword = "";
-                while (temp.IndexOf(":") >= 0)
+                while (columnName.IndexOf(":") >= 0)
                 {
-                    Keyword = temp.Substring(temp.IndexOf(":"), 1);
-                    Keyword = temp.Replace(Keyword, "-");
-                    temp = Keyword;
+                    Keyword = columnName.Substring(columnName.IndexOf(":"), 1);
+                    Keyword = columnName.Replace(Keyword, "-");
+                    columnName = Keyword;
                 }
 
-                if (temp.IndexOf("-") == 0)
+                if (columnName.IndexOf("-") == 0)
                 {
-                    firstIndex = temp.IndexOf("-");
-                    Keyword = temp.Substring(firstIndex + 1);
-                    temp = Keyword;
+                    firstIndex = columnName.IndexOf("-");
+                    Keyword = columnName.Substring(firstIndex + 1);
+                    columnName = Keyword;
                 }
                 ds.Tables[0].Columns[j].ColumnName = Keyword;
             }

@@ -351,12 +351,12 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
             {
                 while ((line = sr.ReadLine()) != null)
                 {
-                    String[] temp = Regex.Split(line, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)").Select(s => s.Trim(new char[] { '\"' })).ToArray();
-                    if (temp.Length > 0)
+                    String[] fields = Regex.Split(line, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)").Select(s => s.Trim(new char[] { '\"' })).ToArray();
+                    if (fields.Length > 0)
                     {
                         if (init == 0)
                         {
-                            foreach (string data in temp)
+                            foreach (string data in fields)
                             {
                                 CSVData.Columns.Add(data);
                                 init++;
@@ -365,7 +365,7 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
                         else
                         {
                             DataRow drow1 = CSVData.NewRow();//define datarow
-                            drow1.ItemArray = temp;
+                            drow1.ItemArray = fields;
                             CSVData.Rows.Add(drow1);
                         }
                     }

@@ -484,7 +484,7 @@ namespace pridaTia
                             dr1.Close();
                             DataTable dtCrName = (DataTable)Session["dtCra"];
 
-                            string str2 = "";
+                            string criteriaName = "";
                             cm.CommandText = "SELECT ApplicableFor, EntityId, Include from TargetFilterApplicability where TargetMasterId = ? order by ApplicableFor ";
                             cm.Parameters.Clear();
                             cm.Parameters.AddWithValue("?", Request.QueryString["ID"]);
@@ -503,17 +503,17 @@ namespace pridaTia
                                         if (ddlCriteria.Items.FindByValue(dr2["ApplicableFor"].ToString()) != null)
                                         {
                                             criteriaValueName = this.FindNameById(criteriaControlId, strController[i].ToString().Replace("'", " ").Trim());
-                                            str2 = dtCrName.Select("ControlId='" + criteriaControlId + "'")[0][0].ToString();
+                                            criteriaName = dtCrName.Select("ControlId='" + criteriaControlId + "'")[0][0].ToString();
                                             if (criteriaValueName != "")
                                             {
                                                 string[] arrValue = criteriaValueName.Split(':');
                                                 criteriaValue = arrValue[0].ToString();
                                                 criteriaValueName = arrValue[1].ToString();
-                                                lstIncludeCriteria.Items.Add(str2 + ":  " + criteriaValueName);
+                                                lstIncludeCriteria.Items.Add(criteriaName + ":  " + criteriaValueName);
                                                 dataTable = (DataTable)Session["grpList"];
                                                 DataRow newCatRow = dataTable.NewRow();
                                                 newCatRow["GroupID"] = criteriaControlId;
-                                                newCatRow["Name"] = str2 + ":  " + criteriaValueName;
+                                                newCatRow["Name"] = criteriaName + ":  " + criteriaValueName;
                                                 newCatRow["id"] = criteriaValue.Replace("'", "");
                                                 dataTable.Rows.Add(newCatRow);
                                                 Session["grpList"] = dataTable;
@@ -529,18 +529,18 @@ namespace pridaTia
                                         if (ddlCriteria.Items.FindByValue(dr2["ApplicableFor"].ToString()) != null)
                                         {
                                             criteriaValueName = this.FindNameById(criteriaControlId, strController[i].ToString().Replace("'", " ").Trim());
-                                            str2 = dtCrName.Select("ControlId='" + criteriaControlId + "'")[0][0].ToString();
+                                            criteriaName = dtCrName.Select("ControlId='" + criteriaControlId + "'")[0][0].ToString();
                                             if (criteriaValueName != "")
                                             {
 
                                                 string[] arrValue = criteriaValueName.Split(':');
                                                 criteriaValue = arrValue[0].ToString();
                                                 criteriaValueName = arrValue[1].ToString();
-                                                lstExcludeCriteria.Items.Add(str2 + ":  " + criteriaValueName);
+                                                lstExcludeCriteria.Items.Add(criteriaName + ":  " + criteriaValueName);
                                                 dataTableEx = (DataTable)Session["grpListEx"];
                                                 DataRow newCatRow = dataTableEx.NewRow();
                                                 newCatRow["GroupID"] = criteriaControlId;
-                                                newCatRow["Name"] = str2 + ":  " + criteriaValueName;
+                                                newCatRow["Name"] = criteriaName + ":  " + criteriaValueName;
                                                 newCatRow["id"] = criteriaValue.Replace("'", "");
                                                 dataTableEx.Rows.Add(newCatRow);
                                                 Session["grpListEx"] = dataTableEx;

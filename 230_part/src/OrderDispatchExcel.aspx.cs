@@ -882,7 +882,7 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
 
         String FilePath = FileUpload1.PostedFile.FileName;
         String Qty = "";
-        string s, s1, Invoice;
+        string s, dispatchQuery, Invoice;
         string orderid = "";
         string invoiceNo = "";
         OdbcCommand cmd;
@@ -972,8 +972,8 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                         for (int i1 = 0; i1 < aInvoiceNo.Length - 1; i1++)
                         {
                             GenClass n = new GenClass();
-                            s1 = "SELECT * FROM  dispatchmaster WHERE  DATE = ? AND DistributorId = ? AND OrderPlacedId = ?";
-                            OdbcCommand cmd1 = new OdbcCommand(s1, conn3);
+                            dispatchQuery = "SELECT * FROM  dispatchmaster WHERE  DATE = ? AND DistributorId = ? AND OrderPlacedId = ?";
+                            OdbcCommand cmd1 = new OdbcCommand(dispatchQuery, conn3);
                             cmd1.Parameters.AddWithValue("@date", strDate);
                             cmd1.Parameters.AddWithValue("@distributorid", DistId);
                             cmd1.Parameters.AddWithValue("@orderplacedid", aInvoiceNo[i1].Trim('\''));

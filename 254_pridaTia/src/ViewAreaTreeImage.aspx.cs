@@ -272,8 +272,8 @@ namespace pridaTia
                                 result = result.Substring(0, (result.Length - 1));
                             char[] ch = new Char[1];
                             ch[0] = ',';
-                            string[] str1;
-                            str1 = result.Split(ch);
+                            string[] ancestorIds;
+                            ancestorIds = result.Split(ch);
                             if (IsMultiClient)
                             {
                                 if (conn.State == System.Data.ConnectionState.Open)
@@ -296,33 +296,33 @@ namespace pridaTia
                             {
                                 strClientParentId = "000000000000001";
                             }
-                            StringBuilder str1new = new StringBuilder();
+                            StringBuilder nodePath = new StringBuilder();
                             bool blnIsFirstChecknode = false;
                             // The walk goes from the last element down to index 1, so element 0 is
                             // never used. Nodes are added to the path only after the client root
                             // is reached, so ancestors above it are skipped.
-                            for (int i = str1.Length - 1; i > 0; i--)
+                            for (int i = ancestorIds.Length - 1; i > 0; i--)
                             {
-                                if (str1[i].ToString() == strClientParentId)
+                                if (ancestorIds[i].ToString() == strClientParentId)
                                 {
                                     blnIsFirstChecknode = true;
                                 }
                                 if (blnIsFirstChecknode == true)
                                 {
-                                    if (str1new.ToString() == "")
+                                    if (nodePath.ToString() == "")
                                     {
-                                        str1new.Append(str1[i].ToString());
+                                        nodePath.Append(ancestorIds[i].ToString());
                                     }
                                     else
                                     {
-                                        str1new.Append("/");
-                                        str1new.Append(str1[i].ToString());
+                                        nodePath.Append("/");
+                                        nodePath.Append(ancestorIds[i].ToString());
                                     }
                                     // FindNode uses value paths joined by '/', the TreeView's
                                     // default PathSeparator. Each ancestor is expanded in turn,
                                     // which makes the next level populate on demand before its
                                     // node is looked up.
-                                    tn = tvCategories.FindNode(str1new.ToString());
+                                    tn = tvCategories.FindNode(nodePath.ToString());
                                     if (tn != null)
                                     {
                                         tn.Expand();
@@ -334,12 +334,12 @@ namespace pridaTia
                             // the area is the root itself.
                             if (blnIsFirstChecknode == true || strClientParentId == c[j].ToString())
                             {
-                                if (str1new.ToString() != "")
+                                if (nodePath.ToString() != "")
                                 {
-                                    str1new.Append("/");
+                                    nodePath.Append("/");
                                 }
-                                str1new.Append(c[j].ToString());
-                                tn = tvCategories.FindNode(str1new.ToString());
+                                nodePath.Append(c[j].ToString());
+                                tn = tvCategories.FindNode(nodePath.ToString());
                                 if (tn != null)
                                 {
                                     tn.Checked = true;
@@ -421,9 +421,9 @@ namespace pridaTia
                         areaId = areaId.Replace("'", "");
                         char[] ch = new Char[1];
                         ch[0] = ',';
-                        string[] str1;
-                        str1 = areaId.Split(ch);
-                        NewMethodInclause(queryParam, str1, "AreaId", OdbcType.VarChar);
+                        string[] areaIds;
+                        areaIds = areaId.Split(ch);
+                        NewMethodInclause(queryParam, areaIds, "AreaId", OdbcType.VarChar);
 
                         // Finds one level above the highest mapped area, zero-padded. For example,
                         // a minimum LevelId of 3 gives "0000000002". The padding is not trimmed,

@@ -1217,8 +1217,8 @@ public partial class SchemeClosureReport : System.Web.UI.Page
         Excel.Worksheet worksheet1 = null;
         Excel.Worksheet worksheet2 = null;
         Excel.Range range;
-        string str1;
-        string str2;
+        string startCell;
+        string endCell;
         int p = 1;
         int col = dsData.Tables[0].Columns.Count - 1;
         int j = 0; string strHeader = string.Empty;
@@ -1261,9 +1261,9 @@ public partial class SchemeClosureReport : System.Web.UI.Page
                 }
             }
             strRegions = strRegions.Substring(0, strRegions.Length - 1);
-            str1 = "A" + p.ToString();
-            str2 = ConvertToColumnName(dsData.Tables[0].Columns.Count - 1) + p.ToString();
-            range = worksheet1.get_Range(str1, str2);
+            startCell = "A" + p.ToString();
+            endCell = ConvertToColumnName(dsData.Tables[0].Columns.Count - 1) + p.ToString();
+            range = worksheet1.get_Range(startCell, endCell);
             range.Merge(Type.Missing);
             range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
             range.Value2 = ReportTitle;
@@ -1272,9 +1272,9 @@ public partial class SchemeClosureReport : System.Web.UI.Page
             range.Font.Bold = true;
             p = p + 1;
 
-            str1 = "A" + p.ToString();
-            str2 = ConvertToColumnName(dsData.Tables[0].Columns.Count - 1) + p.ToString();
-            range = worksheet1.get_Range(str1, str2);
+            startCell = "A" + p.ToString();
+            endCell = ConvertToColumnName(dsData.Tables[0].Columns.Count - 1) + p.ToString();
+            range = worksheet1.get_Range(startCell, endCell);
             range.Merge(Type.Missing);
             range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
             range.Value2 = Control;
@@ -1283,9 +1283,9 @@ public partial class SchemeClosureReport : System.Web.UI.Page
             range.Font.Bold = true;
 
             p = p + 1;
-            str1 = "A" + p.ToString();
-            str2 = ConvertToColumnName(dsData.Tables[0].Columns.Count - 1) + p.ToString();
-            range = worksheet1.get_Range(str1, str2);
+            startCell = "A" + p.ToString();
+            endCell = ConvertToColumnName(dsData.Tables[0].Columns.Count - 1) + p.ToString();
+            range = worksheet1.get_Range(startCell, endCell);
             range.Merge(Type.Missing);
             range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
             range.Value2 = WC;
@@ -1294,10 +1294,10 @@ public partial class SchemeClosureReport : System.Web.UI.Page
             range.Font.Bold = true;
 
             p = p + 1;
-            str1 = "A" + p.ToString();
+            startCell = "A" + p.ToString();
 
-            str2 = ConvertToColumnName(dsData.Tables[0].Columns.Count - 1) + p.ToString();
-            range = worksheet1.get_Range(str1, str2);
+            endCell = ConvertToColumnName(dsData.Tables[0].Columns.Count - 1) + p.ToString();
+            range = worksheet1.get_Range(startCell, endCell);
             range.Merge(Type.Missing);
             range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
             range.Value2 = Criteria;
@@ -1312,9 +1312,9 @@ public partial class SchemeClosureReport : System.Web.UI.Page
                 strHeader1 = dsData.Tables[0].Columns[ui].ColumnName.ToString().Trim();
                 if (strHeader1.IndexOf("_") == -1)
                 {
-                    str1 = ConvertToColumnName(ui) + p.ToString();
-                    str2 = ConvertToColumnName(ui) + (p + 1);
-                    range = worksheet1.get_Range(str1, str2);
+                    startCell = ConvertToColumnName(ui) + p.ToString();
+                    endCell = ConvertToColumnName(ui) + (p + 1);
+                    range = worksheet1.get_Range(startCell, endCell);
                     range.Merge(Type.Missing);
                     range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                     range.Value2 = strHeader1;
@@ -1356,9 +1356,9 @@ public partial class SchemeClosureReport : System.Web.UI.Page
                         headerCount = 0;
                         flag = 0;
 
-                        str1 = ConvertToColumnName(colspan1) + p.ToString();
-                        str2 = ConvertToColumnName(colspan2) + p.ToString();
-                        range = worksheet1.get_Range(str1, str2);
+                        startCell = ConvertToColumnName(colspan1) + p.ToString();
+                        endCell = ConvertToColumnName(colspan2) + p.ToString();
+                        range = worksheet1.get_Range(startCell, endCell);
                         range.Merge(Type.Missing);
                         range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                         range.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
@@ -1370,9 +1370,9 @@ public partial class SchemeClosureReport : System.Web.UI.Page
                         range.Interior.Color = ColorTranslator.ToOle((Color)colorConverter.ConvertFromString("#249FDB"));
                         range.Cells.Borders.LineStyle = 1;
 
-                        str1 = ConvertToColumnName(ui) + (p + 1);
-                        str2 = ConvertToColumnName(ui) + (p + 1);
-                        range = worksheet1.get_Range(str1, str2);
+                        startCell = ConvertToColumnName(ui) + (p + 1);
+                        endCell = ConvertToColumnName(ui) + (p + 1);
+                        range = worksheet1.get_Range(startCell, endCell);
                         range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                         range.Value2 = strHeader1.Substring(strHeader1.IndexOf("_") + 1);
                         range.Font.Name = "Verdana";
@@ -1384,9 +1384,9 @@ public partial class SchemeClosureReport : System.Web.UI.Page
 
                         if (strHeader1.IndexOf("_") == -1)
                         {
-                            str1 = ConvertToColumnName(ui) + p.ToString();
-                            str2 = ConvertToColumnName(ui) + (p + 1);
-                            range = worksheet1.get_Range(str1, str2);
+                            startCell = ConvertToColumnName(ui) + p.ToString();
+                            endCell = ConvertToColumnName(ui) + (p + 1);
+                            range = worksheet1.get_Range(startCell, endCell);
                             range.Merge(Type.Missing);
                             range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                             range.Value2 = strHeader1;
@@ -1402,9 +1402,9 @@ public partial class SchemeClosureReport : System.Web.UI.Page
                     }
                     else
                     {
-                        str1 = ConvertToColumnName(ui) + (p + 1);
-                        str2 = ConvertToColumnName(ui) + (p + 1);
-                        range = worksheet1.get_Range(str1, str2);
+                        startCell = ConvertToColumnName(ui) + (p + 1);
+                        endCell = ConvertToColumnName(ui) + (p + 1);
+                        range = worksheet1.get_Range(startCell, endCell);
                         range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                         range.Value2 = strHeader1.Substring(strHeader1.IndexOf("_") + 1);
                         range.Font.Name = "Verdana";
@@ -1425,8 +1425,8 @@ public partial class SchemeClosureReport : System.Web.UI.Page
             {
                 for (int y = 0; y < dsData.Tables[0].Columns.Count; y++)
                 {
-                    str1 = ConvertToColumnName(y) + p.ToString();
-                    range = worksheet1.get_Range(str1, str1);
+                    startCell = ConvertToColumnName(y) + p.ToString();
+                    range = worksheet1.get_Range(startCell, startCell);
                     range.Font.Name = "Verdana";
                     range.Font.Size = "9";
                     if (col != y)//for visible subtotal value =GroupName

@@ -581,8 +581,8 @@ public class NewWelcomeFavourite : System.Web.UI.Page
                             lblToDt.Text = "";
                             chkNIM.Visible = false;
                             txtFromDate.Visible = true;
-                            string temp = "01-0" + FirstMonth.ToString() + "-" + DateTime.Today.Year;
-                            txtFromDate.Text = DateTime.Parse(temp).ToString("dd-MMM-yyyy"); 
+                            string fromDateText = "01-0" + FirstMonth.ToString() + "-" + DateTime.Today.Year;
+                            txtFromDate.Text = DateTime.Parse(fromDateText).ToString("dd-MMM-yyyy"); 
                             lblPkFromDate.Visible = true;
                             ddlPkItemClass.Visible = true;
                             ddlPkFlavour.Visible = true;
@@ -2263,7 +2263,7 @@ public class NewWelcomeFavourite : System.Web.UI.Page
                             tempC = tempC + "_" + lblToDt.Text;
                             string[] ArrCriteria = new string[18];
                             ArrCriteria = tempC.Split('_');
-                            int n1 = ds.Tables[0].Columns.Count;
+                            int columnCount = ds.Tables[0].Columns.Count;
                             DateTime FLprd = System.Convert.ToDateTime(ArrCriteria[7]);
                             DateTime FLprdTo = System.Convert.ToDateTime(ArrCriteria[8]);
                             
@@ -2288,11 +2288,11 @@ public class NewWelcomeFavourite : System.Web.UI.Page
 
                             if (rbtlSKU.SelectedItem.Text == "All SKU")
                             {
-                                strAbstractTable = exp.Export_Master_ExcelProductLaunching((string)Session["CompName"], "New Brand Launching Report", "", "", "", ds, true, true, ArrCriteria[1] + " " + prdFrom.Year.ToString() + "-" + prdTo.Year.ToString(), acBrd+" Actual Secondary Sale " + FLprd.Year.ToString() + "-" + FLprdTo.Year.ToString(), n1 - 17, (int)System.Convert.ToInt16(RadioButtonList1.SelectedValue.ToString()), prdItemRptg, "", ArrCriteria[3], ArrCriteria[5]);
+                                strAbstractTable = exp.Export_Master_ExcelProductLaunching((string)Session["CompName"], "New Brand Launching Report", "", "", "", ds, true, true, ArrCriteria[1] + " " + prdFrom.Year.ToString() + "-" + prdTo.Year.ToString(), acBrd+" Actual Secondary Sale " + FLprd.Year.ToString() + "-" + FLprdTo.Year.ToString(), columnCount - 17, (int)System.Convert.ToInt16(RadioButtonList1.SelectedValue.ToString()), prdItemRptg, "", ArrCriteria[3], ArrCriteria[5]);
                             }
                             else
                             {
-                                strAbstractTable = exp.Export_Master_ExcelProductLaunching((string)Session["CompName"], "New Brand Launching Report", "", "", "", ds, true, true, ArrCriteria[1] + " " + prdFrom.Year.ToString() + "-" + prdTo.Year.ToString(), prdItem + " Actual Secondary Sale " + FLprd.Year.ToString() + "-" + FLprdTo.Year.ToString(), n1 - 19, (int)System.Convert.ToInt16(RadioButtonList1.SelectedValue.ToString()), prdItemRptg, prdItemBaseYR, ArrCriteria[3], ArrCriteria[5]);
+                                strAbstractTable = exp.Export_Master_ExcelProductLaunching((string)Session["CompName"], "New Brand Launching Report", "", "", "", ds, true, true, ArrCriteria[1] + " " + prdFrom.Year.ToString() + "-" + prdTo.Year.ToString(), prdItem + " Actual Secondary Sale " + FLprd.Year.ToString() + "-" + FLprdTo.Year.ToString(), columnCount - 19, (int)System.Convert.ToInt16(RadioButtonList1.SelectedValue.ToString()), prdItemRptg, prdItemBaseYR, ArrCriteria[3], ArrCriteria[5]);
 
                             }
 

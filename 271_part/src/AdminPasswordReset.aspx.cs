@@ -283,15 +283,15 @@ public partial class AdminPasswordReset : System.Web.UI.Page
         // letters, 69 entries with no empty ones.
         string[] arr = _allowedChars.Split(' ');
         string passwordString = "";
-        string temp = "";
+        string passwordChar = "";
         using (RandomNumberGenerator rand = RandomNumberGenerator.Create())
         {
             byte[] buffer = new byte[4];
             for (int i = 0; i < Convert.ToInt32(limit); i++)
             {
                 rand.GetBytes(buffer);
-                temp = arr[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)arr.Length)];
-                passwordString += temp;
+                passwordChar = arr[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)arr.Length)];
+                passwordString += passwordChar;
             }
         }
         return passwordString;

@@ -137,8 +137,8 @@ OdbcCommand cmd=new OdbcCommand("select name from settings where id='SAPLMAILERP
         {
 
             DataSet ds = new DataSet();
-            string str1 = "select distinct Day from pdate order by Day";
-            OdbcDataAdapter adp = new OdbcDataAdapter(str1, connectionString);
+            string query = "select distinct Day from pdate order by Day";
+            OdbcDataAdapter adp = new OdbcDataAdapter(query, connectionString);
             adp.Fill(ds);
             chkDay.DataSource = ds;
             chkDay.DataTextField = "Day";
@@ -436,9 +436,9 @@ if(strDayFrequency!=null && strDayFrequency!="")
                 DataSet clsDS1 = new DataSet();
 
                 //Fill Users
-                str1 = "SELECT USERNAME + '- ' + USERCODE AS Name FROM dbo.fnGetUserChildren('" + EscapeSql(UserId) + "') WHERE (USERCODE IN (SELECT Id FROM USERMASTER WHERE (Type IN (1, 2, 6,0)))) order by USERNAME";
+                query = "SELECT USERNAME + '- ' + USERCODE AS Name FROM dbo.fnGetUserChildren('" + EscapeSql(UserId) + "') WHERE (USERCODE IN (SELECT Id FROM USERMASTER WHERE (Type IN (1, 2, 6,0)))) order by USERNAME";
 
-                OdbcDataAdapter cmd1 = new OdbcDataAdapter(str1, connectionString);
+                OdbcDataAdapter cmd1 = new OdbcDataAdapter(query, connectionString);
                 cmd1.SelectCommand.CommandTimeout = 0;
                 cmd1.Fill(clsDS1, "AllUser");
                 cmd1.Dispose();
@@ -887,8 +887,8 @@ if(strDayFrequency!=null && strDayFrequency!="")
                         StrControlIdDashboard = genClass.ReturnScaler(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], sqlStr1);
                         if (StrControlIdDashboard == "")
                         {
-                            string str2 = "insert into ControlAccessRights(Controlid,UserId) values(" + strControlGroupId + ",'" + EscapeSql(strPreProcessed) + "')";
-                            menuclass.AddFavourite(connectionString, str2);
+                            string insertSql = "insert into ControlAccessRights(Controlid,UserId) values(" + strControlGroupId + ",'" + EscapeSql(strPreProcessed) + "')";
+                            menuclass.AddFavourite(connectionString, insertSql);
                         }
                     }
 

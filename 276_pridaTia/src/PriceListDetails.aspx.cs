@@ -751,21 +751,21 @@ namespace pridaTia
                     for (int i = 0; i < dtPriceListDetails.Rows.Count; i++)
                     {
                         StringBuilder str = new StringBuilder("INSERT INTO PriceListDetails (PriceListID, ItemID, RatePerUnit");
-                        StringBuilder str1 = new StringBuilder(" VALUES (?, ?, ?");
+                        StringBuilder valuesClause = new StringBuilder(" VALUES (?, ?, ?");
                         if (arrInserCol.Length > 0)
                         {
                             foreach (string Name in arrInserCol)
                             {
                                 
                                 str.Append(", ").Append(Name);
-                                str1.Append(", ?");
+                                valuesClause.Append(", ?");
                             }
                         }
 
                         str.Append(")");
-                        str1.Append(")");
+                        valuesClause.Append(")");
                         
-                        query = str.ToString() + str1.ToString();
+                        query = str.ToString() + valuesClause.ToString();
                         using (cmd = new OdbcCommand(query, conn))
                         {
                             
@@ -886,22 +886,22 @@ namespace pridaTia
                     for (int i = 0; i < dtPriceListDetails.Rows.Count; i++)
                     {
                         StringBuilder str = new StringBuilder("INSERT INTO PriceListDetails (PriceListID, ItemID, RatePerUnit");
-                        StringBuilder str1 = new StringBuilder(" VALUES (?, ?, ?");
+                        StringBuilder valuesClause = new StringBuilder(" VALUES (?, ?, ?");
                         if (arrInserCol.Length > 0)
                         {
                             foreach (string Name in arrInserCol)
                             {
                                 
                                 str.Append(", ").Append(Name);
-                                str1.Append(", ?");
+                                valuesClause.Append(", ?");
                             }
                         }
 
                         str.Append(")");
-                        str1.Append(")");
+                        valuesClause.Append(")");
             
 
-                        query = str.ToString() + str1.ToString();
+                        query = str.ToString() + valuesClause.ToString();
                         using (cmd = new OdbcCommand(query, conn))
                         {
                            

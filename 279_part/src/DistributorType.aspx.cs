@@ -247,9 +247,9 @@ public partial class DistributorType : System.Web.UI.Page
         {
             string loc;
             loc = "AddNew.aspx?Group=DISTRIBUTORTYPE&ID=" + e.CommandArgument;
-            string s1 = "<Script language=javascript>mywin=window.open('','AddNew','status=no,scrollbars=1,width=400,height=175,left=270,top=220');mywin.location.href='" +
+            string popupScript = "<Script language=javascript>mywin=window.open('','AddNew','status=no,scrollbars=1,width=400,height=175,left=270,top=220');mywin.location.href='" +
             loc + "';mywin.focus();</script>";
-            Response.Write(s1);
+            Response.Write(popupScript);
         }
     }
 

@@ -139,10 +139,10 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
         rdr1.Close();
 
 
-        string[] str1 = headertext.Split(',');
+        string[] headerNames = headertext.Split(',');
 
-        string[] str2 = closinghead.Split(',');
-        string[] str3 = r.Split(',');
+        string[] closingHeaders = closinghead.Split(',');
+        string[] columnLetters = r.Split(',');
         bool completed = false;
 
         try
@@ -168,7 +168,7 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
             int RowID = 1;
 
             int columncunt = 0;
-            for (int i = 0; i < str1.Length; i++)
+            for (int i = 0; i < headerNames.Length; i++)
             {
                 column = ((char)colId) + RowID.ToString();
                 xlRange = (Excel.Range)oSheet.get_Range(column, column);
@@ -176,19 +176,19 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
                 xlRange.EntireColumn.AutoFit();
                 xlRange.Font.Name = "Calibri";
                 xlRange.Font.Size = "9";             
-                xlRange.Value2 = str1[i].ToString();
+                xlRange.Value2 = headerNames[i].ToString();
                 colId = colId + 1;
             }
 
-            for (int i = 0; i < str2.Length; i++)
+            for (int i = 0; i < closingHeaders.Length; i++)
             {
-                column = str3[columncunt] + RowID.ToString();
+                column = columnLetters[columncunt] + RowID.ToString();
                 xlRange = (Excel.Range)oSheet.get_Range(column, column);
                 xlRange.Font.Bold = true;
                 xlRange.EntireColumn.AutoFit();
                 xlRange.Font.Name = "Calibri";
                 xlRange.Font.Size = "9";
-                xlRange.Value2 = str2[i].ToString();
+                xlRange.Value2 = closingHeaders[i].ToString();
                 columncunt = columncunt + 1;
             }
 
@@ -371,8 +371,8 @@ public partial class ESpiritImportExcel : System.Web.UI.Page, IRequiresSessionSt
             int i1 = 0;
             while (rdr.Read())
             {              
-                column = str3[i1].ToString() + RowID.ToString();
-                xlRange = (Excel.Range)oSheet.get_Range(column, str3[i1].ToString() + RowCunt);
+                column = columnLetters[i1].ToString() + RowID.ToString();
+                xlRange = (Excel.Range)oSheet.get_Range(column, columnLetters[i1].ToString() + RowCunt);
                 xlRange.Font.Name = "Calibri";
                 xlRange.Font.Size = "8";
                 xlRange.EntireColumn.AutoFit();

@@ -278,10 +278,10 @@ public class ItemSubGroup : System.Web.UI.Page
         {
             // The row's CommandArgument goes into the query string and inline script without
             // encoding, so a quote in it breaks the script.
-            string s1 ="AddNew.aspx?Group=ItemSubGroup&ID="+e.CommandArgument;
+            string addNewUrl ="AddNew.aspx?Group=ItemSubGroup&ID="+e.CommandArgument;
             string strscript = "<Script language=javascript>"+ "" +
                 "mywin=window.open('','AddNew','status=no,scrollbars=1,width=400,height=220,left=270,top=220');"+ "" +
-                "mywin.location.href='"+s1+"';"+ "" +
+                "mywin.location.href='"+addNewUrl+"';"+ "" +
                 "mywin.focus();</script>";
             // Response.Write puts this script before the page markup. It runs as soon as the
             // browser reads it.

@@ -162,9 +162,9 @@ public partial class OrderPlaced : System.Web.UI.Page
     protected void dgOrder_ItemCommand(object source, DataGridCommandEventArgs e)
     {
         string id = (string)e.CommandArgument;
-        String s3 = "EditOrderPlaced.aspx?ORDERID=" + id;
+        String editOrderUrl = "EditOrderPlaced.aspx?ORDERID=" + id;
 
-        String strWindowScript = "<Script language=javascript>mywin=window.open('','_blank','status=no,scrollbars=1,width=800,height=400,left=270,top=220');mywin.location.href='" + s3 + "';mywin.focus();</script>";
+        String strWindowScript = "<Script language=javascript>mywin=window.open('','_blank','status=no,scrollbars=1,width=800,height=400,left=270,top=220');mywin.location.href='" + editOrderUrl + "';mywin.focus();</script>";
 
         Response.Write(strWindowScript);
     }

@@ -37,7 +37,7 @@ public partial class TSMProductivity : System.Web.UI.Page
     int Sum;
     int year;
     int days;
-    bool temp;
+    bool recordFound;
     #endregion
 
     protected void Page_Load(object sender, EventArgs e)
@@ -318,7 +318,7 @@ public partial class TSMProductivity : System.Web.UI.Page
             cm.Parameters.AddWithValue("@month", strCurrent.ToString());
             cm.Parameters.AddWithValue("@year", strCurrent.ToString());
             dr = cm.ExecuteReader();
-            temp = false;
+            recordFound = false;
             if (dr.HasRows)
             {
                 while (dr.Read())
@@ -336,12 +336,12 @@ public partial class TSMProductivity : System.Web.UI.Page
                     txtDaysSick.Text = dr["SICKDAYS"].ToString();
                     txtDaysTrainingDev.Text = dr["TRAININGDEVELOPMENTDAYS"].ToString();
 
-                    temp = true;
+                    recordFound = true;
                 }
             }
 
 
-            if (temp == false)
+            if (recordFound == false)
             {
                 btnUpdate.Enabled = false;
             }
@@ -446,7 +446,7 @@ public partial class TSMProductivity : System.Web.UI.Page
                 cm.Parameters.AddWithValue("@month", strCurrent.ToString());
                 cm.Parameters.AddWithValue("@year", stryear.ToString());
                 dr = cm.ExecuteReader();
-                temp = false;
+                recordFound = false;
 
                 if (dr.HasRows)
                 {
@@ -463,11 +463,11 @@ public partial class TSMProductivity : System.Web.UI.Page
                         txtDaysSick.Text = dr["SICKDAYS"].ToString();
                         txtDaysTrainingDev.Text = dr["TRAININGDEVELOPMENTDAYS"].ToString();
 
-                        temp = true;
+                        recordFound = true;
                     }
                 }
 
-                if (temp == false)
+                if (recordFound == false)
                 {
                     btnUpdate.Enabled = false;
                 }
@@ -522,7 +522,7 @@ public partial class TSMProductivity : System.Web.UI.Page
                 cm.Parameters.AddWithValue("@month", strCurrent.ToString());
                 cm.Parameters.AddWithValue("@year", stryear.ToString());
                 dr = cm.ExecuteReader();
-                temp = false;
+                recordFound = false;
 
                 if (dr.HasRows)
                 {
@@ -539,11 +539,11 @@ public partial class TSMProductivity : System.Web.UI.Page
                         txtDaysSick.Text = dr["SICKDAYS"].ToString();
                         txtDaysTrainingDev.Text = dr["TRAININGDEVELOPMENTDAYS"].ToString();
 
-                        temp = true;
+                        recordFound = true;
                     }
                 }
 
-                if (temp == false)
+                if (recordFound == false)
                 {
                     btnUpdate.Enabled = false;
                 }

@@ -30,7 +30,7 @@ using Microsoft.Win32;
         OdbcConnection conn;
         string connectionString;
         string UserId;
-        DateTime t, t1;
+        DateTime t, today;
         int FirstMonth;
 
         private static string EscapeSql(string value)
@@ -87,13 +87,13 @@ using Microsoft.Win32;
 
 
 
-                t1 = System.DateTime.Today;
-                int dayOfWeek = (int)t1.DayOfWeek;
-                DayOfWeek fd = t1.DayOfWeek;
+                today = System.DateTime.Today;
+                int dayOfWeek = (int)today.DayOfWeek;
+                DayOfWeek fd = today.DayOfWeek;
                 // DayOfWeek counts from Sunday as 0, so this steps back to the Sunday of the
                 // current week. For Wednesday the 17th (3), that is Sunday the 14th. On a Sunday
                 // it subtracts nothing and stays on today.
-                DateTime sevenDaysAgo = t1.Subtract(new TimeSpan(dayOfWeek, 0, 0, 0));
+                DateTime sevenDaysAgo = today.Subtract(new TimeSpan(dayOfWeek, 0, 0, 0));
                 // One week before that Sunday. In the example this gives Sunday the 7th.
                 DateTime prevWeekStart = sevenDaysAgo.Subtract(new TimeSpan(7, 0, 0, 0));
                 // Adding six days makes the range a full Sunday-to-Saturday week. In the example
@@ -181,10 +181,10 @@ using Microsoft.Win32;
             {
                 genObj. SaveAsExcel (StrOpen);
             }
-            String str2 = "<script language=JavaScript>window.open('" + strFileName + "','WeeklyReport','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+            String popupScript = "<script language=JavaScript>window.open('" + strFileName + "','WeeklyReport','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
             // The fixed key makes sure only one popup script is registered per response.
             if (!ClientScript.IsStartupScriptRegistered("clientScript"))
-                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", str2);
+                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
 
         }
         
@@ -209,10 +209,10 @@ using Microsoft.Win32;
             txtAreaName.Text = "";
            
 
-            t1 = System.DateTime.Today;
-            int dayOfWeek = (int)t1.DayOfWeek;
-            DayOfWeek fd = t1.DayOfWeek;
-            DateTime sevenDaysAgo = t1.Subtract(new TimeSpan(dayOfWeek, 0, 0, 0));
+            today = System.DateTime.Today;
+            int dayOfWeek = (int)today.DayOfWeek;
+            DayOfWeek fd = today.DayOfWeek;
+            DateTime sevenDaysAgo = today.Subtract(new TimeSpan(dayOfWeek, 0, 0, 0));
             DateTime prevWeekStart = sevenDaysAgo.Subtract(new TimeSpan(7, 0, 0, 0));
             DateTime prevWeekEnd = prevWeekStart.Add(new TimeSpan(6, 0, 0, 0));
 

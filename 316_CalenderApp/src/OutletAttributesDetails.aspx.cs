@@ -84,13 +84,13 @@ public partial class OutletAttributesDetails : System.Web.UI.Page
             odbcCommand.CommandText = "SELECT ID, Description FROM OutletAttributeMaster ";
             odbcCommand.CommandTimeout = 30;
             OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader();
-            long temp = 0;
+            long remainder = 0;
 
             while (odbcDataReader.Read())
             {
-                Math.DivRem(counter, 2, out temp);
+                Math.DivRem(counter, 2, out remainder);
 
-                if (temp == 0)
+                if (remainder == 0)
                 {
                     HTRow = new HtmlTableRow();
                 }

@@ -648,7 +648,7 @@ public class SRSSReport : System.Web.UI.Page, IRequiresSessionState
                                     val = oDS.Tables[x].Rows[j][salesSubTotalIndex].ToString();
                             }
 
-                            string val1 = oDS.Tables[x].Rows[j][1].ToString();
+                            string secondCellText = oDS.Tables[x].Rows[j][1].ToString();
                             if (isSrno)
                             {
 
@@ -658,7 +658,7 @@ public class SRSSReport : System.Web.UI.Page, IRequiresSessionState
                                     // "GRANDTOTAL", or when the SalesSubTotal column says "TOTAL"
                                     // (SALES SUMMARY reports only). Every table must have at least
                                     // two columns for index 1 to exist.
-                                    if (val == "TOTAL" || val1 == "TOTAL" || val1 == "GRANDTOTAL")
+                                    if (val == "TOTAL" || secondCellText == "TOTAL" || secondCellText == "GRANDTOTAL")
                                     {
                                         if (isNumeric)
                                         {

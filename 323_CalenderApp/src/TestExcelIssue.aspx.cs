@@ -51,14 +51,14 @@ public partial class TestExcelIssue : System.Web.UI.Page
             try
             {
                 string sFilename="";
-                string str1 = "";
+                string filePath = "";
                 for (int i = 0; i < CheckBoxList1.Items.Count; i++)
                 {
                     if (CheckBoxList1.Items[i].Selected)
                     {
-                        str1 = CheckBoxList1.Items[i].Text;
-                        SaveAsExcel(str1);
-                        sFilename = Path.GetFileName(str1);
+                        filePath = CheckBoxList1.Items[i].Text;
+                        SaveAsExcel(filePath);
+                        sFilename = Path.GetFileName(filePath);
 
                         string str = "<script language=JavaScript>window.open('" + sFilename + "','SupplierMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
                         if (!ClientScript.IsStartupScriptRegistered("clientScript"))

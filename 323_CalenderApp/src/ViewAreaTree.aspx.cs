@@ -35,7 +35,7 @@ public partial class ViewAreaTree : System.Web.UI.Page
     OdbcDataReader rdr9;
     OdbcDataReader rdr10;
 
-    string str2;
+    string rootName;
 
     private static readonly object treeXmlLock = new object();
 
@@ -47,8 +47,8 @@ public partial class ViewAreaTree : System.Web.UI.Page
         Session["ErrorPosition"] = "Before createNewXml()";
         try
         {
-            str2 = "India";
-            string[] str = str2.Split(',');
+            rootName = "India";
+            string[] str = rootName.Split(',');
             createNewXml(str);
         }
         catch (OdbcException ex)
@@ -73,8 +73,8 @@ public partial class ViewAreaTree : System.Web.UI.Page
             xmlWritter.WriteAttributeString("id", "0");
             xmlWritter.WriteWhitespace("\n");
             xmlWritter.WriteStartElement("item");
-            xmlWritter.WriteAttributeString("text", str2);
-            xmlWritter.WriteAttributeString("id", str2);
+            xmlWritter.WriteAttributeString("text", rootName);
+            xmlWritter.WriteAttributeString("id", rootName);
             xmlWritter.WriteWhitespace("\n");
 
             for (int i = 0; i < treeNodeArray.Length; i++)
@@ -89,15 +89,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                 while (rdrTree.Read())
                 {
                     string strChildName = rdrTree["ChildName"].ToString();
-                    string str1 = rdrTree["AreaId"].ToString();
+                    string strAreaId = rdrTree["AreaId"].ToString();
                     xmlWritter.WriteStartElement("item");
-                    xmlWritter.WriteAttributeString("text", str1);
+                    xmlWritter.WriteAttributeString("text", strAreaId);
                     xmlWritter.WriteAttributeString("id", strChildName);
-                    xmlWritter.WriteAttributeString("parent", str2);
+                    xmlWritter.WriteAttributeString("parent", rootName);
                     xmlWritter.WriteWhitespace("\n");
 
                     Session["ErrorPosition"] = "Before SELECT Query:strQuery1";
-                    string strQuery1 = "SELECT * FROM vw_AreaTreeView where ParentId = "+int.Parse(str1);
+                    string strQuery1 = "SELECT * FROM vw_AreaTreeView where ParentId = "+int.Parse(strAreaId);
                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                     conn.Open();
                     cmd = new OdbcCommand(strQuery1, conn);
@@ -105,16 +105,16 @@ public partial class ViewAreaTree : System.Web.UI.Page
                     while (rdr1.Read())
                     {
                         string strChildName1 = rdr1["ChildName"].ToString();
-                        string str2 = rdr1["AreaId"].ToString();
+                        string strAreaId1 = rdr1["AreaId"].ToString();
                         xmlWritter.WriteWhitespace("\t");
                         xmlWritter.WriteStartElement("item");
-                        xmlWritter.WriteAttributeString("text", str2);
+                        xmlWritter.WriteAttributeString("text", strAreaId1);
                         xmlWritter.WriteAttributeString("id", strChildName1);
                         xmlWritter.WriteAttributeString("parent", strChildName);
                         xmlWritter.WriteWhitespace("\n");
 
                         Session["ErrorPosition"] = "Before SELECT Query :strQuery2";
-                        string strQuery2 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str2);
+                        string strQuery2 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId1);
                         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                         conn.Open();
                         cmd = new OdbcCommand(strQuery2, conn);
@@ -122,15 +122,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                         while (rdr2.Read())
                         {
                             string strChildName2 = rdr2["ChildName"].ToString();
-                            string str3 = rdr2["AreaId"].ToString();
+                            string strAreaId2 = rdr2["AreaId"].ToString();
                             xmlWritter.WriteWhitespace("\t");
                             xmlWritter.WriteStartElement("item");
-                            xmlWritter.WriteAttributeString("text", str3);
+                            xmlWritter.WriteAttributeString("text", strAreaId2);
                             xmlWritter.WriteAttributeString("id", strChildName2);
                             xmlWritter.WriteAttributeString("parent", strChildName1);
 
                             Session["ErrorPosition"] = "Before SELECT Query :strQuery3";
-                            string strQuery3 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str3);
+                            string strQuery3 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId2);
                             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                             conn.Open();
                             cmd = new OdbcCommand(strQuery3, conn);
@@ -138,15 +138,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                             while (rdr3.Read())
                             {
                                 string strChildName3 = rdr3["ChildName"].ToString();
-                                string str4 = rdr3["AreaId"].ToString();
+                                string strAreaId3 = rdr3["AreaId"].ToString();
                                 xmlWritter.WriteWhitespace("\t");
                                 xmlWritter.WriteStartElement("item");
-                                xmlWritter.WriteAttributeString("text", str4);
+                                xmlWritter.WriteAttributeString("text", strAreaId3);
                                 xmlWritter.WriteAttributeString("id", strChildName3);
                                 xmlWritter.WriteAttributeString("parent", strChildName2);
 
                                 Session["ErrorPosition"] = "Before SELECT Query :strQuery4";
-                                string strQuery4 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str4);
+                                string strQuery4 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId3);
                                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                 conn.Open();
                                 cmd = new OdbcCommand(strQuery4, conn);
@@ -154,15 +154,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                 while (rdr4.Read())
                                 {
                                     string strChildName4 = rdr4["ChildName"].ToString();
-                                    string str5 = rdr4["AreaId"].ToString();
+                                    string strAreaId4 = rdr4["AreaId"].ToString();
                                     xmlWritter.WriteWhitespace("\t");
                                     xmlWritter.WriteStartElement("item");
-                                    xmlWritter.WriteAttributeString("text", str5);
+                                    xmlWritter.WriteAttributeString("text", strAreaId4);
                                     xmlWritter.WriteAttributeString("id", strChildName4);
                                     xmlWritter.WriteAttributeString("parent", strChildName3);
 
                                     Session["ErrorPosition"] = "Before SELECT Query :strQuery5";
-                                    string strQuery5 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str5);
+                                    string strQuery5 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId4);
                                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                     conn.Open();
                                     cmd = new OdbcCommand(strQuery5, conn);
@@ -170,15 +170,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                     while (rdr5.Read())
                                     {
                                         string strChildName5 = rdr5["ChildName"].ToString();
-                                        string str6 = rdr5["AreaId"].ToString();
+                                        string strAreaId5 = rdr5["AreaId"].ToString();
                                         xmlWritter.WriteWhitespace("\t");
                                         xmlWritter.WriteStartElement("item");
-                                        xmlWritter.WriteAttributeString("text", str6);
+                                        xmlWritter.WriteAttributeString("text", strAreaId5);
                                         xmlWritter.WriteAttributeString("id", strChildName5);
                                         xmlWritter.WriteAttributeString("parent", strChildName4);
 
                                         Session["ErrorPosition"] = "Before SELECT Query :strQuery6";
-                                        string strQuery6 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str6);
+                                        string strQuery6 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId5);
                                         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                         conn.Open();
                                         cmd = new OdbcCommand(strQuery6, conn);
@@ -186,15 +186,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                         while (rdr6.Read())
                                         {
                                             string strChildName6 = rdr6["ChildName"].ToString();
-                                            string str7 = rdr6["AreaId"].ToString();
+                                            string strAreaId6 = rdr6["AreaId"].ToString();
                                             xmlWritter.WriteWhitespace("\t");
                                             xmlWritter.WriteStartElement("item");
-                                            xmlWritter.WriteAttributeString("text", str7);
+                                            xmlWritter.WriteAttributeString("text", strAreaId6);
                                             xmlWritter.WriteAttributeString("id", strChildName6);
                                             xmlWritter.WriteAttributeString("parent", strChildName5);
 
                                             Session["ErrorPosition"] = "Before SELECT Query :strQuery7";
-                                            string strQuery7 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str7);
+                                            string strQuery7 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId6);
                                             conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                             conn.Open();
                                             cmd = new OdbcCommand(strQuery7, conn);
@@ -202,15 +202,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                             while (rdr7.Read())
                                             {
                                                 string strChildName7 = rdr7["ChildName"].ToString();
-                                                string str8 = rdr7["AreaId"].ToString();
+                                                string strAreaId7 = rdr7["AreaId"].ToString();
                                                 xmlWritter.WriteWhitespace("\t");
                                                 xmlWritter.WriteStartElement("item");
-                                                xmlWritter.WriteAttributeString("text", str8);
+                                                xmlWritter.WriteAttributeString("text", strAreaId7);
                                                 xmlWritter.WriteAttributeString("id", strChildName7);
                                                 xmlWritter.WriteAttributeString("parent", strChildName6);
 
                                                 Session["ErrorPosition"] = "Before SELECT Query :strQuery8";
-                                                string strQuery8 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str8);
+                                                string strQuery8 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId7);
                                                 conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                                 conn.Open();
                                                 cmd = new OdbcCommand(strQuery8, conn);
@@ -218,15 +218,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                                 while (rdr8.Read())
                                                 {
                                                     string strChildName8 = rdr8["ChildName"].ToString();
-                                                    string str9 = rdr8["AreaId"].ToString();
+                                                    string strAreaId8 = rdr8["AreaId"].ToString();
                                                     xmlWritter.WriteWhitespace("\t");
                                                     xmlWritter.WriteStartElement("item");
-                                                    xmlWritter.WriteAttributeString("text", str9);
+                                                    xmlWritter.WriteAttributeString("text", strAreaId8);
                                                     xmlWritter.WriteAttributeString("id", strChildName8);
                                                     xmlWritter.WriteAttributeString("parent", strChildName7);
 
                                                     Session["ErrorPosition"] = "Before SELECT Query :strQuery9";
-                                                    string strQuery9 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str9);
+                                                    string strQuery9 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId8);
                                                     conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                                     conn.Open();
                                                     cmd = new OdbcCommand(strQuery9, conn);
@@ -234,15 +234,15 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                                     while (rdr9.Read())
                                                     {
                                                         string strChildName9 = rdr9["ChildName"].ToString();
-                                                        string str10 = rdr9["AreaId"].ToString();
+                                                        string strAreaId9 = rdr9["AreaId"].ToString();
                                                         xmlWritter.WriteWhitespace("\t");
                                                         xmlWritter.WriteStartElement("item");
-                                                        xmlWritter.WriteAttributeString("text", str10);
+                                                        xmlWritter.WriteAttributeString("text", strAreaId9);
                                                         xmlWritter.WriteAttributeString("id", strChildName9);
                                                         xmlWritter.WriteAttributeString("parent", strChildName8);
 
                                                         Session["ErrorPosition"] = "Before SELECT Query :strQuery10";
-                                                        string strQuery10 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(str10);
+                                                        string strQuery10 = "SELECT * FROM vw_AreaTreeView where ParentId = " + int.Parse(strAreaId9);
                                                         conn = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
                                                         conn.Open();
                                                         cmd = new OdbcCommand(strQuery10, conn);
@@ -250,10 +250,10 @@ public partial class ViewAreaTree : System.Web.UI.Page
                                                         while (rdr10.Read())
                                                         {
                                                             string strChildName10 = rdr10["ChildName"].ToString();
-                                                            string str11 = rdr10["AreaId"].ToString();
+                                                            string strAreaId10 = rdr10["AreaId"].ToString();
                                                             xmlWritter.WriteWhitespace("\t\t");
                                                             xmlWritter.WriteStartElement("item");
-                                                            xmlWritter.WriteAttributeString("text", str11);
+                                                            xmlWritter.WriteAttributeString("text", strAreaId10);
                                                             xmlWritter.WriteAttributeString("id", strChildName10);
                                                             xmlWritter.WriteAttributeString("parent", strChildName9);
 

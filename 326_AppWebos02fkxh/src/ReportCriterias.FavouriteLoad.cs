@@ -591,17 +591,17 @@ public partial class ReportCriterias : System.Web.UI.Page
                     itemId = cmpXclause.Substring(cmpXclause.IndexOf("\"00") + 1, 15);
                     OdbcCommand tempCmd = new OdbcCommand("select Item from PItem where Itemid=?", con);
                     tempCmd.Parameters.AddWithValue("@id", itemId);
-                    String temp = tempCmd.ExecuteScalar().ToString();
+                    String itemName = tempCmd.ExecuteScalar().ToString();
 
                     cmpXclause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                     whereClause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                     DataRow dr = dtGrpList.NewRow();
                     dr["GroupID"] = "ITEM";
-                    dr["Name"] = "ITEM: " + temp;
+                    dr["Name"] = "ITEM: " + itemName;
                     dr["id"] = itemId;
                     dtGrpList.Rows.Add(dr);
                     dtGrpList.AcceptChanges();
-                    lstCriteria.Items.Add("ITEM: " + temp);
+                    lstCriteria.Items.Add("ITEM: " + itemName);
                 }
             }
             else if (strWhereClauseArray[i].ToUpper().Contains("PCUSTOMER"))

@@ -569,12 +569,12 @@ public partial class SalesAdditionalDetails : System.Web.UI.Page
     private void DeleteData(string strDistId, string VoucherNumber, string HospitalId, string SurgeonId, string SalesRepId)
     {
         String strSqlConnString = System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"];
-        string str1 = "DELETE dbo.SALESADDITIONALDETAILS where DistributorId = @DistId";
-        str1 = str1 + " and VoucherNumber = @VoucherNumber ";
+        string deleteQuery = "DELETE dbo.SALESADDITIONALDETAILS where DistributorId = @DistId";
+        deleteQuery = deleteQuery + " and VoucherNumber = @VoucherNumber ";
         using (SqlConnection cnn = new SqlConnection(strSqlConnString))
         {
             cnn.Open();
-            using (SqlCommand cmd = new SqlCommand(str1, cnn))
+            using (SqlCommand cmd = new SqlCommand(deleteQuery, cnn))
             {
                 cmd.Parameters.AddWithValue("@DistId", strDistId ?? string.Empty);
                 cmd.Parameters.AddWithValue("@VoucherNumber", VoucherNumber ?? string.Empty);
@@ -611,12 +611,12 @@ public partial class SalesAdditionalDetails : System.Web.UI.Page
     private void DeleteBatchDetailsData(String strDistId, String VoucherNumber)
     {
         String strSqlConnString = System.Configuration.ConfigurationSettings.AppSettings["SqlConnectionString"];
-        string str1 = "DELETE dbo.SALESADDITIONALBATCHDETAILS where DistributorId = @DistId and VoucherNumber=@VoucherNumber";
-        str1 = str1 + " and VoucherNumber = @VoucherNumber ";
+        string deleteQuery = "DELETE dbo.SALESADDITIONALBATCHDETAILS where DistributorId = @DistId and VoucherNumber=@VoucherNumber";
+        deleteQuery = deleteQuery + " and VoucherNumber = @VoucherNumber ";
         using (SqlConnection SqlCon = new SqlConnection(strSqlConnString))
         {
             SqlCon.Open();
-            using (SqlCommand cmd = new SqlCommand(str1, SqlCon))
+            using (SqlCommand cmd = new SqlCommand(deleteQuery, SqlCon))
             {
                 cmd.Parameters.AddWithValue("@DistId", strDistId ?? string.Empty);
                 cmd.Parameters.AddWithValue("@VoucherNumber", VoucherNumber ?? string.Empty);
@@ -675,7 +675,7 @@ public partial class SalesAdditionalDetails : System.Web.UI.Page
                 System.IO.Directory.CreateDirectory(Server.MapPath("SalesAdditionalDetailsSheet\\"));
             }
 
-            string str1 = Server.MapPath("SalesAdditionalDetailsSheet\\" + strFileName);
+            string filePath = Server.MapPath("SalesAdditionalDetailsSheet\\" + strFileName);
 
             md5Hash = getMd5Hash("SalesAdditionalDetils_" + strUserId);
             try
@@ -1095,7 +1095,7 @@ public partial class SalesAdditionalDetails : System.Web.UI.Page
             }
             finally
             {
-                workBook.Close(true, str1, Type.Missing);
+                workBook.Close(true, filePath, Type.Missing);
                 ExcelApp.Workbooks.Close();
                 ExcelApp.Quit();
             }
@@ -1620,13 +1620,13 @@ public partial class SalesAdditionalDetails : System.Web.UI.Page
     private void SaveFile()
     {
         string strFileName = (string)ViewState["FileName"];
-        string str2 = Server.MapPath("SalesAdditionalDetailsSheet\\" + strFileName);
+        string filePath = Server.MapPath("SalesAdditionalDetailsSheet\\" + strFileName);
         System.Web.HttpResponse response = System.Web.HttpContext.Current.Response;
         response.ClearContent();
         response.Clear();
         response.ContentType = "application/xls";
         response.AddHeader("Content-Disposition", "attachment; filename=" + strFileName + ";");
-        response.TransmitFile(str2);
+        response.TransmitFile(filePath);
         response.Flush();
         Response.End();
     }

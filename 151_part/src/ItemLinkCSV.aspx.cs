@@ -48,7 +48,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
         string strMessage = "";
         string strFilename = String.Empty;
         string strFileAddress = String.Empty;
-        string str1 = string.Empty;
+        string popupScript = string.Empty;
 
         try
         {
@@ -74,10 +74,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                     genObj.SaveAsExcel(strFileAddress);
                 }
 
-                str1 = "<script language=JavaScript>window.open('" + strFilename + "','ItemLinkCSVInvalidEntries','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+                popupScript = "<script language=JavaScript>window.open('" + strFilename + "','ItemLinkCSVInvalidEntries','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
                 if (!ClientScript.IsStartupScriptRegistered("clientScript"))
                 {
-                    ClientScript.RegisterStartupScript(this.GetType(), "clientScript", str1);
+                    ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
                 }
             }
         }
@@ -163,7 +163,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
         string strFileAddress = string.Empty;
         string TempData = string.Empty;
 
-        string str1 = string.Empty;
+        string popupScript = string.Empty;
 
         lblCreateInsertMessage.Text = "";
         errCreateInsertLbl.Text = "";
@@ -183,10 +183,10 @@ public partial class ItemLinkCSV : System.Web.UI.Page
             }
             sw.Close();
 
-            str1 = "<script language=JavaScript>window.open('" + strFileName + "','ImportItemLinkCSVTemplate','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+            popupScript = "<script language=JavaScript>window.open('" + strFileName + "','ImportItemLinkCSVTemplate','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
             if (!ClientScript.IsStartupScriptRegistered("clientScript"))
             {
-                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", str1);
+                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
             }
 
             lblCreateInsertMessage.Text = "Item Link template downloded succesfully.";
@@ -329,11 +329,11 @@ public partial class ItemLinkCSV : System.Web.UI.Page
                     string strFileNameMap = Server.MapPath(status);
 
                     WriteToCsv(status, dtTemp);
-                    string str1 = "<script language=JavaScript>window.open('" + status + "','ItemLinkCSVTemplate','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+                    string popupScript = "<script language=JavaScript>window.open('" + status + "','ItemLinkCSVTemplate','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
 
                     if (!ClientScript.IsStartupScriptRegistered("clientScript"))
                     {
-                        ClientScript.RegisterStartupScript(this.GetType(), "clientScript", str1);
+                        ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
                     }
 
                     lblImportCSVMessage.Text = "Check downloaded file for status.";

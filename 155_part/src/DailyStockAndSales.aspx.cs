@@ -23,7 +23,7 @@ public partial class DailyStockAndSales : System.Web.UI.Page
     string execStmt = "";
     string execStmtCriteria = "";
     string strBrandid, strItemsizeid;
-    string str1, str2;
+    string quotedBrandIds, quotedItemSizeIds;
     DateTime dtFromDate, dtToDate;
     string RecentReportParameter = "";
     string strRecentBrand = "";
@@ -148,24 +148,24 @@ public partial class DailyStockAndSales : System.Web.UI.Page
 
                     if (strBrandid == "")
                     {
-                        str1 = "''";
+                        quotedBrandIds = "''";
                     }
                     else
                     {
-                        str1 = '"' + strBrandid + '"';
+                        quotedBrandIds = '"' + strBrandid + '"';
                     }
 
                     if (strItemsizeid == "")
                     {
-                        str2 = "''";
+                        quotedItemSizeIds = "''";
                     }
                     else
                     {
-                        str2 = '"' + strItemsizeid + '"';
+                        quotedItemSizeIds = '"' + strItemsizeid + '"';
                     }
                     lblRecentCriteria.Text = "";
-                    ViewState["str1"] = str1;
-                    ViewState["str2"] = str2;
+                    ViewState["str1"] = quotedBrandIds;
+                    ViewState["str2"] = quotedItemSizeIds;
                     execStmt = "'" + dtFromDate.ToString("yyyy-MM-dd") + "','" + dtToDate.ToString("yyyy-MM-dd") + "','" + cmbDistributor.SelectedValue + "'_" + strBrandid + "_" + strItemsizeid;
 
                     execStmtCriteria = "FROMDATE:" + dtFromDate.ToString("yyyy-MM-dd") + ", TODATE:" + dtToDate.ToString("yyyy-MM-dd") + ", DISTRIBUTOR:" + cmbDistributor.SelectedItem.ToString() + ", BRAND:" + brandNames + ", ITEMSIZE:" + itemSizeNames;
@@ -258,9 +258,9 @@ public partial class DailyStockAndSales : System.Web.UI.Page
         ControlId = "521";
         dtFromDate = DateTime.Parse(txtFromDate.Text);
         dtToDate = DateTime.Parse(txtToDate.Text);
-        str1 = (string)ViewState["str1"];
-        str2 = (string)ViewState["str2"];
-        fvClause = dtFromDate.ToString("yyyy-MM-dd") + "_" + dtToDate.ToString("yyyy-MM-dd") + "_" + cmbDistributor.SelectedValue + "_" + str1 + "_" + str2;
+        quotedBrandIds = (string)ViewState["str1"];
+        quotedItemSizeIds = (string)ViewState["str2"];
+        fvClause = dtFromDate.ToString("yyyy-MM-dd") + "_" + dtToDate.ToString("yyyy-MM-dd") + "_" + cmbDistributor.SelectedValue + "_" + quotedBrandIds + "_" + quotedItemSizeIds;
 
 
 

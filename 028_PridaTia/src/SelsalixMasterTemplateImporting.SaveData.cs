@@ -41,7 +41,7 @@ namespace PridaTia
             dsDistributorImportData = new DataSet();
 
             DataTable ds;
-            int i, j, k, n1, n2, n3;
+            int i, j, k, n1, n2, linkId;
 
             dtSelsalixAuditLogEntry = new DataTable();
             dtSelsalixAuditLogEntry.Columns.Add("MasterId");
@@ -596,15 +596,15 @@ namespace PridaTia
                                                 if (!string.Equals(strIsMDMApplicable, "TRUE", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     strvTargetId = dsImportData.Tables[i].Rows[j]["TargetId"].ToString();
-                                                    n3 = 0;
+                                                    linkId = 0;
                                                     for (n2 = 0; n2 < strArrid.Count(); n2++)
                                                     {
                                                         if (strArrid[n2].ToString() != "")
-                                                            n3 = Convert.ToInt32(strArrid[n2].ToString());
+                                                            linkId = Convert.ToInt32(strArrid[n2].ToString());
                                                         strQuery = "select  count(*) from CUSTOMERLINK where ID=? ";
                                                         command = new OdbcCommand(strQuery, conn, transaction1);
                                                         command.CommandTimeout = 0;
-                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
+                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(linkId);
                                                         int checkalreadyexists = Convert.ToInt32(command.ExecuteScalar());
                                                         if (checkalreadyexists != 0)
                                                         {
@@ -613,13 +613,13 @@ namespace PridaTia
                                                             command.CommandTimeout = 0;
                                                             command.Parameters.Add(new OdbcParameter("TargetId", OdbcType.VarChar)).Value = strvTargetId;
                                                             command.Parameters.Add(new OdbcParameter("IsLinkUpdated", OdbcType.Bit)).Value = 1;
-                                                            command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
+                                                            command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(linkId);
                                                             command.ExecuteNonQuery();
-                                                            strLogMessage = "SelsalixMasterTemplateImporting:Update CUSTOMERLINK set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(n3);
+                                                            strLogMessage = "SelsalixMasterTemplateImporting:Update CUSTOMERLINK set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(linkId);
                                                             strSaveData1 = "insert into auditlog(SessionId,UserId,LogOfChanges,TimeOfChanges) values('" + Session.SessionID + "','" + Session["UserId"] + "','" + strLogMessage + "',convert(varchar,getdate(),120))";
                                                             command.CommandText = strSaveData1;
                                                             command.CommandTimeout = 0;
-                                                            strMasterId = Convert.ToString(n3);
+                                                            strMasterId = Convert.ToString(linkId);
                                                             strAuditLogNewValue = "CustomerLink_U_[TargetId:" + strvTargetId + ";IsLinkUpdated:1]";
                                                             WriteToSelsalixAuditLog("", strMasterId, "", strAuditLogNewValue, "Update");
                                                         }
@@ -695,15 +695,15 @@ namespace PridaTia
                                             {
                                                 string[] strArrid = strTargetId.Split('|');
                                                 strvTargetId = dsImportData.Tables[i].Rows[j]["TargetId"].ToString();
-                                                n3 = 0;
+                                                linkId = 0;
                                                 for (n2 = 0; n2 < strArrid.Count(); n2++)
                                                 {
                                                     if (strArrid[n2].ToString() != "")
-                                                        n3 = Convert.ToInt32(strArrid[n2].ToString());
+                                                        linkId = Convert.ToInt32(strArrid[n2].ToString());
                                                     strQuery = "select  count(*) from SUPPLIERLINK where ID=? ";
                                                     command = new OdbcCommand(strQuery, conn, transaction1);
                                                     command.CommandTimeout = 0;
-                                                    command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
+                                                    command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(linkId);
                                                     int checkalreadyexists = Convert.ToInt32(command.ExecuteScalar());
                                                     if (checkalreadyexists != 0)
                                                     {
@@ -712,13 +712,13 @@ namespace PridaTia
                                                         command.CommandTimeout = 0;
                                                         command.Parameters.Add(new OdbcParameter("Code", OdbcType.VarChar)).Value = strvTargetId;
                                                         command.Parameters.Add(new OdbcParameter("IsLinkUpdated", OdbcType.Bit)).Value = 1;
-                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
+                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(linkId);
                                                         command.ExecuteNonQuery();
-                                                        strLogMessage = "SelsalixMasterTemplateImporting:Update SUPPLIERLINK set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(n3);
+                                                        strLogMessage = "SelsalixMasterTemplateImporting:Update SUPPLIERLINK set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(linkId);
                                                         strSaveData1 = "insert into auditlog(SessionId,UserId,LogOfChanges,TimeOfChanges) values('" + Session.SessionID + "','" + Session["UserId"] + "','" + strLogMessage + "',convert(varchar,getdate(),120))";
                                                         command.CommandText = strSaveData1;
                                                         command.CommandTimeout = 0;
-                                                        strMasterId = Convert.ToString(n3);
+                                                        strMasterId = Convert.ToString(linkId);
                                                         strAuditLogNewValue = "SupplierLink_U_[TargetId:" + strvTargetId + ";IsLinkUpdated:1]";
                                                         WriteToSelsalixAuditLog("", strMasterId, "", strAuditLogNewValue, "Update");
                                                     }
@@ -797,15 +797,15 @@ namespace PridaTia
                                             {
                                                 string[] strArrid = strTargetId.Split('|');
                                                 strvTargetId = dsImportData.Tables[i].Rows[j]["TargetId"].ToString();
-                                                n3 = 0;
+                                                linkId = 0;
                                                 for (n2 = 0; n2 < strArrid.Count(); n2++)
                                                 {
                                                     if (strArrid[n2].ToString() != "")
-                                                        n3 = Convert.ToInt32(strArrid[n2].ToString());
+                                                        linkId = Convert.ToInt32(strArrid[n2].ToString());
                                                     strQuery = "select  count(*) from CUSTOMERLINKEXCEPTION where ID=? ";
                                                     command = new OdbcCommand(strQuery, conn, transaction1);
                                                     command.CommandTimeout = 0;
-                                                    command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(n3);
+                                                    command.Parameters.Add(new OdbcParameter("ID", OdbcType.Numeric)).Value = Convert.ToString(linkId);
                                                     int checkalreadyexists = Convert.ToInt32(command.ExecuteScalar());
                                                     if (checkalreadyexists != 0)
                                                     {
@@ -814,13 +814,13 @@ namespace PridaTia
                                                         command.CommandTimeout = 0;
                                                         command.Parameters.Add(new OdbcParameter("TargetId", OdbcType.VarChar)).Value = strvTargetId;
                                                         command.Parameters.Add(new OdbcParameter("IsLinkUpdated", OdbcType.Bit)).Value = 1;
-                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = Convert.ToString(n3);
+                                                        command.Parameters.Add(new OdbcParameter("ID", OdbcType.VarChar)).Value = Convert.ToString(linkId);
                                                         command.ExecuteNonQuery();
-                                                        strLogMessage = "SelsalixMasterTemplateImporting:Update CUSTOMERLINKEXCEPTION set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(n3);
+                                                        strLogMessage = "SelsalixMasterTemplateImporting:Update CUSTOMERLINKEXCEPTION set TargetId=" + strvTargetId + ",IsLinkUpdated=1 where ID=" + Convert.ToString(linkId);
                                                         strSaveData1 = "insert into auditlog(SessionId,UserId,LogOfChanges,TimeOfChanges) values('" + Session.SessionID + "','" + Session["UserId"] + "','" + strLogMessage + "',convert(varchar,getdate(),120))";
                                                         command.CommandText = strSaveData1;
                                                         command.CommandTimeout = 0;
-                                                        strMasterId = Convert.ToString(n3);
+                                                        strMasterId = Convert.ToString(linkId);
                                                         strAuditLogNewValue = "CustomerLinkException_U_[TargetId:" + strvTargetId + ";IsLinkUpdated=1]";
                                                         WriteToSelsalixAuditLog("", strMasterId, "", strAuditLogNewValue, "Update");
                                                     }

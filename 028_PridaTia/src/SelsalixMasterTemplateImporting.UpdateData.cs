@@ -35,7 +35,7 @@ namespace PridaTia
             string linkId = string.Empty;
             DataSet dsImportData = new DataSet();
             int memberId = 0;
-            int n = 0, n1 = 0;
+            int n = 0, passCount = 0;
             int row = 0;
 
             dtIssue.Rows.Clear();
@@ -153,7 +153,7 @@ namespace PridaTia
                 if (dsImportData != null)
                 {
                     n = 1;
-                    n1 = n;
+                    passCount = n;
 
                     DataTable dtImportTables;
                     DataView dataView;
@@ -248,7 +248,7 @@ namespace PridaTia
                     try
                     {
                         // Single DB connection and transaction with batched statements
-                        n = n1;
+                        n = passCount;
                         conn.Open();
                         transaction = conn.BeginTransaction(IsolationLevel.ReadUncommitted);
                         strQuery = "SELECT BaseTable, BaseTableColumn FROM SelsalixMasterRelation WHERE templateid=?";
@@ -1078,7 +1078,7 @@ namespace PridaTia
                             }
                             else
                             {
-                                n = n1;
+                                n = passCount;
                                 // Execute Post Process
                                 try
                                 {

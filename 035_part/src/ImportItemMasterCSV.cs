@@ -180,7 +180,7 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
         dtIssue.Columns.Add("Error");
 
         csvHeading = CreateHeaderRow();
-        string[] temp = csvHeading.Split(',');
+        string[] expectedHeadings = csvHeading.Split(',');
 
         try
         {
@@ -188,9 +188,9 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
             for (int i = 0; i < dtData.Columns.Count; i++)
             {
                 // Each file column is compared by position with the expected heading, after
-                // trimming. A file with more columns than the template goes past the end of temp
+                // trimming. A file with more columns than the template goes past the end of expectedHeadings
                 // and throws. That is caught below and reported as an application error.
-                if (dtData.Columns[i].ColumnName.Trim() != temp[i].ToString().Trim())
+                if (dtData.Columns[i].ColumnName.Trim() != expectedHeadings[i].ToString().Trim())
                 {
                     isValidFile = false;
                     dtIssue.Rows.Add("Insert", "Header", dtData.Columns[i].ColumnName, "Header Mismatch");
@@ -354,14 +354,14 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
     {
         string strSql = "";
         string strScalar = "";
-        bool temp = true;
+        bool isValid = true;
         double dbValue = 0;
 
         // Whitespace-only counts as blank.
         if (isCompulsory && value.Trim().Equals(""))
         {
             dtIssue.Rows.Add(strAction, rowNo, SubGroup, "Blank Value");
-            temp = false;
+            isValid = false;
         }
 
         // Blank numeric values pass when not compulsory. Parsing uses the server culture's double
@@ -373,7 +373,7 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
                 if (!System.Double.TryParse(value, out dbValue))
                 {
                     dtIssue.Rows.Add(strAction, rowNo, SubGroup, "Not Numeric Value.");
-                    temp = false;
+                    isValid = false;
                 }
             }
         }
@@ -387,7 +387,7 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
                 if ((!value.Equals("0")) && (!value.Equals("1")))
                 {
                     dtIssue.Rows.Add(strAction, rowNo, SubGroup, "Incorrect Value(value should be 0 or 1)");
-                    temp = false;
+                    isValid = false;
                 }
             }
         }
@@ -431,13 +431,13 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
                     if (strScalar == "")
                     {
                         dtIssue.Rows.Add(strAction, rowNo, columnName, SubGroup + " with Id " + value.PadLeft(15, '0') + " is not present in " + tableName);
-                        temp = false;
+                        isValid = false;
                     }
                 }
             }
         }
 
-        return temp;
+        return isValid;
     }
 
     /// <summary>
@@ -449,33 +449,33 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
         System.Data.DataTable csvData = new System.Data.DataTable();
         try
         {
-            string[] temp;
+            string[] cells;
 
             string[] lines = System.IO.File.ReadAllLines(csv_file_path);
-            temp = lines[0].Split(',');
+            cells = lines[0].Split(',');
 
-            int Fieldcount = temp.GetLength(0);
+            int Fieldcount = cells.GetLength(0);
 
             for (int i = 0; i < Fieldcount; i++)
             {
-                csvData.Columns.Add(temp[i].ToString(), typeof(string));
+                csvData.Columns.Add(cells[i].ToString(), typeof(string));
             }
 
             System.Data.DataRow csvRow;
 
             for (int i = 1; i < lines.GetLength(0); i++)
             {
-                temp = lines[i].Split(',');
+                cells = lines[i].Split(',');
                 csvRow = csvData.NewRow();
                 for (int j = 0; j < Fieldcount; j++)
                 {
-                    if (temp[j].ToString() != "" && (j >= 10 && j <= 18))
+                    if (cells[j].ToString() != "" && (j >= 10 && j <= 18))
                     {
-                        csvRow[j] = temp[j].PadLeft(15, '0');
+                        csvRow[j] = cells[j].PadLeft(15, '0');
                     }
                     else
                     {
-                        csvRow[j] = temp[j];
+                        csvRow[j] = cells[j];
                     }
                 }
                 csvData.Rows.Add(csvRow);
@@ -1006,42 +1006,42 @@ public class ImportItemMasterCSV : System.Web.UI.Page, System.Web.SessionState.I
         System.Data.DataTable csvData = new System.Data.DataTable();
         try
         {
-            string[] temp;
+            string[] cells;
             string[] templete;
 
             string[] lines = System.IO.File.ReadAllLines(csv_file_path);
-            temp = lines[0].Split(',');
+            cells = lines[0].Split(',');
             templete = lines[0].Split(',');
 
-            int Fieldcount = temp.GetLength(0);
+            int Fieldcount = cells.GetLength(0);
 
             for (int i = 0; i < Fieldcount; i++)
             {
-                csvData.Columns.Add(temp[i].ToLower(), typeof(string));
+                csvData.Columns.Add(cells[i].ToLower(), typeof(string));
             }
 
             System.Data.DataRow csvRow;
 
             for (int i = 1; i < lines.GetLength(0); i++)
             {
-                temp = lines[i].Split(',');
+                cells = lines[i].Split(',');
                 csvRow = csvData.NewRow();
                 for (int j = 0; j < Fieldcount; j++)
                 {
                     if (j != 1)
                     {
-                        if (temp[j].ToString() != "" && temp[j].ToString().ToUpper() != "ALL" && templete[j].ToString().ToUpper() != "DISPLAYORDER")
+                        if (cells[j].ToString() != "" && cells[j].ToString().ToUpper() != "ALL" && templete[j].ToString().ToUpper() != "DISPLAYORDER")
                         {
-                            csvRow[j] = temp[j].PadLeft(15, '0');
+                            csvRow[j] = cells[j].PadLeft(15, '0');
                         }
                         else
                         {
-                            csvRow[j] = temp[j];
+                            csvRow[j] = cells[j];
                         }
                     }
                     else
                     {
-                        csvRow[j] = temp[j];
+                        csvRow[j] = cells[j];
                     }
                 }
                 csvData.Rows.Add(csvRow);

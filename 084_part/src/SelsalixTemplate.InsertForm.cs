@@ -115,13 +115,13 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                 // "{[T.Id],[T.Name],[where x=1],[1]}" this gives
                                                 // "[T.Id", "T.Name", "where x=1", "1]", and the next
                                                 // two lines remove the leftover outer brackets.
-                                                string[] s1 = strDataSource.Split(new string[] { "],[" }, StringSplitOptions.None);
-                                                if (s1.Length > 0)
+                                                string[] segments = strDataSource.Split(new string[] { "],[" }, StringSplitOptions.None);
+                                                if (segments.Length > 0)
                                                 {
-                                                    s1[0] = s1[0].ToString().Replace("[", "");
-                                                    s1[s1.Length - 1] = s1[s1.Length - 1].ToString().Replace("]", "");
+                                                    segments[0] = segments[0].ToString().Replace("[", "");
+                                                    segments[segments.Length - 1] = segments[segments.Length - 1].ToString().Replace("]", "");
 
-                                                    if ((s1[0].ToString().Trim() != "") && (s1[0].ToString().Trim() != null))
+                                                    if ((segments[0].ToString().Trim() != "") && (segments[0].ToString().Trim() != null))
                                                     {
                                                         // Segment 0 is a qualified column "Table.Column";
                                                         // the table name is taken as the text before the
@@ -131,20 +131,20 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                         // after the table name. Segments 1 and 2 must exist
                                                         // or this line throws; the catch below then logs it
                                                         // and lblDiv is left unchanged.
-                                                        strQuery = "select " + s1[0].ToString() + " as ID," + s1[1].ToString() + " as NAME from " + s1[0].ToString().Substring(0, s1[0].ToString().IndexOf('.')) + " " + s1[2].ToString() + " Order by " + s1[1].ToString();
+                                                        strQuery = "select " + segments[0].ToString() + " as ID," + segments[1].ToString() + " as NAME from " + segments[0].ToString().Substring(0, segments[0].ToString().IndexOf('.')) + " " + segments[2].ToString() + " Order by " + segments[1].ToString();
                                                         dsCombo = genClass.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "", strQuery);
 
                                                     }
-                                                    else if ((s1[5].ToString().Trim() != "") && (s1[5].ToString().Trim() != null))
+                                                    else if ((segments[5].ToString().Trim() != "") && (segments[5].ToString().Trim() != null))
                                                     {
-                                                        string[] value = s1[5].ToString().Trim().Split(':');
-                                                        string[] value2 = s1[5].ToString().Trim().Split('|');
+                                                        string[] value = segments[5].ToString().Trim().Split(':');
+                                                        string[] value2 = segments[5].ToString().Trim().Split('|');
 
                                                         // value.Length is always at least 1 after Split, so
                                                         // the Contains(":") test is what decides the branch.
                                                         // When a value holds both ":" and "|", the ":" split
                                                         // wins and the "|" pieces stay inside each item.
-                                                        if ((value.Length > 0) && ((s1[5].ToString().Trim().Contains(":"))))
+                                                        if ((value.Length > 0) && ((segments[5].ToString().Trim().Contains(":"))))
                                                         {
                                                             DataTable table = new DataTable();
                                                             table.Columns.Add("ID", typeof(string));
@@ -159,7 +159,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                             }
                                                             dsCombo.Tables.Add(table);
                                                         }
-                                                        else if ((value2.Length > 0) && ((s1[5].ToString().Trim().Contains("|"))))
+                                                        else if ((value2.Length > 0) && ((segments[5].ToString().Trim().Contains("|"))))
                                                         {
                                                             DataTable table = new DataTable();
                                                             table.Columns.Add("ID", typeof(string));
@@ -181,7 +181,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                     // branches above to have filled dsCombo; a freshly
                                                     // created empty DataSet has no tables and indexing
                                                     // it throws.
-                                                    switch (s1[3].ToString())
+                                                    switch (segments[3].ToString())
                                                     {
                                                         // In case 0 the Password and Address name checks
                                                         // come before the data-type checks, but in the
@@ -335,17 +335,17 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                                                 // separated list becomes a multi-select. If it has
                                                 // neither, nothing is rendered for the field, not
                                                 // even its label.
-                                                string[] s1 = strDataSource.Split(':');
+                                                string[] colonItems = strDataSource.Split(':');
                                                 string[] value = (strDataSource.Split('|'));
 
-                                                if ((s1.Length > 0) && ((strDataSource.Contains(":"))))
+                                                if ((colonItems.Length > 0) && ((strDataSource.Contains(":"))))
                                                 {
                                                     DataTable table = new DataTable();
                                                     table.Columns.Add("ID", typeof(string));
                                                     table.Columns.Add("NAME", typeof(string));
-                                                    for (int k = 0; k < s1.Length; k++)
+                                                    for (int k = 0; k < colonItems.Length; k++)
                                                     {
-                                                        table.Rows.Add(s1[k].ToString(), s1[k].ToString());
+                                                        table.Rows.Add(colonItems[k].ToString(), colonItems[k].ToString());
                                                     }
                                                     strDynamicForm.Append("<div class='form-group col-md-6'><label>" + HtmlValue(ds.Tables[0].Rows[Row]["DisplayName"]) + "</label><select class='form-control combo' id='" + HtmlValue(ds.Tables[0].Rows[Row]["ColumnName"]) + "' " + strIsEditable + "><option value = '0'> SELECT " + HtmlValue(ds.Tables[0].Rows[Row]["DisplayName"]) + "</option>");
                                                     if ((table.Rows.Count > 0))

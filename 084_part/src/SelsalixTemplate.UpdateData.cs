@@ -62,7 +62,7 @@ public partial class SelsalixTemplate : System.Web.UI.Page
         String LinkValue = string.Empty;
 
         GenClass objComm = new GenClass();
-        DataTable temp = new DataTable();
+        DataTable dtImportSequence = new DataTable();
         Export expLog = new Export();
         DataSet ds1 = new DataSet();
         DataSet ds2 = new DataSet();
@@ -169,8 +169,8 @@ public partial class SelsalixTemplate : System.Web.UI.Page
                 // write loop and the post-process loop below each run once too.
                 for (; i > 0; i--)
                 {
-                    temp = DefineSequence(ds2);
-                    DataView dvSequence = temp.DefaultView;
+                    dtImportSequence = DefineSequence(ds2);
+                    DataView dvSequence = dtImportSequence.DefaultView;
                     dvSequence.Sort = "SeqNo";
                     DataTable dtSequence = dvSequence.ToTable();
                     DataTable dtRelations = CreateRelations();

@@ -31,10 +31,10 @@ namespace JalbeRen
         {
             // Values longer than 254 characters are cut off, since the buffer holds 255 including
             // the terminator; a missing key or section yields an empty string.
-            StringBuilder temp = new StringBuilder(255);
-            int i = GetPrivateProfileString(Section, Key, "", temp,
+            StringBuilder buffer = new StringBuilder(255);
+            int i = GetPrivateProfileString(Section, Key, "", buffer,
                                             255, path);
-            return temp.ToString();
+            return buffer.ToString();
 
         }
     }

@@ -1147,7 +1147,7 @@ namespace pridaTia
 
 
                 // The array has one column and seven rows. Only the first five are placed on the
-                // sheet by range c1.
+                // sheet by range criteriaRange.
                 string[,] arrCriteriaValues = new string[strHeaderValues.Length + 1, 1];
 
                 // This array has one row more than the data, so the trailing row stays null and
@@ -1175,39 +1175,39 @@ namespace pridaTia
                 // are packed upward, and anything past the fifth non-blank value is not written.
                 // With Control and WC empty, rows 1 to 4 hold the company, title, timestamp and
                 // criteria.
-                Excel.Range c1 = xlWorkSheet.Range["A1", xlWorkSheet.Range[xlWorkSheet.Cells[1, 1], xlWorkSheet.Cells[5, 1]]]; // No of Header Value
-                c1.Value2 = arrCriteriaValues;
-                c1.Font.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                c1.Font.Bold = true;
+                Excel.Range criteriaRange = xlWorkSheet.Range["A1", xlWorkSheet.Range[xlWorkSheet.Cells[1, 1], xlWorkSheet.Cells[5, 1]]]; // No of Header Value
+                criteriaRange.Value2 = arrCriteriaValues;
+                criteriaRange.Font.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                criteriaRange.Font.Bold = true;
 
-                Excel.Range c2 = xlWorkSheet.Range[xlWorkSheet.Cells[1, 1], xlWorkSheet.Cells[1, dt.Columns.Count]];
-                c2.Merge(Type.Missing);
-                Excel.Range c3 = xlWorkSheet.Range[xlWorkSheet.Cells[2, 1], xlWorkSheet.Cells[2, dt.Columns.Count]];
-                c3.Merge(Type.Missing);
-                Excel.Range c4 = xlWorkSheet.Range[xlWorkSheet.Cells[3, 1], xlWorkSheet.Cells[3, dt.Columns.Count]];
-                c4.Merge(Type.Missing);
-                Excel.Range c5 = xlWorkSheet.Range[xlWorkSheet.Cells[4, 1], xlWorkSheet.Cells[4, dt.Columns.Count]];
-                c5.Merge(Type.Missing);
-                Excel.Range c6 = xlWorkSheet.Range[xlWorkSheet.Cells[5, 1], xlWorkSheet.Cells[5, dt.Columns.Count]];
-                c6.Merge(Type.Missing);
+                Excel.Range headerRow1 = xlWorkSheet.Range[xlWorkSheet.Cells[1, 1], xlWorkSheet.Cells[1, dt.Columns.Count]];
+                headerRow1.Merge(Type.Missing);
+                Excel.Range headerRow2 = xlWorkSheet.Range[xlWorkSheet.Cells[2, 1], xlWorkSheet.Cells[2, dt.Columns.Count]];
+                headerRow2.Merge(Type.Missing);
+                Excel.Range headerRow3 = xlWorkSheet.Range[xlWorkSheet.Cells[3, 1], xlWorkSheet.Cells[3, dt.Columns.Count]];
+                headerRow3.Merge(Type.Missing);
+                Excel.Range headerRow4 = xlWorkSheet.Range[xlWorkSheet.Cells[4, 1], xlWorkSheet.Cells[4, dt.Columns.Count]];
+                headerRow4.Merge(Type.Missing);
+                Excel.Range headerRow5 = xlWorkSheet.Range[xlWorkSheet.Cells[5, 1], xlWorkSheet.Cells[5, dt.Columns.Count]];
+                headerRow5.Merge(Type.Missing);
                 exportIndex = 6;
-                Excel.Range c7 = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[exportIndex, dt.Columns.Count]];
-                c7.Value2 = arrColumnNames;
-                c7.Font.Bold = true;
-                c7.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Orange);
-                c7.Borders.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                Excel.Range columnHeaderRange = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[exportIndex, dt.Columns.Count]];
+                columnHeaderRange.Value2 = arrColumnNames;
+                columnHeaderRange.Font.Bold = true;
+                columnHeaderRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Orange);
+                columnHeaderRange.Borders.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 exportIndex++;
                 // The range runs to dt.Rows.Count + 7, one row past the last data row. It lines up
                 // with the spare last row of arrRowValues, which is sized Rows.Count + 1.
-                Excel.Range c8 = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[dt.Rows.Count + exportIndex, dt.Columns.Count]];
-                c8.Value2 = arrRowValues;
-                Excel.Range c9 = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[dt.Rows.Count + exportIndex, dt.Columns.Count]];
-                c9.EntireColumn.AutoFit();
+                Excel.Range dataRange = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[dt.Rows.Count + exportIndex, dt.Columns.Count]];
+                dataRange.Value2 = arrRowValues;
+                Excel.Range autoFitRange = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[dt.Rows.Count + exportIndex, dt.Columns.Count]];
+                autoFitRange.EntireColumn.AutoFit();
                 System.Drawing.ColorConverter converter = new System.Drawing.ColorConverter();
                 // Row dt.Rows.Count + 6 is the last data row, which is the procedure's total row.
                 // With 10 rows, data fills rows 7 to 16 and row 16 is shaded.
-                Excel.Range c10 = xlWorkSheet.Range[xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), 1], xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), dt.Columns.Count]];
-                c10.Interior.Color = System.Drawing.ColorTranslator.ToOle((System.Drawing.Color)converter.ConvertFromString("#1974D2"));
+                Excel.Range totalRowRange = xlWorkSheet.Range[xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), 1], xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), dt.Columns.Count]];
+                totalRowRange.Interior.Color = System.Drawing.ColorTranslator.ToOle((System.Drawing.Color)converter.ConvertFromString("#1974D2"));
                 Excel.Range c11 = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), dt.Columns.Count]];
                 c11.Borders.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
 
@@ -1318,7 +1318,7 @@ namespace pridaTia
             {
                 export.WriteToLog("NOCDetailsReport.aspx.cs :GetRowsData()", ex.StackTrace.ToString());
                 export.WriteToLog("NOCDetailsReport.aspx.cs :GetRowsData()", ex.Message.ToString());
-                // Returning null makes the c8.Value2 assignment write nothing useful. The outer
+                // Returning null makes the dataRange.Value2 assignment write nothing useful. The outer
                 // catch then only logs the failure.
                 return null;
             }

@@ -81,7 +81,7 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
     string UserId;
     string strLoginId;
     DateTime t;
-    DateTime t1;
+    DateTime labelDate;
     Export exp = new Export();
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -103,10 +103,10 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
 
 
 
-        t1 = new DateTime(t.Year, 1, 1);
+        labelDate = new DateTime(t.Year, 1, 1);
 
-        String Str1 = t1.Day + "-" + rpt.getMonthInWords(t1.Month) + "-" + t1.Year;
-        string Str2 = "31-Dec-" + t1.Year;
+        String Str1 = labelDate.Day + "-" + rpt.getMonthInWords(labelDate.Month) + "-" + labelDate.Year;
+        string Str2 = "31-Dec-" + labelDate.Year;
 
         Session["ErrorLocation"] = "Error in SalesAnalysis.aspx.cs :Page_Load()";
         Session["ErrorPosition"] = "Before select query for SUBGROUPMASTER";
@@ -117,12 +117,12 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
             {
                 txtAreaName.Visible = false;
                 btnGetTree.Visible = false;
-                t1 = new DateTime(t.Year, t.Month, 1);
-                lblFromDt.Text = t1.Day.ToString() + "-" + rpt.getMonthInWords(t1.Month) + "-" + t1.Year.ToString();
-                t1 = t1.AddMonths(1);
-                t1 = t1.AddDays(-1);
+                labelDate = new DateTime(t.Year, t.Month, 1);
+                lblFromDt.Text = labelDate.Day.ToString() + "-" + rpt.getMonthInWords(labelDate.Month) + "-" + labelDate.Year.ToString();
+                labelDate = labelDate.AddMonths(1);
+                labelDate = labelDate.AddDays(-1);
                 //To give the current month max days
-                lblToDt.Text =  DateTime.DaysInMonth(t1.Year, t1.Month) + "-" + rpt.getMonthInWords(t1.Month) + "-" + t1.Year.ToString();
+                lblToDt.Text =  DateTime.DaysInMonth(labelDate.Year, labelDate.Month) + "-" + rpt.getMonthInWords(labelDate.Month) + "-" + labelDate.Year.ToString();
                 query = "";
 
                 query = "{call prSalesanalysisLoad(?,?,?)}";
@@ -2114,11 +2114,11 @@ public partial class ReportCriterias_Trans : System.Web.UI.Page
 
 
         // To Set current month
-        t1 = new DateTime(t.Year, t.Month, 1);
-        lblFromDt.Text = t1.Day.ToString() + "-" + rpt.getMonthInWords(t1.Month) + "-" + t1.Year.ToString();
-        t1 = t1.AddMonths(1);
-        t1 = t1.AddDays(-1);
-        lblToDt.Text = DateTime.DaysInMonth(t1.Year, t1.Month) + "-" + rpt.getMonthInWords(t1.Month) + "-" + t1.Year.ToString();
+        labelDate = new DateTime(t.Year, t.Month, 1);
+        lblFromDt.Text = labelDate.Day.ToString() + "-" + rpt.getMonthInWords(labelDate.Month) + "-" + labelDate.Year.ToString();
+        labelDate = labelDate.AddMonths(1);
+        labelDate = labelDate.AddDays(-1);
+        lblToDt.Text = DateTime.DaysInMonth(labelDate.Year, labelDate.Month) + "-" + rpt.getMonthInWords(labelDate.Month) + "-" + labelDate.Year.ToString();
 
         // Get Report Category
 

@@ -33,7 +33,7 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
     
     Linking supplierLink = new Linking();
     string UserId;
-    DateTime t, t1;
+    DateTime t, labelDate;
     int FirstMonth;
 
     protected HtmlHead Head1;
@@ -92,8 +92,8 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
            
             
             
-            t1 = new DateTime(t.Year, t.Month, 1);
-            lblFromDt.Text = t1.ToString("dd-MMM-yyyy");
+            labelDate = new DateTime(t.Year, t.Month, 1);
+            lblFromDt.Text = labelDate.ToString("dd-MMM-yyyy");
             lblToDt.Text = DateTime.Today.ToString("dd-MMM-yyyy");
         }
 
@@ -341,35 +341,35 @@ public class ProductWiseTargetVsAchievement : System.Web.UI.Page
         txtAreaID.Text = "";
         txtAreaName.Text = "";
         Label1.Text = "";
-        t1 = DateTime.Today;
+        labelDate = DateTime.Today;
 
 
-        if (t1.Month < FirstMonth)
+        if (labelDate.Month < FirstMonth)
         {
 
-            lblFromDt.Text = "01-" + rpt.getMonthInWords(FirstMonth) + "-" + (t1.Year - 1 - 1);
+            lblFromDt.Text = "01-" + rpt.getMonthInWords(FirstMonth) + "-" + (labelDate.Year - 1 - 1);
         }
         else
         {
-            lblFromDt.Text = "01-" + rpt.getMonthInWords(FirstMonth) + "-" + (t1.Year - 1);
+            lblFromDt.Text = "01-" + rpt.getMonthInWords(FirstMonth) + "-" + (labelDate.Year - 1);
         }
 
 
-        if (t1.Month < FirstMonth)
+        if (labelDate.Month < FirstMonth)
         {
-            DateTime t2 = new DateTime(t1.Year, FirstMonth , 1);
-            TimeSpan ts0 = new TimeSpan(24, 0, 0);
-            DateTime tt3 = t2.Subtract(ts0);
+            DateTime nextFinancialYearStart = new DateTime(labelDate.Year, FirstMonth , 1);
+            TimeSpan oneDay = new TimeSpan(24, 0, 0);
+            DateTime financialYearEnd = nextFinancialYearStart.Subtract(oneDay);
 
-            lblToDt.Text = tt3.Day + "-" + rpt.getMonthInWords(tt3.Month) + "-" + (tt3.Year-1);
+            lblToDt.Text = financialYearEnd.Day + "-" + rpt.getMonthInWords(financialYearEnd.Month) + "-" + (financialYearEnd.Year-1);
         }
         else
         {
-            DateTime t2 = new DateTime(t1.Year+1, FirstMonth, 1);
-            TimeSpan ts0 = new TimeSpan(24, 0, 0);
-            DateTime tt3 = t2.Subtract(ts0);
+            DateTime nextFinancialYearStart = new DateTime(labelDate.Year+1, FirstMonth, 1);
+            TimeSpan oneDay = new TimeSpan(24, 0, 0);
+            DateTime financialYearEnd = nextFinancialYearStart.Subtract(oneDay);
 
-            lblToDt.Text = tt3.Day + "-" + rpt.getMonthInWords(tt3.Month) + "-" + (tt3.Year - 1);
+            lblToDt.Text = financialYearEnd.Day + "-" + rpt.getMonthInWords(financialYearEnd.Month) + "-" + (financialYearEnd.Year - 1);
         }
         
     }

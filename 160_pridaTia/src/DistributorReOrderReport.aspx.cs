@@ -71,7 +71,7 @@ namespace pridaTia
         GenClass cmGen = new GenClass();
         protected string UserId; protected string mySession; protected string abc;
         DateTime t;
-        DateTime t1;
+        DateTime today;
         protected string strFilePath = string.Empty;
         protected int FirstMonth;
         OdbcCommand cmd;
@@ -438,9 +438,9 @@ namespace pridaTia
             }
             lstDistributor.ClearSelection();
             txtAreaID.Text = "";
-            t1 = System.DateTime.Today;
-            int dayOfWeek = (int)t1.DayOfWeek;
-            DateTime strtPreWeek = t1.Subtract(new TimeSpan(dayOfWeek, 0, 0, 0));
+            today = System.DateTime.Today;
+            int dayOfWeek = (int)today.DayOfWeek;
+            DateTime strtPreWeek = today.Subtract(new TimeSpan(dayOfWeek, 0, 0, 0));
             strtPreWeek = strtPreWeek.Subtract(new TimeSpan(7, 0, 0, 0));
             lblFromDt.Text = strtPreWeek.ToString("dd-MMM-yyyy");
 

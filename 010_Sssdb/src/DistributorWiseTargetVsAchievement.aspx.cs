@@ -565,8 +565,8 @@ public partial class DistributorWiseTargetVsAchievementReport : System.Web.UI.Pa
                                 if (strColumnName.StartsWith("{"))
                                 {
                                     int j = strColumnName.IndexOf("}");
-                                    int k1 = strColumnName.IndexOf("{");
-                                    string subStr = strColumnName.Substring(k1, j + 1 - k1);
+                                    int openBraceIndex = strColumnName.IndexOf("{");
+                                    string subStr = strColumnName.Substring(openBraceIndex, j + 1 - openBraceIndex);
                                     strColumnName = strColumnName.Replace(subStr, "");
                                     ds.Tables[0].Columns[i].ColumnName = strColumnName;
                                 }
@@ -588,8 +588,8 @@ public partial class DistributorWiseTargetVsAchievementReport : System.Web.UI.Pa
                                     {
 
                                         int j = strColumnName.IndexOf("}");
-                                        int k1 = strColumnName.IndexOf(":{");
-                                        string subStr = strColumnName.Substring(k1, j + 1 - k1);
+                                        int openBraceIndex = strColumnName.IndexOf(":{");
+                                        string subStr = strColumnName.Substring(openBraceIndex, j + 1 - openBraceIndex);
                                         strColumnName = strColumnName.Replace(subStr, "-");
                                         if (strColumnName.IndexOf("-") == 0)
                                         {

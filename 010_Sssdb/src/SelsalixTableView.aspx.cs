@@ -1419,7 +1419,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
             #region // Open with New Window
             // Opens the saved file in a new browser window through a startup script, registered
             // only once per page under the key "clientScript".
-            string s7 = "<script language=JavaScript>window.open('" + virtualPath + "','ManualExcelsheet" +
+            string popupScript = "<script language=JavaScript>window.open('" + virtualPath + "','ManualExcelsheet" +
                         "','width=1010" + ",height=710" + ",top=0" + ",left=0" +
                         ",toolbar=yes" + ",scrollbars=yes" +
                         ",menubar=yes" + ",location=center" +
@@ -1428,7 +1428,7 @@ public partial class SelsalixTableView : System.Web.UI.Page
 
             if (!Page.ClientScript.IsStartupScriptRegistered("clientScript"))
             {
-                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", s7);
+                ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
             }
 
             export.WriteToLog("", "Excel file downloaded successfully");

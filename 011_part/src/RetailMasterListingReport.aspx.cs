@@ -806,7 +806,7 @@ public class RetailMasterListingReport : System.Web.UI.Page
             string customerClassNames = String.Empty;
             string customerSegmentNames = String.Empty;
             string customerSubSegmentNames = String.Empty;
-            string tmp = String.Empty;
+            string groupIds = String.Empty;
             string wc = String.Empty;
 
             int check;
@@ -834,10 +834,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         mstartIndex = itemName.IndexOf(":");
                         itemName = itemName.Substring(0, mstartIndex);
                         itemNames += "\"" + EscapeFilterValue(dr1[mitemrul][2].ToString()) + "\", ";
-                        check = tmp.IndexOf("BRANCH");
+                        check = groupIds.IndexOf("BRANCH");
                         if (check != 0)
                         {
-                            tmp = tmp + "\"" + dr1[mitemrul][0].ToString() + "\", ";
+                            groupIds = groupIds + "\"" + dr1[mitemrul][0].ToString() + "\", ";
                         }
                         mlenItemName = branchNames.IndexOf(itemName + ": ");
                         if (mlenItemName != 0)
@@ -863,10 +863,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         mstartIndex = itemName.IndexOf(":");
                         itemName = itemName.Substring(0, mstartIndex);
                         itemNames += "\"" + EscapeFilterValue(dr1[mitemrul][2].ToString()) + "\", ";
-                        check = tmp.IndexOf("CUSTOMERGROUP");
+                        check = groupIds.IndexOf("CUSTOMERGROUP");
                         if (check != 0)
                         {
-                            tmp = tmp + "\"" + dr1[mitemrul][0].ToString() + "\", ";
+                            groupIds = groupIds + "\"" + dr1[mitemrul][0].ToString() + "\", ";
                         }
                         mlenItemName = customerGroupNames.IndexOf(itemName + ": ");
                         if (mlenItemName != 0)
@@ -891,10 +891,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         mstartIndex = itemName.IndexOf(":");
                         itemName = itemName.Substring(0, mstartIndex);
                         itemNames += "\"" + EscapeFilterValue(drlt[mitemrul][2].ToString()) + "\", ";
-                        check = tmp.IndexOf("LICENCETYPE");
+                        check = groupIds.IndexOf("LICENCETYPE");
                         if (check != 0)
                         {
-                            tmp = tmp + "\"" + drlt[mitemrul][0].ToString() + "\", ";
+                            groupIds = groupIds + "\"" + drlt[mitemrul][0].ToString() + "\", ";
                         }
                         mlenItemName = licenceTypeNames.IndexOf(itemName + ": ");
                         if (mlenItemName != 0)
@@ -920,10 +920,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         mstartIndex = itemName.IndexOf(":");
                         itemName = itemName.Substring(0, mstartIndex);
                         itemNames += "\"" + EscapeFilterValue(dr1[mitemrul][2].ToString()) + "\", ";
-                        check = tmp.IndexOf("CUSTOMERCLASS");
+                        check = groupIds.IndexOf("CUSTOMERCLASS");
                         if (check != 0)
                         {
-                            tmp = tmp + "\"" + dr1[mitemrul][0].ToString() + "\", ";
+                            groupIds = groupIds + "\"" + dr1[mitemrul][0].ToString() + "\", ";
                         }
                         mlenItemName = customerClassNames.IndexOf(itemName + ": ");
                         if (mlenItemName != 0)
@@ -948,10 +948,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         mstartIndex = itemName.IndexOf(":");
                         itemName = itemName.Substring(0, mstartIndex);
                         itemNames += "\"" + EscapeFilterValue(dr1[mitemrul][2].ToString()) + "\", ";
-                        check = tmp.IndexOf("CUSTOMERSEGMENT");
+                        check = groupIds.IndexOf("CUSTOMERSEGMENT");
                         if (check != 0)
                         {
-                            tmp = tmp + "\"" + dr1[mitemrul][0].ToString() + "\", ";
+                            groupIds = groupIds + "\"" + dr1[mitemrul][0].ToString() + "\", ";
                         }
                         mlenItemName = customerSegmentNames.IndexOf(itemName + ": ");
                         if (mlenItemName != 0)
@@ -976,10 +976,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         mstartIndex = itemName.IndexOf(":");
                         itemName = itemName.Substring(0, mstartIndex);
                         itemNames += "\"" + EscapeFilterValue(dr1[mitemrul][2].ToString()) + "\", ";
-                        check = tmp.IndexOf("CUSTOMERSUBSEGMENT");
+                        check = groupIds.IndexOf("CUSTOMERSUBSEGMENT");
                         if (check != 0)
                         {
-                            tmp = tmp + "\"" + dr1[mitemrul][0].ToString() + "\", ";
+                            groupIds = groupIds + "\"" + dr1[mitemrul][0].ToString() + "\", ";
                         }
                         mlenItemName = customerSubSegmentNames.IndexOf(itemName + ": ");
                         if (mlenItemName != 0)
@@ -1004,10 +1004,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         mstartIndex = itemName.IndexOf(":");
                         itemName = itemName.Substring(0, mstartIndex);
                         itemNames += "\"" + EscapeFilterValue(dr1[mitemrul][2].ToString()) + "\", ";
-                        check = tmp.IndexOf("CUSTOMERCLASS2");
+                        check = groupIds.IndexOf("CUSTOMERCLASS2");
                         if (check != 0)
                         {
-                            tmp = tmp + "\"" + dr1[mitemrul][0].ToString() + "\", ";
+                            groupIds = groupIds + "\"" + dr1[mitemrul][0].ToString() + "\", ";
                         }
                         mlenItemName = customerClassNames.IndexOf(itemName + ": ");
                         if (mlenItemName != 0)
@@ -1032,10 +1032,10 @@ public class RetailMasterListingReport : System.Web.UI.Page
                         mstartIndex = itemName.IndexOf(":");
                         itemName = itemName.Substring(0, mstartIndex);
                         itemNames += "\"" + EscapeFilterValue(dr1[mitemrul][2].ToString()) + "\", ";
-                        check = tmp.IndexOf("OCTROIZONE");
+                        check = groupIds.IndexOf("OCTROIZONE");
                         if (check != 0)
                         {
-                            tmp = tmp + "\"" + dr1[mitemrul][0].ToString() + "\", ";
+                            groupIds = groupIds + "\"" + dr1[mitemrul][0].ToString() + "\", ";
                         }
                         mlenItemName = customerGroupNames.IndexOf(itemName + ": ");
                         if (mlenItemName != 0)

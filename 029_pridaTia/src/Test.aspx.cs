@@ -678,9 +678,9 @@ public class Test : System.Web.UI.Page {
                 if (isUseExcelObj) {
                     SaveAsExcel(strfilepath);
                 }
-                String temp = "<script language=JavaScript>window.open('" + fileName + "','SupplierMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
+                String popupScript = "<script language=JavaScript>window.open('" + fileName + "','SupplierMaster','width=1010,height=710,top=0,left=0,toolbar=yes,scrollbars=yes,menubar=yes,location=center,resizable=yes,status=yes');</script>";
                 if (!ClientScript.IsStartupScriptRegistered("clientScript")) {
-                    ClientScript.RegisterStartupScript(this.GetType(), "clientScript", temp);
+                    ClientScript.RegisterStartupScript(this.GetType(), "clientScript", popupScript);
                 }
             }
         }
@@ -719,8 +719,8 @@ public class Test : System.Web.UI.Page {
 
         currRow++;
         for (int k = 0; k < Colno; k++) {
-            string temp = e.Item.Cells[k].Text;
-            Session["tempdata"] = temp;
+            string cellText = e.Item.Cells[k].Text;
+            Session["tempdata"] = cellText;
             if (e.Item.Cells[k].Text != "") {
 
                 if (currRow == rowNo + 1 || k == Colno - 1) {

@@ -246,11 +246,11 @@ namespace pridaTia
                         cm.Parameters.Add(new OdbcParameter("ERPCode", OdbcType.VarChar)).Value = String.Concat(productId.ToString());
                         cm.CommandTimeout = 0;
 
-                        object obj2 = cm.ExecuteScalar();
+                        object objItem = cm.ExecuteScalar();
 
-                        if (obj2 != null && obj2 != DBNull.Value)
+                        if (objItem != null && objItem != DBNull.Value)
                         {
-                            strItem = obj2.ToString();
+                            strItem = objItem.ToString();
                         }
 
                         if (oldErpStateCode.ToString() != "" && strItem.ToString() != "")

@@ -212,8 +212,8 @@ using System.IO;
 		{
 			if(e.CommandName =="Add")
 			{
-				string w3 = "AddNew.aspx?Group=DIVISION&ID=" + e.CommandArgument;
-				string Script1 = "<Script language=javascript>mywin=window.open('','AddNew','status=no,scrollbars=1,width=400,height=175,left=280,top=220');mywin.location.href='"+ w3 + "';mywin.focus();</script>";
+				string popupUrl = "AddNew.aspx?Group=DIVISION&ID=" + e.CommandArgument;
+				string Script1 = "<Script language=javascript>mywin=window.open('','AddNew','status=no,scrollbars=1,width=400,height=175,left=280,top=220');mywin.location.href='"+ popupUrl + "';mywin.focus();</script>";
 				Response.Write(Script1);
 			}
 		}

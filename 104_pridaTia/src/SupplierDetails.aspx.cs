@@ -639,7 +639,7 @@ namespace pridaTia
         {
             string strControlName = "";
             string f = "";
-            string f1 = "";
+            string blankColumnQuery = "";
             string u = "";
             DataSet myDataSet = new DataSet();
             DataTable DT = new DataTable();
@@ -862,7 +862,7 @@ namespace pridaTia
                             sbupdate.Clear();
                             valueParameters.Clear();
                             updateParameters.Clear();
-                            f1 = "";
+                            blankColumnQuery = "";
 
                             for (int c = 0; c < myDataSet.Tables[i].Columns.Count; c++)
                             {
@@ -943,9 +943,9 @@ namespace pridaTia
                                 }
                                 else
                                 {
-                                    f1 = "select Name from settings where Id = 'MasterColumnWithBlankValue'";
+                                    blankColumnQuery = "select Name from settings where Id = 'MasterColumnWithBlankValue'";
 
-                                    string commaSeparated = smGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"],f1);
+                                    string commaSeparated = smGen.ReturnScaler(ConfigurationManager.AppSettings["ConnectionString"],blankColumnQuery);
                                     commaSeparated=commaSeparated.ToUpper();
                                     if (!commaSeparated.StartsWith(","))
                                         {

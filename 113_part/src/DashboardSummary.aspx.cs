@@ -202,9 +202,9 @@ public partial class DashboardSummary : System.Web.UI.Page
             }
             DateTime fromdate = new DateTime(year, q + 1, 1);
             string LFromDate = fromdate.ToString("dd-MMM-yyyy");
-             DateTime d2 = fromdate.AddMonths(1);
-            System.TimeSpan d1 = new System.TimeSpan(24, 0, 0);
-            DateTime ToDate = d2.Subtract(d1);
+             DateTime nextMonthStart = fromdate.AddMonths(1);
+            System.TimeSpan oneDay = new System.TimeSpan(24, 0, 0);
+            DateTime ToDate = nextMonthStart.Subtract(oneDay);
             string LToDate = ToDate.ToString("dd-MMM-yyyy");
 
 

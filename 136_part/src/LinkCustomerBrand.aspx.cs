@@ -460,28 +460,28 @@ public partial class LinkCustomerBrand : System.Web.UI.Page
             if (txtLstCustomer.Text != ""  && txtLstBrand.Text != "")
             {
                 OdbcDataReader dr;
-                List<string> l1 = new List<string>();
-                l1 = (List<string>)Session["CustomerList"];
+                List<string> customerList = new List<string>();
+                customerList = (List<string>)Session["CustomerList"];
 
-                List<string> l2 = new List<string>();
-                l2 = (List<string>)Session["BrandList"];
+                List<string> brandList = new List<string>();
+                brandList = (List<string>)Session["BrandList"];
 
                 //Filter By Customer Wise And Inside Brand
-                for (int i = 0; i < l1.Count; i++)
+                for (int i = 0; i < customerList.Count; i++)
                 {
 
-                    for (int j = 0; j < l2.Count; j++)
+                    for (int j = 0; j < brandList.Count; j++)
                     {
                         
                         OdbcCommand selQry = new OdbcCommand("select * from CUSTOMERBRANDLINK where CustomerId=? and  BrandId=?", con);
-                        selQry.Parameters.AddWithValue("@CustomerId", l1[i].ToString());
-                        selQry.Parameters.AddWithValue("@BrandId", l2[j].ToString());
+                        selQry.Parameters.AddWithValue("@CustomerId", customerList[i].ToString());
+                        selQry.Parameters.AddWithValue("@BrandId", brandList[j].ToString());
                         dr = selQry.ExecuteReader();
                         if (!dr.HasRows)
                         {
                             OdbcCommand insQry = new OdbcCommand(@"insert into CUSTOMERBRANDLINK values (?,?)", con1);
-                            insQry.Parameters.AddWithValue("@CustomerId", l1[i].ToString());
-                            insQry.Parameters.AddWithValue("@BrandId", l2[j].ToString());
+                            insQry.Parameters.AddWithValue("@CustomerId", customerList[i].ToString());
+                            insQry.Parameters.AddWithValue("@BrandId", brandList[j].ToString());
                             insQry.ExecuteNonQuery();
                         }
                         dr.Close();

@@ -1208,8 +1208,8 @@ namespace pridaTia
                 // With 10 rows, data fills rows 7 to 16 and row 16 is shaded.
                 Excel.Range totalRowRange = xlWorkSheet.Range[xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), 1], xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), dt.Columns.Count]];
                 totalRowRange.Interior.Color = System.Drawing.ColorTranslator.ToOle((System.Drawing.Color)converter.ConvertFromString("#1974D2"));
-                Excel.Range c11 = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), dt.Columns.Count]];
-                c11.Borders.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                Excel.Range borderRange = xlWorkSheet.Range[xlWorkSheet.Cells[exportIndex, 1], xlWorkSheet.Cells[dt.Rows.Count + (exportIndex - 1), dt.Columns.Count]];
+                borderRange.Borders.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
 
                 List<int> lstRowNo = new List<int>();
 

@@ -2053,26 +2053,26 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
     protected void btnEdit_Click(object sender, EventArgs e)
     {
 
-        string strQuestionID123 = string.Empty;
+        string strQuestionID = string.Empty;
        string strGroupId = String.Empty;
         try
         {
 
             strQuery = "select name from settings where id='OutletSurveyQuestionID'";
-            strQuestionID123 = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
+            strQuestionID = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
             string[] strarrQuestionID;
 
-            strarrQuestionID = strQuestionID123.Split('|');
+            strarrQuestionID = strQuestionID.Split('|');
             if (Convert.ToInt32((string)Session["EvaluationMasterID"]) == 1)
             {
-                strQuestionID123 = String.Empty;
-                strQuestionID123 = strarrQuestionID[0].ToString();
+                strQuestionID = String.Empty;
+                strQuestionID = strarrQuestionID[0].ToString();
                 strGroupId = "7";
             }
             if (Convert.ToInt32((string)Session["EvaluationMasterID"]) == 2)
             {
-                strQuestionID123 = String.Empty;
-                strQuestionID123 = strarrQuestionID[1].ToString();
+                strQuestionID = String.Empty;
+                strQuestionID = strarrQuestionID[1].ToString();
                 strGroupId = "49";
             }
 
@@ -2088,7 +2088,7 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
 
             strQuery = "select OutletName as ID, OutletName as NAME from EvaluationQuestionAnswersMaster,";
             strQuery += "(select Outlet.EvaluationQuestionAnswersMasterId, Outlet.Answers + ' (' + City.Answers + ')' as OutletName from ";
-            strQuery += "(select EvaluationQuestionAnswersMasterId, Answers from EvaluationQuestionAnswersDetails where EvaluationQuestionAnswersDetails.questionId = "+ strQuestionID123 +") As Outlet, ";
+            strQuery += "(select EvaluationQuestionAnswersMasterId, Answers from EvaluationQuestionAnswersDetails where EvaluationQuestionAnswersDetails.questionId = "+ strQuestionID +") As Outlet, ";
             strQuery += "(select EvaluationQuestionAnswersMasterId, Answers from EvaluationQuestionAnswersDetails where EvaluationQuestionAnswersDetails.questionId = "+ strGroupId +") As City ";
             strQuery += "where Outlet.EvaluationQuestionAnswersMasterId = City.EvaluationQuestionAnswersMasterId) as EvaluationQuestionAnswersDetails ";
             strQuery += "where EvaluationQuestionAnswersMaster.ID = EvaluationQuestionAnswersDetails.EvaluationQuestionAnswersMasterId and EvaluationQuestionAnswersMaster.CreatedDate > '" + Session["minDate"] + "' and EvaluatorID='" + (string)Session["UserId"] + "'";
@@ -2110,32 +2110,32 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
 
     protected void ddlOutlet_SelectedIndexChanged(object sender, EventArgs e)
     {
-        string strQuestionID123 = string.Empty;
+        string strQuestionID = string.Empty;
         string strGroupId = String.Empty;
         try
         {
             strQuery = "select name from settings where id='OutletSurveyQuestionID'";
-            strQuestionID123 = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
+            strQuestionID = genObj.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);
             string[] strarrQuestionID;
 
-            strarrQuestionID = strQuestionID123.Split('|');
+            strarrQuestionID = strQuestionID.Split('|');
             if (Convert.ToInt32((string)Session["EvaluationMasterID"]) == 1)
             {
-                strQuestionID123 = String.Empty;
-                strQuestionID123 = strarrQuestionID[0].ToString();
+                strQuestionID = String.Empty;
+                strQuestionID = strarrQuestionID[0].ToString();
                 strGroupId = "7";
             }
             if (Convert.ToInt32((string)Session["EvaluationMasterID"]) == 2)
             {
-                strQuestionID123 = String.Empty;
-                strQuestionID123 = strarrQuestionID[1].ToString();
+                strQuestionID = String.Empty;
+                strQuestionID = strarrQuestionID[1].ToString();
                strGroupId = "49";
             }
 
 
             strQuery = "select EvaluationQuestionAnswersMasterId as ID,CreatedDate, OutletName as NAME from EvaluationQuestionAnswersMaster,";
             strQuery += "(select Outlet.EvaluationQuestionAnswersMasterId, Outlet.Answers + ' (' + City.Answers + ')' as OutletName from ";
-            strQuery += "(select EvaluationQuestionAnswersMasterId, Answers from EvaluationQuestionAnswersDetails where EvaluationQuestionAnswersDetails.questionId = " + strQuestionID123 + ") As Outlet, ";
+            strQuery += "(select EvaluationQuestionAnswersMasterId, Answers from EvaluationQuestionAnswersDetails where EvaluationQuestionAnswersDetails.questionId = " + strQuestionID + ") As Outlet, ";
             strQuery += "(select EvaluationQuestionAnswersMasterId, Answers from EvaluationQuestionAnswersDetails where EvaluationQuestionAnswersDetails.questionId = " + strGroupId + ") As City ";
             strQuery += "where Outlet.EvaluationQuestionAnswersMasterId = City.EvaluationQuestionAnswersMasterId) as EvaluationQuestionAnswersDetails ";
             strQuery += "where EvaluationQuestionAnswersMaster.ID = EvaluationQuestionAnswersDetails.EvaluationQuestionAnswersMasterId and EvaluationQuestionAnswersMaster.CreatedDate > '" + Session["minDate"] + "' and EvaluatorID='" + (string)Session["UserId"] + "' and Outletname='" + EscapeSql(ddlOutlet.SelectedValue) + "'";
@@ -2695,10 +2695,10 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
                 strQuery = "select QuestionHeading,Isnull(Descreption,'') as Descreption,QuestionId,Isnull(ParentId,0) as ParentId,Sequence,ControlType,DataValue,IsComments,Required,DataType,isnull(GroupQuestionId,'0') as GroupQuestionId from EvaluationQuestionMaster,EvaluationQuestionMapping where EvaluationQuestionMaster.Id = EvaluationQuestionMapping.QuestionId and EvaluationQuestionMaster.EvaluationMasterID = " + intEvaluationMasterID + " and  QuestionHeading like '%+" + TextboxQuestionId + "+%'  order by sequence";
                 DataSet dsTFunction = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "EvaluationData", strQuery);
              
-                DataRow[] dr123 = dsTFunction.Tables[0].Select("QuestionHeading like '%+" + TextboxQuestionId + "+%'");
-                if (dr123.Length > 0)
+                DataRow[] questionRows = dsTFunction.Tables[0].Select("QuestionHeading like '%+" + TextboxQuestionId + "+%'");
+                if (questionRows.Length > 0)
                 {
-                    strQuestionId = dr123[0]["QuestionId"].ToString();
+                    strQuestionId = questionRows[0]["QuestionId"].ToString();
                 }
 
                 if (strQuestionId.Length > 0)
@@ -2768,10 +2768,10 @@ public partial class OutletSurveyDetails : System.Web.UI.Page
                     strQuery = "select QuestionHeading,Isnull(Descreption,'') as Descreption,QuestionId,Isnull(ParentId,0) as ParentId,Sequence,ControlType,DataValue,IsComments,Required,DataType,isnull(GroupQuestionId,'0') as GroupQuestionId from EvaluationQuestionMaster,EvaluationQuestionMapping where EvaluationQuestionMaster.Id = EvaluationQuestionMapping.QuestionId and EvaluationQuestionMaster.EvaluationMasterID = " + intEvaluationMasterID + " and  QuestionId in(" + strRefVal + ")  order by sequence";
                     DataSet dsQuestion1 = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "EvaluationData", strQuery);
 
-                    DataRow[] dr123 = dsQuestion.Tables[0].Select("QuestionHeading like '%+" + TextboxQuestionId + "+%'");
-                    if (dr123.Length > 0)
+                    DataRow[] questionRows = dsQuestion.Tables[0].Select("QuestionHeading like '%+" + TextboxQuestionId + "+%'");
+                    if (questionRows.Length > 0)
                     {
-                        strQuestionId = dr123[0]["QuestionId"].ToString();
+                        strQuestionId = questionRows[0]["QuestionId"].ToString();
                     }
 
                     if (strQuestionId.Length > 0)

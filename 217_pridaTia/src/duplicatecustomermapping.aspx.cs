@@ -71,8 +71,8 @@ namespace pridaTia
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
                 string reqURl = HttpContext.Current.Request.Url.AbsolutePath;
                 if (conUrl.State == ConnectionState.Closed) { conUrl.Open(); }
-                string commandText123 = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
-                cm = new OdbcCommand(commandText123, conUrl);
+                string commandText = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
+                cm = new OdbcCommand(commandText, conUrl);
                 cm.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["LoginId"];
                 cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value =  reqURl.Replace("/", "") ;
                 cmdUrl = new OdbcCommand("select Id from CONTROLMASTER where Url = ?", conUrl);

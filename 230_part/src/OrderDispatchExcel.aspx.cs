@@ -334,13 +334,13 @@ public partial class OrderDispatchExcel : System.Web.UI.Page
                             " and orderreceivedmaster.distributorid=? order by orderplacedmaster.id ";
                         cmd = new OdbcCommand(strCmd, con);
                         cmd.Parameters.AddWithValue("@distributorid", ddlStockSales.SelectedValue.ToString());
-                        OdbcDataReader rdr1111 = cmd.ExecuteReader();
+                        OdbcDataReader orderReader = cmd.ExecuteReader();
 
-                        while (rdr1111.Read())
+                        while (orderReader.Read())
                         {
-                            strInvoiceView = strInvoiceView + "'" + rdr1111["id"].ToString() + "',";
+                            strInvoiceView = strInvoiceView + "'" + orderReader["id"].ToString() + "',";
                         }
-                        rdr1111.Close();
+                        orderReader.Close();
                         strInvArr = strInvoiceView.Split(new Char[] { ',' });
                         int resultsCnt = 0;
                         rowNo = 6;

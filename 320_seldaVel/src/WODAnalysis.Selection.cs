@@ -271,7 +271,7 @@ namespace seldaVel
         private void btnColToRow_Click(object sender, EventArgs e)
         {
             string[] rws = new string[] { };
-            bool exists123 = false;
+            bool exists = false;
             int j;
             string columnList = getColumns();
             char[] separators = { ',' };
@@ -284,16 +284,16 @@ namespace seldaVel
                 if (lstColumns.SelectedIndex > -1 && rws[j] + "ALIAS" == (lstColumns.SelectedItem.Text))
                 {
                     lblDateMessage.Text = lstColumns.SelectedItem.Text + " Column Control can not be moved ";
-                    exists123 = true;
+                    exists = true;
                 }
                 else if (lstColumns.SelectedIndex > -1 && rws[j] == lstColumns.SelectedItem.Text + "ALIAS")
                 {
                     lblDateMessage.Text = lstColumns.SelectedItem.Text + " Column Control can not be moved ";
-                    exists123 = true;
+                    exists = true;
                 }
 
             }
-            if (!exists123)
+            if (!exists)
             {
                 Move.moveListData(lstColumns, lstRows);
             }
@@ -310,7 +310,7 @@ namespace seldaVel
                 return;
             }
             string[] rws = new string[] { };
-            bool exists123 = false;
+            bool exists = false;
 
             int j;
             string rowList = getRows();
@@ -333,15 +333,15 @@ namespace seldaVel
                         lblDateMessage.Text = lstRows.SelectedItem.Text + " Column Control can not be moved";
                         // Any match blocks the move. The loop still finishes, so the message shows
                         // the last match.
-                        exists123 = true;
+                        exists = true;
                     }
                     else if (rws[j] == lstRows.SelectedItem.Text + "ALIAS")
                     {
                         lblDateMessage.Text = lstRows.SelectedItem.Text + " Column Control can not be moved";
-                        exists123 = true;
+                        exists = true;
                     }
                 }
-                if (!exists123)
+                if (!exists)
                 {
                     Move.moveListData(lstRows, lstColumns);
                 }

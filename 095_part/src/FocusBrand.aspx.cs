@@ -35,6 +35,8 @@ public partial class FocusBrand :System.Web.UI.Page
         private SqlCommand sqlCmd;
         private GenClass objGen = new GenClass();
         private string strTablename = "";
+        // The tables this page keeps; the menu opens it with ?TableName=FocusBrand.
+        private static readonly string[] focusTables = { "FocusBrand" };
         private String ReportId1 = "", SerialNo1 = "", strWhereClause = "";
         private XmlTextWriter xmlWriterBrand;
         static FileStream writer;
@@ -50,7 +52,10 @@ public partial class FocusBrand :System.Web.UI.Page
             sqlCon = new SqlConnection(ConfigurationSettings.AppSettings.Get("SqlConnectionString"));
 			strLoginId			= (string)Session["LoginId"];
             lblHeading.Text = cmGen.getPageHeading(System.IO.Path.GetFileName(Request.Path), 1);
-            strTablename = QuoteTableName(Request.QueryString["TableName"].ToString());
+            strTablename = Request.QueryString["TableName"].ToString();
+            if (Array.FindIndex(focusTables, t => string.Equals(t, strTablename, StringComparison.OrdinalIgnoreCase)) < 0)
+                throw new HttpException(400, "Unknown table name.");
+            strTablename = QuoteTableName(strTablename);
 
             txtAreaName.Attributes.Add("readonly", "readonly");
             TextBox1.Text = "treeImgs\\" + strLoginId + "Brand.XML";

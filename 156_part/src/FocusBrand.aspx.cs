@@ -26,6 +26,8 @@ public partial class FocusBrand : System.Web.UI.Page
     GenClass objGen = new GenClass();
     static FileStream writer;
     String strTablename = "";
+    // The tables this page keeps; the menu opens it with ?TableName=FocusBrand.
+    static readonly string[] focusTables = { "FocusBrand" };
     private OdbcConnection con;
     string ReportId1 = "";
     string SerialNo1 = "";
@@ -41,6 +43,8 @@ public partial class FocusBrand : System.Web.UI.Page
         lblHeading.Text = cmGen.getPageHeading(Path.GetFileName(Request.Path), 1);
         strTablename = Request.QueryString["TableName"].ToString();
         strTablename = System.Text.RegularExpressions.Regex.Replace(strTablename, @"[^\w\.]", "");
+        if (Array.FindIndex(focusTables, t => string.Equals(t, strTablename, StringComparison.OrdinalIgnoreCase)) < 0)
+            throw new HttpException(400, "Unknown table name.");
         txtAreaName.Attributes.Add("readonly", "readonly");
 
         TextBox1.Text = "treeImgs\\" + strLoginId + "Brand.XML";

@@ -846,7 +846,8 @@ public class Customer_history : System.Web.Services.WebService
                 string strTypeOfData = strLinkType_ids[1];
                 string strHasSales, searchType;
                 strHasSales = strLinkType_ids[2];
-                searchType = strLinkType_ids[3].Replace("\"","");
+                // The item link page puts the session's item classification criteria here; they are read from the session, not from the key.
+                searchType = Convert.ToString(Session["ItemClassificationCriteria"]).Replace("\"", "'");
                 if (strHasSales == "True")
                 {
                     strHasSales = " and itemlink.hasSales = '" + strHasSales + "'";
@@ -1000,9 +1001,10 @@ public class Customer_history : System.Web.Services.WebService
 
             if (contextKey != null)
             {
-                if (contextKey != "")
+                // The pages put the session's item classification criteria in the key; they are read from the session, not from the key.
+                if (Convert.ToString(Session["ItemClassificationCriteria"]) != "")
                 {
-                    strContext = " and " + contextKey.Replace("\"","'");
+                    strContext = " and " + Convert.ToString(Session["ItemClassificationCriteria"]).Replace("\"","'");
                 }
                 else
                 {

@@ -399,7 +399,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
             byte[] toEncryptArray = Convert.FromBase64String(cipherString);
 
             System.Configuration.AppSettingsReader settingsReader = new AppSettingsReader();
-            string key = "YOUR-NOC-LINK-KEY";
+            string key = (string)settingsReader.GetValue("SecurityKey", typeof(string));
 
             if (useHashing)
             {

@@ -392,7 +392,7 @@ public partial class NonObjectionCertificateOfDistributor : System.Web.UI.Page
             byte[] toEncryptArray = Convert.FromBase64String(cipherString);
 
             AppSettingsReader settingsReader = new AppSettingsReader();
-            string key = "YOUR_NOC_LINK_KEY";
+            string key = (string)settingsReader.GetValue("SecurityKey", typeof(string));
             if (useHashing)
             {
                 System.Security.Cryptography.MD5CryptoServiceProvider hashmd5 = new System.Security.Cryptography.MD5CryptoServiceProvider();

@@ -1487,7 +1487,7 @@ public partial class EvaluationDetails : System.Web.UI.Page
             DataSet dsUser = new DataSet();
             if ((Request.QueryString.AllKeys.Contains("userid")) && (Request.QueryString.AllKeys.Contains("password")))
             {
-                strValidateUserQuery = string.Format("select id, Name, type, Areaid from usermaster where Login='{0}' and password='{1}'", EscapeSql(Request.QueryString["userid"].ToString()), EscapeSql(Request.QueryString["password"].ToString()));
+                strValidateUserQuery = string.Format("select id, Name, type, Areaid from usermaster where Login='{0}' and password='{1}'", EscapeSql(Request.QueryString["userid"].ToString()), EscapeSql(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())));
                 dsUser = genObj.ExecuteSQL(strConnectionString, strValidateUserQuery);
                 if (dsUser != null)
                 {

@@ -129,7 +129,7 @@ public partial class SelrarenOrderBooked : System.Web.UI.Page
                 System.Data.Odbc.OdbcConnection connection = new System.Data.Odbc.OdbcConnection(connectionString);
                 System.Data.Odbc.OdbcDataAdapter adapter = new System.Data.Odbc.OdbcDataAdapter(query, connection);
                 adapter.SelectCommand.Parameters.AddWithValue("@Login", Request.QueryString["userid"].ToString());
-                adapter.SelectCommand.Parameters.AddWithValue("@password", Request.QueryString["password"].ToString());
+                adapter.SelectCommand.Parameters.AddWithValue("@password", PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString()));
                 adapter.Fill(ds);
 
                 if (ds != null)

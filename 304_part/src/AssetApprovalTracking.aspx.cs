@@ -35,7 +35,7 @@ public partial class AssetApprovalTracking : System.Web.UI.Page
     {
         fuAttachment.Attributes["onchange"] = "UploadFile(this)";
 
-        if (!string.IsNullOrEmpty(HttpContext.Current.Request.QueryString["UserId"]))
+        if (!string.IsNullOrEmpty(HttpContext.Current.Request.QueryString["UserId"]) && Session["UserId"] == null)
         {
             strLoginUserId = HttpContext.Current.Request.QueryString["UserId"].ToString();
             Session["UserId"] = strLoginUserId;

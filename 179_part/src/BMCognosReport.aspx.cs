@@ -97,7 +97,11 @@ public class BMCognosReport : System.Web.UI.Page
         OdbcDataAdapter da = new OdbcDataAdapter();
         if (RecentReportParameter != "")
         {
-            da = new OdbcDataAdapter("EXEC prBWCognos " + RecentReportParameter, con);
+            string[] recentValues = SplitRecentParameter(RecentReportParameter);
+            da = new OdbcDataAdapter("exec [prBWCognos] ?,?,?", con);
+            da.SelectCommand.Parameters.AddWithValue("@LoginId", recentValues[0]);
+            da.SelectCommand.Parameters.AddWithValue("@FromDate", recentValues[1]);
+            da.SelectCommand.Parameters.AddWithValue("@ToDate", recentValues[2]);
         }
         else
         {
@@ -129,6 +133,25 @@ public class BMCognosReport : System.Web.UI.Page
         }
         lblReport.Text = abc;
         ExportToExcel.Enabled = true;
+    }
+
+    // The stored parameter is the quoted triple 'login id','from date','to date' that btnGo_Click saves; the two
+    // dates are found from the right, so the login id keeps whatever it holds.
+    private static string[] SplitRecentParameter(string parameter)
+    {
+        string inner = parameter.Trim();
+        if (inner.Length < 2 || inner[0] != '\'' || inner[inner.Length - 1] != '\'')
+        {
+            throw new FormatException("Unexpected recent report parameter format.");
+        }
+        inner = inner.Substring(1, inner.Length - 2);
+        int last = inner.LastIndexOf("','");
+        int middle = last > 0 ? inner.LastIndexOf("','", last - 1) : -1;
+        if (middle < 0)
+        {
+            throw new FormatException("Unexpected recent report parameter format.");
+        }
+        return new string[] { inner.Substring(0, middle), inner.Substring(middle + 3, last - middle - 3), inner.Substring(last + 3) };
     }
 
     protected void ExportToExcel_Click(object sender, EventArgs e)

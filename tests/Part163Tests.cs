@@ -86,6 +86,19 @@ public class Part163Tests
         Assert.DoesNotContain("P163 Out " + tag, page);
     }
 
+    // The tab runs only the statement its menu row carries: the same report with another year typed into the link is not run.
+    [Fact]
+    public async Task WallBayTabRunsNoStatementThatNoMenuRowCarries()
+    {
+        string area = NewId(), state = NewId(), outlet = NewId(), tag = NewId();
+        Sql("INSERT INTO AreaLevelMaster (AreaId, StateId, State, City) VALUES (@p0, @p1, 'P163 State ' + @p3, 'P163 City');" +
+            "INSERT INTO PCustomer (CustomerId, Party, AreaId) VALUES (@p2, 'P163 Year ' + @p3, @p0); INSERT INTO PWallBay (AssetId, CustomerId, WallBayDescription, WallBaySize) VALUES (@p2, @p2, 'P163 Year Bay', 8)",
+            area, state, outlet, tag);
+        using var browser = await OpenFromMenu("40.000", "3714.000", "DashboardTabExec.aspx?exec=exec%20prWallBayReport%20@UserId,@StateId,%272024-2025%27,%27%27,@BrandId");
+        await browser.Open("DashboardTabExec.aspx?exec=exec%20prWallBayReport%20@UserId,@StateId,%272025-2026%27,%27%27,@BrandId");
+        Assert.DoesNotContain("P163 Year " + tag, await browser.Post("btnGo", ("ddlState", state)));
+    }
+
     [Fact]
     public async Task AreaDeleteLinksMovesTheDeletedAreasCustomersToTheChosenSibling()
     {

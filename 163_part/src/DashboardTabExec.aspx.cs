@@ -108,6 +108,12 @@ public partial class DashboardTabExec : System.Web.UI.Page
 
             {
                 string strExec = Request.QueryString["exec"].ToString();
+                // Only a statement that a menu row of this page carries in its Url is run.
+                DataSet dsTabs = genClass.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"].ToString(), "Tabs", "select Url from CONTROLMASTER where Url like 'DashboardTabExec.aspx%'");
+                if (!dsTabs.Tables[0].AsEnumerable().Any(tab => HttpUtility.UrlDecode(tab["Url"].ToString()) == "DashboardTabExec.aspx?exec=" + strExec))
+                {
+                    return;
+                }
                 strExec = strExec.Replace("@UserId", "'" + strUserId + "'");
                 strExec = strExec.Replace("@StateId", "'" + strStateId + "'");
                 strExec = strExec.Replace("@WallbayInstalled", "'" + StrWallbayInstalled + "'");

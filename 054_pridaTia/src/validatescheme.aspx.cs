@@ -84,7 +84,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string Url = HttpContext.Current.Request.Url.AbsolutePath;
+                string Url = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == 0)
                 {
                     conUrl.Open();
@@ -92,8 +92,8 @@ namespace pridaTia
                 string strUserQry = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
                  cm = new OdbcCommand(strUserQry, conUrl);
                 cm.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["LoginId"];
-                // Every slash is removed from the path, so "/validatescheme.aspx" is looked up as
-                // "validatescheme.aspx". The Url column must be stored in that form.
+                // Every slash is removed from the page's path (without any path info after it), so
+                // "/validatescheme.aspx" is looked up as "validatescheme.aspx". The Url column must be stored in that form.
                 cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = Url.Replace("/", "");
 
 

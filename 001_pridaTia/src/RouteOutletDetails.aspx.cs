@@ -58,7 +58,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                var url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                var url = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                     conUrl.Open();
                 // The Url column is matched against the request path with every slash removed, so

@@ -53,7 +53,7 @@ public partial class frmAreaTree : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            String url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            String url = System.Web.HttpContext.Current.Request.FilePath;
             
             if (conUrl.State == ConnectionState.Closed)
             {

@@ -45,7 +45,7 @@ public partial class AddNew : System.Web.UI.Page
         try
         {
             con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
-            string FilePath = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            string FilePath = System.Web.HttpContext.Current.Request.FilePath;
             if (con.State == System.Data.ConnectionState.Closed)
             {
                 con.Open();

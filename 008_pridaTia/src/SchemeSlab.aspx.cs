@@ -82,7 +82,7 @@ namespace pridaTia
                 // This connection is used only for the access check and is closed before the rest
                 // of Page_Load runs.
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                controlUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                controlUrl = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

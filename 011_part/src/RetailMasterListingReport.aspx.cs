@@ -93,7 +93,7 @@ public class RetailMasterListingReport : System.Web.UI.Page
         try
         {
             this.con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string str = HttpContext.Current.Request.Url.AbsolutePath;
+            string str = HttpContext.Current.Request.FilePath;
             if (con.State == ConnectionState.Closed)
             {
                 con.Open();

@@ -63,7 +63,7 @@ namespace pridaTia
                 // This connection is used only for the access check and is closed right after it.
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
 
-                string strUrl = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string strUrl = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {
                     conUrl.Open();

@@ -72,7 +72,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string PageName = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string PageName = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();
@@ -84,7 +84,7 @@ namespace pridaTia
                 query = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
                 cm = new OdbcCommand(query, conUrl);
                 cm.Parameters.Add(new OdbcParameter("UserId", OdbcType.VarChar)).Value = (string)Session["LoginId"];
-                // AbsolutePath has every slash removed, for example "/app/page.aspx" becomes
+                // The page's path has every slash removed, for example "/app/page.aspx" becomes
                 // "apppage.aspx". The stored Url must match that form exactly.
                 cm.Parameters.Add(new OdbcParameter("Url", OdbcType.VarChar)).Value = PageName.Replace("/", "");
                 cmdUrl = new OdbcCommand("select Id from CONTROLMASTER where Url = ?", conUrl);

@@ -112,7 +112,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string strUrlCm = HttpContext.Current.Request.Url.AbsolutePath;
+                string strUrlCm = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

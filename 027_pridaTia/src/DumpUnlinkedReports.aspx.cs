@@ -128,7 +128,7 @@ namespace pridaTia {
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string path = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string path = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {
                     conUrl.Open();

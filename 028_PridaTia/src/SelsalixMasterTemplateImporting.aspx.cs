@@ -117,7 +117,7 @@ namespace PridaTia
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string strPath = HttpContext.Current.Request.Url.AbsolutePath;
+                string strPath = HttpContext.Current.Request.FilePath;
                 if ((conUrl.State == System.Data.ConnectionState.Closed))
                 {
                     conUrl.Open();

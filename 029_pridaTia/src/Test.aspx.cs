@@ -86,7 +86,7 @@ public class Test : System.Web.UI.Page {
         try {
             con = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
 
-            string myUrl = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            string myUrl = System.Web.HttpContext.Current.Request.FilePath;
             if (con.State == ConnectionState.Closed) { con.Open(); }
             string sql = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS " +
                 "where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? " +

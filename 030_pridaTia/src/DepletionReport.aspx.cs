@@ -54,7 +54,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string sAbsolutePath = HttpContext.Current.Request.Url.AbsolutePath;
+                string sAbsolutePath = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {

@@ -46,7 +46,7 @@ public partial class ForgotPassword : System.Web.UI.Page
         try
         {
             OdbcConnection connect = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            string url = System.Web.HttpContext.Current.Request.FilePath;
             if (connect.State == System.Data.ConnectionState.Closed)
             {
                 connect.Open();

@@ -43,7 +43,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string strurl = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string strurl = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();

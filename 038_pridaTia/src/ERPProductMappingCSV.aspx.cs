@@ -60,7 +60,7 @@ namespace pridaTia
             {
                 //Code for Url Fetching to find to whether current user has access to the window.
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string path = HttpContext.Current.Request.Url.AbsolutePath;
+                string path = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)   //If Connection state is closed
                     conUrl.Open();           //then open the connection

@@ -95,7 +95,7 @@ public class DistributorItemLink : System.Web.UI.Page, IRequiresSessionState
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
 
-            strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            strUrl = HttpContext.Current.Request.FilePath;
 
             if (conUrl.State == ConnectionState.Closed)
             {

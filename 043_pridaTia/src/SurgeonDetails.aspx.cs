@@ -165,7 +165,7 @@ namespace pridaTia
 
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
 
-                string strChkURL = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string strChkURL = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == System.Data.ConnectionState.Closed)
 

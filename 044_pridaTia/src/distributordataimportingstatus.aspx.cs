@@ -81,7 +81,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(myCon);
-                string curUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                string curUrl = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                     conUrl.Open();
                 string sqlAccessRightsStr = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";

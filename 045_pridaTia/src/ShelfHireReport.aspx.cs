@@ -33,7 +33,7 @@ namespace pridaTia
             {
                 
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                String str = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                String str = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed) { conUrl.Open(); }
                 String strCM = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
                 cm = new OdbcCommand(strCM, conUrl);

@@ -42,7 +42,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                String strURL = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                String strURL = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

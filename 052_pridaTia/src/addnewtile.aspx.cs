@@ -577,7 +577,7 @@ namespace pridaTia
             try
             {
                 con = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                string strUrl = HttpContext.Current.Request.FilePath;
                 if (con.State == System.Data.ConnectionState.Closed)
                 {
                     con.Open();

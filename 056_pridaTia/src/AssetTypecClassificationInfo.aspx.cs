@@ -61,7 +61,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string CurrentURL = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string CurrentURL = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();
 

@@ -63,7 +63,7 @@ namespace pridaTia
             {
                 conUrl = new System.Data.Odbc.OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
                 // define url
-                string url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string url = System.Web.HttpContext.Current.Request.FilePath;
                 //Open Connection if not opened
                 if (conUrl.State == ConnectionState.Closed)
                 {

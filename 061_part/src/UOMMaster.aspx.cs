@@ -57,7 +57,7 @@ public partial class UOMMaster : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-            strYear = HttpContext.Current.Request.Url.AbsolutePath;
+            strYear = HttpContext.Current.Request.FilePath;
             if (conUrl.State == ConnectionState.Closed)
             {
                 conUrl.Open();

@@ -89,7 +89,7 @@ public class ReportingCutOffDateMaster : System.Web.UI.Page
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
 
-            string url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            string url = System.Web.HttpContext.Current.Request.FilePath;
 
             if (conUrl.State == System.Data.ConnectionState.Closed)
             {

@@ -44,7 +44,7 @@ public partial class AddReportingCutOffDate : System.Web.UI.Page
             //Page Level Access Rights
 
             con = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
-            string strPgNm = HttpContext.Current.Request.Url.AbsolutePath;
+            string strPgNm = HttpContext.Current.Request.FilePath;
             if (Convert.ToInt32(con.State) == 0) //if closed
             {
                 con.Open();

@@ -56,7 +56,7 @@ public class ImportOneDsitributor : System.Web.UI.Page, IRequiresSessionState
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            String url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            String url = System.Web.HttpContext.Current.Request.FilePath;
             if (conUrl.State == System.Data.ConnectionState.Closed)
             {
                 conUrl.Open();

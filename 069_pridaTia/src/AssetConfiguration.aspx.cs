@@ -86,7 +86,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                String fullURL = HttpContext.Current.Request.Url.AbsolutePath;
+                String fullURL = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {
                     conUrl.Open();

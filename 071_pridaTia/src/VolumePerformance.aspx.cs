@@ -107,7 +107,7 @@ namespace pridaTia
                 // every "/" removed, is looked up in CONTROLMASTER. For example,
                 // "/app/VolumePerformance.aspx" becomes "appVolumePerformance.aspx".
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                strNextPage = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                strNextPage = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();
 

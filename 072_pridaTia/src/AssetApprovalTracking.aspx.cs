@@ -44,7 +44,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string StrUrl = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string StrUrl = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {
                     conUrl.Open();

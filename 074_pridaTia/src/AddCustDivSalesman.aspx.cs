@@ -56,7 +56,7 @@ namespace pridaTia
 			try
 			{
 				conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-				String strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+				String strUrl = HttpContext.Current.Request.FilePath;
 				if (conUrl.State == ConnectionState.Closed)
 				{
 					conUrl.Open();

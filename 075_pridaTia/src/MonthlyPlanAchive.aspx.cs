@@ -74,7 +74,7 @@ namespace pridaTia
             {
                 string conString = System.Configuration.ConfigurationManager.AppSettings["ConnectionString"];
                 conUrl = new OdbcConnection(conString);
-                string strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                string strUrl = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();
 

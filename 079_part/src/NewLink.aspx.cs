@@ -127,7 +127,7 @@ public partial class NewLink : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string sysUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            string sysUrl = HttpContext.Current.Request.FilePath;
             if (conUrl.State == ConnectionState.Closed)
             {
                 conUrl.Open();

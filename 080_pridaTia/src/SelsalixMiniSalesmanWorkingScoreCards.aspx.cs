@@ -91,7 +91,7 @@ namespace pridaTia
             try
             {
                 con = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);// Creating connection with Database  
-                path1 = System.Web.HttpContext.Current.Request.Url.AbsolutePath;//Getting Url Address and storing in path variable.
+                path1 = System.Web.HttpContext.Current.Request.FilePath;//Getting Url Address and storing in path variable.
                 if (con.State == ConnectionState.Closed)
                 {// If connection closed will Open
                     con.Open();// Opening connection

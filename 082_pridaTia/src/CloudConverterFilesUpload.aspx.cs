@@ -44,7 +44,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-                string strReqstName = HttpContext.Current.Request.Url.AbsolutePath;
+                string strReqstName = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed) { conUrl.Open(); }
                 // The user is refused only when the page's URL is registered in CONTROLMASTER but
                 // the user has no access row for it. Pages not registered there stay open to

@@ -62,7 +62,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string sPath = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string sPath = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                     conUrl.Open();

@@ -51,7 +51,7 @@ namespace pridaTia
             {
                 conUrl = new OdbcConnection(strConn);
 
-                string pagePath = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string pagePath = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed) conUrl.Open();
                 String strQuery1 = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and" +
                                    " CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";

@@ -56,7 +56,7 @@ namespace pridaTia
 				//User Rights Check
 
 				conUrl = new System.Data.Odbc.OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-				string Url = HttpContext.Current.Request.Url.AbsolutePath;
+				string Url = HttpContext.Current.Request.FilePath;
 
 				if (conUrl.State == System.Data.ConnectionState.Closed)
 				{

@@ -61,7 +61,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string strurl = HttpContext.Current.Request.Url.AbsolutePath;
+                string strurl = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {
                    conUrl.Open();

@@ -42,7 +42,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                String AppRelativePath = HttpContext.Current.Request.Url.AbsolutePath;
+                String AppRelativePath = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {

@@ -100,7 +100,7 @@ public class SelsalixAuditLog : System.Web.UI.Page, System.Web.SessionState.IReq
                 return;
             }
             con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            path = HttpContext.Current.Request.Url.AbsolutePath;
+            path = HttpContext.Current.Request.FilePath;
             if (con.State == System.Data.ConnectionState.Closed)
             {
                 con.Open();

@@ -68,7 +68,7 @@ namespace pridaTia
             {
                 conUrl = new System.Data.Odbc.OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
 
-                string Url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string Url = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State.ToString() == "Closed")
                 {

@@ -1633,7 +1633,7 @@ namespace pridaTia
             try
             {
                 con = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string PagePath = HttpContext.Current.Request.Url.AbsolutePath;
+                string PagePath = HttpContext.Current.Request.FilePath;
 
                 if (con.State == ConnectionState.Closed)
                 {

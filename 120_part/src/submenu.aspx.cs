@@ -34,7 +34,7 @@ public partial class SubMenu : System.Web.UI.Page
         {
             // SubMenu aspx page will re-directed based on login user
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            String Url = HttpContext.Current.Request.Url.AbsolutePath;
+            String Url = HttpContext.Current.Request.FilePath;
             if (conUrl.State == ConnectionState.Closed)
                 conUrl.Open();
             string str = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";

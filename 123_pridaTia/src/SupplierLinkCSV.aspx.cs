@@ -49,7 +49,7 @@ namespace pridaTia
                 // The connection is opened per request and closed once the check is done; if a
                 // query throws, the close is skipped and only the redirect happens.
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string currenttUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                string currenttUrl = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

@@ -47,7 +47,7 @@ namespace pridaTia
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
                 string strFilePath;
                 string strQuery1;
-                strFilePath = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                strFilePath = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

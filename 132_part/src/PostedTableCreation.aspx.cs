@@ -29,7 +29,7 @@ public partial class PostedTableCreation : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            string strUrl = HttpContext.Current.Request.FilePath;
             if (conUrl.State == 0)
             {
                 conUrl.Open();

@@ -81,7 +81,7 @@ namespace pridaTia
             try
             {
                 con = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                String strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                String strUrl = HttpContext.Current.Request.FilePath;
                 if (con.State == ConnectionState.Closed)
                 {
                     con.Open();

@@ -71,7 +71,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                urlAddress = HttpContext.Current.Request.Url.AbsolutePath;
+                urlAddress = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

@@ -135,7 +135,7 @@ public class ItemMaster : System.Web.UI.Page
             // Page access check: users with no right to this URL are sent to the menu, while URLs
             // missing from CONTROLMASTER are not restricted.
             conUrl = new System.Data.Odbc.OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            pathname = HttpContext.Current.Request.Url.AbsolutePath;
+            pathname = HttpContext.Current.Request.FilePath;
 
             if (conUrl.State == ConnectionState.Closed)
             {

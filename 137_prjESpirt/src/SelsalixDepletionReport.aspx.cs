@@ -49,7 +49,7 @@ namespace prjESpirt
 			try
 			{
 				conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-				string Url = HttpContext.Current.Request.Url.AbsolutePath;
+				string Url = HttpContext.Current.Request.FilePath;
 				if ((conUrl.State == ConnectionState.Closed)) { conUrl.Open(); }
 				query = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId" +
 					" and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";

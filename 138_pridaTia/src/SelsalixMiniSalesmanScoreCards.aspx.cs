@@ -70,7 +70,7 @@ namespace pridaTia
             {
                 //Page rights validation done by Destop directly which will not be there in Tablet. If user not geven access to page and trying to access saved tabid.aspx page into adddress bar, page rights wont work that time, so page level rights checking forcefully, by seting conn and cmd obj here in Page_Load.    
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string CurrentPageUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                string CurrentPageUrl = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

@@ -104,7 +104,7 @@ namespace pridaTia
             try
             {
                 con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-                string iPos = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string iPos = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (con.State == System.Data.ConnectionState.Closed)
                 {

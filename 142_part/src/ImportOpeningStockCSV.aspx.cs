@@ -71,7 +71,7 @@ public class ImportOpeningStockCSV : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string pagePath = HttpContext.Current.Request.Url.AbsolutePath;
+            string pagePath = HttpContext.Current.Request.FilePath;
             if (conUrl.State == ConnectionState.Closed) conUrl.Open();
             string strSQL = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
             cm = new OdbcCommand(strSQL, conUrl);

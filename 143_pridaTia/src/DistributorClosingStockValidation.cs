@@ -62,7 +62,7 @@ namespace pridaTia
 
 
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                string strUrl = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

@@ -244,7 +244,7 @@ namespace pridaTia
             try
             {
                 con = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string url = HttpContext.Current.Request.Url.AbsolutePath;
+                string url = HttpContext.Current.Request.FilePath;
                 if (con.State == ConnectionState.Closed)
                     con.Open();
                 string strCmdText = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where "

@@ -58,7 +58,7 @@ namespace pridaTia
             try
             {
                 conUrl = new System.Data.Odbc.OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                strUrl = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     // Open the Connection

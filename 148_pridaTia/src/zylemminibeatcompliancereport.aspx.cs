@@ -36,7 +36,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string Url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string Url = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

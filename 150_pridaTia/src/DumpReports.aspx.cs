@@ -110,7 +110,7 @@ namespace pridaTia
             {
                 OdbcConnection Conn = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
                 OdbcCommand cmd = null;
-                string Url = HttpContext.Current.Request.Url.AbsolutePath;
+                string Url = HttpContext.Current.Request.FilePath;
 
                 if (Conn.State == System.Data.ConnectionState.Closed)
                     Conn.Open();

@@ -59,7 +59,7 @@ public partial class ItemLinkCSV : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-            string pageUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            string pageUrl = HttpContext.Current.Request.FilePath;
             if (conUrl.State == ConnectionState.Closed)
             {
                 conUrl.Open();

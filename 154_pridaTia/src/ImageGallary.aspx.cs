@@ -64,7 +64,7 @@ namespace pridaTia
             {
 
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string sUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                string sUrl = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

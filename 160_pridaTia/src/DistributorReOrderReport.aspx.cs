@@ -102,7 +102,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string url = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

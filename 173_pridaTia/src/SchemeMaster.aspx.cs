@@ -84,7 +84,7 @@ namespace pridaTia
             try
             {
                 con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-                string Url = HttpContext.Current.Request.Url.AbsolutePath;
+                string Url = HttpContext.Current.Request.FilePath;
                 if (con.State == ConnectionState.Closed)
                 {
                     con.Open();
@@ -681,7 +681,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-                string Url = HttpContext.Current.Request.Url.AbsolutePath;
+                string Url = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

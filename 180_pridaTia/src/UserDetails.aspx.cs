@@ -148,7 +148,7 @@ namespace pridaTia
                 //retrive current conniction string from webconfig
                 OdbcConnection objCon = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
                 //current page path is stored in strPath variable
-                string strPath = HttpContext.Current.Request.Url.AbsolutePath;
+                string strPath = HttpContext.Current.Request.FilePath;
                 //IF connection was not oepned then it is opened
                 if (objCon.State == ConnectionState.Closed)
                 {

@@ -60,7 +60,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string pageUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                string pageUrl = HttpContext.Current.Request.FilePath;
                 
                 if (conUrl.State == ConnectionState.Closed)
                 { conUrl.Open(); }

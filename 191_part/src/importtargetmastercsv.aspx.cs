@@ -80,7 +80,7 @@ public class ImportTargetMasterCSV : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            string strUrl = HttpContext.Current.Request.FilePath;
             if (conUrl.State == ConnectionState.Closed)
             {
                 conUrl.Open();

@@ -139,7 +139,7 @@ namespace pridaTia
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings.Get("ConnectionString"));
                 string sCurrentFileName;
-                sCurrentFileName = HttpContext.Current.Request.Url.AbsolutePath;
+                sCurrentFileName = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

@@ -35,7 +35,7 @@ public partial class DelhiShelfAllocation : System.Web.UI.Page
         try
         {
             conUrl = new System.Data.Odbc.OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-            string strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            string strUrl = HttpContext.Current.Request.FilePath;
             if (conUrl.State == ConnectionState.Closed) { conUrl.Open(); }
             string sqlUrl = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS " +
                             "where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = " +

@@ -117,7 +117,7 @@ namespace pridaTia
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
 
-                res = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                res = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

@@ -39,7 +39,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string lcurl = HttpContext.Current.Request.Url.AbsolutePath;
+                string lcurl = HttpContext.Current.Request.FilePath;
                 // A State of 0 is ConnectionState.Closed.
                 if (conUrl.State == 0)
                 {

@@ -75,7 +75,7 @@ public partial class DashBoardGraph : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string str = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            string str = System.Web.HttpContext.Current.Request.FilePath;
             if (conUrl.State == (int)System.Data.ConnectionState.Closed)
             {
                 conUrl.Open();

@@ -48,7 +48,7 @@ public partial class CustomerLinkCSV : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]); ;
-            String strURL = Request.Url.AbsolutePath;
+            String strURL = Request.FilePath;
             if (conUrl.State == 0)
             {
                 conUrl.Open();

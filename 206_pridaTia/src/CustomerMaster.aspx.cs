@@ -185,7 +185,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                strUrl = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                strUrl = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                     conUrl.Open();

@@ -61,7 +61,7 @@ public partial class DistributorFileUploadStatus : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-            string url = HttpContext.Current.Request.Url.AbsolutePath;
+            string url = HttpContext.Current.Request.FilePath;
 
             if (conUrl.State == System.Data.ConnectionState.Closed) { conUrl.Open(); }
             string strsql = @"select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";

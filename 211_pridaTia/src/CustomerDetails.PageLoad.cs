@@ -21,7 +21,7 @@ namespace pridaTia
          try
          {
             conUrl           = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string strUrl    = HttpContext.Current.Request.Url.AbsolutePath;
+            string strUrl    = HttpContext.Current.Request.FilePath;
 
             if (conUrl.State == System.Data.ConnectionState.Closed)
             {

@@ -63,7 +63,7 @@ public partial class ItemLink : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-            string strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            string strUrl = HttpContext.Current.Request.FilePath;
             if (conUrl.State == ConnectionState.Closed)
             {
                 conUrl.Open();

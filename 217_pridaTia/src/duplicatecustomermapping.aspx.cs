@@ -69,7 +69,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string reqURl = HttpContext.Current.Request.Url.AbsolutePath;
+                string reqURl = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed) { conUrl.Open(); }
                 string commandText = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
                 cm = new OdbcCommand(commandText, conUrl);

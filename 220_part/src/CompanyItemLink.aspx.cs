@@ -84,7 +84,7 @@ public class CompanyItemLink : System.Web.UI.Page, System.Web.SessionState.IRequ
         try
         {
             con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            string strUrl = HttpContext.Current.Request.FilePath;
 
             if (con.State == ConnectionState.Closed)
             {

@@ -41,7 +41,7 @@ namespace seldaVel
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string Url = HttpContext.Current.Request.Url.AbsolutePath;
+                string Url = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {
                     conUrl.Open();

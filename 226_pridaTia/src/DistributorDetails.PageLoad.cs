@@ -27,7 +27,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string path = HttpContext.Current.Request.Url.AbsolutePath;
+                string path = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();

@@ -65,7 +65,7 @@ public class CompanyOpeningStockEntry : System.Web.UI.Page
         {
             con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
             string strUserAccess;
-            string url = HttpContext.Current.Request.Url.AbsolutePath;
+            string url = HttpContext.Current.Request.FilePath;
             if (con.State == ConnectionState.Closed) con.Open();
             strUserAccess = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
             cm = new OdbcCommand(strUserAccess, con);

@@ -70,7 +70,7 @@ public partial class CompanyDetails : System.Web.UI.Page
         try
         {
             con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            string url = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            string url = System.Web.HttpContext.Current.Request.FilePath;
             if (con.State == ConnectionState.Closed)
             {
                 con.Open();

@@ -43,7 +43,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                strPage = HttpContext.Current.Request.Url.AbsolutePath;
+                strPage = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                     conUrl.Open();

@@ -52,7 +52,7 @@ namespace pridaTia
                 String Myconnection = ConfigurationManager.AppSettings["ConnectionString"];
                 OdbcConnection Conn = new OdbcConnection(Myconnection);
 
-                string path = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string path = System.Web.HttpContext.Current.Request.FilePath;
 
 
                 if (Conn.State == System.Data.ConnectionState.Closed)

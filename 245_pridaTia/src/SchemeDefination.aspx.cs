@@ -68,7 +68,7 @@ namespace pridaTia
             {
                 //Previlage Check For User
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string strUrl = HttpContext.Current.Request.Url.AbsolutePath.ToString();
+                string strUrl = HttpContext.Current.Request.FilePath.ToString();
 
                 // A State of 0 means the connection is closed.
                 if (conUrl.State == 0)

@@ -48,7 +48,7 @@ public class areatreeview : System.Web.UI.Page,System.Web.SessionState.IRequires
         try
         {
             conUrl = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
-            String url = HttpContext.Current.Request.Url.AbsolutePath;
+            String url = HttpContext.Current.Request.FilePath;
 
             if (conUrl.State == System.Data.ConnectionState.Closed)
             {

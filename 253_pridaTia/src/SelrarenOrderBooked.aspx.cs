@@ -62,7 +62,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                absolutePath = HttpContext.Current.Request.Url.AbsolutePath;
+                absolutePath = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

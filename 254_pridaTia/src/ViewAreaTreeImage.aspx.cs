@@ -99,7 +99,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                strUrl = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {

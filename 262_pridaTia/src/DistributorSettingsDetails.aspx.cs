@@ -121,7 +121,7 @@ namespace pridaTia
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
 
-                String strUrl = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                String strUrl = System.Web.HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

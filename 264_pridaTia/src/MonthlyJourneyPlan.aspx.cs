@@ -59,7 +59,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                String Path = HttpContext.Current.Request.Url.AbsolutePath;
+                String Path = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == 0)
                 {

@@ -21,7 +21,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string s = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string s = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

@@ -103,7 +103,7 @@ namespace pridaTiat
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string strURLPath = Context.Request.Url.AbsolutePath;
+                string strURLPath = Context.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

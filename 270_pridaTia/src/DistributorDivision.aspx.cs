@@ -77,7 +77,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string CurrentPath = Context.Request.Url.AbsolutePath;
+                string CurrentPath = Context.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();
 

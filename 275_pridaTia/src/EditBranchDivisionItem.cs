@@ -84,7 +84,7 @@ namespace pridaTia {
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string is_demo = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string is_demo = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

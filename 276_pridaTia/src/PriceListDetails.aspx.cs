@@ -58,7 +58,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string strCurPageName = HttpContext.Current.Request.Url.AbsolutePath;
+                string strCurPageName = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();
 

@@ -131,7 +131,7 @@ public class AddFavouriteReport : System.Web.UI.Page
         try
         {
             con = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            strUrl = HttpContext.Current.Request.FilePath;
             if (con.State == ConnectionState.Closed)
             {
                 con.Open();

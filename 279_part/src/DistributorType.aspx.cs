@@ -55,7 +55,7 @@ public partial class DistributorType : System.Web.UI.Page
             string strUrl;
             // The lookup key is the path with every slash removed, so "/app/DistributorType.aspx"
             // is matched as "appDistributorType.aspx".
-            strUrl = HttpContext.Current.Request.Url.AbsolutePath;
+            strUrl = HttpContext.Current.Request.FilePath;
             if (conUrl.State == System.Data.ConnectionState.Closed)
             {
                 conUrl.Open();

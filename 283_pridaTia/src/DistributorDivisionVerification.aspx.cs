@@ -52,7 +52,7 @@ namespace pridaTia
             { 
                 
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string strPath = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string strPath = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

@@ -155,7 +155,7 @@ namespace pridaTia
    try
    {
     conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-    string myFile = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+    string myFile = System.Web.HttpContext.Current.Request.FilePath;
     if (conUrl.State == ConnectionState.Closed)
     {
      conUrl.Open();

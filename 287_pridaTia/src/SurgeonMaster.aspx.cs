@@ -37,7 +37,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string strPath = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string strPath = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

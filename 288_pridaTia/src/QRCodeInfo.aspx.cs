@@ -55,7 +55,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string strAbsoPath = HttpContext.Current.Request.Url.AbsolutePath;
+                string strAbsoPath = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

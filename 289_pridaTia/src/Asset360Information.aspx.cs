@@ -98,7 +98,7 @@ namespace pridaTia
         // CONTROLMASTER.Url is matched with every slash removed, e.g.
         // "/pridaTia/Asset360Information.aspx" is looked up as
         // "pridaTiaAsset360Information.aspx".
-        String strpath = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+        String strpath = System.Web.HttpContext.Current.Request.FilePath;
         if (conUrl.State == System.Data.ConnectionState.Closed)
         {
           conUrl.Open();

@@ -361,7 +361,7 @@ namespace pridaTia
             try
             {
                 con = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string path = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string path = System.Web.HttpContext.Current.Request.FilePath;
                 if (con.State == System.Data.ConnectionState.Closed) con.Open();
                 string sql = "select CONTROLMASTER.* from CONTROLMASTER, CONTROLACCESSRIGHTS where CONTROLMASTER.Id = CONTROLACCESSRIGHTS.ControlId and UserId = ? and CONTROLACCESSRIGHTS.ControlId = (select top 1 Id from CONTROLMASTER where Url = ?)";
                 cm = new OdbcCommand(sql, con);

@@ -69,7 +69,7 @@ namespace pridaTia
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
 
-                string url = HttpContext.Current.Request.Url.AbsolutePath;
+                string url = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

@@ -48,7 +48,7 @@ namespace pridaTia
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
                 string strFileName;
-                strFileName = HttpContext.Current.Request.Url.AbsolutePath;
+                strFileName = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == System.Data.ConnectionState.Closed)
                 {
                     conUrl.Open();

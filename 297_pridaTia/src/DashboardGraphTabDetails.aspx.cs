@@ -40,7 +40,7 @@ namespace pridaTia
             try
             {
                 conUrl = new System.Data.Odbc.OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string myPath = HttpContext.Current.Request.Url.AbsolutePath;
+                string myPath = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                     conUrl.Open();
 

@@ -295,7 +295,7 @@ namespace pridaTia {
             try {
                 conUrl = new System.Data.Odbc.OdbcConnection();
                 conUrl.ConnectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
-                String strUrl = @System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                String strUrl = @System.Web.HttpContext.Current.Request.FilePath;
                 if ((conUrl.State == System.Data.ConnectionState.Closed)) {
                     conUrl.Open();
                 }

@@ -38,7 +38,7 @@ public partial class SetDiffCutOffDate : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
-            string substr = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+            string substr = System.Web.HttpContext.Current.Request.FilePath;
 
             if (conUrl.State == System.Data.ConnectionState.Closed)
             {

@@ -50,7 +50,7 @@ namespace pridaTia
             {
 
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                szUserigPageAddress = HttpContext.Current.Request.Url.AbsolutePath;
+                szUserigPageAddress = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

@@ -38,7 +38,7 @@ namespace pridaTia
             try
             {
                 this.conUrl = new OdbcConnection(System.Configuration.ConfigurationManager.AppSettings["ConnectionString"]);
-                string filename = HttpContext.Current.Request.Url.AbsolutePath;
+                string filename = HttpContext.Current.Request.FilePath;
 
                 // A new connection is created just above, so this is always closed here and Open
                 // always runs.

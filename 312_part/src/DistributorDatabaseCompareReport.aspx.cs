@@ -102,7 +102,7 @@ public partial class DistributorDatabaseCompareReport : System.Web.UI.Page
         try
         {
             conUrl = new OdbcConnection(ConfigurationSettings.AppSettings["ConnectionString"]);
-            String strUrlName = HttpContext.Current.Request.Url.AbsolutePath;
+            String strUrlName = HttpContext.Current.Request.FilePath;
 
             if (conUrl.State == System.Data.ConnectionState.Closed)
             {

@@ -129,7 +129,7 @@ namespace pridaTia
             {
                 OdbcCommand cmd2;
                 OdbcConnection conn = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string strPath = HttpContext.Current.Request.Url.AbsolutePath;
+                string strPath = HttpContext.Current.Request.FilePath;
 
                 if (conn.State == ConnectionState.Closed)
                 {

@@ -78,7 +78,7 @@ namespace pridaTia
             {
 
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string strPageUrl = System.Web.HttpContext.Current.Request.Url.AbsolutePath;
+                string strPageUrl = System.Web.HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

@@ -86,7 +86,7 @@ namespace seldaVel
             {
                 conUrl = new OdbcConnection();
                 conUrl.ConnectionString = ConfigurationManager.AppSettings["ConnectionString"];
-                String url = HttpContext.Current.Request.Url.AbsolutePath;
+                String url = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed)
                 {

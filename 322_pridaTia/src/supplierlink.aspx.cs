@@ -77,7 +77,7 @@ namespace pridaTia
             try
             {
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                pageUrl = HttpContext.Current.Request.Url.AbsolutePath;
+                pageUrl = HttpContext.Current.Request.FilePath;
 
                 if (conUrl.State == ConnectionState.Closed) conUrl.Open();
 

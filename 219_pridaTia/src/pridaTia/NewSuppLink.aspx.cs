@@ -112,7 +112,7 @@ namespace pridaTia
                 // This connection serves only the access-rights check and is closed before the
                 // main work begins.
                 conUrl = new OdbcConnection(ConfigurationManager.AppSettings["ConnectionString"]);
-                string PagePath = HttpContext.Current.Request.Url.AbsolutePath;
+                string PagePath = HttpContext.Current.Request.FilePath;
                 if (conUrl.State == ConnectionState.Closed)
                 {
                     conUrl.Open();

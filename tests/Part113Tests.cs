@@ -271,6 +271,18 @@ public class Part113Tests
     }
 
     [Fact]
+    public async Task PrimarySalePopupShowsABrandNameAsItsText()
+    {
+        string tag = Tag(), dist = Id15(), brand = Id15(), name = "113 Gin & Tonic " + tag;
+        Sql("INSERT INTO DistributorMaster (Id, ContactPerson) VALUES (@p0, @p1); INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p2, 'BRAND', @p3)",
+            dist, "113 Primary " + tag, brand, name);
+        using var browser = await Screen("45.000", "3134.000", "PrimarySale.aspx");
+        var page = await browser.Post("btGetTarget", ("cmbDistributor", dist), ("txtYear", "2025-2026"));
+        page = await browser.Open(await SaleOfBrand(browser, page, name));
+        Assert.Contains(">" + System.Net.WebUtility.HtmlEncode(name) + "</span>", page);
+    }
+
+    [Fact]
     public async Task MonthlyJourneyPlanPlansTheRetailersOfARoute()
     {
         string tag = Tag(), executive = User("113 Planner " + tag), route = Random.Shared.Next(1000000, int.MaxValue).ToString(), bar = Id15(), pub = Id15();

@@ -19,7 +19,7 @@ public partial class InsertSale : System.Web.UI.Page
         brandName = Request.QueryString["BrandName"];
         DB = Request.QueryString["DB"];
         Field = Request.QueryString["Field"];
-        this.lblMode.Text = brandName;
+        this.lblMode.Text = HttpUtility.HtmlEncode(brandName);
 
         connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];
 

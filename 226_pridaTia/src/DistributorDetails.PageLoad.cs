@@ -274,10 +274,12 @@ namespace pridaTia
                                 }
                                 if ((dr["Password"] != DBNull.Value) && (dr["Password"].ToString() != ""))
                                 {
+                                    // The stored password stays on the server: the box and the view state get a mask,
+                                    // and the mask posted back unchanged leaves the password as it is.
                                     this.txtPassword.TextMode = TextBoxMode.Password;
-                                    this.txtPassword.Text = dr["Password"].ToString();
-                                    ViewState["Pwd"] = dr["Password"].ToString();
-                                    dtMasterInfo.Rows.Add(new object[] { "USERMASTER", "Password", "", "txtPassword", dr["Password"].ToString(), "" });
+                                    this.txtPassword.Text = "******";
+                                    ViewState["Pwd"] = "******";
+                                    dtMasterInfo.Rows.Add(new object[] { "USERMASTER", "Password", "", "txtPassword", "******", "" });
                                 }
                                 else
                                 {

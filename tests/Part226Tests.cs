@@ -77,6 +77,23 @@ public class Part226Tests
         Assert.Equal("Owner226c", Run("SELECT ContactPerson FROM DistributorMaster WHERE Id = @p0", dist));
     }
 
+    // An edit that leaves the password box as it opened (here of the login) keeps the stored password, which the page
+    // does not send out.
+    [Fact]
+    public async Task EditKeepsTheStoredPasswordWithoutShowingIt()
+    {
+        string user = NewId(), dist = NewId(), area = NewId(), tag = dist.TrimStart('0'), hash = "5f4dcc3b5aa765d61d83" + tag.PadLeft(12, '0');
+        Run("INSERT INTO UserMaster (Id, Name, Type, ERPCode, Login, Password, IsActive) VALUES (@p0, @p2, 3, @p3, @p3, @p6, 1); INSERT INTO DistributorMaster (Id, UserId, Alias, ContactPerson) VALUES (@p1, @p0, @p3, 'Owner226');" +
+            " INSERT INTO DistributorDetails (DistributorId, GroupId, SubGroupId) VALUES (@p1, 'AREA', @p4); INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@p4, 'AREA', @p3), (@p5, 'AREA', @p2);" +
+            " INSERT INTO AreaTree (AreaId, ParentId, LevelId) VALUES (@p4, NULL, '0000000004'), (@p5, @p4, '0000000007')", user, dist, "Pwd226 " + tag, "W226" + tag, area, NewId(), hash);
+        using var browser = await FromTheMenu();
+        var page = await browser.Open("DistributorDetails.aspx?id=" + dist);
+        var state = Convert.FromBase64String(Regex.Match(page, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value);
+        Assert.DoesNotContain(hash, page + System.Text.Encoding.UTF8.GetString(state));
+        Assert.DoesNotContain("Error while Updating", await browser.Post("btnUpdate", ("txtLogin", "L226" + tag), ("txtContactPerson", "Owner226d")));
+        Assert.Equal($"{hash}|L226{tag}|Owner226d", Run("SELECT u.Password + '|' + u.Login + '|' + d.ContactPerson FROM UserMaster u JOIN DistributorMaster d ON d.UserId = u.Id WHERE d.Id = @p0", dist));
+    }
+
     // Delete (the admin's 'Distributors - Delete' right enables it) asks DELETEDISTRIBUTORRECORD: a distributor that
     // nothing names is deleted, one with a sale is refused and kept.
     [Fact]

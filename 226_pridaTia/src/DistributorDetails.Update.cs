@@ -336,7 +336,7 @@ namespace pridaTia
                                     {
                                         if (IsPasswordChanged || IsLoginChanged)
                                         {
-                                            if (!string.IsNullOrEmpty(txtPassword.Text))
+                                            if (IsPasswordChanged && !string.IsNullOrEmpty(txtPassword.Text))
                                             {
                                                 string MD5Password = "";
                                                 MD5Password = PasswordPolicyHelper.MD5Hash(txtPassword.Text);

@@ -938,9 +938,10 @@ public class Customer_history : System.Web.Services.WebService
 
             if (contextKey != null)
             {
-                if (contextKey != "")
+                // The item classification criteria, as GetItemname's, are read from the session, not from the key.
+                if (Convert.ToString(Session["ItemClassificationCriteria"]) != "")
                 {
-                    strContext = " and " + contextKey.Replace("\"","'");
+                    strContext = " and " + Convert.ToString(Session["ItemClassificationCriteria"]).Replace("\"","'");
                 }
                 else
                 {

@@ -35,8 +35,6 @@ public partial class FocusBrand :System.Web.UI.Page
         private SqlCommand sqlCmd;
         private GenClass objGen = new GenClass();
         private string strTablename = "";
-        // The tables this page keeps; the menu opens it with ?TableName=FocusBrand.
-        private static readonly string[] focusTables = { "FocusBrand" };
         private String ReportId1 = "", SerialNo1 = "", strWhereClause = "";
         private XmlTextWriter xmlWriterBrand;
         static FileStream writer;
@@ -53,7 +51,7 @@ public partial class FocusBrand :System.Web.UI.Page
 			strLoginId			= (string)Session["LoginId"];
             lblHeading.Text = cmGen.getPageHeading(System.IO.Path.GetFileName(Request.Path), 1);
             strTablename = Request.QueryString["TableName"].ToString();
-            if (Array.FindIndex(focusTables, t => string.Equals(t, strTablename, StringComparison.OrdinalIgnoreCase)) < 0)
+            if (!string.Equals(strTablename, "FocusBrand", StringComparison.OrdinalIgnoreCase))  // the one table the menu opens the page with
                 throw new HttpException(400, "Unknown table name.");
             strTablename = QuoteTableName(strTablename);
 

@@ -26,8 +26,6 @@ public partial class FocusBrand : System.Web.UI.Page
     GenClass objGen = new GenClass();
     static FileStream writer;
     String strTablename = "";
-    // The tables this page keeps; the menu opens it with ?TableName=FocusBrand.
-    static readonly string[] focusTables = { "FocusBrand" };
     private OdbcConnection con;
     string ReportId1 = "";
     string SerialNo1 = "";
@@ -43,7 +41,7 @@ public partial class FocusBrand : System.Web.UI.Page
         lblHeading.Text = cmGen.getPageHeading(Path.GetFileName(Request.Path), 1);
         strTablename = Request.QueryString["TableName"].ToString();
         strTablename = System.Text.RegularExpressions.Regex.Replace(strTablename, @"[^\w\.]", "");
-        if (Array.FindIndex(focusTables, t => string.Equals(t, strTablename, StringComparison.OrdinalIgnoreCase)) < 0)
+        if (!string.Equals(strTablename, "FocusBrand", StringComparison.OrdinalIgnoreCase))  // the one table the menu opens the page with
             throw new HttpException(400, "Unknown table name.");
         txtAreaName.Attributes.Add("readonly", "readonly");
 

@@ -89,6 +89,18 @@ public class Part195Tests
         Assert.Equal("Already replied.", Regex.Match(page, "id=\"lblResendMessage\"[^>]*>([^<]*)<").Groups[1].Value);
     }
 
+    // A file that is no CSV, picked by mistake, is refused before it is kept in the upload folder, and nothing is left to import.
+    [Fact]
+    public async Task AFileThatIsNoCsvIsRefusedAndNotKept()
+    {
+        string name = "noc195" + Random.Shared.Next(1000000, int.MaxValue) + ".xlsx";
+        using var browser = await OnScreen();
+        var page = await browser.PostFiles("btnValidate", ("fileUpload", name, Encoding.UTF8.GetBytes("ECC code\r\n195\r\n")));
+        Assert.Equal("Please select a CSV file.", Regex.Match(page, "id=\"lblMessage\"[^>]*>([^<]*)<").Groups[1].Value);
+        Assert.False(File.Exists(Path.Combine(Browser.SiteFolder(), "ManualExcelsheet", name)));
+        Assert.Contains("No file available for import. Please validate again.", await browser.PostFiles("btnImport"));
+    }
+
     [Fact]
     public async Task ADownloadWithoutTheTemplateTickedIsRefused()
     {

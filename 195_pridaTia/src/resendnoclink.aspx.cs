@@ -478,6 +478,15 @@ namespace pridaTia
                     return;
                 }
 
+                // Validation 1: Check if file is CSV format
+                string fileExtension = Path.GetExtension(fileUpload.FileName).ToLower();
+                if (fileExtension != ".csv")
+                {
+                    lblMessage.Text = "Please select a CSV file.";
+                    lblMessage.ForeColor = System.Drawing.Color.Red;
+                    return;
+                }
+
                 // Save file temporarily for validation
                 string fileName = Path.GetFileName(fileUpload.PostedFile.FileName);
                 string path = Server.MapPath("~/ManualExcelsheet/" + fileName);
@@ -489,15 +498,6 @@ namespace pridaTia
                 Session["UploadedCsvPath"] = path;
 
                 string[] lines = File.ReadAllLines(path);
-
-                // Validation 1: Check if file is CSV format
-                string fileExtension = Path.GetExtension(fileUpload.FileName).ToLower();
-                if (fileExtension != ".csv")
-                {
-                    lblMessage.Text = "Please select a CSV file.";
-                    lblMessage.ForeColor = System.Drawing.Color.Red;
-                    return;
-                }
 
                 // Read CSV file content
                 using (StreamReader reader = new StreamReader(fileUpload.PostedFile.InputStream))

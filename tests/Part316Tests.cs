@@ -123,6 +123,16 @@ public class Part316Tests
         finally { Sql("DELETE FROM TSMHIERARCHY WHERE TSMId = @p0", tsm); }
     }
 
+    // A file that is no Excel workbook, picked by mistake, is not kept in the template's folder.
+    [Fact]
+    public async Task TsmUniverseTargetKeepsNoFileThatIsNoWorkbook()
+    {
+        string name = Tag("316N") + ".txt";
+        using var browser = await Screen("30.000", "4922.000", "TSMUniverseTarget.aspx");
+        await browser.PostFiles("btnImportExcel", ("FileUpload1", name, System.Text.Encoding.UTF8.GetBytes("TSM,,Universe")));
+        Assert.False(File.Exists(Path.Combine(Browser.SiteFolder(), "WODTarget", name)));
+    }
+
     [Fact]
     public async Task TsmSummaryShowsTheTsmsOutletsSurveyedAgainstHisUniverseAndExportsThem()
     {

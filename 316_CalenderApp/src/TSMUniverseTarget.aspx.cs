@@ -135,6 +135,10 @@ public partial class TSMUniverseTarget : System.Web.UI.Page
         {
 
             string dbFileName = Path.GetFileName(FileUpload1.PostedFile.FileName);
+            if (!Path.GetExtension(dbFileName).StartsWith(".xls", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
             string strPath = Server.MapPath("WODTarget") + "\\" + dbFileName;
             string Excel_FileName = "";
             FileUpload1.PostedFile.SaveAs(strPath);

@@ -455,7 +455,7 @@ public class SelsalixMiniComplianceReport : System.Web.UI.Page, System.Web.Sessi
                 }
                 else
                 {
-                    string strUserIdQuery = string.Format("select id from usermaster where Login='{0}' and password='{1}'", EscapeSql(Request.QueryString["userid"].ToString()), EscapeSql(Request.QueryString["password"].ToString()));
+                    string strUserIdQuery = string.Format("select id from usermaster where Login='{0}' and password='{1}'", EscapeSql(Request.QueryString["userid"].ToString()), EscapeSql(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())));
                     strUserId = objGen.ReturnScaler(sqlConnectionstring, strUserIdQuery);
                     string strQuery = string.Format("select id,Name,type,Areaid from usermaster where id='{0}'", strUserId.ToString());
                     dsUserProfile = objGen.ExecuteSQL(sqlConnectionstring, strQuery);

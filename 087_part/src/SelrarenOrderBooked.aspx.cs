@@ -155,7 +155,7 @@ public class SelrarenOrderBooked : System.Web.UI.Page
             if (Request.QueryString.AllKeys.Contains("userid") && Request.QueryString.AllKeys.Contains("password"))
             {
                   
-                string userMaster = string.Format("select id, Name, type, Areaid from usermaster where Login='{0}' and password='{1}'", SqlText(Request.QueryString["userid"].ToString()), SqlText(Request.QueryString["password"].ToString()));
+                string userMaster = string.Format("select id, Name, type, Areaid from usermaster where Login='{0}' and password='{1}'", SqlText(Request.QueryString["userid"].ToString()), SqlText(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())));
                 dsUsertbl = genClass.ExecuteSQL(conString, userMaster);                
             
 

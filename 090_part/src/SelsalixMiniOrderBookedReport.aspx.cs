@@ -889,7 +889,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
             else
             {
                 //Login based login Id
-                string strQuery = string.Format("select id from usermaster where Login='{0}' and password='{1}'", SqlText(Request.QueryString["userid"].ToString()), SqlText(Request.QueryString["password"].ToString()));
+                string strQuery = string.Format("select id from usermaster where Login='{0}' and password='{1}'", SqlText(Request.QueryString["userid"].ToString()), SqlText(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())));
                 strUserId = objGen.ReturnScaler(sConn, strQuery);
 
                 strQuery = string.Format("select id,Name,type,Areaid from usermaster where id='{0}'", SqlText(strUserId.ToString()));

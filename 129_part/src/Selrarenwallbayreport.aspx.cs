@@ -477,7 +477,7 @@ public partial class SelrarenWallBayReport : System.Web.UI.Page, System.Web.Sess
 
                 OdbcDataAdapter authAdapter = new OdbcDataAdapter(strSQL, new OdbcConnection(connectionString));
                 authAdapter.SelectCommand.Parameters.AddWithValue("@Login", Request.QueryString["userid"].ToString());
-                authAdapter.SelectCommand.Parameters.AddWithValue("@password", Request.QueryString["password"].ToString());
+                authAdapter.SelectCommand.Parameters.AddWithValue("@password", PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString()));
                 authAdapter.Fill(dSet);
 
                 if (dSet.Tables[0].Rows.Count > 0)

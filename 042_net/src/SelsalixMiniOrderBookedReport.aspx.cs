@@ -933,7 +933,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
             }
             else
             {
-                string strLoginQuery = string.Format("select id from usermaster where Login='{0}' and password='{1}'", SqlText(Request.QueryString["userid"].ToString()), SqlText(Request.QueryString["password"].ToString()));
+                string strLoginQuery = string.Format("select id from usermaster where Login='{0}' and password='{1}'", SqlText(Request.QueryString["userid"].ToString()), SqlText(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())));
                 strLoginId = objGen.ReturnScaler(strcon, strLoginQuery);
                 string strQry = string.Format("select id,Name,type,Areaid from usermaster where id='{0}'", strLoginId.ToString());
                 dtUsers = objGen.ExecuteSQL(strcon, strQry);

@@ -927,7 +927,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
             }
             else
             {
-                QueryString = string.Format("select id from usermaster where Login='{0}' and password='{1}'", EscapeSql(Request.QueryString["userid"].ToString()), EscapeSql(Request.QueryString["password"].ToString()));
+                QueryString = string.Format("select id from usermaster where Login='{0}' and password='{1}'", EscapeSql(Request.QueryString["userid"].ToString()), EscapeSql(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())));
                 userid = objGen.ReturnScaler(strConnString, QueryString);
                 QueryString = string.Format("select id,Name,type,Areaid from usermaster where id='{0}'", userid.ToString());
                 dsloginuser = objGen.ExecuteSQL(strConnString, QueryString);

@@ -741,7 +741,7 @@ public partial class SelsalixMiniOrderBookedReport : System.Web.UI.Page
             }
             else
             {
-                string strAuthorization = string.Format("select id from usermaster where Login='{0}' and password='{1}'", SqlText(Request.QueryString["userid"].ToString()), SqlText(Request.QueryString["password"].ToString()));
+                string strAuthorization = string.Format("select id from usermaster where Login='{0}' and password='{1}'", SqlText(Request.QueryString["userid"].ToString()), SqlText(PasswordPolicyCL.PasswordPolicyHelper.MD5Hash(Request.QueryString["password"].ToString())));
                 userid1 = objGen.ReturnScaler(strConn, strAuthorization);
                 string strAuthorization1 = string.Format("select id,Name,type,Areaid from usermaster where id='{0}'", SqlText(userid1.ToString()));
                 RsAuthorized = objGen.ExecuteSQL(strConn, strAuthorization1);

@@ -154,10 +154,12 @@ public partial class DistributorDetails : System.Web.UI.Page
 
                             if (dr["Password"] != DBNull.Value && dr["Password"].ToString() != "")
                             {
+                                // The stored password stays on the server: the box and the view state get a mask,
+                                // and the mask posted back unchanged leaves the password as it is.
                                 txtPassword.TextMode = TextBoxMode.Password;
-                                txtPassword.Text = dr["Password"].ToString();
-                                ViewState["Pwd"] = dr["Password"].ToString();
-                                dtMasterInfo.Rows.Add(new object[] { "USERMASTER", "Password", "", "txtPassword", dr["Password"].ToString(), "" });
+                                txtPassword.Text = "******";
+                                ViewState["Pwd"] = "******";
+                                dtMasterInfo.Rows.Add(new object[] { "USERMASTER", "Password", "", "txtPassword", "******", "" });
                             }
                             else
                             {

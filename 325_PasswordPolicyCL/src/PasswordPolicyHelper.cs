@@ -21,7 +21,7 @@ namespace PasswordPolicyCL
         {
             using (MD5 md5 = MD5.Create())
             {
-                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(text ?? string.Empty));
+                byte[] hash = md5.ComputeHash(Encoding.ASCII.GetBytes(text ?? string.Empty));
                 return string.Concat(hash.Select(b => b.ToString("x2")));
             }
         }

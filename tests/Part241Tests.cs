@@ -29,4 +29,21 @@ public class Part241Tests
         await again.Post("btLogin", ("txtUserId", login), ("txtPassword", "New@pass2"));
         Assert.EndsWith("/Welcome.aspx", again.Url.AbsolutePath);
     }
+
+    // A new password with a letter outside ASCII (as anyone may type) is kept in the same MD5 form as the login reads.
+    [Fact]
+    public async Task ANewPasswordWithANonAsciiLetterLogsIn()
+    {
+        string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), login = "p241u" + id.TrimStart('0');
+        Db.Positional("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, @p2, 2, '', 1, 0)", new object[] { id, login, Md5("Old@pass1") });
+        using var browser = new Browser();
+        await browser.Open("Login.aspx");
+        await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", "Old@pass1"));
+        await browser.Open("Settings.aspx");
+        Assert.Contains("Your password has been changed successfully.", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Old@pass1"), ("txtNewPass", "Pässwort@1"), ("txtConfNewPass", "Pässwort@1")));
+        using var again = new Browser();
+        await again.Open("Login.aspx");
+        await again.Post("btLogin", ("txtUserId", login), ("txtPassword", "Pässwort@1"));
+        Assert.EndsWith("/Welcome.aspx", again.Url.AbsolutePath);
+    }
 }

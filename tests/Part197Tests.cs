@@ -39,6 +39,29 @@ public class Part197Tests
         Assert.Equal(type, Sql("SELECT AssetTypeId FROM Contract WHERE CustomerId = @p0 AND FromDate = '2026-02-01' AND ToDate = '2027-01-31' AND CreatedById = @p1", outlet, Admin));
     }
 
+    // A text file picked as the contract's image is not kept: the contract is added without it.
+    [Fact]
+    public async Task ContractTabKeepsNoAttachmentThatIsNoImage()
+    {
+        var tag = Random.Shared.Next(1000000, 9999999).ToString();
+        string outlet = Id15(), area = Id15(), type = Id15();
+        Sql("INSERT INTO AreaLevelMaster (AreaId, City) VALUES (@p0, @p1);" +
+            " INSERT INTO PCustomer (CustomerId, Party, AreaId, UserId) VALUES (@p2, @p3, @p0, '7');" +
+            " INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p2, '1', @p4);" +
+            " INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p5, 'AssetType', @p6, @p6);" +
+            " INSERT INTO AssetTypeClassificationMapping (AssetTypeId, AssetClassificationId) VALUES (@p5, '1');" +
+            " INSERT INTO AssetApprovalMaster (OutletId, ProposerUserID, ProposedDate, ProposerRemarks, IsApproved, Type) VALUES (@p2, @p4, '2026-01-05', @p7, 1, 1)",
+            area, "197 City " + tag, outlet, "197 Outlet " + tag, Admin, type, "197 Cooler " + tag, "197 wants a cooler " + tag);
+
+        using var browser = await Browser.AdminOnScreen("45.000", "4090.000", "AssetContractAllocationFlow.aspx");
+        var row = Regex.Match(browser.Html, "197 Outlet " + tag + "[\\s\\S]*?name=\"([^\"]+)\\$btnAddContract\"").Groups[1].Value;
+        await browser.Post(row + "$btnAddContract");
+        await browser.PostFilesWithValues(row + "$btnAdd", new[] { (row + "$ddlContractAssetType", type), (row + "$txtContractFromDate", "01-Feb-2026"), (row + "$txtContractToDate", "31-Jan-2027") },
+            (row + "$fuImageUpload", "terms" + tag + ".txt", System.Text.Encoding.ASCII.GetBytes("197 terms")));
+        Assert.Equal("", Sql("SELECT Images FROM Contract WHERE CustomerId = @p0 AND AssetTypeId = @p1", outlet, type));
+        Assert.Empty(System.IO.Directory.GetFiles(System.IO.Path.Combine(Browser.SiteFolder(), "AssetApproval"), "terms" + tag + "*"));
+    }
+
     // An outlet of the admin's (its user, area) with an approved proposal (Type 1) and that proposal's contract, tagged.
     static (string Outlet, string User, object Proposal, object Contract) Contracted(string tag)
     {

@@ -225,6 +225,10 @@ namespace pridaTia
                 {
                     //get extensions
                     extension = System.IO.Path.GetExtension(uploadFile.FileName);
+                    if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }, extension.ToLowerInvariant()) < 0)
+                    {
+                        continue;
+                    }
                     String fileName = System.IO.Path.GetFileNameWithoutExtension(uploadFile.FileName);
                     // Write file name+"_"+trackno,"                     
                     string newFileName = strPath + fileName + "_" + loginId + extension;

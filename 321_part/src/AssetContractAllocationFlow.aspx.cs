@@ -121,6 +121,10 @@ public partial class AssetContractAllocationFlow : System.Web.UI.Page
             {
                 string fn = System.IO.Path.GetFileName(httpPostedFile.FileName);
                 strFileName = Path.GetExtension(httpPostedFile.FileName);
+                if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }, strFileName.ToLowerInvariant()) < 0)
+                {
+                    continue;
+                }
                 fn = Path.GetFileNameWithoutExtension(httpPostedFile.FileName);
                 string SaveLocation = filePath + fn + "_" + iID.ToString() + strFileName;
                 httpPostedFile.SaveAs(SaveLocation);

@@ -149,6 +149,10 @@ public partial class AssetContractAllocationFlow : System.Web.UI.Page
                 fileName = Path.GetFileName(file.FileName);
 
                 string fileExt = Path.GetExtension(file.FileName);
+                if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }, fileExt.ToLowerInvariant()) < 0)
+                {
+                    continue;
+                }
                 fileName = System.IO.Path.GetFileNameWithoutExtension(file.FileName);
                 string fileName1 = fPath + fileName + "_" + id + fileExt;
                 file.SaveAs(fileName1);

@@ -439,7 +439,7 @@ public partial class SupplierMaster : System.Web.UI.Page
     }
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
-        string url = "ViewAreaTreeImage.aspx?parentName=SupplierMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
+        string url = "ViewAreaTreeImage.aspx?parentName=SupplierMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(txtAreaID.Text).Replace("'", "%27");
         string sScript = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,location=center,top=80'); mywin.location.href='" + url + "';mywin.focus();</script>";
         Response.Write(sScript);
       

@@ -268,7 +268,7 @@ public partial class BrandLaunching : System.Web.UI.Page, IRequiresSessionState
     }
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
-        string strParentName = "ViewAreaTreeImage.aspx?parentName=CustomerMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
+        string strParentName = "ViewAreaTreeImage.aspx?parentName=CustomerMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(txtAreaID.Text).Replace("'", "%27");
         string strOpenWindow = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + strParentName + "';mywin.focus();</script>";
 
         Response.Write(strOpenWindow);

@@ -193,7 +193,7 @@ public partial class PocketwiseTSEwiseGrowth : System.Web.UI.Page
     }
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
-        string selectAreasummary = "ViewAreaTreeImage.aspx?parentName=PocketwiseTSEwiseGrowth&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
+        string selectAreasummary = "ViewAreaTreeImage.aspx?parentName=PocketwiseTSEwiseGrowth&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(txtAreaID.Text).Replace("'", "%27");
         selectAreasummary = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + selectAreasummary + "';mywin.focus();</script>";
         Response.Write(selectAreasummary);
     }

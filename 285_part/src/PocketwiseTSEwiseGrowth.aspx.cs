@@ -278,7 +278,7 @@ public partial class PocketwiseTSEwiseGrowth : System.Web.UI.Page
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
 
-        string myPage = "ViewAreaTreeImage.aspx?parentName=PocketwiseTSEwiseGrowth"+"&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + txtAreaID.Text;
+        string myPage = "ViewAreaTreeImage.aspx?parentName=PocketwiseTSEwiseGrowth"+"&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(txtAreaID.Text).Replace("'", "%27");
         string myScriptNew = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + myPage + "';mywin.focus();</script>";
         Response.Write(myScriptNew);
 

@@ -402,7 +402,7 @@ public partial class DistilleryMaster : System.Web.UI.Page
     protected void MyLnkButton_Click(object sender, EventArgs e)
     {
         string strAreaNodeId=txtAreaID .Text;
-        string url = "ViewAreaTreeImage.aspx?parentName=DistilleryMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + strAreaNodeId;
+        string url = "ViewAreaTreeImage.aspx?parentName=DistilleryMaster&Id=" + Session["UserAreaID"].ToString() + "&AreaId=" + HttpUtility.UrlEncode(strAreaNodeId).Replace("'", "%27");
 
         string strScript1 = "<Script language=javascript>mywin=window.open('','ViewAreaTreeImage','status=no,width=500,height=610,left=230,top=80'); mywin.location.href='" + url + "';mywin.focus();</script>";
         Response.Write(strScript1);

@@ -72,6 +72,8 @@ public partial class InsertOutletTarget : System.Web.UI.Page
         brandName = Request.QueryString["BrandName"];
         DB = Request.QueryString["DB"];
         Field = Request.QueryString["Field"];
+        if (!string.Equals(DB, "OutletTarget", StringComparison.OrdinalIgnoreCase) || !string.Equals(Field, "CustomerId", StringComparison.OrdinalIgnoreCase))  // the table and column Outlet Target opens the page with
+            throw new HttpException(400, "Unknown table name.");
         /*assigning overall varibales*/
         lblMode.Text = brandName;
 

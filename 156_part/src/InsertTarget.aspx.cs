@@ -73,6 +73,9 @@ public partial class InsertTarget : System.Web.UI.Page
         GROUP = Request.QueryString["GROUP"];
         DB = Request.QueryString["DB"];
         Field = Request.QueryString["Field"];
+        // the tables and columns its openers pass: Target Details, Salesman, Customer, Distributor and Primary Target
+        if (!new[] { "SalesmanTarget.SalesmanId", "SalesmanTarget.UserId", "CustomerTarget.CustomerId", "DistributorTarget.DistributorId", "DistributorPrimaryTarget.DistributorId" }.Contains(DB + "." + Field, StringComparer.OrdinalIgnoreCase))
+            throw new HttpException(400, "Unknown table name.");
         TargetType =Convert.ToInt32(Request.QueryString["TargetType"]);
 
         lblMode.Text = Server.HtmlEncode(brandName);

@@ -69,6 +69,9 @@ public partial class InsertTarget : System.Web.UI.Page
         GROUP = Request.QueryString["GROUP"];        
         DB = Request.QueryString["DB"];
         Field = Request.QueryString["Field"];
+        // the tables and columns its openers pass: Target Details, Salesman, Customer, Distributor and Primary Target
+        if (!Array.Exists(new[] { "SalesmanTarget.SalesmanId", "SalesmanTarget.UserId", "CustomerTarget.CustomerId", "DistributorTarget.DistributorId", "DistributorPrimaryTarget.DistributorId" }, t => string.Equals(t, DB + "." + Field, StringComparison.OrdinalIgnoreCase)))
+            throw new HttpException(400, "Unknown table name.");
         TargetType = Convert.ToInt32(Request.QueryString["TargetType"]);
         lblMode.Text = Server.HtmlEncode(brandName);
         lblUOM.Text = "In " + Server.HtmlEncode(UOM);

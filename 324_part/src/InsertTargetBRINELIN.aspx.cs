@@ -70,6 +70,8 @@ public partial class InsertTargetBRINELIN : System.Web.UI.Page
             brandName = Request.QueryString["BrandName"];
         DB = SqlName(Request.QueryString["DB"]);
         Field = SqlName(Request.QueryString["Field"]);
+        if (!string.Equals(DB, "CustomerTarget", StringComparison.OrdinalIgnoreCase) || !string.Equals(Field, "CustomerId", StringComparison.OrdinalIgnoreCase))  // the table and column Customer Target opens the page with
+            throw new HttpException(400, "Unknown table name.");
         // Convert.ToInt32 gives 0 when TargetType is absent and throws when it is not numeric.
         TargetType = Convert.ToInt32(Request.QueryString["TargetType"]);
 

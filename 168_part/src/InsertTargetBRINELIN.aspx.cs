@@ -55,6 +55,8 @@ public partial class InsertTargetBRINELIN : System.Web.UI.Page
         }
         DB = SqlName(Request.QueryString["DB"]);
         Field = SqlName(Request.QueryString["Field"]);
+        if (!string.Equals(DB, "CustomerTarget", StringComparison.OrdinalIgnoreCase) || !string.Equals(Field, "CustomerId", StringComparison.OrdinalIgnoreCase))  // the table and column Customer Target opens the page with
+            throw new System.Web.HttpException(400, "Unknown table name.");
         TargetType = Convert.ToInt32(Request.QueryString["TargetType"]);
         lblMode.Text = brandName;
         if (!Page.IsPostBack)

@@ -19,6 +19,8 @@ public partial class InsertSale : System.Web.UI.Page
         brandName = Request.QueryString["BrandName"];
         DB = Request.QueryString["DB"];
         Field = Request.QueryString["Field"];
+        if (!string.Equals(DB, "DistributorPrimaryTarget", StringComparison.OrdinalIgnoreCase) || !string.Equals(Field, "DistributorId", StringComparison.OrdinalIgnoreCase))  // the table and column Primary Sale opens the page with
+            throw new HttpException(400, "Unknown table name.");
         this.lblMode.Text = HttpUtility.HtmlEncode(brandName);
 
         connectionString = System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"];

@@ -65,6 +65,8 @@ public class InsertSale : System.Web.UI.Page
         brandName = Request.QueryString["BrandName"];
         DB = Request.QueryString["DB"];
         Field = Request.QueryString["Field"];
+        if (!string.Equals(DB, "DistributorPrimaryTarget", StringComparison.OrdinalIgnoreCase) || !string.Equals(Field, "DistributorId", StringComparison.OrdinalIgnoreCase))  // the table and column Primary Sale opens the page with
+            throw new HttpException(400, "Unknown table name.");
 
         lblMode.Text = HttpUtility.HtmlEncode(brandName);
 

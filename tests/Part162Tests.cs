@@ -16,7 +16,7 @@ public class Part162Tests
     {
         int n = Random.Shared.Next(1000000, int.MaxValue);
         string user = n.ToString().PadLeft(15, '0'), outlet = n.ToString(), order = "P162R" + n;
-        string md5 = Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes("pw" + n))).ToLowerInvariant();
+        string md5 = Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes("pwä" + n))).ToLowerInvariant();
         Run("INSERT INTO UserMaster (Id, Name, Login, Password, Type, AreaId, IsActive) VALUES (@p0, @p1, @p1, @p2, 1, '', 1);" +
             "INSERT INTO PCustomer (CustomerId, Party) VALUES (@p3, @p4);" +
             "INSERT INTO EvaluationQuestionMaster (Id, QuestionHeading, EvaluationMasterID) SELECT 1, 'Outlet', 1 WHERE NOT EXISTS (SELECT 1 FROM EvaluationQuestionMaster WHERE Id = 1);" +
@@ -31,7 +31,7 @@ public class Part162Tests
         try
         {
             using var browser = new Browser();
-            var page = await browser.Open($"OutletProfileSurvey.aspx?userid=p162u{n}&password=pw{n}&OutletId={outlet}&OrderId={order}");
+            var page = await browser.Open($"OutletProfileSurvey.aspx?userid=p162u{n}&password=pwä{n}&OutletId={outlet}&OrderId={order}");
             Assert.Contains("Survey for the Outlet : P162 Outlet " + n, page);
             Assert.Contains("P162 Shelves " + n, page);
             Assert.Contains("has been completed Succesfully.", await browser.Post("btnSave", ("txt_" + n, "four")));

@@ -2113,7 +2113,7 @@ public partial class OutletProfileSurvey : System.Web.UI.Page
         MD5 md5Hasher = MD5.Create();
 
         // Convert the input string to a byte array and compute the hash.
-        byte[] data = md5Hasher.ComputeHash(Encoding.Default.GetBytes(input));
+        byte[] data = md5Hasher.ComputeHash(Encoding.ASCII.GetBytes(input));
 
         // Create a new Stringbuilder to collect the bytes
         // and create a string.

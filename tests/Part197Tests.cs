@@ -15,10 +15,9 @@ public class Part197Tests
     static string Id15() => Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');
     static object Sql(string sql, params object[] values) => Db.Positional(sql, values);
 
-    [Fact]
-    public async Task ContractTabKeepsTheContractOfAnApprovedProposal()
+    // An outlet of the admin's with an approved proposal (Type 1) for a new asset type, tagged; no contract yet.
+    static (string Outlet, string Type) Proposed(string tag)
     {
-        var tag = Random.Shared.Next(1000000, 9999999).ToString();
         string outlet = Id15(), area = Id15(), type = Id15();
         Sql("INSERT INTO AreaLevelMaster (AreaId, City) VALUES (@p0, @p1);" +
             " INSERT INTO PCustomer (CustomerId, Party, AreaId, UserId) VALUES (@p2, @p3, @p0, '7');" +
@@ -27,6 +26,14 @@ public class Part197Tests
             " INSERT INTO AssetTypeClassificationMapping (AssetTypeId, AssetClassificationId) VALUES (@p5, '1');" +
             " INSERT INTO AssetApprovalMaster (OutletId, ProposerUserID, ProposedDate, ProposerRemarks, IsApproved, Type) VALUES (@p2, @p4, '2026-01-05', @p7, 1, 1)",
             area, "197 City " + tag, outlet, "197 Outlet " + tag, Admin, type, "197 Cooler " + tag, "197 wants a cooler " + tag);
+        return (outlet, type);
+    }
+
+    [Fact]
+    public async Task ContractTabKeepsTheContractOfAnApprovedProposal()
+    {
+        var tag = Random.Shared.Next(1000000, 9999999).ToString();
+        var (outlet, type) = Proposed(tag);
 
         using var browser = await Browser.AdminOnScreen("45.000", "4090.000", "AssetContractAllocationFlow.aspx");
         Assert.Contains("197 Outlet " + tag + " (197 City " + tag + ")", browser.Html);
@@ -44,14 +51,7 @@ public class Part197Tests
     public async Task ContractTabKeepsNoAttachmentThatIsNoImage()
     {
         var tag = Random.Shared.Next(1000000, 9999999).ToString();
-        string outlet = Id15(), area = Id15(), type = Id15();
-        Sql("INSERT INTO AreaLevelMaster (AreaId, City) VALUES (@p0, @p1);" +
-            " INSERT INTO PCustomer (CustomerId, Party, AreaId, UserId) VALUES (@p2, @p3, @p0, '7');" +
-            " INSERT INTO CustomerDivisionSalesman (CustomerId, DivisionId, UserId) VALUES (@p2, '1', @p4);" +
-            " INSERT INTO SubGroupMaster (Id, GroupId, Name, Alias) VALUES (@p5, 'AssetType', @p6, @p6);" +
-            " INSERT INTO AssetTypeClassificationMapping (AssetTypeId, AssetClassificationId) VALUES (@p5, '1');" +
-            " INSERT INTO AssetApprovalMaster (OutletId, ProposerUserID, ProposedDate, ProposerRemarks, IsApproved, Type) VALUES (@p2, @p4, '2026-01-05', @p7, 1, 1)",
-            area, "197 City " + tag, outlet, "197 Outlet " + tag, Admin, type, "197 Cooler " + tag, "197 wants a cooler " + tag);
+        var (outlet, type) = Proposed(tag);
 
         using var browser = await Browser.AdminOnScreen("45.000", "4090.000", "AssetContractAllocationFlow.aspx");
         var row = Regex.Match(browser.Html, "197 Outlet " + tag + "[\\s\\S]*?name=\"([^\"]+)\\$btnAddContract\"").Groups[1].Value;

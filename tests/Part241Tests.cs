@@ -9,6 +9,7 @@ public class Part241Tests
 {
     static string Md5(string text) => Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.ASCII.GetBytes(text))).ToLowerInvariant();
 
+    // The new password holds a letter outside ASCII, as anyone may type: it is kept in the MD5 form that the login reads.
     [Fact]
     public async Task APasswordIsChangedOnlyFromTheCurrentOneAndToOneThatFollowsThePolicy()
     {
@@ -19,31 +20,14 @@ public class Part241Tests
         await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", "Old@pass1"));
         Assert.EndsWith("/Welcome.aspx", browser.Url.AbsolutePath);
         await browser.Open("Settings.aspx");
-        Assert.Contains("Current password do not match.", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Wrong@pass1"), ("txtNewPass", "New@pass2"), ("txtConfNewPass", "New@pass2")));
+        Assert.Contains("Current password do not match.", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Wrong@pass1"), ("txtNewPass", "Nëw@pass2"), ("txtConfNewPass", "Nëw@pass2")));
         Assert.Contains("Please, Check password policy!", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Old@pass1"), ("txtNewPass", "short"), ("txtConfNewPass", "short")));
         Assert.Equal(Md5("Old@pass1"), Db.Positional("SELECT Password FROM UserMaster WHERE Id = @p0", new object[] { id }));
-        Assert.Contains("Your password has been changed successfully.", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Old@pass1"), ("txtNewPass", "New@pass2"), ("txtConfNewPass", "New@pass2")));
-        Assert.Equal(Md5("New@pass2"), Db.Positional("SELECT Password FROM UserMaster WHERE Id = @p0", new object[] { id }));
+        Assert.Contains("Your password has been changed successfully.", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Old@pass1"), ("txtNewPass", "Nëw@pass2"), ("txtConfNewPass", "Nëw@pass2")));
+        Assert.Equal(Md5("Nëw@pass2"), Db.Positional("SELECT Password FROM UserMaster WHERE Id = @p0", new object[] { id }));
         using var again = new Browser();
         await again.Open("Login.aspx");
-        await again.Post("btLogin", ("txtUserId", login), ("txtPassword", "New@pass2"));
-        Assert.EndsWith("/Welcome.aspx", again.Url.AbsolutePath);
-    }
-
-    // A new password with a letter outside ASCII (as anyone may type) is kept in the same MD5 form as the login reads.
-    [Fact]
-    public async Task ANewPasswordWithANonAsciiLetterLogsIn()
-    {
-        string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), login = "p241u" + id.TrimStart('0');
-        Db.Positional("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, @p2, 2, '', 1, 0)", new object[] { id, login, Md5("Old@pass1") });
-        using var browser = new Browser();
-        await browser.Open("Login.aspx");
-        await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", "Old@pass1"));
-        await browser.Open("Settings.aspx");
-        Assert.Contains("Your password has been changed successfully.", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Old@pass1"), ("txtNewPass", "Pässwort@1"), ("txtConfNewPass", "Pässwort@1")));
-        using var again = new Browser();
-        await again.Open("Login.aspx");
-        await again.Post("btLogin", ("txtUserId", login), ("txtPassword", "Pässwort@1"));
+        await again.Post("btLogin", ("txtUserId", login), ("txtPassword", "Nëw@pass2"));
         Assert.EndsWith("/Welcome.aspx", again.Url.AbsolutePath);
     }
 }

@@ -614,9 +614,9 @@ public partial class DashBoardGraph : System.Web.UI.Page
                                             Accordion.HeaderContainer.Controls.Add(new LiteralControl(@"<label style=""font-family: arial,helvetica,sans-serif;font-Weight:bold;font-Size:12px"">From Date - To Date</label>"));
                                             Accordion.ContentContainer.Controls.Add(new LiteralControl("From Date:"
                                                         + "<br><input type=\"text\" class=\"txtbox\" style=\"width: 130px\"  name=\"FromDate\" id=\"FromDate\" value=\""
-                                                + strFromDatePeriod + "\"" + ">"
+                                                + System.Web.HttpUtility.HtmlAttributeEncode(strFromDatePeriod) + "\"" + ">"
                                                 + "<br>To Date:<br>" + "<input type=\"text\" class=\"txtbox\" name=\"ToDate\" id=\"ToDate\" style=\"width: 130px\" value=\""
-                                                + strToDatePeriod + "\""
+                                                + System.Web.HttpUtility.HtmlAttributeEncode(strToDatePeriod) + "\""
                                                 + ">"));
 
 
@@ -2092,9 +2092,9 @@ public partial class DashBoardGraph : System.Web.UI.Page
 
                                 Accordion.ContentContainer.Controls.Add(new LiteralControl("From Date:"
                                                  + "<br><input type=\"text\" class=\"txtbox\" style=\"width: 130px\"  name=\"FromDate\" id=\"FromDate\" value=\""
-                                                + strFromDatePeriod + "\"" + ">"
+                                                + System.Web.HttpUtility.HtmlAttributeEncode(strFromDatePeriod) + "\"" + ">"
                                                 + "<br>To Date:<br>" + "<input type=\"text\" class=\"txtbox\" name=\"ToDate\" id=\"ToDate\" style=\"width: 130px\" value=\""
-                                                + strToDatePeriod + "\""
+                                                + System.Web.HttpUtility.HtmlAttributeEncode(strToDatePeriod) + "\""
                                                 + ">"));
                                 accordion.Panes.Add(Accordion);
                             }

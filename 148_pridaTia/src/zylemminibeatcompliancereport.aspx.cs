@@ -504,16 +504,16 @@ namespace pridaTia
                     if (dt.Columns[j].ColumnName.ToString().ToUpper() == "UNCOVERED") {
                         if (!string.IsNullOrEmpty(strValue) && Convert.ToInt32(strValue) > 0)
                         {
-                            html.Append("<td><b><a href= \"javascript: myFunction('UncoveredRouteDetails.aspx?ID=" + dt.Rows[i][0].ToString() + "')\" > " + strValue + "</a></b></td>");
+                            html.Append("<td><b><a href= \"javascript: myFunction('UncoveredRouteDetails.aspx?ID=" + System.Web.HttpUtility.UrlEncode(dt.Rows[i][0].ToString()) + "')\" > " + System.Web.HttpUtility.HtmlEncode(strValue) + "</a></b></td>");
                         }
                         else
                         {
-                            html.Append("<td>" + strValue + "</td>");
+                            html.Append("<td>" + System.Web.HttpUtility.HtmlEncode(strValue) + "</td>");
                         }
                     }
                     else
                     {
-                        html.Append("<td>" + strValue + "</td>");
+                        html.Append("<td>" + System.Web.HttpUtility.HtmlEncode(strValue) + "</td>");
                     }
                 }
                 html.Append("</tr>");

@@ -736,7 +736,7 @@ public partial class DefaultDistributor : System.Web.UI.Page
 
 
 
-                string query = "SET QUOTED_IDENTIFIER OFF SELECT p.CustomerId,p.Party,p.Area,p.LicenceType,p.LicenceNo FROM DBO.PCustomer P,(select CustomerId from fnGetCustomersOnly('" + UserId + "')) myc WHERE P.CustomerId=myc.Customerid  and P.CustomerId not in(SELECT UNKCUSTOMERID FROM DBO.DISTRIBUTORMASTER)";
+                string query = "SET QUOTED_IDENTIFIER OFF SELECT p.CustomerId,p.Party,p.Area,p.LicenceType,p.LicenceNo FROM DBO.PCustomer P,(select CustomerId from fnGetCustomersOnly(?)) myc WHERE P.CustomerId=myc.Customerid  and P.CustomerId not in(SELECT UNKCUSTOMERID FROM DBO.DISTRIBUTORMASTER)";
 
 
                 if (con.State == ConnectionState.Closed)
@@ -863,7 +863,7 @@ public partial class DefaultDistributor : System.Web.UI.Page
                 #region Bind To GridView
                 Session["ErrorPosition"] = "Before binding grdCustomer";
                 DataSet bindCustomer = new DataSet();
-                bindCustomer = objGen.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], query);
+                bindCustomer = objGen.FillComboQuery(ConfigurationSettings.AppSettings["ConnectionString"], query, UserId ?? "");
                 grdCustomer.DataSource = null;
                 grdCustomer.DataBind();
                 if (bindCustomer.Tables.Count > 0)
@@ -922,7 +922,7 @@ public partial class DefaultDistributor : System.Web.UI.Page
                     dr = dataTable.Select(null, "GroupID ASC");
                 }
 
-                string query = "SET QUOTED_IDENTIFIER OFF SELECT I.ItemId,I.Item FROM DBO.PItem I,(select DISTINCT DivisionId from fnGetCustomersOfUser('" + UserId + "')) D WHERE I.DivisionId=D.DivisionId and I.Itemid not in (SELECT UNKITEMID FROM DBO.DISTRIBUTORMASTER)";
+                string query = "SET QUOTED_IDENTIFIER OFF SELECT I.ItemId,I.Item FROM DBO.PItem I,(select DISTINCT DivisionId from fnGetCustomersOfUser(?)) D WHERE I.DivisionId=D.DivisionId and I.Itemid not in (SELECT UNKITEMID FROM DBO.DISTRIBUTORMASTER)";
                 string brand = "";
                 string flavour = "";
                 string itemGroup = "";
@@ -1034,7 +1034,7 @@ public partial class DefaultDistributor : System.Web.UI.Page
                 #region Bind To GridView
                 Session["ErrorPosition"] = "Before binding grdItem";
                 DataSet bindItem = new DataSet();
-                bindItem = objGen.ExecuteSQL(ConfigurationSettings.AppSettings["ConnectionString"], query);
+                bindItem = objGen.FillComboQuery(ConfigurationSettings.AppSettings["ConnectionString"], query, UserId ?? "");
                 grdItem.DataSource = null;
                 grdItem.DataBind();
                 if (bindItem.Tables.Count > 0)

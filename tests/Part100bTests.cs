@@ -110,6 +110,10 @@ public class Part100bTests
         // A sheet made for another user is refused.
         Assert.Contains("File is not valid .", await browser.PostFiles("btnImportExcel", ("FileUpload1", "p100b" + v.Voucher + "o.xlsx", Sheet(Admin, v))));
         Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM SalesAdditionalDetails WHERE VoucherNumber = @p0", v.Voucher)));
+        // A file that is no workbook (.xls or .xlsx, as the export makes) is refused and not kept in the sheets' folder.
+        browser.Back(url, html);
+        Assert.Contains("File is not valid .", await browser.PostFiles("btnImportExcel", ("FileUpload1", "p100b" + v.Voucher + ".txt", Sheet(user, v))));
+        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Browser.SiteFolder(), "SalesAdditionalDetailsSheet", "p100b" + v.Voucher + ".txt")));
 
         browser.Back(url, html);
         var page = await browser.PostFiles("btnImportExcel", ("FileUpload1", "p100b" + v.Voucher + ".xlsx", Sheet(user, v)));

@@ -1389,6 +1389,12 @@ public partial class SalesAdditionalDetails : System.Web.UI.Page
         if (!string.IsNullOrEmpty(FileUpload1.PostedFile.FileName))
         {
             string strFilename = System.IO.Path.GetFileName(FileUpload1.PostedFile.FileName);
+            if (System.IO.Path.GetExtension(strFilename) != ".xls" && System.IO.Path.GetExtension(strFilename) != ".xlsx")
+            {
+                errLabel.Text = "File is not valid .";
+                errLabel.ForeColor = Color.Red;
+                return;
+            }
             bool IsExcelImported;
             string ServerPath = Server.MapPath("SalesAdditionalDetailsSheet") + "\\" + strFilename;
             FileUpload1.PostedFile.SaveAs(ServerPath);

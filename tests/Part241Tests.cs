@@ -14,7 +14,7 @@ public class Part241Tests
     public async Task APasswordIsChangedOnlyFromTheCurrentOneAndToOneThatFollowsThePolicy()
     {
         string id = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0'), login = "p241" + id.TrimStart('0');
-        Db.Positional("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, @p2, 2, '', 1, 0)", new object[] { id, login, Md5("Old@pass1") });
+        Db.Positional("INSERT INTO UserMaster (Id, Name, Login, Password, Type, EmailId, IsActive, LoginStatus) VALUES (@p0, @p1, @p1, @p2, 2, @p3, 1, 0)", new object[] { id, login, Md5("Old@pass1"), login + "@p241.example" });
         using var browser = new Browser();
         await browser.Open("Login.aspx");
         await browser.Post("btLogin", ("txtUserId", login), ("txtPassword", "Old@pass1"));
@@ -25,6 +25,8 @@ public class Part241Tests
         Assert.Equal(Md5("Old@pass1"), Db.Positional("SELECT Password FROM UserMaster WHERE Id = @p0", new object[] { id }));
         Assert.Contains("Your password has been changed successfully.", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Old@pass1"), ("txtNewPass", "Nëw@pass2"), ("txtConfNewPass", "Nëw@pass2")));
         Assert.Equal(Md5("Nëw@pass2"), Db.Positional("SELECT Password FROM UserMaster WHERE Id = @p0", new object[] { id }));
+        // The user's mail (the mailer's queue) tells of the change without the password.
+        Assert.DoesNotContain("Nëw@pass2", System.IO.File.ReadAllText(System.IO.Path.Combine(Browser.SiteFolder(), "Mailer", "PendingMail.xml")));
         using var again = new Browser();
         await again.Open("Login.aspx");
         await again.Post("btLogin", ("txtUserId", login), ("txtPassword", "Nëw@pass2"));

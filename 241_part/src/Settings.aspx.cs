@@ -343,7 +343,7 @@ public class Settings : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
                                 errlabel.ForeColor = System.Drawing.Color.Green;
                                 if ((sendEmailId != ""))
                                 {
-                                    imp.sendMailAboutPassword(sendEmailId, newPassword, strUserName, loginName);
+                                    imp.sendMailAboutPassword(sendEmailId, "changed", strUserName, loginName);
                                 }
                             }
                             else

@@ -300,7 +300,7 @@ public partial class Settings : System.Web.UI.Page
                                 // send a mail to the user to change the password
                                 if (sendEmailId != "")
                                 {
-                                    imp.sendMailAboutPassword(sendEmailId, newPassword, userName, loginName);
+                                    imp.sendMailAboutPassword(sendEmailId, "changed", userName, loginName);
                                 }
                             }
                             else

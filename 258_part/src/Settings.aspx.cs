@@ -301,7 +301,7 @@ public partial class Settings : System.Web.UI.Page
 
                                 if (sendEmailId != "")
                                 {
-                                    imp.sendMailAboutPassword(sendEmailId, newPassword, loginName, this.loginName);
+                                    imp.sendMailAboutPassword(sendEmailId, "changed", loginName, this.loginName);
                                 }
                             }
                             else

@@ -490,7 +490,7 @@ namespace pridaTia
             for (int i = 0; i < values.Length; i++)
             {
                 questionMarks.Add("?");
-                parameters.Add(new OdbcParameter { OdbcType = OdbcType.VarChar, Value = values[i].Trim() });
+                parameters.Add(new OdbcParameter { OdbcType = OdbcType.VarChar, Value = "%" + values[i].Trim() + "%" });
             }
 
             // Handle the case when there are no valid values
@@ -499,8 +499,9 @@ namespace pridaTia
                 questionMarks.Add("?");
                 parameters.Add(new OdbcParameter { OdbcType = OdbcType.VarChar, Value = "%%"});
             }
+            parameters.Add(new OdbcParameter { OdbcType = OdbcType.VarChar, Value = Session["LoginId"].ToString() });
 
-            strQuery = "SELECT DistributorId AS Id, Distributor AS Name FROM pdistributor WHERE areaid IN (SELECT AreaId FROM AreaParentList WHERE AreaParentId Like " + string.Join(" OR AreaParentId Like ", questionMarks) + ") ORDER BY Distributor";
+            strQuery = "SELECT DistributorId AS Id, Distributor AS Name FROM pdistributor WHERE areaid IN (SELECT AreaId FROM AreaParentList WHERE AreaParentId Like " + string.Join(" OR AreaParentId Like ", questionMarks) + ") AND areaid IN (SELECT AreaId FROM AreaParentList, (SELECT UserAreaId FROM UserAreaMapping WHERE UserId = ?) AS usermultiarea WHERE AreaParentId LIKE ('%' + usermultiarea.UserAreaId + '%')) ORDER BY Distributor";
 
             DataSet ds = new DataSet();
 

@@ -387,8 +387,8 @@ public class DistributorReOrderReport : System.Web.UI.Page
             whereStmt = whereStmt.Substring(0, whereStmt.Length - 2);
         }
 
-        strFields = "select DistributorId as Id,Distributor as Name from pdistributor where areaid in (SELECT AreaId FROM AreaParentList where " + whereStmt + ") order by Distributor";
-        dsDist = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "Distributor", strFields);
+        strFields = "select DistributorId as Id,Distributor as Name from pdistributor where areaid in (SELECT AreaId FROM AreaParentList where " + whereStmt + ") and areaid in (SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = ?) as usermultiarea where AreaParentId like ('%' + usermultiarea.UserAreaId + '%')) order by Distributor";
+        dsDist = genObj.FillComboQuery(ConfigurationSettings.AppSettings["ConnectionString"], strFields, Convert.ToString(Session["LoginId"]));
         lstDistributor.DataSource = dsDist;
         lstDistributor.DataTextField = "Name";
         lstDistributor.DataValueField = "Id";

@@ -333,8 +333,8 @@ public partial class DistributorReOrderReport : System.Web.UI.Page
             strParentID = strParentID.Substring(0, strParentID.Length - 2);
         }
 
-        string strQuery = "select DistributorId as Id,Distributor as Name from pdistributor where areaid in (SELECT AreaId FROM AreaParentList where " + strParentID + ") order by Distributor";
-        DataSet ds = genObj.FillCombo(ConfigurationSettings.AppSettings["ConnectionString"], "Distributor", strQuery);
+        string strQuery = "select DistributorId as Id,Distributor as Name from pdistributor where areaid in (SELECT AreaId FROM AreaParentList where " + strParentID + ") and areaid in (SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = ?) as usermultiarea where AreaParentId like ('%' + usermultiarea.UserAreaId + '%')) order by Distributor";
+        DataSet ds = genObj.FillComboQuery(ConfigurationSettings.AppSettings["ConnectionString"], strQuery, Convert.ToString(Session["LoginId"]));
         lstDistributor.DataSource = ds;
         lstDistributor.DataTextField = "Name";
         lstDistributor.DataValueField = "Id";

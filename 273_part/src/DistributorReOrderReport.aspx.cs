@@ -359,8 +359,8 @@ public partial class DistributorReOrderReport : System.Web.UI.Page
         {
             strArea = strArea.Substring(0, strArea.Length - 2);
         }
-        String strSQL = "select DistributorId as Id,Distributor as Name from pdistributor where areaid in (SELECT AreaId FROM AreaParentList where " + strArea + ") order by Distributor";
-        DataSet dsBomItems = genObj.FillCombo(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], "Distributor", strSQL);
+        String strSQL = "select DistributorId as Id,Distributor as Name from pdistributor where areaid in (SELECT AreaId FROM AreaParentList where " + strArea + ") and areaid in (SELECT AreaId FROM AreaParentList,(select UserAreaId from UserAreaMapping where UserId = ?) as usermultiarea where AreaParentId like ('%' + usermultiarea.UserAreaId + '%')) order by Distributor";
+        DataSet dsBomItems = genObj.FillComboQuery(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"], strSQL, Convert.ToString(Session["LoginId"]));
         lstDistributor.DataSource = dsBomItems;
         lstDistributor.DataTextField = "Name";
         lstDistributor.DataValueField = "Id";

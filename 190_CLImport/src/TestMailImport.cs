@@ -237,10 +237,18 @@ namespace CLImport
                 queue.Root.Add(new XElement("Mail",
                     new XElement("ID", DateTime.Now.ToString("yyyyMMddHHmmssfff")),
                     new XElement("ScheduledDateTime", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss")),
+                    new XElement("MailFrom", ""),
                     new XElement("MailTo", emailId),
+                    new XElement("MailCC", ""),
+                    new XElement("MailBCC", ""),
                     new XElement("MailBodyFormat", "Html"),
+                    new XElement("MailImportance", ""),
                     new XElement("MailSubjet", "Login details"),
-                    new XElement("MailBody", "Dear " + name + ",<br/>Your login is " + login + " and your password is " + password + ".")));
+                    new XElement("MailBody", "Dear " + name + ",<br/>Your login is " + login + " and your password is " + password + "."),
+                    new XElement("MailAs", ""),
+                    new XElement("MailAttachmentsPath", ""),
+                    new XElement("SentOn", ""),
+                    new XElement("ZipAttachement", "")));
                 queue.Save(path);
                 return true;
             }

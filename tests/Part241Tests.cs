@@ -26,7 +26,9 @@ public class Part241Tests
         Assert.Contains("Your password has been changed successfully.", await browser.Post("btnSubmitPassword", ("txtCurrentPass", "Old@pass1"), ("txtNewPass", "Nëw@pass2"), ("txtConfNewPass", "Nëw@pass2")));
         Assert.Equal(Md5("Nëw@pass2"), Db.Positional("SELECT Password FROM UserMaster WHERE Id = @p0", new object[] { id }));
         // The user's mail (the mailer's queue) tells of the change without the password.
-        Assert.DoesNotContain("Nëw@pass2", System.IO.File.ReadAllText(System.IO.Path.Combine(Browser.SiteFolder(), "Mailer", "PendingMail.xml")));
+        string queue = System.IO.File.ReadAllText(System.IO.Path.Combine(Browser.SiteFolder(), "Mailer", "PendingMail.xml"));
+        Assert.Contains($"Your login is {login} and your password is changed.", queue);
+        Assert.DoesNotContain("Nëw@pass2", queue);
         using var again = new Browser();
         await again.Open("Login.aspx");
         await again.Post("btLogin", ("txtUserId", login), ("txtPassword", "Nëw@pass2"));

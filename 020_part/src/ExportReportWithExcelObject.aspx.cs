@@ -33,20 +33,17 @@ public partial class ExportReportWithExcelObject : System.Web.UI.Page
     }
 
     /// <summary>
-    /// Every process named EXCEL on the server is killed first, including ones started by other
-    /// requests or users. It then builds a workbook from the prSalesAnalysis result and saves it as
-    /// .xlsx.
+    /// It builds a workbook from the prSalesAnalysis result and saves it as .xlsx; at the end only the
+    /// EXCEL process this request started is killed, not ones started by other requests or users.
     /// </summary>
     protected void Button1_Click(object sender, EventArgs e)
     {
-        //Kill all excel process
-        foreach (Process proc in Process.GetProcessesByName("EXCEL"))
-        {
-            proc.Kill();
-        }
+        //Excel processes already running, so that only the one this request starts is killed
+        Process[] oldExcel = Process.GetProcessesByName("EXCEL");
 
         //Create COM Objects. Create a COM object for everything that is referenced.
         Excel.Application xlApp = new Excel.ApplicationClass();
+        Process xlProcess = Process.GetProcessesByName("EXCEL").FirstOrDefault(p => !oldExcel.Any(o => o.Id == p.Id));
         Excel.Workbook xlWorkBook = xlApp.Workbooks.Add(System.Type.Missing);
 
         Excel.Worksheet xlWorkSheet = null;
@@ -226,6 +223,10 @@ public partial class ExportReportWithExcelObject : System.Web.UI.Page
                 }
 
                 xlApp = null;
+
+                //Kill the excel process this request started
+                if (xlProcess != null && !xlProcess.HasExited)
+                    xlProcess.Kill();
             }
         }
     }

@@ -42,9 +42,9 @@ public class ReportAchievement : System.Web.UI.Page, System.Web.SessionState.IRe
             {
                 dgReport.AllowPaging = false;
             }
+            txtMonth.Text = System.DateTime.Today.Month.ToString();
+            txtYear.Text = System.DateTime.Today.Year.ToString();
         }
-        txtMonth.Text = System.DateTime.Today.Month.ToString();
-        txtYear.Text = System.DateTime.Today.Year.ToString();
     }
 
     protected override void OnInit(EventArgs e)

@@ -471,7 +471,7 @@ namespace JALTELIO.Controllers
             return Json(Details, JsonRequestBehavior.AllowGet);
         }
 
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getAutoCompleteAccountCode(string Prefix)
         {
             TransactionBankRepository dealers = new TransactionBankRepository();

@@ -34,4 +34,12 @@ public class PortalTests
         Assert.Contains("Please check your credentials.", browser.Html);
         Assert.Contains("name=\"UserName\"", browser.Html);
     }
+
+    [Fact]
+    public async Task AccountCodesAskForTheLogInFirst()
+    {
+        using var browser = new Browser();
+        await browser.Open("/portal/Checkbox/getAutoCompleteAccountCode?Prefix=A");
+        Assert.Contains("name=\"UserName\"", browser.Html);
+    }
 }

@@ -131,7 +131,7 @@ using System.Data.Odbc;
           }
         }
         ds.Dispose();
-        ds = areaTree.getSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], areaId);
+        ds = areaTree.getDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], areaId);
         // Update distributor details for all distributors under this area
         for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
         {

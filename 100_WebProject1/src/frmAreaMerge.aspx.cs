@@ -123,7 +123,7 @@ public partial class frmAreaMerge : System.Web.UI.Page
                     }
                 }
                 ds.Dispose();
-                ds = areaTree.getSupplierDetails(ConfigurationSettings.AppSettings["ConnectionString"], child);
+                ds = areaTree.getDistributorDetails(ConfigurationSettings.AppSettings["ConnectionString"], child);
                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
                     strDistributorId = ds.Tables[0].Rows[i]["DistributorId"].ToString();

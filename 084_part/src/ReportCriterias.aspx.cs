@@ -712,8 +712,8 @@ public partial class ReportCriterias : System.Web.UI.Page
 
                     strCustomer = strControl.Substring(strControl.IndexOf("\"00") + 1, 15);
 
-                    OdbcCommand comm = new OdbcCommand("select Item from PItem where Itemid=?", con);
-                    comm.Parameters.AddWithValue("@id", strItem);
+                    OdbcCommand comm = new OdbcCommand("select Party from PCustomer where Customerid=?", con);
+                    comm.Parameters.AddWithValue("@id", strCustomer);
                     strPartyCtrlName = comm.ExecuteScalar().ToString();
                     strControl = strString.Substring(strString.IndexOf("\"00") + 17);
                     strString = strString.Substring(strString.IndexOf("\"00") + 17);

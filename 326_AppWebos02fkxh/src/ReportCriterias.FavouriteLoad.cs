@@ -612,8 +612,8 @@ public partial class ReportCriterias : System.Web.UI.Page
                 while (cmpXclause.Contains("\"00"))
                 {
                     customerId = cmpXclause.Substring(cmpXclause.IndexOf("\"00") + 1, 15);
-                    OdbcCommand tempCmd = new OdbcCommand("select Item from PItem where Itemid=?", con);
-                    tempCmd.Parameters.AddWithValue("@id", itemId);
+                    OdbcCommand tempCmd = new OdbcCommand("select Party from PCustomer where Customerid=?", con);
+                    tempCmd.Parameters.AddWithValue("@id", customerId);
                     String temp = tempCmd.ExecuteScalar().ToString();
 
                     cmpXclause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);

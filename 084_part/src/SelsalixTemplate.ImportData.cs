@@ -824,9 +824,9 @@ public partial class SelsalixTemplate : System.Web.UI.Page
 
                     }
                 }
-                // Runs only for templates where DESIGNATIONENABLED is set and false, and only when
-                // ISMDMAPPLICABLE in settings is "TRUE".
-                if (DESIGNATIONENABLED != "" && !Convert.ToBoolean(DESIGNATIONENABLED) && dstempset.Tables.Contains("CUSTOMERMASTER"))
+                // Runs only for inserts (DESIGNATIONENABLED empty or false: no master id), and only
+                // when ISMDMAPPLICABLE in settings is "TRUE".
+                if ((DESIGNATIONENABLED == "" || !Convert.ToBoolean(DESIGNATIONENABLED)) && dstempset.Tables.Contains("CUSTOMERMASTER"))
                 {
                     strQuery = "select name from settings where id ='ISMDMAPPLICABLE'";
                     string strValue = objGen.ReturnScaler(ConfigurationSettings.AppSettings["ConnectionString"], strQuery);

@@ -35,9 +35,9 @@ public partial class SelsalixTemplate : System.Web.UI.Page
     protected string strCheckList = "";
     private static OdbcConnection odbcconn = new OdbcConnection(System.Configuration.ConfigurationSettings.AppSettings["ConnectionString"]);
     private static string Msg = string.Empty;
-    private static string strTemplateMasterID = "";
-    private static string strTemplateId = "";
-    private static string strPostedtableName = "";
+    private static string strTemplateMasterID { get { return (string)HttpContext.Current.Session["strTemplateMasterID"]; } set { HttpContext.Current.Session["strTemplateMasterID"] = value; } }
+    private static string strTemplateId { get { return (string)HttpContext.Current.Session["strTemplateId"]; } set { HttpContext.Current.Session["strTemplateId"] = value; } }
+    private static string strPostedtableName { get { return (string)HttpContext.Current.Session["strPostedtableName"]; } set { HttpContext.Current.Session["strPostedtableName"] = value; } }
     private static int intDetailsRowCount = 0;
     private static int intDetailsCount = 0;
     private static int intSchemeSlabs = 0;

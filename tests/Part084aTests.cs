@@ -75,6 +75,18 @@ public class Part084aTests
         Assert.Equal(new DateTime(2032, 3, 17), Convert.ToDateTime(Run(conn, "SELECT Date FROM HolidayMaster WHERE Remarks = '084 Harvest, Day'")));
     }
 
+    // Another user opening a record's update form (TemplateId and MasterID) meanwhile leaves this user's save an insert.
+    [Fact]
+    public async Task AnotherUsersUpdateFormLeavesTheSaveAnInsert()
+    {
+        using var browser = await TheForm();
+        using var other = await Browser.AdminOnMenu();
+        await other.Open("SelsalixTemplate.aspx?TemplateId=" + Template.Value + "&MasterID=1");
+        Assert.Contains("File Imported Succesfully.", await Save(browser, "18/Apr/2032", "084 Spring Day"));
+        using var conn = Db();
+        Assert.Equal(new DateTime(2032, 4, 18), Convert.ToDateTime(Run(conn, "SELECT Date FROM HolidayMaster WHERE Remarks = '084 Spring Day'")));
+    }
+
     [Fact]
     public async Task BlankCompulsoryFieldIsRefused()
     {

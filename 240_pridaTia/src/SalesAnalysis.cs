@@ -519,9 +519,9 @@ namespace pridaTia
                     while (remaining.Contains("\"00"))
                     {
                         customerId = remaining.Substring(remaining.IndexOf("\"00") + 1, 15);
-                        query = "select Item from PItem where Itemid=?";
+                        query = "select Party from PCustomer where Customerid=?";
                         lookupCommand = new OdbcCommand(query, mainConnection);
-                        lookupCommand.Parameters.Add(new OdbcParameter("Itemid", OdbcType.VarChar)).Value = (object)itemId;
+                        lookupCommand.Parameters.Add(new OdbcParameter("Customerid", OdbcType.VarChar)).Value = (object)customerId;
                         string customerName = lookupCommand.ExecuteScalar().ToString();
                         remaining = whereClause.Substring(whereClause.IndexOf("\"00") + 17);
                         whereClause = whereClause.Substring(whereClause.IndexOf("\"00") + 17);

@@ -451,7 +451,7 @@ namespace JALTELIO.Controllers
             return View(test);
         }
 
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getAutoCompleteDealers(string Prefix, string fids = null, string rids = null)
         {
             string Menutype = Session["MenuType"].ToString();
@@ -479,7 +479,7 @@ namespace JALTELIO.Controllers
             return Json(Details, JsonRequestBehavior.AllowGet);
         }
 
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getDealerDetails(string code)
         {
             List<Dictionary<string, object>> Details = new List<Dictionary<string, object>>();
@@ -509,7 +509,7 @@ namespace JALTELIO.Controllers
             return Json(Details, JsonRequestBehavior.AllowGet);
         }
 
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getAutoCompleteItems(string Prefix, string franchiseIds, string majorIds,string minorIds)
         {
 

@@ -243,7 +243,7 @@ namespace JALTELIO.Controllers
 
         #region Auto Suggestion Filter
 
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getInvoiceNumber(string Prefix, string dealerId)
         {
             string userType = (string)Session["UserType"];
@@ -253,7 +253,7 @@ namespace JALTELIO.Controllers
             return Json(distLstBoth, JsonRequestBehavior.AllowGet);
         }
 
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getProductCode(string Prefix, string dealerId)
         {
             string userType = (string)Session["UserType"];
@@ -262,7 +262,7 @@ namespace JALTELIO.Controllers
             List<Dictionary<string, object>> distLstBoth = repository.getProductCode(Prefix, dealerId, userType, strId);
             return Json(distLstBoth, JsonRequestBehavior.AllowGet);
         }
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getCustomerName(string Prefix, string dealerId)
         {
             string userType = (string)Session["UserType"];
@@ -271,7 +271,7 @@ namespace JALTELIO.Controllers
             List<Dictionary<string, object>> distLstBoth = repository.getCustomerName(Prefix, dealerId, userType, strId);
             return Json(distLstBoth, JsonRequestBehavior.AllowGet);
         }
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getDealerName(string Prefix)
         {
             string strId = "";
@@ -338,7 +338,7 @@ namespace JALTELIO.Controllers
             return Json(detailsLst, JsonRequestBehavior.AllowGet);
         }
 
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getJALTELIOAccountCode(string Prefix)
         {
             string userType = (string)Session["UserType"];

@@ -196,7 +196,7 @@ namespace JALTELIO.Controllers
         /// </summary>
         /// <param name="Prefix">prefix</param>
         /// <returns>Json object</returns>
-        [AllowAnonymous]
+        [Authorize]
         public JsonResult getAutoCompleteUsers(string Prefix)
         {
             string userType = (string)Session["UserType"];

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -38,8 +39,18 @@ public class PortalTests
     [Fact]
     public async Task AccountCodesAskForTheLogInFirst()
     {
-        using var browser = new Browser();
-        await browser.Open("/portal/Checkbox/getAutoCompleteAccountCode?Prefix=A");
-        Assert.Contains("name=\"UserName\"", browser.Html);
+        using var anonymous = new Browser();
+        foreach (var url in new[] { "Checkbox/getAutoCompleteAccountCode", "Checkbox/getAutoCompleteDealers", "Checkbox/getDealerDetails", "Checkbox/getAutoCompleteItems",
+            "InvoiceEnquiry/getInvoiceNumber", "InvoiceEnquiry/getProductCode", "InvoiceEnquiry/getCustomerName", "InvoiceEnquiry/getDealerName",
+            "InvoiceEnquiry/getJALTELIOAccountCode", "SSPUsageLog/getAutoCompleteUsers" })
+            Assert.Contains("name=\"UserName\"", await anonymous.Open("/portal/" + url + "?Prefix=A"));
+        // Logged in: the accounts that a dealer allocated to the admin links its customers to, by the code's first letters.
+        string tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), dealer = tag.PadLeft(15, '0'), account = "AC" + tag;
+        Db.Positional("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '1', '000000000000001');"
+            + " INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@p0, @p0, @p0, @p1); INSERT INTO PCustomer (CustomerId, Party) VALUES (@p1, @p2)", new object[] { dealer, account, "Shop " + tag });
+        using var browser = await AtPortalLogin();
+        await browser.Post("btnLogin", ("UserName", "admin"), ("Password", "admin"));
+        await browser.Open("/portal/Checkbox/getAutoCompleteAccountCode?Prefix=" + account[..^2]);
+        Assert.Contains("{\"Name\":\"" + account + "\",\"Account\":\"Shop " + tag + "\"}", browser.Html);
     }
 }

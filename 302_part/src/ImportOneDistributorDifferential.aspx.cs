@@ -141,53 +141,53 @@ public partial class ImportOneDistributorDifferential : System.Web.UI.Page
             DataTable dt = new DataTable();
             conn.Open();
             // The lock is taken before any setting is read. Every path after this point must set
-            // it back to '0': the end of the try block and the catch both do. An exception thrown
-            // before the try (while reading settings) leaves the lock at '1'.
+            // it back to '0': the end of the try block and the catch both do, so a failure while
+            // reading the settings releases it too.
             OdbcCommand UpdateProcessStarted = new OdbcCommand("UPDATE SETTINGS SET NAME='1' where id='IMPORTINGPROCESS'", conn);
             UpdateProcessStarted.ExecuteNonQuery();
-            OdbcCommand PeriodRejected = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'PeriodRejectedOldPath'", conn);
-            Object objOfficialAddress = PeriodRejected.ExecuteScalar();
-            if ((objOfficialAddress != null) && (objOfficialAddress != DBNull.Value))
-            {
-                PeriodRejectedOldPath = objOfficialAddress.ToString();
-                // This appends a separator when the path does not end in a double-quote character.
-                // A configured path that already ends in a backslash gets a second one.
-                if (PeriodRejectedOldPath.Substring(PeriodRejectedOldPath.Length - 1, 1) != @"""")
-                {
-                    PeriodRejectedOldPath = PeriodRejectedOldPath + @"\";
-                }
-            }
-            PeriodRejected = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'PeriodRejectedDiffPath'", conn);
-            objOfficialAddress = PeriodRejected.ExecuteScalar();
-            if ((objOfficialAddress != null) && (objOfficialAddress != DBNull.Value))
-            {
-                PeriodRejectedDiffPath = objOfficialAddress.ToString();
-                if (PeriodRejectedDiffPath.Substring(PeriodRejectedDiffPath.Length - 1, 1) != @"""")
-                {
-                    PeriodRejectedDiffPath = PeriodRejectedDiffPath + @"\";
-                }
-            }
-
-            OdbcCommand WHOLEFILEBACKUPPATH = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'WholeFileBackupPath'", conn);
-            objOfficialAddress = WHOLEFILEBACKUPPATH.ExecuteScalar();
-            if ((objOfficialAddress != null) && (objOfficialAddress != DBNull.Value))
-            {
-                WHOLEFILEFOLDERPATH = objOfficialAddress.ToString();
-                if (WHOLEFILEFOLDERPATH.Substring(WHOLEFILEFOLDERPATH.Length - 1, 1) != @"""")
-                {
-                    WHOLEFILEFOLDERPATH = WHOLEFILEFOLDERPATH + @"\";
-                }
-            }
-
-            OdbcCommand SelecCompanyAlias = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'COMPANYALIAS'", conn);
-            Object objCompanyAlias = SelecCompanyAlias.ExecuteScalar();
-            if ((objCompanyAlias != null) && (objCompanyAlias != DBNull.Value))
-            {
-                COMPANYALIAS = objCompanyAlias.ToString();
-            }
-
             try
             {
+                OdbcCommand PeriodRejected = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'PeriodRejectedOldPath'", conn);
+                Object objOfficialAddress = PeriodRejected.ExecuteScalar();
+                if ((objOfficialAddress != null) && (objOfficialAddress != DBNull.Value))
+                {
+                    PeriodRejectedOldPath = objOfficialAddress.ToString();
+                    // This appends a separator when the path does not end in a double-quote character.
+                    // A configured path that already ends in a backslash gets a second one.
+                    if (PeriodRejectedOldPath.Substring(PeriodRejectedOldPath.Length - 1, 1) != @"""")
+                    {
+                        PeriodRejectedOldPath = PeriodRejectedOldPath + @"\";
+                    }
+                }
+                PeriodRejected = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'PeriodRejectedDiffPath'", conn);
+                objOfficialAddress = PeriodRejected.ExecuteScalar();
+                if ((objOfficialAddress != null) && (objOfficialAddress != DBNull.Value))
+                {
+                    PeriodRejectedDiffPath = objOfficialAddress.ToString();
+                    if (PeriodRejectedDiffPath.Substring(PeriodRejectedDiffPath.Length - 1, 1) != @"""")
+                    {
+                        PeriodRejectedDiffPath = PeriodRejectedDiffPath + @"\";
+                    }
+                }
+
+                OdbcCommand WHOLEFILEBACKUPPATH = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'WholeFileBackupPath'", conn);
+                objOfficialAddress = WHOLEFILEBACKUPPATH.ExecuteScalar();
+                if ((objOfficialAddress != null) && (objOfficialAddress != DBNull.Value))
+                {
+                    WHOLEFILEFOLDERPATH = objOfficialAddress.ToString();
+                    if (WHOLEFILEFOLDERPATH.Substring(WHOLEFILEFOLDERPATH.Length - 1, 1) != @"""")
+                    {
+                        WHOLEFILEFOLDERPATH = WHOLEFILEFOLDERPATH + @"\";
+                    }
+                }
+
+                OdbcCommand SelecCompanyAlias = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'COMPANYALIAS'", conn);
+                Object objCompanyAlias = SelecCompanyAlias.ExecuteScalar();
+                if ((objCompanyAlias != null) && (objCompanyAlias != DBNull.Value))
+                {
+                    COMPANYALIAS = objCompanyAlias.ToString();
+                }
+
                 bool isNewFilePresent = false;
                 // Selected letter is at the end of distributorID+Erpcode
                 if (ddlDistributor.SelectedValue.ToString().Substring(15) != "")

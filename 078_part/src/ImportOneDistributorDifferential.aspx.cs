@@ -160,52 +160,52 @@ public partial class ImportOneDistributorDifferential : System.Web.UI.Page
             DataTable dtOldDiff = new DataTable();
 
             conn.Open();
-            // The lock is taken before any work. Every path through the try below resets it to
-            // "0", but an exception before the try leaves it at "1".
+            // The lock is taken before any work. Every path through the try below, the settings
+            // reads included, resets it to "0".
             OdbcCommand cmd = new OdbcCommand(@"UPDATE SETTINGS SET NAME='1' where id='IMPORTINGPROCESS'", conn);
             cmd.ExecuteNonQuery();
-
-            cmd = new OdbcCommand(@"SELECT NAME FROM SETTINGS WHERE ID = 'PeriodRejectedOldPath'", conn);
-            object PeriodRejectedObj = cmd.ExecuteScalar();
-            if (PeriodRejectedObj != null && PeriodRejectedObj != DBNull.Value)
-            {
-                PeriodRejectedOldPath = PeriodRejectedObj.ToString();
-                // Note that this compares with a double quote and not a backslash, so a backslash
-                // is always added. For example, "D:\Diff\" becomes "D:\Diff\\".
-                if (PeriodRejectedOldPath.Substring(PeriodRejectedOldPath.Length - 1, 1) != "\"")
-                {
-                    PeriodRejectedOldPath = PeriodRejectedOldPath + "\\";
-                }
-            }
-            cmd = new OdbcCommand(@"SELECT NAME FROM SETTINGS WHERE ID = 'PeriodRejectedDiffPath'", conn);
-            PeriodRejectedObj = cmd.ExecuteScalar();
-            if (PeriodRejectedObj != null && PeriodRejectedObj != DBNull.Value)
-            {
-                PeriodRejectedDiffPath = PeriodRejectedObj.ToString();
-                if (PeriodRejectedDiffPath.Substring(PeriodRejectedDiffPath.Length - 1, 1) != "\"")
-                {
-                    PeriodRejectedDiffPath = PeriodRejectedDiffPath + "\\";
-                }
-            }
-            cmd = new OdbcCommand(@"SELECT NAME FROM SETTINGS WHERE ID = 'WholeFileBackupPath'", conn);
-            PeriodRejectedObj = cmd.ExecuteScalar();
-            if (PeriodRejectedObj != null && PeriodRejectedObj != DBNull.Value)
-            {
-                WHOLEFILEFOLDERPATH = PeriodRejectedObj.ToString();
-                if (WHOLEFILEFOLDERPATH.Substring(WHOLEFILEFOLDERPATH.Length - 1, 1) != "\"")
-                {
-                    WHOLEFILEFOLDERPATH = WHOLEFILEFOLDERPATH + "\\";
-                }
-            }
-            cmd = new OdbcCommand(@"SELECT NAME FROM SETTINGS WHERE ID = 'COMPANYALIAS'", conn);
-            PeriodRejectedObj = cmd.ExecuteScalar();
-            if (PeriodRejectedObj != null && PeriodRejectedObj != DBNull.Value)
-            {
-                COMPANYALIAS = PeriodRejectedObj.ToString();
-
-            }
             try
             {
+
+                cmd = new OdbcCommand(@"SELECT NAME FROM SETTINGS WHERE ID = 'PeriodRejectedOldPath'", conn);
+                object PeriodRejectedObj = cmd.ExecuteScalar();
+                if (PeriodRejectedObj != null && PeriodRejectedObj != DBNull.Value)
+                {
+                    PeriodRejectedOldPath = PeriodRejectedObj.ToString();
+                    // Note that this compares with a double quote and not a backslash, so a backslash
+                    // is always added. For example, "D:\Diff\" becomes "D:\Diff\\".
+                    if (PeriodRejectedOldPath.Substring(PeriodRejectedOldPath.Length - 1, 1) != "\"")
+                    {
+                        PeriodRejectedOldPath = PeriodRejectedOldPath + "\\";
+                    }
+                }
+                cmd = new OdbcCommand(@"SELECT NAME FROM SETTINGS WHERE ID = 'PeriodRejectedDiffPath'", conn);
+                PeriodRejectedObj = cmd.ExecuteScalar();
+                if (PeriodRejectedObj != null && PeriodRejectedObj != DBNull.Value)
+                {
+                    PeriodRejectedDiffPath = PeriodRejectedObj.ToString();
+                    if (PeriodRejectedDiffPath.Substring(PeriodRejectedDiffPath.Length - 1, 1) != "\"")
+                    {
+                        PeriodRejectedDiffPath = PeriodRejectedDiffPath + "\\";
+                    }
+                }
+                cmd = new OdbcCommand(@"SELECT NAME FROM SETTINGS WHERE ID = 'WholeFileBackupPath'", conn);
+                PeriodRejectedObj = cmd.ExecuteScalar();
+                if (PeriodRejectedObj != null && PeriodRejectedObj != DBNull.Value)
+                {
+                    WHOLEFILEFOLDERPATH = PeriodRejectedObj.ToString();
+                    if (WHOLEFILEFOLDERPATH.Substring(WHOLEFILEFOLDERPATH.Length - 1, 1) != "\"")
+                    {
+                        WHOLEFILEFOLDERPATH = WHOLEFILEFOLDERPATH + "\\";
+                    }
+                }
+                cmd = new OdbcCommand(@"SELECT NAME FROM SETTINGS WHERE ID = 'COMPANYALIAS'", conn);
+                PeriodRejectedObj = cmd.ExecuteScalar();
+                if (PeriodRejectedObj != null && PeriodRejectedObj != DBNull.Value)
+                {
+                    COMPANYALIAS = PeriodRejectedObj.ToString();
+
+                }
 
                 Boolean success = false;
 

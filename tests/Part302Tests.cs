@@ -367,6 +367,24 @@ public class Part302Tests
         }
     }
 
+    // A path setting left empty: Import fails and says so, and the busy flag is down again for the next import.
+    [Fact]
+    public async Task ImportOneDistributorDifferentialFreesTheBusyFlagWhenAPathSettingIsEmpty()
+    {
+        using var browser = await Browser.AdminOnScreen("30.000", "4828.000", "ImportOneDistributorDifferential.aspx");
+        Sql("UPDATE Settings SET Name = '' WHERE Id = 'WholeFileBackupPath'");
+        try
+        {
+            string prompt = Regex.Match(browser.Html, "<option[^>]*value=\"([^\"]*)\"").Groups[1].Value;
+            Assert.Contains("Error while Importing Data", await browser.Post("btnImport", ("ddlDistributor", prompt)));
+            Assert.Equal("0", Sql("SELECT Name FROM Settings WHERE Id = 'IMPORTINGPROCESS'"));
+        }
+        finally
+        {
+            Sql("UPDATE Settings SET Name = 'WholeFileBackup' WHERE Id = 'WholeFileBackupPath'; UPDATE Settings SET Name = '0' WHERE Id = 'IMPORTINGPROCESS'");
+        }
+    }
+
     // A distributor's received day files (IN_<id>_<yyyyMMdd>_<hash>.TXT in RECEIVEPATH, in the layout that AltaTec's split
     // writes) are listed; Import loads a day's first file whole and posts its linked lines to Sales. A changed file of
     // that day is compared with the first (kept in IMPORTPATH's BACKUPTXTPATH): its new lines are posted, and the line it

@@ -10,6 +10,7 @@ using System.Web.Security;
 
 namespace JALTELIO.Controllers
 {
+    [Authorize]
     public class CheckboxController : Controller
     {
         public ActionResult Index(FormCollection form)
@@ -30,6 +31,7 @@ namespace JALTELIO.Controllers
             return View();
         }
 
+        [AllowAnonymous]
         public JsonResult GetStates(string Ids)
         {
             TestRepository test = new TestRepository();

@@ -14,6 +14,7 @@ using System.Runtime.InteropServices;
 
 namespace JALTELIO.Controllers
 {
+    [Authorize]
     public class InvoiceEnquiryController : Controller
     {
         #region Page Load Filter

@@ -40,8 +40,8 @@ public class PortalTests
     public async Task AccountCodesAskForTheLogInFirst()
     {
         using var anonymous = new Browser();
-        foreach (var url in new[] { "Checkbox/getAutoCompleteAccountCode", "Checkbox/getAutoCompleteDealers", "Checkbox/getDealerDetails", "Checkbox/getAutoCompleteItems",
-            "InvoiceEnquiry/getInvoiceNumber", "InvoiceEnquiry/getProductCode", "InvoiceEnquiry/getCustomerName", "InvoiceEnquiry/getDealerName",
+        foreach (var url in new[] { "Checkbox/getAutoCompleteAccountCode", "Checkbox/getAutoCompleteDealers", "Checkbox/getDealerDetails", "Checkbox/getAutoCompleteItems", "Checkbox/GetMajor",
+            "InvoiceEnquiry/getEnquiryReportDetails", "InvoiceEnquiry/getInvoiceNumber", "InvoiceEnquiry/getProductCode", "InvoiceEnquiry/getCustomerName", "InvoiceEnquiry/getDealerName",
             "InvoiceEnquiry/getJALTELIOAccountCode", "SSPUsageLog/getAutoCompleteUsers" })
             Assert.Contains("name=\"UserName\"", await anonymous.Open("/portal/" + url + "?Prefix=A"));
         // Logged in: the accounts that a dealer allocated to the admin links its customers to, by the code's first letters.

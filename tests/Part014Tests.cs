@@ -126,6 +126,7 @@ public class Part014Tests
     {
         var tag = "014K" + Tag();
         string first = NewId();
+        Run("INSERT INTO ItemMaster (Id) VALUES (@Id)", ("@Id", NewId()));  // the labels' width comes from the largest item id
         Run("DELETE FROM ClassificationSequence WHERE Classification = 'DIVISION' AND ClientID IS NULL");
         Run("IF NOT EXISTS (SELECT 1 FROM GroupApplicability WHERE GroupID = 'DIVISION' AND Applicable = 'ITEM') INSERT INTO GroupApplicability (GroupID, Applicable) VALUES ('DIVISION', 'ITEM')");
         Run("INSERT INTO SubGroupMaster (Id, GroupId, Name) VALUES (@Id, 'DIVISION', @Name)", ("@Id", first), ("@Name", tag + " A"));

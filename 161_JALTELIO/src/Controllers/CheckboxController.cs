@@ -453,7 +453,6 @@ namespace JALTELIO.Controllers
             return View(test);
         }
 
-        [Authorize]
         public JsonResult getAutoCompleteDealers(string Prefix, string fids = null, string rids = null)
         {
             string Menutype = Session["MenuType"].ToString();
@@ -473,7 +472,6 @@ namespace JALTELIO.Controllers
             return Json(Details, JsonRequestBehavior.AllowGet);
         }
 
-        [Authorize]
         public JsonResult getAutoCompleteAccountCode(string Prefix)
         {
             TransactionBankRepository dealers = new TransactionBankRepository();
@@ -481,7 +479,6 @@ namespace JALTELIO.Controllers
             return Json(Details, JsonRequestBehavior.AllowGet);
         }
 
-        [Authorize]
         public JsonResult getDealerDetails(string code)
         {
             List<Dictionary<string, object>> Details = new List<Dictionary<string, object>>();
@@ -511,7 +508,6 @@ namespace JALTELIO.Controllers
             return Json(Details, JsonRequestBehavior.AllowGet);
         }
 
-        [Authorize]
         public JsonResult getAutoCompleteItems(string Prefix, string franchiseIds, string majorIds,string minorIds)
         {
 

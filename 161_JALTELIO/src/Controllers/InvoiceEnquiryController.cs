@@ -244,7 +244,6 @@ namespace JALTELIO.Controllers
 
         #region Auto Suggestion Filter
 
-        [Authorize]
         public JsonResult getInvoiceNumber(string Prefix, string dealerId)
         {
             string userType = (string)Session["UserType"];
@@ -254,7 +253,6 @@ namespace JALTELIO.Controllers
             return Json(distLstBoth, JsonRequestBehavior.AllowGet);
         }
 
-        [Authorize]
         public JsonResult getProductCode(string Prefix, string dealerId)
         {
             string userType = (string)Session["UserType"];
@@ -263,7 +261,6 @@ namespace JALTELIO.Controllers
             List<Dictionary<string, object>> distLstBoth = repository.getProductCode(Prefix, dealerId, userType, strId);
             return Json(distLstBoth, JsonRequestBehavior.AllowGet);
         }
-        [Authorize]
         public JsonResult getCustomerName(string Prefix, string dealerId)
         {
             string userType = (string)Session["UserType"];
@@ -272,7 +269,6 @@ namespace JALTELIO.Controllers
             List<Dictionary<string, object>> distLstBoth = repository.getCustomerName(Prefix, dealerId, userType, strId);
             return Json(distLstBoth, JsonRequestBehavior.AllowGet);
         }
-        [Authorize]
         public JsonResult getDealerName(string Prefix)
         {
             string strId = "";
@@ -339,7 +335,6 @@ namespace JALTELIO.Controllers
             return Json(detailsLst, JsonRequestBehavior.AllowGet);
         }
 
-        [Authorize]
         public JsonResult getJALTELIOAccountCode(string Prefix)
         {
             string userType = (string)Session["UserType"];

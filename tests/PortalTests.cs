@@ -44,7 +44,7 @@ public class PortalTests
             "InvoiceEnquiry/getEnquiryReportDetails", "InvoiceEnquiry/getInvoiceNumber", "InvoiceEnquiry/getProductCode", "InvoiceEnquiry/getCustomerName", "InvoiceEnquiry/getDealerName",
             "InvoiceEnquiry/getJALTELIOAccountCode", "SSPUsageLog/getAutoCompleteUsers" })
             Assert.Contains("name=\"UserName\"", await anonymous.Open("/portal/" + url + "?Prefix=A"));
-        // Logged in: the accounts that a dealer allocated to the admin links its customers to, by the code's first letters.
+        // Logged in: the accounts that a dealer allocated to the admin links its customers to, by the code's first digits.
         string tag = Random.Shared.Next(1000000, int.MaxValue).ToString(), dealer = tag.PadLeft(15, '0'), account = Random.Shared.Next(1000000, int.MaxValue).ToString().PadLeft(15, '0');  // a customer id as the program makes them (other pages cast it to int)
         Db.Positional("INSERT INTO DistributorDivisionSalesman (DistributorId, DivisionId, UserId) VALUES (@p0, '1', '000000000000001');"
             + " INSERT INTO CustomerLink (DistributorId, Code, Name, TargetId) VALUES (@p0, @p0, @p0, @p1); INSERT INTO PCustomer (CustomerId, Party) VALUES (@p1, @p2)", new object[] { dealer, account, "Shop " + tag });
